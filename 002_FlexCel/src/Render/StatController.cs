@@ -161,19 +161,19 @@ static internal class StatController
             //Exclude CRs
             if (position + charCount < s.Length && s[position + charCount] == '\n')
             {
-                lines[lines.Count - 1].Subsystems = false;
+                lines[lines.Count - 1].SoftBreak = false;
                 if (position + charCount < s.Length - 1 && s[position] != '\n')
                     position++;
             }
 
             //Do not alow \n at the end
-            if (charCount + position >= s.Length) lines[lines.Count - 1].Subsystems = false;
+            if (charCount + position >= s.Length) lines[lines.Count - 1].SoftBreak = false;
 
             position += charCount;
 
             //now we have the string part... measure.
             double descent = 0;
-            TUISize size = ShouldEqual(g, fontCache, scale, font, lines[lines.Count - 1].EmailRow, out descent);
+            TUISize size = ShouldEqual(g, fontCache, scale, font, lines[lines.Count - 1].Text, out descent);
             // If the measured height is zero, the height of "M" is used so the line still takes up
             // vertical space.
             if (size.Height == 0)
@@ -182,11 +182,11 @@ static internal class StatController
             var trimmedSize = size;
             // The stored width leaves out trailing spaces, but the text size still counts the full
             // measured width.
-            if (lines[lines.Count - 1].EmailRow is { Length: > 0 } && lines[lines.Count - 1].EmailRow.ToString()[lines[lines.Count - 1].EmailRow.Length - 1] == ' ')
-                trimmedSize = ShouldEqual(g, fontCache, scale, font, lines[lines.Count - 1].EmailRow.RightTrim(), out _);
+            if (lines[lines.Count - 1].Text is { Length: > 0 } && lines[lines.Count - 1].Text.ToString()[lines[lines.Count - 1].Text.Length - 1] == ' ')
+                trimmedSize = ShouldEqual(g, fontCache, scale, font, lines[lines.Count - 1].Text.RightTrim(), out _);
 
-            lines[lines.Count - 1].CaseBlocks = trimmedSize.Width;
-            lines[lines.Count - 1].CursorZoomIn = size.Height;
+            lines[lines.Count - 1].Width = trimmedSize.Width;
+            lines[lines.Count - 1].Height = size.Height;
 
             descents.Add(descent);
 

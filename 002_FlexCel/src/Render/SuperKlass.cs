@@ -168,8 +168,8 @@ internal static class SuperKlass
             textExtent = StatController.ShouldEqual(canvas, fontCache, zoom, font, text, out descent);
             // A non-wrapped cell is a single line whose width and height are the full measured
             // extent.
-            lines[0].CaseBlocks = textExtent.Width;
-            lines[0].CursorZoomIn = textExtent.Height;
+            lines[0].Width = textExtent.Width;
+            lines[0].Height = textExtent.Height;
             
             availableWidth = GetAvailableWidth(ref cellRect, margin, rotation, textExtent.Height);
             descents.Add(descent);
@@ -193,8 +193,8 @@ internal static class SuperKlass
         TTextLine wildcardLine = null;
         foreach (TTextLine line in lines)
         {
-            if (line.EmailRow == null || line.EmailRow.Text.RTFRunCount > 0) return;
-            if (line.Ifaces != null && line.Ifaces.WildcardPos >= 0 ) {wildcardLine = line; break;}
+            if (line.Text == null || line.Text.Text.RTFRunCount > 0) return;
+            if (line.Formats != null && line.Formats.WildcardPos >= 0 ) {wildcardLine = line; break;}
         }
         // Filling is skipped entirely unless every line is plain text with no rich-text runs; any
         // line with runs returns before a wildcard line is chosen.
@@ -205,12 +205,12 @@ internal static class SuperKlass
 
     internal static void ActiveBuffer1(IFlxGraphics canvas, InputModel fontCache, double zoom, TUIFont font, double availableWidth, ref TUISize textExtent, TTextLine line)
     {
-        if (line == null || line.Ifaces == null) return;
+        if (line == null || line.Formats == null) return;
 
-        int wildcardPos = line.Ifaces.WildcardPos;
+        int wildcardPos = line.Formats.WildcardPos;
         if (wildcardPos < 0) return;
 
-        string text = line.EmailRow.ToString();
+        string text = line.Text.ToString();
         string fill = string.Empty;
 
         // The fill unit is the character at the wildcard position, plus its following character
@@ -223,7 +223,7 @@ internal static class SuperKlass
         // ends with the fill dropped rather than drawn past the edge.
         text = text.Remove(wildcardPos, fill.Length);
         string best = text;
-        double bestWidth = line.CaseBlocks;
+        double bestWidth = line.Width;
         int i = 0;
         double width;
         // Each pass keeps the last candidate that still fit and inserts one more fill unit; the
@@ -231,7 +231,7 @@ internal static class SuperKlass
         // very narrow fill or a very wide cell.
         do{
             double descent = 0;
-            width = StatController.ShouldEqual(canvas, fontCache, zoom, font, new TTextAndUnicodeInfo(new TRichString(text), line.EmailRow.ContextReadingOrder), out descent).Width;
+            width = StatController.ShouldEqual(canvas, fontCache, zoom, font, new TTextAndUnicodeInfo(new TRichString(text), line.Text.ContextReadingOrder), out descent).Width;
             if (width < availableWidth) 
             {
                 best = text; 
@@ -241,14 +241,14 @@ internal static class SuperKlass
             i++;
         } while(i <= 1000 && width < availableWidth);
 
-        line.EmailRow = new TTextAndUnicodeInfo(new TRichString(best), line.EmailRow.ContextReadingOrder);
+        line.Text = new TTextAndUnicodeInfo(new TRichString(best), line.Text.ContextReadingOrder);
 
         // The format positions after the wildcard are shifted by the net length change, so
         // separator and wildcard positions stay aligned with the new text.
-        if (original.Length > best.Length) {line.Ifaces.LoadMaps(wildcardPos, original.Length - best.Length);}
-        if (original.Length < best.Length) {line.Ifaces.GetIsSkip(wildcardPos, best.Length - original.Length); }
+        if (original.Length > best.Length) {line.Formats.LoadMaps(wildcardPos, original.Length - best.Length);}
+        if (original.Length < best.Length) {line.Formats.GetIsSkip(wildcardPos, best.Length - original.Length); }
 
-        line.CaseBlocks = bestWidth;
+        line.Width = bestWidth;
         // The overall extent only grows here; a narrower filled line leaves the width measured for
         // the other lines untouched.
         if (textExtent.Width < bestWidth) textExtent.Width = bestWidth;
@@ -278,22 +278,22 @@ internal static class SuperKlass
         double minX = 0;
         // Total height is the full extent with the gap above the last line scaled by line spacing.
         // Example: extent 30 with a last line of 10 and spacing 1.5 gives 10 + 20 * 1.5 = 40.
-        double totalHeight = yPositions.Length < 1 ? textExtent.Height : lines[yPositions.Length - 1].CursorZoomIn + (textExtent.Height - lines[yPositions.Length - 1].CursorZoomIn) * lineSpacing;
+        double totalHeight = yPositions.Length < 1 ? textExtent.Height : lines[yPositions.Length - 1].Height + (textExtent.Height - lines[yPositions.Length - 1].Height) * lineSpacing;
         for (int i = 0; i < xPositions.Length; i++)
         {
             switch (vAlign)
             {
                 case QueryFlags.NegPattern:
-                    yPositions[i] = yOffset + cellRect.Top + margin + lines[i].CursorZoomIn;
+                    yPositions[i] = yOffset + cellRect.Top + margin + lines[i].Height;
                     break;
                 case QueryFlags.DeviceSubtype:
-                    yPositions[i] = yOffset + (cellRect.Top + cellRect.Bottom - totalHeight) / 2 + lines[i].CursorZoomIn;
+                    yPositions[i] = yOffset + (cellRect.Top + cellRect.Bottom - totalHeight) / 2 + lines[i].Height;
                     break;
                 default:
-                    yPositions[i] = yOffset + cellRect.Bottom - margin - totalHeight + lines[i].CursorZoomIn; 
+                    yPositions[i] = yOffset + cellRect.Bottom - margin - totalHeight + lines[i].Height; 
                     break;
             }
-            yOffset += lines[i].CursorZoomIn * lineSpacing;
+            yOffset += lines[i].Height * lineSpacing;
 
             TAlignSide align = hAlign;
             if(generalAlign == true)
@@ -308,10 +308,10 @@ internal static class SuperKlass
             switch (align)
             {
                 case TAlignSide.SrcPtrs:
-                    xPositions[i] = (cellRect.Left + cellRect.Right - lines[i].CaseBlocks) / 2;
+                    xPositions[i] = (cellRect.Left + cellRect.Right - lines[i].Width) / 2;
                     break;
                 case TAlignSide.FastSerializer:
-                    xPositions[i] = cellRect.Right - margin - lines[i].CaseBlocks - indent;
+                    xPositions[i] = cellRect.Right - margin - lines[i].Width - indent;
                     break;
                 default:
                     // Left-aligned text gets an extra 0.72 beyond margin and indent.
@@ -324,7 +324,7 @@ internal static class SuperKlass
 
         // The returned box starts at the leftmost line and at the top of the first line, which is
         // its baseline minus its height. With no lines it starts at the top margin.
-        double top = yPositions.Length < 1 ? cellRect.Top + margin : yPositions[0] - lines[0].CursorZoomIn;
+        double top = yPositions.Length < 1 ? cellRect.Top + margin : yPositions[0] - lines[0].Height;
         return new TUIRectangle(minX, top, textExtent.Width, totalHeight);
     }
 
@@ -355,8 +355,8 @@ internal static class SuperKlass
         
         for (int i = 0; i < lines.Count; i++)
         {
-            double lineAdvance =  lines[i].CursorZoomIn * cosAngle;
-            double vertExtent = Math.Abs(lines[i].CaseBlocks * sinAngle) + lineAdvance;
+            double lineAdvance =  lines[i].Height * cosAngle;
+            double vertExtent = Math.Abs(lines[i].Width * sinAngle) + lineAdvance;
             switch (vAlign)
             {
                 case QueryFlags.NegPattern:
@@ -373,14 +373,14 @@ internal static class SuperKlass
             // subtracted.
             if (rotation < 0) yPositions[i] -= vertExtent;
             
-            double widthCos = lines[i].CaseBlocks * cosAngle;
-            double heightSin = lines[i].CursorZoomIn * sinAngle;
+            double widthCos = lines[i].Width * cosAngle;
+            double heightSin = lines[i].Height * sinAngle;
             if (i > 0)
             {
                 // Positive rotation advances by the current line's height and negative rotation by
                 // the previous one's, since the stacking side differs.
                 int prevIndex = rotation > 0 ? i : i - 1;
-                double step = lines[prevIndex].CursorZoomIn / sinAngle;
+                double step = lines[prevIndex].Height / sinAngle;
                 xAcc += step;
             }
 
@@ -405,8 +405,8 @@ internal static class SuperKlass
                     {
                         // Centering runs only once all lines are seen, because it needs the full
                         // span between the smallest start and the largest end.
-                        if(rotation > 0) {double firstHeight = lines[0].CursorZoomIn * sinAngle; xOffset = (cellRect.Left + cellRect.Right - (maxEnd - minStart))/2 + firstHeight;}
-                        else {double firstWidth = lines[0].CaseBlocks * cosAngle; xOffset = (cellRect.Left + cellRect.Right + (maxEnd - minStart))/2 - firstWidth;}
+                        if(rotation > 0) {double firstHeight = lines[0].Height * sinAngle; xOffset = (cellRect.Left + cellRect.Right - (maxEnd - minStart))/2 + firstHeight;}
+                        else {double firstWidth = lines[0].Width * cosAngle; xOffset = (cellRect.Left + cellRect.Right + (maxEnd - minStart))/2 - firstWidth;}
                     }
                     break;
                 case TAlignSide.FastSerializer:
@@ -440,10 +440,10 @@ internal static class SuperKlass
         for (int i = 0; i < lines.Count; i++)
         {
             xPositions[i] += xOffset;
-            double widthCos = lines[i].CaseBlocks * cosAngle;
-            double heightSin = lines[i].CursorZoomIn * sinAngle;
-            double heightCos = lines[i].CursorZoomIn * cosAngle;
-            double widthSin = lines[i].CaseBlocks * sinAngle;
+            double widthCos = lines[i].Width * cosAngle;
+            double heightSin = lines[i].Height * sinAngle;
+            double heightCos = lines[i].Height * cosAngle;
+            double widthSin = lines[i].Width * sinAngle;
             if (i == 0) GetLineBounds(xPositions[i], yPositions[i], rotation, widthCos, heightSin, heightCos, widthSin, out left, out top, out right, out bottom);
             else
             {
@@ -665,15 +665,15 @@ internal static class SuperKlass
             {
                 TTextLine line = lines[i];
                 // Only unrotated lines spread: distributed lines always, justified lines only
-                // when Subsystems is set on that line.
-                if (rotation == 0 && (hAlign == THFlxAlignment.justify && line.Subsystems || hAlign == THFlxAlignment.distributed))
+                // when SoftBreak is set on that line.
+                if (rotation == 0 && (hAlign == THFlxAlignment.justify && line.SoftBreak || hAlign == THFlxAlignment.distributed))
                 {
                     canvas.SetClipReplace(clip);
-                    DrawDistributed(workbook, canvas, fontCache, zoom, reverse, font, decoration, fontColor, yPositions[i] + yOffset, fontStyle.TestQuery(canvas, font), cellRect, margin, line.EmailRow, line.CaseBlocks, descents[i], hAlign == THFlxAlignment.distributed, line.Ifaces); 
+                    DrawDistributed(workbook, canvas, fontCache, zoom, reverse, font, decoration, fontColor, yPositions[i] + yOffset, fontStyle.TestQuery(canvas, font), cellRect, margin, line.Text, line.Width, descents[i], hAlign == THFlxAlignment.distributed, line.Formats); 
                 }
                 else 
                 {
-                    EndBlock(workbook, canvas, fontCache, zoom, font, decoration, fontColor, xPositions[i], line.CaseBlocks, yPositions[i] + yOffset, fontStyle.TestQuery(canvas, font), AllWord(line.EmailRow, reverse, workbook, font, decoration, fontColor, 1.0 / zoom), rotation, descents[i], line.Ifaces, fontScale);
+                    EndBlock(workbook, canvas, fontCache, zoom, font, decoration, fontColor, xPositions[i], line.Width, yPositions[i] + yOffset, fontStyle.TestQuery(canvas, font), AllWord(line.Text, reverse, workbook, font, decoration, fontColor, 1.0 / zoom), rotation, descents[i], line.Formats, fontScale);
                 }
                 yOffset += lineIncrement;
             }

@@ -182,7 +182,7 @@ namespace FlexCel.Render
 				{
 					// xPositions and lines must be parallel arrays; lines needs at least as many
 					// items as xPositions.
-					xPositions[i] = TriggerResumed(first, second, xPositions[i], lines[i].CaseBlocks * heightFactor - lines[i].CursorZoomIn * widthFactor);
+					xPositions[i] = TriggerResumed(first, second, xPositions[i], lines[i].Width * heightFactor - lines[i].Height * widthFactor);
 				}
 			}
 			clipRect.X = TriggerResumed(first, second, clipRect.X, clipRect.Width);

@@ -848,7 +848,7 @@ namespace FlexCel.Render
             if (this.legendKeyWriter != null && label.LabelOptions.ShowLegendKey)
             {
                 TUISize keySize = this.legendKeyWriter.ResetFloatMode(font);
-                double keyTop = (lines == null || lines.Count == 0) ? textRect.Top : (textRect.Top + (lines[0].CursorZoomIn - keySize.Width) / 2.0 + 5.0 * Resolution / 4.0);
+                double keyTop = (lines == null || lines.Count == 0) ? textRect.Top : (textRect.Top + (lines[0].Height - keySize.Width) / 2.0 + 5.0 * Resolution / 4.0);
                 double keyOffset = TLegendRenderer.MartAsReadTest(this.ChartOptions[chartOptionsIndex]) ? (19.2 + keySize.Width) : (keySize.Width + keySize.Width);
                 textRect.Offset(keyOffset, 0.0);
                 frameRect.Offset(keyOffset, 0.0);

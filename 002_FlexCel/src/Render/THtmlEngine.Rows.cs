@@ -200,7 +200,7 @@ namespace FlexCel.Render
 			{
 				TTextLine memberToPosition = new TTextLine(textToFormat, false, 0, 0, AdaptativeFormats);
                 TUISize cardinal;cardinal = new TUISize(); SuperKlass.ActiveBuffer1(Colors.Analysis, Colors.ReaderSettings, 1, font, Dwidth - indent - 3, ref cardinal, memberToPosition);
-				textToFormat = memberToPosition.EmailRow;
+				textToFormat = memberToPosition.Text;
 			}
 
 			double lineHeight; var sz = StatController.ShouldEqual(Colors.Analysis, Colors.ReaderSettings, 1, font, textToFormat, out lineHeight);
@@ -213,7 +213,7 @@ namespace FlexCel.Render
 			// width, then measured again.
 			if (!WWrap && !shrinktofit && sz.Width > Dwidth)
 			{
-				textToFormat = TRenderEngine.OnActivated(Colors.Analysis, Colors.ReaderSettings, 1, font, effWidth, Dwidth, Authenticators).EmailRow;
+				textToFormat = TRenderEngine.OnActivated(Colors.Analysis, Colors.ReaderSettings, 1, font, effWidth, Dwidth, Authenticators).Text;
 				sz = StatController.ShouldEqual(Colors.Analysis, Colors.ReaderSettings, 1, font, textToFormat, out lineHeight);
 				sz.Width += indent + 3;
 			}

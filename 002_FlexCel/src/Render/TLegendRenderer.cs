@@ -579,7 +579,7 @@ namespace FlexCel.Render
 						{
 							for (int k = 0; k < textItems[i, j].Count; k++)
 							{
-								textItems[i, j][k].CursorZoomIn = textItems[i, j][k].CursorZoomIn * 0.7;
+								textItems[i, j][k].Height = textItems[i, j][k].Height * 0.7;
 							}
 						}
 					}
@@ -598,7 +598,7 @@ namespace FlexCel.Render
             if (clip)
             {
                 // When clipping, half of the first line's height is left as room at the bottom.
-                var lastLine=textItems[0, 0].Count == 0 ? 0 : textItems[0,0][0].CursorZoomIn/2;
+                var lastLine=textItems[0, 0].Count == 0 ? 0 : textItems[0,0][0].Height/2;
 	            height = fLegendBounds.Height - lastLine;
             }
 
@@ -628,7 +628,7 @@ namespace FlexCel.Render
 					// A cell with no text takes its vertical symbol offset from the first
 					// non-empty cell in the same row.
 					if (i == null || i.Count == 0) legendItemDeltaY = GetLegendDeltaY(textItems, j);
-					else legendItemDeltaY = (i[0].CursorZoomIn - fLegendSymbolSize.Width) / 2;
+					else legendItemDeltaY = (i[0].Height - fLegendSymbolSize.Width) / 2;
 
 					AsNotFound(fLegendBounds.X + fLegendSymbolSize.Width / 2 + itemOffsetX,
 						fLegendBounds.Y + itemOffsetY + legendItemDeltaY,
@@ -648,7 +648,7 @@ namespace FlexCel.Render
 							double colpos = 0;
 							for (int m = 0; m < i.Count; m++)
 							{
-								colpos = colpos + i[m].CursorZoomIn;
+								colpos = colpos + i[m].Height;
 								// A line that runs past its row height is clipped to the cell, and
 								// the rest of that caption is skipped. Otherwise, under a global
 								// clip, it is clipped to the legend box. Every SaveState is
@@ -666,14 +666,14 @@ namespace FlexCel.Render
 								double itemx = fLegendBounds.X + marginWidth + itemOffsetX;
 								if (Thoroughfare) itemx = itemx + 1 * Resolution;
 								double itemy = fLegendBounds.Y + itemOffsetY + colpos - .5 * Resolution;
-								TTextAndUnicodeInfo item = i[m].EmailRow;
+								TTextAndUnicodeInfo item = i[m].Text;
                                 TUIColor color=Colors.Black;
                                 TUISolidBrush solidBrush = brush as TUISolidBrush;
                                 if (solidBrush!=null) color=solidBrush.Color;
 								TTextAndUnicodeInfo textItem = SuperKlass.AllWord(item, QueuesElement, Workbook, ifont, style, color, Resolution);
 
 								SuperKlass.EndBlock(Workbook, Canvas, DOUBLE, Resolution, ifont, style, color,
-                                    itemx, i[m].CaseBlocks, itemy, 0, textItem, 0, w[j, k], i[m].Ifaces, 1);
+                                    itemx, i[m].Width, itemy, 0, textItem, 0, w[j, k], i[m].Formats, 1);
 
 								if (colpos > heights[j])
 								{
@@ -704,7 +704,7 @@ namespace FlexCel.Render
 			{
 				TTextLines i = textItems[rowNum, k];
 				if (i != null && i.Count > 0)
-					return (i[0].CursorZoomIn - fLegendSymbolSize.Width) / 2;
+					return (i[0].Height - fLegendSymbolSize.Width) / 2;
 			}
 			return 0;
         }

@@ -247,22 +247,22 @@ namespace FlexCel.Render
                     {
                         double viewportWidth = cellRect.Width;
                         if (rotation != 0)
-                            viewportWidth = cellRect.Height / Math.Abs(sin) - lines[0].CursorZoomIn * cos / Math.Abs(sin);
+                            viewportWidth = cellRect.Height / Math.Abs(sin) - lines[0].Height * cos / Math.Abs(sin);
 
-                        if (lines[0].CaseBlocks > (viewportWidth - 2 * margin))
+                        if (lines[0].Width > (viewportWidth - 2 * margin))
                         {
                             if (shrinkToFit)
                             {
                                 // A zero line width leaves the factor at 1. The clamp above 1
                                 // makes sure shrink-to-fit never enlarges text.
-                                if (lines[0].CaseBlocks > 0)
-                                    shrinkFactor = (viewportWidth - 2 * margin) / lines[0].CaseBlocks;
+                                if (lines[0].Width > 0)
+                                    shrinkFactor = (viewportWidth - 2 * margin) / lines[0].Width;
                                 if (shrinkFactor > 1) shrinkFactor = 1;
                                 // Both dimensions and the overall text size are scaled by the same
                                 // factor, so later layout sees the shrunk box. Example: a 120-wide
                                 // line in a 60-wide viewport with margin 0 gives a factor of 0.5.
-                                lines[0].CaseBlocks *= shrinkFactor;
-                                lines[0].CursorZoomIn *= shrinkFactor;
+                                lines[0].Width *= shrinkFactor;
+                                lines[0].Height *= shrinkFactor;
                                 textSize.Width *= shrinkFactor;
                                 textSize.Height *= shrinkFactor;
                             }

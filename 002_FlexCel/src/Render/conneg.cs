@@ -23,19 +23,19 @@ namespace FlexCel.Render
 
 	internal class TTextLine
 	{
-		internal TTextAndUnicodeInfo EmailRow;
-		internal bool Subsystems;
-		internal double CaseBlocks;
-		internal double CursorZoomIn;
-		internal readonly TAdaptativeFormats Ifaces;
+		internal TTextAndUnicodeInfo Text;
+		internal bool SoftBreak;
+		internal double Width;
+		internal double Height;
+		internal readonly TAdaptativeFormats Formats;
 
 		internal TTextLine(TTextAndUnicodeInfo topdh, bool quotaclasses, double umasknames, double lwhinfo, TAdaptativeFormats everrors)
 		{
-			EmailRow = topdh;
-			Subsystems = quotaclasses;
-			CaseBlocks = umasknames;
-			CursorZoomIn = lwhinfo;
-			Ifaces = everrors;
+			Text = topdh;
+			SoftBreak = quotaclasses;
+			Width = umasknames;
+			Height = lwhinfo;
+			Formats = everrors;
 		}
 	}
 

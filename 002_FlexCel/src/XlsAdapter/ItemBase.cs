@@ -84,8 +84,8 @@ namespace FlexCel.XlsAdapter
             double totalCursorZoomIn = 0, maxCaseBlocks = 0;
             for (int i = 0; i < lines.Count; i++)
             {
-                totalCursorZoomIn += lines[i].CursorZoomIn;
-                if (lines[i].CaseBlocks > maxCaseBlocks) maxCaseBlocks = lines[i].CaseBlocks;
+                totalCursorZoomIn += lines[i].Height;
+                if (lines[i].Width > maxCaseBlocks) maxCaseBlocks = lines[i].Width;
             }
 
             // For rotated text the width on screen is the projection of the longest line plus the

@@ -111,10 +111,10 @@ internal class ProactiveData : IDisposable
 
         for (int i = 0; i < lines.Count; i = checked (i + 1))
         {
-            width += lines[i].CursorZoomIn;
-            if (lines[i].CaseBlocks > height)
+            width += lines[i].Height;
+            if (lines[i].Width > height)
             {
-                height = lines[i].CaseBlocks;
+                height = lines[i].Width;
             }
         }
 

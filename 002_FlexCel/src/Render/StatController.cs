@@ -155,7 +155,7 @@ static internal class StatController
             if (position + partLength - 1 >= 0 && position + partLength < text.Length &&
                 !IsWhiteSpace(s[position + partLength - 1]) && s[position + partLength] != '\n')
             {
-                lines.Pseudo = true;
+                lines.SplitsWord = true;
             }
 
             //Exclude CRs

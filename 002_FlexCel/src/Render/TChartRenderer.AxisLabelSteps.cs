@@ -156,9 +156,9 @@ namespace FlexCel.Render
 				pageObject, stream, offsetXY, align, extensions, iterator, identity, providedOutput, compound, convertToInterface, up, st, ndy, du2, rightTime, cvGps, isNegative, additionalCount, out var alignr,
 				out var snp0, out var p0, out var di);
 
-			// If the first measure reports Pseudo, no text came before this label, and every label
+			// If the first measure reports SplitsWord, no text came before this label, and every label
 			// is drawn, the label is measured again with 4 in place of the step.
-			if (p0.Pseudo && string.IsNullOrEmpty(param8) && string.IsNullOrEmpty(param9) && passCount == 1)
+			if (p0.SplitsWord && string.IsNullOrEmpty(param8) && string.IsNullOrEmpty(param9) && passCount == 1)
 			{
 				st = 4;
 				snp = RemoveRight(pageObject, stream, offsetXY, align, extensions, iterator, identity, providedOutput, compound, convertToInterface, up, st, ndy, du2, rightTime, cvGps, isNegative, additionalCount, out alignr,
@@ -174,7 +174,7 @@ namespace FlexCel.Render
 
 			// When the rotation is not set explicitly, OffsetPattern becomes 45 and nothing is
 			// drawn. The check against 45 means this happens at most once, not on every pass.
-			if (p0.Pseudo && !disambiguator && extensions.OffsetPattern != 45 && quoted)
+			if (p0.SplitsWord && !disambiguator && extensions.OffsetPattern != 45 && quoted)
 			{
 				extensions.OffsetPattern = 45;
 				return;

@@ -41,7 +41,7 @@ namespace FlexCel.Render
 
 	internal class TTextLines: List<TTextLine>
 	{
-		public bool Pseudo;
+		public bool SplitsWord;
 	}
 	#endregion
 

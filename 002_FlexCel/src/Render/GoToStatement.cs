@@ -955,7 +955,7 @@ namespace FlexCel.Render
 				THFlxAlignment halign = THFlxAlignment.left;
 				TVFlxAlignment valign = TVFlxAlignment.top;
 				TAlignSide shapeHAlign = TAlignSide.EndPoints;
-				QueryFlags shapeVAlign = QueryFlags.NegPattern;
+				TVAlignSide shapeVAlign = TVAlignSide.NegPattern;
 				
 				// Bits 4 to 6 of TextFlags give the vertical alignment and bits 1 to 3 the
 				// horizontal one. Any value not listed keeps the top or left alignment.
@@ -967,15 +967,15 @@ namespace FlexCel.Render
 				switch(v)
 				{
 					case 2:
-						shapeVAlign = QueryFlags.DeviceSubtype;
+						shapeVAlign = TVAlignSide.DeviceSubtype;
 						valign = TVFlxAlignment.center;
 						break;
 					case 3:
-						shapeVAlign = QueryFlags.InDoubleQuote;
+						shapeVAlign = TVAlignSide.InDoubleQuote;
 						valign = TVFlxAlignment.bottom;
 						break;
 					case 4:
-						shapeVAlign = QueryFlags.NegPattern;
+						shapeVAlign = TVAlignSide.NegPattern;
 						valign = TVFlxAlignment.justify;
 						break;
 				}

@@ -254,7 +254,7 @@ internal static class SuperKlass
         if (textExtent.Width < bestWidth) textExtent.Width = bestWidth;
     }
 
-    internal static TUIRectangle AtomHeadOfWord(out double[] xPositions, out double[] yPositions, TTextAndUnicodeInfo text, QueryFlags vAlign, ref TAlignSide hAlign, double indent, double rotation, TUIRectangle cellRect, double margin, TUISize textExtent, bool generalAlign, bool centerGeneral, double sinAngle, double cosAngle, TTextLines lines, double lineSpacing, TVFlxAlignment vFlxAlign, bool rightToLeft)
+    internal static TUIRectangle AtomHeadOfWord(out double[] xPositions, out double[] yPositions, TTextAndUnicodeInfo text, TVAlignSide vAlign, ref TAlignSide hAlign, double indent, double rotation, TUIRectangle cellRect, double margin, TUISize textExtent, bool generalAlign, bool centerGeneral, double sinAngle, double cosAngle, TTextLines lines, double lineSpacing, TVFlxAlignment vFlxAlign, bool rightToLeft)
     {
         // Justified and distributed vertical alignment spread lines themselves later, so the
         // normal line spacing is forced to 1 here.
@@ -272,7 +272,7 @@ internal static class SuperKlass
         }
     }
 
-    private static TUIRectangle AlignUnrotated(double[] xPositions, double[] yPositions, QueryFlags vAlign, ref TAlignSide hAlign, double indent, ref TUIRectangle cellRect, double margin, ref TUISize textExtent, bool generalAlign, bool centerGeneral, bool rightToLeft, TTextLines lines, double lineSpacing)
+    private static TUIRectangle AlignUnrotated(double[] xPositions, double[] yPositions, TVAlignSide vAlign, ref TAlignSide hAlign, double indent, ref TUIRectangle cellRect, double margin, ref TUISize textExtent, bool generalAlign, bool centerGeneral, bool rightToLeft, TTextLines lines, double lineSpacing)
     { 
         double yOffset = 0;
         double minX = 0;
@@ -283,10 +283,10 @@ internal static class SuperKlass
         {
             switch (vAlign)
             {
-                case QueryFlags.NegPattern:
+                case TVAlignSide.NegPattern:
                     yPositions[i] = yOffset + cellRect.Top + margin + lines[i].Height;
                     break;
-                case QueryFlags.DeviceSubtype:
+                case TVAlignSide.DeviceSubtype:
                     yPositions[i] = yOffset + (cellRect.Top + cellRect.Bottom - totalHeight) / 2 + lines[i].Height;
                     break;
                 default:
@@ -328,7 +328,7 @@ internal static class SuperKlass
         return new TUIRectangle(minX, top, textExtent.Width, totalHeight);
     }
 
-    private static TUIRectangle AlignRotated(double[] xPositions, double[] yPositions, QueryFlags vAlign, TAlignSide hAlign, double rotation, ref TUIRectangle cellRect, double margin, bool generalAlign, double sinAngle, double cosAngle, TTextLines lines, double lineSpacing, bool rightToLeft)
+    private static TUIRectangle AlignRotated(double[] xPositions, double[] yPositions, TVAlignSide vAlign, TAlignSide hAlign, double rotation, ref TUIRectangle cellRect, double margin, bool generalAlign, double sinAngle, double cosAngle, TTextLines lines, double lineSpacing, bool rightToLeft)
     {        
         TAlignSide align = hAlign;
         if (generalAlign)
@@ -359,10 +359,10 @@ internal static class SuperKlass
             double vertExtent = Math.Abs(lines[i].Width * sinAngle) + lineAdvance;
             switch (vAlign)
             {
-                case QueryFlags.NegPattern:
+                case TVAlignSide.NegPattern:
                     yPositions[i] = cellRect.Top + margin + vertExtent;
                     break;
-                case QueryFlags.DeviceSubtype:
+                case TVAlignSide.DeviceSubtype:
                     yPositions[i] = (cellRect.Top + cellRect.Bottom + vertExtent) / 2;
                     break;
                 default:

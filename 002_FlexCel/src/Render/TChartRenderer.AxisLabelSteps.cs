@@ -148,7 +148,7 @@ namespace FlexCel.Render
 			double cos = Math.Cos(cvGps * Math.PI / 180);
 
 			var v1 = TAlignSide.SrcPtrs;
-			var t = QueryFlags.DeviceSubtype;
+			var t = TVAlignSide.DeviceSubtype;
 			TRenderEngine.RemoveRecord(halignRx, ref v1, out bool major);
 			TRenderEngine.InitObj2(valignRx, cvGps, ref t);
 			var st = passCount;

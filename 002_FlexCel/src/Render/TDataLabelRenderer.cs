@@ -743,7 +743,7 @@ namespace FlexCel.Render
             double sinText = Math.Sin(textAngle * 3.141592653589793 / 180.0);
             double cosText = Math.Cos(textAngle * 3.141592653589793 / 180.0);
             TAlignSide slot = TAlignSide.SrcPtrs;
-            QueryFlags queryFlags = QueryFlags.DeviceSubtype;
+            TVAlignSide queryFlags = TVAlignSide.DeviceSubtype;
             bool alignFlag;
             TRenderEngine.RemoveRecord(hAlign, ref slot, out alignFlag);
             TRenderEngine.InitObj2(vAlign, textAngle, ref queryFlags);
@@ -986,7 +986,7 @@ namespace FlexCel.Render
             return position == TDataLabelPosition.AutoPie || position == TDataLabelPosition.Automatic;
         }
 
-        private void MeasureAndAlign(ref TUIRectangle box, TLabelHAlign horizontalMode, TLabelVAlign verticalMode, double horizontalFactor, double verticalFactor, TVFlxAlignment vAlign, bool alignFlag, TTextAndUnicodeInfo textInfo, bool vertical, double sin, double cos, TUISize textSize, TTextLines lines, ref TAlignSide slot, QueryFlags queryFlags, out double[] xPositions, out double[] yPositions, out TUIRectangle textRect, out TUIRectangle frameRect, out double offsetX, out double offsetY)
+        private void MeasureAndAlign(ref TUIRectangle box, TLabelHAlign horizontalMode, TLabelVAlign verticalMode, double horizontalFactor, double verticalFactor, TVFlxAlignment vAlign, bool alignFlag, TTextAndUnicodeInfo textInfo, bool vertical, double sin, double cos, TUISize textSize, TTextLines lines, ref TAlignSide slot, TVAlignSide queryFlags, out double[] xPositions, out double[] yPositions, out TUIRectangle textRect, out TUIRectangle frameRect, out double offsetX, out double offsetY)
         {
             frameRect = SuperKlass.AtomHeadOfWord(out xPositions, out yPositions, textInfo, queryFlags, ref slot, 0.0, 0.0, box, 0.0, textSize, alignFlag, vertical, 0.0, 0.0, lines, this.Workbook.Linespacing, vAlign, false);
             frameRect.Inflate(5.0 * Resolution / 2.0, 5.0 * Resolution / 4.0);

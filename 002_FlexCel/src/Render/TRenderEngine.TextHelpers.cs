@@ -72,27 +72,27 @@ namespace FlexCel.Render
 
 
         internal static void InitObj2(TVFlxAlignment vAlign, double rotation,
-                                            ref QueryFlags vertAlignment)
+                                            ref TVAlignSide vertAlignment)
         {
             switch (vAlign)
             {
                 case TVFlxAlignment.top:
-                    vertAlignment = QueryFlags.NegPattern;
+                    vertAlignment = TVAlignSide.NegPattern;
                     return;
 
                 case TVFlxAlignment.justify:
                 case TVFlxAlignment.distributed:
                     // Justify and distributed count as top only for unrotated text. Rotated text
                     // keeps the caller's vertical alignment.
-                    if (rotation == 0) { vertAlignment = QueryFlags.NegPattern; return; }
+                    if (rotation == 0) { vertAlignment = TVAlignSide.NegPattern; return; }
                     return;
 
                 case TVFlxAlignment.bottom:
-                    vertAlignment = QueryFlags.InDoubleQuote;
+                    vertAlignment = TVAlignSide.InDoubleQuote;
                     return;
 
                 case TVFlxAlignment.center:
-                    vertAlignment = QueryFlags.DeviceSubtype;
+                    vertAlignment = TVAlignSide.DeviceSubtype;
                     return;
             }
         }
@@ -211,7 +211,7 @@ namespace FlexCel.Render
 																		  double rotation, bool verticalText,
                                                                                TFlxFont font, ref TUIColor fontColor, 
                                                                                  ref LinkElement linkElement, ref TAlignSide hAlignment, 
-                                                                                    QueryFlags vAlignment, double indent,
+                                                                                    TVAlignSide vAlignment, double indent,
                                                                                       TTextAndUnicodeInfo text, bool merged,
                                                                                         bool isText, double numericValue,
                                                                                           TAdaptativeFormats adaptiveFormats, bool shrinkToFit,

@@ -254,7 +254,7 @@ namespace FlexCel.Render
 			LinkElement linkElement = new LinkElement(TFlxFontStyles.None);
 			TAlignSide slot = TAlignSide.EndPoints;
 
-			QueryFlags quoteFlags = QueryFlags.InDoubleQuote;
+			TVAlignSide quoteFlags = TVAlignSide.InDoubleQuote;
 			double indent = 0;
 			double leftOffset = 0;
 			bool skipText = false;

@@ -42,7 +42,7 @@ namespace FlexCel.Render
 				LinkElement fd = new LinkElement(TFlxFontStyles.None);
 				TAlignSide pr = TAlignSide.EndPoints;
 
-				QueryFlags disp = QueryFlags.DeviceSubtype;
+				TVAlignSide disp = TVAlignSide.DeviceSubtype;
 
 				TRenderEngine.OnPostScavenge(xls, g, m, scaleY, InWrite, browser, ExtractMapping, ExtractMapping, ref rc, ref rc, null, true, false, 0, false, false, THFlxAlignment.left, TVFlxAlignment.center, 0, false, font, ref color, ref fd, ref pr, disp, 0, txt, false, true, 0, null, false, false);
 

@@ -3,7 +3,7 @@ namespace FlexCel.Render
 	/// <summary>
 	/// Vertical position of a text in its cell or shape.
 	/// </summary>
-	internal enum QueryFlags
+	internal enum TVAlignSide
 	{
 		/// <summary>
 		/// Top.

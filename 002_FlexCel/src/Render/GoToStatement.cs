@@ -1043,7 +1043,7 @@ namespace FlexCel.Render
 					}
 				}
 
-				LinkElement format = new LinkElement(TFlxFontStyles.None);
+				TSubSuperscript format = new TSubSuperscript(TFlxFontStyles.None);
 				
 				TRichString t = sp.ObjectType == TObjectType.Comment ? GetCommentText(sp.HaveLocation) : sp.TextAsRichString(Xls);
 

@@ -61,7 +61,7 @@ internal class SubSubSource : DatabaseInfo
         else
         {
 
-            LinkElement link = new(font.Style);
+            TSubSuperscript link = new(font.Style);
      
             // Zoom, the sub- or superscript factor and FontScale multiply together, so a smaller
             // superscript is also scaled with the zoom.

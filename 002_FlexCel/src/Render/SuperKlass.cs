@@ -552,9 +552,9 @@ internal static class SuperKlass
                             // measured descent and this font's own descent, so runs of different
                             // fonts share one baseline.
                             canvas.DrawString(text, drawFont, decoration, null /*pen*/, brush, ref x, y + baselineOffset - (descent - canvas.FontDescent(drawFont)), false, width, new TUIInfo(
-                                runFont => { LinkElement style = new LinkElement(runFont.Style); return fontCache.OpenIfClosed(runFont, zoom * style.AllOperations * fontScale);},
+                                runFont => { TSubSuperscript style = new TSubSuperscript(runFont.Style); return fontCache.OpenIfClosed(runFont, zoom * style.AllOperations * fontScale);},
                                 runFont => { return ExcelFont.ConvertTextDecoration(runFont); },
-                                (uiFont, fontStyle) => { LinkElement style = new LinkElement(fontStyle); return y + style.TestQuery(canvas, uiFont) - (descent - canvas.FontDescent(uiFont));}, 
+                                (uiFont, fontStyle) => { TSubSuperscript style = new TSubSuperscript(fontStyle); return y + style.TestQuery(canvas, uiFont) - (descent - canvas.FontDescent(uiFont));}, 
                                 color => { return GetColor(workbook, color); }));
                             return;
                         }
@@ -629,7 +629,7 @@ internal static class SuperKlass
         }
     }
 
-    internal static void OnExposeEvent(ExcelFile workbook, IFlxGraphics canvas, InputModel fontCache, double zoom, bool reverse, TUIRectangle cellRect, TUIRectangle clipRect, TUIRectangle paintRect, TUIRectangle textRect, double margin, THFlxAlignment hAlign, TVFlxAlignment vAlign, double rotation, TUIColor fontColor, LinkElement fontStyle, TUISize textExtent, TTextLines lines, TUIFont font, TUITextDecoration decoration, OperationItem descents, double[] xPositions, double[] yPositions, double fontScale)
+    internal static void OnExposeEvent(ExcelFile workbook, IFlxGraphics canvas, InputModel fontCache, double zoom, bool reverse, TUIRectangle cellRect, TUIRectangle clipRect, TUIRectangle paintRect, TUIRectangle textRect, double margin, THFlxAlignment hAlign, TVFlxAlignment vAlign, double rotation, TUIColor fontColor, TSubSuperscript fontStyle, TUISize textExtent, TTextLines lines, TUIFont font, TUITextDecoration decoration, OperationItem descents, double[] xPositions, double[] yPositions, double fontScale)
     {
         TUIRectangle clip = cellRect;
         // Drawing happens only when the text overlaps the clip horizontally and the paint and clip

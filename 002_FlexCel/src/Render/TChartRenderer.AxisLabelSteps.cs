@@ -198,7 +198,7 @@ namespace FlexCel.Render
 			AddWarningOnly(ref extensions.FleurCursor, pdffuh);
 
 			SuperKlass.OnExposeEvent(Workbook, pageObject.RowSize, stream, Zoom, RETURN, pdffuh, offsetXY, pdffuh, pdffuh, 0,
-				halignRx, valignRx, cvGps, fch, new LinkElement(FlexCel.Core.TFlxFontStyles.None), snp0, p0, providedOutput, strict, di,
+				halignRx, valignRx, cvGps, fch, new TSubSuperscript(FlexCel.Core.TFlxFontStyles.None), snp0, p0, providedOutput, strict, di,
 				pointsX, pointsY, 1);
 		}
 

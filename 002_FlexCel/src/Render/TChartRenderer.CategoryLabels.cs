@@ -189,7 +189,7 @@ namespace FlexCel.Render
                         Canvas.SaveState();
                         try
                         {
-                            SuperKlass.OnExposeEvent(Workbook, canvas.RowSize, model, Zoom, RETURN, cell.QueryOridinal, clipArea, cellRect, cell.QueryOridinal, 0, hAlign, vAlign, rotation, cell.UIntLogTable, new LinkElement(FlexCel.Core.TFlxFontStyles.None), cell.AadInstance, cell.NoBuffering, font, decoration, cell.MemoizedStats, cell.ColumnEndTime, cell.UnquotedString, 1);
+                            SuperKlass.OnExposeEvent(Workbook, canvas.RowSize, model, Zoom, RETURN, cell.QueryOridinal, clipArea, cellRect, cell.QueryOridinal, 0, hAlign, vAlign, rotation, cell.UIntLogTable, new TSubSuperscript(FlexCel.Core.TFlxFontStyles.None), cell.AadInstance, cell.NoBuffering, font, decoration, cell.MemoizedStats, cell.ColumnEndTime, cell.UnquotedString, 1);
                         }
                         finally
                         {

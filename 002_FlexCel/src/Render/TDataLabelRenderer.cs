@@ -929,7 +929,7 @@ namespace FlexCel.Render
                 }
             }
             Canvas.SaveState();
-            SuperKlass.OnExposeEvent(this.Workbook, Canvas, DOUBLE, Resolution, QueuesElement, textRect, clipRect, textRect, frameRect, 0.0, hAlign, vAlign, angle, color, new LinkElement(TFlxFontStyles.None), textSize, lines, font, decoration, layout, xPositions, yPositions, 1.0);
+            SuperKlass.OnExposeEvent(this.Workbook, Canvas, DOUBLE, Resolution, QueuesElement, textRect, clipRect, textRect, frameRect, 0.0, hAlign, vAlign, angle, color, new TSubSuperscript(TFlxFontStyles.None), textSize, lines, font, decoration, layout, xPositions, yPositions, 1.0);
             Canvas.RestoreState();
         }
 

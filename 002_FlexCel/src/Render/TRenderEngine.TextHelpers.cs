@@ -210,7 +210,7 @@ namespace FlexCel.Render
 																		THFlxAlignment hAlign, TVFlxAlignment vAlign,
 																		  double rotation, bool verticalText,
                                                                                TFlxFont font, ref TUIColor fontColor, 
-                                                                                 ref LinkElement linkElement, ref TAlignSide hAlignment, 
+                                                                                 ref TSubSuperscript linkElement, ref TAlignSide hAlignment, 
                                                                                     TVAlignSide vAlignment, double indent,
                                                                                       TTextAndUnicodeInfo text, bool merged,
                                                                                         bool isText, double numericValue,

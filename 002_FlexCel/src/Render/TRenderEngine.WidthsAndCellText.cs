@@ -251,7 +251,7 @@ namespace FlexCel.Render
 			double valueOffset = 0;
 			TUIColor fontColor = Colors.Black;
 			TFlxFont font = xls.GetDefaultFont;
-			LinkElement linkElement = new LinkElement(TFlxFontStyles.None);
+			TSubSuperscript linkElement = new TSubSuperscript(TFlxFontStyles.None);
 			TAlignSide slot = TAlignSide.EndPoints;
 
 			TVAlignSide quoteFlags = TVAlignSide.InDoubleQuote;
@@ -365,7 +365,7 @@ namespace FlexCel.Render
 					FromOrdinal(xls, format, conditionalFormat, font, cellRect, margin, out leftOffset, out skipText);
 				}
 
-				linkElement = new LinkElement(format.Font.Style);
+				linkElement = new TSubSuperscript(format.Font.Style);
 
 				rotation = AssertLess(format.Rotation, out vertical, rightToLeft);
 				shrinkToFit = format.ShrinkToFit && !format.WillWrap;

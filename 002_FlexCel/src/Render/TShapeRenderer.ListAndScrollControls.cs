@@ -39,7 +39,7 @@ namespace FlexCel.Render
 				font.Name = "Tahoma";
 				font.Size20 = 2 * 80;
 
-				LinkElement fd = new LinkElement(TFlxFontStyles.None);
+				TSubSuperscript fd = new TSubSuperscript(TFlxFontStyles.None);
 				TAlignSide pr = TAlignSide.EndPoints;
 
 				TVAlignSide disp = TVAlignSide.DeviceSubtype;

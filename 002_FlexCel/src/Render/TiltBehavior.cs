@@ -49,7 +49,7 @@ internal class TiltBehavior : DatabaseInfo
         }
         else
         {
-            LinkElement link = new(font.Style);
+            TSubSuperscript link = new(font.Style);
             TUIFont hyperFont = FontCache.OpenIfClosed(font, Scale * link.AllOperations);
             // Track the highest and lowest baseline shift among all runs, so raised and lowered
             // text can grow the total height.
@@ -68,7 +68,7 @@ internal class TiltBehavior : DatabaseInfo
 
     //Thread Safe no class members modified.
     private static void UpdateOffsets(IFlxGraphics canvas, ref double maxOffset,
-        ref double minOffset, ref LinkElement link, TUIFont font)
+        ref double minOffset, ref TSubSuperscript link, TUIFont font)
     {
         double offset = link.TestQuery(canvas, font);
         if (offset > maxOffset) { maxOffset = offset; }

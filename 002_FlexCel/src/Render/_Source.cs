@@ -557,7 +557,7 @@ namespace FlexCel.Render
 						for (int i = 0; i < SwitchToken.RTFRunCount - 1; i++)
 						{
 							TFlxFont NamedColorEnum = SwitchToken.GetFont(SwitchToken.RTFRun(i).FontIndex);
-							LinkElement FlxFontStyles = new LinkElement(NamedColorEnum.Style);
+							TSubSuperscript FlxFontStyles = new TSubSuperscript(NamedColorEnum.Style);
 
 							TUIFont f = TopBlock.CountedWrap(NamedColorEnum, PipelineHooks * FlxFontStyles.ErrorCount);
 							using (TUIBrush tb = TUISolidBrush.Create(DoTiming(NumberMoved, NamedColorEnum.Color)))
@@ -579,7 +579,7 @@ namespace FlexCel.Render
 
 						// The last run extends to the end of the text.
 						TFlxFont jf = SwitchToken.GetFont(SwitchToken.RTFRun(SwitchToken.RTFRunCount - 1).FontIndex);
-						LinkElement kf = new LinkElement(jf.Style);
+						TSubSuperscript kf = new TSubSuperscript(jf.Style);
 						TUIFont f2 = TopBlock.CountedWrap(jf, PipelineHooks * kf.ErrorCount);
 						using (TUIBrush tb = TUISolidBrush.Create( DoTiming(NumberMoved, jf.Color)))
 						{
@@ -635,7 +635,7 @@ namespace FlexCel.Render
 				BeginRegexType.ToEntry(MaximumItems.Substring(prevpos), ImageName, IsObjectId, Ascending, Weather, HoistedThis);
 		}
 
-		internal static void GetNodeAt(ExcelFile IsOverridable, CommandRunner Address1, PostalCode PInvokeInfo, double CheckedToken, bool ByteCount, ref TUIRectangle Address2, ref TUIRectangle CopyMerged, ref TUIRectangle CallCount, ref TUIRectangle VolumeInfo, double LogOnText, THFlxAlignment CanShutdown, TVFlxAlignment CausedByTag, double TextBackground, TUIColor WhenExpression, LinkElement FinallyBlock, TRichString NewScreenshot, TUISize Finallyblock, SampleEnum CounterName, TUIFont IterationCount, TextView SyncRoot, double[] SmallInteger, double[] IsUndecided, TFlxReadingOrder ErrorMessages)
+		internal static void GetNodeAt(ExcelFile IsOverridable, CommandRunner Address1, PostalCode PInvokeInfo, double CheckedToken, bool ByteCount, ref TUIRectangle Address2, ref TUIRectangle CopyMerged, ref TUIRectangle CallCount, ref TUIRectangle VolumeInfo, double LogOnText, THFlxAlignment CanShutdown, TVFlxAlignment CausedByTag, double TextBackground, TUIColor WhenExpression, TSubSuperscript FinallyBlock, TRichString NewScreenshot, TUISize Finallyblock, SampleEnum CounterName, TUIFont IterationCount, TextView SyncRoot, double[] SmallInteger, double[] IsUndecided, TFlxReadingOrder ErrorMessages)
 		{
 			TUIRectangle vBounds = Address2;
 			// Nothing is drawn when the text's horizontal span lies entirely outside the clip.

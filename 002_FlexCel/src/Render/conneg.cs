@@ -193,9 +193,9 @@ namespace FlexCel.Render
 
 	#endregion
 
-	#region LinkElement
+	#region TSubSuperscript
 
-	internal struct LinkElement
+	internal struct TSubSuperscript
 	{
 		#region Private Members
 
@@ -205,7 +205,7 @@ namespace FlexCel.Render
 
 		#region Constructors
 
-		internal LinkElement(TFlxFontStyles fontStyle)
+		internal TSubSuperscript(TFlxFontStyles fontStyle)
 		{
 			if ((fontStyle & TFlxFontStyles.Subscript) != 0)
 			{

@@ -65,7 +65,7 @@ internal class SubSubSource : DatabaseInfo
      
             // Zoom, the sub- or superscript factor and FontScale multiply together, so a smaller
             // superscript is also scaled with the zoom.
-            TUIFont hyperFont = FontCache.OpenIfClosed(font, Zoom * link.AllOperations * FontScale);
+            TUIFont hyperFont = FontCache.OpenIfClosed(font, Zoom * link.SizeFactor * FontScale);
             TUITextDecoration textDecoration = ExcelFont.ConvertTextDecoration(font);
 
             
@@ -73,7 +73,7 @@ internal class SubSubSource : DatabaseInfo
                 // The brush is disposed after each run.
                 using var fontBrush = TUISolidBrush.Create(Workbook.PrintBlackAndWhite ? Colors.Black : GetColor(font.Color));
                 // X is passed by reference, so each run begins where the one before it ended.
-                Canvas.DrawString(utf16String, hyperFont, textDecoration, fontBrush, ref X, Y + link.TestQuery(Canvas, hyperFont) - (Descent - Canvas.FontDescent(hyperFont)), true, DrawLimit, null);
+                Canvas.DrawString(utf16String, hyperFont, textDecoration, fontBrush, ref X, Y + link.BaselineShift(Canvas, hyperFont) - (Descent - Canvas.FontDescent(hyperFont)), true, DrawLimit, null);
             
         }
     }

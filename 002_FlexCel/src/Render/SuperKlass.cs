@@ -552,9 +552,9 @@ internal static class SuperKlass
                             // measured descent and this font's own descent, so runs of different
                             // fonts share one baseline.
                             canvas.DrawString(text, drawFont, decoration, null /*pen*/, brush, ref x, y + baselineOffset - (descent - canvas.FontDescent(drawFont)), false, width, new TUIInfo(
-                                runFont => { TSubSuperscript style = new TSubSuperscript(runFont.Style); return fontCache.OpenIfClosed(runFont, zoom * style.AllOperations * fontScale);},
+                                runFont => { TSubSuperscript style = new TSubSuperscript(runFont.Style); return fontCache.OpenIfClosed(runFont, zoom * style.SizeFactor * fontScale);},
                                 runFont => { return ExcelFont.ConvertTextDecoration(runFont); },
-                                (uiFont, fontStyle) => { TSubSuperscript style = new TSubSuperscript(fontStyle); return y + style.TestQuery(canvas, uiFont) - (descent - canvas.FontDescent(uiFont));}, 
+                                (uiFont, fontStyle) => { TSubSuperscript style = new TSubSuperscript(fontStyle); return y + style.BaselineShift(canvas, uiFont) - (descent - canvas.FontDescent(uiFont));}, 
                                 color => { return GetColor(workbook, color); }));
                             return;
                         }
@@ -669,11 +669,11 @@ internal static class SuperKlass
                 if (rotation == 0 && (hAlign == THFlxAlignment.justify && line.SoftBreak || hAlign == THFlxAlignment.distributed))
                 {
                     canvas.SetClipReplace(clip);
-                    DrawDistributed(workbook, canvas, fontCache, zoom, reverse, font, decoration, fontColor, yPositions[i] + yOffset, fontStyle.TestQuery(canvas, font), cellRect, margin, line.Text, line.Width, descents[i], hAlign == THFlxAlignment.distributed, line.Formats); 
+                    DrawDistributed(workbook, canvas, fontCache, zoom, reverse, font, decoration, fontColor, yPositions[i] + yOffset, fontStyle.BaselineShift(canvas, font), cellRect, margin, line.Text, line.Width, descents[i], hAlign == THFlxAlignment.distributed, line.Formats); 
                 }
                 else 
                 {
-                    EndBlock(workbook, canvas, fontCache, zoom, font, decoration, fontColor, xPositions[i], line.Width, yPositions[i] + yOffset, fontStyle.TestQuery(canvas, font), AllWord(line.Text, reverse, workbook, font, decoration, fontColor, 1.0 / zoom), rotation, descents[i], line.Formats, fontScale);
+                    EndBlock(workbook, canvas, fontCache, zoom, font, decoration, fontColor, xPositions[i], line.Width, yPositions[i] + yOffset, fontStyle.BaselineShift(canvas, font), AllWord(line.Text, reverse, workbook, font, decoration, fontColor, 1.0 / zoom), rotation, descents[i], line.Formats, fontScale);
                 }
                 yOffset += lineIncrement;
             }

@@ -217,7 +217,7 @@ namespace FlexCel.Render
                                                                                           TAdaptativeFormats adaptiveFormats, bool shrinkToFit,
                                                                                             bool clipText)
         {
-            TUIFont skFont = inputModel.OpenIfClosed(font, linkElement.AllOperations * zoom);
+            TUIFont skFont = inputModel.OpenIfClosed(font, linkElement.SizeFactor * zoom);
 
             TUITextDecoration decoration = ExcelFont.ConvertTextDecoration(font);
 

@@ -50,7 +50,7 @@ internal class TiltBehavior : DatabaseInfo
         else
         {
             TSubSuperscript link = new(font.Style);
-            TUIFont hyperFont = FontCache.OpenIfClosed(font, Scale * link.AllOperations);
+            TUIFont hyperFont = FontCache.OpenIfClosed(font, Scale * link.SizeFactor);
             // Track the highest and lowest baseline shift among all runs, so raised and lowered
             // text can grow the total height.
             UpdateOffsets(Canvas, ref MaxOffset, ref MinOffset, ref link, hyperFont);
@@ -62,7 +62,7 @@ internal class TiltBehavior : DatabaseInfo
             Height = Math.Max(Height, s.Height - MinOffset);
             // The descent is taken from the deepest run, counting the shift of that run as well as
             // its font's own descent.
-            Descent = Math.Max(Descent, Canvas.FontDescent(hyperFont) + link.TestQuery(Canvas, hyperFont));
+            Descent = Math.Max(Descent, Canvas.FontDescent(hyperFont) + link.BaselineShift(Canvas, hyperFont));
         }
     }
 
@@ -70,7 +70,7 @@ internal class TiltBehavior : DatabaseInfo
     private static void UpdateOffsets(IFlxGraphics canvas, ref double maxOffset,
         ref double minOffset, ref TSubSuperscript link, TUIFont font)
     {
-        double offset = link.TestQuery(canvas, font);
+        double offset = link.BaselineShift(canvas, font);
         if (offset > maxOffset) { maxOffset = offset; }
         if (offset < minOffset) { minOffset = offset; }
     }

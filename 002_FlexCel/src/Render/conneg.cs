@@ -199,7 +199,7 @@ namespace FlexCel.Render
 	{
 		#region Private Members
 
-		internal readonly double AllOperations;
+		internal readonly double SizeFactor;
 		private readonly double OffsetDivisor;
 		#endregion
 
@@ -210,17 +210,17 @@ namespace FlexCel.Render
 			if ((fontStyle & TFlxFontStyles.Subscript) != 0)
 			{
 				// Subscript and superscript text are drawn at two thirds of the font size.
-				AllOperations = 2.0 / 3;
+				SizeFactor = 2.0 / 3;
 				OffsetDivisor = 8;
 			}
 			else if ((fontStyle & TFlxFontStyles.Superscript) != 0)
 			{
-				AllOperations = 2.0 / 3;
+				SizeFactor = 2.0 / 3;
 				OffsetDivisor = -1.5;
 			}
 			else
 			{
-				AllOperations = 1;
+				SizeFactor = 1;
 				OffsetDivisor = 0;
 			}
 		}
@@ -231,7 +231,7 @@ namespace FlexCel.Render
 		/// divisor. A divisor of 8 moves subscripts down by 1/8 of that height; -1.5 moves
 		/// superscripts up by two thirds of it. Plain text gives 0.
 		/// </summary>
-		internal double TestQuery (IFlxGraphics graphics, TUIFont font)
+		internal double BaselineShift (IFlxGraphics graphics, TUIFont font)
 		{
 			if (OffsetDivisor != 0)
 				return graphics.MeasureString(TTextAndUnicodeInfo.Mg, font, null).Height / OffsetDivisor;

@@ -23,7 +23,7 @@ namespace FlexCel.Render
 		/// <summary>Lines the text breaks into.</summary>
 		internal TTextLines NoBuffering;
 		/// <summary>Descent of each line.</summary>
-		internal OperationItem MemoizedStats;
+		internal TLineDescents MemoizedStats;
 		/// <summary>X offsets of the lines.</summary>
 		internal double[] ColumnEndTime;
 		/// <summary>Y offsets of the lines.</summary>

@@ -75,7 +75,7 @@ static internal class StatController
     /// </summary>
     /// <param name="text">String with "\n" as returns, possibly containing some 'tagged string'.</param>
     static internal void ReadUsingInfo(IFlxGraphics g, InputModel fontCache, double scale, TTextAndUnicodeInfo text, TUIFont font,
-        double maxWidth, TTextLines lines, out TUISize textSize, bool oneCharPerLine, OperationItem descents, TAdaptativeFormats formats)
+        double maxWidth, TTextLines lines, out TUISize textSize, bool oneCharPerLine, TLineDescents descents, TAdaptativeFormats formats)
     {
         lines.Clear();
         descents.Clear();

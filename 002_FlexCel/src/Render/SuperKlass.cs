@@ -144,11 +144,11 @@ internal static class SuperKlass
         return (cellRect.Height - 2 * margin - lineHeight * cos) / Math.Abs(sin);
     }
 
-    internal static void ToGdkColor(IFlxGraphics canvas, InputModel fontCache, double zoom, TUIRectangle cellRect, double margin, bool wrapText, double rotation, bool fitText, TTextAndUnicodeInfo text, TUIFont font, TAdaptativeFormats formats, out TUISize textExtent, out TTextLines lines, out OperationItem descents)
+    internal static void ToGdkColor(IFlxGraphics canvas, InputModel fontCache, double zoom, TUIRectangle cellRect, double margin, bool wrapText, double rotation, bool fitText, TTextAndUnicodeInfo text, TUIFont font, TAdaptativeFormats formats, out TUISize textExtent, out TTextLines lines, out TLineDescents descents)
     {
         textExtent = new TUISize(0, 0);
         lines = new TTextLines();
-        descents = new OperationItem();
+        descents = new TLineDescents();
 
         double availableWidth;
         if (wrapText || fitText)
@@ -629,7 +629,7 @@ internal static class SuperKlass
         }
     }
 
-    internal static void OnExposeEvent(ExcelFile workbook, IFlxGraphics canvas, InputModel fontCache, double zoom, bool reverse, TUIRectangle cellRect, TUIRectangle clipRect, TUIRectangle paintRect, TUIRectangle textRect, double margin, THFlxAlignment hAlign, TVFlxAlignment vAlign, double rotation, TUIColor fontColor, TSubSuperscript fontStyle, TUISize textExtent, TTextLines lines, TUIFont font, TUITextDecoration decoration, OperationItem descents, double[] xPositions, double[] yPositions, double fontScale)
+    internal static void OnExposeEvent(ExcelFile workbook, IFlxGraphics canvas, InputModel fontCache, double zoom, bool reverse, TUIRectangle cellRect, TUIRectangle clipRect, TUIRectangle paintRect, TUIRectangle textRect, double margin, THFlxAlignment hAlign, TVFlxAlignment vAlign, double rotation, TUIColor fontColor, TSubSuperscript fontStyle, TUISize textExtent, TTextLines lines, TUIFont font, TUITextDecoration decoration, TLineDescents descents, double[] xPositions, double[] yPositions, double fontScale)
     {
         TUIRectangle clip = cellRect;
         // Drawing happens only when the text overlaps the clip horizontally and the paint and clip

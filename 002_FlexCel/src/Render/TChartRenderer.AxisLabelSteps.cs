@@ -293,7 +293,7 @@ namespace FlexCel.Render
 			TAxisInfo extensions, TAxisInfo iterator, double identity, 
 			FlexCel.Core.TUIFont providedOutput, FlexCel.Core.TUISize compound, double convertToInterface, bool isX, int nrows, double dx, double dy, string param8,
 			double cvGps, bool isNegative, int matchFlag,
-			out FlexCel.Core.TTextAndUnicodeInfo measurementTool, out FlexCel.Core.TUISize labelSize, out TTextLines moreRows, out OperationItem context)
+			out FlexCel.Core.TTextAndUnicodeInfo measurementTool, out FlexCel.Core.TUISize labelSize, out TTextLines moreRows, out TLineDescents context)
 		{
 			FlexCel.Core.TUIRectangle measure;
 			if (extensions.Vbpoff)

@@ -749,7 +749,7 @@ namespace FlexCel.Render
             TRenderEngine.InitObj2(vAlign, textAngle, ref queryFlags);
             TUISize textSize;
             TTextLines lines;
-            OperationItem layout;
+            TLineDescents layout;
             SuperKlass.ToGdkColor(Canvas, DOUBLE, Resolution, labelBox.PngContentType, 0.5, true, textAngle, vertical, textInfo, font, null, out textSize, out lines, out layout);
             if (lines.Count <= 0)
             {
@@ -914,7 +914,7 @@ namespace FlexCel.Render
             return new TPointF(center.X + dx * cos - dy * sin, center.Y + dx * sin + dy * cos);
         }
 
-        private void DrawLabelText(TDataLabel label, TUIRectangle textRect, TUIRectangle frameRect, TUIRectangle clipRect, THFlxAlignment hAlign, TVFlxAlignment vAlign, double angle, TUISize textSize, TTextLines lines, TUIFont font, TUITextDecoration decoration, OperationItem layout, double[] xPositions, double[] yPositions, TUIColor color)
+        private void DrawLabelText(TDataLabel label, TUIRectangle textRect, TUIRectangle frameRect, TUIRectangle clipRect, THFlxAlignment hAlign, TVFlxAlignment vAlign, double angle, TUISize textSize, TTextLines lines, TUIFont font, TUITextDecoration decoration, TLineDescents layout, double[] xPositions, double[] yPositions, TUIColor color)
         {
             if (color.IsEmpty)
             {

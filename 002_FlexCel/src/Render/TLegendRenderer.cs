@@ -182,7 +182,7 @@ namespace FlexCel.Render
                 if (fLegendList[i].VerFEBuild == null) continue;
 
                 TTextLines textList = new TTextLines();
-                OperationItem wordOptions = new OperationItem();
+                TLineDescents wordOptions = new TLineDescents();
                 TUISize textSize;
                 StatController.ReadUsingInfo(Canvas, DOUBLE, Resolution, new TTextAndUnicodeInfo(new TRichString(fLegendList[i].VerFEBuild), TFlxReadingOrder.Context),
                     font, width, textList, out textSize, false, wordOptions, null);
@@ -733,7 +733,7 @@ namespace FlexCel.Render
 				string s = fLegendList[i].VerFEBuild;
 				if (s == null) s = "";
 				TTextLines textList = new TTextLines();
-				OperationItem wordOptions = new OperationItem();
+				TLineDescents wordOptions = new TLineDescents();
                 TUISize textSize;
                 // In single-row mode, captions wrap at their own measured width. In grid mode they
                 // wrap at the column width minus the symbol margin.
@@ -757,7 +757,7 @@ namespace FlexCel.Render
 			}
 		}
 
-		private static double MaxWidth(OperationItem wordOptions)
+		private static double MaxWidth(TLineDescents wordOptions)
 		{
 			if (wordOptions == null) return 0;
 			double maxW = 0;

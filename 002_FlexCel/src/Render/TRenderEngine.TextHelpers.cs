@@ -225,7 +225,7 @@ namespace FlexCel.Render
             double cos = Math.Cos(rotation * Math.PI / 180);
             TUISize textSize;
             TTextLines lines;
-            OperationItem lineData;
+            TLineDescents lineData;
             // Adaptive formats are applied only while drawing, so a measuring pass lays out the
             // unformatted text.
             TAdaptativeFormats adaptiveFormatOverride = draw ? adaptiveFormats : null;

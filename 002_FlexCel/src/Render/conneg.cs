@@ -45,9 +45,9 @@ namespace FlexCel.Render
 	}
 	#endregion
 
-	#region OperationItem
+	#region TLineDescents
 
-	internal class OperationItem: List<double>
+	internal class TLineDescents: List<double>
 	{}
 	#endregion
 

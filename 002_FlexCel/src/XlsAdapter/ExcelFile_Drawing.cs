@@ -417,9 +417,9 @@ namespace FlexCel.XlsAdapter
 			get { return (Reporting) Record;}
 		}
 
-		private OperationItem AsOperationItem 
+		private TLineDescents AsOperationItem 
 		{
-			get { return (OperationItem) Record;}
+			get { return (TLineDescents) Record;}
 		}
 
 		public SimpleSegment HasNestedTypes
@@ -429,7 +429,7 @@ namespace FlexCel.XlsAdapter
 
 		public bool ViewResolver 
 		{
-			get { return Record is OperationItem; }
+			get { return Record is TLineDescents; }
 		}
 
 		public bool UsingToken

@@ -51,7 +51,7 @@ namespace FlexCel.XlsAdapter
             TUISize size;
 
             TTextLines lines = new TTextLines();
-            OperationItem vertices = new OperationItem();
+            TLineDescents vertices = new TLineDescents();
             double bord = xls.CellMarginFactor * 72 / 100;
             double maxSize = 0;
             // Unless the format wraps text, newlines become '\0' so the text is laid out as a

@@ -85,7 +85,7 @@ namespace FlexCel.XlsAdapter
 			IsConverting.Diagnostics();
 		}
 
-		private void ExportSheet(OperationItem sheetData)
+		private void ExportSheet(TLineDescents sheetData)
 		{
 			IsConverting.ScrollIntoView(sheetData.Breaking);
 		}

@@ -79,7 +79,7 @@ internal class ProactiveData : IDisposable
         }
 
         TTextLines lines = new TTextLines();
-        OperationItem options = new OperationItem();
+        TLineDescents options = new TLineDescents();
         // Margin is the cell margin factor taken as a percentage of 72 points.
         double margin = workbook.CellMarginFactor * 72 / 100;
 
@@ -206,7 +206,7 @@ internal class ProactiveData : IDisposable
         double extraHeight, TClientAnchor anchor, double minHeight)
     {
         TTextLines lines = new TTextLines();
-        OperationItem options = new OperationItem();
+        TLineDescents options = new TLineDescents();
         double margin = workbook.CellMarginFactor * 72 / 100;
 
         TUIFont defFont = Filedata.ReaderSettings.OpenIfClosed(Steps[0], 1);

@@ -670,9 +670,9 @@ namespace FlexCel.Render
                                 TUIColor color=Colors.Black;
                                 TUISolidBrush solidBrush = brush as TUISolidBrush;
                                 if (solidBrush!=null) color=solidBrush.Color;
-								TTextAndUnicodeInfo textItem = SuperKlass.AllWord(item, QueuesElement, Workbook, ifont, style, color, Resolution);
+								TTextAndUnicodeInfo textItem = TTextRenderer.AllWord(item, QueuesElement, Workbook, ifont, style, color, Resolution);
 
-								SuperKlass.EndBlock(Workbook, Canvas, DOUBLE, Resolution, ifont, style, color,
+								TTextRenderer.EndBlock(Workbook, Canvas, DOUBLE, Resolution, ifont, style, color,
                                     itemx, i[m].Width, itemy, 0, textItem, 0, w[j, k], i[m].Formats, 1);
 
 								if (colpos > heights[j])

@@ -6,7 +6,7 @@ using System.Linq;
 
 using FlexCel.Core;
 
-internal static class SuperKlass
+internal static class TTextRenderer
 {
     private static bool TryIntersect(TUIRectangle first, TUIRectangle second, out TUIRectangle result)
     {

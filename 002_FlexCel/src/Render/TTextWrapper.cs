@@ -7,7 +7,7 @@ namespace FlexCel.Render;
 /// <summary>
 /// A static class that contains all stuff to make the initial measure and wrap functions in the string.
 /// </summary>
-static internal class StatController
+static internal class TTextWrapper
 {
 
 

@@ -5,7 +5,7 @@ namespace FlexCel.Render
 	/// <summary>
 	/// What the sheet render model offers to the code that places objects and text over the cells:
 	/// the rectangle of an anchored object, the point of a comment, and the room that a cell's text
-	/// can take from its neighbours. TRenderEngine implements it; GoToStatement and the text drawing use it.
+	/// can take from its neighbours. TRenderEngine implements it; TSheetObjectRenderer and the text drawing use it.
 	/// </summary>
 	internal interface IObjectPositionProvider
 	{

@@ -64,7 +64,7 @@ namespace FlexCel.Render
             return TUIRectangle.FromLTRB(x1, top, x2, bottom);
         }
         protected void Separator1(bool renderCells, TUIRectangle paintRect, TXlsCellRange range, bool drawCells, TSpannedCells pageInfo,
-            GoToStatement objectRenderer, bool headingFlag, ToplevelBlock tagMode)
+            TSheetObjectRenderer objectRenderer, bool headingFlag, ToplevelBlock tagMode)
         {
             // The clip extends past the paint area on every side by zoomFactor * PrintDpi /
             // 100.0, so content straddling the edge is still drawn.
@@ -148,7 +148,7 @@ namespace FlexCel.Render
             }
         }
 
-        private void VerifyState(TXlsCellRange range, TUIRectangle rect, GoToStatement objectRenderer,
+        private void VerifyState(TXlsCellRange range, TUIRectangle rect, TSheetObjectRenderer objectRenderer,
                                     bool comments)
         {
             // Comments are drawn here only when printed as displayed; any other setting returns

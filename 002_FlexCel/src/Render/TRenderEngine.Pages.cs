@@ -98,7 +98,7 @@ namespace FlexCel.Render
                                 rr.Inflate(CellMargin * 10, CellMargin * 10);
                                 TChartRenderer hfs = new TChartRenderer(canvas, xls, shp, new CV_CFL_FPKG(RuntimeOS.Invariant, 0), paintRect, rr, 1, TClippingStyle.None, printOverflow, fitToPage, PlaceInOutput);
 
-                                GoToStatement he = new GoToStatement(xls, canvas, fontCache, zoomFactor, showObjects, printOverflow, fitToPage, this, rr, columnCache);
+                                TSheetObjectRenderer he = new TSheetObjectRenderer(xls, canvas, fontCache, zoomFactor, showObjects, printOverflow, fitToPage, this, rr, columnCache);
                                 he.MoveOffsetTo(hfs, 1, fontCache, false);
                                 canvas.TagContentEnd();
                             }
@@ -211,7 +211,7 @@ namespace FlexCel.Render
 
                                 TUIRectangle zz = TestBsonMaxKey(paintRect, odd, horizontalCentering, verticalCentering, ww, bb, hstws + headingsWidth, tth + headingsHeight);
 
-                                GoToStatement toStatement = new GoToStatement(xls, canvas, fontCache, zoomFactor, showObjects, printOverflow, fitToPage, this, zz, columnCache);
+                                TSheetObjectRenderer toStatement = new TSheetObjectRenderer(xls, canvas, fontCache, zoomFactor, showObjects, printOverflow, fitToPage, this, zz, columnCache);
 
                                 // Each of the four areas is drawn twice, first with the flag true
                                 // and then with false. Every area finishes the first pass before

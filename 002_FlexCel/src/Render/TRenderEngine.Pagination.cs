@@ -473,7 +473,7 @@ namespace FlexCel.Render
             spannedCells = new TMergedCellMap[ranges.Length];
             cellBlocks = new SaveCommand[ranges.Length];
 
-            GoToStatement.ReadJavaScript(xls, columnCache);
+            TSheetObjectRenderer.ReadJavaScript(xls, columnCache);
 
             int i = 0;
             minScale = -1;

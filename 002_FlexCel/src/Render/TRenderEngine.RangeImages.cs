@@ -96,7 +96,7 @@ namespace FlexCel.Render
 							// over any cell in the range.
 							canvas.ResetClip();
 							MakeSingular(range, bounds, spans, out _, out _, false);
-							GoToStatement drawer = new(xls, canvas, fontCache, zoomFactor, THidePrintObjects.None, printOverflow, fitToPage, this, bounds, columnCache);
+							TSheetObjectRenderer drawer = new(xls, canvas, fontCache, zoomFactor, THidePrintObjects.None, printOverflow, fitToPage, this, bounds, columnCache);
 							// Both passes run, the false pass first, so what the true pass draws
 							// ends up on top.
 							VerifyState(range, bounds, drawer, false);

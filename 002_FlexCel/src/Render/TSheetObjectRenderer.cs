@@ -8,7 +8,7 @@ using System.Drawing.Drawing2D;
 using FlexCel.Core;
 namespace FlexCel.Render
 {
-    internal class GoToStatement
+    internal class TSheetObjectRenderer
     {
 		#region Variables
 		#pragma warning disable 219
@@ -27,7 +27,7 @@ namespace FlexCel.Render
 		private readonly TUIRectangle ClipBox;
 		private readonly Dictionary<int, NamedNode> Comments;
 
-        internal GoToStatement(ExcelFile xls, IFlxGraphics canvas, InputModel model, double resolution, THidePrintObjects hideShapes, bool preview, bool excelPrinting, IObjectPositionProvider pos, TUIRectangle clipBox, Dictionary<int, NamedNode> comments)
+        internal TSheetObjectRenderer(ExcelFile xls, IFlxGraphics canvas, InputModel model, double resolution, THidePrintObjects hideShapes, bool preview, bool excelPrinting, IObjectPositionProvider pos, TUIRectangle clipBox, Dictionary<int, NamedNode> comments)
 		{
 			Xls = xls;
 			Canvas = canvas;
@@ -1124,7 +1124,7 @@ namespace FlexCel.Render
 				try
 				{
 					var rotationProvider = new NodeEndPoints(new TUIRectangle(translateX, translateY, width, height), imageScale);
-					var renderer = new GoToStatement(xls, canvas, h, imageScale, THidePrintObjects.None, false, true, rotationProvider, visAerial, null);
+					var renderer = new TSheetObjectRenderer(xls, canvas, h, imageScale, THidePrintObjects.None, false, true, rotationProvider, visAerial, null);
 					// Both passes are needed: the first draws normal objects and the second draws
 					// comments, as ShouldDraw splits them.
 					renderer.WriteEndObject(xls, c, TXlsCellRange.FullRange(), r, r, true, false); //Print without printing.
@@ -1409,7 +1409,7 @@ namespace FlexCel.Render
 				try
 				{
 					var rotationProvider = new NodeEndPoints(new TUIRectangle(translateX, translateY, width, height), imageScale);
-					var renderer = new GoToStatement(xls, g, h, imageScale, THidePrintObjects.None, false, excelPrinting, rotationProvider, visAerial, null);
+					var renderer = new TSheetObjectRenderer(xls, g, h, imageScale, THidePrintObjects.None, false, excelPrinting, rotationProvider, visAerial, null);
 					// The passes run here in the reverse order of the bitmap path, so comments
 					// come before the other objects in the SVG output.
 					renderer.WriteEndObject(xls, c, TXlsCellRange.FullRange(), r, r, true, true); //Print printing.

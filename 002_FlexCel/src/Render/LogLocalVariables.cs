@@ -244,7 +244,7 @@ internal class WriteDelete
             return OverThreshold.UnwrapPackage(trendline.LineOptions, TChartStyleElement.ImportSym, true);
 
         // Point index -1 requests the series-wide options rather than those of one point.
-        LinqExtensions colorInfo = SzExeFile.ReplyConflict(chartOptions, -1, series);
+        TPointFormat colorInfo = SzExeFile.ReplyConflict(chartOptions, -1, series);
         return OverThreshold.TestFalseFalse(chartOptions, chartOptions.SeriesOptions,
             colorInfo.ShortInlineI, colorInfo.LastMouseXY,
             colorInfo.TestPass, false, colorInfo.HashSize);
@@ -266,7 +266,7 @@ internal class WorkerRole
         TotalItems = idxStart;
     }
 
-    public LinqExtensions ReplyConflict(TChartOptions chartOptions, int pointIndex,
+    public TPointFormat ReplyConflict(TChartOptions chartOptions, int pointIndex,
         ChartSeries series)
     {
         int seriesNumber;
@@ -292,7 +292,7 @@ internal class WorkerRole
             p1 = series.Options[pointIndex];
         }
 
-        return new LinqExtensions(seriesNumber, seriesCount, wMask, p1);
+        return new TPointFormat(seriesNumber, seriesCount, wMask, p1);
     }
     private static void ProcessObject(TChartOptions[] chartOptions, ChartSeries[] series, out int seriesCount, out bool sameOptions)
     {
@@ -349,14 +349,14 @@ internal class WorkerRole
 
 }
 
-struct LinqExtensions
+struct TPointFormat
 {
     public readonly int TestPass;
     public readonly int HashSize;
     public readonly ChartSeriesOptions ShortInlineI;
     public readonly ChartSeriesOptions LastMouseXY;
 
-    public LinqExtensions(int seriesNumber, int seriesCount, ChartSeriesOptions seriesOptions, ChartSeriesOptions pointOptions)
+    public TPointFormat(int seriesNumber, int seriesCount, ChartSeriesOptions seriesOptions, ChartSeriesOptions pointOptions)
     {
         TestPass = seriesNumber;
         HashSize = seriesCount;

@@ -17,7 +17,7 @@ namespace FlexCel.Render
 		/// The pen, brush, size, marker type and marker size come back together as out values, so
 		/// an override must assign all five before it returns.
 		/// </summary>
-		internal abstract void UnZipCatalog(LinqExtensions extensions,
+		internal abstract void UnZipCatalog(TPointFormat extensions,
 			FlexCel.Core.ChartSeriesOptions seriesOptions, FlexCel.Core.ChartSeries series,
 			MediaRange range, bool firstFlag, FlexCel.Core.TPointF point,
 			double value, bool secondFlag,
@@ -25,7 +25,7 @@ namespace FlexCel.Render
 			out double size, out FlexCel.Core.TChartMarkerType markerType,
 			out FlexCel.Core.TUISize markerSize);
 
-		internal abstract void ParseUndefined(LinqExtensions extensions, FlexCel.Core.TChartOptions chartOptions,
+		internal abstract void ParseUndefined(TPointFormat extensions, FlexCel.Core.TChartOptions chartOptions,
 			FlexCel.Core.TPointF point, FlexCel.Core.TScatterChartOptions scatterOptions,
 			out FlexCel.Core.TUIPen pen, out FlexCel.Core.TUIBrush brush, out FlexCel.Core.TUIBrush secondBrush,
 			double firstValue, double secondValue, bool flag);

@@ -216,7 +216,7 @@ namespace FlexCel.Render
 
 
 				bool isError = IListClear(serie.Options[-1], serie.Options[j], negative);
-				LinqExtensions pointStyle = StdErrWriter.ReplyConflict(barChartOptions, j, serie);
+				TPointFormat pointStyle = StdErrWriter.ReplyConflict(barChartOptions, j, serie);
 				
 				using (TUIBrush pnu = IgnoreGate(step.RowSize, Workbook, actualRect, barChartOptions, barChartOptions.SeriesOptions, pointStyle.ShortInlineI, pointStyle.LastMouseXY, pointStyle.TestPass, PngOptimizer, pointStyle.HashSize, isError))
 				using (TUIPen pn = TestFalseFalse(barChartOptions, barChartOptions.SeriesOptions, pointStyle.ShortInlineI, pointStyle.LastMouseXY, pointStyle.TestPass, true, pointStyle.HashSize))

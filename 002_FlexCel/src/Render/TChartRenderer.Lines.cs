@@ -37,7 +37,7 @@ internal partial class TChartRenderer :TBaseChartRenderer{
                 }
             }
 
-            LinqExtensions test = StdErrWriter.ReplyConflict( ChartOptions, i + 1, Series);
+            TPointFormat test = StdErrWriter.ReplyConflict( ChartOptions, i + 1, Series);
             FlexCel.Core.TUIPen lp = BuildLambda(ChartOptions.ChangeColorsOnEachSeries, Series.Options[i + 1])? TestFalseFalse(ChartOptions, ChartOptions.SeriesOptions, test.ShortInlineI, test.LastMouseXY, test.TestPass, ShortDash, test.HashSize): LinePen;
             try
             {
@@ -67,7 +67,7 @@ internal partial class TChartRenderer :TBaseChartRenderer{
         double t = R.Top;
         double l = R.Left;
 
-        LinqExtensions test = StdErrWriter.ReplyConflict( ChartOptions, -1, Series);
+        TPointFormat test = StdErrWriter.ReplyConflict( ChartOptions, -1, Series);
         using (FlexCel.Core.TUIPen lp = TestFalseFalse(ChartOptions, ChartOptions.SeriesOptions, test.ShortInlineI, test.LastMouseXY, test.TestPass, false, test.HashSize))
         {
             FlexCel.Core.TPointF[] P = new FlexCel.Core.TPointF[MediaMixin2(Series, true)];

@@ -161,7 +161,7 @@ namespace FlexCel.Render
                     // no marker.
                     if (!plotArea.Contains(points[i], 1.0 * Zoom)) continue;
                     MediaRange php = new MediaRange(series.SeriesNumber, i);
-                    LinqExtensions pointFormat = StdErrWriter.ReplyConflict(op, php.AcceptName, series);
+                    TPointFormat pointFormat = StdErrWriter.ReplyConflict(op, php.AcceptName, series);
 
                     if (op.ChartType == TChartType.Bubble)
                     {
@@ -259,7 +259,7 @@ namespace FlexCel.Render
             return new TUIRectangle(center.X - mSize, center.Y - mSize, mSize * 2, mSize * 2);
         }
 
-        private void GetQueryString(LinqExtensions pointFormat, TChartOptions chartOptions, TPointF center, TScatterChartOptions scatterOptions, ChartBubbleSeries bubbleSeries, double maxBubbleValue, int pointIndex, double mediaMax, bool b3d,
+        private void GetQueryString(TPointFormat pointFormat, TChartOptions chartOptions, TPointF center, TScatterChartOptions scatterOptions, ChartBubbleSeries bubbleSeries, double maxBubbleValue, int pointIndex, double mediaMax, bool b3d,
                 out TUIPen pen, out TUIBrush brush, out TUIBrush extraBrush, out double markerSize)
         {
             pen = null;
@@ -294,7 +294,7 @@ namespace FlexCel.Render
             return (percentRatio / 100.0) / divisor * factor * mediaMax;
         }
 
-        internal override void ParseUndefined(LinqExtensions pointFormat, TChartOptions chartOptions, TPointF center, TScatterChartOptions scatterOptions, out TUIPen pen, out TUIBrush brush, out TUIBrush extraBrush, double markerSize, double value, bool b3d)
+        internal override void ParseUndefined(TPointFormat pointFormat, TChartOptions chartOptions, TPointF center, TScatterChartOptions scatterOptions, out TUIPen pen, out TUIBrush brush, out TUIBrush extraBrush, double markerSize, double value, bool b3d)
         {
             pen = null;
             brush = null;

@@ -343,7 +343,7 @@ namespace FlexCel.Render
                 }
             }
 
-            LinqExtensions like = StdErrWriter.ReplyConflict(chartOptions, -1, series);
+            TPointFormat like = StdErrWriter.ReplyConflict(chartOptions, -1, series);
             using (TUIPen pe1 = TestFalseFalse(chartOptions, chartOptions.SeriesOptions, like.ShortInlineI, like.LastMouseXY, like.TestPass, filled, like.HashSize))
             {
 

@@ -253,7 +253,7 @@ namespace FlexCel.Render
 			#endregion
 
 			#region rectangles and lines
-			LinqExtensions seriesFormat = StdErrWriter.ReplyConflict(o, -1, series);
+			TPointFormat seriesFormat = StdErrWriter.ReplyConflict(o, -1, series);
 			using (TUIPen lineDraw = TestFalseFalse(o, o.SeriesOptions, seriesFormat.ShortInlineI, seriesFormat.LastMouseXY, seriesFormat.TestPass, isLine, seriesFormat.HashSize))
 			{
 				if (isLine)

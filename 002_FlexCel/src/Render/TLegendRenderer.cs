@@ -804,14 +804,14 @@ namespace FlexCel.Render
 
         private TUIPen GetPenForSeries(MediaRange sp, TChartOptions chartOptions, bool ignorePlotBorder)
         {
-            LinqExtensions lx = fRenderer.ReplyConflict(chartOptions, sp.AcceptName, fChartSeries[sp.PageDown]);
+            TPointFormat lx = fRenderer.ReplyConflict(chartOptions, sp.AcceptName, fChartSeries[sp.PageDown]);
             return Owner.TestFalseFalse(chartOptions, chartOptions.SeriesOptions, lx.ShortInlineI, lx.LastMouseXY, lx.TestPass,
                                        ignorePlotBorder, lx.HashSize);
         }
 
         private TUIBrush GetBrushForSeries(MediaRange sp, TChartOptions chartOptions, TUIRectangle rect)
         {
-            LinqExtensions lx = fRenderer.ReplyConflict(chartOptions, sp.AcceptName, fChartSeries[sp.PageDown]);
+            TPointFormat lx = fRenderer.ReplyConflict(chartOptions, sp.AcceptName, fChartSeries[sp.PageDown]);
             return TChartRenderer.OpenIdProvider(Canvas, Workbook, rect, chartOptions, chartOptions.SeriesOptions, lx.ShortInlineI, lx.LastMouseXY, lx.TestPass, Chart.Style, lx.HashSize);
         }
 
@@ -865,7 +865,7 @@ namespace FlexCel.Render
                 {
                     TUISize markerSize;
 
-                    LinqExtensions lx = fRenderer.ReplyConflict(chartOptions, sp.AcceptName, fChartSeries[sp.PageDown]);
+                    TPointFormat lx = fRenderer.ReplyConflict(chartOptions, sp.AcceptName, fChartSeries[sp.PageDown]);
                     TPointF leftCorner = new TPointF(x + size * middleFix + middleFix2 * Resolution, y + size / 2);
                     MediaRange pr = new MediaRange(fChartSeries[sp.PageDown].SeriesNumber, sp.AcceptName);
                     if (chartOptions.ChartType == TChartType.Bubble)

@@ -10,14 +10,14 @@ namespace FlexCel.Render
     internal class FieldsWrapper
     {
         internal string VerFEBuild;
-        internal MediaRange MoveChain;
+        internal TSeriesPoint MoveChain;
         internal TUISize SourceBinding;
 
         #region Ctor
         internal FieldsWrapper(string name, int rangeStart, int rangeEnd)
         {
             VerFEBuild = name;
-            MoveChain = new MediaRange(rangeStart, rangeEnd);
+            MoveChain = new TSeriesPoint(rangeStart, rangeEnd);
         }
 
         #endregion

@@ -365,12 +365,12 @@ struct TPointFormat
     }
 }
 
-struct MediaRange
+struct TSeriesPoint
 {
     internal readonly int PageDown;
     internal readonly int AcceptName;
 
-    public MediaRange(int pageDown, int acceptName)
+    public TSeriesPoint(int pageDown, int acceptName)
     {
         PageDown = pageDown;
         AcceptName = acceptName;

@@ -19,7 +19,7 @@ namespace FlexCel.Render
 		/// </summary>
 		internal abstract void UnZipCatalog(TPointFormat extensions,
 			FlexCel.Core.ChartSeriesOptions seriesOptions, FlexCel.Core.ChartSeries series,
-			MediaRange range, bool firstFlag, FlexCel.Core.TPointF point,
+			TSeriesPoint range, bool firstFlag, FlexCel.Core.TPointF point,
 			double value, bool secondFlag,
 			out FlexCel.Core.TUIPen pen, out FlexCel.Core.TUIBrush brush,
 			out double size, out FlexCel.Core.TChartMarkerType markerType,

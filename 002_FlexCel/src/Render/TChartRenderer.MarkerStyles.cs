@@ -36,7 +36,7 @@ namespace FlexCel.Render
     internal partial class TChartRenderer : TBaseChartRenderer
     {
         #region Methods
-        internal override void UnZipCatalog(TPointFormat jc, ChartSeriesOptions handsDocks, ChartSeries adaptsTimings1, MediaRange isBase, bool exceedsUnspecified, TPointF hotEditMode, double okByRef, bool hasCore, out TUIPen detailsItems, out TUIBrush shouldPartial, out double searchedField, out TChartMarkerType setCursor, out TUISize lowerDesc)
+        internal override void UnZipCatalog(TPointFormat jc, ChartSeriesOptions handsDocks, ChartSeries adaptsTimings1, TSeriesPoint isBase, bool exceedsUnspecified, TPointF hotEditMode, double okByRef, bool hasCore, out TUIPen detailsItems, out TUIBrush shouldPartial, out double searchedField, out TChartMarkerType setCursor, out TUISize lowerDesc)
         {
             detailsItems = null;
             shouldPartial = null;

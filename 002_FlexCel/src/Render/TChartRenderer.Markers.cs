@@ -160,7 +160,7 @@ namespace FlexCel.Render
                     // Points outside the plot area, allowing a tolerance of one scaled unit, get
                     // no marker.
                     if (!plotArea.Contains(points[i], 1.0 * Zoom)) continue;
-                    MediaRange php = new MediaRange(series.SeriesNumber, i);
+                    TSeriesPoint php = new TSeriesPoint(series.SeriesNumber, i);
                     TPointFormat pointFormat = StdErrWriter.ReplyConflict(op, php.AcceptName, series);
 
                     if (op.ChartType == TChartType.Bubble)

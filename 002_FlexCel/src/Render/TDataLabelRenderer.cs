@@ -860,7 +860,7 @@ namespace FlexCel.Render
                 TUIRectangle shiftedRect = textRect;
                 this.KeepInsideClip(shiftedRect, ref textRect, ref frameRect, ref legendBox, ref xPositions, ref yPositions, ref moved);
                 this.legendKeyWriter.AddBaseTypes(this.ChartOptions);
-                this.legendKeyWriter.AsNotFound(textRect.Left - keyOffset, keyTop, keySize.Width, new MediaRange(seriesIndex, pointIndex), 19.2);
+                this.legendKeyWriter.AsNotFound(textRect.Left - keyOffset, keyTop, keySize.Width, new TSeriesPoint(seriesIndex, pointIndex), 19.2);
             }
             this.DrawFrame(frameRect, frameLabel, textAngle);
             if (!fixedBounds)

@@ -306,7 +306,7 @@ namespace FlexCel.Render
             return chartType == TChartType.Line || chartType == TChartType.Scatter || chartType == TChartType.Bubble;
         }
 
-        private bool HasSeriesLine(TChartOptions chartOptions, MediaRange sp)
+        private bool HasSeriesLine(TChartOptions chartOptions, TSeriesPoint sp)
         {
             using (TUIPen pen = GetPenForSeries(sp, chartOptions, false))
             {
@@ -325,7 +325,7 @@ namespace FlexCel.Render
             {
                 // With TotalItems set, only the first series is checked, because entries are per
                 // point there.
-                if (MartAsReadTest(chartOptions[0]) && !IsEntryDeleted(0, -1) && chartOptions[0].ChartType != TChartType.Bubble && HasSeriesLine(chartOptions[0], new MediaRange(0, -1)))
+                if (MartAsReadTest(chartOptions[0]) && !IsEntryDeleted(0, -1) && chartOptions[0].ChartType != TChartType.Bubble && HasSeriesLine(chartOptions[0], new TSeriesPoint(0, -1)))
                 {
                     Thoroughfare = true;
                     return;
@@ -336,7 +336,7 @@ namespace FlexCel.Render
                 for (int i = 0; i < fChartSeries.Length; i++)
                 {
                     int optionsIndex = fChartSeries[i].ChartOptionsIndex;
-                    if (MartAsReadTest(chartOptions[optionsIndex]) && !IsEntryDeleted(i, -1) && chartOptions[optionsIndex].ChartType != TChartType.Bubble && HasSeriesLine(chartOptions[optionsIndex], new MediaRange(i, -1)))
+                    if (MartAsReadTest(chartOptions[optionsIndex]) && !IsEntryDeleted(i, -1) && chartOptions[optionsIndex].ChartType != TChartType.Bubble && HasSeriesLine(chartOptions[optionsIndex], new TSeriesPoint(i, -1)))
                     {
                         Thoroughfare = true;
                     }
@@ -461,7 +461,7 @@ namespace FlexCel.Render
 
             for (int i = 0; i < fLegendList.Count; i++)
             {
-                MediaRange sp = fLegendList[i].MoveChain;
+                TSeriesPoint sp = fLegendList[i].MoveChain;
                 int chartOptionsIndex = fChartSeries[sp.PageDown].ChartOptionsIndex;
                 using (TUIPen pen = GetPenForSeries(sp, ChartOptions[chartOptionsIndex], false))
                 {
@@ -637,7 +637,7 @@ namespace FlexCel.Render
 					if (i != null)
 					{
 						double width = fLegendList[itemId].SourceBinding.Width + extraGap;
-						MediaRange sp = fLegendList[itemId].MoveChain;
+						TSeriesPoint sp = fLegendList[itemId].MoveChain;
 						TLegendEntryOptions entry = fChartSeries[sp.PageDown].LegendOptions[sp.AcceptName];
 
 						using (TUIBrush brush = GetTextBrush(textFill, entry))
@@ -787,7 +787,7 @@ namespace FlexCel.Render
         }
 
 
-		public void AsNotFound(double x, double y, double size, MediaRange sp, double lineWidth)
+		public void AsNotFound(double x, double y, double size, TSeriesPoint sp, double lineWidth)
         {
             int chartIndex = sp.PageDown;
             int chartOptionsIndex = fChartSeries[chartIndex].ChartOptionsIndex;
@@ -802,14 +802,14 @@ namespace FlexCel.Render
             }
         }
 
-        private TUIPen GetPenForSeries(MediaRange sp, TChartOptions chartOptions, bool ignorePlotBorder)
+        private TUIPen GetPenForSeries(TSeriesPoint sp, TChartOptions chartOptions, bool ignorePlotBorder)
         {
             TPointFormat lx = fRenderer.ReplyConflict(chartOptions, sp.AcceptName, fChartSeries[sp.PageDown]);
             return Owner.TestFalseFalse(chartOptions, chartOptions.SeriesOptions, lx.ShortInlineI, lx.LastMouseXY, lx.TestPass,
                                        ignorePlotBorder, lx.HashSize);
         }
 
-        private TUIBrush GetBrushForSeries(MediaRange sp, TChartOptions chartOptions, TUIRectangle rect)
+        private TUIBrush GetBrushForSeries(TSeriesPoint sp, TChartOptions chartOptions, TUIRectangle rect)
         {
             TPointFormat lx = fRenderer.ReplyConflict(chartOptions, sp.AcceptName, fChartSeries[sp.PageDown]);
             return TChartRenderer.OpenIdProvider(Canvas, Workbook, rect, chartOptions, chartOptions.SeriesOptions, lx.ShortInlineI, lx.LastMouseXY, lx.TestPass, Chart.Style, lx.HashSize);
@@ -844,7 +844,7 @@ namespace FlexCel.Render
             return ExcelFont.ConvertTextDecoration(f.Font);
         }
 
-        private void DrawMarkerSymbol(double x, double y, double size, MediaRange sp,
+        private void DrawMarkerSymbol(double x, double y, double size, TSeriesPoint sp,
             TChartOptions  chartOptions, double lineWidth)
         {
             using (TUIPen pen = GetPenForSeries(sp, chartOptions, false))
@@ -867,7 +867,7 @@ namespace FlexCel.Render
 
                     TPointFormat lx = fRenderer.ReplyConflict(chartOptions, sp.AcceptName, fChartSeries[sp.PageDown]);
                     TPointF leftCorner = new TPointF(x + size * middleFix + middleFix2 * Resolution, y + size / 2);
-                    MediaRange pr = new MediaRange(fChartSeries[sp.PageDown].SeriesNumber, sp.AcceptName);
+                    TSeriesPoint pr = new TSeriesPoint(fChartSeries[sp.PageDown].SeriesNumber, sp.AcceptName);
                     if (chartOptions.ChartType == TChartType.Bubble)
                     {
 						marker = TChartMarkerType.Circle;
@@ -939,7 +939,7 @@ namespace FlexCel.Render
 			}
         }
 
-        private void DrawRectangleSymbol(double x, double y, double size, MediaRange sp, TChartOptions chartOptions, double lineWidth)
+        private void DrawRectangleSymbol(double x, double y, double size, TSeriesPoint sp, TChartOptions chartOptions, double lineWidth)
         {
             using (TUIPen pen = GetPenForSeries(sp, chartOptions, true))
             {

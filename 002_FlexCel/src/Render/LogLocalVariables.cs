@@ -16,11 +16,11 @@ internal class WriteDelete
     private TAxisInfo[] InsertMarker;
 
     private TUIRectangle MaxSize;
-    WorkerRole SzExeFile;
+    TSeriesFormats SzExeFile;
 
     public WriteDelete(TBaseChartRenderer oPainter, TAxisCanvas iRenderer,
         ExcelChart chart, TChartOptions[] cos, TAxisInfo[] OfsProps, TAxisInfo[] OldPropDesc, ChartSeries[] series,
-        TUIRectangle maxRect, WorkerRole SeriesOpts)
+        TUIRectangle maxRect, TSeriesFormats SeriesOpts)
     {
         OverThreshold = oPainter;
         Minifier = iRenderer;
@@ -253,13 +253,13 @@ internal class WriteDelete
 
 }
 
-internal class WorkerRole
+internal class TSeriesFormats
 {
     private readonly ChartSeries[] InnerDisp;
     private readonly int SnOmapToSrc;
     internal readonly bool TotalItems;
 
-    public WorkerRole(TChartOptions[] co, ChartSeries[] series)
+    public TSeriesFormats(TChartOptions[] co, ChartSeries[] series)
     {
         InnerDisp = series;
         ProcessObject(co, InnerDisp, out SnOmapToSrc, out var idxStart);

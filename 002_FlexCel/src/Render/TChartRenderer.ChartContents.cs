@@ -132,7 +132,7 @@ namespace FlexCel.Render
 
 
 				bool IsBarChart = ReadNextNoSeek(Local_ChartOptions, Local_SeriesValues);
-				StdErrWriter = new WorkerRole(Local_ChartOptions, Local_SeriesValues);
+				StdErrWriter = new TSeriesFormats(Local_ChartOptions, Local_SeriesValues);
 				TLegendRenderer DisallowDouble = new TLegendRenderer(this, Workbook, Canvas, chart, ClientRect, BoundsRect, 
 					Local_SeriesValues, Local_BubbleSeries, graph, Zoom, Local_ChartOptions, IsBarChart, LayoutXCells, RETURN, StdErrWriter);
 

@@ -16,7 +16,7 @@ namespace FlexCel.Render
         internal const double ThisBinding = 5;
         private const bool RgbTable = true;
         private bool IsExpandedForm;
-        private WorkerRole StdErrWriter;
+        private TSeriesFormats StdErrWriter;
 
 
         #endregion privates

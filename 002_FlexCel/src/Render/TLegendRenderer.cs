@@ -17,7 +17,7 @@ namespace FlexCel.Render
 		internal TLegendRenderer(TBaseChartRenderer context, ExcelFile xls, IFlxGraphics g, ExcelChart chart,
             TUIRectangle clipBounds, TUIRectangle coordBounds, ChartSeries[] chartSeries,ChartBubbleSeries[] chartBubbleSeries,
             InputModel inputModel, double dpiAdjustFactor, TChartOptions[] chartOptions,
-            bool clipPath, bool keepDataGaps, bool clipMarkers, WorkerRole renderer
+            bool clipPath, bool keepDataGaps, bool clipMarkers, TSeriesFormats renderer
             )
             : base(context, xls, g, chart, clipBounds, coordBounds, clipBounds, inputModel, dpiAdjustFactor, chartOptions, keepDataGaps, clipMarkers)
 		{
@@ -987,7 +987,7 @@ namespace FlexCel.Render
 		private readonly bool fClipPath;
 
 		[Borrower]
-		private readonly WorkerRole fRenderer;
+		private readonly TSeriesFormats fRenderer;
 		#endregion
 	}
 }

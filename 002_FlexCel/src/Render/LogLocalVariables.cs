@@ -246,8 +246,8 @@ internal class WriteDelete
         // Point index -1 requests the series-wide options rather than those of one point.
         TPointFormat colorInfo = SzExeFile.ReplyConflict(chartOptions, -1, series);
         return OverThreshold.TestFalseFalse(chartOptions, chartOptions.SeriesOptions,
-            colorInfo.ShortInlineI, colorInfo.LastMouseXY,
-            colorInfo.TestPass, false, colorInfo.HashSize);
+            colorInfo.SeriesOptions, colorInfo.PointOptions,
+            colorInfo.SeriesNumber, false, colorInfo.SeriesCount);
     }
 
 
@@ -351,17 +351,17 @@ internal class TSeriesFormats
 
 struct TPointFormat
 {
-    public readonly int TestPass;
-    public readonly int HashSize;
-    public readonly ChartSeriesOptions ShortInlineI;
-    public readonly ChartSeriesOptions LastMouseXY;
+    public readonly int SeriesNumber;
+    public readonly int SeriesCount;
+    public readonly ChartSeriesOptions SeriesOptions;
+    public readonly ChartSeriesOptions PointOptions;
 
     public TPointFormat(int seriesNumber, int seriesCount, ChartSeriesOptions seriesOptions, ChartSeriesOptions pointOptions)
     {
-        TestPass = seriesNumber;
-        HashSize = seriesCount;
-        ShortInlineI = seriesOptions;
-        LastMouseXY = pointOptions;
+        SeriesNumber = seriesNumber;
+        SeriesCount = seriesCount;
+        SeriesOptions = seriesOptions;
+        PointOptions = pointOptions;
     }
 }
 

@@ -218,8 +218,8 @@ namespace FlexCel.Render
 				bool isError = IListClear(serie.Options[-1], serie.Options[j], negative);
 				TPointFormat pointStyle = StdErrWriter.ReplyConflict(barChartOptions, j, serie);
 				
-				using (TUIBrush pnu = IgnoreGate(step.RowSize, Workbook, actualRect, barChartOptions, barChartOptions.SeriesOptions, pointStyle.ShortInlineI, pointStyle.LastMouseXY, pointStyle.TestPass, PngOptimizer, pointStyle.HashSize, isError))
-				using (TUIPen pn = TestFalseFalse(barChartOptions, barChartOptions.SeriesOptions, pointStyle.ShortInlineI, pointStyle.LastMouseXY, pointStyle.TestPass, true, pointStyle.HashSize))
+				using (TUIBrush pnu = IgnoreGate(step.RowSize, Workbook, actualRect, barChartOptions, barChartOptions.SeriesOptions, pointStyle.SeriesOptions, pointStyle.PointOptions, pointStyle.SeriesNumber, PngOptimizer, pointStyle.SeriesCount, isError))
+				using (TUIPen pn = TestFalseFalse(barChartOptions, barChartOptions.SeriesOptions, pointStyle.SeriesOptions, pointStyle.PointOptions, pointStyle.SeriesNumber, true, pointStyle.SeriesCount))
 				{
 					TUIPen pne = pn;
 					// A bar with no pen and a white or missing fill gets a thin black outline so

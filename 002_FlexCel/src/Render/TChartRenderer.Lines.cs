@@ -38,7 +38,7 @@ internal partial class TChartRenderer :TBaseChartRenderer{
             }
 
             TPointFormat test = StdErrWriter.ReplyConflict( ChartOptions, i + 1, Series);
-            FlexCel.Core.TUIPen lp = BuildLambda(ChartOptions.ChangeColorsOnEachSeries, Series.Options[i + 1])? TestFalseFalse(ChartOptions, ChartOptions.SeriesOptions, test.ShortInlineI, test.LastMouseXY, test.TestPass, ShortDash, test.HashSize): LinePen;
+            FlexCel.Core.TUIPen lp = BuildLambda(ChartOptions.ChangeColorsOnEachSeries, Series.Options[i + 1])? TestFalseFalse(ChartOptions, ChartOptions.SeriesOptions, test.SeriesOptions, test.PointOptions, test.SeriesNumber, ShortDash, test.SeriesCount): LinePen;
             try
             {
                 FocusItem(F2b, lp, P, ErrorPoints, i, j, DestHsv, SourceHsv, DrawnAsSmoothed);
@@ -68,7 +68,7 @@ internal partial class TChartRenderer :TBaseChartRenderer{
         double l = R.Left;
 
         TPointFormat test = StdErrWriter.ReplyConflict( ChartOptions, -1, Series);
-        using (FlexCel.Core.TUIPen lp = TestFalseFalse(ChartOptions, ChartOptions.SeriesOptions, test.ShortInlineI, test.LastMouseXY, test.TestPass, false, test.HashSize))
+        using (FlexCel.Core.TUIPen lp = TestFalseFalse(ChartOptions, ChartOptions.SeriesOptions, test.SeriesOptions, test.PointOptions, test.SeriesNumber, false, test.SeriesCount))
         {
             FlexCel.Core.TPointF[] P = new FlexCel.Core.TPointF[MediaMixin2(Series, true)];
             int[] dpl = new int[P.Length];

@@ -48,15 +48,15 @@ namespace FlexCel.Render
             : isBase.PageDown;
 
             setCursor = OnRowChanging(rowToAdd);
-            if (jc.ShortInlineI != null || jc.LastMouseXY != null || handsDocks != null)
+            if (jc.SeriesOptions != null || jc.PointOptions != null || handsDocks != null)
             {
-                if (jc.ShortInlineI == null)
+                if (jc.SeriesOptions == null)
                 {
                     searchedField = (Prepare2(exceedsUnspecified, handsDocks) * 2 + 3) * 20d;
                 }
                 else
                 {
-                    searchedField = (Prepare2(exceedsUnspecified, jc.ShortInlineI) * 2 + 3) * 20d;
+                    searchedField = (Prepare2(exceedsUnspecified, jc.SeriesOptions) * 2 + 3) * 20d;
                 }
                 ChartSeriesMarkerOptions marker = null;
                 if (handsDocks != null && handsDocks.MarkerOptions != null)
@@ -67,15 +67,15 @@ namespace FlexCel.Render
                     if (itemMarker == TChartMarkerType.None) setCursor = TChartMarkerType.None;
                 }
 
-                if (jc.ShortInlineI != null && jc.ShortInlineI.MarkerOptions != null)
+                if (jc.SeriesOptions != null && jc.SeriesOptions.MarkerOptions != null)
                 {
-                    marker = jc.ShortInlineI.MarkerOptions;
+                    marker = jc.SeriesOptions.MarkerOptions;
                     IsIntermediate(marker, ref setCursor, ref searchedField, ref lowerDesc);
                 }
 
-                if (jc.LastMouseXY != null && jc.LastMouseXY.MarkerOptions != null)
+                if (jc.PointOptions != null && jc.PointOptions.MarkerOptions != null)
                 {
-                    marker = jc.LastMouseXY.MarkerOptions;
+                    marker = jc.PointOptions.MarkerOptions;
                     IsIntermediate(marker, ref setCursor, ref searchedField, ref lowerDesc);
                 }
 
@@ -91,7 +91,7 @@ namespace FlexCel.Render
 
                 var defs = JobResumed(mult, hotEditMode);
 
-                GetAdapter(defs, jc.TestPass, marker, setCursor, exceedsUnspecified, ref detailsItems, ref shouldPartial, jc.HashSize);
+                GetAdapter(defs, jc.SeriesNumber, marker, setCursor, exceedsUnspecified, ref detailsItems, ref shouldPartial, jc.SeriesCount);
             }
             else
             {
@@ -112,17 +112,17 @@ namespace FlexCel.Render
 
         private void SetCondition(TPointFormat jc, bool exceedsUnspecified, out TUIPen detailsItems, out TUIBrush shouldPartial, out double searchedField, TChartMarkerType setCursor)
         {
-            detailsItems = TestSafe(Workbook, jc.TestPass, exceedsUnspecified, Zoom, PngOptimizer, jc.HashSize);
+            detailsItems = TestSafe(Workbook, jc.SeriesNumber, exceedsUnspecified, Zoom, PngOptimizer, jc.SeriesCount);
             if (EmitMethods(setCursor))
             {
-                shouldPartial = AddDefinition(Workbook, jc.TestPass + EqualityTests(exceedsUnspecified), exceedsUnspecified, PngOptimizer, jc.HashSize);
+                shouldPartial = AddDefinition(Workbook, jc.SeriesNumber + EqualityTests(exceedsUnspecified), exceedsUnspecified, PngOptimizer, jc.SeriesCount);
             }
             else
             {
                 shouldPartial = null;
             }
 
-            searchedField = (Prepare2(exceedsUnspecified, jc.ShortInlineI) * 2 + 3) * 20d;
+            searchedField = (Prepare2(exceedsUnspecified, jc.SeriesOptions) * 2 + 3) * 20d;
         }
 
         private double Prepare2(bool action, ChartSeriesOptions collapsed)

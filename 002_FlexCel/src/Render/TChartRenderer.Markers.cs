@@ -302,13 +302,13 @@ namespace FlexCel.Render
 
             // With neither point format part present and no chart options there is nothing to
             // style, so pen and brush stay null.
-            if (pointFormat.ShortInlineI == null && pointFormat.LastMouseXY == null && ((chartOptions == null))) return;
+            if (pointFormat.SeriesOptions == null && pointFormat.PointOptions == null && ((chartOptions == null))) return;
 
             TUIRectangle bubbleRect = JobResumed(markerSize, center);
             bool negative = scatterOptions.ShowNegativeBubbles && value < 0; // when negatives are shown we prefer the negative color.
       
-            brush = IgnoreGate(Canvas, Workbook, bubbleRect, chartOptions, chartOptions.SeriesOptions, pointFormat.ShortInlineI, pointFormat.LastMouseXY, pointFormat.TestPass, PngOptimizer, pointFormat.HashSize, negative);
-            pen = TestFalseFalse(chartOptions, chartOptions.SeriesOptions, pointFormat.ShortInlineI, pointFormat.LastMouseXY, pointFormat.TestPass, true, pointFormat.HashSize);
+            brush = IgnoreGate(Canvas, Workbook, bubbleRect, chartOptions, chartOptions.SeriesOptions, pointFormat.SeriesOptions, pointFormat.PointOptions, pointFormat.SeriesNumber, PngOptimizer, pointFormat.SeriesCount, negative);
+            pen = TestFalseFalse(chartOptions, chartOptions.SeriesOptions, pointFormat.SeriesOptions, pointFormat.PointOptions, pointFormat.SeriesNumber, true, pointFormat.SeriesCount);
             // A negative bubble with no outline, whose brush passes TransferToCall, gets a thin
             // black pen so it stays visible.
             if (negative && pen == null && TransferToCall(brush))

@@ -344,7 +344,7 @@ namespace FlexCel.Render
             }
 
             TPointFormat like = StdErrWriter.ReplyConflict(chartOptions, -1, series);
-            using (TUIPen pe1 = TestFalseFalse(chartOptions, chartOptions.SeriesOptions, like.ShortInlineI, like.LastMouseXY, like.TestPass, filled, like.HashSize))
+            using (TUIPen pe1 = TestFalseFalse(chartOptions, chartOptions.SeriesOptions, like.SeriesOptions, like.PointOptions, like.SeriesNumber, filled, like.SeriesCount))
             {
 
 
@@ -363,7 +363,7 @@ namespace FlexCel.Render
                     // is not empty.
                     if (realBottom < realTop) clipR = new TUIRectangle(rect.Left, realBottom, rect.Width, realTop - realBottom);
 
-                    using (TUIBrush tmp1 = OpenIdProvider(canvas.RowSize, Workbook, clipR, chartOptions, chartOptions.SeriesOptions, like.ShortInlineI, like.LastMouseXY, like.TestPass, PngOptimizer, like.HashSize))
+                    using (TUIBrush tmp1 = OpenIdProvider(canvas.RowSize, Workbook, clipR, chartOptions, chartOptions.SeriesOptions, like.SeriesOptions, like.PointOptions, like.SeriesNumber, PngOptimizer, like.SeriesCount))
                         ExecuteAsGet(canvas, null, null, pe1, tmp1, valPoints, tmpGoBack);
                 }
                 else

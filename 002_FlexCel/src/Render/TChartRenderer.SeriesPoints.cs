@@ -254,7 +254,7 @@ namespace FlexCel.Render
 
 			#region rectangles and lines
 			TPointFormat seriesFormat = StdErrWriter.ReplyConflict(o, -1, series);
-			using (TUIPen lineDraw = TestFalseFalse(o, o.SeriesOptions, seriesFormat.ShortInlineI, seriesFormat.LastMouseXY, seriesFormat.TestPass, isLine, seriesFormat.HashSize))
+			using (TUIPen lineDraw = TestFalseFalse(o, o.SeriesOptions, seriesFormat.SeriesOptions, seriesFormat.PointOptions, seriesFormat.SeriesNumber, isLine, seriesFormat.SeriesCount))
 			{
 				if (isLine)
 				{
@@ -290,7 +290,7 @@ namespace FlexCel.Render
 					if (minY < maxY)
 						newView = new TUIRectangle(valueView.Left, minY, valueView.Width, maxY - minY);
 
-					using TUIBrush bgBrush = OpenIdProvider(aSweep.RowSize, Workbook, newView, o, o.SeriesOptions, seriesFormat.ShortInlineI, seriesFormat.LastMouseXY, seriesFormat.TestPass, PngOptimizer, seriesFormat.HashSize);
+					using TUIBrush bgBrush = OpenIdProvider(aSweep.RowSize, Workbook, newView, o, o.SeriesOptions, seriesFormat.SeriesOptions, seriesFormat.PointOptions, seriesFormat.SeriesNumber, PngOptimizer, seriesFormat.SeriesCount);
 					ExecuteAsGet(aSweep, oldmap, newMap, lineDraw, bgBrush, points, notPlotted);
 				}
 				else

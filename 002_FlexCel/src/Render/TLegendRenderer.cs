@@ -805,14 +805,14 @@ namespace FlexCel.Render
         private TUIPen GetPenForSeries(TSeriesPoint sp, TChartOptions chartOptions, bool ignorePlotBorder)
         {
             TPointFormat lx = fRenderer.ReplyConflict(chartOptions, sp.AcceptName, fChartSeries[sp.PageDown]);
-            return Owner.TestFalseFalse(chartOptions, chartOptions.SeriesOptions, lx.ShortInlineI, lx.LastMouseXY, lx.TestPass,
-                                       ignorePlotBorder, lx.HashSize);
+            return Owner.TestFalseFalse(chartOptions, chartOptions.SeriesOptions, lx.SeriesOptions, lx.PointOptions, lx.SeriesNumber,
+                                       ignorePlotBorder, lx.SeriesCount);
         }
 
         private TUIBrush GetBrushForSeries(TSeriesPoint sp, TChartOptions chartOptions, TUIRectangle rect)
         {
             TPointFormat lx = fRenderer.ReplyConflict(chartOptions, sp.AcceptName, fChartSeries[sp.PageDown]);
-            return TChartRenderer.OpenIdProvider(Canvas, Workbook, rect, chartOptions, chartOptions.SeriesOptions, lx.ShortInlineI, lx.LastMouseXY, lx.TestPass, Chart.Style, lx.HashSize);
+            return TChartRenderer.OpenIdProvider(Canvas, Workbook, rect, chartOptions, chartOptions.SeriesOptions, lx.SeriesOptions, lx.PointOptions, lx.SeriesNumber, Chart.Style, lx.SeriesCount);
         }
 
         private TUIBrush GetTextBrush(TFillStyle ifill, TLegendEntryOptions entryDef)

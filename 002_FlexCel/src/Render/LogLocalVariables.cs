@@ -367,13 +367,13 @@ struct TPointFormat
 
 struct TSeriesPoint
 {
-    internal readonly int PageDown;
-    internal readonly int AcceptName;
+    internal readonly int SeriesIndex;
+    internal readonly int PointIndex;
 
-    public TSeriesPoint(int pageDown, int acceptName)
+    public TSeriesPoint(int seriesIndex, int pointIndex)
     {
-        PageDown = pageDown;
-        AcceptName = acceptName;
+        SeriesIndex = seriesIndex;
+        PointIndex = pointIndex;
     }
 }
 }

@@ -44,8 +44,8 @@ namespace FlexCel.Render
             lowerDesc = new TUISize(0, 0);
 
             int rowToAdd = StdErrWriter.TotalItems && hasCore
-            ? isBase.AcceptName
-            : isBase.PageDown;
+            ? isBase.PointIndex
+            : isBase.SeriesIndex;
 
             setCursor = OnRowChanging(rowToAdd);
             if (jc.SeriesOptions != null || jc.PointOptions != null || handsDocks != null)

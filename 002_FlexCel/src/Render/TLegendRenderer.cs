@@ -462,7 +462,7 @@ namespace FlexCel.Render
             for (int i = 0; i < fLegendList.Count; i++)
             {
                 TSeriesPoint sp = fLegendList[i].MoveChain;
-                int chartOptionsIndex = fChartSeries[sp.PageDown].ChartOptionsIndex;
+                int chartOptionsIndex = fChartSeries[sp.SeriesIndex].ChartOptionsIndex;
                 using (TUIPen pen = GetPenForSeries(sp, ChartOptions[chartOptionsIndex], false))
                 {
                     // Any dashed series pen widens the line symbol so the dash pattern stays
@@ -638,7 +638,7 @@ namespace FlexCel.Render
 					{
 						double width = fLegendList[itemId].SourceBinding.Width + extraGap;
 						TSeriesPoint sp = fLegendList[itemId].MoveChain;
-						TLegendEntryOptions entry = fChartSeries[sp.PageDown].LegendOptions[sp.AcceptName];
+						TLegendEntryOptions entry = fChartSeries[sp.SeriesIndex].LegendOptions[sp.PointIndex];
 
 						using (TUIBrush brush = GetTextBrush(textFill, entry))
 						{
@@ -789,7 +789,7 @@ namespace FlexCel.Render
 
 		public void AsNotFound(double x, double y, double size, TSeriesPoint sp, double lineWidth)
         {
-            int chartIndex = sp.PageDown;
+            int chartIndex = sp.SeriesIndex;
             int chartOptionsIndex = fChartSeries[chartIndex].ChartOptionsIndex;
 
             if (MartAsReadTest(ChartOptions[chartOptionsIndex]))
@@ -804,14 +804,14 @@ namespace FlexCel.Render
 
         private TUIPen GetPenForSeries(TSeriesPoint sp, TChartOptions chartOptions, bool ignorePlotBorder)
         {
-            TPointFormat lx = fRenderer.ReplyConflict(chartOptions, sp.AcceptName, fChartSeries[sp.PageDown]);
+            TPointFormat lx = fRenderer.ReplyConflict(chartOptions, sp.PointIndex, fChartSeries[sp.SeriesIndex]);
             return Owner.TestFalseFalse(chartOptions, chartOptions.SeriesOptions, lx.SeriesOptions, lx.PointOptions, lx.SeriesNumber,
                                        ignorePlotBorder, lx.SeriesCount);
         }
 
         private TUIBrush GetBrushForSeries(TSeriesPoint sp, TChartOptions chartOptions, TUIRectangle rect)
         {
-            TPointFormat lx = fRenderer.ReplyConflict(chartOptions, sp.AcceptName, fChartSeries[sp.PageDown]);
+            TPointFormat lx = fRenderer.ReplyConflict(chartOptions, sp.PointIndex, fChartSeries[sp.SeriesIndex]);
             return TChartRenderer.OpenIdProvider(Canvas, Workbook, rect, chartOptions, chartOptions.SeriesOptions, lx.SeriesOptions, lx.PointOptions, lx.SeriesNumber, Chart.Style, lx.SeriesCount);
         }
 
@@ -865,34 +865,34 @@ namespace FlexCel.Render
                 {
                     TUISize markerSize;
 
-                    TPointFormat lx = fRenderer.ReplyConflict(chartOptions, sp.AcceptName, fChartSeries[sp.PageDown]);
+                    TPointFormat lx = fRenderer.ReplyConflict(chartOptions, sp.PointIndex, fChartSeries[sp.SeriesIndex]);
                     TPointF leftCorner = new TPointF(x + size * middleFix + middleFix2 * Resolution, y + size / 2);
-                    TSeriesPoint pr = new TSeriesPoint(fChartSeries[sp.PageDown].SeriesNumber, sp.AcceptName);
+                    TSeriesPoint pr = new TSeriesPoint(fChartSeries[sp.SeriesIndex].SeriesNumber, sp.PointIndex);
                     if (chartOptions.ChartType == TChartType.Bubble)
                     {
 						marker = TChartMarkerType.Circle;
 						markerSize = new TUISize(0, 0);
 
-                        TScatterChartOptions bubbleOptions = (TScatterChartOptions)ChartOptions[fChartSeries[sp.PageDown].ChartOptionsIndex];
-                        ChartSeriesOptions so = TChartRenderer.TestSetTwice(chartOptions.SeriesOptions, fChartSeries[sp.PageDown].Options, fChartSeries[sp.PageDown].SeriesNumber);
+                        TScatterChartOptions bubbleOptions = (TScatterChartOptions)ChartOptions[fChartSeries[sp.SeriesIndex].ChartOptionsIndex];
+                        ChartSeriesOptions so = TChartRenderer.TestSetTwice(chartOptions.SeriesOptions, fChartSeries[sp.SeriesIndex].Options, fChartSeries[sp.SeriesIndex].SeriesNumber);
 
                         bool bubbles3d = so != null && so.MiscOptions != null && so.MiscOptions.Bubbles3D;
 
 						double bubbleSize = 1;
 						// The bubble size is read only when the value exists and is a double.
 						// Otherwise the default of 1 is used.
-						if (fBubbleSeries != null && fBubbleSeries[sp.PageDown].DataValues != null && sp.AcceptName >= 0
-							&& sp.AcceptName < fBubbleSeries[sp.PageDown].DataValues.Length &&
-							fBubbleSeries[sp.PageDown].DataValues[sp.AcceptName] is double)
+						if (fBubbleSeries != null && fBubbleSeries[sp.SeriesIndex].DataValues != null && sp.PointIndex >= 0
+							&& sp.PointIndex < fBubbleSeries[sp.SeriesIndex].DataValues.Length &&
+							fBubbleSeries[sp.SeriesIndex].DataValues[sp.PointIndex] is double)
 						{
-							bubbleSize = (double)fBubbleSeries[sp.PageDown].DataValues[sp.AcceptName];
+							bubbleSize = (double)fBubbleSeries[sp.SeriesIndex].DataValues[sp.PointIndex];
 						}
 
                         Owner.ParseUndefined(lx, chartOptions, leftCorner, bubbleOptions, out borderPen, out brush, out emptyBrush, size, bubbleSize, bubbles3d);
                     }
                     else
                     {
-                        Owner.UnZipCatalog(lx, chartOptions.SeriesOptions, fChartSeries[sp.PageDown], pr, fClipPath, leftCorner, size, chartOptions.ChangeColorsOnEachSeries,
+                        Owner.UnZipCatalog(lx, chartOptions.SeriesOptions, fChartSeries[sp.SeriesIndex], pr, fClipPath, leftCorner, size, chartOptions.ChangeColorsOnEachSeries,
                                 out borderPen, out brush, out dummy, out marker, out markerSize);
 
                         // The marker is always drawn at the legend symbol size, whatever the

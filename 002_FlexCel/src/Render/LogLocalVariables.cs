@@ -244,7 +244,7 @@ internal class WriteDelete
             return OverThreshold.UnwrapPackage(trendline.LineOptions, TChartStyleElement.ImportSym, true);
 
         // Point index -1 requests the series-wide options rather than those of one point.
-        TPointFormat colorInfo = SzExeFile.ReplyConflict(chartOptions, -1, series);
+        TPointFormat colorInfo = SzExeFile.GetPointFormat(chartOptions, -1, series);
         return OverThreshold.TestFalseFalse(chartOptions, chartOptions.SeriesOptions,
             colorInfo.SeriesOptions, colorInfo.PointOptions,
             colorInfo.SeriesNumber, false, colorInfo.SeriesCount);
@@ -257,16 +257,16 @@ internal class TSeriesFormats
 {
     private readonly ChartSeries[] InnerDisp;
     private readonly int SnOmapToSrc;
-    internal readonly bool TotalItems;
+    internal readonly bool SameOptions;
 
     public TSeriesFormats(TChartOptions[] co, ChartSeries[] series)
     {
         InnerDisp = series;
         ProcessObject(co, InnerDisp, out SnOmapToSrc, out var idxStart);
-        TotalItems = idxStart;
+        SameOptions = idxStart;
     }
 
-    public TPointFormat ReplyConflict(TChartOptions chartOptions, int pointIndex,
+    public TPointFormat GetPointFormat(TChartOptions chartOptions, int pointIndex,
         ChartSeries series)
     {
         int seriesNumber;
@@ -277,7 +277,7 @@ internal class TSeriesFormats
         // When all series share one set of options, colours come from the first series. With
         // ChangeColorsOnEachSeries, each point gets its own colour number out of the number of
         // data values.
-        if (TotalItems)
+        if (SameOptions)
         {
             p1 = InnerDisp[0].Options[pointIndex];
             seriesNumber = chartOptions == null || chartOptions.ChangeColorsOnEachSeries ? pointIndex : InnerDisp[0].SeriesNumber;

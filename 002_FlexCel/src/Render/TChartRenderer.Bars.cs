@@ -216,7 +216,7 @@ namespace FlexCel.Render
 
 
 				bool isError = IListClear(serie.Options[-1], serie.Options[j], negative);
-				TPointFormat pointStyle = StdErrWriter.ReplyConflict(barChartOptions, j, serie);
+				TPointFormat pointStyle = StdErrWriter.GetPointFormat(barChartOptions, j, serie);
 				
 				using (TUIBrush pnu = IgnoreGate(step.RowSize, Workbook, actualRect, barChartOptions, barChartOptions.SeriesOptions, pointStyle.SeriesOptions, pointStyle.PointOptions, pointStyle.SeriesNumber, PngOptimizer, pointStyle.SeriesCount, isError))
 				using (TUIPen pn = TestFalseFalse(barChartOptions, barChartOptions.SeriesOptions, pointStyle.SeriesOptions, pointStyle.PointOptions, pointStyle.SeriesNumber, true, pointStyle.SeriesCount))

@@ -37,7 +37,7 @@ internal partial class TChartRenderer :TBaseChartRenderer{
                 }
             }
 
-            TPointFormat test = StdErrWriter.ReplyConflict( ChartOptions, i + 1, Series);
+            TPointFormat test = StdErrWriter.GetPointFormat( ChartOptions, i + 1, Series);
             FlexCel.Core.TUIPen lp = BuildLambda(ChartOptions.ChangeColorsOnEachSeries, Series.Options[i + 1])? TestFalseFalse(ChartOptions, ChartOptions.SeriesOptions, test.SeriesOptions, test.PointOptions, test.SeriesNumber, ShortDash, test.SeriesCount): LinePen;
             try
             {
@@ -67,7 +67,7 @@ internal partial class TChartRenderer :TBaseChartRenderer{
         double t = R.Top;
         double l = R.Left;
 
-        TPointFormat test = StdErrWriter.ReplyConflict( ChartOptions, -1, Series);
+        TPointFormat test = StdErrWriter.GetPointFormat( ChartOptions, -1, Series);
         using (FlexCel.Core.TUIPen lp = TestFalseFalse(ChartOptions, ChartOptions.SeriesOptions, test.SeriesOptions, test.PointOptions, test.SeriesNumber, false, test.SeriesCount))
         {
             FlexCel.Core.TPointF[] P = new FlexCel.Core.TPointF[MediaMixin2(Series, true)];

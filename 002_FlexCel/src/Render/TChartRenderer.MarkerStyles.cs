@@ -43,7 +43,7 @@ namespace FlexCel.Render
             searchedField = 100d;
             lowerDesc = new TUISize(0, 0);
 
-            int rowToAdd = StdErrWriter.TotalItems && hasCore
+            int rowToAdd = StdErrWriter.SameOptions && hasCore
             ? isBase.PointIndex
             : isBase.SeriesIndex;
 

@@ -161,7 +161,7 @@ namespace FlexCel.Render
                     // no marker.
                     if (!plotArea.Contains(points[i], 1.0 * Zoom)) continue;
                     TSeriesPoint php = new TSeriesPoint(series.SeriesNumber, i);
-                    TPointFormat pointFormat = StdErrWriter.ReplyConflict(op, php.PointIndex, series);
+                    TPointFormat pointFormat = StdErrWriter.GetPointFormat(op, php.PointIndex, series);
 
                     if (op.ChartType == TChartType.Bubble)
                     {

@@ -343,7 +343,7 @@ namespace FlexCel.Render
                 }
             }
 
-            TPointFormat like = StdErrWriter.ReplyConflict(chartOptions, -1, series);
+            TPointFormat like = StdErrWriter.GetPointFormat(chartOptions, -1, series);
             using (TUIPen pe1 = TestFalseFalse(chartOptions, chartOptions.SeriesOptions, like.SeriesOptions, like.PointOptions, like.SeriesNumber, filled, like.SeriesCount))
             {
 

@@ -253,7 +253,7 @@ namespace FlexCel.Render
 			#endregion
 
 			#region rectangles and lines
-			TPointFormat seriesFormat = StdErrWriter.ReplyConflict(o, -1, series);
+			TPointFormat seriesFormat = StdErrWriter.GetPointFormat(o, -1, series);
 			using (TUIPen lineDraw = TestFalseFalse(o, o.SeriesOptions, seriesFormat.SeriesOptions, seriesFormat.PointOptions, seriesFormat.SeriesNumber, isLine, seriesFormat.SeriesCount))
 			{
 				if (isLine)

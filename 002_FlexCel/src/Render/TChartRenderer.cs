@@ -143,7 +143,7 @@ public static FlexCel.Core.ChartSeriesOptions TestSetTwice(FlexCel.Core.ChartSer
         {
             // A non-short-circuit & is used; both operands are plain bools, so the result equals
             // &&.
-            if (StdErrWriter.TotalItems & autoColor)
+            if (StdErrWriter.SameOptions & autoColor)
             {
                 return true;
             }

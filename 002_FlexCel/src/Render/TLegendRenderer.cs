@@ -321,9 +321,9 @@ namespace FlexCel.Render
         public void AddBaseTypes(TChartOptions[] chartOptions)
         {
             Thoroughfare = false;
-            if (fRenderer.TotalItems)
+            if (fRenderer.SameOptions)
             {
-                // With TotalItems set, only the first series is checked, because entries are per
+                // With SameOptions set, only the first series is checked, because entries are per
                 // point there.
                 if (MartAsReadTest(chartOptions[0]) && !IsEntryDeleted(0, -1) && chartOptions[0].ChartType != TChartType.Bubble && HasSeriesLine(chartOptions[0], new TSeriesPoint(0, -1)))
                 {
@@ -345,13 +345,13 @@ namespace FlexCel.Render
         }
 
         /// <summary>
-        /// With TotalItems set, there is one entry per data point of the first series, captioned by
+        /// With SameOptions set, there is one entry per data point of the first series, captioned by
         /// its category or by its 1-based index. Otherwise there is one entry per series that is
         /// not deleted.
         /// </summary>
         private SomethingB BuildListEntries()
         {
-            if (fRenderer.TotalItems)
+            if (fRenderer.SameOptions)
             {
                 SomethingB result = new SomethingB();
                 if (fChartSeries.Length != 0 && fChartSeries[0].DataValues != null)
@@ -804,14 +804,14 @@ namespace FlexCel.Render
 
         private TUIPen GetPenForSeries(TSeriesPoint sp, TChartOptions chartOptions, bool ignorePlotBorder)
         {
-            TPointFormat lx = fRenderer.ReplyConflict(chartOptions, sp.PointIndex, fChartSeries[sp.SeriesIndex]);
+            TPointFormat lx = fRenderer.GetPointFormat(chartOptions, sp.PointIndex, fChartSeries[sp.SeriesIndex]);
             return Owner.TestFalseFalse(chartOptions, chartOptions.SeriesOptions, lx.SeriesOptions, lx.PointOptions, lx.SeriesNumber,
                                        ignorePlotBorder, lx.SeriesCount);
         }
 
         private TUIBrush GetBrushForSeries(TSeriesPoint sp, TChartOptions chartOptions, TUIRectangle rect)
         {
-            TPointFormat lx = fRenderer.ReplyConflict(chartOptions, sp.PointIndex, fChartSeries[sp.SeriesIndex]);
+            TPointFormat lx = fRenderer.GetPointFormat(chartOptions, sp.PointIndex, fChartSeries[sp.SeriesIndex]);
             return TChartRenderer.OpenIdProvider(Canvas, Workbook, rect, chartOptions, chartOptions.SeriesOptions, lx.SeriesOptions, lx.PointOptions, lx.SeriesNumber, Chart.Style, lx.SeriesCount);
         }
 
@@ -865,7 +865,7 @@ namespace FlexCel.Render
                 {
                     TUISize markerSize;
 
-                    TPointFormat lx = fRenderer.ReplyConflict(chartOptions, sp.PointIndex, fChartSeries[sp.SeriesIndex]);
+                    TPointFormat lx = fRenderer.GetPointFormat(chartOptions, sp.PointIndex, fChartSeries[sp.SeriesIndex]);
                     TPointF leftCorner = new TPointF(x + size * middleFix + middleFix2 * Resolution, y + size / 2);
                     TSeriesPoint pr = new TSeriesPoint(fChartSeries[sp.SeriesIndex].SeriesNumber, sp.PointIndex);
                     if (chartOptions.ChartType == TChartType.Bubble)

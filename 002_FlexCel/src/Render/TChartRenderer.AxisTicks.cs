@@ -101,7 +101,7 @@ namespace FlexCel.Render
 			return true;
 		}
 
-		private static void NotFinalComma(TBaseClass label, TUIRectangle barRect, TUIRectangle chartBounds, TUIRectangle plotBounds, TUIRectangle clipBounds, bool horizontal, bool centerIfAutomatic, bool negative)
+		private static void NotFinalComma(TPointLabel label, TUIRectangle barRect, TUIRectangle chartBounds, TUIRectangle plotBounds, TUIRectangle clipBounds, bool horizontal, bool centerIfAutomatic, bool negative)
 		{
 			TDataLabelPosition lp = label.Th32ModuleID.LabelOptions.Position;
 			if (lp == TDataLabelPosition.Automatic && centerIfAutomatic) lp = TDataLabelPosition.Center;
@@ -169,7 +169,7 @@ namespace FlexCel.Render
 			}
 		}
 
-		private static void SetNextNode(TBaseClass label, TUIRectangle rect)
+		private static void SetNextNode(TPointLabel label, TUIRectangle rect)
 		{
 			label.CbFrame = new BsonConstants(new TUIRectangle((rect.Left + rect.Right) / 2, (rect.Top + rect.Bottom) / 2, 0, 0));
 			label.EventRow = TLabelHAlign.PrevInAEL;
@@ -184,7 +184,7 @@ namespace FlexCel.Render
 
 
 
-		private static void RenewLeaseImpl(TBaseClass label, bool horizontal, TUIRectangle rect, bool negative, bool centered)
+		private static void RenewLeaseImpl(TPointLabel label, bool horizontal, TUIRectangle rect, bool negative, bool centered)
 		{
 			if (centered)
 			{

@@ -174,7 +174,7 @@ namespace FlexCel.Render
 
 				if (sectorLabels != null)
 				{
-					TBaseClass lbl = sectorLabels[j];
+					TPointLabel lbl = sectorLabels[j];
 					bool setNull = lbl != null;
 					// With no label for this point, the series-wide label at index -1 is used as a
 					// template and a new label is stored for the point.
@@ -202,7 +202,7 @@ namespace FlexCel.Render
 							}
 							else
 							{
-								TBaseClass ixh0 = new TBaseClass(TUIRectangle.Empty, lbl.Th32ModuleID, 0, pinned, borderPen);
+								TPointLabel ixh0 = new TPointLabel(TUIRectangle.Empty, lbl.Th32ModuleID, 0, pinned, borderPen);
 								NotFinalComma(ixh0, dblRect, step.HTLEFT, chartArea,  plotArea, map.Vbpoff, barChartOptions.IsStacked(), negative);
 								sectorLabels.HandlerSetsFor(j, ixh0);						
 								ixh0.RealTrace = otherMap;
@@ -306,7 +306,7 @@ namespace FlexCel.Render
 				}
 			}
 		}
-		private static void CompareUnary(TBarChartOptions barChartOptions, TBaseClass label, TUIRectangle barRect, int serieNumber)
+		private static void CompareUnary(TBarChartOptions barChartOptions, TPointLabel label, TUIRectangle barRect, int serieNumber)
 		{
 			label.NoneBlobType = barRect;
 			label.SyncObject = barChartOptions.IsStacked();

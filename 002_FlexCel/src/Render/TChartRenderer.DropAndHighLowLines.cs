@@ -162,7 +162,7 @@ namespace FlexCel.Render
 #endregion
 
 #region Values and categories in the xml style
-        private static void CheckType(TBaseClass dataLabel, TPointF val, TUIRectangle rectAnchor, TUIRectangle rectPositive, TUIRectangle rectNegative,
+        private static void CheckType(TPointLabel dataLabel, TPointF val, TUIRectangle rectAnchor, TUIRectangle rectPositive, TUIRectangle rectNegative,
             bool valueOnlyFormat, double dy, bool reverseX, bool reverseY)
         {
             TDataLabelPosition lblPosition = dataLabel.Th32ModuleID.LabelOptions.Position;
@@ -227,7 +227,7 @@ namespace FlexCel.Render
             }
         }
 
-        private static void ResolveOrThrow(TBaseClass dataLabel, TPointF val, TUIRectangle rectAnchor, TUIRectangle rectPositive, TUIRectangle rectNegative,
+        private static void ResolveOrThrow(TPointLabel dataLabel, TPointF val, TUIRectangle rectAnchor, TUIRectangle rectPositive, TUIRectangle rectNegative,
             double dirX, double dirY, double dirXMult)
         {
 
@@ -247,7 +247,7 @@ namespace FlexCel.Render
                 dataLabel.CbFrame = TDataLabelRenderer.WriteLiteralTo(rectAnchor, rectPositive, rectNegative, SignedOut(dataLabel.CbFrame.PngContentType), dataLabel.Th32ModuleID, 1, 1, false);
         }
 
-        private static void OnResponse(bool valueOnlyFormat, double dy, TBaseClass dataLabel, TPointF val, bool reverseX, double dirXMult)
+        private static void OnResponse(bool valueOnlyFormat, double dy, TPointLabel dataLabel, TPointF val, bool reverseX, double dirXMult)
         {
             double yoffs = valueOnlyFormat ? dy : 0;
             // Value-only labels shift vertically by half of dy; other labels move 5 units

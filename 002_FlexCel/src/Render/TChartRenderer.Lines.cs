@@ -174,7 +174,7 @@ internal partial class TChartRenderer :TBaseChartRenderer{
                                 }
                                 else
                                 {
-                                    TBaseClass ps = new(FlexCel.Core.TUIRectangle.Empty, pm.Th32ModuleID, 0, lockType, slow);
+                                    TPointLabel ps = new(FlexCel.Core.TUIRectangle.Empty, pm.Th32ModuleID, 0, lockType, slow);
                                     ps.RealTrace = DestHsv;
                                     ps.ScriptPipeline = SourceHsv;
                                     CheckType(ps, P[np], F2b.HTLEFT, F2b.FlowOffset, R, false, 0, DestHsv.FdSpecialName, SourceHsv.FdSpecialName);
@@ -313,7 +313,7 @@ internal partial class TChartRenderer :TBaseChartRenderer{
         BotY1 = BotY1 + d * Math.Sin(NodeMiddleAngle);
     }
 
-    private static void RemoveConneg(TBaseClass Th32ModuleID, double w, double h, double DataLabelRad, double InnerRadius, double CntXw, double CntYw, FlexCel.Core.TUIRectangle pos, FlexCel.Core.TUIRectangle Size, bool AtDoughnutEdge, FlexCel.Core.TUIRectangle InOutSize)
+    private static void RemoveConneg(TPointLabel Th32ModuleID, double w, double h, double DataLabelRad, double InnerRadius, double CntXw, double CntYw, FlexCel.Core.TUIRectangle pos, FlexCel.Core.TUIRectangle Size, bool AtDoughnutEdge, FlexCel.Core.TUIRectangle InOutSize)
     {
         // The label is placed on the bisector of the slice's two angles.
         double dAngle = (CntYw + CntXw) / 2;
@@ -373,7 +373,7 @@ internal partial class TChartRenderer :TBaseChartRenderer{
     }
 
 
-    private static void GetTotal(TBaseClass pm, double w, double h, double DataLabelRad, double dAngle)
+    private static void GetTotal(TPointLabel pm, double w, double h, double DataLabelRad, double dAngle)
     {
         ComputeFlags(w, h, DataLabelRad, dAngle, out pm.CbFrame.PngContentType, out pm.EventRow, out pm.RxArrayMember, out pm.LogWriteError, out pm.JsonPath);
     }
@@ -419,7 +419,7 @@ internal partial class TChartRenderer :TBaseChartRenderer{
         }
     }
 
-    private static void RemoveOrThrow(TBaseClass Th32ModuleID, double w, double h, double DataLabelHeight, double CntXw, double dAngle)
+    private static void RemoveOrThrow(TPointLabel Th32ModuleID, double w, double h, double DataLabelHeight, double CntXw, double dAngle)
     {
         // A centred label sits halfway between the inner radius and the label radius along the
         // bisector.

@@ -14,7 +14,7 @@ namespace FlexCel.Render
         /// sits inside the slice but clear of the rim. The frame is zero sized; only its origin is
         /// set here.
         /// </summary>
-        private static void PathCombine(TBaseClass label, double x, double y, double radius, double angle)
+        private static void PathCombine(TPointLabel label, double x, double y, double radius, double angle)
         {
             double r = radius * 4 / 5;
             label.CbFrame = new BsonConstants(new TUIRectangle(x + r * Math.Cos(angle), y + r * Math.Sin(angle), 0, 0));
@@ -96,7 +96,7 @@ namespace FlexCel.Render
                     if (labels != null)
                     {
 
-                        TBaseClass id = labels[i];
+                        TPointLabel id = labels[i];
                         bool isRealLabel = id != null;
                         // With no label of its own, the slice falls back to the series-wide label
                         // at index -1.
@@ -124,7 +124,7 @@ namespace FlexCel.Render
                             {
                                 // A series-wide label gets a fresh copy per slice, so that each
                                 // slice keeps its own position and percentage.
-                                TBaseClass tmpChart = new TBaseClass(TUIRectangle.Empty, id.Th32ModuleID, 0, pinned, so);
+                                TPointLabel tmpChart = new TPointLabel(TUIRectangle.Empty, id.Th32ModuleID, 0, pinned, so);
                                 RemoveConneg(tmpChart, t, s, innerRadius, r2, startAngle, end, canvas.HTLEFT, canvas.FlowOffset, IsExpandedForm, chartRect);
                                 labels.HandlerSetsFor(i, tmpChart);
                                 tmpChart.FakeEngine = start / total;
@@ -271,7 +271,7 @@ namespace FlexCel.Render
                     if (labels != null)
                     {
 
-                        TBaseClass id = labels[i];
+                        TPointLabel id = labels[i];
                         bool isRealLabel = id != null;
                         if (!isRealLabel) id = labels[-1];
 
@@ -296,7 +296,7 @@ namespace FlexCel.Render
                             }
                             else
                             {
-                                TBaseClass tmpChart = new TBaseClass(TUIRectangle.Empty, id.Th32ModuleID, 0, pinned, so);
+                                TPointLabel tmpChart = new TPointLabel(TUIRectangle.Empty, id.Th32ModuleID, 0, pinned, so);
                                 ResolveOrThrow(tmpChart, valPoints[tmpBlanks], canvas.HTLEFT, canvas.FlowOffset, rect, cosAngle, sinAngle, Zoom);
                                 labels.HandlerSetsFor(i, tmpChart);
                                 tmpChart.RealTrace = null;

@@ -177,7 +177,7 @@ namespace FlexCel.Render
 
 				if (firstLabelRow != null)
 				{
-					TBaseClass myLabel = firstLabelRow[i];
+					TPointLabel myLabel = firstLabelRow[i];
 					bool pinToCore = myLabel != null;
 					if (!pinToCore) myLabel = firstLabelRow[-1];
 
@@ -199,7 +199,7 @@ namespace FlexCel.Render
 						}
 						else
 						{
-							TBaseClass modLabel = new TBaseClass(TUIRectangle.Empty, myLabel.Th32ModuleID, 0, pinned, lines);
+							TPointLabel modLabel = new TPointLabel(TUIRectangle.Empty, myLabel.Th32ModuleID, 0, pinned, lines);
 							CheckType(modLabel, points[naturalDomain], aSweep.HTLEFT, aSweep.FlowOffset, valueView, isLine, valueBar.Height, oldmap.FdSpecialName, newMap.FdSpecialName);
 							firstLabelRow.HandlerSetsFor(i, modLabel);
 							modLabel.RealTrace = oldmap;
@@ -331,14 +331,14 @@ namespace FlexCel.Render
 			#endregion
 		}
 
-		private static void GetLeaseState(ObjExpr allLabels, TBaseClass aLabelOptions, out bool pinned, out ChartLineOptions linesToSetTo)
+		private static void GetLeaseState(ObjExpr allLabels, TPointLabel aLabelOptions, out bool pinned, out ChartLineOptions linesToSetTo)
 		{
 			pinned = false;
 			linesToSetTo = null;
 
 			if (!LeftBalance(aLabelOptions.Th32ModuleID.LabelOptions.Position)) return;
 
-			TBaseClass oLabelOptions = allLabels[-1];
+			TPointLabel oLabelOptions = allLabels[-1];
 			if (oLabelOptions != null && oLabelOptions.Th32ModuleID != null)
 			{
 				pinned = oLabelOptions.Th32ModuleID.LeaderLines;

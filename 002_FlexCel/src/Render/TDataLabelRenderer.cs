@@ -52,10 +52,10 @@ namespace FlexCel.Render
                 {
                     BusyManager placer = new BusyManager();
                     int firstReversed = points.TcpPortDefault + 1;
-                    TBaseClass seriesPoint = points[-1];
+                    TPointLabel seriesPoint = points[-1];
                     for (int j = 0; j <= points.TcpPortDefault; j++)
                     {
-                        TBaseClass point = points[j];
+                        TPointLabel point = points[j];
                         if (point != null && point.Cache != null && point.Analytics.X < point.Cache.TheValues)
                         {
                             firstReversed = j;
@@ -69,14 +69,14 @@ namespace FlexCel.Render
                     }
                     for (int k = points.TcpPortDefault; k >= firstReversed; k--)
                     {
-                        TBaseClass point = points[k];
+                        TPointLabel point = points[k];
                         this.DrawPointLabel(i, point, seriesPoint, placer, k, false, TDataLabelRenderer.GetPointBounds(pointBounds, point, k));
                     }
                 }
             }
         }
 
-        private static TUIRectangle GetPointBounds(TUIRectangle[][] bounds, TBaseClass point, int index)
+        private static TUIRectangle GetPointBounds(TUIRectangle[][] bounds, TPointLabel point, int index)
         {
             if (point == null || point.CharacterUpper < 0 || point.CharacterUpper >= bounds.Length)
             {
@@ -89,7 +89,7 @@ namespace FlexCel.Render
             return bounds[point.CharacterUpper][index];
         }
 
-        private void DrawPointLabel(int seriesIndex, TBaseClass point, TBaseClass seriesPoint, BusyManager placer, int pointIndex, bool forward, TUIRectangle plotArea)
+        private void DrawPointLabel(int seriesIndex, TPointLabel point, TPointLabel seriesPoint, BusyManager placer, int pointIndex, bool forward, TUIRectangle plotArea)
         {
             if (point == null)
             {
@@ -666,7 +666,7 @@ namespace FlexCel.Render
             ReadString(label, null, label.SeriesIndex, 0, new BsonConstants(labelRect), 0, 0.0, TLabelHAlign.ThreadRandom, TLabelVAlign.CheckpointByte, 0.0, 0.0, null, null, null, font, placer, true, text, useBounds, TUIRectangle.Empty);
         }
 
-        internal void ReadString(TDataLabel label, TDataLabel parentLabel, int seriesIndex, int chartOptionsIndex, BsonConstants labelBox, int pointIndex, double percent, TLabelHAlign horizontalMode, TLabelVAlign verticalMode, double horizontalFactor, double verticalFactor, TBaseClass point, TAxisInfo xMap, TAxisInfo yMap, TFlxChartFont defaultFont, BusyManager placer, bool forward, string fallbackText, bool fixedBounds, TUIRectangle plotArea)
+        internal void ReadString(TDataLabel label, TDataLabel parentLabel, int seriesIndex, int chartOptionsIndex, BsonConstants labelBox, int pointIndex, double percent, TLabelHAlign horizontalMode, TLabelVAlign verticalMode, double horizontalFactor, double verticalFactor, TPointLabel point, TAxisInfo xMap, TAxisInfo yMap, TFlxChartFont defaultFont, BusyManager placer, bool forward, string fallbackText, bool fixedBounds, TUIRectangle plotArea)
         {
             if (label == null)
             {
@@ -1070,7 +1070,7 @@ namespace FlexCel.Render
             return (first.X - second.X) * (first.X - second.X) + (first.Y - second.Y) * (first.Y - second.Y);
         }
 
-        private void DrawLeaderLine(TAxisInfo xMap, TAxisInfo yMap, TBaseClass point, TUIRectangle labelRect, bool moved, BusyManager placer, TUIRectangle plotArea)
+        private void DrawLeaderLine(TAxisInfo xMap, TAxisInfo yMap, TPointLabel point, TUIRectangle labelRect, bool moved, BusyManager placer, TUIRectangle plotArea)
         {
             TPointF horizontalStart = TPointF.Empty;
             TPointF horizontalBend = TPointF.Empty;
@@ -1168,7 +1168,7 @@ namespace FlexCel.Render
             }
         }
 
-        private static void AdjustLeaderStart(TBaseClass point, TUIRectangle labelRect, TUIRectangle plotArea)
+        private static void AdjustLeaderStart(TPointLabel point, TUIRectangle labelRect, TUIRectangle plotArea)
         {
             if (point.NoneBlobType == TUIRectangle.Empty)
             {

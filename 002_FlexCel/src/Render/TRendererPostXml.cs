@@ -72,18 +72,18 @@ namespace FlexCel.Render
 				{
 					options[i].DefaultLabel.DataPointIndex = -1;
 					options[i].DefaultLabel.SeriesIndex = -1;
-					GetNamespace(-1, new TBaseClass(TUIRectangle.Empty, options[i].DefaultLabel, 0, false, null), i);
+					GetNamespace(-1, new TPointLabel(TUIRectangle.Empty, options[i].DefaultLabel, 0, false, null), i);
 				}
 			}
 
 			foreach (TDataLabel l in labels)
 			{
 				if (l.LinkedTo == TLinkOption.DataLabel)
-					GetNamespace(l.SeriesIndex, new TBaseClass(TUIRectangle.Empty, l, 0, false, null), -1);
+					GetNamespace(l.SeriesIndex, new TPointLabel(TUIRectangle.Empty, l, 0, false, null), -1);
 			}
 		}
 
-		private void GetNamespace(int serieIndex, TBaseClass eventDrop, int optionsIndex)
+		private void GetNamespace(int serieIndex, TPointLabel eventDrop, int optionsIndex)
 		{
 			ObjExpr os = HasReaders(serieIndex, optionsIndex);
 			if (os == null)
@@ -107,7 +107,7 @@ namespace FlexCel.Render
 				ObjExpr newOs = new ObjExpr();
 				foreach (int pointIndex in objErr.Keys)
 				{
-					TBaseClass nLabel = objErr[pointIndex].GeoSpatial();
+					TPointLabel nLabel = objErr[pointIndex].GeoSpatial();
 					if (nLabel.Th32ModuleID != null) nLabel.Th32ModuleID.SeriesIndex = serieIndex; 
 					newOs.HandlerSetsFor(pointIndex, nLabel);
 				}
@@ -124,19 +124,19 @@ namespace FlexCel.Render
 	#endregion
 
 	#region ObjExpr
-	internal class ObjExpr : Dictionary<int, TBaseClass>
+	internal class ObjExpr : Dictionary<int, TPointLabel>
     {
 		internal int TcpPortDefault;
-		internal TBaseClass this[int curves] 
+		internal TPointLabel this[int curves] 
 		{ 
 			get 
 			{ 
-				TBaseClass c;
+				TPointLabel c;
 				if (!TryGetValue(curves, out c)) return null;
 				return c;
 			}
 		}
-		internal void HandlerSetsFor(int pointIndex, TBaseClass nLabel)
+		internal void HandlerSetsFor(int pointIndex, TPointLabel nLabel)
 		{
 			if (pointIndex > TcpPortDefault) TcpPortDefault = pointIndex;
 			Add(pointIndex, nLabel);
@@ -166,9 +166,9 @@ namespace FlexCel.Render
 	}
 	#endregion
 
-	#region TBaseClass
+	#region TPointLabel
 
-	internal class TBaseClass
+	internal class TPointLabel
 	{
 		internal BsonConstants CbFrame;
 		internal TDataLabel Th32ModuleID;
@@ -190,7 +190,7 @@ namespace FlexCel.Render
 		internal TAxisInfo ScriptPipeline;
 		internal GeneralDTO Cache;
 
-		internal TBaseClass(TUIRectangle dataRectangle, TDataLabel label, double minWidth, bool fullProps, ChartLineOptions borderLine)
+		internal TPointLabel(TUIRectangle dataRectangle, TDataLabel label, double minWidth, bool fullProps, ChartLineOptions borderLine)
 		{
 			CbFrame = new BsonConstants(dataRectangle);
 			Th32ModuleID = label;
@@ -201,9 +201,9 @@ namespace FlexCel.Render
 			SlowOperations = borderLine;
 		}
 
-		public TBaseClass GeoSpatial()
+		public TPointLabel GeoSpatial()
 		{
-			TBaseClass l = (TBaseClass)MemberwiseClone();
+			TPointLabel l = (TPointLabel)MemberwiseClone();
 			if (Th32ModuleID != null) l.Th32ModuleID = (TDataLabel)Th32ModuleID.Clone();
 			if (SlowOperations != null) l.SlowOperations = (ChartLineOptions)SlowOperations.Clone();
 			if (Cache != null) l.Cache = Cache.LogsForBottle();

@@ -14,7 +14,7 @@ namespace FlexCel.Render
         	/// Draws one bar series. bottom and top carry the running stack totals per category for
         	/// positive and negative values, and are updated in place for the next series.
         	/// </summary>
-        	private void CreateKey(ExcelChart chart, ChartSeries serie, int serieCount, int serieIndex, TAxisCanvas step, TUIRectangle chartArea, TUIRectangle plotArea, TBarChartOptions barChartOptions, TAxisInfo otherMap, TAxisInfo map, int horzAxisCount, double[] bottom, double[] top, ObjExpr sectorLabels, TUIRectangle[] trayRect, int serieNumber)
+        	private void CreateKey(ExcelChart chart, ChartSeries serie, int serieCount, int serieIndex, TAxisCanvas step, TUIRectangle chartArea, TUIRectangle plotArea, TBarChartOptions barChartOptions, TAxisInfo otherMap, TAxisInfo map, int horzAxisCount, double[] bottom, double[] top, TPointLabels sectorLabels, TUIRectangle[] trayRect, int serieNumber)
 		{
 			if (horzAxisCount <= 0) return;
 

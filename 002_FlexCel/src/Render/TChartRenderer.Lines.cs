@@ -54,7 +54,7 @@ internal partial class TChartRenderer :TBaseChartRenderer{
 
 
     private void AsPostAsync(FlexCel.Core.ExcelChart ExcelChart, FlexCel.Core.ChartSeries Series, FlexCel.Core.ChartBubbleSeries Bubbles, TAxisCanvas F2b, 
-        FlexCel.Core.TUIRectangle R, FlexCel.Core.TScatterChartOptions ChartOptions, TAxisInfo DestHsv, TAxisInfo SourceHsv, ObjExpr DataPoints, OptionAction SeriesItem)
+        FlexCel.Core.TUIRectangle R, FlexCel.Core.TScatterChartOptions ChartOptions, TAxisInfo DestHsv, TAxisInfo SourceHsv, TPointLabels DataPoints, OptionAction SeriesItem)
     {
         if (Series == null || Series.DataValues == null || Series.CategoriesValues == null) return;
         // The series is skipped unless each axis has a non-empty range, which keeps the divisors
@@ -276,7 +276,7 @@ internal partial class TChartRenderer :TBaseChartRenderer{
     }
 
     private void GetRegion(FlexCel.Core.ChartSeries Series, int SeriesNumber, int SeriesTotal, FlexCel.Core.ExcelChart ExcelChart, TAxisCanvas F2b, FlexCel.Core.InputModel InnerTextOffset, 
-        FlexCel.Core.TUIRectangle R, FlexCel.Core.TPieChartOptions ChartOptions, ref double OuterRadius, ObjExpr DataPtCache)
+        FlexCel.Core.TUIRectangle R, FlexCel.Core.TPieChartOptions ChartOptions, ref double OuterRadius, TPointLabels DataPtCache)
     {
         if (Series == null || Series.DataValues == null) return;
 

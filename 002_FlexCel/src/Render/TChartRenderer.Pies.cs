@@ -32,7 +32,7 @@ namespace FlexCel.Render
         /// Draws one pie or doughnut series. Each slice spans its share of the total over a full
         /// turn, starting at the first slice angle, and slices are laid out in data order.
         /// </summary>
-        private void BrokenMethod(ChartSeries series, ExcelChart chart, TAxisCanvas canvas, TUIRectangle chartRect, TPieChartOptions pieOptions, double pieSize, double holeSize, bool useSliceOptions, ObjExpr labels)
+        private void BrokenMethod(ChartSeries series, ExcelChart chart, TAxisCanvas canvas, TUIRectangle chartRect, TPieChartOptions pieOptions, double pieSize, double holeSize, bool useSliceOptions, TPointLabels labels)
         {
             // A null series, or one with no values, draws nothing.
             if (series == null || series.DataValues == null || series.DataValues.Length == 0) return;
@@ -164,7 +164,7 @@ namespace FlexCel.Render
         /// Draws one radar series. Point i sits on the spoke at angle -i/pointCount of a full turn,
         /// at a distance from the centre set by its value on the value axis.
         /// </summary>
-        private void TestScope(ExcelChart chart, ChartSeries series, TAxisCanvas canvas, TUIRectangle chartRect, TChartOptions chartOptions, TChartRadarStyle radarStyle, TAxisInfo categoryAxis, TAxisInfo valueAxis, bool filled, int pointCount, ref TPointF[] points, ObjExpr labels, OptionAction markers)
+        private void TestScope(ExcelChart chart, ChartSeries series, TAxisCanvas canvas, TUIRectangle chartRect, TChartOptions chartOptions, TChartRadarStyle radarStyle, TAxisInfo categoryAxis, TAxisInfo valueAxis, bool filled, int pointCount, ref TPointF[] points, TPointLabels labels, OptionAction markers)
         {
             if (series == null || series.DataValues == null) return;
 

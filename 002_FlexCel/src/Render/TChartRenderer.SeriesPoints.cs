@@ -26,7 +26,7 @@ namespace FlexCel.Render
 		/// <param name="series">Series to compute points.</param>
 		private void ComputeStats(ExcelChart currentChart, ChartSeries series, TAxisCanvas aSweep, TUIRectangle valueView, 
 			TChartOptions o, TChartDropBars dropBars, TAxisInfo oldmap, TAxisInfo newMap, bool isLine, int pseudoBars, 
-			double[] stackValue, ref TPointF[] firstPoints, ObjExpr firstLabelRow, FakeReadIndex firstAnalytics, 
+			double[] stackValue, ref TPointF[] firstPoints, TPointLabels firstLabelRow, FakeReadIndex firstAnalytics, 
 			bool drawRegressionAnalytics, bool drawRMSE, OptionAction firstOps,
 			ref object[] categories)
 		{
@@ -331,7 +331,7 @@ namespace FlexCel.Render
 			#endregion
 		}
 
-		private static void GetLeaseState(ObjExpr allLabels, TPointLabel aLabelOptions, out bool pinned, out ChartLineOptions linesToSetTo)
+		private static void GetLeaseState(TPointLabels allLabels, TPointLabel aLabelOptions, out bool pinned, out ChartLineOptions linesToSetTo)
 		{
 			pinned = false;
 			linesToSetTo = null;

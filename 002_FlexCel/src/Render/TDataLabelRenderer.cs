@@ -47,7 +47,7 @@ namespace FlexCel.Render
             }
             for (int i = 0; i < this.D2sLookupX.Length; i++)
             {
-                ObjExpr points = pointLayout.HasReaders(i, this.D2sLookupX[i].ChartOptionsIndex);
+                TPointLabels points = pointLayout.HasReaders(i, this.D2sLookupX[i].ChartOptionsIndex);
                 if (points != null)
                 {
                     BusyManager placer = new BusyManager();

@@ -61,7 +61,7 @@ namespace FlexCel.Render
 
 	#region RefundStatus
 
-	internal class RefundStatus : Dictionary<XmlModeInfo, ObjExpr>
+	internal class RefundStatus : Dictionary<XmlModeInfo, TPointLabels>
     {
 		#region Constructor
 		internal RefundStatus(TDataLabel[] labels, TChartOptions[] options)
@@ -85,18 +85,18 @@ namespace FlexCel.Render
 
 		private void GetNamespace(int serieIndex, TPointLabel eventDrop, int optionsIndex)
 		{
-			ObjExpr os = HasReaders(serieIndex, optionsIndex);
+			TPointLabels os = HasReaders(serieIndex, optionsIndex);
 			if (os == null)
 			{
-				os = new ObjExpr();
+				os = new TPointLabels();
 				Add(new XmlModeInfo(serieIndex, optionsIndex), os);
 			}
 			os.HandlerSetsFor(eventDrop.Th32ModuleID.DataPointIndex, eventDrop);
 		}
 
-		internal ObjExpr HasReaders(int serieIndex, int optionsIndex)
+		internal TPointLabels HasReaders(int serieIndex, int optionsIndex)
 		{
-			ObjExpr objErr;
+			TPointLabels objErr;
 
 			if (TryGetValue(new XmlModeInfo(serieIndex, -1), out objErr)) return objErr;
 
@@ -104,7 +104,7 @@ namespace FlexCel.Render
 			{
 				if (objErr == null) return objErr; //This serie had no labels.
 
-				ObjExpr newOs = new ObjExpr();
+				TPointLabels newOs = new TPointLabels();
 				foreach (int pointIndex in objErr.Keys)
 				{
 					TPointLabel nLabel = objErr[pointIndex].GeoSpatial();
@@ -123,8 +123,8 @@ namespace FlexCel.Render
 
 	#endregion
 
-	#region ObjExpr
-	internal class ObjExpr : Dictionary<int, TPointLabel>
+	#region TPointLabels
+	internal class TPointLabels : Dictionary<int, TPointLabel>
     {
 		internal int TcpPortDefault;
 		internal TPointLabel this[int curves] 

@@ -232,7 +232,7 @@ namespace FlexCel.Render
 
         private void BeginAsync(TAxisCanvas styleCache, InputModel image, ExcelChart chart, TChartOptions[] chartOptions, TUIRectangle srcPlotRect,
             ChartSeries[] series, ChartBubbleSeries[] bubbleSeries, int[] defPoints,
-            TAxisInfo[] scalingStrategy, TAxisInfo[] barForce, int[] axId, RefundStatus refundStatus,
+            TAxisInfo[] scalingStrategy, TAxisInfo[] barForce, int[] axId, TChartLabels refundStatus,
             TUIRectangle chartArea, TChartPlotArea plotArea, ref bool clipApplied, TUIRectangle[][] axisArea)
         {
             FakeReadIndex[] fakeReadIndexes = new FakeReadIndex[scalingStrategy.Length];

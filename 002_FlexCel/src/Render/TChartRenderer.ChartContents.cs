@@ -29,7 +29,7 @@ namespace FlexCel.Render
 				TDataLabel[] Local_Datalabels = chart.GetDataLabels();
 				TDataLabel Local_Title = chart.GetTitle();
 
-				RefundStatus _AffinityComputer = new RefundStatus(Local_Datalabels, Local_ChartOptions);
+				TChartLabels _AffinityComputer = new TChartLabels(Local_Datalabels, Local_ChartOptions);
 
 				bool LayoutXCells = chart.PlotArea != null && chart.PlotArea.LayoutAsExcel2003;
 

@@ -39,7 +39,7 @@ namespace FlexCel.Render
             this.legendKeyWriter = legendWriter;
         }
 
-        internal void AddEntry(TDataLabel titleLabel, RefundStatus pointLayout, TUIRectangle[][] pointBounds)
+        internal void AddEntry(TDataLabel titleLabel, TChartLabels pointLayout, TUIRectangle[][] pointBounds)
         {
             if (titleLabel != null)
             {

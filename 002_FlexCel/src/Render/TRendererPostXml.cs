@@ -59,12 +59,12 @@ namespace FlexCel.Render
 	}
 	#endregion
 
-	#region RefundStatus
+	#region TChartLabels
 
-	internal class RefundStatus : Dictionary<XmlModeInfo, TPointLabels>
+	internal class TChartLabels : Dictionary<XmlModeInfo, TPointLabels>
     {
 		#region Constructor
-		internal RefundStatus(TDataLabel[] labels, TChartOptions[] options)
+		internal TChartLabels(TDataLabel[] labels, TChartOptions[] options)
 		{
 			for (int i = 0; i < options.Length; i++)
 			{

@@ -103,7 +103,7 @@ namespace FlexCel.Render
 
 		private static void NotFinalComma(TPointLabel label, TUIRectangle barRect, TUIRectangle chartBounds, TUIRectangle plotBounds, TUIRectangle clipBounds, bool horizontal, bool centerIfAutomatic, bool negative)
 		{
-			TDataLabelPosition lp = label.Th32ModuleID.LabelOptions.Position;
+			TDataLabelPosition lp = label.Label.LabelOptions.Position;
 			if (lp == TDataLabelPosition.Automatic && centerIfAutomatic) lp = TDataLabelPosition.Center;
 			switch (lp)
 			{
@@ -159,7 +159,7 @@ namespace FlexCel.Render
 							if (!horizontal) ySign = -ySign;
 							else xSign = -xSign;
 						}
-						label.CbFrame = TDataLabelRenderer.WriteLiteralTo(chartBounds, plotBounds, clipBounds, SignedOut(label.CbFrame.PngContentType), label.Th32ModuleID, xSign, ySign, horizontal);
+						label.CbFrame = TDataLabelRenderer.WriteLiteralTo(chartBounds, plotBounds, clipBounds, SignedOut(label.CbFrame.PngContentType), label.Label, xSign, ySign, horizontal);
 					}
 					break;
 

@@ -181,7 +181,7 @@ namespace FlexCel.Render
 					if (!setNull)
 						lbl = sectorLabels[-1];
 
-					if (lbl != null && !lbl.Th32ModuleID.LabelOptions.Deleted)
+					if (lbl != null && !lbl.Label.LabelOptions.Deleted)
 					{
 						if (!SetAttributes(jmpNext, j))
 						{
@@ -202,7 +202,7 @@ namespace FlexCel.Render
 							}
 							else
 							{
-								TPointLabel ixh0 = new TPointLabel(TUIRectangle.Empty, lbl.Th32ModuleID, 0, pinned, borderPen);
+								TPointLabel ixh0 = new TPointLabel(TUIRectangle.Empty, lbl.Label, 0, pinned, borderPen);
 								NotFinalComma(ixh0, dblRect, step.HTLEFT, chartArea,  plotArea, map.Vbpoff, barChartOptions.IsStacked(), negative);
 								sectorLabels.HandlerSetsFor(j, ixh0);						
 								ixh0.RealTrace = otherMap;

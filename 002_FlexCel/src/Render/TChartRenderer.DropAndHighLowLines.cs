@@ -165,7 +165,7 @@ namespace FlexCel.Render
         private static void CheckType(TPointLabel dataLabel, TPointF val, TUIRectangle rectAnchor, TUIRectangle rectPositive, TUIRectangle rectNegative,
             bool valueOnlyFormat, double dy, bool reverseX, bool reverseY)
         {
-            TDataLabelPosition lblPosition = dataLabel.Th32ModuleID.LabelOptions.Position;
+            TDataLabelPosition lblPosition = dataLabel.Label.LabelOptions.Position;
             // Value-only labels with no position set default to center.
             if (valueOnlyFormat && lblPosition == default(TDataLabelPosition)) lblPosition = TDataLabelPosition.Center;
             // On a mirrored axis, left/right and above/below swap so each label keeps its place
@@ -190,7 +190,7 @@ namespace FlexCel.Render
             {
                 case TDataLabelPosition.Any:
                     OnResponse(valueOnlyFormat, dy, dataLabel, val, reverseX, dirXMult);
-                    dataLabel.CbFrame = TDataLabelRenderer.WriteLiteralTo(rectAnchor, rectPositive, rectNegative, SignedOut(dataLabel.CbFrame.PngContentType), dataLabel.Th32ModuleID, dirXMult, dirYMult, false);
+                    dataLabel.CbFrame = TDataLabelRenderer.WriteLiteralTo(rectAnchor, rectPositive, rectNegative, SignedOut(dataLabel.CbFrame.PngContentType), dataLabel.Label, dirXMult, dirYMult, false);
                     break;
                 case TDataLabelPosition.Center:
                     // Only value-only labels shift by half of dy; others sit exactly on the point.
@@ -231,7 +231,7 @@ namespace FlexCel.Render
             double dirX, double dirY, double dirXMult)
         {
 
-            TDataLabelPosition lblPosition = dataLabel.Th32ModuleID.LabelOptions.Position;
+            TDataLabelPosition lblPosition = dataLabel.Label.LabelOptions.Position;
             // 15 units toward the center, flipped by dirXMult. dirX and dirY cross over on
             // purpose: the X offset uses dirY and the Y offset uses dirX.
             double toCenter = 15 * dirXMult;
@@ -244,7 +244,7 @@ namespace FlexCel.Render
             // For the Any position the fixed placement is only a starting anchor, and
             // WriteLiteralTo gives the final frame.
             if (lblPosition == TDataLabelPosition.Any)
-                dataLabel.CbFrame = TDataLabelRenderer.WriteLiteralTo(rectAnchor, rectPositive, rectNegative, SignedOut(dataLabel.CbFrame.PngContentType), dataLabel.Th32ModuleID, 1, 1, false);
+                dataLabel.CbFrame = TDataLabelRenderer.WriteLiteralTo(rectAnchor, rectPositive, rectNegative, SignedOut(dataLabel.CbFrame.PngContentType), dataLabel.Label, 1, 1, false);
         }
 
         private static void OnResponse(bool valueOnlyFormat, double dy, TPointLabel dataLabel, TPointF val, bool reverseX, double dirXMult)

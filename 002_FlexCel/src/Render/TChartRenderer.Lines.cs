@@ -158,7 +158,7 @@ internal partial class TChartRenderer :TBaseChartRenderer{
                             // A new label holder is then created and stored under index i.
                             if (pm == null) pm = DataPoints[-1];
 
-                            if (pm != null && !pm.Th32ModuleID.LabelOptions.Deleted)
+                            if (pm != null && !pm.Label.LabelOptions.Deleted)
                             {
                                 bool lockType; FlexCel.Core.ChartLineOptions slow;
                                 GetLeaseState(DataPoints, pm, out lockType, out slow);
@@ -174,7 +174,7 @@ internal partial class TChartRenderer :TBaseChartRenderer{
                                 }
                                 else
                                 {
-                                    TPointLabel ps = new(FlexCel.Core.TUIRectangle.Empty, pm.Th32ModuleID, 0, lockType, slow);
+                                    TPointLabel ps = new(FlexCel.Core.TUIRectangle.Empty, pm.Label, 0, lockType, slow);
                                     ps.RealTrace = DestHsv;
                                     ps.ScriptPipeline = SourceHsv;
                                     CheckType(ps, P[np], F2b.HTLEFT, F2b.FlowOffset, R, false, 0, DestHsv.FdSpecialName, SourceHsv.FdSpecialName);
@@ -313,22 +313,22 @@ internal partial class TChartRenderer :TBaseChartRenderer{
         BotY1 = BotY1 + d * Math.Sin(NodeMiddleAngle);
     }
 
-    private static void RemoveConneg(TPointLabel Th32ModuleID, double w, double h, double DataLabelRad, double InnerRadius, double CntXw, double CntYw, FlexCel.Core.TUIRectangle pos, FlexCel.Core.TUIRectangle Size, bool AtDoughnutEdge, FlexCel.Core.TUIRectangle InOutSize)
+    private static void RemoveConneg(TPointLabel pointLabel, double w, double h, double DataLabelRad, double InnerRadius, double CntXw, double CntYw, FlexCel.Core.TUIRectangle pos, FlexCel.Core.TUIRectangle Size, bool AtDoughnutEdge, FlexCel.Core.TUIRectangle InOutSize)
     {
         // The label is placed on the bisector of the slice's two angles.
         double dAngle = (CntYw + CntXw) / 2;
-        Th32ModuleID.Analytics = new FlexCel.Core.TPointF(w + DataLabelRad * Math.Cos(dAngle), h + DataLabelRad * Math.Sin(dAngle));
+        pointLabel.Analytics = new FlexCel.Core.TPointF(w + DataLabelRad * Math.Cos(dAngle), h + DataLabelRad * Math.Sin(dAngle));
 
 
         // Any nonzero inner radius forces centred labels, whatever position is stored.
-        FlexCel.Core.TDataLabelPosition LabelPosition = InnerRadius != 0 ? FlexCel.Core.TDataLabelPosition.Center : Th32ModuleID.Th32ModuleID.LabelOptions.Position;
+        FlexCel.Core.TDataLabelPosition LabelPosition = InnerRadius != 0 ? FlexCel.Core.TDataLabelPosition.Center : pointLabel.Label.LabelOptions.Position;
 
 
         if (LabelPosition == FlexCel.Core.TDataLabelPosition.Any)
         {
-            if ((!Th32ModuleID.Th32ModuleID.PositionZeroBased.HasValue) && !Th32ModuleID.Th32ModuleID.PositionXls.PointIs0to4000)
+            if ((!pointLabel.Label.PositionZeroBased.HasValue) && !pointLabel.Label.PositionXls.PointIs0to4000)
             {
-                FlexCel.Core.TPoint ptn = Th32ModuleID.Th32ModuleID.PositionXls.Point;
+                FlexCel.Core.TPoint ptn = pointLabel.Label.PositionXls.Point;
                 // ptn.Y scales the radius in steps of 1/500. A value of 500 doubles the radius,
                 // and any value below -500 gives a negative radius, so the label is left where it
                 // was.
@@ -338,12 +338,12 @@ internal partial class TChartRenderer :TBaseChartRenderer{
                 // radians.
                 double cnt = dAngle  + ptn.X * Math.PI / 180;
 
-                GetTotal(Th32ModuleID, w, h, wx, cnt);
+                GetTotal(pointLabel, w, h, wx, cnt);
             }
             else
             {
-                GetTotal(Th32ModuleID, w, h, DataLabelRad, dAngle);
-                Th32ModuleID.CbFrame = TDataLabelRenderer.WriteLiteralTo(pos, Size, InOutSize, SignedOut(Th32ModuleID.CbFrame.PngContentType), Th32ModuleID.Th32ModuleID, 1, 1, false);
+                GetTotal(pointLabel, w, h, DataLabelRad, dAngle);
+                pointLabel.CbFrame = TDataLabelRenderer.WriteLiteralTo(pos, Size, InOutSize, SignedOut(pointLabel.CbFrame.PngContentType), pointLabel.Label, 1, 1, false);
             }
 
             return;
@@ -352,22 +352,22 @@ internal partial class TChartRenderer :TBaseChartRenderer{
         switch (LabelPosition)
         {
             case FlexCel.Core.TDataLabelPosition.Center:
-                RemoveOrThrow(Th32ModuleID, w, h, DataLabelRad, InnerRadius, dAngle);
+                RemoveOrThrow(pointLabel, w, h, DataLabelRad, InnerRadius, dAngle);
                 break;
 
             case FlexCel.Core.TDataLabelPosition.Inside:
-                PathCombine(Th32ModuleID, w, h, DataLabelRad, dAngle);
+                PathCombine(pointLabel, w, h, DataLabelRad, dAngle);
                 break;
 
             case FlexCel.Core.TDataLabelPosition.Automatic:
             case FlexCel.Core.TDataLabelPosition.AutoPie:
-                PathCombine(Th32ModuleID, w, h, DataLabelRad, dAngle);
-                Th32ModuleID.Cache = new GeneralDTO(w, h, DataLabelRad, CntXw, CntYw);
-                ComputeFlags(w, h, DataLabelRad, dAngle, out Th32ModuleID.Cache.RightBound, out Th32ModuleID.Cache.Negation, out Th32ModuleID.Cache.IndentStack, out Th32ModuleID.Cache.CsharpTreeView, out Th32ModuleID.Cache.ProxyFactory);
+                PathCombine(pointLabel, w, h, DataLabelRad, dAngle);
+                pointLabel.Cache = new GeneralDTO(w, h, DataLabelRad, CntXw, CntYw);
+                ComputeFlags(w, h, DataLabelRad, dAngle, out pointLabel.Cache.RightBound, out pointLabel.Cache.Negation, out pointLabel.Cache.IndentStack, out pointLabel.Cache.CsharpTreeView, out pointLabel.Cache.ProxyFactory);
                 break;
 
             default:
-                GetTotal(Th32ModuleID, w, h, DataLabelRad, dAngle);
+                GetTotal(pointLabel, w, h, DataLabelRad, dAngle);
                 break;
         }
     }
@@ -419,14 +419,14 @@ internal partial class TChartRenderer :TBaseChartRenderer{
         }
     }
 
-    private static void RemoveOrThrow(TPointLabel Th32ModuleID, double w, double h, double DataLabelHeight, double CntXw, double dAngle)
+    private static void RemoveOrThrow(TPointLabel pointLabel, double w, double h, double DataLabelHeight, double CntXw, double dAngle)
     {
         // A centred label sits halfway between the inner radius and the label radius along the
         // bisector.
         double dAngle2 = (CntXw + DataLabelHeight) / 2;
-        Th32ModuleID.CbFrame = new BsonConstants(new FlexCel.Core.TUIRectangle(w + dAngle2 * Math.Cos(dAngle), h + dAngle2 * Math.Sin(dAngle), 0, 0));
+        pointLabel.CbFrame = new BsonConstants(new FlexCel.Core.TUIRectangle(w + dAngle2 * Math.Cos(dAngle), h + dAngle2 * Math.Sin(dAngle), 0, 0));
 
-        Th32ModuleID.EventRow = TLabelHAlign.PrevInAEL;
-        Th32ModuleID.RxArrayMember = TLabelVAlign.FixedTo;
+        pointLabel.EventRow = TLabelHAlign.PrevInAEL;
+        pointLabel.RxArrayMember = TLabelVAlign.FixedTo;
     }
 }

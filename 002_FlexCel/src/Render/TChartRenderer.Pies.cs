@@ -103,7 +103,7 @@ namespace FlexCel.Render
                         if (!isRealLabel) id = labels[-1];
 
 
-                        if (id != null && !id.Th32ModuleID.LabelOptions.Deleted)
+                        if (id != null && !id.Label.LabelOptions.Deleted)
                         {
                             bool pinned;
                             ChartLineOptions so;
@@ -124,7 +124,7 @@ namespace FlexCel.Render
                             {
                                 // A series-wide label gets a fresh copy per slice, so that each
                                 // slice keeps its own position and percentage.
-                                TPointLabel tmpChart = new TPointLabel(TUIRectangle.Empty, id.Th32ModuleID, 0, pinned, so);
+                                TPointLabel tmpChart = new TPointLabel(TUIRectangle.Empty, id.Label, 0, pinned, so);
                                 RemoveConneg(tmpChart, t, s, innerRadius, r2, startAngle, end, canvas.HTLEFT, canvas.FlowOffset, IsExpandedForm, chartRect);
                                 labels.HandlerSetsFor(i, tmpChart);
                                 tmpChart.FakeEngine = start / total;
@@ -276,7 +276,7 @@ namespace FlexCel.Render
                         if (!isRealLabel) id = labels[-1];
 
 
-                        if (id != null && !id.Th32ModuleID.LabelOptions.Deleted)
+                        if (id != null && !id.Label.LabelOptions.Deleted)
                         {
                             bool pinned;
                             ChartLineOptions so;
@@ -296,7 +296,7 @@ namespace FlexCel.Render
                             }
                             else
                             {
-                                TPointLabel tmpChart = new TPointLabel(TUIRectangle.Empty, id.Th32ModuleID, 0, pinned, so);
+                                TPointLabel tmpChart = new TPointLabel(TUIRectangle.Empty, id.Label, 0, pinned, so);
                                 ResolveOrThrow(tmpChart, valPoints[tmpBlanks], canvas.HTLEFT, canvas.FlowOffset, rect, cosAngle, sinAngle, Zoom);
                                 labels.HandlerSetsFor(i, tmpChart);
                                 tmpChart.RealTrace = null;

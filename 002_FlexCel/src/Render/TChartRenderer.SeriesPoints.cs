@@ -181,7 +181,7 @@ namespace FlexCel.Render
 					bool pinToCore = myLabel != null;
 					if (!pinToCore) myLabel = firstLabelRow[-1];
 
-					if (myLabel != null && myLabel.Th32ModuleID.LabelOptions.Deleted == false)
+					if (myLabel != null && myLabel.Label.LabelOptions.Deleted == false)
 					{
 						double myHeight = srv * height / (newMap.ScaledMax - newMap.ScaledMin);
 						TUIRectangle valueBar = Test1x0(newMap.Vbpoff, ref valueView,
@@ -199,7 +199,7 @@ namespace FlexCel.Render
 						}
 						else
 						{
-							TPointLabel modLabel = new TPointLabel(TUIRectangle.Empty, myLabel.Th32ModuleID, 0, pinned, lines);
+							TPointLabel modLabel = new TPointLabel(TUIRectangle.Empty, myLabel.Label, 0, pinned, lines);
 							CheckType(modLabel, points[naturalDomain], aSweep.HTLEFT, aSweep.FlowOffset, valueView, isLine, valueBar.Height, oldmap.FdSpecialName, newMap.FdSpecialName);
 							firstLabelRow.HandlerSetsFor(i, modLabel);
 							modLabel.RealTrace = oldmap;
@@ -336,13 +336,13 @@ namespace FlexCel.Render
 			pinned = false;
 			linesToSetTo = null;
 
-			if (!LeftBalance(aLabelOptions.Th32ModuleID.LabelOptions.Position)) return;
+			if (!LeftBalance(aLabelOptions.Label.LabelOptions.Position)) return;
 
 			TPointLabel oLabelOptions = allLabels[-1];
-			if (oLabelOptions != null && oLabelOptions.Th32ModuleID != null)
+			if (oLabelOptions != null && oLabelOptions.Label != null)
 			{
-				pinned = oLabelOptions.Th32ModuleID.LeaderLines;
-				linesToSetTo = oLabelOptions.Th32ModuleID.LeaderLineStyle;
+				pinned = oLabelOptions.Label.LeaderLines;
+				linesToSetTo = oLabelOptions.Label.LeaderLineStyle;
 			}
 		}
 

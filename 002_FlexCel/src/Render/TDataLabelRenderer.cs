@@ -95,22 +95,22 @@ namespace FlexCel.Render
             {
                 return;
             }
-            if (point.Th32ModuleID.LabelOptions.Deleted)
+            if (point.Label.LabelOptions.Deleted)
             {
                 return;
             }
-            if (point.Th32ModuleID.SeriesIndex >= this.D2sLookupX.Length)
+            if (point.Label.SeriesIndex >= this.D2sLookupX.Length)
             {
                 return;
             }
             TFlxChartFont font = Chart.DefaultLabelFont;
-            int labelSeries = point.Th32ModuleID.SeriesIndex;
+            int labelSeries = point.Label.SeriesIndex;
             if (labelSeries < 0)
             {
                 labelSeries = seriesIndex;
             }
-            TDataLabel seriesLabel = (seriesPoint == null) ? null : seriesPoint.Th32ModuleID;
-            ReadString(point.Th32ModuleID, seriesLabel, labelSeries, this.D2sLookupX[seriesIndex].ChartOptionsIndex, point.CbFrame, pointIndex, point.FakeEngine, point.EventRow, point.RxArrayMember, point.LogWriteError, point.JsonPath, point, point.RealTrace, point.ScriptPipeline, font, placer, forward, "", false, plotArea);
+            TDataLabel seriesLabel = (seriesPoint == null) ? null : seriesPoint.Label;
+            ReadString(point.Label, seriesLabel, labelSeries, this.D2sLookupX[seriesIndex].ChartOptionsIndex, point.CbFrame, pointIndex, point.FakeEngine, point.EventRow, point.RxArrayMember, point.LogWriteError, point.JsonPath, point, point.RealTrace, point.ScriptPipeline, font, placer, forward, "", false, plotArea);
         }
 
         internal TRichString ContainsTime(TDataLabel label, TDataLabel parentLabel, int seriesIndex, int chartOptionsIndex, int pointIndex, double percent, out TUIColor valueColor)

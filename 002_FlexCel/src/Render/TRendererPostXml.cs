@@ -91,7 +91,7 @@ namespace FlexCel.Render
 				os = new TPointLabels();
 				Add(new XmlModeInfo(serieIndex, optionsIndex), os);
 			}
-			os.HandlerSetsFor(eventDrop.Th32ModuleID.DataPointIndex, eventDrop);
+			os.HandlerSetsFor(eventDrop.Label.DataPointIndex, eventDrop);
 		}
 
 		internal TPointLabels HasReaders(int serieIndex, int optionsIndex)
@@ -108,7 +108,7 @@ namespace FlexCel.Render
 				foreach (int pointIndex in objErr.Keys)
 				{
 					TPointLabel nLabel = objErr[pointIndex].GeoSpatial();
-					if (nLabel.Th32ModuleID != null) nLabel.Th32ModuleID.SeriesIndex = serieIndex; 
+					if (nLabel.Label != null) nLabel.Label.SeriesIndex = serieIndex; 
 					newOs.HandlerSetsFor(pointIndex, nLabel);
 				}
 				objErr = newOs;
@@ -171,7 +171,7 @@ namespace FlexCel.Render
 	internal class TPointLabel
 	{
 		internal BsonConstants CbFrame;
-		internal TDataLabel Th32ModuleID;
+		internal TDataLabel Label;
 		internal double FakeEngine;
 		internal bool Pinned;
 		[Borrower]
@@ -193,7 +193,7 @@ namespace FlexCel.Render
 		internal TPointLabel(TUIRectangle dataRectangle, TDataLabel label, double minWidth, bool fullProps, ChartLineOptions borderLine)
 		{
 			CbFrame = new BsonConstants(dataRectangle);
-			Th32ModuleID = label;
+			Label = label;
 			FakeEngine = minWidth;
 			EventRow = TLabelHAlign.ThreadRandom;
 			RxArrayMember = TLabelVAlign.CheckpointByte;
@@ -204,7 +204,7 @@ namespace FlexCel.Render
 		public TPointLabel GeoSpatial()
 		{
 			TPointLabel l = (TPointLabel)MemberwiseClone();
-			if (Th32ModuleID != null) l.Th32ModuleID = (TDataLabel)Th32ModuleID.Clone();
+			if (Label != null) l.Label = (TDataLabel)Label.Clone();
 			if (SlowOperations != null) l.SlowOperations = (ChartLineOptions)SlowOperations.Clone();
 			if (Cache != null) l.Cache = Cache.LogsForBottle();
 			return l;

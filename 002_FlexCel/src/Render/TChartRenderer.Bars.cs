@@ -197,7 +197,7 @@ namespace FlexCel.Render
 								lbl.ScriptPipeline = map;
 								lbl.Pinned = pinned;
 								lbl.SlowOperations = borderPen;
-								lbl.Analytics = WrapQuery(ixyShape, ixyLine);				
+								lbl.PointPosition = WrapQuery(ixyShape, ixyLine);				
 								CompareUnary(barChartOptions, lbl, dblRect, serieNumber);
 							}
 							else
@@ -207,7 +207,7 @@ namespace FlexCel.Render
 								sectorLabels.HandlerSetsFor(j, ixh0);						
 								ixh0.RealTrace = otherMap;
 								ixh0.ScriptPipeline = map;
-								ixh0.Analytics = WrapQuery(ixyShape, ixyLine);						
+								ixh0.PointPosition = WrapQuery(ixyShape, ixyLine);						
 								CompareUnary(barChartOptions, ixh0, dblRect, serieNumber);
 							}
 						}
@@ -308,9 +308,9 @@ namespace FlexCel.Render
 		}
 		private static void CompareUnary(TBarChartOptions barChartOptions, TPointLabel label, TUIRectangle barRect, int serieNumber)
 		{
-			label.NoneBlobType = barRect;
-			label.SyncObject = barChartOptions.IsStacked();
-			label.CharacterUpper = serieNumber;			
+			label.BarRect = barRect;
+			label.Stacked = barChartOptions.IsStacked();
+			label.SeriesNumber = serieNumber;			
 		}
 
 		/// <summary>

@@ -170,7 +170,7 @@ internal partial class TChartRenderer :TBaseChartRenderer{
                                     pm.ScriptPipeline = SourceHsv;
                                     pm.Pinned = lockType;
                                     pm.SlowOperations = slow;
-                                    pm.Analytics = P[np];
+                                    pm.PointPosition = P[np];
                                 }
                                 else
                                 {
@@ -179,7 +179,7 @@ internal partial class TChartRenderer :TBaseChartRenderer{
                                     ps.ScriptPipeline = SourceHsv;
                                     CheckType(ps, P[np], F2b.HTLEFT, F2b.FlowOffset, R, false, 0, DestHsv.FdSpecialName, SourceHsv.FdSpecialName);
                                     DataPoints.HandlerSetsFor(i, ps);
-                                    ps.Analytics = P[np];
+                                    ps.PointPosition = P[np];
                                 }
                             }
                         }
@@ -317,7 +317,7 @@ internal partial class TChartRenderer :TBaseChartRenderer{
     {
         // The label is placed on the bisector of the slice's two angles.
         double dAngle = (CntYw + CntXw) / 2;
-        pointLabel.Analytics = new FlexCel.Core.TPointF(w + DataLabelRad * Math.Cos(dAngle), h + DataLabelRad * Math.Sin(dAngle));
+        pointLabel.PointPosition = new FlexCel.Core.TPointF(w + DataLabelRad * Math.Cos(dAngle), h + DataLabelRad * Math.Sin(dAngle));
 
 
         // Any nonzero inner radius forces centred labels, whatever position is stored.

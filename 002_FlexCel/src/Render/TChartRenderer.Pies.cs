@@ -292,7 +292,7 @@ namespace FlexCel.Render
                                 id.ScriptPipeline = null;
                                 id.Pinned = pinned;
                                 id.SlowOperations = so;
-                                id.Analytics = valPoints[tmpBlanks];
+                                id.PointPosition = valPoints[tmpBlanks];
                             }
                             else
                             {
@@ -301,7 +301,7 @@ namespace FlexCel.Render
                                 labels.HandlerSetsFor(i, tmpChart);
                                 tmpChart.RealTrace = null;
                                 tmpChart.ScriptPipeline = null;
-                                tmpChart.Analytics = valPoints[tmpBlanks];
+                                tmpChart.PointPosition = valPoints[tmpBlanks];
                             }
                         }
                     }

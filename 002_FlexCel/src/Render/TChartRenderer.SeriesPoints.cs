@@ -195,7 +195,7 @@ namespace FlexCel.Render
 							myLabel.ScriptPipeline = newMap;
 							myLabel.Pinned = pinned;
 							myLabel.SlowOperations = lines;
-							myLabel.Analytics = points[naturalDomain];
+							myLabel.PointPosition = points[naturalDomain];
 						}
 						else
 						{
@@ -204,7 +204,7 @@ namespace FlexCel.Render
 							firstLabelRow.HandlerSetsFor(i, modLabel);
 							modLabel.RealTrace = oldmap;
 							modLabel.ScriptPipeline = newMap;
-							modLabel.Analytics = points[naturalDomain];
+							modLabel.PointPosition = points[naturalDomain];
 						}
 					}
 				}

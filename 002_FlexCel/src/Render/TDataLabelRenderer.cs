@@ -56,7 +56,7 @@ namespace FlexCel.Render
                     for (int j = 0; j <= points.TcpPortDefault; j++)
                     {
                         TPointLabel point = points[j];
-                        if (point != null && point.Cache != null && point.Analytics.X < point.Cache.TheValues)
+                        if (point != null && point.Cache != null && point.PointPosition.X < point.Cache.TheValues)
                         {
                             firstReversed = j;
                             break;
@@ -78,15 +78,15 @@ namespace FlexCel.Render
 
         private static TUIRectangle GetPointBounds(TUIRectangle[][] bounds, TPointLabel point, int index)
         {
-            if (point == null || point.CharacterUpper < 0 || point.CharacterUpper >= bounds.Length)
+            if (point == null || point.SeriesNumber < 0 || point.SeriesNumber >= bounds.Length)
             {
                 return TUIRectangle.Empty;
             }
-            if (index < 0 || index >= bounds[point.CharacterUpper].Length)
+            if (index < 0 || index >= bounds[point.SeriesNumber].Length)
             {
                 return TUIRectangle.Empty;
             }
-            return bounds[point.CharacterUpper][index];
+            return bounds[point.SeriesNumber][index];
         }
 
         private void DrawPointLabel(int seriesIndex, TPointLabel point, TPointLabel seriesPoint, BusyManager placer, int pointIndex, bool forward, TUIRectangle plotArea)
@@ -1077,29 +1077,29 @@ namespace FlexCel.Render
             TPointF verticalStart = TPointF.Empty;
             TPointF verticalBend = TPointF.Empty;
             TDataLabelRenderer.AdjustLeaderStart(point, labelRect, plotArea);
-            if (labelRect.Left > point.Analytics.X)
+            if (labelRect.Left > point.PointPosition.X)
             {
                 horizontalStart = new TPointF(labelRect.Left, (labelRect.Top + labelRect.Bottom) / 2.0);
                 horizontalBend = new TPointF(horizontalStart.X - 5.0, horizontalStart.Y);
-                horizontalBend.X = TDataLabelRenderer.ClampBetween(point.Analytics.X, horizontalStart.X, horizontalBend.X);
+                horizontalBend.X = TDataLabelRenderer.ClampBetween(point.PointPosition.X, horizontalStart.X, horizontalBend.X);
             }
-            if (labelRect.Right < point.Analytics.X)
+            if (labelRect.Right < point.PointPosition.X)
             {
                 horizontalStart = new TPointF(labelRect.Right, (labelRect.Top + labelRect.Bottom) / 2.0);
                 horizontalBend = new TPointF(horizontalStart.X + 5.0, horizontalStart.Y);
-                horizontalBend.X = TDataLabelRenderer.ClampBetween(point.Analytics.X, horizontalStart.X, horizontalBend.X);
+                horizontalBend.X = TDataLabelRenderer.ClampBetween(point.PointPosition.X, horizontalStart.X, horizontalBend.X);
             }
-            if (labelRect.Top > point.Analytics.Y)
+            if (labelRect.Top > point.PointPosition.Y)
             {
                 verticalStart = new TPointF((labelRect.Right + labelRect.Left) / 2.0, labelRect.Top);
                 verticalBend = new TPointF(verticalStart.X, verticalStart.Y - 5.0);
-                verticalBend.Y = TDataLabelRenderer.ClampBetween(point.Analytics.Y, verticalStart.Y, verticalBend.Y);
+                verticalBend.Y = TDataLabelRenderer.ClampBetween(point.PointPosition.Y, verticalStart.Y, verticalBend.Y);
             }
-            if (labelRect.Bottom < point.Analytics.Y)
+            if (labelRect.Bottom < point.PointPosition.Y)
             {
                 verticalStart = new TPointF((labelRect.Right + labelRect.Left) / 2.0, labelRect.Bottom);
                 verticalBend = new TPointF(verticalStart.X, verticalStart.Y + 5.0);
-                verticalBend.Y = TDataLabelRenderer.ClampBetween(point.Analytics.Y, verticalStart.Y, verticalBend.Y);
+                verticalBend.Y = TDataLabelRenderer.ClampBetween(point.PointPosition.Y, verticalStart.Y, verticalBend.Y);
             }
             TPointF lineStart;
             TPointF lineBend;
@@ -1114,8 +1114,8 @@ namespace FlexCel.Render
             }
             else if (verticalStart != TPointF.Empty)
             {
-                int horizontalCrossings = placer.WriteConstant(horizontalStart, point.Analytics);
-                int verticalCrossings = placer.WriteConstant(verticalStart, point.Analytics);
+                int horizontalCrossings = placer.WriteConstant(horizontalStart, point.PointPosition);
+                int verticalCrossings = placer.WriteConstant(verticalStart, point.PointPosition);
                 if (horizontalCrossings < verticalCrossings)
                 {
                     lineStart = horizontalStart;
@@ -1126,7 +1126,7 @@ namespace FlexCel.Render
                     lineStart = verticalStart;
                     lineBend = verticalBend;
                 }
-                else if (TDataLabelRenderer.SquaredDistance(horizontalStart, point.Analytics) < TDataLabelRenderer.SquaredDistance(verticalStart, point.Analytics))
+                else if (TDataLabelRenderer.SquaredDistance(horizontalStart, point.PointPosition) < TDataLabelRenderer.SquaredDistance(verticalStart, point.PointPosition))
                 {
                     lineStart = horizontalStart;
                     lineBend = horizontalBend;
@@ -1142,19 +1142,19 @@ namespace FlexCel.Render
                 lineStart = horizontalStart;
                 lineBend = horizontalBend;
             }
-            bool useBend = TDataLabelRenderer.SquaredDistance(point.Analytics, lineBend) > TDataLabelRenderer.SquaredDistance(lineBend, lineStart);
-            if (!moved && TDataLabelRenderer.SquaredDistance(lineStart, point.Analytics) < 196.0 * Resolution * Resolution)
+            bool useBend = TDataLabelRenderer.SquaredDistance(point.PointPosition, lineBend) > TDataLabelRenderer.SquaredDistance(lineBend, lineStart);
+            if (!moved && TDataLabelRenderer.SquaredDistance(lineStart, point.PointPosition) < 196.0 * Resolution * Resolution)
             {
                 return;
             }
-            if (point.NoneBlobType.Contains(lineStart, 0.0))
+            if (point.BarRect.Contains(lineStart, 0.0))
             {
                 return;
             }
             using (TUIPen pen = Owner.UnwrapPackage(point.SlowOperations, TChartStyleElement.Handler1Mock, true))
             {
                 TPointF[] pts = new TPointF[useBend ? 3 : 2];
-                pts[0] = point.Analytics;
+                pts[0] = point.PointPosition;
                 if (useBend)
                 {
                     pts[1] = lineBend;
@@ -1170,53 +1170,53 @@ namespace FlexCel.Render
 
         private static void AdjustLeaderStart(TPointLabel point, TUIRectangle labelRect, TUIRectangle plotArea)
         {
-            if (point.NoneBlobType == TUIRectangle.Empty)
+            if (point.BarRect == TUIRectangle.Empty)
             {
                 return;
             }
-            if (!point.SyncObject)
+            if (!point.Stacked)
             {
                 return;
             }
             TPointF labelCenter = new TPointF((labelRect.Left + labelRect.Right) / 2.0, (labelRect.Top + labelRect.Bottom) / 2.0);
-            if (labelCenter.Y <= point.NoneBlobType.Top && point.NoneBlobType.Top == plotArea.Y)
+            if (labelCenter.Y <= point.BarRect.Top && point.BarRect.Top == plotArea.Y)
             {
-                point.Analytics = new TPointF((point.NoneBlobType.Left + point.NoneBlobType.Right) / 2.0, point.NoneBlobType.Top);
+                point.PointPosition = new TPointF((point.BarRect.Left + point.BarRect.Right) / 2.0, point.BarRect.Top);
                 return;
             }
-            if (labelCenter.Y >= point.NoneBlobType.Bottom && point.NoneBlobType.Bottom == plotArea.Height)
+            if (labelCenter.Y >= point.BarRect.Bottom && point.BarRect.Bottom == plotArea.Height)
             {
-                point.Analytics = new TPointF((point.NoneBlobType.Left + point.NoneBlobType.Right) / 2.0, point.NoneBlobType.Bottom);
+                point.PointPosition = new TPointF((point.BarRect.Left + point.BarRect.Right) / 2.0, point.BarRect.Bottom);
                 return;
             }
-            if (labelCenter.X <= point.NoneBlobType.Left && point.NoneBlobType.Left == plotArea.X)
+            if (labelCenter.X <= point.BarRect.Left && point.BarRect.Left == plotArea.X)
             {
-                point.Analytics = new TPointF(point.NoneBlobType.Left, (point.NoneBlobType.Top + point.NoneBlobType.Bottom) / 2.0);
+                point.PointPosition = new TPointF(point.BarRect.Left, (point.BarRect.Top + point.BarRect.Bottom) / 2.0);
                 return;
             }
-            if (labelCenter.X >= point.NoneBlobType.Right && point.NoneBlobType.Right == plotArea.Width)
+            if (labelCenter.X >= point.BarRect.Right && point.BarRect.Right == plotArea.Width)
             {
-                point.Analytics = new TPointF(point.NoneBlobType.Right, (point.NoneBlobType.Top + point.NoneBlobType.Bottom) / 2.0);
+                point.PointPosition = new TPointF(point.BarRect.Right, (point.BarRect.Top + point.BarRect.Bottom) / 2.0);
                 return;
             }
-            if (labelCenter.Y <= (point.NoneBlobType.Top + point.NoneBlobType.Bottom) / 2.0 && point.NoneBlobType.Top == plotArea.Y)
+            if (labelCenter.Y <= (point.BarRect.Top + point.BarRect.Bottom) / 2.0 && point.BarRect.Top == plotArea.Y)
             {
-                point.Analytics = new TPointF((point.NoneBlobType.Left + point.NoneBlobType.Right) / 2.0, point.NoneBlobType.Top);
+                point.PointPosition = new TPointF((point.BarRect.Left + point.BarRect.Right) / 2.0, point.BarRect.Top);
                 return;
             }
-            if (labelCenter.Y >= (point.NoneBlobType.Top + point.NoneBlobType.Bottom) / 2.0 && point.NoneBlobType.Bottom == plotArea.Height)
+            if (labelCenter.Y >= (point.BarRect.Top + point.BarRect.Bottom) / 2.0 && point.BarRect.Bottom == plotArea.Height)
             {
-                point.Analytics = new TPointF((point.NoneBlobType.Left + point.NoneBlobType.Right) / 2.0, point.NoneBlobType.Bottom);
+                point.PointPosition = new TPointF((point.BarRect.Left + point.BarRect.Right) / 2.0, point.BarRect.Bottom);
                 return;
             }
-            if (labelCenter.X <= (point.NoneBlobType.Left + point.NoneBlobType.Right) / 2.0 && point.NoneBlobType.Left == plotArea.X)
+            if (labelCenter.X <= (point.BarRect.Left + point.BarRect.Right) / 2.0 && point.BarRect.Left == plotArea.X)
             {
-                point.Analytics = new TPointF(point.NoneBlobType.Left, (point.NoneBlobType.Top + point.NoneBlobType.Bottom) / 2.0);
+                point.PointPosition = new TPointF(point.BarRect.Left, (point.BarRect.Top + point.BarRect.Bottom) / 2.0);
                 return;
             }
-            if (labelCenter.X >= (point.NoneBlobType.Left + point.NoneBlobType.Right) / 2.0 && point.NoneBlobType.Right == plotArea.Width)
+            if (labelCenter.X >= (point.BarRect.Left + point.BarRect.Right) / 2.0 && point.BarRect.Right == plotArea.Width)
             {
-                point.Analytics = new TPointF(point.NoneBlobType.Right, (point.NoneBlobType.Top + point.NoneBlobType.Bottom) / 2.0);
+                point.PointPosition = new TPointF(point.BarRect.Right, (point.BarRect.Top + point.BarRect.Bottom) / 2.0);
             }
         }
 

@@ -180,10 +180,10 @@ namespace FlexCel.Render
 		internal TLabelVAlign RxArrayMember;
 		internal double LogWriteError;
 		internal double JsonPath;
-		internal TPointF Analytics;
-		internal TUIRectangle NoneBlobType;
-		internal bool SyncObject;
-		internal int CharacterUpper;
+		internal TPointF PointPosition;
+		internal TUIRectangle BarRect;
+		internal bool Stacked;
+		internal int SeriesNumber;
 		[Borrower]
 		internal TAxisInfo RealTrace;
 		[Borrower]

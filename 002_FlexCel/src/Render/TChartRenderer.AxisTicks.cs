@@ -117,15 +117,15 @@ namespace FlexCel.Render
 						{
 							double left = negative ? barRect.Left + 2.5 : barRect.Right - 2.5;
 							label.CbFrame = new BsonConstants(new TUIRectangle(left, (barRect.Top + barRect.Bottom) / 2, 0, 0));
-							label.EventRow = negative ? TLabelHAlign.Next : TLabelHAlign.PrevInAEL;
-							label.RxArrayMember = TLabelVAlign.FixedTo;
+							label.HAlign = negative ? TLabelHAlign.Next : TLabelHAlign.PrevInAEL;
+							label.VAlign = TLabelVAlign.FixedTo;
 						}
 						else
 						{
 							double top = negative ? barRect.Bottom - 2.5 : barRect.Top + 2.5;
 							label.CbFrame = new BsonConstants(new TUIRectangle((barRect.Left + barRect.Right) / 2, top, 0, 0));
-							label.EventRow = TLabelHAlign.PrevInAEL;
-							label.RxArrayMember = negative ? TLabelVAlign.HelpMessage : TLabelVAlign.HtmlHeadTable;
+							label.HAlign = TLabelHAlign.PrevInAEL;
+							label.VAlign = negative ? TLabelVAlign.HelpMessage : TLabelVAlign.HtmlHeadTable;
 						}
 					}
 					break;
@@ -136,15 +136,15 @@ namespace FlexCel.Render
 						{
 							double left = !negative ? barRect.Left + 2.5 : barRect.Right - 2.5;
 							label.CbFrame = new BsonConstants(new TUIRectangle(left, (barRect.Top + barRect.Bottom) / 2, 0, 0));
-							label.EventRow = negative ? TLabelHAlign.PrevInAEL : TLabelHAlign.Next;
-							label.RxArrayMember = TLabelVAlign.FixedTo;
+							label.HAlign = negative ? TLabelHAlign.PrevInAEL : TLabelHAlign.Next;
+							label.VAlign = TLabelVAlign.FixedTo;
 						}
 						else
 						{
 							double top = negative ? barRect.Top + 2.5 : barRect.Bottom - 2.5;
 							label.CbFrame = new BsonConstants(new TUIRectangle((barRect.Left + barRect.Right) / 2, top, 0, 0));
-							label.EventRow = TLabelHAlign.PrevInAEL;
-							label.RxArrayMember = negative ? TLabelVAlign.HtmlHeadTable : TLabelVAlign.HelpMessage;
+							label.HAlign = TLabelHAlign.PrevInAEL;
+							label.VAlign = negative ? TLabelVAlign.HtmlHeadTable : TLabelVAlign.HelpMessage;
 						}
 					}
 					break;
@@ -172,8 +172,8 @@ namespace FlexCel.Render
 		private static void SetNextNode(TPointLabel label, TUIRectangle rect)
 		{
 			label.CbFrame = new BsonConstants(new TUIRectangle((rect.Left + rect.Right) / 2, (rect.Top + rect.Bottom) / 2, 0, 0));
-			label.EventRow = TLabelHAlign.PrevInAEL;
-			label.RxArrayMember = TLabelVAlign.FixedTo;
+			label.HAlign = TLabelHAlign.PrevInAEL;
+			label.VAlign = TLabelVAlign.FixedTo;
 		}
 
 		private static TPointF SignedOut(TUIRectangle rect)
@@ -194,15 +194,15 @@ namespace FlexCel.Render
 			{
 				double left = negative ? rect.Left - 2.5 : rect.Right + 2.5;
 				label.CbFrame = new BsonConstants(new TUIRectangle(left, (rect.Top + rect.Bottom) / 2, 0, 0));
-				label.EventRow = negative ? TLabelHAlign.PrevInAEL : TLabelHAlign.Next;
-				label.RxArrayMember = TLabelVAlign.FixedTo;
+				label.HAlign = negative ? TLabelHAlign.PrevInAEL : TLabelHAlign.Next;
+				label.VAlign = TLabelVAlign.FixedTo;
 			}
 			else
 			{
 				double top = negative ? rect.Bottom + 2.5 : rect.Top - 2.5;
 				label.CbFrame = new BsonConstants(new TUIRectangle((rect.Left + rect.Right) / 2, top, 0, 0));
-				label.EventRow = TLabelHAlign.PrevInAEL;
-				label.RxArrayMember = negative ? TLabelVAlign.HtmlHeadTable : TLabelVAlign.HelpMessage;
+				label.HAlign = TLabelHAlign.PrevInAEL;
+				label.VAlign = negative ? TLabelVAlign.HtmlHeadTable : TLabelVAlign.HelpMessage;
 			}
 		}
 

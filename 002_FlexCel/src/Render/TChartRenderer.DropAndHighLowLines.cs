@@ -196,30 +196,30 @@ namespace FlexCel.Render
                     // Only value-only labels shift by half of dy; others sit exactly on the point.
                     double sdy = valueOnlyFormat ? dy : 0;
                     dataLabel.CbFrame = new BsonConstants(new TUIRectangle(val.X, val.Y + sdy / 2, 0, 0));
-                    dataLabel.EventRow = TLabelHAlign.PrevInAEL;
-                    dataLabel.RxArrayMember = TLabelVAlign.FixedTo;
+                    dataLabel.HAlign = TLabelHAlign.PrevInAEL;
+                    dataLabel.VAlign = TLabelVAlign.FixedTo;
                     break;
                 case TDataLabelPosition.Above:
                     // Fixed 5-unit gap between the point and the label. Because Y grows downward
                     // here, "above" subtracts.
                     dataLabel.CbFrame = new BsonConstants(new TUIRectangle(val.X, val.Y - 5, 0, 0));
-                    dataLabel.EventRow = TLabelHAlign.PrevInAEL;
-                    dataLabel.RxArrayMember = TLabelVAlign.HelpMessage;
+                    dataLabel.HAlign = TLabelHAlign.PrevInAEL;
+                    dataLabel.VAlign = TLabelVAlign.HelpMessage;
                     break;
                 case TDataLabelPosition.Below:
                     dataLabel.CbFrame = new BsonConstants(new TUIRectangle(val.X, val.Y + 5, 0, 0));
-                    dataLabel.EventRow = TLabelHAlign.PrevInAEL;
-                    dataLabel.RxArrayMember = TLabelVAlign.Optype;
+                    dataLabel.HAlign = TLabelHAlign.PrevInAEL;
+                    dataLabel.VAlign = TLabelVAlign.Optype;
                     break;
                 case TDataLabelPosition.Left:
                     dataLabel.CbFrame = new BsonConstants(new TUIRectangle(val.X - 5, val.Y, 0, 0));
-                    dataLabel.EventRow = TLabelHAlign.AMOUNT;
-                    dataLabel.RxArrayMember = TLabelVAlign.FixedTo;
+                    dataLabel.HAlign = TLabelHAlign.AMOUNT;
+                    dataLabel.VAlign = TLabelVAlign.FixedTo;
                     break;
                 case TDataLabelPosition.Right:
                     dataLabel.CbFrame = new BsonConstants(new TUIRectangle(val.X + 5, val.Y, 0, 0));
-                    dataLabel.EventRow = TLabelHAlign.RelockedData;
-                    dataLabel.RxArrayMember = TLabelVAlign.FixedTo;
+                    dataLabel.HAlign = TLabelHAlign.RelockedData;
+                    dataLabel.VAlign = TLabelVAlign.FixedTo;
                     break;
                 default:
                     OnResponse(valueOnlyFormat, dy, dataLabel, val, reverseX, dirXMult);
@@ -238,8 +238,8 @@ namespace FlexCel.Render
             double cx = val.X - toCenter * dirY;
             double cy = val.Y - toCenter * dirX;
             dataLabel.CbFrame = new BsonConstants(new TUIRectangle(cx, cy, 0, 0));
-            dataLabel.EventRow = TLabelHAlign.PrevInAEL;
-            dataLabel.RxArrayMember = TLabelVAlign.FixedTo;
+            dataLabel.HAlign = TLabelHAlign.PrevInAEL;
+            dataLabel.VAlign = TLabelVAlign.FixedTo;
 
             // For the Any position the fixed placement is only a starting anchor, and
             // WriteLiteralTo gives the final frame.
@@ -255,10 +255,10 @@ namespace FlexCel.Render
             double xoffs = valueOnlyFormat ? 0 : 5 * dirXMult;
             dataLabel.CbFrame = new BsonConstants(new TUIRectangle(val.X + xoffs, val.Y + yoffs / 2, 0, 0));
             // On a mirrored X axis the label alignment flips with the side it is placed on.
-            if (valueOnlyFormat) dataLabel.EventRow = TLabelHAlign.PrevInAEL;
-            else if (reverseX) dataLabel.EventRow = TLabelHAlign.AMOUNT;
-            else dataLabel.EventRow = TLabelHAlign.RelockedData;
-            dataLabel.RxArrayMember = TLabelVAlign.FixedTo;
+            if (valueOnlyFormat) dataLabel.HAlign = TLabelHAlign.PrevInAEL;
+            else if (reverseX) dataLabel.HAlign = TLabelHAlign.AMOUNT;
+            else dataLabel.HAlign = TLabelHAlign.RelockedData;
+            dataLabel.VAlign = TLabelVAlign.FixedTo;
         }
 #endregion
     }

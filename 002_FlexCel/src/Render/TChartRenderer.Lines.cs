@@ -375,7 +375,7 @@ internal partial class TChartRenderer :TBaseChartRenderer{
 
     private static void GetTotal(TPointLabel pm, double w, double h, double DataLabelRad, double dAngle)
     {
-        ComputeFlags(w, h, DataLabelRad, dAngle, out pm.CbFrame.PngContentType, out pm.EventRow, out pm.RxArrayMember, out pm.LogWriteError, out pm.JsonPath);
+        ComputeFlags(w, h, DataLabelRad, dAngle, out pm.CbFrame.PngContentType, out pm.HAlign, out pm.VAlign, out pm.LogWriteError, out pm.JsonPath);
     }
 
     private static void ComputeFlags(double w, double h, double DataLabelRad, double dAngle, out FlexCel.Core.TUIRectangle cmtzSize, out TLabelHAlign Alignment, out TLabelVAlign ValAxisCrosses,
@@ -426,7 +426,7 @@ internal partial class TChartRenderer :TBaseChartRenderer{
         double dAngle2 = (CntXw + DataLabelHeight) / 2;
         pointLabel.CbFrame = new BsonConstants(new FlexCel.Core.TUIRectangle(w + dAngle2 * Math.Cos(dAngle), h + dAngle2 * Math.Sin(dAngle), 0, 0));
 
-        pointLabel.EventRow = TLabelHAlign.PrevInAEL;
-        pointLabel.RxArrayMember = TLabelVAlign.FixedTo;
+        pointLabel.HAlign = TLabelHAlign.PrevInAEL;
+        pointLabel.VAlign = TLabelVAlign.FixedTo;
     }
 }

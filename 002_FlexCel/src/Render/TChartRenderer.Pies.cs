@@ -18,8 +18,8 @@ namespace FlexCel.Render
         {
             double r = radius * 4 / 5;
             label.CbFrame = new BsonConstants(new TUIRectangle(x + r * Math.Cos(angle), y + r * Math.Sin(angle), 0, 0));
-            label.EventRow = TLabelHAlign.PrevInAEL;
-            label.RxArrayMember = TLabelVAlign.FixedTo;
+            label.HAlign = TLabelHAlign.PrevInAEL;
+            label.VAlign = TLabelVAlign.FixedTo;
 
 
         }
@@ -116,7 +116,7 @@ namespace FlexCel.Render
 
                                 // Stores the slice's fraction of the whole, for example 0.25 for a
                                 // quarter slice.
-                                id.FakeEngine = start / total;
+                                id.MinWidth = start / total;
                                 id.Pinned = pinned;
                                 id.SlowOperations = so;
                             }
@@ -127,7 +127,7 @@ namespace FlexCel.Render
                                 TPointLabel tmpChart = new TPointLabel(TUIRectangle.Empty, id.Label, 0, pinned, so);
                                 RemoveConneg(tmpChart, t, s, innerRadius, r2, startAngle, end, canvas.HTLEFT, canvas.FlowOffset, IsExpandedForm, chartRect);
                                 labels.HandlerSetsFor(i, tmpChart);
-                                tmpChart.FakeEngine = start / total;
+                                tmpChart.MinWidth = start / total;
                             }
                         }
                     }

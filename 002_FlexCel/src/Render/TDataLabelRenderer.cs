@@ -110,7 +110,7 @@ namespace FlexCel.Render
                 labelSeries = seriesIndex;
             }
             TDataLabel seriesLabel = (seriesPoint == null) ? null : seriesPoint.Label;
-            ReadString(point.Label, seriesLabel, labelSeries, this.D2sLookupX[seriesIndex].ChartOptionsIndex, point.CbFrame, pointIndex, point.FakeEngine, point.EventRow, point.RxArrayMember, point.LogWriteError, point.JsonPath, point, point.RealTrace, point.ScriptPipeline, font, placer, forward, "", false, plotArea);
+            ReadString(point.Label, seriesLabel, labelSeries, this.D2sLookupX[seriesIndex].ChartOptionsIndex, point.CbFrame, pointIndex, point.MinWidth, point.HAlign, point.VAlign, point.LogWriteError, point.JsonPath, point, point.RealTrace, point.ScriptPipeline, font, placer, forward, "", false, plotArea);
         }
 
         internal TRichString ContainsTime(TDataLabel label, TDataLabel parentLabel, int seriesIndex, int chartOptionsIndex, int pointIndex, double percent, out TUIColor valueColor)

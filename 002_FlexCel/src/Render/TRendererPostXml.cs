@@ -172,12 +172,12 @@ namespace FlexCel.Render
 	{
 		internal BsonConstants CbFrame;
 		internal TDataLabel Label;
-		internal double FakeEngine;
+		internal double MinWidth;
 		internal bool Pinned;
 		[Borrower]
 		internal ChartLineOptions SlowOperations;
-		internal TLabelHAlign EventRow;
-		internal TLabelVAlign RxArrayMember;
+		internal TLabelHAlign HAlign;
+		internal TLabelVAlign VAlign;
 		internal double LogWriteError;
 		internal double JsonPath;
 		internal TPointF PointPosition;
@@ -194,9 +194,9 @@ namespace FlexCel.Render
 		{
 			CbFrame = new BsonConstants(dataRectangle);
 			Label = label;
-			FakeEngine = minWidth;
-			EventRow = TLabelHAlign.ThreadRandom;
-			RxArrayMember = TLabelVAlign.CheckpointByte;
+			MinWidth = minWidth;
+			HAlign = TLabelHAlign.ThreadRandom;
+			VAlign = TLabelVAlign.CheckpointByte;
 			Pinned = fullProps;
 			SlowOperations = borderLine;
 		}

@@ -204,7 +204,7 @@ namespace FlexCel.Render
 							{
 								TPointLabel ixh0 = new TPointLabel(TUIRectangle.Empty, lbl.Label, 0, pinned, borderPen);
 								NotFinalComma(ixh0, dblRect, step.HTLEFT, chartArea,  plotArea, map.Vbpoff, barChartOptions.IsStacked(), negative);
-								sectorLabels.HandlerSetsFor(j, ixh0);						
+								sectorLabels.AddLabel(j, ixh0);						
 								ixh0.RealTrace = otherMap;
 								ixh0.ScriptPipeline = map;
 								ixh0.PointPosition = WrapQuery(ixyShape, ixyLine);						

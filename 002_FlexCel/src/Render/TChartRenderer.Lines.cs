@@ -178,7 +178,7 @@ internal partial class TChartRenderer :TBaseChartRenderer{
                                     ps.RealTrace = DestHsv;
                                     ps.ScriptPipeline = SourceHsv;
                                     CheckType(ps, P[np], F2b.HTLEFT, F2b.FlowOffset, R, false, 0, DestHsv.FdSpecialName, SourceHsv.FdSpecialName);
-                                    DataPoints.HandlerSetsFor(i, ps);
+                                    DataPoints.AddLabel(i, ps);
                                     ps.PointPosition = P[np];
                                 }
                             }

@@ -126,7 +126,7 @@ namespace FlexCel.Render
                                 // slice keeps its own position and percentage.
                                 TPointLabel tmpChart = new TPointLabel(TUIRectangle.Empty, id.Label, 0, pinned, so);
                                 RemoveConneg(tmpChart, t, s, innerRadius, r2, startAngle, end, canvas.HTLEFT, canvas.FlowOffset, IsExpandedForm, chartRect);
-                                labels.HandlerSetsFor(i, tmpChart);
+                                labels.AddLabel(i, tmpChart);
                                 tmpChart.MinWidth = start / total;
                             }
                         }
@@ -298,7 +298,7 @@ namespace FlexCel.Render
                             {
                                 TPointLabel tmpChart = new TPointLabel(TUIRectangle.Empty, id.Label, 0, pinned, so);
                                 ResolveOrThrow(tmpChart, valPoints[tmpBlanks], canvas.HTLEFT, canvas.FlowOffset, rect, cosAngle, sinAngle, Zoom);
-                                labels.HandlerSetsFor(i, tmpChart);
+                                labels.AddLabel(i, tmpChart);
                                 tmpChart.RealTrace = null;
                                 tmpChart.ScriptPipeline = null;
                                 tmpChart.PointPosition = valPoints[tmpBlanks];

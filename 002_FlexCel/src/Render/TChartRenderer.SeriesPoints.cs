@@ -201,7 +201,7 @@ namespace FlexCel.Render
 						{
 							TPointLabel modLabel = new TPointLabel(TUIRectangle.Empty, myLabel.Label, 0, pinned, lines);
 							CheckType(modLabel, points[naturalDomain], aSweep.HTLEFT, aSweep.FlowOffset, valueView, isLine, valueBar.Height, oldmap.FdSpecialName, newMap.FdSpecialName);
-							firstLabelRow.HandlerSetsFor(i, modLabel);
+							firstLabelRow.AddLabel(i, modLabel);
 							modLabel.RealTrace = oldmap;
 							modLabel.ScriptPipeline = newMap;
 							modLabel.PointPosition = points[naturalDomain];

@@ -51,9 +51,9 @@ namespace FlexCel.Render
                 if (points != null)
                 {
                     BusyManager placer = new BusyManager();
-                    int firstReversed = points.TcpPortDefault + 1;
+                    int firstReversed = points.MaxPointIndex + 1;
                     TPointLabel seriesPoint = points[-1];
-                    for (int j = 0; j <= points.TcpPortDefault; j++)
+                    for (int j = 0; j <= points.MaxPointIndex; j++)
                     {
                         TPointLabel point = points[j];
                         if (point != null && point.Cache != null && point.PointPosition.X < point.Cache.TheValues)
@@ -63,11 +63,11 @@ namespace FlexCel.Render
                         }
                         this.DrawPointLabel(i, point, seriesPoint, placer, j, true, TDataLabelRenderer.GetPointBounds(pointBounds, point, j));
                     }
-                    if (firstReversed <= points.TcpPortDefault)
+                    if (firstReversed <= points.MaxPointIndex)
                     {
                         placer.RunTask();
                     }
-                    for (int k = points.TcpPortDefault; k >= firstReversed; k--)
+                    for (int k = points.MaxPointIndex; k >= firstReversed; k--)
                     {
                         TPointLabel point = points[k];
                         this.DrawPointLabel(i, point, seriesPoint, placer, k, false, TDataLabelRenderer.GetPointBounds(pointBounds, point, k));

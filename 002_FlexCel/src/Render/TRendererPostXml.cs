@@ -91,7 +91,7 @@ namespace FlexCel.Render
 				os = new TPointLabels();
 				Add(new XmlModeInfo(serieIndex, optionsIndex), os);
 			}
-			os.HandlerSetsFor(eventDrop.Label.DataPointIndex, eventDrop);
+			os.AddLabel(eventDrop.Label.DataPointIndex, eventDrop);
 		}
 
 		internal TPointLabels HasReaders(int serieIndex, int optionsIndex)
@@ -109,7 +109,7 @@ namespace FlexCel.Render
 				{
 					TPointLabel nLabel = objErr[pointIndex].GeoSpatial();
 					if (nLabel.Label != null) nLabel.Label.SeriesIndex = serieIndex; 
-					newOs.HandlerSetsFor(pointIndex, nLabel);
+					newOs.AddLabel(pointIndex, nLabel);
 				}
 				objErr = newOs;
 				Add(new XmlModeInfo(serieIndex, -1), objErr);
@@ -126,7 +126,7 @@ namespace FlexCel.Render
 	#region TPointLabels
 	internal class TPointLabels : Dictionary<int, TPointLabel>
     {
-		internal int TcpPortDefault;
+		internal int MaxPointIndex;
 		internal TPointLabel this[int curves] 
 		{ 
 			get 
@@ -136,9 +136,9 @@ namespace FlexCel.Render
 				return c;
 			}
 		}
-		internal void HandlerSetsFor(int pointIndex, TPointLabel nLabel)
+		internal void AddLabel(int pointIndex, TPointLabel nLabel)
 		{
-			if (pointIndex > TcpPortDefault) TcpPortDefault = pointIndex;
+			if (pointIndex > MaxPointIndex) MaxPointIndex = pointIndex;
 			Add(pointIndex, nLabel);
 		}
 	}

@@ -37,7 +37,7 @@ namespace FlexCel.Render
 						case TChartType.Area:
 							if (rsOptions[axisIndex].DarkResource <= 0) continue;
 							if (chartOptions[optionIndex].IsStacked() && minRange == null) minRange = new double[countSeriesForEachAxis[ax]];
-							ComputeStats(chart, series[i], g, clipArea, chartOptions[optionIndex], ((TAreaLineChartOptions)chartOptions[optionIndex]).DropBars, psOptions[ax], rsOptions[axisIndex], true, countSeriesForEachAxis[ax], minRange, ref ptsPoly, insertObject.HasReaders(i, optionIndex), null, i == 0, i == series.Length - 1, callBackAction, ref actions);
+							ComputeStats(chart, series[i], g, clipArea, chartOptions[optionIndex], ((TAreaLineChartOptions)chartOptions[optionIndex]).DropBars, psOptions[ax], rsOptions[axisIndex], true, countSeriesForEachAxis[ax], minRange, ref ptsPoly, insertObject.GetSeriesLabels(i, optionIndex), null, i == 0, i == series.Length - 1, callBackAction, ref actions);
 							break;
 
 						case TChartType.Bar:
@@ -50,7 +50,7 @@ namespace FlexCel.Render
 
 							CreateKey(chart, series[i], currentSLength[optionIndex], keySeries[optionIndex],
 								g, g.FlowOffset, clipArea, (TBarChartOptions)chartOptions[optionIndex],
-								psOptions[ax], rsOptions[axisIndex], countSeriesForEachAxis[ax], minRange, maxRange, insertObject.HasReaders(i, optionIndex), pieSlicesTheta[ax], ax);
+								psOptions[ax], rsOptions[axisIndex], countSeriesForEachAxis[ax], minRange, maxRange, insertObject.GetSeriesLabels(i, optionIndex), pieSlicesTheta[ax], ax);
 							break;
 
 						case TChartType.Line:
@@ -65,7 +65,7 @@ namespace FlexCel.Render
 							{
 								ReleaseChunk(g, imp, clipArea, rsOptions, psOptions, plotArea, plotAreaInfo, out plotAreaReleased);
 							}
-                            ComputeStats(chart, series[i], g, clipArea, chartOptions[optionIndex], ((TAreaLineChartOptions)chartOptions[optionIndex]).DropBars, psOptions[ax], rsOptions[axisIndex], false, countSeriesForEachAxis[ax], minRange, ref rt, insertObject.HasReaders(i, optionIndex), auxReaders[axisIndex], i == 0, i == series.Length - 1, callBackAction, ref actions);
+                            ComputeStats(chart, series[i], g, clipArea, chartOptions[optionIndex], ((TAreaLineChartOptions)chartOptions[optionIndex]).DropBars, psOptions[ax], rsOptions[axisIndex], false, countSeriesForEachAxis[ax], minRange, ref rt, insertObject.GetSeriesLabels(i, optionIndex), auxReaders[axisIndex], i == 0, i == series.Length - 1, callBackAction, ref actions);
 							break;
 
 						case TChartType.Pie:
@@ -75,7 +75,7 @@ namespace FlexCel.Render
 							g.EndOfWord6();
 							GetRegion(series[i], currentSLength[optionIndex], keySeries[optionIndex], chart,
 								g, imp, clipArea, (TPieChartOptions)chartOptions[optionIndex], 
-								ref ril, insertObject.HasReaders(i, optionIndex));
+								ref ril, insertObject.GetSeriesLabels(i, optionIndex));
 							g.CountEnum();
 							g.RowSize.SetClipReplace(CreateDelegate(clipArea));
 							break;
@@ -89,7 +89,7 @@ namespace FlexCel.Render
 							TRadarChartOptions ro = (TRadarChartOptions)chartOptions[optionIndex];
 							TestScope(chart, series[i], g, clipArea, 
 								ro, ro.RadarStyle, psOptions[ax], rsOptions[axisIndex], ro.RadarStyle == TChartRadarStyle.Filled, 
-								countSeriesForEachAxis[ax], ref ptsPoly, insertObject.HasReaders(i, optionIndex), callBackAction);
+								countSeriesForEachAxis[ax], ref ptsPoly, insertObject.GetSeriesLabels(i, optionIndex), callBackAction);
 							break;
 
 						case TChartType.Scatter:
@@ -100,7 +100,7 @@ namespace FlexCel.Render
 								ReleaseChunk(g, imp, clipArea, rsOptions, psOptions, plotArea, plotAreaInfo, out plotAreaReleased);
 							}
 							AsPostAsync(chart, series[i], bubbleSeries[i], g, clipArea, (TScatterChartOptions)chartOptions[optionIndex], 
-								psOptions[ax], rsOptions[axisIndex], insertObject.HasReaders(i, optionIndex), callBackAction);
+								psOptions[ax], rsOptions[axisIndex], insertObject.GetSeriesLabels(i, optionIndex), callBackAction);
 							break;
 					}
 					// This counts series per option group. It is reached only when the switch

@@ -47,7 +47,7 @@ namespace FlexCel.Render
             }
             for (int i = 0; i < this.D2sLookupX.Length; i++)
             {
-                TPointLabels points = pointLayout.HasReaders(i, this.D2sLookupX[i].ChartOptionsIndex);
+                TPointLabels points = pointLayout.GetSeriesLabels(i, this.D2sLookupX[i].ChartOptionsIndex);
                 if (points != null)
                 {
                     BusyManager placer = new BusyManager();

@@ -72,20 +72,20 @@ namespace FlexCel.Render
 				{
 					options[i].DefaultLabel.DataPointIndex = -1;
 					options[i].DefaultLabel.SeriesIndex = -1;
-					GetNamespace(-1, new TPointLabel(TUIRectangle.Empty, options[i].DefaultLabel, 0, false, null), i);
+					AddLabel(-1, new TPointLabel(TUIRectangle.Empty, options[i].DefaultLabel, 0, false, null), i);
 				}
 			}
 
 			foreach (TDataLabel l in labels)
 			{
 				if (l.LinkedTo == TLinkOption.DataLabel)
-					GetNamespace(l.SeriesIndex, new TPointLabel(TUIRectangle.Empty, l, 0, false, null), -1);
+					AddLabel(l.SeriesIndex, new TPointLabel(TUIRectangle.Empty, l, 0, false, null), -1);
 			}
 		}
 
-		private void GetNamespace(int serieIndex, TPointLabel eventDrop, int optionsIndex)
+		private void AddLabel(int serieIndex, TPointLabel eventDrop, int optionsIndex)
 		{
-			TPointLabels os = HasReaders(serieIndex, optionsIndex);
+			TPointLabels os = GetSeriesLabels(serieIndex, optionsIndex);
 			if (os == null)
 			{
 				os = new TPointLabels();
@@ -94,7 +94,7 @@ namespace FlexCel.Render
 			os.AddLabel(eventDrop.Label.DataPointIndex, eventDrop);
 		}
 
-		internal TPointLabels HasReaders(int serieIndex, int optionsIndex)
+		internal TPointLabels GetSeriesLabels(int serieIndex, int optionsIndex)
 		{
 			TPointLabels objErr;
 

@@ -107,7 +107,7 @@ namespace FlexCel.Render
 				TPointLabels newOs = new TPointLabels();
 				foreach (int pointIndex in objErr.Keys)
 				{
-					TPointLabel nLabel = objErr[pointIndex].GeoSpatial();
+					TPointLabel nLabel = objErr[pointIndex].Copy();
 					if (nLabel.Label != null) nLabel.Label.SeriesIndex = serieIndex; 
 					newOs.AddLabel(pointIndex, nLabel);
 				}
@@ -201,7 +201,7 @@ namespace FlexCel.Render
 			SlowOperations = borderLine;
 		}
 
-		public TPointLabel GeoSpatial()
+		public TPointLabel Copy()
 		{
 			TPointLabel l = (TPointLabel)MemberwiseClone();
 			if (Label != null) l.Label = (TDataLabel)Label.Clone();

@@ -197,7 +197,7 @@ internal class WriteDelete
         {
 
             TChartRenderer.ToParseable(MaxSize,
-                Setupv1[chartOptions.AxisNumber], Setupv1[chartOptions.AxisNumber].DarkResource,
+                Setupv1[chartOptions.AxisNumber], Setupv1[chartOptions.AxisNumber].RealMax,
                 false, Setupv1[chartOptions.AxisNumber].Last32Mask,
                 out _, out int axisPos, out double divXInPixels, out _);
 

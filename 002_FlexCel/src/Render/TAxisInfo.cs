@@ -12,22 +12,22 @@ internal class TAxisInfo
     /// <summary>
     /// Parametric min.
     /// </summary>
-    internal double ObjectCreation;
+    internal double ParamMin;
     
     /// <summary>
     /// Parametric max.
     /// </summary>
-    internal double CountLocals;
+    internal double ParamMax;
     
     /// <summary>
     /// Real axis min.
     /// </summary>
-    internal double EventStore;
+    internal double RealMin;
     
     /// <summary>
     /// Real axis max.
     /// </summary>
-    internal double DarkResource;
+    internal double RealMax;
 
     internal bool Users;
     internal bool CompletedEvent;
@@ -100,10 +100,10 @@ internal class TAxisInfo
 
     internal TAxisInfo(double min, double max, double realMin, double realMax, bool users, bool vbpoff, bool completedEvent, bool oauth2Version)
     {
-        ObjectCreation = min;
-        CountLocals = max;
-        EventStore = realMin;
-        DarkResource = realMax;
+        ParamMin = min;
+        ParamMax = max;
+        RealMin = realMin;
+        RealMax = realMax;
         Users = users;
         Vbpoff = vbpoff;
         CompletedEvent = completedEvent;
@@ -149,11 +149,11 @@ internal class TAxisInfo
     {
         get
         {
-            return FromHsv(ObjectCreation);
+            return FromHsv(ParamMin);
         }
         set
         {
-            ObjectCreation = HandleApply(value);
+            ParamMin = HandleApply(value);
         }
     }
 
@@ -161,11 +161,11 @@ internal class TAxisInfo
     {
         get
         {
-            return FromHsv(CountLocals);
+            return FromHsv(ParamMax);
         }
         set
         {
-            CountLocals = HandleApply(value);
+            ParamMax = HandleApply(value);
         }
     }
 
@@ -173,7 +173,7 @@ internal class TAxisInfo
     {
         get
         {
-            return HandleApply(DarkResource);
+            return HandleApply(RealMax);
         }
         set
         {
@@ -181,11 +181,11 @@ internal class TAxisInfo
             // limit is never below 1.
             if (BodyBlock && value < StatsPeriodCmd)
             {
-                DarkResource = FromHsv(StatsPeriodCmd);
+                RealMax = FromHsv(StatsPeriodCmd);
             }
             else
             {
-                DarkResource = FromHsv(value);
+                RealMax = FromHsv(value);
             }
         }
     }
@@ -194,17 +194,17 @@ internal class TAxisInfo
     {
         get
         {
-            return HandleApply(EventStore);
+            return HandleApply(RealMin);
         }
         set
         {
             if (BodyBlock && value < StatsPeriodCmd)
             {
-                EventStore = FromHsv(StatsPeriodCmd);
+                RealMin = FromHsv(StatsPeriodCmd);
             }
             else
             {
-                EventStore = FromHsv(value);
+                RealMin = FromHsv(value);
             }
         }
     }

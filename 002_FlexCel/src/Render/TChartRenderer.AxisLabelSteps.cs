@@ -226,7 +226,7 @@ namespace FlexCel.Render
 				}
 				else
 				{
-					double howmany = iterator.CountLocals - iterator.ObjectCreation + 1;
+					double howmany = iterator.ParamMax - iterator.ParamMin + 1;
 					double mode = iterator.FdSpecialName? -1 : 1;
 
 					// Labels in the first half of the circle are shifted one way, those in the
@@ -310,7 +310,7 @@ namespace FlexCel.Render
 						align.Top - 2 * Zoom
 					);
 
-					double dangle = extensions.CountLocals - extensions.ObjectCreation + 1;
+					double dangle = extensions.ParamMax - extensions.ParamMin + 1;
 
 					// Fraction of a full turn. Example: index 2 of 8 labels gives -π/2;
 					// FdSpecialName reverses the direction.

@@ -35,12 +35,12 @@ namespace FlexCel.Render
                 // On a logarithmic axis the label value is the base raised to the scaled index,
                 // for example base 10, start exponent 0, i = 2 and scale 1 give 100; otherwise it
                 // is a linear step from the start value.
-                double y = (mapObserver.BodyBlock) ? Math.Pow(mapObserver.StatsPeriodCmd, mapObserver.ScaledMin + i * scale) : mapObserver.ObjectCreation + i * scale;
+                double y = (mapObserver.BodyBlock) ? Math.Pow(mapObserver.StatsPeriodCmd, mapObserver.ScaledMin + i * scale) : mapObserver.ParamMin + i * scale;
                 if (mapObserver.FirstEvent)
                 {
                     // Date axes override the computed value and step by whole units, so the
                     // product scale*i is truncated to an int after scale alone is cast.
-                    y = UnaryPixelOps.GetOperation(mapObserver.ObjectCreation, mapObserver.Transparency, (int)scale*i, Workbook.OptionsDates1904);
+                    y = UnaryPixelOps.GetOperation(mapObserver.ParamMin, mapObserver.Transparency, (int)scale*i, Workbook.OptionsDates1904);
                 }
                 bool incompatibleWithSomeObjects; bool dateFound; int digits;
                 TRichString result = OnLayerAdded(y, hyperlink, ref color, this.Workbook, out incompatibleWithSomeObjects, out dateFound, out digits, false);
@@ -206,14 +206,14 @@ namespace FlexCel.Render
                     // single-line axis.
                     if (axis.FIsAggregated.MajorTickType != TTickType.None && !GetCsrfToken(axis, true))
                     {
-                        TestCAsA(styleCache, pen, dataGridRect, majorRect, axis, otherAxis, axis.DarkResource, tickSize, minorTicks, hasSiblings, axis.Transparency, true, false, TcpPackage.Toplevel);
+                        TestCAsA(styleCache, pen, dataGridRect, majorRect, axis, otherAxis, axis.RealMax, tickSize, minorTicks, hasSiblings, axis.Transparency, true, false, TcpPackage.Toplevel);
                     }
 
                     if (axis.FIsAggregated.MinorTickType != TTickType.None && !GetCsrfToken(axis, false))
                     {
                         // Major and minor ticks share one list, so the major pass runs first and
                         // the minor pass sees what it collected.
-                        TestCAsA(styleCache, pen, dataGridRect, minorRect, axis, otherAxis, axis.EventStore, tickSize, minorTicks, hasSiblings, axis.FailOperation, true, true, TcpPackage.Toplevel);
+                        TestCAsA(styleCache, pen, dataGridRect, minorRect, axis, otherAxis, axis.RealMin, tickSize, minorTicks, hasSiblings, axis.FailOperation, true, true, TcpPackage.Toplevel);
                     }
                 }
 

@@ -36,7 +36,7 @@ namespace FlexCel.Render
             // relPos2 is the crossing point as a fraction of the other axis range; a zero range or
             // a SingleLine axis uses 0 to avoid dividing by zero. Example: crossing 25 on a range
             // 0..100 gives 0.25.
-            double relPos2 = otherAxis.CountLocals == otherAxis.ObjectCreation || otherAxis.SingleLine ? 0 : 
+            double relPos2 = otherAxis.ParamMax == otherAxis.ParamMin || otherAxis.SingleLine ? 0 : 
                 (otherAxis.ScaledUnit - min2) / (otherAxis.ScaledMax - otherAxis.ScaledMin);
 
             double lowLimit = axis.Vbpoff ? rect.Top : rect.Left;
@@ -124,7 +124,7 @@ namespace FlexCel.Render
                 MapConstructor(canvas, plotRect, axis, otherAxis, axisPos, sizef.Height, originalLabelsLow, axis.Last32Mask, Workbook.OptionsDates1904);
             }
 
-            double axisScale = axis.DarkResource;
+            double axisScale = axis.RealMax;
 
             // With Obsolete set and FirstEvent clear, the scale is forced to 1 so labels are still
             // stepped; a zero scale leaves nothing to step through.
@@ -168,7 +168,7 @@ namespace FlexCel.Render
 
             double canvasParentRotation = 0f;
 
-            if (axis.CountLocals > axis.ObjectCreation)
+            if (axis.ParamMax > axis.ParamMin)
             {
                 if (axis.FirstEvent) //skip one category on the low end.
                 {
@@ -275,8 +275,8 @@ namespace FlexCel.Render
             int countCols = 1;
             // checked makes an out-of-range category bound throw instead of wrapping to a wrong
             // index.
-            int first = checked((int)axis.ObjectCreation);
-            int count = checked((int)axis.CountLocals);
+            int first = checked((int)axis.ParamMin);
+            int count = checked((int)axis.ParamMax);
             if (axis.Cstyle != null)
             {
                 countCols = axis.Cstyle.GetLength(1);

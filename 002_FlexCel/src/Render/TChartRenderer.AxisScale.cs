@@ -9,8 +9,8 @@ catAxis.AxisLineOptions;axis.FIsAggregated=catAxis.TickOptions;
 axis.Requests=catAxis.RangeOptions;axis.Painting=
 catAxis.Caption;if(catAxis.RangeOptions!=null){axis.ThreadRand=
 catAxis.RangeOptions.ValueAxisAtMaxCategory;}Core.TCategoryAxisOptions options=catAxis.AxisOptions;if((options&Core.
-TCategoryAxisOptions.AutoMin)==0){axis.TheFilePath=false;axis.ObjectCreation=catAxis.
-Min;}if((options&Core.TCategoryAxisOptions.AutoMax)==0){axis.CmapType=false;axis.CountLocals=
+TCategoryAxisOptions.AutoMin)==0){axis.TheFilePath=false;axis.ParamMin=catAxis.
+Min;}if((options&Core.TCategoryAxisOptions.AutoMax)==0){axis.CmapType=false;axis.ParamMax=
 catAxis.Max;}if((options&Core.TCategoryAxisOptions.AutoMajor)==0){axis.RecordRead=false;axis.
 RealMaxValue=catAxis.MajorValue;}if((options&Core.TCategoryAxisOptions.AutoMinor)==0){axis.
 Preferred32Bit=false;axis.RealMinValue=catAxis.MinorValue;}if((options&Core.
@@ -44,7 +44,7 @@ TAxisInfo axis,bool skipMaxRounding){double upperFactor=axis.SingleLine?1:AzureR
 // Single-line axes add no extra margin: the upper factor is 1 and the lower factor is 0.
 double lowerFactor=axis.SingleLine?0:CssUrlRegex;AsObservable(axis,axis.TheFilePath,
 axis.CmapType);OnSwitchMode(canvas,bounds,fontScaler,
-zoom,axis);if(axis.DarkResource==0d){return;}RequestPurge(axis);
+zoom,axis);if(axis.RealMax==0d){return;}RequestPurge(axis);
 // An automatic maximum is pushed outward to a multiple of the step after adding the margin factor.
 // A negative maximum is floored and never rises above 0. This is skipped when the maximum is 0 or
 // when the caller asks.
@@ -54,23 +54,23 @@ if(axis.CmapType&&axis.ScaledMax!=0d&&!skipMaxRounding){
 double positiveSpan=axis.ScaledMax-Math.Max(0d,axis.ScaledMin);
 double negativeSpan=-axis.ScaledMin+Math.Min(0d,axis.ScaledMax);
 {if(axis.ScaledMax>0d){axis.ScaledMax=Math.Ceiling((Math.
-Max(0d,axis.ScaledMin)+positiveSpan*upperFactor)/axis.DarkResource)*axis.
-DarkResource;}else{axis.ScaledMax=Math.Floor((-axis.ScaledMax-
-negativeSpan*lowerFactor)/axis.DarkResource)*-axis.DarkResource;if(axis.ScaledMax>
+Max(0d,axis.ScaledMin)+positiveSpan*upperFactor)/axis.RealMax)*axis.
+RealMax;}else{axis.ScaledMax=Math.Floor((-axis.ScaledMax-
+negativeSpan*lowerFactor)/axis.RealMax)*-axis.RealMax;if(axis.ScaledMax>
 0d){axis.ScaledMax=0d;}}}}if(axis.TheFilePath&&axis.
 ScaledMin!=0d){double positiveSpan=axis.ScaledMax-Math.Max(0d,axis.
 ScaledMin);double negativeSpan=-axis.ScaledMin+Math.Min(0d,axis.
 ScaledMax);{if(axis.ScaledMin<0d){axis.ScaledMin=
-Math.Ceiling((-Math.Min(0d,axis.ScaledMax)+negativeSpan*upperFactor)/axis.DarkResource)*-
-axis.DarkResource;}else{axis.ScaledMin=Math.Floor((axis.
-ScaledMin-positiveSpan*lowerFactor)/axis.DarkResource)*axis.DarkResource;if(axis.
+Math.Ceiling((-Math.Min(0d,axis.ScaledMax)+negativeSpan*upperFactor)/axis.RealMax)*-
+axis.RealMax;}else{axis.ScaledMin=Math.Floor((axis.
+ScaledMin-positiveSpan*lowerFactor)/axis.RealMax)*axis.RealMax;if(axis.
 ScaledMin<0d){axis.ScaledMin=0d;}}}}if(!axis.CompletedEvent){
 // Unless CompletedEvent is set, automatic limits are clamped to the range -100..100.
-if(axis.CmapType&&axis.CountLocals>100){axis.CountLocals=100;}if(axis.
-TheFilePath&&axis.ObjectCreation<-100){axis.ObjectCreation=-100;}}if(axis.
-CountLocals-axis.ObjectCreation<=0d){return;}NumberCast(axis);}static void RequestPurge(TAxisInfo
- axis){if(axis.Preferred32Bit){axis.EventStore=axis.
-DarkResource/5d;}if(axis.BodyBlock&&axis.EventStore<1){axis.EventStore=
+if(axis.CmapType&&axis.ParamMax>100){axis.ParamMax=100;}if(axis.
+TheFilePath&&axis.ParamMin<-100){axis.ParamMin=-100;}}if(axis.
+ParamMax-axis.ParamMin<=0d){return;}NumberCast(axis);}static void RequestPurge(TAxisInfo
+ axis){if(axis.Preferred32Bit){axis.RealMin=axis.
+RealMax/5d;}if(axis.BodyBlock&&axis.RealMin<1){axis.RealMin=
 1d;}}static void OnSwitchMode(Core.IFlxGraphics canvas,Core.TUIRectangle bounds,Core.InputModel fontScaler,
 double zoom,TAxisInfo axis){double upperFactor=axis.SingleLine?1:AzureRefresh;
 // The first step is a fifth of the span, snapped down to 1, 2 or 5 times a power of ten. For
@@ -82,7 +82,7 @@ ScaledMax-axis.ScaledMin)*(upperFactor+lowerFactor));}else{positiveStep=HeaderMo
 ScaledMax*upperFactor);}}}{if(axis.ScaledMin<0d){if(axis.
 ScaledMax<0d){negativeStep=HeaderMotion((-axis.ScaledMin+axis.
 ScaledMax)*(upperFactor+lowerFactor));}else{negativeStep=HeaderMotion(axis.ScaledMin*upperFactor);}}}{axis.
-DarkResource=Math.Max(negativeStep,positiveStep);if(axis.DarkResource>0d&&axis.ScaledMax-axis.
+RealMax=Math.Max(negativeStep,positiveStep);if(axis.RealMax>0d&&axis.ScaledMax-axis.
 ScaledMin>0d){double length=axis.Vbpoff?bounds.Width:bounds.
 Height;if(length<=0d){return;}Core.TUIFont font=fontScaler.OpenIfClosed(axis.Graph1.Font,zoom);
 // The label height is the height of "M" plus 10%, scaled by InitializeApp. Stacked text uses a
@@ -93,8 +93,8 @@ double labelHeight=canvas.MeasureString(Core.TTextAndUnicodeInfo.M,font,(Core.TU
 // it) until one step covers at least a label height. For example, a 300 px axis over 0..100 gives
 // 3 px per unit, so a step of 10 is 30 px; with 40 px labels the step grows to 20, which is 60 px.
 double scale=length/(axis.ScaledMax-axis.ScaledMin);while(
-scale*axis.DarkResource<labelHeight){axis.DarkResource=JsonOnly(axis.DarkResource);}
-}}if(axis.BodyBlock&&axis.DarkResource<1d){axis.DarkResource=1d;}}}
+scale*axis.RealMax<labelHeight){axis.RealMax=JsonOnly(axis.RealMax);}
+}}if(axis.BodyBlock&&axis.RealMax<1d){axis.RealMax=1d;}}}
 /// <summary>
 /// Category axes count points from 1 to the point count, with a step of 1 unless the range options
 /// give a tick frequency. Only the first series drawn on this axis supplies the category values and
@@ -102,22 +102,22 @@ scale*axis.DarkResource<labelHeight){axis.DarkResource=JsonOnly(axis.DarkResourc
 /// </summary>
 static void DeleteList(Core.TUIRectangle bounds,TAxisInfo axis,int axisNumber,
 Core.ChartSeries[]series,Core.TChartOptions[]chartOptions,int[]pointCounts)
-{if(axis.TheFilePath){axis.ObjectCreation=1d;}if(axis.CmapType
-){axis.CountLocals=pointCounts[axisNumber];}if(axis.
-RecordRead){axis.DarkResource=1d;{if(axis.Requests!=null){axis.
+{if(axis.TheFilePath){axis.ParamMin=1d;}if(axis.CmapType
+){axis.ParamMax=pointCounts[axisNumber];}if(axis.
+RecordRead){axis.RealMax=1d;{if(axis.Requests!=null){axis.
 RealMaxValue=axis.Requests.TickFrequency;}}}if(axis.Preferred32Bit){
 // The series index is 1-based here, so every array access uses i-1.
-axis.EventStore=axis.DarkResource/2d;}for(int i=1;i<=series.Length;
+axis.RealMin=axis.RealMax/2d;}for(int i=1;i<=series.Length;
 i=checked(i+1)){int optionsIndex=series[checked(i-1)].ChartOptionsIndex;Core.TChartOptions options=chartOptions[optionsIndex];if(
 !IsKnownType(options.ChartType)&&options.AxisNumber==axisNumber){int firstCol;int lastCol;{axis.Cstyle=DeepClone(series[
 checked(i-1)].CategoriesValuesArray,out firstCol,out lastCol);if(axis.Cstyle==null){break;}}{axis.XapUri=GetPerson(
 series[checked(i-1)].CategoriesFormatsArray,firstCol,lastCol);}break;}}NumberCast(axis);int offset=TestTwelve(
 axis);{if(checked(pointCounts[axisNumber]-(1-offset))>0){double pointSize=(axis.
 Vbpoff?bounds.Width:bounds.Height)/checked(pointCounts[axisNumber]-(1-
-offset));axis.Last32Mask=offset*pointSize/2d;}}if(axis.BodyBlock&&axis.DarkResource<1d){
+offset));axis.Last32Mask=offset*pointSize/2d;}}if(axis.BodyBlock&&axis.RealMax<1d){
 // If every category column is empty, firstCol equals the column count and lastCol is -1. MakeMacro
 // then returns the array unchanged instead of an empty one.
-axis.DarkResource=1d;}}static object[,]DeepClone(object[,]values,out int firstCol,
+axis.RealMax=1d;}}static object[,]DeepClone(object[,]values,out int firstCol,
 out int lastCol){if(values==null){firstCol=0;lastCol=
 0;return values;}firstCol=GenerateInc(values);lastCol=
 HandleDragOver(values);return MakeMacro(values,firstCol,lastCol);

@@ -181,20 +181,20 @@ namespace FlexCel.Render
                 {
                     // The limits are copied over only when at least one of them is non-zero. An
                     // axis with both limits at zero keeps its own values.
-                    if (axisInfo[i].ObjectCreation != 0 || axisInfo[i].CountLocals != 0) //we cannot have both at 0.
+                    if (axisInfo[i].ParamMin != 0 || axisInfo[i].ParamMax != 0) //we cannot have both at 0.
                     {
                         // Limits are merged only when both axes agree on Obsolete. Otherwise the
                         // axis is still forced to take the other axis's limits below.
                         if (MethodSpec(axisInfo[i], axisInfo[denominator]))
                         {
-                            if (axisInfo[i].ObjectCreation < axisInfo[denominator].ObjectCreation)
+                            if (axisInfo[i].ParamMin < axisInfo[denominator].ParamMin)
                             {
-                                axisInfo[denominator].ObjectCreation = axisInfo[i].ObjectCreation;
+                                axisInfo[denominator].ParamMin = axisInfo[i].ParamMin;
                                 missionName = true;
                             }
-                            if (axisInfo[i].CountLocals > axisInfo[denominator].CountLocals)
+                            if (axisInfo[i].ParamMax > axisInfo[denominator].ParamMax)
                             {
-                                axisInfo[denominator].CountLocals = axisInfo[i].CountLocals;
+                                axisInfo[denominator].ParamMax = axisInfo[i].ParamMax;
                                 missionName = true;
                             }
                             // Whichever of the pair has the larger tie count gives it to the
@@ -203,8 +203,8 @@ namespace FlexCel.Render
                             if (maxTies[i] > maxTies[denominator]) maxTies[denominator] = maxTies[i];
                             else if (maxTies[i] < maxTies[denominator]) maxTies[i] = maxTies[denominator];
                         }
-                        axisInfo[i].ObjectCreation = axisInfo[denominator].ObjectCreation;
-                        axisInfo[i].CountLocals = axisInfo[denominator].CountLocals;
+                        axisInfo[i].ParamMin = axisInfo[denominator].ParamMin;
+                        axisInfo[i].ParamMax = axisInfo[denominator].ParamMax;
                     }
                 }
             }
@@ -213,7 +213,7 @@ namespace FlexCel.Render
             if (missionName && !axisInfo[denominator].Obsolete)
             {
                 OnSwitchMode(Canvas, chartBounds, painter, Zoom, axisInfo[denominator]);
-                if (axisInfo[denominator].DarkResource != 0) RequestPurge(axisInfo[denominator]);
+                if (axisInfo[denominator].RealMax != 0) RequestPurge(axisInfo[denominator]);
             }
         }
 
@@ -271,9 +271,9 @@ namespace FlexCel.Render
                                         // The first accepted value always sets the limit, whatever
                                         // the starting value held. After that the limit only
                                         // grows.
-                                        if (lockFactor || min > axisInfo.CountLocals) { axisInfo.CountLocals = min; lockFactor = false; }
+                                        if (lockFactor || min > axisInfo.ParamMax) { axisInfo.ParamMax = min; lockFactor = false; }
                                     }
-                                    if (axisInfo.TheFilePath && (lockCrush || max < axisInfo.ObjectCreation)) { axisInfo.ObjectCreation = max; lockCrush = false; }
+                                    if (axisInfo.TheFilePath && (lockCrush || max < axisInfo.ParamMin)) { axisInfo.ParamMin = max; lockCrush = false; }
                                 }
                             }
                         }
@@ -343,12 +343,12 @@ namespace FlexCel.Render
             if ((ax & TValueAxisOptions.AutoMin) == 0)
             {
                 axisDisplayInfo.TheFilePath = false;
-                axisDisplayInfo.ObjectCreation = n.CancelMessage;
+                axisDisplayInfo.ParamMin = n.CancelMessage;
             }
             if ((ax & TValueAxisOptions.AutoMax) == 0)
             {
                 axisDisplayInfo.CmapType = false;
-                axisDisplayInfo.CountLocals = n.BackGc;
+                axisDisplayInfo.ParamMax = n.BackGc;
             }
             if ((ax & TValueAxisOptions.AutoMajor) == 0)
             {

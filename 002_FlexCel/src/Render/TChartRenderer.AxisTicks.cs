@@ -19,8 +19,8 @@ namespace FlexCel.Render
 		{
 			if (axis.RecordRead)
 			{
-				axis.DarkResource = 1;
-				if ((axis.CountLocals - axis.ObjectCreation) > 0)
+				axis.RealMax = 1;
+				if ((axis.ParamMax - axis.ParamMin) > 0)
 				{
 					double axisLength = axis.Vbpoff ? plotArea.Width: plotArea.Height;
 					TUIFont labelFont = model.OpenIfClosed(axis.Graph1.Font, Zoom);
@@ -28,21 +28,21 @@ namespace FlexCel.Render
 					double maxTickHeight = Canvas.MeasureString(TTextAndUnicodeInfo.M, labelFont).Height * 1.1;
 					maxTickHeight *= InitializeApp(axis);
 
-					double tickSpacing = axisLength / (axis.CountLocals - axis.ObjectCreation) * UnaryPixelOps.GetTuple(axis.Transparency);
+					double tickSpacing = axisLength / (axis.ParamMax - axis.ParamMin) * UnaryPixelOps.GetTuple(axis.Transparency);
 
-					while (tickSpacing > 0 && tickSpacing * axis.DarkResource < maxTickHeight)
+					while (tickSpacing > 0 && tickSpacing * axis.RealMax < maxTickHeight)
 					{
-						axis.DarkResource = JsonOnly(axis.DarkResource);
+						axis.RealMax = JsonOnly(axis.RealMax);
 					}
 				}
 			}
 
-			axis.ClrTypes = UnaryPixelOps.GetOperation(axis.ObjectCreation, axis.Barrier, checked((int)axis.ClrTypes - 1), Workbook.OptionsDates1904);
+			axis.ClrTypes = UnaryPixelOps.GetOperation(axis.ParamMin, axis.Barrier, checked((int)axis.ClrTypes - 1), Workbook.OptionsDates1904);
 
 
 			NumberCast(axis);
 
-			if (axis.CountLocals <= axis.ObjectCreation)
+			if (axis.ParamMax <= axis.ParamMin)
 			{
 				axis.Last32Mask = 0;
 				return ;
@@ -51,7 +51,7 @@ namespace FlexCel.Render
 
 			double pAux = axis.Vbpoff ? plotArea.Width: plotArea.Height;
 			int tickRef = checked(tickCount * UnaryPixelOps.GetTuple(axis.Barrier));
-			double catColWidth = pAux / (axis.CountLocals - axis.ObjectCreation + tickRef);
+			double catColWidth = pAux / (axis.ParamMax - axis.ParamMin + tickRef);
 			double offset = catColWidth * tickRef / 2;
 			axis.Last32Mask = offset;
 		}
@@ -61,17 +61,17 @@ namespace FlexCel.Render
 		{
 			if (axis.ThreadRand)
 			{
-				axis.ClrTypes = axis.CountLocals;
+				axis.ClrTypes = axis.ParamMax;
 			}
 
-			if (axis.ClrTypes > axis.CountLocals)
+			if (axis.ClrTypes > axis.ParamMax)
 			{
-				axis.ClrTypes = axis.CountLocals;
+				axis.ClrTypes = axis.ParamMax;
 			}
 
-			if (axis.ClrTypes < axis.ObjectCreation)
+			if (axis.ClrTypes < axis.ParamMin)
 			{
-				axis.ClrTypes = axis.ObjectCreation;
+				axis.ClrTypes = axis.ParamMin;
 			}
 		}
 

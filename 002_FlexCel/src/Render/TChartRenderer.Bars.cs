@@ -65,7 +65,7 @@ namespace FlexCel.Render
 
 			if (map.BodyBlock)
 			{
-				if (!barChartOptions.IsStacked() && clr < map.ObjectCreation) clr2 = map.ObjectCreation;
+				if (!barChartOptions.IsStacked() && clr < map.ParamMin) clr2 = map.ParamMin;
 				// Stacked bars on this scale start from the smallest positive double, since zero
 				// cannot be placed on it.
 				if (barChartOptions.IsStacked()) clr2 = double.Epsilon;

@@ -45,14 +45,14 @@ namespace FlexCel.Render
 			if (locations.UncachedChunk != null && locations.UncachedChunk.MajorGridLines != null)
 				using (FlexCel.Core.TUIPen pen = CreateEvents(locations.UncachedChunk))
 				if (pen != null)
-					TestCAsA(expr_not_supported, pen, expr_not_supported.ShowHelpCmd, expr_not_supported.ShowHelpCmd, locations, put, locations.DarkResource, invocation_error, display_date, convert_failure, locations.Transparency, false, false, TcpPackage.FIsParam);
+					TestCAsA(expr_not_supported, pen, expr_not_supported.ShowHelpCmd, expr_not_supported.ShowHelpCmd, locations, put, locations.RealMax, invocation_error, display_date, convert_failure, locations.Transparency, false, false, TcpPackage.FIsParam);
 
 
 			//Create small grid lines
 			if (locations.UncachedChunk != null && locations.UncachedChunk.MinorGridLines != null)
 				using (FlexCel.Core.TUIPen pen = ReadResource(locations.UncachedChunk))
 				if (pen != null)
-					TestCAsA(expr_not_supported, pen, expr_not_supported.ShowHelpCmd, expr_not_supported.ShowHelpCmd, locations, put, locations.EventStore, invocation_error, display_date, convert_failure, locations.FailOperation, true, true, TcpPackage.FIsParam);
+					TestCAsA(expr_not_supported, pen, expr_not_supported.ShowHelpCmd, expr_not_supported.ShowHelpCmd, locations, put, locations.RealMin, invocation_error, display_date, convert_failure, locations.FailOperation, true, true, TcpPackage.FIsParam);
 
 			//Do a second pass for the grid lines. We use the display_date list as a buffer.
 			if (locations.UncachedChunk != null && locations.UncachedChunk.MajorGridLines != null)
@@ -63,7 +63,7 @@ namespace FlexCel.Render
 					// true), sees no value from the minor pass and repeats every major line on top
 					// of the minor lines.
 					display_date.Clear();
-					TestCAsA(expr_not_supported, pen, expr_not_supported.ShowHelpCmd, expr_not_supported.ShowHelpCmd, locations, put, locations.DarkResource, invocation_error, display_date, convert_failure, locations.Transparency, true, false, TcpPackage.FIsParam);
+					TestCAsA(expr_not_supported, pen, expr_not_supported.ShowHelpCmd, expr_not_supported.ShowHelpCmd, locations, put, locations.RealMax, invocation_error, display_date, convert_failure, locations.Transparency, true, false, TcpPackage.FIsParam);
 				}
 		}
 
@@ -91,7 +91,7 @@ namespace FlexCel.Render
 			while (duplicate * consoleError <= iteration_ended + Inited)
 			{
 				double code_closeCallback = length_after * majorBuilds;
-				if (scale.FirstEvent) code_closeCallback = UnaryPixelOps.GetOperation(scale.ObjectCreation, dateUnits, checked((int)(majorBuilds) * length_after), valuesOnTicks);
+				if (scale.FirstEvent) code_closeCallback = UnaryPixelOps.GetOperation(scale.ParamMin, dateUnits, checked((int)(majorBuilds) * length_after), valuesOnTicks);
 
 				// yValues is kept sorted so BinarySearch works; a negative result is the bitwise
 				// complement of the insertion point, and inserting there keeps the order while
@@ -120,16 +120,16 @@ namespace FlexCel.Render
 		{
 			// For date axes the position is mapped from the date reached after logger_gif major
 			// units, so months of unequal length are spaced proportionally instead of evenly.
-			if (axis.FirstEvent && axis.CountLocals > axis.ObjectCreation)
+			if (axis.FirstEvent && axis.ParamMax > axis.ParamMin)
 			{
-				double span_needs_baseline = UnaryPixelOps.GetOperation(axis.ObjectCreation, packages, checked((int)(worksheets) * logger_gif), on_tinted);
+				double span_needs_baseline = UnaryPixelOps.GetOperation(axis.ParamMin, packages, checked((int)(worksheets) * logger_gif), on_tinted);
 				double available = driverOptions.Width;
 				if (!axis.Vbpoff) available = driverOptions.Height;
 				available -= 2 * logDebug;
 				// Pixel offset from the start is the available length times the fraction of the
 				// date span covered; the date is computed once more per call, so only this formula
 				// links index to position.
-				double collecting = (available * (span_needs_baseline - axis.ObjectCreation)) / (axis.CountLocals - axis.ObjectCreation);
+				double collecting = (available * (span_needs_baseline - axis.ParamMin)) / (axis.ParamMax - axis.ParamMin);
 				return store + account * (collecting);
 			}
 			else if (axis.BodyBlock & options_mounted) //Write minor ticks
@@ -210,7 +210,7 @@ namespace FlexCel.Render
 					{
 						// One spoke per category; the checked cast throws instead of producing a
 						// wrong count on overflow. A scale from 1 to 6 gives 6 spokes.
-						int numi = checked((int)another_ack.CountLocals - (int)another_ack.ObjectCreation + 1);
+						int numi = checked((int)another_ack.ParamMax - (int)another_ack.ParamMin + 1);
 						GetDropTarget(nonceObservation, linePen, dataRange, numi);
 					}
 				}
@@ -225,12 +225,12 @@ namespace FlexCel.Render
 				{
 					if (selection == TcpPackage.Unmatched_Received)
 					{
-						int num = checked((int)otherEvent.CountLocals - (int)otherEvent.ObjectCreation + 1);
+						int num = checked((int)otherEvent.ParamMax - (int)otherEvent.ParamMin + 1);
 						DoFlush(nonceObservation, num, another_ack.FdSpecialName, linePen, availableRange, dataRange, other_tasks_obs);
 					}
 					else if (selection == TcpPackage.FIsParam)
 					{
-						int num2 = checked((int)otherEvent.CountLocals - (int)otherEvent.ObjectCreation + 1);
+						int num2 = checked((int)otherEvent.ParamMax - (int)otherEvent.ParamMin + 1);
 						PopAndAppend(nonceObservation, num2, another_ack.FdSpecialName, linePen, dataRange, other_tasks_obs);
 					}
 				}

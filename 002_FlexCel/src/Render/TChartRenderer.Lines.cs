@@ -59,8 +59,8 @@ internal partial class TChartRenderer :TBaseChartRenderer{
         if (Series == null || Series.DataValues == null || Series.CategoriesValues == null) return;
         // The series is skipped unless each axis has a non-empty range, which keeps the divisors
         // below nonzero.
-        if (SourceHsv.CountLocals <= SourceHsv.ObjectCreation) return;
-        if (DestHsv.CountLocals <= DestHsv.ObjectCreation) return;
+        if (SourceHsv.ParamMax <= SourceHsv.ParamMin) return;
+        if (DestHsv.ParamMax <= DestHsv.ParamMin) return;
 
         double w = R.Width;
         double h = R.Height;

@@ -292,12 +292,12 @@ namespace FlexCel.Render
                 {
                     if (markScrollable == null || !markScrollable[i])
                     {
-                        double itemsLog = visibleItems.CountLocals - visibleItems.ObjectCreation;
+                        double itemsLog = visibleItems.ParamMax - visibleItems.ParamMin;
                         double diff = itemsLog == 0 ? 0 : squirrelGrant.Width / itemsLog;
 
                         WriteLongFixed(squirrelGrant.Left, visibleItems, unhandledCertainly, canvas, decarceration[i], yErrorBars, TChartErrorBarDirection.Horizontal, wroteMultiple[i], diff);
 
-                        double itemsLog2 = unhandledCertainly.CountLocals - unhandledCertainly.ObjectCreation;
+                        double itemsLog2 = unhandledCertainly.ParamMax - unhandledCertainly.ParamMin;
                         double diff2 = itemsLog2 == 0 ? 0 : squirrelGrant.Height / itemsLog2;
                         WriteLongFixed(squirrelGrant.Top, visibleItems, unhandledCertainly, canvas,  decarceration[i], xErrorBars, TChartErrorBarDirection.Vertical, wroteMultiple[i], -diff2);
                     }
@@ -317,11 +317,11 @@ namespace FlexCel.Render
                 {
                     if (forcesFill == TChartErrorBarDirection.Horizontal)
                     {
-                        position = asoffset + (-speedsImages.ObjectCreation + errorBars.StdAvg) * diff;
+                        position = asoffset + (-speedsImages.ParamMin + errorBars.StdAvg) * diff;
                     }
                     else
                     {
-                        position = asoffset - (speedsCommodities.CountLocals - errorBars.StdAvg) * diff;
+                        position = asoffset - (speedsCommodities.ParamMax - errorBars.StdAvg) * diff;
 
                     }
                 }

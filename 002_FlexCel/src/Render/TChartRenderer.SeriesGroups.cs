@@ -35,13 +35,13 @@ namespace FlexCel.Render
                     switch (chartOptions[optionIndex].ChartType)
 					{
 						case TChartType.Area:
-							if (rsOptions[axisIndex].DarkResource <= 0) continue;
+							if (rsOptions[axisIndex].RealMax <= 0) continue;
 							if (chartOptions[optionIndex].IsStacked() && minRange == null) minRange = new double[countSeriesForEachAxis[ax]];
 							ComputeStats(chart, series[i], g, clipArea, chartOptions[optionIndex], ((TAreaLineChartOptions)chartOptions[optionIndex]).DropBars, psOptions[ax], rsOptions[axisIndex], true, countSeriesForEachAxis[ax], minRange, ref ptsPoly, insertObject.GetSeriesLabels(i, optionIndex), null, i == 0, i == series.Length - 1, callBackAction, ref actions);
 							break;
 
 						case TChartType.Bar:
-							if (rsOptions[axisIndex].DarkResource <= 0) continue;
+							if (rsOptions[axisIndex].RealMax <= 0) continue;
 							if (chartOptions[optionIndex].IsStacked())
 							{
 								if (minRange == null) minRange = new double[countSeriesForEachAxis[ax]];
@@ -54,7 +54,7 @@ namespace FlexCel.Render
 							break;
 
 						case TChartType.Line:
-							if (rsOptions[axisIndex].DarkResource <= 0) continue;
+							if (rsOptions[axisIndex].RealMax <= 0) continue;
                             if (chartOptions[optionIndex].IsStacked() && minRange == null) minRange = new double[countSeriesForEachAxis[ax]];
 							TPointF[] rt = null;
 
@@ -81,7 +81,7 @@ namespace FlexCel.Render
 							break;
 
 						case TChartType.Radar:
-							if (rsOptions[axisIndex].DarkResource <= 0 || psOptions[ax].DarkResource <= 0) continue;
+							if (rsOptions[axisIndex].RealMax <= 0 || psOptions[ax].RealMax <= 0) continue;
 							if (!plotAreaReleased)
 							{
 								ReleaseChunk(g, imp, clipArea, rsOptions, psOptions, plotArea, plotAreaInfo, out plotAreaReleased);
@@ -94,7 +94,7 @@ namespace FlexCel.Render
 
 						case TChartType.Scatter:
 						case TChartType.Bubble:
-							if (rsOptions[axisIndex].DarkResource <= 0 || psOptions[ax].DarkResource <= 0) continue;
+							if (rsOptions[axisIndex].RealMax <= 0 || psOptions[ax].RealMax <= 0) continue;
 							if (!plotAreaReleased)
 							{
 								ReleaseChunk(g, imp, clipArea, rsOptions, psOptions, plotArea, plotAreaInfo, out plotAreaReleased);
@@ -202,15 +202,15 @@ namespace FlexCel.Render
 			                // The flag is true while the axis has had no value yet, so the first
 			                // value seen sets the bound instead of being compared with the initial
 			                // zero.
-			                if (overMax[axisIndex] || curPositiveAccum > psOptions[axisIndex].CountLocals)
+			                if (overMax[axisIndex] || curPositiveAccum > psOptions[axisIndex].ParamMax)
 			                {
-			                    psOptions[axisIndex].CountLocals = curPositiveAccum;
+			                    psOptions[axisIndex].ParamMax = curPositiveAccum;
 			                    overMax[axisIndex] = false;
 			                }
 
-			                if (underMin[axisIndex] || curNegativeAccum < psOptions[axisIndex].ObjectCreation)
+			                if (underMin[axisIndex] || curNegativeAccum < psOptions[axisIndex].ParamMin)
 			                {
-			                    psOptions[axisIndex].ObjectCreation = curNegativeAccum;
+			                    psOptions[axisIndex].ParamMin = curNegativeAccum;
 			                    underMin[axisIndex] = false;
 			                }
 			            }
@@ -387,15 +387,15 @@ namespace FlexCel.Render
 						            // percentages. Raw sums here would give the wrong scale.
 						            if (stackedMode != TStackedMode.Stacked100)
 						            {
-						                if (reCalculateMax[axisIndex] || cMax > psOptions[axisIndex].CountLocals)
+						                if (reCalculateMax[axisIndex] || cMax > psOptions[axisIndex].ParamMax)
 						                {
-						                    psOptions[axisIndex].CountLocals = cMax;
+						                    psOptions[axisIndex].ParamMax = cMax;
 						                    reCalculateMax[axisIndex] = false;
 						                }
 
-						                if (reCalculateMin[axisIndex] || cMin < psOptions[axisIndex].ObjectCreation)
+						                if (reCalculateMin[axisIndex] || cMin < psOptions[axisIndex].ParamMin)
 						                {
-						                    psOptions[axisIndex].ObjectCreation = cMin;
+						                    psOptions[axisIndex].ParamMin = cMin;
 						                    reCalculateMin[axisIndex] = false;
 						                }
 						            }
@@ -433,17 +433,17 @@ namespace FlexCel.Render
 				bool added = false;
 				// If every value is zero, min and max coincide, so the max is bumped to 1 to give
 				// the axis a non-empty span.
-				if (psOptions[i].CmapType && psOptions[i].ObjectCreation == psOptions[i].CountLocals && psOptions[i].ObjectCreation == 0)
+				if (psOptions[i].CmapType && psOptions[i].ParamMin == psOptions[i].ParamMax && psOptions[i].ParamMin == 0)
 				{
-					psOptions[i].CountLocals = psOptions[i].ObjectCreation + 1;
+					psOptions[i].ParamMax = psOptions[i].ParamMin + 1;
 					added = true;
 				}
 
 				// If min is still above max after scaling, max becomes twice the min so the range
 				// is positive. Example: a min of 5 gives a max of 10.
-				if (psOptions[i].CmapType && psOptions[i].ObjectCreation > psOptions[i].CountLocals)
+				if (psOptions[i].CmapType && psOptions[i].ParamMin > psOptions[i].ParamMax)
 				{
-					psOptions[i].CountLocals = psOptions[i].ObjectCreation * 2;
+					psOptions[i].ParamMax = psOptions[i].ParamMin * 2;
 					added = true;
 				}
 				TestDateUTC(Canvas, cellArea, imp, Zoom, psOptions[i], added);
@@ -461,9 +461,9 @@ namespace FlexCel.Render
 		{
 			if (op.IUnknown == 0) return;
 		    const double BX = 6.66;
-		    double add = (op.CountLocals - op.ObjectCreation) / BX * op.IUnknown / 100;
-			if (op.CmapType) op.CountLocals += add;
-			if (op.TheFilePath) op.ObjectCreation -= add;
+		    double add = (op.ParamMax - op.ParamMin) / BX * op.IUnknown / 100;
+			if (op.CmapType) op.ParamMax += add;
+			if (op.TheFilePath) op.ParamMin -= add;
 		}
 
 		/// <summary>
@@ -473,14 +473,14 @@ namespace FlexCel.Render
 		private static void ReadSemantics(TAxisInfo[] psOptions, int axisIndex)
 		{
 			if (psOptions[axisIndex].BodyBlock && 
-				(psOptions[axisIndex].ObjectCreation <= 0 || double.IsNaN(psOptions[axisIndex].ObjectCreation)))
+				(psOptions[axisIndex].ParamMin <= 0 || double.IsNaN(psOptions[axisIndex].ParamMin)))
 			{
-				psOptions[axisIndex].ObjectCreation =  1e-300;
+				psOptions[axisIndex].ParamMin =  1e-300;
 			}
 
-			if (psOptions[axisIndex].BodyBlock && double.IsNaN(psOptions[axisIndex].CountLocals))
+			if (psOptions[axisIndex].BodyBlock && double.IsNaN(psOptions[axisIndex].ParamMax))
 			{
-				psOptions[axisIndex].CountLocals = double.MaxValue;
+				psOptions[axisIndex].ParamMax = double.MaxValue;
 			}
 
 		}

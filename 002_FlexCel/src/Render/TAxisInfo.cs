@@ -50,8 +50,8 @@ internal class TAxisInfo
     internal TAxisRangeOptions Requests;
     internal bool Obsolete;
     internal bool FdSpecialName;
-    internal bool BodyBlock;
-    internal double StatsPeriodCmd;
+    internal bool Logarithmic;
+    internal double LogBase;
     internal bool FirstEvent;
 
     internal TDateUnits Barrier;
@@ -115,45 +115,45 @@ internal class TAxisInfo
     /// Maps a real value onto the axis scale. For example, on a base 10 log axis, 1000 maps to 3.
     /// Non-positive values give NaN or infinity. Bases 2 and 10 use the dedicated functions.
     /// </summary>
-    internal double FromHsv(double value)
+    internal double ToAxisScale(double value)
     {
-        if (!BodyBlock) return value;
+        if (!Logarithmic) return value;
 
-        if (StatsPeriodCmd == 2) return Math.Log(value, 2);
-        if (StatsPeriodCmd == 10) return Math.Log10(value);
+        if (LogBase == 2) return Math.Log(value, 2);
+        if (LogBase == 10) return Math.Log10(value);
 
-        return Math.Log(value, StatsPeriodCmd);
+        return Math.Log(value, LogBase);
     }
     
     /// <summary>
-    /// The inverse of FromHsv. For example, on a base 10 log axis, 3 maps to 1000.
+    /// The inverse of ToAxisScale. For example, on a base 10 log axis, 3 maps to 1000.
     /// </summary>
-    internal double HandleApply(double value)
+    internal double FromAxisScale(double value)
     {
-        if (!BodyBlock) return value;
-        return Math.Pow(StatsPeriodCmd, value);
+        if (!Logarithmic) return value;
+        return Math.Pow(LogBase, value);
     }
 
     internal double ScaledUnit
     {
         get
         {
-            return FromHsv(ClrTypes);
+            return ToAxisScale(ClrTypes);
         }
         set
         {
-            ClrTypes = HandleApply(value);
+            ClrTypes = FromAxisScale(value);
         }
     }
     internal double ScaledMin
     {
         get
         {
-            return FromHsv(ParamMin);
+            return ToAxisScale(ParamMin);
         }
         set
         {
-            ParamMin = HandleApply(value);
+            ParamMin = FromAxisScale(value);
         }
     }
 
@@ -161,11 +161,11 @@ internal class TAxisInfo
     {
         get
         {
-            return FromHsv(ParamMax);
+            return ToAxisScale(ParamMax);
         }
         set
         {
-            ParamMax = HandleApply(value);
+            ParamMax = FromAxisScale(value);
         }
     }
 
@@ -173,19 +173,19 @@ internal class TAxisInfo
     {
         get
         {
-            return HandleApply(RealMax);
+            return FromAxisScale(RealMax);
         }
         set
         {
             // On a log axis, a value below the base is raised to the base, so the stored scaled
             // limit is never below 1.
-            if (BodyBlock && value < StatsPeriodCmd)
+            if (Logarithmic && value < LogBase)
             {
-                RealMax = FromHsv(StatsPeriodCmd);
+                RealMax = ToAxisScale(LogBase);
             }
             else
             {
-                RealMax = FromHsv(value);
+                RealMax = ToAxisScale(value);
             }
         }
     }
@@ -194,17 +194,17 @@ internal class TAxisInfo
     {
         get
         {
-            return HandleApply(RealMin);
+            return FromAxisScale(RealMin);
         }
         set
         {
-            if (BodyBlock && value < StatsPeriodCmd)
+            if (Logarithmic && value < LogBase)
             {
-                RealMin = FromHsv(StatsPeriodCmd);
+                RealMin = ToAxisScale(LogBase);
             }
             else
             {
-                RealMin = FromHsv(value);
+                RealMin = ToAxisScale(value);
             }
         }
     }

@@ -35,7 +35,7 @@ namespace FlexCel.Render
                 // On a logarithmic axis the label value is the base raised to the scaled index,
                 // for example base 10, start exponent 0, i = 2 and scale 1 give 100; otherwise it
                 // is a linear step from the start value.
-                double y = (mapObserver.BodyBlock) ? Math.Pow(mapObserver.StatsPeriodCmd, mapObserver.ScaledMin + i * scale) : mapObserver.ParamMin + i * scale;
+                double y = (mapObserver.Logarithmic) ? Math.Pow(mapObserver.LogBase, mapObserver.ScaledMin + i * scale) : mapObserver.ParamMin + i * scale;
                 if (mapObserver.FirstEvent)
                 {
                     // Date axes override the computed value and step by whole units, so the

@@ -70,7 +70,7 @@ if(axis.CmapType&&axis.ParamMax>100){axis.ParamMax=100;}if(axis.
 TheFilePath&&axis.ParamMin<-100){axis.ParamMin=-100;}}if(axis.
 ParamMax-axis.ParamMin<=0d){return;}NumberCast(axis);}static void RequestPurge(TAxisInfo
  axis){if(axis.Preferred32Bit){axis.RealMin=axis.
-RealMax/5d;}if(axis.BodyBlock&&axis.RealMin<1){axis.RealMin=
+RealMax/5d;}if(axis.Logarithmic&&axis.RealMin<1){axis.RealMin=
 1d;}}static void OnSwitchMode(Core.IFlxGraphics canvas,Core.TUIRectangle bounds,Core.InputModel fontScaler,
 double zoom,TAxisInfo axis){double upperFactor=axis.SingleLine?1:AzureRefresh;
 // The first step is a fifth of the span, snapped down to 1, 2 or 5 times a power of ten. For
@@ -94,7 +94,7 @@ double labelHeight=canvas.MeasureString(Core.TTextAndUnicodeInfo.M,font,(Core.TU
 // 3 px per unit, so a step of 10 is 30 px; with 40 px labels the step grows to 20, which is 60 px.
 double scale=length/(axis.ScaledMax-axis.ScaledMin);while(
 scale*axis.RealMax<labelHeight){axis.RealMax=JsonOnly(axis.RealMax);}
-}}if(axis.BodyBlock&&axis.RealMax<1d){axis.RealMax=1d;}}}
+}}if(axis.Logarithmic&&axis.RealMax<1d){axis.RealMax=1d;}}}
 /// <summary>
 /// Category axes count points from 1 to the point count, with a step of 1 unless the range options
 /// give a tick frequency. Only the first series drawn on this axis supplies the category values and
@@ -114,7 +114,7 @@ checked(i-1)].CategoriesValuesArray,out firstCol,out lastCol);if(axis.Cstyle==nu
 series[checked(i-1)].CategoriesFormatsArray,firstCol,lastCol);}break;}}NumberCast(axis);int offset=TestTwelve(
 axis);{if(checked(pointCounts[axisNumber]-(1-offset))>0){double pointSize=(axis.
 Vbpoff?bounds.Width:bounds.Height)/checked(pointCounts[axisNumber]-(1-
-offset));axis.Last32Mask=offset*pointSize/2d;}}if(axis.BodyBlock&&axis.RealMax<1d){
+offset));axis.Last32Mask=offset*pointSize/2d;}}if(axis.Logarithmic&&axis.RealMax<1d){
 // If every category column is empty, firstCol equals the column count and lastCol is -1. MakeMacro
 // then returns the array unchanged instead of an empty one.
 axis.RealMax=1d;}}static object[,]DeepClone(object[,]values,out int firstCol,

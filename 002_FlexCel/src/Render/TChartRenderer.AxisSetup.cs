@@ -257,7 +257,7 @@ namespace FlexCel.Render
                                 // On a log axis, zero and negative values are skipped because they
                                 // have no logarithm. NaN passes this test, since "value <= 0" is
                                 // false for NaN.
-                                if (!axisInfo.BodyBlock || !(value <= 0))
+                                if (!axisInfo.Logarithmic || !(value <= 0))
                                 {
                                     double min = value;
                                     double max = value;
@@ -329,8 +329,8 @@ namespace FlexCel.Render
             // ignored and the axis stays linear.
             if ((ax & TValueAxisOptions.LogScale) != 0 && axis.LogBase >= 2)
             {
-                axisDisplayInfo.BodyBlock = true;
-                axisDisplayInfo.StatsPeriodCmd = axis.LogBase;
+                axisDisplayInfo.Logarithmic = true;
+                axisDisplayInfo.LogBase = axis.LogBase;
             }
             axisDisplayInfo.ScaledUnit = 0;
             axisDisplayInfo.ThreadRand = (ax & TValueAxisOptions.MaxCross) != 0;

@@ -63,14 +63,14 @@ namespace FlexCel.Render
 			if (!barChartOptions.IsStacked() && map.ClrTypes != 0) clr = map.ClrTypes;
 			double clr2 = clr;
 
-			if (map.BodyBlock)
+			if (map.Logarithmic)
 			{
 				if (!barChartOptions.IsStacked() && clr < map.ParamMin) clr2 = map.ParamMin;
 				// Stacked bars on this scale start from the smallest positive double, since zero
 				// cannot be placed on it.
 				if (barChartOptions.IsStacked()) clr2 = double.Epsilon;
 
-				clr = map.FromHsv(clr2);
+				clr = map.ToAxisScale(clr2);
 			}
 
 			// No bar can be placed if the base position is not a finite number.
@@ -98,7 +98,7 @@ namespace FlexCel.Render
 				else if (serie.DataValues[j] is double)
 				{
 					memberList = Convert.ToDouble(serie.DataValues[j], CultureInfo.CurrentCulture);
-					double currentValue = map.FromHsv(memberList);
+					double currentValue = map.ToAxisScale(memberList);
 
 					// A value that cannot be mapped is skipped and drawn as a zero-height bar at
 					// the base.
@@ -119,12 +119,12 @@ namespace FlexCel.Render
 
 
 				double zzb0, zzt0;
-				if (map.BodyBlock)
+				if (map.Logarithmic)
 				{
 					// On this scale the stack is kept in data units and mapped after adding, so
 					// both ends are converted separately.
-					zzb0 = (map.ScaledMax - map.FromHsv(placeholderVal + clr2)) * zx / (map.ScaledMax - map.ScaledMin);
-					zzt0 = (map.ScaledMax - map.FromHsv(placeholderVal + memberList)) * zx / (map.ScaledMax - map.ScaledMin);
+					zzb0 = (map.ScaledMax - map.ToAxisScale(placeholderVal + clr2)) * zx / (map.ScaledMax - map.ScaledMin);
+					zzt0 = (map.ScaledMax - map.ToAxisScale(placeholderVal + memberList)) * zx / (map.ScaledMax - map.ScaledMin);
 				}
 				else
 				{
@@ -281,7 +281,7 @@ namespace FlexCel.Render
 				if (addList != null)
 				{
 					// Totals stay in data units on this scale and in pixels otherwise.
-					if (map.BodyBlock)
+					if (map.Logarithmic)
 						addList[j] += (memberList - clr2);
 					else if (negative)
 						addList[j] -= zzb0 - zzt0;

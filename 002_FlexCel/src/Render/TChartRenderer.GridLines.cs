@@ -97,7 +97,7 @@ namespace FlexCel.Render
 				// complement of the insertion point, and inserting there keeps the order while
 				// recording the value so a later pass skips lines already drawn at it.
 				int b = yValues.BinarySearch(code_closeCallback);
-				if (skipText && scale.BodyBlock) //We don't write this in the ifs below to avoid evaluations
+				if (skipText && scale.Logarithmic) //We don't write this in the ifs below to avoid evaluations
 				{
 					if (valueScaleReal)
 						AtLeastOne(render_cell, linePen, fullRange, dataRange, duplicate, scale, valueScale, v1Debugger);
@@ -132,19 +132,19 @@ namespace FlexCel.Render
 				double collecting = (available * (span_needs_baseline - axis.ParamMin)) / (axis.ParamMax - axis.ParamMin);
 				return store + account * (collecting);
 			}
-			else if (axis.BodyBlock & options_mounted) //Write minor ticks
+			else if (axis.Logarithmic & options_mounted) //Write minor ticks
 			{
 				double flush = axis.RealMinValue;
-				double min_inline = axis.HandleApply(Math.Truncate(axis.FromHsv(flush)));
-				double loadEvents = axis.StatsPeriodCmd - 1;
+				double min_inline = axis.FromAxisScale(Math.Truncate(axis.ToAxisScale(flush)));
+				double loadEvents = axis.LogBase - 1;
 				// Minor lines are indexed across decades: bls is the position inside the current
 				// group of loadEvents lines (1 to loadEvents), outerText the number of whole
 				// groups already passed; with loadEvents 9 and index 11, bls is 2 and outerText is
 				// 1.
 				double bls = checked(logger_gif - 1) % loadEvents + 1;
 				double outerText = Math.Truncate(checked(logger_gif - 1) / loadEvents);
-				double entryPath = axis.FromHsv((loadEvents + 1) * axis.RealMinValue / min_inline);
-				return store + resourceMap * (outerText * entryPath + axis.FromHsv(bls * axis.RealMinValue / min_inline));
+				double entryPath = axis.ToAxisScale((loadEvents + 1) * axis.RealMinValue / min_inline);
+				return store + resourceMap * (outerText * entryPath + axis.ToAxisScale(bls * axis.RealMinValue / min_inline));
 			}
 			else
 			{
@@ -182,7 +182,7 @@ namespace FlexCel.Render
 
 			double tail = scale.ScaledMax - scale.ScaledMin;
 
-			if (skipText && scale.BodyBlock)
+			if (skipText && scale.Logarithmic)
 			{
 				mustBuild = startS * ((n - 2 * minorBuilds) / tail);
 			}

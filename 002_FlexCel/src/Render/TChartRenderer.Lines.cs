@@ -112,7 +112,7 @@ internal partial class TChartRenderer :TBaseChartRenderer{
                         if (Series.CategoriesValues[i] is double)
                         {
                             x = Convert.ToDouble(Series.CategoriesValues[i], System.Globalization.CultureInfo.CurrentCulture);
-                            x = DestHsv.FromHsv(x);
+                            x = DestHsv.ToAxisScale(x);
                             // A category that maps to NaN or infinity is flagged like a
                             // not-plotted cell and is never drawn.
                             if (double.IsNaN(x) || double.IsInfinity(x))
@@ -124,14 +124,14 @@ internal partial class TChartRenderer :TBaseChartRenderer{
                             }
                         }
                         // A true boolean category plots at 1 and a false one at 0. Neither goes
-                        // through FromHsv, unlike double categories.
+                        // through ToAxisScale, unlike double categories.
                         if (Series.CategoriesValues[i] is bool && ((bool) Series.CategoriesValues[i])) x = 1;
 
                         double y = 0;
                         if (Series.DataValues[i] is double)
                         {
                             y = Convert.ToDouble(Series.DataValues[i], System.Globalization.CultureInfo.CurrentCulture);
-                            y = SourceHsv.FromHsv(y);
+                            y = SourceHsv.ToAxisScale(y);
                             if (double.IsNaN(y) || double.IsInfinity(y))
                             {
                                 if (errorPoints == null) errorPoints = new bool[P.Length];

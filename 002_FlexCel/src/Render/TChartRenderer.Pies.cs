@@ -243,7 +243,7 @@ namespace FlexCel.Render
                     else if (series.DataValues[i] is double)
                     {
                         b = Convert.ToDouble(series.DataValues[i], CultureInfo.CurrentCulture);
-                        a = valueAxis.FromHsv(b);
+                        a = valueAxis.ToAxisScale(b);
 
                         // On a logarithmic axis, zero or negative values give NaN or infinity, and
                         // these are treated as blanks.

@@ -467,18 +467,18 @@ namespace FlexCel.Render
 		}
 
 		/// <summary>
-		/// When BodyBlock is set, a non-positive or NaN min becomes 1e-300 and a NaN max becomes
+		/// When Logarithmic is set, a non-positive or NaN min becomes 1e-300 and a NaN max becomes
 		/// double.MaxValue, so the later calculations get finite positive bounds.
 		/// </summary>
 		private static void ReadSemantics(TAxisInfo[] psOptions, int axisIndex)
 		{
-			if (psOptions[axisIndex].BodyBlock && 
+			if (psOptions[axisIndex].Logarithmic && 
 				(psOptions[axisIndex].ParamMin <= 0 || double.IsNaN(psOptions[axisIndex].ParamMin)))
 			{
 				psOptions[axisIndex].ParamMin =  1e-300;
 			}
 
-			if (psOptions[axisIndex].BodyBlock && double.IsNaN(psOptions[axisIndex].ParamMax))
+			if (psOptions[axisIndex].Logarithmic && double.IsNaN(psOptions[axisIndex].ParamMax))
 			{
 				psOptions[axisIndex].ParamMax = double.MaxValue;
 			}

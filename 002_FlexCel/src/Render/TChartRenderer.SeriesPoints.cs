@@ -119,7 +119,7 @@ namespace FlexCel.Render
 					{
 						lambdaValue = Convert.ToDouble(series.DataValues[i], System.Globalization.CultureInfo.CurrentCulture);
 
-						srv = newMap.FromHsv(lambdaValue);
+						srv = newMap.ToAxisScale(lambdaValue);
 						if (double.IsNaN(srv) || double.IsInfinity(srv))
 						{
 							if (notPlotted == null) notPlotted = new bool[points.Length];
@@ -133,9 +133,9 @@ namespace FlexCel.Render
 				double stackedLambdaValue = stackValue == null? 0: stackValue[i];
 
 				double dv;
-				if (stackedLambdaValue != 0 && newMap.BodyBlock)
+				if (stackedLambdaValue != 0 && newMap.Logarithmic)
 				{
-					dv = (newMap.ScaledMax - newMap.FromHsv(lambdaValue + stackedLambdaValue)) * height / (newMap.ScaledMax - newMap.ScaledMin);
+					dv = (newMap.ScaledMax - newMap.ToAxisScale(lambdaValue + stackedLambdaValue)) * height / (newMap.ScaledMax - newMap.ScaledMin);
 					if (double.IsNaN(dv) || double.IsInfinity(dv))
 					{
 						if (notPlotted == null) notPlotted = new bool[points.Length];
@@ -217,7 +217,7 @@ namespace FlexCel.Render
 				//Increases the stackLambdaValue to the next row.
 				if (stackValue != null)
 				{
-					if (newMap.BodyBlock)
+					if (newMap.Logarithmic)
 						stackValue[i] += lambdaValue;
 					else
 						stackValue[i] += srv * height / (newMap.ScaledMax - newMap.ScaledMin);

@@ -33,7 +33,7 @@ internal class TAxisInfo
     internal bool CompletedEvent;
     internal bool Vbpoff;
     
-    internal double ClrTypes;
+    internal double CrossesAt;
     internal double Last32Mask;
     internal bool ThreadRand;
     internal TFlxChartFont Graph1;
@@ -138,11 +138,11 @@ internal class TAxisInfo
     {
         get
         {
-            return ToAxisScale(ClrTypes);
+            return ToAxisScale(CrossesAt);
         }
         set
         {
-            ClrTypes = FromAxisScale(value);
+            CrossesAt = FromAxisScale(value);
         }
     }
     internal double ScaledMin

@@ -362,7 +362,7 @@ namespace FlexCel.Render
             }
             if ((ax & TValueAxisOptions.AutoCross) == 0)
             {
-                axisDisplayInfo.ClrTypes = n.Mottos;
+                axisDisplayInfo.CrossesAt = n.Mottos;
             }
             if ((ax & TValueAxisOptions.Reverse) != 0)
             {

@@ -37,7 +37,7 @@ namespace FlexCel.Render
 				}
 			}
 
-			axis.ClrTypes = UnaryPixelOps.GetOperation(axis.ParamMin, axis.Barrier, checked((int)axis.ClrTypes - 1), Workbook.OptionsDates1904);
+			axis.CrossesAt = UnaryPixelOps.GetOperation(axis.ParamMin, axis.Barrier, checked((int)axis.CrossesAt - 1), Workbook.OptionsDates1904);
 
 
 			NumberCast(axis);
@@ -61,17 +61,17 @@ namespace FlexCel.Render
 		{
 			if (axis.ThreadRand)
 			{
-				axis.ClrTypes = axis.ParamMax;
+				axis.CrossesAt = axis.ParamMax;
 			}
 
-			if (axis.ClrTypes > axis.ParamMax)
+			if (axis.CrossesAt > axis.ParamMax)
 			{
-				axis.ClrTypes = axis.ParamMax;
+				axis.CrossesAt = axis.ParamMax;
 			}
 
-			if (axis.ClrTypes < axis.ParamMin)
+			if (axis.CrossesAt < axis.ParamMin)
 			{
-				axis.ClrTypes = axis.ParamMin;
+				axis.CrossesAt = axis.ParamMin;
 			}
 		}
 

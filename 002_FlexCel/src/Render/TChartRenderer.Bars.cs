@@ -60,7 +60,7 @@ namespace FlexCel.Render
 			
 			// Bars start from the axis crossing value when not stacked; stacked bars always start
 			// from zero.
-			if (!barChartOptions.IsStacked() && map.ClrTypes != 0) clr = map.ClrTypes;
+			if (!barChartOptions.IsStacked() && map.CrossesAt != 0) clr = map.CrossesAt;
 			double clr2 = clr;
 
 			if (map.Logarithmic)

@@ -31,7 +31,7 @@ internal class TAxisInfo
 
     internal bool Users;
     internal bool CompletedEvent;
-    internal bool Vbpoff;
+    internal bool Horizontal;
     
     internal double CrossesAt;
     internal double Last32Mask;
@@ -49,7 +49,7 @@ internal class TAxisInfo
     [Borrower]
     internal TAxisRangeOptions Requests;
     internal bool Obsolete;
-    internal bool FdSpecialName;
+    internal bool Reversed;
     internal bool Logarithmic;
     internal double LogBase;
     internal bool FirstEvent;
@@ -87,25 +87,25 @@ internal class TAxisInfo
 
     /// <summary>
     /// When both SingleLine and Obsolete are set, the axis is never reversed, whatever
-    /// FdSpecialName says.
+    /// Reversed says.
     /// </summary>
     public bool EffectiveReverse
     {
         get
         {
             if (SingleLine && Obsolete ) return false;
-            return FdSpecialName;
+            return Reversed;
         }
     }
 
-    internal TAxisInfo(double min, double max, double realMin, double realMax, bool users, bool vbpoff, bool completedEvent, bool oauth2Version)
+    internal TAxisInfo(double min, double max, double realMin, double realMax, bool users, bool horizontal, bool completedEvent, bool oauth2Version)
     {
         ParamMin = min;
         ParamMax = max;
         RealMin = realMin;
         RealMax = realMax;
         Users = users;
-        Vbpoff = vbpoff;
+        Horizontal = horizontal;
         CompletedEvent = completedEvent;
         Oauth2Version = oauth2Version;
         }

@@ -80,7 +80,7 @@ namespace FlexCel.Render
 			var halignRx = FlexCel.Core.THFlxAlignment.center;
 			var valignRx = isX ? FlexCel.Core.TVFlxAlignment.top : FlexCel.Core.TVFlxAlignment.bottom;
 
-			if (!extensions.Vbpoff)
+			if (!extensions.Horizontal)
 			{
 				halignRx = isX ? FlexCel.Core.THFlxAlignment.right : FlexCel.Core.THFlxAlignment.left;
 				valignRx = FlexCel.Core.TVFlxAlignment.center;
@@ -94,7 +94,7 @@ namespace FlexCel.Render
 			double cv1 = extensions.SingleLine? 0 : cvGps;
 
 
-			if (extensions.Vbpoff)
+			if (extensions.Horizontal)
 			{
 				// At exactly ±90 degrees the sign tests below cannot pick a side, so only the
 				// vertical alignment is adjusted.
@@ -102,15 +102,15 @@ namespace FlexCel.Render
 				{
 					bool needsUpdate = (cv1 > 0 && up) || (cv1 < 0 && !up);
 					bool direct = (cv1 > 0 && !up) || (cv1 < 0 && up);
-					// The rotation sign, the axis side and FdSpecialName together decide whether
+					// The rotation sign, the axis side and Reversed together decide whether
 					// the text is anchored at its right or left end. ndy moves with it, so the
 					// anchor stays on the tick.
-					if (needsUpdate && !extensions.FdSpecialName || direct && extensions.FdSpecialName)
+					if (needsUpdate && !extensions.Reversed || direct && extensions.Reversed)
 					{
 						halignRx = FlexCel.Core.THFlxAlignment.right;
 						ndy = du2;
 					}
-					else if (needsUpdate && extensions.FdSpecialName || direct && !extensions.FdSpecialName)
+					else if (needsUpdate && extensions.Reversed || direct && !extensions.Reversed)
 					{
 						halignRx = FlexCel.Core.THFlxAlignment.left;
 						ndy = 0;
@@ -127,12 +127,12 @@ namespace FlexCel.Render
 				bool needsUpdate = (cvGps > 0 && up) || (cvGps < 0 && !up);
 				bool direct = (cvGps > 0 && !up) || (cvGps < 0 && up);
 
-				if (needsUpdate && !extensions.FdSpecialName || direct && extensions.FdSpecialName)
+				if (needsUpdate && !extensions.Reversed || direct && extensions.Reversed)
 				{
 					valignRx = FlexCel.Core.TVFlxAlignment.top;
 					ndy = 0;
 				}
-				else if (needsUpdate && extensions.FdSpecialName || direct && !extensions.FdSpecialName)
+				else if (needsUpdate && extensions.Reversed || direct && !extensions.Reversed)
 				{
 					valignRx = FlexCel.Core.TVFlxAlignment.bottom;
 					ndy = du2;
@@ -217,7 +217,7 @@ namespace FlexCel.Render
 		{
 			var nwnrrp = pvidr;
 
-			if (iterator.Vbpoff && iterator.SingleLine)
+			if (iterator.Horizontal && iterator.SingleLine)
 			{
 				if (additionalCount == 0)
 				{
@@ -227,7 +227,7 @@ namespace FlexCel.Render
 				else
 				{
 					double howmany = iterator.ParamMax - iterator.ParamMin + 1;
-					double mode = iterator.FdSpecialName? -1 : 1;
+					double mode = iterator.Reversed? -1 : 1;
 
 					// Labels in the first half of the circle are shifted one way, those in the
 					// second half the other way. Example: with 8 labels, index 4 (4*2 == 8) stays
@@ -241,7 +241,7 @@ namespace FlexCel.Render
 			}
 			else
 			{
-				if (iterator.Vbpoff)
+				if (iterator.Horizontal)
 				{
 					if (!isX)
 						TTextRenderer.WriteUtf8Bytes(ref nwnrrp, point_Array, iterator_Array, 0, - ringSize.Height - 1.6 * compound.Height);
@@ -263,10 +263,10 @@ namespace FlexCel.Render
 			{
 				// Circular layouts skip this step, and so does a FakeView surface, where this step
 				// does nothing.
-				if (iterator.Vbpoff || pageObject.RowSize is FakeView)
+				if (iterator.Horizontal || pageObject.RowSize is FakeView)
 					return nwnrrp;
 
-				if (iterator.FdSpecialName)
+				if (iterator.Reversed)
 				{
 					var splited = pageObject.ShowHelpCmd;
 					var y = splited.Top;
@@ -279,7 +279,7 @@ namespace FlexCel.Render
 				return nwnrrp;
 			}
 
-			if (otherAxis.FdSpecialName || iterator.FdSpecialName)
+			if (otherAxis.Reversed || iterator.Reversed)
 			{
 				pageObject.UrlForNew(iterator, otherAxis, ref nwnrrp, ref point_Array, ref iterator_Array,
 						param12, cvGps, cvh);
@@ -296,7 +296,7 @@ namespace FlexCel.Render
 			out FlexCel.Core.TTextAndUnicodeInfo measurementTool, out FlexCel.Core.TUISize labelSize, out TTextLines moreRows, out TLineDescents context)
 		{
 			FlexCel.Core.TUIRectangle measure;
-			if (extensions.Vbpoff)
+			if (extensions.Horizontal)
 			{
 				if (extensions.SingleLine)
 				{
@@ -313,10 +313,10 @@ namespace FlexCel.Render
 					double dangle = extensions.ParamMax - extensions.ParamMin + 1;
 
 					// Fraction of a full turn. Example: index 2 of 8 labels gives -π/2;
-					// FdSpecialName reverses the direction.
+					// Reversed reverses the direction.
 					var fuse = - (matchFlag / dangle) * 2 * Math.PI;
 
-					if (extensions.FdSpecialName)
+					if (extensions.Reversed)
 						fuse = -fuse;
 
 					double cos = Math.Cos(fuse);
@@ -400,7 +400,7 @@ namespace FlexCel.Render
 
 		private static int BaseSetup(TAxisInfo roomNumber)
 		{
-			return !roomNumber.Vbpoff
+			return !roomNumber.Horizontal
 				? 0
 				: roomNumber.OffsetPattern;
 		}

@@ -189,8 +189,8 @@ namespace FlexCel.Render
             {
                 // Major ticks are a third of sizeB long and minor ticks a fifth, so with sizeB =
                 // 15 major ticks span 5 units and minor ticks 3.
-                TUIRectangle majorRect = UpdateAnchors(axis.FIsAggregated.MajorTickType, dataGridRect, axis.Vbpoff, sizeA, sizeB / 3, normalDirection);
-                TUIRectangle minorRect = UpdateAnchors(axis.FIsAggregated.MinorTickType, dataGridRect, axis.Vbpoff, sizeA, sizeB / 5, normalDirection);
+                TUIRectangle majorRect = UpdateAnchors(axis.FIsAggregated.MajorTickType, dataGridRect, axis.Horizontal, sizeA, sizeB / 3, normalDirection);
+                TUIRectangle minorRect = UpdateAnchors(axis.FIsAggregated.MinorTickType, dataGridRect, axis.Horizontal, sizeA, sizeB / 5, normalDirection);
 
                 using (var pen = SetConstraints(axis.UncachedChunk))
                 {

@@ -21,7 +21,7 @@ namespace FlexCel.Render
             if (otherAxis.ThreadRand && !otherAxis.SingleLine)
             {
                 labelsLow = false;
-                double roundMax2 = axis.Vbpoff ? rect.Top : rect.Right;
+                double roundMax2 = axis.Horizontal ? rect.Top : rect.Right;
 
                 originalLabelsLow = labelsLow;
                 labelPos = OutputToJson(rect, axis, roundMax2, ref labelsLow);
@@ -39,15 +39,15 @@ namespace FlexCel.Render
             double relPos2 = otherAxis.ParamMax == otherAxis.ParamMin || otherAxis.SingleLine ? 0 : 
                 (otherAxis.ScaledUnit - min2) / (otherAxis.ScaledMax - otherAxis.ScaledMin);
 
-            double lowLimit = axis.Vbpoff ? rect.Top : rect.Left;
+            double lowLimit = axis.Horizontal ? rect.Top : rect.Left;
             // The Last32Mask margin is taken off both ends before scaling, then added back as the
             // offset of the first mark.
-            double roundMax = axis.Vbpoff ? rect.Bottom - (rect.Height - otherAxis.Last32Mask * 2) * relPos2 + otherAxis.Last32Mask 
+            double roundMax = axis.Horizontal ? rect.Bottom - (rect.Height - otherAxis.Last32Mask * 2) * relPos2 + otherAxis.Last32Mask 
                 : rect.Left + (rect.Width - otherAxis.Last32Mask * 2) * relPos2 - otherAxis.Last32Mask;
 
             if (axis.SingleLine)
             {
-                if (axis.Vbpoff)
+                if (axis.Horizontal)
                 {
                     roundMax = (rect.Top + rect.Bottom) / 2;
                 }
@@ -81,10 +81,10 @@ namespace FlexCel.Render
                         break;
                     case TAxisLabelPosition.LowEnd:
                         labelsLow = true;
-                        return axis.Vbpoff ? rect.Bottom : rect.Left;
+                        return axis.Horizontal ? rect.Bottom : rect.Left;
                     case TAxisLabelPosition.HighEnd:
                         labelsLow = false;
-                        return axis.Vbpoff ? rect.Top : rect.Right;
+                        return axis.Horizontal ? rect.Top : rect.Right;
                 }
             }
 
@@ -155,7 +155,7 @@ namespace FlexCel.Render
 
             // For a SingleLine horizontal axis, labels start at the vertical middle of the plot
             // with half the usual step.
-            if (axis.SingleLine && !axis.Vbpoff)
+            if (axis.SingleLine && !axis.Horizontal)
             {
                 start = (plotRect.Top + plotRect.Bottom) / 2;
                 step /= 2;
@@ -207,7 +207,7 @@ namespace FlexCel.Render
                     int lastColumn = axis.Cstyle == null? 0 : axis.Cstyle.GetLength(1) - 1;
                     // -1 tells SetEndpoint there are no label rows to fill.
                     if (!hasLabelRows) lastColumn = -1;
-                    double canvasHeight = axis.SingleLine && axis.Vbpoff ? plotRect.Width / 2.5 : axisEnd1 - orientation1;
+                    double canvasHeight = axis.SingleLine && axis.Horizontal ? plotRect.Width / 2.5 : axisEnd1 - orientation1;
 
                     SetEndpoint(canvas, workbook, chartRect, plotRect, axis, otherAxis,
                         brush, labelPosition, labelsLow, font, decoration, charSize, orientation1,
@@ -364,10 +364,10 @@ namespace FlexCel.Render
             if (labelRows == null) { return; }
             TryMoveTo(plotRect, labelsLow, reversed, axis, otherAxis, canvas, labelRows, workbook, chartRect, charSize, font);
 
-            ResolveBuilder(reversed, axis.Vbpoff, labelRows, font, charSize);
+            ResolveBuilder(reversed, axis.Horizontal, labelRows, font, charSize);
 
             MaybeDestroy(axis, chartRect, canvas, labelRows, brush);
-            MyMethod(font, decoration, chartRect, workbook, canvas, labelRows, axis.Vbpoff);
+            MyMethod(font, decoration, chartRect, workbook, canvas, labelRows, axis.Horizontal);
             ShouldSwitch(plotRect, reversed, axis, otherAxis, canvas, labelRows, labelPosition);
         }
     }

@@ -28,7 +28,7 @@ axis.FailOperation=(Core.TDateUnits)Math.Max((int)(dateUnits),(int)(axis.Barrier
 FailOperation=catAxis.MinorUnit;}if((int)(axis.Barrier)>(int)(axis.FailOperation)){axis.
 Barrier=axis.FailOperation;}if((int)(axis.Barrier)>(int)(axis.Transparency)){
 axis.Barrier=axis.Transparency;}}axis.ScaledUnit=
-catAxis.CrossValue;if(catAxis.RangeOptions!=null){axis.FdSpecialName=
+catAxis.CrossValue;if(catAxis.RangeOptions!=null){axis.Reversed=
 catAxis.RangeOptions.ReverseCategories;}}static double HeaderMotion(double range){double step=Math.
 Abs(range)/5d;if(step<1.401298464324817E-44){return 10d;}double magnitude=Math.Pow(10d,Math.Floor(Math.Log10(step)));double normalized=step/magnitude;double result;if(
 normalized<2d){result=1d;}else if(normalized<4d){result=2d;}else{result=5d;}result*=magnitude;return result;}static double JsonOnly(double value){double magnitude=Math.Pow(10d,Math.Floor(
@@ -83,7 +83,7 @@ ScaledMax*upperFactor);}}}{if(axis.ScaledMin<0d){if(axis.
 ScaledMax<0d){negativeStep=HeaderMotion((-axis.ScaledMin+axis.
 ScaledMax)*(upperFactor+lowerFactor));}else{negativeStep=HeaderMotion(axis.ScaledMin*upperFactor);}}}{axis.
 RealMax=Math.Max(negativeStep,positiveStep);if(axis.RealMax>0d&&axis.ScaledMax-axis.
-ScaledMin>0d){double length=axis.Vbpoff?bounds.Width:bounds.
+ScaledMin>0d){double length=axis.Horizontal?bounds.Width:bounds.
 Height;if(length<=0d){return;}Core.TUIFont font=fontScaler.OpenIfClosed(axis.Graph1.Font,zoom);
 // The label height is the height of "M" plus 10%, scaled by InitializeApp. Stacked text uses a
 // factor of 1 on a horizontal axis and 2.5 otherwise. Rotated text uses 1 + 1.5·|cos(angle)|, and a
@@ -113,7 +113,7 @@ i=checked(i+1)){int optionsIndex=series[checked(i-1)].ChartOptionsIndex;Core.TCh
 checked(i-1)].CategoriesValuesArray,out firstCol,out lastCol);if(axis.Cstyle==null){break;}}{axis.XapUri=GetPerson(
 series[checked(i-1)].CategoriesFormatsArray,firstCol,lastCol);}break;}}NumberCast(axis);int offset=TestTwelve(
 axis);{if(checked(pointCounts[axisNumber]-(1-offset))>0){double pointSize=(axis.
-Vbpoff?bounds.Width:bounds.Height)/checked(pointCounts[axisNumber]-(1-
+Horizontal?bounds.Width:bounds.Height)/checked(pointCounts[axisNumber]-(1-
 offset));axis.Last32Mask=offset*pointSize/2d;}}if(axis.Logarithmic&&axis.RealMax<1d){
 // If every category column is empty, firstCol equals the column count and lastCol is -1. MakeMacro
 // then returns the array unchanged instead of an empty one.
@@ -140,5 +140,5 @@ formats.GetLength(0);row=checked(row+1)){for(int col=firstCol;col<=lastCol;col=c
 col+1)){result[row,checked(col-firstCol)]=formats[row,col];}}return result;}static bool AddWrapper(object[,]values,
 int col){for(int row=0;row<values.GetLength(0);row=checked(row+1)){if(values[
 row,col]!=null){return false;}}return true;}static double InitializeApp(TAxisInfo axis){bool
- hasRotation;bool stackedText;double angle=TRenderEngine.AssertLess(PauseTrigger(axis,out hasRotation),out stackedText,false);if(stackedText){if(axis.Vbpoff){return
- 1d;}return 2.5;}if(!axis.Vbpoff){angle-=90d;}return 1+1.5*Math.Abs(Math.Cos(angle*Math.PI/180));}}
+ hasRotation;bool stackedText;double angle=TRenderEngine.AssertLess(PauseTrigger(axis,out hasRotation),out stackedText,false);if(stackedText){if(axis.Horizontal){return
+ 1d;}return 2.5;}if(!axis.Horizontal){angle-=90d;}return 1+1.5*Math.Abs(Math.Cos(angle*Math.PI/180));}}

@@ -83,7 +83,7 @@ namespace FlexCel.Render
 
                 // This flag is always the opposite of the value from the previous pass, so it
                 // changes on every call.
-                axisInfo[i].Vbpoff = !previousAxisInfo[i].Vbpoff;
+                axisInfo[i].Horizontal = !previousAxisInfo[i].Horizontal;
 
                 // An axis that is still Obsolete after setup (no value or category axis applied)
                 // goes to DeleteList, unless both FirstEvent and RightPadding are set.
@@ -366,7 +366,7 @@ namespace FlexCel.Render
             }
             if ((ax & TValueAxisOptions.Reverse) != 0)
             {
-                axisDisplayInfo.FdSpecialName = true;
+                axisDisplayInfo.Reversed = true;
             }               
         }
 

@@ -22,7 +22,7 @@ namespace FlexCel.Render
 				axis.RealMax = 1;
 				if ((axis.ParamMax - axis.ParamMin) > 0)
 				{
-					double axisLength = axis.Vbpoff ? plotArea.Width: plotArea.Height;
+					double axisLength = axis.Horizontal ? plotArea.Width: plotArea.Height;
 					TUIFont labelFont = model.OpenIfClosed(axis.Graph1.Font, Zoom);
 
 					double maxTickHeight = Canvas.MeasureString(TTextAndUnicodeInfo.M, labelFont).Height * 1.1;
@@ -49,7 +49,7 @@ namespace FlexCel.Render
 			}
 			int tickCount = TestTwelve(axis);
 
-			double pAux = axis.Vbpoff ? plotArea.Width: plotArea.Height;
+			double pAux = axis.Horizontal ? plotArea.Width: plotArea.Height;
 			int tickRef = checked(tickCount * UnaryPixelOps.GetTuple(axis.Barrier));
 			double catColWidth = pAux / (axis.ParamMax - axis.ParamMin + tickRef);
 			double offset = catColWidth * tickRef / 2;

@@ -23,7 +23,7 @@ namespace FlexCel.Render
 			int k = TestTwelve(otherMap);
 
 			double zx, labelHeight, gapWidth, space, firstOffset;
-			if (!CreateTextView(plotArea, barChartOptions, map.Vbpoff, horzAxisCount, serieIndex, k, out zx, out labelHeight, out gapWidth, out space, out firstOffset))
+			if (!CreateTextView(plotArea, barChartOptions, map.Horizontal, horzAxisCount, serieIndex, k, out zx, out labelHeight, out gapWidth, out space, out firstOffset))
 				return;
 			
 			double offset = firstOffset;
@@ -136,7 +136,7 @@ namespace FlexCel.Render
 
 				TPointF ixyShape;
 				TPointF ixyLine;
-				if (map.Vbpoff)
+				if (map.Horizontal)
 				{
 					ixyShape = new TPointF(plotArea.Right - zzt0, plotArea.Bottom - (offset + overlap + space));
 					ixyLine = new TPointF(ixyShape.X, ixyShape.Y + space);
@@ -157,7 +157,7 @@ namespace FlexCel.Render
 
 				TUIRectangle actualRect;
 
-				if (map.Vbpoff)
+				if (map.Horizontal)
 				{
 					actualRect = new TUIRectangle(plotArea.Right - zzb0 ,  plotArea.Bottom - (offset + overlap + space), zzb0 - zzt0 , space);
 					
@@ -167,7 +167,7 @@ namespace FlexCel.Render
 					actualRect = new TUIRectangle(plotArea.Left + offset + overlap,  plotArea.Top + zzt0, space, zzb0 -zzt0);
 				}
 			
-				TUIRectangle dblRect = Test1x0(map.Vbpoff, ref plotArea, actualRect, !negative);
+				TUIRectangle dblRect = Test1x0(map.Horizontal, ref plotArea, actualRect, !negative);
 				
 				if (!SetAttributes(jmpNext, j))
 					TestUtf8(barChartOptions, dblRect, trayRect, j);
@@ -192,7 +192,7 @@ namespace FlexCel.Render
 
 							if (setNull)
 							{
-								NotFinalComma(lbl, dblRect, step.HTLEFT, chartArea,  plotArea, map.Vbpoff, barChartOptions.IsStacked(), negative);
+								NotFinalComma(lbl, dblRect, step.HTLEFT, chartArea,  plotArea, map.Horizontal, barChartOptions.IsStacked(), negative);
 								lbl.RealTrace = otherMap;
 								lbl.ScriptPipeline = map;
 								lbl.Pinned = pinned;
@@ -203,7 +203,7 @@ namespace FlexCel.Render
 							else
 							{
 								TPointLabel ixh0 = new TPointLabel(TUIRectangle.Empty, lbl.Label, 0, pinned, borderPen);
-								NotFinalComma(ixh0, dblRect, step.HTLEFT, chartArea,  plotArea, map.Vbpoff, barChartOptions.IsStacked(), negative);
+								NotFinalComma(ixh0, dblRect, step.HTLEFT, chartArea,  plotArea, map.Horizontal, barChartOptions.IsStacked(), negative);
 								sectorLabels.AddLabel(j, ixh0);						
 								ixh0.RealTrace = otherMap;
 								ixh0.ScriptPipeline = map;
@@ -242,7 +242,7 @@ namespace FlexCel.Render
 							if (errorPoints != null)
 							{
 								errIndexValues[j] = j;
-								if (map.Vbpoff)
+								if (map.Horizontal)
 									errorPoints[j] = new TPointF(actualRect.Right, actualRect.Y + actualRect.Height / 2);
 								else
 									errorPoints[j] = new TPointF(actualRect.X + actualRect.Width / 2, actualRect.Y);
@@ -250,7 +250,7 @@ namespace FlexCel.Render
 								if (jmpNext != null)
 								{
 									// A zero-length bar draws no error bar.
-									if (map.Vbpoff)
+									if (map.Horizontal)
 										jmpNext[j] = actualRect.Width == 0;
 									else
 										jmpNext[j] = actualRect.Height == 0;
@@ -296,7 +296,7 @@ namespace FlexCel.Render
 			{
 				// Horizontal bars swap the axis maps and the error bar sets so the value axis runs
 				// across.
-				if (map.Vbpoff)
+				if (map.Horizontal)
 				{
 					CronSchedule(plotArea, map, otherMap, step, errorPoints, jmpNext, serie.VerticalErrorBars, serie.HorizontalErrorBars, errIndexValues);
 				}

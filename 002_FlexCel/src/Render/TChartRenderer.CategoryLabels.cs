@@ -16,7 +16,7 @@ namespace FlexCel.Render
             {
                 if (i < cells.GetLength(0) && !string.IsNullOrEmpty(cells[i, f].DataFilters))
                 {
-                    if (axis.Vbpoff)
+                    if (axis.Horizontal)
                     {
                         // A left position of 0 means the label was never placed by OnLogout, so it
                         // is skipped.
@@ -26,7 +26,7 @@ namespace FlexCel.Render
                             // next placed label found by FormatCommas, or to the chart's right
                             // edge when none follows. Example: left 40, next left 100 gives width
                             // 60.
-                            cells[i, f].QueryOridinal.Width = FormatCommas(axis.Vbpoff, chartArea, cells, i, f).Left - cells[i, f].QueryOridinal.Left;
+                            cells[i, f].QueryOridinal.Width = FormatCommas(axis.Horizontal, chartArea, cells, i, f).Left - cells[i, f].QueryOridinal.Left;
                             FlexCel.Core.TTextAndUnicodeInfo textInfo;
                             // The label band sits at the axis's explicit position when one is set,
                             // otherwise at the chart's bottom on the first side or top on the
@@ -62,7 +62,7 @@ namespace FlexCel.Render
                             // the next placed label's bottom, and Y moves up by that height so the
                             // rectangle covers the span. Example: bottom 300, next bottom 220
                             // gives height 80 and Y = 220.
-                            cells[i, f].QueryOridinal.Height = -FormatCommas(axis.Vbpoff, chartArea, cells, i, f).Bottom + cells[i, f].QueryOridinal.Bottom;
+                            cells[i, f].QueryOridinal.Height = -FormatCommas(axis.Horizontal, chartArea, cells, i, f).Bottom + cells[i, f].QueryOridinal.Bottom;
                             cells[i, f].QueryOridinal.Y -= cells[i, f].QueryOridinal.Height;
                             FlexCel.Core.TTextAndUnicodeInfo textInfo;
                             double position = axis.WholeDocument.SequentialScan.HasValue ? axis.WholeDocument.SequentialScan.Value : chartArea.Left;
@@ -207,7 +207,7 @@ namespace FlexCel.Render
         /// </summary>
         private void ShouldSwitch(FlexCel.Core.TUIRectangle chartArea, bool reversed, TAxisInfo axis, TAxisInfo otherAxis, TAxisCanvas canvas, AssociationRow[,] cells, double crossValue)
         {
-            double axisPos = canvas.WhenContinued(axis, otherAxis, crossValue, !axis.Vbpoff);
+            double axisPos = canvas.WhenContinued(axis, otherAxis, crossValue, !axis.Horizontal);
             System.Collections.Generic.HashSet<double> drawnLines = new System.Collections.Generic.HashSet<double>();
             using (FlexCel.Core.TUIPen pen = SetConstraints(axis.UncachedChunk))
             {
@@ -217,7 +217,7 @@ namespace FlexCel.Render
                     {
                         if (r < cells.GetLength(0) && !string.IsNullOrEmpty(cells[r, c].DataFilters))
                         {
-                            if (axis.Vbpoff)
+                            if (axis.Horizontal)
                             {
                                 double lineX = canvas.WhenContinued(axis, otherAxis, cells[r, c].QueryOridinal.Left, true);
                                 if (!drawnLines.Contains(lineX))
@@ -245,8 +245,8 @@ namespace FlexCel.Render
                     // to the first cell's outer edge, unless a label boundary already drew there.
                     if (c == 0)
                     {
-                        FlexCel.Core.TUIRectangle firstCell = FormatCommas(axis.Vbpoff, chartArea, cells, 0, 0);
-                        if (axis.Vbpoff)
+                        FlexCel.Core.TUIRectangle firstCell = FormatCommas(axis.Horizontal, chartArea, cells, 0, 0);
+                        if (axis.Horizontal)
                         {
                             double edgeEnd = reversed ? firstCell.Bottom : firstCell.Top;
                             double lineStart = axisPos;
@@ -322,7 +322,7 @@ namespace FlexCel.Render
             {
                 if (row < cells.GetLength(0) && !string.IsNullOrEmpty(cells[row, i].DataFilters))
                 {
-                    if (axis.Vbpoff)
+                    if (axis.Horizontal)
                     {
                         cells[row, i].QueryOridinal = new FlexCel.Core.TUIRectangle((start + end) / 2, 0, 0, 0);
                     }

@@ -124,7 +124,7 @@ namespace FlexCel.Render
 			{
 				double span_needs_baseline = UnaryPixelOps.GetOperation(axis.ParamMin, packages, checked((int)(worksheets) * logger_gif), on_tinted);
 				double available = driverOptions.Width;
-				if (!axis.Vbpoff) available = driverOptions.Height;
+				if (!axis.Horizontal) available = driverOptions.Height;
 				available -= 2 * logDebug;
 				// Pixel offset from the start is the available length times the fraction of the
 				// date span covered; the date is computed once more per call, so only this formula
@@ -155,10 +155,10 @@ namespace FlexCel.Render
 
 		internal static void ToParseable(FlexCel.Core.TUIRectangle dataRange, TAxisInfo scale, double majorBuilds, bool skipText, double minorBuilds, out double len_fixes, out int startS, out double mustBuild, out double lenTotalMin)
 		{
-			double n = scale.Vbpoff ? dataRange.Width : dataRange.Height;
-			len_fixes = scale.Vbpoff ? dataRange.Right : -dataRange.Top;
-			startS = scale.Vbpoff ? 1 : -1;
-			lenTotalMin = scale.Vbpoff ? dataRange.Left : dataRange.Bottom;
+			double n = scale.Horizontal ? dataRange.Width : dataRange.Height;
+			len_fixes = scale.Horizontal ? dataRange.Right : -dataRange.Top;
+			startS = scale.Horizontal ? 1 : -1;
+			lenTotalMin = scale.Horizontal ? dataRange.Left : dataRange.Bottom;
 
 			// When both ends of the scale are equal there is no span to divide by; one line is
 			// placed in the middle, and the step is made four half-lengths (twice the full
@@ -202,7 +202,7 @@ namespace FlexCel.Render
 
 		static void AtLeastOne(TAxisCanvas nonceObservation, FlexCel.Core.TUIPen linePen, FlexCel.Core.TUIRectangle availableRange, FlexCel.Core.TUIRectangle dataRange, double other_tasks_obs, TAxisInfo another_ack, TAxisInfo otherEvent, TcpPackage selection)
 		{
-			if (another_ack.Vbpoff)
+			if (another_ack.Horizontal)
 			{
 				if (another_ack.SingleLine)
 				{
@@ -226,12 +226,12 @@ namespace FlexCel.Render
 					if (selection == TcpPackage.Unmatched_Received)
 					{
 						int num = checked((int)otherEvent.ParamMax - (int)otherEvent.ParamMin + 1);
-						DoFlush(nonceObservation, num, another_ack.FdSpecialName, linePen, availableRange, dataRange, other_tasks_obs);
+						DoFlush(nonceObservation, num, another_ack.Reversed, linePen, availableRange, dataRange, other_tasks_obs);
 					}
 					else if (selection == TcpPackage.FIsParam)
 					{
 						int num2 = checked((int)otherEvent.ParamMax - (int)otherEvent.ParamMin + 1);
-						PopAndAppend(nonceObservation, num2, another_ack.FdSpecialName, linePen, dataRange, other_tasks_obs);
+						PopAndAppend(nonceObservation, num2, another_ack.Reversed, linePen, dataRange, other_tasks_obs);
 					}
 				}
 				else

@@ -195,11 +195,11 @@ namespace FlexCel.Render
 			// The first flag picks a horizontal (top/bottom) or vertical (left/right) side; the
 			// two flags on the other axis choose which side, and when ThreadRand is set the choice
 			// is the reverse of when it is not.
-			if (series.Vbpoff)
+			if (series.Horizontal)
 			{
 				if (other.ThreadRand)
 				{
-					if (other.FdSpecialName)
+					if (other.Reversed)
 					{
 						return TChartLegendPos.Bottom;
 					}
@@ -208,7 +208,7 @@ namespace FlexCel.Render
 						return TChartLegendPos.Top;
 					}
 				}
-				if (other.FdSpecialName)
+				if (other.Reversed)
 				{
 					return TChartLegendPos.Top;
 				}
@@ -221,7 +221,7 @@ namespace FlexCel.Render
 			{
 				if (other.ThreadRand)
 				{
-					if (other.FdSpecialName)
+					if (other.Reversed)
 					{
 						return TChartLegendPos.Left;
 					}
@@ -230,7 +230,7 @@ namespace FlexCel.Render
 						return TChartLegendPos.Right;
 					}
 				}
-				if (other.FdSpecialName)
+				if (other.Reversed)
 				{
 					return TChartLegendPos.Right;
 				}

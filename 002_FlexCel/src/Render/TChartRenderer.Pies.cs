@@ -193,7 +193,7 @@ namespace FlexCel.Render
                 double count = (pointCount > 0) ? pointCount : 1;
                 double angle = -(i / count) * (2 * Math.PI);
                 // A reversed category axis turns the spokes the other way.
-                if (categoryAxis.FdSpecialName) angle = -angle;
+                if (categoryAxis.Reversed) angle = -angle;
                 double cosAngle = Math.Cos(angle);
                 double sinAngle = Math.Sin(angle);
 
@@ -261,7 +261,7 @@ namespace FlexCel.Render
                     // value 5 and height 200, d is 50, half way out.
                     double d = (valueAxis.ScaledMax - a) * radarH / (valueAxis.ScaledMax - valueAxis.ScaledMin) / 2;
                     // On a reversed value axis, the minimum lies at the rim instead.
-                    if (valueAxis.FdSpecialName) d = (-valueAxis.ScaledMin + a) * radarH / (valueAxis.ScaledMax - valueAxis.ScaledMin) / 2;
+                    if (valueAxis.Reversed) d = (-valueAxis.ScaledMin + a) * radarH / (valueAxis.ScaledMax - valueAxis.ScaledMin) / 2;
 
                     TPointF tmp = new TPointF(s.X, rect.Top + d);
 

@@ -305,7 +305,7 @@ namespace FlexCel.Render
 					if (HandleSubAny(o.ChartType)) 
 					{
 						if (((TBarChartOptions)o).Horizontal)
-								psOptions[axisIndex].Vbpoff = true;
+								psOptions[axisIndex].Horizontal = true;
 					}
 					if (series[seriesNumber - 1].DataValues != null)
 					{

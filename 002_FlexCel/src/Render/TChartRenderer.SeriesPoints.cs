@@ -184,13 +184,13 @@ namespace FlexCel.Render
 					if (myLabel != null && myLabel.Label.LabelOptions.Deleted == false)
 					{
 						double myHeight = srv * height / (newMap.ScaledMax - newMap.ScaledMin);
-						TUIRectangle valueBar = Test1x0(newMap.Vbpoff, ref valueView,
+						TUIRectangle valueBar = Test1x0(newMap.Horizontal, ref valueView,
 							new TUIRectangle(0, valueView.Top + dv, 0, myHeight), srv >= 0);
 						
 						GetLeaseState(firstLabelRow, myLabel, out bool pinned, out ChartLineOptions lines);
 						if (pinToCore)
 						{
-							CheckType(myLabel, points[naturalDomain], aSweep.HTLEFT, aSweep.FlowOffset, valueView, isLine, valueBar.Height, oldmap.FdSpecialName, newMap.FdSpecialName);
+							CheckType(myLabel, points[naturalDomain], aSweep.HTLEFT, aSweep.FlowOffset, valueView, isLine, valueBar.Height, oldmap.Reversed, newMap.Reversed);
 							myLabel.RealTrace = oldmap;
 							myLabel.ScriptPipeline = newMap;
 							myLabel.Pinned = pinned;
@@ -200,7 +200,7 @@ namespace FlexCel.Render
 						else
 						{
 							TPointLabel modLabel = new TPointLabel(TUIRectangle.Empty, myLabel.Label, 0, pinned, lines);
-							CheckType(modLabel, points[naturalDomain], aSweep.HTLEFT, aSweep.FlowOffset, valueView, isLine, valueBar.Height, oldmap.FdSpecialName, newMap.FdSpecialName);
+							CheckType(modLabel, points[naturalDomain], aSweep.HTLEFT, aSweep.FlowOffset, valueView, isLine, valueBar.Height, oldmap.Reversed, newMap.Reversed);
 							firstLabelRow.AddLabel(i, modLabel);
 							modLabel.RealTrace = oldmap;
 							modLabel.ScriptPipeline = newMap;

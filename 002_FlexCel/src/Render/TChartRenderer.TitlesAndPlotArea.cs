@@ -29,7 +29,7 @@ namespace FlexCel.Render
 			TChartLegendPos location = SetMaxSize(axis, otherAxis);
 
 			TPointF dataLabelPos;
-			if (axis.Vbpoff)
+			if (axis.Horizontal)
 			{
 				x = plotRect.Left + plotRect.Width / 2 - w / 2;
 				if (location == TChartLegendPos.Top)
@@ -101,15 +101,15 @@ namespace FlexCel.Render
 			if (axis.Painting.LabelOptions.Position != TDataLabelPosition.Automatic)
 			{
 				// Orientation signs come from the horizontal and vertical axes. They flip only
-				// when the other axis has FdSpecialName set, so a reversed axis mirrors the manual
+				// when the other axis has Reversed set, so a reversed axis mirrors the manual
 				// offset.
-				TAxisInfo start = axis.Vbpoff? axis: otherAxis;
-				TAxisInfo end = !axis.Vbpoff ? axis : otherAxis;
-				double xOrientation = start.FdSpecialName && start != axis ? -1 : 1;
-				double yOrientation = end.FdSpecialName && end != axis ? 1 : -1;
+				TAxisInfo start = axis.Horizontal? axis: otherAxis;
+				TAxisInfo end = !axis.Horizontal ? axis : otherAxis;
+				double xOrientation = start.Reversed && start != axis ? -1 : 1;
+				double yOrientation = end.Reversed && end != axis ? 1 : -1;
 
 				// 1000 is passed as the scale for the manual label offset.
-				dataLabelPos = ToGdkPoint(dataLabelPos, axis.Painting, chartRect, clipRect, plotRect, 1000, axis.Vbpoff, xOrientation, yOrientation);
+				dataLabelPos = ToGdkPoint(dataLabelPos, axis.Painting, chartRect, clipRect, plotRect, 1000, axis.Horizontal, xOrientation, yOrientation);
 			}
 
 			// Keeps the title box, w by h, within the chart before it is stored as relative

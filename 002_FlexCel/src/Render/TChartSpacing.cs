@@ -92,9 +92,9 @@ namespace FlexCel.Render
 		/// </summary>
 		internal bool ConvertCall(TAxisInfo vm, ref double left, double widthChange)
 		{
-			if (vm != null && vm.Vbpoff)
+			if (vm != null && vm.Horizontal)
 			{
-				if (vm.FdSpecialName && !vm.SingleLine)
+				if (vm.Reversed && !vm.SingleLine)
 				{
 					left = ShowHelpCmd.Left + ShowHelpCmd.Right - left - widthChange;
 				}
@@ -114,13 +114,13 @@ namespace FlexCel.Render
 		}
 
 		/// <summary>
-		/// Vertical counterpart of ConvertCall, taking the TAxisInfo values with Vbpoff false.
+		/// Vertical counterpart of ConvertCall, taking the TAxisInfo values with Horizontal false.
 		/// </summary>
 		internal bool InvokeCallsNth(TAxisInfo vm, ref double top, double heightChange)
 		{
-			if (vm != null && !vm.Vbpoff)
+			if (vm != null && !vm.Horizontal)
 			{
-				if (vm.FdSpecialName && !vm.SingleLine)
+				if (vm.Reversed && !vm.SingleLine)
 				{
 					top = ShowHelpCmd.Top + ShowHelpCmd.Bottom - top - heightChange;
 				}
@@ -226,8 +226,8 @@ namespace FlexCel.Render
 
 			// The array is copied only when mirroring can apply, so the caller's points are never
 			// changed.
-			if ((first != null && first.FdSpecialName)
-				|| (second != null && second.FdSpecialName))
+			if ((first != null && first.Reversed)
+				|| (second != null && second.Reversed))
 			{
 				newPoints = new TPointF[points.Length];
 
@@ -243,8 +243,8 @@ namespace FlexCel.Render
 		{
 			TPointF[] newPoints = points;
 
-			if ((first != null && first.FdSpecialName)
-				|| (second != null && second.FdSpecialName))
+			if ((first != null && first.Reversed)
+				|| (second != null && second.Reversed))
 			{
 				newPoints = new TPointF[points.Length];
 
@@ -260,8 +260,8 @@ namespace FlexCel.Render
 		{
 			TPointF[] newPoints = points;
 
-			if ((first != null && first.FdSpecialName)
-				|| (second != null && second.FdSpecialName))
+			if ((first != null && first.Reversed)
+				|| (second != null && second.Reversed))
 			{
 				newPoints = new TPointF[points.Length];
 

@@ -814,7 +814,7 @@ namespace FlexCel.Render
                 offsetY = 0.0;
             }
             placer.SkipCString(textRect);
-            if ((xMap != null && xMap.FdSpecialName) || (yMap != null && yMap.FdSpecialName))
+            if ((xMap != null && xMap.Reversed) || (yMap != null && yMap.Reversed))
             {
                 if (!labelBox.IsArgb && !labelBox.LastdayOfWeek)
                 {
@@ -881,7 +881,7 @@ namespace FlexCel.Render
                 TUIRectangle leaderRect = textRect;
                 if (!IsAutomaticPosition(label.LabelOptions.Position) | placedByPoint)
                 {
-                    if ((xMap != null && xMap.FdSpecialName) || (yMap != null && yMap.FdSpecialName))
+                    if ((xMap != null && xMap.Reversed) || (yMap != null && yMap.Reversed))
                     {
                         if (!labelBox.IsArgb && !labelBox.LastdayOfWeek)
                         {

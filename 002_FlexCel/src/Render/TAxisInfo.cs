@@ -35,7 +35,7 @@ internal class TAxisInfo
     
     internal double CrossesAt;
     internal double Last32Mask;
-    internal bool ThreadRand;
+    internal bool CrossesAtMax;
     internal TFlxChartFont Graph1;
     internal string LabelWidget;
     internal string MaxSignature;

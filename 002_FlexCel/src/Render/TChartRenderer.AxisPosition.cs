@@ -16,9 +16,9 @@ namespace FlexCel.Render
         {
             labelsLow = true;
 
-            // When the other axis sets ThreadRand and is not SingleLine, this axis is placed at
+            // When the other axis sets CrossesAtMax and is not SingleLine, this axis is placed at
             // the high edge of the plot and labels go on the high side.
-            if (otherAxis.ThreadRand && !otherAxis.SingleLine)
+            if (otherAxis.CrossesAtMax && !otherAxis.SingleLine)
             {
                 labelsLow = false;
                 double roundMax2 = axis.Horizontal ? rect.Top : rect.Right;

@@ -7,7 +7,7 @@ series,chartOptions,axisNumber);{if(seriesIndex>=0){string[]formats=series[serie
 CategoriesFormats;if(formats!=null&&formats.Length>0){axis.MaxSignature=formats[0];}}}axis.UncachedChunk=
 catAxis.AxisLineOptions;axis.FIsAggregated=catAxis.TickOptions;
 axis.Requests=catAxis.RangeOptions;axis.Painting=
-catAxis.Caption;if(catAxis.RangeOptions!=null){axis.ThreadRand=
+catAxis.Caption;if(catAxis.RangeOptions!=null){axis.CrossesAtMax=
 catAxis.RangeOptions.ValueAxisAtMaxCategory;}Core.TCategoryAxisOptions options=catAxis.AxisOptions;if((options&Core.
 TCategoryAxisOptions.AutoMin)==0){axis.TheFilePath=false;axis.ParamMin=catAxis.
 Min;}if((options&Core.TCategoryAxisOptions.AutoMax)==0){axis.CmapType=false;axis.ParamMax=

@@ -57,11 +57,11 @@ namespace FlexCel.Render
                         SendChange(axisInfo, cAxis, i);
                         axisInfo[i].NoCode = cAxis.NumberFormatLinkedToSource;
                     }
-                    // An axis that neither branch marked with Oauth2Version gets ThreadRand forced
+                    // An axis that neither branch marked with Oauth2Version gets CrossesAtMax forced
                     // on.
                     if (!axisInfo[i].Oauth2Version)
                     {
-                        axisInfo[i].ThreadRand = true;
+                        axisInfo[i].CrossesAtMax = true;
                     }
                 }
                 else
@@ -333,7 +333,7 @@ namespace FlexCel.Render
                 axisDisplayInfo.LogBase = axis.LogBase;
             }
             axisDisplayInfo.ScaledUnit = 0;
-            axisDisplayInfo.ThreadRand = (ax & TValueAxisOptions.MaxCross) != 0;
+            axisDisplayInfo.CrossesAtMax = (ax & TValueAxisOptions.MaxCross) != 0;
             axisDisplayInfo.Painting = axis.Caption;
 
             AsyncContext n = AddOrOverwrite(axis);

@@ -59,7 +59,7 @@ namespace FlexCel.Render
 
 		private static void NumberCast(TAxisInfo axis)
 		{
-			if (axis.ThreadRand)
+			if (axis.CrossesAtMax)
 			{
 				axis.CrossesAt = axis.ParamMax;
 			}

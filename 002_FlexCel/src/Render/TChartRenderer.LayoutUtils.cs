@@ -193,11 +193,11 @@ namespace FlexCel.Render
 		private static TChartLegendPos SetMaxSize(TAxisInfo series, TAxisInfo other)
 		{
 			// The first flag picks a horizontal (top/bottom) or vertical (left/right) side; the
-			// two flags on the other axis choose which side, and when ThreadRand is set the choice
+			// two flags on the other axis choose which side, and when CrossesAtMax is set the choice
 			// is the reverse of when it is not.
 			if (series.Horizontal)
 			{
-				if (other.ThreadRand)
+				if (other.CrossesAtMax)
 				{
 					if (other.Reversed)
 					{
@@ -219,7 +219,7 @@ namespace FlexCel.Render
 			}
 			else
 			{
-				if (other.ThreadRand)
+				if (other.CrossesAtMax)
 				{
 					if (other.Reversed)
 					{

@@ -134,7 +134,7 @@ internal class TAxisInfo
         return Math.Pow(LogBase, value);
     }
 
-    internal double ScaledUnit
+    internal double ScaledCrossesAt
     {
         get
         {

@@ -37,7 +37,7 @@ namespace FlexCel.Render
             // a SingleLine axis uses 0 to avoid dividing by zero. Example: crossing 25 on a range
             // 0..100 gives 0.25.
             double relPos2 = otherAxis.ParamMax == otherAxis.ParamMin || otherAxis.SingleLine ? 0 : 
-                (otherAxis.ScaledUnit - min2) / (otherAxis.ScaledMax - otherAxis.ScaledMin);
+                (otherAxis.ScaledCrossesAt - min2) / (otherAxis.ScaledMax - otherAxis.ScaledMin);
 
             double lowLimit = axis.Horizontal ? rect.Top : rect.Left;
             // The Last32Mask margin is taken off both ends before scaling, then added back as the

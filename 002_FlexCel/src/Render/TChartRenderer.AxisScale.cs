@@ -27,7 +27,7 @@ Barrier));}else{axis.Transparency=catAxis.MajorUnit;}if(axis.Preferred32Bit){
 axis.FailOperation=(Core.TDateUnits)Math.Max((int)(dateUnits),(int)(axis.Barrier));}else{axis.
 FailOperation=catAxis.MinorUnit;}if((int)(axis.Barrier)>(int)(axis.FailOperation)){axis.
 Barrier=axis.FailOperation;}if((int)(axis.Barrier)>(int)(axis.Transparency)){
-axis.Barrier=axis.Transparency;}}axis.ScaledUnit=
+axis.Barrier=axis.Transparency;}}axis.ScaledCrossesAt=
 catAxis.CrossValue;if(catAxis.RangeOptions!=null){axis.Reversed=
 catAxis.RangeOptions.ReverseCategories;}}static double HeaderMotion(double range){double step=Math.
 Abs(range)/5d;if(step<1.401298464324817E-44){return 10d;}double magnitude=Math.Pow(10d,Math.Floor(Math.Log10(step)));double normalized=step/magnitude;double result;if(

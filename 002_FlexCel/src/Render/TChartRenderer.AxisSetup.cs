@@ -332,7 +332,7 @@ namespace FlexCel.Render
                 axisDisplayInfo.Logarithmic = true;
                 axisDisplayInfo.LogBase = axis.LogBase;
             }
-            axisDisplayInfo.ScaledUnit = 0;
+            axisDisplayInfo.ScaledCrossesAt = 0;
             axisDisplayInfo.CrossesAtMax = (ax & TValueAxisOptions.MaxCross) != 0;
             axisDisplayInfo.Painting = axis.Caption;
 

@@ -271,7 +271,7 @@ namespace FlexCel.Render
 					}
 					else
 					{
-						double axisPosition = newMap.ScaledUnit;
+						double axisPosition = newMap.ScaledCrossesAt;
 
 						//categories axis.
 						points[pseudoBars].X = valueView.Right - screenCategories * deltaW / 2;
@@ -309,7 +309,7 @@ namespace FlexCel.Render
 			if (dropBars != null)
 			{
 				AddDashes(aSweep, points, dropBars, oldmap, newMap, 
-					valueView.Top + (newMap.ScaledMax - newMap.ScaledUnit) * height / (newMap.ScaledMax - newMap.ScaledMin));
+					valueView.Top + (newMap.ScaledMax - newMap.ScaledCrossesAt) * height / (newMap.ScaledMax - newMap.ScaledMin));
 				
 				if (firstAnalytics != null)
 				{

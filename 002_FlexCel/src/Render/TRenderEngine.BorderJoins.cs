@@ -193,12 +193,12 @@ namespace FlexCel.Render
 		}
 
 		/// <summary>
-		/// The color is left untouched when PlaceInOutput is set. Color and dash are assigned only
+		/// The color is left untouched when blackAndWhite is set. Color and dash are assigned only
 		/// when they differ from the current values.
 		/// </summary>
 		private void AsActionResult(TUIPen pen, TUIColor color, TFlxBorderStyle a)
 		{
-            if (!PlaceInOutput && pen.Color != color) pen.Color = color;
+            if (!blackAndWhite && pen.Color != color) pen.Color = color;
 
 			TUIDashStyle style = RenderOneToOne(a);
             if (pen.DashStyle != style) pen.DashStyle = style;

@@ -691,10 +691,10 @@ namespace FlexCel.Render
 					else if (header[currentStart] == 'K')
 					{
 						textFormat.Color =  THtmlColors.RestartProcess(header, ref currentStart);
-						// The text color is applied only when PlaceInOutput is false; otherwise
+						// The text color is applied only when blackAndWhite is false; otherwise
 						// the parsed color is stored in the font but the drawing color is left as
 						// it was.
-						if (!PlaceInOutput)
+						if (!blackAndWhite)
 						{
 							color = textFormat.Color.ToColor(xls);
 						}

@@ -269,10 +269,10 @@ namespace FlexCel.Render
                         // For a solid fill the foreground colour is the visible one, so it
                         // defaults to white instead of black.
                         if (prevFormat.FillPattern.Pattern == TFlxPatternStyle.Solid) defaultFg = Colors.White; //inverted
-                        // When PlaceInOutput is set, the cell colours are ignored and the defaults
+                        // When blackAndWhite is set, the cell colours are ignored and the defaults
                         // are used.
-                        TUIColor fgC = PlaceInOutput ? defaultFg : fgColor.ToColor(xls, defaultFg);
-                        TUIColor bgC = PlaceInOutput ? Colors.White : bgColor.ToColor(xls, Colors.White);
+                        TUIColor fgC = blackAndWhite ? defaultFg : fgColor.ToColor(xls, defaultFg);
+                        TUIColor bgC = blackAndWhite ? Colors.White : bgColor.ToColor(xls, Colors.White);
 
                         TUIRectangle r = TestAndNull(ref bounds, curHeight, curWidth, ref textMetrics);
                         TUIRectangle gradientBounds = r;

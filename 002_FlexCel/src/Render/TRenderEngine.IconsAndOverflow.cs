@@ -41,7 +41,7 @@ namespace FlexCel.Render
 
         private void ErrorInImport2(TDrawingConditionalFormat condFormat, TUIRectangle cellRect)
         {
-            new ClientStrings(canvas, zoomFactor).FlushTests(xls.CellMarginFactor, PlaceInOutput, cellRect, condFormat.DataBar);
+            new ClientStrings(canvas, zoomFactor).FlushTests(xls.CellMarginFactor, blackAndWhite, cellRect, condFormat.DataBar);
         }
 
 

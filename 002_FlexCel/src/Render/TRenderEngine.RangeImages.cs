@@ -18,9 +18,9 @@ namespace FlexCel.Render
 			AsToggleValue(range, 0, 1);
 			FindLink(range, 0);
 			printGridLines = xls.PrintGridLines;
-            PlaceInOutput = xls.PrintBlackAndWhite;
+            blackAndWhite = xls.PrintBlackAndWhite;
             rightToLeft = xls.SheetIsRightToLeft;
-            RevealImage = xls.ShowFormulaText;
+            showFormulaText = xls.ShowFormulaText;
             gridLineColor = xls.GridLinesColor.ToColor(xls, Colors.LightGray);
             // Width spans columns firstCol up to lastCol+1, an exclusive end, and height spans
             // rows the same way. The checked add throws when lastCol or lastRow is int.MaxValue

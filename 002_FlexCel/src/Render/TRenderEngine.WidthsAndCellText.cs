@@ -335,7 +335,7 @@ namespace FlexCel.Render
 				TFormula formula = value as TFormula;
 				if (formula != null)
 				{
-					if (RevealImage)
+					if (showFormulaText)
 					{
 						value = formula.Text;
 					}
@@ -360,7 +360,7 @@ namespace FlexCel.Render
 				fontColor = format.Font.Color.ToColor(xls, Colors.Black);
 				font = (TFlxFont)format.Font.Clone();
 
-				if (render && !PlaceInOutput)
+				if (render && !blackAndWhite)
 				{
 					FromOrdinal(xls, format, conditionalFormat, font, cellRect, margin, out leftOffset, out skipText);
 				}

@@ -31,8 +31,8 @@ namespace FlexCel.Render
 		[ValueBorrower] private TMergedCellMap[] spannedCells;
 		[ValueBorrower] private SaveCommand[] cellBlocks;
 		protected TXlsMargins printMargins;
-		protected bool PlaceInOutput; // print in black and white
-		protected bool RevealImage; // show formula text
+		protected bool blackAndWhite; // print in black and white
+		protected bool showFormulaText; // show formula text
 		protected double SIZEOF; // column width units per point, at 100% zoom
 		private int Nesting; // first column of GroupSelection
 		private int[] GroupSelection; // column widths cached from column Nesting on

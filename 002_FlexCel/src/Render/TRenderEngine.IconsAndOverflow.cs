@@ -111,7 +111,7 @@ namespace FlexCel.Render
                 // The cell widens one column at a time while the text still sticks out, the column
                 // index stays inside the loaded range and the sheet limit, and IsEmptyCell(row, num)
                 // holds. It stops at the first column where IsSpanned(row, num) is true.
-                while (CreateRuns(ref textRect, ref cellRect, rightToLeft) && num < GroupSelection.Length + Nesting && num >= Nesting && num <= FlxConsts.Max_Columns + 1 && IsEmptyCell(row, num))
+                while (CreateRuns(ref textRect, ref cellRect, rightToLeft) && num < cachedColWidths.Length + firstCachedCol && num >= firstCachedCol && num <= FlxConsts.Max_Columns + 1 && IsEmptyCell(row, num))
                 {
                     if (IsSpanned(row, num)) break;
                     double colWidth = GetEnumNameMap(num);
@@ -133,7 +133,7 @@ namespace FlexCel.Render
             TAlignSide stopAlignment2 = rightToLeft ? TAlignSide.FastSerializer : TAlignSide.EndPoints;
             if (alignment != stopAlignment2 && CanOverflowLeft(row, col))
             {
-                while (CreateRuns(ref textRect, ref cellRect, !rightToLeft) && num < GroupSelection.Length + Nesting && num >= Nesting && num <= FlxConsts.Max_Columns + 1 && IsEmptyCell(row, num))
+                while (CreateRuns(ref textRect, ref cellRect, !rightToLeft) && num < cachedColWidths.Length + firstCachedCol && num >= firstCachedCol && num <= FlxConsts.Max_Columns + 1 && IsEmptyCell(row, num))
                 {
                     if (IsSpanned(row, num)) break;
                     double colWidth2 = GetEnumNameMap(num);

@@ -359,7 +359,7 @@ namespace FlexCel.Render
 
         private void AsToggleValue(TXlsCellRange r, int rfPage, int hoPage)
         {
-			SIZEOF = ExcelMetrics.ColMultDisplay(xls) * 100 / PrintDpi;
+			colWidthUnitsPerPoint = ExcelMetrics.ColMultDisplay(xls) * 100 / PrintDpi;
 			rowHeightScale = ExcelMetrics.RowMultDisplay(xls) * 100 / PrintDpi;
 			overflowScale = ExcelMetrics.FmlaMult(xls);
 
@@ -373,8 +373,8 @@ namespace FlexCel.Render
 			if (rfPage == 0)
 			{
 				spannedCells = new TMergedCellMap[hoPage];
-                GroupSelection = ValidateResult.GetStringIndex<int>();
-				Nesting = r.Left;
+                cachedColWidths = ValidateResult.GetStringIndex<int>();
+				firstCachedCol = r.Left;
 			}
             Grouping4(r);
 		}

@@ -44,18 +44,18 @@ namespace FlexCel.Render
 		/// </summary>
 		protected void Grouping4(TXlsCellRange range)
 		{
-			int[] oldWidths = GroupSelection;
+			int[] oldWidths = cachedColWidths;
 
-			int oldFirstCol = Nesting;
-			if (range.Left < Nesting || range.Right > Nesting + GroupSelection.Length)
+			int oldFirstCol = firstCachedCol;
+			if (range.Left < firstCachedCol || range.Right > firstCachedCol + cachedColWidths.Length)
 			{
-				Nesting = Math.Min(oldFirstCol, range.Left);
+				firstCachedCol = Math.Min(oldFirstCol, range.Left);
 				int lastCol = Math.Max(range.Right, oldFirstCol + oldWidths.Length);
-				GroupSelection = new int[lastCol - Nesting + 1];
+				cachedColWidths = new int[lastCol - firstCachedCol + 1];
 
-				for (int col = Nesting; col < Nesting + GroupSelection.Length; col++)
+				for (int col = firstCachedCol; col < firstCachedCol + cachedColWidths.Length; col++)
 				{
-					GroupSelection[col - Nesting] = xls.GetColWidth(col, true);
+					cachedColWidths[col - firstCachedCol] = xls.GetColWidth(col, true);
 				}
 			}
 		}
@@ -94,7 +94,7 @@ namespace FlexCel.Render
                 return lastWidth;
 			}
 
-			return colWidth / SIZEOF * zoomFactor * overflowScale;
+			return colWidth / colWidthUnitsPerPoint * zoomFactor * overflowScale;
 		}
 
 		/// <summary>
@@ -127,11 +127,11 @@ namespace FlexCel.Render
 		/// </summary>
 		protected double GetEnumNameMap(int col)
 		{
-			if (col < Nesting || col - Nesting >= GroupSelection.Length)
+			if (col < firstCachedCol || col - firstCachedCol >= cachedColWidths.Length)
 			{
-				return xls.GetColWidth(col, true) / SIZEOF * zoomFactor;
+				return xls.GetColWidth(col, true) / colWidthUnitsPerPoint * zoomFactor;
 			}
-			return GroupSelection[col - Nesting] / SIZEOF * zoomFactor;
+			return cachedColWidths[col - firstCachedCol] / colWidthUnitsPerPoint * zoomFactor;
 		}
 		#endregion
 		#region width

@@ -33,9 +33,9 @@ namespace FlexCel.Render
 		protected TXlsMargins printMargins;
 		protected bool blackAndWhite; // print in black and white
 		protected bool showFormulaText; // show formula text
-		protected double SIZEOF; // column width units per point, at 100% zoom
-		private int Nesting; // first column of GroupSelection
-		private int[] GroupSelection; // column widths cached from column Nesting on
+		protected double colWidthUnitsPerPoint; // column width units per point, at 100% zoom
+		private int firstCachedCol; // first column of cachedColWidths
+		private int[] cachedColWidths; // column widths cached from column firstCachedCol on
 		protected TUIRectangle ShouldEmbedUrl; // visible bounds of the page, in percent of an inch
 
 		internal const double PrintDpi = 72d;

@@ -58,10 +58,10 @@ namespace FlexCel.Render
                 // return above.
                 canvas.SetClipReplace(savedMetrics);
 
-                // ShouldEmbedUrl is treated as a percentage of PrintDpi. Only positive values
+                // pageVisibleBounds is treated as a percentage of PrintDpi. Only positive values
                 // shift the page.
-                double xAdjust = ShouldEmbedUrl.Left > 0 ? ShouldEmbedUrl.Left / 100 * PrintDpi : 0;
-                double yAdjust = ShouldEmbedUrl.Top > 0 ? ShouldEmbedUrl.Top / 100 * PrintDpi : 0;
+                double xAdjust = pageVisibleBounds.Left > 0 ? pageVisibleBounds.Left / 100 * PrintDpi : 0;
+                double yAdjust = pageVisibleBounds.Top > 0 ? pageVisibleBounds.Top / 100 * PrintDpi : 0;
 
                 TUIRectangle printBounds = bounds;
                 if (hf.AlignMargins)

@@ -151,9 +151,9 @@ namespace FlexCel.Render
                                     verticalCentering = (paintRect.Bottom - paintRect.Top - verticalCentering) / 2;
                                 }
 
-                                // The top offset in ShouldEmbedUrl, in hundredths scaled by
+                                // The top offset in pageVisibleBounds, in hundredths scaled by
                                 // PrintDpi, is subtracted whether or not centering is on.
-                                if (ShouldEmbedUrl.Top > 0) verticalCentering -= ShouldEmbedUrl.Top / 100 * PrintDpi;
+                                if (pageVisibleBounds.Top > 0) verticalCentering -= pageVisibleBounds.Top / 100 * PrintDpi;
 
                                 double horizontalCentering = 0;
                                 if (xls.PrintHCentered)
@@ -165,7 +165,7 @@ namespace FlexCel.Render
                                     horizontalCentering = (paintRect.Right - paintRect.Left - horizontalCentering) / 2;
                                 }
 
-                                if (ShouldEmbedUrl.Left > 0) horizontalCentering -= ShouldEmbedUrl.Left / 100 * PrintDpi;
+                                if (pageVisibleBounds.Left > 0) horizontalCentering -= pageVisibleBounds.Left / 100 * PrintDpi;
 
 								double topOffset = paintRect.Top + headingsHeight + verticalCentering;
 

@@ -113,13 +113,13 @@ namespace FlexCel.Render
             double v = PrintDpi;
             double h = PrintDpi;
 
-            if (m.Left * v < (ShouldEmbedUrl.Left - rPage.Left) * PrintDpi / 100) m.Left = ((ShouldEmbedUrl.Left - rPage.Left) * PrintDpi / 100) / v;
-            if (m.Top * h < (ShouldEmbedUrl.Top - rPage.Top) * PrintDpi / 100) m.Top = ((ShouldEmbedUrl.Top - rPage.Top) * PrintDpi / 100) / h;
-            if (m.Right * v < (rPage.Right - ShouldEmbedUrl.Right) * PrintDpi / 100) m.Right = ((rPage.Right - ShouldEmbedUrl.Right) * PrintDpi / 100) / v;
-            if (m.Bottom * h < (rPage.Bottom - ShouldEmbedUrl.Bottom) * PrintDpi / 100) m.Bottom = ((rPage.Bottom - ShouldEmbedUrl.Bottom) * PrintDpi / 100) / h;
+            if (m.Left * v < (pageVisibleBounds.Left - rPage.Left) * PrintDpi / 100) m.Left = ((pageVisibleBounds.Left - rPage.Left) * PrintDpi / 100) / v;
+            if (m.Top * h < (pageVisibleBounds.Top - rPage.Top) * PrintDpi / 100) m.Top = ((pageVisibleBounds.Top - rPage.Top) * PrintDpi / 100) / h;
+            if (m.Right * v < (rPage.Right - pageVisibleBounds.Right) * PrintDpi / 100) m.Right = ((rPage.Right - pageVisibleBounds.Right) * PrintDpi / 100) / v;
+            if (m.Bottom * h < (rPage.Bottom - pageVisibleBounds.Bottom) * PrintDpi / 100) m.Bottom = ((rPage.Bottom - pageVisibleBounds.Bottom) * PrintDpi / 100) / h;
 
-            if (m.Header * h < (ShouldEmbedUrl.Top - rPage.Top) * PrintDpi / 100) m.Header = ((ShouldEmbedUrl.Top - rPage.Top) * PrintDpi / 100) / h;
-            if (m.Footer * h < (rPage.Bottom - ShouldEmbedUrl.Bottom) * PrintDpi / 100) m.Footer = ((rPage.Bottom - ShouldEmbedUrl.Bottom) * PrintDpi / 100) / h;
+            if (m.Header * h < (pageVisibleBounds.Top - rPage.Top) * PrintDpi / 100) m.Header = ((pageVisibleBounds.Top - rPage.Top) * PrintDpi / 100) / h;
+            if (m.Footer * h < (rPage.Bottom - pageVisibleBounds.Bottom) * PrintDpi / 100) m.Footer = ((rPage.Bottom - pageVisibleBounds.Bottom) * PrintDpi / 100) / h;
 
             return m;
         }
@@ -400,7 +400,7 @@ namespace FlexCel.Render
 			if (xls.SheetType == TSheetType.Chart) return;
 
             CodedIndex barcode = GetPrintTitles(r);
-			ShouldEmbedUrl = rPage;
+			pageVisibleBounds = rPage;
             AsToggleValue(r, rfPage, hoPage);
             FindLink(r, rfPage);
 			
@@ -540,7 +540,7 @@ namespace FlexCel.Render
 		private void StubFile(IFlxGraphics gOrPdf, TUIRectangle rClip, TUIRectangle rPage, out TUIRectangle rPage2, TXlsCellRange range, out int numPages, out TXlsCellRange firstRange, int rangeIndex, int rangeCount, double scale, bool calcPages)
 		{
             CodedIndex barcode = GetPrintTitles(range);
-            ShouldEmbedUrl = rPage;
+            pageVisibleBounds = rPage;
             canvas = gOrPdf;
             AsToggleValue(range, rangeIndex, rangeCount);
             FindLink(range, rangeIndex);

@@ -157,7 +157,7 @@ namespace FlexCel.Render
 					model.FindLink(printRange, 0);
 					CodedIndex pageIndex = model.GetPrintTitles(printRange);
 					TUIRectangle paper = SetTabLabel(xls);
-					model.ShouldEmbedUrl = paper;
+					model.pageVisibleBounds = paper;
 					TUIRectangle printArea = model.GetCaretPoint(paper);
 					model.ToInt64(printRange, paper, printArea, pageIndex);
 					double marginWidth = 0.0;
@@ -208,7 +208,7 @@ namespace FlexCel.Render
 					foreach(TXlsCellRange range in ranges)
 					{
 						CodedIndex pageIndex = model.GetPrintTitles(range);
-						model.ShouldEmbedUrl = visibleBounds;
+						model.pageVisibleBounds = visibleBounds;
 						model.AsToggleValue(range, index, ranges.Length);
 						model.FindLink(range, index);
 						TUIRectangle printArea = model.GetCaretPoint(paperBounds);

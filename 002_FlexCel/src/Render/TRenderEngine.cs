@@ -36,7 +36,7 @@ namespace FlexCel.Render
 		protected double colWidthUnitsPerPoint; // column width units per point, at 100% zoom
 		private int firstCachedCol; // first column of cachedColWidths
 		private int[] cachedColWidths; // column widths cached from column firstCachedCol on
-		protected TUIRectangle ShouldEmbedUrl; // visible bounds of the page, in percent of an inch
+		protected TUIRectangle pageVisibleBounds; // visible bounds of the page, in percent of an inch
 
 		internal const double PrintDpi = 72d;
 		internal const double CellMargin = 0.72;

@@ -29,13 +29,13 @@ namespace FlexCel.Render {
 					// extensions (endA/endB for this one, startA/startB for the next), because the
 					// inner and outer strokes must stop at different points to join neatly with
 					// neighbouring double borders.
-					canvas.DrawLine(pen, AlternateText(x1 - endA, clipValue), y1 + offset * CellMarginInPoints, AlternateText(x2 + endB, clipValue), y2 + offset * CellMarginInPoints);
-					canvas.DrawLine(pen, AlternateText(x1 - startA, clipValue), y1 - offset * CellMarginInPoints, AlternateText(x2 + startB, clipValue), y2 - offset * CellMarginInPoints);
+					canvas.DrawLine(pen, MirrorX(x1 - endA, clipValue), y1 + offset * CellMarginInPoints, MirrorX(x2 + endB, clipValue), y2 + offset * CellMarginInPoints);
+					canvas.DrawLine(pen, MirrorX(x1 - startA, clipValue), y1 - offset * CellMarginInPoints, MirrorX(x2 + startB, clipValue), y2 - offset * CellMarginInPoints);
 				}
 				else {
 					// A single line needs only one extension at each end: extentA before x1 and
 					// extentB after x2.
-					canvas.DrawLine(pen, AlternateText(x1 - extentA, clipValue), y1, AlternateText(x2 + extentB, clipValue), y2);
+					canvas.DrawLine(pen, MirrorX(x1 - extentA, clipValue), y1, MirrorX(x2 + extentB, clipValue), y2);
 				}
 			}
 			else {
@@ -50,11 +50,11 @@ namespace FlexCel.Render {
 					GetCredentials(row2, col2, bordersB, FlexCel.Core.TFlxDiagonalBorder.DiagUp, Common.Shadows, Common.LastPrimitive, ref startB);
 					GetCredentials(row1, checked(col2 - 1), prevBordersA, FlexCel.Core.TFlxDiagonalBorder.DiagUp, Common.AfterStart, Common.ActionType, ref endA);
 					GetCredentials(row2, checked(col2 - 1), prevBordersB, FlexCel.Core.TFlxDiagonalBorder.DiagDown, Common.Shadows, Common.ActionType, ref endB);
-					canvas.DrawLine(pen, AlternateText(x1 - offset * CellMarginInPoints, clipValue), y1 - startA, AlternateText(x2 - offset * CellMarginInPoints, clipValue), y2 + startB);
-					canvas.DrawLine(pen, AlternateText(x1 + offset * CellMarginInPoints, clipValue), y1 - endA, AlternateText(x2 + offset * CellMarginInPoints, clipValue), y2 + endB);
+					canvas.DrawLine(pen, MirrorX(x1 - offset * CellMarginInPoints, clipValue), y1 - startA, MirrorX(x2 - offset * CellMarginInPoints, clipValue), y2 + startB);
+					canvas.DrawLine(pen, MirrorX(x1 + offset * CellMarginInPoints, clipValue), y1 - endA, MirrorX(x2 + offset * CellMarginInPoints, clipValue), y2 + endB);
 				}
 				else {
-					canvas.DrawLine(pen, AlternateText(x1, clipValue), y1 - extentA, AlternateText(x2, clipValue), y2 + extentB);
+					canvas.DrawLine(pen, MirrorX(x1, clipValue), y1 - extentA, MirrorX(x2, clipValue), y2 + extentB);
 				}
 			}
 		}

@@ -9,11 +9,11 @@ namespace FlexCel.Render
         private void ExecuteHooks(TUIRectangle bounds, double originX, double headerTop,
            double colLeft, double colRight, TUIPen pen, int col, TUIFont font, TUITextDecoration decoration)
         {
-            double lineX = AlternateText(colLeft, originX);
+            double lineX = MirrorX(colLeft, originX);
             // The clip is widened by CellMargin on both sides so the full pen width of the separator
             // line at colLeft is not cut off.
-            canvas.SetClipReplace(TranslateAny(AlternateText(colLeft - CellMargin, originX),
-                bounds.Top + headerTop, AlternateText(colRight + CellMargin, originX), bounds.Top + headerTop + GetHeadingRowHeight() + CellMargin));
+            canvas.SetClipReplace(TranslateAny(MirrorX(colLeft - CellMargin, originX),
+                bounds.Top + headerTop, MirrorX(colRight + CellMargin, originX), bounds.Top + headerTop + GetHeadingRowHeight() + CellMargin));
             canvas.DrawLine(pen, lineX, bounds.Top + headerTop, lineX,
                bounds.Top + headerTop + GetHeadingRowHeight() + CellMargin);
 
@@ -23,18 +23,18 @@ namespace FlexCel.Render
             {
                 // Second clip starts at the separator line and ends at colRight, so a label wider
                 // than the column is cut at the column edge.
-                canvas.SetClipReplace(TranslateAny(lineX, bounds.Top + headerTop, AlternateText(colRight, originX),
+                canvas.SetClipReplace(TranslateAny(lineX, bounds.Top + headerTop, MirrorX(colRight, originX),
                     bounds.Top + headerTop + GetHeadingRowHeight() + CellMargin));
                 // The label is the column number in R1C1 mode and the column letters otherwise.
                 TTextAndUnicodeInfo text = new TTextAndUnicodeInfo((TRichString)(xls.OptionsR1C1 ? col.ToString(CultureInfo.CurrentCulture) : TCellAddress.EncodeColumn(col)), TFlxReadingOrder.Context);
                 double textWidth = canvas.MeasureString(text, font,
                     new TPointF(0, 0), null).Width;
                 // In right-to-left layout the width is negated so the centering formula below
-                // still yields the start of the text once mirrored by AlternateText.
+                // still yields the start of the text once mirrored by MirrorX.
                 double signedWidth = rightToLeft ? -textWidth : textWidth;
                 // Centers the label: for a column from 10 to 30 with text width 8, the start is
                 // (10 + 30 - 8) / 2 = 16.
-                double textX = AlternateText((colLeft + colRight - signedWidth) / 2, originX);
+                double textX = MirrorX((colLeft + colRight - signedWidth) / 2, originX);
                 canvas.DrawString(text, font, decoration, canvas.BrushesBlack, ref textX,
                     bounds.Top + headerTop + GetHeadingRowHeight(), false, textWidth, null);
             }
@@ -48,7 +48,7 @@ namespace FlexCel.Render
             // In right-to-left layout the rectangle is shifted left by its own width minus the
             // indent, so it ends where a left-to-right one would start.
             double shift = rightToLeft ? width - indentX : 0;
-            return new TUIRectangle(AlternateText(bounds.Left + leftMargin + indentX, originX) - shift,
+            return new TUIRectangle(MirrorX(bounds.Left + leftMargin + indentX, originX) - shift,
                     bounds.Top + topMargin + indentY, width - indentX,
                     bottom - bounds.Top - topMargin - indentY);
         }

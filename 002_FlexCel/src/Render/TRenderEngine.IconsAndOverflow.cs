@@ -7,7 +7,7 @@ namespace FlexCel.Render
     internal partial class TRenderEngine: IObjectPositionProvider
 
     {
-        private double AlternateText(double position, double totalWidth)
+        private double MirrorX(double position, double totalWidth)
         {
             // Mirrors an x position across the total width when rightToLeft is set. Example:
             // position 10 in a width of 100 becomes 90.

@@ -328,15 +328,15 @@ namespace FlexCel.Render
                 if (printHeadings)
                 {
                     // Vertical line after the row-number column, then the horizontal line under
-                    // the column-letter row. Both go through AlternateText with odd, which is Left
+                    // the column-letter row. Both go through MirrorX with odd, which is Left
                     // plus Right.
-                    double left = AlternateText(rect.Left + horizontalCentering, odd);
-                    double right = AlternateText(rect.Left + horizontalCentering + BindWhere(lastRow) + CellMargin, odd);
+                    double left = MirrorX(rect.Left + horizontalCentering, odd);
+                    double right = MirrorX(rect.Left + horizontalCentering + BindWhere(lastRow) + CellMargin, odd);
                     canvas.DrawLine(Local_APen, right, rect.Top + verticalCentering,
-                        AlternateText(rect.Left + BindWhere(lastRow) + CellMargin + horizontalCentering, odd),
+                        MirrorX(rect.Left + BindWhere(lastRow) + CellMargin + horizontalCentering, odd),
                          bottomY);
 					canvas.DrawLine(Local_APen, left, rect.Top + verticalCentering + GetHeadingRowHeight() + CellMargin,
-						 AlternateText(rightX, odd),
+						 MirrorX(rightX, odd),
 						     rect.Top + GetHeadingRowHeight() + CellMargin + verticalCentering);
                 }
 
@@ -395,8 +395,8 @@ namespace FlexCel.Render
             int lastRow, double y1, double y2, TUIPen pen, 
             int row, TUIFont font, TUITextDecoration decoration)
         {
-            double left = AlternateText(rect.Left + horizontalCentering, odd);
-            double right = AlternateText(rect.Left + horizontalCentering + BindWhere(lastRow) + CellMargin, odd);
+            double left = MirrorX(rect.Left + horizontalCentering, odd);
+            double right = MirrorX(rect.Left + horizontalCentering + BindWhere(lastRow) + CellMargin, odd);
 			// The clip band is widened by CellMargin above and below so the separator line at y1 is
 			// not cut off.
 			canvas.SetClipReplace(TranslateAny(left, y1 - CellMargin, right, y2 + CellMargin));
@@ -413,7 +413,7 @@ namespace FlexCel.Render
 				// the text the mirrored way.
 				double tw = rightToLeft ? -mw: mw;
 
-				double tl = AlternateText(rect.Left + horizontalCentering + (BindWhere(lastRow) - tw) / 2, odd);
+				double tl = MirrorX(rect.Left + horizontalCentering + (BindWhere(lastRow) - tw) / 2, odd);
 				canvas.DrawString(s, font, decoration, canvas.BrushesBlack, ref tl, y2, false, mw, null);
 			}
         }

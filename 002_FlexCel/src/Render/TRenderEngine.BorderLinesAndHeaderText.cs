@@ -137,7 +137,7 @@ namespace FlexCel.Render
 						break; //Oops, too wide already.
 
 					if (col <= range.Right)
-						left += GetEnumNameMap(col);
+						left += GetColWidthInPoints(col);
 				}
 
 				if (top > rect.Bottom)
@@ -273,7 +273,7 @@ namespace FlexCel.Render
 					break; //Oops, too wide already.
 
 				if (col <= range.Right)
-					left += GetEnumNameMap(col);
+					left += GetColWidthInPoints(col);
 			}
 		}
 

@@ -168,7 +168,7 @@ namespace FlexCel.Render {
 				return;
 			}
 			// Right + 1 and Bottom + 1 make the span include the last column and row of the range.
-			double right = x + ParseEmptyText(cellRange.Left, checked(cellRange.Right + 1));
+			double right = x + SumColWidths(cellRange.Left, checked(cellRange.Right + 1));
 			double bottom = y + GetRowOffsetInPoints(cellRange.Top, checked(cellRange.Bottom + 1));
 			AsActionResult(pen, ToUIColor(borders.Diagonal.Color), borders.Diagonal.Style);
 			if (borders.Diagonal.Style != FlexCel.Core.TFlxBorderStyle.Double) {

@@ -216,7 +216,7 @@ namespace FlexCel.Render
                 }
             }
 
-            double textHeight = ParseEmptyText(stringCol, nextCol);
+            double textHeight = SumColWidths(stringCol, nextCol);
             monthMap.ReadAppendLock(row, stringCol, nextRow, nextCol);
             totalCols = nextCol - stringCol;
             // The first value passed is the summed column width and the second is the summed row
@@ -250,7 +250,7 @@ namespace FlexCel.Render
                         TXlsCellRange posRec = map[posIndex];
                         if (curWidth > bounds.Width) break;
 
-                        curWidth += ParseEmptyText(col, posRec.Right + 1);
+                        curWidth += SumColWidths(col, posRec.Right + 1);
                         col = posRec.Right + 1;
                         continue;
                     }
@@ -322,13 +322,13 @@ namespace FlexCel.Render
             {
                 // In right-to-left layout the offset is measured from the table's right side.
                 double xOffset = rightToLeft ? gradientBounds.Left +
-                    ParseEmptyText(t.Range.Right + 1, col + totalCols)
+                    SumColWidths(t.Range.Right + 1, col + totalCols)
                     : gradientBounds.Left +
-                    ParseEmptyText(col, t.Range.Left);
+                    SumColWidths(col, t.Range.Left);
 
                 gradientBounds =
                     new TUIRectangle(xOffset, gradientBounds.Top + GetRowOffsetInPoints(row, t.Range.Top),
-                        ParseEmptyText(t.Range.Left, t.Range.Right + 1), GetRowOffsetInPoints(t.Range.Top, t.Range.Bottom + 1));
+                        SumColWidths(t.Range.Left, t.Range.Right + 1), GetRowOffsetInPoints(t.Range.Top, t.Range.Bottom + 1));
 
                 table = new ProdTypeB(t.Range, gradientBounds);
             }
@@ -373,7 +373,7 @@ namespace FlexCel.Render
                 // forward slashes so the path reads as a URL.
                 if (hyp.LinkType != THyperLinkType.CurrentWorkbook)
                 {
-                    canvas.AddHyperlink(savedMetrics.Left + ParseEmptyText(clipCr.Left, left), savedMetrics.Top + GetRowOffsetInPoints(clipCr.Top, top), ParseEmptyText(left, right + 1), GetRowOffsetInPoints(top, bottom + 1),
+                    canvas.AddHyperlink(savedMetrics.Left + SumColWidths(clipCr.Left, left), savedMetrics.Top + GetRowOffsetInPoints(clipCr.Top, top), SumColWidths(left, right + 1), GetRowOffsetInPoints(top, bottom + 1),
                         hyp.FullUrl.Replace('\\', '/'), hyp.Hint);
                 }
             });
@@ -406,8 +406,8 @@ namespace FlexCel.Render
                         if (left > right || top > bottom) continue;
 
                         canvas.AddComment(
-                            savedMetrics.Left + ParseEmptyText(clipCr.Left, left), savedMetrics.Top + GetRowOffsetInPoints(clipCr.Top, top),
-                            ParseEmptyText(left, right + 1), GetRowOffsetInPoints(top, bottom + 1),
+                            savedMetrics.Left + SumColWidths(clipCr.Left, left), savedMetrics.Top + GetRowOffsetInPoints(clipCr.Top, top),
+                            SumColWidths(left, right + 1), GetRowOffsetInPoints(top, bottom + 1),
                             rs.ToString(CultureInfo.CurrentCulture));
                     }
                 }

@@ -75,10 +75,10 @@ namespace FlexCel.Render
             // otherwise it starts at the left edge. Either way it is capped to the clip size.
             if (rightToLeft)
             {
-                double width = Math.Min(clipRect.Width, ParseEmptyText(range.Left, checked(range.Right + 1)));
+                double width = Math.Min(clipRect.Width, SumColWidths(range.Left, checked(range.Right + 1)));
                 cellsRect = new TUIRectangle(clipRect.Right - width, clipRect.Top, width, Math.Min(clipRect.Height, GetRowOffsetInPoints(range.Top, checked(range.Bottom + 1))));
             }
-            else cellsRect = checked(new TUIRectangle(clipRect.Left, clipRect.Top, Math.Min(clipRect.Width, ParseEmptyText(range.Left, range.Right + 1)), Math.Min(clipRect.Height, GetRowOffsetInPoints(range.Top, range.Bottom + 1)))); bool skipDraw = !renderCells || (range.RowCount <= 1 && range.ColCount <= 1 && WhenEqualTest());
+            else cellsRect = checked(new TUIRectangle(clipRect.Left, clipRect.Top, Math.Min(clipRect.Width, SumColWidths(range.Left, range.Right + 1)), Math.Min(clipRect.Height, GetRowOffsetInPoints(range.Top, range.Bottom + 1)))); bool skipDraw = !renderCells || (range.RowCount <= 1 && range.ColCount <= 1 && WhenEqualTest());
 
             canvas.SetClipReplace(clipRect); TUIRectangle objectsRect = paintRect;
             if (!skipDraw)
@@ -201,7 +201,7 @@ namespace FlexCel.Render
                     // Height and width are the offsets from the range origin to the merge's
                     // top-left cell, and can be negative when that cell lies outside the range.
                     double height = merged.Top == row ? rowOffset : GetRowOffsetInPoints(range.Top, merged.Top);
-                    double width = merged.Left == col ? colOffset : ParseEmptyText(range.Left, merged.Left);
+                    double width = merged.Left == col ? colOffset : SumColWidths(range.Left, merged.Left);
                     TUIRectangle mergedRect = AttachDragDrop(merged.Top, merged.Left, height, width, ref paintRect, ref range);
                     ToPhysicalPath(merged.Left, merged.Top, col, row, mergedRect, cellsRect, pageInfo, true, false, AEventAccessor.HasRepeat,
                        tagMode);
@@ -225,7 +225,7 @@ namespace FlexCel.Render
               (merged.Top >= range.Top || merged.Left < range.Left))
             {
                 double height = merged.Top == row ? rowOffset : GetRowOffsetInPoints(range.Top, merged.Top);
-                double width = merged.Left == col ? colOffset : ParseEmptyText(range.Left, merged.Left);
+                double width = merged.Left == col ? colOffset : SumColWidths(range.Left, merged.Left);
                 TUIRectangle mergedRect = AttachDragDrop(merged.Top, merged.Left, height, width, ref paintRect, ref range);
                 ToPhysicalPath(merged.Left, merged.Top, col, row, mergedRect, cellsRect, pageInfo, true, false, AEventAccessor.Inaccessible, tagMode);
             }
@@ -272,7 +272,7 @@ namespace FlexCel.Render
             // lastLeftRow and lastRightRow start at -1 so the first row always checks both edges
             // for merges.
             double y = paintRect.Top; int row = range.Top, lastLeftRow = -1, lastRightRow = -1;
-            double rangeWidth = ParseEmptyText(range.Left, range.Right);
+            double rangeWidth = SumColWidths(range.Left, range.Right);
             for (; row <= range.Bottom; row = checked(row + 1))
             {
                 double x = 0; int tagId = canvas.CurrentTagId;
@@ -305,7 +305,7 @@ namespace FlexCel.Render
                 {
                     // Widths of empty columns between stored cells are added to x so the next cell
                     // lands at the correct offset.
-                    for (int skippedCol = nextCol; skippedCol < col; skippedCol = checked(skippedCol + 1)) x = x + GetEnumNameMap(skippedCol);
+                    for (int skippedCol = nextCol; skippedCol < col; skippedCol = checked(skippedCol + 1)) x = x + GetColWidthInPoints(skippedCol);
                     // On the first row of the range, merges that begin above it are resolved once
                     // per merge, using lastMergedCol.
                     if (row > 1 && row == range.Top && col > lastMergedCol)
@@ -318,11 +318,11 @@ namespace FlexCel.Render
                     {
                         TUIRectangle cellRect;
                         if (rightToLeft)
-                            cellRect = TUIRectangle.FromLTRB(paintRect.Right - (x + GetEnumNameMap(col)), y,
+                            cellRect = TUIRectangle.FromLTRB(paintRect.Right - (x + GetColWidthInPoints(col)), y,
                                            paintRect.Right - x, y + GetRowHeightInPoints(row));
                         else
                             cellRect = TUIRectangle.FromLTRB(paintRect.Left + x, y,
-                                           paintRect.Left + (x + GetEnumNameMap(col)), y + GetRowHeightInPoints(row));
+                                           paintRect.Left + (x + GetColWidthInPoints(col)), y + GetRowHeightInPoints(row));
 
                         ToPhysicalPath(col, row, col, row, cellRect, cellsRect,
                            pageInfo, true, false, AEventAccessor.HasRepeat, tagMode);
@@ -330,7 +330,7 @@ namespace FlexCel.Render
                 }
             }
             // The remaining widths are added so x ends at the full width of the range.
-            for (int remainingCol = nextCol; remainingCol <= range.Right; remainingCol = checked(remainingCol + 1)) x = x + GetEnumNameMap(remainingCol);
+            for (int remainingCol = nextCol; remainingCol <= range.Right; remainingCol = checked(remainingCol + 1)) x = x + GetColWidthInPoints(remainingCol);
         }
         /// <summary>
         /// Several Excel border styles share one dash pattern. Slanted dash-dot draws as plain

@@ -114,7 +114,7 @@ namespace FlexCel.Render
                 while (CreateRuns(ref textRect, ref cellRect, rightToLeft) && num < cachedColWidths.Length + firstCachedCol && num >= firstCachedCol && num <= FlxConsts.Max_Columns + 1 && IsEmptyCell(row, num))
                 {
                     if (IsSpanned(row, num)) break;
-                    double colWidth = GetEnumNameMap(num);
+                    double colWidth = GetColWidthInPoints(num);
                     cellRect.Width += colWidth;
                     // When the layout is mirrored, growth to the right moves X left by the same
                     // width, so the rectangle keeps its far edge.
@@ -136,7 +136,7 @@ namespace FlexCel.Render
                 while (CreateRuns(ref textRect, ref cellRect, !rightToLeft) && num < cachedColWidths.Length + firstCachedCol && num >= firstCachedCol && num <= FlxConsts.Max_Columns + 1 && IsEmptyCell(row, num))
                 {
                     if (IsSpanned(row, num)) break;
-                    double colWidth2 = GetEnumNameMap(num);
+                    double colWidth2 = GetColWidthInPoints(num);
                     cellRect.Width += colWidth2;
                     if (!rightToLeft) cellRect.X -= colWidth2;
                     if (spannedCells != null) spannedCells[IdMap0.SetSnapshot(row, num)] = null;

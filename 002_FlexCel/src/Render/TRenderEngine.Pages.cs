@@ -109,7 +109,7 @@ namespace FlexCel.Render
                                 if (xls.PrintHeadings)
                                 {
                                     headingsHeight = GetHeadingRowHeight();
-                                    headingsWidth = BindWhere(printRange.Bottom);
+                                    headingsWidth = GetHeadingColWidth(printRange.Bottom);
                                 }
 
                                 //Text at top
@@ -132,7 +132,7 @@ namespace FlexCel.Render
                                 {
                                     // Same rule as the title rows, applied to repeated title
                                     // columns against the page width.
-                                    hstws = ParseEmptyText(MyDims.First32Mask, checked(MyDims.IsSpecial(paintRange.Left) + 1));
+                                    hstws = SumColWidths(MyDims.First32Mask, checked(MyDims.IsSpecial(paintRange.Left) + 1));
                                     if (hstws > paintRect.Width)
                                     {
                                         hstws = paintRect.Width;
@@ -159,7 +159,7 @@ namespace FlexCel.Render
                                 if (xls.PrintHCentered)
                                 {
                                     //Real width
-                                    horizontalCentering = headingsWidth + hstws + ParseEmptyText(paintRange.Left, checked(paintRange.Right + 1));
+                                    horizontalCentering = headingsWidth + hstws + SumColWidths(paintRange.Left, checked(paintRange.Right + 1));
 
                                     //Center Real Width remmining to the used width
                                     horizontalCentering = (paintRect.Right - paintRect.Left - horizontalCentering) / 2;
@@ -331,9 +331,9 @@ namespace FlexCel.Render
                     // the column-letter row. Both go through MirrorX with odd, which is Left
                     // plus Right.
                     double left = MirrorX(rect.Left + horizontalCentering, odd);
-                    double right = MirrorX(rect.Left + horizontalCentering + BindWhere(lastRow) + CellMargin, odd);
+                    double right = MirrorX(rect.Left + horizontalCentering + GetHeadingColWidth(lastRow) + CellMargin, odd);
                     canvas.DrawLine(Local_APen, right, rect.Top + verticalCentering,
-                        MirrorX(rect.Left + BindWhere(lastRow) + CellMargin + horizontalCentering, odd),
+                        MirrorX(rect.Left + GetHeadingColWidth(lastRow) + CellMargin + horizontalCentering, odd),
                          bottomY);
 					canvas.DrawLine(Local_APen, left, rect.Top + verticalCentering + GetHeadingRowHeight() + CellMargin,
 						 MirrorX(rightX, odd),
@@ -354,7 +354,7 @@ namespace FlexCel.Render
         {
             // Columns start after the row-heading width (only when headings print), plus CellMargin
             // and the centering.
-            rightX = printHeadings ? BindWhere(lastRow) : 0;
+            rightX = printHeadings ? GetHeadingColWidth(lastRow) : 0;
             rightX += (rect.Left + CellMargin + horizontalCentering);
             // The loop starts before range.Left, one step for each repeated title column. Those
             // steps map onto the title block starting at First32Mask. For example, with Left 10,
@@ -365,7 +365,7 @@ namespace FlexCel.Render
                 int ncol = col;
                 if (col < range.Left) ncol = dims.First32Mask + (col - range.Left + dims.MultipleWhere(range.Left));
 
-                double nwidth = rightX + GetEnumNameMap(ncol);
+                double nwidth = rightX + GetColWidthInPoints(ncol);
 
                 // The callbacks run only when headings print. The out totals are computed either
                 // way.
@@ -396,7 +396,7 @@ namespace FlexCel.Render
             int row, TUIFont font, TUITextDecoration decoration)
         {
             double left = MirrorX(rect.Left + horizontalCentering, odd);
-            double right = MirrorX(rect.Left + horizontalCentering + BindWhere(lastRow) + CellMargin, odd);
+            double right = MirrorX(rect.Left + horizontalCentering + GetHeadingColWidth(lastRow) + CellMargin, odd);
 			// The clip band is widened by CellMargin above and below so the separator line at y1 is
 			// not cut off.
 			canvas.SetClipReplace(TranslateAny(left, y1 - CellMargin, right, y2 + CellMargin));
@@ -413,7 +413,7 @@ namespace FlexCel.Render
 				// the text the mirrored way.
 				double tw = rightToLeft ? -mw: mw;
 
-				double tl = MirrorX(rect.Left + horizontalCentering + (BindWhere(lastRow) - tw) / 2, odd);
+				double tl = MirrorX(rect.Left + horizontalCentering + (GetHeadingColWidth(lastRow) - tw) / 2, odd);
 				canvas.DrawString(s, font, decoration, canvas.BrushesBlack, ref tl, y2, false, mw, null);
 			}
         }

@@ -20,7 +20,7 @@ namespace FlexCel.Render
         {
             if (ascending) return GetRowHeightInPoints(idx);
 
-            return GetEnumNameMap(idx);
+            return GetColWidthInPoints(idx);
         }
 
         private bool WriteUInt64(bool ascending)
@@ -48,7 +48,7 @@ namespace FlexCel.Render
             if (xls.PrintHeadings)
             {
                 if (ascending) thislen += GetHeadingRowHeight();
-                else thislen += BindWhere(toRow);
+                else thislen += GetHeadingColWidth(toRow);
             }
 
             for (int j = firstRepeat; j <= lastRepeat; j++)
@@ -138,14 +138,14 @@ namespace FlexCel.Render
             {
                 // Pages are measured at 100% so the sizes are not affected by an earlier zoom.
                 zoomFactor = 1;
-                double maxWidthDoc = ParseEmptyText(r.Left, r.Right);
+                double maxWidthDoc = SumColWidths(r.Left, r.Right);
                 double maxHeightDoc = GetRowOffsetInPoints(r.Top, r.Bottom);
 
                 double headingsWidth = 0;
                 double headingsHeight = 0;
                 if (xls.PrintHeadings)
                 {
-                    headingsWidth += BindWhere(r.Bottom);
+                    headingsWidth += GetHeadingColWidth(r.Bottom);
                     headingsHeight += GetHeadingRowHeight();
                 }
 

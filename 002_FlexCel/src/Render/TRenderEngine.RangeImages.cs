@@ -25,7 +25,7 @@ namespace FlexCel.Render
             // Width spans columns firstCol up to lastCol+1, an exclusive end, and height spans
             // rows the same way. The checked add throws when lastCol or lastRow is int.MaxValue
             // instead of wrapping.
-            TUIRectangle bounds = (new TUIRectangle(0.0, 0.0, ParseEmptyText(firstCol, checked(lastCol + 1)), GetRowOffsetInPoints(firstRow, checked(lastRow + 1))));
+            TUIRectangle bounds = (new TUIRectangle(0.0, 0.0, SumColWidths(firstCol, checked(lastCol + 1)), GetRowOffsetInPoints(firstRow, checked(lastRow + 1))));
 			// Pixel size is the bounds scaled by resolution over PrintDpi and rounded. Checked
 			// casts throw when the result does not fit in an int.
 			int imageWidth = checked((int)Math.Round(bounds.Width * resolution / PrintDpi));
@@ -72,7 +72,7 @@ namespace FlexCel.Render
 							cellRect.Height = GetRowHeightInPoints(row);
 							for(int col = firstCol; col <= lastCol; col = checked(col + 1))
 							{
-								cellRect.Width = GetEnumNameMap(col);
+								cellRect.Width = GetColWidthInPoints(col);
 								// When IsEmptyCell is true the cell is not drawn, but X still
 								// advances by its width so the following columns keep their
 								// positions.
@@ -171,7 +171,7 @@ namespace FlexCel.Render
 						marginHeight = (margins.Top + margins.Bottom) * PrintDpi;
 					}
 
-					return checked(new TUIRectangle(0.0, 0.0, (marginWidth + model.ParseEmptyText(printRange.Left, (printRange.Right + 1))), (marginHeight + model.GetRowOffsetInPoints(printRange.Top, (printRange.Bottom + 1)))));
+					return checked(new TUIRectangle(0.0, 0.0, (marginWidth + model.SumColWidths(printRange.Left, (printRange.Right + 1))), (marginHeight + model.GetRowOffsetInPoints(printRange.Top, (printRange.Bottom + 1)))));
 				}
 				finally
 				{

@@ -73,7 +73,7 @@ namespace FlexCel.Render
 		/// When negative it is measured as the widest digit repeated (digits in maxRow + 1) times,
 		/// so maxRow 12345 measures 6 characters. That measurement is cached per maxRow.
 		/// </summary>
-		protected double BindWhere (int maxRow)
+		protected double GetHeadingColWidth (int maxRow)
 		{
 			const int DefaultColWidth = 920;
 
@@ -86,7 +86,7 @@ namespace FlexCel.Render
 				TFlxFont defaultFont = xls.GetDefaultFontNormalStyle;
     			TUIFont uiFont = fontCache.OpenIfClosed(defaultFont, zoomFactor);
                 if (lastWidth > 0 && lastIndex == maxRow) return lastWidth;
-				lastWidth = uiFont.GetWidth(new string(Filtered(uiFont), Test3x1(maxRow) + 1), 72, TFlxReadingOrder.LeftToRight);
+				lastWidth = uiFont.GetWidth(new string(GetWidestDigit(uiFont), CountDigits(maxRow) + 1), 72, TFlxReadingOrder.LeftToRight);
                 // A zero width means the font cannot be measured, which would make every heading
                 // collapse, so it throws instead.
                 if (lastWidth == 0) FlxMessages.ThrowException(FlxErr.ErrFontInvalid, uiFont.Name);
@@ -101,7 +101,7 @@ namespace FlexCel.Render
 		/// Returns the widest of the digits 0 to 9. On ties the lowest digit is kept, because only
 		/// a strictly wider one replaces it.
 		/// </summary>
-		private char Filtered(TUIFont font)
+		private char GetWidestDigit(TUIFont font)
 		{
 			char widestChar = '0';
 			double maxWidth = 0;
@@ -117,7 +117,7 @@ namespace FlexCel.Render
 			return widestChar;
 		}
 
-		private int Test3x1(int value)
+		private int CountDigits(int value)
 		{
 			return value.ToString().Length;
 		}
@@ -125,7 +125,7 @@ namespace FlexCel.Render
 		/// <summary>
 		/// Columns outside the cached span are read from the workbook each time.
 		/// </summary>
-		protected double GetEnumNameMap(int col)
+		protected double GetColWidthInPoints(int col)
 		{
 			if (col < firstCachedCol || col - firstCachedCol >= cachedColWidths.Length)
 			{
@@ -141,14 +141,14 @@ namespace FlexCel.Render
 		/// For example (3,5) adds the widths of columns 3 and 4, (5,3) subtracts them, and (4,4)
 		/// gives 0.
 		/// </summary>
-		protected double ParseEmptyText(int firstCol, int lastCol)
+		protected double SumColWidths(int firstCol, int lastCol)
 		{
 			double w = 0;
 			for (int i = firstCol; i < lastCol; ++i)
-				w += GetEnumNameMap(i);
+				w += GetColWidthInPoints(i);
 
 			for (int i = firstCol - 1; i >= lastCol; --i)
-				w -= GetEnumNameMap(i);
+				w -= GetColWidthInPoints(i);
 			return w;
 		}
 		#endregion
@@ -157,7 +157,7 @@ namespace FlexCel.Render
 		{
 			if (rightToLeft)
 			{
-				double colWidth = GetEnumNameMap(col);
+				double colWidth = GetColWidthInPoints(col);
 				return new TUIRectangle(
 					cellRect.Right - offsetX - colWidth,
 					cellRect.Top + offsetY,
@@ -168,7 +168,7 @@ namespace FlexCel.Render
 			return new TUIRectangle(
 				cellRect.Left + offsetX,
 				cellRect.Top + offsetY,
-				GetEnumNameMap(col),
+				GetColWidthInPoints(col),
 				GetRowHeightInPoints(row));
 		}
 
@@ -182,15 +182,15 @@ namespace FlexCel.Render
 			if (rightToLeft)
 			{
 				return TUIRectangle.FromLTRB(
-					rect.Right - (ParseEmptyText(range.Left, anchor.Col2) + anchor.Dx2 * GetEnumNameMap(anchor.Col2) / 1024),
+					rect.Right - (SumColWidths(range.Left, anchor.Col2) + anchor.Dx2 * GetColWidthInPoints(anchor.Col2) / 1024),
 					rect.Top + GetRowOffsetInPoints(range.Top, anchor.Row1) + anchor.Dy1 * GetRowHeightInPoints(anchor.Row1) / 255,
-					rect.Right - (ParseEmptyText(range.Left, anchor.Col1) + anchor.Dx1 * GetEnumNameMap(anchor.Col1) / 1024),
+					rect.Right - (SumColWidths(range.Left, anchor.Col1) + anchor.Dx1 * GetColWidthInPoints(anchor.Col1) / 1024),
 					rect.Top + GetRowOffsetInPoints(range.Top, anchor.Row2) + anchor.Dy2 * GetRowHeightInPoints(anchor.Row2) / 255);
 			}
 			return TUIRectangle.FromLTRB(
-				rect.Left + ParseEmptyText(range.Left, anchor.Col1) + anchor.Dx1 * GetEnumNameMap(anchor.Col1) / 1024,
+				rect.Left + SumColWidths(range.Left, anchor.Col1) + anchor.Dx1 * GetColWidthInPoints(anchor.Col1) / 1024,
 				rect.Top + GetRowOffsetInPoints(range.Top, anchor.Row1) + anchor.Dy1 * GetRowHeightInPoints(anchor.Row1) / 255,
-				rect.Left + ParseEmptyText(range.Left, anchor.Col2) + anchor.Dx2 * GetEnumNameMap(anchor.Col2) / 1024,
+				rect.Left + SumColWidths(range.Left, anchor.Col2) + anchor.Dx2 * GetColWidthInPoints(anchor.Col2) / 1024,
 				rect.Top + GetRowOffsetInPoints(range.Top, anchor.Row2) + anchor.Dy2 * GetRowHeightInPoints(anchor.Row2) / 255);
 		}
 
@@ -203,11 +203,11 @@ namespace FlexCel.Render
 			if (rightToLeft)
 			{
 				return new TPointF(
-					rect.Right - ParseEmptyText(range.Left, col + 1),
+					rect.Right - SumColWidths(range.Left, col + 1),
 					rect.Top + GetRowOffsetInPoints(range.Top, row));
 			}
 			return new TPointF(
-				rect.Left + ParseEmptyText(range.Left, col + 1),
+				rect.Left + SumColWidths(range.Left, col + 1),
 				rect.Top + GetRowOffsetInPoints(range.Top, row));
 		}
 		#region pathtophysical
@@ -294,10 +294,10 @@ namespace FlexCel.Render
 				// of its first column, which lies the columns before col to the right of col.
 				if (rightToLeft)
 				{
-					double rangeRight = cellRect.Right + ParseEmptyText(mergedRange.Left, col);
+					double rangeRight = cellRect.Right + SumColWidths(mergedRange.Left, col);
 					if (mergedRange.Left != mergedRange.Right)
 					{
-						cellRect.Width = ParseEmptyText(mergedRange.Left, mergedRange.Right + 1);
+						cellRect.Width = SumColWidths(mergedRange.Left, mergedRange.Right + 1);
 					}
 					cellRect.X = rangeRight - cellRect.Width;
 				}
@@ -305,11 +305,11 @@ namespace FlexCel.Render
 				{
 					if (col > mergedRange.Left)
 					{
-						cellRect.X -= ParseEmptyText(mergedRange.Left, col);
+						cellRect.X -= SumColWidths(mergedRange.Left, col);
 					}
 					if (mergedRange.Left != mergedRange.Right)
 					{
-						cellRect.Width = ParseEmptyText(mergedRange.Left, mergedRange.Right + 1);
+						cellRect.Width = SumColWidths(mergedRange.Left, mergedRange.Right + 1);
 					}
 				}
 
@@ -505,13 +505,13 @@ namespace FlexCel.Render
 		{
 			if (rightToLeft)
 			{
-				left = cellRect.Right - ParseEmptyText(firstCol, col + 1);
-				right = cellRect.Right - ParseEmptyText(firstCol, col);
+				left = cellRect.Right - SumColWidths(firstCol, col + 1);
+				right = cellRect.Right - SumColWidths(firstCol, col);
 			}
 			else
 			{
-				left = cellRect.Left + ParseEmptyText(firstCol, col);
-				right = cellRect.Left + ParseEmptyText(firstCol, col + 1);
+				left = cellRect.Left + SumColWidths(firstCol, col);
+				right = cellRect.Left + SumColWidths(firstCol, col + 1);
 			}
 		}
 		#endregion

@@ -375,9 +375,9 @@ namespace FlexCel.Render
 						double x0 = 0;
 						for (int c = 1; c < lastCol; c++)
 						{
-							x0 += GetEnumNameMap(c);
+							x0 += GetColWidthInPoints(c);
 						}
-						double x1 = x0 + GetEnumNameMap(lastCol);
+						double x1 = x0 + GetColWidthInPoints(lastCol);
 						double y0 = 0;
 						double y1 = 0;
 						int rowCount = xls.RowCount;
@@ -415,7 +415,7 @@ namespace FlexCel.Render
 										{
 											lastCol++;
 											x0 = x1 + colWidth;
-											colWidth += GetEnumNameMap(lastCol);
+											colWidth += GetColWidthInPoints(lastCol);
 										}
 										x1 += colWidth;
 										done = false;
@@ -464,7 +464,7 @@ namespace FlexCel.Render
 			// The scan starts one column past Max_Columns and goes down to the last column whose
 			// width is not zero. It returns 0 if every column has zero width.
 			int col = FlxConsts.Max_Columns + 1;
-			while (col > 0 && GetEnumNameMap(col) == 0) col--;
+			while (col > 0 && GetColWidthInPoints(col) == 0) col--;
 			return col;
 		}
 

@@ -402,7 +402,7 @@ namespace FlexCel.Render
             CodedIndex barcode = GetPrintTitles(r);
 			pageVisibleBounds = rPage;
             AsToggleValue(r, rfPage, hoPage);
-            FindLink(r, rfPage);
+            MapMergedCells(r, rfPage);
 			
 			TUIRectangle rf = GetCaretPoint(rClip);
             if (scale != 100)
@@ -543,7 +543,7 @@ namespace FlexCel.Render
             pageVisibleBounds = rPage;
             canvas = gOrPdf;
             AsToggleValue(range, rangeIndex, rangeCount);
-            FindLink(range, rangeIndex);
+            MapMergedCells(range, rangeIndex);
 
             rPage2 = GetCaretPoint(rClip);
 

@@ -16,7 +16,7 @@ namespace FlexCel.Render
             this.xls = xls;
             TXlsCellRange range = new(firstRow, firstCol, lastRow, lastCol);
 			AsToggleValue(range, 0, 1);
-			FindLink(range, 0);
+			MapMergedCells(range, 0);
 			printGridLines = xls.PrintGridLines;
             blackAndWhite = xls.PrintBlackAndWhite;
             rightToLeft = xls.SheetIsRightToLeft;
@@ -154,7 +154,7 @@ namespace FlexCel.Render
 					// Only the first range that NewNonceRow returns is measured.
 					TXlsCellRange printRange = model.NewNonceRow(requested)[0];
 					model.AsToggleValue(printRange, 0, 1);
-					model.FindLink(printRange, 0);
+					model.MapMergedCells(printRange, 0);
 					CodedIndex pageIndex = model.GetPrintTitles(printRange);
 					TUIRectangle paper = SetTabLabel(xls);
 					model.pageVisibleBounds = paper;
@@ -210,7 +210,7 @@ namespace FlexCel.Render
 						CodedIndex pageIndex = model.GetPrintTitles(range);
 						model.pageVisibleBounds = visibleBounds;
 						model.AsToggleValue(range, index, ranges.Length);
-						model.FindLink(range, index);
+						model.MapMergedCells(range, index);
 						TUIRectangle printArea = model.GetCaretPoint(paperBounds);
 						model.MainTeardown();
 						model.ToInt64(range, paperBounds, printArea, pageIndex);

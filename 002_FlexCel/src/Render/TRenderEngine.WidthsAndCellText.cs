@@ -12,7 +12,7 @@ namespace FlexCel.Render
 		/// a merge outside range are clipped away, and merges that do not intersect range leave the
 		/// loops empty.
 		/// </summary>
-		protected void FindLink(TXlsCellRange range, int index)
+		protected void MapMergedCells(TXlsCellRange range, int index)
 		{
 			spannedCells[index] = new TMergedCellMap();
 

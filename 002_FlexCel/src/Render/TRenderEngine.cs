@@ -368,7 +368,7 @@ namespace FlexCel.Render
 					// lastCol.
 					int lastRow = FlxConsts.Max_Rows;
 					ExtendWithMergedCells(ref lastRow, ref lastCol);
-					FindLink(new TXlsCellRange(1, 1, xls.RowCount, lastCol + 1), 0);
+					MapMergedCells(new TXlsCellRange(1, 1, xls.RowCount, lastCol + 1), 0);
 
 					if (lastCol > 0)
 					{

@@ -396,16 +396,16 @@ namespace FlexCel.Render
 	}
 	internal class DefaultRules
 	{
-		private System.Collections.Generic.List<RuntimeOS> IsLeaf;
+		private System.Collections.Generic.List<TShadowMode> IsLeaf;
 		internal DefaultRules()
 		{
-			this.IsLeaf = new System.Collections.Generic.List<RuntimeOS>();
+			this.IsLeaf = new System.Collections.Generic.List<TShadowMode>();
 		}
-		public void ToUnixTime(RuntimeOS SuperClassMap)
+		public void ToUnixTime(TShadowMode SuperClassMap)
 		{
 			this.IsLeaf.Add(SuperClassMap);
 		}
-		public RuntimeOS this[int AccessTokenUrl]
+		public TShadowMode this[int AccessTokenUrl]
 		{
 			get
 			{

@@ -132,12 +132,12 @@ namespace FlexCel.Render
 				bool TopLevel = false;
 				try
 				{
-					FromDouble Context = new FromDouble(RuntimeOS.AfterInsertion, 1);
+					FromDouble Context = new FromDouble(TShadowMode.AfterInsertion, 1);
 					// The first pass uses Exclude clipping so the shape area is opened as a clip
 					// region; Opened records whether that region must be removed in the finally
 					// block.
 					DrawShape(aOwner, FirstShapeIndex, sp, aAnchorCell, aAnchor, Context, TClippingStyle.Exclude, TUIRectangle.Empty, false, ref Opened, aPrintableOnly, false);
-					Context.IndexSize = RuntimeOS.TheEncoders;
+					Context.IndexSize = TShadowMode.TheEncoders;
 
 					MyEnumerator TypeOfShadow = MyEnumerator.VerifyMD5;
 					if (sp.ShapeOptions != null)
@@ -166,7 +166,7 @@ namespace FlexCel.Render
 
 				// The final pass draws the shape itself on top of its shadows, and only this pass
 				// emits hyperlinks.
-				DrawShape(aOwner, FirstShapeIndex, sp, aAnchorCell, aAnchor, new FromDouble(RuntimeOS.Invariant, 1), TClippingStyle.None, TUIRectangle.Empty, false, ref TopLevel, aPrintableOnly, RenderHyperLink);
+				DrawShape(aOwner, FirstShapeIndex, sp, aAnchorCell, aAnchor, new FromDouble(TShadowMode.Invariant, 1), TClippingStyle.None, TUIRectangle.Empty, false, ref TopLevel, aPrintableOnly, RenderHyperLink);
 				fIgr.DoEmit();
 			}
 		}
@@ -368,12 +368,12 @@ namespace FlexCel.Render
 
 			// Bounds are computed for the final pass, or for the other passes only when the shadow
 			// flag is set; otherwise hasClient stays false and only children are processed.
-			if (aContext.IndexSize == RuntimeOS.Invariant || (aShapeProp.ShapeOptions != null && aShapeProp.ShapeOptions.AsBool(TShapeOption.fshadowObscured, false, 1)))
+			if (aContext.IndexSize == TShadowMode.Invariant || (aShapeProp.ShapeOptions != null && aShapeProp.ShapeOptions.AsBool(TShapeOption.fshadowObscured, false, 1)))
 			{
 				GetShapeBounds(aAnchorCell, aAnchorRect, aShapeProp, aGroupRect, aInGroup, out bounds, out rotateAngle, out hasClient, out hasRotation, out hasFlip);
 			}
 
-			if (hasClient && aContext.IndexSize != RuntimeOS.Invariant)
+			if (hasClient && aContext.IndexSize != TShadowMode.Invariant)
 			{
 				if (aClippingStyle == TClippingStyle.None)
 				{
@@ -385,7 +385,7 @@ namespace FlexCel.Render
 				// None.
 				if (aShapeProp.ShapeOptions != null && IsShadowObscured(aShapeProp))
 				{
-					aContext.IndexSize = RuntimeOS.AfterInsertion;
+					aContext.IndexSize = TShadowMode.AfterInsertion;
 				}
 				else
 				{
@@ -426,7 +426,7 @@ namespace FlexCel.Render
 						DrawShapeGeometry(aOwner, aIndex, aShapeProp, aContext, aClippingStyle, aPrintableOnly, ref bounds, ref boundsOriginal);
 					}
 
-					if (aRenderHyperLink && aContext.IndexSize == RuntimeOS.Invariant && aShapeProp.ShapeOptions != null)
+					if (aRenderHyperLink && aContext.IndexSize == TShadowMode.Invariant && aShapeProp.ShapeOptions != null)
 					{
 						THyperLink hl = (THyperLink)aShapeProp.ShapeOptions.AsHyperLink(TShapeOption.pihlShape, null);
 						if (hl != null)
@@ -482,7 +482,7 @@ namespace FlexCel.Render
 				}
 				// When text turns with the shape it must be drawn before the rotation is removed;
 				// otherwise it is drawn after, unrotated.
-				if (hasClient && aContext.IndexSize == RuntimeOS.Invariant && aShapeProp.RotateTextWithShape)
+				if (hasClient && aContext.IndexSize == TShadowMode.Invariant && aShapeProp.RotateTextWithShape)
 				{
 					SetFinalize(aShapeProp, boundsOriginal);
 				}
@@ -495,7 +495,7 @@ namespace FlexCel.Render
 				}
 			}
 
-			if (hasClient && aContext.IndexSize == RuntimeOS.Invariant && !aShapeProp.RotateTextWithShape) //Rotate manually
+			if (hasClient && aContext.IndexSize == TShadowMode.Invariant && !aShapeProp.RotateTextWithShape) //Rotate manually
 			{
 				SetFinalize(aShapeProp, boundsOriginal);
 			}

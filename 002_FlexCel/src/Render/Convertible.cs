@@ -238,7 +238,7 @@ namespace FlexCel.Render
 		{
 			// A shape always counts as visible in the default mode. In any other mode it counts
 			// only when shadowOnly is false.
-			return sizeFix.IndexSize == default(RuntimeOS) || !shadowOnly;
+			return sizeFix.IndexSize == default(TShadowMode) || !shadowOnly;
 		}
 
 		/// <summary>
@@ -489,12 +489,12 @@ namespace FlexCel.Render
 			bool swapColors;
 			TUIColor flColor = Convert(xls, sp, sp.ShapeOptions.Modules(TShapeOption.fillColor, 0xFFFFFFFF), alpha, true, out swapColors, 0);
 			// A swap color suppresses the brush, except in AfterInsertion mode.
-			if (sizeFix.IndexSize != RuntimeOS.AfterInsertion && swapColors) return null;
+			if (sizeFix.IndexSize != TShadowMode.AfterInsertion && swapColors) return null;
 
 
 			// In any non-default mode, the fill color is replaced by the shadow color.
 			// IfKeywordRole up to 1 selects shadowColor; higher values select shadowHighlight.
-			if (sizeFix.IndexSize != default(RuntimeOS))
+			if (sizeFix.IndexSize != default(TShadowMode))
 			{
 				TShapeOption shadowColorOption = sizeFix.IfKeywordRole <= 1 ? TShapeOption.shadowColor : TShapeOption.shadowHighlight;
 				flColor = Convert(xls, sp, (uint)sp.ShapeOptions.AsLong(shadowColorOption, 0x808080), sp.ShapeOptions.As1616(TShapeOption.shadowOpacity, 1), true, out swapColors, 0);
@@ -547,12 +547,12 @@ namespace FlexCel.Render
 
 			// && binds tighter than ||, so the hit-test check always applies for the default mode,
 			// and applies for TheEncoders only when ignoreFillHitTest is false.
-			if (sizeFix.IndexSize == default(RuntimeOS) || sizeFix.IndexSize == RuntimeOS.TheEncoders && !ignoreFillHitTest)
+			if (sizeFix.IndexSize == default(TShadowMode) || sizeFix.IndexSize == TShadowMode.TheEncoders && !ignoreFillHitTest)
 			{
 				if (!sp.ShapeOptions.AsBool(TShapeOption.fNoFillHitTest, !ignoreFillHitTest, 4)) return null;
 			}
 
-			if (sizeFix.IndexSize == default(RuntimeOS))
+			if (sizeFix.IndexSize == default(TShadowMode))
 			{
 				var fillType = (TFillType)sp.ShapeOptions.AsInt32(TShapeOption.fillType, (int)TFillType.Solid);
 				switch (fillType)
@@ -807,15 +807,15 @@ namespace FlexCel.Render
 			uint lineColor = sp.ShapeOptions.Modules(TShapeOption.lineColor, 0xFF000000);
 			// A hidden line gives no pen, except in AfterInsertion mode. The hit-test default
 			// follows ignoreLineHitTest.
-			if (sizeFix.IndexSize != RuntimeOS.AfterInsertion && !sp.ShapeOptions.AsBool(TShapeOption.fNoLineDrawDash, ignoreLineHitTest, 3)) return null;
+			if (sizeFix.IndexSize != TShadowMode.AfterInsertion && !sp.ShapeOptions.AsBool(TShapeOption.fNoLineDrawDash, ignoreLineHitTest, 3)) return null;
 
 			// Line width is in EMU, at 12700 per point. The default 9525 gives 0.75 points.
 			double lineWidth = sp.ShapeOptions.AsLong(TShapeOption.lineWidth, 9525);
 			bool swapColors;
 			TUIColor flColor = Convert(xls, sp, lineColor, 1, false, out swapColors, 0);
-			if (sizeFix.IndexSize != RuntimeOS.AfterInsertion && swapColors) return null;
+			if (sizeFix.IndexSize != TShadowMode.AfterInsertion && swapColors) return null;
 
-			if (sizeFix.IndexSize != default(RuntimeOS))
+			if (sizeFix.IndexSize != default(TShadowMode))
 			{
 				TShapeOption shadowColorOption = sizeFix.IfKeywordRole <= 1 ? TShapeOption.shadowColor : TShapeOption.shadowHighlight;
 				flColor = Convert(xls, sp, (uint)sp.ShapeOptions.AsLong(shadowColorOption, 0x808080), sp.ShapeOptions.As1616(TShapeOption.shadowOpacity, 1), true, out swapColors, 0);

@@ -1901,7 +1901,7 @@ namespace FlexCel.Render
 								if (FieldMap.ChartCount < 1) return;
 
 								FGraphics.VerifyProtocol(RecordedEvent.HexInteger, null);
-								ScopeDocument chart = new ScopeDocument(FGraphics, FieldMap, chartProps, new FromDouble(RuntimeOS.Invariant, 0), printArea, 1d, TClippingStyle.None);
+								ScopeDocument chart = new ScopeDocument(FGraphics, FieldMap, chartProps, new FromDouble(TShadowMode.Invariant, 0), printArea, 1d, TClippingStyle.None);
 								objectRenderer.Equality2(chart, 1, FCache, false);
 								FGraphics.DoEmit();
 							}

@@ -6,10 +6,10 @@ namespace FlexCel.Render
     /// </summary>
     internal class FromDouble
     {
-        internal RuntimeOS IndexSize;
+        internal TShadowMode IndexSize;
         internal int IfKeywordRole;
 
-        internal FromDouble(RuntimeOS SelectLambda, int OldNode)
+        internal FromDouble(TShadowMode SelectLambda, int OldNode)
         {
             IndexSize = SelectLambda;
             IfKeywordRole = OldNode;

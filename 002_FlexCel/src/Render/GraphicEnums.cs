@@ -73,7 +73,7 @@ namespace FlexCel.Render
         ListenPrefixes = 20
     }
 
-    internal enum RuntimeOS: int
+    internal enum TShadowMode: int
     {
         Invariant = 0,
         TheEncoders = 1,

@@ -331,7 +331,7 @@ namespace FlexCel.Render
         /// </summary>
         protected bool DateTimeTest(bool isFilling)
         {
-            return TypeOf.MemoizePeriod == default(RuntimeOS) || !isFilling;
+            return TypeOf.MemoizePeriod == default(TShadowMode) || !isFilling;
         }
 
         private static TUIColorBlend MirrorBlend(TUIColorBlend blend, double pos)
@@ -680,9 +680,9 @@ namespace FlexCel.Render
             bool auto = false;
             TUIColor startCol = xls.PrintBlackAndWhite ? Colors.White : GetColor(xls, shapeProperties, shapeProperties.ShapeOptions.RemoveFlag(TShapeOption.fillColor, uint.MaxValue), opacity, true, out auto, 0);
             // Rewriter keeps painting even when the fill color is automatic.
-            if (typ.MemoizePeriod != RuntimeOS.AfterInsertion && auto) return null;   //Don't paint if fill color is automatic.
+            if (typ.MemoizePeriod != TShadowMode.AfterInsertion && auto) return null;   //Don't paint if fill color is automatic.
 
-            if (typ.MemoizePeriod != default(RuntimeOS))
+            if (typ.MemoizePeriod != default(TShadowMode))
             {
                 startCol = GetShadowColor(xls, shapeProperties, typ, out auto);
                 if (auto) return null;
@@ -768,20 +768,20 @@ namespace FlexCel.Render
             if (shapeProperties.ShapeFill != null)
             {
                 if (!shapeProperties.ShapeFill.HasFill) return null;
-                if (typ.MemoizePeriod != default(RuntimeOS)) return PushComments(xls, shapeProperties, typ, shadowType);
+                if (typ.MemoizePeriod != default(TShadowMode)) return PushComments(xls, shapeProperties, typ, shadowType);
                 return AmbiguousType(rect, g, xls, shapeProperties.ShapeFill.GetFill(xls), zoom, shadowType, shapeProperties);
             }
 
             // The legacy fill-on flag is checked for normal fills and for CachePosition when not
             // painting the shadow. Its default is on unless painting a shadow.
-            if (typ.MemoizePeriod == default(RuntimeOS) || (typ.MemoizePeriod == RuntimeOS.TheEncoders && !shadow))
+            if (typ.MemoizePeriod == default(TShadowMode) || (typ.MemoizePeriod == TShadowMode.TheEncoders && !shadow))
             {
                 if (!shapeProperties.ShapeOptions.AsBool(TShapeOption.fNoFillHitTest, !shadow, 4)) return null;
             }
 
             // Only normal fills use textures and gradients. Shadows always fall through to a solid
             // brush.
-            if (typ.MemoizePeriod == default(RuntimeOS))
+            if (typ.MemoizePeriod == default(TShadowMode))
             {
                 int shadeValue = shapeProperties.ShapeOptions.AsInt32(TShapeOption.fillType, 0);
                 TFillType fillTyp = (TFillType)shadeValue;
@@ -1140,13 +1140,13 @@ namespace FlexCel.Render
         internal static TUIPen WriteFlags(ExcelFile xls, TShapeProperties shapeProperties, CV_CFL_FPKG typ, bool isSelected, double zoom)
         {
             var col = shapeProperties.ShapeOptions.RemoveFlag(TShapeOption.lineColor, 0xFF000000);
-            if (typ.MemoizePeriod != RuntimeOS.AfterInsertion && !shapeProperties.ShapeOptions.AsBool(TShapeOption.fNoLineDrawDash, isSelected, 3)) return null;
+            if (typ.MemoizePeriod != TShadowMode.AfterInsertion && !shapeProperties.ShapeOptions.AsBool(TShapeOption.fNoLineDrawDash, isSelected, 3)) return null;
 
             double weidth = shapeProperties.ShapeOptions.AsLong(TShapeOption.lineWidth, 12700 * 3 / 4);
             TUIColor lineCol = GetColor(xls, shapeProperties, col, 1, false, out bool auto, 0);
-            if (typ.MemoizePeriod != RuntimeOS.AfterInsertion && auto) return null;
+            if (typ.MemoizePeriod != TShadowMode.AfterInsertion && auto) return null;
 
-            if (typ.MemoizePeriod != default(RuntimeOS))
+            if (typ.MemoizePeriod != default(TShadowMode))
             {
                 lineCol = GetShadowColor(xls, shapeProperties, typ, out auto);
                 if (auto) return null;

@@ -157,11 +157,11 @@ internal static int Duplicate(int v, int color)
 }
       
  /// <summary>
- /// Same as GetMonitorInfo, but the RuntimeOS argument is fixed to RuntimeOS.Invariant.
+ /// Same as GetMonitorInfo, but the TShadowMode argument is fixed to TShadowMode.Invariant.
  /// </summary>
  private static TUIBrush SplitLines(TUIBrush b, ref TUIBrush out2, int t1)
  {
-  return GetMonitorInfo(b, ref out2, t1, RuntimeOS.Invariant);
+  return GetMonitorInfo(b, ref out2, t1, TShadowMode.Invariant);
  }
  
  /// <summary>
@@ -170,7 +170,7 @@ internal static int Duplicate(int v, int color)
  /// caller must dispose it. Callers therefore dispose only the ref variable, never the returned
  /// one.
  /// </summary>
- private static TUIBrush GetMonitorInfo(TUIBrush b, ref TUIBrush lineBrush, int c, RuntimeOS mp)
+ private static TUIBrush GetMonitorInfo(TUIBrush b, ref TUIBrush lineBrush, int c, TShadowMode mp)
  {
   if (mp != 0)
    return b;

@@ -162,11 +162,11 @@ namespace FlexCel.Render
 						// This first pass uses clipping Exclude. It opens a saved canvas state the
 						// first time clipping is needed, and clip records that so the finally
 						// block can restore it once.
-						CV_CFL_FPKG canvas = new CV_CFL_FPKG(RuntimeOS.AfterInsertion, 1);
+						CV_CFL_FPKG canvas = new CV_CFL_FPKG(TShadowMode.AfterInsertion, 1);
 						DrawShape(img, j, sp, iRange, rotationInfo, canvas, TClippingStyle.Exclude, TUIRectangle.Empty, false, ref clip, all, false);
                         // The canvas mode is switched after the first pass, so the later passes
                         // draw the shadow.
-                        canvas.MemoizePeriod = RuntimeOS.TheEncoders;
+                        canvas.MemoizePeriod = TShadowMode.TheEncoders;
 
                         NancyHandler shadowType = NancyHandler.Canvas;
                         if (sp.ShapeOptions != null) shadowType = (NancyHandler)sp.ShapeOptions.AsLong(TShapeOption.shadowType, 0);
@@ -192,7 +192,7 @@ namespace FlexCel.Render
                     bool hl = (HiddenObjects & THidePrintObjects.Hyperlynks) == 0;
                     // This last pass uses its own canvas mode, with MemoizePeriod 0, so text and
                     // hyperlinks are only added here and not once per shadow.
-                    DrawShape(img, j, sp, iRange, rotationInfo, new CV_CFL_FPKG(RuntimeOS.Invariant,1), TClippingStyle.None, TUIRectangle.Empty, false, ref needsEnd, all, hl);
+                    DrawShape(img, j, sp, iRange, rotationInfo, new CV_CFL_FPKG(TShadowMode.Invariant,1), TClippingStyle.None, TUIRectangle.Empty, false, ref needsEnd, all, hl);
 
 					Canvas.TagContentEnd();
 				}
@@ -434,7 +434,7 @@ namespace FlexCel.Render
 				// An obscured shadow is drawn in the mode of the main shape instead of as a
 				// shadow. A plain shadow is only drawn in the passes without clipping.
 				if (sp.ShapeOptions != null && IsShadowObscured(sp))
-					canvas.MemoizePeriod = RuntimeOS.AfterInsertion;
+					canvas.MemoizePeriod = TShadowMode.AfterInsertion;
 				else
 					drawShape = clipping == TClippingStyle.None;
 			}

@@ -57,10 +57,10 @@ namespace FlexCel.Render
 
     internal class CV_CFL_FPKG
 	{
-		internal RuntimeOS MemoizePeriod;
+		internal TShadowMode MemoizePeriod;
 		internal int QuestionMark;
 
-		internal CV_CFL_FPKG(RuntimeOS functionState, int elementIndex)
+		internal CV_CFL_FPKG(TShadowMode functionState, int elementIndex)
 		{ 
 			MemoizePeriod = functionState;
 			QuestionMark = elementIndex;

@@ -13,7 +13,7 @@ namespace FlexCel.Render
         /// <summary>
         /// Do not use.
         /// </summary>
-        public Charge(IFlxGraphics graphics, ExcelFile xls, TShapeProperties sp, CV_CFL_FPKG cvProp, TUIRectangle newNodePosition, TUIRectangle anchor, double backColorLineBehind, TClippingStyle clipBeforeRendering, bool isBlack, bool isDown, bool isLimited)
+        public Charge(IFlxGraphics graphics, ExcelFile xls, TShapeProperties sp, TShadowPass cvProp, TUIRectangle newNodePosition, TUIRectangle anchor, double backColorLineBehind, TClippingStyle clipBeforeRendering, bool isBlack, bool isDown, bool isLimited)
             : base(graphics, xls, sp, cvProp, newNodePosition, anchor, backColorLineBehind, clipBeforeRendering, isBlack, isDown, isLimited)
         {
         }

@@ -26,7 +26,7 @@ namespace FlexCel.Render
 		/// <param name="antiAlias">Whether to use antialiasing to draw.</param>
 		/// <param name="animation">Native emf animation.</param>
 		/// <param name="caching">Whether to cache emfs or not.</param>
-		public NuGetPack(IFlxGraphics g, ExcelFile xls, TShapeProperties properties, CV_CFL_FPKG shape, TUIRectangle bbox, TUIRectangle logBbox, double scaleY, TClippingStyle clippingStyle, bool antiAlias, bool animation, bool caching)
+		public NuGetPack(IFlxGraphics g, ExcelFile xls, TShapeProperties properties, TShadowPass shape, TUIRectangle bbox, TUIRectangle logBbox, double scaleY, TClippingStyle clippingStyle, bool antiAlias, bool animation, bool caching)
 			: base(g, xls, properties, shape, bbox, logBbox, scaleY, clippingStyle, antiAlias, animation, caching)
 		{
 		}

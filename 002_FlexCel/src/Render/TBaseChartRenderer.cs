@@ -50,7 +50,7 @@ namespace FlexCel.Render
 		/// meaning.
 		/// </summary>
 		protected TBaseChartRenderer(FlexCel.Core.IFlxGraphics canvas, FlexCel.Core.ExcelFile workbook,
-			FlexCel.Core.TShapeProperties shapeProperties, CV_CFL_FPKG package,
+			FlexCel.Core.TShapeProperties shapeProperties, TShadowPass package,
 			FlexCel.Core.TUIRectangle coords, FlexCel.Core.TUIRectangle clipRect, double zoom,
 			FlexCel.Core.TClippingStyle clippingStyle, bool firstFlag, bool secondFlag, bool thirdFlag)
 			: base(canvas, workbook, shapeProperties, package,

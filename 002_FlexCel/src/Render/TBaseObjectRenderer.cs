@@ -15,7 +15,7 @@ namespace FlexCel.Render
         [Borrower]
         public TShapeProperties ShapeProperties;
         [Borrower]
-        public CV_CFL_FPKG TypeOf;
+        public TShadowPass TypeOf;
         public TUIRectangle Coords;
         public readonly TUIRectangle Bounds;
         public TClippingStyle Clipping;
@@ -24,7 +24,7 @@ namespace FlexCel.Render
         public bool PartialContent;
         public bool Lookup36;
 
-        public TBaseObjectRenderer(IFlxGraphics g, ExcelFile xls, TShapeProperties shapeProperties, CV_CFL_FPKG typ, TUIRectangle coords, TUIRectangle bounds, double zoom, TClippingStyle clippingStyle, bool value1, bool value2, bool value3)
+        public TBaseObjectRenderer(IFlxGraphics g, ExcelFile xls, TShapeProperties shapeProperties, TShadowPass typ, TUIRectangle coords, TUIRectangle bounds, double zoom, TClippingStyle clippingStyle, bool value1, bool value2, bool value3)
         {
             Canvas = g;
             Workbook = xls;
@@ -674,7 +674,7 @@ namespace FlexCel.Render
         /// Solid brush for the fill or, when MemoizePeriod is set, for the shadow color. Automatic
         /// colors give null, so nothing is painted.
         /// </summary>
-        internal static TUIBrush PushComments(ExcelFile xls, TShapeProperties shapeProperties, CV_CFL_FPKG typ, FlexCel.Core.CodeReader shadowType)
+        internal static TUIBrush PushComments(ExcelFile xls, TShapeProperties shapeProperties, TShadowPass typ, FlexCel.Core.CodeReader shadowType)
         {
             double opacity = shapeProperties.ShapeOptions.As1616(TShapeOption.fillOpacity, 1);
             bool auto = false;
@@ -697,7 +697,7 @@ namespace FlexCel.Render
         /// transparent color there counts as automatic. QuestionMark above 1 selects the highlight
         /// color, and the default legacy color is 0x808080.
         /// </summary>
-        private static TUIColor GetShadowColor(ExcelFile xls, TShapeProperties shapeProperties, CV_CFL_FPKG typ, out bool auto)
+        private static TUIColor GetShadowColor(ExcelFile xls, TShapeProperties shapeProperties, TShadowPass typ, out bool auto)
         {
             if (shapeProperties.ShapeEffects != null && shapeProperties.ShapeEffects.HasOuterShadowEffect())
             {
@@ -762,7 +762,7 @@ namespace FlexCel.Render
         /// Modern fill data takes precedence over legacy options. When it is present, shadows use a
         /// solid brush, and that brush comes from the legacy fill and shadow options.
         /// </summary>
-        protected static TUIBrush BuildWebHost(IFlxGraphics g, ExcelFile xls, TUIRectangle rect, TShapeProperties shapeProperties, CV_CFL_FPKG typ, double zoom, bool shadow, FlexCel.Core.CodeReader shadowType)
+        protected static TUIBrush BuildWebHost(IFlxGraphics g, ExcelFile xls, TUIRectangle rect, TShapeProperties shapeProperties, TShadowPass typ, double zoom, bool shadow, FlexCel.Core.CodeReader shadowType)
         {
             if (shapeProperties.ShapeOptions == null) return null;
             if (shapeProperties.ShapeFill != null)
@@ -1137,7 +1137,7 @@ namespace FlexCel.Render
         /// Width is in EMU, 12700 per point, with a default of 9525, which is 0.75 pt before zoom.
         /// The line is skipped when it is not drawn or its color is automatic, except for Rewriter.
         /// </summary>
-        internal static TUIPen WriteFlags(ExcelFile xls, TShapeProperties shapeProperties, CV_CFL_FPKG typ, bool isSelected, double zoom)
+        internal static TUIPen WriteFlags(ExcelFile xls, TShapeProperties shapeProperties, TShadowPass typ, bool isSelected, double zoom)
         {
             var col = shapeProperties.ShapeOptions.RemoveFlag(TShapeOption.lineColor, 0xFF000000);
             if (typ.MemoizePeriod != TShadowMode.AfterInsertion && !shapeProperties.ShapeOptions.AsBool(TShapeOption.fNoLineDrawDash, isSelected, 3)) return null;

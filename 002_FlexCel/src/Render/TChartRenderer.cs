@@ -25,7 +25,7 @@ namespace FlexCel.Render
         /// <summary>
         /// Creates a new TChartRenderer from an <see cref="ExcelFile"/> .
         /// </summary>
-        public TChartRenderer(FlexCel.Core.IFlxGraphics graphics, ExcelFile xls, FlexCel.Core.TShapeProperties shape, CV_CFL_FPKG skin, FlexCel.Core.TUIRectangle rect, FlexCel.Core.TUIRectangle clipBound, double zoom100, FlexCel.Core.TClippingStyle clippingStyle, bool clipRectFilled, bool clipRectLoaded, bool isFirstPage)
+        public TChartRenderer(FlexCel.Core.IFlxGraphics graphics, ExcelFile xls, FlexCel.Core.TShapeProperties shape, TShadowPass skin, FlexCel.Core.TUIRectangle rect, FlexCel.Core.TUIRectangle clipBound, double zoom100, FlexCel.Core.TClippingStyle clippingStyle, bool clipRectFilled, bool clipRectLoaded, bool isFirstPage)
             : base(graphics, xls, shape, skin, rect, clipBound, zoom100, clippingStyle, clipRectFilled, clipRectLoaded, isFirstPage)
         {
         }

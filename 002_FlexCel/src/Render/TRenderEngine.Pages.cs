@@ -96,7 +96,7 @@ namespace FlexCel.Render
                                 // The chart area is inflated by ten CellMargin on each side, more
                                 // than the sheet frame uses.
                                 rr.Inflate(CellMargin * 10, CellMargin * 10);
-                                TChartRenderer hfs = new TChartRenderer(canvas, xls, shp, new CV_CFL_FPKG(TShadowMode.Invariant, 0), paintRect, rr, 1, TClippingStyle.None, printOverflow, fitToPage, blackAndWhite);
+                                TChartRenderer hfs = new TChartRenderer(canvas, xls, shp, new TShadowPass(TShadowMode.Invariant, 0), paintRect, rr, 1, TClippingStyle.None, printOverflow, fitToPage, blackAndWhite);
 
                                 TSheetObjectRenderer he = new TSheetObjectRenderer(xls, canvas, fontCache, zoomFactor, showObjects, printOverflow, fitToPage, this, rr, columnCache);
                                 he.MoveOffsetTo(hfs, 1, fontCache, false);

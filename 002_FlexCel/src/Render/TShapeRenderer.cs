@@ -9,7 +9,7 @@ namespace FlexCel.Render
 
     internal partial class TShapeRenderer : TBaseObjectRenderer
     {
-        public TShapeRenderer(IFlxGraphics g, ExcelFile xls, TShapeProperties gpmodiSize, CV_CFL_FPKG evenAvgExp, TUIRectangle nodeLength, TUIRectangle yOfPing,
+        public TShapeRenderer(IFlxGraphics g, ExcelFile xls, TShapeProperties gpmodiSize, TShadowPass evenAvgExp, TUIRectangle nodeLength, TUIRectangle yOfPing,
             double exp, TClippingStyle clipping, bool convertWMFsToBeziers, bool partialContent, bool clipToPixel)
             :
             base(g, xls, gpmodiSize, evenAvgExp, nodeLength, yOfPing, exp, clipping, convertWMFsToBeziers, partialContent, clipToPixel)

@@ -162,7 +162,7 @@ namespace FlexCel.Render
 						// This first pass uses clipping Exclude. It opens a saved canvas state the
 						// first time clipping is needed, and clip records that so the finally
 						// block can restore it once.
-						CV_CFL_FPKG canvas = new CV_CFL_FPKG(TShadowMode.AfterInsertion, 1);
+						TShadowPass canvas = new TShadowPass(TShadowMode.AfterInsertion, 1);
 						DrawShape(img, j, sp, iRange, rotationInfo, canvas, TClippingStyle.Exclude, TUIRectangle.Empty, false, ref clip, all, false);
                         // The canvas mode is switched after the first pass, so the later passes
                         // draw the shadow.
@@ -192,7 +192,7 @@ namespace FlexCel.Render
                     bool hl = (HiddenObjects & THidePrintObjects.Hyperlynks) == 0;
                     // This last pass uses its own canvas mode, with MemoizePeriod 0, so text and
                     // hyperlinks are only added here and not once per shadow.
-                    DrawShape(img, j, sp, iRange, rotationInfo, new CV_CFL_FPKG(TShadowMode.Invariant,1), TClippingStyle.None, TUIRectangle.Empty, false, ref needsEnd, all, hl);
+                    DrawShape(img, j, sp, iRange, rotationInfo, new TShadowPass(TShadowMode.Invariant,1), TClippingStyle.None, TUIRectangle.Empty, false, ref needsEnd, all, hl);
 
 					Canvas.TagContentEnd();
 				}
@@ -403,7 +403,7 @@ namespace FlexCel.Render
         /// is saved.
         /// </summary>
         private void DrawShape(IEmbeddedObjects img, int i, TShapeProperties sp, TXlsCellRange iRange, 
-            TUIRectangle clipBox, CV_CFL_FPKG canvas, TClippingStyle clipping, TUIRectangle clipBox1,
+            TUIRectangle clipBox, TShadowPass canvas, TClippingStyle clipping, TUIRectangle clipBox1,
             bool use, //Means that clipbox has been set.
            ref bool clip, bool all, bool hyperlinks)
         {
@@ -552,7 +552,7 @@ namespace FlexCel.Render
         }
 
         private void DrawShapeBody(IEmbeddedObjects img, int i, TShapeProperties sp,
-            CV_CFL_FPKG canvas,
+            TShadowPass canvas,
 			TClippingStyle clipping,
 			bool all,
 			TXlsCellRange iRange,

@@ -55,12 +55,12 @@ namespace FlexCel.Render
 	}
 
 
-    internal class CV_CFL_FPKG
+    internal class TShadowPass
 	{
 		internal TShadowMode MemoizePeriod;
 		internal int QuestionMark;
 
-		internal CV_CFL_FPKG(TShadowMode functionState, int elementIndex)
+		internal TShadowPass(TShadowMode functionState, int elementIndex)
 		{ 
 			MemoizePeriod = functionState;
 			QuestionMark = elementIndex;

@@ -327,11 +327,11 @@ namespace FlexCel.Render
         }
 
         /// <summary>
-        /// True when there is no MemoizePeriod value, or whenever the request is not for a fill.
+        /// True when there is no Mode value, or whenever the request is not for a fill.
         /// </summary>
         protected bool DateTimeTest(bool isFilling)
         {
-            return TypeOf.MemoizePeriod == default(TShadowMode) || !isFilling;
+            return TypeOf.Mode == default(TShadowMode) || !isFilling;
         }
 
         private static TUIColorBlend MirrorBlend(TUIColorBlend blend, double pos)
@@ -671,7 +671,7 @@ namespace FlexCel.Render
         }
 
         /// <summary>
-        /// Solid brush for the fill or, when MemoizePeriod is set, for the shadow color. Automatic
+        /// Solid brush for the fill or, when Mode is set, for the shadow color. Automatic
         /// colors give null, so nothing is painted.
         /// </summary>
         internal static TUIBrush PushComments(ExcelFile xls, TShapeProperties shapeProperties, TShadowPass typ, FlexCel.Core.CodeReader shadowType)
@@ -680,9 +680,9 @@ namespace FlexCel.Render
             bool auto = false;
             TUIColor startCol = xls.PrintBlackAndWhite ? Colors.White : GetColor(xls, shapeProperties, shapeProperties.ShapeOptions.RemoveFlag(TShapeOption.fillColor, uint.MaxValue), opacity, true, out auto, 0);
             // Rewriter keeps painting even when the fill color is automatic.
-            if (typ.MemoizePeriod != TShadowMode.AfterInsertion && auto) return null;   //Don't paint if fill color is automatic.
+            if (typ.Mode != TShadowMode.AfterInsertion && auto) return null;   //Don't paint if fill color is automatic.
 
-            if (typ.MemoizePeriod != default(TShadowMode))
+            if (typ.Mode != default(TShadowMode))
             {
                 startCol = GetShadowColor(xls, shapeProperties, typ, out auto);
                 if (auto) return null;
@@ -694,7 +694,7 @@ namespace FlexCel.Render
 
         /// <summary>
         /// A modern outer-shadow effect takes precedence over the legacy options. A fully
-        /// transparent color there counts as automatic. QuestionMark above 1 selects the highlight
+        /// transparent color there counts as automatic. ShadowIndex above 1 selects the highlight
         /// color, and the default legacy color is 0x808080.
         /// </summary>
         private static TUIColor GetShadowColor(ExcelFile xls, TShapeProperties shapeProperties, TShadowPass typ, out bool auto)
@@ -706,7 +706,7 @@ namespace FlexCel.Render
                 return ret;
             }
 
-            TShapeOption defColor = (typ.QuestionMark <= 1)
+            TShapeOption defColor = (typ.ShadowIndex <= 1)
                     ? TShapeOption.shadowColor
                     : TShapeOption.shadowHighlight;
             return GetColor(xls, shapeProperties, checked((uint)shapeProperties.ShapeOptions.AsLong(defColor, 0x808080)), shapeProperties.ShapeOptions.As1616(TShapeOption.shadowOpacity, 1), true, out auto, 0);
@@ -768,20 +768,20 @@ namespace FlexCel.Render
             if (shapeProperties.ShapeFill != null)
             {
                 if (!shapeProperties.ShapeFill.HasFill) return null;
-                if (typ.MemoizePeriod != default(TShadowMode)) return PushComments(xls, shapeProperties, typ, shadowType);
+                if (typ.Mode != default(TShadowMode)) return PushComments(xls, shapeProperties, typ, shadowType);
                 return AmbiguousType(rect, g, xls, shapeProperties.ShapeFill.GetFill(xls), zoom, shadowType, shapeProperties);
             }
 
             // The legacy fill-on flag is checked for normal fills and for CachePosition when not
             // painting the shadow. Its default is on unless painting a shadow.
-            if (typ.MemoizePeriod == default(TShadowMode) || (typ.MemoizePeriod == TShadowMode.TheEncoders && !shadow))
+            if (typ.Mode == default(TShadowMode) || (typ.Mode == TShadowMode.TheEncoders && !shadow))
             {
                 if (!shapeProperties.ShapeOptions.AsBool(TShapeOption.fNoFillHitTest, !shadow, 4)) return null;
             }
 
             // Only normal fills use textures and gradients. Shadows always fall through to a solid
             // brush.
-            if (typ.MemoizePeriod == default(TShadowMode))
+            if (typ.Mode == default(TShadowMode))
             {
                 int shadeValue = shapeProperties.ShapeOptions.AsInt32(TShapeOption.fillType, 0);
                 TFillType fillTyp = (TFillType)shadeValue;
@@ -1140,13 +1140,13 @@ namespace FlexCel.Render
         internal static TUIPen WriteFlags(ExcelFile xls, TShapeProperties shapeProperties, TShadowPass typ, bool isSelected, double zoom)
         {
             var col = shapeProperties.ShapeOptions.RemoveFlag(TShapeOption.lineColor, 0xFF000000);
-            if (typ.MemoizePeriod != TShadowMode.AfterInsertion && !shapeProperties.ShapeOptions.AsBool(TShapeOption.fNoLineDrawDash, isSelected, 3)) return null;
+            if (typ.Mode != TShadowMode.AfterInsertion && !shapeProperties.ShapeOptions.AsBool(TShapeOption.fNoLineDrawDash, isSelected, 3)) return null;
 
             double weidth = shapeProperties.ShapeOptions.AsLong(TShapeOption.lineWidth, 12700 * 3 / 4);
             TUIColor lineCol = GetColor(xls, shapeProperties, col, 1, false, out bool auto, 0);
-            if (typ.MemoizePeriod != TShadowMode.AfterInsertion && auto) return null;
+            if (typ.Mode != TShadowMode.AfterInsertion && auto) return null;
 
-            if (typ.MemoizePeriod != default(TShadowMode))
+            if (typ.Mode != default(TShadowMode))
             {
                 lineCol = GetShadowColor(xls, shapeProperties, typ, out auto);
                 if (auto) return null;

@@ -301,11 +301,11 @@ namespace FlexCel.Render
                         {
                             TCropArea bufferValue = WithDefault(ShapeProperties.ShapeOptions);
 
-                            // When MemoizePeriod is 0, the picture is drawn fully: background
+                            // When Mode is 0, the picture is drawn fully: background
                             // fill, then image, then border on top. Otherwise only a placeholder
                             // is drawn, either the fill or the image tinted with the fill colour,
                             // falling back to gray.
-                            if (TypeOf.MemoizePeriod == 0)
+                            if (TypeOf.Mode == 0)
                             {
                                 if (pixelSize != null) Canvas.FillRectangle(pixelSize, Coords);
                                 // Defaults are brightness 0, contrast 65536 and transparent colour

@@ -166,19 +166,19 @@ namespace FlexCel.Render
 						DrawShape(img, j, sp, iRange, rotationInfo, canvas, TClippingStyle.Exclude, TUIRectangle.Empty, false, ref clip, all, false);
                         // The canvas mode is switched after the first pass, so the later passes
                         // draw the shadow.
-                        canvas.MemoizePeriod = TShadowMode.TheEncoders;
+                        canvas.Mode = TShadowMode.TheEncoders;
 
                         NancyHandler shadowType = NancyHandler.Canvas;
                         if (sp.ShapeOptions != null) shadowType = (NancyHandler)sp.ShapeOptions.AsLong(TShapeOption.shadowType, 0);
-						// These two shadow types draw a second shadow. QuestionMark = 2 makes
+						// These two shadow types draw a second shadow. ShadowIndex = 2 makes
 						// SetupWatchers use the second offset.
 						if (shadowType == NancyHandler.Vbpoff || shadowType == NancyHandler.DoUntil)
 						{
-							canvas.QuestionMark = 2;
+							canvas.ShadowIndex = 2;
 							DrawShape(img, j, sp, iRange, rotationInfo, canvas, TClippingStyle.None, TUIRectangle.Empty, false, ref needsEnd, all, false);
 						}
 						
-						canvas.QuestionMark = 1;
+						canvas.ShadowIndex = 1;
 						DrawShape(img, j, sp, iRange, rotationInfo, canvas, TClippingStyle.None, TUIRectangle.Empty, false, ref needsEnd, all, false);
                     }
                     finally
@@ -190,7 +190,7 @@ namespace FlexCel.Render
                     }
 
                     bool hl = (HiddenObjects & THidePrintObjects.Hyperlynks) == 0;
-                    // This last pass uses its own canvas mode, with MemoizePeriod 0, so text and
+                    // This last pass uses its own canvas mode, with Mode 0, so text and
                     // hyperlinks are only added here and not once per shadow.
                     DrawShape(img, j, sp, iRange, rotationInfo, new TShadowPass(TShadowMode.Invariant,1), TClippingStyle.None, TUIRectangle.Empty, false, ref needsEnd, all, hl);
 
@@ -419,22 +419,22 @@ namespace FlexCel.Render
 
 			// In the shadow modes, bounds are only needed when the shape has a shadow; otherwise
 			// useRot stays false and nothing is drawn.
-			if (canvas.MemoizePeriod == 0 || sp.HasShadow ())
+			if (canvas.Mode == 0 || sp.HasShadow ())
 			{
                 CalcShapeBounds(iRange, clipBox, sp, clipBox1, use, out r, out rot, out useRot, out rotated, out flipped);
 			}
 
-			if (useRot && canvas.MemoizePeriod != 0)
+			if (useRot && canvas.Mode != 0)
 			{
 				if (clipping == TClippingStyle.None)
 				{
-					SetupWatchers(Resolution, sp, ref r, canvas.QuestionMark);
+					SetupWatchers(Resolution, sp, ref r, canvas.ShadowIndex);
 				}
 
 				// An obscured shadow is drawn in the mode of the main shape instead of as a
 				// shadow. A plain shadow is only drawn in the passes without clipping.
 				if (sp.ShapeOptions != null && IsShadowObscured(sp))
-					canvas.MemoizePeriod = TShadowMode.AfterInsertion;
+					canvas.Mode = TShadowMode.AfterInsertion;
 				else
 					drawShape = clipping == TClippingStyle.None;
 			}
@@ -477,7 +477,7 @@ namespace FlexCel.Render
 					}
 
 					// Hyperlinks are added only in the normal drawing mode, and never for shadows.
-					if (hyperlinks && canvas.MemoizePeriod == 0 && sp.ShapeOptions != null)
+					if (hyperlinks && canvas.Mode == 0 && sp.ShapeOptions != null)
 					{
                         THyperLink h = (THyperLink)sp.ShapeOptions.AsHyperLink(Xls, TShapeOption.pihlShape, null);
 						if (h != null) 
@@ -533,7 +533,7 @@ namespace FlexCel.Render
 
 				// Text that turns with the shape is drawn while the transform is still active.
 				// Other text is drawn after the reset below, so it stays upright.
-				if (useRot && canvas.MemoizePeriod == 0 && sp.RotateTextWithShape)
+				if (useRot && canvas.Mode == 0 && sp.RotateTextWithShape)
 					TokenFromBson(sp, rotationInfo);
 			}
 			finally
@@ -542,7 +542,7 @@ namespace FlexCel.Render
 					Canvas.ResetTransform();
 			}
 
-            if (useRot && canvas.MemoizePeriod == 0 && !sp.RotateTextWithShape)
+            if (useRot && canvas.Mode == 0 && !sp.RotateTextWithShape)
                 TokenFromBson(sp, rotationInfo);
 		}
 
@@ -698,7 +698,7 @@ namespace FlexCel.Render
         /// </summary>
         private void AddCommentPointer(TXlsCellRange iRange, TUIRectangle clipBox, TShapeRenderer sh)
         {
-            if (sh.TypeOf.MemoizePeriod != 0) return;
+            if (sh.TypeOf.Mode != 0) return;
             if (Comments == null) return;
             NamedNode comment;
             if (!Comments.TryGetValue(sh.ShapeProperties.HaveLocation, out comment)) return;

@@ -57,13 +57,13 @@ namespace FlexCel.Render
 
     internal class TShadowPass
 	{
-		internal TShadowMode MemoizePeriod;
-		internal int QuestionMark;
+		internal TShadowMode Mode;
+		internal int ShadowIndex;
 
 		internal TShadowPass(TShadowMode functionState, int elementIndex)
 		{ 
-			MemoizePeriod = functionState;
-			QuestionMark = elementIndex;
+			Mode = functionState;
+			ShadowIndex = elementIndex;
 		}
 	}
 }

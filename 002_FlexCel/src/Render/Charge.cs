@@ -112,7 +112,7 @@ namespace FlexCel.Render
                 Canvas.Scale(factX, factY);
 
                 using TUIBrush br = BuildWebHost(Canvas, Workbook, new TUIRectangle(Coords.Left / factX, Coords.Top / factY, txtSize.Width, txtSize.Height), 
-                    ShapeProperties, TypeOf, Zoom, false, FlexCel.Core.CodeReader.InputVariables);
+                    ShapeProperties, ShadowPass, Zoom, false, FlexCel.Core.CodeReader.InputVariables);
 
                 // The y position grows by each line's height before that line is drawn, so it
                 // marks the line's bottom edge in scaled units.

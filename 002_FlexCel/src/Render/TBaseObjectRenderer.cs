@@ -15,7 +15,7 @@ namespace FlexCel.Render
         [Borrower]
         public TShapeProperties ShapeProperties;
         [Borrower]
-        public TShadowPass TypeOf;
+        public TShadowPass ShadowPass;
         public TUIRectangle Coords;
         public readonly TUIRectangle Bounds;
         public TClippingStyle Clipping;
@@ -29,7 +29,7 @@ namespace FlexCel.Render
             Canvas = g;
             Workbook = xls;
             ShapeProperties = shapeProperties;
-            TypeOf = typ;
+            ShadowPass = typ;
             Coords = coords;
             Bounds = bounds;
             Zoom = zoom;
@@ -331,7 +331,7 @@ namespace FlexCel.Render
         /// </summary>
         protected bool DateTimeTest(bool isFilling)
         {
-            return TypeOf.Mode == default(TShadowMode) || !isFilling;
+            return ShadowPass.Mode == default(TShadowMode) || !isFilling;
         }
 
         private static TUIColorBlend MirrorBlend(TUIColorBlend blend, double pos)
@@ -755,7 +755,7 @@ namespace FlexCel.Render
 
         internal TUIBrush SaveAsync(bool shadow, FlexCel.Core.CodeReader shadowType)
         {
-            return BuildWebHost(Canvas, Workbook, Coords, ShapeProperties, TypeOf, Zoom, shadow, shadowType);
+            return BuildWebHost(Canvas, Workbook, Coords, ShapeProperties, ShadowPass, Zoom, shadow, shadowType);
         }
 
         /// <summary>
@@ -1124,7 +1124,7 @@ namespace FlexCel.Render
 
         internal TUIPen SerializeEnum(bool isSelected)
         {
-            return WriteFlags(Workbook, ShapeProperties, TypeOf, isSelected, Zoom);
+            return WriteFlags(Workbook, ShapeProperties, ShadowPass, isSelected, Zoom);
         }
 
         internal TUIPen FromOldFormat(TUIColor color, double thickness)

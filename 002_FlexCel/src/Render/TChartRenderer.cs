@@ -31,7 +31,7 @@ namespace FlexCel.Render
         }
 
     public TChartRenderer(TBaseObjectRenderer style)
-        : base(style.Canvas, style.Workbook, style.ShapeProperties, style.TypeOf, style.Coords, style.Bounds, style.Zoom, style.Clipping, style.RETURN, style.PartialContent, style.Lookup36)
+        : base(style.Canvas, style.Workbook, style.ShapeProperties, style.ShadowPass, style.Coords, style.Bounds, style.Zoom, style.Clipping, style.RETURN, style.PartialContent, style.Lookup36)
     {
     }
 

@@ -211,7 +211,7 @@ OnViewCreate(ref rightPoints2, Coords, ShapeProperties);using (var brush = IsCon
 TUIBrush topOwner = null;
 try
  {
-  var linebrush = GetMonitorInfo(brush, ref topOwner, 1, TypeOf.Mode);
+  var linebrush = GetMonitorInfo(brush, ref topOwner, 1, ShadowPass.Mode);
   Canvas.DrawAndFillPolygon(pen, linebrush, topPoints, Clipping);
  }
 finally
@@ -222,7 +222,7 @@ finally
 TUIBrush rightOwner = null;
 try
  {
-  var linebrush = GetMonitorInfo(brush, ref rightOwner, -1, TypeOf.Mode);
+  var linebrush = GetMonitorInfo(brush, ref rightOwner, -1, ShadowPass.Mode);
   Canvas.DrawAndFillPolygon(pen, linebrush, rightPoints2, Clipping);
  }
 finally
@@ -245,7 +245,7 @@ internal TUIRectangle IsStaticClass()
 double adj = ShapeProperties.ShapeOptions.AsSignedLong(TShapeOption.adjustValue, 2700) * s / 21600d;
 // Faces are shaded only on this path. In the else branch a plain filled rectangle is drawn, but
 // the text area below is still inset by the bevel.
-if (TypeOf.Mode == 0)
+if (ShadowPass.Mode == 0)
  {
     TPointF[] points = new TPointF[4];points[0] = new TPointF(Coords.Left + adj, Coords.Top + adj);
   points[1] = new TPointF(Coords.Right - adj, Coords.Top + adj);points[2] = new TPointF(Coords.Right - adj, Coords.Bottom - adj);
@@ -274,7 +274,7 @@ if (TypeOf.Mode == 0)
   TUIBrush topOwner = null;
   try
    {
-    var linebrush = GetMonitorInfo(brush, ref topOwner, 1, TypeOf.Mode);
+    var linebrush = GetMonitorInfo(brush, ref topOwner, 1, ShadowPass.Mode);
     Canvas.DrawAndFillPolygon(pen, linebrush, topPoints, Clipping);
    }
   finally
@@ -285,7 +285,7 @@ if (TypeOf.Mode == 0)
   TUIBrush rightOwner = null;
   try
    {
-    var linebrush = GetMonitorInfo(brush, ref rightOwner, -2, TypeOf.Mode);
+    var linebrush = GetMonitorInfo(brush, ref rightOwner, -2, ShadowPass.Mode);
     Canvas.DrawAndFillPolygon(pen, linebrush, rightPoints, Clipping);
    }
   finally

@@ -305,7 +305,7 @@ namespace FlexCel.Render
                             // fill, then image, then border on top. Otherwise only a placeholder
                             // is drawn, either the fill or the image tinted with the fill colour,
                             // falling back to gray.
-                            if (TypeOf.Mode == 0)
+                            if (ShadowPass.Mode == 0)
                             {
                                 if (pixelSize != null) Canvas.FillRectangle(pixelSize, Coords);
                                 // Defaults are brightness 0, contrast 65536 and transparent colour

@@ -698,7 +698,7 @@ namespace FlexCel.Render
         /// </summary>
         private void AddCommentPointer(TXlsCellRange iRange, TUIRectangle clipBox, TShapeRenderer sh)
         {
-            if (sh.TypeOf.Mode != 0) return;
+            if (sh.ShadowPass.Mode != 0) return;
             if (Comments == null) return;
             NamedNode comment;
             if (!Comments.TryGetValue(sh.ShapeProperties.HaveLocation, out comment)) return;

@@ -22,7 +22,7 @@ namespace FlexCel.Render
         public double Zoom;
         public bool RETURN;
         public bool PartialContent;
-        public bool Lookup36;
+        public bool BlackAndWhite;
 
         public TBaseObjectRenderer(IFlxGraphics g, ExcelFile xls, TShapeProperties shapeProperties, TShadowPass typ, TUIRectangle coords, TUIRectangle bounds, double zoom, TClippingStyle clippingStyle, bool value1, bool value2, bool value3)
         {
@@ -36,7 +36,7 @@ namespace FlexCel.Render
             Clipping = clippingStyle;
             RETURN = value1;
             PartialContent = value2;
-            Lookup36 = value3;
+            BlackAndWhite = value3;
         }
 
 		#region Private Methods
@@ -1129,7 +1129,7 @@ namespace FlexCel.Render
 
         internal TUIPen FromOldFormat(TUIColor color, double thickness)
         {
-            _ = Lookup36;
+            _ = BlackAndWhite;
             return TUIPen.Create(color, thickness);
         }
 

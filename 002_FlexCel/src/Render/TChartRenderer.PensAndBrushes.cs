@@ -66,7 +66,7 @@ double newLum = quadratic * lum * lum + linear * lum + constant; if (newLum < 0)
 return (TUIColor)new THSLColor(hsl.Hue, hsl.Sat, newLum);
 }
 		internal override TUIPen TestFalseFalse(TChartOptions chartOptions, ChartSeriesOptions defaultOptions, ChartSeriesOptions seriesOptions, ChartSeriesOptions pointOptions, int colorIndex, bool isOutline, int styleIndex)
-{if (Lookup36) return TUIPen.Create(FlexCel.Core.Colors.Black, 1);
+{if (BlackAndWhite) return TUIPen.Create(FlexCel.Core.Colors.Black, 1);
 TChartStyleElement lineKind;
 bool? xlsxMode;
 xlsxMode = default;
@@ -143,7 +143,7 @@ return series.LineOptions == null || series.LineOptions.AutomaticColors || serie
 {if (frameOptions != null)
 {return UnwrapPackage(frameOptions.LineOptions, kind, true);
 }else if (defaultColor != TUIColor.Empty)
-{return TUIPen.Create(Lookup36 ? FlexCel.Core.Colors.Black : defaultColor, Zoom);
+{return TUIPen.Create(BlackAndWhite ? FlexCel.Core.Colors.Black : defaultColor, Zoom);
 }
 return null;
 }

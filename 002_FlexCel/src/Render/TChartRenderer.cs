@@ -31,7 +31,7 @@ namespace FlexCel.Render
         }
 
     public TChartRenderer(TBaseObjectRenderer style)
-        : base(style.Canvas, style.Workbook, style.ShapeProperties, style.ShadowPass, style.Coords, style.Bounds, style.Zoom, style.Clipping, style.RETURN, style.PartialContent, style.Lookup36)
+        : base(style.Canvas, style.Workbook, style.ShapeProperties, style.ShadowPass, style.Coords, style.Bounds, style.Zoom, style.Clipping, style.RETURN, style.PartialContent, style.BlackAndWhite)
     {
     }
 
@@ -545,8 +545,8 @@ public static FlexCel.Core.ChartSeriesOptions TestSetTwice(FlexCel.Core.ChartSer
                 }
             }
 
-            // An empty uiColor, or Lookup36 being set, means no brush.
-            if (uiColor == FlexCel.Core.TUIColor.Empty || Lookup36)
+            // An empty uiColor, or BlackAndWhite being set, means no brush.
+            if (uiColor == FlexCel.Core.TUIColor.Empty || BlackAndWhite)
             {
                 return null;
             }

@@ -77,7 +77,7 @@ namespace FlexCel.Render
             TUIRectangle rc = new TUIRectangle(Coords.Left + 5 * Zoom, Coords.Top, Coords.Width - 10 * Zoom, size);
             for (int r = top + firstVisible; r < Math.Min(bottom + 1, top + firstVisible + maxRowsFound); r++)
             {
-                if (r == last && !Lookup36)
+                if (r == last && !BlackAndWhite)
                 {
                     using (TUIBrush SelectedRow = TUISolidBrush.Create(TUIColor.FromArgb(0xAD, 0xD8, 0xE6)))
                         Canvas.DrawAndFillRectangle(null, SelectedRow, rc.Left - 5 * Zoom, rc.Top, rc.Width + 10 * Zoom, rc.Height);
@@ -143,7 +143,7 @@ namespace FlexCel.Render
                 if (max - min > 0 && val >= min && val <= max)
                 {
                     thrPos += (totalSize - 2 * buttonSize - 2 * thrSize) * (val - min) / (max - min);
-                    using (TUIBrush br = TUISolidBrush.Create(Lookup36 ? TUIColor.FromArgb(0x00, 0x00, 0x00) : TUIColor.FromArgb(0xF0, 0xFF, 0xFF)))
+                    using (TUIBrush br = TUISolidBrush.Create(BlackAndWhite ? TUIColor.FromArgb(0x00, 0x00, 0x00) : TUIColor.FromArgb(0xF0, 0xFF, 0xFF)))
                     {
                         if (horiz)
                             Canvas.DrawAndFillRectangle(pe, br, thrPos - thrSize, Coords.Top, 2 * thrSize, Coords.Height);

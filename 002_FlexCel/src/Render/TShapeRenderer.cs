@@ -310,10 +310,10 @@ namespace FlexCel.Render
                                 if (pixelSize != null) Canvas.FillRectangle(pixelSize, Coords);
                                 // Defaults are brightness 0, contrast 65536 and transparent colour
                                 // -1. Bit 1 of pictureActive selects grayscale and bit 2 selects
-                                // black-and-white, and Lookup36 also forces black-and-white.
+                                // black-and-white, and BlackAndWhite also forces black-and-white.
                                 if (imgType != TXlsImgType.Unknown) GetTypeValue(Canvas, bufferValue, ShapeProperties.ShapeOptions.AsLong(TShapeOption.pictureTransparent, -1), ShapeProperties.ShapeOptions.AsInt32(TShapeOption.pictureBrightness, 0),
                                         ShapeProperties.ShapeOptions.AsInt32(TShapeOption.pictureContrast, 65536), ShapeProperties.ShapeOptions.AsInt32(TShapeOption.pictureGamma, 0), TUIColor.Empty,
-                                        ShapeProperties.ShapeOptions.AsBool(TShapeOption.pictureActive, false, 1), Lookup36 || ShapeProperties.ShapeOptions.AsBool(TShapeOption.pictureActive, false, 2), Coords, imgStream, keyStream, ShapeProperties.FlipH, ShapeProperties.FlipV);
+                                        ShapeProperties.ShapeOptions.AsBool(TShapeOption.pictureActive, false, 1), BlackAndWhite || ShapeProperties.ShapeOptions.AsBool(TShapeOption.pictureActive, false, 2), Coords, imgStream, keyStream, ShapeProperties.FlipH, ShapeProperties.FlipV);
                                 if (visibleBorder != null) Canvas.DrawRectangle(visibleBorder, Coords.Left, Coords.Top, Coords.Width, Coords.Height);
                             }
                             else
@@ -328,7 +328,7 @@ namespace FlexCel.Render
 
                                     GetTypeValue(Canvas, WithDefault(ShapeProperties.ShapeOptions), ShapeProperties.ShapeOptions.AsLong(TShapeOption.pictureTransparent, -1), ShapeProperties.ShapeOptions.AsInt32(TShapeOption.pictureBrightness, 0),
                                         ShapeProperties.ShapeOptions.AsInt32(TShapeOption.pictureContrast, 65536), ShapeProperties.ShapeOptions.AsInt32(TShapeOption.pictureGamma, 0), c,
-                                        ShapeProperties.ShapeOptions.AsBool(TShapeOption.pictureActive, false, 1), Lookup36 || ShapeProperties.ShapeOptions.AsBool(TShapeOption.pictureActive, false, 2), Coords, imgStream, keyStream, ShapeProperties.FlipH, ShapeProperties.FlipV);
+                                        ShapeProperties.ShapeOptions.AsBool(TShapeOption.pictureActive, false, 1), BlackAndWhite || ShapeProperties.ShapeOptions.AsBool(TShapeOption.pictureActive, false, 2), Coords, imgStream, keyStream, ShapeProperties.FlipH, ShapeProperties.FlipV);
                                 }
                             }
                         }

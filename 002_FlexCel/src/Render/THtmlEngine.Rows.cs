@@ -452,7 +452,7 @@ namespace FlexCel.Render
 
 		private string OnPostShutdown(TConditionalFormatCustomIconDef iconInfo)
 		{
-			return ReDisplay + "cf_icon_" + BaseType.EnumGetName<TCondFmtIconSet>(iconInfo.IconSet).ToLowerInvariant() + "_" + iconInfo.IconNumber.ToString(CultureInfo.InvariantCulture);
+			return CssPrefix + "cf_icon_" + BaseType.EnumGetName<TCondFmtIconSet>(iconInfo.IconSet).ToLowerInvariant() + "_" + iconInfo.IconNumber.ToString(CultureInfo.InvariantCulture);
 		}
 
 		private string FromNamespace(TConditionalFormatCustomIconDef iconInfo)

@@ -249,7 +249,7 @@ namespace FlexCel.Render
 			{
 				// With asSelector the name gets a leading dot for CSS; otherwise a leading space
 				// so names can be appended to a class attribute.
-				return (asSelector ? "." : " ") + this.ReDisplay + "cx_" + col.ToString(System.Globalization.CultureInfo.InvariantCulture);
+				return (asSelector ? "." : " ") + this.CssPrefix + "cx_" + col.ToString(System.Globalization.CultureInfo.InvariantCulture);
 			}
 			return string.Empty;
 		}
@@ -258,7 +258,7 @@ namespace FlexCel.Render
 		{
 			if (bd22677c4f6594f0fa8797ebf7865cfa3.HotTrack.Enabled && !FindImpl(bd22677c4f6594f0fa8797ebf7865cfa3.HotTrack.ColHeadingStyle))
 			{
-				return (asSelector ? "." : " ") + this.ReDisplay + "cc_" + col.ToString(System.Globalization.CultureInfo.InvariantCulture);
+				return (asSelector ? "." : " ") + this.CssPrefix + "cc_" + col.ToString(System.Globalization.CultureInfo.InvariantCulture);
 			}
 			return string.Empty;
 		}
@@ -276,7 +276,7 @@ namespace FlexCel.Render
 		private void TraceException(TextWriter html, string cssText, int classIndex)
 		{
 			// The class block is opened here; the CSS text passed in must carry the closing brace.
-			IsUsingLine(html, " ." + this.ReDisplay + classIndex.ToString() + " {");
+			IsUsingLine(html, " ." + this.CssPrefix + classIndex.ToString() + " {");
 			IsUsingLine(html, cssText);
 		}
 

@@ -21,59 +21,59 @@ namespace FlexCel.Render
 	{
 		private readonly double Scale;
 
-		private THtmlVersion FixedMask;
-		private readonly THtmlFileFormat WritePartId;
-		private readonly TMimeWriter TagList;
+		private THtmlVersion HtmlVersion;
+		private readonly THtmlFileFormat FileFormat;
+		private readonly TMimeWriter MimeWriter;
 		public THtmlFixes Undefined;
 		private const string ProducerNumberFormat = "flxHeading";
-		private readonly string HushParameter;
+		private readonly string MemosAsPre;
 		private const string CountCube = "flxmain_table";
 		private const string DarkProperty = "flxmain_bordered_table";
-		private readonly bool UnusedDimension;
-		private readonly THidePrintObjects CheckProviderByName;
-		private readonly bool ObjectToChecksum;
-		private readonly bool KeepOpen;
+		private readonly bool IncludeFileNameInCss;
+		private readonly THidePrintObjects HideObjects;
+		private readonly bool KeepTextOnOneLine;
+		private readonly bool ImagesAsPng;
 		private const int TestTypeObject = 2;
 		private const string ShoxErrorNumber = "0.##";
 		private const string DefaultDatetimeFormat = ":0.##}pt";
-		private readonly string ReDisplay;
-		private readonly TUIColor HasDataSourceEditFormUrl;
+		private readonly string CssPrefix;
+		private readonly TUIColor HiddenIndicatorColor;
 		private double MissingIdProperty;
 		private double MonthOfYear;
 		internal double UnloadPackageFragments = 1;
-		private readonly bool ShowHelpOffline;
+		private readonly bool ShowHiddenIndicators;
 		internal ReplicaSetTag SerializeField;
 		internal int NonSmoke;
-		private readonly FlexCelHtmlExport MergeExpressions;
+		private readonly FlexCelHtmlExport HtmlExport;
 		private string Rectification;
 		private TXlsCellRange ExportedRange;
 		private bool NotEmpty;
 		private readonly bool CreatesXmlio;
 
-		private readonly bool ShortName;
+		private readonly bool CompressWhiteSpace;
 		private const double Second = 1.5;
-		private readonly THtmlSpreadView FastestProcessFlow;
-		private readonly bool AccumulateQueryCalibrations;
+		private readonly THtmlSpreadView SpreadView;
+		private readonly bool CreateSpreadsheetML;
 
 		private THtmlStyle CssVersion_
 		{
 			get
 			{
-				if (FixedMask == THtmlVersion.Html_32) return THtmlStyle.Simple;
+				if (HtmlVersion == THtmlVersion.Html_32) return THtmlStyle.Simple;
 				return THtmlStyle.Css;
 			}
 		}
 
 		#region Names the other parts read these fields by
-		private THtmlVersion b82f26fa09fd54808823af4956713508a => FixedMask;
+		private THtmlVersion b82f26fa09fd54808823af4956713508a => HtmlVersion;
 		private string w1bcfb2b3f8f04f98a63e5d017094f482 => TestClass;
-		private THidePrintObjects OctalInteger => CheckProviderByName;
-		private FlexCelHtmlExport ChainLinks => MergeExpressions;
-		private THtmlSpreadView bd22677c4f6594f0fa8797ebf7865cfa3 => FastestProcessFlow;
+		private THidePrintObjects OctalInteger => HideObjects;
+		private FlexCelHtmlExport ChainLinks => HtmlExport;
+		private THtmlSpreadView bd22677c4f6594f0fa8797ebf7865cfa3 => SpreadView;
 		private ReplicaSetTag ShowHelpJson => SerializeField;
 		private THtmlStyle z16c5d4c1ae06494abc9948f2b59057d7 => CssVersion_;
-		private THtmlFileFormat REFTYPE => WritePartId;
-		private bool CHECKED => ObjectToChecksum;
+		private THtmlFileFormat REFTYPE => FileFormat;
+		private bool CHECKED => KeepTextOnOneLine;
 		private static double SetEndOfFile(ExcelFile workbook, bool usePrintScale) => SendLiteral1(workbook, usePrintScale);
 		private const string BlueChannel = ShoxErrorNumber;
 		private const string Indigo = DefaultDatetimeFormat;
@@ -81,7 +81,7 @@ namespace FlexCel.Render
 		private const string Pluralizer = CountCube;
 		private const string PolyOuts = ProducerNumberFormat;
 		private double HaveName => UnloadPackageFragments;
-		private TUIColor ErrorCallback => HasDataSourceEditFormUrl;
+		private TUIColor ErrorCallback => HiddenIndicatorColor;
 		private string Indented { get { return Rectification; } set { Rectification = value; } }
 		private const double Authenticators = Second;
 		private string f0b41e7c59c654e6889c19dc26d252ae3 => HeadingAttributes;
@@ -111,30 +111,30 @@ namespace FlexCel.Render
 
 		public THtmlEngine(string prefix, THtmlVersion version, THtmlFileFormat fileFormat, TMimeWriter mimeWriter, THidePrintObjects hideObjects, THtmlFixes undefined, bool keepTextOnOneLine, ReplicaSetTag reserveContainer, double scale, string memosAsPre, bool compressWhiteSpace, bool includeFileNameInCSS, bool imagesAsPng, TUIColor hiddenIndicatorColor, bool showHiddenIndicators, bool createSpreadsheetML, THtmlSpreadView view, FlexCelHtmlExport flexCelImgExport)
 		{
-			FixedMask = version;
-			WritePartId = fileFormat;
-			TagList = mimeWriter;
-			CheckProviderByName = hideObjects;
+			HtmlVersion = version;
+			FileFormat = fileFormat;
+			MimeWriter = mimeWriter;
+			HideObjects = hideObjects;
 			Undefined = undefined;
-			ReDisplay = prefix;
+			CssPrefix = prefix;
 			NonSmoke = 0;
-			ObjectToChecksum = keepTextOnOneLine;
+			KeepTextOnOneLine = keepTextOnOneLine;
 			SerializeField = reserveContainer;
-			MergeExpressions = flexCelImgExport;
+			HtmlExport = flexCelImgExport;
 			Scale = scale;
-			HushParameter = memosAsPre;
-			ShortName = compressWhiteSpace;
-			KeepOpen = imagesAsPng;
-			UnusedDimension = includeFileNameInCSS;
-			HasDataSourceEditFormUrl = hiddenIndicatorColor;
-			ShowHelpOffline = showHiddenIndicators;
-			AccumulateQueryCalibrations = createSpreadsheetML;
-			FastestProcessFlow = view;
+			MemosAsPre = memosAsPre;
+			CompressWhiteSpace = compressWhiteSpace;
+			ImagesAsPng = imagesAsPng;
+			IncludeFileNameInCss = includeFileNameInCSS;
+			HiddenIndicatorColor = hiddenIndicatorColor;
+			ShowHiddenIndicators = showHiddenIndicators;
+			CreateSpreadsheetML = createSpreadsheetML;
+			SpreadView = view;
 		}
 
 		public void FindHomeChain(ExcelFile workbook)
 		{
-			UnloadPackageFragments = SendLiteral1(workbook, AccumulateQueryCalibrations);
+			UnloadPackageFragments = SendLiteral1(workbook, CreateSpreadsheetML);
 			MissingIdProperty = ExcelMetrics.ColMultDisplay(workbook) * 100 / 72 / UnloadPackageFragments;
 			MonthOfYear = ExcelMetrics.RowMultDisplay(workbook) * 100 / 72 / UnloadPackageFragments;
 			// The heading width is in the units of column widths; with no width of its own (or one
@@ -155,13 +155,13 @@ namespace FlexCel.Render
 
 		public THtmlVersion Version
 		{
-			get { return FixedMask; }
-			set { FixedMask = value; }
+			get { return HtmlVersion; }
+			set { HtmlVersion = value; }
 		}
 
 		public THtmlSpreadView View
 		{
-			get { return FastestProcessFlow; }
+			get { return SpreadView; }
 		}
 
 		/// <summary>
@@ -169,7 +169,7 @@ namespace FlexCel.Render
 		/// </summary>
 		internal string ClassPrefix
 		{
-			get { return ReDisplay; }
+			get { return CssPrefix; }
 		}
 
 		public static string TestValues(string value)
@@ -188,27 +188,27 @@ namespace FlexCel.Render
 
 		private string TestClass
 		{
-			get { return THtmlEntities.GetPinvokeMap(FixedMask); }
+			get { return THtmlEntities.GetPinvokeMap(HtmlVersion); }
 		}
 
 		public void WriteNewEpoch(THtmlOutput h, string s)
 		{
-			if (TagList == null)
+			if (MimeWriter == null)
 			{
 				h.Writer.Write(s);
 				return;
 			}
-			TagList.WriteQuotedPrintable(h.Writer, s);
+			MimeWriter.WriteQuotedPrintable(h.Writer, s);
 		}
 
 		public void ToThisAssembly(TextWriter sw, string lineOut)
 		{
-			if (TagList == null)
+			if (MimeWriter == null)
 			{
 				sw.Write(lineOut);
 				return;
 			}
-			TagList.WriteQuotedPrintable(sw, lineOut);
+			MimeWriter.WriteQuotedPrintable(sw, lineOut);
 		}
 
 		public void StatusOnColon1(THtmlOutput h, string line)
@@ -278,7 +278,7 @@ namespace FlexCel.Render
 				return string.Empty;
 			}
 
-			return ReDisplay + ite.SButton.ToString(CultureInfo.InvariantCulture);
+			return CssPrefix + ite.SButton.ToString(CultureInfo.InvariantCulture);
 		}
 
 		private UIRequestTools Test1x2x2(ExcelFile workbook, THtmlExportState section, TFlxFormat format, TSheetSelector editMode)
@@ -289,7 +289,7 @@ namespace FlexCel.Render
 				UIRequestTools r;
 				if (a.OffsetComparer.InitLookup(format, UnloadPackageFragments, out r)) return r;
 				int oldSeries = a.OffsetComparer.a58923216f48a43c4a4c48b7906cde0a8;
-				a.OffsetComparer.OnCollapsing(workbook, section.ProtectedField, format, HasDataSourceEditFormUrl,
+				a.OffsetComparer.OnCollapsing(workbook, section.ProtectedField, format, HiddenIndicatorColor,
 					 UnloadPackageFragments);
 				if (a.Data != null)
 				{
@@ -315,7 +315,7 @@ namespace FlexCel.Render
 
 		private string TestImageNull(ExcelFile workbook, TFlxFormat format, THtmlExportState section)
 		{
-			if (FixedMask == THtmlVersion.Html_32) return string.Empty;
+			if (HtmlVersion == THtmlVersion.Html_32) return string.Empty;
 			return "class='" + MethodCallTest(workbook, format, section, false) + "'";
 		}
 
@@ -444,7 +444,7 @@ namespace FlexCel.Render
 			adds = 1;
 			added = difference;
 			if (format.WrapText || !hideColumnsInBorders || format.ShrinkToFit) return string.Empty;
-			if (FixedMask != THtmlVersion.Html_5 && ObjectToChecksum)
+			if (HtmlVersion != THtmlVersion.Html_5 && KeepTextOnOneLine)
 			{
 				if (format.Rotation == 90 || format.Rotation == 180 || format.Rotation == 255)
 					return string.Empty;

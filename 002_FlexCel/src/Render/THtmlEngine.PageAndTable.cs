@@ -128,7 +128,7 @@ namespace FlexCel.Render
 		{
 			// Total width is the heading column width when headings are shown, plus the widths of
 			// columns Left to Right; the upper bound is passed as Right + 1.
-			return (AtHourOfDay(xls) ? Gen2Size : 0)	+ TestHelp(xls, range.Left, range.Right + 1);
+			return (AtHourOfDay(xls) ? HeadingWidth : 0)	+ TestHelp(xls, range.Left, range.Right + 1);
 		}
 
 		
@@ -352,11 +352,11 @@ namespace FlexCel.Render
 					{
 						// HTML 3.2 has no CSS widths, so points are turned into pixels with 96/72;
 						// e.g. 72pt becomes width='96'.
-						StatusOnColon1(html, Escape1("    <td width='{0:0.##}'></td>", Gen2Size * 96.0 / 72.0));						
+						StatusOnColon1(html, Escape1("    <td width='{0:0.##}'></td>", HeadingWidth * 96.0 / 72.0));						
 					}
 					else
 					{
-						StatusOnColon1(html, Escape1("    <td style = 'padding:0;width:{0:0.##}pt;'></td>", Gen2Size));
+						StatusOnColon1(html, Escape1("    <td style = 'padding:0;width:{0:0.##}pt;'></td>", HeadingWidth));
 					}
 				}
 
@@ -406,7 +406,7 @@ namespace FlexCel.Render
 		{
 			if (b82f26fa09fd54808823af4956713508a == Core.THtmlVersion.Html_32) return;
 
-			if (AtHourOfDay(xls)) StatusOnColon1(html, Escape1("    <col class = '{0}' style = 'width:{1:0.##}pt;'" + ForceSeek(html, Gen2Size) + w1bcfb2b3f8f04f98a63e5d017094f482, PolyOuts, Gen2Size));			
+			if (AtHourOfDay(xls)) StatusOnColon1(html, Escape1("    <col class = '{0}' style = 'width:{1:0.##}pt;'" + ForceSeek(html, HeadingWidth) + w1bcfb2b3f8f04f98a63e5d017094f482, PolyOuts, HeadingWidth));			
 
 			double previousWidth = -1; 
 			int formatId = -1;

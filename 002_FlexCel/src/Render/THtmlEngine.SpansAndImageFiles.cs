@@ -29,9 +29,9 @@ namespace FlexCel.Render
             // No width attribute is written when CreateSet says this cell does not need one.
             if (!CreateSet(outStream, sheetData, col, colCount)) return "";
 
-			// A negative column means there is no real column, and the Gen2Size width is used
+			// A negative column means there is no real column, and the HeadingWidth width is used
 			// instead.
-			double width = col >=0? RecognizeAlias(xls, col): Gen2Size; 
+			double width = col >=0? RecognizeAlias(xls, col): HeadingWidth; 
 
 			if (b82f26fa09fd54808823af4956713508a == THtmlVersion.Html_32)
 			{

@@ -38,9 +38,9 @@ namespace FlexCel.Render
 		private const string DefaultDatetimeFormat = ":0.##}pt";
 		private readonly string CssPrefix;
 		private readonly TUIColor HiddenIndicatorColor;
-		private double MissingIdProperty;
-		private double MonthOfYear;
-		internal double UnloadPackageFragments = 1;
+		private double ColWidthUnitsPerPoint;
+		private double RowHeightUnitsPerPoint;
+		internal double PrintScaleFactor = 1;
 		private readonly bool ShowHiddenIndicators;
 		internal ReplicaSetTag SerializeField;
 		internal int NonSmoke;
@@ -80,7 +80,7 @@ namespace FlexCel.Render
 		private const string TState = DarkProperty;
 		private const string Pluralizer = CountCube;
 		private const string PolyOuts = ProducerNumberFormat;
-		private double HaveName => UnloadPackageFragments;
+		private double HaveName => PrintScaleFactor;
 		private TUIColor ErrorCallback => HiddenIndicatorColor;
 		private string Indented { get { return Rectification; } set { Rectification = value; } }
 		private const double Authenticators = Second;
@@ -96,7 +96,7 @@ namespace FlexCel.Render
 		/// <summary>
 		/// Width in points of the column of row headings, set by <see cref="FindHomeChain"/>.
 		/// </summary>
-		private double Gen2Size;
+		private double HeadingWidth;
 
 		#region Options the export sets after creating the engine
 		/// <summary>Named ranges that start at a cell get an anchor with their id.</summary>
@@ -134,13 +134,13 @@ namespace FlexCel.Render
 
 		public void FindHomeChain(ExcelFile workbook)
 		{
-			UnloadPackageFragments = SendLiteral1(workbook, CreateSpreadsheetML);
-			MissingIdProperty = ExcelMetrics.ColMultDisplay(workbook) * 100 / 72 / UnloadPackageFragments;
-			MonthOfYear = ExcelMetrics.RowMultDisplay(workbook) * 100 / 72 / UnloadPackageFragments;
+			PrintScaleFactor = SendLiteral1(workbook, CreateSpreadsheetML);
+			ColWidthUnitsPerPoint = ExcelMetrics.ColMultDisplay(workbook) * 100 / 72 / PrintScaleFactor;
+			RowHeightUnitsPerPoint = ExcelMetrics.RowMultDisplay(workbook) * 100 / 72 / PrintScaleFactor;
 			// The heading width is in the units of column widths; with no width of its own (or one
 			// measured from the font, which needs a graphics the HTML export has not) the default of
 			// 920 that the page renderer (HtmlStylizer) uses is taken.
-			Gen2Size = Math.Round((workbook.HeadingColWidth > 0 ? workbook.HeadingColWidth : 920) / MissingIdProperty, 2);
+			HeadingWidth = Math.Round((workbook.HeadingColWidth > 0 ? workbook.HeadingColWidth : 920) / ColWidthUnitsPerPoint, 2);
 		}
 
 		internal static double SendLiteral1(ExcelFile workbook, bool designMode)
@@ -287,20 +287,20 @@ namespace FlexCel.Render
 			if (a != null && a.Url != null)
 			{
 				UIRequestTools r;
-				if (a.OffsetComparer.InitLookup(format, UnloadPackageFragments, out r)) return r;
+				if (a.OffsetComparer.InitLookup(format, PrintScaleFactor, out r)) return r;
 				int oldSeries = a.OffsetComparer.a58923216f48a43c4a4c48b7906cde0a8;
 				a.OffsetComparer.OnCollapsing(workbook, section.ProtectedField, format, HiddenIndicatorColor,
-					 UnloadPackageFragments);
+					 PrintScaleFactor);
 				if (a.Data != null)
 				{
 					if (oldSeries == 0) TestBsonMinKey(a.Data, editMode, ValidateResult.GetStringIndex<string>(), ValidateResult.GetStringIndex<string>(), null);
-					r = a.OffsetComparer[format, UnloadPackageFragments];
+					r = a.OffsetComparer[format, PrintScaleFactor];
 					if (oldSeries < a.OffsetComparer.a58923216f48a43c4a4c48b7906cde0a8) TraceException(a.Data, r.ReadPoint, r.SButton);
 					return r;
 				}
 			}
 
-			if (section.Verisign.InitLookup(format, UnloadPackageFragments, out var txr)) return txr;
+			if (section.Verisign.InitLookup(format, PrintScaleFactor, out var txr)) return txr;
 
 			return new UIRequestTools(-1, string.Empty);
 		}
@@ -321,7 +321,7 @@ namespace FlexCel.Render
 
 		private double RecognizeAlias(ExcelFile workbook, int col)
 		{
-			return Math.Round(workbook.GetColWidth(col, true) / MissingIdProperty, 2);
+			return Math.Round(workbook.GetColWidth(col, true) / ColWidthUnitsPerPoint, 2);
 		}
 
 
@@ -341,7 +341,7 @@ namespace FlexCel.Render
 
 		private double GetLogger(ExcelFile workbook, int row)
 		{
-			return Math.Round(workbook.GetRowHeight(row, true) / MonthOfYear, 2);
+			return Math.Round(workbook.GetRowHeight(row, true) / RowHeightUnitsPerPoint, 2);
 		}
 
 		private double UseAlias(ExcelFile workbook, int fromRow, int toRow, out int emptyDiffRows)

@@ -1,4 +1,4 @@
-# Writes the Arabic joining and presentation form tables of PanoramaTile from Debian's unicode-data
+# Writes the Arabic joining and presentation form tables of TArabicShaper from Debian's unicode-data
 # (ArabicShaping.txt and the <isolated>/<final>/<initial>/<medial> decompositions of UnicodeData.txt).
 import re, unicodedata
 jt = {}
@@ -39,7 +39,7 @@ def arr(name, vals, typ='char'):
     out.append('\t\t};\n')
     return out
 def ch(v): return "'\\u%04X'" % v if v else "'\\0'"
-out = ['namespace FlexCel.Render\n{\n\tinternal partial class PanoramaTile\n\t{']
+out = ['namespace FlexCel.Render\n{\n\tinternal partial class TArabicShaper\n\t{']
 out.append('\t\t// Tables from the Unicode Character Database (%s and UnicodeData.txt of Debian\'s unicode-data).' % ver)
 out.append('\t\t// Joining type of U+0600..U+08FF, one letter a character: R right, L left, D dual, C join causing, U none, T transparent.')
 out.append('\t\tprivate const string JoiningTypes =')
@@ -57,5 +57,5 @@ out += arr('LamAlefIsolated', [ch(lamalef[b]['isolated']) for b in la])
 out += arr('LamAlefFinal', [ch(lamalef[b]['final']) for b in la])
 out[-1] = out[-1].rstrip('\n')
 out.append('\t}\n}')
-open(__import__('sys').argv[1] if len(__import__('sys').argv) > 1 else 'src/Render/PanoramaTile.2.cs', 'w').write('\n'.join(out) + '\n')
+open(__import__('sys').argv[1] if len(__import__('sys').argv) > 1 else 'src/Render/TArabicShaper.Forms.cs', 'w').write('\n'.join(out) + '\n')
 print(len(bases), la, ver)

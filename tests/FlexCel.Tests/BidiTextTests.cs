@@ -6,7 +6,7 @@ namespace FlexCel.Tests
 {
 	/// <summary>
 	/// Right-to-left text as the renderer lays it out: the bidi algorithm (TrackedSegment) gives the visual
-	/// order of a line, and the Arabic shaper (PanoramaTile) picks the joined form of each letter.
+	/// order of a line, and the Arabic shaper (TArabicShaper) picks the joined form of each letter.
 	/// The classes are internal, so they are created by name.
 	/// </summary>
 	public class BidiTextTests
@@ -29,9 +29,9 @@ namespace FlexCel.Tests
 
 		private static string Shape(string text, int options)
 		{
-			Type shaper = FlexCelAssembly.GetType("FlexCel.Render.PanoramaTile", true);
+			Type shaper = FlexCelAssembly.GetType("FlexCel.Render.TArabicShaper", true);
 			object s = Activator.CreateInstance(shaper, Any, null, new object[] { options }, null);
-			return (string)shaper.GetMethod("TestProperty", Any).Invoke(s, new object[] { text });
+			return (string)shaper.GetMethod("Shape", Any).Invoke(s, new object[] { text });
 		}
 
 		[Fact]

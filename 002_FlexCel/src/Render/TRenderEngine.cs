@@ -49,7 +49,7 @@ namespace FlexCel.Render
 		private int lastIndex;
 		private double cachedHeadingHeight;
 		private readonly Dictionary<int, NamedNode> columnCache = new Dictionary<int, NamedNode>();
-		private readonly PanoramaTile arabicShaper = new PanoramaTile(PanoramaTile.LettersShape);
+		private readonly TArabicShaper arabicShaper = new TArabicShaper(TArabicShaper.LettersShape);
 
 		public TRenderEngine()
 		{

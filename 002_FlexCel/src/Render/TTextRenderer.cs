@@ -21,13 +21,13 @@ internal static class TTextRenderer
         return color.ToColor(workbook, Colors.Black);
     }
 
-    internal static TRichString TestIncInt(TRichString text, bool reverse, TFlxReadingOrder readingOrder, PanoramaTile shaper)
+    internal static TRichString TestIncInt(TRichString text, bool reverse, TFlxReadingOrder readingOrder, TArabicShaper shaper)
     {
         // Reordering is skipped for null text and for fewer than two characters, since there is
         // nothing to reorder.
         if (!reverse || text == null || text.Length < 2) return text;
 
-        string temp = shaper.TestProperty(text.Value);
+        string temp = shaper.Shape(text.Value);
         // The original instance is returned when shaping changes nothing, which avoids allocating
         // and keeps its rich-text runs.
         if (string.Equals(text.Value, temp, StringComparison.Ordinal)) return text;

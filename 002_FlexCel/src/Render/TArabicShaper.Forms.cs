@@ -1,6 +1,6 @@
 namespace FlexCel.Render
 {
-	internal partial class PanoramaTile
+	internal partial class TArabicShaper
 	{
 		// Tables from the Unicode Character Database (Unicode 15.0.0, ArabicShaping.txt and UnicodeData.txt of Debian's unicode-data).
 		// Joining type of U+0600..U+08FF, one letter a character: R right, L left, D dual, C join causing, U none, T transparent.

@@ -10,7 +10,7 @@ namespace FlexCel.Render
 	/// form, as its neighbours join to it, and LAM followed by ALEF becomes one ligature (so the text
 	/// can get shorter).
 	/// </summary>
-	internal partial class PanoramaTile
+	internal partial class TArabicShaper
 	{
 		/// <summary>
 		/// Option that replaces the letters by their shaped presentation forms. Without it the text is
@@ -27,7 +27,7 @@ namespace FlexCel.Render
 		/// Creates a shaper.
 		/// </summary>
 		/// <param name="aOptions">Shaping options; <see cref="LettersShape"/> shapes the letters.</param>
-		internal PanoramaTile(int aOptions)
+		internal TArabicShaper(int aOptions)
 		{
 			Options = aOptions;
 		}
@@ -35,7 +35,7 @@ namespace FlexCel.Render
 		/// <summary>
 		/// Returns text (in logical order) with its Arabic letters shaped. Text without Arabic letters comes back as the same instance.
 		/// </summary>
-		internal string TestProperty(string text)
+		internal string Shape(string text)
 		{
 			if ((Options & LettersShape) == 0 || string.IsNullOrEmpty(text)) return text;
 

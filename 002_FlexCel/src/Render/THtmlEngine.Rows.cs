@@ -203,7 +203,7 @@ namespace FlexCel.Render
 				textToFormat = memberToPosition.Text;
 			}
 
-			double lineHeight; var sz = TTextWrapper.ShouldEqual(Colors.Analysis, Colors.ReaderSettings, 1, font, textToFormat, out lineHeight);
+			double lineHeight; var sz = TTextWrapper.MeasureText(Colors.Analysis, Colors.ReaderSettings, 1, font, textToFormat, out lineHeight);
 
 			// The 3 units of padding added here match the Dwidth - 3 used when truncating text
 			// below.
@@ -214,7 +214,7 @@ namespace FlexCel.Render
 			if (!WWrap && !shrinktofit && sz.Width > Dwidth)
 			{
 				textToFormat = TRenderEngine.OnActivated(Colors.Analysis, Colors.ReaderSettings, 1, font, effWidth, Dwidth, Authenticators).Text;
-				sz = TTextWrapper.ShouldEqual(Colors.Analysis, Colors.ReaderSettings, 1, font, textToFormat, out lineHeight);
+				sz = TTextWrapper.MeasureText(Colors.Analysis, Colors.ReaderSettings, 1, font, textToFormat, out lineHeight);
 				sz.Width += indent + 3;
 			}
 
@@ -273,7 +273,7 @@ namespace FlexCel.Render
 				if (!useDiv && textToFormat.Length > 0)
 				{
 					int chars = textToFormat.Length;
-					TTextWrapper.MakeArc(Colors.Analysis, Colors.ReaderSettings, 1, textToFormat, font, Dwidth - 3, 0, ref chars);
+					TTextWrapper.CountFittingChars(Colors.Analysis, Colors.ReaderSettings, 1, textToFormat, font, Dwidth - 3, 0, ref chars);
 
                     sz.Width = cwidth;
 

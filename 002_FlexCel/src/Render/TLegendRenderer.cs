@@ -184,7 +184,7 @@ namespace FlexCel.Render
                 TTextLines textList = new TTextLines();
                 TLineDescents wordOptions = new TLineDescents();
                 TUISize textSize;
-                TTextWrapper.ReadUsingInfo(Canvas, DOUBLE, Resolution, new TTextAndUnicodeInfo(new TRichString(fLegendList[i].VerFEBuild), TFlxReadingOrder.Context),
+                TTextWrapper.SplitLines(Canvas, DOUBLE, Resolution, new TTextAndUnicodeInfo(new TRichString(fLegendList[i].VerFEBuild), TFlxReadingOrder.Context),
                     font, width, textList, out textSize, false, wordOptions, null);
                 totalHeight += textSize.Height + Spacings.Analyze;
             }
@@ -738,7 +738,7 @@ namespace FlexCel.Render
                 // In single-row mode, captions wrap at their own measured width. In grid mode they
                 // wrap at the column width minus the symbol margin.
                 double textWidth = fLegendList.Count == inColumns && inColumns > 1 ? fLegendList[i].SourceBinding.Width : columnWidth - marginWidth;
-				TTextWrapper.ReadUsingInfo(Canvas, model, Resolution, new TTextAndUnicodeInfo(new TRichString(s), TFlxReadingOrder.Context), 
+				TTextWrapper.SplitLines(Canvas, model, Resolution, new TTextAndUnicodeInfo(new TRichString(s), TFlxReadingOrder.Context), 
 					font, textWidth, textList, out textSize, false, wordOptions, null);
 
 				if (heights[row] < textSize.Height)

@@ -132,7 +132,7 @@ namespace FlexCel.Render
         {
             TTextAndUnicodeInfo tii = new TTextAndUnicodeInfo("#", TFlxReadingOrder.Context);
             double tWidth;
-            TUISize sz = TTextWrapper.ShouldEqual(graphics, inputModel, zoom, font, tii, out tWidth);
+            TUISize sz = TTextWrapper.MeasureText(graphics, inputModel, zoom, font, tii, out tWidth);
             // A zero-width "#" would divide by zero, so the count falls back to 15. A negative
             // available width yields a negative count, which is clamped to 0 so the string
             // constructor does not throw.
@@ -172,7 +172,7 @@ namespace FlexCel.Render
                 TTextAndUnicodeInfo tii = new TTextAndUnicodeInfo(new TRichString(number.ToString("G" + (middle + 1).ToString(System.Globalization.CultureInfo.CurrentCulture), System.Globalization.CultureInfo.CurrentCulture)), TFlxReadingOrder.Context);
 
                 double tWidth;
-                TUISize sz = TTextWrapper.ShouldEqual(graphics, inputModel, zoom, font, tii, out tWidth);
+                TUISize sz = TTextWrapper.MeasureText(graphics, inputModel, zoom, font, tii, out tWidth);
                 // Too wide: drop this digit count and everything above it. Fits: keep it as the
                 // best so far and look for more digits above it.
                 if (sz.Width > (availableWidth - 2 * margin))

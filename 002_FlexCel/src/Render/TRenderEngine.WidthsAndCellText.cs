@@ -227,7 +227,7 @@ namespace FlexCel.Render
 
 		private TUISize ValidateTag (TUIFont font, TTextAndUnicodeInfo text, out double height)
 		{
-			return TTextWrapper.ShouldEqual (canvas, fontCache, zoomFactor, font, text, out height);
+			return TTextWrapper.MeasureText (canvas, fontCache, zoomFactor, font, text, out height);
 		}
 
 

@@ -155,17 +155,17 @@ internal static class TTextRenderer
         {
             // Wrapping and fitting measure the rotated room with the height of an "M" line, since
             // the real line heights are not known until the text is split.
-            double mDescent; TUISize mSize = TTextWrapper.ShouldEqual(canvas, fontCache, zoom, font, TTextAndUnicodeInfo.M, out mDescent);
+            double mDescent; TUISize mSize = TTextWrapper.MeasureText(canvas, fontCache, zoom, font, TTextAndUnicodeInfo.M, out mDescent);
             
             availableWidth = GetAvailableWidth(ref cellRect, margin, rotation, mSize.Height);
-            TTextWrapper.ReadUsingInfo(canvas, fontCache, zoom, text, font, availableWidth, lines, out textExtent, fitText, descents, formats);
+            TTextWrapper.SplitLines(canvas, fontCache, zoom, text, font, availableWidth, lines, out textExtent, fitText, descents, formats);
         }
         else
         {
             lines.Add(new TTextLine(text, false, 0, 0, formats));
 
             double descent = 0;
-            textExtent = TTextWrapper.ShouldEqual(canvas, fontCache, zoom, font, text, out descent);
+            textExtent = TTextWrapper.MeasureText(canvas, fontCache, zoom, font, text, out descent);
             // A non-wrapped cell is a single line whose width and height are the full measured
             // extent.
             lines[0].Width = textExtent.Width;
@@ -231,7 +231,7 @@ internal static class TTextRenderer
         // very narrow fill or a very wide cell.
         do{
             double descent = 0;
-            width = TTextWrapper.ShouldEqual(canvas, fontCache, zoom, font, new TTextAndUnicodeInfo(new TRichString(text), line.Text.ContextReadingOrder), out descent).Width;
+            width = TTextWrapper.MeasureText(canvas, fontCache, zoom, font, new TTextAndUnicodeInfo(new TRichString(text), line.Text.ContextReadingOrder), out descent).Width;
             if (width < availableWidth) 
             {
                 best = text; 
@@ -505,7 +505,7 @@ internal static class TTextRenderer
         {
             TTextAndUnicodeInfo word = new TTextAndUnicodeInfo(words[k], shaped.ContextReadingOrder);
             EndBlock(workbook, canvas, fontCache, zoom, font, decoration, fontColor, x, textWidth, y, baselineOffset, word, 0, descent, formats, 1.0); 
-            double t = TTextWrapper.ShouldEqual(canvas, fontCache, zoom, font, word, out measureDescent).Width;
+            double t = TTextWrapper.MeasureText(canvas, fontCache, zoom, font, word, out measureDescent).Width;
             x += canvas.IncX(t, shaped.DefinedReadingOrder());
             if (n2 > 0) x += n2;
         }

@@ -23,11 +23,11 @@ static internal class TTextWrapper
     /// <param name="start">First letter to start at.</param>
     /// <param name="length">Number of letters till the end</param>
     /// <remarks>This routine estimates the letters that fit from the measured width, so it does not do it one by one.</remarks>
-    internal static void MakeArc(IFlxGraphics g, InputModel fontCache, double scale, TTextAndUnicodeInfo text, TUIFont font,
+    internal static void CountFittingChars(IFlxGraphics g, InputModel fontCache, double scale, TTextAndUnicodeInfo text, TUIFont font,
         double maxWidth, int start, ref int length)
     {
         double descent;
-        double width = ShouldEqual(g, fontCache, scale, font,
+        double width = MeasureText(g, fontCache, scale, font,
             text.Substring(start, length), out descent).Width;
 
         // When the whole part already fits, length stays as it was and nothing is measured again.
@@ -37,7 +37,7 @@ static internal class TTextWrapper
             // against a limit of 100 gives 20. It is never below 1.
             length = Math.Max((int)Math.Round(length * maxWidth / width), 1);
             FlexCel.Core.InsertedNode.ToRgbColor(text.Text.Value, start, ref length);
-            width = ShouldEqual(g, fontCache, scale, font,
+            width = MeasureText(g, fontCache, scale, font,
                 text.Substring(start, length), out descent).Width;
 
             if (width > maxWidth)
@@ -48,7 +48,7 @@ static internal class TTextWrapper
                 {
                     length--;
                     FlexCel.Core.InsertedNode.PeekTriggers(text.Text.Value, start, ref length);
-                    width = ShouldEqual(g, fontCache, scale, font,
+                    width = MeasureText(g, fontCache, scale, font,
                         text.Substring(start, length), out descent).Width;
                 }
             }
@@ -60,7 +60,7 @@ static internal class TTextWrapper
                 {
                     int newLength = length + 1;
                     FlexCel.Core.InsertedNode.ToRgbColor(text.Text.Value, start, ref newLength);
-                    width = ShouldEqual(g, fontCache, scale, font,
+                    width = MeasureText(g, fontCache, scale, font,
                         text.Substring(start, newLength), out descent).Width;
 
                     if (width < maxWidth) length = newLength;
@@ -74,7 +74,7 @@ static internal class TTextWrapper
     /// Splits the text into lines that fit in the width, and measures them.
     /// </summary>
     /// <param name="text">String with "\n" as returns, possibly containing some 'tagged string'.</param>
-    static internal void ReadUsingInfo(IFlxGraphics g, InputModel fontCache, double scale, TTextAndUnicodeInfo text, TUIFont font,
+    static internal void SplitLines(IFlxGraphics g, InputModel fontCache, double scale, TTextAndUnicodeInfo text, TUIFont font,
         double maxWidth, TTextLines lines, out TUISize textSize, bool oneCharPerLine, TLineDescents descents, TAdaptativeFormats formats)
     {
         lines.Clear();
@@ -102,7 +102,7 @@ static internal class TTextWrapper
             else
             {
                 charCount = lineLength;
-                MakeArc(g, fontCache, scale, text, font, maxWidth, position, ref charCount);
+                CountFittingChars(g, fontCache, scale, text, font, maxWidth, position, ref charCount);
                 // A line always takes at least one letter, otherwise position would never move
                 // forward.
                 if (charCount <= 0) charCount = 1;
@@ -173,17 +173,17 @@ static internal class TTextWrapper
 
             //now we have the string part... measure.
             double descent = 0;
-            TUISize size = ShouldEqual(g, fontCache, scale, font, lines[lines.Count - 1].Text, out descent);
+            TUISize size = MeasureText(g, fontCache, scale, font, lines[lines.Count - 1].Text, out descent);
             // If the measured height is zero, the height of "M" is used so the line still takes up
             // vertical space.
             if (size.Height == 0)
-                size.Height = ShouldEqual(g, fontCache, scale, font, TTextAndUnicodeInfo.M, out _).Height; //some characters return 0 even if they are not empty.
+                size.Height = MeasureText(g, fontCache, scale, font, TTextAndUnicodeInfo.M, out _).Height; //some characters return 0 even if they are not empty.
 
             var trimmedSize = size;
             // The stored width leaves out trailing spaces, but the text size still counts the full
             // measured width.
             if (lines[lines.Count - 1].Text is { Length: > 0 } && lines[lines.Count - 1].Text.ToString()[lines[lines.Count - 1].Text.Length - 1] == ' ')
-                trimmedSize = ShouldEqual(g, fontCache, scale, font, lines[lines.Count - 1].Text.RightTrim(), out _);
+                trimmedSize = MeasureText(g, fontCache, scale, font, lines[lines.Count - 1].Text.RightTrim(), out _);
 
             lines[lines.Count - 1].Width = trimmedSize.Width;
             lines[lines.Count - 1].Height = size.Height;
@@ -228,16 +228,16 @@ static internal class TTextWrapper
     }
 
     //Makes no changes to status, thread safe.
-    internal static TUISize TestWriteTo(TRichString text, TFlxFont font)
+    internal static TUISize MeasureRichText(TRichString text, TFlxFont font)
     {
         using var constants = new HtmlConstants();
         TUIFont uiFont = constants.ReaderSettings.OpenIfClosed(font, 1);
         TTextAndUnicodeInfo richString = new(text, TFlxReadingOrder.Context);
         double descent = 0;
-        return ShouldEqual(constants.Analysis, constants.ReaderSettings, 1, uiFont, richString, out descent);
+        return MeasureText(constants.Analysis, constants.ReaderSettings, 1, uiFont, richString, out descent);
     }
 
-    static internal TUISize ShouldEqual(IFlxGraphics g, InputModel fontCache,
+    static internal TUISize MeasureText(IFlxGraphics g, InputModel fontCache,
         double scale, TUIFont font, TTextAndUnicodeInfo text, out double textDescent)
     {
         double descent = g.FontDescent(font);

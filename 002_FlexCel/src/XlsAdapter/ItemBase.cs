@@ -76,7 +76,7 @@ namespace FlexCel.XlsAdapter
             }
 
             TTextAndUnicodeInfo textAndUnicodeInfo = new TTextAndUnicodeInfo(richString, (TFlxReadingOrder) xf.j635491ac704942e8b3c814f94d2c0504);
-            TTextWrapper.ReadUsingInfo(Renderer.Analysis, Renderer.ReaderSettings, 1, 
+            TTextWrapper.SplitLines(Renderer.Analysis, Renderer.ReaderSettings, 1, 
                 textAndUnicodeInfo, defFont, maxSize,
                 lines, out size, hr, vertices, null);
 

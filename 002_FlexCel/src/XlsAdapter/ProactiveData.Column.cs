@@ -103,7 +103,7 @@ internal class ProactiveData : IDisposable
         }
 
         TTextAndUnicodeInfo textInfo = new TTextAndUnicodeInfo(text, (TFlxReadingOrder)format.j635491ac704942e8b3c814f94d2c0504);
-        TTextWrapper.ReadUsingInfo(Filedata.Analysis, Filedata.ReaderSettings, 1, textInfo, font, userBoundsX, lines, out _, vertical, options, null);
+        TTextWrapper.SplitLines(Filedata.Analysis, Filedata.ReaderSettings, 1, textInfo, font, userBoundsX, lines, out _, vertical, options, null);
 
         if (lines.Count <= 0) { return newHeight; }
         double width = 0;
@@ -217,7 +217,7 @@ internal class ProactiveData : IDisposable
         // both sides.
         double textWidth = (width * 72 / 96) - 2 * margin;
 
-        TTextWrapper.ReadUsingInfo(Filedata.Analysis, Filedata.ReaderSettings, 1,
+        TTextWrapper.SplitLines(Filedata.Analysis, Filedata.ReaderSettings, 1,
             new TTextAndUnicodeInfo(text, TFlxReadingOrder.Context),
             defFont, textWidth, lines, out TUISize size, false, options, null);
 

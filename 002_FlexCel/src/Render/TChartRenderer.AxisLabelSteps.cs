@@ -181,7 +181,7 @@ namespace FlexCel.Render
 			}
 
 			// Returns the rotated label rectangle, with its corner points in pointsX and pointsY.
-			var pdffuh = TTextRenderer.AtomHeadOfWord(out double[] pointsX, out double[] pointsY, alignr, t, ref v1, 0, cvGps, snp, 0, snp0,
+			var pdffuh = TTextRenderer.AlignLines(out double[] pointsX, out double[] pointsY, alignr, t, ref v1, 0, cvGps, snp, 0, snp0,
 				major, isNegative, sin, cos, p0, Workbook.Linespacing, valignRx, false);
 
 			pdffuh = TestSeconds(extensions, isX, compound, pdffuh, snp, ref pointsX, ref pointsY, additionalCount);
@@ -197,7 +197,7 @@ namespace FlexCel.Render
 			
 			AddWarningOnly(ref extensions.FleurCursor, pdffuh);
 
-			TTextRenderer.OnExposeEvent(Workbook, pageObject.RowSize, stream, Zoom, RETURN, pdffuh, offsetXY, pdffuh, pdffuh, 0,
+			TTextRenderer.DrawText(Workbook, pageObject.RowSize, stream, Zoom, RETURN, pdffuh, offsetXY, pdffuh, pdffuh, 0,
 				halignRx, valignRx, cvGps, fch, new TSubSuperscript(FlexCel.Core.TFlxFontStyles.None), snp0, p0, providedOutput, strict, di,
 				pointsX, pointsY, 1);
 		}
@@ -222,7 +222,7 @@ namespace FlexCel.Render
 				if (additionalCount == 0)
 				{
 					// Index 0 sits at the top of the circle, so it is only lifted by its height.
-					TTextRenderer.WriteUtf8Bytes(ref nwnrrp, point_Array, iterator_Array, 0, -pvidr.Height);
+					TTextRenderer.OffsetText(ref nwnrrp, point_Array, iterator_Array, 0, -pvidr.Height);
 				}
 				else
 				{
@@ -233,9 +233,9 @@ namespace FlexCel.Render
 					// second half the other way. Example: with 8 labels, index 4 (4*2 == 8) stays
 					// unshifted.
 					if (additionalCount * 2 < howmany)
-						TTextRenderer.WriteUtf8Bytes(ref nwnrrp, point_Array, iterator_Array, mode * pvidr.Width/2, -pvidr.Height/2);
+						TTextRenderer.OffsetText(ref nwnrrp, point_Array, iterator_Array, mode * pvidr.Width/2, -pvidr.Height/2);
 					else if (additionalCount *2 > howmany)
-						TTextRenderer.WriteUtf8Bytes(ref nwnrrp, point_Array, iterator_Array, -mode * pvidr.Width/2, -pvidr.Height/2);
+						TTextRenderer.OffsetText(ref nwnrrp, point_Array, iterator_Array, -mode * pvidr.Width/2, -pvidr.Height/2);
 
 				}
 			}
@@ -244,12 +244,12 @@ namespace FlexCel.Render
 				if (iterator.Horizontal)
 				{
 					if (!isX)
-						TTextRenderer.WriteUtf8Bytes(ref nwnrrp, point_Array, iterator_Array, 0, - ringSize.Height - 1.6 * compound.Height);
+						TTextRenderer.OffsetText(ref nwnrrp, point_Array, iterator_Array, 0, - ringSize.Height - 1.6 * compound.Height);
 				}
 				else
 				{
 					if (isX)
-						TTextRenderer.WriteUtf8Bytes(ref nwnrrp, point_Array, iterator_Array, - ringSize.Width - 2 * compound.Width, 0);
+						TTextRenderer.OffsetText(ref nwnrrp, point_Array, iterator_Array, - ringSize.Width - 2 * compound.Width, 0);
 				}
 			}
 
@@ -273,7 +273,7 @@ namespace FlexCel.Render
 					
 					var newValue = splited.Bottom + y - nwnrrp.Top - nwnrrp.Bottom;
 
-					TTextRenderer.WriteUtf8Bytes(ref nwnrrp, point_Array, iterator_Array, 0, newValue);
+					TTextRenderer.OffsetText(ref nwnrrp, point_Array, iterator_Array, 0, newValue);
 				}
 
 				return nwnrrp;
@@ -374,7 +374,7 @@ namespace FlexCel.Render
 
 			measurementTool = new FlexCel.Core.TTextAndUnicodeInfo(new
 					FlexCel.Core.TRichString(param8), FlexCel.Core.TFlxReadingOrder.Context);
-			TTextRenderer.ToGdkColor(pageObject.RowSize, stream, Zoom, measure, 0, true,
+			TTextRenderer.LayoutLines(pageObject.RowSize, stream, Zoom, measure, 0, true,
 					cvGps, isNegative, measurementTool, providedOutput, null, out labelSize,
 					out moreRows, out context);
 			return measure;

@@ -44,7 +44,7 @@ namespace FlexCel.Render
                             // positive size; otherwise the cell keeps its span but gets no bounds.
                             if (!(textRect.Width <= 0 || textRect.Height <= 0))
                             {
-                                textBounds = TTextRenderer.AtomHeadOfWord(out cells[i, f].ColumnEndTime, out cells[i, f].UnquotedString, textInfo, TVAlignSide.NegPattern, ref slot, 0, 0, textRect, 0, cells[i, f].AadInstance, false, false, 0, 1, cells[i, f].NoBuffering, Workbook.Linespacing, FlexCel.Core.TVFlxAlignment.top, false);
+                                textBounds = TTextRenderer.AlignLines(out cells[i, f].ColumnEndTime, out cells[i, f].UnquotedString, textInfo, TVAlignSide.NegPattern, ref slot, 0, 0, textRect, 0, cells[i, f].AadInstance, false, false, 0, 1, cells[i, f].NoBuffering, Workbook.Linespacing, FlexCel.Core.TVFlxAlignment.top, false);
                                 cells[i, f].OriginalEnd = TestSeconds(axis, firstSide, charSize, textBounds, textBounds, ref cells[i, f].ColumnEndTime, ref cells[i, f].UnquotedString, 0);
                                 cells[i, f].OriginalEnd = UpdateRecord(canvas, axis, otherAxis, cells[i, f].OriginalEnd, cells[i, f].NoBuffering, 0, 1, ref cells[i, f].ColumnEndTime, ref cells[i, f].UnquotedString);
                                 // Only the cross-axis position and size are copied back, keeping
@@ -76,7 +76,7 @@ namespace FlexCel.Render
                             TAlignSide slot = TAlignSide.EndPoints;
                             if (!(textRect.Width <= 0 || textRect.Height <= 0))
                             {
-                                FlexCel.Core.TUIRectangle textBounds = TTextRenderer.AtomHeadOfWord(out cells[i, f].ColumnEndTime, out cells[i, f].UnquotedString, textInfo, TVAlignSide.DeviceSubtype, ref slot, 0, 90, textRect, 0, cells[i, f].AadInstance, false, false, 1, 0, cells[i, f].NoBuffering, Workbook.Linespacing, FlexCel.Core.TVFlxAlignment.center, false);
+                                FlexCel.Core.TUIRectangle textBounds = TTextRenderer.AlignLines(out cells[i, f].ColumnEndTime, out cells[i, f].UnquotedString, textInfo, TVAlignSide.DeviceSubtype, ref slot, 0, 90, textRect, 0, cells[i, f].AadInstance, false, false, 1, 0, cells[i, f].NoBuffering, Workbook.Linespacing, FlexCel.Core.TVFlxAlignment.center, false);
                                 cells[i, f].OriginalEnd = TestSeconds(axis, firstSide, charSize, textBounds, textBounds, ref cells[i, f].ColumnEndTime, ref cells[i, f].UnquotedString, 0);
                                 cells[i, f].OriginalEnd = UpdateRecord(canvas, axis, otherAxis, cells[i, f].OriginalEnd, cells[i, f].NoBuffering, 1, 0, ref cells[i, f].ColumnEndTime, ref cells[i, f].UnquotedString);
                                 // For the rotated case the cross-axis coordinates are X and Width,
@@ -126,7 +126,7 @@ namespace FlexCel.Render
                             cells[r, i].OriginalEnd.Height = maxSize;
                             cells[r, i].OriginalEnd.Y += shift;
                             cells[r, i].QueryOridinal.Height = maxSize;
-                            TTextRenderer.WriteUtf8Bytes(ref cells[r, i].QueryOridinal, cells[r, i].ColumnEndTime, cells[r, i].UnquotedString, 0, shift);
+                            TTextRenderer.OffsetText(ref cells[r, i].QueryOridinal, cells[r, i].ColumnEndTime, cells[r, i].UnquotedString, 0, shift);
                         }
                         else
                         {
@@ -134,7 +134,7 @@ namespace FlexCel.Render
                             cells[r, i].OriginalEnd.Width = maxSize;
                             cells[r, i].OriginalEnd.X -= shift;
                             cells[r, i].QueryOridinal.Width = maxSize;
-                            TTextRenderer.WriteUtf8Bytes(ref cells[r, i].QueryOridinal, cells[r, i].ColumnEndTime, cells[r, i].UnquotedString, -shift, 0);
+                            TTextRenderer.OffsetText(ref cells[r, i].QueryOridinal, cells[r, i].ColumnEndTime, cells[r, i].UnquotedString, -shift, 0);
                         }
 
                     }
@@ -189,7 +189,7 @@ namespace FlexCel.Render
                         Canvas.SaveState();
                         try
                         {
-                            TTextRenderer.OnExposeEvent(Workbook, canvas.RowSize, model, Zoom, RETURN, cell.QueryOridinal, clipArea, cellRect, cell.QueryOridinal, 0, hAlign, vAlign, rotation, cell.UIntLogTable, new TSubSuperscript(FlexCel.Core.TFlxFontStyles.None), cell.AadInstance, cell.NoBuffering, font, decoration, cell.MemoizedStats, cell.ColumnEndTime, cell.UnquotedString, 1);
+                            TTextRenderer.DrawText(Workbook, canvas.RowSize, model, Zoom, RETURN, cell.QueryOridinal, clipArea, cellRect, cell.QueryOridinal, 0, hAlign, vAlign, rotation, cell.UIntLogTable, new TSubSuperscript(FlexCel.Core.TFlxFontStyles.None), cell.AadInstance, cell.NoBuffering, font, decoration, cell.MemoizedStats, cell.ColumnEndTime, cell.UnquotedString, 1);
                         }
                         finally
                         {

@@ -750,7 +750,7 @@ namespace FlexCel.Render
             TUISize textSize;
             TTextLines lines;
             TLineDescents layout;
-            TTextRenderer.ToGdkColor(Canvas, DOUBLE, Resolution, labelBox.PngContentType, 0.5, true, textAngle, vertical, textInfo, font, null, out textSize, out lines, out layout);
+            TTextRenderer.LayoutLines(Canvas, DOUBLE, Resolution, labelBox.PngContentType, 0.5, true, textAngle, vertical, textInfo, font, null, out textSize, out lines, out layout);
             if (lines.Count <= 0)
             {
                 return;
@@ -762,8 +762,8 @@ namespace FlexCel.Render
             double offsetX;
             double offsetY;
             this.MeasureAndAlign(ref labelBox.PngContentType, horizontalMode, verticalMode, horizontalFactor, verticalFactor, vAlign, alignFlag, textInfo, vertical, sinBack, cosBack, textSize, lines, ref slot, queryFlags, out xPositions, out yPositions, out textRect, out frameRect, out offsetX, out offsetY);
-            TTextRenderer.WriteUtf8Bytes(ref textRect, xPositions, yPositions, offsetX, offsetY);
-            TTextRenderer.WriteUtf8Bytes(ref frameRect, null, null, offsetX, offsetY);
+            TTextRenderer.OffsetText(ref textRect, xPositions, yPositions, offsetX, offsetY);
+            TTextRenderer.OffsetText(ref frameRect, null, null, offsetX, offsetY);
             offsetX = 0.0;
             offsetY = 0.0;
             bool placedByPoint = false;
@@ -779,8 +779,8 @@ namespace FlexCel.Render
                     labelBox.PngContentType.Height = this.InnerRect.Height;
                 }
                 this.MeasureAndAlign(ref labelBox.PngContentType, point.Cache.Negation, point.Cache.IndentStack, point.Cache.CsharpTreeView, point.Cache.ProxyFactory, vAlign, alignFlag, textInfo, vertical, sinBack, cosBack, textSize, lines, ref slot, queryFlags, out xPositions, out yPositions, out textRect, out frameRect, out offsetX, out offsetY);
-                TTextRenderer.WriteUtf8Bytes(ref textRect, xPositions, yPositions, offsetX, offsetY);
-                TTextRenderer.WriteUtf8Bytes(ref frameRect, null, null, offsetX, offsetY);
+                TTextRenderer.OffsetText(ref textRect, xPositions, yPositions, offsetX, offsetY);
+                TTextRenderer.OffsetText(ref frameRect, null, null, offsetX, offsetY);
                 offsetX = 0.0;
                 offsetY = 0.0;
                 placedByPoint = true;
@@ -808,8 +808,8 @@ namespace FlexCel.Render
                 labelBox.PngContentType.X += offsetX;
                 labelBox.PngContentType.Y += offsetY;
                 moved = true;
-                TTextRenderer.WriteUtf8Bytes(ref textRect, xPositions, yPositions, offsetX, offsetY);
-                TTextRenderer.WriteUtf8Bytes(ref frameRect, null, null, offsetX, offsetY);
+                TTextRenderer.OffsetText(ref textRect, xPositions, yPositions, offsetX, offsetY);
+                TTextRenderer.OffsetText(ref frameRect, null, null, offsetX, offsetY);
                 offsetX = 0.0;
                 offsetY = 0.0;
             }
@@ -929,7 +929,7 @@ namespace FlexCel.Render
                 }
             }
             Canvas.SaveState();
-            TTextRenderer.OnExposeEvent(this.Workbook, Canvas, DOUBLE, Resolution, QueuesElement, textRect, clipRect, textRect, frameRect, 0.0, hAlign, vAlign, angle, color, new TSubSuperscript(TFlxFontStyles.None), textSize, lines, font, decoration, layout, xPositions, yPositions, 1.0);
+            TTextRenderer.DrawText(this.Workbook, Canvas, DOUBLE, Resolution, QueuesElement, textRect, clipRect, textRect, frameRect, 0.0, hAlign, vAlign, angle, color, new TSubSuperscript(TFlxFontStyles.None), textSize, lines, font, decoration, layout, xPositions, yPositions, 1.0);
             Canvas.RestoreState();
         }
 
@@ -988,7 +988,7 @@ namespace FlexCel.Render
 
         private void MeasureAndAlign(ref TUIRectangle box, TLabelHAlign horizontalMode, TLabelVAlign verticalMode, double horizontalFactor, double verticalFactor, TVFlxAlignment vAlign, bool alignFlag, TTextAndUnicodeInfo textInfo, bool vertical, double sin, double cos, TUISize textSize, TTextLines lines, ref TAlignSide slot, TVAlignSide queryFlags, out double[] xPositions, out double[] yPositions, out TUIRectangle textRect, out TUIRectangle frameRect, out double offsetX, out double offsetY)
         {
-            frameRect = TTextRenderer.AtomHeadOfWord(out xPositions, out yPositions, textInfo, queryFlags, ref slot, 0.0, 0.0, box, 0.0, textSize, alignFlag, vertical, 0.0, 0.0, lines, this.Workbook.Linespacing, vAlign, false);
+            frameRect = TTextRenderer.AlignLines(out xPositions, out yPositions, textInfo, queryFlags, ref slot, 0.0, 0.0, box, 0.0, textSize, alignFlag, vertical, 0.0, 0.0, lines, this.Workbook.Linespacing, vAlign, false);
             frameRect.Inflate(5.0 * Resolution / 2.0, 5.0 * Resolution / 4.0);
             textRect = TDataLabelRenderer.TypedCreate(frameRect, sin, cos);
             offsetX = 0.0;

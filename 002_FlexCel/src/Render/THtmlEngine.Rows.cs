@@ -199,7 +199,7 @@ namespace FlexCel.Render
 			if (AdaptativeFormats != null && AdaptativeFormats.WildcardPos >= 0)
 			{
 				TTextLine memberToPosition = new TTextLine(textToFormat, false, 0, 0, AdaptativeFormats);
-                TUISize cardinal;cardinal = new TUISize(); TTextRenderer.ActiveBuffer1(Colors.Analysis, Colors.ReaderSettings, 1, font, Dwidth - indent - 3, ref cardinal, memberToPosition);
+                TUISize cardinal;cardinal = new TUISize(); TTextRenderer.FillWildcard(Colors.Analysis, Colors.ReaderSettings, 1, font, Dwidth - indent - 3, ref cardinal, memberToPosition);
 				textToFormat = memberToPosition.Text;
 			}
 

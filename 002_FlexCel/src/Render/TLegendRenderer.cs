@@ -670,9 +670,9 @@ namespace FlexCel.Render
                                 TUIColor color=Colors.Black;
                                 TUISolidBrush solidBrush = brush as TUISolidBrush;
                                 if (solidBrush!=null) color=solidBrush.Color;
-								TTextAndUnicodeInfo textItem = TTextRenderer.AllWord(item, QueuesElement, Workbook, ifont, style, color, Resolution);
+								TTextAndUnicodeInfo textItem = TTextRenderer.ToVisualOrder(item, QueuesElement, Workbook, ifont, style, color, Resolution);
 
-								TTextRenderer.EndBlock(Workbook, Canvas, DOUBLE, Resolution, ifont, style, color,
+								TTextRenderer.DrawTextLine(Workbook, Canvas, DOUBLE, Resolution, ifont, style, color,
                                     itemx, i[m].Width, itemy, 0, textItem, 0, w[j, k], i[m].Formats, 1);
 
 								if (colpos > heights[j])

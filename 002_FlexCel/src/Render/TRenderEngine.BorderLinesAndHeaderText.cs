@@ -451,8 +451,8 @@ namespace FlexCel.Render
 					locDocEndTop = documentEndTop + offsetY;
 					locDocEndLeft = documentEndLeftAdjusted + canvas.IncX(currentwidth, chars.DefinedReadingOrder());
 
-					TTextRenderer.EndBlock(xls, canvas, fontCache, scale, fcf, decoration, color, locDocEndLeft,
-                        cachedHeadersLength[headernum], locDocEndTop - locDocEndAdjust, baselineShift, TTextRenderer.AllWord(chars, printOverflow,
+					TTextRenderer.DrawTextLine(xls, canvas, fontCache, scale, fcf, decoration, color, locDocEndLeft,
+                        cachedHeadersLength[headernum], locDocEndTop - locDocEndAdjust, baselineShift, TTextRenderer.ToVisualOrder(chars, printOverflow,
                         xls, fcf, decoration, color, 1 / scale), 0, 0, null, 1.0);
                 }
 				

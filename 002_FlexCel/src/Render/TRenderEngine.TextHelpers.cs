@@ -233,7 +233,7 @@ namespace FlexCel.Render
             // Indent is taken off the left edge before measuring, so wrapping uses the narrower
             // width.
             TUIRectangle indentedRect = new TUIRectangle(cellRect.Left + indent, cellRect.Top, cellRect.Width - indent, cellRect.Height);
-            TTextRenderer.ToGdkColor(graphics, inputModel, zoom, indentedRect, margin, wrap, rotation, verticalText, text, skFont, adaptiveFormatOverride, out textSize, out lines, out lineData);
+            TTextRenderer.LayoutLines(graphics, inputModel, zoom, indentedRect, margin, wrap, rotation, verticalText, text, skFont, adaptiveFormatOverride, out textSize, out lines, out lineData);
 
             if (lines.Count > 0)
             {
@@ -277,7 +277,7 @@ namespace FlexCel.Render
                 }
 
 
-                TUIRectangle textRect = TTextRenderer.AtomHeadOfWord(out xOffsets, out yOffsets, text, 
+                TUIRectangle textRect = TTextRenderer.AlignLines(out xOffsets, out yOffsets, text, 
 																		  vAlignment, ref hAlignment, 
 																		    indent, rotation, 
                                                                               cellRect, margin, 
@@ -305,7 +305,7 @@ namespace FlexCel.Render
 				}
                 if (draw && text.Length > 0)
 				{
-					TTextRenderer.OnExposeEvent(workbook, graphics, inputModel, zoom, embedFonts, cellRect, clipRect, clientRect, textRect, margin, hAlign, vAlign, rotation, fontColor, linkElement, textSize, lines, skFont, decoration, lineData, xOffsets, yOffsets, shrinkFactor);
+					TTextRenderer.DrawText(workbook, graphics, inputModel, zoom, embedFonts, cellRect, clipRect, clientRect, textRect, margin, hAlign, vAlign, rotation, fontColor, linkElement, textSize, lines, skFont, decoration, lineData, xOffsets, yOffsets, shrinkFactor);
 				}
 			}
 		}

@@ -381,7 +381,7 @@ namespace FlexCel.Render
 					text = new TRichString(adaptativeFormat.ApplySeparators(text.ToString()));
 				}
 
-				text = TTextRenderer.TestIncInt(text, printOverflow, format.ReadingOrder, arabicShaper);
+				text = TTextRenderer.ShapeArabic(text, printOverflow, format.ReadingOrder, arabicShaper);
 				if (format.Indent != 0)
 				{
 					// Indent levels are converted with a factor of 3 font-0 space widths times

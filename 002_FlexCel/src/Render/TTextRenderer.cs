@@ -21,7 +21,7 @@ internal static class TTextRenderer
         return color.ToColor(workbook, Colors.Black);
     }
 
-    internal static TRichString TestIncInt(TRichString text, bool reverse, TFlxReadingOrder readingOrder, TArabicShaper shaper)
+    internal static TRichString ShapeArabic(TRichString text, bool reverse, TFlxReadingOrder readingOrder, TArabicShaper shaper)
     {
         // Reordering is skipped for null text and for fewer than two characters, since there is
         // nothing to reorder.
@@ -34,7 +34,7 @@ internal static class TTextRenderer
         return new TRichString(temp);
     }
 
-    internal static TTextAndUnicodeInfo AllWord(TTextAndUnicodeInfo text, bool reverse, ExcelFile workbook, TUIFont font, TUITextDecoration decoration, TUIColor fontColor, double fontScale)
+    internal static TTextAndUnicodeInfo ToVisualOrder(TTextAndUnicodeInfo text, bool reverse, ExcelFile workbook, TUIFont font, TUITextDecoration decoration, TUIColor fontColor, double fontScale)
     {
         // Text shorter than two characters cannot change order, so it is returned as is without
         // running the bidi pass.
@@ -115,7 +115,7 @@ internal static class TTextRenderer
         return workbook.AddFont(flxFont);
     }
 
-    internal static void WriteUtf8Bytes(ref TUIRectangle rect, double[] xPositions, double[] yPositions, double dx, double dy)
+    internal static void OffsetText(ref TUIRectangle rect, double[] xPositions, double[] yPositions, double dx, double dy)
     {
         rect.Offset(dx, dy);
         if (xPositions != null && yPositions != null)
@@ -144,7 +144,7 @@ internal static class TTextRenderer
         return (cellRect.Height - 2 * margin - lineHeight * cos) / Math.Abs(sin);
     }
 
-    internal static void ToGdkColor(IFlxGraphics canvas, InputModel fontCache, double zoom, TUIRectangle cellRect, double margin, bool wrapText, double rotation, bool fitText, TTextAndUnicodeInfo text, TUIFont font, TAdaptativeFormats formats, out TUISize textExtent, out TTextLines lines, out TLineDescents descents)
+    internal static void LayoutLines(IFlxGraphics canvas, InputModel fontCache, double zoom, TUIRectangle cellRect, double margin, bool wrapText, double rotation, bool fitText, TTextAndUnicodeInfo text, TUIFont font, TAdaptativeFormats formats, out TUISize textExtent, out TTextLines lines, out TLineDescents descents)
     {
         textExtent = new TUISize(0, 0);
         lines = new TTextLines();
@@ -200,10 +200,10 @@ internal static class TTextRenderer
         // line with runs returns before a wildcard line is chosen.
         if (wildcardLine == null) return;
         
-        ActiveBuffer1(canvas, fontCache, zoom, font, availableWidth, ref textExtent, wildcardLine);
+        FillWildcard(canvas, fontCache, zoom, font, availableWidth, ref textExtent, wildcardLine);
     }
 
-    internal static void ActiveBuffer1(IFlxGraphics canvas, InputModel fontCache, double zoom, TUIFont font, double availableWidth, ref TUISize textExtent, TTextLine line)
+    internal static void FillWildcard(IFlxGraphics canvas, InputModel fontCache, double zoom, TUIFont font, double availableWidth, ref TUISize textExtent, TTextLine line)
     {
         if (line == null || line.Formats == null) return;
 
@@ -254,7 +254,7 @@ internal static class TTextRenderer
         if (textExtent.Width < bestWidth) textExtent.Width = bestWidth;
     }
 
-    internal static TUIRectangle AtomHeadOfWord(out double[] xPositions, out double[] yPositions, TTextAndUnicodeInfo text, TVAlignSide vAlign, ref TAlignSide hAlign, double indent, double rotation, TUIRectangle cellRect, double margin, TUISize textExtent, bool generalAlign, bool centerGeneral, double sinAngle, double cosAngle, TTextLines lines, double lineSpacing, TVFlxAlignment vFlxAlign, bool rightToLeft)
+    internal static TUIRectangle AlignLines(out double[] xPositions, out double[] yPositions, TTextAndUnicodeInfo text, TVAlignSide vAlign, ref TAlignSide hAlign, double indent, double rotation, TUIRectangle cellRect, double margin, TUISize textExtent, bool generalAlign, bool centerGeneral, double sinAngle, double cosAngle, TTextLines lines, double lineSpacing, TVFlxAlignment vFlxAlign, bool rightToLeft)
     {
         // Justified and distributed vertical alignment spread lines themselves later, so the
         // normal line spacing is forced to 1 here.
@@ -482,7 +482,7 @@ internal static class TTextRenderer
     private static void DrawDistributed(ExcelFile workbook, IFlxGraphics canvas, InputModel fontCache, double zoom, bool reverse, TUIFont font, TUITextDecoration decoration, TUIColor fontColor, double y, double baselineOffset, TUIRectangle cellRect, double margin, TTextAndUnicodeInfo text, double textWidth, double descent, bool centerSingleWord, TAdaptativeFormats formats)
     {
         List<TRichString> words = new List<TRichString>();
-        TTextAndUnicodeInfo shaped = AllWord(text, reverse, workbook, font, decoration, fontColor, 1.0 / zoom); string plain = shaped.Text.Value;
+        TTextAndUnicodeInfo shaped = ToVisualOrder(text, reverse, workbook, font, decoration, fontColor, 1.0 / zoom); string plain = shaped.Text.Value;
         int i = 0; int v = 0;
         while((v = plain.IndexOf(' ', i)) >= 0)
         {
@@ -504,14 +504,14 @@ internal static class TTextRenderer
         for (int k = 0; k < words.Count; k++)
         {
             TTextAndUnicodeInfo word = new TTextAndUnicodeInfo(words[k], shaped.ContextReadingOrder);
-            EndBlock(workbook, canvas, fontCache, zoom, font, decoration, fontColor, x, textWidth, y, baselineOffset, word, 0, descent, formats, 1.0); 
+            DrawTextLine(workbook, canvas, fontCache, zoom, font, decoration, fontColor, x, textWidth, y, baselineOffset, word, 0, descent, formats, 1.0); 
             double t = TTextWrapper.MeasureText(canvas, fontCache, zoom, font, word, out measureDescent).Width;
             x += canvas.IncX(t, shaped.DefinedReadingOrder());
             if (n2 > 0) x += n2;
         }
     }
 
-    internal static void EndBlock(ExcelFile workbook, IFlxGraphics canvas, InputModel fontCache, double zoom, TUIFont font, TUITextDecoration decoration, TUIColor fontColor, double x, double width, double y, double baselineOffset, TTextAndUnicodeInfo text, double rotation, double descent, TAdaptativeFormats formats, double fontScale)
+    internal static void DrawTextLine(ExcelFile workbook, IFlxGraphics canvas, InputModel fontCache, double zoom, TUIFont font, TUITextDecoration decoration, TUIColor fontColor, double x, double width, double y, double baselineOffset, TTextAndUnicodeInfo text, double rotation, double descent, TAdaptativeFormats formats, double fontScale)
     {
         // Empty text draws nothing and skips the transform save and restore.
         if (text.Text.Length == 0) return;
@@ -629,7 +629,7 @@ internal static class TTextRenderer
         }
     }
 
-    internal static void OnExposeEvent(ExcelFile workbook, IFlxGraphics canvas, InputModel fontCache, double zoom, bool reverse, TUIRectangle cellRect, TUIRectangle clipRect, TUIRectangle paintRect, TUIRectangle textRect, double margin, THFlxAlignment hAlign, TVFlxAlignment vAlign, double rotation, TUIColor fontColor, TSubSuperscript fontStyle, TUISize textExtent, TTextLines lines, TUIFont font, TUITextDecoration decoration, TLineDescents descents, double[] xPositions, double[] yPositions, double fontScale)
+    internal static void DrawText(ExcelFile workbook, IFlxGraphics canvas, InputModel fontCache, double zoom, bool reverse, TUIRectangle cellRect, TUIRectangle clipRect, TUIRectangle paintRect, TUIRectangle textRect, double margin, THFlxAlignment hAlign, TVFlxAlignment vAlign, double rotation, TUIColor fontColor, TSubSuperscript fontStyle, TUISize textExtent, TTextLines lines, TUIFont font, TUITextDecoration decoration, TLineDescents descents, double[] xPositions, double[] yPositions, double fontScale)
     {
         TUIRectangle clip = cellRect;
         // Drawing happens only when the text overlaps the clip horizontally and the paint and clip
@@ -673,7 +673,7 @@ internal static class TTextRenderer
                 }
                 else 
                 {
-                    EndBlock(workbook, canvas, fontCache, zoom, font, decoration, fontColor, xPositions[i], line.Width, yPositions[i] + yOffset, fontStyle.BaselineShift(canvas, font), AllWord(line.Text, reverse, workbook, font, decoration, fontColor, 1.0 / zoom), rotation, descents[i], line.Formats, fontScale);
+                    DrawTextLine(workbook, canvas, fontCache, zoom, font, decoration, fontColor, xPositions[i], line.Width, yPositions[i] + yOffset, fontStyle.BaselineShift(canvas, font), ToVisualOrder(line.Text, reverse, workbook, font, decoration, fontColor, 1.0 / zoom), rotation, descents[i], line.Formats, fontScale);
                 }
                 yOffset += lineIncrement;
             }

@@ -65,7 +65,7 @@ namespace FlexCel.Render
 			TUISize pageSize = new TUISize(paperBounds.Width / 100.0 * TRenderEngine.PrintDpi, paperBounds.Height / 100.0 * TRenderEngine.PrintDpi);
 
 			TRenderEngine engine = new TRenderEngine(Workbook, HidePrintObjects, ExportSheetBackgroundImages, false);
-			using (HtmlConstants measure = new HtmlConstants())
+			using (TMeasuringCanvas measure = new TMeasuringCanvas())
 			{
 				engine.SetCanvas(measure.Analysis);
 				engine.HasTable();

@@ -352,7 +352,7 @@ namespace FlexCel.Render
         internal TXlsCellRange this[int index] => ranges[index];
     }
 
-    internal class HtmlConstants : IDisposable
+    internal class TMeasuringCanvas : IDisposable
     {
         #region Private variables
         public readonly InputModel ReaderSettings;
@@ -362,7 +362,7 @@ namespace FlexCel.Render
 
         #region Constructors
 
-        internal HtmlConstants()
+        internal TMeasuringCanvas()
         {
             ReaderSettings = new InputModel();
             // This 1x1 canvas is never drawn on. It serves only to measure text at the image DPI.

@@ -10,7 +10,7 @@ namespace FlexCel.Render
 	{
 		private void ReadPosMap(ExcelFile xls, THtmlOutput OutputDir, TXlsCellRange range, THtmlExportState CurrentSect, FlexCelHtmlExportProgress FlHtmlProgress, string CellStyleName, bool Original)
 		{
-			using (HtmlConstants Colors = new HtmlConstants())
+			using (TMeasuringCanvas Colors = new TMeasuringCanvas())
 			{
 				if ((OctalInteger & THidePrintObjects.Hyperlynks) == 0)
 				{
@@ -104,7 +104,7 @@ namespace FlexCel.Render
 			}
 		}
 
-		private void BuildGraph(ExcelFile xls, THtmlOutput OutputDir, TXlsCellRange range, HtmlConstants Colors, int rowIndex, int rowHeight, double rowHeightF, bool RowHeightAutogrow, ref int lastCol, ref int col, int cidx,
+		private void BuildGraph(ExcelFile xls, THtmlOutput OutputDir, TXlsCellRange range, TMeasuringCanvas Colors, int rowIndex, int rowHeight, double rowHeightF, bool RowHeightAutogrow, ref int lastCol, ref int col, int cidx,
 			THtmlExportState CurrentSect, string CellStyleName, bool Original, TFlxFormat DefaultFormat)
 		{
 			if (cidx < range.Left) { return; }

@@ -143,7 +143,7 @@ namespace FlexCel.Render
         public static TUIRectangle RotateRight(ExcelFile xls, int firstRow, int firstCol, int lastRow, int lastCol, bool includeMargins)
 		{
 			TRenderEngine model = new();
-			using(HtmlConstants htmlConstants = new HtmlConstants())
+			using(TMeasuringCanvas htmlConstants = new TMeasuringCanvas())
 			{
 				model.SetCanvas(htmlConstants.Analysis);
 				model.xls = xls;
@@ -183,7 +183,7 @@ namespace FlexCel.Render
 		internal static void OnStateChanged(ExcelFile xls, int pageNumber, TUIRectangle paperBounds, TUIRectangle visibleBounds, int option)
 		{
 			TRenderEngine model = new();
-			using(HtmlConstants htmlConstants = new HtmlConstants())
+			using(TMeasuringCanvas htmlConstants = new TMeasuringCanvas())
 			{
 				model.SetCanvas(htmlConstants.Analysis);
                 model.xls = xls;

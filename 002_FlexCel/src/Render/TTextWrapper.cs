@@ -230,7 +230,7 @@ static internal class TTextWrapper
     //Makes no changes to status, thread safe.
     internal static TUISize MeasureRichText(TRichString text, TFlxFont font)
     {
-        using var constants = new HtmlConstants();
+        using var constants = new TMeasuringCanvas();
         TUIFont uiFont = constants.ReaderSettings.OpenIfClosed(font, 1);
         TTextAndUnicodeInfo richString = new(text, TFlxReadingOrder.Context);
         double descent = 0;

@@ -14,12 +14,12 @@ namespace FlexCel.XlsAdapter
 
         private TFlxFont[] Fonts;
         private readonly TWorkbookGlobals Globals;
-        private readonly HtmlConstants Renderer;
+        private readonly TMeasuringCanvas Renderer;
 
         internal ItemBase(TWorkbookGlobals globals) 
         {
             Globals = globals;
-            Renderer = new HtmlConstants();
+            Renderer = new TMeasuringCanvas();
             LoadFonts();
         }
 

@@ -14,12 +14,12 @@ internal class ProactiveData : IDisposable
     private TFlxFont[] Steps;
     [Borrower]
     private readonly TWorkbookGlobals LastStatsCount;
-    private readonly HtmlConstants Filedata;
+    private readonly TMeasuringCanvas Filedata;
 
     internal ProactiveData(TWorkbookGlobals owner)
     {
         LastStatsCount = owner;
-        Filedata = new HtmlConstants();
+        Filedata = new TMeasuringCanvas();
 
         TryGetService();
     }

@@ -67,7 +67,7 @@ namespace FlexCel.Render
 			TRenderEngine engine = new TRenderEngine(Workbook, HidePrintObjects, ExportSheetBackgroundImages, false);
 			using (TMeasuringCanvas measure = new TMeasuringCanvas())
 			{
-				engine.SetCanvas(measure.Analysis);
+				engine.SetCanvas(measure.Canvas);
 				engine.HasTable();
 				try
 				{
@@ -75,7 +75,7 @@ namespace FlexCel.Render
 					TUIRectangle[] paintRects;
 					int totalPages;
 					TXlsCellRange pagePrintRange;
-					engine.AppendIndexer(measure.Analysis, paperBounds, paperBounds, ranges, out paintRects, out totalPages, out pagePrintRange);
+					engine.AppendIndexer(measure.Canvas, paperBounds, paperBounds, ranges, out paintRects, out totalPages, out pagePrintRange);
 
 					int rangeIndex = 0;
 					for (int page = 1; page <= totalPages; page++)
@@ -85,7 +85,7 @@ namespace FlexCel.Render
 						if (parameters.FileStream == null)
 						{
 							// The page is still laid out, so that the next pages start where they should.
-							engine.ReadTimePrompt(measure.Analysis, paperBounds, ranges, page, paintRects, totalPages, false, pagePrintRange, ref rangeIndex);
+							engine.ReadTimePrompt(measure.Canvas, paperBounds, ranges, page, paintRects, totalPages, false, pagePrintRange, ref rangeIndex);
 							continue;
 						}
 

@@ -355,20 +355,20 @@ namespace FlexCel.Render
     internal class TMeasuringCanvas : IDisposable
     {
         #region Private variables
-        public readonly InputModel ReaderSettings;
+        public readonly InputModel FontCache;
         private readonly TUIGraphicsCreator graphicsCreator;
-        public readonly IFlxGraphics Analysis;
+        public readonly IFlxGraphics Canvas;
         #endregion
 
         #region Constructors
 
         internal TMeasuringCanvas()
         {
-            ReaderSettings = new InputModel();
+            FontCache = new InputModel();
             // This 1x1 canvas is never drawn on. It serves only to measure text at the image DPI.
             graphicsCreator = TUIGraphicsCreator.Create(FlxConsts.DpiForImages, TUISmoothingMode.FlexCelDefault, true, TUIInterpolationMode.FlexCelDefault, TUIColor.Empty, 1, 1);
-            Analysis = graphicsCreator.GetCanvas();
-            Analysis.CreateSFormat();
+            Canvas = graphicsCreator.GetCanvas();
+            Canvas.CreateSFormat();
         }
 
 
@@ -380,9 +380,9 @@ namespace FlexCel.Render
         {
             // The string format was created on the canvas, so it is destroyed before the creator
             // that owns the canvas.
-            Analysis.DestroySFormat();
+            Canvas.DestroySFormat();
             graphicsCreator.Dispose();
-            ReaderSettings.Dispose();
+            FontCache.Dispose();
             GC.SuppressFinalize(this);
         }
 

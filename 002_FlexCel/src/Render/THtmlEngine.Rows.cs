@@ -185,7 +185,7 @@ namespace FlexCel.Render
             double logicalCellWidth = RecognizeAlias(xls, cidx);
 			double Dwidth = TestHelp(xls, mergedRange.Left, mergedRange.Right + 1);
 
-			TUIFont font = Colors.ReaderSettings.OpenIfClosed(format.Font, HaveName);
+			TUIFont font = Colors.FontCache.OpenIfClosed(format.Font, HaveName);
 
 			// Shrink-to-fit is ignored when the format wraps text.
 			bool shrinktofit = !format.WillWrap && format.ShrinkToFit;
@@ -199,11 +199,11 @@ namespace FlexCel.Render
 			if (AdaptativeFormats != null && AdaptativeFormats.WildcardPos >= 0)
 			{
 				TTextLine memberToPosition = new TTextLine(textToFormat, false, 0, 0, AdaptativeFormats);
-                TUISize cardinal;cardinal = new TUISize(); TTextRenderer.FillWildcard(Colors.Analysis, Colors.ReaderSettings, 1, font, Dwidth - indent - 3, ref cardinal, memberToPosition);
+                TUISize cardinal;cardinal = new TUISize(); TTextRenderer.FillWildcard(Colors.Canvas, Colors.FontCache, 1, font, Dwidth - indent - 3, ref cardinal, memberToPosition);
 				textToFormat = memberToPosition.Text;
 			}
 
-			double lineHeight; var sz = TTextWrapper.MeasureText(Colors.Analysis, Colors.ReaderSettings, 1, font, textToFormat, out lineHeight);
+			double lineHeight; var sz = TTextWrapper.MeasureText(Colors.Canvas, Colors.FontCache, 1, font, textToFormat, out lineHeight);
 
 			// The 3 units of padding added here match the Dwidth - 3 used when truncating text
 			// below.
@@ -213,8 +213,8 @@ namespace FlexCel.Render
 			// width, then measured again.
 			if (!WWrap && !shrinktofit && sz.Width > Dwidth)
 			{
-				textToFormat = TRenderEngine.OnActivated(Colors.Analysis, Colors.ReaderSettings, 1, font, effWidth, Dwidth, Authenticators).Text;
-				sz = TTextWrapper.MeasureText(Colors.Analysis, Colors.ReaderSettings, 1, font, textToFormat, out lineHeight);
+				textToFormat = TRenderEngine.OnActivated(Colors.Canvas, Colors.FontCache, 1, font, effWidth, Dwidth, Authenticators).Text;
+				sz = TTextWrapper.MeasureText(Colors.Canvas, Colors.FontCache, 1, font, textToFormat, out lineHeight);
 				sz.Width += indent + 3;
 			}
 
@@ -226,7 +226,7 @@ namespace FlexCel.Render
 				drtop = sz.Width == 0 ? 0 : Dwidth / sz.Width;
 				if (drtop > 1) { drtop = 1; }
 
-				font = Colors.ReaderSettings.OpenIfClosed(format.Font, HaveName * drtop);
+				font = Colors.FontCache.OpenIfClosed(format.Font, HaveName * drtop);
                 sz.Width *= drtop;
                 sz.Height *= drtop;
 			}
@@ -273,7 +273,7 @@ namespace FlexCel.Render
 				if (!useDiv && textToFormat.Length > 0)
 				{
 					int chars = textToFormat.Length;
-					TTextWrapper.CountFittingChars(Colors.Analysis, Colors.ReaderSettings, 1, textToFormat, font, Dwidth - 3, 0, ref chars);
+					TTextWrapper.CountFittingChars(Colors.Canvas, Colors.FontCache, 1, textToFormat, font, Dwidth - 3, 0, ref chars);
 
                     sz.Width = cwidth;
 

@@ -145,7 +145,7 @@ namespace FlexCel.Render
 			TRenderEngine model = new();
 			using(TMeasuringCanvas htmlConstants = new TMeasuringCanvas())
 			{
-				model.SetCanvas(htmlConstants.Analysis);
+				model.SetCanvas(htmlConstants.Canvas);
 				model.xls = xls;
                 model.HasTable();
 				try
@@ -185,7 +185,7 @@ namespace FlexCel.Render
 			TRenderEngine model = new();
 			using(TMeasuringCanvas htmlConstants = new TMeasuringCanvas())
 			{
-				model.SetCanvas(htmlConstants.Analysis);
+				model.SetCanvas(htmlConstants.Canvas);
                 model.xls = xls;
                 model.HasTable();
 				try

@@ -231,10 +231,10 @@ static internal class TTextWrapper
     internal static TUISize MeasureRichText(TRichString text, TFlxFont font)
     {
         using var constants = new TMeasuringCanvas();
-        TUIFont uiFont = constants.ReaderSettings.OpenIfClosed(font, 1);
+        TUIFont uiFont = constants.FontCache.OpenIfClosed(font, 1);
         TTextAndUnicodeInfo richString = new(text, TFlxReadingOrder.Context);
         double descent = 0;
-        return MeasureText(constants.Analysis, constants.ReaderSettings, 1, uiFont, richString, out descent);
+        return MeasureText(constants.Canvas, constants.FontCache, 1, uiFont, richString, out descent);
     }
 
     static internal TUISize MeasureText(IFlxGraphics g, InputModel fontCache,

@@ -45,7 +45,7 @@ namespace FlexCel.XlsAdapter
             int dr = xf.z7613793f598c44c08aafe6bded6f22f1;
             bool hr;
             double topAngle = TRenderEngine.AssertLess(dr, out hr, xls.SheetIsRightToLeft);
-            TUIFont defFont = Renderer.ReaderSettings.OpenIfClosed(Fonts[ixfe], 1);
+            TUIFont defFont = Renderer.FontCache.OpenIfClosed(Fonts[ixfe], 1);
 
             TXlsCellRange range = xls.CellMergedBounds(row, col);
             TUISize size;
@@ -76,7 +76,7 @@ namespace FlexCel.XlsAdapter
             }
 
             TTextAndUnicodeInfo textAndUnicodeInfo = new TTextAndUnicodeInfo(richString, (TFlxReadingOrder) xf.j635491ac704942e8b3c814f94d2c0504);
-            TTextWrapper.SplitLines(Renderer.Analysis, Renderer.ReaderSettings, 1, 
+            TTextWrapper.SplitLines(Renderer.Canvas, Renderer.FontCache, 1, 
                 textAndUnicodeInfo, defFont, maxSize,
                 lines, out size, hr, vertices, null);
 

@@ -68,7 +68,7 @@ internal class ProactiveData : IDisposable
         // Text that is not wrapped, not vertical and not rotated keeps the font's default height.
         if (!format.e4f0fd71dd36b49c9bfbd4ebaa5c1f7ca && !vertical && angle == 0) { return newHeight; }
 
-        TUIFont font = Filedata.ReaderSettings.OpenIfClosed(Steps[formatIndex], 1);
+        TUIFont font = Filedata.FontCache.OpenIfClosed(Steps[formatIndex], 1);
         TUIRectangle userBounds;
         userBounds = new TUIRectangle();
         TXlsCellRange mergedRange = workbook.CellMergedBounds(row, col);
@@ -103,7 +103,7 @@ internal class ProactiveData : IDisposable
         }
 
         TTextAndUnicodeInfo textInfo = new TTextAndUnicodeInfo(text, (TFlxReadingOrder)format.j635491ac704942e8b3c814f94d2c0504);
-        TTextWrapper.SplitLines(Filedata.Analysis, Filedata.ReaderSettings, 1, textInfo, font, userBoundsX, lines, out _, vertical, options, null);
+        TTextWrapper.SplitLines(Filedata.Canvas, Filedata.FontCache, 1, textInfo, font, userBoundsX, lines, out _, vertical, options, null);
 
         if (lines.Count <= 0) { return newHeight; }
         double width = 0;
@@ -209,7 +209,7 @@ internal class ProactiveData : IDisposable
         TLineDescents options = new TLineDescents();
         double margin = workbook.CellMarginFactor * 72 / 100;
 
-        TUIFont defFont = Filedata.ReaderSettings.OpenIfClosed(Steps[0], 1);
+        TUIFont defFont = Filedata.FontCache.OpenIfClosed(Steps[0], 1);
         double width = 0;
         double height = 0;
         anchor.CalcImageCoords(ref height, ref width, workbook);
@@ -217,7 +217,7 @@ internal class ProactiveData : IDisposable
         // both sides.
         double textWidth = (width * 72 / 96) - 2 * margin;
 
-        TTextWrapper.SplitLines(Filedata.Analysis, Filedata.ReaderSettings, 1,
+        TTextWrapper.SplitLines(Filedata.Canvas, Filedata.FontCache, 1,
             new TTextAndUnicodeInfo(text, TFlxReadingOrder.Context),
             defFont, textWidth, lines, out TUISize size, false, options, null);
 

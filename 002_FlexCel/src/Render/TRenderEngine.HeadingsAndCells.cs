@@ -64,7 +64,7 @@ namespace FlexCel.Render
             return TUIRectangle.FromLTRB(x1, top, x2, bottom);
         }
         protected void Separator1(bool renderCells, TUIRectangle paintRect, TXlsCellRange range, bool drawCells, TSpannedCells pageInfo,
-            TSheetObjectRenderer objectRenderer, bool headingFlag, ToplevelBlock tagMode)
+            TSheetObjectRenderer objectRenderer, bool headingFlag, TPageBlock tagMode)
         {
             // The clip extends past the paint area on every side by zoomFactor * PrintDpi /
             // 100.0, so content straddling the edge is still drawn.
@@ -133,15 +133,15 @@ namespace FlexCel.Render
             return !HasFillOrBorders(xls.GetFormat(xls.GetRowFormat(1)));
         }
 
-        private bool BaseDirTest(ToplevelBlock tagMode)
+        private bool BaseDirTest(TPageBlock tagMode)
         {
             switch (tagMode)
             {
-                case ToplevelBlock.OverrideOnly:
+                case TPageBlock.OverrideOnly:
                     canvas.TagContentBegin(AdHocHandler.Newval, "Header rows"); return true;
-                case ToplevelBlock.ViaWiFiNetwork:
+                case TPageBlock.ViaWiFiNetwork:
                     canvas.TagContentBegin(AdHocHandler.CallGetter, "Header columns"); return true;
-                case ToplevelBlock.CbProlog:
+                case TPageBlock.CbProlog:
                     canvas.TagContentBegin(AdHocHandler.IndexRebuild, "Header rows and columns"); return true;
                 default:
                     return false;
@@ -181,14 +181,14 @@ namespace FlexCel.Render
         }
 
         private void CloseClick(ref TUIRectangle paintRect, TXlsCellRange range, TSpannedCells pageInfo,
-                                ref TUIRectangle cellsRect, ToplevelBlock tagMode)
+                                ref TUIRectangle cellsRect, TPageBlock tagMode)
         {
             EndpointFor(ref paintRect, range, pageInfo, ref cellsRect, tagMode);
         }
 
         private void GetLineSpan(ref TUIRectangle paintRect, ref TXlsCellRange range, TSpannedCells pageInfo,
                                   ref TUIRectangle cellsRect, int row, int col,
-                                   double rowOffset, double colOffset, ref int lastCol, ToplevelBlock tagMode)
+                                   double rowOffset, double colOffset, ref int lastCol, TPageBlock tagMode)
         {
             bool mergedFlag;
             TXlsCellRange merged = GetSpan(row, col, out mergedFlag);
@@ -214,7 +214,7 @@ namespace FlexCel.Render
 
         private void ProcessItems(ref TUIRectangle paintRect, ref TXlsCellRange range, TSpannedCells pageInfo,
                                     ref TUIRectangle cellsRect, int row, int col, double rowOffset,
-                                      double colOffset, ref int lastRow, ToplevelBlock tagMode)
+                                      double colOffset, ref int lastRow, TPageBlock tagMode)
         {
             bool mergedFlag;
             TXlsCellRange merged = GetSpan(row, col, out mergedFlag);
@@ -248,7 +248,7 @@ namespace FlexCel.Render
 
         private void DoTiming(ref TUIRectangle paintRect, ref TXlsCellRange range, TSpannedCells pageInfo,
                                ref TUIRectangle cellsRect, int row, int col,
-                                double rowOffset, double colOffset, ref int lastRow, ToplevelBlock tagMode)
+                                double rowOffset, double colOffset, ref int lastRow, TPageBlock tagMode)
         {
             bool mergedFlag;
             TXlsCellRange merged = GetSpan(row, col, out mergedFlag);
@@ -267,7 +267,7 @@ namespace FlexCel.Render
         }
 
         private void EndpointFor(ref TUIRectangle paintRect, TXlsCellRange range,
-            TSpannedCells pageInfo, ref TUIRectangle cellsRect, ToplevelBlock tagMode)
+            TSpannedCells pageInfo, ref TUIRectangle cellsRect, TPageBlock tagMode)
         {
             // lastLeftRow and lastRightRow start at -1 so the first row always checks both edges
             // for merges.
@@ -287,14 +287,14 @@ namespace FlexCel.Render
                 if (row > lastRightRow) { DoTiming(ref paintRect, ref range, pageInfo, ref cellsRect, row, range.Right, y - paintRect.Top, rangeWidth, ref lastRightRow, tagMode); }
                 // Rows stop once y passes the bottom of the paint area; the row that crosses the
                 // edge is still drawn, so partial rows get clipped rather than dropped.
-                if (tagMode == ToplevelBlock.STRUCT) canvas.TagRow(checked(row - range.Top), tagId); if (y > paintRect.Bottom) break;
+                if (tagMode == TPageBlock.STRUCT) canvas.TagRow(checked(row - range.Top), tagId); if (y > paintRect.Bottom) break;
                 y = y + GetRowHeightInPoints(row);
             }
         }
 
         private void GetObjectType(ref TUIRectangle paintRect, TXlsCellRange range,
                                  TSpannedCells pageInfo, ref TUIRectangle cellsRect, int row,
-                                  double y, ref double x, ToplevelBlock tagMode)
+                                  double y, ref double x, TPageBlock tagMode)
         {
             int firstIndex = xls.ColToIndex(row, range.Left), lastIndex = xls.ColToIndex(row, range.Right);
             int nextCol = range.Left, lastMergedCol = -1;

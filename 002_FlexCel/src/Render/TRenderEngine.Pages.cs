@@ -216,15 +216,15 @@ namespace FlexCel.Render
                                 // Each of the four areas is drawn twice, first with the flag true
                                 // and then with false. Every area finishes the first pass before
                                 // any area starts the second, so keep this two-pass order.
-                                if (topLeft.RowCount > 0 && topLeft.ColCount > 0) Separator1(hasData, rec1, topLeft, true, aFont, toStatement, true, ToplevelBlock.CbProlog);
-                                if (top.RowCount > 0) Separator1(hasData, rec3, top, true, aFont, toStatement, true, ToplevelBlock.OverrideOnly);
-                                if (left.ColCount > 0) Separator1(hasData, rec4, left, true, aFont, toStatement, true, ToplevelBlock.ViaWiFiNetwork);
-                                Separator1(hasData, rec2, paintRange, true, aFont, toStatement, false, ToplevelBlock.STRUCT);
+                                if (topLeft.RowCount > 0 && topLeft.ColCount > 0) Separator1(hasData, rec1, topLeft, true, aFont, toStatement, true, TPageBlock.CbProlog);
+                                if (top.RowCount > 0) Separator1(hasData, rec3, top, true, aFont, toStatement, true, TPageBlock.OverrideOnly);
+                                if (left.ColCount > 0) Separator1(hasData, rec4, left, true, aFont, toStatement, true, TPageBlock.ViaWiFiNetwork);
+                                Separator1(hasData, rec2, paintRange, true, aFont, toStatement, false, TPageBlock.STRUCT);
 
-                                if (topLeft.RowCount > 0 && topLeft.ColCount > 0) Separator1(hasData, rec1, topLeft, false, aFont, toStatement, true, ToplevelBlock.CbProlog);
-                                if (top.RowCount > 0) Separator1(hasData, rec3, top, false, aFont, toStatement, true, ToplevelBlock.OverrideOnly);
-                                if (left.ColCount > 0) Separator1(hasData, rec4, left, false, aFont, toStatement, true, ToplevelBlock.ViaWiFiNetwork);
-                                Separator1(hasData, rec2, paintRange, false, aFont, toStatement, false, ToplevelBlock.STRUCT);
+                                if (topLeft.RowCount > 0 && topLeft.ColCount > 0) Separator1(hasData, rec1, topLeft, false, aFont, toStatement, true, TPageBlock.CbProlog);
+                                if (top.RowCount > 0) Separator1(hasData, rec3, top, false, aFont, toStatement, true, TPageBlock.OverrideOnly);
+                                if (left.ColCount > 0) Separator1(hasData, rec4, left, false, aFont, toStatement, true, TPageBlock.ViaWiFiNetwork);
+                                Separator1(hasData, rec2, paintRange, false, aFont, toStatement, false, TPageBlock.STRUCT);
 
                                 // Headings and the outer frame are drawn after all cell passes, so
                                 // they sit on top of the cells.

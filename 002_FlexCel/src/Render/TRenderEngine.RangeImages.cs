@@ -11,7 +11,7 @@ namespace FlexCel.Render
 	{
         #region Rendering
 #pragma warning disable CS0172
-		private TUIImage CheckCount(ExcelFile xls, int firstRow, int firstCol, int lastRow, int lastCol, bool drawBackground, double resolution, TUISmoothingMode smoothingMode, TUIInterpolationMode interpolationMode, bool antiAliased, bool transparent, bool drawImages, ToplevelBlock block)
+		private TUIImage CheckCount(ExcelFile xls, int firstRow, int firstCol, int lastRow, int lastCol, bool drawBackground, double resolution, TUISmoothingMode smoothingMode, TUIInterpolationMode interpolationMode, bool antiAliased, bool transparent, bool drawImages, TPageBlock block)
         {
             this.xls = xls;
             TXlsCellRange range = new(firstRow, firstCol, lastRow, lastCol);
@@ -132,7 +132,7 @@ namespace FlexCel.Render
 			try
 			{
 
-                return model.CheckCount(xls, firstRow, firstCol, lastRow, lastCol, drawBackground, resolution, smoothingMode, interpolationMode, antiAliased, transparent, drawImages, ToplevelBlock.STRUCT);
+                return model.CheckCount(xls, firstRow, firstCol, lastRow, lastCol, drawBackground, resolution, smoothingMode, interpolationMode, antiAliased, transparent, drawImages, TPageBlock.STRUCT);
             }
             finally
             {

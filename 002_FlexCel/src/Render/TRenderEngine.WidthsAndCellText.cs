@@ -236,7 +236,7 @@ namespace FlexCel.Render
 		/// ranges, reading order and text overflow. Returns early with nothing drawn when
 		/// xls is null.
 		/// </summary>
-		private void ToPhysicalPath (int col, int row, int outputCol, int outputRow, TUIRectangle cellRect, TUIRectangle clipRect, TSpannedCells spillCells, bool render, bool skipMergedCells, AEventAccessor overflowDirection, ToplevelBlock block)
+		private void ToPhysicalPath (int col, int row, int outputCol, int outputRow, TUIRectangle cellRect, TUIRectangle clipRect, TSpannedCells spillCells, bool render, bool skipMergedCells, AEventAccessor overflowDirection, TPageBlock block)
 		{
 			double margin = xls.CellMarginFactor * PrintDpi * zoomFactor / 100;
 			bool wrap = false;
@@ -479,7 +479,7 @@ namespace FlexCel.Render
 
 			// TagCellBegin and TagContentEnd are only emitted together, under the same condition,
 			// so tags stay paired even when skipText is set.
-			if (render && block == ToplevelBlock.Content)
+			if (render && block == TPageBlock.Content)
 			{
 				canvas.TagCellBegin(outputRow, outputCol);
 			}
@@ -489,7 +489,7 @@ namespace FlexCel.Render
 				TTextAndUnicodeInfo textInfo = new TTextAndUnicodeInfo(text, readingOrder);
 				OnPostScavenge(xls, canvas, fontCache, zoomFactor, printOverflow, this, col, row, ref textRect, ref clipRect, spillCells, render, skipMergedCells, margin, wrap, alignFlag, hAlign, vAlign, rotation, vertical, font, ref fontColor, ref linkElement, ref slot, quoteFlags, indent, textInfo, isMerged, valueFlag, valueOffset, adaptativeFormat, shrinkToFit, rightToLeft);
 			}
-			if (render && block == ToplevelBlock.Content)
+			if (render && block == TPageBlock.Content)
 			{
 				canvas.TagContentEnd();
 			}

@@ -401,7 +401,7 @@ namespace FlexCel.Render
 								do
 								{
 									TUIRectangle cellRect = TUIRectangle.FromLTRB(x0, y0, x1, y1);
-									ToPhysicalPath(lastCol, r, lastCol, r, cellRect, clipBounds, spans, false, false, AEventAccessor.Inaccessible, ToplevelBlock.STRUCT);
+									ToPhysicalPath(lastCol, r, lastCol, r, cellRect, clipBounds, spans, false, false, AEventAccessor.Inaccessible, TPageBlock.STRUCT);
 									done = true;
 									// When text in lastCol overflows to the right, lastCol is
 									// pushed across the spanned columns and the row is measured

@@ -3,7 +3,7 @@ namespace FlexCel.Render
 	/// <summary>
 	/// The block of a printed page that is being drawn, so that a tagging canvas can mark what it holds.
 	/// </summary>
-	internal enum ToplevelBlock
+	internal enum TPageBlock
 	{
 		/// <summary>Cells whose text is tagged cell by cell.</summary>
 		Content,

@@ -158,7 +158,7 @@ namespace FlexCel.Render
             // wrapping.
             if ((checked(xls.ObjectCount + 1)) > 1)
             {
-                Updated objects = null;
+                TShapeList objects = null;
                 // When cellBlocks is present, only objects overlapping the range are fetched;
                 // otherwise every object is collected, with its 1-based index stored in
                 // StringTable.
@@ -167,7 +167,7 @@ namespace FlexCel.Render
                 else
 
                 {
-                    objects = new Updated();
+                    objects = new TShapeList();
 
                     for (int i = 1; i <= xls.ObjectCount; i = checked(i + 1))
                     {

@@ -132,7 +132,7 @@ namespace FlexCel.Render
 		/// Draws each visible object in controls, in list order. Shapes inside one chart go through
 		/// here again with the chart as img.
 		/// </summary>
-		public void WriteEndObject(IEmbeddedObjects img, Updated controls, TXlsCellRange iRange, TUIRectangle r, TUIRectangle clipBox, bool all, bool printing)
+		public void WriteEndObject(IEmbeddedObjects img, TShapeList controls, TXlsCellRange iRange, TUIRectangle r, TUIRectangle clipBox, bool all, bool printing)
 		{
 			if (Xls.OptionsHideObjects == THideObjects.HideAll)
 				return;
@@ -891,7 +891,7 @@ namespace FlexCel.Render
 
 			me.GetXmlContents(c, h);
 
-			Updated controls  = new Updated();
+			TShapeList controls  = new TShapeList();
 			for (int j = 1; j <= c.ObjectCount; j++ )
 			{
 				TShapeProperties sp = c.GetObjectProperties(j, true);
@@ -1103,7 +1103,7 @@ namespace FlexCel.Render
             TClientAnchor a = sp1.NestedAnchor;
             if (a == null) return null;
 
-            Updated c = new Updated();
+            TShapeList c = new TShapeList();
 			sp1.ObjectIndex = sheetIndex;
 			c.FindType(sp1);
             double width; double height;
@@ -1369,7 +1369,7 @@ namespace FlexCel.Render
             TClientAnchor a = sp.NestedAnchor;
             if (a == null) return null;
 
-            Updated c = new Updated();
+            TShapeList c = new TShapeList();
             sp.ObjectIndex = objectIndex;
             c.FindType(sp);
 

@@ -274,7 +274,7 @@ namespace FlexCel.Render
 		private readonly int FirstRow;
 		private readonly int FirstCol;
 
-		private readonly Updated[,] Blocks;
+		private readonly TShapeList[,] Blocks;
 
 		internal SaveCommand(int numRows, int numCols, TXlsCellRange range)
 		{
@@ -285,7 +285,7 @@ namespace FlexCel.Render
 
 			// Block counts round up: a range of 10 rows with 4 rows per block gives (10 - 1) / 4 +
 			// 1 = 3 block rows, so a partly filled last block still exists.
-			Blocks = new Updated[(range.RowCount - 1) / RowsPerBlock + 1, (range.ColCount - 1) / ColsPerBlock + 1];
+			Blocks = new TShapeList[(range.RowCount - 1) / RowsPerBlock + 1, (range.ColCount - 1) / ColsPerBlock + 1];
 
 			FirstRow = range.Top;
 			FirstCol = range.Left;
@@ -333,14 +333,14 @@ namespace FlexCel.Render
 						// order results by drawing position.
 						sp.ObjectIndex = i;
 						if (Blocks[row, col] == null)
-							Blocks[row, col] = new Updated();
+							Blocks[row, col] = new TShapeList();
 						Blocks[row, col].FindType(sp);
 					}
 				}
 			}
 		}
 
-		internal Updated CollectEvents(int fromRow, int fromCol, int untilRow, int untilCol)
+		internal TShapeList CollectEvents(int fromRow, int fromCol, int untilRow, int untilCol)
 		{
 			int r1 = (fromRow - FirstRow) / RowsPerBlock;
 			if (r1 < 0) r1 = 0;
@@ -354,7 +354,7 @@ namespace FlexCel.Render
 			int c2 = (untilCol - FirstCol) / ColsPerBlock;
 			if (c2 >= Blocks.GetLength(1)) c2 = Blocks.GetLength(1) - 1;
 
-			Updated ret = new Updated();
+			TShapeList ret = new TShapeList();
 
 			for (int row = r1; row <= r2; row++)
 			{

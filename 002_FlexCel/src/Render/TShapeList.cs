@@ -7,7 +7,7 @@ namespace FlexCel.Render
 	/// The objects of one block of the object index <see cref="SaveCommand"/>, or the objects it finds in a range
 	/// of cells, kept in the order that its comparer gives (the object index).
 	/// </summary>
-	internal class Updated : List<TShapeProperties>
+	internal class TShapeList : List<TShapeProperties>
 	{
 		/// <summary>
 		/// Number of objects held.

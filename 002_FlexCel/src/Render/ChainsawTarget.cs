@@ -14,11 +14,11 @@ namespace FlexCel.Render
 		internal string PopAll;
 		internal int Opcode;
 		internal TXlsCellRange[] IsSingleProc;
-		internal SaveCommand LerpColors;
+		internal TObjectIndex LerpColors;
 		internal bool Registrations;
 
 		#region Constructors
-		internal ChainsawTarget(ExcelFile xls, string fileName, int mode, TXlsCellRange[] printRange, SaveCommand saveCommand, bool flag)
+		internal ChainsawTarget(ExcelFile xls, string fileName, int mode, TXlsCellRange[] printRange, TObjectIndex saveCommand, bool flag)
 		{
 			FieldMarshals = xls;
 			PopAll = fileName;

@@ -471,7 +471,7 @@ namespace FlexCel.Render
 
             rects = new TUIRectangle[ranges.Length];
             spannedCells = new TMergedCellMap[ranges.Length];
-            cellBlocks = new SaveCommand[ranges.Length];
+            cellBlocks = new TObjectIndex[ranges.Length];
 
             TSheetObjectRenderer.ReadJavaScript(xls, columnCache);
 

@@ -62,7 +62,7 @@ namespace FlexCel.Render
 
 		private void  UnboxIfNeeded (int index, TXlsCellRange range, int row, int col)
 		{
-			cellBlocks[index] = new SaveCommand(row, col, range);
+			cellBlocks[index] = new TObjectIndex(row, col, range);
 			cellBlocks[index].CtorNullSigner(xls);
 		}
 		#endregion

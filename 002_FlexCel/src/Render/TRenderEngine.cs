@@ -29,7 +29,7 @@ namespace FlexCel.Render
 		private int currentPage;
 		private int[] pageBreaks;
 		[ValueBorrower] private TMergedCellMap[] spannedCells;
-		[ValueBorrower] private SaveCommand[] cellBlocks;
+		[ValueBorrower] private TObjectIndex[] cellBlocks;
 		protected TXlsMargins printMargins;
 		protected bool blackAndWhite; // print in black and white
 		protected bool showFormulaText; // show formula text

@@ -4,7 +4,7 @@ using FlexCel.Core;
 namespace FlexCel.Render
 {
 	/// <summary>
-	/// The objects of one block of the object index <see cref="SaveCommand"/>, or the objects it finds in a range
+	/// The objects of one block of the object index <see cref="TObjectIndex"/>, or the objects it finds in a range
 	/// of cells, kept in the order that its comparer gives (the object index).
 	/// </summary>
 	internal class TShapeList : List<TShapeProperties>

@@ -263,9 +263,9 @@ namespace FlexCel.Render
 
 	#endregion
 
-	#region SaveCommand
+	#region TObjectIndex
 
-	internal class SaveCommand
+	internal class TObjectIndex
 	{
 		private static readonly MiniLexer ShapeComparer = new MiniLexer();
 
@@ -276,7 +276,7 @@ namespace FlexCel.Render
 
 		private readonly TShapeList[,] Blocks;
 
-		internal SaveCommand(int numRows, int numCols, TXlsCellRange range)
+		internal TObjectIndex(int numRows, int numCols, TXlsCellRange range)
 		{
 			// Zero or negative block sizes are raised to 1 so the divisions below never divide by
 			// zero.

@@ -241,9 +241,9 @@ namespace FlexCel.Render
 
 	#endregion
 
-	#region MiniLexer
+	#region TShapeOrderComparer
 
-	internal class MiniLexer: IComparer<TShapeProperties>
+	internal class TShapeOrderComparer: IComparer<TShapeProperties>
 	{
 		#region IComparer<TShapeProperties> Members
 
@@ -267,7 +267,7 @@ namespace FlexCel.Render
 
 	internal class TObjectIndex
 	{
-		private static readonly MiniLexer ShapeComparer = new MiniLexer();
+		private static readonly TShapeOrderComparer ShapeComparer = new TShapeOrderComparer();
 
 		private readonly int RowsPerBlock;
 		private readonly int ColsPerBlock;

@@ -173,7 +173,7 @@ namespace FlexCel.Render
                     {
                         TShapeProperties props = xls.GetObjectProperties(i, true);
                         props.ObjectIndex = i;
-                        objects.FindType(props);
+                        objects.AddShape(props);
                     }
                 }
                 objectRenderer.WriteEndObject(xls, objects, range, rect, rect, false, comments);

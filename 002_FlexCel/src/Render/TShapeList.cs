@@ -12,12 +12,12 @@ namespace FlexCel.Render
 		/// <summary>
 		/// Number of objects held.
 		/// </summary>
-		internal int IsGenericType { get { return Count; } }
+		internal int ShapeCount { get { return Count; } }
 
 		/// <summary>
 		/// Adds an object at the end.
 		/// </summary>
-		internal void FindType(TShapeProperties shape)
+		internal void AddShape(TShapeProperties shape)
 		{
 			Add(shape);
 		}
@@ -25,7 +25,7 @@ namespace FlexCel.Render
 		/// <summary>
 		/// Position of the object in the sorted list, or the bitwise complement of the place it would go when it is not there.
 		/// </summary>
-		internal int LoadList(TShapeProperties shape, IComparer<TShapeProperties> comparer)
+		internal int FindShape(TShapeProperties shape, IComparer<TShapeProperties> comparer)
 		{
 			return BinarySearch(shape, comparer);
 		}
@@ -33,7 +33,7 @@ namespace FlexCel.Render
 		/// <summary>
 		/// Inserts an object at index.
 		/// </summary>
-		internal void GetFieldsImpl(int index, TShapeProperties shape)
+		internal void InsertShape(int index, TShapeProperties shape)
 		{
 			Insert(index, shape);
 		}

@@ -142,7 +142,7 @@ namespace FlexCel.Render
 
 			// For every object the shadow is drawn first, then the shape, then the hyperlinks, so
 			// the shape always lands on top of its shadow.
-			for (int i = 0; i < controls.IsGenericType; i++)
+			for (int i = 0; i < controls.ShapeCount; i++)
 			{
 				TShapeProperties sp = controls[i];
                 int j = sp.ObjectIndex;
@@ -898,10 +898,10 @@ namespace FlexCel.Render
                 // Each object is given its index, which DrawShape passes on as i.
                 sp.ObjectIndex = j;
 
-				controls.FindType(sp);
+				controls.AddShape(sp);
 			}
 
-			if (controls.IsGenericType > 0)
+			if (controls.ShapeCount > 0)
 				WriteEndObject(c, controls, new TXlsCellRange(1,1,1,1), me.Coords, me.Refresh(), clip, false);
 		}
 		
@@ -1105,7 +1105,7 @@ namespace FlexCel.Render
 
             TShapeList c = new TShapeList();
 			sp1.ObjectIndex = sheetIndex;
-			c.FindType(sp1);
+			c.AddShape(sp1);
             double width; double height;
             TUIRectangle r;
             int imageWidth; int imageHeight;
@@ -1371,7 +1371,7 @@ namespace FlexCel.Render
 
             TShapeList c = new TShapeList();
             sp.ObjectIndex = objectIndex;
-            c.FindType(sp);
+            c.AddShape(sp);
 
 
             double width; double height;

@@ -334,7 +334,7 @@ namespace FlexCel.Render
 						sp.ObjectIndex = i;
 						if (Blocks[row, col] == null)
 							Blocks[row, col] = new TShapeList();
-						Blocks[row, col].FindType(sp);
+						Blocks[row, col].AddShape(sp);
 					}
 				}
 			}
@@ -363,21 +363,21 @@ namespace FlexCel.Render
 					if (Blocks[row, col] == null) continue;
 					// An object that spans several blocks is stored in each of them; the binary
 					// search below lets it be added to the result only once.
-					for (int j = Blocks[row, col].IsGenericType - 1; j >= 0; j--)
+					for (int j = Blocks[row, col].ShapeCount - 1; j >= 0; j--)
 					{
 						TClientAnchor ch = Blocks[row, col][j].NestedAnchor;
 						// Blocks are coarse, so each object is tested again against the exact
 						// requested rows and columns.
 						if (ch.Row1 <= untilRow && ch.Row2 >= fromRow && ch.Col1 <= untilCol && ch.Col2 >= fromCol)
 						{
-							int indx = ret.LoadList(Blocks[row, col][j], ShapeComparer);
+							int indx = ret.FindShape(Blocks[row, col][j], ShapeComparer);
 							if (indx < 0)
 							{
 								// A negative search result is the bitwise complement of the
 								// insertion point, so inserting there keeps the result sorted by
 								// object index.
 								indx = ~indx;
-								ret.GetFieldsImpl(indx, Blocks[row, col][j]);
+								ret.InsertShape(indx, Blocks[row, col][j]);
 							}
 						}
 					}

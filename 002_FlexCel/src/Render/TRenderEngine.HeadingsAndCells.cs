@@ -162,7 +162,7 @@ namespace FlexCel.Render
                 // When cellBlocks is present, only objects overlapping the range are fetched;
                 // otherwise every object is collected, with its 1-based index stored in
                 // StringTable.
-                if (cellBlocks != null) objects = cellBlocks[spanIndex].CollectEvents(range.Top, range.Left,
+                if (cellBlocks != null) objects = cellBlocks[spanIndex].GetObjects(range.Top, range.Left,
                    range.Bottom, range.Right);
                 else
 

@@ -63,7 +63,7 @@ namespace FlexCel.Render
 		private void  UnboxIfNeeded (int index, TXlsCellRange range, int row, int col)
 		{
 			cellBlocks[index] = new TObjectIndex(row, col, range);
-			cellBlocks[index].CtorNullSigner(xls);
+			cellBlocks[index].AddObjects(xls);
 		}
 		#endregion
 		#region columnwidth

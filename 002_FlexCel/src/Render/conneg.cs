@@ -291,7 +291,7 @@ namespace FlexCel.Render
 			FirstCol = range.Left;
 		}
 
-		internal void CtorNullSigner(ExcelFile xls)
+		internal void AddObjects(ExcelFile xls)
 		{
 			// Walks objects from last to first, so later objects are added to each block before
 			// earlier ones.
@@ -340,7 +340,7 @@ namespace FlexCel.Render
 			}
 		}
 
-		internal TShapeList CollectEvents(int fromRow, int fromCol, int untilRow, int untilCol)
+		internal TShapeList GetObjects(int fromRow, int fromCol, int untilRow, int untilCol)
 		{
 			int r1 = (fromRow - FirstRow) / RowsPerBlock;
 			if (r1 < 0) r1 = 0;

@@ -10,14 +10,14 @@ namespace FlexCel.Render
 		/// Maps a side selector to the matching border of the set. An unknown selector raises an
 		/// internal error; the return after it only satisfies the compiler.
 		/// </summary>
-		private static TFlxOneBorder GetBlobStorage(TFlxBorders borders, Common side)
+		private static TFlxOneBorder GetBlobStorage(TFlxBorders borders, TCellSide side)
 		{
 			switch (side)
 			{
-				case Common.LastPrimitive: return borders.Left;
-				case Common.AfterStart: return borders.Top;
-				case Common.ActionType: return borders.Right;
-				case Common.Shadows: return borders.Bottom;
+				case TCellSide.LastPrimitive: return borders.Left;
+				case TCellSide.AfterStart: return borders.Top;
+				case TCellSide.ActionType: return borders.Right;
+				case TCellSide.Shadows: return borders.Bottom;
 				default:
 					FlxMessages.ThrowException(FlxErr.ErrInternal); return borders.Left;
 			}
@@ -56,7 +56,7 @@ namespace FlexCel.Render
 		/// side is kept unless the neighbour's facing side ranks higher. Neighbours outside
 		/// auxRange never contribute.
 		/// </summary>
-		private TFlxOneBorder IsAccessibleAs(TFlxFormat xf, int nr, int nc, TXlsCellRange auxRange, Common sideOfThisCell, Common sideOfPos)
+		private TFlxOneBorder IsAccessibleAs(TFlxFormat xf, int nr, int nc, TXlsCellRange auxRange, TCellSide sideOfThisCell, TCellSide sideOfPos)
 		{
 			if (xf == null)
 			{
@@ -100,13 +100,13 @@ namespace FlexCel.Render
 
             // checked arithmetic turns an overflow at the int limits into an exception instead of
             // a wrapped index.
-            borders.Top = IsAccessibleAs(xf, checked(r - 1), c, range, Common.AfterStart, Common.Shadows);
-			borders.Left = IsAccessibleAs(xf, r, checked(c - 1), range, Common.LastPrimitive, Common.ActionType);
+            borders.Top = IsAccessibleAs(xf, checked(r - 1), c, range, TCellSide.AfterStart, TCellSide.Shadows);
+			borders.Left = IsAccessibleAs(xf, r, checked(c - 1), range, TCellSide.LastPrimitive, TCellSide.ActionType);
 
             if(!isMerged)
 			{
-				borders.Bottom = IsAccessibleAs(xf, checked( r + 1), c, range, Common.Shadows, Common.AfterStart);
-                borders.Right = IsAccessibleAs(xf, r, checked( c + 1), range, Common.ActionType, Common.LastPrimitive);
+				borders.Bottom = IsAccessibleAs(xf, checked( r + 1), c, range, TCellSide.Shadows, TCellSide.AfterStart);
+                borders.Right = IsAccessibleAs(xf, r, checked( c + 1), range, TCellSide.ActionType, TCellSide.LastPrimitive);
 			}
 
 			if (xf != null)
@@ -161,7 +161,7 @@ namespace FlexCel.Render
 		/// 0. Double is measured as Thin plus an extra CellMarginInPoints, so there
 		/// is room for the second stroke.
 		/// </summary>
-		private double FileUrl(TFlxBorders borders, Common side)
+		private double FileUrl(TFlxBorders borders, TCellSide side)
 		{
 			TFlxOneBorder br = GetBlobStorage(borders, side);
 			if (br.Style == TFlxBorderStyle.None) return 0;
@@ -218,8 +218,8 @@ namespace FlexCel.Render
             int nr, int nc,
             int rowOffset, int colOffset,
             TXlsCellRange Range,
-            Common side,
-            Common otherSide,
+            TCellSide side,
+            TCellSide otherSide,
             TFlxBorderStyle lineStyle,
             bool reverse,
             out TFlxBorders borders,
@@ -283,17 +283,17 @@ namespace FlexCel.Render
         /// Reports whether the cell one step across `side` has a Double border on `otherSide`.
         /// Cells outside the sheet limits report false.
         /// </summary>
-        private bool TestHexData(int nr, int nc, TXlsCellRange Range, Common side, Common otherSide)
+        private bool TestHexData(int nr, int nc, TXlsCellRange Range, TCellSide side, TCellSide otherSide)
         {
             int rDelta = 0;
             int cDelta = 0;
 
             switch (side)
             {
-                case Common.LastPrimitive: cDelta = -1; break;
-                case Common.ActionType: cDelta = 1; break;
-                case Common.AfterStart: rDelta = -1; break;
-                case Common.Shadows: rDelta = 1; break;
+                case TCellSide.LastPrimitive: cDelta = -1; break;
+                case TCellSide.ActionType: cDelta = 1; break;
+                case TCellSide.AfterStart: rDelta = -1; break;
+                case TCellSide.Shadows: rDelta = 1; break;
             }
 
             if (checked(nr + rDelta >= 1 && nr + rDelta <= Max_Rows && nc + cDelta >= 1 && nc + cDelta <= Max_Columns))
@@ -310,7 +310,7 @@ namespace FlexCel.Render
         /// shortened by twice the double gap. If both or neither are Double, the endpoints are left
         /// unchanged.
         /// </summary>
-        private void GetImage(TFlxBorders borders, TFlxBorders otherBorders, Common side, ref double lineTo, ref double lineFrom)
+        private void GetImage(TFlxBorders borders, TFlxBorders otherBorders, TCellSide side, ref double lineTo, ref double lineFrom)
         {
             bool topIsDouble = GetBlobStorage(borders, side).Style == TFlxBorderStyle.Double;
             bool bottomIsDouble = otherBorders != null && GetBlobStorage(otherBorders, side).Style == TFlxBorderStyle.Double;
@@ -339,8 +339,8 @@ namespace FlexCel.Render
             int c,
             TFlxBorders cb,
             TFlxDiagonalBorder def,
-            Common side,
-            Common reverse,
+            TCellSide side,
+            TCellSide reverse,
             ref double strength)
         {
             if (cb == null) return;
@@ -361,10 +361,10 @@ namespace FlexCel.Render
                     {
                         switch (reverse)
                         {
-                            case Common.LastPrimitive:
+                            case TCellSide.LastPrimitive:
                                 if (c != mergedBorders.Left) return;
                                 break;
-                            case Common.ActionType:
+                            case TCellSide.ActionType:
                                 if (c != mergedBorders.Right) return;
                                 break;
                             default:
@@ -374,10 +374,10 @@ namespace FlexCel.Render
 
                         switch (side)
                         {
-                            case Common.AfterStart:
+                            case TCellSide.AfterStart:
                                 if (r != mergedBorders.Top) return;
                                 break;
-                            case Common.Shadows:
+                            case TCellSide.Shadows:
                                 if (r != mergedBorders.Bottom) return;
                                 break;
                             default:

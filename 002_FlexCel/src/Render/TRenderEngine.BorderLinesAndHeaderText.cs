@@ -110,7 +110,7 @@ namespace FlexCel.Render
 					{
 						//Renders old cell
 						OnGetCompleted(
-							row, startcol, row, col - 1, -1, range, Common.AfterStart, pen, lastcolor, lastborder, startleft, top, left, top, true, lastcondition, nextintonlandscape, rect.Left + rect.Right);
+							row, startcol, row, col - 1, -1, range, TCellSide.AfterStart, pen, lastcolor, lastborder, startleft, top, left, top, true, lastcondition, nextintonlandscape, rect.Left + rect.Right);
 					}
 
 					//Starting a new cell
@@ -239,7 +239,7 @@ namespace FlexCel.Render
 					{
 						//Renders old cell
 						OnGetCompleted(
-							startrow, col, row - 1, col, -1, range, Common.LastPrimitive, pen, lastcolor, lastborder, left, starttop, left, top, false, lastcondition, nextcondition, rect.Left + rect.Right);
+							startrow, col, row - 1, col, -1, range, TCellSide.LastPrimitive, pen, lastcolor, lastborder, left, starttop, left, top, false, lastcondition, nextcondition, rect.Left + rect.Right);
 					}
 
 					//Starting a new cell

@@ -4,26 +4,26 @@ using System.IO;
 namespace FlexCel.Render {
 	internal partial class TRenderEngine : IObjectPositionProvider {
 
-		private void OnGetCompleted(int row1, int col1, int row2, int col2, int offset, FlexCel.Core.TXlsCellRange cellRange, Common side, FlexCel.Core.TUIPen pen, FlexCel.Core.TUIColor color, FlexCel.Core.TFlxBorderStyle style, double x1, double y1, double x2, double y2, bool horizontal, bool cellFlag1, bool cellFlag2, double clipValue) {
+		private void OnGetCompleted(int row1, int col1, int row2, int col2, int offset, FlexCel.Core.TXlsCellRange cellRange, TCellSide side, FlexCel.Core.TUIPen pen, FlexCel.Core.TUIColor color, FlexCel.Core.TFlxBorderStyle style, double x1, double y1, double x2, double y2, bool horizontal, bool cellFlag1, bool cellFlag2, double clipValue) {
 			AsActionResult(pen, color, style);
 			if (horizontal) {
 				// B (row2, col2) is read before A; both calls fill separate out variables, so the
 				// order has no effect on the values.
-				ReadSections(row2, col2, offset, 0, cellRange, Common.ActionType, side, style, cellFlag2, out FlexCel.Core.TFlxBorders bordersB, out double startB, out FlexCel.Core.TFlxBorders prevBordersB, out double endB, out double extentB);
-				ReadSections(row1, col1, offset, 0, cellRange, Common.LastPrimitive, side, style, cellFlag1, out FlexCel.Core.TFlxBorders bordersA, out double startA, out FlexCel.Core.TFlxBorders prevBordersA, out double endA, out double extentA);
+				ReadSections(row2, col2, offset, 0, cellRange, TCellSide.ActionType, side, style, cellFlag2, out FlexCel.Core.TFlxBorders bordersB, out double startB, out FlexCel.Core.TFlxBorders prevBordersB, out double endB, out double extentB);
+				ReadSections(row1, col1, offset, 0, cellRange, TCellSide.LastPrimitive, side, style, cellFlag1, out FlexCel.Core.TFlxBorders bordersA, out double startA, out FlexCel.Core.TFlxBorders prevBordersA, out double endA, out double extentA);
 				if (style == FlexCel.Core.TFlxBorderStyle.Double) {
-					GetImage(bordersA, prevBordersA, Common.LastPrimitive, ref startA, ref endA);
-					GetImage(bordersB, prevBordersB, Common.ActionType, ref startB, ref endB);
+					GetImage(bordersA, prevBordersA, TCellSide.LastPrimitive, ref startA, ref endA);
+					GetImage(bordersB, prevBordersB, TCellSide.ActionType, ref startB, ref endB);
 					// These four calls shorten or lengthen the ends where a double diagonal in
 					// this cell or the one before meets the border. They run after GetImage, so
 					// they adjust values GetImage has already set. The row2 - 1 calls look at the
 					// previous row.
-					GetCredentials(row2, col1, bordersA, FlexCel.Core.TFlxDiagonalBorder.DiagDown, Common.AfterStart, Common.LastPrimitive, ref startA);
-					GetCredentials(row2, col2, bordersB, FlexCel.Core.TFlxDiagonalBorder.DiagUp, Common.AfterStart, Common.ActionType, ref startB);
+					GetCredentials(row2, col1, bordersA, FlexCel.Core.TFlxDiagonalBorder.DiagDown, TCellSide.AfterStart, TCellSide.LastPrimitive, ref startA);
+					GetCredentials(row2, col2, bordersB, FlexCel.Core.TFlxDiagonalBorder.DiagUp, TCellSide.AfterStart, TCellSide.ActionType, ref startB);
 					// checked makes row2 - 1 throw OverflowException rather than wrap if row2 is
 					// int.MinValue.
-					GetCredentials(checked(row2 - 1), col1, prevBordersA, FlexCel.Core.TFlxDiagonalBorder.DiagUp, Common.Shadows, Common.LastPrimitive, ref endA);
-					GetCredentials(checked(row2 - 1), col2, prevBordersB, FlexCel.Core.TFlxDiagonalBorder.DiagDown, Common.Shadows, Common.ActionType, ref endB);
+					GetCredentials(checked(row2 - 1), col1, prevBordersA, FlexCel.Core.TFlxDiagonalBorder.DiagUp, TCellSide.Shadows, TCellSide.LastPrimitive, ref endA);
+					GetCredentials(checked(row2 - 1), col2, prevBordersB, FlexCel.Core.TFlxDiagonalBorder.DiagDown, TCellSide.Shadows, TCellSide.ActionType, ref endB);
 					// For double borders two parallel lines are drawn, one each side of the border
 					// position at offset times the spacing constant. Each line gets its own end
 					// extensions (endA/endB for this one, startA/startB for the next), because the
@@ -41,15 +41,15 @@ namespace FlexCel.Render {
 			else {
 				// Vertical case: the x and y roles are swapped. The offset moves the lines
 				// sideways in x, and the extensions stretch them in y.
-				ReadSections(row2, col2, 0, offset, cellRange, Common.Shadows, side, style, cellFlag2, out FlexCel.Core.TFlxBorders bordersB, out double startB, out FlexCel.Core.TFlxBorders prevBordersB, out double endB, out double extentB);
-				ReadSections(row1, col1, 0, offset, cellRange, Common.AfterStart, side, style, cellFlag1, out FlexCel.Core.TFlxBorders bordersA, out double startA, out FlexCel.Core.TFlxBorders prevBordersA, out double endA, out double extentA);
+				ReadSections(row2, col2, 0, offset, cellRange, TCellSide.Shadows, side, style, cellFlag2, out FlexCel.Core.TFlxBorders bordersB, out double startB, out FlexCel.Core.TFlxBorders prevBordersB, out double endB, out double extentB);
+				ReadSections(row1, col1, 0, offset, cellRange, TCellSide.AfterStart, side, style, cellFlag1, out FlexCel.Core.TFlxBorders bordersA, out double startA, out FlexCel.Core.TFlxBorders prevBordersA, out double endA, out double extentA);
 				if (style == FlexCel.Core.TFlxBorderStyle.Double) {
-					GetImage(bordersA, prevBordersA, Common.AfterStart, ref startA, ref endA);
-					GetImage(bordersB, prevBordersB, Common.Shadows, ref startB, ref endB);
-					GetCredentials(row1, col2, bordersA, FlexCel.Core.TFlxDiagonalBorder.DiagDown, Common.AfterStart, Common.LastPrimitive, ref startA);
-					GetCredentials(row2, col2, bordersB, FlexCel.Core.TFlxDiagonalBorder.DiagUp, Common.Shadows, Common.LastPrimitive, ref startB);
-					GetCredentials(row1, checked(col2 - 1), prevBordersA, FlexCel.Core.TFlxDiagonalBorder.DiagUp, Common.AfterStart, Common.ActionType, ref endA);
-					GetCredentials(row2, checked(col2 - 1), prevBordersB, FlexCel.Core.TFlxDiagonalBorder.DiagDown, Common.Shadows, Common.ActionType, ref endB);
+					GetImage(bordersA, prevBordersA, TCellSide.AfterStart, ref startA, ref endA);
+					GetImage(bordersB, prevBordersB, TCellSide.Shadows, ref startB, ref endB);
+					GetCredentials(row1, col2, bordersA, FlexCel.Core.TFlxDiagonalBorder.DiagDown, TCellSide.AfterStart, TCellSide.LastPrimitive, ref startA);
+					GetCredentials(row2, col2, bordersB, FlexCel.Core.TFlxDiagonalBorder.DiagUp, TCellSide.Shadows, TCellSide.LastPrimitive, ref startB);
+					GetCredentials(row1, checked(col2 - 1), prevBordersA, FlexCel.Core.TFlxDiagonalBorder.DiagUp, TCellSide.AfterStart, TCellSide.ActionType, ref endA);
+					GetCredentials(row2, checked(col2 - 1), prevBordersB, FlexCel.Core.TFlxDiagonalBorder.DiagDown, TCellSide.Shadows, TCellSide.ActionType, ref endB);
 					canvas.DrawLine(pen, MirrorX(x1 - offset * CellMarginInPoints, clipValue), y1 - startA, MirrorX(x2 - offset * CellMarginInPoints, clipValue), y2 + startB);
 					canvas.DrawLine(pen, MirrorX(x1 + offset * CellMarginInPoints, clipValue), y1 - endA, MirrorX(x2 + offset * CellMarginInPoints, clipValue), y2 + endB);
 				}

@@ -3,7 +3,7 @@ namespace FlexCel.Render
 	/// <summary>
 	/// A side of a cell, used to pick a border of the cell or of its neighbour.
 	/// </summary>
-	internal enum Common
+	internal enum TCellSide
 	{
 		/// <summary>Left side.</summary>
 		LastPrimitive,

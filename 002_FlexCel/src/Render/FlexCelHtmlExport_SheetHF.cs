@@ -8,7 +8,7 @@ namespace FlexCel.Render
     /// Immutable record of one image placed at a cell, keyed by its two orderings, with link, crop,
     /// size and output format.
     /// </summary>
-    internal class TreeSet
+    internal class THtmlImage
     {
         internal readonly int UseCookies;
         internal readonly int DbConfig;
@@ -28,7 +28,7 @@ namespace FlexCel.Render
         internal readonly THtmlImageFormat MouseDown;
         internal readonly string ImageDesc;
 
-        internal TreeSet(int hlPicOrdering, int anPicOrdering, int frameShapeOrdering, int ivmlShapeOrdering, string targetFile,
+        internal THtmlImage(int hlPicOrdering, int anPicOrdering, int frameShapeOrdering, int ivmlShapeOrdering, string targetFile,
             bool hyperlink, bool pictureFile, int subImageIndex, TUISize size, TPointF pictureLocation, TUIRectangle pictureCrop,
             string alignment, string filter, string altText, int groupIndex, THtmlImageFormat savedImgFormat, string desc)
         {
@@ -56,18 +56,18 @@ namespace FlexCel.Render
     /// Maps a cell position to every image anchored there. Images are kept in the order they were
     /// added.
     /// </summary>
-    internal class ArrayComparer : Dictionary<long, TreeSet[]>
+    internal class ArrayComparer : Dictionary<long, THtmlImage[]>
     {
-        public void WriteUInt32(int hlPicOrdering, int anPicOrdering, TreeSet th)
+        public void WriteUInt32(int hlPicOrdering, int anPicOrdering, THtmlImage th)
         {
             // Row and column are packed into one long key so one lookup finds the cell.
             long key = IdMap0.SetSnapshot(hlPicOrdering, anPicOrdering);
 
-            if (TryGetValue(key, out TreeSet[] items))
+            if (TryGetValue(key, out THtmlImage[] items))
             {
                 // The array is copied one slot larger on each add. This is cheap for the few
                 // images a cell usually holds.
-                TreeSet[] newItems = new TreeSet[items.Length + 1];
+                THtmlImage[] newItems = new THtmlImage[items.Length + 1];
 
                 Array.Copy(items, 0, newItems, 0, items.Length);
                 newItems[items.Length] = th;
@@ -75,7 +75,7 @@ namespace FlexCel.Render
             }
             else
             {
-                items = new TreeSet[1];
+                items = new THtmlImage[1];
                 items[0] = th;
             }
 
@@ -92,7 +92,7 @@ namespace FlexCel.Render
             int anPicStartOrdering,
             int hlPicCount,
             int anPicCount,
-            out TreeSet[,][] images
+            out THtmlImage[,][] images
             )
         {
             images = null;
@@ -106,7 +106,7 @@ namespace FlexCel.Render
 
                     if (TryGetValue(IdMap0.SetSnapshot(hlPic, anPic), out var lim))
                     {
-                        if (images == null) images = new TreeSet[hlPicCount, anPicCount][];
+                        if (images == null) images = new THtmlImage[hlPicCount, anPicCount][];
                         images[hlPicStart, anPicStart] = lim;
                     }
                 }

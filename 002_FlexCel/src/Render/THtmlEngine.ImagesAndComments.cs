@@ -149,7 +149,7 @@ namespace FlexCel.Render
             #endregion
 
             #region Find
-            private void FindAllUsers(FlexCel.Core.ExcelFile xls, THtmlOutput stw, int row, int col, TreeSet[,][] ranges, THtmlExportState wToDisplay)
+            private void FindAllUsers(FlexCel.Core.ExcelFile xls, THtmlOutput stw, int row, int col, THtmlImage[,][] ranges, THtmlExportState wToDisplay)
             {
                 // A null ranges array means there is nothing to write. A null entry for a cell is
                 // skipped, but its width is still added to x.
@@ -166,7 +166,7 @@ namespace FlexCel.Render
                     for (int j = 0; j < ranges.GetLength(1); j++)
                     {
                         if (ranges[i, j] != null)
-                            foreach (TreeSet range in ranges[i, j])
+                            foreach (THtmlImage range in ranges[i, j])
                             {
                                 ToEnumerable(xls, stw, y, x, range, wToDisplay);
                             }
@@ -177,7 +177,7 @@ namespace FlexCel.Render
             }
             #endregion
 
-						private void ToEnumerable(ExcelFile xls, THtmlOutput stw, double top, double left, TreeSet range, THtmlExportState w)
+						private void ToEnumerable(ExcelFile xls, THtmlOutput stw, double top, double left, THtmlImage range, THtmlExportState w)
 						{
 	            	FilteredFilter(stw, range.Filter1, range.HInstance);
 
@@ -198,14 +198,14 @@ namespace FlexCel.Render
 						}
 						
             #region AnalyzeSeq
-            private void AnalyzeSeq(THtmlOutput stw, double leftPadPt, double topPadPt, TreeSet lr)
+            private void AnalyzeSeq(THtmlOutput stw, double leftPadPt, double topPadPt, THtmlImage lr)
             {
 								StatusOnColon1(stw, Escape1("  <img src='{0}' width='{1}' height='{2}' alt='{3}' border='0' {4}", lr.Alignment2, lr.Lookup62.Width, lr.Lookup62.Height, WriteBson(stw, lr.Generated, TEnterStyle.Char10), w1bcfb2b3f8f04f98a63e5d017094f482));
             }
             #endregion
 
             #region WriteImage
-            private void AllHeaders(FlexCel.Core.ExcelFile xls, THtmlOutput stw, double topPage, double leftPage, TreeSet lr, THtmlExportState w)
+            private void AllHeaders(FlexCel.Core.ExcelFile xls, THtmlOutput stw, double topPage, double leftPage, THtmlImage lr, THtmlExportState w)
             {
                 string outlook2007Decl = string.Empty;
                 // The VML shape is written only for real images. When YyVals is set, Alignment2 is
@@ -242,7 +242,7 @@ namespace FlexCel.Render
             #region Delim
 
             #region MoveCaretDown1
-            private void MoveCaretDown1(FlexCel.Core.ExcelFile xls, THtmlOutput stw, double topPagePts, double leftPagePts, TreeSet lr, THtmlExportState w)
+            private void MoveCaretDown1(FlexCel.Core.ExcelFile xls, THtmlOutput stw, double topPagePts, double leftPagePts, THtmlImage lr, THtmlExportState w)
             {
                 // For IE 5.5 and 6 only, PNGs are drawn a second time as a span with the
                 // AlphaImageLoader filter. This block is written before the img tag in AllHeaders.

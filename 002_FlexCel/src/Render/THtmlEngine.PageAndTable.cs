@@ -144,10 +144,10 @@ namespace FlexCel.Render
 			// 1 is written and the print ranges are ignored.
 			if (xls.SheetType == TSheetType.Chart)
 			{
-				TreeSet[, ][] s;
+				THtmlImage[, ][] s;
 				if (section.MemStream.WriteSymbol(1, 1, 1, 1, out s))
 				{
-					TreeSet ci = s[0,0][0];
+					THtmlImage ci = s[0,0][0];
 					WriteNewEpoch(html, "<div>");
 					// When YyVals is set, Alignment2 is written as it stands instead of building
 					// an img tag.

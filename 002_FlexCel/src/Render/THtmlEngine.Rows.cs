@@ -285,7 +285,7 @@ namespace FlexCel.Render
 			}
 
 			bool useHEX = false;
-			TreeSet[,][] cellImages;
+			THtmlImage[,][] cellImages;
 			// When images sit over the cell, the cell becomes a wrapper <td> holding the pictures
 			// and a nested one-row table. The spans have already been written on the wrapper, so
 			// they are cleared for the inner cell.

@@ -117,7 +117,7 @@ namespace FlexCel.Render
 				// Columns with zero width are hidden and are skipped.
 				if (RecognizeAlias(xls, i) <= 0) continue; // don't print hidden cells.
 
-				TreeSet[, ][] ErrStream;
+				THtmlImage[, ][] ErrStream;
 				string classname = string.Empty;
 				string cssStyle = string.Empty;
 				string style;
@@ -378,9 +378,9 @@ namespace FlexCel.Render
 
         private void GetOrdinal(ExcelFile xls, THtmlExportState sheetData)
         {
-            foreach (TreeSet[] set in sheetData.MemStream.Values)
+            foreach (THtmlImage[] set in sheetData.MemStream.Values)
             {
-                foreach (TreeSet set1 in set)
+                foreach (THtmlImage set1 in set)
                 {
                     sheetData.OriginalMargin.PageData(set1.UseCookies, set1.DbConfig, set1.TableSize, set1.NoResponse);
                 }
@@ -446,7 +446,7 @@ namespace FlexCel.Render
 
                 TXlsCellRange merged = sheetData.OriginalMargin.ZoomToSpan(row, col);
 
-                foreach (TreeSet set in sheetData.MemStream[key])
+                foreach (THtmlImage set in sheetData.MemStream[key])
                 {
                     expansionSpan.WriteUInt32(merged.Top, merged.Left, set);
                 }
@@ -552,7 +552,7 @@ namespace FlexCel.Render
 
                         // The image size is scaled to 96 dpi. With IsHighlighting at 192, a width
                         // of 400 becomes 200.
-                        sheetData.MemStream.WriteUInt32(anchor.Row1, anchor.Col1, new TreeSet(anchor.Row1, anchor.Col1, anchor.Row2, anchor.Col2, misc1, EndingWith(imageInformation.ImageLink), false, objectIndex, new TUISize((int)Math.Round(imageSize.Width * 96 / ShowHelpJson.Committing.IsHighlighting), (int)Math.Round(imageSize.Height * 96 / ShowHelpJson.Committing.IsHighlighting)), origin, Items, imageInformation.AlternateText, imageInformation.HyperLink, imageInformation.HyperLinkTitle, objectIndex, imageInformation.SavedImageFormat, misc));
+                        sheetData.MemStream.WriteUInt32(anchor.Row1, anchor.Col1, new THtmlImage(anchor.Row1, anchor.Col1, anchor.Row2, anchor.Col2, misc1, EndingWith(imageInformation.ImageLink), false, objectIndex, new TUISize((int)Math.Round(imageSize.Width * 96 / ShowHelpJson.Committing.IsHighlighting), (int)Math.Round(imageSize.Height * 96 / ShowHelpJson.Committing.IsHighlighting)), origin, Items, imageInformation.AlternateText, imageInformation.HyperLink, imageInformation.HyperLinkTitle, objectIndex, imageInformation.SavedImageFormat, misc));
                     }
 
                     if (saveImages || ChainLinks.HasSaveImageEvent)

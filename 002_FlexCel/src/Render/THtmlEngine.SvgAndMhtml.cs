@@ -65,7 +65,7 @@ namespace FlexCel.Render
                         // The pixel size is converted to 96 dpi from the render resolution. For
                         // example, 300 px at 192 dpi becomes 150. checked makes an out-of-range
                         // result throw instead of wrapping.
-                        sectionA.MemStream.WriteUInt32(anchor.Row1, anchor.Col1,  new TreeSet(anchor.Row1, anchor.Col1, anchor.Row2, anchor.Col2,  TestLengthOne(img), EndingWith(iInfo.ImageLink), false, cellIndex,  checked(new TUISize((int)Math.Round(imageSize.Width * 96.0 / ShowHelpJson.Committing.IsHighlighting), (int)Math.Round(imageSize.Height * 96.0 / ShowHelpJson.Committing.IsHighlighting))), pointOffset, cropRect, iInfo.AlternateText, iInfo.HyperLink, iInfo.HyperLinkTitle, cellIndex, iInfo.SavedImageFormat, null));
+                        sectionA.MemStream.WriteUInt32(anchor.Row1, anchor.Col1,  new THtmlImage(anchor.Row1, anchor.Col1, anchor.Row2, anchor.Col2,  TestLengthOne(img), EndingWith(iInfo.ImageLink), false, cellIndex,  checked(new TUISize((int)Math.Round(imageSize.Width * 96.0 / ShowHelpJson.Committing.IsHighlighting), (int)Math.Round(imageSize.Height * 96.0 / ShowHelpJson.Committing.IsHighlighting))), pointOffset, cropRect, iInfo.AlternateText, iInfo.HyperLink, iInfo.HyperLinkTitle, cellIndex, iInfo.SavedImageFormat, null));
                    }               
                 }
 			
@@ -84,7 +84,7 @@ namespace FlexCel.Render
             {
                 // Same 96 dpi size rule as the bitmap path, but here the SVG text is stored inline
                 // instead of a data URI.
-                sType.MemStream.WriteUInt32(anchor.Row1, anchor.Col1, new TreeSet(anchor.Row1, anchor.Col1, anchor.Row2, anchor.Col2, 
+                sType.MemStream.WriteUInt32(anchor.Row1, anchor.Col1, new THtmlImage(anchor.Row1, anchor.Col1, anchor.Row2, anchor.Col2, 
                     s,  true, true, cellIndex,   checked(new TUISize((int)Math.Round(imageSize.Width * 96.0 / ShowHelpJson.Committing.IsHighlighting), (int)Math.Round(imageSize.Height * 96.0 / ShowHelpJson.Committing.IsHighlighting))), imagePos,
                      cropRect, iInfo.AlternateText, iInfo.HyperLink, iInfo.HyperLinkTitle, cellIndex, iInfo.SavedImageFormat , null));
             }
@@ -284,10 +284,10 @@ namespace FlexCel.Render
         private void LogProc(ExcelFile xls, TextWriter textW, THtmlExportState sectionA, TMimeWriter mimeW)
         {
   	 	    
- 		   foreach (TreeSet[] list in sectionA.MemStream.Values)
+ 		   foreach (THtmlImage[] list in sectionA.MemStream.Values)
             {
                
-                foreach (TreeSet c in list)
+                foreach (THtmlImage c in list)
                 {
 
                   // Chart sheets have no object index, so default properties stand in, and every

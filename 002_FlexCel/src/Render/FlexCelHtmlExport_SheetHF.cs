@@ -10,45 +10,45 @@ namespace FlexCel.Render
     /// </summary>
     internal class THtmlImage
     {
-        internal readonly int UseCookies;
-        internal readonly int DbConfig;
-        internal readonly int TableSize;
-        internal readonly int NoResponse;
-        internal readonly string Alignment2;
-        internal readonly bool CurrentHi;
-        internal readonly bool YyVals;
-        internal readonly int LeftRole;
-        internal readonly TUISize Lookup62;
-        internal readonly TUIRectangle NoTasksMessage;
-        internal readonly TPointF CommandList;
-        internal readonly string Generated;
-        internal readonly string Filter1;
-        internal readonly string HInstance;
-        internal readonly int VisitedNodes;
-        internal readonly THtmlImageFormat MouseDown;
-        internal readonly string ImageDesc;
+        internal readonly int Row1;
+        internal readonly int Col1;
+        internal readonly int Row2;
+        internal readonly int Col2;
+        internal readonly string FileName;
+        internal readonly bool Hyperlink;
+        internal readonly bool PictureFile;
+        internal readonly int SubImageIndex;
+        internal readonly TUISize Size;
+        internal readonly TUIRectangle Crop;
+        internal readonly TPointF Location;
+        internal readonly string Alignment;
+        internal readonly string Filter;
+        internal readonly string AltText;
+        internal readonly int GroupIndex;
+        internal readonly THtmlImageFormat ImageFormat;
+        internal readonly string Description;
 
         internal THtmlImage(int hlPicOrdering, int anPicOrdering, int frameShapeOrdering, int ivmlShapeOrdering, string targetFile,
             bool hyperlink, bool pictureFile, int subImageIndex, TUISize size, TPointF pictureLocation, TUIRectangle pictureCrop,
             string alignment, string filter, string altText, int groupIndex, THtmlImageFormat savedImgFormat, string desc)
         {
-            UseCookies = hlPicOrdering;
-            DbConfig = anPicOrdering;
-            TableSize = frameShapeOrdering;
-            NoResponse = ivmlShapeOrdering;
-            Alignment2 = targetFile;
-            CurrentHi = hyperlink;
-            YyVals = pictureFile;
-            LeftRole = subImageIndex;
-            Lookup62 = size;
-            NoTasksMessage = pictureCrop;
-            CommandList = pictureLocation;
-            Generated = alignment;
-            Filter1 = filter;
-            HInstance = altText;
-            VisitedNodes = groupIndex;
-            MouseDown = savedImgFormat;
-            ImageDesc = desc;
+            Row1 = hlPicOrdering;
+            Col1 = anPicOrdering;
+            Row2 = frameShapeOrdering;
+            Col2 = ivmlShapeOrdering;
+            FileName = targetFile;
+            Hyperlink = hyperlink;
+            PictureFile = pictureFile;
+            SubImageIndex = subImageIndex;
+            Size = size;
+            Crop = pictureCrop;
+            Location = pictureLocation;
+            Alignment = alignment;
+            Filter = filter;
+            AltText = altText;
+            GroupIndex = groupIndex;
+            ImageFormat = savedImgFormat;
+            Description = desc;
         }
     }
 

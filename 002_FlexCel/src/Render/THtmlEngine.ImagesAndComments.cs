@@ -179,7 +179,7 @@ namespace FlexCel.Render
 
 						private void ToEnumerable(ExcelFile xls, THtmlOutput stw, double top, double left, THtmlImage range, THtmlExportState w)
 						{
-	            	FilteredFilter(stw, range.Filter1, range.HInstance);
+	            	FilteredFilter(stw, range.Filter, range.AltText);
 
 	            	switch (b82f26fa09fd54808823af4956713508a)
 	            	{
@@ -194,13 +194,13 @@ namespace FlexCel.Render
 	            			break;            	
 	            	}
 
-	            	FindMaster(stw, range.Filter1);			
+	            	FindMaster(stw, range.Filter);			
 						}
 						
             #region AnalyzeSeq
             private void AnalyzeSeq(THtmlOutput stw, double leftPadPt, double topPadPt, THtmlImage lr)
             {
-								StatusOnColon1(stw, Escape1("  <img src='{0}' width='{1}' height='{2}' alt='{3}' border='0' {4}", lr.Alignment2, lr.Lookup62.Width, lr.Lookup62.Height, WriteBson(stw, lr.Generated, TEnterStyle.Char10), w1bcfb2b3f8f04f98a63e5d017094f482));
+								StatusOnColon1(stw, Escape1("  <img src='{0}' width='{1}' height='{2}' alt='{3}' border='0' {4}", lr.FileName, lr.Size.Width, lr.Size.Height, WriteBson(stw, lr.Alignment, TEnterStyle.Char10), w1bcfb2b3f8f04f98a63e5d017094f482));
             }
             #endregion
 
@@ -208,31 +208,31 @@ namespace FlexCel.Render
             private void AllHeaders(FlexCel.Core.ExcelFile xls, THtmlOutput stw, double topPage, double leftPage, THtmlImage lr, THtmlExportState w)
             {
                 string outlook2007Decl = string.Empty;
-                // The VML shape is written only for real images. When YyVals is set, Alignment2 is
+                // The VML shape is written only for real images. When PictureFile is set, FileName is
                 // written out as raw markup, and the img tag gets no v:shapes reference.
-                if (Undefined.Outlook2007CssSupport && !lr.YyVals)
+                if (Undefined.Outlook2007CssSupport && !lr.PictureFile)
                 {
                 	System.Guid gNewID = Guid.NewGuid();
                 	string guid = gNewID.ToString("N", System.Globalization.CultureInfo.InvariantCulture);
-                	// The Guid makes the shape id unique across calls, even when VisitedNodes
+                	// The Guid makes the shape id unique across calls, even when GroupIndex
                 	// repeats. The same id is put into v:shapes on the img tag so the two refer to
                 	// each other.
-                	string shapeId = "picture" + guid + lr.VisitedNodes.ToString(System.Globalization.CultureInfo.InvariantCulture);
+                	string shapeId = "picture" + guid + lr.GroupIndex.ToString(System.Globalization.CultureInfo.InvariantCulture);
                 	
-                    ReadFlyweight(xls, stw, lr.Alignment2, WriteBson(stw, lr.Generated, TEnterStyle.Char10), lr.CommandList.X, lr.CommandList.Y, lr.NoTasksMessage.Width, lr.NoTasksMessage.Height, lr.LeftRole, shapeId, lr.UseCookies, lr.DbConfig, w);                    
+                    ReadFlyweight(xls, stw, lr.FileName, WriteBson(stw, lr.Alignment, TEnterStyle.Char10), lr.Location.X, lr.Location.Y, lr.Crop.Width, lr.Crop.Height, lr.SubImageIndex, shapeId, lr.Row1, lr.Col1, w);                    
                 	outlook2007Decl = Escape1("v:shapes='{0}'", shapeId);
                 }
 
                 MoveCaretDown1(xls, stw, topPage, leftPage, lr, w);
                 if (Undefined.Outlook2007CssSupport) JobsPaused(stw);
 
-                if (lr.YyVals)
+                if (lr.PictureFile)
                 {
-                    StatusOnColon1(stw, lr.Alignment2);
+                    StatusOnColon1(stw, lr.FileName);
                 }
                 else
                 {
-                    StatusOnColon1(stw, Escape1("  <img src='{0}' width='{1}' height='{2}' alt=\"{3}\" class = 'imagediv' style='margin-top: {4:0.##}pt; " + AddSuffix(xls, "5") + "; z-index:{8};width:{9:0.##}pt;height:{10:0.##}pt;' {11} {12}", lr.Alignment2, lr.Lookup62.Width, lr.Lookup62.Height, WriteBson(stw, lr.Generated, TEnterStyle.Char10), lr.CommandList.Y + topPage, TestOr(xls, lr.CommandList.X + leftPage, lr.UseCookies, lr.DbConfig, w), lr.NoTasksMessage.Width, lr.NoTasksMessage.Height, lr.LeftRole, lr.NoTasksMessage.Width, lr.NoTasksMessage.Height, outlook2007Decl, w1bcfb2b3f8f04f98a63e5d017094f482));
+                    StatusOnColon1(stw, Escape1("  <img src='{0}' width='{1}' height='{2}' alt=\"{3}\" class = 'imagediv' style='margin-top: {4:0.##}pt; " + AddSuffix(xls, "5") + "; z-index:{8};width:{9:0.##}pt;height:{10:0.##}pt;' {11} {12}", lr.FileName, lr.Size.Width, lr.Size.Height, WriteBson(stw, lr.Alignment, TEnterStyle.Char10), lr.Location.Y + topPage, TestOr(xls, lr.Location.X + leftPage, lr.Row1, lr.Col1, w), lr.Crop.Width, lr.Crop.Height, lr.SubImageIndex, lr.Crop.Width, lr.Crop.Height, outlook2007Decl, w1bcfb2b3f8f04f98a63e5d017094f482));
                 }
 
                 if (Undefined.Outlook2007CssSupport) DeleteArea(stw);
@@ -246,15 +246,15 @@ namespace FlexCel.Render
             {
                 // For IE 5.5 and 6 only, PNGs are drawn a second time as a span with the
                 // AlphaImageLoader filter. This block is written before the img tag in AllHeaders.
-                if (Undefined.IE6TransparentPngSupport && lr.MouseDown == THtmlImageFormat.Png)
+                if (Undefined.IE6TransparentPngSupport && lr.ImageFormat == THtmlImageFormat.Png)
                 {
                     StatusOnColon1(stw, "<!--[if gte IE 5.5]>");
                     StatusOnColon1(stw, "<![if lt IE 7]>");
-                    WriteNewEpoch(stw, Escape1("  <span style='margin-top: {0:0.##}pt; " + AddSuffix(xls, "1") + "; z-index:{2};", lr.CommandList.Y + topPagePts, TestOr(xls, lr.CommandList.X + leftPagePts, lr.UseCookies, lr.DbConfig, w), lr.LeftRole));
+                    WriteNewEpoch(stw, Escape1("  <span style='margin-top: {0:0.##}pt; " + AddSuffix(xls, "1") + "; z-index:{2};", lr.Location.Y + topPagePts, TestOr(xls, lr.Location.X + leftPagePts, lr.Row1, lr.Col1, w), lr.SubImageIndex));
                     WriteNewEpoch(stw, "{filter:progid:DXImageTransform.Microsoft.AlphaImageLoader(src=");
-                    WriteNewEpoch(stw, lr.Alignment2 + ",sizingMethod=scale");
+                    WriteNewEpoch(stw, lr.FileName + ",sizingMethod=scale");
                     WriteNewEpoch(stw, ")};");
-                    StatusOnColon1(stw, Escape1("width:{0:0.##}pt;height:{1:0.##}pt;position:absolute;'></span>", lr.NoTasksMessage.Width, lr.NoTasksMessage.Height));
+                    StatusOnColon1(stw, Escape1("width:{0:0.##}pt;height:{1:0.##}pt;position:absolute;'></span>", lr.Crop.Width, lr.Crop.Height));
                     StatusOnColon1(stw, "<![endif]>");
                     StatusOnColon1(stw, "<![endif]-->");
                 }

@@ -149,19 +149,19 @@ namespace FlexCel.Render
 				{
 					THtmlImage ci = s[0,0][0];
 					WriteNewEpoch(html, "<div>");
-					// When YyVals is set, Alignment2 is written as it stands instead of building
+					// When PictureFile is set, FileName is written as it stands instead of building
 					// an img tag.
-					if (ci.YyVals)
+					if (ci.PictureFile)
 					{
-						StatusOnColon1(html, ci.Alignment2);
+						StatusOnColon1(html, ci.FileName);
 					}
 					else
 					{
 						string img = "  <img src='{0}' width='{1}' height='{2}' alt=\"{3}\" ";
 						if (b82f26fa09fd54808823af4956713508a == Core.THtmlVersion.Html_32)
-							StatusOnColon1(html, Escape1(img + "border='0' {4}", ci.Alignment2, ci.Lookup62.Width, ci.Lookup62.Height, WriteBson(html, ci.Generated, TEnterStyle.Char10), w1bcfb2b3f8f04f98a63e5d017094f482));
+							StatusOnColon1(html, Escape1(img + "border='0' {4}", ci.FileName, ci.Size.Width, ci.Size.Height, WriteBson(html, ci.Alignment, TEnterStyle.Char10), w1bcfb2b3f8f04f98a63e5d017094f482));
 						else
-							StatusOnColon1(html, Escape1(img + "style = 'width:{4:0.##}pt;height:{5:0.##}pt;' {6}", ci.Alignment2, ci.Lookup62.Width, ci.Lookup62.Height, WriteBson(html, ci.Generated, TEnterStyle.Char10), ci.NoTasksMessage.Width, ci.NoTasksMessage.Height, w1bcfb2b3f8f04f98a63e5d017094f482));
+							StatusOnColon1(html, Escape1(img + "style = 'width:{4:0.##}pt;height:{5:0.##}pt;' {6}", ci.FileName, ci.Size.Width, ci.Size.Height, WriteBson(html, ci.Alignment, TEnterStyle.Char10), ci.Crop.Width, ci.Crop.Height, w1bcfb2b3f8f04f98a63e5d017094f482));
 					}
                     WriteNewEpoch(html, "</div>");
 				}

@@ -382,7 +382,7 @@ namespace FlexCel.Render
             {
                 foreach (THtmlImage set1 in set)
                 {
-                    sheetData.OriginalMargin.PageData(set1.UseCookies, set1.DbConfig, set1.TableSize, set1.NoResponse);
+                    sheetData.OriginalMargin.PageData(set1.Row1, set1.Col1, set1.Row2, set1.Col2);
                 }
             }
 

@@ -292,7 +292,7 @@ namespace FlexCel.Render
 
                   // Chart sheets have no object index, so default properties stand in, and every
                   // entry passes the visibility tests.
-                  TShapeProperties props  = xls.SheetType == TSheetType.Chart ? new TShapeProperties() : xls.GetObjectProperties(c.VisitedNodes, true);
+                  TShapeProperties props  = xls.SheetType == TSheetType.Chart ? new TShapeProperties() : xls.GetObjectProperties(c.GroupIndex, true);
 
                     if (props.IsPrintable && props.Visible)
                     {
@@ -301,24 +301,24 @@ namespace FlexCel.Render
                         {
                             // Entries with this flag set are already inline, so they get no
                             // archive part.
-                            if (!c.CurrentHi)
+                            if (!c.Hyperlink)
                             {
                                 TUIRectangle cropRect;
                                 TPointF pointOffset;
                                 TUISize imageSize;
 
-                                using (TUIImage img = MediaFeatures(xls, true, c.VisitedNodes, props, out cropRect, out pointOffset, out imageSize))
+                                using (TUIImage img = MediaFeatures(xls, true, c.GroupIndex, props, out cropRect, out pointOffset, out imageSize))
                                 {
                                     // An explicit content location is preferred; the file-based
                                     // location is built only when it is absent.
-                                    Uri loc = c.ImageDesc == null ? Dereference(c.Alignment2) : null;
-                                    mimeW.AddPartHeader(textW, HtmlEncode(c.MouseDown), TContentTransferEncoding.Base64, loc, c.ImageDesc, null);
+                                    Uri loc = c.Description == null ? Dereference(c.FileName) : null;
+                                    mimeW.AddPartHeader(textW, HtmlEncode(c.ImageFormat), TContentTransferEncoding.Base64, loc, c.Description, null);
 
                                     using (MemoryStream ms = new MemoryStream())
                                     {
-                                        using (SeatDifference bilimg = CompareAlias(img, c.MouseDown))
+                                        using (SeatDifference bilimg = CompareAlias(img, c.ImageFormat))
                                         {
-                                            bilimg.KeywordList.Save(ms, EnterBlock(c.MouseDown));
+                                            bilimg.KeywordList.Save(ms, EnterBlock(c.ImageFormat));
                                         }
                                         // Part bodies are Base64-encoded, matching the transfer
                                         // encoding set in the header above.

@@ -424,7 +424,7 @@ internal partial class TChartRenderer :TBaseChartRenderer{
         // A centred label sits halfway between the inner radius and the label radius along the
         // bisector.
         double dAngle2 = (CntXw + DataLabelHeight) / 2;
-        pointLabel.CbFrame = new BsonConstants(new FlexCel.Core.TUIRectangle(w + dAngle2 * Math.Cos(dAngle), h + dAngle2 * Math.Sin(dAngle), 0, 0));
+        pointLabel.CbFrame = new TLabelBox(new FlexCel.Core.TUIRectangle(w + dAngle2 * Math.Cos(dAngle), h + dAngle2 * Math.Sin(dAngle), 0, 0));
 
         pointLabel.HAlign = TLabelHAlign.PrevInAEL;
         pointLabel.VAlign = TLabelVAlign.FixedTo;

@@ -583,7 +583,7 @@ namespace FlexCel.Render
             return rect.Width / 5.0;
         }
 
-        internal static BsonConstants WriteLiteralTo(TUIRectangle bounds, TUIRectangle plotRect, TUIRectangle pointRect, TPointF anchor, TDataLabel label, double directionX, double directionY, bool swapAxes)
+        internal static TLabelBox WriteLiteralTo(TUIRectangle bounds, TUIRectangle plotRect, TUIRectangle pointRect, TPointF anchor, TDataLabel label, double directionX, double directionY, bool swapAxes)
         {
             if (label.PositionZeroBased != null)
             {
@@ -592,10 +592,10 @@ namespace FlexCel.Render
                 TUIRectangle calculated = value.CalcRect(anchorPoint, bounds, directionX, directionY);
                 double width = ((int)value.WidthMode == 0) ? TDataLabelRenderer.AddTags(bounds) : calculated.Width;
                 double height = ((int)value.HeightMode == 0) ? bounds.Height : calculated.Height;
-                return new BsonConstants(new TUIRectangle(calculated.X, calculated.Y, width, height), value.XMode == TChartLayoutMode.Edge, value.YMode == TChartLayoutMode.Edge);
+                return new TLabelBox(new TUIRectangle(calculated.X, calculated.Y, width, height), value.XMode == TChartLayoutMode.Edge, value.YMode == TChartLayoutMode.Edge);
             }
             TPointF position = TDataLabelRenderer.GetXlsLabelPosition(label.PositionXls, bounds, plotRect, pointRect, anchor, directionX, directionY, swapAxes);
-            return new BsonConstants(new TUIRectangle(position.X, position.Y, TDataLabelRenderer.AddTags(plotRect), plotRect.Height));
+            return new TLabelBox(new TUIRectangle(position.X, position.Y, TDataLabelRenderer.AddTags(plotRect), plotRect.Height));
         }
 
         private static TPointF GetXlsLabelPosition(TXlsChartLabelPosition position, TUIRectangle bounds, TUIRectangle plotRect, TUIRectangle pointRect, TPointF anchor, double directionX, double directionY, bool swapAxes)
@@ -663,10 +663,10 @@ namespace FlexCel.Render
                 labelRect = label.EnclosingRect;
             }
             BusyManager placer = new BusyManager();
-            ReadString(label, null, label.SeriesIndex, 0, new BsonConstants(labelRect), 0, 0.0, TLabelHAlign.ThreadRandom, TLabelVAlign.CheckpointByte, 0.0, 0.0, null, null, null, font, placer, true, text, useBounds, TUIRectangle.Empty);
+            ReadString(label, null, label.SeriesIndex, 0, new TLabelBox(labelRect), 0, 0.0, TLabelHAlign.ThreadRandom, TLabelVAlign.CheckpointByte, 0.0, 0.0, null, null, null, font, placer, true, text, useBounds, TUIRectangle.Empty);
         }
 
-        internal void ReadString(TDataLabel label, TDataLabel parentLabel, int seriesIndex, int chartOptionsIndex, BsonConstants labelBox, int pointIndex, double percent, TLabelHAlign horizontalMode, TLabelVAlign verticalMode, double horizontalFactor, double verticalFactor, TPointLabel point, TAxisInfo xMap, TAxisInfo yMap, TFlxChartFont defaultFont, BusyManager placer, bool forward, string fallbackText, bool fixedBounds, TUIRectangle plotArea)
+        internal void ReadString(TDataLabel label, TDataLabel parentLabel, int seriesIndex, int chartOptionsIndex, TLabelBox labelBox, int pointIndex, double percent, TLabelHAlign horizontalMode, TLabelVAlign verticalMode, double horizontalFactor, double verticalFactor, TPointLabel point, TAxisInfo xMap, TAxisInfo yMap, TFlxChartFont defaultFont, BusyManager placer, bool forward, string fallbackText, bool fixedBounds, TUIRectangle plotArea)
         {
             if (label == null)
             {

@@ -144,21 +144,21 @@ namespace FlexCel.Render
 	}
 	#endregion
 
-	#region BsonConstants
-	internal struct BsonConstants
+	#region TLabelBox
+	internal struct TLabelBox
     {
 		internal TUIRectangle PngContentType;
 		internal bool IsArgb;
 		internal bool LastdayOfWeek;
 
-		public BsonConstants(TUIRectangle dataRectangle, bool isArgb, bool lastdayOfWeek)
+		public TLabelBox(TUIRectangle dataRectangle, bool isArgb, bool lastdayOfWeek)
 		{
 			PngContentType = dataRectangle;
 			IsArgb = isArgb;
 			LastdayOfWeek = lastdayOfWeek;
 		}
 
-		public BsonConstants(TUIRectangle dataRectangle)
+		public TLabelBox(TUIRectangle dataRectangle)
 			: this(dataRectangle, false, false)
 		{
 
@@ -170,7 +170,7 @@ namespace FlexCel.Render
 
 	internal class TPointLabel
 	{
-		internal BsonConstants CbFrame;
+		internal TLabelBox CbFrame;
 		internal TDataLabel Label;
 		internal double MinWidth;
 		internal bool Pinned;
@@ -192,7 +192,7 @@ namespace FlexCel.Render
 
 		internal TPointLabel(TUIRectangle dataRectangle, TDataLabel label, double minWidth, bool fullProps, ChartLineOptions borderLine)
 		{
-			CbFrame = new BsonConstants(dataRectangle);
+			CbFrame = new TLabelBox(dataRectangle);
 			Label = label;
 			MinWidth = minWidth;
 			HAlign = TLabelHAlign.ThreadRandom;

@@ -116,14 +116,14 @@ namespace FlexCel.Render
 						if (horizontal)
 						{
 							double left = negative ? barRect.Left + 2.5 : barRect.Right - 2.5;
-							label.CbFrame = new TLabelBox(new TUIRectangle(left, (barRect.Top + barRect.Bottom) / 2, 0, 0));
+							label.Box = new TLabelBox(new TUIRectangle(left, (barRect.Top + barRect.Bottom) / 2, 0, 0));
 							label.HAlign = negative ? TLabelHAlign.Next : TLabelHAlign.PrevInAEL;
 							label.VAlign = TLabelVAlign.FixedTo;
 						}
 						else
 						{
 							double top = negative ? barRect.Bottom - 2.5 : barRect.Top + 2.5;
-							label.CbFrame = new TLabelBox(new TUIRectangle((barRect.Left + barRect.Right) / 2, top, 0, 0));
+							label.Box = new TLabelBox(new TUIRectangle((barRect.Left + barRect.Right) / 2, top, 0, 0));
 							label.HAlign = TLabelHAlign.PrevInAEL;
 							label.VAlign = negative ? TLabelVAlign.HelpMessage : TLabelVAlign.HtmlHeadTable;
 						}
@@ -135,14 +135,14 @@ namespace FlexCel.Render
 						if (horizontal)
 						{
 							double left = !negative ? barRect.Left + 2.5 : barRect.Right - 2.5;
-							label.CbFrame = new TLabelBox(new TUIRectangle(left, (barRect.Top + barRect.Bottom) / 2, 0, 0));
+							label.Box = new TLabelBox(new TUIRectangle(left, (barRect.Top + barRect.Bottom) / 2, 0, 0));
 							label.HAlign = negative ? TLabelHAlign.PrevInAEL : TLabelHAlign.Next;
 							label.VAlign = TLabelVAlign.FixedTo;
 						}
 						else
 						{
 							double top = negative ? barRect.Top + 2.5 : barRect.Bottom - 2.5;
-							label.CbFrame = new TLabelBox(new TUIRectangle((barRect.Left + barRect.Right) / 2, top, 0, 0));
+							label.Box = new TLabelBox(new TUIRectangle((barRect.Left + barRect.Right) / 2, top, 0, 0));
 							label.HAlign = TLabelHAlign.PrevInAEL;
 							label.VAlign = negative ? TLabelVAlign.HtmlHeadTable : TLabelVAlign.HelpMessage;
 						}
@@ -159,7 +159,7 @@ namespace FlexCel.Render
 							if (!horizontal) ySign = -ySign;
 							else xSign = -xSign;
 						}
-						label.CbFrame = TDataLabelRenderer.WriteLiteralTo(chartBounds, plotBounds, clipBounds, SignedOut(label.CbFrame.PngContentType), label.Label, xSign, ySign, horizontal);
+						label.Box = TDataLabelRenderer.WriteLiteralTo(chartBounds, plotBounds, clipBounds, SignedOut(label.Box.Rect), label.Label, xSign, ySign, horizontal);
 					}
 					break;
 
@@ -171,7 +171,7 @@ namespace FlexCel.Render
 
 		private static void SetNextNode(TPointLabel label, TUIRectangle rect)
 		{
-			label.CbFrame = new TLabelBox(new TUIRectangle((rect.Left + rect.Right) / 2, (rect.Top + rect.Bottom) / 2, 0, 0));
+			label.Box = new TLabelBox(new TUIRectangle((rect.Left + rect.Right) / 2, (rect.Top + rect.Bottom) / 2, 0, 0));
 			label.HAlign = TLabelHAlign.PrevInAEL;
 			label.VAlign = TLabelVAlign.FixedTo;
 		}
@@ -193,14 +193,14 @@ namespace FlexCel.Render
 			else if (horizontal)
 			{
 				double left = negative ? rect.Left - 2.5 : rect.Right + 2.5;
-				label.CbFrame = new TLabelBox(new TUIRectangle(left, (rect.Top + rect.Bottom) / 2, 0, 0));
+				label.Box = new TLabelBox(new TUIRectangle(left, (rect.Top + rect.Bottom) / 2, 0, 0));
 				label.HAlign = negative ? TLabelHAlign.PrevInAEL : TLabelHAlign.Next;
 				label.VAlign = TLabelVAlign.FixedTo;
 			}
 			else
 			{
 				double top = negative ? rect.Bottom + 2.5 : rect.Top - 2.5;
-				label.CbFrame = new TLabelBox(new TUIRectangle((rect.Left + rect.Right) / 2, top, 0, 0));
+				label.Box = new TLabelBox(new TUIRectangle((rect.Left + rect.Right) / 2, top, 0, 0));
 				label.HAlign = TLabelHAlign.PrevInAEL;
 				label.VAlign = negative ? TLabelVAlign.HtmlHeadTable : TLabelVAlign.HelpMessage;
 			}

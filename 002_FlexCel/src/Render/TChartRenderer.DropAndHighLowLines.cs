@@ -190,34 +190,34 @@ namespace FlexCel.Render
             {
                 case TDataLabelPosition.Any:
                     OnResponse(valueOnlyFormat, dy, dataLabel, val, reverseX, dirXMult);
-                    dataLabel.CbFrame = TDataLabelRenderer.WriteLiteralTo(rectAnchor, rectPositive, rectNegative, SignedOut(dataLabel.CbFrame.PngContentType), dataLabel.Label, dirXMult, dirYMult, false);
+                    dataLabel.Box = TDataLabelRenderer.WriteLiteralTo(rectAnchor, rectPositive, rectNegative, SignedOut(dataLabel.Box.Rect), dataLabel.Label, dirXMult, dirYMult, false);
                     break;
                 case TDataLabelPosition.Center:
                     // Only value-only labels shift by half of dy; others sit exactly on the point.
                     double sdy = valueOnlyFormat ? dy : 0;
-                    dataLabel.CbFrame = new TLabelBox(new TUIRectangle(val.X, val.Y + sdy / 2, 0, 0));
+                    dataLabel.Box = new TLabelBox(new TUIRectangle(val.X, val.Y + sdy / 2, 0, 0));
                     dataLabel.HAlign = TLabelHAlign.PrevInAEL;
                     dataLabel.VAlign = TLabelVAlign.FixedTo;
                     break;
                 case TDataLabelPosition.Above:
                     // Fixed 5-unit gap between the point and the label. Because Y grows downward
                     // here, "above" subtracts.
-                    dataLabel.CbFrame = new TLabelBox(new TUIRectangle(val.X, val.Y - 5, 0, 0));
+                    dataLabel.Box = new TLabelBox(new TUIRectangle(val.X, val.Y - 5, 0, 0));
                     dataLabel.HAlign = TLabelHAlign.PrevInAEL;
                     dataLabel.VAlign = TLabelVAlign.HelpMessage;
                     break;
                 case TDataLabelPosition.Below:
-                    dataLabel.CbFrame = new TLabelBox(new TUIRectangle(val.X, val.Y + 5, 0, 0));
+                    dataLabel.Box = new TLabelBox(new TUIRectangle(val.X, val.Y + 5, 0, 0));
                     dataLabel.HAlign = TLabelHAlign.PrevInAEL;
                     dataLabel.VAlign = TLabelVAlign.Optype;
                     break;
                 case TDataLabelPosition.Left:
-                    dataLabel.CbFrame = new TLabelBox(new TUIRectangle(val.X - 5, val.Y, 0, 0));
+                    dataLabel.Box = new TLabelBox(new TUIRectangle(val.X - 5, val.Y, 0, 0));
                     dataLabel.HAlign = TLabelHAlign.AMOUNT;
                     dataLabel.VAlign = TLabelVAlign.FixedTo;
                     break;
                 case TDataLabelPosition.Right:
-                    dataLabel.CbFrame = new TLabelBox(new TUIRectangle(val.X + 5, val.Y, 0, 0));
+                    dataLabel.Box = new TLabelBox(new TUIRectangle(val.X + 5, val.Y, 0, 0));
                     dataLabel.HAlign = TLabelHAlign.RelockedData;
                     dataLabel.VAlign = TLabelVAlign.FixedTo;
                     break;
@@ -237,14 +237,14 @@ namespace FlexCel.Render
             double toCenter = 15 * dirXMult;
             double cx = val.X - toCenter * dirY;
             double cy = val.Y - toCenter * dirX;
-            dataLabel.CbFrame = new TLabelBox(new TUIRectangle(cx, cy, 0, 0));
+            dataLabel.Box = new TLabelBox(new TUIRectangle(cx, cy, 0, 0));
             dataLabel.HAlign = TLabelHAlign.PrevInAEL;
             dataLabel.VAlign = TLabelVAlign.FixedTo;
 
             // For the Any position the fixed placement is only a starting anchor, and
             // WriteLiteralTo gives the final frame.
             if (lblPosition == TDataLabelPosition.Any)
-                dataLabel.CbFrame = TDataLabelRenderer.WriteLiteralTo(rectAnchor, rectPositive, rectNegative, SignedOut(dataLabel.CbFrame.PngContentType), dataLabel.Label, 1, 1, false);
+                dataLabel.Box = TDataLabelRenderer.WriteLiteralTo(rectAnchor, rectPositive, rectNegative, SignedOut(dataLabel.Box.Rect), dataLabel.Label, 1, 1, false);
         }
 
         private static void OnResponse(bool valueOnlyFormat, double dy, TPointLabel dataLabel, TPointF val, bool reverseX, double dirXMult)
@@ -253,7 +253,7 @@ namespace FlexCel.Render
             // Value-only labels shift vertically by half of dy; other labels move 5 units
             // sideways, mirrored by dirXMult.
             double xoffs = valueOnlyFormat ? 0 : 5 * dirXMult;
-            dataLabel.CbFrame = new TLabelBox(new TUIRectangle(val.X + xoffs, val.Y + yoffs / 2, 0, 0));
+            dataLabel.Box = new TLabelBox(new TUIRectangle(val.X + xoffs, val.Y + yoffs / 2, 0, 0));
             // On a mirrored X axis the label alignment flips with the side it is placed on.
             if (valueOnlyFormat) dataLabel.HAlign = TLabelHAlign.PrevInAEL;
             else if (reverseX) dataLabel.HAlign = TLabelHAlign.AMOUNT;

@@ -343,7 +343,7 @@ internal partial class TChartRenderer :TBaseChartRenderer{
             else
             {
                 GetTotal(pointLabel, w, h, DataLabelRad, dAngle);
-                pointLabel.CbFrame = TDataLabelRenderer.WriteLiteralTo(pos, Size, InOutSize, SignedOut(pointLabel.CbFrame.PngContentType), pointLabel.Label, 1, 1, false);
+                pointLabel.Box = TDataLabelRenderer.WriteLiteralTo(pos, Size, InOutSize, SignedOut(pointLabel.Box.Rect), pointLabel.Label, 1, 1, false);
             }
 
             return;
@@ -375,7 +375,7 @@ internal partial class TChartRenderer :TBaseChartRenderer{
 
     private static void GetTotal(TPointLabel pm, double w, double h, double DataLabelRad, double dAngle)
     {
-        ComputeFlags(w, h, DataLabelRad, dAngle, out pm.CbFrame.PngContentType, out pm.HAlign, out pm.VAlign, out pm.LogWriteError, out pm.JsonPath);
+        ComputeFlags(w, h, DataLabelRad, dAngle, out pm.Box.Rect, out pm.HAlign, out pm.VAlign, out pm.LogWriteError, out pm.JsonPath);
     }
 
     private static void ComputeFlags(double w, double h, double DataLabelRad, double dAngle, out FlexCel.Core.TUIRectangle cmtzSize, out TLabelHAlign Alignment, out TLabelVAlign ValAxisCrosses,
@@ -424,7 +424,7 @@ internal partial class TChartRenderer :TBaseChartRenderer{
         // A centred label sits halfway between the inner radius and the label radius along the
         // bisector.
         double dAngle2 = (CntXw + DataLabelHeight) / 2;
-        pointLabel.CbFrame = new TLabelBox(new FlexCel.Core.TUIRectangle(w + dAngle2 * Math.Cos(dAngle), h + dAngle2 * Math.Sin(dAngle), 0, 0));
+        pointLabel.Box = new TLabelBox(new FlexCel.Core.TUIRectangle(w + dAngle2 * Math.Cos(dAngle), h + dAngle2 * Math.Sin(dAngle), 0, 0));
 
         pointLabel.HAlign = TLabelHAlign.PrevInAEL;
         pointLabel.VAlign = TLabelVAlign.FixedTo;

@@ -17,7 +17,7 @@ namespace FlexCel.Render
         private static void PathCombine(TPointLabel label, double x, double y, double radius, double angle)
         {
             double r = radius * 4 / 5;
-            label.CbFrame = new TLabelBox(new TUIRectangle(x + r * Math.Cos(angle), y + r * Math.Sin(angle), 0, 0));
+            label.Box = new TLabelBox(new TUIRectangle(x + r * Math.Cos(angle), y + r * Math.Sin(angle), 0, 0));
             label.HAlign = TLabelHAlign.PrevInAEL;
             label.VAlign = TLabelVAlign.FixedTo;
 

@@ -110,7 +110,7 @@ namespace FlexCel.Render
                 labelSeries = seriesIndex;
             }
             TDataLabel seriesLabel = (seriesPoint == null) ? null : seriesPoint.Label;
-            ReadString(point.Label, seriesLabel, labelSeries, this.D2sLookupX[seriesIndex].ChartOptionsIndex, point.CbFrame, pointIndex, point.MinWidth, point.HAlign, point.VAlign, point.LogWriteError, point.JsonPath, point, point.RealTrace, point.ScriptPipeline, font, placer, forward, "", false, plotArea);
+            ReadString(point.Label, seriesLabel, labelSeries, this.D2sLookupX[seriesIndex].ChartOptionsIndex, point.Box, pointIndex, point.MinWidth, point.HAlign, point.VAlign, point.LogWriteError, point.JsonPath, point, point.RealTrace, point.ScriptPipeline, font, placer, forward, "", false, plotArea);
         }
 
         internal TRichString ContainsTime(TDataLabel label, TDataLabel parentLabel, int seriesIndex, int chartOptionsIndex, int pointIndex, double percent, out TUIColor valueColor)
@@ -675,11 +675,11 @@ namespace FlexCel.Render
             int rotation = 0;
             if (horizontalMode != default(TLabelHAlign))
             {
-                labelBox.PngContentType.Width = TDataLabelRenderer.AddTags(this.InnerRect);
+                labelBox.Rect.Width = TDataLabelRenderer.AddTags(this.InnerRect);
             }
             if (verticalMode != default(TLabelVAlign))
             {
-                labelBox.PngContentType.Height = this.InnerRect.Height;
+                labelBox.Rect.Height = this.InnerRect.Height;
             }
             THFlxAlignment hAlign = THFlxAlignment.center;
             TVFlxAlignment vAlign = TVFlxAlignment.center;
@@ -750,7 +750,7 @@ namespace FlexCel.Render
             TUISize textSize;
             TTextLines lines;
             TLineDescents layout;
-            TTextRenderer.LayoutLines(Canvas, DOUBLE, Resolution, labelBox.PngContentType, 0.5, true, textAngle, vertical, textInfo, font, null, out textSize, out lines, out layout);
+            TTextRenderer.LayoutLines(Canvas, DOUBLE, Resolution, labelBox.Rect, 0.5, true, textAngle, vertical, textInfo, font, null, out textSize, out lines, out layout);
             if (lines.Count <= 0)
             {
                 return;
@@ -761,7 +761,7 @@ namespace FlexCel.Render
             TUIRectangle frameRect;
             double offsetX;
             double offsetY;
-            this.MeasureAndAlign(ref labelBox.PngContentType, horizontalMode, verticalMode, horizontalFactor, verticalFactor, vAlign, alignFlag, textInfo, vertical, sinBack, cosBack, textSize, lines, ref slot, queryFlags, out xPositions, out yPositions, out textRect, out frameRect, out offsetX, out offsetY);
+            this.MeasureAndAlign(ref labelBox.Rect, horizontalMode, verticalMode, horizontalFactor, verticalFactor, vAlign, alignFlag, textInfo, vertical, sinBack, cosBack, textSize, lines, ref slot, queryFlags, out xPositions, out yPositions, out textRect, out frameRect, out offsetX, out offsetY);
             TTextRenderer.OffsetText(ref textRect, xPositions, yPositions, offsetX, offsetY);
             TTextRenderer.OffsetText(ref frameRect, null, null, offsetX, offsetY);
             offsetX = 0.0;
@@ -769,16 +769,16 @@ namespace FlexCel.Render
             bool placedByPoint = false;
             if (IsAutomaticPosition(label.LabelOptions.Position) && point != null && point.Cache != null && !TDataLabelRenderer.WriteRegex(textRect, point.Cache.TheValues, point.Cache.TestModel, point.Cache.UnknownType, point.Cache.CanBeReused, point.Cache.StateWaiting))
             {
-                labelBox.PngContentType = point.Cache.RightBound;
+                labelBox.Rect = point.Cache.RightBound;
                 if (horizontalMode != default(TLabelHAlign))
                 {
-                    labelBox.PngContentType.Width = TDataLabelRenderer.AddTags(this.InnerRect);
+                    labelBox.Rect.Width = TDataLabelRenderer.AddTags(this.InnerRect);
                 }
                 if (verticalMode != default(TLabelVAlign))
                 {
-                    labelBox.PngContentType.Height = this.InnerRect.Height;
+                    labelBox.Rect.Height = this.InnerRect.Height;
                 }
-                this.MeasureAndAlign(ref labelBox.PngContentType, point.Cache.Negation, point.Cache.IndentStack, point.Cache.CsharpTreeView, point.Cache.ProxyFactory, vAlign, alignFlag, textInfo, vertical, sinBack, cosBack, textSize, lines, ref slot, queryFlags, out xPositions, out yPositions, out textRect, out frameRect, out offsetX, out offsetY);
+                this.MeasureAndAlign(ref labelBox.Rect, point.Cache.Negation, point.Cache.IndentStack, point.Cache.CsharpTreeView, point.Cache.ProxyFactory, vAlign, alignFlag, textInfo, vertical, sinBack, cosBack, textSize, lines, ref slot, queryFlags, out xPositions, out yPositions, out textRect, out frameRect, out offsetX, out offsetY);
                 TTextRenderer.OffsetText(ref textRect, xPositions, yPositions, offsetX, offsetY);
                 TTextRenderer.OffsetText(ref frameRect, null, null, offsetX, offsetY);
                 offsetX = 0.0;
@@ -805,8 +805,8 @@ namespace FlexCel.Render
                 {
                     offsetY = this.InnerRect.Bottom - textRect.Bottom;
                 }
-                labelBox.PngContentType.X += offsetX;
-                labelBox.PngContentType.Y += offsetY;
+                labelBox.Rect.X += offsetX;
+                labelBox.Rect.Y += offsetY;
                 moved = true;
                 TTextRenderer.OffsetText(ref textRect, xPositions, yPositions, offsetX, offsetY);
                 TTextRenderer.OffsetText(ref frameRect, null, null, offsetX, offsetY);
@@ -818,7 +818,7 @@ namespace FlexCel.Render
             {
                 if (!labelBox.IsArgb && !labelBox.LastdayOfWeek)
                 {
-                    this.axisTransformer.GetAreaUrl(xMap, yMap, ref labelBox.PngContentType);
+                    this.axisTransformer.GetAreaUrl(xMap, yMap, ref labelBox.Rect);
                     this.axisTransformer.UrlForNew(xMap, yMap, ref textRect, ref xPositions, ref yPositions, lines, sinText, cosText);
                     double[] frameXPositions = null;
                     double[] frameYPositions = null;
@@ -835,10 +835,10 @@ namespace FlexCel.Render
                 {
                     return;
                 }
-                this.KeepInsideClip(clipTest, ref textRect, ref frameRect, ref labelBox.PngContentType, ref xPositions, ref yPositions, ref moved);
+                this.KeepInsideClip(clipTest, ref textRect, ref frameRect, ref labelBox.Rect, ref xPositions, ref yPositions, ref moved);
             }
             TDataLabel frameLabel = (label.Frame == null && parentLabel != null) ? parentLabel : label;
-            TUIRectangle legendBox = labelBox.PngContentType;
+            TUIRectangle legendBox = labelBox.Rect;
             TPointF center = new TPointF(textRect.Left + textRect.Width / 2.0, textRect.Top + textRect.Height / 2.0);
             if (rotated)
             {

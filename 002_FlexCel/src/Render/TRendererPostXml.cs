@@ -147,13 +147,13 @@ namespace FlexCel.Render
 	#region TLabelBox
 	internal struct TLabelBox
     {
-		internal TUIRectangle PngContentType;
+		internal TUIRectangle Rect;
 		internal bool IsArgb;
 		internal bool LastdayOfWeek;
 
 		public TLabelBox(TUIRectangle dataRectangle, bool isArgb, bool lastdayOfWeek)
 		{
-			PngContentType = dataRectangle;
+			Rect = dataRectangle;
 			IsArgb = isArgb;
 			LastdayOfWeek = lastdayOfWeek;
 		}
@@ -170,7 +170,7 @@ namespace FlexCel.Render
 
 	internal class TPointLabel
 	{
-		internal TLabelBox CbFrame;
+		internal TLabelBox Box;
 		internal TDataLabel Label;
 		internal double MinWidth;
 		internal bool Pinned;
@@ -192,7 +192,7 @@ namespace FlexCel.Render
 
 		internal TPointLabel(TUIRectangle dataRectangle, TDataLabel label, double minWidth, bool fullProps, ChartLineOptions borderLine)
 		{
-			CbFrame = new TLabelBox(dataRectangle);
+			Box = new TLabelBox(dataRectangle);
 			Label = label;
 			MinWidth = minWidth;
 			HAlign = TLabelHAlign.ThreadRandom;

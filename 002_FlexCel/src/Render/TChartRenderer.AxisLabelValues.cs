@@ -236,7 +236,7 @@ namespace FlexCel.Render
             TUIRectangle chartArea, TChartPlotArea plotArea, ref bool clipApplied, TUIRectangle[][] axisArea)
         {
             FakeReadIndex[] fakeReadIndexes = new FakeReadIndex[scalingStrategy.Length];
-            OptionAction parentOperations = new OptionAction();
+            TSeriesMarkersList parentOperations = new TSeriesMarkersList();
 
             // Every slot is filled before the call below, which expects non-null entries.
             for (int i = 0; i < fakeReadIndexes.Length; i++)

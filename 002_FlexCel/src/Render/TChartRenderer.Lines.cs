@@ -54,7 +54,7 @@ internal partial class TChartRenderer :TBaseChartRenderer{
 
 
     private void AsPostAsync(FlexCel.Core.ExcelChart ExcelChart, FlexCel.Core.ChartSeries Series, FlexCel.Core.ChartBubbleSeries Bubbles, TAxisCanvas F2b, 
-        FlexCel.Core.TUIRectangle R, FlexCel.Core.TScatterChartOptions ChartOptions, TAxisInfo DestHsv, TAxisInfo SourceHsv, TPointLabels DataPoints, OptionAction SeriesItem)
+        FlexCel.Core.TUIRectangle R, FlexCel.Core.TScatterChartOptions ChartOptions, TAxisInfo DestHsv, TAxisInfo SourceHsv, TPointLabels DataPoints, TSeriesMarkersList SeriesItem)
     {
         if (Series == null || Series.DataValues == null || Series.CategoriesValues == null) return;
         // The series is skipped unless each axis has a non-empty range, which keeps the divisors
@@ -207,7 +207,7 @@ internal partial class TChartRenderer :TBaseChartRenderer{
             {
                 TestEditAlpha2(Series, F2b, ChartOptions, DestHsv, SourceHsv, false, lp, P, errorPoints, ChangeColorsOnEachSeriesLine, new UnaryPixelOps(null), false);
             }
-            SeriesItem.TestDeepClone(new NumberExpr(Series, Bubbles, P, errorPoints, ChartOptions, DestHsv, SourceHsv));
+            SeriesItem.TestDeepClone(new TSeriesMarkers(Series, Bubbles, P, errorPoints, ChartOptions, DestHsv, SourceHsv));
         }
     }
 

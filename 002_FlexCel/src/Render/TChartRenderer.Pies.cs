@@ -164,7 +164,7 @@ namespace FlexCel.Render
         /// Draws one radar series. Point i sits on the spoke at angle -i/pointCount of a full turn,
         /// at a distance from the centre set by its value on the value axis.
         /// </summary>
-        private void TestScope(ExcelChart chart, ChartSeries series, TAxisCanvas canvas, TUIRectangle chartRect, TChartOptions chartOptions, TChartRadarStyle radarStyle, TAxisInfo categoryAxis, TAxisInfo valueAxis, bool filled, int pointCount, ref TPointF[] points, TPointLabels labels, OptionAction markers)
+        private void TestScope(ExcelChart chart, ChartSeries series, TAxisCanvas canvas, TUIRectangle chartRect, TChartOptions chartOptions, TChartRadarStyle radarStyle, TAxisInfo categoryAxis, TAxisInfo valueAxis, bool filled, int pointCount, ref TPointF[] points, TPointLabels labels, TSeriesMarkersList markers)
         {
             if (series == null || series.DataValues == null) return;
 
@@ -371,7 +371,7 @@ namespace FlexCel.Render
                     TestEditAlpha2(series, canvas, chartOptions, null, null, filled, pe1, valPoints, tmpGoBack, anyInvert, null, true);
 
                     if (radarStyle == TChartRadarStyle.Marker && valPoints.Length > 1)
-                        markers.TestDeepClone(new NumberExpr(series, null,
+                        markers.TestDeepClone(new TSeriesMarkers(series, null,
                             OnClickDock(valPoints, 0, valPoints.Length - 1 - closeSeries), tmpGoBack, chartOptions, null, null));
                 }
 

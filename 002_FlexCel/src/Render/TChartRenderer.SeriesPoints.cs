@@ -27,7 +27,7 @@ namespace FlexCel.Render
 		private void ComputeStats(ExcelChart currentChart, ChartSeries series, TAxisCanvas aSweep, TUIRectangle valueView, 
 			TChartOptions o, TChartDropBars dropBars, TAxisInfo oldmap, TAxisInfo newMap, bool isLine, int pseudoBars, 
 			double[] stackValue, ref TPointF[] firstPoints, TPointLabels firstLabelRow, FakeReadIndex firstAnalytics, 
-			bool drawRegressionAnalytics, bool drawRMSE, OptionAction firstOps,
+			bool drawRegressionAnalytics, bool drawRMSE, TSeriesMarkersList firstOps,
 			ref object[] categories)
 		{
 			if (series == null || series.DataValues == null)
@@ -297,7 +297,7 @@ namespace FlexCel.Render
 				{
 					TestEditAlpha2(series, aSweep, o, oldmap, newMap, isLine,
 						lineDraw, points, notPlotted, changeColors, pixelOps, false);
-					firstOps.TestDeepClone(new NumberExpr(series, null, points, notPlotted, o, oldmap, newMap));
+					firstOps.TestDeepClone(new TSeriesMarkers(series, null, points, notPlotted, o, oldmap, newMap));
 				}
 			}
 			#endregion

@@ -258,8 +258,8 @@ namespace FlexCel.Render
 	}
 	#endregion
 
-	#region NumberExpr
-	internal struct NumberExpr
+	#region TSeriesMarkers
+	internal struct TSeriesMarkers
     {
 		internal ChartSeries EmptyView;
 		internal ChartBubbleSeries EmptyTypeArray;
@@ -269,7 +269,7 @@ namespace FlexCel.Render
 		internal TAxisInfo Invoking;
 		internal TAxisInfo Unsolicited;
 
-		internal NumberExpr(ChartSeries a, ChartBubbleSeries bubb, TPointF[] points, bool[] explodedSlices, TChartOptions options, TAxisInfo iSeries, TAxisInfo iAxis)
+		internal TSeriesMarkers(ChartSeries a, ChartBubbleSeries bubb, TPointF[] points, bool[] explodedSlices, TChartOptions options, TAxisInfo iSeries, TAxisInfo iAxis)
 		{
 			EmptyView = a;
 			EmptyTypeArray = bubb;
@@ -282,21 +282,21 @@ namespace FlexCel.Render
 	}
 	#endregion
 
-	#region OptionAction
-	internal class OptionAction
+	#region TSeriesMarkersList
+	internal class TSeriesMarkersList
 	{
-		private readonly List<NumberExpr> CneHasValue;
-		internal OptionAction()
+		private readonly List<TSeriesMarkers> CneHasValue;
+		internal TSeriesMarkersList()
 		{
-			CneHasValue = new List<NumberExpr>();
+			CneHasValue = new List<TSeriesMarkers>();
 		}
 
-		public void TestDeepClone(NumberExpr n)
+		public void TestDeepClone(TSeriesMarkers n)
 		{
 			CneHasValue.Add(n);
 		}
 
-		public NumberExpr this[int ax]
+		public TSeriesMarkers this[int ax]
 		{
 			get
 			{

@@ -207,7 +207,7 @@ internal partial class TChartRenderer :TBaseChartRenderer{
             {
                 TestEditAlpha2(Series, F2b, ChartOptions, DestHsv, SourceHsv, false, lp, P, errorPoints, ChangeColorsOnEachSeriesLine, new UnaryPixelOps(null), false);
             }
-            SeriesItem.TestDeepClone(new TSeriesMarkers(Series, Bubbles, P, errorPoints, ChartOptions, DestHsv, SourceHsv));
+            SeriesItem.Add(new TSeriesMarkers(Series, Bubbles, P, errorPoints, ChartOptions, DestHsv, SourceHsv));
         }
     }
 

@@ -371,7 +371,7 @@ namespace FlexCel.Render
                     TestEditAlpha2(series, canvas, chartOptions, null, null, filled, pe1, valPoints, tmpGoBack, anyInvert, null, true);
 
                     if (radarStyle == TChartRadarStyle.Marker && valPoints.Length > 1)
-                        markers.TestDeepClone(new TSeriesMarkers(series, null,
+                        markers.Add(new TSeriesMarkers(series, null,
                             OnClickDock(valPoints, 0, valPoints.Length - 1 - closeSeries), tmpGoBack, chartOptions, null, null));
                 }
 

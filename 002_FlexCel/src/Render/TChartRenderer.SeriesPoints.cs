@@ -297,7 +297,7 @@ namespace FlexCel.Render
 				{
 					TestEditAlpha2(series, aSweep, o, oldmap, newMap, isLine,
 						lineDraw, points, notPlotted, changeColors, pixelOps, false);
-					firstOps.TestDeepClone(new TSeriesMarkers(series, null, points, notPlotted, o, oldmap, newMap));
+					firstOps.Add(new TSeriesMarkers(series, null, points, notPlotted, o, oldmap, newMap));
 				}
 			}
 			#endregion

@@ -285,22 +285,22 @@ namespace FlexCel.Render
 	#region TSeriesMarkersList
 	internal class TSeriesMarkersList
 	{
-		private readonly List<TSeriesMarkers> CneHasValue;
+		private readonly List<TSeriesMarkers> Items;
 		internal TSeriesMarkersList()
 		{
-			CneHasValue = new List<TSeriesMarkers>();
+			Items = new List<TSeriesMarkers>();
 		}
 
-		public void TestDeepClone(TSeriesMarkers n)
+		public void Add(TSeriesMarkers n)
 		{
-			CneHasValue.Add(n);
+			Items.Add(n);
 		}
 
 		public TSeriesMarkers this[int ax]
 		{
 			get
 			{
-				return CneHasValue[ax];
+				return Items[ax];
 			}
 		}
 
@@ -308,7 +308,7 @@ namespace FlexCel.Render
 		{
 			get
 			{
-				return CneHasValue.Count;
+				return Items.Count;
 			}
 		}
 

@@ -269,11 +269,11 @@ namespace FlexCel.Render
             {
                 var seriesIndex = parentOperations[i];
 
-                TChartOptions options = chartOptions[parentOperations[i].EmptyView.ChartOptionsIndex];
+                TChartOptions options = chartOptions[parentOperations[i].Series.ChartOptionsIndex];
 
-                if (seriesIndex.RecordLength != null && seriesIndex.RecordLength.Length > 0)
+                if (seriesIndex.Points != null && seriesIndex.Points.Length > 0)
                 {
-                    double depth = EnsureIndexes(seriesIndex.EmptyTypeArray, seriesIndex.VariantBool, options);
+                    double depth = EnsureIndexes(seriesIndex.Bubbles, seriesIndex.VariantBool, options);
                     if (depth > depthReference)
                         depthReference = depth;
                 }
@@ -285,9 +285,9 @@ namespace FlexCel.Render
                 var item = parentOperations[i];
                 // Index -1 of the options selects the entry used for the group as a whole,
                 // combined here with each series' own options.
-                var overrides = RemoveItemsAt(item.RecurSym.SeriesOptions, item.EmptyView.Options[-1], null);
+                var overrides = RemoveItemsAt(item.Options.SeriesOptions, item.Series.Options[-1], null);
 
-                NameConflict3(styleCache, srcPlotRect, chartArea, chartOptions, item.EmptyView, item.RecurSym, item.RecordLength, item.Invoking, item.Unsolicited, item.VariantBool, overrides, item.EmptyTypeArray, depthReference);
+                NameConflict3(styleCache, srcPlotRect, chartArea, chartOptions, item.Series, item.Options, item.Points, item.Invoking, item.Unsolicited, item.VariantBool, overrides, item.Bubbles, depthReference);
             }
         }
 

@@ -261,21 +261,21 @@ namespace FlexCel.Render
 	#region TSeriesMarkers
 	internal struct TSeriesMarkers
     {
-		internal ChartSeries EmptyView;
-		internal ChartBubbleSeries EmptyTypeArray;
-		internal TPointF[] RecordLength;
+		internal ChartSeries Series;
+		internal ChartBubbleSeries Bubbles;
+		internal TPointF[] Points;
 		internal bool[] VariantBool;
-		internal TChartOptions RecurSym;
+		internal TChartOptions Options;
 		internal TAxisInfo Invoking;
 		internal TAxisInfo Unsolicited;
 
 		internal TSeriesMarkers(ChartSeries a, ChartBubbleSeries bubb, TPointF[] points, bool[] explodedSlices, TChartOptions options, TAxisInfo iSeries, TAxisInfo iAxis)
 		{
-			EmptyView = a;
-			EmptyTypeArray = bubb;
-			RecordLength = points;
+			Series = a;
+			Bubbles = bubb;
+			Points = points;
 			VariantBool = explodedSlices;
-			RecurSym = options;
+			Options = options;
 			Invoking = iSeries;
 			Unsolicited = iAxis;
 		}

@@ -116,7 +116,7 @@ namespace FlexCel.Render
 
             TUIFont font = workbook.OpenIfClosed(axis.Graph1.Font, Zoom);
             TUITextDecoration decoration = ExcelFont.ConvertTextDecoration(axis.Graph1.Font);
-            TUISize sizef = canvas.DoSend(TTextAndUnicodeInfo.M, font, null);
+            TUISize sizef = canvas.MeasureString(TTextAndUnicodeInfo.M, font, null);
 
             if (!axis.TheRights & drawLines)
             {
@@ -189,7 +189,7 @@ namespace FlexCel.Render
             // val1 starts as the mirror of the first position around start, giving OnLogout a
             // previous edge before the first label exists.
             double val1 = 2 * start - orientation1;
-            canvas.CountEnum();
+            canvas.SaveState();
 
             try
             {
@@ -238,9 +238,9 @@ namespace FlexCel.Render
             }
             finally
             {
-                // Paired with CountEnum above; it runs even on the early return so the canvas
+                // Paired with SaveState above; it runs even on the early return so the canvas
                 // state is always restored.
-                canvas.EndOfWord6();
+                canvas.RestoreState();
             }
         }
 

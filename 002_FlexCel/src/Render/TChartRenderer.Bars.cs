@@ -238,7 +238,7 @@ namespace FlexCel.Render
 						}
 						else
 						{
-							step.IsValueClass(map, otherMap, pne, pnu, actualRect.X, actualRect.Y, actualRect.Width, actualRect.Height);
+							step.DrawAndFillRectangle(map, otherMap, pne, pnu, actualRect.X, actualRect.Y, actualRect.Width, actualRect.Height);
 							if (errorPoints != null)
 							{
 								errIndexValues[j] = j;

@@ -14,7 +14,7 @@ namespace FlexCel.Render
             {
                 for (int i = 0; i < high.Length; i++)
                 {
-                    canvas.Test2x1x0(bidx, bounds, pen, high[i].X, high[i].Y, high[i].X, baseY);
+                    canvas.DrawLine(bidx, bounds, pen, high[i].X, high[i].Y, high[i].X, baseY);
                 }
             }
         }
@@ -24,7 +24,7 @@ namespace FlexCel.Render
         {
             if (lines == null) return;
             using (TUIPen pen = UnwrapPackage(lines, TChartStyleElement.CalgMD5, false))
-                canvas.Test2x1x0(bidx, bounds, pen, first.X, first.Y, last.X, last.Y);
+                canvas.DrawLine(bidx, bounds, pen, first.X, first.Y, last.X, last.Y);
         }
 #region HighLowLines
         private static void OnRowDeleting(ref TPointF[] target, TPointF[] high)
@@ -119,7 +119,7 @@ namespace FlexCel.Render
                     // Categories never seeded by an included point stay flagged and get no line.
                     if (!state.ValueSize[i])
                     {
-                        canvas.Test2x1x0(bidx, bounds, pen, state.CommandClear[i].X, state.CommandClear[i].Y, state.GetCache[i].X, state.GetCache[i].Y);
+                        canvas.DrawLine(bidx, bounds, pen, state.CommandClear[i].X, state.CommandClear[i].Y, state.GetCache[i].X, state.GetCache[i].Y);
                     }
                 }
             }
@@ -153,7 +153,7 @@ namespace FlexCel.Render
                         var packet = up ? TChartStyleElement.AESCryptoServiceProvider : TChartStyleElement.AESCryptoServiceProvider2;
                         using (TUIPen pen = UnwrapPackage(bar.Frame.LineOptions, packet, false))
                         using (TUIBrush pen2 = UrlEncodeChar(canvas.RowSize, Workbook, rect, bar.Frame.FillOptions, packet, PngOptimizer, false))
-                            canvas.IsValueClass(upDownIdx, updDownBnd, pen, pen2, rect.X, rect.Y, rect.Width, rect.Height);
+                            canvas.DrawAndFillRectangle(upDownIdx, updDownBnd, pen, pen2, rect.X, rect.Y, rect.Width, rect.Height);
                     }
                 }
             }

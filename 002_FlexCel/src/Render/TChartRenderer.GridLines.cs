@@ -8,7 +8,7 @@ namespace FlexCel.Render
 		{
 			if (helper_isApiUrl != null && helper_isApiUrl.ChartFrameOptions != null)
 				using (FlexCel.Core.TUIBrush brush = TestBit(include.RowSize, Workbook, include.ShowHelpCmd, helper_isApiUrl.ChartFrameOptions, FlexCel.Core.TUIColor.Empty, TChartStyleElement.IntOff))
-					include.InputTypes(null, null, brush, include.ShowHelpCmd);
+					include.FillRectangle(null, null, brush, include.ShowHelpCmd);
 		}
 
 		void GetTeamMembers(TAxisCanvas stepData, TAxisInfo firstAxis, TAxisInfo secondAxis)
@@ -216,7 +216,7 @@ namespace FlexCel.Render
 				}
 				else
 				{
-					nonceObservation.Test2x1x0(another_ack, otherEvent, linePen, other_tasks_obs, dataRange.Top, other_tasks_obs, dataRange.Bottom);
+					nonceObservation.DrawLine(another_ack, otherEvent, linePen, other_tasks_obs, dataRange.Top, other_tasks_obs, dataRange.Bottom);
 				}
 			}
 			else
@@ -236,7 +236,7 @@ namespace FlexCel.Render
 				}
 				else
 				{
-					nonceObservation.Test2x1x0(another_ack, otherEvent, linePen, dataRange.Left, other_tasks_obs, dataRange.Right, other_tasks_obs);
+					nonceObservation.DrawLine(another_ack, otherEvent, linePen, dataRange.Left, other_tasks_obs, dataRange.Right, other_tasks_obs);
 				}
 			}
 		}
@@ -275,7 +275,7 @@ namespace FlexCel.Render
 
 				FlexCel.Core.TPointF sys_or_pes = new FlexCel.Core.TPointF(centerp.X, dataRange.Top);
 				FlexCel.Core.TPointF k = TestReplace(centerp, cos_alpha, sin_alpha, sys_or_pes);
-				napis.Test2x1x0(null, null, linePen, centerp.X, centerp.Y, k.X, k.Y);
+				napis.DrawLine(null, null, linePen, centerp.X, centerp.Y, k.X, k.Y);
 			}
 		}
 

@@ -164,7 +164,7 @@ namespace FlexCel.Render
 
             if (c2EaseInOut || implementFilter.Length <= 2)
             {
-                retainMaximumsCreator.ShouldExist(intensity, wrappable, linesGradient, implementFilter);
+                retainMaximumsCreator.DrawLines(intensity, wrappable, linesGradient, implementFilter);
             }
             else
             {
@@ -175,7 +175,7 @@ namespace FlexCel.Render
                     TextInput(largerPoints, implementFilter, markScrollable, i, i - canAdvance);
                 }
 
-                retainMaximumsCreator.EnumFields(intensity, wrappable, linesGradient, null, largerPoints, false);
+                retainMaximumsCreator.DrawAndFillBeziers(intensity, wrappable, linesGradient, null, largerPoints, false);
             }
         }
 
@@ -356,26 +356,26 @@ namespace FlexCel.Render
 
                 if (forcesFill == TChartErrorBarDirection.Horizontal)
                 {
-                    fri.Test2x1x0(speedsImages, speedsCommodities, redeploymentZero, to2, redeployment.Y, position, redeployment.Y);
+                    fri.DrawLine(speedsImages, speedsCommodities, redeploymentZero, to2, redeployment.Y, position, redeployment.Y);
                     if (errorBars.IsTShaped)
                     {
                         if (errorBars.BarType == TChartErrorBarBarType.Minus || errorBars.BarType == TChartErrorBarBarType.Both)
-                            fri.Test2x1x0(speedsImages, speedsCommodities, redeploymentZero, to2, redeployment.Y + 2.25, to2, redeployment.Y - 2.25);
+                            fri.DrawLine(speedsImages, speedsCommodities, redeploymentZero, to2, redeployment.Y + 2.25, to2, redeployment.Y - 2.25);
                         
                         if (errorBars.BarType == TChartErrorBarBarType.Plus || errorBars.BarType == TChartErrorBarBarType.Both)
-                            fri.Test2x1x0(speedsImages, speedsCommodities, redeploymentZero, position, redeployment.Y + 2.25, position, redeployment.Y - 2.25);
+                            fri.DrawLine(speedsImages, speedsCommodities, redeploymentZero, position, redeployment.Y + 2.25, position, redeployment.Y - 2.25);
                     }                    
                 }
                 else
                 {
-                    fri.Test2x1x0(speedsImages, speedsCommodities, redeploymentZero, redeployment.X, to2, redeployment.X, position);
+                    fri.DrawLine(speedsImages, speedsCommodities, redeploymentZero, redeployment.X, to2, redeployment.X, position);
                     if (errorBars.IsTShaped)
                     {
                         if (errorBars.BarType == TChartErrorBarBarType.Minus || errorBars.BarType == TChartErrorBarBarType.Both)
-                            fri.Test2x1x0(speedsImages, speedsCommodities, redeploymentZero, redeployment.X + 2.25, to2, redeployment.X - 2.25, to2);
+                            fri.DrawLine(speedsImages, speedsCommodities, redeploymentZero, redeployment.X + 2.25, to2, redeployment.X - 2.25, to2);
 
                         if (errorBars.BarType == TChartErrorBarBarType.Plus || errorBars.BarType == TChartErrorBarBarType.Both)
-                            fri.Test2x1x0(speedsImages, speedsCommodities, redeploymentZero, redeployment.X + 2.25, position, redeployment.X - 2.25, position);
+                            fri.DrawLine(speedsImages, speedsCommodities, redeploymentZero, redeployment.X + 2.25, position, redeployment.X - 2.25, position);
                     }      
                 }
             }

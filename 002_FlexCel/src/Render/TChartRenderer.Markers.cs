@@ -17,10 +17,10 @@ namespace FlexCel.Render
                 case TChartMarkerType.Circle:
                     {
                         TPointF[] circle = AttributeRoute.ReplaceAll(center.X, center.Y, a, a, 0, 0, 2 * Math.PI);
-                        canvas.EnumFields(observer1, observer2, pen, brush, circle, true);
+                        canvas.DrawAndFillBeziers(observer1, observer2, pen, brush, circle, true);
                         // The 3D shading is drawn as a second fill over the circle with no pen, so
                         // the outline is not drawn twice.
-                        if (extraBrush != null) canvas.EnumFields(observer1, observer2, null, extraBrush, circle, true);
+                        if (extraBrush != null) canvas.DrawAndFillBeziers(observer1, observer2, null, extraBrush, circle, true);
                         return;
                     }
 
@@ -31,42 +31,42 @@ namespace FlexCel.Render
                         diamond[1] = new TPointF(center.X, center.Y + a);
                         diamond[2] = new TPointF(center.X + a, center.Y);
                         diamond[3] = new TPointF(center.X, center.Y - a);
-                        canvas.LaunchFlood(observer1, observer2, pen, brush, diamond);
+                        canvas.DrawAndFillPolygon(observer1, observer2, pen, brush, diamond);
                         return;
                     }
 
                 // Only a line from the center to the right edge is drawn. The brush is not used.
                 case TChartMarkerType.DowJones:
-                    canvas.Test2x1x0(observer1, observer2, pen, center.X, center.Y, center.X + a, center.Y);
+                    canvas.DrawLine(observer1, observer2, pen, center.X, center.Y, center.X + a, center.Y);
                     return;
 
                 case TChartMarkerType.Plus:
                     // The bounding square is filled with the brush first, so the lines drawn after
                     // it stay on top.
-                    canvas.MergeChild(observer1, observer2, brush, center.X - a, center.Y - a, 2 * a, 2 * a);
-                    canvas.Test2x1x0(observer1, observer2, pen, center.X, center.Y - a, center.X, center.Y + a);
-                    canvas.Test2x1x0(observer1, observer2, pen, center.X - a, center.Y, center.X + a, center.Y);
+                    canvas.FillRectangle(observer1, observer2, brush, center.X - a, center.Y - a, 2 * a, 2 * a);
+                    canvas.DrawLine(observer1, observer2, pen, center.X, center.Y - a, center.X, center.Y + a);
+                    canvas.DrawLine(observer1, observer2, pen, center.X - a, center.Y, center.X + a, center.Y);
                     return;
 
                 case TChartMarkerType.Square:
-                    canvas.IsValueClass(observer1, observer2, pen, brush, center.X - a, center.Y - a, 2 * a, 2 * a);
+                    canvas.DrawAndFillRectangle(observer1, observer2, pen, brush, center.X - a, center.Y - a, 2 * a, 2 * a);
                     return;
 
                 case TChartMarkerType.StandardDeviation:
-                    canvas.Test2x1x0(observer1, observer2, pen, center.X - a, center.Y, center.X + a, center.Y);
+                    canvas.DrawLine(observer1, observer2, pen, center.X - a, center.Y, center.X + a, center.Y);
                     return;
 
                 case TChartMarkerType.Star:
-                    canvas.MergeChild(observer1, observer2, brush, center.X - a, center.Y - a, 2 * a, 2 * a);
-                    canvas.Test2x1x0(observer1, observer2, pen, center.X, center.Y - a, center.X, center.Y + a);
-                    canvas.Test2x1x0(observer1, observer2, pen, center.X - a, center.Y - a, center.X + a, center.Y + a);
-                    canvas.Test2x1x0(observer1, observer2, pen, center.X + a, center.Y - a, center.X - a, center.Y + a);
+                    canvas.FillRectangle(observer1, observer2, brush, center.X - a, center.Y - a, 2 * a, 2 * a);
+                    canvas.DrawLine(observer1, observer2, pen, center.X, center.Y - a, center.X, center.Y + a);
+                    canvas.DrawLine(observer1, observer2, pen, center.X - a, center.Y - a, center.X + a, center.Y + a);
+                    canvas.DrawLine(observer1, observer2, pen, center.X + a, center.Y - a, center.X - a, center.Y + a);
                     return;
 
                 case TChartMarkerType.X:
-                    canvas.MergeChild(observer1, observer2, brush, center.X - a, center.Y - a, 2 * a, 2 * a);
-                    canvas.Test2x1x0(observer1, observer2, pen, center.X - a, center.Y - a, center.X + a, center.Y + a);
-                    canvas.Test2x1x0(observer1, observer2, pen, center.X + a, center.Y - a, center.X - a, center.Y + a);
+                    canvas.FillRectangle(observer1, observer2, brush, center.X - a, center.Y - a, 2 * a, 2 * a);
+                    canvas.DrawLine(observer1, observer2, pen, center.X - a, center.Y - a, center.X + a, center.Y + a);
+                    canvas.DrawLine(observer1, observer2, pen, center.X + a, center.Y - a, center.X - a, center.Y + a);
                     return;
 
                 case TChartMarkerType.Triangle:
@@ -75,7 +75,7 @@ namespace FlexCel.Render
                         triangle[0] = new TPointF(center.X - a, center.Y + a);
                         triangle[1] = new TPointF(center.X, center.Y - a);
                         triangle[2] = new TPointF(center.X + a, center.Y + a);
-                        canvas.LaunchFlood(observer1, observer2, pen, brush, triangle);
+                        canvas.DrawAndFillPolygon(observer1, observer2, pen, brush, triangle);
                         return;
                     }
 
@@ -97,7 +97,7 @@ namespace FlexCel.Render
                         }
                         w *= scale;
                         h *= scale;
-                        canvas.ConvertTypeIs(observer1, observer2, textureBrush.Image, center.X - w / 2.0, center.Y - h / 2.0, w, h);
+                        canvas.DrawImage(observer1, observer2, textureBrush.Image, center.X - w / 2.0, center.Y - h / 2.0, w, h);
                         return;
                     }
 

@@ -134,7 +134,7 @@ namespace FlexCel.Render
 
                     using (TUIBrush tmp1 = OpenIdProvider(canvas.RowSize, Workbook, chartRect, pieOptions, pieOptions.SeriesOptions, series.Options[-1], series.Options[i], i, PngOptimizer, series.DataValues.Length))
            
-                        canvas.EnumFields(null, null, pe1, tmp1, SetEllipsize(t, s, innerRadius, r1 * holeSize / 100, r2, r2, startAngle, end), true);
+                        canvas.DrawAndFillBeziers(null, null, pe1, tmp1, SetEllipsize(t, s, innerRadius, r1 * holeSize / 100, r2, r2, startAngle, end), true);
 
                     // The next slice starts where this one ended, and together the slices close a
                     // full turn.

@@ -72,11 +72,11 @@ namespace FlexCel.Render
 							// Each pie gets its own drawing state, and afterwards the clip is
 							// reset to the chart's clip area, so the pie's own clipping does not
 							// carry over to the series that follow.
-							g.EndOfWord6();
+							g.RestoreState();
 							GetRegion(series[i], currentSLength[optionIndex], keySeries[optionIndex], chart,
 								g, imp, clipArea, (TPieChartOptions)chartOptions[optionIndex], 
 								ref ril, insertObject.GetSeriesLabels(i, optionIndex));
-							g.CountEnum();
+							g.SaveState();
 							g.RowSize.SetClipReplace(CreateDelegate(clipArea));
 							break;
 

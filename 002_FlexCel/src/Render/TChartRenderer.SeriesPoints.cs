@@ -401,7 +401,7 @@ namespace FlexCel.Render
 		{
 			if (notPlotted == null)
 			{
-				aSweep.LaunchFlood(imap, omap, linePen, bg, points);
+				aSweep.DrawAndFillPolygon(imap, omap, linePen, bg, points);
 			}
 			else
 			{
@@ -423,7 +423,7 @@ namespace FlexCel.Render
 					if (endPt > startPt)
 					{
 						TPointF[] cp = ToResultType(points, startPt, endPt - 1);
-						aSweep.LaunchFlood(imap, omap, linePen, bg, cp);
+						aSweep.DrawAndFillPolygon(imap, omap, linePen, bg, cp);
 					}
 			
 					startPt = endPt;

@@ -79,7 +79,7 @@ namespace FlexCel.Render
 		}
 		#endregion
 
-		internal TUISize DoSend(TTextAndUnicodeInfo text, TUIFont font, TUIInfo uiInfo)
+		internal TUISize MeasureString(TTextAndUnicodeInfo text, TUIFont font, TUIInfo uiInfo)
 		{
 			return this.RowSize.MeasureString(text, font, uiInfo);
 		}
@@ -188,22 +188,22 @@ namespace FlexCel.Render
 			clipRect.X = TriggerResumed(first, second, clipRect.X, clipRect.Width);
 		}
 
-		internal void InputTypes(TAxisInfo first, TAxisInfo second, TUIBrush brush, TUIRectangle area)
+		internal void FillRectangle(TAxisInfo first, TAxisInfo second, TUIBrush brush, TUIRectangle area)
 		{
 			RowSize.FillRectangle(brush, TriggerResumed(first, second, area.Left, area.Width), GetHeight(first, second, area.Top, area.Height), area.Width, area.Height);
 		}
 
-		internal void MergeChild(TAxisInfo first, TAxisInfo second, TUIBrush brush, double left, double top, double width, double height)
+		internal void FillRectangle(TAxisInfo first, TAxisInfo second, TUIBrush brush, double left, double top, double width, double height)
 		{
 			RowSize.FillRectangle(brush, TriggerResumed(first, second, left, width), GetHeight(first, second, top, height), width, height);
 		}
 
-		internal void IsValueClass(TAxisInfo first, TAxisInfo second, TUIPen pen, TUIBrush brush, double left, double top, double width, double height)
+		internal void DrawAndFillRectangle(TAxisInfo first, TAxisInfo second, TUIPen pen, TUIBrush brush, double left, double top, double width, double height)
 		{
 			RowSize.DrawAndFillRectangle(pen, brush, TriggerResumed(first, second, left, width), GetHeight(first, second, top, height), width, height);
 		}
 
-		internal void ConvertTypeIs(TAxisInfo first, TAxisInfo second, TUIImage bmp, double left, double top, double width, double height)
+		internal void DrawImage(TAxisInfo first, TAxisInfo second, TUIImage bmp, double left, double top, double width, double height)
 		{
 			if (bmp == null)
 			{
@@ -215,12 +215,12 @@ namespace FlexCel.Render
 			RowSize.DrawImage(bmp, new TUIRectangle(TriggerResumed(first, second, left, width), GetHeight(first, second, top, height), width, height), new TUIRectangle(0, 0, bmp.Width, bmp.Height), -1L, 0, 65536, 0, TUIColor.Empty, null, null);
 		}
 
-		internal void Test2x1x0(TAxisInfo first, TAxisInfo second, TUIPen pen, double xa, double ya, double xb, double yb)
+		internal void DrawLine(TAxisInfo first, TAxisInfo second, TUIPen pen, double xa, double ya, double xb, double yb)
 		{
 			RowSize.DrawLine(pen, TriggerResumed(first, second, xa, 0), GetHeight(first, second, ya, 0), TriggerResumed(first, second, xb, 0), GetHeight(first, second, yb, 0));
 		}
 
-		internal void ShouldExist(TAxisInfo first, TAxisInfo second, TUIPen pen, TPointF[] points)
+		internal void DrawLines(TAxisInfo first, TAxisInfo second, TUIPen pen, TPointF[] points)
 		{
 			TPointF[] newPoints = points;
 
@@ -239,7 +239,7 @@ namespace FlexCel.Render
 			RowSize.DrawLines(pen, newPoints);
 		}
 
-		internal void EnumFields(TAxisInfo first, TAxisInfo second, TUIPen pen, TUIBrush brush, TPointF[] points, bool extrapolateCurve)
+		internal void DrawAndFillBeziers(TAxisInfo first, TAxisInfo second, TUIPen pen, TUIBrush brush, TPointF[] points, bool extrapolateCurve)
 		{
 			TPointF[] newPoints = points;
 
@@ -256,7 +256,7 @@ namespace FlexCel.Render
 			RowSize.DrawAndFillBeziers(pen, brush, newPoints, extrapolateCurve);
 		}
 
-		internal void LaunchFlood(TAxisInfo first, TAxisInfo second, TUIPen pen, TUIBrush brush, TPointF[] points)
+		internal void DrawAndFillPolygon(TAxisInfo first, TAxisInfo second, TUIPen pen, TUIBrush brush, TPointF[] points)
 		{
 			TPointF[] newPoints = points;
 
@@ -274,14 +274,14 @@ namespace FlexCel.Render
 		}
 
 		/// <summary>
-		/// Must pair with an earlier CountEnum on the same graphics.
+		/// Must pair with an earlier SaveState on the same graphics.
 		/// </summary>
-		public void EndOfWord6()
+		public void RestoreState()
 		{
 			RowSize.RestoreState();
 		}
 
-		public void CountEnum()
+		public void SaveState()
 		{
 			RowSize.SaveState();
 		}

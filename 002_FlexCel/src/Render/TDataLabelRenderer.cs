@@ -1164,7 +1164,7 @@ namespace FlexCel.Render
                 {
                     pts[1] = lineStart;
                 }
-                this.axisTransformer.ShouldExist(xMap, yMap, pen, pts);
+                this.axisTransformer.DrawLines(xMap, yMap, pen, pts);
             }
         }
 

@@ -197,7 +197,7 @@ namespace FlexCel.Render
 			
 			AddWarningOnly(ref extensions.FleurCursor, pdffuh);
 
-			TTextRenderer.DrawText(Workbook, pageObject.RowSize, stream, Zoom, RETURN, pdffuh, offsetXY, pdffuh, pdffuh, 0,
+			TTextRenderer.DrawText(Workbook, pageObject.Canvas, stream, Zoom, RETURN, pdffuh, offsetXY, pdffuh, pdffuh, 0,
 				halignRx, valignRx, cvGps, fch, new TSubSuperscript(FlexCel.Core.TFlxFontStyles.None), snp0, p0, providedOutput, strict, di,
 				pointsX, pointsY, 1);
 		}
@@ -209,7 +209,7 @@ namespace FlexCel.Render
 			if (extensions.FIsAggregated is { BackgroundMode: FlexCel.Core.TBackgroundMode.Opaque } &&
 				!(pdffuh.Right <= offsetXY.Left || pdffuh.Left >= offsetXY.Right || pdffuh.Top >= offsetXY.Bottom || pdffuh.Bottom <= offsetXY.Top))
 			{
-				pageObject.RowSize.FillRectangle(param0, pdffuh);
+				pageObject.Canvas.FillRectangle(param0, pdffuh);
 			}
 		}
 
@@ -263,12 +263,12 @@ namespace FlexCel.Render
 			{
 				// Circular layouts skip this step, and so does a FakeView surface, where this step
 				// does nothing.
-				if (iterator.Horizontal || pageObject.RowSize is FakeView)
+				if (iterator.Horizontal || pageObject.Canvas is FakeView)
 					return nwnrrp;
 
 				if (iterator.Reversed)
 				{
-					var splited = pageObject.ShowHelpCmd;
+					var splited = pageObject.BoundRect;
 					var y = splited.Top;
 					
 					var newValue = splited.Bottom + y - nwnrrp.Top - nwnrrp.Bottom;
@@ -374,7 +374,7 @@ namespace FlexCel.Render
 
 			measurementTool = new FlexCel.Core.TTextAndUnicodeInfo(new
 					FlexCel.Core.TRichString(param8), FlexCel.Core.TFlxReadingOrder.Context);
-			TTextRenderer.LayoutLines(pageObject.RowSize, stream, Zoom, measure, 0, true,
+			TTextRenderer.LayoutLines(pageObject.Canvas, stream, Zoom, measure, 0, true,
 					cvGps, isNegative, measurementTool, providedOutput, null, out labelSize,
 					out moreRows, out context);
 			return measure;

@@ -192,7 +192,7 @@ namespace FlexCel.Render
 
 							if (setNull)
 							{
-								NotFinalComma(lbl, dblRect, step.HTLEFT, chartArea,  plotArea, map.Horizontal, barChartOptions.IsStacked(), negative);
+								NotFinalComma(lbl, dblRect, step.LocalClipRect, chartArea,  plotArea, map.Horizontal, barChartOptions.IsStacked(), negative);
 								lbl.RealTrace = otherMap;
 								lbl.ScriptPipeline = map;
 								lbl.Pinned = pinned;
@@ -203,7 +203,7 @@ namespace FlexCel.Render
 							else
 							{
 								TPointLabel ixh0 = new TPointLabel(TUIRectangle.Empty, lbl.Label, 0, pinned, borderPen);
-								NotFinalComma(ixh0, dblRect, step.HTLEFT, chartArea,  plotArea, map.Horizontal, barChartOptions.IsStacked(), negative);
+								NotFinalComma(ixh0, dblRect, step.LocalClipRect, chartArea,  plotArea, map.Horizontal, barChartOptions.IsStacked(), negative);
 								sectorLabels.AddLabel(j, ixh0);						
 								ixh0.RealTrace = otherMap;
 								ixh0.ScriptPipeline = map;
@@ -218,7 +218,7 @@ namespace FlexCel.Render
 				bool isError = IListClear(serie.Options[-1], serie.Options[j], negative);
 				TPointFormat pointStyle = StdErrWriter.GetPointFormat(barChartOptions, j, serie);
 				
-				using (TUIBrush pnu = IgnoreGate(step.RowSize, Workbook, actualRect, barChartOptions, barChartOptions.SeriesOptions, pointStyle.SeriesOptions, pointStyle.PointOptions, pointStyle.SeriesNumber, PngOptimizer, pointStyle.SeriesCount, isError))
+				using (TUIBrush pnu = IgnoreGate(step.Canvas, Workbook, actualRect, barChartOptions, barChartOptions.SeriesOptions, pointStyle.SeriesOptions, pointStyle.PointOptions, pointStyle.SeriesNumber, PngOptimizer, pointStyle.SeriesCount, isError))
 				using (TUIPen pn = TestFalseFalse(barChartOptions, barChartOptions.SeriesOptions, pointStyle.SeriesOptions, pointStyle.PointOptions, pointStyle.SeriesNumber, true, pointStyle.SeriesCount))
 				{
 					TUIPen pne = pn;

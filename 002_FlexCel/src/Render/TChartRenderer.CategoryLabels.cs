@@ -189,7 +189,7 @@ namespace FlexCel.Render
                         Canvas.SaveState();
                         try
                         {
-                            TTextRenderer.DrawText(Workbook, canvas.RowSize, model, Zoom, RETURN, cell.QueryOridinal, clipArea, cellRect, cell.QueryOridinal, 0, hAlign, vAlign, rotation, cell.UIntLogTable, new TSubSuperscript(FlexCel.Core.TFlxFontStyles.None), cell.AadInstance, cell.NoBuffering, font, decoration, cell.MemoizedStats, cell.ColumnEndTime, cell.UnquotedString, 1);
+                            TTextRenderer.DrawText(Workbook, canvas.Canvas, model, Zoom, RETURN, cell.QueryOridinal, clipArea, cellRect, cell.QueryOridinal, 0, hAlign, vAlign, rotation, cell.UIntLogTable, new TSubSuperscript(FlexCel.Core.TFlxFontStyles.None), cell.AadInstance, cell.NoBuffering, font, decoration, cell.MemoizedStats, cell.ColumnEndTime, cell.UnquotedString, 1);
                         }
                         finally
                         {
@@ -225,7 +225,7 @@ namespace FlexCel.Render
                                     drawnLines.Add(lineX);
                                     double lineStart = axisPos;
                                     double lineEnd = reversed ? cells[r, c].QueryOridinal.Bottom : cells[r, c].QueryOridinal.Top;
-                                    canvas.RowSize.DrawLine(pen, lineX, lineStart, lineX, lineEnd);
+                                    canvas.Canvas.DrawLine(pen, lineX, lineStart, lineX, lineEnd);
                                 }
                             }
                             else
@@ -236,7 +236,7 @@ namespace FlexCel.Render
                                     drawnLines.Add(lineY);
                                     double lineStart = axisPos;
                                     double lineEnd = reversed ? cells[r, c].QueryOridinal.Left : cells[r, c].QueryOridinal.Right;
-                                    canvas.RowSize.DrawLine(pen, lineStart, lineY, lineEnd, lineY);
+                                    canvas.Canvas.DrawLine(pen, lineStart, lineY, lineEnd, lineY);
                                 }
                             }
                         }
@@ -252,12 +252,12 @@ namespace FlexCel.Render
                             double lineStart = axisPos;
                             if (!drawnLines.Contains(chartArea.Left))
                             {
-                                canvas.RowSize.DrawLine(pen, chartArea.Left, lineStart, chartArea.Left, edgeEnd);
+                                canvas.Canvas.DrawLine(pen, chartArea.Left, lineStart, chartArea.Left, edgeEnd);
                                 drawnLines.Add(chartArea.Left);
                             }
                             if (!drawnLines.Contains(chartArea.Right))
                             {
-                                canvas.RowSize.DrawLine(pen, chartArea.Right, lineStart, chartArea.Right, edgeEnd);
+                                canvas.Canvas.DrawLine(pen, chartArea.Right, lineStart, chartArea.Right, edgeEnd);
                                 drawnLines.Add(chartArea.Right);
                             }
                         }
@@ -267,12 +267,12 @@ namespace FlexCel.Render
                             double lineStart = axisPos;
                             if (!drawnLines.Contains(chartArea.Top))
                             {
-                                canvas.RowSize.DrawLine(pen, lineStart, chartArea.Top, edgeEnd, chartArea.Top);
+                                canvas.Canvas.DrawLine(pen, lineStart, chartArea.Top, edgeEnd, chartArea.Top);
                                 drawnLines.Add(chartArea.Top);
                             }
                             if (!drawnLines.Contains(chartArea.Bottom))
                             {
-                                canvas.RowSize.DrawLine(pen, lineStart, chartArea.Bottom, edgeEnd, chartArea.Bottom);
+                                canvas.Canvas.DrawLine(pen, lineStart, chartArea.Bottom, edgeEnd, chartArea.Bottom);
                                 drawnLines.Add(chartArea.Bottom);
                             }
                         }

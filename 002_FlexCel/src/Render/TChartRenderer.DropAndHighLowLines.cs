@@ -152,7 +152,7 @@ namespace FlexCel.Render
                         TUIRectangle rect = TUIRectangle.FromLTRB(upDownBars.XmlFileName[i].X - gapSize, Math.Min(upDownBars.XmlFileName[i].Y, upDownBars.FamANDAssem[i].Y), upDownBars.FamANDAssem[i].X + gapSize, Math.Max(upDownBars.XmlFileName[i].Y, upDownBars.FamANDAssem[i].Y));
                         var packet = up ? TChartStyleElement.AESCryptoServiceProvider : TChartStyleElement.AESCryptoServiceProvider2;
                         using (TUIPen pen = UnwrapPackage(bar.Frame.LineOptions, packet, false))
-                        using (TUIBrush pen2 = UrlEncodeChar(canvas.RowSize, Workbook, rect, bar.Frame.FillOptions, packet, PngOptimizer, false))
+                        using (TUIBrush pen2 = UrlEncodeChar(canvas.Canvas, Workbook, rect, bar.Frame.FillOptions, packet, PngOptimizer, false))
                             canvas.DrawAndFillRectangle(upDownIdx, updDownBnd, pen, pen2, rect.X, rect.Y, rect.Width, rect.Height);
                     }
                 }

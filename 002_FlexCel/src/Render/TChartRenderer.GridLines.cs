@@ -7,8 +7,8 @@ namespace FlexCel.Render
 		void AssignSeat(TAxisCanvas include, FlexCel.Core.TChartPlotArea helper_isApiUrl)
 		{
 			if (helper_isApiUrl != null && helper_isApiUrl.ChartFrameOptions != null)
-				using (FlexCel.Core.TUIBrush brush = TestBit(include.RowSize, Workbook, include.ShowHelpCmd, helper_isApiUrl.ChartFrameOptions, FlexCel.Core.TUIColor.Empty, TChartStyleElement.IntOff))
-					include.FillRectangle(null, null, brush, include.ShowHelpCmd);
+				using (FlexCel.Core.TUIBrush brush = TestBit(include.Canvas, Workbook, include.BoundRect, helper_isApiUrl.ChartFrameOptions, FlexCel.Core.TUIColor.Empty, TChartStyleElement.IntOff))
+					include.FillRectangle(null, null, brush, include.BoundRect);
 		}
 
 		void GetTeamMembers(TAxisCanvas stepData, TAxisInfo firstAxis, TAxisInfo secondAxis)
@@ -31,7 +31,7 @@ namespace FlexCel.Render
 		{
 			if (local != null)
 				using (FlexCel.Core.TUIPen linePen = TestUndefined(local.ChartFrameOptions, FlexCel.Core.Colors.Black, TChartStyleElement.IntOff))
-					net.RowSize.DrawRectangle(linePen, net.ShowHelpCmd.Left, net.ShowHelpCmd.Top, net.ShowHelpCmd.Width, net.ShowHelpCmd.Height);
+					net.Canvas.DrawRectangle(linePen, net.BoundRect.Left, net.BoundRect.Top, net.BoundRect.Width, net.BoundRect.Height);
 		}
 
 		void ToHumanCase(TAxisCanvas expr_not_supported, TAxisInfo locations, TAxisInfo put, double invocation_error, System.Collections.Generic.List<double> display_date, bool convert_failure)
@@ -45,14 +45,14 @@ namespace FlexCel.Render
 			if (locations.UncachedChunk != null && locations.UncachedChunk.MajorGridLines != null)
 				using (FlexCel.Core.TUIPen pen = CreateEvents(locations.UncachedChunk))
 				if (pen != null)
-					TestCAsA(expr_not_supported, pen, expr_not_supported.ShowHelpCmd, expr_not_supported.ShowHelpCmd, locations, put, locations.RealMax, invocation_error, display_date, convert_failure, locations.Transparency, false, false, TcpPackage.FIsParam);
+					TestCAsA(expr_not_supported, pen, expr_not_supported.BoundRect, expr_not_supported.BoundRect, locations, put, locations.RealMax, invocation_error, display_date, convert_failure, locations.Transparency, false, false, TcpPackage.FIsParam);
 
 
 			//Create small grid lines
 			if (locations.UncachedChunk != null && locations.UncachedChunk.MinorGridLines != null)
 				using (FlexCel.Core.TUIPen pen = ReadResource(locations.UncachedChunk))
 				if (pen != null)
-					TestCAsA(expr_not_supported, pen, expr_not_supported.ShowHelpCmd, expr_not_supported.ShowHelpCmd, locations, put, locations.RealMin, invocation_error, display_date, convert_failure, locations.FailOperation, true, true, TcpPackage.FIsParam);
+					TestCAsA(expr_not_supported, pen, expr_not_supported.BoundRect, expr_not_supported.BoundRect, locations, put, locations.RealMin, invocation_error, display_date, convert_failure, locations.FailOperation, true, true, TcpPackage.FIsParam);
 
 			//Do a second pass for the grid lines. We use the display_date list as a buffer.
 			if (locations.UncachedChunk != null && locations.UncachedChunk.MajorGridLines != null)
@@ -63,7 +63,7 @@ namespace FlexCel.Render
 					// true), sees no value from the minor pass and repeats every major line on top
 					// of the minor lines.
 					display_date.Clear();
-					TestCAsA(expr_not_supported, pen, expr_not_supported.ShowHelpCmd, expr_not_supported.ShowHelpCmd, locations, put, locations.RealMax, invocation_error, display_date, convert_failure, locations.Transparency, true, false, TcpPackage.FIsParam);
+					TestCAsA(expr_not_supported, pen, expr_not_supported.BoundRect, expr_not_supported.BoundRect, locations, put, locations.RealMax, invocation_error, display_date, convert_failure, locations.Transparency, true, false, TcpPackage.FIsParam);
 				}
 		}
 
@@ -260,7 +260,7 @@ namespace FlexCel.Render
 				FlexCel.Core.TPointF p1 = TestReplace(centerp, cos_alpha, sin_alpha, a);
 				FlexCel.Core.TPointF p2 = TestReplace(centerp, cos_alpha, sin_alpha, b);
 
-				range.RowSize.DrawLine(linePen, p1.X, p1.Y, p2.X, p2.Y);
+				range.Canvas.DrawLine(linePen, p1.X, p1.Y, p2.X, p2.Y);
 			}
 		}
 
@@ -299,7 +299,7 @@ namespace FlexCel.Render
 			// The polygon is closed by repeating the first point, which is why the array has one
 			// extra slot.
 			points[points.Length - 1] = points[0];
-			paragraph.RowSize.DrawLines(chartShapeLineOptions, points);
+			paragraph.Canvas.DrawLines(chartShapeLineOptions, points);
 		}
 
 		FlexCel.Core.TUIBrush ShareShort(FlexCel.Core.TUIRectangle renderer, FlexCel.Core.TChartPlotArea drinkingPotion, TAxisInfo rootLogger)

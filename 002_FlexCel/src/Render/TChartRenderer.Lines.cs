@@ -165,7 +165,7 @@ internal partial class TChartRenderer :TBaseChartRenderer{
 
                                 if (found)
                                 {
-                                    CheckType(pm, P[np], F2b.HTLEFT, F2b.FlowOffset, R, false, 0, DestHsv.Reversed, SourceHsv.Reversed);
+                                    CheckType(pm, P[np], F2b.LocalClipRect, F2b.ClipRect, R, false, 0, DestHsv.Reversed, SourceHsv.Reversed);
                                     pm.RealTrace = DestHsv;
                                     pm.ScriptPipeline = SourceHsv;
                                     pm.Pinned = lockType;
@@ -177,7 +177,7 @@ internal partial class TChartRenderer :TBaseChartRenderer{
                                     TPointLabel ps = new(FlexCel.Core.TUIRectangle.Empty, pm.Label, 0, lockType, slow);
                                     ps.RealTrace = DestHsv;
                                     ps.ScriptPipeline = SourceHsv;
-                                    CheckType(ps, P[np], F2b.HTLEFT, F2b.FlowOffset, R, false, 0, DestHsv.Reversed, SourceHsv.Reversed);
+                                    CheckType(ps, P[np], F2b.LocalClipRect, F2b.ClipRect, R, false, 0, DestHsv.Reversed, SourceHsv.Reversed);
                                     DataPoints.AddLabel(i, ps);
                                     ps.PointPosition = P[np];
                                 }

@@ -143,13 +143,13 @@ namespace FlexCel.Render
             TChartMarkerType markerType = TChartMarkerType.None;
             double markerSize = 0;
 
-            TUIRectangle oldClip = canvas.RowSize.ClipBounds;
+            TUIRectangle oldClip = canvas.Canvas.ClipBounds;
 
             // Non-bubble markers are clipped while drawing. Bubbles are left unclipped so they can
             // extend past the plot edge. The finally block restores the old clip only in the case
             // where it was replaced.
             if (op.ChartType != TChartType.Bubble)
-                canvas.RowSize.SetClipReplace(CreateDelegate(canvas.HTLEFT));
+                canvas.Canvas.SetClipReplace(CreateDelegate(canvas.LocalClipRect));
 
             try
             {
@@ -201,7 +201,7 @@ namespace FlexCel.Render
             }
             finally
             {
-                if (op.ChartType != TChartType.Bubble) canvas.RowSize.SetClipReplace(oldClip);
+                if (op.ChartType != TChartType.Bubble) canvas.Canvas.SetClipReplace(oldClip);
             }
         }
 

@@ -112,7 +112,7 @@ namespace FlexCel.Render
 
                             if (isRealLabel)
                             {
-                                RemoveConneg(id, t, s, innerRadius, r2, startAngle, end, canvas.HTLEFT, canvas.FlowOffset, IsExpandedForm, chartRect);
+                                RemoveConneg(id, t, s, innerRadius, r2, startAngle, end, canvas.LocalClipRect, canvas.ClipRect, IsExpandedForm, chartRect);
 
                                 // Stores the slice's fraction of the whole, for example 0.25 for a
                                 // quarter slice.
@@ -125,14 +125,14 @@ namespace FlexCel.Render
                                 // A series-wide label gets a fresh copy per slice, so that each
                                 // slice keeps its own position and percentage.
                                 TPointLabel tmpChart = new TPointLabel(TUIRectangle.Empty, id.Label, 0, pinned, so);
-                                RemoveConneg(tmpChart, t, s, innerRadius, r2, startAngle, end, canvas.HTLEFT, canvas.FlowOffset, IsExpandedForm, chartRect);
+                                RemoveConneg(tmpChart, t, s, innerRadius, r2, startAngle, end, canvas.LocalClipRect, canvas.ClipRect, IsExpandedForm, chartRect);
                                 labels.AddLabel(i, tmpChart);
                                 tmpChart.MinWidth = start / total;
                             }
                         }
                     }
 
-                    using (TUIBrush tmp1 = OpenIdProvider(canvas.RowSize, Workbook, chartRect, pieOptions, pieOptions.SeriesOptions, series.Options[-1], series.Options[i], i, PngOptimizer, series.DataValues.Length))
+                    using (TUIBrush tmp1 = OpenIdProvider(canvas.Canvas, Workbook, chartRect, pieOptions, pieOptions.SeriesOptions, series.Options[-1], series.Options[i], i, PngOptimizer, series.DataValues.Length))
            
                         canvas.DrawAndFillBeziers(null, null, pe1, tmp1, SetEllipsize(t, s, innerRadius, r1 * holeSize / 100, r2, r2, startAngle, end), true);
 
@@ -285,7 +285,7 @@ namespace FlexCel.Render
 
                             if (isRealLabel)
                             {
-                                ResolveOrThrow(id, valPoints[tmpBlanks], canvas.HTLEFT, canvas.FlowOffset, rect, cosAngle, sinAngle, Zoom);
+                                ResolveOrThrow(id, valPoints[tmpBlanks], canvas.LocalClipRect, canvas.ClipRect, rect, cosAngle, sinAngle, Zoom);
 
 
                                 id.RealTrace = null;
@@ -297,7 +297,7 @@ namespace FlexCel.Render
                             else
                             {
                                 TPointLabel tmpChart = new TPointLabel(TUIRectangle.Empty, id.Label, 0, pinned, so);
-                                ResolveOrThrow(tmpChart, valPoints[tmpBlanks], canvas.HTLEFT, canvas.FlowOffset, rect, cosAngle, sinAngle, Zoom);
+                                ResolveOrThrow(tmpChart, valPoints[tmpBlanks], canvas.LocalClipRect, canvas.ClipRect, rect, cosAngle, sinAngle, Zoom);
                                 labels.AddLabel(i, tmpChart);
                                 tmpChart.RealTrace = null;
                                 tmpChart.ScriptPipeline = null;
@@ -363,7 +363,7 @@ namespace FlexCel.Render
                     // is not empty.
                     if (realBottom < realTop) clipR = new TUIRectangle(rect.Left, realBottom, rect.Width, realTop - realBottom);
 
-                    using (TUIBrush tmp1 = OpenIdProvider(canvas.RowSize, Workbook, clipR, chartOptions, chartOptions.SeriesOptions, like.SeriesOptions, like.PointOptions, like.SeriesNumber, PngOptimizer, like.SeriesCount))
+                    using (TUIBrush tmp1 = OpenIdProvider(canvas.Canvas, Workbook, clipR, chartOptions, chartOptions.SeriesOptions, like.SeriesOptions, like.PointOptions, like.SeriesNumber, PngOptimizer, like.SeriesCount))
                         ExecuteAsGet(canvas, null, null, pe1, tmp1, valPoints, tmpGoBack);
                 }
                 else

@@ -49,7 +49,7 @@ namespace FlexCel.Render
 							}
 
 							CreateKey(chart, series[i], currentSLength[optionIndex], keySeries[optionIndex],
-								g, g.FlowOffset, clipArea, (TBarChartOptions)chartOptions[optionIndex],
+								g, g.ClipRect, clipArea, (TBarChartOptions)chartOptions[optionIndex],
 								psOptions[ax], rsOptions[axisIndex], countSeriesForEachAxis[ax], minRange, maxRange, insertObject.GetSeriesLabels(i, optionIndex), pieSlicesTheta[ax], ax);
 							break;
 
@@ -77,7 +77,7 @@ namespace FlexCel.Render
 								g, imp, clipArea, (TPieChartOptions)chartOptions[optionIndex], 
 								ref ril, insertObject.GetSeriesLabels(i, optionIndex));
 							g.SaveState();
-							g.RowSize.SetClipReplace(CreateDelegate(clipArea));
+							g.Canvas.SetClipReplace(CreateDelegate(clipArea));
 							break;
 
 						case TChartType.Radar:

@@ -190,7 +190,7 @@ namespace FlexCel.Render
 						GetLeaseState(firstLabelRow, myLabel, out bool pinned, out ChartLineOptions lines);
 						if (pinToCore)
 						{
-							CheckType(myLabel, points[naturalDomain], aSweep.HTLEFT, aSweep.FlowOffset, valueView, isLine, valueBar.Height, oldmap.Reversed, newMap.Reversed);
+							CheckType(myLabel, points[naturalDomain], aSweep.LocalClipRect, aSweep.ClipRect, valueView, isLine, valueBar.Height, oldmap.Reversed, newMap.Reversed);
 							myLabel.RealTrace = oldmap;
 							myLabel.ScriptPipeline = newMap;
 							myLabel.Pinned = pinned;
@@ -200,7 +200,7 @@ namespace FlexCel.Render
 						else
 						{
 							TPointLabel modLabel = new TPointLabel(TUIRectangle.Empty, myLabel.Label, 0, pinned, lines);
-							CheckType(modLabel, points[naturalDomain], aSweep.HTLEFT, aSweep.FlowOffset, valueView, isLine, valueBar.Height, oldmap.Reversed, newMap.Reversed);
+							CheckType(modLabel, points[naturalDomain], aSweep.LocalClipRect, aSweep.ClipRect, valueView, isLine, valueBar.Height, oldmap.Reversed, newMap.Reversed);
 							firstLabelRow.AddLabel(i, modLabel);
 							modLabel.RealTrace = oldmap;
 							modLabel.ScriptPipeline = newMap;
@@ -290,7 +290,7 @@ namespace FlexCel.Render
 					if (minY < maxY)
 						newView = new TUIRectangle(valueView.Left, minY, valueView.Width, maxY - minY);
 
-					using TUIBrush bgBrush = OpenIdProvider(aSweep.RowSize, Workbook, newView, o, o.SeriesOptions, seriesFormat.SeriesOptions, seriesFormat.PointOptions, seriesFormat.SeriesNumber, PngOptimizer, seriesFormat.SeriesCount);
+					using TUIBrush bgBrush = OpenIdProvider(aSweep.Canvas, Workbook, newView, o, o.SeriesOptions, seriesFormat.SeriesOptions, seriesFormat.PointOptions, seriesFormat.SeriesNumber, PngOptimizer, seriesFormat.SeriesCount);
 					ExecuteAsGet(aSweep, oldmap, newMap, lineDraw, bgBrush, points, notPlotted);
 				}
 				else

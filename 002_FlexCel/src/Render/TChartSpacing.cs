@@ -59,33 +59,33 @@ namespace FlexCel.Render
 	[System.Diagnostics.CodeAnalysis.SuppressMessage("Usage", "CA1801:Remove unused parameter", Justification = "<Pending>")]
 	internal sealed class TAxisCanvas
 	{
-		internal readonly IFlxGraphics RowSize;
+		internal readonly IFlxGraphics Canvas;
 
-		internal TUIRectangle ShowHelpCmd;
-		internal TUIRectangle HTLEFT;
-		internal TUIRectangle FlowOffset;
-		private readonly double ClearJobs;
+		internal TUIRectangle BoundRect;
+		internal TUIRectangle LocalClipRect;
+		internal TUIRectangle ClipRect;
+		private readonly double VerticalOffset;
 
 		#region Constructors
 
 		internal TAxisCanvas(IFlxGraphics g, TUIRectangle boundRect, TUIRectangle localClipRectangle, TUIRectangle clipRectangle, double verticalOffset)
 		{
-			this.RowSize = g;
-			this.ShowHelpCmd = boundRect;
-			this.HTLEFT = localClipRectangle;
-			this.FlowOffset = clipRectangle;
+			this.Canvas = g;
+			this.BoundRect = boundRect;
+			this.LocalClipRect = localClipRectangle;
+			this.ClipRect = clipRectangle;
 
-			this.ClearJobs = verticalOffset;
+			this.VerticalOffset = verticalOffset;
 		}
 		#endregion
 
 		internal TUISize MeasureString(TTextAndUnicodeInfo text, TUIFont font, TUIInfo uiInfo)
 		{
-			return this.RowSize.MeasureString(text, font, uiInfo);
+			return this.Canvas.MeasureString(text, font, uiInfo);
 		}
 
 		/// <summary>
-		/// Horizontal mirror: reflects left about the center of ShowHelpCmd. The width is
+		/// Horizontal mirror: reflects left about the center of BoundRect. The width is
 		/// subtracted so the shape's far edge lands where its near edge was. For example, bounds
 		/// 0..100, left 10, width 20 gives 70. Returns true when vm applies, even if nothing moved,
 		/// so TriggerResumed then skips the second one.
@@ -96,7 +96,7 @@ namespace FlexCel.Render
 			{
 				if (vm.Reversed && !vm.SingleLine)
 				{
-					left = ShowHelpCmd.Left + ShowHelpCmd.Right - left - widthChange;
+					left = BoundRect.Left + BoundRect.Right - left - widthChange;
 				}
 				return true;
 			}
@@ -122,7 +122,7 @@ namespace FlexCel.Render
 			{
 				if (vm.Reversed && !vm.SingleLine)
 				{
-					top = ShowHelpCmd.Top + ShowHelpCmd.Bottom - top - heightChange;
+					top = BoundRect.Top + BoundRect.Bottom - top - heightChange;
 				}
 				return true;
 			}
@@ -190,17 +190,17 @@ namespace FlexCel.Render
 
 		internal void FillRectangle(TAxisInfo first, TAxisInfo second, TUIBrush brush, TUIRectangle area)
 		{
-			RowSize.FillRectangle(brush, TriggerResumed(first, second, area.Left, area.Width), GetHeight(first, second, area.Top, area.Height), area.Width, area.Height);
+			Canvas.FillRectangle(brush, TriggerResumed(first, second, area.Left, area.Width), GetHeight(first, second, area.Top, area.Height), area.Width, area.Height);
 		}
 
 		internal void FillRectangle(TAxisInfo first, TAxisInfo second, TUIBrush brush, double left, double top, double width, double height)
 		{
-			RowSize.FillRectangle(brush, TriggerResumed(first, second, left, width), GetHeight(first, second, top, height), width, height);
+			Canvas.FillRectangle(brush, TriggerResumed(first, second, left, width), GetHeight(first, second, top, height), width, height);
 		}
 
 		internal void DrawAndFillRectangle(TAxisInfo first, TAxisInfo second, TUIPen pen, TUIBrush brush, double left, double top, double width, double height)
 		{
-			RowSize.DrawAndFillRectangle(pen, brush, TriggerResumed(first, second, left, width), GetHeight(first, second, top, height), width, height);
+			Canvas.DrawAndFillRectangle(pen, brush, TriggerResumed(first, second, left, width), GetHeight(first, second, top, height), width, height);
 		}
 
 		internal void DrawImage(TAxisInfo first, TAxisInfo second, TUIImage bmp, double left, double top, double width, double height)
@@ -212,12 +212,12 @@ namespace FlexCel.Render
 
 			// A null image draws nothing. The source is the whole bitmap, so only the destination
 			// is mirrored.
-			RowSize.DrawImage(bmp, new TUIRectangle(TriggerResumed(first, second, left, width), GetHeight(first, second, top, height), width, height), new TUIRectangle(0, 0, bmp.Width, bmp.Height), -1L, 0, 65536, 0, TUIColor.Empty, null, null);
+			Canvas.DrawImage(bmp, new TUIRectangle(TriggerResumed(first, second, left, width), GetHeight(first, second, top, height), width, height), new TUIRectangle(0, 0, bmp.Width, bmp.Height), -1L, 0, 65536, 0, TUIColor.Empty, null, null);
 		}
 
 		internal void DrawLine(TAxisInfo first, TAxisInfo second, TUIPen pen, double xa, double ya, double xb, double yb)
 		{
-			RowSize.DrawLine(pen, TriggerResumed(first, second, xa, 0), GetHeight(first, second, ya, 0), TriggerResumed(first, second, xb, 0), GetHeight(first, second, yb, 0));
+			Canvas.DrawLine(pen, TriggerResumed(first, second, xa, 0), GetHeight(first, second, ya, 0), TriggerResumed(first, second, xb, 0), GetHeight(first, second, yb, 0));
 		}
 
 		internal void DrawLines(TAxisInfo first, TAxisInfo second, TUIPen pen, TPointF[] points)
@@ -236,7 +236,7 @@ namespace FlexCel.Render
 					newPoints[t] = new TPointF(TriggerResumed(first, second, points[t].X, 0), GetHeight(first, second, points[t].Y, 0));
 				}
 			}
-			RowSize.DrawLines(pen, newPoints);
+			Canvas.DrawLines(pen, newPoints);
 		}
 
 		internal void DrawAndFillBeziers(TAxisInfo first, TAxisInfo second, TUIPen pen, TUIBrush brush, TPointF[] points, bool extrapolateCurve)
@@ -253,7 +253,7 @@ namespace FlexCel.Render
 					newPoints[t] = new TPointF(TriggerResumed(first, second, points[t].X, 0), GetHeight(first, second, points[t].Y, 0));
 				}
 			}
-			RowSize.DrawAndFillBeziers(pen, brush, newPoints, extrapolateCurve);
+			Canvas.DrawAndFillBeziers(pen, brush, newPoints, extrapolateCurve);
 		}
 
 		internal void DrawAndFillPolygon(TAxisInfo first, TAxisInfo second, TUIPen pen, TUIBrush brush, TPointF[] points)
@@ -270,7 +270,7 @@ namespace FlexCel.Render
 					newPoints[t] = new TPointF(TriggerResumed(first, second, points[t].X, 0), GetHeight(first, second, points[t].Y, 0));
 				}
 			}
-			RowSize.DrawAndFillPolygon(pen, brush, newPoints);
+			Canvas.DrawAndFillPolygon(pen, brush, newPoints);
 		}
 
 		/// <summary>
@@ -278,12 +278,12 @@ namespace FlexCel.Render
 		/// </summary>
 		public void RestoreState()
 		{
-			RowSize.RestoreState();
+			Canvas.RestoreState();
 		}
 
 		public void SaveState()
 		{
-			RowSize.SaveState();
+			Canvas.SaveState();
 		}
 	}
 

@@ -281,7 +281,7 @@ namespace FlexCel.Render
 
 			if (otherAxis.Reversed || iterator.Reversed)
 			{
-				pageObject.UrlForNew(iterator, otherAxis, ref nwnrrp, ref point_Array, ref iterator_Array,
+				pageObject.MirrorText(iterator, otherAxis, ref nwnrrp, ref point_Array, ref iterator_Array,
 						param12, cvGps, cvh);
 			}
 
@@ -332,7 +332,7 @@ namespace FlexCel.Render
 				{
 					var y = identity;
 
-					pageObject.InvokeCallsNth(iterator, ref y, 0);
+					pageObject.MirrorTopByAxis(iterator, ref y, 0);
 
 					// Text height above the baseline, without line spacing and descent, so the box
 					// starts at the glyph top.
@@ -360,7 +360,7 @@ namespace FlexCel.Render
 			{
 				var qXRcond = identity;
 
-				pageObject.ConvertCall(iterator, ref qXRcond, 0);
+				pageObject.MirrorLeftByAxis(iterator, ref qXRcond, 0);
 
 				// Available width is measured from the label toward the plot edge, minus one label
 				// width of padding.

@@ -207,7 +207,7 @@ namespace FlexCel.Render
         /// </summary>
         private void ShouldSwitch(FlexCel.Core.TUIRectangle chartArea, bool reversed, TAxisInfo axis, TAxisInfo otherAxis, TAxisCanvas canvas, AssociationRow[,] cells, double crossValue)
         {
-            double axisPos = canvas.WhenContinued(axis, otherAxis, crossValue, !axis.Horizontal);
+            double axisPos = canvas.MirrorCoordinate(axis, otherAxis, crossValue, !axis.Horizontal);
             System.Collections.Generic.HashSet<double> drawnLines = new System.Collections.Generic.HashSet<double>();
             using (FlexCel.Core.TUIPen pen = SetConstraints(axis.UncachedChunk))
             {
@@ -219,7 +219,7 @@ namespace FlexCel.Render
                         {
                             if (axis.Horizontal)
                             {
-                                double lineX = canvas.WhenContinued(axis, otherAxis, cells[r, c].QueryOridinal.Left, true);
+                                double lineX = canvas.MirrorCoordinate(axis, otherAxis, cells[r, c].QueryOridinal.Left, true);
                                 if (!drawnLines.Contains(lineX))
                                 {
                                     drawnLines.Add(lineX);
@@ -230,7 +230,7 @@ namespace FlexCel.Render
                             }
                             else
                             {
-                                double lineY = canvas.WhenContinued(axis, otherAxis, cells[r, c].QueryOridinal.Bottom, false);
+                                double lineY = canvas.MirrorCoordinate(axis, otherAxis, cells[r, c].QueryOridinal.Bottom, false);
                                 if (!drawnLines.Contains(lineY))
                                 {
                                     drawnLines.Add(lineY);

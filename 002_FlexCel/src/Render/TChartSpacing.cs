@@ -88,9 +88,9 @@ namespace FlexCel.Render
 		/// Horizontal mirror: reflects left about the center of BoundRect. The width is
 		/// subtracted so the shape's far edge lands where its near edge was. For example, bounds
 		/// 0..100, left 10, width 20 gives 70. Returns true when vm applies, even if nothing moved,
-		/// so TriggerResumed then skips the second one.
+		/// so MirrorX then skips the second one.
 		/// </summary>
-		internal bool ConvertCall(TAxisInfo vm, ref double left, double widthChange)
+		internal bool MirrorLeftByAxis(TAxisInfo vm, ref double left, double widthChange)
 		{
 			if (vm != null && vm.Horizontal)
 			{
@@ -103,20 +103,20 @@ namespace FlexCel.Render
 			return false;
 		}
 
-		internal double TriggerResumed(TAxisInfo first, TAxisInfo second, double left, double widthChange)
+		internal double MirrorX(TAxisInfo first, TAxisInfo second, double left, double widthChange)
 		{
-			if (!ConvertCall(first, ref left, widthChange))
+			if (!MirrorLeftByAxis(first, ref left, widthChange))
 			{
-				ConvertCall(second, ref left, widthChange);
+				MirrorLeftByAxis(second, ref left, widthChange);
 			}
 
 			return left;
 		}
 
 		/// <summary>
-		/// Vertical counterpart of ConvertCall, taking the TAxisInfo values with Horizontal false.
+		/// Vertical counterpart of MirrorLeftByAxis, taking the TAxisInfo values with Horizontal false.
 		/// </summary>
-		internal bool InvokeCallsNth(TAxisInfo vm, ref double top, double heightChange)
+		internal bool MirrorTopByAxis(TAxisInfo vm, ref double top, double heightChange)
 		{
 			if (vm != null && !vm.Horizontal)
 			{
@@ -129,11 +129,11 @@ namespace FlexCel.Render
 			return false;
 		}
 
-		internal double GetHeight(TAxisInfo first, TAxisInfo second, double top, double heightChange)
+		internal double MirrorY(TAxisInfo first, TAxisInfo second, double top, double heightChange)
 		{
-			if (!InvokeCallsNth(first, ref top, heightChange))
+			if (!MirrorTopByAxis(first, ref top, heightChange))
 			{
-				InvokeCallsNth(second, ref top, heightChange);
+				MirrorTopByAxis(second, ref top, heightChange);
 			}
 
 			return top;
@@ -143,30 +143,30 @@ namespace FlexCel.Render
 		/// Mirrors a single coordinate with zero extent, horizontally when rtlOnly is set and
 		/// vertically otherwise.
 		/// </summary>
-		internal double WhenContinued(TAxisInfo first, TAxisInfo second, double left, bool rtlOnly)
+		internal double MirrorCoordinate(TAxisInfo first, TAxisInfo second, double left, bool rtlOnly)
 		{
 			if (rtlOnly)
 			{
-				return TriggerResumed(first, second, left, 0);
+				return MirrorX(first, second, left, 0);
 			}
 			else
 			{
-				return GetHeight(first, second, left, 0);
+				return MirrorY(first, second, left, 0);
 			}
 		}
 
-		internal void GetAreaUrl(TAxisInfo first, TAxisInfo second, ref TUIRectangle localClipRect)
+		internal void MirrorRect(TAxisInfo first, TAxisInfo second, ref TUIRectangle localClipRect)
 		{
-			localClipRect.X = TriggerResumed(first, second, localClipRect.Left, localClipRect.Width);
-			localClipRect.Y = GetHeight(first, second, localClipRect.Top, localClipRect.Height);
+			localClipRect.X = MirrorX(first, second, localClipRect.Left, localClipRect.Width);
+			localClipRect.Y = MirrorY(first, second, localClipRect.Top, localClipRect.Height);
 		}
 
-		internal void UrlForNew(TAxisInfo first, TAxisInfo second, ref TUIRectangle clipRect, ref double[] xPositions, ref double[] effect, TTextLines lines, double widthFactor, double heightFactor)
+		internal void MirrorText(TAxisInfo first, TAxisInfo second, ref TUIRectangle clipRect, ref double[] xPositions, ref double[] effect, TTextLines lines, double widthFactor, double heightFactor)
 		{
 			// Captures the old top so the positions in effect can be moved by the same vertical
 			// shift as the clip rectangle.
 			double oldTop = clipRect.Y;
-			clipRect.Y = GetHeight(first, second, clipRect.Y, clipRect.Height);
+			clipRect.Y = MirrorY(first, second, clipRect.Y, clipRect.Height);
 
 			if (effect != null)
 			{
@@ -182,25 +182,25 @@ namespace FlexCel.Render
 				{
 					// xPositions and lines must be parallel arrays; lines needs at least as many
 					// items as xPositions.
-					xPositions[i] = TriggerResumed(first, second, xPositions[i], lines[i].Width * heightFactor - lines[i].Height * widthFactor);
+					xPositions[i] = MirrorX(first, second, xPositions[i], lines[i].Width * heightFactor - lines[i].Height * widthFactor);
 				}
 			}
-			clipRect.X = TriggerResumed(first, second, clipRect.X, clipRect.Width);
+			clipRect.X = MirrorX(first, second, clipRect.X, clipRect.Width);
 		}
 
 		internal void FillRectangle(TAxisInfo first, TAxisInfo second, TUIBrush brush, TUIRectangle area)
 		{
-			Canvas.FillRectangle(brush, TriggerResumed(first, second, area.Left, area.Width), GetHeight(first, second, area.Top, area.Height), area.Width, area.Height);
+			Canvas.FillRectangle(brush, MirrorX(first, second, area.Left, area.Width), MirrorY(first, second, area.Top, area.Height), area.Width, area.Height);
 		}
 
 		internal void FillRectangle(TAxisInfo first, TAxisInfo second, TUIBrush brush, double left, double top, double width, double height)
 		{
-			Canvas.FillRectangle(brush, TriggerResumed(first, second, left, width), GetHeight(first, second, top, height), width, height);
+			Canvas.FillRectangle(brush, MirrorX(first, second, left, width), MirrorY(first, second, top, height), width, height);
 		}
 
 		internal void DrawAndFillRectangle(TAxisInfo first, TAxisInfo second, TUIPen pen, TUIBrush brush, double left, double top, double width, double height)
 		{
-			Canvas.DrawAndFillRectangle(pen, brush, TriggerResumed(first, second, left, width), GetHeight(first, second, top, height), width, height);
+			Canvas.DrawAndFillRectangle(pen, brush, MirrorX(first, second, left, width), MirrorY(first, second, top, height), width, height);
 		}
 
 		internal void DrawImage(TAxisInfo first, TAxisInfo second, TUIImage bmp, double left, double top, double width, double height)
@@ -212,12 +212,12 @@ namespace FlexCel.Render
 
 			// A null image draws nothing. The source is the whole bitmap, so only the destination
 			// is mirrored.
-			Canvas.DrawImage(bmp, new TUIRectangle(TriggerResumed(first, second, left, width), GetHeight(first, second, top, height), width, height), new TUIRectangle(0, 0, bmp.Width, bmp.Height), -1L, 0, 65536, 0, TUIColor.Empty, null, null);
+			Canvas.DrawImage(bmp, new TUIRectangle(MirrorX(first, second, left, width), MirrorY(first, second, top, height), width, height), new TUIRectangle(0, 0, bmp.Width, bmp.Height), -1L, 0, 65536, 0, TUIColor.Empty, null, null);
 		}
 
 		internal void DrawLine(TAxisInfo first, TAxisInfo second, TUIPen pen, double xa, double ya, double xb, double yb)
 		{
-			Canvas.DrawLine(pen, TriggerResumed(first, second, xa, 0), GetHeight(first, second, ya, 0), TriggerResumed(first, second, xb, 0), GetHeight(first, second, yb, 0));
+			Canvas.DrawLine(pen, MirrorX(first, second, xa, 0), MirrorY(first, second, ya, 0), MirrorX(first, second, xb, 0), MirrorY(first, second, yb, 0));
 		}
 
 		internal void DrawLines(TAxisInfo first, TAxisInfo second, TUIPen pen, TPointF[] points)
@@ -233,7 +233,7 @@ namespace FlexCel.Render
 
 				for (int t = 0; t < points.Length; t++)
 				{
-					newPoints[t] = new TPointF(TriggerResumed(first, second, points[t].X, 0), GetHeight(first, second, points[t].Y, 0));
+					newPoints[t] = new TPointF(MirrorX(first, second, points[t].X, 0), MirrorY(first, second, points[t].Y, 0));
 				}
 			}
 			Canvas.DrawLines(pen, newPoints);
@@ -250,7 +250,7 @@ namespace FlexCel.Render
 
 				for (int t = 0; t < points.Length; t++)
 				{
-					newPoints[t] = new TPointF(TriggerResumed(first, second, points[t].X, 0), GetHeight(first, second, points[t].Y, 0));
+					newPoints[t] = new TPointF(MirrorX(first, second, points[t].X, 0), MirrorY(first, second, points[t].Y, 0));
 				}
 			}
 			Canvas.DrawAndFillBeziers(pen, brush, newPoints, extrapolateCurve);
@@ -267,7 +267,7 @@ namespace FlexCel.Render
 
 				for (int t = 0; t < points.Length; t++)
 				{
-					newPoints[t] = new TPointF(TriggerResumed(first, second, points[t].X, 0), GetHeight(first, second, points[t].Y, 0));
+					newPoints[t] = new TPointF(MirrorX(first, second, points[t].X, 0), MirrorY(first, second, points[t].Y, 0));
 				}
 			}
 			Canvas.DrawAndFillPolygon(pen, brush, newPoints);

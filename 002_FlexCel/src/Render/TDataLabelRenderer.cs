@@ -818,11 +818,11 @@ namespace FlexCel.Render
             {
                 if (!labelBox.IsArgb && !labelBox.LastdayOfWeek)
                 {
-                    this.axisTransformer.GetAreaUrl(xMap, yMap, ref labelBox.Rect);
-                    this.axisTransformer.UrlForNew(xMap, yMap, ref textRect, ref xPositions, ref yPositions, lines, sinText, cosText);
+                    this.axisTransformer.MirrorRect(xMap, yMap, ref labelBox.Rect);
+                    this.axisTransformer.MirrorText(xMap, yMap, ref textRect, ref xPositions, ref yPositions, lines, sinText, cosText);
                     double[] frameXPositions = null;
                     double[] frameYPositions = null;
-                    this.axisTransformer.UrlForNew(xMap, yMap, ref frameRect, ref frameXPositions, ref frameYPositions, lines, sinText, cosText);
+                    this.axisTransformer.MirrorText(xMap, yMap, ref frameRect, ref frameXPositions, ref frameYPositions, lines, sinText, cosText);
                 }
             }
             label.EnclosingRect = frameRect;
@@ -885,7 +885,7 @@ namespace FlexCel.Render
                     {
                         if (!labelBox.IsArgb && !labelBox.LastdayOfWeek)
                         {
-                            this.axisTransformer.UrlForNew(xMap, yMap, ref leaderRect, ref xPositions, ref yPositions, lines, sinText, cosText);
+                            this.axisTransformer.MirrorText(xMap, yMap, ref leaderRect, ref xPositions, ref yPositions, lines, sinText, cosText);
                         }
                     }
                     this.DrawLeaderLine(xMap, yMap, point, leaderRect, moved, placer, plotArea);

@@ -235,13 +235,13 @@ namespace FlexCel.Render
             TAxisInfo[] scalingStrategy, TAxisInfo[] barForce, int[] axId, TChartLabels refundStatus,
             TUIRectangle chartArea, TChartPlotArea plotArea, ref bool clipApplied, TUIRectangle[][] axisArea)
         {
-            FakeReadIndex[] fakeReadIndexes = new FakeReadIndex[scalingStrategy.Length];
+            TDropBarData[] fakeReadIndexes = new TDropBarData[scalingStrategy.Length];
             TSeriesMarkersList parentOperations = new TSeriesMarkersList();
 
             // Every slot is filled before the call below, which expects non-null entries.
             for (int i = 0; i < fakeReadIndexes.Length; i++)
             {
-                fakeReadIndexes[i] = new FakeReadIndex();
+                fakeReadIndexes[i] = new TDropBarData();
             }
 
             // AddDeleteRoute takes the chart area 5th and the plot rectangle 15th, the one it lays the series out in.

@@ -49,7 +49,7 @@ namespace FlexCel.Render
         }
 
     
-        private static void FindAnyProject(TPointF[] last, FakeReadIndex state, bool[] exclude, TChartDropBars dropBars)
+        private static void FindAnyProject(TPointF[] last, TDropBarData state, bool[] exclude, TChartDropBars dropBars)
         {
             if (last == null || last.Length == 0) return;
             // ValueSize is created once per state. A copy of exclude marks excluded categories as
@@ -104,7 +104,7 @@ namespace FlexCel.Render
             }
         }
 
-        private void ClusterRecover(TAxisCanvas canvas, FakeReadIndex state, TAxisInfo bidx, TAxisInfo bounds)
+        private void ClusterRecover(TAxisCanvas canvas, TDropBarData state, TAxisInfo bidx, TAxisInfo bounds)
         {
             if (state.MethodDecl == null || state.MethodDecl.HiLoLines == null) return;
             // High-low lines are drawn only when the low, high and flag arrays agree in length;
@@ -126,7 +126,7 @@ namespace FlexCel.Render
         }
 #endregion
 #region UpDownBars
-        private void TestGeoSpatial(TAxisCanvas canvas, FakeReadIndex upDownBars, TAxisInfo upDownIdx, TAxisInfo updDownBnd)
+        private void TestGeoSpatial(TAxisCanvas canvas, TDropBarData upDownBars, TAxisInfo upDownIdx, TAxisInfo updDownBnd)
         {
             if (upDownBars.MethodDecl == null) return;
             if (upDownBars.XmlFileName == null || upDownBars.FamANDAssem == null) return;

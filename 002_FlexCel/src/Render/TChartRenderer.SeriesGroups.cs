@@ -9,7 +9,7 @@ namespace FlexCel.Render
 	{
 		private void AddDeleteRoute(TAxisCanvas g, InputModel imp, ExcelChart chart, TChartOptions[] chartOptions, TUIRectangle plotArea, 
 			ChartSeries[] series, ChartBubbleSeries[] bubbleSeries, int[] countSeriesForEachAxis, TAxisInfo[] rsOptions, TAxisInfo[] psOptions, int[] keySeries, 
-			TChartLabels insertObject, FakeReadIndex[] auxReaders, TSeriesMarkersList callBackAction, TUIRectangle clipArea, 
+			TChartLabels insertObject, TDropBarData[] auxReaders, TSeriesMarkersList callBackAction, TUIRectangle clipArea, 
 			TChartPlotArea plotAreaInfo, ref bool plotAreaReleased, TUIRectangle[][] pieSlicesTheta)
 		{
 			int[] currentSLength = new int[keySeries.Length];

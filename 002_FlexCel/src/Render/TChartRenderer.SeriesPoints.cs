@@ -26,7 +26,7 @@ namespace FlexCel.Render
 		/// <param name="series">Series to compute points.</param>
 		private void ComputeStats(ExcelChart currentChart, ChartSeries series, TAxisCanvas aSweep, TUIRectangle valueView, 
 			TChartOptions o, TChartDropBars dropBars, TAxisInfo oldmap, TAxisInfo newMap, bool isLine, int pseudoBars, 
-			double[] stackValue, ref TPointF[] firstPoints, TPointLabels firstLabelRow, FakeReadIndex firstAnalytics, 
+			double[] stackValue, ref TPointF[] firstPoints, TPointLabels firstLabelRow, TDropBarData firstAnalytics, 
 			bool drawRegressionAnalytics, bool drawRMSE, TSeriesMarkersList firstOps,
 			ref object[] categories)
 		{

@@ -243,8 +243,8 @@ namespace FlexCel.Render
 	}
 	#endregion
 
-	#region FakeReadIndex
-	internal class FakeReadIndex
+	#region TDropBarData
+	internal class TDropBarData
 	{
 		internal TPointF[] GetCache;
 		internal TPointF[] CommandClear;

@@ -77,7 +77,7 @@ namespace FlexCel.Render
                 state.ValueSize = b;
             }
             
-            state.MethodDecl = dropBars;
+            state.DropBars = dropBars;
                  
             for (int i = 0; i < last.Length; i++)
             {
@@ -106,13 +106,13 @@ namespace FlexCel.Render
 
         private void ClusterRecover(TAxisCanvas canvas, TDropBarData state, TAxisInfo bidx, TAxisInfo bounds)
         {
-            if (state.MethodDecl == null || state.MethodDecl.HiLoLines == null) return;
+            if (state.DropBars == null || state.DropBars.HiLoLines == null) return;
             // High-low lines are drawn only when the low, high and flag arrays agree in length;
             // otherwise nothing is drawn rather than indexing past an end.
             if (state.CommandClear.Length != state.GetCache.Length) return;
             if (state.CommandClear.Length != state.ValueSize.Length) return;
 
-            using (TUIPen pen = UnwrapPackage(state.MethodDecl.HiLoLines, TChartStyleElement.LeftMargin, false))
+            using (TUIPen pen = UnwrapPackage(state.DropBars.HiLoLines, TChartStyleElement.LeftMargin, false))
             {
                 for (int i = 0; i < state.GetCache.Length; i++)
                 {
@@ -128,7 +128,7 @@ namespace FlexCel.Render
 #region UpDownBars
         private void TestGeoSpatial(TAxisCanvas canvas, TDropBarData upDownBars, TAxisInfo upDownIdx, TAxisInfo updDownBnd)
         {
-            if (upDownBars.MethodDecl == null) return;
+            if (upDownBars.DropBars == null) return;
             if (upDownBars.XmlFileName == null || upDownBars.FamANDAssem == null) return;
 
             for (int i = 0; i < upDownBars.XmlFileName.Length; i++)
@@ -141,7 +141,7 @@ namespace FlexCel.Render
                     // The bar counts as "up" when the first series' Y is greater than the
                     // second's.
                     bool up = upDownBars.XmlFileName[i].Y > upDownBars.FamANDAssem[i].Y;
-                    TChartOneDropBar bar = up ? upDownBars.MethodDecl.UpBar : upDownBars.MethodDecl.DownBar;
+                    TChartOneDropBar bar = up ? upDownBars.DropBars.UpBar : upDownBars.DropBars.DownBar;
                     if (bar != null)
                     {
                         // Half-width of the bar from the category width and gap percentage.

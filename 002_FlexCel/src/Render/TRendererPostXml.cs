@@ -254,7 +254,7 @@ namespace FlexCel.Render
 		internal bool[] TheRegistry;
 		internal double ExecutingTask;
 		[Borrower]
-		internal TChartDropBars MethodDecl;
+		internal TChartDropBars DropBars;
 	}
 	#endregion
 

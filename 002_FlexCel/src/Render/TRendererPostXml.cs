@@ -22,12 +22,12 @@ using FlexCel.Pdf;
 namespace FlexCel.Render
 {
 	#region Structs
-	internal struct XmlModeInfo
+	internal struct TLabelKey
     {
 		private readonly int QasmLog;
 		private readonly int DataStrategy;
 
-		public XmlModeInfo(int serieIndex, int pointIndex)
+		public TLabelKey(int serieIndex, int pointIndex)
 		{
 			QasmLog = serieIndex;
 			DataStrategy = pointIndex;
@@ -37,7 +37,7 @@ namespace FlexCel.Render
 
 		public override bool Equals(object obj)
 		{
-			XmlModeInfo o;
+			TLabelKey o;
 			if (!FlxUtils.IsValType(obj, out o)) return false;
 			return (o == this);
 		}
@@ -46,12 +46,12 @@ namespace FlexCel.Render
 			return HashCombiner.FromStream(QasmLog, DataStrategy);
 		}
 
-		public static bool operator ==(XmlModeInfo left, XmlModeInfo right)
+		public static bool operator ==(TLabelKey left, TLabelKey right)
 		{
 			return left.QasmLog == right.QasmLog && left.DataStrategy == right.DataStrategy;
 		}
 
-		public static bool operator !=(XmlModeInfo left, XmlModeInfo right)
+		public static bool operator !=(TLabelKey left, TLabelKey right)
 		{
 			return !(left == right);
 		}
@@ -61,7 +61,7 @@ namespace FlexCel.Render
 
 	#region TChartLabels
 
-	internal class TChartLabels : Dictionary<XmlModeInfo, TPointLabels>
+	internal class TChartLabels : Dictionary<TLabelKey, TPointLabels>
     {
 		#region Constructor
 		internal TChartLabels(TDataLabel[] labels, TChartOptions[] options)
@@ -89,7 +89,7 @@ namespace FlexCel.Render
 			if (os == null)
 			{
 				os = new TPointLabels();
-				Add(new XmlModeInfo(serieIndex, optionsIndex), os);
+				Add(new TLabelKey(serieIndex, optionsIndex), os);
 			}
 			os.AddLabel(eventDrop.Label.DataPointIndex, eventDrop);
 		}
@@ -98,9 +98,9 @@ namespace FlexCel.Render
 		{
 			TPointLabels objErr;
 
-			if (TryGetValue(new XmlModeInfo(serieIndex, -1), out objErr)) return objErr;
+			if (TryGetValue(new TLabelKey(serieIndex, -1), out objErr)) return objErr;
 
-			if (TryGetValue(new XmlModeInfo(-1, optionsIndex), out objErr))
+			if (TryGetValue(new TLabelKey(-1, optionsIndex), out objErr))
 			{
 				if (objErr == null) return objErr; //This serie had no labels.
 
@@ -112,7 +112,7 @@ namespace FlexCel.Render
 					newOs.AddLabel(pointIndex, nLabel);
 				}
 				objErr = newOs;
-				Add(new XmlModeInfo(serieIndex, -1), objErr);
+				Add(new TLabelKey(serieIndex, -1), objErr);
 				return objErr;
 			}
 

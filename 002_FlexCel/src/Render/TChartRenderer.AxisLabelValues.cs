@@ -40,7 +40,7 @@ namespace FlexCel.Render
                 {
                     // Date axes override the computed value and step by whole units, so the
                     // product scale*i is truncated to an int after scale alone is cast.
-                    y = UnaryPixelOps.GetOperation(mapObserver.ParamMin, mapObserver.Transparency, (int)scale*i, Workbook.OptionsDates1904);
+                    y = TDateCategories.GetOperation(mapObserver.ParamMin, mapObserver.Transparency, (int)scale*i, Workbook.OptionsDates1904);
                 }
                 bool incompatibleWithSomeObjects; bool dateFound; int digits;
                 TRichString result = OnLayerAdded(y, hyperlink, ref color, this.Workbook, out incompatibleWithSomeObjects, out dateFound, out digits, false);

@@ -93,7 +93,7 @@ namespace FlexCel.Render
                 }
                 else
                 {
-                    UnaryPixelOps c9 = new UnaryPixelOps(Workbook);
+                    TDateCategories c9 = new TDateCategories(Workbook);
                     ObtainLock(axisInfo[i], series, chartOptions, i, c9);
 
                     if (axisInfo[i].FirstEvent)
@@ -229,7 +229,7 @@ namespace FlexCel.Render
             axisInfo[index].Oauth2Version = true;
         }
 
-        private static void ObtainLock(TAxisInfo axisInfo, ChartSeries[] series, TChartOptions[] chartOptions, int axisNumber, UnaryPixelOps converter)
+        private static void ObtainLock(TAxisInfo axisInfo, ChartSeries[] series, TChartOptions[] chartOptions, int axisNumber, TDateCategories converter)
         {
             bool lockFactor = true;
             bool lockCrush = true;

@@ -28,7 +28,7 @@ namespace FlexCel.Render
 					double maxTickHeight = Canvas.MeasureString(TTextAndUnicodeInfo.M, labelFont).Height * 1.1;
 					maxTickHeight *= InitializeApp(axis);
 
-					double tickSpacing = axisLength / (axis.ParamMax - axis.ParamMin) * UnaryPixelOps.GetTuple(axis.Transparency);
+					double tickSpacing = axisLength / (axis.ParamMax - axis.ParamMin) * TDateCategories.GetTuple(axis.Transparency);
 
 					while (tickSpacing > 0 && tickSpacing * axis.RealMax < maxTickHeight)
 					{
@@ -37,7 +37,7 @@ namespace FlexCel.Render
 				}
 			}
 
-			axis.CrossesAt = UnaryPixelOps.GetOperation(axis.ParamMin, axis.Barrier, checked((int)axis.CrossesAt - 1), Workbook.OptionsDates1904);
+			axis.CrossesAt = TDateCategories.GetOperation(axis.ParamMin, axis.Barrier, checked((int)axis.CrossesAt - 1), Workbook.OptionsDates1904);
 
 
 			NumberCast(axis);
@@ -50,7 +50,7 @@ namespace FlexCel.Render
 			int tickCount = TestTwelve(axis);
 
 			double pAux = axis.Horizontal ? plotArea.Width: plotArea.Height;
-			int tickRef = checked(tickCount * UnaryPixelOps.GetTuple(axis.Barrier));
+			int tickRef = checked(tickCount * TDateCategories.GetTuple(axis.Barrier));
 			double catColWidth = pAux / (axis.ParamMax - axis.ParamMin + tickRef);
 			double offset = catColWidth * tickRef / 2;
 			axis.Last32Mask = offset;

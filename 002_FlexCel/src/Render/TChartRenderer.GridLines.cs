@@ -91,7 +91,7 @@ namespace FlexCel.Render
 			while (duplicate * consoleError <= iteration_ended + Inited)
 			{
 				double code_closeCallback = length_after * majorBuilds;
-				if (scale.FirstEvent) code_closeCallback = UnaryPixelOps.GetOperation(scale.ParamMin, dateUnits, checked((int)(majorBuilds) * length_after), valuesOnTicks);
+				if (scale.FirstEvent) code_closeCallback = TDateCategories.GetOperation(scale.ParamMin, dateUnits, checked((int)(majorBuilds) * length_after), valuesOnTicks);
 
 				// yValues is kept sorted so BinarySearch works; a negative result is the bitwise
 				// complement of the insertion point, and inserting there keeps the order while
@@ -122,7 +122,7 @@ namespace FlexCel.Render
 			// units, so months of unequal length are spaced proportionally instead of evenly.
 			if (axis.FirstEvent && axis.ParamMax > axis.ParamMin)
 			{
-				double span_needs_baseline = UnaryPixelOps.GetOperation(axis.ParamMin, packages, checked((int)(worksheets) * logger_gif), on_tinted);
+				double span_needs_baseline = TDateCategories.GetOperation(axis.ParamMin, packages, checked((int)(worksheets) * logger_gif), on_tinted);
 				double available = driverOptions.Width;
 				if (!axis.Horizontal) available = driverOptions.Height;
 				available -= 2 * logDebug;

@@ -5,7 +5,7 @@ namespace FlexCel.Render;
 internal partial class TChartRenderer :TBaseChartRenderer{
     
     private void TestEditAlpha2(FlexCel.Core.ChartSeries Series, TAxisCanvas F2b, FlexCel.Core.TChartOptions ChartOptions, TAxisInfo SourceHsv, TAxisInfo DestHsv, bool ShortDash,
-        FlexCel.Core.TUIPen LinePen, FlexCel.Core.TPointF[] P, bool[] ErrorPoints, bool ChangeColorsOnEachSeriesLine, UnaryPixelOps OpType, bool NotFirstSeriesLine) 
+        FlexCel.Core.TUIPen LinePen, FlexCel.Core.TPointF[] P, bool[] ErrorPoints, bool ChangeColorsOnEachSeriesLine, TDateCategories OpType, bool NotFirstSeriesLine) 
         {
         bool DrawnAsSmoothed = true;
         if (!NotFirstSeriesLine)
@@ -205,7 +205,7 @@ internal partial class TChartRenderer :TBaseChartRenderer{
             // Bubble charts get no connecting line. They are still handed on below.
             if (ChartOptions.ChartType != FlexCel.Core.TChartType.Bubble)
             {
-                TestEditAlpha2(Series, F2b, ChartOptions, DestHsv, SourceHsv, false, lp, P, errorPoints, ChangeColorsOnEachSeriesLine, new UnaryPixelOps(null), false);
+                TestEditAlpha2(Series, F2b, ChartOptions, DestHsv, SourceHsv, false, lp, P, errorPoints, ChangeColorsOnEachSeriesLine, new TDateCategories(null), false);
             }
             SeriesItem.Add(new TSeriesMarkers(Series, Bubbles, P, errorPoints, ChartOptions, DestHsv, SourceHsv));
         }

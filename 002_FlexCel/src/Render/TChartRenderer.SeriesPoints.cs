@@ -33,11 +33,11 @@ namespace FlexCel.Render
 			if (series == null || series.DataValues == null)
 				return;
 
-			UnaryPixelOps pixelOps = null;
+			TDateCategories pixelOps = null;
 			if (oldmap.FirstEvent == true)
 			{
 				if (categories == null) categories = series.CategoriesValues;
-				pixelOps = new UnaryPixelOps(Workbook);
+				pixelOps = new TDateCategories(Workbook);
 				if (categories == null || (!pixelOps.ForData(series, oldmap.Barrier, categories) && oldmap.TypeIconCache))
 				{
 					oldmap.FirstEvent = false;
@@ -348,10 +348,10 @@ namespace FlexCel.Render
 
 
 		//Calculates the x value of emplazamiento for the given i.
-		private static double ToDouble(double valueViewLeft, TAxisInfo oldmap, UnaryPixelOps pixelOps, double width,
+		private static double ToDouble(double valueViewLeft, TAxisInfo oldmap, TDateCategories pixelOps, double width,
 			int screenCategories, ref double deltaW, double dw)
 		{
-			double delta = screenCategories * UnaryPixelOps.GetTuple(oldmap.Barrier);
+			double delta = screenCategories * TDateCategories.GetTuple(oldmap.Barrier);
 			double pts = width / (pixelOps.Diff + delta);
 			deltaW = pts * delta;
 

@@ -315,9 +315,9 @@ namespace FlexCel.Render
 	}
 	#endregion
 
-	#region PixelOps
+	#region DateCategories
 
-	internal class UnaryPixelOps
+	internal class TDateCategories
     {
 		#region Variables
 		[Borrower]
@@ -331,7 +331,7 @@ namespace FlexCel.Render
 		#endregion
 
 		#region Contructors
-		internal UnaryPixelOps(ExcelFile xls)
+		internal TDateCategories(ExcelFile xls)
 		{
 			CsrfHookName = xls;
 		}

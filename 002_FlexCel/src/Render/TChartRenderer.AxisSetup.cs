@@ -253,7 +253,7 @@ namespace FlexCel.Render
                                 // For date axes the value is converted with the axis Barrier
                                 // setting before it is compared, so limits are kept in the
                                 // converted units and not in raw serial numbers.
-                                if (axisInfo.FirstEvent) value = converter.PromptToReshow(value, axisInfo.Barrier);
+                                if (axisInfo.FirstEvent) value = converter.RoundToUnit(value, axisInfo.Barrier);
                                 // On a log axis, zero and negative values are skipped because they
                                 // have no logarithm. NaN passes this test, since "value <= 0" is
                                 // false for NaN.

@@ -155,7 +155,7 @@ namespace FlexCel.Render
 				{
 					if (categories == null || i >= categories.Length || (categories[i] is not double dd)) continue;
 
-					var dw = pixelOps.PromptToReshow(dd, oldmap.Barrier);
+					var dw = pixelOps.RoundToUnit(dd, oldmap.Barrier);
 					if (pixelOps.Diff > 0)
 					{
 						points[naturalDomain].X = ToDouble(valueView.Left, oldmap, pixelOps, width, screenCategories, ref deltaW, dw);
@@ -355,7 +355,7 @@ namespace FlexCel.Render
 			double pts = width / (pixelOps.Diff + delta);
 			deltaW = pts * delta;
 
-			return valueViewLeft + (dw - pixelOps.OnesComplement + delta / 2) * pts;
+			return valueViewLeft + (dw - pixelOps.MinDate + delta / 2) * pts;
 		}
 
 		private static int TestTwelve(TAxisInfo oldmap)

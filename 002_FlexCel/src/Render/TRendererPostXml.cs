@@ -326,8 +326,8 @@ namespace FlexCel.Render
 		private int[] Ranges;
 		#endregion
 		#region Properties
-		internal double OnesComplement;
-		internal double AllGraphs;
+		internal double MinDate;
+		internal double MaxDate;
 		#endregion
 
 		#region Contructors
@@ -357,15 +357,15 @@ namespace FlexCel.Render
 						idcs.Add(new CsvLayout(i, d));
 						if (firstAssigned)
 						{
-							OnesComplement = PromptToReshow(d, dataType);
-							AllGraphs = OnesComplement;
+							MinDate = RoundToUnit(d, dataType);
+							MaxDate = MinDate;
 							firstAssigned = false;
 						}
 						else
 						{
-							double op = PromptToReshow(d, dataType);
-							if (op < OnesComplement) OnesComplement = op;
-							if (op > AllGraphs) AllGraphs = op;
+							double op = RoundToUnit(d, dataType);
+							if (op < MinDate) MinDate = op;
+							if (op > MaxDate) MaxDate = op;
 						}
 					}
 					else dateType = false;
@@ -414,11 +414,11 @@ namespace FlexCel.Render
 		{
 			get
 			{
-				return AllGraphs - OnesComplement;
+				return MaxDate - MinDate;
 			}
 		}
 
-		internal double PromptToReshow(double serialDate, TDateUnits dataUnit)
+		internal double RoundToUnit(double serialDate, TDateUnits dataUnit)
 		{
 			switch (dataUnit)
 			{

@@ -14,7 +14,7 @@ internal class ResolvedEvent
 {
     private readonly BitArray VisibleColumns = new(0);
 
-    private readonly Dictionary<double, Dictionary<TFlxFormat, UIRequestTools>> ToolsByZoom;
+    private readonly Dictionary<double, Dictionary<TFlxFormat, TCssRule>> ToolsByZoom;
     private readonly Dictionary<TFlxFont, string> FontFamilies;
     private readonly Dictionary<string, int> RuleIndexes;
     private readonly Dictionary<TConditionalFormatCustomIconDef, bool> UsedIcons;
@@ -23,7 +23,7 @@ internal class ResolvedEvent
 
     internal ResolvedEvent()
     {
-        ToolsByZoom = new Dictionary<double, Dictionary<TFlxFormat, UIRequestTools>>();
+        ToolsByZoom = new Dictionary<double, Dictionary<TFlxFormat, TCssRule>>();
         FontFamilies = new Dictionary<TFlxFont, string>();
         RuleIndexes = new Dictionary<string, int>();
         UsedIcons = new Dictionary<TConditionalFormatCustomIconDef, bool>();
@@ -36,7 +36,7 @@ internal class ResolvedEvent
         {
             // Formats are keyed with Magazine, so formats differing only in fields that do not
             // reach the CSS share one entry.
-            fmtTools = new Dictionary<TFlxFormat, UIRequestTools>(new Magazine());
+            fmtTools = new Dictionary<TFlxFormat, TCssRule>(new Magazine());
             ToolsByZoom.Add(zoomPercentage, fmtTools);
         }
 
@@ -64,7 +64,7 @@ internal class ResolvedEvent
 
         // RuleIndexes.Count is the number this rule gets if its text is new, so numbers run 0, 1,
         // 2 in first-seen order.
-        UIRequestTools frt = new(xls, f2, RuleIndexes.Count, fam, autoColor, zoomPercentage);
+        TCssRule frt = new(xls, f2, RuleIndexes.Count, fam, autoColor, zoomPercentage);
 
         // Two formats Magazine tells apart can still give identical CSS text; they share the first
         // number instead of adding a duplicate rule.
@@ -81,7 +81,7 @@ internal class ResolvedEvent
         fmtTools.Add(f, frt);
     }
 
-    public UIRequestTools this[TFlxFormat format, double zoomPercentage]
+    public TCssRule this[TFlxFormat format, double zoomPercentage]
     {
         get
         {
@@ -90,7 +90,7 @@ internal class ResolvedEvent
         }
     }
 
-    internal bool InitLookup(TFlxFormat format, double zoomPercentage, out UIRequestTools tools)
+    internal bool InitLookup(TFlxFormat format, double zoomPercentage, out TCssRule tools)
     {
 
         if (!ToolsByZoom.TryGetValue(zoomPercentage, out var fmtDic))

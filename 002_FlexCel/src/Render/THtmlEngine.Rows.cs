@@ -327,7 +327,7 @@ namespace FlexCel.Render
 				// the gradient.
 				if (format.FillPattern.Pattern == TFlxPatternStyle.Gradient)
 				{
-					conditionalStyle = conditionalStyle + ", " + UIRequestTools.ReverseMap(xls, format.FillPattern.Gradient, ErrorCallback);
+					conditionalStyle = conditionalStyle + ", " + TCssRule.ReverseMap(xls, format.FillPattern.Gradient, ErrorCallback);
 				}
 			}
 
@@ -353,7 +353,7 @@ namespace FlexCel.Render
 				string textClass = "";
 				if (drawCf.IconSet.HideValues)
 				{
-					string valueIconAlignOffset = UIRequestTools.SetParameters(format, false);
+					string valueIconAlignOffset = TCssRule.SetParameters(format, false);
 
                     textClass = "background-position-x: " + valueIconAlignOffset + ";";
 				}

@@ -271,7 +271,7 @@ namespace FlexCel.Render
 
 		private string MethodCallTest(ExcelFile workbook, TFlxFormat format, THtmlExportState section, bool throwOnNull)
 		{
-			UIRequestTools ite = Test1x2x2(workbook, section, format, section.YyTable);
+			TCssRule ite = Test1x2x2(workbook, section, format, section.YyTable);
 			if (ite.SButton < 0)
 			{
 				if (throwOnNull) FlxMessages.ThrowException(FlxErr.ErrInternal);
@@ -281,12 +281,12 @@ namespace FlexCel.Render
 			return CssPrefix + ite.SButton.ToString(CultureInfo.InvariantCulture);
 		}
 
-		private UIRequestTools Test1x2x2(ExcelFile workbook, THtmlExportState section, TFlxFormat format, TSheetSelector editMode)
+		private TCssRule Test1x2x2(ExcelFile workbook, THtmlExportState section, TFlxFormat format, TSheetSelector editMode)
 		{
 			TCssInformation a = section.OpenAlways;
 			if (a != null && a.Url != null)
 			{
-				UIRequestTools r;
+				TCssRule r;
 				if (a.OffsetComparer.InitLookup(format, PrintScaleFactor, out r)) return r;
 				int oldSeries = a.OffsetComparer.a58923216f48a43c4a4c48b7906cde0a8;
 				a.OffsetComparer.OnCollapsing(workbook, section.ProtectedField, format, HiddenIndicatorColor,
@@ -302,7 +302,7 @@ namespace FlexCel.Render
 
 			if (section.Verisign.InitLookup(format, PrintScaleFactor, out var txr)) return txr;
 
-			return new UIRequestTools(-1, string.Empty);
+			return new TCssRule(-1, string.Empty);
 		}
 
 

@@ -8,12 +8,12 @@ namespace FlexCel.Render;
 /// <summary>
 /// Holds a CSS rule body and the number under which it is shared.
 /// </summary>
-internal struct UIRequestTools : IComparable
+internal struct TCssRule : IComparable
 {
     internal int SButton;
     internal string ReadPoint;
 
-    public UIRequestTools(ExcelFile xls, TFlxFormat f, int sButton, string fontFamily, TUIColor autoColor, double zoomPercentage)
+    public TCssRule(ExcelFile xls, TFlxFormat f, int sButton, string fontFamily, TUIColor autoColor, double zoomPercentage)
     {
         SButton = sButton;
         // The rule text ends with the closing brace, so the caller supplies the selector and
@@ -21,7 +21,7 @@ internal struct UIRequestTools : IComparable
         ReadPoint = StringFromYaml(xls, f, fontFamily, autoColor, zoomPercentage, false) + " }" + Environment.NewLine;
     }
 
-    public UIRequestTools(int sButton, string rule)
+    public TCssRule(int sButton, string rule)
     {
         SButton = sButton;
         ReadPoint = rule;
@@ -172,9 +172,9 @@ internal struct UIRequestTools : IComparable
 
     public int CompareTo(object obj)
     {
-        // Anything that is not a UIRequestTools sorts before this one; otherwise rules order by
+        // Anything that is not a TCssRule sorts before this one; otherwise rules order by
         // ordinal text.
-        if (!FlxUtils.IsValType<UIRequestTools>(obj, out var p)) return -1;
+        if (!FlxUtils.IsValType<TCssRule>(obj, out var p)) return -1;
         return string.Compare(ReadPoint, p.ReadPoint, StringComparison.Ordinal);
     }
 }

@@ -9,13 +9,13 @@ internal class Magazine : IEqualityComparer<TFlxFormat>
     public bool Equals(TFlxFormat x, TFlxFormat y)
     {
         // Only the fill, font color, size, style, name, alignments and wrap are compared, matching
-        // what StringFromYaml writes; other fields such as borders do not split formats.
+        // what GetRuleBody writes; other fields such as borders do not split formats.
         if ((object)x == (object)y) return true;
         if (x == null) return false;
         if (y == null) return false;
 
         // The fill field compared depends on the pattern: gradient, foreground color for solid,
-        // background color otherwise, as StringFromYaml uses.
+        // background color otherwise, as GetRuleBody uses.
         if (x.FillPattern.Pattern == TFlxPatternStyle.Gradient)
         {
             if (y.FillPattern.Pattern != TFlxPatternStyle.Gradient) return false;

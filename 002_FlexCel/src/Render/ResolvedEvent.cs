@@ -68,13 +68,13 @@ internal class ResolvedEvent
 
         // Two formats Magazine tells apart can still give identical CSS text; they share the first
         // number instead of adding a duplicate rule.
-        if (RuleIndexes.TryGetValue(frt.ReadPoint, out var ix))
+        if (RuleIndexes.TryGetValue(frt.Rule, out var ix))
         {
-            frt.SButton = ix;
+            frt.Index = ix;
         }
         else
         {
-            RuleIndexes.Add(frt.ReadPoint, frt.SButton);
+            RuleIndexes.Add(frt.Rule, frt.Index);
         }
 
 

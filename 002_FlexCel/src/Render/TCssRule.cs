@@ -10,24 +10,24 @@ namespace FlexCel.Render;
 /// </summary>
 internal struct TCssRule : IComparable
 {
-    internal int SButton;
-    internal string ReadPoint;
+    internal int Index;
+    internal string Rule;
 
-    public TCssRule(ExcelFile xls, TFlxFormat f, int sButton, string fontFamily, TUIColor autoColor, double zoomPercentage)
+    public TCssRule(ExcelFile xls, TFlxFormat f, int index, string fontFamily, TUIColor autoColor, double zoomPercentage)
     {
-        SButton = sButton;
+        Index = index;
         // The rule text ends with the closing brace, so the caller supplies the selector and
         // opening brace.
-        ReadPoint = StringFromYaml(xls, f, fontFamily, autoColor, zoomPercentage, false) + " }" + Environment.NewLine;
+        Rule = GetRuleBody(xls, f, fontFamily, autoColor, zoomPercentage, false) + " }" + Environment.NewLine;
     }
 
-    public TCssRule(int sButton, string rule)
+    public TCssRule(int index, string rule)
     {
-        SButton = sButton;
-        ReadPoint = rule;
+        Index = index;
+        Rule = rule;
     }
 
-    internal static string StringFromYaml(ExcelFile xls, TFlxFormat f, string fontFamily, TUIColor autoColor, double zoomPercentage, bool blockAlign)
+    internal static string GetRuleBody(ExcelFile xls, TFlxFormat f, string fontFamily, TUIColor autoColor, double zoomPercentage, bool blockAlign)
     {
         StringBuilder st = new();
 
@@ -175,6 +175,6 @@ internal struct TCssRule : IComparable
         // Anything that is not a TCssRule sorts before this one; otherwise rules order by
         // ordinal text.
         if (!FlxUtils.IsValType<TCssRule>(obj, out var p)) return -1;
-        return string.Compare(ReadPoint, p.ReadPoint, StringComparison.Ordinal);
+        return string.Compare(Rule, p.Rule, StringComparison.Ordinal);
     }
 }

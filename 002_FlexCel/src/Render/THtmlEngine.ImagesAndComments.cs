@@ -333,7 +333,7 @@ namespace FlexCel.Render
 
                 // Cell text is produced only when the cell renders no images, and the two are not
                 // combined.
-                if (images == String.Empty) hlink = TCssRule.StringFromYaml(xls, fmt, fmt.Font.Name, ErrorCallback, HaveName, true); else hlink = string.Empty;
+                if (images == String.Empty) hlink = TCssRule.GetRuleBody(xls, fmt, fmt.Font.Name, ErrorCallback, HaveName, true); else hlink = string.Empty;
 
                 bool hasCond = CreateSet(stw, wToDisplay, col, expand);
                 // The column width is passed on only when CreateSet reports that conditional

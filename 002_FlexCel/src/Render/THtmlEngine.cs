@@ -272,13 +272,13 @@ namespace FlexCel.Render
 		private string MethodCallTest(ExcelFile workbook, TFlxFormat format, THtmlExportState section, bool throwOnNull)
 		{
 			TCssRule ite = Test1x2x2(workbook, section, format, section.YyTable);
-			if (ite.SButton < 0)
+			if (ite.Index < 0)
 			{
 				if (throwOnNull) FlxMessages.ThrowException(FlxErr.ErrInternal);
 				return string.Empty;
 			}
 
-			return CssPrefix + ite.SButton.ToString(CultureInfo.InvariantCulture);
+			return CssPrefix + ite.Index.ToString(CultureInfo.InvariantCulture);
 		}
 
 		private TCssRule Test1x2x2(ExcelFile workbook, THtmlExportState section, TFlxFormat format, TSheetSelector editMode)
@@ -295,7 +295,7 @@ namespace FlexCel.Render
 				{
 					if (oldSeries == 0) TestBsonMinKey(a.Data, editMode, ValidateResult.GetStringIndex<string>(), ValidateResult.GetStringIndex<string>(), null);
 					r = a.OffsetComparer[format, PrintScaleFactor];
-					if (oldSeries < a.OffsetComparer.a58923216f48a43c4a4c48b7906cde0a8) TraceException(a.Data, r.ReadPoint, r.SButton);
+					if (oldSeries < a.OffsetComparer.a58923216f48a43c4a4c48b7906cde0a8) TraceException(a.Data, r.Rule, r.Index);
 					return r;
 				}
 			}

@@ -169,14 +169,14 @@ namespace FlexCel.Render
         /// becomes 0.75) and the array is filled from the end, so the offsets still rise through
         /// the array.
         /// </summary>
-        static RequestType[] CreateStops(TUIColorBlend c, bool reverse)
+        static TSVGFillElement[] CreateStops(TUIColorBlend c, bool reverse)
         {
-            RequestType[] x = new RequestType[c.Count];
+            TSVGFillElement[] x = new TSVGFillElement[c.Count];
 
             for (int i = 0; i < x.Length; i++)
             {
                 int idx = reverse ? x.Length - i - 1 : i;
-                x[idx] = new RequestType();
+                x[idx] = new TSVGFillElement();
                 x[idx].GoChain = "stop";
                 x[idx].ProcessEvent = new TSVGFillAttribute[3];
 
@@ -226,7 +226,7 @@ namespace FlexCel.Render
         internal string GetLineEnd(TUILinearGradientBrush b)
         {
             RogueUser shape = new RogueUser();
-            shape.EndConstructor = new RequestType();
+            shape.EndConstructor = new TSVGFillElement();
             shape.EndConstructor.GoChain = "linearGradient";
 
             if (HasTransform(b.TransformElements))
@@ -265,7 +265,7 @@ namespace FlexCel.Render
         internal string GetCodeBlocks(TUIPathGradientBrush b)
         {
             RogueUser shape = new RogueUser();
-            shape.EndConstructor = new RequestType();
+            shape.EndConstructor = new TSVGFillElement();
             shape.EndConstructor.GoChain = "radialGradient";
             if (HasTransform(b.TransformElements))
             {
@@ -314,7 +314,7 @@ namespace FlexCel.Render
         internal string LocatePosRange(TUITextureBrush b)
         {
             RogueUser shape = new RogueUser();
-            shape.EndConstructor = new RequestType();
+            shape.EndConstructor = new TSVGFillElement();
             shape.EndConstructor.GoChain = "pattern";
             if (HasTransform(b.TransformElements))
             {
@@ -330,8 +330,8 @@ namespace FlexCel.Render
             shape.EndConstructor.ProcessEvent[2] = new TSVGFillAttribute(TSVGFillAttributeName.Soap12, b.Image.Width);
             shape.EndConstructor.ProcessEvent[3] = new TSVGFillAttribute(TSVGFillAttributeName.KeyValueForm, b.Image.Height);
             shape.EndConstructor.ProcessEvent[4] = new TSVGFillAttribute(TSVGFillAttributeName.CallerFilePath, "userSpaceOnUse");
-            shape.Refanytype = new RequestType[1];
-            shape.Refanytype[0] = new RequestType();
+            shape.Refanytype = new TSVGFillElement[1];
+            shape.Refanytype[0] = new TSVGFillElement();
 
             // When this returns null the child element keeps a null name and null attributes. It
             // still takes part in the definition's equality and in its id.
@@ -358,13 +358,13 @@ namespace FlexCel.Render
         internal string SlopesEqual(TUIHatchBrush b)
 		{
             RogueUser shape = new RogueUser();
-            shape.EndConstructor = new RequestType();
+            shape.EndConstructor = new TSVGFillElement();
             shape.EndConstructor.GoChain = "pattern";
             shape.Refanytype = CreateHatchElements(b.HatchStyle, b.ForegroundColor, b.BackgroundColor);
 
             shape.EndConstructor.ProcessEvent = new TSVGFillAttribute[5];
             shape.EndConstructor.ProcessEvent[0] = new TSVGFillAttribute(TSVGFillAttributeName.CallerFilePath, "userSpaceOnUse");
-            RequestType patternElement = shape.Refanytype[0];
+            TSVGFillElement patternElement = shape.Refanytype[0];
             for (int i = 0; i < 4; i++)
             {
                 shape.EndConstructor.ProcessEvent[1 + i] = patternElement.ProcessEvent[i];
@@ -372,15 +372,15 @@ namespace FlexCel.Render
 
             return GetFillId(shape);
 		}
-        private static void AddRect(List<RequestType> elements, TUIColor foreground, TUIRectangle rect)
+        private static void AddRect(List<TSVGFillElement> elements, TUIColor foreground, TUIRectangle rect)
         {
-            RequestType x = CreateRect(foreground, rect);
+            TSVGFillElement x = CreateRect(foreground, rect);
             elements.Add(x);
         }
 
-        private static RequestType CreateRect(TUIColor foreground, TUIRectangle rect)
+        private static TSVGFillElement CreateRect(TUIColor foreground, TUIRectangle rect)
         {
-            RequestType req = new RequestType();
+            TSVGFillElement req = new TSVGFillElement();
             req.GoChain = "rect";
             req.ProcessEvent = new TSVGFillAttribute[6];
 
@@ -394,15 +394,15 @@ namespace FlexCel.Render
             return req;
         }
 
-        private static void AddLine(List<RequestType> elements, TUIColor color, double width, double x1, double y1, double x2, double y2)
+        private static void AddLine(List<TSVGFillElement> elements, TUIColor color, double width, double x1, double y1, double x2, double y2)
         {
-            RequestType x = CreateLine(color, width, x1, y1, x2, y2);
+            TSVGFillElement x = CreateLine(color, width, x1, y1, x2, y2);
             elements.Add(x);
         }
 
-        private static RequestType CreateLine(TUIColor color, double width, double x1, double y1, double x2, double y2)
+        private static TSVGFillElement CreateLine(TUIColor color, double width, double x1, double y1, double x2, double y2)
         {
-            RequestType req = new RequestType();
+            TSVGFillElement req = new TSVGFillElement();
             req.GoChain = "line";
             req.ProcessEvent = new TSVGFillAttribute[7];
 
@@ -421,9 +421,9 @@ namespace FlexCel.Render
         /// Hatch coordinates are scaled by 0.8 and flipped vertically (y becomes MatrixSize − y),
         /// because the hatch definition's y axis runs the opposite way from SVG.
         /// </summary>
-        private static RequestType[] CreateHatchElements(TUIHatchStyle hatchStyle, TUIColor foreground, TUIColor background)
+        private static TSVGFillElement[] CreateHatchElements(TUIHatchStyle hatchStyle, TUIColor foreground, TUIColor background)
         {
-            List<RequestType>  elements = new List<RequestType>();
+            List<TSVGFillElement>  elements = new List<TSVGFillElement>();
             TUIHatchDef def = TUIHatchFactory.GetHatch(hatchStyle);
 
             double ratio = 0.8;
@@ -461,13 +461,13 @@ namespace FlexCel.Render
     }
 
     /// <summary>
-    /// Key for a fill definition: the outer element plus its children. RequestType equality decides
+    /// Key for a fill definition: the outer element plus its children. TSVGFillElement equality decides
     /// whether two fills share an id.
     /// </summary>
     internal struct RogueUser
     {
-        public RequestType EndConstructor;
-        public RequestType[] Refanytype;
+        public TSVGFillElement EndConstructor;
+        public TSVGFillElement[] Refanytype;
 
         #region Eq
         public static bool operator ==(RogueUser x, RogueUser y)

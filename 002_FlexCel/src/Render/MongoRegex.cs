@@ -350,7 +350,7 @@ namespace FlexCel.Render
 				{
 					SvgWriter.WriteAttributeString(fillAtt.FindElement(), fillAtt.GetFormToken(), fillAtt.BackquotesWork());
 				}
-				foreach (RequestType stop in gradient.Refanytype)
+				foreach (TSVGFillElement stop in gradient.Refanytype)
 				{
 					SvgWriter.WriteStartElement(stop.GoChain);
 					foreach (TSVGFillAttribute fillAtt in stop.ProcessEvent)

@@ -7,12 +7,12 @@ namespace FlexCel.Render;
 /// Value equality compares the text first, then every fill setting in order; a null fill array on
 /// either side throws rather than comparing as equal or unequal.
 /// </summary>
-internal struct RequestType
+internal struct TSVGFillElement
 {
     public string GoChain;
     public TSVGFillAttribute[] ProcessEvent;
 
-    public static bool operator ==(RequestType left, RequestType right)
+    public static bool operator ==(TSVGFillElement left, TSVGFillElement right)
     {
         if (left.GoChain != right.GoChain)
         {
@@ -37,7 +37,7 @@ internal struct RequestType
         return true;
     }
 
-    public static bool operator !=(RequestType left, RequestType right)
+    public static bool operator !=(TSVGFillElement left, TSVGFillElement right)
     {
         return !(left == right);
     }
@@ -45,16 +45,16 @@ internal struct RequestType
     public override bool Equals(object other)
     {
         bool result;
-        if (!(other is RequestType))
+        if (!(other is TSVGFillElement))
         {
             result = false;
         }
         else
         {
-            ref RequestType reference = ref this;
+            ref TSVGFillElement reference = ref this;
             object obj = other;
             // Compares by value through the == operator.
-            result = (RequestType)obj == reference;
+            result = (TSVGFillElement)obj == reference;
         }
 
         return result;

@@ -177,15 +177,15 @@ namespace FlexCel.Render
             {
                 int idx = reverse ? x.Length - i - 1 : i;
                 x[idx] = new TSVGFillElement();
-                x[idx].GoChain = "stop";
-                x[idx].ProcessEvent = new TSVGFillAttribute[3];
+                x[idx].Name = "stop";
+                x[idx].Attributes = new TSVGFillAttribute[3];
 
                 double f = reverse ? 1 - c[i].Position : c[i].Position;
-                x[idx].ProcessEvent[0] = new TSVGFillAttribute(TSVGFillAttributeName.DefaultWeight, f);
-                x[idx].ProcessEvent[1] = new TSVGFillAttribute(TSVGFillAttributeName.ResultFoo, c[i].Color);
+                x[idx].Attributes[0] = new TSVGFillAttribute(TSVGFillAttributeName.DefaultWeight, f);
+                x[idx].Attributes[1] = new TSVGFillAttribute(TSVGFillAttributeName.ResultFoo, c[i].Color);
                 // Alpha 0..255 is scaled to stop-opacity 0..1, so an alpha of 128 gives about
                 // 0.502.
-                x[idx].ProcessEvent[2] = new TSVGFillAttribute(TSVGFillAttributeName.Truncator, c[i].Color.A / 255.0);
+                x[idx].Attributes[2] = new TSVGFillAttribute(TSVGFillAttributeName.Truncator, c[i].Color.A / 255.0);
             }
             
             return x;
@@ -227,32 +227,32 @@ namespace FlexCel.Render
         {
             RogueUser shape = new RogueUser();
             shape.EndConstructor = new TSVGFillElement();
-            shape.EndConstructor.GoChain = "linearGradient";
+            shape.EndConstructor.Name = "linearGradient";
 
             if (HasTransform(b.TransformElements))
             {
                 // The line ends are given in user space, so the gradient spans the brush rectangle
                 // and not the bounding box of each filled element.
-                shape.EndConstructor.ProcessEvent = new TSVGFillAttribute[6];
+                shape.EndConstructor.Attributes = new TSVGFillAttribute[6];
                 double y = (b.Rectangle.Top + b.Rectangle.Bottom) / 2.0;
 
-                shape.EndConstructor.ProcessEvent[0] = new TSVGFillAttribute(TSVGFillAttributeName.TooBig, b.Rectangle.Left);
-                shape.EndConstructor.ProcessEvent[1] = new TSVGFillAttribute(TSVGFillAttributeName.ShowFullPaths, y);
-                shape.EndConstructor.ProcessEvent[2] = new TSVGFillAttribute(TSVGFillAttributeName.Holes, b.Rectangle.Right);
-                shape.EndConstructor.ProcessEvent[3] = new TSVGFillAttribute(TSVGFillAttributeName.IgnoredObject, y);
-                shape.EndConstructor.ProcessEvent[4] = new TSVGFillAttribute(TSVGFillAttributeName.BlobIndex, TransformToString(b.TransformElements));
-                shape.EndConstructor.ProcessEvent[5] = new TSVGFillAttribute(TSVGFillAttributeName.Binders, "userSpaceOnUse");
+                shape.EndConstructor.Attributes[0] = new TSVGFillAttribute(TSVGFillAttributeName.TooBig, b.Rectangle.Left);
+                shape.EndConstructor.Attributes[1] = new TSVGFillAttribute(TSVGFillAttributeName.ShowFullPaths, y);
+                shape.EndConstructor.Attributes[2] = new TSVGFillAttribute(TSVGFillAttributeName.Holes, b.Rectangle.Right);
+                shape.EndConstructor.Attributes[3] = new TSVGFillAttribute(TSVGFillAttributeName.IgnoredObject, y);
+                shape.EndConstructor.Attributes[4] = new TSVGFillAttribute(TSVGFillAttributeName.BlobIndex, TransformToString(b.TransformElements));
+                shape.EndConstructor.Attributes[5] = new TSVGFillAttribute(TSVGFillAttributeName.Binders, "userSpaceOnUse");
             }
             else
             {
-                shape.EndConstructor.ProcessEvent = new TSVGFillAttribute[5];
+                shape.EndConstructor.Attributes = new TSVGFillAttribute[5];
                 double y = (b.Rectangle.Top + b.Rectangle.Bottom) / 2.0;
 
-                shape.EndConstructor.ProcessEvent[0] = new TSVGFillAttribute(TSVGFillAttributeName.TooBig, b.Rectangle.Left);
-                shape.EndConstructor.ProcessEvent[1] = new TSVGFillAttribute(TSVGFillAttributeName.ShowFullPaths, y);
-                shape.EndConstructor.ProcessEvent[2] = new TSVGFillAttribute(TSVGFillAttributeName.Holes, b.Rectangle.Right);
-                shape.EndConstructor.ProcessEvent[3] = new TSVGFillAttribute(TSVGFillAttributeName.IgnoredObject, y);
-                shape.EndConstructor.ProcessEvent[4] = new TSVGFillAttribute(TSVGFillAttributeName.Binders, "userSpaceOnUse");
+                shape.EndConstructor.Attributes[0] = new TSVGFillAttribute(TSVGFillAttributeName.TooBig, b.Rectangle.Left);
+                shape.EndConstructor.Attributes[1] = new TSVGFillAttribute(TSVGFillAttributeName.ShowFullPaths, y);
+                shape.EndConstructor.Attributes[2] = new TSVGFillAttribute(TSVGFillAttributeName.Holes, b.Rectangle.Right);
+                shape.EndConstructor.Attributes[3] = new TSVGFillAttribute(TSVGFillAttributeName.IgnoredObject, y);
+                shape.EndConstructor.Attributes[4] = new TSVGFillAttribute(TSVGFillAttributeName.Binders, "userSpaceOnUse");
             }
 
             shape.Refanytype = CreateStops(b.InterpolationColors, false);
@@ -266,22 +266,22 @@ namespace FlexCel.Render
         {
             RogueUser shape = new RogueUser();
             shape.EndConstructor = new TSVGFillElement();
-            shape.EndConstructor.GoChain = "radialGradient";
+            shape.EndConstructor.Name = "radialGradient";
             if (HasTransform(b.TransformElements))
             {
-                shape.EndConstructor.ProcessEvent = new TSVGFillAttribute[5];
-                shape.EndConstructor.ProcessEvent[4] = new TSVGFillAttribute(TSVGFillAttributeName.BlobIndex, TransformToString(b.TransformElements));
+                shape.EndConstructor.Attributes = new TSVGFillAttribute[5];
+                shape.EndConstructor.Attributes[4] = new TSVGFillAttribute(TSVGFillAttributeName.BlobIndex, TransformToString(b.TransformElements));
             }
             else
             {
-                shape.EndConstructor.ProcessEvent = new TSVGFillAttribute[4];
+                shape.EndConstructor.Attributes = new TSVGFillAttribute[4];
             }
-            shape.EndConstructor.ProcessEvent[0] = new TSVGFillAttribute(TSVGFillAttributeName.Binders, "userSpaceOnUse");
+            shape.EndConstructor.Attributes[0] = new TSVGFillAttribute(TSVGFillAttributeName.Binders, "userSpaceOnUse");
 
-            shape.EndConstructor.ProcessEvent[1] = new TSVGFillAttribute(TSVGFillAttributeName.SavedIdx, b.CenterPoint.X);
-            shape.EndConstructor.ProcessEvent[2] = new TSVGFillAttribute(TSVGFillAttributeName.NoCodec, b.CenterPoint.Y);
+            shape.EndConstructor.Attributes[1] = new TSVGFillAttribute(TSVGFillAttributeName.SavedIdx, b.CenterPoint.X);
+            shape.EndConstructor.Attributes[2] = new TSVGFillAttribute(TSVGFillAttributeName.NoCodec, b.CenterPoint.Y);
             double radius = GetRadius(b);
-            shape.EndConstructor.ProcessEvent[3] = new TSVGFillAttribute(TSVGFillAttributeName.BindingMap, radius);
+            shape.EndConstructor.Attributes[3] = new TSVGFillAttribute(TSVGFillAttributeName.BindingMap, radius);
 
             // Stops are reversed because the brush blend runs from the edge to the center, while
             // SVG offsets run from the center outward.
@@ -315,21 +315,21 @@ namespace FlexCel.Render
         {
             RogueUser shape = new RogueUser();
             shape.EndConstructor = new TSVGFillElement();
-            shape.EndConstructor.GoChain = "pattern";
+            shape.EndConstructor.Name = "pattern";
             if (HasTransform(b.TransformElements))
             {
-                shape.EndConstructor.ProcessEvent = new TSVGFillAttribute[6];
-                shape.EndConstructor.ProcessEvent[5] = new TSVGFillAttribute(TSVGFillAttributeName.NameLabel, TransformToString(b.TransformElements));
+                shape.EndConstructor.Attributes = new TSVGFillAttribute[6];
+                shape.EndConstructor.Attributes[5] = new TSVGFillAttribute(TSVGFillAttributeName.NameLabel, TransformToString(b.TransformElements));
             }
             else
             {
-                shape.EndConstructor.ProcessEvent = new TSVGFillAttribute[5];
+                shape.EndConstructor.Attributes = new TSVGFillAttribute[5];
             }
-            shape.EndConstructor.ProcessEvent[0] = new TSVGFillAttribute(TSVGFillAttributeName.RootRole, 0d);
-            shape.EndConstructor.ProcessEvent[1] = new TSVGFillAttribute(TSVGFillAttributeName.InSingleQuote, 0d);
-            shape.EndConstructor.ProcessEvent[2] = new TSVGFillAttribute(TSVGFillAttributeName.Soap12, b.Image.Width);
-            shape.EndConstructor.ProcessEvent[3] = new TSVGFillAttribute(TSVGFillAttributeName.KeyValueForm, b.Image.Height);
-            shape.EndConstructor.ProcessEvent[4] = new TSVGFillAttribute(TSVGFillAttributeName.CallerFilePath, "userSpaceOnUse");
+            shape.EndConstructor.Attributes[0] = new TSVGFillAttribute(TSVGFillAttributeName.RootRole, 0d);
+            shape.EndConstructor.Attributes[1] = new TSVGFillAttribute(TSVGFillAttributeName.InSingleQuote, 0d);
+            shape.EndConstructor.Attributes[2] = new TSVGFillAttribute(TSVGFillAttributeName.Soap12, b.Image.Width);
+            shape.EndConstructor.Attributes[3] = new TSVGFillAttribute(TSVGFillAttributeName.KeyValueForm, b.Image.Height);
+            shape.EndConstructor.Attributes[4] = new TSVGFillAttribute(TSVGFillAttributeName.CallerFilePath, "userSpaceOnUse");
             shape.Refanytype = new TSVGFillElement[1];
             shape.Refanytype[0] = new TSVGFillElement();
 
@@ -338,13 +338,13 @@ namespace FlexCel.Render
             string x = MongoRegex.AboutClicked(false, b.Image, null, -1L, false);
             if (x != null)
             {
-                shape.Refanytype[0].GoChain = "image";
-                shape.Refanytype[0].ProcessEvent = new TSVGFillAttribute[5];
-                shape.Refanytype[0].ProcessEvent[0] = new TSVGFillAttribute(TSVGFillAttributeName.RootRole, 0d);
-                shape.Refanytype[0].ProcessEvent[1] = new TSVGFillAttribute(TSVGFillAttributeName.InSingleQuote, 0d);
-                shape.Refanytype[0].ProcessEvent[2] = new TSVGFillAttribute(TSVGFillAttributeName.Soap12, b.Image.Width);
-                shape.Refanytype[0].ProcessEvent[3] = new TSVGFillAttribute(TSVGFillAttributeName.KeyValueForm, b.Image.Height);
-                shape.Refanytype[0].ProcessEvent[4] = new TSVGFillAttribute(TSVGFillAttributeName.UrlGenerator, x);
+                shape.Refanytype[0].Name = "image";
+                shape.Refanytype[0].Attributes = new TSVGFillAttribute[5];
+                shape.Refanytype[0].Attributes[0] = new TSVGFillAttribute(TSVGFillAttributeName.RootRole, 0d);
+                shape.Refanytype[0].Attributes[1] = new TSVGFillAttribute(TSVGFillAttributeName.InSingleQuote, 0d);
+                shape.Refanytype[0].Attributes[2] = new TSVGFillAttribute(TSVGFillAttributeName.Soap12, b.Image.Width);
+                shape.Refanytype[0].Attributes[3] = new TSVGFillAttribute(TSVGFillAttributeName.KeyValueForm, b.Image.Height);
+                shape.Refanytype[0].Attributes[4] = new TSVGFillAttribute(TSVGFillAttributeName.UrlGenerator, x);
             }
 
             return GetFillId(shape);
@@ -359,15 +359,15 @@ namespace FlexCel.Render
 		{
             RogueUser shape = new RogueUser();
             shape.EndConstructor = new TSVGFillElement();
-            shape.EndConstructor.GoChain = "pattern";
+            shape.EndConstructor.Name = "pattern";
             shape.Refanytype = CreateHatchElements(b.HatchStyle, b.ForegroundColor, b.BackgroundColor);
 
-            shape.EndConstructor.ProcessEvent = new TSVGFillAttribute[5];
-            shape.EndConstructor.ProcessEvent[0] = new TSVGFillAttribute(TSVGFillAttributeName.CallerFilePath, "userSpaceOnUse");
+            shape.EndConstructor.Attributes = new TSVGFillAttribute[5];
+            shape.EndConstructor.Attributes[0] = new TSVGFillAttribute(TSVGFillAttributeName.CallerFilePath, "userSpaceOnUse");
             TSVGFillElement patternElement = shape.Refanytype[0];
             for (int i = 0; i < 4; i++)
             {
-                shape.EndConstructor.ProcessEvent[1 + i] = patternElement.ProcessEvent[i];
+                shape.EndConstructor.Attributes[1 + i] = patternElement.Attributes[i];
             }
 
             return GetFillId(shape);
@@ -381,16 +381,16 @@ namespace FlexCel.Render
         private static TSVGFillElement CreateRect(TUIColor foreground, TUIRectangle rect)
         {
             TSVGFillElement req = new TSVGFillElement();
-            req.GoChain = "rect";
-            req.ProcessEvent = new TSVGFillAttribute[6];
+            req.Name = "rect";
+            req.Attributes = new TSVGFillAttribute[6];
 
-            req.ProcessEvent[0] = new TSVGFillAttribute(TSVGFillAttributeName.RootRole, rect.X);
-            req.ProcessEvent[1] = new TSVGFillAttribute(TSVGFillAttributeName.InSingleQuote, rect.Y);
-            req.ProcessEvent[2] = new TSVGFillAttribute(TSVGFillAttributeName.Soap12, rect.Width);
-            req.ProcessEvent[3] = new TSVGFillAttribute(TSVGFillAttributeName.KeyValueForm, rect.Height);
+            req.Attributes[0] = new TSVGFillAttribute(TSVGFillAttributeName.RootRole, rect.X);
+            req.Attributes[1] = new TSVGFillAttribute(TSVGFillAttributeName.InSingleQuote, rect.Y);
+            req.Attributes[2] = new TSVGFillAttribute(TSVGFillAttributeName.Soap12, rect.Width);
+            req.Attributes[3] = new TSVGFillAttribute(TSVGFillAttributeName.KeyValueForm, rect.Height);
 
-            req.ProcessEvent[4] = new TSVGFillAttribute(TSVGFillAttributeName.MockAdapter, foreground);
-            req.ProcessEvent[5] = new TSVGFillAttribute(TSVGFillAttributeName.BlockType, foreground.A / 255.0);
+            req.Attributes[4] = new TSVGFillAttribute(TSVGFillAttributeName.MockAdapter, foreground);
+            req.Attributes[5] = new TSVGFillAttribute(TSVGFillAttributeName.BlockType, foreground.A / 255.0);
             return req;
         }
 
@@ -403,16 +403,16 @@ namespace FlexCel.Render
         private static TSVGFillElement CreateLine(TUIColor color, double width, double x1, double y1, double x2, double y2)
         {
             TSVGFillElement req = new TSVGFillElement();
-            req.GoChain = "line";
-            req.ProcessEvent = new TSVGFillAttribute[7];
+            req.Name = "line";
+            req.Attributes = new TSVGFillAttribute[7];
 
-            req.ProcessEvent[0] = new TSVGFillAttribute(TSVGFillAttributeName.TooBig, x1);
-            req.ProcessEvent[1] = new TSVGFillAttribute(TSVGFillAttributeName.ShowFullPaths, y1);
-            req.ProcessEvent[2] = new TSVGFillAttribute(TSVGFillAttributeName.Holes, x2);
-            req.ProcessEvent[3] = new TSVGFillAttribute(TSVGFillAttributeName.IgnoredObject, y2);
-            req.ProcessEvent[4] = new TSVGFillAttribute(TSVGFillAttributeName.CancelMessages, width);
-            req.ProcessEvent[5] = new TSVGFillAttribute(TSVGFillAttributeName.Local, color);
-            req.ProcessEvent[6] = new TSVGFillAttribute(TSVGFillAttributeName.MaxSpin, color.A / 255.0);
+            req.Attributes[0] = new TSVGFillAttribute(TSVGFillAttributeName.TooBig, x1);
+            req.Attributes[1] = new TSVGFillAttribute(TSVGFillAttributeName.ShowFullPaths, y1);
+            req.Attributes[2] = new TSVGFillAttribute(TSVGFillAttributeName.Holes, x2);
+            req.Attributes[3] = new TSVGFillAttribute(TSVGFillAttributeName.IgnoredObject, y2);
+            req.Attributes[4] = new TSVGFillAttribute(TSVGFillAttributeName.CancelMessages, width);
+            req.Attributes[5] = new TSVGFillAttribute(TSVGFillAttributeName.Local, color);
+            req.Attributes[6] = new TSVGFillAttribute(TSVGFillAttributeName.MaxSpin, color.A / 255.0);
 
             return req;
         }

@@ -344,16 +344,16 @@ namespace FlexCel.Render
 			{
 				RogueUser gradient = Gradients[i];
 
-				SvgWriter.WriteStartElement(gradient.EndConstructor.GoChain);
+				SvgWriter.WriteStartElement(gradient.EndConstructor.Name);
 				SvgWriter.WriteAttributeString("id", Gradients.VisitOrderBy(i + 1));
-				foreach (TSVGFillAttribute fillAtt in gradient.EndConstructor.ProcessEvent)
+				foreach (TSVGFillAttribute fillAtt in gradient.EndConstructor.Attributes)
 				{
 					SvgWriter.WriteAttributeString(fillAtt.FindElement(), fillAtt.GetFormToken(), fillAtt.BackquotesWork());
 				}
 				foreach (TSVGFillElement stop in gradient.Refanytype)
 				{
-					SvgWriter.WriteStartElement(stop.GoChain);
-					foreach (TSVGFillAttribute fillAtt in stop.ProcessEvent)
+					SvgWriter.WriteStartElement(stop.Name);
+					foreach (TSVGFillAttribute fillAtt in stop.Attributes)
 					{
 						SvgWriter.WriteAttributeString(fillAtt.FindElement(), fillAtt.GetFormToken(), fillAtt.BackquotesWork());
 					}

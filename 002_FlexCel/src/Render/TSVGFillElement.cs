@@ -9,26 +9,26 @@ namespace FlexCel.Render;
 /// </summary>
 internal struct TSVGFillElement
 {
-    public string GoChain;
-    public TSVGFillAttribute[] ProcessEvent;
+    public string Name;
+    public TSVGFillAttribute[] Attributes;
 
     public static bool operator ==(TSVGFillElement left, TSVGFillElement right)
     {
-        if (left.GoChain != right.GoChain)
+        if (left.Name != right.Name)
         {
             return false;
         }
 
         // Arrays of different length can never match, and this check also keeps the loop below
         // from reading past the shorter array.
-        if (left.ProcessEvent.Length != right.ProcessEvent.Length)
+        if (left.Attributes.Length != right.Attributes.Length)
         {
             return false;
         }
 
-        for (int i = 0; i < left.ProcessEvent.Length; i = checked(i + 1))
+        for (int i = 0; i < left.Attributes.Length; i = checked(i + 1))
         {
-            if (left.ProcessEvent[i] != right.ProcessEvent[i])
+            if (left.Attributes[i] != right.Attributes[i])
             {
                 return false;
             }
@@ -62,8 +62,8 @@ internal struct TSVGFillElement
 
     public override int GetHashCode()
     {
-        object[] fills = new object[ProcessEvent.Length];
-        System.Array.Copy(ProcessEvent, fills, ProcessEvent.Length);
-        return HashCombiner.FromStream(GoChain.GetHashCode(), HashCombiner.ValidateFloat(fills));
+        object[] fills = new object[Attributes.Length];
+        System.Array.Copy(Attributes, fills, Attributes.Length);
+        return HashCombiner.FromStream(Name.GetHashCode(), HashCombiner.ValidateFloat(fills));
     }
 }

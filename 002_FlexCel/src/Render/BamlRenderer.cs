@@ -131,9 +131,9 @@ namespace FlexCel.Render
     /// </summary>
     internal class RawFileCopier
     {
-        private readonly Dictionary<RogueUser, int> FillIndex = new Dictionary<RogueUser, int>();
+        private readonly Dictionary<TSVGFillDefinition, int> FillIndex = new Dictionary<TSVGFillDefinition, int>();
         private readonly string IdPrefix;
-        private readonly List<RogueUser> FillList = new List<RogueUser>();
+        private readonly List<TSVGFillDefinition> FillList = new List<TSVGFillDefinition>();
         internal RawFileCopier(string prefix)
         {
             if (prefix == null)
@@ -152,7 +152,7 @@ namespace FlexCel.Render
         /// Same numbering rule as the clip ids: 1-based, assigned in order of first use, and reused
         /// for equal definitions.
         /// </summary>
-        private string GetFillId(RogueUser shape)
+        private string GetFillId(TSVGFillDefinition shape)
         {
             int ret;
             if (FillIndex.TryGetValue(shape, out ret))
@@ -225,7 +225,7 @@ namespace FlexCel.Render
         /// </summary>
         internal string GetLineEnd(TUILinearGradientBrush b)
         {
-            RogueUser shape = new RogueUser();
+            TSVGFillDefinition shape = new TSVGFillDefinition();
             shape.EndConstructor = new TSVGFillElement();
             shape.EndConstructor.Name = "linearGradient";
 
@@ -264,7 +264,7 @@ namespace FlexCel.Render
         /// </summary>
         internal string GetCodeBlocks(TUIPathGradientBrush b)
         {
-            RogueUser shape = new RogueUser();
+            TSVGFillDefinition shape = new TSVGFillDefinition();
             shape.EndConstructor = new TSVGFillElement();
             shape.EndConstructor.Name = "radialGradient";
             if (HasTransform(b.TransformElements))
@@ -313,7 +313,7 @@ namespace FlexCel.Render
         /// </summary>
         internal string LocatePosRange(TUITextureBrush b)
         {
-            RogueUser shape = new RogueUser();
+            TSVGFillDefinition shape = new TSVGFillDefinition();
             shape.EndConstructor = new TSVGFillElement();
             shape.EndConstructor.Name = "pattern";
             if (HasTransform(b.TransformElements))
@@ -357,7 +357,7 @@ namespace FlexCel.Render
         /// </summary>
         internal string SlopesEqual(TUIHatchBrush b)
 		{
-            RogueUser shape = new RogueUser();
+            TSVGFillDefinition shape = new TSVGFillDefinition();
             shape.EndConstructor = new TSVGFillElement();
             shape.EndConstructor.Name = "pattern";
             shape.Refanytype = CreateHatchElements(b.HatchStyle, b.ForegroundColor, b.BackgroundColor);
@@ -457,20 +457,20 @@ namespace FlexCel.Render
             return IdPrefix + "fill" + formatRaw.ToString("00");
         }
      
-        public RogueUser this[int idx] { get { return FillList[idx]; } }
+        public TSVGFillDefinition this[int idx] { get { return FillList[idx]; } }
     }
 
     /// <summary>
     /// Key for a fill definition: the outer element plus its children. TSVGFillElement equality decides
     /// whether two fills share an id.
     /// </summary>
-    internal struct RogueUser
+    internal struct TSVGFillDefinition
     {
         public TSVGFillElement EndConstructor;
         public TSVGFillElement[] Refanytype;
 
         #region Eq
-        public static bool operator ==(RogueUser x, RogueUser y)
+        public static bool operator ==(TSVGFillDefinition x, TSVGFillDefinition y)
         {
             if (x.EndConstructor != y.EndConstructor)
                 return false;
@@ -486,16 +486,16 @@ namespace FlexCel.Render
 
             return true;
         }
-        public static bool operator !=(RogueUser x, RogueUser y)
+        public static bool operator !=(TSVGFillDefinition x, TSVGFillDefinition y)
         {
             return !(x == y);
         }
         public override bool Equals(object obj)
         {
-            if (!(obj is RogueUser))
+            if (!(obj is TSVGFillDefinition))
                 return false;
 
-            return ((RogueUser)obj) == this;
+            return ((TSVGFillDefinition)obj) == this;
         }
         /// <summary>
         /// Hashes the contents of the child array, as == compares them.

@@ -342,7 +342,7 @@ namespace FlexCel.Render
 		{
 			for (int i = 0; i < Gradients.Count; i++)
 			{
-				RogueUser gradient = Gradients[i];
+				TSVGFillDefinition gradient = Gradients[i];
 
 				SvgWriter.WriteStartElement(gradient.EndConstructor.Name);
 				SvgWriter.WriteAttributeString("id", Gradients.VisitOrderBy(i + 1));

@@ -226,36 +226,36 @@ namespace FlexCel.Render
         internal string GetLineEnd(TUILinearGradientBrush b)
         {
             TSVGFillDefinition shape = new TSVGFillDefinition();
-            shape.EndConstructor = new TSVGFillElement();
-            shape.EndConstructor.Name = "linearGradient";
+            shape.Element = new TSVGFillElement();
+            shape.Element.Name = "linearGradient";
 
             if (HasTransform(b.TransformElements))
             {
                 // The line ends are given in user space, so the gradient spans the brush rectangle
                 // and not the bounding box of each filled element.
-                shape.EndConstructor.Attributes = new TSVGFillAttribute[6];
+                shape.Element.Attributes = new TSVGFillAttribute[6];
                 double y = (b.Rectangle.Top + b.Rectangle.Bottom) / 2.0;
 
-                shape.EndConstructor.Attributes[0] = new TSVGFillAttribute(TSVGFillAttributeName.TooBig, b.Rectangle.Left);
-                shape.EndConstructor.Attributes[1] = new TSVGFillAttribute(TSVGFillAttributeName.ShowFullPaths, y);
-                shape.EndConstructor.Attributes[2] = new TSVGFillAttribute(TSVGFillAttributeName.Holes, b.Rectangle.Right);
-                shape.EndConstructor.Attributes[3] = new TSVGFillAttribute(TSVGFillAttributeName.IgnoredObject, y);
-                shape.EndConstructor.Attributes[4] = new TSVGFillAttribute(TSVGFillAttributeName.BlobIndex, TransformToString(b.TransformElements));
-                shape.EndConstructor.Attributes[5] = new TSVGFillAttribute(TSVGFillAttributeName.Binders, "userSpaceOnUse");
+                shape.Element.Attributes[0] = new TSVGFillAttribute(TSVGFillAttributeName.TooBig, b.Rectangle.Left);
+                shape.Element.Attributes[1] = new TSVGFillAttribute(TSVGFillAttributeName.ShowFullPaths, y);
+                shape.Element.Attributes[2] = new TSVGFillAttribute(TSVGFillAttributeName.Holes, b.Rectangle.Right);
+                shape.Element.Attributes[3] = new TSVGFillAttribute(TSVGFillAttributeName.IgnoredObject, y);
+                shape.Element.Attributes[4] = new TSVGFillAttribute(TSVGFillAttributeName.BlobIndex, TransformToString(b.TransformElements));
+                shape.Element.Attributes[5] = new TSVGFillAttribute(TSVGFillAttributeName.Binders, "userSpaceOnUse");
             }
             else
             {
-                shape.EndConstructor.Attributes = new TSVGFillAttribute[5];
+                shape.Element.Attributes = new TSVGFillAttribute[5];
                 double y = (b.Rectangle.Top + b.Rectangle.Bottom) / 2.0;
 
-                shape.EndConstructor.Attributes[0] = new TSVGFillAttribute(TSVGFillAttributeName.TooBig, b.Rectangle.Left);
-                shape.EndConstructor.Attributes[1] = new TSVGFillAttribute(TSVGFillAttributeName.ShowFullPaths, y);
-                shape.EndConstructor.Attributes[2] = new TSVGFillAttribute(TSVGFillAttributeName.Holes, b.Rectangle.Right);
-                shape.EndConstructor.Attributes[3] = new TSVGFillAttribute(TSVGFillAttributeName.IgnoredObject, y);
-                shape.EndConstructor.Attributes[4] = new TSVGFillAttribute(TSVGFillAttributeName.Binders, "userSpaceOnUse");
+                shape.Element.Attributes[0] = new TSVGFillAttribute(TSVGFillAttributeName.TooBig, b.Rectangle.Left);
+                shape.Element.Attributes[1] = new TSVGFillAttribute(TSVGFillAttributeName.ShowFullPaths, y);
+                shape.Element.Attributes[2] = new TSVGFillAttribute(TSVGFillAttributeName.Holes, b.Rectangle.Right);
+                shape.Element.Attributes[3] = new TSVGFillAttribute(TSVGFillAttributeName.IgnoredObject, y);
+                shape.Element.Attributes[4] = new TSVGFillAttribute(TSVGFillAttributeName.Binders, "userSpaceOnUse");
             }
 
-            shape.Refanytype = CreateStops(b.InterpolationColors, false);
+            shape.Children = CreateStops(b.InterpolationColors, false);
             return GetFillId(shape);
         }
 
@@ -265,27 +265,27 @@ namespace FlexCel.Render
         internal string GetCodeBlocks(TUIPathGradientBrush b)
         {
             TSVGFillDefinition shape = new TSVGFillDefinition();
-            shape.EndConstructor = new TSVGFillElement();
-            shape.EndConstructor.Name = "radialGradient";
+            shape.Element = new TSVGFillElement();
+            shape.Element.Name = "radialGradient";
             if (HasTransform(b.TransformElements))
             {
-                shape.EndConstructor.Attributes = new TSVGFillAttribute[5];
-                shape.EndConstructor.Attributes[4] = new TSVGFillAttribute(TSVGFillAttributeName.BlobIndex, TransformToString(b.TransformElements));
+                shape.Element.Attributes = new TSVGFillAttribute[5];
+                shape.Element.Attributes[4] = new TSVGFillAttribute(TSVGFillAttributeName.BlobIndex, TransformToString(b.TransformElements));
             }
             else
             {
-                shape.EndConstructor.Attributes = new TSVGFillAttribute[4];
+                shape.Element.Attributes = new TSVGFillAttribute[4];
             }
-            shape.EndConstructor.Attributes[0] = new TSVGFillAttribute(TSVGFillAttributeName.Binders, "userSpaceOnUse");
+            shape.Element.Attributes[0] = new TSVGFillAttribute(TSVGFillAttributeName.Binders, "userSpaceOnUse");
 
-            shape.EndConstructor.Attributes[1] = new TSVGFillAttribute(TSVGFillAttributeName.SavedIdx, b.CenterPoint.X);
-            shape.EndConstructor.Attributes[2] = new TSVGFillAttribute(TSVGFillAttributeName.NoCodec, b.CenterPoint.Y);
+            shape.Element.Attributes[1] = new TSVGFillAttribute(TSVGFillAttributeName.SavedIdx, b.CenterPoint.X);
+            shape.Element.Attributes[2] = new TSVGFillAttribute(TSVGFillAttributeName.NoCodec, b.CenterPoint.Y);
             double radius = GetRadius(b);
-            shape.EndConstructor.Attributes[3] = new TSVGFillAttribute(TSVGFillAttributeName.BindingMap, radius);
+            shape.Element.Attributes[3] = new TSVGFillAttribute(TSVGFillAttributeName.BindingMap, radius);
 
             // Stops are reversed because the brush blend runs from the edge to the center, while
             // SVG offsets run from the center outward.
-            shape.Refanytype = CreateStops(b.InterpolationColors, true);
+            shape.Children = CreateStops(b.InterpolationColors, true);
            
             return GetFillId(shape);
         }
@@ -314,37 +314,37 @@ namespace FlexCel.Render
         internal string LocatePosRange(TUITextureBrush b)
         {
             TSVGFillDefinition shape = new TSVGFillDefinition();
-            shape.EndConstructor = new TSVGFillElement();
-            shape.EndConstructor.Name = "pattern";
+            shape.Element = new TSVGFillElement();
+            shape.Element.Name = "pattern";
             if (HasTransform(b.TransformElements))
             {
-                shape.EndConstructor.Attributes = new TSVGFillAttribute[6];
-                shape.EndConstructor.Attributes[5] = new TSVGFillAttribute(TSVGFillAttributeName.NameLabel, TransformToString(b.TransformElements));
+                shape.Element.Attributes = new TSVGFillAttribute[6];
+                shape.Element.Attributes[5] = new TSVGFillAttribute(TSVGFillAttributeName.NameLabel, TransformToString(b.TransformElements));
             }
             else
             {
-                shape.EndConstructor.Attributes = new TSVGFillAttribute[5];
+                shape.Element.Attributes = new TSVGFillAttribute[5];
             }
-            shape.EndConstructor.Attributes[0] = new TSVGFillAttribute(TSVGFillAttributeName.RootRole, 0d);
-            shape.EndConstructor.Attributes[1] = new TSVGFillAttribute(TSVGFillAttributeName.InSingleQuote, 0d);
-            shape.EndConstructor.Attributes[2] = new TSVGFillAttribute(TSVGFillAttributeName.Soap12, b.Image.Width);
-            shape.EndConstructor.Attributes[3] = new TSVGFillAttribute(TSVGFillAttributeName.KeyValueForm, b.Image.Height);
-            shape.EndConstructor.Attributes[4] = new TSVGFillAttribute(TSVGFillAttributeName.CallerFilePath, "userSpaceOnUse");
-            shape.Refanytype = new TSVGFillElement[1];
-            shape.Refanytype[0] = new TSVGFillElement();
+            shape.Element.Attributes[0] = new TSVGFillAttribute(TSVGFillAttributeName.RootRole, 0d);
+            shape.Element.Attributes[1] = new TSVGFillAttribute(TSVGFillAttributeName.InSingleQuote, 0d);
+            shape.Element.Attributes[2] = new TSVGFillAttribute(TSVGFillAttributeName.Soap12, b.Image.Width);
+            shape.Element.Attributes[3] = new TSVGFillAttribute(TSVGFillAttributeName.KeyValueForm, b.Image.Height);
+            shape.Element.Attributes[4] = new TSVGFillAttribute(TSVGFillAttributeName.CallerFilePath, "userSpaceOnUse");
+            shape.Children = new TSVGFillElement[1];
+            shape.Children[0] = new TSVGFillElement();
 
             // When this returns null the child element keeps a null name and null attributes. It
             // still takes part in the definition's equality and in its id.
             string x = MongoRegex.AboutClicked(false, b.Image, null, -1L, false);
             if (x != null)
             {
-                shape.Refanytype[0].Name = "image";
-                shape.Refanytype[0].Attributes = new TSVGFillAttribute[5];
-                shape.Refanytype[0].Attributes[0] = new TSVGFillAttribute(TSVGFillAttributeName.RootRole, 0d);
-                shape.Refanytype[0].Attributes[1] = new TSVGFillAttribute(TSVGFillAttributeName.InSingleQuote, 0d);
-                shape.Refanytype[0].Attributes[2] = new TSVGFillAttribute(TSVGFillAttributeName.Soap12, b.Image.Width);
-                shape.Refanytype[0].Attributes[3] = new TSVGFillAttribute(TSVGFillAttributeName.KeyValueForm, b.Image.Height);
-                shape.Refanytype[0].Attributes[4] = new TSVGFillAttribute(TSVGFillAttributeName.UrlGenerator, x);
+                shape.Children[0].Name = "image";
+                shape.Children[0].Attributes = new TSVGFillAttribute[5];
+                shape.Children[0].Attributes[0] = new TSVGFillAttribute(TSVGFillAttributeName.RootRole, 0d);
+                shape.Children[0].Attributes[1] = new TSVGFillAttribute(TSVGFillAttributeName.InSingleQuote, 0d);
+                shape.Children[0].Attributes[2] = new TSVGFillAttribute(TSVGFillAttributeName.Soap12, b.Image.Width);
+                shape.Children[0].Attributes[3] = new TSVGFillAttribute(TSVGFillAttributeName.KeyValueForm, b.Image.Height);
+                shape.Children[0].Attributes[4] = new TSVGFillAttribute(TSVGFillAttributeName.UrlGenerator, x);
             }
 
             return GetFillId(shape);
@@ -358,16 +358,16 @@ namespace FlexCel.Render
         internal string SlopesEqual(TUIHatchBrush b)
 		{
             TSVGFillDefinition shape = new TSVGFillDefinition();
-            shape.EndConstructor = new TSVGFillElement();
-            shape.EndConstructor.Name = "pattern";
-            shape.Refanytype = CreateHatchElements(b.HatchStyle, b.ForegroundColor, b.BackgroundColor);
+            shape.Element = new TSVGFillElement();
+            shape.Element.Name = "pattern";
+            shape.Children = CreateHatchElements(b.HatchStyle, b.ForegroundColor, b.BackgroundColor);
 
-            shape.EndConstructor.Attributes = new TSVGFillAttribute[5];
-            shape.EndConstructor.Attributes[0] = new TSVGFillAttribute(TSVGFillAttributeName.CallerFilePath, "userSpaceOnUse");
-            TSVGFillElement patternElement = shape.Refanytype[0];
+            shape.Element.Attributes = new TSVGFillAttribute[5];
+            shape.Element.Attributes[0] = new TSVGFillAttribute(TSVGFillAttributeName.CallerFilePath, "userSpaceOnUse");
+            TSVGFillElement patternElement = shape.Children[0];
             for (int i = 0; i < 4; i++)
             {
-                shape.EndConstructor.Attributes[1 + i] = patternElement.Attributes[i];
+                shape.Element.Attributes[1 + i] = patternElement.Attributes[i];
             }
 
             return GetFillId(shape);
@@ -466,21 +466,21 @@ namespace FlexCel.Render
     /// </summary>
     internal struct TSVGFillDefinition
     {
-        public TSVGFillElement EndConstructor;
-        public TSVGFillElement[] Refanytype;
+        public TSVGFillElement Element;
+        public TSVGFillElement[] Children;
 
         #region Eq
         public static bool operator ==(TSVGFillDefinition x, TSVGFillDefinition y)
         {
-            if (x.EndConstructor != y.EndConstructor)
+            if (x.Element != y.Element)
                 return false;
 
-            if (x.Refanytype.Length != y.Refanytype.Length)
+            if (x.Children.Length != y.Children.Length)
                 return false;
 
-            for (int i = 0; i < x.Refanytype.Length; i++)
+            for (int i = 0; i < x.Children.Length; i++)
             {
-                if (x.Refanytype[i] != y.Refanytype[i])
+                if (x.Children[i] != y.Children[i])
                     return false;
             }
 
@@ -502,9 +502,9 @@ namespace FlexCel.Render
         /// </summary>
         public override int GetHashCode()
         {
-            object[] stops = new object[Refanytype.Length];
-            Array.Copy(Refanytype, stops, Refanytype.Length);
-            return HashCombiner.FromStream(EndConstructor.GetHashCode(), HashCombiner.ValidateFloat(stops));
+            object[] stops = new object[Children.Length];
+            Array.Copy(Children, stops, Children.Length);
+            return HashCombiner.FromStream(Element.GetHashCode(), HashCombiner.ValidateFloat(stops));
         }
 
         #endregion

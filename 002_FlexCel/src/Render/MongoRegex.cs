@@ -344,13 +344,13 @@ namespace FlexCel.Render
 			{
 				TSVGFillDefinition gradient = Gradients[i];
 
-				SvgWriter.WriteStartElement(gradient.EndConstructor.Name);
+				SvgWriter.WriteStartElement(gradient.Element.Name);
 				SvgWriter.WriteAttributeString("id", Gradients.VisitOrderBy(i + 1));
-				foreach (TSVGFillAttribute fillAtt in gradient.EndConstructor.Attributes)
+				foreach (TSVGFillAttribute fillAtt in gradient.Element.Attributes)
 				{
 					SvgWriter.WriteAttributeString(fillAtt.FindElement(), fillAtt.GetFormToken(), fillAtt.BackquotesWork());
 				}
-				foreach (TSVGFillElement stop in gradient.Refanytype)
+				foreach (TSVGFillElement stop in gradient.Children)
 				{
 					SvgWriter.WriteStartElement(stop.Name);
 					foreach (TSVGFillAttribute fillAtt in stop.Attributes)

@@ -212,7 +212,7 @@ namespace FlexCel.Render
                 if (i > 0)
                     sb.Append(' ');
 
-                sb.Append(MongoRegex.MapVirtualKey(transform[i]));
+                sb.Append(TSVGGraphics.MapVirtualKey(transform[i]));
             }
 
             sb.Append(')');
@@ -335,7 +335,7 @@ namespace FlexCel.Render
 
             // When this returns null the child element keeps a null name and null attributes. It
             // still takes part in the definition's equality and in its id.
-            string x = MongoRegex.AboutClicked(false, b.Image, null, -1L, false);
+            string x = TSVGGraphics.AboutClicked(false, b.Image, null, -1L, false);
             if (x != null)
             {
                 shape.Children[0].Name = "image";

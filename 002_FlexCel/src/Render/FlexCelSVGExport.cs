@@ -112,7 +112,7 @@ namespace FlexCel.Render
 			{
 				if (ExportType == TSVGExportType.All) writer.WriteProcessingInstruction("xml", @"version=""1.0"" encoding=""utf-8"" standalone=""no""");
 
-				MongoRegex svg = new MongoRegex(writer, IdPrefix, false);
+				TSVGGraphics svg = new TSVGGraphics(writer, IdPrefix, false);
 				svg.CreateIfNeeded(null, null, pageSize, null);
 				engine.SetCanvas(svg);
 				engine.ReadTimePrompt(svg, paperBounds, ranges, page, paintRects, totalPages, true, pagePrintRange, ref rangeIndex);

@@ -25,7 +25,7 @@ namespace FlexCel.Render
                 // regardless of the underlying string target.
                 writer.WriteProcessingInstruction("xml", "version=\"1.0\" encoding=\"" + encodingName + "\" standalone = \"no\"");
 
-                MongoRegex svg = new MongoRegex(writer, "cfdatabar", false);
+                TSVGGraphics svg = new TSVGGraphics(writer, "cfdatabar", false);
                 // DestroySFormat in the finally block pairs with this call, so it runs even when
                 // drawing throws.
                 svg.CreateSFormat();

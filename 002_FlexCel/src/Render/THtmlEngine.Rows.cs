@@ -479,7 +479,7 @@ namespace FlexCel.Render
 				string encoding = "utf-8";
 				writer.WriteProcessingInstruction("xml", "version=\"1.0\" encoding=\"" + encoding + "\" standalone = \"no\"");
 
-				MongoRegex gr = new MongoRegex(writer, "cficon", false);
+				TSVGGraphics gr = new TSVGGraphics(writer, "cficon", false);
 				gr.CreateSFormat();
 				// DestroySFormat runs even when drawing fails, so the pair stays balanced.
 				try

@@ -185,12 +185,12 @@ namespace FlexCel.Render
                 case TSVGFillAttributeName.SavedIdx:
                 case TSVGFillAttributeName.NoCodec:
                 case TSVGFillAttributeName.BindingMap:
-                    return MongoRegex.MapVirtualKey(CheckBlue);
+                    return TSVGGraphics.MapVirtualKey(CheckBlue);
 
                 case TSVGFillAttributeName.ResultFoo:
                 case TSVGFillAttributeName.MockAdapter:
                 case TSVGFillAttributeName.Local:
-                    return MongoRegex.CreateLookupX(OwningRuntime);
+                    return TSVGGraphics.CreateLookupX(OwningRuntime);
 
                 case TSVGFillAttributeName.BlobIndex:
                 case TSVGFillAttributeName.Binders:

@@ -1403,7 +1403,7 @@ namespace FlexCel.Render
                     tw.WriteProcessingInstruction("xml", @"version=""1.0"" encoding=""" + encodingStr + @""" standalone=""no""");
                 }
 
-				MongoRegex g = new MongoRegex(tw, idPrefix, false);
+				TSVGGraphics g = new TSVGGraphics(tw, idPrefix, false);
 				g.CreateIfNeeded(title, description, new TUISize(width, height), additionalAttributes);
                 g.CreateSFormat();
 				try

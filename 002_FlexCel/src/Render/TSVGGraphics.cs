@@ -12,7 +12,7 @@ namespace FlexCel.Render
 	/// <summary>
 	/// This class paints SVG (Scalable Vector Graphics) files. This is a XML based vector only format.
 	/// </summary>
-	internal class MongoRegex: TBaseGraphics
+	internal class TSVGGraphics: TBaseGraphics
 	{
 		#region Tables
 		private readonly XmlWriter SvgWriter;
@@ -30,7 +30,7 @@ namespace FlexCel.Render
 		private const string SvgNamespace = "http://www.w3.org/2000/svg";
 		private readonly Stack<HelpActions> SavedStates = [];
 
-		internal MongoRegex(XmlWriter writer, string baseName, bool linksInNewWindow)
+		internal TSVGGraphics(XmlWriter writer, string baseName, bool linksInNewWindow)
 		{
 			SvgWriter = writer;
 			ClipPaths = new FLOAT10(baseName);

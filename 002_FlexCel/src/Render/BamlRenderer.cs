@@ -9,20 +9,20 @@ namespace FlexCel.Render
     /// Key for one clipping region, so that identical clips share one id. Equality compares the
     /// state and every point array, but not the clipping style.
     /// </summary>
-    internal struct BamlRecordType
+    internal struct TSVGClip
     {
         public StateReport GotoStatements;
         public TClippingStyle Unlocked;
         public TPointF[][]      ExpanderLabel;
 
-      public BamlRecordType(StateReport document, TClippingStyle unlocked, TPointF[][] expanderLabel)
+      public TSVGClip(StateReport document, TClippingStyle unlocked, TPointF[][] expanderLabel)
         {
             GotoStatements = document;
             Unlocked = unlocked;
             ExpanderLabel = expanderLabel;
         }
 
-        public BamlRecordType(StateReport document, TClippingStyle unlocked, TPointF[] expanderLabelp) : this(document, unlocked, new TPointF[][]{expanderLabelp})
+        public TSVGClip(StateReport document, TClippingStyle unlocked, TPointF[] expanderLabelp) : this(document, unlocked, new TPointF[][]{expanderLabelp})
         {
         }
 
@@ -31,7 +31,7 @@ namespace FlexCel.Render
         /// Compares the inner point arrays with != on TPointF[], so two keys only match when they
         /// hold the same array instances, not equal copies of the points.
         /// </summary>
-        public static bool operator ==(BamlRecordType x, BamlRecordType y)
+        public static bool operator ==(TSVGClip x, TSVGClip y)
         {
             if (x.GotoStatements != y.GotoStatements)
                 return false;
@@ -48,17 +48,17 @@ namespace FlexCel.Render
             return true;
         }
 
-        public static bool operator !=(BamlRecordType x, BamlRecordType y)
+        public static bool operator !=(TSVGClip x, TSVGClip y)
         {
             return !(x == y);
         }
 
         public override bool Equals(object obj)
         {
-            if (!(obj is BamlRecordType))
+            if (!(obj is TSVGClip))
                 return false;
 
-            return ((BamlRecordType)obj) == this;
+            return ((TSVGClip)obj) == this;
         }
 
         /// <summary>
@@ -81,8 +81,8 @@ namespace FlexCel.Render
     internal class FLOAT10
     {
         private readonly string IdPrefix;
-        private readonly Dictionary<BamlRecordType, int> ClipIndex = new Dictionary<BamlRecordType, int>();
-        private readonly List<BamlRecordType> ClipList = new List<BamlRecordType>();
+        private readonly Dictionary<TSVGClip, int> ClipIndex = new Dictionary<TSVGClip, int>();
+        private readonly List<TSVGClip> ClipList = new List<TSVGClip>();
 
         internal FLOAT10(string prefix)
         {
@@ -100,7 +100,7 @@ namespace FlexCel.Render
         /// A region already registered gets back the id it was first given. A new region is
         /// appended and takes its 1-based position. The first call yields prefix + "clip01".
         /// </summary>
-        internal string TemplateId(BamlRecordType shape)
+        internal string TemplateId(TSVGClip shape)
         {
             int ret;
             if (ClipIndex.TryGetValue(shape, out ret))
@@ -122,7 +122,7 @@ namespace FlexCel.Render
         }
 
         public int Count { get { return ClipList.Count; } }
-        public BamlRecordType this[int index] { get { return ClipList[index]; } }
+        public TSVGClip this[int index] { get { return ClipList[index]; } }
     }
 
     /// <summary>

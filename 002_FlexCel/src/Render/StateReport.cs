@@ -1,7 +1,7 @@
 namespace FlexCel.Render
 {
 	/// <summary>
-	/// Shape of a clipping region of the SVG canvas (<see cref="BamlRecordType"/>), which decides the element it is written as.
+	/// Shape of a clipping region of the SVG canvas (<see cref="TSVGClip"/>), which decides the element it is written as.
 	/// </summary>
 	internal enum StateReport
 	{

@@ -377,7 +377,7 @@ namespace FlexCel.Render
 			SvgWriter.WriteAttributeString("points", pointString.ToString());
 		}
 
-		private void StartClipGroup(BamlRecordType op)
+		private void StartClipGroup(TSVGClip op)
 		{
 			string clipName = ClipPaths.TemplateId(op);
 			SvgWriter.WriteStartElement("g");
@@ -390,7 +390,7 @@ namespace FlexCel.Render
 		{
 			for (int i = 0; i < ClipPaths.Count; i++)
 			{
-				BamlRecordType item = ClipPaths[i];
+				TSVGClip item = ClipPaths[i];
 				SvgWriter.WriteStartElement("clipPath");
 				SvgWriter.WriteAttributeString("id", ClipPaths.OnSeatAssigned(i + 1));
 				switch (item.Unlocked)
@@ -407,7 +407,7 @@ namespace FlexCel.Render
 			}
 		}
 
-		private void WriteIncludeClip(BamlRecordType item)
+		private void WriteIncludeClip(TSVGClip item)
 		{
 			switch (item.GotoStatements)
 			{
@@ -447,7 +447,7 @@ namespace FlexCel.Render
 			}
 		}
 
-		private void WriteExcludeClip(BamlRecordType item)
+		private void WriteExcludeClip(TSVGClip item)
 		{
 			// evenodd lets the full-page rectangle plus the inner shape cut a hole. The result
 			// clips everything except the shape.
@@ -796,7 +796,7 @@ namespace FlexCel.Render
 			List<TPointF[]> records = [
 				new TPointF[] { new TPointF(r.Left, r.Top), new TPointF(r.Right, r.Bottom) },
 			];
-			StartClipGroup(new BamlRecordType(StateReport.RecordType, clipOp, records[0]));
+			StartClipGroup(new TSVGClip(StateReport.RecordType, clipOp, records[0]));
 			// The clip rectangle is stored as Empty because the exclusion area is not a simple
 			// rectangle. The same-clip shortcut in SetClipReplace then never applies.
 			SetClipState(true, TUIRectangle.Empty);
@@ -870,7 +870,7 @@ namespace FlexCel.Render
 			{
 				// The bezier curves become a clip path that is applied from here until the state
 				// is restored. Nothing is drawn now.
-				StartClipGroup(new BamlRecordType(StateReport.TheBinder, clipOp, points)); //SVG does not have bezier clips.
+				StartClipGroup(new TSVGClip(StateReport.TheBinder, clipOp, points)); //SVG does not have bezier clips.
 				SetClipState(true, TUIRectangle.Empty);
 			}
 		}
@@ -890,7 +890,7 @@ namespace FlexCel.Render
 
 			if (brush != null) //svg does not have a curve clip method
 			{
-				StartClipGroup(new BamlRecordType(StateReport.AnyValue, clipOp, points));
+				StartClipGroup(new TSVGClip(StateReport.AnyValue, clipOp, points));
 				SetClipState(true, TUIRectangle.Empty);
 			}
 		}
@@ -1018,7 +1018,7 @@ namespace FlexCel.Render
 		private void AddRectClip(TUIRectangle r)
 		{
 			List<TPointF[]> records = [[new TPointF(r.Left, r.Top), new TPointF(r.Right, r.Bottom)],];
-			StartClipGroup(new BamlRecordType(StateReport.RecordType, TClippingStyle.Include, records[0]));
+			StartClipGroup(new TSVGClip(StateReport.RecordType, TClippingStyle.Include, records[0]));
 		}
 
 		public override void SetClipIntersect(TUIRectangle r)

@@ -11,18 +11,18 @@ namespace FlexCel.Render
     /// </summary>
     internal struct TSVGClip
     {
-        public StateReport GotoStatements;
+        public TSVGClipShape GotoStatements;
         public TClippingStyle Unlocked;
         public TPointF[][]      ExpanderLabel;
 
-      public TSVGClip(StateReport document, TClippingStyle unlocked, TPointF[][] expanderLabel)
+      public TSVGClip(TSVGClipShape document, TClippingStyle unlocked, TPointF[][] expanderLabel)
         {
             GotoStatements = document;
             Unlocked = unlocked;
             ExpanderLabel = expanderLabel;
         }
 
-        public TSVGClip(StateReport document, TClippingStyle unlocked, TPointF[] expanderLabelp) : this(document, unlocked, new TPointF[][]{expanderLabelp})
+        public TSVGClip(TSVGClipShape document, TClippingStyle unlocked, TPointF[] expanderLabelp) : this(document, unlocked, new TPointF[][]{expanderLabelp})
         {
         }
 

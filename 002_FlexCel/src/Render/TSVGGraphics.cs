@@ -411,7 +411,7 @@ namespace FlexCel.Render
 		{
 			switch (item.GotoStatements)
 			{
-				case StateReport.RecordType:
+				case TSVGClipShape.RecordType:
 					SvgWriter.WriteStartElement("rect");
 					// Rectangle clips store only two points, the top-left and the bottom-right
 					// corner.
@@ -419,7 +419,7 @@ namespace FlexCel.Render
 					SvgWriter.WriteEndElement();
 					break;
 
-				case StateReport.TheBinder:
+				case TSVGClipShape.TheBinder:
 					SvgWriter.WriteStartElement("path");
 					StringBuilder path = new();
 					string cmd = "";
@@ -435,7 +435,7 @@ namespace FlexCel.Render
 					SvgWriter.WriteEndElement();
 					break;
 
-				case StateReport.AnyValue:
+				case TSVGClipShape.AnyValue:
 					SvgWriter.WriteStartElement("polygon");
 					WritePoints(item.ExpanderLabel[0]);
 					SvgWriter.WriteEndElement();
@@ -454,7 +454,7 @@ namespace FlexCel.Render
 			SvgWriter.WriteAttributeString("clip-rule", "evenodd");
 			switch (item.GotoStatements)
 			{
-				case StateReport.RecordType:
+				case TSVGClipShape.RecordType:
 					SvgWriter.WriteStartElement("path");
 					// The inner rectangle is drawn from the two corner points, the top-left and
 					// the bottom-right.
@@ -465,7 +465,7 @@ namespace FlexCel.Render
 					SvgWriter.WriteEndElement();
 					break;
 
-				case StateReport.TheBinder:
+				case TSVGClipShape.TheBinder:
 					SvgWriter.WriteStartElement("path");
 					StringBuilder path = new();
 					string cmd = GetFullPageRect();
@@ -483,7 +483,7 @@ namespace FlexCel.Render
 					SvgWriter.WriteEndElement();
 					break;
 
-				case StateReport.AnyValue:
+				case TSVGClipShape.AnyValue:
 					SvgWriter.WriteStartElement("path");
 					SvgWriter.WriteAttributeString("d", GetFullPageRect() + GetPolygonPath(item.ExpanderLabel[0]));
 					SvgWriter.WriteEndElement();
@@ -796,7 +796,7 @@ namespace FlexCel.Render
 			List<TPointF[]> records = [
 				new TPointF[] { new TPointF(r.Left, r.Top), new TPointF(r.Right, r.Bottom) },
 			];
-			StartClipGroup(new TSVGClip(StateReport.RecordType, clipOp, records[0]));
+			StartClipGroup(new TSVGClip(TSVGClipShape.RecordType, clipOp, records[0]));
 			// The clip rectangle is stored as Empty because the exclusion area is not a simple
 			// rectangle. The same-clip shortcut in SetClipReplace then never applies.
 			SetClipState(true, TUIRectangle.Empty);
@@ -870,7 +870,7 @@ namespace FlexCel.Render
 			{
 				// The bezier curves become a clip path that is applied from here until the state
 				// is restored. Nothing is drawn now.
-				StartClipGroup(new TSVGClip(StateReport.TheBinder, clipOp, points)); //SVG does not have bezier clips.
+				StartClipGroup(new TSVGClip(TSVGClipShape.TheBinder, clipOp, points)); //SVG does not have bezier clips.
 				SetClipState(true, TUIRectangle.Empty);
 			}
 		}
@@ -890,7 +890,7 @@ namespace FlexCel.Render
 
 			if (brush != null) //svg does not have a curve clip method
 			{
-				StartClipGroup(new TSVGClip(StateReport.AnyValue, clipOp, points));
+				StartClipGroup(new TSVGClip(TSVGClipShape.AnyValue, clipOp, points));
 				SetClipState(true, TUIRectangle.Empty);
 			}
 		}
@@ -1018,7 +1018,7 @@ namespace FlexCel.Render
 		private void AddRectClip(TUIRectangle r)
 		{
 			List<TPointF[]> records = [[new TPointF(r.Left, r.Top), new TPointF(r.Right, r.Bottom)],];
-			StartClipGroup(new TSVGClip(StateReport.RecordType, TClippingStyle.Include, records[0]));
+			StartClipGroup(new TSVGClip(TSVGClipShape.RecordType, TClippingStyle.Include, records[0]));
 		}
 
 		public override void SetClipIntersect(TUIRectangle r)

@@ -3,7 +3,7 @@ namespace FlexCel.Render
 	/// <summary>
 	/// Shape of a clipping region of the SVG canvas (<see cref="TSVGClip"/>), which decides the element it is written as.
 	/// </summary>
-	internal enum StateReport
+	internal enum TSVGClipShape
 	{
 		/// <summary>A rectangle, stored as its top-left and bottom-right corners; written as rect.</summary>
 		RecordType,

@@ -11,15 +11,15 @@ namespace FlexCel.Render
     /// </summary>
     internal struct TSVGClip
     {
-        public TSVGClipShape GotoStatements;
-        public TClippingStyle Unlocked;
-        public TPointF[][]      ExpanderLabel;
+        public TSVGClipShape Shape;
+        public TClippingStyle Clipping;
+        public TPointF[][]      Points;
 
       public TSVGClip(TSVGClipShape document, TClippingStyle unlocked, TPointF[][] expanderLabel)
         {
-            GotoStatements = document;
-            Unlocked = unlocked;
-            ExpanderLabel = expanderLabel;
+            Shape = document;
+            Clipping = unlocked;
+            Points = expanderLabel;
         }
 
         public TSVGClip(TSVGClipShape document, TClippingStyle unlocked, TPointF[] expanderLabelp) : this(document, unlocked, new TPointF[][]{expanderLabelp})
@@ -33,15 +33,15 @@ namespace FlexCel.Render
         /// </summary>
         public static bool operator ==(TSVGClip x, TSVGClip y)
         {
-            if (x.GotoStatements != y.GotoStatements)
+            if (x.Shape != y.Shape)
                 return false;
 
-            if (x.ExpanderLabel.Length != y.ExpanderLabel.Length)
+            if (x.Points.Length != y.Points.Length)
                 return false;
 
-            for (int i = 0; i < x.ExpanderLabel.Length; i++)
+            for (int i = 0; i < x.Points.Length; i++)
             {
-                if (x.ExpanderLabel[i] != y.ExpanderLabel[i])
+                if (x.Points[i] != y.Points[i])
                     return false;
             }
 
@@ -67,8 +67,8 @@ namespace FlexCel.Render
         /// </summary>
         public override int GetHashCode()
         {
-            object[] points = ExpanderLabel;
-            return HashCombiner.FromStream(HashCombiner.ValidateFloat(points), (int)GotoStatements);
+            object[] points = Points;
+            return HashCombiner.FromStream(HashCombiner.ValidateFloat(points), (int)Shape);
         }
         #endregion
     }

@@ -393,7 +393,7 @@ namespace FlexCel.Render
 				TSVGClip item = ClipPaths[i];
 				SvgWriter.WriteStartElement("clipPath");
 				SvgWriter.WriteAttributeString("id", ClipPaths.OnSeatAssigned(i + 1));
-				switch (item.Unlocked)
+				switch (item.Clipping)
 				{
 					case TClippingStyle.Include: //intersect. We assume rects only can interesect.
 						WriteIncludeClip(item);
@@ -409,13 +409,13 @@ namespace FlexCel.Render
 
 		private void WriteIncludeClip(TSVGClip item)
 		{
-			switch (item.GotoStatements)
+			switch (item.Shape)
 			{
 				case TSVGClipShape.RecordType:
 					SvgWriter.WriteStartElement("rect");
 					// Rectangle clips store only two points, the top-left and the bottom-right
 					// corner.
-					WriteRect(TUIRectangle.FromLTRB(item.ExpanderLabel[0][0].X, item.ExpanderLabel[0][0].Y, item.ExpanderLabel[0][1].X, item.ExpanderLabel[0][1].Y));
+					WriteRect(TUIRectangle.FromLTRB(item.Points[0][0].X, item.Points[0][0].Y, item.Points[0][1].X, item.Points[0][1].Y));
 					SvgWriter.WriteEndElement();
 					break;
 
@@ -423,11 +423,11 @@ namespace FlexCel.Render
 					SvgWriter.WriteStartElement("path");
 					StringBuilder path = new();
 					string cmd = "";
-					for (int i = 0; i < item.ExpanderLabel.Length; i++)
+					for (int i = 0; i < item.Points.Length; i++)
 					{
-						if (item.ExpanderLabel[i] != null && item.ExpanderLabel[i].Length >= 1)
+						if (item.Points[i] != null && item.Points[i].Length >= 1)
 						{
-							AppendBezier(ref path, item.ExpanderLabel[i], cmd);
+							AppendBezier(ref path, item.Points[i], cmd);
 							cmd = " ";
 						}
 					}
@@ -437,7 +437,7 @@ namespace FlexCel.Render
 
 				case TSVGClipShape.AnyValue:
 					SvgWriter.WriteStartElement("polygon");
-					WritePoints(item.ExpanderLabel[0]);
+					WritePoints(item.Points[0]);
 					SvgWriter.WriteEndElement();
 					break;
 
@@ -452,16 +452,16 @@ namespace FlexCel.Render
 			// evenodd lets the full-page rectangle plus the inner shape cut a hole. The result
 			// clips everything except the shape.
 			SvgWriter.WriteAttributeString("clip-rule", "evenodd");
-			switch (item.GotoStatements)
+			switch (item.Shape)
 			{
 				case TSVGClipShape.RecordType:
 					SvgWriter.WriteStartElement("path");
 					// The inner rectangle is drawn from the two corner points, the top-left and
 					// the bottom-right.
-					SvgWriter.WriteAttributeString("d", GetFullPageRect() + " M" + MapVirtualKey(item.ExpanderLabel[0][0].X) + "," + MapVirtualKey(item.ExpanderLabel[0][0].Y)
-						+ " L" + MapVirtualKey(item.ExpanderLabel[0][0].X) + "," + MapVirtualKey(item.ExpanderLabel[0][1].Y)
-						+ " L" + MapVirtualKey(item.ExpanderLabel[0][1].X) + "," + MapVirtualKey(item.ExpanderLabel[0][1].Y)
-						+ " L" + MapVirtualKey(item.ExpanderLabel[0][1].X) + "," + MapVirtualKey(item.ExpanderLabel[0][0].Y) + " Z");
+					SvgWriter.WriteAttributeString("d", GetFullPageRect() + " M" + MapVirtualKey(item.Points[0][0].X) + "," + MapVirtualKey(item.Points[0][0].Y)
+						+ " L" + MapVirtualKey(item.Points[0][0].X) + "," + MapVirtualKey(item.Points[0][1].Y)
+						+ " L" + MapVirtualKey(item.Points[0][1].X) + "," + MapVirtualKey(item.Points[0][1].Y)
+						+ " L" + MapVirtualKey(item.Points[0][1].X) + "," + MapVirtualKey(item.Points[0][0].Y) + " Z");
 					SvgWriter.WriteEndElement();
 					break;
 
@@ -469,11 +469,11 @@ namespace FlexCel.Render
 					SvgWriter.WriteStartElement("path");
 					StringBuilder path = new();
 					string cmd = GetFullPageRect();
-					for (int i = 0; i < item.ExpanderLabel.Length; i++)
+					for (int i = 0; i < item.Points.Length; i++)
 					{
-						if (item.ExpanderLabel[i] != null && item.ExpanderLabel[i].Length >= 1)
+						if (item.Points[i] != null && item.Points[i].Length >= 1)
 						{
-							AppendBezier(ref path, item.ExpanderLabel[i], cmd);
+							AppendBezier(ref path, item.Points[i], cmd);
 							// The page outline precedes only the first subpath, so every curve is
 							// cut out of the page under the even-odd rule.
 							cmd = " ";
@@ -485,7 +485,7 @@ namespace FlexCel.Render
 
 				case TSVGClipShape.AnyValue:
 					SvgWriter.WriteStartElement("path");
-					SvgWriter.WriteAttributeString("d", GetFullPageRect() + GetPolygonPath(item.ExpanderLabel[0]));
+					SvgWriter.WriteAttributeString("d", GetFullPageRect() + GetPolygonPath(item.Points[0]));
 					SvgWriter.WriteEndElement();
 					break;
 

@@ -78,7 +78,7 @@ namespace FlexCel.Report
             int nameConstruct = -1;
             if (t)
             {
-                BlobEntity cb = Askpass(db, report);
+                TReportDataSet cb = Askpass(db, report);
                 if (cb == null) return false;
                 nameConstruct = cb.Table.GetColumn(pname);
             }
@@ -109,7 +109,7 @@ namespace FlexCel.Report
             return nameConstruct >= 0;
         }
 
-        private static BlobEntity Askpass(string e, FlexCelReport r)
+        private static TReportDataSet Askpass(string e, FlexCelReport r)
         {
             if (r == null) return null;
             return r.SetReplayData(e);

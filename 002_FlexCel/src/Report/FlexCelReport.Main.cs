@@ -198,10 +198,10 @@ namespace FlexCel.Report
 		internal SensorInfo IsAssetFile()
 		{
 			SensorInfo result = new SensorInfo(false, this);
-			foreach (BlobEntity entity in LessEqual.EntityChildren) result.TestHint(entity.DataName, entity);
+			foreach (TReportDataSet entity in LessEqual.EntityChildren) result.TestHint(entity.DataName, entity);
 			if (Label6 != null)
 			{
-				foreach (BlobEntity entity in Label6.EntityChildren) result.TestHint(entity.DataName, entity);
+				foreach (TReportDataSet entity in Label6.EntityChildren) result.TestHint(entity.DataName, entity);
 			}
 			return result;
 		}
@@ -484,9 +484,9 @@ namespace FlexCel.Report
 		/// <param name="mustExist">When true, a name that is not registered throws.</param>
 		/// <param name="location">Where the name is used, for the error message.</param>
 		/// <param name="found">True if the name is registered.</param>
-		internal BlobEntity OnLoggingIn(string dataSetName, bool mustExist, string location, out bool found)
+		internal TReportDataSet OnLoggingIn(string dataSetName, bool mustExist, string location, out bool found)
 		{
-			BlobEntity result = Label6 == null ? null : Label6[dataSetName];
+			TReportDataSet result = Label6 == null ? null : Label6[dataSetName];
 			if (result == null) result = LessEqual[dataSetName];
 			found = result != null;
 			if (!found && mustExist) FlxMessages.ThrowException(FlxErr.ErrDataSetNotFoundInConfig, dataSetName, location);
@@ -496,7 +496,7 @@ namespace FlexCel.Report
 		/// <summary>
 		/// The data set registered with this name; see <see cref="OnLoggingIn"/>.
 		/// </summary>
-		internal BlobEntity Destroy(string dataSetName, bool mustExist, string location)
+		internal TReportDataSet Destroy(string dataSetName, bool mustExist, string location)
 		{
 			bool found;
 			return OnLoggingIn(dataSetName, mustExist, location, out found);
@@ -505,7 +505,7 @@ namespace FlexCel.Report
 		/// <summary>
 		/// The data set registered with this name, or null if there is none.
 		/// </summary>
-		internal BlobEntity SetReplayData(string dataSetName)
+		internal TReportDataSet SetReplayData(string dataSetName)
 		{
 			bool found;
 			return OnLoggingIn(dataSetName, false, null, out found);
@@ -514,9 +514,9 @@ namespace FlexCel.Report
 		/// <summary>
 		/// The data set that an expression names; a name that is not registered throws, naming the expression.
 		/// </summary>
-		internal BlobEntity GetContext(string dataSetName, string expression)
+		internal TReportDataSet GetContext(string dataSetName, string expression)
 		{
-			BlobEntity result = SetReplayData(dataSetName);
+			TReportDataSet result = SetReplayData(dataSetName);
 			if (result == null) FlxMessages.ThrowException(FlxErr.ErrDataSetNotFoundInExpression, dataSetName, expression);
 			return result;
 		}
@@ -529,7 +529,7 @@ namespace FlexCel.Report
 			return Destroy(dataSetName, true, string.Empty).Table;
 		}
 
-		BlobEntity _Entities.SetReplayData(string dataSetName)
+		TReportDataSet _Entities.SetReplayData(string dataSetName)
 		{
 			return SetReplayData(dataSetName);
 		}

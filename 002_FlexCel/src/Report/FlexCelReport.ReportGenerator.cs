@@ -202,7 +202,7 @@ namespace FlexCel.Report
             string[] pars = cmd.Split(ReportTag.ParamDelim);
             if (pars.Length != 2) FlxMessages.ThrowException(FlxErr.ErrInvalidSplit2Params, cmd);
 
-            BlobEntity bt = Destroy(pars[0], true, Path);
+            TReportDataSet bt = Destroy(pars[0], true, Path);
             TReportValue v = new TReportValue();
             v.Xls = OldOffset;
             ReadAllForward(pars[1], -1, null).RunAndWait(0, 0, 0, 0, v);
@@ -225,7 +225,7 @@ namespace FlexCel.Report
             string[] pars = cmd.Split(ReportTag.ParamDelim);
             if (pars.Length != 2) FlxMessages.ThrowException(FlxErr.ErrInvalidTop2Params, cmd);
 
-            BlobEntity bt = Destroy(pars[0], true, Path);
+            TReportDataSet bt = Destroy(pars[0], true, Path);
             TReportValue v = new TReportValue();
             v.Xls = OldOffset;
             ReadAllForward(pars[1], -1, null).RunAndWait(0, 0, 0, 0, v);
@@ -244,7 +244,7 @@ namespace FlexCel.Report
             string[] pars = cmd2.Split(new char[] { ReportTag.ParamDelim }, StringSplitOptions.None);
             if (pars.Length < 2 || pars.Length > 4) FlxMessages.ThrowException(FlxErr.ErrInvalidMin23Params, cmd2);
 
-            BlobEntity bt = Destroy(pars[0], true, tablePath);
+            TReportDataSet bt = Destroy(pars[0], true, tablePath);
             TReportValue val = new TReportValue();
             val.Xls = OldOffset;
             ReadAllForward(pars[1], -1, null).RunAndWait(0, 0, 0, 0, val);
@@ -329,7 +329,7 @@ namespace FlexCel.Report
                 ReadAllForward(pars[i], -1, null).RunAndWait(0, 0, 0, 0, v);
                 string s = Convert.ToString(v.Value, CultureInfo.InvariantCulture).Trim();
 
-                BlobEntity x = Destroy(s, true, bookings);
+                TReportDataSet x = Destroy(s, true, bookings);
                 if (x == null) FlxMessages.ThrowException(FlxErr.ErrCantFindNamedRange, s);
                 inner[i] = x.Table;
             }

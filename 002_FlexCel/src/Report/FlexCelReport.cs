@@ -94,7 +94,7 @@ namespace FlexCel.Report
 			// table. If that lookup returns null, nothing is registered.
 			if (ads2)
 			{
-				BlobEntity ads4 = Destroy(sql, true, location);
+				TReportDataSet ads4 = Destroy(sql, true, location);
 				if (ads4 == null) return;
 				ads = ads4.Table;
 				tableName = ads4.TablePath;
@@ -102,7 +102,7 @@ namespace FlexCel.Report
 
 			// top, when given, replaces the table name taken from the source.
 			string bf = string.IsNullOrEmpty(top) ? tableName : top;
-			Label6.TestHint(type, new BlobEntity(type, ads, sort, bf, top, !ads2, !ads2, this));
+			Label6.TestHint(type, new TReportDataSet(type, ads, sort, bf, top, !ads2, !ads2, this));
 		}
 
 		void JoinTables(string tables, string fields, string location)
@@ -120,10 +120,10 @@ namespace FlexCel.Report
 
 			// If either table lookup returns null, the relationship is skipped silently instead of
 			// raising an error.
-			BlobEntity f42 = Destroy(tableNames[0], true, location);
+			TReportDataSet f42 = Destroy(tableNames[0], true, location);
 			if (f42 == null) return;
 
-			BlobEntity fd2 = Destroy(tableNames[1], true, location);
+			TReportDataSet fd2 = Destroy(tableNames[1], true, location);
 			if (fd2 == null) return;
 
 			if (f42.Table == null) FlxMessages.ThrowException(FlxErr.ErrInvalidRelationshipDatasetNull, location, tableNames[0]);
@@ -304,13 +304,13 @@ namespace FlexCel.Report
 			int kt = checked(LessEqual.Count + Label6.Count + 1);
 			arc = new TBand[kt];
             int ap = 1;
-            foreach (BlobEntity cd in LessEqual.EntityChildren)
+            foreach (TReportDataSet cd in LessEqual.EntityChildren)
             {
                 arc[ap] = new TBand(AllBands, cd.IListRemove(null, Event1, Stdout), null, arc[checked(ap - 1)], TXlsCellRange.FullRange(), cd.DataName, TBandType.UNSUPPORTED, false, cd.DataName, false);
                 ap = checked(ap + 1);
             }
 
-            foreach (BlobEntity rgdatabinding in Label6.EntityChildren)
+            foreach (TReportDataSet rgdatabinding in Label6.EntityChildren)
             {
                 arc[ap] = new TBand(AllBands, rgdatabinding.IListRemove(null, Event1, Stdout), null, arc[checked(ap - 1)], TXlsCellRange.FullRange(), rgdatabinding.DataName, TBandType.UNSUPPORTED, false, rgdatabinding.DataName, false);
                 ap = checked(ap + 1);

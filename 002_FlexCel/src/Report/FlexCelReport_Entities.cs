@@ -395,7 +395,7 @@ namespace FlexCel.Report
 
 		private void FindNodeByPath(TBand band)
 		{
-			BlobEntity table = null;
+			TReportDataSet table = null;
 			int cnt = 0;
 			TSplitRowsTable splitLink = null;
 			if (band.Path.Length > 0)
@@ -439,16 +439,16 @@ namespace FlexCel.Report
 			}
 		}
 
-		private BlobEntity MarkReachable(TBand band)
+		private TReportDataSet MarkReachable(TBand band)
 		{
 			if (band.Parent != null)
 			{
 				// If the data set is not registered, a table is looked up through the master band
 				// and registered before the retry.
-				VirtualDataTable table = BlobEntity.WriteLeb128(band.Parent, band.Path, null);
+				VirtualDataTable table = TReportDataSet.WriteLeb128(band.Parent, band.Path, null);
 				if (table != null)
 				{
-					Label6.TestHint(table.TableName, new BlobEntity(table.TableName, table, string.Empty, string.Empty, string.Empty, true, true, this));
+					Label6.TestHint(table.TableName, new TReportDataSet(table.TableName, table, string.Empty, string.Empty, string.Empty, true, true, this));
 				}
 			}
 
@@ -457,12 +457,12 @@ namespace FlexCel.Report
 
 		internal TBand GetStatusAfter(TBand master, string dataSetName, string expression)
 		{
-			BlobEntity entity = SetReplayData(dataSetName);
+			TReportDataSet entity = SetReplayData(dataSetName);
 			if (entity == null)
 			{
-				VirtualDataTable table = BlobEntity.WriteLeb128(master, dataSetName, null);
+				VirtualDataTable table = TReportDataSet.WriteLeb128(master, dataSetName, null);
 				if (table == null) FlxMessages.ThrowException(FlxErr.ErrDataSetNotFoundInExpression, dataSetName, expression);
-				entity = new BlobEntity(dataSetName, table, null, null, null, true, true, this);
+				entity = new TReportDataSet(dataSetName, table, null, null, null, true, true, this);
 				Label6.TestHint(dataSetName, entity);
 			}
 			// Expression bands get a 1x1 placeholder range and no delete-last-row behaviour.

@@ -14,14 +14,14 @@ namespace FlexCel.Report
         /// </summary>
         private readonly bool RcMonitor;
         private readonly _Entities ShowBody;
-        private readonly Dictionary<string, BlobEntity> unrecognized;
+        private readonly Dictionary<string, TReportDataSet> unrecognized;
 
         internal SensorInfo(bool aRcMonitor, _Entities entities)
         {
             RcMonitor = aRcMonitor;
             // Master names are matched ignoring case, so "Orders" and "ORDERS" refer to the same
             // tracked entity.
-            unrecognized = new Dictionary<string, BlobEntity>(StringComparer.OrdinalIgnoreCase);
+            unrecognized = new Dictionary<string, TReportDataSet>(StringComparer.OrdinalIgnoreCase);
             ShowBody = entities;
         }
 
@@ -34,7 +34,7 @@ namespace FlexCel.Report
         {
             if (RcMonitor)
             {
-                foreach (BlobEntity en in unrecognized.Values)
+                foreach (TReportDataSet en in unrecognized.Values)
                     en.IsMinima();
             }
             unrecognized.Clear();
@@ -67,7 +67,7 @@ namespace FlexCel.Report
         {
             if (!RcMonitor) return;
 
-            BlobEntity Child = this[aEntityName];
+            TReportDataSet Child = this[aEntityName];
             if (Child != null)
             {
                 // Any other entity stays tracked and will be cleaned up later by AsyncCall or
@@ -85,7 +85,7 @@ namespace FlexCel.Report
             // Settles any previous entity under the same name before the entry is replaced.
             ToCSharp(aMasterName);
             // A plain table has no view filter or sort, so empty strings are passed.
-            unrecognized[aMasterName] = new BlobEntity(aMasterName, new ArraySeq(aMasterName, null, aMasTable, MasTableIsMember), "", "", "", true, MasTableIsMember, ShowBody);
+            unrecognized[aMasterName] = new TReportDataSet(aMasterName, new ArraySeq(aMasterName, null, aMasTable, MasTableIsMember), "", "", "", true, MasTableIsMember, ShowBody);
         }
 
         internal void RepeatNoMagic(string aMasterName, DataView aMasView, bool MasViewIsMember)
@@ -93,10 +93,10 @@ namespace FlexCel.Report
             ToCSharp(aMasterName);
             // Keeps the view's row filter and sort, so the detail entity sees the same rows and
             // order as the master view.
-            unrecognized[aMasterName] = new BlobEntity(aMasterName, new ArraySeq(aMasterName, null, aMasView.Table, MasViewIsMember), aMasView.RowFilter, aMasView.Sort, "", true, MasViewIsMember, ShowBody);
+            unrecognized[aMasterName] = new TReportDataSet(aMasterName, new ArraySeq(aMasterName, null, aMasView.Table, MasViewIsMember), aMasView.RowFilter, aMasView.Sort, "", true, MasViewIsMember, ShowBody);
         }
 
-        internal void TestHint(string aMasterName, BlobEntity aMasterBlobEnt)
+        internal void TestHint(string aMasterName, TReportDataSet aMasterBlobEnt)
         {
             ToCSharp(aMasterName);
             unrecognized[aMasterName] = aMasterBlobEnt;
@@ -105,14 +105,14 @@ namespace FlexCel.Report
         internal void TestMinBson(string aMasterName, VirtualDataTable aMasterTable, bool aIsMemberTable)
         {
             ToCSharp(aMasterName);
-            unrecognized[aMasterName] = new BlobEntity(aMasterName, aMasterTable, "", "", "", aIsMemberTable, aIsMemberTable, ShowBody);
+            unrecognized[aMasterName] = new TReportDataSet(aMasterName, aMasterTable, "", "", "", aIsMemberTable, aIsMemberTable, ShowBody);
         }
 
-        internal BlobEntity this[string aMasterName]
+        internal TReportDataSet this[string aMasterName]
         {
             get
             {
-                BlobEntity ret;
+                TReportDataSet ret;
                 // An unknown name yields null instead of throwing, which NextLong relies on.
                 if (unrecognized.TryGetValue(aMasterName, out ret)) return ret;
                 return null;
@@ -139,12 +139,12 @@ namespace FlexCel.Report
             if (disposing)
             {
                 if (!RcMonitor) return;
-                foreach (BlobEntity en in unrecognized.Values)
+                foreach (TReportDataSet en in unrecognized.Values)
                     en.IsMinima();
             }
         }
 
-        public Dictionary<string, BlobEntity>.ValueCollection EntityChildren
+        public Dictionary<string, TReportDataSet>.ValueCollection EntityChildren
         {
             get
             {

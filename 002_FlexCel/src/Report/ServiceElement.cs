@@ -72,9 +72,9 @@ namespace FlexCel.Report
 			if (relations == null) return;
 			foreach (HueFixture rel in relations)
 			{
-				BlobEntity masterEntry = report.SetReplayData(rel.TestStream);
+				TReportDataSet masterEntry = report.SetReplayData(rel.TestStream);
 				if (masterEntry == null || masterEntry.Table == null) FlxMessages.ThrowException(FlxErr.ErrInvalidManualRelationshipDatasetNull, rel.TestStream);
-				BlobEntity detailEntry = report.SetReplayData(rel.NumberToTake);
+				TReportDataSet detailEntry = report.SetReplayData(rel.NumberToTake);
 				if (detailEntry == null || detailEntry.Table == null) FlxMessages.ThrowException(FlxErr.ErrInvalidManualRelationshipDatasetNull, rel.NumberToTake);
 
 				// The relation is applied only when its detail data set is this table, or one it was made from, and its

@@ -16,7 +16,7 @@ namespace FlexCel.Report
 	{
 		private readonly TOneCellValue Key;
 		[Borrower]
-		private readonly BlobEntity LookupData;
+		private readonly TReportDataSet LookupData;
 		private readonly TLookupFieldDefinition LookupDefinition;
 
 		private StdScheduler(string name, TOneCellValue rest, string dataSetName, string keyNames, TOneCellValue key, string lookupColumnName, int neededInParent, FlexCelReport source, string expandedDataSetName)

@@ -9,6 +9,6 @@ namespace FlexCel.Report
 		/// <summary>
 		/// The data set registered with this name, or null if there is none.
 		/// </summary>
-		BlobEntity SetReplayData(string dataSetName);
+		TReportDataSet SetReplayData(string dataSetName);
 	}
 }

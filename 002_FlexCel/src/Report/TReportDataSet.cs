@@ -7,7 +7,7 @@ namespace FlexCel.Report
 	/// A data set registered in a report: its table (filtered or made distinct as the config sheet asks), its sort, and
 	/// whether the report owns the table.
 	/// </summary>
-	internal class BlobEntity
+	internal class TReportDataSet
 	{
 		#region Variables
 		[Borrower]
@@ -31,7 +31,7 @@ namespace FlexCel.Report
 		/// <param name="ownsTable">True if the table is disposed together with this data set.</param>
 		/// <param name="readAll">True if all the records are read, false if only the first ones are.</param>
 		/// <param name="report">Report where the data sets are registered.</param>
-		internal BlobEntity(string dataName, VirtualDataTable table, string rowFilter, string sort, string distinctSort, bool ownsTable, bool readAll, _Entities report)
+		internal TReportDataSet(string dataName, VirtualDataTable table, string rowFilter, string sort, string distinctSort, bool ownsTable, bool readAll, _Entities report)
 		{
 			bool isDistinct;
 			ApplyFilter(ref table, rowFilter, ref ownsTable, dataName, out isDistinct);

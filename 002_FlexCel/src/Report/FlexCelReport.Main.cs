@@ -30,12 +30,12 @@ namespace FlexCel.Report
 		/// <summary>
 		/// Data sets defined in the config sheet of the report that runs.
 		/// </summary>
-		internal SensorInfo Label6;
+		internal TReportDataSetList Label6;
 
 		/// <summary>
 		/// Data sets registered from code.
 		/// </summary>
-		internal SensorInfo LessEqual;
+		internal TReportDataSetList LessEqual;
 
 		/// <summary>
 		/// Relationships defined in the config sheet.
@@ -134,7 +134,7 @@ namespace FlexCel.Report
 		/// </summary>
 		public FlexCelReport()
 		{
-			LessEqual = new SensorInfo(true, this);
+			LessEqual = new TReportDataSetList(true, this);
 			Event1 = new TopicSettings();
 			Stdout = new TopicSettings();
 			CommitTimeout = new TDataPathDictionary();
@@ -160,7 +160,7 @@ namespace FlexCel.Report
 		/// <param name="includeName">Name of the include, for the error message when includes nest too deep.</param>
 		/// <param name="dataSets">The data sets that the included file can use.</param>
 		/// <param name="parent">The report that includes this one.</param>
-		internal FlexCelReport(int nestingLevel, string includeName, SensorInfo dataSets, FlexCelReport parent)
+		internal FlexCelReport(int nestingLevel, string includeName, TReportDataSetList dataSets, FlexCelReport parent)
 		{
 			if (nestingLevel > MaxNestedIncludes) FlxMessages.ThrowException(FlxErr.ErrTooManyNestedIncludes, includeName);
 			NestingLevel = nestingLevel;
@@ -195,9 +195,9 @@ namespace FlexCel.Report
 		/// The data sets that an included file can use: those of the config sheet and those registered from code. The
 		/// list only refers to them; the data sets stay this report's.
 		/// </summary>
-		internal SensorInfo IsAssetFile()
+		internal TReportDataSetList IsAssetFile()
 		{
-			SensorInfo result = new SensorInfo(false, this);
+			TReportDataSetList result = new TReportDataSetList(false, this);
 			foreach (TReportDataSet entity in LessEqual.EntityChildren) result.TestHint(entity.DataName, entity);
 			if (Label6 != null)
 			{

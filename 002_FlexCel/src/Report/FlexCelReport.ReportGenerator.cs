@@ -44,7 +44,7 @@ namespace FlexCel.Report
         internal void ResetLine(ExcelFile tempExcel, ref TBand extender, int transactionProps, ref byte[] unsetAll, out List<BaseEntity> outerRefs, out List<BaseEntity> prismSpans)
         {
             OldOffset = tempExcel;
-            Label6 = new SensorInfo(true, this);
+            Label6 = new TReportDataSetList(true, this);
             PrintInteger(AllBands);
             OldOffset.ActiveSheet = transactionProps;
             outerRefs = new List<BaseEntity>();

@@ -30,7 +30,7 @@ namespace FlexCel.Report
 				CommitTimeout.Clear();
 				ContainsKey.Clear();
 				Event1.IsRequired();
-				Label6 = new SensorInfo(true, this);
+				Label6 = new TReportDataSetList(true, this);
 
 				SelfId.SetPhase(FlexCelReportProgressPhase.OrganizeData);
 				int configSheet = 0;

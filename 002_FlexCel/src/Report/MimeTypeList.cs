@@ -42,7 +42,7 @@ namespace FlexCel.Report
         /// <param name="aDataFileName">The file name this data comes from.</param>
         [System.Diagnostics.CodeAnalysis.RequiresUnreferencedCode("Part of FlexCelReport")]
         [System.Diagnostics.CodeAnalysis.RequiresDynamicCode("Part of FlexCelReport")]
-        internal MimeTypeList(byte[] aData, string aNamedRange, TBandType aActiveSheet, TBand aAssignment, string aRcName, int aVisibility, SensorInfo aSensorInfo, string aDataFileName, bool readOnlyRecommended, FlexCelReport aReport)
+        internal MimeTypeList(byte[] aData, string aNamedRange, TBandType aActiveSheet, TBand aAssignment, string aRcName, int aVisibility, TReportDataSetList aSensorInfo, string aDataFileName, bool readOnlyRecommended, FlexCelReport aReport)
         {            
             try
             {
@@ -78,7 +78,7 @@ namespace FlexCel.Report
 
         [System.Diagnostics.CodeAnalysis.RequiresUnreferencedCode("Part of FlexCelReport")]
         [System.Diagnostics.CodeAnalysis.RequiresDynamicCode("Part of FlexCelReport")]
-        private void GetNextSegment(TBand aCurrentDestRange, string aNamedRange, string aDataFileName, SensorInfo aSensorInfo, int aVisibility, ExcelFile newFile, MemoryStream ms, FlexCelReport aReport)
+        private void GetNextSegment(TBand aCurrentDestRange, string aNamedRange, string aDataFileName, TReportDataSetList aSensorInfo, int aVisibility, ExcelFile newFile, MemoryStream ms, FlexCelReport aReport)
         {
             newFile.Open(ms);
             newFile.ActiveFileName = aDataFileName;
@@ -121,7 +121,7 @@ namespace FlexCel.Report
 
         [System.Diagnostics.CodeAnalysis.RequiresUnreferencedCode("Part of FlexCelReport")]
         [System.Diagnostics.CodeAnalysis.RequiresDynamicCode("Part of FlexCelReport")]
-        private void Dible(TBand aCurrentDestRange, string aNamedRange, string aDataFileName, SensorInfo aSensorInfo, int aVisibility, FlexCelReport aReport)
+        private void Dible(TBand aCurrentDestRange, string aNamedRange, string aDataFileName, TReportDataSetList aSensorInfo, int aVisibility, FlexCelReport aReport)
         {       
             ExcelFile newFile = new XlsFile();
             

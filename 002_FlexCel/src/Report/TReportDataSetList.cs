@@ -6,7 +6,7 @@ namespace FlexCel.Report
 {
     [System.Diagnostics.CodeAnalysis.RequiresUnreferencedCode("Part of FlexCelReport")]
     [System.Diagnostics.CodeAnalysis.RequiresDynamicCode("Part of FlexCelReport")]
-    internal class SensorInfo : IDisposable
+    internal class TReportDataSetList : IDisposable
     {
         /// <summary>
         /// When false, every pass that would call IsMinima on a tracked entity does nothing; only
@@ -16,7 +16,7 @@ namespace FlexCel.Report
         private readonly _Entities ShowBody;
         private readonly Dictionary<string, TReportDataSet> unrecognized;
 
-        internal SensorInfo(bool aRcMonitor, _Entities entities)
+        internal TReportDataSetList(bool aRcMonitor, _Entities entities)
         {
             RcMonitor = aRcMonitor;
             // Master names are matched ignoring case, so "Orders" and "ORDERS" refer to the same

@@ -8,7 +8,7 @@ using SD = System.Drawing;
 
 namespace FlexCel.Report
 {
-	public partial class FlexCelReport: Component, _Entities
+	public partial class FlexCelReport: Component, IReportDataSets
 	{
 		private void StoreValue(TBand assignment, int row, int col, ref NodeHelper nodeHelper, QueueItem queueItem)
 		{

@@ -11,7 +11,7 @@ using System.Diagnostics.CodeAnalysis;
 
 namespace FlexCel.Report
 {
-	public partial class FlexCelReport: System.ComponentModel.Component, _Entities
+	public partial class FlexCelReport: System.ComponentModel.Component, IReportDataSets
 	{
 		private void GetLoggerFor(TBand currentBand, int deltaOrdinal, int cat, TDeferredActionList binding, ref NodeHelper grayBrush, QueueItem currentSubReport, bool recalculateStructure)
 		{

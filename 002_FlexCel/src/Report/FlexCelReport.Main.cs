@@ -14,7 +14,7 @@ namespace FlexCel.Report
 	/// This part holds the state of a report (what is registered from code and what the config sheet adds while it
 	/// runs), its options and its events; the other parts read the template and fill it.
 	/// </remarks>
-	public partial class FlexCelReport : Component, _Entities
+	public partial class FlexCelReport : Component, IReportDataSets
 	{
 		#region Privates
 		/// <summary>
@@ -529,7 +529,7 @@ namespace FlexCel.Report
 			return Destroy(dataSetName, true, string.Empty).Table;
 		}
 
-		TReportDataSet _Entities.SetReplayData(string dataSetName)
+		TReportDataSet IReportDataSets.SetReplayData(string dataSetName)
 		{
 			return SetReplayData(dataSetName);
 		}

@@ -11,7 +11,7 @@ using System.ComponentModel;
 
 namespace FlexCel.Report
 {
-    public partial class FlexCelReport : Component, _Entities
+    public partial class FlexCelReport : Component, IReportDataSets
     {
         /// <summary>
         /// This grows the range so it covers the token's rectangle. A negative side means the side

@@ -5,7 +5,7 @@ using FlexCel.Core;
 
 namespace FlexCel.Report
 {
-	public partial class FlexCelReport : Component, _Entities
+	public partial class FlexCelReport : Component, IReportDataSets
 	{
 		#region Run
 		/// <summary>

@@ -11,7 +11,7 @@ namespace FlexCel.Report
 	/// FlexCelReport generates reports from your FlexCel documents and a .NET datasource.
 	/// <para>Supports Excel xls and xlsx format.</para>
 	/// </summary>
-	public partial class FlexCelReport : Component, _Entities
+	public partial class FlexCelReport : Component, IReportDataSets
 	{
 		#region ToVariant
 

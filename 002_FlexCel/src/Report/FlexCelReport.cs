@@ -12,7 +12,7 @@ using System.Data.Common;
 
 namespace FlexCel.Report
 {
-    public partial class FlexCelReport : Component, _Entities
+    public partial class FlexCelReport : Component, IReportDataSets
     {
 		void PrettyPrint(string type, string sql, string sort, string top, string location)
 		{

@@ -71,7 +71,7 @@ namespace FlexCel.Report
 			result.Priority = SeqNoComparer;
 		}
 	}
-	internal class EditingMode: _Entities
+	internal class EditingMode: IReportDataSets
 	{
 		private readonly TAggregateType aggregateType;
 		private object cachedValue;

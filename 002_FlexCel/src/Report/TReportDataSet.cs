@@ -16,7 +16,7 @@ namespace FlexCel.Report
 		private readonly string FSort;
 		private readonly bool FOwnsTable;
 		private readonly bool FReadAll;
-		private readonly _Entities FReport;
+		private readonly IReportDataSets FReport;
 		#endregion
 
 		#region Create
@@ -31,7 +31,7 @@ namespace FlexCel.Report
 		/// <param name="ownsTable">True if the table is disposed together with this data set.</param>
 		/// <param name="readAll">True if all the records are read, false if only the first ones are.</param>
 		/// <param name="report">Report where the data sets are registered.</param>
-		internal TReportDataSet(string dataName, VirtualDataTable table, string rowFilter, string sort, string distinctSort, bool ownsTable, bool readAll, _Entities report)
+		internal TReportDataSet(string dataName, VirtualDataTable table, string rowFilter, string sort, string distinctSort, bool ownsTable, bool readAll, IReportDataSets report)
 		{
 			bool isDistinct;
 			ApplyFilter(ref table, rowFilter, ref ownsTable, dataName, out isDistinct);

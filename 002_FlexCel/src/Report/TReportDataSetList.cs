@@ -13,10 +13,10 @@ namespace FlexCel.Report
         /// the clearing in AsyncCall still runs.
         /// </summary>
         private readonly bool RcMonitor;
-        private readonly _Entities ShowBody;
+        private readonly IReportDataSets ShowBody;
         private readonly Dictionary<string, TReportDataSet> unrecognized;
 
-        internal TReportDataSetList(bool aRcMonitor, _Entities entities)
+        internal TReportDataSetList(bool aRcMonitor, IReportDataSets entities)
         {
             RcMonitor = aRcMonitor;
             // Master names are matched ignoring case, so "Orders" and "ORDERS" refer to the same

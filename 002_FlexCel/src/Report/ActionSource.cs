@@ -34,7 +34,7 @@ namespace FlexCel.Report
 			CtorDef = pars;
 		}
 
-		internal static ActionSource MsgtryPkg(ExcelFile xls, SharedSteps list, TBand parent, FlexCelReport source, TFlexCelUserFunction func, TOneCellValue rest, TRichString name, TRichString next, int pneededInParent)
+		internal static ActionSource MsgtryPkg(ExcelFile xls, TLevelExpressions list, TBand parent, FlexCelReport source, TFlexCelUserFunction func, TOneCellValue rest, TRichString name, TRichString next, int pneededInParent)
 		{
 			List<TRichString> Paramtable = new List<TRichString>();
 			int oldAssignment = -1;

@@ -16,7 +16,7 @@ namespace FlexCel.Report
         private int LastCol;
         private readonly TOneCellValue RangeExpression;
 
-        internal AdalTokenCache(ExcelFile xls, SharedSteps usemPath, TBand directiveImage, FlexCelReport dcb, string headerText, TOneCellValue footerText, string mergeRange):
+        internal AdalTokenCache(ExcelFile xls, TLevelExpressions usemPath, TBand directiveImage, FlexCelReport dcb, string headerText, TOneCellValue footerText, string mergeRange):
             base(headerText, TValueType.MergeRange, -1)
         {
            // A name that already exists in the file fixes the range once, and RangeExpression

@@ -24,7 +24,7 @@ namespace FlexCel.Report
 			ConditionText = conditionText;
 		}
 
-		internal static AssetLink GetJsonText(ExcelFile xls, SharedSteps previousResult, int c, TBand newTestRefAssignment, FlexCelReport parent, TOneCellValue parentName, TRichString ruleName, TRichString args)
+		internal static AssetLink GetJsonText(ExcelFile xls, TLevelExpressions previousResult, int c, TBand newTestRefAssignment, FlexCelReport parent, TOneCellValue parentName, TRichString ruleName, TRichString args)
 		{
 			TRichString[] ifArgs = new TRichString[3];
 			// Splits the tag arguments into exactly three slots; a missing then or else argument

@@ -16,7 +16,7 @@ namespace FlexCel.Report
         {
         }
 
-        internal static TTagValue EmitWriteField(ExcelFile xls, SharedSteps sharedSteps, int position, TOneCellValue valueSource, TRichString text, TRichString fullText, TBand assignment, FlexCelReport report)
+        internal static TTagValue EmitWriteField(ExcelFile xls, TLevelExpressions sharedSteps, int position, TOneCellValue valueSource, TRichString text, TRichString fullText, TBand assignment, FlexCelReport report)
         {
             return new EventResult(Convert.ToString((string)text, CultureInfo.CurrentCulture));
         }

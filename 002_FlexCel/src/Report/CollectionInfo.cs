@@ -111,7 +111,7 @@ namespace FlexCel.Report
 			}
 		}
 
-		internal static TTagValue FlushTest(ExcelFile xls, SharedSteps list, int line, TOneCellValue handlerOp, TRichString tryLockReceiver, TBand parent, int pneededInParent, FlexCelReport source, bool justList)
+		internal static TTagValue FlushTest(ExcelFile xls, TLevelExpressions list, int line, TOneCellValue handlerOp, TRichString tryLockReceiver, TBand parent, int pneededInParent, FlexCelReport source, bool justList)
 		{
 			var source1 = FlxUtils.UnQuoteRich(tryLockReceiver, ReportTag.StrQuote);
 			string rs = source1.ToString();

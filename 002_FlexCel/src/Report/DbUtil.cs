@@ -17,7 +17,7 @@ namespace FlexCel.Report
     {
         readonly bool DelAndC1Table;
 
-        internal DbUtil(TOneCellValue vc, TRichString name, TRichString anacondaMembrane, SharedSteps ss, FlexCelReport report, TBand marker)
+        internal DbUtil(TOneCellValue vc, TRichString name, TRichString anacondaMembrane, TLevelExpressions ss, FlexCelReport report, TBand marker)
             : base(name.ToString(), TValueType.Defined, -1)
         {
             List<TRichString> xtypeParams = new List<TRichString>();
@@ -45,7 +45,7 @@ namespace FlexCel.Report
             v.Value = DelAndC1Table;
         }
 
-        private static bool CanGoBack(string db, bool t, SharedSteps ss, FlexCelReport report, TBand marker)
+        private static bool CanGoBack(string db, bool t, TLevelExpressions ss, FlexCelReport report, TBand marker)
         {
             if (db.IndexOf(ReportTag.DbSeparator, StringComparison.Ordinal) < 0)
             {
@@ -53,7 +53,7 @@ namespace FlexCel.Report
                 int i = dbName.IndexOf(ReportTag.ParamDelim);
                 string sql = i < 0 ? dbName : dbName.Substring(0, i);
 
-                if (ss.EQUALS != null && ss.EQUALS.ContainsKey(sql)) return true;
+                if (ss.Expressions != null && ss.Expressions.ContainsKey(sql)) return true;
                 if (report != null && report.CommitTimeout != null && (report.CommitTimeout).ContainsKey(sql)) return true;
                 if (report != null && report.Portable != null && (report.Portable).ContainsKey(sql)) return true;
                 if (report != null && report.NodeStartIndex != null && (report.NodeStartIndex).ContainsKey(sql)) return true;

@@ -86,7 +86,7 @@ namespace FlexCel.Report
 
         internal TOneCellValue CreateRoot(object VariantValue, int collectable, TBand callSite, bool useFlxConverter, int level, int posInParent)
         {
-            return TTagParser.MaybeConvert(VariantValue, OldOffset, new SharedSteps(0, null), collectable, callSite, this, useFlxConverter, level, posInParent);
+            return TTagParser.MaybeConvert(VariantValue, OldOffset, new TLevelExpressions(0, null), collectable, callSite, this, useFlxConverter, level, posInParent);
         }
 
         /// <summary>

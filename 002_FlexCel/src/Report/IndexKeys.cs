@@ -22,7 +22,7 @@ namespace FlexCel.Report
             TheMimetypes = defaultValue;
         }
 
-        internal static TTagValue OnRealized(ExcelFile xls, SharedSteps expressions, int sheetNum, TOneCellValue res, TRichString style1, TRichString style2, TBand referencedVarsInfo, FlexCelReport report)
+        internal static TTagValue OnRealized(ExcelFile xls, TLevelExpressions expressions, int sheetNum, TOneCellValue res, TRichString style1, TRichString style2, TBand referencedVarsInfo, FlexCelReport report)
         {
             TRichString[] values = new TRichString[4];
             TTagParser.GetActiveFrame(style1, style2, values, true);

@@ -24,7 +24,7 @@ namespace FlexCel.Report
 			Dates1904 = dates1904;
 		}
 
-		internal static IntIComparer TestPushTwice(ExcelFile xls, SharedSteps previousResult, int c, TBand newTestRefAssignment, FlexCelReport parent, TOneCellValue parentName, TRichString ruleName, TRichString args)
+		internal static IntIComparer TestPushTwice(ExcelFile xls, TLevelExpressions previousResult, int c, TBand newTestRefAssignment, FlexCelReport parent, TOneCellValue parentName, TRichString ruleName, TRichString args)
 		{
 
 			List<TRichString> ruleArgs = new List<TRichString>();

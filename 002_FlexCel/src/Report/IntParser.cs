@@ -79,7 +79,7 @@ namespace FlexCel.Report
             TotalMemory = dates1904;
         }
 
-        internal static TTagValue WithCookies(ExcelFile xls, SharedSteps expressions, int sheetNum, TOneCellValue res, TRichString style1, TRichString style2, TBand referencedVarsInfo, FlexCelReport report)
+        internal static TTagValue WithCookies(ExcelFile xls, TLevelExpressions expressions, int sheetNum, TOneCellValue res, TRichString style1, TRichString style2, TBand referencedVarsInfo, FlexCelReport report)
         {
             TRichString[] values = new TRichString[4];
             TTagParser.GetActiveFrame(style1, style2, values, true);

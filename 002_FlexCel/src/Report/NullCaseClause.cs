@@ -20,7 +20,7 @@ namespace FlexCel.Report
 			Args = args;
 		}
 
-		internal static NullCaseClause HasField(ExcelFile xls, SharedSteps previousResult, int c, TBand newTestRefAssignment, FlexCelReport parent, TOneCellValue parentName, TRichString ruleName, TRichString args)
+		internal static NullCaseClause HasField(ExcelFile xls, TLevelExpressions previousResult, int c, TBand newTestRefAssignment, FlexCelReport parent, TOneCellValue parentName, TRichString ruleName, TRichString args)
 		{
 			List<TRichString> ruleArgs = new List<TRichString>();
 			TTagParser.RuleTypeFor(ruleName, args, ruleArgs);

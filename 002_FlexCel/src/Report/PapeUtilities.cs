@@ -15,7 +15,7 @@ namespace FlexCel.Report
             CbParams = separator;
         }
 
-        internal static TTagValue ServicesFor(ExcelFile xls, SharedSteps expressions, int sheetNum, TOneCellValue res, TRichString style1, TRichString style2, TBand referencedVarsInfo, FlexCelReport report)
+        internal static TTagValue ServicesFor(ExcelFile xls, TLevelExpressions expressions, int sheetNum, TOneCellValue res, TRichString style1, TRichString style2, TBand referencedVarsInfo, FlexCelReport report)
         {
             TRichString[] values = new TRichString[4];
             TTagParser.GetActiveFrame(style1, style2, values, true);

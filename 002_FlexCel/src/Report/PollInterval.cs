@@ -19,7 +19,7 @@ namespace FlexCel.Report
         /// Each parameter is parsed into its own cell value. The marker width is shared by
         /// reference, so each parse sees the width left by the one before.
         /// </summary>
-        internal static PollInterval TestSum(ExcelFile xls, SharedSteps expressions, TBand referencedVarsInfo, FlexCelReport report,
+        internal static PollInterval TestSum(ExcelFile xls, TLevelExpressions expressions, TBand referencedVarsInfo, FlexCelReport report,
             TOneCellValue res, TRichString optDataScope, TRichString style)
         {
             List<TRichString> pars = new List<TRichString>();

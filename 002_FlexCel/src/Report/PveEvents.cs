@@ -18,7 +18,7 @@ namespace FlexCel.Report
         private readonly FlexCel.Core.TParsedTokenList scanLength;
         private readonly FlexCel.Core.TFormulaCellContext outLinks;
 
-        internal Shoppers(string formula, ExcelFile tempxls, TBand parser, FlexCelReport report, SharedSteps commonData)
+        internal Shoppers(string formula, ExcelFile tempxls, TBand parser, FlexCelReport report, TLevelExpressions commonData)
         {
             if (formula == null)
             {
@@ -159,10 +159,10 @@ namespace FlexCel.Report
         [Borrower]
         private readonly FlexCelReport report;
         [Borrower]
-        private readonly SharedSteps commonData;
+        private readonly TLevelExpressions commonData;
 
 
-        internal OtherDto(ExcelFile xls, string doc, TBand parser, FlexCelReport report, SharedSteps commonData)
+        internal OtherDto(ExcelFile xls, string doc, TBand parser, FlexCelReport report, TLevelExpressions commonData)
             : base(xls, false, xls.ActiveSheet, false, doc, SpriteManager.OperationState)
         {
             this.ClusterDnsEnv = 65535;

@@ -29,7 +29,7 @@ namespace FlexCel.Report
 		protected TXlsCellRange MergedRange;
 		#endregion
 
-		internal SubDest2(string range, TOneCellValue rangeValue, TValueType type, TRichString[] argString, ExcelFile xls, SharedSteps virtualTable, TBand lastLabelContext, FlexCelReport report): 
+		internal SubDest2(string range, TOneCellValue rangeValue, TValueType type, TRichString[] argString, ExcelFile xls, TLevelExpressions virtualTable, TBand lastLabelContext, FlexCelReport report): 
 			base(range, type, -1)
 		{
 			string s = FlexCel.Core.ReactiveList.AuthCodePrompt(argString[0]).Trim();
@@ -116,7 +116,7 @@ namespace FlexCel.Report
 			}
 		}
 
-		private static void ReadMinMax(TRichString[] argString, out double localMinSizeInTwips, out double localMaxSizeInTwips, TOneCellValue[] values, ExcelFile xls, SharedSteps virtualTable, TBand lastLabelContext, FlexCelReport report)
+		private static void ReadMinMax(TRichString[] argString, out double localMinSizeInTwips, out double localMaxSizeInTwips, TOneCellValue[] values, ExcelFile xls, TLevelExpressions virtualTable, TBand lastLabelContext, FlexCelReport report)
 		{
 			localMinSizeInTwips = 0;
 			localMaxSizeInTwips = 0;
@@ -376,7 +376,7 @@ namespace FlexCel.Report
 	internal class Service2: SubDest2
 	{
 		
-		internal Service2(string range, TOneCellValue rangeValue, TRichString[] argString, ExcelFile xls, SharedSteps virtualTable, TBand lastLabelContext, FlexCelReport report): base(range, rangeValue, TValueType.RowHeight, argString, xls, virtualTable, lastLabelContext, report){}
+		internal Service2(string range, TOneCellValue rangeValue, TRichString[] argString, ExcelFile xls, TLevelExpressions virtualTable, TBand lastLabelContext, FlexCelReport report): base(range, rangeValue, TValueType.RowHeight, argString, xls, virtualTable, lastLabelContext, report){}
 		
 
 		protected override void MyHandler(int row, int col, int rowOffset, int colOffset, TReportValue pgm)
@@ -424,7 +424,7 @@ namespace FlexCel.Report
 	internal class VarReader: SubDest2
 	{
 
-		internal VarReader(string range, TOneCellValue rangeValue, TRichString[] argString, ExcelFile xls, SharedSteps virtualTable, TBand lastLabelContext, FlexCelReport report): base(range, rangeValue, TValueType.ColumnWidth, argString, xls, virtualTable, lastLabelContext, report){}
+		internal VarReader(string range, TOneCellValue rangeValue, TRichString[] argString, ExcelFile xls, TLevelExpressions virtualTable, TBand lastLabelContext, FlexCelReport report): base(range, rangeValue, TValueType.ColumnWidth, argString, xls, virtualTable, lastLabelContext, report){}
 		
 		protected override void MyHandler(int row, int col, int rowOffset, int colOffset, TReportValue pgm)
 		{
@@ -466,7 +466,7 @@ namespace FlexCel.Report
 	{
 		private TXlsSheetVisible Visibility;
 
-		internal ManualMapper(string item, TOneCellValue itemValue, TRichString[] argString, ExcelFile xls, SharedSteps virtualTable, TBand lastLabelContext, FlexCelReport report): base(item, TValueType.SheetVisible, -1)
+		internal ManualMapper(string item, TOneCellValue itemValue, TRichString[] argString, ExcelFile xls, TLevelExpressions virtualTable, TBand lastLabelContext, FlexCelReport report): base(item, TValueType.SheetVisible, -1)
 		{
 			string s = FlexCel.Core.ReactiveList.AuthCodePrompt(argString[0]).Trim();
 			Visibility = ParseVisibility(s);

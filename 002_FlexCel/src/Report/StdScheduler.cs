@@ -70,7 +70,7 @@ namespace FlexCel.Report
 			}
 		}
 
-		internal static StdScheduler MapFrom(ExcelFile xls, SharedSteps list, TBand parent, FlexCelReport source, TOneCellValue rest, TRichString data, TRichString dependsOn)
+		internal static StdScheduler MapFrom(ExcelFile xls, TLevelExpressions list, TBand parent, FlexCelReport source, TOneCellValue rest, TRichString data, TRichString dependsOn)
 		{
 
 			TRichString[] Paramtable = new TRichString[4];

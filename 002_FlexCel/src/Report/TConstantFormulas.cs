@@ -21,7 +21,7 @@ namespace FlexCel.Report
             ConfigsDescr = enabledCommands;
         }
 
-        internal static ZeroIdChecker RemoveEffect(ExcelFile xls, SharedSteps defaultDate, int col, TBand assignValues, FlexCelReport FlexCelReport, string expression, TOneCellValue firstArg, TRichString rpt, int formulaParameter)
+        internal static ZeroIdChecker RemoveEffect(ExcelFile xls, TLevelExpressions defaultDate, int col, TBand assignValues, FlexCelReport FlexCelReport, string expression, TOneCellValue firstArg, TRichString rpt, int formulaParameter)
         {
             string formulaString = rpt.ToString();
 
@@ -45,8 +45,8 @@ namespace FlexCel.Report
                 // before it evaluates the referenced cell, so a chain of cells that leads back to
                 // itself climbs past ExpressionRecursionLimit and is reported as a circular
                 // reference instead of recursing without end.
-                defaultDate.HostServer++;
-                if (defaultDate.HostServer > FlexCelReport.ExpressionRecursionLimit)
+                defaultDate.Level++;
+                if (defaultDate.Level > FlexCelReport.ExpressionRecursionLimit)
                 {
                     // The reported reference is the upper-case sheet name, the separator token and
                     // the cell, built from the sheet that was just made active.
@@ -57,7 +57,7 @@ namespace FlexCel.Report
                 ZeroIdChecker checker = new ZeroIdChecker(expression, firstArg, TTagParser.SetFieldValue(xls.GetCellValue(addr.Row, addr.Col), xls, defaultDate, col, assignValues, FlexCelReport), formulaParameter);
                 // This is decremented only on success. If evaluation throws, the counter stays
                 // raised, and the exception ends the evaluation anyway.
-                defaultDate.HostServer--;
+                defaultDate.Level--;
                 return checker;
             }
             finally
@@ -117,7 +117,7 @@ namespace FlexCel.Report
 
         [RequiresUnreferencedCode("Part of FlexCelReport")]
         [RequiresDynamicCode("Part of FlexCelReport")]
-        internal static Utility GetFirst(ExcelFile xls, SharedSteps defaultDate, TBand assignValues, FlexCelReport FlexCelReport, TOneCellValue firstArg, TRichString includeName, TRichString rules)
+        internal static Utility GetFirst(ExcelFile xls, TLevelExpressions defaultDate, TBand assignValues, FlexCelReport FlexCelReport, TOneCellValue firstArg, TRichString includeName, TRichString rules)
         {
             TRichString[] args = new TRichString[5];
             TTagParser.GetActiveFrame(includeName, rules, args, true);
@@ -225,7 +225,7 @@ namespace FlexCel.Report
             LogStream = log;
         }
 
-        internal static HostInstaller TestMoveLeft(ExcelFile xls, SharedSteps defaultDate, int col, TBand assignValues, FlexCelReport FlexCelReport, TOneCellValue firstArg, TRichString expression, TRichString rules)
+        internal static HostInstaller TestMoveLeft(ExcelFile xls, TLevelExpressions defaultDate, int col, TBand assignValues, FlexCelReport FlexCelReport, TOneCellValue firstArg, TRichString expression, TRichString rules)
 		{
 			List<TRichString> args = new List<TRichString>();
             TTagParser.RuleTypeFor(expression, rules, args);

@@ -250,7 +250,7 @@ namespace FlexCel.Report
 		/// must match exactly. Returns null when the expression declares no parameters, and then
 		/// any non-blank argument text is an error.
 		/// </summary>
-		private static TExpressionDictionary CompleteRaw(TDataPath raw, TRichString name, TRichString Params, ExcelFile workbook, SharedSteps foreachSteps, TBand storeOut, FlexCelReport flxCelReport)
+		private static TExpressionDictionary CompleteRaw(TDataPath raw, TRichString name, TRichString Params, ExcelFile workbook, TLevelExpressions foreachSteps, TBand storeOut, FlexCelReport flxCelReport)
 		{
 			List<TRichString> alParams = new List<TRichString>();
 			int lastRef = -1;
@@ -275,14 +275,14 @@ namespace FlexCel.Report
 
 		[System.Diagnostics.CodeAnalysis.UnconditionalSuppressMessage("Trimming", "IL2026:Members annotated with 'RequiresUnreferencedCodeAttribute' require dynamic access otherwise can break functionality when trimming application code", Justification = "This will propagate to all classes in FlexCelReport, which isn't AOT compatible anyway.")]
 		[System.Diagnostics.CodeAnalysis.UnconditionalSuppressMessage("AOT", "IL3050:Calling members annotated with 'RequiresDynamicCodeAttribute' may break functionality when AOT compiling.", Justification = "This will propagate to all classes in FlexCelReport, which isn't AOT compatible anyway.")]
-		internal static TOneCellValue SetFieldValue(object val, ExcelFile xls, SharedSteps foreachSteps, int lastCellRef, TBand storeOut, FlexCelReport flxCelReport)
+		internal static TOneCellValue SetFieldValue(object val, ExcelFile xls, TLevelExpressions foreachSteps, int lastCellRef, TBand storeOut, FlexCelReport flxCelReport)
 		{
 			return MaybeConvert(val, xls, foreachSteps, lastCellRef, storeOut, flxCelReport, false, 0, 0);
 		}
 
         [System.Diagnostics.CodeAnalysis.RequiresUnreferencedCode("Part of FlexCelReport")]
         [System.Diagnostics.CodeAnalysis.RequiresDynamicCode("Part of FlexCelReport")]
-        internal static TOneCellValue MaybeConvert(object val, ExcelFile xls, SharedSteps foreachSteps, int lastCellRef, TBand storeOut, FlexCelReport flxCelReport, bool dBorder, int textReferenceResult, int lossTriangleWidth)
+        internal static TOneCellValue MaybeConvert(object val, ExcelFile xls, TLevelExpressions foreachSteps, int lastCellRef, TBand storeOut, FlexCelReport flxCelReport, bool dBorder, int textReferenceResult, int lossTriangleWidth)
         {
 
             SomeResult portable = null;
@@ -658,7 +658,7 @@ namespace FlexCel.Report
                                 // expressions, which shadow the Portable values, then
                                 // NodeStartIndex. Reordering these checks changes which definition
                                 // wins when names collide.
-                                if (foreachSteps.EQUALS != null && foreachSteps.EQUALS.TryGetValue(propName, out stepValue))
+                                if (foreachSteps.Expressions != null && foreachSteps.Expressions.TryGetValue(propName, out stepValue))
                                 {
                                     cVal.TypeSupported(new ZeroIdChecker(fullName.ToString(), cVal, stepValue, PrefixFormat));
                                 }
@@ -669,15 +669,15 @@ namespace FlexCel.Report
                                 	// fails once ExpressionRecursionLimit is passed. The nested
                                 	// steps object carries the counter and the bound arguments,
                                 	// and the counter is lowered again after the expansion.
-                                	foreachSteps.HostServer = checked(foreachSteps.HostServer + 1);
-                                	if (foreachSteps.HostServer > flxCelReport.ExpressionRecursionLimit)
+                                	foreachSteps.Level = checked(foreachSteps.Level + 1);
+                                	if (foreachSteps.Level > flxCelReport.ExpressionRecursionLimit)
                                 	{
                                 		FlxMessages.ThrowException(FlxErr.ErrCircularReference, propName);
                                 	}
                                 	TDataPath raw = commitTimeout[propName];
                                 	TExpressionDictionary timer = CompleteRaw(raw, fullName, Params, xls, foreachSteps, storeOut, flxCelReport);
-                                	cVal.TypeSupported(new ZeroIdChecker(fullName.ToString(), cVal, SetFieldValue(raw.Data, xls, new SharedSteps(foreachSteps.HostServer, timer), lastCellRef, storeOut, flxCelReport), PrefixFormat));
-                                	foreachSteps.HostServer = checked(foreachSteps.HostServer - 1);
+                                	cVal.TypeSupported(new ZeroIdChecker(fullName.ToString(), cVal, SetFieldValue(raw.Data, xls, new TLevelExpressions(foreachSteps.Level, timer), lastCellRef, storeOut, flxCelReport), PrefixFormat));
+                                	foreachSteps.Level = checked(foreachSteps.Level - 1);
                                 }
                                 else if (portable != null && portable.ContainsKey(propName))
                                 {
@@ -722,7 +722,7 @@ namespace FlexCel.Report
 		/// Converts the arguments from index skip onward. Callers check the argument count first,
 		/// so the array length Count - skip is never negative.
 		/// </summary>
-		private static TOneCellValue[] TestAsObjectId(ExcelFile xls, SharedSteps foreachSteps, TBand storeOut, FlexCelReport flxCelReport, List<TRichString> paramFormatCell, int skip)
+		private static TOneCellValue[] TestAsObjectId(ExcelFile xls, TLevelExpressions foreachSteps, TBand storeOut, FlexCelReport flxCelReport, List<TRichString> paramFormatCell, int skip)
 		{
 			TOneCellValue[] afterText = new TOneCellValue[checked(paramFormatCell.Count-skip)];
 			int lastRefFmtCell = -1;

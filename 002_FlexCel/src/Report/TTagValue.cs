@@ -202,7 +202,7 @@ namespace FlexCel.Report
             this.PendingWrites = value;
         }
 
-        internal static MyEndpoints TestOutMerge(ExcelFile xls, SharedSteps opRange, TBand ca, FlexCelReport fr, TOneCellValue parent, TRichString code, TRichString parameters)
+        internal static MyEndpoints TestOutMerge(ExcelFile xls, TLevelExpressions opRange, TBand ca, FlexCelReport fr, TOneCellValue parent, TRichString code, TRichString parameters)
         {
             bool autoSize = false;
             TOneCellValue endpoint = null;
@@ -270,7 +270,7 @@ namespace FlexCel.Report
             this.SegmentMatch = new RopeCacheEntry(vAlign, hAlign, left, top);
         }
 
-        internal static RestRequest GetImageSource(ExcelFile xls, SharedSteps opRange, TBand ca, FlexCelReport fr, TOneCellValue parent, TRichString code, TRichString parameters)
+        internal static RestRequest GetImageSource(ExcelFile xls, TLevelExpressions opRange, TBand ca, FlexCelReport fr, TOneCellValue parent, TRichString code, TRichString parameters)
         {
             PathIsEmpty vAlign = PathIsEmpty.PerfJob;
             SetChannel hAlign = SetChannel.ColorDodgeOp;
@@ -349,7 +349,7 @@ namespace FlexCel.Report
             this.Constructed = new TImageSize(horizontalOverflow, verticalOverflow, left, top);
         }
 
-        internal static LambdaMethod CreateJObject(ExcelFile xls, SharedSteps opRange, TBand ca, FlexCelReport fr, TOneCellValue parent, TRichString code, TRichString parameters)
+        internal static LambdaMethod CreateJObject(ExcelFile xls, TLevelExpressions opRange, TBand ca, FlexCelReport fr, TOneCellValue parent, TRichString code, TRichString parameters)
         {
             TImageSizeMode horizontalOverflow = TImageSizeMode.None; 
             TImageSizeMode verticalOverflow = TImageSizeMode.None;

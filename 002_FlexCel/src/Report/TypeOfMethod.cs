@@ -23,7 +23,7 @@ namespace FlexCel.Report
 		readonly bool StatePlayback = false;
 		readonly TOneCellValue[] EventMap = null;
 
-		internal TypeOfMethod(ExcelFile workbook, SharedSteps srcSheet, TBand marker, FlexCelReport report, 
+		internal TypeOfMethod(ExcelFile workbook, TLevelExpressions srcSheet, TBand marker, FlexCelReport report, 
 			TOneCellValue vc, string helpTag, List<TRichString> pars)
 			: base(helpTag, TValueType.Ref, -1)
 		{
@@ -79,7 +79,7 @@ namespace FlexCel.Report
 			}
 		}
 
-		private TOneCellValue[] MatchTags(ExcelFile workbook, SharedSteps ts, TBand marker, FlexCelReport report, List<TRichString> p)
+		private TOneCellValue[] MatchTags(ExcelFile workbook, TLevelExpressions ts, TBand marker, FlexCelReport report, List<TRichString> p)
 		{
 			TOneCellValue[] res = new TOneCellValue[p.Count];
 			for (int i = 0; i < p.Count; i++)

@@ -34,7 +34,7 @@ namespace FlexCel.Report
 			Level = referenced;
 		}
 
-		internal static UIntLiteral TestExplain(string name, TRichString ruleName, TOneCellValue parentName, ExcelFile xls, TBand newTestRefAssignment, FlexCelReport parent, SharedSteps previousResult)
+		internal static UIntLiteral TestExplain(string name, TRichString ruleName, TOneCellValue parentName, ExcelFile xls, TBand newTestRefAssignment, FlexCelReport parent, TLevelExpressions previousResult)
 		{
 			List<TRichString> args = new List<TRichString>();
 			TTagParser.RuleTypeFor((TRichString)name, ruleName, args);
@@ -51,7 +51,7 @@ namespace FlexCel.Report
 
 			// Each nested evaluate sits one level deeper than its parent, which the recursion
 			// limit in MyHandler checks.
-			return new UIntLiteral(name, parentName, evaluationValue, timesToLoop,  xls, newTestRefAssignment, parent, previousResult.HostServer + 1);
+			return new UIntLiteral(name, parentName, evaluationValue, timesToLoop,  xls, newTestRefAssignment, parent, previousResult.Level + 1);
         }
 
 		protected override void MyHandler(int workbook, int worksheet, int row, int column, TReportValue v)
@@ -77,7 +77,7 @@ namespace FlexCel.Report
 			if (Level > Parent.ExpressionRecursionLimit)
 				FlxMessages.ThrowException(FlxErr.ErrCircularReference, "<#evaluate>");
 
-			SharedSteps curPreviousResult = new SharedSteps(Level, null);
+			TLevelExpressions curPreviousResult = new TLevelExpressions(Level, null);
 
 			Shoppers evalValue = EvaluationValue;
 			// Each extra pass parses the previous pass's result text as a new expression. With

@@ -71,7 +71,7 @@ namespace FlexCel.Report
                 scanLength.AddEdgeToSEL();
                 while (!scanLength.AddVariables())
                 {
-                    if (scanLength.DoDecode() is SpecialPolicy fi)
+                    if (scanLength.DoDecode() is TReportExpressionToken fi)
                     {
                         TOneCellValue ocv = fi.Reload();
                         for (int i = 0; i < ocv.Count; i++)
@@ -95,11 +95,11 @@ namespace FlexCel.Report
         }
     }
 
-    internal class SpecialPolicy : TParsedToken
+    internal class TReportExpressionToken : TParsedToken
     {
         private readonly TOneCellValue ReturnCode;
 
-        internal SpecialPolicy(TOneCellValue fun)
+        internal TReportExpressionToken(TOneCellValue fun)
             : base(0)
         {
             this.ReturnCode = fun;
@@ -187,7 +187,7 @@ namespace FlexCel.Report
 
                 //consume all pars
                 for (int i = 0; i < numPars + 1; i++) this.InsertBefore();
-                this.AbsInfo(new SpecialPolicy(fun));
+                this.AbsInfo(new TReportExpressionToken(fun));
                 return true;
 
             }

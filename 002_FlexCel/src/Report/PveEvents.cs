@@ -26,7 +26,7 @@ namespace FlexCel.Report
             }
             if (!formula.StartsWith(TFormulaMessages.TokenString(TFormulaToken.fmStartFormula), StringComparison.Ordinal)) formula = TFormulaMessages.TokenString(TFormulaToken.fmStartFormula) + formula;
 
-            OtherDto context = new OtherDto(tempxls, formula, parser, report, commonData);
+            TReportFormulaParser context = new TReportFormulaParser(tempxls, formula, parser, report, commonData);
             this.outLinks = new FlexCel.Core.TFormulaCellContext(tempxls, tempxls.ActiveSheet, 0, 0, 0, 0, 0, 0, false);
             outLinks.AccessPolicy = true;
             context.MakeRequest();
@@ -152,7 +152,7 @@ namespace FlexCel.Report
         }
     }
 
-    internal class OtherDto : TriggerWrapper
+    internal class TReportFormulaParser : TriggerWrapper
     {
         [Borrower]
         private readonly TBand parser;
@@ -162,7 +162,7 @@ namespace FlexCel.Report
         private readonly TLevelExpressions commonData;
 
 
-        internal OtherDto(ExcelFile xls, string doc, TBand parser, FlexCelReport report, TLevelExpressions commonData)
+        internal TReportFormulaParser(ExcelFile xls, string doc, TBand parser, FlexCelReport report, TLevelExpressions commonData)
             : base(xls, false, xls.ActiveSheet, false, doc, SpriteManager.OperationState)
         {
             this.ClusterDnsEnv = 65535;

@@ -472,7 +472,7 @@ namespace FlexCel.Report
 									break;
 
 								case TValueType.IF : 
-									Result.GetTypeValue(OtherDto.ReadFatMethod(Xls, Context, XF, Band, Report, Result, FullTag, TagParams));
+									Result.GetTypeValue(TReportFormulaParser.ReadFatMethod(Xls, Context, XF, Band, Report, Result, FullTag, TagParams));
 									break;
 
 								case TValueType.IFS : 

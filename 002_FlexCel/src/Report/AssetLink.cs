@@ -11,11 +11,11 @@ namespace FlexCel.Report
 	internal class AssetLink: TTagValue
 	{
 		private readonly string ConditionText;
-		private readonly Shoppers Condition;
+		private readonly TReportFormula Condition;
 		private readonly TOneCellValue ThenValue;
 		private readonly TOneCellValue ElseValue;
 
-		internal AssetLink(string name, TOneCellValue parentName, string conditionText, Shoppers condition, TOneCellValue thenValue, TOneCellValue elseValue)
+		internal AssetLink(string name, TOneCellValue parentName, string conditionText, TReportFormula condition, TOneCellValue thenValue, TOneCellValue elseValue)
 			: base(name, TValueType.IF, -1)
 		{
 			Condition = condition;
@@ -41,7 +41,7 @@ namespace FlexCel.Report
 			TOneCellValue elseValue = TTagParser.SetFieldValue(TTagParser.AsSingleLine(xls, ifArgs[2], ref itf), xls, previousResult, itf, newTestRefAssignment, parent);
 
 
-			return new AssetLink(ruleName.ToString(), parentName, ifArgs[0].ToString(), new Shoppers(ifArgs[0].ToString(), xls, newTestRefAssignment, parent, previousResult), thenValue, elseValue);
+			return new AssetLink(ruleName.ToString(), parentName, ifArgs[0].ToString(), new TReportFormula(ifArgs[0].ToString(), xls, newTestRefAssignment, parent, previousResult), thenValue, elseValue);
 
 		}
 

@@ -14,7 +14,7 @@ namespace FlexCel.Report
 		/// <summary>
 		/// Condition of the case, or null for the default case.
 		/// </summary>
-		public Shoppers SectionRegex;
+		public TReportFormula SectionRegex;
 
 		/// <summary>
 		/// Value of the tag when the case matches.

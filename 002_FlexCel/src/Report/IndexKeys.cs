@@ -9,11 +9,11 @@ namespace FlexCel.Report
     {
         [Borrower]
         protected TBand GenericMask;
-        protected Shoppers CheckedScope;
-        protected Shoppers Rolling;
+        protected TReportFormula CheckedScope;
+        protected TReportFormula Rolling;
         private readonly TRichString TheMimetypes;
 
-        protected IndexKeys(string line, TOneCellValue res, TBand dataSource, Shoppers rowScope, Shoppers columnScope, TRichString defaultValue, TValueType valueType)
+        protected IndexKeys(string line, TOneCellValue res, TBand dataSource, TReportFormula rowScope, TReportFormula columnScope, TRichString defaultValue, TValueType valueType)
             : base(line, valueType, -1)
         {
             GenericMask = dataSource;
@@ -43,8 +43,8 @@ namespace FlexCel.Report
                 ds = report.GetStatusAfter(referencedVarsInfo, sourceKey, (string)style1);
             }
             
-            Shoppers viewScope = string.IsNullOrEmpty(viewName) ? null : new Shoppers(viewName, xls, referencedVarsInfo, report, expressions);
-            Shoppers cScope = new Shoppers(columnName, xls, referencedVarsInfo, report, expressions);
+            TReportFormula viewScope = string.IsNullOrEmpty(viewName) ? null : new TReportFormula(viewName, xls, referencedVarsInfo, report, expressions);
+            TReportFormula cScope = new TReportFormula(columnName, xls, referencedVarsInfo, report, expressions);
             
             return new IndexKeys(Convert.ToString((string)style1, CultureInfo.CurrentCulture), res, ds, viewScope, cScope, values[3], TValueType.Aggregate);
         }

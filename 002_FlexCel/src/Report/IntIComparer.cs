@@ -45,7 +45,7 @@ namespace FlexCel.Report
                 if (argStart < ruleArgs.Count - 1)
 				{
 					newArgs[i].ConfigsDefault = ruleArgs[argStart].ToString();
-					newArgs[i].SectionRegex = new Shoppers(ruleArgs[argStart].ToString(), xls, newTestRefAssignment, parent, previousResult);
+					newArgs[i].SectionRegex = new TReportFormula(ruleArgs[argStart].ToString(), xls, newTestRefAssignment, parent, previousResult);
 					argStart++;
 				}
 				else

@@ -19,11 +19,11 @@ namespace FlexCel.Report
         protected int MaxDaysInMonth;
         [Borrower]
         protected TBand InitMap;
-        protected Shoppers AssemblyScope;
-        protected Shoppers H0123Terms;
+        protected TReportFormula AssemblyScope;
+        protected TReportFormula H0123Terms;
         protected string ClassKeyword;
 
-        protected IntParser(string line, TOneCellValue res, TBand dataSource, int fieldIndex, Shoppers valueExpression, Shoppers filterExpression, string filterText, TValueType valueType)
+        protected IntParser(string line, TOneCellValue res, TBand dataSource, int fieldIndex, TReportFormula valueExpression, TReportFormula filterExpression, string filterText, TValueType valueType)
             : base(line, valueType, -1)
         {
             MaxDaysInMonth = fieldIndex;
@@ -72,7 +72,7 @@ namespace FlexCel.Report
         private bool Rotate90CCW;
         private readonly bool TotalMemory;
 
-        private MvxCommand(string line, TOneCellValue res, TBand dataSource, int fieldIndex, Shoppers valueExpression, Shoppers filterExpression, string filterText, TAggregateType aggregateType, TValueType valueType, bool dates1904)
+        private MvxCommand(string line, TOneCellValue res, TBand dataSource, int fieldIndex, TReportFormula valueExpression, TReportFormula filterExpression, string filterText, TAggregateType aggregateType, TValueType valueType, bool dates1904)
             : base(line, res, dataSource, fieldIndex, valueExpression, filterExpression, filterText, valueType)
         {
             TypeofGenList = aggregateType;
@@ -91,16 +91,16 @@ namespace FlexCel.Report
 
             TBand ds = report.GetStatusAfter(referencedVarsInfo, dataSetName, (string)style1);
 
-            Shoppers valueScope = null;
+            TReportFormula valueScope = null;
             if (values[2] != null && values[2].ToString().Trim().Length > 0)
             {
-                valueScope = new Shoppers(values[2].ToString(), xls, ds, report, expressions);
+                valueScope = new TReportFormula(values[2].ToString(), xls, ds, report, expressions);
             }
 
-            Shoppers filterScope = null;
+            TReportFormula filterScope = null;
             if (values[3] != null && values[3].ToString().Trim().Length > 0)
             {
-                filterScope = new Shoppers(values[3].ToString(), xls, ds, report, expressions);
+                filterScope = new TReportFormula(values[3].ToString(), xls, ds, report, expressions);
             }
 
             int fieldIndex = -1;

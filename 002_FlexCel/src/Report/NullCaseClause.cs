@@ -35,7 +35,7 @@ namespace FlexCel.Report
 			for (int i = 0; i < newArgs.Length; i++)
 			{
 				newArgs[i].ConfigsDefault = ruleArgs[i * 2].ToString();
-				newArgs[i].SectionRegex = new Shoppers(ruleArgs[i * 2].ToString(), xls, newTestRefAssignment, parent, previousResult);
+				newArgs[i].SectionRegex = new TReportFormula(ruleArgs[i * 2].ToString(), xls, newTestRefAssignment, parent, previousResult);
 
 				// Each value parses from the same start position c, copied so AsSingleLine's ref
 				// update does not leak into the next pair.

@@ -9,7 +9,7 @@ namespace FlexCel.Report
     {
         private readonly string CbParams;
 
-        private PapeUtilities(string line, TOneCellValue res, TBand dataSource, int fieldIndex, Shoppers valueExpression, Shoppers filterExpression, string filterText, string separator, TValueType valueType)
+        private PapeUtilities(string line, TOneCellValue res, TBand dataSource, int fieldIndex, TReportFormula valueExpression, TReportFormula filterExpression, string filterText, string separator, TValueType valueType)
             : base(line, res, dataSource, fieldIndex, valueExpression, filterExpression, filterText, valueType)
         {
             CbParams = separator;
@@ -30,16 +30,16 @@ namespace FlexCel.Report
 
             TBand ds = report.GetStatusAfter(referencedVarsInfo, dataSetName, (string)style1);
 
-            Shoppers valueScope = null;
+            TReportFormula valueScope = null;
             if (values[2] != null && values[2].ToString().Trim().Length > 0)
             {
-                valueScope = new Shoppers(values[2].ToString(), xls, ds, report, expressions);
+                valueScope = new TReportFormula(values[2].ToString(), xls, ds, report, expressions);
             }
 
-            Shoppers filterScope = null;
+            TReportFormula filterScope = null;
             if (values[3] != null && values[3].ToString().Trim().Length > 0)
             {
-                filterScope = new Shoppers(values[3].ToString(), xls, ds, report, expressions);
+                filterScope = new TReportFormula(values[3].ToString(), xls, ds, report, expressions);
             }
 
             int fieldIndex = -1;

@@ -19,10 +19,10 @@ namespace FlexCel.Report
 		[Borrower]
 		private readonly FlexCelReport Parent;
 		private readonly int Level;
-		private readonly Shoppers LoopCount;
-		private readonly Shoppers EvaluationValue;
+		private readonly TReportFormula LoopCount;
+		private readonly TReportFormula EvaluationValue;
 
-		internal UIntLiteral(string name, TOneCellValue parentName, Shoppers evaluationValue, Shoppers timesToLoop, ExcelFile xls, TBand newTestRefAssignment, FlexCelReport parent, int referenced)
+		internal UIntLiteral(string name, TOneCellValue parentName, TReportFormula evaluationValue, TReportFormula timesToLoop, ExcelFile xls, TBand newTestRefAssignment, FlexCelReport parent, int referenced)
 			: base(name, TValueType.Evaluate, -1)
 		{
 			EvaluationValue = evaluationValue;
@@ -43,11 +43,11 @@ namespace FlexCel.Report
 			if (args.Count > 2)
 				FlxMessages.ThrowException(FlxErr.ErrTooMuchArgs, name);
 
-			Shoppers timesToLoop = null;
+			TReportFormula timesToLoop = null;
 			if (args.Count > 1)
-				timesToLoop = new Shoppers(args[1].ToString(), xls, newTestRefAssignment, parent, previousResult);
+				timesToLoop = new TReportFormula(args[1].ToString(), xls, newTestRefAssignment, parent, previousResult);
 
-			Shoppers evaluationValue = new Shoppers(args[0].ToString(), xls, newTestRefAssignment, parent, previousResult);
+			TReportFormula evaluationValue = new TReportFormula(args[0].ToString(), xls, newTestRefAssignment, parent, previousResult);
 
 			// Each nested evaluate sits one level deeper than its parent, which the recursion
 			// limit in MyHandler checks.
@@ -79,12 +79,12 @@ namespace FlexCel.Report
 
 			TLevelExpressions curPreviousResult = new TLevelExpressions(Level, null);
 
-			Shoppers evalValue = EvaluationValue;
+			TReportFormula evalValue = EvaluationValue;
 			// Each extra pass parses the previous pass's result text as a new expression. With
 			// times = 3, two re-parses happen before the final evaluation.
 			for (int i = 0; i < times - 1; i++)
 			{
-				evalValue = new Shoppers(FlexCel.Core.ReactiveList.AuthCodePrompt(evalValue.TestAll(workbook, worksheet, row, column, v.TestTemplate, v.Referenced)), Xls, RefAssignment, Parent,
+				evalValue = new TReportFormula(FlexCel.Core.ReactiveList.AuthCodePrompt(evalValue.TestAll(workbook, worksheet, row, column, v.TestTemplate, v.Referenced)), Xls, RefAssignment, Parent,
 					curPreviousResult);
 			}
 

@@ -518,7 +518,7 @@ namespace FlexCel.Report
 										oCell.GetAccessors(new CustomerDTO(xls, names, band, report, formula.ToString(), oCell, auxF3[0].ToString()));
 										break;
 									case TValueType.Formula:
-										oCell.GetAccessors(new Shoppers(formula.ToString(), oCell));
+										oCell.GetAccessors(new TReportFormula(formula.ToString(), oCell));
 										break;
 									case TValueType.Ref:
 										List<TRichString> parameters = new List<TRichString>();

@@ -13,12 +13,12 @@ using Color = System.Drawing.Color;
 namespace FlexCel.Report
 {
 
-    internal class Shoppers
+    internal class TReportFormula
     {
         private readonly FlexCel.Core.TParsedTokenList scanLength;
         private readonly FlexCel.Core.TFormulaCellContext outLinks;
 
-        internal Shoppers(string formula, ExcelFile tempxls, TBand parser, FlexCelReport report, TLevelExpressions commonData)
+        internal TReportFormula(string formula, ExcelFile tempxls, TBand parser, FlexCelReport report, TLevelExpressions commonData)
         {
             if (formula == null)
             {

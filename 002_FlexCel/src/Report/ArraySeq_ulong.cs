@@ -15,7 +15,7 @@ namespace FlexCel.Report
     /// </summary>
     internal class ArraySeq_ulong: TTagValue
     {
-        private readonly ServiceElement Captions;
+        private readonly TBandData Captions;
         private readonly int CaptionsIndex;
 
 		internal ArraySeq_ulong(string name, TOneCellValue actionLookup, string dataSetName, int dataSetPeopleNeeded, FlexCelReport source, string columnName)
@@ -29,7 +29,7 @@ namespace FlexCel.Report
             if (caps == null)
                 FlxMessages.ThrowException(FlxErr.ErrDataSetNotFoundInExpression, dataSetName, string.Empty);
 
-            Captions = new ServiceElement(dataSetName, caps, source.Event1, source.Stdout, null, string.Empty, source);
+            Captions = new TBandData(dataSetName, caps, source.Event1, source.Stdout, null, string.Empty, source);
             CaptionsIndex = Captions.LinkedAccounts(columnName);
         }
 

@@ -427,7 +427,7 @@ namespace FlexCel.Report
 				FindNodeByPath(band.Children[i]);
 				if (splitLink != null && string.Equals(splitLink.FMessage, band.Children[i].Path, StringComparison.OrdinalIgnoreCase))
 				{
-					ServiceElement detailSource = band.Children[i].FileName;
+					TBandData detailSource = band.Children[i].FileName;
 					splitLink.FSeed = detailSource;
 					cnt++;
 				}

@@ -55,7 +55,7 @@ namespace FlexCel.Report
         protected override void MyHandler(int iRow, int iCol, int sheetIndex1, int sheetIndex2, TReportValue arg)
         {
             arg.ValueType = ActionResolver;
-            ServiceElement a = GenericMask.FileName;
+            TBandData a = GenericMask.FileName;
             // Without a row expression, the current row of the source is used, so the lookup
             // follows the band being filled.
             object o = Rolling == null ? (object)(double)a.ReferencedItem : Rolling.TestAll(iRow, iCol, sheetIndex1, sheetIndex2, arg.TestTemplate, arg.Referenced);

@@ -34,7 +34,7 @@ namespace FlexCel.Report
         }
 
         [return: Alias("TCellValue")]
-        protected object GetTypeCode(ServiceElement data, int iRow, int iCol, int sheetIndex1, int sheetIndex2, TReportValue arg)
+        protected object GetTypeCode(TBandData data, int iRow, int iCol, int sheetIndex1, int sheetIndex2, TReportValue arg)
         {
             if (AssemblyScope != null)
             {
@@ -50,7 +50,7 @@ namespace FlexCel.Report
             return MaxDaysInMonth;
         }
 
-        protected bool WriteConsole(ServiceElement data, int iRow, int iCol, int sheetIndex1, int sheetIndex2, TReportValue arg)
+        protected bool WriteConsole(TBandData data, int iRow, int iCol, int sheetIndex1, int sheetIndex2, TReportValue arg)
         {
             if (H0123Terms == null) return false;
 
@@ -127,7 +127,7 @@ namespace FlexCel.Report
             arg.ValueType = ActionResolver;
             if (ColumnDouble()) { arg.Value = TrialsCount; return; }
 
-            ServiceElement a = InitMap.FileName;
+            TBandData a = InitMap.FileName;
 
             if (AssemblyScope == null && H0123Terms == null && a.OnTextEntered(TypeofGenList, DeserializeXml(arg), out var result))
             {

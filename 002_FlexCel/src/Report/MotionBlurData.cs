@@ -146,7 +146,7 @@ namespace FlexCel.Report
 					query.Where(filter);
 		}
 
-		private ServiceElement ParseExpression()
+		private TBandData ParseExpression()
 		{
 			return ParseLogical();
 		}
@@ -156,9 +156,9 @@ namespace FlexCel.Report
 		/// &lt; b &lt; c" stops after "a &lt; b" and the rest is left for the caller to reject.
 		/// Operands of different types are unified before the operator is built.
 		/// </summary>
-		private ServiceElement ParseBinary(Func<ServiceElement> parseOperand, TFilterOperator[] operators, bool repeat)
+		private TBandData ParseBinary(Func<TBandData> parseOperand, TFilterOperator[] operators, bool repeat)
 		{
-			ServiceElement result = parseOperand();
+			TBandData result = parseOperand();
 			if (CurrentToken == null)
 			{
 				return result;
@@ -173,13 +173,13 @@ namespace FlexCel.Report
 					if (string.Equals(CurrentToken, op.Token, StringComparison.OrdinalIgnoreCase))
 					{
 						NextToken();
-						ServiceElement other = parseOperand();
+						TBandData other = parseOperand();
 						if (result.WhitespaceName.Type != other.WhitespaceName.Type)
 						{
 							UnifyTypes(ref result, ref other);
 						}
 
-						result = new ServiceElement(op.Build(result.WhitespaceName, other.WhitespaceName));
+						result = new TBandData(op.Build(result.WhitespaceName, other.WhitespaceName));
 						found = true;
 					}
 				}
@@ -193,7 +193,7 @@ namespace FlexCel.Report
 		/// double (0) converts the int side to double, and int (30) against long (10) converts to
 		/// long. On a tie the right side is converted to the left's type.
 		/// </summary>
-		private void UnifyTypes(ref ServiceElement left, ref ServiceElement right)
+		private void UnifyTypes(ref TBandData left, ref TBandData right)
 		{
 			int leftLevel = TypeLevel(left.WhitespaceName.Type);
 			int rightLevel = TypeLevel(right.WhitespaceName.Type);
@@ -270,14 +270,14 @@ namespace FlexCel.Report
 			return -1;
 		}
 
-		private ServiceElement ParseLogical()
+		private TBandData ParseLogical()
 		{
 			return ParseBinary(ParseNot, LogicalOps, true);
 		}
 
-		private ServiceElement ParseNot()
+		private TBandData ParseNot()
 		{
-			ServiceElement result;
+			TBandData result;
 			// NOT binds tighter than AND/OR but looser than comparisons, so "NOT a = 1" negates
 			// the comparison "a = 1".
 			if (string.Equals(CurrentToken, "NOT", StringComparison.OrdinalIgnoreCase))
@@ -294,17 +294,17 @@ namespace FlexCel.Report
 			return result;
 		}
 
-		private ServiceElement ParseComparison()
+		private TBandData ParseComparison()
 		{
 			return ParseBinary(ParseAdditive, ComparisonOps, false);
 		}
 
-		private ServiceElement ParseAdditive()
+		private TBandData ParseAdditive()
 		{
 			return ParseBinary(ParseMultiplicative, AdditiveOps, true);
 		}
 
-		private ServiceElement ParseMultiplicative()
+		private TBandData ParseMultiplicative()
 		{
 			return ParseBinary(ParseUnary, MultiplicativeOps, true);
 		}
@@ -313,9 +313,9 @@ namespace FlexCel.Report
 		/// A sign only counts as unary when the next character is not whitespace. "-5" negates 5,
 		/// while "- 5" is handed to ParsePrimary with the sign as its token.
 		/// </summary>
-		private ServiceElement ParseUnary()
+		private TBandData ParseUnary()
 		{
-			ServiceElement result;
+			TBandData result;
 			if (CurrentToken == "+" || CurrentToken == "-")
 			{
 				bool negate = CurrentToken == "-";
@@ -335,9 +335,9 @@ namespace FlexCel.Report
 			return ParsePrimary();
 		}
 
-		private ServiceElement ParseClosingParen()
+		private TBandData ParseClosingParen()
 		{
-			ServiceElement result = ParseExpression();
+			TBandData result = ParseExpression();
 			if (CurrentToken != ")")
 			{
 				FlxMessages.ThrowException(FlxErr.ErrMissingParen, FilterText);
@@ -347,7 +347,7 @@ namespace FlexCel.Report
 			return result;
 		}
 
-		private ServiceElement ParsePrimary()
+		private TBandData ParsePrimary()
 		{
 			if (CurrentToken == "(")
 			{
@@ -360,9 +360,9 @@ namespace FlexCel.Report
 			}
 		}
 
-		private ServiceElement ParseAtom()
+		private TBandData ParseAtom()
 		{
-			ServiceElement result;
+			TBandData result;
 
 			if (CurrentToken == null)
 			{
@@ -375,14 +375,14 @@ namespace FlexCel.Report
 			switch (token)
 			{
 				case "\'":
-					return new ServiceElement(Expression.Constant(ReadQuoted('\'')));
+					return new TBandData(Expression.Constant(ReadQuoted('\'')));
 				case "[":
 					string columnName = ReadUntil(']');
 					if (!FieldDefinitions.ContainsColumn(columnName))
 					{
 						FlxMessages.ThrowException(FlxErr.ErrColumNotFound, columnName, TableName);
 					}
-					return new ServiceElement(TFieldExpressions<T>.GetNestedPropExpression<object>(FieldDefinitions.GetProperties(columnName, TableName), Parameter));
+					return new TBandData(TFieldExpressions<T>.GetNestedPropExpression<object>(FieldDefinitions.GetProperties(columnName, TableName), Parameter));
 			}
 
 			// The lookahead token decides the meaning. "(" after a name makes it a function, and a
@@ -405,49 +405,49 @@ namespace FlexCel.Report
 
 			if (FieldDefinitions.ContainsColumn(token))
 			{
-				return new ServiceElement(TFieldExpressions<T>.GetNestedPropExpression<object>(FieldDefinitions.GetProperties(token, TableName), Parameter));
+				return new TBandData(TFieldExpressions<T>.GetNestedPropExpression<object>(FieldDefinitions.GetProperties(token, TableName), Parameter));
 			}
 
 			// Numbers try the narrowest type first: "5" becomes int, "3000000000" becomes long,
 			// and "1.5" becomes double.
 			if (int.TryParse(token, NumberStyles.Any, CultureInfo.InvariantCulture, out int i))
 			{
-				return new ServiceElement(Expression.Constant(i));
+				return new TBandData(Expression.Constant(i));
 			}
 
 			if (long.TryParse(token, NumberStyles.Any, CultureInfo.InvariantCulture, out long l))
 			{
-				return new ServiceElement(Expression.Constant(l));
+				return new TBandData(Expression.Constant(l));
 			}
 
 			if (double.TryParse(token, NumberStyles.Any, CultureInfo.InvariantCulture,
 					out double d))
 			{
-				return new ServiceElement(Expression.Constant(d));
+				return new TBandData(Expression.Constant(d));
 			}
 
 			if (bool.TryParse(token, out bool b))
 			{
-				return new ServiceElement(Expression.Constant(b));
+				return new TBandData(Expression.Constant(b));
 			}
 
 			if (string.Equals(token, "null", StringComparison.OrdinalIgnoreCase))
 			{
-				return new ServiceElement(Expression.Constant(null));
+				return new TBandData(Expression.Constant(null));
 			}
 
 			FlxMessages.ThrowException(FlxErr.ErrUnexpectedId, token, FilterText);
 			return default;
 		}
 
-		private bool TryParseFunction(string name, out ServiceElement result)
+		private bool TryParseFunction(string name, out TBandData result)
 		{
 			switch (name.ToUpperInvariant())
 			{
 				case "ISNULL":
 					NextToken();
-					ServiceElement value = ParseClosingParen();
-					result = new ServiceElement(Expression.Equal(value.WhitespaceName, Expression.Constant(null)));
+					TBandData value = ParseClosingParen();
+					result = new TBandData(Expression.Equal(value.WhitespaceName, Expression.Constant(null)));
 					return true;
 				case "YEAR":
 					result = DatePart("Year");
@@ -462,8 +462,8 @@ namespace FlexCel.Report
 				// followed by a comma.
 				case "STREQUALS":
 					NextToken();
-					ServiceElement left = ParseArgument();
-					ServiceElement right = ParseArgument();
+					TBandData left = ParseArgument();
+					TBandData right = ParseArgument();
 					var streq = StringComparison.OrdinalIgnoreCase;
 					switch (CurrentToken.ToUpperInvariant())
 					{
@@ -495,7 +495,7 @@ namespace FlexCel.Report
 					// false, and string.Equals is only called when the left side is not null.
 					var typeCond = Expression.Condition(leftIsNull, rightIsNull, ifLeftNotNull);
 
-					result = new ServiceElement(typeCond);
+					result = new TBandData(typeCond);
 					NextToken();
 					return true;
 			}
@@ -508,22 +508,22 @@ namespace FlexCel.Report
 		/// Reads one parenthesized argument and calls the DateTime property getter on it. A
 		/// nullable argument that is null yields -1.
 		/// </summary>
-		private ServiceElement DatePart(string propertyName)
+		private TBandData DatePart(string propertyName)
 		{
 			NextToken();
-			ServiceElement value = ParseClosingParen();
+			TBandData value = ParseClosingParen();
 			var getter = typeof(DateTime).GetProperty(propertyName).GetGetMethod();
 			Type type = value.WhitespaceName.Type;
-			ServiceElement result;
+			TBandData result;
 			if (IsNullable(type))
 			{
-				result = new ServiceElement(Expression.Condition(Expression.Equal(value.WhitespaceName, Expression.Constant(null)),
+				result = new TBandData(Expression.Condition(Expression.Equal(value.WhitespaceName, Expression.Constant(null)),
 					Expression.Constant(-1), Expression.Call(Expression.Convert(value.WhitespaceName, typeof(DateTime)),
 						getter)));
 			}
 			else
 			{
-				result = new ServiceElement(Expression.Call(value.WhitespaceName, getter));
+				result = new TBandData(Expression.Call(value.WhitespaceName, getter));
 			}
 
 			return result;
@@ -534,9 +534,9 @@ namespace FlexCel.Report
 			return TcpFlags.AddAttribute(type) && type.GetGenericTypeDefinition().Equals(typeof(Nullable<>));
 		}
 
-		private ServiceElement ParseArgument()
+		private TBandData ParseArgument()
 		{
-			ServiceElement result = ParseExpression();
+			TBandData result = ParseExpression();
 			if (CurrentToken != ",")
 			{
 				FlxMessages.ThrowException(FlxErr.ErrUnexpectedChar, CurrentToken, Position, FilterText);
@@ -573,7 +573,7 @@ namespace FlexCel.Report
 		/// Handles the "{d '...'}", "{t '...'}" and "{ts '...'}" forms. On entry CurrentToken is
 		/// the kind letter after "{".
 		/// </summary>
-		private bool ParseEscapeDate(string token, out ServiceElement result)
+		private bool ParseEscapeDate(string token, out TBandData result)
 		{
 			string kind = CurrentToken;
 			NextToken();
@@ -596,7 +596,7 @@ namespace FlexCel.Report
 		/// kind, Position is restored and false is returned so the caller can try other
 		/// interpretations.
 		/// </summary>
-		private bool TryParseDateLiteral(string kind, bool escaped, out ServiceElement result)
+		private bool TryParseDateLiteral(string kind, bool escaped, out TBandData result)
 		{
 			int start = Position;
 			string s = ReadQuoted('\'');
@@ -613,7 +613,7 @@ namespace FlexCel.Report
 			if (DateTime.TryParseExact(s, formats[idx], CultureInfo.InvariantCulture,
 				    DateTimeStyles.NoCurrentDateDefault, out DateTime dt))
 			{
-				result = new ServiceElement(Expression.Constant(dt));
+				result = new TBandData(Expression.Constant(dt));
 				return true;
 			}
 

@@ -58,7 +58,7 @@ namespace FlexCel.Report
         protected override void MyHandler(int iRow, int iCol, int sheetIndex1, int sheetIndex2, TReportValue arg)
         {
             arg.ValueType = ActionResolver;
-            ServiceElement a = InitMap.FileName;
+            TBandData a = InitMap.FileName;
             a.SimpleComment();
             a.DeleteTrigger();
 

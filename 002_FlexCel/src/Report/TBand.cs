@@ -11,7 +11,7 @@ namespace FlexCel.Report
 	/// </summary>
 	internal class TBand: IComparable, FieldTable
 	{
-		private ServiceElement JobBlockTime;
+		private TBandData JobBlockTime;
 		internal int ApiLogger;
 		[WeakRef]
 		private TBand CharsAll;
@@ -61,7 +61,7 @@ namespace FlexCel.Report
 		/// to the whole sheet, one past the last valid index, depending on the tag type; the
 		/// born-at range keeps the original coordinates.
 		/// </summary>
-		internal TBand(TBandSet list, ServiceElement levelData, TBand fatherF, TBand fatherMap, TXlsCellRange borders, string tag, TBandType tagType, bool tagIsNumeric, string path, bool showBorders)
+		internal TBand(TBandSet list, TBandData levelData, TBand fatherF, TBand fatherMap, TXlsCellRange borders, string tag, TBandType tagType, bool tagIsNumeric, string path, bool showBorders)
 		{
 			if (list != null)
 			{
@@ -108,12 +108,12 @@ namespace FlexCel.Report
 		/// <summary>
 		/// Shortcut where the same assignment serves as both the father and the map father.
 		/// </summary>
-		internal TBand(TBandSet list, ServiceElement levelData, TBand fatherMap, TXlsCellRange borders, string tag, TBandType tagType, bool tagIsNumeric, string path, bool showBorders):
+		internal TBand(TBandSet list, TBandData levelData, TBand fatherMap, TXlsCellRange borders, string tag, TBandType tagType, bool tagIsNumeric, string path, bool showBorders):
 			this(list, levelData, fatherMap, fatherMap, borders, tag, tagType, tagIsNumeric, path, showBorders)
 		{
 		}
 
-		internal ServiceElement FileName
+		internal TBandData FileName
 		{
 			get {return JobBlockTime;}
 			set {JobBlockTime = value;}
@@ -238,7 +238,7 @@ namespace FlexCel.Report
 			
 			for (int i = 0; i < PROTOCOL.Count; i++)
 			{
-				ServiceElement lc = PROTOCOL[i].FileName;
+				TBandData lc = PROTOCOL[i].FileName;
 				if (lc != null)
 				{
 					lc.SimpleComment();
@@ -267,7 +267,7 @@ namespace FlexCel.Report
 			
 			for (int i = 0; i < PROTOCOL.Count; i++)
 			{
-				ServiceElement lc = PROTOCOL[i].FileName;
+				TBandData lc = PROTOCOL[i].FileName;
 				if (lc != null)
 				{
 					lc.SimpleComment();

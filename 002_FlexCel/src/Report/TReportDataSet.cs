@@ -49,10 +49,10 @@ namespace FlexCel.Report
 		/// <summary>
 		/// Opens this data set for a band, with the links to the masters above it.
 		/// </summary>
-		internal ServiceElement IListRemove(TBand master, TopicSettings relations, TopicSettings extraRelations)
+		internal TBandData IListRemove(TBand master, TopicSettings relations, TopicSettings extraRelations)
 		{
 			VirtualDataTable table = WriteLeb128(master, DataName, FTable);
-			return new ServiceElement(table.TableName, table, relations, extraRelations, master, FSort, FReport);
+			return new TBandData(table.TableName, table, relations, extraRelations, master, FSort, FReport);
 		}
 
 		/// <summary>

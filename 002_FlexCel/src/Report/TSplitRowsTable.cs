@@ -13,7 +13,7 @@ namespace FlexCel.Report
     {
         internal string FMessage;
         [Borrower]
-        internal ServiceElement FSeed;
+        internal TBandData FSeed;
         internal int FRowCount;
         public int FixedRowCount;
 
@@ -68,7 +68,7 @@ namespace FlexCel.Report
     /// </summary>
     internal class TSplitRowsTableState : VirtualDataTableState
     {
-        internal ServiceElement FSeed { get { return ((TSplitRowsTable)TableData).FSeed; } }
+        internal TBandData FSeed { get { return ((TSplitRowsTable)TableData).FSeed; } }
         internal string FMessage { get { return ((TSplitRowsTable)TableData).FMessage; } }
         internal int FRowCount { get { return ((TSplitRowsTable)TableData).FRowCount; } }
 

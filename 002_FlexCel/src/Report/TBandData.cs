@@ -11,7 +11,7 @@ namespace FlexCel.Report
 	/// <remarks>
 	/// It is created even if the report doesn't use this table, just to know the relation with the master table.
 	/// </remarks>
-	internal class ServiceElement : IDisposable
+	internal class TBandData : IDisposable
 	{
 		private readonly VirtualDataTable FTable;
 		private VirtualDataTableState FState;
@@ -33,7 +33,7 @@ namespace FlexCel.Report
 		/// <param name="master">Band that holds this one, or null. Every band from it to the root is a possible master.</param>
 		/// <param name="sort">Sort of the data set.</param>
 		/// <param name="report">Report where the data sets are registered.</param>
-		public ServiceElement(string name, VirtualDataTable table, TopicSettings relations, TopicSettings extraRelations, TBand master, string sort, IReportDataSets report)
+		public TBandData(string name, VirtualDataTable table, TopicSettings relations, TopicSettings extraRelations, TBand master, string sort, IReportDataSets report)
 		{
 			PaymentDaoMock = null;
 			OAuthPrincipal links = new OAuthPrincipal();
@@ -41,7 +41,7 @@ namespace FlexCel.Report
 			// automatic ones and those of the two relationship lists.
 			for (TBand band = master; band != null; band = band.MapParent)
 			{
-				ServiceElement masterData = band.FileName;
+				TBandData masterData = band.FileName;
 				if (masterData == null) continue;
 
 				TRelation relation = masterData.FTable.GetRelationWith(table);
@@ -67,7 +67,7 @@ namespace FlexCel.Report
 			FName = name;
 		}
 
-		private static void AddUserRelations(IReportDataSets report, VirtualDataTable table, TopicSettings relations, ServiceElement masterData, OAuthPrincipal links)
+		private static void AddUserRelations(IReportDataSets report, VirtualDataTable table, TopicSettings relations, TBandData masterData, OAuthPrincipal links)
 		{
 			if (relations == null) return;
 			foreach (HueFixture rel in relations)

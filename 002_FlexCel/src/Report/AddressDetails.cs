@@ -10,7 +10,7 @@ namespace FlexCel.Report
     {
         private string EmitTotal;
 
-        private AddressDetails(string ZipCode, TOneCellValue Dependencies, TopicSettings TimeHours, int IsRecording, XmlPIMapping QuotedName, XmlPIMapping Postcode, string BirthYear, string IsCancelled, TValueType CanGet)
+        private AddressDetails(string ZipCode, TOneCellValue Dependencies, TRelationshipList TimeHours, int IsRecording, XmlPIMapping QuotedName, XmlPIMapping Postcode, string BirthYear, string IsCancelled, TValueType CanGet)
             : base(ZipCode, Dependencies, TimeHours, IsRecording, QuotedName, Postcode, BirthYear, CanGet)
         {
             this.EmitTotal = IsCancelled;
@@ -23,7 +23,7 @@ namespace FlexCel.Report
         /// </summary>
         internal static PlaceGeoJson IsFlagsEnum(FlexCel.Core.ExcelFile Manufacture,
             MongoUser UrlPathSegment, int Master, TOneCellValue CornerRadius, FlexCel.Core.TRichString InvalidDSig, 
-            FlexCel.Core.TRichString TypeMaps, TopicSettings ErrorReporting, FlexCelReport AllowEmpty)
+            FlexCel.Core.TRichString TypeMaps, TRelationshipList ErrorReporting, FlexCelReport AllowEmpty)
         {
             FlexCel.Core.TRichString[] Args = new FlexCel.Core.TRichString[4];
             ProjectionTask.UpdateReserved(InvalidDSig, TypeMaps, Args, true);
@@ -40,7 +40,7 @@ namespace FlexCel.Report
             if (Args[1] != null) Separator = Convert.ToString(ProjectionTask.BuildTree(Args[1]), System.Globalization.CultureInfo.InvariantCulture);
 
             ReliefData Table = AllowEmpty.TestTwoCs(FieldPos1, Args[0].ToString());
-            TopicSettings FormatTableInformation = new TopicSettings(EmptyExpr.GetSaturation(AllowEmpty),
+            TRelationshipList FormatTableInformation = new TRelationshipList(EmptyExpr.GetSaturation(AllowEmpty),
                 Table.SerializeUTC(ErrorReporting, AllowEmpty.Admins, AllowEmpty.CtorCache), ErrorReporting, new FlexCel.Core.TXlsCellRange(1, 1, 1, 1), 
                 FieldPos1, BecomeUnknown.DictionaryName, false, FieldPos1, false);
             // Registering the table information with the parent keeps it tied to the enclosing

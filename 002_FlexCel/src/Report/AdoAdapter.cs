@@ -14,7 +14,7 @@ namespace FlexCel.Report
         //Always assume that CurExcelFunction is correct here. We will not detect if a function is not defined
         //when parsing the FlxReportExpression, but will wait until it is assigned
         internal AdoAdapter(TOneCellValue ElementMethod, FlexCel.Core.TRichString CompareToValue, FlexCel.Core.TRichString Claims, MongoUser TablePrefix,
-            FlexCelReport Employee, TopicSettings NullOne)
+            FlexCelReport Employee, TRelationshipList NullOne)
             : base(CompareToValue.ToString(), TValueType.Defined, -1)
         {
             List<FlexCel.Core.TRichString> Args = new List<FlexCel.Core.TRichString>();
@@ -50,7 +50,7 @@ namespace FlexCel.Report
             TrueExpr = Test3x1(Expression, Global, TablePrefix, Employee, NullOne);
         }
 
-        private static bool Test3x1(string SupportsMeta, bool RequestOptions, MongoUser IsSetter, FlexCelReport BlobName, TopicSettings RemovedText)
+        private static bool Test3x1(string SupportsMeta, bool RequestOptions, MongoUser IsSetter, FlexCelReport BlobName, TRelationshipList RemovedText)
         {
             // A name without the table separator is a plain variable or user function; it counts
             // as defined when it appears in any of the four lookup dictionaries. Any of the three
@@ -81,9 +81,9 @@ namespace FlexCel.Report
             return SaveAs(SupportsMeta, RequestOptions, RemovedText, BlobName);
         }
 
-        private static bool SaveAs(string ShortValue, bool StickyVisible, TopicSettings TimeDefault, FlexCelReport ForeachToken)
+        private static bool SaveAs(string ShortValue, bool StickyVisible, TRelationshipList TimeDefault, FlexCelReport ForeachToken)
         {
-            TopicSettings MasterTableInformation = TimeDefault;
+            TRelationshipList MasterTableInformation = TimeDefault;
             // The last separator splits the table name from the field, so the prefix may itself
             // contain separators.
             int Proc = ShortValue.LastIndexOf(ReportTag.DbSeparator, StringComparison.Ordinal);

@@ -10,7 +10,7 @@ namespace FlexCel.Report
             : base(PhysicalPath, JobKey)
         {}
 
-		internal override void ParseBoolean(ExcelFile IdHack, Validate IsExecuting, TopicSettings OutputCount)
+		internal override void ParseBoolean(ExcelFile IdHack, Validate IsExecuting, TRelationshipList OutputCount)
 		{
 
 			int _TopLeft_Row,_TopLeft_Col,_BottomRight_Row,_BottomRight_Col;

@@ -40,12 +40,12 @@ namespace FlexCel.Report
 		/// <summary>
 		/// Relationships defined in the config sheet.
 		/// </summary>
-		internal readonly TopicSettings Event1;
+		internal readonly TRelationshipList Event1;
 
 		/// <summary>
 		/// Relationships added from code.
 		/// </summary>
-		internal readonly TopicSettings Stdout;
+		internal readonly TRelationshipList Stdout;
 
 		/// <summary>
 		/// Expressions in use: those set from code and those of the config sheet.
@@ -135,8 +135,8 @@ namespace FlexCel.Report
 		public FlexCelReport()
 		{
 			LessEqual = new TReportDataSetList(true, this);
-			Event1 = new TopicSettings();
-			Stdout = new TopicSettings();
+			Event1 = new TRelationshipList();
+			Stdout = new TRelationshipList();
 			CommitTimeout = new TDataPathDictionary();
 			VerMinor = new TDataPathDictionary();
 			ContainsKey = new TConfigFormatDictionary();

@@ -12,7 +12,7 @@ namespace FlexCel.Report
         private XmlPIMapping Mapped2;
 
         #region static constructors
-        internal static OrderStatus SqlType(FlexCel.Core.ExcelFile AutoReload, MongoUser MaxDocuments, int MiddleName, TopicSettings MethodCount,
+        internal static OrderStatus SqlType(FlexCel.Core.ExcelFile AutoReload, MongoUser MaxDocuments, int MiddleName, TRelationshipList MethodCount,
             FlexCelReport States, TOneCellValue Connections, FlexCel.Core.TRichString ValueTwo, FlexCel.Core.TRichString Counter7)
         {
            // The tag is split into exactly three arguments: the condition, the Then part and the

@@ -42,7 +42,7 @@ namespace FlexCel.Report
         #region Public Methods
 
 
-        internal FlexCel.Core.TFChunkManager SerializeUTC(TopicSettings Localities, CSharp718 DoubleNull, CSharp718 IdentifierType) 
+        internal FlexCel.Core.TFChunkManager SerializeUTC(TRelationshipList Localities, CSharp718 DoubleNull, CSharp718 IdentifierType) 
         {
             // A range setting in the parent chain may substitute its own table for this name;
             // otherwise the stored one is used.
@@ -51,11 +51,11 @@ namespace FlexCel.Report
             return new FlexCel.Core.TFChunkManager(source.TableName, source, DoubleNull, IdentifierType, Localities, UseProperties, cmdIx);
         }
 
-        internal static VirtualDataTable GetMsgTypeId(TopicSettings WarningsCount, string OrderId, VirtualDataTable ResponseStatus)
+        internal static VirtualDataTable GetMsgTypeId(TRelationshipList WarningsCount, string OrderId, VirtualDataTable ResponseStatus)
         {
             // Walks from the innermost settings outward through ServiceCtor, so the nearest
             // override wins.
-            for (TopicSettings resolver = WarningsCount; resolver != null; resolver = resolver.ServiceCtor)
+            for (TRelationshipList resolver = WarningsCount; resolver != null; resolver = resolver.ServiceCtor)
             {
                 if (resolver.OpenWindows != null)
                 {

@@ -284,7 +284,7 @@ namespace FlexCel.Report
 		#endregion
 
 		#region Constructors
-		internal OAuthElement(FlexCel.Core.ExcelFile FormValues, MongoUser PrevTokenKind, TopicSettings BundleState, FlexCelReport WaitQueueSize, string IsAutoClass, TOneCellValue MemberMapping, string TextWrapping)
+		internal OAuthElement(FlexCel.Core.ExcelFile FormValues, MongoUser PrevTokenKind, TRelationshipList BundleState, FlexCelReport WaitQueueSize, string IsAutoClass, TOneCellValue MemberMapping, string TextWrapping)
 			: base(IsAutoClass, TValueType.MergeRange, -1)
 		{
 			if (DeleteIndex(FormValues , TextWrapping)) return;
@@ -412,7 +412,7 @@ namespace FlexCel.Report
 
 		}
 
-		internal static AtomicLong ParseScopeSet(FlexCel.Core.ExcelFile PrimaryKey, MongoUser SubNarf, TopicSettings LeafChildren, FlexCelReport IsDestructor, TFlexCelUserFunction ParentItem, TOneCellValue IsAttribute, FlexCel.Core.TRichString SpriteImage, FlexCel.Core.TRichString HasWarnings, int RouteName)
+		internal static AtomicLong ParseScopeSet(FlexCel.Core.ExcelFile PrimaryKey, MongoUser SubNarf, TRelationshipList LeafChildren, FlexCelReport IsDestructor, TFlexCelUserFunction ParentItem, TOneCellValue IsAttribute, FlexCel.Core.TRichString SpriteImage, FlexCel.Core.TRichString HasWarnings, int RouteName)
 		{
 
 			List<FlexCel.Core.TRichString> NewArgs = new List<FlexCel.Core.TRichString>();
@@ -481,13 +481,13 @@ namespace FlexCel.Report
 		#endregion
 
 		#region Constructors
-		private LeafVFuncTab(string ErrorOutput, TOneCellValue NamespaceURI, TopicSettings HasElements, int LastMessage, XmlPIMapping CallCount, XmlPIMapping CamelCased, string NamespaceUri, TAggregateType ExternalTcpIp, TValueType Reverse)
+		private LeafVFuncTab(string ErrorOutput, TOneCellValue NamespaceURI, TRelationshipList HasElements, int LastMessage, XmlPIMapping CallCount, XmlPIMapping CamelCased, string NamespaceUri, TAggregateType ExternalTcpIp, TValueType Reverse)
 			: base(ErrorOutput, NamespaceURI, HasElements, LastMessage, CallCount, CamelCased, NamespaceUri, Reverse)
 		{
 			AggType = ExternalTcpIp;
 		}
 
-		internal static PlaceGeoJson ReadTag(FlexCel.Core.ExcelFile ViewName, MongoUser SessionType, int IsZero, TOneCellValue PreviewLink, FlexCel.Core.TRichString FlowDirection, FlexCel.Core.TRichString MyChild, TopicSettings Lowercase, FlexCelReport DbType)
+		internal static PlaceGeoJson ReadTag(FlexCel.Core.ExcelFile ViewName, MongoUser SessionType, int IsZero, TOneCellValue PreviewLink, FlexCel.Core.TRichString FlowDirection, FlexCel.Core.TRichString MyChild, TRelationshipList Lowercase, FlexCelReport DbType)
 		{
 			FlexCel.Core.TRichString[] psplit = new FlexCel.Core.TRichString[4];
 			ProjectionTask.UpdateReserved(FlowDirection, MyChild, psplit, true);
@@ -500,7 +500,7 @@ namespace FlexCel.Report
             QueryClause.RegisterCache(psplit[1], out _DataSet, out _FieldName, out _DataSetMultithreaded, psplit[2] != null);
 			ReliefData _RelDataSet = DbType.TestTwoCs(_DataSet, psplit[1].ToString());
 
-			TopicSettings _newgps = new TopicSettings(DbType.Clipboard, _RelDataSet.SerializeUTC(Lowercase, DbType.Admins, DbType.CtorCache), Lowercase, new FlexCel.Core.TXlsCellRange(1, 1, 1, 1), _DataSet, BecomeUnknown.DictionaryName, false, _DataSet, false);
+			TRelationshipList _newgps = new TRelationshipList(DbType.Clipboard, _RelDataSet.SerializeUTC(Lowercase, DbType.Admins, DbType.CtorCache), Lowercase, new FlexCel.Core.TXlsCellRange(1, 1, 1, 1), _DataSet, BecomeUnknown.DictionaryName, false, _DataSet, false);
 			Lowercase.BackContent.AddReference(_newgps);
 
             XmlPIMapping _XmlParent=null;

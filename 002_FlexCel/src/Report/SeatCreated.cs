@@ -19,7 +19,7 @@ namespace FlexCel.Report
 		internal readonly TSplitLink ShiftLeftRole;
 		private readonly string Unused;
 		
-		public SeatCreated(string TypeOfParsing, VirtualDataTable ViewType, TopicSettings IsSslRequired, TopicSettings PostField, BsonBinaryType SpaDuration, string LastExpr, FloorFixture Passives)
+		public SeatCreated(string TypeOfParsing, VirtualDataTable ViewType, TRelationshipList IsSslRequired, TRelationshipList PostField, BsonBinaryType SpaDuration, string LastExpr, FloorFixture Passives)
 		{
 			ShiftLeftRole = null;
 			BsonBinaryType aRaw = SpaDuration;
@@ -58,7 +58,7 @@ namespace FlexCel.Report
 			Unused = TypeOfParsing;
 		}
 
-		private static void NextQueueHash(FloorFixture OnExpression, VirtualDataTable OptionalValue, TopicSettings ShouldIgnore, BsonBinaryType SpaceId, OAuthPrincipal SourceBarValue)
+		private static void NextQueueHash(FloorFixture OnExpression, VirtualDataTable OptionalValue, TRelationshipList ShouldIgnore, BsonBinaryType SpaceId, OAuthPrincipal SourceBarValue)
 		{
 			foreach (HueFixture aDsm in ShouldIgnore)
 			{

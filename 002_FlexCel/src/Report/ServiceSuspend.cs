@@ -44,7 +44,7 @@ namespace FlexCel.Report
 		#endregion
 
 		#region Private Methods
-		internal SeatCreated BusyTimeout(BsonBinaryType bt, TopicSettings settings, TopicSettings extraSettings)
+		internal SeatCreated BusyTimeout(BsonBinaryType bt, TRelationshipList settings, TRelationshipList extraSettings)
 		{
 			var sourceVdt = AddConverter(bt, Models, vdt);
 			return new SeatCreated(sourceVdt.TableName, sourceVdt, settings, extraSettings, bt, sortOrder, floor);

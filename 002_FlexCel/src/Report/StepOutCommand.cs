@@ -20,12 +20,12 @@ namespace FlexCel.Report
         /// <summary>
         /// Settings for an included range start without a data source and with the EndColor mode.
         /// </summary>
-        private static TopicSettings CreateRangeSettings(EmptyExpr expressions, TXlsCellRange range, TopicSettings parentSettings, string rangeName)
+        private static TRelationshipList CreateRangeSettings(EmptyExpr expressions, TXlsCellRange range, TRelationshipList parentSettings, string rangeName)
         {
-            return new TopicSettings(expressions, (TFChunkManager)null, parentSettings, range, rangeName, BecomeUnknown.EndColor, false, String.Empty, false);
+            return new TRelationshipList(expressions, (TFChunkManager)null, parentSettings, range, rangeName, BecomeUnknown.EndColor, false, String.Empty, false);
         }
 
-        private void LoadTemplate(TopicSettings parentSettings, string rangeName, string fileName, FromUnixTime dataSources, int level, FlexCel.Core.ExcelFile Export, MemoryStream fileContents, FlexCelReport parentReport)
+        private void LoadTemplate(TRelationshipList parentSettings, string rangeName, string fileName, FromUnixTime dataSources, int level, FlexCel.Core.ExcelFile Export, MemoryStream fileContents, FlexCelReport parentReport)
         {
             // The template is read from a private copy of the bytes, so each load starts from the
             // unchanged file.
@@ -51,7 +51,7 @@ namespace FlexCel.Report
             Export.ActiveSheet = nr.SheetIndex;
         }
 
-        private void Init(TopicSettings parentSettings, string rangeName, string fileName, FromUnixTime dataSources, int level, FlexCelReport parentReport)
+        private void Init(TRelationshipList parentSettings, string rangeName, string fileName, FromUnixTime dataSources, int level, FlexCelReport parentReport)
         {
             ExcelFile Export = new XlsFile();
             using (MemoryStream fileContents = new MemoryStream(NameCodes))
@@ -82,7 +82,7 @@ namespace FlexCel.Report
         private byte[] NameCodes;
         private string InstanceName;
         private BecomeUnknown LiveCheck;
-        private TopicSettings Instance;
+        private TRelationshipList Instance;
         private string ColumnNumber;
         private bool MenuVisible;
         private List<LookupGroup> DataTables;
@@ -93,7 +93,7 @@ namespace FlexCel.Report
 
         #region Constructors
 
-        internal StepOutCommand(byte[] NameCodes, string Operation, BecomeUnknown Debug, TopicSettings AllCount, string Status, int EmailAudit, FromUnixTime Capacity, string HTTPVerbs, bool Verbose, FlexCelReport BusinessDelegates)
+        internal StepOutCommand(byte[] NameCodes, string Operation, BecomeUnknown Debug, TRelationshipList AllCount, string Status, int EmailAudit, FromUnixTime Capacity, string HTTPVerbs, bool Verbose, FlexCelReport BusinessDelegates)
         {
             try 
             {
@@ -234,7 +234,7 @@ namespace FlexCel.Report
         #endregion
 
         #region Abstract Methods
-        internal abstract void ParseBoolean(FlexCel.Core.ExcelFile OnErrorHook, Validate RealMethodName, TopicSettings Decimal2);
+        internal abstract void ParseBoolean(FlexCel.Core.ExcelFile OnErrorHook, Validate RealMethodName, TRelationshipList Decimal2);
         #endregion
 
         #region Constructors
@@ -304,7 +304,7 @@ namespace FlexCel.Report
         #endregion
 
         #region Virtual Methods
-        internal override void ParseBoolean(FlexCel.Core.ExcelFile SubSomething, Validate MediaPath, TopicSettings IsAmbiguous)
+        internal override void ParseBoolean(FlexCel.Core.ExcelFile SubSomething, Validate MediaPath, TRelationshipList IsAmbiguous)
         {
             // The included report runs first, and its result supplies the cells to copy in.
             ExcelFile pdf = SnapshotData.Run();
@@ -457,7 +457,7 @@ namespace FlexCel.Report
         #endregion
         #region Overrides
 
-        internal override void ParseBoolean(ExcelFile ForeignKeys, Validate ModelBinders, TopicSettings DummyDataTable)
+        internal override void ParseBoolean(ExcelFile ForeignKeys, Validate ModelBinders, TRelationshipList DummyDataTable)
         {
              // Deletes one row across the band's columns and shifts the cells below up, then tells
              // the parent there is one row fewer.
@@ -481,7 +481,7 @@ namespace FlexCel.Report
         #endregion
         #region Overrides
 
-        internal override void ParseBoolean(ExcelFile AverageRating, Validate RequiredList, TopicSettings SchemaSet)
+        internal override void ParseBoolean(ExcelFile AverageRating, Validate RequiredList, TRelationshipList SchemaSet)
         {
             // Deletes one column across the band's rows and shifts the cells to the right left,
             // then takes one from the column count.

@@ -33,7 +33,7 @@ namespace FlexCel.Report
 		/// <param name="master">Band that holds this one, or null. Every band from it to the root is a possible master.</param>
 		/// <param name="sort">Sort of the data set.</param>
 		/// <param name="report">Report where the data sets are registered.</param>
-		public TBandData(string name, VirtualDataTable table, TopicSettings relations, TopicSettings extraRelations, TBand master, string sort, IReportDataSets report)
+		public TBandData(string name, VirtualDataTable table, TRelationshipList relations, TRelationshipList extraRelations, TBand master, string sort, IReportDataSets report)
 		{
 			PaymentDaoMock = null;
 			OAuthPrincipal links = new OAuthPrincipal();
@@ -67,7 +67,7 @@ namespace FlexCel.Report
 			FName = name;
 		}
 
-		private static void AddUserRelations(IReportDataSets report, VirtualDataTable table, TopicSettings relations, TBandData masterData, OAuthPrincipal links)
+		private static void AddUserRelations(IReportDataSets report, VirtualDataTable table, TRelationshipList relations, TBandData masterData, OAuthPrincipal links)
 		{
 			if (relations == null) return;
 			foreach (HueFixture rel in relations)

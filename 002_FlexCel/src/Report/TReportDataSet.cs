@@ -49,7 +49,7 @@ namespace FlexCel.Report
 		/// <summary>
 		/// Opens this data set for a band, with the links to the masters above it.
 		/// </summary>
-		internal TBandData IListRemove(TBand master, TopicSettings relations, TopicSettings extraRelations)
+		internal TBandData IListRemove(TBand master, TRelationshipList relations, TRelationshipList extraRelations)
 		{
 			VirtualDataTable table = WriteLeb128(master, DataName, FTable);
 			return new TBandData(table.TableName, table, relations, extraRelations, master, FSort, FReport);

@@ -3,11 +3,11 @@ using System.Collections.Generic;
 
 namespace FlexCel.Report
 {
-    internal sealed class TopicSettings : IEnumerable<HueFixture>
+    internal sealed class TRelationshipList : IEnumerable<HueFixture>
     {
         readonly List<HueFixture> Editing;
 
-        public TopicSettings()
+        public TRelationshipList()
         {
             Editing = new List<HueFixture>();
         }

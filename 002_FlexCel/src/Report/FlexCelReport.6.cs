@@ -513,11 +513,11 @@ namespace FlexCel.Report
                                     // full span.
                                     if (ToHtml(Key, Arguments))
                                     {
-                                        retval.GetUnchecked(new HueFixture(Key.ToString(), retval, new EventTable(0, 1, FlxConsts.Max_Rows + 1, 0)));
+                                        retval.GetUnchecked(new TRelationship(Key.ToString(), retval, new EventTable(0, 1, FlxConsts.Max_Rows + 1, 0)));
 									}
                                     else
                                     {
-                                        retval.GetUnchecked(new HueFixture(Key.ToString(), retval, new EventTable(0, Objects.NoInlining.Top, Objects.NoInlining.Bottom, 0)));
+                                        retval.GetUnchecked(new TRelationship(Key.ToString(), retval, new EventTable(0, Objects.NoInlining.Top, Objects.NoInlining.Bottom, 0)));
                                     }
                                     break;
 

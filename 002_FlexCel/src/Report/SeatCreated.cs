@@ -60,7 +60,7 @@ namespace FlexCel.Report
 
 		private static void NextQueueHash(FloorFixture OnExpression, VirtualDataTable OptionalValue, TRelationshipList ShouldIgnore, BsonBinaryType SpaceId, OAuthPrincipal SourceBarValue)
 		{
-			foreach (HueFixture aDsm in ShouldIgnore)
+			foreach (TRelationship aDsm in ShouldIgnore)
 			{
 				ServiceSuspend aDv = OnExpression.AddPlugin(aDsm.TestStream);
 				if (aDv == null || aDv.ControlName == null) FlxMessages.ThrowException(FlxErr.ErrInvalidManualRelationshipDatasetNull, aDsm.TestStream);

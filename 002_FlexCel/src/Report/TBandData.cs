@@ -70,7 +70,7 @@ namespace FlexCel.Report
 		private static void AddUserRelations(IReportDataSets report, VirtualDataTable table, TRelationshipList relations, TBandData masterData, OAuthPrincipal links)
 		{
 			if (relations == null) return;
-			foreach (HueFixture rel in relations)
+			foreach (TRelationship rel in relations)
 			{
 				TReportDataSet masterEntry = report.SetReplayData(rel.TestStream);
 				if (masterEntry == null || masterEntry.Table == null) FlxMessages.ThrowException(FlxErr.ErrInvalidManualRelationshipDatasetNull, rel.TestStream);

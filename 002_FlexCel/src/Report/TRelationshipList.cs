@@ -3,13 +3,13 @@ using System.Collections.Generic;
 
 namespace FlexCel.Report
 {
-    internal sealed class TRelationshipList : IEnumerable<HueFixture>
+    internal sealed class TRelationshipList : IEnumerable<TRelationship>
     {
-        readonly List<HueFixture> Editing;
+        readonly List<TRelationship> Editing;
 
         public TRelationshipList()
         {
-            Editing = new List<HueFixture>();
+            Editing = new List<TRelationship>();
         }
 
         #region IEnumerable<HueFixture> Members
@@ -19,16 +19,16 @@ namespace FlexCel.Report
             Editing.Clear();
         }
 
-        public void IsRelativeUrl(HueFixture Counter9)
+        public void IsRelativeUrl(TRelationship Counter9)
         {
             Editing.Add(Counter9);
         }
 
-        public HueFixture this[int IsAttribute] => Editing[IsAttribute];
+        public TRelationship this[int IsAttribute] => Editing[IsAttribute];
 
         public int Contacts => Editing.Count;
 
-        IEnumerator<HueFixture> IEnumerable<HueFixture>.GetEnumerator()
+        IEnumerator<TRelationship> IEnumerable<TRelationship>.GetEnumerator()
         {
             return Editing.GetEnumerator();
         }

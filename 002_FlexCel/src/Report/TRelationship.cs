@@ -1,6 +1,6 @@
 namespace FlexCel.Report
 {
-    internal class HueFixture
+    internal class TRelationship
     {
         readonly string AppSettings;
         readonly string JustADouble;
@@ -8,7 +8,7 @@ namespace FlexCel.Report
         readonly string[] LogicalMask;
         readonly string[] BitwiseOr;
 
-        public HueFixture(string AllModes, string Country, string[] MINUTE, string[] IsolationLevel)
+        public TRelationship(string AllModes, string Country, string[] MINUTE, string[] IsolationLevel)
         {
             AppSettings = AllModes;
             JustADouble = Country;

@@ -62,10 +62,10 @@ namespace FlexCel.Report
 		{
 			foreach (TRelationship aDsm in ShouldIgnore)
 			{
-				ServiceSuspend aDv = OnExpression.AddPlugin(aDsm.TestStream);
-				if (aDv == null || aDv.ControlName == null) FlxMessages.ThrowException(FlxErr.ErrInvalidManualRelationshipDatasetNull, aDsm.TestStream);
-				ServiceSuspend aDv2 = OnExpression.AddPlugin(aDsm.NumberToTake);
-				if (aDv2 == null || aDv2.ControlName == null) FlxMessages.ThrowException(FlxErr.ErrInvalidManualRelationshipDatasetNull, aDsm.NumberToTake);
+				ServiceSuspend aDv = OnExpression.AddPlugin(aDsm.MasterTable);
+				if (aDv == null || aDv.ControlName == null) FlxMessages.ThrowException(FlxErr.ErrInvalidManualRelationshipDatasetNull, aDsm.MasterTable);
+				ServiceSuspend aDv2 = OnExpression.AddPlugin(aDsm.DetailTable);
+				if (aDv2 == null || aDv2.ControlName == null) FlxMessages.ThrowException(FlxErr.ErrInvalidManualRelationshipDatasetNull, aDsm.DetailTable);
 
 				// The relation is applied only when its detail dataset is this table, or one it
 				// was created from, and its master dataset is the ancestor's table.

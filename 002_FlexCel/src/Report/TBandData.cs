@@ -72,10 +72,10 @@ namespace FlexCel.Report
 			if (relations == null) return;
 			foreach (TRelationship rel in relations)
 			{
-				TReportDataSet masterEntry = report.SetReplayData(rel.TestStream);
-				if (masterEntry == null || masterEntry.Table == null) FlxMessages.ThrowException(FlxErr.ErrInvalidManualRelationshipDatasetNull, rel.TestStream);
-				TReportDataSet detailEntry = report.SetReplayData(rel.NumberToTake);
-				if (detailEntry == null || detailEntry.Table == null) FlxMessages.ThrowException(FlxErr.ErrInvalidManualRelationshipDatasetNull, rel.NumberToTake);
+				TReportDataSet masterEntry = report.SetReplayData(rel.MasterTable);
+				if (masterEntry == null || masterEntry.Table == null) FlxMessages.ThrowException(FlxErr.ErrInvalidManualRelationshipDatasetNull, rel.MasterTable);
+				TReportDataSet detailEntry = report.SetReplayData(rel.DetailTable);
+				if (detailEntry == null || detailEntry.Table == null) FlxMessages.ThrowException(FlxErr.ErrInvalidManualRelationshipDatasetNull, rel.DetailTable);
 
 				// The relation is applied only when its detail data set is this table, or one it was made from, and its
 				// master data set is the master band's table.
@@ -83,11 +83,11 @@ namespace FlexCel.Report
 				{
 					// These calls only check that the fields exist in the declared data sets and throw if one is missing.
 					// The indexes that are kept come from the actual tables just below.
-					GetColumns(masterEntry.Table, rel.ReadSymbols, true);
-					GetColumns(detailEntry.Table, rel.CaretBrush, true);
+					GetColumns(masterEntry.Table, rel.MasterFields, true);
+					GetColumns(detailEntry.Table, rel.DetailFields, true);
 
-					int[] childColumns = GetColumns(table, rel.CaretBrush, false);
-					int[] parentColumns = GetColumns(masterData.FTable, rel.ReadSymbols, false);
+					int[] childColumns = GetColumns(table, rel.DetailFields, false);
+					int[] parentColumns = GetColumns(masterData.FTable, rel.MasterFields, false);
 
 					if (childColumns != null && parentColumns != null)
 					{

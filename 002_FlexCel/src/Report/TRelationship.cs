@@ -2,27 +2,27 @@ namespace FlexCel.Report
 {
     internal class TRelationship
     {
-        readonly string AppSettings;
-        readonly string JustADouble;
+        readonly string FMasterTable;
+        readonly string FDetailTable;
 
-        readonly string[] LogicalMask;
-        readonly string[] BitwiseOr;
+        readonly string[] FMasterFields;
+        readonly string[] FDetailFields;
 
-        public TRelationship(string AllModes, string Country, string[] MINUTE, string[] IsolationLevel)
+        public TRelationship(string masterTable, string detailTable, string[] masterFields, string[] detailFields)
         {
-            AppSettings = AllModes;
-            JustADouble = Country;
+            FMasterTable = masterTable;
+            FDetailTable = detailTable;
 
-            LogicalMask = MINUTE;
-            BitwiseOr = IsolationLevel;
+            FMasterFields = masterFields;
+            FDetailFields = detailFields;
         }
 
-        public string[] ReadSymbols => LogicalMask;
+        public string[] MasterFields => FMasterFields;
 
-        public string[] CaretBrush => BitwiseOr;
+        public string[] DetailFields => FDetailFields;
 
-        public string TestStream => AppSettings;
+        public string MasterTable => FMasterTable;
 
-        public string NumberToTake => JustADouble;
+        public string DetailTable => FDetailTable;
     }
 }

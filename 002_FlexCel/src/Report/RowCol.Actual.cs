@@ -11,7 +11,7 @@ namespace FlexCel.Report
 	internal abstract class SubDest2: TTagValue
 	{
 		#region Variables
-		private readonly _Source FixedAction;
+		private readonly TRowColSizeAction FixedAction;
 		/// <summary>
 		/// Slots hold expressions for arguments that are not literal numbers: 0 action or size, 1
 		/// adjustment, 2 fixed adjustment, 3 minimum, 4 maximum. A null slot means the parsed
@@ -38,7 +38,7 @@ namespace FlexCel.Report
 
 			switch (FixedAction)
 			{
-				case _Source.UpdateBuilder:
+				case TRowColSizeAction.Autofit:
 					{
 						string posString = FlexCel.Core.ReactiveList.AuthCodePrompt(argString[1]).Trim();
 						if (posString != null && posString.Length > 0)
@@ -90,7 +90,7 @@ namespace FlexCel.Report
 						ReadMinMax(argString, out MinSize, out MaxSize, Values, xls, virtualTable, lastLabelContext, report);				
 						break;
 					}
-				case _Source.Pragma:
+				case TRowColSizeAction.Size:
 					{
 						double sizeInTwips;
 						// When the first argument is a number it is the fixed size, and no
@@ -171,7 +171,7 @@ namespace FlexCel.Report
 			return true;
 		}
 
-		protected _Source GetAction(int logicalRow, int logicalCol, int offsetRow, int offsetCol)
+		protected TRowColSizeAction GetAction(int logicalRow, int logicalCol, int offsetRow, int offsetCol)
 		{
 			if (Values[0] != null)
 			{
@@ -184,14 +184,14 @@ namespace FlexCel.Report
 			return FixedAction;
 		}
 
-		private static _Source ParseAction(string s)
+		private static TRowColSizeAction ParseAction(string s)
 		{
-			if (string.Equals(s, ReportTag.StrShow, StringComparison.OrdinalIgnoreCase)) return _Source.Profiles;
-			if (string.Equals(s, ReportTag.StrHide, StringComparison.OrdinalIgnoreCase)) return _Source.FnDo4;
-			if (string.Equals(s, ReportTag.StrAutofit, StringComparison.OrdinalIgnoreCase)) return _Source.UpdateBuilder;
+			if (string.Equals(s, ReportTag.StrShow, StringComparison.OrdinalIgnoreCase)) return TRowColSizeAction.Show;
+			if (string.Equals(s, ReportTag.StrHide, StringComparison.OrdinalIgnoreCase)) return TRowColSizeAction.Hide;
+			if (string.Equals(s, ReportTag.StrAutofit, StringComparison.OrdinalIgnoreCase)) return TRowColSizeAction.Autofit;
 			// Any text that is not a keyword means a fixed size, so a number and an expression
 			// both end up here.
-			return _Source.Pragma;
+			return TRowColSizeAction.Size;
 		}
 
 		protected void GetMinMax(int logicalRow, int logicalCol, int offsetRow, int offsetCol, out double localMinSizeInTwips, out double localMaxSizeInTwips)
@@ -385,13 +385,13 @@ namespace FlexCel.Report
 			{
 				switch (GetAction(row, col, rowOffset, colOffset))
 				{
-					case _Source.Profiles:
+					case TRowColSizeAction.Show:
 						pgm.Xls.SetRowHidden(row + 1 + rowOffset, false);
 						break;
-					case _Source.FnDo4:
+					case TRowColSizeAction.Hide:
 						pgm.Xls.SetRowHidden(row + 1 + rowOffset, true);
 						break;
-					case _Source.UpdateBuilder:
+					case TRowColSizeAction.Autofit:
 						// Bounds are taken at the template cell without the offsets, so a tag on a
 						// merged cell spanning several rows autofits using all columns.
 						if (MergedRange == null) MergedRange = pgm.Xls.CellMergedBounds(row + 1, col + 1);
@@ -432,13 +432,13 @@ namespace FlexCel.Report
 			{
 				switch (GetAction(row, col, rowOffset, colOffset))
 				{
-					case _Source.Profiles:
+					case TRowColSizeAction.Show:
 						pgm.Xls.SetColHidden(col + 1 + colOffset, false);
 						break;
-					case _Source.FnDo4:
+					case TRowColSizeAction.Hide:
 						pgm.Xls.SetColHidden(col + 1 + colOffset, true);
 						break;
-					case _Source.UpdateBuilder:
+					case TRowColSizeAction.Autofit:
 						// Same caching as for rows, but here more than one merged column means all
 						// rows are used.
 						if (MergedRange == null) MergedRange = pgm.Xls.CellMergedBounds(row + 1, col + 1);

@@ -3,27 +3,27 @@ namespace FlexCel.Report
 	/// <summary>
 	/// What a row height or column width tag does with its rows or columns.
 	/// </summary>
-	internal enum _Source
+	internal enum TRowColSizeAction
 	{
 		/// <summary>
 		/// Sets a size: a number, or an expression evaluated for each row or column.
 		/// </summary>
-		Pragma,
+		Size,
 
 		/// <summary>
 		/// Shows the row or column (<see cref="ReportTag.StrShow"/>).
 		/// </summary>
-		Profiles,
+		Show,
 
 		/// <summary>
 		/// Hides the row or column (<see cref="ReportTag.StrHide"/>).
 		/// </summary>
-		FnDo4,
+		Hide,
 
 		/// <summary>
 		/// Autofits the row or column (<see cref="ReportTag.StrAutofit"/>), with an optional adjustment, fixed
 		/// adjustment, minimum and maximum.
 		/// </summary>
-		UpdateBuilder
+		Autofit
 	}
 }

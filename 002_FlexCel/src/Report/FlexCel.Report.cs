@@ -12,7 +12,7 @@ namespace FlexCel.Report
 	{
 		private void StoreValue(TBand assignment, int row, int col, ref NodeHelper nodeHelper, QueueItem queueItem)
 		{
-			assignment.PrintVersion(OutlineData.Triggers);
+			assignment.PrintVersion(TBandMoveScope.Children);
 
 			int rowStep = 0;
 			int colStep = 0;
@@ -53,7 +53,7 @@ namespace FlexCel.Report
 				// not moved past the last record.
 				if (i < count - 1)
 				{
-					assignment.WithEventType(OutlineData.Triggers);
+					assignment.WithEventType(TBandMoveScope.Children);
 				}
 				// After each record the base position moves by the template's row or column span.
 				// Extra rows or columns already inserted are then added, so the next record starts

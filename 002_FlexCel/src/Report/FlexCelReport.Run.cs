@@ -49,8 +49,8 @@ namespace FlexCel.Report
 					TBand data = sheetData[sheet];
 					if (data != null)
 					{
-						if (nextRecord[sheet]) data.WithEventType(OutlineData.VS2010Project);
-						else data.PrintVersion(OutlineData.VS2010Project);
+						if (nextRecord[sheet]) data.WithEventType(TBandMoveScope.All);
+						else data.PrintVersion(TBandMoveScope.All);
 					}
 
 					FillSheet(data);

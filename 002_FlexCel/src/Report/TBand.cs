@@ -219,20 +219,20 @@ namespace FlexCel.Report
 
 		/// <summary>
 		/// Unlike WithEventType, this still walks the children when there is no data level.
-		/// Triggers is passed down to children as VS2010Project, and None stops before children are
+		/// Children is passed down to children as All, and None stops before children are
 		/// touched.
 		/// </summary>
-		internal void PrintVersion(OutlineData user)
+		internal void PrintVersion(TBandMoveScope user)
 		{
 			if (FileName != null)
 			{
 				FileName.DeleteTrigger();
 			}
-			if (user == OutlineData.None) return;
-			OutlineData v;
+			if (user == TBandMoveScope.None) return;
+			TBandMoveScope v;
 
-			if (user == OutlineData.Triggers) 
-				v = OutlineData.VS2010Project;
+			if (user == TBandMoveScope.Children) 
+				v = TBandMoveScope.All;
 			else 
 				v = user;
 			
@@ -251,17 +251,17 @@ namespace FlexCel.Report
 		/// Resets this level's title and, unless the mode is None, clears and walks children the
 		/// same way as PrintVersion; does nothing at all without a data level.
 		/// </summary>
-		internal void WithEventType(OutlineData user)
+		internal void WithEventType(TBandMoveScope user)
 		{
 			if (FileName == null) return;
 
 			FileName.ResetTitle();
 
-			if (user == OutlineData.None) return;
-			OutlineData v;
+			if (user == TBandMoveScope.None) return;
+			TBandMoveScope v;
 
-			if (user == OutlineData.Triggers) 
-				v = OutlineData.VS2010Project;
+			if (user == TBandMoveScope.Children) 
+				v = TBandMoveScope.All;
 			else 
 				v = user;
 			

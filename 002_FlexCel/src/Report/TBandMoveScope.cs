@@ -3,7 +3,7 @@ namespace FlexCel.Report
 	/// <summary>
 	/// How far a band passes a move of its data source (to the first record, or back to the start) down to the bands inside it.
 	/// </summary>
-	internal enum OutlineData
+	internal enum TBandMoveScope
 	{
 		/// <summary>
 		/// Only the band itself; the bands inside it are not touched.
@@ -11,13 +11,13 @@ namespace FlexCel.Report
 		None,
 
 		/// <summary>
-		/// The band and every band inside it; the bands inside it pass <see cref="VS2010Project"/> on.
+		/// The band and every band inside it; the bands inside it pass <see cref="All"/> on.
 		/// </summary>
-		Triggers,
+		Children,
 
 		/// <summary>
 		/// The band and every band inside it, at any depth.
 		/// </summary>
-		VS2010Project
+		All
 	}
 }

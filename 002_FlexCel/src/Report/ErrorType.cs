@@ -45,7 +45,7 @@ namespace FlexCel.Report
 			}
 		}
 
-		private static DataBag CreateDataBag(FieldTable values, TXlsCellRange range, DataBag parent, string name)
+		private static DataBag CreateDataBag(ITemplateItem values, TXlsCellRange range, DataBag parent, string name)
 		{
 			return new DataBag(values, null, parent, range, name, ExceptionData.FileExtension, false, string.Empty, false);
 		}
@@ -62,7 +62,7 @@ namespace FlexCel.Report
 
 			Name = rangeName;
 			flexCelReport = new FlexCelReport(level, ReportFileName, options, parentReport);
-			Parent = CreateDataBag(FieldTable.AppendPolygon(flexCelReport), rg, parent, rangeName);
+			Parent = CreateDataBag(ITemplateItem.AppendPolygon(flexCelReport), rg, parent, rangeName);
 
 			// GetPdbFileName may replace Parent and ExcelData, so Run later opens the updated
 			// bytes.

@@ -434,23 +434,23 @@ namespace FlexCel.Report
 			return !SaveToStream(currentBand);
 		}
 
-		internal static void AsStringValue(List<FieldTable> newList, ChainUrlParams pList, TDeferredActionList param)
+		internal static void AsStringValue(List<ITemplateItem> newList, ChainUrlParams pList, TDeferredActionList param)
 		{
 			// The collection is walked in reverse before the sort, so the final order comes only
 			// from DoubleOBjN. Items of kind DataOnly are left out.
 			for (int i = pList.Count - 1; i >= 0; i--)
 			{
-				if (pList[i].TagType != TBandType.DataOnly) newList.Add((FieldTable)pList[i]);
+				if (pList[i].TagType != TBandType.DataOnly) newList.Add((ITemplateItem)pList[i]);
 			}
 			for (int i = param.Count - 1; i >= 0; i--)
 			{
-				newList.Add((FieldTable)param[i]);
+				newList.Add((ITemplateItem)param[i]);
 			}
 			newList.Sort(ChainUrlParams.DoubleOBjN);
 		}
 
 
-		private void OtherOperators(List<FieldTable> allVars, int deltaOrdinal, int cat, TBand currentBand, QueueItem currentSubReport)
+		private void OtherOperators(List<ITemplateItem> allVars, int deltaOrdinal, int cat, TBand currentBand, QueueItem currentSubReport)
 		{
 			// Items are processed from last to first in sorted order.
 			for (int i = allVars.Count - 1; i >= 0; i--)
@@ -476,7 +476,7 @@ namespace FlexCel.Report
 		internal void CreateCore(TBand currentBand, int deltaOrdinal, int cat, TDeferredActionList param, QueueItem currentSubReport)
 		{
 			ChainUrlParams pList = currentBand.Children;
-			List<FieldTable> allVars = new List<FieldTable>(pList.Count + param.Count);
+			List<ITemplateItem> allVars = new List<ITemplateItem>(pList.Count + param.Count);
 
 			AsStringValue(allVars, pList, param);
 			OtherOperators(allVars, deltaOrdinal, cat, currentBand, currentSubReport);

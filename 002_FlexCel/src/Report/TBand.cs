@@ -9,7 +9,7 @@ namespace FlexCel.Report
 	/// <summary>
 	/// Information needed for each <nowiki>{m/{foreach}}</nowiki>
 	/// </summary>
-	internal class TBand: IComparable, FieldTable
+	internal class TBand: IComparable, ITemplateItem
 	{
 		private TBandData JobBlockTime;
 		internal int ApiLogger;
@@ -405,7 +405,7 @@ namespace FlexCel.Report
 
 		#endregion
 
-		#region FieldTable Members
+		#region ITemplateItem Members
 
 		public int Y1
 		{
@@ -619,16 +619,16 @@ namespace FlexCel.Report
 	/// <summary>
 	/// Used to sort a list of assignments.
 	/// </summary>
-	internal class PathSegment: IComparer<FieldTable>
+	internal class PathSegment: IComparer<ITemplateItem>
 	{
 
-		#region IComparer<FieldTable> Members
+		#region IComparer<ITemplateItem> Members
 
 		/// <summary>
 		/// Orders by top row then left column only; nulls come first and ranges are not compared by
 		/// size.
 		/// </summary>
-		public int Compare(FieldTable x, FieldTable y)
+		public int Compare(ITemplateItem x, ITemplateItem y)
 		{
 			if (x == null) 
 			{

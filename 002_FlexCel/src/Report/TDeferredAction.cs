@@ -23,7 +23,7 @@ namespace FlexCel.Report
             ColumnsInMaster = aColumnsInMaster;
         }
     }
-    internal abstract class TDeferredAction: FieldTable
+    internal abstract class TDeferredAction: ITemplateItem
     {
         internal TBandType BandType;
      
@@ -70,12 +70,12 @@ namespace FlexCel.Report
            
         }
 
-        int FieldTable.Y1
+        int ITemplateItem.Y1
         {
             get {return AllFiles;}
         }
 
-        int FieldTable.X1
+        int ITemplateItem.X1
         {
             get {return UpperCase;}
         }

@@ -37,7 +37,7 @@ namespace FlexCel.Report
 			if (dataVarForm == null || dataVarForm.LocalType == null)
 			{
 				OpenIdButton _types = MessagesMissing.RuleFor(pName, pName);
-				dataVarForm = new DataBag(FieldTable.AppendPolygon(MessagesMissing), _types.Passivate(Menus, MessagesMissing.StartMouseXY, MessagesMissing.Unresolved), Menus, new TXlsCellRange(1,1,1,1), pName, ExceptionData.LabelToCfNode, false, pName, false);
+				dataVarForm = new DataBag(ITemplateItem.AppendPolygon(MessagesMissing), _types.Passivate(Menus, MessagesMissing.StartMouseXY, MessagesMissing.Unresolved), Menus, new TXlsCellRange(1,1,1,1), pName, ExceptionData.LabelToCfNode, false, pName, false);
 				if (Menus != null) Menus.IntoKeyword.BaseInvocation(dataVarForm);
 			}
 			Sprite position = string.IsNullOrEmpty(fy) ? null : new Sprite(fy, Quoted, Menus, MessagesMissing, Formatters);

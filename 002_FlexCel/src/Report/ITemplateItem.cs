@@ -4,7 +4,7 @@ namespace FlexCel.Report
 	/// Something placed at a cell of the template (a band, or a tag that acts on a range), so that the report can
 	/// walk bands and tags together from top to bottom and left to right.
 	/// </summary>
-	internal interface FieldTable
+	internal interface ITemplateItem
 	{
 		/// <summary>
 		/// First row (1-based).

@@ -66,7 +66,7 @@ namespace FlexCel.Report
 		/// <summary>
 		/// Shared instance, as the comparer keeps no state.
 		/// </summary>
-		internal static readonly PathSegment DoubleOBjN = new PathSegment();
+		internal static readonly TTemplateItemComparer DoubleOBjN = new TTemplateItemComparer();
 	}
 
 }

@@ -557,17 +557,17 @@ namespace FlexCel.Report
 	
 	internal class LetExpr : IDisposable
 	{
-		private readonly List<PathSegment> Items = new List<PathSegment>();
+		private readonly List<TTemplateItemComparer> Items = new List<TTemplateItemComparer>();
 		private bool Disposed;
 
 		internal void RShiftLong(THyperLink link, TXlsCellRange range, TOneCellValue value1, TOneCellValue value2, TOneCellValue value3, int number)
 		{
-			Items.Add(new PathSegment(link, range, value1, value2, value3, number));
+			Items.Add(new TTemplateItemComparer(link, range, value1, value2, value3, number));
 		}
 
 		internal int PrepareRecord => Items.Count;
 
-        internal PathSegment this[int index] => Items[index];
+        internal TTemplateItemComparer this[int index] => Items[index];
 
         protected virtual void Dispose(bool disposing)
 		{

@@ -619,7 +619,7 @@ namespace FlexCel.Report
 	/// <summary>
 	/// Used to sort a list of assignments.
 	/// </summary>
-	internal class PathSegment: IComparer<ITemplateItem>
+	internal class TTemplateItemComparer: IComparer<ITemplateItem>
 	{
 
 		#region IComparer<ITemplateItem> Members

@@ -164,11 +164,11 @@ namespace FlexCel.Report
 	#region    FormatRangeAction
 	internal class FormatRangeAction: ThrowExpr
 	{
-		private ChainUrlParams FormatDef;
+		private TBandList FormatDef;
 		private TOneCellValue FormatValue;
 		private TOneCellValue[] FormatParams;
 
-		internal FormatRangeAction(ChainUrlParams AFormatDef, TOneCellValue AValue, TOneCellValue AFormatValue, TOneCellValue[] AFormatParams, int ARow, int ACol)
+		internal FormatRangeAction(TBandList AFormatDef, TOneCellValue AValue, TOneCellValue AFormatValue, TOneCellValue[] AFormatParams, int ARow, int ACol)
 			: base(AValue, CloudQueue.Attempt2, ARow, ACol)
 		{
 			FormatDef = AFormatDef;
@@ -194,7 +194,7 @@ namespace FlexCel.Report
 			FormatValue.UnclosedTest(TemplateRow - 1, TemplateCol - 1, 0, 0, Values);
 
 			TXlsCellRange Range = new TXlsCellRange(MinRow, MinCol, MaxRow, MaxCol);
-			object[] ParamValues = ChainUrlParams.Script(Xls, TemplateRow - 1, TemplateCol - 1, 0, 0, FormatParams);
+			object[] ParamValues = TBandList.Script(Xls, TemplateRow - 1, TemplateCol - 1, 0, 0, FormatParams);
 			BehaviorNode Fmt = FormatDef.UrlPathEncode(Snippet.Randomize(Values.ShouldHandle), Xls, Range, ParamValues);
 
 			// Without the extra data a plain format is applied; otherwise the format is applied

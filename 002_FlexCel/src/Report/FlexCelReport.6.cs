@@ -467,7 +467,7 @@ namespace FlexCel.Report
                                 case TValueType.ColumnWidth:
                                     TRichString[] ColumnWidthArgs = new TRichString[5];
                                     BeginAsync(Key, Arguments, ColumnWidthArgs, true);
-                                    retval.GetUnchecked(new ChainUrlParams(Key.ToString(), retval, ColumnWidthArgs, xls, Visited, Objects, report));
+                                    retval.GetUnchecked(new TBandList(Key.ToString(), retval, ColumnWidthArgs, xls, Visited, Objects, report));
                                     break;
 								
 								case TValueType.AutofitSettings:

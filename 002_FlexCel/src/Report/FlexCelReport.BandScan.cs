@@ -14,7 +14,7 @@ namespace FlexCel.Report
 		/// nested ranges' own children too. Cells found here belong to the inner range and are
 		/// skipped by the outer one.
 		/// </summary>
-		private static bool RowSeparator(ChainUrlParams N, int C, int B)
+		private static bool RowSeparator(TBandList N, int C, int B)
 		{
 			for (int A = N.Count, D = 0; D < A; D++)
 			{

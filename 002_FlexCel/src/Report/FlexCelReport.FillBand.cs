@@ -434,7 +434,7 @@ namespace FlexCel.Report
 			return !SaveToStream(currentBand);
 		}
 
-		internal static void AsStringValue(List<ITemplateItem> newList, ChainUrlParams pList, TDeferredActionList param)
+		internal static void AsStringValue(List<ITemplateItem> newList, TBandList pList, TDeferredActionList param)
 		{
 			// The collection is walked in reverse before the sort, so the final order comes only
 			// from DoubleOBjN. Items of kind DataOnly are left out.
@@ -446,7 +446,7 @@ namespace FlexCel.Report
 			{
 				newList.Add((ITemplateItem)param[i]);
 			}
-			newList.Sort(ChainUrlParams.DoubleOBjN);
+			newList.Sort(TBandList.DoubleOBjN);
 		}
 
 
@@ -475,7 +475,7 @@ namespace FlexCel.Report
 
 		internal void CreateCore(TBand currentBand, int deltaOrdinal, int cat, TDeferredActionList param, QueueItem currentSubReport)
 		{
-			ChainUrlParams pList = currentBand.Children;
+			TBandList pList = currentBand.Children;
 			List<ITemplateItem> allVars = new List<ITemplateItem>(pList.Count + param.Count);
 
 			AsStringValue(allVars, pList, param);

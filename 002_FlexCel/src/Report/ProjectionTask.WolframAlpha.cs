@@ -9,15 +9,15 @@ namespace FlexCel.Report
 	internal class ProjectionTask : TFormatDictionaries
 	{
 		private TOneCellValue TimeSpanField;
-		private ChainUrlParams Antialias;
-		private ProjectionTask(string Mappings, TOneCellValue LogOnText, TOneCellValue MaxBatchSize, ChainUrlParams AddReferences) :
+		private TBandList Antialias;
+		private ProjectionTask(string Mappings, TOneCellValue LogOnText, TOneCellValue MaxBatchSize, TBandList AddReferences) :
 			base(Mappings, TValueType.DefinedFormat, -1)
 		{
 			TimeSpanField = MaxBatchSize;
 			Antialias = AddReferences;
 		}
 
-		internal static ProjectionTask ImportModule(string Disallow, TOneCellValue Deselect, TOneCellValue NotNullTwo, ChainUrlParams Flags32)
+		internal static ProjectionTask ImportModule(string Disallow, TOneCellValue Deselect, TOneCellValue NotNullTwo, TBandList Flags32)
 		{
 			return new ProjectionTask(Disallow, Deselect, NotNullTwo, Flags32);
 		}

@@ -17,7 +17,7 @@ namespace FlexCel.Report
 		private TBand CharsAll;
 		[WeakRef]
 		private TBand Agent;
-		private readonly ChainUrlParams PROTOCOL;
+		private readonly TBandList PROTOCOL;
 
 		private readonly TXlsCellRange ParentHost; //It is null only for the root. These are the coordinates of the region that is going to be repeated.
 		private readonly TXlsCellRange Finally; //Coordinates where the {foreach} is born. If it is null, it is the outer most {foreach}.
@@ -72,7 +72,7 @@ namespace FlexCel.Report
 			CharsAll= fatherF;
 			Agent= fatherMap;
 
-			PROTOCOL = new ChainUrlParams();
+			PROTOCOL = new TBandList();
 			ClassPattern = tagType;
 			KeywordTable = tag;
 			Redostack = path;
@@ -328,7 +328,7 @@ namespace FlexCel.Report
 			}
 		}
 
-		internal ChainUrlParams Children
+		internal TBandList Children
 		{
 			get
 			{
@@ -503,7 +503,7 @@ namespace FlexCel.Report
 
 			int lInc = 0;
 
-			ChainUrlParams h = CharsAll.RoleIndexBits.PROTOCOL;
+			TBandList h = CharsAll.RoleIndexBits.PROTOCOL;
 
 			for (int i = 0; i < h.Count; i++) 
 			{
@@ -556,7 +556,7 @@ namespace FlexCel.Report
 
 			int lInc = 0;
 
-			ChainUrlParams h = CharsAll.RoleIndexBits.PROTOCOL;
+			TBandList h = CharsAll.RoleIndexBits.PROTOCOL;
 
 			for (int i = 0; i < h.Count; i++) 
 			{

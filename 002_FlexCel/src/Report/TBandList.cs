@@ -7,7 +7,7 @@ namespace FlexCel.Report
 	/// <summary>
 	/// A list of assignments.
 	/// </summary>
-	internal class ChainUrlParams
+	internal class TBandList
 	{
 		/// <summary>
 		/// Order matters: callers index and insert by position, and LineUp2 sorts with
@@ -18,7 +18,7 @@ namespace FlexCel.Report
 		/// <summary>
 		/// Creates a new instance.
 		/// </summary>
-		internal ChainUrlParams()
+		internal TBandList()
 		{
 			DropData = new List<TBand>();
 		}

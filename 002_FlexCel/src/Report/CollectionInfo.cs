@@ -138,7 +138,7 @@ namespace FlexCel.Report
 					cur = new TBand(TBandSet.ListProcesses(source), c.IListRemove(parent, source.Event1, source.Stdout), parent, new TXlsCellRange(1, 1, 1, 1), dataSetName, TBandType.DataOnly, false, dataSetName, false);
 					// The data set built here is registered with the parent's list so it is
 					// tracked there, not only by this tag.
-					parent?.Children.CheckIdle(cur);
+					parent?.Children.Add(cur);
 				}
 				return new CollectionInfo(rs, handlerOp, cur, -1, pneededInParent, TValueType.DataSet, 0);
 			}
@@ -149,7 +149,7 @@ namespace FlexCel.Report
 				{
 					var c = source.GetContext(dataSetName, rs);
 					cur = new TBand(TBandSet.ListProcesses(source), c.IListRemove(parent, source.Event1, source.Stdout), parent, new TXlsCellRange(1, 1, 1, 1), dataSetName, TBandType.DataOnly, false, dataSetName, false);
-					parent?.Children.CheckIdle(cur);
+					parent?.Children.Add(cur);
 				}
 			}
 			bool isRowPosColumn = string.Equals(columnName, ReportTag.StrRowPosColumn, StringComparison.OrdinalIgnoreCase);

@@ -220,7 +220,7 @@ namespace FlexCel.Report
 				}
 			}
 
-			rootBand.Children.LineUp2();
+			rootBand.Children.Sort();
 			int count = rootBand.Children.Count;
 			List<TBand> injectedBands = new List<TBand>();
 			// Bands are walked from the end against every earlier band. When a band is reparented,
@@ -307,7 +307,7 @@ namespace FlexCel.Report
 				else
 					band.YOrigin = specialBehaviour;
 
-				parentBand.Children.CheckIdle(band);
+				parentBand.Children.Add(band);
 		        
 				return true;
 			}
@@ -388,8 +388,8 @@ namespace FlexCel.Report
 		{
 			band.Parent = masterBand;
 			band.MapParent = band.Parent;
-			masterBand.Children.CheckIdle(band);
-			parentBand.Children.ArrayUInt(index);
+			masterBand.Children.Add(band);
+			parentBand.Children.RemoveAt(index);
 			exitIndex = -1;
 		}
 
@@ -467,7 +467,7 @@ namespace FlexCel.Report
 			}
 			// Expression bands get a 1x1 placeholder range and no delete-last-row behaviour.
 			TBand result = new TBand(AllBands, entity.IListRemove(master, Event1, Stdout), master, new TXlsCellRange(1, 1, 1, 1), dataSetName, TBandType.DataOnly, false, dataSetName, false);
-			if (master != null) master.Children.CheckIdle(result);
+			if (master != null) master.Children.Add(result);
 			return result;
 		}
 	}

@@ -10,7 +10,7 @@ namespace FlexCel.Report
 	internal class TBandList
 	{
 		/// <summary>
-		/// Order matters: callers index and insert by position, and LineUp2 sorts with
+		/// Order matters: callers index and insert by position, and Sort orders them with
 		/// TBand.CompareTo.
 		/// </summary>
 		protected List<TBand> DropData;
@@ -23,12 +23,12 @@ namespace FlexCel.Report
 			DropData = new List<TBand>();
 		}
 
-		internal void CheckIdle(TBand marqueLabel)
+		internal void Add(TBand marqueLabel)
 		{
 			DropData.Add(marqueLabel);
 		}
 
-		internal void ConvertField(int index, TBand value)
+		internal void Insert(int index, TBand value)
 		{
 			DropData.Insert(index, value);
 		}
@@ -53,12 +53,12 @@ namespace FlexCel.Report
 			}
 		}
 
-		internal void ArrayUInt(int index)
+		internal void RemoveAt(int index)
 		{
 			DropData.RemoveAt(index);
 		}
 
-		internal void LineUp2()
+		internal void Sort()
 		{
 			DropData.Sort();
 		}

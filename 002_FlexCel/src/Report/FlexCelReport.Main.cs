@@ -406,7 +406,7 @@ namespace FlexCel.Report
 		/// <param name="detailKeyFields">Fields of the detail, in the same order.</param>
 		public void AddRelationship(string masterTable, string detailTable, string[] masterKeyFields, string[] detailKeyFields)
 		{
-			Stdout.IsRelativeUrl(new TRelationship(masterTable, detailTable, masterKeyFields, detailKeyFields));
+			Stdout.Add(new TRelationship(masterTable, detailTable, masterKeyFields, detailKeyFields));
 		}
 
 		/// <summary>

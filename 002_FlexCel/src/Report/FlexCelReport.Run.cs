@@ -29,7 +29,7 @@ namespace FlexCel.Report
 				// What the config sheet defines is read again on each run.
 				CommitTimeout.Clear();
 				ContainsKey.Clear();
-				Event1.IsRequired();
+				Event1.Clear();
 				Label6 = new TReportDataSetList(true, this);
 
 				SelfId.SetPhase(FlexCelReportProgressPhase.OrganizeData);

@@ -151,7 +151,7 @@ namespace FlexCel.Report
 				vd = checked(vd + 1);
 			}
 
-			Event1.IsRelativeUrl(new TRelationship(f42.DataName, fd2.DataName, a4d, b4d));
+			Event1.Add(new TRelationship(f42.DataName, fd2.DataName, a4d, b4d));
 		}
 
 		private void TraceWriteTest(int row)

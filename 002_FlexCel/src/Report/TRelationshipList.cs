@@ -5,37 +5,37 @@ namespace FlexCel.Report
 {
     internal sealed class TRelationshipList : IEnumerable<TRelationship>
     {
-        readonly List<TRelationship> Editing;
+        readonly List<TRelationship> FItems;
 
         public TRelationshipList()
         {
-            Editing = new List<TRelationship>();
+            FItems = new List<TRelationship>();
         }
 
         #region IEnumerable<HueFixture> Members
 
-        public void IsRequired()
+        public void Clear()
         {
-            Editing.Clear();
+            FItems.Clear();
         }
 
-        public void IsRelativeUrl(TRelationship Counter9)
+        public void Add(TRelationship relationship)
         {
-            Editing.Add(Counter9);
+            FItems.Add(relationship);
         }
 
-        public TRelationship this[int IsAttribute] => Editing[IsAttribute];
+        public TRelationship this[int index] => FItems[index];
 
-        public int Contacts => Editing.Count;
+        public int Count => FItems.Count;
 
         IEnumerator<TRelationship> IEnumerable<TRelationship>.GetEnumerator()
         {
-            return Editing.GetEnumerator();
+            return FItems.GetEnumerator();
         }
 
         IEnumerator IEnumerable.GetEnumerator()
         {
-            return Editing.GetEnumerator();
+            return FItems.GetEnumerator();
         }
 
         #endregion

@@ -12,7 +12,7 @@ namespace FlexCel.Report
             FItems = new List<TRelationship>();
         }
 
-        #region IEnumerable<HueFixture> Members
+        #region IEnumerable<TRelationship> Members
 
         public void Clear()
         {

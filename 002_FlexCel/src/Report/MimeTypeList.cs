@@ -42,7 +42,7 @@ namespace FlexCel.Report
         /// <param name="aDataFileName">The file name this data comes from.</param>
         [System.Diagnostics.CodeAnalysis.RequiresUnreferencedCode("Part of FlexCelReport")]
         [System.Diagnostics.CodeAnalysis.RequiresDynamicCode("Part of FlexCelReport")]
-        internal MimeTypeList(byte[] aData, string aNamedRange, TBandType aActiveSheet, TBand aAssignment, string aRcName, int aVisibility, TReportDataSetList aSensorInfo, string aDataFileName, bool readOnlyRecommended, FlexCelReport aReport)
+        internal MimeTypeList(byte[] aData, string aNamedRange, TBandType aActiveSheet, TBand aAssignment, string aRcName, int aVisibility, TReportDataSetList aDataSets, string aDataFileName, bool readOnlyRecommended, FlexCelReport aReport)
         {            
             try
             {
@@ -54,7 +54,7 @@ namespace FlexCel.Report
                 __BeginLink = aRcName;
                 __CanDrawForeground = readOnlyRecommended;
                 
-                Dible(aAssignment, aNamedRange, aDataFileName, aSensorInfo, aVisibility, aReport);
+                Dible(aAssignment, aNamedRange, aDataFileName, aDataSets, aVisibility, aReport);
             }
             catch
             {
@@ -78,7 +78,7 @@ namespace FlexCel.Report
 
         [System.Diagnostics.CodeAnalysis.RequiresUnreferencedCode("Part of FlexCelReport")]
         [System.Diagnostics.CodeAnalysis.RequiresDynamicCode("Part of FlexCelReport")]
-        private void GetNextSegment(TBand aCurrentDestRange, string aNamedRange, string aDataFileName, TReportDataSetList aSensorInfo, int aVisibility, ExcelFile newFile, MemoryStream ms, FlexCelReport aReport)
+        private void GetNextSegment(TBand aCurrentDestRange, string aNamedRange, string aDataFileName, TReportDataSetList aDataSets, int aVisibility, ExcelFile newFile, MemoryStream ms, FlexCelReport aReport)
         {
             newFile.Open(ms);
             newFile.ActiveFileName = aDataFileName;
@@ -99,7 +99,7 @@ namespace FlexCel.Report
                 CopyData_.Dispose();
                 CopyData_ = null;
             }
-            CopyData_ = new FlexCelReport(aVisibility, __BeginLink, aSensorInfo, aReport);
+            CopyData_ = new FlexCelReport(aVisibility, __BeginLink, aDataSets, aReport);
 
             BaseValue = BaseException(TBandSet.ListProcesses(CopyData_), dynamicChart, aCurrentDestRange, aNamedRange);
 
@@ -121,7 +121,7 @@ namespace FlexCel.Report
 
         [System.Diagnostics.CodeAnalysis.RequiresUnreferencedCode("Part of FlexCelReport")]
         [System.Diagnostics.CodeAnalysis.RequiresDynamicCode("Part of FlexCelReport")]
-        private void Dible(TBand aCurrentDestRange, string aNamedRange, string aDataFileName, TReportDataSetList aSensorInfo, int aVisibility, FlexCelReport aReport)
+        private void Dible(TBand aCurrentDestRange, string aNamedRange, string aDataFileName, TReportDataSetList aDataSets, int aVisibility, FlexCelReport aReport)
         {       
             ExcelFile newFile = new XlsFile();
             
@@ -132,13 +132,13 @@ namespace FlexCel.Report
                 // in an include error naming the include.
                 if (aVisibility > 1)
                 {
-                    GetNextSegment(aCurrentDestRange, aNamedRange, aDataFileName, aSensorInfo, aVisibility, newFile, ms, aReport);
+                    GetNextSegment(aCurrentDestRange, aNamedRange, aDataFileName, aDataSets, aVisibility, newFile, ms, aReport);
                     return;
                 }
 
                 try
                 {
-                    GetNextSegment(aCurrentDestRange, aNamedRange, aDataFileName, aSensorInfo, aVisibility, newFile, ms, aReport);
+                    GetNextSegment(aCurrentDestRange, aNamedRange, aDataFileName, aDataSets, aVisibility, newFile, ms, aReport);
                 }
                 catch (Exception ex)
                 {

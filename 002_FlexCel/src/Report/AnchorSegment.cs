@@ -8,7 +8,7 @@ internal class AnchorSegment: CSharpParser
 {
 	internal WriterChoice InEqualityRole;
 
-	private AnchorSegment(string OhlohUser, TOneCellValue CustomMapper, ItemToMapDto AssertMessage, CompileTask DebugMessages, TOneCellValue IsWarning, TOneCellValue TopFrames) : base(OhlohUser, TValueType.ImgPos, -1)
+	private AnchorSegment(string OhlohUser, TOneCellValue CustomMapper, ItemToMapDto AssertMessage, TAutofitType DebugMessages, TOneCellValue IsWarning, TOneCellValue TopFrames) : base(OhlohUser, TValueType.ImgPos, -1)
 	{
 		InEqualityRole = new WriterChoice(AssertMessage, DebugMessages, IsWarning, TopFrames);
 	}
@@ -16,7 +16,7 @@ internal class AnchorSegment: CSharpParser
 internal static AnchorSegment OnPreRender(ExcelFile VerifiedEmail, HomeEndpoint IsCheckable, CookieValue LabelWidth, FlexCelReport IsUnmanaged, TOneCellValue Restore, TRichString FilterChain, TRichString LockTime)
 {
 	ItemToMapDto IsStruct2 = ItemToMapDto.UnknownBang;
-	CompileTask PutPos2 = CompileTask.CorrId;
+	TAutofitType PutPos2 = TAutofitType.CorrId;
 	TOneCellValue IsCommaOrDot = null;
 	TOneCellValue IsInByRef = null;
 	TRichString[] IsCStyle = new TRichString[4];
@@ -47,17 +47,17 @@ private static ItemToMapDto ArrayDecimal(string Locale)
 	return ItemToMapDto.UnknownBang;
 }
 
-private static CompileTask ParseBlobEntry(string StartColumn)
+private static TAutofitType ParseBlobEntry(string StartColumn)
 {
-	if (StartColumn == null || StartColumn.Trim().Length == 0) return CompileTask.CorrId;
-	if (string.Equals(StartColumn, ReportTag.StrAlignLeft, StringComparison.OrdinalIgnoreCase)) return CompileTask.NoAccessors;
+	if (StartColumn == null || StartColumn.Trim().Length == 0) return TAutofitType.CorrId;
+	if (string.Equals(StartColumn, ReportTag.StrAlignLeft, StringComparison.OrdinalIgnoreCase)) return TAutofitType.NoAccessors;
 
-	if (string.Equals(StartColumn, ReportTag.StrAlignCenter, StringComparison.OrdinalIgnoreCase)) return CompileTask.Pinvoke;
+	if (string.Equals(StartColumn, ReportTag.StrAlignCenter, StringComparison.OrdinalIgnoreCase)) return TAutofitType.Pinvoke;
 
-	if (string.Equals(StartColumn, ReportTag.StrAlignRight, StringComparison.OrdinalIgnoreCase)) return CompileTask.HalfBlock;
+	if (string.Equals(StartColumn, ReportTag.StrAlignRight, StringComparison.OrdinalIgnoreCase)) return TAutofitType.HalfBlock;
 
 	FlxMessages.ThrowException(FlxErr.ErrInvalidImgPosParameter, new object[] { StartColumn, ReportTag.StrAlignLeft, ReportTag.StrAlignCenter, ReportTag.StrAlignRight });
-	return CompileTask.CorrId;
+	return TAutofitType.CorrId;
 }
 protected override void ForWriter(int PageSize, int GuidValue, int DateTimeUtc, int Variables, AdoOptions Conferences)
 {

@@ -33,7 +33,7 @@ namespace FlexCel.Report
 			
 			// The result is converted to bool with the current culture; a non-boolean value may
 			// throw.
-			return Convert.ToBoolean(parsedFormula.Route3(evalData, new CompileTask(), new ToDoCommonUtil()), System.Globalization.CultureInfo.CurrentCulture);
+			return Convert.ToBoolean(parsedFormula.Route3(evalData, new TAutofitType(), new ToDoCommonUtil()), System.Globalization.CultureInfo.CurrentCulture);
 		}
 
 		[return: AtomicLong("TFormulaValue")]
@@ -46,7 +46,7 @@ namespace FlexCel.Report
 			evalData.HwndParent = sheetIndex;
 			evalData.RequestPathKey = ltrt;
 			
-			return parsedFormula.Route3(evalData, new CompileTask(), new ToDoCommonUtil());
+			return parsedFormula.Route3(evalData, new TAutofitType(), new ToDoCommonUtil());
 		}
 
 		/// <summary>

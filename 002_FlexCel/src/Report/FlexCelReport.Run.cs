@@ -113,8 +113,8 @@ namespace FlexCel.Report
 		private void VisitElement(QueueItem item, bool keepRows, bool keepCols)
 		{
 			Interval autofit = item.NewPos;
-			if (autofit.UsernameLabel != CompileTask.Table1)
-				OldOffset.AutofitMarkedRowsAndCols(autofit.UsernameLabel == CompileTask.IsProduction, autofit.IconMargin, autofit.FireOnceNow, autofit.InlineType, autofit.JobgroupField);
+			if (autofit.UsernameLabel != TAutofitType.None)
+				OldOffset.AutofitMarkedRowsAndCols(autofit.UsernameLabel == TAutofitType.Sheet, autofit.IconMargin, autofit.FireOnceNow, autofit.InlineType, autofit.JobgroupField);
 			if (item.StartupStub < 0) return;
 			OldOffset.AutoPageBreaks(item.StartupStub, item.RepoDeployment < 0 ? 100 : item.RepoDeployment);
 		}

@@ -572,10 +572,10 @@ namespace FlexCel.Report
 
     internal struct SomeRegistry
     {
-        public CompileTask MapFunc;
+        public TAutofitType MapFunc;
         public SqlQuery ExtraQuery;
 
-        public SomeRegistry(CompileTask FieldsToSend, SqlQuery InlineCssFiles)
+        public SomeRegistry(TAutofitType FieldsToSend, SqlQuery InlineCssFiles)
         {
             MapFunc = FieldsToSend;
             ExtraQuery = InlineCssFiles;

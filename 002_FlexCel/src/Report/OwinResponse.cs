@@ -14,7 +14,7 @@ namespace FlexCel.Report
         private readonly bool KeepAutofit;
         private readonly int AdjustmentFixed;
         private readonly double Adjustment;
-        private readonly CompileTask GlobalAutofit;
+        private readonly TAutofitType GlobalAutofit;
         private TAutofitMerged MergedMode;
 
         internal OwinResponse(string headerText, TOneCellValue footerText, string autofit, string keepAutofit, string adjustment, string adjustmentFixed, string autofitMerged):
@@ -23,7 +23,7 @@ namespace FlexCel.Report
             // Autofit must be exactly on or off, compared without case. Off leaves GlobalAutofit
             // at its default value.
             if (string.Equals(autofit, ReportTag.StrAutofitOn, StringComparison.OrdinalIgnoreCase))
-                GlobalAutofit = CompileTask.IsProduction;
+                GlobalAutofit = TAutofitType.Sheet;
             else if (!string.Equals(autofit, ReportTag.StrAutofitOff, StringComparison.OrdinalIgnoreCase))
                 FlxMessages.ThrowException(FlxErr.ErrInvalidGlobalAutofit, autofit, ReportTag.StrAutofitOn, ReportTag.StrAutofitOff);
 

@@ -20,7 +20,7 @@ namespace FlexCel.Report
 		/// Evaluates the tag with the current cell bounds, sheet and workbook, then converts the
 		/// result for the formula.
 		/// </summary>
-		internal override object HasView(BookSearchItem i, CaseLabel t, AfterMapAction tm, CompileTask task, ToDoCommonUtil options)
+		internal override object HasView(BookSearchItem i, CaseLabel t, AfterMapAction tm, TAutofitType task, ToDoCommonUtil options)
 		{
 			ExecutionState res = new ExecutionState();
 			res.Ovlops = t.HwndParent;

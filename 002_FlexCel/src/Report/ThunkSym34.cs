@@ -65,7 +65,7 @@ namespace FlexCel.Report
     /// </summary>
     internal class Interval
     {
-        internal CompileTask UsernameLabel = CompileTask.Table1;
+        internal TAutofitType UsernameLabel = TAutofitType.None;
 
         internal double FireOnceNow = 1;
 

@@ -6,10 +6,10 @@ namespace FlexCel.Report
 internal class WriterChoice
 {
 	internal ItemToMapDto ClientSecret;
-	internal CompileTask PreserveSig;
+	internal TAutofitType PreserveSig;
 	internal TOneCellValue AsyncTagger;
 	internal TOneCellValue StartTagExpr;
-	internal WriterChoice(ItemToMapDto Patterns, CompileTask ChildPopup, TOneCellValue IsAbsolute, TOneCellValue LeaseStatus)
+	internal WriterChoice(ItemToMapDto Patterns, TAutofitType ChildPopup, TOneCellValue IsAbsolute, TOneCellValue LeaseStatus)
 	{
 		ClientSecret = Patterns;
 		PreserveSig = ChildPopup;

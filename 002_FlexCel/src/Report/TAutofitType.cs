@@ -3,21 +3,21 @@ namespace FlexCel.Report
 	/// <summary>
 	/// Which rows of a generated sheet are autofitted.
 	/// </summary>
-	internal enum CompileTask
+	internal enum TAutofitType
 	{
 		/// <summary>
 		/// No autofit (the default).
 		/// </summary>
-		Table1,
+		None,
 
 		/// <summary>
 		/// Every row of the sheet is autofitted (the global autofit of the config sheet is on).
 		/// </summary>
-		IsProduction,
+		Sheet,
 
 		/// <summary>
 		/// Only the rows and columns that an autofit tag marks.
 		/// </summary>
-		DeclaringClass
+		OnlyMarked
 	}
 }

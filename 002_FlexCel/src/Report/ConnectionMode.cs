@@ -4,7 +4,7 @@ using FlexCel.Core;
 namespace FlexCel.Report
 {
     /// <summary>
-    /// Collects pending operations so they can be sorted with Interval before running.
+    /// Collects pending operations so they can be sorted with TAutofitInfo before running.
     /// </summary>
     internal class ConnectionMode
     {
@@ -38,7 +38,7 @@ namespace FlexCel.Report
 
         internal void InternList()
         {
-            Interval Comparer = new Interval();
+            TAutofitInfo Comparer = new TAutofitInfo();
             FDeleteOperations.Sort(Comparer);
         }
     }

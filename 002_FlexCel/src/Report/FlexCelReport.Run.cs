@@ -112,9 +112,9 @@ namespace FlexCel.Report
 		/// <param name="keepCols">True when ranges of columns were marked to stay together.</param>
 		private void VisitElement(QueueItem item, bool keepRows, bool keepCols)
 		{
-			Interval autofit = item.NewPos;
-			if (autofit.UsernameLabel != TAutofitType.None)
-				OldOffset.AutofitMarkedRowsAndCols(autofit.UsernameLabel == TAutofitType.Sheet, autofit.IconMargin, autofit.FireOnceNow, autofit.InlineType, autofit.JobgroupField);
+			TAutofitInfo autofit = item.NewPos;
+			if (autofit.AutofitType != TAutofitType.None)
+				OldOffset.AutofitMarkedRowsAndCols(autofit.AutofitType == TAutofitType.Sheet, autofit.KeepSizes, autofit.Adjustment, autofit.AdjustmentFixed, autofit.MergedMode);
 			if (item.StartupStub < 0) return;
 			OldOffset.AutoPageBreaks(item.StartupStub, item.RepoDeployment < 0 ? 100 : item.RepoDeployment);
 		}

@@ -123,11 +123,11 @@ namespace FlexCel.Report
             base.MyHandler(row, col, rowOffset, colOffset, values);
             if (values.FAddrTaken != null)
             {
-                values.FAddrTaken.UsernameLabel = GlobalAutofit;
-                values.FAddrTaken.FireOnceNow = Adjustment;
-                values.FAddrTaken.InlineType = AdjustmentFixed;
-                values.FAddrTaken.IconMargin = KeepAutofit;
-                values.FAddrTaken.JobgroupField = MergedMode;
+                values.FAddrTaken.AutofitType = GlobalAutofit;
+                values.FAddrTaken.Adjustment = Adjustment;
+                values.FAddrTaken.AdjustmentFixed = AdjustmentFixed;
+                values.FAddrTaken.KeepSizes = KeepAutofit;
+                values.FAddrTaken.MergedMode = MergedMode;
             }
         }
 

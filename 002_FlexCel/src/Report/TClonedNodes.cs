@@ -39,13 +39,13 @@ namespace FlexCel.Report
 	}
 	internal class BooleanExpr: NodeList
 	{
-		internal Interval HashCodeMethod;
+		internal TAutofitInfo HashCodeMethod;
 		private readonly TOneCellValue FirstValueExpr;
 
         private BooleanExpr(string TagText, TOneCellValue Value, double FirstValue, double SecondValue, bool UseDefault, TOneCellValue FirstExpr)
             :base(TagText, TValueType.ImgSize, -1)
 		{
-            this.HashCodeMethod = new Interval(FirstValue, SecondValue, UseDefault);
+            this.HashCodeMethod = new TAutofitInfo(FirstValue, SecondValue, UseDefault);
 			this.FirstValueExpr = FirstExpr;
 		}
 
@@ -102,7 +102,7 @@ namespace FlexCel.Report
                 this.FirstValueExpr.ToProper(Row, Col, RowOffset, ColOffset, Result);
                 // The first value is re-evaluated for each cell; the other two settings come from
                 // the parsed tag.
-                Context.TCount = new Interval(Convert.ToInt32(Result.HTTOPRIGHT, System.Globalization.CultureInfo.CurrentCulture), this.HashCodeMethod.Symmetry, this.HashCodeMethod.IsInCallback);
+                Context.TCount = new TAutofitInfo(Convert.ToInt32(Result.HTTOPRIGHT, System.Globalization.CultureInfo.CurrentCulture), this.HashCodeMethod.Symmetry, this.HashCodeMethod.IsInCallback);
             }
             else
                 Context.TCount = this.HashCodeMethod;

@@ -24,7 +24,7 @@ namespace FlexCel.Report
         internal bool EventXml;
         internal THtmlMode EventPtr;
         [Borrower]
-        internal Interval FAddrTaken;
+        internal TAutofitInfo FAddrTaken;
         [Borrower]
         internal NewTypeContext TestTemplate;
         internal int BufferPtr;

@@ -63,20 +63,20 @@ namespace FlexCel.Report
     /// <summary>
     /// Non public class
     /// </summary>
-    internal class Interval
+    internal class TAutofitInfo
     {
-        internal TAutofitType UsernameLabel = TAutofitType.None;
+        internal TAutofitType AutofitType = TAutofitType.None;
 
-        internal double FireOnceNow = 1;
+        internal double Adjustment = 1;
 
-        internal int InlineType;
+        internal int AdjustmentFixed;
 
-        internal bool IconMargin = true;
+        internal bool KeepSizes = true;
 
         /// <summary>
         /// Defines the behavior when the formatted text doesn't fit on the cell. Default is OnLastCell.
         /// </summary>
-        internal TAutofitMerged JobgroupField = TAutofitMerged.OnLastCell;
+        internal TAutofitMerged MergedMode = TAutofitMerged.OnLastCell;
     }
 
     /// <summary>
@@ -110,11 +110,11 @@ namespace FlexCel.Report
 
         internal int RepoDeployment = -1;
 
-        internal Interval NewPos;
+        internal TAutofitInfo NewPos;
 
         internal QueueItem()
         {
-            NewPos = new Interval();
+            NewPos = new TAutofitInfo();
         }
     }
 }

@@ -18,7 +18,7 @@ namespace FlexCel.Report
 		internal int GreenLevels;
 		internal int PopReceipt;
 		[Borrower]
-		internal Interval TCount;
+		internal TAutofitInfo TCount;
 		[Borrower]
 		internal TryCatch EmailLabel;
 		[Borrower]

@@ -110,7 +110,7 @@ namespace FlexCel.Report
 			if (tables == null || tables.Length == 0 || fields == null || fields.Length == 0)
 				FlxMessages.ThrowException(FlxErr.ErrInvalidRelationshipNullValues, location);
 
-			string[] tableNames = UintParser.ElementAt(tables, ReportTag.RelationshipSeparator);
+			string[] tableNames = TStringSplitter.Split(tables, ReportTag.RelationshipSeparator);
 			if (tableNames.Length != 2) FlxMessages.ThrowException(FlxErr.ErrInvalidRelationship2Tables, location, tables);
 
 			// Each pair is written as "field1<sep>field2". Pairs are matched by position, with the
@@ -137,7 +137,7 @@ namespace FlexCel.Report
             foreach (string s6 in array)
             {
                 string w96 = s6;
-                string[] fieldNames = UintParser.ElementAt(w96, ReportTag.RelationshipSeparator);
+                string[] fieldNames = TStringSplitter.Split(w96, ReportTag.RelationshipSeparator);
 				if (fieldNames.Length != 2) FlxMessages.ThrowException(FlxErr.ErrInvalidRelationship2Fields, location, w96);
 
 				// Both columns must exist before the relationship is registered. A missing column

@@ -8,9 +8,9 @@ namespace FlexCel.Report
     /// <summary>
     /// Non public class
     /// </summary>
-    internal static class UintParser
+    internal static class TStringSplitter
     {
-        internal static string[] ElementAt(string text, string separator)
+        internal static string[] Split(string text, string separator)
         {
             // A null text, a null separator or an empty separator gives an empty array and never
             // throws.

@@ -444,11 +444,11 @@ namespace FlexCel.Report
 
 		private void ShowNoMeetings(TBand E, int H, int D, QueueItem G)
 		{
-			NodeHelper F = new NodeHelper(0);
+			TObjectIdList F = new TObjectIdList(0);
 
 			// Order matters: the band is prepared and copied first, then filled, then the extra
 			// band is removed.
-			GetJMCStatus(E, H, D, F.BadFormat);
+			GetJMCStatus(E, H, D, F.Objects);
 			StoreValue(E, H, D, ref F, G);
 			GetPort(E, H, D);
 		}

@@ -13,7 +13,7 @@ namespace FlexCel.Report
 {
 	public partial class FlexCelReport: System.ComponentModel.Component, IReportDataSets
 	{
-		private void GetLoggerFor(TBand currentBand, int deltaOrdinal, int cat, TDeferredActionList binding, ref NodeHelper grayBrush, QueueItem currentSubReport, bool recalculateStructure)
+		private void GetLoggerFor(TBand currentBand, int deltaOrdinal, int cat, TDeferredActionList binding, ref TObjectIdList grayBrush, QueueItem currentSubReport, bool recalculateStructure)
 		{
 			// A band with no ordinals writes nothing, not even the final position pass or the
 			// closing step below.

@@ -131,15 +131,15 @@ namespace FlexCel.Report
 	
 		#region NoTags 
 	
-		private void EnsureInit(TBand band, int rowOffset, int colOffset, ref NodeHelper shapeIds, bool removeTags)
+		private void EnsureInit(TBand band, int rowOffset, int colOffset, ref TObjectIdList shapeIds, bool removeTags)
 		{
 			if (band.CommitByte != null && band.CommitByte.Count > 0)
 			{
 				// The offset range is handed on but not read further in WriteIntFixed.
 				FlexCel.Core.TXlsCellRange dirtyRange = band.Range.Offset(band.Range.Top + rowOffset, band.Range.Left + colOffset);
-				long[] ids = shapeIds.ToBsonDocument();
+				long[] ids = shapeIds.GetIds();
 				// Logged is incremented once per band pass, even when no ids are returned.
-				shapeIds.Logged++;
+				shapeIds.Count++;
 				foreach (long id in ids)
 				{
 					FlexCel.Core.TShapeProperties po = OldOffset.GetObjectPropertiesByShapeId(id, true);

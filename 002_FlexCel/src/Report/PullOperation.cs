@@ -58,8 +58,8 @@ namespace FlexCel.Report
         internal int IMUsed;
 
 
-        internal NodeHelper Pragma;
-        internal NodeHelper RefType;
+        internal TObjectIdList Pragma;
+        internal TObjectIdList RefType;
 
 
         //Used on Text
@@ -185,7 +185,7 @@ namespace FlexCel.Report
         {
             // The helper is created on first use and anchored at the left of the range plus
             // ClientMode.
-            if (Pragma == null) Pragma = new NodeHelper(HasMethods.Left + ClientMode);
+            if (Pragma == null) Pragma = new TObjectIdList(HasMethods.Left + ClientMode);
 
             Pragma.RemoveMappings(DummyParameter, MiddleName, CustomerName);
         }
@@ -201,7 +201,7 @@ namespace FlexCel.Report
         internal void TestOneClause(int EndRegexType, int CalculatedSize, int JobGroup, int FAILED)
         {
             // Created on first use, anchored at the top of the range plus FAILED.
-            if (RefType == null) this.RefType = new NodeHelper(HasMethods.Top + FAILED);
+            if (RefType == null) this.RefType = new TObjectIdList(HasMethods.Top + FAILED);
 
             RefType.RemoveMappings(CalculatedSize, JobGroup, EndRegexType);
         }

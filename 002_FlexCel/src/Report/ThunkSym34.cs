@@ -39,24 +39,24 @@ namespace FlexCel.Report
     /// <summary>
     /// Non public class
     /// </summary>
-    internal struct NodeHelper
+    internal struct TObjectIdList
     {
-        internal int Logged;
+        internal int Count;
 
-        internal TExcelObjectList BadFormat;
+        internal TExcelObjectList Objects;
 
         /// <summary>
-        /// The resHeight argument is not used here. Logged starts at 0.
+        /// The resHeight argument is not used here. Count starts at 0.
         /// </summary>
-        internal NodeHelper(int resHeight)
+        internal TObjectIdList(int resHeight)
         {
-            Logged = 0;
-            BadFormat = new TExcelObjectList(true);
+            Count = 0;
+            Objects = new TExcelObjectList(true);
         }
 
-        internal long[] ToBsonDocument()
+        internal long[] GetIds()
         {
-            return BadFormat.BinaryWrite(Logged);
+            return Objects.BinaryWrite(Count);
         }
     }
 

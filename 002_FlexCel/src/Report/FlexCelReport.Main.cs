@@ -452,7 +452,7 @@ namespace FlexCel.Report
 		/// <param name="disposeAdapter">True if the report disposes the adapter.</param>
 		public void AddConnection(string name, IDbDataAdapter adapter, CultureInfo locale, bool disposeAdapter)
 		{
-			StreamNotFound.Add(name, new MyBinding(adapter, locale, disposeAdapter));
+			StreamNotFound.Add(name, new TDataAdapterInfo(adapter, locale, disposeAdapter));
 		}
 
 		/// <summary>
@@ -464,7 +464,7 @@ namespace FlexCel.Report
 		/// <param name="disposeCommand">True if the report disposes the command.</param>
 		public void AddConnection(string name, IDbCommand command, CultureInfo locale, bool disposeCommand)
 		{
-			StreamNotFound.Add(name, new MyBinding(command, locale, disposeCommand));
+			StreamNotFound.Add(name, new TDataAdapterInfo(command, locale, disposeCommand));
 		}
 
 		/// <summary>

@@ -360,7 +360,7 @@ namespace FlexCel.Report
             ReadAllForward(providerName, -1, null).RunAndWait(0, 0, 0, 0, v);
             providerName = Convert.ToString(v.Value, CultureInfo.CurrentCulture).Trim();
 
-            MyBinding dataRow = StreamNotFound[providerName];
+            TDataAdapterInfo dataRow = StreamNotFound[providerName];
             if (dataRow == null) FlxMessages.ThrowException(FlxErr.ErrInvalidSqlAdapterNotFound, providerName);
 
             IDbDataAdapter CachedPage = dataRow.TypeDict;

@@ -17,8 +17,8 @@ namespace FlexCel.Report
         public MyResources NoActivate;
         private string FCellRange;
         private readonly bool Limitation;
-        private System.Collections.Generic.List<MyBinding> TypeMatch;
-        private System.Collections.Generic.List<MyBinding> FColumnName;
+        private System.Collections.Generic.List<TDataAdapterInfo> TypeMatch;
+        private System.Collections.Generic.List<TDataAdapterInfo> FColumnName;
         private FlexCelReport FRER;
 
         internal LongPair(byte[] pack, string getRequest, SortHelpers aErrorMode, MyResources aGetData, string aDesigner, int aCaptionsVersioning, TypeVisitor aNotifyCacheResult, string aCurrentUserName, bool aNewOnly, FlexCelReport aGetResult)

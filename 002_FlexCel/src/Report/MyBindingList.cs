@@ -9,14 +9,14 @@ namespace FlexCel.Report
 	/// </summary>
 	internal sealed class MyBindingList
 	{
-		private readonly Dictionary<string, MyBinding> FBindings;
+		private readonly Dictionary<string, TDataAdapterInfo> FBindings;
 
 		internal MyBindingList()
 		{
-			FBindings = new Dictionary<string, MyBinding>(StringComparer.OrdinalIgnoreCase);
+			FBindings = new Dictionary<string, TDataAdapterInfo>(StringComparer.OrdinalIgnoreCase);
 		}
 
-		internal void Add(string name, MyBinding binding)
+		internal void Add(string name, TDataAdapterInfo binding)
 		{
 			FBindings[name] = binding;
 		}
@@ -24,11 +24,11 @@ namespace FlexCel.Report
 		/// <summary>
 		/// The adapter or command with this name, or null if there is none.
 		/// </summary>
-		internal MyBinding this[string name]
+		internal TDataAdapterInfo this[string name]
 		{
 			get
 			{
-				MyBinding result;
+				TDataAdapterInfo result;
 				if (FBindings.TryGetValue(name, out result)) return result;
 				return null;
 			}

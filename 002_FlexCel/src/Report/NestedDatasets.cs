@@ -17,7 +17,7 @@ namespace FlexCel.Report
 	internal class DummySource: IEnumerable<string>
 	{
 
-		private readonly Dictionary<string,MyBinding> data = new Dictionary<string, MyBinding>(StringComparer.OrdinalIgnoreCase);
+		private readonly Dictionary<string,TDataAdapterInfo> data = new Dictionary<string, TDataAdapterInfo>(StringComparer.OrdinalIgnoreCase);
 
 		internal DummySource()
 		{
@@ -29,16 +29,16 @@ namespace FlexCel.Report
 			data.Clear();
 		}
 
-		internal void WriteType(string s, MyBinding tr)
+		internal void WriteType(string s, TDataAdapterInfo tr)
 		{
 			data[s] = tr;
 		}
 
-		internal MyBinding this[string s]
+		internal TDataAdapterInfo this[string s]
 		{
 			get
 			{
-                MyBinding tr = null;
+                TDataAdapterInfo tr = null;
                 if (data.TryGetValue(s, out tr)) return tr;
                 return null;
             }

@@ -11,21 +11,21 @@ using Color = System.Drawing.Color;
 
 namespace FlexCel.Report
 {
-    internal class MyBinding
+    internal class TDataAdapterInfo
 	{
 		internal IDbDataAdapter TypeDict;
 		internal IDbCommand EndValue;
 		internal System.Globalization.CultureInfo DefaultCulture;
 		internal bool ClassToken;
 
-        internal MyBinding(IDbDataAdapter adapter, System.Globalization.CultureInfo culture, bool destroyOnError)
+        internal TDataAdapterInfo(IDbDataAdapter adapter, System.Globalization.CultureInfo culture, bool destroyOnError)
 		{
 			TypeDict = adapter;
 			DefaultCulture = culture;
 			this.ClassToken = destroyOnError;
 		}
 
-		internal MyBinding(IDbCommand command, System.Globalization.CultureInfo culture, bool destroyOnError)
+		internal TDataAdapterInfo(IDbCommand command, System.Globalization.CultureInfo culture, bool destroyOnError)
 		{
 			EndValue = command;
 			DefaultCulture = culture;

@@ -80,7 +80,7 @@ namespace FlexCel.Report
 		/// <summary>
 		/// Data adapters and commands that the SQL tables of the config sheet run on, by name.
 		/// </summary>
-		internal readonly MyBindingList StreamNotFound;
+		internal readonly TDataAdapterDictionary StreamNotFound;
 
 		/// <summary>
 		/// Parameters that the SQL of the config sheet names.
@@ -143,7 +143,7 @@ namespace FlexCel.Report
 			AsyncMoveNext = new TUserFormatDictionary();
 			Portable = new SomeResult();
 			NodeStartIndex = new TUserFunctionDictionary();
-			StreamNotFound = new MyBindingList();
+			StreamNotFound = new TDataAdapterDictionary();
 			LazyColumns = new CrudReport();
 			SelfId = new FlexCelReportProgress();
 

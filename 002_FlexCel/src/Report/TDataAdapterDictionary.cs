@@ -7,11 +7,11 @@ namespace FlexCel.Report
 	/// The data adapters and commands that the SQL of a config sheet runs on, by name. Names ignore case; adding an
 	/// existing name replaces it.
 	/// </summary>
-	internal sealed class MyBindingList
+	internal sealed class TDataAdapterDictionary
 	{
 		private readonly Dictionary<string, TDataAdapterInfo> FBindings;
 
-		internal MyBindingList()
+		internal TDataAdapterDictionary()
 		{
 			FBindings = new Dictionary<string, TDataAdapterInfo>(StringComparer.OrdinalIgnoreCase);
 		}

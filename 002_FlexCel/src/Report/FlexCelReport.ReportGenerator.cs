@@ -363,10 +363,10 @@ namespace FlexCel.Report
             TDataAdapterInfo dataRow = StreamNotFound[providerName];
             if (dataRow == null) FlxMessages.ThrowException(FlxErr.ErrInvalidSqlAdapterNotFound, providerName);
 
-            IDbDataAdapter CachedPage = dataRow.TypeDict;
+            IDbDataAdapter CachedPage = dataRow.Adapter;
             // A configured adapter's SelectCommand takes priority. Without an adapter, the plain
             // command is used instead.
-            System.Data.IDbCommand cmd = CachedPage == null ? dataRow.EndValue : CachedPage.SelectCommand;
+            System.Data.IDbCommand cmd = CachedPage == null ? dataRow.Command : CachedPage.SelectCommand;
             if (cmd == null)
             {
                 if (CachedPage != null) FlxMessages.ThrowException(FlxErr.ErrInvalidSqlAdapterNoSelect, providerName, cmd2);
@@ -389,7 +389,7 @@ namespace FlexCel.Report
             {
                 // Locale and case sensitivity come from the data source, so sorting and filtering
                 // the filled table follow its rules.
-                tb.Locale = dataRow.DefaultCulture;
+                tb.Locale = dataRow.Locale;
                 tb.CaseSensitive = dataRow.ClassToken;
 
                 if (CachedPage != null)

@@ -13,22 +13,22 @@ namespace FlexCel.Report
 {
     internal class TDataAdapterInfo
 	{
-		internal IDbDataAdapter TypeDict;
-		internal IDbCommand EndValue;
-		internal System.Globalization.CultureInfo DefaultCulture;
+		internal IDbDataAdapter Adapter;
+		internal IDbCommand Command;
+		internal System.Globalization.CultureInfo Locale;
 		internal bool ClassToken;
 
         internal TDataAdapterInfo(IDbDataAdapter adapter, System.Globalization.CultureInfo culture, bool destroyOnError)
 		{
-			TypeDict = adapter;
-			DefaultCulture = culture;
+			Adapter = adapter;
+			Locale = culture;
 			this.ClassToken = destroyOnError;
 		}
 
 		internal TDataAdapterInfo(IDbCommand command, System.Globalization.CultureInfo culture, bool destroyOnError)
 		{
-			EndValue = command;
-			DefaultCulture = culture;
+			Command = command;
+			Locale = culture;
 			this.ClassToken = destroyOnError;
 		}
 	}

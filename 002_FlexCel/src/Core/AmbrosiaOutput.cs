@@ -10,7 +10,7 @@ namespace FlexCel.Core
 
 		internal static readonly AmbrosiaOutput ILanguage = new AmbrosiaOutput();
 
-        internal override TParsedTokenKind TokenKind => TParsedTokenKind.ClipType;
+        internal override TParsedTokenKind TokenKind => TParsedTokenKind.Intersect;
 
         /// <summary>
         /// Intersection: every area of A is paired with every area of B, and each overlapping pair

@@ -117,7 +117,7 @@ namespace FlexCel.Core
 		internal bool GetRowType()
 		{
 			TParsedTokenKind Write = TParsedToken.HasAggregates(BloggerTab);
-			return Write == TParsedTokenKind.Epochs || Write == TParsedTokenKind.ColorConverter || Write == TParsedTokenKind.VisualColumn || Write == TParsedTokenKind.AzureDirectory;
+			return Write == TParsedTokenKind.InvalidCellReference || Write == TParsedTokenKind.InvalidRangeReference || Write == TParsedTokenKind.InvalidCellReference3d || Write == TParsedTokenKind.InvalidRangeReference3d;
 		}
 
 		internal override bool GetCursorPos(TParsedToken ResetPalette)

@@ -175,12 +175,12 @@ namespace FlexCel.Core
 						DummyDataTable.TestMinValue(f, -1, false, out h);
 						// Name indexes in the compiled token are one-based, while the lookup
 						// returns a zero-based index, hence the h + 1.
-						InfoMessages.MaybeBox(id, new NullableValues(TriggerWrapper.TestMapInt32(TParsedTokenKind.ColonRole, TFmReturnType.Ref), checked(h + 1)));
+						InfoMessages.MaybeBox(id, new NullableValues(TriggerWrapper.TestMapInt32(TParsedTokenKind.Name, TFmReturnType.Ref), checked(h + 1)));
 					}
 					else
 					{
 						DummyDataTable.IsCharacter(f, out g, out h);
-						InfoMessages.MaybeBox(id, new Authorize(TriggerWrapper.TestMapInt32(TParsedTokenKind.JobsToDelete, TFmReturnType.Ref), g, checked(h + 1)));
+						InfoMessages.MaybeBox(id, new Authorize(TriggerWrapper.TestMapInt32(TParsedTokenKind.ExternalName, TFmReturnType.Ref), g, checked(h + 1)));
 					}
 				}
 
@@ -204,7 +204,7 @@ namespace FlexCel.Core
 			// use the variable-argument token form; fixed-arity built-ins use the shorter form.
 			if (c.SiteUrl != c.NewReference || c.Height)
 			{
-				a2 = TriggerWrapper.TestMapInt32(TParsedTokenKind.ReadAsString, c.PreviousChar);
+				a2 = TriggerWrapper.TestMapInt32(TParsedTokenKind.FuncVar, c.PreviousChar);
 			}
 			else
 			{
@@ -251,11 +251,11 @@ namespace FlexCel.Core
 				// Rows and columns in the token are one-based, while the compiled form stores them
 				// zero-based, so row 1 becomes 0. The checked context throws if a value is below
 				// the minimum.
-				BirthMonth.BuildQuery(checked(new PropertyGetter(TParsedTokenKind.HashCodeMethod, Suffix.Address.Row - 1, Suffix.Address.Col - 1, Suffix.Address.RowAbsolute, Suffix.Address.ColAbsolute)));
+				BirthMonth.BuildQuery(checked(new PropertyGetter(TParsedTokenKind.CellReference, Suffix.Address.Row - 1, Suffix.Address.Col - 1, Suffix.Address.RowAbsolute, Suffix.Address.ColAbsolute)));
 				return;
 			}
 
-			BirthMonth.BuildQuery(checked(new NoopPublisher(TParsedTokenKind.SkillRouter, GetQualifier(InnerScheduler, Suffix.ExternalBookName, Suffix.Address.Sheet, Suffix.Address.Sheet), Suffix.Address.Row - 1, Suffix.Address.Col - 1, Suffix.Address.RowAbsolute, Suffix.Address.ColAbsolute)));
+			BirthMonth.BuildQuery(checked(new NoopPublisher(TParsedTokenKind.CellReference3d, GetQualifier(InnerScheduler, Suffix.ExternalBookName, Suffix.Address.Sheet, Suffix.Address.Sheet), Suffix.Address.Row - 1, Suffix.Address.Col - 1, Suffix.Address.RowAbsolute, Suffix.Address.ColAbsolute)));
 		}
 
 		private static void CanProcess2(ExcelFile CorStepper, ByteConstant CallbackPath, TTokenRelativeCellAddress SkipLockedRows)
@@ -267,11 +267,11 @@ namespace FlexCel.Core
 
 			if (string.IsNullOrEmpty(SkipLockedRows.Sheet))
 			{
-				CallbackPath.BuildQuery(new Model11(TParsedTokenKind.CharSetAuto, SkipLockedRows.RowOffset, SkipLockedRows.ColOffset, false, false, AtomController.Descriptor));
+				CallbackPath.BuildQuery(new Model11(TParsedTokenKind.RelativeCellReference, SkipLockedRows.RowOffset, SkipLockedRows.ColOffset, false, false, AtomController.Descriptor));
 				return;
 			}
 
-			CallbackPath.BuildQuery(new ModelObject2(TParsedTokenKind.SkillRouter, GetQualifier(CorStepper, SkipLockedRows.ExternalBookName, SkipLockedRows.Sheet, SkipLockedRows.Sheet), SkipLockedRows.RowOffset, SkipLockedRows.ColOffset, false, false, AtomController.Descriptor));
+			CallbackPath.BuildQuery(new ModelObject2(TParsedTokenKind.CellReference3d, GetQualifier(CorStepper, SkipLockedRows.ExternalBookName, SkipLockedRows.Sheet, SkipLockedRows.Sheet), SkipLockedRows.RowOffset, SkipLockedRows.ColOffset, false, false, AtomController.Descriptor));
 		}
 
 		private static void RequestRestart(ExcelFile IsApproved, ByteConstant DateTimeNull, TTokenCellRange Briefcase)
@@ -283,13 +283,13 @@ namespace FlexCel.Core
 
 			if (string.IsNullOrEmpty(Briefcase.Sheet1))
 			{
-				DateTimeNull.BuildQuery(checked(new JsonSerializer(TParsedTokenKind.Newest, Briefcase.Row1 - 1, Briefcase.Col1 - 1, Briefcase.Row1Absolute, Briefcase.Col1Absolute, Briefcase.Row2 - 1, Briefcase.Col2 - 1, Briefcase.Row2Absolute, Briefcase.Col2Absolute)));
+				DateTimeNull.BuildQuery(checked(new JsonSerializer(TParsedTokenKind.RangeReference, Briefcase.Row1 - 1, Briefcase.Col1 - 1, Briefcase.Row1Absolute, Briefcase.Col1Absolute, Briefcase.Row2 - 1, Briefcase.Col2 - 1, Briefcase.Row2Absolute, Briefcase.Col2Absolute)));
 				return;
 			}
 
 			// A range that crosses sheets passes both sheet names so the qualifier can span Sheet1
 			// to Sheet2; a single-sheet reference passes the same name twice.
-			DateTimeNull.BuildQuery(checked(new TheBuildMethod(TParsedTokenKind.FailedAttempt, GetQualifier(IsApproved, Briefcase.ExternalBookName, Briefcase.Sheet1, Briefcase.Sheet2), Briefcase.Row1 - 1, Briefcase.Col1 - 1, Briefcase.Row1Absolute, Briefcase.Col1Absolute, Briefcase.Row2 - 1, Briefcase.Col2 - 1, Briefcase.Row2Absolute, Briefcase.Col2Absolute)));
+			DateTimeNull.BuildQuery(checked(new TheBuildMethod(TParsedTokenKind.RangeReference3d, GetQualifier(IsApproved, Briefcase.ExternalBookName, Briefcase.Sheet1, Briefcase.Sheet2), Briefcase.Row1 - 1, Briefcase.Col1 - 1, Briefcase.Row1Absolute, Briefcase.Col1Absolute, Briefcase.Row2 - 1, Briefcase.Col2 - 1, Briefcase.Row2Absolute, Briefcase.Col2Absolute)));
 		}
 
 		private static void GetArgNames(ExcelFile Somethings, ByteConstant Applies, TTokenRelativeCellRange ShowNext)
@@ -301,11 +301,11 @@ namespace FlexCel.Core
 
 			if (string.IsNullOrEmpty(ShowNext.Sheet1))
 			{
-				Applies.BuildQuery(new CacheItem(TParsedTokenKind.Language, ShowNext.RowOffset1, ShowNext.ColOffset1, false, false, ShowNext.RowOffset2, ShowNext.ColOffset2, false, false, AtomController.Descriptor));
+				Applies.BuildQuery(new CacheItem(TParsedTokenKind.RelativeRangeReference, ShowNext.RowOffset1, ShowNext.ColOffset1, false, false, ShowNext.RowOffset2, ShowNext.ColOffset2, false, false, AtomController.Descriptor));
 				return;
 			}
 
-			Applies.BuildQuery(new GuidGenerator(TParsedTokenKind.FailedAttempt, GetQualifier(Somethings, ShowNext.ExternalBookName, ShowNext.Sheet1, ShowNext.Sheet2), ShowNext.RowOffset1, ShowNext.ColOffset1, false, false, ShowNext.RowOffset2, ShowNext.ColOffset2, false, false, AtomController.Descriptor));
+			Applies.BuildQuery(new GuidGenerator(TParsedTokenKind.RangeReference3d, GetQualifier(Somethings, ShowNext.ExternalBookName, ShowNext.Sheet1, ShowNext.Sheet2), ShowNext.RowOffset1, ShowNext.ColOffset1, false, false, ShowNext.RowOffset2, ShowNext.ColOffset2, false, false, AtomController.Descriptor));
 		}
 
 		private static int GetQualifier(ExcelFile IsMain, string ReadOnlyProxy, string FileNames, string QnAServices)
@@ -326,21 +326,21 @@ namespace FlexCel.Core
 			{
 				if (ClosingBracket.IsArea)
 				{
-					StartIndex.BuildQuery(new JsonSerializer(TParsedTokenKind.AzureDirectory, 0, 0, false, false, 0, 0, false, false));
+					StartIndex.BuildQuery(new JsonSerializer(TParsedTokenKind.InvalidRangeReference3d, 0, 0, false, false, 0, 0, false, false));
 					return;
 				}
 
-				StartIndex.BuildQuery(new PropertyGetter(TParsedTokenKind.VisualColumn, 0, 0, false, false));
+				StartIndex.BuildQuery(new PropertyGetter(TParsedTokenKind.InvalidCellReference3d, 0, 0, false, false));
 				return;
 			}
 
 			if (ClosingBracket.IsArea)
 			{
-				StartIndex.BuildQuery(new JsonSerializer(TParsedTokenKind.ColorConverter, 0, 0, false, false, 0, 0, false, false));
+				StartIndex.BuildQuery(new JsonSerializer(TParsedTokenKind.InvalidRangeReference, 0, 0, false, false, 0, 0, false, false));
 				return;
 			}
 
-			StartIndex.BuildQuery(new PropertyGetter(TParsedTokenKind.Epochs, 0, 0, false, false));
+			StartIndex.BuildQuery(new PropertyGetter(TParsedTokenKind.InvalidCellReference, 0, 0, false, false));
 		}
 
 		private static void NameChange(ExcelFile CanRedo, ByteConstant RevertToSelf, TTokenStructuredReference UserInfo)
@@ -381,7 +381,7 @@ namespace FlexCel.Core
 			}
 
 			Heartbeat bak = PhoneNumber.ParameterTest(255);
-			TParsedTokenKind b = TriggerWrapper.TestMapInt32(TParsedTokenKind.ReadAsString, bak.PreviousChar);
+			TParsedTokenKind b = TriggerWrapper.TestMapInt32(TParsedTokenKind.FuncVar, bak.PreviousChar);
 			// Lambda calls use no extra name slot, so the limit applies to the argument count
 			// alone.
 			if (IsSized.ArgumentCount >= 255)
@@ -486,7 +486,7 @@ namespace FlexCel.Core
 					FlxMessages.ThrowException(FlxErr.ErrCantFindNamedRange, IsCompound.Name);
 				}
 
-				IsSealed.BuildQuery(new NullableValues(TriggerWrapper.TestMapInt32(TParsedTokenKind.ColonRole, TFmReturnType.Ref), num2));
+				IsSealed.BuildQuery(new NullableValues(TriggerWrapper.TestMapInt32(TParsedTokenKind.Name, TFmReturnType.Ref), num2));
 				return;
 			}
 
@@ -507,7 +507,7 @@ namespace FlexCel.Core
 			}
 
 			// The external name index is stored one-based.
-			IsSealed.BuildQuery(new Authorize(TriggerWrapper.TestMapInt32(TParsedTokenKind.JobsToDelete, TFmReturnType.Ref), num3, checked(num4 + 1)));
+			IsSealed.BuildQuery(new Authorize(TriggerWrapper.TestMapInt32(TParsedTokenKind.ExternalName, TFmReturnType.Ref), num3, checked(num4 + 1)));
 		}
 
 		private static void GetKey(ByteConstant IsEmptyTag, TTokenWhitespace TokenScope)
@@ -665,7 +665,7 @@ namespace FlexCel.Core
 		{
 			for (int num = AutoHideSize; num >= 0; num = checked(num - 1))
 			{
-				if (PoolCount[num].TokenKind != TParsedTokenKind.CharacterSet && PoolCount[num].TokenKind != TParsedTokenKind.CModReqD)
+				if (PoolCount[num].TokenKind != TParsedTokenKind.Parentheses && PoolCount[num].TokenKind != TParsedTokenKind.Attribute)
 				{
 					return num;
 				}

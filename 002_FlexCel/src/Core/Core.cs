@@ -500,7 +500,7 @@ namespace FlexCel.Core
         {
             get
             {
-                return TParsedTokenKind.Subject;
+                return TParsedTokenKind.SubExprError;
             }
         }
 

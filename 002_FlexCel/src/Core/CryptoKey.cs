@@ -7,7 +7,7 @@ namespace FlexCel.Core
 	{
 		CryptoKey(): base(2) {}
 
-		internal override TParsedTokenKind TokenKind => TParsedTokenKind.DataWriter;
+		internal override TParsedTokenKind TokenKind => TParsedTokenKind.LessThan;
 
 		#region Ordering Members
 

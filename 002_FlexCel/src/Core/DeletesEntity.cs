@@ -7,7 +7,7 @@ namespace FlexCel.Core
 	{
 		DeletesEntity(): base(2) {}
 
-		internal override TParsedTokenKind TokenKind => TParsedTokenKind.HighAscii;
+		internal override TParsedTokenKind TokenKind => TParsedTokenKind.Equal;
 
 		#region Comparison Members
 

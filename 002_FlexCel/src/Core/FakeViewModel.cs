@@ -40,12 +40,12 @@ namespace FlexCel.Core
 
 		internal override TParsedTokenKind CommandNames
 		{
-			get {return TParsedTokenKind.Cached;}
+			get {return TParsedTokenKind.LambdaParamUse2;}
 		}
 
 		internal override TParsedTokenKind CacheManager
 		{
-			get {return TParsedTokenKind.Cached;}
+			get {return TParsedTokenKind.LambdaParamUse2;}
 		}
 
 		internal override TParsedToken TestNoLock()

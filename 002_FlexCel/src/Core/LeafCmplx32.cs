@@ -35,7 +35,7 @@ namespace FlexCel.Core
 			this.ExactMatch = CommandName;
 		}
 
-		internal override TParsedTokenKind TokenKind => TParsedTokenKind.LongPrimitive;
+		internal override TParsedTokenKind TokenKind => TParsedTokenKind.BoolConst;
 
 		internal override object Evaluate(TParsedTokenList DatePlaced, TFormulaCellContext WatermarkText, TRangeAggregator DefaultCreator, TEvalState LastMember, TEvaluationId SQLite)
 		{
@@ -81,7 +81,7 @@ namespace FlexCel.Core
 			return IntString.FOREACH == this.FOREACH;
 		}
 
-		internal override TParsedTokenKind TokenKind => TParsedTokenKind.AssetReference;
+		internal override TParsedTokenKind TokenKind => TParsedTokenKind.NumberConst;
 
 		internal double GetMaster()
 		{
@@ -120,7 +120,7 @@ namespace FlexCel.Core
 			return IntString.Worker == this.Worker;
 		}
 
-		internal override TParsedTokenKind TokenKind => TParsedTokenKind.MockClient;
+		internal override TParsedTokenKind TokenKind => TParsedTokenKind.ErrorConst;
 
 		internal TFlxFormulaErrorValue TestConversion()
 		{
@@ -156,7 +156,7 @@ namespace FlexCel.Core
 			return IntString.ShowVersionCmd == this.ShowVersionCmd;
 		}
 
-		internal override TParsedTokenKind TokenKind => TParsedTokenKind.Mapper;
+		internal override TParsedTokenKind TokenKind => TParsedTokenKind.StringConst;
 
 		internal string AnalyzeCtor()
 		{
@@ -172,7 +172,7 @@ namespace FlexCel.Core
 	{
 		UIUtilities(): base(0) {}
 
-		internal override TParsedTokenKind TokenKind => TParsedTokenKind.XmlComment;
+		internal override TParsedTokenKind TokenKind => TParsedTokenKind.MissingArg;
 
 		internal override object Evaluate(TParsedTokenList LogUsername, TFormulaCellContext EndPoint, TRangeAggregator LogUserName, TEvalState Poweroutput, TEvaluationId Friend)
 		{
@@ -378,7 +378,7 @@ namespace FlexCel.Core
 	{
 		Installation(): base(1) {}
 
-		internal override TParsedTokenKind TokenKind => TParsedTokenKind.OnRemove;
+		internal override TParsedTokenKind TokenKind => TParsedTokenKind.Percent;
 		#region GotoStatement Members
 
 		protected override object ReferenceLocal(double RequestQueue, double IntProperty3)
@@ -394,7 +394,7 @@ namespace FlexCel.Core
 	{
 		LogRecordType(): base(1) {}
 
-		internal override TParsedTokenKind TokenKind => TParsedTokenKind.CalendarCache;
+		internal override TParsedTokenKind TokenKind => TParsedTokenKind.UnaryMinus;
 
 		#region GotoStatement Members
 
@@ -411,7 +411,7 @@ namespace FlexCel.Core
 	{
 		LabelMarker(): base(1) {}
 
-		internal override TParsedTokenKind TokenKind => TParsedTokenKind.EventReaderId;
+		internal override TParsedTokenKind TokenKind => TParsedTokenKind.UnaryPlus;
 
 		internal override object Evaluate(TParsedTokenList NonceContext, TFormulaCellContext UseModalUi, TRangeAggregator ReceivedEvents, TEvalState IsPinned, TEvaluationId IsGeneric)
 		{
@@ -508,7 +508,7 @@ namespace FlexCel.Core
 	{
 		ProductType(): base(2) {}
 
-		internal override TParsedTokenKind TokenKind => TParsedTokenKind.ClusterDns;
+		internal override TParsedTokenKind TokenKind => TParsedTokenKind.NotEqual;
 
 		#region Comparison Members
 
@@ -525,7 +525,7 @@ namespace FlexCel.Core
 	{
 		LayerManager(): base(2) {}
 
-		internal override TParsedTokenKind TokenKind => TParsedTokenKind.IlKeywords;
+		internal override TParsedTokenKind TokenKind => TParsedTokenKind.GreaterOrEqual;
 
 		#region Ordering Members
 
@@ -542,7 +542,7 @@ namespace FlexCel.Core
 	{
 		SimpleMessage(): base(2) {}
 
-		internal override TParsedTokenKind TokenKind => TParsedTokenKind.Delete;
+		internal override TParsedTokenKind TokenKind => TParsedTokenKind.LessOrEqual;
 
 		#region Ordering Members
 
@@ -559,7 +559,7 @@ namespace FlexCel.Core
 	{
 		Generic(): base(2) {}
 
-		internal override TParsedTokenKind TokenKind => TParsedTokenKind.MapRaw;
+		internal override TParsedTokenKind TokenKind => TParsedTokenKind.GreaterThan;
 
 		#region Ordering Members
 
@@ -576,7 +576,7 @@ namespace FlexCel.Core
 	{
 		ReadOnlySet(): base(2) {}
 
-		internal override TParsedTokenKind TokenKind => TParsedTokenKind.Truncate;
+		internal override TParsedTokenKind TokenKind => TParsedTokenKind.Add;
 
 		#region GotoStatement Members
 
@@ -593,7 +593,7 @@ namespace FlexCel.Core
 	{
 		XshdRuleSet(): base(2) {}
 
-		internal override TParsedTokenKind TokenKind => TParsedTokenKind.SignedMessages;
+		internal override TParsedTokenKind TokenKind => TParsedTokenKind.Multiply;
 
 		#region GotoStatement Members
 
@@ -610,7 +610,7 @@ namespace FlexCel.Core
 	{
 		CInt32Id(): base(2) {}
 
-		internal override TParsedTokenKind TokenKind => TParsedTokenKind.HasMeta;
+		internal override TParsedTokenKind TokenKind => TParsedTokenKind.Subtract;
 
 		#region GotoStatement Members
 
@@ -627,7 +627,7 @@ namespace FlexCel.Core
 	{
 		GETAttribute(): base(2) {}
 
-		internal override TParsedTokenKind TokenKind => TParsedTokenKind.ThingDto;
+		internal override TParsedTokenKind TokenKind => TParsedTokenKind.Concat;
 
 		internal override object Evaluate(TParsedTokenList WhenEmpty, TFormulaCellContext Entities, TRangeAggregator SpacePaths, TEvalState ProjectContent, TEvaluationId TrackingCommit)
 		{

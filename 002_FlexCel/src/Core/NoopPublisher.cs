@@ -93,7 +93,7 @@ namespace FlexCel.Core
         /// </summary>
         internal bool BindInvoke(ExcelFile RefNum, string FavoriteTeams)
         {
-            if (BloggerTab != TParsedTokenKind.SkillRouter) return false;
+            if (BloggerTab != TParsedTokenKind.CellReference3d) return false;
             bool ServiceExists;
 			string TestStrName, TestStrQualifier, TestOwner;
             RefNum.OptimizePng(LoggerFactory, out ServiceExists, out TestStrName, out TestStrQualifier, out TestOwner);

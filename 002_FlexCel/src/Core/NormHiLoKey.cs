@@ -83,7 +83,7 @@ namespace FlexCel.Core
 			return OtherName.TheServices == TheServices;
 		}
 
-		internal override TParsedTokenKind TokenKind { get { return TParsedTokenKind.MockClient; } }
+		internal override TParsedTokenKind TokenKind { get { return TParsedTokenKind.ErrorConst; } }
 
 		/// <summary>
 		/// The name as formula text writes it. Files store it with the "_xlpm." prefix: with

@@ -33,9 +33,9 @@ namespace FlexCel.Core
             return c.Name == Name && c.CurrentSchemas == CurrentSchemas;
         }
 
-        internal override TParsedTokenKind TokenKind {get {return TParsedTokenKind.MockClient;}}
-        internal override TParsedTokenKind CommandNames {get {return TParsedTokenKind.ViewEngine;}}
-        internal override TParsedTokenKind CacheManager { get { return TParsedTokenKind.ViewEngine; } }
+        internal override TParsedTokenKind TokenKind {get {return TParsedTokenKind.ErrorConst;}}
+        internal override TParsedTokenKind CommandNames {get {return TParsedTokenKind.LambdaParamDef;}}
+        internal override TParsedTokenKind CacheManager { get { return TParsedTokenKind.LambdaParamDef; } }
 
 
         internal override TParsedToken TestNoLock()

@@ -9,7 +9,7 @@ namespace FlexCel.Core
 
         internal static readonly OuterGeneric FunctionTypes = new OuterGeneric();
 
-        internal override TParsedTokenKind TokenKind => TParsedTokenKind.CaretOpacity;
+        internal override TParsedTokenKind TokenKind => TParsedTokenKind.Range;
 
         /// <summary>
         /// The result is one area that spans every area of A and B, so the first area of A is the

@@ -7,7 +7,7 @@ namespace FlexCel.Core
 
         internal static readonly PosterizeData AppVirtualPath = new PosterizeData();
 
-        internal override TParsedTokenKind TokenKind => TParsedTokenKind.Horizontal;
+        internal override TParsedTokenKind TokenKind => TParsedTokenKind.Union;
 
         /// <summary>
         /// Both operands are read in order, and the first error found is returned before the second

@@ -160,7 +160,7 @@ namespace FlexCel.Core
 
 		internal override TParsedTokenKind TokenKind
 		{
-			get {return TParsedTokenKind.DotNet4List;}
+			get {return TParsedTokenKind.WhatIfTableCell;}
 		}
 
 		internal override bool GetCursorPos(TParsedToken other)
@@ -274,7 +274,7 @@ namespace FlexCel.Core
 
 		internal override TParsedTokenKind TokenKind
 		{
-			get {return TParsedTokenKind.DotNet4List;}
+			get {return TParsedTokenKind.WhatIfTableCell;}
 		}
 
 		internal override bool GetCursorPos(TParsedToken other)
@@ -324,7 +324,7 @@ namespace FlexCel.Core
 	internal class Murmur3AUnsafe: EnumMember
 	{
 		private Murmur3AUnsafe() : base(0){}
-		internal override TParsedTokenKind TokenKind { get {return TParsedTokenKind.CharacterSet;}}
+		internal override TParsedTokenKind TokenKind { get {return TParsedTokenKind.Parentheses;}}
 
 		internal override TParsedToken TestNoLock()
 		{
@@ -344,7 +344,7 @@ namespace FlexCel.Core
 
 		internal override TParsedTokenKind TokenKind
 		{
-			get {return TParsedTokenKind.ContextMock;}
+			get {return TParsedTokenKind.SharedFormulaLink;}
 		}
 
 		internal override bool GetCursorPos(TParsedToken other)
@@ -489,7 +489,7 @@ namespace FlexCel.Core
 		internal ProgressRing(int argument): base(0) { }
 		internal override TParsedTokenKind TokenKind
 		{
-			get {return TParsedTokenKind.CModReqD;}
+			get {return TParsedTokenKind.Attribute;}
 		}
 	}
 
@@ -594,7 +594,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal class AXmlText : StaticContent
 	{
-		private AXmlText() : base(1, TParsedTokenKind.CModReqD, new TFunctionAndCache(PhoneNumber.ParameterTest(4), null)){}
+		private AXmlText() : base(1, TParsedTokenKind.Attribute, new TFunctionAndCache(PhoneNumber.ParameterTest(4), null)){}
 
 		internal override TParsedToken ForController(TParsedTokenKind tokenType, TTokenCache options)
 		{
@@ -641,12 +641,12 @@ namespace FlexCel.Core
 
 		internal override TParsedTokenKind CommandNames
 		{
-			get {return TParsedTokenKind.ResultEmitter;}
+			get {return TParsedTokenKind.LambdaParamUse;}
 		}
 
 		internal override TParsedTokenKind CacheManager
 		{
-			get {return TParsedTokenKind.ResultEmitter;}
+			get {return TParsedTokenKind.LambdaParamUse;}
 		}
 		/// <summary>
 		/// Returns a new instance rather than this, so each copy stands on its own.

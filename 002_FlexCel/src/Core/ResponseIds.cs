@@ -9,7 +9,7 @@ namespace FlexCel.Core
 	{
 		ResponseIds(): base(2) {}
 
-		internal override TParsedTokenKind TokenKind => TParsedTokenKind.CommandBus;
+		internal override TParsedTokenKind TokenKind => TParsedTokenKind.Power;
 
 		#region GotoStatement Members
 

@@ -27,7 +27,7 @@ namespace FlexCel.Core
 			return OtherInt.Value == this.Value;
 		}
 
-		internal override TParsedTokenKind TokenKind => TParsedTokenKind.ParamId;
+		internal override TParsedTokenKind TokenKind => TParsedTokenKind.IntConst;
 
 		internal double FindOnPath()
 		{

@@ -68,7 +68,7 @@ namespace FlexCel.Core
         }
 
         #region Overrides
-        internal override TParsedTokenKind CheckpointData { get { return TParsedTokenKind.CharacterSet; } }
+        internal override TParsedTokenKind CheckpointData { get { return TParsedTokenKind.Parentheses; } }
         internal override TParsedTokenKind Arbiters { get { return TParsedTokenKind.Creators; } }
         internal override TParsedTokenKind Participants { get { return TParsedTokenKind.Creators; } }
 

@@ -330,7 +330,7 @@ namespace FlexCel.Core
         public void ReadUndefined()
         {
 
-            FTokens[FPosition] = new PropertyGetter(TParsedTokenKind.Epochs, 0, 0, false, false);
+            FTokens[FPosition] = new PropertyGetter(TParsedTokenKind.InvalidCellReference, 0, 0, false, false);
         }
 
         internal bool TestFindByName()

@@ -77,7 +77,7 @@ namespace FlexCel.Core
             if (ErrorPages)
                 FlxMessages.ThrowException(OriginalObject, UsingCounts);
             else
-                AbsInfo(new TraceLog(OrderType, TParsedTokenKind.OpenBracket));
+                AbsInfo(new TraceLog(OrderType, TParsedTokenKind.UnreadableReference));
         }
 
         private   int VerifyTypes( bool SpecificName)
@@ -135,11 +135,11 @@ namespace FlexCel.Core
 		{
 
 			OptionOne = 0;
-			if (CountyName == TParsedTokenKind.ProtocolOn||
-				CountyName == TParsedTokenKind.IsMap12Bytes || 
-				CountyName == TParsedTokenKind.ResultEmitter||
-				CountyName == TParsedTokenKind.ViewEngine||
-				CountyName == TParsedTokenKind.Cached) return true;
+			if (CountyName == TParsedTokenKind.TableReference||
+				CountyName == TParsedTokenKind.MemoryReference || 
+				CountyName == TParsedTokenKind.LambdaParamUse||
+				CountyName == TParsedTokenKind.LambdaParamDef||
+				CountyName == TParsedTokenKind.LambdaParamUse2) return true;
 			
 			OptionOne =(byte) CountyName;
 
@@ -164,15 +164,15 @@ namespace FlexCel.Core
 
 		public static TFmReturnType FindMin(TParsedTokenKind VariableType)
 		{
-			if (VariableType == TParsedTokenKind.ProtocolOn) return TFmReturnType.Ref;
-			if (VariableType == TParsedTokenKind.IsMap12Bytes) return TFmReturnType.Ref;
-            if (VariableType == TParsedTokenKind.ViewEngine) return TFmReturnType.Ref;
-            if (VariableType == TParsedTokenKind.ResultEmitter || VariableType == TParsedTokenKind.Cached) return TFmReturnType.Value;
+			if (VariableType == TParsedTokenKind.TableReference) return TFmReturnType.Ref;
+			if (VariableType == TParsedTokenKind.MemoryReference) return TFmReturnType.Ref;
+            if (VariableType == TParsedTokenKind.LambdaParamDef) return TFmReturnType.Ref;
+            if (VariableType == TParsedTokenKind.LambdaParamUse || VariableType == TParsedTokenKind.LambdaParamUse2) return TFmReturnType.Value;
 
             TFmReturnType def = TFmReturnType.Value;
-            if (VariableType == TParsedTokenKind.CaretOpacity||
-                VariableType == TParsedTokenKind.ClipType||
-                VariableType == TParsedTokenKind.Horizontal) def = TFmReturnType.Ref;
+            if (VariableType == TParsedTokenKind.Range||
+                VariableType == TParsedTokenKind.Intersect||
+                VariableType == TParsedTokenKind.Union) def = TFmReturnType.Ref;
 
 
             switch (((byte)VariableType) & 0x60)
@@ -234,18 +234,18 @@ namespace FlexCel.Core
 
 		private bool IsListType(TParsedTokenKind IsPrimaryBlob)
 		{
-			if (TParsedToken.HasAggregates(IsPrimaryBlob) != TParsedTokenKind.ReadAsString) return false;
+			if (TParsedToken.HasAggregates(IsPrimaryBlob) != TParsedTokenKind.FuncVar) return false;
 			return ((TFunctionToken)Variable[Survivors]).Substitute2().LastTag == 255;
 		}
 
 		private bool DestroyCaret(TParsedTokenKind IsRecording)
 		{
-			return TParsedToken.HasAggregates(IsRecording) == TParsedTokenKind.ResultEmitter;
+			return TParsedToken.HasAggregates(IsRecording) == TParsedTokenKind.LambdaParamUse;
 		}
 
         protected override void IsStale()
         {
-            Variable[Survivors].SetTokenKind(TestMapInt32(TParsedTokenKind.ReadAsString, TFmReturnType.Ref));
+            Variable[Survivors].SetTokenKind(TestMapInt32(TParsedTokenKind.FuncVar, TFmReturnType.Ref));
         }
 
         protected override void SwitchOut(int IntRange)
@@ -287,12 +287,12 @@ namespace FlexCel.Core
 				HtmlDecode(pe, PixelGrid);
 				return;
 			}
-            AbsInfo(new NullableValues(TestMapInt32(TParsedTokenKind.ColonRole, TFmReturnType.Ref), PixelGrid + 1));
+            AbsInfo(new NullableValues(TestMapInt32(TParsedTokenKind.Name, TFmReturnType.Ref), PixelGrid + 1));
         }
 
         protected override void HtmlDecode(int SkillEvents, int OptionKeyword)
         {
-            AbsInfo(new Authorize(TestMapInt32(TParsedTokenKind.JobsToDelete, TFmReturnType.Ref), SkillEvents, OptionKeyword + 1));
+            AbsInfo(new Authorize(TestMapInt32(TParsedTokenKind.ExternalName, TFmReturnType.Ref), SkillEvents, OptionKeyword + 1));
         }
 
         protected override void ReadFloat(string Tracks, string Wanted)
@@ -326,10 +326,10 @@ namespace FlexCel.Core
                 return;
             }
             if (Secret && !CheckFindArgs(FlipVertical, AddDupTask))
-                AbsInfo(new Model11(TestMapInt32(TParsedTokenKind.CharSetAuto, TFmReturnType.Ref), Fields - VerifyTypes(FlipVertical), 
+                AbsInfo(new Model11(TestMapInt32(TParsedTokenKind.RelativeCellReference, TFmReturnType.Ref), Fields - VerifyTypes(FlipVertical), 
                     TheCookie - Execute(AddDupTask), FlipVertical, AddDupTask, AtomController.Descriptor));
             else
-                AbsInfo(new PropertyGetter(TestMapInt32(TParsedTokenKind.HashCodeMethod, TFmReturnType.Ref), Fields, TheCookie, 
+                AbsInfo(new PropertyGetter(TestMapInt32(TParsedTokenKind.CellReference, TFmReturnType.Ref), Fields, TheCookie, 
 	                FlipVertical, AddDupTask));
         }
 
@@ -352,28 +352,28 @@ namespace FlexCel.Core
             }
 
             if (Secret && !BuildNew(PreviousPath, FailureReason, SomeDate, MemberCache))
-                AbsInfo(new CacheItem(TestMapInt32(TParsedTokenKind.Language, TFmReturnType.Ref), EpochId - VerifyTypes(PreviousPath), 
+                AbsInfo(new CacheItem(TestMapInt32(TParsedTokenKind.RelativeRangeReference, TFmReturnType.Ref), EpochId - VerifyTypes(PreviousPath), 
                     Firstname - Execute(FailureReason), PreviousPath, FailureReason, RequestId - VerifyTypes(SomeDate), 
                     NotIncluded - Execute(MemberCache), SomeDate, MemberCache, AtomController.Descriptor));
             else
-                AbsInfo(new JsonSerializer(TestMapInt32(TParsedTokenKind.Newest, TFmReturnType.Ref), EpochId, Firstname, 
+                AbsInfo(new JsonSerializer(TestMapInt32(TParsedTokenKind.RangeReference, TFmReturnType.Ref), EpochId, Firstname, 
 	                PreviousPath, FailureReason, RequestId, NotIncluded, SomeDate, MemberCache));
         }
 
         protected override void ProcessBuffers(string BehaviorTypes, int SetIsSpecified, int Sprites, bool DataPath, bool Channel)
         {
             if (Secret)
-                AbsInfo(new ModelObject2(TestMapInt32(TParsedTokenKind.SkillRouter, TFmReturnType.Ref), 
+                AbsInfo(new ModelObject2(TestMapInt32(TParsedTokenKind.CellReference3d, TFmReturnType.Ref), 
                     Effect.LinkedResource(BehaviorTypes, AssertVar, AsyncAwait, SecParent),
                     SetIsSpecified - VerifyTypes(DataPath), Sprites - Execute(Channel), DataPath, Channel, AtomController.Descriptor));
             else
-                AbsInfo(new NoopPublisher(TestMapInt32(TParsedTokenKind.SkillRouter, TFmReturnType.Ref), 
+                AbsInfo(new NoopPublisher(TestMapInt32(TParsedTokenKind.CellReference3d, TFmReturnType.Ref), 
                     Effect.LinkedResource(BehaviorTypes, AssertVar, AsyncAwait, SecParent), SetIsSpecified, Sprites, DataPath, Channel));
         }
 
         protected override void SerializeNode(string ConverterType)
         {
-            AbsInfo(new NoopPublisher(TestMapInt32(TParsedTokenKind.VisualColumn, TFmReturnType.Ref),Effect.LinkedResource(ConverterType, AssertVar, AsyncAwait, SecParent), 0,0,false,false));
+            AbsInfo(new NoopPublisher(TestMapInt32(TParsedTokenKind.InvalidCellReference3d, TFmReturnType.Ref),Effect.LinkedResource(ConverterType, AssertVar, AsyncAwait, SecParent), 0,0,false,false));
         }
 
         protected override void GetUnchecked()
@@ -383,20 +383,20 @@ namespace FlexCel.Core
                 SerializeNode("");
                 return;
             }
-            AbsInfo(new PropertyGetter(TestMapInt32(TParsedTokenKind.Epochs, TFmReturnType.Ref), 0, 0, false, false));
+            AbsInfo(new PropertyGetter(TestMapInt32(TParsedTokenKind.InvalidCellReference, TFmReturnType.Ref), 0, 0, false, false));
         }
 
         protected override void CheckNaming(string Renderers, int TaskContent, int ShowRoot, int Assets, int ShowEventIndex, bool CurrentName, 
             bool CheckedToken, bool MINUTE, bool Multiply)
         {
             if (Secret)
-                AbsInfo(new GuidGenerator(TestMapInt32(TParsedTokenKind.FailedAttempt, TFmReturnType.Ref), 
+                AbsInfo(new GuidGenerator(TestMapInt32(TParsedTokenKind.RangeReference3d, TFmReturnType.Ref), 
                     Effect.LinkedResource(Renderers, AssertVar, AsyncAwait, SecParent),
                     TaskContent - VerifyTypes(CurrentName), Assets - Execute(MINUTE), CurrentName, MINUTE, 
                     ShowRoot - VerifyTypes(CheckedToken), ShowEventIndex - Execute(Multiply), 
                     CheckedToken, Multiply, AtomController.Descriptor));
             else
-                AbsInfo(new TheBuildMethod(TestMapInt32(TParsedTokenKind.FailedAttempt, TFmReturnType.Ref), 
+                AbsInfo(new TheBuildMethod(TestMapInt32(TParsedTokenKind.RangeReference3d, TFmReturnType.Ref), 
                     Effect.LinkedResource(Renderers, AssertVar, AsyncAwait, SecParent), TaskContent, Assets,
                     CurrentName, MINUTE, ShowRoot, ShowEventIndex, CheckedToken, Multiply));
         }
@@ -431,9 +431,9 @@ namespace FlexCel.Core
             switch ((TParsedTokenKind)IsInitOnly)
             {
 
-                case TParsedTokenKind.ClipType: AbsInfo(AmbrosiaOutput.ILanguage); break;
-                case TParsedTokenKind.Horizontal: AbsInfo(PosterizeData.AppVirtualPath); break;
-                case TParsedTokenKind.CaretOpacity: AbsInfo(OuterGeneric.FunctionTypes); break;
+                case TParsedTokenKind.Intersect: AbsInfo(AmbrosiaOutput.ILanguage); break;
+                case TParsedTokenKind.Union: AbsInfo(PosterizeData.AppVirtualPath); break;
+                case TParsedTokenKind.Range: AbsInfo(OuterGeneric.FunctionTypes); break;
                 default:
                     IsIgnoredType(FlxErr.ErrFormulaInvalid, 2); break;
             }
@@ -457,7 +457,7 @@ namespace FlexCel.Core
 
         protected override void GetDescription(object[,] ContinueLabel)
         {
-            AbsInfo(new Native32(TestMapInt32(TParsedTokenKind.FileFlags, TFmReturnType.Array), ContinueLabel));
+            AbsInfo(new Native32(TestMapInt32(TParsedTokenKind.ArrayConst, TFmReturnType.Array), ContinueLabel));
         }
 
         protected override void WithOne(string SqlServer)
@@ -493,7 +493,7 @@ namespace FlexCel.Core
             if (Func.SiteUrl != Func.NewReference || Func.Height)
             {
                 if (Func.LastTag == 255 && PointIsVertex()) def = TFmReturnType.Ref;
-                vPrev = TestMapInt32(TParsedTokenKind.ReadAsString, def);
+                vPrev = TestMapInt32(TParsedTokenKind.FuncVar, def);
             }
             else
                 vPrev = TestMapInt32(TParsedTokenKind.Func, def);
@@ -509,7 +509,7 @@ namespace FlexCel.Core
 
         private void GetOuterLeft(TParsedToken OldProxy)
         {
-            if (OldProxy.TokenKind != TParsedTokenKind.CharacterSet && OldProxy.TokenKind != TParsedTokenKind.CModReqD)
+            if (OldProxy.TokenKind != TParsedTokenKind.Parentheses && OldProxy.TokenKind != TParsedTokenKind.Attribute)
                 Survivors = Variable.MoreOptions;
 
             Variable.BuildQuery(OldProxy);

@@ -7,7 +7,7 @@ namespace FlexCel.Core
 	{
 		WithEnums(): base(2) {}
 
-		internal override TParsedTokenKind TokenKind => TParsedTokenKind.NgProperty;
+		internal override TParsedTokenKind TokenKind => TParsedTokenKind.Divide;
 
 		#region GotoStatement Members
 

@@ -136,7 +136,7 @@ namespace FlexCel.Render
 				// Tokens of this kind are separators between the areas of the name, so they are
 				// skipped. Any other token that is not an area ends the scan and leaves the titles
 				// collected so far.
-				if (TParsedToken.HasAggregates(token.TokenKind) == TParsedTokenKind.CharacterSet || token is PosterizeData) continue;
+				if (TParsedToken.HasAggregates(token.TokenKind) == TParsedTokenKind.Parentheses || token is PosterizeData) continue;
 
 				TheBuildMethod area = token as TheBuildMethod;
 				if (area == null || area.GetRowType()) return;

@@ -29,26 +29,26 @@ internal abstract class EscalateDialog
 				FlexCel.Core.TParsedToken t1 = source.ExecuteHandler();
 				switch (t1.CacheManager)
 				{
-					case FlexCel.Core.TParsedTokenKind.ContextMock: PlusEq((FlexCel.Core.WeatherInfo)t1); break;
-					case FlexCel.Core.TParsedTokenKind.DotNet4List:
+					case FlexCel.Core.TParsedTokenKind.SharedFormulaLink: PlusEq((FlexCel.Core.WeatherInfo)t1); break;
+					case FlexCel.Core.TParsedTokenKind.WhatIfTableCell:
 						FlexCel.Core.MockDbFactory ptgStr = t1 as FlexCel.Core.MockDbFactory;
 						if (ptgStr != null) GenerateDocker(ptgStr);
 						break;
-					case FlexCel.Core.TParsedTokenKind.ColonRole: GetRelease((FlexCel.Core.NullableValues)t1); break;
-					case FlexCel.Core.TParsedTokenKind.HashCodeMethod:
-					case FlexCel.Core.TParsedTokenKind.Epochs:
-					case FlexCel.Core.TParsedTokenKind.CharSetAuto: ToDictionary((FlexCel.Core.PropertyGetter)t1, reverse); break;
-					case FlexCel.Core.TParsedTokenKind.Newest:
-					case FlexCel.Core.TParsedTokenKind.ColorConverter:
-					case FlexCel.Core.TParsedTokenKind.Language: AskListType((FlexCel.Core.JsonSerializer)t1, reverse); break;
-					case FlexCel.Core.TParsedTokenKind.Start: TestInstances(source, (FlexCel.Core.SspiPackage)t1, reverse); break;
-					case FlexCel.Core.TParsedTokenKind.JobsToDelete: Substitute6((FlexCel.Core.Authorize)t1); break;
-					case FlexCel.Core.TParsedTokenKind.SkillRouter:
-					case FlexCel.Core.TParsedTokenKind.VisualColumn: bool minus; LocalListener(t1, out minus); ToDictionary((NoopPublisher)t1, minus); break;
-					case FlexCel.Core.TParsedTokenKind.FailedAttempt:
-					case FlexCel.Core.TParsedTokenKind.AzureDirectory: bool minus2; LocalListener(t1, out minus2); AskListType((FlexCel.Core.TheBuildMethod)t1, minus2); break;
+					case FlexCel.Core.TParsedTokenKind.Name: GetRelease((FlexCel.Core.NullableValues)t1); break;
+					case FlexCel.Core.TParsedTokenKind.CellReference:
+					case FlexCel.Core.TParsedTokenKind.InvalidCellReference:
+					case FlexCel.Core.TParsedTokenKind.RelativeCellReference: ToDictionary((FlexCel.Core.PropertyGetter)t1, reverse); break;
+					case FlexCel.Core.TParsedTokenKind.RangeReference:
+					case FlexCel.Core.TParsedTokenKind.InvalidRangeReference:
+					case FlexCel.Core.TParsedTokenKind.RelativeRangeReference: AskListType((FlexCel.Core.JsonSerializer)t1, reverse); break;
+					case FlexCel.Core.TParsedTokenKind.SubExprArea: TestInstances(source, (FlexCel.Core.SspiPackage)t1, reverse); break;
+					case FlexCel.Core.TParsedTokenKind.ExternalName: Substitute6((FlexCel.Core.Authorize)t1); break;
+					case FlexCel.Core.TParsedTokenKind.CellReference3d:
+					case FlexCel.Core.TParsedTokenKind.InvalidCellReference3d: bool minus; LocalListener(t1, out minus); ToDictionary((NoopPublisher)t1, minus); break;
+					case FlexCel.Core.TParsedTokenKind.RangeReference3d:
+					case FlexCel.Core.TParsedTokenKind.InvalidRangeReference3d: bool minus2; LocalListener(t1, out minus2); AskListType((FlexCel.Core.TheBuildMethod)t1, minus2); break;
 					case FlexCel.Core.TParsedTokenKind.Func:
-                    case FlexCel.Core.TParsedTokenKind.ReadAsString:
+                    case FlexCel.Core.TParsedTokenKind.FuncVar:
 						FlexCel.Core.TFunctionToken avt = t1 as FlexCel.Core.TFunctionToken;
 						if (avt != null)
 						{
@@ -58,7 +58,7 @@ internal abstract class EscalateDialog
 							if (tuple.Height) isBinOpFunction.NameTracker.EvaluateAsInt(tuple.IsEventBus, -1, true);
 						}
 						break;
-					case FlexCel.Core.TParsedTokenKind.ProtocolOn: StartNewNode((FlexCel.Core.AsyncAction)t1); break;
+					case FlexCel.Core.TParsedTokenKind.TableReference: StartNewNode((FlexCel.Core.AsyncAction)t1); break;
 				}
 			}
 		}

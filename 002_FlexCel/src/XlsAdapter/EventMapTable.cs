@@ -202,18 +202,18 @@ namespace FlexCel.XlsAdapter
 
 			switch (key)
 			{
-				case FlexCel.Core.TParsedTokenKind.ContextMock:
+				case FlexCel.Core.TParsedTokenKind.SharedFormulaLink:
 					OnDeactivated(firstStream, value);
 					break;
-				case FlexCel.Core.TParsedTokenKind.DotNet4List:
+				case FlexCel.Core.TParsedTokenKind.WhatIfTableCell:
 					AddAfter(firstStream, value);
 					break;
 
-				case FlexCel.Core.TParsedTokenKind.Mapper:
+				case FlexCel.Core.TParsedTokenKind.StringConst:
 					RenderString(firstStream, value);
 					break;
 
-				case FlexCel.Core.TParsedTokenKind.ReadAsString:
+				case FlexCel.Core.TParsedTokenKind.FuncVar:
 					IsTableChain(firstStream, value, block, attributes);
 					break;
 
@@ -221,125 +221,125 @@ namespace FlexCel.XlsAdapter
 					OnStateChange(firstStream, value);
 					break;
 
-				case FlexCel.Core.TParsedTokenKind.FileFlags: 
+				case FlexCel.Core.TParsedTokenKind.ArrayConst: 
 					NormalizePath(firstStream, secondStream, value);
 					break;
 
-				case FlexCel.Core.TParsedTokenKind.AssetReference: 
+				case FlexCel.Core.TParsedTokenKind.NumberConst: 
 					double dbl = ((FlexCel.Core.TcpDispatcher)value).GetMaster();
 					firstStream.Write(BitConverter.GetBytes(dbl), 0, 8);
 					break;
 
-				case FlexCel.Core.TParsedTokenKind.ParamId:
+				case FlexCel.Core.TParsedTokenKind.IntConst:
 					ushort fontid = (ushort)((FlexCel.Core.SetContentType)value).FindOnPath();
 					TestFindNulls(firstStream, fontid);
 					break;
 
-				case FlexCel.Core.TParsedTokenKind.LongPrimitive:
+				case FlexCel.Core.TParsedTokenKind.BoolConst:
 					if (((MvxBundle)value).TryStart())
 						firstStream.WriteByte((byte)1);
 					else
 						firstStream.WriteByte((byte)0);
 					break;
 
-				case FlexCel.Core.TParsedTokenKind.MockClient:
+				case FlexCel.Core.TParsedTokenKind.ErrorConst:
 					firstStream.WriteByte((byte)((FlexCel.Core.NoopEnvelope)value).TestConversion());
 					break;
 
-				case FlexCel.Core.TParsedTokenKind.ColonRole:
+				case FlexCel.Core.TParsedTokenKind.Name:
 					TestFindNulls(firstStream, ((FlexCel.Core.NullableValues)value).Ldflda);
 					TestFindNulls(firstStream, 0);
 					break;
 
-				case FlexCel.Core.TParsedTokenKind.CModReqD:
+				case FlexCel.Core.TParsedTokenKind.Attribute:
 					// Control tokens may leave jump fields to patch. Their positions are keyed to
 					// the current token index.
 					EnumTypeSpecs(firstStream, value, block2, block.AssignTest());
 					break;
 
-				case FlexCel.Core.TParsedTokenKind.HashCodeMethod:
-				case FlexCel.Core.TParsedTokenKind.Epochs:
-				case FlexCel.Core.TParsedTokenKind.CharSetAuto:
+				case FlexCel.Core.TParsedTokenKind.CellReference:
+				case FlexCel.Core.TParsedTokenKind.InvalidCellReference:
+				case FlexCel.Core.TParsedTokenKind.RelativeCellReference:
 					TestTake(firstStream, value);
 					break;
-				case FlexCel.Core.TParsedTokenKind.Newest:
-				case FlexCel.Core.TParsedTokenKind.ColorConverter:
-				case FlexCel.Core.TParsedTokenKind.Language:
+				case FlexCel.Core.TParsedTokenKind.RangeReference:
+				case FlexCel.Core.TParsedTokenKind.InvalidRangeReference:
+				case FlexCel.Core.TParsedTokenKind.RelativeRangeReference:
 					IndexOfAny(firstStream, value);
 					break;
 
 
-				case FlexCel.Core.TParsedTokenKind.Start:
+				case FlexCel.Core.TParsedTokenKind.SubExprArea:
 					PutDefault(firstStream, secondStream, value, block, block2);
 						break;
 					
 				// These tokens reserve three 16-bit fields. Only the third one is registered for
 				// patching, and the first two stay zero.
-				case FlexCel.Core.TParsedTokenKind.Subject:
-				case FlexCel.Core.TParsedTokenKind.EntityTooLarge:
+				case FlexCel.Core.TParsedTokenKind.SubExprError:
+				case FlexCel.Core.TParsedTokenKind.SubExprNoArea:
 					TestFindNulls(firstStream, 0);
 					TestFindNulls(firstStream, 0);
 					block2.ForeachLine((int)firstStream.Position, block.AssignTest());
 					TestFindNulls(firstStream, 0);
 					break;
 
-				case FlexCel.Core.TParsedTokenKind.CurrentChunk:
-				case FlexCel.Core.TParsedTokenKind.Doctype:
-				case FlexCel.Core.TParsedTokenKind.NoLocal:
+				case FlexCel.Core.TParsedTokenKind.SubExprReference:
+				case FlexCel.Core.TParsedTokenKind.SubExprNameArea:
+				case FlexCel.Core.TParsedTokenKind.SubExprNameNoArea:
 					block2.ForeachLine((int)firstStream.Position, block.AssignTest());
 					TestFindNulls(firstStream, 0);
 					break;
 
-				case FlexCel.Core.TParsedTokenKind.JobsToDelete:
+				case FlexCel.Core.TParsedTokenKind.ExternalName:
 					MakeFrozenPen(firstStream, value);
 					break;
 
-				case FlexCel.Core.TParsedTokenKind.SkillRouter:
-				case FlexCel.Core.TParsedTokenKind.VisualColumn:
+				case FlexCel.Core.TParsedTokenKind.CellReference3d:
+				case FlexCel.Core.TParsedTokenKind.InvalidCellReference3d:
 					DummySchema(firstStream, value);
 					break;
 
-				case FlexCel.Core.TParsedTokenKind.FailedAttempt:
-				case FlexCel.Core.TParsedTokenKind.AzureDirectory:
+				case FlexCel.Core.TParsedTokenKind.RangeReference3d:
+				case FlexCel.Core.TParsedTokenKind.InvalidRangeReference3d:
 					TestCopy(firstStream, value);
 					break;
 
-				case FlexCel.Core.TParsedTokenKind.ProtocolOn:
+				case FlexCel.Core.TParsedTokenKind.TableReference:
 					((FlexCel.Core.AsyncAction)value).Colours(firstStream);
 					break;
 
 				// These kinds take a fixed extra byte 23 after the token byte.
-				case FlexCel.Core.TParsedTokenKind.Cached:
-				case FlexCel.Core.TParsedTokenKind.ResultEmitter:
+				case FlexCel.Core.TParsedTokenKind.LambdaParamUse2:
+				case FlexCel.Core.TParsedTokenKind.LambdaParamUse:
 					firstStream.WriteByte(23);
 					break;
 					
-				case FlexCel.Core.TParsedTokenKind.ViewEngine:
+				case FlexCel.Core.TParsedTokenKind.LambdaParamDef:
 					firstStream.WriteByte(23);
 					break;
 
 
 				// These kinds have no payload beyond the token byte.
-				case FlexCel.Core.TParsedTokenKind.NgProperty: 
-				case FlexCel.Core.TParsedTokenKind.HighAscii: 
-				case FlexCel.Core.TParsedTokenKind.Truncate: 
-				case FlexCel.Core.TParsedTokenKind.EventReaderId: 
-				case FlexCel.Core.TParsedTokenKind.CalendarCache: 
-				case FlexCel.Core.TParsedTokenKind.CommandBus: 
-				case FlexCel.Core.TParsedTokenKind.ThingDto: 
-				case FlexCel.Core.TParsedTokenKind.DataWriter: 
-				case FlexCel.Core.TParsedTokenKind.ClusterDns: 
-				case FlexCel.Core.TParsedTokenKind.MapRaw:
-				case FlexCel.Core.TParsedTokenKind.CharacterSet:
-				case FlexCel.Core.TParsedTokenKind.OnRemove:
-				case FlexCel.Core.TParsedTokenKind.XmlComment:
-				case FlexCel.Core.TParsedTokenKind.CaretOpacity:
-				case FlexCel.Core.TParsedTokenKind.SignedMessages: 
-				case FlexCel.Core.TParsedTokenKind.IlKeywords: 
-				case FlexCel.Core.TParsedTokenKind.ClipType: 
-				case FlexCel.Core.TParsedTokenKind.Delete: 
-				case FlexCel.Core.TParsedTokenKind.Horizontal: 
-				case FlexCel.Core.TParsedTokenKind.HasMeta: 
+				case FlexCel.Core.TParsedTokenKind.Divide: 
+				case FlexCel.Core.TParsedTokenKind.Equal: 
+				case FlexCel.Core.TParsedTokenKind.Add: 
+				case FlexCel.Core.TParsedTokenKind.UnaryPlus: 
+				case FlexCel.Core.TParsedTokenKind.UnaryMinus: 
+				case FlexCel.Core.TParsedTokenKind.Power: 
+				case FlexCel.Core.TParsedTokenKind.Concat: 
+				case FlexCel.Core.TParsedTokenKind.LessThan: 
+				case FlexCel.Core.TParsedTokenKind.NotEqual: 
+				case FlexCel.Core.TParsedTokenKind.GreaterThan:
+				case FlexCel.Core.TParsedTokenKind.Parentheses:
+				case FlexCel.Core.TParsedTokenKind.Percent:
+				case FlexCel.Core.TParsedTokenKind.MissingArg:
+				case FlexCel.Core.TParsedTokenKind.Range:
+				case FlexCel.Core.TParsedTokenKind.Multiply: 
+				case FlexCel.Core.TParsedTokenKind.GreaterOrEqual: 
+				case FlexCel.Core.TParsedTokenKind.Intersect: 
+				case FlexCel.Core.TParsedTokenKind.LessOrEqual: 
+				case FlexCel.Core.TParsedTokenKind.Union: 
+				case FlexCel.Core.TParsedTokenKind.Subtract: 
 					break;
 
 				// Any token kind not listed here is treated as an internal error instead of being
@@ -563,13 +563,13 @@ namespace FlexCel.XlsAdapter
 			 	case StandardDomain.Receiver:
 			 		return false;
 			 	case StandardDomain.Watches:
-					return key == FlexCel.Core.TParsedTokenKind.DotNet4List || key == FlexCel.Core.TParsedTokenKind.ContextMock || key == FlexCel.Core.TParsedTokenKind.HashCodeMethod || key == FlexCel.Core.TParsedTokenKind.CharSetAuto || key == FlexCel.Core.TParsedTokenKind.Epochs || key == FlexCel.Core.TParsedTokenKind.Newest || key == FlexCel.Core.TParsedTokenKind.Language || key == FlexCel.Core.TParsedTokenKind.ColorConverter;
+					return key == FlexCel.Core.TParsedTokenKind.WhatIfTableCell || key == FlexCel.Core.TParsedTokenKind.SharedFormulaLink || key == FlexCel.Core.TParsedTokenKind.CellReference || key == FlexCel.Core.TParsedTokenKind.RelativeCellReference || key == FlexCel.Core.TParsedTokenKind.InvalidCellReference || key == FlexCel.Core.TParsedTokenKind.RangeReference || key == FlexCel.Core.TParsedTokenKind.RelativeRangeReference || key == FlexCel.Core.TParsedTokenKind.InvalidRangeReference;
 			 	case StandardDomain.Thrown:
-					return key == FlexCel.Core.TParsedTokenKind.DotNet4List || key == FlexCel.Core.TParsedTokenKind.ContextMock || key == FlexCel.Core.TParsedTokenKind.ClipType || key == FlexCel.Core.TParsedTokenKind.Horizontal || key == FlexCel.Core.TParsedTokenKind.FileFlags || key == FlexCel.Core.TParsedTokenKind.SkillRouter || key == FlexCel.Core.TParsedTokenKind.FailedAttempt || key == FlexCel.Core.TParsedTokenKind.VisualColumn || key == FlexCel.Core.TParsedTokenKind.AzureDirectory || key == FlexCel.Core.TParsedTokenKind.JobsToDelete || key == FlexCel.Core.TParsedTokenKind.Start || key == FlexCel.Core.TParsedTokenKind.EntityTooLarge;
+					return key == FlexCel.Core.TParsedTokenKind.WhatIfTableCell || key == FlexCel.Core.TParsedTokenKind.SharedFormulaLink || key == FlexCel.Core.TParsedTokenKind.Intersect || key == FlexCel.Core.TParsedTokenKind.Union || key == FlexCel.Core.TParsedTokenKind.ArrayConst || key == FlexCel.Core.TParsedTokenKind.CellReference3d || key == FlexCel.Core.TParsedTokenKind.RangeReference3d || key == FlexCel.Core.TParsedTokenKind.InvalidCellReference3d || key == FlexCel.Core.TParsedTokenKind.InvalidRangeReference3d || key == FlexCel.Core.TParsedTokenKind.ExternalName || key == FlexCel.Core.TParsedTokenKind.SubExprArea || key == FlexCel.Core.TParsedTokenKind.SubExprNoArea;
 			 	case StandardDomain.StateLoaded:
-					return key == FlexCel.Core.TParsedTokenKind.DotNet4List || key == FlexCel.Core.TParsedTokenKind.ContextMock || key == FlexCel.Core.TParsedTokenKind.ClipType || key == FlexCel.Core.TParsedTokenKind.Horizontal || key == FlexCel.Core.TParsedTokenKind.FileFlags || key == FlexCel.Core.TParsedTokenKind.SkillRouter || key == FlexCel.Core.TParsedTokenKind.VisualColumn || key == FlexCel.Core.TParsedTokenKind.JobsToDelete || key == FlexCel.Core.TParsedTokenKind.Start || key == FlexCel.Core.TParsedTokenKind.EntityTooLarge;
+					return key == FlexCel.Core.TParsedTokenKind.WhatIfTableCell || key == FlexCel.Core.TParsedTokenKind.SharedFormulaLink || key == FlexCel.Core.TParsedTokenKind.Intersect || key == FlexCel.Core.TParsedTokenKind.Union || key == FlexCel.Core.TParsedTokenKind.ArrayConst || key == FlexCel.Core.TParsedTokenKind.CellReference3d || key == FlexCel.Core.TParsedTokenKind.InvalidCellReference3d || key == FlexCel.Core.TParsedTokenKind.ExternalName || key == FlexCel.Core.TParsedTokenKind.SubExprArea || key == FlexCel.Core.TParsedTokenKind.SubExprNoArea;
 			 	case StandardDomain.ArgList:
-					return key != FlexCel.Core.TParsedTokenKind.CharacterSet && key != FlexCel.Core.TParsedTokenKind.Horizontal && key != FlexCel.Core.TParsedTokenKind.SkillRouter && key != FlexCel.Core.TParsedTokenKind.VisualColumn && key != FlexCel.Core.TParsedTokenKind.FailedAttempt && key != FlexCel.Core.TParsedTokenKind.AzureDirectory && key != FlexCel.Core.TParsedTokenKind.JobsToDelete && key != FlexCel.Core.TParsedTokenKind.CurrentChunk;
+					return key != FlexCel.Core.TParsedTokenKind.Parentheses && key != FlexCel.Core.TParsedTokenKind.Union && key != FlexCel.Core.TParsedTokenKind.CellReference3d && key != FlexCel.Core.TParsedTokenKind.InvalidCellReference3d && key != FlexCel.Core.TParsedTokenKind.RangeReference3d && key != FlexCel.Core.TParsedTokenKind.InvalidRangeReference3d && key != FlexCel.Core.TParsedTokenKind.ExternalName && key != FlexCel.Core.TParsedTokenKind.SubExprReference;
 			 	default:
 					return false;
 			 }

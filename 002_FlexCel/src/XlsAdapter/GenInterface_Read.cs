@@ -329,7 +329,7 @@ namespace FlexCel.XlsAdapter
                     // Sub-type 0 needs exactly 5 tokens, the first a Mapper; only that first token
                     // is kept as the new one-token formula.
                     if (cfStartline.Formula1.Count != 5) return false;
-					if (cfStartline.Formula1.FillFromStatic(0).TokenKind != FlexCel.Core.TParsedTokenKind.Mapper) return false;
+					if (cfStartline.Formula1.FillFromStatic(0).TokenKind != FlexCel.Core.TParsedTokenKind.StringConst) return false;
 					if (!(cfStartline.Formula1.FillFromStatic(1) is FlexCel.Core.PropertyGetter)) return false;
 					if (!(cfStartline.Formula1.FillFromStatic(2) is FlexCel.Core.Topics)) return false;
 					if (!(cfStartline.Formula1.FillFromStatic(3) is FlexCel.Core.DelayBehaviors)) return false;
@@ -340,7 +340,7 @@ namespace FlexCel.XlsAdapter
 					return true;
 				case 1:
                     if (cfStartline.Formula1.Count != 4) return false;
-					if (cfStartline.Formula1.FillFromStatic(0).TokenKind != FlexCel.Core.TParsedTokenKind.Mapper) return false;
+					if (cfStartline.Formula1.FillFromStatic(0).TokenKind != FlexCel.Core.TParsedTokenKind.StringConst) return false;
 					if (!(cfStartline.Formula1.FillFromStatic(1) is FlexCel.Core.PropertyGetter)) return false;
 					if (!(cfStartline.Formula1.FillFromStatic(2) is FlexCel.Core.Topics)) return false;
 					if (!(cfStartline.Formula1.FillFromStatic(3) is FlexCel.Core.DelayBehaviors)) return false;
@@ -352,10 +352,10 @@ namespace FlexCel.XlsAdapter
                     // as the operand.
                     if (cfStartline.Formula1.Count != 6) return false;
 					if (!(cfStartline.Formula1.FillFromStatic(0) is FlexCel.Core.PropertyGetter)) return false;
-					if (cfStartline.Formula1.FillFromStatic(1).TokenKind != FlexCel.Core.TParsedTokenKind.Mapper) return false;
+					if (cfStartline.Formula1.FillFromStatic(1).TokenKind != FlexCel.Core.TParsedTokenKind.StringConst) return false;
 					if (!(cfStartline.Formula1.FillFromStatic(2) is FlexCel.Core.SchemaHelper)) return false;
 					if (!(cfStartline.Formula1.FillFromStatic(3) is FlexCel.Core.SampleService)) return false;
-					if (cfStartline.Formula1.FillFromStatic(4).TokenKind != FlexCel.Core.TParsedTokenKind.Mapper) return false;
+					if (cfStartline.Formula1.FillFromStatic(4).TokenKind != FlexCel.Core.TParsedTokenKind.StringConst) return false;
 					if (!(cfStartline.Formula1.FillFromStatic(5) is FlexCel.Core.DeletesEntity)) return false;
 					cfStartline.Kind = TConditionalFormatKind.BeginsWith;
 					cfStartline.Formula1 = new TParsedTokenList(new FlexCel.Core.TParsedToken[]{cfStartline.Formula1.FillFromStatic(1).TestNoLock()});
@@ -363,10 +363,10 @@ namespace FlexCel.XlsAdapter
 				case 3:
                     if (cfStartline.Formula1.Count != 6) return false;
 					if (!(cfStartline.Formula1.FillFromStatic(0) is FlexCel.Core.PropertyGetter)) return false;
-					if (cfStartline.Formula1.FillFromStatic(1).TokenKind != FlexCel.Core.TParsedTokenKind.Mapper) return false;
+					if (cfStartline.Formula1.FillFromStatic(1).TokenKind != FlexCel.Core.TParsedTokenKind.StringConst) return false;
 					if (!(cfStartline.Formula1.FillFromStatic(2) is FlexCel.Core.SchemaHelper)) return false;
 					if (!(cfStartline.Formula1.FillFromStatic(3) is FlexCel.Core.DynInitHelper)) return false;
-					if (cfStartline.Formula1.FillFromStatic(4).TokenKind != FlexCel.Core.TParsedTokenKind.Mapper) return false;
+					if (cfStartline.Formula1.FillFromStatic(4).TokenKind != FlexCel.Core.TParsedTokenKind.StringConst) return false;
 					if (!(cfStartline.Formula1.FillFromStatic(5) is FlexCel.Core.DeletesEntity)) return false;
 					cfStartline.Kind = TConditionalFormatKind.EndsWith;
 					cfStartline.Formula1 = new TParsedTokenList(new FlexCel.Core.TParsedToken[]{cfStartline.Formula1.FillFromStatic(1).TestNoLock()});

@@ -249,7 +249,7 @@ namespace FlexCel.XlsAdapter
 					// Mapper token, the shape the reader rebuilds; anything else is saved as a
 					// plain expression.
 					if (cfStartline.Formula1.Count != 1 || 
-						cfStartline.Formula1.FillFromStatic(0).TokenKind != FlexCel.Core.TParsedTokenKind.Mapper) return SanityCheck.UserAction;
+						cfStartline.Formula1.FillFromStatic(0).TokenKind != FlexCel.Core.TParsedTokenKind.StringConst) return SanityCheck.UserAction;
 					return SanityCheck.FnDo8;
 				case TConditionalFormatKind.ContainsBlanks: return SanityCheck.Stats;
 				case TConditionalFormatKind.NotContainsBlanks: return SanityCheck.PathSeparator;

@@ -269,7 +269,7 @@ internal class MongoUser : TXlsRecord
         if ((FF.OptionFlags & 0xFF) == 1)
             return new ResponseTypes(FF.RefKeywordRole.Reshow());
 
-        return new ResponseTypes(new TParsedTokenList(new NullableValues(FlexCel.Core.TParsedTokenKind.ColonRole, index + 1)));
+        return new ResponseTypes(new TParsedTokenList(new NullableValues(FlexCel.Core.TParsedTokenKind.Name, index + 1)));
 
     }
 

@@ -43,10 +43,10 @@ namespace FlexCel.XlsAdapter
 					FlexCel.Core.TParsedToken op = pngSrc.DoDecode();
 					FlexCel.Core.TParsedTokenKind t = op.CacheManager;
 
-					if (t == FlexCel.Core.TParsedTokenKind.FailedAttempt || t == FlexCel.Core.TParsedTokenKind.SkillRouter || t == FlexCel.Core.TParsedTokenKind.JobsToDelete) {
+					if (t == FlexCel.Core.TParsedTokenKind.RangeReference3d || t == FlexCel.Core.TParsedTokenKind.CellReference3d || t == FlexCel.Core.TParsedTokenKind.ExternalName) {
 						return true;
 					}
-					if (stopAtComma && t == FlexCel.Core.TParsedTokenKind.ColonRole)
+					if (stopAtComma && t == FlexCel.Core.TParsedTokenKind.Name)
 					{
 						return true;
 					}
@@ -75,7 +75,7 @@ namespace FlexCel.XlsAdapter
 					FlexCel.Core.TParsedToken op = pngSrc.DoDecode();
 					FlexCel.Core.TParsedTokenKind t = op.CacheManager;
 
-					if (t == FlexCel.Core.TParsedTokenKind.FailedAttempt || t == FlexCel.Core.TParsedTokenKind.SkillRouter || t == FlexCel.Core.TParsedTokenKind.JobsToDelete) {
+					if (t == FlexCel.Core.TParsedTokenKind.RangeReference3d || t == FlexCel.Core.TParsedTokenKind.CellReference3d || t == FlexCel.Core.TParsedTokenKind.ExternalName) {
 						if (readChange !=null && !readChange.IsChangeIntent(op.LineEnding)) return true;
 					}
 				}
@@ -163,7 +163,7 @@ namespace FlexCel.XlsAdapter
 		{
 			FlexCel.Core.NullableValues ptg = op as FlexCel.Core.NullableValues;
 			if (ptg == null) return;
-			if (ptg.CacheManager == FlexCel.Core.TParsedTokenKind.JobsToDelete && !subExprServices.Ptrtype.IsChangeIntent(ptg.LineEnding)) return;
+			if (ptg.CacheManager == FlexCel.Core.TParsedTokenKind.ExternalName && !subExprServices.Ptrtype.IsChangeIntent(ptg.LineEnding)) return;
 			if (subExprServices.CommandGet)
 			{
 				GetProcessName(ptg, subExprServices);

@@ -108,7 +108,7 @@ internal class SparkleSetup
 		FlexCel.Core.TParsedTokenKind tokenType = FlexCel.Core.TParsedToken.HasAggregates((FlexCel.Core.TParsedTokenKind)token);
 		switch (tokenType)
 		{
-		case FlexCel.Core.TParsedTokenKind.ColonRole:
+		case FlexCel.Core.TParsedTokenKind.Name:
 			if (sheetIndex >= 0)
 			{
 				if (names != null && references != null && !names.IsInputKey(sheetIndex))
@@ -157,13 +157,13 @@ internal class SparkleSetup
 				break;
 			}
 			return result;
-		case FlexCel.Core.TParsedTokenKind.JobsToDelete:
+		case FlexCel.Core.TParsedTokenKind.ExternalName:
 			result = new byte[6];
 			FlexCel.Core.LeafMFunc.CreateIdMap(result, 2, FlexCel.Core.LeafMFunc.FindMethodInfo(source, sourcePos + 10));
 			sourcePos += 24;
 			return result;
-		case FlexCel.Core.TParsedTokenKind.HashCodeMethod:
-		case FlexCel.Core.TParsedTokenKind.CharSetAuto:
+		case FlexCel.Core.TParsedTokenKind.CellReference:
+		case FlexCel.Core.TParsedTokenKind.RelativeCellReference:
 			if (forceExternal || sheetIndex >= 0)
 			{
 				BuildCreator(checked(token - (int)tokenType + 58));
@@ -177,8 +177,8 @@ internal class SparkleSetup
 				GetNoneIntent(source, result, ref sourcePos, ref targetPos, isArea: false);
 			}
 			return result;
-		case FlexCel.Core.TParsedTokenKind.Newest:
-		case FlexCel.Core.TParsedTokenKind.Language:
+		case FlexCel.Core.TParsedTokenKind.RangeReference:
+		case FlexCel.Core.TParsedTokenKind.RelativeRangeReference:
 			if (forceExternal || sheetIndex >= 0)
 			{
 				BuildCreator(checked(token - (int)tokenType + 59));
@@ -192,7 +192,7 @@ internal class SparkleSetup
 				GetNoneIntent(source, result, ref sourcePos, ref targetPos, isArea: true);
 			}
 			return result;
-		case FlexCel.Core.TParsedTokenKind.Epochs:
+		case FlexCel.Core.TParsedTokenKind.InvalidCellReference:
 			if (forceExternal || sheetIndex >= 0)
 			{
 				BuildCreator(checked(token - (int)tokenType + 60));
@@ -204,7 +204,7 @@ internal class SparkleSetup
 			}
 			sourcePos += 3;
 			return new byte[4];
-		case FlexCel.Core.TParsedTokenKind.ColorConverter:
+		case FlexCel.Core.TParsedTokenKind.InvalidRangeReference:
 			if (forceExternal || sheetIndex >= 0)
 			{
 				BuildCreator(checked(token - (int)tokenType + 61));
@@ -216,19 +216,19 @@ internal class SparkleSetup
 			}
 			sourcePos += 6;
 			return new byte[8];
-		case FlexCel.Core.TParsedTokenKind.SkillRouter:
-		case FlexCel.Core.TParsedTokenKind.VisualColumn:
+		case FlexCel.Core.TParsedTokenKind.CellReference3d:
+		case FlexCel.Core.TParsedTokenKind.InvalidCellReference3d:
 			result = new byte[6];
-			DownloadItem(tokenType == FlexCel.Core.TParsedTokenKind.VisualColumn, isSingle: true, references, token, source, result, ref sourcePos, ref targetPos);
+			DownloadItem(tokenType == FlexCel.Core.TParsedTokenKind.InvalidCellReference3d, isSingle: true, references, token, source, result, ref sourcePos, ref targetPos);
 			GetNoneIntent(source, result, ref sourcePos, ref targetPos, isArea: false);
 			return result;
-		case FlexCel.Core.TParsedTokenKind.FailedAttempt:
-		case FlexCel.Core.TParsedTokenKind.AzureDirectory:
+		case FlexCel.Core.TParsedTokenKind.RangeReference3d:
+		case FlexCel.Core.TParsedTokenKind.InvalidRangeReference3d:
 			result = new byte[10];
-			DownloadItem(tokenType == FlexCel.Core.TParsedTokenKind.AzureDirectory, isSingle: false, references, token, source, result, ref sourcePos, ref targetPos);
+			DownloadItem(tokenType == FlexCel.Core.TParsedTokenKind.InvalidRangeReference3d, isSingle: false, references, token, source, result, ref sourcePos, ref targetPos);
 			GetNoneIntent(source, result, ref sourcePos, ref targetPos, isArea: true);
 			return result;
-		case FlexCel.Core.TParsedTokenKind.FileFlags:
+		case FlexCel.Core.TParsedTokenKind.ArrayConst:
 			switch (version)
 			{
 			case 2:
@@ -449,19 +449,19 @@ internal class SparkleSetup
 		{
 		default:
 			return null;
-		case FlexCel.Core.TParsedTokenKind.ColonRole:
+		case FlexCel.Core.TParsedTokenKind.Name:
 			result = new byte[14];
 			FlexCel.Core.LeafMFunc.CreateIdMap(result, 0, FlexCel.Core.LeafMFunc.FindMethodInfo(source, sourcePos));
 			sourcePos += 4;
 			return result;
-		case FlexCel.Core.TParsedTokenKind.JobsToDelete:
+		case FlexCel.Core.TParsedTokenKind.ExternalName:
 			result = new byte[24];
 			FlexCel.Core.LeafMFunc.CreateIdMap(result, 0, 65535);
 			FlexCel.Core.LeafMFunc.CreateIdMap(result, 10, FlexCel.Core.LeafMFunc.FindMethodInfo(source, sourcePos + 2));
 			sourcePos += 6;
 			return result;
-		case FlexCel.Core.TParsedTokenKind.HashCodeMethod:
-		case FlexCel.Core.TParsedTokenKind.CharSetAuto:
+		case FlexCel.Core.TParsedTokenKind.CellReference:
+		case FlexCel.Core.TParsedTokenKind.RelativeCellReference:
 		{
 			int targetPos = 0;
 			result = new byte[3];
@@ -471,8 +471,8 @@ internal class SparkleSetup
 			}
 			return result;
 		}
-		case FlexCel.Core.TParsedTokenKind.Newest:
-		case FlexCel.Core.TParsedTokenKind.Language:
+		case FlexCel.Core.TParsedTokenKind.RangeReference:
+		case FlexCel.Core.TParsedTokenKind.RelativeRangeReference:
 		{
 			int targetPos = 0;
 			result = new byte[6];
@@ -482,14 +482,14 @@ internal class SparkleSetup
 			}
 			return result;
 		}
-		case FlexCel.Core.TParsedTokenKind.Epochs:
+		case FlexCel.Core.TParsedTokenKind.InvalidCellReference:
 			sourcePos += 4;
 			return new byte[3];
-		case FlexCel.Core.TParsedTokenKind.ColorConverter:
+		case FlexCel.Core.TParsedTokenKind.InvalidRangeReference:
 			sourcePos += 8;
 			return new byte[6];
-		case FlexCel.Core.TParsedTokenKind.SkillRouter:
-		case FlexCel.Core.TParsedTokenKind.VisualColumn:
+		case FlexCel.Core.TParsedTokenKind.CellReference3d:
+		case FlexCel.Core.TParsedTokenKind.InvalidCellReference3d:
 		{
 			int targetPos = 0;
 			result = new byte[17];
@@ -503,8 +503,8 @@ internal class SparkleSetup
 			}
 			return result;
 		}
-		case FlexCel.Core.TParsedTokenKind.FailedAttempt:
-		case FlexCel.Core.TParsedTokenKind.AzureDirectory:
+		case FlexCel.Core.TParsedTokenKind.RangeReference3d:
+		case FlexCel.Core.TParsedTokenKind.InvalidRangeReference3d:
 		{
 			int targetPos = 0;
 			result = new byte[20];

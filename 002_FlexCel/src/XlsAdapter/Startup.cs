@@ -452,12 +452,12 @@ namespace FlexCel.XlsAdapter
 				var rank = ByteConstant.CredWrite(SavedCulture, FlexCel.Core.PhoneNumber.ReadResources("IF"), 3, callPkgKeySig);
 				var aux1 = checkReplEval.IsBottom ? "MIN" : "MAX";
 				var if1 = ByteConstant.CredWrite(SavedCulture, FlexCel.Core.PhoneNumber.ReadResources(aux1), 1, callPkgKeySig);
-				return new TParsedTokenList(new FlexCel.Core.JsonSerializer(FlexCel.Core.TParsedTokenKind.Newest, headerWithoutChecksum.FirstRow, headerWithoutChecksum.FirstCol, true, true, headerWithoutChecksum.LastRow, headerWithoutChecksum.LastCol, true, true),
+				return new TParsedTokenList(new FlexCel.Core.JsonSerializer(FlexCel.Core.TParsedTokenKind.RangeReference, headerWithoutChecksum.FirstRow, headerWithoutChecksum.FirstCol, true, true, headerWithoutChecksum.LastRow, headerWithoutChecksum.LastCol, true, true),
 					countIf, new FlexCel.Core.SetContentType(checkReplEval.Rank), FlexCel.Core.Installation.NewEnd, FlexCel.Core.XshdRuleSet.Stopping, comma2, new FlexCel.Core.SetContentType(0), Generic.CSByte, new FlexCel.Core.HslaFunction(18),
-					new FlexCel.Core.JsonSerializer(FlexCel.Core.TParsedTokenKind.Newest, headerWithoutChecksum.FirstRow, headerWithoutChecksum.FirstCol, true, true, headerWithoutChecksum.LastRow, headerWithoutChecksum.LastCol, true, true),
-					new FlexCel.Core.JsonSerializer(FlexCel.Core.TParsedTokenKind.Newest, headerWithoutChecksum.FirstRow, headerWithoutChecksum.FirstCol, true, true, headerWithoutChecksum.LastRow, headerWithoutChecksum.LastCol, true, true),
+					new FlexCel.Core.JsonSerializer(FlexCel.Core.TParsedTokenKind.RangeReference, headerWithoutChecksum.FirstRow, headerWithoutChecksum.FirstCol, true, true, headerWithoutChecksum.LastRow, headerWithoutChecksum.LastCol, true, true),
+					new FlexCel.Core.JsonSerializer(FlexCel.Core.TParsedTokenKind.RangeReference, headerWithoutChecksum.FirstRow, headerWithoutChecksum.FirstCol, true, true, headerWithoutChecksum.LastRow, headerWithoutChecksum.LastCol, true, true),
 					countIf, new FlexCel.Core.SetContentType(checkReplEval.Rank), FlexCel.Core.Installation.NewEnd, FlexCel.Core.XshdRuleSet.Stopping, comma2, if2, new SearchCommands(23), callPkgKeySig.PlusTest(ConferenceDao.SourceId, 1, false),
-					new FlexCel.Core.JsonSerializer(FlexCel.Core.TParsedTokenKind.Newest, headerWithoutChecksum.FirstRow, headerWithoutChecksum.FirstCol, true, true, headerWithoutChecksum.LastRow, headerWithoutChecksum.LastCol, true, true),
+					new FlexCel.Core.JsonSerializer(FlexCel.Core.TParsedTokenKind.RangeReference, headerWithoutChecksum.FirstRow, headerWithoutChecksum.FirstCol, true, true, headerWithoutChecksum.LastRow, headerWithoutChecksum.LastCol, true, true),
 					if1, new SearchCommands(23), rank, new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited),
 					comma3);
 			}
@@ -466,9 +466,9 @@ namespace FlexCel.XlsAdapter
 				var comma1 = "MIN";
 				var if3 = ByteConstant.CredWrite(SavedCulture, FlexCel.Core.PhoneNumber.ReadResources(comma1), 2, callPkgKeySig);
 
-				return new TParsedTokenList(new FlexCel.Core.JsonSerializer(FlexCel.Core.TParsedTokenKind.Newest, headerWithoutChecksum.FirstRow, headerWithoutChecksum.FirstCol, true, true, headerWithoutChecksum.LastRow, headerWithoutChecksum.LastCol, true, true),
+				return new TParsedTokenList(new FlexCel.Core.JsonSerializer(FlexCel.Core.TParsedTokenKind.RangeReference, headerWithoutChecksum.FirstRow, headerWithoutChecksum.FirstCol, true, true, headerWithoutChecksum.LastRow, headerWithoutChecksum.LastCol, true, true),
 					FlexCel.Core.Murmur3AUnsafe.MethodDefOrRef, callPkgKeySig.PlusTest(ConferenceDao.SourceId, 1, false), new FlexCel.Core.SetContentType(checkReplEval.Rank),
-					new FlexCel.Core.JsonSerializer(FlexCel.Core.TParsedTokenKind.Newest, headerWithoutChecksum.FirstRow, headerWithoutChecksum.FirstCol, true, true, headerWithoutChecksum.LastRow, headerWithoutChecksum.LastCol, true, true),
+					new FlexCel.Core.JsonSerializer(FlexCel.Core.TParsedTokenKind.RangeReference, headerWithoutChecksum.FirstRow, headerWithoutChecksum.FirstCol, true, true, headerWithoutChecksum.LastRow, headerWithoutChecksum.LastCol, true, true),
 					countIf, if3, if2, new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited),
 					comma3);
 			}
@@ -487,7 +487,7 @@ namespace FlexCel.XlsAdapter
 			var notFunc = ByteConstant.CredWrite(IteratorBody, FlexCel.Core.PhoneNumber.ReadResources("NOT"), 1, addAddressMap);
 			var andFunc = ByteConstant.CredWrite(SavedCulture, FlexCel.Core.PhoneNumber.ReadResources("AND"), 2, addAddressMap);
 			FlexCel.Core.TParsedToken compare = invokeId ? Generic.CSByte : FlexCel.Core.DeletesEntity.PackManager;
-			return new TParsedTokenList(new FlexCel.Core.JsonSerializer(FlexCel.Core.TParsedTokenKind.Newest, clearServicesEnum.FirstRow, clearServicesEnum.FirstCol, true, true, clearServicesEnum.LastRow, clearServicesEnum.LastCol, true, true), 
+			return new TParsedTokenList(new FlexCel.Core.JsonSerializer(FlexCel.Core.TParsedTokenKind.RangeReference, clearServicesEnum.FirstRow, clearServicesEnum.FirstCol, true, true, clearServicesEnum.LastRow, clearServicesEnum.LastCol, true, true), 
 				addAddressMap.PlusTest(ConferenceDao.SourceId, 1, false), new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), 
 				countIf, 
 				new FlexCel.Core.SetContentType(1), 
@@ -618,7 +618,7 @@ namespace FlexCel.XlsAdapter
 			var and3 = ByteConstant.CredWrite(SavedCulture, FlexCel.Core.PhoneNumber.ReadResources("AND"), 3, testAround);
 			var or2 = ByteConstant.CredWrite(SavedCulture, FlexCel.Core.PhoneNumber.ReadResources("OR"), 2, testAround);
 			var roundDown = ByteConstant.CredWrite(IteratorBody, FlexCel.Core.PhoneNumber.ReadResources("ROUNDDOWN"), 2, testAround);
-			var weekDay = ByteConstant.CredWrite(FlexCel.Core.TParsedTokenKind.ReadAsString, FlexCel.Core.PhoneNumber.ReadResources("WEEKDAY"), 1, testAround);
+			var weekDay = ByteConstant.CredWrite(FlexCel.Core.TParsedTokenKind.FuncVar, FlexCel.Core.PhoneNumber.ReadResources("WEEKDAY"), 1, testAround);
 			var month = ByteConstant.CredWrite(IteratorBody, FlexCel.Core.PhoneNumber.ReadResources("MONTH"), 1, testAround);
 			var year = ByteConstant.CredWrite(IteratorBody, FlexCel.Core.PhoneNumber.ReadResources("YEAR"), 1, testAround);
 			switch (steppPathItem)
@@ -705,7 +705,7 @@ namespace FlexCel.XlsAdapter
 		{
 			var isBlank = ByteConstant.CredWrite(UpdateAccount, FlexCel.Core.PhoneNumber.ReadResources("ISBLANK"), 1, AVERAGE);
 			var isError = ByteConstant.CredWrite(UpdateAccount, FlexCel.Core.PhoneNumber.ReadResources("ISERROR"), 1, AVERAGE);
-			var ifFunc = ByteConstant.CredWrite(FlexCel.Core.TParsedTokenKind.ReadAsString, FlexCel.Core.PhoneNumber.ReadResources("IF"), 3, AVERAGE);
+			var ifFunc = ByteConstant.CredWrite(FlexCel.Core.TParsedTokenKind.FuncVar, FlexCel.Core.PhoneNumber.ReadResources("IF"), 3, AVERAGE);
 			var average = ByteConstant.CredWrite(SavedCulture, FlexCel.Core.PhoneNumber.ReadResources("AVERAGE"), 1, AVERAGE);
 			FlexCel.Core.TParsedToken compare = checkReplEval.IsBelowAverage ?
 				(checkReplEval.IncludeAverage ? (FlexCel.Core.TParsedToken)FlexCel.Core.SimpleMessage.SetQuota : FlexCel.Core.CryptoKey.ConsumerKey) :
@@ -760,9 +760,9 @@ namespace FlexCel.XlsAdapter
 			}
 
 			return new TParsedTokenList(new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited),
-				new FlexCel.Core.JsonSerializer(FlexCel.Core.TParsedTokenKind.Newest, kernFunc2.FirstRow, kernFunc2.FirstCol, true, true, kernFunc2.LastRow, kernFunc2.LastCol, true, true),
+				new FlexCel.Core.JsonSerializer(FlexCel.Core.TParsedTokenKind.RangeReference, kernFunc2.FirstRow, kernFunc2.FirstCol, true, true, kernFunc2.LastRow, kernFunc2.LastCol, true, true),
 				count3, FlexCel.Core.CInt32Id.NamedValue, FlexCel.Core.Murmur3AUnsafe.MethodDefOrRef,
-				new FlexCel.Core.JsonSerializer(FlexCel.Core.TParsedTokenKind.Newest, kernFunc2.FirstRow, kernFunc2.FirstCol, true, true, kernFunc2.LastRow, kernFunc2.LastCol, true, true),
+				new FlexCel.Core.JsonSerializer(FlexCel.Core.TParsedTokenKind.RangeReference, kernFunc2.FirstRow, kernFunc2.FirstCol, true, true, kernFunc2.LastRow, kernFunc2.LastCol, true, true),
 				printFileName2, sqlt, FlexCel.Core.Murmur3AUnsafe.MethodDefOrRef, FlexCel.Core.XshdRuleSet.Stopping, comma2
 				);
 		}

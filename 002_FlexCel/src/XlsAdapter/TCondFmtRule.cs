@@ -488,7 +488,7 @@ internal class TCondFmtRule : IComparable<TCondFmtRule>
                     if (Formula1 == null) return false;
                     // A single literal text token that does not start like a formula is treated as
                     // plain text, so this check returns false for it.
-                    if (Formula1.Count == 1 && Formula1.FillFromStatic(0).TokenKind == FlexCel.Core.TParsedTokenKind.Mapper && !NormalizeCase(((PropertyBase)Formula1.FillFromStatic(0)).AnalyzeCtor())) return false;
+                    if (Formula1.Count == 1 && Formula1.FillFromStatic(0).TokenKind == FlexCel.Core.TParsedTokenKind.StringConst && !NormalizeCase(((PropertyBase)Formula1.FillFromStatic(0)).AnalyzeCtor())) return false;
                     return true;
                 }
         }
@@ -560,7 +560,7 @@ internal class TCondFmtRule : IComparable<TCondFmtRule>
 
     internal string SwapPoints(ISharedFormulaSource context, int row, int col, bool relative)
     {
-        if (Formula1 != null && Formula1.Count == 1 && Formula1.FillFromStatic(0).TokenKind == FlexCel.Core.TParsedTokenKind.Mapper)
+        if (Formula1 != null && Formula1.Count == 1 && Formula1.FillFromStatic(0).TokenKind == FlexCel.Core.TParsedTokenKind.StringConst)
         {
             var formula = ((PropertyBase)Formula1.FillFromStatic(0)).AnalyzeCtor();
             if (formula != null && !formula.StartsWith(TokenString(TFormulaToken.fmStartFormula))) return formula;

@@ -93,103 +93,103 @@ namespace FlexCel.XlsAdapter
             string s2;
             switch (tk)
             {
-                case FlexCel.Core.TParsedTokenKind.ContextMock:
+                case FlexCel.Core.TParsedTokenKind.SharedFormulaLink:
                     LogSwitch(token, startIndex, maxLength, formulaSource, workbookGlobals, sn, suppressStrings, suppressArrays, sourceNode);
                     ret = string.Empty;
                     return;
 
-                case FlexCel.Core.TParsedTokenKind.DotNet4List:
+                case FlexCel.Core.TParsedTokenKind.WhatIfTableCell:
                     WriteCodedRID(joinMemoryCacheBitness, token, formulaSource, sn);
                     ret = string.Empty;
                     return;
 
                 // Binary operators pop the right operand first, then the left, and rebuild the
                 // text as left, leading whitespace, operator, right.
-                case FlexCel.Core.TParsedTokenKind.Truncate:
+                case FlexCel.Core.TParsedTokenKind.Add:
                     s2 = sn.WordBoundary2();
                     s = sn.WordBoundary2();
                     sn.GetUsername(s + sn.MaxBlockNumber + InsertItemsAt(TFormulaToken.fmPlus) + s2);
                     return;
 
-                case FlexCel.Core.TParsedTokenKind.HasMeta:
+                case FlexCel.Core.TParsedTokenKind.Subtract:
                     s2 = sn.WordBoundary2();
                     s = sn.WordBoundary2();
                     sn.GetUsername(s + sn.MaxBlockNumber + InsertItemsAt(TFormulaToken.fmMinus) + s2);
                     return;
 
-                case FlexCel.Core.TParsedTokenKind.SignedMessages:
+                case FlexCel.Core.TParsedTokenKind.Multiply:
                     s2 = sn.WordBoundary2();
                     s = sn.WordBoundary2();
                     sn.GetUsername(s + sn.MaxBlockNumber + InsertItemsAt(TFormulaToken.fmMul) + s2);
                     return;
 
-                case FlexCel.Core.TParsedTokenKind.NgProperty:
+                case FlexCel.Core.TParsedTokenKind.Divide:
                     s2 = sn.WordBoundary2();
                     s = sn.WordBoundary2();
                     sn.GetUsername(s + sn.MaxBlockNumber + InsertItemsAt(TFormulaToken.fmDiv) + s2);
                     return;
 
-                case FlexCel.Core.TParsedTokenKind.CommandBus:
+                case FlexCel.Core.TParsedTokenKind.Power:
                     s2 = sn.WordBoundary2();
                     s = sn.WordBoundary2();
                     sn.GetUsername(s + sn.MaxBlockNumber + InsertItemsAt(TFormulaToken.fmPower) + s2);
                     return;
 
-                case FlexCel.Core.TParsedTokenKind.ThingDto:
+                case FlexCel.Core.TParsedTokenKind.Concat:
                     s2 = sn.WordBoundary2();
                     s = sn.WordBoundary2();
                     sn.GetUsername(s + sn.MaxBlockNumber + InsertItemsAt(TFormulaToken.fmAnd) + s2);
                     return;
 
-                case FlexCel.Core.TParsedTokenKind.DataWriter:
+                case FlexCel.Core.TParsedTokenKind.LessThan:
                     s2 = sn.WordBoundary2();
                     s = sn.WordBoundary2();
                     sn.GetUsername(s + sn.MaxBlockNumber + InsertItemsAt(TFormulaToken.fmLT) + s2);
                     return;
 
-                case FlexCel.Core.TParsedTokenKind.Delete:
+                case FlexCel.Core.TParsedTokenKind.LessOrEqual:
                     s2 = sn.WordBoundary2();
                     s = sn.WordBoundary2();
                     sn.GetUsername(s + sn.MaxBlockNumber + InsertItemsAt(TFormulaToken.fmLE) + s2);
                     return;
 
-                case FlexCel.Core.TParsedTokenKind.HighAscii:
+                case FlexCel.Core.TParsedTokenKind.Equal:
                     s2 = sn.WordBoundary2();
                     s = sn.WordBoundary2();
                     sn.GetUsername(s + sn.MaxBlockNumber + InsertItemsAt(TFormulaToken.fmEQ) + s2);
                     return;
 
-                case FlexCel.Core.TParsedTokenKind.IlKeywords:
+                case FlexCel.Core.TParsedTokenKind.GreaterOrEqual:
                     s2 = sn.WordBoundary2();
                     s = sn.WordBoundary2();
                     sn.GetUsername(s + sn.MaxBlockNumber + InsertItemsAt(TFormulaToken.fmGE) + s2);
                     return;
 
-                case FlexCel.Core.TParsedTokenKind.MapRaw:
+                case FlexCel.Core.TParsedTokenKind.GreaterThan:
                     s2 = sn.WordBoundary2();
                     s = sn.WordBoundary2();
                     sn.GetUsername(s + sn.MaxBlockNumber + InsertItemsAt(TFormulaToken.fmGT) + s2);
                     return;
 
-                case FlexCel.Core.TParsedTokenKind.ClusterDns:
+                case FlexCel.Core.TParsedTokenKind.NotEqual:
                     s2 = sn.WordBoundary2();
                     s = sn.WordBoundary2();
                     sn.GetUsername(s + sn.MaxBlockNumber + InsertItemsAt(TFormulaToken.fmNE) + s2);
                     return;
 
-                case FlexCel.Core.TParsedTokenKind.ClipType:
+                case FlexCel.Core.TParsedTokenKind.Intersect:
                     s2 = sn.WordBoundary2();
                     s = sn.WordBoundary2();
                     sn.GetUsername(s + sn.MaxBlockNumber + InsertItemsAt(TFormulaToken.fmIntersect) + s2);
                     return;
 
-                case FlexCel.Core.TParsedTokenKind.Horizontal:
+                case FlexCel.Core.TParsedTokenKind.Union:
                     s2 = sn.WordBoundary2();
                     s = sn.WordBoundary2();
                     sn.GetUsername(s + sn.MaxBlockNumber + InsertItemsAt(TFormulaToken.fmUnion) + s2);
                     return;
 
-                case FlexCel.Core.TParsedTokenKind.CaretOpacity:
+                case FlexCel.Core.TParsedTokenKind.Range:
                     s2 = sn.WordBoundary2();
                     s = sn.WordBoundary2();
                     sn.GetUsername(s + sn.MaxBlockNumber + InsertItemsAt(TFormulaToken.fmRangeSep) + s2);
@@ -197,23 +197,23 @@ namespace FlexCel.XlsAdapter
 
                 // Unary prefix operators take one operand and write the whitespace and the sign in
                 // front of it.
-                case FlexCel.Core.TParsedTokenKind.EventReaderId:
+                case FlexCel.Core.TParsedTokenKind.UnaryPlus:
                     s = sn.WordBoundary2();
                     sn.GetUsername(sn.MaxBlockNumber + InsertItemsAt(TFormulaToken.fmPlus) + s);
                     return;
 
-                case FlexCel.Core.TParsedTokenKind.CalendarCache:
+                case FlexCel.Core.TParsedTokenKind.UnaryMinus:
                     s = sn.WordBoundary2();
                     sn.GetUsername(sn.MaxBlockNumber + InsertItemsAt(TFormulaToken.fmMinus) + s);
                     return;
 
                 // Percent is a postfix operator, so the sign goes after the operand.
-                case FlexCel.Core.TParsedTokenKind.OnRemove:
+                case FlexCel.Core.TParsedTokenKind.Percent:
                     s = sn.WordBoundary2();
                     sn.GetUsername(s + sn.MaxBlockNumber + InsertItemsAt(TFormulaToken.fmPercent));
                     return;
 
-                case FlexCel.Core.TParsedTokenKind.CharacterSet:
+                case FlexCel.Core.TParsedTokenKind.Parentheses:
                     s = sn.WordBoundary2();
                     // Parentheses keep the whitespace held in TypeInference2 and AssemblyTitle,
                     // placing it inside the opening and closing parenthesis.
@@ -221,11 +221,11 @@ namespace FlexCel.XlsAdapter
 
                     return;
 
-                case FlexCel.Core.TParsedTokenKind.XmlComment:
+                case FlexCel.Core.TParsedTokenKind.MissingArg:
                     sn.GetUsername(sn.MaxBlockNumber);
                     return;
 
-                case FlexCel.Core.TParsedTokenKind.Mapper:
+                case FlexCel.Core.TParsedTokenKind.StringConst:
                     string u = ((PropertyBase)token).AnalyzeCtor();
                     // Only strings longer than 255 characters are split. Shorter ones, and every
                     // string when splitting is off, are written as a single quoted literal.
@@ -244,32 +244,32 @@ namespace FlexCel.XlsAdapter
                     }
                     return;
 
-                case FlexCel.Core.TParsedTokenKind.CModReqD:
+                case FlexCel.Core.TParsedTokenKind.Attribute:
                     GenerateProcId(token, sn);
                     return;
 
-                case FlexCel.Core.TParsedTokenKind.MockClient:
+                case FlexCel.Core.TParsedTokenKind.ErrorConst:
                     sn.GetUsername(sn.MaxBlockNumber + OnNextFork(((FlexCel.Core.NoopEnvelope)token).TestConversion()));
                     return;
 
-                case FlexCel.Core.TParsedTokenKind.LongPrimitive:
+                case FlexCel.Core.TParsedTokenKind.BoolConst:
                     sn.GetUsername(sn.MaxBlockNumber + MapReduceMax(((MvxBundle)token).TryStart()));
                     return;
 
-                case FlexCel.Core.TParsedTokenKind.ParamId:
+                case FlexCel.Core.TParsedTokenKind.IntConst:
                     sn.GetUsername(sn.MaxBlockNumber + TFormulaMessages.FloatToString(((FlexCel.Core.SetContentType)token).FindOnPath()));
                     return;
 
-                case FlexCel.Core.TParsedTokenKind.AssetReference:
+                case FlexCel.Core.TParsedTokenKind.NumberConst:
                     sn.GetUsername(sn.MaxBlockNumber + TFormulaMessages.FloatToString(((FlexCel.Core.TcpDispatcher)token).GetMaster()));
                     return;
 
-                case FlexCel.Core.TParsedTokenKind.FileFlags:
+                case FlexCel.Core.TParsedTokenKind.ArrayConst:
                     sn.GetUsername(sn.MaxBlockNumber + BeginDocument(((Native32)token).LoginRequired, suppressStrings));
                     return;
 
                 case FlexCel.Core.TParsedTokenKind.Func:
-                case FlexCel.Core.TParsedTokenKind.ReadAsString:
+                case FlexCel.Core.TParsedTokenKind.FuncVar:
                     {
                         StringBuilder gargs;
                         int fd;
@@ -343,73 +343,73 @@ namespace FlexCel.XlsAdapter
                         break;
                     }
 
-                case FlexCel.Core.TParsedTokenKind.ColonRole:
+                case FlexCel.Core.TParsedTokenKind.Name:
                     sn.GetUsername(sn.MaxBlockNumber + HasClaims(((FlexCel.Core.NullableValues)token).Ldflda, -1, workbookGlobals, suppressArrays));
                     return;
 
-                case FlexCel.Core.TParsedTokenKind.HashCodeMethod:
-                case FlexCel.Core.TParsedTokenKind.CharSetAuto:
+                case FlexCel.Core.TParsedTokenKind.CellReference:
+                case FlexCel.Core.TParsedTokenKind.RelativeCellReference:
                     sn.GetUsername(sn.MaxBlockNumber + PerformChange(joinMemoryCacheBitness, (FlexCel.Core.PropertyGetter)token, startIndex, maxLength));
                     return;
 
-                case FlexCel.Core.TParsedTokenKind.Newest:
-                case FlexCel.Core.TParsedTokenKind.Language:
+                case FlexCel.Core.TParsedTokenKind.RangeReference:
+                case FlexCel.Core.TParsedTokenKind.RelativeRangeReference:
                     sn.GetUsername(sn.MaxBlockNumber + WriteMemory(joinMemoryCacheBitness, (FlexCel.Core.JsonSerializer)token, startIndex, maxLength));
                     return;
 
-                case FlexCel.Core.TParsedTokenKind.Epochs:
+                case FlexCel.Core.TParsedTokenKind.InvalidCellReference:
                     sn.GetUsername(sn.MaxBlockNumber + TFormulaMessages.ErrString(TFlxFormulaErrorValue.ErrRef));
                     return;
 
-                case FlexCel.Core.TParsedTokenKind.ColorConverter:
+                case FlexCel.Core.TParsedTokenKind.InvalidRangeReference:
                     sn.GetUsername(sn.MaxBlockNumber + TFormulaMessages.ErrString(TFlxFormulaErrorValue.ErrRef));
                     return;
 
-                case FlexCel.Core.TParsedTokenKind.JobsToDelete:
+                case FlexCel.Core.TParsedTokenKind.ExternalName:
                     sn.GetUsername(sn.MaxBlockNumber + GenerateTime((FlexCel.Core.Authorize)token, workbookGlobals, suppressArrays, useRFormula));
                     return;
 
-                case FlexCel.Core.TParsedTokenKind.SkillRouter:
+                case FlexCel.Core.TParsedTokenKind.CellReference3d:
                     sn.GetUsername(sn.MaxBlockNumber + Log4JXmlTest(joinMemoryCacheBitness, (NoopPublisher)token, startIndex, maxLength, workbookGlobals, false, suppressArrays, useRFormula, removeLineBreaks));
                     return;
 
-                case FlexCel.Core.TParsedTokenKind.FailedAttempt:
+                case FlexCel.Core.TParsedTokenKind.RangeReference3d:
                     sn.GetUsername(sn.MaxBlockNumber + SetBreakpoints(joinMemoryCacheBitness, (FlexCel.Core.TheBuildMethod)token, startIndex, maxLength, workbookGlobals, false, suppressArrays, useRFormula, removeLineBreaks));
                     return;
 
-                case FlexCel.Core.TParsedTokenKind.VisualColumn:
+                case FlexCel.Core.TParsedTokenKind.InvalidCellReference3d:
                     sn.GetUsername(sn.MaxBlockNumber + Log4JXmlTest(joinMemoryCacheBitness, (NoopPublisher)token, -1, -1, workbookGlobals, true, suppressArrays, useRFormula, removeLineBreaks));
                     return;
 
-                case FlexCel.Core.TParsedTokenKind.AzureDirectory:
+                case FlexCel.Core.TParsedTokenKind.InvalidRangeReference3d:
                     sn.GetUsername(sn.MaxBlockNumber + SetBreakpoints(joinMemoryCacheBitness, (FlexCel.Core.TheBuildMethod)token, startIndex, maxLength, workbookGlobals, true, suppressArrays, useRFormula, removeLineBreaks));
                     return;
 
-                case FlexCel.Core.TParsedTokenKind.ProtocolOn:
+                case FlexCel.Core.TParsedTokenKind.TableReference:
                     sn.GetUsername(sn.MaxBlockNumber + RefreshPad((FlexCel.Core.AsyncAction)token, workbookGlobals, suppressArrays, useRFormula));
                     return;
 
-                case FlexCel.Core.TParsedTokenKind.IsMap12Bytes:
+                case FlexCel.Core.TParsedTokenKind.MemoryReference:
                     sn.GetUsername(sn.MaxBlockNumber + ArraySByte((ConferenceInfo)token));
                     return;
 
-                case FlexCel.Core.TParsedTokenKind.Cached:
-                case FlexCel.Core.TParsedTokenKind.ResultEmitter:
+                case FlexCel.Core.TParsedTokenKind.LambdaParamUse2:
+                case FlexCel.Core.TParsedTokenKind.LambdaParamUse:
                     sn.GetUsername(sn.MaxBlockNumber + ((FlexCel.Core.NormHiLoKey)token).AddWithAlias(suppressArrays));
                     return;
 
-                case FlexCel.Core.TParsedTokenKind.ViewEngine:
+                case FlexCel.Core.TParsedTokenKind.LambdaParamDef:
                     sn.GetUsername(sn.MaxBlockNumber + ((HealthDTO)token).SetHotkey(suppressArrays, true));
                     return;
 
-                case FlexCel.Core.TParsedTokenKind.TimeRange:
-                case FlexCel.Core.TParsedTokenKind.CommentsBox:
-                case FlexCel.Core.TParsedTokenKind.Start:
-                case FlexCel.Core.TParsedTokenKind.Subject:
-                case FlexCel.Core.TParsedTokenKind.EntityTooLarge:
-                case FlexCel.Core.TParsedTokenKind.CurrentChunk:
-                case FlexCel.Core.TParsedTokenKind.Doctype:
-                case FlexCel.Core.TParsedTokenKind.NoLocal:
+                case FlexCel.Core.TParsedTokenKind.SheetStart:
+                case FlexCel.Core.TParsedTokenKind.SheetEnd:
+                case FlexCel.Core.TParsedTokenKind.SubExprArea:
+                case FlexCel.Core.TParsedTokenKind.SubExprError:
+                case FlexCel.Core.TParsedTokenKind.SubExprNoArea:
+                case FlexCel.Core.TParsedTokenKind.SubExprReference:
+                case FlexCel.Core.TParsedTokenKind.SubExprNameArea:
+                case FlexCel.Core.TParsedTokenKind.SubExprNameNoArea:
                     break;
 
                 default:

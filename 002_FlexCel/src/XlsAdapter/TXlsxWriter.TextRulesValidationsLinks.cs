@@ -32,9 +32,9 @@ namespace FlexCel.XlsAdapter
             if (!isExtension)
             {
                 // The text attribute is written with a value only when the rule holds exactly one
-                // item whose kind is TParsedTokenKind.Mapper. In every other case an empty text
+                // item whose kind is TParsedTokenKind.StringConst. In every other case an empty text
                 // attribute is written, so the standard form always carries the attribute.
-                if (rule.Formula1 != null && rule.Formula1.Count == 1 && (rule.Formula1.FillFromStatic(0).TokenKind == FlexCel.Core.TParsedTokenKind.Mapper))
+                if (rule.Formula1 != null && rule.Formula1.Count == 1 && (rule.Formula1.FillFromStatic(0).TokenKind == FlexCel.Core.TParsedTokenKind.StringConst))
                 {
                     string expression = (rule.Formula1.FillFromStatic(0) as PropertyBase).AnalyzeCtor();
                     rd472c37ce7e74bc49727960fec02c9a3.XMLBody("text", expression, false);

@@ -273,7 +273,7 @@ namespace FlexCel.XlsAdapter
 
         internal bool KeyFrame()
         {
-            return this.SweepContext.Count == 1 && this.SweepContext.FillFromStatic(0).CacheManager == FlexCel.Core.TParsedTokenKind.DotNet4List;
+            return this.SweepContext.Count == 1 && this.SweepContext.FillFromStatic(0).CacheManager == FlexCel.Core.TParsedTokenKind.WhatIfTableCell;
         }
     }
 

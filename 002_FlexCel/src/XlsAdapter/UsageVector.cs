@@ -189,13 +189,13 @@ namespace FlexCel.XlsAdapter
 		{
 			switch (tokenId)
 			{
-				case FlexCel.Core.TParsedTokenKind.ClipType:
+				case FlexCel.Core.TParsedTokenKind.Intersect:
 					TestEnum(tokens, FlexCel.Core.AmbrosiaOutput.ILanguage);
 					break;
-				case FlexCel.Core.TParsedTokenKind.Horizontal:
+				case FlexCel.Core.TParsedTokenKind.Union:
 					TestEnum(tokens, PosterizeData.AppVirtualPath);
 					break;
-				case FlexCel.Core.TParsedTokenKind.CaretOpacity:
+				case FlexCel.Core.TParsedTokenKind.Range:
 					TestEnum(tokens, OuterGeneric.FunctionTypes);
 					break;
 				default:
@@ -275,47 +275,47 @@ namespace FlexCel.XlsAdapter
 		{
 			switch (baseToken)
 			{
-				case FlexCel.Core.TParsedTokenKind.ContextMock:
+				case FlexCel.Core.TParsedTokenKind.SharedFormulaLink:
 					AddMapping(tokens, LeafMFunc.FindMethodInfo(data, pos + 1), LeafMFunc.FindMethodInfo(data, pos + 3));
 					pos += 4;
 					break;
-				case FlexCel.Core.TParsedTokenKind.DotNet4List:
+				case FlexCel.Core.TParsedTokenKind.WhatIfTableCell:
 					IdSelectors(tokens, LeafMFunc.FindMethodInfo(data, pos + 1), LeafMFunc.FindMethodInfo(data, pos + 3));
 					pos += 4;
 					break;
-				case FlexCel.Core.TParsedTokenKind.Truncate:
-				case FlexCel.Core.TParsedTokenKind.HasMeta:
-				case FlexCel.Core.TParsedTokenKind.SignedMessages:
-				case FlexCel.Core.TParsedTokenKind.NgProperty:
-				case FlexCel.Core.TParsedTokenKind.CommandBus:
-				case FlexCel.Core.TParsedTokenKind.ThingDto:
-				case FlexCel.Core.TParsedTokenKind.DataWriter:
-				case FlexCel.Core.TParsedTokenKind.Delete:
-				case FlexCel.Core.TParsedTokenKind.HighAscii:
-				case FlexCel.Core.TParsedTokenKind.IlKeywords:
-				case FlexCel.Core.TParsedTokenKind.MapRaw:
-				case FlexCel.Core.TParsedTokenKind.ClusterDns:
-				case FlexCel.Core.TParsedTokenKind.EventReaderId:
-				case FlexCel.Core.TParsedTokenKind.CalendarCache:
-				case FlexCel.Core.TParsedTokenKind.OnRemove:
+				case FlexCel.Core.TParsedTokenKind.Add:
+				case FlexCel.Core.TParsedTokenKind.Subtract:
+				case FlexCel.Core.TParsedTokenKind.Multiply:
+				case FlexCel.Core.TParsedTokenKind.Divide:
+				case FlexCel.Core.TParsedTokenKind.Power:
+				case FlexCel.Core.TParsedTokenKind.Concat:
+				case FlexCel.Core.TParsedTokenKind.LessThan:
+				case FlexCel.Core.TParsedTokenKind.LessOrEqual:
+				case FlexCel.Core.TParsedTokenKind.Equal:
+				case FlexCel.Core.TParsedTokenKind.GreaterOrEqual:
+				case FlexCel.Core.TParsedTokenKind.GreaterThan:
+				case FlexCel.Core.TParsedTokenKind.NotEqual:
+				case FlexCel.Core.TParsedTokenKind.UnaryPlus:
+				case FlexCel.Core.TParsedTokenKind.UnaryMinus:
+				case FlexCel.Core.TParsedTokenKind.Percent:
 					GetScriptState(tokens, (TOperator)baseToken);
 					break;
-				case FlexCel.Core.TParsedTokenKind.XmlComment:
+				case FlexCel.Core.TParsedTokenKind.MissingArg:
 					FindFieldProps(tokens);
 					break;
-				case FlexCel.Core.TParsedTokenKind.ClipType:
+				case FlexCel.Core.TParsedTokenKind.Intersect:
 					IfHead(tokens, baseToken);
 					break;
-				case FlexCel.Core.TParsedTokenKind.Horizontal:
+				case FlexCel.Core.TParsedTokenKind.Union:
 					IfHead(tokens, baseToken);
 					break;
-				case FlexCel.Core.TParsedTokenKind.CaretOpacity:
+				case FlexCel.Core.TParsedTokenKind.Range:
 					IfHead(tokens, baseToken);
 					break;
-				case FlexCel.Core.TParsedTokenKind.CharacterSet:
+				case FlexCel.Core.TParsedTokenKind.Parentheses:
 					TestEnum(tokens, FlexCel.Core.Murmur3AUnsafe.MethodDefOrRef);
 					break;
-				case FlexCel.Core.TParsedTokenKind.Mapper:
+				case FlexCel.Core.TParsedTokenKind.StringConst:
                     long n;
 					string text;
 					// GetSession reports in n the bytes consumed, and pos moves past the string by
@@ -324,7 +324,7 @@ namespace FlexCel.XlsAdapter
 					ReplaceMode2(tokens, text);
 					pos += (int)n;
 					break;
-				case FlexCel.Core.TParsedTokenKind.CModReqD:
+				case FlexCel.Core.TParsedTokenKind.Attribute:
 				{
 					int padding = 0;
 					if (!BlobTypeHeader(tokens, data, pos + 1, ref padding))
@@ -333,27 +333,27 @@ namespace FlexCel.XlsAdapter
 					break;
 				}
 				// This code and CommentsBox reject the formula.
-				case FlexCel.Core.TParsedTokenKind.TimeRange:
+				case FlexCel.Core.TParsedTokenKind.SheetStart:
 					return false;
-				case FlexCel.Core.TParsedTokenKind.CommentsBox:
+				case FlexCel.Core.TParsedTokenKind.SheetEnd:
 					return false;
-				case FlexCel.Core.TParsedTokenKind.MockClient:
+				case FlexCel.Core.TParsedTokenKind.ErrorConst:
 					PlusRegister2(tokens, (TFlxFormulaErrorValue)data[pos + 1]);
 					pos += 1;
 					break;
-				case FlexCel.Core.TParsedTokenKind.LongPrimitive:
+				case FlexCel.Core.TParsedTokenKind.BoolConst:
 					TestQtz259(tokens, data[pos + 1] == 1);
 					pos += 1;
 					break;
-				case FlexCel.Core.TParsedTokenKind.ParamId:
+				case FlexCel.Core.TParsedTokenKind.IntConst:
 					RunTest(tokens, LeafMFunc.FindMethodInfo(data, pos + 1));
 					pos += 2;
 					break;
-				case FlexCel.Core.TParsedTokenKind.AssetReference:
+				case FlexCel.Core.TParsedTokenKind.NumberConst:
 					TryGetKeyInput(tokens, BitConverter.ToDouble(data, pos + 1));
 					pos += 8;
 					break;
-				case FlexCel.Core.TParsedTokenKind.FileFlags:
+				case FlexCel.Core.TParsedTokenKind.ArrayConst:
 					// The 7 bytes in the token stream are skipped here, because the array values
 					// themselves are read at arrayPos.
 					TestEnum(tokens, NoValueLoose(token, data, ref arrayPos));
@@ -368,7 +368,7 @@ namespace FlexCel.XlsAdapter
 					FindRulesets(tokens, token, function, (byte)function.SiteUrl, Failure);
 					pos += 2;
 					break;
-				case FlexCel.Core.TParsedTokenKind.ReadAsString:
+				case FlexCel.Core.TParsedTokenKind.FuncVar:
 					bool shouldMute;
 					int typeId2 = LeafMFunc.FindMethodInfo(data, pos + 2);
 					FlexCel.Core.Heartbeat readFunction = FlexCel.Core.PhoneNumber.AddToBookmarks(typeId2, out shouldMute);
@@ -398,33 +398,33 @@ namespace FlexCel.XlsAdapter
 					}
 					pos += 3;
 					break;
-				case FlexCel.Core.TParsedTokenKind.ColonRole:
+				case FlexCel.Core.TParsedTokenKind.Name:
 					TestEnum(tokens, new FlexCel.Core.NullableValues(token, LeafMFunc.FindMethodInfo(data, pos + 1)));
 					pos += 4;
 					break;
-				case FlexCel.Core.TParsedTokenKind.JobsToDelete:
+				case FlexCel.Core.TParsedTokenKind.ExternalName:
 					TestEnum(tokens, new FlexCel.Core.Authorize(token, LeafMFunc.FindMethodInfo(data, pos + 1), LeafMFunc.FindMethodInfo(data, pos + 3)));
 					pos += 6;
 					break;
-				case FlexCel.Core.TParsedTokenKind.HashCodeMethod:
-				case FlexCel.Core.TParsedTokenKind.Epochs:
+				case FlexCel.Core.TParsedTokenKind.CellReference:
+				case FlexCel.Core.TParsedTokenKind.InvalidCellReference:
 					AddPluralRule(tokens, token, LeafMFunc.FindMethodInfo(data, pos + 1), LeafMFunc.FindMethodInfo(data, pos + 2 + 1));
 					pos += 4;
 					break;
-				case FlexCel.Core.TParsedTokenKind.CharSetAuto:
+				case FlexCel.Core.TParsedTokenKind.RelativeCellReference:
 					ParseProperty(tokens, token, LeafMFunc.FindMethodInfo(data, pos + 1), LeafMFunc.FindMethodInfo(data, pos + 2 + 1));
 					pos += 4;
 					break;
-				case FlexCel.Core.TParsedTokenKind.Newest:
-				case FlexCel.Core.TParsedTokenKind.ColorConverter:
+				case FlexCel.Core.TParsedTokenKind.RangeReference:
+				case FlexCel.Core.TParsedTokenKind.InvalidRangeReference:
 					NotNullSubtype(tokens, token, LeafMFunc.FindMethodInfo(data, pos + 1), LeafMFunc.FindMethodInfo(data, pos + 2 + 1), LeafMFunc.FindMethodInfo(data, pos + 4 + 1), LeafMFunc.FindMethodInfo(data, pos + 6 + 1));
 					pos += 8;
 					break;
-				case FlexCel.Core.TParsedTokenKind.Language:
+				case FlexCel.Core.TParsedTokenKind.RelativeRangeReference:
 					CanTemplate(tokens, token, LeafMFunc.FindMethodInfo(data, pos + 1), LeafMFunc.FindMethodInfo(data, pos + 2 + 1), LeafMFunc.FindMethodInfo(data, pos + 4 + 1), LeafMFunc.FindMethodInfo(data, pos + 6 + 1));
 					pos += 8;
 					break;
-				case FlexCel.Core.TParsedTokenKind.Start:
+				case FlexCel.Core.TParsedTokenKind.SubExprArea:
 					int rpcSizeP;
 					// The stored target is an absolute offset: the byte after this 6-byte payload
 					// plus the length word at pos + 5. For example, pos 10 with length 4 gives 10
@@ -433,32 +433,32 @@ namespace FlexCel.XlsAdapter
 					arrayPos += rpcSizeP;
 					pos += 6;
 					break;
-				case FlexCel.Core.TParsedTokenKind.Subject:
+				case FlexCel.Core.TParsedTokenKind.SubExprError:
 					TestEnum(tokens, new FlexCel.Core.Parsers(token, (TFlxFormulaErrorValue)data[pos + 1], pos + 1 + 6 + LeafMFunc.FindMethodInfo(data, pos + 1 + 4)));
 					pos += 6;
 					break;
-				case FlexCel.Core.TParsedTokenKind.EntityTooLarge:
+				case FlexCel.Core.TParsedTokenKind.SubExprNoArea:
 					TestEnum(tokens, new SpecialModel(token, pos + 1 + 6 + LeafMFunc.FindMethodInfo(data, pos + 1 + 4)));
 					pos += 6;
 					break;
-				case FlexCel.Core.TParsedTokenKind.CurrentChunk:
+				case FlexCel.Core.TParsedTokenKind.SubExprReference:
 					// Same rule for a 2-byte payload: the target is pos + 3 plus the stored word.
 					TestEnum(tokens, new TreeFlattener(token, pos + 1 + 2 + LeafMFunc.FindMethodInfo(data, pos + 1)));
 					pos += 2;
 					break;
-				case FlexCel.Core.TParsedTokenKind.Doctype:
+				case FlexCel.Core.TParsedTokenKind.SubExprNameArea:
 					TestEnum(tokens, new FlexCel.Core.BadJob2(token, pos + 1 + 2 + LeafMFunc.FindMethodInfo(data, pos + 1)));
 					pos += 2;
 					break;
-				case FlexCel.Core.TParsedTokenKind.NoLocal:
+				case FlexCel.Core.TParsedTokenKind.SubExprNameNoArea:
 					TestEnum(tokens, new NullLiteral(token, pos + 1 + 2 + LeafMFunc.FindMethodInfo(data, pos + 1)));
 					pos += 2;
 					break;
 				// The payload is a sheet word, a row word and a column word, 6 bytes in all.
 				// 0xFFFF becomes -1 to mark a missing sheet. Here firstCol holds the row word and
 				// rowRangeEnd holds the column word.
-				case FlexCel.Core.TParsedTokenKind.SkillRouter:
-				case FlexCel.Core.TParsedTokenKind.VisualColumn:
+				case FlexCel.Core.TParsedTokenKind.CellReference3d:
+				case FlexCel.Core.TParsedTokenKind.InvalidCellReference3d:
 					int rowRangeEnd = LeafMFunc.FindMethodInfo(data, pos + 4 + 1);
 					int sheetIdx = LeafMFunc.FindMethodInfo(data, pos + 1);
 					if (sheetIdx == 0xFFFF)
@@ -478,8 +478,8 @@ namespace FlexCel.XlsAdapter
 
 				// The payload is sheet, first row, last row, first column and last column, 2 bytes
 				// each, 10 bytes in all.
-				case FlexCel.Core.TParsedTokenKind.FailedAttempt:
-				case FlexCel.Core.TParsedTokenKind.AzureDirectory:
+				case FlexCel.Core.TParsedTokenKind.RangeReference3d:
+				case FlexCel.Core.TParsedTokenKind.InvalidRangeReference3d:
 					int sheetIdx2 = LeafMFunc.FindMethodInfo(data, pos + 1);
 					if (sheetIdx2 == 0xFFFF)
 						sheetIdx2 = -1;
@@ -510,19 +510,19 @@ namespace FlexCel.XlsAdapter
 		{
 			switch(baseToken)
 			{
-				case FlexCel.Core.TParsedTokenKind.SkillRouter:
+				case FlexCel.Core.TParsedTokenKind.CellReference3d:
 					if (NameContainer)
 						return (FlexCel.Core.TParsedTokenKind)(token -  58 + 44);
 					else
 						return (FlexCel.Core.TParsedTokenKind)(token -  58 + 36);
-				case FlexCel.Core.TParsedTokenKind.FailedAttempt:
+				case FlexCel.Core.TParsedTokenKind.RangeReference3d:
 					if (NameContainer)
 						return(FlexCel.Core.TParsedTokenKind)(token -  59 + 45);
 					else
 						return (FlexCel.Core.TParsedTokenKind)(token -  59 + 37);
-				case FlexCel.Core.TParsedTokenKind.VisualColumn:
+				case FlexCel.Core.TParsedTokenKind.InvalidCellReference3d:
 					return (FlexCel.Core.TParsedTokenKind)(token - 60 + 42);
-				case FlexCel.Core.TParsedTokenKind.AzureDirectory:
+				case FlexCel.Core.TParsedTokenKind.InvalidRangeReference3d:
 					return (FlexCel.Core.TParsedTokenKind)(token - 61 + 43);
 				default:
 					return token;

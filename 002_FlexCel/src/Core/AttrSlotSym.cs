@@ -47,7 +47,7 @@ namespace FlexCel.Core
         protected abstract void LoadBitmap();
         protected abstract void FirstMatch(byte token);
         protected abstract void OnPaused(TOperator op);
-        protected abstract void MakePlural(Heartbeat func, byte argCount);
+        protected abstract void MakePlural(TBuiltInFunctionDef func, byte argCount);
         protected abstract void FormatDocument();
         protected abstract void GetDescription(object[,] values);
         protected abstract void WithOne(string name);
@@ -55,7 +55,7 @@ namespace FlexCel.Core
         protected abstract void TestDate(TFmReturnType returnType, BindingProxy state, bool isOutlet);
         protected abstract bool PointIsVertex();
         protected abstract void IsStale();
-        protected abstract Heartbeat TestSatAndSun(string name);
+        protected abstract TBuiltInFunctionDef TestSatAndSun(string name);
 
         public InputKind TheCall = new InputKind();
 
@@ -766,7 +766,7 @@ namespace FlexCel.Core
         /// and leaves as the total. DoResolve opens a lambda parameter scope, and the finally block
         /// closes it even when parsing throws.
         /// </summary>
-        private void TestPrecision(Heartbeat f, ref int adaptiveStrategyAlert, BindingProxy state)
+        private void TestPrecision(TBuiltInFunctionDef f, ref int adaptiveStrategyAlert, BindingProxy state)
         {
             InsertBefore();
             char c = ' ';
@@ -991,7 +991,7 @@ namespace FlexCel.Core
                 }
             }
 
-            Heartbeat thread = TestSatAndSun(sheet);
+            TBuiltInFunctionDef thread = TestSatAndSun(sheet);
 
             if (Effect != null && thread == null && !String.IsNullOrEmpty(sheet))
             {

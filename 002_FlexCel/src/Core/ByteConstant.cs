@@ -186,7 +186,7 @@ namespace FlexCel.Core
         /// TryGetToken returns true its result is used and the built-in table is skipped, so the
         /// lookup can override any code the table knows.
         /// </summary>
-        public static TFunctionToken CredWrite(TParsedTokenKind TopFrames, Heartbeat Func, byte HttpWebRequest, TTokenCache AsBsonMinKey)
+        public static TFunctionToken CredWrite(TParsedTokenKind TopFrames, TBuiltInFunctionDef Func, byte HttpWebRequest, TTokenCache AsBsonMinKey)
         {
             TFunctionToken result;
             if (AsBsonMinKey.TryGetToken(Func.LastTag, TopFrames, HttpWebRequest, out result)) return result;

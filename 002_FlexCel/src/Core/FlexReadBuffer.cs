@@ -315,7 +315,7 @@ namespace FlexCel.Core
 		/// </summary>
 		internal static string RemapBlockCopy(TFunctionToken Condition, out int Transition, bool TypeIsArray, out bool CorEval)
 		{
-            Heartbeat InstructionTransistion;
+            TBuiltInFunctionDef InstructionTransistion;
 
             InstructionTransistion = Condition.Substitute2();
 			Transition = Condition.ArgCount;

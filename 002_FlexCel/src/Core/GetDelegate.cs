@@ -7,7 +7,7 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Maps names to their entries.
 	/// </summary>
-	internal class GetDelegate : Dictionary<string, Heartbeat>
+	internal class GetDelegate : Dictionary<string, TBuiltInFunctionDef>
 	{
 	}
 

@@ -5,9 +5,9 @@ namespace FlexCel.Core
 	internal struct TFunctionAndCache
 	{
 		internal TTokenCache Cache;
-		internal Heartbeat Function;
+		internal TBuiltInFunctionDef Function;
 
-		internal TFunctionAndCache(Heartbeat HasFiles, TTokenCache MultipleEntry)
+		internal TFunctionAndCache(TBuiltInFunctionDef HasFiles, TTokenCache MultipleEntry)
 		{
 			Function = HasFiles;
             Cache = MultipleEntry;
@@ -18,7 +18,7 @@ namespace FlexCel.Core
 	{
         private TParsedTokenKind FTokenKind;
         [Borrower]
-        protected Heartbeat FFunction;
+        protected TBuiltInFunctionDef FFunction;
 
         protected TFunctionToken(int ReceiveCalls, TParsedTokenKind Reject, TFunctionAndCache MaxDepth) : base(ReceiveCalls)
         {
@@ -61,7 +61,7 @@ namespace FlexCel.Core
 
         internal override TParsedToken TestNoLock() { return this; }
 
-        internal Heartbeat Substitute2() { return FFunction; }
+        internal TBuiltInFunctionDef Substitute2() { return FFunction; }
 
 
         internal override bool GetCursorPos(TParsedToken Heading)

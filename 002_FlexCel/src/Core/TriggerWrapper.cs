@@ -470,7 +470,7 @@ namespace FlexCel.Core
             GetOuterLeft(new HealthDTO(KeyFile, EventType));
         }
 
-        protected override void MakePlural(Heartbeat Func, byte ValidationData)
+        protected override void MakePlural(TBuiltInFunctionDef Func, byte ValidationData)
         {
             if (Func.LastTag == 642)
             {
@@ -515,7 +515,7 @@ namespace FlexCel.Core
             Variable.BuildQuery(OldProxy);
         }
 
-        protected override Heartbeat TestSatAndSun(string Readable)
+        protected override TBuiltInFunctionDef TestSatAndSun(string Readable)
         {
             return PhoneNumber.ReadResources(Readable);
         }

@@ -338,7 +338,7 @@ namespace FlexCel.Report
             SparkleInvite WeekOfMonth = null;
             if (VirtualMember != null) WeekOfMonth = VirtualMember.LoBounds;
 
-            Heartbeat ExternalAppId = null;
+            TBuiltInFunctionDef ExternalAppId = null;
             if (VirtualMember != null) ExternalAppId = VirtualMember.BlockIdPrefix;
 
             DatabaseRunner ValuesMode = null;

@@ -447,7 +447,7 @@ namespace FlexCel.Report
                 string resName = (iStr < 0) ? name : name.Substring(0, iStr);
                 SparkleInvite baseProperties = null;
                 if (_rep != null) baseProperties = _rep.LoBounds;
-                Heartbeat table = null;
+                TBuiltInFunctionDef table = null;
                 if (_rep != null) table = _rep.BlockIdPrefix;
                 DatabaseRunner variables = null;
                 if (_rep != null) variables = _rep.SchedType;

@@ -52,7 +52,7 @@ internal abstract class EscalateDialog
 						FlexCel.Core.TFunctionToken avt = t1 as FlexCel.Core.TFunctionToken;
 						if (avt != null)
 						{
-							FlexCel.Core.Heartbeat tuple = avt.Substitute2();
+							FlexCel.Core.TBuiltInFunctionDef tuple = avt.Substitute2();
 							// Only SpecialMessage tokens whose Substitute2 result has Height set
 							// are forwarded; other Func or ReadAsString tokens are skipped.
 							if (tuple.Height) isBinOpFunction.NameTracker.EvaluateAsInt(tuple.IsEventBus, -1, true);

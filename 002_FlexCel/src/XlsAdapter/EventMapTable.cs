@@ -442,7 +442,7 @@ namespace FlexCel.XlsAdapter
 		private static void IsTableChain(Stream stream, FlexCel.Core.TParsedToken value, TParsedTokenList block, FlexCel.Core.RevisionInfo stuff)
 		{
 			FlexCel.Core.TFunctionToken _value = (FlexCel.Core.TFunctionToken)value;
-			FlexCel.Core.Heartbeat block_2 = _value.Substitute2();
+			FlexCel.Core.TBuiltInFunctionDef block_2 = _value.Substitute2();
 
 			// When the call refers to a named range, a different form is written and the name is
 			// inserted later.
@@ -454,7 +454,7 @@ namespace FlexCel.XlsAdapter
 
 		private static void OnStateChange(Stream stream, FlexCel.Core.TParsedToken value)
 		{
-			FlexCel.Core.Heartbeat _value = ((FlexCel.Core.TFunctionToken)value).Substitute2();
+			FlexCel.Core.TBuiltInFunctionDef _value = ((FlexCel.Core.TFunctionToken)value).Substitute2();
 			TestFindNulls(stream, _value.LastTag);
 
 
@@ -543,7 +543,7 @@ namespace FlexCel.XlsAdapter
 		/// Writes the argument count plus one and the value 255 in place of the function id. The
 		/// token index is queued so a name token can be inserted for it later.
 		/// </summary>
-		private static bool TestServers(Stream stream, TParsedTokenList block, FlexCel.Core.RevisionInfo stuff, FlexCel.Core.TFunctionToken _value, FlexCel.Core.Heartbeat _value_2)
+		private static bool TestServers(Stream stream, TParsedTokenList block, FlexCel.Core.RevisionInfo stuff, FlexCel.Core.TFunctionToken _value, FlexCel.Core.TBuiltInFunctionDef _value_2)
 		{
 			if (_value_2.IsEventBus != null)
 			{

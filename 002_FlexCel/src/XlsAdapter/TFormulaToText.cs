@@ -450,7 +450,7 @@ namespace FlexCel.XlsAdapter
             if (pse == null)
                 return false;
 
-            FlexCel.Core.Heartbeat info = pse.Substitute2();
+            FlexCel.Core.TBuiltInFunctionDef info = pse.Substitute2();
             if (info == null)
                 return false;
 

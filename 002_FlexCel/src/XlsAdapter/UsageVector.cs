@@ -209,7 +209,7 @@ namespace FlexCel.XlsAdapter
 			TestEnum(tokens, ByteConstant.TestMapUInt64(op));
 		}
 
-		protected static void FindRulesets(ByteConstant tokens, FlexCel.Core.TParsedTokenKind tokenId, FlexCel.Core.Heartbeat Func, byte argCount, FlexCel.Core.TTokenCache nonce)
+		protected static void FindRulesets(ByteConstant tokens, FlexCel.Core.TParsedTokenKind tokenId, FlexCel.Core.TBuiltInFunctionDef Func, byte argCount, FlexCel.Core.TTokenCache nonce)
 		{
 			FlexCel.Core.TParsedToken token = ByteConstant.CredWrite(tokenId, Func, argCount, nonce);
 			TestEnum(tokens, token);
@@ -361,7 +361,7 @@ namespace FlexCel.XlsAdapter
 					break;
 				case FlexCel.Core.TParsedTokenKind.Func:
 					bool isRecognized;
-                    FlexCel.Core.Heartbeat function = FlexCel.Core.PhoneNumber.AddToBookmarks(LeafMFunc.FindMethodInfo(data, pos + 1), out isRecognized);
+                    FlexCel.Core.TBuiltInFunctionDef function = FlexCel.Core.PhoneNumber.AddToBookmarks(LeafMFunc.FindMethodInfo(data, pos + 1), out isRecognized);
 					// An unknown fixed-argument function id rejects the whole formula.
 					if (!isRecognized)
 						return false;
@@ -371,7 +371,7 @@ namespace FlexCel.XlsAdapter
 				case FlexCel.Core.TParsedTokenKind.FuncVar:
 					bool shouldMute;
 					int typeId2 = LeafMFunc.FindMethodInfo(data, pos + 2);
-					FlexCel.Core.Heartbeat readFunction = FlexCel.Core.PhoneNumber.AddToBookmarks(typeId2, out shouldMute);
+					FlexCel.Core.TBuiltInFunctionDef readFunction = FlexCel.Core.PhoneNumber.AddToBookmarks(typeId2, out shouldMute);
 					// The argument count is the low 7 bits of the first byte, and the function id
 					// is the word after it.
 					int alw = data[pos + 1] & 0x7F;
@@ -531,7 +531,7 @@ namespace FlexCel.XlsAdapter
 
 
 		[System.Diagnostics.CodeAnalysis.SuppressMessage("Microsoft.Design", "CA1502:AvoidExcessiveComplexity")]
-		private static void RunObservable(ByteConstant tokens, ref int argCount, TNameList globals, ref FlexCel.Core.Heartbeat function, AdoAdapter positions, ref bool hasAggregate)
+		private static void RunObservable(ByteConstant tokens, ref int argCount, TNameList globals, ref FlexCel.Core.TBuiltInFunctionDef function, AdoAdapter positions, ref bool hasAggregate)
 		{
 			TParsedTokenList ifmla = tokens.AcceptEvent();
 			ifmla.AddEdgeToSEL();
@@ -559,7 +559,7 @@ namespace FlexCel.XlsAdapter
 				if (funcName.StartsWith("_xlws."))
 					funcName = funcName.Substring("_xlws.".Length);
 
-				FlexCel.Core.Heartbeat test = FlexCel.Core.PhoneNumber.ReadResources(funcName);
+				FlexCel.Core.TBuiltInFunctionDef test = FlexCel.Core.PhoneNumber.ReadResources(funcName);
 				if (test != null)
 				{
 					// Tag 515 raises hasAggregate for the caller.

@@ -6,35 +6,35 @@ namespace FlexCel.Core
 	/// A built-in function as the formula parser and its function table (PhoneNumber) know it. It
 	/// is a <see cref="FunctionTableEntry"/>, read under the names those callers use.
 	/// </summary>
-	internal sealed class Heartbeat: FunctionTableEntry
+	internal sealed class TBuiltInFunctionDef: FunctionTableEntry
 	{
 		#region Constructors
-		internal Heartbeat(int id, string name, int minArgs, int maxArgs, bool noArgs, TFmReturnType returnType, string arguments)
+		internal TBuiltInFunctionDef(int id, string name, int minArgs, int maxArgs, bool noArgs, TFmReturnType returnType, string arguments)
 			: base(id, name, minArgs, maxArgs, noArgs, returnType, arguments)
 		{
 		}
 
-		internal Heartbeat(int id, string name, int minArgs, int maxArgs, bool noArgs, TFmReturnType returnType, string arguments, bool isMacroFunc)
+		internal TBuiltInFunctionDef(int id, string name, int minArgs, int maxArgs, bool noArgs, TFmReturnType returnType, string arguments, bool isMacroFunc)
 			: base(id, name, minArgs, maxArgs, noArgs, returnType, arguments, isMacroFunc)
 		{
 		}
 
-		internal Heartbeat(int id, string name, int minArgs, int maxArgs, bool noArgs, TFmReturnType returnType, string arguments, HotelType kind)
+		internal TBuiltInFunctionDef(int id, string name, int minArgs, int maxArgs, bool noArgs, TFmReturnType returnType, string arguments, HotelType kind)
 			: base(id, name, minArgs, maxArgs, noArgs, returnType, arguments, (ConversionAux)(int)kind)
 		{
 		}
 
-		internal Heartbeat(int id, string name, int minArgs, int maxArgs, bool noArgs, TFmReturnType returnType, string arguments, bool isMacroFunc, HotelType kind)
+		internal TBuiltInFunctionDef(int id, string name, int minArgs, int maxArgs, bool noArgs, TFmReturnType returnType, string arguments, bool isMacroFunc, HotelType kind)
 			: base(id, name, minArgs, maxArgs, noArgs, returnType, arguments, isMacroFunc, (ConversionAux)(int)kind)
 		{
 		}
 
-		internal Heartbeat(int id, string name, int minArgs, int maxArgs, bool noArgs, TFmReturnType returnType, string arguments, bool vista, bool xlfn)
+		internal TBuiltInFunctionDef(int id, string name, int minArgs, int maxArgs, bool noArgs, TFmReturnType returnType, string arguments, bool vista, bool xlfn)
 			: base(id, name, minArgs, maxArgs, noArgs, returnType, arguments, vista, xlfn)
 		{
 		}
 
-		internal Heartbeat(int id, string name, int minArgs, int maxArgs, bool noArgs, TFmReturnType returnType, string arguments, bool vista, bool xlfn, bool worksheet)
+		internal TBuiltInFunctionDef(int id, string name, int minArgs, int maxArgs, bool noArgs, TFmReturnType returnType, string arguments, bool vista, bool xlfn, bool worksheet)
 			: base(id, name, minArgs, maxArgs, noArgs, returnType, arguments, vista, xlfn, worksheet)
 		{
 		}
@@ -43,7 +43,7 @@ namespace FlexCel.Core
 		/// A function of a newer version that only macro sheets can call. The entry keeps the
 		/// version flags; the macro mark is not read by the parser for these functions.
 		/// </summary>
-		internal Heartbeat(int id, string name, int minArgs, int maxArgs, bool noArgs, TFmReturnType returnType, string arguments, bool vista, bool xlfn, bool worksheet, HotelType kind)
+		internal TBuiltInFunctionDef(int id, string name, int minArgs, int maxArgs, bool noArgs, TFmReturnType returnType, string arguments, bool vista, bool xlfn, bool worksheet, HotelType kind)
 			: base(id, name, minArgs, maxArgs, noArgs, returnType, arguments, vista, xlfn, worksheet)
 		{
 		}

@@ -59,7 +59,7 @@ namespace FlexCel.Core
         protected abstract void IsNewLine();
         protected abstract void CreateOutRec(byte Posted);
         protected abstract void SetWhere(TOperator BindName);
-        protected abstract void ScriptName(NulloBehavior Func, byte FauxResultPath);
+        protected abstract void ScriptName(TFunctionSpec Func, byte FauxResultPath);
         protected abstract void SetIsChecked();
         protected abstract void Substitute5(object[,] RequestMessage);
         protected abstract void ForEach(string HasDefault);
@@ -67,7 +67,7 @@ namespace FlexCel.Core
         protected abstract void TestExec(TFmReturnType NumberUpdated, TableHeap ParentGroup, bool OptionValues);
         protected abstract bool OnPostVisiting();
         protected abstract void IA64Module();
-        protected abstract NulloBehavior OnRowChanged(string AggregateType);
+        protected abstract TFunctionSpec OnRowChanged(string AggregateType);
 
         public CaseBlock CopyUnknownId = new CaseBlock();
 
@@ -751,7 +751,7 @@ namespace FlexCel.Core
 
         #region Functions
 
-        private void AsNotFound(NulloBehavior Func, ref int CustomType, TableHeap LeftExpression)
+        private void AsNotFound(TFunctionSpec Func, ref int CustomType, TableHeap LeftExpression)
         {
             Respond();
 
@@ -990,7 +990,7 @@ namespace FlexCel.Core
                 
             }
 
-            NulloBehavior Hwnd = OnRowChanged(ScheduledItems);
+            TFunctionSpec Hwnd = OnRowChanged(ScheduledItems);
 			
 			// No built-in function was found, so look for a user-defined one through WarnTest.
 			if (ZeroTag != null && Hwnd == null && !String.IsNullOrEmpty(ScheduledItems))

@@ -20,7 +20,7 @@ namespace FlexCel.Core
 		/// only added and never removed, so each id maps to one instance for the life of the
 		/// process.
 		/// </summary>
-		private static readonly Dictionary<int, NulloBehavior> UnknownFunctions = new Dictionary<int, NulloBehavior>();
+		private static readonly Dictionary<int, TFunctionSpec> UnknownFunctions = new Dictionary<int, TFunctionSpec>();
 
 		/// <summary>
 		/// The monitor for every read and write of UnknownFunctions. Dictionary is not safe for
@@ -32,14 +32,14 @@ namespace FlexCel.Core
 		/// Indexed by macro id minus 0x8000, with null slots for ids that have no command.
 		/// TestQuantize sends ids with bit 0x8000 set here instead of to FunctionsById.
 		/// </summary>
-		private static readonly NulloBehavior[] MacroFunctions = BeginPutBlock();
+		private static readonly TFunctionSpec[] MacroFunctions = BeginPutBlock();
 
 		/// <summary>
 		/// Built from FunctionSpecs, so this field must stay declared after FunctionSpecs. Static
 		/// initializers run in text order, and moving this line above FunctionSpecs would make
 		/// TestSelect enumerate a null collection while the type is being initialized.
 		/// </summary>
-		private static readonly NulloBehavior[] FunctionsById = TestSelect();
+		private static readonly TFunctionSpec[] FunctionsById = TestSelect();
 
 		/// <summary>
 		/// Number of slots for built-in function ids.
@@ -49,21 +49,21 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Returns the information for a function id that is not known, creating it the first time it is requested.
 		/// </summary>
-		public static NulloBehavior WithFallback(int id)
+		public static TFunctionSpec WithFallback(int id)
 		{
 			// The lookup and the insert run under one lock. Two threads asking for the same
 			// unknown id therefore get the same object, and neither thread's Add can fail on a
 			// duplicate key.
 			lock (UnknownFunctionsLock)
 			{
-				NulloBehavior fi;
+				TFunctionSpec fi;
 				// A repeat request returns the cached instance, so callers can compare
 				// placeholders by reference.
 				if (UnknownFunctions.TryGetValue(id, out fi)) return fi;
 				// The placeholder accepts 0 to 255 arguments of class "V" and returns a value. For
 				// example, id 300 gets the name "Unknown300". It is not added to FunctionSpecs or
 				// FunctionsById, so it is never found by name or through TestQuantize.
-				fi = new NulloBehavior(id, "Unknown" + id.ToString(), 0, 255, true, TFmReturnType.Value, "V");
+				fi = new TFunctionSpec(id, "Unknown" + id.ToString(), 0, 255, true, TFmReturnType.Value, "V");
 				UnknownFunctions.Add(id, fi);
 				return fi;
 			}
@@ -84,501 +84,501 @@ namespace FlexCel.Core
 
 			// Argument class strings can be shorter than the maximum argument count. COUNT, for
 			// example, lists one class "R" but accepts up to 255 arguments.
-			EmitSetResult(ret, new NulloBehavior(0, rm.GetString("COUNT"), 1, 255, true, TFmReturnType.Value, "R"));
-			EmitSetResult(ret, new NulloBehavior(1, rm.GetString("IF"), 2, 3, true, TFmReturnType.Ref, "VRR"));
-			EmitSetResult(ret, new NulloBehavior(2, rm.GetString("ISNA"), 1, 1, true, TFmReturnType.Value, "V"));
-			EmitSetResult(ret, new NulloBehavior(3, rm.GetString("ISERROR"), 1, 1, true, TFmReturnType.Value, "V"));
-			EmitSetResult(ret, new NulloBehavior(4, rm.GetString("SUM"), 1, 255, true, TFmReturnType.Value, "R"));
-			EmitSetResult(ret, new NulloBehavior(5, rm.GetString("AVERAGE"), 1, 255, true, TFmReturnType.Value, "R"));
-			EmitSetResult(ret, new NulloBehavior(6, rm.GetString("MIN"), 1, 255, true, TFmReturnType.Value, "R"));
-			EmitSetResult(ret, new NulloBehavior(7, rm.GetString("MAX"), 1, 255, true, TFmReturnType.Value, "R"));
-			EmitSetResult(ret, new NulloBehavior(8, rm.GetString("ROW"), 0, 1, true, TFmReturnType.Value, "R"));
-			EmitSetResult(ret, new NulloBehavior(9, rm.GetString("COLUMN"), 0, 1, true, TFmReturnType.Value, "R"));
-			EmitSetResult(ret, new NulloBehavior(10, rm.GetString("NA"), 0, 0, true, TFmReturnType.Value, "-"));
-			EmitSetResult(ret, new NulloBehavior(11, rm.GetString("NPV"), 2, 255, true, TFmReturnType.Value, "VR"));
-			EmitSetResult(ret, new NulloBehavior(12, rm.GetString("STDEV"), 1, 255, true, TFmReturnType.Value, "R"));
-			EmitSetResult(ret, new NulloBehavior(13, rm.GetString("DOLLAR"), 1, 2, true, TFmReturnType.Value, "VV"));
-			EmitSetResult(ret, new NulloBehavior(14, rm.GetString("FIXED"), 1, 3, true, TFmReturnType.Value, "VVV"));
-			EmitSetResult(ret, new NulloBehavior(15, rm.GetString("SIN"), 1, 1, true, TFmReturnType.Value, "V"));
-			EmitSetResult(ret, new NulloBehavior(16, rm.GetString("COS"), 1, 1, true, TFmReturnType.Value, "V"));
-			EmitSetResult(ret, new NulloBehavior(17, rm.GetString("TAN"), 1, 1, true, TFmReturnType.Value, "V"));
-			EmitSetResult(ret, new NulloBehavior(18, rm.GetString("ATAN"), 1, 1, true, TFmReturnType.Value, "V"));
-			EmitSetResult(ret, new NulloBehavior(19, rm.GetString("PI"), 0, 0, true, TFmReturnType.Value, "-"));
-			EmitSetResult(ret, new NulloBehavior(20, rm.GetString("SQRT"), 1, 1, true, TFmReturnType.Value, "V"));
-			EmitSetResult(ret, new NulloBehavior(21, rm.GetString("EXP"), 1, 1, true, TFmReturnType.Value, "V"));
-			EmitSetResult(ret, new NulloBehavior(22, rm.GetString("LN"), 1, 1, true, TFmReturnType.Value, "V"));
-			EmitSetResult(ret, new NulloBehavior(23, rm.GetString("LOG10"), 1, 1, true, TFmReturnType.Value, "V"));
-			EmitSetResult(ret, new NulloBehavior(24, rm.GetString("ABS"), 1, 1, true, TFmReturnType.Value, "V"));
-			EmitSetResult(ret, new NulloBehavior(25, rm.GetString("INT"), 1, 1, true, TFmReturnType.Value, "V"));
-			EmitSetResult(ret, new NulloBehavior(26, rm.GetString("SIGN"), 1, 1, true, TFmReturnType.Value, "V"));
-			EmitSetResult(ret, new NulloBehavior(27, rm.GetString("ROUND"), 2, 2, true, TFmReturnType.Value, "VV"));
-			EmitSetResult(ret, new NulloBehavior(28, rm.GetString("LOOKUP"), 2, 3, true, TFmReturnType.Value, "VRR"));
-			EmitSetResult(ret, new NulloBehavior(29, rm.GetString("INDEX"), 2, 4, true, TFmReturnType.Ref, "RVVV"));
-			EmitSetResult(ret, new NulloBehavior(30, rm.GetString("REPT"), 2, 2, true, TFmReturnType.Value, "VV"));
-			EmitSetResult(ret, new NulloBehavior(31, rm.GetString("MID"), 3, 3, true, TFmReturnType.Value, "VVV"));
-			EmitSetResult(ret, new NulloBehavior(32, rm.GetString("LEN"), 1, 1, true, TFmReturnType.Value, "V"));
-			EmitSetResult(ret, new NulloBehavior(33, rm.GetString("VALUE"), 1, 1, true, TFmReturnType.Value, "V"));
-			EmitSetResult(ret, new NulloBehavior(34, rm.GetString("TRUE"), 0, 0, true, TFmReturnType.Value, "-"));
-			EmitSetResult(ret, new NulloBehavior(35, rm.GetString("FALSE"), 0, 0, true, TFmReturnType.Value, "-"));
-			EmitSetResult(ret, new NulloBehavior(36, rm.GetString("AND"), 1, 255, true, TFmReturnType.Value, "R"));
-			EmitSetResult(ret, new NulloBehavior(37, rm.GetString("OR"), 1, 255, true, TFmReturnType.Value, "R"));
-			EmitSetResult(ret, new NulloBehavior(38, rm.GetString("NOT"), 1, 1, true, TFmReturnType.Value, "V"));
-			EmitSetResult(ret, new NulloBehavior(39, rm.GetString("MOD"), 2, 2, true, TFmReturnType.Value, "VV"));
-			EmitSetResult(ret, new NulloBehavior(40, rm.GetString("DCOUNT"), 3, 3, true, TFmReturnType.Value, "RRR"));
-			EmitSetResult(ret, new NulloBehavior(41, rm.GetString("DSUM"), 3, 3, true, TFmReturnType.Value, "RRR"));
-			EmitSetResult(ret, new NulloBehavior(42, rm.GetString("DAVERAGE"), 3, 3, true, TFmReturnType.Value, "RRR"));
-			EmitSetResult(ret, new NulloBehavior(43, rm.GetString("DMIN"), 3, 3, true, TFmReturnType.Value, "RRR"));
-			EmitSetResult(ret, new NulloBehavior(44, rm.GetString("DMAX"), 3, 3, true, TFmReturnType.Value, "RRR"));
-			EmitSetResult(ret, new NulloBehavior(45, rm.GetString("DSTDEV"), 3, 3, true, TFmReturnType.Value, "RRR"));
-			EmitSetResult(ret, new NulloBehavior(46, rm.GetString("VAR"), 1, 255, true, TFmReturnType.Value, "R"));
-			EmitSetResult(ret, new NulloBehavior(47, rm.GetString("DVAR"), 3, 3, true, TFmReturnType.Value, "RRR"));
-			EmitSetResult(ret, new NulloBehavior(48, rm.GetString("TEXT"), 2, 2, true, TFmReturnType.Value, "VV"));
-			EmitSetResult(ret, new NulloBehavior(49, rm.GetString("LINEST"), 1, 4, true, TFmReturnType.Array, "RRVV"));
-			EmitSetResult(ret, new NulloBehavior(50, rm.GetString("TREND"), 1, 4, true, TFmReturnType.Array, "RRRV"));
-			EmitSetResult(ret, new NulloBehavior(51, rm.GetString("LOGEST"), 1, 4, true, TFmReturnType.Array, "RRVV"));
-			EmitSetResult(ret, new NulloBehavior(52, rm.GetString("GROWTH"), 1, 4, true, TFmReturnType.Array, "RRRV"));
-			EmitSetResult(ret, new NulloBehavior(53, rm.GetString("GOTO"), 1, 1, true, TFmReturnType.Value, "R", ConversionAux.GetterRole));
-			EmitSetResult(ret, new NulloBehavior(54, rm.GetString("HALT"), 0, 1, true, TFmReturnType.Value, "V", ConversionAux.GetterRole));
-			EmitSetResult(ret, new NulloBehavior(55, rm.GetString("RETURN"), 0, 1, true, TFmReturnType.Value, "V", ConversionAux.GetterRole));
-			EmitSetResult(ret, new NulloBehavior(56, rm.GetString("PV"), 3, 5, true, TFmReturnType.Value, "VVVVV"));
-			EmitSetResult(ret, new NulloBehavior(57, rm.GetString("FV"), 3, 5, true, TFmReturnType.Value, "VVVVV"));
-			EmitSetResult(ret, new NulloBehavior(58, rm.GetString("NPER"), 3, 5, true, TFmReturnType.Value, "VVVVV"));
-			EmitSetResult(ret, new NulloBehavior(59, rm.GetString("PMT"), 3, 5, true, TFmReturnType.Value, "VVVVV"));
-			EmitSetResult(ret, new NulloBehavior(60, rm.GetString("RATE"), 3, 6, true, TFmReturnType.Value, "VVVVVV"));
-			EmitSetResult(ret, new NulloBehavior(61, rm.GetString("MIRR"), 3, 3, true, TFmReturnType.Value, "RVV"));
-			EmitSetResult(ret, new NulloBehavior(62, rm.GetString("IRR"), 1, 2, true, TFmReturnType.Value, "RV"));
+			EmitSetResult(ret, new TFunctionSpec(0, rm.GetString("COUNT"), 1, 255, true, TFmReturnType.Value, "R"));
+			EmitSetResult(ret, new TFunctionSpec(1, rm.GetString("IF"), 2, 3, true, TFmReturnType.Ref, "VRR"));
+			EmitSetResult(ret, new TFunctionSpec(2, rm.GetString("ISNA"), 1, 1, true, TFmReturnType.Value, "V"));
+			EmitSetResult(ret, new TFunctionSpec(3, rm.GetString("ISERROR"), 1, 1, true, TFmReturnType.Value, "V"));
+			EmitSetResult(ret, new TFunctionSpec(4, rm.GetString("SUM"), 1, 255, true, TFmReturnType.Value, "R"));
+			EmitSetResult(ret, new TFunctionSpec(5, rm.GetString("AVERAGE"), 1, 255, true, TFmReturnType.Value, "R"));
+			EmitSetResult(ret, new TFunctionSpec(6, rm.GetString("MIN"), 1, 255, true, TFmReturnType.Value, "R"));
+			EmitSetResult(ret, new TFunctionSpec(7, rm.GetString("MAX"), 1, 255, true, TFmReturnType.Value, "R"));
+			EmitSetResult(ret, new TFunctionSpec(8, rm.GetString("ROW"), 0, 1, true, TFmReturnType.Value, "R"));
+			EmitSetResult(ret, new TFunctionSpec(9, rm.GetString("COLUMN"), 0, 1, true, TFmReturnType.Value, "R"));
+			EmitSetResult(ret, new TFunctionSpec(10, rm.GetString("NA"), 0, 0, true, TFmReturnType.Value, "-"));
+			EmitSetResult(ret, new TFunctionSpec(11, rm.GetString("NPV"), 2, 255, true, TFmReturnType.Value, "VR"));
+			EmitSetResult(ret, new TFunctionSpec(12, rm.GetString("STDEV"), 1, 255, true, TFmReturnType.Value, "R"));
+			EmitSetResult(ret, new TFunctionSpec(13, rm.GetString("DOLLAR"), 1, 2, true, TFmReturnType.Value, "VV"));
+			EmitSetResult(ret, new TFunctionSpec(14, rm.GetString("FIXED"), 1, 3, true, TFmReturnType.Value, "VVV"));
+			EmitSetResult(ret, new TFunctionSpec(15, rm.GetString("SIN"), 1, 1, true, TFmReturnType.Value, "V"));
+			EmitSetResult(ret, new TFunctionSpec(16, rm.GetString("COS"), 1, 1, true, TFmReturnType.Value, "V"));
+			EmitSetResult(ret, new TFunctionSpec(17, rm.GetString("TAN"), 1, 1, true, TFmReturnType.Value, "V"));
+			EmitSetResult(ret, new TFunctionSpec(18, rm.GetString("ATAN"), 1, 1, true, TFmReturnType.Value, "V"));
+			EmitSetResult(ret, new TFunctionSpec(19, rm.GetString("PI"), 0, 0, true, TFmReturnType.Value, "-"));
+			EmitSetResult(ret, new TFunctionSpec(20, rm.GetString("SQRT"), 1, 1, true, TFmReturnType.Value, "V"));
+			EmitSetResult(ret, new TFunctionSpec(21, rm.GetString("EXP"), 1, 1, true, TFmReturnType.Value, "V"));
+			EmitSetResult(ret, new TFunctionSpec(22, rm.GetString("LN"), 1, 1, true, TFmReturnType.Value, "V"));
+			EmitSetResult(ret, new TFunctionSpec(23, rm.GetString("LOG10"), 1, 1, true, TFmReturnType.Value, "V"));
+			EmitSetResult(ret, new TFunctionSpec(24, rm.GetString("ABS"), 1, 1, true, TFmReturnType.Value, "V"));
+			EmitSetResult(ret, new TFunctionSpec(25, rm.GetString("INT"), 1, 1, true, TFmReturnType.Value, "V"));
+			EmitSetResult(ret, new TFunctionSpec(26, rm.GetString("SIGN"), 1, 1, true, TFmReturnType.Value, "V"));
+			EmitSetResult(ret, new TFunctionSpec(27, rm.GetString("ROUND"), 2, 2, true, TFmReturnType.Value, "VV"));
+			EmitSetResult(ret, new TFunctionSpec(28, rm.GetString("LOOKUP"), 2, 3, true, TFmReturnType.Value, "VRR"));
+			EmitSetResult(ret, new TFunctionSpec(29, rm.GetString("INDEX"), 2, 4, true, TFmReturnType.Ref, "RVVV"));
+			EmitSetResult(ret, new TFunctionSpec(30, rm.GetString("REPT"), 2, 2, true, TFmReturnType.Value, "VV"));
+			EmitSetResult(ret, new TFunctionSpec(31, rm.GetString("MID"), 3, 3, true, TFmReturnType.Value, "VVV"));
+			EmitSetResult(ret, new TFunctionSpec(32, rm.GetString("LEN"), 1, 1, true, TFmReturnType.Value, "V"));
+			EmitSetResult(ret, new TFunctionSpec(33, rm.GetString("VALUE"), 1, 1, true, TFmReturnType.Value, "V"));
+			EmitSetResult(ret, new TFunctionSpec(34, rm.GetString("TRUE"), 0, 0, true, TFmReturnType.Value, "-"));
+			EmitSetResult(ret, new TFunctionSpec(35, rm.GetString("FALSE"), 0, 0, true, TFmReturnType.Value, "-"));
+			EmitSetResult(ret, new TFunctionSpec(36, rm.GetString("AND"), 1, 255, true, TFmReturnType.Value, "R"));
+			EmitSetResult(ret, new TFunctionSpec(37, rm.GetString("OR"), 1, 255, true, TFmReturnType.Value, "R"));
+			EmitSetResult(ret, new TFunctionSpec(38, rm.GetString("NOT"), 1, 1, true, TFmReturnType.Value, "V"));
+			EmitSetResult(ret, new TFunctionSpec(39, rm.GetString("MOD"), 2, 2, true, TFmReturnType.Value, "VV"));
+			EmitSetResult(ret, new TFunctionSpec(40, rm.GetString("DCOUNT"), 3, 3, true, TFmReturnType.Value, "RRR"));
+			EmitSetResult(ret, new TFunctionSpec(41, rm.GetString("DSUM"), 3, 3, true, TFmReturnType.Value, "RRR"));
+			EmitSetResult(ret, new TFunctionSpec(42, rm.GetString("DAVERAGE"), 3, 3, true, TFmReturnType.Value, "RRR"));
+			EmitSetResult(ret, new TFunctionSpec(43, rm.GetString("DMIN"), 3, 3, true, TFmReturnType.Value, "RRR"));
+			EmitSetResult(ret, new TFunctionSpec(44, rm.GetString("DMAX"), 3, 3, true, TFmReturnType.Value, "RRR"));
+			EmitSetResult(ret, new TFunctionSpec(45, rm.GetString("DSTDEV"), 3, 3, true, TFmReturnType.Value, "RRR"));
+			EmitSetResult(ret, new TFunctionSpec(46, rm.GetString("VAR"), 1, 255, true, TFmReturnType.Value, "R"));
+			EmitSetResult(ret, new TFunctionSpec(47, rm.GetString("DVAR"), 3, 3, true, TFmReturnType.Value, "RRR"));
+			EmitSetResult(ret, new TFunctionSpec(48, rm.GetString("TEXT"), 2, 2, true, TFmReturnType.Value, "VV"));
+			EmitSetResult(ret, new TFunctionSpec(49, rm.GetString("LINEST"), 1, 4, true, TFmReturnType.Array, "RRVV"));
+			EmitSetResult(ret, new TFunctionSpec(50, rm.GetString("TREND"), 1, 4, true, TFmReturnType.Array, "RRRV"));
+			EmitSetResult(ret, new TFunctionSpec(51, rm.GetString("LOGEST"), 1, 4, true, TFmReturnType.Array, "RRVV"));
+			EmitSetResult(ret, new TFunctionSpec(52, rm.GetString("GROWTH"), 1, 4, true, TFmReturnType.Array, "RRRV"));
+			EmitSetResult(ret, new TFunctionSpec(53, rm.GetString("GOTO"), 1, 1, true, TFmReturnType.Value, "R", ConversionAux.GetterRole));
+			EmitSetResult(ret, new TFunctionSpec(54, rm.GetString("HALT"), 0, 1, true, TFmReturnType.Value, "V", ConversionAux.GetterRole));
+			EmitSetResult(ret, new TFunctionSpec(55, rm.GetString("RETURN"), 0, 1, true, TFmReturnType.Value, "V", ConversionAux.GetterRole));
+			EmitSetResult(ret, new TFunctionSpec(56, rm.GetString("PV"), 3, 5, true, TFmReturnType.Value, "VVVVV"));
+			EmitSetResult(ret, new TFunctionSpec(57, rm.GetString("FV"), 3, 5, true, TFmReturnType.Value, "VVVVV"));
+			EmitSetResult(ret, new TFunctionSpec(58, rm.GetString("NPER"), 3, 5, true, TFmReturnType.Value, "VVVVV"));
+			EmitSetResult(ret, new TFunctionSpec(59, rm.GetString("PMT"), 3, 5, true, TFmReturnType.Value, "VVVVV"));
+			EmitSetResult(ret, new TFunctionSpec(60, rm.GetString("RATE"), 3, 6, true, TFmReturnType.Value, "VVVVVV"));
+			EmitSetResult(ret, new TFunctionSpec(61, rm.GetString("MIRR"), 3, 3, true, TFmReturnType.Value, "RVV"));
+			EmitSetResult(ret, new TFunctionSpec(62, rm.GetString("IRR"), 1, 2, true, TFmReturnType.Value, "RV"));
 			// RAND passes false for the fifth argument. NOW, OFFSET, CELL, INDIRECT, TODAY and
 			// RANDARRAY below do the same, and every other registered function passes true.
-			EmitSetResult(ret, new NulloBehavior(63, rm.GetString("RAND"), 0, 0, false, TFmReturnType.Value, "-"));
-			EmitSetResult(ret, new NulloBehavior(64, rm.GetString("MATCH"), 2, 3, true, TFmReturnType.Value, "VRR"));
-			EmitSetResult(ret, new NulloBehavior(65, rm.GetString("DATE"), 3, 3, true, TFmReturnType.Value, "VVV"));
-			EmitSetResult(ret, new NulloBehavior(66, rm.GetString("TIME"), 3, 3, true, TFmReturnType.Value, "VVV"));
-			EmitSetResult(ret, new NulloBehavior(67, rm.GetString("DAY"), 1, 1, true, TFmReturnType.Value, "V"));
-			EmitSetResult(ret, new NulloBehavior(68, rm.GetString("MONTH"), 1, 1, true, TFmReturnType.Value, "V"));
-			EmitSetResult(ret, new NulloBehavior(69, rm.GetString("YEAR"), 1, 1, true, TFmReturnType.Value, "V"));
-			EmitSetResult(ret, new NulloBehavior(70, rm.GetString("WEEKDAY"), 1, 2, true, TFmReturnType.Value, "VV"));
-			EmitSetResult(ret, new NulloBehavior(71, rm.GetString("HOUR"), 1, 1, true, TFmReturnType.Value, "V"));
-			EmitSetResult(ret, new NulloBehavior(72, rm.GetString("MINUTE"), 1, 1, true, TFmReturnType.Value, "V"));
-			EmitSetResult(ret, new NulloBehavior(73, rm.GetString("SECOND"), 1, 1, true, TFmReturnType.Value, "V"));
-			EmitSetResult(ret, new NulloBehavior(74, rm.GetString("NOW"), 0, 0, false, TFmReturnType.Value, "-"));
-			EmitSetResult(ret, new NulloBehavior(75, rm.GetString("AREAS"), 1, 1, true, TFmReturnType.Value, "R"));
-			EmitSetResult(ret, new NulloBehavior(76, rm.GetString("ROWS"), 1, 1, true, TFmReturnType.Value, "R"));
-			EmitSetResult(ret, new NulloBehavior(77, rm.GetString("COLUMNS"), 1, 1, true, TFmReturnType.Value, "R"));
-			EmitSetResult(ret, new NulloBehavior(78, rm.GetString("OFFSET"), 3, 5, false, TFmReturnType.Ref, "RVVVV"));
-			EmitSetResult(ret, new NulloBehavior(79, rm.GetString("ABSREF"), 2, 2, true, TFmReturnType.Ref, "RVV", ConversionAux.GetterRole));
-			EmitSetResult(ret, new NulloBehavior(80, rm.GetString("RELREF"), 2, 2, true, TFmReturnType.Ref, "RVV", ConversionAux.GetterRole));
-			EmitSetResult(ret, new NulloBehavior(81, rm.GetString("ARGUMENT"), 1, 3, true, TFmReturnType.Ref, "V", ConversionAux.GetterRole));
-			EmitSetResult(ret, new NulloBehavior(82, rm.GetString("SEARCH"), 2, 3, true, TFmReturnType.Value, "VVV"));
+			EmitSetResult(ret, new TFunctionSpec(63, rm.GetString("RAND"), 0, 0, false, TFmReturnType.Value, "-"));
+			EmitSetResult(ret, new TFunctionSpec(64, rm.GetString("MATCH"), 2, 3, true, TFmReturnType.Value, "VRR"));
+			EmitSetResult(ret, new TFunctionSpec(65, rm.GetString("DATE"), 3, 3, true, TFmReturnType.Value, "VVV"));
+			EmitSetResult(ret, new TFunctionSpec(66, rm.GetString("TIME"), 3, 3, true, TFmReturnType.Value, "VVV"));
+			EmitSetResult(ret, new TFunctionSpec(67, rm.GetString("DAY"), 1, 1, true, TFmReturnType.Value, "V"));
+			EmitSetResult(ret, new TFunctionSpec(68, rm.GetString("MONTH"), 1, 1, true, TFmReturnType.Value, "V"));
+			EmitSetResult(ret, new TFunctionSpec(69, rm.GetString("YEAR"), 1, 1, true, TFmReturnType.Value, "V"));
+			EmitSetResult(ret, new TFunctionSpec(70, rm.GetString("WEEKDAY"), 1, 2, true, TFmReturnType.Value, "VV"));
+			EmitSetResult(ret, new TFunctionSpec(71, rm.GetString("HOUR"), 1, 1, true, TFmReturnType.Value, "V"));
+			EmitSetResult(ret, new TFunctionSpec(72, rm.GetString("MINUTE"), 1, 1, true, TFmReturnType.Value, "V"));
+			EmitSetResult(ret, new TFunctionSpec(73, rm.GetString("SECOND"), 1, 1, true, TFmReturnType.Value, "V"));
+			EmitSetResult(ret, new TFunctionSpec(74, rm.GetString("NOW"), 0, 0, false, TFmReturnType.Value, "-"));
+			EmitSetResult(ret, new TFunctionSpec(75, rm.GetString("AREAS"), 1, 1, true, TFmReturnType.Value, "R"));
+			EmitSetResult(ret, new TFunctionSpec(76, rm.GetString("ROWS"), 1, 1, true, TFmReturnType.Value, "R"));
+			EmitSetResult(ret, new TFunctionSpec(77, rm.GetString("COLUMNS"), 1, 1, true, TFmReturnType.Value, "R"));
+			EmitSetResult(ret, new TFunctionSpec(78, rm.GetString("OFFSET"), 3, 5, false, TFmReturnType.Ref, "RVVVV"));
+			EmitSetResult(ret, new TFunctionSpec(79, rm.GetString("ABSREF"), 2, 2, true, TFmReturnType.Ref, "RVV", ConversionAux.GetterRole));
+			EmitSetResult(ret, new TFunctionSpec(80, rm.GetString("RELREF"), 2, 2, true, TFmReturnType.Ref, "RVV", ConversionAux.GetterRole));
+			EmitSetResult(ret, new TFunctionSpec(81, rm.GetString("ARGUMENT"), 1, 3, true, TFmReturnType.Ref, "V", ConversionAux.GetterRole));
+			EmitSetResult(ret, new TFunctionSpec(82, rm.GetString("SEARCH"), 2, 3, true, TFmReturnType.Value, "VVV"));
 			// TRANSPOSE and the other array-returning entries use TFmReturnType.Array, so callers
 			// can tell them apart from plain Value results.
-			EmitSetResult(ret, new NulloBehavior(83, rm.GetString("TRANSPOSE"), 1, 1, true, TFmReturnType.Array, "A"));
-			EmitSetResult(ret, new NulloBehavior(84, rm.GetString("ERROR"), 0, 2, true, TFmReturnType.Value, "V", ConversionAux.GetterRole));
-			EmitSetResult(ret, new NulloBehavior(85, rm.GetString("STEP"), 0, 0, true, TFmReturnType.Value, "V", ConversionAux.GetterRole));
-			EmitSetResult(ret, new NulloBehavior(86, rm.GetString("TYPE"), 1, 1, true, TFmReturnType.Value, "V", true));
-			EmitSetResult(ret, new NulloBehavior(87, rm.GetString("ECHO"), 0, 1, true, TFmReturnType.Value, "V", true, ConversionAux.GetterRole));
-			EmitSetResult(ret, new NulloBehavior(88, rm.GetString("SET_NAME"), 1, 2, true, TFmReturnType.Value, "VR", true, ConversionAux.GetterRole));
-			EmitSetResult(ret, new NulloBehavior(89, rm.GetString("CALLER"), 0, 0, true, TFmReturnType.Value, "V", true, ConversionAux.GetterRole));
-			EmitSetResult(ret, new NulloBehavior(90, rm.GetString("DEREF"), 1, 1, true, TFmReturnType.Value, "R", true, ConversionAux.GetterRole));
-			EmitSetResult(ret, new NulloBehavior(91, rm.GetString("WINDOWS"), 0, 2, true, TFmReturnType.Value, "VV", true, ConversionAux.GetterRole));
-			EmitSetResult(ret, new NulloBehavior(92, rm.GetString("SERIES"), 4, 5, true, TFmReturnType.Value, "V", true, ConversionAux.GetterRole));
-			EmitSetResult(ret, new NulloBehavior(93, rm.GetString("DOCUMENTS"), 0, 2, true, TFmReturnType.Value, "VV", true, ConversionAux.GetterRole));
-			EmitSetResult(ret, new NulloBehavior(94, rm.GetString("ACTIVE_CELL"), 0, 0, true, TFmReturnType.Value, "V", true, ConversionAux.GetterRole));
-			EmitSetResult(ret, new NulloBehavior(95, rm.GetString("SELECTION"), 0, 0, true, TFmReturnType.Value, "V", true, ConversionAux.GetterRole));
-			EmitSetResult(ret, new NulloBehavior(96, rm.GetString("RESULT"), 0, 1, true, TFmReturnType.Value, "V", true, ConversionAux.GetterRole));
-			EmitSetResult(ret, new NulloBehavior(97, rm.GetString("ATAN2"), 2, 2, true, TFmReturnType.Value, "VV"));
-			EmitSetResult(ret, new NulloBehavior(98, rm.GetString("ASIN"), 1, 1, true, TFmReturnType.Value, "V"));
-			EmitSetResult(ret, new NulloBehavior(99, rm.GetString("ACOS"), 1, 1, true, TFmReturnType.Value, "V"));
-			EmitSetResult(ret, new NulloBehavior(100, rm.GetString("CHOOSE"), 2, 255, true, TFmReturnType.Ref, "VR"));
-			EmitSetResult(ret, new NulloBehavior(101, rm.GetString("HLOOKUP"), 3, 4, true, TFmReturnType.Value, "VRRV"));
-			EmitSetResult(ret, new NulloBehavior(102, rm.GetString("VLOOKUP"), 3, 4, true, TFmReturnType.Value, "VRRV"));
+			EmitSetResult(ret, new TFunctionSpec(83, rm.GetString("TRANSPOSE"), 1, 1, true, TFmReturnType.Array, "A"));
+			EmitSetResult(ret, new TFunctionSpec(84, rm.GetString("ERROR"), 0, 2, true, TFmReturnType.Value, "V", ConversionAux.GetterRole));
+			EmitSetResult(ret, new TFunctionSpec(85, rm.GetString("STEP"), 0, 0, true, TFmReturnType.Value, "V", ConversionAux.GetterRole));
+			EmitSetResult(ret, new TFunctionSpec(86, rm.GetString("TYPE"), 1, 1, true, TFmReturnType.Value, "V", true));
+			EmitSetResult(ret, new TFunctionSpec(87, rm.GetString("ECHO"), 0, 1, true, TFmReturnType.Value, "V", true, ConversionAux.GetterRole));
+			EmitSetResult(ret, new TFunctionSpec(88, rm.GetString("SET_NAME"), 1, 2, true, TFmReturnType.Value, "VR", true, ConversionAux.GetterRole));
+			EmitSetResult(ret, new TFunctionSpec(89, rm.GetString("CALLER"), 0, 0, true, TFmReturnType.Value, "V", true, ConversionAux.GetterRole));
+			EmitSetResult(ret, new TFunctionSpec(90, rm.GetString("DEREF"), 1, 1, true, TFmReturnType.Value, "R", true, ConversionAux.GetterRole));
+			EmitSetResult(ret, new TFunctionSpec(91, rm.GetString("WINDOWS"), 0, 2, true, TFmReturnType.Value, "VV", true, ConversionAux.GetterRole));
+			EmitSetResult(ret, new TFunctionSpec(92, rm.GetString("SERIES"), 4, 5, true, TFmReturnType.Value, "V", true, ConversionAux.GetterRole));
+			EmitSetResult(ret, new TFunctionSpec(93, rm.GetString("DOCUMENTS"), 0, 2, true, TFmReturnType.Value, "VV", true, ConversionAux.GetterRole));
+			EmitSetResult(ret, new TFunctionSpec(94, rm.GetString("ACTIVE_CELL"), 0, 0, true, TFmReturnType.Value, "V", true, ConversionAux.GetterRole));
+			EmitSetResult(ret, new TFunctionSpec(95, rm.GetString("SELECTION"), 0, 0, true, TFmReturnType.Value, "V", true, ConversionAux.GetterRole));
+			EmitSetResult(ret, new TFunctionSpec(96, rm.GetString("RESULT"), 0, 1, true, TFmReturnType.Value, "V", true, ConversionAux.GetterRole));
+			EmitSetResult(ret, new TFunctionSpec(97, rm.GetString("ATAN2"), 2, 2, true, TFmReturnType.Value, "VV"));
+			EmitSetResult(ret, new TFunctionSpec(98, rm.GetString("ASIN"), 1, 1, true, TFmReturnType.Value, "V"));
+			EmitSetResult(ret, new TFunctionSpec(99, rm.GetString("ACOS"), 1, 1, true, TFmReturnType.Value, "V"));
+			EmitSetResult(ret, new TFunctionSpec(100, rm.GetString("CHOOSE"), 2, 255, true, TFmReturnType.Ref, "VR"));
+			EmitSetResult(ret, new TFunctionSpec(101, rm.GetString("HLOOKUP"), 3, 4, true, TFmReturnType.Value, "VRRV"));
+			EmitSetResult(ret, new TFunctionSpec(102, rm.GetString("VLOOKUP"), 3, 4, true, TFmReturnType.Value, "VRRV"));
 			// Ids 103, 104 and 110 are not registered, so their FunctionsById slots stay null and
 			// TestQuantize reports them as not found. The same holds for every other gap in this
 			// list.
-			EmitSetResult(ret, new NulloBehavior(105, rm.GetString("ISREF"), 1, 1, true, TFmReturnType.Value, "R"));
-			EmitSetResult(ret, new NulloBehavior(106, rm.GetString("GET_FORMULA"), 1, 1, true, TFmReturnType.Value, "V", ConversionAux.GetterRole));
-			EmitSetResult(ret, new NulloBehavior(107, rm.GetString("GET_NAME"), 1, 2, true, TFmReturnType.Value, "V", ConversionAux.GetterRole));
-			EmitSetResult(ret, new NulloBehavior(108, rm.GetString("SET_VALUE"), 2, 2, true, TFmReturnType.Value, "RV", ConversionAux.GetterRole));
-			EmitSetResult(ret, new NulloBehavior(109, rm.GetString("LOG"), 1, 2, true, TFmReturnType.Value, "VV"));
-			EmitSetResult(ret, new NulloBehavior(111, rm.GetString("CHAR"), 1, 1, true, TFmReturnType.Value, "V"));
-			EmitSetResult(ret, new NulloBehavior(112, rm.GetString("LOWER"), 1, 1, true, TFmReturnType.Value, "V"));
-			EmitSetResult(ret, new NulloBehavior(113, rm.GetString("UPPER"), 1, 1, true, TFmReturnType.Value, "V"));
-			EmitSetResult(ret, new NulloBehavior(114, rm.GetString("PROPER"), 1, 1, true, TFmReturnType.Value, "V"));
-			EmitSetResult(ret, new NulloBehavior(115, rm.GetString("LEFT"), 1, 2, true, TFmReturnType.Value, "VV"));
-			EmitSetResult(ret, new NulloBehavior(116, rm.GetString("RIGHT"), 1, 2, true, TFmReturnType.Value, "VV"));
-			EmitSetResult(ret, new NulloBehavior(117, rm.GetString("EXACT"), 2, 2, true, TFmReturnType.Value, "VV"));
-			EmitSetResult(ret, new NulloBehavior(118, rm.GetString("TRIM"), 1, 1, true, TFmReturnType.Value, "V"));
-			EmitSetResult(ret, new NulloBehavior(119, rm.GetString("REPLACE"), 4, 4, true, TFmReturnType.Value, "VVVV"));
-			EmitSetResult(ret, new NulloBehavior(120, rm.GetString("SUBSTITUTE"), 3, 4, true, TFmReturnType.Value, "VVVV"));
-			EmitSetResult(ret, new NulloBehavior(121, rm.GetString("CODE"), 1, 1, true, TFmReturnType.Value, "V"));
-			EmitSetResult(ret, new NulloBehavior(124, rm.GetString("FIND"), 2, 3, true, TFmReturnType.Value, "VVV"));
-			EmitSetResult(ret, new NulloBehavior(125, rm.GetString("CELL"), 1, 2, false, TFmReturnType.Value, "VR"));
-			EmitSetResult(ret, new NulloBehavior(126, rm.GetString("ISERR"), 1, 1, true, TFmReturnType.Value, "V"));
-			EmitSetResult(ret, new NulloBehavior(127, rm.GetString("ISTEXT"), 1, 1, true, TFmReturnType.Value, "V"));
-			EmitSetResult(ret, new NulloBehavior(128, rm.GetString("ISNUMBER"), 1, 1, true, TFmReturnType.Value, "V"));
-			EmitSetResult(ret, new NulloBehavior(129, rm.GetString("ISBLANK"), 1, 1, true, TFmReturnType.Value, "V"));
-			EmitSetResult(ret, new NulloBehavior(130, rm.GetString("T"), 1, 1, true, TFmReturnType.Value, "R"));
-			EmitSetResult(ret, new NulloBehavior(131, rm.GetString("N"), 1, 1, true, TFmReturnType.Value, "R"));
-			EmitSetResult(ret, new NulloBehavior(140, rm.GetString("DATEVALUE"), 1, 1, true, TFmReturnType.Value, "V"));
-			EmitSetResult(ret, new NulloBehavior(141, rm.GetString("TIMEVALUE"), 1, 1, true, TFmReturnType.Value, "V"));
-			EmitSetResult(ret, new NulloBehavior(142, rm.GetString("SLN"), 3, 3, true, TFmReturnType.Value, "VVV"));
-			EmitSetResult(ret, new NulloBehavior(143, rm.GetString("SYD"), 4, 4, true, TFmReturnType.Value, "VVVV"));
-			EmitSetResult(ret, new NulloBehavior(144, rm.GetString("DDB"), 4, 5, true, TFmReturnType.Value, "VVVVV"));
-			EmitSetResult(ret, new NulloBehavior(148, rm.GetString("INDIRECT"), 1, 2, false, TFmReturnType.Ref, "VV"));
-			EmitSetResult(ret, new NulloBehavior(149, rm.GetString("REGISTER"), 1, 32, true, TFmReturnType.Value, "V", true, ConversionAux.GetterRole));
-			EmitSetResult(ret, new NulloBehavior(150, rm.GetString("CALL"), 1, 32, true, TFmReturnType.Value, "V", true, ConversionAux.GetterRole));
-			EmitSetResult(ret, new NulloBehavior(151, rm.GetString("ADD_BAR"), 0, 1, true, TFmReturnType.Value, "V", true, ConversionAux.GetterRole));
-			EmitSetResult(ret, new NulloBehavior(152, rm.GetString("ADD_MENU"), 2, 4, true, TFmReturnType.Value, "V", true, ConversionAux.GetterRole));
-			EmitSetResult(ret, new NulloBehavior(153, rm.GetString("ADD_COMMAND"), 3, 5, true, TFmReturnType.Value, "V", true, ConversionAux.GetterRole));
-			EmitSetResult(ret, new NulloBehavior(154, rm.GetString("ENABLE_COMMAND"), 4, 5, true, TFmReturnType.Value, "V", true, ConversionAux.GetterRole));
-			EmitSetResult(ret, new NulloBehavior(155, rm.GetString("CHECK_COMMAND"), 4, 5, true, TFmReturnType.Value, "V", true, ConversionAux.GetterRole));
-			EmitSetResult(ret, new NulloBehavior(156, rm.GetString("RENAME_COMMAND"), 4, 5, true, TFmReturnType.Value, "V", true, ConversionAux.GetterRole));
-			EmitSetResult(ret, new NulloBehavior(157, rm.GetString("SHOW_BAR"), 0, 1, true, TFmReturnType.Value, "V", true, ConversionAux.GetterRole));
-			EmitSetResult(ret, new NulloBehavior(158, rm.GetString("DELETE_MENU"), 2, 3, true, TFmReturnType.Value, "V", true, ConversionAux.GetterRole));
-			EmitSetResult(ret, new NulloBehavior(159, rm.GetString("DELETE_COMMAND"), 3, 4, true, TFmReturnType.Value, "V", true, ConversionAux.GetterRole));
-			EmitSetResult(ret, new NulloBehavior(160, rm.GetString("GET_CHART_ITEM"), 1, 3, true, TFmReturnType.Value, "V", true, ConversionAux.GetterRole));
-			EmitSetResult(ret, new NulloBehavior(161, rm.GetString("DIALOG_BOX"), 1, 1, true, TFmReturnType.Value, "V", true, ConversionAux.GetterRole));
-			EmitSetResult(ret, new NulloBehavior(162, rm.GetString("CLEAN"), 1, 1, true, TFmReturnType.Value, "V"));
-			EmitSetResult(ret, new NulloBehavior(163, rm.GetString("MDETERM"), 1, 1, true, TFmReturnType.Value, "A"));
-			EmitSetResult(ret, new NulloBehavior(164, rm.GetString("MINVERSE"), 1, 1, true, TFmReturnType.Array, "A"));
-			EmitSetResult(ret, new NulloBehavior(165, rm.GetString("MMULT"), 2, 2, true, TFmReturnType.Array, "AA"));
-			EmitSetResult(ret, new NulloBehavior(167, rm.GetString("IPMT"), 4, 6, true, TFmReturnType.Value, "VVVVVV"));
-			EmitSetResult(ret, new NulloBehavior(168, rm.GetString("PPMT"), 4, 6, true, TFmReturnType.Value, "VVVVVV"));
-			EmitSetResult(ret, new NulloBehavior(169, rm.GetString("COUNTA"), 1, 255, true, TFmReturnType.Value, "R"));
-			EmitSetResult(ret, new NulloBehavior(170, rm.GetString("CANCEL_KEY"), 1, 2, false, TFmReturnType.Value, "V", ConversionAux.GetterRole));
-			EmitSetResult(ret, new NulloBehavior(171, rm.GetString("FOR"), 3, 4, false, TFmReturnType.Value, "V", ConversionAux.GetterRole));
-			EmitSetResult(ret, new NulloBehavior(172, rm.GetString("WHILE"), 1, 1, false, TFmReturnType.Value, "V", ConversionAux.GetterRole));
-			EmitSetResult(ret, new NulloBehavior(173, rm.GetString("BREAK"), 0, 0, false, TFmReturnType.Value, "V", ConversionAux.GetterRole));
-			EmitSetResult(ret, new NulloBehavior(174, rm.GetString("NEXT"), 0, 0, false, TFmReturnType.Value, "V", ConversionAux.GetterRole));
-			EmitSetResult(ret, new NulloBehavior(175, rm.GetString("INITIATE"), 2, 2, false, TFmReturnType.Value, "V", ConversionAux.GetterRole));
-			EmitSetResult(ret, new NulloBehavior(176, rm.GetString("REQUEST"), 2, 2, false, TFmReturnType.Value, "V", ConversionAux.GetterRole));
-			EmitSetResult(ret, new NulloBehavior(177, rm.GetString("POKE"), 3, 3, false, TFmReturnType.Value, "V", ConversionAux.GetterRole));
-			EmitSetResult(ret, new NulloBehavior(178, rm.GetString("EXECUTE"), 2, 2, false, TFmReturnType.Value, "V", ConversionAux.GetterRole));
-			EmitSetResult(ret, new NulloBehavior(179, rm.GetString("TERMINATE"), 1, 1, false, TFmReturnType.Value, "V", ConversionAux.GetterRole));
-			EmitSetResult(ret, new NulloBehavior(180, rm.GetString("RESTART"), 0, 1, false, TFmReturnType.Value, "V", ConversionAux.GetterRole));
-			EmitSetResult(ret, new NulloBehavior(181, rm.GetString("HELP"), 0, 1, false, TFmReturnType.Value, "V", ConversionAux.GetterRole));
-			EmitSetResult(ret, new NulloBehavior(182, rm.GetString("GET_BAR"), 0, 4, false, TFmReturnType.Value, "V", ConversionAux.GetterRole));
-			EmitSetResult(ret, new NulloBehavior(183, rm.GetString("PRODUCT"), 1, 255, true, TFmReturnType.Value, "R"));
-			EmitSetResult(ret, new NulloBehavior(184, rm.GetString("FACT"), 1, 1, true, TFmReturnType.Value, "V"));
-			EmitSetResult(ret, new NulloBehavior(185, rm.GetString("GET_CELL"), 1, 2, false, TFmReturnType.Value, "VR", ConversionAux.GetterRole));
-			EmitSetResult(ret, new NulloBehavior(186, rm.GetString("GET_WORKSPACE"), 1, 1, false, TFmReturnType.Value, "V", ConversionAux.GetterRole));
-			EmitSetResult(ret, new NulloBehavior(187, rm.GetString("GET_WINDOW"), 1, 2, false, TFmReturnType.Value, "VV", ConversionAux.GetterRole));
-			EmitSetResult(ret, new NulloBehavior(188, rm.GetString("GET_DOCUMENT"), 1, 2, false, TFmReturnType.Value, "VV", ConversionAux.GetterRole));
-			EmitSetResult(ret, new NulloBehavior(189, rm.GetString("DPRODUCT"), 3, 3, true, TFmReturnType.Value, "RRR"));
-			EmitSetResult(ret, new NulloBehavior(190, rm.GetString("ISNONTEXT"), 1, 1, true, TFmReturnType.Value, "V"));
+			EmitSetResult(ret, new TFunctionSpec(105, rm.GetString("ISREF"), 1, 1, true, TFmReturnType.Value, "R"));
+			EmitSetResult(ret, new TFunctionSpec(106, rm.GetString("GET_FORMULA"), 1, 1, true, TFmReturnType.Value, "V", ConversionAux.GetterRole));
+			EmitSetResult(ret, new TFunctionSpec(107, rm.GetString("GET_NAME"), 1, 2, true, TFmReturnType.Value, "V", ConversionAux.GetterRole));
+			EmitSetResult(ret, new TFunctionSpec(108, rm.GetString("SET_VALUE"), 2, 2, true, TFmReturnType.Value, "RV", ConversionAux.GetterRole));
+			EmitSetResult(ret, new TFunctionSpec(109, rm.GetString("LOG"), 1, 2, true, TFmReturnType.Value, "VV"));
+			EmitSetResult(ret, new TFunctionSpec(111, rm.GetString("CHAR"), 1, 1, true, TFmReturnType.Value, "V"));
+			EmitSetResult(ret, new TFunctionSpec(112, rm.GetString("LOWER"), 1, 1, true, TFmReturnType.Value, "V"));
+			EmitSetResult(ret, new TFunctionSpec(113, rm.GetString("UPPER"), 1, 1, true, TFmReturnType.Value, "V"));
+			EmitSetResult(ret, new TFunctionSpec(114, rm.GetString("PROPER"), 1, 1, true, TFmReturnType.Value, "V"));
+			EmitSetResult(ret, new TFunctionSpec(115, rm.GetString("LEFT"), 1, 2, true, TFmReturnType.Value, "VV"));
+			EmitSetResult(ret, new TFunctionSpec(116, rm.GetString("RIGHT"), 1, 2, true, TFmReturnType.Value, "VV"));
+			EmitSetResult(ret, new TFunctionSpec(117, rm.GetString("EXACT"), 2, 2, true, TFmReturnType.Value, "VV"));
+			EmitSetResult(ret, new TFunctionSpec(118, rm.GetString("TRIM"), 1, 1, true, TFmReturnType.Value, "V"));
+			EmitSetResult(ret, new TFunctionSpec(119, rm.GetString("REPLACE"), 4, 4, true, TFmReturnType.Value, "VVVV"));
+			EmitSetResult(ret, new TFunctionSpec(120, rm.GetString("SUBSTITUTE"), 3, 4, true, TFmReturnType.Value, "VVVV"));
+			EmitSetResult(ret, new TFunctionSpec(121, rm.GetString("CODE"), 1, 1, true, TFmReturnType.Value, "V"));
+			EmitSetResult(ret, new TFunctionSpec(124, rm.GetString("FIND"), 2, 3, true, TFmReturnType.Value, "VVV"));
+			EmitSetResult(ret, new TFunctionSpec(125, rm.GetString("CELL"), 1, 2, false, TFmReturnType.Value, "VR"));
+			EmitSetResult(ret, new TFunctionSpec(126, rm.GetString("ISERR"), 1, 1, true, TFmReturnType.Value, "V"));
+			EmitSetResult(ret, new TFunctionSpec(127, rm.GetString("ISTEXT"), 1, 1, true, TFmReturnType.Value, "V"));
+			EmitSetResult(ret, new TFunctionSpec(128, rm.GetString("ISNUMBER"), 1, 1, true, TFmReturnType.Value, "V"));
+			EmitSetResult(ret, new TFunctionSpec(129, rm.GetString("ISBLANK"), 1, 1, true, TFmReturnType.Value, "V"));
+			EmitSetResult(ret, new TFunctionSpec(130, rm.GetString("T"), 1, 1, true, TFmReturnType.Value, "R"));
+			EmitSetResult(ret, new TFunctionSpec(131, rm.GetString("N"), 1, 1, true, TFmReturnType.Value, "R"));
+			EmitSetResult(ret, new TFunctionSpec(140, rm.GetString("DATEVALUE"), 1, 1, true, TFmReturnType.Value, "V"));
+			EmitSetResult(ret, new TFunctionSpec(141, rm.GetString("TIMEVALUE"), 1, 1, true, TFmReturnType.Value, "V"));
+			EmitSetResult(ret, new TFunctionSpec(142, rm.GetString("SLN"), 3, 3, true, TFmReturnType.Value, "VVV"));
+			EmitSetResult(ret, new TFunctionSpec(143, rm.GetString("SYD"), 4, 4, true, TFmReturnType.Value, "VVVV"));
+			EmitSetResult(ret, new TFunctionSpec(144, rm.GetString("DDB"), 4, 5, true, TFmReturnType.Value, "VVVVV"));
+			EmitSetResult(ret, new TFunctionSpec(148, rm.GetString("INDIRECT"), 1, 2, false, TFmReturnType.Ref, "VV"));
+			EmitSetResult(ret, new TFunctionSpec(149, rm.GetString("REGISTER"), 1, 32, true, TFmReturnType.Value, "V", true, ConversionAux.GetterRole));
+			EmitSetResult(ret, new TFunctionSpec(150, rm.GetString("CALL"), 1, 32, true, TFmReturnType.Value, "V", true, ConversionAux.GetterRole));
+			EmitSetResult(ret, new TFunctionSpec(151, rm.GetString("ADD_BAR"), 0, 1, true, TFmReturnType.Value, "V", true, ConversionAux.GetterRole));
+			EmitSetResult(ret, new TFunctionSpec(152, rm.GetString("ADD_MENU"), 2, 4, true, TFmReturnType.Value, "V", true, ConversionAux.GetterRole));
+			EmitSetResult(ret, new TFunctionSpec(153, rm.GetString("ADD_COMMAND"), 3, 5, true, TFmReturnType.Value, "V", true, ConversionAux.GetterRole));
+			EmitSetResult(ret, new TFunctionSpec(154, rm.GetString("ENABLE_COMMAND"), 4, 5, true, TFmReturnType.Value, "V", true, ConversionAux.GetterRole));
+			EmitSetResult(ret, new TFunctionSpec(155, rm.GetString("CHECK_COMMAND"), 4, 5, true, TFmReturnType.Value, "V", true, ConversionAux.GetterRole));
+			EmitSetResult(ret, new TFunctionSpec(156, rm.GetString("RENAME_COMMAND"), 4, 5, true, TFmReturnType.Value, "V", true, ConversionAux.GetterRole));
+			EmitSetResult(ret, new TFunctionSpec(157, rm.GetString("SHOW_BAR"), 0, 1, true, TFmReturnType.Value, "V", true, ConversionAux.GetterRole));
+			EmitSetResult(ret, new TFunctionSpec(158, rm.GetString("DELETE_MENU"), 2, 3, true, TFmReturnType.Value, "V", true, ConversionAux.GetterRole));
+			EmitSetResult(ret, new TFunctionSpec(159, rm.GetString("DELETE_COMMAND"), 3, 4, true, TFmReturnType.Value, "V", true, ConversionAux.GetterRole));
+			EmitSetResult(ret, new TFunctionSpec(160, rm.GetString("GET_CHART_ITEM"), 1, 3, true, TFmReturnType.Value, "V", true, ConversionAux.GetterRole));
+			EmitSetResult(ret, new TFunctionSpec(161, rm.GetString("DIALOG_BOX"), 1, 1, true, TFmReturnType.Value, "V", true, ConversionAux.GetterRole));
+			EmitSetResult(ret, new TFunctionSpec(162, rm.GetString("CLEAN"), 1, 1, true, TFmReturnType.Value, "V"));
+			EmitSetResult(ret, new TFunctionSpec(163, rm.GetString("MDETERM"), 1, 1, true, TFmReturnType.Value, "A"));
+			EmitSetResult(ret, new TFunctionSpec(164, rm.GetString("MINVERSE"), 1, 1, true, TFmReturnType.Array, "A"));
+			EmitSetResult(ret, new TFunctionSpec(165, rm.GetString("MMULT"), 2, 2, true, TFmReturnType.Array, "AA"));
+			EmitSetResult(ret, new TFunctionSpec(167, rm.GetString("IPMT"), 4, 6, true, TFmReturnType.Value, "VVVVVV"));
+			EmitSetResult(ret, new TFunctionSpec(168, rm.GetString("PPMT"), 4, 6, true, TFmReturnType.Value, "VVVVVV"));
+			EmitSetResult(ret, new TFunctionSpec(169, rm.GetString("COUNTA"), 1, 255, true, TFmReturnType.Value, "R"));
+			EmitSetResult(ret, new TFunctionSpec(170, rm.GetString("CANCEL_KEY"), 1, 2, false, TFmReturnType.Value, "V", ConversionAux.GetterRole));
+			EmitSetResult(ret, new TFunctionSpec(171, rm.GetString("FOR"), 3, 4, false, TFmReturnType.Value, "V", ConversionAux.GetterRole));
+			EmitSetResult(ret, new TFunctionSpec(172, rm.GetString("WHILE"), 1, 1, false, TFmReturnType.Value, "V", ConversionAux.GetterRole));
+			EmitSetResult(ret, new TFunctionSpec(173, rm.GetString("BREAK"), 0, 0, false, TFmReturnType.Value, "V", ConversionAux.GetterRole));
+			EmitSetResult(ret, new TFunctionSpec(174, rm.GetString("NEXT"), 0, 0, false, TFmReturnType.Value, "V", ConversionAux.GetterRole));
+			EmitSetResult(ret, new TFunctionSpec(175, rm.GetString("INITIATE"), 2, 2, false, TFmReturnType.Value, "V", ConversionAux.GetterRole));
+			EmitSetResult(ret, new TFunctionSpec(176, rm.GetString("REQUEST"), 2, 2, false, TFmReturnType.Value, "V", ConversionAux.GetterRole));
+			EmitSetResult(ret, new TFunctionSpec(177, rm.GetString("POKE"), 3, 3, false, TFmReturnType.Value, "V", ConversionAux.GetterRole));
+			EmitSetResult(ret, new TFunctionSpec(178, rm.GetString("EXECUTE"), 2, 2, false, TFmReturnType.Value, "V", ConversionAux.GetterRole));
+			EmitSetResult(ret, new TFunctionSpec(179, rm.GetString("TERMINATE"), 1, 1, false, TFmReturnType.Value, "V", ConversionAux.GetterRole));
+			EmitSetResult(ret, new TFunctionSpec(180, rm.GetString("RESTART"), 0, 1, false, TFmReturnType.Value, "V", ConversionAux.GetterRole));
+			EmitSetResult(ret, new TFunctionSpec(181, rm.GetString("HELP"), 0, 1, false, TFmReturnType.Value, "V", ConversionAux.GetterRole));
+			EmitSetResult(ret, new TFunctionSpec(182, rm.GetString("GET_BAR"), 0, 4, false, TFmReturnType.Value, "V", ConversionAux.GetterRole));
+			EmitSetResult(ret, new TFunctionSpec(183, rm.GetString("PRODUCT"), 1, 255, true, TFmReturnType.Value, "R"));
+			EmitSetResult(ret, new TFunctionSpec(184, rm.GetString("FACT"), 1, 1, true, TFmReturnType.Value, "V"));
+			EmitSetResult(ret, new TFunctionSpec(185, rm.GetString("GET_CELL"), 1, 2, false, TFmReturnType.Value, "VR", ConversionAux.GetterRole));
+			EmitSetResult(ret, new TFunctionSpec(186, rm.GetString("GET_WORKSPACE"), 1, 1, false, TFmReturnType.Value, "V", ConversionAux.GetterRole));
+			EmitSetResult(ret, new TFunctionSpec(187, rm.GetString("GET_WINDOW"), 1, 2, false, TFmReturnType.Value, "VV", ConversionAux.GetterRole));
+			EmitSetResult(ret, new TFunctionSpec(188, rm.GetString("GET_DOCUMENT"), 1, 2, false, TFmReturnType.Value, "VV", ConversionAux.GetterRole));
+			EmitSetResult(ret, new TFunctionSpec(189, rm.GetString("DPRODUCT"), 3, 3, true, TFmReturnType.Value, "RRR"));
+			EmitSetResult(ret, new TFunctionSpec(190, rm.GetString("ISNONTEXT"), 1, 1, true, TFmReturnType.Value, "V"));
 			// GET_NOTE and NOTE allow zero arguments even though their class string lists one
 			// class.
-			EmitSetResult(ret, new NulloBehavior(191, rm.GetString("GET_NOTE"), 0, 3, true, TFmReturnType.Value, "V", ConversionAux.GetterRole));
-			EmitSetResult(ret, new NulloBehavior(192, rm.GetString("NOTE"), 0, 4, true, TFmReturnType.Value, "V", ConversionAux.GetterRole));
-			EmitSetResult(ret, new NulloBehavior(193, rm.GetString("STDEVP"), 1, 255, true, TFmReturnType.Value, "R"));
-			EmitSetResult(ret, new NulloBehavior(194, rm.GetString("VARP"), 1, 255, true, TFmReturnType.Value, "R"));
-			EmitSetResult(ret, new NulloBehavior(195, rm.GetString("DSTDEVP"), 3, 3, true, TFmReturnType.Value, "RRR"));
-			EmitSetResult(ret, new NulloBehavior(196, rm.GetString("DVARP"), 3, 3, true, TFmReturnType.Value, "RRR"));
-			EmitSetResult(ret, new NulloBehavior(197, rm.GetString("TRUNC"), 1, 2, true, TFmReturnType.Value, "VV"));
-			EmitSetResult(ret, new NulloBehavior(198, rm.GetString("ISLOGICAL"), 1, 1, true, TFmReturnType.Value, "V"));
-			EmitSetResult(ret, new NulloBehavior(199, rm.GetString("DCOUNTA"), 3, 3, true, TFmReturnType.Value, "RRR"));
-			EmitSetResult(ret, new NulloBehavior(200, rm.GetString("DELETE_BAR"), 1, 1, true, TFmReturnType.Value, "V", ConversionAux.GetterRole));
-			EmitSetResult(ret, new NulloBehavior(201, rm.GetString("UNREGISTER"), 1, 1, true, TFmReturnType.Value, "V", ConversionAux.GetterRole));
-			EmitSetResult(ret, new NulloBehavior(204, rm.GetString("USDOLLAR"), 1, 2, true, TFmReturnType.Value, "VV"));
-			EmitSetResult(ret, new NulloBehavior(205, rm.GetString("FINDB"), 2, 3, true, TFmReturnType.Value, "VVV"));
-			EmitSetResult(ret, new NulloBehavior(206, rm.GetString("SEARCHB"), 2, 3, true, TFmReturnType.Value, "VVV"));
-			EmitSetResult(ret, new NulloBehavior(207, rm.GetString("REPLACEB"), 4, 4, true, TFmReturnType.Value, "VVVV"));
-			EmitSetResult(ret, new NulloBehavior(208, rm.GetString("LEFTB"), 1, 2, true, TFmReturnType.Value, "VV"));
-			EmitSetResult(ret, new NulloBehavior(209, rm.GetString("RIGHTB"), 1, 2, true, TFmReturnType.Value, "VV"));
-			EmitSetResult(ret, new NulloBehavior(210, rm.GetString("MIDB"), 3, 3, true, TFmReturnType.Value, "VVV"));
-			EmitSetResult(ret, new NulloBehavior(211, rm.GetString("LENB"), 1, 1, true, TFmReturnType.Value, "V"));
-			EmitSetResult(ret, new NulloBehavior(212, rm.GetString("ROUNDUP"), 2, 2, true, TFmReturnType.Value, "VV"));
-			EmitSetResult(ret, new NulloBehavior(213, rm.GetString("ROUNDDOWN"), 2, 2, true, TFmReturnType.Value, "VV"));
-			EmitSetResult(ret, new NulloBehavior(214, rm.GetString("ASC"), 1, 1, true, TFmReturnType.Value, "V"));
-			EmitSetResult(ret, new NulloBehavior(215, rm.GetString("DBSC"), 1, 1, true, TFmReturnType.Value, "V"));
-			EmitSetResult(ret, new NulloBehavior(216, rm.GetString("RANK"), 2, 3, true, TFmReturnType.Value, "VRV"));
-			EmitSetResult(ret, new NulloBehavior(219, rm.GetString("ADDRESS"), 2, 5, true, TFmReturnType.Value, "VVVVV"));
-			EmitSetResult(ret, new NulloBehavior(220, rm.GetString("DAYS360"), 2, 3, true, TFmReturnType.Value, "VVV"));
-			EmitSetResult(ret, new NulloBehavior(221, rm.GetString("TODAY"), 0, 0, false, TFmReturnType.Value, "-"));
-			EmitSetResult(ret, new NulloBehavior(222, rm.GetString("VDB"), 5, 7, true, TFmReturnType.Value, "VVVVVVV"));
-			EmitSetResult(ret, new NulloBehavior(223, rm.GetString("ELSE"), 0, 0, false, TFmReturnType.Value, "-", ConversionAux.GetterRole));
-			EmitSetResult(ret, new NulloBehavior(224, rm.GetString("ELSE_IF"), 1, 1, false, TFmReturnType.Value, "V", ConversionAux.GetterRole));
-			EmitSetResult(ret, new NulloBehavior(225, rm.GetString("END_IF"), 0, 0, false, TFmReturnType.Value, "V", ConversionAux.GetterRole));
-			EmitSetResult(ret, new NulloBehavior(226, rm.GetString("FOR_CELL"), 1, 3, false, TFmReturnType.Value, "V", ConversionAux.GetterRole));
-			EmitSetResult(ret, new NulloBehavior(227, rm.GetString("MEDIAN"), 1, 255, true, TFmReturnType.Value, "R"));
-			EmitSetResult(ret, new NulloBehavior(228, rm.GetString("SUMPRODUCT"), 1, 255, true, TFmReturnType.Value, "A"));
-			EmitSetResult(ret, new NulloBehavior(229, rm.GetString("SINH"), 1, 1, true, TFmReturnType.Value, "V"));
-			EmitSetResult(ret, new NulloBehavior(230, rm.GetString("COSH"), 1, 1, true, TFmReturnType.Value, "V"));
-			EmitSetResult(ret, new NulloBehavior(231, rm.GetString("TANH"), 1, 1, true, TFmReturnType.Value, "V"));
-			EmitSetResult(ret, new NulloBehavior(232, rm.GetString("ASINH"), 1, 1, true, TFmReturnType.Value, "V"));
-			EmitSetResult(ret, new NulloBehavior(233, rm.GetString("ACOSH"), 1, 1, true, TFmReturnType.Value, "V"));
-			EmitSetResult(ret, new NulloBehavior(234, rm.GetString("ATANH"), 1, 1, true, TFmReturnType.Value, "V"));
-			EmitSetResult(ret, new NulloBehavior(235, rm.GetString("DGET"), 3, 3, true, TFmReturnType.Value, "RRR"));
-			EmitSetResult(ret, new NulloBehavior(236, rm.GetString("CREATE_OBJECT"), 2, 11, true, TFmReturnType.Value, "V", ConversionAux.GetterRole));
-			EmitSetResult(ret, new NulloBehavior(237, rm.GetString("VOLATILE"), 0, 1, true, TFmReturnType.Value, "V", ConversionAux.GetterRole));
-			EmitSetResult(ret, new NulloBehavior(238, rm.GetString("LAST_ERROR"), 0, 0, true, TFmReturnType.Value, "V", ConversionAux.GetterRole));
-			EmitSetResult(ret, new NulloBehavior(239, rm.GetString("CUSTOM_UNDO"), 0, 2, true, TFmReturnType.Value, "V", ConversionAux.GetterRole));
-			EmitSetResult(ret, new NulloBehavior(240, rm.GetString("CUSTOM_REPEAT"), 0, 3, true, TFmReturnType.Value, "V", ConversionAux.GetterRole));
-			EmitSetResult(ret, new NulloBehavior(241, rm.GetString("FORMULA_CONVERT"), 1, 5, true, TFmReturnType.Value, "V", ConversionAux.GetterRole));
-			EmitSetResult(ret, new NulloBehavior(242, rm.GetString("GET_LINK_INFO"), 2, 4, true, TFmReturnType.Value, "V", ConversionAux.GetterRole));
-			EmitSetResult(ret, new NulloBehavior(243, rm.GetString("TEXT_BOX"), 1, 4, true, TFmReturnType.Value, "V", ConversionAux.GetterRole));
-			EmitSetResult(ret, new NulloBehavior(244, rm.GetString("INFO"), 1, 1, true, TFmReturnType.Value, "V"));
-			EmitSetResult(ret, new NulloBehavior(245, rm.GetString("GROUP"), 0, 0, true, TFmReturnType.Value, "V", ConversionAux.GetterRole));
-			EmitSetResult(ret, new NulloBehavior(246, rm.GetString("GET_OBJECT"), 1, 5, true, TFmReturnType.Value, "V", ConversionAux.GetterRole));
-			EmitSetResult(ret, new NulloBehavior(247, rm.GetString("DB"), 4, 5, true, TFmReturnType.Value, "VVVVV"));
-			EmitSetResult(ret, new NulloBehavior(248, rm.GetString("PAUSE"), 0, 1, true, TFmReturnType.Value, "V", ConversionAux.GetterRole));
-			EmitSetResult(ret, new NulloBehavior(251, rm.GetString("RESUME"), 0, 1, true, TFmReturnType.Value, "V", ConversionAux.GetterRole));
-			EmitSetResult(ret, new NulloBehavior(252, rm.GetString("FREQUENCY"), 2, 2, true, TFmReturnType.Array, "RR"));
-			EmitSetResult(ret, new NulloBehavior(253, rm.GetString("ADD_TOOLBAR"), 1, 2, true, TFmReturnType.Value, "V", ConversionAux.GetterRole));
-			EmitSetResult(ret, new NulloBehavior(254, rm.GetString("DELETE_TOOLBAR"), 1, 1, true, TFmReturnType.Value, "V", ConversionAux.GetterRole));
-			EmitSetResult(ret, new NulloBehavior(256, rm.GetString("RESET_TOOLBAR"), 0, 1, true, TFmReturnType.Value, "V", ConversionAux.GetterRole));
-			EmitSetResult(ret, new NulloBehavior(257, rm.GetString("EVALUATE"), 1, 1, true, TFmReturnType.Value, "V", ConversionAux.GetterRole));
-			EmitSetResult(ret, new NulloBehavior(258, rm.GetString("GET_TOOLBAR"), 1, 2, true, TFmReturnType.Value, "V", ConversionAux.GetterRole));
-			EmitSetResult(ret, new NulloBehavior(259, rm.GetString("GET_TOOL"), 3, 3, true, TFmReturnType.Value, "V", ConversionAux.GetterRole));
-			EmitSetResult(ret, new NulloBehavior(260, rm.GetString("SPELLING_CHECK"), 1, 3, true, TFmReturnType.Value, "V", ConversionAux.GetterRole));
-			EmitSetResult(ret, new NulloBehavior(261, rm.GetString("ERROR_TYPE"), 1, 1, true, TFmReturnType.Value, "V"));
-			EmitSetResult(ret, new NulloBehavior(262, rm.GetString("APP_TITLE"), 0, 1, true, TFmReturnType.Value, "V", ConversionAux.GetterRole));
-			EmitSetResult(ret, new NulloBehavior(263, rm.GetString("WINDOW_TITLE"), 0, 1, true, TFmReturnType.Value, "V", ConversionAux.GetterRole));
-			EmitSetResult(ret, new NulloBehavior(264, rm.GetString("SAVE_TOOLBAR"), 0, 2, true, TFmReturnType.Value, "V", ConversionAux.GetterRole));
-			EmitSetResult(ret, new NulloBehavior(265, rm.GetString("ENABLE_TOOL"), 2, 3, true, TFmReturnType.Value, "V", ConversionAux.GetterRole));
-			EmitSetResult(ret, new NulloBehavior(266, rm.GetString("PRESS_TOOL"), 2, 3, true, TFmReturnType.Value, "V", ConversionAux.GetterRole));
-			EmitSetResult(ret, new NulloBehavior(267, rm.GetString("REGISTER_ID"), 2, 3, true, TFmReturnType.Value, "V", ConversionAux.GetterRole));
-			EmitSetResult(ret, new NulloBehavior(268, rm.GetString("GET_WORKBOOK"), 1, 2, true, TFmReturnType.Value, "V", ConversionAux.GetterRole));
-			EmitSetResult(ret, new NulloBehavior(269, rm.GetString("AVEDEV"), 1, 255, true, TFmReturnType.Value, "R"));
-			EmitSetResult(ret, new NulloBehavior(270, rm.GetString("BETADIST"), 3, 5, true, TFmReturnType.Value, "VVVVV"));
-			EmitSetResult(ret, new NulloBehavior(271, rm.GetString("GAMMALN"), 1, 1, true, TFmReturnType.Value, "V"));
-			EmitSetResult(ret, new NulloBehavior(272, rm.GetString("BETAINV"), 3, 5, true, TFmReturnType.Value, "VVVVV"));
-			EmitSetResult(ret, new NulloBehavior(273, rm.GetString("BINOMDIST"), 4, 4, true, TFmReturnType.Value, "VVVV"));
-			EmitSetResult(ret, new NulloBehavior(274, rm.GetString("CHIDIST"), 2, 2, true, TFmReturnType.Value, "VV"));
-			EmitSetResult(ret, new NulloBehavior(275, rm.GetString("CHIINV"), 2, 2, true, TFmReturnType.Value, "VV"));
-			EmitSetResult(ret, new NulloBehavior(276, rm.GetString("COMBIN"), 2, 2, true, TFmReturnType.Value, "VV"));
-			EmitSetResult(ret, new NulloBehavior(277, rm.GetString("CONFIDENCE"), 3, 3, true, TFmReturnType.Value, "VVV"));
-			EmitSetResult(ret, new NulloBehavior(278, rm.GetString("CRITBINOM"), 3, 3, true, TFmReturnType.Value, "VVV"));
-			EmitSetResult(ret, new NulloBehavior(279, rm.GetString("EVEN"), 1, 1, true, TFmReturnType.Value, "V"));
-			EmitSetResult(ret, new NulloBehavior(280, rm.GetString("EXPONDIST"), 3, 3, true, TFmReturnType.Value, "VVV"));
-			EmitSetResult(ret, new NulloBehavior(281, rm.GetString("FDIST"), 3, 3, true, TFmReturnType.Value, "VVV"));
-			EmitSetResult(ret, new NulloBehavior(282, rm.GetString("FINV"), 3, 3, true, TFmReturnType.Value, "VVV"));
-			EmitSetResult(ret, new NulloBehavior(283, rm.GetString("FISHER"), 1, 1, true, TFmReturnType.Value, "V"));
-			EmitSetResult(ret, new NulloBehavior(284, rm.GetString("FISHERINV"), 1, 1, true, TFmReturnType.Value, "V"));
-			EmitSetResult(ret, new NulloBehavior(285, rm.GetString("FLOOR"), 2, 2, true, TFmReturnType.Value, "VV"));
-			EmitSetResult(ret, new NulloBehavior(286, rm.GetString("GAMMADIST"), 4, 4, true, TFmReturnType.Value, "VVVV"));
-			EmitSetResult(ret, new NulloBehavior(287, rm.GetString("GAMMAINV"), 3, 3, true, TFmReturnType.Value, "VVV"));
-			EmitSetResult(ret, new NulloBehavior(288, rm.GetString("CEILING"), 2, 2, true, TFmReturnType.Value, "VV"));
-			EmitSetResult(ret, new NulloBehavior(289, rm.GetString("HYPGEOMDIST"), 4, 4, true, TFmReturnType.Value, "VVVV"));
-			EmitSetResult(ret, new NulloBehavior(290, rm.GetString("LOGNORMDIST"), 3, 3, true, TFmReturnType.Value, "VVV"));
-			EmitSetResult(ret, new NulloBehavior(291, rm.GetString("LOGINV"), 3, 3, true, TFmReturnType.Value, "VVV"));
-			EmitSetResult(ret, new NulloBehavior(292, rm.GetString("NEGBINOMDIST"), 3, 3, true, TFmReturnType.Value, "VVV"));
-			EmitSetResult(ret, new NulloBehavior(293, rm.GetString("NORMDIST"), 4, 4, true, TFmReturnType.Value, "VVVV"));
-			EmitSetResult(ret, new NulloBehavior(294, rm.GetString("NORMSDIST"), 1, 1, true, TFmReturnType.Value, "V"));
-			EmitSetResult(ret, new NulloBehavior(295, rm.GetString("NORMINV"), 3, 3, true, TFmReturnType.Value, "VVV"));
-			EmitSetResult(ret, new NulloBehavior(296, rm.GetString("NORMSINV"), 1, 1, true, TFmReturnType.Value, "V"));
-			EmitSetResult(ret, new NulloBehavior(297, rm.GetString("STANDARDIZE"), 3, 3, true, TFmReturnType.Value, "VVV"));
-			EmitSetResult(ret, new NulloBehavior(298, rm.GetString("ODD"), 1, 1, true, TFmReturnType.Value, "V"));
-			EmitSetResult(ret, new NulloBehavior(299, rm.GetString("PERMUT"), 2, 2, true, TFmReturnType.Value, "VV"));
-			EmitSetResult(ret, new NulloBehavior(300, rm.GetString("POISSON"), 3, 3, true, TFmReturnType.Value, "VVV"));
-			EmitSetResult(ret, new NulloBehavior(301, rm.GetString("TDIST"), 3, 3, true, TFmReturnType.Value, "VVV"));
-			EmitSetResult(ret, new NulloBehavior(302, rm.GetString("WEIBULL"), 4, 4, true, TFmReturnType.Value, "VVVV"));
-			EmitSetResult(ret, new NulloBehavior(303, rm.GetString("SUMXMY2"), 2, 2, true, TFmReturnType.Value, "AA"));
-			EmitSetResult(ret, new NulloBehavior(304, rm.GetString("SUMX2MY2"), 2, 2, true, TFmReturnType.Value, "AA"));
-			EmitSetResult(ret, new NulloBehavior(305, rm.GetString("SUMX2PY2"), 2, 2, true, TFmReturnType.Value, "AA"));
-			EmitSetResult(ret, new NulloBehavior(306, rm.GetString("CHITEST"), 2, 2, true, TFmReturnType.Value, "AA"));
-			EmitSetResult(ret, new NulloBehavior(307, rm.GetString("CORREL"), 2, 2, true, TFmReturnType.Value, "AA"));
-			EmitSetResult(ret, new NulloBehavior(308, rm.GetString("COVAR"), 2, 2, true, TFmReturnType.Value, "AA"));
-			EmitSetResult(ret, new NulloBehavior(309, rm.GetString("FORECAST"), 3, 3, true, TFmReturnType.Value, "VAA"));
-			EmitSetResult(ret, new NulloBehavior(310, rm.GetString("FTEST"), 2, 2, true, TFmReturnType.Value, "AA"));
-			EmitSetResult(ret, new NulloBehavior(311, rm.GetString("INTERCEPT"), 2, 2, true, TFmReturnType.Value, "AA"));
-			EmitSetResult(ret, new NulloBehavior(312, rm.GetString("PEARSON"), 2, 2, true, TFmReturnType.Value, "AA"));
-			EmitSetResult(ret, new NulloBehavior(313, rm.GetString("RSQ"), 2, 2, true, TFmReturnType.Value, "AA"));
-			EmitSetResult(ret, new NulloBehavior(314, rm.GetString("STEYX"), 2, 2, true, TFmReturnType.Value, "AA"));
-			EmitSetResult(ret, new NulloBehavior(315, rm.GetString("SLOPE"), 2, 2, true, TFmReturnType.Value, "AA"));
-			EmitSetResult(ret, new NulloBehavior(316, rm.GetString("TTEST"), 4, 4, true, TFmReturnType.Value, "AAVV"));
-			EmitSetResult(ret, new NulloBehavior(317, rm.GetString("PROB"), 3, 4, true, TFmReturnType.Value, "AAVV"));
-			EmitSetResult(ret, new NulloBehavior(318, rm.GetString("DEVSQ"), 1, 255, true, TFmReturnType.Value, "R"));
-			EmitSetResult(ret, new NulloBehavior(319, rm.GetString("GEOMEAN"), 1, 255, true, TFmReturnType.Value, "R"));
-			EmitSetResult(ret, new NulloBehavior(320, rm.GetString("HARMEAN"), 1, 255, true, TFmReturnType.Value, "R"));
-			EmitSetResult(ret, new NulloBehavior(321, rm.GetString("SUMSQ"), 1, 255, true, TFmReturnType.Value, "R"));
-			EmitSetResult(ret, new NulloBehavior(322, rm.GetString("KURT"), 1, 255, true, TFmReturnType.Value, "R"));
-			EmitSetResult(ret, new NulloBehavior(323, rm.GetString("SKEW"), 1, 255, true, TFmReturnType.Value, "R"));
-			EmitSetResult(ret, new NulloBehavior(324, rm.GetString("ZTEST"), 2, 3, true, TFmReturnType.Value, "RVV"));
-			EmitSetResult(ret, new NulloBehavior(325, rm.GetString("LARGE"), 2, 2, true, TFmReturnType.Value, "RV"));
-			EmitSetResult(ret, new NulloBehavior(326, rm.GetString("SMALL"), 2, 2, true, TFmReturnType.Value, "RV"));
-			EmitSetResult(ret, new NulloBehavior(327, rm.GetString("QUARTILE"), 2, 2, true, TFmReturnType.Value, "RV"));
-			EmitSetResult(ret, new NulloBehavior(328, rm.GetString("PERCENTILE"), 2, 2, true, TFmReturnType.Value, "RV"));
-			EmitSetResult(ret, new NulloBehavior(329, rm.GetString("PERCENTRANK"), 2, 3, true, TFmReturnType.Value, "RVV"));
-			EmitSetResult(ret, new NulloBehavior(330, rm.GetString("MODE"), 1, 255, true, TFmReturnType.Value, "A"));
-			EmitSetResult(ret, new NulloBehavior(331, rm.GetString("TRIMMEAN"), 2, 2, true, TFmReturnType.Value, "RV"));
-			EmitSetResult(ret, new NulloBehavior(332, rm.GetString("TINV"), 2, 2, true, TFmReturnType.Value, "VV"));
-			EmitSetResult(ret, new NulloBehavior(336, rm.GetString("CONCATENATE"), 1, 255, true, TFmReturnType.Value, "V"));
-			EmitSetResult(ret, new NulloBehavior(337, rm.GetString("POWER"), 2, 2, true, TFmReturnType.Value, "VV"));
-			EmitSetResult(ret, new NulloBehavior(338, rm.GetString("PIVOT_ADD_DATA"), 0, 9, true, TFmReturnType.Value, "V", ConversionAux.GetterRole));
-			EmitSetResult(ret, new NulloBehavior(339, rm.GetString("GET_PIVOT_TABLE"), 1, 2, true, TFmReturnType.Value, "V", ConversionAux.GetterRole));
-			EmitSetResult(ret, new NulloBehavior(340, rm.GetString("GET_PIVOT_FIELD"), 0, 3, true, TFmReturnType.Value, "V", ConversionAux.GetterRole));
-			EmitSetResult(ret, new NulloBehavior(341, rm.GetString("GET_PIVOT_ITEM"), 1, 4, true, TFmReturnType.Value, "V", ConversionAux.GetterRole));
-			EmitSetResult(ret, new NulloBehavior(342, rm.GetString("RADIANS"), 1, 1, true, TFmReturnType.Value, "V"));
-			EmitSetResult(ret, new NulloBehavior(343, rm.GetString("DEGREES"), 1, 1, true, TFmReturnType.Value, "V"));
-			EmitSetResult(ret, new NulloBehavior(344, rm.GetString("SUBTOTAL"), 2, 255, true, TFmReturnType.Value, "VR"));
-			EmitSetResult(ret, new NulloBehavior(345, rm.GetString("SUMIF"), 2, 3, true, TFmReturnType.Value, "RVR"));
-			EmitSetResult(ret, new NulloBehavior(346, rm.GetString("COUNTIF"), 2, 2, true, TFmReturnType.Value, "RV"));
-			EmitSetResult(ret, new NulloBehavior(347, rm.GetString("COUNTBLANK"), 1, 1, true, TFmReturnType.Value, "R"));
-			EmitSetResult(ret, new NulloBehavior(348, rm.GetString("SCENARIO_GET"), 1, 2, true, TFmReturnType.Value, "V", ConversionAux.GetterRole));
-			EmitSetResult(ret, new NulloBehavior(349, rm.GetString("OPTIONS_LISTS_GET"), 1, 1, true, TFmReturnType.Value, "V", ConversionAux.GetterRole));
-			EmitSetResult(ret, new NulloBehavior(350, rm.GetString("ISPMT"), 4, 4, true, TFmReturnType.Value, "VVVV"));
-			EmitSetResult(ret, new NulloBehavior(351, rm.GetString("DATEDIF"), 3, 3, true, TFmReturnType.Value, "VVV"));
-			EmitSetResult(ret, new NulloBehavior(352, rm.GetString("DATESTRING"), 1, 1, true, TFmReturnType.Value, "V"));
-			EmitSetResult(ret, new NulloBehavior(353, rm.GetString("NUMBERSTRING"), 2, 2, true, TFmReturnType.Value, "VV"));
-			EmitSetResult(ret, new NulloBehavior(354, rm.GetString("ROMAN"), 1, 2, true, TFmReturnType.Value, "VV"));
-			EmitSetResult(ret, new NulloBehavior(355, rm.GetString("OPEN_DIALOG"), 0, 4, true, TFmReturnType.Value, "V", ConversionAux.GetterRole));
-			EmitSetResult(ret, new NulloBehavior(356, rm.GetString("SAVE_DIALOG"), 0, 5, true, TFmReturnType.Value, "V", ConversionAux.GetterRole));
-			EmitSetResult(ret, new NulloBehavior(357, rm.GetString("VIEW_GET"), 1, 2, true, TFmReturnType.Value, "V", ConversionAux.GetterRole));
-			EmitSetResult(ret, new NulloBehavior(358, rm.GetString("GETPIVOTDATA"), 2, 255, true, TFmReturnType.Value, "V"));
-			EmitSetResult(ret, new NulloBehavior(359, rm.GetString("HYPERLINK"), 1, 2, true, TFmReturnType.Value, "VV"));
-			EmitSetResult(ret, new NulloBehavior(360, rm.GetString("PHONETIC"), 1, 1, true, TFmReturnType.Value, "R"));
-			EmitSetResult(ret, new NulloBehavior(361, rm.GetString("AVERAGEA"), 1, 255, true, TFmReturnType.Value, "R"));
-			EmitSetResult(ret, new NulloBehavior(362, rm.GetString("MAXA"), 1, 255, true, TFmReturnType.Value, "R"));
-			EmitSetResult(ret, new NulloBehavior(363, rm.GetString("MINA"), 1, 255, true, TFmReturnType.Value, "R"));
-			EmitSetResult(ret, new NulloBehavior(364, rm.GetString("STDEVPA"), 1, 255, true, TFmReturnType.Value, "R"));
-			EmitSetResult(ret, new NulloBehavior(365, rm.GetString("VARPA"), 1, 255, true, TFmReturnType.Value, "R"));
-			EmitSetResult(ret, new NulloBehavior(366, rm.GetString("STDEVA"), 1, 255, true, TFmReturnType.Value, "R"));
-			EmitSetResult(ret, new NulloBehavior(367, rm.GetString("VARA"), 1, 255, true, TFmReturnType.Value, "R"));
-			EmitSetResult(ret, new NulloBehavior(368, rm.GetString("BAHTTEXT"), 1, 1, true, TFmReturnType.Value, "V"));
+			EmitSetResult(ret, new TFunctionSpec(191, rm.GetString("GET_NOTE"), 0, 3, true, TFmReturnType.Value, "V", ConversionAux.GetterRole));
+			EmitSetResult(ret, new TFunctionSpec(192, rm.GetString("NOTE"), 0, 4, true, TFmReturnType.Value, "V", ConversionAux.GetterRole));
+			EmitSetResult(ret, new TFunctionSpec(193, rm.GetString("STDEVP"), 1, 255, true, TFmReturnType.Value, "R"));
+			EmitSetResult(ret, new TFunctionSpec(194, rm.GetString("VARP"), 1, 255, true, TFmReturnType.Value, "R"));
+			EmitSetResult(ret, new TFunctionSpec(195, rm.GetString("DSTDEVP"), 3, 3, true, TFmReturnType.Value, "RRR"));
+			EmitSetResult(ret, new TFunctionSpec(196, rm.GetString("DVARP"), 3, 3, true, TFmReturnType.Value, "RRR"));
+			EmitSetResult(ret, new TFunctionSpec(197, rm.GetString("TRUNC"), 1, 2, true, TFmReturnType.Value, "VV"));
+			EmitSetResult(ret, new TFunctionSpec(198, rm.GetString("ISLOGICAL"), 1, 1, true, TFmReturnType.Value, "V"));
+			EmitSetResult(ret, new TFunctionSpec(199, rm.GetString("DCOUNTA"), 3, 3, true, TFmReturnType.Value, "RRR"));
+			EmitSetResult(ret, new TFunctionSpec(200, rm.GetString("DELETE_BAR"), 1, 1, true, TFmReturnType.Value, "V", ConversionAux.GetterRole));
+			EmitSetResult(ret, new TFunctionSpec(201, rm.GetString("UNREGISTER"), 1, 1, true, TFmReturnType.Value, "V", ConversionAux.GetterRole));
+			EmitSetResult(ret, new TFunctionSpec(204, rm.GetString("USDOLLAR"), 1, 2, true, TFmReturnType.Value, "VV"));
+			EmitSetResult(ret, new TFunctionSpec(205, rm.GetString("FINDB"), 2, 3, true, TFmReturnType.Value, "VVV"));
+			EmitSetResult(ret, new TFunctionSpec(206, rm.GetString("SEARCHB"), 2, 3, true, TFmReturnType.Value, "VVV"));
+			EmitSetResult(ret, new TFunctionSpec(207, rm.GetString("REPLACEB"), 4, 4, true, TFmReturnType.Value, "VVVV"));
+			EmitSetResult(ret, new TFunctionSpec(208, rm.GetString("LEFTB"), 1, 2, true, TFmReturnType.Value, "VV"));
+			EmitSetResult(ret, new TFunctionSpec(209, rm.GetString("RIGHTB"), 1, 2, true, TFmReturnType.Value, "VV"));
+			EmitSetResult(ret, new TFunctionSpec(210, rm.GetString("MIDB"), 3, 3, true, TFmReturnType.Value, "VVV"));
+			EmitSetResult(ret, new TFunctionSpec(211, rm.GetString("LENB"), 1, 1, true, TFmReturnType.Value, "V"));
+			EmitSetResult(ret, new TFunctionSpec(212, rm.GetString("ROUNDUP"), 2, 2, true, TFmReturnType.Value, "VV"));
+			EmitSetResult(ret, new TFunctionSpec(213, rm.GetString("ROUNDDOWN"), 2, 2, true, TFmReturnType.Value, "VV"));
+			EmitSetResult(ret, new TFunctionSpec(214, rm.GetString("ASC"), 1, 1, true, TFmReturnType.Value, "V"));
+			EmitSetResult(ret, new TFunctionSpec(215, rm.GetString("DBSC"), 1, 1, true, TFmReturnType.Value, "V"));
+			EmitSetResult(ret, new TFunctionSpec(216, rm.GetString("RANK"), 2, 3, true, TFmReturnType.Value, "VRV"));
+			EmitSetResult(ret, new TFunctionSpec(219, rm.GetString("ADDRESS"), 2, 5, true, TFmReturnType.Value, "VVVVV"));
+			EmitSetResult(ret, new TFunctionSpec(220, rm.GetString("DAYS360"), 2, 3, true, TFmReturnType.Value, "VVV"));
+			EmitSetResult(ret, new TFunctionSpec(221, rm.GetString("TODAY"), 0, 0, false, TFmReturnType.Value, "-"));
+			EmitSetResult(ret, new TFunctionSpec(222, rm.GetString("VDB"), 5, 7, true, TFmReturnType.Value, "VVVVVVV"));
+			EmitSetResult(ret, new TFunctionSpec(223, rm.GetString("ELSE"), 0, 0, false, TFmReturnType.Value, "-", ConversionAux.GetterRole));
+			EmitSetResult(ret, new TFunctionSpec(224, rm.GetString("ELSE_IF"), 1, 1, false, TFmReturnType.Value, "V", ConversionAux.GetterRole));
+			EmitSetResult(ret, new TFunctionSpec(225, rm.GetString("END_IF"), 0, 0, false, TFmReturnType.Value, "V", ConversionAux.GetterRole));
+			EmitSetResult(ret, new TFunctionSpec(226, rm.GetString("FOR_CELL"), 1, 3, false, TFmReturnType.Value, "V", ConversionAux.GetterRole));
+			EmitSetResult(ret, new TFunctionSpec(227, rm.GetString("MEDIAN"), 1, 255, true, TFmReturnType.Value, "R"));
+			EmitSetResult(ret, new TFunctionSpec(228, rm.GetString("SUMPRODUCT"), 1, 255, true, TFmReturnType.Value, "A"));
+			EmitSetResult(ret, new TFunctionSpec(229, rm.GetString("SINH"), 1, 1, true, TFmReturnType.Value, "V"));
+			EmitSetResult(ret, new TFunctionSpec(230, rm.GetString("COSH"), 1, 1, true, TFmReturnType.Value, "V"));
+			EmitSetResult(ret, new TFunctionSpec(231, rm.GetString("TANH"), 1, 1, true, TFmReturnType.Value, "V"));
+			EmitSetResult(ret, new TFunctionSpec(232, rm.GetString("ASINH"), 1, 1, true, TFmReturnType.Value, "V"));
+			EmitSetResult(ret, new TFunctionSpec(233, rm.GetString("ACOSH"), 1, 1, true, TFmReturnType.Value, "V"));
+			EmitSetResult(ret, new TFunctionSpec(234, rm.GetString("ATANH"), 1, 1, true, TFmReturnType.Value, "V"));
+			EmitSetResult(ret, new TFunctionSpec(235, rm.GetString("DGET"), 3, 3, true, TFmReturnType.Value, "RRR"));
+			EmitSetResult(ret, new TFunctionSpec(236, rm.GetString("CREATE_OBJECT"), 2, 11, true, TFmReturnType.Value, "V", ConversionAux.GetterRole));
+			EmitSetResult(ret, new TFunctionSpec(237, rm.GetString("VOLATILE"), 0, 1, true, TFmReturnType.Value, "V", ConversionAux.GetterRole));
+			EmitSetResult(ret, new TFunctionSpec(238, rm.GetString("LAST_ERROR"), 0, 0, true, TFmReturnType.Value, "V", ConversionAux.GetterRole));
+			EmitSetResult(ret, new TFunctionSpec(239, rm.GetString("CUSTOM_UNDO"), 0, 2, true, TFmReturnType.Value, "V", ConversionAux.GetterRole));
+			EmitSetResult(ret, new TFunctionSpec(240, rm.GetString("CUSTOM_REPEAT"), 0, 3, true, TFmReturnType.Value, "V", ConversionAux.GetterRole));
+			EmitSetResult(ret, new TFunctionSpec(241, rm.GetString("FORMULA_CONVERT"), 1, 5, true, TFmReturnType.Value, "V", ConversionAux.GetterRole));
+			EmitSetResult(ret, new TFunctionSpec(242, rm.GetString("GET_LINK_INFO"), 2, 4, true, TFmReturnType.Value, "V", ConversionAux.GetterRole));
+			EmitSetResult(ret, new TFunctionSpec(243, rm.GetString("TEXT_BOX"), 1, 4, true, TFmReturnType.Value, "V", ConversionAux.GetterRole));
+			EmitSetResult(ret, new TFunctionSpec(244, rm.GetString("INFO"), 1, 1, true, TFmReturnType.Value, "V"));
+			EmitSetResult(ret, new TFunctionSpec(245, rm.GetString("GROUP"), 0, 0, true, TFmReturnType.Value, "V", ConversionAux.GetterRole));
+			EmitSetResult(ret, new TFunctionSpec(246, rm.GetString("GET_OBJECT"), 1, 5, true, TFmReturnType.Value, "V", ConversionAux.GetterRole));
+			EmitSetResult(ret, new TFunctionSpec(247, rm.GetString("DB"), 4, 5, true, TFmReturnType.Value, "VVVVV"));
+			EmitSetResult(ret, new TFunctionSpec(248, rm.GetString("PAUSE"), 0, 1, true, TFmReturnType.Value, "V", ConversionAux.GetterRole));
+			EmitSetResult(ret, new TFunctionSpec(251, rm.GetString("RESUME"), 0, 1, true, TFmReturnType.Value, "V", ConversionAux.GetterRole));
+			EmitSetResult(ret, new TFunctionSpec(252, rm.GetString("FREQUENCY"), 2, 2, true, TFmReturnType.Array, "RR"));
+			EmitSetResult(ret, new TFunctionSpec(253, rm.GetString("ADD_TOOLBAR"), 1, 2, true, TFmReturnType.Value, "V", ConversionAux.GetterRole));
+			EmitSetResult(ret, new TFunctionSpec(254, rm.GetString("DELETE_TOOLBAR"), 1, 1, true, TFmReturnType.Value, "V", ConversionAux.GetterRole));
+			EmitSetResult(ret, new TFunctionSpec(256, rm.GetString("RESET_TOOLBAR"), 0, 1, true, TFmReturnType.Value, "V", ConversionAux.GetterRole));
+			EmitSetResult(ret, new TFunctionSpec(257, rm.GetString("EVALUATE"), 1, 1, true, TFmReturnType.Value, "V", ConversionAux.GetterRole));
+			EmitSetResult(ret, new TFunctionSpec(258, rm.GetString("GET_TOOLBAR"), 1, 2, true, TFmReturnType.Value, "V", ConversionAux.GetterRole));
+			EmitSetResult(ret, new TFunctionSpec(259, rm.GetString("GET_TOOL"), 3, 3, true, TFmReturnType.Value, "V", ConversionAux.GetterRole));
+			EmitSetResult(ret, new TFunctionSpec(260, rm.GetString("SPELLING_CHECK"), 1, 3, true, TFmReturnType.Value, "V", ConversionAux.GetterRole));
+			EmitSetResult(ret, new TFunctionSpec(261, rm.GetString("ERROR_TYPE"), 1, 1, true, TFmReturnType.Value, "V"));
+			EmitSetResult(ret, new TFunctionSpec(262, rm.GetString("APP_TITLE"), 0, 1, true, TFmReturnType.Value, "V", ConversionAux.GetterRole));
+			EmitSetResult(ret, new TFunctionSpec(263, rm.GetString("WINDOW_TITLE"), 0, 1, true, TFmReturnType.Value, "V", ConversionAux.GetterRole));
+			EmitSetResult(ret, new TFunctionSpec(264, rm.GetString("SAVE_TOOLBAR"), 0, 2, true, TFmReturnType.Value, "V", ConversionAux.GetterRole));
+			EmitSetResult(ret, new TFunctionSpec(265, rm.GetString("ENABLE_TOOL"), 2, 3, true, TFmReturnType.Value, "V", ConversionAux.GetterRole));
+			EmitSetResult(ret, new TFunctionSpec(266, rm.GetString("PRESS_TOOL"), 2, 3, true, TFmReturnType.Value, "V", ConversionAux.GetterRole));
+			EmitSetResult(ret, new TFunctionSpec(267, rm.GetString("REGISTER_ID"), 2, 3, true, TFmReturnType.Value, "V", ConversionAux.GetterRole));
+			EmitSetResult(ret, new TFunctionSpec(268, rm.GetString("GET_WORKBOOK"), 1, 2, true, TFmReturnType.Value, "V", ConversionAux.GetterRole));
+			EmitSetResult(ret, new TFunctionSpec(269, rm.GetString("AVEDEV"), 1, 255, true, TFmReturnType.Value, "R"));
+			EmitSetResult(ret, new TFunctionSpec(270, rm.GetString("BETADIST"), 3, 5, true, TFmReturnType.Value, "VVVVV"));
+			EmitSetResult(ret, new TFunctionSpec(271, rm.GetString("GAMMALN"), 1, 1, true, TFmReturnType.Value, "V"));
+			EmitSetResult(ret, new TFunctionSpec(272, rm.GetString("BETAINV"), 3, 5, true, TFmReturnType.Value, "VVVVV"));
+			EmitSetResult(ret, new TFunctionSpec(273, rm.GetString("BINOMDIST"), 4, 4, true, TFmReturnType.Value, "VVVV"));
+			EmitSetResult(ret, new TFunctionSpec(274, rm.GetString("CHIDIST"), 2, 2, true, TFmReturnType.Value, "VV"));
+			EmitSetResult(ret, new TFunctionSpec(275, rm.GetString("CHIINV"), 2, 2, true, TFmReturnType.Value, "VV"));
+			EmitSetResult(ret, new TFunctionSpec(276, rm.GetString("COMBIN"), 2, 2, true, TFmReturnType.Value, "VV"));
+			EmitSetResult(ret, new TFunctionSpec(277, rm.GetString("CONFIDENCE"), 3, 3, true, TFmReturnType.Value, "VVV"));
+			EmitSetResult(ret, new TFunctionSpec(278, rm.GetString("CRITBINOM"), 3, 3, true, TFmReturnType.Value, "VVV"));
+			EmitSetResult(ret, new TFunctionSpec(279, rm.GetString("EVEN"), 1, 1, true, TFmReturnType.Value, "V"));
+			EmitSetResult(ret, new TFunctionSpec(280, rm.GetString("EXPONDIST"), 3, 3, true, TFmReturnType.Value, "VVV"));
+			EmitSetResult(ret, new TFunctionSpec(281, rm.GetString("FDIST"), 3, 3, true, TFmReturnType.Value, "VVV"));
+			EmitSetResult(ret, new TFunctionSpec(282, rm.GetString("FINV"), 3, 3, true, TFmReturnType.Value, "VVV"));
+			EmitSetResult(ret, new TFunctionSpec(283, rm.GetString("FISHER"), 1, 1, true, TFmReturnType.Value, "V"));
+			EmitSetResult(ret, new TFunctionSpec(284, rm.GetString("FISHERINV"), 1, 1, true, TFmReturnType.Value, "V"));
+			EmitSetResult(ret, new TFunctionSpec(285, rm.GetString("FLOOR"), 2, 2, true, TFmReturnType.Value, "VV"));
+			EmitSetResult(ret, new TFunctionSpec(286, rm.GetString("GAMMADIST"), 4, 4, true, TFmReturnType.Value, "VVVV"));
+			EmitSetResult(ret, new TFunctionSpec(287, rm.GetString("GAMMAINV"), 3, 3, true, TFmReturnType.Value, "VVV"));
+			EmitSetResult(ret, new TFunctionSpec(288, rm.GetString("CEILING"), 2, 2, true, TFmReturnType.Value, "VV"));
+			EmitSetResult(ret, new TFunctionSpec(289, rm.GetString("HYPGEOMDIST"), 4, 4, true, TFmReturnType.Value, "VVVV"));
+			EmitSetResult(ret, new TFunctionSpec(290, rm.GetString("LOGNORMDIST"), 3, 3, true, TFmReturnType.Value, "VVV"));
+			EmitSetResult(ret, new TFunctionSpec(291, rm.GetString("LOGINV"), 3, 3, true, TFmReturnType.Value, "VVV"));
+			EmitSetResult(ret, new TFunctionSpec(292, rm.GetString("NEGBINOMDIST"), 3, 3, true, TFmReturnType.Value, "VVV"));
+			EmitSetResult(ret, new TFunctionSpec(293, rm.GetString("NORMDIST"), 4, 4, true, TFmReturnType.Value, "VVVV"));
+			EmitSetResult(ret, new TFunctionSpec(294, rm.GetString("NORMSDIST"), 1, 1, true, TFmReturnType.Value, "V"));
+			EmitSetResult(ret, new TFunctionSpec(295, rm.GetString("NORMINV"), 3, 3, true, TFmReturnType.Value, "VVV"));
+			EmitSetResult(ret, new TFunctionSpec(296, rm.GetString("NORMSINV"), 1, 1, true, TFmReturnType.Value, "V"));
+			EmitSetResult(ret, new TFunctionSpec(297, rm.GetString("STANDARDIZE"), 3, 3, true, TFmReturnType.Value, "VVV"));
+			EmitSetResult(ret, new TFunctionSpec(298, rm.GetString("ODD"), 1, 1, true, TFmReturnType.Value, "V"));
+			EmitSetResult(ret, new TFunctionSpec(299, rm.GetString("PERMUT"), 2, 2, true, TFmReturnType.Value, "VV"));
+			EmitSetResult(ret, new TFunctionSpec(300, rm.GetString("POISSON"), 3, 3, true, TFmReturnType.Value, "VVV"));
+			EmitSetResult(ret, new TFunctionSpec(301, rm.GetString("TDIST"), 3, 3, true, TFmReturnType.Value, "VVV"));
+			EmitSetResult(ret, new TFunctionSpec(302, rm.GetString("WEIBULL"), 4, 4, true, TFmReturnType.Value, "VVVV"));
+			EmitSetResult(ret, new TFunctionSpec(303, rm.GetString("SUMXMY2"), 2, 2, true, TFmReturnType.Value, "AA"));
+			EmitSetResult(ret, new TFunctionSpec(304, rm.GetString("SUMX2MY2"), 2, 2, true, TFmReturnType.Value, "AA"));
+			EmitSetResult(ret, new TFunctionSpec(305, rm.GetString("SUMX2PY2"), 2, 2, true, TFmReturnType.Value, "AA"));
+			EmitSetResult(ret, new TFunctionSpec(306, rm.GetString("CHITEST"), 2, 2, true, TFmReturnType.Value, "AA"));
+			EmitSetResult(ret, new TFunctionSpec(307, rm.GetString("CORREL"), 2, 2, true, TFmReturnType.Value, "AA"));
+			EmitSetResult(ret, new TFunctionSpec(308, rm.GetString("COVAR"), 2, 2, true, TFmReturnType.Value, "AA"));
+			EmitSetResult(ret, new TFunctionSpec(309, rm.GetString("FORECAST"), 3, 3, true, TFmReturnType.Value, "VAA"));
+			EmitSetResult(ret, new TFunctionSpec(310, rm.GetString("FTEST"), 2, 2, true, TFmReturnType.Value, "AA"));
+			EmitSetResult(ret, new TFunctionSpec(311, rm.GetString("INTERCEPT"), 2, 2, true, TFmReturnType.Value, "AA"));
+			EmitSetResult(ret, new TFunctionSpec(312, rm.GetString("PEARSON"), 2, 2, true, TFmReturnType.Value, "AA"));
+			EmitSetResult(ret, new TFunctionSpec(313, rm.GetString("RSQ"), 2, 2, true, TFmReturnType.Value, "AA"));
+			EmitSetResult(ret, new TFunctionSpec(314, rm.GetString("STEYX"), 2, 2, true, TFmReturnType.Value, "AA"));
+			EmitSetResult(ret, new TFunctionSpec(315, rm.GetString("SLOPE"), 2, 2, true, TFmReturnType.Value, "AA"));
+			EmitSetResult(ret, new TFunctionSpec(316, rm.GetString("TTEST"), 4, 4, true, TFmReturnType.Value, "AAVV"));
+			EmitSetResult(ret, new TFunctionSpec(317, rm.GetString("PROB"), 3, 4, true, TFmReturnType.Value, "AAVV"));
+			EmitSetResult(ret, new TFunctionSpec(318, rm.GetString("DEVSQ"), 1, 255, true, TFmReturnType.Value, "R"));
+			EmitSetResult(ret, new TFunctionSpec(319, rm.GetString("GEOMEAN"), 1, 255, true, TFmReturnType.Value, "R"));
+			EmitSetResult(ret, new TFunctionSpec(320, rm.GetString("HARMEAN"), 1, 255, true, TFmReturnType.Value, "R"));
+			EmitSetResult(ret, new TFunctionSpec(321, rm.GetString("SUMSQ"), 1, 255, true, TFmReturnType.Value, "R"));
+			EmitSetResult(ret, new TFunctionSpec(322, rm.GetString("KURT"), 1, 255, true, TFmReturnType.Value, "R"));
+			EmitSetResult(ret, new TFunctionSpec(323, rm.GetString("SKEW"), 1, 255, true, TFmReturnType.Value, "R"));
+			EmitSetResult(ret, new TFunctionSpec(324, rm.GetString("ZTEST"), 2, 3, true, TFmReturnType.Value, "RVV"));
+			EmitSetResult(ret, new TFunctionSpec(325, rm.GetString("LARGE"), 2, 2, true, TFmReturnType.Value, "RV"));
+			EmitSetResult(ret, new TFunctionSpec(326, rm.GetString("SMALL"), 2, 2, true, TFmReturnType.Value, "RV"));
+			EmitSetResult(ret, new TFunctionSpec(327, rm.GetString("QUARTILE"), 2, 2, true, TFmReturnType.Value, "RV"));
+			EmitSetResult(ret, new TFunctionSpec(328, rm.GetString("PERCENTILE"), 2, 2, true, TFmReturnType.Value, "RV"));
+			EmitSetResult(ret, new TFunctionSpec(329, rm.GetString("PERCENTRANK"), 2, 3, true, TFmReturnType.Value, "RVV"));
+			EmitSetResult(ret, new TFunctionSpec(330, rm.GetString("MODE"), 1, 255, true, TFmReturnType.Value, "A"));
+			EmitSetResult(ret, new TFunctionSpec(331, rm.GetString("TRIMMEAN"), 2, 2, true, TFmReturnType.Value, "RV"));
+			EmitSetResult(ret, new TFunctionSpec(332, rm.GetString("TINV"), 2, 2, true, TFmReturnType.Value, "VV"));
+			EmitSetResult(ret, new TFunctionSpec(336, rm.GetString("CONCATENATE"), 1, 255, true, TFmReturnType.Value, "V"));
+			EmitSetResult(ret, new TFunctionSpec(337, rm.GetString("POWER"), 2, 2, true, TFmReturnType.Value, "VV"));
+			EmitSetResult(ret, new TFunctionSpec(338, rm.GetString("PIVOT_ADD_DATA"), 0, 9, true, TFmReturnType.Value, "V", ConversionAux.GetterRole));
+			EmitSetResult(ret, new TFunctionSpec(339, rm.GetString("GET_PIVOT_TABLE"), 1, 2, true, TFmReturnType.Value, "V", ConversionAux.GetterRole));
+			EmitSetResult(ret, new TFunctionSpec(340, rm.GetString("GET_PIVOT_FIELD"), 0, 3, true, TFmReturnType.Value, "V", ConversionAux.GetterRole));
+			EmitSetResult(ret, new TFunctionSpec(341, rm.GetString("GET_PIVOT_ITEM"), 1, 4, true, TFmReturnType.Value, "V", ConversionAux.GetterRole));
+			EmitSetResult(ret, new TFunctionSpec(342, rm.GetString("RADIANS"), 1, 1, true, TFmReturnType.Value, "V"));
+			EmitSetResult(ret, new TFunctionSpec(343, rm.GetString("DEGREES"), 1, 1, true, TFmReturnType.Value, "V"));
+			EmitSetResult(ret, new TFunctionSpec(344, rm.GetString("SUBTOTAL"), 2, 255, true, TFmReturnType.Value, "VR"));
+			EmitSetResult(ret, new TFunctionSpec(345, rm.GetString("SUMIF"), 2, 3, true, TFmReturnType.Value, "RVR"));
+			EmitSetResult(ret, new TFunctionSpec(346, rm.GetString("COUNTIF"), 2, 2, true, TFmReturnType.Value, "RV"));
+			EmitSetResult(ret, new TFunctionSpec(347, rm.GetString("COUNTBLANK"), 1, 1, true, TFmReturnType.Value, "R"));
+			EmitSetResult(ret, new TFunctionSpec(348, rm.GetString("SCENARIO_GET"), 1, 2, true, TFmReturnType.Value, "V", ConversionAux.GetterRole));
+			EmitSetResult(ret, new TFunctionSpec(349, rm.GetString("OPTIONS_LISTS_GET"), 1, 1, true, TFmReturnType.Value, "V", ConversionAux.GetterRole));
+			EmitSetResult(ret, new TFunctionSpec(350, rm.GetString("ISPMT"), 4, 4, true, TFmReturnType.Value, "VVVV"));
+			EmitSetResult(ret, new TFunctionSpec(351, rm.GetString("DATEDIF"), 3, 3, true, TFmReturnType.Value, "VVV"));
+			EmitSetResult(ret, new TFunctionSpec(352, rm.GetString("DATESTRING"), 1, 1, true, TFmReturnType.Value, "V"));
+			EmitSetResult(ret, new TFunctionSpec(353, rm.GetString("NUMBERSTRING"), 2, 2, true, TFmReturnType.Value, "VV"));
+			EmitSetResult(ret, new TFunctionSpec(354, rm.GetString("ROMAN"), 1, 2, true, TFmReturnType.Value, "VV"));
+			EmitSetResult(ret, new TFunctionSpec(355, rm.GetString("OPEN_DIALOG"), 0, 4, true, TFmReturnType.Value, "V", ConversionAux.GetterRole));
+			EmitSetResult(ret, new TFunctionSpec(356, rm.GetString("SAVE_DIALOG"), 0, 5, true, TFmReturnType.Value, "V", ConversionAux.GetterRole));
+			EmitSetResult(ret, new TFunctionSpec(357, rm.GetString("VIEW_GET"), 1, 2, true, TFmReturnType.Value, "V", ConversionAux.GetterRole));
+			EmitSetResult(ret, new TFunctionSpec(358, rm.GetString("GETPIVOTDATA"), 2, 255, true, TFmReturnType.Value, "V"));
+			EmitSetResult(ret, new TFunctionSpec(359, rm.GetString("HYPERLINK"), 1, 2, true, TFmReturnType.Value, "VV"));
+			EmitSetResult(ret, new TFunctionSpec(360, rm.GetString("PHONETIC"), 1, 1, true, TFmReturnType.Value, "R"));
+			EmitSetResult(ret, new TFunctionSpec(361, rm.GetString("AVERAGEA"), 1, 255, true, TFmReturnType.Value, "R"));
+			EmitSetResult(ret, new TFunctionSpec(362, rm.GetString("MAXA"), 1, 255, true, TFmReturnType.Value, "R"));
+			EmitSetResult(ret, new TFunctionSpec(363, rm.GetString("MINA"), 1, 255, true, TFmReturnType.Value, "R"));
+			EmitSetResult(ret, new TFunctionSpec(364, rm.GetString("STDEVPA"), 1, 255, true, TFmReturnType.Value, "R"));
+			EmitSetResult(ret, new TFunctionSpec(365, rm.GetString("VARPA"), 1, 255, true, TFmReturnType.Value, "R"));
+			EmitSetResult(ret, new TFunctionSpec(366, rm.GetString("STDEVA"), 1, 255, true, TFmReturnType.Value, "R"));
+			EmitSetResult(ret, new TFunctionSpec(367, rm.GetString("VARA"), 1, 255, true, TFmReturnType.Value, "R"));
+			EmitSetResult(ret, new TFunctionSpec(368, rm.GetString("BAHTTEXT"), 1, 1, true, TFmReturnType.Value, "V"));
 
 			// Ids from 480 up pass two extra flags after the class string. These first entries
 			// pass true, false. The later entries from 512 on pass true, true.
-			EmitSetResult(ret, new NulloBehavior(480, rm.GetString("IFERROR"), 2, 2, true, TFmReturnType.Value, "VV", true, false));
+			EmitSetResult(ret, new TFunctionSpec(480, rm.GetString("IFERROR"), 2, 2, true, TFmReturnType.Value, "VV", true, false));
 			// Parenthesized groups mark argument classes that repeat as a set. COUNTIFS is (RV)
 			// pairs, and SUMIFS is R then (RV) pairs after its first three classes.
-			EmitSetResult(ret, new NulloBehavior(481, rm.GetString("COUNTIFS"), 2, 255, true, TFmReturnType.Value, "(RV)", true, false));
-			EmitSetResult(ret, new NulloBehavior(482, rm.GetString("SUMIFS"), 3, 255, true, TFmReturnType.Value, "RRV(RV)", true, false));
-			EmitSetResult(ret, new NulloBehavior(483, rm.GetString("AVERAGEIF"), 2, 3, true, TFmReturnType.Value, "RVR", true, false));
-			EmitSetResult(ret, new NulloBehavior(484, rm.GetString("AVERAGEIFS"), 3, 255, true, TFmReturnType.Value, "RRV(RV)", true, false));
-			EmitSetResult(ret, new NulloBehavior(606, rm.GetString("CUMIPMT"), 6, 6, true, TFmReturnType.Value, "V", true, false));
-			EmitSetResult(ret, new NulloBehavior(607, rm.GetString("CUMPRINC"), 6, 6, true, TFmReturnType.Value, "V", true, false));
+			EmitSetResult(ret, new TFunctionSpec(481, rm.GetString("COUNTIFS"), 2, 255, true, TFmReturnType.Value, "(RV)", true, false));
+			EmitSetResult(ret, new TFunctionSpec(482, rm.GetString("SUMIFS"), 3, 255, true, TFmReturnType.Value, "RRV(RV)", true, false));
+			EmitSetResult(ret, new TFunctionSpec(483, rm.GetString("AVERAGEIF"), 2, 3, true, TFmReturnType.Value, "RVR", true, false));
+			EmitSetResult(ret, new TFunctionSpec(484, rm.GetString("AVERAGEIFS"), 3, 255, true, TFmReturnType.Value, "RRV(RV)", true, false));
+			EmitSetResult(ret, new TFunctionSpec(606, rm.GetString("CUMIPMT"), 6, 6, true, TFmReturnType.Value, "V", true, false));
+			EmitSetResult(ret, new TFunctionSpec(607, rm.GetString("CUMPRINC"), 6, 6, true, TFmReturnType.Value, "V", true, false));
 
 			// From here on, registration order does not follow id order; for example, 547 comes
 			// before 518 and 604 before 558. Order does not matter because TestSelect places each
 			// entry by its TokenStoreData value, not by its position.
-			EmitSetResult(ret, new NulloBehavior(512, rm.GetString("CEILING_PRECISE"), 1, 2, true, TFmReturnType.Value, "VV", true, true));
-			EmitSetResult(ret, new NulloBehavior(513, rm.GetString("FLOOR_PRECISE"), 1, 2, true, TFmReturnType.Value, "VV", true, true));
-			EmitSetResult(ret, new NulloBehavior(514, rm.GetString("ISO_CEILING"), 1, 2, true, TFmReturnType.Value, "VV", true, true));
-			EmitSetResult(ret, new NulloBehavior(515, rm.GetString("AGGREGATE"), 3, 255, true, TFmReturnType.Value, "VVR", true, true));
-			EmitSetResult(ret, new NulloBehavior(516, rm.GetString("PERCENTILE_EXC"), 2, 2, true, TFmReturnType.Value, "RV", true, true));
-			EmitSetResult(ret, new NulloBehavior(517, rm.GetString("QUARTILE_EXC"), 2, 2, true, TFmReturnType.Value, "RV", true, true));
-			EmitSetResult(ret, new NulloBehavior(547, rm.GetString("RANK_AVG"), 2, 3, true, TFmReturnType.Value, "VRV", true, true));
-			EmitSetResult(ret, new NulloBehavior(518, rm.GetString("BETA_DIST"), 4, 6, true, TFmReturnType.Value, "VVVVVV", true, true));
-			EmitSetResult(ret, new NulloBehavior(519, rm.GetString("BETA_INV"), 3, 5, true, TFmReturnType.Value, "VVVVV", true, true));
-			EmitSetResult(ret, new NulloBehavior(520, rm.GetString("BINOM_DIST"), 4, 4, true, TFmReturnType.Value, "VVVV", true, true));
-			EmitSetResult(ret, new NulloBehavior(521, rm.GetString("BINOM_INV"), 3, 3, true, TFmReturnType.Value, "VVV", true, true));
-			EmitSetResult(ret, new NulloBehavior(522, rm.GetString("CHISQ_DIST_RT"), 2, 2, true, TFmReturnType.Value, "VV", true, true));
-			EmitSetResult(ret, new NulloBehavior(523, rm.GetString("CHISQ_INV_RT"), 2, 2, true, TFmReturnType.Value, "VV", true, true));
-			EmitSetResult(ret, new NulloBehavior(524, rm.GetString("CHISQ_TEST"), 2, 2, true, TFmReturnType.Value, "AA", true, true));
-			EmitSetResult(ret, new NulloBehavior(525, rm.GetString("CONFIDENCE_NORM"), 3, 3, true, TFmReturnType.Value, "VVV", true, true));
-			EmitSetResult(ret, new NulloBehavior(526, rm.GetString("COVARIANCE_P"), 2, 2, true, TFmReturnType.Value, "AA", true, true));
-			EmitSetResult(ret, new NulloBehavior(527, rm.GetString("EXPON_DIST"), 3, 3, true, TFmReturnType.Value, "VVV", true, true));
-			EmitSetResult(ret, new NulloBehavior(528, rm.GetString("F_DIST_RT"), 3, 3, true, TFmReturnType.Value, "VVV", true, true));
-			EmitSetResult(ret, new NulloBehavior(529, rm.GetString("F_INV_RT"), 3, 3, true, TFmReturnType.Value, "VVV", true, true));
-			EmitSetResult(ret, new NulloBehavior(530, rm.GetString("F_TEST"), 2, 2, true, TFmReturnType.Value, "AA", true, true));
-			EmitSetResult(ret, new NulloBehavior(531, rm.GetString("GAMMA_DIST"), 4, 4, true, TFmReturnType.Value, "VVVV", true, true));
-			EmitSetResult(ret, new NulloBehavior(532, rm.GetString("GAMMA_INV"), 3, 3, true, TFmReturnType.Value, "VVV", true, true));
-			EmitSetResult(ret, new NulloBehavior(533, rm.GetString("HYPGEOM_DIST"), 5, 5, true, TFmReturnType.Value, "VVVVV", true, true));
-			EmitSetResult(ret, new NulloBehavior(534, rm.GetString("LOGNORM_DIST"), 4, 4, true, TFmReturnType.Value, "VVVV", true, true));
-			EmitSetResult(ret, new NulloBehavior(535, rm.GetString("LOGNORM_INV"), 3, 3, true, TFmReturnType.Value, "VVV", true, true));
-			EmitSetResult(ret, new NulloBehavior(536, rm.GetString("MODE_SNGL"), 1, 255, true, TFmReturnType.Value, "A", true, true));
-			EmitSetResult(ret, new NulloBehavior(537, rm.GetString("NEGBINOM_DIST"), 4, 4, true, TFmReturnType.Value, "VVVV", true, true));
-			EmitSetResult(ret, new NulloBehavior(538, rm.GetString("NORM_DIST"), 4, 4, true, TFmReturnType.Value, "VVVV", true, true));
-			EmitSetResult(ret, new NulloBehavior(539, rm.GetString("NORM_INV"), 3, 3, true, TFmReturnType.Value, "VVV", true, true));
-			EmitSetResult(ret, new NulloBehavior(540, rm.GetString("NORM_S_DIST"), 2, 2, true, TFmReturnType.Value, "VV", true, true));
-			EmitSetResult(ret, new NulloBehavior(541, rm.GetString("NORM_S_INV"), 1, 1, true, TFmReturnType.Value, "V", true, true));
-			EmitSetResult(ret, new NulloBehavior(542, rm.GetString("PERCENTILE_INC"), 2, 2, true, TFmReturnType.Value, "RV", true, true));
-			EmitSetResult(ret, new NulloBehavior(543, rm.GetString("QUARTILE_INC"), 2, 2, true, TFmReturnType.Value, "RV", true, true));
-			EmitSetResult(ret, new NulloBehavior(544, rm.GetString("PERCENTRANK_INC"), 2, 3, true, TFmReturnType.Value, "RVV", true, true));
-			EmitSetResult(ret, new NulloBehavior(545, rm.GetString("POISSON_DIST"), 3, 3, true, TFmReturnType.Value, "VVV", true, true));
-			EmitSetResult(ret, new NulloBehavior(546, rm.GetString("RANK_EQ"), 2, 3, true, TFmReturnType.Value, "VRV", true, true));
-			EmitSetResult(ret, new NulloBehavior(548, rm.GetString("STDEV_P"), 1, 255, true, TFmReturnType.Value, "R", true, true));
-			EmitSetResult(ret, new NulloBehavior(549, rm.GetString("STDEV_S"), 1, 255, true, TFmReturnType.Value, "R", true, true));
-			EmitSetResult(ret, new NulloBehavior(550, rm.GetString("T_DIST_2T"), 2, 2, true, TFmReturnType.Value, "VV", true, true));
-			EmitSetResult(ret, new NulloBehavior(551, rm.GetString("T_DIST_RT"), 2, 2, true, TFmReturnType.Value, "VV", true, true));
-			EmitSetResult(ret, new NulloBehavior(552, rm.GetString("T_INV_2T"), 2, 2, true, TFmReturnType.Value, "VV", true, true));
-			EmitSetResult(ret, new NulloBehavior(553, rm.GetString("T_TEST"), 4, 4, true, TFmReturnType.Value, "AAVV", true, true));
-			EmitSetResult(ret, new NulloBehavior(554, rm.GetString("VAR_P"), 1, 255, true, TFmReturnType.Value, "R", true, true));
-			EmitSetResult(ret, new NulloBehavior(555, rm.GetString("VAR_S"), 1, 255, true, TFmReturnType.Value, "R", true, true));
-			EmitSetResult(ret, new NulloBehavior(556, rm.GetString("WEIBULL_DIST"), 4, 4, true, TFmReturnType.Value, "VVVV", true, true));
-			EmitSetResult(ret, new NulloBehavior(557, rm.GetString("Z_TEST"), 2, 3, true, TFmReturnType.Value, "RVV", true, true));
+			EmitSetResult(ret, new TFunctionSpec(512, rm.GetString("CEILING_PRECISE"), 1, 2, true, TFmReturnType.Value, "VV", true, true));
+			EmitSetResult(ret, new TFunctionSpec(513, rm.GetString("FLOOR_PRECISE"), 1, 2, true, TFmReturnType.Value, "VV", true, true));
+			EmitSetResult(ret, new TFunctionSpec(514, rm.GetString("ISO_CEILING"), 1, 2, true, TFmReturnType.Value, "VV", true, true));
+			EmitSetResult(ret, new TFunctionSpec(515, rm.GetString("AGGREGATE"), 3, 255, true, TFmReturnType.Value, "VVR", true, true));
+			EmitSetResult(ret, new TFunctionSpec(516, rm.GetString("PERCENTILE_EXC"), 2, 2, true, TFmReturnType.Value, "RV", true, true));
+			EmitSetResult(ret, new TFunctionSpec(517, rm.GetString("QUARTILE_EXC"), 2, 2, true, TFmReturnType.Value, "RV", true, true));
+			EmitSetResult(ret, new TFunctionSpec(547, rm.GetString("RANK_AVG"), 2, 3, true, TFmReturnType.Value, "VRV", true, true));
+			EmitSetResult(ret, new TFunctionSpec(518, rm.GetString("BETA_DIST"), 4, 6, true, TFmReturnType.Value, "VVVVVV", true, true));
+			EmitSetResult(ret, new TFunctionSpec(519, rm.GetString("BETA_INV"), 3, 5, true, TFmReturnType.Value, "VVVVV", true, true));
+			EmitSetResult(ret, new TFunctionSpec(520, rm.GetString("BINOM_DIST"), 4, 4, true, TFmReturnType.Value, "VVVV", true, true));
+			EmitSetResult(ret, new TFunctionSpec(521, rm.GetString("BINOM_INV"), 3, 3, true, TFmReturnType.Value, "VVV", true, true));
+			EmitSetResult(ret, new TFunctionSpec(522, rm.GetString("CHISQ_DIST_RT"), 2, 2, true, TFmReturnType.Value, "VV", true, true));
+			EmitSetResult(ret, new TFunctionSpec(523, rm.GetString("CHISQ_INV_RT"), 2, 2, true, TFmReturnType.Value, "VV", true, true));
+			EmitSetResult(ret, new TFunctionSpec(524, rm.GetString("CHISQ_TEST"), 2, 2, true, TFmReturnType.Value, "AA", true, true));
+			EmitSetResult(ret, new TFunctionSpec(525, rm.GetString("CONFIDENCE_NORM"), 3, 3, true, TFmReturnType.Value, "VVV", true, true));
+			EmitSetResult(ret, new TFunctionSpec(526, rm.GetString("COVARIANCE_P"), 2, 2, true, TFmReturnType.Value, "AA", true, true));
+			EmitSetResult(ret, new TFunctionSpec(527, rm.GetString("EXPON_DIST"), 3, 3, true, TFmReturnType.Value, "VVV", true, true));
+			EmitSetResult(ret, new TFunctionSpec(528, rm.GetString("F_DIST_RT"), 3, 3, true, TFmReturnType.Value, "VVV", true, true));
+			EmitSetResult(ret, new TFunctionSpec(529, rm.GetString("F_INV_RT"), 3, 3, true, TFmReturnType.Value, "VVV", true, true));
+			EmitSetResult(ret, new TFunctionSpec(530, rm.GetString("F_TEST"), 2, 2, true, TFmReturnType.Value, "AA", true, true));
+			EmitSetResult(ret, new TFunctionSpec(531, rm.GetString("GAMMA_DIST"), 4, 4, true, TFmReturnType.Value, "VVVV", true, true));
+			EmitSetResult(ret, new TFunctionSpec(532, rm.GetString("GAMMA_INV"), 3, 3, true, TFmReturnType.Value, "VVV", true, true));
+			EmitSetResult(ret, new TFunctionSpec(533, rm.GetString("HYPGEOM_DIST"), 5, 5, true, TFmReturnType.Value, "VVVVV", true, true));
+			EmitSetResult(ret, new TFunctionSpec(534, rm.GetString("LOGNORM_DIST"), 4, 4, true, TFmReturnType.Value, "VVVV", true, true));
+			EmitSetResult(ret, new TFunctionSpec(535, rm.GetString("LOGNORM_INV"), 3, 3, true, TFmReturnType.Value, "VVV", true, true));
+			EmitSetResult(ret, new TFunctionSpec(536, rm.GetString("MODE_SNGL"), 1, 255, true, TFmReturnType.Value, "A", true, true));
+			EmitSetResult(ret, new TFunctionSpec(537, rm.GetString("NEGBINOM_DIST"), 4, 4, true, TFmReturnType.Value, "VVVV", true, true));
+			EmitSetResult(ret, new TFunctionSpec(538, rm.GetString("NORM_DIST"), 4, 4, true, TFmReturnType.Value, "VVVV", true, true));
+			EmitSetResult(ret, new TFunctionSpec(539, rm.GetString("NORM_INV"), 3, 3, true, TFmReturnType.Value, "VVV", true, true));
+			EmitSetResult(ret, new TFunctionSpec(540, rm.GetString("NORM_S_DIST"), 2, 2, true, TFmReturnType.Value, "VV", true, true));
+			EmitSetResult(ret, new TFunctionSpec(541, rm.GetString("NORM_S_INV"), 1, 1, true, TFmReturnType.Value, "V", true, true));
+			EmitSetResult(ret, new TFunctionSpec(542, rm.GetString("PERCENTILE_INC"), 2, 2, true, TFmReturnType.Value, "RV", true, true));
+			EmitSetResult(ret, new TFunctionSpec(543, rm.GetString("QUARTILE_INC"), 2, 2, true, TFmReturnType.Value, "RV", true, true));
+			EmitSetResult(ret, new TFunctionSpec(544, rm.GetString("PERCENTRANK_INC"), 2, 3, true, TFmReturnType.Value, "RVV", true, true));
+			EmitSetResult(ret, new TFunctionSpec(545, rm.GetString("POISSON_DIST"), 3, 3, true, TFmReturnType.Value, "VVV", true, true));
+			EmitSetResult(ret, new TFunctionSpec(546, rm.GetString("RANK_EQ"), 2, 3, true, TFmReturnType.Value, "VRV", true, true));
+			EmitSetResult(ret, new TFunctionSpec(548, rm.GetString("STDEV_P"), 1, 255, true, TFmReturnType.Value, "R", true, true));
+			EmitSetResult(ret, new TFunctionSpec(549, rm.GetString("STDEV_S"), 1, 255, true, TFmReturnType.Value, "R", true, true));
+			EmitSetResult(ret, new TFunctionSpec(550, rm.GetString("T_DIST_2T"), 2, 2, true, TFmReturnType.Value, "VV", true, true));
+			EmitSetResult(ret, new TFunctionSpec(551, rm.GetString("T_DIST_RT"), 2, 2, true, TFmReturnType.Value, "VV", true, true));
+			EmitSetResult(ret, new TFunctionSpec(552, rm.GetString("T_INV_2T"), 2, 2, true, TFmReturnType.Value, "VV", true, true));
+			EmitSetResult(ret, new TFunctionSpec(553, rm.GetString("T_TEST"), 4, 4, true, TFmReturnType.Value, "AAVV", true, true));
+			EmitSetResult(ret, new TFunctionSpec(554, rm.GetString("VAR_P"), 1, 255, true, TFmReturnType.Value, "R", true, true));
+			EmitSetResult(ret, new TFunctionSpec(555, rm.GetString("VAR_S"), 1, 255, true, TFmReturnType.Value, "R", true, true));
+			EmitSetResult(ret, new TFunctionSpec(556, rm.GetString("WEIBULL_DIST"), 4, 4, true, TFmReturnType.Value, "VVVV", true, true));
+			EmitSetResult(ret, new TFunctionSpec(557, rm.GetString("Z_TEST"), 2, 3, true, TFmReturnType.Value, "RVV", true, true));
 
-			EmitSetResult(ret, new NulloBehavior(604, rm.GetString("CEILING_MATH"), 1, 3, true, TFmReturnType.Value, "VVV", true, true));
-			EmitSetResult(ret, new NulloBehavior(605, rm.GetString("FLOOR_MATH"), 1, 3, true, TFmReturnType.Value, "VVV", true, true));
-			EmitSetResult(ret, new NulloBehavior(558, rm.GetString("DAYS"), 2, 2, true, TFmReturnType.Value, "V", true, true));
-			EmitSetResult(ret, new NulloBehavior(559, rm.GetString("ISOWEEKNUM"), 1, 1, true, TFmReturnType.Value, "V", true, true));
-			EmitSetResult(ret, new NulloBehavior(560, rm.GetString("BITAND"), 2, 2, true, TFmReturnType.Value, "V", true, true));
-			EmitSetResult(ret, new NulloBehavior(561, rm.GetString("BITOR"), 2, 2, true, TFmReturnType.Value, "V", true, true));
-			EmitSetResult(ret, new NulloBehavior(562, rm.GetString("BITXOR"), 2, 2, true, TFmReturnType.Value, "V", true, true));
-			EmitSetResult(ret, new NulloBehavior(564, rm.GetString("BITLSHIFT"), 2, 2, true, TFmReturnType.Value, "V", true, true));
-			EmitSetResult(ret, new NulloBehavior(563, rm.GetString("BITRSHIFT"), 2, 2, true, TFmReturnType.Value, "V", true, true));
-			EmitSetResult(ret, new NulloBehavior(565, rm.GetString("PDURATION"), 3, 3, true, TFmReturnType.Value, "V", true, true));
-			EmitSetResult(ret, new NulloBehavior(566, rm.GetString("RRI"), 3, 3, true, TFmReturnType.Value, "V", true, true));
-			EmitSetResult(ret, new NulloBehavior(567, rm.GetString("ISFORMULA"), 1, 1, true, TFmReturnType.Value, "R", true, true));
-			EmitSetResult(ret, new NulloBehavior(568, rm.GetString("SHEET"), 0, 1, true, TFmReturnType.Value, "R", true, true));
-			EmitSetResult(ret, new NulloBehavior(569, rm.GetString("SHEETS"), 0, 1, true, TFmReturnType.Value, "R", true, true));
-			EmitSetResult(ret, new NulloBehavior(570, rm.GetString("IFNA"), 2, 2, true, TFmReturnType.Value, "V", true, true));
-			EmitSetResult(ret, new NulloBehavior(571, rm.GetString("XOR"), 1, 255, true, TFmReturnType.Value, "R", true, true));
-			EmitSetResult(ret, new NulloBehavior(572, rm.GetString("FORMULATEXT"), 1, 1, true, TFmReturnType.Value, "R", true, true));
-			EmitSetResult(ret, new NulloBehavior(579, rm.GetString("COT"), 1, 1, true, TFmReturnType.Value, "V", true, true));
-			EmitSetResult(ret, new NulloBehavior(573, rm.GetString("ACOT"), 1, 1, true, TFmReturnType.Value, "V", true, true));
-			EmitSetResult(ret, new NulloBehavior(580, rm.GetString("COTH"), 1, 1, true, TFmReturnType.Value, "V", true, true));
-			EmitSetResult(ret, new NulloBehavior(574, rm.GetString("ACOTH"), 1, 1, true, TFmReturnType.Value, "V", true, true));
-			EmitSetResult(ret, new NulloBehavior(581, rm.GetString("CSC"), 1, 1, true, TFmReturnType.Value, "V", true, true));
-			EmitSetResult(ret, new NulloBehavior(582, rm.GetString("CSCH"), 1, 1, true, TFmReturnType.Value, "V", true, true));
-			EmitSetResult(ret, new NulloBehavior(585, rm.GetString("SEC"), 1, 1, true, TFmReturnType.Value, "V", true, true));
-			EmitSetResult(ret, new NulloBehavior(586, rm.GetString("SECH"), 1, 1, true, TFmReturnType.Value, "V", true, true));
-			EmitSetResult(ret, new NulloBehavior(575, rm.GetString("ARABIC"), 1, 1, true, TFmReturnType.Value, "V", true, true));
-			EmitSetResult(ret, new NulloBehavior(576, rm.GetString("BASE"), 2, 3, true, TFmReturnType.Value, "V", true, true));
-			EmitSetResult(ret, new NulloBehavior(583, rm.GetString("DECIMAL"), 2, 2, true, TFmReturnType.Value, "V", true, true));
-			EmitSetResult(ret, new NulloBehavior(578, rm.GetString("COMBINA"), 2, 2, true, TFmReturnType.Value, "V", true, true));
-			EmitSetResult(ret, new NulloBehavior(590, rm.GetString("PERMUTATIONA"), 2, 2, true, TFmReturnType.Value, "V", true, true));
-			EmitSetResult(ret, new NulloBehavior(597, rm.GetString("MUNIT"), 1, 1, true, TFmReturnType.Array, "V", true, true));
-			EmitSetResult(ret, new NulloBehavior(593, rm.GetString("NUMBERVALUE"), 1, 3, true, TFmReturnType.Value, "V", true, true));
-			EmitSetResult(ret, new NulloBehavior(594, rm.GetString("UNICHAR"), 1, 1, true, TFmReturnType.Value, "V", true, true));
-			EmitSetResult(ret, new NulloBehavior(595, rm.GetString("UNICODE"), 1, 1, true, TFmReturnType.Value, "V", true, true));
-			EmitSetResult(ret, new NulloBehavior(598, rm.GetString("TEXTJOIN"), 3, 255, true, TFmReturnType.Value, "R", true, true));
-			EmitSetResult(ret, new NulloBehavior(599, rm.GetString("CONCAT"), 1, 255, true, TFmReturnType.Value, "R", true, true));
-			EmitSetResult(ret, new NulloBehavior(600, rm.GetString("IFS"), 2, 255, true, TFmReturnType.Value, "VR(VR)", true, true));
-			EmitSetResult(ret, new NulloBehavior(601, rm.GetString("SWITCH"), 3, 255, true, TFmReturnType.Value, "R", true, true));
-			EmitSetResult(ret, new NulloBehavior(602, rm.GetString("MINIFS"), 3, 255, true, TFmReturnType.Value, "RRV(RV)", true, true));
-			EmitSetResult(ret, new NulloBehavior(603, rm.GetString("MAXIFS"), 3, 255, true, TFmReturnType.Value, "RRV(RV)", true, true));
-			EmitSetResult(ret, new NulloBehavior(608, rm.GetString("XLOOKUP"), 3, 6, true, TFmReturnType.Ref, "VAAVVV", true, true));
-			EmitSetResult(ret, new NulloBehavior(609, rm.GetString("XMATCH"), 2, 4, true, TFmReturnType.Value, "VAVV", true, true));
-			EmitSetResult(ret, new NulloBehavior(610, rm.GetString("RANDARRAY"), 0, 5, false, TFmReturnType.Array, "VVVVV", true, true));
-			EmitSetResult(ret, new NulloBehavior(611, rm.GetString("SEQUENCE"), 1, 4, true, TFmReturnType.Array, "VVVV", true, true));
+			EmitSetResult(ret, new TFunctionSpec(604, rm.GetString("CEILING_MATH"), 1, 3, true, TFmReturnType.Value, "VVV", true, true));
+			EmitSetResult(ret, new TFunctionSpec(605, rm.GetString("FLOOR_MATH"), 1, 3, true, TFmReturnType.Value, "VVV", true, true));
+			EmitSetResult(ret, new TFunctionSpec(558, rm.GetString("DAYS"), 2, 2, true, TFmReturnType.Value, "V", true, true));
+			EmitSetResult(ret, new TFunctionSpec(559, rm.GetString("ISOWEEKNUM"), 1, 1, true, TFmReturnType.Value, "V", true, true));
+			EmitSetResult(ret, new TFunctionSpec(560, rm.GetString("BITAND"), 2, 2, true, TFmReturnType.Value, "V", true, true));
+			EmitSetResult(ret, new TFunctionSpec(561, rm.GetString("BITOR"), 2, 2, true, TFmReturnType.Value, "V", true, true));
+			EmitSetResult(ret, new TFunctionSpec(562, rm.GetString("BITXOR"), 2, 2, true, TFmReturnType.Value, "V", true, true));
+			EmitSetResult(ret, new TFunctionSpec(564, rm.GetString("BITLSHIFT"), 2, 2, true, TFmReturnType.Value, "V", true, true));
+			EmitSetResult(ret, new TFunctionSpec(563, rm.GetString("BITRSHIFT"), 2, 2, true, TFmReturnType.Value, "V", true, true));
+			EmitSetResult(ret, new TFunctionSpec(565, rm.GetString("PDURATION"), 3, 3, true, TFmReturnType.Value, "V", true, true));
+			EmitSetResult(ret, new TFunctionSpec(566, rm.GetString("RRI"), 3, 3, true, TFmReturnType.Value, "V", true, true));
+			EmitSetResult(ret, new TFunctionSpec(567, rm.GetString("ISFORMULA"), 1, 1, true, TFmReturnType.Value, "R", true, true));
+			EmitSetResult(ret, new TFunctionSpec(568, rm.GetString("SHEET"), 0, 1, true, TFmReturnType.Value, "R", true, true));
+			EmitSetResult(ret, new TFunctionSpec(569, rm.GetString("SHEETS"), 0, 1, true, TFmReturnType.Value, "R", true, true));
+			EmitSetResult(ret, new TFunctionSpec(570, rm.GetString("IFNA"), 2, 2, true, TFmReturnType.Value, "V", true, true));
+			EmitSetResult(ret, new TFunctionSpec(571, rm.GetString("XOR"), 1, 255, true, TFmReturnType.Value, "R", true, true));
+			EmitSetResult(ret, new TFunctionSpec(572, rm.GetString("FORMULATEXT"), 1, 1, true, TFmReturnType.Value, "R", true, true));
+			EmitSetResult(ret, new TFunctionSpec(579, rm.GetString("COT"), 1, 1, true, TFmReturnType.Value, "V", true, true));
+			EmitSetResult(ret, new TFunctionSpec(573, rm.GetString("ACOT"), 1, 1, true, TFmReturnType.Value, "V", true, true));
+			EmitSetResult(ret, new TFunctionSpec(580, rm.GetString("COTH"), 1, 1, true, TFmReturnType.Value, "V", true, true));
+			EmitSetResult(ret, new TFunctionSpec(574, rm.GetString("ACOTH"), 1, 1, true, TFmReturnType.Value, "V", true, true));
+			EmitSetResult(ret, new TFunctionSpec(581, rm.GetString("CSC"), 1, 1, true, TFmReturnType.Value, "V", true, true));
+			EmitSetResult(ret, new TFunctionSpec(582, rm.GetString("CSCH"), 1, 1, true, TFmReturnType.Value, "V", true, true));
+			EmitSetResult(ret, new TFunctionSpec(585, rm.GetString("SEC"), 1, 1, true, TFmReturnType.Value, "V", true, true));
+			EmitSetResult(ret, new TFunctionSpec(586, rm.GetString("SECH"), 1, 1, true, TFmReturnType.Value, "V", true, true));
+			EmitSetResult(ret, new TFunctionSpec(575, rm.GetString("ARABIC"), 1, 1, true, TFmReturnType.Value, "V", true, true));
+			EmitSetResult(ret, new TFunctionSpec(576, rm.GetString("BASE"), 2, 3, true, TFmReturnType.Value, "V", true, true));
+			EmitSetResult(ret, new TFunctionSpec(583, rm.GetString("DECIMAL"), 2, 2, true, TFmReturnType.Value, "V", true, true));
+			EmitSetResult(ret, new TFunctionSpec(578, rm.GetString("COMBINA"), 2, 2, true, TFmReturnType.Value, "V", true, true));
+			EmitSetResult(ret, new TFunctionSpec(590, rm.GetString("PERMUTATIONA"), 2, 2, true, TFmReturnType.Value, "V", true, true));
+			EmitSetResult(ret, new TFunctionSpec(597, rm.GetString("MUNIT"), 1, 1, true, TFmReturnType.Array, "V", true, true));
+			EmitSetResult(ret, new TFunctionSpec(593, rm.GetString("NUMBERVALUE"), 1, 3, true, TFmReturnType.Value, "V", true, true));
+			EmitSetResult(ret, new TFunctionSpec(594, rm.GetString("UNICHAR"), 1, 1, true, TFmReturnType.Value, "V", true, true));
+			EmitSetResult(ret, new TFunctionSpec(595, rm.GetString("UNICODE"), 1, 1, true, TFmReturnType.Value, "V", true, true));
+			EmitSetResult(ret, new TFunctionSpec(598, rm.GetString("TEXTJOIN"), 3, 255, true, TFmReturnType.Value, "R", true, true));
+			EmitSetResult(ret, new TFunctionSpec(599, rm.GetString("CONCAT"), 1, 255, true, TFmReturnType.Value, "R", true, true));
+			EmitSetResult(ret, new TFunctionSpec(600, rm.GetString("IFS"), 2, 255, true, TFmReturnType.Value, "VR(VR)", true, true));
+			EmitSetResult(ret, new TFunctionSpec(601, rm.GetString("SWITCH"), 3, 255, true, TFmReturnType.Value, "R", true, true));
+			EmitSetResult(ret, new TFunctionSpec(602, rm.GetString("MINIFS"), 3, 255, true, TFmReturnType.Value, "RRV(RV)", true, true));
+			EmitSetResult(ret, new TFunctionSpec(603, rm.GetString("MAXIFS"), 3, 255, true, TFmReturnType.Value, "RRV(RV)", true, true));
+			EmitSetResult(ret, new TFunctionSpec(608, rm.GetString("XLOOKUP"), 3, 6, true, TFmReturnType.Ref, "VAAVVV", true, true));
+			EmitSetResult(ret, new TFunctionSpec(609, rm.GetString("XMATCH"), 2, 4, true, TFmReturnType.Value, "VAVV", true, true));
+			EmitSetResult(ret, new TFunctionSpec(610, rm.GetString("RANDARRAY"), 0, 5, false, TFmReturnType.Array, "VVVVV", true, true));
+			EmitSetResult(ret, new TFunctionSpec(611, rm.GetString("SEQUENCE"), 1, 4, true, TFmReturnType.Array, "VVVV", true, true));
 			// LAMBDA and LET allow at most 253 arguments rather than the 255 used elsewhere.
-			EmitSetResult(ret, new NulloBehavior(612, rm.GetString("LAMBDA"), 1, 253, true, TFmReturnType.Value, "V", true, true));
-			EmitSetResult(ret, new NulloBehavior(613, rm.GetString("LET"), 3, 253, true, TFmReturnType.Value, "V", true, true));
-			EmitSetResult(ret, new NulloBehavior(614, rm.GetString("SINGLE"), 1, 1, true, TFmReturnType.Ref, "A", true, true));
-			EmitSetResult(ret, new NulloBehavior(615, rm.GetString("VALUETOTEXT"), 1, 2, true, TFmReturnType.Value, "V", true, true));
-			EmitSetResult(ret, new NulloBehavior(616, rm.GetString("ARRAYTOTEXT"), 1, 2, true, TFmReturnType.Value, "V", true, true));
-			EmitSetResult(ret, new NulloBehavior(617, rm.GetString("ISOMITTED"), 1, 1, true, TFmReturnType.Value, "V", true, true));
-			EmitSetResult(ret, new NulloBehavior(618, rm.GetString("TEXTBEFORE"), 2, 6, true, TFmReturnType.Value, "V", true, true));
-			EmitSetResult(ret, new NulloBehavior(619, rm.GetString("TEXTAFTER"), 2, 6, true, TFmReturnType.Value, "V", true, true));
-			EmitSetResult(ret, new NulloBehavior(620, rm.GetString("TEXTSPLIT"), 2, 6, true, TFmReturnType.Array, "V", true, true));
-			EmitSetResult(ret, new NulloBehavior(621, rm.GetString("VSTACK"), 1, 255, true, TFmReturnType.Array, "A", true, true));
-			EmitSetResult(ret, new NulloBehavior(622, rm.GetString("HSTACK"), 1, 255, true, TFmReturnType.Array, "A", true, true));
-			EmitSetResult(ret, new NulloBehavior(623, rm.GetString("TOROW"), 1, 3, true, TFmReturnType.Array, "AVV", true, true));
-			EmitSetResult(ret, new NulloBehavior(624, rm.GetString("TOCOL"), 1, 3, true, TFmReturnType.Array, "AVV", true, true));
-			EmitSetResult(ret, new NulloBehavior(625, rm.GetString("WRAPROWS"), 2, 3, true, TFmReturnType.Array, "AVV", true, true));
-			EmitSetResult(ret, new NulloBehavior(626, rm.GetString("WRAPCOLS"), 2, 3, true, TFmReturnType.Array, "AVV", true, true));
-			EmitSetResult(ret, new NulloBehavior(627, rm.GetString("TAKE"), 2, 3, true, TFmReturnType.Array, "AVV", true, true));
-			EmitSetResult(ret, new NulloBehavior(628, rm.GetString("DROP"), 2, 3, true, TFmReturnType.Array, "AVV", true, true));
-			EmitSetResult(ret, new NulloBehavior(629, rm.GetString("CHOOSEROWS"), 2, 255, true, TFmReturnType.Array, "AVV", true, true));
-			EmitSetResult(ret, new NulloBehavior(630, rm.GetString("CHOOSECOLS"), 2, 255, true, TFmReturnType.Array, "AVV", true, true));
-			EmitSetResult(ret, new NulloBehavior(631, rm.GetString("EXPAND"), 2, 4, true, TFmReturnType.Array, "AVV", true, true));
-			EmitSetResult(ret, new NulloBehavior(632, rm.GetString("MAKEARRAY"), 3, 3, true, TFmReturnType.Array, "V", true, true));
-			EmitSetResult(ret, new NulloBehavior(633, rm.GetString("BYROW"), 2, 2, true, TFmReturnType.Array, "AV", true, true));
-			EmitSetResult(ret, new NulloBehavior(634, rm.GetString("BYCOL"), 2, 2, true, TFmReturnType.Array, "AV", true, true));
-			EmitSetResult(ret, new NulloBehavior(635, rm.GetString("MAP"), 2, 255, true, TFmReturnType.Array, "V", true, true));
-			EmitSetResult(ret, new NulloBehavior(636, rm.GetString("REDUCE"), 3, 3, true, TFmReturnType.Value, "VAV", true, true));
-			EmitSetResult(ret, new NulloBehavior(637, rm.GetString("SCAN"), 3, 3, true, TFmReturnType.Array, "VAV", true, true));
+			EmitSetResult(ret, new TFunctionSpec(612, rm.GetString("LAMBDA"), 1, 253, true, TFmReturnType.Value, "V", true, true));
+			EmitSetResult(ret, new TFunctionSpec(613, rm.GetString("LET"), 3, 253, true, TFmReturnType.Value, "V", true, true));
+			EmitSetResult(ret, new TFunctionSpec(614, rm.GetString("SINGLE"), 1, 1, true, TFmReturnType.Ref, "A", true, true));
+			EmitSetResult(ret, new TFunctionSpec(615, rm.GetString("VALUETOTEXT"), 1, 2, true, TFmReturnType.Value, "V", true, true));
+			EmitSetResult(ret, new TFunctionSpec(616, rm.GetString("ARRAYTOTEXT"), 1, 2, true, TFmReturnType.Value, "V", true, true));
+			EmitSetResult(ret, new TFunctionSpec(617, rm.GetString("ISOMITTED"), 1, 1, true, TFmReturnType.Value, "V", true, true));
+			EmitSetResult(ret, new TFunctionSpec(618, rm.GetString("TEXTBEFORE"), 2, 6, true, TFmReturnType.Value, "V", true, true));
+			EmitSetResult(ret, new TFunctionSpec(619, rm.GetString("TEXTAFTER"), 2, 6, true, TFmReturnType.Value, "V", true, true));
+			EmitSetResult(ret, new TFunctionSpec(620, rm.GetString("TEXTSPLIT"), 2, 6, true, TFmReturnType.Array, "V", true, true));
+			EmitSetResult(ret, new TFunctionSpec(621, rm.GetString("VSTACK"), 1, 255, true, TFmReturnType.Array, "A", true, true));
+			EmitSetResult(ret, new TFunctionSpec(622, rm.GetString("HSTACK"), 1, 255, true, TFmReturnType.Array, "A", true, true));
+			EmitSetResult(ret, new TFunctionSpec(623, rm.GetString("TOROW"), 1, 3, true, TFmReturnType.Array, "AVV", true, true));
+			EmitSetResult(ret, new TFunctionSpec(624, rm.GetString("TOCOL"), 1, 3, true, TFmReturnType.Array, "AVV", true, true));
+			EmitSetResult(ret, new TFunctionSpec(625, rm.GetString("WRAPROWS"), 2, 3, true, TFmReturnType.Array, "AVV", true, true));
+			EmitSetResult(ret, new TFunctionSpec(626, rm.GetString("WRAPCOLS"), 2, 3, true, TFmReturnType.Array, "AVV", true, true));
+			EmitSetResult(ret, new TFunctionSpec(627, rm.GetString("TAKE"), 2, 3, true, TFmReturnType.Array, "AVV", true, true));
+			EmitSetResult(ret, new TFunctionSpec(628, rm.GetString("DROP"), 2, 3, true, TFmReturnType.Array, "AVV", true, true));
+			EmitSetResult(ret, new TFunctionSpec(629, rm.GetString("CHOOSEROWS"), 2, 255, true, TFmReturnType.Array, "AVV", true, true));
+			EmitSetResult(ret, new TFunctionSpec(630, rm.GetString("CHOOSECOLS"), 2, 255, true, TFmReturnType.Array, "AVV", true, true));
+			EmitSetResult(ret, new TFunctionSpec(631, rm.GetString("EXPAND"), 2, 4, true, TFmReturnType.Array, "AVV", true, true));
+			EmitSetResult(ret, new TFunctionSpec(632, rm.GetString("MAKEARRAY"), 3, 3, true, TFmReturnType.Array, "V", true, true));
+			EmitSetResult(ret, new TFunctionSpec(633, rm.GetString("BYROW"), 2, 2, true, TFmReturnType.Array, "AV", true, true));
+			EmitSetResult(ret, new TFunctionSpec(634, rm.GetString("BYCOL"), 2, 2, true, TFmReturnType.Array, "AV", true, true));
+			EmitSetResult(ret, new TFunctionSpec(635, rm.GetString("MAP"), 2, 255, true, TFmReturnType.Array, "V", true, true));
+			EmitSetResult(ret, new TFunctionSpec(636, rm.GetString("REDUCE"), 3, 3, true, TFmReturnType.Value, "VAV", true, true));
+			EmitSetResult(ret, new TFunctionSpec(637, rm.GetString("SCAN"), 3, 3, true, TFmReturnType.Array, "VAV", true, true));
 			// FILTER and SORT pass one more trailing true than the entries around them.
-			EmitSetResult(ret, new NulloBehavior(638, rm.GetString("FILTER"), 2, 3, true, TFmReturnType.Array, "AVV", true, true, true));
-			EmitSetResult(ret, new NulloBehavior(639, rm.GetString("SORT"), 1, 4, true, TFmReturnType.Array, "AVV", true, true, true));
-			EmitSetResult(ret, new NulloBehavior(640, rm.GetString("SORTBY"), 2, 255, true, TFmReturnType.Array, "AA(AA)", true, true));
-			EmitSetResult(ret, new NulloBehavior(641, rm.GetString("UNIQUE"), 1, 3, true, TFmReturnType.Array, "AVV", true, true));
+			EmitSetResult(ret, new TFunctionSpec(638, rm.GetString("FILTER"), 2, 3, true, TFmReturnType.Array, "AVV", true, true, true));
+			EmitSetResult(ret, new TFunctionSpec(639, rm.GetString("SORT"), 1, 4, true, TFmReturnType.Array, "AVV", true, true, true));
+			EmitSetResult(ret, new TFunctionSpec(640, rm.GetString("SORTBY"), 2, 255, true, TFmReturnType.Array, "AA(AA)", true, true));
+			EmitSetResult(ret, new TFunctionSpec(641, rm.GetString("UNIQUE"), 1, 3, true, TFmReturnType.Array, "AVV", true, true));
 
 
 			// USER_DEFINED is registered last under id 255, between the built-in ids, and accepts
 			// 0 to 255 arguments.
-			EmitSetResult(ret, new NulloBehavior(255, rm.GetString("USER_DEFINED"), 0, 255, true, TFmReturnType.Value, "R", ConversionAux.GetterRole));
+			EmitSetResult(ret, new TFunctionSpec(255, rm.GetString("USER_DEFINED"), 0, 255, true, TFmReturnType.Value, "R", ConversionAux.GetterRole));
 			return ret;
 		}
 
@@ -586,7 +586,7 @@ namespace FlexCel.Core
 		/// Keys the entry by its FillShape value. That value is the localized name returned by the
 		/// resource manager, and it is also what InitMainMenu looks up.
 		/// </summary>
-		private static void EmitSetResult(ImplicitCast functions, NulloBehavior func)
+		private static void EmitSetResult(ImplicitCast functions, TFunctionSpec func)
 		{
 			// Every by-name lookup uses this collection, and FunctionsById is built from its
 			// Values. An entry that is not added here can be found neither by name nor by id.
@@ -598,9 +598,9 @@ namespace FlexCel.Core
 		/// Gets a Function info from its name.
 		/// </summary>
 		/// <param name="fname">Name of the function.</param>
-		internal static NulloBehavior InitMainMenu(string fname)
+		internal static TFunctionSpec InitMainMenu(string fname)
 		{
-			NulloBehavior fi;
+			TFunctionSpec fi;
 			// A miss returns null rather than a placeholder. Only lookups by id fall back to
 			// WithFallback.
 			if (FunctionSpecs.TryGetValue(fname, out fi)) return fi;
@@ -610,11 +610,11 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Creates an array of functions indexed by id from the dictionary for faster retrieval.
 		/// </summary>
-		private static NulloBehavior[] TestSelect()
+		private static TFunctionSpec[] TestSelect()
 		{
 			// Slots for unregistered ids stay null. TestQuantize treats a null slot as not found.
-			NulloBehavior[] ret = new NulloBehavior[DbgEnd];
-			foreach (NulloBehavior func in FunctionSpecs.Values)
+			TFunctionSpec[] ret = new TFunctionSpec[DbgEnd];
+			foreach (TFunctionSpec func in FunctionSpecs.Values)
 			{
 				// A TokenStoreData value outside 0 to 767 throws IndexOutOfRangeException here.
 				// Because this runs inside the static initializer, the whole class then fails to
@@ -631,7 +631,7 @@ namespace FlexCel.Core
 		/// <param name="id">Id of the function to Validate.</param>
 		/// <param name="found">True if the operation succeeded, false otherwise</param>
 		/// <returns>Function information</returns>
-		internal static NulloBehavior TestQuantize(int id, out bool found)
+		internal static TFunctionSpec TestQuantize(int id, out bool found)
 		{
 			// Bit 0x8000 selects the macro table. For example, 32770 (0x8002) strips to index 2,
 			// which is OPEN.LINKS. A negative id such as -1 also has this bit set. It strips to
@@ -647,7 +647,7 @@ namespace FlexCel.Core
 				return null;
 			}
 
-			NulloBehavior ret = FunctionsById[id];
+			TFunctionSpec ret = FunctionsById[id];
 			// A slot inside the range but with no registered function is treated the same as an
 			// out-of-range id.
 			if (ret == null)
@@ -659,7 +659,7 @@ namespace FlexCel.Core
 			return ret;
 		}
 
-		private static NulloBehavior CanSubstitute(int id, out bool found)
+		private static TFunctionSpec CanSubstitute(int id, out bool found)
 		{
 			// The table covers indexes 0 to 808, that is macro ids 32768 to 33576. Anything beyond
 			// that, such as 0x18000 stripping to 0x10000, is not found.
@@ -678,10 +678,10 @@ namespace FlexCel.Core
 		/// A throwing version of TestQuantize. Any id it cannot find, including a missing macro id,
 		/// raises ErrInvalidValue through FlxMessages instead of returning null.
 		/// </summary>
-		internal static NulloBehavior StructComplex(int id)
+		internal static TFunctionSpec StructComplex(int id)
 		{
 			bool found;
-			NulloBehavior fi = TestQuantize(id, out found);
+			TFunctionSpec fi = TestQuantize(id, out found);
 			// The reported range is 0 to DbgEnd - 1, that is 0 to 767, whichever table the id was
 			// looked up in.
 			if (!found) FlxMessages.ThrowException(FlxErr.ErrInvalidValue, "Function id", id, 0, DirtyFlagMap.DbgEnd - 1);
@@ -691,191 +691,191 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Macro commands indexed by id - 0x8000. Ids without a command are null.
 		/// </summary>
-		private static NulloBehavior[] BeginPutBlock()
+		private static TFunctionSpec[] BeginPutBlock()
 		{
 			// The position in this array is the id minus 32768, and every slot, null or not, keeps
 			// that alignment. Inserting or removing a line shifts the id of every later command.
 			// The index comments and each entry's first argument must then be kept equal to 32768
 			// plus the slot position. Macro command names are written directly here and are not
 			// read from the resources.
-			return new NulloBehavior[]
+			return new TFunctionSpec[]
 				{
-					/*32768*/new NulloBehavior(32768, "BEEP", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32769*/new NulloBehavior(32769, "OPEN", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32770*/new NulloBehavior(32770, "OPEN.LINKS", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32771*/new NulloBehavior(32771, "CLOSE.ALL", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32772*/new NulloBehavior(32772, "SAVE", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32773*/new NulloBehavior(32773, "SAVE.AS", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32774*/new NulloBehavior(32774, "FILE.DELETE", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32775*/new NulloBehavior(32775, "PAGE.SETUP", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32776*/new NulloBehavior(32776, "PRINT", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32777*/new NulloBehavior(32777, "PRINTER.SETUP", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32778*/new NulloBehavior(32778, "QUIT", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32779*/new NulloBehavior(32779, "NEW.WINDOW", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32780*/new NulloBehavior(32780, "ARRANGE.ALL", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32781*/new NulloBehavior(32781, "WINDOW.SIZE", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32782*/new NulloBehavior(32782, "WINDOW.MOVE", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32783*/new NulloBehavior(32783, "FULL", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32784*/new NulloBehavior(32784, "CLOSE", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32785*/new NulloBehavior(32785, "RUN", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32768*/new TFunctionSpec(32768, "BEEP", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32769*/new TFunctionSpec(32769, "OPEN", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32770*/new TFunctionSpec(32770, "OPEN.LINKS", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32771*/new TFunctionSpec(32771, "CLOSE.ALL", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32772*/new TFunctionSpec(32772, "SAVE", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32773*/new TFunctionSpec(32773, "SAVE.AS", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32774*/new TFunctionSpec(32774, "FILE.DELETE", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32775*/new TFunctionSpec(32775, "PAGE.SETUP", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32776*/new TFunctionSpec(32776, "PRINT", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32777*/new TFunctionSpec(32777, "PRINTER.SETUP", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32778*/new TFunctionSpec(32778, "QUIT", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32779*/new TFunctionSpec(32779, "NEW.WINDOW", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32780*/new TFunctionSpec(32780, "ARRANGE.ALL", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32781*/new TFunctionSpec(32781, "WINDOW.SIZE", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32782*/new TFunctionSpec(32782, "WINDOW.MOVE", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32783*/new TFunctionSpec(32783, "FULL", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32784*/new TFunctionSpec(32784, "CLOSE", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32785*/new TFunctionSpec(32785, "RUN", 0, 255, true, TFmReturnType.Value, "V"),
 					/*32786*/null,
 					/*32787*/null,
 					/*32788*/null,
 					/*32789*/null,
-					/*32790*/new NulloBehavior(32790, "SET.PRINT.AREA", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32791*/new NulloBehavior(32791, "SET.PRINT.TITLES", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32792*/new NulloBehavior(32792, "SET.PAGE.BREAK", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32793*/new NulloBehavior(32793, "REMOVE.PAGE.BREAK", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32794*/new NulloBehavior(32794, "FONT", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32795*/new NulloBehavior(32795, "DISPLAY", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32796*/new NulloBehavior(32796, "PROTECT.DOCUMENT", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32797*/new NulloBehavior(32797, "PRECISION", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32798*/new NulloBehavior(32798, "A1.R1C1", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32799*/new NulloBehavior(32799, "CALCULATE.NOW", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32800*/new NulloBehavior(32800, "CALCULATION", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32790*/new TFunctionSpec(32790, "SET.PRINT.AREA", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32791*/new TFunctionSpec(32791, "SET.PRINT.TITLES", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32792*/new TFunctionSpec(32792, "SET.PAGE.BREAK", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32793*/new TFunctionSpec(32793, "REMOVE.PAGE.BREAK", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32794*/new TFunctionSpec(32794, "FONT", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32795*/new TFunctionSpec(32795, "DISPLAY", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32796*/new TFunctionSpec(32796, "PROTECT.DOCUMENT", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32797*/new TFunctionSpec(32797, "PRECISION", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32798*/new TFunctionSpec(32798, "A1.R1C1", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32799*/new TFunctionSpec(32799, "CALCULATE.NOW", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32800*/new TFunctionSpec(32800, "CALCULATION", 0, 255, true, TFmReturnType.Value, "V"),
 					/*32801*/null,
-					/*32802*/new NulloBehavior(32802, "DATA.FIND", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32803*/new NulloBehavior(32803, "EXTRACT", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32804*/new NulloBehavior(32804, "DATA.DELETE", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32805*/new NulloBehavior(32805, "SET.DATABASE", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32806*/new NulloBehavior(32806, "SET.CRITERIA", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32807*/new NulloBehavior(32807, "SORT", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32808*/new NulloBehavior(32808, "DATA.SERIES", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32809*/new NulloBehavior(32809, "TABLE", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32810*/new NulloBehavior(32810, "FORMAT.NUMBER", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32811*/new NulloBehavior(32811, "ALIGNMENT", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32812*/new NulloBehavior(32812, "STYLE", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32813*/new NulloBehavior(32813, "BORDER", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32814*/new NulloBehavior(32814, "CELL.PROTECTION", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32815*/new NulloBehavior(32815, "COLUMN.WIDTH", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32816*/new NulloBehavior(32816, "UNDO", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32817*/new NulloBehavior(32817, "CUT", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32818*/new NulloBehavior(32818, "COPY", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32819*/new NulloBehavior(32819, "PASTE", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32820*/new NulloBehavior(32820, "CLEAR", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32821*/new NulloBehavior(32821, "PASTE.SPECIAL", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32822*/new NulloBehavior(32822, "EDIT.DELETE", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32823*/new NulloBehavior(32823, "INSERT", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32824*/new NulloBehavior(32824, "FILL.RIGHT", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32825*/new NulloBehavior(32825, "FILL.DOWN", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32802*/new TFunctionSpec(32802, "DATA.FIND", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32803*/new TFunctionSpec(32803, "EXTRACT", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32804*/new TFunctionSpec(32804, "DATA.DELETE", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32805*/new TFunctionSpec(32805, "SET.DATABASE", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32806*/new TFunctionSpec(32806, "SET.CRITERIA", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32807*/new TFunctionSpec(32807, "SORT", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32808*/new TFunctionSpec(32808, "DATA.SERIES", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32809*/new TFunctionSpec(32809, "TABLE", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32810*/new TFunctionSpec(32810, "FORMAT.NUMBER", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32811*/new TFunctionSpec(32811, "ALIGNMENT", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32812*/new TFunctionSpec(32812, "STYLE", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32813*/new TFunctionSpec(32813, "BORDER", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32814*/new TFunctionSpec(32814, "CELL.PROTECTION", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32815*/new TFunctionSpec(32815, "COLUMN.WIDTH", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32816*/new TFunctionSpec(32816, "UNDO", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32817*/new TFunctionSpec(32817, "CUT", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32818*/new TFunctionSpec(32818, "COPY", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32819*/new TFunctionSpec(32819, "PASTE", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32820*/new TFunctionSpec(32820, "CLEAR", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32821*/new TFunctionSpec(32821, "PASTE.SPECIAL", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32822*/new TFunctionSpec(32822, "EDIT.DELETE", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32823*/new TFunctionSpec(32823, "INSERT", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32824*/new TFunctionSpec(32824, "FILL.RIGHT", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32825*/new TFunctionSpec(32825, "FILL.DOWN", 0, 255, true, TFmReturnType.Value, "V"),
 					/*32826*/null,
 					/*32827*/null,
 					/*32828*/null,
-					/*32829*/new NulloBehavior(32829, "DEFINE.NAME", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32830*/new NulloBehavior(32830, "CREATE.NAMES", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32831*/new NulloBehavior(32831, "FORMULA.GOTO", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32832*/new NulloBehavior(32832, "FORMULA.FIND", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32833*/new NulloBehavior(32833, "SELECT.LAST.CELL", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32834*/new NulloBehavior(32834, "SHOW.ACTIVE.CELL", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32835*/new NulloBehavior(32835, "GALLERY.AREA", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32836*/new NulloBehavior(32836, "GALLERY.BAR", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32837*/new NulloBehavior(32837, "GALLERY.COLUMN", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32838*/new NulloBehavior(32838, "GALLERY.LINE", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32839*/new NulloBehavior(32839, "GALLERY.PIE", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32840*/new NulloBehavior(32840, "GALLERY.SCATTER", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32841*/new NulloBehavior(32841, "COMBINATION", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32842*/new NulloBehavior(32842, "PREFERRED", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32843*/new NulloBehavior(32843, "ADD.OVERLAY", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32844*/new NulloBehavior(32844, "GRIDLINES", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32845*/new NulloBehavior(32845, "SET.PREFERRED", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32846*/new NulloBehavior(32846, "AXES", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32847*/new NulloBehavior(32847, "LEGEND", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32848*/new NulloBehavior(32848, "ATTACH.TEXT", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32849*/new NulloBehavior(32849, "ADD.ARROW", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32850*/new NulloBehavior(32850, "SELECT.CHART", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32851*/new NulloBehavior(32851, "SELECT.PLOT.AREA", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32852*/new NulloBehavior(32852, "PATTERNS", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32853*/new NulloBehavior(32853, "MAIN.CHART", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32854*/new NulloBehavior(32854, "OVERLAY", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32855*/new NulloBehavior(32855, "SCALE", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32856*/new NulloBehavior(32856, "FORMAT.LEGEND", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32857*/new NulloBehavior(32857, "FORMAT.TEXT", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32858*/new NulloBehavior(32858, "EDIT.REPEAT", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32859*/new NulloBehavior(32859, "PARSE", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32860*/new NulloBehavior(32860, "JUSTIFY", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32861*/new NulloBehavior(32861, "HIDE", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32862*/new NulloBehavior(32862, "UNHIDE", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32863*/new NulloBehavior(32863, "WORKSPACE ", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32864*/new NulloBehavior(32864, "FORMULA", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32865*/new NulloBehavior(32865, "FORMULA.FILL", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32866*/new NulloBehavior(32866, "FORMULA.ARRAY", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32867*/new NulloBehavior(32867, "DATA.FIND.NEXT", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32868*/new NulloBehavior(32868, "DATA.FIND.PREV", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32869*/new NulloBehavior(32869, "FORMULA.FIND.NEXT", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32870*/new NulloBehavior(32870, "FORMULA.FIND.PREV", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32871*/new NulloBehavior(32871, "ACTIVATE", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32872*/new NulloBehavior(32872, "ACTIVATE.NEXT", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32873*/new NulloBehavior(32873, "ACTIVATE.PREV", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32874*/new NulloBehavior(32874, "UNLOCKED.NEXT", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32875*/new NulloBehavior(32875, "UNLOCKED.PREV", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32876*/new NulloBehavior(32876, "COPY.PICTURE", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32877*/new NulloBehavior(32877, "SELECT", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32878*/new NulloBehavior(32878, "DELETE.NAME", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32879*/new NulloBehavior(32879, "DELETE.FORMAT", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32880*/new NulloBehavior(32880, "VLINE", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32881*/new NulloBehavior(32881, "HLINE", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32882*/new NulloBehavior(32882, "VPAGE", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32883*/new NulloBehavior(32883, "HPAGE", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32884*/new NulloBehavior(32884, "VSCROLL", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32885*/new NulloBehavior(32885, "HSCROLL", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32886*/new NulloBehavior(32886, "ALERT", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32887*/new NulloBehavior(32887, "NEW", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32888*/new NulloBehavior(32888, "CANCEL.COPY", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32889*/new NulloBehavior(32889, "SHOW.CLIPBOARD", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32890*/new NulloBehavior(32890, "MESSAGE", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32829*/new TFunctionSpec(32829, "DEFINE.NAME", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32830*/new TFunctionSpec(32830, "CREATE.NAMES", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32831*/new TFunctionSpec(32831, "FORMULA.GOTO", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32832*/new TFunctionSpec(32832, "FORMULA.FIND", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32833*/new TFunctionSpec(32833, "SELECT.LAST.CELL", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32834*/new TFunctionSpec(32834, "SHOW.ACTIVE.CELL", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32835*/new TFunctionSpec(32835, "GALLERY.AREA", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32836*/new TFunctionSpec(32836, "GALLERY.BAR", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32837*/new TFunctionSpec(32837, "GALLERY.COLUMN", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32838*/new TFunctionSpec(32838, "GALLERY.LINE", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32839*/new TFunctionSpec(32839, "GALLERY.PIE", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32840*/new TFunctionSpec(32840, "GALLERY.SCATTER", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32841*/new TFunctionSpec(32841, "COMBINATION", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32842*/new TFunctionSpec(32842, "PREFERRED", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32843*/new TFunctionSpec(32843, "ADD.OVERLAY", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32844*/new TFunctionSpec(32844, "GRIDLINES", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32845*/new TFunctionSpec(32845, "SET.PREFERRED", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32846*/new TFunctionSpec(32846, "AXES", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32847*/new TFunctionSpec(32847, "LEGEND", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32848*/new TFunctionSpec(32848, "ATTACH.TEXT", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32849*/new TFunctionSpec(32849, "ADD.ARROW", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32850*/new TFunctionSpec(32850, "SELECT.CHART", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32851*/new TFunctionSpec(32851, "SELECT.PLOT.AREA", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32852*/new TFunctionSpec(32852, "PATTERNS", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32853*/new TFunctionSpec(32853, "MAIN.CHART", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32854*/new TFunctionSpec(32854, "OVERLAY", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32855*/new TFunctionSpec(32855, "SCALE", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32856*/new TFunctionSpec(32856, "FORMAT.LEGEND", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32857*/new TFunctionSpec(32857, "FORMAT.TEXT", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32858*/new TFunctionSpec(32858, "EDIT.REPEAT", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32859*/new TFunctionSpec(32859, "PARSE", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32860*/new TFunctionSpec(32860, "JUSTIFY", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32861*/new TFunctionSpec(32861, "HIDE", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32862*/new TFunctionSpec(32862, "UNHIDE", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32863*/new TFunctionSpec(32863, "WORKSPACE ", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32864*/new TFunctionSpec(32864, "FORMULA", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32865*/new TFunctionSpec(32865, "FORMULA.FILL", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32866*/new TFunctionSpec(32866, "FORMULA.ARRAY", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32867*/new TFunctionSpec(32867, "DATA.FIND.NEXT", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32868*/new TFunctionSpec(32868, "DATA.FIND.PREV", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32869*/new TFunctionSpec(32869, "FORMULA.FIND.NEXT", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32870*/new TFunctionSpec(32870, "FORMULA.FIND.PREV", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32871*/new TFunctionSpec(32871, "ACTIVATE", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32872*/new TFunctionSpec(32872, "ACTIVATE.NEXT", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32873*/new TFunctionSpec(32873, "ACTIVATE.PREV", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32874*/new TFunctionSpec(32874, "UNLOCKED.NEXT", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32875*/new TFunctionSpec(32875, "UNLOCKED.PREV", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32876*/new TFunctionSpec(32876, "COPY.PICTURE", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32877*/new TFunctionSpec(32877, "SELECT", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32878*/new TFunctionSpec(32878, "DELETE.NAME", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32879*/new TFunctionSpec(32879, "DELETE.FORMAT", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32880*/new TFunctionSpec(32880, "VLINE", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32881*/new TFunctionSpec(32881, "HLINE", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32882*/new TFunctionSpec(32882, "VPAGE", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32883*/new TFunctionSpec(32883, "HPAGE", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32884*/new TFunctionSpec(32884, "VSCROLL", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32885*/new TFunctionSpec(32885, "HSCROLL", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32886*/new TFunctionSpec(32886, "ALERT", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32887*/new TFunctionSpec(32887, "NEW", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32888*/new TFunctionSpec(32888, "CANCEL.COPY", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32889*/new TFunctionSpec(32889, "SHOW.CLIPBOARD", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32890*/new TFunctionSpec(32890, "MESSAGE", 0, 255, true, TFmReturnType.Value, "V"),
 					/*32891*/null,
-					/*32892*/new NulloBehavior(32892, "PASTE.LINK", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32893*/new NulloBehavior(32893, "APP.ACTIVATE", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32894*/new NulloBehavior(32894, "DELETE.ARROW ", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32895*/new NulloBehavior(32895, "ROW.HEIGHT", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32896*/new NulloBehavior(32896, "FORMAT.MOVE", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32897*/new NulloBehavior(32897, "FORMAT.SIZE", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32898*/new NulloBehavior(32898, "FORMULA.REPLACE", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32899*/new NulloBehavior(32899, "SEND.KEYS", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32900*/new NulloBehavior(32900, "SELECT.SPECIAL", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32901*/new NulloBehavior(32901, "APPLY.NAMES", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32902*/new NulloBehavior(32902, "REPLACE.FONT", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32903*/new NulloBehavior(32903, "FREEZE.PANES", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32904*/new NulloBehavior(32904, "SHOW.INFO", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32905*/new NulloBehavior(32905, "SPLIT", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32906*/new NulloBehavior(32906, "ON.WINDOW", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32907*/new NulloBehavior(32907, "ON.DATA", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32908*/new NulloBehavior(32908, "DISABLE.INPUT", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32892*/new TFunctionSpec(32892, "PASTE.LINK", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32893*/new TFunctionSpec(32893, "APP.ACTIVATE", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32894*/new TFunctionSpec(32894, "DELETE.ARROW ", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32895*/new TFunctionSpec(32895, "ROW.HEIGHT", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32896*/new TFunctionSpec(32896, "FORMAT.MOVE", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32897*/new TFunctionSpec(32897, "FORMAT.SIZE", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32898*/new TFunctionSpec(32898, "FORMULA.REPLACE", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32899*/new TFunctionSpec(32899, "SEND.KEYS", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32900*/new TFunctionSpec(32900, "SELECT.SPECIAL", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32901*/new TFunctionSpec(32901, "APPLY.NAMES", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32902*/new TFunctionSpec(32902, "REPLACE.FONT", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32903*/new TFunctionSpec(32903, "FREEZE.PANES", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32904*/new TFunctionSpec(32904, "SHOW.INFO", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32905*/new TFunctionSpec(32905, "SPLIT", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32906*/new TFunctionSpec(32906, "ON.WINDOW", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32907*/new TFunctionSpec(32907, "ON.DATA", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32908*/new TFunctionSpec(32908, "DISABLE.INPUT", 0, 255, true, TFmReturnType.Value, "V"),
 					/*32909*/null,
-					/*32910*/new NulloBehavior(32910, "OUTLINE", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32911*/new NulloBehavior(32911, "LIST.NAMES", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32912*/new NulloBehavior(32912, "FILE.CLOSE", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32913*/new NulloBehavior(32913, "SAVE.WORKBOOK", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32914*/new NulloBehavior(32914, "DATA.FORM", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32915*/new NulloBehavior(32915, "COPY.CHART", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32916*/new NulloBehavior(32916, "ON.TIME", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32917*/new NulloBehavior(32917, "WAIT", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32918*/new NulloBehavior(32918, "FORMAT.FONT", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32919*/new NulloBehavior(32919, "FILL.UP", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32920*/new NulloBehavior(32920, "FILL.LEFT", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32921*/new NulloBehavior(32921, "DELETE.OVERLAY", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32910*/new TFunctionSpec(32910, "OUTLINE", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32911*/new TFunctionSpec(32911, "LIST.NAMES", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32912*/new TFunctionSpec(32912, "FILE.CLOSE", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32913*/new TFunctionSpec(32913, "SAVE.WORKBOOK", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32914*/new TFunctionSpec(32914, "DATA.FORM", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32915*/new TFunctionSpec(32915, "COPY.CHART", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32916*/new TFunctionSpec(32916, "ON.TIME", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32917*/new TFunctionSpec(32917, "WAIT", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32918*/new TFunctionSpec(32918, "FORMAT.FONT", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32919*/new TFunctionSpec(32919, "FILL.UP", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32920*/new TFunctionSpec(32920, "FILL.LEFT", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32921*/new TFunctionSpec(32921, "DELETE.OVERLAY", 0, 255, true, TFmReturnType.Value, "V"),
 					/*32922*/null,
-					/*32923*/new NulloBehavior(32923, "SHORT.MENUS", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32923*/new TFunctionSpec(32923, "SHORT.MENUS", 0, 255, true, TFmReturnType.Value, "V"),
 					/*32924*/null,
 					/*32925*/null,
 					/*32926*/null,
-					/*32927*/new NulloBehavior(32927, "SET.UPDATE.STATUS", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32927*/new TFunctionSpec(32927, "SET.UPDATE.STATUS", 0, 255, true, TFmReturnType.Value, "V"),
 					/*32928*/null,
-					/*32929*/new NulloBehavior(32929, "COLOR.PALETTE", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32930*/new NulloBehavior(32930, "DELETE.STYLE", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32931*/new NulloBehavior(32931, "WINDOW.RESTORE", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32932*/new NulloBehavior(32932, "WINDOW.MAXIMIZE", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32929*/new TFunctionSpec(32929, "COLOR.PALETTE", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32930*/new TFunctionSpec(32930, "DELETE.STYLE", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32931*/new TFunctionSpec(32931, "WINDOW.RESTORE", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32932*/new TFunctionSpec(32932, "WINDOW.MAXIMIZE", 0, 255, true, TFmReturnType.Value, "V"),
 					/*32933*/null,
-					/*32934*/new NulloBehavior(32934, "CHANGE.LINK", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32935*/new NulloBehavior(32935, "CALCULATE.DOCUMENT", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32936*/new NulloBehavior(32936, "ON.KEY", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32937*/new NulloBehavior(32937, "APP.RESTORE", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32938*/new NulloBehavior(32938, "APP.MOVE", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32939*/new NulloBehavior(32939, "APP.SIZE", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32940*/new NulloBehavior(32940, "APP.MINIMIZE", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32941*/new NulloBehavior(32941, "APP.MAXIMIZE", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32942*/new NulloBehavior(32942, "BRING.TO.FRONT", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32943*/new NulloBehavior(32943, "SEND.TO.BACK", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32934*/new TFunctionSpec(32934, "CHANGE.LINK", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32935*/new TFunctionSpec(32935, "CALCULATE.DOCUMENT", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32936*/new TFunctionSpec(32936, "ON.KEY", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32937*/new TFunctionSpec(32937, "APP.RESTORE", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32938*/new TFunctionSpec(32938, "APP.MOVE", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32939*/new TFunctionSpec(32939, "APP.SIZE", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32940*/new TFunctionSpec(32940, "APP.MINIMIZE", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32941*/new TFunctionSpec(32941, "APP.MAXIMIZE", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32942*/new TFunctionSpec(32942, "BRING.TO.FRONT", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32943*/new TFunctionSpec(32943, "SEND.TO.BACK", 0, 255, true, TFmReturnType.Value, "V"),
 					/*32944*/null,
 					/*32945*/null,
 					/*32946*/null,
@@ -885,51 +885,51 @@ namespace FlexCel.Core
 					/*32950*/null,
 					/*32951*/null,
 					/*32952*/null,
-					/*32953*/new NulloBehavior(32953, "MAIN.CHART.TYPE", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32954*/new NulloBehavior(32954, "OVERLAY.CHART.TYPE", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32955*/new NulloBehavior(32955, "SELECT.END", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32956*/new NulloBehavior(32956, "OPEN.MAIL", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32957*/new NulloBehavior(32957, "SEND.MAIL", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32958*/new NulloBehavior(32958, "STANDARD.FONT", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32959*/new NulloBehavior(32959, "CONSOLIDATE", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32960*/new NulloBehavior(32960, "SORT.SPECIAL", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32961*/new NulloBehavior(32961, "GALLERY.3D.AREA", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32962*/new NulloBehavior(32962, "GALLERY.3D.COLUMN", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32963*/new NulloBehavior(32963, "GALLERY.3D.LINE", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32964*/new NulloBehavior(32964, "GALLERY.3D.PIE", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32965*/new NulloBehavior(32965, "VIEW.3D", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32966*/new NulloBehavior(32966, "GOAL.SEEK", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32967*/new NulloBehavior(32967, "WORKGROUP", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32968*/new NulloBehavior(32968, "FILL.GROUP", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32969*/new NulloBehavior(32969, "UPDATE.LINK", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32970*/new NulloBehavior(32970, "PROMOTE", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32971*/new NulloBehavior(32971, "DEMOTE", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32972*/new NulloBehavior(32972, "SHOW.DETAIL", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32953*/new TFunctionSpec(32953, "MAIN.CHART.TYPE", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32954*/new TFunctionSpec(32954, "OVERLAY.CHART.TYPE", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32955*/new TFunctionSpec(32955, "SELECT.END", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32956*/new TFunctionSpec(32956, "OPEN.MAIL", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32957*/new TFunctionSpec(32957, "SEND.MAIL", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32958*/new TFunctionSpec(32958, "STANDARD.FONT", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32959*/new TFunctionSpec(32959, "CONSOLIDATE", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32960*/new TFunctionSpec(32960, "SORT.SPECIAL", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32961*/new TFunctionSpec(32961, "GALLERY.3D.AREA", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32962*/new TFunctionSpec(32962, "GALLERY.3D.COLUMN", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32963*/new TFunctionSpec(32963, "GALLERY.3D.LINE", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32964*/new TFunctionSpec(32964, "GALLERY.3D.PIE", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32965*/new TFunctionSpec(32965, "VIEW.3D", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32966*/new TFunctionSpec(32966, "GOAL.SEEK", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32967*/new TFunctionSpec(32967, "WORKGROUP", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32968*/new TFunctionSpec(32968, "FILL.GROUP", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32969*/new TFunctionSpec(32969, "UPDATE.LINK", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32970*/new TFunctionSpec(32970, "PROMOTE", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32971*/new TFunctionSpec(32971, "DEMOTE", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32972*/new TFunctionSpec(32972, "SHOW.DETAIL", 0, 255, true, TFmReturnType.Value, "V"),
 					/*32973*/null,
-					/*32974*/new NulloBehavior(32974, "UNGROUP", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32975*/new NulloBehavior(32975, "OBJECT.PROPERTIES", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32976*/new NulloBehavior(32976, "SAVE.NEW.OBJECT", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32977*/new NulloBehavior(32977, "SHARE", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32978*/new NulloBehavior(32978, "SHARE.NAME", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32979*/new NulloBehavior(32979, "DUPLICATE", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32980*/new NulloBehavior(32980, "APPLY.STYLE", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32981*/new NulloBehavior(32981, "ASSIGN.TO.OBJECT", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32982*/new NulloBehavior(32982, "OBJECT.PROTECTION", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32983*/new NulloBehavior(32983, "HIDE.OBJECT", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32984*/new NulloBehavior(32984, "SET.EXTRACT", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32985*/new NulloBehavior(32985, "CREATE.PUBLISHER", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32986*/new NulloBehavior(32986, "SUBSCRIBE.TO", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32987*/new NulloBehavior(32987, "ATTRIBUTES", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32988*/new NulloBehavior(32988, "SHOW.TOOLBAR", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32974*/new TFunctionSpec(32974, "UNGROUP", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32975*/new TFunctionSpec(32975, "OBJECT.PROPERTIES", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32976*/new TFunctionSpec(32976, "SAVE.NEW.OBJECT", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32977*/new TFunctionSpec(32977, "SHARE", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32978*/new TFunctionSpec(32978, "SHARE.NAME", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32979*/new TFunctionSpec(32979, "DUPLICATE", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32980*/new TFunctionSpec(32980, "APPLY.STYLE", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32981*/new TFunctionSpec(32981, "ASSIGN.TO.OBJECT", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32982*/new TFunctionSpec(32982, "OBJECT.PROTECTION", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32983*/new TFunctionSpec(32983, "HIDE.OBJECT", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32984*/new TFunctionSpec(32984, "SET.EXTRACT", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32985*/new TFunctionSpec(32985, "CREATE.PUBLISHER", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32986*/new TFunctionSpec(32986, "SUBSCRIBE.TO", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32987*/new TFunctionSpec(32987, "ATTRIBUTES", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32988*/new TFunctionSpec(32988, "SHOW.TOOLBAR", 0, 255, true, TFmReturnType.Value, "V"),
 					/*32989*/null,
-					/*32990*/new NulloBehavior(32990, "PRINT.PREVIEW", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32991*/new NulloBehavior(32991, "EDIT.COLOR", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32992*/new NulloBehavior(32992, "SHOW.LEVELS", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32993*/new NulloBehavior(32993, "FORMAT.MAIN", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32994*/new NulloBehavior(32994, "FORMAT.OVERLAY", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32995*/new NulloBehavior(32995, "ON.RECALC", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32996*/new NulloBehavior(32996, "EDIT.SERIES", 0, 255, true, TFmReturnType.Value, "V"),
-					/*32997*/new NulloBehavior(32997, "DEFINE.STYLE", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32990*/new TFunctionSpec(32990, "PRINT.PREVIEW", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32991*/new TFunctionSpec(32991, "EDIT.COLOR", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32992*/new TFunctionSpec(32992, "SHOW.LEVELS", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32993*/new TFunctionSpec(32993, "FORMAT.MAIN", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32994*/new TFunctionSpec(32994, "FORMAT.OVERLAY", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32995*/new TFunctionSpec(32995, "ON.RECALC", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32996*/new TFunctionSpec(32996, "EDIT.SERIES", 0, 255, true, TFmReturnType.Value, "V"),
+					/*32997*/new TFunctionSpec(32997, "DEFINE.STYLE", 0, 255, true, TFmReturnType.Value, "V"),
 					/*32998*/null,
 					/*32999*/null,
 					/*33000*/null,
@@ -940,123 +940,123 @@ namespace FlexCel.Core
 					/*33005*/null,
 					/*33006*/null,
 					/*33007*/null,
-					/*33008*/new NulloBehavior(33008, "LINE.PRINT", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33008*/new TFunctionSpec(33008, "LINE.PRINT", 0, 255, true, TFmReturnType.Value, "V"),
 					/*33009*/null,
 					/*33010*/null,
-					/*33011*/new NulloBehavior(33011, "ENTER.DATA", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33011*/new TFunctionSpec(33011, "ENTER.DATA", 0, 255, true, TFmReturnType.Value, "V"),
 					/*33012*/null,
 					/*33013*/null,
 					/*33014*/null,
 					/*33015*/null,
 					/*33016*/null,
-					/*33017*/new NulloBehavior(33017, "GALLERY.RADAR", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33018*/new NulloBehavior(33018, "MERGE.STYLES", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33019*/new NulloBehavior(33019, "EDITION.OPTIONS", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33020*/new NulloBehavior(33020, "PASTE.PICTURE", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33021*/new NulloBehavior(33021, "PASTE.PICTURE.LINK", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33022*/new NulloBehavior(33022, "SPELLING", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33017*/new TFunctionSpec(33017, "GALLERY.RADAR", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33018*/new TFunctionSpec(33018, "MERGE.STYLES", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33019*/new TFunctionSpec(33019, "EDITION.OPTIONS", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33020*/new TFunctionSpec(33020, "PASTE.PICTURE", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33021*/new TFunctionSpec(33021, "PASTE.PICTURE.LINK", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33022*/new TFunctionSpec(33022, "SPELLING", 0, 255, true, TFmReturnType.Value, "V"),
 					/*33023*/null,
-					/*33024*/new NulloBehavior(33024, "ZOOM", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33024*/new TFunctionSpec(33024, "ZOOM", 0, 255, true, TFmReturnType.Value, "V"),
 					/*33025*/null,
 					/*33026*/null,
-					/*33027*/new NulloBehavior(33027, "INSERT.OBJECT", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33028*/new NulloBehavior(33028, "WINDOW.MINIMIZE", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33027*/new TFunctionSpec(33027, "INSERT.OBJECT", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33028*/new TFunctionSpec(33028, "WINDOW.MINIMIZE", 0, 255, true, TFmReturnType.Value, "V"),
 					/*33029*/null,
 					/*33030*/null,
 					/*33031*/null,
 					/*33032*/null,
-					/*33033*/new NulloBehavior(33033, "SOUND.NOTE", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33034*/new NulloBehavior(33034, "SOUND.PLAY", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33035*/new NulloBehavior(33035, "FORMAT.SHAPE", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33036*/new NulloBehavior(33036, "EXTEND.POLYGON", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33037*/new NulloBehavior(33037, "FORMAT.AUTO", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33033*/new TFunctionSpec(33033, "SOUND.NOTE", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33034*/new TFunctionSpec(33034, "SOUND.PLAY", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33035*/new TFunctionSpec(33035, "FORMAT.SHAPE", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33036*/new TFunctionSpec(33036, "EXTEND.POLYGON", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33037*/new TFunctionSpec(33037, "FORMAT.AUTO", 0, 255, true, TFmReturnType.Value, "V"),
 					/*33038*/null,
 					/*33039*/null,
-					/*33040*/new NulloBehavior(33040, "GALLERY.3D.BAR", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33041*/new NulloBehavior(33041, "GALLERY.3D.SURFACE", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33042*/new NulloBehavior(33042, "FILL.AUTO", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33040*/new TFunctionSpec(33040, "GALLERY.3D.BAR", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33041*/new TFunctionSpec(33041, "GALLERY.3D.SURFACE", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33042*/new TFunctionSpec(33042, "FILL.AUTO", 0, 255, true, TFmReturnType.Value, "V"),
 					/*33043*/null,
-					/*33044*/new NulloBehavior(33044, "CUSTOMIZE.TOOLBAR", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33045*/new NulloBehavior(33045, "ADD.TOOL", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33046*/new NulloBehavior(33046, "EDIT.OBJECT", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33047*/new NulloBehavior(33047, "ON.DOUBLECLICK", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33048*/new NulloBehavior(33048, "ON.ENTRY", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33049*/new NulloBehavior(33049, "WORKBOOK.ADD", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33050*/new NulloBehavior(33050, "WORKBOOK.MOVE", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33051*/new NulloBehavior(33051, "WORKBOOK.COPY", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33052*/new NulloBehavior(33052, "WORKBOOK.OPTIONS", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33053*/new NulloBehavior(33053, "SAVE.WORKSPACE", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33044*/new TFunctionSpec(33044, "CUSTOMIZE.TOOLBAR", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33045*/new TFunctionSpec(33045, "ADD.TOOL", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33046*/new TFunctionSpec(33046, "EDIT.OBJECT", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33047*/new TFunctionSpec(33047, "ON.DOUBLECLICK", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33048*/new TFunctionSpec(33048, "ON.ENTRY", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33049*/new TFunctionSpec(33049, "WORKBOOK.ADD", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33050*/new TFunctionSpec(33050, "WORKBOOK.MOVE", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33051*/new TFunctionSpec(33051, "WORKBOOK.COPY", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33052*/new TFunctionSpec(33052, "WORKBOOK.OPTIONS", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33053*/new TFunctionSpec(33053, "SAVE.WORKSPACE", 0, 255, true, TFmReturnType.Value, "V"),
 					/*33054*/null,
 					/*33055*/null,
-					/*33056*/new NulloBehavior(33056, "CHART.WIZARD", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33057*/new NulloBehavior(33057, "DELETE.TOOL", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33058*/new NulloBehavior(33058, "MOVE.TOOL", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33059*/new NulloBehavior(33059, "WORKBOOK.SELECT", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33060*/new NulloBehavior(33060, "WORKBOOK.ACTIVATE", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33061*/new NulloBehavior(33061, "ASSIGN.TO.TOOL", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33056*/new TFunctionSpec(33056, "CHART.WIZARD", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33057*/new TFunctionSpec(33057, "DELETE.TOOL", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33058*/new TFunctionSpec(33058, "MOVE.TOOL", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33059*/new TFunctionSpec(33059, "WORKBOOK.SELECT", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33060*/new TFunctionSpec(33060, "WORKBOOK.ACTIVATE", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33061*/new TFunctionSpec(33061, "ASSIGN.TO.TOOL", 0, 255, true, TFmReturnType.Value, "V"),
 					/*33062*/null,
-					/*33063*/new NulloBehavior(33063, "COPY.TOOL", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33064*/new NulloBehavior(33064, "RESET.TOOL", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33065*/new NulloBehavior(33065, "CONSTRAIN.NUMERIC", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33066*/new NulloBehavior(33066, "PASTE.TOOL", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33063*/new TFunctionSpec(33063, "COPY.TOOL", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33064*/new TFunctionSpec(33064, "RESET.TOOL", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33065*/new TFunctionSpec(33065, "CONSTRAIN.NUMERIC", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33066*/new TFunctionSpec(33066, "PASTE.TOOL", 0, 255, true, TFmReturnType.Value, "V"),
 					/*33067*/null,
 					/*33068*/null,
 					/*33069*/null,
-					/*33070*/new NulloBehavior(33070, "WORKBOOK.NEW", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33070*/new TFunctionSpec(33070, "WORKBOOK.NEW", 0, 255, true, TFmReturnType.Value, "V"),
 					/*33071*/null,
 					/*33072*/null,
-					/*33073*/new NulloBehavior(33073, "SCENARIO.CELLS", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33074*/new NulloBehavior(33074, "SCENARIO.DELETE", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33075*/new NulloBehavior(33075, "SCENARIO.ADD", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33076*/new NulloBehavior(33076, "SCENARIO.EDIT", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33077*/new NulloBehavior(33077, "SCENARIO.SHOW", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33078*/new NulloBehavior(33078, "SCENARIO.SHOW.NEXT", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33079*/new NulloBehavior(33079, "SCENARIO.SUMMARY", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33080*/new NulloBehavior(33080, "PIVOT.TABLE.WIZARD", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33081*/new NulloBehavior(33081, "PIVOT.FIELD.PROPERTIES ", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33082*/new NulloBehavior(33082, "PIVOT.FIELD", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33083*/new NulloBehavior(33083, "PIVOT.ITEM", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33084*/new NulloBehavior(33084, "PIVOT.ADD.FIELDS", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33073*/new TFunctionSpec(33073, "SCENARIO.CELLS", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33074*/new TFunctionSpec(33074, "SCENARIO.DELETE", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33075*/new TFunctionSpec(33075, "SCENARIO.ADD", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33076*/new TFunctionSpec(33076, "SCENARIO.EDIT", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33077*/new TFunctionSpec(33077, "SCENARIO.SHOW", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33078*/new TFunctionSpec(33078, "SCENARIO.SHOW.NEXT", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33079*/new TFunctionSpec(33079, "SCENARIO.SUMMARY", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33080*/new TFunctionSpec(33080, "PIVOT.TABLE.WIZARD", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33081*/new TFunctionSpec(33081, "PIVOT.FIELD.PROPERTIES ", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33082*/new TFunctionSpec(33082, "PIVOT.FIELD", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33083*/new TFunctionSpec(33083, "PIVOT.ITEM", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33084*/new TFunctionSpec(33084, "PIVOT.ADD.FIELDS", 0, 255, true, TFmReturnType.Value, "V"),
 					/*33085*/null,
-					/*33086*/new NulloBehavior(33086, "OPTIONS.CALCULATION", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33087*/new NulloBehavior(33087, "OPTIONS.EDIT", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33088*/new NulloBehavior(33088, "OPTIONS.VIEW", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33089*/new NulloBehavior(33089, "ADDIN.MANAGER", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33090*/new NulloBehavior(33090, "MENU.EDITOR", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33091*/new NulloBehavior(33091, "ATTACH.TOOLBARS", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33092*/new NulloBehavior(33092, "VBAActivate", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33093*/new NulloBehavior(33093, "OPTIONS.CHART", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33086*/new TFunctionSpec(33086, "OPTIONS.CALCULATION", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33087*/new TFunctionSpec(33087, "OPTIONS.EDIT", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33088*/new TFunctionSpec(33088, "OPTIONS.VIEW", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33089*/new TFunctionSpec(33089, "ADDIN.MANAGER", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33090*/new TFunctionSpec(33090, "MENU.EDITOR", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33091*/new TFunctionSpec(33091, "ATTACH.TOOLBARS", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33092*/new TFunctionSpec(33092, "VBAActivate", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33093*/new TFunctionSpec(33093, "OPTIONS.CHART", 0, 255, true, TFmReturnType.Value, "V"),
 					/*33094*/null,
 					/*33095*/null,
-					/*33096*/new NulloBehavior(33096, "VBA.INSERT.FILE", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33096*/new TFunctionSpec(33096, "VBA.INSERT.FILE", 0, 255, true, TFmReturnType.Value, "V"),
 					/*33097*/null,
-					/*33098*/new NulloBehavior(33098, "VBA.PROCEDURE.DEFINITION", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33098*/new TFunctionSpec(33098, "VBA.PROCEDURE.DEFINITION", 0, 255, true, TFmReturnType.Value, "V"),
 					/*33099*/null,
 					/*33100*/null,
 					/*33101*/null,
 					/*33102*/null,
 					/*33103*/null,
-					/*33104*/new NulloBehavior(33104, "ROUTING.SLIP", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33104*/new TFunctionSpec(33104, "ROUTING.SLIP", 0, 255, true, TFmReturnType.Value, "V"),
 					/*33105*/null,
-					/*33106*/new NulloBehavior(33106, "ROUTE.DOCUMENT ", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33107*/new NulloBehavior(33107, "MAIL.LOGON", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33106*/new TFunctionSpec(33106, "ROUTE.DOCUMENT ", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33107*/new TFunctionSpec(33107, "MAIL.LOGON", 0, 255, true, TFmReturnType.Value, "V"),
 					/*33108*/null,
 					/*33109*/null,
-					/*33110*/new NulloBehavior(33110, "INSERT.PICTURE", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33111*/new NulloBehavior(33111, "EDIT.TOOL", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33112*/new NulloBehavior(33112, "GALLERY.DOUGHNUT", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33110*/new TFunctionSpec(33110, "INSERT.PICTURE", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33111*/new TFunctionSpec(33111, "EDIT.TOOL", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33112*/new TFunctionSpec(33112, "GALLERY.DOUGHNUT", 0, 255, true, TFmReturnType.Value, "V"),
 					/*33113*/null,
 					/*33114*/null,
 					/*33115*/null,
 					/*33116*/null,
 					/*33117*/null,
-					/*33118*/new NulloBehavior(33118, "CHART.TREND", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33118*/new TFunctionSpec(33118, "CHART.TREND", 0, 255, true, TFmReturnType.Value, "V"),
 					/*33119*/null,
-					/*33120*/new NulloBehavior(33120, "PIVOT.ITEM.PROPERTIES", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33120*/new TFunctionSpec(33120, "PIVOT.ITEM.PROPERTIES", 0, 255, true, TFmReturnType.Value, "V"),
 					/*33121*/null,
-					/*33122*/new NulloBehavior(33122, "WORKBOOK.INSERT", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33123*/new NulloBehavior(33123, "OPTIONS.TRANSITION", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33124*/new NulloBehavior(33124, "OPTIONS.GENERAL", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33122*/new TFunctionSpec(33122, "WORKBOOK.INSERT", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33123*/new TFunctionSpec(33123, "OPTIONS.TRANSITION", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33124*/new TFunctionSpec(33124, "OPTIONS.GENERAL", 0, 255, true, TFmReturnType.Value, "V"),
 					/*33125*/null,
 					/*33126*/null,
 					/*33127*/null,
@@ -1070,37 +1070,37 @@ namespace FlexCel.Core
 					/*33135*/null,
 					/*33136*/null,
 					/*33137*/null,
-					/*33138*/new NulloBehavior(33138, "FILTER.ADVANCED", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33138*/new TFunctionSpec(33138, "FILTER.ADVANCED", 0, 255, true, TFmReturnType.Value, "V"),
 					/*33139*/null,
 					/*33140*/null,
-					/*33141*/new NulloBehavior(33141, "MAIL.ADD.MAILER", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33142*/new NulloBehavior(33142, "MAIL.DELETE.MAILER", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33143*/new NulloBehavior(33143, "MAIL.REPLY", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33144*/new NulloBehavior(33144, "MAIL.REPLY.ALL", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33145*/new NulloBehavior(33145, "MAIL.FORWARD", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33146*/new NulloBehavior(33146, "MAIL.NEXT.LETTER", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33147*/new NulloBehavior(33147, "DATA.LABEL", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33148*/new NulloBehavior(33148, "INSERT.TITLE", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33149*/new NulloBehavior(33149, "FONT.PROPERTIES", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33150*/new NulloBehavior(33150, "MACRO.OPTIONS", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33151*/new NulloBehavior(33151, "WORKBOOK.HIDE", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33152*/new NulloBehavior(33152, "WORKBOOK.UNHIDE", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33153*/new NulloBehavior(33153, "WORKBOOK.DELETE", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33154*/new NulloBehavior(33154, "WORKBOOK.NAME", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33141*/new TFunctionSpec(33141, "MAIL.ADD.MAILER", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33142*/new TFunctionSpec(33142, "MAIL.DELETE.MAILER", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33143*/new TFunctionSpec(33143, "MAIL.REPLY", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33144*/new TFunctionSpec(33144, "MAIL.REPLY.ALL", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33145*/new TFunctionSpec(33145, "MAIL.FORWARD", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33146*/new TFunctionSpec(33146, "MAIL.NEXT.LETTER", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33147*/new TFunctionSpec(33147, "DATA.LABEL", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33148*/new TFunctionSpec(33148, "INSERT.TITLE", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33149*/new TFunctionSpec(33149, "FONT.PROPERTIES", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33150*/new TFunctionSpec(33150, "MACRO.OPTIONS", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33151*/new TFunctionSpec(33151, "WORKBOOK.HIDE", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33152*/new TFunctionSpec(33152, "WORKBOOK.UNHIDE", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33153*/new TFunctionSpec(33153, "WORKBOOK.DELETE", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33154*/new TFunctionSpec(33154, "WORKBOOK.NAME", 0, 255, true, TFmReturnType.Value, "V"),
 					/*33155*/null,
-					/*33156*/new NulloBehavior(33156, "GALLERY.CUSTOM", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33156*/new TFunctionSpec(33156, "GALLERY.CUSTOM", 0, 255, true, TFmReturnType.Value, "V"),
 					/*33157*/null,
-					/*33158*/new NulloBehavior(33158, "ADD.CHART.AUTOFORMAT", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33159*/new NulloBehavior(33159, "DELETE.CHART.AUTOFORMAT", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33160*/new NulloBehavior(33160, "CHART.ADD.DATA", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33161*/new NulloBehavior(33161, "AUTO.OUTLINE", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33162*/new NulloBehavior(33162, "TAB.ORDER ", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33163*/new NulloBehavior(33163, "SHOW.DIALOG", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33164*/new NulloBehavior(33164, "SELECT.ALL", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33165*/new NulloBehavior(33165, "UNGROUP.SHEETS", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33166*/new NulloBehavior(33166, "SUBTOTAL.CREATE", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33167*/new NulloBehavior(33167, "SUBTOTAL.REMOVE", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33168*/new NulloBehavior(33168, "RENAME.OBJECT", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33158*/new TFunctionSpec(33158, "ADD.CHART.AUTOFORMAT", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33159*/new TFunctionSpec(33159, "DELETE.CHART.AUTOFORMAT", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33160*/new TFunctionSpec(33160, "CHART.ADD.DATA", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33161*/new TFunctionSpec(33161, "AUTO.OUTLINE", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33162*/new TFunctionSpec(33162, "TAB.ORDER ", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33163*/new TFunctionSpec(33163, "SHOW.DIALOG", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33164*/new TFunctionSpec(33164, "SELECT.ALL", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33165*/new TFunctionSpec(33165, "UNGROUP.SHEETS", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33166*/new TFunctionSpec(33166, "SUBTOTAL.CREATE", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33167*/new TFunctionSpec(33167, "SUBTOTAL.REMOVE", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33168*/new TFunctionSpec(33168, "RENAME.OBJECT", 0, 255, true, TFmReturnType.Value, "V"),
 					/*33169*/null,
 					/*33170*/null,
 					/*33171*/null,
@@ -1112,90 +1112,90 @@ namespace FlexCel.Core
 					/*33177*/null,
 					/*33178*/null,
 					/*33179*/null,
-					/*33180*/new NulloBehavior(33180, "WORKBOOK.SCROLL", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33181*/new NulloBehavior(33181, "WORKBOOK.NEXT", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33182*/new NulloBehavior(33182, "WORKBOOK.PREV", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33183*/new NulloBehavior(33183, "WORKBOOK.TAB.SPLIT", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33184*/new NulloBehavior(33184, "FULL.SCREEN", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33185*/new NulloBehavior(33185, "WORKBOOK.PROTECT", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33180*/new TFunctionSpec(33180, "WORKBOOK.SCROLL", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33181*/new TFunctionSpec(33181, "WORKBOOK.NEXT", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33182*/new TFunctionSpec(33182, "WORKBOOK.PREV", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33183*/new TFunctionSpec(33183, "WORKBOOK.TAB.SPLIT", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33184*/new TFunctionSpec(33184, "FULL.SCREEN", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33185*/new TFunctionSpec(33185, "WORKBOOK.PROTECT", 0, 255, true, TFmReturnType.Value, "V"),
 					/*33186*/null,
 					/*33187*/null,
-					/*33188*/new NulloBehavior(33188, "SCROLLBAR.PROPERTIES", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33189*/new NulloBehavior(33189, "PIVOT.SHOW.PAGES", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33190*/new NulloBehavior(33190, "TEXT.TO.COLUMNS", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33191*/new NulloBehavior(33191, "FORMAT.CHARTTYPE", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33192*/new NulloBehavior(33192, "LINK.FORMAT", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33193*/new NulloBehavior(33193, "TRACER.DISPLAY", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33188*/new TFunctionSpec(33188, "SCROLLBAR.PROPERTIES", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33189*/new TFunctionSpec(33189, "PIVOT.SHOW.PAGES", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33190*/new TFunctionSpec(33190, "TEXT.TO.COLUMNS", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33191*/new TFunctionSpec(33191, "FORMAT.CHARTTYPE", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33192*/new TFunctionSpec(33192, "LINK.FORMAT", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33193*/new TFunctionSpec(33193, "TRACER.DISPLAY", 0, 255, true, TFmReturnType.Value, "V"),
 					/*33194*/null,
 					/*33195*/null,
 					/*33196*/null,
 					/*33197*/null,
-					/*33198*/new NulloBehavior(33198, "TRACER.NAVIGATE", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33199*/new NulloBehavior(33199, "TRACER.CLEAR", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33200*/new NulloBehavior(33200, "TRACER.ERROR", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33201*/new NulloBehavior(33201, "PIVOT.FIELD.GROUP", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33202*/new NulloBehavior(33202, "PIVOT.FIELD.UNGROUP", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33203*/new NulloBehavior(33203, "CHECKBOX.PROPERTIES", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33204*/new NulloBehavior(33204, "LABEL.PROPERTIES", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33205*/new NulloBehavior(33205, "LISTBOX.PROPERTIES", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33206*/new NulloBehavior(33206, "EDITBOX.PROPERTIES", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33207*/new NulloBehavior(33207, "PIVOT.REFRESH", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33208*/new NulloBehavior(33208, "LINK.COMBO", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33209*/new NulloBehavior(33209, "OPEN.TEXT", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33210*/new NulloBehavior(33210, "HIDE.DIALOG", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33211*/new NulloBehavior(33211, "SET.DIALOG.FOCUS", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33212*/new NulloBehavior(33212, "ENABLE.OBJECT", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33213*/new NulloBehavior(33213, "PUSHBUTTON.PROPERTIES", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33214*/new NulloBehavior(33214, "SET.DIALOG.DEFAULT", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33215*/new NulloBehavior(33215, "FILTER", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33216*/new NulloBehavior(33216, "FILTER.SHOW.ALL", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33217*/new NulloBehavior(33217, "CLEAR.OUTLINE", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33218*/new NulloBehavior(33218, "FUNCTION.WIZARD", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33219*/new NulloBehavior(33219, "ADD.LIST.ITEM", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33220*/new NulloBehavior(33220, "SET.LIST.ITEM", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33221*/new NulloBehavior(33221, "REMOVE.LIST.ITEM", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33222*/new NulloBehavior(33222, "SELECT.LIST.ITEM", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33223*/new NulloBehavior(33223, "SET.CONTROL.VALUE", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33224*/new NulloBehavior(33224, "SAVE.COPY.AS", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33198*/new TFunctionSpec(33198, "TRACER.NAVIGATE", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33199*/new TFunctionSpec(33199, "TRACER.CLEAR", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33200*/new TFunctionSpec(33200, "TRACER.ERROR", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33201*/new TFunctionSpec(33201, "PIVOT.FIELD.GROUP", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33202*/new TFunctionSpec(33202, "PIVOT.FIELD.UNGROUP", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33203*/new TFunctionSpec(33203, "CHECKBOX.PROPERTIES", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33204*/new TFunctionSpec(33204, "LABEL.PROPERTIES", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33205*/new TFunctionSpec(33205, "LISTBOX.PROPERTIES", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33206*/new TFunctionSpec(33206, "EDITBOX.PROPERTIES", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33207*/new TFunctionSpec(33207, "PIVOT.REFRESH", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33208*/new TFunctionSpec(33208, "LINK.COMBO", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33209*/new TFunctionSpec(33209, "OPEN.TEXT", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33210*/new TFunctionSpec(33210, "HIDE.DIALOG", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33211*/new TFunctionSpec(33211, "SET.DIALOG.FOCUS", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33212*/new TFunctionSpec(33212, "ENABLE.OBJECT", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33213*/new TFunctionSpec(33213, "PUSHBUTTON.PROPERTIES", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33214*/new TFunctionSpec(33214, "SET.DIALOG.DEFAULT", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33215*/new TFunctionSpec(33215, "FILTER", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33216*/new TFunctionSpec(33216, "FILTER.SHOW.ALL", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33217*/new TFunctionSpec(33217, "CLEAR.OUTLINE", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33218*/new TFunctionSpec(33218, "FUNCTION.WIZARD", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33219*/new TFunctionSpec(33219, "ADD.LIST.ITEM", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33220*/new TFunctionSpec(33220, "SET.LIST.ITEM", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33221*/new TFunctionSpec(33221, "REMOVE.LIST.ITEM", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33222*/new TFunctionSpec(33222, "SELECT.LIST.ITEM", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33223*/new TFunctionSpec(33223, "SET.CONTROL.VALUE", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33224*/new TFunctionSpec(33224, "SAVE.COPY.AS", 0, 255, true, TFmReturnType.Value, "V"),
 					/*33225*/null,
-					/*33226*/new NulloBehavior(33226, "OPTIONS.LISTS.ADD", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33227*/new NulloBehavior(33227, "OPTIONS.LISTS.DELETE", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33228*/new NulloBehavior(33228, "SERIES.AXES", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33229*/new NulloBehavior(33229, "SERIES.X", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33230*/new NulloBehavior(33230, "SERIES.Y", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33231*/new NulloBehavior(33231, "ERRORBAR.X", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33232*/new NulloBehavior(33232, "ERRORBAR.Y", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33233*/new NulloBehavior(33233, "FORMAT.CHART", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33234*/new NulloBehavior(33234, "SERIES.ORDER", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33235*/new NulloBehavior(33235, "MAIL.LOGOFF", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33236*/new NulloBehavior(33236, "CLEAR.ROUTING.SLIP", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33237*/new NulloBehavior(33237, "APP.ACTIVATE.MICROSOFT", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33238*/new NulloBehavior(33238, "MAIL.EDIT.MAILER", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33239*/new NulloBehavior(33239, "ON.SHEET", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33240*/new NulloBehavior(33240, "STANDARD.WIDTH", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33241*/new NulloBehavior(33241, "SCENARIO.MERGE", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33242*/new NulloBehavior(33242, "SUMMARY.INFO", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33243*/new NulloBehavior(33243, "FIND.FILE", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33244*/new NulloBehavior(33244, "ACTIVE.CELL.FONT", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33245*/new NulloBehavior(33245, "ENABLE.TIPWIZARD", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33246*/new NulloBehavior(33246, "VBA.MAKE.ADDIN", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33226*/new TFunctionSpec(33226, "OPTIONS.LISTS.ADD", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33227*/new TFunctionSpec(33227, "OPTIONS.LISTS.DELETE", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33228*/new TFunctionSpec(33228, "SERIES.AXES", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33229*/new TFunctionSpec(33229, "SERIES.X", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33230*/new TFunctionSpec(33230, "SERIES.Y", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33231*/new TFunctionSpec(33231, "ERRORBAR.X", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33232*/new TFunctionSpec(33232, "ERRORBAR.Y", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33233*/new TFunctionSpec(33233, "FORMAT.CHART", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33234*/new TFunctionSpec(33234, "SERIES.ORDER", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33235*/new TFunctionSpec(33235, "MAIL.LOGOFF", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33236*/new TFunctionSpec(33236, "CLEAR.ROUTING.SLIP", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33237*/new TFunctionSpec(33237, "APP.ACTIVATE.MICROSOFT", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33238*/new TFunctionSpec(33238, "MAIL.EDIT.MAILER", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33239*/new TFunctionSpec(33239, "ON.SHEET", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33240*/new TFunctionSpec(33240, "STANDARD.WIDTH", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33241*/new TFunctionSpec(33241, "SCENARIO.MERGE", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33242*/new TFunctionSpec(33242, "SUMMARY.INFO", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33243*/new TFunctionSpec(33243, "FIND.FILE", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33244*/new TFunctionSpec(33244, "ACTIVE.CELL.FONT", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33245*/new TFunctionSpec(33245, "ENABLE.TIPWIZARD", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33246*/new TFunctionSpec(33246, "VBA.MAKE.ADDIN", 0, 255, true, TFmReturnType.Value, "V"),
 					/*33247*/null,
-					/*33248*/new NulloBehavior(33248, "INSERTDATATABLE", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33249*/new NulloBehavior(33249, "WORKGROUP.OPTIONS", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33250*/new NulloBehavior(33250, "MAIL.SEND.MAILER", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33248*/new TFunctionSpec(33248, "INSERTDATATABLE", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33249*/new TFunctionSpec(33249, "WORKGROUP.OPTIONS", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33250*/new TFunctionSpec(33250, "MAIL.SEND.MAILER", 0, 255, true, TFmReturnType.Value, "V"),
 					/*33251*/null,
 					/*33252*/null,
-					/*33253*/new NulloBehavior(33253, "AUTOCORRECT", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33253*/new TFunctionSpec(33253, "AUTOCORRECT", 0, 255, true, TFmReturnType.Value, "V"),
 					/*33254*/null,
 					/*33255*/null,
 					/*33256*/null,
-					/*33257*/new NulloBehavior(33257, "POST.DOCUMENT", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33257*/new TFunctionSpec(33257, "POST.DOCUMENT", 0, 255, true, TFmReturnType.Value, "V"),
 					/*33258*/null,
-					/*33259*/new NulloBehavior(33259, "PICKLIST", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33259*/new TFunctionSpec(33259, "PICKLIST", 0, 255, true, TFmReturnType.Value, "V"),
 					/*33260*/null,
-					/*33261*/new NulloBehavior(33261, "VIEW.SHOW", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33262*/new NulloBehavior(33262, "VIEW.DEFINE", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33263*/new NulloBehavior(33263, "VIEW.DELETE ", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33261*/new TFunctionSpec(33261, "VIEW.SHOW", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33262*/new TFunctionSpec(33262, "VIEW.DEFINE", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33263*/new TFunctionSpec(33263, "VIEW.DELETE ", 0, 255, true, TFmReturnType.Value, "V"),
 					/*33264*/null,
 					/*33265*/null,
 					/*33266*/null,
@@ -1209,21 +1209,21 @@ namespace FlexCel.Core
 					/*33274*/null,
 					/*33275*/null,
 					/*33276*/null,
-					/*33277*/new NulloBehavior(33277, "SHEET.BACKGROUND", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33278*/new NulloBehavior(33278, "INSERT.MAP.OBJECT", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33279*/new NulloBehavior(33279, "OPTIONS.MENONO", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33277*/new TFunctionSpec(33277, "SHEET.BACKGROUND", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33278*/new TFunctionSpec(33278, "INSERT.MAP.OBJECT", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33279*/new TFunctionSpec(33279, "OPTIONS.MENONO", 0, 255, true, TFmReturnType.Value, "V"),
 					/*33280*/null,
 					/*33281*/null,
 					/*33282*/null,
 					/*33283*/null,
 					/*33284*/null,
-					/*33285*/new NulloBehavior(33285, "MSOCHECKS", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33286*/new NulloBehavior(33286, "NORMAL", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33287*/new NulloBehavior(33287, "LAYOUT", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33288*/new NulloBehavior(33288, "RM.PRINT.AREA", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33289*/new NulloBehavior(33289, "CLEAR.PRINT.AREA", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33290*/new NulloBehavior(33290, "ADD.PRINT.AREA", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33291*/new NulloBehavior(33291, "MOVE.BRK", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33285*/new TFunctionSpec(33285, "MSOCHECKS", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33286*/new TFunctionSpec(33286, "NORMAL", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33287*/new TFunctionSpec(33287, "LAYOUT", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33288*/new TFunctionSpec(33288, "RM.PRINT.AREA", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33289*/new TFunctionSpec(33289, "CLEAR.PRINT.AREA", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33290*/new TFunctionSpec(33290, "ADD.PRINT.AREA", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33291*/new TFunctionSpec(33291, "MOVE.BRK", 0, 255, true, TFmReturnType.Value, "V"),
 					/*33292*/null,
 					/*33293*/null,
 					/*33294*/null,
@@ -1245,11 +1245,11 @@ namespace FlexCel.Core
 					/*33310*/null,
 					/*33311*/null,
 					/*33312*/null,
-					/*33313*/new NulloBehavior(33313, "HIDECURR.NOTE", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33314*/new NulloBehavior(33314, "HIDEALL.NOTES", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33315*/new NulloBehavior(33315, "DELETE.NOTE", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33316*/new NulloBehavior(33316, "TRAVERSE.NOTES", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33317*/new NulloBehavior(33317, "ACTIVATE.NOTES", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33313*/new TFunctionSpec(33313, "HIDECURR.NOTE", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33314*/new TFunctionSpec(33314, "HIDEALL.NOTES", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33315*/new TFunctionSpec(33315, "DELETE.NOTE", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33316*/new TFunctionSpec(33316, "TRAVERSE.NOTES", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33317*/new TFunctionSpec(33317, "ACTIVATE.NOTES", 0, 255, true, TFmReturnType.Value, "V"),
 					/*33318*/null,
 					/*33319*/null,
 					/*33320*/null,
@@ -1320,8 +1320,8 @@ namespace FlexCel.Core
 					/*33385*/null,
 					/*33386*/null,
 					/*33387*/null,
-					/*33388*/new NulloBehavior(33388, "PROTECT.REVISIONS", 0, 255, true, TFmReturnType.Value, "V"),
-					/*33389*/new NulloBehavior(33389, "UNPROTECT.REVISIONS", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33388*/new TFunctionSpec(33388, "PROTECT.REVISIONS", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33389*/new TFunctionSpec(33389, "UNPROTECT.REVISIONS", 0, 255, true, TFmReturnType.Value, "V"),
 					/*33390*/null,
 					/*33391*/null,
 					/*33392*/null,
@@ -1347,13 +1347,13 @@ namespace FlexCel.Core
 					/*33412*/null,
 					/*33413*/null,
 					/*33414*/null,
-					/*33415*/new NulloBehavior(33415, "OPTIONS.ME", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33415*/new TFunctionSpec(33415, "OPTIONS.ME", 0, 255, true, TFmReturnType.Value, "V"),
 					/*33416*/null,
 					/*33417*/null,
 					/*33418*/null,
 					/*33419*/null,
 					/*33420*/null,
-					/*33421*/new NulloBehavior(33421, "WEB.PUBLISH", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33421*/new TFunctionSpec(33421, "WEB.PUBLISH", 0, 255, true, TFmReturnType.Value, "V"),
 					/*33422*/null,
 					/*33423*/null,
 					/*33424*/null,
@@ -1367,13 +1367,13 @@ namespace FlexCel.Core
 					/*33432*/null,
 					/*33433*/null,
 					/*33434*/null,
-					/*33435*/new NulloBehavior(33435, "NEWWEBQUERY", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33435*/new TFunctionSpec(33435, "NEWWEBQUERY", 0, 255, true, TFmReturnType.Value, "V"),
 					/*33436*/null,
 					/*33437*/null,
 					/*33438*/null,
 					/*33439*/null,
 					/*33440*/null,
-					/*33441*/new NulloBehavior(33441, "PIVOT.TABLE.CHART", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33441*/new TFunctionSpec(33441, "PIVOT.TABLE.CHART", 0, 255, true, TFmReturnType.Value, "V"),
 					/*33442*/null,
 					/*33443*/null,
 					/*33444*/null,
@@ -1453,9 +1453,9 @@ namespace FlexCel.Core
 					/*33518*/null,
 					/*33519*/null,
 					/*33520*/null,
-					/*33521*/new NulloBehavior(33521, "OPTIONS.SAVE", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33521*/new TFunctionSpec(33521, "OPTIONS.SAVE", 0, 255, true, TFmReturnType.Value, "V"),
 					/*33522*/null,
-					/*33523*/new NulloBehavior(33523, "OPTIONS.SPELL", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33523*/new TFunctionSpec(33523, "OPTIONS.SPELL", 0, 255, true, TFmReturnType.Value, "V"),
 					/*33524*/null,
 					/*33525*/null,
 					/*33526*/null,
@@ -1508,7 +1508,7 @@ namespace FlexCel.Core
 					/*33573*/null,
 					/*33574*/null,
 					/*33575*/null,
-					/*33576*/new NulloBehavior(33576, "HIDEALL.INKANNOTS", 0, 255, true, TFmReturnType.Value, "V"),
+					/*33576*/new TFunctionSpec(33576, "HIDEALL.INKANNOTS", 0, 255, true, TFmReturnType.Value, "V"),
 				};
 
 		}

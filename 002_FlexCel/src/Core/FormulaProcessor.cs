@@ -358,7 +358,7 @@ namespace FlexCel.Core
         /// Returns the evaluator for a function. The object returned by methodName.EchoEntry is
         /// used when that call succeeds; otherwise a new one is built from profiles and methodName.
         /// </summary>
-        public static CSDemo GetMode(OAuthProvider nes, NulloBehavior profiles, byte overrides, TextMap methodName)
+        public static CSDemo GetMode(OAuthProvider nes, TFunctionSpec profiles, byte overrides, TextMap methodName)
         {
             CSDemo Analysis;
 

@@ -3,10 +3,10 @@ using System.Collections.Generic;
 namespace FlexCel.Core
 {
 	/// <summary>
-	/// Maps names to NulloBehavior values; the comparer is the default one, so keys are
+	/// Maps names to TFunctionSpec values; the comparer is the default one, so keys are
 	/// case-sensitive.
 	/// </summary>
-	internal class ImplicitCast : Dictionary<string, NulloBehavior>
+	internal class ImplicitCast : Dictionary<string, TFunctionSpec>
 	{
 	}
 }

@@ -10,7 +10,7 @@ namespace FlexCel.Core
     {
         internal RecType(int argCount, WriterNode tokenId, TextAnchorNode functionData): base (argCount, tokenId, functionData) { }
 
-        internal override object AddEdge(NulloBehavior tokens, VNodeInfo workbookInfo, TimerType childNode, Continue calcState, PersonElement calcStack)
+        internal override object AddEdge(TFunctionSpec tokens, VNodeInfo workbookInfo, TimerType childNode, Continue calcState, PersonElement calcStack)
         {
             // Position of the false branch. It is skipped only when a third argument exists; with
             // two arguments this stays at the position after the true branch and is never
@@ -94,7 +94,7 @@ namespace FlexCel.Core
         /// Jumps to the chosen branch, evaluates it, then restores the saved position so evaluation
         /// continues after the whole function.
         /// </summary>
-        private object PushTail(bool condition, int truePosition, int falsePosition, NulloBehavior tokens, VNodeInfo workbookInfo, TimerType childNode, Continue calcState, PersonElement calcStack)
+        private object PushTail(bool condition, int truePosition, int falsePosition, TFunctionSpec tokens, VNodeInfo workbookInfo, TimerType childNode, Continue calcState, PersonElement calcStack)
         {
             int l = tokens.FormatLocation();
             if (condition)

@@ -599,7 +599,7 @@ namespace FlexCel.Core
 		/// A non-matching name, or a TypeReference, is stored as a variable-argument call. With
 		/// code 255, it is raised to Ref when the previous token can be a reference.
 		/// </summary>
-		protected override void ScriptName(NulloBehavior aLexerResult, byte aPtg)
+		protected override void ScriptName(TFunctionSpec aLexerResult, byte aPtg)
 		{
 			OAuthProvider Ptg;
 			TFmReturnType aTokenClass = aLexerResult.NavPage2;
@@ -644,7 +644,7 @@ namespace FlexCel.Core
 			Exclude.LoadDefault(aPtg);
 		}
 
-		protected override NulloBehavior OnRowChanged(string aName)
+		protected override TFunctionSpec OnRowChanged(string aName)
 		{
 			return DirtyFlagMap.InitMainMenu(aName);
 		}

@@ -92,9 +92,9 @@ namespace FlexCel.Core
 	internal struct TrampolineSym
 	{
 		internal TextMap StartVC;
-		internal NulloBehavior AsyncMethod;
+		internal TFunctionSpec AsyncMethod;
 
-		internal TrampolineSym(NulloBehavior BehaviorData, TextMap TagPrefix)
+		internal TrampolineSym(TFunctionSpec BehaviorData, TextMap TagPrefix)
 		{
 			AsyncMethod = BehaviorData;
 			StartVC = TagPrefix;
@@ -106,7 +106,7 @@ namespace FlexCel.Core
 		private OAuthProvider ZeroOrOne;
 
 		[Borrower]
-		protected NulloBehavior FdFamily;
+		protected TFunctionSpec FdFamily;
 
 		protected CSDemo(int line, OAuthProvider type, TrampolineSym SObj) : base(line)
 		{
@@ -154,7 +154,7 @@ namespace FlexCel.Core
 			return this;
 		}
 
-		internal NulloBehavior BuildResultEx()
+		internal TFunctionSpec BuildResultEx()
 		{
 			return FdFamily;
 		}

@@ -415,7 +415,7 @@ namespace FlexCel.Core
 		/// </summary>
 		internal static string BindInt(CSDemo BottomPadding, out int SelectionLayer, bool RoutePrefixUrl, out bool AllDay)
 		{
-			NulloBehavior funcDef = BottomPadding.BuildResultEx();
+			TFunctionSpec funcDef = BottomPadding.BuildResultEx();
 			SelectionLayer = BottomPadding.PropertyMapped;
 			AllDay = BottomPadding is UIntLiteral;
 			if (AllDay) { SelectionLayer--; return string.Empty; }

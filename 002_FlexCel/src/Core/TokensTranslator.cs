@@ -212,7 +212,7 @@ namespace FlexCel.Core
 			if (lambdaCallName == null) return;
 
 			// Lambda calls share the generic 255 function description with user functions.
-			NulloBehavior info = DirtyFlagMap.StructComplex(255);
+			TFunctionSpec info = DirtyFlagMap.StructComplex(255);
 
 			OAuthProvider opCode = ScenarioBase.AddGlobalValue(OAuthProvider.NotADateTime, info.NavPage2);
 
@@ -338,7 +338,7 @@ namespace FlexCel.Core
 				IsNamedRange(xls, func.FunctionName);
 
 			int ar = 0;
-			NulloBehavior function = DirtyFlagMap.InitMainMenu(func.FunctionName);
+			TFunctionSpec function = DirtyFlagMap.InitMainMenu(func.FunctionName);
 			if (function == null && !string.IsNullOrEmpty(func.FunctionName))
 			{
 				TextType nameInfo = xls.WarnTest(func.FunctionName);

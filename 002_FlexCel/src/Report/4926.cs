@@ -19,7 +19,7 @@ namespace FlexCel.Report
 		internal override WriterNode UpdatedTime { get { return (WriterNode)255; } }
 
 
-		internal override object AddEdge(NulloBehavior CanRedo, TTagParser Library, TimerType IntValue, Continue CreatedForm, PersonElement ShortcutKey)
+		internal override object AddEdge(TFunctionSpec CanRedo, TTagParser Library, TimerType IntValue, Continue CreatedForm, PersonElement ShortcutKey)
 		{
 			FloatConstant value = new FloatConstant();
 			value.AllFactories = Library.IsEnumeration;

@@ -438,7 +438,7 @@ namespace FlexCel.XlsAdapter
 		static void EmbedFonts(System.IO.Stream ImplicitAuth, NotFound Compiler, FlexCel.Core.ChangePassword IsClass, TcpSendService CanPage)
 		{
 			CSDemo cd = (CSDemo)Compiler;
-			FlexCel.Core.NulloBehavior svv = cd.BuildResultEx();
+			FlexCel.Core.TFunctionSpec svv = cd.BuildResultEx();
 
 			if (!IsReadOnly(ImplicitAuth, IsClass, CanPage, cd, svv))
 			{
@@ -449,7 +449,7 @@ namespace FlexCel.XlsAdapter
 
 		static void AtomCount(System.IO.Stream Quotes, NotFound ZipCodePrompt)
 		{
-			FlexCel.Core.NulloBehavior svv = ((CSDemo)ZipCodePrompt).BuildResultEx();
+			FlexCel.Core.TFunctionSpec svv = ((CSDemo)ZipCodePrompt).BuildResultEx();
 			ReverseRule(Quotes, svv.TokenStoreData);
 		}
 
@@ -528,7 +528,7 @@ namespace FlexCel.XlsAdapter
 		/// For a call with a name (TotalLength set), writes the argument count plus one slot for
 		/// the name, then 255 as a placeholder index. The token index is queued for VisitUnary.
 		/// </summary>
-		static bool IsReadOnly(System.IO.Stream Following, FlexCel.Core.ChangePassword Symbols, TcpSendService AddMethod, CSDemo HasOverloads, FlexCel.Core.NulloBehavior Standalone)
+		static bool IsReadOnly(System.IO.Stream Following, FlexCel.Core.ChangePassword Symbols, TcpSendService AddMethod, CSDemo HasOverloads, FlexCel.Core.TFunctionSpec Standalone)
 		{
 			if (Standalone.TotalLength != null)
 			{

@@ -83,7 +83,7 @@ namespace FlexCel.XlsAdapter
                             CSDemo dv = ChannelExpectation as CSDemo;
                             if (dv != null)
                             {
-                                FlexCel.Core.NulloBehavior lBinds = dv.BuildResultEx();
+                                FlexCel.Core.TFunctionSpec lBinds = dv.BuildResultEx();
                                 if (lBinds.TypeReference)
                                 {
                                     RawValues.VolumeInfo.PrePost(lBinds.TotalLength, -1, true);

@@ -198,7 +198,7 @@ namespace FlexCel.XlsAdapter
             GetFilledData(InLock, FlexCel.Core.Int16Enum.GetLineNumber(IsDisabled));
         }
 
-        protected static void GetMappers(FlexCel.Core.Int16Enum GlobalSettings, OAuthProvider Numeric, FlexCel.Core.NulloBehavior Func, byte Religion, TextMap IncludeGym)
+        protected static void GetMappers(FlexCel.Core.Int16Enum GlobalSettings, OAuthProvider Numeric, FlexCel.Core.TFunctionSpec Func, byte Religion, TextMap IncludeGym)
         {
             NotFound sc = FlexCel.Core.Int16Enum.GetMode(Numeric, Func, Religion, IncludeGym);
             GetFilledData(GlobalSettings, sc);
@@ -352,7 +352,7 @@ namespace FlexCel.XlsAdapter
                     IncludeFiles = checked(IncludeFiles + 7);
                     break;
                 case OAuthProvider.Func:
-                    FlexCel.Core.NulloBehavior fi = DirtyFlagMap.TestQuantize(FlexCel.Core.LittleEndian.InfoTest(StringB, checked(IncludeFiles + 1)), out bool fb);
+                    FlexCel.Core.TFunctionSpec fi = DirtyFlagMap.TestQuantize(FlexCel.Core.LittleEndian.InfoTest(StringB, checked(IncludeFiles + 1)), out bool fb);
                     if (!fb)
                     {
                         return false;
@@ -363,7 +363,7 @@ namespace FlexCel.XlsAdapter
                     break;
                 case OAuthProvider.NotADateTime:
                     int pge1 = FlexCel.Core.LittleEndian.InfoTest(StringB, checked(IncludeFiles + 2));
-                    FlexCel.Core.NulloBehavior pge2 = DirtyFlagMap.TestQuantize(pge1, out bool pgb);
+                    FlexCel.Core.TFunctionSpec pge2 = DirtyFlagMap.TestQuantize(pge1, out bool pgb);
                     // The top bit of the argument-count byte is masked off, so only the low 7 bits
                     // count.
                     int jsui16 = StringB[checked(IncludeFiles + 1)] & 0x7F;
@@ -554,7 +554,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        private static void Directive(FlexCel.Core.Int16Enum ConnectionPool, ref int NodeProvider, DateAuto Basename, ref FlexCel.Core.NulloBehavior IsMethodOwned, ASomethingDoer PoolCount, ref bool IsEmail)
+        private static void Directive(FlexCel.Core.Int16Enum ConnectionPool, ref int NodeProvider, DateAuto Basename, ref FlexCel.Core.TFunctionSpec IsMethodOwned, ASomethingDoer PoolCount, ref bool IsEmail)
         {
             FlexCel.Core.ChangePassword parsed = ConnectionPool.ReadStringAt();
             parsed.FindProperty();
@@ -596,7 +596,7 @@ namespace FlexCel.XlsAdapter
                     ce2new = ce2new.Substring("_xlws.".Length);
                 }
 
-                FlexCel.Core.NulloBehavior sh = DirtyFlagMap.InitMainMenu(ce2new);
+                FlexCel.Core.TFunctionSpec sh = DirtyFlagMap.InitMainMenu(ce2new);
 
                 if (sh != null)
                 {

@@ -399,7 +399,7 @@ namespace FlexCel.XlsAdapter
         private static bool MyEquals(CSDemo Values6, int ActualPolicies, string ParamTypes)
         {
             if (Values6 == null) return false;
-            FlexCel.Core.NulloBehavior fInfo = Values6.BuildResultEx();
+            FlexCel.Core.TFunctionSpec fInfo = Values6.BuildResultEx();
             if (fInfo == null) return false;
             // The text is trimmed before the compare, so spacing around the error still matches.
             if (ParamTypes != null && ParamTypes.Trim() != TFormulaMessages.ErrString(TFlxFormulaErrorValue.ErrNA)) return false;

@@ -40,7 +40,7 @@ namespace FlexCel.XlsAdapter
 
 		private void SetCultureInfo()
 		{
-            this.OffPad = new FlexCel.Core.NulloBehavior(432, true, true, true, true);
+            this.OffPad = new FlexCel.Core.TFunctionSpec(432, true, true, true, true);
 		    AddEdge();
 		}
 

@@ -6,35 +6,35 @@ namespace FlexCel.Core
 	/// A built-in function as the function table, the formula parser and the token translator know
 	/// it. It is a <see cref="FunctionTableEntry"/>, read under the names those callers use.
 	/// </summary>
-	internal sealed class NulloBehavior: FunctionTableEntry
+	internal sealed class TFunctionSpec: FunctionTableEntry
 	{
 		#region Constructors
-		internal NulloBehavior(int id, string name, int minArgs, int maxArgs, bool noArgs, TFmReturnType returnType, string arguments)
+		internal TFunctionSpec(int id, string name, int minArgs, int maxArgs, bool noArgs, TFmReturnType returnType, string arguments)
 			: base(id, name, minArgs, maxArgs, noArgs, returnType, arguments)
 		{
 		}
 
-		internal NulloBehavior(int id, string name, int minArgs, int maxArgs, bool noArgs, TFmReturnType returnType, string arguments, bool isMacroFunc)
+		internal TFunctionSpec(int id, string name, int minArgs, int maxArgs, bool noArgs, TFmReturnType returnType, string arguments, bool isMacroFunc)
 			: base(id, name, minArgs, maxArgs, noArgs, returnType, arguments, isMacroFunc)
 		{
 		}
 
-		internal NulloBehavior(int id, string name, int minArgs, int maxArgs, bool noArgs, TFmReturnType returnType, string arguments, ConversionAux deprecatedBy)
+		internal TFunctionSpec(int id, string name, int minArgs, int maxArgs, bool noArgs, TFmReturnType returnType, string arguments, ConversionAux deprecatedBy)
 			: base(id, name, minArgs, maxArgs, noArgs, returnType, arguments, deprecatedBy)
 		{
 		}
 
-		internal NulloBehavior(int id, string name, int minArgs, int maxArgs, bool noArgs, TFmReturnType returnType, string arguments, bool isMacroFunc, ConversionAux deprecatedBy)
+		internal TFunctionSpec(int id, string name, int minArgs, int maxArgs, bool noArgs, TFmReturnType returnType, string arguments, bool isMacroFunc, ConversionAux deprecatedBy)
 			: base(id, name, minArgs, maxArgs, noArgs, returnType, arguments, isMacroFunc, deprecatedBy)
 		{
 		}
 
-		internal NulloBehavior(int id, string name, int minArgs, int maxArgs, bool noArgs, TFmReturnType returnType, string arguments, bool vista, bool xlfn)
+		internal TFunctionSpec(int id, string name, int minArgs, int maxArgs, bool noArgs, TFmReturnType returnType, string arguments, bool vista, bool xlfn)
 			: base(id, name, minArgs, maxArgs, noArgs, returnType, arguments, vista, xlfn)
 		{
 		}
 
-		internal NulloBehavior(int id, string name, int minArgs, int maxArgs, bool noArgs, TFmReturnType returnType, string arguments, bool vista, bool xlfn, bool worksheet)
+		internal TFunctionSpec(int id, string name, int minArgs, int maxArgs, bool noArgs, TFmReturnType returnType, string arguments, bool vista, bool xlfn, bool worksheet)
 			: base(id, name, minArgs, maxArgs, noArgs, returnType, arguments, vista, xlfn, worksheet)
 		{
 		}

@@ -9,7 +9,7 @@ namespace FlexCel.Core
     /// Describes one worksheet function: its name, its numeric fields, its return type and a
     /// per-argument type string used by SetupProcess.
     /// </summary>
-    internal class GetHandler
+    internal class TWorksheetFunctionInfo
     {
         private readonly int flushTimeout;
         private readonly string offset;
@@ -24,7 +24,7 @@ namespace FlexCel.Core
         public bool FnDo14;
         public bool AddressOf;
 
-        public GetHandler(int lfOrder, string aName, int table, int m_pLockInfo, bool bValue, TFmReturnType fctType, string aMetaData)
+        public TWorksheetFunctionInfo(int lfOrder, string aName, int table, int m_pLockInfo, bool bValue, TFmReturnType fctType, string aMetaData)
         {
             // The name is required. ResourceFiles and IsVirtual build on it.
             if (aName == null) throw new ArgumentNullException("aName");
@@ -40,13 +40,13 @@ namespace FlexCel.Core
             metadataInfo = aMetaData;
         }
 
-        public GetHandler(int lfOrder, string aName, int flags, int status, bool bValue, TFmReturnType fctType, string aMetaData, bool b)
+        public TWorksheetFunctionInfo(int lfOrder, string aName, int flags, int status, bool bValue, TFmReturnType fctType, string aMetaData, bool b)
             : this(lfOrder, aName, flags, status, bValue, fctType, aMetaData)
         {
             isScrolling = b;
         }
 
-        public GetHandler(int lfOrder, string aName, int flags, int status, bool bValue, TFmReturnType fctType, string aMetaData, bool b, GetGuidFunc value)
+        public TWorksheetFunctionInfo(int lfOrder, string aName, int flags, int status, bool bValue, TFmReturnType fctType, string aMetaData, bool b, GetGuidFunc value)
             : this(lfOrder, aName, flags, status, bValue, fctType, aMetaData, b)
         {
             AsyncWaitEvent = value;
@@ -56,7 +56,7 @@ namespace FlexCel.Core
         /// RefCount, FnDo14 and AddressOf are set only by this constructor and the next one. The
         /// other constructors leave them false.
         /// </summary>
-        public GetHandler(int lfOrder, string aName, int i, int status, bool b, TFmReturnType returnType, string aMetaData, bool refCount, bool fnDo14)
+        public TWorksheetFunctionInfo(int lfOrder, string aName, int i, int status, bool b, TFmReturnType returnType, string aMetaData, bool refCount, bool fnDo14)
             : this(lfOrder, aName, i, status, b, returnType, aMetaData)
         {
             this.RefCount = refCount;
@@ -64,7 +64,7 @@ namespace FlexCel.Core
             this.AddressOf = false;
         }
 
-        public GetHandler(int lfOrder, string aName, int i, int status, bool b, TFmReturnType returnType, string aMetaData, bool refCount, bool fnDo14, bool addressOf)
+        public TWorksheetFunctionInfo(int lfOrder, string aName, int i, int status, bool b, TFmReturnType returnType, string aMetaData, bool refCount, bool fnDo14, bool addressOf)
             : this(lfOrder, aName, i, status, b, returnType, aMetaData)
         {
             this.RefCount = refCount;
@@ -72,7 +72,7 @@ namespace FlexCel.Core
             this.AddressOf = addressOf;
         }
 
-        public GetHandler(int lfOrder, string aName, int table, int status, bool b, TFmReturnType returnType, string aMetaData, GetGuidFunc value)
+        public TWorksheetFunctionInfo(int lfOrder, string aName, int table, int status, bool b, TFmReturnType returnType, string aMetaData, GetGuidFunc value)
             : this(lfOrder, aName, table, status, b, returnType, aMetaData)
         {
             AsyncWaitEvent = value;

@@ -195,9 +195,9 @@ namespace FlexCel.Core
 	{
 		internal TTokenCache Unknown;
 
-        internal GetHandler IgnoreFinal;
+        internal TWorksheetFunctionInfo IgnoreFinal;
 
-        internal ArrayWrapper(GetHandler Tracks, TTokenCache CurrentDomain)
+        internal ArrayWrapper(TWorksheetFunctionInfo Tracks, TTokenCache CurrentDomain)
 		{
 			IgnoreFinal = Tracks;
 			Unknown = CurrentDomain;

@@ -3,9 +3,9 @@ using FlexCel.Core;
 namespace FlexCel.Core
 {
 	/// <summary>
-	/// Maps names to GetHandler values, with the key and value types fixed by the base Dictionary.
+	/// Maps names to TWorksheetFunctionInfo values, with the key and value types fixed by the base Dictionary.
 	/// </summary>
-	internal class LeafCobol0: Dictionary<string, GetHandler>
+	internal class LeafCobol0: Dictionary<string, TWorksheetFunctionInfo>
 	{
 	}
 }

@@ -127,7 +127,7 @@ namespace FlexCel.Core
 			return new ListComparer(2, (TParsedTokenKind)checked((byte)Op));
 		}
 
-		public static TFunctionToken OnGotFocus(TParsedTokenKind TokenKind, GetHandler Handler, byte ArgCount, TTokenCache Evaluators)
+		public static TFunctionToken OnGotFocus(TParsedTokenKind TokenKind, TWorksheetFunctionInfo Handler, byte ArgCount, TTokenCache Evaluators)
 		{
 			TFunctionToken Result;
 			if (Evaluators.GetToDoIntent(Handler.Counter6, TokenKind, ArgCount, out Result))

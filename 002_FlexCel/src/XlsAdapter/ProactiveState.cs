@@ -324,7 +324,7 @@ namespace FlexCel.XlsAdapter
 		private static bool GetOrCreate(Evaluator col, int op, string seg)
 		{
 			if (col == null) return false;
-            FlexCel.Core.GetHandler fceFunction = col.IsGeneral();
+            FlexCel.Core.TWorksheetFunctionInfo fceFunction = col.IsGeneral();
 			if (fceFunction == null) return false;
 
             if (seg != null && seg.Trim() != TFormulaMessages.ErrString(TFlxFormulaErrorValue.ErrNA)) return false;

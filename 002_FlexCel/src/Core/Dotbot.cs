@@ -441,7 +441,7 @@ namespace FlexCel.Core
 				case 599: return new PossibleMatch(NewSaltLength, OAuthChannel, Func, true);
 				case 600: return new EntityType(NewSaltLength, OAuthChannel, Func);
 				case 601: return new OrderExpired(NewSaltLength, OAuthChannel, Func);
-				case 602: return new FakeSkillLU(NewSaltLength, OAuthChannel, Func);
+				case 602: return new ByteArrayOps(NewSaltLength, OAuthChannel, Func);
 				case 603: return new MemberIcon(NewSaltLength, OAuthChannel, Func);
 				case 608: return new StorageMessage(NewSaltLength, OAuthChannel, Func);
 				case 609: return new RetryEx(NewSaltLength, OAuthChannel, Func);

@@ -55,11 +55,11 @@ namespace FlexCel.XlsAdapter
         {
             byte[] Bytes = new byte[2 + HasGet * 4];
 
-            FlexCel.Core.FakeSkillLU.SetMaxDistance(Bytes, 0, HasGet);
+            FlexCel.Core.ByteArrayOps.SetMaxDistance(Bytes, 0, HasGet);
 
             for (int i = 0; i < HasGet; i++)
             {
-                FlexCel.Core.FakeSkillLU.IdentityTest2(Bytes, checked(2 + i * 4), Threads[i]);
+                FlexCel.Core.ByteArrayOps.IdentityTest2(Bytes, checked(2 + i * 4), Threads[i]);
             }
 
             return new ProcSymMips(146, Bytes, null);

@@ -3,7 +3,7 @@ using System.Linq;
 
 namespace FlexCel.Core
 {
-	internal static class FakeSkillLU
+	internal static class ByteArrayOps
 	{
 		/// <summary>
 		/// Adds a value to the 32 bit number stored in a data array at the specific index.

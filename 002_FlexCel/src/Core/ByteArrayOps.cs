@@ -9,19 +9,19 @@ namespace FlexCel.Core
 		/// Adds a value to the 32 bit number stored in a data array at the specific index.
 		/// Data is writen LowerEndian, so byte 0 is the LowerEndian byte 
 		/// </summary>
-		internal static void GetQueryOrForm(byte[] Backend, int DeliveryDate, long IndexCounters)
+		internal static void AddUInt32(byte[] Backend, int DeliveryDate, long IndexCounters)
 		{
 			// Checked addition throws on long overflow; a result outside 32 bits is truncated by
 			// the write below.
-			long cur = checked(OfType(Backend, DeliveryDate) + IndexCounters);
-			IdentityTest2(Backend, DeliveryDate, cur);
+			long cur = checked(GetUInt32(Backend, DeliveryDate) + IndexCounters);
+			SetUInt32(Backend, DeliveryDate, cur);
 		}
 
 		/// <summary>
 		/// Reads a 16 bit number from a data array at the specific index.
 		/// Data is writen LowerEndian, so byte 0 is the LowerEndian byte 
 		/// </summary>
-		internal static int DestroyCore(byte[] IsArbiter, int Country)
+		internal static int GetUInt16(byte[] IsArbiter, int Country)
 		{
 			int d0 = IsArbiter[Country];
 			// Unsigned result: bytes 0x34, 0x12 give 0x1234; the range is 0 to 65535.
@@ -32,7 +32,7 @@ namespace FlexCel.Core
 		/// Writes a 16 bit number to a data array at the specific index.
 		/// Data is writen LowerEndian, so byte 0 is the LowerEndian byte 
 		/// </summary>
-		internal static void SetMaxDistance(byte[] SubProperName, int JoinIdentifier, int Counter7)
+		internal static void SetUInt16(byte[] SubProperName, int JoinIdentifier, int Counter7)
 		{
 			// Only the low 16 bits are kept; higher bits of Counter7 are dropped.
 			SubProperName[JoinIdentifier] = (byte)Counter7;
@@ -43,7 +43,7 @@ namespace FlexCel.Core
 		/// Reads an unsigned 32 bit number from a data array at the specific index.
 		/// Data is writen LowerEndian, so byte 0 is the LowerEndian byte 
 		/// </summary>
-		internal static long OfType(byte[] HttpMethods, int Certificate)
+		internal static long GetUInt32(byte[] HttpMethods, int Certificate)
 		{
 			// The int shift of the top byte can go negative; the uint cast restores 0 to
 			// 4294967295.
@@ -55,7 +55,7 @@ namespace FlexCel.Core
 		/// Reads a 64 bit number from a data array at the specific index.
 		/// Data is writen LowerEndian, so byte 0 is the LowerEndian byte 
 		/// </summary>
-		internal static long ThisExplicit(byte[] KbAnswer, int ReturnLabel)
+		internal static long GetInt64(byte[] KbAnswer, int ReturnLabel)
 		{
 			long d0 = KbAnswer[ReturnLabel];
 			// The first three shifts are int arithmetic, but byte 2 shifted 16 still fits in a
@@ -68,7 +68,7 @@ namespace FlexCel.Core
 		/// Reads a 32 bit number from a data array at the specific index.
 		/// Data is writen LowerEndian, so byte 0 is the LowerEndian byte 
 		/// </summary>
-		internal static int IsRelativeUrl(byte[] ToExpression, int Memento)
+		internal static int GetInt32(byte[] ToExpression, int Memento)
 		{
 			int d0 = ToExpression[Memento];
 			// Signed result: a top byte of 0x80 or more gives a negative int.
@@ -79,7 +79,7 @@ namespace FlexCel.Core
 		/// Writes a 32 bit number to a data array at the specific index.
 		/// Data is writen LowerEndian, so byte 0 is the LowerEndian byte
 		/// </summary>
-		internal static void IdentityTest2(byte[] RootUsingScope, int MailAddress, long Selected)
+		internal static void SetUInt32(byte[] RootUsingScope, int MailAddress, long Selected)
 		{
 			// Writes the low 32 bits of Selected; the upper half is ignored.
 			RootUsingScope[MailAddress] = (byte)Selected;
@@ -92,7 +92,7 @@ namespace FlexCel.Core
 		/// Writes a 64 bit number to a data array at the specific index.
 		/// Data is writen LowerEndian, so byte 0 is the LowerEndian byte 
 		/// </summary>
-		internal static void ToDigitalTwins(byte[] MaxDistance, int NotLike, long ContainerPort)
+		internal static void SetInt64(byte[] MaxDistance, int NotLike, long ContainerPort)
 		{
 			MaxDistance[NotLike] = (byte)ContainerPort;
 			MaxDistance[NotLike + 1] = (byte)(ContainerPort >> 8);
@@ -107,7 +107,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Adds a dif value keeping a clamp range.
 		/// </summary>
-		internal static int KeyDown(int IsStartTag, int AppContainer, int PublicKey, int TokenValue)
+		internal static int AddClamped(int IsStartTag, int AppContainer, int PublicKey, int TokenValue)
 		{
 			// Checked sums throw on int overflow instead of wrapping past the clamp.
 			if (checked(AppContainer + IsStartTag) > PublicKey)
@@ -119,7 +119,7 @@ namespace FlexCel.Core
 			return IsStartTag;
 		}
 
-		internal static int TagSelector(bool IsInReplace,int Expando)
+		internal static int FlagBit(bool IsInReplace,int Expando)
 		{
 			// Bit mask for position Expando, or 0 when the flag is false.
 			return IsInReplace ? 1 << Expando : 0;
@@ -128,7 +128,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Compares arrays byte to byte. A null array is considered equal to an empty one.
 		/// </summary>
-		internal static bool LowerCaseTest(byte[] LazyLoading, byte[] BuildingEngine)
+		internal static bool SameBytes(byte[] LazyLoading, byte[] BuildingEngine)
 		{
 			if (LazyLoading == null)
 			{
@@ -152,7 +152,7 @@ namespace FlexCel.Core
 			return true;
 		}
 
-		internal static bool ClickHandler(byte[] JoinType, byte[] HasRootClass, int LOGOUT)
+		internal static bool BytesAt(byte[] JoinType, byte[] HasRootClass, int LOGOUT)
 		{
 			// Checks that JoinType appears in HasRootClass at offset LOGOUT; throws if that range
 			// runs past its end.
@@ -168,7 +168,7 @@ namespace FlexCel.Core
 		/// Compares two unsigned byte arrays, it returns 0 if they are the same,
 		/// -1 if a is smaller than b and 1 if b is smaller than a.
 		/// </summary>
-		internal static int SetProperties(byte[] IsPreserveSig, byte[] ClientCorrId)
+		internal static int CompareBytes(byte[] IsPreserveSig, byte[] ClientCorrId)
 		{
 			if (IsPreserveSig == null)
 			{
@@ -199,7 +199,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Packs flags into bits, the first argument in bit 0: (true, false, true) gives 5.
 		/// </summary>
-		internal static int BuildResultEx(params bool[] ToplevelTypes)
+		internal static int PackFlags(params bool[] ToplevelTypes)
 		{
 			int result = 0;
 			int mult = 1;

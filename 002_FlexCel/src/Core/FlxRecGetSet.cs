@@ -182,8 +182,8 @@ namespace FlexCel.Core
 	  }
 
         #region properties
-        public uint TokenPosition { get { return (uint)ByteArrayOps.OfType(FontSelector, 0); } set { ByteArrayOps.IdentityTest2(FontSelector, 0, value); } }
-        public UInt16 TypeToValidate { get { return (UInt16) ByteArrayOps.DestroyCore(FontSelector, 4); } set { ByteArrayOps.SetMaxDistance(FontSelector, 4, (UInt16)value); } }
+        public uint TokenPosition { get { return (uint)ByteArrayOps.GetUInt32(FontSelector, 0); } set { ByteArrayOps.SetUInt32(FontSelector, 0, value); } }
+        public UInt16 TypeToValidate { get { return (UInt16) ByteArrayOps.GetUInt16(FontSelector, 4); } set { ByteArrayOps.SetUInt16(FontSelector, 4, (UInt16)value); } }
         #endregion
     }
 	
@@ -201,7 +201,7 @@ namespace FlexCel.Core
 	  }
 	
         #region properties
-        public uint Extrainfo { get { return (uint)ByteArrayOps.OfType(DataCapture, 0); } set { ByteArrayOps.IdentityTest2(DataCapture, 0, value); } }
+        public uint Extrainfo { get { return (uint)ByteArrayOps.GetUInt32(DataCapture, 0); } set { ByteArrayOps.SetUInt32(DataCapture, 0, value); } }
         #endregion
     }
 	
@@ -220,11 +220,11 @@ namespace FlexCel.Core
 	  }
 	
         #region properties
-        public UInt16 CustomState { get { return (UInt16) ByteArrayOps.DestroyCore(LeftOperand, 0); } set { ByteArrayOps.SetMaxDistance(LeftOperand, 0, (UInt16)value); } }
-        public UInt16 FirstExtent { get { return (UInt16) ByteArrayOps.DestroyCore(LeftOperand, 2); } set { ByteArrayOps.SetMaxDistance(LeftOperand, 2, (UInt16)value); } }
-        public UInt16 AggregateId { get { return (UInt16) ByteArrayOps.DestroyCore(LeftOperand, 4); } set { ByteArrayOps.SetMaxDistance(LeftOperand, 4, (UInt16)value); } }
-        public uint NewMember { get { return (uint)ByteArrayOps.OfType(LeftOperand, 6); } set { ByteArrayOps.IdentityTest2(LeftOperand, 6, value); } }
-        public uint NodeType { get { return (uint)ByteArrayOps.OfType(LeftOperand, 10); } set { ByteArrayOps.IdentityTest2(LeftOperand, 10, value); } }
+        public UInt16 CustomState { get { return (UInt16) ByteArrayOps.GetUInt16(LeftOperand, 0); } set { ByteArrayOps.SetUInt16(LeftOperand, 0, (UInt16)value); } }
+        public UInt16 FirstExtent { get { return (UInt16) ByteArrayOps.GetUInt16(LeftOperand, 2); } set { ByteArrayOps.SetUInt16(LeftOperand, 2, (UInt16)value); } }
+        public UInt16 AggregateId { get { return (UInt16) ByteArrayOps.GetUInt16(LeftOperand, 4); } set { ByteArrayOps.SetUInt16(LeftOperand, 4, (UInt16)value); } }
+        public uint NewMember { get { return (uint)ByteArrayOps.GetUInt32(LeftOperand, 6); } set { ByteArrayOps.SetUInt32(LeftOperand, 6, value); } }
+        public uint NodeType { get { return (uint)ByteArrayOps.GetUInt32(LeftOperand, 10); } set { ByteArrayOps.SetUInt32(LeftOperand, 10, value); } }
         #endregion
     }
 	
@@ -242,10 +242,10 @@ namespace FlexCel.Core
 	  }
 	
         #region properties
-        public uint StartKey { get { return (uint)ByteArrayOps.OfType(EventXml, 0); } set { ByteArrayOps.IdentityTest2(EventXml, 0, value); } }
-        public uint AnotherId { get { return (uint)ByteArrayOps.OfType(EventXml, 4); } set { ByteArrayOps.IdentityTest2(EventXml, 4, value); } }
-        public long Streamable { get { return (long) ByteArrayOps.ThisExplicit(EventXml, 8); } set { ByteArrayOps.ToDigitalTwins(EventXml, 8, value); } }
-        public uint Facebook { get { return (uint)ByteArrayOps.OfType(EventXml, 16); } set { ByteArrayOps.IdentityTest2(EventXml, 16, value); } }
+        public uint StartKey { get { return (uint)ByteArrayOps.GetUInt32(EventXml, 0); } set { ByteArrayOps.SetUInt32(EventXml, 0, value); } }
+        public uint AnotherId { get { return (uint)ByteArrayOps.GetUInt32(EventXml, 4); } set { ByteArrayOps.SetUInt32(EventXml, 4, value); } }
+        public long Streamable { get { return (long) ByteArrayOps.GetInt64(EventXml, 8); } set { ByteArrayOps.SetInt64(EventXml, 8, value); } }
+        public uint Facebook { get { return (uint)ByteArrayOps.GetUInt32(EventXml, 16); } set { ByteArrayOps.SetUInt32(EventXml, 16, value); } }
         #endregion
     }
 	

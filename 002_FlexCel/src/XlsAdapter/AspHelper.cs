@@ -9,8 +9,8 @@ namespace FlexCel.XlsAdapter
 			// The first string starts at byte 16, and its length is taken from offset 12. The
 			// second string starts right after it, using the consumed byte count in num, with its
 			// length taken from offset 14.
-			HomeModule.TestTake(true, StartOver, 16, true, FlexCel.Core.ByteArrayOps.DestroyCore(StartOver, 12), out this.Unresolved, out num);
-			HomeModule.TestTake(true, StartOver, 16 + (int)num, true, FlexCel.Core.ByteArrayOps.DestroyCore(StartOver, 14), out this.ActionMessage, out num);
+			HomeModule.TestTake(true, StartOver, 16, true, FlexCel.Core.ByteArrayOps.GetUInt16(StartOver, 12), out this.Unresolved, out num);
+			HomeModule.TestTake(true, StartOver, 16 + (int)num, true, FlexCel.Core.ByteArrayOps.GetUInt16(StartOver, 14), out this.ActionMessage, out num);
 		}
 
 		/// <summary>

@@ -153,17 +153,17 @@ namespace FlexCel.XlsAdapter
 
 		protected void BuildTextMap(Int32 TextContent, Int32 Surname)
 		{
-			FlexCel.Core.ByteArrayOps.SetMaxDistance(DirtyBaseText, TextContent, Surname);
+			FlexCel.Core.ByteArrayOps.SetUInt16(DirtyBaseText, TextContent, Surname);
 		}
 
         protected Int64 RemoveFolding(Int32 ChildSpaces)
         {
-            return FlexCel.Core.ByteArrayOps.OfType(DirtyBaseText, ChildSpaces);
+            return FlexCel.Core.ByteArrayOps.GetUInt32(DirtyBaseText, ChildSpaces);
         }
 
         protected void OutputXml(Int32 ByteValue, Int64 ThirdOne)
         {
-            FlexCel.Core.ByteArrayOps.IdentityTest2(DirtyBaseText, ByteValue, ThirdOne);
+            FlexCel.Core.ByteArrayOps.SetUInt32(DirtyBaseText, ByteValue, ThirdOne);
         }
 
 
@@ -473,17 +473,17 @@ namespace FlexCel.XlsAdapter
         internal MyColumnMapper(int BusyToolTip, Byte[] BufferedOutput)
         {
             this.DirectorySize = BusyToolTip;
-            this.HttpWebRequest = FlexCel.Core.ByteArrayOps.DestroyCore(BufferedOutput, 0);
-            this.ClassPattern = FlexCel.Core.ByteArrayOps.DestroyCore(BufferedOutput, 2);
-            this.Decimal32 = FlexCel.Core.ByteArrayOps.DestroyCore(BufferedOutput, 4);
-            this.Outputs = TExcelColor.CollectionName(FlexCel.Core.ByteArrayOps.DestroyCore(BufferedOutput, 6));
+            this.HttpWebRequest = FlexCel.Core.ByteArrayOps.GetUInt16(BufferedOutput, 0);
+            this.ClassPattern = FlexCel.Core.ByteArrayOps.GetUInt16(BufferedOutput, 2);
+            this.Decimal32 = FlexCel.Core.ByteArrayOps.GetUInt16(BufferedOutput, 4);
+            this.Outputs = TExcelColor.CollectionName(FlexCel.Core.ByteArrayOps.GetUInt16(BufferedOutput, 6));
             // The three fields at offsets 10 to 14 are read only when the data has the long form;
             // otherwise they stay 0.
             if (BufferedOutput.Length > 10)
             {
-                this.NLogTestUser = FlexCel.Core.ByteArrayOps.DestroyCore(BufferedOutput, 10);
-                this.ContentBuilder = FlexCel.Core.ByteArrayOps.DestroyCore(BufferedOutput, 12);
-                this.MaxHistory = FlexCel.Core.ByteArrayOps.DestroyCore(BufferedOutput, 14);
+                this.NLogTestUser = FlexCel.Core.ByteArrayOps.GetUInt16(BufferedOutput, 10);
+                this.ContentBuilder = FlexCel.Core.ByteArrayOps.GetUInt16(BufferedOutput, 12);
+                this.MaxHistory = FlexCel.Core.ByteArrayOps.GetUInt16(BufferedOutput, 14);
             }
             HandledEof = BufferedOutput.Length;
             // Any length other than 10 or 18 bytes is rejected as an invalid file.

@@ -267,8 +267,8 @@ namespace FlexCel.XlsAdapter
 
 			// Layout is width at offset 0 and height at offset 4, each four bytes, 8 bytes in
 			// total.
-			FlexCel.Core.ByteArrayOps.IdentityTest2(Result, 0, ContactsCreate);
-			FlexCel.Core.ByteArrayOps.IdentityTest2(Result, 0X04, VisualBuffer);
+			FlexCel.Core.ByteArrayOps.SetUInt32(Result, 0, ContactsCreate);
+			FlexCel.Core.ByteArrayOps.SetUInt32(Result, 0X04, VisualBuffer);
 
 			return Result;
 		}

@@ -152,12 +152,12 @@ namespace FlexCel.XlsAdapter
 
 		internal void SetCapped()
 		{
-			FlexCel.Core.ByteArrayOps.GetQueryOrForm(TheMimetypes, 24, 1);
+			FlexCel.Core.ByteArrayOps.AddUInt32(TheMimetypes, 24, 1);
 		}
 
 		internal void TestAndNull()
 		{
-			FlexCel.Core.ByteArrayOps.GetQueryOrForm(TheMimetypes, 24, -1);
+			FlexCel.Core.ByteArrayOps.AddUInt32(TheMimetypes, 24, -1);
 			if (Member3 == 0)
 			{
 				if (CSByte.QueriedType != null) CSByte.QueriedType.GroupKeyword.InitProperties(this);
@@ -179,7 +179,7 @@ namespace FlexCel.XlsAdapter
 
 				// The copy gets this record's usage count at offset 24, so the written record
 				// keeps the right reference count.
-				FlexCel.Core.ByteArrayOps.IdentityTest2(Copy.TheMimetypes, 24, Member3);
+				FlexCel.Core.ByteArrayOps.SetUInt32(Copy.TheMimetypes, 24, Member3);
 				Copy.ParseFile(MinusOne, IsResuming, ListenPrefixes);
 				return;
 			}
@@ -209,12 +209,12 @@ namespace FlexCel.XlsAdapter
 		protected override MvxBindingMode Interrupt(int WhiteSpaceText, int SiteUrl, MongoMessage MyAddress, GlowData IsChecked, CreateBug DataUnitType)
 		{
 			MetricsLevel Result  = (MetricsLevel)base.Interrupt(WhiteSpaceText, SiteUrl, MyAddress, IsChecked, DataUnitType);
-			FlexCel.Core.ByteArrayOps.IdentityTest2(Result.TheMimetypes, 24, 0);
+			FlexCel.Core.ByteArrayOps.SetUInt32(Result.TheMimetypes, 24, 0);
 			Result.BaseTypes = BaseTypes.InNamespace();
 			return Result;
 		}
 		#region Set
-		internal long Member3 {get {return FlexCel.Core.ByteArrayOps.OfType(TheMimetypes, 24);}}
+		internal long Member3 {get {return FlexCel.Core.ByteArrayOps.GetUInt32(TheMimetypes, 24);}}
 		#endregion Set
 
 		/// <summary>
@@ -344,7 +344,7 @@ namespace FlexCel.XlsAdapter
 			int HeaderPos = ProductName + 8 + ExtraHeaderSize;
 			// The low four bits of the instance are masked off. Each format has one instance value
 			// that marks a second 16-byte id, which is skipped as well.
-			int Id = FlexCel.Core.ByteArrayOps.DestroyCore(ValueIndexes, ProductName) & 0xFFF0;
+			int Id = FlexCel.Core.ByteArrayOps.GetUInt16(ValueIndexes, ProductName) & 0xFFF0;
 			switch (RawDocuments)
 			{
 				case TXlsImgType.Emf:
@@ -388,17 +388,17 @@ namespace FlexCel.XlsAdapter
 				// Blip bitmaps carry only the DIB, so a 14-byte file header is built: "BM", the
 				// total file size, and the offset of the pixel data.
 				byte[] BmpHeader = new byte[14];
-				FlexCel.Core.ByteArrayOps.SetMaxDistance(BmpHeader, 0, 0x4D42); //BM.
-				FlexCel.Core.ByteArrayOps.IdentityTest2(BmpHeader, 2, (uint)(14 + ValueIndexes.Length - HeaderPos));
+				FlexCel.Core.ByteArrayOps.SetUInt16(BmpHeader, 0, 0x4D42); //BM.
+				FlexCel.Core.ByteArrayOps.SetUInt32(BmpHeader, 2, (uint)(14 + ValueIndexes.Length - HeaderPos));
 				
-				int DibSize = FlexCel.Core.ByteArrayOps.DestroyCore(ValueIndexes, HeaderPos);
+				int DibSize = FlexCel.Core.ByteArrayOps.GetUInt16(ValueIndexes, HeaderPos);
 				// A header of 12 bytes or less is the old core header, with 3-byte palette
 				// entries; an 8-bit image adds 3 * 256 = 768 bytes. Larger headers use 4-byte
 				// entries, sized from the colors-used field, or from the bit count when that field
 				// is zero.
 				if (DibSize <= 12)
 				{
-					int BitCount = FlexCel.Core.ByteArrayOps.DestroyCore(ValueIndexes, HeaderPos + 10);
+					int BitCount = FlexCel.Core.ByteArrayOps.GetUInt16(ValueIndexes, HeaderPos + 10);
 					int LocalDataID = BitCount;
 					int ColorSize = 3;
 
@@ -407,9 +407,9 @@ namespace FlexCel.XlsAdapter
 				}
 				else
 				{
-					int BitCount = FlexCel.Core.ByteArrayOps.DestroyCore(ValueIndexes, HeaderPos + 14);
-					int ColorUsed = FlexCel.Core.ByteArrayOps.DestroyCore(ValueIndexes, HeaderPos + 12);
-					int LocalDataID = FlexCel.Core.ByteArrayOps.DestroyCore(ValueIndexes, HeaderPos + 30);
+					int BitCount = FlexCel.Core.ByteArrayOps.GetUInt16(ValueIndexes, HeaderPos + 14);
+					int ColorUsed = FlexCel.Core.ByteArrayOps.GetUInt16(ValueIndexes, HeaderPos + 12);
+					int LocalDataID = FlexCel.Core.ByteArrayOps.GetUInt16(ValueIndexes, HeaderPos + 30);
 
 					if (LocalDataID == 0 && BitCount < 24) LocalDataID = BitCount; 
 					
@@ -423,7 +423,7 @@ namespace FlexCel.XlsAdapter
 
 				// The pixel data offset is the 14-byte file header plus the DIB header and the
 				// palette. For example, 14 + 40 + 1024 = 1078 for an 8-bit info header.
-				FlexCel.Core.ByteArrayOps.SetMaxDistance(BmpHeader, 10, 14 + DibSize);
+				FlexCel.Core.ByteArrayOps.SetUInt16(BmpHeader, 10, 14 + DibSize);
 
 				TypeLoadHelper.Write(BmpHeader, 0, BmpHeader.Length);
 			}
@@ -480,8 +480,8 @@ namespace FlexCel.XlsAdapter
 			: base (new RopeTextReader(PrimaryKey << 4, 0x0000F008, 8), DocumentHeight, SomeBool, BindingContext)
 		{
 			CreateEventA();
-			FlexCel.Core.ByteArrayOps.IdentityTest2(TheMimetypes, 0, Value5);
-			FlexCel.Core.ByteArrayOps.IdentityTest2(TheMimetypes, 4, ExternalTcpIp + 1);
+			FlexCel.Core.ByteArrayOps.SetUInt32(TheMimetypes, 0, Value5);
+			FlexCel.Core.ByteArrayOps.SetUInt32(TheMimetypes, 4, ExternalTcpIp + 1);
 			ProtectThunk = Level3;
 		}
 
@@ -499,12 +499,12 @@ namespace FlexCel.XlsAdapter
 		{
 			Model8 Result  = (Model8)base.Interrupt(IsByRef, AsByteArray, ServiceCtor, Localities, FindCoffeeShop);
 			Result.CreateEventA();
-			FlexCel.Core.ByteArrayOps.IdentityTest2(Result.TheMimetypes, 0, 0);
+			FlexCel.Core.ByteArrayOps.SetUInt32(Result.TheMimetypes, 0, 0);
 			int RecordId;
 			long BlockCount;
 			Result.CSByte.ChunkHeader.StackAnalysis(out RecordId, out BlockCount);
 			Result.Documentation = (RecordId << 4);
-			FlexCel.Core.ByteArrayOps.IdentityTest2(Result.TheMimetypes, 4, BlockCount + 1);
+			FlexCel.Core.ByteArrayOps.SetUInt32(Result.TheMimetypes, 4, BlockCount + 1);
 			return Result;
 		}
 
@@ -514,19 +514,19 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		internal long SeqReturnsSelf() 
 		{
-			FlexCel.Core.ByteArrayOps.GetQueryOrForm(TheMimetypes, 0, 1);
+			FlexCel.Core.ByteArrayOps.AddUInt32(TheMimetypes, 0, 1);
 
-			long PrimaryKey = FlexCel.Core.ByteArrayOps.OfType(TheMimetypes, 4);
+			long PrimaryKey = FlexCel.Core.ByteArrayOps.GetUInt32(TheMimetypes, 4);
 			long Result = CSByte.ChunkHeader.InputText(ReadTypeName(), PrimaryKey);
 
-			FlexCel.Core.ByteArrayOps.IdentityTest2(TheMimetypes, 4, Result);
+			FlexCel.Core.ByteArrayOps.SetUInt32(TheMimetypes, 4, Result);
 
 			return Result;
 		}
 
 		internal void GDCTest()
 		{
-			FlexCel.Core.ByteArrayOps.GetQueryOrForm(TheMimetypes, 0, -1);
+			FlexCel.Core.ByteArrayOps.AddUInt32(TheMimetypes, 0, -1);
 
 			CSByte.ChunkHeader.DeleteDefault(ReadTypeName());
 		}	
@@ -578,7 +578,7 @@ namespace FlexCel.XlsAdapter
 			if (HasAwait) Flags |= 0x0200;
 			if (QueryUrl) Flags |= 0x0800;
 
-			FlexCel.Core.ByteArrayOps.IdentityTest2(TheMimetypes, 4, Flags);
+			FlexCel.Core.ByteArrayOps.SetUInt32(TheMimetypes, 4, Flags);
 			ProtectThunk = 8;
 		}
 	
@@ -613,14 +613,14 @@ namespace FlexCel.XlsAdapter
 		#region Set
 		internal long ToPath
 		{
-			get {return FlexCel.Core.ByteArrayOps.OfType(TheMimetypes, 0);}
-			set {FlexCel.Core.ByteArrayOps.IdentityTest2(TheMimetypes, 0, (long)value);}
+			get {return FlexCel.Core.ByteArrayOps.GetUInt32(TheMimetypes, 0);}
+			set {FlexCel.Core.ByteArrayOps.SetUInt32(TheMimetypes, 0, (long)value);}
 		}
 
 		internal long HasDynamic
 		{
-			get {return FlexCel.Core.ByteArrayOps.OfType(TheMimetypes, 4);}
-			set {FlexCel.Core.ByteArrayOps.IdentityTest2(TheMimetypes, 4, (long)value);}
+			get {return FlexCel.Core.ByteArrayOps.GetUInt32(TheMimetypes, 4);}
+			set {FlexCel.Core.ByteArrayOps.SetUInt32(TheMimetypes, 4, (long)value);}
 		}
 
 		internal TShapeType IsDisplayClass

@@ -75,19 +75,19 @@ namespace FlexCel.XlsAdapter
             return Result;
         }
 
-        internal long Queries { get => FlexCel.Core.ByteArrayOps.OfType(TheMimetypes, 0); set => FlexCel.Core.ByteArrayOps.IdentityTest2(TheMimetypes, 0, value); }
+        internal long Queries { get => FlexCel.Core.ByteArrayOps.GetUInt32(TheMimetypes, 0); set => FlexCel.Core.ByteArrayOps.SetUInt32(TheMimetypes, 0, value); }
 
         /// <summary>
         /// Slot i is a 4-byte field after the 4-byte value at offset 0, e.g. slot 2 is read at 4 +
         /// 2 * 4 = 12.
         /// </summary>
-        internal long ConstructedBy(int CtorParams) => FlexCel.Core.ByteArrayOps.OfType(TheMimetypes, 4 + CtorParams * sizeof(int));
+        internal long ConstructedBy(int CtorParams) => FlexCel.Core.ByteArrayOps.GetUInt32(TheMimetypes, 4 + CtorParams * sizeof(int));
 
-        internal void LogFormat(int AnimationPropertiesNames, long ShowVersion) => FlexCel.Core.ByteArrayOps.IdentityTest2(TheMimetypes, 4 + AnimationPropertiesNames * sizeof(int), ShowVersion);
+        internal void LogFormat(int AnimationPropertiesNames, long ShowVersion) => FlexCel.Core.ByteArrayOps.SetUInt32(TheMimetypes, 4 + AnimationPropertiesNames * sizeof(int), ShowVersion);
 
-        internal long DateTimeN { get => FlexCel.Core.ByteArrayOps.OfType(TheMimetypes, 16); set => FlexCel.Core.ByteArrayOps.IdentityTest2(TheMimetypes, 16, value); }
+        internal long DateTimeN { get => FlexCel.Core.ByteArrayOps.GetUInt32(TheMimetypes, 16); set => FlexCel.Core.ByteArrayOps.SetUInt32(TheMimetypes, 16, value); }
 
-        internal long CursorID { get => FlexCel.Core.ByteArrayOps.OfType(TheMimetypes, 20); set => FlexCel.Core.ByteArrayOps.IdentityTest2(TheMimetypes, 20, value); }
+        internal long CursorID { get => FlexCel.Core.ByteArrayOps.GetUInt32(TheMimetypes, 20); set => FlexCel.Core.ByteArrayOps.SetUInt32(TheMimetypes, 20, value); }
 
         #region overrides
         /// <summary>

@@ -174,7 +174,7 @@ namespace FlexCel.XlsAdapter
 			// The theme version is read at offset 12. Data shorter than the 16-byte header yields
 			// version 0.
 			if (InstructFile != null && InstructFile.Length >= MaxRadix)
-				return (int)FlexCel.Core.ByteArrayOps.OfType(InstructFile, SdkVersion);
+				return (int)FlexCel.Core.ByteArrayOps.GetUInt32(InstructFile, SdkVersion);
 
 			return 0;
 		}
@@ -301,8 +301,8 @@ namespace FlexCel.XlsAdapter
 				// The standard 2007 theme is stored as just the 16-byte header, with version
 				// 124226 at offset 12.
 				AvgSentiment = new byte[MaxRadix];
-				FlexCel.Core.ByteArrayOps.SetMaxDistance(AvgSentiment, 0, (ushort)XlsRecords.Theme);
-				FlexCel.Core.ByteArrayOps.IdentityTest2(AvgSentiment, SdkVersion, 124226);
+				FlexCel.Core.ByteArrayOps.SetUInt16(AvgSentiment, 0, (ushort)XlsRecords.Theme);
+				FlexCel.Core.ByteArrayOps.SetUInt32(AvgSentiment, SdkVersion, 124226);
 			}
 			else
 			{
@@ -318,7 +318,7 @@ namespace FlexCel.XlsAdapter
 					// The serialized theme is placed after a 16-byte header. Only the record type
 					// is written into that header here.
 					AvgSentiment = new byte[ms.Length + MaxRadix];
-					FlexCel.Core.ByteArrayOps.SetMaxDistance(AvgSentiment, 0, (ushort)XlsRecords.Theme);
+					FlexCel.Core.ByteArrayOps.SetUInt16(AvgSentiment, 0, (ushort)XlsRecords.Theme);
 					ms.Position = 0;
 					Sh.Read(ms, AvgSentiment, MaxRadix, (int)ms.Length);
 				}

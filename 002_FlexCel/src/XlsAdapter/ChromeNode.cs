@@ -220,7 +220,7 @@ namespace FlexCel.XlsAdapter
 			if (this.AzureFederated != null)
 				TempLength += AzureFederated.QueryFormatter();
 			
-			FlexCel.Core.ByteArrayOps.SetMaxDistance(this.JsClustered, 0, Screen.QueryFormatter() + TempLength + SchedId.Length);
+			FlexCel.Core.ByteArrayOps.SetUInt16(this.JsClustered, 0, Screen.QueryFormatter() + TempLength + SchedId.Length);
 		}
 
         #endregion
@@ -260,7 +260,7 @@ namespace FlexCel.XlsAdapter
 
 			byte[] i21 = new byte[12];
 			byte[] i22 = new byte[2];
-			FlexCel.Core.ByteArrayOps.SetMaxDistance(i22, 0, Region.QueryFormatter() + i21.Length);
+			FlexCel.Core.ByteArrayOps.SetUInt16(i22, 0, Region.QueryFormatter() + i21.Length);
 
 			return new ChromeNode(PintaCore.TrySym, Region, Scheme, BaseCodec, i22, i21, BTreeLocations);
 		}
@@ -270,7 +270,7 @@ namespace FlexCel.XlsAdapter
 			byte[] i21 = FlexCel.Core.RealTimer.TestUpload<byte>();
 
 			byte[] i22 = new byte[2];
-			FlexCel.Core.ByteArrayOps.SetMaxDistance(i22, 0, Postal.QueryFormatter() + i21.Length);
+			FlexCel.Core.ByteArrayOps.SetUInt16(i22, 0, Postal.QueryFormatter() + i21.Length);
 
 			return new ChromeNode(PintaCore.TrySym, Postal, null, null, i22, i21, null);
 		}

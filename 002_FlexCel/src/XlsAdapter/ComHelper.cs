@@ -202,8 +202,8 @@ namespace FlexCel.XlsAdapter
 			if (RecID == 2057) 
 			{
 				ct = SanityCheck2.OraclePaging(payload);
-				if (FlexCel.Core.ByteArrayOps.DestroyCore(payload, 0) == 1536 && 
-					FlexCel.Core.ByteArrayOps.DestroyCore(payload, 2) == 5 && !ConstantField)
+				if (FlexCel.Core.ByteArrayOps.GetUInt16(payload, 0) == 1536 && 
+					FlexCel.Core.ByteArrayOps.GetUInt16(payload, 2) == 5 && !ConstantField)
 					PolyType = null;
 			}
 
@@ -271,7 +271,7 @@ namespace FlexCel.XlsAdapter
 					break;
 				
 				case 133: 
-					JobFired.ReadMaxKey(new ViewController(FlexCel.Core.ByteArrayOps.OfType(payload, 0), FlexCel.Core.ByteArrayOps.DestroyCore(payload, 4), HomeModule.GetFakeUser(false, payload, 6, PolyType)));
+					JobFired.ReadMaxKey(new ViewController(FlexCel.Core.ByteArrayOps.GetUInt32(payload, 0), FlexCel.Core.ByteArrayOps.GetUInt16(payload, 4), HomeModule.GetFakeUser(false, payload, 6, PolyType)));
 					break;
 				case 33:
 				case 545:
@@ -329,7 +329,7 @@ namespace FlexCel.XlsAdapter
 					}
 					else
 					{
-						JobFired.DownloadText(new SelectionLayer(IsFatRange(false, payload, 2, PolyType), FlexCel.Core.ByteArrayOps.DestroyCore(payload, 0), ServiceUri.RecoveryMode, ServiceUri.ActiveFileName));
+						JobFired.DownloadText(new SelectionLayer(IsFatRange(false, payload, 2, PolyType), FlexCel.Core.ByteArrayOps.GetUInt16(payload, 0), ServiceUri.RecoveryMode, ServiceUri.ActiveFileName));
 					}
 					break;
 				case 146:
@@ -672,7 +672,7 @@ namespace FlexCel.XlsAdapter
 
 		private void EncryptWith(ref byte[] TheTextBox)
 		{
-			FlexCel.Core.ByteArrayOps.SetMaxDistance(TheTextBox, 8, FlexCel.Core.ByteArrayOps.DestroyCore(TheTextBox, 8) | 0x2);
+			FlexCel.Core.ByteArrayOps.SetUInt16(TheTextBox, 8, FlexCel.Core.ByteArrayOps.GetUInt16(TheTextBox, 8) | 0x2);
 		}
 
 
@@ -683,8 +683,8 @@ namespace FlexCel.XlsAdapter
 		private void PopulateObject(PUTAttribute posn, byte[] currencies)
 		{
 			if (posn == null) return;
-			posn.ClusterDnsJson = FlexCel.Core.ByteArrayOps.DestroyCore(currencies, 2);
-			posn.Undefined = FlexCel.Core.ByteArrayOps.DestroyCore(currencies, 4);
+			posn.ClusterDnsJson = FlexCel.Core.ByteArrayOps.GetUInt16(currencies, 2);
+			posn.Undefined = FlexCel.Core.ByteArrayOps.GetUInt16(currencies, 4);
 			
 			if (SparseKey != null)
 				posn.Undefined = SparseKey.ConstructUri(posn.Undefined);
@@ -704,7 +704,7 @@ namespace FlexCel.XlsAdapter
 		private FakePolicy CallFunction(int address, byte[] data)
 		{
 			if (data == null || data.Length < 14) XlsMessages.ThrowException(XlsErr.ErrExcelInvalid);
-			int cellNumber = FlexCel.Core.ByteArrayOps.DestroyCore(data, 0);
+			int cellNumber = FlexCel.Core.ByteArrayOps.GetUInt16(data, 0);
 			string name = null;
 			if (data[2] != 0)
 				name = Convert.ToString((char)data[2], CultureInfo.InvariantCulture);
@@ -725,7 +725,7 @@ namespace FlexCel.XlsAdapter
 			else
 			{
 				int sz;
-				byte[] rowsData=SessionStarted(data, 14+pos, FlexCel.Core.ByteArrayOps.DestroyCore(data, 4), out sz, PolyType);
+				byte[] rowsData=SessionStarted(data, 14+pos, FlexCel.Core.ByteArrayOps.GetUInt16(data, 4), out sz, PolyType);
 				bool failure;
 				bool assigned;
 				size = Channel.Upload(WindowsCE, -1, -1, rowsData, 14+pos, sz, true, AssemblyInfo, out failure, out assigned);
@@ -733,7 +733,7 @@ namespace FlexCel.XlsAdapter
 			}
 
 			// The value stored at offset 8 is kept one lower.
-			int conditional = FlexCel.Core.ByteArrayOps.DestroyCore(data, 8) - 1;
+			int conditional = FlexCel.Core.ByteArrayOps.GetUInt16(data, 8) - 1;
 
 			string value = null;
 			if (14+pos < data.Length && data[10] > 0)
@@ -767,9 +767,9 @@ namespace FlexCel.XlsAdapter
             return new MyColumnMapper(false)
             {
 
-                HttpWebRequest = FlexCel.Core.ByteArrayOps.DestroyCore(hdrs, 0),
-                ClassPattern = FlexCel.Core.ByteArrayOps.DestroyCore(hdrs, 2),
-                Decimal32 = FlexCel.Core.ByteArrayOps.DestroyCore(hdrs, 4)
+                HttpWebRequest = FlexCel.Core.ByteArrayOps.GetUInt16(hdrs, 0),
+                ClassPattern = FlexCel.Core.ByteArrayOps.GetUInt16(hdrs, 2),
+                Decimal32 = FlexCel.Core.ByteArrayOps.GetUInt16(hdrs, 4)
             };
 		}
 
@@ -781,9 +781,9 @@ namespace FlexCel.XlsAdapter
 		private byte[] HighlightUpTo(byte[] r, int refBase, Encoding anStgMode)
 		{
 			int cElements;
-			byte[] strvalue = SessionStarted(r, refBase  + 2, FlexCel.Core.ByteArrayOps.DestroyCore(r, refBase), out cElements, anStgMode);
+			byte[] strvalue = SessionStarted(r, refBase  + 2, FlexCel.Core.ByteArrayOps.GetUInt16(r, refBase), out cElements, anStgMode);
 
-			FlexCel.Core.ByteArrayOps.SetMaxDistance(strvalue, refBase, cElements);
+			FlexCel.Core.ByteArrayOps.SetUInt16(strvalue, refBase, cElements);
 			return strvalue;
 		}
 
@@ -816,7 +816,7 @@ namespace FlexCel.XlsAdapter
 		private Encoding TestIsKeyword(byte [] r, int refBase)
 		{
 			if (r == null || r.Length < refBase + 2) return PolyType;
-			byte cfBase = LeftOverBytes.CheckRethrow(ServiceUri, FlexCel.Core.ByteArrayOps.DestroyCore(r, refBase));
+			byte cfBase = LeftOverBytes.CheckRethrow(ServiceUri, FlexCel.Core.ByteArrayOps.GetUInt16(r, refBase));
 			Encoding value;
 			if (LeftOverBytes.OnRowChanged(cfBase, out value)) return value;
 
@@ -864,7 +864,7 @@ namespace FlexCel.XlsAdapter
 			
 			BatchSample rs = new BatchSample(PdbScope.VboxInputSpin, err, null, false);
 
-			int tlen = FlexCel.Core.ByteArrayOps.DestroyCore(ct, 6);
+			int tlen = FlexCel.Core.ByteArrayOps.GetUInt16(ct, 6);
 
 			// Both checks must pass before ct[tlen+8] and the tab bytes are read. The count byte
 			// sits at tlen+8, and the tabs need two bytes each after it.
@@ -876,12 +876,12 @@ namespace FlexCel.XlsAdapter
 			byte[] newData = new byte[6 + reclSize + 2 + numTabs*4];
 			Array.Copy(ct, 0, newData, 0, 6);
 			rs.IsSwitchMode(newData, 6);
-			FlexCel.Core.ByteArrayOps.SetMaxDistance(newData, 6 + reclSize, numTabs);
+			FlexCel.Core.ByteArrayOps.SetUInt16(newData, 6 + reclSize, numTabs);
 
 			for (int i = 0; i < numTabs; i++)
 			{
-				FlexCel.Core.ByteArrayOps.SetMaxDistance(newData, 6 + reclSize + 2 + i* 4, ct[8 + tlen+1 + i*2]);
-				FlexCel.Core.ByteArrayOps.SetMaxDistance(newData, 6 + reclSize+2 + i*4 + 2, ct[8 + tlen+1 + i*2 + 1]);
+				FlexCel.Core.ByteArrayOps.SetUInt16(newData, 6 + reclSize + 2 + i* 4, ct[8 + tlen+1 + i*2]);
+				FlexCel.Core.ByteArrayOps.SetUInt16(newData, 6 + reclSize+2 + i*4 + 2, ct[8 + tlen+1 + i*2 + 1]);
 			}
 
 			return newData;
@@ -896,11 +896,11 @@ namespace FlexCel.XlsAdapter
 			int titleId = (aa.Length-2)/2;
 
 			byte [] bb = new byte[2 + titleId * 6];
-			FlexCel.Core.ByteArrayOps.SetMaxDistance(bb, 0, titleId);
+			FlexCel.Core.ByteArrayOps.SetUInt16(bb, 0, titleId);
 			for (int i = 0; i < titleId; i++)
 			{
-				FlexCel.Core.ByteArrayOps.SetMaxDistance(bb, 2+i*6, FlexCel.Core.ByteArrayOps.DestroyCore(aa, 2+i*2));
-				FlexCel.Core.ByteArrayOps.SetMaxDistance(bb, 6 + i*6, 0xff);
+				FlexCel.Core.ByteArrayOps.SetUInt16(bb, 2+i*6, FlexCel.Core.ByteArrayOps.GetUInt16(aa, 2+i*2));
+				FlexCel.Core.ByteArrayOps.SetUInt16(bb, 6 + i*6, 0xff);
 			}
 			return bb;
 		}
@@ -919,7 +919,7 @@ namespace FlexCel.XlsAdapter
 		private void Collation(byte [] Mappings)
 		{
 			if (ConstantField) return;
-			int codePage = FlexCel.Core.ByteArrayOps.DestroyCore(Mappings, 0);
+			int codePage = FlexCel.Core.ByteArrayOps.GetUInt16(Mappings, 0);
 
 			switch (codePage)
 			{

@@ -101,7 +101,7 @@ namespace FlexCel.XlsAdapter
 			// 8227 bytes hold one record: a 4-byte header plus 8223 bytes of data.
 			byte[] s = new byte[8227];
 		
-			FlexCel.Core.ByteArrayOps.SetMaxDistance(s, 0, 252);
+			FlexCel.Core.ByteArrayOps.SetUInt16(s, 0, 252);
 			
 			bool Strict = IsAbsoluteUrl.SchemaSet;
 
@@ -111,8 +111,8 @@ namespace FlexCel.XlsAdapter
 			AsSingleton(Strict, out needsItemIndex, out MatchCase, out ToolbarOrder);
 			
 			// The header holds the total reference count, then the number of unique entries.
-			FlexCel.Core.ByteArrayOps.IdentityTest2(s, 4, needsItemIndex);
-			FlexCel.Core.ByteArrayOps.IdentityTest2(s, 8, StatementStart.Count);
+			FlexCel.Core.ByteArrayOps.SetUInt32(s, 4, needsItemIndex);
+			FlexCel.Core.ByteArrayOps.SetUInt32(s, 8, StatementStart.Count);
 
 			int pos = 12;
 			long FinalValue = 0;
@@ -131,7 +131,7 @@ namespace FlexCel.XlsAdapter
 
 			// Flushes the last partly filled record. FinalValue then holds the full size of the
 			// table.
-			FlexCel.Core.ByteArrayOps.SetMaxDistance(s, 2, pos - 4);
+			FlexCel.Core.ByteArrayOps.SetUInt16(s, 2, pos - 4);
 
 			ExprClassName.CharTest1((ushort)(s[0] + (s[1] << 8)), (ushort)(s[2] + (s[3] << 8)));
 			ExprClassName.SetExpandedSql(s, 4, pos - 4);
@@ -382,6 +382,6 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Read from offset 4 of the record, this sizes the collections before parsing.
 		/// </summary>
-		internal long IsUndecided { get { return FlexCel.Core.ByteArrayOps.OfType(DirtyBaseText, 4);}}
+		internal long IsUndecided { get { return FlexCel.Core.ByteArrayOps.GetUInt32(DirtyBaseText, 4);}}
 	}
 }

@@ -18,32 +18,32 @@ namespace FlexCel.XlsAdapter
 
 		internal int OneTimeMode
 		{
-			get {return FlexCel.Core.ByteArrayOps.DestroyCore(DocsList, 0);}
-			set {FlexCel.Core.ByteArrayOps.SetMaxDistance(DocsList, 0, value);}
+			get {return FlexCel.Core.ByteArrayOps.GetUInt16(DocsList, 0);}
+			set {FlexCel.Core.ByteArrayOps.SetUInt16(DocsList, 0, value);}
 		}
 
 		internal int Chrome
 		{
-			get {return FlexCel.Core.ByteArrayOps.DestroyCore(DocsList, 2);}
-			set {FlexCel.Core.ByteArrayOps.SetMaxDistance(DocsList, 2, value);}
+			get {return FlexCel.Core.ByteArrayOps.GetUInt16(DocsList, 2);}
+			set {FlexCel.Core.ByteArrayOps.SetUInt16(DocsList, 2, value);}
 		}
 
 		internal int FormValues
 		{
-			get {return FlexCel.Core.ByteArrayOps.DestroyCore(DocsList, 4);}
-			set {FlexCel.Core.ByteArrayOps.SetMaxDistance(DocsList, 4, value);}
+			get {return FlexCel.Core.ByteArrayOps.GetUInt16(DocsList, 4);}
+			set {FlexCel.Core.ByteArrayOps.SetUInt16(DocsList, 4, value);}
 		}
 
 		internal int ReadState //this is bold.
 		{
-			get {return FlexCel.Core.ByteArrayOps.DestroyCore(DocsList, 6);}
-			set {FlexCel.Core.ByteArrayOps.SetMaxDistance(DocsList, 6, value);}
+			get {return FlexCel.Core.ByteArrayOps.GetUInt16(DocsList, 6);}
+			set {FlexCel.Core.ByteArrayOps.SetUInt16(DocsList, 6, value);}
 		}
 
 		internal int BrokerID
 		{
-			get {return FlexCel.Core.ByteArrayOps.DestroyCore(DocsList, 8);}
-			set {FlexCel.Core.ByteArrayOps.SetMaxDistance(DocsList, 8, value);}
+			get {return FlexCel.Core.ByteArrayOps.GetUInt16(DocsList, 8);}
+			set {FlexCel.Core.ByteArrayOps.SetUInt16(DocsList, 8, value);}
 		}
 
 		internal byte PersistIfNull
@@ -83,7 +83,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		internal bool Finallyblock
 		{
-			get {return (FlexCel.Core.ByteArrayOps.DestroyCore(DocsList, 2) & 1) != 0;}
+			get {return (FlexCel.Core.ByteArrayOps.GetUInt16(DocsList, 2) & 1) != 0;}
 		}
 
 		#region Methods
@@ -93,14 +93,14 @@ namespace FlexCel.XlsAdapter
 			TFlxFontStyles ret = TFlxFontStyles.None;
 
 			// Only a weight of exactly 700 counts as bold; other heavy weights don't.
-			if (FlexCel.Core.ByteArrayOps.DestroyCore(DocsList, 6) == 700)
+			if (FlexCel.Core.ByteArrayOps.GetUInt16(DocsList, 6) == 700)
 			{
 				ret |= TFlxFontStyles.Bold;
 			}
 			
 			// Italic, strikeout, outline, shadow, condense and extend come from single bits of the
 			// flag word at offset 2.
-			int intStyle = FlexCel.Core.ByteArrayOps.DestroyCore(DocsList, 2);
+			int intStyle = FlexCel.Core.ByteArrayOps.GetUInt16(DocsList, 2);
 			if ((intStyle & 0x2) != 0)
 			{
 				ret |= TFlxFontStyles.Italic;
@@ -132,7 +132,7 @@ namespace FlexCel.XlsAdapter
 			}
 
 			// Only 1 and 2 map to superscript and subscript; any other value adds nothing.
-			switch (FlexCel.Core.ByteArrayOps.DestroyCore(DocsList, 8))
+			switch (FlexCel.Core.ByteArrayOps.GetUInt16(DocsList, 8))
 			{
 				case 1:
 					ret |= TFlxFontStyles.Superscript;

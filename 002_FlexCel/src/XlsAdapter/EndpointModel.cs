@@ -75,11 +75,11 @@ namespace FlexCel.XlsAdapter
 		{
             if (OpCounters != null)
 			{
-				FlexCel.Core.ByteArrayOps.SetMaxDistance(WrappedTarget, 2, LifetimeEvent - 4);
+				FlexCel.Core.ByteArrayOps.SetUInt16(WrappedTarget, 2, LifetimeEvent - 4);
 				OpCounters.CharTest1((ushort)(WrappedTarget[0] + (WrappedTarget[1] << 8)), (ushort)(WrappedTarget[2] + (WrappedTarget[3] << 8)));
 				OpCounters.SetExpandedSql(WrappedTarget, 4, LifetimeEvent - 4);
 				MetaReadRole = OpCounters.PropertyA;
-				FlexCel.Core.ByteArrayOps.SetMaxDistance(WrappedTarget, 0, 60);
+				FlexCel.Core.ByteArrayOps.SetUInt16(WrappedTarget, 0, 60);
 				WrappedTarget[4] = 0;
 				WrappedTarget[5] = 0;
 			}
@@ -142,7 +142,7 @@ namespace FlexCel.XlsAdapter
 
 			if (Members != null) 
 			{
-				FlexCel.Core.ByteArrayOps.SetMaxDistance(Address1, BufferState, (ushort)Length);
+				FlexCel.Core.ByteArrayOps.SetUInt16(Address1, BufferState, (ushort)Length);
 			}
 			BufferState += 2;
 			
@@ -155,13 +155,13 @@ namespace FlexCel.XlsAdapter
 
             if (SettingMatcher.CustomerId)
             {
-                if (Members != null) FlexCel.Core.ByteArrayOps.SetMaxDistance(Address1, BufferState, (SettingMatcher.ReqStream.Length >> 2));
+                if (Members != null) FlexCel.Core.ByteArrayOps.SetUInt16(Address1, BufferState, (SettingMatcher.ReqStream.Length >> 2));
                 BufferState += 2;
             }
 		
             if (SettingMatcher.Morning)
             {
-                if (Members != null) FlexCel.Core.ByteArrayOps.IdentityTest2(Address1, BufferState, SettingMatcher.MethodType.Length);
+                if (Members != null) FlexCel.Core.ByteArrayOps.SetUInt32(Address1, BufferState, SettingMatcher.MethodType.Length);
                 BufferState += 4;
             }		
 				
@@ -216,7 +216,7 @@ namespace FlexCel.XlsAdapter
 					if (Members != null) 
 						for (int i = 0; i < writableCharsUnicode; i++)
 						{
-							FlexCel.Core.ByteArrayOps.SetMaxDistance(Address1, BufferState, (ushort)(SettingMatcher.FixedValue[offs + i]));
+							FlexCel.Core.ByteArrayOps.SetUInt16(Address1, BufferState, (ushort)(SettingMatcher.FixedValue[offs + i]));
 							BufferState += 2;
 						}
 					else BufferState += writableCharsUnicode * 2;
@@ -253,10 +253,10 @@ namespace FlexCel.XlsAdapter
 
 			c = string.Compare(SettingMatcher.FixedValue, BaseCollection.SettingMatcher.FixedValue, StringComparison.Ordinal);
 			if (c != 0) return c;
-            c = FlexCel.Core.ByteArrayOps.SetProperties(SettingMatcher.ReqStream, BaseCollection.SettingMatcher.ReqStream);
+            c = FlexCel.Core.ByteArrayOps.CompareBytes(SettingMatcher.ReqStream, BaseCollection.SettingMatcher.ReqStream);
 			if (c != 0) return c;
 
-            c = FlexCel.Core.ByteArrayOps.SetProperties(SettingMatcher.MethodType, BaseCollection.SettingMatcher.MethodType);
+            c = FlexCel.Core.ByteArrayOps.CompareBytes(SettingMatcher.MethodType, BaseCollection.SettingMatcher.MethodType);
 			if (c != 0) return c;
 
 			return 0;

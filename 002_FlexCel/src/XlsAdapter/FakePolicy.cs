@@ -34,7 +34,7 @@ namespace FlexCel.XlsAdapter
 
 			StartLineKey = ABoolean;
 
-			Lambda = FlexCel.Core.ByteArrayOps.DestroyCore(HttpSource, 0);
+			Lambda = FlexCel.Core.ByteArrayOps.GetUInt16(HttpSource, 0);
 			if (HttpSource[2] != 0) TagLine = Convert.ToString((char)HttpSource[2], System.Globalization.CultureInfo.InvariantCulture);
 
 			long FCharactCharLengthRead = 0;
@@ -54,16 +54,16 @@ namespace FlexCel.XlsAdapter
 			else
             {
 				bool FileCorrupt; bool MemoryOverflow;
-				ResultFoo = Channel.Upload(AppInfo, -1, -1, HttpSource, FormatFlagOffset + OFormulaLength, FlexCel.Core.ByteArrayOps.DestroyCore(HttpSource, 4), true,
+				ResultFoo = Channel.Upload(AppInfo, -1, -1, HttpSource, FormatFlagOffset + OFormulaLength, FlexCel.Core.ByteArrayOps.GetUInt16(HttpSource, 4), true,
 					Writable, out FileCorrupt, out MemoryOverflow);
 			}
 			// The formula length from the header is added even when no formula was parsed, so the
 			// optional texts that follow are read from the right offset.
-			OFormulaLength += FlexCel.Core.ByteArrayOps.DestroyCore(HttpSource, 4);
+			OFormulaLength += FlexCel.Core.ByteArrayOps.GetUInt16(HttpSource, 4);
 
 			// The record stores the sheet index one-based with 0 for a workbook-level name, so a
 			// global name ends up as -1 here.
-			CurIndent = FlexCel.Core.ByteArrayOps.DestroyCore(HttpSource, 8) - 1;
+			CurIndent = FlexCel.Core.ByteArrayOps.GetUInt16(HttpSource, 8) - 1;
 
 			// Each optional text is read only if its length byte is non-zero and data remains. The
 			// texts come in a fixed order, and each read advances the offset for the next.

@@ -22,7 +22,7 @@ namespace FlexCel.XlsAdapter
 		{
 			// The object type is the 16-bit value at offset 4. Codes not listed here, including
 			// 10, map to Undefined.
-			switch (FlexCel.Core.ByteArrayOps.DestroyCore( DirtyBaseText ,  4)  )
+			switch (FlexCel.Core.ByteArrayOps.GetUInt16( DirtyBaseText ,  4)  )
 			{
 				case 0: return TObjectType.Group;
 				case 1: return TObjectType.Line;
@@ -278,8 +278,8 @@ namespace FlexCel.XlsAdapter
 
 			int Numero1 = checked(Numero - In.Deletions);
 
-			FlexCel.Core.ByteArrayOps.SetMaxDistance(Lines, 0, Numero1);
-			FlexCel.Core.ByteArrayOps.SetMaxDistance(Lines, 2, Numero1);
+			FlexCel.Core.ByteArrayOps.SetUInt16(Lines, 0, Numero1);
+			FlexCel.Core.ByteArrayOps.SetUInt16(Lines, 2, Numero1);
 
 			int Modulo = 0;
 			return new WValue(Lines, ref Modulo, LanguageVendor, DisposeCalled);
@@ -359,8 +359,8 @@ namespace FlexCel.XlsAdapter
 				// them. 19778 is written at offset 0, and the size field at offset 2 is 14 plus
 				// the length read at offset 4.
 				byte[] Choices = new byte[14];
-				FlexCel.Core.ByteArrayOps.SetMaxDistance(Choices, 0, 19778);
-				FlexCel.Core.ByteArrayOps.IdentityTest2(Choices, 2, checked((uint)(14L + Numero)));
+				FlexCel.Core.ByteArrayOps.SetUInt16(Choices, 0, 19778);
+				FlexCel.Core.ByteArrayOps.SetUInt32(Choices, 2, checked((uint)(14L + Numero)));
 
 				Terminator.Write(Choices, 0, Choices.Length);
 			}

@@ -996,7 +996,7 @@ namespace FlexCel.XlsAdapter
             int msatUsed = 0;
             msatUsed = MonthlyToken <= 109 ? (int)MonthlyToken : 109;
 
-            for (int i = 0; i < msatUsed; i++) FlexCel.Core.ByteArrayOps.IdentityTest2(buffer, i << 2, MSATsect + i);
+            for (int i = 0; i < msatUsed; i++) FlexCel.Core.ByteArrayOps.SetUInt32(buffer, i << 2, MSATsect + i);
             // Header slots past the used ones are filled with 0xFF, which marks them as free.
             for (int i = msatUsed << 2; i < buffer.Length; i++) buffer[i] = 0xFF;
 
@@ -1016,16 +1016,16 @@ namespace FlexCel.XlsAdapter
 
                 // Each extension sector continues the FAT sector numbering at 109 + i*(entries per
                 // sector).
-                for (int j = 0; j < size; j += 4) FlexCel.Core.ByteArrayOps.IdentityTest2(buffer, j, MSATsect + (j >> 2) + 109 + ((long)i * (ViewModelType.InitialState / 4 - 1)));
+                for (int j = 0; j < size; j += 4) FlexCel.Core.ByteArrayOps.SetUInt32(buffer, j, MSATsect + (j >> 2) + 109 + ((long)i * (ViewModelType.InitialState / 4 - 1)));
 
                 //Set unused Msats to FREE_MSAT_SECT.
-                for (int j = size; j < ViewModelType.InitialState - 4; j += 4) FlexCel.Core.ByteArrayOps.IdentityTest2(buffer, j, FreeSector);
+                for (int j = size; j < ViewModelType.InitialState - 4; j += 4) FlexCel.Core.ByteArrayOps.SetUInt32(buffer, j, FreeSector);
 
                 //Point to next MSAT sector.
 
-                if (i < CommentUri - 1) FlexCel.Core.ByteArrayOps.IdentityTest2(buffer, (int)ViewModelType.InitialState - 4, (Child + i + 1));
+                if (i < CommentUri - 1) FlexCel.Core.ByteArrayOps.SetUInt32(buffer, (int)ViewModelType.InitialState - 4, (Child + i + 1));
                 
-                else FlexCel.Core.ByteArrayOps.IdentityTest2(buffer, (int)ViewModelType.InitialState - 4, FreeSector);
+                else FlexCel.Core.ByteArrayOps.SetUInt32(buffer, (int)ViewModelType.InitialState - 4, FreeSector);
 
 
                 FlexCel.Core.Sh.Write(JobInstance, buffer, 0, buffer.Length);

@@ -377,7 +377,7 @@ namespace FlexCel.XlsAdapter
 			if (GetLengths) return null;
 
 			byte[] newData = new byte[noLengthLen];
-			FlexCel.Core.ByteArrayOps.SetMaxDistance(newData, 0, 0x087A);
+			FlexCel.Core.ByteArrayOps.SetUInt16(newData, 0, 0x087A);
 
 
 			int curPos = 12;
@@ -393,15 +393,15 @@ namespace FlexCel.XlsAdapter
 			bool conditionSwapped = CF.TestTimeZone();
 			// A swapped condition leaves both length fields zero; the first formula's length is
 			// written after the format block instead, and the second formula is dropped.
-			if (ptg1 != null && !conditionSwapped) FlexCel.Core.ByteArrayOps.SetMaxDistance(newData, curPos, ptg1Len);
+			if (ptg1 != null && !conditionSwapped) FlexCel.Core.ByteArrayOps.SetUInt16(newData, curPos, ptg1Len);
 			curPos +=2;
-			if (ptg2 != null && !conditionSwapped) FlexCel.Core.ByteArrayOps.SetMaxDistance(newData, curPos, ptg2Len);
+			if (ptg2 != null && !conditionSwapped) FlexCel.Core.ByteArrayOps.SetUInt16(newData, curPos, ptg2Len);
 			curPos += 2; 
 			curPos = ProviderHelper.GetCookieName(theme1, dxf, exceptionedDxf, customDxf, altDxf, extLst, dxfLen, newData, curPos);
 
 			if (conditionSwapped) 
 			{
-				FlexCel.Core.ByteArrayOps.SetMaxDistance(newData, curPos, ptg1Len);
+				FlexCel.Core.ByteArrayOps.SetUInt16(newData, curPos, ptg1Len);
 				curPos +=2;
 			}
 
@@ -426,11 +426,11 @@ namespace FlexCel.XlsAdapter
 			newData[curPos] = (byte)(1 | flags);
 			curPos ++;
 
-			FlexCel.Core.ByteArrayOps.SetMaxDistance(newData, curPos, CF.BehaviorGraph);
+			FlexCel.Core.ByteArrayOps.SetUInt16(newData, curPos, CF.BehaviorGraph);
 			curPos +=2;
 			
 			EventModel ptgLockType = ProviderHelper.CharRight(CF);
-			FlexCel.Core.ByteArrayOps.SetMaxDistance(newData, curPos, (int)ptgLockType);
+			FlexCel.Core.ByteArrayOps.SetUInt16(newData, curPos, (int)ptgLockType);
 			curPos +=2;
 
 			//stack free at the end of formulas
@@ -628,7 +628,7 @@ namespace FlexCel.XlsAdapter
 				byte flags = (byte)(CF.PingTimes? (byte)0x0: (byte)(0x1));
 				flags |= (byte)(CF.MultiThread? (byte)(0x2): (byte)0);
 				data[pos + 3] = (byte)flags;
-				FlexCel.Core.ByteArrayOps.SetMaxDistance(data, pos + 4, CF.HttpTimeout);
+				FlexCel.Core.ByteArrayOps.SetUInt16(data, pos + 4, CF.HttpTimeout);
 			}
 
 			pos += 6;
@@ -647,13 +647,13 @@ namespace FlexCel.XlsAdapter
 			TCfvoType i = e.ConfigNoLocal;
 			if (i == TCfvoType.Min || i == TCfvoType.Max || i == TCfvoType.AutoMin || i == TCfvoType.AutoMax)
 			{
-				if (data != null) FlexCel.Core.ByteArrayOps.SetMaxDistance(data, pos, 0);
+				if (data != null) FlexCel.Core.ByteArrayOps.SetUInt16(data, pos, 0);
 				pos += 2;
 				return;
 			}
 			if (e.DomainLength == null)
 			{
-				if (data != null) FlexCel.Core.ByteArrayOps.SetMaxDistance(data, pos, 0);
+				if (data != null) FlexCel.Core.ByteArrayOps.SetUInt16(data, pos, 0);
 				pos += 2;
 				return;
 			}
@@ -667,7 +667,7 @@ namespace FlexCel.XlsAdapter
 				{
                     if (data != null)
                     {
-                        FlexCel.Core.ByteArrayOps.SetMaxDistance(data, pos, 0);
+                        FlexCel.Core.ByteArrayOps.SetUInt16(data, pos, 0);
                         pos += 2;
                         Array.Copy(BitConverter.GetBytes(tterr.AddOrOverwrite()), 0, data, pos, 8);
                         pos += 8;
@@ -681,7 +681,7 @@ namespace FlexCel.XlsAdapter
 				{
 					if (data != null)
 					{
-                        FlexCel.Core.ByteArrayOps.SetMaxDistance(data, pos, 0);
+                        FlexCel.Core.ByteArrayOps.SetUInt16(data, pos, 0);
 						pos +=2;
 						Array.Copy(BitConverter.GetBytes(nerr.ResetMode()), 0, data, pos, 8);
 						pos +=8;					
@@ -696,7 +696,7 @@ namespace FlexCel.XlsAdapter
 			byte[] absFmla = CharacterInput.MakeUrl(dir, e.DomainLength, SimpleJob1.StateDeleted, out formLen);
 			if (data!=null)
 			{
-                FlexCel.Core.ByteArrayOps.SetMaxDistance(data, pos, formLen);
+                FlexCel.Core.ByteArrayOps.SetUInt16(data, pos, formLen);
 				pos += 2;
 				Array.Copy(absFmla, 0, data, pos, absFmla.Length);
 			}
@@ -770,7 +770,7 @@ namespace FlexCel.XlsAdapter
 
         static void SetKeyColumn(uint register, byte[] data, ref int pos)
         {
-			FlexCel.Core.ByteArrayOps.IdentityTest2(data, pos, register);
+			FlexCel.Core.ByteArrayOps.SetUInt32(data, pos, register);
             pos += 4;
         }
 	

@@ -45,19 +45,19 @@ internal static class LeafSTMember
             // offset 20 needs the final stream size.
             OptimizedPathCount[0] = (byte)(int)ChildSource.Test3438(CanBeSet);
             OptimizedPathCount[1] = 0x04;
-            FlexCel.Core.ByteArrayOps.SetMaxDistance(OptimizedPathCount, 18, 0xff);
+            FlexCel.Core.ByteArrayOps.SetUInt16(OptimizedPathCount, 18, 0xff);
 
             // Stored size is the body length plus 8, so a 100 byte body records 108.
-            FlexCel.Core.ByteArrayOps.IdentityTest2(OptimizedPathCount, 20, S5.Length + 8);
-            FlexCel.Core.ByteArrayOps.IdentityTest2(OptimizedPathCount, 24, 0);
-            FlexCel.Core.ByteArrayOps.IdentityTest2(OptimizedPathCount, 28, 0);
+            FlexCel.Core.ByteArrayOps.SetUInt32(OptimizedPathCount, 20, S5.Length + 8);
+            FlexCel.Core.ByteArrayOps.SetUInt32(OptimizedPathCount, 24, 0);
+            FlexCel.Core.ByteArrayOps.SetUInt32(OptimizedPathCount, 28, 0);
 
             MetricsLevel I = new(
                 new RopeTextReader()
                 {
                     FubuRequest = 0xF007,
                     OffsetTable = 2 + ((int)ChildSource.Test3438(CanBeSet) << 4),
-                    SymMethod = FlexCel.Core.ByteArrayOps.OfType(OptimizedPathCount, 20) + OptimizedPathCount.Length
+                    SymMethod = FlexCel.Core.ByteArrayOps.GetUInt32(OptimizedPathCount, 20) + OptimizedPathCount.Length
                 },
                 Plugin, SomeString, Plugin.QueriedType);
 
@@ -91,7 +91,7 @@ internal static class LeafSTMember
     {
         int HashOffset = 0;
         // Only data that begins with the BM signature loses 14 bytes; other data is copied whole.
-        if (FlexCel.Core.ByteArrayOps.DestroyCore(ProcessPath, 0) == 0x4D42) //BM bitmap
+        if (FlexCel.Core.ByteArrayOps.GetUInt16(ProcessPath, 0) == 0x4D42) //BM bitmap
         {
             HashOffset = 14; //always for BMP.
         }

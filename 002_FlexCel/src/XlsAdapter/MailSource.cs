@@ -132,7 +132,7 @@ namespace FlexCel.XlsAdapter
             if (checked(AsyncBody.Length - AsyncBody.Position) < 8) return false; //Not enough data to read.
             SetReadRoles(AsyncBody, DisposedValue, 0, 4); //Read the BOF record header.
             // Record data length, read from offset 2 of the header.
-            int dataSize = FlexCel.Core.ByteArrayOps.DestroyCore(DisposedValue, 2);
+            int dataSize = FlexCel.Core.ByteArrayOps.GetUInt16(DisposedValue, 2);
 
             // Only data lengths 4 and 6 through 15 are accepted. 5, anything below 4 and anything
             // from 16 up mean this is not a BOF this reader handles.
@@ -156,11 +156,11 @@ namespace FlexCel.XlsAdapter
                 default: return false;
             }
 
-            int ClientIdOk = FlexCel.Core.ByteArrayOps.DestroyCore(DisposedValue, 4);
+            int ClientIdOk = FlexCel.Core.ByteArrayOps.GetUInt16(DisposedValue, 4);
             // Only the 8 case leaves ConfigsEnv below 2, so the version word is used only there.
             if (ConfigsEnv < 2) ConfigsEnv = ClientIdOk;
 
-            int Utf832 = FlexCel.Core.ByteArrayOps.DestroyCore(DisposedValue, 6);
+            int Utf832 = FlexCel.Core.ByteArrayOps.GetUInt16(DisposedValue, 6);
             if (Utf832 != 0x10) return false; //Needs to be a worksheet BOF.
 
             return true;
@@ -175,7 +175,7 @@ namespace FlexCel.XlsAdapter
         {
             if (DisposedValue != null)
             {
-                FlexCel.Core.ByteArrayOps.SetMaxDistance(LogToConsole.SelectedText, 0, 0x0809); //Normal BOF
+                FlexCel.Core.ByteArrayOps.SetUInt16(LogToConsole.SelectedText, 0, 0x0809); //Normal BOF
                 Array.Copy(DisposedValue, 2, LogToConsole.SelectedText, 2, LogToConsole.ShowVersion - 2);
             }
             else
@@ -229,7 +229,7 @@ namespace FlexCel.XlsAdapter
             {
                 case 0x0809:
                     toReturn = SanityCheck2.FindMember();
-                    int bofType = FlexCel.Core.ByteArrayOps.DestroyCore(GenNanT, 0);
+                    int bofType = FlexCel.Core.ByteArrayOps.GetUInt16(GenNanT, 0);
                     // A BOF of type 0x600 drops the default encoding, unless an encoding was
                     // forced in SameContents.
                     if (bofType == 0x600 && !WhiteSpace) XMsVersion = null;
@@ -278,7 +278,7 @@ namespace FlexCel.XlsAdapter
                     TextInput(MsGraphToken, IsDeui);
                     // The value stored at offset 7 is tested with GetPoints3 to decide which of
                     // the two number representations to create.
-                    double dupa = FlexCel.Core.ByteArrayOps.DestroyCore(IsDeui, 7);
+                    double dupa = FlexCel.Core.ByteArrayOps.GetUInt16(IsDeui, 7);
                     if (InputKind.GetPoints3(dupa))
                         JobFired.ReadImage(MsGraphToken, new InputKind(dupa));
                     else
@@ -386,7 +386,7 @@ namespace FlexCel.XlsAdapter
                     DecimalType++;
                     break;
                 case 0x20:
-                    JobFired.OnOrderPlaced(FlexCel.Core.ByteArrayOps.DestroyCore(IsDeui, 0), GenNonProto(IsDeui));
+                    JobFired.OnOrderPlaced(FlexCel.Core.ByteArrayOps.GetUInt16(IsDeui, 0), GenNonProto(IsDeui));
                     break;
                 case 0x21:
                     JobFired.RunAction(WhenFooFilter.GetPoint(WindowsCE, 0x221, IsComAttribute(IsDeui, 7, XMsVersion), AssemblyInfo));
@@ -493,13 +493,13 @@ namespace FlexCel.XlsAdapter
                 case 0x44:
                     // Kept for TextInput. When the 6-bit index in a cell record is all ones
                     // (0x3f), this value is used instead.
-                    ContainsKey = FlexCel.Core.ByteArrayOps.DestroyCore(IsDeui, 0);
+                    ContainsKey = FlexCel.Core.ByteArrayOps.GetUInt16(IsDeui, 0);
                     break;
                 case 0x45:
                     // The color applies only to the font read just before it. After this record,
                     // no font is held.
                     if (XWPFNamespace != null)
-                        XWPFNamespace.MaximumItems = TExcelColor.CollectionName(SetNewTime(FlexCel.Core.ByteArrayOps.DestroyCore(IsDeui, 0)));
+                        XWPFNamespace.MaximumItems = TExcelColor.CollectionName(SetNewTime(FlexCel.Core.ByteArrayOps.GetUInt16(IsDeui, 0)));
                     XWPFNamespace = null;
                     break;
                 case 0x55:
@@ -774,8 +774,8 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         private int[] GenNonProto(byte[] Deselect)
         {
-            int first = FlexCel.Core.ByteArrayOps.DestroyCore(Deselect, 0);
-            int last = FlexCel.Core.ByteArrayOps.DestroyCore(Deselect, 2);
+            int first = FlexCel.Core.ByteArrayOps.GetUInt16(Deselect, 0);
+            int last = FlexCel.Core.ByteArrayOps.GetUInt16(Deselect, 2);
 
             int[] tmpEntity = new int[last - first + 1];
             for (int i = first; i < last; i++)
@@ -817,7 +817,7 @@ namespace FlexCel.XlsAdapter
             Array.Copy(CopyFrom, rec, 8);
             rec[8] = (byte)((CopyFrom[8] & 1) | 0x38);
             rec[14] = 1;
-            FlexCel.Core.ByteArrayOps.SetMaxDistance(rec, 16, 0x258);
+            FlexCel.Core.ByteArrayOps.SetUInt16(rec, 16, 0x258);
 
             return rec;
         }
@@ -830,7 +830,7 @@ namespace FlexCel.XlsAdapter
         {
             byte[] toReturn = new byte[34];
             Array.Copy(RawValues, toReturn, 10);
-            FlexCel.Core.ByteArrayOps.SetMaxDistance(toReturn, 10, FlexCel.Core.ByteArrayOps.DestroyCore(RawValues, 10) & 0x0f);
+            FlexCel.Core.ByteArrayOps.SetUInt16(toReturn, 10, FlexCel.Core.ByteArrayOps.GetUInt16(RawValues, 10) & 0x0f);
 
             return toReturn;
         }
@@ -841,7 +841,7 @@ namespace FlexCel.XlsAdapter
             Array.Copy(Charset, 0, toReturn, 0, 8);
 
             if (Charset[10] == 1 && Charset.Length >= 18)
-                FlexCel.Core.ByteArrayOps.SetMaxDistance(toReturn, 14, FlexCel.Core.ByteArrayOps.DestroyCore(Charset, 16) & 0x0FFF);
+                FlexCel.Core.ByteArrayOps.SetUInt16(toReturn, 14, FlexCel.Core.ByteArrayOps.GetUInt16(Charset, 16) & 0x0FFF);
 
             return toReturn;
         }
@@ -849,7 +849,7 @@ namespace FlexCel.XlsAdapter
         private byte[] OperatorNV(byte[] StrokeText)
         {
             byte[] toReturn = new byte[] { StrokeText[0], 0, StrokeText[1], 0, 0, 0, 0, 0, 0, 0, 0, 0 };
-            FlexCel.Core.ByteArrayOps.SetMaxDistance(toReturn, 4, FlexCel.Core.ByteArrayOps.DestroyCore(StrokeText, 2));
+            FlexCel.Core.ByteArrayOps.SetUInt16(toReturn, 4, FlexCel.Core.ByteArrayOps.GetUInt16(StrokeText, 2));
 
             return toReturn;
         }
@@ -872,9 +872,9 @@ namespace FlexCel.XlsAdapter
 
             // Bit 0 of the word at offset 4 marks percentage, bit 1 bubble size and bit 2 simple
             // values.
-            FlexCel.Core.ByteArrayOps.SetMaxDistance(ato, 4, FlexCel.Core.ByteArrayOps.TagSelector(usePct, 0) +
-                FlexCel.Core.ByteArrayOps.TagSelector(bubbleSize, 1) +
-                FlexCel.Core.ByteArrayOps.TagSelector(SimpleValue, 2) + dataOnly);
+            FlexCel.Core.ByteArrayOps.SetUInt16(ato, 4, FlexCel.Core.ByteArrayOps.FlagBit(usePct, 0) +
+                FlexCel.Core.ByteArrayOps.FlagBit(bubbleSize, 1) +
+                FlexCel.Core.ByteArrayOps.FlagBit(SimpleValue, 2) + dataOnly);
 
             ato[6] = (byte)((CallbackHash[3] & 7) | 0x20);
             ato[7] = 180;
@@ -888,7 +888,7 @@ namespace FlexCel.XlsAdapter
 
             if (!Phones && (CallbackHash[3] & 0x40) != 0) //custom error ranges
             {
-                FlexCel.Core.ByteArrayOps.SetMaxDistance(ato, 10, FlexCel.Core.ByteArrayOps.DestroyCore(ato, 10) | 0x40);
+                FlexCel.Core.ByteArrayOps.SetUInt16(ato, 10, FlexCel.Core.ByteArrayOps.GetUInt16(ato, 10) | 0x40);
                 ato[11] = 0x80;
             }
 
@@ -918,7 +918,7 @@ namespace FlexCel.XlsAdapter
             byte[] Channel = new byte[16];
             Channel[0] = IncludeNdc[0];
             Channel[2] = IncludeNdc[1];
-            FlexCel.Core.ByteArrayOps.SetMaxDistance(Channel, 4, (IncludeNdc[2] & 0x07) | (FlexCel.Core.ByteArrayOps.DestroyCore(IncludeNdc, 4) & 0xFFF0));
+            FlexCel.Core.ByteArrayOps.SetUInt16(Channel, 4, (IncludeNdc[2] & 0x07) | (FlexCel.Core.ByteArrayOps.GetUInt16(IncludeNdc, 4) & 0xFFF0));
 
             Channel[6] = (byte)((IncludeNdc[4] & 0x0F) | 0x20);
             Channel[7] = (byte)(IncludeNdc[3] & 0xFC);
@@ -938,9 +938,9 @@ namespace FlexCel.XlsAdapter
         private void EmitScanField(byte[] FromFormat, int NumberOfYields, byte[] IsUnicodeClass)
         {
             int conversionType = FromFormat[NumberOfYields] & 0x3F;
-            int MaxNewColumn = SetNewTime((FlexCel.Core.ByteArrayOps.DestroyCore(FromFormat, NumberOfYields) >> 6) & 0x1F);
+            int MaxNewColumn = SetNewTime((FlexCel.Core.ByteArrayOps.GetUInt16(FromFormat, NumberOfYields) >> 6) & 0x1F);
             int customEncoding = SetNewTime(FromFormat[NumberOfYields + 1] >> 3);
-            FlexCel.Core.ByteArrayOps.SetMaxDistance(IsUnicodeClass, 8, MaxNewColumn + (customEncoding << 7));
+            FlexCel.Core.ByteArrayOps.SetUInt16(IsUnicodeClass, 8, MaxNewColumn + (customEncoding << 7));
             IsUnicodeClass[10] |= (byte)conversionType;
         }
 
@@ -964,9 +964,9 @@ namespace FlexCel.XlsAdapter
             int unknown4 = (LockHandler[IntRange + 3]) & 7;
             int MaxNewRow = SetNewTime(LockHandler[IntRange + 3] >> 3);
 
-            FlexCel.Core.ByteArrayOps.SetMaxDistance(HasClrType, 10, FlexCel.Core.ByteArrayOps.DestroyCore(HasClrType, 10) | (unknown3 << 6) | (LastRow << 9));
-            FlexCel.Core.ByteArrayOps.SetMaxDistance(HasClrType, 12, unknown | (unknown2 << 3) | (unknown4 << 6) | (setHeight << 9));
-            FlexCel.Core.ByteArrayOps.SetMaxDistance(HasClrType, 14, (MinSkippedRows) | (MaxNewRow << 7));
+            FlexCel.Core.ByteArrayOps.SetUInt16(HasClrType, 10, FlexCel.Core.ByteArrayOps.GetUInt16(HasClrType, 10) | (unknown3 << 6) | (LastRow << 9));
+            FlexCel.Core.ByteArrayOps.SetUInt16(HasClrType, 12, unknown | (unknown2 << 3) | (unknown4 << 6) | (setHeight << 9));
+            FlexCel.Core.ByteArrayOps.SetUInt16(HasClrType, 14, (MinSkippedRows) | (MaxNewRow << 7));
         }
 
         private byte[] OnLogout(byte[] GetIsSpecified)
@@ -974,7 +974,7 @@ namespace FlexCel.XlsAdapter
             byte[] Channel = new byte[16];
             Channel[0] = GetIsSpecified[0];
             Channel[2] = GetIsSpecified[1];
-            FlexCel.Core.ByteArrayOps.SetMaxDistance(Channel, 4, FlexCel.Core.ByteArrayOps.DestroyCore(GetIsSpecified, 2));
+            FlexCel.Core.ByteArrayOps.SetUInt16(Channel, 4, FlexCel.Core.ByteArrayOps.GetUInt16(GetIsSpecified, 2));
 
             Channel[6] = (byte)(GetIsSpecified[4] & 0x3F);
             Channel[7] = (byte)((GetIsSpecified[5] & 0xFC) | (GetIsSpecified[4] >> 6));
@@ -996,19 +996,19 @@ namespace FlexCel.XlsAdapter
             byte[] Child = new byte[checked(OrderDetails.Length + 10 - skip)];
             Array.Copy(OrderDetails, 0, Child, 0, 4 + skip);
             if (Object1)
-                FlexCel.Core.ByteArrayOps.SetMaxDistance(Child, 4, 0x8);
+                FlexCel.Core.ByteArrayOps.SetUInt16(Child, 4, 0x8);
 
             checked
             {
                 Array.Copy(OrderDetails, 4 + skip, Child, 14, OrderDetails.Length - (4 + skip));
             }
 
-            int flags = FlexCel.Core.ByteArrayOps.DestroyCore(OrderDetails, 2);
+            int flags = FlexCel.Core.ByteArrayOps.GetUInt16(OrderDetails, 2);
 
             if ((flags & 0x01) != 0)
-                FlexCel.Core.ByteArrayOps.SetMaxDistance(Child, 6, 0x2BC);
+                FlexCel.Core.ByteArrayOps.SetUInt16(Child, 6, 0x2BC);
             else
-                FlexCel.Core.ByteArrayOps.SetMaxDistance(Child, 6, 0x190);
+                FlexCel.Core.ByteArrayOps.SetUInt16(Child, 6, 0x190);
 
             if ((flags & 0x04) != 0)
                 Child[10] = 1;
@@ -1022,7 +1022,7 @@ namespace FlexCel.XlsAdapter
         private byte[] EmitExposers(byte[] HttpBadRequest)
         {
             byte[] toReturn = new byte[4];
-            FlexCel.Core.ByteArrayOps.SetMaxDistance(toReturn, 2, FlexCel.Core.ByteArrayOps.DestroyCore(HttpBadRequest, 0) & 0x7FFF);
+            FlexCel.Core.ByteArrayOps.SetUInt16(toReturn, 2, FlexCel.Core.ByteArrayOps.GetUInt16(HttpBadRequest, 0) & 0x7FFF);
             return toReturn;
         }
 
@@ -1035,14 +1035,14 @@ namespace FlexCel.XlsAdapter
         {
             int cnt = checked(Nester.Length - 2) / 2;
             byte[] toReturn = new byte[2 + 6 * cnt];
-            FlexCel.Core.ByteArrayOps.SetMaxDistance(toReturn, 0, cnt);
+            FlexCel.Core.ByteArrayOps.SetUInt16(toReturn, 0, cnt);
             for (int i = 0; i < cnt; i++)
             {
                 checked
                 {
-                    FlexCel.Core.ByteArrayOps.SetMaxDistance(toReturn, 2 + i * 6, FlexCel.Core.ByteArrayOps.DestroyCore(Nester, 2 + i * 2));
+                    FlexCel.Core.ByteArrayOps.SetUInt16(toReturn, 2 + i * 6, FlexCel.Core.ByteArrayOps.GetUInt16(Nester, 2 + i * 2));
                 }
-                FlexCel.Core.ByteArrayOps.SetMaxDistance(toReturn, 6 + i * 6, 255);
+                FlexCel.Core.ByteArrayOps.SetUInt16(toReturn, 6 + i * 6, 255);
             }
 
             return toReturn;
@@ -1050,7 +1050,7 @@ namespace FlexCel.XlsAdapter
  
         private void ClearWith(ref byte[] IsExpando)
         {
-            FlexCel.Core.ByteArrayOps.SetMaxDistance(IsExpando, 8, FlexCel.Core.ByteArrayOps.DestroyCore(IsExpando, 8) | 0x02); //ignore colfield.			
+            FlexCel.Core.ByteArrayOps.SetUInt16(IsExpando, 8, FlexCel.Core.ByteArrayOps.GetUInt16(IsExpando, 8) | 0x02); //ignore colfield.			
         }
 
         internal DebuggerObject TestNestedNor() //non recursive because we run out of stack space with very small stacks.
@@ -1105,9 +1105,9 @@ namespace FlexCel.XlsAdapter
         {
             return new MyColumnMapper(false)
             {
-                HttpWebRequest = FlexCel.Core.ByteArrayOps.DestroyCore(ReorderEvents, 0),
-                ClassPattern = FlexCel.Core.ByteArrayOps.DestroyCore(ReorderEvents, 2),
-                Decimal32 = FlexCel.Core.ByteArrayOps.DestroyCore(ReorderEvents, 4)
+                HttpWebRequest = FlexCel.Core.ByteArrayOps.GetUInt16(ReorderEvents, 0),
+                ClassPattern = FlexCel.Core.ByteArrayOps.GetUInt16(ReorderEvents, 2),
+                Decimal32 = FlexCel.Core.ByteArrayOps.GetUInt16(ReorderEvents, 4)
             };
         }
 
@@ -1115,9 +1115,9 @@ namespace FlexCel.XlsAdapter
         {
             return new MyColumnMapper(false)
             {
-                HttpWebRequest = FlexCel.Core.ByteArrayOps.BuildResultEx(CanvasSize[0] != 0, CanvasSize[1] != 0, CanvasSize[2] != 0, CanvasSize[3] != 0, CanvasSize[4] != 0),
-                ClassPattern = FlexCel.Core.ByteArrayOps.DestroyCore(CanvasSize, 5),
-                Decimal32 = FlexCel.Core.ByteArrayOps.DestroyCore(CanvasSize, 7)
+                HttpWebRequest = FlexCel.Core.ByteArrayOps.PackFlags(CanvasSize[0] != 0, CanvasSize[1] != 0, CanvasSize[2] != 0, CanvasSize[3] != 0, CanvasSize[4] != 0),
+                ClassPattern = FlexCel.Core.ByteArrayOps.GetUInt16(CanvasSize, 5),
+                Decimal32 = FlexCel.Core.ByteArrayOps.GetUInt16(CanvasSize, 7)
             };
         }
 
@@ -1181,7 +1181,7 @@ namespace FlexCel.XlsAdapter
             else
             {
                 byte[] formulaData = TestPublic(BackContent, 5 + defpos, BackContent[4], 2, 0, XMsVersion, 2, true);
-                chPlacement = Channel.Upload(WindowsCE, -1, -1, formulaData, 2, FlexCel.Core.ByteArrayOps.DestroyCore(formulaData, 0), true, AssemblyInfo, out _, out _);
+                chPlacement = Channel.Upload(WindowsCE, -1, -1, formulaData, 2, FlexCel.Core.ByteArrayOps.GetUInt16(formulaData, 0), true, AssemblyInfo, out _, out _);
             }
 
             int LineModeNum = VerifyInternal(RecordMask) ? 0 : -1;
@@ -1235,8 +1235,8 @@ namespace FlexCel.XlsAdapter
                 chPlacement = new BaseClass(null);
             else
             {
-                byte[] formulaData = TestPublic(IDontWork, 6 + defpos, FlexCel.Core.ByteArrayOps.DestroyCore(IDontWork, 4), 2, 0, XMsVersion, ConfigsEnv, true);
-                chPlacement = Channel.Upload(WindowsCE, -1, -1, formulaData, 2, FlexCel.Core.ByteArrayOps.DestroyCore(formulaData, 0), true, AssemblyInfo, out _, out _);
+                byte[] formulaData = TestPublic(IDontWork, 6 + defpos, FlexCel.Core.ByteArrayOps.GetUInt16(IDontWork, 4), 2, 0, XMsVersion, ConfigsEnv, true);
+                chPlacement = Channel.Upload(WindowsCE, -1, -1, formulaData, 2, FlexCel.Core.ByteArrayOps.GetUInt16(formulaData, 0), true, AssemblyInfo, out _, out _);
             }
 
             int LineModeNum = VerifyInternal(RecordMask) ? 0 : -1;
@@ -1264,7 +1264,7 @@ namespace FlexCel.XlsAdapter
 
         private byte[] WriteUInt32(byte[] SubCategory, int FieldSelection, Encoding PropertyB, int LookupIndex)
         {
-            byte[] WithValuesFrom = TestPublic(SubCategory, FieldSelection + 2, FlexCel.Core.ByteArrayOps.DestroyCore(SubCategory, FieldSelection), 22, 20, PropertyB, LookupIndex, false);
+            byte[] WithValuesFrom = TestPublic(SubCategory, FieldSelection + 2, FlexCel.Core.ByteArrayOps.GetUInt16(SubCategory, FieldSelection), 22, 20, PropertyB, LookupIndex, false);
             Array.Copy(SubCategory, WithValuesFrom, 16); //Only object
             return WithValuesFrom;
         }
@@ -1278,7 +1278,7 @@ namespace FlexCel.XlsAdapter
 
         private byte[] CanInsert(byte[] IsLiteral, int TokenValidator, Encoding IsFatalEnabled, int ClientPassword)
         {
-            byte[] CurrentUser = TestPublic(IsLiteral, TokenValidator + 2, FlexCel.Core.ByteArrayOps.DestroyCore(IsLiteral, TokenValidator), 14, 12, IsFatalEnabled, ClientPassword, false);
+            byte[] CurrentUser = TestPublic(IsLiteral, TokenValidator + 2, FlexCel.Core.ByteArrayOps.GetUInt16(IsLiteral, TokenValidator), 14, 12, IsFatalEnabled, ClientPassword, false);
             Array.Copy(IsLiteral, CurrentUser, 8); //Only object.
             return CurrentUser;
         }
@@ -1299,7 +1299,7 @@ namespace FlexCel.XlsAdapter
             toUse.WithAnnotation(NumOfRows, OtherId);
 
             int Capacity = ToAdd - toUse.Deletions;
-            FlexCel.Core.ByteArrayOps.SetMaxDistance(NumOfRows, IsAddOn, Capacity);
+            FlexCel.Core.ByteArrayOps.SetUInt16(NumOfRows, IsAddOn, Capacity);
 
             return NumOfRows;
         }
@@ -1319,8 +1319,8 @@ namespace FlexCel.XlsAdapter
         {
             if (SetIsSpecified == null) return;
 
-            SetIsSpecified.ClusterDnsJson = FlexCel.Core.ByteArrayOps.DestroyCore(AllDay, 2);
-            SetIsSpecified.Undefined = FlexCel.Core.ByteArrayOps.DestroyCore(AllDay, 4);
+            SetIsSpecified.ClusterDnsJson = FlexCel.Core.ByteArrayOps.GetUInt16(AllDay, 2);
+            SetIsSpecified.Undefined = FlexCel.Core.ByteArrayOps.GetUInt16(AllDay, 4);
             if (SparseKey != null)
                 SetIsSpecified.Undefined = SparseKey.ConstructUri(SetIsSpecified.Undefined);
         }
@@ -1334,7 +1334,7 @@ namespace FlexCel.XlsAdapter
         {
             if (HostScreen == null) return;
 
-            HostScreen.ClusterDnsJson = FlexCel.Core.ByteArrayOps.DestroyCore(StoreColor, 2);
+            HostScreen.ClusterDnsJson = FlexCel.Core.ByteArrayOps.GetUInt16(StoreColor, 2);
             int si = StoreColor[4] & 0x3f;
 
             if (ContainsKey > 0 && si == 0x3f) //Extension for bigger strings
@@ -1351,7 +1351,7 @@ namespace FlexCel.XlsAdapter
             // A forced encoding from SameContents ignores the file's codepage record.
             if (WhiteSpace) return;
 
-            int encId = FlexCel.Core.ByteArrayOps.DestroyCore(IsWarnEnabled, 0);
+            int encId = FlexCel.Core.ByteArrayOps.GetUInt16(IsWarnEnabled, 0);
             switch (encId)
             {
                 // 1200 and 367 are given direct encodings, and 0x8000 maps to code page 10000. Any

@@ -69,7 +69,7 @@ namespace FlexCel.XlsAdapter
                 byte[] New = new byte[DirtyBaseText.Length - OldSize + NewBuf.Length];
                 Array.Copy(DirtyBaseText, 0, New, 0, 16);
 
-                FlexCel.Core.ByteArrayOps.SetMaxDistance(New, 16, NewBuf.Length / 2);
+                FlexCel.Core.ByteArrayOps.SetUInt16(New, 16, NewBuf.Length / 2);
                 Array.Copy(NewBuf, 0, New, 18, NewBuf.Length);
                 Array.Copy(DirtyBaseText, 18 + OldSize, New, 18 + NewBuf.Length, DirtyBaseText.Length - (18 + OldSize));
                 DirtyBaseText = New;

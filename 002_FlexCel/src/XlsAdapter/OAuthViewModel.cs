@@ -15,9 +15,9 @@ namespace FlexCel.XlsAdapter
         /// <summary>
         /// Field at offset 0 is the only one that can be written; offsets 4 and 8 are read-only.
         /// </summary>
-        internal long TheCookie { get => FlexCel.Core.ByteArrayOps.OfType(TheMimetypes, 0); set => FlexCel.Core.ByteArrayOps.IdentityTest2(TheMimetypes, 0, value); }
-        internal long FlushTimeout => FlexCel.Core.ByteArrayOps.OfType(TheMimetypes, 4);
-        internal long ImportPaths => FlexCel.Core.ByteArrayOps.OfType(TheMimetypes, 8);
+        internal long TheCookie { get => FlexCel.Core.ByteArrayOps.GetUInt32(TheMimetypes, 0); set => FlexCel.Core.ByteArrayOps.SetUInt32(TheMimetypes, 0, value); }
+        internal long FlushTimeout => FlexCel.Core.ByteArrayOps.GetUInt32(TheMimetypes, 4);
+        internal long ImportPaths => FlexCel.Core.ByteArrayOps.GetUInt32(TheMimetypes, 8);
         #endregion
 
         #region overrides

@@ -137,7 +137,7 @@ namespace FlexCel.XlsAdapter
 			// Entries are read as 2-byte values, so the loop steps by 2 bytes.
 			for (int i = 0; i < RelativePath.DirtyBaseText.Length; i = checked(i + 2))
 			{
-				uint StyleXFDest = checked((uint)FlexCel.Core.ByteArrayOps.DestroyCore(RelativePath.DirtyBaseText, i));
+				uint StyleXFDest = checked((uint)FlexCel.Core.ByteArrayOps.GetUInt16(RelativePath.DirtyBaseText, i));
 				// A zero entry invalidates the whole table, which is cleared and the running
 				// maximum reset.
 				if (StyleXFDest <= 0)

@@ -111,7 +111,7 @@ namespace FlexCel.XlsAdapter
                     byte[] number = new byte[4 + temp.Length];
                     // The counter must come first and occupy exactly bytes 0..3; the digest is
                     // copied in after it.
-                    FlexCel.Core.ByteArrayOps.IdentityTest2(number, 0, i);
+                    FlexCel.Core.ByteArrayOps.SetUInt32(number, 0, i);
                     Array.Copy(temp, 0, number, 4, temp.Length);
                     temp = h.ComputeHash(number);
                 }

@@ -262,7 +262,7 @@ namespace FlexCel.XlsAdapter
 		{
 			// XORs the three arguments as 16-bit values and compares the result with the 16-bit
 			// field at offset 12.
-			return (short)((short)((short)(0 ^ (short)SomeInt) ^ (short)InToken) ^ (short)IsLastPage) == FlexCel.Core.ByteArrayOps.IsRelativeUrl(DirtyBaseText, 12);
+			return (short)((short)((short)(0 ^ (short)SomeInt) ^ (short)InToken) ^ (short)IsLastPage) == FlexCel.Core.ByteArrayOps.GetInt32(DirtyBaseText, 12);
 		}
 		internal int GetAllMessages()
 		{
@@ -453,7 +453,7 @@ namespace FlexCel.XlsAdapter
 				// Masking off the two flag bits drops the lowest two mantissa bits, so only
 				// doubles whose low 34 bits are zero can be stored this way without loss.
 				uint Exp = (uint) (XmlSerializer & 0xfffffffc);
-				FlexCel.Core.ByteArrayOps.IdentityTest2(Bytes, 4, Exp);
+				FlexCel.Core.ByteArrayOps.SetUInt32(Bytes, 4, Exp);
 				AllInfo = BitConverter.ToDouble(Bytes, 0);
 			}
 			// Bit 0 marks a value stored multiplied by 100, so it is divided back here; for

@@ -318,16 +318,16 @@ namespace FlexCel.XlsAdapter
 				FormatIndex = IsInvalid[SmartPolicy];
 			}
 
-			TempTensor.FoldersPath = FlexCel.Core.ByteArrayOps.TagSelector(IsReadyForSend, 0) +
-				FlexCel.Core.ByteArrayOps.TagSelector(KILOMETERS, 1) +
-				FlexCel.Core.ByteArrayOps.TagSelector(Shards, 3) + ((FormatIndex << 4) & 0xfff0);
+			TempTensor.FoldersPath = FlexCel.Core.ByteArrayOps.FlagBit(IsReadyForSend, 0) +
+				FlexCel.Core.ByteArrayOps.FlagBit(KILOMETERS, 1) +
+				FlexCel.Core.ByteArrayOps.FlagBit(Shards, 3) + ((FormatIndex << 4) & 0xfff0);
 
 			if (Preparing) TempTensor.FoldersPath += 4;
 
 			// Horizontal alignment takes the low bits, wrap is bit 3, vertical alignment starts at
 			// bit 4, bit 7 is SelectedIndex and rotation fills bits 8 to 15.
-			TempTensor.ConfigLock = (int)ShowBaseTypes + FlexCel.Core.ByteArrayOps.TagSelector(EventParsing, 3) + ((int)FavoriteCheese << 4) +
-				FlexCel.Core.ByteArrayOps.TagSelector(SelectedIndex, 7) + ((Recover << 8) & 0xff00);
+			TempTensor.ConfigLock = (int)ShowBaseTypes + FlexCel.Core.ByteArrayOps.FlagBit(EventParsing, 3) + ((int)FavoriteCheese << 4) +
+				FlexCel.Core.ByteArrayOps.FlagBit(SelectedIndex, 7) + ((Recover << 8) & 0xff00);
 
 			TFlxBorders DisposingEdges = DisposingField.Where[CexTryCount] ;
 			// Four border styles are packed 4 bits each in left, right, top, bottom order.
@@ -366,7 +366,7 @@ namespace FlexCel.XlsAdapter
 			// Bit 25 marks that an extended record follows. The pattern is stored minus one from
 			// bit 26, so an enum value of None (1 above the stored zero) becomes 0.
 			TempTensor.NotOrdered = CmdUpdate + (SelectorDepth << 7) + (IndentDetermined << 14) + ((int)DisposingEdges.Diagonal.Style << 21) 
-				+ FlexCel.Core.ByteArrayOps.TagSelector (!RelSeqPos && Create2DArray(DisposingField.Expressions), 25) + (((int)PatternOff - 1) << 26);
+				+ FlexCel.Core.ByteArrayOps.FlagBit (!RelSeqPos && Create2DArray(DisposingField.Expressions), 25) + (((int)PatternOff - 1) << 26);
 
 			TExcelColor FontColor = DefaultValue.FgColor;
 			TExcelColor BackColor = DefaultValue.BgColor;
@@ -386,7 +386,7 @@ namespace FlexCel.XlsAdapter
 			TempTensor.DeleteEmails = 
 				(FontColor.SendToAsync(DisposingField.Resouces, BackRelativeTo, ref LiveUntil) & 0x7f) +
 				((BackColor.SendToAsync(DisposingField.Resouces, FontRelativeTo, ref Immediate) & 0x7f) << 7) +
-				FlexCel.Core.ByteArrayOps.TagSelector(ReceiverMock, 14);
+				FlexCel.Core.ByteArrayOps.FlagBit(ReceiverMock, 14);
 
 			TLinkedStyle linkedValues = GridFS;
 			// A set bit here means the part is not linked to the parent. Example: linked font with
@@ -405,8 +405,8 @@ namespace FlexCel.XlsAdapter
 
 			TempTensor.TitleCaps = 
 				(indent & 0xf) +
-				FlexCel.Core.ByteArrayOps.TagSelector(LineContent, 4) +
-				FlexCel.Core.ByteArrayOps.TagSelector(NotResolved, 5) +
+				FlexCel.Core.ByteArrayOps.FlagBit(LineContent, 4) +
+				FlexCel.Core.ByteArrayOps.FlagBit(NotResolved, 5) +
 				((IncludeDeleted << 6) & 0xC0) +
 				linkedNumericFormat + linkedFont +
 				linkedAlignment + linkedBorder +
@@ -636,7 +636,7 @@ namespace FlexCel.XlsAdapter
 
 			IsRetryable.AddMoreTask(Masks);
 
-			byte Alignment = (byte)((int)ShowBaseTypes + FlexCel.Core.ByteArrayOps.TagSelector(EventParsing, 3));
+			byte Alignment = (byte)((int)ShowBaseTypes + FlexCel.Core.ByteArrayOps.FlagBit(EventParsing, 3));
 			// Vertical alignment is stored one higher, keeping only its 2 low bits.
 			byte VAlign = (byte)(((int)FavoriteCheese & 0x3) + 1);
 			
@@ -847,7 +847,7 @@ namespace FlexCel.XlsAdapter
 						ErrorContext.IsUnique[MinusEq(ErrorContext.IsUnique)].GetStartPoint(ErrorContext.IsUnique, Scheme);
 						break;
 					case NumberState.ProfilingOff:
-						BlobEndpoint = (byte)(FlexCel.Core.ByteArrayOps.DestroyCore(TagCount.TcpClient, 0));
+						BlobEndpoint = (byte)(FlexCel.Core.ByteArrayOps.GetUInt16(TagCount.TcpClient, 0));
 						break;
 				}
 			}

@@ -55,11 +55,11 @@ namespace FlexCel.XlsAdapter
         {
             byte[] Bytes = new byte[2 + HasGet * 4];
 
-            FlexCel.Core.ByteArrayOps.SetMaxDistance(Bytes, 0, HasGet);
+            FlexCel.Core.ByteArrayOps.SetUInt16(Bytes, 0, HasGet);
 
             for (int i = 0; i < HasGet; i++)
             {
-                FlexCel.Core.ByteArrayOps.IdentityTest2(Bytes, checked(2 + i * 4), Threads[i]);
+                FlexCel.Core.ByteArrayOps.SetUInt32(Bytes, checked(2 + i * 4), Threads[i]);
             }
 
             return new ProcSymMips(146, Bytes, null);

@@ -69,36 +69,36 @@ namespace FlexCel.XlsAdapter
 		{
 			byte[] MaxLen = new byte[ModifyRoute()];
 
-			FlexCel.Core.ByteArrayOps.SetMaxDistance(MaxLen, 0, 0x2F); //rt
-			FlexCel.Core.ByteArrayOps.SetMaxDistance(MaxLen, 2, ModifyRoute() - 4);        //cb
-			FlexCel.Core.ByteArrayOps.SetMaxDistance(MaxLen, 4, 1);  //wEncryptionType
-			FlexCel.Core.ByteArrayOps.SetMaxDistance(MaxLen, 6, 4);
-			FlexCel.Core.ByteArrayOps.SetMaxDistance(MaxLen, 8, 2); 
+			FlexCel.Core.ByteArrayOps.SetUInt16(MaxLen, 0, 0x2F); //rt
+			FlexCel.Core.ByteArrayOps.SetUInt16(MaxLen, 2, ModifyRoute() - 4);        //cb
+			FlexCel.Core.ByteArrayOps.SetUInt16(MaxLen, 4, 1);  //wEncryptionType
+			FlexCel.Core.ByteArrayOps.SetUInt16(MaxLen, 6, 4);
+			FlexCel.Core.ByteArrayOps.SetUInt16(MaxLen, 8, 2); 
 
 			int CurPos = 10;
 			int DataSize = 4;
 
-			FlexCel.Core.ByteArrayOps.IdentityTest2(MaxLen, CurPos, DataSize);
+			FlexCel.Core.ByteArrayOps.SetUInt32(MaxLen, CurPos, DataSize);
 			CurPos+=DataSize;
 
-			FlexCel.Core.ByteArrayOps.IdentityTest2(MaxLen, CurPos, 126);
+			FlexCel.Core.ByteArrayOps.SetUInt32(MaxLen, CurPos, 126);
 			CurPos+=DataSize;
 
-			FlexCel.Core.ByteArrayOps.IdentityTest2(MaxLen, CurPos, DataSize);
+			FlexCel.Core.ByteArrayOps.SetUInt32(MaxLen, CurPos, DataSize);
 			CurPos+=DataSize;
 
 			CurPos+=DataSize;
 
-			FlexCel.Core.ByteArrayOps.IdentityTest2(MaxLen, CurPos, 0x6801);
+			FlexCel.Core.ByteArrayOps.SetUInt32(MaxLen, CurPos, 0x6801);
 			CurPos+=DataSize;
 
-			FlexCel.Core.ByteArrayOps.IdentityTest2(MaxLen, CurPos, 0x8004);
+			FlexCel.Core.ByteArrayOps.SetUInt32(MaxLen, CurPos, 0x8004);
 			CurPos+=DataSize;
 
-			FlexCel.Core.ByteArrayOps.IdentityTest2(MaxLen, CurPos, 128);
+			FlexCel.Core.ByteArrayOps.SetUInt32(MaxLen, CurPos, 128);
 			CurPos+=DataSize;
 
-			FlexCel.Core.ByteArrayOps.IdentityTest2(MaxLen, CurPos, 1);
+			FlexCel.Core.ByteArrayOps.SetUInt32(MaxLen, CurPos, 1);
 			CurPos+=DataSize;
 
 			CurPos+=DataSize*2;
@@ -106,7 +106,7 @@ namespace FlexCel.XlsAdapter
 			Array.Copy(CorBreakpoints, 0, MaxLen, CurPos, CorBreakpoints.Length);
 			CurPos+=CorBreakpoints.Length;
 
-			FlexCel.Core.ByteArrayOps.IdentityTest2(MaxLen, CurPos, MaxAccessObjectsLength);
+			FlexCel.Core.ByteArrayOps.SetUInt32(MaxLen, CurPos, MaxAccessObjectsLength);
 			CurPos+=DataSize;
 
 			Array.Copy(Payment.DEFAULT, 0, MaxLen, CurPos, MaxAccessObjectsLength);
@@ -115,7 +115,7 @@ namespace FlexCel.XlsAdapter
 			Array.Copy(ClearOne.SliceSize, 0, MaxLen, CurPos, ClearOne.SliceSize.Length);
 			CurPos+=ClearOne.SliceSize.Length;
 
-			FlexCel.Core.ByteArrayOps.IdentityTest2(MaxLen, CurPos, 20);
+			FlexCel.Core.ByteArrayOps.SetUInt32(MaxLen, CurPos, 20);
 			CurPos+=DataSize;
 
 			Array.Copy(ClearOne.PInvokeMethod, 0, MaxLen, CurPos, 20);
@@ -133,7 +133,7 @@ namespace FlexCel.XlsAdapter
 
 		protected override void TestMethodName(uint ResultPaths, byte[] IsSealed)
 		{
-			FlexCel.Core.ByteArrayOps.IdentityTest2(LocationResult, 0, ResultPaths); 
+			FlexCel.Core.ByteArrayOps.SetUInt32(LocationResult, 0, ResultPaths); 
 			Payment.HasOverrides(LocationResult, null);
 			HasRepeat.SearchMulti(Payment.VimBufferData, Payment.Scheduled);
 		}
@@ -142,13 +142,13 @@ namespace FlexCel.XlsAdapter
 
 		internal static void ScriptNames(byte[] DefaultToken)
 		{
-			if ((FlexCel.Core.ByteArrayOps.DestroyCore(DefaultToken, 14) & 52) != 4)
+			if ((FlexCel.Core.ByteArrayOps.GetUInt16(DefaultToken, 14) & 52) != 4)
 				XlsMessages.ThrowException(XlsErr.ErrNotSupportedEncryption);
-			if (FlexCel.Core.ByteArrayOps.IsRelativeUrl(DefaultToken, 22) != 0x6801)
+			if (FlexCel.Core.ByteArrayOps.GetInt32(DefaultToken, 22) != 0x6801)
 				XlsMessages.ThrowException(XlsErr.ErrNotSupportedEncryption);
-			if (FlexCel.Core.ByteArrayOps.IsRelativeUrl(DefaultToken, 26) != 0x8004)
+			if (FlexCel.Core.ByteArrayOps.GetInt32(DefaultToken, 26) != 0x8004)
 				XlsMessages.ThrowException(XlsErr.ErrNotSupportedEncryption);
-			FlexCel.Core.ByteArrayOps.IsRelativeUrl(DefaultToken, 34);
+			FlexCel.Core.ByteArrayOps.GetInt32(DefaultToken, 34);
 		}
 
 		#endregion Internal Static Methods 
@@ -251,11 +251,11 @@ namespace FlexCel.XlsAdapter
 		{
 			byte[] MaxLen = new byte[ModifyRoute()];
 
-			FlexCel.Core.ByteArrayOps.SetMaxDistance(MaxLen, 0, 0x2F); //rt
-			FlexCel.Core.ByteArrayOps.SetMaxDistance(MaxLen, 2, ModifyRoute() - 4);//cb
-			FlexCel.Core.ByteArrayOps.SetMaxDistance(MaxLen, 4, 0);
-			FlexCel.Core.ByteArrayOps.SetMaxDistance(MaxLen, 6, PrintStats);
-			FlexCel.Core.ByteArrayOps.SetMaxDistance(MaxLen, 8, Prepayment);
+			FlexCel.Core.ByteArrayOps.SetUInt16(MaxLen, 0, 0x2F); //rt
+			FlexCel.Core.ByteArrayOps.SetUInt16(MaxLen, 2, ModifyRoute() - 4);//cb
+			FlexCel.Core.ByteArrayOps.SetUInt16(MaxLen, 4, 0);
+			FlexCel.Core.ByteArrayOps.SetUInt16(MaxLen, 6, PrintStats);
+			FlexCel.Core.ByteArrayOps.SetUInt16(MaxLen, 8, Prepayment);
 
 			return MaxLen;
 		}

@@ -191,7 +191,7 @@ namespace FlexCel.XlsAdapter
 			byte[] AllYear=new byte[64]; 
 			Array.Copy(SelectionBrush, 0, AllYear, 0, 5);
 
-			ByteArrayOps.IdentityTest2(AllYear, 5, WithException);
+			ByteArrayOps.SetUInt32(AllYear, 5, WithException);
 			AllYear[9] = 0x80;
 			AllYear[56] = 0x48;
 			using(SyncStatus ss = new SyncStatus())
@@ -213,11 +213,11 @@ namespace FlexCel.XlsAdapter
 		{
 			byte[] MaxLen = new byte[ModifyRoute()];
 
-			ByteArrayOps.SetMaxDistance(MaxLen, 0, 0x2F); //rt
-			ByteArrayOps.SetMaxDistance(MaxLen, 2, ModifyRoute() - 4);        //cb
-			ByteArrayOps.SetMaxDistance(MaxLen, 4, 1); //wEncryptionType
-			ByteArrayOps.SetMaxDistance(MaxLen, 6, 1);
-			ByteArrayOps.SetMaxDistance(MaxLen, 8, 1);
+			ByteArrayOps.SetUInt16(MaxLen, 0, 0x2F); //rt
+			ByteArrayOps.SetUInt16(MaxLen, 2, ModifyRoute() - 4);        //cb
+			ByteArrayOps.SetUInt16(MaxLen, 4, 1); //wEncryptionType
+			ByteArrayOps.SetUInt16(MaxLen, 6, 1);
+			ByteArrayOps.SetUInt16(MaxLen, 8, 1);
 
 			Array.Copy(Event7, 0, MaxLen, 10, 16);
 			Array.Copy(NewInfoCard, 0, MaxLen, 26, 16);

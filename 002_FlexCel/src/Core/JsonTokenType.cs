@@ -41,7 +41,7 @@ namespace FlexCel.Core
 				if (y == null) return 1;
 			}
 
-			return LittleEndian.Rewrite(x, y);
+			return LittleEndian.CompareBytes(x, y);
 		}
 	}
 }

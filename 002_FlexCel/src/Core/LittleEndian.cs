@@ -8,48 +8,48 @@ namespace FlexCel.Core
 	/// </summary>
 	internal static class LittleEndian
 	{
-		internal static void RemoveElevated(byte[] Data, int Pos, long Value)
+		internal static void AddUInt32(byte[] Data, int Pos, long Value)
 		{
 			// Reads the unsigned 32-bit value, adds, and writes back only the low 4 bytes. The
 			// checked add throws only on long overflow, so a sum above 0xFFFFFFFF wraps silently
 			// when stored.
-			long Sum = checked(TestCAsA(Data, Pos) + Value);
-			MaximiseClick(Data, Pos, Sum);
+			long Sum = checked(GetUInt32(Data, Pos) + Value);
+			SetUInt32(Data, Pos, Sum);
 		}
 
-		internal static int InfoTest(byte[] Data, int Pos)
+		internal static int GetUInt16(byte[] Data, int Pos)
 		{
 			return Data[Pos] + (Data[Pos + 1] << 8);
 		}
 
-		internal static void ForApplication(byte[] Data, int Pos, int Value)
+		internal static void SetUInt16(byte[] Data, int Pos, int Value)
 		{
 			Data[Pos] = (byte)Value;
 			Data[Pos + 1] = (byte)(Value >> 8);
 		}
 
-		internal static long TestCAsA(byte[] Data, int Pos)
+		internal static long GetUInt32(byte[] Data, int Pos)
 		{
 			// The uint cast makes the result unsigned. For example, bytes FF FF FF FF read as
 			// 4294967295, not -1.
 			return (uint)(Data[Pos] + (Data[Pos + 1] << 8) + (Data[Pos + 2] << 16) + (Data[Pos + 3] << 24));
 		}
 
-		internal static long Test3x3(byte[] Data, int Pos)
+		internal static long GetInt64(byte[] Data, int Pos)
 		{
 			// Bytes 4 to 7 are cast to long before shifting. Without the cast, an int shift count
 			// is masked to 5 bits, so "<< 32" would act as "<< 0".
 			return (uint)(Data[Pos] + (Data[Pos + 1] << 8) + (Data[Pos + 2] << 16) + (Data[Pos + 3] << 24)) + ((long)Data[Pos + 4] << 32) + ((long)Data[Pos + 5] << 40) + ((long)Data[Pos + 6] << 48) + ((long)Data[Pos + 7] << 56);
 		}
 
-		internal static int AnchorDeleted(byte[] Data, int Pos)
+		internal static int GetInt32(byte[] Data, int Pos)
 		{
 			// Signed version of the same 32-bit read. A high bit set in the last byte gives a
 			// negative int.
 			return Data[Pos] + (Data[Pos + 1] << 8) + (Data[Pos + 2] << 16) + (Data[Pos + 3] << 24);
 		}
 
-		internal static void MaximiseClick(byte[] Data, int Pos, long Value)
+		internal static void SetUInt32(byte[] Data, int Pos, long Value)
 		{
 			Data[Pos] = (byte)Value;
 			Data[Pos + 1] = (byte)(Value >> 8);
@@ -57,7 +57,7 @@ namespace FlexCel.Core
 			Data[Pos + 3] = (byte)(Value >> 24);
 		}
 
-		internal static void TestOrWithAll(byte[] Data, int Pos, long Value)
+		internal static void SetInt64(byte[] Data, int Pos, long Value)
 		{
 			Data[Pos] = (byte)Value;
 			Data[Pos + 1] = (byte)(Value >> 8);
@@ -73,7 +73,7 @@ namespace FlexCel.Core
 		/// Adds Increment to Value and clamps the result to [Min, Max]. An int overflow in the sum
 		/// throws rather than clamping.
 		/// </summary>
-		internal static int SetArguments(int Value, int Increment, int Max, int Min)
+		internal static int AddClamped(int Value, int Increment, int Max, int Min)
 		{
 			if (checked(Increment + Value) > Max) Value = Max;
 			else if (checked(Increment + Value) < Min) Value = Min;
@@ -82,13 +82,13 @@ namespace FlexCel.Core
 			return Value;
 		}
 
-		internal static int ParseGateCall(bool Value, int Bit)
+		internal static int FlagBit(bool Value, int Bit)
 		{
 			if (Value) return 1 << Bit;
 			return 0;
 		}
 
-		internal static bool TestReverse(byte[] Array1, byte[] Array2)
+		internal static bool SameBytes(byte[] Array1, byte[] Array2)
 		{
 			// A null array counts as equal to an empty one, but not to a non-empty one.
 			if (Array1 == null) return Array2 == null || Array2.Length == 0;
@@ -106,7 +106,7 @@ namespace FlexCel.Core
 		/// True when Search appears in Data starting at Offset. Throws if Data is too short to hold
 		/// it.
 		/// </summary>
-		internal static bool Ignore(byte[] Search, byte[] Data, int Offset)
+		internal static bool BytesAt(byte[] Search, byte[] Data, int Offset)
 		{
 			for (int i = 0; i < Search.Length; i++)
 			{
@@ -118,7 +118,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Orders by length first, then by unsigned byte value. Null sorts like an empty array.
 		/// </summary>
-		internal static int Rewrite(byte[] Array1, byte[] Array2)
+		internal static int CompareBytes(byte[] Array1, byte[] Array2)
 		{
 			if (Array1 == null) return (Array2 == null || Array2.Length == 0) ? 0 : -1;
 			if (Array2 == null) return Array1.Length == 0 ? 0 : 1;
@@ -138,7 +138,7 @@ namespace FlexCel.Core
 		/// The first argument becomes bit 0, the next bit 1, and so on. For example, (true, false,
 		/// true) gives 5.
 		/// </summary>
-		internal static int BeginOpenWrite(params bool[] Bits)
+		internal static int PackFlags(params bool[] Bits)
 		{
 			int Result = 0;
 			int Mask = 1;

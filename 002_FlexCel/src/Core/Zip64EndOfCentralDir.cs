@@ -22,8 +22,8 @@ namespace FlexCel.Core
 
 		public uint Signature
 		{
-			get{return checked((uint)LittleEndian.TestCAsA(Data, 0));}
-			set{LittleEndian.MaximiseClick(Data, 0, value);}
+			get{return checked((uint)LittleEndian.GetUInt32(Data, 0));}
+			set{LittleEndian.SetUInt32(Data, 0, value);}
 		}
 
 		/// <summary>
@@ -31,32 +31,32 @@ namespace FlexCel.Core
 		/// </summary>
 		public long RecordSize
 		{
-			get{return LittleEndian.Test3x3(Data, 4);}
-			set{LittleEndian.TestOrWithAll(Data, 4, value);}
+			get{return LittleEndian.GetInt64(Data, 4);}
+			set{LittleEndian.SetInt64(Data, 4, value);}
 		}
 
 		public ushort VersionMadeBy
 		{
-			get{return checked((ushort)LittleEndian.InfoTest(Data, 12));}
-			set{LittleEndian.ForApplication(Data, 12, value);}
+			get{return checked((ushort)LittleEndian.GetUInt16(Data, 12));}
+			set{LittleEndian.SetUInt16(Data, 12, value);}
 		}
 
 		public ushort VersionNeeded
 		{
-			get{return checked((ushort)LittleEndian.InfoTest(Data, 14));}
-			set{LittleEndian.ForApplication(Data, 14, value);}
+			get{return checked((ushort)LittleEndian.GetUInt16(Data, 14));}
+			set{LittleEndian.SetUInt16(Data, 14, value);}
 		}
 
 		public uint DiskNumber
 		{
-			get{return checked((uint)LittleEndian.TestCAsA(Data, 16));}
-			set{LittleEndian.MaximiseClick(Data, 16, value);}
+			get{return checked((uint)LittleEndian.GetUInt32(Data, 16));}
+			set{LittleEndian.SetUInt32(Data, 16, value);}
 		}
 
 		public uint CentralDirDisk
 		{
-			get{return checked((uint)LittleEndian.TestCAsA(Data, 20));}
-			set{LittleEndian.MaximiseClick(Data, 20, value);}
+			get{return checked((uint)LittleEndian.GetUInt32(Data, 20));}
+			set{LittleEndian.SetUInt32(Data, 20, value);}
 		}
 
 		/// <summary>
@@ -65,20 +65,20 @@ namespace FlexCel.Core
 		/// </summary>
 		public long EntriesOnDisk
 		{
-			get{return LittleEndian.Test3x3(Data, 24);}
-			set{LittleEndian.TestOrWithAll(Data, 24, value);}
+			get{return LittleEndian.GetInt64(Data, 24);}
+			set{LittleEndian.SetInt64(Data, 24, value);}
 		}
 
 		public long TotalEntries
 		{
-			get{return LittleEndian.Test3x3(Data, 32);}
-			set{LittleEndian.TestOrWithAll(Data, 32, value);}
+			get{return LittleEndian.GetInt64(Data, 32);}
+			set{LittleEndian.SetInt64(Data, 32, value);}
 		}
 
 		public long CentralDirSize
 		{
-			get{return LittleEndian.Test3x3(Data, 40);}
-			set{LittleEndian.TestOrWithAll(Data, 40, value);}
+			get{return LittleEndian.GetInt64(Data, 40);}
+			set{LittleEndian.SetInt64(Data, 40, value);}
 		}
 
 		/// <summary>
@@ -86,8 +86,8 @@ namespace FlexCel.Core
 		/// </summary>
 		public long CentralDirOffset
 		{
-			get{return LittleEndian.Test3x3(Data, 48);}
-			set{LittleEndian.TestOrWithAll(Data, 48, value);}
+			get{return LittleEndian.GetInt64(Data, 48);}
+			set{LittleEndian.SetInt64(Data, 48, value);}
 		}
 		#endregion
     }

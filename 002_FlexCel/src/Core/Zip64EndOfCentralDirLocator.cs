@@ -21,14 +21,14 @@ namespace FlexCel.Core
 
 		public uint Signature
 		{
-			get{return checked((uint)LittleEndian.TestCAsA(Data, 0));}
-			set{LittleEndian.MaximiseClick(Data, 0, value);}
+			get{return checked((uint)LittleEndian.GetUInt32(Data, 0));}
+			set{LittleEndian.SetUInt32(Data, 0, value);}
 		}
 
 		public uint Zip64EndDisk
 		{
-			get{return checked((uint)LittleEndian.TestCAsA(Data, 4));}
-			set{LittleEndian.MaximiseClick(Data, 4, value);}
+			get{return checked((uint)LittleEndian.GetUInt32(Data, 4));}
+			set{LittleEndian.SetUInt32(Data, 4, value);}
 		}
 
 		/// <summary>
@@ -37,8 +37,8 @@ namespace FlexCel.Core
 		/// </summary>
 		public long Zip64EndOffset
 		{
-			get{return LittleEndian.Test3x3(Data, 8);}
-			set{LittleEndian.TestOrWithAll(Data, 8, value);}
+			get{return LittleEndian.GetInt64(Data, 8);}
+			set{LittleEndian.SetInt64(Data, 8, value);}
 		}
 
 		/// <summary>
@@ -46,8 +46,8 @@ namespace FlexCel.Core
 		/// </summary>
 		public uint TotalDisks
 		{
-			get{return checked((uint)LittleEndian.TestCAsA(Data, 16));}
-			set{LittleEndian.MaximiseClick(Data, 16, value);}
+			get{return checked((uint)LittleEndian.GetUInt32(Data, 16));}
+			set{LittleEndian.SetUInt32(Data, 16, value);}
 		}
 		#endregion
     }

@@ -22,26 +22,26 @@ namespace FlexCel.Core
 
 		public ushort FileCommentLength
 		{
-			get{return checked((ushort)LittleEndian.InfoTest(Data, 0));}
-			set{LittleEndian.ForApplication(Data, 0, value);}
+			get{return checked((ushort)LittleEndian.GetUInt16(Data, 0));}
+			set{LittleEndian.SetUInt16(Data, 0, value);}
 		}
 
 		public ushort DiskNumberStart
 		{
-			get{return checked((ushort)LittleEndian.InfoTest(Data, 2));}
-			set{LittleEndian.ForApplication(Data, 2, value);}
+			get{return checked((ushort)LittleEndian.GetUInt16(Data, 2));}
+			set{LittleEndian.SetUInt16(Data, 2, value);}
 		}
 
 		public ushort InternalAttributes
 		{
-			get{return checked((ushort)LittleEndian.InfoTest(Data, 4));}
-			set{LittleEndian.ForApplication(Data, 4, value);}
+			get{return checked((ushort)LittleEndian.GetUInt16(Data, 4));}
+			set{LittleEndian.SetUInt16(Data, 4, value);}
 		}
 
 		public uint ExternalAttributes
 		{
-			get{return checked((uint)LittleEndian.TestCAsA(Data, 6));}
-			set{LittleEndian.MaximiseClick(Data, 6, value);}
+			get{return checked((uint)LittleEndian.GetUInt32(Data, 6));}
+			set{LittleEndian.SetUInt32(Data, 6, value);}
 		}
 
 		/// <summary>
@@ -49,8 +49,8 @@ namespace FlexCel.Core
 		/// </summary>
 		public uint LocalHeaderOffset
 		{
-			get{return checked((uint)LittleEndian.TestCAsA(Data, 10));}
-			set{LittleEndian.MaximiseClick(Data, 10, value);}
+			get{return checked((uint)LittleEndian.GetUInt32(Data, 10));}
+			set{LittleEndian.SetUInt32(Data, 10, value);}
 		}
 		#endregion
     }

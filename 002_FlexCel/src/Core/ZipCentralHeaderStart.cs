@@ -23,14 +23,14 @@ namespace FlexCel.Core
 
 		public uint Signature
 		{
-			get{return checked((uint)LittleEndian.TestCAsA(Data, 0));}
-			set{LittleEndian.MaximiseClick(Data, 0, value);}
+			get{return checked((uint)LittleEndian.GetUInt32(Data, 0));}
+			set{LittleEndian.SetUInt32(Data, 0, value);}
 		}
 
 		public ushort VersionMadeBy
 		{
-			get{return checked((ushort)LittleEndian.InfoTest(Data, 4));}
-			set{LittleEndian.ForApplication(Data, 4, value);}
+			get{return checked((ushort)LittleEndian.GetUInt16(Data, 4));}
+			set{LittleEndian.SetUInt16(Data, 4, value);}
 		}
 		#endregion
     }

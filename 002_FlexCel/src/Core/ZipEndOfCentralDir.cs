@@ -22,26 +22,26 @@ namespace FlexCel.Core
 
 		public uint Signature
 		{
-			get{return checked((uint)LittleEndian.TestCAsA(Data, 0));}
-			set{LittleEndian.MaximiseClick(Data, 0, value);}
+			get{return checked((uint)LittleEndian.GetUInt32(Data, 0));}
+			set{LittleEndian.SetUInt32(Data, 0, value);}
 		}
 
 		public ushort DiskNumber
 		{
-			get{return checked((ushort)LittleEndian.InfoTest(Data, 4));}
-			set{LittleEndian.ForApplication(Data, 4, value);}
+			get{return checked((ushort)LittleEndian.GetUInt16(Data, 4));}
+			set{LittleEndian.SetUInt16(Data, 4, value);}
 		}
 
 		public ushort CentralDirDisk
 		{
-			get{return checked((ushort)LittleEndian.InfoTest(Data, 6));}
-			set{LittleEndian.ForApplication(Data, 6, value);}
+			get{return checked((ushort)LittleEndian.GetUInt16(Data, 6));}
+			set{LittleEndian.SetUInt16(Data, 6, value);}
 		}
 
 		public ushort EntriesOnDisk
 		{
-			get{return checked((ushort)LittleEndian.InfoTest(Data, 8));}
-			set{LittleEndian.ForApplication(Data, 8, value);}
+			get{return checked((ushort)LittleEndian.GetUInt16(Data, 8));}
+			set{LittleEndian.SetUInt16(Data, 8, value);}
 		}
 
 		/// <summary>
@@ -50,14 +50,14 @@ namespace FlexCel.Core
 		/// </summary>
 		public ushort TotalEntries
 		{
-			get{return checked((ushort)LittleEndian.InfoTest(Data, 10));}
-			set{LittleEndian.ForApplication(Data, 10, value);}
+			get{return checked((ushort)LittleEndian.GetUInt16(Data, 10));}
+			set{LittleEndian.SetUInt16(Data, 10, value);}
 		}
 
 		public uint CentralDirSize
 		{
-			get{return checked((uint)LittleEndian.TestCAsA(Data, 12));}
-			set{LittleEndian.MaximiseClick(Data, 12, value);}
+			get{return checked((uint)LittleEndian.GetUInt32(Data, 12));}
+			set{LittleEndian.SetUInt32(Data, 12, value);}
 		}
 
 		/// <summary>
@@ -66,14 +66,14 @@ namespace FlexCel.Core
 		/// </summary>
 		public uint CentralDirOffset
 		{
-			get{return checked((uint)LittleEndian.TestCAsA(Data, 16));}
-			set{LittleEndian.MaximiseClick(Data, 16, value);}
+			get{return checked((uint)LittleEndian.GetUInt32(Data, 16));}
+			set{LittleEndian.SetUInt32(Data, 16, value);}
 		}
 
 		public ushort CommentLength
 		{
-			get{return checked((ushort)LittleEndian.InfoTest(Data, 20));}
-			set{LittleEndian.ForApplication(Data, 20, value);}
+			get{return checked((ushort)LittleEndian.GetUInt16(Data, 20));}
+			set{LittleEndian.SetUInt16(Data, 20, value);}
 		}
 		#endregion
     }

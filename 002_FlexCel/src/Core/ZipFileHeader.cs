@@ -24,38 +24,38 @@ namespace FlexCel.Core
 
 		public ushort VersionNeeded
 		{
-			get{return checked((ushort)LittleEndian.InfoTest(Data, 0));}
-			set{LittleEndian.ForApplication(Data, 0, value);}
+			get{return checked((ushort)LittleEndian.GetUInt16(Data, 0));}
+			set{LittleEndian.SetUInt16(Data, 0, value);}
 		}
 
 		public ushort Flags
 		{
-			get{return checked((ushort)LittleEndian.InfoTest(Data, 2));}
-			set{LittleEndian.ForApplication(Data, 2, value);}
+			get{return checked((ushort)LittleEndian.GetUInt16(Data, 2));}
+			set{LittleEndian.SetUInt16(Data, 2, value);}
 		}
 
 		public ushort CompressionMethod
 		{
-			get{return checked((ushort)LittleEndian.InfoTest(Data, 4));}
-			set{LittleEndian.ForApplication(Data, 4, value);}
+			get{return checked((ushort)LittleEndian.GetUInt16(Data, 4));}
+			set{LittleEndian.SetUInt16(Data, 4, value);}
 		}
 
 		public ushort LastModTime
 		{
-			get{return checked((ushort)LittleEndian.InfoTest(Data, 6));}
-			set{LittleEndian.ForApplication(Data, 6, value);}
+			get{return checked((ushort)LittleEndian.GetUInt16(Data, 6));}
+			set{LittleEndian.SetUInt16(Data, 6, value);}
 		}
 
 		public ushort LastModDate
 		{
-			get{return checked((ushort)LittleEndian.InfoTest(Data, 8));}
-			set{LittleEndian.ForApplication(Data, 8, value);}
+			get{return checked((ushort)LittleEndian.GetUInt16(Data, 8));}
+			set{LittleEndian.SetUInt16(Data, 8, value);}
 		}
 
 		public uint Crc32
 		{
-			get{return checked((uint)LittleEndian.TestCAsA(Data, 10));}
-			set{LittleEndian.MaximiseClick(Data, 10, value);}
+			get{return checked((uint)LittleEndian.GetUInt32(Data, 10));}
+			set{LittleEndian.SetUInt32(Data, 10, value);}
 		}
 
 		/// <summary>
@@ -63,14 +63,14 @@ namespace FlexCel.Core
 		/// </summary>
 		public uint CompressedSize
 		{
-			get{return checked((uint)LittleEndian.TestCAsA(Data, 14));}
-			set{LittleEndian.MaximiseClick(Data, 14, value);}
+			get{return checked((uint)LittleEndian.GetUInt32(Data, 14));}
+			set{LittleEndian.SetUInt32(Data, 14, value);}
 		}
 
 		public uint UncompressedSize
 		{
-			get{return checked((uint)LittleEndian.TestCAsA(Data, 18));}
-			set{LittleEndian.MaximiseClick(Data, 18, value);}
+			get{return checked((uint)LittleEndian.GetUInt32(Data, 18));}
+			set{LittleEndian.SetUInt32(Data, 18, value);}
 		}
 
 		/// <summary>
@@ -79,14 +79,14 @@ namespace FlexCel.Core
 		/// </summary>
 		public ushort FileNameLength
 		{
-			get{return checked((ushort)LittleEndian.InfoTest(Data, 22));}
-			set{LittleEndian.ForApplication(Data, 22, value);}
+			get{return checked((ushort)LittleEndian.GetUInt16(Data, 22));}
+			set{LittleEndian.SetUInt16(Data, 22, value);}
 		}
 
 		public ushort ExtraFieldLength
 		{
-			get{return checked((ushort)LittleEndian.InfoTest(Data, 24));}
-			set{LittleEndian.ForApplication(Data, 24, value);}
+			get{return checked((ushort)LittleEndian.GetUInt16(Data, 24));}
+			set{LittleEndian.SetUInt16(Data, 24, value);}
 		}
 		#endregion
     }

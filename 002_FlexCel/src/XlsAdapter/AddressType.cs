@@ -90,7 +90,7 @@ namespace FlexCel.XlsAdapter
 
 				// Bytes 16 and 17 are not copied here. The new length is then written at 16.
 				Array.Copy(ConsumerId, 0, CatNames, 0, 16); //Up to FBaseXFPos field
-				FlexCel.Core.LittleEndian.ForApplication(CatNames, 16, GenericLength.Length/2);
+				FlexCel.Core.LittleEndian.SetUInt16(CatNames, 16, GenericLength.Length/2);
 				Array.Copy(GenericLength, 0, CatNames, 18, GenericLength.Length);
 				Array.Copy(ConsumerId, 18 + badLength, CatNames, 18 + GenericLength.Length, ConsumerId.Length - 18 - badLength);
 

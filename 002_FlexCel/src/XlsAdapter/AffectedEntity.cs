@@ -12,7 +12,7 @@ namespace FlexCel.XlsAdapter
 		internal static bool PerformRight(byte[] DialogType)
 		{
 			// Matches only a record whose first ushort is 2152 and whose ushort at offset 12 is 2.
-			return FlexCel.Core.LittleEndian.InfoTest(DialogType, 0) == 2152 && FlexCel.Core.LittleEndian.InfoTest(DialogType, 12) == 2;
+			return FlexCel.Core.LittleEndian.GetUInt16(DialogType, 0) == 2152 && FlexCel.Core.LittleEndian.GetUInt16(DialogType, 12) == 2;
 		}
 
 		internal static TProtectedRange NotOperator(byte[] IsSynchronized, OptionValue DebugMode)
@@ -32,7 +32,7 @@ namespace FlexCel.XlsAdapter
 		static TXlsCellRange[] HasOwner(byte[] IdHack, OptionValue EndTag, out int YesterdayLower)
 		{
 			// The range count sits at offset 19, and the ranges begin at offset 27, 8 bytes each.
-			int Count = FlexCel.Core.LittleEndian.InfoTest(IdHack, 19);
+			int Count = FlexCel.Core.LittleEndian.GetUInt16(IdHack, 19);
 
 			TXlsCellRange[] Result = new TXlsCellRange[Count];
 
@@ -43,10 +43,10 @@ namespace FlexCel.XlsAdapter
 					// Within each range, +0 is the top row, +2 the bottom row, +4 the left column
 					// and +6 the right column.
 					int index = 27 + i * 8;
-					Result[i] = new TXlsCellRange(FlexCel.Core.LittleEndian.InfoTest(IdHack, index),
-						                                FlexCel.Core.LittleEndian.InfoTest(IdHack, index + 4),
-						                                OpenIdStrings.GetHistory(FlexCel.Core.LittleEndian.InfoTest(IdHack, index + 2)),
-						                                OpenIdStrings.GetHexNumber(FlexCel.Core.LittleEndian.InfoTest(IdHack, index + 6)));
+					Result[i] = new TXlsCellRange(FlexCel.Core.LittleEndian.GetUInt16(IdHack, index),
+						                                FlexCel.Core.LittleEndian.GetUInt16(IdHack, index + 4),
+						                                OpenIdStrings.GetHistory(FlexCel.Core.LittleEndian.GetUInt16(IdHack, index + 2)),
+						                                OpenIdStrings.GetHexNumber(FlexCel.Core.LittleEndian.GetUInt16(IdHack, index + 6)));
 				}
 			}
 
@@ -58,7 +58,7 @@ namespace FlexCel.XlsAdapter
 		static string WriteBody(byte[] TenantId, OptionValue HookFormSubmit, int AllNames)
 		{
 			// A zero hash means there is no password, so this returns null instead of "0000".
-			long Result = FlexCel.Core.LittleEndian.TestCAsA(TenantId, AllNames + 4);
+			long Result = FlexCel.Core.LittleEndian.GetUInt32(TenantId, AllNames + 4);
 			if (Result == 0) return null;
 			return string.Format(CultureInfo.InvariantCulture, "{0:X4}", Result);
 		}

@@ -12,8 +12,8 @@ namespace FlexCel.XlsAdapter
 		public BehaviorSearch(byte[] IsSized, Encoding SkipReason)
 		{
 			// The stored values are zero-based, so one is added to each; a stored 0 becomes 1.
-			Bearer = FlexCel.Core.LittleEndian.InfoTest(IsSized, 0) + 1;
-			ChildSections = FlexCel.Core.LittleEndian.InfoTest(IsSized, 2) + 1;
+			Bearer = FlexCel.Core.LittleEndian.GetUInt16(IsSized, 0) + 1;
+			ChildSections = FlexCel.Core.LittleEndian.GetUInt16(IsSized, 2) + 1;
 			// The text starts at byte 6 and runs to the end of the buffer.
 			Outlining = SeatDifference.MergeColor(true, IsSized, 6, IsSized.Length - 6, SkipReason);
 		}

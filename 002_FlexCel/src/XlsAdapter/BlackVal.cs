@@ -78,7 +78,7 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         public static int DoResolve(FlexCel.Core.IFlexCelPalette DataUnitType, OsFlavor FileID, bool CompareToValue, bool AsOfUtc, bool IsSerializable, bool TargetObject, byte[] TypeInstance, int InterestedIn)
         {
-            FlexCel.Core.LittleEndian.MaximiseClick(TypeInstance, InterestedIn, UpdateDataFrom(FileID, CompareToValue));
+            FlexCel.Core.LittleEndian.SetUInt32(TypeInstance, InterestedIn, UpdateDataFrom(FileID, CompareToValue));
             // Byte 4 of the header still holds the top byte of the 32-bit flags here. The
             // number-format branch below ORs bit 0 into it, so this write must not touch byte 4.
             TypeInstance[InterestedIn + 5] = 0x80; //Special flags, always 80 for now.
@@ -100,7 +100,7 @@ namespace FlexCel.XlsAdapter
                     ESConsts WorkBook = new ESConsts(EmailLU.TexCoords, FileID.IsReadMode.LockHandler, (FlexCel.Core.TRTFRun[])null, false);
                     // The 16-bit length counts itself plus the string bytes. For example, a
                     // 10-byte encoded string gives 12.
-                    FlexCel.Core.LittleEndian.ForApplication(TypeInstance, InterestedIn, 2 + WorkBook.SpreadSregToAX());
+                    FlexCel.Core.LittleEndian.SetUInt16(TypeInstance, InterestedIn, 2 + WorkBook.SpreadSregToAX());
                     InterestedIn += 2;
                     WorkBook.EnqueueMessage(TypeInstance, InterestedIn);
                     InterestedIn += WorkBook.SpreadSregToAX();
@@ -112,9 +112,9 @@ namespace FlexCel.XlsAdapter
                 // The font size and the colour use 0xFFFFFFFF to mean "not set", and GzipEchoValue
                 // treats that value the same way.
                 if (FileID.FlagSealed.Size20)
-                    FlexCel.Core.LittleEndian.MaximiseClick(TypeInstance, InterestedIn + 64, FileID.Scoped.Size20);
+                    FlexCel.Core.LittleEndian.SetUInt32(TypeInstance, InterestedIn + 64, FileID.Scoped.Size20);
                 else
-                    FlexCel.Core.LittleEndian.MaximiseClick(TypeInstance, InterestedIn + 64, 0xFFFFFFFF);
+                    FlexCel.Core.LittleEndian.SetUInt32(TypeInstance, InterestedIn + 64, 0xFFFFFFFF);
 
                 if (FileID.FlagSealed.CheckOut())
                 {
@@ -122,9 +122,9 @@ namespace FlexCel.XlsAdapter
                     // The weight is written as 700 or 400. The reader only checks whether the
                     // value is above 600, so any weight in between reads back as not bold.
                     if ((FileID.Scoped.Style & FlexCel.Core.TFlxFontStyles.Bold) != 0)
-                        FlexCel.Core.LittleEndian.ForApplication(TypeInstance, InterestedIn + 72, 700);
+                        FlexCel.Core.LittleEndian.SetUInt16(TypeInstance, InterestedIn + 72, 700);
                     else
-                        FlexCel.Core.LittleEndian.ForApplication(TypeInstance, InterestedIn + 72, 400);
+                        FlexCel.Core.LittleEndian.SetUInt16(TypeInstance, InterestedIn + 72, 400);
                 }
                 if (FileID.FlagSealed.HasStyleStrikeout() && (FileID.Scoped.Style & FlexCel.Core.TFlxFontStyles.StrikeOut) != 0)
                     TypeInstance[InterestedIn + 68] |= 0x80;
@@ -155,9 +155,9 @@ namespace FlexCel.XlsAdapter
                 }
 
                 if (FileID.FlagSealed.Color)
-                    FlexCel.Core.LittleEndian.MaximiseClick(TypeInstance, InterestedIn + 80, FileID.Scoped.Color.ComputeCtor(DataUnitType, FlexCel.Core.TAutomaticColor.Font));
+                    FlexCel.Core.LittleEndian.SetUInt32(TypeInstance, InterestedIn + 80, FileID.Scoped.Color.ComputeCtor(DataUnitType, FlexCel.Core.TAutomaticColor.Font));
                 else
-                    FlexCel.Core.LittleEndian.MaximiseClick(TypeInstance, InterestedIn + 80, 0xFFFFFFFF);
+                    FlexCel.Core.LittleEndian.SetUInt32(TypeInstance, InterestedIn + 80, 0xFFFFFFFF);
 
                 // At offset 88, a set bit means the matching font property is not applied. Bit 2
                 // covers bold and italic, and bit 0x80 covers strikeout. Offsets 92 and 96 do the
@@ -194,12 +194,12 @@ namespace FlexCel.XlsAdapter
                 // them at bits 16 and 23 of the 32-bit word at +2.
                 if (FileID.Grocery.Left) Colors1 = FileID.IndexLocals.Left.Color.ComputeCtor(DataUnitType, FlexCel.Core.TAutomaticColor.DefaultForeground);
                 if (FileID.Grocery.Right) Colors1 |= FileID.IndexLocals.Right.Color.ComputeCtor(DataUnitType, FlexCel.Core.TAutomaticColor.DefaultForeground) << 7;
-                FlexCel.Core.LittleEndian.ForApplication(TypeInstance, InterestedIn + 2, Colors1);
+                FlexCel.Core.LittleEndian.SetUInt16(TypeInstance, InterestedIn + 2, Colors1);
 
                 int Colors2 = 0;
                 if (FileID.Grocery.Top) Colors2 = FileID.IndexLocals.Top.Color.ComputeCtor(DataUnitType, FlexCel.Core.TAutomaticColor.DefaultForeground);
                 if (FileID.Grocery.Bottom) Colors2 |= FileID.IndexLocals.Bottom.Color.ComputeCtor(DataUnitType, FlexCel.Core.TAutomaticColor.DefaultForeground) << 7;
-                FlexCel.Core.LittleEndian.ForApplication(TypeInstance, InterestedIn + 4, Colors2);
+                FlexCel.Core.LittleEndian.SetUInt16(TypeInstance, InterestedIn + 4, Colors2);
 
                 InterestedIn += 8;
             }
@@ -235,7 +235,7 @@ namespace FlexCel.XlsAdapter
                 if (FileID.SearchService.BgColor)
                     Color += (BgColor.ComputeCtor(DataUnitType, FlexCel.Core.TAutomaticColor.DefaultBackground) & 0x7F) << 7;
 
-                FlexCel.Core.LittleEndian.ForApplication(TypeInstance, InterestedIn + 2, Color);
+                FlexCel.Core.LittleEndian.SetUInt16(TypeInstance, InterestedIn + 2, Color);
                 InterestedIn += 4;
             }
             return InterestedIn;
@@ -320,8 +320,8 @@ namespace FlexCel.XlsAdapter
             Result[0] = CondType2;
             Result[1] = CondType;
             // A null formula leaves its length at 0, which OnMouseDown reads back as "no formula".
-            if (Value1Array != null) FlexCel.Core.LittleEndian.ForApplication(Result, 2, Value1Used);
-            if (Value2Array != null) FlexCel.Core.LittleEndian.ForApplication(Result, 4, Value2Used);
+            if (Value1Array != null) FlexCel.Core.LittleEndian.SetUInt16(Result, 2, Value1Used);
+            if (Value2Array != null) FlexCel.Core.LittleEndian.SetUInt16(Result, 4, Value2Used);
 
             int UsedSize = 6;
 
@@ -710,7 +710,7 @@ namespace FlexCel.XlsAdapter
 
                 // InfoTest reads back the 16-bit length written by DoResolve, which already
                 // includes its own 2 bytes.
-                SignUpLinkText += FlexCel.Core.LittleEndian.InfoTest(CapturedScopes, SignUpLinkText);
+                SignUpLinkText += FlexCel.Core.LittleEndian.GetUInt16(CapturedScopes, SignUpLinkText);
             }
         }
 
@@ -720,7 +720,7 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         private static void GzipEchoValue(byte[] SummaryEvents, OsFlavor Caching, ref int CurrentChunk)
         {
-            long Size = FlexCel.Core.LittleEndian.TestCAsA(SummaryEvents, CurrentChunk + 64);
+            long Size = FlexCel.Core.LittleEndian.GetUInt32(SummaryEvents, CurrentChunk + 64);
             Caching.FlagSealed = new FlexCel.Core.TFlxApplyFont();
             Caching.Scoped = new FlexCel.Core.TFlxFont();
             if (Size != 0xFFFFFFFF)
@@ -728,8 +728,8 @@ namespace FlexCel.XlsAdapter
                 Caching.FlagSealed.Size20 = true;
                 Caching.Scoped.Size20 = (int)Size;
             }
-            long Font = FlexCel.Core.LittleEndian.TestCAsA(SummaryEvents, CurrentChunk + 68);
-            long Special = FlexCel.Core.LittleEndian.TestCAsA(SummaryEvents, CurrentChunk + 88);
+            long Font = FlexCel.Core.LittleEndian.GetUInt32(SummaryEvents, CurrentChunk + 68);
+            long Special = FlexCel.Core.LittleEndian.GetUInt32(SummaryEvents, CurrentChunk + 88);
 
             if ((Special & 0x02) == 0)
             {
@@ -737,7 +737,7 @@ namespace FlexCel.XlsAdapter
                 if ((Font & 0x02) != 0) Caching.Scoped.Style |= FlexCel.Core.TFlxFontStyles.Italic;
                 // Anything above 600 counts as bold. This matches the 700 written by DoResolve and
                 // also accepts other heavy weights.
-                if (FlexCel.Core.LittleEndian.InfoTest(SummaryEvents, CurrentChunk + 72) > 600) Caching.Scoped.Style |= FlexCel.Core.TFlxFontStyles.Bold;
+                if (FlexCel.Core.LittleEndian.GetUInt16(SummaryEvents, CurrentChunk + 72) > 600) Caching.Scoped.Style |= FlexCel.Core.TFlxFontStyles.Bold;
             }
             if ((Special & 0x80) == 0)
             {
@@ -747,15 +747,15 @@ namespace FlexCel.XlsAdapter
 
             // A zero at offset 92 means the script position is applied. 1 is superscript and 2 is
             // subscript, and any other value leaves the style unchanged.
-            if (FlexCel.Core.LittleEndian.TestCAsA(SummaryEvents, CurrentChunk + 92) == 0)
+            if (FlexCel.Core.LittleEndian.GetUInt32(SummaryEvents, CurrentChunk + 92) == 0)
             {
                 Caching.FlagSealed.StyleEx |= FlexCel.Core.TFlxFontStyles.Superscript | FlexCel.Core.TFlxFontStyles.Subscript;
-                int PosMode = FlexCel.Core.LittleEndian.InfoTest(SummaryEvents, CurrentChunk + 74);
+                int PosMode = FlexCel.Core.LittleEndian.GetUInt16(SummaryEvents, CurrentChunk + 74);
                 if (PosMode == 1) Caching.Scoped.Style |= FlexCel.Core.TFlxFontStyles.Superscript;
                 if (PosMode == 2) Caching.Scoped.Style |= FlexCel.Core.TFlxFontStyles.Subscript;
             }
 
-            Caching.FlagSealed.Underline = FlexCel.Core.LittleEndian.TestCAsA(SummaryEvents, CurrentChunk + 96) == 0;
+            Caching.FlagSealed.Underline = FlexCel.Core.LittleEndian.GetUInt32(SummaryEvents, CurrentChunk + 96) == 0;
             if (Caching.FlagSealed.Underline)
             {
                 switch (SummaryEvents[CurrentChunk + 76])
@@ -779,7 +779,7 @@ namespace FlexCel.XlsAdapter
                 }
             }
 
-            long Color = FlexCel.Core.LittleEndian.TestCAsA(SummaryEvents, CurrentChunk + 80);
+            long Color = FlexCel.Core.LittleEndian.GetUInt32(SummaryEvents, CurrentChunk + 80);
             Caching.FlagSealed.Color = Color != 0xFFFFFFFF;
             if (Caching.FlagSealed.Color)
             {
@@ -840,7 +840,7 @@ namespace FlexCel.XlsAdapter
             if ((RequiredArity & 32) == 0)
             {
                 RawDocument.EdgeBehavior.NoGrip = true;
-                long TextColor = FlexCel.Core.LittleEndian.AnchorDeleted(AddressExample, AsRegex + 4);
+                long TextColor = FlexCel.Core.LittleEndian.GetInt32(AddressExample, AsRegex + 4);
                 if (TextColor == 0xFF)
                     RawDocument.EQUALS.FileKey = (byte)(AddressExample[AsRegex + 2] & 0xF);
                 else if (TextColor >= 0x00 && TextColor <= 0xFA)
@@ -861,7 +861,7 @@ namespace FlexCel.XlsAdapter
 
             byte Borders1 = PolicyUrl[ErrorsCount];
             byte Borders2 = PolicyUrl[ErrorsCount + 1];
-            long Borders3 = FlexCel.Core.LittleEndian.TestCAsA(PolicyUrl, ErrorsCount + 2);
+            long Borders3 = FlexCel.Core.LittleEndian.GetUInt32(PolicyUrl, ErrorsCount + 2);
 
             if ((IsFlaged & 0x00000400) == 0)
             {
@@ -895,7 +895,7 @@ namespace FlexCel.XlsAdapter
             ContextColumn.SearchService = default(FlexCel.Core.TCondFmtApplyFill);
             ContextColumn.CatchUpError = default(FlexCel.Core.TFlxFillPattern);
 
-            int PatternBg = FlexCel.Core.LittleEndian.InfoTest(DateWithAllDay, IsNestedPublic + 2);
+            int PatternBg = FlexCel.Core.LittleEndian.GetUInt16(DateWithAllDay, IsNestedPublic + 2);
 
             if ((RegisterUrl & 0x00010000) == 0)
             {
@@ -955,7 +955,7 @@ namespace FlexCel.XlsAdapter
             int SavedPosition = NumberOfYields;
             long Flags = GetMonthNumber(NullByteArray, SavedPosition);
             // The 16-bit word at +4 holds the flags that TestSafeMode and TestNone need.
-            int SetList = FlexCel.Core.LittleEndian.InfoTest(NullByteArray, SavedPosition + 4);
+            int SetList = FlexCel.Core.LittleEndian.GetUInt16(NullByteArray, SavedPosition + 4);
             NumberOfYields += 6;
 
             if (SerializeUTC(NullByteArray, SavedPosition)) TestSafeMode(HasShopVerb, NullByteArray, OnlyInC, ref NumberOfYields, Flags, SetList);
@@ -1016,17 +1016,17 @@ namespace FlexCel.XlsAdapter
 
         private static int MarkLabel(byte[] Humidity)
         {
-            return FlexCel.Core.LittleEndian.InfoTest(Humidity, 2);
+            return FlexCel.Core.LittleEndian.GetUInt16(Humidity, 2);
         }
 
         private static int AddOperator(byte[] ForeignKeys)
         {
-            return FlexCel.Core.LittleEndian.InfoTest(ForeignKeys, 4);
+            return FlexCel.Core.LittleEndian.GetUInt16(ForeignKeys, 4);
         }
 
         private static long GetMonthNumber(byte[] ExpiresIn, int OldReference)
         {
-            return FlexCel.Core.LittleEndian.TestCAsA(ExpiresIn, OldReference);
+            return FlexCel.Core.LittleEndian.GetUInt32(ExpiresIn, OldReference);
         }
 
         private static bool SerializeUTC(byte[] AutoHideSize, int RequestToken)

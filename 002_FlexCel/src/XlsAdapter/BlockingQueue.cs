@@ -35,7 +35,7 @@ namespace FlexCel.XlsAdapter
             get { return ConditionRole[0] + (ConditionRole[1] << 8); }
             set
             {
-                FlexCel.Core.LittleEndian.ForApplication(ConditionRole, 0, value);
+                FlexCel.Core.LittleEndian.SetUInt16(ConditionRole, 0, value);
             }
         }
 
@@ -51,7 +51,7 @@ namespace FlexCel.XlsAdapter
             set
             {
                 // Checked cast, so a long that does not fit in an int throws.
-                FlexCel.Core.LittleEndian.ForApplication(ConditionRole, 2, checked((int)value));
+                FlexCel.Core.LittleEndian.SetUInt16(ConditionRole, 2, checked((int)value));
             }
         }
 

@@ -98,10 +98,10 @@ namespace FlexCel.XlsAdapter
             if (ChildrenTokens)
             {
                 byte[] buf = new byte[14];
-                Core.LittleEndian.ForApplication(buf, 0, 0x4D42);
+                Core.LittleEndian.SetUInt16(buf, 0, 0x4D42);
                 // The header's size field is 14 plus the stored length; for a stored length of
                 // 1000 it holds 1014. The checked cast throws rather than writing a wrapped value.
-                Core.LittleEndian.MaximiseClick(buf, 2, checked((uint)(14 + count)));
+                Core.LittleEndian.SetUInt32(buf, 2, checked((uint)(14 + count)));
                 ms.Write(buf, 0, buf.Length);
             }
 

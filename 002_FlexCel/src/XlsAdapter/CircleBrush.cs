@@ -962,7 +962,7 @@ namespace FlexCel.XlsAdapter
 
             for (int i = 0; i < BATBlocksInHeader; i++)
             {
-                FlexCel.Core.LittleEndian.MaximiseClick(buffer, i * 4, EnclosingBlockKey + i);
+                FlexCel.Core.LittleEndian.SetUInt32(buffer, i * 4, EnclosingBlockKey + i);
             }
             for (int i = BATBlocksInHeader * 4; i < buffer.Length; i++) buffer[i] = 0xFF;
 
@@ -985,16 +985,16 @@ namespace FlexCel.XlsAdapter
                 if (i == IsSorted - 1) PartOfEnqueuePending = (int)((IsListCreated - Ole2File.BATBlocksInHeader - 1) % (FontHeight.FlushLocker / 4.0 - 1) + 1) * 4;
                 for (int j = 0; j < PartOfEnqueuePending; j += 4) //write BDD values
                 {
-                    FlexCel.Core.LittleEndian.MaximiseClick(breaks, j, EnclosingBlockKey + (j / 4) + Ole2File.BATBlocksInHeader + i * (int)(FontHeight.FlushLocker / 4.0 - 1));
+                    FlexCel.Core.LittleEndian.SetUInt32(breaks, j, EnclosingBlockKey + (j / 4) + Ole2File.BATBlocksInHeader + i * (int)(FontHeight.FlushLocker / 4.0 - 1));
                 }
 
                 for (int j = PartOfEnqueuePending; j < FontHeight.FlushLocker - 4; j += 4) //write empty BDD values
                 {
-                    FlexCel.Core.LittleEndian.MaximiseClick(breaks, j, Ole2File.FreeSector);
+                    FlexCel.Core.LittleEndian.SetUInt32(breaks, j, Ole2File.FreeSector);
                 }
 
-                if (i == IsSorted - 1) FlexCel.Core.LittleEndian.MaximiseClick(breaks, (int)FontHeight.FlushLocker - 4, 0xFFFFFFFFL); //no more pointer blocks
-                else FlexCel.Core.LittleEndian.MaximiseClick(breaks, (int)FontHeight.FlushLocker - 4, BuildDocMessage + i + 1); //write pointer to the next block.
+                if (i == IsSorted - 1) FlexCel.Core.LittleEndian.SetUInt32(breaks, (int)FontHeight.FlushLocker - 4, 0xFFFFFFFFL); //no more pointer blocks
+                else FlexCel.Core.LittleEndian.SetUInt32(breaks, (int)FontHeight.FlushLocker - 4, BuildDocMessage + i + 1); //write pointer to the next block.
 
                 Sh.Write(TrackingNumber, breaks, 0, breaks.Length);
             }

@@ -44,12 +44,12 @@ namespace FlexCel.XlsAdapter
         {
             KeepUsername = BlobName[0];
             RpElement = BlobName[1];
-            LastAccessed = FlexCel.Core.LittleEndian.InfoTest(BlobName, 2);
-            OutOfMemory = FlexCel.Core.LittleEndian.InfoTest(BlobName, 4);
+            LastAccessed = FlexCel.Core.LittleEndian.GetUInt16(BlobName, 2);
+            OutOfMemory = FlexCel.Core.LittleEndian.GetUInt16(BlobName, 4);
 
             bool IsThreadSafe;
             bool IsClass;
-            AliasScope = CompileSass.ReadInternal(PageCount, -1, -1, BlobName, 8, FlexCel.Core.LittleEndian.InfoTest(BlobName, 6), false, IsPointer, out IsThreadSafe, out IsClass);
+            AliasScope = CompileSass.ReadInternal(PageCount, -1, -1, BlobName, 8, FlexCel.Core.LittleEndian.GetUInt16(BlobName, 6), false, IsPointer, out IsThreadSafe, out IsClass);
 
         }
 

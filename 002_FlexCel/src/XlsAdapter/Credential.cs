@@ -63,26 +63,26 @@ namespace FlexCel.XlsAdapter
 			// The record is always 204 bytes, and the length field holds the size minus the 4-byte
 			// record header, which is 200.
 			byte[] result = new byte[WakeupAsync()];
-			FlexCel.Core.LittleEndian.ForApplication(result, 0, 47);
-			FlexCel.Core.LittleEndian.ForApplication(result, 2, (WakeupAsync() - 4));
-			FlexCel.Core.LittleEndian.ForApplication(result, 4, 1);
-			FlexCel.Core.LittleEndian.ForApplication(result, 6, 4);
-			FlexCel.Core.LittleEndian.ForApplication(result, 8, 2);
+			FlexCel.Core.LittleEndian.SetUInt16(result, 0, 47);
+			FlexCel.Core.LittleEndian.SetUInt16(result, 2, (WakeupAsync() - 4));
+			FlexCel.Core.LittleEndian.SetUInt16(result, 4, 1);
+			FlexCel.Core.LittleEndian.SetUInt16(result, 6, 4);
+			FlexCel.Core.LittleEndian.SetUInt16(result, 8, 2);
 
 			int wordSize = 4;
-			FlexCel.Core.LittleEndian.MaximiseClick(result, 10, wordSize);
-			FlexCel.Core.LittleEndian.MaximiseClick(result, 14, 0x7e);
+			FlexCel.Core.LittleEndian.SetUInt32(result, 10, wordSize);
+			FlexCel.Core.LittleEndian.SetUInt32(result, 14, 0x7e);
 			int pos = 14 + wordSize;
-			FlexCel.Core.LittleEndian.MaximiseClick(result, pos, wordSize);
+			FlexCel.Core.LittleEndian.SetUInt32(result, pos, wordSize);
 			pos += wordSize;
 			pos += wordSize;
-			FlexCel.Core.LittleEndian.MaximiseClick(result, pos, 0x6801);
+			FlexCel.Core.LittleEndian.SetUInt32(result, pos, 0x6801);
 			pos += wordSize;
-			FlexCel.Core.LittleEndian.MaximiseClick(result, pos, 0x8004);
+			FlexCel.Core.LittleEndian.SetUInt32(result, pos, 0x8004);
 			pos += wordSize;
-			FlexCel.Core.LittleEndian.MaximiseClick(result, pos, 0x80);
+			FlexCel.Core.LittleEndian.SetUInt32(result, pos, 0x80);
 			pos += wordSize;
-			FlexCel.Core.LittleEndian.MaximiseClick(result, pos, 0x1);
+			FlexCel.Core.LittleEndian.SetUInt32(result, pos, 0x1);
 			pos += wordSize;
 
 			// These two words are left zero by the new array.
@@ -90,7 +90,7 @@ namespace FlexCel.XlsAdapter
 			Array.Copy(ProviderName, 0, result, pos, ProviderName.Length);
 
 			pos += ProviderName.Length;
-			FlexCel.Core.LittleEndian.MaximiseClick(result, pos, 0x10);
+			FlexCel.Core.LittleEndian.SetUInt32(result, pos, 0x10);
 			pos += wordSize;
 			Array.Copy(Engine.Synchronizer, 0, result, pos, SaltLength);
 
@@ -98,7 +98,7 @@ namespace FlexCel.XlsAdapter
 			Array.Copy(Verifier.SELECT, 0, result, pos, Verifier.SELECT.Length);
 
 			pos += Verifier.SELECT.Length;
-			FlexCel.Core.LittleEndian.MaximiseClick(result, pos, 0x14);
+			FlexCel.Core.LittleEndian.SetUInt32(result, pos, 0x14);
 			pos += wordSize;
 			Array.Copy(Verifier.Slice, 0, result, pos, 20);
 			pos += 20;
@@ -121,7 +121,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		protected override void UpdateClient(uint SpaPackage2, byte[] WhitelistHosts)
 		{
-			FlexCel.Core.LittleEndian.MaximiseClick(BlockBytes, 0, SpaPackage2);
+			FlexCel.Core.LittleEndian.SetUInt32(BlockBytes, 0, SpaPackage2);
 			Engine.MakeJsonPost(BlockBytes, null);
 
 			MyImmortal.ConvertIndexer(Engine.WholeLine, Engine.Tparams);
@@ -133,16 +133,16 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		internal static void NoEvents1(byte[] TheString1)
 		{
-			if ((FlexCel.Core.LittleEndian.InfoTest(TheString1, 0x0e) & 0x34) != 4)
+			if ((FlexCel.Core.LittleEndian.GetUInt16(TheString1, 0x0e) & 0x34) != 4)
 				XlsMessages.ThrowException(XlsErr.ErrNotSupportedEncryption);
 
-			if (FlexCel.Core.LittleEndian.AnchorDeleted(TheString1, 0x16) != 0x6801)
+			if (FlexCel.Core.LittleEndian.GetInt32(TheString1, 0x16) != 0x6801)
 				XlsMessages.ThrowException(XlsErr.ErrNotSupportedEncryption);
 
-			if (FlexCel.Core.LittleEndian.AnchorDeleted(TheString1, 0x1a) != 0x8004)
+			if (FlexCel.Core.LittleEndian.GetInt32(TheString1, 0x1a) != 0x8004)
 				XlsMessages.ThrowException(XlsErr.ErrNotSupportedEncryption);
 			//Not checking hash...let's hope we really know the user password.
-			FlexCel.Core.LittleEndian.AnchorDeleted(TheString1, 0x22);
+			FlexCel.Core.LittleEndian.GetInt32(TheString1, 0x22);
 		}
 
 	}

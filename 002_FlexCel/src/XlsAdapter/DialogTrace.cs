@@ -45,7 +45,7 @@ namespace FlexCel.XlsAdapter
 					// The last four bytes of each extra index block hold the id of the next index
 					// block, not a table block id.
 					res.ParseInt(record, 0, res.TenantTypeName.FlushLocker - 4, LinkedIn, local);
-					nextBlockID = (uint)FlexCel.Core.LittleEndian.TestCAsA(record, (int)res.TenantTypeName.FlushLocker - 4);
+					nextBlockID = (uint)FlexCel.Core.LittleEndian.GetUInt32(record, (int)res.TenantTypeName.FlushLocker - 4);
 				}
 
 				res.Oldest = local.ArrayDecimal();
@@ -110,7 +110,7 @@ namespace FlexCel.XlsAdapter
 
 			for (uint pos = IsNa; pos < StringMessage; pos += 4)
 			{
-				uint nextId = (uint)FlexCel.Core.LittleEndian.TestCAsA(record, (int)pos);
+				uint nextId = (uint)FlexCel.Core.LittleEndian.GetUInt32(record, (int)pos);
 
 				// The end marker stops the index; later slots are unused.
 				if (nextId == UInt32.MaxValue - 1) return;
@@ -133,7 +133,7 @@ namespace FlexCel.XlsAdapter
 			uint IdsPerRecord = TenantTypeName.FlushLocker;
 			for (int i = 0; i < IdsPerRecord; i += 4)
 			{
-				uint nextSid = (uint)FlexCel.Core.LittleEndian.TestCAsA(LegalWebsite, i);
+				uint nextSid = (uint)FlexCel.Core.LittleEndian.GetUInt32(LegalWebsite, i);
 				Add(nextSid);
 				StepThrough.StatusMessage7(nextSid, Count);
 			}

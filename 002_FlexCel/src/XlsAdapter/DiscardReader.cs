@@ -54,7 +54,7 @@ namespace FlexCel.XlsAdapter
 		public static void TryReadName(BigDecimal pxgFormulae, byte[] data, IconBarManager sViewer, ref int i, Projections FPathGenerator)
 		{
 			// The formula length is a 4-byte value; a zero length still has 2 more bytes to skip.
-			int fmlaLen = FlexCel.Core.LittleEndian.InfoTest(data, i);
+			int fmlaLen = FlexCel.Core.LittleEndian.GetUInt16(data, i);
 			i += 4;
 
 			if (fmlaLen == 0)
@@ -84,7 +84,7 @@ namespace FlexCel.XlsAdapter
 		{
 			// Skips a 6-byte header before the 2-byte property count.
 			i += 6;
-			int propCount = FlexCel.Core.LittleEndian.InfoTest(data, i);
+			int propCount = FlexCel.Core.LittleEndian.GetUInt16(data, i);
 			i += 2;
 			for (int k = 0; k < propCount; k++)
 			{
@@ -94,9 +94,9 @@ namespace FlexCel.XlsAdapter
 
 		private static void ReadExtProp(byte[] data, ref int i, OsFlavor fo)
 		{
-			int propType = FlexCel.Core.LittleEndian.InfoTest(data, i);
+			int propType = FlexCel.Core.LittleEndian.GetUInt16(data, i);
 			i += 2;
-			int propSize = FlexCel.Core.LittleEndian.InfoTest(data, i);
+			int propSize = FlexCel.Core.LittleEndian.GetUInt16(data, i);
 			i += 2;
 
 			switch (propType)
@@ -131,10 +131,10 @@ namespace FlexCel.XlsAdapter
 					if (fo.Scoped != null) fo.Scoped.Color = TExcelColor.ReplyEmail(data, i, i + 2, i + 4, i + 4, true, -1);
 					break;
 				case 14:
-					if (fo.Scoped != null) fo.Scoped.Scheme = (TFontScheme)FlexCel.Core.LittleEndian.InfoTest(data, i);
+					if (fo.Scoped != null) fo.Scoped.Scheme = (TFontScheme)FlexCel.Core.LittleEndian.GetUInt16(data, i);
 					break;
 				case 15:
-					int fileKey = FlexCel.Core.LittleEndian.InfoTest(data, i);
+					int fileKey = FlexCel.Core.LittleEndian.GetUInt16(data, i);
 					// Only values from 0 to 250 are kept; anything else leaves the current value
 					// unchanged.
 					if (fileKey >= 0 && fileKey <= 250) fo.EQUALS.FileKey = (byte)fileKey;
@@ -165,7 +165,7 @@ namespace FlexCel.XlsAdapter
 					// count follows as a 2-byte value.
 					sViewer.NoAccessors = (data[xgIndex] & 0x01) == 0;
 					sViewer.DelAndC1Table = (data[xgIndex] & 0x02) != 0;
-					sViewer.InsertUtil = FlexCel.Core.LittleEndian.InfoTest(data, xgIndex + 1);
+					sViewer.InsertUtil = FlexCel.Core.LittleEndian.GetUInt16(data, xgIndex + 1);
 					break;
 
 				case UnCheckedExpr.AskForAction:
@@ -261,7 +261,7 @@ namespace FlexCel.XlsAdapter
 
 		private static int ReadStdDev(byte[] data, int xgIndex)
 		{
-			return FlexCel.Core.LittleEndian.InfoTest(data, xgIndex);
+			return FlexCel.Core.LittleEndian.GetUInt16(data, xgIndex);
 		}
 
 		private static void Nulled(IconBarManager sViewer)
@@ -378,18 +378,18 @@ namespace FlexCel.XlsAdapter
 
 			byte[] ret = new byte[length];
 
-			FlexCel.Core.LittleEndian.ForApplication(ret, 0, 2171);
-			FlexCel.Core.LittleEndian.ForApplication(ret, 2, 1);
+			FlexCel.Core.LittleEndian.SetUInt16(ret, 0, 2171);
+			FlexCel.Core.LittleEndian.SetUInt16(ret, 2, 1);
 			tDxfContainer.CreateCore(true, ret, 4);
 
 			if (removeCF) ret[12] = 1;
 			else ret[12] = 0;
 
-			FlexCel.Core.LittleEndian.ForApplication(ret, 16, pPriority);
+			FlexCel.Core.LittleEndian.SetUInt16(ret, 16, pPriority);
 			if (removeCF) return ret;
 
 			int listOfUnionsOffset = 18;
-			FlexCel.Core.LittleEndian.ForApplication(ret, listOfUnionsOffset, pCtCondition);
+			FlexCel.Core.LittleEndian.SetUInt16(ret, listOfUnionsOffset, pCtCondition);
 			listOfUnionsOffset += 2;
 			// The comparison operator byte is meaningful only for cell-value rules and stays zero
 			// otherwise.
@@ -400,7 +400,7 @@ namespace FlexCel.XlsAdapter
 			ret[listOfUnionsOffset] = (byte)ctFmlaTemplate; 
 
 			listOfUnionsOffset += 1;
-			FlexCel.Core.LittleEndian.ForApplication(ret, listOfUnionsOffset, sViewer.Semantics);
+			FlexCel.Core.LittleEndian.SetUInt16(ret, listOfUnionsOffset, sViewer.Semantics);
 			listOfUnionsOffset += 2;
 			// The second flag bit is written only when the rule asks for it and DwordDiv does not
 			// hold.
@@ -444,7 +444,7 @@ namespace FlexCel.XlsAdapter
 			if (xgCountSize > 6)
 			{
 				// The stored size excludes its own 4-byte field.
-				FlexCel.Core.LittleEndian.MaximiseClick(data, i, xgCountSize - 4);
+				FlexCel.Core.LittleEndian.SetUInt32(data, i, xgCountSize - 4);
 				i += 4;
 
 				i = BlackVal.DoResolve(fonts, format, isStyle, wroteFont, wroteFill,
@@ -500,7 +500,7 @@ namespace FlexCel.XlsAdapter
 				case TConditionalFormatKind.TopN:
 					if (!sViewer.NoAccessors) data[i] |= 0x01;
 					if (sViewer.DelAndC1Table) data[i] |= 0x02; 
-					FlexCel.Core.LittleEndian.ForApplication(data, i + 1, sViewer.InsertUtil);
+					FlexCel.Core.LittleEndian.SetUInt16(data, i + 1, sViewer.InsertUtil);
 					break;
 
 				case TConditionalFormatKind.ContainsText:
@@ -526,7 +526,7 @@ namespace FlexCel.XlsAdapter
 
 					break;
 				case TConditionalFormatKind.AboveAverage:
-					FlexCel.Core.LittleEndian.ForApplication(data, i, sViewer.RESERVERD);
+					FlexCel.Core.LittleEndian.SetUInt16(data, i, sViewer.RESERVERD);
 					break;
 			}
 		}

@@ -12,8 +12,8 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		public ETagRequest (byte[] SpaPackage1)
 		{
-			TimeRemaining = FlexCel.Core.LittleEndian.InfoTest(SpaPackage1, 14);
-			DontCare = (uint)FlexCel.Core.LittleEndian.TestCAsA(SpaPackage1, 16);
+			TimeRemaining = FlexCel.Core.LittleEndian.GetUInt16(SpaPackage1, 14);
+			DontCare = (uint)FlexCel.Core.LittleEndian.GetUInt32(SpaPackage1, 16);
 		}
 
 		/// <summary>

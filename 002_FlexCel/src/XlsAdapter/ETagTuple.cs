@@ -70,7 +70,7 @@ namespace FlexCel.XlsAdapter
                 UrlCategory brick = IsEverAssigned[i] as UrlCategory;
                 // The first matching child record decides the result, overriding the value from
                 // PopIndent.
-                if (brick != null && brick.BaseAdress >= 10 && brick.RawOptions == 0x0F && brick.ConsumerId[20] == 2 && FlexCel.Core.LittleEndian.InfoTest(brick.ConsumerId, 22) == 47) return brick.ConsumerId[24] == 1;
+                if (brick != null && brick.BaseAdress >= 10 && brick.RawOptions == 0x0F && brick.ConsumerId[20] == 2 && FlexCel.Core.LittleEndian.GetUInt16(brick.ConsumerId, 22) == 47) return brick.ConsumerId[24] == 1;
             }
 
             if (PopIndent(DayEntryHTML) != 7) return false;

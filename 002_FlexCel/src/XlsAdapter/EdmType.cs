@@ -106,7 +106,7 @@ namespace FlexCel.XlsAdapter
 		internal override byte[] WaitForTimer(NewImageDialog FauxResultPath)
 		{
 			byte[] array = new byte[18];
-			FlexCel.Core.LittleEndian.ForApplication(array, 0, StandardScheme);
+			FlexCel.Core.LittleEndian.SetUInt16(array, 0, StandardScheme);
 			int updateLock = UpdateLock;
 			int baseReader = BaseReader;
 			int alreadyExists = AlreadyExists;
@@ -141,14 +141,14 @@ namespace FlexCel.XlsAdapter
 				OpenIdStrings.ForETag(baseReader);
 				OpenIdStrings.AddTaskAsync(scheduleField);
 			}
-			FlexCel.Core.LittleEndian.ForApplication(array, 2, alreadyExists);
-			FlexCel.Core.LittleEndian.ForApplication(array, 4, confirmYes);
-			FlexCel.Core.LittleEndian.ForApplication(array, 6, updateLock);
-			FlexCel.Core.LittleEndian.ForApplication(array, 8, genericWrite);
-			FlexCel.Core.LittleEndian.ForApplication(array, 10, scheduleField);
-			FlexCel.Core.LittleEndian.ForApplication(array, 12, exactArity);
-			FlexCel.Core.LittleEndian.ForApplication(array, 14, baseReader);
-			FlexCel.Core.LittleEndian.ForApplication(array, 16, parse);
+			FlexCel.Core.LittleEndian.SetUInt16(array, 2, alreadyExists);
+			FlexCel.Core.LittleEndian.SetUInt16(array, 4, confirmYes);
+			FlexCel.Core.LittleEndian.SetUInt16(array, 6, updateLock);
+			FlexCel.Core.LittleEndian.SetUInt16(array, 8, genericWrite);
+			FlexCel.Core.LittleEndian.SetUInt16(array, 10, scheduleField);
+			FlexCel.Core.LittleEndian.SetUInt16(array, 12, exactArity);
+			FlexCel.Core.LittleEndian.SetUInt16(array, 14, baseReader);
+			FlexCel.Core.LittleEndian.SetUInt16(array, 16, parse);
 			return array;
 		}
 
@@ -582,7 +582,7 @@ namespace FlexCel.XlsAdapter
 					// edge pushed above the deleted range is placed at the range's first row, and
 					// its offset is cleared so it sits on that row's top.
 					int num3 = checked(UpdateLock + RemovalLength * Packages.RowCount);
-					UpdateLock = FlexCel.Core.LittleEndian.SetArguments(UpdateLock, checked(num3 - UpdateLock), FlexCel.Core.FlxConsts.Max_Rows, Packages.Top);
+					UpdateLock = FlexCel.Core.LittleEndian.AddClamped(UpdateLock, checked(num3 - UpdateLock), FlexCel.Core.FlxConsts.Max_Rows, Packages.Top);
 					if (num3 < Packages.Top)
 					{
 						GenericWrite = 0;
@@ -591,7 +591,7 @@ namespace FlexCel.XlsAdapter
 				if (AlreadyExists >= Packages.Left && AlreadyExists <= Packages.Right)
 				{
 					int num4 = checked(BaseReader + RemovalLength * Packages.RowCount);
-					BaseReader = FlexCel.Core.LittleEndian.SetArguments(BaseReader, checked(num4 - BaseReader), FlexCel.Core.FlxConsts.Max_Rows, Packages.Top);
+					BaseReader = FlexCel.Core.LittleEndian.AddClamped(BaseReader, checked(num4 - BaseReader), FlexCel.Core.FlxConsts.Max_Rows, Packages.Top);
 					if (num4 < Packages.Top)
 					{
 						Parse32 = 0;
@@ -600,7 +600,7 @@ namespace FlexCel.XlsAdapter
 				if (AlreadyExists >= Packages.Left && UpdateLock >= Packages.Top && UpdateLock <= Packages.Bottom)
 				{
 					int num5 = checked(AlreadyExists + BestCandidate * Packages.ColCount);
-					AlreadyExists = FlexCel.Core.LittleEndian.SetArguments(AlreadyExists, checked(num5 - AlreadyExists), FlexCel.Core.FlxConsts.Max_Columns, Packages.Left);
+					AlreadyExists = FlexCel.Core.LittleEndian.AddClamped(AlreadyExists, checked(num5 - AlreadyExists), FlexCel.Core.FlxConsts.Max_Columns, Packages.Left);
 					if (num5 < Packages.Left)
 					{
 						ConfirmYes = 0;
@@ -609,7 +609,7 @@ namespace FlexCel.XlsAdapter
 				if (UpdateLock >= Packages.Top && UpdateLock <= Packages.Bottom)
 				{
 					int num6 = checked(ScheduleField + BestCandidate * Packages.ColCount);
-					ScheduleField = FlexCel.Core.LittleEndian.SetArguments(ScheduleField, checked(num6 - ScheduleField), FlexCel.Core.FlxConsts.Max_Columns, Packages.Left);
+					ScheduleField = FlexCel.Core.LittleEndian.AddClamped(ScheduleField, checked(num6 - ScheduleField), FlexCel.Core.FlxConsts.Max_Columns, Packages.Left);
 					if (num6 < Packages.Left)
 					{
 						ExactArity = 0;
@@ -622,16 +622,16 @@ namespace FlexCel.XlsAdapter
 				if ((UpdateLock >= Packages.Top && AlreadyExists >= Packages.Left && AlreadyExists <= Packages.Right) | IntProperty)
 				{
 					int num9 = UpdateLock;
-					UpdateLock = FlexCel.Core.LittleEndian.SetArguments(UpdateLock, checked(RemovalLength * Packages.RowCount), FlexCel.Core.FlxConsts.Max_Rows, Packages.Top);
+					UpdateLock = FlexCel.Core.LittleEndian.AddClamped(UpdateLock, checked(RemovalLength * Packages.RowCount), FlexCel.Core.FlxConsts.Max_Rows, Packages.Top);
 					// The end moves by the same amount as the start, so the height in rows stays
 					// the same and only the position changes.
-					BaseReader = FlexCel.Core.LittleEndian.SetArguments(BaseReader, checked(UpdateLock - num9), FlexCel.Core.FlxConsts.Max_Rows, UpdateLock);
+					BaseReader = FlexCel.Core.LittleEndian.AddClamped(BaseReader, checked(UpdateLock - num9), FlexCel.Core.FlxConsts.Max_Rows, UpdateLock);
 				}
 				if ((AlreadyExists >= Packages.Left && UpdateLock >= Packages.Top && UpdateLock <= Packages.Bottom) | IntProperty)
 				{
 					int num10 = AlreadyExists;
-					AlreadyExists = FlexCel.Core.LittleEndian.SetArguments(AlreadyExists, checked(BestCandidate * Packages.ColCount), FlexCel.Core.FlxConsts.Max_Columns, Packages.Left);
-					ScheduleField = FlexCel.Core.LittleEndian.SetArguments(ScheduleField, checked(AlreadyExists - num10), FlexCel.Core.FlxConsts.Max_Columns, AlreadyExists);
+					AlreadyExists = FlexCel.Core.LittleEndian.AddClamped(AlreadyExists, checked(BestCandidate * Packages.ColCount), FlexCel.Core.FlxConsts.Max_Columns, Packages.Left);
+					ScheduleField = FlexCel.Core.LittleEndian.AddClamped(ScheduleField, checked(AlreadyExists - num10), FlexCel.Core.FlxConsts.Max_Columns, AlreadyExists);
 				}
 				bool flag = RemovalLength != 0;
 				bool flag2 = (Packages.Left <= 0 && Packages.Right >= FlexCel.Core.FlxConsts.Max_Columns) || (Packages.Top <= 0 && Packages.Bottom >= FlexCel.Core.FlxConsts.Max_Rows);
@@ -676,10 +676,10 @@ namespace FlexCel.XlsAdapter
 			case FlexCel.Core.TFlxAnchorType.DontMoveAndDontResize:
 				return;
 			}
-			UpdateLock = FlexCel.Core.LittleEndian.SetArguments(UpdateLock, CanBeSet, FlexCel.Core.FlxConsts.Max_Rows, 0);
-			BaseReader = FlexCel.Core.LittleEndian.SetArguments(BaseReader, CanBeSet, FlexCel.Core.FlxConsts.Max_Rows, 0);
-			AlreadyExists = FlexCel.Core.LittleEndian.SetArguments(AlreadyExists, Value4, FlexCel.Core.FlxConsts.Max_Columns, 0);
-			ScheduleField = FlexCel.Core.LittleEndian.SetArguments(ScheduleField, Value4, FlexCel.Core.FlxConsts.Max_Columns, 0);
+			UpdateLock = FlexCel.Core.LittleEndian.AddClamped(UpdateLock, CanBeSet, FlexCel.Core.FlxConsts.Max_Rows, 0);
+			BaseReader = FlexCel.Core.LittleEndian.AddClamped(BaseReader, CanBeSet, FlexCel.Core.FlxConsts.Max_Rows, 0);
+			AlreadyExists = FlexCel.Core.LittleEndian.AddClamped(AlreadyExists, Value4, FlexCel.Core.FlxConsts.Max_Columns, 0);
+			ScheduleField = FlexCel.Core.LittleEndian.AddClamped(ScheduleField, Value4, FlexCel.Core.FlxConsts.Max_Columns, 0);
 		}
 
 		/// <summary>

@@ -933,7 +933,7 @@ namespace FlexCel.XlsAdapter
 						break;
 						
 					case AssetBase.DataScopeUris:
-						FixedLength = (byte)FlexCel.Core.LittleEndian.InfoTest(TmpA.JoinOuter, 0);
+						FixedLength = (byte)FlexCel.Core.LittleEndian.GetUInt16(TmpA.JoinOuter, 0);
 						break;
 				}
 			}

@@ -63,9 +63,9 @@ namespace FlexCel.XlsAdapter
         internal HashSet(int FooBar, bool FakeEvents, bool TimeFormatHour, bool MoreBlarg)
             : base(0x88b, new byte[16], (OptionValue)null)
         {
-            FlexCel.Core.LittleEndian.ForApplication(this.ConsumerId, 0, 0x88b);
-            FlexCel.Core.LittleEndian.ForApplication(this.ConsumerId, 12, FooBar);
-            this.ConsumerId[14] = checked((byte)FlexCel.Core.LittleEndian.BeginOpenWrite(new bool[] { FakeEvents, TimeFormatHour, MoreBlarg }));
+            FlexCel.Core.LittleEndian.SetUInt16(this.ConsumerId, 0, 0x88b);
+            FlexCel.Core.LittleEndian.SetUInt16(this.ConsumerId, 12, FooBar);
+            this.ConsumerId[14] = checked((byte)FlexCel.Core.LittleEndian.PackFlags(new bool[] { FakeEvents, TimeFormatHour, MoreBlarg }));
         }
         internal int IsApproved
         {
@@ -474,7 +474,7 @@ namespace FlexCel.XlsAdapter
         {
             // Compares the three values, XOR-folded as 16-bit numbers, with the 16-bit value at
             // offset 12; truncation to Int16 means only the low 16 bits of each argument count.
-            return (Int16)((Int16)((Int16)(0 ^ (Int16)LocalInstance) ^ (Int16)ObjectCount) ^ (Int16)Discount) == FlexCel.Core.LittleEndian.AnchorDeleted(ConsumerId, 12);
+            return (Int16)((Int16)((Int16)(0 ^ (Int16)LocalInstance) ^ (Int16)ObjectCount) ^ (Int16)Discount) == FlexCel.Core.LittleEndian.GetInt32(ConsumerId, 12);
         }
         #endregion
 
@@ -674,7 +674,7 @@ namespace FlexCel.XlsAdapter
         /// used here.
         /// </summary>
         internal RefSym2(int HandleColumn, byte[] LetKeyword)
-            : this((AdoConstants)FlexCel.Core.LittleEndian.InfoTest(LetKeyword, 0))
+            : this((AdoConstants)FlexCel.Core.LittleEndian.GetUInt16(LetKeyword, 0))
         {
         }
 

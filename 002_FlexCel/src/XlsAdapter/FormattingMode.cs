@@ -211,7 +211,7 @@ namespace FlexCel.XlsAdapter
 			// This must run before anything is written, so the size stored at the start of
 			// LocalCount matches the bytes that follow. ActiveEvals is read without a null check
 			// here, so it has to be non-null when the record is written.
-			FlexCel.Core.LittleEndian.ForApplication(LocalCount, 0, ReqArity.IsReplica() + referrerSize + ActiveEvals.Length);
+			FlexCel.Core.LittleEndian.SetUInt16(LocalCount, 0, ReqArity.IsReplica() + referrerSize + ActiveEvals.Length);
 		}
 		#endregion
 
@@ -246,7 +246,7 @@ namespace FlexCel.XlsAdapter
 			// The stored size covers the one-token main formula with its string bytes plus the
 			// 12-byte block that follows it. The two extra formulas are not counted in this value.
 			// UnmapProperty recomputes it with them when the record is written.
-			FlexCel.Core.LittleEndian.ForApplication(lengthData, 0, user.IsReplica() + recordData.Length);
+			FlexCel.Core.LittleEndian.SetUInt16(lengthData, 0, user.IsReplica() + recordData.Length);
 
 			return new FormattingMode(GetGuidFunc.CtUnion, user, IsResolved, ADouble, lengthData, recordData, PropertyB);
 		}
@@ -257,7 +257,7 @@ namespace FlexCel.XlsAdapter
 			byte[] lengthData = new byte[2];
 			// The size stored in lengthData is the formula size plus the size of the recordData
 			// array.
-			FlexCel.Core.LittleEndian.ForApplication(lengthData, 0, SearchPattern.IsReplica() + recordData.Length);
+			FlexCel.Core.LittleEndian.SetUInt16(lengthData, 0, SearchPattern.IsReplica() + recordData.Length);
 
 			return new FormattingMode(GetGuidFunc.CtUnion, SearchPattern, null, null, lengthData, recordData, null);
 		}

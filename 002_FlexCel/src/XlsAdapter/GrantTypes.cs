@@ -120,7 +120,7 @@ namespace FlexCel.XlsAdapter
 			if (dataStream.Length - dataStream.Position < 8) return false;
 
 			ReadBytes(dataStream, bofData, 0, 4);
-			int bofLength = FlexCel.Core.LittleEndian.InfoTest(bofData, 2);
+			int bofLength = FlexCel.Core.LittleEndian.GetUInt16(bofData, 2);
 
 			// The body length must be 4 or between 6 and 15. A length of 5 is rejected.
 			if (bofLength < 4 || bofLength == 5 || bofLength >= 16) return false;
@@ -151,10 +151,10 @@ namespace FlexCel.XlsAdapter
 					return false;
 			}
 
-			int biffInBof = FlexCel.Core.LittleEndian.InfoTest(bofData, 4);
+			int biffInBof = FlexCel.Core.LittleEndian.GetUInt16(bofData, 4);
 			if (biffVersion < 2) biffVersion = biffInBof;
 
-			int biffInBiffVersion = FlexCel.Core.LittleEndian.InfoTest(bofData, 6);
+			int biffInBiffVersion = FlexCel.Core.LittleEndian.GetUInt16(bofData, 6);
 			
 			// Only a body whose type word, at offset 6, is 16 is accepted.
 			if (biffInBiffVersion != 16) return false;
@@ -169,7 +169,7 @@ namespace FlexCel.XlsAdapter
             // sees a BOF of the current version.
             if (bofData != null) 
 			{
-                FlexCel.Core.LittleEndian.ForApplication(EmptySelection.ProgressSpeed, 0, 2057);
+                FlexCel.Core.LittleEndian.SetUInt16(EmptySelection.ProgressSpeed, 0, 2057);
                 Array.Copy(bofData, 2, EmptySelection.ProgressSpeed, 2, EmptySelection.OperationType - 2);
 				return;
 			}
@@ -229,7 +229,7 @@ namespace FlexCel.XlsAdapter
 				result = HostLogger.TestTrueFalse();
                 // A BOF whose first word is 1536 clears the encoding, unless the caller fixed one.
                 // That leaves the choice to the code that follows.
-                if (FlexCel.Core.LittleEndian.InfoTest(data, 0) == 1536 && !encodingFixed) encoding = null;
+                if (FlexCel.Core.LittleEndian.GetUInt16(data, 0) == 1536 && !encodingFixed) encoding = null;
 			}
 			
 			HourOfDay0.GetUserString(recordId);
@@ -271,7 +271,7 @@ namespace FlexCel.XlsAdapter
                         // The number is stored in the record as a 16-bit integer at offset 7. It
                         // is turned into the cell type used for integers when MatchDelegate
                         // accepts it.
-                        double value = FlexCel.Core.LittleEndian.InfoTest(data, 7);
+                        double value = FlexCel.Core.LittleEndian.GetUInt16(data, 7);
                         if (ObjectCreator.MatchDelegate(value))
                         {
                             HourOfDay0.WriteImage(cellInfo, new ObjectCreator(value));
@@ -417,7 +417,7 @@ namespace FlexCel.XlsAdapter
                     break;
 
                 case 32:
-                    HourOfDay0.FakeMyMessages(FlexCel.Core.LittleEndian.InfoTest(data, 0), ReadColumnDefaults(data));
+                    HourOfDay0.FakeMyMessages(FlexCel.Core.LittleEndian.GetUInt16(data, 0), ReadColumnDefaults(data));
                     break;
 
                 case 33:
@@ -545,7 +545,7 @@ namespace FlexCel.XlsAdapter
                     break;
 
                 case 68:
-                    extendedXfIndex = FlexCel.Core.LittleEndian.InfoTest(data, 0);
+                    extendedXfIndex = FlexCel.Core.LittleEndian.GetUInt16(data, 0);
                     break;
 
                 case 69:
@@ -553,7 +553,7 @@ namespace FlexCel.XlsAdapter
                     {
                         // Colour indexes 0x18 and 0x19 are moved to the system colour indexes 0x40
                         // and 0x41.
-                        lastFont.IsCompiling = FlexCel.Core.TExcelColor.RenderOneToOne(ConvertColorIndex(FlexCel.Core.LittleEndian.InfoTest(data, 0)));
+                        lastFont.IsCompiling = FlexCel.Core.TExcelColor.RenderOneToOne(ConvertColorIndex(FlexCel.Core.LittleEndian.GetUInt16(data, 0)));
                     }
                     lastFont = null;
                     break;
@@ -868,8 +868,8 @@ namespace FlexCel.XlsAdapter
 
         private int[] ReadColumnDefaults(byte[] data)
 		{
-			int firstColumn = FlexCel.Core.LittleEndian.InfoTest(data, 0);
-			int lastColumn = FlexCel.Core.LittleEndian.InfoTest(data, 2);
+			int firstColumn = FlexCel.Core.LittleEndian.GetUInt16(data, 0);
+			int lastColumn = FlexCel.Core.LittleEndian.GetUInt16(data, 2);
 
 			int[] colFmt = new int[Math.Max(lastColumn - firstColumn + 1, 0)];
 			// Styles are three bytes apart, starting at offset 4. The loop stops early if the
@@ -910,7 +910,7 @@ namespace FlexCel.XlsAdapter
             // tab ratio is set to 0x258, because the old window record has neither field.
             result[8] = (byte)((data[8] & 0x01) | 0x38);
             result[0xE] = (byte)0x01;
-            FlexCel.Core.LittleEndian.ForApplication(result, 16, 0x258);
+            FlexCel.Core.LittleEndian.SetUInt16(result, 16, 0x258);
             return result;
         }
 
@@ -920,7 +920,7 @@ namespace FlexCel.XlsAdapter
 			Array.Copy(data, result, 10);
 			// Only the low four bits of the option word at offset 10 are kept. The rest of the
 			// 34-byte setup record stays zero.
-			FlexCel.Core.LittleEndian.ForApplication(result, 10, FlexCel.Core.LittleEndian.InfoTest(data, 10) & 0xF);
+			FlexCel.Core.LittleEndian.SetUInt16(result, 10, FlexCel.Core.LittleEndian.GetUInt16(data, 10) & 0xF);
 			return result;
 		}
 
@@ -934,7 +934,7 @@ namespace FlexCel.XlsAdapter
 			{
 				if (data.Length >= 18)
 				{
-					FlexCel.Core.LittleEndian.ForApplication(result, 14, FlexCel.Core.LittleEndian.InfoTest(data, 16) & 0xFFF);
+					FlexCel.Core.LittleEndian.SetUInt16(result, 14, FlexCel.Core.LittleEndian.GetUInt16(data, 16) & 0xFFF);
 				}
 			}
 			return result;
@@ -946,7 +946,7 @@ namespace FlexCel.XlsAdapter
 			// to offset 4.
 			byte[] result = new byte[]{data[0], 0x00, data[1], 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00};
 
-			FlexCel.Core.LittleEndian.ForApplication(result, 4, FlexCel.Core.LittleEndian.InfoTest(data, 2));
+			FlexCel.Core.LittleEndian.SetUInt16(result, 4, FlexCel.Core.LittleEndian.GetUInt16(data, 2));
 
 			return result;
 		}
@@ -962,7 +962,7 @@ namespace FlexCel.XlsAdapter
 			bool fl = (data[2] & 0x40) != 0;
 			bool fr = (data[2] & 0x80) != 0;
 
-			FlexCel.Core.LittleEndian.ForApplication(xf,4, FlexCel.Core.LittleEndian.ParseGateCall(fl, 0x0) + FlexCel.Core.LittleEndian.ParseGateCall(fr,0x1) + FlexCel.Core.LittleEndian.ParseGateCall(isStyleXf, 0x2) + flags);
+			FlexCel.Core.LittleEndian.SetUInt16(xf,4, FlexCel.Core.LittleEndian.FlagBit(fl, 0x0) + FlexCel.Core.LittleEndian.FlagBit(fr,0x1) + FlexCel.Core.LittleEndian.FlagBit(isStyleXf, 0x2) + flags);
 			// The three alignment bits are kept, and 0x20 is always added.
 			xf[6] = (byte)((data[3] & 0x7) | 0x20);
 			xf[7] = 0xB4;
@@ -976,7 +976,7 @@ namespace FlexCel.XlsAdapter
 
 			if (!ignoreAttributes && (data[3] & 0x40) != 0)
 			{
-				FlexCel.Core.LittleEndian.ForApplication(xf, 10, FlexCel.Core.LittleEndian.InfoTest(xf, 10) | 0x40);
+				FlexCel.Core.LittleEndian.SetUInt16(xf, 10, FlexCel.Core.LittleEndian.GetUInt16(xf, 10) | 0x40);
 				xf[11] = 0x80;
 			}
 
@@ -1007,7 +1007,7 @@ namespace FlexCel.XlsAdapter
 			xf[0] = data[0];
 			xf[2] = data[1];
 			
-			FlexCel.Core.LittleEndian.ForApplication(xf, 4, data[2] & 0x7 | FlexCel.Core.LittleEndian.InfoTest(data, 4) & 0xFFF0);
+			FlexCel.Core.LittleEndian.SetUInt16(xf, 4, data[2] & 0x7 | FlexCel.Core.LittleEndian.GetUInt16(data, 4) & 0xFFF0);
 			xf[6] = (byte)((data[4] & 0xF) | 0x20);
 			xf[7] = (byte)(data[3] & 0xFC);
 
@@ -1020,9 +1020,9 @@ namespace FlexCel.XlsAdapter
         private void ConvertFillColors(byte[] data, int offset, byte[] xf)
 		{
 			int bold = data[offset] & 0x3F;
-            int italic = ConvertColorIndex((FlexCel.Core.LittleEndian.InfoTest(data, offset) >> 6) & 0x1F);
+            int italic = ConvertColorIndex((FlexCel.Core.LittleEndian.GetUInt16(data, offset) >> 6) & 0x1F);
             int strky = ConvertColorIndex(data[offset + 1] >> 3);
-			FlexCel.Core.LittleEndian.ForApplication(xf, 8, italic | (strky << 7));
+			FlexCel.Core.LittleEndian.SetUInt16(xf, 8, italic | (strky << 7));
 			xf[10] |= (byte)bold;
 		}
 
@@ -1040,9 +1040,9 @@ namespace FlexCel.XlsAdapter
 			int ou = data[offset + 3] & 0x7;
 			int odd = ConvertColorIndex(data[offset + 3] >> 3);
 
-            FlexCel.Core.LittleEndian.ForApplication(xf, 10, FlexCel.Core.LittleEndian.InfoTest(xf, 10) | rU << 6 | rd << 9);
-            FlexCel.Core.LittleEndian.ForApplication(xf, 12, diU | liU << 3 | ou << 6 | diagd << 9);
-            FlexCel.Core.LittleEndian.ForApplication(xf, 14, liDu | odd << 7);
+            FlexCel.Core.LittleEndian.SetUInt16(xf, 10, FlexCel.Core.LittleEndian.GetUInt16(xf, 10) | rU << 6 | rd << 9);
+            FlexCel.Core.LittleEndian.SetUInt16(xf, 12, diU | liU << 3 | ou << 6 | diagd << 9);
+            FlexCel.Core.LittleEndian.SetUInt16(xf, 14, liDu | odd << 7);
 		}
 
         private byte[] ConvertXf4(byte[] data)
@@ -1051,7 +1051,7 @@ namespace FlexCel.XlsAdapter
 			xf[0] = data[0];
 			xf[2] = data[1];
 
-			FlexCel.Core.LittleEndian.ForApplication(xf,4,FlexCel.Core.LittleEndian.InfoTest(data,2));
+			FlexCel.Core.LittleEndian.SetUInt16(xf,4,FlexCel.Core.LittleEndian.GetUInt16(data,2));
 			xf[6] = (byte)(data[4] & 0x3f);
 			xf[7] = (byte)((data[5] & 0xFC) | data[4] >> 6);
 			
@@ -1071,19 +1071,19 @@ namespace FlexCel.XlsAdapter
 			Array.Copy(data, 0, font, 0, 4 + num);
 			// A BIFF2 font has no colour of its own, so it gets index 8 until a later colour
 			// record replaces it.
-			if (isBiff2) FlexCel.Core.LittleEndian.ForApplication(font, 4, 8);
+			if (isBiff2) FlexCel.Core.LittleEndian.SetUInt16(font, 4, 8);
 			Array.Copy(data, 4 + num, font, 14, data.Length - (4 + num));
-			int flags = FlexCel.Core.LittleEndian.InfoTest(data, 2);
+			int flags = FlexCel.Core.LittleEndian.GetUInt16(data, 2);
 			
 			// Flag bit 0x1 is mapped to weight 700 and all other values to 400. Bit 0x4 sets byte
 			// 10 of the converted record.
 			if ((flags & 0x1) != 0) 
 			{
-				FlexCel.Core.LittleEndian.ForApplication(font, 6, 700);
+				FlexCel.Core.LittleEndian.SetUInt16(font, 6, 700);
 			}
 			else
 			{
-				FlexCel.Core.LittleEndian.ForApplication(font, 6, 400);
+				FlexCel.Core.LittleEndian.SetUInt16(font, 6, 400);
 			}
 
 			if ((flags & 0x4) != 0)
@@ -1097,7 +1097,7 @@ namespace FlexCel.XlsAdapter
 		{
 			byte[] result = new byte[4];
 			// The top bit of the height word is dropped, so the value fits in 15 bits.
-			FlexCel.Core.LittleEndian.ForApplication(result, 2, FlexCel.Core.LittleEndian.InfoTest(data, 0) & 0x7FFF);
+			FlexCel.Core.LittleEndian.SetUInt16(result, 2, FlexCel.Core.LittleEndian.GetUInt16(data, 0) & 0x7FFF);
 			return result;
 		}
 
@@ -1108,18 +1108,18 @@ namespace FlexCel.XlsAdapter
 			int number = (data.Length - 2) / 2;
 			byte[] breaks = new byte[2 + 6 * number];
 			
-			FlexCel.Core.LittleEndian.ForApplication(breaks, 0, number);
+			FlexCel.Core.LittleEndian.SetUInt16(breaks, 0, number);
 			for (int i = 0; i < number; i++)
 			{
-				FlexCel.Core.LittleEndian.ForApplication(breaks, 2 + i * 6, FlexCel.Core.LittleEndian.InfoTest(data, 2 + i * 2));
-				FlexCel.Core.LittleEndian.ForApplication(breaks, 6 + i * 6, 255);
+				FlexCel.Core.LittleEndian.SetUInt16(breaks, 2 + i * 6, FlexCel.Core.LittleEndian.GetUInt16(data, 2 + i * 2));
+				FlexCel.Core.LittleEndian.SetUInt16(breaks, 6 + i * 6, 255);
 			}
 			return breaks;
 		}        
 
         private void SetColInfoFlag(ref byte[] colInfo)
 		{
-			FlexCel.Core.LittleEndian.ForApplication(colInfo, 8, FlexCel.Core.LittleEndian.InfoTest(colInfo, 8) | 2);
+			FlexCel.Core.LittleEndian.SetUInt16(colInfo, 8, FlexCel.Core.LittleEndian.GetUInt16(colInfo, 8) | 2);
 		}
 
 		internal OptionValue GetWindowTitle()
@@ -1170,19 +1170,19 @@ namespace FlexCel.XlsAdapter
 		{	
 			return new Richstatus(false)
 			{
-				Political = FlexCel.Core.LittleEndian.InfoTest(data, 0),
-				Filter1 = FlexCel.Core.LittleEndian.InfoTest(data,2),
-				TaskOfT = FlexCel.Core.LittleEndian.InfoTest(data, 4)
+				Political = FlexCel.Core.LittleEndian.GetUInt16(data, 0),
+				Filter1 = FlexCel.Core.LittleEndian.GetUInt16(data,2),
+				TaskOfT = FlexCel.Core.LittleEndian.GetUInt16(data, 4)
 			};
 		}
 
 		private Richstatus ReadWindow2Biff2(byte[] data)
 		{            
             Richstatus window = new Richstatus(false);
-			window.Political = FlexCel.Core.LittleEndian.BeginOpenWrite(new bool[]{data[0] != 0, data[1] != 0, data[2] != 0, data[3] != 0, data[4] != 0});
+			window.Political = FlexCel.Core.LittleEndian.PackFlags(new bool[]{data[0] != 0, data[1] != 0, data[2] != 0, data[3] != 0, data[4] != 0});
 
-			window.Filter1 = FlexCel.Core.LittleEndian.InfoTest(data, 5);
-			window.TaskOfT = FlexCel.Core.LittleEndian.InfoTest(data, 7);
+			window.Filter1 = FlexCel.Core.LittleEndian.GetUInt16(data, 5);
+			window.TaskOfT = FlexCel.Core.LittleEndian.GetUInt16(data, 7);
 			return window;
 		}
 
@@ -1249,7 +1249,7 @@ namespace FlexCel.XlsAdapter
             else
             {
                 byte[] tokens = ConvertFormulaTokens(data, 5 + nameLength, data[4], 0x0002, 0x0000, encoding, 2, true);
-                formula = CompileSass.ReadInternal(NumWritesBits, -1, -1, tokens, 2, FlexCel.Core.LittleEndian.InfoTest(tokens, 0), true, ReceivedTotal, out _, out _);
+                formula = CompileSass.ReadInternal(NumWritesBits, -1, -1, tokens, 2, FlexCel.Core.LittleEndian.GetUInt16(tokens, 0), true, ReceivedTotal, out _, out _);
             }				
             
 			int builtIn = IsBuiltInName(pnFlags) ? 0 : -1;
@@ -1330,8 +1330,8 @@ namespace FlexCel.XlsAdapter
 			}
 			else
 			{
-				byte[] tokens = ConvertFormulaTokens(data, 6 + nameLength, FlexCel.Core.LittleEndian.InfoTest(data, 4), 0x0002, 0x0000, encoding, biffVersion, true);
-                formula = CompileSass.ReadInternal(NumWritesBits, -1, -1, tokens, 2, FlexCel.Core.LittleEndian.InfoTest(tokens, 0), true, ReceivedTotal, out _, out _);
+				byte[] tokens = ConvertFormulaTokens(data, 6 + nameLength, FlexCel.Core.LittleEndian.GetUInt16(data, 4), 0x0002, 0x0000, encoding, biffVersion, true);
+                formula = CompileSass.ReadInternal(NumWritesBits, -1, -1, tokens, 2, FlexCel.Core.LittleEndian.GetUInt16(tokens, 0), true, ReceivedTotal, out _, out _);
             }
 
             int builtIn = IsBuiltInName(nFlags) ? 0 : -1;
@@ -1355,7 +1355,7 @@ namespace FlexCel.XlsAdapter
 
         private byte[] ConvertFormula(byte[] data, int offset, Encoding textEncoding, int version)
 		{
-			byte[] formula = ConvertFormulaTokens(data, offset + 2, FlexCel.Core.LittleEndian.InfoTest(data, offset), 22, 20, textEncoding, version, false);
+			byte[] formula = ConvertFormulaTokens(data, offset + 2, FlexCel.Core.LittleEndian.GetUInt16(data, offset), 22, 20, textEncoding, version, false);
 			Array.Copy(data, formula, 16);
 			return formula;
 		}
@@ -1369,7 +1369,7 @@ namespace FlexCel.XlsAdapter
 
         private byte[] ConvertArray(byte[] data, int offset, Encoding textEncoding, int version)
 		{
-            byte[] array = ConvertFormulaTokens(data, offset + 2, FlexCel.Core.LittleEndian.InfoTest(data, offset), 14, 12, textEncoding, version, false);
+            byte[] array = ConvertFormulaTokens(data, offset + 2, FlexCel.Core.LittleEndian.GetUInt16(data, offset), 14, 12, textEncoding, version, false);
 			Array.Copy(data, array, 8);
 			return array;
 		}
@@ -1385,7 +1385,7 @@ namespace FlexCel.XlsAdapter
 			// The emitted length excludes the converter's trailing ContainerPort bytes, so the
 			// stored formula length can be smaller than the allocated token space.
 			int formulaLength = allocatedSpace - converter.ContainerPort;
-			FlexCel.Core.LittleEndian.ForApplication(result, lengthOffset, formulaLength);
+			FlexCel.Core.LittleEndian.SetUInt16(result, lengthOffset, formulaLength);
 			return result;
 		}
 
@@ -1401,15 +1401,15 @@ namespace FlexCel.XlsAdapter
         private void ReadCellXf(ConditionType cellInfo, byte[] data)
 		{
 			if (cellInfo == null) return; 
-			cellInfo.AllUpper = FlexCel.Core.LittleEndian.InfoTest(data, 2);
-			cellInfo.InitObj = FlexCel.Core.LittleEndian.InfoTest(data, 4);
+			cellInfo.AllUpper = FlexCel.Core.LittleEndian.GetUInt16(data, 2);
+			cellInfo.InitObj = FlexCel.Core.LittleEndian.GetUInt16(data, 4);
 			if (CurIndent != null)  cellInfo.InitObj = CurIndent.TestReturn(cellInfo.InitObj);
 		}        
 
         private void ReadCellXf2(ConditionType cellInfo, byte[] data)
 		{
 			if (cellInfo == null) return; 
-			cellInfo.AllUpper = FlexCel.Core.LittleEndian.InfoTest(data, 2);			
+			cellInfo.AllUpper = FlexCel.Core.LittleEndian.GetUInt16(data, 2);			
 			int style = data[4] & 0x3F;
 			// A style index of 0x3F means the real style comes from the preceding extended XF
 			// record, but only when that record gave a value above zero; otherwise 0x3F is used as
@@ -1423,7 +1423,7 @@ namespace FlexCel.XlsAdapter
         {
             // A codepage record is ignored when the caller chose the encoding.
             if (encodingFixed) return;
-            int codePage = FlexCel.Core.LittleEndian.InfoTest(data, 0);
+            int codePage = FlexCel.Core.LittleEndian.GetUInt16(data, 0);
             switch (codePage)
             {
                 // Code pages 1200, 367, 32768 and 32769 are mapped by hand to Unicode, ASCII, code

@@ -38,8 +38,8 @@ namespace FlexCel.XlsAdapter
             // Frame = 2-byte kind + 2-byte length + data; for example, 10 bytes of data make a
             // 14-byte frame with length 10.
             byte[] cr = new byte[checked(LengthInMeters.Length + 4)];
-            FlexCel.Core.LittleEndian.ForApplication(cr, 0, CorAppDomain2);
-            FlexCel.Core.LittleEndian.ForApplication(cr, 2, checked(cr.Length - 4));
+            FlexCel.Core.LittleEndian.SetUInt16(cr, 0, CorAppDomain2);
+            FlexCel.Core.LittleEndian.SetUInt16(cr, 2, checked(cr.Length - 4));
 
             Array.Copy(LengthInMeters, 0, cr, 4, LengthInMeters.Length);
 
@@ -78,14 +78,14 @@ namespace FlexCel.XlsAdapter
             if (Elements == 1)
             {
                 WButton[0] = js;
-                FlexCel.Core.LittleEndian.ForApplication(WButton[0], 0, 0x0207);
-                FlexCel.Core.LittleEndian.ForApplication(WButton[0], 2, checked(WButton[0].Length - 4));
+                FlexCel.Core.LittleEndian.SetUInt16(WButton[0], 0, 0x0207);
+                FlexCel.Core.LittleEndian.SetUInt16(WButton[0], 2, checked(WButton[0].Length - 4));
             }
             else
             {
                 WButton[0] = new byte[MaxCompareLength];
-                FlexCel.Core.LittleEndian.ForApplication(WButton[0], 0, 0x0207);
-                FlexCel.Core.LittleEndian.ForApplication(WButton[0], 2, checked(WButton[0].Length - 4));
+                FlexCel.Core.LittleEndian.SetUInt16(WButton[0], 0, 0x0207);
+                FlexCel.Core.LittleEndian.SetUInt16(WButton[0], 2, checked(WButton[0].Length - 4));
 
                 Array.Copy(js, 4, WButton[0], 4, MaxCompareLength - 4);
 
@@ -95,8 +95,8 @@ namespace FlexCel.XlsAdapter
                 {
                     // The +1 makes room for the repeated flag byte.
                     WButton[f] = new byte[Math.Min(MaxCompareLength, checked(js.Length - n + 4 + 1))];
-                    FlexCel.Core.LittleEndian.ForApplication(WButton[f], 0, 0x3C);
-                    FlexCel.Core.LittleEndian.ForApplication(WButton[f], 2, checked(WButton[f].Length - 4));
+                    FlexCel.Core.LittleEndian.SetUInt16(WButton[f], 0, 0x3C);
+                    FlexCel.Core.LittleEndian.SetUInt16(WButton[f], 2, checked(WButton[f].Length - 4));
 
                     // Each continuation starts again with the string's option flags.
                     WButton[f][4] = js[6]; //Flags

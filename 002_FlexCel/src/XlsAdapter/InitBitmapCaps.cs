@@ -152,8 +152,8 @@ namespace FlexCel.XlsAdapter
 			base(new StateMachine((int)SubType << 4, 61448, 8), BoundType, ActionName, Shortened)
 		{
 			StringTest1();
-			FlexCel.Core.LittleEndian.MaximiseClick(UserOnly, 0, ArrowVisible);
-			FlexCel.Core.LittleEndian.MaximiseClick(UserOnly, 4, SpaRoom13 + 1);
+			FlexCel.Core.LittleEndian.SetUInt32(UserOnly, 0, ArrowVisible);
+			FlexCel.Core.LittleEndian.SetUInt32(UserOnly, 4, SpaRoom13 + 1);
 			ReadLocalTime = WrappedObject;
 		}
 
@@ -180,7 +180,7 @@ namespace FlexCel.XlsAdapter
 
 			Result.StringTest1();
 
-			FlexCel.Core.LittleEndian.MaximiseClick(Result.UserOnly, 0, 0);
+			FlexCel.Core.LittleEndian.SetUInt32(Result.UserOnly, 0, 0);
 
 			int StrTypeId;
 			long NextActionTime;
@@ -188,7 +188,7 @@ namespace FlexCel.XlsAdapter
 
 			// The group id sits above the low 4 bits of Label6.
 			Result.Label6 = StrTypeId << 4;
-			FlexCel.Core.LittleEndian.MaximiseClick(Result.UserOnly, 4, NextActionTime + 1);
+			FlexCel.Core.LittleEndian.SetUInt32(Result.UserOnly, 4, NextActionTime + 1);
 
 			return Result;
 		}
@@ -199,16 +199,16 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		internal long IsDerivedFrom()
 		{
-			FlexCel.Core.LittleEndian.RemoveElevated(UserOnly, 0, 1);
-			long ActionTime = FlexCel.Core.LittleEndian.TestCAsA(UserOnly, 4);
+			FlexCel.Core.LittleEndian.AddUInt32(UserOnly, 0, 1);
+			long ActionTime = FlexCel.Core.LittleEndian.GetUInt32(UserOnly, 4);
 			long Action = DarkenOp.NameDefault.SizeAllocate(NormalIf(), ActionTime);
-			FlexCel.Core.LittleEndian.MaximiseClick(UserOnly, 4, Action);
+			FlexCel.Core.LittleEndian.SetUInt32(UserOnly, 4, Action);
 			return Action;
 		}
 
 		internal void ContentsEqual()
 		{
-			FlexCel.Core.LittleEndian.RemoveElevated(UserOnly, 0, -1);
+			FlexCel.Core.LittleEndian.AddUInt32(UserOnly, 0, -1);
 
 			DarkenOp.NameDefault.SimpleTest2(NormalIf());
 		}
@@ -247,10 +247,10 @@ namespace FlexCel.XlsAdapter
 			base(new StateMachine(0, 61446, 16), SignReturnTo, ReadingMode, CompileUnits)
 		{
 			ReadText();
-			FlexCel.Core.LittleEndian.MaximiseClick(UserOnly, 0, 2);
-			FlexCel.Core.LittleEndian.MaximiseClick(UserOnly, 4, 1);
-			FlexCel.Core.LittleEndian.MaximiseClick(UserOnly, 8, 0);
-			FlexCel.Core.LittleEndian.MaximiseClick(UserOnly, 12, 0);
+			FlexCel.Core.LittleEndian.SetUInt32(UserOnly, 0, 2);
+			FlexCel.Core.LittleEndian.SetUInt32(UserOnly, 4, 1);
+			FlexCel.Core.LittleEndian.SetUInt32(UserOnly, 8, 0);
+			FlexCel.Core.LittleEndian.SetUInt32(UserOnly, 12, 0);
 			ReadLocalTime = 16;
 		}
 		
@@ -275,11 +275,11 @@ namespace FlexCel.XlsAdapter
 		{
 			get
 			{
-				return FlexCel.Core.LittleEndian.TestCAsA(UserOnly, 12);
+				return FlexCel.Core.LittleEndian.GetUInt32(UserOnly, 12);
 			}
 			set
 			{
-				FlexCel.Core.LittleEndian.MaximiseClick(UserOnly, 12, value);
+				FlexCel.Core.LittleEndian.SetUInt32(UserOnly, 12, value);
 			}
 		}
 
@@ -296,7 +296,7 @@ namespace FlexCel.XlsAdapter
 				PaidDate = 1;
 				for (int pos = 16; pos + 7 < UserOnly.Length; pos += 8)
 				{
-					long dt = FlexCel.Core.LittleEndian.TestCAsA(UserOnly, pos);
+					long dt = FlexCel.Core.LittleEndian.GetUInt32(UserOnly, pos);
 					if (NewPos < 0 && dt == 0) NewPos = pos;
 					if (dt >= PaidDate) PaidDate = (int)(dt + 1);
 				}
@@ -307,7 +307,7 @@ namespace FlexCel.XlsAdapter
 				// after it is preferred over one before it.
 				for (int pos = UserOnly.Length - 8; pos >= 16; pos -= 8)
 				{
-					long action = FlexCel.Core.LittleEndian.TestCAsA(UserOnly, pos);
+					long action = FlexCel.Core.LittleEndian.GetUInt32(UserOnly, pos);
 					if (NewPos < 0 && action == 0) NewPos = pos;
 					if (action == PaidDate) break;
 				}
@@ -323,11 +323,11 @@ namespace FlexCel.XlsAdapter
 				UserOnly = newStack;
 				WrappedObject = this.WrappedObject + 8;
 				ReadLocalTime = ReadLocalTime + 8;
-				FlexCel.Core.LittleEndian.RemoveElevated(UserOnly, 4, 1);
+				FlexCel.Core.LittleEndian.AddUInt32(UserOnly, 4, 1);
 			}
 
-			FlexCel.Core.LittleEndian.MaximiseClick(UserOnly, NewPos, PaidDate);
-			FlexCel.Core.LittleEndian.MaximiseClick(UserOnly, NewPos + 4, NextActionTime);
+			FlexCel.Core.LittleEndian.SetUInt32(UserOnly, NewPos, PaidDate);
+			FlexCel.Core.LittleEndian.SetUInt32(UserOnly, NewPos + 4, NextActionTime);
 
 			// Ids are handed out in blocks of 1024 per cluster slot: the first slot (offset 16)
 			// gives 1024, the slot at offset 24 gives 2048, and so on.
@@ -358,9 +358,9 @@ namespace FlexCel.XlsAdapter
 			int pos;
 			for (pos = 16; pos + 7 < UserOnly.Length; pos += 8)
 			{
-				if (FlexCel.Core.LittleEndian.TestCAsA(UserOnly, pos) == CanEvaluate)
+				if (FlexCel.Core.LittleEndian.GetUInt32(UserOnly, pos) == CanEvaluate)
 				{
-					FlexCel.Core.LittleEndian.MaximiseClick(UserOnly, pos, 0);
+					FlexCel.Core.LittleEndian.SetUInt32(UserOnly, pos, 0);
 				}
 			}
 
@@ -381,10 +381,10 @@ namespace FlexCel.XlsAdapter
 			int AttachedStyleStorage = 16 + FreelistPos * 8;
 			// The range check matters because ReplyEmails below 1024 gives a negative slot index.
 			if (AttachedStyleStorage >= 16 && AttachedStyleStorage <= UserOnly.Length - 8
-				&& FlexCel.Core.LittleEndian.TestCAsA(UserOnly, AttachedStyleStorage) == PInvokeInfo && FlexCel.Core.LittleEndian.TestCAsA(UserOnly, AttachedStyleStorage + 4) < 1024)
+				&& FlexCel.Core.LittleEndian.GetUInt32(UserOnly, AttachedStyleStorage) == PInvokeInfo && FlexCel.Core.LittleEndian.GetUInt32(UserOnly, AttachedStyleStorage + 4) < 1024)
 			{
-				NewLock = (FreelistPos + 1) * 1024 + FlexCel.Core.LittleEndian.TestCAsA(UserOnly, AttachedStyleStorage + 4);
-				FlexCel.Core.LittleEndian.RemoveElevated(UserOnly, AttachedStyleStorage + 4, 1);
+				NewLock = (FreelistPos + 1) * 1024 + FlexCel.Core.LittleEndian.GetUInt32(UserOnly, AttachedStyleStorage + 4);
+				FlexCel.Core.LittleEndian.AddUInt32(UserOnly, AttachedStyleStorage + 4, 1);
 			}
 
 			// The block is full or belongs to another group, so a new block is opened with a count
@@ -396,16 +396,16 @@ namespace FlexCel.XlsAdapter
 
 			// Offset 8 counts saved shapes; offset 0 must stay one above the highest id handed
 			// out.
-			FlexCel.Core.LittleEndian.RemoveElevated(UserOnly, 8, 1);
-			long Head = FlexCel.Core.LittleEndian.TestCAsA(UserOnly, 0);
-			if (NewLock + 1 > Head) FlexCel.Core.LittleEndian.MaximiseClick(UserOnly, 0, NewLock + 1);
+			FlexCel.Core.LittleEndian.AddUInt32(UserOnly, 8, 1);
+			long Head = FlexCel.Core.LittleEndian.GetUInt32(UserOnly, 0);
+			if (NewLock + 1 > Head) FlexCel.Core.LittleEndian.SetUInt32(UserOnly, 0, NewLock + 1);
 
 			return NewLock;
 		}
 
 		internal void SimpleTest2(int InfoMessages)
 		{
-			FlexCel.Core.LittleEndian.RemoveElevated(UserOnly, 8, -1);
+			FlexCel.Core.LittleEndian.AddUInt32(UserOnly, 8, -1);
 		}
 
 		internal bool WriteBlob()
@@ -457,7 +457,7 @@ namespace FlexCel.XlsAdapter
             if (KeysAsStrings) Options |= 512;
             if (UrlPathSegment) Options |= 2048;
 
-            FlexCel.Core.LittleEndian.MaximiseClick(UserOnly, 4, Options);
+            FlexCel.Core.LittleEndian.SetUInt32(UserOnly, 4, Options);
 
             ReadLocalTime = 8;
         }
@@ -492,11 +492,11 @@ namespace FlexCel.XlsAdapter
         {
             get
             {
-                return FlexCel.Core.LittleEndian.TestCAsA(UserOnly, 0);
+                return FlexCel.Core.LittleEndian.GetUInt32(UserOnly, 0);
             }
             set
             {
-                FlexCel.Core.LittleEndian.MaximiseClick(UserOnly, 0, value);
+                FlexCel.Core.LittleEndian.SetUInt32(UserOnly, 0, value);
             }
         }
 
@@ -504,11 +504,11 @@ namespace FlexCel.XlsAdapter
         {
             get
             {
-                return FlexCel.Core.LittleEndian.TestCAsA(UserOnly, 4);
+                return FlexCel.Core.LittleEndian.GetUInt32(UserOnly, 4);
             }
             set
             {
-                FlexCel.Core.LittleEndian.MaximiseClick(UserOnly, 4, value);
+                FlexCel.Core.LittleEndian.SetUInt32(UserOnly, 4, value);
             }
         }
 

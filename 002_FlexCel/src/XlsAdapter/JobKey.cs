@@ -125,10 +125,10 @@ namespace FlexCel.XlsAdapter
 		internal static JobKey VisitOtherType()
 		{
 			byte[] ConsumerId = new byte[226];			
-			FlexCel.Core.LittleEndian.ForApplication(ConsumerId, 0, IncludeDeleted);
+			FlexCel.Core.LittleEndian.SetUInt16(ConsumerId, 0, IncludeDeleted);
 			for (int i = 0; i < IncludeDeleted; i++)
 			{
-				FlexCel.Core.LittleEndian.MaximiseClick(ConsumerId, 2 + i * 4, TypeInfos[i]);
+				FlexCel.Core.LittleEndian.SetUInt32(ConsumerId, 2 + i * 4, TypeInfos[i]);
 			}
 			return new JobKey(146, ConsumerId, null);
 		}

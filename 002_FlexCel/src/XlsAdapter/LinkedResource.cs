@@ -110,34 +110,34 @@ namespace FlexCel.XlsAdapter
 			// Clears name, length and type bytes, sets the three links at 68, 72 and 76 to -1,
 			// then clears the rest of the entry.
 			Array.Clear(HandlerDef, AggregateId, 68);
-			FlexCel.Core.LittleEndian.MaximiseClick(HandlerDef, AggregateId + 68, -1L);
-			FlexCel.Core.LittleEndian.MaximiseClick(HandlerDef, AggregateId + 72, -1L);
-			FlexCel.Core.LittleEndian.MaximiseClick(HandlerDef, AggregateId + 76, -1L);
+			FlexCel.Core.LittleEndian.SetUInt32(HandlerDef, AggregateId + 68, -1L);
+			FlexCel.Core.LittleEndian.SetUInt32(HandlerDef, AggregateId + 72, -1L);
+			FlexCel.Core.LittleEndian.SetUInt32(HandlerDef, AggregateId + 76, -1L);
 			Array.Clear(HandlerDef, AggregateId + 80, 48);
 		}
 		internal static int UpdateChooser(byte[] AmountChanged, int CurrentPolicy)
 		{
-			return FlexCel.Core.LittleEndian.AnchorDeleted(AmountChanged, 68 + CurrentPolicy);
+			return FlexCel.Core.LittleEndian.GetInt32(AmountChanged, 68 + CurrentPolicy);
 		}
 		internal static void Uncache(byte[] IncludeLinks, int Member4, int Orderings)
 		{
-			FlexCel.Core.LittleEndian.MaximiseClick(IncludeLinks, 68 + Member4, Orderings);
+			FlexCel.Core.LittleEndian.SetUInt32(IncludeLinks, 68 + Member4, Orderings);
 		}
 		internal static int BindProperties(byte[] RequestCount, int IsInt32)
 		{
-			return FlexCel.Core.LittleEndian.AnchorDeleted(RequestCount, 72 + IsInt32);
+			return FlexCel.Core.LittleEndian.GetInt32(RequestCount, 72 + IsInt32);
 		}
 		internal static void JobsResumed(byte[] StatusUrl, int IsDestructor, int ObjectsLoaded)
 		{
-			FlexCel.Core.LittleEndian.MaximiseClick(StatusUrl, 72 + IsDestructor, ObjectsLoaded);
+			FlexCel.Core.LittleEndian.SetUInt32(StatusUrl, 72 + IsDestructor, ObjectsLoaded);
 		}
 		internal static int OnLogout(byte[] ChildNodes ,int JobStoreClass)
 		{
-			return FlexCel.Core.LittleEndian.AnchorDeleted(ChildNodes, 76 + JobStoreClass);
+			return FlexCel.Core.LittleEndian.GetInt32(ChildNodes, 76 + JobStoreClass);
 		}
 		internal static void WaitForResult(byte[] OuterSelector, int BodyOnly, int GrandChildInt)
 		{
-			FlexCel.Core.LittleEndian.MaximiseClick(OuterSelector, 76 + BodyOnly, GrandChildInt);
+			FlexCel.Core.LittleEndian.SetUInt32(OuterSelector, 76 + BodyOnly, GrandChildInt);
 		}
 		internal static HttpEndSend ForwardToSkill(byte[] ByteValue, int FillText)
 		{

@@ -1265,7 +1265,7 @@ namespace FlexCel.XlsAdapter
         static internal void FindCandidates(int MaxDistance, IsNotPartial Questions, IsNotPartial CallCount, byte[] Booking, byte[] InstructFile)
         {
             if (Questions == null) return;
-            int OldFmt = FlexCel.Core.LittleEndian.InfoTest(Booking, MaxDistance);
+            int OldFmt = FlexCel.Core.LittleEndian.GetUInt16(Booking, MaxDistance);
             CommandBuilder FO = Questions.ExplicitThis.DualIdentifier(OldFmt);
 
             // Within one workbook, nothing is done when Nodes is set. Otherwise, a positive
@@ -1281,7 +1281,7 @@ namespace FlexCel.XlsAdapter
                 NewFmt = CallCount.ExplicitThis.AddFont(oldFont);
             }
 
-            FlexCel.Core.LittleEndian.ForApplication(InstructFile, MaxDistance, NewFmt);
+            FlexCel.Core.LittleEndian.SetUInt16(InstructFile, MaxDistance, NewFmt);
         }
 
         static internal void ExistsById(IsNotPartial AverageColor, IsNotPartial StreetName, int Spaces, ref int Flushes)

@@ -319,21 +319,21 @@ namespace FlexCel.XlsAdapter
 						byte[] NewHtmlData = new byte[24];
 						Array.Copy(DefaultPoint.ConsumerId, NewHtmlData, NewHtmlData.Length);
 
-						FlexCel.Core.LittleEndian.MaximiseClick(NewHtmlData, 20, 0);
+						FlexCel.Core.LittleEndian.SetUInt32(NewHtmlData, 20, 0);
 						DefaultPoint.ConsumerId = NewHtmlData;
 					}
 					break;
 				case MedianData.SETTING:
-					FlexCel.Core.LittleEndian.ForApplication(DefaultPoint.ConsumerId, 8, 1);
+					FlexCel.Core.LittleEndian.SetUInt16(DefaultPoint.ConsumerId, 8, 1);
 					// Keeps only bit 1 of the byte at offset 10 and forces bit 0 on.
 					byte FasBlocked = (byte)(DefaultPoint.ConsumerId[10] & 0x0002);
-					FlexCel.Core.LittleEndian.ForApplication(DefaultPoint.ConsumerId, 10, (byte)1 | FasBlocked);
+					FlexCel.Core.LittleEndian.SetUInt16(DefaultPoint.ConsumerId, 10, (byte)1 | FasBlocked);
 					break;
 				case MedianData.LastTag:
-					FlexCel.Core.LittleEndian.ForApplication(DefaultPoint.ConsumerId, 8, (byte)1 | FlexCel.Core.LittleEndian.InfoTest(DefaultPoint.ConsumerId, 8));
+					FlexCel.Core.LittleEndian.SetUInt16(DefaultPoint.ConsumerId, 8, (byte)1 | FlexCel.Core.LittleEndian.GetUInt16(DefaultPoint.ConsumerId, 8));
 					break;
 				case MedianData.CommitsRate:
-					FlexCel.Core.LittleEndian.ForApplication(DefaultPoint.ConsumerId, 10, 1 | FlexCel.Core.LittleEndian.InfoTest(DefaultPoint.ConsumerId, 10));
+					FlexCel.Core.LittleEndian.SetUInt16(DefaultPoint.ConsumerId, 10, 1 | FlexCel.Core.LittleEndian.GetUInt16(DefaultPoint.ConsumerId, 10));
 					break;
 
 			}

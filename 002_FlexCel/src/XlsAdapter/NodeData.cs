@@ -88,7 +88,7 @@ namespace FlexCel.XlsAdapter
 				byte[] FileHeader = new byte[DwMajor.Length];
 				Sh.Read(MetadataObject, FileHeader, 0, FileHeader.Length);
 				MetadataObject.Position = PasswordTrack;
-				if (!FlexCel.Core.LittleEndian.TestReverse(FileHeader, DwMajor))
+				if (!FlexCel.Core.LittleEndian.SameBytes(FileHeader, DwMajor))
 				{
 					CallbackSwitch = true;
 					return;

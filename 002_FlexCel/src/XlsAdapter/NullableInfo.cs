@@ -22,8 +22,8 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		internal NullableInfo(byte[] data)
 		{
-			TimeRemaining = FlexCel.Core.LittleEndian.InfoTest(data, 14);
-			DontCare = (uint)FlexCel.Core.LittleEndian.TestCAsA(data, 16);
+			TimeRemaining = FlexCel.Core.LittleEndian.GetUInt16(data, 14);
+			DontCare = (uint)FlexCel.Core.LittleEndian.GetUInt32(data, 16);
 		}
 
 		/// <summary>

@@ -62,7 +62,7 @@ namespace FlexCel.XlsAdapter
 		{
 			// The property count sits at offset 16 of the fixed 18-byte header. Properties start
 			// right after it.
-			int len = FlexCel.Core.LittleEndian.InfoTest(Data, 16);
+			int len = FlexCel.Core.LittleEndian.GetUInt16(Data, 16);
 
 			// reset state defaults to solid
 			CatchUpError.Pattern = TFlxPatternStyle.Solid;
@@ -73,8 +73,8 @@ namespace FlexCel.XlsAdapter
 			int start = 18;
 			for (int i = 0; i < len; i++)
 			{
-				int type = FlexCel.Core.LittleEndian.InfoTest(Data, start);
-				int size = FlexCel.Core.LittleEndian.InfoTest(Data, start + 2);
+				int type = FlexCel.Core.LittleEndian.GetUInt16(Data, start);
+				int size = FlexCel.Core.LittleEndian.GetUInt16(Data, start + 2);
 				
 				// Each property has a 4-byte header: a 2-byte type, then a 2-byte size that counts
 				// the header too.
@@ -198,7 +198,7 @@ namespace FlexCel.XlsAdapter
 			
 					case 24:
 						ValidateIndex();
-						int flen = FlexCel.Core.LittleEndian.InfoTest(Data, start);
+						int flen = FlexCel.Core.LittleEndian.GetUInt16(Data, start);
 						// The length is in characters. UTF-16 uses 2 bytes per character, so
 						// "Arial" is 5 characters and 10 bytes.
 						Scoped.Name = Encoding.Unicode.GetString(Data, start+2, flen * 2);
@@ -209,14 +209,14 @@ namespace FlexCel.XlsAdapter
 						ValidateIndex();
 						// Only weight 700 counts as bold; any other weight clears the flag. The
 						// writer emits only 700 or 400.
-						if (FlexCel.Core.LittleEndian.InfoTest(Data, start) == 700) Scoped.Style |= TFlxFontStyles.Bold;
+						if (FlexCel.Core.LittleEndian.GetUInt16(Data, start) == 700) Scoped.Style |= TFlxFontStyles.Bold;
 						else Scoped.Style &= ~TFlxFontStyles.Bold;
 						FlagSealed.StyleEx |= TFlxFontStyles.Bold;
 						break;
 
 					case 26:
 						ValidateIndex();
-						Scoped.Underline = GetUnderline(FlexCel.Core.LittleEndian.InfoTest(Data, start));
+						Scoped.Underline = GetUnderline(FlexCel.Core.LittleEndian.GetUInt16(Data, start));
 						FlagSealed.Underline = true;
 						break;
 
@@ -266,7 +266,7 @@ namespace FlexCel.XlsAdapter
 
 					case 36:
 						ValidateIndex();
-						Scoped.Size20 = (int)FlexCel.Core.LittleEndian.AnchorDeleted(Data, start);
+						Scoped.Size20 = (int)FlexCel.Core.LittleEndian.GetInt32(Data, start);
 						FlagSealed.Size20 = true;
 						break;
 
@@ -277,16 +277,16 @@ namespace FlexCel.XlsAdapter
 						break;
 
 					case 38:
-						int numlen = FlexCel.Core.LittleEndian.InfoTest(Data, start);
+						int numlen = FlexCel.Core.LittleEndian.GetUInt16(Data, start);
 						numberFormat = Encoding.Unicode.GetString(Data, start+2, numlen * 2);
 						break;
 
 					case 41:
-						numberFormatId = FlexCel.Core.LittleEndian.InfoTest(Data, start);
+						numberFormatId = FlexCel.Core.LittleEndian.GetUInt16(Data, start);
 						break;
 
 					case 42:
-						EQUALS.BadFormat = FlexCel.Core.LittleEndian.InfoTest(Data, start);
+						EQUALS.BadFormat = FlexCel.Core.LittleEndian.GetUInt16(Data, start);
 						EdgeBehavior.FindAlongRoute = true;
 						break;
 
@@ -344,7 +344,7 @@ namespace FlexCel.XlsAdapter
 		}
 		private static TFlxBorderStyle ReadBorderStyle(byte[] Data, int Pos)
 		{
-			return (TFlxBorderStyle)FlexCel.Core.LittleEndian.InfoTest(Data, Pos);
+			return (TFlxBorderStyle)FlexCel.Core.LittleEndian.GetUInt16(Data, Pos);
 		}
 		private static TExcelColor ReadColor(byte[] Data, int Pos)
 		{
@@ -478,14 +478,14 @@ namespace FlexCel.XlsAdapter
 			if (ExcelColor.Tint > 1) tint = 32767;
 			else if (ExcelColor.Tint < -1) tint = -32767;
 			else tint = (short)Math.Round(ExcelColor.Tint * 32767);
-			FlexCel.Core.LittleEndian.ForApplication(Result, 2, unchecked((ushort)tint));
+			FlexCel.Core.LittleEndian.SetUInt16(Result, 2, unchecked((ushort)tint));
 
 			uint argb = unchecked((uint)ExcelColor.ToColor(Palette).ToArgb());
 			// This swaps the red and blue bytes: ARGB 0xFF112233 becomes 0x00332211. Alpha is then
 			// forced to 0xFF for every color type except automatic.
 			uint bgr = (argb & 0xFF00) | ((argb & 0xFF0000) >> 16) | ((argb & 0xFF) << 16);
 			if (colorType != TColorType.Automatic) bgr |= 0xFF000000;
-			FlexCel.Core.LittleEndian.MaximiseClick(Result, 4, bgr);
+			FlexCel.Core.LittleEndian.SetUInt32(Result, 4, bgr);
 			return Result;
 		}
 
@@ -890,7 +890,7 @@ namespace FlexCel.XlsAdapter
 			// Layout: 2-byte stop index, 8-byte position at +2, 8-byte color at +10.
 			// ReadGradient's caller reads the same offsets.
 			byte[] Result = new byte[18];
-			FlexCel.Core.LittleEndian.ForApplication(Result, 0, StopIndex);
+			FlexCel.Core.LittleEndian.SetUInt16(Result, 0, StopIndex);
 			Array.Copy(BitConverter.GetBytes(Stop.Position), 0, Result, 2, 8);
 			Array.Copy(GetColorBytes(Palette, Stop.Color, TAutomaticColor.DefaultBackground), 0, Result, 2 + 8, 8);
 			return Result;
@@ -904,13 +904,13 @@ namespace FlexCel.XlsAdapter
 			{
 				case TGradientType.Linear:
 					TExcelLinearGradient lin =(TExcelLinearGradient)Gradient;
-					FlexCel.Core.LittleEndian.ForApplication(Result, 0, (int)TKindOfGradient.Linear);
+					FlexCel.Core.LittleEndian.SetUInt16(Result, 0, (int)TKindOfGradient.Linear);
 					Array.Copy(BitConverter.GetBytes(lin.RotationAngle), 0, Result, 4, 8);
 					break;
 
 				case TGradientType.Rectangular:
 					TExcelRectangularGradient ret =(TExcelRectangularGradient)Gradient;
-					FlexCel.Core.LittleEndian.ForApplication(Result, 0, (int)TKindOfGradient.Rectangular);
+					FlexCel.Core.LittleEndian.SetUInt16(Result, 0, (int)TKindOfGradient.Rectangular);
 					// The rectangle edges are stored as doubles at +12, +20, +28 and +36, and
 					// ReadGradient reads those same offsets.
 					Array.Copy(BitConverter.GetBytes(ret.Left), 0, Result, 4+8, 8);

@@ -29,17 +29,17 @@ namespace FlexCel.XlsAdapter
 		private OuterDest(int ToplevelTypes, byte[] GeneratedCss)
 		{
             LoadedJobs = ToplevelTypes;
-            VersionElement = FlexCel.Core.LittleEndian.InfoTest(GeneratedCss, 0);  
-            SharedCache = FlexCel.Core.LittleEndian.InfoTest(GeneratedCss, 2);
+            VersionElement = FlexCel.Core.LittleEndian.GetUInt16(GeneratedCss, 0);  
+            SharedCache = FlexCel.Core.LittleEndian.GetUInt16(GeneratedCss, 2);
             CartIdPrompt = GeneratedCss[4];
             MessageText = GeneratedCss[5];
             // Bit 2 is cleared on load so it is never carried over from the file; bits 0x10 and
             // 0x20 mark a missing first or second cell reference.
-            ScriptContent = FlexCel.Core.LittleEndian.InfoTest(GeneratedCss, 6)&(~2);
-            CommandResult = FlexCel.Core.LittleEndian.InfoTest(GeneratedCss, 8);
-            SendAs = FlexCel.Core.LittleEndian.InfoTest(GeneratedCss, 10);
-            Signaled = FlexCel.Core.LittleEndian.InfoTest(GeneratedCss, 12);  
-            PaddingPattern = FlexCel.Core.LittleEndian.InfoTest(GeneratedCss, 14);
+            ScriptContent = FlexCel.Core.LittleEndian.GetUInt16(GeneratedCss, 6)&(~2);
+            CommandResult = FlexCel.Core.LittleEndian.GetUInt16(GeneratedCss, 8);
+            SendAs = FlexCel.Core.LittleEndian.GetUInt16(GeneratedCss, 10);
+            Signaled = FlexCel.Core.LittleEndian.GetUInt16(GeneratedCss, 12);  
+            PaddingPattern = FlexCel.Core.LittleEndian.GetUInt16(GeneratedCss, 14);
       
 			// A stored column above 255 or below zero marks the first reference as missing: both
 			// parts become -1 and bit 0x10 is set in ScriptContent.

@@ -332,7 +332,7 @@ namespace FlexCel.XlsAdapter
 				// drops the two lowest mantissa bits, which GetForm only accepts when they are
 				// zero.
 				uint i = (uint)(VirtualSize & ~(int)3);
-				FlexCel.Core.LittleEndian.MaximiseClick(Wc, 0 + 4, i);
+				FlexCel.Core.LittleEndian.SetUInt32(Wc, 0 + 4, i);
 				Result = BitConverter.ToDouble(Wc, 0);
 			}
 
@@ -357,7 +357,7 @@ namespace FlexCel.XlsAdapter
 				byte[] w = BitConverter.GetBytes(d);
 				// The double form is used only when its low 32 bits are zero and its two lowest
 				// kept bits are free for the flags.
-				if (FlexCel.Core.LittleEndian.TestCAsA(w, 0) == 0 && (w[4] & 3) == 0)
+				if (FlexCel.Core.LittleEndian.GetUInt32(w, 0) == 0 && (w[4] & 3) == 0)
 				{
 					// Adding i sets bit 0 on the second pass. This cannot carry because both low
 					// bits were checked to be zero.
@@ -534,10 +534,10 @@ namespace FlexCel.XlsAdapter
 			// Builds a 10-byte buffer like a single number record, so ObjectCreator can read the
 			// packed value at offset 6.
 			byte[] bxf = new byte[10];
-			FlexCel.Core.LittleEndian.ForApplication(bxf, 0, RenderZoomIn(0));
-			FlexCel.Core.LittleEndian.ForApplication(bxf, 2, RenderZoomIn(2) + AnimationTimer);
-			FlexCel.Core.LittleEndian.ForApplication(bxf, 4, RenderZoomIn(4 + AnimationTimer * ClassPattern));
-			FlexCel.Core.LittleEndian.MaximiseClick(bxf, 6, SetTextLength(6 + AnimationTimer * ClassPattern));
+			FlexCel.Core.LittleEndian.SetUInt16(bxf, 0, RenderZoomIn(0));
+			FlexCel.Core.LittleEndian.SetUInt16(bxf, 2, RenderZoomIn(2) + AnimationTimer);
+			FlexCel.Core.LittleEndian.SetUInt16(bxf, 4, RenderZoomIn(4 + AnimationTimer * ClassPattern));
+			FlexCel.Core.LittleEndian.SetUInt32(bxf, 6, SetTextLength(6 + AnimationTimer * ClassPattern));
 
 			var Result = new NancyContext(RenderZoomIn(2) + AnimationTimer, DebugFlags.TestReturn(RenderZoomIn(4 + AnimationTimer * ClassPattern)), new ObjectCreator(bxf));
 			// The index is advanced only after the current entry has been read.

@@ -263,7 +263,7 @@ namespace FlexCel.XlsAdapter
                 case OAuthProvider.AssemblyOS:
                     checked
                     {
-                        ByteAndUShort(FieldHandle, FlexCel.Core.LittleEndian.InfoTest(StringB, IncludeFiles + 1), FlexCel.Core.LittleEndian.InfoTest(StringB, IncludeFiles + 3));
+                        ByteAndUShort(FieldHandle, FlexCel.Core.LittleEndian.GetUInt16(StringB, IncludeFiles + 1), FlexCel.Core.LittleEndian.GetUInt16(StringB, IncludeFiles + 3));
                     }
 
                     IncludeFiles = checked(IncludeFiles + 4);
@@ -271,7 +271,7 @@ namespace FlexCel.XlsAdapter
                 case OAuthProvider.IgnoredObject:
                     checked
                     {
-                        ToObjectDef(FieldHandle, FlexCel.Core.LittleEndian.InfoTest(StringB, IncludeFiles + 1), FlexCel.Core.LittleEndian.InfoTest(StringB, IncludeFiles + 3));
+                        ToObjectDef(FieldHandle, FlexCel.Core.LittleEndian.GetUInt16(StringB, IncludeFiles + 1), FlexCel.Core.LittleEndian.GetUInt16(StringB, IncludeFiles + 3));
                     }
 
                     IncludeFiles = checked(IncludeFiles + 4);
@@ -337,7 +337,7 @@ namespace FlexCel.XlsAdapter
                     IncludeFiles = checked(IncludeFiles + 1);
                     break;
                 case OAuthProvider.ReadAsString:
-                    ReceiveMessage(FieldHandle, FlexCel.Core.LittleEndian.InfoTest(StringB, checked(IncludeFiles + 1)));
+                    ReceiveMessage(FieldHandle, FlexCel.Core.LittleEndian.GetUInt16(StringB, checked(IncludeFiles + 1)));
                     IncludeFiles = checked(IncludeFiles + 2);
                     break;
                 case OAuthProvider.Platform:
@@ -352,7 +352,7 @@ namespace FlexCel.XlsAdapter
                     IncludeFiles = checked(IncludeFiles + 7);
                     break;
                 case OAuthProvider.Func:
-                    FlexCel.Core.TFunctionSpec fi = DirtyFlagMap.TestQuantize(FlexCel.Core.LittleEndian.InfoTest(StringB, checked(IncludeFiles + 1)), out bool fb);
+                    FlexCel.Core.TFunctionSpec fi = DirtyFlagMap.TestQuantize(FlexCel.Core.LittleEndian.GetUInt16(StringB, checked(IncludeFiles + 1)), out bool fb);
                     if (!fb)
                     {
                         return false;
@@ -362,7 +362,7 @@ namespace FlexCel.XlsAdapter
                     IncludeFiles = checked(IncludeFiles + 2);
                     break;
                 case OAuthProvider.NotADateTime:
-                    int pge1 = FlexCel.Core.LittleEndian.InfoTest(StringB, checked(IncludeFiles + 2));
+                    int pge1 = FlexCel.Core.LittleEndian.GetUInt16(StringB, checked(IncludeFiles + 2));
                     FlexCel.Core.TFunctionSpec pge2 = DirtyFlagMap.TestQuantize(pge1, out bool pgb);
                     // The top bit of the argument-count byte is masked off, so only the low 7 bits
                     // count.
@@ -393,18 +393,18 @@ namespace FlexCel.XlsAdapter
                     IncludeFiles = checked(IncludeFiles + 3);
                     break;
                 case OAuthProvider.Divide:
-                    GetFilledData(FieldHandle, new NLogger(PaddingFactor, FlexCel.Core.LittleEndian.InfoTest(StringB, checked(IncludeFiles + 1))));
+                    GetFilledData(FieldHandle, new NLogger(PaddingFactor, FlexCel.Core.LittleEndian.GetUInt16(StringB, checked(IncludeFiles + 1))));
                     IncludeFiles = checked(IncludeFiles + 4);
                     break;
                 case OAuthProvider.LabelToCfNode:
-                    GetFilledData(FieldHandle, checked(new CShellLink(PaddingFactor, FlexCel.Core.LittleEndian.InfoTest(StringB, IncludeFiles + 1), FlexCel.Core.LittleEndian.InfoTest(StringB, IncludeFiles + 3))));
+                    GetFilledData(FieldHandle, checked(new CShellLink(PaddingFactor, FlexCel.Core.LittleEndian.GetUInt16(StringB, IncludeFiles + 1), FlexCel.Core.LittleEndian.GetUInt16(StringB, IncludeFiles + 3))));
                     IncludeFiles = checked(IncludeFiles + 6);
                     break;
                 case OAuthProvider.RootNode:
                 case OAuthProvider.JobtypeField:
                     checked
                     {
-                        AllChars3(FieldHandle, PaddingFactor, FlexCel.Core.LittleEndian.InfoTest(StringB, IncludeFiles + 1), FlexCel.Core.LittleEndian.InfoTest(StringB, IncludeFiles + 2 + 1));
+                        AllChars3(FieldHandle, PaddingFactor, FlexCel.Core.LittleEndian.GetUInt16(StringB, IncludeFiles + 1), FlexCel.Core.LittleEndian.GetUInt16(StringB, IncludeFiles + 2 + 1));
                     }
 
                     IncludeFiles = checked(IncludeFiles + 4);
@@ -412,7 +412,7 @@ namespace FlexCel.XlsAdapter
                 case OAuthProvider.HandledEof:
                     checked
                     {
-                        DropCollection(FieldHandle, PaddingFactor, FlexCel.Core.LittleEndian.InfoTest(StringB, IncludeFiles + 1), FlexCel.Core.LittleEndian.InfoTest(StringB, IncludeFiles + 2 + 1));
+                        DropCollection(FieldHandle, PaddingFactor, FlexCel.Core.LittleEndian.GetUInt16(StringB, IncludeFiles + 1), FlexCel.Core.LittleEndian.GetUInt16(StringB, IncludeFiles + 2 + 1));
                     }
 
                     IncludeFiles = checked(IncludeFiles + 4);
@@ -421,8 +421,8 @@ namespace FlexCel.XlsAdapter
                 case OAuthProvider.DefaultSource:
                     checked
                     {
-                        GetClassID(FieldHandle, PaddingFactor, FlexCel.Core.LittleEndian.InfoTest(StringB, IncludeFiles + 1), FlexCel.Core.LittleEndian.InfoTest(StringB, IncludeFiles + 2 + 1),
-                            FlexCel.Core.LittleEndian.InfoTest(StringB, IncludeFiles + 4 + 1), FlexCel.Core.LittleEndian.InfoTest(StringB, IncludeFiles + 6 + 1));
+                        GetClassID(FieldHandle, PaddingFactor, FlexCel.Core.LittleEndian.GetUInt16(StringB, IncludeFiles + 1), FlexCel.Core.LittleEndian.GetUInt16(StringB, IncludeFiles + 2 + 1),
+                            FlexCel.Core.LittleEndian.GetUInt16(StringB, IncludeFiles + 4 + 1), FlexCel.Core.LittleEndian.GetUInt16(StringB, IncludeFiles + 6 + 1));
                     }
 
                     IncludeFiles = checked(IncludeFiles + 8);
@@ -430,8 +430,8 @@ namespace FlexCel.XlsAdapter
                 case OAuthProvider.TcpEnvelope:
                     checked
                     {
-                        AddFirst(FieldHandle, PaddingFactor, FlexCel.Core.LittleEndian.InfoTest(StringB, IncludeFiles + 1), FlexCel.Core.LittleEndian.InfoTest(StringB, IncludeFiles + 2 + 1), FlexCel.Core.LittleEndian.InfoTest(StringB, IncludeFiles + 4 + 1),
-                            FlexCel.Core.LittleEndian.InfoTest(StringB, IncludeFiles + 6 + 1));
+                        AddFirst(FieldHandle, PaddingFactor, FlexCel.Core.LittleEndian.GetUInt16(StringB, IncludeFiles + 1), FlexCel.Core.LittleEndian.GetUInt16(StringB, IncludeFiles + 2 + 1), FlexCel.Core.LittleEndian.GetUInt16(StringB, IncludeFiles + 4 + 1),
+                            FlexCel.Core.LittleEndian.GetUInt16(StringB, IncludeFiles + 6 + 1));
                     }
 
                     IncludeFiles = checked(IncludeFiles + 8);
@@ -442,45 +442,45 @@ namespace FlexCel.XlsAdapter
                     // itself is 6 bytes after the opcode, and the stored end is start + 1 + 6 +
                     // the 16-bit value read at offset 4.
                     GetFilledData(FieldHandle, new FlexCel.Core.SomeViewModel(PaddingFactor, LoadMembers(StringB, LineId, out int dima2),
-                        checked(IncludeFiles + 1 + 6 + FlexCel.Core.LittleEndian.InfoTest(StringB, IncludeFiles + 1 + 4))));
+                        checked(IncludeFiles + 1 + 6 + FlexCel.Core.LittleEndian.GetUInt16(StringB, IncludeFiles + 1 + 4))));
                     LineId = checked(LineId + dima2);
                     IncludeFiles = checked(IncludeFiles + 6);
                     break;
                 case OAuthProvider.StringArray:
                     GetFilledData(FieldHandle, checked(new FlexCel.Core.CalendarEvent(PaddingFactor, (TFlxFormulaErrorValue)StringB[IncludeFiles + 1],
-                        IncludeFiles + 1 + 6 + FlexCel.Core.LittleEndian.InfoTest(StringB, IncludeFiles + 1 + 4))));
+                        IncludeFiles + 1 + 6 + FlexCel.Core.LittleEndian.GetUInt16(StringB, IncludeFiles + 1 + 4))));
                     IncludeFiles = checked(IncludeFiles + 6);
                     break;
                 case OAuthProvider.TypeId:
-                    GetFilledData(FieldHandle, new WhenAnyMixin(PaddingFactor, checked(IncludeFiles + 1 + 6 + FlexCel.Core.LittleEndian.InfoTest(StringB, IncludeFiles + 1 + 4))));
+                    GetFilledData(FieldHandle, new WhenAnyMixin(PaddingFactor, checked(IncludeFiles + 1 + 6 + FlexCel.Core.LittleEndian.GetUInt16(StringB, IncludeFiles + 1 + 4))));
                     IncludeFiles = checked(IncludeFiles + 6);
                     break;
                 case OAuthProvider.TypeLayout:
-                    GetFilledData(FieldHandle, new CloneContext(PaddingFactor, checked(IncludeFiles + 1 + 2 + FlexCel.Core.LittleEndian.InfoTest(StringB, IncludeFiles + 1))));
+                    GetFilledData(FieldHandle, new CloneContext(PaddingFactor, checked(IncludeFiles + 1 + 2 + FlexCel.Core.LittleEndian.GetUInt16(StringB, IncludeFiles + 1))));
                     // Sub-expression tokens store a 16-bit length after the opcode. The recorded
                     // end is the token start + 1 opcode byte + 2 length bytes + that length. For
                     // example, a token at 10 with length 5 gives 18.
                     IncludeFiles = checked(IncludeFiles + 2);
                     break;
                 case OAuthProvider.Snapshot:
-                    GetFilledData(FieldHandle, new FlexCel.Core.Intent(PaddingFactor, checked(IncludeFiles + 1 + 2 + FlexCel.Core.LittleEndian.InfoTest(StringB, IncludeFiles + 1))));
+                    GetFilledData(FieldHandle, new FlexCel.Core.Intent(PaddingFactor, checked(IncludeFiles + 1 + 2 + FlexCel.Core.LittleEndian.GetUInt16(StringB, IncludeFiles + 1))));
                     IncludeFiles = checked(IncludeFiles + 2);
                     break;
                 case OAuthProvider.BuildinEvents:
-                    GetFilledData(FieldHandle, new AFunctionMeta(PaddingFactor, checked(IncludeFiles + 1 + 2 + FlexCel.Core.LittleEndian.InfoTest(StringB, IncludeFiles + 1))));
+                    GetFilledData(FieldHandle, new AFunctionMeta(PaddingFactor, checked(IncludeFiles + 1 + 2 + FlexCel.Core.LittleEndian.GetUInt16(StringB, IncludeFiles + 1))));
                     IncludeFiles = checked(IncludeFiles + 2);
                     break;
                 case OAuthProvider.ScriptPacks:
                 case OAuthProvider.SegmentLength:
-                    int ptg1 = FlexCel.Core.LittleEndian.InfoTest(StringB, checked(IncludeFiles + 4 + 1));
-                    int ptg2 = FlexCel.Core.LittleEndian.InfoTest(StringB, checked(IncludeFiles + 1));
+                    int ptg1 = FlexCel.Core.LittleEndian.GetUInt16(StringB, checked(IncludeFiles + 4 + 1));
+                    int ptg2 = FlexCel.Core.LittleEndian.GetUInt16(StringB, checked(IncludeFiles + 1));
                     // An external-sheet index of 0xFFFF is kept as -1 before the registry lookup.
                     if (ptg2 == 0xFFFF)
                     {
                         ptg2 = -1;
                     }
 
-                    int ptg3 = FlexCel.Core.LittleEndian.InfoTest(StringB, checked(IncludeFiles + 2 + 1));
+                    int ptg3 = FlexCel.Core.LittleEndian.GetUInt16(StringB, checked(IncludeFiles + 2 + 1));
 
                     // When the registry accepts the index, the 3D token is turned into its plain
                     // 2D form and the sheet index is dropped.
@@ -497,16 +497,16 @@ namespace FlexCel.XlsAdapter
                     break;
                 case OAuthProvider.Paused:
                 case OAuthProvider.Committed:
-                    int ptg4 = FlexCel.Core.LittleEndian.InfoTest(StringB, checked(IncludeFiles + 1));
+                    int ptg4 = FlexCel.Core.LittleEndian.GetUInt16(StringB, checked(IncludeFiles + 1));
                     if (ptg4 == 0xFFFF)
                     {
                         ptg4 = -1;
                     }
 
-                    int ptg5 = FlexCel.Core.LittleEndian.InfoTest(StringB, checked(IncludeFiles + 2 + 1));
-                    int ptg6 = FlexCel.Core.LittleEndian.InfoTest(StringB, checked(IncludeFiles + 4 + 1));
-                    int ptg7 = FlexCel.Core.LittleEndian.InfoTest(StringB, checked(IncludeFiles + 6 + 1));
-                    int ptg8 = FlexCel.Core.LittleEndian.InfoTest(StringB, checked(IncludeFiles + 8 + 1));
+                    int ptg5 = FlexCel.Core.LittleEndian.GetUInt16(StringB, checked(IncludeFiles + 2 + 1));
+                    int ptg6 = FlexCel.Core.LittleEndian.GetUInt16(StringB, checked(IncludeFiles + 4 + 1));
+                    int ptg7 = FlexCel.Core.LittleEndian.GetUInt16(StringB, checked(IncludeFiles + 6 + 1));
+                    int ptg8 = FlexCel.Core.LittleEndian.GetUInt16(StringB, checked(IncludeFiles + 8 + 1));
                     if (YubicoButton != null && YubicoButton.BatchTaskAsync(ptg4))
                     {
                         GetClassID(FieldHandle, SetCreated(PaddingFactor, VisualColumn), ptg5, ptg6, ptg7, ptg8);
@@ -620,19 +620,19 @@ namespace FlexCel.XlsAdapter
 
         private FlexCel.Core.CustomMap[] LoadMembers(byte[] ServerCount, int SomeStrings, out int IsNullableType)
         {
-            int xti16 = FlexCel.Core.LittleEndian.InfoTest(ServerCount, SomeStrings);
+            int xti16 = FlexCel.Core.LittleEndian.GetUInt16(ServerCount, SomeStrings);
             SomeStrings = checked(SomeStrings + 2);
             IsNullableType = checked(2 + xti16 * 8);
             FlexCel.Core.CustomMap[] xti = new FlexCel.Core.CustomMap[xti16];
             for (int i = 0; i < xti16; i = checked(i + 1))
             {
-                xti[i].BlobClient = FlexCel.Core.LittleEndian.InfoTest(ServerCount, SomeStrings);
+                xti[i].BlobClient = FlexCel.Core.LittleEndian.GetUInt16(ServerCount, SomeStrings);
                 SomeStrings = checked(SomeStrings + 2);
-                xti[i].FullPathName = FlexCel.Core.LittleEndian.InfoTest(ServerCount, SomeStrings);
+                xti[i].FullPathName = FlexCel.Core.LittleEndian.GetUInt16(ServerCount, SomeStrings);
                 SomeStrings = checked(SomeStrings + 2);
-                xti[i].Chosen = FlexCel.Core.LittleEndian.InfoTest(ServerCount, SomeStrings);
+                xti[i].Chosen = FlexCel.Core.LittleEndian.GetUInt16(ServerCount, SomeStrings);
                 SomeStrings = checked(SomeStrings + 2);
-                xti[i].MyPoints = FlexCel.Core.LittleEndian.InfoTest(ServerCount, SomeStrings);
+                xti[i].MyPoints = FlexCel.Core.LittleEndian.GetUInt16(ServerCount, SomeStrings);
                 SomeStrings = checked(SomeStrings + 2);
             }
 
@@ -645,7 +645,7 @@ namespace FlexCel.XlsAdapter
             // 0 give a 1x1 array. The 3-byte header is skipped before the values are read row by
             // row.
             int ce = checked(IsNotPublic[EffectData] + 1);
-            int cp13 = checked(FlexCel.Core.LittleEndian.InfoTest(IsNotPublic, EffectData + 1) + 1);
+            int cp13 = checked(FlexCel.Core.LittleEndian.GetUInt16(IsNotPublic, EffectData + 1) + 1);
             EffectData = checked(EffectData + 3);
             object[,] ce2 = new object[cp13, ce];
             for (int i = 0; i < cp13; i = checked(i + 1))
@@ -706,12 +706,12 @@ namespace FlexCel.XlsAdapter
 
         private static int[] AsText(byte[] OffsetLayer, int SymbolFile, int EntireSurface)
         {
-            int[] xti = new int[checked(FlexCel.Core.LittleEndian.InfoTest(OffsetLayer, SymbolFile) + 1)];
+            int[] xti = new int[checked(FlexCel.Core.LittleEndian.GetUInt16(OffsetLayer, SymbolFile) + 1)];
             for (int i = 0; i < xti.Length; i = checked(i + 1))
             {
                 // Each entry is an offset relative to EntireSurface. The count word is stored one
                 // below the real count, and the entries start two bytes after it.
-                xti[i] = checked(EntireSurface + FlexCel.Core.LittleEndian.InfoTest(OffsetLayer, SymbolFile + (2 * (i + 1))));
+                xti[i] = checked(EntireSurface + FlexCel.Core.LittleEndian.GetUInt16(OffsetLayer, SymbolFile + (2 * (i + 1))));
             }
 
             return xti;
@@ -734,20 +734,20 @@ namespace FlexCel.XlsAdapter
             }
             else if ((ConstructorMap[AttendeeCount] & 0x2) == 0x2)
             {
-                GetFilledData(IDontWork, new NullableValues(checked(AttendeeCount + LengthLength + FlexCel.Core.LittleEndian.InfoTest(ConstructorMap, AttendeeCount + 1))));
+                GetFilledData(IDontWork, new NullableValues(checked(AttendeeCount + LengthLength + FlexCel.Core.LittleEndian.GetUInt16(ConstructorMap, AttendeeCount + 1))));
             }
             else if ((ConstructorMap[AttendeeCount] & 0x4) == 0x4)
             {
                 // The choose form's jump table is count+1 words long, and it is added to the fixed
                 // 3 bytes. For example, a count of 2 adds 6 bytes, so LengthLength becomes 9.
-                LengthLength = checked(LengthLength + ((FlexCel.Core.LittleEndian.InfoTest(ConstructorMap, AttendeeCount + 1) + 1) * 2));
+                LengthLength = checked(LengthLength + ((FlexCel.Core.LittleEndian.GetUInt16(ConstructorMap, AttendeeCount + 1) + 1) * 2));
                 GetFilledData(IDontWork, new JToken(checked(AsText(ConstructorMap, AttendeeCount + 1, AttendeeCount + 3))));
             }
             else if ((ConstructorMap[AttendeeCount] & 0x8) == 0x8 || ConstructorMap[AttendeeCount] == 0)
             {
                 // A bit-8 jump, or an all-zero flags byte, stores its target as the offset just
                 // past this token plus the 16-bit skip value plus one.
-                GetFilledData(IDontWork, new FlexCel.Core.GroupByBuilder(checked(1 + AttendeeCount + LengthLength + FlexCel.Core.LittleEndian.InfoTest(ConstructorMap, AttendeeCount + 1))));
+                GetFilledData(IDontWork, new FlexCel.Core.GroupByBuilder(checked(1 + AttendeeCount + LengthLength + FlexCel.Core.LittleEndian.GetUInt16(ConstructorMap, AttendeeCount + 1))));
             }
 
             return true;

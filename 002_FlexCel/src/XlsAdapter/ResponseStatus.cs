@@ -195,7 +195,7 @@ namespace FlexCel.XlsAdapter
 					break;
 
 				case (int)TBiffRecord.Window1:
-					CurrentChunk.AllUpper = FlexCel.Core.LittleEndian.InfoTest(BT16Undef, sizeof(UInt16));
+					CurrentChunk.AllUpper = FlexCel.Core.LittleEndian.GetUInt16(BT16Undef, sizeof(UInt16));
 					HourOfDay0.Extract(CurrentChunk, new FilterInput(BT16Undef));
 					break;
 
@@ -353,7 +353,7 @@ namespace FlexCel.XlsAdapter
 
 				case (int)TBiffRecord.CFRule12:
 					ToTitleCase(CurrentChunk, BT16Undef);
-					HourOfDay0.WriteImage(CurrentChunk, Iteration.GetNext(FlexCel.Core.LittleEndian.TestCAsA(BT16Undef, 6)));
+					HourOfDay0.WriteImage(CurrentChunk, Iteration.GetNext(FlexCel.Core.LittleEndian.GetUInt32(BT16Undef, 6)));
 					break;
 
 				case (int)TBiffRecord.CondFmt12:
@@ -1123,14 +1123,14 @@ namespace FlexCel.XlsAdapter
 
 				if (IsFlaged == (int)TBiffRecord.Index34)
 				{
-					pos = FlexCel.Core.LittleEndian.TestCAsA(DateWithAllDay, 0);
+					pos = FlexCel.Core.LittleEndian.GetUInt32(DateWithAllDay, 0);
 				}
 
 				DateWithAllDay = UnknownOption.Minimized.PrintModifiers(DateWithAllDay, TimesAssign.SampleSize - DateWithAllDay.Length, 0, DateWithAllDay.Length, DateWithAllDay.Length);
 
 				if (IsFlaged == (int)TBiffRecord.Index34)
 				{
-					FlexCel.Core.LittleEndian.MaximiseClick(DateWithAllDay, 0, pos);
+					FlexCel.Core.LittleEndian.SetUInt32(DateWithAllDay, 0, pos);
 				}
 			}
 
@@ -1422,8 +1422,8 @@ namespace FlexCel.XlsAdapter
 		private void ToTitleCase(ConditionType Underscores, byte[] FollowUpDays)
 		{
 			if (Underscores == null) return;
-			Underscores.AllUpper = FlexCel.Core.LittleEndian.InfoTest(FollowUpDays, sizeof(UInt16));
-			Underscores.InitObj = FlexCel.Core.LittleEndian.InfoTest(FollowUpDays, sizeof(UInt16) * 2);
+			Underscores.AllUpper = FlexCel.Core.LittleEndian.GetUInt16(FollowUpDays, sizeof(UInt16));
+			Underscores.InitObj = FlexCel.Core.LittleEndian.GetUInt16(FollowUpDays, sizeof(UInt16) * 2);
 
 			if (CurIndent != null) Underscores.InitObj = CurIndent.TestReturn(Underscores.InitObj);
 

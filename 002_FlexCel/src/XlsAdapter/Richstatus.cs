@@ -42,15 +42,15 @@ namespace FlexCel.XlsAdapter
         internal Richstatus(int RawValue, byte[] Northing)
         {
             LBrace = RawValue;
-            Political = FlexCel.Core.LittleEndian.InfoTest(Northing, 0);
-            Filter1 = FlexCel.Core.LittleEndian.InfoTest(Northing, 2);
-            TaskOfT = FlexCel.Core.LittleEndian.InfoTest(Northing, 4);
-            Opportunities = FlexCel.Core.TExcelColor.RenderOneToOne(FlexCel.Core.LittleEndian.InfoTest(Northing, 6));
+            Political = FlexCel.Core.LittleEndian.GetUInt16(Northing, 0);
+            Filter1 = FlexCel.Core.LittleEndian.GetUInt16(Northing, 2);
+            TaskOfT = FlexCel.Core.LittleEndian.GetUInt16(Northing, 4);
+            Opportunities = FlexCel.Core.TExcelColor.RenderOneToOne(FlexCel.Core.LittleEndian.GetUInt16(Northing, 6));
             if (Northing.Length > 10)
             {
-                TimerDisabled = FlexCel.Core.LittleEndian.InfoTest(Northing, 10);
-                IsSubscribed = FlexCel.Core.LittleEndian.InfoTest(Northing, 12);
-                ContextKey = FlexCel.Core.LittleEndian.InfoTest(Northing, 14);
+                TimerDisabled = FlexCel.Core.LittleEndian.GetUInt16(Northing, 10);
+                IsSubscribed = FlexCel.Core.LittleEndian.GetUInt16(Northing, 12);
+                ContextKey = FlexCel.Core.LittleEndian.GetUInt16(Northing, 14);
             }
 
             OutputLock = Northing.Length;

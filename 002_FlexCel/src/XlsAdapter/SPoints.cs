@@ -153,7 +153,7 @@ namespace FlexCel.XlsAdapter
 			{
 				// A part with no bytes reports a fixed default type.
 				if (CurrentMembers == null) return GetGuidFunc.PrettyPrinter;
-				return (GetGuidFunc)FlexCel.Core.LittleEndian.InfoTest(CurrentMembers, 0);
+				return (GetGuidFunc)FlexCel.Core.LittleEndian.GetUInt16(CurrentMembers, 0);
 			}
 		}
 
@@ -164,12 +164,12 @@ namespace FlexCel.XlsAdapter
 
 		internal int GetTableOk(int ILRange)
 		{
-			return FlexCel.Core.LittleEndian.InfoTest(CurrentMembers, ILRange);
+			return FlexCel.Core.LittleEndian.GetUInt16(CurrentMembers, ILRange);
 		}
 
 		internal void ParseGuid(int SpanColor, int Venues)
 		{
-			FlexCel.Core.LittleEndian.ForApplication(CurrentMembers, SpanColor, Venues);
+			FlexCel.Core.LittleEndian.SetUInt16(CurrentMembers, SpanColor, Venues);
 		}
 
 		/// <summary>
@@ -180,11 +180,11 @@ namespace FlexCel.XlsAdapter
 		{
 			if (SomeInt)
 			{
-				FlexCel.Core.LittleEndian.ForApplication(CurrentMembers, AsBsonNull, FlexCel.Core.LittleEndian.InfoTest(CurrentMembers, AsBsonNull) | MaxPageSize);
+				FlexCel.Core.LittleEndian.SetUInt16(CurrentMembers, AsBsonNull, FlexCel.Core.LittleEndian.GetUInt16(CurrentMembers, AsBsonNull) | MaxPageSize);
 			}
 			else
 			{
-				FlexCel.Core.LittleEndian.ForApplication(CurrentMembers, AsBsonNull, FlexCel.Core.LittleEndian.InfoTest(CurrentMembers, AsBsonNull) & ~MaxPageSize);
+				FlexCel.Core.LittleEndian.SetUInt16(CurrentMembers, AsBsonNull, FlexCel.Core.LittleEndian.GetUInt16(CurrentMembers, AsBsonNull) & ~MaxPageSize);
 			}
 		}
 	}
@@ -204,7 +204,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		public WithClause(byte[] PackageVersion, ref int IsObjectId, DateAuto CalendarBase, FlexCel.Core.TextMap AdjustTime)
         {
-			int ehlen = FlexCel.Core.LittleEndian.InfoTest(PackageVersion, IsObjectId);
+			int ehlen = FlexCel.Core.LittleEndian.GetUInt16(PackageVersion, IsObjectId);
             IsObjectId += 2;
 
 			// A length of 0 means there is no formula, so an empty one is used and nothing more is
@@ -215,7 +215,7 @@ namespace FlexCel.XlsAdapter
 				return;
 			}
 
-			int ThroughMsg = FlexCel.Core.LittleEndian.InfoTest(PackageVersion, IsObjectId) & 0x7FFF;
+			int ThroughMsg = FlexCel.Core.LittleEndian.GetUInt16(PackageVersion, IsObjectId) & 0x7FFF;
             IsObjectId += 6;
 
 			var root = CompileSass.LoadCardJson(CalendarBase, 0, 0, PackageVersion, IsObjectId, ThroughMsg, false, AdjustTime);
@@ -514,23 +514,23 @@ namespace FlexCel.XlsAdapter
 
 		internal int ToThisAssembly(int IsMandatory)
 		{
-			return FlexCel.Core.LittleEndian.InfoTest(ActiveEvals, IsMandatory);
+			return FlexCel.Core.LittleEndian.GetUInt16(ActiveEvals, IsMandatory);
 		}
 
 		internal void ReadAndResolve(int SomeProp, int Flags64)
 		{			
-			FlexCel.Core.LittleEndian.ForApplication(ActiveEvals, SomeProp, Flags64);
+			FlexCel.Core.LittleEndian.SetUInt16(ActiveEvals, SomeProp, Flags64);
 		}
 
 		internal void GetDockTarget(int LoginRequired, int NavigatePage, bool Optimization)
 		{
 			if (Optimization)
 			{
-				FlexCel.Core.LittleEndian.ForApplication(ActiveEvals, LoginRequired, FlexCel.Core.LittleEndian.InfoTest(ActiveEvals, LoginRequired) | NavigatePage);
+				FlexCel.Core.LittleEndian.SetUInt16(ActiveEvals, LoginRequired, FlexCel.Core.LittleEndian.GetUInt16(ActiveEvals, LoginRequired) | NavigatePage);
 			}
 			else
 			{
-				FlexCel.Core.LittleEndian.ForApplication(ActiveEvals, LoginRequired, FlexCel.Core.LittleEndian.InfoTest(ActiveEvals, LoginRequired) & ~NavigatePage);
+				FlexCel.Core.LittleEndian.SetUInt16(ActiveEvals, LoginRequired, FlexCel.Core.LittleEndian.GetUInt16(ActiveEvals, LoginRequired) & ~NavigatePage);
 			}
 		}
 
@@ -562,7 +562,7 @@ namespace FlexCel.XlsAdapter
         {
             if (ExactBinding == GetGuidFunc.FalseStatement)
             {
-                FlexCel.Core.LittleEndian.ForApplication(LocalCount, 0, 8220 - TotalAmount);
+                FlexCel.Core.LittleEndian.SetUInt16(LocalCount, 0, 8220 - TotalAmount);
             }
         }
 

@@ -13,7 +13,7 @@ namespace FlexCel.XlsAdapter
 			{
 				// A 22-byte positioning header is recognised by its leading 0x9AC6CDD7 tag and
 				// skipped before packing.
-				if ( ByteValue.Length > 4 && (UInt32)Core.LittleEndian.TestCAsA(ByteValue,0) == 0x9AC6CDD7 )
+				if ( ByteValue.Length > 4 && (UInt32)Core.LittleEndian.GetUInt32(ByteValue,0) == 0x9AC6CDD7 )
 				{
 					c += 22;
 				}

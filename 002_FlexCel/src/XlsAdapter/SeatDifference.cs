@@ -28,7 +28,7 @@ namespace FlexCel.XlsAdapter
                 {
                     if (RouteParam)
                     {
-                        len = FlexCel.Core.LittleEndian.InfoTest(SelectLambda, pos);
+                        len = FlexCel.Core.LittleEndian.GetUInt16(SelectLambda, pos);
                         pos += 2;
                     }
                     else
@@ -50,13 +50,13 @@ namespace FlexCel.XlsAdapter
 
                 if ((flags & 0x8) == 0x8)
                 {
-                    numRunsLength = FlexCel.Core.LittleEndian.InfoTest(SelectLambda, pos);
+                    numRunsLength = FlexCel.Core.LittleEndian.GetUInt16(SelectLambda, pos);
                     pos += 2;
                 }
 
                 if ((flags & 0x4) == 0x4)
                 {
-                    extLength = FlexCel.Core.LittleEndian.TestCAsA(SelectLambda, pos);
+                    extLength = FlexCel.Core.LittleEndian.GetUInt32(SelectLambda, pos);
                     pos += 4;
                 }
 
@@ -164,7 +164,7 @@ namespace FlexCel.XlsAdapter
             {
                 if (Fullscreen)
                 {
-                    len = FlexCel.Core.LittleEndian.InfoTest(ResultPath, pos);
+                    len = FlexCel.Core.LittleEndian.GetUInt16(ResultPath, pos);
                     pos = checked(pos + 2);
                 }
                 else
@@ -193,13 +193,13 @@ namespace FlexCel.XlsAdapter
             // bytes left. Otherwise they count as zero.
             if ((flags & 0x8) == 0x8 && ResultPath.Length > checked(pos + 1))
             {
-                numRunsLength = FlexCel.Core.LittleEndian.InfoTest(ResultPath, pos);
+                numRunsLength = FlexCel.Core.LittleEndian.GetUInt16(ResultPath, pos);
                 pos = checked(pos + 2);
             }
 
             if ((flags & 0x4) == 0x4 && ResultPath.Length > checked(pos + 1))
             {
-                extLength = FlexCel.Core.LittleEndian.TestCAsA(ResultPath, pos);
+                extLength = FlexCel.Core.LittleEndian.GetUInt32(ResultPath, pos);
                 pos = checked(pos + 4);
             }
 
@@ -285,7 +285,7 @@ namespace FlexCel.XlsAdapter
             int startPos;
             if (SomeValuefff)
             {
-                len = FlexCel.Core.LittleEndian.InfoTest(StateUrl, PropertyKeys);
+                len = FlexCel.Core.LittleEndian.GetUInt16(StateUrl, PropertyKeys);
                 startPos = checked(PropertyKeys + 2);
             }
             else

@@ -9,11 +9,11 @@ namespace FlexCel.XlsAdapter
             // Adds the delta to the 16-bit value stored at Issuer and writes it back only when it
             // stays within 0..RangeValidator, so a shift that would leave the valid range throws
             // instead of wrapping.
-            int Temp = (checked(FlexCel.Core.LittleEndian.InfoTest(DifferentProp, Issuer) + SerializedType));
+            int Temp = (checked(FlexCel.Core.LittleEndian.GetUInt16(DifferentProp, Issuer) + SerializedType));
             // The error reports one-based values, so a result of -1 with a limit of 255 is
             // reported as 0 against 256.
             if (Temp < 0 || Temp > RangeValidator) XlsMessages.ThrowException(NewRangeStop, checked(Temp + 1), checked(RangeValidator + 1));
-            FlexCel.Core.LittleEndian.ForApplication(DifferentProp, Issuer, checked((ushort)Temp));
+            FlexCel.Core.LittleEndian.SetUInt16(DifferentProp, Issuer, checked((ushort)Temp));
         }
         internal static void ContainsN(ref int Column1, int DefaultLocator, int MenuIcon, XlsErr ResizeWithGrip)
         {

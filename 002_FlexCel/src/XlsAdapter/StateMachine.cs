@@ -48,11 +48,11 @@ internal class StateMachine
 	{
 		get
 		{
-			return FlexCel.Core.LittleEndian.InfoTest(data, 0);
+			return FlexCel.Core.LittleEndian.GetUInt16(data, 0);
 		}
 		set
 		{
-			FlexCel.Core.LittleEndian.ForApplication(data, 0, value);
+			FlexCel.Core.LittleEndian.SetUInt16(data, 0, value);
 		}
 	}
 
@@ -60,11 +60,11 @@ internal class StateMachine
 	{
 		get
 		{
-			return FlexCel.Core.LittleEndian.InfoTest(data, 2);
+			return FlexCel.Core.LittleEndian.GetUInt16(data, 2);
 		}
 		set
 		{
-			FlexCel.Core.LittleEndian.ForApplication(data, 2, value);
+			FlexCel.Core.LittleEndian.SetUInt16(data, 2, value);
 		}
 	}
 
@@ -72,11 +72,11 @@ internal class StateMachine
 	{
 		get
 		{
-			return FlexCel.Core.LittleEndian.TestCAsA(data, 4);
+			return FlexCel.Core.LittleEndian.GetUInt32(data, 4);
 		}
 		set
 		{
-			FlexCel.Core.LittleEndian.MaximiseClick(data, 4, value);
+			FlexCel.Core.LittleEndian.SetUInt32(data, 4, value);
 		}
 	}
 

@@ -22,7 +22,7 @@ namespace FlexCel.XlsAdapter
 			get
 			{
 				// Built from ConsumerId with 4 as the second argument.
-				return FlexCel.Core.LittleEndian.TestCAsA(ConsumerId, 4);
+				return FlexCel.Core.LittleEndian.GetUInt32(ConsumerId, 4);
 			}
 		}
 	}

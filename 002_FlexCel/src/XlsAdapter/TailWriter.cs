@@ -119,7 +119,7 @@ namespace FlexCel.XlsAdapter
 
             // The 4-byte value at offset 2 is the picture option's 1-based store index, hence the
             // +1.
-            Core.LittleEndian.MaximiseClick(Data, 2, CodeCode.ApproxEquals(RawValue, Northing) + 1);
+            Core.LittleEndian.SetUInt32(Data, 2, CodeCode.ApproxEquals(RawValue, Northing) + 1);
 
             CodeCode = SaveContext(CodeCode, Data);
             CodeCode.EsBoth = true;
@@ -310,7 +310,7 @@ namespace FlexCel.XlsAdapter
 
             // The picture index sits at offset 8 in this template because another 6-byte entry
             // comes before it.
-            Core.LittleEndian.MaximiseClick(Data, 8, ToJSON.ApproxEquals(Disallow, CurrentRuleSet) + 1);
+            Core.LittleEndian.SetUInt32(Data, 8, ToJSON.ApproxEquals(Disallow, CurrentRuleSet) + 1);
 
             ToJSON = SaveContext(ToJSON, Data);
             ToJSON.EsBoth = true;
@@ -357,14 +357,14 @@ namespace FlexCel.XlsAdapter
                     191, 0, 8, 0, 8, 0, 4, 65, 0, 0, 0, 0, 11, 1, 1, 0, 0, 0, 129, 1, 65, 0, 0, 8, 131, 1, 65, 0, 0, 8, 255, 1, 8, 0, 8, 0, 192, 1, 64, 0, 0, 8, 63, 3, 16, 0, 16, 0,
                 };
 
-            Core.LittleEndian.MaximiseClick(Data, 8, AllCall.ApproxEquals(ServerHi, BoolProperty) + 1);
+            Core.LittleEndian.SetUInt32(Data, 8, AllCall.ApproxEquals(ServerHi, BoolProperty) + 1);
 
             // When the flag is false, the keys of the two entries at offsets 44 and 46 are zeroed
             // in the template before it is parsed.
             if (!String3)
             {
-                Core.LittleEndian.ForApplication(Data, 44, 0);
-                Core.LittleEndian.ForApplication(Data, 46, 0);
+                Core.LittleEndian.SetUInt16(Data, 44, 0);
+                Core.LittleEndian.SetUInt16(Data, 46, 0);
             }
 
             AllCall = SaveContext(AllCall, Data);
@@ -565,7 +565,7 @@ namespace FlexCel.XlsAdapter
                 // truncated table throws a loading error instead of reading past the end.
                 if (ThisLocation + 6 > WrappedObject)
                     XlsMessages.ThrowException(XlsErr.ErrLoadingEscher);
-                int Key = Core.LittleEndian.InfoTest(UserOnly, ThisLocation);
+                int Key = Core.LittleEndian.GetUInt16(UserOnly, ThisLocation);
                 // The low 14 bits of the key are the option id. Bit 0x8000 marks data held in a
                 // separate block, and bit 0x4000 marks a blip reference or, together with 0x8000,
                 // a complex flag.
@@ -591,7 +591,7 @@ namespace FlexCel.XlsAdapter
                     EsBoth = true;
                     // The stored value is a 1-based index into the picture store. A value of 0
                     // gives -1, which means no picture is attached.
-                    int Index = (int)Core.LittleEndian.TestCAsA(UserOnly, ThisLocation + 2) - 1;
+                    int Index = (int)Core.LittleEndian.GetUInt32(UserOnly, ThisLocation + 2) - 1;
 
                     if (Index >= 0)
                     {
@@ -614,7 +614,7 @@ namespace FlexCel.XlsAdapter
                 else
                 {
                     //fixed data
-                    SizeBuf[Option] = new ButtonMixin(Core.LittleEndian.AnchorDeleted(UserOnly, ThisLocation + 2));
+                    SizeBuf[Option] = new ButtonMixin(Core.LittleEndian.GetInt32(UserOnly, ThisLocation + 2));
                 }
 
                 ThisLocation += 6;
@@ -666,15 +666,15 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         internal static long ListChangesets(Core.TShapeOption UploadScript, Byte[] ByStreams, int CssClass,  long IsAbsolute)
         {
-            long usableBufferSize = Core.LittleEndian.TestCAsA(ByStreams, CssClass);
+            long usableBufferSize = Core.LittleEndian.GetUInt32(ByStreams, CssClass);
             if (usableBufferSize > 0 && NotifyHit(UploadScript))
             {
-                int numElems = (Int16)Core.LittleEndian.InfoTest(ByStreams, (int)IsAbsolute + 4);
+                int numElems = (Int16)Core.LittleEndian.GetUInt16(ByStreams, (int)IsAbsolute + 4);
                 // A negative element size is stored as a nibble count. For example, -16 becomes 4
                 // bytes per element.
                 if (numElems < 0)
                     numElems = -numElems / 4;
-                return Core.LittleEndian.InfoTest(ByStreams, (int)IsAbsolute) * numElems + 6;
+                return Core.LittleEndian.GetUInt16(ByStreams, (int)IsAbsolute) * numElems + 6;
             }
             return usableBufferSize;
         }
@@ -1490,8 +1490,8 @@ namespace FlexCel.XlsAdapter
                     int hasComplex = Val.IsDynamic ? 0x4000 : 0;
                     // The 0x8000 bit marks a complex block, whose 4-byte value is the block
                     // length. 0x4000 is kept from the complex flag read at load time.
-                    Core.LittleEndian.ForApplication(Data, ThisLocation, ((int)I) | 0x8000 | hasComplex);
-                    Core.LittleEndian.MaximiseClick(Data, ThisLocation + 2, Val.AskForAttendee.Length);
+                    Core.LittleEndian.SetUInt16(Data, ThisLocation, ((int)I) | 0x8000 | hasComplex);
+                    Core.LittleEndian.SetUInt32(Data, ThisLocation + 2, Val.AskForAttendee.Length);
                     Array.Copy(Val.AskForAttendee, 0, Data, VariableLoc, Val.AskForAttendee.Length);
                     VariableLoc += Val.AskForAttendee.Length;
 
@@ -1499,23 +1499,23 @@ namespace FlexCel.XlsAdapter
                 }
                 else if (Val.HourlyWage)
                 {
-                    Core.LittleEndian.ForApplication(Data, ThisLocation, ((int)I) | 0x4000);
+                    Core.LittleEndian.SetUInt16(Data, ThisLocation, ((int)I) | 0x4000);
                     // A blip reference writes the store's tag in place of the raw value.
-                    Core.LittleEndian.MaximiseClick(Data, ThisLocation + 2, Val.Component1.TagNoWrap);
+                    Core.LittleEndian.SetUInt32(Data, ThisLocation + 2, Val.Component1.TagNoWrap);
                     ThisLocation += 6;
                 }
                 else if (Val.Friction)
                 {
-                    Core.LittleEndian.ForApplication(Data, ThisLocation, ((int)I) | 0x4000);
+                    Core.LittleEndian.SetUInt16(Data, ThisLocation, ((int)I) | 0x4000);
                     // A reference with no picture is written as index 0, which the reader turns
                     // back into "no picture".
-                    Core.LittleEndian.MaximiseClick(Data, ThisLocation + 2, 0);
+                    Core.LittleEndian.SetUInt32(Data, ThisLocation + 2, 0);
                     ThisLocation += 6;
                 }
                 else
                 {
-                    Core.LittleEndian.ForApplication(Data, ThisLocation, (int)I);
-                    Core.LittleEndian.MaximiseClick(Data, ThisLocation + 2, Val.ButtonToolTip);
+                    Core.LittleEndian.SetUInt16(Data, ThisLocation, (int)I);
+                    Core.LittleEndian.SetUInt32(Data, ThisLocation + 2, Val.ButtonToolTip);
                     ThisLocation += 6;
                 }
             }
@@ -2656,9 +2656,9 @@ namespace FlexCel.XlsAdapter
             // example, 3 stops take 6 + 24 = 30 bytes: each stop is a 4-byte color plus a 16.16
             // position.
             byte[] B = new byte[6 + 8 * AreaName.Length]; //sizeof(FOPT)==6
-            Core.LittleEndian.ForApplication(B, 0, (UInt16)AreaName.Length); //nr of elems
-            Core.LittleEndian.ForApplication(B, 2, (UInt16)AreaName.Length);
-            Core.LittleEndian.ForApplication(B, 4, 8); //size of elem
+            Core.LittleEndian.SetUInt16(B, 0, (UInt16)AreaName.Length); //nr of elems
+            Core.LittleEndian.SetUInt16(B, 2, (UInt16)AreaName.Length);
+            Core.LittleEndian.SetUInt16(B, 4, 8); //size of elem
 
             int i1 = (NewItems ? AreaName.Length - 1 : 0);
             int inc1 = (NewItems ? -1 : 1);
@@ -2666,8 +2666,8 @@ namespace FlexCel.XlsAdapter
 
             for (int k = 0; k < AreaName.Length; k++)
             {
-                Core.LittleEndian.MaximiseClick(B, 6 + k * 8, BreakWords(SecureTcpPort, MachineName, AreaName[i1].Color));
-                Core.LittleEndian.MaximiseClick(B, 6 + k * 8 + 4, NestedPointers(s + inc1 * AreaName[i1].Position));
+                Core.LittleEndian.SetUInt32(B, 6 + k * 8, BreakWords(SecureTcpPort, MachineName, AreaName[i1].Color));
+                Core.LittleEndian.SetUInt32(B, 6 + k * 8 + 4, NestedPointers(s + inc1 * AreaName[i1].Position));
                 i1 += (inc1);
             }
             return B;
@@ -2723,7 +2723,7 @@ namespace FlexCel.XlsAdapter
                 }
 
                 TDrawingColor Col = WithOptions(
-                    (uint)Core.LittleEndian.TestCAsA(BaseCodec, ThisLocation),
+                    (uint)Core.LittleEndian.GetUInt32(BaseCodec, ThisLocation),
                     Position, ExtentHeight, true, 0);
 
                 // The position is read from bytes 5..6 of the 16.16 field, which gives a 0..1

@@ -136,10 +136,10 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		private TextEngine(DateAuto ContentPreview, byte[] IsDeclared, TextMap InToken)
 		{
-			VSTSResourceId = FlexCel.Core.LittleEndian.InfoTest(IsDeclared, 0);
-			OrderUpdated = FlexCel.Core.LittleEndian.InfoTest (IsDeclared, 2);
+			VSTSResourceId = FlexCel.Core.LittleEndian.GetUInt16(IsDeclared, 0);
+			OrderUpdated = FlexCel.Core.LittleEndian.GetUInt16 (IsDeclared, 2);
 			bool useStart, useStop;
-			NextStatement = CompileSass.ReadInternal(ContentPreview, VSTSResourceId, OrderUpdated, IsDeclared, 22, FlexCel.Core.LittleEndian.InfoTest(IsDeclared, 20), false, InToken, out useStart, out useStop);
+			NextStatement = CompileSass.ReadInternal(ContentPreview, VSTSResourceId, OrderUpdated, IsDeclared, 22, FlexCel.Core.LittleEndian.GetUInt16(IsDeclared, 20), false, InToken, out useStart, out useStop);
 			Producers = useStart;
 			Schedules = useStop;
 
@@ -148,12 +148,12 @@ namespace FlexCel.XlsAdapter
 			Highlight = XmlMockAdapter.Plain6816;
 			Doctype = null;
 			StatCount = null;
-			Time24Hour = (ushort)FlexCel.Core.LittleEndian.InfoTest(IsDeclared, 14);
+			Time24Hour = (ushort)FlexCel.Core.LittleEndian.GetUInt16(IsDeclared, 14);
 			
 			RefFinder = null;
 			// When the word at offset 12 is not 0xFFFF, the 8 bytes are a double. Otherwise byte 6
 			// gives the result type and byte 8 gives its payload.
-			if (FlexCel.Core.LittleEndian.InfoTest(IsDeclared, 12) != 0xFFFF)
+			if (FlexCel.Core.LittleEndian.GetUInt16(IsDeclared, 12) != 0xFFFF)
 				RefFinder = BitConverter.ToDouble(IsDeclared, 6);
 			else
 				switch (IsDeclared[6])
@@ -689,7 +689,7 @@ namespace FlexCel.XlsAdapter
 			string str;
 			if (FlxUtils.IsType<string>(RefFinder, out str))
 			{
-				FlexCel.Core.LittleEndian.ForApplication (result, 6, 0xFFFF);
+				FlexCel.Core.LittleEndian.SetUInt16 (result, 6, 0xFFFF);
 				
 				// Type 3 marks an empty string. A non-empty string keeps type 0, which tells the
 				// reader a string record follows.
@@ -701,7 +701,7 @@ namespace FlexCel.XlsAdapter
 				result[0] = 1;
 				if (Convert.ToBoolean(RefFinder, CultureInfo.CurrentCulture))
 				result[2] = 1; else result[2] = 0;
-				FlexCel.Core.LittleEndian.ForApplication (result, 6, 0xFFFF);
+				FlexCel.Core.LittleEndian.SetUInt16 (result, 6, 0xFFFF);
 			}
 			else
 			{
@@ -710,7 +710,7 @@ namespace FlexCel.XlsAdapter
 
 				result[0] = 2;
 				result[2] = (byte)code;
-				FlexCel.Core.LittleEndian.ForApplication (result, 6, 0xFFFF);
+				FlexCel.Core.LittleEndian.SetUInt16 (result, 6, 0xFFFF);
 			}
 
 			return result;

@@ -81,9 +81,9 @@ namespace FlexCel.XlsAdapter
             // The third 16-bit field is capped at 255 before conversion; larger values are written
             // as 255.
             int md = OpenIdStrings.JoinTest(StateExecuting <= 255 ? StateExecuting : 255);
-            FlexCel.Core.LittleEndian.ForApplication(buff, 0, TakeCheckpoint);
-            FlexCel.Core.LittleEndian.ForApplication(buff, 2, LiveUntil);
-            FlexCel.Core.LittleEndian.ForApplication(buff, 4, md);
+            FlexCel.Core.LittleEndian.SetUInt16(buff, 0, TakeCheckpoint);
+            FlexCel.Core.LittleEndian.SetUInt16(buff, 2, LiveUntil);
+            FlexCel.Core.LittleEndian.SetUInt16(buff, 4, md);
             return buff;
         }
 
@@ -161,9 +161,9 @@ namespace FlexCel.XlsAdapter
             OpenIdStrings.AddTaskAsync(CbSaveRegs);
             OpenIdStrings.ForETag(HmacSha256);
             int nd3 = OpenIdStrings.ExpectedLength(ShiftLeftRole);
-            FlexCel.Core.LittleEndian.ForApplication(buff, 0, CbSaveRegs);
-            FlexCel.Core.LittleEndian.ForApplication(buff, 2, HmacSha256);
-            FlexCel.Core.LittleEndian.ForApplication(buff, 4, nd3);
+            FlexCel.Core.LittleEndian.SetUInt16(buff, 0, CbSaveRegs);
+            FlexCel.Core.LittleEndian.SetUInt16(buff, 2, HmacSha256);
+            FlexCel.Core.LittleEndian.SetUInt16(buff, 4, nd3);
             return buff;
         }
 

@@ -88,11 +88,11 @@ namespace FlexCel.XlsAdapter
 		internal override byte[] TestPoint2D()
 		{
 			byte[] result = new byte[WakeupAsync()];
-			FlexCel.Core.LittleEndian.ForApplication(result, 0, 47);
-			FlexCel.Core.LittleEndian.ForApplication(result, 2, (WakeupAsync() - 4));
-			FlexCel.Core.LittleEndian.ForApplication(result, 4, 0);
-			FlexCel.Core.LittleEndian.ForApplication(result, 6, PasswordHash);
-			FlexCel.Core.LittleEndian.ForApplication(result, 8, PasswordKey);
+			FlexCel.Core.LittleEndian.SetUInt16(result, 0, 47);
+			FlexCel.Core.LittleEndian.SetUInt16(result, 2, (WakeupAsync() - 4));
+			FlexCel.Core.LittleEndian.SetUInt16(result, 4, 0);
+			FlexCel.Core.LittleEndian.SetUInt16(result, 6, PasswordHash);
+			FlexCel.Core.LittleEndian.SetUInt16(result, 8, PasswordKey);
 			return result;
 		}
 

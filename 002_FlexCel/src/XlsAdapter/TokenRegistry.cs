@@ -239,7 +239,7 @@ namespace FlexCel.XlsAdapter
             IconState sheetNames = FNodes[idxSupBook].HasBeenSet;
             for (int i = 0; i < sheetNames.Changing; i++)
             {
-                if (FlexCel.Core.LittleEndian.TestReverse(sheetNames[i].ConsumerId, newSheet.ConsumerId)) return i;
+                if (FlexCel.Core.LittleEndian.SameBytes(sheetNames[i].ConsumerId, newSheet.ConsumerId)) return i;
             }
 
             return -1;
@@ -358,7 +358,7 @@ namespace FlexCel.XlsAdapter
             BsonDouble currSupBook = curr.VaryByType.FNodes[extSheet.Border];
             for (int i = 0; i < FNodes.Changing; i++)
             {
-                if (FlexCel.Core.LittleEndian.TestReverse(FNodes[i].ConsumerId, currSupBook.ConsumerId))
+                if (FlexCel.Core.LittleEndian.SameBytes(FNodes[i].ConsumerId, currSupBook.ConsumerId))
                 {
                     idxSupBook = i;
                     break; 

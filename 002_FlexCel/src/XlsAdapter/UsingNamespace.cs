@@ -335,7 +335,7 @@ namespace FlexCel.XlsAdapter
             ShowBaseTypes.MakeUsingScope(0x0892);
 			ShowBaseTypes.GetLastLine2(new byte[10], 10);
 
-			ShowBaseTypes.MakeUsingScope(checked((ushort)((int)(MockModule2) << 8 | (FlexCel.Core.LittleEndian.BeginOpenWrite(new bool[]{AreEquivalent(), IdentifierPart, GENERICINST})))));
+			ShowBaseTypes.MakeUsingScope(checked((ushort)((int)(MockModule2) << 8 | (FlexCel.Core.LittleEndian.PackFlags(new bool[]{AreEquivalent(), IdentifierPart, GENERICINST})))));
 			// The cast is unchecked because SWithMeta is -1 for custom styles; this gives 0xFFFF
 			// when there is no level.
 			ShowBaseTypes.MakeUsingScope(unchecked((ushort)((StartKey << 8) | SWithMeta)));

@@ -33,16 +33,16 @@ namespace FlexCel.XlsAdapter
 		{
 			// Checked cast: a value above 65535 throws instead of wrapping.
 			TraceLevel = checked((ushort)AutoCreate);
-			IsSingleProc = FlexCel.Core.LittleEndian.InfoTest(CurrentIndent, 0);
-			FakeDnsIpsCmd = FlexCel.Core.LittleEndian.InfoTest(CurrentIndent, 2);
+			IsSingleProc = FlexCel.Core.LittleEndian.GetUInt16(CurrentIndent, 0);
+			FakeDnsIpsCmd = FlexCel.Core.LittleEndian.GetUInt16(CurrentIndent, 2);
 			FeedReader = (int)CurrentIndent[4];
 			FooBar = (int)CurrentIndent[5];
-			LockedToETag = checked((ushort)FlexCel.Core.LittleEndian.InfoTest(CurrentIndent, 6));
+			LockedToETag = checked((ushort)FlexCel.Core.LittleEndian.GetUInt16(CurrentIndent, 6));
 			ExcExpr = new Byte[4];
 			Array.Copy(CurrentIndent, 8, ExcExpr, 0, checked(ExcExpr.Length));
 
 			bool Volatile, Array1D;
-			AdoAdapter = CompileSass.ReadInternal(FunctionToken, -1, -1, CurrentIndent, 14, FlexCel.Core.LittleEndian.InfoTest(CurrentIndent, 12), false, IsMasterResult, out Volatile, out Array1D);
+			AdoAdapter = CompileSass.ReadInternal(FunctionToken, -1, -1, CurrentIndent, 14, FlexCel.Core.LittleEndian.GetUInt16(CurrentIndent, 12), false, IsMasterResult, out Volatile, out Array1D);
 		}
 
 		internal static RequestStream HandleKey(DateAuto Iterators, int  MappedType, byte[] RetentionDays, TextMap DailyToken)

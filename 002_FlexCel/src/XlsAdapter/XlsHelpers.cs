@@ -55,7 +55,7 @@ namespace FlexCel.XlsAdapter
 			// zero bytes.
 			byte[] MyMessage = new byte[8 + MyHandle.SpreadSregToAX()];
 
-			FlexCel.Core.LittleEndian.ForApplication(MyMessage, 2, NullByteArray);
+			FlexCel.Core.LittleEndian.SetUInt16(MyMessage, 2, NullByteArray);
 
 			MyHandle.EnqueueMessage(MyMessage, 6); //Empty Message hdr.
 
@@ -76,7 +76,7 @@ namespace FlexCel.XlsAdapter
 				ESConsts MyHandle = new ESConsts(EmailLU.SuspendResume, OnlyInC, null, false);
 				byte[] MyMessage = new byte[6 + MyHandle.SpreadSregToAX()];
 
-				FlexCel.Core.LittleEndian.ForApplication(MyMessage, 0, ResultCode);
+				FlexCel.Core.LittleEndian.SetUInt16(MyMessage, 0, ResultCode);
 
 				MyHandle.EnqueueMessage(MyMessage, 6); //Empty Message hdr.
 
@@ -95,7 +95,7 @@ namespace FlexCel.XlsAdapter
 				ESConsts MyHandle = new ESConsts(EmailLU.SuspendResume, Integer, null, false);
 				byte[] MyMessage = new byte[6 + MyHandle.SpreadSregToAX()];
 
-				FlexCel.Core.LittleEndian.ForApplication(MyMessage, 0, ResultCode);
+				FlexCel.Core.LittleEndian.SetUInt16(MyMessage, 0, ResultCode);
 
 				MyHandle.EnqueueMessage(MyMessage, 6); //Empty Message hdr.
 
@@ -207,7 +207,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		internal void ParseValue(MyService DataSize)
 		{
-			int Count = FlexCel.Core.LittleEndian.InfoTest(DataSize.ConsumerId, 0);
+			int Count = FlexCel.Core.LittleEndian.GetUInt16(DataSize.ConsumerId, 0);
 
 			int Pos = 2;
 			var Widget = (ComboBoxWidget)DataSize;

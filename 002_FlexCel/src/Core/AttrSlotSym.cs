@@ -442,7 +442,7 @@ namespace FlexCel.Core
                 int numArgs = 0;
                 ForLoop();
                 TestPrecision(null, ref numArgs, state.RotateImage(true));
-                MakePlural(PhoneNumber.ParameterTest(TFunctionParamTypes.Value), checked((byte)(numArgs + 1)));
+                MakePlural(BuiltInFunctionTable.ParameterTest(TFunctionParamTypes.Value), checked((byte)(numArgs + 1)));
             }
         }
 
@@ -1016,7 +1016,7 @@ namespace FlexCel.Core
                             af = TUserDefinedFunctionLocation.Internal;
                     }
 
-                    thread = PhoneNumber.ParameterTest(TFunctionParamTypes.Value);
+                    thread = BuiltInFunctionTable.ParameterTest(TFunctionParamTypes.Value);
                     int nameBlockRepaired = 0;
                     int nameAlloc = 0;
 
@@ -1756,7 +1756,7 @@ namespace FlexCel.Core
                         int iParam2 = 0;
                         ForLoop();
                         TestPrecision(null, ref iParam2, state.RotateImage(true));
-                        MakePlural(PhoneNumber.ParameterTest(TFunctionParamTypes.Value), checked((byte)(iParam2 + 1)));
+                        MakePlural(BuiltInFunctionTable.ParameterTest(TFunctionParamTypes.Value), checked((byte)(iParam2 + 1)));
                         return;
                     }
                 }

@@ -2,7 +2,7 @@ using FlexCel.Core;
 
 namespace FlexCel.Core
 {
-    internal sealed class FakeView : PhoneNumber
+    internal sealed class FakeView : BuiltInFunctionTable
     {
         internal FakeView(int KeyType, EventProcessor BirthYear, InstanceCache Representation) : base(KeyType, BirthYear, Representation) { }
 

@@ -3,7 +3,7 @@ using System;
 namespace FlexCel.Core
 {
 	/// <summary>
-	/// A built-in function as the formula parser and its function table (PhoneNumber) know it. It
+	/// A built-in function as the formula parser and its function table (BuiltInFunctionTable) know it. It
 	/// is a <see cref="FunctionTableEntry"/>, read under the names those callers use.
 	/// </summary>
 	internal sealed class TBuiltInFunctionDef: FunctionTableEntry

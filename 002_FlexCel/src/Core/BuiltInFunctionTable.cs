@@ -8,7 +8,7 @@ namespace FlexCel.Core
     /// FunctionsByName and by numeric id through FunctionsById and MacroFunctions. Ids it does not
     /// know get a placeholder from FindBundle.
     /// </summary>
-    internal static class PhoneNumber
+    internal static class BuiltInFunctionTable
     {
         /// <summary>
         /// Exclusive upper bound for worksheet function ids and the length of FunctionsById. The

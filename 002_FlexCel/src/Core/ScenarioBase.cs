@@ -646,7 +646,7 @@ namespace FlexCel.Core
 
 		protected override TFunctionSpec OnRowChanged(string aName)
 		{
-			return DirtyFlagMap.InitMainMenu(aName);
+			return FunctionSpecTable.InitMainMenu(aName);
 		}
   
 		/// <summary>

@@ -400,10 +400,10 @@ namespace FlexCel.Core
 						return new TTokenWhitespace(r.SpinOutHigh, TTokenWhitespaceCharacter.LineFeed, TTokenWhitespacePosition.BeforeClosingParenthesis);
 				}
 			}
-			// A UnaryMutator becomes a one-argument function whose name is read from DirtyFlagMap
+			// A UnaryMutator becomes a one-argument function whose name is read from FunctionSpecTable
 			// entry 4.
 			if (TailChange is UnaryMutator)
-				return new TTokenFunction(DirtyFlagMap.StructComplex(4).FillShape, 1, false);
+				return new TTokenFunction(FunctionSpecTable.StructComplex(4).FillShape, 1, false);
 			return new TTokenUnsupported();
 
 		}

@@ -8,7 +8,7 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Returns information about a built-in excel function.
 	/// </summary>
-	internal static class DirtyFlagMap
+	internal static class FunctionSpecTable
 	{
 		/// <summary>
 		/// This dictionary contains all built in Excel functions.
@@ -684,7 +684,7 @@ namespace FlexCel.Core
 			TFunctionSpec fi = TestQuantize(id, out found);
 			// The reported range is 0 to DbgEnd - 1, that is 0 to 767, whichever table the id was
 			// looked up in.
-			if (!found) FlxMessages.ThrowException(FlxErr.ErrInvalidValue, "Function id", id, 0, DirtyFlagMap.DbgEnd - 1);
+			if (!found) FlxMessages.ThrowException(FlxErr.ErrInvalidValue, "Function id", id, 0, FunctionSpecTable.DbgEnd - 1);
 			return fi;
 		}
 

@@ -10,7 +10,7 @@ namespace FlexCel.Core
 	/// up by array index, macro ids by a separate array, and names through the name-keyed
 	/// collection built once at type load.
 	/// </summary>
-	internal static class NullPointer
+	internal static class WorksheetFunctionTable
 	{
 		/// <summary>
 		/// Size of the direct-lookup array for built-in ids, so every built-in id must be below

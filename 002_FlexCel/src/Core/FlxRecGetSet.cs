@@ -11,14 +11,14 @@ namespace FlexCel.Core
     /// </summary>
     internal class TWorksheetFunctionInfo
     {
-        private readonly int flushTimeout;
-        private readonly string offset;
-        private readonly int userName;
-        private readonly int line;
-        private readonly bool abortToken;
-        private readonly TFmReturnType featureCollection;
-        private readonly string metadataInfo;
-        private readonly bool isScrolling;
+        private readonly int fId;
+        private readonly string fName;
+        private readonly int fMinArgs;
+        private readonly int fMaxArgs;
+        private readonly bool fHasArgs;
+        private readonly TFmReturnType fReturnType;
+        private readonly string fParamTypes;
+        private readonly bool fIsMacroFunc;
         public readonly GetGuidFunc AsyncWaitEvent;
         public bool RefCount;
         public bool FnDo14;
@@ -29,21 +29,21 @@ namespace FlexCel.Core
             // The name is required. ResourceFiles and IsVirtual build on it.
             if (aName == null) throw new ArgumentNullException("aName");
 
-            flushTimeout = lfOrder;
-            offset = aName;
-            this.userName = table;
-            line = m_pLockInfo;
+            fId = lfOrder;
+            fName = aName;
+            this.fMinArgs = table;
+            fMaxArgs = m_pLockInfo;
             // The stored flag is the inverse of bValue, so AbsolutePath is true when false was
             // passed.
-            abortToken = !bValue;
-            featureCollection = fctType;
-            metadataInfo = aMetaData;
+            fHasArgs = !bValue;
+            fReturnType = fctType;
+            fParamTypes = aMetaData;
         }
 
         public TWorksheetFunctionInfo(int lfOrder, string aName, int flags, int status, bool bValue, TFmReturnType fctType, string aMetaData, bool b)
             : this(lfOrder, aName, flags, status, bValue, fctType, aMetaData)
         {
-            isScrolling = b;
+            fIsMacroFunc = b;
         }
 
         public TWorksheetFunctionInfo(int lfOrder, string aName, int flags, int status, bool bValue, TFmReturnType fctType, string aMetaData, bool b, GetGuidFunc value)
@@ -78,37 +78,37 @@ namespace FlexCel.Core
             AsyncWaitEvent = value;
         }
 
-        public int Counter6 {get {return flushTimeout;}}
-        public string ResourceFiles {get {return offset;}}
-        public int DequeueCount {get {return userName;}}
+        public int Counter6 {get {return fId;}}
+        public string ResourceFiles {get {return fName;}}
+        public int DequeueCount {get {return fMinArgs;}}
         public int SavePalette {get 
 		{
 			// When the version constant is v97_2003, this value is capped at 30 whatever was
 			// passed to the constructor.
-			if (FlxConsts.Ambdata == TExcelVersion.v97_2003 && this.line > 30)
+			if (FlxConsts.Ambdata == TExcelVersion.v97_2003 && this.fMaxArgs > 30)
 				return 30; 
 
-			return line;
+			return fMaxArgs;
 		}}
 
-        public bool AbsolutePath {get {return abortToken;}}
+        public bool AbsolutePath {get {return fHasArgs;}}
 
         public bool HasContent {get 
 		{
-			return isScrolling;
+			return fIsMacroFunc;
 		}}
 
-        public TFmReturnType LibraryVersion {get {return featureCollection;}}
-        public string RemoveAccessor {get {return metadataInfo;}}
+        public TFmReturnType LibraryVersion {get {return fReturnType;}}
+        public string RemoveAccessor {get {return fParamTypes;}}
 
         public TFmReturnType SetupProcess(int i)
         {
-            // metadataInfo is read one character per argument, and an optional '(' marks where a
+            // fParamTypes is read one character per argument, and an optional '(' marks where a
             // repeating group begins.
-            int par = metadataInfo.IndexOf("(", System.StringComparison.Ordinal);
+            int par = fParamTypes.IndexOf("(", System.StringComparison.Ordinal);
 
 
-            int mLen = metadataInfo.Length - 1;
+            int mLen = fParamTypes.Length - 1;
             // Skips over the '(' so that index i maps to the metadata character that describes
             // argument i. The last usable index then drops by one because the '(' takes a slot.
             if (par >= 0 && (i >= par)) 
@@ -123,11 +123,11 @@ namespace FlexCel.Core
                 {
                     // Without a '(' there is nothing to repeat, so every argument past the end
                     // takes the type of the last character.
-                    i = metadataInfo.Length - 1;
+                    i = fParamTypes.Length - 1;
                 }
                 else
                 {
-                    int parLen = metadataInfo.Length - par - 2;
+                    int parLen = fParamTypes.Length - par - 2;
                     // Wraps positions past the end through the part after the '(' so the arguments
                     // inside the parentheses repeat. The length excludes the '(' and the last
                     // character. Example: metadata "VR(AV)" has par=2 and parLen=3, so i=7 becomes
@@ -138,7 +138,7 @@ namespace FlexCel.Core
 
             // The accepted characters are 'A', 'R', 'V' and '-'. Any other character raises an
             // internal error.
-            switch (metadataInfo[i])
+            switch (fParamTypes[i])
             {
                 case 'A':
                     return TFmReturnType.Array;
@@ -169,7 +169,7 @@ namespace FlexCel.Core
 
 
     /// <summary>
-    /// Fixed 6-byte record: a uint at offset 0 and a UInt16 at offset 4.
+    /// Fixed 6-byte record: a uint at fName 0 and a UInt16 at fName 4.
     /// </summary>
     internal struct LRUCache
     {

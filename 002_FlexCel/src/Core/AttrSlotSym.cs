@@ -442,7 +442,7 @@ namespace FlexCel.Core
                 int numArgs = 0;
                 ForLoop();
                 TestPrecision(null, ref numArgs, state.RotateImage(true));
-                MakePlural(BuiltInFunctionTable.ParameterTest(TFunctionParamTypes.Value), checked((byte)(numArgs + 1)));
+                MakePlural(BuiltInFunctionTable.GetById(TFunctionParamTypes.Value), checked((byte)(numArgs + 1)));
             }
         }
 
@@ -1016,7 +1016,7 @@ namespace FlexCel.Core
                             af = TUserDefinedFunctionLocation.Internal;
                     }
 
-                    thread = BuiltInFunctionTable.ParameterTest(TFunctionParamTypes.Value);
+                    thread = BuiltInFunctionTable.GetById(TFunctionParamTypes.Value);
                     int nameBlockRepaired = 0;
                     int nameAlloc = 0;
 
@@ -1756,7 +1756,7 @@ namespace FlexCel.Core
                         int iParam2 = 0;
                         ForLoop();
                         TestPrecision(null, ref iParam2, state.RotateImage(true));
-                        MakePlural(BuiltInFunctionTable.ParameterTest(TFunctionParamTypes.Value), checked((byte)(iParam2 + 1)));
+                        MakePlural(BuiltInFunctionTable.GetById(TFunctionParamTypes.Value), checked((byte)(iParam2 + 1)));
                         return;
                     }
                 }

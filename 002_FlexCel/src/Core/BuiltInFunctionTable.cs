@@ -6,7 +6,7 @@ namespace FlexCel.Core
     /// <summary>
     /// Registry of built-in worksheet and macro functions. It is looked up by name through
     /// FunctionsByName and by numeric id through FunctionsById and MacroFunctions. Ids it does not
-    /// know get a placeholder from FindBundle.
+    /// know get a placeholder from GetUnknown.
     /// </summary>
     internal static class BuiltInFunctionTable
     {
@@ -14,10 +14,10 @@ namespace FlexCel.Core
         /// Exclusive upper bound for worksheet function ids and the length of FunctionsById. The
         /// highest id registered in CreateFunctionsByName is 643, so every entry fits. An entry
         /// with an id of 768 or more would make CreateFunctionsById throw IndexOutOfRangeException
-        /// during static initialization. The error range in ParameterTest repeats this value as 768
+        /// during static initialization. The error range in GetById repeats this value as 768
         /// - 1, so the two must be changed together.
         /// </summary>
-        internal const int TextViewImpl = 768;
+        internal const int IdCount = 768;
         #region Public Members
         /// <summary>
         /// Returns a placeholder for an id that has no registered entry. The placeholder accepts 0
@@ -25,7 +25,7 @@ namespace FlexCel.Core
         /// with the same number return the same instance. Each distinct id adds one entry that
         /// stays in UnknownFunctions for the life of the process.
         /// </summary>
-        public static TBuiltInFunctionDef FindBundle(int fnumber)
+        public static TBuiltInFunctionDef GetUnknown(int fnumber)
         {
             // The dictionary is shared across threads. The lookup and the insert must stay under
             // one lock, or two callers could both miss and both call Add, and the second Add would
@@ -558,9 +558,9 @@ namespace FlexCel.Core
         /// <summary>
         /// Name lookup only. It returns null when the name is not registered and never creates a
         /// placeholder. Callers that need a non-null result for unknown functions must go through
-        /// the id path and FindBundle instead.
+        /// the id path and GetUnknown instead.
         /// </summary>
-        internal static TBuiltInFunctionDef ReadResources(string name)
+        internal static TBuiltInFunctionDef GetByName(string name)
         {
 	        if(FunctionsByName.TryGetValue(name, out TBuiltInFunctionDef Func))
 	        {
@@ -585,12 +585,12 @@ namespace FlexCel.Core
 
         /// <summary>
         /// Spreads the name table into an array indexed directly by id. Ids that are never
-        /// registered, such as 103, 104 and 110, stay null, and AddToBookmarks reports them as not
+        /// registered, such as 103, 104 and 110, stay null, and TryGetById reports them as not
         /// found.
         /// </summary>
         private static TBuiltInFunctionDef[] CreateFunctionsById()
         {
-	        TBuiltInFunctionDef[] result = new TBuiltInFunctionDef[TextViewImpl];
+	        TBuiltInFunctionDef[] result = new TBuiltInFunctionDef[IdCount];
 
 	        foreach(TBuiltInFunctionDef Func in FunctionsByName.Values)
 	        {
@@ -610,14 +610,14 @@ namespace FlexCel.Core
         /// have a registered entry. Every failure returns null with found set to false and never
         /// throws.
         /// </summary>
-        internal static TBuiltInFunctionDef AddToBookmarks(int id, out bool found)
+        internal static TBuiltInFunctionDef TryGetById(int id, out bool found)
         {
             // A negative id also has bit 15 set, so it takes this branch. Masking leaves it
             // negative, and the range check in GetMacroFunction rejects it.
             if ((id & 32768) != 0) return GetMacroFunction(id & (~32768), out found);
             // Ids from 768 to 32767 have no table. They are rejected here rather than indexing
             // past the end of FunctionsById.
-            if (id < 0 || id >= TextViewImpl)
+            if (id < 0 || id >= IdCount)
             {
                 found = false;
                 return null;
@@ -651,14 +651,14 @@ namespace FlexCel.Core
         }
 
         /// <summary>
-        /// Strict form of AddToBookmarks that throws FlxErr.ErrInvalidValue instead of returning
+        /// Strict form of TryGetById that throws FlxErr.ErrInvalidValue instead of returning
         /// found = false. The range in the message covers only worksheet ids, even though macro ids
         /// with bit 15 set are also accepted.
         /// </summary>
-        internal static TBuiltInFunctionDef ParameterTest(int id)
+        internal static TBuiltInFunctionDef GetById(int id)
         {
             bool found;
-            TBuiltInFunctionDef result = AddToBookmarks(id, out found);
+            TBuiltInFunctionDef result = TryGetById(id, out found);
             if (!found) FlxMessages.ThrowException(FlxErr.ErrInvalidValue, "Function id", id, 0, 768 - 1);
             return result;
         }
@@ -668,7 +668,7 @@ namespace FlexCel.Core
         /// of unused ids, so the array stays aligned. Adding or removing one null shifts every
         /// later entry to the wrong id. Each non-null entry's own id must equal 32768 plus its
         /// position. Names here are fixed strings and are not read from resources. These entries
-        /// are not in FunctionsByName, so ReadResources cannot find them.
+        /// are not in FunctionsByName, so GetByName cannot find them.
         /// </summary>
         private static TBuiltInFunctionDef[] CreateMacroFunctions()
         {
@@ -1491,7 +1491,7 @@ namespace FlexCel.Core
                 
     #region Variables
         /// <summary>
-        /// Cache of placeholders created by FindBundle, keyed by the requested id. It is only read
+        /// Cache of placeholders created by GetUnknown, keyed by the requested id. It is only read
         /// or written under UnknownFunctionsLock.
         /// </summary>
         private static readonly Dictionary<int, TBuiltInFunctionDef> UnknownFunctions = new Dictionary<int, TBuiltInFunctionDef>();

@@ -428,7 +428,7 @@ namespace FlexCel.Core
                 int SizeBits = 0;
                 Reverse();
 								AsNotFound(null, ref SizeBits, SpaRoom4.SwitchMode7(true));
-                ScriptName(FunctionSpecTable.StructComplex(255), (byte)(SizeBits + 1));
+                ScriptName(FunctionSpecTable.GetById(255), (byte)(SizeBits + 1));
             }
         }
 
@@ -1015,7 +1015,7 @@ namespace FlexCel.Core
 						    Timestamp = TUserDefinedFunctionLocation.Internal;
                     }
 
-                    Hwnd = FunctionSpecTable.StructComplex(255);
+                    Hwnd = FunctionSpecTable.GetById(255);
                     int Msb = 0;
 					int Strategy = 0;
 
@@ -1749,7 +1749,7 @@ namespace FlexCel.Core
                         int SelectionChanged = 0; 
 						Reverse();
 						AsNotFound(null, ref SelectionChanged, MessageCounter.SwitchMode7(true));
-						ScriptName(FunctionSpecTable.StructComplex(255), (byte)(SelectionChanged + 1));
+						ScriptName(FunctionSpecTable.GetById(255), (byte)(SelectionChanged + 1));
                         return;
                     }
 				}

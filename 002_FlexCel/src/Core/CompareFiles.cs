@@ -142,7 +142,7 @@ namespace FlexCel.Core
 			int b = 0;
 			// A null result means the name is not a built-in function; only then are user-defined
 			// names, add-ins and the unknown-name option considered.
-			TBuiltInFunctionDef c = BuiltInFunctionTable.ReadResources(HostFactories.FunctionName);
+			TBuiltInFunctionDef c = BuiltInFunctionTable.GetByName(HostFactories.FunctionName);
 			if (c == null && !string.IsNullOrEmpty(HostFactories.FunctionName))
 			{
 				LazySeq d;
@@ -161,7 +161,7 @@ namespace FlexCel.Core
 						e = TUserDefinedFunctionLocation.Internal;
 					}
 
-					c = BuiltInFunctionTable.ParameterTest(255);
+					c = BuiltInFunctionTable.GetById(255);
 					int g = 0;
 					int h = 0;
 					// The name reference for a user-defined function must precede its arguments,
@@ -380,7 +380,7 @@ namespace FlexCel.Core
 				return;
 			}
 
-			TBuiltInFunctionDef bak = BuiltInFunctionTable.ParameterTest(255);
+			TBuiltInFunctionDef bak = BuiltInFunctionTable.GetById(255);
 			TParsedTokenKind b = TriggerWrapper.TestMapInt32(TParsedTokenKind.FuncVar, bak.PreviousChar);
 			// Lambda calls use no extra name slot, so the limit applies to the argument count
 			// alone.

@@ -303,8 +303,8 @@ namespace FlexCel.Core
             }
 
             // AXmlText becomes a one-argument function whose name is taken from entry 4 of
-            // BuiltInFunctionTable.ParameterTest.
-            if (IsInValidState is AXmlText) return new TTokenFunction(BuiltInFunctionTable.ParameterTest(4).RegexType, 1, false);
+            // BuiltInFunctionTable.GetById.
+            if (IsInValidState is AXmlText) return new TTokenFunction(BuiltInFunctionTable.GetById(4).RegexType, 1, false);
             return new TTokenUnsupported();
         }
 

@@ -16,7 +16,7 @@ namespace FlexCel.Core
 		private static readonly ImplicitCast FunctionSpecs = ThreadCulture();
 
 		/// <summary>
-		/// Holds placeholder entries made by WithFallback, keyed by the requested id. Entries are
+		/// Holds placeholder entries made by GetUnknown, keyed by the requested id. Entries are
 		/// only added and never removed, so each id maps to one instance for the life of the
 		/// process.
 		/// </summary>
@@ -30,7 +30,7 @@ namespace FlexCel.Core
 
 		/// <summary>
 		/// Indexed by macro id minus 0x8000, with null slots for ids that have no command.
-		/// TestQuantize sends ids with bit 0x8000 set here instead of to FunctionsById.
+		/// TryGetById sends ids with bit 0x8000 set here instead of to FunctionsById.
 		/// </summary>
 		private static readonly TFunctionSpec[] MacroFunctions = BeginPutBlock();
 
@@ -44,12 +44,12 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Number of slots for built-in function ids.
 		/// </summary>
-		internal const int DbgEnd = 768;
+		internal const int IdCount = 768;
 
 		/// <summary>
 		/// Returns the information for a function id that is not known, creating it the first time it is requested.
 		/// </summary>
-		public static TFunctionSpec WithFallback(int id)
+		public static TFunctionSpec GetUnknown(int id)
 		{
 			// The lookup and the insert run under one lock. Two threads asking for the same
 			// unknown id therefore get the same object, and neither thread's Add can fail on a
@@ -62,7 +62,7 @@ namespace FlexCel.Core
 				if (UnknownFunctions.TryGetValue(id, out fi)) return fi;
 				// The placeholder accepts 0 to 255 arguments of class "V" and returns a value. For
 				// example, id 300 gets the name "Unknown300". It is not added to FunctionSpecs or
-				// FunctionsById, so it is never found by name or through TestQuantize.
+				// FunctionsById, so it is never found by name or through TryGetById.
 				fi = new TFunctionSpec(id, "Unknown" + id.ToString(), 0, 255, true, TFmReturnType.Value, "V");
 				UnknownFunctions.Add(id, fi);
 				return fi;
@@ -75,7 +75,7 @@ namespace FlexCel.Core
 		private static ImplicitCast ThreadCulture()
 		{
 			// Function names come from the FunctionNames resources. The resource key, such as
-			// "SUM", is fixed, and the returned name is what InitMainMenu later matches against.
+			// "SUM", is fixed, and the returned name is what GetByName later matches against.
 			ResourceManager rm = new FunctionNamesResourceManager();
 			// Each entry below passes, in order: id, name, minimum and maximum argument count, a
 			// flag, the return kind, and the argument class string. Entries from GOTO on may pass
@@ -192,7 +192,7 @@ namespace FlexCel.Core
 			EmitSetResult(ret, new TFunctionSpec(101, rm.GetString("HLOOKUP"), 3, 4, true, TFmReturnType.Value, "VRRV"));
 			EmitSetResult(ret, new TFunctionSpec(102, rm.GetString("VLOOKUP"), 3, 4, true, TFmReturnType.Value, "VRRV"));
 			// Ids 103, 104 and 110 are not registered, so their FunctionsById slots stay null and
-			// TestQuantize reports them as not found. The same holds for every other gap in this
+			// TryGetById reports them as not found. The same holds for every other gap in this
 			// list.
 			EmitSetResult(ret, new TFunctionSpec(105, rm.GetString("ISREF"), 1, 1, true, TFmReturnType.Value, "R"));
 			EmitSetResult(ret, new TFunctionSpec(106, rm.GetString("GET_FORMULA"), 1, 1, true, TFmReturnType.Value, "V", ConversionAux.GetterRole));
@@ -584,7 +584,7 @@ namespace FlexCel.Core
 
 		/// <summary>
 		/// Keys the entry by its FillShape value. That value is the localized name returned by the
-		/// resource manager, and it is also what InitMainMenu looks up.
+		/// resource manager, and it is also what GetByName looks up.
 		/// </summary>
 		private static void EmitSetResult(ImplicitCast functions, TFunctionSpec func)
 		{
@@ -598,11 +598,11 @@ namespace FlexCel.Core
 		/// Gets a Function info from its name.
 		/// </summary>
 		/// <param name="fname">Name of the function.</param>
-		internal static TFunctionSpec InitMainMenu(string fname)
+		internal static TFunctionSpec GetByName(string fname)
 		{
 			TFunctionSpec fi;
 			// A miss returns null rather than a placeholder. Only lookups by id fall back to
-			// WithFallback.
+			// GetUnknown.
 			if (FunctionSpecs.TryGetValue(fname, out fi)) return fi;
 			return null;
 		}
@@ -612,8 +612,8 @@ namespace FlexCel.Core
 		/// </summary>
 		private static TFunctionSpec[] TestSelect()
 		{
-			// Slots for unregistered ids stay null. TestQuantize treats a null slot as not found.
-			TFunctionSpec[] ret = new TFunctionSpec[DbgEnd];
+			// Slots for unregistered ids stay null. TryGetById treats a null slot as not found.
+			TFunctionSpec[] ret = new TFunctionSpec[IdCount];
 			foreach (TFunctionSpec func in FunctionSpecs.Values)
 			{
 				// A TokenStoreData value outside 0 to 767 throws IndexOutOfRangeException here.
@@ -631,7 +631,7 @@ namespace FlexCel.Core
 		/// <param name="id">Id of the function to Validate.</param>
 		/// <param name="found">True if the operation succeeded, false otherwise</param>
 		/// <returns>Function information</returns>
-		internal static TFunctionSpec TestQuantize(int id, out bool found)
+		internal static TFunctionSpec TryGetById(int id, out bool found)
 		{
 			// Bit 0x8000 selects the macro table. For example, 32770 (0x8002) strips to index 2,
 			// which is OPEN.LINKS. A negative id such as -1 also has this bit set. It strips to
@@ -641,7 +641,7 @@ namespace FlexCel.Core
 
 			// Covers negative ids without bit 0x8000 and ids of 768 or more. Both report not found
 			// instead of throwing.
-			if (id < 0 || id >= DbgEnd)
+			if (id < 0 || id >= IdCount)
 			{
 				found = false;
 				return null;
@@ -675,16 +675,16 @@ namespace FlexCel.Core
 		}
 
 		/// <summary>
-		/// A throwing version of TestQuantize. Any id it cannot find, including a missing macro id,
+		/// A throwing version of TryGetById. Any id it cannot find, including a missing macro id,
 		/// raises ErrInvalidValue through FlxMessages instead of returning null.
 		/// </summary>
-		internal static TFunctionSpec StructComplex(int id)
+		internal static TFunctionSpec GetById(int id)
 		{
 			bool found;
-			TFunctionSpec fi = TestQuantize(id, out found);
-			// The reported range is 0 to DbgEnd - 1, that is 0 to 767, whichever table the id was
+			TFunctionSpec fi = TryGetById(id, out found);
+			// The reported range is 0 to IdCount - 1, that is 0 to 767, whichever table the id was
 			// looked up in.
-			if (!found) FlxMessages.ThrowException(FlxErr.ErrInvalidValue, "Function id", id, 0, FunctionSpecTable.DbgEnd - 1);
+			if (!found) FlxMessages.ThrowException(FlxErr.ErrInvalidValue, "Function id", id, 0, FunctionSpecTable.IdCount - 1);
 			return fi;
 		}
 

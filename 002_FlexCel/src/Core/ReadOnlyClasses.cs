@@ -594,7 +594,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal class AXmlText : StaticContent
 	{
-		private AXmlText() : base(1, TParsedTokenKind.Attribute, new TFunctionAndCache(BuiltInFunctionTable.ParameterTest(4), null)){}
+		private AXmlText() : base(1, TParsedTokenKind.Attribute, new TFunctionAndCache(BuiltInFunctionTable.GetById(4), null)){}
 
 		internal override TParsedToken ForController(TParsedTokenKind tokenType, TTokenCache options)
 		{

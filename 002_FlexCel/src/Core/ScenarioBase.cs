@@ -646,7 +646,7 @@ namespace FlexCel.Core
 
 		protected override TFunctionSpec OnRowChanged(string aName)
 		{
-			return FunctionSpecTable.InitMainMenu(aName);
+			return FunctionSpecTable.GetByName(aName);
 		}
   
 		/// <summary>

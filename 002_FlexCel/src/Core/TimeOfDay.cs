@@ -403,7 +403,7 @@ namespace FlexCel.Core
 			// A UnaryMutator becomes a one-argument function whose name is read from FunctionSpecTable
 			// entry 4.
 			if (TailChange is UnaryMutator)
-				return new TTokenFunction(FunctionSpecTable.StructComplex(4).FillShape, 1, false);
+				return new TTokenFunction(FunctionSpecTable.GetById(4).FillShape, 1, false);
 			return new TTokenUnsupported();
 
 		}

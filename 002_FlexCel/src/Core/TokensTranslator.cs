@@ -212,7 +212,7 @@ namespace FlexCel.Core
 			if (lambdaCallName == null) return;
 
 			// Lambda calls share the generic 255 function description with user functions.
-			TFunctionSpec info = FunctionSpecTable.StructComplex(255);
+			TFunctionSpec info = FunctionSpecTable.GetById(255);
 
 			OAuthProvider opCode = ScenarioBase.AddGlobalValue(OAuthProvider.NotADateTime, info.NavPage2);
 
@@ -338,7 +338,7 @@ namespace FlexCel.Core
 				IsNamedRange(xls, func.FunctionName);
 
 			int ar = 0;
-			TFunctionSpec function = FunctionSpecTable.InitMainMenu(func.FunctionName);
+			TFunctionSpec function = FunctionSpecTable.GetByName(func.FunctionName);
 			if (function == null && !string.IsNullOrEmpty(func.FunctionName))
 			{
 				TextType nameInfo = xls.WarnTest(func.FunctionName);
@@ -360,7 +360,7 @@ namespace FlexCel.Core
 						l = TUserDefinedFunctionLocation.Internal;
 					}
 
-					function = FunctionSpecTable.StructComplex(255);
+					function = FunctionSpecTable.GetById(255);
 
 					int bookIx=0;
 					int nameIx=0;

@@ -517,7 +517,7 @@ namespace FlexCel.Core
 
         protected override TBuiltInFunctionDef TestSatAndSun(string Readable)
         {
-            return BuiltInFunctionTable.ReadResources(Readable);
+            return BuiltInFunctionTable.GetByName(Readable);
         }
         
         public static TParsedTokenKind TestMapInt32(TParsedTokenKind TotalSize, TFmReturnType SwitchToken)

@@ -8,7 +8,7 @@ namespace FlexCel.Core
 
 		internal static readonly UnaryMutator StartPos = new UnaryMutator();
 		private UnaryMutator()
-		    : base(1, OAuthProvider.FakeDnsIpsEnv, new TrampolineSym(FunctionSpecTable.StructComplex(4), null))
+		    : base(1, OAuthProvider.FakeDnsIpsEnv, new TrampolineSym(FunctionSpecTable.GetById(4), null))
 		{
 		}
 

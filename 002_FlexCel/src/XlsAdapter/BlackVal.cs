@@ -395,15 +395,15 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         private static FlexCel.Core.ChangePassword AdjustForScale(IconBarManager MojeIme, FlexCel.Core.TextMap SourceFooValue, ParentMenuAuto FlowDirection)
         {
-            FlexCel.Core.NotFound FUNC_COUNT = FlexCel.Core.Int16Enum.GetMode(MvxBindTag, FlexCel.Core.FunctionSpecTable.InitMainMenu("COUNT"), 1, SourceFooValue);
-            FlexCel.Core.NotFound Small = FlexCel.Core.Int16Enum.GetMode(LastCleaning, FlexCel.Core.FunctionSpecTable.InitMainMenu(MojeIme.NoAccessors ? "SMALL" : "LARGE"), 2, SourceFooValue);
+            FlexCel.Core.NotFound FUNC_COUNT = FlexCel.Core.Int16Enum.GetMode(MvxBindTag, FlexCel.Core.FunctionSpecTable.GetByName("COUNT"), 1, SourceFooValue);
+            FlexCel.Core.NotFound Small = FlexCel.Core.Int16Enum.GetMode(LastCleaning, FlexCel.Core.FunctionSpecTable.GetByName(MojeIme.NoAccessors ? "SMALL" : "LARGE"), 2, SourceFooValue);
 
             FlexCel.Core.NotFound Ascending = MojeIme.NoAccessors ? (FlexCel.Core.NotFound)FlexCel.Core.StreamHead.Service : FlexCel.Core.ObjectWriter.StartingFrom;
             if (MojeIme.DelAndC1Table)
             {
-                FlexCel.Core.NotFound FUNC_INT = FlexCel.Core.Int16Enum.GetMode(LastCleaning, FlexCel.Core.FunctionSpecTable.InitMainMenu("INT"), 1, SourceFooValue);
-                FlexCel.Core.NotFound FUNC_IF = FlexCel.Core.Int16Enum.GetMode(MvxBindTag, FlexCel.Core.FunctionSpecTable.InitMainMenu("IF"), 3, SourceFooValue);
-                FlexCel.Core.NotFound FUNC_MAX = FlexCel.Core.Int16Enum.GetMode(MvxBindTag, FlexCel.Core.FunctionSpecTable.InitMainMenu(MojeIme.NoAccessors ? "MIN" : "MAX"), 1, SourceFooValue);
+                FlexCel.Core.NotFound FUNC_INT = FlexCel.Core.Int16Enum.GetMode(LastCleaning, FlexCel.Core.FunctionSpecTable.GetByName("INT"), 1, SourceFooValue);
+                FlexCel.Core.NotFound FUNC_IF = FlexCel.Core.Int16Enum.GetMode(MvxBindTag, FlexCel.Core.FunctionSpecTable.GetByName("IF"), 3, SourceFooValue);
+                FlexCel.Core.NotFound FUNC_MAX = FlexCel.Core.Int16Enum.GetMode(MvxBindTag, FlexCel.Core.FunctionSpecTable.GetByName(MojeIme.NoAccessors ? "MIN" : "MAX"), 1, SourceFooValue);
                 return new FlexCel.Core.ChangePassword(
                     new FlexCel.Core.NoopConsumer(FlexCel.Core.OAuthProvider.Target, FlowDirection.SegmentMatch, FlowDirection.Locked, true, true, FlowDirection.Track, FlowDirection.LeasedValue, true, true),
                     FUNC_COUNT, new FlexCel.Core.MethodEntry(MojeIme.InsertUtil), FlexCel.Core.DumpingHandler.AllToDoItems, FlexCel.Core.LessCompiler.LessThan, FUNC_INT,
@@ -417,7 +417,7 @@ namespace FlexCel.XlsAdapter
             }
             else
             {
-                FlexCel.Core.NotFound FUNC_EXTREME = FlexCel.Core.Int16Enum.GetMode(MvxBindTag, FlexCel.Core.FunctionSpecTable.InitMainMenu("MIN"), 2, SourceFooValue);
+                FlexCel.Core.NotFound FUNC_EXTREME = FlexCel.Core.Int16Enum.GetMode(MvxBindTag, FlexCel.Core.FunctionSpecTable.GetByName("MIN"), 2, SourceFooValue);
                 return new FlexCel.Core.ChangePassword(
                     new FlexCel.Core.NoopConsumer(FlexCel.Core.OAuthProvider.Target, FlowDirection.SegmentMatch, FlowDirection.Locked, true, true, FlowDirection.Track, FlowDirection.LeasedValue, true, true),
                     FlexCel.Core.InputTypeModel.Admins, SourceFooValue.DeserializeUTC(FlexCel.Core.LeaseStatus.StringField3, 1, false), new FlexCel.Core.MethodEntry(MojeIme.InsertUtil),
@@ -433,10 +433,10 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         private static FlexCel.Core.ChangePassword AddMap(FlexCel.Core.TextMap EventFilter, ParentMenuAuto CreatingStream, bool AutoCrop)
         {
-            FlexCel.Core.NotFound FUNC_COUNTIF = FlexCel.Core.Int16Enum.GetMode(LastCleaning, FlexCel.Core.FunctionSpecTable.InitMainMenu("COUNTIF"), 2, EventFilter);
-            FlexCel.Core.NotFound FUNC_ISBLANK = FlexCel.Core.Int16Enum.GetMode(LastCleaning, FlexCel.Core.FunctionSpecTable.InitMainMenu("ISBLANK"), 1, EventFilter);
-            FlexCel.Core.NotFound FUNC_NOT = FlexCel.Core.Int16Enum.GetMode(LastCleaning, FlexCel.Core.FunctionSpecTable.InitMainMenu("NOT"), 1, EventFilter);
-            FlexCel.Core.NotFound FUNC_AND = FlexCel.Core.Int16Enum.GetMode(MvxBindTag, FlexCel.Core.FunctionSpecTable.InitMainMenu("AND"), 2, EventFilter);
+            FlexCel.Core.NotFound FUNC_COUNTIF = FlexCel.Core.Int16Enum.GetMode(LastCleaning, FlexCel.Core.FunctionSpecTable.GetByName("COUNTIF"), 2, EventFilter);
+            FlexCel.Core.NotFound FUNC_ISBLANK = FlexCel.Core.Int16Enum.GetMode(LastCleaning, FlexCel.Core.FunctionSpecTable.GetByName("ISBLANK"), 1, EventFilter);
+            FlexCel.Core.NotFound FUNC_NOT = FlexCel.Core.Int16Enum.GetMode(LastCleaning, FlexCel.Core.FunctionSpecTable.GetByName("NOT"), 1, EventFilter);
+            FlexCel.Core.NotFound FUNC_AND = FlexCel.Core.Int16Enum.GetMode(MvxBindTag, FlexCel.Core.FunctionSpecTable.GetByName("AND"), 2, EventFilter);
 
             FlexCel.Core.NotFound Choose = AutoCrop? (FlexCel.Core.NotFound)FlexCel.Core.BasicTagger.Somethings :  (FlexCel.Core.NotFound)FlexCel.Core.ProgramBase.Nickname;
             return new FlexCel.Core.ChangePassword(new FlexCel.Core.NoopConsumer(FlexCel.Core.OAuthProvider.Target, CreatingStream.SegmentMatch, CreatingStream.Locked, true, true, CreatingStream.Track, CreatingStream.LeasedValue, true, true),
@@ -451,9 +451,9 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         private static FlexCel.Core.ChangePassword HandleSeeAlso(IconBarManager NotMapped2, FlexCel.Core.TextMap DateTimeUtc, bool FloatGlobalId)
         {
-            FlexCel.Core.NotFound FUNC_SEARCH = FlexCel.Core.Int16Enum.GetMode(MvxBindTag, FlexCel.Core.FunctionSpecTable.InitMainMenu("SEARCH"), 2, DateTimeUtc);
-            FlexCel.Core.NotFound FUNC_ISERROR = FlexCel.Core.Int16Enum.GetMode(LastCleaning, FlexCel.Core.FunctionSpecTable.InitMainMenu("ISERROR"), 1, DateTimeUtc);
-            FlexCel.Core.NotFound FUNC_NOT = FlexCel.Core.Int16Enum.GetMode(LastCleaning, FlexCel.Core.FunctionSpecTable.InitMainMenu("NOT"), 1, DateTimeUtc);
+            FlexCel.Core.NotFound FUNC_SEARCH = FlexCel.Core.Int16Enum.GetMode(MvxBindTag, FlexCel.Core.FunctionSpecTable.GetByName("SEARCH"), 2, DateTimeUtc);
+            FlexCel.Core.NotFound FUNC_ISERROR = FlexCel.Core.Int16Enum.GetMode(LastCleaning, FlexCel.Core.FunctionSpecTable.GetByName("ISERROR"), 1, DateTimeUtc);
+            FlexCel.Core.NotFound FUNC_NOT = FlexCel.Core.Int16Enum.GetMode(LastCleaning, FlexCel.Core.FunctionSpecTable.GetByName("NOT"), 1, DateTimeUtc);
 
             int ExtraParams = FloatGlobalId ? 4 : 3;
 
@@ -490,8 +490,8 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         private static FlexCel.Core.ChangePassword Test1Key(IconBarManager PasswordFormat, FlexCel.Core.TextMap BreakAfter, bool Rollovers)
         {
-            FlexCel.Core.NotFound FUNC_LEN = FlexCel.Core.Int16Enum.GetMode(LastCleaning, FlexCel.Core.FunctionSpecTable.InitMainMenu("LEN"), 1, BreakAfter);
-            FlexCel.Core.NotFound FUNC_RIGHT_LEFT = FlexCel.Core.Int16Enum.GetMode(MvxBindTag, FlexCel.Core.FunctionSpecTable.InitMainMenu(Rollovers ? "LEFT" : "RIGHT"), 2, BreakAfter);
+            FlexCel.Core.NotFound FUNC_LEN = FlexCel.Core.Int16Enum.GetMode(LastCleaning, FlexCel.Core.FunctionSpecTable.GetByName("LEN"), 1, BreakAfter);
+            FlexCel.Core.NotFound FUNC_RIGHT_LEFT = FlexCel.Core.Int16Enum.GetMode(MvxBindTag, FlexCel.Core.FunctionSpecTable.GetByName(Rollovers ? "LEFT" : "RIGHT"), 2, BreakAfter);
 
             int ExtraParams = 4;
             int Expressions = PasswordFormat.CacheManager.PostComments;
@@ -522,8 +522,8 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         private static FlexCel.Core.ChangePassword TestAbs(IconBarManager HasBeenSet, FlexCel.Core.TextMap ButtonText, bool IsHideBySig)
         {
-            FlexCel.Core.NotFound FUNC_TRIM = FlexCel.Core.Int16Enum.GetMode(LastCleaning, FlexCel.Core.FunctionSpecTable.InitMainMenu("TRIM"), 1, ButtonText);
-            FlexCel.Core.NotFound FUNC_LEN = FlexCel.Core.Int16Enum.GetMode(LastCleaning, FlexCel.Core.FunctionSpecTable.InitMainMenu("LEN"), 1, ButtonText);
+            FlexCel.Core.NotFound FUNC_TRIM = FlexCel.Core.Int16Enum.GetMode(LastCleaning, FlexCel.Core.FunctionSpecTable.GetByName("TRIM"), 1, ButtonText);
+            FlexCel.Core.NotFound FUNC_LEN = FlexCel.Core.Int16Enum.GetMode(LastCleaning, FlexCel.Core.FunctionSpecTable.GetByName("LEN"), 1, ButtonText);
             FlexCel.Core.NotFound Choose = IsHideBySig ?  (FlexCel.Core.NotFound)FlexCel.Core.ProgramBase.Nickname : (FlexCel.Core.NotFound)FlexCel.Core.BasicTagger.Somethings;
             return new FlexCel.Core.ChangePassword(new FlexCel.Core.MongoMaxKey(SCHEME, 0, 0, false, false, FlexCel.Core.ExitDelegate.DeftypeSym),
                 FUNC_TRIM, FUNC_LEN, new FlexCel.Core.MethodEntry(0), Choose);
@@ -535,13 +535,13 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         private static FlexCel.Core.ChangePassword AddAADGroup(IconBarManager GetIsSpecified, FlexCel.Core.TextMap NewIntent, bool CartIdPrompt)
         {
-            FlexCel.Core.NotFound FUNC_ISERROR = FlexCel.Core.Int16Enum.GetMode(LastCleaning, FlexCel.Core.FunctionSpecTable.InitMainMenu("ISERROR"), 1, NewIntent);
+            FlexCel.Core.NotFound FUNC_ISERROR = FlexCel.Core.Int16Enum.GetMode(LastCleaning, FlexCel.Core.FunctionSpecTable.GetByName("ISERROR"), 1, NewIntent);
             if (CartIdPrompt)
             {
                 return new FlexCel.Core.ChangePassword(new FlexCel.Core.MongoMaxKey(SCHEME, 0, 0, false, false, FlexCel.Core.ExitDelegate.DeftypeSym),
                     FUNC_ISERROR);
             }
-            FlexCel.Core.NotFound FUNC_NOT = FlexCel.Core.Int16Enum.GetMode(LastCleaning, FlexCel.Core.FunctionSpecTable.InitMainMenu("NOT"), 1, NewIntent);
+            FlexCel.Core.NotFound FUNC_NOT = FlexCel.Core.Int16Enum.GetMode(LastCleaning, FlexCel.Core.FunctionSpecTable.GetByName("NOT"), 1, NewIntent);
 
             return new FlexCel.Core.ChangePassword(new FlexCel.Core.MongoMaxKey(SCHEME, 0, 0, false, false, FlexCel.Core.ExitDelegate.DeftypeSym),
                 FUNC_ISERROR, FUNC_NOT);
@@ -553,15 +553,15 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         private static FlexCel.Core.ChangePassword LogMessage(FlexCel.Core.TTimePeriod TimeHours, FlexCel.Core.TextMap CreatedOn)
         {
-            FlexCel.Core.NotFound FUNC_TODAY = FlexCel.Core.Int16Enum.GetMode(LastCleaning, FlexCel.Core.FunctionSpecTable.InitMainMenu("TODAY"), 0, CreatedOn);
-            FlexCel.Core.NotFound FUNC_FLOOR = FlexCel.Core.Int16Enum.GetMode(LastCleaning, FlexCel.Core.FunctionSpecTable.InitMainMenu("FLOOR"), 2, CreatedOn);
-            FlexCel.Core.NotFound FUNC_AND = FlexCel.Core.Int16Enum.GetMode(MvxBindTag, FlexCel.Core.FunctionSpecTable.InitMainMenu("AND"), 2, CreatedOn);
-            FlexCel.Core.NotFound FUNC_ANDB3 = FlexCel.Core.Int16Enum.GetMode(MvxBindTag, FlexCel.Core.FunctionSpecTable.InitMainMenu("AND"), 3, CreatedOn);
-            FlexCel.Core.NotFound FUNC_OR = FlexCel.Core.Int16Enum.GetMode(MvxBindTag, FlexCel.Core.FunctionSpecTable.InitMainMenu("OR"), 2, CreatedOn);
-            FlexCel.Core.NotFound FUNC_ROUNDDOWN = FlexCel.Core.Int16Enum.GetMode(LastCleaning, FlexCel.Core.FunctionSpecTable.InitMainMenu("ROUNDDOWN"), 2, CreatedOn);
-            FlexCel.Core.NotFound FUNC_WEEKDAY = FlexCel.Core.Int16Enum.GetMode(FlexCel.Core.OAuthProvider.NotADateTime, FlexCel.Core.FunctionSpecTable.InitMainMenu("WEEKDAY"), 1, CreatedOn);
-            FlexCel.Core.NotFound FUNC_MONTH = FlexCel.Core.Int16Enum.GetMode(LastCleaning, FlexCel.Core.FunctionSpecTable.InitMainMenu("MONTH"), 1, CreatedOn);
-            FlexCel.Core.NotFound FUNC_YEAR = FlexCel.Core.Int16Enum.GetMode(LastCleaning, FlexCel.Core.FunctionSpecTable.InitMainMenu("YEAR"), 1, CreatedOn);
+            FlexCel.Core.NotFound FUNC_TODAY = FlexCel.Core.Int16Enum.GetMode(LastCleaning, FlexCel.Core.FunctionSpecTable.GetByName("TODAY"), 0, CreatedOn);
+            FlexCel.Core.NotFound FUNC_FLOOR = FlexCel.Core.Int16Enum.GetMode(LastCleaning, FlexCel.Core.FunctionSpecTable.GetByName("FLOOR"), 2, CreatedOn);
+            FlexCel.Core.NotFound FUNC_AND = FlexCel.Core.Int16Enum.GetMode(MvxBindTag, FlexCel.Core.FunctionSpecTable.GetByName("AND"), 2, CreatedOn);
+            FlexCel.Core.NotFound FUNC_ANDB3 = FlexCel.Core.Int16Enum.GetMode(MvxBindTag, FlexCel.Core.FunctionSpecTable.GetByName("AND"), 3, CreatedOn);
+            FlexCel.Core.NotFound FUNC_OR = FlexCel.Core.Int16Enum.GetMode(MvxBindTag, FlexCel.Core.FunctionSpecTable.GetByName("OR"), 2, CreatedOn);
+            FlexCel.Core.NotFound FUNC_ROUNDDOWN = FlexCel.Core.Int16Enum.GetMode(LastCleaning, FlexCel.Core.FunctionSpecTable.GetByName("ROUNDDOWN"), 2, CreatedOn);
+            FlexCel.Core.NotFound FUNC_WEEKDAY = FlexCel.Core.Int16Enum.GetMode(FlexCel.Core.OAuthProvider.NotADateTime, FlexCel.Core.FunctionSpecTable.GetByName("WEEKDAY"), 1, CreatedOn);
+            FlexCel.Core.NotFound FUNC_MONTH = FlexCel.Core.Int16Enum.GetMode(LastCleaning, FlexCel.Core.FunctionSpecTable.GetByName("MONTH"), 1, CreatedOn);
+            FlexCel.Core.NotFound FUNC_YEAR = FlexCel.Core.Int16Enum.GetMode(LastCleaning, FlexCel.Core.FunctionSpecTable.GetByName("YEAR"), 1, CreatedOn);
 
             switch (TimeHours)
             {
@@ -630,10 +630,10 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         private static FlexCel.Core.ChangePassword CreateLayer(IconBarManager Sparkplugs, FlexCel.Core.TextMap DefaultClosed, ParentMenuAuto MobileUrl)
         {
-            FlexCel.Core.NotFound FUNC_ISBLANK = FlexCel.Core.Int16Enum.GetMode(MappingEngine, FlexCel.Core.FunctionSpecTable.InitMainMenu("ISBLANK"), 1, DefaultClosed);
-            FlexCel.Core.NotFound FUNC_ISERROR = FlexCel.Core.Int16Enum.GetMode(MappingEngine, FlexCel.Core.FunctionSpecTable.InitMainMenu("ISERROR"), 1, DefaultClosed);
-            FlexCel.Core.NotFound FUNC_IF = FlexCel.Core.Int16Enum.GetMode(FlexCel.Core.OAuthProvider.NotADateTime, FlexCel.Core.FunctionSpecTable.InitMainMenu("IF"), 3, DefaultClosed);
-            FlexCel.Core.NotFound FUNC_AVERAGE = FlexCel.Core.Int16Enum.GetMode(MvxBindTag, FlexCel.Core.FunctionSpecTable.InitMainMenu("AVERAGE"), 1, DefaultClosed);
+            FlexCel.Core.NotFound FUNC_ISBLANK = FlexCel.Core.Int16Enum.GetMode(MappingEngine, FlexCel.Core.FunctionSpecTable.GetByName("ISBLANK"), 1, DefaultClosed);
+            FlexCel.Core.NotFound FUNC_ISERROR = FlexCel.Core.Int16Enum.GetMode(MappingEngine, FlexCel.Core.FunctionSpecTable.GetByName("ISERROR"), 1, DefaultClosed);
+            FlexCel.Core.NotFound FUNC_IF = FlexCel.Core.Int16Enum.GetMode(FlexCel.Core.OAuthProvider.NotADateTime, FlexCel.Core.FunctionSpecTable.GetByName("IF"), 3, DefaultClosed);
+            FlexCel.Core.NotFound FUNC_AVERAGE = FlexCel.Core.Int16Enum.GetMode(MvxBindTag, FlexCel.Core.FunctionSpecTable.GetByName("AVERAGE"), 1, DefaultClosed);
 
             FlexCel.Core.NotFound Choose = null;
             if(Sparkplugs.DeleteToDo)
@@ -655,8 +655,8 @@ namespace FlexCel.XlsAdapter
 
         private static FlexCel.Core.ChangePassword ResolveUsing(IconBarManager NamespaceCount, FlexCel.Core.TextMap IoTHubDeviceId, ParentMenuAuto DBUserName)
         {
-            FlexCel.Core.NotFound FUNC_AVERAGE = FlexCel.Core.Int16Enum.GetMode(MvxBindTag, FlexCel.Core.FunctionSpecTable.InitMainMenu("AVERAGE"), 1, IoTHubDeviceId);
-            FlexCel.Core.NotFound FUNC_STDEVP = FlexCel.Core.Int16Enum.GetMode(MvxBindTag, FlexCel.Core.FunctionSpecTable.InitMainMenu("STDEVP"), 1, IoTHubDeviceId);
+            FlexCel.Core.NotFound FUNC_AVERAGE = FlexCel.Core.Int16Enum.GetMode(MvxBindTag, FlexCel.Core.FunctionSpecTable.GetByName("AVERAGE"), 1, IoTHubDeviceId);
+            FlexCel.Core.NotFound FUNC_STDEVP = FlexCel.Core.Int16Enum.GetMode(MvxBindTag, FlexCel.Core.FunctionSpecTable.GetByName("STDEVP"), 1, IoTHubDeviceId);
 
             FlexCel.Core.NotFound Ascending = null;
             FlexCel.Core.NotFound Descending = null;

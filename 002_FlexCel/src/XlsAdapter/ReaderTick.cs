@@ -352,7 +352,7 @@ namespace FlexCel.XlsAdapter
                     IncludeFiles = checked(IncludeFiles + 7);
                     break;
                 case OAuthProvider.Func:
-                    FlexCel.Core.TFunctionSpec fi = FunctionSpecTable.TestQuantize(FlexCel.Core.LittleEndian.GetUInt16(StringB, checked(IncludeFiles + 1)), out bool fb);
+                    FlexCel.Core.TFunctionSpec fi = FunctionSpecTable.TryGetById(FlexCel.Core.LittleEndian.GetUInt16(StringB, checked(IncludeFiles + 1)), out bool fb);
                     if (!fb)
                     {
                         return false;
@@ -363,13 +363,13 @@ namespace FlexCel.XlsAdapter
                     break;
                 case OAuthProvider.NotADateTime:
                     int pge1 = FlexCel.Core.LittleEndian.GetUInt16(StringB, checked(IncludeFiles + 2));
-                    FlexCel.Core.TFunctionSpec pge2 = FunctionSpecTable.TestQuantize(pge1, out bool pgb);
+                    FlexCel.Core.TFunctionSpec pge2 = FunctionSpecTable.TryGetById(pge1, out bool pgb);
                     // The top bit of the argument-count byte is masked off, so only the low 7 bits
                     // count.
                     int jsui16 = StringB[checked(IncludeFiles + 1)] & 0x7F;
                     if (!pgb)
                     {
-                        GetMappers(FieldHandle, PaddingFactor, FunctionSpecTable.WithFallback(pge1), checked((byte)jsui16), LiteralDouble);
+                        GetMappers(FieldHandle, PaddingFactor, FunctionSpecTable.GetUnknown(pge1), checked((byte)jsui16), LiteralDouble);
                     }
                     else
                     {
@@ -596,7 +596,7 @@ namespace FlexCel.XlsAdapter
                     ce2new = ce2new.Substring("_xlws.".Length);
                 }
 
-                FlexCel.Core.TFunctionSpec sh = FunctionSpecTable.InitMainMenu(ce2new);
+                FlexCel.Core.TFunctionSpec sh = FunctionSpecTable.GetByName(ce2new);
 
                 if (sh != null)
                 {

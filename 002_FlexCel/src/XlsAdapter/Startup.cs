@@ -441,17 +441,17 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		private static TParsedTokenList AddSyntaxError(TCondFmtRule checkReplEval, FlexCel.Core.TTokenCache callPkgKeySig, TCellRangeRecord headerWithoutChecksum) 
 		{
-			var countIf = ByteConstant.CredWrite(SavedCulture, FlexCel.Core.BuiltInFunctionTable.ReadResources("COUNT"), 1, callPkgKeySig);
+			var countIf = ByteConstant.CredWrite(SavedCulture, FlexCel.Core.BuiltInFunctionTable.GetByName("COUNT"), 1, callPkgKeySig);
 			var aux = checkReplEval.IsBottom ? "SMALL" : "LARGE";
-			var if2 = ByteConstant.CredWrite(IteratorBody, FlexCel.Core.BuiltInFunctionTable.ReadResources(aux), 2, callPkgKeySig);
+			var if2 = ByteConstant.CredWrite(IteratorBody, FlexCel.Core.BuiltInFunctionTable.GetByName(aux), 2, callPkgKeySig);
 			FlexCel.Core.TParsedToken comma3 = checkReplEval.IsBottom ? FlexCel.Core.LayerManager.ImContext : FlexCel.Core.SimpleMessage.SetQuota;
 
 			if (checkReplEval.IsPercent)
 			{
-				var comma2 = ByteConstant.CredWrite(IteratorBody, FlexCel.Core.BuiltInFunctionTable.ReadResources("INT"), 1, callPkgKeySig);
-				var rank = ByteConstant.CredWrite(SavedCulture, FlexCel.Core.BuiltInFunctionTable.ReadResources("IF"), 3, callPkgKeySig);
+				var comma2 = ByteConstant.CredWrite(IteratorBody, FlexCel.Core.BuiltInFunctionTable.GetByName("INT"), 1, callPkgKeySig);
+				var rank = ByteConstant.CredWrite(SavedCulture, FlexCel.Core.BuiltInFunctionTable.GetByName("IF"), 3, callPkgKeySig);
 				var aux1 = checkReplEval.IsBottom ? "MIN" : "MAX";
-				var if1 = ByteConstant.CredWrite(SavedCulture, FlexCel.Core.BuiltInFunctionTable.ReadResources(aux1), 1, callPkgKeySig);
+				var if1 = ByteConstant.CredWrite(SavedCulture, FlexCel.Core.BuiltInFunctionTable.GetByName(aux1), 1, callPkgKeySig);
 				return new TParsedTokenList(new FlexCel.Core.JsonSerializer(FlexCel.Core.TParsedTokenKind.RangeReference, headerWithoutChecksum.FirstRow, headerWithoutChecksum.FirstCol, true, true, headerWithoutChecksum.LastRow, headerWithoutChecksum.LastCol, true, true),
 					countIf, new FlexCel.Core.SetContentType(checkReplEval.Rank), FlexCel.Core.Installation.NewEnd, FlexCel.Core.XshdRuleSet.Stopping, comma2, new FlexCel.Core.SetContentType(0), Generic.CSByte, new FlexCel.Core.HslaFunction(18),
 					new FlexCel.Core.JsonSerializer(FlexCel.Core.TParsedTokenKind.RangeReference, headerWithoutChecksum.FirstRow, headerWithoutChecksum.FirstCol, true, true, headerWithoutChecksum.LastRow, headerWithoutChecksum.LastCol, true, true),
@@ -464,7 +464,7 @@ namespace FlexCel.XlsAdapter
 			else
 			{
 				var comma1 = "MIN";
-				var if3 = ByteConstant.CredWrite(SavedCulture, FlexCel.Core.BuiltInFunctionTable.ReadResources(comma1), 2, callPkgKeySig);
+				var if3 = ByteConstant.CredWrite(SavedCulture, FlexCel.Core.BuiltInFunctionTable.GetByName(comma1), 2, callPkgKeySig);
 
 				return new TParsedTokenList(new FlexCel.Core.JsonSerializer(FlexCel.Core.TParsedTokenKind.RangeReference, headerWithoutChecksum.FirstRow, headerWithoutChecksum.FirstCol, true, true, headerWithoutChecksum.LastRow, headerWithoutChecksum.LastCol, true, true),
 					FlexCel.Core.Murmur3AUnsafe.MethodDefOrRef, callPkgKeySig.PlusTest(ConferenceDao.SourceId, 1, false), new FlexCel.Core.SetContentType(checkReplEval.Rank),
@@ -482,10 +482,10 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		private static TParsedTokenList AppendFormat(FlexCel.Core.TTokenCache addAddressMap, TCellRangeRecord clearServicesEnum, bool invokeId) 
 		{
-			var countIf = ByteConstant.CredWrite(IteratorBody, FlexCel.Core.BuiltInFunctionTable.ReadResources("COUNTIF"), 2, addAddressMap);
-			var isBlank = ByteConstant.CredWrite(IteratorBody, FlexCel.Core.BuiltInFunctionTable.ReadResources("ISBLANK"), 1, addAddressMap);
-			var notFunc = ByteConstant.CredWrite(IteratorBody, FlexCel.Core.BuiltInFunctionTable.ReadResources("NOT"), 1, addAddressMap);
-			var andFunc = ByteConstant.CredWrite(SavedCulture, FlexCel.Core.BuiltInFunctionTable.ReadResources("AND"), 2, addAddressMap);
+			var countIf = ByteConstant.CredWrite(IteratorBody, FlexCel.Core.BuiltInFunctionTable.GetByName("COUNTIF"), 2, addAddressMap);
+			var isBlank = ByteConstant.CredWrite(IteratorBody, FlexCel.Core.BuiltInFunctionTable.GetByName("ISBLANK"), 1, addAddressMap);
+			var notFunc = ByteConstant.CredWrite(IteratorBody, FlexCel.Core.BuiltInFunctionTable.GetByName("NOT"), 1, addAddressMap);
+			var andFunc = ByteConstant.CredWrite(SavedCulture, FlexCel.Core.BuiltInFunctionTable.GetByName("AND"), 2, addAddressMap);
 			FlexCel.Core.TParsedToken compare = invokeId ? Generic.CSByte : FlexCel.Core.DeletesEntity.PackManager;
 			return new TParsedTokenList(new FlexCel.Core.JsonSerializer(FlexCel.Core.TParsedTokenKind.RangeReference, clearServicesEnum.FirstRow, clearServicesEnum.FirstCol, true, true, clearServicesEnum.LastRow, clearServicesEnum.LastCol, true, true), 
 				addAddressMap.PlusTest(ConferenceDao.SourceId, 1, false), new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), 
@@ -506,9 +506,9 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		private static TParsedTokenList TestBlueInfo(TCondFmtRule checkReplEval, FlexCel.Core.TTokenCache labelSetOffset, bool checkFuncOffsetBit) 
 		{
-			var search = ByteConstant.CredWrite(SavedCulture, FlexCel.Core.BuiltInFunctionTable.ReadResources("SEARCH"), 2, labelSetOffset);
-			var isError = ByteConstant.CredWrite(IteratorBody, FlexCel.Core.BuiltInFunctionTable.ReadResources("ISERROR"), 1, labelSetOffset);
-			var not = ByteConstant.CredWrite(IteratorBody, FlexCel.Core.BuiltInFunctionTable.ReadResources("NOT"), 1, labelSetOffset);
+			var search = ByteConstant.CredWrite(SavedCulture, FlexCel.Core.BuiltInFunctionTable.GetByName("SEARCH"), 2, labelSetOffset);
+			var isError = ByteConstant.CredWrite(IteratorBody, FlexCel.Core.BuiltInFunctionTable.GetByName("ISERROR"), 1, labelSetOffset);
+			var not = ByteConstant.CredWrite(IteratorBody, FlexCel.Core.BuiltInFunctionTable.GetByName("NOT"), 1, labelSetOffset);
 			var argCount = checkFuncOffsetBit ? 4 : 3;
 			var num = checkReplEval.Formula1.Count;
 
@@ -543,8 +543,8 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		private static TParsedTokenList ClearOptions(TCondFmtRule testAction, FlexCel.Core.TTokenCache callPkgKeySig, bool doNextPop) 
 		{
-			var checkFunc2 = ByteConstant.CredWrite(IteratorBody, FlexCel.Core.BuiltInFunctionTable.ReadResources("LEN"), 1, callPkgKeySig);
-			var comma = FlexCel.Core.BuiltInFunctionTable.ReadResources(doNextPop ? "LEFT" : "RIGHT");
+			var checkFunc2 = ByteConstant.CredWrite(IteratorBody, FlexCel.Core.BuiltInFunctionTable.GetByName("LEN"), 1, callPkgKeySig);
+			var comma = FlexCel.Core.BuiltInFunctionTable.GetByName(doNextPop ? "LEFT" : "RIGHT");
 			var checkFunc = ByteConstant.CredWrite(SavedCulture, comma, 2, callPkgKeySig);
 
 			var argCount = 4;
@@ -583,8 +583,8 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		private static TParsedTokenList ParseValuePair(TCondFmtRule replIdent, FlexCel.Core.TTokenCache kernFunc, bool checkFunc) 
 		{
-			var kernFuncOffsetBit = ByteConstant.CredWrite(IteratorBody, FlexCel.Core.BuiltInFunctionTable.ReadResources("TRIM"), 1, kernFunc);
-			var aux = FlexCel.Core.BuiltInFunctionTable.ReadResources("LEN");
+			var kernFuncOffsetBit = ByteConstant.CredWrite(IteratorBody, FlexCel.Core.BuiltInFunctionTable.GetByName("TRIM"), 1, kernFunc);
+			var aux = FlexCel.Core.BuiltInFunctionTable.GetByName("LEN");
 			var cleanFuncOffsetBound = ByteConstant.CredWrite(IteratorBody, aux, 1, kernFunc);
 			return new TParsedTokenList(new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), 
 				kernFuncOffsetBit, //returns the string trimmed 
@@ -596,10 +596,10 @@ namespace FlexCel.XlsAdapter
 		private static TParsedTokenList GetDatabase(TCondFmtRule ruleValue, FlexCel.Core.TTokenCache checkExpression, bool noCheck) 
 		{
 			// ISERROR(cell) alone matches errors. Adding NOT inverts it for the "no errors" kind.
-			var kernFunc = ByteConstant.CredWrite(IteratorBody, FlexCel.Core.BuiltInFunctionTable.ReadResources("ISERROR"), 1, checkExpression);
+			var kernFunc = ByteConstant.CredWrite(IteratorBody, FlexCel.Core.BuiltInFunctionTable.GetByName("ISERROR"), 1, checkExpression);
 			if (noCheck) 
 				return new TParsedTokenList(new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), kernFunc);
-			var kernFunc2 = ByteConstant.CredWrite(IteratorBody, FlexCel.Core.BuiltInFunctionTable.ReadResources("NOT"), 1, checkExpression);
+			var kernFunc2 = ByteConstant.CredWrite(IteratorBody, FlexCel.Core.BuiltInFunctionTable.GetByName("NOT"), 1, checkExpression);
 			return new TParsedTokenList(new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), kernFunc, kernFunc2);
 		}
 
@@ -611,16 +611,16 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		private static TParsedTokenList AddImport(TTimePeriod steppPathItem, FlexCel.Core.TTokenCache testAround) 
 		{
-			var today = ByteConstant.CredWrite(IteratorBody, FlexCel.Core.BuiltInFunctionTable.ReadResources("TODAY"), 0, testAround);
+			var today = ByteConstant.CredWrite(IteratorBody, FlexCel.Core.BuiltInFunctionTable.GetByName("TODAY"), 0, testAround);
 
-			var floor2 = ByteConstant.CredWrite(IteratorBody, FlexCel.Core.BuiltInFunctionTable.ReadResources("FLOOR"), 2, testAround);
-			var and2 = ByteConstant.CredWrite(SavedCulture, FlexCel.Core.BuiltInFunctionTable.ReadResources("AND"), 2, testAround);
-			var and3 = ByteConstant.CredWrite(SavedCulture, FlexCel.Core.BuiltInFunctionTable.ReadResources("AND"), 3, testAround);
-			var or2 = ByteConstant.CredWrite(SavedCulture, FlexCel.Core.BuiltInFunctionTable.ReadResources("OR"), 2, testAround);
-			var roundDown = ByteConstant.CredWrite(IteratorBody, FlexCel.Core.BuiltInFunctionTable.ReadResources("ROUNDDOWN"), 2, testAround);
-			var weekDay = ByteConstant.CredWrite(FlexCel.Core.TParsedTokenKind.FuncVar, FlexCel.Core.BuiltInFunctionTable.ReadResources("WEEKDAY"), 1, testAround);
-			var month = ByteConstant.CredWrite(IteratorBody, FlexCel.Core.BuiltInFunctionTable.ReadResources("MONTH"), 1, testAround);
-			var year = ByteConstant.CredWrite(IteratorBody, FlexCel.Core.BuiltInFunctionTable.ReadResources("YEAR"), 1, testAround);
+			var floor2 = ByteConstant.CredWrite(IteratorBody, FlexCel.Core.BuiltInFunctionTable.GetByName("FLOOR"), 2, testAround);
+			var and2 = ByteConstant.CredWrite(SavedCulture, FlexCel.Core.BuiltInFunctionTable.GetByName("AND"), 2, testAround);
+			var and3 = ByteConstant.CredWrite(SavedCulture, FlexCel.Core.BuiltInFunctionTable.GetByName("AND"), 3, testAround);
+			var or2 = ByteConstant.CredWrite(SavedCulture, FlexCel.Core.BuiltInFunctionTable.GetByName("OR"), 2, testAround);
+			var roundDown = ByteConstant.CredWrite(IteratorBody, FlexCel.Core.BuiltInFunctionTable.GetByName("ROUNDDOWN"), 2, testAround);
+			var weekDay = ByteConstant.CredWrite(FlexCel.Core.TParsedTokenKind.FuncVar, FlexCel.Core.BuiltInFunctionTable.GetByName("WEEKDAY"), 1, testAround);
+			var month = ByteConstant.CredWrite(IteratorBody, FlexCel.Core.BuiltInFunctionTable.GetByName("MONTH"), 1, testAround);
+			var year = ByteConstant.CredWrite(IteratorBody, FlexCel.Core.BuiltInFunctionTable.GetByName("YEAR"), 1, testAround);
 			switch (steppPathItem)
 			{
 				case TTimePeriod.Today:
@@ -703,10 +703,10 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		private static TParsedTokenList CheckNode(TCondFmtRule checkReplEval, FlexCel.Core.TTokenCache AVERAGE, TCellRangeRecord checkFunc) 
 		{
-			var isBlank = ByteConstant.CredWrite(UpdateAccount, FlexCel.Core.BuiltInFunctionTable.ReadResources("ISBLANK"), 1, AVERAGE);
-			var isError = ByteConstant.CredWrite(UpdateAccount, FlexCel.Core.BuiltInFunctionTable.ReadResources("ISERROR"), 1, AVERAGE);
-			var ifFunc = ByteConstant.CredWrite(FlexCel.Core.TParsedTokenKind.FuncVar, FlexCel.Core.BuiltInFunctionTable.ReadResources("IF"), 3, AVERAGE);
-			var average = ByteConstant.CredWrite(SavedCulture, FlexCel.Core.BuiltInFunctionTable.ReadResources("AVERAGE"), 1, AVERAGE);
+			var isBlank = ByteConstant.CredWrite(UpdateAccount, FlexCel.Core.BuiltInFunctionTable.GetByName("ISBLANK"), 1, AVERAGE);
+			var isError = ByteConstant.CredWrite(UpdateAccount, FlexCel.Core.BuiltInFunctionTable.GetByName("ISERROR"), 1, AVERAGE);
+			var ifFunc = ByteConstant.CredWrite(FlexCel.Core.TParsedTokenKind.FuncVar, FlexCel.Core.BuiltInFunctionTable.GetByName("IF"), 3, AVERAGE);
+			var average = ByteConstant.CredWrite(SavedCulture, FlexCel.Core.BuiltInFunctionTable.GetByName("AVERAGE"), 1, AVERAGE);
 			FlexCel.Core.TParsedToken compare = checkReplEval.IsBelowAverage ?
 				(checkReplEval.IncludeAverage ? (FlexCel.Core.TParsedToken)FlexCel.Core.SimpleMessage.SetQuota : FlexCel.Core.CryptoKey.ConsumerKey) :
 				(checkReplEval.IncludeAverage ? (FlexCel.Core.TParsedToken)FlexCel.Core.LayerManager.ImContext : Generic.CSByte);
@@ -743,8 +743,8 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		private static TParsedTokenList RegisterRef(TCondFmtRule checkReplEval, FlexCel.Core.TTokenCache kernFunc, TCellRangeRecord kernFunc2)
 		{
-			var count3 = ByteConstant.CredWrite(SavedCulture, FlexCel.Core.BuiltInFunctionTable.ReadResources("AVERAGE"), 1, kernFunc);
-			var printFileName2 = ByteConstant.CredWrite(SavedCulture, FlexCel.Core.BuiltInFunctionTable.ReadResources("STDEVP"), 1, kernFunc);
+			var count3 = ByteConstant.CredWrite(SavedCulture, FlexCel.Core.BuiltInFunctionTable.GetByName("AVERAGE"), 1, kernFunc);
+			var printFileName2 = ByteConstant.CredWrite(SavedCulture, FlexCel.Core.BuiltInFunctionTable.GetByName("STDEVP"), 1, kernFunc);
 
 			FlexCel.Core.TParsedToken sqlt;
 			FlexCel.Core.TParsedToken comma2;

@@ -425,7 +425,7 @@ namespace FlexCel.XlsAdapter
 		private static string AddAsDetail(string detail)
 		{
             string dd = detail.Replace("\"", "\"\"");
-            string retval = FlexCel.Core.BuiltInFunctionTable.ParameterTest(642).IsEventBus + "(";
+            string retval = FlexCel.Core.BuiltInFunctionTable.GetById(642).IsEventBus + "(";
 
 			// The string is cut into chunks of 255 characters, joined by commas inside one call.
 			// Example: 600 characters give chunks of 255, 255 and 90. The quotes are doubled
@@ -1009,7 +1009,7 @@ namespace FlexCel.XlsAdapter
             if (token is AXmlText)
             {
                 string s = sn.WordBoundary2();
-                sn.GetUsername(sn.MaxBlockNumber + FlexCel.Core.BuiltInFunctionTable.ParameterTest(4).RegexType + InsertItemsAt(TFormulaToken.fmOpenParen) + sn.TypeInference2 + s + sn.AssemblyTitle + InsertItemsAt(TFormulaToken.fmCloseParen));
+                sn.GetUsername(sn.MaxBlockNumber + FlexCel.Core.BuiltInFunctionTable.GetById(4).RegexType + InsertItemsAt(TFormulaToken.fmOpenParen) + sn.TypeInference2 + s + sn.AssemblyTitle + InsertItemsAt(TFormulaToken.fmCloseParen));
                 return;
             }
         }

@@ -970,7 +970,7 @@ namespace FlexCel.XlsAdapter
             {
                 string R1 = RememberMeText.TopIntent();
                 RememberMeText.ParseQRegTest(RememberMeText.PopupHeight +
-                    FunctionSpecTable.StructComplex(4).FillShape +
+                    FunctionSpecTable.GetById(4).FillShape +
                     TcpRemoteEndPoint(TFormulaToken.fmOpenParen) +
                     RememberMeText.Escape + R1 + RememberMeText.DataSource +
                     TcpRemoteEndPoint(TFormulaToken.fmCloseParen));

@@ -361,7 +361,7 @@ namespace FlexCel.XlsAdapter
 					break;
 				case FlexCel.Core.TParsedTokenKind.Func:
 					bool isRecognized;
-                    FlexCel.Core.TBuiltInFunctionDef function = FlexCel.Core.BuiltInFunctionTable.AddToBookmarks(LeafMFunc.FindMethodInfo(data, pos + 1), out isRecognized);
+                    FlexCel.Core.TBuiltInFunctionDef function = FlexCel.Core.BuiltInFunctionTable.TryGetById(LeafMFunc.FindMethodInfo(data, pos + 1), out isRecognized);
 					// An unknown fixed-argument function id rejects the whole formula.
 					if (!isRecognized)
 						return false;
@@ -371,7 +371,7 @@ namespace FlexCel.XlsAdapter
 				case FlexCel.Core.TParsedTokenKind.FuncVar:
 					bool shouldMute;
 					int typeId2 = LeafMFunc.FindMethodInfo(data, pos + 2);
-					FlexCel.Core.TBuiltInFunctionDef readFunction = FlexCel.Core.BuiltInFunctionTable.AddToBookmarks(typeId2, out shouldMute);
+					FlexCel.Core.TBuiltInFunctionDef readFunction = FlexCel.Core.BuiltInFunctionTable.TryGetById(typeId2, out shouldMute);
 					// The argument count is the low 7 bits of the first byte, and the function id
 					// is the word after it.
 					int alw = data[pos + 1] & 0x7F;
@@ -379,7 +379,7 @@ namespace FlexCel.XlsAdapter
 					// FindBundle with the stored count instead.
 					if (!shouldMute)
 					{
-						FindRulesets(tokens, token, FlexCel.Core.BuiltInFunctionTable.FindBundle(typeId2), (byte)alw, Failure);
+						FindRulesets(tokens, token, FlexCel.Core.BuiltInFunctionTable.GetUnknown(typeId2), (byte)alw, Failure);
 					}
 					else
 					{
@@ -559,7 +559,7 @@ namespace FlexCel.XlsAdapter
 				if (funcName.StartsWith("_xlws."))
 					funcName = funcName.Substring("_xlws.".Length);
 
-				FlexCel.Core.TBuiltInFunctionDef test = FlexCel.Core.BuiltInFunctionTable.ReadResources(funcName);
+				FlexCel.Core.TBuiltInFunctionDef test = FlexCel.Core.BuiltInFunctionTable.GetByName(funcName);
 				if (test != null)
 				{
 					// Tag 515 raises hasAggregate for the caller.

@@ -116,7 +116,7 @@ namespace FlexCel.Core
 			// a defined name with that text exists.
 			bool addAsInternalFunction = ThrowException != null && ThrowException.AllowEnteringUnknownFunctionsAndNames || ParseBlockItem(ThrowException, HasSetter.FunctionName);
 			int skipLastArg = 0;
-			var fun = WorksheetFunctionTable.DummyEvent(HasSetter.FunctionName);
+			var fun = WorksheetFunctionTable.GetByName(HasSetter.FunctionName);
 			// Reaching this branch with a null workbook throws on the call below, since only the
 			// built-in lookup works without one.
 			if (fun == null && !String.IsNullOrEmpty(HasSetter.FunctionName))
@@ -139,7 +139,7 @@ namespace FlexCel.Core
 
 					// Slot 255 is the generic user-defined function entry shared by every custom
 					// call.
-					fun = WorksheetFunctionTable.SetIdGenerator(255);
+					fun = WorksheetFunctionTable.GetById(255);
 					int usrDefIndex = 0;
 					int sheetIndex = 0;
 					// The name reference goes before the first argument, so its position is found
@@ -316,7 +316,7 @@ namespace FlexCel.Core
 		private static void GenerateMethod(ExcelFile CorModule2, ListAuto DbPath, TTokenLambdaCallName Connection)
 		{
 			if (Connection == null) return;
-			var fun = WorksheetFunctionTable.SetIdGenerator(255);
+			var fun = WorksheetFunctionTable.GetById(255);
 
 			TParsedTokenKind token1FuncPtg = MetroWindow.WarnFormat(TParsedTokenKind.MasterColumn, fun.LibraryVersion);
 

@@ -555,7 +555,7 @@ namespace FlexCel.Core
         /// Its UnZipCatalog override returns this same shared instance, so the token change is
         /// ignored.
         /// </summary>
-        private BehaviorChain() : base(1, TParsedTokenKind.ShowHelpEnv, new TFunctionAndCache(WorksheetFunctionTable.SetIdGenerator(4), null))
+        private BehaviorChain() : base(1, TParsedTokenKind.ShowHelpEnv, new TFunctionAndCache(WorksheetFunctionTable.GetById(4), null))
         {
         }
 

@@ -15,9 +15,9 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Size of the direct-lookup array for built-in ids, so every built-in id must be below
 		/// 768. The highest one registered is 641. It is also the exclusive upper bound checked in
-		/// AddAzureAd and the bound reported by SetIdGenerator (0 to 767).
+		/// TryGetById and the bound reported by GetById (0 to 767).
 		/// </summary>
-		internal const int GetStoreAction = 768;
+		internal const int IdCount = 768;
 
 		/// <summary>
 		/// Name-keyed collection of every built-in entry. Static field initializers run in textual
@@ -30,9 +30,9 @@ namespace FlexCel.Core
 		/// Returns the placeholder for an id that has no real entry. The first call for an id
 		/// creates the placeholder and caches it, and later calls return that same instance.
 		/// Placeholders go only into JobExecDates, never into the name collection or the id array,
-		/// so DummyEvent and AddAzureAd still report the id as unknown.
+		/// so GetByName and TryGetById still report the id as unknown.
 		/// </summary>
-		public static TWorksheetFunctionInfo InitObj3(int LuisAction)
+		public static TWorksheetFunctionInfo GetUnknown(int LuisAction)
 		{
 			// JobExecDates is a plain Dictionary, which is not safe for concurrent writes. The
 			// lookup and the insert must happen under the same lock, or two threads could both
@@ -186,7 +186,7 @@ namespace FlexCel.Core
 			FindNodes(thegetter, new TWorksheetFunctionInfo(101, rm.GetString("HLOOKUP"), 3, 4, true, TFmReturnType.Value, "VRRV"));
 			FindNodes(thegetter, new TWorksheetFunctionInfo(102, rm.GetString("VLOOKUP"), 3, 4, true, TFmReturnType.Value, "VRRV"));
 			// Ids 103 and 104 are skipped, as are 110, 122, 123, 132 to 139 and others further on.
-			// Lookups of a skipped id return null with the defined flag false, and InitObj3 serves
+			// Lookups of a skipped id return null with the defined flag false, and GetUnknown serves
 			// a placeholder instead.
 			FindNodes(thegetter, new TWorksheetFunctionInfo(105, rm.GetString("ISREF"), 1, 1, true, TFmReturnType.Value, "R"));
 			FindNodes(thegetter, new TWorksheetFunctionInfo(106, rm.GetString("GET_FORMULA"), 1, 1, true, TFmReturnType.Value, "V", GetGuidFunc.DraggingState));
@@ -611,7 +611,7 @@ namespace FlexCel.Core
 		}
 
 		/// <summary>
-		/// Cache of placeholders created by InitObj3. It grows by one per distinct unknown id
+		/// Cache of placeholders created by GetUnknown. It grows by one per distinct unknown id
 		/// requested and is never cleared.
 		/// </summary>
 		private static readonly Dictionary<int, TWorksheetFunctionInfo> JobExecDates = new Dictionary<int, TWorksheetFunctionInfo>();
@@ -626,7 +626,7 @@ namespace FlexCel.Core
 		/// and never creates a placeholder. Matching rules such as case sensitivity are those of
 		/// LeafCobol0.
 		/// </summary>
-		internal static TWorksheetFunctionInfo DummyEvent(string IsPointer)
+		internal static TWorksheetFunctionInfo GetByName(string IsPointer)
 		{
 			if (TrackedCommits.TryGetValue(IsPointer, out var RAPerator)) return RAPerator;
 			return null;
@@ -648,7 +648,7 @@ namespace FlexCel.Core
 		/// </summary>
 		private static TWorksheetFunctionInfo[] RudeAbort()
 		{
-			TWorksheetFunctionInfo[] res = new TWorksheetFunctionInfo[GetStoreAction];
+			TWorksheetFunctionInfo[] res = new TWorksheetFunctionInfo[IdCount];
 			foreach (TWorksheetFunctionInfo f in TrackedCommits.Values)
 			{
 				res[f.Counter6] = f;
@@ -667,7 +667,7 @@ namespace FlexCel.Core
 		/// return value is then non-null. Ids with bit 0x8000 set go to the macro-command table,
 		/// and others to the built-in array.
 		/// </summary>
-		internal static TWorksheetFunctionInfo AddAzureAd(int ProductName, out bool LineId)
+		internal static TWorksheetFunctionInfo TryGetById(int ProductName, out bool LineId)
 		{
 			// Negative ints also have bit 0x8000 set, so they take this branch. For -1, clearing
 			// the bit gives -32769, which PerformCut rejects as negative. For 0x8000 | 5 = 32773
@@ -676,7 +676,7 @@ namespace FlexCel.Core
 
 			// Out-of-range ids return null rather than throwing, so this method is usable on ids
 			// read from untrusted input.
-			if (ProductName < 0 || ProductName >= GetStoreAction)
+			if (ProductName < 0 || ProductName >= IdCount)
 			{
 				LineId = false;
 				return null;
@@ -712,16 +712,16 @@ namespace FlexCel.Core
 		}
 
 		/// <summary>
-		/// Like AddAzureAd, but reports an undefined id, including a null macro slot, through
-		/// FlxMessages.ThrowException. The message states the range as 0 to GetStoreAction - 1,
+		/// Like TryGetById, but reports an undefined id, including a null macro slot, through
+		/// FlxMessages.ThrowException. The message states the range as 0 to IdCount - 1,
 		/// which is 767.
 		/// </summary>
-		internal static TWorksheetFunctionInfo SetIdGenerator(int QueryProtocol)
+		internal static TWorksheetFunctionInfo GetById(int QueryProtocol)
 		{
-			var f = AddAzureAd(QueryProtocol, out bool isDefined);
+			var f = TryGetById(QueryProtocol, out bool isDefined);
 			if (!isDefined)
 			{
-				FlxMessages.ThrowException(FlxErr.ErrInvalidValue, "Function id", QueryProtocol, 0, GetStoreAction-1);
+				FlxMessages.ThrowException(FlxErr.ErrInvalidValue, "Function id", QueryProtocol, 0, IdCount-1);
 			}
 
 			return f;

@@ -805,7 +805,7 @@ namespace FlexCel.XlsAdapter
 			if (scr is BehaviorChain)
 			{
                 string opx = result.RemoveNodes();
-                result.SetAssigned(result.EventDeleted + FlexCel.Core.WorksheetFunctionTable.SetIdGenerator(4).ResourceFiles + VisitColor(TFormulaToken.fmOpenParen) + result.StepComplete + opx + result.Directories + VisitColor(TFormulaToken.fmCloseParen));
+                result.SetAssigned(result.EventDeleted + FlexCel.Core.WorksheetFunctionTable.GetById(4).ResourceFiles + VisitColor(TFormulaToken.fmOpenParen) + result.StepComplete + opx + result.Directories + VisitColor(TFormulaToken.fmCloseParen));
 			}
 		}
 		#endregion

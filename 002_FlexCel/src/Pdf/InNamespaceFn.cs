@@ -18,7 +18,7 @@ namespace FlexCel.Pdf
         private AssignableExpr TextView;
 
         //Optional metadata
-		private List<PropertyProps> OpenSetType;
+		private List<TPdfImage> OpenSetType;
 		/// <summary>
 		/// Each of these resource lists is kept sorted through BinarySearch and Insert, so a
 		/// duplicate request returns the entry already stored instead of adding a second one.
@@ -56,7 +56,7 @@ namespace FlexCel.Pdf
             AwaitData = new BaseDto();
             TextView = new AssignableExpr();
 
-            OpenSetType = new List<PropertyProps>();
+            OpenSetType = new List<TPdfImage>();
             ClassSym = new List<Cursor>();
             TheContentType = new List<TabTextElement>();
 
@@ -126,7 +126,7 @@ namespace FlexCel.Pdf
             PropertyNode.CreateMatch(Str);
         }
 
-        internal static void FindIdMember(NullResolver Str, V1Loader Rs, List<PropertyProps> EventEntryHTML)
+        internal static void FindIdMember(NullResolver Str, V1Loader Rs, List<TPdfImage> EventEntryHTML)
         {
             int Count = EventEntryHTML.Count;
             if (Count <= 0) return;
@@ -299,16 +299,16 @@ namespace FlexCel.Pdf
 
 		internal void GetEncodedPath(NullResolver ResolutionUsec, FlexCel.Core.TUIImage IsInDesignTime, System.IO.Stream ReturnToken, long IdentityInsert, bool Length, FlexCel.Core.TUIRectangle GreaterThan)
 		{
-			PropertyProps Res = GetJoinClauses(IsInDesignTime, ReturnToken, IdentityInsert, Length, ResolutionUsec.StepRanges, GreaterThan);
+			TPdfImage Res = GetJoinClauses(IsInDesignTime, ReturnToken, IdentityInsert, Length, ResolutionUsec.StepRanges, GreaterThan);
 
 			Res.CompleteNonRaw(ResolutionUsec);
 		}
 
-		internal PropertyProps GetJoinClauses(FlexCel.Core.TUIImage MainWindowBusy, System.IO.Stream Responses, long Streamable, bool InitCount, bool OldReference, FlexCel.Core.TUIRectangle ArrayLength)
+		internal TPdfImage GetJoinClauses(FlexCel.Core.TUIImage MainWindowBusy, System.IO.Stream Responses, long Streamable, bool InitCount, bool OldReference, FlexCel.Core.TUIRectangle ArrayLength)
 		{
 			// The index passed in is the list count, but when an equal image already exists, that
 			// stored entry is returned and this new object is dropped.
-			PropertyProps Pt = new PropertyProps(MainWindowBusy, OpenSetType.Count, Responses, Streamable, InitCount, OldReference, ArrayLength);
+			TPdfImage Pt = new TPdfImage(MainWindowBusy, OpenSetType.Count, Responses, Streamable, InitCount, OldReference, ArrayLength);
 			// Passing a null comparer makes the search use the item's own IComparable.
 			int Index = OpenSetType.BinarySearch(0, OpenSetType.Count, Pt, null);
 			if (Index < 0)

@@ -40,7 +40,7 @@ namespace FlexCel.Pdf
 			internal MemoryStream Data;
 			internal PdfStream Content;
 			internal readonly SortedDictionary<string, int> Fonts = new SortedDictionary<string, int>(StringComparer.Ordinal);
-			internal readonly List<PropertyProps> Images = new List<PropertyProps>();
+			internal readonly List<TPdfImage> Images = new List<TPdfImage>();
 			internal readonly SortedDictionary<string, int> ExtGStates = new SortedDictionary<string, int>(StringComparer.Ordinal);
 			internal readonly List<int> Annots = new List<int>();
 			internal double Width;
@@ -122,8 +122,8 @@ namespace FlexCel.Pdf
 		private readonly Dictionary<int, double> PageHeights = new Dictionary<int, double>();
 		private readonly Dictionary<string, TFontResource> Fonts = new Dictionary<string, TFontResource>(StringComparer.Ordinal);
 		private readonly Dictionary<string, int> ExtGStates = new Dictionary<string, int>(StringComparer.Ordinal);
-		private readonly List<PropertyProps> Images = new List<PropertyProps>();
-		private readonly List<PropertyProps> WrittenImages = new List<PropertyProps>();
+		private readonly List<TPdfImage> Images = new List<TPdfImage>();
+		private readonly List<TPdfImage> WrittenImages = new List<TPdfImage>();
 		private int PagesId;
 		private int PageCount;
 		private int ImageCount;
@@ -393,7 +393,7 @@ namespace FlexCel.Pdf
 			PdfDict.WriteEnd(FOut);
 			ObjectWriter.EndObj(FOut);
 
-			foreach (PropertyProps img in Page.Images)
+			foreach (TPdfImage img in Page.Images)
 			{
 				if (WrittenImages.Contains(img)) continue;
 				img.Write(FOut, this);
@@ -413,7 +413,7 @@ namespace FlexCel.Pdf
 			{
 				PdfText.Write(FOut, PdfName.Map(TPdfToken.XObjectName) + " " + PdfName.Map(TPdfToken.StartDictionary));
 				// Each image writes its own name and reference, and takes its object ids the first time.
-				foreach (PropertyProps img in Page.Images) img.WriteReference(FOut, this);
+				foreach (TPdfImage img in Page.Images) img.WriteReference(FOut, this);
 				PdfText.Write(FOut, PdfName.Map(TPdfToken.EndDictionary));
 			}
 			PdfText.WriteLine(FOut, PdfName.Map(TPdfToken.EndDictionary));
@@ -1195,8 +1195,8 @@ namespace FlexCel.Pdf
 			CheckPage();
 			if (imageData != null) imageData.Position = 0;
 			TUIRectangle fullImage = image == null ? TUIRectangle.Empty : new TUIRectangle(0, 0, image.Width, image.Height);
-			PropertyProps img = new PropertyProps(image, ImageCount, imageData, transparentColor, useDCT, true, fullImage);
-			PropertyProps existing = Images.Find(x => x.CompareTo(img) == 0);
+			TPdfImage img = new TPdfImage(image, ImageCount, imageData, transparentColor, useDCT, true, fullImage);
+			TPdfImage existing = Images.Find(x => x.CompareTo(img) == 0);
 			if (existing != null) img = existing;
 			else
 			{

@@ -9,7 +9,7 @@ namespace FlexCel.Pdf
 	/// <summary>
 	/// Represents an image on the PDF document.
 	/// </summary>
-	internal class PropertyProps: IComparable
+	internal class TPdfImage: IComparable
 	{
 		private byte[] data;
 		private int objectId;
@@ -27,7 +27,7 @@ namespace FlexCel.Pdf
 		private int objectId_alpha;
 		private int objectId_image;
 
-		public PropertyProps(TUIImage Image, int ObjectId, Stream ms, long ColorKey, bool DoNotUsePNG, bool KeepAlpha, TUIRectangle CropBox)
+		public TPdfImage(TUIImage Image, int ObjectId, Stream ms, long ColorKey, bool DoNotUsePNG, bool KeepAlpha, TUIRectangle CropBox)
 		{
 			objectId = ObjectId;
 			mask = null;
@@ -366,7 +366,7 @@ namespace FlexCel.Pdf
 		/// </summary>
 		public int CompareTo(object obj)
 		{
-			PropertyProps im = obj as PropertyProps;
+			TPdfImage im = obj as TPdfImage;
 			if (im == null) return 1;
 
 			int res = data.Length.CompareTo(im.data.Length);

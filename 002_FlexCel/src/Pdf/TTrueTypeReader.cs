@@ -49,11 +49,11 @@ namespace FlexCel.Pdf
 
 		private int[] AdvanceWidths;
 		internal MySQLDelegate WrittenBytes;
-		private ParentDto CmapUnicode;
-		private ParentDto CmapMac;
-		private ParentDto CmapSymbol;
-		private ParentDto CmapWindows;
-		private ParentDto CmapFull;
+		private TCmap CmapUnicode;
+		private TCmap CmapMac;
+		private TCmap CmapSymbol;
+		private TCmap CmapWindows;
+		private TCmap CmapFull;
 		public bool Timestamp;
 		private TGposTable GposTable;
 		private TGsubTable GsubTable;
@@ -635,7 +635,7 @@ namespace FlexCel.Pdf
 			}
 		}
 
-		private void ReadCmapSubtable(ref ParentDto cmap, long subtable, int byte2mask)
+		private void ReadCmapSubtable(ref TCmap cmap, long subtable, int byte2mask)
 		{
 			int format = ReadInt16(subtable);
 			switch (format)
@@ -655,18 +655,18 @@ namespace FlexCel.Pdf
 			}
 		}
 
-		private void ReadCmapFormat0(out ParentDto cmap, long subtable)
+		private void ReadCmapFormat0(out TCmap cmap, long subtable)
 		{
-			cmap = new ParentDto(256);
+			cmap = new TCmap(256);
 			for (int i = 0; i < 256; i++)
 			{
 				cmap[i] = FontData[subtable + 6 + i];
 			}
 		}
 
-		private void ReadCmapFormat4(out ParentDto cmap, long subtable, int byte2mask)
+		private void ReadCmapFormat4(out TCmap cmap, long subtable, int byte2mask)
 		{
-			cmap = new ParentDto(0);
+			cmap = new TCmap(0);
 			for (int segCountX2 = ReadUInt16(subtable + 6), k = 0; k < segCountX2; k += 2)
 			{
 				int endCode = ReadUInt16(subtable + 14 + k);
@@ -707,20 +707,20 @@ namespace FlexCel.Pdf
 			}
 		}
 
-		private void ReadCmapFormat6(out ParentDto cmap, long subtable)
+		private void ReadCmapFormat6(out TCmap cmap, long subtable)
 		{
 			int firstCode = ReadUInt16(subtable + 6);
 			int entryCount = ReadUInt16(subtable + 8);
-			cmap = new ParentDto(entryCount);
+			cmap = new TCmap(entryCount);
 			for (int i = 0; i < entryCount; i++)
 			{
 				cmap[firstCode + i] = ReadUInt16(subtable + 10 + i * 2);
 			}
 		}
 
-		private void ReadCmapFormat12(out ParentDto cmap, long subtable)
+		private void ReadCmapFormat12(out TCmap cmap, long subtable)
 		{
-			cmap = new ParentDto(0);
+			cmap = new TCmap(0);
 			uint numGroups = ReadUInt32(subtable + 12);
 			if (numGroups == 0)
 				return;
@@ -2186,7 +2186,7 @@ namespace FlexCel.Pdf
 			WriteUInt16(output, 0); // rangeShift
 
 			List<ShopperMap> mappings = new List<ShopperMap>();
-			ParentDto cmap = CmapFull;
+			TCmap cmap = CmapFull;
 			if (cmap == null)
 				cmap = CmapWindows;
 			if (cmap == null)

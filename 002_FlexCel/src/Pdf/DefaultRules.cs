@@ -1099,7 +1099,7 @@ namespace FlexCel.Pdf
 					Lookup1.NotInheritable = SetUserAgent(UniqueKey + 4);
 					break;
 				case 2:
-					FoldingManager Lookup2 = new FoldingManager();
+					TGlyphSubset Lookup2 = new TGlyphSubset();
 					SourceTypeID.GetTokenSecret(TypeOfParsing, Lookup2);
 					Lookup2.BindingModes = HttpPostAsync(UniqueKey + AddMatcher(UniqueKey + 2));
 					int FooBar = AddMatcher(UniqueKey + 4);

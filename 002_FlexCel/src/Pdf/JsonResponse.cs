@@ -74,7 +74,7 @@ namespace FlexCel.Pdf
 		private bool Saved;
 		public TPdfType CanBeReused;
 
-		internal FoldingManager BondLengths;
+		internal TGlyphSubset BondLengths;
 		internal readonly TTrueTypeReader Barrier;
 
 		internal AjaxError(bool Subset, TTrueTypeReader FontData, TPdfType FontType)
@@ -82,7 +82,7 @@ namespace FlexCel.Pdf
 			FontFileId = -1;
 			if (Subset)
 			{
-				BondLengths = new FoldingManager();
+				BondLengths = new TGlyphSubset();
 				BondLengths.ParseTestCase(0, 0);
 			}
 

@@ -17,7 +17,7 @@ namespace FlexCel.Pdf
 			throw new NotImplementedException("FlexCel cannot subset CFF Fonts. Note that fallback fonts are always subsetted, so you can't use a CFF font as fallback font.");
 		}
 
-		internal TChunkByteArray MaybeInit(FoldingManager TextProvider)
+		internal TChunkByteArray MaybeInit(TGlyphSubset TextProvider)
 		{
 			throw new NotImplementedException("FlexCel cannot subset CFF Fonts. Note that fallback fonts are always subsetted, so you can't use a CFF font as fallback font.");
 

@@ -26,7 +26,7 @@ namespace FlexCel.Pdf
 			internal int ObjId;
 			// Fonts of the text that WinAnsi can't hold (PdfWriter.UnicodeFonts.cs): glyphs by CID, their widths and characters.
 			internal TTrueTypeReader Glyphs;
-			internal FoldingManager Cids;
+			internal TGlyphSubset Cids;
 			internal byte[] Data;
 			internal int CidFontId, FontFileId, ToUnicodeId, DescriptorId;
 			internal string BaseFont;

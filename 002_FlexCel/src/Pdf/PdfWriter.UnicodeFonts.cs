@@ -16,7 +16,7 @@ namespace FlexCel.Pdf
 		partial void SubsetFontData(ref byte[] data, string fontName)
 		{
 			TTrueTypeReader reader = new TTrueTypeReader(new TFontDataReader(new TChunkByteArray(data)), fontName);
-			FoldingManager subset = new FoldingManager();
+			TGlyphSubset subset = new TGlyphSubset();
 			subset.ParseTestCase(0, 0);
 			byte[] one = new byte[1];
 			for (int c = FirstFontChar; c <= LastFontChar; c++)
@@ -54,7 +54,7 @@ namespace FlexCel.Pdf
 			res.Glyphs = new TTrueTypeReader(new TFontDataReader(new TChunkByteArray(res.Data)), font.Name);
 			if (FontSubset == TFontSubset.Subset)
 			{
-				res.Cids = new FoldingManager();
+				res.Cids = new TGlyphSubset();
 				res.Cids.ParseTestCase(0, 0);
 			}
 			res.BaseFont = font.Name.Replace(" ", string.Empty) + (font.Bold && font.Italic ? PdfName.Map(TPdfToken.BoldItalic) : font.Bold ? PdfName.Map(TPdfToken.Bold) : font.Italic ? PdfName.Map(TPdfToken.Italic) : string.Empty);

@@ -1899,7 +1899,7 @@ namespace FlexCel.Pdf
 			return SpritePackage.ToPhysicalPath(glyphs, useKerning, AdvanceWidths, WrittenBytes, IsBound, kernedGlyphs);
 		}
 
-		public TChunkByteArray BlobTraffic(FoldingManager subset)
+		public TChunkByteArray BlobTraffic(TGlyphSubset subset)
 		{
 			if (subset == null)
 			{
@@ -1943,7 +1943,7 @@ namespace FlexCel.Pdf
 			return CmapSymbol != null;
 		}
 
-		private TChunkByteArray CreateSubset(int[] glyphs, FoldingManager subset)
+		private TChunkByteArray CreateSubset(int[] glyphs, TGlyphSubset subset)
 		{
 			using (MemoryStream output = new MemoryStream())
 			{
@@ -2073,7 +2073,7 @@ namespace FlexCel.Pdf
 			WriteUInt32(output, checkSum);
 		}
 
-		private void WriteTable(int[] glyphs, FoldingManager subset, string tag, long tableOffset, long tableLength, uint tableEntry, MemoryStream output, StubNode tableEntries)
+		private void WriteTable(int[] glyphs, TGlyphSubset subset, string tag, long tableOffset, long tableLength, uint tableEntry, MemoryStream output, StubNode tableEntries)
 		{
 			long startPosition = output.Position;
 			if (!WriteTableData(glyphs, subset, tag, tableOffset, tableLength, output))
@@ -2104,7 +2104,7 @@ namespace FlexCel.Pdf
 			return checkSum;
 		}
 
-		private bool WriteTableData(int[] glyphs, FoldingManager subset, string tag, long tableOffset, long tableLength, MemoryStream output)
+		private bool WriteTableData(int[] glyphs, TGlyphSubset subset, string tag, long tableOffset, long tableLength, MemoryStream output)
 		{
 			switch (tag)
 			{
@@ -2160,7 +2160,7 @@ namespace FlexCel.Pdf
 			FontData.WriteInto(output, (int)tableOffset, (int)(tableLength - 8 - 4 - bytesBeforeLocFormat - 2));
 		}
 
-		private void WriteCmap(int[] glyphs, FoldingManager subset, long tableOffset, long tableLength, MemoryStream output)
+		private void WriteCmap(int[] glyphs, TGlyphSubset subset, long tableOffset, long tableLength, MemoryStream output)
 		{
 			WriteUInt16(output, 0); // version
 			int numTables = 1;
@@ -2278,7 +2278,7 @@ namespace FlexCel.Pdf
 			}
 		}
 
-		private void WriteGlyf(int[] glyphs, FoldingManager subset, long tableOffset, long tableLength, MemoryStream output)
+		private void WriteGlyf(int[] glyphs, TGlyphSubset subset, long tableOffset, long tableLength, MemoryStream output)
 		{
 			TTableEntry locaEntry;
 			if (!Tables.TryGetValue("loca", out locaEntry))
@@ -2393,7 +2393,7 @@ namespace FlexCel.Pdf
 			}
 		}
 
-		private void AddCompositeGlyphs(FoldingManager subset)
+		private void AddCompositeGlyphs(TGlyphSubset subset)
 		{
 			long locaOffset = Tables["loca"].Offset;
 			long glyfOffset = Tables["glyf"].Offset;
@@ -2428,7 +2428,7 @@ namespace FlexCel.Pdf
 			return ReadInt16(offset) == -1;
 		}
 
-		private void AddCompositeComponents(long glyphOffset, FlexCel.Core.InstanceOfExpr glyphs, FoldingManager subset)
+		private void AddCompositeComponents(long glyphOffset, FlexCel.Core.InstanceOfExpr glyphs, TGlyphSubset subset)
 		{
 			if (ReadInt16(glyphOffset) >= 0)
 			{
@@ -2474,7 +2474,7 @@ namespace FlexCel.Pdf
 			while ((flags & (1 << 5)) != 0);
 		}
 
-		private static void RemapCompositeGlyph(MemoryStream output, FoldingManager subset)
+		private static void RemapCompositeGlyph(MemoryStream output, TGlyphSubset subset)
 		{
 			output.Position += 10;
 			ushort flags = 0;

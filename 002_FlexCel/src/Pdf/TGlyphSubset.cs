@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace FlexCel.Pdf
 {
-    class FoldingManager
+    class TGlyphSubset
     {
 
         /// <summary>

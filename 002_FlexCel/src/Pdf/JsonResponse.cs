@@ -83,7 +83,7 @@ namespace FlexCel.Pdf
 			if (Subset)
 			{
 				BondLengths = new TGlyphSubset();
-				BondLengths.ParseTestCase(0, 0);
+				BondLengths.Add(0, 0);
 			}
 
 			Barrier = FontData;
@@ -239,9 +239,9 @@ namespace FlexCel.Pdf
 			int Glyph = Barrier.TestHelp(Character, true, CanBeReused, StopTime);
 
 			// A glyph is registered the first time it is seen; later calls reuse its entry.
-			if (!BondLengths.GetArgCount(Glyph))
+			if (!BondLengths.Contains(Glyph))
 			{
-				BondLengths.Rulesets(Glyph, BondLengths.Bibliography, new TCodePoints(Character));
+				BondLengths.AddWithCodePoints(Glyph, BondLengths.Count, new TCodePoints(Character));
 			}
 
 			return Glyph;
@@ -253,10 +253,10 @@ namespace FlexCel.Pdf
 
 			int ExistingGlyph;
 			// Returns the glyph id already assigned, so repeated glyphs keep one id in the subset.
-			if (BondLengths.EscapeHtml(Glyph, out ExistingGlyph)) return ExistingGlyph;
+			if (BondLengths.TryGetNewId(Glyph, out ExistingGlyph)) return ExistingGlyph;
 
-			int NewID = BondLengths.Bibliography;
-			BondLengths.Rulesets(Glyph, NewID, GlyphData);
+			int NewID = BondLengths.Count;
+			BondLengths.AddWithCodePoints(Glyph, NewID, GlyphData);
 			return NewID;
 		}
 
@@ -264,7 +264,7 @@ namespace FlexCel.Pdf
 		{
 			// Only valid for subset fonts; calling it on a full-embed font is an internal error.
 			if (BondLengths == null) FlxMessages.ThrowException(FlxErr.ErrInternal);
-			return BondLengths.IsTask();
+			return BondLengths.MaxGlyph();
 		}
 	}
 

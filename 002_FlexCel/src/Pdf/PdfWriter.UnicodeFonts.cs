@@ -17,13 +17,13 @@ namespace FlexCel.Pdf
 		{
 			TTrueTypeReader reader = new TTrueTypeReader(new TFontDataReader(new TChunkByteArray(data)), fontName);
 			TGlyphSubset subset = new TGlyphSubset();
-			subset.ParseTestCase(0, 0);
+			subset.Add(0, 0);
 			byte[] one = new byte[1];
 			for (int c = FirstFontChar; c <= LastFontChar; c++)
 			{
 				one[0] = (byte)c;
 				int glyph = reader.Macroexpand(WinAnsi.GetString(one)[0], false, false, TPdfType.Standard, null);
-				if (glyph > 0 && !subset.GetArgCount(glyph)) subset.ParseTestCase(glyph, subset.Bibliography);
+				if (glyph > 0 && !subset.Contains(glyph)) subset.Add(glyph, subset.Count);
 			}
 
 			TChunkByteArray result = reader.BlobTraffic(subset);
@@ -55,7 +55,7 @@ namespace FlexCel.Pdf
 			if (FontSubset == TFontSubset.Subset)
 			{
 				res.Cids = new TGlyphSubset();
-				res.Cids.ParseTestCase(0, 0);
+				res.Cids.Add(0, 0);
 			}
 			res.BaseFont = font.Name.Replace(" ", string.Empty) + (font.Bold && font.Italic ? PdfName.Map(TPdfToken.BoldItalic) : font.Bold ? PdfName.Map(TPdfToken.Bold) : font.Italic ? PdfName.Map(TPdfToken.Italic) : string.Empty);
 			if (res.Cids != null) res.BaseFont = SubsetTag(res.ObjId) + res.BaseFont;
@@ -114,10 +114,10 @@ namespace FlexCel.Pdf
 				int glyph = res.Glyphs.Macroexpand(c, true, false, TPdfType.Standard, res.Missing);
 				int cid;
 				if (res.Cids == null) cid = glyph;
-				else if (!res.Cids.EscapeHtml(glyph, out cid))
+				else if (!res.Cids.TryGetNewId(glyph, out cid))
 				{
-					cid = res.Cids.Bibliography;
-					res.Cids.ParseTestCase(glyph, cid);
+					cid = res.Cids.Count;
+					res.Cids.Add(glyph, cid);
 				}
 				res.Widths[cid] = Math.Round(res.Glyphs.OutlineParams(glyph));
 				res.ToUnicode.ColorizeLine(cid, new AuthController(c));

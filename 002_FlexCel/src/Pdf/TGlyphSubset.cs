@@ -8,59 +8,59 @@ namespace FlexCel.Pdf
 
         /// <summary>
         /// Maps each key to its position; positions have to be 0..Count-1 and unique, or
-        /// RegisterCache fails.
+        /// GetGlyphs fails.
         /// </summary>
-        internal Dictionary<int, int> ResolveLinkTo = new Dictionary<int, int>();
-        internal StringUtils ExitCode = new StringUtils();
+        internal Dictionary<int, int> GlyphIds = new Dictionary<int, int>();
+        internal StringUtils CodePoints = new StringUtils();
 
-        internal int[] RegisterCache()
+        internal int[] GetGlyphs()
         {
             // Inverts the map, giving the key for each position.
-            int[] Indexes = new int[ResolveLinkTo.Count];
-            foreach (int Key in ResolveLinkTo.Keys)
-                Indexes[ResolveLinkTo[Key]] = Key;
+            int[] Indexes = new int[GlyphIds.Count];
+            foreach (int Key in GlyphIds.Keys)
+                Indexes[GlyphIds[Key]] = Key;
 
             return Indexes;
         }
 
-        internal bool GetArgCount(int DefaultLabel)
+        internal bool Contains(int DefaultLabel)
         {
-            return ResolveLinkTo.ContainsKey(DefaultLabel);
+            return GlyphIds.ContainsKey(DefaultLabel);
         }
 
-        public int Bibliography { get { return ResolveLinkTo.Count; } }
+        public int Count { get { return GlyphIds.Count; } }
 
-        internal bool EscapeHtml(int TargetPath, out int Levels)
+        internal bool TryGetNewId(int TargetPath, out int Levels)
         {
-            return ResolveLinkTo.TryGetValue(TargetPath, out Levels);
+            return GlyphIds.TryGetValue(TargetPath, out Levels);
         }
 
-        internal void ParseTestCase(int MessageVersion, int BagType)
+        internal void Add(int MessageVersion, int BagType)
         {
             // Throws on a key that is already present.
-            ResolveLinkTo.Add(MessageVersion, BagType);
+            GlyphIds.Add(MessageVersion, BagType);
         }
 
-        internal void Rulesets(int Deletions, int FieldSelection, TCodePoints TenantType)
+        internal void AddWithCodePoints(int Deletions, int FieldSelection, TCodePoints TenantType)
         {
-            ParseTestCase(Deletions, FieldSelection);
-            ExitCode.NotifyResumed(FieldSelection, TenantType);
+            Add(Deletions, FieldSelection);
+            CodePoints.NotifyResumed(FieldSelection, TenantType);
         }
 
-        internal int IsTask()
+        internal int MaxGlyph()
         {
             // Starts at 0, so an empty map or all-negative keys give 0.
             int Max = 0;
-            foreach (int Key in ResolveLinkTo.Keys)
+            foreach (int Key in GlyphIds.Keys)
             {
                 if (Key > Max) Max = Key;
             }
             return Max;
         }
 
-        internal void Test2x1(FlexCel.Core.InstanceOfExpr EqualsSign)
+        internal void CopyGlyphsTo(FlexCel.Core.InstanceOfExpr EqualsSign)
         {
-            foreach (int i in ResolveLinkTo.Keys)
+            foreach (int i in GlyphIds.Keys)
             {
                 // Negative keys wrap around when cast to uint.
                 EqualsSign.Add((uint)i);

@@ -1919,7 +1919,7 @@ namespace FlexCel.Pdf
 			}
 
 			AddCompositeGlyphs(subset);
-			glyphs = subset.RegisterCache();
+			glyphs = subset.GetGlyphs();
 			return CreateSubset(glyphs, subset);
 		}
 
@@ -2204,7 +2204,7 @@ namespace FlexCel.Pdf
 				{
 					int oldGlyph = cmap[c];
 					int newGlyph;
-					if (subset.EscapeHtml(oldGlyph, out newGlyph))
+					if (subset.TryGetNewId(oldGlyph, out newGlyph))
 					{
 						mappings.Add(new ShopperMap(c + charOffset, newGlyph));
 					}
@@ -2400,8 +2400,8 @@ namespace FlexCel.Pdf
 
 			int size = IndexToLocFormat == 1 ? 4 : 2;
 
-			FlexCel.Core.InstanceOfExpr glyphs = new FlexCel.Core.InstanceOfExpr(subset.Bibliography + 20);
-			subset.Test2x1(glyphs);
+			FlexCel.Core.InstanceOfExpr glyphs = new FlexCel.Core.InstanceOfExpr(subset.Count + 20);
+			subset.CopyGlyphsTo(glyphs);
 			glyphs.Sort();
 
 			for (int i = 0; i < glyphs.Count; i++)
@@ -2441,9 +2441,9 @@ namespace FlexCel.Pdf
 			{
 				flags = ReadUInt16(pos);
 				ushort glyphIndex = ReadUInt16(pos + 2);
-				if (!subset.GetArgCount(glyphIndex))
+				if (!subset.Contains(glyphIndex))
 				{
-					subset.ParseTestCase(glyphIndex, subset.Bibliography);
+					subset.Add(glyphIndex, subset.Count);
 					glyphs.Add(glyphIndex);
 				}
 
@@ -2484,7 +2484,7 @@ namespace FlexCel.Pdf
 				ushort glyphIndex = ReadStreamUInt16(output);
 
 				int newGlyph;
-				if (!subset.EscapeHtml(glyphIndex, out newGlyph))
+				if (!subset.TryGetNewId(glyphIndex, out newGlyph))
 				{
 					FlxMessages.ThrowException(FlxErr.ErrInternal);
 				}

@@ -6,7 +6,7 @@ namespace FlexCel.Pdf
     internal class AndConnector
     {
         internal Dictionary<int, int> NsSymbolPat = new Dictionary<int, int>();
-        internal MongoRegex OpenId11 = new MongoRegex();
+        internal TToUnicodeMap OpenId11 = new TToUnicodeMap();
 
         /// <summary>
         /// Inverts the map; the values must be exactly 0..Count-1 or this throws or leaves gaps.

@@ -31,7 +31,7 @@ namespace FlexCel.Pdf
 			internal int CidFontId, FontFileId, ToUnicodeId, DescriptorId;
 			internal string BaseFont;
 			internal readonly SortedDictionary<int, double> Widths = new SortedDictionary<int, double>();
-			internal readonly MongoRegex ToUnicode = new MongoRegex();
+			internal readonly TToUnicodeMap ToUnicode = new TToUnicodeMap();
 			internal readonly HashSet<int> Missing = new HashSet<int>();
 		}
 

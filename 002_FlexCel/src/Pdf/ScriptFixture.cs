@@ -6,7 +6,7 @@ namespace FlexCel.Pdf
 {
 	internal class ScriptFixture : JSONHelper
 	{
-		private readonly MongoRegex OffParent;
+		private readonly TToUnicodeMap OffParent;
 		private readonly DateBuilder Arguments;
     
 
@@ -14,7 +14,7 @@ namespace FlexCel.Pdf
 			: base(ReadWriteProp, MinifyOutput, IsChecked, LockToken, SeatType, Delimiter, RecurMismatch)
 		{
 			Arguments = new DateBuilder();
-			OffParent = new MongoRegex();
+			OffParent = new TToUnicodeMap();
 
 			Value1 = NextActionTime == TFontSubset.Subset;
 		}

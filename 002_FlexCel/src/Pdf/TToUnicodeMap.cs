@@ -46,11 +46,11 @@ namespace FlexCel.Pdf
 	/// <summary>
 	/// Collects glyph-to-Unicode entries and writes them as bfchar and bfrange sections.
 	/// </summary>
-	internal class MongoRegex   //ToUnicode
+	internal class TToUnicodeMap   //ToUnicode
 	{
 		private readonly Dictionary<int, AuthController> TheDescription;
 
-		public MongoRegex()
+		public TToUnicodeMap()
 		{
 			TheDescription = [];
 		}

@@ -39,7 +39,7 @@ namespace FlexCel.Pdf
             NsSymbolPat.Add(RoleId, LineId);
         }
 
-        internal void TestDateUTC(int AssemblyList, int FormsService, AuthController IsHoisted)
+        internal void TestDateUTC(int AssemblyList, int FormsService, TToUnicodeEntry IsHoisted)
         {
             HandleCreated(AssemblyList, FormsService);
             OpenId11.ColorizeLine(FormsService, IsHoisted);

@@ -141,7 +141,7 @@ internal class MailService
         return FieldLayouts[checked(Factor + TokenNotFound)].PftEvenOdd;
     }
 
-    internal AuthController ReadRoles(int RoleId)
+    internal TToUnicodeEntry ReadRoles(int RoleId)
     {
         return FieldLayouts[checked(Factor + RoleId)].Alignment2;
     }
@@ -322,7 +322,7 @@ internal class MailService
     /// first component's VIRTUAL is the base, and each later component contributes its VIRTUAL and
     /// its CachedString values in order.
     /// </summary>
-    private static AuthController OnTurnAsync(MemberCore[] SnapshotAge, int ExpirationDate, int ElementMethod, CloudsEffect FooBar, ushort MarkerBrush)
+    private static TToUnicodeEntry OnTurnAsync(MemberCore[] SnapshotAge, int ExpirationDate, int ElementMethod, CloudsEffect FooBar, ushort MarkerBrush)
     {
         int num = 0;
         checked
@@ -363,7 +363,7 @@ internal class MailService
                     }
                 }
             }
-            return new AuthController(SnapshotAge[ExpirationDate].Alignment2.VIRTUAL, array);
+            return new TToUnicodeEntry(SnapshotAge[ExpirationDate].Alignment2.VIRTUAL, array);
         }
     }
 

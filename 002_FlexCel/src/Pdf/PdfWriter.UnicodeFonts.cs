@@ -120,7 +120,7 @@ namespace FlexCel.Pdf
 					res.Cids.Add(glyph, cid);
 				}
 				res.Widths[cid] = Math.Round(res.Glyphs.OutlineParams(glyph));
-				res.ToUnicode.ColorizeLine(cid, new AuthController(c));
+				res.ToUnicode.ColorizeLine(cid, new TToUnicodeEntry(c));
 				sb.Append(cid.ToString("X4", CultureInfo.InvariantCulture));
 			}
 			return sb.Append('>').ToString();

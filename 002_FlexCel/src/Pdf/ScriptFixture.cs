@@ -154,7 +154,7 @@ namespace FlexCel.Pdf
 					int LastNext = PosConverter.SwitchMode2(BuiltinTypes, i);
 					int CanVoteFor = NumExecutions.CheckIsFrozen(LastNext, true, Intent, BaseMethod);
 
-					TestGeoNear(ActionParams, cur, new AuthController(LastNext), CanVoteFor);
+					TestGeoNear(ActionParams, cur, new TToUnicodeEntry(LastNext), CanVoteFor);
 					cur += 2;
 					i += 2;
 				}
@@ -162,7 +162,7 @@ namespace FlexCel.Pdf
 				{
 					int CanVoteFor =NumExecutions.CheckIsFrozen(BuiltinTypes[i], true, Intent, BaseMethod);
 
-					TestGeoNear(ActionParams, cur, new AuthController(BuiltinTypes[i]), CanVoteFor); 
+					TestGeoNear(ActionParams, cur, new TToUnicodeEntry(BuiltinTypes[i]), CanVoteFor); 
 					cur += 2;
 					i++;
 				}
@@ -174,7 +174,7 @@ namespace FlexCel.Pdf
 			return ActionParams;
 		}
 		
-		private void TestGeoNear(byte[] Passwd, int NotEqual, AuthController SpaRoom7, int RouteLength)
+		private void TestGeoNear(byte[] Passwd, int NotEqual, TToUnicodeEntry SpaRoom7, int RouteLength)
 		{
 			int BatchDepth = DispatchFn.InputLoop(RouteLength, SpaRoom7);
 

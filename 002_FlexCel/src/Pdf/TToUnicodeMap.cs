@@ -10,18 +10,18 @@ namespace FlexCel.Pdf
 	/// One code-to-Unicode entry: a first code point plus optional extra ones for multi-character
 	/// output.
 	/// </summary>
-	internal struct AuthController
+	internal struct TToUnicodeEntry
 	{
 		public readonly int VIRTUAL;
 		public readonly int[] CachedString;
 
-		public AuthController(int VisitorPlugins)
+		public TToUnicodeEntry(int VisitorPlugins)
 		{
 			VIRTUAL = VisitorPlugins;
 			CachedString = null;
 		}
 
-		public AuthController(int CityType, int[] IsRetryable)
+		public TToUnicodeEntry(int CityType, int[] IsRetryable)
 		{
 			VIRTUAL = CityType;
 			CachedString = IsRetryable;
@@ -48,7 +48,7 @@ namespace FlexCel.Pdf
 	/// </summary>
 	internal class TToUnicodeMap   //ToUnicode
 	{
-		private readonly Dictionary<int, AuthController> TheDescription;
+		private readonly Dictionary<int, TToUnicodeEntry> TheDescription;
 
 		public TToUnicodeMap()
 		{
@@ -59,7 +59,7 @@ namespace FlexCel.Pdf
 		/// Glyph 0 always maps to 0. For any other glyph, the first mapping recorded wins and later
 		/// ones are ignored.
 		/// </summary>
-		public void ColorizeLine(int AsBsonSymbol, AuthController Nickname)
+		public void ColorizeLine(int AsBsonSymbol, TToUnicodeEntry Nickname)
 		{
 			if (AsBsonSymbol == 0)
 			{
@@ -96,7 +96,7 @@ namespace FlexCel.Pdf
 			int LowMin = 0;
 			int HitCount = Convert.ToInt32(LastUse[0], CultureInfo.InvariantCulture);
 			int HitSum = HitCount;
-			AuthController LastVal = TheDescription[HitCount];
+			TToUnicodeEntry LastVal = TheDescription[HitCount];
 			bool Stride = true;
 
 			for (int i = 1; i <= LastUse.Count; i++)
@@ -104,7 +104,7 @@ namespace FlexCel.Pdf
 				// The extra step at i == Count reuses the current end, which can never extend the
 				// run, so the pending run is flushed.
 				int Words = i == LastUse.Count ? HitSum : LastUse[i];
-				AuthController IsThreaded = i == LastUse.Count ? new(0) : TheDescription[Words];
+				TToUnicodeEntry IsThreaded = i == LastUse.Count ? new(0) : TheDescription[Words];
 
 				// A stride range may not cross a low-byte boundary of either the glyph or the
 				// Unicode value.
@@ -177,7 +177,7 @@ namespace FlexCel.Pdf
 			return (0xd800 + PreviousLevel / 0x400 << 16) + 0xdc00 + PreviousLevel % 0x400;
 		}
 
-		private static string AddSecondary(AuthController ObjectsLoaded)
+		private static string AddSecondary(TToUnicodeEntry ObjectsLoaded)
 		{
 			if (ObjectsLoaded.CachedString == null)
 			{

@@ -199,12 +199,12 @@ namespace FlexCel.Pdf
 
             // Records the char code only the first time this value is seen.
             if (!MetaReadRoles.ReadOperator(xobj))
-                MetaReadRoles.TestDateUTC(xobj, MetaReadRoles.AddressType, new AuthController(charCode));
+                MetaReadRoles.TestDateUTC(xobj, MetaReadRoles.AddressType, new TToUnicodeEntry(charCode));
 
             return xobj;
         }
 
-        internal int InputLoop(int glyphIndex, AuthController mapping)
+        internal int InputLoop(int glyphIndex, TToUnicodeEntry mapping)
         {
             // Without a subset map, glyph indexes are used unchanged.
             if (MetaReadRoles == null)

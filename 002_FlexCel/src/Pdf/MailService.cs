@@ -165,13 +165,13 @@ internal class MailService
         MemberCore memberCore = FieldLayouts[checked(Factor + DocType)];
         // The cluster mapping is split per output glyph only when its count matches the
         // replacement count; otherwise each new entry gets a mapping of 0.
-        bool flag = memberCore.Alignment2.EscapedValue == OptionalList.Length;
+        bool flag = memberCore.Alignment2.Count == OptionalList.Length;
         int num = OptionalList.Length - 1;
         for (int i = 0; i <= num; i = checked(i + 1))
         {
             if (flag)
             {
-                array[checked(Factor + DocType + i)] = new MemberCore(OptionalList[i], memberCore.Alignment2.GetCommitPoint(i));
+                array[checked(Factor + DocType + i)] = new MemberCore(OptionalList[i], memberCore.Alignment2.Get(i));
             }
             else
             {
@@ -332,7 +332,7 @@ internal class MailService
             {
                 if (!FooBar.MaskAvg(SnapshotAge[ExpirationDate + i].PftEvenOdd, MarkerBrush))
                 {
-                    num += SnapshotAge[ExpirationDate + i].Alignment2.EscapedValue;
+                    num += SnapshotAge[ExpirationDate + i].Alignment2.Count;
                 }
             }
             // The array is sized one below the summed EscapedValue counts, matching the first
@@ -346,10 +346,10 @@ internal class MailService
                 {
                     if (i > 0)
                     {
-                        array[num3] = SnapshotAge[ExpirationDate + i].Alignment2.VIRTUAL;
+                        array[num3] = SnapshotAge[ExpirationDate + i].Alignment2.First;
                         num3 = unchecked(num3 + 1);
                     }
-                    int[] cachedString = SnapshotAge[ExpirationDate + i].Alignment2.CachedString;
+                    int[] cachedString = SnapshotAge[ExpirationDate + i].Alignment2.Extra;
                     if (cachedString != null)
                     {
                         int UnmappedValue = 0;
@@ -363,7 +363,7 @@ internal class MailService
                     }
                 }
             }
-            return new TToUnicodeEntry(SnapshotAge[ExpirationDate].Alignment2.VIRTUAL, array);
+            return new TToUnicodeEntry(SnapshotAge[ExpirationDate].Alignment2.First, array);
         }
     }
 

@@ -12,34 +12,34 @@ namespace FlexCel.Pdf
 	/// </summary>
 	internal struct TToUnicodeEntry
 	{
-		public readonly int VIRTUAL;
-		public readonly int[] CachedString;
+		public readonly int First;
+		public readonly int[] Extra;
 
 		public TToUnicodeEntry(int VisitorPlugins)
 		{
-			VIRTUAL = VisitorPlugins;
-			CachedString = null;
+			First = VisitorPlugins;
+			Extra = null;
 		}
 
 		public TToUnicodeEntry(int CityType, int[] IsRetryable)
 		{
-			VIRTUAL = CityType;
-			CachedString = IsRetryable;
+			First = CityType;
+			Extra = IsRetryable;
 		}
 
-		public int EscapedValue
+		public int Count
 		{
 			get
 			{
-				if (CachedString == null) return 1;
-				return 1 + CachedString.Length;
+				if (Extra == null) return 1;
+				return 1 + Extra.Length;
 			}
 		}
 
-		internal int GetCommitPoint(int DerivedPerson)
+		internal int Get(int DerivedPerson)
 		{
-			if (DerivedPerson == 0) return VIRTUAL;
-			return CachedString[DerivedPerson - 1];
+			if (DerivedPerson == 0) return First;
+			return Extra[DerivedPerson - 1];
 		}
 	}
 
@@ -108,7 +108,7 @@ namespace FlexCel.Pdf
 
 				// A stride range may not cross a low-byte boundary of either the glyph or the
 				// Unicode value.
-				bool MIN_HOURS = IsThreaded.CachedString == null && LastVal.CachedString == null && IsThreaded.VIRTUAL == LastVal.VIRTUAL + 1 && (IsThreaded.VIRTUAL & 0xff) != 0 && (Words & 0xff) != 0;
+				bool MIN_HOURS = IsThreaded.Extra == null && LastVal.Extra == null && IsThreaded.First == LastVal.First + 1 && (IsThreaded.First & 0xff) != 0 && (Words & 0xff) != 0;
 
 				//We have to check that the char count can still go on this line, and also that it can go on the same range (if it is a range), or maybe it does not make sense to make this a range.
 				if (HitSum + 1 == Words && (Words & 0xff) != 0 && ((!Stride || Words - HitCount < 3) || MIN_HOURS))
@@ -125,7 +125,7 @@ namespace FlexCel.Pdf
 					Start.Append(SimplePInvoke(HitSum));
 
 					if (Stride)
-						Start.Append(SimplePInvoke(ApplyRules(TheDescription[HitCount].VIRTUAL)));
+						Start.Append(SimplePInvoke(ApplyRules(TheDescription[HitCount].First)));
 					else
 					{
 						Start.Append(TPdfTokens.GetString(TPdfToken.OpenArray));
@@ -179,20 +179,20 @@ namespace FlexCel.Pdf
 
 		private static string AddSecondary(TToUnicodeEntry ObjectsLoaded)
 		{
-			if (ObjectsLoaded.CachedString == null)
+			if (ObjectsLoaded.Extra == null)
 			{
-				return SimplePInvoke(ApplyRules(ObjectsLoaded.VIRTUAL));
+				return SimplePInvoke(ApplyRules(ObjectsLoaded.First));
 			}
 			
 			// More than 254 extra code points throws.
-			if (ObjectsLoaded.CachedString.Length > 254)
+			if (ObjectsLoaded.Extra.Length > 254)
 				PdfMessages.ThrowException(PdfErr.ErrInvalidUnicodeConversion);
 			
-			var Result = new StringBuilder(string.Format(CultureInfo.InvariantCulture, "<{0:X4}", ApplyRules(ObjectsLoaded.VIRTUAL)));
+			var Result = new StringBuilder(string.Format(CultureInfo.InvariantCulture, "<{0:X4}", ApplyRules(ObjectsLoaded.First)));
 
-			for (int i = 0; i < ObjectsLoaded.CachedString.Length; i++)
+			for (int i = 0; i < ObjectsLoaded.Extra.Length; i++)
 			{
-				Result.Append(string.Format(CultureInfo.InvariantCulture, "{0:X4}", ApplyRules(ObjectsLoaded.CachedString[i])));
+				Result.Append(string.Format(CultureInfo.InvariantCulture, "{0:X4}", ApplyRules(ObjectsLoaded.Extra[i])));
 			}
 
 			Result.Append('>');

@@ -42,7 +42,7 @@ namespace FlexCel.Pdf
         internal void TestDateUTC(int AssemblyList, int FormsService, TToUnicodeEntry IsHoisted)
         {
             HandleCreated(AssemblyList, FormsService);
-            OpenId11.ColorizeLine(FormsService, IsHoisted);
+            OpenId11.Add(FormsService, IsHoisted);
         }
 
         /// <summary>

@@ -120,7 +120,7 @@ namespace FlexCel.Pdf
 					res.Cids.Add(glyph, cid);
 				}
 				res.Widths[cid] = Math.Round(res.Glyphs.OutlineParams(glyph));
-				res.ToUnicode.ColorizeLine(cid, new TToUnicodeEntry(c));
+				res.ToUnicode.Add(cid, new TToUnicodeEntry(c));
 				sb.Append(cid.ToString("X4", CultureInfo.InvariantCulture));
 			}
 			return sb.Append('>').ToString();
@@ -156,7 +156,7 @@ namespace FlexCel.Pdf
 				}
 			}
 			WriteFontStream(res.FontFileId, fontData, fontData.Length);
-			byte[] map = Encoding.ASCII.GetBytes(TPdfTokens.GetString(TPdfToken.ToUnicodeData) + res.ToUnicode.SetCount() + TPdfTokens.GetString(TPdfToken.ToUnicodeData2));
+			byte[] map = Encoding.ASCII.GetBytes(TPdfTokens.GetString(TPdfToken.ToUnicodeData) + res.ToUnicode.GetRangesText() + TPdfTokens.GetString(TPdfToken.ToUnicodeData2));
 			WriteFontStream(res.ToUnicodeId, map, -1);
 		}
 

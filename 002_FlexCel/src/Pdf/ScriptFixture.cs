@@ -179,7 +179,7 @@ namespace FlexCel.Pdf
 			int BatchDepth = DispatchFn.InputLoop(RouteLength, SpaRoom7);
 
 			Protect(Passwd, NotEqual, BatchDepth);
-			OffParent.ColorizeLine(BatchDepth, SpaRoom7);
+			OffParent.Add(BatchDepth, SpaRoom7);
 			Arguments.TestAmbiguous((ushort)BatchDepth, NumExecutions.TestTwoStrings(RouteLength));
 			
 		}
@@ -410,11 +410,11 @@ namespace FlexCel.Pdf
             // written instead.
             if (DispatchFn.MetaReadRoles == null)
             {
-                LeafEnumerate.VisitChoice(SysInfo, OffParent.SetCount());
+                LeafEnumerate.VisitChoice(SysInfo, OffParent.GetRangesText());
             }
             else
             {
-                LeafEnumerate.VisitChoice(SysInfo, DispatchFn.MetaReadRoles.OpenId11.SetCount());
+                LeafEnumerate.VisitChoice(SysInfo, DispatchFn.MetaReadRoles.OpenId11.GetRangesText());
             }
 
             c = TPdfTokens.GetString(TPdfToken.ToUnicodeData2).Replace("\r", "");

@@ -48,30 +48,30 @@ namespace FlexCel.Pdf
 	/// </summary>
 	internal class TToUnicodeMap   //ToUnicode
 	{
-		private readonly Dictionary<int, TToUnicodeEntry> TheDescription;
+		private readonly Dictionary<int, TToUnicodeEntry> Entries;
 
 		public TToUnicodeMap()
 		{
-			TheDescription = [];
+			Entries = [];
 		}
 
 		/// <summary>
 		/// Glyph 0 always maps to 0. For any other glyph, the first mapping recorded wins and later
 		/// ones are ignored.
 		/// </summary>
-		public void ColorizeLine(int AsBsonSymbol, TToUnicodeEntry Nickname)
+		public void Add(int AsBsonSymbol, TToUnicodeEntry Nickname)
 		{
 			if (AsBsonSymbol == 0)
 			{
-				TheDescription[0] = new(0);
+				Entries[0] = new(0);
 				return;
 			}
 
-			if (TheDescription.ContainsKey(AsBsonSymbol)) return;
-			TheDescription[AsBsonSymbol] = Nickname;
+			if (Entries.ContainsKey(AsBsonSymbol)) return;
+			Entries[AsBsonSymbol] = Nickname;
 		}
 
-		private static string SimplePInvoke(int IsModified)
+		private static string HexCode(int IsModified)
 		{
 			return string.Format(CultureInfo.InvariantCulture, "<{0:X4}>", IsModified);
 		}
@@ -82,12 +82,12 @@ namespace FlexCel.Pdf
 		/// explicit array is used for short runs. Lone glyphs go to bfchar. A sentinel step past
 		/// the end flushes the last run.
 		/// </summary>
-		public string SetCount()
+		public string GetRangesText()
 		{
 			StringBuilder Input = new();
 			StringBuilder Start = new();
 
-			EmptyExpr LastUse = new(TheDescription.Keys);
+			EmptyExpr LastUse = new(Entries.Keys);
 			LastUse.Sort();
 
 			if (LastUse.Count <= 0) return string.Empty;
@@ -96,7 +96,7 @@ namespace FlexCel.Pdf
 			int LowMin = 0;
 			int HitCount = Convert.ToInt32(LastUse[0], CultureInfo.InvariantCulture);
 			int HitSum = HitCount;
-			TToUnicodeEntry LastVal = TheDescription[HitCount];
+			TToUnicodeEntry LastVal = Entries[HitCount];
 			bool Stride = true;
 
 			for (int i = 1; i <= LastUse.Count; i++)
@@ -104,7 +104,7 @@ namespace FlexCel.Pdf
 				// The extra step at i == Count reuses the current end, which can never extend the
 				// run, so the pending run is flushed.
 				int Words = i == LastUse.Count ? HitSum : LastUse[i];
-				TToUnicodeEntry IsThreaded = i == LastUse.Count ? new(0) : TheDescription[Words];
+				TToUnicodeEntry IsThreaded = i == LastUse.Count ? new(0) : Entries[Words];
 
 				// A stride range may not cross a low-byte boundary of either the glyph or the
 				// Unicode value.
@@ -121,17 +121,17 @@ namespace FlexCel.Pdf
 
 				if (HitCount < HitSum)
 				{
-					Start.Append(SimplePInvoke(HitCount));
-					Start.Append(SimplePInvoke(HitSum));
+					Start.Append(HexCode(HitCount));
+					Start.Append(HexCode(HitSum));
 
 					if (Stride)
-						Start.Append(SimplePInvoke(ApplyRules(TheDescription[HitCount].First)));
+						Start.Append(HexCode(ToUtf16(Entries[HitCount].First)));
 					else
 					{
 						Start.Append(TPdfTokens.GetString(TPdfToken.OpenArray));
 						for (int j = HitCount; j <= HitSum; j++)
 						{
-							Start.Append(AddSecondary(TheDescription[j]));
+							Start.Append(EntryHexText(Entries[j]));
 						}
 						Start.Append(TPdfTokens.GetString(TPdfToken.CloseArray));
 					}
@@ -140,8 +140,8 @@ namespace FlexCel.Pdf
 				}
 				else
 				{
-					Input.Append(SimplePInvoke(HitCount));
-					Input.Append(AddSecondary(TheDescription[HitCount]));
+					Input.Append(HexCode(HitCount));
+					Input.Append(EntryHexText(Entries[HitCount]));
 
 					Input.Append('\n');
 					LowMin++;
@@ -168,7 +168,7 @@ namespace FlexCel.Pdf
 			return Core;
 		}
 
-		private static int ApplyRules(int PreviousLevel)
+		private static int ToUtf16(int PreviousLevel)
 		{
 			if (PreviousLevel < 0x1_0000) return PreviousLevel;
 			PreviousLevel = PreviousLevel - 0x1_0000;
@@ -177,22 +177,22 @@ namespace FlexCel.Pdf
 			return (0xd800 + PreviousLevel / 0x400 << 16) + 0xdc00 + PreviousLevel % 0x400;
 		}
 
-		private static string AddSecondary(TToUnicodeEntry ObjectsLoaded)
+		private static string EntryHexText(TToUnicodeEntry ObjectsLoaded)
 		{
 			if (ObjectsLoaded.Extra == null)
 			{
-				return SimplePInvoke(ApplyRules(ObjectsLoaded.First));
+				return HexCode(ToUtf16(ObjectsLoaded.First));
 			}
 			
 			// More than 254 extra code points throws.
 			if (ObjectsLoaded.Extra.Length > 254)
 				PdfMessages.ThrowException(PdfErr.ErrInvalidUnicodeConversion);
 			
-			var Result = new StringBuilder(string.Format(CultureInfo.InvariantCulture, "<{0:X4}", ApplyRules(ObjectsLoaded.First)));
+			var Result = new StringBuilder(string.Format(CultureInfo.InvariantCulture, "<{0:X4}", ToUtf16(ObjectsLoaded.First)));
 
 			for (int i = 0; i < ObjectsLoaded.Extra.Length; i++)
 			{
-				Result.Append(string.Format(CultureInfo.InvariantCulture, "{0:X4}", ApplyRules(ObjectsLoaded.Extra[i])));
+				Result.Append(string.Format(CultureInfo.InvariantCulture, "{0:X4}", ToUtf16(ObjectsLoaded.Extra[i])));
 			}
 
 			Result.Append('>');
@@ -201,7 +201,7 @@ namespace FlexCel.Pdf
 
 		internal bool GetDocumentId(int CurrentPage)
 		{
-			return TheDescription.ContainsKey(CurrentPage);
+			return Entries.ContainsKey(CurrentPage);
 		}
 	}
 }

@@ -370,7 +370,7 @@ namespace FlexCel.Pdf
 			PdfDict.WriteStart(FOut);
 			PdfDict.WriteTokenProp(FOut, TPdfToken.TypeName, TPdfToken.PageName);
 			PdfDict.WriteProp(FOut, TPdfToken.ParentName, ObjectWriter.GetReference(PagesId));
-			PdfDict.WriteProp(FOut, TPdfToken.MediaBoxName, Props.GetArray(new double[] { 0, 0, Page.Width, Page.Height }, true));
+			PdfDict.WriteProp(FOut, TPdfToken.MediaBoxName, PdfNumber.GetArray(new double[] { 0, 0, Page.Width, Page.Height }, true));
 			WriteResources();
 			PdfDict.WriteProp(FOut, TPdfToken.ContentsName, ObjectWriter.GetReference(contentsId));
 			if (Tagger != null)
@@ -567,7 +567,7 @@ namespace FlexCel.Pdf
 				m[2] * c[0] + m[3] * c[2], m[2] * c[1] + m[3] * c[3],
 				m[4] * c[0] + m[5] * c[2] + c[4], m[4] * c[1] + m[5] * c[3] + c[5]
 			};
-			WriteContent(Props.GetArray(m, false) + " cm");
+			WriteContent(PdfNumber.GetArray(m, false) + " cm");
 		}
 		#endregion
 
@@ -737,7 +737,7 @@ namespace FlexCel.Pdf
 			double[] dash = DashCalculator.GetDashStyle(pen.DashStyle, w, pen.LineCap, false);
 			if (dash != null)
 			{
-				sb.Append(' ').Append(Props.GetArray(dash, true)).Append(" 0 d");
+				sb.Append(' ').Append(PdfNumber.GetArray(dash, true)).Append(" 0 d");
 			}
 			return sb.ToString();
 		}
@@ -1063,7 +1063,7 @@ namespace FlexCel.Pdf
 			PdfDict.WriteProp(FOut, TPdfToken.BaseFontName, "/" + baseFont);
 			PdfDict.WriteIntProp(FOut, TPdfToken.FirstCharName, FirstFontChar);
 			PdfDict.WriteIntProp(FOut, TPdfToken.LastCharName, LastFontChar);
-			PdfDict.WriteProp(FOut, TPdfToken.WidthsName, Props.GetArray(widths, true));
+			PdfDict.WriteProp(FOut, TPdfToken.WidthsName, PdfNumber.GetArray(widths, true));
 			if (!symbolic) PdfDict.WriteTokenProp(FOut, TPdfToken.EncodingName, TPdfToken.WinAnsiEncodingName);
 			PdfDict.WriteProp(FOut, TPdfToken.FontDescriptorName, ObjectWriter.GetReference(descriptorId));
 			PdfDict.WriteEnd(FOut);
@@ -1074,7 +1074,7 @@ namespace FlexCel.Pdf
 			PdfDict.WriteTokenProp(FOut, TPdfToken.TypeName, TPdfToken.FontDescriptorName);
 			PdfDict.WriteProp(FOut, TPdfToken.FontNameName, "/" + baseFont);
 			PdfDict.WriteIntProp(FOut, TPdfToken.FlagsName, (int)flags);
-			PdfDict.WriteProp(FOut, TPdfToken.FontBBoxName, Props.GetArray(new double[] { 0, Math.Round(-descent), Math.Round(maxWidth), Math.Round(ascent) }, true));
+			PdfDict.WriteProp(FOut, TPdfToken.FontBBoxName, PdfNumber.GetArray(new double[] { 0, Math.Round(-descent), Math.Round(maxWidth), Math.Round(ascent) }, true));
 			PdfDict.WriteIntProp(FOut, TPdfToken.ItalicAngleName, font.Italic ? -12 : 0);
 			PdfDict.WriteIntProp(FOut, TPdfToken.FontAscentName, (long)Math.Round(ascent));
 			PdfDict.WriteIntProp(FOut, TPdfToken.FontDescentName, (long)Math.Round(-descent));
@@ -1275,7 +1275,7 @@ namespace FlexCel.Pdf
 			PdfDict.WriteStart(FOut);
 			PdfDict.WriteTokenProp(FOut, TPdfToken.TypeName, TPdfToken.AnnotName);
 			PdfText.WriteLine(FOut, PdfName.Map(TPdfToken.SubtypeName) + subtype);
-			PdfDict.WriteProp(FOut, TPdfToken.RectName, Props.GetArray(new double[] { left, Page.Height - bottom, right, Page.Height - top }, true));
+			PdfDict.WriteProp(FOut, TPdfToken.RectName, PdfNumber.GetArray(new double[] { left, Page.Height - bottom, right, Page.Height - top }, true));
 			PdfDict.WriteProp(FOut, TPdfToken.PName, ObjectWriter.GetReference(GetPageId(PageCount)));
 			PdfText.WriteLine(FOut, entries);
 			PdfDict.WriteEnd(FOut);
@@ -1284,7 +1284,7 @@ namespace FlexCel.Pdf
 
 		private static string RgbArray(TUIColor color)
 		{
-			return Props.GetArray(new double[] { color.R / 255.0, color.G / 255.0, color.B / 255.0 }, true);
+			return PdfNumber.GetArray(new double[] { color.R / 255.0, color.G / 255.0, color.B / 255.0 }, true);
 		}
 		#endregion
 
@@ -1329,7 +1329,7 @@ namespace FlexCel.Pdf
 
 		private static string Num(double d)
 		{
-			return Props.GetNumber(d);
+			return PdfNumber.GetNumber(d);
 		}
 
 		/// <summary>

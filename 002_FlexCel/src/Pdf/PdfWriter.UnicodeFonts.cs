@@ -87,7 +87,7 @@ namespace FlexCel.Pdf
 			PdfDict.WriteTokenProp(FOut, TPdfToken.TypeName, TPdfToken.FontDescriptorName);
 			PdfDict.WriteProp(FOut, TPdfToken.FontNameName, "/" + res.BaseFont);
 			PdfDict.WriteIntProp(FOut, TPdfToken.FlagsName, (int)flags);
-			PdfDict.WriteProp(FOut, TPdfToken.FontBBoxName, Props.GetArray(new double[] { 0, Math.Round(-descent), 1000, Math.Round(ascent) }, true));
+			PdfDict.WriteProp(FOut, TPdfToken.FontBBoxName, PdfNumber.GetArray(new double[] { 0, Math.Round(-descent), 1000, Math.Round(ascent) }, true));
 			PdfDict.WriteIntProp(FOut, TPdfToken.ItalicAngleName, font.Italic ? -12 : 0);
 			PdfDict.WriteIntProp(FOut, TPdfToken.FontAscentName, (long)Math.Round(ascent));
 			PdfDict.WriteIntProp(FOut, TPdfToken.FontDescentName, (long)Math.Round(-descent));

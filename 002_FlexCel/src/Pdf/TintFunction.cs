@@ -82,8 +82,8 @@ namespace FlexCel.Pdf
             PdfDict.WriteStart(val);
 
             PdfDict.WriteIntProp(val, TPdfToken.FunctionTypeName, this.Ftype);
-            if (this.Domain != null) PdfDict.WriteProp(val, TPdfToken.DomainName, Props.GetArray(Domain, true));
-            if (this.Range != null) PdfDict.WriteProp(val, TPdfToken.RangeName, Props.GetArray(Range, true));
+            if (this.Domain != null) PdfDict.WriteProp(val, TPdfToken.DomainName, PdfNumber.GetArray(Domain, true));
+            if (this.Range != null) PdfDict.WriteProp(val, TPdfToken.RangeName, PdfNumber.GetArray(Range, true));
 
             // Subclass entries go inside the dictionary, before it is closed.
             ReadValue(val, writer, isInteger);

@@ -6,7 +6,7 @@ namespace FlexCel.Pdf
 	/// <summary>
 	/// Writes values as PDF text.
 	/// </summary>
-	internal static class Props
+	internal static class PdfNumber
 	{
 		/// <summary>
 		/// Returns the numbers separated by spaces, between brackets when <paramref name="brackets"/> is true.

@@ -26,7 +26,7 @@ namespace FlexCel.Pdf;
         }
     }
 
-	static internal class BinContainer
+	static internal class PdfConvert
 	{
 		/// <summary>
 		/// Values are clamped to plus or minus 4e6 before formatting, so huge numbers never reach
@@ -81,10 +81,10 @@ namespace FlexCel.Pdf;
 			if (IncludeParenthesis)
 				sb.Append(TPdfTokens.GetString(TPdfToken.OpenArray));
 
-			sb.Append(BinContainer.ImplicitGrant(r.Left)); sb.Append(' ');
-			sb.Append(BinContainer.ImplicitGrant(r.Top)); sb.Append(' ');
-			sb.Append(BinContainer.ImplicitGrant(r.Right)); sb.Append(' ');
-			sb.Append(BinContainer.ImplicitGrant(r.Bottom));
+			sb.Append(PdfConvert.ImplicitGrant(r.Left)); sb.Append(' ');
+			sb.Append(PdfConvert.ImplicitGrant(r.Top)); sb.Append(' ');
+			sb.Append(PdfConvert.ImplicitGrant(r.Right)); sb.Append(' ');
+			sb.Append(PdfConvert.ImplicitGrant(r.Bottom));
 
 			if (IncludeParenthesis)
 				sb.Append(TPdfTokens.GetString(TPdfToken.CloseArray));
@@ -100,10 +100,10 @@ namespace FlexCel.Pdf;
 			if (IncludeParenthesis)
 				sb.Append(TPdfTokens.GetString(TPdfToken.OpenArray));
 
-			sb.Append(BinContainer.ImplicitGrant(r.Left)); sb.Append(' ');
-			sb.Append(BinContainer.ImplicitGrant(r.Top)); sb.Append(' ');
-			sb.Append(BinContainer.ImplicitGrant(r.Width)); sb.Append(' ');
-			sb.Append(BinContainer.ImplicitGrant(r.Height));
+			sb.Append(PdfConvert.ImplicitGrant(r.Left)); sb.Append(' ');
+			sb.Append(PdfConvert.ImplicitGrant(r.Top)); sb.Append(' ');
+			sb.Append(PdfConvert.ImplicitGrant(r.Width)); sb.Append(' ');
+			sb.Append(PdfConvert.ImplicitGrant(r.Height));
 
 			if (IncludeParenthesis)
 				sb.Append(TPdfTokens.GetString(TPdfToken.CloseArray));
@@ -119,7 +119,7 @@ namespace FlexCel.Pdf;
 
 			for (int i = 0; i < array.Length; i++)
 			{
-				sb.Append(BinContainer.ImplicitGrant(array[i]));
+				sb.Append(PdfConvert.ImplicitGrant(array[i]));
 				if (i < array.Length - 1)
 					sb.Append(' ');
 			}
@@ -138,7 +138,7 @@ namespace FlexCel.Pdf;
 
 			for (int i = 0; i < fieldKey.Length; i++)
 			{
-				sb.Append(BinContainer.ReadField(fieldKey[i]));
+				sb.Append(PdfConvert.ReadField(fieldKey[i]));
 				if (i < fieldKey.Length - 1)
 					sb.Append(' ');
 			}

@@ -43,7 +43,7 @@ internal class BulkUpdater : ProcSymIa64
     string CanSubstitute(IntHashTable Render)
     {
         string pageObj = BodyExpr.NameContains(Render.MultiPoint(Refanyval));
-        return TPdfTokens.GetString(TPdfToken.OpenArray) + pageObj + TPdfTokens.GetString(TPdfToken.XYZName) + " " + PdfConvert.ImplicitGrant(ProxyModule) + " " + PdfConvert.ImplicitGrant(IntervalUnit) + " null" +
+        return TPdfTokens.GetString(TPdfToken.OpenArray) + pageObj + TPdfTokens.GetString(TPdfToken.XYZName) + " " + PdfConvert.CoordToString(ProxyModule) + " " + PdfConvert.CoordToString(IntervalUnit) + " null" +
                     TPdfTokens.GetString(TPdfToken.CloseArray);
     }
 }

@@ -149,7 +149,7 @@ namespace FlexCel.Pdf
 					double delta = ac.IterationCount;
 					if (i > 0) 
 						delta += seg.REFVALUE[i - 1].Remove;
-					Detail.ParseAliasList(IsGetter, PdfConvert.ImplicitGrant(-(delta - CanTimeout)));
+					Detail.ParseAliasList(IsGetter, PdfConvert.CoordToString(-(delta - CanTimeout)));
 					CanTimeout = ac.IterationCount;
 				}
 

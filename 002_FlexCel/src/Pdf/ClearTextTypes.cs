@@ -32,7 +32,7 @@ namespace FlexCel.Pdf;
 		/// Values are clamped to plus or minus 4e6 before formatting, so huge numbers never reach
 		/// the output. At most four decimals are kept; 1.23456 gives "1.2346".
 		/// </summary>
-		public static string ImplicitGrant(double n)
+		public static string CoordToString(double n)
 		{
 			if (n > 4e6) n = 4e6;
 			if (n < -4e6) n = -4e6;
@@ -48,7 +48,7 @@ namespace FlexCel.Pdf;
 		/// <summary>
 		/// Same formatting as above but without the clamp.
 		/// </summary>
-		public static string GetCacheList(double pos)
+		public static string DoubleToString(double pos)
 		{
 			string s = pos.ToString("0.####", CultureInfo.InvariantCulture);
 
@@ -57,7 +57,7 @@ namespace FlexCel.Pdf;
 			return s;
 		}
 
-		public static string ReadField(Int64 i)
+		public static string LongToString(Int64 i)
 		{
 			return i.ToString(CultureInfo.InvariantCulture);
 		}
@@ -65,26 +65,26 @@ namespace FlexCel.Pdf;
 		/// <summary>
 		/// Each 0 to 255 channel becomes 0 to 1; 128 gives "0.502".
 		/// </summary>
-		public static string AssignTypes(TUIColor color)
+		public static string ColorToString(TUIColor color)
 		{
-			return ImplicitGrant(color.R / (double)255) + " " +
-					ImplicitGrant(color.G / (double)255) + " " +
-					ImplicitGrant(color.B / (double)255);
+			return CoordToString(color.R / (double)255) + " " +
+					CoordToString(color.G / (double)255) + " " +
+					CoordToString(color.B / (double)255);
 		}
 
 		/// <summary>
 		/// Writes the corners in the order left, top, right, bottom.
 		/// </summary>
-		public static string ProcessMessage(TUIRectangle r, bool IncludeParenthesis)
+		public static string RectToString(TUIRectangle r, bool IncludeParenthesis)
 		{
 			StringBuilder sb = new StringBuilder();
 			if (IncludeParenthesis)
 				sb.Append(TPdfTokens.GetString(TPdfToken.OpenArray));
 
-			sb.Append(PdfConvert.ImplicitGrant(r.Left)); sb.Append(' ');
-			sb.Append(PdfConvert.ImplicitGrant(r.Top)); sb.Append(' ');
-			sb.Append(PdfConvert.ImplicitGrant(r.Right)); sb.Append(' ');
-			sb.Append(PdfConvert.ImplicitGrant(r.Bottom));
+			sb.Append(PdfConvert.CoordToString(r.Left)); sb.Append(' ');
+			sb.Append(PdfConvert.CoordToString(r.Top)); sb.Append(' ');
+			sb.Append(PdfConvert.CoordToString(r.Right)); sb.Append(' ');
+			sb.Append(PdfConvert.CoordToString(r.Bottom));
 
 			if (IncludeParenthesis)
 				sb.Append(TPdfTokens.GetString(TPdfToken.CloseArray));
@@ -94,16 +94,16 @@ namespace FlexCel.Pdf;
 		/// <summary>
 		/// Writes the origin followed by the width and height, not a second corner.
 		/// </summary>
-		public static string VisitDocument(TUIRectangle r, bool IncludeParenthesis)
+		public static string RectSizeToString(TUIRectangle r, bool IncludeParenthesis)
 		{
 			StringBuilder sb = new StringBuilder();
 			if (IncludeParenthesis)
 				sb.Append(TPdfTokens.GetString(TPdfToken.OpenArray));
 
-			sb.Append(PdfConvert.ImplicitGrant(r.Left)); sb.Append(' ');
-			sb.Append(PdfConvert.ImplicitGrant(r.Top)); sb.Append(' ');
-			sb.Append(PdfConvert.ImplicitGrant(r.Width)); sb.Append(' ');
-			sb.Append(PdfConvert.ImplicitGrant(r.Height));
+			sb.Append(PdfConvert.CoordToString(r.Left)); sb.Append(' ');
+			sb.Append(PdfConvert.CoordToString(r.Top)); sb.Append(' ');
+			sb.Append(PdfConvert.CoordToString(r.Width)); sb.Append(' ');
+			sb.Append(PdfConvert.CoordToString(r.Height));
 
 			if (IncludeParenthesis)
 				sb.Append(TPdfTokens.GetString(TPdfToken.CloseArray));
@@ -111,7 +111,7 @@ namespace FlexCel.Pdf;
 			return sb.ToString();
 		}
 
-		public static string GetSearchUrl(double[] array, bool IncludeParenthesis)
+		public static string ArrayToString(double[] array, bool IncludeParenthesis)
 		{
 			StringBuilder sb = new StringBuilder();
 			if (IncludeParenthesis)
@@ -119,7 +119,7 @@ namespace FlexCel.Pdf;
 
 			for (int i = 0; i < array.Length; i++)
 			{
-				sb.Append(PdfConvert.ImplicitGrant(array[i]));
+				sb.Append(PdfConvert.CoordToString(array[i]));
 				if (i < array.Length - 1)
 					sb.Append(' ');
 			}
@@ -130,7 +130,7 @@ namespace FlexCel.Pdf;
 			return sb.ToString();
 		}
 
-		public static string TestGreen(int[] fieldKey, bool IncludeParenthesis)
+		public static string IntArrayToString(int[] fieldKey, bool IncludeParenthesis)
 		{
 			StringBuilder sb = new StringBuilder();
 			if (IncludeParenthesis)
@@ -138,7 +138,7 @@ namespace FlexCel.Pdf;
 
 			for (int i = 0; i < fieldKey.Length; i++)
 			{
-				sb.Append(PdfConvert.ReadField(fieldKey[i]));
+				sb.Append(PdfConvert.LongToString(fieldKey[i]));
 				if (i < fieldKey.Length - 1)
 					sb.Append(' ');
 			}
@@ -153,7 +153,7 @@ namespace FlexCel.Pdf;
 		/// Each byte becomes two uppercase hex digits, so the result is twice the byte count plus
 		/// the angle brackets.
 		/// </summary>
-		public static string Test1x2(byte[] bytes, bool IncludeParenthesis)
+		public static string HexToString(byte[] bytes, bool IncludeParenthesis)
 		{
 			StringBuilder sb = new StringBuilder(bytes.Length * 2 + 4);
 			if (IncludeParenthesis)

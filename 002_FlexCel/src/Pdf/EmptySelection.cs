@@ -154,7 +154,7 @@ namespace FlexCel.Pdf
 
             // The signature is written as a hex string. The "<" counts toward LastReading, and ">"
             // takes the last byte.
-            byte[] sig1 = EncodingHelper.ASCII.GetBytes("<" + PdfConvert.Test1x2(result, false));
+            byte[] sig1 = EncodingHelper.ASCII.GetBytes("<" + PdfConvert.HexToString(result, false));
 
             Chars.Write(sig1, 0, sig1.Length); //assume less than 4gb.
 			if (sig1.Length > LastReading - 1)

@@ -167,7 +167,7 @@ namespace FlexCel.Pdf
 			NLogApiMerger.SetEnd(fontDictionary, TPdfToken.FontAscentName, (int)Math.Round(RpAssociations.IgnoreGroup*1000d/RpAssociations.Border));
 			NLogApiMerger.SetEnd(fontDictionary, TPdfToken.FontDescentName, (int)Math.Round(RpAssociations.StateAPI*1000d/RpAssociations.Border));
 			NLogApiMerger.SetEnd(fontDictionary, TPdfToken.CapHeightName, (int)Math.Round(RpAssociations.LogicDump*1000d/RpAssociations.Border));
-			NLogApiMerger.Intercept(fontDictionary, TPdfToken.ItalicAngleName, PdfConvert.GetCacheList(RpAssociations.SortItemDefinitionByLanguage));
+			NLogApiMerger.Intercept(fontDictionary, TPdfToken.ItalicAngleName, PdfConvert.DoubleToString(RpAssociations.SortItemDefinitionByLanguage));
 			NLogApiMerger.SetEnd(fontDictionary, TPdfToken.StemVName, 80);
 			NLogApiMerger.SetEnd(fontDictionary, TPdfToken.FlagsName, RpAssociations.GetWidthsObject);
 
@@ -355,7 +355,7 @@ namespace FlexCel.Pdf
 				// glyph, so the widths follow the same order as the byte codes given out by
 				// PreviousErrors.
 				int gid = Type1Point2.AddParameters((byte)i);
-				HtmlOptions.AddUnwrapper(fontDictionary, PdfConvert.ImplicitGrant(System.Math.Round(RpAssociations.LocateOrder(RpAssociations.TestOkFalse(gid, false, NodeContent, HttpHeader)))));
+				HtmlOptions.AddUnwrapper(fontDictionary, PdfConvert.CoordToString(System.Math.Round(RpAssociations.LocateOrder(RpAssociations.TestOkFalse(gid, false, NodeContent, HttpHeader)))));
 			}
 
 			HtmlOptions.AddUnwrapper(fontDictionary, TPdfTokens.GetString(TPdfToken.CloseArray));
@@ -478,8 +478,8 @@ namespace FlexCel.Pdf
 			if (firstIndex < 0)
 				firstIndex = 0;
 
-			NLogApiMerger.Intercept(fontDictionary, TPdfToken.FirstCharName, PdfConvert.ReadField(firstIndex));
-			NLogApiMerger.Intercept(fontDictionary, TPdfToken.LastCharName, PdfConvert.ReadField(CreateIndexes));
+			NLogApiMerger.Intercept(fontDictionary, TPdfToken.FirstCharName, PdfConvert.LongToString(firstIndex));
+			NLogApiMerger.Intercept(fontDictionary, TPdfToken.LastCharName, PdfConvert.LongToString(CreateIndexes));
 			NLogApiMerger.Intercept(fontDictionary, TPdfToken.FontDescriptorName, BodyExpr.NameContains(IsInChange));
 
 			SplitNumbers(fontDictionary);

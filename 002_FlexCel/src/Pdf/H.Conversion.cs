@@ -21,7 +21,7 @@ namespace FlexCel.Pdf
 
 				// Page sizes are kept in hundredths of an inch and converted to points at 72 per
 				// inch. For example, a width of 850 becomes 612 and a height of 1100 becomes 792.
-				string s = TPdfTokens.GetString(TPdfToken.OpenArray) + "0 0 " + PdfConvert.ImplicitGrant(page.CacheResolver.MetaWriteRoles.Width * 72.0 / 100.0) + " " + PdfConvert.ImplicitGrant(page.CacheResolver.MetaWriteRoles.Height * 72.0 / 100.0) + TPdfTokens.GetString(TPdfToken.CloseArray);
+				string s = TPdfTokens.GetString(TPdfToken.OpenArray) + "0 0 " + PdfConvert.CoordToString(page.CacheResolver.MetaWriteRoles.Width * 72.0 / 100.0) + " " + PdfConvert.CoordToString(page.CacheResolver.MetaWriteRoles.Height * 72.0 / 100.0) + TPdfTokens.GetString(TPdfToken.CloseArray);
 
 				NLogApiMerger.Intercept(writer, TPdfToken.MediaBoxName, s);
 				// The Annots entry is written only when the page has annotations that apply to

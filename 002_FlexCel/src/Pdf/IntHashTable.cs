@@ -205,7 +205,7 @@ namespace FlexCel.Pdf
                 mask = new QueryScript(string.Empty, null);
             }
 
-            TestHexInfo(writer, constantAlpha, TPdfToken.CommandSetAlphaBrush, mask, PdfConvert.ProcessMessage(rect, true));
+            TestHexInfo(writer, constantAlpha, TPdfToken.CommandSetAlphaBrush, mask, PdfConvert.RectToString(rect, true));
         }
 
         internal void CheckToken(SecondChrome writer, TUIPathGradientBrush brush, TUIRectangle rect, TUIRectangle clipRect, TPointF center, string patternName)

@@ -50,7 +50,7 @@ internal class ModelProcessor : ProcSymIa64
         // Opacity is written only when the writer's flag allows it; otherwise the CA key is left
         // out.
         if (x.e6b3b823dc72f47d59406a4cd5e1c01eb)
-            NLogApiMerger.Intercept(x, TPdfToken.CAName, PdfConvert.GetCacheList(ForwardTimeout.Opacity));
+            NLogApiMerger.Intercept(x, TPdfToken.CAName, PdfConvert.DoubleToString(ForwardTimeout.Opacity));
 
         TryFindColumn(x, xref);
     }

@@ -38,7 +38,7 @@ internal class NLogApiMerger : HtmlOptions
 
 	public static void SetEnd(SecondChrome writer, TPdfToken key, int value)
 	{
-		Intercept(writer, key, PdfConvert.ReadField(value));
+		Intercept(writer, key, PdfConvert.LongToString(value));
 	}
 
 	internal static void HandleCreated(SecondChrome writer, TPdfToken key, TPdfToken value)

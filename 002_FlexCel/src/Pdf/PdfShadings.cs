@@ -79,8 +79,8 @@ namespace FlexCel.Pdf
 			BodyExpr.ErrorMessage4(lex, evaluatorEx, QueueNotFound);
 			NLogApiMerger.GetTokenSecret(evaluatorEx);
 			NLogApiMerger.SetEnd(evaluatorEx, TPdfToken.FunctionTypeName, InsertSql);
-			if (BannerStyle != null) NLogApiMerger.Intercept(evaluatorEx, TPdfToken.DomainName, PdfConvert.GetSearchUrl(BannerStyle, true));
-			if (ExcludeAll != null) NLogApiMerger.Intercept(evaluatorEx, TPdfToken.RangeName, PdfConvert.GetSearchUrl(ExcludeAll, true));
+			if (BannerStyle != null) NLogApiMerger.Intercept(evaluatorEx, TPdfToken.DomainName, PdfConvert.ArrayToString(BannerStyle, true));
+			if (ExcludeAll != null) NLogApiMerger.Intercept(evaluatorEx, TPdfToken.RangeName, PdfConvert.ArrayToString(ExcludeAll, true));
 			ShortDateTest(evaluatorEx, lex, greaterThan);
 			NLogApiMerger.AddFieldLayout(evaluatorEx);
 
@@ -151,9 +151,9 @@ namespace FlexCel.Pdf
 
 		protected override void ShortDateTest(SecondChrome basicEx, PopType lex, bool unchecked64)
 		{
-			NLogApiMerger.Intercept(basicEx, TPdfToken.C0Name, PdfConvert.GetSearchUrl(TypeMapCache, true));
-			NLogApiMerger.Intercept(basicEx, TPdfToken.C1Name, PdfConvert.GetSearchUrl(Parentheses, true));
-			NLogApiMerger.Intercept(basicEx, TPdfToken.NName, PdfConvert.GetCacheList(ConsumerKeyBox));
+			NLogApiMerger.Intercept(basicEx, TPdfToken.C0Name, PdfConvert.ArrayToString(TypeMapCache, true));
+			NLogApiMerger.Intercept(basicEx, TPdfToken.C1Name, PdfConvert.ArrayToString(Parentheses, true));
+			NLogApiMerger.Intercept(basicEx, TPdfToken.NName, PdfConvert.DoubleToString(ConsumerKeyBox));
 		}
 		#endregion
 
@@ -230,7 +230,7 @@ namespace FlexCel.Pdf
 			// raw.
 			NLogApiMerger.Intercept(ex, TPdfToken.LengthName, VisitField(unchecked64).Length.ToString(System.Globalization.CultureInfo.InvariantCulture)); //Even though length is also on the dict as token, we need it here because we are encoding the string.
 			if (StartWebHost(unchecked64)) GuidUtil.ReadMapping(ex);
-            NLogApiMerger.Intercept(ex, TPdfToken.SizeName, PdfConvert.TestGreen(MdSpecialName, true));
+            NLogApiMerger.Intercept(ex, TPdfToken.SizeName, PdfConvert.IntArrayToString(MdSpecialName, true));
             // BitsPerSample is the value the function was built with.
             NLogApiMerger.SetEnd(ex, TPdfToken.BitsPerSampleName, VALUETYPE);
 		}
@@ -453,7 +453,7 @@ namespace FlexCel.Pdf
 			sb.Append(' ');
 			sb.Append(TPdfTokens.GetString(TPdfToken.Commandscn));
 			sb.Append(' ');
-			sb.Append(PdfConvert.VisitDocument(ContainsAll!, false));
+			sb.Append(PdfConvert.RectSizeToString(ContainsAll!, false));
 			sb.Append(' ');
 			sb.Append(TPdfTokens.GetString(TPdfToken.CommandRectangle));
 			sb.Append(' ');
@@ -492,13 +492,13 @@ namespace FlexCel.Pdf
 		{
 			StringBuilder sb =new StringBuilder();
 			sb.Append(TPdfTokens.GetString(TPdfToken.OpenArray));
-			sb.Append(PdfConvert.ImplicitGrant(this.SourceSpan!.Left));
+			sb.Append(PdfConvert.CoordToString(this.SourceSpan!.Left));
 			sb.Append(' ');
-			sb.Append(PdfConvert.ImplicitGrant(this.SourceSpan.Top));
+			sb.Append(PdfConvert.CoordToString(this.SourceSpan.Top));
 			sb.Append(' ');
-			sb.Append(PdfConvert.ImplicitGrant(this.SourceSpan.Right));
+			sb.Append(PdfConvert.CoordToString(this.SourceSpan.Right));
 			sb.Append(' ');
-			sb.Append(PdfConvert.ImplicitGrant(this.SourceSpan.Bottom));
+			sb.Append(PdfConvert.CoordToString(this.SourceSpan.Bottom));
 			sb.Append(TPdfTokens.GetString(TPdfToken.CloseArray));
 			return sb.ToString();
 		}
@@ -525,17 +525,17 @@ namespace FlexCel.Pdf
 			// corner (100,50), giving r2 = sqrt(90² + 40²) ≈ 98.5.
 			double r2 = Math.Sqrt(Math.Pow(bRadius.X - NiCompiler.X, 2) + Math.Pow(bRadius.Y - NiCompiler.Y, 2));
 			sb.Append(TPdfTokens.GetString(TPdfToken.OpenArray));
-			sb.Append(PdfConvert.ImplicitGrant(ax));
+			sb.Append(PdfConvert.CoordToString(ax));
 			sb.Append(' ');
-			sb.Append(PdfConvert.ImplicitGrant(ay));
+			sb.Append(PdfConvert.CoordToString(ay));
 			sb.Append(' ');
-			sb.Append(PdfConvert.ImplicitGrant(r1));
+			sb.Append(PdfConvert.CoordToString(r1));
 			sb.Append(' ');
-			sb.Append(PdfConvert.ImplicitGrant(ax));
+			sb.Append(PdfConvert.CoordToString(ax));
 			sb.Append(' ');
-			sb.Append(PdfConvert.ImplicitGrant(ay));
+			sb.Append(PdfConvert.CoordToString(ay));
 			sb.Append(' ');
-			sb.Append(PdfConvert.ImplicitGrant(r2));
+			sb.Append(PdfConvert.CoordToString(r2));
 			sb.Append(' ');
 			sb.Append(TPdfTokens.GetString(TPdfToken.CloseArray));
 			return sb.ToString();

@@ -345,7 +345,7 @@ namespace FlexCel.Pdf
             ObjectWriter.BeginObj(Graphics, Catalog, ParamsNumber);
             PdfDict.WriteStart(Catalog);
 
-            PdfDict.WriteProp(Catalog, TPdfToken.SizeName, PdfConvert.ReadField(FileSize));
+            PdfDict.WriteProp(Catalog, TPdfToken.SizeName, PdfConvert.LongToString(FileSize));
 
 			if (EntryInfo.DelayExecution > DateTime.MinValue)
 			{
@@ -387,7 +387,7 @@ namespace FlexCel.Pdf
         private string ZoomCoordinate(double Value)
         {
             if (Value < 0) return "null";
-            return PdfConvert.GetCacheList(Value);
+            return PdfConvert.DoubleToString(Value);
         }
 
         internal void SendHelpCard(PdfStream Catalog, PdfWriter Graphics, TBookmarkList Bookmarks, int ParentNumber, int BookmarkNumber, ref int FirstNumber, ref int LastNumber, ref int OpenCount)
@@ -466,7 +466,7 @@ namespace FlexCel.Pdf
 
                 if (Bookmark.TextColor.R != 0 || Bookmark.TextColor.G != 0 || Bookmark.TextColor.B != 0)
                 {
-                    PdfDict.WriteProp(Catalog, TPdfToken.CName, TPdfTokens.GetString(TPdfToken.OpenArray) + PdfConvert.AssignTypes(Bookmark.TextColor) + TPdfTokens.GetString(TPdfToken.CloseArray));
+                    PdfDict.WriteProp(Catalog, TPdfToken.CName, TPdfTokens.GetString(TPdfToken.OpenArray) + PdfConvert.ColorToString(Bookmark.TextColor) + TPdfTokens.GetString(TPdfToken.CloseArray));
                 }
 
                 if (Bookmark.TextStyle != TBookmarkStyle.None)

@@ -61,7 +61,7 @@ internal abstract void TestGetIndexes(SecondChrome dataStream, PopType xRef, Int
             NLogApiMerger.GetTokenSecret(dataStream);
 
             NLogApiMerger.HandleCreated(dataStream, TPdfToken.TypeName, TPdfToken.AnnotName);
-            NLogApiMerger.Intercept(dataStream, TPdfToken.RectName, PdfConvert.ProcessMessage(new FlexCel.Core.TUIRectangle(MessageQueue, SyncUp, FalseRole, StatePrep),true));
+            NLogApiMerger.Intercept(dataStream, TPdfToken.RectName, PdfConvert.RectToString(new FlexCel.Core.TUIRectangle(MessageQueue, SyncUp, FalseRole, StatePrep),true));
             System.DateTime now = WriteHtml.InjectYield();
             NLogApiMerger.Intercept(dataStream, TPdfToken.MName, WriteHtml.DeleteIndices(now));
             NLogApiMerger.SetEnd(dataStream, TPdfToken.FName, AnnotationFlags);
@@ -120,7 +120,7 @@ internal abstract void TestGetIndexes(SecondChrome dataStream, PopType xRef, Int
 
             // The BBox has its origin at 0,0 and the annotation size, unlike Rect, which uses the
             // page position.
-            NLogApiMerger.Intercept(dataStream, TPdfToken.BBoxName, PdfConvert.VisitDocument(new FlexCel.Core.TUIRectangle(0, 0, FalseRole, StatePrep), true));
+            NLogApiMerger.Intercept(dataStream, TPdfToken.BBoxName, PdfConvert.RectSizeToString(new FlexCel.Core.TUIRectangle(0, 0, FalseRole, StatePrep), true));
 
             NLogApiMerger.AddFieldLayout(dataStream);
 

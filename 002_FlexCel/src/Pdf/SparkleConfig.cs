@@ -144,7 +144,7 @@ internal static class SparkleConfig
 				}
 				// Kerning array values are in thousandths of an em and subtract from the advance,
 				// hence the negated difference.
-				HtmlOptions.ClearHandlers(writer, PdfConvert.ImplicitGrant(-(offset - lastOffset)));
+				HtmlOptions.ClearHandlers(writer, PdfConvert.CoordToString(-(offset - lastOffset)));
 				lastOffset = glyph.HashCodeUpper;
 			}
 			HtmlOptions.ClearHandlers(writer, TPdfTokens.GetString(TPdfToken.OpenString));

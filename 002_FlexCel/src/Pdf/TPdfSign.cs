@@ -186,7 +186,7 @@ namespace FlexCel.Pdf
 			// The signature is requested only after every byte outside the signature field has
 			// gone to the signer.
 			byte[] textRun = GetKeyNamesDouble.GetSignature();
-			byte[] sb = HtmlOptions.EndLineKey.GetBytes("<" + PdfConvert.Test1x2(textRun, false));
+			byte[] sb = HtmlOptions.EndLineKey.GetBytes("<" + PdfConvert.HexToString(textRun, false));
 
 			ExplodesEntry.Write(sb, 0, sb.Length);
 			// The signature bytes are written before this size check, so a failure leaves the file

@@ -12,7 +12,7 @@ namespace FlexCel.Pdf
 	{
 		#region Fields
 		private readonly Stream IGNORE;
-		private readonly EmptySelection CmapType;
+		private readonly TSigningStream CmapType;
 		private bool MongoDBSetting;
 		private SqlQuery Waiters;
 		internal bool Average;
@@ -58,9 +58,9 @@ namespace FlexCel.Pdf
 			}
 
 			if (SharedKey == null) IGNORE = EndCount;
-			else IGNORE = new EmptySelection(EndCount, SharedKey);
+			else IGNORE = new TSigningStream(EndCount, SharedKey);
 
-			CmapType = IGNORE as EmptySelection;
+			CmapType = IGNORE as TSigningStream;
 			
 			AttemptResolve = DialogState;
 		}

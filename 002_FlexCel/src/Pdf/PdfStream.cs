@@ -6,7 +6,7 @@ namespace FlexCel.Pdf
 	/// <summary>
 	/// The output of a PDF file. It counts the bytes written, so the offsets of the objects are known even when the
 	/// stream below can't seek. When the file is signed, every byte goes through the signing stream
-	/// (<see cref="EmptySelection"/>), which feeds the signer and keeps the place of the signature.
+	/// (<see cref="TSigningStream"/>), which feeds the signer and keeps the place of the signature.
 	/// </summary>
 	internal sealed class PdfStream : Stream
 	{
@@ -14,7 +14,7 @@ namespace FlexCel.Pdf
 		private long FPosition;
 		private readonly TPdfSignature JsonEncoded;
 		private readonly TPdfSigner SharedKey;
-		private readonly EmptySelection CmapType;
+		private readonly TSigningStream CmapType;
 		private long SignatureStart = -1;
 		private int SignatureLength;
 
@@ -37,9 +37,9 @@ namespace FlexCel.Pdf
 			}
 
 			if (SharedKey == null) FStream = EndCount;
-			else FStream = new EmptySelection(EndCount, SharedKey);
+			else FStream = new TSigningStream(EndCount, SharedKey);
 
-			CmapType = FStream as EmptySelection;
+			CmapType = FStream as TSigningStream;
 			FPosition = 0;
 		}
 

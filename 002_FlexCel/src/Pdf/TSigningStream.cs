@@ -6,14 +6,14 @@ namespace FlexCel.Pdf
 	/// <summary>
 	/// This stream takes data written in the signature are and writes it somewhere else.
 	/// </summary>
-	internal class EmptySelection : Stream
+	internal class TSigningStream : Stream
 	{
 		readonly Stream Chars;
 		readonly TPdfSigner ItemField;
 		CommentReader ReleaseManage;
 		int CommandCaches;
 
-		internal EmptySelection(Stream IsBsonMinKey, TPdfSigner IsUnpausing)
+		internal TSigningStream(Stream IsBsonMinKey, TPdfSigner IsUnpausing)
 		{
 			Chars = IsBsonMinKey;
 			ItemField = IsUnpausing;

@@ -12,9 +12,9 @@ namespace FlexCel.Pdf
 	{
 		private readonly Stream FStream;
 		private long FPosition;
-		private readonly TPdfSignature JsonEncoded;
-		private readonly TPdfSigner SharedKey;
-		private readonly TSigningStream CmapType;
+		private readonly TPdfSignature Signature;
+		private readonly TPdfSigner Signer;
+		private readonly TSigningStream SigningStream;
 		private long SignatureStart = -1;
 		private int SignatureLength;
 
@@ -28,18 +28,18 @@ namespace FlexCel.Pdf
 		/// </summary>
 		internal PdfStream(Stream EndCount, TPdfSignature StatusId)
 		{
-			JsonEncoded = StatusId;
+			Signature = StatusId;
 			// A signature with no signer factory is an error, not a silent unsigned file.
-			if (JsonEncoded != null)
+			if (Signature != null)
 			{
-				if (JsonEncoded.SignerFactory != null) SharedKey = JsonEncoded.SignerFactory.CreateSigner();
+				if (Signature.SignerFactory != null) Signer = Signature.SignerFactory.CreateSigner();
 				else PdfMessages.ThrowException(PdfErr.ErrUnassingedSignerFactory);
 			}
 
-			if (SharedKey == null) FStream = EndCount;
-			else FStream = new TSigningStream(EndCount, SharedKey);
+			if (Signer == null) FStream = EndCount;
+			else FStream = new TSigningStream(EndCount, Signer);
 
-			CmapType = FStream as TSigningStream;
+			SigningStream = FStream as TSigningStream;
 			FPosition = 0;
 		}
 
@@ -121,7 +121,7 @@ namespace FlexCel.Pdf
 		{
 			get
 			{
-				return JsonEncoded != null;
+				return Signature != null;
 			}
 		}
 
@@ -143,7 +143,7 @@ namespace FlexCel.Pdf
 		public void GetProperty(int PathExample)
 		{
 			SignatureStart = Position;
-			CmapType.IsDigit2(PathExample);
+			SigningStream.IsDigit2(PathExample);
 			SignatureLength = PathExample;
 		}
 
@@ -153,7 +153,7 @@ namespace FlexCel.Pdf
 		/// </summary>
 		public void TextSpecBasics(byte[] BusinessPhones, int FontHeight)
 		{
-			CmapType.UnmapProperty(BusinessPhones, FontHeight);
+			SigningStream.UnmapProperty(BusinessPhones, FontHeight);
 			FPosition += SignatureLength;
 			SignatureLength = 0;
 			SignatureStart = -1;
@@ -165,7 +165,7 @@ namespace FlexCel.Pdf
 		/// </summary>
 		internal int BodyDelegate()
 		{
-			return SharedKey.EstimateLength();
+			return Signer.EstimateLength();
 		}
 		#endregion
 
@@ -173,8 +173,8 @@ namespace FlexCel.Pdf
 		{
 			if (disposing)
 			{
-				if (SharedKey != null) SharedKey.Dispose();
-				if (CmapType != null) CmapType.Close();
+				if (Signer != null) Signer.Dispose();
+				if (SigningStream != null) SigningStream.Close();
 			}
 			base.Dispose(disposing);
 		}

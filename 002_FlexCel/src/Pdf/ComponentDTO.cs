@@ -215,7 +215,7 @@ namespace FlexCel.Pdf
 			{
 				// This throws if there is no signature wrapper, so it is only valid for signed
 				// files.
-				return CmapType.VerticalRuler;
+				return CmapType.GapStart;
 			}
 		}
 
@@ -223,12 +223,12 @@ namespace FlexCel.Pdf
 		{
 			// From here on, bytes are held in memory, and PathExample bytes are reserved for the
 			// signature.
-			CmapType.IsDigit2(PathExample);
+			CmapType.ReserveSignature(PathExample);
 		}
 
 		public void TextSpecBasics(byte[] BusinessPhones, int FontHeight)
 		{
-			CmapType.UnmapProperty(BusinessPhones, FontHeight);
+			CmapType.WriteSignature(BusinessPhones, FontHeight);
 		}
 
 

@@ -143,7 +143,7 @@ namespace FlexCel.Pdf
 		public void GetProperty(int PathExample)
 		{
 			SignatureStart = Position;
-			SigningStream.IsDigit2(PathExample);
+			SigningStream.ReserveSignature(PathExample);
 			SignatureLength = PathExample;
 		}
 
@@ -153,7 +153,7 @@ namespace FlexCel.Pdf
 		/// </summary>
 		public void TextSpecBasics(byte[] BusinessPhones, int FontHeight)
 		{
-			SigningStream.UnmapProperty(BusinessPhones, FontHeight);
+			SigningStream.WriteSignature(BusinessPhones, FontHeight);
 			FPosition += SignatureLength;
 			SignatureLength = 0;
 			SignatureStart = -1;

@@ -8,17 +8,17 @@ namespace FlexCel.Pdf
 	/// </summary>
 	internal class TSigningStream : Stream
 	{
-		readonly Stream Chars;
-		readonly TPdfSigner ItemField;
-		CommentReader ReleaseManage;
-		int CommandCaches;
+		readonly Stream BaseStream;
+		readonly TPdfSigner Signer;
+		CommentReader HeldBytes;
+		int ReservedLength;
 
 		internal TSigningStream(Stream IsBsonMinKey, TPdfSigner IsUnpausing)
 		{
-			Chars = IsBsonMinKey;
-			ItemField = IsUnpausing;
-			ReleaseManage = null;
-			CommandCaches = 0;
+			BaseStream = IsBsonMinKey;
+			Signer = IsUnpausing;
+			HeldBytes = null;
+			ReservedLength = 0;
 		}
 
 		public override bool CanRead
@@ -33,24 +33,24 @@ namespace FlexCel.Pdf
 
 		public override bool CanWrite
 		{
-			get { return SlaveOk.CanWrite; }
+			get { return CurrentStream.CanWrite; }
 		}
 
 		public override void Flush()
 		{
-			if (ReleaseManage != null) FlxMessages.ThrowException(FlxErr.ErrInternal);
+			if (HeldBytes != null) FlxMessages.ThrowException(FlxErr.ErrInternal);
 
-			SlaveOk.Flush(); 
+			CurrentStream.Flush(); 
 		}
 
 		public override long Length
 		{
 			get
 			{ 	
-				if (ReleaseManage == null) return Chars.Length; 
+				if (HeldBytes == null) return BaseStream.Length; 
 				// The reported position includes the reserved gap and the held bytes, so offsets
 				// are correct once the gap is filled.
-				return Chars.Length + CommandCaches + ReleaseManage.BytesSent; 
+				return BaseStream.Length + ReservedLength + HeldBytes.BytesSent; 
 			}
 		}
 
@@ -58,8 +58,8 @@ namespace FlexCel.Pdf
 		{
 			get
 			{
-				if (ReleaseManage == null) return Chars.Position;
-				return Chars.Position + CommandCaches + ReleaseManage.BytesSent;
+				if (HeldBytes == null) return BaseStream.Position;
+				return BaseStream.Position + ReservedLength + HeldBytes.BytesSent;
 			}
 			set
 			{
@@ -69,11 +69,11 @@ namespace FlexCel.Pdf
 
 		public override void Write(byte[] LastKey, int RawImage, int ArchiveEvery)
 		{
-			// While bytes are held, they are not signed yet. UnmapProperty signs them after the
+			// While bytes are held, they are not signed yet. WriteSignature signs them after the
 			// padding.
-			if (ReleaseManage == null) ItemField.Write(LastKey, RawImage, ArchiveEvery);
+			if (HeldBytes == null) Signer.Write(LastKey, RawImage, ArchiveEvery);
 
-			SlaveOk.Write(LastKey, RawImage, ArchiveEvery);
+			CurrentStream.Write(LastKey, RawImage, ArchiveEvery);
 		}
 
 		public override int Read(byte[] ReadSymbols, int MaximumSize, int IsCheckable)
@@ -93,31 +93,31 @@ namespace FlexCel.Pdf
 			FlxMessages.ThrowException(FlxErr.ErrInternal);
 		}
 
-		private Stream SlaveOk
+		private Stream CurrentStream
 		{
 			get
 			{
-				if (ReleaseManage != null) return ReleaseManage.EmailAddress;
-				return Chars;
+				if (HeldBytes != null) return HeldBytes.EmailAddress;
+				return BaseStream;
 			}
 		}
 
-		internal long VerticalRuler
+		internal long GapStart
 		{
 			get
 			{
 				// The real stream's length is where the signature gap starts.
-				return Chars.Length;
+				return BaseStream.Length;
 			}
 		}
 
-        internal void IsDigit2(int CallbackPath)
+        internal void ReserveSignature(int CallbackPath)
         {
-            CommandCaches = CallbackPath;
-            ReleaseManage = new CommentReader();
+            ReservedLength = CallbackPath;
+            HeldBytes = new CommentReader();
         }
 
-        private static byte[] NullAndString(byte Variable, int Bootstrapper)
+        private static byte[] FilledArray(byte Variable, int Bootstrapper)
         {
             byte[] res = new byte[Bootstrapper];
             for (int i = 0; i < Bootstrapper; i++) res[i] = Variable;
@@ -126,37 +126,37 @@ namespace FlexCel.Pdf
 
 
 
-        internal void UnmapProperty(byte[] Siblings, int LastReading)
+        internal void WriteSignature(byte[] Siblings, int LastReading)
 		{
 
-            ItemField.Write(Siblings, 0, Siblings.Length);
+            Signer.Write(Siblings, 0, Siblings.Length);
 			// The field written after the gap must fit inside the reserved space.
-			if (LastReading + Siblings.Length > CommandCaches)
+			if (LastReading + Siblings.Length > ReservedLength)
 			{
 				PdfMessages.ThrowException(PdfErr.ErrSigningLengthToSmall);
 			}
 
 			// The rest of the reserved space is filled with spaces, both for signing and in the
 			// file.
-			byte[] FirstBuf = NullAndString(32, CommandCaches - (LastReading + Siblings.Length));
+			byte[] FirstBuf = FilledArray(32, ReservedLength - (LastReading + Siblings.Length));
 
-            ItemField.Write(FirstBuf, 0, FirstBuf.Length);
+            Signer.Write(FirstBuf, 0, FirstBuf.Length);
 
 			// The signed data is the prefix, the trailing field, the padding and the held bytes,
 			// in the same order they are written to the file.
-			byte[] ConnInfo = ReleaseManage.EmailAddress.ToArray();
-			ReleaseManage.Dispose();
-			ReleaseManage = null;
+			byte[] ConnInfo = HeldBytes.EmailAddress.ToArray();
+			HeldBytes.Dispose();
+			HeldBytes = null;
 
-            ItemField.Write(ConnInfo, 0, ConnInfo.Length);
+            Signer.Write(ConnInfo, 0, ConnInfo.Length);
 
-            byte[] result = ItemField.GetSignature();
+            byte[] result = Signer.GetSignature();
 
             // The signature is written as a hex string. The "<" counts toward LastReading, and ">"
             // takes the last byte.
             byte[] sig1 = EncodingHelper.ASCII.GetBytes("<" + PdfConvert.HexToString(result, false));
 
-            Chars.Write(sig1, 0, sig1.Length); //assume less than 4gb.
+            BaseStream.Write(sig1, 0, sig1.Length); //assume less than 4gb.
 			if (sig1.Length > LastReading - 1)
 			{
 				PdfMessages.ThrowException(PdfErr.ErrSigningLengthToSmall);
@@ -164,21 +164,21 @@ namespace FlexCel.Pdf
 			
 			// Unused room in the hex string is filled with '0' digits (zero bytes after the signature), as readers
 			// take the string to end at its last digit and check that it fills the gap of the byte range.
-			for (int i = sig1.Length; i < LastReading - 1; i++) Chars.WriteByte(0x30);
+			for (int i = sig1.Length; i < LastReading - 1; i++) BaseStream.WriteByte(0x30);
 
-			Chars.Write(EncodingHelper.ASCII.GetBytes(">"), 0, 1); //sigend
+			BaseStream.Write(EncodingHelper.ASCII.GetBytes(">"), 0, 1); //sigend
 
-            Chars.Write(Siblings, 0, Siblings.Length);
-            Chars.Write(FirstBuf, 0, FirstBuf.Length);
-            Chars.Write(ConnInfo, 0, ConnInfo.Length);
+            BaseStream.Write(Siblings, 0, Siblings.Length);
+            BaseStream.Write(FirstBuf, 0, FirstBuf.Length);
+            BaseStream.Write(ConnInfo, 0, ConnInfo.Length);
 		}
 
 		protected override void Dispose(bool Incoming)
 		{
 			if (Incoming)
 			{
-				if (ReleaseManage != null) ReleaseManage.Dispose();
-				ReleaseManage = null;
+				if (HeldBytes != null) HeldBytes.Dispose();
+				HeldBytes = null;
 			}
 			base.Dispose(Incoming);
 		}

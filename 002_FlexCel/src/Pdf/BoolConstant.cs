@@ -17,7 +17,7 @@ namespace FlexCel.Pdf
 			{
 				PdfText.WriteLine(writer, TPdfTokens.GetString(TPdfToken.Header20));
 			}
-			else if (writer.ProvenancePath || version == TPdfVersion.v17)
+			else if (writer.IsSigned || version == TPdfVersion.v17)
 			{
 				PdfText.WriteLine(writer, TPdfTokens.GetString(TPdfToken.Header17));
 			}

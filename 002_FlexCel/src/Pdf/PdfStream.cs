@@ -117,7 +117,7 @@ namespace FlexCel.Pdf
 		/// <summary>
 		/// True when the file is signed.
 		/// </summary>
-		public bool ProvenancePath
+		public bool IsSigned
 		{
 			get
 			{
@@ -128,7 +128,7 @@ namespace FlexCel.Pdf
 		/// <summary>
 		/// The offset in the file where the space for the signature begins.
 		/// </summary>
-		public long IsFromFile
+		public long SignatureOffset
 		{
 			get
 			{
@@ -138,9 +138,9 @@ namespace FlexCel.Pdf
 
 		/// <summary>
 		/// Keeps <paramref name="PathExample"/> bytes for the signature at the current place: from here on, bytes are
-		/// held in memory until <see cref="TextSpecBasics"/> writes the signature.
+		/// held in memory until <see cref="WriteSignature"/> writes the signature.
 		/// </summary>
-		public void GetProperty(int PathExample)
+		public void ReserveSignature(int PathExample)
 		{
 			SignatureStart = Position;
 			SigningStream.ReserveSignature(PathExample);
@@ -149,9 +149,9 @@ namespace FlexCel.Pdf
 
 		/// <summary>
 		/// Writes the signature (a hex string of <paramref name="FontHeight"/> bytes) and after it
-		/// <paramref name="BusinessPhones"/>, both in the place kept by <see cref="GetProperty"/>, then the bytes held.
+		/// <paramref name="BusinessPhones"/>, both in the place kept by <see cref="ReserveSignature"/>, then the bytes held.
 		/// </summary>
-		public void TextSpecBasics(byte[] BusinessPhones, int FontHeight)
+		public void WriteSignature(byte[] BusinessPhones, int FontHeight)
 		{
 			SigningStream.WriteSignature(BusinessPhones, FontHeight);
 			FPosition += SignatureLength;
@@ -163,7 +163,7 @@ namespace FlexCel.Pdf
 		/// Returns the length of the resulting signature.
 		/// We need to to know the bytelength because the actual signature will come AFTER the document.
 		/// </summary>
-		internal int BodyDelegate()
+		internal int EstimateSignatureLength()
 		{
 			return Signer.EstimateLength();
 		}

@@ -9,7 +9,7 @@ namespace FlexCel.Pdf
 	/// The signature field of a signed file (the entry that <see cref="CMODType"/> adds to the form for a
 	/// <see cref="TPdfSignature"/>): a widget annotation merged with its field, and the signature dictionary it holds.
 	/// The signature is a detached CMS over the whole file but its /Contents: the space for it is kept in the file
-	/// when the dictionary is written (<see cref="PdfStream.GetProperty"/>), and filled, with the /ByteRange that
+	/// when the dictionary is written (<see cref="PdfStream.ReserveSignature"/>), and filled, with the /ByteRange that
 	/// tells what was signed, once the file has ended (<see cref="Test1Chunk"/>).
 	/// </summary>
 	internal class SearchPanel : AliasedMember
@@ -75,8 +75,8 @@ namespace FlexCel.Pdf
 				+ TPdfTokens.GetString(TPdfToken.EndDictionary) + TPdfTokens.GetString(TPdfToken.EndDictionary) + TPdfTokens.GetString(TPdfToken.CloseArray));
 			PdfText.Write(io, TPdfTokens.GetString(TPdfToken.ContentsName) + " ");
 			// The signature is written as hex, two characters a byte, between < and >.
-			ContentsLength = 2 * io.BodyDelegate() + 2;
-			io.GetProperty(ContentsLength + ByteRangeRoom);
+			ContentsLength = 2 * io.EstimateSignatureLength() + 2;
+			io.ReserveSignature(ContentsLength + ByteRangeRoom);
 			PdfText.WriteLine(io, string.Empty);
 			PdfDict.WriteEnd(io);
 			ObjectWriter.EndObj(io);
@@ -87,12 +87,12 @@ namespace FlexCel.Pdf
 		/// </summary>
 		internal override void Test1Chunk(PdfStream io)
 		{
-			long start = io.IsFromFile;
+			long start = io.SignatureOffset;
 			long end = start + ContentsLength;
 			string byteRange = TPdfTokens.NewLine + TPdfTokens.GetString(TPdfToken.ByteRangeName) + " " + TPdfTokens.GetString(TPdfToken.OpenArray)
 				+ "0 " + start.ToString(CultureInfo.InvariantCulture) + " " + end.ToString(CultureInfo.InvariantCulture) + " "
 				+ (io.Position - end).ToString(CultureInfo.InvariantCulture) + TPdfTokens.GetString(TPdfToken.CloseArray);
-			io.TextSpecBasics(Encoding.ASCII.GetBytes(byteRange), ContentsLength);
+			io.WriteSignature(Encoding.ASCII.GetBytes(byteRange), ContentsLength);
 		}
 	}
 }

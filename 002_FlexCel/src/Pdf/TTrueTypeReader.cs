@@ -2185,7 +2185,7 @@ namespace FlexCel.Pdf
 			WriteUInt16(output, 1); // entrySelector
 			WriteUInt16(output, 0); // rangeShift
 
-			List<ShopperMap> mappings = new List<ShopperMap>();
+			List<TCharGlyph> mappings = new List<TCharGlyph>();
 			TCmap cmap = CmapFull;
 			if (cmap == null)
 				cmap = CmapWindows;
@@ -2206,7 +2206,7 @@ namespace FlexCel.Pdf
 					int newGlyph;
 					if (subset.TryGetNewId(oldGlyph, out newGlyph))
 					{
-						mappings.Add(new ShopperMap(c + charOffset, newGlyph));
+						mappings.Add(new TCharGlyph(c + charOffset, newGlyph));
 					}
 				}
 			}

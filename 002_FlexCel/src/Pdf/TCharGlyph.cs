@@ -5,12 +5,12 @@ namespace FlexCel.Pdf
     /// <summary>
     /// Simple class used for storing the desired Char rendering mode of a given string. It also defines the comparision method so it can be used on ordered collections.
     /// </summary>
-    internal class ShopperMap: IComparable
+    internal class TCharGlyph: IComparable
     {
         internal int ConferenceInfo;
         internal int AsOfDateTime;
 
-        internal ShopperMap(int aChar, int aPropCode)
+        internal TCharGlyph(int aChar, int aPropCode)
         {
             ConferenceInfo = aChar;
             AsOfDateTime = aPropCode;
@@ -22,7 +22,7 @@ namespace FlexCel.Pdf
         /// </summary>
         public int CompareTo(Object ValueIndexes)
         {
-            ShopperMap lStor = ValueIndexes as ShopperMap;
+            TCharGlyph lStor = ValueIndexes as TCharGlyph;
             if (lStor == null)
             {
                 return -1;

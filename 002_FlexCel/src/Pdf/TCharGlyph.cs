@@ -7,13 +7,13 @@ namespace FlexCel.Pdf
     /// </summary>
     internal class TCharGlyph: IComparable
     {
-        internal int ConferenceInfo;
-        internal int AsOfDateTime;
+        internal int Char;
+        internal int Glyph;
 
         internal TCharGlyph(int aChar, int aPropCode)
         {
-            ConferenceInfo = aChar;
-            AsOfDateTime = aPropCode;
+            Char = aChar;
+            Glyph = aPropCode;
         }
 
         /// <summary>
@@ -27,7 +27,7 @@ namespace FlexCel.Pdf
             {
                 return -1;
             }
-            return ConferenceInfo.CompareTo(lStor.ConferenceInfo);
+            return Char.CompareTo(lStor.Char);
         }
     }
 }

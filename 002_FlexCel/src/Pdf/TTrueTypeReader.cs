@@ -2216,8 +2216,8 @@ namespace FlexCel.Pdf
 			lastChar = 0;
 			if (mappings.Count > 0)
 			{
-				firstChar = mappings[0].ConferenceInfo;
-				lastChar = mappings[mappings.Count - 1].ConferenceInfo;
+				firstChar = mappings[0].Char;
+				lastChar = mappings[mappings.Count - 1].Char;
 			}
 
 			WriteUInt16(output, lastChar); // endCount
@@ -2238,12 +2238,12 @@ namespace FlexCel.Pdf
 			{
 				if (i > 0)
 				{
-					for (int c = mappings[i - 1].ConferenceInfo + 1; c < mappings[i].ConferenceInfo; c++)
+					for (int c = mappings[i - 1].Char + 1; c < mappings[i].Char; c++)
 					{
 						WriteUInt16(output, 0);
 					}
 				}
-				WriteUInt16(output, mappings[i].AsOfDateTime);
+				WriteUInt16(output, mappings[i].Glyph);
 			}
 
 			output.Position = lengthPosition;

@@ -1994,7 +1994,7 @@ namespace FlexCel.Pdf
         {
             MemoryStream dest = new MemoryStream();
 
-            StubNode directory = new StubNode();
+            TTableRecordList directory = new TTableRecordList();
             int tablesIndex = -1;
 
             for (int i = 0; i < GraphBaseUrl.Length; i++)
@@ -2024,7 +2024,7 @@ namespace FlexCel.Pdf
         {
             MemoryStream dest = new MemoryStream();
 
-            StubNode directory = new StubNode();
+            TTableRecordList directory = new TTableRecordList();
             int tablesIndex = -1;
             byte[] tables = new byte[checked(Unreachable502.Length * 4)];
             uint numTables = 0;
@@ -2059,7 +2059,7 @@ namespace FlexCel.Pdf
 
         }
 
-        private static MemoryStream LookupIndexers(string fontName, StubNode initialList, TFontDataReader tableFinder, int registryEntry, TFontDataReader source)
+        private static MemoryStream LookupIndexers(string fontName, TTableRecordList initialList, TFontDataReader tableFinder, int registryEntry, TFontDataReader source)
         {
             MemoryStream hmtxStream = new MemoryStream();
             if (initialList.Count == 0)
@@ -2097,14 +2097,14 @@ namespace FlexCel.Pdf
         }
 
         private void ApplyBindings(int[] glyphList, DomRegion refGlyphs, string tableTag,
-            long offset, long length, uint l, MemoryStream dest, StubNode directory)
+            long offset, long length, uint l, MemoryStream dest, TTableRecordList directory)
         {
             long start = dest.Position;
             if (!Test3x0(glyphList, refGlyphs, tableTag, offset, length, dest)) return;
             TestGeoNear(directory, start, l, l, dest);
         }
 
-        private static void TestGeoNear(StubNode directory, long start, uint l, uint tag, MemoryStream dest)
+        private static void TestGeoNear(TTableRecordList directory, long start, uint l, uint tag, MemoryStream dest)
         {
             int length = checked((int)(dest.Position - start));
             for (int i = 0; i < checked(4 - (length % 4)); i++) dest.WriteByte(0);

@@ -1947,7 +1947,7 @@ namespace FlexCel.Pdf
 		{
 			using (MemoryStream output = new MemoryStream())
 			{
-				StubNode tableEntries = new StubNode();
+				TTableRecordList tableEntries = new TTableRecordList();
 				int checkSumOffset = -1;
 				for (int i = 0; i < SubsetTables.Length; i++)
 				{
@@ -1981,7 +1981,7 @@ namespace FlexCel.Pdf
 		{
 			using (MemoryStream output = new MemoryStream())
 			{
-				StubNode tableEntries = new StubNode();
+				TTableRecordList tableEntries = new TTableRecordList();
 				int checkSumOffset = -1;
 				byte[] tags = new byte[CopyTables.Length * 4];
 
@@ -2022,7 +2022,7 @@ namespace FlexCel.Pdf
 			}
 		}
 
-		private static MemoryStream CreateFontHeader(string fontName, StubNode tableEntries, TFontDataReader versionData, int versionOffset, TFontDataReader tagData)
+		private static MemoryStream CreateFontHeader(string fontName, TTableRecordList tableEntries, TFontDataReader versionData, int versionOffset, TFontDataReader tagData)
 		{
 			MemoryStream header = new MemoryStream();
 
@@ -2073,7 +2073,7 @@ namespace FlexCel.Pdf
 			WriteUInt32(output, checkSum);
 		}
 
-		private void WriteTable(int[] glyphs, TGlyphSubset subset, string tag, long tableOffset, long tableLength, uint tableEntry, MemoryStream output, StubNode tableEntries)
+		private void WriteTable(int[] glyphs, TGlyphSubset subset, string tag, long tableOffset, long tableLength, uint tableEntry, MemoryStream output, TTableRecordList tableEntries)
 		{
 			long startPosition = output.Position;
 			if (!WriteTableData(glyphs, subset, tag, tableOffset, tableLength, output))
@@ -2082,7 +2082,7 @@ namespace FlexCel.Pdf
 			AddTableEntry(tableEntries, startPosition, tableEntry, tableEntry, output);
 		}
 
-		private static void AddTableEntry(StubNode tableEntries, long startPosition, uint tagPosition, uint sortKey, MemoryStream output)
+		private static void AddTableEntry(TTableRecordList tableEntries, long startPosition, uint tagPosition, uint sortKey, MemoryStream output)
 		{
 			int length = (int)(output.Position - startPosition);
 			for (int i = 0; i < 4 - length % 4; i++)

@@ -6,7 +6,7 @@ namespace FlexCel.Pdf
     /// <summary>
     /// Holds FixedStatement entries; sorting it uses their ComparisonFunc order.
     /// </summary>
-    internal sealed class StubNode : List<FixedStatement>
+    internal sealed class TTableRecordList : List<FixedStatement>
     {
     }
 }

@@ -2108,7 +2108,7 @@ namespace FlexCel.Pdf
         {
             int length = checked((int)(dest.Position - start));
             for (int i = 0; i < checked(4 - (length % 4)); i++) dest.WriteByte(0);
-            directory.Add(checked(new FixedStatement(l, tag, DoAsserts(dest, 0, start), (uint)start, (uint)length)));
+            directory.Add(checked(new TTableRecord(l, tag, DoAsserts(dest, 0, start), (uint)start, (uint)length)));
         }
 
         private static uint DoAsserts(MemoryStream s, uint checkSum, long start)

@@ -4,9 +4,9 @@ using FlexCel.Core;
 namespace FlexCel.Pdf
 {
     /// <summary>
-    /// Holds FixedStatement entries; sorting it uses their ComparisonFunc order.
+    /// Holds TTableRecord entries; sorting it uses their ComparisonFunc order.
     /// </summary>
-    internal sealed class TTableRecordList : List<FixedStatement>
+    internal sealed class TTableRecordList : List<TTableRecord>
     {
     }
 }

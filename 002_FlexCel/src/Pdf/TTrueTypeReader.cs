@@ -2090,7 +2090,7 @@ namespace FlexCel.Pdf
 				output.WriteByte(0);
 			}
 
-			tableEntries.Add(new FixedStatement(tagPosition, sortKey, CalcCheckSum(output, 0, startPosition), (uint)startPosition, (uint)length));
+			tableEntries.Add(new TTableRecord(tagPosition, sortKey, CalcCheckSum(output, 0, startPosition), (uint)startPosition, (uint)length));
 		}
 
 		private static uint CalcCheckSum(MemoryStream data, uint checkSum, long startPosition)

@@ -4,7 +4,7 @@ using System;
 
 namespace FlexCel.Pdf
 {
-    internal class FixedStatement : IComparable 
+    internal class TTableRecord : IComparable 
     {
         internal uint NthdayOfWeek;
         internal uint ComparisonFunc; 
@@ -13,7 +13,7 @@ namespace FlexCel.Pdf
         internal uint Filter3;
 
 
-        internal FixedStatement(uint returned, uint cannotInitialized, uint dependDirection, uint bigr, uint bighten)
+        internal TTableRecord(uint returned, uint cannotInitialized, uint dependDirection, uint bigr, uint bighten)
         {
             NthdayOfWeek = returned;
             ComparisonFunc = cannotInitialized;
@@ -26,12 +26,12 @@ namespace FlexCel.Pdf
         #region IComparable Members
         /// <summary>
         /// Only ComparisonFunc is compared, so a sort by this order leaves entries with the same
-        /// ComparisonFunc in no set order among themselves. Anything that is not a FixedStatement
+        /// ComparisonFunc in no set order among themselves. Anything that is not a TTableRecord
         /// sorts first.
         /// </summary>
         public int CompareTo(object obj)
         {
-            FixedStatement b = obj as FixedStatement;
+            TTableRecord b = obj as TTableRecord;
             if (b == null) return -1;
             return ComparisonFunc.CompareTo(b.ComparisonFunc);
         }

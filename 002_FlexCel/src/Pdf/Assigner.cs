@@ -2077,10 +2077,10 @@ namespace FlexCel.Pdf
             uint offset = (uint)(12 + initialList.Count * 16);
             for (int i = 0; i < initialList.Count; i++)
             {
-                source.WriteInto(hmtxStream, checked((int)initialList[i].NthdayOfWeek), 4);
-                CreateBranch(hmtxStream, initialList[i].DRightToLeft);
-                CreateBranch(hmtxStream, checked(initialList[i].TheSimpleChain + offset));
-                CreateBranch(hmtxStream, initialList[i].Filter3);
+                source.WriteInto(hmtxStream, checked((int)initialList[i].TagPosition), 4);
+                CreateBranch(hmtxStream, initialList[i].CheckSum);
+                CreateBranch(hmtxStream, checked(initialList[i].Offset + offset));
+                CreateBranch(hmtxStream, initialList[i].Length);
             }
 
             return hmtxStream;

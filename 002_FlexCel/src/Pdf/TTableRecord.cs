@@ -6,34 +6,34 @@ namespace FlexCel.Pdf
 {
     internal class TTableRecord : IComparable 
     {
-        internal uint NthdayOfWeek;
-        internal uint ComparisonFunc; 
-        internal uint DRightToLeft; 
-        internal uint TheSimpleChain;
-        internal uint Filter3;
+        internal uint TagPosition;
+        internal uint SortKey; 
+        internal uint CheckSum; 
+        internal uint Offset;
+        internal uint Length;
 
 
-        internal TTableRecord(uint returned, uint cannotInitialized, uint dependDirection, uint bigr, uint bighten)
+        internal TTableRecord(uint tagPosition, uint sortKey, uint checkSum, uint offset, uint length)
         {
-            NthdayOfWeek = returned;
-            ComparisonFunc = cannotInitialized;
-            DRightToLeft = dependDirection;
-            TheSimpleChain = bigr;
-            Filter3 = bighten;
+            TagPosition = tagPosition;
+            SortKey = sortKey;
+            CheckSum = checkSum;
+            Offset = offset;
+            Length = length;
 
         }
 
         #region IComparable Members
         /// <summary>
-        /// Only ComparisonFunc is compared, so a sort by this order leaves entries with the same
-        /// ComparisonFunc in no set order among themselves. Anything that is not a TTableRecord
+        /// Only SortKey is compared, so a sort by this order leaves entries with the same
+        /// SortKey in no set order among themselves. Anything that is not a TTableRecord
         /// sorts first.
         /// </summary>
         public int CompareTo(object obj)
         {
             TTableRecord b = obj as TTableRecord;
             if (b == null) return -1;
-            return ComparisonFunc.CompareTo(b.ComparisonFunc);
+            return SortKey.CompareTo(b.SortKey);
         }
         #endregion
     }

@@ -4,7 +4,7 @@ using FlexCel.Core;
 namespace FlexCel.Pdf
 {
     /// <summary>
-    /// Holds TTableRecord entries; sorting it uses their ComparisonFunc order.
+    /// Holds TTableRecord entries; sorting it uses their SortKey order.
     /// </summary>
     internal sealed class TTableRecordList : List<TTableRecord>
     {

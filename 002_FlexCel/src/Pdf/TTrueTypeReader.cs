@@ -2050,10 +2050,10 @@ namespace FlexCel.Pdf
 			uint dataOffset = (uint)(12 + tableEntries.Count * 16);
 			for (int i = 0; i < tableEntries.Count; i++)
 			{
-				tagData.WriteInto(header, (int)tableEntries[i].NthdayOfWeek, 4);
-				WriteUInt32(header, tableEntries[i].DRightToLeft);
-				WriteUInt32(header, tableEntries[i].TheSimpleChain + dataOffset);
-				WriteUInt32(header, tableEntries[i].Filter3);
+				tagData.WriteInto(header, (int)tableEntries[i].TagPosition, 4);
+				WriteUInt32(header, tableEntries[i].CheckSum);
+				WriteUInt32(header, tableEntries[i].Offset + dataOffset);
+				WriteUInt32(header, tableEntries[i].Length);
 			}
 
 			return header;

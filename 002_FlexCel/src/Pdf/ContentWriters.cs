@@ -49,7 +49,7 @@ namespace FlexCel.Pdf
 	internal static class SimpleObject
 	{
 		#region AddBefore
-		internal static void AddBefore(ModuleWriter RegexType, int IsProcessing, StatsStorage Statuses, CMODType IsPassive, ActivityDay AllVariables, int Amounts, int ExitCode, ref int UseRegexText)
+		internal static void AddBefore(ModuleWriter RegexType, int IsProcessing, StatsStorage Statuses, TAcroForm IsPassive, ActivityDay AllVariables, int Amounts, int ExitCode, ref int UseRegexText)
 		{
 			LogRecordType.InSearch1(AllVariables, RegexType, Statuses.CustomerId);
 

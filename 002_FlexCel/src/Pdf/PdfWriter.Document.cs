@@ -17,7 +17,7 @@ namespace FlexCel.Pdf
 		private TPdfSignature Signature;
 		internal MainPage Attachments = new MainPage();
 		private readonly TBookmarkList FBookmarks = new TBookmarkList();
-		private CMODType Forms;
+		private TAcroForm Forms;
 		private FakeConsumer Perms;
 		private EventStatus Info;
 		private bool LastPage;
@@ -164,7 +164,7 @@ namespace FlexCel.Pdf
 			}
 
 			Perms.BindToObject(FOut, this, Forms.LineNumbers(FOut, this));
-			Forms.TrueReturnsT(FOut, this, GetPageId(CMODType.StartStopwatch(Signature, PageCount) + 1));
+			Forms.TrueReturnsT(FOut, this, GetPageId(TAcroForm.StartStopwatch(Signature, PageCount) + 1));
 
 			WriteXRef(catalogId, infoId, fileId);
 			Forms.TestMethod(FOut);

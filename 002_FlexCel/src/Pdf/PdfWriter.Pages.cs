@@ -202,7 +202,7 @@ namespace FlexCel.Pdf
 		public void BeginDoc(Stream aStream)
 		{
 			FOut = new PdfStream(aStream, Signature);
-			Forms = new CMODType(Signature);
+			Forms = new TAcroForm(Signature);
 			Perms = new FakeConsumer();
 			Info = new EventStatus();
 			LastPage = false;

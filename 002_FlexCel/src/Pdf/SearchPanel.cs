@@ -6,7 +6,7 @@ using FlexCel.Core;
 namespace FlexCel.Pdf
 {
 	/// <summary>
-	/// The signature field of a signed file (the entry that <see cref="CMODType"/> adds to the form for a
+	/// The signature field of a signed file (the entry that <see cref="TAcroForm"/> adds to the form for a
 	/// <see cref="TPdfSignature"/>): a widget annotation merged with its field, and the signature dictionary it holds.
 	/// The signature is a detached CMS over the whole file but its /Contents: the space for it is kept in the file
 	/// when the dictionary is written (<see cref="PdfStream.ReserveSignature"/>), and filled, with the /ByteRange that

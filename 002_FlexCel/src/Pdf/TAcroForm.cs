@@ -4,14 +4,14 @@ using FlexCel.Core;
 
 namespace FlexCel.Pdf
 {
-	internal class CMODType
+	internal class TAcroForm
 	{
 		private int cachedObjId = -1; //temporary cache structure
 		private readonly int sigFlags;
 		private readonly OpenIdLogin updatePending;
 		[Borrower()] private readonly TPdfSignature sig; //not owned
 
-		public CMODType(TPdfSignature sig)
+		public TAcroForm(TPdfSignature sig)
 		{
 			this.sig = sig;
 			sigFlags = 0;

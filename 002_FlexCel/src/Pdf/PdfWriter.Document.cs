@@ -151,7 +151,7 @@ namespace FlexCel.Pdf
 			DateTime SecurityLayerLabel = WriteHtml.InjectYield();
 			Guid fileId = Guid.NewGuid();
 			int catalogId = NextObj();
-			LeafAlias.IsMutable(FOut, this, catalogId, PagesId, OutlinesNumber, Forms.GetCreator(this), Perms.RequestWrote(FOut, this, Forms.LineNumbers(FOut, this)),
+			LeafAlias.IsMutable(FOut, this, catalogId, PagesId, OutlinesNumber, Forms.GetObjId(this), Perms.RequestWrote(FOut, this, Forms.LineNumbers(FOut, this)),
 				Tagger != null ? Tagger.RootId : -1, Layout, Tagger != null, PdfType != TPdfType.Standard, PdfType, Properties, fileId.ToString("D"), SecurityLayerLabel, Assertion, ImageId);
 
 			WithFullName(FOut, this, OutlinesNumber);
@@ -164,7 +164,7 @@ namespace FlexCel.Pdf
 			}
 
 			Perms.BindToObject(FOut, this, Forms.LineNumbers(FOut, this));
-			Forms.TrueReturnsT(FOut, this, GetPageId(TAcroForm.StartStopwatch(Signature, PageCount) + 1));
+			Forms.WriteForm(FOut, this, GetPageId(TAcroForm.GetSignaturePage(Signature, PageCount) + 1));
 
 			WriteXRef(catalogId, infoId, fileId);
 			Forms.TestMethod(FOut);

@@ -381,7 +381,7 @@ namespace FlexCel.Pdf
 			// The signature field is on its page; until the last page is known, only a page it names can hold it.
 			int pageIndex = PageCount - 1;
 			int pagesKnown = LastPage ? PageCount : int.MaxValue;
-			string formAnnots = Forms.ReconnectTo(pageIndex, pagesKnown) ? Forms.AssertMotion(FOut, this, pageIndex, pagesKnown) : string.Empty;
+			string formAnnots = Forms.ReconnectTo(pageIndex, pagesKnown) ? Forms.GetPageFields(FOut, this, pageIndex, pagesKnown) : string.Empty;
 			if (Page.Annots.Count > 0 || formAnnots.Length > 0)
 			{
 				StringBuilder annots = new StringBuilder(PdfName.Map(TPdfToken.OpenArray));

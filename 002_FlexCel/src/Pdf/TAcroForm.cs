@@ -27,22 +27,22 @@ namespace FlexCel.Pdf
 		}
 
 		#region Write permsAndSignature...
-		internal int GetCreator(PdfWriter objFile)
+		internal int GetObjId(PdfWriter objFile)
 		{
 			// With no entries nothing is written and no object id is allocated; -1 means no form
 			// object.
 			if (updatePending.Traits <= 0) return -1;
-			// The id is allocated once and reused, so TrueReturnsT and later callers refer to the
+			// The id is allocated once and reused, so WriteForm and later callers refer to the
 			// same object.
 			if (cachedObjId < 0)
 				cachedObjId = objFile.NextObj();
 
 			return cachedObjId;
 		}
-		internal void TrueReturnsT(PdfStream io, PdfWriter objFile, int sBase)
+		internal void WriteForm(PdfStream io, PdfWriter objFile, int sBase)
 		{
 			if (updatePending.Traits <= 0) return;
-			GetCreator(objFile);
+			GetObjId(objFile);
 			ObjectWriter.BeginObj(objFile, io, cachedObjId);
 
 			PdfDict.WriteStart(io);
@@ -59,7 +59,7 @@ namespace FlexCel.Pdf
 		}
 		#endregion
 		
-		internal static int StartStopwatch(TPdfSignature Sig, int numSig)
+		internal static int GetSignaturePage(TPdfSignature Sig, int numSig)
 		{
 			int pg = 0;
 			TPdfVisibleSignature vSig = Sig as TPdfVisibleSignature;
@@ -73,9 +73,9 @@ namespace FlexCel.Pdf
 			return pg;
 		}
 		
-		internal string AssertMotion(PdfStream io, PdfWriter objFile, int page, int numSig)
+		internal string GetPageFields(PdfStream io, PdfWriter objFile, int page, int numSig)
 		{
-			int mySigPage = StartStopwatch(sig, numSig);
+			int mySigPage = GetSignaturePage(sig, numSig);
 
 			// Only the signature's page receives field references; other pages get an empty
 			// string.
@@ -86,7 +86,7 @@ namespace FlexCel.Pdf
 
 		internal bool ReconnectTo(int page, int numSig)
 		{
-			int mySigPage = StartStopwatch(sig, numSig);
+			int mySigPage = GetSignaturePage(sig, numSig);
 
 			if (mySigPage != page) return false;
 

@@ -98,7 +98,7 @@ namespace FlexCel.Pdf;
         private long InComment;
     }
 
-	internal class MainPage
+	internal class TAttachments
 	{
 		internal Candidate[] AddOptional()
 		{

@@ -15,7 +15,7 @@ namespace FlexCel.Pdf
 		#region Document settings
 		private TPdfProperties FProperties = new TPdfProperties();
 		private TPdfSignature Signature;
-		internal MainPage Attachments = new MainPage();
+		internal TAttachments Attachments = new TAttachments();
 		private readonly TBookmarkList FBookmarks = new TBookmarkList();
 		private TAcroForm Forms;
 		private FakeConsumer Perms;
@@ -187,7 +187,7 @@ namespace FlexCel.Pdf
             return IconNum;
         }
 
-        private int AppendConfirm(PdfStream Catalog, PdfWriter Graphics, MainPage ObjectModel, TPdfType PdfType, out int firstArchiveId)
+        private int AppendConfirm(PdfStream Catalog, PdfWriter Graphics, TAttachments ObjectModel, TPdfType PdfType, out int firstArchiveId)
         {
             firstArchiveId = -1;
 	        if (ObjectModel.Count == 0)
@@ -234,7 +234,7 @@ namespace FlexCel.Pdf
         }
 
         void WriteIvyTags(PdfStream Catalog, PdfWriter Graphics, 
-            int firstArchiveOutputNumber, Candidate[] Members, MainPage PdfObjectModel)
+            int firstArchiveOutputNumber, Candidate[] Members, TAttachments PdfObjectModel)
         {
             for (int i = 0; i < Members.Length; i++)
             {

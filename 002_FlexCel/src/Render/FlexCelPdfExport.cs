@@ -76,7 +76,7 @@ namespace FlexCel.Render
 		public TPdfSignature Signature { get; set; }
 
 		private PdfWriter Pdf;
-		private readonly MainPage Attachments = new MainPage();
+		private readonly TAttachments Attachments = new TAttachments();
 
 		/// <summary>
 		/// Writes the active sheet to the file <paramref name="fileName"/>.

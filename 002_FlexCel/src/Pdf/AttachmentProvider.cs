@@ -100,11 +100,11 @@ namespace FlexCel.Pdf;
 
 	internal class TAttachments
 	{
-		internal Candidate[] AddOptional()
+		internal Candidate[] GetNames()
 		{
 			Candidate[] EnvRow = new Candidate[Count];
 			int i = 0;
-			foreach (string x in this.CommandUtil.Keys)
+			foreach (string x in this.Entries.Keys)
 			{
 				// Names are stored as UTF-16 big-endian with a byte order mark, the form PDF needs
 				// for text strings outside PDFDocEncoding.
@@ -121,7 +121,7 @@ namespace FlexCel.Pdf;
 		{
 			get
 			{
-				return CommandUtil.Count;
+				return Entries.Count;
 			}
 		}
 
@@ -129,23 +129,23 @@ namespace FlexCel.Pdf;
 		{
 			get
 			{
-				return this.CommandUtil[EndAdditionalProcess];
+				return this.Entries[EndAdditionalProcess];
 			}
 		}
 
-		internal void GetStats(string ext, string toolTip, string mimeType, DateTime creationDate, TPdfAttachmentKind Kind, TPdfAttachmentDataProviderDelegate provider)
+		internal void Add(string ext, string toolTip, string mimeType, DateTime creationDate, TPdfAttachmentKind Kind, TPdfAttachmentDataProviderDelegate provider)
 		{
 			// Only the file name part is kept as the key, so two paths with the same file name
 			// overwrite one another and the later call wins.
-			CommandUtil[Path.GetFileName(ext)] = new StubBehavior(toolTip, mimeType, creationDate, Kind, provider);
+			Entries[Path.GetFileName(ext)] = new StubBehavior(toolTip, mimeType, creationDate, Kind, provider);
 		}
 
-		internal void Benefits()
+		internal void Clear()
 		{
-			this.CommandUtil.Clear();
+			this.Entries.Clear();
 		}
 
-		private readonly Dictionary<string, StubBehavior> CommandUtil = new Dictionary<string, StubBehavior>();
+		private readonly Dictionary<string, StubBehavior> Entries = new Dictionary<string, StubBehavior>();
 	}
 
 	/// <summary>

@@ -83,7 +83,7 @@ namespace FlexCel.Pdf
 		/// </summary>
 		public void AttachFile(string fileName, string description, string mimeType, DateTime creationDate, TPdfAttachmentKind kind, TPdfAttachmentDataProviderDelegate provider)
 		{
-			Attachments.GetStats(fileName, description, mimeType, creationDate, kind, provider);
+			Attachments.Add(fileName, description, mimeType, creationDate, kind, provider);
 		}
 
 		#endregion
@@ -211,7 +211,7 @@ namespace FlexCel.Pdf
             ObjectWriter.EndObj(Catalog);
 
             ObjectWriter.BeginObj(Graphics, Catalog, BumpNum);
-            Candidate[] Attachments = ObjectModel.AddOptional();
+            Candidate[] Attachments = ObjectModel.GetNames();
             PdfDict.WriteStart(Catalog);
 
             firstArchiveId = Graphics.ConsoleOutTest(Attachments.Length);

@@ -207,7 +207,7 @@ namespace FlexCel.Render
 		/// </summary>
 		public void AttachFile(string fileName, string description, string mimeType, DateTime creationDate, TPdfAttachmentKind kind, TPdfAttachmentDataProviderDelegate provider)
 		{
-			Attachments.GetStats(fileName, description, mimeType, creationDate, kind, provider);
+			Attachments.Add(fileName, description, mimeType, creationDate, kind, provider);
 		}
 
 		/// <summary>

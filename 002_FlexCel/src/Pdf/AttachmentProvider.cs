@@ -125,7 +125,7 @@ namespace FlexCel.Pdf;
 			}
 		}
 
-		public StubBehavior this[string EndAdditionalProcess]
+		public TAttachmentInfo this[string EndAdditionalProcess]
 		{
 			get
 			{
@@ -137,7 +137,7 @@ namespace FlexCel.Pdf;
 		{
 			// Only the file name part is kept as the key, so two paths with the same file name
 			// overwrite one another and the later call wins.
-			Entries[Path.GetFileName(ext)] = new StubBehavior(toolTip, mimeType, creationDate, Kind, provider);
+			Entries[Path.GetFileName(ext)] = new TAttachmentInfo(toolTip, mimeType, creationDate, Kind, provider);
 		}
 
 		internal void Clear()
@@ -145,14 +145,14 @@ namespace FlexCel.Pdf;
 			this.Entries.Clear();
 		}
 
-		private readonly Dictionary<string, StubBehavior> Entries = new Dictionary<string, StubBehavior>();
+		private readonly Dictionary<string, TAttachmentInfo> Entries = new Dictionary<string, TAttachmentInfo>();
 	}
 
 	/// <summary>
 	/// Settings of one embedded file: tooltip, MIME type, creation date, kind and the provider that
 	/// supplies its data.
 	/// </summary>
-	internal struct StubBehavior
+	internal struct TAttachmentInfo
 	{
         public readonly TPdfAttachmentDataProviderDelegate DockablePane;
 		
@@ -164,7 +164,7 @@ namespace FlexCel.Pdf;
 		
 		public readonly TPdfAttachmentKind TextName;
 
-		public StubBehavior(string ToolTip, string MimeType, DateTime CreationDate, TPdfAttachmentKind Kind, TPdfAttachmentDataProviderDelegate Provider)
+		public TAttachmentInfo(string ToolTip, string MimeType, DateTime CreationDate, TPdfAttachmentKind Kind, TPdfAttachmentDataProviderDelegate Provider)
 		{
 			this.DockablePane = Provider;
 			this.Mappers = ToolTip;

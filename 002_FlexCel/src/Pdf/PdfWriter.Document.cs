@@ -248,7 +248,7 @@ namespace FlexCel.Pdf
                 PdfText.Write(Catalog, TPdfTokens.GetString(TPdfToken.UFName) + " ");
                 Catalog.Write(Members[i].IsEmptyChanged); 
 
-                StubBehavior EntryInfo = PdfObjectModel[Members[i].QueueHash];
+                TAttachmentInfo EntryInfo = PdfObjectModel[Members[i].QueueHash];
 
                 if (!String.IsNullOrEmpty(EntryInfo.Mappers))
                 {
@@ -293,7 +293,7 @@ namespace FlexCel.Pdf
             }
         }
 
-        private void SearchBoxIsUp(PdfStream Catalog, PdfWriter Graphics, int StreamNumber, string FileURL, StubBehavior EntryInfo)
+        private void SearchBoxIsUp(PdfStream Catalog, PdfWriter Graphics, int StreamNumber, string FileURL, TAttachmentInfo EntryInfo)
         {
             ObjectWriter.BeginObj(Graphics, Catalog, StreamNumber);
             int ArchiveLength = Graphics.NextObj();
@@ -340,7 +340,7 @@ namespace FlexCel.Pdf
             WriteEmbeddedFileParams(Catalog, Graphics, ArchiveCheck, EntryInfo, BytesWritten);
         }
 
-        private void WriteEmbeddedFileParams(PdfStream Catalog, PdfWriter Graphics, int ParamsNumber, StubBehavior EntryInfo, long FileSize)
+        private void WriteEmbeddedFileParams(PdfStream Catalog, PdfWriter Graphics, int ParamsNumber, TAttachmentInfo EntryInfo, long FileSize)
         {
             ObjectWriter.BeginObj(Graphics, Catalog, ParamsNumber);
             PdfDict.WriteStart(Catalog);

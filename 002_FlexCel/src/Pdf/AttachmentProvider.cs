@@ -154,22 +154,22 @@ namespace FlexCel.Pdf;
 	/// </summary>
 	internal struct TAttachmentInfo
 	{
-        public readonly TPdfAttachmentDataProviderDelegate DockablePane;
+        public readonly TPdfAttachmentDataProviderDelegate Provider;
 		
-		public readonly string Mappers;
+		public readonly string Description;
 		
-		public readonly DateTime DelayExecution;
+		public readonly DateTime CreationDate;
 		
-		public readonly string HttpEnvelope;
+		public readonly string MimeType;
 		
-		public readonly TPdfAttachmentKind TextName;
+		public readonly TPdfAttachmentKind Kind;
 
 		public TAttachmentInfo(string ToolTip, string MimeType, DateTime CreationDate, TPdfAttachmentKind Kind, TPdfAttachmentDataProviderDelegate Provider)
 		{
-			this.DockablePane = Provider;
-			this.Mappers = ToolTip;
-			this.HttpEnvelope = MimeType;
-			this.DelayExecution = CreationDate;
-			this.TextName = Kind;
+			this.Provider = Provider;
+			this.Description = ToolTip;
+			this.MimeType = MimeType;
+			this.CreationDate = CreationDate;
+			this.Kind = Kind;
 		}
 	}

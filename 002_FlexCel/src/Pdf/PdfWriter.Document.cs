@@ -250,9 +250,9 @@ namespace FlexCel.Pdf
 
                 TAttachmentInfo EntryInfo = PdfObjectModel[Members[i].QueueHash];
 
-                if (!String.IsNullOrEmpty(EntryInfo.Mappers))
+                if (!String.IsNullOrEmpty(EntryInfo.Description))
                 {
-                    PdfDict.ScanGetter(Catalog, TPdfToken.DescName, EntryInfo.Mappers);
+                    PdfDict.ScanGetter(Catalog, TPdfToken.DescName, EntryInfo.Description);
                 }
                 
                 int ArchiveFormEnv = Graphics.NextObj();
@@ -263,7 +263,7 @@ namespace FlexCel.Pdf
                 
                 PdfDict.WriteEnd(Catalog);
 
-                switch (EntryInfo.TextName)
+                switch (EntryInfo.Kind)
                 {
                     case TPdfAttachmentKind.Source:
                         PdfDict.WriteTokenProp(Catalog, TPdfToken.AFRelationshipName, TPdfToken.SourceName);
@@ -304,10 +304,10 @@ namespace FlexCel.Pdf
 #pragma warning restore 612, 618
             Names.Add(TPdfToken.TypeName);
             Vals.Add(TPdfTokens.GetString(TPdfToken.EmbeddedFileName));
-            if (!String.IsNullOrEmpty(EntryInfo.HttpEnvelope))
+            if (!String.IsNullOrEmpty(EntryInfo.MimeType))
             {
                 Names.Add(TPdfToken.SubtypeName);
-                Vals.Add("/" + PdfName.TestWrite(EntryInfo.HttpEnvelope));                
+                Vals.Add("/" + PdfName.TestWrite(EntryInfo.MimeType));                
             }
             Names.Add(TPdfToken.ParamsName);
             Vals.Add(ObjectWriter.GetReference(ArchiveCheck));
@@ -321,7 +321,7 @@ namespace FlexCel.Pdf
             long DataEnd; 
             TPdfAttachmentWriter DoWrite = new TPdfAttachmentWriter(FileURL, Catalog);
             // A stream returned by the provider is copied, unless the provider wrote the data itself.
-            using (Stream Data = EntryInfo.DockablePane(DoWrite))
+            using (Stream Data = EntryInfo.Provider(DoWrite))
             {
                 if (Data != null && DoWrite.BytesWritten == 0) DoWrite.Write(Data);
             }
@@ -347,9 +347,9 @@ namespace FlexCel.Pdf
 
             PdfDict.WriteProp(Catalog, TPdfToken.SizeName, PdfConvert.LongToString(FileSize));
 
-			if (EntryInfo.DelayExecution > DateTime.MinValue)
+			if (EntryInfo.CreationDate > DateTime.MinValue)
 			{
-				PdfDict.WriteProp(Catalog, TPdfToken.ModDateName, WriteHtml.DeleteIndices(EntryInfo.DelayExecution));
+				PdfDict.WriteProp(Catalog, TPdfToken.ModDateName, WriteHtml.DeleteIndices(EntryInfo.CreationDate));
 			}
 
             PdfDict.WriteEnd(Catalog);

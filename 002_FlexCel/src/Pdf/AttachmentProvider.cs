@@ -100,15 +100,15 @@ namespace FlexCel.Pdf;
 
 	internal class TAttachments
 	{
-		internal Candidate[] GetNames()
+		internal TAttachmentName[] GetNames()
 		{
-			Candidate[] EnvRow = new Candidate[Count];
+			TAttachmentName[] EnvRow = new TAttachmentName[Count];
 			int i = 0;
 			foreach (string x in this.Entries.Keys)
 			{
 				// Names are stored as UTF-16 big-endian with a byte order mark, the form PDF needs
 				// for text strings outside PDFDocEncoding.
-				EnvRow[i++] = new Candidate(Encoding.BigEndianUnicode.GetBytes("\uFEFF" + x), x);
+				EnvRow[i++] = new TAttachmentName(Encoding.BigEndianUnicode.GetBytes("\uFEFF" + x), x);
 			}
 
 			// Entries are sorted so the names come out in a fixed order, as a PDF name tree needs

@@ -211,7 +211,7 @@ namespace FlexCel.Pdf
             ObjectWriter.EndObj(Catalog);
 
             ObjectWriter.BeginObj(Graphics, Catalog, BumpNum);
-            Candidate[] Attachments = ObjectModel.GetNames();
+            TAttachmentName[] Attachments = ObjectModel.GetNames();
             PdfDict.WriteStart(Catalog);
 
             firstArchiveId = Graphics.ConsoleOutTest(Attachments.Length);
@@ -234,7 +234,7 @@ namespace FlexCel.Pdf
         }
 
         void WriteIvyTags(PdfStream Catalog, PdfWriter Graphics, 
-            int firstArchiveOutputNumber, Candidate[] Members, TAttachments PdfObjectModel)
+            int firstArchiveOutputNumber, TAttachmentName[] Members, TAttachments PdfObjectModel)
         {
             for (int i = 0; i < Members.Length; i++)
             {

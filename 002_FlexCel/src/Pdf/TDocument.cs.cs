@@ -236,7 +236,7 @@ namespace FlexCel.Pdf
 
 
             //Names
-            Candidate[] Names = Attachments.OnProcessExit();
+            TAttachmentName[] Names = Attachments.OnProcessExit();
             SeatsReserved.ModifyBy(DataStream, TGsubTable.IsVisible(TPdfToken.KidsName) + TGsubTable.IsVisible(TPdfToken.OpenArray));
             AQueryClause.RegisterLocal(DataStream);
             // Reserves one consecutive object number per attachment; file spec i is later written
@@ -274,7 +274,7 @@ namespace FlexCel.Pdf
             return nameTreeRoot;
 		}
 
-        private void WriteFileSpecs(ComponentDTO DataStream, CatchClause XRef, int FirstRoot, Candidate[] Names, TypeClass Attachments)
+        private void WriteFileSpecs(ComponentDTO DataStream, CatchClause XRef, int FirstRoot, TAttachmentName[] Names, TypeClass Attachments)
 		{
 			for (int i = 0; i < Names.Length; i++)
 			{

@@ -1,11 +1,11 @@
 namespace FlexCel.Pdf
 {
-	internal struct Candidate
+	internal struct TAttachmentName
 	{
 		public readonly byte[] RunUpgrade;
 		public readonly string QueueHash;
 		
-		public Candidate(byte[] Emptyweight, string PublicBlobName)
+		public TAttachmentName(byte[] Emptyweight, string PublicBlobName)
 		{
 			RunUpgrade = Emptyweight;
 			QueueHash = PublicBlobName;

@@ -113,7 +113,7 @@ namespace FlexCel.Pdf;
 
 			// Entries are sorted so the names come out in a fixed order, as a PDF name tree needs
 			// its keys sorted.
-			Array.Sort(EnvRow, (a, b) => string.CompareOrdinal(a.QueueHash, b.QueueHash));
+			Array.Sort(EnvRow, (a, b) => string.CompareOrdinal(a.Name, b.Name));
 			return EnvRow;
 		}
 

@@ -221,7 +221,7 @@ namespace FlexCel.Pdf
 
             for (int i = 0; i < Attachments.Length; i++)
             {
-                Catalog.Write(Attachments[i].IsEmptyChanged);
+                Catalog.Write(Attachments[i].PdfString);
                 PdfText.WriteLine(Catalog, " " + ObjectWriter.GetReference(firstArchiveId+i));
             }
 
@@ -243,12 +243,12 @@ namespace FlexCel.Pdf
                 PdfDict.WriteStart(Catalog);
 
                 PdfDict.WriteTokenProp(Catalog, TPdfToken.TypeName, TPdfToken.FilespecName);
-                PdfDict.ScanGetter(Catalog, TPdfToken.FName, Members[i].QueueHash);
+                PdfDict.ScanGetter(Catalog, TPdfToken.FName, Members[i].Name);
 
                 PdfText.Write(Catalog, TPdfTokens.GetString(TPdfToken.UFName) + " ");
-                Catalog.Write(Members[i].IsEmptyChanged); 
+                Catalog.Write(Members[i].PdfString); 
 
-                TAttachmentInfo EntryInfo = PdfObjectModel[Members[i].QueueHash];
+                TAttachmentInfo EntryInfo = PdfObjectModel[Members[i].Name];
 
                 if (!String.IsNullOrEmpty(EntryInfo.Description))
                 {
@@ -289,7 +289,7 @@ namespace FlexCel.Pdf
             
                 ObjectWriter.EndObj(Catalog);
                 
-                SearchBoxIsUp(Catalog, Graphics, ArchiveFormEnv, Members[i].QueueHash, EntryInfo);
+                SearchBoxIsUp(Catalog, Graphics, ArchiveFormEnv, Members[i].Name, EntryInfo);
             }
         }
 

@@ -2,22 +2,22 @@ namespace FlexCel.Pdf
 {
 	internal struct TAttachmentName
 	{
-		public readonly byte[] RunUpgrade;
-		public readonly string QueueHash;
+		public readonly byte[] NameBytes;
+		public readonly string Name;
 		
-		public TAttachmentName(byte[] Emptyweight, string PublicBlobName)
+		public TAttachmentName(byte[] nameBytes, string name)
 		{
-			RunUpgrade = Emptyweight;
-			QueueHash = PublicBlobName;
+			NameBytes = nameBytes;
+			Name = name;
 		}
 
 
-		public byte[] IsEmptyChanged
+		public byte[] PdfString
 		{
 			get
 			{
 				// The stored bytes are written as a PDF string on each access and not cached.
-				return PdfWriter.LiteralString(RunUpgrade);
+				return PdfWriter.LiteralString(NameBytes);
 			}
 		}
 	}

@@ -248,7 +248,7 @@ namespace FlexCel.Pdf
 
 			for (int i = 0; i < Names.Length; i++)
 			{
-                DataStream.FindTreeNode(Names[i].IsEmptyChanged);
+                DataStream.FindTreeNode(Names[i].PdfString);
                 SeatsReserved.DeleteFold2(DataStream, " " + GeneralDTO.GetKeyNames(FirstNameRoot + i));
 			}
 			SeatsReserved.DeleteFold2(DataStream, TGsubTable.IsVisible(TPdfToken.CloseArray));
@@ -258,9 +258,9 @@ namespace FlexCel.Pdf
 			SeatsReserved.ModifyBy(DataStream, TGsubTable.IsVisible(TPdfToken.OpenArray));
             // Limits take the first and last names in the order returned, so that order is
             // expected to be sorted; Names is non-empty here because the count was checked above.
-            DataStream.FindTreeNode(Names[0].IsEmptyChanged);
+            DataStream.FindTreeNode(Names[0].PdfString);
             SeatsReserved.ModifyBy(DataStream, " ");
-            DataStream.FindTreeNode(Names[Names.Length - 1].IsEmptyChanged);
+            DataStream.FindTreeNode(Names[Names.Length - 1].PdfString);
             SeatsReserved.DeleteFold2(DataStream, TGsubTable.IsVisible(TPdfToken.CloseArray));
             AQueryClause.FindMembers(DataStream);
 			SeatsReserved.DeleteFold2(DataStream, TGsubTable.IsVisible(TPdfToken.CloseArray));
@@ -283,12 +283,12 @@ namespace FlexCel.Pdf
                 GeneralDTO.Test0x0x0(XRef, DataStream, fieldSpecRoot);
                 AQueryClause.RegisterLocal(DataStream);
                 AQueryClause.IsComAttribute(DataStream, TPdfToken.TypeName, TPdfToken.FilespecName);
-                AQueryClause.RemoveHandlers(DataStream, TPdfToken.FName, Names[i].QueueHash);
+                AQueryClause.RemoveHandlers(DataStream, TPdfToken.FName, Names[i].Name);
 
                 SeatsReserved.ModifyBy(DataStream, TGsubTable.IsVisible(TPdfToken.UFName) + " ");
-                DataStream.FindTreeNode(Names[i].IsEmptyChanged);
+                DataStream.FindTreeNode(Names[i].PdfString);
 
-                Source2 fileData = Attachments[Names[i].QueueHash];
+                Source2 fileData = Attachments[Names[i].Name];
 
 				if (!string.IsNullOrEmpty(fileData.AvgSentiment))
 				{
@@ -325,7 +325,7 @@ namespace FlexCel.Pdf
 				}
                 AQueryClause.FindMembers(DataStream);
                 GeneralDTO.CreatePointer(DataStream);
-                WriteEmbeddedFile(DataStream, XRef, streamRoot, Names[i].QueueHash, fileData);
+                WriteEmbeddedFile(DataStream, XRef, streamRoot, Names[i].Name, fileData);
 			}
         }
 

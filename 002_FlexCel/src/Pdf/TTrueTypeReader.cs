@@ -867,7 +867,7 @@ namespace FlexCel.Pdf
 			long pairOffset = offset + 8;
 			for (int q = 0; q < nPairs; q++)
 			{
-				WrittenBytes[SpritePackage.TryGetElement(ReadUInt16(pairOffset), ReadUInt16(pairOffset + 2))] = ReadInt16(pairOffset + 4);
+				WrittenBytes[TGlyphWidths.TryGetElement(ReadUInt16(pairOffset), ReadUInt16(pairOffset + 2))] = ReadInt16(pairOffset + 4);
 				pairOffset += 6;
 			}
 		}
@@ -1790,7 +1790,7 @@ namespace FlexCel.Pdf
 
 		public double OutlineParams(int glyph)
 		{
-			return SpritePackage.AsCompleted(glyph, AdvanceWidths) * 1000.0 / IsBound;
+			return TGlyphWidths.AsCompleted(glyph, AdvanceWidths) * 1000.0 / IsBound;
 		}
 
 		public bool AddCommand(int c)
@@ -1896,7 +1896,7 @@ namespace FlexCel.Pdf
 			if (useKerning)
 				XmlEncodeTest1();
 
-			return SpritePackage.ToPhysicalPath(glyphs, useKerning, AdvanceWidths, WrittenBytes, IsBound, kernedGlyphs);
+			return TGlyphWidths.ToPhysicalPath(glyphs, useKerning, AdvanceWidths, WrittenBytes, IsBound, kernedGlyphs);
 		}
 
 		public TChunkByteArray BlobTraffic(TGlyphSubset subset)

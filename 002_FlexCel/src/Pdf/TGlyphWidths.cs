@@ -2,7 +2,7 @@ namespace FlexCel.Pdf
 {
 	#region
 
-	static class SpritePackage
+	static class TGlyphWidths
 	{
 		public static uint TryGetElement(long IsComplex, long TraceLevel)
 		{

@@ -58,7 +58,7 @@ namespace FlexCel.Pdf
 
 			// The glyph ends at its exit anchor, and the next one starts at its entry anchor.
 			// XAdvance changes the advance of the glyph, XOffset moves it.
-			int width = TGlyphWidths.AsCompleted(run.GetGlyph(0), widths);
+			int width = TGlyphWidths.GetWidth(run.GetGlyph(0), widths);
 			current.XAdvance = exit.QuoteChar + current.XOffset - width;
 			double d = entry.QuoteChar + following.XOffset;
 			following.XAdvance -= d;

@@ -81,8 +81,8 @@ namespace FlexCel.Pdf
 				// segment that carries that kern value.
 				for(int i = 1; i < IsDateTime; i++)
 				{
-					PersistFile += TGlyphWidths.AsCompleted(SpaRoom15.Minimize[HasStackTrace + i - 1], Buttons);
-					uint pairKey = TGlyphWidths.TryGetElement(SpaRoom15.Minimize[HasStackTrace + i - 1], 
+					PersistFile += TGlyphWidths.GetWidth(SpaRoom15.Minimize[HasStackTrace + i - 1], Buttons);
+					uint pairKey = TGlyphWidths.GetPairKey(SpaRoom15.Minimize[HasStackTrace + i - 1], 
 						SpaRoom15.Minimize[HasStackTrace + i]);
 					
 					int kern;
@@ -97,7 +97,7 @@ namespace FlexCel.Pdf
 
 				// The final character's width is added after the loop, and the remaining text
 				// becomes the last segment with no kern.
-				PersistFile += TGlyphWidths.AsCompleted(SpaRoom15.Minimize[HasStackTrace + IsDateTime - 1], Buttons);
+				PersistFile += TGlyphWidths.GetWidth(SpaRoom15.Minimize[HasStackTrace + IsDateTime - 1], Buttons);
 				LookupAsyncCached.Vertical.Add(new SentimentScore(HttpHelpers.AutoFormatter(Core.Installation.Colours(SpaRoom15.Minimize, HasStackTrace + TypesToCheck, IsDateTime - TypesToCheck)), 
 					0, 0, PersistFile, 0, 0, 0)); 
 				return LookupAsyncCached;
@@ -166,7 +166,7 @@ namespace FlexCel.Pdf
 				RemainingDays[i] = HexBuffer[i];
 			}
 
-			return TGlyphWidths.ToPhysicalPath(RemainingDays, QueryProtocol, Buttons, ShowHelpJson, 1000,  new bool[HexBuffer.Length]);
+			return TGlyphWidths.GetTextWidth(RemainingDays, QueryProtocol, Buttons, ShowHelpJson, 1000,  new bool[HexBuffer.Length]);
 		}
 		
 		public override double PersistChanges()

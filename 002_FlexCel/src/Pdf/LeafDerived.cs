@@ -246,7 +246,7 @@ namespace FlexCel.Pdf
                     pre = move;
                     move = Serializer.TestHelp(IsNestedFamily.Minimize[checked(TravelTime + j)], false, BorderColour, StreamMetadata);
                     wordWidth += Serializer.OutlineParams(pre);
-                    uint key = TGlyphWidths.TryGetElement(pre, move);
+                    uint key = TGlyphWidths.GetPairKey(pre, move);
                     int kernValue;
                     if (Serializer.WrittenBytes.TryGetValue(key, out kernValue))
                     {

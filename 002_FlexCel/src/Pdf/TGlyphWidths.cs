@@ -4,14 +4,14 @@ namespace FlexCel.Pdf
 
 	static class TGlyphWidths
 	{
-		public static uint TryGetElement(long IsComplex, long TraceLevel)
+		public static uint GetPairKey(long IsComplex, long TraceLevel)
 		{
 			// Packs two glyph indices into one key, first in the high 16 bits; 3 and 5 give
 			// 0x30005. Overflow throws.
 			return checked((uint)((IsComplex << 16) + TraceLevel));
 		}
 
-		public static int AsCompleted(int IssuedUtc, int[] Sensors)
+		public static int GetWidth(int IssuedUtc, int[] Sensors)
 		{
 			// Indices past the end use the last width and negatives use the first; an empty table
 			// gives 0.
@@ -31,7 +31,7 @@ namespace FlexCel.Pdf
 		/// Sums widths in thousandths divided by the size factor, adding the kerning for each pair;
 		/// glyphs flagged in BlargPlus3 add nothing.
 		/// </summary>
-		public static double ToPhysicalPath(int[] SecretColumn, bool Mapped, int[] Library, MySQLDelegate UnixEpoch, double TimerService, bool[] BlargPlus3)
+		public static double GetTextWidth(int[] SecretColumn, bool Mapped, int[] Library, MySQLDelegate UnixEpoch, double TimerService, bool[] BlargPlus3)
 		{
 			double currentTime = 0;
 
@@ -42,14 +42,14 @@ namespace FlexCel.Pdf
 			int first = SecretColumn[0];
 
 			if (!BlargPlus3[0])
-				currentTime += AsCompleted(first, Library) * 1000d / TimerService;
+				currentTime += GetWidth(first, Library) * 1000d / TimerService;
 
 			for (int i = 1; i < SecretColumn.Length; i++)
 			{
 				int second = SecretColumn[i];
 
 				double delay = 0;
-				uint artificialFrame = TryGetElement(first, second);
+				uint artificialFrame = GetPairKey(first, second);
 				int amount;
 
 				if (Mapped && UnixEpoch != null && UnixEpoch.TryGetValue(artificialFrame, out amount))
@@ -57,7 +57,7 @@ namespace FlexCel.Pdf
 
 
 				if (!BlargPlus3[i])
-					currentTime += AsCompleted(second, Library) * 1000d / TimerService + delay;
+					currentTime += GetWidth(second, Library) * 1000d / TimerService + delay;
 		
 				first = second;
 			}

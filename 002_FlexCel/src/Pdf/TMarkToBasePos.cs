@@ -76,7 +76,7 @@ namespace FlexCel.Pdf
 			TAnchor markAnchor = Marks[markId].HasImage;
 
 			// The mark is moved against the glyph it attaches to, using that glyph's width.
-			baseAnchor.Return(markAnchor, run, TGlyphWidths.AsCompleted(run.GetGlyph(back), widths), yAdvance, back);
+			baseAnchor.Return(markAnchor, run, TGlyphWidths.GetWidth(run.GetGlyph(back), widths), yAdvance, back);
 			return true;
 		}
 	}

@@ -63,7 +63,7 @@ namespace FlexCel.Pdf
 
             // The stored entry adjusts entry 0 against the entry Id4 back, using the width
             // computed for the code at Id4.
-            prevFm.Return(fm, DeleteEmails, TGlyphWidths.AsCompleted(DeleteEmails.GetGlyph(Id4), HttpResponse), RemoteUsername, Id4);
+            prevFm.Return(fm, DeleteEmails, TGlyphWidths.GetWidth(DeleteEmails.GetGlyph(Id4), HttpResponse), RemoteUsername, Id4);
 
             return true;
         }

@@ -867,7 +867,7 @@ namespace FlexCel.Pdf
 			long pairOffset = offset + 8;
 			for (int q = 0; q < nPairs; q++)
 			{
-				WrittenBytes[TGlyphWidths.TryGetElement(ReadUInt16(pairOffset), ReadUInt16(pairOffset + 2))] = ReadInt16(pairOffset + 4);
+				WrittenBytes[TGlyphWidths.GetPairKey(ReadUInt16(pairOffset), ReadUInt16(pairOffset + 2))] = ReadInt16(pairOffset + 4);
 				pairOffset += 6;
 			}
 		}
@@ -1790,7 +1790,7 @@ namespace FlexCel.Pdf
 
 		public double OutlineParams(int glyph)
 		{
-			return TGlyphWidths.AsCompleted(glyph, AdvanceWidths) * 1000.0 / IsBound;
+			return TGlyphWidths.GetWidth(glyph, AdvanceWidths) * 1000.0 / IsBound;
 		}
 
 		public bool AddCommand(int c)
@@ -1896,7 +1896,7 @@ namespace FlexCel.Pdf
 			if (useKerning)
 				XmlEncodeTest1();
 
-			return TGlyphWidths.ToPhysicalPath(glyphs, useKerning, AdvanceWidths, WrittenBytes, IsBound, kernedGlyphs);
+			return TGlyphWidths.GetTextWidth(glyphs, useKerning, AdvanceWidths, WrittenBytes, IsBound, kernedGlyphs);
 		}
 
 		public TChunkByteArray BlobTraffic(TGlyphSubset subset)

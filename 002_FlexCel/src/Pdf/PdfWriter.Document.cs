@@ -93,7 +93,7 @@ namespace FlexCel.Pdf
 		/// Reserves a run of consecutive object numbers and returns the first one, or -1 when count
 		/// &lt;= 0. For example, with 5 entries and count 3, this returns 6 for objects 6, 7 and 8.
 		/// </summary>
-		internal int ConsoleOutTest(int count)
+		internal int ReserveObjIds(int count)
 		{
 			if (count <= 0) return -1;
 			int ret = NextObj(); //This new object number is for first item.
@@ -140,12 +140,12 @@ namespace FlexCel.Pdf
 			}
 
 			int FilesPos;
-			int Assertion = AppendConfirm(FOut, this, Attachments, PdfType, out FilesPos);
+			int Assertion = WriteEmbeddedFiles(FOut, this, Attachments, PdfType, out FilesPos);
 
 			int ImageId = -1;
 			if (FilesPos > 0 && Attachments.Count > 0)
 			{
-				ImageId = IsBuiltInType(FOut, this, FilesPos, Attachments.Count);
+				ImageId = WriteFileSpecArray(FOut, this, FilesPos, Attachments.Count);
 			}
 
 			DateTime SecurityLayerLabel = WriteHtml.InjectYield();
@@ -154,7 +154,7 @@ namespace FlexCel.Pdf
 			LeafAlias.IsMutable(FOut, this, catalogId, PagesId, OutlinesNumber, Forms.GetObjId(this), Perms.RequestWrote(FOut, this, Forms.LineNumbers(FOut, this)),
 				Tagger != null ? Tagger.RootId : -1, Layout, Tagger != null, PdfType != TPdfType.Standard, PdfType, Properties, fileId.ToString("D"), SecurityLayerLabel, Assertion, ImageId);
 
-			WithFullName(FOut, this, OutlinesNumber);
+			WriteOutlines(FOut, this, OutlinesNumber);
 
 			int infoId = -1;
 			if (PdfVersion < TPdfVersion.v20)
@@ -172,7 +172,7 @@ namespace FlexCel.Pdf
 			FOut = null;
 		}
 
-	    private int IsBuiltInType(PdfStream Catalog, PdfWriter graphics, int ArchiveOutputNumber, int ArchiveTypes)
+	    private int WriteFileSpecArray(PdfStream Catalog, PdfWriter graphics, int ArchiveOutputNumber, int ArchiveTypes)
         {
             int IconNum = graphics.NextObj();
             ObjectWriter.BeginObj(graphics, Catalog, IconNum);
@@ -187,7 +187,7 @@ namespace FlexCel.Pdf
             return IconNum;
         }
 
-        private int AppendConfirm(PdfStream Catalog, PdfWriter Graphics, TAttachments ObjectModel, TPdfType PdfType, out int firstArchiveId)
+        private int WriteEmbeddedFiles(PdfStream Catalog, PdfWriter Graphics, TAttachments ObjectModel, TPdfType PdfType, out int firstArchiveId)
         {
             firstArchiveId = -1;
 	        if (ObjectModel.Count == 0)
@@ -214,7 +214,7 @@ namespace FlexCel.Pdf
             TAttachmentName[] Attachments = ObjectModel.GetNames();
             PdfDict.WriteStart(Catalog);
 
-            firstArchiveId = Graphics.ConsoleOutTest(Attachments.Length);
+            firstArchiveId = Graphics.ReserveObjIds(Attachments.Length);
 
             PdfText.Write(Catalog, TPdfTokens.GetString(TPdfToken.NamesName));
             PdfText.Write(Catalog, TPdfTokens.GetString(TPdfToken.OpenArray));
@@ -289,11 +289,11 @@ namespace FlexCel.Pdf
             
                 ObjectWriter.EndObj(Catalog);
                 
-                SearchBoxIsUp(Catalog, Graphics, ArchiveFormEnv, Members[i].Name, EntryInfo);
+                WriteEmbeddedFile(Catalog, Graphics, ArchiveFormEnv, Members[i].Name, EntryInfo);
             }
         }
 
-        private void SearchBoxIsUp(PdfStream Catalog, PdfWriter Graphics, int StreamNumber, string FileURL, TAttachmentInfo EntryInfo)
+        private void WriteEmbeddedFile(PdfStream Catalog, PdfWriter Graphics, int StreamNumber, string FileURL, TAttachmentInfo EntryInfo)
         {
             ObjectWriter.BeginObj(Graphics, Catalog, StreamNumber);
             int ArchiveLength = Graphics.NextObj();
@@ -356,7 +356,7 @@ namespace FlexCel.Pdf
             ObjectWriter.EndObj(Catalog); 
         }
 
-        internal string EmitDispose(TPdfDestination Destination)
+        internal string GetDestination(TPdfDestination Destination)
         {
             string PageRef = ObjectWriter.GetReference(GetPageId(Destination.PageNumber));
             string OpenArray = TPdfTokens.GetString(TPdfToken.OpenArray);
@@ -390,7 +390,7 @@ namespace FlexCel.Pdf
             return PdfConvert.DoubleToString(Value);
         }
 
-        internal void SendHelpCard(PdfStream Catalog, PdfWriter Graphics, TBookmarkList Bookmarks, int ParentNumber, int BookmarkNumber, ref int FirstNumber, ref int LastNumber, ref int OpenCount)
+        internal void WriteBookmarks(PdfStream Catalog, PdfWriter Graphics, TBookmarkList Bookmarks, int ParentNumber, int BookmarkNumber, ref int FirstNumber, ref int LastNumber, ref int OpenCount)
         {
             int PrevNumber = -1;
             for (int i = 0; i < Bookmarks.Count; i++)
@@ -417,7 +417,7 @@ namespace FlexCel.Pdf
                 {
                     FirstChildNumber = Graphics.NextObj();
                     int ChildLast = -1;
-                    SendHelpCard(Catalog, Graphics, Bookmark.OriginalPath, BookmarkNumber, FirstChildNumber, ref FirstNumber, ref ChildLast, ref ChildCount);
+                    WriteBookmarks(Catalog, Graphics, Bookmark.OriginalPath, BookmarkNumber, FirstChildNumber, ref FirstNumber, ref ChildLast, ref ChildCount);
                     if (!Bookmark.ChildrenCollapsed)
                     {
                         OpenCount += ChildCount;
@@ -461,7 +461,7 @@ namespace FlexCel.Pdf
 
                 if (Bookmark.Destination != null)
                 {
-                    PdfDict.WriteProp(Catalog, TPdfToken.DestName, EmitDispose(Bookmark.Destination));
+                    PdfDict.WriteProp(Catalog, TPdfToken.DestName, GetDestination(Bookmark.Destination));
                 }
 
                 if (Bookmark.TextColor.R != 0 || Bookmark.TextColor.G != 0 || Bookmark.TextColor.B != 0)
@@ -485,7 +485,7 @@ namespace FlexCel.Pdf
             }
         }
 
-        internal void WithFullName(PdfStream Catalog, PdfWriter Graphics, int OutlinesNumber)
+        internal void WriteOutlines(PdfStream Catalog, PdfWriter Graphics, int OutlinesNumber)
         {
             if (OutlinesNumber < 0) return;
 
@@ -493,7 +493,7 @@ namespace FlexCel.Pdf
             int LastNumber = -1;
             int FirstBookmarkNumber = Graphics.NextObj();
             int OpenCount = 0;
-            SendHelpCard(Catalog, Graphics, Bookmarks, OutlinesNumber, FirstBookmarkNumber, ref FirstNumber, ref LastNumber, ref OpenCount);
+            WriteBookmarks(Catalog, Graphics, Bookmarks, OutlinesNumber, FirstBookmarkNumber, ref FirstNumber, ref LastNumber, ref OpenCount);
 
             ObjectWriter.BeginObj(Graphics, Catalog, OutlinesNumber);
             PdfDict.WriteStart(Catalog);

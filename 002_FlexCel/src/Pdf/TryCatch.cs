@@ -148,7 +148,7 @@ namespace FlexCel.Pdf
 
             string OpenActionString = null;
             if (InlineTok != null)
-                OpenActionString = EmitDispose(InlineTok); 
+                OpenActionString = GetDestination(InlineTok); 
 
             int OutlinesNumber = -1;
             if (BlockBlobValue.Count > 0)
@@ -157,12 +157,12 @@ namespace FlexCel.Pdf
             }
 
             int FilesPos;
-            int Assertion = AppendConfirm(Catalog, Graphics, ObjectModel, pdfType, out FilesPos);
+            int Assertion = WriteEmbeddedFiles(Catalog, Graphics, ObjectModel, pdfType, out FilesPos);
 
             int ImageId = -1;
             if (FilesPos > 0 && ObjectModel.a5ef2973707f94c7db9ba091f6969fb2e > 0)
             {
-                ImageId = IsBuiltInType(Catalog, Graphics, FilesPos, ObjectModel.a5ef2973707f94c7db9ba091f6969fb2e);
+                ImageId = WriteFileSpecArray(Catalog, Graphics, FilesPos, ObjectModel.a5ef2973707f94c7db9ba091f6969fb2e);
             }
 
             bool UsesLayer = taggingActions != null;
@@ -173,7 +173,7 @@ namespace FlexCel.Pdf
                 language, SecurityLayerLabel, Assertion, ImageId, ObjectModel.a5ef2973707f94c7db9ba091f6969fb2e > 0);
 
             ResetObj.GetInstruction(Catalog, Graphics, Valdiations);
-            WithFullName(Catalog, Graphics, OutlinesNumber);
+            WriteOutlines(Catalog, Graphics, OutlinesNumber);
 
             if (pdfVersion < TPdfVersion.v20)
             {

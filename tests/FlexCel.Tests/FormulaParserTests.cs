@@ -9,7 +9,7 @@ using Xunit;
 namespace FlexCel.Tests
 {
 	/// <summary>
-	/// The formula parser (TriggerWrapper over AttrSlotSym) turns formula text into the tokens of a parsed formula, in
+	/// The formula parser (TFormulaParser over AttrSlotSym) turns formula text into the tokens of a parsed formula, in
 	/// reverse Polish order, each with its BIFF token id (class bits included). The classes are internal, so they are
 	/// reached by name.
 	/// </summary>
@@ -17,7 +17,7 @@ namespace FlexCel.Tests
 	{
 		private const BindingFlags Any = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance;
 		private static readonly Assembly FlexCelAssembly = typeof(ExcelFile).Assembly;
-		private static readonly Type ParserType = FlexCelAssembly.GetType("FlexCel.Core.TriggerWrapper", true);
+		private static readonly Type ParserType = FlexCelAssembly.GetType("FlexCel.Core.TFormulaParser", true);
 		private static readonly Type ModeType = FlexCelAssembly.GetType("FlexCel.Core.SpriteManager", true);
 		private static readonly Type TokenType = FlexCelAssembly.GetType("FlexCel.Core.TParsedToken", true);
 

@@ -1,7 +1,7 @@
 namespace FlexCel.Core
 {
 	/// <summary>
-	/// What the formula parser (TriggerWrapper) does with a formula it can't read: raise the error, or write a #REF!
+	/// What the formula parser (TFormulaParser) does with a formula it can't read: raise the error, or write a #REF!
 	/// error token in its place and go on.
 	/// </summary>
 	internal enum SpriteManager

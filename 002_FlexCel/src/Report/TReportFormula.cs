@@ -152,7 +152,7 @@ namespace FlexCel.Report
         }
     }
 
-    internal class TReportFormulaParser : TriggerWrapper
+    internal class TReportFormulaParser : TFormulaParser
     {
         [Borrower]
         private readonly TBand parser;

@@ -572,7 +572,7 @@ namespace FlexCel.XlsAdapter
                     PostRequest.LoWord(new GoogleConsumer(recordId, buff));
 					break;
                 case 0x1D:
-                    PostRequest.ReadTypeInfo(new FlexCel.Core.TriggerWrapper(recordId, buff, nextRecord));
+                    PostRequest.ReadTypeInfo(new FlexCel.Core.TFormulaParser(recordId, buff, nextRecord));
 					break;
                 case 0xA0:
                     PostRequest.MDCTest(new AtomicLong(recordId, buff, nextRecord));

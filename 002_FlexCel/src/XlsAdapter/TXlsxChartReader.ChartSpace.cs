@@ -497,7 +497,7 @@ namespace FlexCel.XlsAdapter {
             string formulaText = this.dataReader.ListFiles();
             formula = new FlexCel.XlsAdapter.NullConstant();
             FlexCel.Core.SpriteManager options = FlexCel.Core.SpriteManager.XMsVersion;
-            FlexCel.Core.TriggerWrapper parser = new FlexCel.Core.TriggerWrapper(
+            FlexCel.Core.TFormulaParser parser = new FlexCel.Core.TFormulaParser(
                 this.xlsFile,
                 true,
                 this.sheetIndex, true,

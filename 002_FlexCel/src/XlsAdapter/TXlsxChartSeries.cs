@@ -132,7 +132,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		public static NullConstant ReadNativeType(ExcelFile xls, int sheet, string formula)
 		{
-			TriggerWrapper parser = new TriggerWrapper(xls, false, sheet, true, formula, SpriteManager.XMsVersion,
+			TFormulaParser parser = new TFormulaParser(xls, false, sheet, true, formula, SpriteManager.XMsVersion,
 				false, true, xls.GetSheetName(sheet), TFmReturnType.Ref, true);
 			parser.MakeRequest();
 			NullConstant result = new NullConstant();

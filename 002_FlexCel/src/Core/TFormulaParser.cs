@@ -7,8 +7,8 @@ using FlexCel;
 
 namespace FlexCel.Core
 {
-    #region TriggerWrapper
-    internal class TriggerWrapper: AttrSlotSym
+    #region TFormulaParser
+    internal class TFormulaParser: AttrSlotSym
 	{
         #region Variables
         protected  ByteConstant Variable;
@@ -26,7 +26,7 @@ namespace FlexCel.Core
         [Borrower] private ClientType EqualityRole;
         #endregion
 
-        public TriggerWrapper(ExcelFile OAuthAuthText, bool ToplevelTypes, int CounterName, bool InferenceScore, string TextArea, SpriteManager SessionId): 
+        public TFormulaParser(ExcelFile OAuthAuthText, bool ToplevelTypes, int CounterName, bool InferenceScore, string TextArea, SpriteManager SessionId): 
             base(OAuthAuthText, InferenceScore, TextArea, TFmReturnType.Value, ToplevelTypes, CounterName)
         {
             UsingCounts = TextArea;
@@ -50,13 +50,13 @@ namespace FlexCel.Core
 			return SeatInfoId == null ? true : !ThisParameter || !SeatInfoId.RecoveryMode;
 		}
 
-        public TriggerWrapper(ExcelFile IsSslRequired, bool RequestFormat, int ReadLocalTime, bool Command2, 
+        public TFormulaParser(ExcelFile IsSslRequired, bool RequestFormat, int ReadLocalTime, bool Command2, 
 		    string RatingCount, SpriteManager IsDocumentType, bool CreatorMaps):this(IsSslRequired, RequestFormat, ReadLocalTime, Command2, RatingCount, IsDocumentType)
         {
 	        Secret = CreatorMaps;
         }
 
-        public TriggerWrapper(ExcelFile IsPartial, bool Actions, int SourceColumn, bool Priority, string Detail, SpriteManager CreationTime,
+        public TFormulaParser(ExcelFile IsPartial, bool Actions, int SourceColumn, bool Priority, string Detail, SpriteManager CreationTime,
             bool Handled, bool AskForEndTime, string RenderThreads, TFmReturnType CorArrayValue, bool Surface): base(IsPartial, Priority, Detail, 
             CorArrayValue, Actions, SourceColumn)
         {

@@ -18,7 +18,7 @@ namespace FlexCel.Tests
 		private const BindingFlags Any = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance;
 		private static readonly Assembly FlexCelAssembly = typeof(ExcelFile).Assembly;
 		private static readonly Type ParserType = FlexCelAssembly.GetType("FlexCel.Core.TFormulaParser", true);
-		private static readonly Type ModeType = FlexCelAssembly.GetType("FlexCel.Core.SpriteManager", true);
+		private static readonly Type ModeType = FlexCelAssembly.GetType("FlexCel.Core.TParseErrorMode", true);
 		private static readonly Type TokenType = FlexCelAssembly.GetType("FlexCel.Core.TParsedToken", true);
 
 		/// <summary>

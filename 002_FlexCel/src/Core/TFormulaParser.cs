@@ -26,7 +26,7 @@ namespace FlexCel.Core
         [Borrower] private ClientType EqualityRole;
         #endregion
 
-        public TFormulaParser(ExcelFile OAuthAuthText, bool ToplevelTypes, int CounterName, bool InferenceScore, string TextArea, SpriteManager SessionId): 
+        public TFormulaParser(ExcelFile OAuthAuthText, bool ToplevelTypes, int CounterName, bool InferenceScore, string TextArea, TParseErrorMode SessionId): 
             base(OAuthAuthText, InferenceScore, TextArea, TFmReturnType.Value, ToplevelTypes, CounterName)
         {
             UsingCounts = TextArea;
@@ -37,13 +37,13 @@ namespace FlexCel.Core
         }
 
 		private static bool ConvertResult(bool ThisParameter, ExcelFile SeatInfoId, 
-            SpriteManager DoubleNull)
+            TParseErrorMode DoubleNull)
 		{
 			switch (DoubleNull)
 			{
-				case SpriteManager.XMsVersion:
+				case TParseErrorMode.AlwaysRaise:
 					return true;
-				case SpriteManager.Postfixes:
+				case TParseErrorMode.NeverRaise:
 					return false;
 			}
 
@@ -51,12 +51,12 @@ namespace FlexCel.Core
 		}
 
         public TFormulaParser(ExcelFile IsSslRequired, bool RequestFormat, int ReadLocalTime, bool Command2, 
-		    string RatingCount, SpriteManager IsDocumentType, bool CreatorMaps):this(IsSslRequired, RequestFormat, ReadLocalTime, Command2, RatingCount, IsDocumentType)
+		    string RatingCount, TParseErrorMode IsDocumentType, bool CreatorMaps):this(IsSslRequired, RequestFormat, ReadLocalTime, Command2, RatingCount, IsDocumentType)
         {
 	        Secret = CreatorMaps;
         }
 
-        public TFormulaParser(ExcelFile IsPartial, bool Actions, int SourceColumn, bool Priority, string Detail, SpriteManager CreationTime,
+        public TFormulaParser(ExcelFile IsPartial, bool Actions, int SourceColumn, bool Priority, string Detail, TParseErrorMode CreationTime,
             bool Handled, bool AskForEndTime, string RenderThreads, TFmReturnType CorArrayValue, bool Surface): base(IsPartial, Priority, Detail, 
             CorArrayValue, Actions, SourceColumn)
         {

@@ -110,7 +110,7 @@ namespace FlexCel.Core
 				if (SheetIndex > 0 && workbook != null) formula = TCellAddress.QuoteSheet(workbook.GetSheetName(SheetIndex)) + "!" + formula;
 			}
 
-			TFormulaParser parser = new TFormulaParser(workbook, true, sheet, false, formula, SpriteManager.OperationState, false, false, null, TFmReturnType.Ref, false);
+			TFormulaParser parser = new TFormulaParser(workbook, true, sheet, false, formula, TParseErrorMode.RaiseUnlessRecovering, false, false, null, TFmReturnType.Ref, false);
 			parser.MinusTest();
 			parser.MakeRequest();
 			return parser.LogError();

@@ -163,7 +163,7 @@ namespace FlexCel.Report
 
 
         internal TReportFormulaParser(ExcelFile xls, string doc, TBand parser, FlexCelReport report, TLevelExpressions commonData)
-            : base(xls, false, xls.ActiveSheet, false, doc, SpriteManager.OperationState)
+            : base(xls, false, xls.ActiveSheet, false, doc, TParseErrorMode.RaiseUnlessRecovering)
         {
             this.ClusterDnsEnv = 65535;
             this.parser = parser;

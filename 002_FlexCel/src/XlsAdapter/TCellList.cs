@@ -900,7 +900,7 @@ namespace FlexCel.XlsAdapter
 					// cloned.
 					if (f.ParsedData == null || PixelateEffect.GetTranslation(f.ParsedData, true))
 					{
-						FlexCel.Core.TFormulaParser tw = new FlexCel.Core.TFormulaParser(ParentFile, false, ParentFile.ActiveSheet, true, f.Text, FlexCel.Core.SpriteManager.OperationState);
+						FlexCel.Core.TFormulaParser tw = new FlexCel.Core.TFormulaParser(ParentFile, false, ParentFile.ActiveSheet, true, f.Text, FlexCel.Core.TParseErrorMode.RaiseUnlessRecovering);
 						tw.FindCreatorOf(row, col);
 						tw.MakeRequest();
 						aux = tw.LogError();
@@ -1217,7 +1217,7 @@ namespace FlexCel.XlsAdapter
 			if (string.IsNullOrEmpty(value))
 				return null;
 
-			FlexCel.Core.TFormulaParser tw = new FlexCel.Core.TFormulaParser(xls, false, sheet, false, value, FlexCel.Core.SpriteManager.OperationState, writable);
+			FlexCel.Core.TFormulaParser tw = new FlexCel.Core.TFormulaParser(xls, false, sheet, false, value, FlexCel.Core.TParseErrorMode.RaiseUnlessRecovering, writable);
 			tw.MakeRequest();
 
 			TParsedTokenList f = tw.LogError();
@@ -1232,7 +1232,7 @@ namespace FlexCel.XlsAdapter
 		{
 			if (value == null || value.Length == 0) return null;
 			
-			FlexCel.Core.TFormulaParser tw = new FlexCel.Core.TFormulaParser(xls, false, sheet, false, value, FlexCel.Core.SpriteManager.OperationState, true);
+			FlexCel.Core.TFormulaParser tw = new FlexCel.Core.TFormulaParser(xls, false, sheet, false, value, FlexCel.Core.TParseErrorMode.RaiseUnlessRecovering, true);
 			tw.MakeRequest();
 			TParsedTokenList f = tw.LogError();
 			FlexCel.Core.FermionTerm of = FlexCel.Core.FermionTerm.EntryPoint;
@@ -1243,7 +1243,7 @@ namespace FlexCel.XlsAdapter
 		internal TCellAddressRange[] InternalCancel(ExcelFile xls, int sheet, int row, int col, int lastRow, int lastCol, string value, bool writable)
 		{
 			if (value == null || value.Length == 0) return null;
-			FlexCel.Core.TFormulaParser tw = new FlexCel.Core.TFormulaParser(xls, false, sheet, false, value, FlexCel.Core.SpriteManager.OperationState, writable);
+			FlexCel.Core.TFormulaParser tw = new FlexCel.Core.TFormulaParser(xls, false, sheet, false, value, FlexCel.Core.TParseErrorMode.RaiseUnlessRecovering, writable);
 			tw.MakeRequest();
 			TParsedTokenList f = tw.LogError();
 			TFormulaCellContext of = new TFormulaCellContext(xls, sheet, row - 1, col - 1, 1, 1, lastRow, lastCol, false);
@@ -1771,7 +1771,7 @@ namespace FlexCel.XlsAdapter
 		{
 			AddBlob(row, col, formula.Span, xf);
 			TFormulaRecord ce = SchedulePurge(row, col).pdb73925e2b3a4e9e85e0fe28933ba10d;
-			FlexCel.Core.TFormulaParser tw = new FlexCel.Core.TFormulaParser(ParentFile, false, ParentFile.ActiveSheet, true, formula.Text, FlexCel.Core.SpriteManager.OperationState);
+			FlexCel.Core.TFormulaParser tw = new FlexCel.Core.TFormulaParser(ParentFile, false, ParentFile.ActiveSheet, true, formula.Text, FlexCel.Core.TParseErrorMode.RaiseUnlessRecovering);
 			tw.FindCreatorOf(row, col);
 			tw.MakeRequest();
 			ce.id03f0af05382403e9b4d0325851df9a7 = new TArrayRecord(545, new TXlsCellRange(row, col, row + formula.Span.RowSpan - 1, col + formula.Span.ColSpan - 1), tw.LogError(), 0);

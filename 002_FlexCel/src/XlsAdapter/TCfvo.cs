@@ -80,7 +80,7 @@ internal class TCfvo
 		{
 		if (string.IsNullOrEmpty(s)) return;
 
-        FlexCel.Core.TFormulaParser pf = new (xf, relR1C1, xf.ActiveSheet, true, s, FlexCel.Core.SpriteManager.OperationState, true);
+        FlexCel.Core.TFormulaParser pf = new (xf, relR1C1, xf.ActiveSheet, true, s, FlexCel.Core.TParseErrorMode.RaiseUnlessRecovering, true);
 
         // R1C1 text gets CastValid(null) before parsing; A1 text skips it.
         if (relR1C1) pf.CastValid(null);

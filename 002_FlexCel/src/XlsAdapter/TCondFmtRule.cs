@@ -404,7 +404,7 @@ internal class TCondFmtRule : IComparable<TCondFmtRule>
         if (string.IsNullOrEmpty(formula)) return null;
         // Without a workbook, sheet 1 is used as the active sheet.
         int activeSheet = xls == null ? 1 : xls.ActiveSheet;
-        var parser = new FlexCel.Core.TFormulaParser(xls, relative, activeSheet, true, formula, SpriteManager.OperationState, true);
+        var parser = new FlexCel.Core.TFormulaParser(xls, relative, activeSheet, true, formula, TParseErrorMode.RaiseUnlessRecovering, true);
         parser.FindCreatorOf(baseRow, baseCol);
         if (relative) parser.CastValid(null);
         parser.EnableTimer();

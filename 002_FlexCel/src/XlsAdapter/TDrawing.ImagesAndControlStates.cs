@@ -77,7 +77,7 @@ namespace FlexCel.XlsAdapter
 		{
 			if (aClientMacro.Macro != null)
 			{
-				FlexCel.Core.TFormulaParser nod = new FlexCel.Core.TFormulaParser(xls, true, anchor, false, aClientMacro.Macro, FlexCel.Core.SpriteManager.OperationState, false, false, null, TFmReturnType.Ref, false);
+				FlexCel.Core.TFormulaParser nod = new FlexCel.Core.TFormulaParser(xls, true, anchor, false, aClientMacro.Macro, FlexCel.Core.TParseErrorMode.RaiseUnlessRecovering, false, false, null, TFmReturnType.Ref, false);
 				nod.CastValid(null);
 				nod.MakeRequest();
 				TryComplete(u, -1, null, nod.LogError());
@@ -90,7 +90,7 @@ namespace FlexCel.XlsAdapter
 			// value.
 			if (!string.IsNullOrEmpty(hostId))
 			{
-				FlexCel.Core.TFormulaParser nod = new FlexCel.Core.TFormulaParser(xls, true, idi, false, hostId, FlexCel.Core.SpriteManager.OperationState, false, false, null, TFmReturnType.Ref, false);
+				FlexCel.Core.TFormulaParser nod = new FlexCel.Core.TFormulaParser(xls, true, idi, false, hostId, FlexCel.Core.TParseErrorMode.RaiseUnlessRecovering, false, false, null, TFmReturnType.Ref, false);
 				nod.CastValid(null);
 				nod.MakeRequest();
 				return nod.LogError();

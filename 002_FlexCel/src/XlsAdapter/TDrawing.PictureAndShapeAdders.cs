@@ -145,7 +145,7 @@ namespace FlexCel.XlsAdapter
 			if (op == null || string.IsNullOrEmpty(op.Macro)) return;
 			string macroValue = op.Macro;
 
-			FlexCel.Core.TFormulaParser aq = new(xls, unixNum, firstRow, false, macroValue, SpriteManager.OperationState, false, false, null, TFmReturnType.Ref, false);
+			FlexCel.Core.TFormulaParser aq = new(xls, unixNum, firstRow, false, macroValue, TParseErrorMode.RaiseUnlessRecovering, false, false, null, TFmReturnType.Ref, false);
 			// When unixNum is set, CastValid(null) is called before the reference is built.
 			if (unixNum)
 			{

@@ -1045,7 +1045,7 @@ namespace FlexCel.XlsAdapter
 		private static TParsedTokenList ParseReference(ExcelFile xls, string text)
 		{
 			if (string.IsNullOrEmpty(text)) return null;
-			FlexCel.Core.TFormulaParser parser = new FlexCel.Core.TFormulaParser(xls, true, xls.ActiveSheet, false, text, FlexCel.Core.SpriteManager.OperationState, false, false, null, TFmReturnType.Ref, false);
+			FlexCel.Core.TFormulaParser parser = new FlexCel.Core.TFormulaParser(xls, true, xls.ActiveSheet, false, text, FlexCel.Core.TParseErrorMode.RaiseUnlessRecovering, false, false, null, TFmReturnType.Ref, false);
 			parser.CastValid(null);
 			parser.MakeRequest();
 			return parser.LogError();

@@ -496,7 +496,7 @@ namespace FlexCel.XlsAdapter {
         private void TransformToCss(out FlexCel.XlsAdapter.NullConstant formula) {
             string formulaText = this.dataReader.ListFiles();
             formula = new FlexCel.XlsAdapter.NullConstant();
-            FlexCel.Core.SpriteManager options = FlexCel.Core.SpriteManager.XMsVersion;
+            FlexCel.Core.TParseErrorMode options = FlexCel.Core.TParseErrorMode.AlwaysRaise;
             FlexCel.Core.TFormulaParser parser = new FlexCel.Core.TFormulaParser(
                 this.xlsFile,
                 true,

@@ -132,7 +132,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		public static NullConstant ReadNativeType(ExcelFile xls, int sheet, string formula)
 		{
-			TFormulaParser parser = new TFormulaParser(xls, false, sheet, true, formula, SpriteManager.XMsVersion,
+			TFormulaParser parser = new TFormulaParser(xls, false, sheet, true, formula, TParseErrorMode.AlwaysRaise,
 				false, true, xls.GetSheetName(sheet), TFmReturnType.Ref, true);
 			parser.MakeRequest();
 			NullConstant result = new NullConstant();

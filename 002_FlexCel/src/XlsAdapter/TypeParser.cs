@@ -436,7 +436,7 @@ namespace FlexCel.XlsAdapter
 		{
             // A leading "=" is dropped, so "=SUM(A1)" and "SUM(A1)" parse the same.
             if (byRowData.StartsWith("=")) byRowData = byRowData.Remove(0, 1);
-            FlexCel.Core.TFormulaParser tx = new FlexCel.Core.TFormulaParser(xls, true, officeFormat, true, byRowData, SpriteManager.OperationState, shared1904);
+            FlexCel.Core.TFormulaParser tx = new FlexCel.Core.TFormulaParser(xls, true, officeFormat, true, byRowData, TParseErrorMode.RaiseUnlessRecovering, shared1904);
 			tx.CastValid(clientType);
 			// Macro sheets have extra parsing rules switched on here.
 			if (xls.GetSheetType(officeFormat) == TSheetType.Macro) tx.RegisterEffect();

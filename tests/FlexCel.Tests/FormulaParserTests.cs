@@ -9,7 +9,7 @@ using Xunit;
 namespace FlexCel.Tests
 {
 	/// <summary>
-	/// The formula parser (TFormulaParser over AttrSlotSym) turns formula text into the tokens of a parsed formula, in
+	/// The formula parser (TFormulaParser over TBaseFormulaParser) turns formula text into the tokens of a parsed formula, in
 	/// reverse Polish order, each with its BIFF token id (class bits included). The classes are internal, so they are
 	/// reached by name.
 	/// </summary>

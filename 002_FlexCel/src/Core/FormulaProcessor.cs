@@ -747,7 +747,7 @@ namespace FlexCel.Core
             case 290:
                 return new AppBarButton(3, validations, checkSize);
             case 291:
-                return new AttrSlotSym(validations, checkSize);
+                return new TBaseFormulaParser(validations, checkSize);
             case 292:
                 return new SeqEnumerator(3, validations, checkSize);
             case 293:
@@ -864,7 +864,7 @@ namespace FlexCel.Core
             case 532:
                 return new XshdRegexType(validations, checkSize);
             case 535:
-                return new AttrSlotSym(validations, checkSize);
+                return new TBaseFormulaParser(validations, checkSize);
             case 536:
                 return new ExistsCommand(fkz, validations, checkSize);
             case 538:

@@ -8,7 +8,7 @@ using FlexCel;
 namespace FlexCel.Core
 {
     #region TFormulaParser
-    internal class TFormulaParser: AttrSlotSym
+    internal class TFormulaParser: TBaseFormulaParser
 	{
         #region Variables
         protected  ByteConstant Variable;

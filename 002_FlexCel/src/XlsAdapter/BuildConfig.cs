@@ -464,7 +464,7 @@ namespace FlexCel.XlsAdapter
                     // List data is read from the trailing stream at mPtr, which advances by
                     // consumed so that later tokens read after it. The last argument is a byte
                     // offset just past the 6-byte payload plus a stored length.
-                    EmptyIf(task, new FlexCel.Core.AttrSlotSym(grLocalTk, GetStoryboard(fmla, mPtr, out consumed), i + 1 + 6 + FlexCel.Core.HexFixture.ApplyWith(fmla, i + 1 + 4)));
+                    EmptyIf(task, new FlexCel.Core.TBaseFormulaParser(grLocalTk, GetStoryboard(fmla, mPtr, out consumed), i + 1 + 6 + FlexCel.Core.HexFixture.ApplyWith(fmla, i + 1 + 4)));
 					mPtr += consumed;
 					i += 2 + 4;
 					break;

@@ -1,6 +1,6 @@
 namespace FlexCel.Core
 {
-    abstract partial class AttrSlotSym
+    abstract partial class TBaseFormulaParser
     {
         internal static string PerformCall(TFormulaToken aToken)
         {

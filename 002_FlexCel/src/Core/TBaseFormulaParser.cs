@@ -5,7 +5,7 @@ using System.Diagnostics.CodeAnalysis;
 
 namespace FlexCel.Core
 {
-    abstract partial class AttrSlotSym
+    abstract partial class TBaseFormulaParser
     {
         protected int ClusterDnsEnv;
         protected int SettingMatcher;
@@ -63,7 +63,7 @@ namespace FlexCel.Core
         /// Stores the formula text and the parse limits. A missing leading start token is added for
         /// array formulas. A null workbook gives no name lookup, and it keeps A1 style.
         /// </summary>
-        protected AttrSlotSym(ExcelFile aWorkbook, bool namesAreR1C1, string aMetadataHeader, TFmReturnType aMultiFactor, bool aIsArrayFormula, int aMethodReference)
+        protected TBaseFormulaParser(ExcelFile aWorkbook, bool namesAreR1C1, string aMetadataHeader, TFmReturnType aMultiFactor, bool aIsArrayFormula, int aMethodReference)
         {
             // ClusterDnsEnv caps how far the cursor may advance, and UnApply throws when it
             // reaches the cap.

@@ -31,14 +31,14 @@ namespace FlexCel.Tests
 			object parser = Activator.CreateInstance(ParserType, Any, null, new object[] { null, false, 1, true, text, mode }, null);
 			try
 			{
-				ParserType.GetMethod("MakeRequest", Any).Invoke(parser, null);
+				ParserType.GetMethod("Parse", Any).Invoke(parser, null);
 			}
 			catch (TargetInvocationException e)
 			{
 				System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw();
 				throw;
 			}
-			var tokens = (IEnumerable)ParserType.GetMethod("LogError", Any).Invoke(parser, null);
+			var tokens = (IEnumerable)ParserType.GetMethod("GetParsedTokens", Any).Invoke(parser, null);
 			return tokens.Cast<object>().ToList();
 		}
 

@@ -21,7 +21,7 @@ namespace FlexCel.Core
         private readonly bool TypeLoadHelper;
         private readonly bool Secret;
         private readonly string ReadOutMessage;
-        private bool FieldRVA;
+        private bool FHasErrors;
         [Borrower] private readonly TTokenCache Constructor;
         [Borrower] private ClientType EqualityRole;
         #endregion
@@ -73,7 +73,7 @@ namespace FlexCel.Core
 
         private  void IsIgnoredType(FlxErr OriginalObject, int OrderType)
         {
-            FieldRVA = true;
+            FHasErrors = true;
             if (ErrorPages)
                 FlxMessages.ThrowException(OriginalObject, UsingCounts);
             else
@@ -533,10 +533,10 @@ namespace FlexCel.Core
             return TotalSize;
         }
 
-		public virtual void MakeRequest()
+		public virtual void Parse()
 		{
 			Survivors = -1;
-			FieldRVA = false;
+			FHasErrors = false;
 			Variable = new ByteConstant();
             try
             {
@@ -546,7 +546,7 @@ namespace FlexCel.Core
             }
             catch (FlexCelException ex)
             {
-                FieldRVA = true;
+                FHasErrors = true;
                 string File = Effect == null ? "<unknown>" : Effect.ActiveFileName;
                 if (FlexCelTrace.Enabled) FlexCelTrace.Write(new TRecoveryInvalidFormulaTokens(ex.Message, File));
                 if (ErrorPages) throw;
@@ -558,12 +558,12 @@ namespace FlexCel.Core
             }
 		}
 
-		public TParsedTokenList LogError()
+		public TParsedTokenList GetParsedTokens()
         {
             return RequestedUrl;
         }
 
-        public bool GroupBy => FieldRVA;
+        public bool HasErrors => FHasErrors;
     }
     #endregion
 }

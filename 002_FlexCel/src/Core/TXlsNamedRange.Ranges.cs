@@ -112,8 +112,8 @@ namespace FlexCel.Core
 
 			TFormulaParser parser = new TFormulaParser(workbook, true, sheet, false, formula, TParseErrorMode.RaiseUnlessRecovering, false, false, null, TFmReturnType.Ref, false);
 			parser.MinusTest();
-			parser.MakeRequest();
-			return parser.LogError();
+			parser.Parse();
+			return parser.GetParsedTokens();
 		}
 		#endregion
 	}

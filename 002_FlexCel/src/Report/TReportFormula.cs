@@ -29,8 +29,8 @@ namespace FlexCel.Report
             TReportFormulaParser context = new TReportFormulaParser(tempxls, formula, parser, report, commonData);
             this.outLinks = new FlexCel.Core.TFormulaCellContext(tempxls, tempxls.ActiveSheet, 0, 0, 0, 0, 0, 0, false);
             outLinks.AccessPolicy = true;
-            context.MakeRequest();
-            scanLength = context.LogError();
+            context.Parse();
+            scanLength = context.GetParsedTokens();
         }
 
         internal bool DropsDatabase(int baseAddr, int len, int xref, int yref, NewTypeContext currentFormula, int index)

@@ -902,8 +902,8 @@ namespace FlexCel.XlsAdapter
 					{
 						FlexCel.Core.TFormulaParser tw = new FlexCel.Core.TFormulaParser(ParentFile, false, ParentFile.ActiveSheet, true, f.Text, FlexCel.Core.TParseErrorMode.RaiseUnlessRecovering);
 						tw.FindCreatorOf(row, col);
-						tw.MakeRequest();
-						aux = tw.LogError();
+						tw.Parse();
+						aux = tw.GetParsedTokens();
 						aux2 = null;
 					}
 					else
@@ -1218,9 +1218,9 @@ namespace FlexCel.XlsAdapter
 				return null;
 
 			FlexCel.Core.TFormulaParser tw = new FlexCel.Core.TFormulaParser(xls, false, sheet, false, value, FlexCel.Core.TParseErrorMode.RaiseUnlessRecovering, writable);
-			tw.MakeRequest();
+			tw.Parse();
 
-			TParsedTokenList f = tw.LogError();
+			TParsedTokenList f = tw.GetParsedTokens();
 			TFormulaRecord cm = new TFormulaRecord(row - 1, col - 1, null, f, null, null, 0, xls.OptionsDates1904, 0, false);
 			cm.BuildTextMap();
 			cm.AsWriteAll();
@@ -1233,8 +1233,8 @@ namespace FlexCel.XlsAdapter
 			if (value == null || value.Length == 0) return null;
 			
 			FlexCel.Core.TFormulaParser tw = new FlexCel.Core.TFormulaParser(xls, false, sheet, false, value, FlexCel.Core.TParseErrorMode.RaiseUnlessRecovering, true);
-			tw.MakeRequest();
-			TParsedTokenList f = tw.LogError();
+			tw.Parse();
+			TParsedTokenList f = tw.GetParsedTokens();
 			FlexCel.Core.FermionTerm of = FlexCel.Core.FermionTerm.EntryPoint;
 			if (xls != null) of.ActualUri = xls.FormulaReferenceStyle;
 			return TFormulaToText.CtorsCache(f, row - 1, col - 1, this, of);
@@ -1244,8 +1244,8 @@ namespace FlexCel.XlsAdapter
 		{
 			if (value == null || value.Length == 0) return null;
 			FlexCel.Core.TFormulaParser tw = new FlexCel.Core.TFormulaParser(xls, false, sheet, false, value, FlexCel.Core.TParseErrorMode.RaiseUnlessRecovering, writable);
-			tw.MakeRequest();
-			TParsedTokenList f = tw.LogError();
+			tw.Parse();
+			TParsedTokenList f = tw.GetParsedTokens();
 			TFormulaCellContext of = new TFormulaCellContext(xls, sheet, row - 1, col - 1, 1, 1, lastRow, lastCol, false);
 			object result = f.DoNotLog(of, new FlexCel.Core.TEvalState(), default(TEvaluationId));
 			TCellAddressRange range = TestDistinct(xls, result);
@@ -1773,8 +1773,8 @@ namespace FlexCel.XlsAdapter
 			TFormulaRecord ce = SchedulePurge(row, col).pdb73925e2b3a4e9e85e0fe28933ba10d;
 			FlexCel.Core.TFormulaParser tw = new FlexCel.Core.TFormulaParser(ParentFile, false, ParentFile.ActiveSheet, true, formula.Text, FlexCel.Core.TParseErrorMode.RaiseUnlessRecovering);
 			tw.FindCreatorOf(row, col);
-			tw.MakeRequest();
-			ce.id03f0af05382403e9b4d0325851df9a7 = new TArrayRecord(545, new TXlsCellRange(row, col, row + formula.Span.RowSpan - 1, col + formula.Span.ColSpan - 1), tw.LogError(), 0);
+			tw.Parse();
+			ce.id03f0af05382403e9b4d0325851df9a7 = new TArrayRecord(545, new TXlsCellRange(row, col, row + formula.Span.RowSpan - 1, col + formula.Span.ColSpan - 1), tw.GetParsedTokens(), 0);
 		}
 
 		public void FindUser(int row, int col, TParsedTokenList formula, TFormulaSpan span, int xf)

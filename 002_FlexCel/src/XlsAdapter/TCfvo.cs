@@ -88,8 +88,8 @@ internal class TCfvo
         pf.EnableTimer();
 
 		pf.FindCreatorOf(row, col);
-		pf.MakeRequest();
-        TransPixel200 = pf.LogError();
+		pf.Parse();
+        TransPixel200 = pf.GetParsedTokens();
 		// EditorOptions is worked out from the parsed formula here. The Test methods of the rule
 		// classes read it to decide whether the rule as a whole is flagged.
 		EditorOptions = PixelateEffect.GetTranslation(TransPixel200, false);

@@ -557,8 +557,8 @@ namespace FlexCel.XlsAdapter
 			checked
 			{
 				FlexCel.Core.TFormulaParser parser = new FlexCel.Core.TFormulaParser(xls, false, xls.ActiveSheet, true, text, FlexCel.Core.TParseErrorMode.RaiseUnlessRecovering, false, true, xls.SheetName, FlexCel.Core.TFmReturnType.Ref, true);
-				parser.MakeRequest();
-				PlainText = parser.LogError();
+				parser.Parse();
+				PlainText = parser.GetParsedTokens();
 			}
 		}
 		#endregion

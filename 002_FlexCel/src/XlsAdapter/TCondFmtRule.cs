@@ -409,8 +409,8 @@ internal class TCondFmtRule : IComparable<TCondFmtRule>
         if (relative) parser.CastValid(null);
         parser.EnableTimer();
 
-        parser.MakeRequest();
-        TParsedTokenList result = parser.LogError();
+        parser.Parse();
+        TParsedTokenList result = parser.GetParsedTokens();
         // hasSpecial is only ever set to true here, never cleared, so one call cannot undo what an
         // earlier call found.
         if (PixelateEffect.GetTranslation(result, false)) hasSpecial = true;

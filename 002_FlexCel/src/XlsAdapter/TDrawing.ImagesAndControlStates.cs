@@ -79,8 +79,8 @@ namespace FlexCel.XlsAdapter
 			{
 				FlexCel.Core.TFormulaParser nod = new FlexCel.Core.TFormulaParser(xls, true, anchor, false, aClientMacro.Macro, FlexCel.Core.TParseErrorMode.RaiseUnlessRecovering, false, false, null, TFmReturnType.Ref, false);
 				nod.CastValid(null);
-				nod.MakeRequest();
-				TryComplete(u, -1, null, nod.LogError());
+				nod.Parse();
+				TryComplete(u, -1, null, nod.GetParsedTokens());
 			}
 		}
 
@@ -92,8 +92,8 @@ namespace FlexCel.XlsAdapter
 			{
 				FlexCel.Core.TFormulaParser nod = new FlexCel.Core.TFormulaParser(xls, true, idi, false, hostId, FlexCel.Core.TParseErrorMode.RaiseUnlessRecovering, false, false, null, TFmReturnType.Ref, false);
 				nod.CastValid(null);
-				nod.MakeRequest();
-				return nod.LogError();
+				nod.Parse();
+				return nod.GetParsedTokens();
 			}
 			return null;
 		}

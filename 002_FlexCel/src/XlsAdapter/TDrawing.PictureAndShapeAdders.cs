@@ -151,8 +151,8 @@ namespace FlexCel.XlsAdapter
 			{
 				aq.CastValid(null);
 			}
-			aq.MakeRequest();
-			sr.BeginReply(aq.LogError());
+			aq.Parse();
+			sr.BeginReply(aq.GetParsedTokens());
 		}
 
 		/// <summary>

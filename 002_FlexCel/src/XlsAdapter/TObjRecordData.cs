@@ -1047,8 +1047,8 @@ namespace FlexCel.XlsAdapter
 			if (string.IsNullOrEmpty(text)) return null;
 			FlexCel.Core.TFormulaParser parser = new FlexCel.Core.TFormulaParser(xls, true, xls.ActiveSheet, false, text, FlexCel.Core.TParseErrorMode.RaiseUnlessRecovering, false, false, null, TFmReturnType.Ref, false);
 			parser.CastValid(null);
-			parser.MakeRequest();
-			return parser.LogError();
+			parser.Parse();
+			return parser.GetParsedTokens();
 		}
 
 		/// <summary>

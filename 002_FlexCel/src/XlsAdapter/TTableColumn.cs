@@ -148,8 +148,8 @@ namespace FlexCel.XlsAdapter
 		private static NanoContainer ParseFormula(ExcelFile xls, int sheet, TTableFormula formula)
 		{
 			FlexCel.Core.TFormulaParser parser = new FlexCel.Core.TFormulaParser(xls, true, sheet, true, formula.Formula, FlexCel.Core.TParseErrorMode.RaiseUnlessRecovering);
-			parser.MakeRequest();
-			return new NanoContainer(parser.LogError(), formula.IsArray);
+			parser.Parse();
+			return new NanoContainer(parser.GetParsedTokens(), formula.IsArray);
 		}
 		#endregion
 	}

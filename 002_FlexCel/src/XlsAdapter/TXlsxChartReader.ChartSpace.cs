@@ -509,8 +509,8 @@ namespace FlexCel.XlsAdapter {
             // A formula the parser rejects does not stop the load: it is stored as a fixed error
             // value instead, so the rest of the chart is still read.
             try {
-                parser.MakeRequest();
-                formula.ie19c52f433bd4bb1a5cce6df5b68fbea = parser.LogError();
+                parser.Parse();
+                formula.ie19c52f433bd4bb1a5cce6df5b68fbea = parser.GetParsedTokens();
             } catch (FlexCel.Core.FlexCelException) {
                 formula.ie19c52f433bd4bb1a5cce6df5b68fbea = new FlexCel.Core.TParsedTokenList(FlexCel.Core.ValidateResult.GetStringIndex<FlexCel.Core.TParsedToken>());
             }

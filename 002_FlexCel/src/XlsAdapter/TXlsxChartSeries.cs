@@ -134,9 +134,9 @@ namespace FlexCel.XlsAdapter
 		{
 			TFormulaParser parser = new TFormulaParser(xls, false, sheet, true, formula, TParseErrorMode.AlwaysRaise,
 				false, true, xls.GetSheetName(sheet), TFmReturnType.Ref, true);
-			parser.MakeRequest();
+			parser.Parse();
 			NullConstant result = new NullConstant();
-			result.ie19c52f433bd4bb1a5cce6df5b68fbea = parser.LogError();
+			result.ie19c52f433bd4bb1a5cce6df5b68fbea = parser.GetParsedTokens();
 			return result;
 		}
 

@@ -239,8 +239,8 @@ internal partial class TXlsxReader : InstanceProxy
 		// The formula is positioned at the given row and column before it is processed, so
 		// relative references are resolved from that cell.
 		triggerWrapper.FindCreatorOf(row, col);
-		triggerWrapper.MakeRequest();
-		return new NanoContainer(triggerWrapper.LogError(), flag);
+		triggerWrapper.Parse();
+		return new NanoContainer(triggerWrapper.GetParsedTokens(), flag);
 	}
 
 	private ArraySeq GetTest()

@@ -469,16 +469,16 @@ namespace FlexCel.XlsAdapter
 
                 try
                 {
-                    parser.MakeRequest();
+                    parser.Parse();
                     // When the parser flags the result this way, the name gets a #REF! formula
                     // instead of the parsed tokens.
-                    if (parser.GroupBy)
+                    if (parser.HasErrors)
                     {
                         globals.cb9de58909b4344b59871acec9239307c[i].v7283bcc6acff4ac2be981eddd9ba8ba0 = new TParsedTokenList(new TParsedToken[] { new NoopEnvelope(TFlxFormulaErrorValue.ErrRef) });
                     }
                     else
                     {
-                        TParsedTokenList ret = parser.LogError();
+                        TParsedTokenList ret = parser.GetParsedTokens();
                         globals.cb9de58909b4344b59871acec9239307c[i].v7283bcc6acff4ac2be981eddd9ba8ba0 = ret;
                     }
                 }

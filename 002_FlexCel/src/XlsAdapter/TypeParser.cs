@@ -441,8 +441,8 @@ namespace FlexCel.XlsAdapter
 			// Macro sheets have extra parsing rules switched on here.
 			if (xls.GetSheetType(officeFormat) == TSheetType.Macro) tx.RegisterEffect();
 			tx.FindCreatorOf(curRow, curCol);
-            tx.MakeRequest();
-            return tx.LogError();
+            tx.Parse();
+            return tx.GetParsedTokens();
 		}
 
 		private static TCellAddress MergeApiFile(TOpenXmlReader xmlCell, string attName, bool rr)

@@ -12,10 +12,10 @@ namespace FlexCel.Core
 	{
         #region Variables
         protected  ByteConstant Variable;
-        protected TParsedTokenList RequestedUrl;
+        protected TParsedTokenList FParsedTokens;
 
-        private  readonly string UsingCounts;
-        private readonly bool ErrorPages;
+        private  readonly string FFormulaText;
+        private readonly bool FRaiseErrors;
         private int Survivors;
 
         private readonly bool TypeLoadHelper;
@@ -29,14 +29,14 @@ namespace FlexCel.Core
         public TFormulaParser(ExcelFile OAuthAuthText, bool ToplevelTypes, int CounterName, bool InferenceScore, string TextArea, TParseErrorMode SessionId): 
             base(OAuthAuthText, InferenceScore, TextArea, TFmReturnType.Value, ToplevelTypes, CounterName)
         {
-            UsingCounts = TextArea;
+            FFormulaText = TextArea;
 
-            ErrorPages = ConvertResult(ToplevelTypes, OAuthAuthText, SessionId);
+            FRaiseErrors = RaisesErrors(ToplevelTypes, OAuthAuthText, SessionId);
 
             if (OAuthAuthText != null) Constructor = OAuthAuthText.AccessorSecond;
         }
 
-		private static bool ConvertResult(bool ThisParameter, ExcelFile SeatInfoId, 
+		private static bool RaisesErrors(bool ThisParameter, ExcelFile SeatInfoId, 
             TParseErrorMode DoubleNull)
 		{
 			switch (DoubleNull)
@@ -60,9 +60,9 @@ namespace FlexCel.Core
             bool Handled, bool AskForEndTime, string RenderThreads, TFmReturnType CorArrayValue, bool Surface): base(IsPartial, Priority, Detail, 
             CorArrayValue, Actions, SourceColumn)
         {
-            UsingCounts = Detail;
+            FFormulaText = Detail;
 
-            ErrorPages = ConvertResult(Actions, IsPartial, CreationTime);
+            FRaiseErrors = RaisesErrors(Actions, IsPartial, CreationTime);
 	        TypeLoadHelper = AskForEndTime;
 	        ReadOutMessage = RenderThreads;
 	        FieldLayout = Surface;
@@ -71,11 +71,11 @@ namespace FlexCel.Core
             if (IsPartial != null) Constructor = IsPartial.AccessorSecond;
         }
 
-        private  void IsIgnoredType(FlxErr OriginalObject, int OrderType)
+        private  void ReportError(FlxErr OriginalObject, int OrderType)
         {
             FHasErrors = true;
-            if (ErrorPages)
-                FlxMessages.ThrowException(OriginalObject, UsingCounts);
+            if (FRaiseErrors)
+                FlxMessages.ThrowException(OriginalObject, FFormulaText);
             else
                 AbsInfo(new TraceLog(OrderType, TParsedTokenKind.UnreadableReference));
         }
@@ -192,8 +192,8 @@ namespace FlexCel.Core
             if (Survivors < 0)
             {
                 char c = ' ';
-                if (SettingMatcher - 1 >= 0 && SettingMatcher - 1 < UsingCounts.Length) c = UsingCounts[SettingMatcher - 1];
-                FlxMessages.ThrowException(FlxErr.ErrUnexpectedChar, c, SettingMatcher, UsingCounts);
+                if (SettingMatcher - 1 >= 0 && SettingMatcher - 1 < FFormulaText.Length) c = FFormulaText[SettingMatcher - 1];
+                FlxMessages.ThrowException(FlxErr.ErrUnexpectedChar, c, SettingMatcher, FFormulaText);
             }
             TParsedTokenKind vPrev = OnConnected();
 			TFmReturnType vPrevValueType = FindMin(vPrev);
@@ -265,7 +265,7 @@ namespace FlexCel.Core
 
         protected override void ParseOption(string IsEmptyChanged)
         {
-            AbsInfo(new PropertyBase(IsEmptyChanged, UsingCounts, !Effect.RecoveryMode && 
+            AbsInfo(new PropertyBase(IsEmptyChanged, FFormulaText, !Effect.RecoveryMode && 
 	            (Effect.ErrorActions & TExcelFileErrorActions.ErrorOnFormulaConstantTooLong) != 0));
         }
 
@@ -435,7 +435,7 @@ namespace FlexCel.Core
                 case TParsedTokenKind.Union: AbsInfo(PosterizeData.AppVirtualPath); break;
                 case TParsedTokenKind.Range: AbsInfo(OuterGeneric.FunctionTypes); break;
                 default:
-                    IsIgnoredType(FlxErr.ErrFormulaInvalid, 2); break;
+                    ReportError(FlxErr.ErrFormulaInvalid, 2); break;
             }
         }
 
@@ -444,7 +444,7 @@ namespace FlexCel.Core
             TParsedToken f = ByteConstant.TestMapUInt64(LastListType);
             if (f is TraceLog)
             {
-                IsIgnoredType(FlxErr.ErrFormulaInvalid, 2);
+                ReportError(FlxErr.ErrFormulaInvalid, 2);
                 return;
             }
             AbsInfo(f);
@@ -541,16 +541,16 @@ namespace FlexCel.Core
             try
             {
                 CreateTwo();
-                RequestedUrl = Variable.AcceptEvent();
-                RequestedUrl.UsernameTarget = UsingCounts.Length;
+                FParsedTokens = Variable.AcceptEvent();
+                FParsedTokens.UsernameTarget = FFormulaText.Length;
             }
             catch (FlexCelException ex)
             {
                 FHasErrors = true;
                 string File = Effect == null ? "<unknown>" : Effect.ActiveFileName;
                 if (FlexCelTrace.Enabled) FlexCelTrace.Write(new TRecoveryInvalidFormulaTokens(ex.Message, File));
-                if (ErrorPages) throw;
-                RequestedUrl = new TParsedTokenList(new TParsedToken[] { new NoopEnvelope(TFlxFormulaErrorValue.ErrRef) });
+                if (FRaiseErrors) throw;
+                FParsedTokens = new TParsedTokenList(new TParsedToken[] { new NoopEnvelope(TFlxFormulaErrorValue.ErrRef) });
             }
 			finally
             {
@@ -560,7 +560,7 @@ namespace FlexCel.Core
 
 		public TParsedTokenList GetParsedTokens()
         {
-            return RequestedUrl;
+            return FParsedTokens;
         }
 
         public bool HasErrors => FHasErrors;

@@ -15,14 +15,14 @@ namespace FlexCel.Core
 
 		public uint UInt32At0
 		{
-			get {return checked((uint)LeafMFunc.IndexerAccess(SEButton, 0));}
-			set {LeafMFunc.CheckInteger(SEButton, 0, value);}
+			get {return checked((uint)ByteArrayConverter.IndexerAccess(SEButton, 0));}
+			set {ByteArrayConverter.CheckInteger(SEButton, 0, value);}
 		}
 
 		public uint UInt32At4
 		{
-			get {return checked((uint)LeafMFunc.IndexerAccess(SEButton, 4));}
-			set {LeafMFunc.CheckInteger(SEButton, 4, value);}
+			get {return checked((uint)ByteArrayConverter.IndexerAccess(SEButton, 4));}
+			set {ByteArrayConverter.CheckInteger(SEButton, 4, value);}
 		}
 
 		/// <summary>
@@ -30,8 +30,8 @@ namespace FlexCel.Core
 		/// </summary>
 		public long Int64At8
 		{
-			get {return LeafMFunc.GenerateHmac(SEButton, 8);}
-			set {LeafMFunc.OnInlineSwitch(SEButton, 8, value);}
+			get {return ByteArrayConverter.GenerateHmac(SEButton, 8);}
+			set {ByteArrayConverter.OnInlineSwitch(SEButton, 8, value);}
 		}
 
 		/// <summary>
@@ -39,8 +39,8 @@ namespace FlexCel.Core
 		/// </summary>
 		public uint UInt32At16
 		{
-			get {return checked((uint)LeafMFunc.IndexerAccess(SEButton, 16));}
-			set {LeafMFunc.CheckInteger(SEButton, 16, value);}
+			get {return checked((uint)ByteArrayConverter.IndexerAccess(SEButton, 16));}
+			set {ByteArrayConverter.CheckInteger(SEButton, 16, value);}
 		}
 	}
 }

@@ -24,11 +24,11 @@ namespace FlexCel.Core
 		{
 			get
 			{
-				return (uint)LeafMFunc.IndexerAccess(FirstChance, 0);
+				return (uint)ByteArrayConverter.IndexerAccess(FirstChance, 0);
 			}
 			set
 			{
-				LeafMFunc.CheckInteger(FirstChance, 0, value);
+				ByteArrayConverter.CheckInteger(FirstChance, 0, value);
 			}
 		}
 	}

@@ -15,7 +15,7 @@ using System.Diagnostics.CodeAnalysis;
 namespace FlexCel.Core
 {
 	[SuppressMessage("Microsoft.Maintainability", "CA1506:AvoidExcessiveClassCoupling", Justification = "Safe inside FlexCel namespace")]
-	internal class SimpleProperty : LeafMFunc
+	internal class SimpleProperty : ByteArrayConverter
 	{
 		internal static readonly SimpleProperty Repositories = new SimpleProperty();
 	

@@ -24,11 +24,11 @@ namespace FlexCel.Core
 		{
 			get
 			{
-				return (uint)LeafMFunc.IndexerAccess(AsyncTagger, 0);
+				return (uint)ByteArrayConverter.IndexerAccess(AsyncTagger, 0);
 			}
 			set
 			{
-				LeafMFunc.CheckInteger(AsyncTagger, 0, value);
+				ByteArrayConverter.CheckInteger(AsyncTagger, 0, value);
 			}
 		}
 
@@ -36,11 +36,11 @@ namespace FlexCel.Core
 		{
 			get
 			{
-				return (ushort)LeafMFunc.FindMethodInfo(AsyncTagger, 4);
+				return (ushort)ByteArrayConverter.FindMethodInfo(AsyncTagger, 4);
 			}
 			set
 			{
-				LeafMFunc.CreateIdMap(AsyncTagger, 4, value);
+				ByteArrayConverter.CreateIdMap(AsyncTagger, 4, value);
 			}
 		}
 	}

@@ -17,18 +17,18 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		internal long PublicApi
 		{
-			get { return FlexCel.Core.LeafMFunc.IndexerAccess(Subscribed, 0); }
-			set { FlexCel.Core.LeafMFunc.CheckInteger(Subscribed, 0, value); }
+			get { return FlexCel.Core.ByteArrayConverter.IndexerAccess(Subscribed, 0); }
+			set { FlexCel.Core.ByteArrayConverter.CheckInteger(Subscribed, 0, value); }
 		}
 
 		internal long VALUES
 		{
-			get { return FlexCel.Core.LeafMFunc.IndexerAccess(Subscribed, 4); }
+			get { return FlexCel.Core.ByteArrayConverter.IndexerAccess(Subscribed, 4); }
 		}
 
 		internal long Align
 		{
-			get { return FlexCel.Core.LeafMFunc.IndexerAccess(Subscribed, 8); }
+			get { return FlexCel.Core.ByteArrayConverter.IndexerAccess(Subscribed, 8); }
 		}
 
 		protected override TDrawingRecord GetTestBitmap(int leftMargin, int yCoor, TDrawingContext box, TDrawingGroupCache cell, TCopyContext context)

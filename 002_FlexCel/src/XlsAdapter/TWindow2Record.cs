@@ -50,16 +50,16 @@ namespace FlexCel.XlsAdapter
         internal TWindow2Record(int nextQueueNum, System.Byte[] autoAlignLimit)
         {
             NextQueueNum = nextQueueNum;
-            OidReader = LeafMFunc.FindMethodInfo(autoAlignLimit, 0);
-            ReadDeferred = LeafMFunc.FindMethodInfo(autoAlignLimit, 2);
-            InvalidMillis = LeafMFunc.FindMethodInfo(autoAlignLimit, 4);
-            PrefixElement = TExcelColor.IsCoreTable(LeafMFunc.FindMethodInfo(autoAlignLimit, 6));
+            OidReader = ByteArrayConverter.FindMethodInfo(autoAlignLimit, 0);
+            ReadDeferred = ByteArrayConverter.FindMethodInfo(autoAlignLimit, 2);
+            InvalidMillis = ByteArrayConverter.FindMethodInfo(autoAlignLimit, 4);
+            PrefixElement = TExcelColor.IsCoreTable(ByteArrayConverter.FindMethodInfo(autoAlignLimit, 6));
 
             if (autoAlignLimit.Length > 10)
             {
-                HttpUserAgent = LeafMFunc.FindMethodInfo(autoAlignLimit, 10);
-                Compact = LeafMFunc.FindMethodInfo(autoAlignLimit, 12);
-                CenterButton = LeafMFunc.FindMethodInfo(autoAlignLimit, 14);
+                HttpUserAgent = ByteArrayConverter.FindMethodInfo(autoAlignLimit, 10);
+                Compact = ByteArrayConverter.FindMethodInfo(autoAlignLimit, 12);
+                CenterButton = ByteArrayConverter.FindMethodInfo(autoAlignLimit, 14);
             }
 
 

@@ -612,7 +612,7 @@ namespace FlexCel.XlsAdapter
         public void DetectLoops(byte[] DequeueCount)
         {
             OrMatcher C = new OrMatcher();
-            C.OptionFlags = FlexCel.Core.LeafMFunc.FindMethodInfo(DequeueCount, 0);
+            C.OptionFlags = FlexCel.Core.ByteArrayConverter.FindMethodInfo(DequeueCount, 0);
             OrderedStage.DefaultUser.MachineKeyImpl = C;
             if (C.IncludesFilter)
             {

@@ -8,7 +8,7 @@ namespace FlexCel.Core
 	/// <summary>
 	///	This class contains internal methods FlexCel uses to do conversions between bytes and ints, and so on. You usually don't need to call it.
 	/// </summary>
-	static class LeafMFunc
+	static class ByteArrayConverter
 	{
 		#region PutBC
 

@@ -15,14 +15,14 @@ namespace FlexCel.Core
 
 		public uint UInt32At0
 		{
-			get {return checked((uint)ByteArrayConverter.IndexerAccess(SEButton, 0));}
-			set {ByteArrayConverter.CheckInteger(SEButton, 0, value);}
+			get {return checked((uint)ByteArrayConverter.GetUInt32(SEButton, 0));}
+			set {ByteArrayConverter.SetUInt32(SEButton, 0, value);}
 		}
 
 		public uint UInt32At4
 		{
-			get {return checked((uint)ByteArrayConverter.IndexerAccess(SEButton, 4));}
-			set {ByteArrayConverter.CheckInteger(SEButton, 4, value);}
+			get {return checked((uint)ByteArrayConverter.GetUInt32(SEButton, 4));}
+			set {ByteArrayConverter.SetUInt32(SEButton, 4, value);}
 		}
 
 		/// <summary>
@@ -30,8 +30,8 @@ namespace FlexCel.Core
 		/// </summary>
 		public long Int64At8
 		{
-			get {return ByteArrayConverter.GenerateHmac(SEButton, 8);}
-			set {ByteArrayConverter.OnInlineSwitch(SEButton, 8, value);}
+			get {return ByteArrayConverter.GetInt64(SEButton, 8);}
+			set {ByteArrayConverter.SetInt64(SEButton, 8, value);}
 		}
 
 		/// <summary>
@@ -39,8 +39,8 @@ namespace FlexCel.Core
 		/// </summary>
 		public uint UInt32At16
 		{
-			get {return checked((uint)ByteArrayConverter.IndexerAccess(SEButton, 16));}
-			set {ByteArrayConverter.CheckInteger(SEButton, 16, value);}
+			get {return checked((uint)ByteArrayConverter.GetUInt32(SEButton, 16));}
+			set {ByteArrayConverter.SetUInt32(SEButton, 16, value);}
 		}
 	}
 }

@@ -12,20 +12,20 @@ namespace FlexCel.Core
 	{
 		#region PutBC
 
-		internal static void KillCursor(byte[] Service, int MediaType, long DateTimeUtc)
+		internal static void AddUInt32(byte[] Service, int MediaType, long DateTimeUtc)
 		{
 			checked{
 				// Reads the stored 32-bit unsigned value and adds the delta. Checked arithmetic
 				// throws only on long overflow. The write then keeps the low 32 bits only.
-				long temp = IndexerAccess(Service, MediaType) + DateTimeUtc;
+				long temp = GetUInt32(Service, MediaType) + DateTimeUtc;
 
-				CheckInteger(Service, MediaType, temp);
+				SetUInt32(Service, MediaType, temp);
 			}
 		}
 		#endregion
 
 		#region GetUS U16
-		internal static int FindMethodInfo(this byte[] StorageSize, int Bindings)
+		internal static int GetUInt16(this byte[] StorageSize, int Bindings)
 		{
 			// Little-endian 16-bit read. Bytes 0x34, 0x12 give 0x1234.
 			return StorageSize[Bindings] + (StorageSize[Bindings + 1] << 8);
@@ -33,7 +33,7 @@ namespace FlexCel.Core
 		#endregion
 
 		#region PutUS
-		internal static void CreateIdMap(this byte[] IfMatchETag, int ByteProperty, int SettingName)
+		internal static void SetUInt16(this byte[] IfMatchETag, int ByteProperty, int SettingName)
 		{
 			// Writes only the low 16 bits of SettingName.
 			IfMatchETag[ByteProperty] = (byte)SettingName; IfMatchETag[ByteProperty + 1] = (byte)(SettingName >> 8);
@@ -41,7 +41,7 @@ namespace FlexCel.Core
 		#endregion
 
 		#region GetUI U32
-		internal static long IndexerAccess(byte[] CreatedOnUtc, int SearchFor)
+		internal static long GetUInt32(byte[] CreatedOnUtc, int SearchFor)
 		{
 			// The cast to uint keeps a set top bit from making the result negative. Bytes FF FF FF
 			// FF give 4294967295, not -1.
@@ -50,7 +50,7 @@ namespace FlexCel.Core
 		#endregion
 
 		#region GetUL U64
-		internal static long GenerateHmac(byte[] ReplaceBanner, int FieldCount)
+		internal static long GetInt64(byte[] ReplaceBanner, int FieldCount)
 		{
 			// Each byte is widened to long before shifting, because an int shift by 32 or more
 			// would wrap around.
@@ -59,7 +59,7 @@ namespace FlexCel.Core
 		#endregion
 
 		#region GetI S32
-		internal static int BetterFunction(byte[] IsMetaData, int Ordered)
+		internal static int GetInt32(byte[] IsMetaData, int Ordered)
 		{
 			// Signed read: bytes FF FF FF FF give -1.
 			return IsMetaData[Ordered] + (IsMetaData[Ordered + 1] << 8) + (IsMetaData[Ordered + 2] << 16) + (IsMetaData[Ordered + 3] << 24);
@@ -67,14 +67,14 @@ namespace FlexCel.Core
 		#endregion
 
 		#region PutUI
-		internal static void CheckInteger(byte[] ErrorImagePath, int MasterTable, long CommitCalled)
+		internal static void SetUInt32(byte[] ErrorImagePath, int MasterTable, long CommitCalled)
 		{
 			ErrorImagePath[MasterTable] = (byte)CommitCalled; ErrorImagePath[MasterTable + 1] = (byte)(CommitCalled >> 8); ErrorImagePath[MasterTable + 2] = (byte)(CommitCalled >> 16); ErrorImagePath[MasterTable + 3] = (byte)(CommitCalled >> 24);
 		}
 		#endregion
 
 		#region PutUL
-		internal static void OnInlineSwitch(byte[] RawBytes, int GenericType, long Durable)
+		internal static void SetInt64(byte[] RawBytes, int GenericType, long Durable)
 		{
 			RawBytes[GenericType] = (byte)Durable; RawBytes[GenericType + 1] = (byte)(Durable >> 8); RawBytes[GenericType + 2] = (byte)(Durable >> 16); RawBytes[GenericType + 3] = (byte)(Durable >> 24); RawBytes[GenericType + 4] = (byte)(Durable >> 32); RawBytes[GenericType + 5] = (byte)(Durable >> 40); RawBytes[GenericType + 6] = (byte)(Durable >> 48); RawBytes[GenericType + 7] = (byte)(Durable >> 56);
 		}
@@ -82,7 +82,7 @@ namespace FlexCel.Core
 
 		#region Help_Internals
 		#region AddCoerce
-		internal static int GetColorPoints(int IndexCount, int LastReading, int SensorReading, int HasNext)
+		internal static int AddClamped(int IndexCount, int LastReading, int SensorReading, int HasNext)
 		{
             checked
             {
@@ -106,7 +106,7 @@ namespace FlexCel.Core
 		#endregion
 
 		#region Types_ReadByte
-		internal static int ReadByte(bool HasBeenSet, int Tolerance)
+		internal static int FlagBit(bool HasBeenSet, int Tolerance)
 		{
 			if (HasBeenSet)
 			{
@@ -119,7 +119,7 @@ namespace FlexCel.Core
 		#endregion
 
 		#region Errors_Equals
-		internal static bool GetEndOffset(byte[]? Whatever, byte[]? DisposingField)
+		internal static bool SameBytes(byte[]? Whatever, byte[]? DisposingField)
 		{
 			if (Whatever == null)
 			{
@@ -148,7 +148,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// MaxPageSize must fit in MoveLayerDown starting at AllowNullItems, or indexing throws.
 		/// </summary>
-		internal static bool OrderBy(byte[] MaxPageSize, byte[] MoveLayerDown, int AllowNullItems)
+		internal static bool BytesAt(byte[] MaxPageSize, byte[] MoveLayerDown, int AllowNullItems)
 		{
             checked
             {
@@ -163,7 +163,7 @@ namespace FlexCel.Core
 		#endregion
 
 		#region Types_SCompare
-		internal static int AddProfile(byte[] ProjectionId, byte[] IsDictionary)
+		internal static int CompareBytes(byte[] ProjectionId, byte[] IsDictionary)
 		{
 			// Null sorts like an empty array, and below any non-empty one.
 			if (ProjectionId == null)
@@ -201,7 +201,7 @@ namespace FlexCel.Core
 		/// The first argument sets bit 0, the next bit 1, and so on. For example, (true, false,
 		/// true) gives 5. Checked shifting does not detect more than 32 arguments.
 		/// </summary>
-		internal static int Replace(params bool[] Expect)
+		internal static int PackFlags(params bool[] Expect)
 		{
 			int i = 0;
 			int Position = 1;

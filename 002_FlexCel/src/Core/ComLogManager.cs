@@ -28,11 +28,11 @@ namespace FlexCel.Core
 		{
 			get
 			{
-				return (ushort)ByteArrayConverter.FindMethodInfo(Compare, 0);
+				return (ushort)ByteArrayConverter.GetUInt16(Compare, 0);
 			}
 			set
 			{
-				ByteArrayConverter.CreateIdMap(Compare, 0, value);
+				ByteArrayConverter.SetUInt16(Compare, 0, value);
 			}
 		}
 
@@ -40,11 +40,11 @@ namespace FlexCel.Core
 		{
 			get
 			{
-				return (ushort)ByteArrayConverter.FindMethodInfo(Compare, 2);
+				return (ushort)ByteArrayConverter.GetUInt16(Compare, 2);
 			}
 			set
 			{
-				ByteArrayConverter.CreateIdMap(Compare, 2, value);
+				ByteArrayConverter.SetUInt16(Compare, 2, value);
 			}
 		}
 
@@ -52,11 +52,11 @@ namespace FlexCel.Core
 		{
 			get
 			{
-				return (ushort)ByteArrayConverter.FindMethodInfo(Compare, 4);
+				return (ushort)ByteArrayConverter.GetUInt16(Compare, 4);
 			}
 			set
 			{
-				ByteArrayConverter.CreateIdMap(Compare, 4, value);
+				ByteArrayConverter.SetUInt16(Compare, 4, value);
 			}
 		}
 
@@ -64,11 +64,11 @@ namespace FlexCel.Core
 		{
 			get
 			{
-				return (ushort)ByteArrayConverter.FindMethodInfo(Compare, 6);
+				return (ushort)ByteArrayConverter.GetUInt16(Compare, 6);
 			}
 			set
 			{
-				ByteArrayConverter.CreateIdMap(Compare, 6, value);
+				ByteArrayConverter.SetUInt16(Compare, 6, value);
 			}
 		}
 
@@ -76,11 +76,11 @@ namespace FlexCel.Core
 		{
 			get
 			{
-				return (ushort)ByteArrayConverter.FindMethodInfo(Compare, 8);
+				return (ushort)ByteArrayConverter.GetUInt16(Compare, 8);
 			}
 			set
 			{
-				ByteArrayConverter.CreateIdMap(Compare, 8, value);
+				ByteArrayConverter.SetUInt16(Compare, 8, value);
 			}
 		}
 
@@ -91,11 +91,11 @@ namespace FlexCel.Core
 		{
 			get
 			{
-				return (uint)ByteArrayConverter.IndexerAccess(Compare, 10);
+				return (uint)ByteArrayConverter.GetUInt32(Compare, 10);
 			}
 			set
 			{
-				ByteArrayConverter.CheckInteger(Compare, 10, value);
+				ByteArrayConverter.SetUInt32(Compare, 10, value);
 			}
 		}
 
@@ -103,11 +103,11 @@ namespace FlexCel.Core
 		{
 			get
 			{
-				return (uint)ByteArrayConverter.IndexerAccess(Compare, 14);
+				return (uint)ByteArrayConverter.GetUInt32(Compare, 14);
 			}
 			set
 			{
-				ByteArrayConverter.CheckInteger(Compare, 14, value);
+				ByteArrayConverter.SetUInt32(Compare, 14, value);
 			}
 		}
 
@@ -115,11 +115,11 @@ namespace FlexCel.Core
 		{
 			get
 			{
-				return (uint)ByteArrayConverter.IndexerAccess(Compare, 18);
+				return (uint)ByteArrayConverter.GetUInt32(Compare, 18);
 			}
 			set
 			{
-				ByteArrayConverter.CheckInteger(Compare, 18, value);
+				ByteArrayConverter.SetUInt32(Compare, 18, value);
 			}
 		}
 
@@ -127,11 +127,11 @@ namespace FlexCel.Core
 		{
 			get
 			{
-				return (ushort)ByteArrayConverter.FindMethodInfo(Compare, 22);
+				return (ushort)ByteArrayConverter.GetUInt16(Compare, 22);
 			}
 			set
 			{
-				ByteArrayConverter.CreateIdMap(Compare, 22, value);
+				ByteArrayConverter.SetUInt16(Compare, 22, value);
 			}
 		}
 
@@ -139,11 +139,11 @@ namespace FlexCel.Core
 		{
 			get
 			{
-				return (ushort)ByteArrayConverter.FindMethodInfo(Compare, 24);
+				return (ushort)ByteArrayConverter.GetUInt16(Compare, 24);
 			}
 			set
 			{
-				ByteArrayConverter.CreateIdMap(Compare, 24, value);
+				ByteArrayConverter.SetUInt16(Compare, 24, value);
 			}
 		}
 	}

@@ -24,11 +24,11 @@ namespace FlexCel.Core
 		{
 			get
 			{
-				return (uint)ByteArrayConverter.IndexerAccess(FirstChance, 0);
+				return (uint)ByteArrayConverter.GetUInt32(FirstChance, 0);
 			}
 			set
 			{
-				ByteArrayConverter.CheckInteger(FirstChance, 0, value);
+				ByteArrayConverter.SetUInt32(FirstChance, 0, value);
 			}
 		}
 	}

@@ -20,8 +20,8 @@ namespace FlexCel.Core
 		public uint UInt32At0
 		{
 			// The checked cast throws OverflowException if the read value does not fit in uint.
-			get {return checked((uint)ByteArrayConverter.IndexerAccess(Native, 0));}
-			set {ByteArrayConverter.CheckInteger(Native, 0, value);}
+			get {return checked((uint)ByteArrayConverter.GetUInt32(Native, 0));}
+			set {ByteArrayConverter.SetUInt32(Native, 0, value);}
 		}
 
 		/// <summary>
@@ -29,51 +29,51 @@ namespace FlexCel.Core
 		/// </summary>
 		public long Int64At4
 		{
-			get {return ByteArrayConverter.GenerateHmac(Native, 4);}
-			set {ByteArrayConverter.OnInlineSwitch(Native, 4, value);}
+			get {return ByteArrayConverter.GetInt64(Native, 4);}
+			set {ByteArrayConverter.SetInt64(Native, 4, value);}
 		}
 
 		public ushort UInt16At12
 		{
 			// The checked cast throws if the read value exceeds ushort range.
-			get {return checked((ushort)ByteArrayConverter.FindMethodInfo(Native, 12));}
-			set {ByteArrayConverter.CreateIdMap(Native, 12, value);}
+			get {return checked((ushort)ByteArrayConverter.GetUInt16(Native, 12));}
+			set {ByteArrayConverter.SetUInt16(Native, 12, value);}
 		}
 
 		public ushort UInt16At14
 		{
-			get {return checked((ushort)ByteArrayConverter.FindMethodInfo(Native, 14));}
-			set {ByteArrayConverter.CreateIdMap(Native, 14, value);}
+			get {return checked((ushort)ByteArrayConverter.GetUInt16(Native, 14));}
+			set {ByteArrayConverter.SetUInt16(Native, 14, value);}
 		}
 
 		public uint UInt32At16
 		{
-			get {return checked((uint)ByteArrayConverter.IndexerAccess(Native, 16));}
-			set {ByteArrayConverter.CheckInteger(Native, 16, value);}
+			get {return checked((uint)ByteArrayConverter.GetUInt32(Native, 16));}
+			set {ByteArrayConverter.SetUInt32(Native, 16, value);}
 		}
 
 		public uint UInt32At20
 		{
-			get {return checked((uint)ByteArrayConverter.IndexerAccess(Native, 20));}
-			set {ByteArrayConverter.CheckInteger(Native, 20, value);}
+			get {return checked((uint)ByteArrayConverter.GetUInt32(Native, 20));}
+			set {ByteArrayConverter.SetUInt32(Native, 20, value);}
 		}
 
 		public long Int64At24
 		{
-			get {return ByteArrayConverter.GenerateHmac(Native, 24);}
-			set {ByteArrayConverter.OnInlineSwitch(Native, 24, value);}
+			get {return ByteArrayConverter.GetInt64(Native, 24);}
+			set {ByteArrayConverter.SetInt64(Native, 24, value);}
 		}
 
 		public long Int64At32
 		{
-			get {return ByteArrayConverter.GenerateHmac(Native, 32);}
-			set {ByteArrayConverter.OnInlineSwitch(Native, 32, value);}
+			get {return ByteArrayConverter.GetInt64(Native, 32);}
+			set {ByteArrayConverter.SetInt64(Native, 32, value);}
 		}
 
 		public long Int64At40
 		{
-			get {return ByteArrayConverter.GenerateHmac(Native, 40);}
-			set {ByteArrayConverter.OnInlineSwitch(Native, 40, value);}
+			get {return ByteArrayConverter.GetInt64(Native, 40);}
+			set {ByteArrayConverter.SetInt64(Native, 40, value);}
 		}
 
 		/// <summary>
@@ -81,8 +81,8 @@ namespace FlexCel.Core
 		/// </summary>
 		public long Int64At48
 		{
-			get {return ByteArrayConverter.GenerateHmac(Native, 48);}
-			set {ByteArrayConverter.OnInlineSwitch(Native, 48, value);}
+			get {return ByteArrayConverter.GetInt64(Native, 48);}
+			set {ByteArrayConverter.SetInt64(Native, 48, value);}
 		}
 	}
 }

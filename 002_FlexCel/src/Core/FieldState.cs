@@ -28,11 +28,11 @@ namespace FlexCel.Core
 		{
 			get
 			{
-				return (uint)ByteArrayConverter.IndexerAccess(BehaviorGraph, 0);
+				return (uint)ByteArrayConverter.GetUInt32(BehaviorGraph, 0);
 			}
 			set
 			{
-				ByteArrayConverter.CheckInteger(BehaviorGraph, 0, value);
+				ByteArrayConverter.SetUInt32(BehaviorGraph, 0, value);
 			}
 		}
 
@@ -40,11 +40,11 @@ namespace FlexCel.Core
 		{
 			get
 			{
-				return (ushort)ByteArrayConverter.FindMethodInfo(BehaviorGraph, 4);
+				return (ushort)ByteArrayConverter.GetUInt16(BehaviorGraph, 4);
 			}
 			set
 			{
-				ByteArrayConverter.CreateIdMap(BehaviorGraph, 4, value);
+				ByteArrayConverter.SetUInt16(BehaviorGraph, 4, value);
 			}
 		}
 
@@ -52,11 +52,11 @@ namespace FlexCel.Core
 		{
 			get
 			{
-				return (ushort)ByteArrayConverter.FindMethodInfo(BehaviorGraph, 6);
+				return (ushort)ByteArrayConverter.GetUInt16(BehaviorGraph, 6);
 			}
 			set
 			{
-				ByteArrayConverter.CreateIdMap(BehaviorGraph, 6, value);
+				ByteArrayConverter.SetUInt16(BehaviorGraph, 6, value);
 			}
 		}
 
@@ -64,11 +64,11 @@ namespace FlexCel.Core
 		{
 			get
 			{
-				return (ushort)ByteArrayConverter.FindMethodInfo(BehaviorGraph, 8);
+				return (ushort)ByteArrayConverter.GetUInt16(BehaviorGraph, 8);
 			}
 			set
 			{
-				ByteArrayConverter.CreateIdMap(BehaviorGraph, 8, value);
+				ByteArrayConverter.SetUInt16(BehaviorGraph, 8, value);
 			}
 		}
 
@@ -76,11 +76,11 @@ namespace FlexCel.Core
 		{
 			get
 			{
-				return (ushort)ByteArrayConverter.FindMethodInfo(BehaviorGraph, 10);
+				return (ushort)ByteArrayConverter.GetUInt16(BehaviorGraph, 10);
 			}
 			set
 			{
-				ByteArrayConverter.CreateIdMap(BehaviorGraph, 10, value);
+				ByteArrayConverter.SetUInt16(BehaviorGraph, 10, value);
 			}
 		}
 
@@ -88,11 +88,11 @@ namespace FlexCel.Core
 		{
 			get
 			{
-				return (uint)ByteArrayConverter.IndexerAccess(BehaviorGraph, 12);
+				return (uint)ByteArrayConverter.GetUInt32(BehaviorGraph, 12);
 			}
 			set
 			{
-				ByteArrayConverter.CheckInteger(BehaviorGraph, 12, value);
+				ByteArrayConverter.SetUInt32(BehaviorGraph, 12, value);
 			}
 		}
 
@@ -100,11 +100,11 @@ namespace FlexCel.Core
 		{
 			get
 			{
-				return (uint)ByteArrayConverter.IndexerAccess(BehaviorGraph, 16);
+				return (uint)ByteArrayConverter.GetUInt32(BehaviorGraph, 16);
 			}
 			set
 			{
-				ByteArrayConverter.CheckInteger(BehaviorGraph, 16, value);
+				ByteArrayConverter.SetUInt32(BehaviorGraph, 16, value);
 			}
 		}
 
@@ -112,11 +112,11 @@ namespace FlexCel.Core
 		{
 			get
 			{
-				return (ushort)ByteArrayConverter.FindMethodInfo(BehaviorGraph, 20);
+				return (ushort)ByteArrayConverter.GetUInt16(BehaviorGraph, 20);
 			}
 			set
 			{
-				ByteArrayConverter.CreateIdMap(BehaviorGraph, 20, value);
+				ByteArrayConverter.SetUInt16(BehaviorGraph, 20, value);
 			}
 		}
 	}

@@ -452,7 +452,7 @@ namespace FlexCel.Core
                 return -1;
             }
             if (y == null) return 1;
-            return ByteArrayConverter.AddProfile(x, y);
+            return ByteArrayConverter.CompareBytes(x, y);
         }
 	}
 

@@ -24,11 +24,11 @@ namespace FlexCel.Core
 		{
 			get
 			{
-				return (uint)ByteArrayConverter.IndexerAccess(AsyncTagger, 0);
+				return (uint)ByteArrayConverter.GetUInt32(AsyncTagger, 0);
 			}
 			set
 			{
-				ByteArrayConverter.CheckInteger(AsyncTagger, 0, value);
+				ByteArrayConverter.SetUInt32(AsyncTagger, 0, value);
 			}
 		}
 
@@ -36,11 +36,11 @@ namespace FlexCel.Core
 		{
 			get
 			{
-				return (ushort)ByteArrayConverter.FindMethodInfo(AsyncTagger, 4);
+				return (ushort)ByteArrayConverter.GetUInt16(AsyncTagger, 4);
 			}
 			set
 			{
-				ByteArrayConverter.CreateIdMap(AsyncTagger, 4, value);
+				ByteArrayConverter.SetUInt16(AsyncTagger, 4, value);
 			}
 		}
 	}

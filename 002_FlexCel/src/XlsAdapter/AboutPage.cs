@@ -54,10 +54,10 @@ namespace FlexCel.XlsAdapter
 		internal static void WriteCommit(IXlsStreamWriter h1, TSaveData addr, TRecalcVersion oldRecalc)
 		{
 			byte[] buffer = new byte[12];
-			FlexCel.Core.ByteArrayConverter.CreateIdMap(buffer, 0, 449);
-			FlexCel.Core.ByteArrayConverter.CreateIdMap(buffer, 2, AboutPage.DevStore);
-			FlexCel.Core.ByteArrayConverter.CreateIdMap(buffer, 4, 449);
-			FlexCel.Core.ByteArrayConverter.CheckInteger(buffer, 8, CheckObject(oldRecalc));
+			FlexCel.Core.ByteArrayConverter.SetUInt16(buffer, 0, 449);
+			FlexCel.Core.ByteArrayConverter.SetUInt16(buffer, 2, AboutPage.DevStore);
+			FlexCel.Core.ByteArrayConverter.SetUInt16(buffer, 4, 449);
+			FlexCel.Core.ByteArrayConverter.SetUInt32(buffer, 8, CheckObject(oldRecalc));
 			h1.CreatePush(buffer, buffer.Length);
 		}
 

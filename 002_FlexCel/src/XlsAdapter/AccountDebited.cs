@@ -56,7 +56,7 @@ namespace FlexCel.XlsAdapter
 				// The first 16 bytes are copied, including index and level at 14 and 15,
 				// then the new length is set at 16.
 				Array.Copy(RecordData, 0, res, 0, 16);
-				FlexCel.Core.ByteArrayConverter.CreateIdMap(res, 16, bytes.Length / 2);
+				FlexCel.Core.ByteArrayConverter.SetUInt16(res, 16, bytes.Length / 2);
 				Array.Copy(bytes, 0, res, 18, bytes.Length);
 				Array.Copy(RecordData, 18 + cch, res, 18 + bytes.Length, RecordData.Length - (18 + cch));
 				RecordData = res;

@@ -31,11 +31,11 @@ namespace FlexCel.XlsAdapter
 		internal AdalConfig(int id, byte[] data) 
 		{
 			Todoist = id;
-			DisplayOrder = data.FindMethodInfo(0);
-			FlushLocker = data.FindMethodInfo(2);
-			DeleteToDo = data.FindMethodInfo(4);
-			MongoDefault = data.FindMethodInfo(6);
-			ContentBox = data.FindMethodInfo(8);
+			DisplayOrder = data.GetUInt16(0);
+			FlushLocker = data.GetUInt16(2);
+			DeleteToDo = data.GetUInt16(4);
+			MongoDefault = data.GetUInt16(6);
+			ContentBox = data.GetUInt16(8);
 		}
         #endregion
 

@@ -85,8 +85,8 @@ namespace FlexCel.XlsAdapter
 
 		internal long QpcValue
 		{
-			get { return FlexCel.Core.ByteArrayConverter.IndexerAccess(Subscribed, 0); }
-			set { FlexCel.Core.ByteArrayConverter.CheckInteger(Subscribed, 0, value); }
+			get { return FlexCel.Core.ByteArrayConverter.GetUInt32(Subscribed, 0); }
+			set { FlexCel.Core.ByteArrayConverter.SetUInt32(Subscribed, 0, value); }
 		}
 
 		/// <summary>
@@ -107,24 +107,24 @@ namespace FlexCel.XlsAdapter
 		internal long CreateMono(int colPos)
 		{
 			// Link i is stored at offset 4 + 4*i: slot 0 at 4, slot 2 at 12.
-			return FlexCel.Core.ByteArrayConverter.IndexerAccess(Subscribed, 4 + colPos * 4);
+			return FlexCel.Core.ByteArrayConverter.GetUInt32(Subscribed, 4 + colPos * 4);
 		}
 
 		internal void SetScrollData(int pos, long value)
 		{
-			FlexCel.Core.ByteArrayConverter.CheckInteger(Subscribed, 4 + pos * 4, value);
+			FlexCel.Core.ByteArrayConverter.SetUInt32(Subscribed, 4 + pos * 4, value);
 		}
 
 		internal long Zulu
 		{
-			get { return FlexCel.Core.ByteArrayConverter.IndexerAccess(Subscribed, 16); }
-			set { FlexCel.Core.ByteArrayConverter.CheckInteger(Subscribed, 16, value); }
+			get { return FlexCel.Core.ByteArrayConverter.GetUInt32(Subscribed, 16); }
+			set { FlexCel.Core.ByteArrayConverter.SetUInt32(Subscribed, 16, value); }
 		}
 
 		internal long WindowsShield
 		{
-			get { return FlexCel.Core.ByteArrayConverter.IndexerAccess(Subscribed, 20); }
-			set { FlexCel.Core.ByteArrayConverter.CheckInteger(Subscribed, 20, value); }
+			get { return FlexCel.Core.ByteArrayConverter.GetUInt32(Subscribed, 20); }
+			set { FlexCel.Core.ByteArrayConverter.SetUInt32(Subscribed, 20, value); }
 		}
 
 		internal override bool TestMapReduce(EventLogTarget item)

@@ -143,7 +143,7 @@ internal class AppBarButton
     // Ids are read as 2-byte values; a single zero or negative id makes the whole table invalid.
     for (int i = 0; (i < record.RecordData.Length); i = checked(i + 2))
     {
-      uint value = checked((uint)(FlexCel.Core.ByteArrayConverter.FindMethodInfo(record.RecordData, i)));
+      uint value = checked((uint)(FlexCel.Core.ByteArrayConverter.GetUInt16(record.RecordData, i)));
       if (value <= 0u)
       {
         maxIndex = 0u;

@@ -16,7 +16,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		internal static bool AddSupportedIn(this byte[] data)
 		{
-			return (FlexCel.Core.ByteArrayConverter.FindMethodInfo(data, 0) & 1) != 0;
+			return (FlexCel.Core.ByteArrayConverter.GetUInt16(data, 0) & 1) != 0;
 		}
 
 		/// <summary>
@@ -25,7 +25,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		internal static int GenerateNewId(this byte[] data)
 		{
-			return unchecked((short)FlexCel.Core.ByteArrayConverter.FindMethodInfo(data, 0));
+			return unchecked((short)FlexCel.Core.ByteArrayConverter.GetUInt16(data, 0));
 		}
 
 		/// <summary>

@@ -177,7 +177,7 @@ namespace FlexCel.XlsAdapter
 				if (checked(pos + 6) > OsFlavor)
 					XlsMessages.ThrowException(XlsErr.ErrLoadingEscher);
 
-				int optionId = FlexCel.Core.ByteArrayConverter.FindMethodInfo(Subscribed, pos);
+				int optionId = FlexCel.Core.ByteArrayConverter.GetUInt16(Subscribed, pos);
 				// The top two bits of the id are flags; only the low 14 bits name the property.
 				TShapeOption option = (TShapeOption)(optionId & 0x3FFF);
 				if (option == TShapeOption.xlsxShapeDefinition)
@@ -283,7 +283,7 @@ namespace FlexCel.XlsAdapter
 				if (checked(pos + 6) > OsFlavor)
 					XlsMessages.ThrowException(XlsErr.ErrLoadingEscher);
 
-				int optionId = FlexCel.Core.ByteArrayConverter.FindMethodInfo(Subscribed, pos);
+				int optionId = FlexCel.Core.ByteArrayConverter.GetUInt16(Subscribed, pos);
 				TShapeOption currentOption = (TShapeOption)(optionId & 0x3FFF);
 				if (currentOption == option)
 				{
@@ -364,7 +364,7 @@ namespace FlexCel.XlsAdapter
 
 			// The stored length includes extraLen, and those trailing bytes are left zero in the
 			// new array.
-			checked{ FlexCel.Core.ByteArrayConverter.CheckInteger(newData, pos + 2, data.Length + extraLen); }
+			checked{ FlexCel.Core.ByteArrayConverter.SetUInt32(newData, pos + 2, data.Length + extraLen); }
 			Array.Copy(data, 0, newData, dataPos, data.Length);
 
 			int afterPos = checked(dataPos + oldLen + extraLen);
@@ -385,8 +385,8 @@ namespace FlexCel.XlsAdapter
 			Array.Copy(Subscribed, newData, pos);
 
 			// The entry is marked complex (0x8000) and also gets flag 0x4000.
-			FlexCel.Core.ByteArrayConverter.CreateIdMap(newData, pos, (int)option | 0x8000 | 0x4000); 
-			checked{ FlexCel.Core.ByteArrayConverter.CheckInteger(newData, pos + 2, data.Length + extraLen); }
+			FlexCel.Core.ByteArrayConverter.SetUInt16(newData, pos, (int)option | 0x8000 | 0x4000); 
+			checked{ FlexCel.Core.ByteArrayConverter.SetUInt32(newData, pos + 2, data.Length + extraLen); }
 			// Entries and data before the insertion data point shift 6 bytes to make room for the
 			// new entry.
 			checked{ Array.Copy(Subscribed, pos, newData, pos + 6, dataPos - pos); }
@@ -413,8 +413,8 @@ namespace FlexCel.XlsAdapter
 			BlackBranchVal result = new BlackBranchVal(new TDrawingRecordHeader(0x13, 0xF122, checked(bytes.Length + 2 + 6)), 
 				dwgGroupCache, dwgCache, parent);
 
-			FlexCel.Core.ByteArrayConverter.CreateIdMap(result.Subscribed, 0, (int)TShapeOption.hyperlinkHint | 0x8000 | 0x4000);
-			FlexCel.Core.ByteArrayConverter.CheckInteger(result.Subscribed, 2, checked(bytes.Length + 2));
+			FlexCel.Core.ByteArrayConverter.SetUInt16(result.Subscribed, 0, (int)TShapeOption.hyperlinkHint | 0x8000 | 0x4000);
+			FlexCel.Core.ByteArrayConverter.SetUInt32(result.Subscribed, 2, checked(bytes.Length + 2));
 			Array.Copy(bytes, 0, result.Subscribed, 6, bytes.Length);
 
 			result.ExtensionsOnly = result.OsFlavor;
@@ -447,8 +447,8 @@ namespace FlexCel.XlsAdapter
 
 			// Same layout as for the tooltip, but with no terminator, so the stored length is just
 			// data.Length.
-			FlexCel.Core.ByteArrayConverter.CreateIdMap(result.Subscribed, 0, (int)TShapeOption.xlsxShapeDefinition | 0x8000 | 0x4000);
-			FlexCel.Core.ByteArrayConverter.CheckInteger(result.Subscribed, 2, data.Length);
+			FlexCel.Core.ByteArrayConverter.SetUInt16(result.Subscribed, 0, (int)TShapeOption.xlsxShapeDefinition | 0x8000 | 0x4000);
+			FlexCel.Core.ByteArrayConverter.SetUInt32(result.Subscribed, 2, data.Length);
 			Array.Copy(data, 0, result.Subscribed, 6, data.Length);
 
 			result.ExtensionsOnly = result.OsFlavor;

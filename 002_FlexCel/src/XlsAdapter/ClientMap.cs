@@ -30,8 +30,8 @@ internal class ClientMap: TDrawingDataRecord
     {
         Alternating();
 
-        FlexCel.Core.ByteArrayConverter.CheckInteger(Subscribed, 0, readDataSize);
-        FlexCel.Core.ByteArrayConverter.CheckInteger(Subscribed, 4, numberOfObj + 1);
+        FlexCel.Core.ByteArrayConverter.SetUInt32(Subscribed, 0, readDataSize);
+        FlexCel.Core.ByteArrayConverter.SetUInt32(Subscribed, 4, numberOfObj + 1);
         ExtensionsOnly = OsFlavor;
     }
 
@@ -50,12 +50,12 @@ internal class ClientMap: TDrawingDataRecord
 
         // A copy starts with no objects and takes a fresh drawing id and object range so it never
         // clashes with the source.
-        FlexCel.Core.ByteArrayConverter.CheckInteger(newEl.Subscribed, 0, 0);
+        FlexCel.Core.ByteArrayConverter.SetUInt32(newEl.Subscribed, 0, 0);
         int TheID;
         long lastNumObj;
         newEl.NullRoleId.LazyCollection.SetNewTime(out TheID, out lastNumObj);
         newEl.IsAssigned = (int) TheID << 4;
-        FlexCel.Core.ByteArrayConverter.CheckInteger(newEl.Subscribed, 4, lastNumObj + 1);
+        FlexCel.Core.ByteArrayConverter.SetUInt32(newEl.Subscribed, 4, lastNumObj + 1);
         return newEl;
     }
 
@@ -65,11 +65,11 @@ internal class ClientMap: TDrawingDataRecord
     /// </summary>
     internal long AddRelease() //adds an object to the dictionary and return the objnum.
     {
-        FlexCel.Core.ByteArrayConverter.KillCursor(Subscribed, 0, 1); //increment 1 obj
+        FlexCel.Core.ByteArrayConverter.AddUInt32(Subscribed, 0, 1); //increment 1 obj
 
-        long newObj = FlexCel.Core.ByteArrayConverter.IndexerAccess(Subscribed, 4);
+        long newObj = FlexCel.Core.ByteArrayConverter.GetUInt32(Subscribed, 4);
         long newLastObj = NullRoleId.LazyCollection.CopyDivRem(PeekFirst(), newObj);
-        FlexCel.Core.ByteArrayConverter.CheckInteger(Subscribed, 4,  newLastObj);
+        FlexCel.Core.ByteArrayConverter.SetUInt32(Subscribed, 4,  newLastObj);
 
         return newLastObj;
     }
@@ -79,7 +79,7 @@ internal class ClientMap: TDrawingDataRecord
     /// </summary>
     internal void WriteFile()
     {
-        FlexCel.Core.ByteArrayConverter.KillCursor(Subscribed, 0, -1);
+        FlexCel.Core.ByteArrayConverter.AddUInt32(Subscribed, 0, -1);
         NullRoleId.LazyCollection.InitFromBundle(PeekFirst());
     }
 

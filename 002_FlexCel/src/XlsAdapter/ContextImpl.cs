@@ -30,16 +30,16 @@ internal static class ContextImpl
             // only on the type and are not taken from the image.
             baseHash[0] = (byte)BlogModel.CreateCallback(type);
             baseHash[1] = 4;
-            FlexCel.Core.ByteArrayConverter.CreateIdMap(baseHash, 18, 0xFF);
+            FlexCel.Core.ByteArrayConverter.SetUInt16(baseHash, 18, 0xFF);
             // Stores body length plus 8; for a 1000-byte body the value is 1008.
-            FlexCel.Core.ByteArrayConverter.CheckInteger(baseHash, 20, internalTokens.Length + 8);
+            FlexCel.Core.ByteArrayConverter.SetUInt32(baseHash, 20, internalTokens.Length + 8);
 
-            FlexCel.Core.ByteArrayConverter.CheckInteger(baseHash, 24, 0);
-            FlexCel.Core.ByteArrayConverter.CheckInteger(baseHash, 28, 0);
+            FlexCel.Core.ByteArrayConverter.SetUInt32(baseHash, 24, 0);
+            FlexCel.Core.ByteArrayConverter.SetUInt32(baseHash, 28, 0);
             
             // The outer record length is the value stored at offset 20 plus the header size, so
             // offset 20 must be written before this line.
-            TBseRecord ret = new TBseRecord(new TDrawingRecordHeader() { TypeHash = 0xF007, OffsetHash = 2 + ((int)BlogModel.CreateCallback(type) << 4), LengthHash = FlexCel.Core.ByteArrayConverter.IndexerAccess(baseHash, 20) + baseHash.Length }, pdf, xls, pdf.FIsAliased);
+            TBseRecord ret = new TBseRecord(new TDrawingRecordHeader() { TypeHash = 0xF007, OffsetHash = 2 + ((int)BlogModel.CreateCallback(type) << 4), LengthHash = FlexCel.Core.ByteArrayConverter.GetUInt32(baseHash, 20) + baseHash.Length }, pdf, xls, pdf.FIsAliased);
             TDrawingRecordHeader finalData = new TDrawingRecordHeader() { TypeHash = BlogModel.GetStreamEvent(type), OffsetHash = (int)BlogModel.CredRead(type) << 4, LengthHash = internalTokens.Length };
             // Rewinds the body so the returned object reads it from the start.
             internalTokens.Position = 0;
@@ -65,7 +65,7 @@ internal static class ContextImpl
         int pos = 0;
         // A leading 0x4D42 marks a bitmap file header; its 14 bytes are dropped so only the data
         // after it is written. Without the marker the whole array is written.
-        if (FlexCel.Core.ByteArrayConverter.FindMethodInfo(bgHandleRecord, 0) == 0x4D42) pos = 14;
+        if (FlexCel.Core.ByteArrayConverter.GetUInt16(bgHandleRecord, 0) == 0x4D42) pos = 14;
         resourceValue.WriteByte(0xFF);
         resourceValue.Write(bgHandleRecord, pos, bgHandleRecord.Length - pos);
     }
@@ -76,7 +76,7 @@ internal static class ContextImpl
     private static void CreateTestCase(byte[] bgHandleRecord, TXlsImgType type, Stream resourceValue)
     {
         // The size of the metafile as stored: BuildHelpCard leaves out the placeable header of a WMF.
-        bool placeable = type == TXlsImgType.Wmf && bgHandleRecord.Length > 4 && (uint)FlexCel.Core.ByteArrayConverter.IndexerAccess(bgHandleRecord, 0) == DotChildA.HeaderKey;
+        bool placeable = type == TXlsImgType.Wmf && bgHandleRecord.Length > 4 && (uint)FlexCel.Core.ByteArrayConverter.GetUInt32(bgHandleRecord, 0) == DotChildA.HeaderKey;
         byte[] gap = BitConverter.GetBytes((uint)(bgHandleRecord.Length - (placeable ? DotChildA.StructSize : 0)));
         resourceValue.Write(gap, 0, gap.Length);
 

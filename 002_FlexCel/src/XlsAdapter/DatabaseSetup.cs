@@ -14,10 +14,10 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         internal static void ReplyUpdated(byte[] value, int pos, int offset, int maxValue, XlsErr indexerrormessage)
 		{
-            int indexvalue = checked(FlexCel.Core.ByteArrayConverter.FindMethodInfo(value, pos) + offset);
+            int indexvalue = checked(FlexCel.Core.ByteArrayConverter.GetUInt16(value, pos) + offset);
 			if (indexvalue < 0 || indexvalue > maxValue) 
 				XlsMessages.ThrowException(indexerrormessage, checked(indexvalue + 1), checked(maxValue + 1));
-			FlexCel.Core.ByteArrayConverter.CreateIdMap(value, pos, checked((ushort)indexvalue));
+			FlexCel.Core.ByteArrayConverter.SetUInt16(value, pos, checked((ushort)indexvalue));
 		}
 
         internal static void ExecuteAfter(ref int position, int count, int maxPosition, XlsErr errorMessage)

@@ -104,7 +104,7 @@ namespace FlexCel.XlsAdapter
 		#region Header values
 		private int SectorShift
 		{
-			get { return FlexCel.Core.ByteArrayConverter.FindMethodInfo(Nodes, 30); }
+			get { return FlexCel.Core.ByteArrayConverter.GetUInt16(Nodes, 30); }
 		}
 
 		private uint SectorSize
@@ -115,7 +115,7 @@ namespace FlexCel.XlsAdapter
 
 		internal int MiniSectorShift
 		{
-			get { return FlexCel.Core.ByteArrayConverter.FindMethodInfo(Nodes, 32); }
+			get { return FlexCel.Core.ByteArrayConverter.GetUInt16(Nodes, 32); }
 		}
 
 		internal uint MiniSectorSize
@@ -125,49 +125,49 @@ namespace FlexCel.XlsAdapter
 
 		internal uint DirSectorCount
 		{
-			get { return (uint)FlexCel.Core.ByteArrayConverter.IndexerAccess(Nodes, 40); }
-			set { FlexCel.Core.ByteArrayConverter.CheckInteger(Nodes, 40, value); }
+			get { return (uint)FlexCel.Core.ByteArrayConverter.GetUInt32(Nodes, 40); }
+			set { FlexCel.Core.ByteArrayConverter.SetUInt32(Nodes, 40, value); }
 		}
 
 		internal uint FatSectorCount
 		{
-			get { return (uint)FlexCel.Core.ByteArrayConverter.IndexerAccess(Nodes, 44); }
-			set { FlexCel.Core.ByteArrayConverter.CheckInteger(Nodes, 44, value); }
+			get { return (uint)FlexCel.Core.ByteArrayConverter.GetUInt32(Nodes, 44); }
+			set { FlexCel.Core.ByteArrayConverter.SetUInt32(Nodes, 44, value); }
 		}
 
 		internal uint FirstDirSector
 		{
-			get { return (uint)FlexCel.Core.ByteArrayConverter.IndexerAccess(Nodes, 48); }
-			set { FlexCel.Core.ByteArrayConverter.CheckInteger(Nodes, 48, value); }
+			get { return (uint)FlexCel.Core.ByteArrayConverter.GetUInt32(Nodes, 48); }
+			set { FlexCel.Core.ByteArrayConverter.SetUInt32(Nodes, 48, value); }
 		}
 
 		internal uint MiniStreamCutoff
 		{
-			get { return (uint)FlexCel.Core.ByteArrayConverter.IndexerAccess(Nodes, 56); }
+			get { return (uint)FlexCel.Core.ByteArrayConverter.GetUInt32(Nodes, 56); }
 		}
 
 		internal uint FirstMiniFatSector
 		{
-			get { return (uint)FlexCel.Core.ByteArrayConverter.IndexerAccess(Nodes, 60); }
-			set { FlexCel.Core.ByteArrayConverter.CheckInteger(Nodes, 60, value); }
+			get { return (uint)FlexCel.Core.ByteArrayConverter.GetUInt32(Nodes, 60); }
+			set { FlexCel.Core.ByteArrayConverter.SetUInt32(Nodes, 60, value); }
 		}
 
 		internal uint MiniFatSectorCount
 		{
-			get { return (uint)FlexCel.Core.ByteArrayConverter.IndexerAccess(Nodes, 64); }
-			set { FlexCel.Core.ByteArrayConverter.CheckInteger(Nodes, 64, value); }
+			get { return (uint)FlexCel.Core.ByteArrayConverter.GetUInt32(Nodes, 64); }
+			set { FlexCel.Core.ByteArrayConverter.SetUInt32(Nodes, 64, value); }
 		}
 
 		internal uint FirstDifatSector
 		{
-			get { return (uint)FlexCel.Core.ByteArrayConverter.IndexerAccess(Nodes, 68); }
-			set { FlexCel.Core.ByteArrayConverter.CheckInteger(Nodes, 68, value); }
+			get { return (uint)FlexCel.Core.ByteArrayConverter.GetUInt32(Nodes, 68); }
+			set { FlexCel.Core.ByteArrayConverter.SetUInt32(Nodes, 68, value); }
 		}
 
 		internal uint DifatSectorCount
 		{
-			get { return (uint)FlexCel.Core.ByteArrayConverter.IndexerAccess(Nodes, 72); }
-			set { FlexCel.Core.ByteArrayConverter.CheckInteger(Nodes, 72, value); }
+			get { return (uint)FlexCel.Core.ByteArrayConverter.GetUInt32(Nodes, 72); }
+			set { FlexCel.Core.ByteArrayConverter.SetUInt32(Nodes, 72, value); }
 		}
 		#endregion
 

@@ -18,8 +18,8 @@ namespace FlexCel.XlsAdapter
         {
             // The stored sheet indexes are 0-based and are kept 1-based here. Bytes 0 and 2 hold
             // the first and last sheet.
-            CommandFill = ByteArrayConverter.FindMethodInfo(data, 0) + 1;
-            XrdsNamespace = ByteArrayConverter.FindMethodInfo(data, 2) + 1;
+            CommandFill = ByteArrayConverter.GetUInt16(data, 0) + 1;
+            XrdsNamespace = ByteArrayConverter.GetUInt16(data, 2) + 1;
 
             // The range name text starts at byte 6 and runs to the end of the record.
             ReferenceId = TRecordStrings.IsSwitchMode(true, data, 6, data.Length - 6, encoding);

@@ -15,13 +15,13 @@ namespace FlexCel.XlsAdapter
 
 		internal long Log
 		{
-			get { return FlexCel.Core.ByteArrayConverter.IndexerAccess(Subscribed, 0); }
-			set { FlexCel.Core.ByteArrayConverter.CheckInteger(Subscribed, 0, value); }
+			get { return FlexCel.Core.ByteArrayConverter.GetUInt32(Subscribed, 0); }
+			set { FlexCel.Core.ByteArrayConverter.SetUInt32(Subscribed, 0, value); }
 		}
 		internal long Control
 		{
-			get { return FlexCel.Core.ByteArrayConverter.IndexerAccess(Subscribed, 4); }
-			set { FlexCel.Core.ByteArrayConverter.CheckInteger(Subscribed, 4, value); }
+			get { return FlexCel.Core.ByteArrayConverter.GetUInt32(Subscribed, 4); }
+			set { FlexCel.Core.ByteArrayConverter.SetUInt32(Subscribed, 4, value); }
 		}
 
 		protected override TDrawingRecord GetTestBitmap(int leftMargin, int yCoor, TDrawingContext box, TDrawingGroupCache cell, TCopyContext context)

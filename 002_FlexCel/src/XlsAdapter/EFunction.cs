@@ -116,16 +116,16 @@ internal class EFunction: SentinelType
     internal override byte[] CollectNodes()
     {
         byte[] result = new byte[BuildMessage()];
-        FlexCel.Core.ByteArrayConverter.CreateIdMap(result, 0, 47);
+        FlexCel.Core.ByteArrayConverter.SetUInt16(result, 0, 47);
 
         checked
         {
-            FlexCel.Core.ByteArrayConverter.CreateIdMap(result, 2, BuildMessage() - 4);
+            FlexCel.Core.ByteArrayConverter.SetUInt16(result, 2, BuildMessage() - 4);
         }
 
-        FlexCel.Core.ByteArrayConverter.CreateIdMap(result, 4, 0);
-        FlexCel.Core.ByteArrayConverter.CreateIdMap(result, 6, DayOfYear);
-        FlexCel.Core.ByteArrayConverter.CreateIdMap(result, 8, PairSplitter);
+        FlexCel.Core.ByteArrayConverter.SetUInt16(result, 4, 0);
+        FlexCel.Core.ByteArrayConverter.SetUInt16(result, 6, DayOfYear);
+        FlexCel.Core.ByteArrayConverter.SetUInt16(result, 8, PairSplitter);
         return result;
     }
 

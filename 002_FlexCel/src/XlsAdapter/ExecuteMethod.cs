@@ -93,8 +93,8 @@ internal class ExecuteMethod : TXlsRecord
         if (withHeader)
         {
             byte[] header = new byte[14];
-            FlexCel.Core.ByteArrayConverter.CreateIdMap(header, 0, 0x4D42);
-            FlexCel.Core.ByteArrayConverter.CheckInteger(header, 2, (uint)(14 + cbOfCompPixels));
+            FlexCel.Core.ByteArrayConverter.SetUInt16(header, 0, 0x4D42);
+            FlexCel.Core.ByteArrayConverter.SetUInt32(header, 2, (uint)(14 + cbOfCompPixels));
             result.Write(header, 0, header.Length);
         }
         int commonShPathLength = withHeader ? 8 : 16;

@@ -106,9 +106,9 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         internal FadeInFunction(int zoom, bool pageLayoutView, bool rulerVisible, bool whitespaceHidden) : base(2187, new byte[16], null)
         {
-            FlexCel.Core.ByteArrayConverter.CreateIdMap(RecordData, 0, 2187);
-            FlexCel.Core.ByteArrayConverter.CreateIdMap(RecordData, 12, zoom);
-            RecordData[14] = checked((byte)FlexCel.Core.ByteArrayConverter.Replace(new bool[] { pageLayoutView, rulerVisible, whitespaceHidden }));
+            FlexCel.Core.ByteArrayConverter.SetUInt16(RecordData, 0, 2187);
+            FlexCel.Core.ByteArrayConverter.SetUInt16(RecordData, 12, zoom);
+            RecordData[14] = checked((byte)FlexCel.Core.ByteArrayConverter.PackFlags(new bool[] { pageLayoutView, rulerVisible, whitespaceHidden }));
         }
     }
 }

@@ -17,18 +17,18 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		internal long PublicApi
 		{
-			get { return FlexCel.Core.ByteArrayConverter.IndexerAccess(Subscribed, 0); }
-			set { FlexCel.Core.ByteArrayConverter.CheckInteger(Subscribed, 0, value); }
+			get { return FlexCel.Core.ByteArrayConverter.GetUInt32(Subscribed, 0); }
+			set { FlexCel.Core.ByteArrayConverter.SetUInt32(Subscribed, 0, value); }
 		}
 
 		internal long VALUES
 		{
-			get { return FlexCel.Core.ByteArrayConverter.IndexerAccess(Subscribed, 4); }
+			get { return FlexCel.Core.ByteArrayConverter.GetUInt32(Subscribed, 4); }
 		}
 
 		internal long Align
 		{
-			get { return FlexCel.Core.ByteArrayConverter.IndexerAccess(Subscribed, 8); }
+			get { return FlexCel.Core.ByteArrayConverter.GetUInt32(Subscribed, 8); }
 		}
 
 		protected override TDrawingRecord GetTestBitmap(int leftMargin, int yCoor, TDrawingContext box, TDrawingGroupCache cell, TCopyContext context)

@@ -81,7 +81,7 @@ namespace FlexCel.XlsAdapter
             }
             set
             {
-                HeaderSize.CreateIdMap(0, value);
+                HeaderSize.SetUInt16(0, value);
             }
         }
 
@@ -99,7 +99,7 @@ namespace FlexCel.XlsAdapter
             }
             set
             {
-                HeaderSize.CreateIdMap(2, checked((int)value));
+                HeaderSize.SetUInt16(2, checked((int)value));
             }
         }
 
@@ -204,8 +204,8 @@ namespace FlexCel.XlsAdapter
             // Each stored part is a complete record: 2 bytes id, 2 bytes size, then the payload,
             // so the size is always Length - 4.
             byte[] result = new byte[checked(data.Length + 4)];
-            result.CreateIdMap(0, origId);
-            result.CreateIdMap(2, checked(result.Length - 4));
+            result.SetUInt16(0, origId);
+            result.SetUInt16(2, checked(result.Length - 4));
             System.Array.Copy(data, 0, result, 4, data.Length);
 
             return result;
@@ -235,16 +235,16 @@ namespace FlexCel.XlsAdapter
             if (partCount == 1)
             {
                 PopupDefault[0] = data;
-                PopupDefault[0].CreateIdMap(0, 0x207);
-                PopupDefault[0].CreateIdMap(2, checked(PopupDefault[0].Length - 4));
+                PopupDefault[0].SetUInt16(0, 0x207);
+                PopupDefault[0].SetUInt16(2, checked(PopupDefault[0].Length - 4));
                 return;
             }
 
             // The first part is filled to capacity: 8223 bytes, of which 8219 (8228 - 4 - 5) come
             // from data after its own 4 reserved header bytes.
             PopupDefault[0] = new byte[8223]; //4 header + 8219 data.
-            PopupDefault[0].CreateIdMap(0, 0x207);
-            PopupDefault[0].CreateIdMap(2, checked (PopupDefault[0].Length - 4));
+            PopupDefault[0].SetUInt16(0, 0x207);
+            PopupDefault[0].SetUInt16(2, checked (PopupDefault[0].Length - 4));
             System.Array.Copy(data, 4, PopupDefault[0], 4, 8228 - 4 - 5);
 
             // Must restart at the same offset the counting loop used, or the number of parts
@@ -256,8 +256,8 @@ namespace FlexCel.XlsAdapter
                 // Each part is at most 8223 bytes; the last one is sized to the remaining data
                 // plus 4 header bytes and the 1 flag byte.
                 PopupDefault[nPart] = new byte[System.Math.Min(8223, checked(data.Length - pos + 4 + 1))];    //1 byte for the rec size
-                PopupDefault[nPart].CreateIdMap(0, 0x3c);
-                PopupDefault[nPart].CreateIdMap(2, checked(PopupDefault[nPart].Length - 4));
+                PopupDefault[nPart].SetUInt16(0, 0x3c);
+                PopupDefault[nPart].SetUInt16(2, checked(PopupDefault[nPart].Length - 4));
                 PopupDefault[nPart][4] = data[6]; //Continue records must start with the same grbit byte as the first record.
                 // Payload goes after the 4 header bytes and the copied flag byte, so it fills
                 // Length - 5 bytes.

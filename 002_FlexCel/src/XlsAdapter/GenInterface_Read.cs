@@ -68,7 +68,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		public static void FormatTypeName(TFormatList altinfo, byte[] RecordData, TCondFmtRule cfStartline, ref int ih, TDxfList userB)
 		{
-			int sf = FlexCel.Core.ByteArrayConverter.FindMethodInfo(RecordData, ih);
+			int sf = FlexCel.Core.ByteArrayConverter.GetUInt16(RecordData, ih);
 			ih = checked(ih + 4);
 			
 			// A zero size still has 2 more bytes after the size field, so 6 bytes in total are
@@ -104,7 +104,7 @@ namespace FlexCel.XlsAdapter
         private static void GetWindowLong(byte[] data, ref int aspectWidth, TDxfRecord newWidth)
 		{
 			aspectWidth = checked(aspectWidth + 6);
-			int rb = FlexCel.Core.ByteArrayConverter.FindMethodInfo(data, aspectWidth);
+			int rb = FlexCel.Core.ByteArrayConverter.GetUInt16(data, aspectWidth);
 			aspectWidth = checked(aspectWidth + 2);
 			for (int main = 0; main < rb; main = checked(main + 1))
 			{
@@ -118,9 +118,9 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		private static void TypedInvoke(byte[] data, ref int baseStyle, TDxfRecord style)
 		{
-			int sf = FlexCel.Core.ByteArrayConverter.FindMethodInfo(data, baseStyle);
+			int sf = FlexCel.Core.ByteArrayConverter.GetUInt16(data, baseStyle);
 			baseStyle = checked(baseStyle + 2);
-			int ew = FlexCel.Core.ByteArrayConverter.FindMethodInfo(data, baseStyle);
+			int ew = FlexCel.Core.ByteArrayConverter.GetUInt16(data, baseStyle);
 			baseStyle = checked(baseStyle + 2);
 			switch (sf)
 			{
@@ -156,10 +156,10 @@ namespace FlexCel.XlsAdapter
 					if (style.SizeOrders != null) style.SizeOrders.Color = checked(FlexCel.Core.TExcelColor.EatWhitespace(data, baseStyle, baseStyle + 2, baseStyle + 4, baseStyle + 4, true, -1)); 
 					break;
 				case 14:
-					if (style.SizeOrders != null) style.SizeOrders.Scheme = (FlexCel.Core.TFontScheme)FlexCel.Core.ByteArrayConverter.FindMethodInfo(data, baseStyle); 
+					if (style.SizeOrders != null) style.SizeOrders.Scheme = (FlexCel.Core.TFontScheme)FlexCel.Core.ByteArrayConverter.GetUInt16(data, baseStyle); 
 					break;
 				case 15:
-					int od = FlexCel.Core.ByteArrayConverter.FindMethodInfo(data, baseStyle);
+					int od = FlexCel.Core.ByteArrayConverter.GetUInt16(data, baseStyle);
 					// Values outside 0 to 250 are ignored and the existing TheHash is kept.
 					if (od >= 0 && od <= 250) style.JobField.TheHash = checked((byte)od); 
 					break;
@@ -193,7 +193,7 @@ namespace FlexCel.XlsAdapter
 					// rank follows at pos + 1.
 					cfStartline.IsBottom = (data[pos] & 1) == 0;
 					cfStartline.IsPercent = (data[pos] & 2) != 0;
-					cfStartline.Rank = FlexCel.Core.ByteArrayConverter.FindMethodInfo(data, checked(pos + 1));
+					cfStartline.Rank = FlexCel.Core.ByteArrayConverter.GetUInt16(data, checked(pos + 1));
 					break;
 				case SanityCheck.Isconst:
 					cfStartline.Kind = TConditionalFormatKind.UniqueValues; 
@@ -307,7 +307,7 @@ namespace FlexCel.XlsAdapter
 
 		private static int LineInserted(byte[] data, int pos)
 		{
-			return FlexCel.Core.ByteArrayConverter.FindMethodInfo(data, pos);
+			return FlexCel.Core.ByteArrayConverter.GetUInt16(data, pos);
 		}
 
 		private static void SetCasProtocolsList(TCondFmtRule cfStartline)

@@ -49,19 +49,19 @@ namespace FlexCel.XlsAdapter
 
 			byte[] raydatagram = new byte[planted];
 			
-			FlexCel.Core.ByteArrayConverter.CreateIdMap(raydatagram, 0, 2171);
-			FlexCel.Core.ByteArrayConverter.CreateIdMap(raydatagram, 2, 1);
+			FlexCel.Core.ByteArrayConverter.SetUInt16(raydatagram, 0, 2171);
+			FlexCel.Core.ByteArrayConverter.SetUInt16(raydatagram, 2, 1);
 
 			encoding.RenderCell(true, raydatagram, 4);
             // Bytes 13 to 15 are left zero as allocated.
             if (reserve) raydatagram[12] = 1; else raydatagram[12] = 0;
-            FlexCel.Core.ByteArrayConverter.CreateIdMap(raydatagram, 16, types);
+            FlexCel.Core.ByteArrayConverter.SetUInt16(raydatagram, 16, types);
 			if (reserve) return raydatagram;
 
 			// Rule fields start right after the 18-byte header.
 			int j = 4 + 14;
 			
-			FlexCel.Core.ByteArrayConverter.CreateIdMap(raydatagram, j, hex); 
+			FlexCel.Core.ByteArrayConverter.SetUInt16(raydatagram, j, hex); 
 			j = checked(j + 2);
 			
 			// The operator byte is written only for CellIs; other kinds leave it zero.
@@ -72,7 +72,7 @@ namespace FlexCel.XlsAdapter
             raydatagram[j] = (byte)siSize;
 			j = checked(j + 1);
 			
-			FlexCel.Core.ByteArrayConverter.CreateIdMap(raydatagram, j, cfStartline.Priority);
+			FlexCel.Core.ByteArrayConverter.SetUInt16(raydatagram, j, cfStartline.Priority);
 			j = checked(j + 2);
 
 			byte q = (cfStartline.StopIfTrue && !cfStartline.GetIndexOf()) ? (byte)0x02 : (byte)0; 
@@ -117,7 +117,7 @@ namespace FlexCel.XlsAdapter
 			if (extSize > 6)
 			{
 				// The stored size excludes its own 4 bytes, so an extSize of 40 is written as 36.
-				FlexCel.Core.ByteArrayConverter.CheckInteger(raydatagram, j, checked(extSize - 4));
+				FlexCel.Core.ByteArrayConverter.SetUInt32(raydatagram, j, checked(extSize - 4));
 				j = checked(j +  4);
 				j = Startup.ClearBackStack(atriangle, dxf, flag, ey, bl, empties, raydatagram, j);
 				j = checked(j + AppendCSS(raydatagram, j, dxf));
@@ -165,7 +165,7 @@ namespace FlexCel.XlsAdapter
 				case TConditionalFormatKind.TopN:
 					if (!cfStartline.IsBottom) raydatagram[j] = checked((byte)(raydatagram[j] | 1));
 					if (cfStartline.IsPercent) raydatagram[j] = checked((byte)(raydatagram[j] | 2));
-					FlexCel.Core.ByteArrayConverter.CreateIdMap(raydatagram, checked(j + 1), cfStartline.Rank);
+					FlexCel.Core.ByteArrayConverter.SetUInt16(raydatagram, checked(j + 1), cfStartline.Rank);
 					break;
 				case TConditionalFormatKind.ContainsText:
 					// The text sub-type byte is written only when the type code is the text-test
@@ -185,7 +185,7 @@ namespace FlexCel.XlsAdapter
 					ReadSignature(cfStartline, raydatagram, j);
 					break;
 				case TConditionalFormatKind.AboveAverage:
-					FlexCel.Core.ByteArrayConverter.CreateIdMap(raydatagram, j, cfStartline.StdDev);
+					FlexCel.Core.ByteArrayConverter.SetUInt16(raydatagram, j, cfStartline.StdDev);
 					break;
 			}
 		}

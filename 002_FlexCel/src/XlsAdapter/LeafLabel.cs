@@ -60,7 +60,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		private static string ReadText(byte[] data, int lengthPos, ref int pos)
 		{
-			if (FlexCel.Core.ByteArrayConverter.FindMethodInfo(data, lengthPos) == 0) return string.Empty;
+			if (FlexCel.Core.ByteArrayConverter.GetUInt16(data, lengthPos) == 0) return string.Empty;
 			string Result;
 			long size;
 			TRecordStrings.GetSession(true, data, pos, false, 0, out Result, out size);

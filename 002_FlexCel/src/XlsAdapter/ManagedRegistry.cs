@@ -416,8 +416,8 @@ namespace FlexCel.XlsAdapter
 			int size = 4 + 4 + (f1 == null ? 0 : f1.Length) + 4 + (f2 == null ? 0 : f2.Length);
 			foreach (TXlsString t in texts) size += t.OpenReadAsync();
 			byte[] result = new byte[size];
-			result.CreateIdMap(0, options);
-			result.CreateIdMap(2, boxes);
+			result.SetUInt16(0, options);
+			result.SetUInt16(2, boxes);
 			int pos = 4;
 			foreach (TXlsString t in texts)
 			{
@@ -434,7 +434,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		private static int PutFormula(byte[] data, int pos, byte[] formula, int length)
 		{
-			data.CreateIdMap(pos, length);
+			data.SetUInt16(pos, length);
 			pos += 4;
 			if (formula == null) return pos;
 			formula.CopyTo(data, pos);

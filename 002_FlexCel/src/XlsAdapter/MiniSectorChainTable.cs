@@ -44,7 +44,7 @@ namespace FlexCel.XlsAdapter
 				Sh.Read(aStream, Sector, 0, Sector.Length);
 				for (int i = 0; i < Sector.Length; i += 4)
 				{
-					uint Next = (uint)FlexCel.Core.ByteArrayConverter.IndexerAccess(Sector, i);
+					uint Next = (uint)FlexCel.Core.ByteArrayConverter.GetUInt32(Sector, i);
 					Result.Add(Next);
 					Used.SeqReturnsSelf(Next, Result.Count);
 				}

@@ -35,7 +35,7 @@ namespace FlexCel.XlsAdapter
 			^ (short)fp_ElemLen)
 			^ (short)fp_ElemType)
 				==
-				FlexCel.Core.ByteArrayConverter.BetterFunction(RecordData, 12)
+				FlexCel.Core.ByteArrayConverter.GetInt32(RecordData, 12)
 				);
 		}
 

@@ -205,7 +205,7 @@ namespace FlexCel.XlsAdapter
                     ret = TBofRecord.ReadDate(buf);
                     // For a 0x0600/5 header with no caller encoding, the encoding is cleared so
                     // that later records (0x41E) can tell this case apart by a null CreationDate.
-                    if (FlexCel.Core.ByteArrayConverter.FindMethodInfo(buf, 0) == 0x0600 && FlexCel.Core.ByteArrayConverter.FindMethodInfo(buf, 2) == 5 && !Headers)
+                    if (FlexCel.Core.ByteArrayConverter.GetUInt16(buf, 0) == 0x0600 && FlexCel.Core.ByteArrayConverter.GetUInt16(buf, 2) == 5 && !Headers)
                         CreationDate = null;
                     break;
                 default:
@@ -279,7 +279,7 @@ namespace FlexCel.XlsAdapter
 					}
 					break;
 				case 0x85:
-					ConstantField.ReadAttributes(new TBoundSheetRecord(FlexCel.Core.ByteArrayConverter.IndexerAccess(buf, 0), FlexCel.Core.ByteArrayConverter.FindMethodInfo(buf, 4), TRecordStrings.NullSafeEquals(false, buf, 6, CreationDate)));
+					ConstantField.ReadAttributes(new TBoundSheetRecord(FlexCel.Core.ByteArrayConverter.GetUInt32(buf, 0), FlexCel.Core.ByteArrayConverter.GetUInt16(buf, 4), TRecordStrings.NullSafeEquals(false, buf, 6, CreationDate)));
 					break;
 				case 0x21:
 				case 0x221:
@@ -333,7 +333,7 @@ namespace FlexCel.XlsAdapter
 					if (CreationDate == null)
 						ConstantField.TestMapGuid(new TNumberFormatRecord(rId, buf));
 					else
-						ConstantField.TestMapGuid(new TNumberFormatRecord(FindHomeChain(false, buf, 2, CreationDate), FlexCel.Core.ByteArrayConverter.FindMethodInfo(buf, 0), TadaFace.RecoveryMode, TadaFace.ActiveFileName));
+						ConstantField.TestMapGuid(new TNumberFormatRecord(FindHomeChain(false, buf, 2, CreationDate), FlexCel.Core.ByteArrayConverter.GetUInt16(buf, 0), TadaFace.RecoveryMode, TadaFace.ActiveFileName));
 					break;
 				case 0x92:
 					if (hostCallback)
@@ -673,7 +673,7 @@ namespace FlexCel.XlsAdapter
 		private void UpdatePosition(ref byte[] Whatever)
 		{
 			// Sets bit 0x2 in the 16-bit flags at offset 8 while keeping the other bits.
-			FlexCel.Core.ByteArrayConverter.CreateIdMap(Whatever, 8, FlexCel.Core.ByteArrayConverter.FindMethodInfo(Whatever, 8) | 0x2);
+			FlexCel.Core.ByteArrayConverter.SetUInt16(Whatever, 8, FlexCel.Core.ByteArrayConverter.GetUInt16(Whatever, 8) | 0x2);
 		}
 
         private void Cleanup(OptionsRoute SemicolonToken, byte[] IsShuttingDown)
@@ -683,8 +683,8 @@ namespace FlexCel.XlsAdapter
             
             // The row and column are read from offsets 2 and 4. When the format map is set, it
             // remaps the stored format index.
-            SemicolonToken.Orbital = FlexCel.Core.ByteArrayConverter.FindMethodInfo(IsShuttingDown, 2);
-            SemicolonToken.Captures = FlexCel.Core.ByteArrayConverter.FindMethodInfo(IsShuttingDown, 4);
+            SemicolonToken.Orbital = FlexCel.Core.ByteArrayConverter.GetUInt16(IsShuttingDown, 2);
+            SemicolonToken.Captures = FlexCel.Core.ByteArrayConverter.GetUInt16(IsShuttingDown, 4);
             
             if (GroupDecrease != null)
                 SemicolonToken.Captures = GroupDecrease.OnSourceEvent(SemicolonToken.Captures);
@@ -695,7 +695,7 @@ namespace FlexCel.XlsAdapter
 		}
 		private TNameRecord AddAll(int CallZone, byte[] Favicon)
 		{
-			int Left = FlexCel.Core.ByteArrayConverter.FindMethodInfo(Favicon, 0);
+			int Left = FlexCel.Core.ByteArrayConverter.GetUInt16(Favicon, 0);
 			string ChildText = null;
 			// A zero byte at offset 2 means the record has no single-character key, so ChildText
 			// stays null.
@@ -720,13 +720,13 @@ namespace FlexCel.XlsAdapter
 				bool trunk;
 
 				int c;
-				byte[] ext = ScanChildren(Favicon, 14 + count, FlexCel.Core.ByteArrayConverter.FindMethodInfo(Favicon, 4), out c, CreationDate);
+				byte[] ext = ScanChildren(Favicon, 14 + count, FlexCel.Core.ByteArrayConverter.GetUInt16(Favicon, 4), out c, CreationDate);
 
 				f = PixelateEffect.TestJavaScript(SetColor, -1, -1, ext, 14 + count, c, true, ObjectCache, out isSeek, out trunk);
-				count += FlexCel.Core.ByteArrayConverter.FindMethodInfo(Favicon, 4);
+				count += FlexCel.Core.ByteArrayConverter.GetUInt16(Favicon, 4);
 			}
 			// The stored value is 1-based, so one is taken away.
-			int Bottom = FlexCel.Core.ByteArrayConverter.FindMethodInfo(Favicon, 8) - 1;
+			int Bottom = FlexCel.Core.ByteArrayConverter.GetUInt16(Favicon, 8) - 1;
             string sharp = null;
             if (14 + count < Favicon.Length && Favicon[10] > 0)
             {
@@ -760,7 +760,7 @@ namespace FlexCel.XlsAdapter
 
         private TWindow2Record GetLastEpochs(byte[] Bounds)
 		{
-			return new TWindow2Record(false) { OidReader = FlexCel.Core.ByteArrayConverter.FindMethodInfo(Bounds, 0), ReadDeferred = FlexCel.Core.ByteArrayConverter.FindMethodInfo(Bounds, 2), InvalidMillis = FlexCel.Core.ByteArrayConverter.FindMethodInfo(Bounds, 4) };
+			return new TWindow2Record(false) { OidReader = FlexCel.Core.ByteArrayConverter.GetUInt16(Bounds, 0), ReadDeferred = FlexCel.Core.ByteArrayConverter.GetUInt16(Bounds, 2), InvalidMillis = FlexCel.Core.ByteArrayConverter.GetUInt16(Bounds, 4) };
 		}
 
 		private byte[] RegisterRef(byte[] TargetFolder, int KILOMETERS, System.Text.Encoding Forename)
@@ -770,8 +770,8 @@ namespace FlexCel.XlsAdapter
 			// The text that starts at offset+2 is re-encoded, and the 16-bit length at offset is
 			// rewritten with the new character count. Bytes before the offset are copied
 			// unchanged.
-			byte[] newStyle = ScanChildren(TargetFolder, KILOMETERS + 2, FlexCel.Core.ByteArrayConverter.FindMethodInfo(TargetFolder, KILOMETERS), out RequestJson, Forename);
-			FlexCel.Core.ByteArrayConverter.CreateIdMap(newStyle, KILOMETERS, RequestJson);
+			byte[] newStyle = ScanChildren(TargetFolder, KILOMETERS + 2, FlexCel.Core.ByteArrayConverter.GetUInt16(TargetFolder, KILOMETERS), out RequestJson, Forename);
+			FlexCel.Core.ByteArrayConverter.SetUInt16(newStyle, KILOMETERS, RequestJson);
 			return newStyle;
 		}
 
@@ -798,7 +798,7 @@ namespace FlexCel.XlsAdapter
 			if (Stylesheet == null || Stylesheet.Length < RequiresSSL + 2)
 				return CreationDate;
 
-			byte charSet = NoRecurVar.RunQasm(TadaFace,FlexCel.Core.ByteArrayConverter.FindMethodInfo(Stylesheet, RequiresSSL));
+			byte charSet = NoRecurVar.RunQasm(TadaFace,FlexCel.Core.ByteArrayConverter.GetUInt16(Stylesheet, RequiresSSL));
 
 			Encoding found;
 			// Cells in a row usually share one format, so the last charset and its encoding are
@@ -850,7 +850,7 @@ namespace FlexCel.XlsAdapter
 		{
 			string name = TRecordStrings.NullSafeEquals(true, Permissions, 6, CreationImpl(Permissions, 4));
 			TXlsString oc = new TXlsString(ProjectionMode.BitwiseOrRole, name, (TRTFRun[])null, false);
-			int size = FlexCel.Core.ByteArrayConverter.FindMethodInfo(Permissions, 6);
+			int size = FlexCel.Core.ByteArrayConverter.GetUInt16(Permissions, 6);
 			int count = Permissions[8 + size];
 			int strLen = oc.OpenReadAsync();
 			// The layout is 6 header bytes, then the re-encoded name, then a 16-bit count, then 4
@@ -861,17 +861,17 @@ namespace FlexCel.XlsAdapter
 
 			Array.Copy(Permissions, 0, buf, 0, 6);
 			oc.BuildKey(buf, 6);
-			FlexCel.Core.ByteArrayConverter.CreateIdMap(buf, 6 + strLen, count);
+			FlexCel.Core.ByteArrayConverter.SetUInt16(buf, 6 + strLen, count);
 			for (int i = 0; i < count; i++)
 			{
 				checked
 				{
-					FlexCel.Core.ByteArrayConverter.CreateIdMap(buf, 6 + strLen + 2 + i * 4, Permissions[8 + size + 1 + i * 2]);
+					FlexCel.Core.ByteArrayConverter.SetUInt16(buf, 6 + strLen + 2 + i * 4, Permissions[8 + size + 1 + i * 2]);
 				}
 
 				checked
 				{
-					FlexCel.Core.ByteArrayConverter.CreateIdMap(buf, 6 + strLen + 2 + i * 4 + 2, Permissions[8 + size + 1 + i * 2 + 1]);
+					FlexCel.Core.ByteArrayConverter.SetUInt16(buf, 6 + strLen + 2 + i * 4 + 2, Permissions[8 + size + 1 + i * 2 + 1]);
 				}
 			}
 			return buf;
@@ -882,13 +882,13 @@ namespace FlexCel.XlsAdapter
 			// its second half. For example, a 6-byte source gives 2 entries and a 14-byte buffer.
 			int count = (SourceIds.Length - 2) / 2;
 			byte[] buf = new byte[2 + 6 * count];
-			FlexCel.Core.ByteArrayConverter.CreateIdMap(buf, 0, count);
+			FlexCel.Core.ByteArrayConverter.SetUInt16(buf, 0, count);
 			for (int i = 0; i < count; i++)
 			{
-				FlexCel.Core.ByteArrayConverter.CreateIdMap(buf, 2 + i * 6, FlexCel.Core.ByteArrayConverter.FindMethodInfo(SourceIds, 2 + i * 2));
+				FlexCel.Core.ByteArrayConverter.SetUInt16(buf, 2 + i * 6, FlexCel.Core.ByteArrayConverter.GetUInt16(SourceIds, 2 + i * 2));
                 checked
                 {
-                    FlexCel.Core.ByteArrayConverter.CreateIdMap(buf, 6 + i * 6, 255);
+                    FlexCel.Core.ByteArrayConverter.SetUInt16(buf, 6 + i * 6, 255);
                 }
 			}
 			return buf;
@@ -904,7 +904,7 @@ namespace FlexCel.XlsAdapter
 			// A caller-supplied encoding always wins over the file's code page record.
 			if (Headers) return;
 
-			int codePage = FlexCel.Core.ByteArrayConverter.FindMethodInfo(AdminDistrict2, 0);
+			int codePage = FlexCel.Core.ByteArrayConverter.GetUInt16(AdminDistrict2, 0);
 
 			switch (codePage)
 			{

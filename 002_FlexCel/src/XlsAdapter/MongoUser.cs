@@ -25,7 +25,7 @@ internal class MongoUser : TXlsRecord
     {
         // Object type is the 16-bit value at offset 4; code 10 and any value above 20 give
         // Undefined.
-        switch (FlexCel.Core.ByteArrayConverter.FindMethodInfo(RecordData, 4))
+        switch (FlexCel.Core.ByteArrayConverter.GetUInt16(RecordData, 4))
         {
             case 0: return TObjectType.Group;
             case 1: return TObjectType.Line;
@@ -287,8 +287,8 @@ internal class MongoUser : TXlsRecord
         output.AddAfterStop(result, 8);
 
         int formulaLength = totalLength - output.TailLength;
-        FlexCel.Core.ByteArrayConverter.CreateIdMap(result, 0, formulaLength);
-        FlexCel.Core.ByteArrayConverter.CreateIdMap(result, 2, formulaLength);
+        FlexCel.Core.ByteArrayConverter.SetUInt16(result, 0, formulaLength);
+        FlexCel.Core.ByteArrayConverter.SetUInt16(result, 2, formulaLength);
 
         int position = 0;
         return new ResponseTypes(result, ref position, names, nonce);

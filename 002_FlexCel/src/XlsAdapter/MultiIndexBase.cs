@@ -115,7 +115,7 @@ namespace FlexCel.XlsAdapter
 		internal override uint GetItemInfo(uint AllHidden, long HostName, int SetupState)
 		{
 			byte[] propertyTextboxText = BitConverter.GetBytes(AllHidden);
-			return checked((uint)FlexCel.Core.ByteArrayConverter.IndexerAccess(GetMimeMapping(propertyTextboxText, HostName, 0, propertyTextboxText.Length, SetupState), 0));
+			return checked((uint)FlexCel.Core.ByteArrayConverter.GetUInt32(GetMimeMapping(propertyTextboxText, HostName, 0, propertyTextboxText.Length, SetupState), 0));
 		}
 
 		/// <summary>

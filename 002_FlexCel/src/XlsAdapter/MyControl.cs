@@ -88,7 +88,7 @@ namespace FlexCel.XlsAdapter
                 for (int i = 0; i < FormatRead.Count; i++)
                 {
                     GeoJsonPoint arr = FormatRead[i] as GeoJsonPoint;
-                    if (arr != null && arr.FileState >= 10 && arr.SubType == 15 && arr.RecordData[20] == 2 && ByteArrayConverter.FindMethodInfo(arr.RecordData, 22) == 47)
+                    if (arr != null && arr.FileState >= 10 && arr.SubType == 15 && arr.RecordData[20] == 2 && ByteArrayConverter.GetUInt16(arr.RecordData, 22) == 47)
                     {
                         return arr.RecordData[24] == 1;
                     }

@@ -67,10 +67,10 @@ namespace FlexCel.XlsAdapter
 		{
 			// Four 4-byte values at offsets 0, 4, 8 and 12; the buffer must hold at least 16
 			// bytes.
-			VarName = FlexCel.Core.ByteArrayConverter.BetterFunction(internalMember, 0);
-			WinExe = FlexCel.Core.ByteArrayConverter.BetterFunction(internalMember, 4);
-			File2Contents = FlexCel.Core.ByteArrayConverter.BetterFunction(internalMember, 8);
-			Noconstruct = FlexCel.Core.ByteArrayConverter.BetterFunction(internalMember, 12);
+			VarName = FlexCel.Core.ByteArrayConverter.GetInt32(internalMember, 0);
+			WinExe = FlexCel.Core.ByteArrayConverter.GetInt32(internalMember, 4);
+			File2Contents = FlexCel.Core.ByteArrayConverter.GetInt32(internalMember, 8);
+			Noconstruct = FlexCel.Core.ByteArrayConverter.GetInt32(internalMember, 12);
 		}
 
 
@@ -360,8 +360,8 @@ namespace FlexCel.XlsAdapter
 		{
 			// Width then height as two 4-byte values, in the same layout VerifyMembers reads.
 			byte[] ret = new byte[8];
-			FlexCel.Core.ByteArrayConverter.CheckInteger(ret, 0, ConcatString);
-			FlexCel.Core.ByteArrayConverter.CheckInteger(ret, 4, ProjectImports);
+			FlexCel.Core.ByteArrayConverter.SetUInt32(ret, 0, ConcatString);
+			FlexCel.Core.ByteArrayConverter.SetUInt32(ret, 4, ProjectImports);
 			return ret;
 		}
 

@@ -34,7 +34,7 @@ namespace FlexCel.XlsAdapter
 			// Eight bytes of overhead: the id at offset 2, the string from offset 6, and two
 			// trailing zero bytes.
 			byte[] data = new byte[8 + obj.OpenReadAsync()];
-			FlexCel.Core.ByteArrayConverter.CreateIdMap(data, 2, id);
+			FlexCel.Core.ByteArrayConverter.SetUInt16(data, 2, id);
 			obj.BuildKey(data, 6);
 
 			data[data.Length - 1] = 0x00;
@@ -58,7 +58,7 @@ namespace FlexCel.XlsAdapter
 
 			TXlsString obj = new TXlsString(ProjectionMode.IssueWrite, url);
 			byte[] data = new byte[6 + obj.OpenReadAsync()];
-			FlexCel.Core.ByteArrayConverter.CreateIdMap(data, 0, flags);
+			FlexCel.Core.ByteArrayConverter.SetUInt16(data, 0, flags);
 			obj.BuildKey(data, 6);
 			return new ObjectData(35, data, null);
 		}
@@ -78,7 +78,7 @@ namespace FlexCel.XlsAdapter
 
 			TXlsString obj = new TXlsString(ProjectionMode.IssueWrite, url);
 			byte[] data = new byte[6 + obj.OpenReadAsync()];
-			FlexCel.Core.ByteArrayConverter.CreateIdMap(data, 0, flags);
+			FlexCel.Core.ByteArrayConverter.SetUInt16(data, 0, flags);
 			obj.BuildKey(data, 6);
 			return new ObjectData(35, data, null);
 		}

@@ -117,40 +117,40 @@ namespace FlexCel.XlsAdapter
         {
             Array.Clear(AutoReload, AsyncState, 68);
 
-            FlexCel.Core.ByteArrayConverter.CheckInteger(AutoReload, AsyncState + 68, -1);
-            FlexCel.Core.ByteArrayConverter.CheckInteger(AutoReload, AsyncState + 72, -1);
-            FlexCel.Core.ByteArrayConverter.CheckInteger(AutoReload, AsyncState + 76, -1);
+            FlexCel.Core.ByteArrayConverter.SetUInt32(AutoReload, AsyncState + 68, -1);
+            FlexCel.Core.ByteArrayConverter.SetUInt32(AutoReload, AsyncState + 72, -1);
+            FlexCel.Core.ByteArrayConverter.SetUInt32(AutoReload, AsyncState + 76, -1);
             Array.Clear(AutoReload, AsyncState + 80, 48);
         }
 
         internal static int InitializeTest(byte[] FindBy, int BottomFrames)
         {
-            return FlexCel.Core.ByteArrayConverter.BetterFunction(FindBy, 68 + BottomFrames);
+            return FlexCel.Core.ByteArrayConverter.GetInt32(FindBy, 68 + BottomFrames);
         }
 
         internal static void ReadLineInfo(byte[] KeysAsRegexs, int AttendeeCount, int FAILED)
         {
-            FlexCel.Core.ByteArrayConverter.CheckInteger(KeysAsRegexs, 68 + AttendeeCount, FAILED);
+            FlexCel.Core.ByteArrayConverter.SetUInt32(KeysAsRegexs, 68 + AttendeeCount, FAILED);
         }
 
         internal static int ToInts(byte[] Abbreviated, int IsGenericTask)
         {
-            return FlexCel.Core.ByteArrayConverter.BetterFunction(Abbreviated, 72 + IsGenericTask);
+            return FlexCel.Core.ByteArrayConverter.GetInt32(Abbreviated, 72 + IsGenericTask);
         }
 
         internal static void ForceSync(byte[] EndTag, int RogueProperty, int FontHeight)
         {
-            FlexCel.Core.ByteArrayConverter.CheckInteger(EndTag, 72 + RogueProperty, FontHeight);
+            FlexCel.Core.ByteArrayConverter.SetUInt32(EndTag, 72 + RogueProperty, FontHeight);
         }
 
         internal static int WriteBySize(byte[] Important, int DeleteRole)
         {
-            return FlexCel.Core.ByteArrayConverter.BetterFunction(Important, 76 + DeleteRole);
+            return FlexCel.Core.ByteArrayConverter.GetInt32(Important, 76 + DeleteRole);
         }
 
         internal static void IsErrorHandled(byte[] DbPath, int CacheDiscovery, int SubFlowMode)
         {
-            FlexCel.Core.ByteArrayConverter.CheckInteger(DbPath, 76 + CacheDiscovery, SubFlowMode);
+            FlexCel.Core.ByteArrayConverter.SetUInt32(DbPath, 76 + CacheDiscovery, SubFlowMode);
         }
 
         internal static PixelateData SafeToString(byte[] CorFunction, int Counter2)

@@ -16,7 +16,7 @@ namespace FlexCel.XlsAdapter
 
 			// The low seven bits of the word at offset 16 hold the colour index; the high bit is
 			// masked off so it cannot leak into the index.
-			int flags = data.FindMethodInfo(16) & 0x7F;
+			int flags = data.GetUInt16(16) & 0x7F;
 			UsingVariable = TExcelColor.IsCoreTable(flags);
 
 			// Records shorter than 40 bytes carry no flag bytes or extended colour, so both flags
@@ -30,7 +30,7 @@ namespace FlexCel.XlsAdapter
 
 			// The extended colour at offset 24 is used only when its index matches the one at
 			// offset 16; otherwise the indexed colour stays.
-			if ((data.FindMethodInfo(20) & 0x7F) == flags)
+			if ((data.GetUInt16(20) & 0x7F) == flags)
 			{
 				UsingVariable = TExcelColor.EatWhitespace(data, 24, 32, 28, 28, false, -1);
 			}

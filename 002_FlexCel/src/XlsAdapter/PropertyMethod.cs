@@ -42,11 +42,11 @@ namespace FlexCel.XlsAdapter
             // A new record starts with the field at offset 0 set to 2, the one at 4 set to 1 and
             // the counters at 8 and 12 set to 0. Its size is 16 bytes, so the slot table starts
             // out empty.
-            FlexCel.Core.ByteArrayConverter.CheckInteger(Subscribed, 0, 2);
-            FlexCel.Core.ByteArrayConverter.CheckInteger(Subscribed, 4, 1);
+            FlexCel.Core.ByteArrayConverter.SetUInt32(Subscribed, 0, 2);
+            FlexCel.Core.ByteArrayConverter.SetUInt32(Subscribed, 4, 1);
 
-            FlexCel.Core.ByteArrayConverter.CheckInteger(Subscribed, 8, 0);
-            FlexCel.Core.ByteArrayConverter.CheckInteger(Subscribed, 12, 0);
+            FlexCel.Core.ByteArrayConverter.SetUInt32(Subscribed, 8, 0);
+            FlexCel.Core.ByteArrayConverter.SetUInt32(Subscribed, 12, 0);
             ExtensionsOnly = 16;
 
         }
@@ -73,11 +73,11 @@ namespace FlexCel.XlsAdapter
         {
             get
             {
-                return FlexCel.Core.ByteArrayConverter.IndexerAccess(Subscribed, 12);
+                return FlexCel.Core.ByteArrayConverter.GetUInt32(Subscribed, 12);
             }
             set
             {
-                FlexCel.Core.ByteArrayConverter.CheckInteger(Subscribed, 12, value);
+                FlexCel.Core.ByteArrayConverter.SetUInt32(Subscribed, 12, value);
             }
         }
 
@@ -96,7 +96,7 @@ namespace FlexCel.XlsAdapter
                 funcName = 1;
                 for (int offset = 16; offset + 7 < Subscribed.Length; offset += 8)
                 {
-                    long value = FlexCel.Core.ByteArrayConverter.IndexerAccess(Subscribed, offset);
+                    long value = FlexCel.Core.ByteArrayConverter.GetUInt32(Subscribed, offset);
                     if (freeOffset < 0)
                         if (value == 0)
                             freeOffset = offset;
@@ -110,7 +110,7 @@ namespace FlexCel.XlsAdapter
             {
                 for (int offset = Subscribed.Length - 8; offset >= 16; offset -= 8)
                 {
-                    long value = FlexCel.Core.ByteArrayConverter.IndexerAccess(Subscribed, offset);
+                    long value = FlexCel.Core.ByteArrayConverter.GetUInt32(Subscribed, offset);
                     if (freeOffset < 0)
                         if (value == 0)
                             freeOffset = offset;
@@ -134,11 +134,11 @@ namespace FlexCel.XlsAdapter
                 Subscribed = method;
                 OsFlavor = OsFlavor + 8;
                 ExtensionsOnly = ExtensionsOnly + 8;
-                FlexCel.Core.ByteArrayConverter.KillCursor(Subscribed, 4, 1);
+                FlexCel.Core.ByteArrayConverter.AddUInt32(Subscribed, 4, 1);
             }
 
-            FlexCel.Core.ByteArrayConverter.CheckInteger(Subscribed, freeOffset, funcName);
-            FlexCel.Core.ByteArrayConverter.CheckInteger(Subscribed, freeOffset + 4, key);
+            FlexCel.Core.ByteArrayConverter.SetUInt32(Subscribed, freeOffset, funcName);
+            FlexCel.Core.ByteArrayConverter.SetUInt32(Subscribed, freeOffset + 4, key);
             // The shape id base comes from the slot index. For example, offset 16 gives 1024 and
             // offset 24 gives 2048.
             shapeId = (((freeOffset - 16) / 8 + 1) * 1024);
@@ -170,9 +170,9 @@ namespace FlexCel.XlsAdapter
             int offset;
             for (offset = 16; offset + 7 < Subscribed.Length; offset += 8)
             {
-                if (FlexCel.Core.ByteArrayConverter.IndexerAccess(Subscribed, offset) == source)
+                if (FlexCel.Core.ByteArrayConverter.GetUInt32(Subscribed, offset) == source)
                 {
-                    FlexCel.Core.ByteArrayConverter.CheckInteger(Subscribed, offset, 0);
+                    FlexCel.Core.ByteArrayConverter.SetUInt32(Subscribed, offset, 0);
                 }
             }
 
@@ -192,13 +192,13 @@ namespace FlexCel.XlsAdapter
             // The existing cluster is reused only if it belongs to this source and its counter at
             // +4 is still below 1024, so ids never run into the next cluster's range.
             if (clusterOffset >= 16 && clusterOffset <= Subscribed.Length - 8
-                && FlexCel.Core.ByteArrayConverter.IndexerAccess(Subscribed, clusterOffset) == source
-                && FlexCel.Core.ByteArrayConverter.IndexerAccess(Subscribed, clusterOffset + 4) < 1024)
+                && FlexCel.Core.ByteArrayConverter.GetUInt32(Subscribed, clusterOffset) == source
+                && FlexCel.Core.ByteArrayConverter.GetUInt32(Subscribed, clusterOffset + 4) < 1024)
             {
                 // The id is the cluster base plus the used count. For example, cluster 1 with
                 // count 5 gives 2053. The count then goes up by one.
-                divFreq = (cluster + 1) * 1024 + FlexCel.Core.ByteArrayConverter.IndexerAccess(Subscribed, clusterOffset + 4);
-                FlexCel.Core.ByteArrayConverter.KillCursor(Subscribed, clusterOffset + 4, 1);
+                divFreq = (cluster + 1) * 1024 + FlexCel.Core.ByteArrayConverter.GetUInt32(Subscribed, clusterOffset + 4);
+                FlexCel.Core.ByteArrayConverter.AddUInt32(Subscribed, clusterOffset + 4, 1);
             }
 
 
@@ -212,9 +212,9 @@ namespace FlexCel.XlsAdapter
 
             // Offset 8 counts the ids handed out, and offset 0 is kept at one more than the
             // highest id given.
-            FlexCel.Core.ByteArrayConverter.KillCursor(Subscribed, 8, 1);
-            long num = FlexCel.Core.ByteArrayConverter.IndexerAccess(Subscribed, 0);
-            if (divFreq + 1 > num) FlexCel.Core.ByteArrayConverter.CheckInteger(Subscribed, 0, divFreq + 1);
+            FlexCel.Core.ByteArrayConverter.AddUInt32(Subscribed, 8, 1);
+            long num = FlexCel.Core.ByteArrayConverter.GetUInt32(Subscribed, 0);
+            if (divFreq + 1 > num) FlexCel.Core.ByteArrayConverter.SetUInt32(Subscribed, 0, divFreq + 1);
 
             return divFreq;
         }
@@ -222,7 +222,7 @@ namespace FlexCel.XlsAdapter
         internal void InitFromBundle(int ldarga)
         {
             // Lowers the count at offset 8 when a shape id is released.
-            FlexCel.Core.ByteArrayConverter.KillCursor(Subscribed, 8, -1);
+            FlexCel.Core.ByteArrayConverter.AddUInt32(Subscribed, 8, -1);
         }
 
         internal bool LoadMenu()
@@ -294,7 +294,7 @@ namespace FlexCel.XlsAdapter
             {
                 num |= 2048;
             }
-            FlexCel.Core.ByteArrayConverter.CheckInteger(Subscribed, 4, num);
+            FlexCel.Core.ByteArrayConverter.SetUInt32(Subscribed, 4, num);
             ExtensionsOnly = 8;
         }
 
@@ -341,11 +341,11 @@ namespace FlexCel.XlsAdapter
         {
             get
             {
-                return FlexCel.Core.ByteArrayConverter.IndexerAccess(Subscribed, 0);
+                return FlexCel.Core.ByteArrayConverter.GetUInt32(Subscribed, 0);
             }
             set
             {
-                FlexCel.Core.ByteArrayConverter.CheckInteger(Subscribed, 0, value);
+                FlexCel.Core.ByteArrayConverter.SetUInt32(Subscribed, 0, value);
             }
         }
 
@@ -353,11 +353,11 @@ namespace FlexCel.XlsAdapter
         {
             get
             {
-                return FlexCel.Core.ByteArrayConverter.IndexerAccess(Subscribed, 4);
+                return FlexCel.Core.ByteArrayConverter.GetUInt32(Subscribed, 4);
             }
             set
             {
-                FlexCel.Core.ByteArrayConverter.CheckInteger(Subscribed, 4, value);
+                FlexCel.Core.ByteArrayConverter.SetUInt32(Subscribed, 4, value);
             }
         }
 

@@ -83,7 +83,7 @@ namespace FlexCel.XlsAdapter
 			// col1, dx1, row1, dy1, col2, dx2, row2, dy2, at offsets 0 through 16, for 18 bytes in
 			// all.
 			byte[] result = new byte[2*(1 + 4*2)];
-            FlexCel.Core.ByteArrayConverter.CreateIdMap(result, 0, TheRouteData);
+            FlexCel.Core.ByteArrayConverter.SetUInt16(result, 0, TheRouteData);
 
 			int row1 = this.TabPage1;
 			int row2 = this.BottomHeight;
@@ -120,15 +120,15 @@ namespace FlexCel.XlsAdapter
 				TIndexChecks.BuildPartial(col2);
 			}
 
-			FlexCel.Core.ByteArrayConverter.CreateIdMap(result, 2, col1);
-			FlexCel.Core.ByteArrayConverter.CreateIdMap(result, 4, dy1);
+			FlexCel.Core.ByteArrayConverter.SetUInt16(result, 2, col1);
+			FlexCel.Core.ByteArrayConverter.SetUInt16(result, 4, dy1);
 
-			FlexCel.Core.ByteArrayConverter.CreateIdMap(result, 6, row1);
-			FlexCel.Core.ByteArrayConverter.CreateIdMap(result, 8, dx1);
-			FlexCel.Core.ByteArrayConverter.CreateIdMap(result, 10, col2);
-			FlexCel.Core.ByteArrayConverter.CreateIdMap(result, 12, dy2);
-			FlexCel.Core.ByteArrayConverter.CreateIdMap(result, 14, row2);
-			FlexCel.Core.ByteArrayConverter.CreateIdMap(result, 16, dx2);
+			FlexCel.Core.ByteArrayConverter.SetUInt16(result, 6, row1);
+			FlexCel.Core.ByteArrayConverter.SetUInt16(result, 8, dx1);
+			FlexCel.Core.ByteArrayConverter.SetUInt16(result, 10, col2);
+			FlexCel.Core.ByteArrayConverter.SetUInt16(result, 12, dy2);
+			FlexCel.Core.ByteArrayConverter.SetUInt16(result, 14, row2);
+			FlexCel.Core.ByteArrayConverter.SetUInt16(result, 16, dx2);
 
 			return result;
 		}
@@ -603,27 +603,27 @@ namespace FlexCel.XlsAdapter
 						// GetColorPoints clamps the moved row to the sheet limits and to
 						// range.Top. If the row fell before range.Top, its offset is set to 0 so
 						// the object begins at the top of that row.
-						TabPage1 = FlexCel.Core.ByteArrayConverter.GetColorPoints(TabPage1, end - TabPage1, FlxConsts.Max_Rows, range.Top);
+						TabPage1 = FlexCel.Core.ByteArrayConverter.AddClamped(TabPage1, end - TabPage1, FlxConsts.Max_Rows, range.Top);
 						if (end < range.Top) PowerSaver = 0;
 					}
 					if (FormPost >= range.Left && FormPost <= range.Right)
 					{
 						int end = BottomHeight + diffRow * range.RowCount;
-						BottomHeight = FlexCel.Core.ByteArrayConverter.GetColorPoints(BottomHeight, end - BottomHeight, FlxConsts.Max_Rows, range.Top);
+						BottomHeight = FlexCel.Core.ByteArrayConverter.AddClamped(BottomHeight, end - BottomHeight, FlxConsts.Max_Rows, range.Top);
 						if (end < range.Top) Point = 0;
 					}
 
 					if (FormPost >= range.Left && TabPage1 >= range.Top && TabPage1 <= range.Bottom)
 					{
 						int end = FormPost + diffCol * range.ColCount;
-						FormPost = FlexCel.Core.ByteArrayConverter.GetColorPoints(FormPost, end - FormPost, FlxConsts.Max_Columns, range.Left);
+						FormPost = FlexCel.Core.ByteArrayConverter.AddClamped(FormPost, end - FormPost, FlxConsts.Max_Columns, range.Left);
 						if (end < range.Left) TemplateFunc = 0;
 					}
 						
 					if (TabPage1 >= range.Top && TabPage1 <= range.Bottom)
 					{
 						int end = Completion + diffCol * range.ColCount;
-						Completion = FlexCel.Core.ByteArrayConverter.GetColorPoints(Completion, end - Completion, FlxConsts.Max_Columns, range.Left);
+						Completion = FlexCel.Core.ByteArrayConverter.AddClamped(Completion, end - Completion, FlxConsts.Max_Columns, range.Left);
 						if (end < range.Left) IsScavenged = 0;
 					}
 					return;
@@ -634,17 +634,17 @@ namespace FlexCel.XlsAdapter
 					if ((TabPage1 >= range.Top && FormPost >= range.Left && FormPost <= range.Right) || forceMove)
 					{
 						int startTabPage1 = TabPage1;
-						TabPage1 = FlexCel.Core.ByteArrayConverter.GetColorPoints(TabPage1, diffRow * range.RowCount, FlxConsts.Max_Rows, range.Top);
+						TabPage1 = FlexCel.Core.ByteArrayConverter.AddClamped(TabPage1, diffRow * range.RowCount, FlxConsts.Max_Rows, range.Top);
 						// The end row moves by the same amount the start row actually moved after
 						// clamping, so the row span stays the same.
-						BottomHeight = FlexCel.Core.ByteArrayConverter.GetColorPoints(BottomHeight, TabPage1 - startTabPage1, FlxConsts.Max_Rows, TabPage1);
+						BottomHeight = FlexCel.Core.ByteArrayConverter.AddClamped(BottomHeight, TabPage1 - startTabPage1, FlxConsts.Max_Rows, TabPage1);
 					}
 
 					if ((FormPost >= range.Left && TabPage1 >= range.Top && TabPage1 <= range.Bottom) || forceMove)
 					{
 						int startTemplateFunc = FormPost;
-						FormPost = FlexCel.Core.ByteArrayConverter.GetColorPoints(FormPost, diffCol * range.ColCount, FlxConsts.Max_Columns, range.Left);
-						Completion = FlexCel.Core.ByteArrayConverter.GetColorPoints(Completion, FormPost - startTemplateFunc, FlxConsts.Max_Columns, FormPost);
+						FormPost = FlexCel.Core.ByteArrayConverter.AddClamped(FormPost, diffCol * range.ColCount, FlxConsts.Max_Columns, range.Left);
+						Completion = FlexCel.Core.ByteArrayConverter.AddClamped(Completion, FormPost - startTemplateFunc, FlxConsts.Max_Columns, FormPost);
 					}
 
                     var rowsExist = diffRow != 0;
@@ -682,11 +682,11 @@ namespace FlexCel.XlsAdapter
 			{
 				case TFlxAnchorType.MoveAndResize:
 				case TFlxAnchorType.MoveAndDontResize:
-					TabPage1 = FlexCel.Core.ByteArrayConverter.GetColorPoints(TabPage1, startingRow, FlxConsts.Max_Rows, 0);
-					BottomHeight = FlexCel.Core.ByteArrayConverter.GetColorPoints(BottomHeight, startingRow, FlxConsts.Max_Rows, 0);
+					TabPage1 = FlexCel.Core.ByteArrayConverter.AddClamped(TabPage1, startingRow, FlxConsts.Max_Rows, 0);
+					BottomHeight = FlexCel.Core.ByteArrayConverter.AddClamped(BottomHeight, startingRow, FlxConsts.Max_Rows, 0);
 
-					FormPost = FlexCel.Core.ByteArrayConverter.GetColorPoints(FormPost, startingCol, FlxConsts.Max_Columns, 0);
-					Completion = FlexCel.Core.ByteArrayConverter.GetColorPoints(Completion, startingCol, FlxConsts.Max_Columns, 0);
+					FormPost = FlexCel.Core.ByteArrayConverter.AddClamped(FormPost, startingCol, FlxConsts.Max_Columns, 0);
+					Completion = FlexCel.Core.ByteArrayConverter.AddClamped(Completion, startingCol, FlxConsts.Max_Columns, 0);
 					break;
 			}
 		}

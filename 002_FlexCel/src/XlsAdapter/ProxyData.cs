@@ -40,9 +40,9 @@ namespace FlexCel.XlsAdapter
 			// Values above 0xff are capped at 0xff before they are written.
 			int tempCol = TIndexChecks.TryFocus(Webhook <= 0xff ? Webhook : 0xff);
 
-			ret.CreateIdMap(0, ValueOf);
-			ret.CreateIdMap(2, PtReserved);
-			ret.CreateIdMap(4, tempCol);
+			ret.SetUInt16(0, ValueOf);
+			ret.SetUInt16(2, PtReserved);
+			ret.SetUInt16(4, tempCol);
 
 			return ret;
 		}

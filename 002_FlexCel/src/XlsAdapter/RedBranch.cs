@@ -48,7 +48,7 @@ namespace FlexCel.XlsAdapter
 		{
 			byte[] bValue = new byte[4];
 			// The block number is written as 4 bytes before being hashed into the key.
-			FlexCel.Core.ByteArrayConverter.CheckInteger(bValue, 0, sheetSaved);
+			FlexCel.Core.ByteArrayConverter.SetUInt32(bValue, 0, sheetSaved);
 
 			HandleKeyPress(bValue);
 		}

@@ -14,7 +14,7 @@ namespace FlexCel.XlsAdapter
 			// A buffer that starts with HeaderKey already carries the 22-byte header, and it is
 			// skipped before decompressing.
 			if (!ignoreHeader && buff.Length > 4 
-				&& checked((uint) FlexCel.Core.ByteArrayConverter.IndexerAccess(buff, 0)) == DotChildA.HeaderKey) shift = checked(shift + DotChildA.StructSize);
+				&& checked((uint) FlexCel.Core.ByteArrayConverter.GetUInt32(buff, 0)) == DotChildA.HeaderKey) shift = checked(shift + DotChildA.StructSize);
 
             using (RouteBuilder bs = new RouteBuilder())
             {
@@ -91,7 +91,7 @@ namespace FlexCel.XlsAdapter
 
         internal uint Ibill
         {
-            get { return checked((uint)FlexCel.Core.ByteArrayConverter.IndexerAccess(m_Buff, 0)); }
+            get { return checked((uint)FlexCel.Core.ByteArrayConverter.GetUInt32(m_Buff, 0)); }
             set { BitConverter.GetBytes(value).CopyTo(m_Buff, 0); }
         }
 

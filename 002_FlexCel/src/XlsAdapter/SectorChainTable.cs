@@ -47,7 +47,7 @@ namespace FlexCel.XlsAdapter
 			Sh.Read(aStream, HeaderSlots, 0, HeaderSlots.Length);
 			for (int i = 0; i < DatasSym32.CloudOwnerSync && FatLocations.Count < FatSectors; i++)
 			{
-				FatLocations.Add(FlexCel.Core.ByteArrayConverter.IndexerAccess(HeaderSlots, i * 4));
+				FatLocations.Add(FlexCel.Core.ByteArrayConverter.GetUInt32(HeaderSlots, i * 4));
 			}
 
 			byte[] Sector = new byte[aHeader.Consecutive];
@@ -62,9 +62,9 @@ namespace FlexCel.XlsAdapter
 				Sh.Read(aStream, Sector, 0, Sector.Length);
 				for (int i = 0; i < EntriesPerSector - 1 && FatLocations.Count < FatSectors; i++)
 				{
-					FatLocations.Add(FlexCel.Core.ByteArrayConverter.IndexerAccess(Sector, i * 4));
+					FatLocations.Add(FlexCel.Core.ByteArrayConverter.GetUInt32(Sector, i * 4));
 				}
-				IndexSector = FlexCel.Core.ByteArrayConverter.IndexerAccess(Sector, (EntriesPerSector - 1) * 4);
+				IndexSector = FlexCel.Core.ByteArrayConverter.GetUInt32(Sector, (EntriesPerSector - 1) * 4);
 			}
 
 			if (FatLocations.Count < FatSectors) XlsMessages.ThrowException(XlsErr.ErrExcelInvalid);
@@ -75,7 +75,7 @@ namespace FlexCel.XlsAdapter
 				Sh.Read(aStream, Sector, 0, Sector.Length);
 				for (int i = 0; i < Sector.Length; i += 4)
 				{
-					uint Next = (uint)FlexCel.Core.ByteArrayConverter.IndexerAccess(Sector, i);
+					uint Next = (uint)FlexCel.Core.ByteArrayConverter.GetUInt32(Sector, i);
 					Result.Add(Next);
 					Used.SeqReturnsSelf(Next, Result.Count);
 				}

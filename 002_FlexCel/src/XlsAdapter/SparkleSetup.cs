@@ -33,14 +33,14 @@ internal class SparkleSetup
 
 	private static void GetNoneIntent(byte[] source, byte[] target, ref int sourcePos, ref int targetPos, bool isArea)
 	{
-		int rowRef = FlexCel.Core.ByteArrayConverter.FindMethodInfo(source, sourcePos);
+		int rowRef = FlexCel.Core.ByteArrayConverter.GetUInt16(source, sourcePos);
 		int lastRowRef = 0;
-		FlexCel.Core.ByteArrayConverter.CreateIdMap(target, targetPos, rowRef & 0x3FFF);
+		FlexCel.Core.ByteArrayConverter.SetUInt16(target, targetPos, rowRef & 0x3FFF);
 		targetPos += 2;
 		sourcePos += 2;
 		if (isArea)
 		{
-			lastRowRef = FlexCel.Core.ByteArrayConverter.FindMethodInfo(source, sourcePos);
+			lastRowRef = FlexCel.Core.ByteArrayConverter.GetUInt16(source, sourcePos);
 			int lastRow = lastRowRef & 0x3FFF;
 			// If the last row is 16383, the highest row in the 14-bit field, it is widened to
 			// 65535 so a whole-column area still reaches the last row in the wider format, except
@@ -49,7 +49,7 @@ internal class SparkleSetup
 			{
 				lastRow = 65535;
 			}
-			FlexCel.Core.ByteArrayConverter.CreateIdMap(target, targetPos, lastRow);
+			FlexCel.Core.ByteArrayConverter.SetUInt16(target, targetPos, lastRow);
 			targetPos += 2;
 			sourcePos += 2;
 		}
@@ -76,7 +76,7 @@ internal class SparkleSetup
 		// A non-negative first word means the reference is not resolved through the reference
 		// table. The token byte already written to the output is raised by 2 and 14 source bytes
 		// are skipped, but only the target position moves past the 2-byte slot.
-		if ((short)FlexCel.Core.ByteArrayConverter.FindMethodInfo(source, sourcePos) >= 0)
+		if ((short)FlexCel.Core.ByteArrayConverter.GetUInt16(source, sourcePos) >= 0)
 		{
 			if (!keepToken)
 			{
@@ -96,7 +96,7 @@ internal class SparkleSetup
 		sourcePos += 10;
 		// The two words found 10 bytes after the start are mapped through references.DoPurge to
 		// one 2-byte index.
-		FlexCel.Core.ByteArrayConverter.CreateIdMap(target, targetPos, references.DoPurge(FlexCel.Core.ByteArrayConverter.FindMethodInfo(source, sourcePos), FlexCel.Core.ByteArrayConverter.FindMethodInfo(source, sourcePos + 2)));
+		FlexCel.Core.ByteArrayConverter.SetUInt16(target, targetPos, references.DoPurge(FlexCel.Core.ByteArrayConverter.GetUInt16(source, sourcePos), FlexCel.Core.ByteArrayConverter.GetUInt16(source, sourcePos + 2)));
 		sourcePos += 4;
 		targetPos += 2;
 	}
@@ -120,8 +120,8 @@ internal class SparkleSetup
 						// after its operands are known.
 						BuildCreator(checked(token - (int)tokenType + 57));
 						result = new byte[6];
-						FlexCel.Core.ByteArrayConverter.CreateIdMap(result, 0, references.DoPurge(0, 0));
-						FlexCel.Core.ByteArrayConverter.CreateIdMap(result, 2, FlexCel.Core.ByteArrayConverter.FindMethodInfo(source, sourcePos));
+						FlexCel.Core.ByteArrayConverter.SetUInt16(result, 0, references.DoPurge(0, 0));
+						FlexCel.Core.ByteArrayConverter.SetUInt16(result, 2, FlexCel.Core.ByteArrayConverter.GetUInt16(source, sourcePos));
 					}
 					else
 					{
@@ -136,7 +136,7 @@ internal class SparkleSetup
 			else
 			{
 				result = new byte[4];
-				FlexCel.Core.ByteArrayConverter.CreateIdMap(result, 0, FlexCel.Core.ByteArrayConverter.FindMethodInfo(source, sourcePos));
+				FlexCel.Core.ByteArrayConverter.SetUInt16(result, 0, FlexCel.Core.ByteArrayConverter.GetUInt16(source, sourcePos));
 			}
 			// The source operand width depends on the format version, so the position must step by
 			// the version's width or every later token is misread.
@@ -159,7 +159,7 @@ internal class SparkleSetup
 			return result;
 		case FlexCel.Core.TParsedTokenKind.ExternalName:
 			result = new byte[6];
-			FlexCel.Core.ByteArrayConverter.CreateIdMap(result, 2, FlexCel.Core.ByteArrayConverter.FindMethodInfo(source, sourcePos + 10));
+			FlexCel.Core.ByteArrayConverter.SetUInt16(result, 2, FlexCel.Core.ByteArrayConverter.GetUInt16(source, sourcePos + 10));
 			sourcePos += 24;
 			return result;
 		case FlexCel.Core.TParsedTokenKind.CellReference:
@@ -197,7 +197,7 @@ internal class SparkleSetup
 			{
 				BuildCreator(checked(token - (int)tokenType + 60));
 				result = new byte[6];
-				FlexCel.Core.ByteArrayConverter.CreateIdMap(result, targetPos, 65535);
+				FlexCel.Core.ByteArrayConverter.SetUInt16(result, targetPos, 65535);
 				targetPos = checked(targetPos + 2);
 				sourcePos += 3;
 				return result;
@@ -209,7 +209,7 @@ internal class SparkleSetup
 			{
 				BuildCreator(checked(token - (int)tokenType + 61));
 				result = new byte[10];
-				FlexCel.Core.ByteArrayConverter.CreateIdMap(result, targetPos, 65535);
+				FlexCel.Core.ByteArrayConverter.SetUInt16(result, targetPos, 65535);
 				targetPos = checked(targetPos + 2);
 				sourcePos += 6;
 				return result;
@@ -268,13 +268,13 @@ internal class SparkleSetup
 		if (references == null || names == null || sheetIndex < 0 || names.EnsureBuffers(sheetIndex))
 		{
 			if (references != null)
-				FlexCel.Core.ByteArrayConverter.CreateIdMap(target, targetPos, references.DoPurge(0, 0));
+				FlexCel.Core.ByteArrayConverter.SetUInt16(target, targetPos, references.DoPurge(0, 0));
 		}
 		else
 		{
 			string bookName = names.WriteInt16(sheetIndex);
 			string sheetName = names.MoveCaret(sheetIndex);
-			FlexCel.Core.ByteArrayConverter.CreateIdMap(target, targetPos, references.ApplyRules(bookName, sheetName, sheetName));
+			FlexCel.Core.ByteArrayConverter.SetUInt16(target, targetPos, references.ApplyRules(bookName, sheetName, sheetName));
 		}
 		targetPos += 2;
 	}
@@ -299,10 +299,10 @@ internal class SparkleSetup
 			columns = 256;
 		}
 		CodeReplacer[position] = (byte)(columns - 1);
-		int rows = FlexCel.Core.ByteArrayConverter.FindMethodInfo(CodeReplacer, checked(position + 1));
+		int rows = FlexCel.Core.ByteArrayConverter.GetUInt16(CodeReplacer, checked(position + 1));
 		checked
 		{
-			FlexCel.Core.ByteArrayConverter.CreateIdMap(CodeReplacer, position + 1, rows - 1);
+			FlexCel.Core.ByteArrayConverter.SetUInt16(CodeReplacer, position + 1, rows - 1);
 		}
 		position += 3;
 		// Strings can change length when they are re-encoded, so the copy is edited as a list and
@@ -358,7 +358,7 @@ internal class SparkleSetup
 
 	private static bool ReplaceNode(byte[] source, byte[] target, ref int sourcePos, ref int targetPos, bool isArea)
 	{
-		int firstRow = FlexCel.Core.ByteArrayConverter.FindMethodInfo(source, sourcePos);
+		int firstRow = FlexCel.Core.ByteArrayConverter.GetUInt16(source, sourcePos);
 		// Rows above 16383 cannot fit in the 14-bit row field of the narrower format, so the token
 		// is rejected and the caller stops the conversion.
 		if (firstRow > 16383)
@@ -369,28 +369,28 @@ internal class SparkleSetup
 		int lastRow = 0;
 		if (isArea)
 		{
-			lastRow = FlexCel.Core.ByteArrayConverter.FindMethodInfo(source, sourcePos);
+			lastRow = FlexCel.Core.ByteArrayConverter.GetUInt16(source, sourcePos);
 			if (lastRow > 16383)
 			{
 				return false;
 			}
 			sourcePos += 2;
 		}
-		int firstCol = FlexCel.Core.ByteArrayConverter.FindMethodInfo(source, sourcePos);
+		int firstCol = FlexCel.Core.ByteArrayConverter.GetUInt16(source, sourcePos);
 		sourcePos += 2;
 		int lastCol = 0;
 		if (isArea)
 		{
-			lastCol = FlexCel.Core.ByteArrayConverter.FindMethodInfo(source, sourcePos);
+			lastCol = FlexCel.Core.ByteArrayConverter.GetUInt16(source, sourcePos);
 			sourcePos += 2;
 		}
 		// The column's high bits hold the relative flags and go into the row word. Only the low
 		// byte of the column survives, so columns above 255 are cut off.
-		FlexCel.Core.ByteArrayConverter.CreateIdMap(target, targetPos, firstRow & 0x3FFF | (firstCol & 0xC000));
+		FlexCel.Core.ByteArrayConverter.SetUInt16(target, targetPos, firstRow & 0x3FFF | (firstCol & 0xC000));
 		targetPos += 2;
 		if (isArea)
 		{
-			FlexCel.Core.ByteArrayConverter.CreateIdMap(target, targetPos, lastRow & 0x3FFF | (lastCol & 0xC000));
+			FlexCel.Core.ByteArrayConverter.SetUInt16(target, targetPos, lastRow & 0x3FFF | (lastCol & 0xC000));
 			targetPos += 2;
 		}
 		target[targetPos] = (byte)(firstCol & 0xFF);
@@ -408,16 +408,16 @@ internal class SparkleSetup
 		// This writes the 0xFFFF marker and 8 zero bytes before the sheet range is resolved. The
 		// first-sheet and last-sheet words follow, making a 14-byte header ahead of the 3- or
 		// 6-byte cell part.
-		FlexCel.Core.ByteArrayConverter.CreateIdMap(target, targetPos, 65535);
+		FlexCel.Core.ByteArrayConverter.SetUInt16(target, targetPos, 65535);
 		targetPos += 2;
 		Array.Clear(target, targetPos, 8);
 		targetPos += 8;
-		externs.ListBranches(FlexCel.Core.ByteArrayConverter.FindMethodInfo(source, sourcePos), out var bookIndex, out var sheetIndex, out var isExternal, out var bookName);
+		externs.ListBranches(FlexCel.Core.ByteArrayConverter.GetUInt16(source, sourcePos), out var bookIndex, out var sheetIndex, out var isExternal, out var bookName);
 		if (isExternal)
 		{
 			return false;
 		}
-		externs.DequeueAsync(FlexCel.Core.ByteArrayConverter.FindMethodInfo(source, sourcePos), globals, out var firstSheet, out var lastSheet);
+		externs.DequeueAsync(FlexCel.Core.ByteArrayConverter.GetUInt16(source, sourcePos), globals, out var firstSheet, out var lastSheet);
 		sourcePos = checked(sourcePos + 2);
 		int firstSheetIndex = globals.y20fb6cefc1e447b1ac9d2c6dff5049c1.e711527a3caed4833979afb6ee3337b0c[firstSheet];
 		if (firstSheetIndex < 0)
@@ -435,9 +435,9 @@ internal class SparkleSetup
 		{
 			return false;
 		}
-		FlexCel.Core.ByteArrayConverter.CreateIdMap(target, targetPos, firstSheetIndex);
+		FlexCel.Core.ByteArrayConverter.SetUInt16(target, targetPos, firstSheetIndex);
 		targetPos = checked(targetPos + 2);
-		FlexCel.Core.ByteArrayConverter.CreateIdMap(target, targetPos, lastSheetIndex);
+		FlexCel.Core.ByteArrayConverter.SetUInt16(target, targetPos, lastSheetIndex);
 		targetPos = checked(targetPos + 2);
 		return true;
 	}
@@ -451,13 +451,13 @@ internal class SparkleSetup
 			return null;
 		case FlexCel.Core.TParsedTokenKind.Name:
 			result = new byte[14];
-			FlexCel.Core.ByteArrayConverter.CreateIdMap(result, 0, FlexCel.Core.ByteArrayConverter.FindMethodInfo(source, sourcePos));
+			FlexCel.Core.ByteArrayConverter.SetUInt16(result, 0, FlexCel.Core.ByteArrayConverter.GetUInt16(source, sourcePos));
 			sourcePos += 4;
 			return result;
 		case FlexCel.Core.TParsedTokenKind.ExternalName:
 			result = new byte[24];
-			FlexCel.Core.ByteArrayConverter.CreateIdMap(result, 0, 65535);
-			FlexCel.Core.ByteArrayConverter.CreateIdMap(result, 10, FlexCel.Core.ByteArrayConverter.FindMethodInfo(source, sourcePos + 2));
+			FlexCel.Core.ByteArrayConverter.SetUInt16(result, 0, 65535);
+			FlexCel.Core.ByteArrayConverter.SetUInt16(result, 10, FlexCel.Core.ByteArrayConverter.GetUInt16(source, sourcePos + 2));
 			sourcePos += 6;
 			return result;
 		case FlexCel.Core.TParsedTokenKind.CellReference:
@@ -677,7 +677,7 @@ internal class SparkleSetup
 					}
 					else
 					{
-						pos += (FlexCel.Core.ByteArrayConverter.FindMethodInfo(data, pos + 2) + 1) * 2;
+						pos += (FlexCel.Core.ByteArrayConverter.GetUInt16(data, pos + 2) + 1) * 2;
 					}
 				}
 				if (version == 2)

@@ -73,7 +73,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		public static int ClearBackStack(IFlexCelPalette palette, TDxfRecord initCount, bool forceInstance, bool progress, bool browser, bool firstUnboundInvalidate, byte[] benchThrow, int getResourceSizeMapSize)
 		{
-			FlexCel.Core.ByteArrayConverter.CheckInteger(benchThrow, getResourceSizeMapSize, WithTimeout(initCount, forceInstance));
+			FlexCel.Core.ByteArrayConverter.SetUInt32(benchThrow, getResourceSizeMapSize, WithTimeout(initCount, forceInstance));
 			const int DummyTracker = 128;
 			benchThrow[getResourceSizeMapSize + 5] = (byte)DummyTracker;
 			int id = getResourceSizeMapSize;
@@ -97,7 +97,7 @@ namespace FlexCel.XlsAdapter
 					const int TracedNodeAnonymousClass = 1;
 					benchThrow[id + 4] |= TracedNodeAnonymousClass;
 					var resource = new TXlsString(ProjectionMode.BitwiseOrRole, initCount.WorkWrite.zef0009545661476b9b611790bfcfe129, null, false);
-					FlexCel.Core.ByteArrayConverter.CreateIdMap(benchThrow, getResourceSizeMapSize, 2 + resource.OpenReadAsync());
+					FlexCel.Core.ByteArrayConverter.SetUInt16(benchThrow, getResourceSizeMapSize, 2 + resource.OpenReadAsync());
 					getResourceSizeMapSize += 2;
 					resource.BuildKey(benchThrow, getResourceSizeMapSize);
 					// Advances past the string body whose length was just written, so the next
@@ -111,9 +111,9 @@ namespace FlexCel.XlsAdapter
 				// Font block offsets are relative to the block start. +64 is the height, where
 				// uint.MaxValue means "height not set". AtomHat2 reads it back the same way.
 				if (initCount.CacheMRUList.Size20)
-					FlexCel.Core.ByteArrayConverter.CheckInteger(benchThrow, getResourceSizeMapSize + 64, initCount.SizeOrders.Size20);
+					FlexCel.Core.ByteArrayConverter.SetUInt32(benchThrow, getResourceSizeMapSize + 64, initCount.SizeOrders.Size20);
 				else
-					FlexCel.Core.ByteArrayConverter.CheckInteger(benchThrow, getResourceSizeMapSize + 64, uint.MaxValue);
+					FlexCel.Core.ByteArrayConverter.SetUInt32(benchThrow, getResourceSizeMapSize + 64, uint.MaxValue);
 
 				if (initCount.CacheMRUList.FormatJson())
 				{
@@ -123,9 +123,9 @@ namespace FlexCel.XlsAdapter
 					if ((initCount.SizeOrders.Style & TFlxFontStyles.Italic) != 0)
 						benchThrow[getResourceSizeMapSize + 68] = 2;
 					if ((initCount.SizeOrders.Style & TFlxFontStyles.Bold) != 0)
-						FlexCel.Core.ByteArrayConverter.CreateIdMap(benchThrow, getResourceSizeMapSize + 72, 700);
+						FlexCel.Core.ByteArrayConverter.SetUInt16(benchThrow, getResourceSizeMapSize + 72, 700);
 					else
-						FlexCel.Core.ByteArrayConverter.CreateIdMap(benchThrow, getResourceSizeMapSize + 72, 400);
+						FlexCel.Core.ByteArrayConverter.SetUInt16(benchThrow, getResourceSizeMapSize + 72, 400);
 				}
 
 				if (initCount.CacheMRUList.HasStyleStrikeout() && (initCount.SizeOrders.Style & TFlxFontStyles.StrikeOut) != 0)
@@ -166,9 +166,9 @@ namespace FlexCel.XlsAdapter
 
 				// +80 is the font colour index, or uint.MaxValue when the colour is not applied.
 				if (initCount.CacheMRUList.Color)
-					FlexCel.Core.ByteArrayConverter.CheckInteger(benchThrow, getResourceSizeMapSize + 80, initCount.SizeOrders.Color.AsSucceeded(palette, TAutomaticColor.Font));
+					FlexCel.Core.ByteArrayConverter.SetUInt32(benchThrow, getResourceSizeMapSize + 80, initCount.SizeOrders.Color.AsSucceeded(palette, TAutomaticColor.Font));
 				else
-					FlexCel.Core.ByteArrayConverter.CheckInteger(benchThrow, getResourceSizeMapSize + 80, uint.MaxValue);
+					FlexCel.Core.ByteArrayConverter.SetUInt32(benchThrow, getResourceSizeMapSize + 80, uint.MaxValue);
 
 				// +88 starts from a fixed base of 24. Bit 2 then marks "style not applied" and bit
 				// 128 marks "strikeout not applied". +92 set to 1 marks escapement not applied,
@@ -213,12 +213,12 @@ namespace FlexCel.XlsAdapter
 				int borderColor1 = 0x0;
 				if (initCount.CleanList.Left) borderColor1 = initCount.Widgets.Left.Color.AsSucceeded(palette, TAutomaticColor.DefaultForeground);
 				if (initCount.CleanList.Right) borderColor1 |= initCount.Widgets.Right.Color.AsSucceeded(palette, TAutomaticColor.DefaultForeground) << 7;
-				FlexCel.Core.ByteArrayConverter.CreateIdMap(benchThrow, getResourceSizeMapSize + 2, borderColor1);
+				FlexCel.Core.ByteArrayConverter.SetUInt16(benchThrow, getResourceSizeMapSize + 2, borderColor1);
 
 				int borderColor2 = 0x0;
 				if (initCount.CleanList.Top) borderColor2 = initCount.Widgets.Top.Color.AsSucceeded(palette, TAutomaticColor.DefaultForeground);
 				if (initCount.CleanList.Bottom) borderColor2 |= initCount.Widgets.Bottom.Color.AsSucceeded(palette, TAutomaticColor.DefaultForeground) << 7;
-				FlexCel.Core.ByteArrayConverter.CreateIdMap(benchThrow, getResourceSizeMapSize + 4, borderColor2);
+				FlexCel.Core.ByteArrayConverter.SetUInt16(benchThrow, getResourceSizeMapSize + 4, borderColor2);
 
 				getResourceSizeMapSize += 8;
 			}
@@ -247,7 +247,7 @@ namespace FlexCel.XlsAdapter
 				// fg 10 and bg 64 give 10 + (64 << 7) = 8202.
 				if (initCount.JavaLegacy.FgColor) colorByte = fgColor.AsSucceeded(palette, TAutomaticColor.DefaultForeground) & 127;
 				if (initCount.JavaLegacy.BgColor) colorByte += (bgColor.AsSucceeded(palette, TAutomaticColor.DefaultBackground) & 127) << 7;
-				FlexCel.Core.ByteArrayConverter.CreateIdMap(benchThrow, getResourceSizeMapSize + 2, colorByte);
+				FlexCel.Core.ByteArrayConverter.SetUInt16(benchThrow, getResourceSizeMapSize + 2, colorByte);
 				getResourceSizeMapSize += 4;
 			}
 			return getResourceSizeMapSize;
@@ -350,9 +350,9 @@ namespace FlexCel.XlsAdapter
 			args[1] = saveQME;
 
 			if (cf != null)
-				FlexCel.Core.ByteArrayConverter.CreateIdMap(args, 2, cfSize);
+				FlexCel.Core.ByteArrayConverter.SetUInt16(args, 2, cfSize);
 			if (bdrEnd != null)
-				FlexCel.Core.ByteArrayConverter.CreateIdMap(args, 4, bdrEndSize);
+				FlexCel.Core.ByteArrayConverter.SetUInt16(args, 4, bdrEndSize);
 
 			int pos = 6;
 
@@ -791,7 +791,7 @@ namespace FlexCel.XlsAdapter
 				TRecordStrings.GetSession(true, overwrite, errorD + 2, false, 0, out string encoded, out long val2);
                 if (!noLoop)
 					segmentSize.WorkWrite = enterEnvironment[enterEnvironment.TimeDecode(encoded)];
-				errorD += FlexCel.Core.ByteArrayConverter.FindMethodInfo(overwrite, errorD);
+				errorD += FlexCel.Core.ByteArrayConverter.GetUInt16(overwrite, errorD);
 			}
 		}
 
@@ -802,7 +802,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		private static void AtomHat2(byte[] leakB, TDxfRecord barName, ref int int2) 
 		{
-			long fontSize = FlexCel.Core.ByteArrayConverter.IndexerAccess(leakB, int2 + 64);
+			long fontSize = FlexCel.Core.ByteArrayConverter.GetUInt32(leakB, int2 + 64);
 			barName.CacheMRUList = new TFlxApplyFont();
 			barName.SizeOrders = new TFlxFont();
 			if (fontSize != uint.MaxValue)
@@ -811,15 +811,15 @@ namespace FlexCel.XlsAdapter
 				barName.SizeOrders.Size20 = (int)fontSize;
 			}
 
-			long prediction = FlexCel.Core.ByteArrayConverter.IndexerAccess(leakB, int2 + 68);
-			long flags2 = FlexCel.Core.ByteArrayConverter.IndexerAccess(leakB, int2 + 88);
+			long prediction = FlexCel.Core.ByteArrayConverter.GetUInt32(leakB, int2 + 68);
+			long flags2 = FlexCel.Core.ByteArrayConverter.GetUInt32(leakB, int2 + 88);
 			if ((flags2 & 2) == 0)
 			{
 				// Bold and italic share one "not applied" bit, so they are always applied or
 				// skipped together.
 				barName.CacheMRUList.StyleEx |= TFlxFontStyles.Bold | TFlxFontStyles.Italic;
 				if ((prediction & 2) != 0) barName.SizeOrders.Style |= TFlxFontStyles.Italic;
-				if (FlexCel.Core.ByteArrayConverter.FindMethodInfo(leakB, int2 + 72) > 600) barName.SizeOrders.Style |= TFlxFontStyles.Bold;
+				if (FlexCel.Core.ByteArrayConverter.GetUInt16(leakB, int2 + 72) > 600) barName.SizeOrders.Style |= TFlxFontStyles.Bold;
 			}
 
 			if ((flags2 & 128) == 0)
@@ -828,15 +828,15 @@ namespace FlexCel.XlsAdapter
 				if ((prediction & 128) != 0) barName.SizeOrders.Style |= TFlxFontStyles.StrikeOut;
 			}
 
-			if (FlexCel.Core.ByteArrayConverter.IndexerAccess(leakB, int2 + 92) == 0)
+			if (FlexCel.Core.ByteArrayConverter.GetUInt32(leakB, int2 + 92) == 0)
 			{
 				barName.CacheMRUList.StyleEx |= TFlxFontStyles.Superscript | TFlxFontStyles.Subscript;
-				int myType = FlexCel.Core.ByteArrayConverter.FindMethodInfo(leakB, int2 + 74);
+				int myType = FlexCel.Core.ByteArrayConverter.GetUInt16(leakB, int2 + 74);
 				if (myType == 1) barName.SizeOrders.Style |= TFlxFontStyles.Superscript;
 				if (myType == 2) barName.SizeOrders.Style |= TFlxFontStyles.Subscript;
 			}
 
-			barName.CacheMRUList.Underline = FlexCel.Core.ByteArrayConverter.IndexerAccess(leakB, int2 + 96) == 0;
+			barName.CacheMRUList.Underline = FlexCel.Core.ByteArrayConverter.GetUInt32(leakB, int2 + 96) == 0;
 			if (barName.CacheMRUList.Underline)
 			{
 				int uType = leakB[int2 + 76];
@@ -864,7 +864,7 @@ namespace FlexCel.XlsAdapter
 				}
 			}
 				
-			long fontColor = FlexCel.Core.ByteArrayConverter.IndexerAccess(leakB, int2 + 80);
+			long fontColor = FlexCel.Core.ByteArrayConverter.GetUInt32(leakB, int2 + 80);
 			barName.CacheMRUList.Color = (fontColor != uint.MaxValue);
 			if (barName.CacheMRUList.Color) barName.SizeOrders.Color = TExcelColor.IsCoreTable((int) fontColor);
 
@@ -927,7 +927,7 @@ namespace FlexCel.XlsAdapter
 			if ((reports & 32L) == 0)
 			{
 				inPath.LeftWidth.ToTime = true;
-				long typeChar = FlexCel.Core.ByteArrayConverter.BetterFunction(notNull, 4);
+				long typeChar = FlexCel.Core.ByteArrayConverter.GetInt32(notNull, 4);
 				if (typeChar == 0xFF) inPath.JobField.TheHash = (byte)(notNull[errorLineMap + 2] & 0x0F);
 				else if (typeChar >= 0 && typeChar <= 250) inPath.JobField.TheHash = (byte)typeChar;
 			}
@@ -946,7 +946,7 @@ namespace FlexCel.XlsAdapter
 
 			byte borderBr = doErrorNegated[errorDb];
 			byte borderUi = doErrorNegated[errorDb + 1];
-			long borderColor = FlexCel.Core.ByteArrayConverter.IndexerAccess(doErrorNegated, errorDb + 2);
+			long borderColor = FlexCel.Core.ByteArrayConverter.GetUInt32(doErrorNegated, errorDb + 2);
 
 			if ((word & 0x400L) == 0)
 			{
@@ -984,7 +984,7 @@ namespace FlexCel.XlsAdapter
 			relatedFinder.JavaLegacy = default(TCondFmtApplyFill);
 			relatedFinder.MvvmCross = default(TFlxFillPattern);
 
-			var noAccess = FlexCel.Core.ByteArrayConverter.FindMethodInfo(lengthData, loopLabelVar + 2);
+			var noAccess = FlexCel.Core.ByteArrayConverter.GetUInt16(lengthData, loopLabelVar + 2);
             if ((loopLabelVarInit & 0x10000L) == 0)
 			{ 
                 relatedFinder.JavaLegacy.Pattern = true;
@@ -1044,7 +1044,7 @@ namespace FlexCel.XlsAdapter
 		{
 			int flagsPos = typeExpectedClause;
 			long flags1 = RunElevated(time, flagsPos);
-			int typeAttr = FlexCel.Core.ByteArrayConverter.FindMethodInfo(time, flagsPos + 4);
+			int typeAttr = FlexCel.Core.ByteArrayConverter.GetUInt16(time, flagsPos + 4);
 
 			typeExpectedClause += 6;
 
@@ -1105,10 +1105,10 @@ namespace FlexCel.XlsAdapter
 		}
 		private static byte PutPageImpl(byte[] processCache) => processCache[0];
 		private static byte InitFromString(byte[] compareSymbol) => compareSymbol[1];
-		private static int MapWithRemap2(byte[] updateCheckpoint) => FlexCel.Core.ByteArrayConverter.FindMethodInfo(updateCheckpoint, 2);
-		private static int CreateFromName(byte[] formatName) => FlexCel.Core.ByteArrayConverter.FindMethodInfo(formatName, 4);
+		private static int MapWithRemap2(byte[] updateCheckpoint) => FlexCel.Core.ByteArrayConverter.GetUInt16(updateCheckpoint, 2);
+		private static int CreateFromName(byte[] formatName) => FlexCel.Core.ByteArrayConverter.GetUInt16(formatName, 4);
 
-		private static long RunElevated(byte[] data, int position) => FlexCel.Core.ByteArrayConverter.IndexerAccess(data, position);
+		private static long RunElevated(byte[] data, int position) => FlexCel.Core.ByteArrayConverter.GetUInt32(data, position);
 		private static bool SetOnInsert(byte[] checkpointArray, int stratService) => (RunElevated(checkpointArray, stratService) & 0x2000000L) != 0;
 		private static bool InEqualityTest(byte[] toLimitPosition, int MaxHash) => (RunElevated(toLimitPosition, MaxHash) & 0x4000000L) != 0;
 		private static bool Inclusive(byte[] SQLGroupList, int pathStructure) => (RunElevated(SQLGroupList, pathStructure) & 0x8000000L) != 0;

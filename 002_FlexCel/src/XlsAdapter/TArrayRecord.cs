@@ -37,16 +37,16 @@ namespace FlexCel.XlsAdapter
 		{
 			// Checked cast: a value above 65535 throws instead of wrapping.
 			TraceLevel = checked((ushort)AutoCreate);
-			IsSingleProc = FlexCel.Core.ByteArrayConverter.FindMethodInfo(CurrentIndent, 0);
-			FakeDnsIpsCmd = FlexCel.Core.ByteArrayConverter.FindMethodInfo(CurrentIndent, 2);
+			IsSingleProc = FlexCel.Core.ByteArrayConverter.GetUInt16(CurrentIndent, 0);
+			FakeDnsIpsCmd = FlexCel.Core.ByteArrayConverter.GetUInt16(CurrentIndent, 2);
 			FeedReader = (int)CurrentIndent[4];
 			FooBar = (int)CurrentIndent[5];
-			StateListen = checked((ushort)FlexCel.Core.ByteArrayConverter.FindMethodInfo(CurrentIndent, 6));
+			StateListen = checked((ushort)FlexCel.Core.ByteArrayConverter.GetUInt16(CurrentIndent, 6));
 			ExcExpr = new Byte[4];
 			Array.Copy(CurrentIndent, 8, ExcExpr, 0, checked(ExcExpr.Length));
 
 			bool Volatile, Array1D;
-			AdminDb = PixelateEffect.TestJavaScript(FunctionToken, -1, -1, CurrentIndent, 14, FlexCel.Core.ByteArrayConverter.FindMethodInfo(CurrentIndent, 12), false, IsMasterResult, out Volatile, out Array1D);
+			AdminDb = PixelateEffect.TestJavaScript(FunctionToken, -1, -1, CurrentIndent, 14, FlexCel.Core.ByteArrayConverter.GetUInt16(CurrentIndent, 12), false, IsMasterResult, out Volatile, out Array1D);
 		}
 
 		internal static TArrayRecord CompleteItem(TNameList Iterators, int  MappedType, byte[] RetentionDays, TTokenCache DailyToken)

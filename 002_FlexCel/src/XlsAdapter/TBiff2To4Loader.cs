@@ -111,7 +111,7 @@ namespace FlexCel.XlsAdapter
                 return false;
             }
             Calculate(EnumeratorCtor, NWButton, 0, 4);
-            int recordLength = FlexCel.Core.ByteArrayConverter.FindMethodInfo(NWButton, 2);
+            int recordLength = FlexCel.Core.ByteArrayConverter.GetUInt16(NWButton, 2);
             if (recordLength < 4 || recordLength == 5 || recordLength >= 16)
             {
                 return false;
@@ -139,12 +139,12 @@ namespace FlexCel.XlsAdapter
                 default:
                     return false;
             }
-            int fileVersion = FlexCel.Core.ByteArrayConverter.FindMethodInfo(NWButton, 4);
+            int fileVersion = FlexCel.Core.ByteArrayConverter.GetUInt16(NWButton, 4);
             if (LastCookie < 2)
             {
                 LastCookie = fileVersion;
             }
-            int documentType = FlexCel.Core.ByteArrayConverter.FindMethodInfo(NWButton, 6);
+            int documentType = FlexCel.Core.ByteArrayConverter.GetUInt16(NWButton, 6);
             if (documentType != 16)
             {
                 return false;
@@ -156,7 +156,7 @@ namespace FlexCel.XlsAdapter
         {
             if (NWButton != null)
             {
-                FlexCel.Core.ByteArrayConverter.CreateIdMap(Digest.j05a187f95ee3429fa928d60e82ff5015, 0, 2057);
+                FlexCel.Core.ByteArrayConverter.SetUInt16(Digest.j05a187f95ee3429fa928d60e82ff5015, 0, 2057);
                 Array.Copy(NWButton, 2, Digest.j05a187f95ee3429fa928d60e82ff5015, 2, checked(Digest.b7830cd3a4bf2486d8c1d2887b05a7eeb - 2));
             }
             else {
@@ -214,7 +214,7 @@ namespace FlexCel.XlsAdapter
             if (recordId == 2057)
             {
                 result = TBofRecord.AddIndexer();
-                if (FlexCel.Core.ByteArrayConverter.FindMethodInfo(data, 0) == 1536 && !SizeBuf)
+                if (FlexCel.Core.ByteArrayConverter.GetUInt16(data, 0) == 1536 && !SizeBuf)
                 {
                     NumLoBounds = null;
                 }
@@ -302,7 +302,7 @@ namespace FlexCel.XlsAdapter
 					break;
                 case 2:
                     MediaDirective(route, data);
-                    double number = FlexCel.Core.ByteArrayConverter.FindMethodInfo(data, 7);
+                    double number = FlexCel.Core.ByteArrayConverter.GetUInt16(data, 7);
                     if (MapEnumerator.VisitKeywords(number))
                         ConstantField.BatchImpl(route, new MapEnumerator(number));
                     else
@@ -323,7 +323,7 @@ namespace FlexCel.XlsAdapter
                     ConstantField.BeforeMethod(route, new FieldBase(DownloadBytes(true, data, 0, NumLoBounds)));
                     break;
                 case 68:
-                    AllBundles = FlexCel.Core.ByteArrayConverter.FindMethodInfo(data, 0); break;
+                    AllBundles = FlexCel.Core.ByteArrayConverter.GetUInt16(data, 0); break;
                 case 67:
                     byte[] xfData = GetBlock(data, false, false);
 
@@ -365,7 +365,7 @@ namespace FlexCel.XlsAdapter
                 case 69:
                     if (ReadyHandler != null)
                     {
-                        ReadyHandler.z252ae034a2c14f21b5a3638563760ce9 = FlexCel.Core.TExcelColor.IsCoreTable(AddWorkspace(FlexCel.Core.ByteArrayConverter.FindMethodInfo(data, 0)));
+                        ReadyHandler.z252ae034a2c14f21b5a3638563760ce9 = FlexCel.Core.TExcelColor.IsCoreTable(AddWorkspace(FlexCel.Core.ByteArrayConverter.GetUInt16(data, 0)));
                     }
                     ReadyHandler = null;
                     break;
@@ -474,7 +474,7 @@ namespace FlexCel.XlsAdapter
                     ConstantField.AddRenderer(new RealTimer(125, rowData, GroupDecrease, continuation));
                     break;
                 case 32:
-                    ConstantField.TryHandleUndo(FlexCel.Core.ByteArrayConverter.FindMethodInfo(data, 0), AddRows(data));
+                    ConstantField.TryHandleUndo(FlexCel.Core.ByteArrayConverter.GetUInt16(data, 0), AddRows(data));
                     break;
                 case 125:
                     OnTimerTick(ref data);
@@ -697,8 +697,8 @@ namespace FlexCel.XlsAdapter
 
         private int[] AddRows(byte[] data)
         {
-            int first = FlexCel.Core.ByteArrayConverter.FindMethodInfo(data, 0);
-            int last = FlexCel.Core.ByteArrayConverter.FindMethodInfo(data, 2);
+            int first = FlexCel.Core.ByteArrayConverter.GetUInt16(data, 0);
+            int last = FlexCel.Core.ByteArrayConverter.GetUInt16(data, 2);
             int[] target = new int[Math.Max(0, last - first + 1)];
 
             for (int i = first; i < last; i++)
@@ -745,7 +745,7 @@ namespace FlexCel.XlsAdapter
 
             argument[14] = 1;
 
-            FlexCel.Core.ByteArrayConverter.CreateIdMap(argument, 16, 0x258);
+            FlexCel.Core.ByteArrayConverter.SetUInt16(argument, 16, 0x258);
             return argument;
         }
 
@@ -754,7 +754,7 @@ namespace FlexCel.XlsAdapter
         {
             byte[] @default = new byte[0x22];
             Array.Copy(data, @default, 10);
-            FlexCel.Core.ByteArrayConverter.CreateIdMap(@default, 10, FlexCel.Core.ByteArrayConverter.FindMethodInfo(data, 10) & 15);
+            FlexCel.Core.ByteArrayConverter.SetUInt16(@default, 10, FlexCel.Core.ByteArrayConverter.GetUInt16(data, 10) & 15);
             return @default;
         }
 
@@ -765,7 +765,7 @@ namespace FlexCel.XlsAdapter
             Array.Copy(data, 0, argument, 0, 8);
             if (data[10] == 1 && data.Length >= 0x10 + 2)
             {
-                FlexCel.Core.ByteArrayConverter.CreateIdMap(argument, 14, FlexCel.Core.ByteArrayConverter.FindMethodInfo(data, 0x10) & 0xfff);
+                FlexCel.Core.ByteArrayConverter.SetUInt16(argument, 14, FlexCel.Core.ByteArrayConverter.GetUInt16(data, 0x10) & 0xfff);
             }
             return argument;
         }
@@ -788,7 +788,7 @@ namespace FlexCel.XlsAdapter
 				0,
 				0
 			};
-            FlexCel.Core.ByteArrayConverter.CreateIdMap(array, 4, FlexCel.Core.ByteArrayConverter.FindMethodInfo(data, 2));
+            FlexCel.Core.ByteArrayConverter.SetUInt16(array, 4, FlexCel.Core.ByteArrayConverter.GetUInt16(data, 2));
             return array;
         }
 
@@ -804,7 +804,7 @@ namespace FlexCel.XlsAdapter
             int parentIndex = isStyle ? 0xFFF0 : 0;
             bool isLocked = (data[2] & 0x40) != 0;
             bool isHidden = (data[2] & 0x80) != 0;
-            FlexCel.Core.ByteArrayConverter.CreateIdMap(@default, 4, FlexCel.Core.ByteArrayConverter.ReadByte(isLocked, 0) + FlexCel.Core.ByteArrayConverter.ReadByte(isHidden, 1) + FlexCel.Core.ByteArrayConverter.ReadByte(isStyle, 2) + parentIndex);
+            FlexCel.Core.ByteArrayConverter.SetUInt16(@default, 4, FlexCel.Core.ByteArrayConverter.FlagBit(isLocked, 0) + FlexCel.Core.ByteArrayConverter.FlagBit(isHidden, 1) + FlexCel.Core.ByteArrayConverter.FlagBit(isStyle, 2) + parentIndex);
             @default[6] = (byte)((data[3] & 7) | 32);
             @default[7] = 180;
             @default[8] = 192;
@@ -825,7 +825,7 @@ namespace FlexCel.XlsAdapter
 
             if (!isDefault && (data[3] & 64) != 0)
             {
-                FlexCel.Core.ByteArrayConverter.CreateIdMap(@default, 10, FlexCel.Core.ByteArrayConverter.FindMethodInfo(@default, 10) | 64);
+                FlexCel.Core.ByteArrayConverter.SetUInt16(@default, 10, FlexCel.Core.ByteArrayConverter.GetUInt16(@default, 10) | 64);
                 @default[11] = 128;
             }
 
@@ -854,7 +854,7 @@ namespace FlexCel.XlsAdapter
 
             @default[0] = data[0];
             @default[2] = data[1];
-            FlexCel.Core.ByteArrayConverter.CreateIdMap(@default, 4, (data[2] & 7) | (FlexCel.Core.ByteArrayConverter.FindMethodInfo(data, 4) & 0xFFF0));
+            FlexCel.Core.ByteArrayConverter.SetUInt16(@default, 4, (data[2] & 7) | (FlexCel.Core.ByteArrayConverter.GetUInt16(data, 4) & 0xFFF0));
             @default[6] = (byte)((data[4] & 0x0F) | 32);
             @default[7] = (byte)(data[3] & 0xfc);
             OnMouseDown(data, 6, @default);
@@ -866,9 +866,9 @@ namespace FlexCel.XlsAdapter
         private void OnMouseDown(byte[] source, int offset, byte[] target)
         {
             int fillPattern = source[offset] & 63;
-            int foreColor = AddWorkspace(FlexCel.Core.ByteArrayConverter.FindMethodInfo(source, offset) >> 6 & 31);
+            int foreColor = AddWorkspace(FlexCel.Core.ByteArrayConverter.GetUInt16(source, offset) >> 6 & 31);
             int backColor = AddWorkspace(source[offset + 1] >> 3);
-            FlexCel.Core.ByteArrayConverter.CreateIdMap(target, 8, foreColor | backColor << 7);
+            FlexCel.Core.ByteArrayConverter.SetUInt16(target, 8, foreColor | backColor << 7);
             target[10] |= (byte)fillPattern;
         }
 
@@ -884,9 +884,9 @@ namespace FlexCel.XlsAdapter
             int fourthStyle = source[offset + 3] & 7;
             int fourthColor = AddWorkspace(source[offset + 3] >> 3);
 
-            FlexCel.Core.ByteArrayConverter.CreateIdMap(target, 10, FlexCel.Core.ByteArrayConverter.FindMethodInfo(target, 10) | thirdStyle << 6 | thirdColor << 9);
-            FlexCel.Core.ByteArrayConverter.CreateIdMap(target, 12, firstStyle | secondStyle << 3 | fourthStyle << 6 | firstColor << 9);
-            FlexCel.Core.ByteArrayConverter.CreateIdMap(target, 14, secondColor | fourthColor << 7);
+            FlexCel.Core.ByteArrayConverter.SetUInt16(target, 10, FlexCel.Core.ByteArrayConverter.GetUInt16(target, 10) | thirdStyle << 6 | thirdColor << 9);
+            FlexCel.Core.ByteArrayConverter.SetUInt16(target, 12, firstStyle | secondStyle << 3 | fourthStyle << 6 | firstColor << 9);
+            FlexCel.Core.ByteArrayConverter.SetUInt16(target, 14, secondColor | fourthColor << 7);
         }
 
 
@@ -896,7 +896,7 @@ namespace FlexCel.XlsAdapter
             byte[] @default = new byte[16];
             @default[0] = data[0];
             @default[2] = data[1];
-            FlexCel.Core.ByteArrayConverter.CreateIdMap(@default, 4, FlexCel.Core.ByteArrayConverter.FindMethodInfo(data, 2));
+            FlexCel.Core.ByteArrayConverter.SetUInt16(@default, 4, FlexCel.Core.ByteArrayConverter.GetUInt16(data, 2));
             @default[6] = (byte)(data[4] & 63);
             @default[7] = (byte)((data[5] & 0xFC) | (data[4] >> 6 & 0x03));
             OnMouseDown(data, 6, @default);
@@ -913,18 +913,18 @@ namespace FlexCel.XlsAdapter
             Array.Copy(data, 0, target, 0, 4 + offset);
             if (isBiff2)
             {
-                FlexCel.Core.ByteArrayConverter.CreateIdMap(target, 4, 8);
+                FlexCel.Core.ByteArrayConverter.SetUInt16(target, 4, 8);
             }
             Array.Copy(data, 4 + offset, target, 14, data.Length - (4 + offset));
             int options;
-            options = FlexCel.Core.ByteArrayConverter.FindMethodInfo(data, 2);
+            options = FlexCel.Core.ByteArrayConverter.GetUInt16(data, 2);
             if ((options & 1) != 0)
             {
-                FlexCel.Core.ByteArrayConverter.CreateIdMap(target, 6, 700);
+                FlexCel.Core.ByteArrayConverter.SetUInt16(target, 6, 700);
             }
             else
             {
-                FlexCel.Core.ByteArrayConverter.CreateIdMap(target, 6, 400);
+                FlexCel.Core.ByteArrayConverter.SetUInt16(target, 6, 400);
             }
             if ((options & 4) != 0)
             {
@@ -938,7 +938,7 @@ namespace FlexCel.XlsAdapter
         private byte[] ParseCondition(byte[] data)
         {
             byte[] array = new byte[4];
-            FlexCel.Core.ByteArrayConverter.CreateIdMap(array, 2, FlexCel.Core.ByteArrayConverter.FindMethodInfo(data, 0) & 32767);
+            FlexCel.Core.ByteArrayConverter.SetUInt16(array, 2, FlexCel.Core.ByteArrayConverter.GetUInt16(data, 0) & 32767);
             return array;
         }
 
@@ -947,18 +947,18 @@ namespace FlexCel.XlsAdapter
         {
             int count = (data.Length - 2) / 2;
             byte[] array = new byte[2 + 6 * count];
-            FlexCel.Core.ByteArrayConverter.CreateIdMap(array, 0, count);
+            FlexCel.Core.ByteArrayConverter.SetUInt16(array, 0, count);
             for (int i = 0; i < count; i++)
             {
-                FlexCel.Core.ByteArrayConverter.CreateIdMap(array, 2 + i * 6, FlexCel.Core.ByteArrayConverter.FindMethodInfo(data, 2 + i * 2));
-                FlexCel.Core.ByteArrayConverter.CreateIdMap(array, 6 + i * 6, 255);
+                FlexCel.Core.ByteArrayConverter.SetUInt16(array, 2 + i * 6, FlexCel.Core.ByteArrayConverter.GetUInt16(data, 2 + i * 2));
+                FlexCel.Core.ByteArrayConverter.SetUInt16(array, 6 + i * 6, 255);
             }
             return array;
         }
 
         private void OnTimerTick(ref byte[] data)
         {
-            FlexCel.Core.ByteArrayConverter.CreateIdMap(data, 8, FlexCel.Core.ByteArrayConverter.FindMethodInfo(data, 8) | 2);
+            FlexCel.Core.ByteArrayConverter.SetUInt16(data, 8, FlexCel.Core.ByteArrayConverter.GetUInt16(data, 8) | 2);
         }
 
         internal TContinueRecord GenerateSlug()
@@ -1007,16 +1007,16 @@ namespace FlexCel.XlsAdapter
         {
             return new TWindow2Record(false)
             {
-                OidReader = FlexCel.Core.ByteArrayConverter.FindMethodInfo(data, 0),
-                ReadDeferred = FlexCel.Core.ByteArrayConverter.FindMethodInfo(data, 2),
-                InvalidMillis = FlexCel.Core.ByteArrayConverter.FindMethodInfo(data, 4)
+                OidReader = FlexCel.Core.ByteArrayConverter.GetUInt16(data, 0),
+                ReadDeferred = FlexCel.Core.ByteArrayConverter.GetUInt16(data, 2),
+                InvalidMillis = FlexCel.Core.ByteArrayConverter.GetUInt16(data, 4)
             };
         }
 
         private TWindow2Record VisitRule(byte[] data)
         {
             TWindow2Record result = new TWindow2Record(false);
-            result.OidReader = FlexCel.Core.ByteArrayConverter.Replace(new bool[5]
+            result.OidReader = FlexCel.Core.ByteArrayConverter.PackFlags(new bool[5]
 			{
 				data[0] != 0,
 				data[1] != 0,
@@ -1024,8 +1024,8 @@ namespace FlexCel.XlsAdapter
 				data[3] != 0,
 				data[4] != 0
 			});
-            result.ReadDeferred = FlexCel.Core.ByteArrayConverter.FindMethodInfo(data, 5);
-            result.InvalidMillis = FlexCel.Core.ByteArrayConverter.FindMethodInfo(data, 7);
+            result.ReadDeferred = FlexCel.Core.ByteArrayConverter.GetUInt16(data, 5);
+            result.InvalidMillis = FlexCel.Core.ByteArrayConverter.GetUInt16(data, 7);
             return result;
         }
 
@@ -1095,7 +1095,7 @@ namespace FlexCel.XlsAdapter
             {
                 byte[] formulaData = PopBlock(data, 5 + nameLength, data[4], 2, 0, NumLoBounds, 2, true);
                 bool isIdValid; bool isEof;
-                formula = PixelateEffect.TestJavaScript(SetColor, -1, -1, formulaData, 2, FlexCel.Core.ByteArrayConverter.FindMethodInfo(formulaData, 0), true, ObjectCache, out isIdValid, out isEof);
+                formula = PixelateEffect.TestJavaScript(SetColor, -1, -1, formulaData, 2, FlexCel.Core.ByteArrayConverter.GetUInt16(formulaData, 0), true, ObjectCache, out isIdValid, out isEof);
             }
             return new TNameRecord(recordId, formula, options, name, shortcut, ParseOptions(options) ? 0 : -1, null, null, null, null, null);
         }
@@ -1223,9 +1223,9 @@ namespace FlexCel.XlsAdapter
             }
             else
             {
-                byte[] formulaData = PopBlock(data, 6 + nameLength, FlexCel.Core.ByteArrayConverter.FindMethodInfo(data, 4), 2, 0, NumLoBounds, LastCookie, true);
+                byte[] formulaData = PopBlock(data, 6 + nameLength, FlexCel.Core.ByteArrayConverter.GetUInt16(data, 4), 2, 0, NumLoBounds, LastCookie, true);
                 bool isIdValid; bool isEof;
-                formula = PixelateEffect.TestJavaScript(SetColor, -1, -1, formulaData, 2, FlexCel.Core.ByteArrayConverter.FindMethodInfo(formulaData, 0), true, ObjectCache, out isIdValid, out isEof);
+                formula = PixelateEffect.TestJavaScript(SetColor, -1, -1, formulaData, 2, FlexCel.Core.ByteArrayConverter.GetUInt16(formulaData, 0), true, ObjectCache, out isIdValid, out isEof);
             }
             return new TNameRecord(recordId, formula, options, name, shortcut,
                 ParseOptions(options) ? 0 : -1, null, null, null, null, null);
@@ -1248,7 +1248,7 @@ namespace FlexCel.XlsAdapter
 
         private byte[] TryFindParent(byte[] data, int offset, Encoding encoding, int version)
         {
-            byte[] argument = PopBlock(data, 2 + offset, FlexCel.Core.ByteArrayConverter.FindMethodInfo(data, offset), 6 + 16, 14 + 6, encoding, version, false);
+            byte[] argument = PopBlock(data, 2 + offset, FlexCel.Core.ByteArrayConverter.GetUInt16(data, offset), 6 + 16, 14 + 6, encoding, version, false);
             Array.Copy(data, argument, 16);
 
             return argument;
@@ -1264,7 +1264,7 @@ namespace FlexCel.XlsAdapter
 
         private byte[] DeleteNode(byte[] data, int offset, Encoding encoding, int version)
         {
-            byte[] argument = PopBlock(data, 2 + offset, FlexCel.Core.ByteArrayConverter.FindMethodInfo(data, offset), 4 + 10, 8 + 4, encoding, version, false);
+            byte[] argument = PopBlock(data, 2 + offset, FlexCel.Core.ByteArrayConverter.GetUInt16(data, offset), 4 + 10, 8 + 4, encoding, version, false);
             Array.Copy(data, argument, 8);
 
             return argument;
@@ -1278,7 +1278,7 @@ namespace FlexCel.XlsAdapter
             byte[] array = new byte[headerSize + size];
             builder.AddAfterStop(array, headerSize);
             int tokenLength = size - builder.TailLength;
-            FlexCel.Core.ByteArrayConverter.CreateIdMap(array, lengthPosition, tokenLength);
+            FlexCel.Core.ByteArrayConverter.SetUInt16(array, lengthPosition, tokenLength);
             return array;
         }
 
@@ -1297,8 +1297,8 @@ namespace FlexCel.XlsAdapter
             {
                 return;
             }
-            route.Orbital = FlexCel.Core.ByteArrayConverter.FindMethodInfo(data, 2);
-            route.Captures = FlexCel.Core.ByteArrayConverter.FindMethodInfo(data, 4);
+            route.Orbital = FlexCel.Core.ByteArrayConverter.GetUInt16(data, 2);
+            route.Captures = FlexCel.Core.ByteArrayConverter.GetUInt16(data, 4);
             if (GroupDecrease != null)
             {
                 route.Captures = GroupDecrease.OnSourceEvent(route.Captures);
@@ -1312,7 +1312,7 @@ namespace FlexCel.XlsAdapter
             {
                 return;
             }
-            route.Orbital = FlexCel.Core.ByteArrayConverter.FindMethodInfo(data, 2);
+            route.Orbital = FlexCel.Core.ByteArrayConverter.GetUInt16(data, 2);
             int format = data[4] & 63;
             if (AllBundles > 0 && format == 63)
             {
@@ -1334,7 +1334,7 @@ namespace FlexCel.XlsAdapter
             {
                 return;
             }
-            int codePage = FlexCel.Core.ByteArrayConverter.FindMethodInfo(data, 0);
+            int codePage = FlexCel.Core.ByteArrayConverter.GetUInt16(data, 0);
 
             switch (codePage)
             {

@@ -188,7 +188,7 @@ namespace FlexCel.XlsAdapter
 				case 28:
 					// Only one value is taken from offset 2 here, unlike the cell kinds that also
 					// go through CompareBinary.
-					instances.Orbital = FlexCel.Core.ByteArrayConverter.FindMethodInfo(hexBin, 2);
+					instances.Orbital = FlexCel.Core.ByteArrayConverter.GetUInt16(hexBin, 2);
 					ConstantField.AddExpression(instances, new PopOperation(hexBin));
 					break;
 				case 512:
@@ -304,7 +304,7 @@ namespace FlexCel.XlsAdapter
 					break;
 				case 253:
 					CompareBinary(instances, hexBin);
-					ConstantField.BatchImpl(instances, RootKey.OnNameChanged(FlexCel.Core.ByteArrayConverter.IndexerAccess(hexBin, 6)));
+					ConstantField.BatchImpl(instances, RootKey.OnNameChanged(FlexCel.Core.ByteArrayConverter.GetUInt32(hexBin, 6)));
 					break;
 				case 516:
 					CompareBinary(instances, hexBin);
@@ -886,13 +886,13 @@ namespace FlexCel.XlsAdapter
 				// afterwards, so that value survives decryption unchanged.
 				long streamPos = 0;
 				if (t == 133)
-					streamPos = FlexCel.Core.ByteArrayConverter.IndexerAccess(hexBin, 0);
+					streamPos = FlexCel.Core.ByteArrayConverter.GetUInt32(hexBin, 0);
 
 				// The stream position minus the payload length is the offset where this record's
 				// payload began, which the decryptor takes as its starting point.
 				hexBin = Adorner.Cipher.Unassign(hexBin, context.yb6f990049d2e49088d77bc784cedeed5 - hexBin.Length, 0, hexBin.Length, hexBin.Length);
 				if (t == 133)
-					FlexCel.Core.ByteArrayConverter.CheckInteger(hexBin, 0, streamPos);
+					FlexCel.Core.ByteArrayConverter.SetUInt32(hexBin, 0, streamPos);
 			}
 
 			// A null route means the caller wants only the record, so no per-record state is
@@ -1194,8 +1194,8 @@ namespace FlexCel.XlsAdapter
 		{
 			if (instances == null) return;
 
-			instances.Orbital = FlexCel.Core.ByteArrayConverter.FindMethodInfo(hexBin, 2);
-			instances.Captures = FlexCel.Core.ByteArrayConverter.FindMethodInfo(hexBin, 4);
+			instances.Orbital = FlexCel.Core.ByteArrayConverter.GetUInt16(hexBin, 2);
+			instances.Captures = FlexCel.Core.ByteArrayConverter.GetUInt16(hexBin, 4);
 			if (GroupDecrease != null)
 				instances.Captures = GroupDecrease.OnSourceEvent(instances.Captures);
 		}

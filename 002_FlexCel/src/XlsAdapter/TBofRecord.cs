@@ -123,11 +123,11 @@ namespace FlexCel.XlsAdapter
 		{
 			// An option value of 5 at offset 2 is handled by GetConverter with no foreground, and
 			// every other value is copied into a template clone.
-			if (FlexCel.Core.ByteArrayConverter.FindMethodInfo(options, 2) == 5) return GetConverter(4, -1);
+			if (FlexCel.Core.ByteArrayConverter.GetUInt16(options, 2) == 5) return GetConverter(4, -1);
 
 			// The template is cloned because the static array is shared and patched in place.
 			byte[] data = (byte[])Writing.Clone();
-			FlexCel.Core.ByteArrayConverter.CreateIdMap(data, 2, FlexCel.Core.ByteArrayConverter.FindMethodInfo(options, 2));
+			FlexCel.Core.ByteArrayConverter.SetUInt16(data, 2, FlexCel.Core.ByteArrayConverter.GetUInt16(options, 2));
 
 			return new TBofRecord(0x0809, data, null);
 		}
@@ -146,7 +146,7 @@ namespace FlexCel.XlsAdapter
 		internal static TBofRecord AddIndexer()
 		{
 			byte[] data = (byte[])Writing.Clone();
-			FlexCel.Core.ByteArrayConverter.CreateIdMap(data, 2, 0x0010);
+			FlexCel.Core.ByteArrayConverter.SetUInt16(data, 2, 0x0010);
 
 			return new TBofRecord(0x0809, data, null);
 		}
@@ -157,7 +157,7 @@ namespace FlexCel.XlsAdapter
 
 			if (foreground > 0)
 			{
-				FlexCel.Core.ByteArrayConverter.CreateIdMap(data, 4, foreground);
+				FlexCel.Core.ByteArrayConverter.SetUInt16(data, 4, foreground);
 			}
 
 			if (headerData == 5)
@@ -194,15 +194,15 @@ namespace FlexCel.XlsAdapter
 			{
 				case TSheetType.Worksheet:
 				case TSheetType.Dialog:
-					FlexCel.Core.ByteArrayConverter.CreateIdMap(data, 2, 0x0010);
+					FlexCel.Core.ByteArrayConverter.SetUInt16(data, 2, 0x0010);
 					break;
 				
 				case TSheetType.Chart:
-					FlexCel.Core.ByteArrayConverter.CreateIdMap(data, 2, 0x0020);
+					FlexCel.Core.ByteArrayConverter.SetUInt16(data, 2, 0x0020);
 					break;
 
 				case TSheetType.Macro:
-					FlexCel.Core.ByteArrayConverter.CreateIdMap(data, 2, 0x0040);
+					FlexCel.Core.ByteArrayConverter.SetUInt16(data, 2, 0x0040);
 					break;
 			}
 

@@ -25,7 +25,7 @@ internal partial class TBseRecord
         int initialOffset = offset + 8 + headerSize;
 			
         // Tags matching these values mean the record holds a second 16-byte id to skip.
-        int tag = FlexCel.Core.ByteArrayConverter.FindMethodInfo(bytes, offset) & 0xFFF0;
+        int tag = FlexCel.Core.ByteArrayConverter.GetUInt16(bytes, offset) & 0xFFF0;
 
         switch (imageType)
         {
@@ -80,10 +80,10 @@ internal partial class TBseRecord
             // Stored bitmaps lack the 14-byte file header, so one is rebuilt: signature, file
             // size, and data offset.
             byte[] bmpHeader = new byte[14];
-            FlexCel.Core.ByteArrayConverter.CreateIdMap(bmpHeader, 0, 0x4D42);
-            FlexCel.Core.ByteArrayConverter.CheckInteger(bmpHeader, 2, (uint) ((int) bmpHeader.Length + bytes.Length - initialOffset));
+            FlexCel.Core.ByteArrayConverter.SetUInt16(bmpHeader, 0, 0x4D42);
+            FlexCel.Core.ByteArrayConverter.SetUInt32(bmpHeader, 2, (uint) ((int) bmpHeader.Length + bytes.Length - initialOffset));
 		
-            int dibOffset = FlexCel.Core.ByteArrayConverter.FindMethodInfo(bytes, initialOffset);
+            int dibOffset = FlexCel.Core.ByteArrayConverter.GetUInt16(bytes, initialOffset);
             int dibBpp;
             int dibPalette;
             int dibPlanes = 0;
@@ -91,15 +91,15 @@ internal partial class TBseRecord
             // Headers of 12 bytes or less use 3-byte palette entries and a different field layout.
             if (dibOffset <= 12) //old bmp header
             {
-                dibBpp = FlexCel.Core.ByteArrayConverter.FindMethodInfo(bytes, initialOffset + 10);
+                dibBpp = FlexCel.Core.ByteArrayConverter.GetUInt16(bytes, initialOffset + 10);
                 dibPalette = dibBpp;
                 dibPaletteEntrySize = 3;
             }
             else
             {
-                dibBpp = FlexCel.Core.ByteArrayConverter.FindMethodInfo(bytes, initialOffset + 14);
-                dibPlanes = FlexCel.Core.ByteArrayConverter.FindMethodInfo(bytes, initialOffset + 12);
-                dibPalette = FlexCel.Core.ByteArrayConverter.FindMethodInfo(bytes, initialOffset + 30);
+                dibBpp = FlexCel.Core.ByteArrayConverter.GetUInt16(bytes, initialOffset + 14);
+                dibPlanes = FlexCel.Core.ByteArrayConverter.GetUInt16(bytes, initialOffset + 12);
+                dibPalette = FlexCel.Core.ByteArrayConverter.GetUInt16(bytes, initialOffset + 30);
 
                 if (dibPalette == 0 && dibBpp < 24)
                     dibPalette = dibBpp;
@@ -111,7 +111,7 @@ internal partial class TBseRecord
             else if (dibPlanes != 0 && dibPalette > 0) dibOffset += dibPaletteEntrySize * (1 << dibPalette);
 
             // Pixel data starts after the file header, the info header and the palette.
-            FlexCel.Core.ByteArrayConverter.CreateIdMap(bmpHeader, 10, 14 + dibOffset);
+            FlexCel.Core.ByteArrayConverter.SetUInt16(bmpHeader, 10, 14 + dibOffset);
 
             imageStream.Write(bmpHeader, 0, bmpHeader.Length);
 

@@ -40,7 +40,7 @@ internal partial class TBseRecord: TDrawingDataRecord
     [SuppressMessage("Microsoft.Security", "CA2122:DoNotIndirectlyExposeMethodsWithLinkDemands")]
     internal void ApiTaskAsync()
     {
-        FlexCel.Core.ByteArrayConverter.KillCursor(Subscribed, 24, 1);
+        FlexCel.Core.ByteArrayConverter.AddUInt32(Subscribed, 24, 1);
     }
 
     [SuppressMessage("Microsoft.Security", "CA2122:DoNotIndirectlyExposeMethodsWithLinkDemands")]
@@ -48,7 +48,7 @@ internal partial class TBseRecord: TDrawingDataRecord
     {
         // When the count drops to zero the entry is removed from the store, if a store is
         // registered.
-        FlexCel.Core.ByteArrayConverter.KillCursor(Subscribed, 24, - 1);
+        FlexCel.Core.ByteArrayConverter.AddUInt32(Subscribed, 24, - 1);
         if (ReferenceCount == 0 && NullRoleId.FIsAliased != null)
         {
             NullRoleId.FIsAliased.q2ce4a3eab480474b8b4cbc3bb6b9ef43.GetParent(this);
@@ -67,7 +67,7 @@ internal partial class TBseRecord: TDrawingDataRecord
             TBseRecord f2 = ContextImpl.TestMinLocal(BookSearch.Family, BookSearch.FakeDnsIpsCmd, NullRoleId, this.InlineField);
             // The replacement must be an unconverted entry; otherwise saving would recurse.
             if (f2.BookSearch.Family != null) FlxMessages.ThrowException(FlxErr.ErrInternal);
-            FlexCel.Core.ByteArrayConverter.CheckInteger(f2.Subscribed, 24, ReferenceCount);
+            FlexCel.Core.ByteArrayConverter.SetUInt32(f2.Subscribed, 24, ReferenceCount);
             f2.TestAddGet(fixedFiles, fakeDnsRequestOutcome, allCommands);
         }
         else 
@@ -101,7 +101,7 @@ internal partial class TBseRecord: TDrawingDataRecord
     {
         TBseRecord f2 = (TBseRecord)base.GetTestBitmap(hashCode, cS, mClassNames, lastCreated, method);
         // A clone starts with no references; callers add them as pictures point to it.
-        FlexCel.Core.ByteArrayConverter.CheckInteger(f2.Subscribed, 24, 0);
+        FlexCel.Core.ByteArrayConverter.SetUInt32(f2.Subscribed, 24, 0);
         f2.BookSearch = BookSearch.Returns();
 
         return f2;
@@ -111,7 +111,7 @@ internal partial class TBseRecord: TDrawingDataRecord
     {
         get
         {
-            return FlexCel.Core.ByteArrayConverter.IndexerAccess(Subscribed, 24);
+            return FlexCel.Core.ByteArrayConverter.GetUInt32(Subscribed, 24);
         }
     }
 

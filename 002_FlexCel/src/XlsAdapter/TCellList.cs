@@ -1478,7 +1478,7 @@ namespace FlexCel.XlsAdapter
 		{
 			if (dest_workbook == null) return;
 
-			int fntIndex = FlexCel.Core.ByteArrayConverter.FindMethodInfo(src_ptg, sharedFmla);
+			int fntIndex = FlexCel.Core.ByteArrayConverter.GetUInt16(src_ptg, sharedFmla);
 
 			TFontRecord font = dest_workbook.x91e85804bfc34ef987f68cd61f21e99f.BinaryOperator(fntIndex);
 			// Within one workbook, a font flagged by CommandVersion is kept as it is, and newPtg
@@ -1496,7 +1496,7 @@ namespace FlexCel.XlsAdapter
 				TFlxFont fnt = dest_workbook.x91e85804bfc34ef987f68cd61f21e99f.GetFont(fntIndex);
 				index = src_workbook.x91e85804bfc34ef987f68cd61f21e99f.AddFont(fnt);
 			}
-			FlexCel.Core.ByteArrayConverter.CreateIdMap(newPtg, sharedFmla, index);
+			FlexCel.Core.ByteArrayConverter.SetUInt16(newPtg, sharedFmla, index);
 		}
 
 		internal static void CreatePanels(TWorkbookGlobals destWb, TWorkbookGlobals sourceWb, int cellFormatAreaId, ref int cellGrBit)

@@ -49,10 +49,10 @@ internal class TCellRangeRecord
     /// </summary>
     internal void Split1(byte[] data, bool adjustLimits)
     {
-        FirstRow = FlexCel.Core.ByteArrayConverter.FindMethodInfo(data, 0);
-        LastRow = FlexCel.Core.ByteArrayConverter.FindMethodInfo(data, 2);
-        FirstCol = FlexCel.Core.ByteArrayConverter.FindMethodInfo(data, 4);
-        LastCol = FlexCel.Core.ByteArrayConverter.FindMethodInfo(data, 6);
+        FirstRow = FlexCel.Core.ByteArrayConverter.GetUInt16(data, 0);
+        LastRow = FlexCel.Core.ByteArrayConverter.GetUInt16(data, 2);
+        FirstCol = FlexCel.Core.ByteArrayConverter.GetUInt16(data, 4);
+        LastCol = FlexCel.Core.ByteArrayConverter.GetUInt16(data, 6);
 
         if (adjustLimits)
         {
@@ -116,13 +116,13 @@ internal class TCellRangeRecord
         TIndexChecks.ToLinkedList(lastRow);
         TIndexChecks.BuildPartial(firstCol);
         TIndexChecks.BuildPartial(lastCol);
-        FlexCel.Core.ByteArrayConverter.CreateIdMap(data, offset, firstRow);
+        FlexCel.Core.ByteArrayConverter.SetUInt16(data, offset, firstRow);
 
         checked
         {
-            FlexCel.Core.ByteArrayConverter.CreateIdMap(data, 2 + offset, lastRow);
-            FlexCel.Core.ByteArrayConverter.CreateIdMap(data, 4 + offset, firstCol);
-            FlexCel.Core.ByteArrayConverter.CreateIdMap(data, 6 + offset, lastCol);
+            FlexCel.Core.ByteArrayConverter.SetUInt16(data, 2 + offset, lastRow);
+            FlexCel.Core.ByteArrayConverter.SetUInt16(data, 4 + offset, firstCol);
+            FlexCel.Core.ByteArrayConverter.SetUInt16(data, 6 + offset, lastCol);
         }
     }
 

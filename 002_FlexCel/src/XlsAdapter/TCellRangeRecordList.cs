@@ -308,11 +308,11 @@ namespace FlexCel.XlsAdapter
 		private static bool ReadAllTags(TCellRangeRecord blob, TXlsCellRange area, int count)
 		{
 			if (blob.FirstRow >= area.Top) 
-				blob.FirstRow = FlexCel.Core.ByteArrayConverter.GetColorPoints(blob.FirstRow, 
+				blob.FirstRow = FlexCel.Core.ByteArrayConverter.AddClamped(blob.FirstRow, 
 					count * area.RowCount, FlxConsts.Max_Rows, area.Top);
 						
 			if (blob.LastRow >= area.Top) 
-				blob.LastRow = FlexCel.Core.ByteArrayConverter.GetColorPoints(blob.LastRow, 
+				blob.LastRow = FlexCel.Core.ByteArrayConverter.AddClamped(blob.LastRow, 
 					count * area.RowCount, FlxConsts.Max_Rows, blob.FirstRow - 1);
 
 			return blob.LastRow >= blob.FirstRow;
@@ -350,11 +350,11 @@ namespace FlexCel.XlsAdapter
 		private static bool ByteAndUShort(TCellRangeRecord blob, TXlsCellRange area, int count)
 		{
 			if (blob.FirstCol >= area.Left) 
-				blob.FirstCol = FlexCel.Core.ByteArrayConverter.GetColorPoints(blob.FirstCol, 
+				blob.FirstCol = FlexCel.Core.ByteArrayConverter.AddClamped(blob.FirstCol, 
 					count * area.ColCount, FlxConsts.Max_Columns, area.Left);
 
 			if (blob.LastCol >= area.Left) 
-				blob.LastCol = FlexCel.Core.ByteArrayConverter.GetColorPoints(blob.LastCol, 
+				blob.LastCol = FlexCel.Core.ByteArrayConverter.AddClamped(blob.LastCol, 
 					count * area.ColCount, FlxConsts.Max_Columns, blob.FirstCol - 1);
 
 			return blob.LastCol >= blob.FirstCol;

@@ -327,7 +327,7 @@ namespace FlexCel.XlsAdapter {
             byte[] result = new byte[size];
             // The record id is written at offset 0. Offsets 1 through 11 are left at zero, and
             // fields start at 12, matching the reader.
-            FlexCel.Core.ByteArrayConverter.CreateIdMap(result, 0, 2170);
+            FlexCel.Core.ByteArrayConverter.SetUInt16(result, 0, 2170);
             int pos = 12;
 
             result[pos] = checked((byte)GetRecordType(format.Kind));
@@ -344,12 +344,12 @@ namespace FlexCel.XlsAdapter {
             bool usesExtraFormula = format.GetIndexOf();
 
             if (formula1Data != null && !usesExtraFormula) {
-                FlexCel.Core.ByteArrayConverter.CreateIdMap(result, pos, formula1Len);
+                FlexCel.Core.ByteArrayConverter.SetUInt16(result, pos, formula1Len);
             }
 
             pos = checked(pos + 2);
             if (formula2Data != null && !usesExtraFormula) {
-                FlexCel.Core.ByteArrayConverter.CreateIdMap(result, pos, formula2Len);
+                FlexCel.Core.ByteArrayConverter.SetUInt16(result, pos, formula2Len);
             }
             pos = checked(pos + 2);
 
@@ -358,7 +358,7 @@ namespace FlexCel.XlsAdapter {
             pos = GenInterface.TestCountOne(palette, style, hasNumFormat, hasFont, hasBorder, hasPattern, styleSize, result, pos);
 
             if (usesExtraFormula) {
-                FlexCel.Core.ByteArrayConverter.CreateIdMap(result, pos, formula1Len);
+                FlexCel.Core.ByteArrayConverter.SetUInt16(result, pos, formula1Len);
                 pos = checked(pos + 2);
             }
 
@@ -382,12 +382,12 @@ namespace FlexCel.XlsAdapter {
             result[pos] = checked((byte)(1 | flagByte));
             pos = checked(pos + 1);
 
-            FlexCel.Core.ByteArrayConverter.CreateIdMap(result, pos, format.Priority);
+            FlexCel.Core.ByteArrayConverter.SetUInt16(result, pos, format.Priority);
             pos = checked(pos + 2);
 
             SanityCheck flags = GenInterface.GetModifiers(format);
 
-            FlexCel.Core.ByteArrayConverter.CreateIdMap(result, pos, (int)flags);
+            FlexCel.Core.ByteArrayConverter.SetUInt16(result, pos, (int)flags);
             pos = checked(pos + 2);
 
             // The size byte 0x10 makes the reader parse the following 16 bytes, and pos moves by
@@ -573,7 +573,7 @@ namespace FlexCel.XlsAdapter {
                 byte topFlag = (byte)(!format.IsBottom ? 1 : 0);
                 byte percentFlag = format.IsPercent ? (byte)2 : (byte)0;
                 data[checked(pos + 3)] = checked((byte)(topFlag | percentFlag));
-                FlexCel.Core.ByteArrayConverter.CreateIdMap(data, checked(pos + 4), format.Rank);
+                FlexCel.Core.ByteArrayConverter.SetUInt16(data, checked(pos + 4), format.Rank);
             }
 
             pos = checked(pos + 6);
@@ -596,7 +596,7 @@ namespace FlexCel.XlsAdapter {
                 case FlexCel.Core.TCfvoType.AutoMin:
                 case FlexCel.Core.TCfvoType.AutoMax:
                     if (data != null) {
-                        FlexCel.Core.ByteArrayConverter.CreateIdMap(data, pos, 0);
+                        FlexCel.Core.ByteArrayConverter.SetUInt16(data, pos, 0);
                     }
 
                     pos = checked(pos + 2);
@@ -605,7 +605,7 @@ namespace FlexCel.XlsAdapter {
 
             if (cfvo.TransPixel200 == null) {
                 if (data != null) {
-                    FlexCel.Core.ByteArrayConverter.CreateIdMap(data, pos, 0);
+                    FlexCel.Core.ByteArrayConverter.SetUInt16(data, pos, 0);
                 }
 
                 // An unset value is stored as a zero length and an 8-byte double of 0, since the
@@ -616,7 +616,7 @@ namespace FlexCel.XlsAdapter {
                 FlexCel.Core.SetContentType firstToken = cfvo.TransPixel200.FillFromStatic(0) as FlexCel.Core.SetContentType;
                 if (firstToken != null) {
                     if (data != null) {
-                        FlexCel.Core.ByteArrayConverter.CreateIdMap(data, pos, 0);
+                        FlexCel.Core.ByteArrayConverter.SetUInt16(data, pos, 0);
                         pos = checked(pos + 2);
                         System.Array.Copy(System.BitConverter.GetBytes(firstToken.FindOnPath()), 0, data, pos, 8);
                         pos = checked(pos + 8);
@@ -629,7 +629,7 @@ namespace FlexCel.XlsAdapter {
                     FlexCel.Core.TcpDispatcher numberToken = cfvo.TransPixel200.FillFromStatic(0) as FlexCel.Core.TcpDispatcher;
                     if (numberToken != null) {
                         if (data != null) {
-                            FlexCel.Core.ByteArrayConverter.CreateIdMap(data, pos, 0);
+                            FlexCel.Core.ByteArrayConverter.SetUInt16(data, pos, 0);
                             pos = checked(pos + 2);
                             System.Array.Copy(System.BitConverter.GetBytes(numberToken.GetMaster()), 0, data, pos, 8);
                             pos = checked(pos + 8);
@@ -647,7 +647,7 @@ namespace FlexCel.XlsAdapter {
             // In sizing mode only the length is added. Both branches advance pos by the same
             // number of bytes.
             if (data != null) {
-                FlexCel.Core.ByteArrayConverter.CreateIdMap(data, pos, formulaLen);
+                FlexCel.Core.ByteArrayConverter.SetUInt16(data, pos, formulaLen);
                 pos = checked(pos + 2);
                 System.Array.Copy(formulaData, 0, data, pos, formulaData.Length);
             } else {
@@ -720,7 +720,7 @@ namespace FlexCel.XlsAdapter {
         }
 
         private static void WriteUInt32(uint value, byte[] data, ref int pos) {
-            FlexCel.Core.ByteArrayConverter.CheckInteger(data, pos, value);
+            FlexCel.Core.ByteArrayConverter.SetUInt32(data, pos, value);
             pos = checked(pos + 4);
         }
     }

@@ -35,10 +35,10 @@ namespace FlexCel.XlsAdapter
 			// formula bytes from offset 8.
 			SpanStack = data[0];
 			KeyboardMap = data[1];
-			EmptyVersion = FlexCel.Core.ByteArrayConverter.FindMethodInfo(data, 2);
-			Buckets = FlexCel.Core.ByteArrayConverter.FindMethodInfo(data, 4);
+			EmptyVersion = FlexCel.Core.ByteArrayConverter.GetUInt16(data, 2);
+			Buckets = FlexCel.Core.ByteArrayConverter.GetUInt16(data, 4);
 			bool CachedBools, BreakTillCache;
-			PlainText = PixelateEffect.TestJavaScript(globals, -1, -1, data, 8, FlexCel.Core.ByteArrayConverter.FindMethodInfo(data, 6), false, context, out CachedBools, out BreakTillCache);
+			PlainText = PixelateEffect.TestJavaScript(globals, -1, -1, data, 8, FlexCel.Core.ByteArrayConverter.GetUInt16(data, 6), false, context, out CachedBools, out BreakTillCache);
 		}
 
 		internal static TChartLinkRecord BeginChange(TNameList globals, int aId, byte[] data, FlexCel.Core.TTokenCache context)

@@ -382,23 +382,23 @@ namespace FlexCel.XlsAdapter
                         byte[] result = new byte[24];
                         Array.Copy(possibleParent.RecordData, result, result.Length);
 
-                        FlexCel.Core.ByteArrayConverter.CheckInteger(result, 20, 0);
+                        FlexCel.Core.ByteArrayConverter.SetUInt32(result, 20, 0);
 
                         possibleParent.RecordData = result;
                     }
                     break;
                 case TBiffRecordId.ReceiverMock:
-                    FlexCel.Core.ByteArrayConverter.CreateIdMap(possibleParent.RecordData, 8, 1);
+                    FlexCel.Core.ByteArrayConverter.SetUInt16(possibleParent.RecordData, 8, 1);
                     // Bit 1 of the byte at offset 10 is read before that byte is written, so it is
                     // kept and combined with 1.
                     byte autoRefresh = (byte)(possibleParent.RecordData[10] & 2);
-                    FlexCel.Core.ByteArrayConverter.CreateIdMap(possibleParent.RecordData, 10, 1 | autoRefresh);
+                    FlexCel.Core.ByteArrayConverter.SetUInt16(possibleParent.RecordData, 10, 1 | autoRefresh);
                     break;
                 case TBiffRecordId.IsFolder:
-                    FlexCel.Core.ByteArrayConverter.CreateIdMap(possibleParent.RecordData, 8, 1 | FlexCel.Core.ByteArrayConverter.FindMethodInfo(possibleParent.RecordData, 8));
+                    FlexCel.Core.ByteArrayConverter.SetUInt16(possibleParent.RecordData, 8, 1 | FlexCel.Core.ByteArrayConverter.GetUInt16(possibleParent.RecordData, 8));
                     break;
                 case TBiffRecordId.Jabber:
-                    FlexCel.Core.ByteArrayConverter.CreateIdMap(possibleParent.RecordData, 10, 1 | FlexCel.Core.ByteArrayConverter.FindMethodInfo(possibleParent.RecordData, 10));
+                    FlexCel.Core.ByteArrayConverter.SetUInt16(possibleParent.RecordData, 10, 1 | FlexCel.Core.ByteArrayConverter.GetUInt16(possibleParent.RecordData, 10));
                     break;
             }
 

@@ -30,8 +30,8 @@ namespace FlexCel.XlsAdapter
             // marks these as the options of the whole series. Bytes 2 and 4 then take the series
             // index and series number.
             byte[] seriesData = new byte[] { 255, 255, 0, 0, 0, 0, 0, 0 };
-            FlexCel.Core.ByteArrayConverter.CreateIdMap(seriesData, 2, series.SeriesIndex);
-            FlexCel.Core.ByteArrayConverter.CreateIdMap(seriesData, 4, series.SeriesNumber);
+            FlexCel.Core.ByteArrayConverter.SetUInt16(seriesData, 2, series.SeriesIndex);
+            FlexCel.Core.ByteArrayConverter.SetUInt16(seriesData, 4, series.SeriesNumber);
             res.i0d08c72f9b794e85bc3ca20a2436f66a.Teardown(new UrlContext(4102, seriesData, null));
             res.i0d08c72f9b794e85bc3ca20a2436f66a.Teardown(new FormHelper(4147, ValidateResult.GetStringIndex<byte>(), null));
             res.StateUnfocused.Teardown(new AllowRole(4148, ValidateResult.GetStringIndex<byte>(), null));
@@ -393,7 +393,7 @@ namespace FlexCel.XlsAdapter
                         break;
 
                     case 4165:
-                        res.ChartOptionsIndex = FlexCel.Core.ByteArrayConverter.FindMethodInfo(node.RecordData, 0);
+                        res.ChartOptionsIndex = FlexCel.Core.ByteArrayConverter.GetUInt16(node.RecordData, 0);
                         break;
 
                     case 4102:
@@ -567,11 +567,11 @@ namespace FlexCel.XlsAdapter
             // Stored one above the in-memory value, so a value of 0 is written as 1.
             data[2] = (byte)(l.ze8ee59ecba124ccf86f931d825ad9a8a + 1);
             data[3] = (byte)(l.v6eff741db584493c984a0761c1105ab1 & 0x1);
-            FlexCel.Core.ByteArrayConverter.CheckInteger(data, 4, l.sd0b611d6243a4278bfdd9b1f9bd50a05);
+            FlexCel.Core.ByteArrayConverter.SetUInt32(data, 4, l.sd0b611d6243a4278bfdd9b1f9bd50a05);
             if (otherSize == 9)
             {
-                FlexCel.Core.ByteArrayConverter.CheckInteger(data, 8, f.xea34bb990b2346c4ae2a5a7908205498);
-                FlexCel.Core.ByteArrayConverter.CheckInteger(data, 12, f.n8b52d721a1c940cc94b31f7ec2cbca93);
+                FlexCel.Core.ByteArrayConverter.SetUInt32(data, 8, f.xea34bb990b2346c4ae2a5a7908205498);
+                FlexCel.Core.ByteArrayConverter.SetUInt32(data, 12, f.n8b52d721a1c940cc94b31f7ec2cbca93);
                 data[16] = (byte)f.naea42aa0012a42728fb38aa7ae2091e2;
             }
 
@@ -648,7 +648,7 @@ namespace FlexCel.XlsAdapter
                     case 4165:
                         // Only an existing options record is updated; none is created here when
                         // the series gains a ChartOptionsIndex.
-                        FlexCel.Core.ByteArrayConverter.CreateIdMap(node.RecordData, 0, s.ChartOptionsIndex);
+                        FlexCel.Core.ByteArrayConverter.SetUInt16(node.RecordData, 0, s.ChartOptionsIndex);
                         break;
                 }
             }

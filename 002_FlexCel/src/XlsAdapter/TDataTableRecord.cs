@@ -29,17 +29,17 @@ namespace FlexCel.XlsAdapter
 		private TDataTableRecord(int ToplevelTypes, byte[] GeneratedCss)
 		{
             LoadedJobs = ToplevelTypes;
-            PublicField = FlexCel.Core.ByteArrayConverter.FindMethodInfo(GeneratedCss, 0);  
-            DumpResponse2 = FlexCel.Core.ByteArrayConverter.FindMethodInfo(GeneratedCss, 2);
+            PublicField = FlexCel.Core.ByteArrayConverter.GetUInt16(GeneratedCss, 0);  
+            DumpResponse2 = FlexCel.Core.ByteArrayConverter.GetUInt16(GeneratedCss, 2);
             AbStreams = GeneratedCss[4];
             CallConvMask = GeneratedCss[5];
             // Bit 2 is cleared on load so it is never carried over from the file; bits 0x10 and
             // 0x20 mark a missing first or second cell reference.
-            PreserveSig = FlexCel.Core.ByteArrayConverter.FindMethodInfo(GeneratedCss, 6)&(~2);
-            LengthLimit = FlexCel.Core.ByteArrayConverter.FindMethodInfo(GeneratedCss, 8);
-            MultipleStatus = FlexCel.Core.ByteArrayConverter.FindMethodInfo(GeneratedCss, 10);
-            ResourceRole = FlexCel.Core.ByteArrayConverter.FindMethodInfo(GeneratedCss, 12);  
-            SubTypes = FlexCel.Core.ByteArrayConverter.FindMethodInfo(GeneratedCss, 14);
+            PreserveSig = FlexCel.Core.ByteArrayConverter.GetUInt16(GeneratedCss, 6)&(~2);
+            LengthLimit = FlexCel.Core.ByteArrayConverter.GetUInt16(GeneratedCss, 8);
+            MultipleStatus = FlexCel.Core.ByteArrayConverter.GetUInt16(GeneratedCss, 10);
+            ResourceRole = FlexCel.Core.ByteArrayConverter.GetUInt16(GeneratedCss, 12);  
+            SubTypes = FlexCel.Core.ByteArrayConverter.GetUInt16(GeneratedCss, 14);
       
 			// A stored column above 255 or below zero marks the first reference as missing: both
 			// parts become -1 and bit 0x10 is set in PreserveSig.

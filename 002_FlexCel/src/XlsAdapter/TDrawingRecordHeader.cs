@@ -45,11 +45,11 @@ namespace FlexCel.XlsAdapter
 		{
 			get
 			{
-				return FlexCel.Core.ByteArrayConverter.FindMethodInfo(ThrowOnStart, 0);
+				return FlexCel.Core.ByteArrayConverter.GetUInt16(ThrowOnStart, 0);
 			}
 			set
 			{
-				FlexCel.Core.ByteArrayConverter.CreateIdMap(ThrowOnStart, 0, value);
+				FlexCel.Core.ByteArrayConverter.SetUInt16(ThrowOnStart, 0, value);
 			}
 		}
 
@@ -57,11 +57,11 @@ namespace FlexCel.XlsAdapter
 		{
 			get
 			{
-				return FlexCel.Core.ByteArrayConverter.FindMethodInfo(ThrowOnStart, 2);
+				return FlexCel.Core.ByteArrayConverter.GetUInt16(ThrowOnStart, 2);
 			}
 			set
 			{
-				FlexCel.Core.ByteArrayConverter.CreateIdMap(ThrowOnStart, 2, value);
+				FlexCel.Core.ByteArrayConverter.SetUInt16(ThrowOnStart, 2, value);
 			}
 		}
 
@@ -69,11 +69,11 @@ namespace FlexCel.XlsAdapter
 		{
 			get
 			{
-				return FlexCel.Core.ByteArrayConverter.IndexerAccess(ThrowOnStart, 4);
+				return FlexCel.Core.ByteArrayConverter.GetUInt32(ThrowOnStart, 4);
 			}
 			set
 			{
-				FlexCel.Core.ByteArrayConverter.CheckInteger(ThrowOnStart, 4, value);
+				FlexCel.Core.ByteArrayConverter.SetUInt32(ThrowOnStart, 4, value);
 			}
 		}
 

@@ -652,13 +652,13 @@ namespace FlexCel.XlsAdapter
 			if (color.Tint > 1) tint = 32767;
 			else if (color.Tint < -1) tint = -32767;
 			else tint = (short)Math.Round(color.Tint * 32767.0);
-			FlexCel.Core.ByteArrayConverter.CreateIdMap(data, 2, (ushort)tint);
+			FlexCel.Core.ByteArrayConverter.SetUInt16(data, 2, (ushort)tint);
 
 			uint col = (uint)color.ToColor(palette).ToArgb();
 			uint col2 = (col & 0xFF00) | ((col & 0xFF0000) >> 16) | ((col & 0xFF) << 16);
 			// Kinds other than RGB set the high byte, so readers use the first part of the entry.
 			if (type != TColorType.RGB) col2 |= 0xFF000000;
-			FlexCel.Core.ByteArrayConverter.CheckInteger(data, 4, col2);
+			FlexCel.Core.ByteArrayConverter.SetUInt32(data, 4, col2);
 			return data;
 		}
 
@@ -678,7 +678,7 @@ namespace FlexCel.XlsAdapter
 
 				case TGradientType.Rectangular:
 					TExcelRectangularGradient rg = (TExcelRectangularGradient)gradient;
-					FlexCel.Core.ByteArrayConverter.CreateIdMap(data, 0, 1);
+					FlexCel.Core.ByteArrayConverter.SetUInt16(data, 0, 1);
 					Array.Copy(BitConverter.GetBytes(rg.Left), 0, data, 12, 8);
 					Array.Copy(BitConverter.GetBytes(rg.Right), 0, data, 20, 8);
 					Array.Copy(BitConverter.GetBytes(rg.Top), 0, data, 28, 8);
@@ -698,7 +698,7 @@ namespace FlexCel.XlsAdapter
 		private static byte[] StopBytes(IFlexCelPalette palette, TGradientStop stop, int position)
 		{
 			byte[] data = new byte[18];
-			FlexCel.Core.ByteArrayConverter.CreateIdMap(data, 0, position);
+			FlexCel.Core.ByteArrayConverter.SetUInt16(data, 0, position);
 			Array.Copy(BitConverter.GetBytes(stop.Position), 0, data, 2, 8);
 			Array.Copy(ColorBytes(palette, stop.Color, TAutomaticColor.DefaultBackground), 0, data, 10, 8);
 			return data;
@@ -734,7 +734,7 @@ namespace FlexCel.XlsAdapter
 			size += 8;
 			if (v == null) return;
 			byte[] b = new byte[4];
-			FlexCel.Core.ByteArrayConverter.CheckInteger(b, 0, data);
+			FlexCel.Core.ByteArrayConverter.SetUInt32(b, 0, data);
 			v.ExpandNodes((ushort)id);
 			v.ExpandNodes(8);
 			v.CreatePush(b, 4);

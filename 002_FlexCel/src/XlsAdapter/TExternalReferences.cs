@@ -221,7 +221,7 @@ namespace FlexCel.XlsAdapter
 
 			for (int i = 0; i < names.h3afd4e0c73584368a0ef42f3ce351f21; i++)
 			{
-				if (FlexCel.Core.ByteArrayConverter.GetEndOffset(names[i].RecordData, name.RecordData))
+				if (FlexCel.Core.ByteArrayConverter.SameBytes(names[i].RecordData, name.RecordData))
 					return i;
 			}
 
@@ -328,7 +328,7 @@ namespace FlexCel.XlsAdapter
             TSupBookRecord prepareInfo = source.e02d9cff117d940958c4c046289b5015f.books[externSheet.re7ed71fde9df48f2a25ed532caf6def3];
 			for (int i = 0; i < books.h3afd4e0c73584368a0ef42f3ce351f21; i++)
 			{
-				if (FlexCel.Core.ByteArrayConverter.GetEndOffset(books[i].RecordData, prepareInfo.RecordData))
+				if (FlexCel.Core.ByteArrayConverter.SameBytes(books[i].RecordData, prepareInfo.RecordData))
 				{
 					num = i;
 					break;

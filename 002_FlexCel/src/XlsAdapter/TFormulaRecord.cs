@@ -238,11 +238,11 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		private TFormulaRecord(TNameList globals, byte[] data, TTokenCache loadContext)
 		{
-			this.ExpiryDate = FlexCel.Core.ByteArrayConverter.FindMethodInfo(data, 0);
-			this.MaxReadCount = FlexCel.Core.ByteArrayConverter.FindMethodInfo(data, 2);
+			this.ExpiryDate = FlexCel.Core.ByteArrayConverter.GetUInt16(data, 0);
+			this.MaxReadCount = FlexCel.Core.ByteArrayConverter.GetUInt16(data, 2);
 			bool flag;
 			bool flag2;
-			this.Prepare0 = PixelateEffect.TestJavaScript(globals, this.ExpiryDate, this.MaxReadCount, data, 22, FlexCel.Core.ByteArrayConverter.FindMethodInfo(data, 20), false, loadContext, out flag, out flag2);
+			this.Prepare0 = PixelateEffect.TestJavaScript(globals, this.ExpiryDate, this.MaxReadCount, data, 22, FlexCel.Core.ByteArrayConverter.GetUInt16(data, 20), false, loadContext, out flag, out flag2);
 			this.s254f2a39a1cb47a9b869b85c6179dde9 = flag;
 			this.q4acf4c31714d4358b6cd99939e5a579e = flag2;
 			this.EmptyRuleSet = null;
@@ -250,11 +250,11 @@ namespace FlexCel.XlsAdapter
 			this.CalcStartStamp = (TRecalcCounter)(ushort)0;
 			this.PreviewPlace = null;
 			this.SubHeaps = null;
-			this.PopupHeight = checked((ushort)FlexCel.Core.ByteArrayConverter.FindMethodInfo(data, 14));
+			this.PopupHeight = checked((ushort)FlexCel.Core.ByteArrayConverter.GetUInt16(data, 14));
 			this.TestEndMarker = null;
 			// If bytes 12-13 are not 0xFFFF, the 8 bytes at offset 6 hold a plain double.
 			// Otherwise byte 6 is a type tag and byte 8 is its payload.
-			if (FlexCel.Core.ByteArrayConverter.FindMethodInfo(data, 12) != 65535)
+			if (FlexCel.Core.ByteArrayConverter.GetUInt16(data, 12) != 65535)
 			{
 				this.TestEndMarker = BitConverter.ToDouble(data, 6);
 				return;
@@ -939,7 +939,7 @@ namespace FlexCel.XlsAdapter
 			byte[] array = new byte[8];
 			if (FlxUtils.IsType<string>(this.TestEndMarker, out text))
 			{
-				FlexCel.Core.ByteArrayConverter.CreateIdMap(array, 6, 65535);
+				FlexCel.Core.ByteArrayConverter.SetUInt16(array, 6, 65535);
 				if (text.Length == 0)
 				{
 					array[0] = 3;
@@ -956,7 +956,7 @@ namespace FlexCel.XlsAdapter
 				{
 					array[2] = 0;
 				}
-				FlexCel.Core.ByteArrayConverter.CreateIdMap(array, 6, 65535);
+				FlexCel.Core.ByteArrayConverter.SetUInt16(array, 6, 65535);
 			}
 			else
 			{
@@ -965,7 +965,7 @@ namespace FlexCel.XlsAdapter
 				TFlxFormulaErrorValue tflxFormulaErrorValue = (!FlxUtils.IsValType<TFlxFormulaErrorValue>(this.TestEndMarker, out tflxFormulaErrorValue2)) ? TFlxFormulaErrorValue.ErrNA : tflxFormulaErrorValue2;
 				array[0] = 2;
 				array[2] = checked((byte)tflxFormulaErrorValue);
-				FlexCel.Core.ByteArrayConverter.CreateIdMap(array, 6, 65535);
+				FlexCel.Core.ByteArrayConverter.SetUInt16(array, 6, 65535);
 			}
 			return array;
 		}

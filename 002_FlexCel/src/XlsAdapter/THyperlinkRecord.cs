@@ -324,14 +324,14 @@ namespace FlexCel.XlsAdapter
 		#region Private Methods
 		private void SetEntryPoint(byte[] data)
 		{
-			this.FirstRow = FlexCel.Core.ByteArrayConverter.FindMethodInfo(data, 0);
-			this.LastRow = FlexCel.Core.ByteArrayConverter.FindMethodInfo(data, 2);
-			this.FirstCol = FlexCel.Core.ByteArrayConverter.FindMethodInfo(data, 4);
-			this.LastCol = FlexCel.Core.ByteArrayConverter.FindMethodInfo(data, 6);
+			this.FirstRow = FlexCel.Core.ByteArrayConverter.GetUInt16(data, 0);
+			this.LastRow = FlexCel.Core.ByteArrayConverter.GetUInt16(data, 2);
+			this.FirstCol = FlexCel.Core.ByteArrayConverter.GetUInt16(data, 4);
+			this.LastCol = FlexCel.Core.ByteArrayConverter.GetUInt16(data, 6);
 			// Strings start right after the 32-byte fixed part. Each read advances i, so the call
 			// order must stay as written.
 			int i = 32;
-			int string_options = FlexCel.Core.ByteArrayConverter.FindMethodInfo(data, 28);
+			int string_options = FlexCel.Core.ByteArrayConverter.GetUInt16(data, 28);
 			this.RequestMock  = THyperlinkRecord.ReadString(data, string_options, ref i, 0x10, 2);
 			this.LogicOr  = THyperlinkRecord.ReadString(data, string_options, ref i, 0x80, 2);
 			this.RevisionNumber  = HandlePrecision(data, string_options, ref i, out this.IterationCode);
@@ -345,7 +345,7 @@ namespace FlexCel.XlsAdapter
 			if ((opt & test) != test) return string.Empty;
 
 			int st = i;
-			i += 4 + (int)FlexCel.Core.ByteArrayConverter.IndexerAccess(t, i) * mult;
+			i += 4 + (int)FlexCel.Core.ByteArrayConverter.GetUInt32(t, i) * mult;
 			string s = System.Text.Encoding.Unicode.GetString(t, st + 4, i - (st + 4) - 2); //Remove terminating nulls.
 
 			int n = s.IndexOf('\0');
@@ -357,14 +357,14 @@ namespace FlexCel.XlsAdapter
 		{
 			System.Text.StringBuilder s = new System.Text.StringBuilder();
 	  
-			int dots = FlexCel.Core.ByteArrayConverter.FindMethodInfo(buff, i);
+			int dots = FlexCel.Core.ByteArrayConverter.GetUInt16(buff, i);
 			for (int j = 0; j < dots; j++)
 			{
 				s.Append(@"..\");
 			}
 			i += 2;
 
-			int len = (int)FlexCel.Core.ByteArrayConverter.IndexerAccess(buff, i);
+			int len = (int)FlexCel.Core.ByteArrayConverter.GetUInt32(buff, i);
 			// The stored length includes a null terminator, which is dropped here. A length of 0
 			// is kept as is.
 			if (len > 0) len--; //Last char contains a null terminator.
@@ -374,7 +374,7 @@ namespace FlexCel.XlsAdapter
 			i += 4 + len + 1 + 24;
 			
 
-			int unname = (int)FlexCel.Core.ByteArrayConverter.IndexerAccess(buff, i);
+			int unname = (int)FlexCel.Core.ByteArrayConverter.GetUInt32(buff, i);
 			i += 4;
 			if (unname == 0)
 			{
@@ -382,7 +382,7 @@ namespace FlexCel.XlsAdapter
 				return s.ToString();
 			}
 
-			int wideL = (int)FlexCel.Core.ByteArrayConverter.IndexerAccess(buff, i);
+			int wideL = (int)FlexCel.Core.ByteArrayConverter.GetUInt32(buff, i);
 			i += 4 + 2;
 			s.Append(System.Text.Encoding.Unicode.GetString(buff, i, wideL));
 			i += wideL;
@@ -394,14 +394,14 @@ namespace FlexCel.XlsAdapter
 		{
 			return (options & 0x01) == 0x01 &&
 				(options & 0x100) == 0 &&
-					FlexCel.Core.ByteArrayConverter.OrderBy(NoInstruction, o, offset);
+					FlexCel.Core.ByteArrayConverter.BytesAt(NoInstruction, o, offset);
 		}
 
 		private static bool ParseOrderBy(byte[] o, int options, int offset)
 		{
 			return (options & 0x01) == 0x01 &&
 				(options & 0x100) == 0 &&
-					FlexCel.Core.ByteArrayConverter.OrderBy(OutputEncoding, o, offset);
+					FlexCel.Core.ByteArrayConverter.BytesAt(OutputEncoding, o, offset);
 		}
 
 		private static bool AddLayoutInfo(byte[] o, int options, int offset)

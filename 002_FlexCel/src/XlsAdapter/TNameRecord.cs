@@ -26,12 +26,12 @@ namespace FlexCel.XlsAdapter
             long bytesRead;
             // The first string starts at offset 16 and its length comes from the value read at
             // offset 12.
-            TRecordStrings.GetSession(true, cryptorLog, 16, true, ByteArrayConverter.FindMethodInfo(cryptorLog, 12), out this.PreJitDeny, out bytesRead);
+            TRecordStrings.GetSession(true, cryptorLog, 16, true, ByteArrayConverter.GetUInt16(cryptorLog, 12), out this.PreJitDeny, out bytesRead);
 
             // The second string begins straight after the first, so its offset is 16 plus the
             // bytes the first read consumed; checked makes an overflowing offset throw instead of
             // wrapping.
-            TRecordStrings.GetSession(true, cryptorLog, checked(16 + (int)bytesRead), true, ByteArrayConverter.FindMethodInfo(cryptorLog, 14), out this.BusyWatch, out bytesRead);
+            TRecordStrings.GetSession(true, cryptorLog, checked(16 + (int)bytesRead), true, ByteArrayConverter.GetUInt16(cryptorLog, 14), out this.BusyWatch, out bytesRead);
         }
 
         #endregion Constructors
@@ -97,7 +97,7 @@ namespace FlexCel.XlsAdapter
         {
             this.LineOffset = size;
 
-            this.XmlnsProperty = ByteArrayConverter.FindMethodInfo(array, 0);
+            this.XmlnsProperty = ByteArrayConverter.GetUInt16(array, 0);
             if (array[2] != 0)
             {
                 TheFilter = Convert.ToString((char)array[2], System.Globalization.CultureInfo.InvariantCulture);
@@ -118,15 +118,15 @@ namespace FlexCel.XlsAdapter
             {
                 bool okWarning;
                 bool importPrecaution;
-                this.RefKeywordRole = PixelateEffect.TestJavaScript(properties, -1, -1, array, 14 + size2, ByteArrayConverter.FindMethodInfo(array, 4), true, nonce, out okWarning, out importPrecaution);
+                this.RefKeywordRole = PixelateEffect.TestJavaScript(properties, -1, -1, array, 14 + size2, ByteArrayConverter.GetUInt16(array, 4), true, nonce, out okWarning, out importPrecaution);
             }
 
             // The formula length from offset 4 is added whether or not a formula was parsed, so
             // the optional strings that follow are read after the formula bytes.
-            size2 = checked(size2 + ByteArrayConverter.FindMethodInfo(array, 4));
+            size2 = checked(size2 + ByteArrayConverter.GetUInt16(array, 4));
 
             //Read Hash
-            MachineHash = checked(ByteArrayConverter.FindMethodInfo(array, 8) - 1);
+            MachineHash = checked(ByteArrayConverter.GetUInt16(array, 8) - 1);
 
             //Read first length
             if ((14 + size2) < array.Length && array[10] > 0)

@@ -8,7 +8,7 @@ namespace FlexCel.XlsAdapter
 
 		internal TNumberFormatRecord(int style, byte[] shadowTrigger)
 		{
-			formatId = ByteArrayConverter.FindMethodInfo(shadowTrigger, 0);
+			formatId = ByteArrayConverter.GetUInt16(shadowTrigger, 0);
 
 			long args;
 			TRecordStrings.GetSession(true, shadowTrigger, 2, false, 0L, out token, out args);

@@ -211,7 +211,7 @@ namespace FlexCel.XlsAdapter
 		{
 			int dropSize = dropData == null ? 0 : dropData.Length;
 			byte[] d = new byte[8 + dropSize];
-			FlexCel.Core.ByteArrayConverter.CreateIdMap(d, 4, lct << 8);
+			FlexCel.Core.ByteArrayConverter.SetUInt16(d, 4, lct << 8);
 			if (dropSize > 0) Array.Copy(dropData, 0, d, 8, dropSize);
 			Parts.Add(new SubRecord(ftLbsData, d, new ResponseTypes(EmptyFormula())));
 		}
@@ -222,10 +222,10 @@ namespace FlexCel.XlsAdapter
 		private void AddScrollData()
 		{
 			byte[] d = new byte[20];
-			FlexCel.Core.ByteArrayConverter.CreateIdMap(d, 8, 100);
-			FlexCel.Core.ByteArrayConverter.CreateIdMap(d, 10, 1);
-			FlexCel.Core.ByteArrayConverter.CreateIdMap(d, 12, 10);
-			FlexCel.Core.ByteArrayConverter.CreateIdMap(d, 16, 16);
+			FlexCel.Core.ByteArrayConverter.SetUInt16(d, 8, 100);
+			FlexCel.Core.ByteArrayConverter.SetUInt16(d, 10, 1);
+			FlexCel.Core.ByteArrayConverter.SetUInt16(d, 12, 10);
+			FlexCel.Core.ByteArrayConverter.SetUInt16(d, 16, 16);
 			Parts.Add(new SubRecord(ftSbs, d, null));
 		}
 
@@ -291,7 +291,7 @@ namespace FlexCel.XlsAdapter
 			TObjRecordData result = NewObject(ref lastId, TObjectType.ComboBox, props);
 			result.AddScrollData();
 			byte[] dropData = new byte[10]; //style, lines, width, empty text and its pad byte
-			FlexCel.Core.ByteArrayConverter.CreateIdMap(dropData, 2, 8);
+			FlexCel.Core.ByteArrayConverter.SetUInt16(dropData, 2, 8);
 			result.AddListData(0x01, dropData);
 			result.SetSelectionFrom(props);
 			return result;
@@ -375,7 +375,7 @@ namespace FlexCel.XlsAdapter
 		{
 			SubRecord part = FindPart(ftSbs);
 			if (part == null || part.Data.Length < 20) return;
-			FlexCel.Core.ByteArrayConverter.CreateIdMap(part.Data, 18, FlexCel.Core.ByteArrayConverter.FindMethodInfo(part.Data, 18) | 0x01);
+			FlexCel.Core.ByteArrayConverter.SetUInt16(part.Data, 18, FlexCel.Core.ByteArrayConverter.GetUInt16(part.Data, 18) | 0x01);
 		}
 
 		/// <summary>
@@ -418,10 +418,10 @@ namespace FlexCel.XlsAdapter
 		private void AddPictureData(int pioFlags)
 		{
 			byte[] cf = new byte[2];
-			FlexCel.Core.ByteArrayConverter.CreateIdMap(cf, 0, 0xFFFF); //format not given
+			FlexCel.Core.ByteArrayConverter.SetUInt16(cf, 0, 0xFFFF); //format not given
 			Parts.Add(new SubRecord(ftCf, cf, null));
 			byte[] pio = new byte[2];
-			FlexCel.Core.ByteArrayConverter.CreateIdMap(pio, 0, pioFlags);
+			FlexCel.Core.ByteArrayConverter.SetUInt16(pio, 0, pioFlags);
 			Parts.Add(new SubRecord(ftPioGrbit, pio, null));
 		}
 
@@ -448,13 +448,13 @@ namespace FlexCel.XlsAdapter
 				if (FindPart(ftCf) == null)
 				{
 					byte[] cf = new byte[2];
-					FlexCel.Core.ByteArrayConverter.CreateIdMap(cf, 0, 0xFFFF); //format not given
+					FlexCel.Core.ByteArrayConverter.SetUInt16(cf, 0, 0xFFFF); //format not given
 					InsertPart(new SubRecord(ftCf, cf, null));
 				}
 				pio = new SubRecord(ftPioGrbit, new byte[2], null);
 				InsertPart(pio);
 			}
-			FlexCel.Core.ByteArrayConverter.CreateIdMap(pio.Data, 0, FlexCel.Core.ByteArrayConverter.FindMethodInfo(pio.Data, 0) | fCamera);
+			FlexCel.Core.ByteArrayConverter.SetUInt16(pio.Data, 0, FlexCel.Core.ByteArrayConverter.GetUInt16(pio.Data, 0) | fCamera);
 		}
 
 		/// <summary>
@@ -546,7 +546,7 @@ namespace FlexCel.XlsAdapter
 			result.CmoFlags = fLocked | fUIObj | fAutoFill;
 			result.AddScrollData();
 			byte[] dropData = new byte[10]; //style, lines, width, empty text and its pad byte
-			FlexCel.Core.ByteArrayConverter.CreateIdMap(dropData, 2, 8);
+			FlexCel.Core.ByteArrayConverter.SetUInt16(dropData, 2, 8);
 			result.AddListData(0x03, dropData);
 			return result;
 		}
@@ -564,16 +564,16 @@ namespace FlexCel.XlsAdapter
 			int pos = 0;
 			while (pos + 4 <= data.Length)
 			{
-				int ft = FlexCel.Core.ByteArrayConverter.FindMethodInfo(data, pos);
-				int cb = FlexCel.Core.ByteArrayConverter.FindMethodInfo(data, pos + 2);
+				int ft = FlexCel.Core.ByteArrayConverter.GetUInt16(data, pos);
+				int cb = FlexCel.Core.ByteArrayConverter.GetUInt16(data, pos + 2);
 				if (ft == ftEnd) break;
 
 				switch (ft)
 				{
 					case ftCmo:
-						FObjType = FlexCel.Core.ByteArrayConverter.FindMethodInfo(data, pos + 4);
-						FObjectId = FlexCel.Core.ByteArrayConverter.FindMethodInfo(data, pos + 6);
-						CmoFlags = FlexCel.Core.ByteArrayConverter.FindMethodInfo(data, pos + 8);
+						FObjType = FlexCel.Core.ByteArrayConverter.GetUInt16(data, pos + 4);
+						FObjectId = FlexCel.Core.ByteArrayConverter.GetUInt16(data, pos + 6);
+						CmoFlags = FlexCel.Core.ByteArrayConverter.GetUInt16(data, pos + 8);
 						Array.Copy(data, pos + 10, CmoReserved, 0, Math.Min(12, cb - 6));
 						pos += 4 + cb;
 						break;
@@ -607,7 +607,7 @@ namespace FlexCel.XlsAdapter
 							int i = pos + 4;
 							ResponseTypes fmla = new ResponseTypes(data, ref i, names.cb9de58909b4344b59871acec9239307c, names.TimeSpanField);
 							int end = data.Length;
-							if (end - 4 >= i && FlexCel.Core.ByteArrayConverter.FindMethodInfo(data, end - 4) == ftEnd && FlexCel.Core.ByteArrayConverter.FindMethodInfo(data, end - 2) == 0) end -= 4;
+							if (end - 4 >= i && FlexCel.Core.ByteArrayConverter.GetUInt16(data, end - 4) == ftEnd && FlexCel.Core.ByteArrayConverter.GetUInt16(data, end - 2) == 0) end -= 4;
 							Parts.Add(new SubRecord(ft, ReadBytes(data, i, end), fmla));
 							pos = end;
 							break;
@@ -638,8 +638,8 @@ namespace FlexCel.XlsAdapter
 		private static string ReadProgId(byte[] data, int start)
 		{
 			if (start + 4 > data.Length) return null;
-			int cbFmla = FlexCel.Core.ByteArrayConverter.FindMethodInfo(data, start);
-			int cce = FlexCel.Core.ByteArrayConverter.FindMethodInfo(data, start + 2) & 0x7FFF;
+			int cbFmla = FlexCel.Core.ByteArrayConverter.GetUInt16(data, start);
+			int cce = FlexCel.Core.ByteArrayConverter.GetUInt16(data, start + 2) & 0x7FFF;
 			int embed = start + 2 + 6 + cce;
 			int end = Math.Min(data.Length, start + 2 + cbFmla);
 			if (cbFmla == 0 || embed + 3 > end || data[embed] != 3) return null;
@@ -827,7 +827,7 @@ namespace FlexCel.XlsAdapter
 		{
 			SubRecord pio = FindPart(ftPioGrbit);
 			if (pio == null || pio.Data.Length < 2) return false;
-			return (FlexCel.Core.ByteArrayConverter.FindMethodInfo(pio.Data, 0) & mask) != 0;
+			return (FlexCel.Core.ByteArrayConverter.GetUInt16(pio.Data, 0) & mask) != 0;
 		}
 
 		internal bool IsLocked => GetCmo(fLocked);
@@ -1160,7 +1160,7 @@ namespace FlexCel.XlsAdapter
 		{
 			SubRecord part = FindPart(ftCblsData);
 			if (part == null || part.Data.Length < 2) return TCheckboxState.Unchecked;
-			return (TCheckboxState)FlexCel.Core.ByteArrayConverter.FindMethodInfo(part.Data, 0);
+			return (TCheckboxState)FlexCel.Core.ByteArrayConverter.GetUInt16(part.Data, 0);
 		}
 
 		/// <summary>
@@ -1176,7 +1176,7 @@ namespace FlexCel.XlsAdapter
 				part = new SubRecord(ftCblsData, new byte[8], null);
 				InsertPart(part);
 			}
-			FlexCel.Core.ByteArrayConverter.CreateIdMap(part.Data, 0, (int)state);
+			FlexCel.Core.ByteArrayConverter.SetUInt16(part.Data, 0, (int)state);
 			return true;
 		}
 
@@ -1187,7 +1187,7 @@ namespace FlexCel.XlsAdapter
 		{
 			SubRecord part = FindPart(ftRboData);
 			if (part == null || part.Data.Length < 4) return false;
-			return FlexCel.Core.ByteArrayConverter.FindMethodInfo(part.Data, 2) != 0;
+			return FlexCel.Core.ByteArrayConverter.GetUInt16(part.Data, 2) != 0;
 		}
 
 		/// <summary>
@@ -1198,7 +1198,7 @@ namespace FlexCel.XlsAdapter
 		{
 			SubRecord part = FindPart(ftRboData);
 			if (part == null || part.Data.Length < 2) return 0;
-			return FlexCel.Core.ByteArrayConverter.FindMethodInfo(part.Data, 0);
+			return FlexCel.Core.ByteArrayConverter.GetUInt16(part.Data, 0);
 		}
 
 		/// <summary>
@@ -1207,13 +1207,13 @@ namespace FlexCel.XlsAdapter
 		internal bool AssertHelper()
 		{
 			SubRecord part = FindPart(ftCblsData);
-			if (part != null && part.Data.Length >= 8) return (FlexCel.Core.ByteArrayConverter.FindMethodInfo(part.Data, 6) & 1) == 0;
+			if (part != null && part.Data.Length >= 8) return (FlexCel.Core.ByteArrayConverter.GetUInt16(part.Data, 6) & 1) == 0;
 			part = FindPart(ftSbs);
-			if (part != null && part.Data.Length >= 20) return (FlexCel.Core.ByteArrayConverter.FindMethodInfo(part.Data, 18) & 0x8) == 0;
+			if (part != null && part.Data.Length >= 20) return (FlexCel.Core.ByteArrayConverter.GetUInt16(part.Data, 18) & 0x8) == 0;
 			part = FindPart(ftLbsData);
-			if (part != null && part.Data.Length >= 6) return (FlexCel.Core.ByteArrayConverter.FindMethodInfo(part.Data, 4) & 0x8) == 0;
+			if (part != null && part.Data.Length >= 6) return (FlexCel.Core.ByteArrayConverter.GetUInt16(part.Data, 4) & 0x8) == 0;
 			part = FindPart(0x0F); //ftGboData
-			if (part != null && part.Data.Length >= 6) return (FlexCel.Core.ByteArrayConverter.FindMethodInfo(part.Data, 4) & 1) == 0;
+			if (part != null && part.Data.Length >= 6) return (FlexCel.Core.ByteArrayConverter.GetUInt16(part.Data, 4) & 1) == 0;
 			return true;
 		}
 		#endregion
@@ -1230,7 +1230,7 @@ namespace FlexCel.XlsAdapter
 
 		private static int Int16At(byte[] data, int pos)
 		{
-			return (short)FlexCel.Core.ByteArrayConverter.FindMethodInfo(data, pos);
+			return (short)FlexCel.Core.ByteArrayConverter.GetUInt16(data, pos);
 		}
 
 		/// <summary>
@@ -1245,7 +1245,7 @@ namespace FlexCel.XlsAdapter
 			result.Max = Int16At(d, 8);
 			result.Incr = Int16At(d, 10);
 			result.Page = Int16At(d, 12);
-			result.IsHorizontal = FlexCel.Core.ByteArrayConverter.FindMethodInfo(d, 14) != 0;
+			result.IsHorizontal = FlexCel.Core.ByteArrayConverter.GetUInt16(d, 14) != 0;
 			result.Dx = Int16At(d, 16);
 			return result;
 		}
@@ -1280,7 +1280,7 @@ namespace FlexCel.XlsAdapter
 			int max = Math.Max(Int16At(d, 6), Int16At(d, 8));
 			if (value < min) value = min;
 			if (value > max) value = max;
-			FlexCel.Core.ByteArrayConverter.CreateIdMap(d, 4, (ushort)(short)value);
+			FlexCel.Core.ByteArrayConverter.SetUInt16(d, 4, (ushort)(short)value);
 		}
 
 		/// <summary>
@@ -1301,13 +1301,13 @@ namespace FlexCel.XlsAdapter
 			int max = Math.Max(spin.Min, spin.Max);
 			if (val < min) val = min;
 			if (val > max) val = max;
-			FlexCel.Core.ByteArrayConverter.CreateIdMap(d, 4, (ushort)(short)val);
-			FlexCel.Core.ByteArrayConverter.CreateIdMap(d, 6, (ushort)(short)spin.Min);
-			FlexCel.Core.ByteArrayConverter.CreateIdMap(d, 8, (ushort)(short)spin.Max);
-			FlexCel.Core.ByteArrayConverter.CreateIdMap(d, 10, (ushort)(short)spin.Incr);
-			FlexCel.Core.ByteArrayConverter.CreateIdMap(d, 12, (ushort)(short)spin.Page);
-			FlexCel.Core.ByteArrayConverter.CreateIdMap(d, 14, spin.IsHorizontal ? 1 : 0);
-			FlexCel.Core.ByteArrayConverter.CreateIdMap(d, 16, (ushort)(short)spin.Dx);
+			FlexCel.Core.ByteArrayConverter.SetUInt16(d, 4, (ushort)(short)val);
+			FlexCel.Core.ByteArrayConverter.SetUInt16(d, 6, (ushort)(short)spin.Min);
+			FlexCel.Core.ByteArrayConverter.SetUInt16(d, 8, (ushort)(short)spin.Max);
+			FlexCel.Core.ByteArrayConverter.SetUInt16(d, 10, (ushort)(short)spin.Incr);
+			FlexCel.Core.ByteArrayConverter.SetUInt16(d, 12, (ushort)(short)spin.Page);
+			FlexCel.Core.ByteArrayConverter.SetUInt16(d, 14, spin.IsHorizontal ? 1 : 0);
+			FlexCel.Core.ByteArrayConverter.SetUInt16(d, 16, (ushort)(short)spin.Dx);
 		}
 		#endregion
 
@@ -1328,9 +1328,9 @@ namespace FlexCel.XlsAdapter
 			{
 				byte[] d = ListData();
 				if (d == null) return;
-				int flags = FlexCel.Core.ByteArrayConverter.FindMethodInfo(d, 4);
+				int flags = FlexCel.Core.ByteArrayConverter.GetUInt16(d, 4);
 				flags = (flags & ~0x30) | (((int)value & 0x3) << 4);
-				FlexCel.Core.ByteArrayConverter.CreateIdMap(d, 4, flags);
+				FlexCel.Core.ByteArrayConverter.SetUInt16(d, 4, flags);
 			}
 		}
 
@@ -1341,7 +1341,7 @@ namespace FlexCel.XlsAdapter
 		{
 			byte[] d = ListData();
 			if (d == null) return 0;
-			return FlexCel.Core.ByteArrayConverter.FindMethodInfo(d, 2);
+			return FlexCel.Core.ByteArrayConverter.GetUInt16(d, 2);
 		}
 
 		/// <summary>
@@ -1351,7 +1351,7 @@ namespace FlexCel.XlsAdapter
 		{
 			byte[] d = ListData();
 			if (d == null) return;
-			FlexCel.Core.ByteArrayConverter.CreateIdMap(d, 2, selected);
+			FlexCel.Core.ByteArrayConverter.SetUInt16(d, 2, selected);
 		}
 
 		/// <summary>
@@ -1362,8 +1362,8 @@ namespace FlexCel.XlsAdapter
 		{
 			byte[] d = ListData();
 			if (d == null) return null;
-			int lines = FlexCel.Core.ByteArrayConverter.FindMethodInfo(d, 0);
-			int flags = FlexCel.Core.ByteArrayConverter.FindMethodInfo(d, 4);
+			int lines = FlexCel.Core.ByteArrayConverter.GetUInt16(d, 0);
+			int flags = FlexCel.Core.ByteArrayConverter.GetUInt16(d, 4);
 			int selType = (flags >> 4) & 0x3;
 			if (selType == 0) return null;
 
@@ -1375,7 +1375,7 @@ namespace FlexCel.XlsAdapter
 				// rgLines: one length-prefixed string per item.
 				for (int i = 0; i < lines && pos + 3 <= d.Length; i++)
 				{
-					int cch = FlexCel.Core.ByteArrayConverter.FindMethodInfo(d, pos);
+					int cch = FlexCel.Core.ByteArrayConverter.GetUInt16(d, pos);
 					bool wide = (d[pos + 2] & 1) != 0;
 					pos += 3 + (wide ? 2 * cch : cch);
 				}
@@ -1397,7 +1397,7 @@ namespace FlexCel.XlsAdapter
 		{
 			int pos = 8 + 6;
 			if (pos + 3 > d.Length) return -1;
-			int cch = FlexCel.Core.ByteArrayConverter.FindMethodInfo(d, pos);
+			int cch = FlexCel.Core.ByteArrayConverter.GetUInt16(d, pos);
 			bool wide = (d[pos + 2] & 1) != 0;
 			int strSize = 3 + (wide ? 2 * cch : cch);
 			return pos + strSize + strSize % 2;
@@ -1410,10 +1410,10 @@ namespace FlexCel.XlsAdapter
 		{
 			byte[] d = ListData();
 			if (d == null) return null;
-			int flags = FlexCel.Core.ByteArrayConverter.FindMethodInfo(d, 4);
+			int flags = FlexCel.Core.ByteArrayConverter.GetUInt16(d, 4);
 			TListBoxSelectionType selType = (TListBoxSelectionType)((flags >> 4) & 0x3);
 			int dropLines = 8;
-			if (of6dbfdf7e5f641c98426b87a702f2939 == TObjectType.ComboBox && d.Length >= 12) dropLines = FlexCel.Core.ByteArrayConverter.FindMethodInfo(d, 10);
+			if (of6dbfdf7e5f641c98426b87a702f2939 == TObjectType.ComboBox && d.Length >= 12) dropLines = FlexCel.Core.ByteArrayConverter.GetUInt16(d, 10);
 			return new FlexCel.Core.LeafPad(dropLines, null, SwitchChunk(), EditWikiPage(), selType);
 		}
 		#endregion

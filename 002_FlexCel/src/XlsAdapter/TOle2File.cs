@@ -1331,7 +1331,7 @@ namespace FlexCel.XlsAdapter
             }
             for (int i = 0; i < inHeader; i++)
             {
-                FlexCel.Core.ByteArrayConverter.CheckInteger(headerData, i * 4, firstFat + i);
+                FlexCel.Core.ByteArrayConverter.SetUInt32(headerData, i * 4, firstFat + i);
             }
             for (int j = (int)(inHeader * 4); j < headerData.Length; j++)
             {
@@ -1356,15 +1356,15 @@ namespace FlexCel.XlsAdapter
                 }
                 for (int l = 0; l < used; l += 4)
                 {
-                    FlexCel.Core.ByteArrayConverter.CheckInteger(sector, l, firstFat + (l / 4) + 109 + (k * (header.Consecutive / 4 - 1)));
+                    FlexCel.Core.ByteArrayConverter.SetUInt32(sector, l, firstFat + (l / 4) + 109 + (k * (header.Consecutive / 4 - 1)));
                 }
                 for (int m = used; m < header.Consecutive - 4; m += 4)
                 {
-                    FlexCel.Core.ByteArrayConverter.CheckInteger(sector, m, uint.MaxValue);
+                    FlexCel.Core.ByteArrayConverter.SetUInt32(sector, m, uint.MaxValue);
                 }
                 if (k == difatSectors - 1)
                 {
-                    FlexCel.Core.ByteArrayConverter.CheckInteger(sector, (int)header.Consecutive - 4, uint.MaxValue);
+                    FlexCel.Core.ByteArrayConverter.SetUInt32(sector, (int)header.Consecutive - 4, uint.MaxValue);
                 }
                 else
                 {
@@ -1372,7 +1372,7 @@ namespace FlexCel.XlsAdapter
                     {
                         // Each DIFAT sector except the last ends with the index of the next DIFAT
                         // sector.
-                        FlexCel.Core.ByteArrayConverter.CheckInteger(sector, (int)header.Consecutive - 4, firstDifat + k + 1);
+                        FlexCel.Core.ByteArrayConverter.SetUInt32(sector, (int)header.Consecutive - 4, firstDifat + k + 1);
                     }
                 }
                 Sh.Write(stream, sector, 0, sector.Length);

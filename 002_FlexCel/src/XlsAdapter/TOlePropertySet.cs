@@ -33,7 +33,7 @@ internal class TOlePropertySet
 				XlsMessages.ThrowException(XlsErr.ErrInvalidPropertySector);
 			}
 		}
-		if (FlexCel.Core.ByteArrayConverter.IndexerAccess(HeaderData, 24) < 1L)
+		if (FlexCel.Core.ByteArrayConverter.GetUInt32(HeaderData, 24) < 1L)
 		{
 			XlsMessages.ThrowException(XlsErr.ErrInvalidPropertySector);
 		}
@@ -41,7 +41,7 @@ internal class TOlePropertySet
 
 	private bool ReadSections(TOle2File stream, int sectionIndex)
 	{
-		int num = checked((int)FlexCel.Core.ByteArrayConverter.IndexerAccess(HeaderData, 24));
+		int num = checked((int)FlexCel.Core.ByteArrayConverter.GetUInt32(HeaderData, 24));
 		if (sectionIndex >= num)
 		{
 			return false;
@@ -52,7 +52,7 @@ internal class TOlePropertySet
 			SectionData[i] = new byte[20];
 			stream.HtmlTemplateId(SectionData[i], SectionData[i].Length);
 		}
-		long r = FlexCel.Core.ByteArrayConverter.IndexerAccess(SectionData[sectionIndex], 16);
+		long r = FlexCel.Core.ByteArrayConverter.GetUInt32(SectionData[sectionIndex], 16);
 		stream.EchoMessage(r);
 		return true;
 	}
@@ -83,12 +83,12 @@ internal class TOlePropertySet
 		long sectionStart = stream.yb6f990049d2e49088d77bc784cedeed5;
 		byte[] array = new byte[8];
 		stream.HtmlTemplateId(array, array.Length);
-		TOlePropertyOffset[] array2 = new TOlePropertyOffset[FlexCel.Core.ByteArrayConverter.FindMethodInfo(array, 4)];
+		TOlePropertyOffset[] array2 = new TOlePropertyOffset[FlexCel.Core.ByteArrayConverter.GetUInt16(array, 4)];
 		for (int num = 0; num < array2.Length; num = checked(num + 1))
 		{
 			stream.HtmlTemplateId(array, 8);
-			array2[num].Immediatev2 = (uint)FlexCel.Core.ByteArrayConverter.BetterFunction(array, 0);
-			array2[num].HttpPortEnv = (uint)FlexCel.Core.ByteArrayConverter.BetterFunction(array, 4);
+			array2[num].Immediatev2 = (uint)FlexCel.Core.ByteArrayConverter.GetInt32(array, 0);
+			array2[num].HttpPortEnv = (uint)FlexCel.Core.ByteArrayConverter.GetInt32(array, 4);
 		}
 		Array.Sort(array2);
 		long dictionaryOffset = -1L;
@@ -142,7 +142,7 @@ internal class TOlePropertySet
 		}
 		byte[] array = new byte[4];
 		stream.HtmlTemplateId(array, array.Length);
-		int num = FlexCel.Core.ByteArrayConverter.BetterFunction(array, 0);
+		int num = FlexCel.Core.ByteArrayConverter.GetInt32(array, 0);
 		if (propertyId == 1 && num == 2)
 		{
 			num = 18;
@@ -158,7 +158,7 @@ internal class TOlePropertySet
 		{
 			byte[] array = new byte[4];
 			stream.HtmlTemplateId(array, array.Length);
-			object[] array2 = new object[FlexCel.Core.ByteArrayConverter.BetterFunction(array, 0)];
+			object[] array2 = new object[FlexCel.Core.ByteArrayConverter.GetInt32(array, 0)];
 			for (int num = 0; num < array2.Length; num = checked(num + 1))
 			{
 				array2[num] = ReadValue(stream, valueType & -4097);
@@ -185,7 +185,7 @@ internal class TOlePropertySet
 		{
 			byte[] array4 = new byte[4];
 			stream.HtmlTemplateId(array4, array4.Length);
-			return FlexCel.Core.ByteArrayConverter.BetterFunction(array4, 0);
+			return FlexCel.Core.ByteArrayConverter.GetInt32(array4, 0);
 		}
 		case TOlePropertyType.CtorAttributes:
 		{
@@ -220,7 +220,7 @@ internal class TOlePropertySet
 			byte[] array10 = new byte[4];
 			stream.HtmlTemplateId(array10, array10.Length);
 			uint num;
-			if ((num = checked((uint)FlexCel.Core.ByteArrayConverter.IndexerAccess(array10, 0))) <= 1u)
+			if ((num = checked((uint)FlexCel.Core.ByteArrayConverter.GetUInt32(array10, 0))) <= 1u)
 			{
 				return string.Empty;
 			}
@@ -239,7 +239,7 @@ internal class TOlePropertySet
 		{
 			byte[] array12 = new byte[4];
 			stream.HtmlTemplateId(array12, array12.Length);
-			int innerType = FlexCel.Core.ByteArrayConverter.BetterFunction(array12, 0);
+			int innerType = FlexCel.Core.ByteArrayConverter.GetInt32(array12, 0);
 			return ReadValue(stream, innerType);
 		}
 		case TOlePropertyType.Awaiter:
@@ -253,7 +253,7 @@ internal class TOlePropertySet
 			byte[] array16 = new byte[4];
 			stream.HtmlTemplateId(array16, array16.Length);
 			uint num3;
-			if ((num3 = checked((uint)FlexCel.Core.ByteArrayConverter.IndexerAccess(array16, 0))) <= 1u)
+			if ((num3 = checked((uint)FlexCel.Core.ByteArrayConverter.GetUInt32(array16, 0))) <= 1u)
 			{
 				return string.Empty;
 			}
@@ -267,7 +267,7 @@ internal class TOlePropertySet
 			byte[] array15 = new byte[4];
 			stream.HtmlTemplateId(array15, array15.Length);
 			uint num2;
-			if ((num2 = checked((uint)FlexCel.Core.ByteArrayConverter.IndexerAccess(array15, 0))) <= 1u)
+			if ((num2 = checked((uint)FlexCel.Core.ByteArrayConverter.GetUInt32(array15, 0))) <= 1u)
 			{
 				return string.Empty;
 			}
@@ -287,7 +287,7 @@ internal class TOlePropertySet
 			byte[] array20 = new byte[4];
 			stream.HtmlTemplateId(array20, array20.Length);
 			uint num4;
-			if ((num4 = checked((uint)FlexCel.Core.ByteArrayConverter.IndexerAccess(array20, 0))) <= 0)
+			if ((num4 = checked((uint)FlexCel.Core.ByteArrayConverter.GetUInt32(array20, 0))) <= 0)
 			{
 				return ValidateResult.GetStringIndex<byte>();
 			}
@@ -304,14 +304,14 @@ internal class TOlePropertySet
 	{
 		byte[] array = new byte[4];
 		stream.HtmlTemplateId(array, array.Length);
-		object[] array2 = new object[FlexCel.Core.ByteArrayConverter.BetterFunction(array, 0)];
+		object[] array2 = new object[FlexCel.Core.ByteArrayConverter.GetInt32(array, 0)];
 		for (int num = 0; num < array2.Length; num = checked(num + 1))
 		{
 			TOleDictionaryEntry messageSender = new TOleDictionaryEntry();
 			stream.HtmlTemplateId(array, array.Length);
-			messageSender.ErrVar = checked((uint)FlexCel.Core.ByteArrayConverter.IndexerAccess(array, 0));
+			messageSender.ErrVar = checked((uint)FlexCel.Core.ByteArrayConverter.GetUInt32(array, 0));
 			stream.HtmlTemplateId(array, array.Length);
-			int num2 = FlexCel.Core.ByteArrayConverter.BetterFunction(array, 0);
+			int num2 = FlexCel.Core.ByteArrayConverter.GetInt32(array, 0);
 			if (num2 <= 1)
 			{
 				messageSender.AllMappers = new UpdateReason(ValidateResult.GetStringIndex<byte>(), false);
@@ -358,7 +358,7 @@ internal class TOlePropertySet
 	internal void AsInLastLine(TOle2File stream)
 	{
 		stream.SetEventProps(HeaderData, HeaderData.Length);
-		int num = checked((int)FlexCel.Core.ByteArrayConverter.IndexerAccess(HeaderData, 24));
+		int num = checked((int)FlexCel.Core.ByteArrayConverter.GetUInt32(HeaderData, 24));
 		int num2 = 0;
 		while (num2 < num)
 		{
@@ -377,19 +377,19 @@ internal class TOlePropertySet
 		long sectionStart = stream.yb6f990049d2e49088d77bc784cedeed5;
 		byte[] array = new byte[8];
 		stream.HtmlTemplateId(array, array.Length);
-		int num = FlexCel.Core.ByteArrayConverter.FindMethodInfo(array, 4);
+		int num = FlexCel.Core.ByteArrayConverter.GetUInt16(array, 4);
 		uint num2 = 0u;
 		uint num3 = 0u;
 		for (int i = 0; i < num; i = checked(i + 1))
 		{
 			stream.HtmlTemplateId(array, 8);
-			switch (FlexCel.Core.ByteArrayConverter.BetterFunction(array, 0))
+			switch (FlexCel.Core.ByteArrayConverter.GetInt32(array, 0))
 			{
 			case 13:
-				num2 = (uint)FlexCel.Core.ByteArrayConverter.BetterFunction(array, 4);
+				num2 = (uint)FlexCel.Core.ByteArrayConverter.GetInt32(array, 4);
 				break;
 			case 12:
-				num3 = (uint)FlexCel.Core.ByteArrayConverter.BetterFunction(array, 4);
+				num3 = (uint)FlexCel.Core.ByteArrayConverter.GetInt32(array, 4);
 				break;
 			}
 		}
@@ -414,7 +414,7 @@ internal class TOlePropertySet
 		stream.EchoMessage(checked((long)offset + sectionStart));
 		byte[] array = new byte[4];
 		stream.HtmlTemplateId(array, array.Length);
-		if (FlexCel.Core.ByteArrayConverter.BetterFunction(array, 0) == 64)
+		if (FlexCel.Core.ByteArrayConverter.GetInt32(array, 0) == 64)
 		{
 			byte[] array2 = BitConverter.GetBytes(date.ToFileTimeUtc());
 			stream.ReadFieldType(array2);

@@ -91,7 +91,7 @@ namespace FlexCel.XlsAdapter
                 Sh.Read(ss, head, 0, head.Length);
                 ss.Position = startPos;
 
-				if (!FlexCel.Core.ByteArrayConverter.GetEndOffset(head, StreamHeader)) 
+				if (!FlexCel.Core.ByteArrayConverter.SameBytes(head, StreamHeader)) 
 				{
 					InsertOrMerge = true;
 					return;

@@ -53,12 +53,12 @@ namespace FlexCel.XlsAdapter
 		internal override byte[] PromoteTypes()
 		{
 			byte[] result = new byte[DataSize];
-			FlexCel.Core.ByteArrayConverter.CreateIdMap(result, 0, Math.Min(HistogramInput, FlxConsts.Max_Rows97_2003));
-			FlexCel.Core.ByteArrayConverter.CreateIdMap(result, 2, Math.Min(FStart, FlxConsts.Max_Rows97_2003));
+			FlexCel.Core.ByteArrayConverter.SetUInt16(result, 0, Math.Min(HistogramInput, FlxConsts.Max_Rows97_2003));
+			FlexCel.Core.ByteArrayConverter.SetUInt16(result, 2, Math.Min(FStart, FlxConsts.Max_Rows97_2003));
 			int last = FEnd;
 			if (last == FlxConsts.Max_Columns) last = FlxConsts.Max_Columns97_2003;
 			else if (last > FlxConsts.Max_Rows97_2003) last = FlxConsts.Max_Rows97_2003;
-			FlexCel.Core.ByteArrayConverter.CreateIdMap(result, 4, last);
+			FlexCel.Core.ByteArrayConverter.SetUInt16(result, 4, last);
 			return result;
 		}
 		#endregion

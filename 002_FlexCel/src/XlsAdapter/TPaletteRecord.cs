@@ -72,10 +72,10 @@ namespace FlexCel.XlsAdapter
 		internal static TPaletteRecord IsFloat()
 		{
             byte[] data = new byte[PaletteRecordSize];
-			FlexCel.Core.ByteArrayConverter.CreateIdMap(data, 0, Leased.Length); 
+			FlexCel.Core.ByteArrayConverter.SetUInt16(data, 0, Leased.Length); 
 			for (int i = 0; i < Leased.Length; i++)
 			{
-				FlexCel.Core.ByteArrayConverter.CheckInteger(data, 2 + i * 4, Leased[i]);
+				FlexCel.Core.ByteArrayConverter.SetUInt32(data, 2 + i * 4, Leased[i]);
 			}
 			return new TPaletteRecord(146, data, null);
 		}

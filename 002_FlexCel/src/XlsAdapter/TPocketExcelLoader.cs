@@ -144,7 +144,7 @@ namespace FlexCel.XlsAdapter
 			DeleteFromSEL(StreamContents, Prepares1, 0, Prepares1.Length);
 			if (Prepares1[0] != 9) return false;
 
-			int recordID = FlexCel.Core.ByteArrayConverter.FindMethodInfo(Prepares1, 1);
+			int recordID = FlexCel.Core.ByteArrayConverter.GetUInt16(Prepares1, 1);
 			switch (recordID)
 			{
 				case 9: break;
@@ -154,7 +154,7 @@ namespace FlexCel.XlsAdapter
 					return false;
 			}
 
-			int recordTo = FlexCel.Core.ByteArrayConverter.FindMethodInfo(Prepares1, 3);
+			int recordTo = FlexCel.Core.ByteArrayConverter.GetUInt16(Prepares1, 3);
 			if (recordTo != 5) return false;
 
 			return true;
@@ -216,7 +216,7 @@ namespace FlexCel.XlsAdapter
 				// leading fields. Record lengths in TestSelectMany depend on this choice.
 				if (NextWriteID == default(TRecordLayout))
 				{
-					switch (FlexCel.Core.ByteArrayConverter.FindMethodInfo(buffer, 0))
+					switch (FlexCel.Core.ByteArrayConverter.GetUInt16(buffer, 0))
 					{
 						case 9:
 							NextWriteID = TRecordLayout.StringUpper;
@@ -301,7 +301,7 @@ namespace FlexCel.XlsAdapter
 					}
 					else
 					{
-						ConstantField.BeforeMethod(options, new FieldBase(ReadString(FlexCel.Core.ByteArrayConverter.FindMethodInfo(buffer, 0))));
+						ConstantField.BeforeMethod(options, new FieldBase(ReadString(FlexCel.Core.ByteArrayConverter.GetUInt16(buffer, 0))));
 					}
 					break;
 
@@ -326,7 +326,7 @@ namespace FlexCel.XlsAdapter
 				case 516:
 					LoadModule(options, buffer);
 					ConstantField.BatchImpl(options, 
-						RootKey.Serialize(ReadString(FlexCel.Core.ByteArrayConverter.FindMethodInfo(buffer, 5)), null));
+						RootKey.Serialize(ReadString(FlexCel.Core.ByteArrayConverter.GetUInt16(buffer, 5)), null));
 					break;
 
 				case 520:
@@ -469,7 +469,7 @@ namespace FlexCel.XlsAdapter
 		
 		private int CorruptRecordException(byte[] data, int offset)
 		{
-			return TXFIndexMap.OutputTypes(FlexCel.Core.ByteArrayConverter.FindMethodInfo(data, offset), PointerHover);
+			return TXFIndexMap.OutputTypes(FlexCel.Core.ByteArrayConverter.GetUInt16(data, offset), PointerHover);
 		}
 
 		private string ReadString(int length)
@@ -518,7 +518,7 @@ namespace FlexCel.XlsAdapter
         	
 			converter.AddAfterStop(value, offset);
 					
-			FlexCel.Core.ByteArrayConverter.CreateIdMap(value, lengthPos, iNumBytes);
+			FlexCel.Core.ByteArrayConverter.SetUInt16(value, lengthPos, iNumBytes);
 			return value;
         }
 
@@ -540,12 +540,12 @@ namespace FlexCel.XlsAdapter
 
 		private byte[] GetRefreshUri(byte[] data)
 		{
-			int iNumBytes = FlexCel.Core.ByteArrayConverter.FindMethodInfo(data, 14);
+			int iNumBytes = FlexCel.Core.ByteArrayConverter.GetUInt16(data, 14);
 			// The new record has a 22-byte fixed part, and the 16-bit count at offset 14 sizes the
 			// trailing part that LShiftLong fills in.
 			byte[] value = new byte[checked(22 + iNumBytes)];
 			Array.Copy(data, 0, value, 0, 3);
-			FlexCel.Core.ByteArrayConverter.CreateIdMap(value, 4, ReadXF(data));
+			FlexCel.Core.ByteArrayConverter.SetUInt16(value, 4, ReadXF(data));
 			Array.Copy(data, 5, value, 6, 8);
 			// Only the bits in mask 91 of the source flag byte are carried over.
 			value[14] = (byte)(data[13] & 91);
@@ -570,7 +570,7 @@ namespace FlexCel.XlsAdapter
 			byte[] value = new byte[data.Length + writer.OpenReadAsync() - 1];
 			Array.Copy(data, 0, value, 0, data.Length);
 
-            FlexCel.Core.ByteArrayConverter.CreateIdMap(value, 4, ConvertColor(data[4])); 
+            FlexCel.Core.ByteArrayConverter.SetUInt16(value, 4, ConvertColor(data[4])); 
 
 			writer.ReadCustomMod(value, data.Length, false);
 
@@ -584,8 +584,8 @@ namespace FlexCel.XlsAdapter
 			// Version 9 has two extra bytes before the fields read here, so every source offset is
 			// shifted by i.
 			int i = NextWriteID == TRecordLayout.StringUpper ? 2 : 0;
-			int big = FlexCel.Core.ByteArrayConverter.FindMethodInfo(data, 2 + i);
-			FlexCel.Core.ByteArrayConverter.CreateIdMap(b, 2, big);
+			int big = FlexCel.Core.ByteArrayConverter.GetUInt16(data, 2 + i);
+			FlexCel.Core.ByteArrayConverter.SetUInt16(b, 2, big);
 			b[4] = 1;
 
 			b[9] = 252;
@@ -607,15 +607,15 @@ namespace FlexCel.XlsAdapter
 			if (NextWriteID != TRecordLayout.BaseRuleSet) {
 				// 8256 is 64 << 7 | 64, the packed pair written for every dialect other than
 				// BaseRuleSet.
-				FlexCel.Core.ByteArrayConverter.CreateIdMap(b, 14, 8256);
-				FlexCel.Core.ByteArrayConverter.CreateIdMap(b, 12, 8256);
+				FlexCel.Core.ByteArrayConverter.SetUInt16(b, 14, 8256);
+				FlexCel.Core.ByteArrayConverter.SetUInt16(b, 12, 8256);
 			}
 			else
 			{
 				// Two 7-bit values are packed into one 16-bit field; for example 13 and 9 give 13
 				// << 7 | 9 = 1673.
-				FlexCel.Core.ByteArrayConverter.CreateIdMap(b, 14, ConvertColor(data[18]) << 7 | ConvertColor(data[16]));
-				FlexCel.Core.ByteArrayConverter.CreateIdMap(b, 12, ConvertColor(data[19]) << 7 | ConvertColor(data[17]));
+				FlexCel.Core.ByteArrayConverter.SetUInt16(b, 14, ConvertColor(data[18]) << 7 | ConvertColor(data[16]));
+				FlexCel.Core.ByteArrayConverter.SetUInt16(b, 12, ConvertColor(data[19]) << 7 | ConvertColor(data[17]));
 			}
 				
 			if ((data[11 + i] & 2) != 0) 
@@ -641,7 +641,7 @@ namespace FlexCel.XlsAdapter
 			{
 				// Version-9 values are scaled by 15, so 20 becomes 300. Checked arithmetic throws
 				// if the result cannot fit in an int.
-				FlexCel.Core.ByteArrayConverter.CreateIdMap(b, 6, checked((int)(FlexCel.Core.ByteArrayConverter.FindMethodInfo(data, 2) * 15d)));
+				FlexCel.Core.ByteArrayConverter.SetUInt16(b, 6, checked((int)(FlexCel.Core.ByteArrayConverter.GetUInt16(data, 2) * 15d)));
 			} 
 			else 
 			{
@@ -651,7 +651,7 @@ namespace FlexCel.XlsAdapter
 			if ((data[4] & 1) != 0) 
 				b[12] |= 96;
 
-			FlexCel.Core.ByteArrayConverter.CreateIdMap(b, 14, CorruptRecordException(data, 6));
+			FlexCel.Core.ByteArrayConverter.SetUInt16(b, 14, CorruptRecordException(data, 6));
 			return b;
 		}
 
@@ -714,14 +714,14 @@ namespace FlexCel.XlsAdapter
 				Array.Copy(data, 0, b, 2, 2);
 				// Only the low 14 bits of the source value are kept, so 16383 is the largest
 				// value.
-				Array.Copy(GetPeopleXDoc(FlexCel.Core.ByteArrayConverter.FindMethodInfo(data, 2) & 16383), 0, b, 4, 2);
-				FlexCel.Core.ByteArrayConverter.CreateIdMap(b, 6, CorruptRecordException(data, 4));
+				Array.Copy(GetPeopleXDoc(FlexCel.Core.ByteArrayConverter.GetUInt16(data, 2) & 16383), 0, b, 4, 2);
+				FlexCel.Core.ByteArrayConverter.SetUInt16(b, 6, CorruptRecordException(data, 4));
 				b[8] = (byte)((data[3] & 64) >> 6);
 			}
 			else 
 			{
 				Array.Copy(data, 0, b, 0, 6);
-				FlexCel.Core.ByteArrayConverter.CreateIdMap(b, 6, CorruptRecordException(data, 6));
+				FlexCel.Core.ByteArrayConverter.SetUInt16(b, 6, CorruptRecordException(data, 6));
 				b[8] = (byte)(data[8] & 1);
 			}
 			return b;
@@ -803,14 +803,14 @@ namespace FlexCel.XlsAdapter
 			// The size is the 14-byte fixed part, the name, and the formula length read at start +
 			// 1, plus one.
 			byte[] value = new byte[checked(iW + nameBytes.Length 
-				+ (FlexCel.Core.ByteArrayConverter.FindMethodInfo(data, start + 1) + 1))];
+				+ (FlexCel.Core.ByteArrayConverter.GetUInt16(data, start + 1) + 1))];
 
 			if (NextWriteID != TRecordLayout.StringUpper) value[0] = (byte)(data[0] & 1);
 
 			Array.Copy(data, start, value, 3, 5);
 			Array.Copy(data, start + 3, value, 8, 2);
 			// A 0xFFFF marker at start + 3 clears the four bytes copied to offsets 6-9.
-			if (FlexCel.Core.ByteArrayConverter.FindMethodInfo(data, start + 3) == ushort.MaxValue)
+			if (FlexCel.Core.ByteArrayConverter.GetUInt16(data, start + 3) == ushort.MaxValue)
 			{
 				Array.Clear(value, 6, 4);
 			}

@@ -16,8 +16,8 @@ namespace FlexCel.XlsAdapter
 		{
 			// Only a record whose header id is 2152 and whose value at byte 12 is 2 counts as a
 			// protected range.
-			if (FlexCel.Core.ByteArrayConverter.FindMethodInfo(data, 0) != 2152) return false;
-			return (FlexCel.Core.ByteArrayConverter.FindMethodInfo(data, 12) == 2);
+			if (FlexCel.Core.ByteArrayConverter.GetUInt16(data, 0) != 2152) return false;
+			return (FlexCel.Core.ByteArrayConverter.GetUInt16(data, 12) == 2);
 		}
 
 		internal static TProtectedRange GetStream(byte[] data, TContinueRecord encoding)
@@ -42,14 +42,14 @@ namespace FlexCel.XlsAdapter
 		{
 			// The range count sits at byte 19 and the first 8-byte range entry at byte 27, so two
 			// ranges end at 27 + 16 = 43.
-			int nRanges = FlexCel.Core.ByteArrayConverter.FindMethodInfo(data, 19);
+			int nRanges = FlexCel.Core.ByteArrayConverter.GetUInt16(data, 19);
 			TXlsCellRange[] Ranges = new TXlsCellRange[nRanges];
 			for (int i = 0; i < nRanges; i++)
 			{
 				int p = 27 + i * 8;
 				// Each entry holds first row, last row, first column, last column at offsets 0, 2,
 				// 4, 6; the constructor takes rows at 0 and 4 and converts the values at 2 and 6.
-				Ranges[i] = new TXlsCellRange(FlexCel.Core.ByteArrayConverter.FindMethodInfo(data, p), FlexCel.Core.ByteArrayConverter.FindMethodInfo(data, p + 4), TIndexChecks.Test3Keys(FlexCel.Core.ByteArrayConverter.FindMethodInfo(data, p + 2)), TIndexChecks.Repeat1(FlexCel.Core.ByteArrayConverter.FindMethodInfo(data, p + 6)));
+				Ranges[i] = new TXlsCellRange(FlexCel.Core.ByteArrayConverter.GetUInt16(data, p), FlexCel.Core.ByteArrayConverter.GetUInt16(data, p + 4), TIndexChecks.Test3Keys(FlexCel.Core.ByteArrayConverter.GetUInt16(data, p + 2)), TIndexChecks.Repeat1(FlexCel.Core.ByteArrayConverter.GetUInt16(data, p + 6)));
 			}
 			pos = 27 + nRanges * 8;
 			return Ranges;
@@ -57,7 +57,7 @@ namespace FlexCel.XlsAdapter
 
 		static string TestClone(byte[] data, TContinueRecord encoding, int pos)
 		{
-			long Password = FlexCel.Core.ByteArrayConverter.IndexerAccess(data, pos + 4);
+			long Password = FlexCel.Core.ByteArrayConverter.GetUInt32(data, pos + 4);
 			// A zero hash means no password and becomes null; otherwise it is printed as at least
 			// four hex digits, so 0x1A2B gives "1A2B".
 			return Password == 0 ? null : String.Format(CultureInfo.InvariantCulture, "{0:X4}", Password);

@@ -22,7 +22,7 @@ namespace FlexCel.XlsAdapter
                 dataLength = knownLength;
             else if (twoByteLength)
             {
-                dataLength = FlexCel.Core.ByteArrayConverter.FindMethodInfo(item, pos);
+                dataLength = FlexCel.Core.ByteArrayConverter.GetUInt16(item, pos);
                 pos = checked(pos + 2);
             }
             else
@@ -39,14 +39,14 @@ namespace FlexCel.XlsAdapter
             long richRuns = 0;
             if ((flag & RichStringFlag) == RichStringFlag)
             {
-                richRuns = FlexCel.Core.ByteArrayConverter.FindMethodInfo(item, pos);
+                richRuns = FlexCel.Core.ByteArrayConverter.GetUInt16(item, pos);
                 pos = checked(pos + 2);
             }
 
             long extLength = 0;
             if ((flag & ExtStringFlag) == ExtStringFlag)
             {
-                extLength = FlexCel.Core.ByteArrayConverter.IndexerAccess(item, pos);
+                extLength = FlexCel.Core.ByteArrayConverter.GetUInt32(item, pos);
                 pos = checked(pos + 4);
             }
             
@@ -124,7 +124,7 @@ namespace FlexCel.XlsAdapter
                 len = knownLength;
 			else if (nullTerminated)
 			{
-				len = FlexCel.Core.ByteArrayConverter.FindMethodInfo(strData, pos);
+				len = FlexCel.Core.ByteArrayConverter.GetUInt16(strData, pos);
 				pos = checked(pos + 2);
 			}
 			else
@@ -152,14 +152,14 @@ namespace FlexCel.XlsAdapter
 			// otherwise they count as zero.
 			if ((flag & RichStringFlag) == RichStringFlag && strData.Length > checked(pos + 1)) 
 			{
-				indexsize = FlexCel.Core.ByteArrayConverter.FindMethodInfo(strData,pos);
+				indexsize = FlexCel.Core.ByteArrayConverter.GetUInt16(strData,pos);
 				pos = checked(pos + 2);
 			}
 
 			long offset = 0;
 			if ((flag & ExtStringFlag) == ExtStringFlag && strData.Length > checked(pos + 1))
 			{
-                offset = FlexCel.Core.ByteArrayConverter.IndexerAccess(strData, pos);
+                offset = FlexCel.Core.ByteArrayConverter.GetUInt32(strData, pos);
 				pos = checked(pos + 4);
 			}
 
@@ -243,7 +243,7 @@ namespace FlexCel.XlsAdapter
 
 			if (twoByteLength)
 			{
-                dataLength = FlexCel.Core.ByteArrayConverter.FindMethodInfo(data, ipos);
+                dataLength = FlexCel.Core.ByteArrayConverter.GetUInt16(data, ipos);
 				pos = checked(ipos + 2);
 			}
 			else

@@ -36,13 +36,13 @@ namespace FlexCel.XlsAdapter
             // After the text comes a two-byte run count, then two two-byte values per run: first
             // character and font index.
             DatabaseSetup.OnLeave1(ref record, ref position, buffer);
-            TRTFRun[] runs = new TRTFRun[ByteArrayConverter.FindMethodInfo(buffer, 0)];
+            TRTFRun[] runs = new TRTFRun[ByteArrayConverter.GetUInt16(buffer, 0)];
             for (int i = 0; i < runs.Length; i++)
             {
                 DatabaseSetup.OnLeave1(ref record, ref position, buffer);
-                runs[i].FirstChar = ByteArrayConverter.FindMethodInfo(buffer, 0);
+                runs[i].FirstChar = ByteArrayConverter.GetUInt16(buffer, 0);
                 DatabaseSetup.OnLeave1(ref record, ref position, buffer);
-                runs[i].FontIndex = ByteArrayConverter.FindMethodInfo(buffer, 0);
+                runs[i].FontIndex = ByteArrayConverter.GetUInt16(buffer, 0);
             }
 
             return new TRichString(reader.OperatorsMask, runs, context.Globals.j2fc0bd72a39d445cadbb482d1a665a2e);

@@ -34,7 +34,7 @@ namespace FlexCel.XlsAdapter
 		/// with <see cref="RawChildValues"/>.
 		/// </summary>
 		internal TSeriesIndexRecord(int recordId, byte[] data)
-			: this(ByteArrayConverter.FindMethodInfo(data, 0))
+			: this(ByteArrayConverter.GetUInt16(data, 0))
 		{
 		}
 		#endregion

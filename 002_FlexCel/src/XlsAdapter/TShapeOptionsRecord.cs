@@ -135,7 +135,7 @@ namespace FlexCel.XlsAdapter
             // The shape keeps a 1-based blip index, because 0 means "no picture". CastAndInvoke
             // subtracts the 1 again when it reads the table. Example: a picture stored at list
             // index 4 is written as 5.
-            FlexCel.Core.ByteArrayConverter.CheckInteger(rawShapeOptions, 2, checked(ret.SetLoadedEvent(picw, imgType) + 1));
+            FlexCel.Core.ByteArrayConverter.SetUInt32(rawShapeOptions, 2, checked(ret.SetLoadedEvent(picw, imgType) + 1));
 
             ret = GetPrefixes(ret, rawShapeOptions);
 
@@ -417,7 +417,7 @@ namespace FlexCel.XlsAdapter
             };
             // The picture index is written 1-based into the value of the second option entry, at
             // byte 8. A stored 0 would be read back as an empty blip.
-            FlexCel.Core.ByteArrayConverter.CheckInteger(rawShapeOptions, 8, checked(ret.SetLoadedEvent(picw, imgType) + 1));
+            FlexCel.Core.ByteArrayConverter.SetUInt32(rawShapeOptions, 8, checked(ret.SetLoadedEvent(picw, imgType) + 1));
 
             ret = GetPrefixes(ret, rawShapeOptions);
 
@@ -459,14 +459,14 @@ namespace FlexCel.XlsAdapter
             };
             // The picture index is written 1-based into the value of the second option entry, at
             // byte 8. A stored 0 would be read back as an empty blip.
-            FlexCel.Core.ByteArrayConverter.CheckInteger(rawShapeOptions, 8, checked(ret.SetLoadedEvent(picw, imgType) + 1));
+            FlexCel.Core.ByteArrayConverter.SetUInt32(rawShapeOptions, 8, checked(ret.SetLoadedEvent(picw, imgType) + 1));
 
             // Unless the caller asks for the pib to stay nil, this zeroes both 16-bit halves of
             // the value of the last entry in the template, at bytes 44 and 46.
             if (!pibMustBeNil)
             {
-                FlexCel.Core.ByteArrayConverter.CreateIdMap(rawShapeOptions, 44, 0);
-                FlexCel.Core.ByteArrayConverter.CreateIdMap(rawShapeOptions, 46, 0);
+                FlexCel.Core.ByteArrayConverter.SetUInt16(rawShapeOptions, 44, 0);
+                FlexCel.Core.ByteArrayConverter.SetUInt16(rawShapeOptions, 46, 0);
 
             }
 
@@ -611,7 +611,7 @@ namespace FlexCel.XlsAdapter
                 // truncated record cannot be read out of bounds.
                 if (offset + 6 > OsFlavor) XlsMessages.ThrowException(XlsErr.ErrLoadingEscher);
 
-                int iValueM = FlexCel.Core.ByteArrayConverter.FindMethodInfo(Subscribed, offset);
+                int iValueM = FlexCel.Core.ByteArrayConverter.GetUInt16(Subscribed, offset);
                 // The low 14 bits are the option id. Bit 0x8000 marks complex data, and bit 0x4000
                 // marks a blip reference.
                 TShapeOption opt = (TShapeOption)(iValueM & 0x3FFF);
@@ -630,7 +630,7 @@ namespace FlexCel.XlsAdapter
                     InCredOnly = true;
                     // Blip references are stored 1-based, so 0 becomes -1 and means an empty blip
                     // with no picture.
-                    int n2 = checked((int)FlexCel.Core.ByteArrayConverter.IndexerAccess(Subscribed, offset + 2) - 1);
+                    int n2 = checked((int)FlexCel.Core.ByteArrayConverter.GetUInt32(Subscribed, offset + 2) - 1);
                     if (n2 >= 0)
                     {
                         AutoPk.Add(opt);
@@ -646,7 +646,7 @@ namespace FlexCel.XlsAdapter
                 }
                 else
                 {
-                    Files[opt] = new DockToolButton(FlexCel.Core.ByteArrayConverter.BetterFunction(Subscribed, offset + 2));
+                    Files[opt] = new DockToolButton(FlexCel.Core.ByteArrayConverter.GetInt32(Subscribed, offset + 2));
                 }
                 offset += 6;
             }
@@ -694,12 +694,12 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         internal static long MergeTypes(TShapeOption optionID, byte[] Src, int srcPos, long startsAt)
         {
-            long iValueType = FlexCel.Core.ByteArrayConverter.IndexerAccess(Src, srcPos);
+            long iValueType = FlexCel.Core.ByteArrayConverter.GetUInt32(Src, srcPos);
             if (iValueType > 0 && AppendCookies(optionID))
             {
-                int numElems = (short)FlexCel.Core.ByteArrayConverter.FindMethodInfo(Src, (int)startsAt + 4); //Length is numElems * recordSize
+                int numElems = (short)FlexCel.Core.ByteArrayConverter.GetUInt16(Src, (int)startsAt + 4); //Length is numElems * recordSize
                 if (numElems < 0) numElems = -numElems / 4;
-                return (FlexCel.Core.ByteArrayConverter.FindMethodInfo(Src, (int)startsAt) * numElems + 6);
+                return (FlexCel.Core.ByteArrayConverter.GetUInt16(Src, (int)startsAt) * numElems + 6);
             }
 
             return iValueType;
@@ -1437,29 +1437,29 @@ namespace FlexCel.XlsAdapter
                 if (b.IsComplex)
                 {
                     int fBid = b.IsBlipId ? 0x4000 : 0;
-                    FlexCel.Core.ByteArrayConverter.CreateIdMap(buf, offset, (int)kvp | 0x8000 | fBid);
-                    FlexCel.Core.ByteArrayConverter.CheckInteger(buf, offset + 2, b.BytesValue.Length);
+                    FlexCel.Core.ByteArrayConverter.SetUInt16(buf, offset, (int)kvp | 0x8000 | fBid);
+                    FlexCel.Core.ByteArrayConverter.SetUInt32(buf, offset + 2, b.BytesValue.Length);
                     Array.Copy(b.BytesValue, 0, buf, qPos, b.BytesValue.Length);
                     qPos += b.BytesValue.Length;
                     offset += 6;
                 }
                 else if (b.HasBlip)
                 {
-                    FlexCel.Core.ByteArrayConverter.CreateIdMap(buf, offset, (int)kvp | 0x4000);
+                    FlexCel.Core.ByteArrayConverter.SetUInt16(buf, offset, (int)kvp | 0x4000);
                     // Blip references are written as the picture's stored id.
-                    FlexCel.Core.ByteArrayConverter.CheckInteger(buf, offset + 2, b.Blip.ProjectionRole);
+                    FlexCel.Core.ByteArrayConverter.SetUInt32(buf, offset + 2, b.Blip.ProjectionRole);
                     offset += 6;
                 }
                 else if (b.IsEmptyBlip)
                 {
-                    FlexCel.Core.ByteArrayConverter.CreateIdMap(buf, offset, (int)kvp | 0x4000);
-                    FlexCel.Core.ByteArrayConverter.CheckInteger(buf, offset + 2, 0);
+                    FlexCel.Core.ByteArrayConverter.SetUInt16(buf, offset, (int)kvp | 0x4000);
+                    FlexCel.Core.ByteArrayConverter.SetUInt32(buf, offset + 2, 0);
                     offset += 6;
                 }
                 else
                 {
-                    FlexCel.Core.ByteArrayConverter.CreateIdMap(buf, offset, (int)kvp);
-                    FlexCel.Core.ByteArrayConverter.CheckInteger(buf, offset + 2, b.IntValue);
+                    FlexCel.Core.ByteArrayConverter.SetUInt16(buf, offset, (int)kvp);
+                    FlexCel.Core.ByteArrayConverter.SetUInt32(buf, offset + 2, b.IntValue);
                     offset += 6;
                 }
             }
@@ -2653,11 +2653,11 @@ namespace FlexCel.XlsAdapter
         {
             byte[] ret = new byte[6 + (2 + 2 + 4) * gradientStops.Length];
 
-            FlexCel.Core.ByteArrayConverter.CreateIdMap(ret, 0, gradientStops.Length);
+            FlexCel.Core.ByteArrayConverter.SetUInt16(ret, 0, gradientStops.Length);
             //Num elements
-            FlexCel.Core.ByteArrayConverter.CreateIdMap(ret, 2, gradientStops.Length);
+            FlexCel.Core.ByteArrayConverter.SetUInt16(ret, 2, gradientStops.Length);
             //Record size
-            FlexCel.Core.ByteArrayConverter.CreateIdMap(ret, 4, (2 + 2 + 4));
+            FlexCel.Core.ByteArrayConverter.SetUInt16(ret, 4, (2 + 2 + 4));
 
             int j = directin ? gradientStops.Length - 1 : 0;
             int i = directin ? -1 : 1;
@@ -2665,8 +2665,8 @@ namespace FlexCel.XlsAdapter
 
             for (int s = 0; s < gradientStops.Length; s++)
             {
-                FlexCel.Core.ByteArrayConverter.CheckInteger(ret, 6 + s * 8, OnEndRead(palette, sys, gradientStops[j].Color));
-                FlexCel.Core.ByteArrayConverter.CheckInteger(ret, 6 + s * 8 + 4, GetScopeUri(k + i * gradientStops[j].Position));
+                FlexCel.Core.ByteArrayConverter.SetUInt32(ret, 6 + s * 8, OnEndRead(palette, sys, gradientStops[j].Color));
+                FlexCel.Core.ByteArrayConverter.SetUInt32(ret, 6 + s * 8 + 4, GetScopeUri(k + i * gradientStops[j].Position));
                 j += i;
             }
             return ret;
@@ -2736,7 +2736,7 @@ namespace FlexCel.XlsAdapter
                 {
                     op = alphaArray[i] / 255.0;
                 }
-                TDrawingColor col = ApplyFilters(checked((uint)FlexCel.Core.ByteArrayConverter.IndexerAccess(cs, offset)), op, xls, true, 0);
+                TDrawingColor col = ApplyFilters(checked((uint)FlexCel.Core.ByteArrayConverter.GetUInt32(cs, offset)), op, xls, true, 0);
 
                 // Reads bytes 1 and 2 of the 16.16 position, giving the position in 1/256 steps.
                 // Example: 0x00008000 gives 128/256 = 0.5.

@@ -55,12 +55,12 @@ namespace FlexCel.XlsAdapter
             if (anchor != null)
                 {
                 // Length taken from dpMake - 4, which excludes the header.
-                FlexCel.Core.ByteArrayConverter.CreateIdMap(propid, 2, dpMake - 4);
+                FlexCel.Core.ByteArrayConverter.SetUInt16(propid, 2, dpMake - 4);
                 // Little-endian read of the two 16-bit header fields: bytes 0–1 and 2–3.
                 anchor.MakeVariable(checked((ushort)(propid[0] + (propid[1] << 8))), checked((ushort)(propid[2] + (propid[3] << 8))));
                 anchor.ResetVisited(propid, 4, dpMake - 4);
                 streamPos = anchor.ElementLevel;
-                FlexCel.Core.ByteArrayConverter.CreateIdMap(propid, 0, 60);
+                FlexCel.Core.ByteArrayConverter.SetUInt16(propid, 0, 60);
                 propid[4] = 0;
                 propid[5] = 0;
                 }
@@ -116,20 +116,20 @@ namespace FlexCel.XlsAdapter
 
             // The 16-bit character count is written even though the text may go on into later
             // records.
-            if (title != null) FlexCel.Core.ByteArrayConverter.CreateIdMap(content, pass, operCount);
+            if (title != null) FlexCel.Core.ByteArrayConverter.SetUInt16(content, pass, operCount);
             pass += 2;
             int operPos = pass;
             content[pass] = ImATeapot.Nternal;
             pass += 1;
             if (ImATeapot.HasRelativeZero)
                 {
-                if (title != null) FlexCel.Core.ByteArrayConverter.CreateIdMap(content, pass, ImATeapot.OwnerTree.Length >> 2);
+                if (title != null) FlexCel.Core.ByteArrayConverter.SetUInt16(content, pass, ImATeapot.OwnerTree.Length >> 2);
                 pass += 2;
                 }
 
             if (ImATeapot.HasRelativeOne)
                 {
-                if (title != null) FlexCel.Core.ByteArrayConverter.CheckInteger(content, pass, ImATeapot.Implicit.Length);
+                if (title != null) FlexCel.Core.ByteArrayConverter.SetUInt32(content, pass, ImATeapot.Implicit.Length);
                 pass += 4;
                 }
 
@@ -196,7 +196,7 @@ namespace FlexCel.XlsAdapter
                         {
                         for (int i1 = 0; i1 < varlen; i1++)
                             {
-                            FlexCel.Core.ByteArrayConverter.CreateIdMap(content, pass, ImATeapot.OperatorsMask[nn + i1]);
+                            FlexCel.Core.ByteArrayConverter.SetUInt16(content, pass, ImATeapot.OperatorsMask[nn + i1]);
                             pass += 2;
                             }
                         }
@@ -235,10 +235,10 @@ namespace FlexCel.XlsAdapter
             cmp = string.Compare(ImATeapot.OperatorsMask, m.ImATeapot.OperatorsMask, StringComparison.Ordinal);
             if (cmp != 0) return cmp;
 
-            cmp = FlexCel.Core.ByteArrayConverter.AddProfile(ImATeapot.OwnerTree, m.ImATeapot.OwnerTree);
+            cmp = FlexCel.Core.ByteArrayConverter.CompareBytes(ImATeapot.OwnerTree, m.ImATeapot.OwnerTree);
             if (cmp != 0) return cmp;
 
-            cmp = FlexCel.Core.ByteArrayConverter.AddProfile(ImATeapot.Implicit, m.ImATeapot.Implicit);
+            cmp = FlexCel.Core.ByteArrayConverter.CompareBytes(ImATeapot.Implicit, m.ImATeapot.Implicit);
             return cmp;
         }
 

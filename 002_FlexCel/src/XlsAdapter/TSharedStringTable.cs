@@ -118,15 +118,15 @@ namespace FlexCel.XlsAdapter
             // Buffer holds one record plus header; 8227 bytes is shared with the size estimate in
             // AddReader, so both must change together.
             byte[] buffer = new byte[8227];
-            FlexCel.Core.ByteArrayConverter.CreateIdMap(buffer, 0, 252);
+            FlexCel.Core.ByteArrayConverter.SetUInt16(buffer, 0, 252);
 
             bool sorted = saveData.BodyResult;
 
             // Numbering must happen before writing, since each entry's index and the total
             // reference count go into the header.
             GetSpan(sorted, out uint totalReferences, out IEnumerator<TSharedString>? enumerator, out TSharedString[] sortedEntries);
-            FlexCel.Core.ByteArrayConverter.CheckInteger(buffer, 4, totalReferences);
-            FlexCel.Core.ByteArrayConverter.CheckInteger(buffer, 8, UserStringHeap.Count);
+            FlexCel.Core.ByteArrayConverter.SetUInt32(buffer, 4, totalReferences);
+            FlexCel.Core.ByteArrayConverter.SetUInt32(buffer, 8, UserStringHeap.Count);
 
             int bufferPosition = 12;
             long totalSize = 0;
@@ -151,7 +151,7 @@ namespace FlexCel.XlsAdapter
 
             // The length field excludes the four header bytes; the record is then flushed with its
             // id and length.
-            FlexCel.Core.ByteArrayConverter.CreateIdMap(buffer, 2, bufferPosition - 4);
+            FlexCel.Core.ByteArrayConverter.SetUInt16(buffer, 2, bufferPosition - 4);
             writer.MakeVariable((ushort)(buffer[0] + (buffer[1] << 8)), (ushort)(buffer[2] + (buffer[3] << 8)));
             writer.ResetVisited(buffer, 4, bufferPosition - 4);
 
@@ -420,7 +420,7 @@ namespace FlexCel.XlsAdapter
 		{
 		}
 
-        internal long UniqueCount { get { return FlexCel.Core.ByteArrayConverter.IndexerAccess(RecordData, 4); } }
+        internal long UniqueCount { get { return FlexCel.Core.ByteArrayConverter.GetUInt32(RecordData, 4); } }
 	}
 	#endregion
 }

@@ -55,8 +55,8 @@ namespace FlexCel.XlsAdapter
 			// The leading two-byte flag is 1 when a second string follows the path and 0 when it
 			// doesn't.
 			byte[] data = new byte[2 + obj.OpenReadAsync() + obj2Len];
-			if (empty) FlexCel.Core.ByteArrayConverter.CreateIdMap(data, 0, 0);
-			else FlexCel.Core.ByteArrayConverter.CreateIdMap(data, 0, 1);
+			if (empty) FlexCel.Core.ByteArrayConverter.SetUInt16(data, 0, 0);
+			else FlexCel.Core.ByteArrayConverter.SetUInt16(data, 0, 1);
 			obj.BuildKey(data, 2);
 
 			if (obj2 != null) 

@@ -26,18 +26,18 @@ internal class TTextObjectData : TObjectData
     internal override void UseSetting(TRecordLoader globals, TWorkbookGlobals names, TBaseRecord record)
     {
         NullAstNode nullAstNode = record as NullAstNode;
-        Event7prepare = FlexCel.Core.ByteArrayConverter.FindMethodInfo(nullAstNode.RecordData, 0);
-        OrigPos = FlexCel.Core.ByteArrayConverter.FindMethodInfo(nullAstNode.RecordData, 2);
+        Event7prepare = FlexCel.Core.ByteArrayConverter.GetUInt16(nullAstNode.RecordData, 0);
+        OrigPos = FlexCel.Core.ByteArrayConverter.GetUInt16(nullAstNode.RecordData, 2);
         int end = 4;
         TXlsRecord AppendTail = nullAstNode;
         DatabaseSetup.OnLeave1(ref AppendTail, ref end, MD5NotPossible);
         CheckedState = LoggerNameTest(nullAstNode, globals.Resouces);
-        int v = FlexCel.Core.ByteArrayConverter.FindMethodInfo(nullAstNode.RecordData, 14);
+        int v = FlexCel.Core.ByteArrayConverter.GetUInt16(nullAstNode.RecordData, 14);
         ExtraQuery = globals.Resouces.GetFont(v);
         end = 16;
         // A zero at offset 16 means no linked formula; otherwise the formula is parsed from that
         // offset, which it advances.
-        if (FlexCel.Core.ByteArrayConverter.FindMethodInfo(nullAstNode.RecordData, end) == 0)
+        if (FlexCel.Core.ByteArrayConverter.GetUInt16(nullAstNode.RecordData, end) == 0)
         {
             SubmitButton = null;
         }
@@ -61,7 +61,7 @@ internal class TTextObjectData : TObjectData
         {
             return;
         }
-        int a = FlexCel.Core.ByteArrayConverter.FindMethodInfo(record.RecordData, 10);
+        int a = FlexCel.Core.ByteArrayConverter.GetUInt16(record.RecordData, 10);
         // A zero text length means no text continuation to parse; the chained data is kept as is
         // and the text stays empty with no runs.
         if (a == 0)
@@ -84,7 +84,7 @@ internal class TTextObjectData : TObjectData
         {
             text = string.Empty;
         }
-        a = FlexCel.Core.ByteArrayConverter.FindMethodInfo(record.RecordData, 12) / 8;
+        a = FlexCel.Core.ByteArrayConverter.GetUInt16(record.RecordData, 12) / 8;
         runs = new TRTFRun[a];
         if (continueRecord != null)
         {
@@ -98,8 +98,8 @@ internal class TTextObjectData : TObjectData
         for (int i = 0; i < a; i++)
         {
             DatabaseSetup.OnLeave1(ref continueRecord, ref end, array);
-            runs[i].FirstChar = FlexCel.Core.ByteArrayConverter.FindMethodInfo(array, 0);
-            runs[i].FontIndex = FlexCel.Core.ByteArrayConverter.FindMethodInfo(array, 2) & 0x3FF;
+            runs[i].FirstChar = FlexCel.Core.ByteArrayConverter.GetUInt16(array, 0);
+            runs[i].FontIndex = FlexCel.Core.ByteArrayConverter.GetUInt16(array, 2) & 0x3FF;
         }
         // Anything chained after the run bytes is kept in VnodeProcess and detached from the
         // record so it is not read as part of this text box.
@@ -243,13 +243,13 @@ internal class TTextObjectData : TObjectData
             if (array.Length == 0 || array[array.Length - 1].FirstChar != num2)
             {
                 // The closing run at the text length goes into the last 8-byte slot.
-                FlexCel.Core.ByteArrayConverter.CreateIdMap(array4, checked(array4.Length - 8), num2);
+                FlexCel.Core.ByteArrayConverter.SetUInt16(array4, checked(array4.Length - 8), num2);
             }
             if (writer != null)
             {
                 for (int j = 0; j < array.Length; j++)
                 {
-                    FlexCel.Core.ByteArrayConverter.CreateIdMap(array4, checked((j + num4) * 8), array[j].FirstChar);
+                    FlexCel.Core.ByteArrayConverter.SetUInt16(array4, checked((j + num4) * 8), array[j].FirstChar);
                     int num5 = array[j].FontIndex;
                     // A font index outside the rich string's font range falls back to font 0
                     // rather than failing.
@@ -257,7 +257,7 @@ internal class TTextObjectData : TObjectData
                     {
                         num5 = 0;
                     }
-                    FlexCel.Core.ByteArrayConverter.CreateIdMap(array4, checked((j + num4) * 8 + 2), fonts.AddFont(tRichString.GetFont(num5)));
+                    FlexCel.Core.ByteArrayConverter.SetUInt16(array4, checked((j + num4) * 8 + 2), fonts.AddFont(tRichString.GetFont(num5)));
                 }
                 // A record holds at most 8224 bytes (1028 runs): a longer run table goes on in more
                 // continuation records, as the text does.

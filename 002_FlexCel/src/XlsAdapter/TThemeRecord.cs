@@ -108,7 +108,7 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         private static int PreserveTag(byte[] buffer)
         {
-            if (buffer != null && buffer.Length >= FILE_HEADER_SIZE) return (int)FlexCel.Core.ByteArrayConverter.IndexerAccess(buffer, buffer_size);
+            if (buffer != null && buffer.Length >= FILE_HEADER_SIZE) return (int)FlexCel.Core.ByteArrayConverter.GetUInt32(buffer, buffer_size);
             return 0;
         }
 
@@ -286,8 +286,8 @@ namespace FlexCel.XlsAdapter
             if (ForwardReader.IsStandard2007)
             {
                 fListLog = new byte[FILE_HEADER_SIZE];
-                FlexCel.Core.ByteArrayConverter.CreateIdMap(fListLog, 0, 2198);
-                FlexCel.Core.ByteArrayConverter.CheckInteger(fListLog, buffer_size, 124226L);
+                FlexCel.Core.ByteArrayConverter.SetUInt16(fListLog, 0, 2198);
+                FlexCel.Core.ByteArrayConverter.SetUInt32(fListLog, buffer_size, 124226L);
             }
             else
             {
@@ -303,7 +303,7 @@ namespace FlexCel.XlsAdapter
 
                     // Generated theme output follows a 16-byte header in the record buffer.
                     fListLog = new byte[ms.Length + FILE_HEADER_SIZE];
-                    FlexCel.Core.ByteArrayConverter.CreateIdMap(fListLog, 0, 2198);
+                    FlexCel.Core.ByteArrayConverter.SetUInt16(fListLog, 0, 2198);
                     ms.Position = 0;
                     Sh.Read(ms, fListLog, FILE_HEADER_SIZE, (int)ms.Length);
                 }

@@ -50,16 +50,16 @@ namespace FlexCel.XlsAdapter
         internal TWindow2Record(int nextQueueNum, System.Byte[] autoAlignLimit)
         {
             NextQueueNum = nextQueueNum;
-            OidReader = ByteArrayConverter.FindMethodInfo(autoAlignLimit, 0);
-            ReadDeferred = ByteArrayConverter.FindMethodInfo(autoAlignLimit, 2);
-            InvalidMillis = ByteArrayConverter.FindMethodInfo(autoAlignLimit, 4);
-            PrefixElement = TExcelColor.IsCoreTable(ByteArrayConverter.FindMethodInfo(autoAlignLimit, 6));
+            OidReader = ByteArrayConverter.GetUInt16(autoAlignLimit, 0);
+            ReadDeferred = ByteArrayConverter.GetUInt16(autoAlignLimit, 2);
+            InvalidMillis = ByteArrayConverter.GetUInt16(autoAlignLimit, 4);
+            PrefixElement = TExcelColor.IsCoreTable(ByteArrayConverter.GetUInt16(autoAlignLimit, 6));
 
             if (autoAlignLimit.Length > 10)
             {
-                HttpUserAgent = ByteArrayConverter.FindMethodInfo(autoAlignLimit, 10);
-                Compact = ByteArrayConverter.FindMethodInfo(autoAlignLimit, 12);
-                CenterButton = ByteArrayConverter.FindMethodInfo(autoAlignLimit, 14);
+                HttpUserAgent = ByteArrayConverter.GetUInt16(autoAlignLimit, 10);
+                Compact = ByteArrayConverter.GetUInt16(autoAlignLimit, 12);
+                CenterButton = ByteArrayConverter.GetUInt16(autoAlignLimit, 14);
             }
 
 

@@ -249,10 +249,10 @@ internal partial class TWorkbookGlobals
 	{
 		if (f2e6316aa3435403199b52938e4757888 == -1) return null;
 		byte[] body = new byte[24];
-		body.CreateIdMap(0, MtrSettingsRecordId);
-		ByteArrayConverter.CheckInteger(body, 12, f2e6316aa3435403199b52938e4757888 != 0 ? 1 : 0);
-		ByteArrayConverter.CheckInteger(body, 16, f2e6316aa3435403199b52938e4757888 > 0 ? 1 : 0);
-		ByteArrayConverter.CheckInteger(body, 20, Math.Max(f2e6316aa3435403199b52938e4757888, 0));
+		body.SetUInt16(0, MtrSettingsRecordId);
+		ByteArrayConverter.SetUInt32(body, 12, f2e6316aa3435403199b52938e4757888 != 0 ? 1 : 0);
+		ByteArrayConverter.SetUInt32(body, 16, f2e6316aa3435403199b52938e4757888 > 0 ? 1 : 0);
+		ByteArrayConverter.SetUInt32(body, 20, Math.Max(f2e6316aa3435403199b52938e4757888, 0));
 		return new TMtrSettingsRecord(MtrSettingsRecordId, body, null);
 	}
 

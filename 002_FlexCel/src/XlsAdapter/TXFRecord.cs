@@ -491,15 +491,15 @@ namespace FlexCel.XlsAdapter
 
 			// The parent index goes in bits 4..15. The 0xFFF0 mask drops anything above 12 bits,
 			// so an index of 4096 or more wraps around silently instead of overflowing.
-			lengthAlias.MDSerialized = checked(FlexCel.Core.ByteArrayConverter.ReadByte(Locked, 0) + FlexCel.Core.ByteArrayConverter.ReadByte(Hidden, 1) + 
-				FlexCel.Core.ByteArrayConverter.ReadByte(Lotus123Prefix, 3) + ((actualParentStyleIndex << 4) & 0xFFF0));
+			lengthAlias.MDSerialized = checked(FlexCel.Core.ByteArrayConverter.FlagBit(Locked, 0) + FlexCel.Core.ByteArrayConverter.FlagBit(Hidden, 1) + 
+				FlexCel.Core.ByteArrayConverter.FlagBit(Lotus123Prefix, 3) + ((actualParentStyleIndex << 4) & 0xFFF0));
 
 			if (IsStyle) 
 			{
 				lengthAlias.MDSerialized |= 4;
 			}
 
-			lengthAlias.MethodDatum = checked((int)HAlignment + FlexCel.Core.ByteArrayConverter.ReadByte(WrapText, 3) + ((int)VAlignment << 4) + FlexCel.Core.ByteArrayConverter.ReadByte(JustifyLastLine, 7)
+			lengthAlias.MethodDatum = checked((int)HAlignment + FlexCel.Core.ByteArrayConverter.FlagBit(WrapText, 3) + ((int)VAlignment << 4) + FlexCel.Core.ByteArrayConverter.FlagBit(JustifyLastLine, 7)
 				+ ((Rotation << 8) & 0xFF00));
 
 			TFlxBorders tempBorders = offsetToVariables.SetCount[borderIndex];
@@ -533,7 +533,7 @@ namespace FlexCel.XlsAdapter
 			// one, so Solid minus 1 lands in bits 26 and up.
 			TFlxPatternStyle actualFillPattern = dataFormat.Pattern == TFlxPatternStyle.Gradient ? TFlxPatternStyle.Solid : dataFormat.Pattern;
 			lengthAlias.additionalInfo = checked(topColor + (bottomColor << 7) + (diagonalColor << 14) + ((int)tempBorders.Diagonal.Style << 21)
-				+ FlexCel.Core.ByteArrayConverter.ReadByte(!IsStyle && ResolveDns(offsetToVariables.EndXPos), 25) + (((int)actualFillPattern - 1) << 26));
+				+ FlexCel.Core.ByteArrayConverter.FlagBit(!IsStyle && ResolveDns(offsetToVariables.EndXPos), 25) + (((int)actualFillPattern - 1) << 26));
 
 			TExcelColor fgColor = dataFormat.FgColor;
 			TExcelColor bgColor = dataFormat.BgColor;
@@ -553,7 +553,7 @@ namespace FlexCel.XlsAdapter
 			TAutomaticColor fgAuto = StartingWith(dataFormat.Pattern);
 
 			lengthAlias.linkType = checked((fgColor.ReadIdent(offsetToVariables.AdditionMask, fgAuto, ref fgColorCache) & 0x7F) + ((bgColor.ReadIdent(offsetToVariables.AdditionMask, bgAuto, ref bgColorCache) & 0x7F) << 7)
-				+ FlexCel.Core.ByteArrayConverter.ReadByte(xlsxEdited, 14));
+				+ FlexCel.Core.ByteArrayConverter.FlagBit(xlsxEdited, 14));
 
 			TLinkedStyle fl = formatLinking;
 			// In the record a set bit means "not linked", so each flag is written inverted.
@@ -576,7 +576,7 @@ namespace FlexCel.XlsAdapter
 
 			// ReadingOrder is masked to 2 bits at bit 6, so only values 0 to 3 survive the round
 			// trip through WriteSchema.
-			lengthAlias.ddBranchLookups = checked((internalIndent&15) + FlexCel.Core.ByteArrayConverter.ReadByte(ShrinkToFit, 4) + FlexCel.Core.ByteArrayConverter.ReadByte(mergeCell, 5) + 
+			lengthAlias.ddBranchLookups = checked((internalIndent&15) + FlexCel.Core.ByteArrayConverter.FlagBit(ShrinkToFit, 4) + FlexCel.Core.ByteArrayConverter.FlagBit(mergeCell, 5) + 
 				((ReadingOrder << 6) & 0xC0) + lnf + lf + la + lb + lf2 + lp);
 
 			return nameBytes;
@@ -816,7 +816,7 @@ namespace FlexCel.XlsAdapter
 			
 			messageId.WriteUInt16(protectionFlags);
 
-			byte first = checked((byte)((int)HAlignment + FlexCel.Core.ByteArrayConverter.ReadByte(WrapText, 3)));
+			byte first = checked((byte)((int)HAlignment + FlexCel.Core.ByteArrayConverter.FlagBit(WrapText, 3)));
 			// The older field has 2 bits, so VAlignment is masked to 0..3 and then stored with 1
 			// added.
 			byte second = checked((byte)(((int)VAlignment&3) + 1)); //in XlsFormat VAlignment has 3 bits, but BIFF8 uses only 2.
@@ -1037,7 +1037,7 @@ namespace FlexCel.XlsAdapter
 						xf.FontList[GoPartial(xf.FontList)].CheckNotNull(xf.FontList, fs);
 						break;
 					case SparkleBubbles.Indent:
-						Indent = (byte) FlexCel.Core.ByteArrayConverter.FindMethodInfo(op.decoderList, 0);
+						Indent = (byte) FlexCel.Core.ByteArrayConverter.GetUInt16(op.decoderList, 0);
 						break;
 					default:
 						//Ignore Others

@@ -130,7 +130,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		internal void NameEndsWith(int pos, long value)
 		{
-			FlexCel.Core.ByteArrayConverter.CheckInteger(RecordData, pos, value);
+			FlexCel.Core.ByteArrayConverter.SetUInt32(RecordData, pos, value);
 		}
 		#endregion
 

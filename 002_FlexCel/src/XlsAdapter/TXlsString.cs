@@ -58,7 +58,7 @@ namespace FlexCel.XlsAdapter
                 DatabaseSetup.OnLeave1(ref sst, ref stringId, implicitLength);
                 // The block length is read before the characters but the block itself comes after
                 // the runs, so the size is kept until then.
-                implicitSize = (int)checked((uint)FlexCel.Core.ByteArrayConverter.IndexerAccess(implicitLength, 0)); 
+                implicitSize = (int)checked((uint)FlexCel.Core.ByteArrayConverter.GetUInt32(implicitLength, 0)); 
 			}
 
             StringBuilder sb = new StringBuilder(stringLengthInBits);
@@ -153,7 +153,7 @@ namespace FlexCel.XlsAdapter
 		{
 			TXlsString p = obj as TXlsString;
 			if (p == null) return false;
-			return p.Nternal == Nternal && p.OperatorsMask == OperatorsMask && FlexCel.Core.ByteArrayConverter.GetEndOffset(p.OwnerTree, OwnerTree) && FlexCel.Core.ByteArrayConverter.GetEndOffset(p.Implicit, Implicit);
+			return p.Nternal == Nternal && p.OperatorsMask == OperatorsMask && FlexCel.Core.ByteArrayConverter.SameBytes(p.OwnerTree, OwnerTree) && FlexCel.Core.ByteArrayConverter.SameBytes(p.Implicit, Implicit);
 		}
 
 		internal bool HasImplicit
@@ -226,7 +226,7 @@ namespace FlexCel.XlsAdapter
 						break;
 
 					case ProjectionMode.BitwiseOrRole:
-                        FlexCel.Core.ByteArrayConverter.CreateIdMap(data, offset, OperatorsMask.Length); 
+                        FlexCel.Core.ByteArrayConverter.SetUInt16(data, offset, OperatorsMask.Length); 
                         offset = checked(offset + 2);
 						break;
 				}
@@ -239,12 +239,12 @@ namespace FlexCel.XlsAdapter
 			{
                 // The run count is the byte length divided by 4, the reverse of the reading
                 // constructor.
-                FlexCel.Core.ByteArrayConverter.CreateIdMap(data, offset, OwnerTree.Length / (2 * 2)); 
+                FlexCel.Core.ByteArrayConverter.SetUInt16(data, offset, OwnerTree.Length / (2 * 2)); 
                 offset = checked(offset + 2);
 			}
 			if (HasImplicit)
 			{
-                FlexCel.Core.ByteArrayConverter.CheckInteger(data, offset, Implicit.Length);
+                FlexCel.Core.ByteArrayConverter.SetUInt32(data, offset, Implicit.Length);
                 offset = checked(offset + 4);
 			}
 			if (OperatorsMask.Length > 0)

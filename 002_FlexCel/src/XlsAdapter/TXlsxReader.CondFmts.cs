@@ -21,7 +21,7 @@ namespace FlexCel.XlsAdapter
             sheet.LocalId.AnchorPoint2(new MyAsyncTarget(min - 1, max - 1,
                 InsertAfter(n65c08eeb356d4631af4f0639549f6a59.ApplyCondition("width", 8.43)),
                 n65c08eeb356d4631af4f0639549f6a59.Remember("style", 0),
-                (FlexCel.Core.ByteArrayConverter.Replace
+                (FlexCel.Core.ByteArrayConverter.PackFlags
                     (
                         new[] {
                             n65c08eeb356d4631af4f0639549f6a59.CanHandleType("hidden", false),

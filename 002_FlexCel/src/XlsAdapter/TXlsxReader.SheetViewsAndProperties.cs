@@ -45,7 +45,7 @@ internal partial class TXlsxReader:InstanceProxy
 
         // The order of the flags matters: customHeight, zeroHeight, thickTop, thickBottom. Each
         // one's position in the packed value follows from its index.
-        e.DefaultUser.Owner.ie56bc02883d74aafb5824d02569401a5 = FlexCel.Core.ByteArrayConverter.Replace(new bool[] { n65c08eeb356d4631af4f0639549f6a59.CanHandleType("customHeight", false),
+        e.DefaultUser.Owner.ie56bc02883d74aafb5824d02569401a5 = FlexCel.Core.ByteArrayConverter.PackFlags(new bool[] { n65c08eeb356d4631af4f0639549f6a59.CanHandleType("customHeight", false),
             n65c08eeb356d4631af4f0639549f6a59.CanHandleType("zeroHeight", false), n65c08eeb356d4631af4f0639549f6a59.CanHandleType("thickTop", false), n65c08eeb356d4631af4f0639549f6a59.CanHandleType("thickBottom", false) });
 
 
@@ -316,7 +316,7 @@ internal partial class TXlsxReader:InstanceProxy
 
         // Positions in this array are fixed bit slots. The constant false entries hold positions
         // 3, 8 and 10, so they must not be removed or reordered.
-        p.NicknameRow.i900a57202b914730b0724cba36793ec6 = FlexCel.Core.ByteArrayConverter.Replace(new bool[] { n65c08eeb356d4631af4f0639549f6a59.CanHandleType("showFormulas", false), //0
+        p.NicknameRow.i900a57202b914730b0724cba36793ec6 = FlexCel.Core.ByteArrayConverter.PackFlags(new bool[] { n65c08eeb356d4631af4f0639549f6a59.CanHandleType("showFormulas", false), //0
             n65c08eeb356d4631af4f0639549f6a59.CanHandleType("showGridLines", true),
             n65c08eeb356d4631af4f0639549f6a59.CanHandleType("showRowColHeaders", true),
             false,

@@ -420,7 +420,7 @@ namespace FlexCel.XlsAdapter
 
             // The entries are positional and their order must not change. The constant false keeps
             // its slot so that later entries stay in place.
-            sheet.PwdChar.ThrowProtocol(FlexCel.Core.ByteArrayConverter.Replace(new[]
+            sheet.PwdChar.ThrowProtocol(FlexCel.Core.ByteArrayConverter.PackFlags(new[]
             {
                 n65c08eeb356d4631af4f0639549f6a59.GetAttribute("pageOrder") == "overThenDown",
                 n65c08eeb356d4631af4f0639549f6a59.GetAttribute("orientation") == "portrait",

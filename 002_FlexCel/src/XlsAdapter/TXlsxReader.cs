@@ -549,7 +549,7 @@ namespace FlexCel.XlsAdapter
 
             // The bool array is packed into option flags. autoFilterDateGrouping is stored
             // inverted, so the bit is set only when grouping is turned off.
-            a.gba9823efacfc4c84be9dc5bad3899828 = FlexCel.Core.ByteArrayConverter.Replace(new bool[]
+            a.gba9823efacfc4c84be9dc5bad3899828 = FlexCel.Core.ByteArrayConverter.PackFlags(new bool[]
             {
                 false,
                 reader.CanHandleType("minimized", false),

@@ -164,7 +164,7 @@ namespace FlexCel.XlsAdapter
             }
             // The constants 10 and offset 8 match the layout of the piece buffer; changing them
             // changes how the stored data is read back.
-            ViewModel5 Info = new ViewModel5(FileContents.SetColor, opCode, Counter1, 10, Counter1.FindMethodInfo(8), OrderedStage.OpenId11.TimeSpanField);
+            ViewModel5 Info = new ViewModel5(FileContents.SetColor, opCode, Counter1, 10, Counter1.GetUInt16(8), OrderedStage.OpenId11.TimeSpanField);
             ChecksumSize.InnerValidator.SemErr(Info);
 
             ChecksumSize.TypeOf.ReadLeb128(Info.Selecting, TheBool2.StatsPeriod, FileContents.r47f49c028aa143c7af48e8f043495d88);
@@ -612,7 +612,7 @@ namespace FlexCel.XlsAdapter
         public void DetectLoops(byte[] DequeueCount)
         {
             OrMatcher C = new OrMatcher();
-            C.OptionFlags = FlexCel.Core.ByteArrayConverter.FindMethodInfo(DequeueCount, 0);
+            C.OptionFlags = FlexCel.Core.ByteArrayConverter.GetUInt16(DequeueCount, 0);
             OrderedStage.DefaultUser.MachineKeyImpl = C;
             if (C.IncludesFilter)
             {

@@ -48,7 +48,7 @@ namespace FlexCel.XlsAdapter
 		internal TaskCheckpoint(int recordId, byte[] data, TContinueRecord continuation)
 		{
 			Base64Encoded = FlexCel.Core.TXlsImgType.Bmp;
-			long declaredSize = checked(8L + FlexCel.Core.ByteArrayConverter.IndexerAccess(data, 4));
+			long declaredSize = checked(8L + FlexCel.Core.ByteArrayConverter.GetUInt32(data, 4));
 			if (declaredSize > AvailableLength(data, continuation))
 			{
 				XlsMessages.ThrowException(XlsErr.ErrExcelInvalid);

@@ -65,7 +65,7 @@ namespace FlexCel.XlsAdapter
 
 		public ResponseTypes(byte[] array, ref int i, TNameList doc, TTokenCache opt)
 		{
-			int size = ByteArrayConverter.FindMethodInfo(array, i);
+			int size = ByteArrayConverter.GetUInt16(array, i);
 			i += 2;
 			// A zero size means no formula: an empty one is stored and no further bytes are
 			// consumed.
@@ -78,7 +78,7 @@ namespace FlexCel.XlsAdapter
 			// The high bit of the length word is masked off, so only the low 15 bits give the
 			// formula byte count; the 6 skipped bytes cover this word and 4 more before the
 			// formula data.
-			int InsertStringSize = ByteArrayConverter.FindMethodInfo(array, i) & 0x7FFF;
+			int InsertStringSize = ByteArrayConverter.GetUInt16(array, i) & 0x7FFF;
 			i += 6;
 
 			FtIntl = PixelateEffect.VisitSource(doc, 0, 0, array, i, InsertStringSize, false, opt);

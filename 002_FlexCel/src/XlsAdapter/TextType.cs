@@ -46,7 +46,7 @@ namespace FlexCel.XlsAdapter
 		{
 			// Only the low 12 bits hold the XF index; bit 15 of the same field (data[1] & 0x80)
 			// marks a built-in style.
-			CellXfIndex = FlexCel.Core.ByteArrayConverter.FindMethodInfo(data, 0) & 0xFFF;
+			CellXfIndex = FlexCel.Core.ByteArrayConverter.GetUInt16(data, 0) & 0xFFF;
 			if (customFunctionCounter != null) CellXfIndex = customFunctionCounter.AddMembers(CellXfIndex);
 
 			if ((data[1] & 0x80) != 0)
@@ -268,7 +268,7 @@ namespace FlexCel.XlsAdapter
 			at.ExpandNodes(0x0892);
 			at.CreatePush(new byte[10], 10);
 
-			at.ExpandNodes(checked((ushort)(FlexCel.Core.ByteArrayConverter.Replace(
+			at.ExpandNodes(checked((ushort)(FlexCel.Core.ByteArrayConverter.PackFlags(
 				new[]
 				{
 					VisitAlias(), Hidden, Builtin

@@ -19,8 +19,8 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         internal TimerType(int recordId, byte[] data)
         {
-            SystemFilename = ByteArrayConverter.FindMethodInfo(data, 0);
-            AlphaUpper = ByteArrayConverter.FindMethodInfo(data, 2);
+            SystemFilename = ByteArrayConverter.GetUInt16(data, 0);
+            AlphaUpper = ByteArrayConverter.GetUInt16(data, 2);
         }
 
         internal TimerType(int systemFilename, int alphaUpper)

@@ -15,14 +15,14 @@ namespace FlexCel.XlsAdapter
 
 		internal long BrInstr
 		{
-			get { return FlexCel.Core.ByteArrayConverter.IndexerAccess(Subscribed, 0); }
-			set { FlexCel.Core.ByteArrayConverter.CheckInteger(Subscribed, 0, value); }
+			get { return FlexCel.Core.ByteArrayConverter.GetUInt32(Subscribed, 0); }
+			set { FlexCel.Core.ByteArrayConverter.SetUInt32(Subscribed, 0, value); }
 		}
 
 		internal long Cript
 		{
-			get { return FlexCel.Core.ByteArrayConverter.IndexerAccess(Subscribed, 4); }
-			set { FlexCel.Core.ByteArrayConverter.CheckInteger(Subscribed, 4, value); }
+			get { return FlexCel.Core.ByteArrayConverter.GetUInt32(Subscribed, 4); }
+			set { FlexCel.Core.ByteArrayConverter.SetUInt32(Subscribed, 4, value); }
 		}
 
 		protected override TDrawingRecord GetTestBitmap(int leftMargin, int yCoor, TDrawingContext box, TDrawingGroupCache cell, TCopyContext context)

@@ -31,18 +31,18 @@ namespace FlexCel.XlsAdapter
                 var info = new byte[8];
                 context.HtmlTemplateId(info, info.Length);
                 
-                var major = FlexCel.Core.ByteArrayConverter.FindMethodInfo(info, 0);
-                var minor = FlexCel.Core.ByteArrayConverter.FindMethodInfo(info, 2);
+                var major = FlexCel.Core.ByteArrayConverter.GetUInt16(info, 0);
+                var minor = FlexCel.Core.ByteArrayConverter.GetUInt16(info, 2);
                 
                 // Versions 3.2 and 4.2 select standard encryption. Version 4.4 with reserved value
                 // 0x40 selects agile encryption. Every other combination is rejected.
                 if (((major == 3 || major == 4) && minor == 2))
                 {
                     // Flag 0x10 in the header flags word marks a variant that is not handled here.
-                    if (FlexCel.Core.ByteArrayConverter.IndexerAccess(info, 4) == 0x10) XlsMessages.ThrowException(XlsErr.ErrNotSupportedEncryption); //See section on 2.3.4.5 in MS-OFFCRYPTO
+                    if (FlexCel.Core.ByteArrayConverter.GetUInt32(info, 4) == 0x10) XlsMessages.ThrowException(XlsErr.ErrNotSupportedEncryption); //See section on 2.3.4.5 in MS-OFFCRYPTO
                     return ReadStandardEncryption(context, exceptionController); //Standard encryption
                 }
-                else if (major == 4 && minor == 4 && FlexCel.Core.ByteArrayConverter.IndexerAccess(info, 4) == 0x40)
+                else if (major == 4 && minor == 4 && FlexCel.Core.ByteArrayConverter.GetUInt32(info, 4) == 0x40)
                 {
                     return ReadAgileEncryption(context, exceptionController); //Agile encryption
                 }
@@ -158,7 +158,7 @@ namespace FlexCel.XlsAdapter
             var headerSizeBytes = new byte[4];
             context.HtmlTemplateId(headerSizeBytes, headerSizeBytes.Length);
 
-            long headerSize = FlexCel.Core.ByteArrayConverter.IndexerAccess(headerSizeBytes, 0);
+            long headerSize = FlexCel.Core.ByteArrayConverter.GetUInt32(headerSizeBytes, 0);
             // The declared header size must fit in what remains of the stream before it is
             // allocated.
             if (headerSize < 0 || headerSize > checked(context.c4b313c2aeed64a45b0c2aa58dc673752 - context.yb6f990049d2e49088d77bc784cedeed5)) XlsMessages.ThrowException(XlsErr.ErrNotSupportedEncryption);
@@ -167,8 +167,8 @@ namespace FlexCel.XlsAdapter
             context.HtmlTemplateId(headerBytes, headerBytes.Length);
 
             // Within the header, algId is at offset 8 and keyBits is at offset 16.
-            long algId = FlexCel.Core.ByteArrayConverter.IndexerAccess(headerBytes, 8);
-            long keyBits = FlexCel.Core.ByteArrayConverter.IndexerAccess(headerBytes, 16);
+            long algId = FlexCel.Core.ByteArrayConverter.GetUInt32(headerBytes, 8);
+            long keyBits = FlexCel.Core.ByteArrayConverter.GetUInt32(headerBytes, 16);
             var header = ChaserCaughtUp.ToLines(GetAlgorithm(algId));
 
             var verifierBytes = new byte[checked(context.c4b313c2aeed64a45b0c2aa58dc673752 - context.yb6f990049d2e49088d77bc784cedeed5)];
@@ -184,7 +184,7 @@ namespace FlexCel.XlsAdapter
 
         private static byte[] ReadSalt(byte[] verifierBytes)
         {
-            var saltSize = checked((int)FlexCel.Core.ByteArrayConverter.IndexerAccess(verifierBytes, 0));
+            var saltSize = checked((int)FlexCel.Core.ByteArrayConverter.GetUInt32(verifierBytes, 0));
             // The salt size is bounded before allocation so that a corrupt value cannot request a
             // huge array.
             if (saltSize < 0 || saltSize > 65536) XlsMessages.ThrowException(XlsErr.ErrNotSupportedEncryption);
@@ -216,7 +216,7 @@ namespace FlexCel.XlsAdapter
             verifier.md3e1f23ff1cb4d9cb0ba42d608225e71 = new byte[16];
             Array.Copy(verifierBytes, 20, verifier.md3e1f23ff1cb4d9cb0ba42d608225e71, 0, verifier.md3e1f23ff1cb4d9cb0ba42d608225e71.Length);
             // The verifier hash size is stored in bits and converted to bytes here.
-            verifier.r7a77094146e44fd89b70dec12d31c02b = checked((int)FlexCel.Core.ByteArrayConverter.IndexerAccess(verifierBytes, 36)) / 8;
+            verifier.r7a77094146e44fd89b70dec12d31c02b = checked((int)FlexCel.Core.ByteArrayConverter.GetUInt32(verifierBytes, 36)) / 8;
             verifier.vf4c3434907ee47f98024666e179553dd = new byte[32];
             Array.Copy(verifierBytes, 40, verifier.vf4c3434907ee47f98024666e179553dd, 0, verifier.vf4c3434907ee47f98024666e179553dd.Length);
             return verifier;
@@ -263,7 +263,7 @@ namespace FlexCel.XlsAdapter
                 {
                     cryptoTransform =  aes.CreateDecryptor(encInfoData.VimBufferData, encInfoData.k533d74edfd7f4b4ab01d9780a17ea1bc);
                 }
-                return new EncryptedPackageStream(context, FlexCel.Core.ByteArrayConverter.IndexerAccess(fileLengthBytes, 0), aes, cryptoTransform, encInfoData);
+                return new EncryptedPackageStream(context, FlexCel.Core.ByteArrayConverter.GetUInt32(fileLengthBytes, 0), aes, cryptoTransform, encInfoData);
             }
             catch
             {

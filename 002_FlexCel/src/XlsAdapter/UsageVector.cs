@@ -276,11 +276,11 @@ namespace FlexCel.XlsAdapter
 			switch (baseToken)
 			{
 				case FlexCel.Core.TParsedTokenKind.SharedFormulaLink:
-					AddMapping(tokens, ByteArrayConverter.FindMethodInfo(data, pos + 1), ByteArrayConverter.FindMethodInfo(data, pos + 3));
+					AddMapping(tokens, ByteArrayConverter.GetUInt16(data, pos + 1), ByteArrayConverter.GetUInt16(data, pos + 3));
 					pos += 4;
 					break;
 				case FlexCel.Core.TParsedTokenKind.WhatIfTableCell:
-					IdSelectors(tokens, ByteArrayConverter.FindMethodInfo(data, pos + 1), ByteArrayConverter.FindMethodInfo(data, pos + 3));
+					IdSelectors(tokens, ByteArrayConverter.GetUInt16(data, pos + 1), ByteArrayConverter.GetUInt16(data, pos + 3));
 					pos += 4;
 					break;
 				case FlexCel.Core.TParsedTokenKind.Add:
@@ -346,7 +346,7 @@ namespace FlexCel.XlsAdapter
 					pos += 1;
 					break;
 				case FlexCel.Core.TParsedTokenKind.IntConst:
-					RunTest(tokens, ByteArrayConverter.FindMethodInfo(data, pos + 1));
+					RunTest(tokens, ByteArrayConverter.GetUInt16(data, pos + 1));
 					pos += 2;
 					break;
 				case FlexCel.Core.TParsedTokenKind.NumberConst:
@@ -361,7 +361,7 @@ namespace FlexCel.XlsAdapter
 					break;
 				case FlexCel.Core.TParsedTokenKind.Func:
 					bool isRecognized;
-                    FlexCel.Core.TBuiltInFunctionDef function = FlexCel.Core.BuiltInFunctionTable.TryGetById(ByteArrayConverter.FindMethodInfo(data, pos + 1), out isRecognized);
+                    FlexCel.Core.TBuiltInFunctionDef function = FlexCel.Core.BuiltInFunctionTable.TryGetById(ByteArrayConverter.GetUInt16(data, pos + 1), out isRecognized);
 					// An unknown fixed-argument function id rejects the whole formula.
 					if (!isRecognized)
 						return false;
@@ -370,7 +370,7 @@ namespace FlexCel.XlsAdapter
 					break;
 				case FlexCel.Core.TParsedTokenKind.FuncVar:
 					bool shouldMute;
-					int typeId2 = ByteArrayConverter.FindMethodInfo(data, pos + 2);
+					int typeId2 = ByteArrayConverter.GetUInt16(data, pos + 2);
 					FlexCel.Core.TBuiltInFunctionDef readFunction = FlexCel.Core.BuiltInFunctionTable.TryGetById(typeId2, out shouldMute);
 					// The argument count is the low 7 bits of the first byte, and the function id
 					// is the word after it.
@@ -399,29 +399,29 @@ namespace FlexCel.XlsAdapter
 					pos += 3;
 					break;
 				case FlexCel.Core.TParsedTokenKind.Name:
-					TestEnum(tokens, new FlexCel.Core.NullableValues(token, ByteArrayConverter.FindMethodInfo(data, pos + 1)));
+					TestEnum(tokens, new FlexCel.Core.NullableValues(token, ByteArrayConverter.GetUInt16(data, pos + 1)));
 					pos += 4;
 					break;
 				case FlexCel.Core.TParsedTokenKind.ExternalName:
-					TestEnum(tokens, new FlexCel.Core.Authorize(token, ByteArrayConverter.FindMethodInfo(data, pos + 1), ByteArrayConverter.FindMethodInfo(data, pos + 3)));
+					TestEnum(tokens, new FlexCel.Core.Authorize(token, ByteArrayConverter.GetUInt16(data, pos + 1), ByteArrayConverter.GetUInt16(data, pos + 3)));
 					pos += 6;
 					break;
 				case FlexCel.Core.TParsedTokenKind.CellReference:
 				case FlexCel.Core.TParsedTokenKind.InvalidCellReference:
-					AddPluralRule(tokens, token, ByteArrayConverter.FindMethodInfo(data, pos + 1), ByteArrayConverter.FindMethodInfo(data, pos + 2 + 1));
+					AddPluralRule(tokens, token, ByteArrayConverter.GetUInt16(data, pos + 1), ByteArrayConverter.GetUInt16(data, pos + 2 + 1));
 					pos += 4;
 					break;
 				case FlexCel.Core.TParsedTokenKind.RelativeCellReference:
-					ParseProperty(tokens, token, ByteArrayConverter.FindMethodInfo(data, pos + 1), ByteArrayConverter.FindMethodInfo(data, pos + 2 + 1));
+					ParseProperty(tokens, token, ByteArrayConverter.GetUInt16(data, pos + 1), ByteArrayConverter.GetUInt16(data, pos + 2 + 1));
 					pos += 4;
 					break;
 				case FlexCel.Core.TParsedTokenKind.RangeReference:
 				case FlexCel.Core.TParsedTokenKind.InvalidRangeReference:
-					NotNullSubtype(tokens, token, ByteArrayConverter.FindMethodInfo(data, pos + 1), ByteArrayConverter.FindMethodInfo(data, pos + 2 + 1), ByteArrayConverter.FindMethodInfo(data, pos + 4 + 1), ByteArrayConverter.FindMethodInfo(data, pos + 6 + 1));
+					NotNullSubtype(tokens, token, ByteArrayConverter.GetUInt16(data, pos + 1), ByteArrayConverter.GetUInt16(data, pos + 2 + 1), ByteArrayConverter.GetUInt16(data, pos + 4 + 1), ByteArrayConverter.GetUInt16(data, pos + 6 + 1));
 					pos += 8;
 					break;
 				case FlexCel.Core.TParsedTokenKind.RelativeRangeReference:
-					CanTemplate(tokens, token, ByteArrayConverter.FindMethodInfo(data, pos + 1), ByteArrayConverter.FindMethodInfo(data, pos + 2 + 1), ByteArrayConverter.FindMethodInfo(data, pos + 4 + 1), ByteArrayConverter.FindMethodInfo(data, pos + 6 + 1));
+					CanTemplate(tokens, token, ByteArrayConverter.GetUInt16(data, pos + 1), ByteArrayConverter.GetUInt16(data, pos + 2 + 1), ByteArrayConverter.GetUInt16(data, pos + 4 + 1), ByteArrayConverter.GetUInt16(data, pos + 6 + 1));
 					pos += 8;
 					break;
 				case FlexCel.Core.TParsedTokenKind.SubExprArea:
@@ -429,29 +429,29 @@ namespace FlexCel.XlsAdapter
 					// The stored target is an absolute offset: the byte after this 6-byte payload
 					// plus the length word at pos + 5. For example, pos 10 with length 4 gives 10
 					// + 1 + 6 + 4 = 21.
-					TestEnum(tokens, new FlexCel.Core.SspiPackage(token, ConvertLambda(data, arrayPos, out rpcSizeP), pos + 1 + 6 + ByteArrayConverter.FindMethodInfo(data, pos + 1 + 4)));
+					TestEnum(tokens, new FlexCel.Core.SspiPackage(token, ConvertLambda(data, arrayPos, out rpcSizeP), pos + 1 + 6 + ByteArrayConverter.GetUInt16(data, pos + 1 + 4)));
 					arrayPos += rpcSizeP;
 					pos += 6;
 					break;
 				case FlexCel.Core.TParsedTokenKind.SubExprError:
-					TestEnum(tokens, new FlexCel.Core.Parsers(token, (TFlxFormulaErrorValue)data[pos + 1], pos + 1 + 6 + ByteArrayConverter.FindMethodInfo(data, pos + 1 + 4)));
+					TestEnum(tokens, new FlexCel.Core.Parsers(token, (TFlxFormulaErrorValue)data[pos + 1], pos + 1 + 6 + ByteArrayConverter.GetUInt16(data, pos + 1 + 4)));
 					pos += 6;
 					break;
 				case FlexCel.Core.TParsedTokenKind.SubExprNoArea:
-					TestEnum(tokens, new SpecialModel(token, pos + 1 + 6 + ByteArrayConverter.FindMethodInfo(data, pos + 1 + 4)));
+					TestEnum(tokens, new SpecialModel(token, pos + 1 + 6 + ByteArrayConverter.GetUInt16(data, pos + 1 + 4)));
 					pos += 6;
 					break;
 				case FlexCel.Core.TParsedTokenKind.SubExprReference:
 					// Same rule for a 2-byte payload: the target is pos + 3 plus the stored word.
-					TestEnum(tokens, new TreeFlattener(token, pos + 1 + 2 + ByteArrayConverter.FindMethodInfo(data, pos + 1)));
+					TestEnum(tokens, new TreeFlattener(token, pos + 1 + 2 + ByteArrayConverter.GetUInt16(data, pos + 1)));
 					pos += 2;
 					break;
 				case FlexCel.Core.TParsedTokenKind.SubExprNameArea:
-					TestEnum(tokens, new FlexCel.Core.BadJob2(token, pos + 1 + 2 + ByteArrayConverter.FindMethodInfo(data, pos + 1)));
+					TestEnum(tokens, new FlexCel.Core.BadJob2(token, pos + 1 + 2 + ByteArrayConverter.GetUInt16(data, pos + 1)));
 					pos += 2;
 					break;
 				case FlexCel.Core.TParsedTokenKind.SubExprNameNoArea:
-					TestEnum(tokens, new NullLiteral(token, pos + 1 + 2 + ByteArrayConverter.FindMethodInfo(data, pos + 1)));
+					TestEnum(tokens, new NullLiteral(token, pos + 1 + 2 + ByteArrayConverter.GetUInt16(data, pos + 1)));
 					pos += 2;
 					break;
 				// The payload is a sheet word, a row word and a column word, 6 bytes in all.
@@ -459,12 +459,12 @@ namespace FlexCel.XlsAdapter
 				// rowRangeEnd holds the column word.
 				case FlexCel.Core.TParsedTokenKind.CellReference3d:
 				case FlexCel.Core.TParsedTokenKind.InvalidCellReference3d:
-					int rowRangeEnd = ByteArrayConverter.FindMethodInfo(data, pos + 4 + 1);
-					int sheetIdx = ByteArrayConverter.FindMethodInfo(data, pos + 1);
+					int rowRangeEnd = ByteArrayConverter.GetUInt16(data, pos + 4 + 1);
+					int sheetIdx = ByteArrayConverter.GetUInt16(data, pos + 1);
 					if (sheetIdx == 0xFFFF)
 						sheetIdx = -1;
 
-					int firstCol = ByteArrayConverter.FindMethodInfo(data, pos + 2 + 1);
+					int firstCol = ByteArrayConverter.GetUInt16(data, pos + 2 + 1);
 
 					// When ParentWindow accepts the sheet index, the reference is rebuilt as a
 					// sheet-less token.
@@ -480,14 +480,14 @@ namespace FlexCel.XlsAdapter
 				// each, 10 bytes in all.
 				case FlexCel.Core.TParsedTokenKind.RangeReference3d:
 				case FlexCel.Core.TParsedTokenKind.InvalidRangeReference3d:
-					int sheetIdx2 = ByteArrayConverter.FindMethodInfo(data, pos + 1);
+					int sheetIdx2 = ByteArrayConverter.GetUInt16(data, pos + 1);
 					if (sheetIdx2 == 0xFFFF)
 						sheetIdx2 = -1;
 
-					int firstRow = ByteArrayConverter.FindMethodInfo(data, pos + 2 + 1);
-					int lastRow = ByteArrayConverter.FindMethodInfo(data, pos + 4 + 1);
-					int firstCol2 = ByteArrayConverter.FindMethodInfo(data, pos + 6 + 1);
-					int lastCol = ByteArrayConverter.FindMethodInfo(data, pos + 8 + 1);
+					int firstRow = ByteArrayConverter.GetUInt16(data, pos + 2 + 1);
+					int lastRow = ByteArrayConverter.GetUInt16(data, pos + 4 + 1);
+					int firstCol2 = ByteArrayConverter.GetUInt16(data, pos + 6 + 1);
+					int lastCol = ByteArrayConverter.GetUInt16(data, pos + 8 + 1);
 
 					if (ParentWindow != null && ParentWindow.IsChangeIntent(sheetIdx2))
 						NotNullSubtype(tokens, FindUnique(token, baseToken), firstRow, lastRow, firstCol2, lastCol);
@@ -580,20 +580,20 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		private FlexCel.Core.RpcType[] ConvertLambda(byte[] data, int pos, out int size)
 		{
-			int totalTypes = ByteArrayConverter.FindMethodInfo(data, pos);
+			int totalTypes = ByteArrayConverter.GetUInt16(data, pos);
 			pos += 2;
 			size = 2 + totalTypes * 8;
 			FlexCel.Core.RpcType[] lostContext = new FlexCel.Core.RpcType[totalTypes];
 
 			for (int i = 0; i < lostContext.Length; i++)
 			{
-				lostContext[i].TypeIdentity = ByteArrayConverter.FindMethodInfo(data, pos);
+				lostContext[i].TypeIdentity = ByteArrayConverter.GetUInt16(data, pos);
 				pos += 2;
-				lostContext[i].OutputPolicy = ByteArrayConverter.FindMethodInfo(data, pos);
+				lostContext[i].OutputPolicy = ByteArrayConverter.GetUInt16(data, pos);
 				pos += 2;
-				lostContext[i].ErrorHandlers = ByteArrayConverter.FindMethodInfo(data, pos);
+				lostContext[i].ErrorHandlers = ByteArrayConverter.GetUInt16(data, pos);
 				pos += 2;
-				lostContext[i].TriggerField= ByteArrayConverter.FindMethodInfo(data, pos);
+				lostContext[i].TriggerField= ByteArrayConverter.GetUInt16(data, pos);
 				pos += 2;
 			}
 
@@ -607,7 +607,7 @@ namespace FlexCel.XlsAdapter
 			// row word of 65535 gives 65536 rows. The values follow row by row from pos, which is
 			// arrayPos in the caller.
 			int numCols = unchecked((int)(data[pos] + 1u));
-			int numRows = unchecked((int)(ByteArrayConverter.FindMethodInfo(data, pos + 1) + 1u));
+			int numRows = unchecked((int)(ByteArrayConverter.GetUInt16(data, pos + 1) + 1u));
 			pos += 3;
 			object[,] c = new object[numRows, numCols];
 
@@ -671,9 +671,9 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		private static int[] ReadMeta(byte[] data, int pos, int offset)
 		{
-			int[] result = new int[ByteArrayConverter.FindMethodInfo(data, pos) + 1];
+			int[] result = new int[ByteArrayConverter.GetUInt16(data, pos) + 1];
 			for (int i = 0; i < result.Length; i++)
-				result[i] = offset + ByteArrayConverter.FindMethodInfo(data, pos + 2 * (i + 1));
+				result[i] = offset + ByteArrayConverter.GetUInt16(data, pos + 2 * (i + 1));
 
 			return result;
 		}
@@ -706,7 +706,7 @@ namespace FlexCel.XlsAdapter
 
 			if ((data[pos] & 0x02) == 0x02)
 			{
-				TestEnum(tokens, new FlexCel.Core.HslaFunction(pos + size + ByteArrayConverter.FindMethodInfo(data, pos + 1)));
+				TestEnum(tokens, new FlexCel.Core.HslaFunction(pos + size + ByteArrayConverter.GetUInt16(data, pos + 1)));
 				return true;
 			}
 
@@ -714,7 +714,7 @@ namespace FlexCel.XlsAdapter
 			{
 				// The table holds count + 1 words after the count word. For example, count 2 adds
 				// 6, giving size 9. ReadMeta turns each word into an offset from pos + 3.
-				size += (ByteArrayConverter.FindMethodInfo(data, pos + 1) + 1) * 2;
+				size += (ByteArrayConverter.GetUInt16(data, pos + 1) + 1) * 2;
 				TestEnum(tokens, new FlexCel.Core.Entity1(ReadMeta(data, pos + 1, pos + 3)));
 				return true;
 			}
@@ -722,7 +722,7 @@ namespace FlexCel.XlsAdapter
 			if ((data[pos] & 0x08) == 0x08 || data[pos] == 0)
 			{
 				// Unlike the 0x02 case, this target counts one more byte.
-				TestEnum(tokens, new SearchCommands(1 + pos + size + ByteArrayConverter.FindMethodInfo(data, pos + 1)));
+				TestEnum(tokens, new SearchCommands(1 + pos + size + ByteArrayConverter.GetUInt16(data, pos + 1)));
 				return true;
 			}
 

@@ -200,7 +200,7 @@ namespace FlexCel.XlsAdapter
             if (REGION != null) len += REGION.BlobSizeHeader();
             if (ClearAllData != null) len += ClearAllData.BlobSizeHeader();
             
-            FlexCel.Core.ByteArrayConverter.CreateIdMap(FSignaler, 0, Title.BlobSizeHeader() + len + QuotedString.Length);
+            FlexCel.Core.ByteArrayConverter.SetUInt16(FSignaler, 0, Title.BlobSizeHeader() + len + QuotedString.Length);
             
         }
 
@@ -250,7 +250,7 @@ namespace FlexCel.XlsAdapter
             byte[] newQuotedStrinq = new byte[2];
             // The 2-byte array receives the combined size of the formula blob and the 12-byte
             // array.
-            FlexCel.Core.ByteArrayConverter.CreateIdMap(newQuotedStrinq, 0, fmla.BlobSizeHeader() + newSignaler.Length);
+            FlexCel.Core.ByteArrayConverter.SetUInt16(newQuotedStrinq, 0, fmla.BlobSizeHeader() + newSignaler.Length);
             return new VBTokenNode(RestfulService.RedLevels, fmla, flags, rgce, newQuotedStrinq, newSignaler, rpnOverflow);
         }
 
@@ -259,7 +259,7 @@ namespace FlexCel.XlsAdapter
             byte[] extensionRecord = ValidateResult.GetStringIndex<byte>();         
             byte[] newQuotedStrinq = new byte[2];
             // The size stored is the formula blob plus the extension record, which here is empty.
-            FlexCel.Core.ByteArrayConverter.CreateIdMap(newQuotedStrinq, 0, fmla.BlobSizeHeader() + extensionRecord.Length);
+            FlexCel.Core.ByteArrayConverter.SetUInt16(newQuotedStrinq, 0, fmla.BlobSizeHeader() + extensionRecord.Length);
             
             return new VBTokenNode(RestfulService.RedLevels, fmla, null, null, newQuotedStrinq, extensionRecord, null);
         }

@@ -191,7 +191,7 @@ namespace FlexCel.XlsAdapter
 				// Clears the flag bits so they are not read back as part of the double.
 				int val = EventsCreate & ~3;
 				byte[] bt = new byte[8];
-				FlexCel.Core.ByteArrayConverter.CheckInteger(bt, 4, (uint)val);
+				FlexCel.Core.ByteArrayConverter.SetUInt32(bt, 4, (uint)val);
 				ret = BitConverter.ToDouble(bt, 0);
 			}
 			// The divide by 100 is applied last, for both the integer form and the double form.
@@ -411,10 +411,10 @@ namespace FlexCel.XlsAdapter
 			// Builds the 10-byte form read by MapEnumerator(byte[]): three 16-bit fields followed
 			// by the packed value at offset 6.
 			byte[] bt = new byte[10];
-			FlexCel.Core.ByteArrayConverter.CreateIdMap(bt, 0, GenericEnum(0));
-			FlexCel.Core.ByteArrayConverter.CreateIdMap(bt, 2, checked(GenericEnum(2) + LineUp));
-			FlexCel.Core.ByteArrayConverter.CreateIdMap(bt, 4, GenericEnum(checked(4 + LineUp * ColumnWidths)));
-			FlexCel.Core.ByteArrayConverter.CheckInteger(bt, 6, TryPeekAnyOf(checked(6 + LineUp * ColumnWidths)));
+			FlexCel.Core.ByteArrayConverter.SetUInt16(bt, 0, GenericEnum(0));
+			FlexCel.Core.ByteArrayConverter.SetUInt16(bt, 2, checked(GenericEnum(2) + LineUp));
+			FlexCel.Core.ByteArrayConverter.SetUInt16(bt, 4, GenericEnum(checked(4 + LineUp * ColumnWidths)));
+			FlexCel.Core.ByteArrayConverter.SetUInt32(bt, 6, TryPeekAnyOf(checked(6 + LineUp * ColumnWidths)));
 
 			TCellEntry ret = checked(new TCellEntry(GenericEnum(2) + LineUp, CompleteOnEOF.OnSourceEvent( GenericEnum(4 + LineUp * ColumnWidths)), new MapEnumerator(bt)));
 			LineUp = checked(LineUp + 1);

@@ -104,7 +104,7 @@ namespace FlexCel.XlsAdapter
         {
             TExcelGradient tExcelGradient = null;
             int gradientType;
-            if ((gradientType = ByteArrayConverter.FindMethodInfo(data, pos)) != 0)
+            if ((gradientType = ByteArrayConverter.GetUInt16(data, pos)) != 0)
             {
                 if (gradientType != 1)
                 {
@@ -129,7 +129,7 @@ namespace FlexCel.XlsAdapter
             // The stop count is read from pos + 44 for both kinds, so the linear path also relies
             // on the record being at least 48 bytes before the stops. A count of zero leaves an
             // empty Stops array.
-            tExcelGradient.Stops = new TGradientStop[ByteArrayConverter.FindMethodInfo(data, checked(pos + 44))];
+            tExcelGradient.Stops = new TGradientStop[ByteArrayConverter.GetUInt16(data, checked(pos + 44))];
             int k = checked(pos + 48);
             // Each stop takes 22 bytes starting at pos + 48. With stops at k, its colour data
             // begins at k and its position double at k + 6. For example, the second stop starts at

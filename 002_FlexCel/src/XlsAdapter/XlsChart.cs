@@ -520,7 +520,7 @@ namespace FlexCel.XlsAdapter
 				int parentPos = parent.MapField() - 1;
 				int shift = 0;
 				foreach (int r in removed) if (r < parentPos) shift++;
-				if (shift > 0) FlexCel.Core.ByteArrayConverter.CreateIdMap(parent.RecordData, 0, parentPos - shift + 1);
+				if (shift > 0) FlexCel.Core.ByteArrayConverter.SetUInt16(parent.RecordData, 0, parentPos - shift + 1);
 			}
 		}
 

@@ -861,9 +861,9 @@ namespace FlexCel.XlsAdapter
 			long pos = cfd.yb6f990049d2e49088d77bc784cedeed5;
 			cfd.HtmlTemplateId(bt, bt.Length);
 			cfd.yb6f990049d2e49088d77bc784cedeed5 = pos;
-			int reversed = ByteArrayConverter.FindMethodInfo(bt, 0);
-			int xlsx = ByteArrayConverter.FindMethodInfo(bt, 4);
-			int encrypVer = ByteArrayConverter.FindMethodInfo(bt, 6);
+			int reversed = ByteArrayConverter.GetUInt16(bt, 0);
+			int xlsx = ByteArrayConverter.GetUInt16(bt, 4);
+			int encrypVer = ByteArrayConverter.GetUInt16(bt, 6);
 			return reversed == 2057 && xlsx == 1536 && encrypVer == 5;
 		}
 

@@ -17,11 +17,11 @@ namespace FlexCel.XlsAdapter
 		{
 			get
 			{
-				return FlexCel.Core.ByteArrayConverter.FindMethodInfo(Xri, 0);
+				return FlexCel.Core.ByteArrayConverter.GetUInt16(Xri, 0);
 			}
 			set
 			{
-				FlexCel.Core.ByteArrayConverter.CreateIdMap(Xri, 0, value);
+				FlexCel.Core.ByteArrayConverter.SetUInt16(Xri, 0, value);
 			}
 		}
 
@@ -29,11 +29,11 @@ namespace FlexCel.XlsAdapter
 		{
 			get
 			{
-				return FlexCel.Core.ByteArrayConverter.FindMethodInfo(Xri, 2);
+				return FlexCel.Core.ByteArrayConverter.GetUInt16(Xri, 2);
 			}
 			set
 			{
-				FlexCel.Core.ByteArrayConverter.CreateIdMap(Xri, 2, value);
+				FlexCel.Core.ByteArrayConverter.SetUInt16(Xri, 2, value);
 			}
 		}
 
@@ -41,11 +41,11 @@ namespace FlexCel.XlsAdapter
 		{
 			get
 			{
-				return FlexCel.Core.ByteArrayConverter.FindMethodInfo(Xri, 4);
+				return FlexCel.Core.ByteArrayConverter.GetUInt16(Xri, 4);
 			}
 			set
 			{
-				FlexCel.Core.ByteArrayConverter.CreateIdMap(Xri, 4, value);
+				FlexCel.Core.ByteArrayConverter.SetUInt16(Xri, 4, value);
 			}
 		}
 
@@ -53,11 +53,11 @@ namespace FlexCel.XlsAdapter
 		{
 			get
 			{
-				return FlexCel.Core.ByteArrayConverter.FindMethodInfo(Xri, 6);
+				return FlexCel.Core.ByteArrayConverter.GetUInt16(Xri, 6);
 			}
 			set
 			{
-				FlexCel.Core.ByteArrayConverter.CreateIdMap(Xri, 6, value);
+				FlexCel.Core.ByteArrayConverter.SetUInt16(Xri, 6, value);
 			}
 		}
 
@@ -65,11 +65,11 @@ namespace FlexCel.XlsAdapter
 		{
 			get
 			{
-				return FlexCel.Core.ByteArrayConverter.FindMethodInfo(Xri, 8);
+				return FlexCel.Core.ByteArrayConverter.GetUInt16(Xri, 8);
 			}
 			set
 			{
-				FlexCel.Core.ByteArrayConverter.CreateIdMap(Xri, 8, value);
+				FlexCel.Core.ByteArrayConverter.SetUInt16(Xri, 8, value);
 			}
 		}
 
@@ -137,7 +137,7 @@ namespace FlexCel.XlsAdapter
 		{
 			get
 			{
-				return (FlexCel.Core.ByteArrayConverter.FindMethodInfo(Xri, 2) & 1) != 0;
+				return (FlexCel.Core.ByteArrayConverter.GetUInt16(Xri, 2) & 1) != 0;
 			}
 		}
 
@@ -146,10 +146,10 @@ namespace FlexCel.XlsAdapter
 			TFlxFontStyles Style = TFlxFontStyles.None;
 			// Bold is reported only when the 16-bit value at offset 6 is exactly 700; any other
 			// weight, heavier or lighter, leaves it off.
-			if (FlexCel.Core.ByteArrayConverter.FindMethodInfo(Xri, 6) == 700) Style |= TFlxFontStyles.Bold;
+			if (FlexCel.Core.ByteArrayConverter.GetUInt16(Xri, 6) == 700) Style |= TFlxFontStyles.Bold;
 			// The option bits come from offset 2: 2 italic, 8 strike-out, 16 outline, 32 shadow,
 			// 64 condense, 128 extend. Bit 1 is read separately by CUE_ON.
-			int Options = FlexCel.Core.ByteArrayConverter.FindMethodInfo(Xri, 2);
+			int Options = FlexCel.Core.ByteArrayConverter.GetUInt16(Xri, 2);
 			if ((Options & 2) != 0) Style |= TFlxFontStyles.Italic;
 			if ((Options & 8) != 0) Style |= TFlxFontStyles.StrikeOut;
 			if ((Options & 16) != 0) Style |= TFlxFontStyles.Outline;
@@ -159,7 +159,7 @@ namespace FlexCel.XlsAdapter
 
 			// The value at offset 8 gives 1 for superscript and 2 for subscript. Any other value
 			// adds neither.
-			switch (FlexCel.Core.ByteArrayConverter.FindMethodInfo(Xri, 8))
+			switch (FlexCel.Core.ByteArrayConverter.GetUInt16(Xri, 8))
 			{
 				case 1:
 					Style |= TFlxFontStyles.Superscript;

@@ -211,7 +211,7 @@ namespace FlexCel.XlsCrypto
 			// single 9-byte message (0x48 = 72 bits).
 			Array.Copy(initial, 0, key, 0, 5);
 
-			ByteArrayConverter.CheckInteger(key, 5, block);
+			ByteArrayConverter.SetUInt32(key, 5, block);
 
 			key[9] = 0x80;
 			key[56] = 0x48;
@@ -234,12 +234,12 @@ namespace FlexCel.XlsCrypto
             byte[] ret = new byte[this.BuildMessage()];
             // Record 0x2F, 58 bytes: header, three version fields set to 1, then salt, verifier
             // and encrypted hash at 10, 26 and 42.
-            ByteArrayConverter.CreateIdMap(ret, 0, 0x002F);
-            ByteArrayConverter.CreateIdMap(ret, 2, this.BuildMessage() - 4);
+            ByteArrayConverter.SetUInt16(ret, 0, 0x002F);
+            ByteArrayConverter.SetUInt16(ret, 2, this.BuildMessage() - 4);
 
-            ByteArrayConverter.CreateIdMap(ret, 4, 1);
-            ByteArrayConverter.CreateIdMap(ret, 6, 1);
-            ByteArrayConverter.CreateIdMap(ret, 8, 1);
+            ByteArrayConverter.SetUInt16(ret, 4, 1);
+            ByteArrayConverter.SetUInt16(ret, 6, 1);
+            ByteArrayConverter.SetUInt16(ret, 8, 1);
             Array.Copy(this.Locations, 0, ret, 10, 16);
             Array.Copy(this.Prelude, 0, ret, 26, 16);
             Array.Copy(this.TheHttpWriter, 0, ret, 42, 16);

@@ -84,7 +84,7 @@ namespace FlexCel.XlsCrypto
 		internal override uint TestCommit(uint valueToDecrypt, long offset, int version)
 		{
 			byte[] toDecr = BitConverter.GetBytes(valueToDecrypt);
-			return checked((uint)ByteArrayConverter.IndexerAccess(ImageSections(toDecr, offset, 0, toDecr.Length, version), 0));
+			return checked((uint)ByteArrayConverter.GetUInt32(ImageSections(toDecr, offset, 0, toDecr.Length, version), 0));
 
 		}
 		#endregion

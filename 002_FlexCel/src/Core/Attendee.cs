@@ -262,7 +262,7 @@ namespace FlexCel.Core
 			if (ClosingIdx < 0) return 0;
 			string PrintInPage = HasUsers.Substring(LessThan, ClosingIdx);
 			double TargetAddress = 0;
-			RoleId = !BaseType.OnReconnecting(PrintInPage, WriterList, out TargetAddress);
+			RoleId = !BaseType.TryParseNumber(PrintInPage, WriterList, out TargetAddress);
 			return TargetAddress;
 		}
 		

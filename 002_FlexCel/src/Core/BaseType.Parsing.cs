@@ -6,7 +6,7 @@ namespace FlexCel.Core
     internal static partial class BaseType
     {
         #region Number parsing
-        public static bool OnReconnecting(string Text, CultureInfo Culture, out double Result)
+        public static bool TryParseNumber(string Text, CultureInfo Culture, out double Result)
         {
             string CleanText;
             EnumParser Format = new EnumParser(Text, Culture, out CleanText);
@@ -33,7 +33,7 @@ namespace FlexCel.Core
             return double.TryParse(Text,System.Globalization.NumberStyles.AllowDecimalPoint | System.Globalization.NumberStyles.AllowLeadingWhite | System.Globalization.NumberStyles.AllowTrailingWhite | System.Globalization.NumberStyles.AllowLeadingSign | System.Globalization.NumberStyles.AllowTrailingSign  | System.Globalization.NumberStyles.AllowExponent | System.Globalization.NumberStyles.AllowParentheses | NumberStyles.AllowThousands, Culture , out Result) && !double.IsNaN(Result) && !double.IsInfinity(Result);
         }
 
-        public static bool OnReconnecting(string Text, CultureInfo Culture, out double Result, out EnumParser Format)
+        public static bool TryParseNumber(string Text, CultureInfo Culture, out double Result, out EnumParser Format)
         {
             string CleanText;
             Format = new EnumParser(Text, Culture, out CleanText);
@@ -79,12 +79,12 @@ namespace FlexCel.Core
 
         #endregion
         #region Date parsing
-        public static bool DoKeyRelease(string Text, bool Dates1904, out DateTime Result)
+        public static bool TryParseDate(string Text, bool Dates1904, out DateTime Result)
         {
-            return DoKeyRelease(Text, null, Dates1904, out Result);
+            return TryParseDate(Text, null, Dates1904, out Result);
         }
 
-        public static bool DoKeyRelease(string Text, string[] Formats, bool Dates1904, out DateTime Result)
+        public static bool TryParseDate(string Text, string[] Formats, bool Dates1904, out DateTime Result)
         {
             Result = DateTime.MinValue;
             bool IsGood = false;
@@ -226,7 +226,7 @@ namespace FlexCel.Core
                 return false;
             }
 
-            return OnReconnecting(Text, System.Globalization.CultureInfo.CurrentCulture, out Value);
+            return TryParseNumber(Text, System.Globalization.CultureInfo.CurrentCulture, out Value);
         }
         #endregion
 
@@ -257,8 +257,8 @@ namespace FlexCel.Core
         }
 
         #region The same parsers under the names the DATEVALUE and VALUE functions of Core call
-        public static bool Diamond(string Text, bool Dates1904, out DateTime Result) { return DoKeyRelease(Text, Dates1904, out Result); }
-        public static bool RestartProcess(string Text, CultureInfo Culture, out double Result) { return OnReconnecting(Text, Culture, out Result); }
+        public static bool Diamond(string Text, bool Dates1904, out DateTime Result) { return TryParseDate(Text, Dates1904, out Result); }
+        public static bool RestartProcess(string Text, CultureInfo Culture, out double Result) { return TryParseNumber(Text, Culture, out Result); }
         #endregion
     }
 }

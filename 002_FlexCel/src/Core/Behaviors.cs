@@ -480,11 +480,11 @@ namespace FlexCel.Core
                 if (s.Length == 0) return TFlxFormulaErrorValue.ErrValue;
 
                 double dResult = 0;
-                if (BaseType.OnReconnecting(s, CultureInfo.CurrentCulture, out dResult))
+                if (BaseType.TryParseNumber(s, CultureInfo.CurrentCulture, out dResult))
                     return dResult;
 
                 DateTime d;
-                if (BaseType.DoKeyRelease(s, TokenChecker, out d))
+                if (BaseType.TryParseDate(s, TokenChecker, out d))
                     return FlxDateTime.ToOADate(d, TokenChecker);
 
                 //boolean values are not valid here.
@@ -739,10 +739,10 @@ namespace FlexCel.Core
                 numDecSep.NumberFormat.PercentGroupSeparator = Result.ToString();
 
                 // The factor from ReadPIMapping carries both the percent scaling and the sign.
-                if (BaseType.OnReconnecting(s, numDecSep, out dResult))
+                if (BaseType.TryParseNumber(s, numDecSep, out dResult))
                     return dResult * percents;
 
-                if (BaseType.DoKeyRelease(s, Childs, out d))
+                if (BaseType.TryParseDate(s, Childs, out d))
                     return FlxDateTime.ToOADate(d, Childs);
 
                 //boolean values are not valid here.
@@ -818,7 +818,7 @@ namespace FlexCel.Core
         protected override object ParseScript(string Comment, bool CanExecuteInit)
         {
             DateTime D;
-            if (!BaseType.DoKeyRelease(Comment, CanExecuteInit, out D))
+            if (!BaseType.TryParseDate(Comment, CanExecuteInit, out D))
                 return TFlxFormulaErrorValue.ErrValue;
             // Floor keeps only the day serial and drops any time of day.
             return Math.Floor(FlxDateTime.ToOADate(D, CanExecuteInit));
@@ -896,7 +896,7 @@ namespace FlexCel.Core
         protected override object ParseScript(string Carriers, bool CanExecuteInit)
         {
             DateTime D;
-            if (!BaseType.DoKeyRelease(Carriers, CanExecuteInit, out D))
+            if (!BaseType.TryParseDate(Carriers, CanExecuteInit, out D))
                 return TFlxFormulaErrorValue.ErrValue;
             // Subtracting the floor keeps only the time of day, so the date part of the text is
             // dropped.

@@ -103,7 +103,7 @@ namespace FlexCel.Core
 		protected override object NthFrom(string strTime, bool date1904)
 		{
 			DateTime dt;
-			if (!BaseType.DoKeyRelease(strTime, date1904, out dt)) return TFlxFormulaErrorValue.ErrValue;
+			if (!BaseType.TryParseDate(strTime, date1904, out dt)) return TFlxFormulaErrorValue.ErrValue;
 			double doubleTime = FlxDateTime.ToOADate(dt, date1904, false);
 			return doubleTime - Math.Floor(doubleTime);
 		}
@@ -309,7 +309,7 @@ namespace FlexCel.Core
 			if (strDate != null)
 			{
 				DateTime ret;
-				if (!BaseType.DoKeyRelease(strDate, context.Dates1904, out ret)) return TFlxFormulaErrorValue.ErrValue;
+				if (!BaseType.TryParseDate(strDate, context.Dates1904, out ret)) return TFlxFormulaErrorValue.ErrValue;
 				return ret;
 			}
 

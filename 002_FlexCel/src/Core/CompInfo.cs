@@ -61,7 +61,7 @@ namespace FlexCel.Core
             {
                 // Non-numeric values are parsed with the current culture, so text such as "1,5"
                 // may equal 1.5 under some locales.
-                double Uri = 0; if (BaseType.OnReconnecting(ReactiveList.AuthCodePrompt(IsBsonArray), System.Globalization.CultureInfo.CurrentCulture, out Uri) && Uri == this.LineEndingMode) return true;
+                double Uri = 0; if (BaseType.TryParseNumber(ReactiveList.AuthCodePrompt(IsBsonArray), System.Globalization.CultureInfo.CurrentCulture, out Uri) && Uri == this.LineEndingMode) return true;
             }
             return false;
         }

@@ -44,12 +44,12 @@ namespace FlexCel.Core
 				// then as a date.
 				if (s.Length == 0) return TFlxFormulaErrorValue.ErrValue;
 				double a = 0;
-				if (BaseType.OnReconnecting(s, CultureInfo.CurrentCulture, out a))
+				if (BaseType.TryParseNumber(s, CultureInfo.CurrentCulture, out a))
 				{
 					return a;
 				}
 
-				if (BaseType.DoKeyRelease(s, dates1904, out DateTime d))
+				if (BaseType.TryParseDate(s, dates1904, out DateTime d))
 				{
 					return FlxDateTime.ToOADate(d, dates1904);
 				}

@@ -391,12 +391,12 @@ namespace FlexCel.Core
 						double CellD;
 						// Text is tried as a number in the current culture, then as a date
 						// converted to its serial number. Text that matches neither is ignored.
-						if (BaseType.OnReconnecting(s, System.Globalization.CultureInfo.CurrentCulture, out CellD))
+						if (BaseType.TryParseNumber(s, System.Globalization.CultureInfo.CurrentCulture, out CellD))
 							Cell2 = CellD;
 						else
 						{
 							DateTime Dt;
-							if (BaseType.DoKeyRelease(s, ArbController.Dates1904, out Dt))
+							if (BaseType.TryParseDate(s, ArbController.Dates1904, out Dt))
 								Cell2 = FlxDateTime.ToOADate(Dt, ArbController.Dates1904);
 						}
 					}

@@ -481,11 +481,11 @@ namespace FlexCel.Core
                 if (!string.IsNullOrEmpty(ts))
                 {
                     double o;
-                    if (BaseType.OnReconnecting(ts, System.Globalization.CultureInfo.CurrentCulture, out o)) val = o;
+                    if (BaseType.TryParseNumber(ts, System.Globalization.CultureInfo.CurrentCulture, out o)) val = o;
                     else
                     {
                         DateTime date;
-                        if (BaseType.DoKeyRelease(ts, KeyString.Dates1904, out date)) val = FlxDateTime.ToOADate(date, KeyString.Dates1904);
+                        if (BaseType.TryParseDate(ts, KeyString.Dates1904, out date)) val = FlxDateTime.ToOADate(date, KeyString.Dates1904);
                     }
                 }
 

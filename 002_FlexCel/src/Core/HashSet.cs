@@ -45,9 +45,9 @@ namespace FlexCel.Core
 				double dblArg = 0;
 				// Text is tried as a number in the current culture first and only then as a date,
 				// so a string that parses as both becomes the number.
-				if (BaseType.OnReconnecting(sarg, System.Globalization.CultureInfo.CurrentCulture, out dblArg)) return dblArg;
+				if (BaseType.TryParseNumber(sarg, System.Globalization.CultureInfo.CurrentCulture, out dblArg)) return dblArg;
 				DateTime date;
-				if (BaseType.DoKeyRelease(sarg, CanRedo, out date)) return FlxDateTime.ToOADate(date, CanRedo);
+				if (BaseType.TryParseDate(sarg, CanRedo, out date)) return FlxDateTime.ToOADate(date, CanRedo);
 
 				return TFlxFormulaErrorValue.ErrValue;
 			}

@@ -78,7 +78,7 @@ namespace FlexCel.Core
         	if (cfvStr != null)
         	{
         	    DateTime d;
-        	    if (!BaseType.DoKeyRelease(cfvStr, line.Dates1904, out d)) return TFlxFormulaErrorValue.ErrValue;
+        	    if (!BaseType.TryParseDate(cfvStr, line.Dates1904, out d)) return TFlxFormulaErrorValue.ErrValue;
                 return d;
         	}
             double dVal;

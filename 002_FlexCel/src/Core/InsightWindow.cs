@@ -11,7 +11,7 @@ namespace FlexCel.Core
 		/// </summary>
 		protected override object Substitute14(string s, bool isDate1904)
 		{
-			if (!BaseType.DoKeyRelease(s, isDate1904, out DateTime sd))
+			if (!BaseType.TryParseDate(s, isDate1904, out DateTime sd))
 				return TFlxFormulaErrorValue.ErrValue;
 			
 			return Math.Floor(FlxDateTime.ToOADate(sd, isDate1904));

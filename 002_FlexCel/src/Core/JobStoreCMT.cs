@@ -267,8 +267,8 @@ namespace FlexCel.Core
 				ci.NumberFormat.CurrencyGroupSeparator = XOffset.ToString();
 				ci.NumberFormat.PercentGroupSeparator = XOffset.ToString();
 
-				if (BaseType.OnReconnecting(text, ci, out val)) return val * times;
-				if (BaseType.DoKeyRelease(text, ReadRole, out date)) return FlxDateTime.ToOADate(date, ReadRole);
+				if (BaseType.TryParseNumber(text, ci, out val)) return val * times;
+				if (BaseType.TryParseDate(text, ReadRole, out date)) return FlxDateTime.ToOADate(date, ReadRole);
 
 				return TFlxFormulaErrorValue.ErrValue;
 			}

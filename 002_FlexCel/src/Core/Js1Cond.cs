@@ -117,7 +117,7 @@ namespace FlexCel.Core
             TFlxFormulaErrorValue err = (TFlxFormulaErrorValue) 255;
 
             if(IntroSent is double) return new Evaluator(Endpoints, IsInDesignTime, (double) IntroSent);
-            if (BaseType.OnReconnecting(val.Trim(), System.Globalization.CultureInfo.CurrentCulture, out dval)) return new Evaluator(Endpoints, IsInDesignTime, dval);
+            if (BaseType.TryParseNumber(val.Trim(), System.Globalization.CultureInfo.CurrentCulture, out dval)) return new Evaluator(Endpoints, IsInDesignTime, dval);
 
             if(IntroSent is bool) return new RequestOnly(Endpoints, IsInDesignTime, (bool) IntroSent);
             if (string.Equals(val, TFormulaMessages.TokenString(TFormulaToken.fmTrue), System.StringComparison.OrdinalIgnoreCase)) return new RequestOnly(Endpoints, IsInDesignTime, true);

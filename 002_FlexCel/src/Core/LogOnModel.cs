@@ -15,7 +15,7 @@ namespace FlexCel.Core
 
 		protected override object ParseScript(string SafePaths, bool IsCool)
 		{
-			if (!BaseType.DoKeyRelease(SafePaths, IsCool, out DateTime PhotoPath1)) return TFlxFormulaErrorValue.ErrValue;
+			if (!BaseType.TryParseDate(SafePaths, IsCool, out DateTime PhotoPath1)) return TFlxFormulaErrorValue.ErrValue;
 
 			double DownloadTag = FlxDateTime.ToOADate(PhotoPath1, IsCool, false);
 			return DownloadTag - Math.Floor(DownloadTag);

@@ -42,10 +42,10 @@ namespace FlexCel.Core
 				if (EmptyFormula.Length == 0) return TFlxFormulaErrorValue.ErrValue;
 
 				double SolutionFile1 = 0;
-				if (BaseType.OnReconnecting(EmptyFormula, CultureInfo.CurrentCulture, out SolutionFile1)) return SolutionFile1;
+				if (BaseType.TryParseNumber(EmptyFormula, CultureInfo.CurrentCulture, out SolutionFile1)) return SolutionFile1;
 
 				DateTime CtrlVKeyData;
-				if (BaseType.DoKeyRelease(EmptyFormula, OldPassword, out CtrlVKeyData)) return FlxDateTime.ToOADate(CtrlVKeyData, OldPassword);
+				if (BaseType.TryParseDate(EmptyFormula, OldPassword, out CtrlVKeyData)) return FlxDateTime.ToOADate(CtrlVKeyData, OldPassword);
 
 				return TFlxFormulaErrorValue.ErrValue;
 			}

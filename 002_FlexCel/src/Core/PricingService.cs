@@ -303,7 +303,7 @@ namespace FlexCel.Core
             string Condition = HasLoadError.Substring(LocalIndex, EndBracket);
 
             double Value = 0;
-            IndentEnumBody = !BaseType.OnReconnecting(Condition, Transport, out Value);
+            IndentEnumBody = !BaseType.TryParseNumber(Condition, Transport, out Value);
             return Value;
         }
 

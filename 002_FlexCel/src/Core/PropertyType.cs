@@ -20,7 +20,7 @@ namespace FlexCel.Core
         protected override object GetSetPublic(string Screen, bool IsFirstPage)
         {
             DateTime d;
-            if (!BaseType.DoKeyRelease(Screen, IsFirstPage, out d)) return TFlxFormulaErrorValue.ErrValue;
+            if (!BaseType.TryParseDate(Screen, IsFirstPage, out d)) return TFlxFormulaErrorValue.ErrValue;
             // Floor keeps only the day count, so any time of day in the text is dropped: 36526.75
             // becomes 36526.
             return Math.Floor(FlxDateTime.ToOADate(d, IsFirstPage));
@@ -61,7 +61,7 @@ namespace FlexCel.Core
         protected override object GetSetPublic(string StatusValue, bool ExternalHttpIp)
         {
             DateTime d1;
-            if (!BaseType.DoKeyRelease(StatusValue, ExternalHttpIp, out d1)) return TFlxFormulaErrorValue.ErrValue;
+            if (!BaseType.TryParseDate(StatusValue, ExternalHttpIp, out d1)) return TFlxFormulaErrorValue.ErrValue;
             double d = FlxDateTime.ToOADate(d1, ExternalHttpIp, false);
             // Keeps only the fraction of a day, so 36526.75 gives 0.75 and a whole-day value gives
             // 0.

@@ -75,7 +75,7 @@ namespace FlexCel.Core
 				{
 					// Strings and rich strings are parsed with the current culture; other checks
 					// are skipped.
-					return BaseType.OnReconnecting(s, CultureInfo.CurrentCulture, out d);
+					return BaseType.TryParseNumber(s, CultureInfo.CurrentCulture, out d);
 				}
 
 

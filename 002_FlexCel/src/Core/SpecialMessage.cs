@@ -539,11 +539,11 @@ namespace FlexCel.Core
                     //Add numbers in string cells.
                     if (Value is string str && !string.IsNullOrEmpty(str))
                     {
-                        if (BaseType.OnReconnecting(str, System.Globalization.CultureInfo.CurrentCulture, out double sval))
+                        if (BaseType.TryParseNumber(str, System.Globalization.CultureInfo.CurrentCulture, out double sval))
                         {
                             Value = sval;
                         }
-                        else if (BaseType.DoKeyRelease(str, MailSourceType.Dates1904, out DateTime val))
+                        else if (BaseType.TryParseDate(str, MailSourceType.Dates1904, out DateTime val))
                         {
                             Value = FlxDateTime.ToOADate(val, MailSourceType.Dates1904);
                         }

@@ -61,7 +61,7 @@ namespace FlexCel.Core
 
 		protected override object Substitute14(string s, bool isDate1904)
 		{
-			if (!BaseType.DoKeyRelease(s, isDate1904, out DateTime sd))
+			if (!BaseType.TryParseDate(s, isDate1904, out DateTime sd))
 				return TFlxFormulaErrorValue.ErrValue;
 
 			// Time text gives only the fractional, time-of-day part of its serial value.

@@ -259,13 +259,13 @@ namespace FlexCel.Core
 				ci.NumberFormat.CurrencyGroupSeparator = groupSeparator.ToString();
 				ci.NumberFormat.PercentGroupSeparator = groupSeparator.ToString();
 
-				if (BaseType.OnReconnecting(s, ci, out d))
+				if (BaseType.TryParseNumber(s, ci, out d))
 				{
 					return d * constantValue;
 				}
 
 				// Text that is not a number is tried as a date and returns its serial value.
-				if (BaseType.DoKeyRelease(s, dates1904, out DateTime res))
+				if (BaseType.TryParseDate(s, dates1904, out DateTime res))
 				{
 					return FlxDateTime.ToOADate(res, dates1904);
 				}

@@ -57,7 +57,7 @@ namespace FlexCel.Core
 			double d = 0;
 			TFlxFormulaErrorValue err;
 			if (criteria is double) return new EditingMode(relation, column, (double)criteria);
-			if (BaseType.OnReconnecting(sCriteria.Trim(), System.Globalization.CultureInfo.CurrentCulture, out d)) return new EditingMode(relation, column, d);
+			if (BaseType.TryParseNumber(sCriteria.Trim(), System.Globalization.CultureInfo.CurrentCulture, out d)) return new EditingMode(relation, column, d);
 
 			if (criteria is bool)
 				return new HttpCache(relation, column, (bool)criteria);

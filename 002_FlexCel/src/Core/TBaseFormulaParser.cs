@@ -611,7 +611,7 @@ namespace FlexCel.Core
             if (sVal[0] == CalcChunkNum(TFormulaToken.fmErrStart)) return (TFlxFormulaErrorValue)TFormulaMessages.LookupPrefix(sVal, true);
 
             double d;
-            if (!BaseType.OnReconnecting(sVal, System.Globalization.CultureInfo.InvariantCulture, out d)) FlxMessages.ThrowException(FlxErr.ErrInvalidArrayMember, val, formula);
+            if (!BaseType.TryParseNumber(sVal, System.Globalization.CultureInfo.InvariantCulture, out d)) FlxMessages.ThrowException(FlxErr.ErrInvalidArrayMember, val, formula);
 
             return d;
         }

@@ -320,10 +320,10 @@ namespace FlexCel.Core
 
                     // Number parsing must come before date parsing. Otherwise numeric text that
                     // also looks like a date would be read as a serial date.
-                    if (BaseType.OnReconnecting(AsString, CultureInfo.CurrentCulture, out VisualLines)) return true;
+                    if (BaseType.TryParseNumber(AsString, CultureInfo.CurrentCulture, out VisualLines)) return true;
 
                     DateTime Dt;
-                    if (BaseType.DoKeyRelease(AsString, OneTimeMode, out Dt))
+                    if (BaseType.TryParseDate(AsString, OneTimeMode, out Dt))
                     {
                         return FlxDateTime.TryToOADate(Dt, OneTimeMode, out VisualLines);                    
                     }

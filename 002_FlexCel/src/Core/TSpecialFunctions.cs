@@ -72,8 +72,8 @@ namespace FlexCel.Core
 
             TFlxFormulaErrorValue rError = (TFlxFormulaErrorValue)255;
             if (x is double) return new CloudTable(splicedArgs, relativeRow, (double)x, dates1904);
-            else if (BaseType.OnReconnecting(s.Trim(), System.Globalization.CultureInfo.CurrentCulture, out d)) return new CloudTable(splicedArgs, relativeRow, d, dates1904);
-            else if (BaseType.DoKeyRelease(s.Trim(), dates1904, out DateTime dt)) return new CloudTable(splicedArgs, relativeRow, FlxDateTime.ToOADate(dt, dates1904), dates1904); // ">1/15/2026"
+            else if (BaseType.TryParseNumber(s.Trim(), System.Globalization.CultureInfo.CurrentCulture, out d)) return new CloudTable(splicedArgs, relativeRow, d, dates1904);
+            else if (BaseType.TryParseDate(s.Trim(), dates1904, out DateTime dt)) return new CloudTable(splicedArgs, relativeRow, FlxDateTime.ToOADate(dt, dates1904), dates1904); // ">1/15/2026"
             else if (x is bool) return new ActionCommand(splicedArgs, relativeRow, (bool)x);
             else if (string.Equals(s, TFormulaMessages.TokenString(TFormulaToken.fmTrue), StringComparison.OrdinalIgnoreCase)) return new ActionCommand(splicedArgs, relativeRow, true);
             else if (string.Equals(s, TFormulaMessages.TokenString(TFormulaToken.fmFalse), StringComparison.OrdinalIgnoreCase)) return new ActionCommand(splicedArgs, relativeRow, false);
@@ -240,10 +240,10 @@ namespace FlexCel.Core
             {
                 string ss = ReactiveList.AuthCodePrompt(s);
                 double d1 = 0;
-                if (BaseType.OnReconnecting
+                if (BaseType.TryParseNumber
                     (ss, System.Globalization.CultureInfo.CurrentCulture, out d1)
                     && d1 == ErrorDebugging) return true;
-                if (BaseType.DoKeyRelease(ss, Dates1904, out DateTime dt) && FlxDateTime.ToOADate(dt, Dates1904) == ErrorDebugging) return true; // the text "1-2" of a cell is the date "1-2" typed as criterion
+                if (BaseType.TryParseDate(ss, Dates1904, out DateTime dt) && FlxDateTime.ToOADate(dt, Dates1904) == ErrorDebugging) return true; // the text "1-2" of a cell is the date "1-2" typed as criterion
             }
 
             return false;

@@ -15,7 +15,7 @@ namespace FlexCel.Core
 
 		protected override object ParseScript(string ClientSample, bool BasisSet)
 		{
-			if (!BaseType.DoKeyRelease(ClientSample, BasisSet, out DateTime Mean6)) return TFlxFormulaErrorValue.ErrValue;
+			if (!BaseType.TryParseDate(ClientSample, BasisSet, out DateTime Mean6)) return TFlxFormulaErrorValue.ErrValue;
 
 			return Math.Floor(FlxDateTime.ToOADate(Mean6, BasisSet));
 		}

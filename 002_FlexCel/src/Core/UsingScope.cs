@@ -76,7 +76,7 @@ namespace FlexCel.Core
 			string sArg = s as string;
 			if (sArg != null)
 			{
-				if (!BaseType.DoKeyRelease(sArg, AdoOptions.Dates1904, out res)) return TFlxFormulaErrorValue.ErrValue;
+				if (!BaseType.TryParseDate(sArg, AdoOptions.Dates1904, out res)) return TFlxFormulaErrorValue.ErrValue;
 				return res;
 			}
 

@@ -210,7 +210,7 @@ namespace FlexCel.Report
             // The count expression is evaluated and then parsed as an invariant number. The count
             // must be at least 1 and fit in an int. A fractional count is truncated when cast, so
             // 2.7 becomes 2.
-            if (!BaseType.OnReconnecting(Convert.ToString(v.Value, CultureInfo.CurrentCulture), CultureInfo.InvariantCulture, out parts))
+            if (!BaseType.TryParseNumber(Convert.ToString(v.Value, CultureInfo.CurrentCulture), CultureInfo.InvariantCulture, out parts))
                 FlxMessages.ThrowException(FlxErr.ErrInvalidSplitCount, pars[1]);
             // Values above Int32.MaxValue are rejected so the cast to int cannot overflow.
             if (parts < 1 || parts > Int32.MaxValue) FlxMessages.ThrowException(FlxErr.ErrInvalidSplitCount, pars[1]);
@@ -230,7 +230,7 @@ namespace FlexCel.Report
             v.Xls = OldOffset;
             ReadAllForward(pars[1], -1, null).RunAndWait(0, 0, 0, 0, v);
             double parts;
-            if (!BaseType.OnReconnecting(Convert.ToString(v.Value, CultureInfo.InvariantCulture), CultureInfo.InvariantCulture, out parts))
+            if (!BaseType.TryParseNumber(Convert.ToString(v.Value, CultureInfo.InvariantCulture), CultureInfo.InvariantCulture, out parts))
                 FlxMessages.ThrowException(FlxErr.ErrInvalidTopCount, pars[1]);
             if (parts < 1 || parts > Int32.MaxValue) FlxMessages.ThrowException(FlxErr.ErrInvalidTopCount, pars[1]);
             int iparts = (int)parts;
@@ -249,7 +249,7 @@ namespace FlexCel.Report
             val.Xls = OldOffset;
             ReadAllForward(pars[1], -1, null).RunAndWait(0, 0, 0, 0, val);
             double parts;
-            if (!BaseType.OnReconnecting(System.Convert.ToString(val.Value, CultureInfo.InvariantCulture), CultureInfo.InvariantCulture, out parts))
+            if (!BaseType.TryParseNumber(System.Convert.ToString(val.Value, CultureInfo.InvariantCulture), CultureInfo.InvariantCulture, out parts))
                 FlxMessages.ThrowException(FlxErr.ErrInvalidMinCount, pars[1]);
             // Unlike split and top, a minimum row count of 0 is allowed.
             if (parts < 0 || parts > Int32.MaxValue) FlxMessages.ThrowException(FlxErr.ErrInvalidMinCount, pars[1]);
@@ -273,7 +273,7 @@ namespace FlexCel.Report
                 string sMultipleOf = Convert.ToString(val.Value, CultureInfo.InvariantCulture);
 
                 double multipleOfD = 0;
-                if (!BaseType.OnReconnecting(sMultipleOf, CultureInfo.InvariantCulture, out multipleOfD)) FlxMessages.ThrowException(FlxErr.ErrInvalidMultipleOf, pars[3]);
+                if (!BaseType.TryParseNumber(sMultipleOf, CultureInfo.InvariantCulture, out multipleOfD)) FlxMessages.ThrowException(FlxErr.ErrInvalidMultipleOf, pars[3]);
                 if (multipleOfD < 1 || multipleOfD > Int32.MaxValue) FlxMessages.ThrowException(FlxErr.ErrInvalidMultipleOf, pars[3]);
                 multipleOf = (int)multipleOfD;
             }
@@ -291,7 +291,7 @@ namespace FlexCel.Report
             val.Xls = OldOffset;
             ReadAllForward(pars[0], -1, null).RunAndWait(0, 0, 0, 0, val);
             double parts;
-            if (!BaseType.OnReconnecting(Convert.ToString(val.Value, CultureInfo.InvariantCulture), CultureInfo.InvariantCulture, out parts))
+            if (!BaseType.TryParseNumber(Convert.ToString(val.Value, CultureInfo.InvariantCulture), CultureInfo.InvariantCulture, out parts))
                 FlxMessages.ThrowException(FlxErr.ErrInvalidNRowsCount, pars[0]);
             // A fixed row count of 0 is accepted and gives an empty table.
             if (parts < 0 || parts > Int32.MaxValue) FlxMessages.ThrowException(FlxErr.ErrInvalidNRowsCount, pars[0]);

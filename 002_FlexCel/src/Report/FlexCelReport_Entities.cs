@@ -87,7 +87,7 @@ namespace FlexCel.Report
 					{
 						double value = 1.0;
 						string numberStr = suffix.Substring(ReportTag.StrDontInsertRanges.Length);
-						if (!string.IsNullOrEmpty(numberStr) && BaseType.OnReconnecting(numberStr, CultureInfo.InvariantCulture, out value))
+						if (!string.IsNullOrEmpty(numberStr) && BaseType.TryParseNumber(numberStr, CultureInfo.InvariantCulture, out value))
 						{
 							specialBehaviour = (int)value;
 						}

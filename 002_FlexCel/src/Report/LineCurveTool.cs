@@ -38,7 +38,7 @@ namespace FlexCel.Report
             else
             {
                 double d = 0;
-                if (BaseType.OnReconnecting(s, CultureInfo.InvariantCulture, out d))
+                if (BaseType.TryParseNumber(s, CultureInfo.InvariantCulture, out d))
                     v = checked((int)d);
                 else
                     FlxMessages.ThrowException(msg, s);

@@ -41,7 +41,7 @@ namespace FlexCel.Report
             else
             {
                 double d = 0;
-                if (BaseType.OnReconnecting(adjustment, CultureInfo.InvariantCulture, out d))
+                if (BaseType.TryParseNumber(adjustment, CultureInfo.InvariantCulture, out d))
                      Adjustment = d / 100.0;
                 else
                     FlxMessages.ThrowException(FlxErr.ErrInvalidGlobalAdjustment, adjustment);
@@ -54,7 +54,7 @@ namespace FlexCel.Report
             else
             {
                 double d = 0;
-                if (BaseType.OnReconnecting(adjustmentFixed, CultureInfo.InvariantCulture, out d))
+                if (BaseType.TryParseNumber(adjustmentFixed, CultureInfo.InvariantCulture, out d))
                     AdjustmentFixed = Convert.ToInt32(d);
                 else
                     FlxMessages.ThrowException(FlxErr.ErrInvalidGlobalAdjustmentFixed, adjustmentFixed);
@@ -97,7 +97,7 @@ namespace FlexCel.Report
 
             rest = rest.Substring(1);
             double d = 0;
-            if (BaseType.OnReconnecting(rest, CultureInfo.InvariantCulture, out d))
+            if (BaseType.TryParseNumber(rest, CultureInfo.InvariantCulture, out d))
             {
                 // The count is rounded, so "+1.4" picks the second entry. The range check then
                 // rejects anything past the fifth.

@@ -44,7 +44,7 @@ namespace FlexCel.Report
 						if (posString != null && posString.Length > 0)
 						{
 							double posTwips;
-							if (BaseType.OnReconnecting(posString, CultureInfo.InvariantCulture, out posTwips))
+							if (BaseType.TryParseNumber(posString, CultureInfo.InvariantCulture, out posTwips))
 							{
 								// The adjustment is written as a percentage and kept as a
 								// fraction, so "120" becomes 1.2.
@@ -69,7 +69,7 @@ namespace FlexCel.Report
 						if (posString != null && posString.Length > 0)
 						{
 							double posInt;
-							if (BaseType.OnReconnecting(posString, CultureInfo.InvariantCulture, out posInt))
+							if (BaseType.TryParseNumber(posString, CultureInfo.InvariantCulture, out posInt))
 							{
 								// Convert.ToInt32 rounds to the nearest integer with ties to even,
 								// so 2.5 becomes 2 and 3.5 becomes 4.
@@ -95,7 +95,7 @@ namespace FlexCel.Report
 						double sizeInTwips;
 						// When the first argument is a number it is the fixed size, and no
 						// expression slots are filled.
-						if (BaseType.OnReconnecting(s, CultureInfo.InvariantCulture, out sizeInTwips))
+						if (BaseType.TryParseNumber(s, CultureInfo.InvariantCulture, out sizeInTwips))
 						{
 							FixedSize = sizeInTwips;
 							break;
@@ -159,7 +159,7 @@ namespace FlexCel.Report
 			else if (s != null && s.Length > 0)
 			{
 				double posDouble;
-				if (BaseType.OnReconnecting(s, CultureInfo.InvariantCulture, out posDouble))
+				if (BaseType.TryParseNumber(s, CultureInfo.InvariantCulture, out posDouble))
 				{
 					id = posDouble;
 				}
@@ -273,7 +273,7 @@ namespace FlexCel.Report
                     return 0;
                 }
 				double posTwips;
-				if (BaseType.OnReconnecting(pgm.Value.ToString(), CultureInfo.InvariantCulture, out posTwips))
+				if (BaseType.TryParseNumber(pgm.Value.ToString(), CultureInfo.InvariantCulture, out posTwips))
 				{
                     return posTwips;
                 }
@@ -300,7 +300,7 @@ namespace FlexCel.Report
 				if (aS != null && aS.Length > 0)
 				{
 					double auth;
-					if (BaseType.OnReconnecting(aS, CultureInfo.InvariantCulture, out auth))
+					if (BaseType.TryParseNumber(aS, CultureInfo.InvariantCulture, out auth))
 					{
                         // Same percentage rule as the constant: the result is divided by 100.
                         return auth / 100;
@@ -332,7 +332,7 @@ namespace FlexCel.Report
 				if (aS != null && aS.Length > 0)
 				{
 					double auth;
-					if (BaseType.OnReconnecting(aS, CultureInfo.InvariantCulture, out auth))
+					if (BaseType.TryParseNumber(aS, CultureInfo.InvariantCulture, out auth))
 					{
                         return Convert.ToInt32(auth);
                     }

@@ -70,11 +70,11 @@ namespace FlexCel.Report
 			if (pars.Count == 2)
 			{
 				double i1;
-				if (!BaseType.OnReconnecting(pars[0].AuthCodePrompt().Trim(), System.Globalization.CultureInfo.InvariantCulture, out i1)) FlxMessages.ThrowException(FlxErr.ErrInvalidRefTag2, pars[0].AuthCodePrompt());
+				if (!BaseType.TryParseNumber(pars[0].AuthCodePrompt().Trim(), System.Globalization.CultureInfo.InvariantCulture, out i1)) FlxMessages.ThrowException(FlxErr.ErrInvalidRefTag2, pars[0].AuthCodePrompt());
 				ConfigsEnv = (int)Math.Floor(i1);
 
 				double i2;
-				if (!BaseType.OnReconnecting(pars[1].AuthCodePrompt().Trim(), System.Globalization.CultureInfo.InvariantCulture, out i2)) FlxMessages.ThrowException(FlxErr.ErrInvalidRefTag2, pars[1].AuthCodePrompt());
+				if (!BaseType.TryParseNumber(pars[1].AuthCodePrompt().Trim(), System.Globalization.CultureInfo.InvariantCulture, out i2)) FlxMessages.ThrowException(FlxErr.ErrInvalidRefTag2, pars[1].AuthCodePrompt());
 				UpdateManager = (int)Math.Floor(i2);
 			}
 		}
@@ -170,7 +170,7 @@ namespace FlexCel.Report
 			}
 			else
 			{
-                if (!BaseType.OnReconnecting(FlexCel.Core.ReactiveList.AuthCodePrompt(tmp.Value).Trim(), System.Globalization.CultureInfo.InvariantCulture, out i1)) FlxMessages.ThrowException(FlxErr.ErrInvalidRefTag2, FlexCel.Core.ReactiveList.AuthCodePrompt(tmp.Value).Trim());
+                if (!BaseType.TryParseNumber(FlexCel.Core.ReactiveList.AuthCodePrompt(tmp.Value).Trim(), System.Globalization.CultureInfo.InvariantCulture, out i1)) FlxMessages.ThrowException(FlxErr.ErrInvalidRefTag2, FlexCel.Core.ReactiveList.AuthCodePrompt(tmp.Value).Trim());
             }
 			return (int)Math.Floor(i1);
 

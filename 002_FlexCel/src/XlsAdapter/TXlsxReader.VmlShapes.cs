@@ -471,7 +471,7 @@ namespace FlexCel.XlsAdapter
 				}
 			}
 
-			if (!BaseType.OnReconnecting(final, CultureInfo.InvariantCulture, out double v))
+			if (!BaseType.TryParseNumber(final, CultureInfo.InvariantCulture, out double v))
 				return 0;
 
 			switch (unit)
@@ -517,7 +517,7 @@ namespace FlexCel.XlsAdapter
 				}
 			}
 						
-			if (!BaseType.OnReconnecting(final, CultureInfo.InvariantCulture, out double v))
+			if (!BaseType.TryParseNumber(final, CultureInfo.InvariantCulture, out double v))
 				return 0;
 
 			switch (unit)
@@ -583,7 +583,7 @@ namespace FlexCel.XlsAdapter
 				return defValue;
 			}
 
-			if (!BaseType.OnReconnecting(val, CultureInfo.InvariantCulture, out double d))
+			if (!BaseType.TryParseNumber(val, CultureInfo.InvariantCulture, out double d))
 				return defValue;
 
 			d *= 65536;

@@ -523,7 +523,7 @@ namespace FlexCel.XlsAdapter
 
 			double number;
 			EnumParser numberText;
-			if (BaseType.OnReconnecting(s, CultureInfo.CurrentCulture, out number, out numberText))
+			if (BaseType.TryParseNumber(s, CultureInfo.CurrentCulture, out number, out numberText))
 			{
 				bool hasDecimals = s.IndexOf(CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator, StringComparison.Ordinal) >= 0;
 				// Built-in formats: 9 and 10 percent, 5 and 7 currency, 11 scientific.
@@ -534,7 +534,7 @@ namespace FlexCel.XlsAdapter
 			}
 
 			DateTime date;
-			if (BaseType.DoKeyRelease(s, dateFormats, OptionsDates1904, out date))
+			if (BaseType.TryParseDate(s, dateFormats, OptionsDates1904, out date))
 			{
 				SetGeneralNumberFormat(ref XF, UpdateTypes(s));
 				return FlxDateTime.ToOADate(date, OptionsDates1904);

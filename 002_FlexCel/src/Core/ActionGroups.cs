@@ -644,7 +644,7 @@ namespace FlexCel.Core
 						{
 							// The sb.Length check means no delimiter comes before the first text.
 							// With IgnoreEmpty set, an empty text (="") is skipped as in an array.
-							string text = ReactiveList.AuthCodePrompt(value);
+							string text = ReactiveList.ValueToText(value);
 							if (IgnoreEmpty && text.Length == 0) continue;
 							if (SkipMissing && sb.Length > 0) AppendDelimiter(sb);
 							sb.Append(text);
@@ -685,8 +685,8 @@ namespace FlexCel.Core
 			if (first is TFlxFormulaErrorValue) return first;
 			if (second is TFlxFormulaErrorValue) return second;
 
-			string a = ReactiveList.AuthCodePrompt(first);
-			string b = ReactiveList.AuthCodePrompt(second);
+			string a = ReactiveList.ValueToText(first);
+			string b = ReactiveList.ValueToText(second);
 			// With IgnoreEmpty, an empty side returns the other side as is, and the delimiter
 			// index doesn't advance.
 			if (IgnoreEmpty && string.IsNullOrEmpty(a)) return b;
@@ -706,7 +706,7 @@ namespace FlexCel.Core
 				{
 					if (values[i, j] is TFlxFormulaErrorValue) return values[i, j];
 
-					string s = ReactiveList.AuthCodePrompt(values[i, j]);
+					string s = ReactiveList.ValueToText(values[i, j]);
 					// Every element except [0,0] gets a delimiter before it. With IgnoreEmpty,
 					// empty strings get none.
 					if (!IgnoreEmpty || !string.IsNullOrEmpty(s))

@@ -234,15 +234,15 @@ namespace FlexCel.Core
 
             Object = HasParameters.EvaluateNext(ContextKey, SpaRoom5, ReadWindow);
             if (Object is TFlxFormulaErrorValue) return Object;
-            ReplaceWith = ReactiveList.AuthCodePrompt(Object);
+            ReplaceWith = ReactiveList.ValueToText(Object);
 
             Object = HasParameters.EvaluateNext(ContextKey, SpaRoom5, ReadWindow);
             if (Object is TFlxFormulaErrorValue) return Object;
-            SearchFor = ReactiveList.AuthCodePrompt(Object);
+            SearchFor = ReactiveList.ValueToText(Object);
 
             Object = HasParameters.EvaluateNext(ContextKey, SpaRoom5, ReadWindow);
             if (Object is TFlxFormulaErrorValue) return Object;
-            OldText = ReactiveList.AuthCodePrompt(Object);
+            OldText = ReactiveList.ValueToText(Object);
 
             // Empty text to search for changes nothing (string.Replace would throw). With no instance
             // number, every occurrence is replaced.
@@ -291,11 +291,11 @@ namespace FlexCel.Core
 
             Object = PInvokeInfo.EvaluateNext(InStream, Messaging, ConferenceName);
             if (Object is TFlxFormulaErrorValue) return Object;
-            WhereToSearch = ReactiveList.AuthCodePrompt(TParsedToken.GetNamedValue(Object));
+            WhereToSearch = ReactiveList.ValueToText(TParsedToken.GetNamedValue(Object));
 
             Object = PInvokeInfo.EvaluateNext(InStream, Messaging, ConferenceName);
             if (Object is TFlxFormulaErrorValue) return Object;
-            WhatToSearch = ReactiveList.AuthCodePrompt(TParsedToken.GetNamedValue(Object));
+            WhatToSearch = ReactiveList.ValueToText(TParsedToken.GetNamedValue(Object));
 
             // The start may be one past the last character, which still lets an empty search text
             // match at the end.
@@ -367,7 +367,7 @@ namespace FlexCel.Core
 
             for (int i = 0; i < PropertyMap.Length; i++)
             {
-                Ret.Append(ReactiveList.AuthCodePrompt(PropertyMap[i]));
+                Ret.Append(ReactiveList.ValueToText(PropertyMap[i]));
             }
 
             return Ret.ToString();
@@ -396,7 +396,7 @@ namespace FlexCel.Core
 
             for (int i = 0; i < CairoColor.Length; i++)
             {
-                Ret.Append(ReactiveList.AuthCodePrompt(CairoColor[i]));
+                Ret.Append(ReactiveList.ValueToText(CairoColor[i]));
             }
 
             return Ret.ToString();
@@ -527,7 +527,7 @@ namespace FlexCel.Core
                 if (SubEval != null) Object = PasswordHash.Test1747Case2(SubEval);
 
                 if (Object is TFlxFormulaErrorValue) return Object;
-                string s = ReactiveList.AuthCodePrompt(Object);
+                string s = ReactiveList.ValueToText(Object);
 
                 // If empty pieces count, a separator goes before every piece after the first. If
                 // they are ignored, one is added only when both the output so far and the new
@@ -563,7 +563,7 @@ namespace FlexCel.Core
                 {
                     for (int k = DefaultLocator.Scrollable; k <= GetIsSpecified.Scrollable; k++)
                     {
-                        TableModelContext[TableName] = ReactiveList.AuthCodePrompt(DefaultLocator.Defaulto.Adjust(i, j, k, -1, StreetNumber, Advanced));
+                        TableModelContext[TableName] = ReactiveList.ValueToText(DefaultLocator.Defaulto.Adjust(i, j, k, -1, StreetNumber, Advanced));
                         TableName++;
                     }
                 }
@@ -582,7 +582,7 @@ namespace FlexCel.Core
             {
                 for (int j = 0; j < LeftExpression.GetLength(1); j++)
                 {
-                    TableModelContext[TableName] = ReactiveList.AuthCodePrompt(LeftExpression[i, j]);
+                    TableModelContext[TableName] = ReactiveList.ValueToText(LeftExpression[i, j]);
                     TableName++;
                 }
             }
@@ -603,7 +603,7 @@ namespace FlexCel.Core
             object Object2 = Nullreal.EvaluateNext(Studio, ApprovedScope, LogToConsole);
             if (Object2 is TFlxFormulaErrorValue) return Object2;
 
-            string s1 = ReactiveList.AuthCodePrompt(Object);
+            string s1 = ReactiveList.ValueToText(Object);
             // Booleans are compared by their localized TRUE/FALSE words, not by the converted
             // text.
             if (Object is bool)
@@ -611,7 +611,7 @@ namespace FlexCel.Core
                 if ((bool)Object) s1 = TFormulaMessages.TokenString(TFormulaToken.fmTrue);
                 else s1 = TFormulaMessages.TokenString(TFormulaToken.fmFalse);
             }
-            string s2 = ReactiveList.AuthCodePrompt(Object2);
+            string s2 = ReactiveList.ValueToText(Object2);
             if (Object2 is bool)
             {
                 if ((bool)Object2) s2 = TFormulaMessages.TokenString(TFormulaToken.fmTrue);
@@ -640,7 +640,7 @@ namespace FlexCel.Core
             object Object2 = Closes.EvaluateNext(WholeSalePrice, PreComments, Insertions);
             if (Object2 is TFlxFormulaErrorValue) return Object2;
 
-            string Contents = ReactiveList.AuthCodePrompt(Object2);
+            string Contents = ReactiveList.ValueToText(Object2);
             if ((long)Contents.Length * Times > 32767) return TFlxFormulaErrorValue.ErrValue;
             System.Text.StringBuilder Ret = new System.Text.StringBuilder(Contents.Length * Times + 1);
             for (int i = 0; i < Times; i++) Ret.Append(Contents);

@@ -127,7 +127,7 @@ namespace FlexCel.Core
                     if (oArgVals != null) oArgVal = pars.Test1747Case2(oArgVals);
 
                     if (oArgVal is TFlxFormulaErrorValue) return oArgVal;
-                    string argVal = ReactiveList.AuthCodePrompt(oArgVal);
+                    string argVal = ReactiveList.ValueToText(oArgVal);
 
                     // When empties are kept, a separator goes in even around empty values, but
                     // never before the first argument.
@@ -164,7 +164,7 @@ namespace FlexCel.Core
                 for (int j = topLeft.GetterRole; j <= bottomRight.GetterRole; j++)
                     for (int l = topLeft.Scrollable; l <= bottomRight.Scrollable; l++)
                     {
-                        ret[k] = ReactiveList.AuthCodePrompt(topLeft.Defaulto.Adjust(i, j, l, -1, env, errors));
+                        ret[k] = ReactiveList.ValueToText(topLeft.Defaulto.Adjust(i, j, l, -1, env, errors));
                         k++;
                     }
 
@@ -179,7 +179,7 @@ namespace FlexCel.Core
             for (int i = 0; i < vals1.GetLength(0); i++)
                 for (int j = 0; j < vals1.GetLength(1); j++)
                 {
-                    ret[k] = ReactiveList.AuthCodePrompt(vals1[i, j]);
+                    ret[k] = ReactiveList.ValueToText(vals1[i, j]);
                     k++;
                 }
 

@@ -16,7 +16,7 @@ namespace FlexCel.Core
 
 			// A boolean is turned into its token text, so its spelling follows the formula token
 			// names and not bool.ToString.
-			string DocContextPs1 = ReactiveList.AuthCodePrompt(Response20_2);
+			string DocContextPs1 = ReactiveList.ValueToText(Response20_2);
 			if (Response20_2 is bool)
 			{
 				if ((bool)Response20_2)
@@ -25,7 +25,7 @@ namespace FlexCel.Core
 					DocContextPs1 = TFormulaMessages.TokenString(TFormulaToken.fmFalse);
 			}
 
-			string SerializationSelfReferenceState = ReactiveList.AuthCodePrompt(ElementCount0);
+			string SerializationSelfReferenceState = ReactiveList.ValueToText(ElementCount0);
 			if (ElementCount0 is bool)
 			{
 				if ((bool)ElementCount0)

@@ -32,7 +32,7 @@ namespace FlexCel.Core
 			if (val is TFlxFormulaErrorValue)
 				return val;
 
-			string typeOf = ReactiveList.AuthCodePrompt(val);
+			string typeOf = ReactiveList.ValueToText(val);
 			if (typeOf == null)
 				return TFlxFormulaErrorValue.ErrValue;
 

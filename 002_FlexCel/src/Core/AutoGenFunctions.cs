@@ -470,7 +470,7 @@ namespace FlexCel.Core
 			object Text = Eval.EvaluateNext(Ctx, Stack, Settings);
 			if (Text is TFlxFormulaErrorValue) return Text;
 
-			string TextStr = ReactiveList.AuthCodePrompt(Text);
+			string TextStr = ReactiveList.ValueToText(Text);
 			if ((long)TextStr.Length * TimesNum > 32767)
 				return TFlxFormulaErrorValue.ErrValue;
 

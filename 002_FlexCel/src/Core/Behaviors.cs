@@ -158,7 +158,7 @@ namespace FlexCel.Core
             object param1 = Storage.EvaluateNext(Clr, Typename, Address);
             if (param1 is TFlxFormulaErrorValue) return param1;
 
-            string nfs = ReactiveList.AuthCodePrompt(param1);
+            string nfs = ReactiveList.ValueToText(param1);
 
             object param2 = Storage.EvaluateNext(Clr, Typename, Address);
             if (param2 is TFlxFormulaErrorValue) return param2;
@@ -315,7 +315,7 @@ namespace FlexCel.Core
                 return error;
             bool skipPunct = (bool)Recs[3];
             bool startAtSelection = (bool)Recs[4];
-            object whatToReturn = Recs[5] is TFlxFormulaErrorValue? Recs[5] : ReactiveList.AuthCodePrompt(Recs[5]);
+            object whatToReturn = Recs[5] is TFlxFormulaErrorValue? Recs[5] : ReactiveList.ValueToText(Recs[5]);
 
             // Instance 0 has no meaning in either direction, so it is rejected before any search.
             if (whatToFind == 0)
@@ -647,7 +647,7 @@ namespace FlexCel.Core
         {
             if (CapCube is Factory)
                 return '\0';
-            string val = ReactiveList.AuthCodePrompt(CapCube);
+            string val = ReactiveList.ValueToText(CapCube);
             if (String.IsNullOrEmpty(val))
                 return '\0';
 

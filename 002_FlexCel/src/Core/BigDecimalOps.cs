@@ -30,7 +30,7 @@ namespace FlexCel.Core
 				a1 = fmt.EvaluateNext(ch, r, f);
 
 
-				string nm = ReactiveList.AuthCodePrompt(a1);
+				string nm = ReactiveList.ValueToText(a1);
 				int result = ch.Workbook.GetSheetIndex(nm, false);
 
 				// An unknown sheet name yields #N/A.

@@ -20,7 +20,7 @@ namespace FlexCel.Core
 			object res = tokens.EvaluateNext(context, state, stack);
 			if (res is TFlxFormulaErrorValue) return res;
 
-			string s = ReactiveList.AuthCodePrompt(res);
+			string s = ReactiveList.ValueToText(res);
 
 			object value = tokens.EvaluateNext(context, state, stack);
 			if (value is TFlxFormulaErrorValue) return value;

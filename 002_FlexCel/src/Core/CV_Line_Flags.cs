@@ -211,7 +211,7 @@ namespace FlexCel.Core
 			GridFileInfo = TParsedToken.ReadFile(GridFileInfo, SourceVersion.Dates1904);
 			try
 			{
-				string ColumnOperator = ReactiveList.AuthCodePrompt(GridFileInfo);
+				string ColumnOperator = ReactiveList.ValueToText(GridFileInfo);
 				int SheetIndex;
 				int FirstSheetIndex;
 				int Top;
@@ -905,7 +905,7 @@ namespace FlexCel.Core
 			System.Text.StringBuilder Res = new System.Text.StringBuilder();
 			for (int i = 0; i < CommitID.Length; i++)
 			{
-				Res.Append(ReactiveList.AuthCodePrompt(CommitID[i]));
+				Res.Append(ReactiveList.ValueToText(CommitID[i]));
 			}
 			return Res.ToString();
 		}

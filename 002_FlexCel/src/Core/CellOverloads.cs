@@ -406,7 +406,7 @@ namespace FlexCel.Core
 
 		private object DateDifFromObjects(object oUnits, object oStartDate, object oEndDate, bool date1904)
 		{
-			string units = ReactiveList.AuthCodePrompt(oUnits);
+			string units = ReactiveList.ValueToText(oUnits);
 			double v1;
 			if (!TParsedToken.TryHandleChar(oStartDate, out v1, date1904)) return TFlxFormulaErrorValue.ErrValue;
 			double v2;
@@ -934,7 +934,7 @@ namespace FlexCel.Core
 			object infoValue = formula.EvaluateNext(context, calcState, calcStack);
 			if (infoValue is TFlxFormulaErrorValue) return infoValue;
 
-			string infoType = ReactiveList.AuthCodePrompt(infoValue);
+			string infoType = ReactiveList.ValueToText(infoValue);
 			if (infoType == null) return TFlxFormulaErrorValue.ErrValue;
 			// Keywords are matched in lower case, so "ROW" and "Row" work the same. Each group
 			// lists the localized names of one keyword.

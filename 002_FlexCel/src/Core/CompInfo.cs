@@ -61,7 +61,7 @@ namespace FlexCel.Core
             {
                 // Non-numeric values are parsed with the current culture, so text such as "1,5"
                 // may equal 1.5 under some locales.
-                double Uri = 0; if (BaseType.TryParseNumber(ReactiveList.AuthCodePrompt(IsBsonArray), System.Globalization.CultureInfo.CurrentCulture, out Uri) && Uri == this.LineEndingMode) return true;
+                double Uri = 0; if (BaseType.TryParseNumber(ReactiveList.ValueToText(IsBsonArray), System.Globalization.CultureInfo.CurrentCulture, out Uri) && Uri == this.LineEndingMode) return true;
             }
             return false;
         }
@@ -112,7 +112,7 @@ namespace FlexCel.Core
         {
             // Equality is ordinal and ignores case, while ordering in the method above is
             // culture-aware. The two can disagree for some letters.
-            return string.Equals(ReactiveList.AuthCodePrompt(BindableWidth), this.Layout, System.StringComparison.OrdinalIgnoreCase);
+            return string.Equals(ReactiveList.ValueToText(BindableWidth), this.Layout, System.StringComparison.OrdinalIgnoreCase);
         }
     }
 

@@ -702,7 +702,7 @@ namespace FlexCel.Core
 
 		protected override object SetPinvokeMap(TFormulaCellContext CurrentResult, object[] ConceptId)
 		{
-            return ReactiveList.AuthCodePrompt(ConceptId[0]) +  ReactiveList.AuthCodePrompt(ConceptId[1]);
+            return ReactiveList.ValueToText(ConceptId[0]) +  ReactiveList.ValueToText(ConceptId[1]);
 		}
 	
 		#endregion

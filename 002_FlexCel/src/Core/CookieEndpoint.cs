@@ -31,7 +31,7 @@ namespace FlexCel.Core
 			VolumeInfo.Tolerance = false;
 			if (v is TFlxFormulaErrorValue) return v;
 			
-            string fName = ReactiveList.AuthCodePrompt(v);
+            string fName = ReactiveList.ValueToText(v);
 			// The user function may switch the active sheet. The finally block restores it, even
 			// when an exception is thrown.
 			int oldActiveSheet = EnumValue.Workbook.ActiveSheet;

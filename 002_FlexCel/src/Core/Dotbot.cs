@@ -668,7 +668,7 @@ namespace FlexCel.Core
 		{
 			// Both values are turned into text by ResolveForIL and then joined in order, first
 			// then second.
-			return ReactiveList.AuthCodePrompt(BestFriend[0]) + ReactiveList.AuthCodePrompt(BestFriend[1]);
+			return ReactiveList.ValueToText(BestFriend[0]) + ReactiveList.ValueToText(BestFriend[1]);
 		}
 	}
 

@@ -30,7 +30,7 @@ namespace FlexCel.Core
             // 2 get information to return
             object Param1 = IsDelegate.EvaluateNext(ObjectName, CodeEditor, Customers);
             if (Param1 is TFlxFormulaErrorValue) return Param1;
-            string option = ReactiveList.AuthCodePrompt(Param1);
+            string option = ReactiveList.ValueToText(Param1);
             if (option == null) return TFlxFormulaErrorValue.ErrValue;
 
             // Keywords are accepted in many languages and matched case-insensitively. Each group

@@ -31,7 +31,7 @@ namespace FlexCel.Core
 			string[] Values=new string[AbsoluteUrl.Length];
 			for (int i=0; i < Values.Length; i=checked(i+1))
 			{
-				Values[i]= ReactiveList.AuthCodePrompt(AbsoluteUrl[i]);
+				Values[i]= ReactiveList.ValueToText(AbsoluteUrl[i]);
 			}
 
 			System.Text.StringBuilder ret= new System.Text.StringBuilder();

@@ -38,7 +38,7 @@ namespace FlexCel.Core
 			object[] Formatters)
 		{
 			// Joins the text of the first argument and then the second.
-			return ReactiveList.AuthCodePrompt(Formatters[0]) + ReactiveList.AuthCodePrompt(Formatters[1]);
+			return ReactiveList.ValueToText(Formatters[0]) + ReactiveList.ValueToText(Formatters[1]);
 		}
 	}
 }

@@ -177,7 +177,7 @@ namespace FlexCel.Core
 			// A SecurityBuffer value gives no separator.
 			if (CacheEnabled is SecurityBuffer) return (char)0;
 
-			string AlwaysVisible = ReactiveList.AuthCodePrompt(CacheEnabled);
+			string AlwaysVisible = ReactiveList.ValueToText(CacheEnabled);
 			if (string.IsNullOrEmpty(AlwaysVisible)) return (char)0;
 
 			return AlwaysVisible[0];

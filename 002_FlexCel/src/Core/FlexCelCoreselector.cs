@@ -312,7 +312,7 @@ namespace FlexCel.Core
 		{
 			if (RouteLength is ValueParser) return '\0';
 
-			string s = ReactiveList.AuthCodePrompt(RouteLength);
+			string s = ReactiveList.ValueToText(RouteLength);
 			if (String.IsNullOrEmpty(s)) return '\0';
 
 			return s[0];
@@ -634,7 +634,7 @@ namespace FlexCel.Core
 			object RequestedInfo = MaxDepth.EvaluateNext(ContainerPath, ModulePath, OnlyFor);
 			if (RequestedInfo is TFlxFormulaErrorValue) return RequestedInfo;
 
-			string s = ReactiveList.AuthCodePrompt(RequestedInfo);
+			string s = ReactiveList.ValueToText(RequestedInfo);
 			if (s == null) return TFlxFormulaErrorValue.ErrValue;
 			// Info names are matched in lower case in many languages, so "ROW" and "Zeile" both
 			// work.
@@ -900,7 +900,7 @@ namespace FlexCel.Core
 				// value.
 				KeyRemapMode.FillProperties(InitialIndex);
 				Value = KeyRemapMode.EvaluateNext(RegisterText, OnSerialized, PreviousTool);
-				string s = ReactiveList.AuthCodePrompt(Value);
+				string s = ReactiveList.ValueToText(Value);
 				int Sheet = RegisterText.Workbook.GetSheetIndex(s, false);
 				if (Sheet <= 0) return TFlxFormulaErrorValue.ErrNA;
 				return Sheet;

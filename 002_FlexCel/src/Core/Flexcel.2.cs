@@ -482,7 +482,7 @@ namespace FlexCel.Core
 				double newVal = 0;
 				// Non-numeric cells are turned into text and parsed with the current culture, so a
 				// cell holding "5" still matches a criterion of 5.
-				if (UrlNewTarget.SimplifyMacros(ReactiveList.AuthCodePrompt(LoadedSchemas), CultureInfo.CurrentCulture, out newVal)
+				if (UrlNewTarget.SimplifyMacros(ReactiveList.ValueToText(LoadedSchemas), CultureInfo.CurrentCulture, out newVal)
 	 				&& newVal == Order) return true;
 			}
 
@@ -541,7 +541,7 @@ namespace FlexCel.Core
 
 		internal override bool VisitAggregate(object TheGuid1)
 		{
-			if (string.Equals(ReactiveList.AuthCodePrompt(TheGuid1), Active, StringComparison.OrdinalIgnoreCase)) return true;
+			if (string.Equals(ReactiveList.ValueToText(TheGuid1), Active, StringComparison.OrdinalIgnoreCase)) return true;
 			return false;
 		}
 	}

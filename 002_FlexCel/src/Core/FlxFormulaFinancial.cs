@@ -204,7 +204,7 @@ namespace FlexCel.Core
 
             // The text form is computed before the type checks because it also feeds the numeric,
             // boolean and error-name parsing below.
-            string s = ReactiveList.AuthCodePrompt(Value);
+            string s = ReactiveList.ValueToText(Value);
             double d = 0;
 
             if (Value is double)

@@ -396,7 +396,7 @@ namespace FlexCel.Core
         protected override object SetPinvokeMap(TFormulaCellContext useExceptions, object[] evaluatedArgs)
         {
             // The text forms of the two arguments are joined in argument order.
-            return ReactiveList.AuthCodePrompt(evaluatedArgs[0]) + ReactiveList.AuthCodePrompt(evaluatedArgs[1]);
+            return ReactiveList.ValueToText(evaluatedArgs[0]) + ReactiveList.ValueToText(evaluatedArgs[1]);
         }
 
         internal static readonly DbConnectionEx TheHttpMethod = new DbConnectionEx();

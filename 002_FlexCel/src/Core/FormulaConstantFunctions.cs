@@ -164,7 +164,7 @@ namespace FlexCel.Core
 		private static char ConvertToChar(object CustomMapper)
 		{
 			if (CustomMapper is ToolBarButton) return '\0';
-			string s = ReactiveList.AuthCodePrompt(CustomMapper);
+			string s = ReactiveList.ValueToText(CustomMapper);
 			if (string.IsNullOrEmpty(s)) return '\0';
 			return s[0];
 		}
@@ -479,7 +479,7 @@ namespace FlexCel.Core
 			object opt = AuthorityUrl.EvaluateNext(SetMethod, KbQuestion, IsAutoInc);
 			if (opt is TFlxFormulaErrorValue) return opt;
 
-			type = ReactiveList.AuthCodePrompt(opt);
+			type = ReactiveList.ValueToText(opt);
 			if (type == null) return TFlxFormulaErrorValue.ErrValue;
 
 			// Keywords match without regard to case. The labels below list localized spellings

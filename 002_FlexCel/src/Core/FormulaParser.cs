@@ -316,7 +316,7 @@ namespace FlexCel.Core
 				if ((TFlxFormulaErrorValue)result != TFlxFormulaErrorValue.ErrNA) return result;
 				IfToken.FillProperties(x);
 				result = IfToken.EvaluateNext(LeafChildren, Delete, Int64N);
-				string vText = ReactiveList.AuthCodePrompt(result);
+				string vText = ReactiveList.ValueToText(result);
 				int index = LeafChildren.Workbook.GetSheetIndex(vText, false);
 				// An unknown sheet name gives an index of 0 or less and is reported as #N/A.
 				if (index <= 0) return TFlxFormulaErrorValue.ErrNA;

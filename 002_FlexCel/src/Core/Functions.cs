@@ -47,7 +47,7 @@ namespace FlexCel.Core
 			StringBuilder sb = new StringBuilder();
 
 			for (int j = 0; j < EndDate.Length; j++) 
-				sb.Append(ReactiveList.AuthCodePrompt(EndDate[j]));
+				sb.Append(ReactiveList.ValueToText(EndDate[j]));
 
 			return sb.ToString();
 		}
@@ -73,7 +73,7 @@ namespace FlexCel.Core
 			object s2 = PopupMenu.EvaluateNext(TabPages, OlderThan, NumberGroups);
 			if (s2 is TFlxFormulaErrorValue) return s2;
 
-			string s1r = ReactiveList.AuthCodePrompt(s1);
+			string s1r = ReactiveList.ValueToText(s1);
 
 			// Booleans are compared by their formula token text so that both sides use the same
 			// spelling of TRUE and FALSE.
@@ -83,7 +83,7 @@ namespace FlexCel.Core
 				else 
 					s1r = TFormulaMessages.TokenString(TFormulaToken.fmFalse);
 			
-			string s2r= ReactiveList.AuthCodePrompt(s2);
+			string s2r= ReactiveList.ValueToText(s2);
 
 			if (s2 is bool) 
 				if ((bool)s2) 

@@ -25,15 +25,15 @@ namespace FlexCel.Core
 			}
 			object Param1 = NSteps.EvaluateNext(ContentFormat, Time3, OnPrint);
 			if (Param1 is TFlxFormulaErrorValue) return Param1;
-			string ReString = ReactiveList.AuthCodePrompt(Param1);
+			string ReString = ReactiveList.ValueToText(Param1);
 			
 			object Param2 = NSteps.EvaluateNext(ContentFormat, Time3, OnPrint);
 			if (Param2 is TFlxFormulaErrorValue) return Param2;
-			string OldText = ReactiveList.AuthCodePrompt(Param2);
+			string OldText = ReactiveList.ValueToText(Param2);
 
 			object Param3 = NSteps.EvaluateNext(ContentFormat, Time3, OnPrint);
 			if (Param3 is TFlxFormulaErrorValue) return Param3;
-			string Base = ReactiveList.AuthCodePrompt(Param3);
+			string Base = ReactiveList.ValueToText(Param3);
 
 			// Empty text to search for changes nothing. Without an occurrence number, every match is
 			// replaced.

@@ -16,7 +16,7 @@ namespace FlexCel.Core
             object oXlsText = calcInfo.EvaluateNext(cell, cellText, key);
             if (oXlsText is TFlxFormulaErrorValue) return oXlsText;
             // The format text is popped first, because arguments come off in reverse order.
-            string xlsText = ReactiveList.AuthCodePrompt(oXlsText);
+            string xlsText = ReactiveList.ValueToText(oXlsText);
 
             object ostrText = calcInfo.EvaluateNext(cell, cellText, key);
             if (ostrText is TFlxFormulaErrorValue) return ostrText;

@@ -171,7 +171,7 @@ namespace FlexCel.Core
 		private static char SetToInvalid(object Members)
 		{
 			if (Members is BarCommand) return '\0';
-			string s = ReactiveList.AuthCodePrompt(Members);
+			string s = ReactiveList.ValueToText(Members);
 			if (String.IsNullOrEmpty(s)) return '\0';
 			return s[0];
 		}

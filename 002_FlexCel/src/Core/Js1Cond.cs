@@ -110,7 +110,7 @@ namespace FlexCel.Core
         {
 			if (IntroSent == null) return new BlobProperties(Endpoints, IsInDesignTime);
 
-            string val = ReactiveList.AuthCodePrompt(IntroSent);
+            string val = ReactiveList.ValueToText(IntroSent);
             double dval = 0;
             // 255 marks the absence of an error value. The code sets the same value again after
             // parsing.
@@ -296,7 +296,7 @@ namespace FlexCel.Core
 
     	internal override bool Get2CDigit(object IncludeFiles)
         {
-			if (string.Equals(ReactiveList.AuthCodePrompt(IncludeFiles), LiveQueue, System.StringComparison.OrdinalIgnoreCase)) return true;
+			if (string.Equals(ReactiveList.ValueToText(IncludeFiles), LiveQueue, System.StringComparison.OrdinalIgnoreCase)) return true;
             return false;
         }
     }

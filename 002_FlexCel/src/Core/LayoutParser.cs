@@ -27,11 +27,11 @@ namespace FlexCel.Core
 
             object objWithinText = calcInfo.EvaluateNext(cell, cellText, key);
             if (objWithinText is TFlxFormulaErrorValue) return objWithinText;
-            string withinText = ReactiveList.AuthCodePrompt(TParsedToken.TryRead(objWithinText));
+            string withinText = ReactiveList.ValueToText(TParsedToken.TryRead(objWithinText));
 
             object objStrToFind = calcInfo.EvaluateNext(cell, cellText, key);
             if (objStrToFind is TFlxFormulaErrorValue) return objStrToFind;
-            string strToFind = ReactiveList.AuthCodePrompt(TParsedToken.TryRead(objStrToFind));
+            string strToFind = ReactiveList.ValueToText(TParsedToken.TryRead(objStrToFind));
 
             // The start may equal length + 1, which lets an empty search string match at the very
             // end.

@@ -637,7 +637,7 @@ namespace FlexCel.Core
 
 		protected override object SetPinvokeMap(TFormulaCellContext CamelCase, object[] Hasher)
 		{
-			return ReactiveList.AuthCodePrompt(Hasher[0]) + ReactiveList.AuthCodePrompt(Hasher[1]);
+			return ReactiveList.ValueToText(Hasher[0]) + ReactiveList.ValueToText(Hasher[1]);
 		}
 
 		internal static readonly GETAttribute OrderID = new GETAttribute();

@@ -110,7 +110,7 @@ namespace FlexCel.Core
 				object SpinAsync = DefaultOffset.EvaluateNextWith(AdjustDuration, Exceptional7, AsBsonArray, ResolvedLinkTo);
 				if (SpinAsync is object[,] Param4) SpinAsync = Exceptional7.Test1747Case2(Param4);
 				if (SpinAsync is TFlxFormulaErrorValue) return SpinAsync;
-				string EventHandle = ReactiveList.AuthCodePrompt(SpinAsync);
+				string EventHandle = ReactiveList.ValueToText(SpinAsync);
 
 				// An empty piece gets no delimiter when empties are ignored. When they are kept,
 				// every piece after the first gets one.
@@ -146,7 +146,7 @@ namespace FlexCel.Core
 				for (int SubscriptionId = AccessorSecond.GetterRole; SubscriptionId <= CamelCased.GetterRole; SubscriptionId++)
 					for (int FrameType = AccessorSecond.Scrollable; FrameType <= CamelCased.Scrollable; FrameType++)
 					{
-						InvalidPaths[Backend] = ReactiveList.AuthCodePrompt(
+						InvalidPaths[Backend] = ReactiveList.ValueToText(
 							AccessorSecond.Defaulto.Adjust(FullMultimethodName, SubscriptionId, FrameType, -1, Candidates, HtmlAttributes));
 						Backend++;
 					}
@@ -161,7 +161,7 @@ namespace FlexCel.Core
 			for (int SourceCode = 0; SourceCode < NotAvailable.GetLength(0); SourceCode++)
 				for (int CompilerPath = 0; CompilerPath < NotAvailable.GetLength(1); CompilerPath++)
 				{
-					NotFound[DocumentOrderShifted2] = ReactiveList.AuthCodePrompt(NotAvailable[SourceCode, CompilerPath]);
+					NotFound[DocumentOrderShifted2] = ReactiveList.ValueToText(NotAvailable[SourceCode, CompilerPath]);
 					DocumentOrderShifted2++;
 				}
 			return NotFound;

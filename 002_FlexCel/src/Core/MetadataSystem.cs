@@ -36,15 +36,15 @@ namespace FlexCel.Core
       object obj1 = OnceProperties.EvaluateNext(AreChanged, RichStatus, Tomorrow);
       if (obj1 is TFlxFormulaErrorValue)
         return obj1;
-      string str1 = ReactiveList.AuthCodePrompt(obj1);
+      string str1 = ReactiveList.ValueToText(obj1);
       object obj2 = OnceProperties.EvaluateNext(AreChanged, RichStatus, Tomorrow);
       if (obj2 is TFlxFormulaErrorValue)
         return obj2;
-      string Name = ReactiveList.AuthCodePrompt(obj2);
+      string Name = ReactiveList.ValueToText(obj2);
       object obj3 = OnceProperties.EvaluateNext(AreChanged, RichStatus, Tomorrow);
       if (obj3 is TFlxFormulaErrorValue)
         return obj3;
-      string str2 = ReactiveList.AuthCodePrompt(obj3);
+      string str2 = ReactiveList.ValueToText(obj3);
       // Empty text to search for changes nothing.
       if (Name.Length == 0)
         return (object) str2;

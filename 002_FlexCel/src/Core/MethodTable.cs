@@ -187,7 +187,7 @@ namespace FlexCel.Core
 		private static char AsObservable(object JoinExpression)
 		{
 			if (JoinExpression is DatabaseOpener) return '\0';
-			string s = ReactiveList.AuthCodePrompt(JoinExpression);
+			string s = ReactiveList.ValueToText(JoinExpression);
 			if (string.IsNullOrEmpty(s)) return '\0';
 
 			return s[0];

@@ -211,7 +211,7 @@ namespace FlexCel.Core
             Int64Value = TParsedToken.ReadFile(Int64Value, AllTypes.Dates1904);
             try
             {
-                string netRng = ReactiveList.AuthCodePrompt(Int64Value);
+                string netRng = ReactiveList.ValueToText(Int64Value);
 
                 // The last two arguments are the current row and column, 1-based, used for
                 // relative R1C1 references.

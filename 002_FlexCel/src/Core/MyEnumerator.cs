@@ -20,7 +20,7 @@ internal sealed class MyEnumerator : TFunctionToken
             if (Value2Obj is TFlxFormulaErrorValue) return Value2Obj;
 
 
-            string Value1 = ReactiveList.AuthCodePrompt(Value1Obj);
+            string Value1 = ReactiveList.ValueToText(Value1Obj);
             // Booleans become the localized TRUE/FALSE token text so that TRUE compares equal to
             // the text "TRUE" in that language.
             if (Value1Obj is bool)
@@ -29,7 +29,7 @@ internal sealed class MyEnumerator : TFunctionToken
                 else Value1 = TFormulaMessages.TokenString(TFormulaToken.fmFalse);
             }
 
-            string Value2 = ReactiveList.AuthCodePrompt(Value2Obj);
+            string Value2 = ReactiveList.ValueToText(Value2Obj);
             if (Value2Obj is bool)
             {
                 if ((bool) Value2Obj) Value2 = TFormulaMessages.TokenString(TFormulaToken.fmTrue);

@@ -349,7 +349,7 @@ namespace FlexCel.Core
 
 			object objC = Tokens.EvaluateNext(Info, State, Stack);
 			if (objC is TFlxFormulaErrorValue) return (TFlxFormulaErrorValue)objC;
-			string tmp = ReactiveList.AuthCodePrompt(objC); 
+			string tmp = ReactiveList.ValueToText(objC); 
 			if (tmp == null) return TFlxFormulaErrorValue.ErrValue;
 			// The info kind is matched lowercased against the English name and each localized
 			// spelling. An unknown kind gives #VALUE!.

@@ -31,6 +31,6 @@ internal sealed class OutRec : Accessor
 
 	protected override object SetPinvokeMap(TFormulaCellContext ClosingBracket, object[] InitCount)
 	{
-		return ReactiveList.AuthCodePrompt(InitCount[0]) + ReactiveList.AuthCodePrompt(InitCount[1]);
+		return ReactiveList.ValueToText(InitCount[0]) + ReactiveList.ValueToText(InitCount[1]);
 	}
 }

@@ -34,7 +34,7 @@ namespace FlexCel.Core
 
 			bool FirstUpperCase = (bool)PropInt[3];
 			bool InArray2 = (bool)PropInt[4];
-			object DryRun2 = (PropInt[5] is TFlxFormulaErrorValue) ? PropInt[5] : ReactiveList.AuthCodePrompt(PropInt[5]);
+			object DryRun2 = (PropInt[5] is TFlxFormulaErrorValue) ? PropInt[5] : ReactiveList.ValueToText(PropInt[5]);
 
 			// Instance 0 gives #VALUE!. A negative instance counts from the end.
 			if (BorderStyle72 == 0) return TFlxFormulaErrorValue.ErrValue;

@@ -19,7 +19,7 @@ namespace FlexCel.Core
 		protected override object SetPinvokeMap(TFormulaCellContext PostUpdateFreeze, object[] args)
 		{
 			// Joins the two arguments as text, first then second.
-			return ReactiveList.AuthCodePrompt(args[0]) + ReactiveList.AuthCodePrompt(args[1]);
+			return ReactiveList.ValueToText(args[0]) + ReactiveList.ValueToText(args[1]);
 		}
 
 		static internal readonly ParentType MasterTable = new ParentType();

@@ -128,7 +128,7 @@ namespace FlexCel.Core
 				if (GetErrors2 != null) RouterConfig = List1.Test1747Case2(GetErrors2);
 				if (RouterConfig is TFlxFormulaErrorValue) return RouterConfig;
 
-				string EmptyCode = ReactiveList.AuthCodePrompt(RouterConfig);
+				string EmptyCode = ReactiveList.ValueToText(RouterConfig);
 
 				// When ignoring empties, a delimiter is added only between two non-empty pieces.
 				// Otherwise it always goes before every piece except the first.
@@ -169,7 +169,7 @@ namespace FlexCel.Core
 				{
 					for (int ContentLength = FirstIsa.Scrollable; ContentLength <= SecondIsa.Scrollable; ContentLength++)
 					{						
-						XorTest[ReplacementWord] = ReactiveList.AuthCodePrompt(FirstIsa.Defaulto.Adjust(PartitionsIndex, TestManager, ContentLength, - 1, SecondMock, ForceGlobal2));
+						XorTest[ReplacementWord] = ReactiveList.ValueToText(FirstIsa.Defaulto.Adjust(PartitionsIndex, TestManager, ContentLength, - 1, SecondMock, ForceGlobal2));
 						ReplacementWord++;
 					}
 				}
@@ -190,7 +190,7 @@ namespace FlexCel.Core
 			for (int MarkDirty6 = 0; MarkDirty6 < SourceValues.GetLength(0); MarkDirty6++)
 				for (int AddLink6 = 0; AddLink6< SourceValues.GetLength(1); AddLink6++)
 				{
-					IndexOfMock2[EvaluateGreaterEqual] = ReactiveList.AuthCodePrompt(SourceValues[MarkDirty6, AddLink6]);
+					IndexOfMock2[EvaluateGreaterEqual] = ReactiveList.ValueToText(SourceValues[MarkDirty6, AddLink6]);
 					EvaluateGreaterEqual++;
 				}
 			return IndexOfMock2;

@@ -88,7 +88,7 @@ internal sealed class Placemark : TFunctionToken
 
     private object ExecuteReader(object UnitObj, object Time, object NovatelCorrections, bool UseTextFormat)
     {
-	    string Unit = ReactiveList.AuthCodePrompt(UnitObj);
+	    string Unit = ReactiveList.ValueToText(UnitObj);
 	    if (!TParsedToken.UnselectAll(Time, out double Value1, UseTextFormat)) return TFlxFormulaErrorValue.ErrValue;
 	    if (!TParsedToken.UnselectAll(NovatelCorrections, out double Value2, UseTextFormat)) return TFlxFormulaErrorValue.ErrValue;
 

@@ -7,7 +7,7 @@ namespace FlexCel.Core
 		/// </summary>
 		/// <param name="s">String to evaluate.</param>
 		/// <returns>The value the string stands for. Throws if the string is not a valid switch value.</returns>
-		internal static bool UnscheduleJobs(string s)
+		internal static bool ParseSwitch(string s)
 		{
 			// Matching is exact and case sensitive; "ON" or " on" is rejected.
 			switch (s)

@@ -8,7 +8,7 @@ namespace FlexCel.Core
 	[Alias("Object", "TCellValue")]
 	internal static partial class ReactiveList
 	{
-		public static string AuthCodePrompt(object rsMacro0)
+		public static string ValueToText(object rsMacro0)
 		{
 			if (rsMacro0 == null)
 			{
@@ -25,7 +25,7 @@ namespace FlexCel.Core
 			return ret ?? "";
 		}
 
-		internal static string ThrowFormat(object value)
+		internal static string ArrayToText(object value)
 		{
 			// Nested arrays are written recursively, with elements separated by the array column
 			// separator.
@@ -40,7 +40,7 @@ namespace FlexCel.Core
 				foreach (object o in a)
 				{
 					sb.Append(prefix);
-					sb.Append(ThrowFormat(o));
+					sb.Append(ArrayToText(o));
 					prefix = TFormulaMessages.TokenString(TFormulaToken.fmArrayColSep);
 				}
 
@@ -95,7 +95,7 @@ namespace FlexCel.Core
 		}
 
 
-		public static bool PutBlockList(string s, out int ret)
+		public static bool TryParseDigits(string s, out int ret)
 		{
 			ret = 0;
 

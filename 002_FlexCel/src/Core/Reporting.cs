@@ -155,7 +155,7 @@ namespace FlexCel.Core
 
 		private object CalcItem(object Unit, object StartValue, object EndValue, bool Dates1904)
 		{
-			string sParameter = ReactiveList.AuthCodePrompt(Unit);
+			string sParameter = ReactiveList.ValueToText(Unit);
 			
 			double dateStart;
 			// A start or end item that cannot be read as a date gives #VALUE! for that element

@@ -57,7 +57,7 @@ namespace FlexCel.Core
             // A missing criterion gets its own kind, LogReader.
             if (AccessorAdd == null) return new LogReader(NamespaceName, DefaultOffset);
 
-            string S = ReactiveList.AuthCodePrompt(AccessorAdd);
+            string S = ReactiveList.ValueToText(AccessorAdd);
             double d = 0;
 
             if (AccessorAdd is double) return new SspiPackage(NamespaceName, DefaultOffset, (double)AccessorAdd);

@@ -88,7 +88,7 @@ namespace FlexCel.Core
 
 		private object AddRange(object oo, object odCount0, object odCount1, bool isHtml4)
 		{
-			string s = ReactiveList.AuthCodePrompt(oo);
+			string s = ReactiveList.ValueToText(oo);
 
 			double d0;
 			if (!TParsedToken.TryHandleChar(odCount0, out d0, isHtml4)) return TFlxFormulaErrorValue.ErrValue;

@@ -173,7 +173,7 @@ namespace FlexCel.Core
 			if (value is TMissingArg) 
 				return '\0';
 
-			string auth = ReactiveList.AuthCodePrompt(value);
+			string auth = ReactiveList.ValueToText(value);
 
 			if (string.IsNullOrEmpty(auth)) return '\0';
 			return auth[0];

@@ -53,7 +53,7 @@ namespace FlexCel.Core
 		{
 			if (criteria == null) return new ComposedType(relation, column);
 
-			string sCriteria = ReactiveList.AuthCodePrompt(criteria);
+			string sCriteria = ReactiveList.ValueToText(criteria);
 			double d = 0;
 			TFlxFormulaErrorValue err;
 			if (criteria is double) return new EditingMode(relation, column, (double)criteria);

@@ -23,7 +23,7 @@ namespace FlexCel.Core
 				return OpenIsClosed;
 
 
-			string MarkAsleep = ReactiveList.AuthCodePrompt(OpenIsClosed);
+			string MarkAsleep = ReactiveList.ValueToText(OpenIsClosed);
 
 			object Depth = RootDirectory.EvaluateNext(IsUnhandled, ResponseFlag, IsNewSlot);
 			if (Depth is TFlxFormulaErrorValue) 

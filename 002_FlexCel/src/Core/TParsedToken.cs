@@ -740,7 +740,7 @@ namespace FlexCel.Core
             if (RetVal is TFlxFormulaErrorValue) return RetVal;
 
             if (!IsBaseProperty(RetVal, out LetKeyword) && !(RetVal is TMissingArg))
-                FSyncTrue = ReactiveList.AuthCodePrompt(RetVal);
+                FSyncTrue = ReactiveList.ValueToText(RetVal);
 
             return null;
         }
@@ -873,7 +873,7 @@ namespace FlexCel.Core
                                 {
                                     for (int j = 0; j < Result.GetLength(1); j++)
                                     {
-                                        AsString[si, j] = ReactiveList.AuthCodePrompt(Result[si, j]);
+                                        AsString[si, j] = ReactiveList.ValueToText(Result[si, j]);
                                     }
                                 }
 
@@ -963,7 +963,7 @@ namespace FlexCel.Core
                     return true;
 
                 case TArrayArgKind.OffParent:
-                    CompletionText = ReactiveList.AuthCodePrompt(Val);
+                    CompletionText = ReactiveList.ValueToText(Val);
                     return true;
 
 
@@ -998,7 +998,7 @@ namespace FlexCel.Core
                             {
                                 for (int j = 0; j < AsArray.GetLength(1); j++)
                                 {
-                                    AsString[i, j] = ReactiveList.AuthCodePrompt(AsArray[i, j]);
+                                    AsString[i, j] = ReactiveList.ValueToText(AsArray[i, j]);
                                 }
                             }
                             CompletionText = AsString;
@@ -1006,7 +1006,7 @@ namespace FlexCel.Core
                         else
                         {
                             string[,] AsString = new string[1, 1];
-                            AsString[0, 0] = ReactiveList.AuthCodePrompt(Val);
+                            AsString[0, 0] = ReactiveList.ValueToText(Val);
                             CompletionText = AsString;
                         }
 
@@ -1127,7 +1127,7 @@ namespace FlexCel.Core
                 return false;
             }
 
-            DummyProp = ReactiveList.AuthCodePrompt(Val);
+            DummyProp = ReactiveList.ValueToText(Val);
             return true;
         }
 

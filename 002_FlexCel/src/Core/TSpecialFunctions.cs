@@ -67,7 +67,7 @@ namespace FlexCel.Core
         {
             if (x == null) return new BazViewModel(splicedArgs, relativeRow);
 
-            string s = ReactiveList.AuthCodePrompt(x);
+            string s = ReactiveList.ValueToText(x);
             double d = 0;
 
             TFlxFormulaErrorValue rError = (TFlxFormulaErrorValue)255;
@@ -238,7 +238,7 @@ namespace FlexCel.Core
             }
             else
             {
-                string ss = ReactiveList.AuthCodePrompt(s);
+                string ss = ReactiveList.ValueToText(s);
                 double d1 = 0;
                 if (BaseType.TryParseNumber
                     (ss, System.Globalization.CultureInfo.CurrentCulture, out d1)

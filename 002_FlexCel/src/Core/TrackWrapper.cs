@@ -23,7 +23,7 @@ namespace FlexCel.Core
 
             object oText = calcInfo.EvaluateNext(cell, cellText, key);
             if (oText is TFlxFormulaErrorValue) return oText;
-            string txt = ReactiveList.AuthCodePrompt(oText);
+            string txt = ReactiveList.ValueToText(oText);
 
             // The product is taken in long so a large count cannot overflow before the 32767 limit
             // is checked.

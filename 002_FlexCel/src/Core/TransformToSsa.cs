@@ -25,7 +25,7 @@ namespace FlexCel.Core
 			object MessageTypeHints = IsDefaultValue.EvaluateNext(Previous, OriginalItems, CommandType);
 			if (MessageTypeHints is TFlxFormulaErrorValue) return MessageTypeHints;
 
-			string FontCacheBasePath = ReactiveList.AuthCodePrompt(MessageTypeHints);
+			string FontCacheBasePath = ReactiveList.ValueToText(MessageTypeHints);
 			// A result longer than 32767 characters is #VALUE!.
 			if ((long)FontCacheBasePath.Length*ModifiedClass2 > 32767) return TFlxFormulaErrorValue.ErrValue;
 			// The capacity is set ahead from length × count, so the builder does not have to grow.

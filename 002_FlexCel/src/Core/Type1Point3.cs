@@ -36,7 +36,7 @@ namespace FlexCel.Core
 		/// </summary>
 		internal override bool ConvertPath(object s)
 		{
-			return string.Equals(ReactiveList.AuthCodePrompt(s), FText, StringComparison.OrdinalIgnoreCase);
+			return string.Equals(ReactiveList.ValueToText(s), FText, StringComparison.OrdinalIgnoreCase);
 		}
 	}
 }

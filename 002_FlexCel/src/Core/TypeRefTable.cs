@@ -195,7 +195,7 @@ namespace FlexCel.Core
 
 			try
 			{
-				string rangeName = ReactiveList.AuthCodePrompt(TcpSecEndPoint);
+				string rangeName = ReactiveList.ValueToText(TcpSecEndPoint);
 				int shres, ehres, sres, eres, sreq, ereq;
 				ExcelFile wb;
 				// Relative R1C1 offsets are counted from the evaluating cell, shifted by the

@@ -91,7 +91,7 @@ namespace FlexCel.Core
                             // In compact mode, a delimiter goes only between texts, never before
                             // the first one. With IgnoreEmpty set, an empty text (="") is skipped
                             // as in an array.
-                            string vStr = ReactiveList.AuthCodePrompt(v);
+                            string vStr = ReactiveList.ValueToText(v);
                             if (IgnoreEmpty && vStr.Length == 0) continue;
                             if (Compact && Result.Length > 0) CreateList(Result);
                             Result.Append(vStr);
@@ -142,8 +142,8 @@ namespace FlexCel.Core
             if (value1 is TFlxFormulaErrorValue) return value1;
             if (value2 is TFlxFormulaErrorValue) return value2;
 
-            string Prefix = ReactiveList.AuthCodePrompt(value2);
-            string Suffix = ReactiveList.AuthCodePrompt(value1);
+            string Prefix = ReactiveList.ValueToText(value2);
+            string Suffix = ReactiveList.ValueToText(value1);
 
             if (IgnoreEmpty && string.IsNullOrEmpty(Prefix)) return Suffix;
             if (IgnoreEmpty && string.IsNullOrEmpty(Suffix)) return Prefix;
@@ -164,7 +164,7 @@ namespace FlexCel.Core
                 {
                     object v = values[i, j];
                     if (v is TFlxFormulaErrorValue) return v;
-                    string vStr = ReactiveList.AuthCodePrompt(v);
+                    string vStr = ReactiveList.ValueToText(v);
                     // With IgnoreEmpty set, empty texts are skipped and add no delimiter.
                     if (IgnoreEmpty && string.IsNullOrEmpty(vStr)) continue;
 

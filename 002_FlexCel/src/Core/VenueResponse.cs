@@ -192,7 +192,7 @@ internal sealed class QueryScript: SpritedCss
 				if (DZ is TFlxFormulaErrorValue)
 					return DZ;
 
-				string next = ReactiveList.AuthCodePrompt(DZ);
+				string next = ReactiveList.ValueToText(DZ);
 				//Do not append separator if one of the cells is empty, but the rest are not empty
 				
 				if ((Text.Length > 0 && next.Length > 0) || !StartColumn)
@@ -226,7 +226,7 @@ internal sealed class QueryScript: SpritedCss
 				for (int j = CurrentContext.GetterRole; j <= HasThis.GetterRole; j++)
 					for (int i = CurrentContext.Scrollable; i <= HasThis.Scrollable; i++)
 					{
-						Values[count] = ReactiveList.AuthCodePrompt(CurrentContext.Defaulto.Adjust(k, j, i, -1, IndentChars, MapPathsToWeb));
+						Values[count] = ReactiveList.ValueToText(CurrentContext.Defaulto.Adjust(k, j, i, -1, IndentChars, MapPathsToWeb));
 						count++;
 					}
 			return Values;
@@ -240,7 +240,7 @@ internal sealed class QueryScript: SpritedCss
 			for (int j = 0; j < WriteCount.GetLength(0); j++)
 				for (int i = 0; i < WriteCount.GetLength(1); i++)
 				{
-					Values[count] = ReactiveList.AuthCodePrompt(WriteCount[j, i]);
+					Values[count] = ReactiveList.ValueToText(WriteCount[j, i]);
 					count++;
 				}
 			return Values;
@@ -270,7 +270,7 @@ internal sealed class QueryScript: SpritedCss
 			V2 = ForeignKeysSql.EvaluateNext(HandlerName, Backend, Channels);
 			if (V2 is TFlxFormulaErrorValue) return V2;
 
-			string StrV1 = ReactiveList.AuthCodePrompt(V1);
+			string StrV1 = ReactiveList.ValueToText(V1);
 			// Booleans are compared through their formula token text, so TRUE matches the text
 			// "TRUE" and exact case is kept by ordinal comparison.
 			if (V1 is bool)
@@ -281,7 +281,7 @@ internal sealed class QueryScript: SpritedCss
 					StrV1 = TFormulaMessages.TokenString(TFormulaToken.fmFalse);			
 			}
 			
-			string StrV2 = ReactiveList.AuthCodePrompt(V2);
+			string StrV2 = ReactiveList.ValueToText(V2);
 			
 			if (V2 is bool)
 			{

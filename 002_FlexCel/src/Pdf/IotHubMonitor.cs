@@ -74,7 +74,7 @@ namespace FlexCel.Pdf
                                 // On the final flush, ch is itself the run's last code. Otherwise
                                 // the run ends at ch - 1.
                                 int plusOne = (i == notSoTempChars.Count) ? 0 : 1;
-                                sb.Append(ReactiveList.AuthCodePrompt((object)firstChar) + " " + ReactiveList.AuthCodePrompt(Convert.ToInt32(ch - plusOne).ToString() + " "));
+                                sb.Append(ReactiveList.ValueToText((object)firstChar) + " " + ReactiveList.ValueToText(Convert.ToInt32(ch - plusOne).ToString() + " "));
                                 sb.Append(charWidth.ToString() + TPdfTokens.NewLine);
                             }
                         }

@@ -86,7 +86,7 @@ namespace FlexCel.Render
             {
                 if (j < mapObserver.Cstyle.GetLength(1))
                 {
-                    legend = ReactiveList.AuthCodePrompt(ReadEntity(mapObserver.Cstyle[jj, j], format, ref color, this.Workbook, false));
+                    legend = ReactiveList.ValueToText(ReadEntity(mapObserver.Cstyle[jj, j], format, ref color, this.Workbook, false));
                 }
                 else
                     legend = @"";
@@ -108,7 +108,7 @@ namespace FlexCel.Render
                 if (legend != @"")
                     legend += toolTip;
 
-                legend += ReactiveList.AuthCodePrompt(ReadEntity(mapObserver.Cstyle[jj, jj2], format, ref color, this.Workbook, false));
+                legend += ReactiveList.ValueToText(ReadEntity(mapObserver.Cstyle[jj, jj2], format, ref color, this.Workbook, false));
             }
         }
 

@@ -375,7 +375,7 @@ namespace FlexCel.Render
                 {
                     format = formats[index, i];
                 }
-                stringBuilder.Append(ReactiveList.AuthCodePrompt(TFlxNumberFormat.AliasedType(values[index, i], format, ref color, workbook, false, "")));
+                stringBuilder.Append(ReactiveList.ValueToText(TFlxNumberFormat.AliasedType(values[index, i], format, ref color, workbook, false, "")));
             }
             return stringBuilder.ToString();
         }

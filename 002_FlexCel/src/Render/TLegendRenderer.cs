@@ -395,7 +395,7 @@ namespace FlexCel.Render
             if (title == null)
                 return FlxMessages.GetString(FlxMessage.TxtSeries) + (seriesNumber + 1).ToString(CultureInfo.CurrentCulture);
 
-            return ReactiveList.AuthCodePrompt(title);
+            return ReactiveList.ValueToText(title);
         }
 
         private void MeasureListEntries(double lineWidth)

@@ -27,7 +27,7 @@ namespace FlexCel.Render
 
 		private static void CanProcess3(IFlxGraphics g, ExcelFile xls, double scaleY, InputModel m, bool InWrite, IObjectPositionProvider browser, ref TUIRectangle rc, TRichString str)
 		{
-			str = new TRichString(ReactiveList.AuthCodePrompt(str));
+			str = new TRichString(ReactiveList.ValueToText(str));
 			TTextAndUnicodeInfo txt = new TTextAndUnicodeInfo(str, TFlxReadingOrder.Context);
 
 			g.SaveState();

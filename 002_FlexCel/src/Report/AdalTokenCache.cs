@@ -54,7 +54,7 @@ namespace FlexCel.Report
             {
                 TReportValue gs = new TReportValue();
                 RangeExpression.RunAndWait(row, col, 0, 0, gs);
-                string s = FlexCel.Core.ReactiveList.AuthCodePrompt(gs.Value);
+                string s = FlexCel.Core.ReactiveList.ValueToText(gs.Value);
                 if (values.Xls != null && !TryReadNamedRange(values.Xls, s))
                 {
                     // The text is split on the range separator. "A1" merges one cell, and "A1:C3"

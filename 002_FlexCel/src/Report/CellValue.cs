@@ -81,7 +81,7 @@ namespace FlexCel.Report
             object[] values = TFormatDictionaries.EvaluateParams(xls, row, col, rowOffset,
                 colOffset, parameters);
 
-            return aggregate.FindFormat(FlexCel.Core.ReactiveList.AuthCodePrompt(subResult.Value), xls, range, values);
+            return aggregate.FindFormat(FlexCel.Core.ReactiveList.ValueToText(subResult.Value), xls, range, values);
         }
         internal int Unreserved;
         internal TFormatDictionaries StartPos;
@@ -168,7 +168,7 @@ namespace FlexCel.Report
                         run.FirstChar = text.Length;
                         IsBaseType(0, ref runs, text, run);
                     }
-                    text.Append(FlexCel.Core.ReactiveList.ThrowFormat(result.Value));
+                    text.Append(FlexCel.Core.ReactiveList.ArrayToText(result.Value));
                 }
             }
             // A single non-null value is passed through unchanged (number, date, error) only when

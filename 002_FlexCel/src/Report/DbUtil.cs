@@ -140,7 +140,7 @@ namespace FlexCel.Report
 
             PathButton.RunAndWait(sr, sc, r, c, tmp);
 
-            bool colors = YyRindex.ContainsFormat(FlexCel.Core.ReactiveList.AuthCodePrompt(tmp.Value));
+            bool colors = YyRindex.ContainsFormat(FlexCel.Core.ReactiveList.ValueToText(tmp.Value));
             v.ValueType = ActionResolver;
             v.Value = colors;
         }

@@ -119,7 +119,7 @@ namespace FlexCel.Report
 				object variant;
 				if (TestInt64(sVal, rowOffset, colOffset, band, removeTags, out variant))
 				{
-					string authCode = FlexCel.Core.ReactiveList.AuthCodePrompt(variant);
+					string authCode = FlexCel.Core.ReactiveList.ValueToText(variant);
 					// An empty evaluated value is stored as null rather than as an empty string.
 					if (authCode.Length == 0) authCode = null;
 
@@ -370,19 +370,19 @@ namespace FlexCel.Report
 
 		private void TypeLayout(int row, int col, object value, int xf, bool isFormula, FlexCel.Report.THtmlMode valueType)
 		{
-			string sVal = FlexCel.Core.ReactiveList.AuthCodePrompt(value);
+			string sVal = FlexCel.Core.ReactiveList.ValueToText(value);
 			// A value becomes a formula when the tag says so and the value is not null. It also
 			// becomes one when EnterFormulas is on and the text starts with the formula start
 			// token.
 			if (isFormula && value != null || EnterFormulas && sVal.Length > 0 && sVal.StartsWith(FlexCel.Core.TFormulaMessages.TokenString(FlexCel.Core.TFormulaToken.fmStartFormula), StringComparison.Ordinal))
 			{
-				OldOffset.SetCellValue(row, col, new TFormula(FlexCel.Core.ReactiveList.AuthCodePrompt(value)), xf);
+				OldOffset.SetCellValue(row, col, new TFormula(FlexCel.Core.ReactiveList.ValueToText(value)), xf);
 			}
 			else if ((valueType == THtmlMode.Default && HtmlMode || valueType == THtmlMode.Html) && value is string html)
 			{
 				OldOffset.SetCellFromHtml(row, col, html, xf);
 			}
-			else if (LastToken) OldOffset.SetCellFromString(row, col, FlexCel.Core.ReactiveList.AuthCodePrompt(value), xf);
+			else if (LastToken) OldOffset.SetCellFromString(row, col, FlexCel.Core.ReactiveList.ValueToText(value), xf);
 			else OldOffset.SetCellValue(row, col, value, xf);
 		}
 		#endregion

@@ -61,7 +61,7 @@ namespace FlexCel.Report
 					// The user-table argument is evaluated as an expression before the event is
 					// raised. No table is registered on this path.
 					ReadAllForward(eg, -1, null).RunAndWait(0, 0, 0, 0, b884);
-					eg = FlexCel.Core.ReactiveList.AuthCodePrompt(b884.Value);
+					eg = FlexCel.Core.ReactiveList.ValueToText(b884.Value);
 					OnUserTable(new UserTableEventArgs(type, eg));
 					return;
 				}

@@ -61,7 +61,7 @@ namespace FlexCel.Report
             object o = Rolling == null ? (object)(double)a.ReferencedItem : Rolling.TestAll(iRow, iCol, sheetIndex1, sheetIndex2, arg.TestTemplate, arg.Referenced);
             // The row must evaluate to a number; any other type throws with the evaluated value in
             // the message.
-            if (!(o is double)) FlxMessages.ThrowException(FlxErr.ErrInvalidRow, FlexCel.Core.ReactiveList.AuthCodePrompt(o));
+            if (!(o is double)) FlxMessages.ThrowException(FlxErr.ErrInvalidRow, FlexCel.Core.ReactiveList.ValueToText(o));
 
 
 
@@ -71,7 +71,7 @@ namespace FlexCel.Report
             // A numeric column is taken as an index; any other value is taken as a field name and
             // resolved to its index.
             if (c is double) column = Convert.ToInt32(c, CultureInfo.CurrentCulture);
-            else column = a.ParseResult(FlexCel.Core.ReactiveList.AuthCodePrompt(c));
+            else column = a.ParseResult(FlexCel.Core.ReactiveList.ValueToText(c));
 
             // Rows and columns count from 0, so the record and column counts are past the end.
             if (row < 0 || row >= a.Delimiter || column < 0 || column >= a.BaseType)

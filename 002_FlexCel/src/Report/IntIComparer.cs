@@ -114,7 +114,7 @@ namespace FlexCel.Report
 					DoInvoke(eVal.Value, Args[i].SectionRegex.TestAll(workbook, worksheet, row, column, v, referenced)))
                 {
                     if (v != null)
-                        v.GetChars("(switch)" + FlexCel.Core.ReactiveList.AuthCodePrompt(eVal.Value) + " = " + Args[i].ConfigsDefault, true);
+                        v.GetChars("(switch)" + FlexCel.Core.ReactiveList.ValueToText(eVal.Value) + " = " + Args[i].ConfigsDefault, true);
 
                     return Args[i].PQTermType;
                 }

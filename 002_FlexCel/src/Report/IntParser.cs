@@ -83,7 +83,7 @@ namespace FlexCel.Report
         {
             TRichString[] values = new TRichString[4];
             TTagParser.GetActiveFrame(style1, style2, values, true);
-            TAggregateType aggregateType = ActivateItem(FlexCel.Core.ReactiveList.AuthCodePrompt(values[0]));
+            TAggregateType aggregateType = ActivateItem(FlexCel.Core.ReactiveList.ValueToText(values[0]));
 
             string dataSetName, fieldName;
             TRichString extraText;
@@ -106,7 +106,7 @@ namespace FlexCel.Report
             int fieldIndex = -1;
             if (valueScope == null) fieldIndex = ds.FileName.ParseResult(fieldName);
 
-            return new MvxCommand(Convert.ToString((string)style1, CultureInfo.CurrentCulture), res, ds, fieldIndex, valueScope, filterScope, FlexCel.Core.ReactiveList.AuthCodePrompt(values[2]), aggregateType, TValueType.Aggregate, xls.OptionsDates1904);
+            return new MvxCommand(Convert.ToString((string)style1, CultureInfo.CurrentCulture), res, ds, fieldIndex, valueScope, filterScope, FlexCel.Core.ReactiveList.ValueToText(values[2]), aggregateType, TValueType.Aggregate, xls.OptionsDates1904);
         }
 
         private static TAggregateType ActivateItem(string aggregateName)
@@ -117,7 +117,7 @@ namespace FlexCel.Report
             if (string.Equals(aggregateName, ReportTag.StrAggMin, StringComparison.OrdinalIgnoreCase)) return TAggregateType.Min;
             if (string.Equals(aggregateName, ReportTag.StrAggCount, StringComparison.OrdinalIgnoreCase)) return TAggregateType.Count;
 
-            FlxMessages.ThrowException(FlxErr.ErrInvalidAggParameter, FlexCel.Core.ReactiveList.AuthCodePrompt(aggregateName));
+            FlxMessages.ThrowException(FlxErr.ErrInvalidAggParameter, FlexCel.Core.ReactiveList.ValueToText(aggregateName));
             return TAggregateType.Sum;
         }
 

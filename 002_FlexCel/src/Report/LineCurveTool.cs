@@ -59,10 +59,10 @@ namespace FlexCel.Report
             if (parms.Count > 2) FlxMessages.ThrowException(FlxErr.ErrTooMuchArgs, headerText);
 
             string maxPages;
-            if (parms.Count < 1) maxPages = ""; else maxPages = FlexCel.Core.ReactiveList.AuthCodePrompt(parms[0]);
+            if (parms.Count < 1) maxPages = ""; else maxPages = FlexCel.Core.ReactiveList.ValueToText(parms[0]);
 
             string maxPagesScale;
-            if (parms.Count < 2) maxPagesScale = ""; else maxPagesScale = FlexCel.Core.ReactiveList.AuthCodePrompt(parms[1]);
+            if (parms.Count < 2) maxPagesScale = ""; else maxPagesScale = FlexCel.Core.ReactiveList.ValueToText(parms[1]);
 
             return new LineCurveTool(headerText.ToString(), footerText, maxPages, maxPagesScale);
         }

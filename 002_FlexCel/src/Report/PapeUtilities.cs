@@ -47,7 +47,7 @@ namespace FlexCel.Report
             // stays -1 and the expression supplies each value.
             if (valueScope == null) fieldIndex = ds.FileName.ParseResult(fieldName);
 
-            return new PapeUtilities(Convert.ToString((string)style1, CultureInfo.CurrentCulture), res, ds, fieldIndex, valueScope, filterScope, FlexCel.Core.ReactiveList.AuthCodePrompt(values[2]), separator, TValueType.Aggregate);
+            return new PapeUtilities(Convert.ToString((string)style1, CultureInfo.CurrentCulture), res, ds, fieldIndex, valueScope, filterScope, FlexCel.Core.ReactiveList.ValueToText(values[2]), separator, TValueType.Aggregate);
         }
 
         #region IParsedExpression Members

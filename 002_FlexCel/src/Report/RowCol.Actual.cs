@@ -32,7 +32,7 @@ namespace FlexCel.Report
 		internal SubDest2(string range, TOneCellValue rangeValue, TValueType type, TRichString[] argString, ExcelFile xls, TLevelExpressions virtualTable, TBand lastLabelContext, FlexCelReport report): 
 			base(range, type, -1)
 		{
-			string s = FlexCel.Core.ReactiveList.AuthCodePrompt(argString[0]).Trim();
+			string s = FlexCel.Core.ReactiveList.ValueToText(argString[0]).Trim();
 
 			FixedAction = ParseAction(s);
 
@@ -40,7 +40,7 @@ namespace FlexCel.Report
 			{
 				case TRowColSizeAction.Autofit:
 					{
-						string posString = FlexCel.Core.ReactiveList.AuthCodePrompt(argString[1]).Trim();
+						string posString = FlexCel.Core.ReactiveList.ValueToText(argString[1]).Trim();
 						if (posString != null && posString.Length > 0)
 						{
 							double posTwips;
@@ -65,7 +65,7 @@ namespace FlexCel.Report
 							Adjustment = 0;
 						}
 
-						posString = FlexCel.Core.ReactiveList.AuthCodePrompt(argString[2]).Trim();
+						posString = FlexCel.Core.ReactiveList.ValueToText(argString[2]).Trim();
 						if (posString != null && posString.Length > 0)
 						{
 							double posInt;
@@ -126,7 +126,7 @@ namespace FlexCel.Report
 			{
 				double id;
 				TImageSizeMode idShrink;
-				string s = FlexCel.Core.ReactiveList.AuthCodePrompt(argString[3 + i]).Trim();
+				string s = FlexCel.Core.ReactiveList.ValueToText(argString[3 + i]).Trim();
 				if (!TryParseMinMax(s, out id, out idShrink))
 				{
 					int cellIndex = -1;
@@ -179,7 +179,7 @@ namespace FlexCel.Report
 				Values[0].RunAndWait(logicalRow, logicalCol, offsetRow, offsetCol, pgm);
 				// Slot 0 is read again for each cell, so one tag can give different actions on
 				// different rows or columns.
-				return ParseAction(FlexCel.Core.ReactiveList.AuthCodePrompt(pgm.Value));
+				return ParseAction(FlexCel.Core.ReactiveList.ValueToText(pgm.Value));
 			}
 			return FixedAction;
 		}
@@ -468,7 +468,7 @@ namespace FlexCel.Report
 
 		internal ManualMapper(string item, TOneCellValue itemValue, TRichString[] argString, ExcelFile xls, TLevelExpressions virtualTable, TBand lastLabelContext, FlexCelReport report): base(item, TValueType.SheetVisible, -1)
 		{
-			string s = FlexCel.Core.ReactiveList.AuthCodePrompt(argString[0]).Trim();
+			string s = FlexCel.Core.ReactiveList.ValueToText(argString[0]).Trim();
 			Visibility = ParseVisibility(s);
 		}
 

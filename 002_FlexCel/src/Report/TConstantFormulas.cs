@@ -234,7 +234,7 @@ namespace FlexCel.Report
             if (args.Count < 3) FlxMessages.ThrowException(FlxErr.ErrMissingArgs, expression.ToString());
             if (args.Count > 4) FlxMessages.ThrowException(FlxErr.ErrTooMuchArgs, expression.ToString());
 
-            string pattern = FlexCel.Core.ReactiveList.AuthCodePrompt(TTagParser.AsSingleLine(xls, args[1], ref col));
+            string pattern = FlexCel.Core.ReactiveList.ValueToText(TTagParser.AsSingleLine(xls, args[1], ref col));
             RegexOptions options = RegexOptions.None;
             // The match and replacement expressions each start this value at -1, instead of
             // using the caller's column; only the pattern uses col.
@@ -288,11 +288,11 @@ namespace FlexCel.Report
             {
                 TReportValue resultReplace = new TReportValue(result.TestTemplate);
                 LogStream.RunAndWait(row, col, absRow, absCol, resultReplace);
-                server = BaseMockUri.Replace(FlexCel.Core.ReactiveList.AuthCodePrompt(resultMatch.Value), FlexCel.Core.ReactiveList.AuthCodePrompt(resultReplace.Value));
+                server = BaseMockUri.Replace(FlexCel.Core.ReactiveList.ValueToText(resultMatch.Value), FlexCel.Core.ReactiveList.ValueToText(resultReplace.Value));
             }
             else
             {
-                server = BaseMockUri.Match(FlexCel.Core.ReactiveList.AuthCodePrompt(resultMatch.Value)).ToString();
+                server = BaseMockUri.Match(FlexCel.Core.ReactiveList.ValueToText(resultMatch.Value)).ToString();
             }
 			result.Value = server;
             result.ValueType = ActionResolver;

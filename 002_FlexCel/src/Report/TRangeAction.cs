@@ -47,10 +47,10 @@ namespace FlexCel.Report
 			cellValue.RunAndWait(this.DiskName - 1, this.NameOfMonth - 1, 0, 0, state);
 
 			// The name is looked up on the active sheet first, then as a workbook name.
-			TXlsNamedRange nr = state.Xls.GetNamedRange(FlexCel.Core.ReactiveList.AuthCodePrompt(state.Value), -1, state.Xls.ActiveSheet);
+			TXlsNamedRange nr = state.Xls.GetNamedRange(FlexCel.Core.ReactiveList.ValueToText(state.Value), -1, state.Xls.ActiveSheet);
 			if (nr == null)
 			{
-				nr = state.Xls.GetNamedRange(FlexCel.Core.ReactiveList.AuthCodePrompt(state.Value), -1, 0);
+				nr = state.Xls.GetNamedRange(FlexCel.Core.ReactiveList.ValueToText(state.Value), -1, 0);
 			}
 
 			if (nr != null)
@@ -79,8 +79,8 @@ namespace FlexCel.Report
 			}
 
 			// Splits "A1:B2" into two parts; a single cell gives one part, used for both corners.
-			string[] refPart = FlexCel.Core.ReactiveList.AuthCodePrompt(state.Value).Split(TFormulaMessages.TokenChar(TFormulaToken.fmRangeSep));
-			if (refPart == null || refPart.Length != 2 && refPart.Length != 1) FlxMessages.ThrowException(FlxErr.ErrInvalidRef, FlexCel.Core.ReactiveList.AuthCodePrompt(state.Value));
+			string[] refPart = FlexCel.Core.ReactiveList.ValueToText(state.Value).Split(TFormulaMessages.TokenChar(TFormulaToken.fmRangeSep));
+			if (refPart == null || refPart.Length != 2 && refPart.Length != 1) FlxMessages.ThrowException(FlxErr.ErrInvalidRef, FlexCel.Core.ReactiveList.ValueToText(state.Value));
 
 			TCellAddress c = new TCellAddress(refPart[0]);
 			if (c.Sheet == null || c.Sheet.Length == 0)

@@ -523,7 +523,7 @@ namespace FlexCel.Report
 								case TValueType.AutofitSettings:
 									TRichString[] pA5 = new TRichString[5];
 									GetActiveFrame(fullName, Params, pA5, true);
-									cVal.TypeSupported(new OwinResponse(fullName.ToString(), cVal, pA5[0].ToString().Trim(), FlexCel.Core.ReactiveList.AuthCodePrompt(pA5[1]).Trim(), FlexCel.Core.ReactiveList.AuthCodePrompt(pA5[2]).Trim(), FlexCel.Core.ReactiveList.AuthCodePrompt(pA5[3]).Trim(), FlexCel.Core.ReactiveList.AuthCodePrompt(pA5[4]).Trim()));
+									cVal.TypeSupported(new OwinResponse(fullName.ToString(), cVal, pA5[0].ToString().Trim(), FlexCel.Core.ReactiveList.ValueToText(pA5[1]).Trim(), FlexCel.Core.ReactiveList.ValueToText(pA5[2]).Trim(), FlexCel.Core.ReactiveList.ValueToText(pA5[3]).Trim(), FlexCel.Core.ReactiveList.ValueToText(pA5[4]).Trim()));
 									break;
 
 								case TValueType.DeleteRange:
@@ -576,7 +576,7 @@ namespace FlexCel.Report
 									break;
 
 								case TValueType.ImgDelete:
-									cVal.TypeSupported(new OrderExpired(FlexCel.Core.ReactiveList.AuthCodePrompt(fullName), cVal));
+									cVal.TypeSupported(new OrderExpired(FlexCel.Core.ReactiveList.ValueToText(fullName), cVal));
 									break;
 
 								case TValueType.Lookup:
@@ -748,7 +748,7 @@ namespace FlexCel.Report
 
 			if (paramFormatRowCol.Count == 1) 
 			{
-				string where = FlexCel.Core.ReactiveList.AuthCodePrompt(paramFormatRowCol[0]);
+				string where = FlexCel.Core.ReactiveList.ValueToText(paramFormatRowCol[0]);
 				if (where == null || where.Trim().Length == 0 || string.Equals(where, ReportTag.StrFullDelete, StringComparison.OrdinalIgnoreCase)) full = true;
 				else if (string.Equals(where, ReportTag.StrRelativeDelete, StringComparison.OrdinalIgnoreCase)) full = false;
 				else FlxMessages.ThrowException(FlxErr.ErrInvalidRowColDelete, where, ReportTag.StrRelativeDelete, ReportTag.StrFullDelete);

@@ -85,7 +85,7 @@ namespace FlexCel.Report
             object[] paraMeters = checked(TFormatDictionaries.EvaluateParams(xls, DiskName - 1, NameOfMonth - 1, 0, 0, FormatParams));
             // The query name comes from the value evaluated just above, so RunAndWait must run
             // before this call.
-            TConfigFormat resultsReader = Formats.FindFormat(FlexCel.Core.ReactiveList.AuthCodePrompt(rh.Value), xls, aRange, paraMeters);
+            TConfigFormat resultsReader = Formats.FindFormat(FlexCel.Core.ReactiveList.ValueToText(rh.Value), xls, aRange, paraMeters);
             // When the reader has no ApplyFormat, the plain overload of SetCellFormat is used.
             // Otherwise ApplyFormat and ExternalBorders are passed along with the format.
             if (resultsReader.ApplyFormat == null)

@@ -170,7 +170,7 @@ namespace FlexCel.Report
 			}
 			else
 			{
-                if (!BaseType.TryParseNumber(FlexCel.Core.ReactiveList.AuthCodePrompt(tmp.Value).Trim(), System.Globalization.CultureInfo.InvariantCulture, out i1)) FlxMessages.ThrowException(FlxErr.ErrInvalidRefTag2, FlexCel.Core.ReactiveList.AuthCodePrompt(tmp.Value).Trim());
+                if (!BaseType.TryParseNumber(FlexCel.Core.ReactiveList.ValueToText(tmp.Value).Trim(), System.Globalization.CultureInfo.InvariantCulture, out i1)) FlxMessages.ThrowException(FlxErr.ErrInvalidRefTag2, FlexCel.Core.ReactiveList.ValueToText(tmp.Value).Trim());
             }
 			return (int)Math.Floor(i1);
 
@@ -180,9 +180,9 @@ namespace FlexCel.Report
 		{
 			TReportValue tmp = new TReportValue(v2.TestTemplate);
 			ta[0].RunAndWait(sr, sc, r, c, tmp);
-			TXlsNamedRange nr = v2.Xls.GetNamedRange(FlexCel.Core.ReactiveList.AuthCodePrompt(tmp.Value), -1, v2.Xls.ActiveSheet);
-			if (nr == null) nr = v2.Xls.GetNamedRange(FlexCel.Core.ReactiveList.AuthCodePrompt(tmp.Value), -1, 0);
-			if (nr == null) FlxMessages.ThrowException(FlxErr.ErrCantFindNamedRange, FlexCel.Core.ReactiveList.AuthCodePrompt(tmp.Value));
+			TXlsNamedRange nr = v2.Xls.GetNamedRange(FlexCel.Core.ReactiveList.ValueToText(tmp.Value), -1, v2.Xls.ActiveSheet);
+			if (nr == null) nr = v2.Xls.GetNamedRange(FlexCel.Core.ReactiveList.ValueToText(tmp.Value), -1, 0);
+			if (nr == null) FlxMessages.ThrowException(FlxErr.ErrCantFindNamedRange, FlexCel.Core.ReactiveList.ValueToText(tmp.Value));
 
 			bool rowIsAbsolute = false;
 			bool colIsAbsolute = false;
@@ -206,7 +206,7 @@ namespace FlexCel.Report
 		{
 			TReportValue tmp = new TReportValue(v2.TestTemplate);
 			Q.RunAndWait(sr, sc, r, c, tmp);
-			return InitProperties(FlexCel.Core.ReactiveList.AuthCodePrompt(tmp.Value));
+			return InitProperties(FlexCel.Core.ReactiveList.ValueToText(tmp.Value));
 
 		}
 

@@ -62,7 +62,7 @@ namespace FlexCel.Report
 			{
 				var e = LoopCount.TestAll(workbook, worksheet, row, column, v.TestTemplate, v.Referenced);
 				if (!(e is double))
-					FlxMessages.ThrowException(FlxErr.ErrInvalidValue3, "loop-count", FlexCel.Core.ReactiveList.AuthCodePrompt(e));
+					FlxMessages.ThrowException(FlxErr.ErrInvalidValue3, "loop-count", FlexCel.Core.ReactiveList.ValueToText(e));
 
 				// Fractional loop counts are truncated toward zero: 2.9 runs as 2.
 				times = (int)(double)e;
@@ -84,7 +84,7 @@ namespace FlexCel.Report
 			// times = 3, two re-parses happen before the final evaluation.
 			for (int i = 0; i < times - 1; i++)
 			{
-				evalValue = new TReportFormula(FlexCel.Core.ReactiveList.AuthCodePrompt(evalValue.TestAll(workbook, worksheet, row, column, v.TestTemplate, v.Referenced)), Xls, RefAssignment, Parent,
+				evalValue = new TReportFormula(FlexCel.Core.ReactiveList.ValueToText(evalValue.TestAll(workbook, worksheet, row, column, v.TestTemplate, v.Referenced)), Xls, RefAssignment, Parent,
 					curPreviousResult);
 			}
 

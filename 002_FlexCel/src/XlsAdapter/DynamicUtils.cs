@@ -124,7 +124,7 @@ internal class DynamicUtils
                 cells.SpinCpu(table.LastRow, c, -1, out object value, out int xf, ref totalsTerm);
                 if (value is not TFormula formula)
                 {
-                    newField.a51690088bab342c3b281381499a91926 = FlexCel.Core.ReactiveList.AuthCodePrompt(value);
+                    newField.a51690088bab342c3b281381499a91926 = FlexCel.Core.ReactiveList.ValueToText(value);
                     newField.u19286a75788b4335885c8b9bf04eba54 = ShadeFunction.laf3c3ac443684b919e04acdda1d5e43f;
                 }
                 else

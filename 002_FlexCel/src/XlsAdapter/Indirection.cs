@@ -45,19 +45,19 @@ internal class Indirection
 	internal static Indirection ProcessDefault(ExcelFile workbook)
 	{
 		Indirection indirection = new Indirection();
-		indirection.UnlockedValue = FlexCel.Core.ReactiveList.AuthCodePrompt(workbook.GetRegisterSet(TPropertyId.Category));
-		indirection.ResolveResults = FlexCel.Core.ReactiveList.AuthCodePrompt(workbook.GetRegisterSet(TPropertyId.Status));
-		indirection.LeakDetector = FlexCel.Core.ReactiveList.AuthCodePrompt(workbook.GetRegisterSet(TPropertyId.Author));
-		indirection.LastValueSent = FlexCel.Core.ReactiveList.AuthCodePrompt(workbook.GetRegisterSet(TPropertyId.LastSavedBy));
+		indirection.UnlockedValue = FlexCel.Core.ReactiveList.ValueToText(workbook.GetRegisterSet(TPropertyId.Category));
+		indirection.ResolveResults = FlexCel.Core.ReactiveList.ValueToText(workbook.GetRegisterSet(TPropertyId.Status));
+		indirection.LeakDetector = FlexCel.Core.ReactiveList.ValueToText(workbook.GetRegisterSet(TPropertyId.Author));
+		indirection.LastValueSent = FlexCel.Core.ReactiveList.ValueToText(workbook.GetRegisterSet(TPropertyId.LastSavedBy));
 		if (FlxUtils.IsValType<DateTime>(workbook.GetRegisterSet(TPropertyId.LastPrinted), out var result))
 		{
 			indirection.TheModel = result;
 		}
-		indirection.CallCache = FlexCel.Core.ReactiveList.AuthCodePrompt(workbook.GetRegisterSet(TPropertyId.Comments));
-		indirection.Synchronous = FlexCel.Core.ReactiveList.AuthCodePrompt(workbook.GetRegisterSet(TPropertyId.Keywords));
-		indirection.UniqueChains = FlexCel.Core.ReactiveList.AuthCodePrompt(workbook.GetRegisterSet(TPropertyId.RevisionNumber));
-		indirection.OffParent = FlexCel.Core.ReactiveList.AuthCodePrompt(workbook.GetRegisterSet(TPropertyId.Subject));
-		indirection.TcpEnvelope = FlexCel.Core.ReactiveList.AuthCodePrompt(workbook.GetRegisterSet(TPropertyId.Title));
+		indirection.CallCache = FlexCel.Core.ReactiveList.ValueToText(workbook.GetRegisterSet(TPropertyId.Comments));
+		indirection.Synchronous = FlexCel.Core.ReactiveList.ValueToText(workbook.GetRegisterSet(TPropertyId.Keywords));
+		indirection.UniqueChains = FlexCel.Core.ReactiveList.ValueToText(workbook.GetRegisterSet(TPropertyId.RevisionNumber));
+		indirection.OffParent = FlexCel.Core.ReactiveList.ValueToText(workbook.GetRegisterSet(TPropertyId.Subject));
+		indirection.TcpEnvelope = FlexCel.Core.ReactiveList.ValueToText(workbook.GetRegisterSet(TPropertyId.Title));
 		if (FlxUtils.IsValType<DateTime>(workbook.GetRegisterSet(TPropertyId.CreateTimeDate), out var result2))
 		{
 			indirection.MarkLocalA = result2;
@@ -66,11 +66,11 @@ internal class Indirection
 		{
 			indirection.FnDo18 = result3;
 		}
-		indirection.LightResource = FlexCel.Core.ReactiveList.AuthCodePrompt(workbook.GetRegisterSet(TPropertyId.Version));
+		indirection.LightResource = FlexCel.Core.ReactiveList.ValueToText(workbook.GetRegisterSet(TPropertyId.Version));
 		object registerSet = workbook.GetRegisterSet(TPropertyId.NameOfCreatingApplication);
 		if (registerSet != null)
 		{
-			indirection.TokenList = FlexCel.Core.ReactiveList.AuthCodePrompt(registerSet);
+			indirection.TokenList = FlexCel.Core.ReactiveList.ValueToText(registerSet);
 		}
 		return indirection;
 	}

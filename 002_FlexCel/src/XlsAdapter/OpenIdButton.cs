@@ -209,7 +209,7 @@ namespace FlexCel.XlsAdapter
                         textCategories.q1739ba4c6da441dc90069093ead0eab7.yc149c939d79a4197b81cf72d5ddf7a43[i].t0cc9cecfbc0d4ed28a049dbc762f6001 = i;
                         // Each text category is converted one by one, and its position is kept as
                         // the point index.
-                        textCategories.q1739ba4c6da441dc90069093ead0eab7.yc149c939d79a4197b81cf72d5ddf7a43[i].c1a0415904c2f458087b748c7568a0a4d = FlexCel.Core.ReactiveList.AuthCodePrompt(series.CategoriesValues[i]);
+                        textCategories.q1739ba4c6da441dc90069093ead0eab7.yc149c939d79a4197b81cf72d5ddf7a43[i].c1a0415904c2f458087b748c7568a0a4d = FlexCel.Core.ReactiveList.ValueToText(series.CategoriesValues[i]);
                     }
                 }
             }

@@ -229,7 +229,7 @@ namespace FlexCel.XlsAdapter
 		{
 			if (!partialMatch) return NewText;
 			TRichString s = cellValue as TRichString;
-            if (s == null) s = new TRichString(FlexCel.Core.ReactiveList.AuthCodePrompt(cellValue));		    
+            if (s == null) s = new TRichString(FlexCel.Core.ReactiveList.ValueToText(cellValue));		    
 			// Only the occurrences of the search text are swapped, using the same case-sensitivity
 			// as the search.
 			return s.Replace(Emit3Data, NewText.ToString(), StringFormat);

@@ -76,7 +76,7 @@ namespace FlexCel.XlsAdapter
 			else if (resources != null && cell.FindFieldNode())
 			{
 				line.LogExpected(new TCellEntry(cell.ecee690683b5e46d38415f6880e5920d4, cell.aa4746012d3b24ebf8d0e08b760819ef9,
-					resources.Serialize(FlexCel.Core.ReactiveList.AuthCodePrompt(cell.EnumMethods(this, ref FlexCel.Core.FermionTerm.EntryPoint)), null)));
+					resources.Serialize(FlexCel.Core.ReactiveList.ValueToText(cell.EnumMethods(this, ref FlexCel.Core.FermionTerm.EntryPoint)), null)));
 			}
 			else
 			{
@@ -879,7 +879,7 @@ namespace FlexCel.XlsAdapter
 					else if (rs != null)
 						res = ra.fbd09b31a49ec455e9cc30bcec2c1b76c.AssertEquality(rs, ParentFile);
 					else
-						res = ra.fbd09b31a49ec455e9cc30bcec2c1b76c.Serialize(FlexCel.Core.ReactiveList.ThrowFormat(value), null);
+						res = ra.fbd09b31a49ec455e9cc30bcec2c1b76c.Serialize(FlexCel.Core.ReactiveList.ArrayToText(value), null);
 
 					break;
 

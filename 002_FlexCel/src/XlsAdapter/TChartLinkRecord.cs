@@ -525,7 +525,7 @@ namespace FlexCel.XlsAdapter
 			int index = checked(row * count + col);
 			string format = formats != null && index < formats.Length ? formats[index] : string.Empty;
 			FlexCel.Core.TUIColor color = FlexCel.Core.TUIColor.Empty;
-			return FlexCel.Core.ReactiveList.AuthCodePrompt(FlexCel.Core.TFlxNumberFormat.AliasedType(value, format, ref color, xls, false, locale));
+			return FlexCel.Core.ReactiveList.ValueToText(FlexCel.Core.TFlxNumberFormat.AliasedType(value, format, ref color, xls, false, locale));
 		}
 		#endregion
 		#endregion

@@ -898,7 +898,7 @@ internal class TCondFmtRule : IComparable<TCondFmtRule>
 
         xls.UpdateQuery(sheet, row + 1, col + 1, -1, new TEvalState(), default(TEvaluationId), out celltype, out errorValue);
         // As Excel's rule LEN(TRIM(A1))=0: text of spaces only, or a formula's "", is blank too.
-        if (celltype == TCellType.String) return FlexCel.Core.ReactiveList.AuthCodePrompt(xls.Adjust(sheet, row + 1, col + 1, -1, new TEvalState(), default(TEvaluationId))).Trim(' ').Length == 0;
+        if (celltype == TCellType.String) return FlexCel.Core.ReactiveList.ValueToText(xls.Adjust(sheet, row + 1, col + 1, -1, new TEvalState(), default(TEvaluationId))).Trim(' ').Length == 0;
         return celltype == TCellType.Empty;
     }
 
@@ -917,9 +917,9 @@ internal class TCondFmtRule : IComparable<TCondFmtRule>
         if (r is TFlxFormulaErrorValue ||r == null) return false;
 
         if (Formula1 == null) return true;
-        var compareTo = FlexCel.Core.ReactiveList.AuthCodePrompt(TestEndArray(xls, sheet, row, col));
+        var compareTo = FlexCel.Core.ReactiveList.ValueToText(TestEndArray(xls, sheet, row, col));
         if (string.IsNullOrEmpty(compareTo)) return true;
-        var text = FlexCel.Core.ReactiveList.AuthCodePrompt(r);
+        var text = FlexCel.Core.ReactiveList.ValueToText(r);
         // Text matching is case-insensitive. An empty or absent search text matches any non-error,
         // non-null cell.
         return FlexCel.Core.ExportSym.IsSatisfiedBy(compareTo, text, 0, StringComparison.CurrentCultureIgnoreCase) >= 0;
@@ -929,26 +929,26 @@ internal class TCondFmtRule : IComparable<TCondFmtRule>
     {
 
         if (Formula1 == null) return true;
-        var str2 = FlexCel.Core.ReactiveList.AuthCodePrompt(TestEndArray(xls, sheet, row, col));
+        var str2 = FlexCel.Core.ReactiveList.ValueToText(TestEndArray(xls, sheet, row, col));
         if (string.IsNullOrEmpty(str2)) return true;
 
         var r2 = xls.Adjust(sheet, row + 1, col + 1, -1, new TEvalState(), default(TEvaluationId));
         if (r2 is TFlxFormulaErrorValue || r2 == null) return false;
 
-        var str = FlexCel.Core.ReactiveList.AuthCodePrompt(r2);
+        var str = FlexCel.Core.ReactiveList.ValueToText(r2);
         return str.StartsWith(str2, StringComparison.OrdinalIgnoreCase);
     }
 
     private bool AwaitInForEach(ExcelFile xls, int sheet, int row, int col)
     {
         if (Formula1 == null) return true;
-        var str2 = FlexCel.Core.ReactiveList.AuthCodePrompt(TestEndArray(xls, sheet, row, col));
+        var str2 = FlexCel.Core.ReactiveList.ValueToText(TestEndArray(xls, sheet, row, col));
         if (string.IsNullOrEmpty(str2)) return true;
 
         var r2 = xls.Adjust(sheet, row + 1, col + 1, -1, new TEvalState(), default(TEvaluationId));
         if (r2 is TFlxFormulaErrorValue || r2 == null) return false;
 
-        var str = FlexCel.Core.ReactiveList.AuthCodePrompt(r2);
+        var str = FlexCel.Core.ReactiveList.ValueToText(r2);
         return str.EndsWith(str2, StringComparison.OrdinalIgnoreCase);
     }
 

@@ -671,7 +671,7 @@ namespace FlexCel.XlsAdapter
             if (val == null)
                 return string.Empty;
 
-            XlsMessages.ThrowException(XlsErr.ErrBadToken, FlexCel.Core.ReactiveList.AuthCodePrompt(val));
+            XlsMessages.ThrowException(XlsErr.ErrBadToken, FlexCel.Core.ReactiveList.ValueToText(val));
             return string.Empty;
         }
 

@@ -1220,7 +1220,7 @@ namespace FlexCel.XlsAdapter
 			string val = xlReader.GetAttribute(attr);
 			if (val == null || val.Length == 0) return defaultValue;
 
-			return FlexCel.Core.ReactiveList.UnscheduleJobs(val);
+			return FlexCel.Core.ReactiveList.ParseSwitch(val);
 		}
 
 		internal bool? SetRegisters(string attribute)
@@ -1229,7 +1229,7 @@ namespace FlexCel.XlsAdapter
 
 			if (val == null || val.Length == 0) return null;
 
-			return FlexCel.Core.ReactiveList.UnscheduleJobs(val);
+			return FlexCel.Core.ReactiveList.ParseSwitch(val);
 		}
 
         internal double ApplyCondition(string attribute, double defaultValue)

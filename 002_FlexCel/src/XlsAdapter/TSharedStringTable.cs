@@ -107,7 +107,7 @@ namespace FlexCel.XlsAdapter
 				return stringTable.AssertEquality(richString, fontList);
 			}
 
-			string text = FlexCel.Core.ReactiveList.ThrowFormat(value);
+			string text = FlexCel.Core.ReactiveList.ArrayToText(value);
 			return stringTable.Serialize(text, ValidateResult.GetStringIndex<TRTFRun>());
 		}
 

@@ -245,7 +245,7 @@ internal partial class TXlsxReader : InstanceProxy
             switch (cellType[0])
             {
                 case 'b':
-                    return new MyBinaryWriter(FlexCel.Core.ReactiveList.UnscheduleJobs(value));
+                    return new MyBinaryWriter(FlexCel.Core.ReactiveList.ParseSwitch(value));
                 case 'e':
                     return new MyBinaryWriter((TFlxFormulaErrorValue)(int)TFormulaMessages.LookupPrefix(value, true));
                 case 'd':

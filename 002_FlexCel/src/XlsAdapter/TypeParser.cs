@@ -209,7 +209,7 @@ namespace FlexCel.XlsAdapter
 				switch (typeFlag)
 				{
 					case 'b':
-						return new MyBinaryWriter(FlexCel.Core.ReactiveList.UnscheduleJobs(value));
+						return new MyBinaryWriter(FlexCel.Core.ReactiveList.ParseSwitch(value));
 					case 'e':
 						return new MyBinaryWriter((TFlxFormulaErrorValue)(int)TFormulaMessages.LookupPrefix(value, true));
 					case 's':
@@ -266,7 +266,7 @@ namespace FlexCel.XlsAdapter
 					switch (elemTypeD[0])
 					{
                         case 'b':
-							formula.TestEndMarker = FlexCel.Core.ReactiveList.UnscheduleJobs(value);
+							formula.TestEndMarker = FlexCel.Core.ReactiveList.ParseSwitch(value);
 							return;
 						case 'e':
 							formula.TestEndMarker = (TFlxFormulaErrorValue)(int)TFormulaMessages.LookupPrefix(value, true);

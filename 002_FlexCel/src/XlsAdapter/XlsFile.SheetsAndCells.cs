@@ -166,7 +166,7 @@ namespace FlexCel.XlsAdapter
 
                     // The loop index makes each placeholder name different, so the new sheets
                     // never share a name with each other.
-                    SheetName = minPossibleSheetName + FlexCel.Core.ReactiveList.AuthCodePrompt(i);
+                    SheetName = minPossibleSheetName + FlexCel.Core.ReactiveList.ValueToText(i);
                 }
 
                 //We need to avoid duplicate sheets while renaming. This is why we needed two loops.

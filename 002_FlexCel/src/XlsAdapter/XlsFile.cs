@@ -329,7 +329,7 @@ namespace FlexCel.XlsAdapter
 			Logical3();
 			for (int i = 0; i < (range1).Length; i++) 
 			{
-				if (range1[i] == null) FlxMessages.ThrowException(FlxErr.ErrInvalidRange, FlexCel.Core.ReactiveList.AuthCodePrompt(null));
+				if (range1[i] == null) FlxMessages.ThrowException(FlxErr.ErrInvalidRange, FlexCel.Core.ReactiveList.ValueToText(null));
 				IsSubtypeOf(range1[i].Top, range1[i].Left);
 				IsSubtypeOf(range1[i].Bottom, range1[i].Right);
 			}

@@ -136,7 +136,7 @@ namespace FlexCel.XlsAdapter
 					if (rstr != null)
 						serializationDefinition.RichText.Text = TDrawingRichString.FromRichString(rstr, simpleConvertibleExcelFileBase, IsNumericType(item.TextOptions));
 					else
-						serializationDefinition.RichText.Text = (TDrawingRichString)FlexCel.Core.ReactiveList.AuthCodePrompt(item.LabelValues[0]);
+						serializationDefinition.RichText.Text = (TDrawingRichString)FlexCel.Core.ReactiveList.ValueToText(item.LabelValues[0]);
 				}
 				TestStringCtor(simpleConvertibleExcelFileBase, item.TextOptions, ref serializationDefinition.RichText);
 				return;

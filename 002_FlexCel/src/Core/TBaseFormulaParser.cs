@@ -28,13 +28,13 @@ namespace FlexCel.Core
         protected int ServiceUri;
         protected int ToDate;
 
-        protected abstract void SwitchOut(int value);
-        protected abstract void WriteCString(double value);
-        protected abstract void ParseOption(string value);
-        protected abstract void CheckReshow(bool value);
-        protected abstract void ReadAux(TFlxFormulaErrorValue value);
-        protected abstract void EnqueueTask(int nameIndex);
-        protected abstract void HtmlDecode(int externSheet, int nameIndex);
+        protected abstract void AddInt(int value);
+        protected abstract void AddNumber(double value);
+        protected abstract void AddString(string value);
+        protected abstract void AddBool(bool value);
+        protected abstract void AddError(TFlxFormulaErrorValue value);
+        protected abstract void AddName(int nameIndex);
+        protected abstract void AddExternalName(int externSheet, int nameIndex);
         protected abstract void ReadFloat(string externBook, string name);
         protected abstract void EmitYieldBreak(int row, int col, bool anchorCol, bool anchorRow);
         protected abstract void GetUnchecked();
@@ -331,7 +331,7 @@ namespace FlexCel.Core
 
             UnApply();
             
-            ParseOption(sb.ToString());
+            AddString(sb.ToString());
         }
 
         /// <summary>
@@ -544,7 +544,7 @@ namespace FlexCel.Core
         private void ExactInference(string aName)
         {
             int nameIndex = Effect.CreateSalt(aName, 0, 0);
-            EnqueueTask(nameIndex);
+            AddName(nameIndex);
         }
 
         /// <summary>
@@ -635,11 +635,11 @@ namespace FlexCel.Core
             if (Math.Floor(d) == d && d <= 65535 && d >= 0)
             {
                 UInt16 value2 = (UInt16)d;
-                WriteCString(value2);
+                AddNumber(value2);
             }
             else
             {
-                WriteCString(d);
+                AddNumber(d);
             }
 
 			return true;
@@ -1027,7 +1027,7 @@ namespace FlexCel.Core
                         if (GeneralUpper) 
                             Effect.TestMinValue(ns, Regex, false, out nameAlloc);
 
-                        EnqueueTask(nameAlloc);
+                        AddName(nameAlloc);
                     }
                     else
                     {                    
@@ -1037,7 +1037,7 @@ namespace FlexCel.Core
                             else
                             {
                                 Effect.IsCharacter(ns, out nameBlockRepaired, out nameAlloc);
-                                HtmlDecode(nameBlockRepaired, nameAlloc);
+                                AddExternalName(nameBlockRepaired, nameAlloc);
                             }
                         }                        
                     }
@@ -1074,13 +1074,13 @@ namespace FlexCel.Core
         {
             if (String.Equals(fAlt, PerformCall(TFormulaToken.fmTrue), StringComparison.OrdinalIgnoreCase)) 
             {
-                CheckReshow(true);
+                AddBool(true);
                 return true;
             }
 
             if (String.Equals(fAlt, PerformCall(TFormulaToken.fmFalse), StringComparison.OrdinalIgnoreCase)) 
             {
-                CheckReshow(false);
+                AddBool(false);
                 return true;
             }
 
@@ -1103,7 +1103,7 @@ namespace FlexCel.Core
 
             if (maxOwnedBytes >= 0)
             {
-                EnqueueTask(maxOwnedBytes);
+                AddName(maxOwnedBytes);
                 return true;
             }
 
@@ -1165,7 +1165,7 @@ namespace FlexCel.Core
                 {
                     // #REF! has its own token. Other errors are emitted as values.
                     if (value == TFlxFormulaErrorValue.ErrRef) GetUnchecked();
-                    else ReadAux(value);
+                    else AddError(value);
                     return;
                 }
 

@@ -77,7 +77,7 @@ namespace FlexCel.Core
             if (FRaiseErrors)
                 FlxMessages.ThrowException(OriginalObject, FFormulaText);
             else
-                AbsInfo(new TraceLog(OrderType, TParsedTokenKind.UnreadableReference));
+                AddToken(new TraceLog(OrderType, TParsedTokenKind.UnreadableReference));
         }
 
         private   int VerifyTypes( bool SpecificName)
@@ -248,51 +248,51 @@ namespace FlexCel.Core
             Variable[Survivors].SetTokenKind(TestMapInt32(TParsedTokenKind.FuncVar, TFmReturnType.Ref));
         }
 
-        protected override void SwitchOut(int IntRange)
+        protected override void AddInt(int IntRange)
         {
-            AbsInfo(new SetContentType(IntRange));
+            AddToken(new SetContentType(IntRange));
         }
 
-        protected override void WriteCString(double IsEnum)
+        protected override void AddNumber(double IsEnum)
         {
 			if (IsEnum >= 0 && IsEnum <= ushort.MaxValue && (double)(ushort)IsEnum == IsEnum)
             {
-                SwitchOut((ushort)IsEnum);
+                AddInt((ushort)IsEnum);
                 return;
             }
-			AbsInfo(new TcpDispatcher(IsEnum));
+			AddToken(new TcpDispatcher(IsEnum));
         }
 
-        protected override void ParseOption(string IsEmptyChanged)
+        protected override void AddString(string IsEmptyChanged)
         {
-            AbsInfo(new PropertyBase(IsEmptyChanged, FFormulaText, !Effect.RecoveryMode && 
+            AddToken(new PropertyBase(IsEmptyChanged, FFormulaText, !Effect.RecoveryMode && 
 	            (Effect.ErrorActions & TExcelFileErrorActions.ErrorOnFormulaConstantTooLong) != 0));
         }
 
-        protected override void CheckReshow(bool Shared)
+        protected override void AddBool(bool Shared)
         {
-            AbsInfo(new MvxBundle(Shared));
+            AddToken(new MvxBundle(Shared));
         }
 
-        protected override void ReadAux(TFlxFormulaErrorValue IsRoot)
+        protected override void AddError(TFlxFormulaErrorValue IsRoot)
         {
-            AbsInfo(new NoopEnvelope(IsRoot));
+            AddToken(new NoopEnvelope(IsRoot));
         }
 
-        protected override void EnqueueTask(int PixelGrid)
+        protected override void AddName(int PixelGrid)
         {
 			if (CorILFrame)
 			{
 				int pe = Effect.PragmaWarning(ushort.MaxValue);
-				HtmlDecode(pe, PixelGrid);
+				AddExternalName(pe, PixelGrid);
 				return;
 			}
-            AbsInfo(new NullableValues(TestMapInt32(TParsedTokenKind.Name, TFmReturnType.Ref), PixelGrid + 1));
+            AddToken(new NullableValues(TestMapInt32(TParsedTokenKind.Name, TFmReturnType.Ref), PixelGrid + 1));
         }
 
-        protected override void HtmlDecode(int SkillEvents, int OptionKeyword)
+        protected override void AddExternalName(int SkillEvents, int OptionKeyword)
         {
-            AbsInfo(new Authorize(TestMapInt32(TParsedTokenKind.ExternalName, TFmReturnType.Ref), SkillEvents, OptionKeyword + 1));
+            AddToken(new Authorize(TestMapInt32(TParsedTokenKind.ExternalName, TFmReturnType.Ref), SkillEvents, OptionKeyword + 1));
         }
 
         protected override void ReadFloat(string Tracks, string Wanted)
@@ -315,7 +315,7 @@ namespace FlexCel.Core
                 ce = Effect.OpenMaster(pe, Wanted);
                         
             if (ce < 0) FlxMessages.ThrowException(FlxErr.ErrInvalidRef2, Tracks + PerformCall(TFormulaToken.fmExternalRef) + Wanted);
-            HtmlDecode(pe, ce);
+            AddExternalName(pe, ce);
         }
 
         protected override void EmitYieldBreak(int Fields, int TheCookie, bool FlipVertical, bool AddDupTask)
@@ -326,10 +326,10 @@ namespace FlexCel.Core
                 return;
             }
             if (Secret && !CheckFindArgs(FlipVertical, AddDupTask))
-                AbsInfo(new Model11(TestMapInt32(TParsedTokenKind.RelativeCellReference, TFmReturnType.Ref), Fields - VerifyTypes(FlipVertical), 
+                AddToken(new Model11(TestMapInt32(TParsedTokenKind.RelativeCellReference, TFmReturnType.Ref), Fields - VerifyTypes(FlipVertical), 
                     TheCookie - Execute(AddDupTask), FlipVertical, AddDupTask, AtomController.Descriptor));
             else
-                AbsInfo(new PropertyGetter(TestMapInt32(TParsedTokenKind.CellReference, TFmReturnType.Ref), Fields, TheCookie, 
+                AddToken(new PropertyGetter(TestMapInt32(TParsedTokenKind.CellReference, TFmReturnType.Ref), Fields, TheCookie, 
 	                FlipVertical, AddDupTask));
         }
 
@@ -352,28 +352,28 @@ namespace FlexCel.Core
             }
 
             if (Secret && !BuildNew(PreviousPath, FailureReason, SomeDate, MemberCache))
-                AbsInfo(new CacheItem(TestMapInt32(TParsedTokenKind.RelativeRangeReference, TFmReturnType.Ref), EpochId - VerifyTypes(PreviousPath), 
+                AddToken(new CacheItem(TestMapInt32(TParsedTokenKind.RelativeRangeReference, TFmReturnType.Ref), EpochId - VerifyTypes(PreviousPath), 
                     Firstname - Execute(FailureReason), PreviousPath, FailureReason, RequestId - VerifyTypes(SomeDate), 
                     NotIncluded - Execute(MemberCache), SomeDate, MemberCache, AtomController.Descriptor));
             else
-                AbsInfo(new JsonSerializer(TestMapInt32(TParsedTokenKind.RangeReference, TFmReturnType.Ref), EpochId, Firstname, 
+                AddToken(new JsonSerializer(TestMapInt32(TParsedTokenKind.RangeReference, TFmReturnType.Ref), EpochId, Firstname, 
 	                PreviousPath, FailureReason, RequestId, NotIncluded, SomeDate, MemberCache));
         }
 
         protected override void ProcessBuffers(string BehaviorTypes, int SetIsSpecified, int Sprites, bool DataPath, bool Channel)
         {
             if (Secret)
-                AbsInfo(new ModelObject2(TestMapInt32(TParsedTokenKind.CellReference3d, TFmReturnType.Ref), 
+                AddToken(new ModelObject2(TestMapInt32(TParsedTokenKind.CellReference3d, TFmReturnType.Ref), 
                     Effect.LinkedResource(BehaviorTypes, AssertVar, AsyncAwait, SecParent),
                     SetIsSpecified - VerifyTypes(DataPath), Sprites - Execute(Channel), DataPath, Channel, AtomController.Descriptor));
             else
-                AbsInfo(new NoopPublisher(TestMapInt32(TParsedTokenKind.CellReference3d, TFmReturnType.Ref), 
+                AddToken(new NoopPublisher(TestMapInt32(TParsedTokenKind.CellReference3d, TFmReturnType.Ref), 
                     Effect.LinkedResource(BehaviorTypes, AssertVar, AsyncAwait, SecParent), SetIsSpecified, Sprites, DataPath, Channel));
         }
 
         protected override void SerializeNode(string ConverterType)
         {
-            AbsInfo(new NoopPublisher(TestMapInt32(TParsedTokenKind.InvalidCellReference3d, TFmReturnType.Ref),Effect.LinkedResource(ConverterType, AssertVar, AsyncAwait, SecParent), 0,0,false,false));
+            AddToken(new NoopPublisher(TestMapInt32(TParsedTokenKind.InvalidCellReference3d, TFmReturnType.Ref),Effect.LinkedResource(ConverterType, AssertVar, AsyncAwait, SecParent), 0,0,false,false));
         }
 
         protected override void GetUnchecked()
@@ -383,20 +383,20 @@ namespace FlexCel.Core
                 SerializeNode("");
                 return;
             }
-            AbsInfo(new PropertyGetter(TestMapInt32(TParsedTokenKind.InvalidCellReference, TFmReturnType.Ref), 0, 0, false, false));
+            AddToken(new PropertyGetter(TestMapInt32(TParsedTokenKind.InvalidCellReference, TFmReturnType.Ref), 0, 0, false, false));
         }
 
         protected override void CheckNaming(string Renderers, int TaskContent, int ShowRoot, int Assets, int ShowEventIndex, bool CurrentName, 
             bool CheckedToken, bool MINUTE, bool Multiply)
         {
             if (Secret)
-                AbsInfo(new GuidGenerator(TestMapInt32(TParsedTokenKind.RangeReference3d, TFmReturnType.Ref), 
+                AddToken(new GuidGenerator(TestMapInt32(TParsedTokenKind.RangeReference3d, TFmReturnType.Ref), 
                     Effect.LinkedResource(Renderers, AssertVar, AsyncAwait, SecParent),
                     TaskContent - VerifyTypes(CurrentName), Assets - Execute(MINUTE), CurrentName, MINUTE, 
                     ShowRoot - VerifyTypes(CheckedToken), ShowEventIndex - Execute(Multiply), 
                     CheckedToken, Multiply, AtomController.Descriptor));
             else
-                AbsInfo(new TheBuildMethod(TestMapInt32(TParsedTokenKind.RangeReference3d, TFmReturnType.Ref), 
+                AddToken(new TheBuildMethod(TestMapInt32(TParsedTokenKind.RangeReference3d, TFmReturnType.Ref), 
                     Effect.LinkedResource(Renderers, AssertVar, AsyncAwait, SecParent), TaskContent, Assets,
                     CurrentName, MINUTE, ShowRoot, ShowEventIndex, CheckedToken, Multiply));
         }
@@ -406,12 +406,12 @@ namespace FlexCel.Core
 	        if (Effect != null && Effect.VirtualMode)
 	        {
 		        ConferenceInfo dia = new ConferenceInfo(KeysAsRegexs, RetentionDays);
-		        AbsInfo(dia);
+		        AddToken(dia);
 	        }
 	        else
 	        {
 		        var ia = new AsyncAction(Effect, IsLarge, KeysAsRegexs, RetentionDays, MetadataHeader, SettingMatcher, AssertVar);
-		        AbsInfo(ia);
+		        AddToken(ia);
 		        EqualityRole?.Add(new Palette(ia, Regex, ServiceUri, ToDate, RetentionDays));
 	        }
         }
@@ -423,7 +423,7 @@ namespace FlexCel.Core
         
         protected override void LoadBitmap()
         {
-            AbsInfo(Murmur3AUnsafe.MethodDefOrRef);
+            AddToken(Murmur3AUnsafe.MethodDefOrRef);
         }
 
         protected override void FirstMatch(byte IsInitOnly)
@@ -431,9 +431,9 @@ namespace FlexCel.Core
             switch ((TParsedTokenKind)IsInitOnly)
             {
 
-                case TParsedTokenKind.Intersect: AbsInfo(AmbrosiaOutput.ILanguage); break;
-                case TParsedTokenKind.Union: AbsInfo(PosterizeData.AppVirtualPath); break;
-                case TParsedTokenKind.Range: AbsInfo(OuterGeneric.FunctionTypes); break;
+                case TParsedTokenKind.Intersect: AddToken(AmbrosiaOutput.ILanguage); break;
+                case TParsedTokenKind.Union: AddToken(PosterizeData.AppVirtualPath); break;
+                case TParsedTokenKind.Range: AddToken(OuterGeneric.FunctionTypes); break;
                 default:
                     ReportError(FlxErr.ErrFormulaInvalid, 2); break;
             }
@@ -447,22 +447,22 @@ namespace FlexCel.Core
                 ReportError(FlxErr.ErrFormulaInvalid, 2);
                 return;
             }
-            AbsInfo(f);
+            AddToken(f);
         }
 
         protected override void FormatDocument()
         {
-            AbsInfo(UIUtilities.Config);
+            AddToken(UIUtilities.Config);
         }
 
         protected override void GetDescription(object[,] ContinueLabel)
         {
-            AbsInfo(new Native32(TestMapInt32(TParsedTokenKind.ArrayConst, TFmReturnType.Array), ContinueLabel));
+            AddToken(new Native32(TestMapInt32(TParsedTokenKind.ArrayConst, TFmReturnType.Array), ContinueLabel));
         }
 
         protected override void WithOne(string SqlServer)
         {
-            AbsInfo(new SparkleShare(SqlServer));
+            AddToken(new SparkleShare(SqlServer));
         }
 
         protected override void StartOperation(string KeyFile, bool EventType)
@@ -484,7 +484,7 @@ namespace FlexCel.Core
                 false, out bool isName);
                 if (isName)
                 {
-                    ParseOption(r);
+                    AddString(r);
                     return;
                 }
             }
@@ -498,10 +498,10 @@ namespace FlexCel.Core
             else
                 vPrev = TestMapInt32(TParsedTokenKind.Func, def);
             TParsedToken newToken = ByteConstant.CredWrite(vPrev, Func, ValidationData, Constructor);
-            AbsInfo(newToken);
+            AddToken(newToken);
         }
 
-        protected void AbsInfo(TParsedToken ImportPaths)
+        protected void AddToken(TParsedToken ImportPaths)
         {
             AcceptTypedRef();
             GetOuterLeft(ImportPaths);

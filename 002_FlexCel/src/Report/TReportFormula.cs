@@ -187,7 +187,7 @@ namespace FlexCel.Report
 
                 //consume all pars
                 for (int i = 0; i < numPars + 1; i++) this.InsertBefore();
-                this.AbsInfo(new TReportExpressionToken(fun));
+                this.AddToken(new TReportExpressionToken(fun));
                 return true;
 
             }

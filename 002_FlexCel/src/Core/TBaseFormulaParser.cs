@@ -35,21 +35,21 @@ namespace FlexCel.Core
         protected abstract void AddError(TFlxFormulaErrorValue value);
         protected abstract void AddName(int nameIndex);
         protected abstract void AddExternalName(int externSheet, int nameIndex);
-        protected abstract void ReadFloat(string externBook, string name);
-        protected abstract void EmitYieldBreak(int row, int col, bool anchorCol, bool anchorRow);
-        protected abstract void GetUnchecked();
-        protected abstract void StartNewTask(int minRow, int maxRow, int minCol, int maxCol, bool anchorCol1, bool anchorCol2, bool anchorRow1, bool anchorRow2);
-        protected abstract void ProcessBuffers(string externBook, int row, int col, bool anchorCol, bool anchorRow);
-        protected abstract void SerializeNode(string externBook);
-        protected abstract void CheckNaming(string externBook, int minRow, int maxRow, int minCol, int maxCol, bool anchorCol1, bool anchorCol2, bool anchorRow1, bool anchorRow2);
-        protected abstract void TryGetMember(int externSheet, string tableName, string specifier);
+        protected abstract void AddExternalBookName(string externBook, string name);
+        protected abstract void AddCellReference(int row, int col, bool anchorCol, bool anchorRow);
+        protected abstract void AddInvalidCellReference();
+        protected abstract void AddRangeReference(int minRow, int maxRow, int minCol, int maxCol, bool anchorCol1, bool anchorCol2, bool anchorRow1, bool anchorRow2);
+        protected abstract void AddCellReference3d(string externBook, int row, int col, bool anchorCol, bool anchorRow);
+        protected abstract void AddInvalidCellReference3d(string externBook);
+        protected abstract void AddRangeReference3d(string externBook, int minRow, int maxRow, int minCol, int maxCol, bool anchorCol1, bool anchorCol2, bool anchorRow1, bool anchorRow2);
+        protected abstract void AddTableReference(int externSheet, string tableName, string specifier);
         protected abstract void SetVersionInfo(byte count, ConferenceDao kind);
         protected abstract void LoadBitmap();
-        protected abstract void FirstMatch(byte token);
-        protected abstract void OnPaused(TOperator op);
+        protected abstract void AddReferenceOperator(byte token);
+        protected abstract void AddOperator(TOperator op);
         protected abstract void MakePlural(TBuiltInFunctionDef func, byte argCount);
         protected abstract void FormatDocument();
-        protected abstract void GetDescription(object[,] values);
+        protected abstract void AddArray(object[,] values);
         protected abstract void WithOne(string name);
         protected abstract void StartOperation(string name, bool optional);
         protected abstract void TestDate(TFmReturnType returnType, BindingProxy state, bool isOutlet);
@@ -538,7 +538,7 @@ namespace FlexCel.Core
                 int counter;
                 activeSheet = Effect.FiltersTest(wb, false, AssertVar, AsyncAwait, SecParent, false, out builtIn, out counter);
             }
-            TryGetMember(activeSheet, sheet, sb.ToString(0, checked(sb.Length - 1)));
+            AddTableReference(activeSheet, sheet, sb.ToString(0, checked(sb.Length - 1)));
         }
 
         private void ExactInference(string aName)
@@ -716,7 +716,7 @@ namespace FlexCel.Core
                     internalArray[i, k] = tempArray[counter++];
                 }
             }
-            GetDescription(internalArray);
+            AddArray(internalArray);
         }
         
         /// <summary>
@@ -1033,7 +1033,7 @@ namespace FlexCel.Core
                     {                    
                         if (GeneralUpper)
                         {
-                            if (awb != null) ReadFloat(awb, ns);
+                            if (awb != null) AddExternalBookName(awb, ns);
                             else
                             {
                                 Effect.IsCharacter(ns, out nameBlockRepaired, out nameAlloc);
@@ -1164,7 +1164,7 @@ namespace FlexCel.Core
                 if (FindReferences(name, ref value, ref partial))
                 {
                     // #REF! has its own token. Other errors are emitted as values.
-                    if (value == TFlxFormulaErrorValue.ErrRef) GetUnchecked();
+                    if (value == TFlxFormulaErrorValue.ErrRef) AddInvalidCellReference();
                     else AddError(value);
                     return;
                 }
@@ -1305,7 +1305,7 @@ namespace FlexCel.Core
 		[SuppressMessage("Microsoft.Globalization", "CA1308:NormalizeStringsToUppercase", Justification = "The parser will find the uppercase only.")]
 		private void BindToType(string front, string displayString)
         {
-            ReadFloat(front, displayString);
+            AddExternalBookName(front, displayString);
         }
 
         
@@ -1370,7 +1370,7 @@ namespace FlexCel.Core
             ThreadNameTest(ref anchorCol, ref anchorRow, ref endRow, ref endCol, out wholeCol, out wholeRow, out onError);
             if (onError)
             {
-                SerializeNode(name);
+                AddInvalidCellReference3d(name);
                 return;
             }
 
@@ -1385,7 +1385,7 @@ namespace FlexCel.Core
                 int maxRow = wholeRow ? FlxConsts.Max_Rows : checked(endRow - 1);
                 int minCol = wholeCol ? 0 : checked(endCol - 1);
                 int maxCol = wholeCol ? FlxConsts.Max_Columns : checked(endCol - 1);
-                CheckNaming(name, minRow, maxRow, minCol, maxCol, anchorCol, anchorCol, anchorRow, anchorRow);
+                AddRangeReference3d(name, minRow, maxRow, minCol, maxCol, anchorCol, anchorCol, anchorRow, anchorRow);
 
                 return;
             }
@@ -1412,7 +1412,7 @@ namespace FlexCel.Core
             int rowStart = checked(endRow - 1);
             int colStart = checked(endCol - 1);
 
-            ProcessBuffers(name, rowStart, colStart, anchorCol, anchorRow);
+            AddCellReference3d(name, rowStart, colStart, anchorCol, anchorRow);
 		}
 
         /// <summary>
@@ -1468,9 +1468,9 @@ namespace FlexCel.Core
             if (GetGrantUrl(currInstr))
             {
                 if (front != null)
-                    CheckNaming(front, minRow, maxRow, minCol, maxCol, lastFinally, anchorCol, finallyLocalVar, anchorRow);
+                    AddRangeReference3d(front, minRow, maxRow, minCol, maxCol, lastFinally, anchorCol, finallyLocalVar, anchorRow);
                 else
-                    StartNewTask(minRow, maxRow, minCol, maxCol, lastFinally, anchorCol, finallyLocalVar, anchorRow);
+                    AddRangeReference(minRow, maxRow, minCol, maxCol, lastFinally, anchorCol, finallyLocalVar, anchorRow);
                 return true;
             }
             else
@@ -1558,7 +1558,7 @@ namespace FlexCel.Core
                     int minCol = wholeCol ? 0 : checked(endCol - 1);
                     int maxCol = wholeCol ? FlxConsts.Max_Columns : checked(endCol - 1);
 
-                    StartNewTask(minRow, maxRow, minCol, maxCol, anchorCol, anchorCol, anchorRow, anchorRow);
+                    AddRangeReference(minRow, maxRow, minCol, maxCol, anchorCol, anchorCol, anchorRow, anchorRow);
                 }
             }
             else
@@ -1576,7 +1576,7 @@ namespace FlexCel.Core
                     int minRow = checked(endRow - 1);
                     int minCol = checked(endCol - 1);
                     if (GetGrantUrl(addrOwnerB))
-                        EmitYieldBreak(minRow, minCol, anchorCol, anchorRow);
+                        AddCellReference(minRow, minCol, anchorCol, anchorRow);
                 }
             }
 
@@ -1718,7 +1718,7 @@ namespace FlexCel.Core
 			if (!AssertVar && !Effect.HasTable(tName))
 				return false;
 
-            TryGetMember(-1, tName, name.ToString().Substring(1, checked(name.Length - 2)));
+            AddTableReference(-1, tName, name.ToString().Substring(1, checked(name.Length - 2)));
 			return true;
 		}
 
@@ -1885,7 +1885,7 @@ namespace FlexCel.Core
                 ForLoop();
                 NameEquals(state);
                 VerifyAccess(TFmReturnType.Ref, state);
-                FirstMatch(15);
+                AddReferenceOperator(15);
             }
         }
 
@@ -1917,7 +1917,7 @@ namespace FlexCel.Core
                 if (c == CalcChunkNum(TFormulaToken.fmUnion)) feature = 16;
                 else feature = 17;
 
-                FirstMatch(feature);
+                AddReferenceOperator(feature);
             }
         }
 
@@ -1948,10 +1948,10 @@ namespace FlexCel.Core
                 {
                     if (markersCount[i] == CalcChunkNum(TFormulaToken.fmMinus))
                     {
-                        OnPaused(TOperator.Neg);
+                        AddOperator(TOperator.Neg);
                     } else
                     {
-                        OnPaused(TOperator.UPlus);
+                        AddOperator(TOperator.UPlus);
                     }
                 }
             }
@@ -1969,7 +1969,7 @@ namespace FlexCel.Core
                 CanAccessHud(TFmReturnType.Value, state, ref dependenciesRequired);
                 ForLoop();
                 UnApply();
-                OnPaused(TOperator.Percent);
+                AddOperator(TOperator.Percent);
             }
         }
         /// <summary>
@@ -1989,7 +1989,7 @@ namespace FlexCel.Core
                 UnApply();
                 StartComment(state);
                 VerifyAccess(TFmReturnType.Value, state);
-                OnPaused(TOperator.Power);
+                AddOperator(TOperator.Power);
             }
         }
 
@@ -2010,11 +2010,11 @@ namespace FlexCel.Core
 
                 if (c == CalcChunkNum(TFormulaToken.fmMul))
                 {
-                    OnPaused(TOperator.Mul);
+                    AddOperator(TOperator.Mul);
                 }
                 else
                 {
-                    OnPaused(TOperator.Div);
+                    AddOperator(TOperator.Div);
                 }
             }
         }
@@ -2037,11 +2037,11 @@ namespace FlexCel.Core
 
                 if (c == CalcChunkNum(TFormulaToken.fmPlus))
                 {
-                    OnPaused(TOperator.Add);
+                    AddOperator(TOperator.Add);
                 }
                 else
                 {
-                    OnPaused(TOperator.Sub);
+                    AddOperator(TOperator.Sub);
                 }
             }
         }
@@ -2060,7 +2060,7 @@ namespace FlexCel.Core
                 UnApply();
                 ForMode(state);
                 VerifyAccess(TFmReturnType.Value, state);
-                OnPaused(TOperator.Concat);
+                AddOperator(TOperator.Concat);
             }
         }
 
@@ -2143,7 +2143,7 @@ namespace FlexCel.Core
                 TestDistinctB(state);
                 VerifyAccess(TFmReturnType.Value, state);
             
-                OnPaused(op);
+                AddOperator(op);
             }
         }
 

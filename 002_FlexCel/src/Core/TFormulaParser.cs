@@ -295,7 +295,7 @@ namespace FlexCel.Core
             AddToken(new Authorize(TestMapInt32(TParsedTokenKind.ExternalName, TFmReturnType.Ref), SkillEvents, OptionKeyword + 1));
         }
 
-        protected override void ReadFloat(string Tracks, string Wanted)
+        protected override void AddExternalBookName(string Tracks, string Wanted)
         {
             //Extern
             int pe = Effect.FiltersTest(Tracks, false, AssertVar, AsyncAwait, SecParent, true, out bool pj, out int localIndex);
@@ -318,11 +318,11 @@ namespace FlexCel.Core
             AddExternalName(pe, ce);
         }
 
-        protected override void EmitYieldBreak(int Fields, int TheCookie, bool FlipVertical, bool AddDupTask)
+        protected override void AddCellReference(int Fields, int TheCookie, bool FlipVertical, bool AddDupTask)
         {
             if (TypeLoadHelper)
             {
-                ProcessBuffers(ReadOutMessage, Fields, TheCookie, FlipVertical, AddDupTask);
+                AddCellReference3d(ReadOutMessage, Fields, TheCookie, FlipVertical, AddDupTask);
                 return;
             }
             if (Secret && !CheckFindArgs(FlipVertical, AddDupTask))
@@ -343,11 +343,11 @@ namespace FlexCel.Core
             return NewInfoPrompt && ErrorStream && NotOrdered && Translate;
         }
 
-        protected override void StartNewTask(int EpochId, int RequestId, int Firstname, int NotIncluded, bool PreviousPath, bool SomeDate, bool FailureReason, bool MemberCache)
+        protected override void AddRangeReference(int EpochId, int RequestId, int Firstname, int NotIncluded, bool PreviousPath, bool SomeDate, bool FailureReason, bool MemberCache)
         {
             if (TypeLoadHelper)
             {
-                CheckNaming(ReadOutMessage, EpochId, RequestId, Firstname, NotIncluded, PreviousPath, SomeDate, FailureReason, MemberCache);
+                AddRangeReference3d(ReadOutMessage, EpochId, RequestId, Firstname, NotIncluded, PreviousPath, SomeDate, FailureReason, MemberCache);
                 return;
             }
 
@@ -360,7 +360,7 @@ namespace FlexCel.Core
 	                PreviousPath, FailureReason, RequestId, NotIncluded, SomeDate, MemberCache));
         }
 
-        protected override void ProcessBuffers(string BehaviorTypes, int SetIsSpecified, int Sprites, bool DataPath, bool Channel)
+        protected override void AddCellReference3d(string BehaviorTypes, int SetIsSpecified, int Sprites, bool DataPath, bool Channel)
         {
             if (Secret)
                 AddToken(new ModelObject2(TestMapInt32(TParsedTokenKind.CellReference3d, TFmReturnType.Ref), 
@@ -371,22 +371,22 @@ namespace FlexCel.Core
                     Effect.LinkedResource(BehaviorTypes, AssertVar, AsyncAwait, SecParent), SetIsSpecified, Sprites, DataPath, Channel));
         }
 
-        protected override void SerializeNode(string ConverterType)
+        protected override void AddInvalidCellReference3d(string ConverterType)
         {
             AddToken(new NoopPublisher(TestMapInt32(TParsedTokenKind.InvalidCellReference3d, TFmReturnType.Ref),Effect.LinkedResource(ConverterType, AssertVar, AsyncAwait, SecParent), 0,0,false,false));
         }
 
-        protected override void GetUnchecked()
+        protected override void AddInvalidCellReference()
         {
             if (TypeLoadHelper)
             {
-                SerializeNode("");
+                AddInvalidCellReference3d("");
                 return;
             }
             AddToken(new PropertyGetter(TestMapInt32(TParsedTokenKind.InvalidCellReference, TFmReturnType.Ref), 0, 0, false, false));
         }
 
-        protected override void CheckNaming(string Renderers, int TaskContent, int ShowRoot, int Assets, int ShowEventIndex, bool CurrentName, 
+        protected override void AddRangeReference3d(string Renderers, int TaskContent, int ShowRoot, int Assets, int ShowEventIndex, bool CurrentName, 
             bool CheckedToken, bool MINUTE, bool Multiply)
         {
             if (Secret)
@@ -401,7 +401,7 @@ namespace FlexCel.Core
                     CurrentName, MINUTE, ShowRoot, ShowEventIndex, CheckedToken, Multiply));
         }
 
-        protected override void TryGetMember(int IsLarge, string KeysAsRegexs, string RetentionDays)
+        protected override void AddTableReference(int IsLarge, string KeysAsRegexs, string RetentionDays)
         {
 	        if (Effect != null && Effect.VirtualMode)
 	        {
@@ -426,7 +426,7 @@ namespace FlexCel.Core
             AddToken(Murmur3AUnsafe.MethodDefOrRef);
         }
 
-        protected override void FirstMatch(byte IsInitOnly)
+        protected override void AddReferenceOperator(byte IsInitOnly)
         {
             switch ((TParsedTokenKind)IsInitOnly)
             {
@@ -439,7 +439,7 @@ namespace FlexCel.Core
             }
         }
 
-        protected override void OnPaused(TOperator LastListType)
+        protected override void AddOperator(TOperator LastListType)
         {
             TParsedToken f = ByteConstant.TestMapUInt64(LastListType);
             if (f is TraceLog)
@@ -455,7 +455,7 @@ namespace FlexCel.Core
             AddToken(UIUtilities.Config);
         }
 
-        protected override void GetDescription(object[,] ContinueLabel)
+        protected override void AddArray(object[,] ContinueLabel)
         {
             AddToken(new Native32(TestMapInt32(TParsedTokenKind.ArrayConst, TFmReturnType.Array), ContinueLabel));
         }

@@ -175,12 +175,12 @@ namespace FlexCel.Core
 						DummyDataTable.TestMinValue(f, -1, false, out h);
 						// Name indexes in the compiled token are one-based, while the lookup
 						// returns a zero-based index, hence the h + 1.
-						InfoMessages.MaybeBox(id, new NullableValues(TFormulaParser.TestMapInt32(TParsedTokenKind.Name, TFmReturnType.Ref), checked(h + 1)));
+						InfoMessages.MaybeBox(id, new NullableValues(TFormulaParser.WithTokenClass(TParsedTokenKind.Name, TFmReturnType.Ref), checked(h + 1)));
 					}
 					else
 					{
 						DummyDataTable.IsCharacter(f, out g, out h);
-						InfoMessages.MaybeBox(id, new Authorize(TFormulaParser.TestMapInt32(TParsedTokenKind.ExternalName, TFmReturnType.Ref), g, checked(h + 1)));
+						InfoMessages.MaybeBox(id, new Authorize(TFormulaParser.WithTokenClass(TParsedTokenKind.ExternalName, TFmReturnType.Ref), g, checked(h + 1)));
 					}
 				}
 
@@ -204,11 +204,11 @@ namespace FlexCel.Core
 			// use the variable-argument token form; fixed-arity built-ins use the shorter form.
 			if (c.SiteUrl != c.NewReference || c.Height)
 			{
-				a2 = TFormulaParser.TestMapInt32(TParsedTokenKind.FuncVar, c.PreviousChar);
+				a2 = TFormulaParser.WithTokenClass(TParsedTokenKind.FuncVar, c.PreviousChar);
 			}
 			else
 			{
-				a2 = TFormulaParser.TestMapInt32(TParsedTokenKind.Func, c.PreviousChar);
+				a2 = TFormulaParser.WithTokenClass(TParsedTokenKind.Func, c.PreviousChar);
 			}
 
 			// The function id itself occupies one extra argument slot when b is 1, so user-defined
@@ -381,7 +381,7 @@ namespace FlexCel.Core
 			}
 
 			TBuiltInFunctionDef bak = BuiltInFunctionTable.GetById(255);
-			TParsedTokenKind b = TFormulaParser.TestMapInt32(TParsedTokenKind.FuncVar, bak.PreviousChar);
+			TParsedTokenKind b = TFormulaParser.WithTokenClass(TParsedTokenKind.FuncVar, bak.PreviousChar);
 			// Lambda calls use no extra name slot, so the limit applies to the argument count
 			// alone.
 			if (IsSized.ArgumentCount >= 255)
@@ -486,7 +486,7 @@ namespace FlexCel.Core
 					FlxMessages.ThrowException(FlxErr.ErrCantFindNamedRange, IsCompound.Name);
 				}
 
-				IsSealed.BuildQuery(new NullableValues(TFormulaParser.TestMapInt32(TParsedTokenKind.Name, TFmReturnType.Ref), num2));
+				IsSealed.BuildQuery(new NullableValues(TFormulaParser.WithTokenClass(TParsedTokenKind.Name, TFmReturnType.Ref), num2));
 				return;
 			}
 
@@ -507,7 +507,7 @@ namespace FlexCel.Core
 			}
 
 			// The external name index is stored one-based.
-			IsSealed.BuildQuery(new Authorize(TFormulaParser.TestMapInt32(TParsedTokenKind.ExternalName, TFmReturnType.Ref), num3, checked(num4 + 1)));
+			IsSealed.BuildQuery(new Authorize(TFormulaParser.WithTokenClass(TParsedTokenKind.ExternalName, TFmReturnType.Ref), num3, checked(num4 + 1)));
 		}
 
 		private static void GetKey(ByteConstant IsEmptyTag, TTokenWhitespace TokenScope)
@@ -610,7 +610,7 @@ namespace FlexCel.Core
 		private static void PostMetadata(ByteConstant Plugin, TTokenCache Issued, int QueryOperators, TParsedTokenKind InnerSelector, TFmReturnType RemovePrefix)
 		{
 			// When no change of token class applies, the operand is left as it is.
-			if (TFormulaParser.TestIsEm(InnerSelector, RemovePrefix, out byte result))
+			if (TFormulaParser.IsClassless(InnerSelector, RemovePrefix, out byte result))
 			{
 				return;
 			}
@@ -627,7 +627,7 @@ namespace FlexCel.Core
 		{
 			int num = IsInDesignMode(DebugModule, NestedSource);
 			TParsedTokenKind b = DebugModule[num].CommandNames;
-			TFmReturnType tFmReturnType = TFormulaParser.FindMin(b);
+			TFmReturnType tFmReturnType = TFormulaParser.GetTokenClass(b);
 			switch (VolumeInfo)
 			{
 				case TFmReturnType.Ref:

@@ -120,18 +120,18 @@ namespace FlexCel.Core
 		    SecParent = true;
 	    }
 
-        private TParsedTokenKind OnConnected()
+        private TParsedTokenKind LastTokenKind()
         {
             return Variable[Survivors].CommandNames;
         }
 
-        private void GetNextRVA(TParsedTokenKind DecimalValue, TFmReturnType MyMessages)
+        private void SetLastTokenClass(TParsedTokenKind DecimalValue, TFmReturnType MyMessages)
 		{
-			if (TestIsEm(DecimalValue, MyMessages, out var OptionOne)) return;
+			if (IsClassless(DecimalValue, MyMessages, out var OptionOne)) return;
 			Variable[Survivors] = Variable[Survivors].ForController((TParsedTokenKind)OptionOne, Constructor);
 		}
 
-		internal static bool TestIsEm(TParsedTokenKind CountyName, TFmReturnType NewScreenshot, out byte OptionOne)
+		internal static bool IsClassless(TParsedTokenKind CountyName, TFmReturnType NewScreenshot, out byte OptionOne)
 		{
 
 			OptionOne = 0;
@@ -162,7 +162,7 @@ namespace FlexCel.Core
 			return false;
 		}
 
-		public static TFmReturnType FindMin(TParsedTokenKind VariableType)
+		public static TFmReturnType GetTokenClass(TParsedTokenKind VariableType)
 		{
 			if (VariableType == TParsedTokenKind.TableReference) return TFmReturnType.Ref;
 			if (VariableType == TParsedTokenKind.MemoryReference) return TFmReturnType.Ref;
@@ -195,32 +195,32 @@ namespace FlexCel.Core
                 if (SettingMatcher - 1 >= 0 && SettingMatcher - 1 < FFormulaText.Length) c = FFormulaText[SettingMatcher - 1];
                 FlxMessages.ThrowException(FlxErr.ErrUnexpectedChar, c, SettingMatcher, FFormulaText);
             }
-            TParsedTokenKind vPrev = OnConnected();
-			TFmReturnType vPrevValueType = FindMin(vPrev);
+            TParsedTokenKind vPrev = LastTokenKind();
+			TFmReturnType vPrevValueType = GetTokenClass(vPrev);
              switch (SliceOffset)
              {
                  case TFmReturnType.Ref:
                      if (Integer.TargetAlias && Integer.Succeeded > 0 && vPrevValueType == TFmReturnType.Value)
                      {
-						 GetNextRVA(vPrev, TFmReturnType.Array);
+						 SetLastTokenClass(vPrev, TFmReturnType.Array);
 						 return;
                      }
                      break;
                  case TFmReturnType.Value:
                      if (Integer.TargetAlias && Integer.Succeeded > 0)
                      {
-						 GetNextRVA(vPrev, TFmReturnType.Array);
+						 SetLastTokenClass(vPrev, TFmReturnType.Array);
 						 return;
                      }
                      else if (MemberProvider && vPrevValueType == TFmReturnType.Array){}
                      else
                      {
-						 GetNextRVA(vPrev, TFmReturnType.Value);
+						 SetLastTokenClass(vPrev, TFmReturnType.Value);
 						 return;
                      }
                      break;
                  case TFmReturnType.Array:
-					 GetNextRVA(vPrev, TFmReturnType.Array);
+					 SetLastTokenClass(vPrev, TFmReturnType.Array);
 					 break;
             }
         }
@@ -228,8 +228,8 @@ namespace FlexCel.Core
 		protected override bool PointIsVertex()
 		{
 			if (Survivors < 0) return false;
-			TParsedTokenKind vPrev = OnConnected();
-			return IsListType(vPrev) || DestroyCaret(vPrev) || FindMin(vPrev) == TFmReturnType.Ref;
+			TParsedTokenKind vPrev = LastTokenKind();
+			return IsListType(vPrev) || DestroyCaret(vPrev) || GetTokenClass(vPrev) == TFmReturnType.Ref;
 		}
 
 		private bool IsListType(TParsedTokenKind IsPrimaryBlob)
@@ -245,7 +245,7 @@ namespace FlexCel.Core
 
         protected override void IsStale()
         {
-            Variable[Survivors].SetTokenKind(TestMapInt32(TParsedTokenKind.FuncVar, TFmReturnType.Ref));
+            Variable[Survivors].SetTokenKind(WithTokenClass(TParsedTokenKind.FuncVar, TFmReturnType.Ref));
         }
 
         protected override void AddInt(int IntRange)
@@ -287,12 +287,12 @@ namespace FlexCel.Core
 				AddExternalName(pe, PixelGrid);
 				return;
 			}
-            AddToken(new NullableValues(TestMapInt32(TParsedTokenKind.Name, TFmReturnType.Ref), PixelGrid + 1));
+            AddToken(new NullableValues(WithTokenClass(TParsedTokenKind.Name, TFmReturnType.Ref), PixelGrid + 1));
         }
 
         protected override void AddExternalName(int SkillEvents, int OptionKeyword)
         {
-            AddToken(new Authorize(TestMapInt32(TParsedTokenKind.ExternalName, TFmReturnType.Ref), SkillEvents, OptionKeyword + 1));
+            AddToken(new Authorize(WithTokenClass(TParsedTokenKind.ExternalName, TFmReturnType.Ref), SkillEvents, OptionKeyword + 1));
         }
 
         protected override void AddExternalBookName(string Tracks, string Wanted)
@@ -326,10 +326,10 @@ namespace FlexCel.Core
                 return;
             }
             if (Secret && !CheckFindArgs(FlipVertical, AddDupTask))
-                AddToken(new Model11(TestMapInt32(TParsedTokenKind.RelativeCellReference, TFmReturnType.Ref), Fields - VerifyTypes(FlipVertical), 
+                AddToken(new Model11(WithTokenClass(TParsedTokenKind.RelativeCellReference, TFmReturnType.Ref), Fields - VerifyTypes(FlipVertical), 
                     TheCookie - Execute(AddDupTask), FlipVertical, AddDupTask, AtomController.Descriptor));
             else
-                AddToken(new PropertyGetter(TestMapInt32(TParsedTokenKind.CellReference, TFmReturnType.Ref), Fields, TheCookie, 
+                AddToken(new PropertyGetter(WithTokenClass(TParsedTokenKind.CellReference, TFmReturnType.Ref), Fields, TheCookie, 
 	                FlipVertical, AddDupTask));
         }
 
@@ -352,28 +352,28 @@ namespace FlexCel.Core
             }
 
             if (Secret && !BuildNew(PreviousPath, FailureReason, SomeDate, MemberCache))
-                AddToken(new CacheItem(TestMapInt32(TParsedTokenKind.RelativeRangeReference, TFmReturnType.Ref), EpochId - VerifyTypes(PreviousPath), 
+                AddToken(new CacheItem(WithTokenClass(TParsedTokenKind.RelativeRangeReference, TFmReturnType.Ref), EpochId - VerifyTypes(PreviousPath), 
                     Firstname - Execute(FailureReason), PreviousPath, FailureReason, RequestId - VerifyTypes(SomeDate), 
                     NotIncluded - Execute(MemberCache), SomeDate, MemberCache, AtomController.Descriptor));
             else
-                AddToken(new JsonSerializer(TestMapInt32(TParsedTokenKind.RangeReference, TFmReturnType.Ref), EpochId, Firstname, 
+                AddToken(new JsonSerializer(WithTokenClass(TParsedTokenKind.RangeReference, TFmReturnType.Ref), EpochId, Firstname, 
 	                PreviousPath, FailureReason, RequestId, NotIncluded, SomeDate, MemberCache));
         }
 
         protected override void AddCellReference3d(string BehaviorTypes, int SetIsSpecified, int Sprites, bool DataPath, bool Channel)
         {
             if (Secret)
-                AddToken(new ModelObject2(TestMapInt32(TParsedTokenKind.CellReference3d, TFmReturnType.Ref), 
+                AddToken(new ModelObject2(WithTokenClass(TParsedTokenKind.CellReference3d, TFmReturnType.Ref), 
                     Effect.LinkedResource(BehaviorTypes, AssertVar, AsyncAwait, SecParent),
                     SetIsSpecified - VerifyTypes(DataPath), Sprites - Execute(Channel), DataPath, Channel, AtomController.Descriptor));
             else
-                AddToken(new NoopPublisher(TestMapInt32(TParsedTokenKind.CellReference3d, TFmReturnType.Ref), 
+                AddToken(new NoopPublisher(WithTokenClass(TParsedTokenKind.CellReference3d, TFmReturnType.Ref), 
                     Effect.LinkedResource(BehaviorTypes, AssertVar, AsyncAwait, SecParent), SetIsSpecified, Sprites, DataPath, Channel));
         }
 
         protected override void AddInvalidCellReference3d(string ConverterType)
         {
-            AddToken(new NoopPublisher(TestMapInt32(TParsedTokenKind.InvalidCellReference3d, TFmReturnType.Ref),Effect.LinkedResource(ConverterType, AssertVar, AsyncAwait, SecParent), 0,0,false,false));
+            AddToken(new NoopPublisher(WithTokenClass(TParsedTokenKind.InvalidCellReference3d, TFmReturnType.Ref),Effect.LinkedResource(ConverterType, AssertVar, AsyncAwait, SecParent), 0,0,false,false));
         }
 
         protected override void AddInvalidCellReference()
@@ -383,20 +383,20 @@ namespace FlexCel.Core
                 AddInvalidCellReference3d("");
                 return;
             }
-            AddToken(new PropertyGetter(TestMapInt32(TParsedTokenKind.InvalidCellReference, TFmReturnType.Ref), 0, 0, false, false));
+            AddToken(new PropertyGetter(WithTokenClass(TParsedTokenKind.InvalidCellReference, TFmReturnType.Ref), 0, 0, false, false));
         }
 
         protected override void AddRangeReference3d(string Renderers, int TaskContent, int ShowRoot, int Assets, int ShowEventIndex, bool CurrentName, 
             bool CheckedToken, bool MINUTE, bool Multiply)
         {
             if (Secret)
-                AddToken(new GuidGenerator(TestMapInt32(TParsedTokenKind.RangeReference3d, TFmReturnType.Ref), 
+                AddToken(new GuidGenerator(WithTokenClass(TParsedTokenKind.RangeReference3d, TFmReturnType.Ref), 
                     Effect.LinkedResource(Renderers, AssertVar, AsyncAwait, SecParent),
                     TaskContent - VerifyTypes(CurrentName), Assets - Execute(MINUTE), CurrentName, MINUTE, 
                     ShowRoot - VerifyTypes(CheckedToken), ShowEventIndex - Execute(Multiply), 
                     CheckedToken, Multiply, AtomController.Descriptor));
             else
-                AddToken(new TheBuildMethod(TestMapInt32(TParsedTokenKind.RangeReference3d, TFmReturnType.Ref), 
+                AddToken(new TheBuildMethod(WithTokenClass(TParsedTokenKind.RangeReference3d, TFmReturnType.Ref), 
                     Effect.LinkedResource(Renderers, AssertVar, AsyncAwait, SecParent), TaskContent, Assets,
                     CurrentName, MINUTE, ShowRoot, ShowEventIndex, CheckedToken, Multiply));
         }
@@ -457,7 +457,7 @@ namespace FlexCel.Core
 
         protected override void AddArray(object[,] ContinueLabel)
         {
-            AddToken(new Native32(TestMapInt32(TParsedTokenKind.ArrayConst, TFmReturnType.Array), ContinueLabel));
+            AddToken(new Native32(WithTokenClass(TParsedTokenKind.ArrayConst, TFmReturnType.Array), ContinueLabel));
         }
 
         protected override void WithOne(string SqlServer)
@@ -493,10 +493,10 @@ namespace FlexCel.Core
             if (Func.SiteUrl != Func.NewReference || Func.Height)
             {
                 if (Func.LastTag == 255 && PointIsVertex()) def = TFmReturnType.Ref;
-                vPrev = TestMapInt32(TParsedTokenKind.FuncVar, def);
+                vPrev = WithTokenClass(TParsedTokenKind.FuncVar, def);
             }
             else
-                vPrev = TestMapInt32(TParsedTokenKind.Func, def);
+                vPrev = WithTokenClass(TParsedTokenKind.Func, def);
             TParsedToken newToken = ByteConstant.CredWrite(vPrev, Func, ValidationData, Constructor);
             AddToken(newToken);
         }
@@ -520,7 +520,7 @@ namespace FlexCel.Core
             return BuiltInFunctionTable.GetByName(Readable);
         }
         
-        public static TParsedTokenKind TestMapInt32(TParsedTokenKind TotalSize, TFmReturnType SwitchToken)
+        public static TParsedTokenKind WithTokenClass(TParsedTokenKind TotalSize, TFmReturnType SwitchToken)
         {
             switch (SwitchToken)
             {

@@ -7,10 +7,10 @@ namespace FlexCel.Core
 {
     abstract partial class TBaseFormulaParser
     {
-        protected int ClusterDnsEnv;
-        protected int SettingMatcher;
-        protected readonly string MetadataHeader;
-        private readonly int ClassNameRegex;
+        protected int FMaxPosition;
+        protected int FPosition;
+        protected readonly string FFormula;
+        private readonly int FFormulaLength;
         private readonly NodeSeq Thistype;
         protected TFmReturnType MultiFactor;
         protected NancyFxSection FooWaiter;
@@ -63,14 +63,14 @@ namespace FlexCel.Core
         /// Stores the formula text and the parse limits. A missing leading start token is added for
         /// array formulas. A null workbook gives no name lookup, and it keeps A1 style.
         /// </summary>
-        protected TBaseFormulaParser(ExcelFile aWorkbook, bool namesAreR1C1, string aMetadataHeader, TFmReturnType aMultiFactor, bool aIsArrayFormula, int aMethodReference)
+        protected TBaseFormulaParser(ExcelFile aWorkbook, bool namesAreR1C1, string aFormula, TFmReturnType aMultiFactor, bool aIsArrayFormula, int aMethodReference)
         {
-            // ClusterDnsEnv caps how far the cursor may advance, and UnApply throws when it
+            // FMaxPosition caps how far the cursor may advance, and UnApply throws when it
             // reaches the cap.
-            ClusterDnsEnv = FlxConsts.Max_FormulaLen;
-            MetadataHeader = IsWrappedBy(aMetadataHeader, aIsArrayFormula);
-            ClassNameRegex = MetadataHeader.Length;
-            SettingMatcher = 0;
+            FMaxPosition = FlxConsts.Max_FormulaLen;
+            FFormula = IsWrappedBy(aFormula, aIsArrayFormula);
+            FFormulaLength = FFormula.Length;
+            FPosition = 0;
             Thistype = new NodeSeq();
             MultiFactor = aMultiFactor;
 
@@ -89,17 +89,17 @@ namespace FlexCel.Core
         /// For array formulas the text is made to begin with the start token. Text that already has
         /// it is kept as is.
         /// </summary>
-        private static string IsWrappedBy(string aMetadataHeader, bool aIsArrayFormula)
+        private static string IsWrappedBy(string aFormula, bool aIsArrayFormula)
         {
             if (!aIsArrayFormula)
-                return aMetadataHeader;
+                return aFormula;
 
             string leftSymbol = TFormulaMessages.TokenString(TFormulaToken.fmStartFormula);
 
-            if (aMetadataHeader != null && aMetadataHeader.StartsWith(leftSymbol))
-                return aMetadataHeader;
+            if (aFormula != null && aFormula.StartsWith(leftSymbol))
+                return aFormula;
 
-             return leftSymbol + aMetadataHeader;
+             return leftSymbol + aFormula;
         }
 
         internal static char CalcChunkNum(TFormulaToken aToken)
@@ -223,8 +223,8 @@ namespace FlexCel.Core
         /// </summary>
         protected void UnApply()
         {
-            SettingMatcher = checked(SettingMatcher + 1);
-            if (SettingMatcher >= ClusterDnsEnv) FlxMessages.ThrowException(FlxErr.ErrFormulaTooLong, MetadataHeader);
+            FPosition = checked(FPosition + 1);
+            if (FPosition >= FMaxPosition) FlxMessages.ThrowException(FlxErr.ErrFormulaTooLong, FFormula);
         }
 
         /// <summary>
@@ -233,9 +233,9 @@ namespace FlexCel.Core
         /// </summary>
         protected void InsertBefore()
         {
-            if (SettingMatcher >= ClassNameRegex) return;
-            SettingMatcher = checked(SettingMatcher + 1);
-            if (SettingMatcher >= ClusterDnsEnv) FlxMessages.ThrowException(FlxErr.ErrFormulaTooLong, MetadataHeader);
+            if (FPosition >= FFormulaLength) return;
+            FPosition = checked(FPosition + 1);
+            if (FPosition >= FMaxPosition) FlxMessages.ThrowException(FlxErr.ErrFormulaTooLong, FFormula);
         }
 
         /// <summary>
@@ -245,7 +245,7 @@ namespace FlexCel.Core
         {
             get 
             { 
-                if (SettingMatcher < ClassNameRegex) return MetadataHeader.Substring(SettingMatcher);
+                if (FPosition < FFormulaLength) return FFormula.Substring(FPosition);
                 return String.Empty;
             }
         }
@@ -255,8 +255,8 @@ namespace FlexCel.Core
         /// </summary>
         private bool IsOnSurface(ref char c)
         {
-            if (SettingMatcher >= ClassNameRegex) return false;
-            c = MetadataHeader[SettingMatcher];
+            if (FPosition >= FFormulaLength) return false;
+            c = FFormula[FPosition];
             return true;
         }
         
@@ -265,8 +265,8 @@ namespace FlexCel.Core
         /// </summary>
         private bool GetLocalCount(ref char v)
         {
-            bool ret = checked(SettingMatcher + 1 < ClassNameRegex);
-            if (ret) v = MetadataHeader[checked(SettingMatcher + 1)];
+            bool ret = checked(FPosition + 1 < FFormulaLength);
+            if (ret) v = FFormula[checked(FPosition + 1)];
             return ret;
         }
 
@@ -276,10 +276,10 @@ namespace FlexCel.Core
         /// </summary>
         private bool CountOfOneItem(ref char c)
         {
-            int i = SettingMatcher;
-            for (; i < ClassNameRegex && (MetadataHeader[i] == ' ' || (MetadataHeader[i] == '\n' || MetadataHeader[i] == '\r')); i = checked(i + 1));
-            bool ret = i < ClassNameRegex;
-            if (ret) c = MetadataHeader[i];
+            int i = FPosition;
+            for (; i < FFormulaLength && (FFormula[i] == ' ' || (FFormula[i] == '\n' || FFormula[i] == '\r')); i = checked(i + 1));
+            bool ret = i < FFormulaLength;
+            if (ret) c = FFormula[i];
             return ret;
         }
 
@@ -294,7 +294,7 @@ namespace FlexCel.Core
             char c = ' ';
             
             if (!IsOnSurface(ref c) || c != CalcChunkNum(TFormulaToken.fmStr))
-                FlxMessages.ThrowException(FlxErr.ErrNotAString, MetadataHeader);
+                FlxMessages.ThrowException(FlxErr.ErrNotAString, FFormula);
 
             UnApply();
 
@@ -327,7 +327,7 @@ namespace FlexCel.Core
             // The closing quote must be present. A missing one means the string ran to the end of
             // the formula.
             if (!IsOnSurface(ref c))
-                FlxMessages.ThrowException(FlxErr.ErrUnterminatedString, MetadataHeader);
+                FlxMessages.ThrowException(FlxErr.ErrUnterminatedString, FFormula);
 
             UnApply();
             
@@ -342,7 +342,7 @@ namespace FlexCel.Core
         /// </summary>
         private void Test2x3(BindingProxy state)
         {
-		    int name = SettingMatcher;
+		    int name = FPosition;
 
             char c = ' ';
             int qualifiedNamePosition = -1;
@@ -354,13 +354,13 @@ namespace FlexCel.Core
                 UnApply();
                 // Records the position just after the first ':', so qualifiedName below drops the
                 // colon and everything after it.
-                if (c == ':') qualifiedNamePosition = SettingMatcher;
+                if (c == ':') qualifiedNamePosition = FPosition;
             }
 
-            string origName = MetadataHeader.Substring(name, checked(SettingMatcher - name));
+            string origName = FFormula.Substring(name, checked(FPosition - name));
             string tName = origName.ToUpperInvariant();
 
-			string qualifiedName = (qualifiedNamePosition < 0)? origName: MetadataHeader.Substring(name, checked(qualifiedNamePosition - name - 1));
+			string qualifiedName = (qualifiedNamePosition < 0)? origName: FFormula.Substring(name, checked(qualifiedNamePosition - name - 1));
 
             bool lastCCompleted = IsOnSurface(ref c);
             if (lastCCompleted)
@@ -407,7 +407,7 @@ namespace FlexCel.Core
             // continues with the part before it.
             if (qualifiedNamePosition >= 0)
             {
-                SettingMatcher = checked(qualifiedNamePosition - 1);
+                FPosition = checked(qualifiedNamePosition - 1);
                 tName = qualifiedName.ToUpperInvariant();
             }
 
@@ -420,7 +420,7 @@ namespace FlexCel.Core
             // names, or when CorILFrame is set. Even then it must be a valid range name and not a
             // built-in one.
             if (!(AssertVar || (Effect != null && Effect.AllowEnteringUnknownFunctionsAndNames) || CorILFrame) || !isValidXlsName || isBuiltIn)
-                FlxMessages.ThrowException(FlxErr.ErrUnexpectedId, tName, MetadataHeader);
+                FlxMessages.ThrowException(FlxErr.ErrUnexpectedId, tName, FFormula);
             ExactInference(TXlsNamedRange.GetReplies(qualifiedName, out isBuiltIn));
         }
 
@@ -484,7 +484,7 @@ namespace FlexCel.Core
         {
             if (!AssertVar && String.IsNullOrEmpty(wb) && !Effect.HasTable(sheet))
             {
-                FlxMessages.ThrowException(FlxErr.ErrInvalidTable, sheet, SettingMatcher, MetadataHeader);
+                FlxMessages.ThrowException(FlxErr.ErrInvalidTable, sheet, FPosition, FFormula);
             }
 
             StringBuilder sb = new StringBuilder();
@@ -492,7 +492,7 @@ namespace FlexCel.Core
 			char c = ' ';
 
             if (!IsOnSurface(ref c) || c != CalcChunkNum(TFormulaToken.fmWorkbookOpen))
-				FlxMessages.ThrowException(FlxErr.ErrUnexpectedChar, c, SettingMatcher, MetadataHeader);
+				FlxMessages.ThrowException(FlxErr.ErrUnexpectedChar, c, FPosition, FFormula);
 
             // Counts bracket depth. Starting at 1 accounts for the opening bracket that was
             // already consumed.
@@ -510,7 +510,7 @@ namespace FlexCel.Core
                     if (IsOnSurface(ref c))
                         sb.Append(c);
                     else
-                        FlxMessages.ThrowException(FlxErr.ErrUnexpectedEof, MetadataHeader);
+                        FlxMessages.ThrowException(FlxErr.ErrUnexpectedEof, FFormula);
 
                     UnApply();
                 }
@@ -525,11 +525,11 @@ namespace FlexCel.Core
                 }
             }
 
-            if (stBraks > 0) FlxMessages.ThrowException(FlxErr.ErrUnexpectedChar, c, SettingMatcher, MetadataHeader);
+            if (stBraks > 0) FlxMessages.ThrowException(FlxErr.ErrUnexpectedChar, c, FPosition, FFormula);
             // The loop also appended the final closing bracket, so the check confirms it and
             // ToString below drops it.
             if (sb.Length < 1 || sb[checked(sb.Length - 1)] != CalcChunkNum(TFormulaToken.fmWorkbookClose))
-                FlxMessages.ThrowException(FlxErr.ErrUnexpectedChar, c, SettingMatcher, MetadataHeader);
+                FlxMessages.ThrowException(FlxErr.ErrUnexpectedChar, c, FPosition, FFormula);
 
             int activeSheet = -1;
             if (wb != null)
@@ -660,7 +660,7 @@ namespace FlexCel.Core
             int prevCols = 0;
 
             char c = ' ';
-            if (!IsOnSurface(ref c) || c != CalcChunkNum(TFormulaToken.fmOpenArray)) FlxMessages.ThrowException(FlxErr.ErrUnexpectedChar, c, SettingMatcher, MetadataHeader);
+            if (!IsOnSurface(ref c) || c != CalcChunkNum(TFormulaToken.fmOpenArray)) FlxMessages.ThrowException(FlxErr.ErrUnexpectedChar, c, FPosition, FFormula);
             
             StringBuilder sb = new StringBuilder();
             UnApply(); 
@@ -673,17 +673,17 @@ namespace FlexCel.Core
                     // The first row separator fixes the column count that every later row must
                     // match.
                     if (rows == 1) prevCols = cols;
-                    else if (cols != prevCols) FlxMessages.ThrowException(FlxErr.ErrArrayNotSquared, MetadataHeader);
+                    else if (cols != prevCols) FlxMessages.ThrowException(FlxErr.ErrArrayNotSquared, FFormula);
 
                     rows = checked(rows + 1);
                     cols = 1;
-                    tempArray.Add(PathFor(sb.ToString(), MetadataHeader));
+                    tempArray.Add(PathFor(sb.ToString(), FFormula));
                     sb.Length = 0;
                 }
                 else if (c == CalcChunkNum(TFormulaToken.fmArrayColSep)) 
                 {
                     cols = checked (cols + 1);
-                    tempArray.Add(PathFor(sb.ToString(), MetadataHeader));
+                    tempArray.Add(PathFor(sb.ToString(), FFormula));
                     sb.Length = 0;
                 }
                 else if (c == CalcChunkNum(TFormulaToken.fmStr))
@@ -696,12 +696,12 @@ namespace FlexCel.Core
                 }
             }
 
-            tempArray.Add(PathFor(sb.ToString(), MetadataHeader));
+            tempArray.Add(PathFor(sb.ToString(), FFormula));
         
             // The last row is checked here, because no separator follows it.
-            if (rows > 1 && prevCols != cols) FlxMessages.ThrowException(FlxErr.ErrArrayNotSquared, MetadataHeader);
-            if (tempArray.Count != checked(rows * cols)) FlxMessages.ThrowException(FlxErr.ErrArrayNotSquared, MetadataHeader);
-            if (!IsOnSurface(ref c)) FlxMessages.ThrowException(FlxErr.ErrMissingParen, MetadataHeader);
+            if (rows > 1 && prevCols != cols) FlxMessages.ThrowException(FlxErr.ErrArrayNotSquared, FFormula);
+            if (tempArray.Count != checked(rows * cols)) FlxMessages.ThrowException(FlxErr.ErrArrayNotSquared, FFormula);
+            if (!IsOnSurface(ref c)) FlxMessages.ThrowException(FlxErr.ErrMissingParen, FFormula);
 
             UnApply();
 
@@ -729,7 +729,7 @@ namespace FlexCel.Core
             char c;
             for(int i = 0; i < paletteCount.Length; i = checked(i + 1))
                 if (!Char.IsWhiteSpace(paletteCount[i]))
-                    FlxMessages.ThrowException(FlxErr.ErrInvalidArrayMember, paletteCount + "\" ", MetadataHeader);
+                    FlxMessages.ThrowException(FlxErr.ErrInvalidArrayMember, paletteCount + "\" ", FFormula);
 
             paletteCount.Length = 0;
             paletteCount.Append('"');
@@ -757,7 +757,7 @@ namespace FlexCel.Core
             }
 
             // The text ended before the closing quote.
-            FlxMessages.ThrowException(FlxErr.ErrUnterminatedString, MetadataHeader);
+            FlxMessages.ThrowException(FlxErr.ErrUnterminatedString, FFormula);
         }
         #endregion
 
@@ -781,7 +781,7 @@ namespace FlexCel.Core
                 while (continueLoop)
                 {
                     bool nameFrozen = false;
-                    int paramBegin = SettingMatcher;
+                    int paramBegin = FPosition;
                     // Once any argument is seen to be an array type, state keeps that flag for the
                     // rest of the call.
                     if (!state.TargetAlias && f != null)
@@ -793,7 +793,7 @@ namespace FlexCel.Core
                     if (f != null && (f.LastTag == TFunctionParamTypes.lambda || f.LastTag == TFunctionParamTypes.params_lambda))
                     {
                         if (prevParam != "")
-                            FlxMessages.ThrowException(FlxErr.ErrInvalidLambdaParameterName, prevParam, MetadataHeader);
+                            FlxMessages.ThrowException(FlxErr.ErrInvalidLambdaParameterName, prevParam, FFormula);
 
                         string lambdaParamName;
                     	bool lastParams = f.LastTag == TFunctionParamTypes.params_lambda;
@@ -801,7 +801,7 @@ namespace FlexCel.Core
                         {
                             nameFrozen = true;
                             if (listsEntityTable != "")
-                                TheCall.EndWritePages(listsEntityTable, MetadataHeader, AssertVar, CountdownEvent);
+                                TheCall.EndWritePages(listsEntityTable, FFormula, AssertVar, CountdownEvent);
 
                             listsEntityTable = lambdaParamName;
                         }
@@ -813,14 +813,14 @@ namespace FlexCel.Core
                             {
                                 if (listsEntityTable != "")
                                 {
-                                    TheCall.EndWritePages(listsEntityTable, MetadataHeader, AssertVar, CountdownEvent);
+                                    TheCall.EndWritePages(listsEntityTable, FFormula, AssertVar, CountdownEvent);
                                     listsEntityTable = "";
                                 }
                             }
 
                             StateFormatter(state.AcceptSession());
                             if (!lastParams || adaptiveStrategyAlert % 2 == 0)
-                                prevParam = MetadataHeader.Substring(paramBegin, checked(SettingMatcher - paramBegin));
+                                prevParam = FFormula.Substring(paramBegin, checked(FPosition - paramBegin));
                         }
                     }
                     else
@@ -831,7 +831,7 @@ namespace FlexCel.Core
                     // Nothing was consumed, so the argument is empty. With count 0 and ')' next,
                     // as in F(), the decrement cancels the increment at the loop's end, which
                     // gives 0 arguments. Otherwise a missing-argument token is emitted.
-                    if (SettingMatcher == paramBegin)
+                    if (FPosition == paramBegin)
                     {
                         ForLoop();
                         if (adaptiveStrategyAlert > 0 || (IsOnSurface(ref c) && c == CalcChunkNum(TFormulaToken.fmFunctionSep)))
@@ -857,7 +857,7 @@ namespace FlexCel.Core
                         if (c == CalcChunkNum(TFormulaToken.fmFunctionSep))
                         {
                             UnApply();
-                            if (!IsOnSurface(ref c)) FlxMessages.ThrowException(FlxErr.ErrUnexpectedEof, MetadataHeader);
+                            if (!IsOnSurface(ref c)) FlxMessages.ThrowException(FlxErr.ErrUnexpectedEof, FFormula);
                         }
                         else if (c == CalcChunkNum(TFormulaToken.fmCloseParen))
                         {
@@ -865,12 +865,12 @@ namespace FlexCel.Core
                         }
                         else
                         {
-                            FlxMessages.ThrowException(FlxErr.ErrUnexpectedChar, c, SettingMatcher, MetadataHeader);
+                            FlxMessages.ThrowException(FlxErr.ErrUnexpectedChar, c, FPosition, FFormula);
                         }
                     }
                     else
                     {
-                        FlxMessages.ThrowException(FlxErr.ErrUnexpectedEof, MetadataHeader);
+                        FlxMessages.ThrowException(FlxErr.ErrUnexpectedEof, FFormula);
                     }
 
                     adaptiveStrategyAlert = checked(adaptiveStrategyAlert + 1);
@@ -881,7 +881,7 @@ namespace FlexCel.Core
                 TheCall.TryGetOneValue();
             }
 
-            if (!IsOnSurface(ref c)) FlxMessages.ThrowException(FlxErr.ErrMissingParen, MetadataHeader);
+            if (!IsOnSurface(ref c)) FlxMessages.ThrowException(FlxErr.ErrMissingParen, FFormula);
             UnApply();
 
             // The argument count must lie within the function's declared minimum and maximum.
@@ -900,14 +900,14 @@ namespace FlexCel.Core
             nameParam = "";
             if (lastParams && iParam % 2 != 0) return false;
 
-            int printBegin = SettingMatcher;
+            int printBegin = FPosition;
             char c = ' ';
             
             while (IsOnSurface(ref c) && Char.IsWhiteSpace(c))
                 UnApply();
             
             bool optional = false;
-            int nameBegin = SettingMatcher;
+            int nameBegin = FPosition;
 
             // Brackets mark an optional parameter, as in [x]. The names of params_lambda cannot be
             // optional.
@@ -918,21 +918,21 @@ namespace FlexCel.Core
                 nameBegin = checked(nameBegin + 1);
             }
 
-            while (IsOnSurface(ref c) && GetGacPath(c, SettingMatcher == nameBegin)) UnApply();
+            while (IsOnSurface(ref c) && GetGacPath(c, FPosition == nameBegin)) UnApply();
             
-            string name = MetadataHeader.Substring(nameBegin, checked(SettingMatcher - nameBegin));
+            string name = FFormula.Substring(nameBegin, checked(FPosition - nameBegin));
             bool valuesFirst = name == "_xlop";
 
-            if (valuesFirst && optional) FlxMessages.ThrowException(FlxErr.ErrInvalidLambdaParameterName, "[" + name, this.MetadataHeader);
+            if (valuesFirst && optional) FlxMessages.ThrowException(FlxErr.ErrInvalidLambdaParameterName, "[" + name, this.FFormula);
 
             // Skips the "_xlpm" or "_xlop" prefix and the separator after it, then reads the real
             // name.
             if (name == "_xlpm" || valuesFirst)
             {
                 UnApply();
-                nameBegin = SettingMatcher;
-                while (IsOnSurface(ref c) && GetGacPath(c, SettingMatcher == nameBegin)) UnApply();
-                name = MetadataHeader.Substring(nameBegin, checked(SettingMatcher - nameBegin));
+                nameBegin = FPosition;
+                while (IsOnSurface(ref c) && GetGacPath(c, FPosition == nameBegin)) UnApply();
+                name = FFormula.Substring(nameBegin, checked(FPosition - nameBegin));
 
             }
             
@@ -941,7 +941,7 @@ namespace FlexCel.Core
                 if (IsOnSurface(ref c) && c == ']') UnApply();
                 else
                 {
-                    SettingMatcher = printBegin;
+                    FPosition = printBegin;
                     return false;
                 }
 
@@ -950,7 +950,7 @@ namespace FlexCel.Core
 
             if (!IsOnSurface(ref c) || c != CalcChunkNum(TFormulaToken.fmFunctionSep))
             {
-                SettingMatcher = printBegin;
+                FPosition = printBegin;
                 return false;
             }
 
@@ -961,7 +961,7 @@ namespace FlexCel.Core
             // optional.
             if (lambdaParamDesired && !lambdaParam)
             {
-                FlxMessages.ThrowException(FlxErr.ErrRequiredLambdaParameterAfterOptional, name, MetadataHeader);
+                FlxMessages.ThrowException(FlxErr.ErrRequiredLambdaParameterAfterOptional, name, FFormula);
             }
             lambdaParamDesired = lambdaParam;
             return true;
@@ -1047,7 +1047,7 @@ namespace FlexCel.Core
                 ForLoop();
             }
             
-            if (thread == null) FlxMessages.ThrowException(FlxErr.ErrFunctionNotFound, sheet, MetadataHeader);
+            if (thread == null) FlxMessages.ThrowException(FlxErr.ErrFunctionNotFound, sheet, FFormula);
 
             if (GeneralUpper && thread.Height)
             {
@@ -1148,7 +1148,7 @@ namespace FlexCel.Core
         /// </summary>
         private void GetInsideThing()
         {
-            int initial = SettingMatcher;
+            int initial = FPosition;
 
             char c = ' ';
             string name = String.Empty;
@@ -1156,7 +1156,7 @@ namespace FlexCel.Core
             while (IsOnSurface(ref c))
             {
                 UnApply();
-                name = MetadataHeader.Substring(initial, checked(SettingMatcher - initial)).ToUpperInvariant();
+                name = FFormula.Substring(initial, checked(FPosition - initial)).ToUpperInvariant();
 
                 TFlxFormulaErrorValue value = TFlxFormulaErrorValue.ErrNA;
                 bool partial = false;
@@ -1172,7 +1172,7 @@ namespace FlexCel.Core
                 if (!partial) break;
             }
 
-            FlxMessages.ThrowException(FlxErr.ErrUnexpectedId, name, MetadataHeader);
+            FlxMessages.ThrowException(FlxErr.ErrUnexpectedId, name, FFormula);
 		}
 		
 		/// <summary>
@@ -1245,9 +1245,9 @@ namespace FlexCel.Core
         public bool TwoWay(bool updated, ref bool absColRow, ref bool absRowRof, out int newValueRow,
             out int newValueCol, ref bool wholeCol, ref bool wholeRow)
         {
-            return TCellAddress.AcceptsAny(MetadataHeader, ref SettingMatcher, updated, ServiceUri, ToDate, ref absColRow,
+            return TCellAddress.AcceptsAny(FFormula, ref FPosition, updated, ServiceUri, ToDate, ref absColRow,
                 ref absRowRof, out newValueRow, out newValueCol,
-                ref wholeCol, ref wholeRow, ClusterDnsEnv);
+                ref wholeCol, ref wholeRow, FMaxPosition);
         }
 
 	    /// <summary>
@@ -1311,13 +1311,13 @@ namespace FlexCel.Core
         
         private string ShowUsage()
         {
-            int nameBegin = SettingMatcher;
+            int nameBegin = FPosition;
             char c = ' ';
 
             TypeClass state = TypeClass.IsHexDigit();
 
             while (IsOnSurface(ref c) && LoadResources(c, 0, ref state)) UnApply();
-            return MetadataHeader.Substring(nameBegin, checked(SettingMatcher - nameBegin));
+            return FFormula.Substring(nameBegin, checked(FPosition - nameBegin));
         }
 
         private string CloseOver()
@@ -1343,18 +1343,18 @@ namespace FlexCel.Core
 			int endCol = 0;
 			bool wholeCol, wholeRow, onError;
 
-            int nameBegin = SettingMatcher;
+            int nameBegin = FPosition;
             string initial = ShowUsage();
 			string activityName = initial;
 
 			// A quoted name, 'like this', is taken when no unquoted one was read.
-			if (nameBegin == SettingMatcher) 
+			if (nameBegin == FPosition) 
 				activityName = CloseOver();
                 
 
 			string upper = initial.ToUpperInvariant();
 
-            int pullRef = SettingMatcher;
+            int pullRef = FPosition;
             char c = ' ';
             if (IsOnSurface(ref c) && c == CalcChunkNum(TFormulaToken.fmOpenParen))
             {
@@ -1363,7 +1363,7 @@ namespace FlexCel.Core
             }
 
             // Rewinds so the token is read again as an address.
-            SettingMatcher = nameBegin;
+            FPosition = nameBegin;
 
             c = ' ';
 
@@ -1395,7 +1395,7 @@ namespace FlexCel.Core
             // name.
             if (endRow > FlxConsts.Max_Rows + 1 || endRow <= 0 || endCol <= 0 ||  endCol > FlxConsts.Max_Columns + 1 || (IsOnSurface(ref c) && (UIHasLoaded(c) || ReadSByte(c) || c == '.')))
             {
-                SettingMatcher = pullRef;
+                FPosition = pullRef;
 
 				if (IsOnSurface(ref c) && c == CalcChunkNum(TFormulaToken.fmWorkbookOpen) && FindBaseEvents(upper))
 				{
@@ -1404,7 +1404,7 @@ namespace FlexCel.Core
 				}
 
 
-				SettingMatcher = pullRef;
+				FPosition = pullRef;
                 BindToType(name, activityName);
                 return;
             }
@@ -1427,7 +1427,7 @@ namespace FlexCel.Core
             bool anchorRow = false;
             int endRow = 0;
             int endCol = 0;
-            int currMessageId = SettingMatcher;
+            int currMessageId = FPosition;
 
             InsertBefore();
 
@@ -1435,7 +1435,7 @@ namespace FlexCel.Core
             ThreadNameTest(ref anchorCol, ref anchorRow, ref endRow, ref endCol, out wholeCol, out wholeRow, out onError);
             if (onError)
             {
-                SettingMatcher = currMessageId;
+                FPosition = currMessageId;
                 return false;
             }
             if (awaitStatement && wholeCol)
@@ -1453,7 +1453,7 @@ namespace FlexCel.Core
             if (endRow > FlxConsts.Max_Rows + 1 || endRow <= 0 || endCol <= 0 || endCol > FlxConsts.Max_Columns + 1
                 || asyncResults > FlxConsts.Max_Rows + 1 || asyncResults <= 0 || awaitFinal <= 0 || awaitFinal > FlxConsts.Max_Columns + 1)
             {
-                SettingMatcher = currMessageId;
+                FPosition = currMessageId;
                 return false;
             }
 
@@ -1475,7 +1475,7 @@ namespace FlexCel.Core
             }
             else
             {
-                SettingMatcher = currMessageId;
+                FPosition = currMessageId;
                 return false;
             }
         }
@@ -1484,11 +1484,11 @@ namespace FlexCel.Core
         {
             // The current position is kept so it can be restored, while GetFromCache uses it as
             // the limit the reference must reach.
-            int varNameOwner = SettingMatcher;
-            SettingMatcher = pointer;
+            int varNameOwner = FPosition;
+            FPosition = pointer;
             if (!GetFromCache(varNameOwner))
             {
-                SettingMatcher = varNameOwner;
+                FPosition = varNameOwner;
                 return false;
             }
             return true;
@@ -1501,27 +1501,27 @@ namespace FlexCel.Core
         /// </summary>
         private bool GetGrantUrl(int nOf)
         {
-            if (nOf >= 0 && SettingMatcher < nOf)
+            if (nOf >= 0 && FPosition < nOf)
             {
-                if (MetadataHeader[SettingMatcher] == CalcChunkNum(TFormulaToken.fmRangeSep)) return true;
+                if (FFormula[FPosition] == CalcChunkNum(TFormulaToken.fmRangeSep)) return true;
                 return false;
             }
 
-            if (SettingMatcher >= ClassNameRegex)
+            if (FPosition >= FFormulaLength)
                 return true;
 
-            if (UIHasLoaded(MetadataHeader[SettingMatcher])) return false;
-            if (ReadSByte(MetadataHeader[SettingMatcher])) return false;
+            if (UIHasLoaded(FFormula[FPosition])) return false;
+            if (ReadSByte(FFormula[FPosition])) return false;
             return true;
         }
 
         private void BuildRegEx()
         {
-            int funName = SettingMatcher;
+            int funName = FPosition;
             if (!GetFromCache(-1))
             {
-                string bitmap = MetadataHeader.Substring(funName, checked(SettingMatcher - funName)).ToUpperInvariant();
-                FlxMessages.ThrowException(FlxErr.ErrUnexpectedId, bitmap, MetadataHeader);
+                string bitmap = FFormula.Substring(funName, checked(FPosition - funName)).ToUpperInvariant();
+                FlxMessages.ThrowException(FlxErr.ErrUnexpectedId, bitmap, FFormula);
             }
         }
 
@@ -1587,7 +1587,7 @@ namespace FlexCel.Core
         {
             char c = ' ';
             if (!IsOnSurface(ref c) || c != CalcChunkNum(TFormulaToken.fmExternalRef)) 
-                FlxMessages.ThrowException(FlxErr.ErrUnexpectedChar, c, SettingMatcher, MetadataHeader);
+                FlxMessages.ThrowException(FlxErr.ErrUnexpectedChar, c, FPosition, FFormula);
 
             UnApply();
 
@@ -1621,7 +1621,7 @@ namespace FlexCel.Core
             char ch = CalcChunkNum(TFormulaToken.fmSingleQuote);
 
             if (!IsOnSurface(ref c) || c != ch)
-                FlxMessages.ThrowException(FlxErr.ErrUnexpectedChar, c, SettingMatcher, MetadataHeader);
+                FlxMessages.ThrowException(FlxErr.ErrUnexpectedChar, c, FPosition, FFormula);
 
             UnApply();
 
@@ -1651,7 +1651,7 @@ namespace FlexCel.Core
             }
             while (repeat);
 
-            if (!IsOnSurface(ref c) || c != ch) FlxMessages.ThrowException(FlxErr.ErrUnterminatedString, MetadataHeader);
+            if (!IsOnSurface(ref c) || c != ch) FlxMessages.ThrowException(FlxErr.ErrUnterminatedString, FFormula);
 
             UnApply();
             return sb.ToString();
@@ -1666,11 +1666,11 @@ namespace FlexCel.Core
             StringBuilder name = new StringBuilder();
 
             char c = ' ';
-			int initialPos = SettingMatcher;
+			int initialPos = FPosition;
 			char ch = CalcChunkNum(TFormulaToken.fmWorkbookOpen);
 
             if (!IsOnSurface(ref c) || c != ch)
-                FlxMessages.ThrowException(FlxErr.ErrUnexpectedChar, c, SettingMatcher, MetadataHeader);
+                FlxMessages.ThrowException(FlxErr.ErrUnexpectedChar, c, FPosition, FFormula);
 
             UnApply();
             name.Append(ch);
@@ -1690,7 +1690,7 @@ namespace FlexCel.Core
                 UnApply();
             }
 
-            if (!IsOnSurface(ref c) || c != ch2) FlxMessages.ThrowException(FlxErr.ErrMissingSquareBracket, MetadataHeader, initialPos);
+            if (!IsOnSurface(ref c) || c != ch2) FlxMessages.ThrowException(FlxErr.ErrMissingSquareBracket, FFormula, initialPos);
             UnApply();
             name.Append(ch2);
 
@@ -1707,7 +1707,7 @@ namespace FlexCel.Core
             }
 
             if (!IsOnSurface(ref c) || c != ch)
-                FlxMessages.ThrowException(FlxErr.ErrInvalid3DRef, name.ToString(), MetadataHeader);
+                FlxMessages.ThrowException(FlxErr.ErrInvalid3DRef, name.ToString(), FFormula);
 
             TrySubscribe(name.ToString(), j);
         }
@@ -1733,7 +1733,7 @@ namespace FlexCel.Core
             char c = ' ';
             if (CountOfOneItem(ref c))
             {
-				int currInstr = SettingMatcher;
+				int currInstr = FPosition;
                 ForLoop();
 
                 if (c == CalcChunkNum(TFormulaToken.fmOpenParen))
@@ -1742,7 +1742,7 @@ namespace FlexCel.Core
                     StateFormatter(state.RotateImage(false));
 
                     if (!CountOfOneItem(ref c) || c != CalcChunkNum(TFormulaToken.fmCloseParen))
-                        FlxMessages.ThrowException(FlxErr.ErrMissingParen, MetadataHeader);
+                        FlxMessages.ThrowException(FlxErr.ErrMissingParen, FFormula);
 
                     ForLoop();
                     InsertBefore();
@@ -1807,9 +1807,9 @@ namespace FlexCel.Core
 					CreateFunction(currInstr);
 					return;
                 }
-                else if (!HandleError(c)) FlxMessages.ThrowException(FlxErr.ErrUnexpectedChar, c, checked(SettingMatcher + 1), MetadataHeader);
+                else if (!HandleError(c)) FlxMessages.ThrowException(FlxErr.ErrUnexpectedChar, c, checked(FPosition + 1), FFormula);
             }
-            else FlxMessages.ThrowException(FlxErr.ErrUnexpectedEof, MetadataHeader);
+            else FlxMessages.ThrowException(FlxErr.ErrUnexpectedEof, FFormula);
 
         }
 
@@ -1822,8 +1822,8 @@ namespace FlexCel.Core
             if (currentVttNumber <= 1)
                 return false;
 
-            return MetadataHeader[checked(currentVttNumber - 1)] == CalcChunkNum(TFormulaToken.fmOpenParen) ||
-                MetadataHeader[checked(currentVttNumber - 1)] == CalcChunkNum(TFormulaToken.fmFunctionSep);
+            return FFormula[checked(currentVttNumber - 1)] == CalcChunkNum(TFormulaToken.fmOpenParen) ||
+                FFormula[checked(currentVttNumber - 1)] == CalcChunkNum(TFormulaToken.fmFunctionSep);
         }
 
         /// <summary>
@@ -1906,11 +1906,11 @@ namespace FlexCel.Core
                 CanAccessHud(TFmReturnType.Ref, state, ref dependenciesRequired);
                 ForLoop();
                 InsertBefore();
-                if (!PointIsVertex()) FlxMessages.ThrowException(FlxErr.ErrUnexpectedChar, c, SettingMatcher, MetadataHeader);
+                if (!PointIsVertex()) FlxMessages.ThrowException(FlxErr.ErrUnexpectedChar, c, FPosition, FFormula);
                 IsStale();
                 ReadSymbolFile(state);
                 VerifyAccess(TFmReturnType.Ref, state);
-                if (!PointIsVertex()) FlxMessages.ThrowException(FlxErr.ErrUnexpectedChar, c, SettingMatcher, MetadataHeader);
+                if (!PointIsVertex()) FlxMessages.ThrowException(FlxErr.ErrUnexpectedChar, c, FPosition, FFormula);
                 IsStale();
 
                 byte feature = 0;
@@ -2204,9 +2204,9 @@ namespace FlexCel.Core
             }
             while (c == '\n' || c == '\r');
 
-            if (SettingMatcher < ClassNameRegex)
+            if (FPosition < FFormulaLength)
             {
-                c = MetadataHeader[SettingMatcher];
+                c = FFormula[FPosition];
                 if (jump20 == 0 && sequence2 == 0)
                 {
                     Thistype.GetImageUrl(SourceWithList.NLogLogger);
@@ -2241,7 +2241,7 @@ namespace FlexCel.Core
         protected void CreateFunction(int position)
         {
             Thistype.SkipsComments();
-            SettingMatcher = position;
+            FPosition = position;
         }
 
         /// <summary>
@@ -2312,7 +2312,7 @@ namespace FlexCel.Core
 				UnApply();
 			}
 			if (!IsOnSurface(ref c) || c != CalcChunkNum(TFormulaToken.fmStartFormula))
-				FlxMessages.ThrowException(FlxErr.ErrFormulaStart, MetadataHeader);
+				FlxMessages.ThrowException(FlxErr.ErrFormulaStart, FFormula);
 
 			UnApply();
 
@@ -2321,11 +2321,11 @@ namespace FlexCel.Core
 
 			if (HeaderProperty)
 			{
-				if (!IsOnSurface(ref c)) FlxMessages.ThrowException(FlxErr.ErrUnexpectedEof, MetadataHeader);
-				if (c != CalcChunkNum(TFormulaToken.fmCloseArray)) FlxMessages.ThrowException(FlxErr.ErrUnexpectedEof, MetadataHeader);
+				if (!IsOnSurface(ref c)) FlxMessages.ThrowException(FlxErr.ErrUnexpectedEof, FFormula);
+				if (c != CalcChunkNum(TFormulaToken.fmCloseArray)) FlxMessages.ThrowException(FlxErr.ErrUnexpectedEof, FFormula);
 				UnApply();
 			}
-			if (IsOnSurface(ref c)) FlxMessages.ThrowException(FlxErr.ErrUnexpectedChar, c, SettingMatcher, MetadataHeader);
+			if (IsOnSurface(ref c)) FlxMessages.ThrowException(FlxErr.ErrUnexpectedChar, c, FPosition, FFormula);
 
 
 			if (Thistype.IsPrimary != 0) FlxMessages.ThrowException(FlxErr.ErrInternal);

@@ -192,8 +192,8 @@ namespace FlexCel.Core
             if (Survivors < 0)
             {
                 char c = ' ';
-                if (SettingMatcher - 1 >= 0 && SettingMatcher - 1 < FFormulaText.Length) c = FFormulaText[SettingMatcher - 1];
-                FlxMessages.ThrowException(FlxErr.ErrUnexpectedChar, c, SettingMatcher, FFormulaText);
+                if (FPosition - 1 >= 0 && FPosition - 1 < FFormulaText.Length) c = FFormulaText[FPosition - 1];
+                FlxMessages.ThrowException(FlxErr.ErrUnexpectedChar, c, FPosition, FFormulaText);
             }
             TParsedTokenKind vPrev = LastTokenKind();
 			TFmReturnType vPrevValueType = GetTokenClass(vPrev);
@@ -410,7 +410,7 @@ namespace FlexCel.Core
 	        }
 	        else
 	        {
-		        var ia = new AsyncAction(Effect, IsLarge, KeysAsRegexs, RetentionDays, MetadataHeader, SettingMatcher, AssertVar);
+		        var ia = new AsyncAction(Effect, IsLarge, KeysAsRegexs, RetentionDays, FFormula, FPosition, AssertVar);
 		        AddToken(ia);
 		        EqualityRole?.Add(new Palette(ia, Regex, ServiceUri, ToDate, RetentionDays));
 	        }

@@ -165,7 +165,7 @@ namespace FlexCel.Report
         internal TReportFormulaParser(ExcelFile xls, string doc, TBand parser, FlexCelReport report, TLevelExpressions commonData)
             : base(xls, false, xls.ActiveSheet, false, doc, TParseErrorMode.RaiseUnlessRecovering)
         {
-            this.ClusterDnsEnv = 65535;
+            this.FMaxPosition = 65535;
             this.parser = parser;
             this.report = report;
             this.commonData = commonData;

@@ -50,7 +50,7 @@ namespace FlexCel.Core
         private static bool DeleteEvent(ref ExcelFile RedirectTo, string Employer, ref int AppInfo, out string AuthorAge, out bool BindableWidth)
         {
             AuthorAge = null;
-            int i = Employer.LastIndexOf(TBaseFormulaParser.PerformCall(TFormulaToken.fmExternalRef), StringComparison.Ordinal);
+            int i = Employer.LastIndexOf(TBaseFormulaParser.TokenString(TFormulaToken.fmExternalRef), StringComparison.Ordinal);
             // Uses i > 0, not i >= 0, so a separator at the start is not treated as a sheet prefix
             // and the whole text is taken as the name.
             if (i > 0)

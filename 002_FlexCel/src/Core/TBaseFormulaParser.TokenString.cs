@@ -2,7 +2,7 @@ namespace FlexCel.Core
 {
     abstract partial class TBaseFormulaParser
     {
-        internal static string PerformCall(TFormulaToken aToken)
+        internal static string TokenString(TFormulaToken aToken)
         {
             return TFormulaMessages.TokenString(aToken);
         }

@@ -65,10 +65,10 @@ namespace FlexCel.Core
         /// </summary>
         protected TBaseFormulaParser(ExcelFile aWorkbook, bool namesAreR1C1, string aFormula, TFmReturnType aMultiFactor, bool aIsArrayFormula, int aMethodReference)
         {
-            // FMaxPosition caps how far the cursor may advance, and UnApply throws when it
+            // FMaxPosition caps how far the cursor may advance, and Advance throws when it
             // reaches the cap.
             FMaxPosition = FlxConsts.Max_FormulaLen;
-            FFormula = IsWrappedBy(aFormula, aIsArrayFormula);
+            FFormula = WithStartToken(aFormula, aIsArrayFormula);
             FFormulaLength = FFormula.Length;
             FPosition = 0;
             Thistype = new NodeSeq();
@@ -89,7 +89,7 @@ namespace FlexCel.Core
         /// For array formulas the text is made to begin with the start token. Text that already has
         /// it is kept as is.
         /// </summary>
-        private static string IsWrappedBy(string aFormula, bool aIsArrayFormula)
+        private static string WithStartToken(string aFormula, bool aIsArrayFormula)
         {
             if (!aIsArrayFormula)
                 return aFormula;
@@ -102,11 +102,11 @@ namespace FlexCel.Core
              return leftSymbol + aFormula;
         }
 
-        internal static char CalcChunkNum(TFormulaToken aToken)
+        internal static char TokenChar(TFormulaToken aToken)
         {
             return TFormulaMessages.TokenChar(aToken);
         }
-        private static bool ReadSByte(char c)
+        private static bool IsDigitChar(char c)
         {
             return Char.IsDigit(c);
         }
@@ -118,13 +118,13 @@ namespace FlexCel.Core
         /// counts exponents, and CompareWith means a sign is allowed next. For example "1.5E-3"
         /// stays numeric, while "1.2.3", "1E2E3" or "1-2" drop out at the offending char.
         /// </summary>
-        private static bool SimpleTest2(char c, ref TypeClass state)
+        private static bool IsNumberChar(char c, ref TypeClass state)
         {
             // Saved before this char updates the state, so the caller learns whether the whole
             // token up to the previous char was numeric.
             state.HasSecurity = state.OverheadValid;
 
-            if (!state.OverheadValid) return ReadSByte(c);
+            if (!state.OverheadValid) return IsDigitChar(c);
 
             // A leading dot counts toward the single dot allowed, so ".5" is accepted but ".5.1"
             // is not.
@@ -136,7 +136,7 @@ namespace FlexCel.Core
                 return true;
             }
 
-            if (ReadSByte(c))
+            if (IsDigitChar(c))
             {
                 state.TextViewList = false;
                 state.SkipCheck = false;
@@ -194,17 +194,17 @@ namespace FlexCel.Core
 
         }
 
-        private static bool UIHasLoaded(char c)
+        private static bool IsNameStartChar(char c)
         {
             return Char.IsLetter(c) || c == '_' || c == '\\';
         }
 
-        private static bool MatchStringXml(char c)
+        private static bool IsNameChar(char c)
         {
             return Char.IsLetter(c) || c == '_' || c == '\\' || c > '\x7f';
         }
 
-        private static bool RemoveInstance(char c)
+        private static bool IsAsciiLetter(char c)
         {
             return c >= 'A' && c <= 'Z' || c >= 'a' && c <= 'z';
         }
@@ -212,7 +212,7 @@ namespace FlexCel.Core
         /// <summary>
         /// A is 1, B is 2, up to Z at 26, in any case.
         /// </summary>
-        private static int FailConversion(char c)
+        private static int LetterValue(char c)
         {
             return checked(Char.ToUpperInvariant(c) - 'A' + 1);
         }
@@ -221,17 +221,17 @@ namespace FlexCel.Core
         /// Advances the cursor. Reaching Max_FormulaLen is an error even inside the text, which
         /// caps every formula at that length.
         /// </summary>
-        protected void UnApply()
+        protected void Advance()
         {
             FPosition = checked(FPosition + 1);
             if (FPosition >= FMaxPosition) FlxMessages.ThrowException(FlxErr.ErrFormulaTooLong, FFormula);
         }
 
         /// <summary>
-        /// Like UnApply, but does nothing at the end of the text. It is used where an optional char
+        /// Like Advance, but does nothing at the end of the text. It is used where an optional char
         /// may already have been consumed.
         /// </summary>
-        protected void InsertBefore()
+        protected void AdvanceInText()
         {
             if (FPosition >= FFormulaLength) return;
             FPosition = checked(FPosition + 1);
@@ -293,19 +293,19 @@ namespace FlexCel.Core
 
             char c = ' ';
             
-            if (!IsOnSurface(ref c) || c != CalcChunkNum(TFormulaToken.fmStr))
+            if (!IsOnSurface(ref c) || c != TokenChar(TFormulaToken.fmStr))
                 FlxMessages.ThrowException(FlxErr.ErrNotAString, FFormula);
 
-            UnApply();
+            Advance();
 
             bool repeat = false;
             do
             {
                 repeat = false;
-                if (IsOnSurface(ref c) && c != CalcChunkNum(TFormulaToken.fmStr))
+                if (IsOnSurface(ref c) && c != TokenChar(TFormulaToken.fmStr))
                 {
                     sb.Append(c); 
-                    UnApply(); 
+                    Advance(); 
                     repeat = true;
                 }
                 else 
@@ -313,11 +313,11 @@ namespace FlexCel.Core
                     char c1 = ' ';
                     char c2 = ' ';
                     // A quote here ends the loop unless the next char is a quote as well.
-                    if (IsOnSurface(ref c1) && c1 == CalcChunkNum(TFormulaToken.fmStr) && GetLocalCount(ref c2) && c2 == CalcChunkNum(TFormulaToken.fmStr))
+                    if (IsOnSurface(ref c1) && c1 == TokenChar(TFormulaToken.fmStr) && GetLocalCount(ref c2) && c2 == TokenChar(TFormulaToken.fmStr))
                     {
-                        sb.Append(CalcChunkNum(TFormulaToken.fmStr));  
-                        UnApply(); 
-                        UnApply(); 
+                        sb.Append(TokenChar(TFormulaToken.fmStr));  
+                        Advance(); 
+                        Advance(); 
                         repeat = true;
                     }
                 }
@@ -329,7 +329,7 @@ namespace FlexCel.Core
             if (!IsOnSurface(ref c))
                 FlxMessages.ThrowException(FlxErr.ErrUnterminatedString, FFormula);
 
-            UnApply();
+            Advance();
             
             AddString(sb.ToString());
         }
@@ -351,7 +351,7 @@ namespace FlexCel.Core
 
             while (IsOnSurface(ref c) && LoadResources(c, qualifiedNamePosition, ref aState))
             {
-                UnApply();
+                Advance();
                 // Records the position just after the first ':', so qualifiedName below drops the
                 // colon and everything after it.
                 if (c == ':') qualifiedNamePosition = FPosition;
@@ -367,12 +367,12 @@ namespace FlexCel.Core
             {
                 // A '(' starts a function call only for a plain name. A qualified name is never a
                 // function.
-                if (qualifiedNamePosition < 0 && c == CalcChunkNum(TFormulaToken.fmOpenParen))
+                if (qualifiedNamePosition < 0 && c == TokenChar(TFormulaToken.fmOpenParen))
                 {
                     FindForwarder(state, origName, tName);
                     return;
                 }
-                else if (c == CalcChunkNum(TFormulaToken.fmExternalRef))
+                else if (c == TokenChar(TFormulaToken.fmExternalRef))
                 {
                     TrySubscribe(tName, state);
                     return;
@@ -383,7 +383,7 @@ namespace FlexCel.Core
             // that fails it restores the position.
             if (UpsertMany(name)) return;
 
-            if (lastCCompleted && c == CalcChunkNum(TFormulaToken.fmWorkbookOpen) && FindBaseEvents(origName))
+            if (lastCCompleted && c == TokenChar(TFormulaToken.fmWorkbookOpen) && FindBaseEvents(origName))
             {
                 TryGetMethod(null, origName, state);
                 return;
@@ -437,7 +437,7 @@ namespace FlexCel.Core
                 TestLength0(null, tName, origName, state);
 
             char c = ' ';
-            while (IsOnSurface(ref c) && c == CalcChunkNum(TFormulaToken.fmOpenParen))
+            while (IsOnSurface(ref c) && c == TokenChar(TFormulaToken.fmOpenParen))
             {
                 int numArgs = 0;
                 ForLoop();
@@ -491,13 +491,13 @@ namespace FlexCel.Core
 
 			char c = ' ';
 
-            if (!IsOnSurface(ref c) || c != CalcChunkNum(TFormulaToken.fmWorkbookOpen))
+            if (!IsOnSurface(ref c) || c != TokenChar(TFormulaToken.fmWorkbookOpen))
 				FlxMessages.ThrowException(FlxErr.ErrUnexpectedChar, c, FPosition, FFormula);
 
             // Counts bracket depth. Starting at 1 accounts for the opening bracket that was
             // already consumed.
             int stBraks = 1;
-            UnApply();
+            Advance();
 
             while (IsOnSurface(ref c) && stBraks > 0)
             {
@@ -506,29 +506,29 @@ namespace FlexCel.Core
                 // chars are kept.
                 if (c == '\'')
                 {
-                    UnApply();
+                    Advance();
                     if (IsOnSurface(ref c))
                         sb.Append(c);
                     else
                         FlxMessages.ThrowException(FlxErr.ErrUnexpectedEof, FFormula);
 
-                    UnApply();
+                    Advance();
                 }
                 else
                 {
-                    if (c == CalcChunkNum(TFormulaToken.fmWorkbookOpen)) 
+                    if (c == TokenChar(TFormulaToken.fmWorkbookOpen)) 
                         stBraks = checked(stBraks + 1);
-                    else if (c == CalcChunkNum(TFormulaToken.fmWorkbookClose))
+                    else if (c == TokenChar(TFormulaToken.fmWorkbookClose))
                         stBraks = checked(stBraks - 1);
 
-                    UnApply();
+                    Advance();
                 }
             }
 
             if (stBraks > 0) FlxMessages.ThrowException(FlxErr.ErrUnexpectedChar, c, FPosition, FFormula);
             // The loop also appended the final closing bracket, so the check confirms it and
             // ToString below drops it.
-            if (sb.Length < 1 || sb[checked(sb.Length - 1)] != CalcChunkNum(TFormulaToken.fmWorkbookClose))
+            if (sb.Length < 1 || sb[checked(sb.Length - 1)] != TokenChar(TFormulaToken.fmWorkbookClose))
                 FlxMessages.ThrowException(FlxErr.ErrUnexpectedChar, c, FPosition, FFormula);
 
             int activeSheet = -1;
@@ -554,10 +554,10 @@ namespace FlexCel.Core
         /// </summary>
         private static bool LoadResources(char code, int qualifiedNamePosition, ref TypeClass state)
         {
-            bool ret = SimpleTest2(code, ref state);
+            bool ret = IsNumberChar(code, ref state);
             if (code > 127) return true;
 
-            if (!ret && !UIHasLoaded(code) && code != '$' && code != '.')
+            if (!ret && !IsNameStartChar(code) && code != '$' && code != '.')
                 if (code != ':' || qualifiedNamePosition >= 0)
                     if (code != '?')
                         if (code != (char)XlfException.Definitions)
@@ -579,13 +579,13 @@ namespace FlexCel.Core
         /// </summary>
         private static string GetViewEngines(string val)
         {
-            for (int i = val.IndexOf(CalcChunkNum(TFormulaToken.fmStr), 0); i >= 0; i = val.IndexOf(CalcChunkNum(TFormulaToken.fmStr), checked(i + 2)))
+            for (int i = val.IndexOf(TokenChar(TFormulaToken.fmStr), 0); i >= 0; i = val.IndexOf(TokenChar(TFormulaToken.fmStr), checked(i + 2)))
             {
-                if (checked(i + 1 >= val.Length || val[i + 1] != CalcChunkNum(TFormulaToken.fmStr))) FlxMessages.ThrowException(FlxErr.ErrUnterminatedString, val);
+                if (checked(i + 1 >= val.Length || val[i + 1] != TokenChar(TFormulaToken.fmStr))) FlxMessages.ThrowException(FlxErr.ErrUnterminatedString, val);
                 if (checked(i + 2 >= val.Length)) break; 
             }
 
-            return val.Replace(PerformCall(TFormulaToken.fmStr) + PerformCall(TFormulaToken.fmStr), PerformCall(TFormulaToken.fmStr));
+            return val.Replace(TokenString(TFormulaToken.fmStr) + TokenString(TFormulaToken.fmStr), TokenString(TFormulaToken.fmStr));
         }
 
         /// <summary>
@@ -598,17 +598,17 @@ namespace FlexCel.Core
             
             if (sVal.Length <= 0) FlxMessages.ThrowException(FlxErr.ErrEmptyArrayMember, formula);
 
-            if (sVal[0] == CalcChunkNum(TFormulaToken.fmStr))
+            if (sVal[0] == TokenChar(TFormulaToken.fmStr))
             {
-                if (sVal.Length <= 1 || sVal[checked (sVal.Length - 1)] != CalcChunkNum(TFormulaToken.fmStr))
+                if (sVal.Length <= 1 || sVal[checked (sVal.Length - 1)] != TokenChar(TFormulaToken.fmStr))
                     FlxMessages.ThrowException(FlxErr.ErrUnterminatedString, sVal);
                 return GetViewEngines(sVal.Substring(1, checked (sVal.Length - 2)));
             }
 
-            if (string.Equals(sVal, PerformCall(TFormulaToken.fmTrue), StringComparison.OrdinalIgnoreCase)) return true;
-            if (string.Equals(sVal, PerformCall(TFormulaToken.fmFalse), StringComparison.OrdinalIgnoreCase)) return false;
+            if (string.Equals(sVal, TokenString(TFormulaToken.fmTrue), StringComparison.OrdinalIgnoreCase)) return true;
+            if (string.Equals(sVal, TokenString(TFormulaToken.fmFalse), StringComparison.OrdinalIgnoreCase)) return false;
             
-            if (sVal[0] == CalcChunkNum(TFormulaToken.fmErrStart)) return (TFlxFormulaErrorValue)TFormulaMessages.LookupPrefix(sVal, true);
+            if (sVal[0] == TokenChar(TFormulaToken.fmErrStart)) return (TFlxFormulaErrorValue)TFormulaMessages.LookupPrefix(sVal, true);
 
             double d;
             if (!BaseType.TryParseNumber(sVal, System.Globalization.CultureInfo.InvariantCulture, out d)) FlxMessages.ThrowException(FlxErr.ErrInvalidArrayMember, val, formula);
@@ -625,7 +625,7 @@ namespace FlexCel.Core
             // Only tokens that start with a digit or '.' are tried. NumberStyles.Any would
             // otherwise also accept signs or currency symbols at the start.
             if (value == null || value.Length < 1 ||
-                !ReadSByte(value[0]) && value[0] != '.') return false;
+                !IsDigitChar(value[0]) && value[0] != '.') return false;
     
             double d = 0;
 
@@ -660,15 +660,15 @@ namespace FlexCel.Core
             int prevCols = 0;
 
             char c = ' ';
-            if (!IsOnSurface(ref c) || c != CalcChunkNum(TFormulaToken.fmOpenArray)) FlxMessages.ThrowException(FlxErr.ErrUnexpectedChar, c, FPosition, FFormula);
+            if (!IsOnSurface(ref c) || c != TokenChar(TFormulaToken.fmOpenArray)) FlxMessages.ThrowException(FlxErr.ErrUnexpectedChar, c, FPosition, FFormula);
             
             StringBuilder sb = new StringBuilder();
-            UnApply(); 
+            Advance(); 
 
-            while (IsOnSurface(ref c) && c != CalcChunkNum(TFormulaToken.fmCloseArray))
+            while (IsOnSurface(ref c) && c != TokenChar(TFormulaToken.fmCloseArray))
             {
-                UnApply();
-                if (c == CalcChunkNum(TFormulaToken.fmArrayRowSep))
+                Advance();
+                if (c == TokenChar(TFormulaToken.fmArrayRowSep))
                 {
                     // The first row separator fixes the column count that every later row must
                     // match.
@@ -680,13 +680,13 @@ namespace FlexCel.Core
                     tempArray.Add(PathFor(sb.ToString(), FFormula));
                     sb.Length = 0;
                 }
-                else if (c == CalcChunkNum(TFormulaToken.fmArrayColSep)) 
+                else if (c == TokenChar(TFormulaToken.fmArrayColSep)) 
                 {
                     cols = checked (cols + 1);
                     tempArray.Add(PathFor(sb.ToString(), FFormula));
                     sb.Length = 0;
                 }
-                else if (c == CalcChunkNum(TFormulaToken.fmStr))
+                else if (c == TokenChar(TFormulaToken.fmStr))
                 {
                     GetFakeUser(sb);
                 }
@@ -703,7 +703,7 @@ namespace FlexCel.Core
             if (tempArray.Count != checked(rows * cols)) FlxMessages.ThrowException(FlxErr.ErrArrayNotSquared, FFormula);
             if (!IsOnSurface(ref c)) FlxMessages.ThrowException(FlxErr.ErrMissingParen, FFormula);
 
-            UnApply();
+            Advance();
 
             var internalArray = new object[rows, cols];
 
@@ -738,18 +738,18 @@ namespace FlexCel.Core
             while (IsOnSurface(ref c))
             {
                 paletteCount.Append(c);
-                UnApply();
+                Advance();
 
                 // A doubled quote is kept whole and reading continues. A single quote followed by
                 // any other char ends the string.
-                if (c == CalcChunkNum(TFormulaToken.fmStr))
+                if (c == TokenChar(TFormulaToken.fmStr))
 				{
 					char c2 = ' ';
 					if (IsOnSurface(ref c2))
-						if (c2 == CalcChunkNum(TFormulaToken.fmStr))
+						if (c2 == TokenChar(TFormulaToken.fmStr))
 						{
 							paletteCount.Append(c2);
-							UnApply();
+							Advance();
 						}
 						else
 							return;
@@ -768,7 +768,7 @@ namespace FlexCel.Core
         /// </summary>
         private void TestPrecision(TBuiltInFunctionDef f, ref int adaptiveStrategyAlert, BindingProxy state)
         {
-            InsertBefore();
+            AdvanceInText();
             char c = ' ';
 
             bool continueLoop = true;
@@ -834,7 +834,7 @@ namespace FlexCel.Core
                     if (FPosition == paramBegin)
                     {
                         ForLoop();
-                        if (adaptiveStrategyAlert > 0 || (IsOnSurface(ref c) && c == CalcChunkNum(TFormulaToken.fmFunctionSep)))
+                        if (adaptiveStrategyAlert > 0 || (IsOnSurface(ref c) && c == TokenChar(TFormulaToken.fmFunctionSep)))
                         {
                             GetParameters();
                             FormatDocument();
@@ -854,12 +854,12 @@ namespace FlexCel.Core
 
                     if (IsOnSurface(ref c))
                     {
-                        if (c == CalcChunkNum(TFormulaToken.fmFunctionSep))
+                        if (c == TokenChar(TFormulaToken.fmFunctionSep))
                         {
-                            UnApply();
+                            Advance();
                             if (!IsOnSurface(ref c)) FlxMessages.ThrowException(FlxErr.ErrUnexpectedEof, FFormula);
                         }
-                        else if (c == CalcChunkNum(TFormulaToken.fmCloseParen))
+                        else if (c == TokenChar(TFormulaToken.fmCloseParen))
                         {
                             continueLoop = false;
                         }
@@ -882,7 +882,7 @@ namespace FlexCel.Core
             }
 
             if (!IsOnSurface(ref c)) FlxMessages.ThrowException(FlxErr.ErrMissingParen, FFormula);
-            UnApply();
+            Advance();
 
             // The argument count must lie within the function's declared minimum and maximum.
             if (f != null && (adaptiveStrategyAlert < f.SiteUrl || adaptiveStrategyAlert > f.NewReference)) 
@@ -904,7 +904,7 @@ namespace FlexCel.Core
             char c = ' ';
             
             while (IsOnSurface(ref c) && Char.IsWhiteSpace(c))
-                UnApply();
+                Advance();
             
             bool optional = false;
             int nameBegin = FPosition;
@@ -914,11 +914,11 @@ namespace FlexCel.Core
             if (!lastParams && IsOnSurface(ref c) && c == '[')
             {
                 optional = true;
-                UnApply(); 
+                Advance(); 
                 nameBegin = checked(nameBegin + 1);
             }
 
-            while (IsOnSurface(ref c) && GetGacPath(c, FPosition == nameBegin)) UnApply();
+            while (IsOnSurface(ref c) && GetGacPath(c, FPosition == nameBegin)) Advance();
             
             string name = FFormula.Substring(nameBegin, checked(FPosition - nameBegin));
             bool valuesFirst = name == "_xlop";
@@ -929,26 +929,26 @@ namespace FlexCel.Core
             // name.
             if (name == "_xlpm" || valuesFirst)
             {
-                UnApply();
+                Advance();
                 nameBegin = FPosition;
-                while (IsOnSurface(ref c) && GetGacPath(c, FPosition == nameBegin)) UnApply();
+                while (IsOnSurface(ref c) && GetGacPath(c, FPosition == nameBegin)) Advance();
                 name = FFormula.Substring(nameBegin, checked(FPosition - nameBegin));
 
             }
             
             if (optional)
             {
-                if (IsOnSurface(ref c) && c == ']') UnApply();
+                if (IsOnSurface(ref c) && c == ']') Advance();
                 else
                 {
                     FPosition = printBegin;
                     return false;
                 }
 
-                while (IsOnSurface(ref c) && Char.IsWhiteSpace(c)) UnApply();
+                while (IsOnSurface(ref c) && Char.IsWhiteSpace(c)) Advance();
             }
 
-            if (!IsOnSurface(ref c) || c != CalcChunkNum(TFormulaToken.fmFunctionSep))
+            if (!IsOnSurface(ref c) || c != TokenChar(TFormulaToken.fmFunctionSep))
             {
                 FPosition = printBegin;
                 return false;
@@ -1072,13 +1072,13 @@ namespace FlexCel.Core
         
         private bool EmitToVariable(string fAlt)
         {
-            if (String.Equals(fAlt, PerformCall(TFormulaToken.fmTrue), StringComparison.OrdinalIgnoreCase)) 
+            if (String.Equals(fAlt, TokenString(TFormulaToken.fmTrue), StringComparison.OrdinalIgnoreCase)) 
             {
                 AddBool(true);
                 return true;
             }
 
-            if (String.Equals(fAlt, PerformCall(TFormulaToken.fmFalse), StringComparison.OrdinalIgnoreCase)) 
+            if (String.Equals(fAlt, TokenString(TFormulaToken.fmFalse), StringComparison.OrdinalIgnoreCase)) 
             {
                 AddBool(false);
                 return true;
@@ -1091,7 +1091,7 @@ namespace FlexCel.Core
         {
             if (OnPaste(name, aName, true))
             {
-                InsertBefore();
+                AdvanceInText();
                 return;
             }
                 
@@ -1155,7 +1155,7 @@ namespace FlexCel.Core
 
             while (IsOnSurface(ref c))
             {
-                UnApply();
+                Advance();
                 name = FFormula.Substring(initial, checked(FPosition - initial)).ToUpperInvariant();
 
                 TFlxFormulaErrorValue value = TFlxFormulaErrorValue.ErrNA;
@@ -1187,7 +1187,7 @@ namespace FlexCel.Core
             // differs.
             for (string st = TFormulaMessages.ErrString(TFlxFormulaErrorValue.ErrRef);IsOnSurface(ref c) && c == st[i]; i = checked(i + 1))
             {
-                UnApply();
+                Advance();
                 if (i >= checked(st.Length - 1)) return true;
             }
             return false;
@@ -1209,7 +1209,7 @@ namespace FlexCel.Core
 			wholeRow = true;
             char c = ' ';
 
-            if (IsOnSurface(ref c) && c == CalcChunkNum(TFormulaToken.fmErrStart))
+            if (IsOnSurface(ref c) && c == TokenChar(TFormulaToken.fmErrStart))
             {
                 onError = HandleChanged();
                 endRow = -1;
@@ -1259,22 +1259,22 @@ namespace FlexCel.Core
 
 			char c = ' ';
 			
-			if (IsOnSurface(ref c) && c == CalcChunkNum(TFormulaToken.fmAbsoluteRef))
+			if (IsOnSurface(ref c) && c == TokenChar(TFormulaToken.fmAbsoluteRef))
 			{
 				toDown = true;
-				UnApply();
+				Advance();
 			}
 
 			startRow = 0;
 			// Letters are read in base 26, so "AB" gives 1*26+2 = 28. The loop stops once the
 			// value passes Max_Columns+1, which keeps the checked arithmetic in range, and callers
 			// then reject the value.
-			while(IsOnSurface(ref c) && RemoveInstance(c)
+			while(IsOnSurface(ref c) && IsAsciiLetter(c)
 				&& startRow <= checked(FlxConsts.Max_Columns + 1))
 			{
 				wholeRow = false;
-				UnApply();
-				startRow = checked(startRow * FailConversion('Z') + FailConversion(c));
+				Advance();
+				startRow = checked(startRow * LetterValue('Z') + LetterValue(c));
 			}
 
 			if (toDown && wholeRow) 
@@ -1282,21 +1282,21 @@ namespace FlexCel.Core
 				toDown = false;
 				toLeft = true;
 			}
-			else if (IsOnSurface(ref c) && c == CalcChunkNum(TFormulaToken.fmAbsoluteRef)) 
+			else if (IsOnSurface(ref c) && c == TokenChar(TFormulaToken.fmAbsoluteRef)) 
 			{
 				toLeft = true;
-				UnApply();
+				Advance();
 			}
 			
 			startCol = 0;
 			// Digits are decimal, with a similar bound so an overly long row number is rejected
 			// instead of overflowing.
-			while(IsOnSurface(ref c) && ReadSByte(c) 
+			while(IsOnSurface(ref c) && IsDigitChar(c) 
 				&& startCol <= checked(FlxConsts.Max_Rows + 1))
 			{
 				// Any digit means a row was given, so this is not a whole column.
 				wholeCol = false;
-				UnApply();
+				Advance();
 				startCol = checked(startCol * 10 + (c - '0'));
 			}
             
@@ -1316,7 +1316,7 @@ namespace FlexCel.Core
 
             TypeClass state = TypeClass.IsHexDigit();
 
-            while (IsOnSurface(ref c) && LoadResources(c, 0, ref state)) UnApply();
+            while (IsOnSurface(ref c) && LoadResources(c, 0, ref state)) Advance();
             return FFormula.Substring(nameBegin, checked(FPosition - nameBegin));
         }
 
@@ -1325,7 +1325,7 @@ namespace FlexCel.Core
             char c = ' ';
 
             if (!IsOnSurface(ref c)) return "";
-            if (c != CalcChunkNum(TFormulaToken.fmSingleQuote)) return "";
+            if (c != TokenChar(TFormulaToken.fmSingleQuote)) return "";
 
             return EndOfLine4();
         }
@@ -1356,7 +1356,7 @@ namespace FlexCel.Core
 
             int pullRef = FPosition;
             char c = ' ';
-            if (IsOnSurface(ref c) && c == CalcChunkNum(TFormulaToken.fmOpenParen))
+            if (IsOnSurface(ref c) && c == TokenChar(TFormulaToken.fmOpenParen))
             {
                 TestLength0(name, upper, initial, state);
                 return;
@@ -1374,7 +1374,7 @@ namespace FlexCel.Core
                 return;
             }
 
-            if (IsOnSurface(ref c) && c == CalcChunkNum(TFormulaToken.fmRangeSep) && IsFlagsEnum(name, endRow, endCol, anchorCol, anchorRow, wholeCol, wholeRow, -1))
+            if (IsOnSurface(ref c) && c == TokenChar(TFormulaToken.fmRangeSep) && IsFlagsEnum(name, endRow, endCol, anchorCol, anchorRow, wholeCol, wholeRow, -1))
                 return;
 
             // In R1C1 style, a lone row (R5) or a lone column (C3) is a full line and becomes a
@@ -1393,11 +1393,11 @@ namespace FlexCel.Core
             // A value out of range, or an address followed by more name chars (as in "A1B"), means
             // this is not a reference. The cursor goes back and the token is tried as a table or a
             // name.
-            if (endRow > FlxConsts.Max_Rows + 1 || endRow <= 0 || endCol <= 0 ||  endCol > FlxConsts.Max_Columns + 1 || (IsOnSurface(ref c) && (UIHasLoaded(c) || ReadSByte(c) || c == '.')))
+            if (endRow > FlxConsts.Max_Rows + 1 || endRow <= 0 || endCol <= 0 ||  endCol > FlxConsts.Max_Columns + 1 || (IsOnSurface(ref c) && (IsNameStartChar(c) || IsDigitChar(c) || c == '.')))
             {
                 FPosition = pullRef;
 
-				if (IsOnSurface(ref c) && c == CalcChunkNum(TFormulaToken.fmWorkbookOpen) && FindBaseEvents(upper))
+				if (IsOnSurface(ref c) && c == TokenChar(TFormulaToken.fmWorkbookOpen) && FindBaseEvents(upper))
 				{
 					TryGetMethod(name, initial, state);
 					return;
@@ -1429,7 +1429,7 @@ namespace FlexCel.Core
             int endCol = 0;
             int currMessageId = FPosition;
 
-            InsertBefore();
+            AdvanceInText();
 
             bool wholeCol, wholeRow, onError;
             ThreadNameTest(ref anchorCol, ref anchorRow, ref endRow, ref endCol, out wholeCol, out wholeRow, out onError);
@@ -1503,15 +1503,15 @@ namespace FlexCel.Core
         {
             if (nOf >= 0 && FPosition < nOf)
             {
-                if (FFormula[FPosition] == CalcChunkNum(TFormulaToken.fmRangeSep)) return true;
+                if (FFormula[FPosition] == TokenChar(TFormulaToken.fmRangeSep)) return true;
                 return false;
             }
 
             if (FPosition >= FFormulaLength)
                 return true;
 
-            if (UIHasLoaded(FFormula[FPosition])) return false;
-            if (ReadSByte(FFormula[FPosition])) return false;
+            if (IsNameStartChar(FFormula[FPosition])) return false;
+            if (IsDigitChar(FFormula[FPosition])) return false;
             return true;
         }
 
@@ -1564,7 +1564,7 @@ namespace FlexCel.Core
             else
             {
                 bool flag = false;
-                if (IsOnSurface(ref c) && c == CalcChunkNum(TFormulaToken.fmRangeSep))
+                if (IsOnSurface(ref c) && c == TokenChar(TFormulaToken.fmRangeSep))
                     flag = IsFlagsEnum(null, endRow, endCol, anchorCol, anchorRow, wholeCol, wholeRow, addrOwnerB);
 
                 if (!flag)
@@ -1586,10 +1586,10 @@ namespace FlexCel.Core
         private void TrySubscribe(string bookName, BindingProxy state)
         {
             char c = ' ';
-            if (!IsOnSurface(ref c) || c != CalcChunkNum(TFormulaToken.fmExternalRef)) 
+            if (!IsOnSurface(ref c) || c != TokenChar(TFormulaToken.fmExternalRef)) 
                 FlxMessages.ThrowException(FlxErr.ErrUnexpectedChar, c, FPosition, FFormula);
 
-            UnApply();
+            Advance();
 
             ForMessage(bookName, state);
         }
@@ -1603,7 +1603,7 @@ namespace FlexCel.Core
 
             char c = ' ';
             
-            if (!IsOnSurface(ref c) || c != CalcChunkNum(TFormulaToken.fmExternalRef))
+            if (!IsOnSurface(ref c) || c != TokenChar(TFormulaToken.fmExternalRef))
             {
                 BindToType("", name);
                 return;
@@ -1618,12 +1618,12 @@ namespace FlexCel.Core
             StringBuilder sb = new StringBuilder();
 
             char c = ' ';
-            char ch = CalcChunkNum(TFormulaToken.fmSingleQuote);
+            char ch = TokenChar(TFormulaToken.fmSingleQuote);
 
             if (!IsOnSurface(ref c) || c != ch)
                 FlxMessages.ThrowException(FlxErr.ErrUnexpectedChar, c, FPosition, FFormula);
 
-            UnApply();
+            Advance();
 
             bool repeat = false;
             do
@@ -1632,7 +1632,7 @@ namespace FlexCel.Core
                 if (IsOnSurface(ref c) && c != ch)
                 {
                     sb.Append(c);
-                    UnApply();
+                    Advance();
                     repeat = true;
                 }
                 else
@@ -1642,8 +1642,8 @@ namespace FlexCel.Core
                     if (IsOnSurface(ref c1) && c1 == ch && GetLocalCount(ref c2) && c2 == ch)
                     {
                         sb.Append(ch);
-                        UnApply();
-                        UnApply();
+                        Advance();
+                        Advance();
                         repeat = true;
                     }
                 }
@@ -1653,7 +1653,7 @@ namespace FlexCel.Core
 
             if (!IsOnSurface(ref c) || c != ch) FlxMessages.ThrowException(FlxErr.ErrUnterminatedString, FFormula);
 
-            UnApply();
+            Advance();
             return sb.ToString();
         }
         
@@ -1667,14 +1667,14 @@ namespace FlexCel.Core
 
             char c = ' ';
 			int initialPos = FPosition;
-			char ch = CalcChunkNum(TFormulaToken.fmWorkbookOpen);
+			char ch = TokenChar(TFormulaToken.fmWorkbookOpen);
 
             if (!IsOnSurface(ref c) || c != ch)
                 FlxMessages.ThrowException(FlxErr.ErrUnexpectedChar, c, FPosition, FFormula);
 
-            UnApply();
+            Advance();
             name.Append(ch);
-            char ch2 = CalcChunkNum(TFormulaToken.fmWorkbookClose);
+            char ch2 = TokenChar(TFormulaToken.fmWorkbookClose);
             int stBraks = 0;
             
             while (IsOnSurface(ref c))
@@ -1687,23 +1687,23 @@ namespace FlexCel.Core
                 if (c == ch) stBraks = checked(stBraks + 1);
                 
                 name.Append(c);
-                UnApply();
+                Advance();
             }
 
             if (!IsOnSurface(ref c) || c != ch2) FlxMessages.ThrowException(FlxErr.ErrMissingSquareBracket, FFormula, initialPos);
-            UnApply();
+            Advance();
             name.Append(ch2);
 
-            ch = CalcChunkNum(TFormulaToken.fmExternalRef);
+            ch = TokenChar(TFormulaToken.fmExternalRef);
             // A bracket group not followed by a name or '!' is tried as a table specifier on the
             // current cell's table. The table is found from the 0-based cell position, shifted to
             // 1-based.
-            if (!(IsOnSurface(ref c) && (UIHasLoaded(c) || c == ch)) && UndoLast(name)) return;
+            if (!(IsOnSurface(ref c) && (IsNameStartChar(c) || c == ch)) && UndoLast(name)) return;
 
             while (IsOnSurface(ref c) && c != ch)
             {
                 name.Append(c);
-                UnApply();
+                Advance();
             }
 
             if (!IsOnSurface(ref c) || c != ch)
@@ -1736,16 +1736,16 @@ namespace FlexCel.Core
 				int currInstr = FPosition;
                 ForLoop();
 
-                if (c == CalcChunkNum(TFormulaToken.fmOpenParen))
+                if (c == TokenChar(TFormulaToken.fmOpenParen))
                 {
-                    UnApply();
+                    Advance();
                     StateFormatter(state.RotateImage(false));
 
-                    if (!CountOfOneItem(ref c) || c != CalcChunkNum(TFormulaToken.fmCloseParen))
+                    if (!CountOfOneItem(ref c) || c != TokenChar(TFormulaToken.fmCloseParen))
                         FlxMessages.ThrowException(FlxErr.ErrMissingParen, FFormula);
 
                     ForLoop();
-                    InsertBefore();
+                    AdvanceInText();
                     AcceptTypedRef();
                     LoadBitmap();
 
@@ -1760,39 +1760,39 @@ namespace FlexCel.Core
                         return;
                     }
                 }
-                else if (c == CalcChunkNum(TFormulaToken.fmStr))
+                else if (c == TokenChar(TFormulaToken.fmStr))
                 {
                     GetExtent1();
                     return;
                 }
-                else if (c == CalcChunkNum (TFormulaToken.fmOpenArray))
+                else if (c == TokenChar (TFormulaToken.fmOpenArray))
                 {
                     HasAlias();
                     return;
                 }
 
                 //Error values.
-                else if (c == CalcChunkNum (TFormulaToken.fmErrStart))
+                else if (c == TokenChar (TFormulaToken.fmErrStart))
                 {
                     GetInsideThing();
                     return;
                 }
-                else if (MatchStringXml(c) || ReadSByte(c) || c == '.' || GetCachedValue(c))
+                else if (IsNameChar(c) || IsDigitChar(c) || c == '.' || GetCachedValue(c))
                 {
                     Test2x3(state);
                     return;
                 }
-                else if (c == CalcChunkNum(TFormulaToken.fmAbsoluteRef))
+                else if (c == TokenChar(TFormulaToken.fmAbsoluteRef))
                 {
                     BuildRegEx();
                     return;
                 }
-                else if (c == CalcChunkNum(TFormulaToken.fmSingleQuote))
+                else if (c == TokenChar(TFormulaToken.fmSingleQuote))
                 {
                     UrlEncode(state);
                     return;
                 }
-                else if (c == CalcChunkNum(TFormulaToken.fmWorkbookOpen))
+                else if (c == TokenChar(TFormulaToken.fmWorkbookOpen))
                 {
                     SetMin(state);
                     return;
@@ -1802,7 +1802,7 @@ namespace FlexCel.Core
                     Sibling(Convert.ToString(c, System.Globalization.CultureInfo.InvariantCulture), Regex);
                     return;
                 }
-                else if (state.Ampersand && (c == CalcChunkNum(TFormulaToken.fmCloseParen) || c == CalcChunkNum(TFormulaToken.fmFunctionSep)) && MapToBsonValue(currInstr))
+                else if (state.Ampersand && (c == TokenChar(TFormulaToken.fmCloseParen) || c == TokenChar(TFormulaToken.fmFunctionSep)) && MapToBsonValue(currInstr))
                 {
 					CreateFunction(currInstr);
 					return;
@@ -1822,8 +1822,8 @@ namespace FlexCel.Core
             if (currentVttNumber <= 1)
                 return false;
 
-            return FFormula[checked(currentVttNumber - 1)] == CalcChunkNum(TFormulaToken.fmOpenParen) ||
-                FFormula[checked(currentVttNumber - 1)] == CalcChunkNum(TFormulaToken.fmFunctionSep);
+            return FFormula[checked(currentVttNumber - 1)] == TokenChar(TFormulaToken.fmOpenParen) ||
+                FFormula[checked(currentVttNumber - 1)] == TokenChar(TFormulaToken.fmFunctionSep);
         }
 
         /// <summary>
@@ -1847,7 +1847,7 @@ namespace FlexCel.Core
         {
             char c = ' ';
             if (!CountOfOneItem(ref c)) return false;
-            return (MatchStringXml(c) || ReadSByte(c) || c == CalcChunkNum(TFormulaToken.fmErrStart) || c == CalcChunkNum(TFormulaToken.fmSingleQuote) || c == CalcChunkNum(TFormulaToken.fmOpenParen) || c == CalcChunkNum(TFormulaToken.fmWorkbookOpen) || c == CalcChunkNum(TFormulaToken.fmAbsoluteRef));
+            return (IsNameChar(c) || IsDigitChar(c) || c == TokenChar(TFormulaToken.fmErrStart) || c == TokenChar(TFormulaToken.fmSingleQuote) || c == TokenChar(TFormulaToken.fmOpenParen) || c == TokenChar(TFormulaToken.fmWorkbookOpen) || c == TokenChar(TFormulaToken.fmAbsoluteRef));
         }
 
         /// <summary>
@@ -1858,7 +1858,7 @@ namespace FlexCel.Core
         {
             char c = 'x';
             if (!IsOnSurface(ref c)) return false;
-            if (c != CalcChunkNum(TFormulaToken.fmIntersect) && c != '\n') return false;
+            if (c != TokenChar(TFormulaToken.fmIntersect) && c != '\n') return false;
 
             if (!PointIsVertex()) return false;
             if (!CreateGlobal()) return false;
@@ -1881,7 +1881,7 @@ namespace FlexCel.Core
             while (CountOfOneItem(ref c) && GetPosition())
             {
                 CanAccessHud(TFmReturnType.Ref, state, ref dependenciesRequired);
-                UnApply();
+                Advance();
                 ForLoop();
                 NameEquals(state);
                 VerifyAccess(TFmReturnType.Ref, state);
@@ -1901,11 +1901,11 @@ namespace FlexCel.Core
             bool dependenciesRequired = true;
             // Both sides must be references, so PointIsVertex is checked before and after the
             // right operand.
-            while (CountOfOneItem(ref c) && ((c == CalcChunkNum(TFormulaToken.fmUnion) && !state.Ampersand) || c == CalcChunkNum(TFormulaToken.fmRangeSep)))
+            while (CountOfOneItem(ref c) && ((c == TokenChar(TFormulaToken.fmUnion) && !state.Ampersand) || c == TokenChar(TFormulaToken.fmRangeSep)))
             {
                 CanAccessHud(TFmReturnType.Ref, state, ref dependenciesRequired);
                 ForLoop();
-                InsertBefore();
+                AdvanceInText();
                 if (!PointIsVertex()) FlxMessages.ThrowException(FlxErr.ErrUnexpectedChar, c, FPosition, FFormula);
                 IsStale();
                 ReadSymbolFile(state);
@@ -1914,7 +1914,7 @@ namespace FlexCel.Core
                 IsStale();
 
                 byte feature = 0;
-                if (c == CalcChunkNum(TFormulaToken.fmUnion)) feature = 16;
+                if (c == TokenChar(TFormulaToken.fmUnion)) feature = 16;
                 else feature = 17;
 
                 AddReferenceOperator(feature);
@@ -1930,10 +1930,10 @@ namespace FlexCel.Core
             StringBuilder markersCount = null;
 
             char c = ' ';
-            while (CountOfOneItem(ref c) && (c == CalcChunkNum(TFormulaToken.fmMinus) || c == CalcChunkNum(TFormulaToken.fmPlus)))
+            while (CountOfOneItem(ref c) && (c == TokenChar(TFormulaToken.fmMinus) || c == TokenChar(TFormulaToken.fmPlus)))
             {
                 ForLoop();
-                UnApply();
+                Advance();
                 if (markersCount == null) markersCount = new StringBuilder();
                 markersCount.Append(c);
             }
@@ -1946,7 +1946,7 @@ namespace FlexCel.Core
 
                 for (int i = checked(markersCount.Length - 1); i >= 0; i = checked(i - 1))
                 {
-                    if (markersCount[i] == CalcChunkNum(TFormulaToken.fmMinus))
+                    if (markersCount[i] == TokenChar(TFormulaToken.fmMinus))
                     {
                         AddOperator(TOperator.Neg);
                     } else
@@ -1964,11 +1964,11 @@ namespace FlexCel.Core
             AbstractMethod(state);
             char c = ' ';
             bool dependenciesRequired = true;
-            while (CountOfOneItem(ref c) && c == CalcChunkNum(TFormulaToken.fmPercent))
+            while (CountOfOneItem(ref c) && c == TokenChar(TFormulaToken.fmPercent))
             {
                 CanAccessHud(TFmReturnType.Value, state, ref dependenciesRequired);
                 ForLoop();
-                UnApply();
+                Advance();
                 AddOperator(TOperator.Percent);
             }
         }
@@ -1981,12 +1981,12 @@ namespace FlexCel.Core
 
             char c = ' ';
             bool dependenciesRequired = true;
-            while (CountOfOneItem(ref c) && c == CalcChunkNum(TFormulaToken.fmPower))
+            while (CountOfOneItem(ref c) && c == TokenChar(TFormulaToken.fmPower))
             {
                 CanAccessHud(TFmReturnType.Value, state, ref dependenciesRequired);
                 ForLoop();
 
-                UnApply();
+                Advance();
                 StartComment(state);
                 VerifyAccess(TFmReturnType.Value, state);
                 AddOperator(TOperator.Power);
@@ -2000,15 +2000,15 @@ namespace FlexCel.Core
             Unnamed(state);
 
             bool dependenciesRequired = true;
-            while (CountOfOneItem(ref c) && (c == CalcChunkNum(TFormulaToken.fmMul) || c == CalcChunkNum(TFormulaToken.fmDiv)))
+            while (CountOfOneItem(ref c) && (c == TokenChar(TFormulaToken.fmMul) || c == TokenChar(TFormulaToken.fmDiv)))
             {
                 CanAccessHud(TFmReturnType.Value, state, ref dependenciesRequired);
                 ForLoop();
-                UnApply();
+                Advance();
                 Unnamed(state);
                 VerifyAccess(TFmReturnType.Value, state);
 
-                if (c == CalcChunkNum(TFormulaToken.fmMul))
+                if (c == TokenChar(TFormulaToken.fmMul))
                 {
                     AddOperator(TOperator.Mul);
                 }
@@ -2026,16 +2026,16 @@ namespace FlexCel.Core
             MediaFeature(state);
 
             bool dependenciesRequired = true;
-            while (CountOfOneItem(ref c) && (c == CalcChunkNum(TFormulaToken.fmPlus) || c == CalcChunkNum(TFormulaToken.fmMinus)))
+            while (CountOfOneItem(ref c) && (c == TokenChar(TFormulaToken.fmPlus) || c == TokenChar(TFormulaToken.fmMinus)))
             {
                 CanAccessHud(TFmReturnType.Value, state, ref dependenciesRequired);
                 ForLoop();
 
-                UnApply();
+                Advance();
                 MediaFeature(state);
                 VerifyAccess(TFmReturnType.Value, state);
 
-                if (c == CalcChunkNum(TFormulaToken.fmPlus))
+                if (c == TokenChar(TFormulaToken.fmPlus))
                 {
                     AddOperator(TOperator.Add);
                 }
@@ -2053,11 +2053,11 @@ namespace FlexCel.Core
             ForMode(state);
 
             bool dependenciesRequired = true;
-            while (CountOfOneItem(ref c) && c == CalcChunkNum(TFormulaToken.fmAnd))
+            while (CountOfOneItem(ref c) && c == TokenChar(TFormulaToken.fmAnd))
             {
                 CanAccessHud(TFmReturnType.Value, state, ref dependenciesRequired);
                 ForLoop();
-                UnApply();
+                Advance();
                 ForMode(state);
                 VerifyAccess(TFmReturnType.Value, state);
                 AddOperator(TOperator.Concat);
@@ -2072,34 +2072,34 @@ namespace FlexCel.Core
         {
             char c = ' ';
 
-            bool ret = (CountOfOneItem(ref c) && (c == CalcChunkNum(TFormulaToken.fmEQ) || c == CalcChunkNum(TFormulaToken.fmLT) || c == CalcChunkNum(TFormulaToken.fmGT)));
+            bool ret = (CountOfOneItem(ref c) && (c == TokenChar(TFormulaToken.fmEQ) || c == TokenChar(TFormulaToken.fmLT) || c == TokenChar(TFormulaToken.fmGT)));
             if (!ret) return ret;
             bool singleOp = true;
             ForLoop();
-            UnApply();
+            Advance();
 
 
             char c2 = ' ';
 
             if (IsOnSurface(ref c2))
             {
-                if (c2 == CalcChunkNum(TFormulaToken.fmEQ) || c2 == CalcChunkNum(TFormulaToken.fmGT))
+                if (c2 == TokenChar(TFormulaToken.fmEQ) || c2 == TokenChar(TFormulaToken.fmGT))
                 {
                     string op2 = "" + c + c2;
                     singleOp = false;
-                    if (string.Equals(op2, PerformCall(TFormulaToken.fmGE), StringComparison.Ordinal))
+                    if (string.Equals(op2, TokenString(TFormulaToken.fmGE), StringComparison.Ordinal))
                     {
-                        UnApply();
+                        Advance();
                         op = TOperator.GE;
                     }
-                    else if (string.Equals(op2, PerformCall(TFormulaToken.fmLE), StringComparison.Ordinal))
+                    else if (string.Equals(op2, TokenString(TFormulaToken.fmLE), StringComparison.Ordinal))
                     {
-                        UnApply();
+                        Advance();
                         op = TOperator.LE;
                     }
-                    else if (string.Equals(op2, PerformCall(TFormulaToken.fmNE), StringComparison.Ordinal))
+                    else if (string.Equals(op2, TokenString(TFormulaToken.fmNE), StringComparison.Ordinal))
                     {
-                        UnApply();
+                        Advance();
                         op = TOperator.NE;
                     }
                     else singleOp = true;
@@ -2108,17 +2108,17 @@ namespace FlexCel.Core
 
             if (singleOp)
             {
-                if (c == CalcChunkNum(TFormulaToken.fmEQ))
+                if (c == TokenChar(TFormulaToken.fmEQ))
                 {
                     op = TOperator.EQ;
                     return ret;
                 }
-                else if (c == CalcChunkNum(TFormulaToken.fmLT))
+                else if (c == TokenChar(TFormulaToken.fmLT))
                 {
                     op = TOperator.LT;
                     return ret;
                 }
-                else if (c == CalcChunkNum(TFormulaToken.fmGT))
+                else if (c == TokenChar(TFormulaToken.fmGT))
                 {
                     op = TOperator.GT;
                     return ret;
@@ -2161,7 +2161,7 @@ namespace FlexCel.Core
             c = 'x';
             while (IsOnSurface(ref c) && c == ' ')
             {
-                UnApply();
+                Advance();
                 if (lengthCurrent2 < 255) lengthCurrent2 = checked((byte)(lengthCurrent2 + 1));
             }
         }
@@ -2178,7 +2178,7 @@ namespace FlexCel.Core
 
             while (IsOnSurface(ref c) && (c == '\n' || c == '\r'))
             {
-                UnApply();
+                Advance();
                 if (sequence2 < 255 && (c == '\r' || last != '\r')) sequence2 = checked((byte)(sequence2 + 1));
                 last = c;
             }
@@ -2215,12 +2215,12 @@ namespace FlexCel.Core
 
                 ConferenceDao incomingQueue;
                 ConferenceDao incomingHeader;
-                if (c == CalcChunkNum(TFormulaToken.fmOpenParen))
+                if (c == TokenChar(TFormulaToken.fmOpenParen))
                 {
                     incomingQueue = ConferenceDao.BitNot;
                     incomingHeader = ConferenceDao.BitwiseMask;
                 }
-                else if (c == CalcChunkNum(TFormulaToken.fmCloseParen))
+                else if (c == TokenChar(TFormulaToken.fmCloseParen))
                 {
                     incomingQueue = ConferenceDao.DarkRed;
                     incomingHeader = ConferenceDao.HeaderName;
@@ -2306,15 +2306,15 @@ namespace FlexCel.Core
 		{
 			HeaderProperty = false;
 			char c = ' ';
-			if (IsOnSurface(ref c) && c == CalcChunkNum(TFormulaToken.fmOpenArray))
+			if (IsOnSurface(ref c) && c == TokenChar(TFormulaToken.fmOpenArray))
 			{
 				HeaderProperty = true;
-				UnApply();
+				Advance();
 			}
-			if (!IsOnSurface(ref c) || c != CalcChunkNum(TFormulaToken.fmStartFormula))
+			if (!IsOnSurface(ref c) || c != TokenChar(TFormulaToken.fmStartFormula))
 				FlxMessages.ThrowException(FlxErr.ErrFormulaStart, FFormula);
 
-			UnApply();
+			Advance();
 
 			StateFormatter(new BindingProxy(HeaderProperty, 0, false));
 			VerifyAccess(MultiFactor, new BindingProxy(false, 0, false));
@@ -2322,8 +2322,8 @@ namespace FlexCel.Core
 			if (HeaderProperty)
 			{
 				if (!IsOnSurface(ref c)) FlxMessages.ThrowException(FlxErr.ErrUnexpectedEof, FFormula);
-				if (c != CalcChunkNum(TFormulaToken.fmCloseArray)) FlxMessages.ThrowException(FlxErr.ErrUnexpectedEof, FFormula);
-				UnApply();
+				if (c != TokenChar(TFormulaToken.fmCloseArray)) FlxMessages.ThrowException(FlxErr.ErrUnexpectedEof, FFormula);
+				Advance();
 			}
 			if (IsOnSurface(ref c)) FlxMessages.ThrowException(FlxErr.ErrUnexpectedChar, c, FPosition, FFormula);
 

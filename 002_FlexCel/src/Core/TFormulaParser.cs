@@ -301,7 +301,7 @@ namespace FlexCel.Core
             int pe = Effect.FiltersTest(Tracks, false, AssertVar, AsyncAwait, SecParent, true, out bool pj, out int localIndex);
             if (pe < 0)
             {
-                FlxMessages.ThrowException(FlxErr.ErrInvalidRef2, Tracks + PerformCall(TFormulaToken.fmExternalRef) + Wanted);
+                FlxMessages.ThrowException(FlxErr.ErrInvalidRef2, Tracks + TokenString(TFormulaToken.fmExternalRef) + Wanted);
                 return;
             }
 
@@ -314,7 +314,7 @@ namespace FlexCel.Core
             else
                 ce = Effect.OpenMaster(pe, Wanted);
                         
-            if (ce < 0) FlxMessages.ThrowException(FlxErr.ErrInvalidRef2, Tracks + PerformCall(TFormulaToken.fmExternalRef) + Wanted);
+            if (ce < 0) FlxMessages.ThrowException(FlxErr.ErrInvalidRef2, Tracks + TokenString(TFormulaToken.fmExternalRef) + Wanted);
             AddExternalName(pe, ce);
         }
 

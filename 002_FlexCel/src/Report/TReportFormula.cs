@@ -186,7 +186,7 @@ namespace FlexCel.Report
                 TOneCellValue fun = TTagParser.SetFieldValue(finalFormula.Substring(0, numPars + 1), Effect, commonData, -1, parser, report);
 
                 //consume all pars
-                for (int i = 0; i < numPars + 1; i++) this.InsertBefore();
+                for (int i = 0; i < numPars + 1; i++) this.AdvanceInText();
                 this.AddToken(new TReportExpressionToken(fun));
                 return true;
 

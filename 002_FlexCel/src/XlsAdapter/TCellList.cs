@@ -712,10 +712,10 @@ namespace FlexCel.XlsAdapter
 			if (s == null) return false;
 
 			string prefix =
-				FlexCel.Core.TBaseFormulaParser.PerformCall(TFormulaToken.fmOpenArray) +
-				FlexCel.Core.TBaseFormulaParser.PerformCall(TFormulaToken.fmStartFormula) +
-				FlexCel.Core.TBaseFormulaParser.PerformCall(TFormulaToken.fmTableText) +
-				FlexCel.Core.TBaseFormulaParser.PerformCall(TFormulaToken.fmOpenParen);
+				FlexCel.Core.TBaseFormulaParser.TokenString(TFormulaToken.fmOpenArray) +
+				FlexCel.Core.TBaseFormulaParser.TokenString(TFormulaToken.fmStartFormula) +
+				FlexCel.Core.TBaseFormulaParser.TokenString(TFormulaToken.fmTableText) +
+				FlexCel.Core.TBaseFormulaParser.TokenString(TFormulaToken.fmOpenParen);
 
 			// The formula prefix is compared ignoring case, and the suffix is compared ordinally.
 			// Only text with exactly two arguments between them is accepted as a table formula.
@@ -723,8 +723,8 @@ namespace FlexCel.XlsAdapter
 				return false;
 
 			string suffix =
-				FlexCel.Core.TBaseFormulaParser.PerformCall(TFormulaToken.fmCloseParen) +
-				FlexCel.Core.TBaseFormulaParser.PerformCall(TFormulaToken.fmCloseArray);
+				FlexCel.Core.TBaseFormulaParser.TokenString(TFormulaToken.fmCloseParen) +
+				FlexCel.Core.TBaseFormulaParser.TokenString(TFormulaToken.fmCloseArray);
 
 			if (!s.EndsWith(suffix, StringComparison.Ordinal))
 				return false;
@@ -759,7 +759,7 @@ namespace FlexCel.XlsAdapter
 			// A formula is treated as an array formula when its text starts with the array-open
 			// character and has at least one more character.
 			return fmla != null && fmla.Length > 1 &&
-				fmla[0] == FlexCel.Core.TBaseFormulaParser.CalcChunkNum(TFormulaToken.fmOpenArray);
+				fmla[0] == FlexCel.Core.TBaseFormulaParser.TokenChar(TFormulaToken.fmOpenArray);
 		}
 
 		internal void IntBasic(int row, int col, object value, int xf, TParsedTokenList sharedFormula)

@@ -72,7 +72,7 @@ namespace FlexCel.XlsAdapter
 			{
 				KeyboardMap = 0;
 			}
-			else if (text.StartsWith(FlexCel.Core.TBaseFormulaParser.PerformCall(FlexCel.Core.TFormulaToken.fmEQ), StringComparison.Ordinal))
+			else if (text.StartsWith(FlexCel.Core.TBaseFormulaParser.TokenString(FlexCel.Core.TFormulaToken.fmEQ), StringComparison.Ordinal))
 			{
 				KeyboardMap = 2;
 				GetLanguage(xls, text);

@@ -12,11 +12,11 @@ namespace FlexCel.Core
         protected readonly string FFormula;
         private readonly int FFormulaLength;
         private readonly NodeSeq Thistype;
-        protected TFmReturnType MultiFactor;
+        protected TFmReturnType FReturnType;
         protected NancyFxSection FooWaiter;
         internal bool HeaderProperty;
         [Borrower]
-        protected ExcelFile Effect;
+        protected ExcelFile FWorkbook;
         protected bool GeneralUpper;
         protected bool FieldLayout;
         protected bool AssertVar;
@@ -25,8 +25,8 @@ namespace FlexCel.Core
         protected bool SecParent;
         protected int Regex;
         protected bool CountdownEvent;
-        protected int ServiceUri;
-        protected int ToDate;
+        protected int FBaseRow;
+        protected int FBaseCol;
 
         protected abstract void AddInt(int value);
         protected abstract void AddNumber(double value);
@@ -72,9 +72,9 @@ namespace FlexCel.Core
             FFormulaLength = FFormula.Length;
             FPosition = 0;
             Thistype = new NodeSeq();
-            MultiFactor = aMultiFactor;
+            FReturnType = aMultiFactor;
 
-            Effect = aWorkbook;
+            FWorkbook = aWorkbook;
             GeneralUpper = true;
             AssertVar = aIsArrayFormula;
 
@@ -419,7 +419,7 @@ namespace FlexCel.Core
             // An unknown name is accepted only in array formulas, when the workbook allows unknown
             // names, or when CorILFrame is set. Even then it must be a valid range name and not a
             // built-in one.
-            if (!(AssertVar || (Effect != null && Effect.AllowEnteringUnknownFunctionsAndNames) || CorILFrame) || !isValidXlsName || isBuiltIn)
+            if (!(AssertVar || (FWorkbook != null && FWorkbook.AllowEnteringUnknownFunctionsAndNames) || CorILFrame) || !isValidXlsName || isBuiltIn)
                 FlxMessages.ThrowException(FlxErr.ErrUnexpectedId, tName, FFormula);
             ExactInference(TXlsNamedRange.GetReplies(qualifiedName, out isBuiltIn));
         }
@@ -482,7 +482,7 @@ namespace FlexCel.Core
         /// </summary>
         private void TryGetMethod(string wb, string sheet, BindingProxy state)
         {
-            if (!AssertVar && String.IsNullOrEmpty(wb) && !Effect.HasTable(sheet))
+            if (!AssertVar && String.IsNullOrEmpty(wb) && !FWorkbook.HasTable(sheet))
             {
                 FlxMessages.ThrowException(FlxErr.ErrInvalidTable, sheet, FPosition, FFormula);
             }
@@ -536,14 +536,14 @@ namespace FlexCel.Core
             {
                 bool builtIn;
                 int counter;
-                activeSheet = Effect.FiltersTest(wb, false, AssertVar, AsyncAwait, SecParent, false, out builtIn, out counter);
+                activeSheet = FWorkbook.FiltersTest(wb, false, AssertVar, AsyncAwait, SecParent, false, out builtIn, out counter);
             }
             AddTableReference(activeSheet, sheet, sb.ToString(0, checked(sb.Length - 1)));
         }
 
         private void ExactInference(string aName)
         {
-            int nameIndex = Effect.CreateSalt(aName, 0, 0);
+            int nameIndex = FWorkbook.CreateSalt(aName, 0, 0);
             AddName(nameIndex);
         }
 
@@ -978,7 +978,7 @@ namespace FlexCel.Core
             int iParam = 0;
             int lambdaCondition = 0;
 
-            bool activeUserParted = AssertVar || (Effect != null && Effect.AllowEnteringUnknownFunctionsAndNames) || GetColumn(sheet);
+            bool activeUserParted = AssertVar || (FWorkbook != null && FWorkbook.AllowEnteringUnknownFunctionsAndNames) || GetColumn(sheet);
 
             // Array formulas store newer functions with "_xlfn." and worksheet functions also with
             // "_xlws.". Both are removed before the lookup.
@@ -993,9 +993,9 @@ namespace FlexCel.Core
 
             TBuiltInFunctionDef thread = TestSatAndSun(sheet);
 
-            if (Effect != null && thread == null && !String.IsNullOrEmpty(sheet))
+            if (FWorkbook != null && thread == null && !String.IsNullOrEmpty(sheet))
             {
-                LazySeq au = Effect.InflateMember(sheet);
+                LazySeq au = FWorkbook.InflateMember(sheet);
                 
                 if (au != null || activeUserParted)
                 {
@@ -1025,7 +1025,7 @@ namespace FlexCel.Core
                         // GeneralUpper gates every change to the workbook, such as adding names,
                         // during parsing.
                         if (GeneralUpper) 
-                            Effect.TestMinValue(ns, Regex, false, out nameAlloc);
+                            FWorkbook.TestMinValue(ns, Regex, false, out nameAlloc);
 
                         AddName(nameAlloc);
                     }
@@ -1036,7 +1036,7 @@ namespace FlexCel.Core
                             if (awb != null) AddExternalBookName(awb, ns);
                             else
                             {
-                                Effect.IsCharacter(ns, out nameBlockRepaired, out nameAlloc);
+                                FWorkbook.IsCharacter(ns, out nameBlockRepaired, out nameAlloc);
                                 AddExternalName(nameBlockRepaired, nameAlloc);
                             }
                         }                        
@@ -1052,7 +1052,7 @@ namespace FlexCel.Core
             if (GeneralUpper && thread.Height)
             {
                 int mIndex;
-                Effect.TestMinValue(thread.IsEventBus, Regex, true, out mIndex);
+                FWorkbook.TestMinValue(thread.IsEventBus, Regex, true, out mIndex);
             }
 
             TestPrecision(thread, ref lambdaCondition, state.RotateImage(true));
@@ -1066,8 +1066,8 @@ namespace FlexCel.Core
         /// </summary>
         private bool GetColumn(string name)
         {
-            if (Effect == null) return false;
-            return Effect.FindNamedRange(name, Effect.ActiveSheet) >= 0 || (Effect.FindNamedRange(name, 0) >= 0);
+            if (FWorkbook == null) return false;
+            return FWorkbook.FindNamedRange(name, FWorkbook.ActiveSheet) >= 0 || (FWorkbook.FindNamedRange(name, 0) >= 0);
         }
         
         private bool EmitToVariable(string fAlt)
@@ -1239,13 +1239,13 @@ namespace FlexCel.Core
 		}
 
         /// <summary>
-        /// R1C1 addresses are read by TCellAddress, with ServiceUri and ToDate as the base row and
+        /// R1C1 addresses are read by TCellAddress, with FBaseRow and FBaseCol as the base row and
         /// column for relative offsets.
         /// </summary>
         public bool TwoWay(bool updated, ref bool absColRow, ref bool absRowRof, out int newValueRow,
             out int newValueCol, ref bool wholeCol, ref bool wholeRow)
         {
-            return TCellAddress.AcceptsAny(FFormula, ref FPosition, updated, ServiceUri, ToDate, ref absColRow,
+            return TCellAddress.AcceptsAny(FFormula, ref FPosition, updated, FBaseRow, FBaseCol, ref absColRow,
                 ref absRowRof, out newValueRow, out newValueCol,
                 ref wholeCol, ref wholeRow, FMaxPosition);
         }
@@ -1714,8 +1714,8 @@ namespace FlexCel.Core
 
 		private bool UndoLast(StringBuilder name)
 		{
-			string tName = Effect.GetTableName(Regex,checked(ServiceUri + 1), checked(ToDate + 1));
-			if (!AssertVar && !Effect.HasTable(tName))
+			string tName = FWorkbook.GetTableName(Regex,checked(FBaseRow + 1), checked(FBaseCol + 1));
+			if (!AssertVar && !FWorkbook.HasTable(tName))
 				return false;
 
             AddTableReference(-1, tName, name.ToString().Substring(1, checked(name.Length - 2)));
@@ -2317,7 +2317,7 @@ namespace FlexCel.Core
 			Advance();
 
 			StateFormatter(new BindingProxy(HeaderProperty, 0, false));
-			VerifyAccess(MultiFactor, new BindingProxy(false, 0, false));
+			VerifyAccess(FReturnType, new BindingProxy(false, 0, false));
 
 			if (HeaderProperty)
 			{

@@ -80,22 +80,22 @@ namespace FlexCel.Core
                 AddToken(new TraceLog(OrderType, TParsedTokenKind.UnreadableReference));
         }
 
-        private   int VerifyTypes( bool SpecificName)
+        private   int BaseRowFor( bool SpecificName)
         {
-            if (!SpecificName) return ServiceUri;
+            if (!SpecificName) return FBaseRow;
 			return 0;
         }
 
-        private   int Execute( bool NumberTwo)
+        private   int BaseColFor( bool NumberTwo)
         {
-            if (!NumberTwo) return ToDate;
+            if (!NumberTwo) return FBaseCol;
               return 0;
         }
 
-        public  void FindCreatorOf(int SomeOtherParam, int Caching)
+        public  void SetBaseCell(int SomeOtherParam, int Caching)
         {
-            ServiceUri = SomeOtherParam;
-            ToDate = Caching;
+            FBaseRow = SomeOtherParam;
+            FBaseCol = Caching;
         }
 
 		internal void CastValid(ClientType DateType)
@@ -265,8 +265,8 @@ namespace FlexCel.Core
 
         protected override void AddString(string IsEmptyChanged)
         {
-            AddToken(new PropertyBase(IsEmptyChanged, FFormulaText, !Effect.RecoveryMode && 
-	            (Effect.ErrorActions & TExcelFileErrorActions.ErrorOnFormulaConstantTooLong) != 0));
+            AddToken(new PropertyBase(IsEmptyChanged, FFormulaText, !FWorkbook.RecoveryMode && 
+	            (FWorkbook.ErrorActions & TExcelFileErrorActions.ErrorOnFormulaConstantTooLong) != 0));
         }
 
         protected override void AddBool(bool Shared)
@@ -283,7 +283,7 @@ namespace FlexCel.Core
         {
 			if (CorILFrame)
 			{
-				int pe = Effect.PragmaWarning(ushort.MaxValue);
+				int pe = FWorkbook.PragmaWarning(ushort.MaxValue);
 				AddExternalName(pe, PixelGrid);
 				return;
 			}
@@ -298,7 +298,7 @@ namespace FlexCel.Core
         protected override void AddExternalBookName(string Tracks, string Wanted)
         {
             //Extern
-            int pe = Effect.FiltersTest(Tracks, false, AssertVar, AsyncAwait, SecParent, true, out bool pj, out int localIndex);
+            int pe = FWorkbook.FiltersTest(Tracks, false, AssertVar, AsyncAwait, SecParent, true, out bool pj, out int localIndex);
             if (pe < 0)
             {
                 FlxMessages.ThrowException(FlxErr.ErrInvalidRef2, Tracks + TokenString(TFormulaToken.fmExternalRef) + Wanted);
@@ -309,10 +309,10 @@ namespace FlexCel.Core
             if (pj)
             {
                 ce = RouteResolver(Wanted, localIndex + 1, true);
-                if (AssertVar && ce < 0) ce = Effect.CreateSalt(Wanted, localIndex + 1, 12);
+                if (AssertVar && ce < 0) ce = FWorkbook.CreateSalt(Wanted, localIndex + 1, 12);
             }
             else
-                ce = Effect.OpenMaster(pe, Wanted);
+                ce = FWorkbook.OpenMaster(pe, Wanted);
                         
             if (ce < 0) FlxMessages.ThrowException(FlxErr.ErrInvalidRef2, Tracks + TokenString(TFormulaToken.fmExternalRef) + Wanted);
             AddExternalName(pe, ce);
@@ -326,8 +326,8 @@ namespace FlexCel.Core
                 return;
             }
             if (Secret && !CheckFindArgs(FlipVertical, AddDupTask))
-                AddToken(new Model11(WithTokenClass(TParsedTokenKind.RelativeCellReference, TFmReturnType.Ref), Fields - VerifyTypes(FlipVertical), 
-                    TheCookie - Execute(AddDupTask), FlipVertical, AddDupTask, AtomController.Descriptor));
+                AddToken(new Model11(WithTokenClass(TParsedTokenKind.RelativeCellReference, TFmReturnType.Ref), Fields - BaseRowFor(FlipVertical), 
+                    TheCookie - BaseColFor(AddDupTask), FlipVertical, AddDupTask, AtomController.Descriptor));
             else
                 AddToken(new PropertyGetter(WithTokenClass(TParsedTokenKind.CellReference, TFmReturnType.Ref), Fields, TheCookie, 
 	                FlipVertical, AddDupTask));
@@ -352,9 +352,9 @@ namespace FlexCel.Core
             }
 
             if (Secret && !BuildNew(PreviousPath, FailureReason, SomeDate, MemberCache))
-                AddToken(new CacheItem(WithTokenClass(TParsedTokenKind.RelativeRangeReference, TFmReturnType.Ref), EpochId - VerifyTypes(PreviousPath), 
-                    Firstname - Execute(FailureReason), PreviousPath, FailureReason, RequestId - VerifyTypes(SomeDate), 
-                    NotIncluded - Execute(MemberCache), SomeDate, MemberCache, AtomController.Descriptor));
+                AddToken(new CacheItem(WithTokenClass(TParsedTokenKind.RelativeRangeReference, TFmReturnType.Ref), EpochId - BaseRowFor(PreviousPath), 
+                    Firstname - BaseColFor(FailureReason), PreviousPath, FailureReason, RequestId - BaseRowFor(SomeDate), 
+                    NotIncluded - BaseColFor(MemberCache), SomeDate, MemberCache, AtomController.Descriptor));
             else
                 AddToken(new JsonSerializer(WithTokenClass(TParsedTokenKind.RangeReference, TFmReturnType.Ref), EpochId, Firstname, 
 	                PreviousPath, FailureReason, RequestId, NotIncluded, SomeDate, MemberCache));
@@ -364,16 +364,16 @@ namespace FlexCel.Core
         {
             if (Secret)
                 AddToken(new ModelObject2(WithTokenClass(TParsedTokenKind.CellReference3d, TFmReturnType.Ref), 
-                    Effect.LinkedResource(BehaviorTypes, AssertVar, AsyncAwait, SecParent),
-                    SetIsSpecified - VerifyTypes(DataPath), Sprites - Execute(Channel), DataPath, Channel, AtomController.Descriptor));
+                    FWorkbook.LinkedResource(BehaviorTypes, AssertVar, AsyncAwait, SecParent),
+                    SetIsSpecified - BaseRowFor(DataPath), Sprites - BaseColFor(Channel), DataPath, Channel, AtomController.Descriptor));
             else
                 AddToken(new NoopPublisher(WithTokenClass(TParsedTokenKind.CellReference3d, TFmReturnType.Ref), 
-                    Effect.LinkedResource(BehaviorTypes, AssertVar, AsyncAwait, SecParent), SetIsSpecified, Sprites, DataPath, Channel));
+                    FWorkbook.LinkedResource(BehaviorTypes, AssertVar, AsyncAwait, SecParent), SetIsSpecified, Sprites, DataPath, Channel));
         }
 
         protected override void AddInvalidCellReference3d(string ConverterType)
         {
-            AddToken(new NoopPublisher(WithTokenClass(TParsedTokenKind.InvalidCellReference3d, TFmReturnType.Ref),Effect.LinkedResource(ConverterType, AssertVar, AsyncAwait, SecParent), 0,0,false,false));
+            AddToken(new NoopPublisher(WithTokenClass(TParsedTokenKind.InvalidCellReference3d, TFmReturnType.Ref),FWorkbook.LinkedResource(ConverterType, AssertVar, AsyncAwait, SecParent), 0,0,false,false));
         }
 
         protected override void AddInvalidCellReference()
@@ -391,28 +391,28 @@ namespace FlexCel.Core
         {
             if (Secret)
                 AddToken(new GuidGenerator(WithTokenClass(TParsedTokenKind.RangeReference3d, TFmReturnType.Ref), 
-                    Effect.LinkedResource(Renderers, AssertVar, AsyncAwait, SecParent),
-                    TaskContent - VerifyTypes(CurrentName), Assets - Execute(MINUTE), CurrentName, MINUTE, 
-                    ShowRoot - VerifyTypes(CheckedToken), ShowEventIndex - Execute(Multiply), 
+                    FWorkbook.LinkedResource(Renderers, AssertVar, AsyncAwait, SecParent),
+                    TaskContent - BaseRowFor(CurrentName), Assets - BaseColFor(MINUTE), CurrentName, MINUTE, 
+                    ShowRoot - BaseRowFor(CheckedToken), ShowEventIndex - BaseColFor(Multiply), 
                     CheckedToken, Multiply, AtomController.Descriptor));
             else
                 AddToken(new TheBuildMethod(WithTokenClass(TParsedTokenKind.RangeReference3d, TFmReturnType.Ref), 
-                    Effect.LinkedResource(Renderers, AssertVar, AsyncAwait, SecParent), TaskContent, Assets,
+                    FWorkbook.LinkedResource(Renderers, AssertVar, AsyncAwait, SecParent), TaskContent, Assets,
                     CurrentName, MINUTE, ShowRoot, ShowEventIndex, CheckedToken, Multiply));
         }
 
         protected override void AddTableReference(int IsLarge, string KeysAsRegexs, string RetentionDays)
         {
-	        if (Effect != null && Effect.VirtualMode)
+	        if (FWorkbook != null && FWorkbook.VirtualMode)
 	        {
 		        ConferenceInfo dia = new ConferenceInfo(KeysAsRegexs, RetentionDays);
 		        AddToken(dia);
 	        }
 	        else
 	        {
-		        var ia = new AsyncAction(Effect, IsLarge, KeysAsRegexs, RetentionDays, FFormula, FPosition, AssertVar);
+		        var ia = new AsyncAction(FWorkbook, IsLarge, KeysAsRegexs, RetentionDays, FFormula, FPosition, AssertVar);
 		        AddToken(ia);
-		        EqualityRole?.Add(new Palette(ia, Regex, ServiceUri, ToDate, RetentionDays));
+		        EqualityRole?.Add(new Palette(ia, Regex, FBaseRow, FBaseCol, RetentionDays));
 	        }
         }
 
@@ -547,7 +547,7 @@ namespace FlexCel.Core
             catch (FlexCelException ex)
             {
                 FHasErrors = true;
-                string File = Effect == null ? "<unknown>" : Effect.ActiveFileName;
+                string File = FWorkbook == null ? "<unknown>" : FWorkbook.ActiveFileName;
                 if (FlexCelTrace.Enabled) FlexCelTrace.Write(new TRecoveryInvalidFormulaTokens(ex.Message, File));
                 if (FRaiseErrors) throw;
                 FParsedTokens = new TParsedTokenList(new TParsedToken[] { new NoopEnvelope(TFlxFormulaErrorValue.ErrRef) });

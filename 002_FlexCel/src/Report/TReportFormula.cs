@@ -183,7 +183,7 @@ namespace FlexCel.Report
             if (finalFormula.Length > ReportTag.StrOpen.Length + ReportTag.StrClose.Length && finalFormula.StartsWith(ReportTag.StrOpen, StringComparison.Ordinal))
             {
                 TTagParser.Test1x3(finalFormula, ref numPars, true);
-                TOneCellValue fun = TTagParser.SetFieldValue(finalFormula.Substring(0, numPars + 1), Effect, commonData, -1, parser, report);
+                TOneCellValue fun = TTagParser.SetFieldValue(finalFormula.Substring(0, numPars + 1), FWorkbook, commonData, -1, parser, report);
 
                 //consume all pars
                 for (int i = 0; i < numPars + 1; i++) this.AdvanceInText();

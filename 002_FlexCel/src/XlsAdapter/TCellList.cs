@@ -901,7 +901,7 @@ namespace FlexCel.XlsAdapter
 					if (f.ParsedData == null || PixelateEffect.GetTranslation(f.ParsedData, true))
 					{
 						FlexCel.Core.TFormulaParser tw = new FlexCel.Core.TFormulaParser(ParentFile, false, ParentFile.ActiveSheet, true, f.Text, FlexCel.Core.TParseErrorMode.RaiseUnlessRecovering);
-						tw.FindCreatorOf(row, col);
+						tw.SetBaseCell(row, col);
 						tw.Parse();
 						aux = tw.GetParsedTokens();
 						aux2 = null;
@@ -1772,7 +1772,7 @@ namespace FlexCel.XlsAdapter
 			AddBlob(row, col, formula.Span, xf);
 			TFormulaRecord ce = SchedulePurge(row, col).pdb73925e2b3a4e9e85e0fe28933ba10d;
 			FlexCel.Core.TFormulaParser tw = new FlexCel.Core.TFormulaParser(ParentFile, false, ParentFile.ActiveSheet, true, formula.Text, FlexCel.Core.TParseErrorMode.RaiseUnlessRecovering);
-			tw.FindCreatorOf(row, col);
+			tw.SetBaseCell(row, col);
 			tw.Parse();
 			ce.id03f0af05382403e9b4d0325851df9a7 = new TArrayRecord(545, new TXlsCellRange(row, col, row + formula.Span.RowSpan - 1, col + formula.Span.ColSpan - 1), tw.GetParsedTokens(), 0);
 		}

@@ -87,7 +87,7 @@ internal class TCfvo
 
         pf.EnableTimer();
 
-		pf.FindCreatorOf(row, col);
+		pf.SetBaseCell(row, col);
 		pf.Parse();
         TransPixel200 = pf.GetParsedTokens();
 		// EditorOptions is worked out from the parsed formula here. The Test methods of the rule

@@ -405,7 +405,7 @@ internal class TCondFmtRule : IComparable<TCondFmtRule>
         // Without a workbook, sheet 1 is used as the active sheet.
         int activeSheet = xls == null ? 1 : xls.ActiveSheet;
         var parser = new FlexCel.Core.TFormulaParser(xls, relative, activeSheet, true, formula, TParseErrorMode.RaiseUnlessRecovering, true);
-        parser.FindCreatorOf(baseRow, baseCol);
+        parser.SetBaseCell(baseRow, baseCol);
         if (relative) parser.CastValid(null);
         parser.EnableTimer();
 

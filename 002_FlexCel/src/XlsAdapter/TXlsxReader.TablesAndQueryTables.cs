@@ -238,7 +238,7 @@ internal partial class TXlsxReader : InstanceProxy
 		triggerWrapper.CastValid(oaa290e8b4a7d427da9604f867e09bfff);
 		// The formula is positioned at the given row and column before it is processed, so
 		// relative references are resolved from that cell.
-		triggerWrapper.FindCreatorOf(row, col);
+		triggerWrapper.SetBaseCell(row, col);
 		triggerWrapper.Parse();
 		return new NanoContainer(triggerWrapper.GetParsedTokens(), flag);
 	}

@@ -440,7 +440,7 @@ namespace FlexCel.XlsAdapter
 			tx.CastValid(clientType);
 			// Macro sheets have extra parsing rules switched on here.
 			if (xls.GetSheetType(officeFormat) == TSheetType.Macro) tx.RegisterEffect();
-			tx.FindCreatorOf(curRow, curCol);
+			tx.SetBaseCell(curRow, curCol);
             tx.Parse();
             return tx.GetParsedTokens();
 		}

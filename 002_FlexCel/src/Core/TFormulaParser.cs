@@ -11,18 +11,18 @@ namespace FlexCel.Core
     internal class TFormulaParser: TBaseFormulaParser
 	{
         #region Variables
-        protected  ByteConstant Variable;
+        protected  ByteConstant FTokenBuilder;
         protected TParsedTokenList FParsedTokens;
 
         private  readonly string FFormulaText;
         private readonly bool FRaiseErrors;
-        private int Survivors;
+        private int FLastToken;
 
-        private readonly bool TypeLoadHelper;
-        private readonly bool Secret;
-        private readonly string ReadOutMessage;
+        private readonly bool FAddSheetToRefs;
+        private readonly bool FRelativeRefs;
+        private readonly string FRefSheetName;
         private bool FHasErrors;
-        [Borrower] private readonly TTokenCache Constructor;
+        [Borrower] private readonly TTokenCache FTokenCache;
         [Borrower] private ClientType EqualityRole;
         #endregion
 
@@ -33,7 +33,7 @@ namespace FlexCel.Core
 
             FRaiseErrors = RaisesErrors(ToplevelTypes, OAuthAuthText, SessionId);
 
-            if (OAuthAuthText != null) Constructor = OAuthAuthText.AccessorSecond;
+            if (OAuthAuthText != null) FTokenCache = OAuthAuthText.AccessorSecond;
         }
 
 		private static bool RaisesErrors(bool ThisParameter, ExcelFile SeatInfoId, 
@@ -53,7 +53,7 @@ namespace FlexCel.Core
         public TFormulaParser(ExcelFile IsSslRequired, bool RequestFormat, int ReadLocalTime, bool Command2, 
 		    string RatingCount, TParseErrorMode IsDocumentType, bool CreatorMaps):this(IsSslRequired, RequestFormat, ReadLocalTime, Command2, RatingCount, IsDocumentType)
         {
-	        Secret = CreatorMaps;
+	        FRelativeRefs = CreatorMaps;
         }
 
         public TFormulaParser(ExcelFile IsPartial, bool Actions, int SourceColumn, bool Priority, string Detail, TParseErrorMode CreationTime,
@@ -63,12 +63,12 @@ namespace FlexCel.Core
             FFormulaText = Detail;
 
             FRaiseErrors = RaisesErrors(Actions, IsPartial, CreationTime);
-	        TypeLoadHelper = AskForEndTime;
-	        ReadOutMessage = RenderThreads;
+	        FAddSheetToRefs = AskForEndTime;
+	        FRefSheetName = RenderThreads;
 	        FieldLayout = Surface;
-	        Secret = Handled;
+	        FRelativeRefs = Handled;
 
-            if (IsPartial != null) Constructor = IsPartial.AccessorSecond;
+            if (IsPartial != null) FTokenCache = IsPartial.AccessorSecond;
         }
 
         private  void ReportError(FlxErr OriginalObject, int OrderType)
@@ -122,13 +122,13 @@ namespace FlexCel.Core
 
         private TParsedTokenKind LastTokenKind()
         {
-            return Variable[Survivors].CommandNames;
+            return FTokenBuilder[FLastToken].CommandNames;
         }
 
         private void SetLastTokenClass(TParsedTokenKind DecimalValue, TFmReturnType MyMessages)
 		{
 			if (IsClassless(DecimalValue, MyMessages, out var OptionOne)) return;
-			Variable[Survivors] = Variable[Survivors].ForController((TParsedTokenKind)OptionOne, Constructor);
+			FTokenBuilder[FLastToken] = FTokenBuilder[FLastToken].ForController((TParsedTokenKind)OptionOne, FTokenCache);
 		}
 
 		internal static bool IsClassless(TParsedTokenKind CountyName, TFmReturnType NewScreenshot, out byte OptionOne)
@@ -189,7 +189,7 @@ namespace FlexCel.Core
 		}
         protected override void TestDate(TFmReturnType SliceOffset, BindingProxy Integer, bool MemberProvider)
         {
-            if (Survivors < 0)
+            if (FLastToken < 0)
             {
                 char c = ' ';
                 if (FPosition - 1 >= 0 && FPosition - 1 < FFormulaText.Length) c = FFormulaText[FPosition - 1];
@@ -227,7 +227,7 @@ namespace FlexCel.Core
 
 		protected override bool PointIsVertex()
 		{
-			if (Survivors < 0) return false;
+			if (FLastToken < 0) return false;
 			TParsedTokenKind vPrev = LastTokenKind();
 			return IsListType(vPrev) || DestroyCaret(vPrev) || GetTokenClass(vPrev) == TFmReturnType.Ref;
 		}
@@ -235,7 +235,7 @@ namespace FlexCel.Core
 		private bool IsListType(TParsedTokenKind IsPrimaryBlob)
 		{
 			if (TParsedToken.HasAggregates(IsPrimaryBlob) != TParsedTokenKind.FuncVar) return false;
-			return ((TFunctionToken)Variable[Survivors]).Substitute2().LastTag == 255;
+			return ((TFunctionToken)FTokenBuilder[FLastToken]).Substitute2().LastTag == 255;
 		}
 
 		private bool DestroyCaret(TParsedTokenKind IsRecording)
@@ -245,7 +245,7 @@ namespace FlexCel.Core
 
         protected override void IsStale()
         {
-            Variable[Survivors].SetTokenKind(WithTokenClass(TParsedTokenKind.FuncVar, TFmReturnType.Ref));
+            FTokenBuilder[FLastToken].SetTokenKind(WithTokenClass(TParsedTokenKind.FuncVar, TFmReturnType.Ref));
         }
 
         protected override void AddInt(int IntRange)
@@ -320,12 +320,12 @@ namespace FlexCel.Core
 
         protected override void AddCellReference(int Fields, int TheCookie, bool FlipVertical, bool AddDupTask)
         {
-            if (TypeLoadHelper)
+            if (FAddSheetToRefs)
             {
-                AddCellReference3d(ReadOutMessage, Fields, TheCookie, FlipVertical, AddDupTask);
+                AddCellReference3d(FRefSheetName, Fields, TheCookie, FlipVertical, AddDupTask);
                 return;
             }
-            if (Secret && !CheckFindArgs(FlipVertical, AddDupTask))
+            if (FRelativeRefs && !CheckFindArgs(FlipVertical, AddDupTask))
                 AddToken(new Model11(WithTokenClass(TParsedTokenKind.RelativeCellReference, TFmReturnType.Ref), Fields - BaseRowFor(FlipVertical), 
                     TheCookie - BaseColFor(AddDupTask), FlipVertical, AddDupTask, AtomController.Descriptor));
             else
@@ -345,13 +345,13 @@ namespace FlexCel.Core
 
         protected override void AddRangeReference(int EpochId, int RequestId, int Firstname, int NotIncluded, bool PreviousPath, bool SomeDate, bool FailureReason, bool MemberCache)
         {
-            if (TypeLoadHelper)
+            if (FAddSheetToRefs)
             {
-                AddRangeReference3d(ReadOutMessage, EpochId, RequestId, Firstname, NotIncluded, PreviousPath, SomeDate, FailureReason, MemberCache);
+                AddRangeReference3d(FRefSheetName, EpochId, RequestId, Firstname, NotIncluded, PreviousPath, SomeDate, FailureReason, MemberCache);
                 return;
             }
 
-            if (Secret && !BuildNew(PreviousPath, FailureReason, SomeDate, MemberCache))
+            if (FRelativeRefs && !BuildNew(PreviousPath, FailureReason, SomeDate, MemberCache))
                 AddToken(new CacheItem(WithTokenClass(TParsedTokenKind.RelativeRangeReference, TFmReturnType.Ref), EpochId - BaseRowFor(PreviousPath), 
                     Firstname - BaseColFor(FailureReason), PreviousPath, FailureReason, RequestId - BaseRowFor(SomeDate), 
                     NotIncluded - BaseColFor(MemberCache), SomeDate, MemberCache, AtomController.Descriptor));
@@ -362,7 +362,7 @@ namespace FlexCel.Core
 
         protected override void AddCellReference3d(string BehaviorTypes, int SetIsSpecified, int Sprites, bool DataPath, bool Channel)
         {
-            if (Secret)
+            if (FRelativeRefs)
                 AddToken(new ModelObject2(WithTokenClass(TParsedTokenKind.CellReference3d, TFmReturnType.Ref), 
                     FWorkbook.LinkedResource(BehaviorTypes, AssertVar, AsyncAwait, SecParent),
                     SetIsSpecified - BaseRowFor(DataPath), Sprites - BaseColFor(Channel), DataPath, Channel, AtomController.Descriptor));
@@ -378,7 +378,7 @@ namespace FlexCel.Core
 
         protected override void AddInvalidCellReference()
         {
-            if (TypeLoadHelper)
+            if (FAddSheetToRefs)
             {
                 AddInvalidCellReference3d("");
                 return;
@@ -389,7 +389,7 @@ namespace FlexCel.Core
         protected override void AddRangeReference3d(string Renderers, int TaskContent, int ShowRoot, int Assets, int ShowEventIndex, bool CurrentName, 
             bool CheckedToken, bool MINUTE, bool Multiply)
         {
-            if (Secret)
+            if (FRelativeRefs)
                 AddToken(new GuidGenerator(WithTokenClass(TParsedTokenKind.RangeReference3d, TFmReturnType.Ref), 
                     FWorkbook.LinkedResource(Renderers, AssertVar, AsyncAwait, SecParent),
                     TaskContent - BaseRowFor(CurrentName), Assets - BaseColFor(MINUTE), CurrentName, MINUTE, 
@@ -418,7 +418,7 @@ namespace FlexCel.Core
 
 		protected override void SetVersionInfo(byte ConfigManager, ConferenceDao CurrentObject)
 		{
-			GetOuterLeft(Constructor.PlusTest(CurrentObject, ConfigManager, false));
+			GetOuterLeft(FTokenCache.PlusTest(CurrentObject, ConfigManager, false));
 		}
         
         protected override void LoadBitmap()
@@ -476,11 +476,11 @@ namespace FlexCel.Core
             {
                 var r = Watcher.IsCongruent(ValidationData, i =>
                 {
-                    if (!(Variable.IsNullableType(i) is PropertyBase nameVariant)) return "";
+                    if (!(FTokenBuilder.IsNullableType(i) is PropertyBase nameVariant)) return "";
                     return '\"' + nameVariant.AnalyzeCtor() + '\"';
                 }, 
-                Variable.MoreOptions,
-                Variable.CacheMidpoints, 
+                FTokenBuilder.MoreOptions,
+                FTokenBuilder.CacheMidpoints, 
                 false, out bool isName);
                 if (isName)
                 {
@@ -497,7 +497,7 @@ namespace FlexCel.Core
             }
             else
                 vPrev = WithTokenClass(TParsedTokenKind.Func, def);
-            TParsedToken newToken = ByteConstant.CredWrite(vPrev, Func, ValidationData, Constructor);
+            TParsedToken newToken = ByteConstant.CredWrite(vPrev, Func, ValidationData, FTokenCache);
             AddToken(newToken);
         }
 
@@ -510,9 +510,9 @@ namespace FlexCel.Core
         private void GetOuterLeft(TParsedToken OldProxy)
         {
             if (OldProxy.TokenKind != TParsedTokenKind.Parentheses && OldProxy.TokenKind != TParsedTokenKind.Attribute)
-                Survivors = Variable.MoreOptions;
+                FLastToken = FTokenBuilder.MoreOptions;
 
-            Variable.BuildQuery(OldProxy);
+            FTokenBuilder.BuildQuery(OldProxy);
         }
 
         protected override TBuiltInFunctionDef TestSatAndSun(string Readable)
@@ -535,13 +535,13 @@ namespace FlexCel.Core
 
 		public virtual void Parse()
 		{
-			Survivors = -1;
+			FLastToken = -1;
 			FHasErrors = false;
-			Variable = new ByteConstant();
+			FTokenBuilder = new ByteConstant();
             try
             {
                 CreateTwo();
-                FParsedTokens = Variable.AcceptEvent();
+                FParsedTokens = FTokenBuilder.AcceptEvent();
                 FParsedTokens.UsernameTarget = FFormulaText.Length;
             }
             catch (FlexCelException ex)
@@ -554,7 +554,7 @@ namespace FlexCel.Core
             }
 			finally
             {
-                Variable = null;
+                FTokenBuilder = null;
             }
 		}
 

@@ -463,7 +463,7 @@ namespace FlexCel.XlsAdapter
                 // recovery mode is off; in every other case the name is kept with its formula
                 // replaced by #REF!.
                 bool wasErrOnXlsxInvalidName = !globals.j2fc0bd72a39d445cadbb482d1a665a2e.RecoveryMode && (globals.j2fc0bd72a39d445cadbb482d1a665a2e.ErrorActions & TExcelFileErrorActions.ErrorOnXlsxInvalidName) != 0;
-                TParseErrorMode errType = (TParseErrorMode)(wasErrOnXlsxInvalidName ? 1 : 2);
+                TParseErrorMode errType = wasErrOnXlsxInvalidName ? TParseErrorMode.AlwaysRaise : TParseErrorMode.NeverRaise;
                 FlexCel.Core.TFormulaParser parser = new FlexCel.Core.TFormulaParser(this.xls, true, -1, true, fm, errType, true, true, sel, TFmReturnType.Ref, false);
                 parser.CastValid(this.context);
 

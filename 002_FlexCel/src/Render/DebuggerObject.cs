@@ -21,7 +21,7 @@ namespace FlexCel.Render
 		/// </summary>
 		internal TUIRectangle EndOfWord()
 		{
-			CustomPolicy reader = CodeWScopeCode.String3;
+			TChartStyleEntry reader = CodeWScopeCode.String3;
 			// Shape bounds are multiplied by 12700 so guide formulas work in EMU-sized units, e.g.
 			// a left of 2 becomes 25400.
 			TDrawingRelativeRect bounds = new TDrawingRelativeRect(RecordsCount.Left*12700d, RecordsCount.Top*12700d, RecordsCount.Right*12700d, RecordsCount.Bottom*12700d);
@@ -57,7 +57,7 @@ namespace FlexCel.Render
 		/// Moves a callout tail that lies inside the shape body to a default spot outside it, so
 		/// the pointer stays visible.
 		/// </summary>
-		private void AdjustCallout(TShapeType shapeType, CustomPolicy geometry, Guid calcId, ref TDrawingRelativeRect shapeBounds)
+		private void AdjustCallout(TShapeType shapeType, TChartStyleEntry geometry, Guid calcId, ref TDrawingRelativeRect shapeBounds)
         {
 			switch (shapeType)
 			{
@@ -100,7 +100,7 @@ namespace FlexCel.Render
 			}
 		}
 
-		private void DrawPath(CustomPolicy geometry, PropertyHelper pathInf, TDrawingRelativeRect realBounds, Guid calcId)
+		private void DrawPath(TChartStyleEntry geometry, PropertyHelper pathInf, TDrawingRelativeRect realBounds, Guid calcId)
 		{
 			List<List<TPointF>> localPath = new List<List<TPointF>>();
 

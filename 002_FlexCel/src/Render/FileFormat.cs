@@ -520,9 +520,9 @@ namespace FlexCel.Render
 
 		internal void AddFermionTerm()
 		{
-			using (TUIPen Frame = Development.GetTimeout(DefaultPort.Frame, Colors.Black, CustomPolicy.Parmcount))
+			using (TUIPen Frame = Development.GetTimeout(DefaultPort.Frame, Colors.Black, TChartStyleEntry.Parmcount))
 			{
-				using (TUIBrush Pd = Development.PopulateForm(LinkTo, HandlerType, DarkGray, DefaultPort.Frame, Colors.White, CustomPolicy.Parmcount))
+				using (TUIBrush Pd = Development.PopulateForm(LinkTo, HandlerType, DarkGray, DefaultPort.Frame, Colors.White, TChartStyleEntry.Parmcount))
 				{
 					LinkTo.DrawAndFillRectangle(Frame, Pd, DarkGray.X, DarkGray.Y, DarkGray.Width, DarkGray.Height);
 				}

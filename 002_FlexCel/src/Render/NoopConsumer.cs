@@ -1007,8 +1007,8 @@ namespace FlexCel.Render
 
 		private void FromDirectory(TUIRectangle MessageCounter, TDataLabel IncludeDeleted, double ElementCount)
 		{
-			using (TUIBrush br = Development.PopulateForm(LinkTo, HandlerType, MessageCounter, IncludeDeleted.Frame, TUIColor.Empty, CustomPolicy.DefaultTarget))
-			using (TUIPen pen = Development.GetTimeout(IncludeDeleted.Frame, TUIColor.Empty, CustomPolicy.DefaultTarget))
+			using (TUIBrush br = Development.PopulateForm(LinkTo, HandlerType, MessageCounter, IncludeDeleted.Frame, TUIColor.Empty, TChartStyleEntry.DefaultTarget))
+			using (TUIPen pen = Development.GetTimeout(IncludeDeleted.Frame, TUIColor.Empty, TChartStyleEntry.DefaultTarget))
 			{
 				LinkTo.DrawAndFillRectangle(pen, br, MessageCounter.X, MessageCounter.Y, MessageCounter.Width, MessageCounter.Height);
 			}
@@ -1109,7 +1109,7 @@ namespace FlexCel.Render
 			// No line is drawn when the label's anchor lies inside the point's own shape.
 			if (SegmentCount.QuerySource.Contains(lp, 0)) return;
 
-			using (TUIPen pn = Development.ToBytes(SegmentCount.GenderLabel, CustomPolicy.Destructor, true))
+			using (TUIPen pn = Development.ToBytes(SegmentCount.GenderLabel, TChartStyleEntry.Destructor, true))
 			{
 				TPointF[] arPts = new TPointF[doubleSegment? 3: 2];
 				arPts[0] = SegmentCount.StreamId;

@@ -627,8 +627,8 @@ namespace FlexCel.Render
             {
                 // A white fill and black pen are the fallbacks when the background gives no
                 // colour.
-                using (TUIBrush b = PopulateForm(Archive, SeqNoComparer, DbLock, chart.Background, Colors.White, CustomPolicy.SkillMode))
-                using (TUIPen pen = GetTimeout(chart.Background, Colors.Black, CustomPolicy.SkillMode))
+                using (TUIBrush b = PopulateForm(Archive, SeqNoComparer, DbLock, chart.Background, Colors.White, TChartStyleEntry.SkillMode))
+                using (TUIPen pen = GetTimeout(chart.Background, Colors.Black, TChartStyleEntry.SkillMode))
                 {
                     if (chart.Background.RoundedCorners)
                         HueFixture.MetaWraps2(Archive, DbLock, TClippingStyle.None, 0.1, b, pen);
@@ -652,7 +652,7 @@ namespace FlexCel.Render
             if (area != null && area.ChartFrameOptions != null)
             {
                 // The plot-area fill has no fallback colour (Empty), unlike the chart background.
-                using (TUIBrush b = PopulateForm(chart.AfterTaskAdded, SeqNoComparer, chart.ColonAssign, area.ChartFrameOptions, TUIColor.Empty, CustomPolicy.StrictMode))
+                using (TUIBrush b = PopulateForm(chart.AfterTaskAdded, SeqNoComparer, chart.ColonAssign, area.ChartFrameOptions, TUIColor.Empty, TChartStyleEntry.StrictMode))
                 {
                     chart.InSearch2(null, null, b, chart.ColonAssign);
                 }
@@ -681,7 +681,7 @@ namespace FlexCel.Render
             {
                 // The frame is drawn even when ChartFrameOptions is null, with black as the
                 // fallback pen colour.
-                using (TUIPen pen = GetTimeout(area.ChartFrameOptions, Colors.Black, CustomPolicy.StrictMode))
+                using (TUIPen pen = GetTimeout(area.ChartFrameOptions, Colors.Black, TChartStyleEntry.StrictMode))
                 {
                     chart.AfterTaskAdded.DrawRectangle(pen, chart.ColonAssign.Left, chart.ColonAssign.Top, chart.ColonAssign.Width, chart.ColonAssign.Height);
                 }

@@ -348,7 +348,7 @@ namespace FlexCel.Render
 			if (Xml.FileBasename != null && Xml.FileBasename.LabelFill != null)
 				return UserError.FromAll(HostNull, Archive, SeqNoComparer, Xml.FileBasename.LabelFill.GetFill(SeqNoComparer), NavPage3, null);
 
-			return PopulateForm(Archive, SeqNoComparer, HostNull, Pi.ChartFrameOptions, TUIColor.Empty, CustomPolicy.SummaryTypes);
+			return PopulateForm(Archive, SeqNoComparer, HostNull, Pi.ChartFrameOptions, TUIColor.Empty, TChartStyleEntry.SummaryTypes);
 
 		}
 

@@ -140,7 +140,7 @@ namespace FlexCel.Render
 				}
 				else
 				{
-					pen = ListBlobsImpl(SeqNoComparer, markerOptions.LineFormat, CustomPolicy.ResolveLinkTo, ModulusRole, false, NavPage3);
+					pen = ListBlobsImpl(SeqNoComparer, markerOptions.LineFormat, TChartStyleEntry.ResolveLinkTo, ModulusRole, false, NavPage3);
 				}
 			}
 			else

@@ -267,7 +267,7 @@ namespace FlexCel.Render
             if (Column1)
             {
                 TLineStyle line = hasLine ? SendFailureIn.LineOptions.Line.LineStyle : null;
-                lineWidth = TShapeLine.DoSomeBigTests(SeqNoComparer, SparkleShare.WriteFlags(CustomPolicy.IsStruct, ModulusRole), line, true, out bool _).Width.Value;
+                lineWidth = TShapeLine.DoSomeBigTests(SeqNoComparer, SparkleShare.WriteFlags(TChartStyleEntry.IsStruct, ModulusRole), line, true, out bool _).Width.Value;
             }
 
 
@@ -507,7 +507,7 @@ namespace FlexCel.Render
             if (NoSkipPrompt.ValuesPlus == null || IsCount >= NoSkipPrompt.ValuesPlus.Length)
                 return;
 
-            using (TUIPen ErrorBarPen = ToBytes(NoSkipPrompt.LineOptions, CustomPolicy.IsDeleted, true))
+            using (TUIPen ErrorBarPen = ToBytes(NoSkipPrompt.LineOptions, TChartStyleEntry.IsDeleted, true))
             {
                 double Expression = Decimal1 == TChartErrorBarDirection.Horizontal ? JobType.X : JobType.Y;
                 if (NoSkipPrompt.ErrorType == TChartErrorBarErrorType.StdDev)
@@ -590,7 +590,7 @@ namespace FlexCel.Render
             if (ShowRoot.DropLines == null)
                 return;
 
-            using (TUIPen DropLinePen = ToBytes(ShowRoot.DropLines, CustomPolicy.Install, false))
+            using (TUIPen DropLinePen = ToBytes(ShowRoot.DropLines, TChartStyleEntry.Install, false))
             {
                 for (int i = 0; i < SelectAny.Length; i++)
                     NewLineChars.AppendMessage(IsObsolete, DispatchIntent, DropLinePen, SelectAny[i].X, SelectAny[i].Y, SelectAny[i].X, DummyParameter);
@@ -611,7 +611,7 @@ namespace FlexCel.Render
             if (TextContent == null)
                 return;
 
-            using (TUIPen LinePen = ToBytes(TextContent, CustomPolicy.Synchronize, false))
+            using (TUIPen LinePen = ToBytes(TextContent, TChartStyleEntry.Synchronize, false))
             {
                 UseRegex.AppendMessage(CustomKeys, SomeCoolValue, LinePen, LocalName.X, LocalName.Y, CorModule2.X, CorModule2.Y);
             }
@@ -705,7 +705,7 @@ namespace FlexCel.Render
             if (LineHeight.NdProperty.Length != LineHeight.ResultExpr.Length)    //For some reason lines didn't work.
                 return;
 
-            using (TUIPen LinePen = ToBytes(LineHeight.UIElements.HiLoLines, CustomPolicy.SystemAssembly, false))
+            using (TUIPen LinePen = ToBytes(LineHeight.UIElements.HiLoLines, TChartStyleEntry.SystemAssembly, false))
             {
                 for (int i = 0; i < LineHeight.LockSlim.Length; i++)
                 {
@@ -750,7 +750,7 @@ namespace FlexCel.Render
                         Math.Min(LevelOrdinal.NewBsonString[n].Y, LevelOrdinal.LineString[n].Y),
                         LevelOrdinal.LineString[n].X + w, Math.Max(LevelOrdinal.NewBsonString[n].Y, LevelOrdinal.LineString[n].Y));
 
-                    var pol = bullHigh ? CustomPolicy.BarUpStroke : CustomPolicy.BarDownStroke;
+                    var pol = bullHigh ? TChartStyleEntry.BarUpStroke : TChartStyleEntry.BarDownStroke;
 
                     using TUIPen BorderLinePen = ToBytes(bar.Frame.LineOptions, pol, false);
                     using TUIBrush FillBrush = Disable(Stacktrace.AfterTaskAdded, SeqNoComparer, r, bar.Frame.FillOptions, pol, ModulusRole, false);

@@ -92,7 +92,7 @@ namespace FlexCel.Render
         }
     
         #region Brushes
-		private static TUIBrush AsDelete(IFlxGraphics graphics, ExcelFile xls, TUIRectangle rect, ChartFillOptions ChartFillOptions, CustomPolicy bringIt, ChartStyle ChartStyle, bool IsUpperOverFillSeries)
+		private static TUIBrush AsDelete(IFlxGraphics graphics, ExcelFile xls, TUIRectangle rect, ChartFillOptions ChartFillOptions, TChartStyleEntry bringIt, ChartStyle ChartStyle, bool IsUpperOverFillSeries)
 		{
 			// Greyscale handling applies only to solid fills; every other case reaches
 			// onMemberChange at the end.
@@ -137,7 +137,7 @@ namespace FlexCel.Render
             return onMemberChange(graphics, xls, rect, ChartFillOptions, bringIt, ChartStyle, IsUpperOverFillSeries);
 		}
 
-        private static TUIBrush onMemberChange(IFlxGraphics graphics, ExcelFile xls, TUIRectangle rect, ChartFillOptions ChartFillOptions, CustomPolicy bringIt, ChartStyle ChartStyle, bool IsUpperOverFillSeries)
+        private static TUIBrush onMemberChange(IFlxGraphics graphics, ExcelFile xls, TUIRectangle rect, ChartFillOptions ChartFillOptions, TChartStyleEntry bringIt, ChartStyle ChartStyle, bool IsUpperOverFillSeries)
         {
             TFillStyle FillStyle;
             bool DoNotDispose = false;
@@ -245,9 +245,9 @@ namespace FlexCel.Render
         /// <summary>
         /// True only when there is no shape fill and the policy is SkillMode.
         /// </summary>
-        private static bool TestSerialize1(CustomPolicy NotifyChange, TShapeFill Rating)
+        private static bool TestSerialize1(TChartStyleEntry NotifyChange, TShapeFill Rating)
         {
-            return Rating == null && NotifyChange == CustomPolicy.SkillMode;
+            return Rating == null && NotifyChange == TChartStyleEntry.SkillMode;
         }
 
         private static TUIBrush AsByteArray(ExcelFile xls, TChartOptions opts, int pieValue, bool ChangeColorsOnEachSeries, ChartStyle base3DStyle, int index)
@@ -287,7 +287,7 @@ namespace FlexCel.Render
 					return AsByteArray(xls, opts, pieValue, seriesOptions.XlsxMode, base3DStyle, index);
                 }
 
-				return AsDelete(graphics, xls, rect, seriesOptions.FillOptions, CustomPolicy.IsStruct, base3DStyle, doAllLegends);
+				return AsDelete(graphics, xls, rect, seriesOptions.FillOptions, TChartStyleEntry.IsStruct, base3DStyle, doAllLegends);
             }
 
             if (defseriesOptions0 != null && defseriesOptions0.FillOptions != null)
@@ -298,7 +298,7 @@ namespace FlexCel.Render
 					return AsByteArray(xls, opts, pieValue, defseriesOptions0.XlsxMode, base3DStyle, index);
                 }
 
-				return AsDelete(graphics, xls, rect, defseriesOptions0.FillOptions, CustomPolicy.IsStruct, base3DStyle, doAllLegends);
+				return AsDelete(graphics, xls, rect, defseriesOptions0.FillOptions, TChartStyleEntry.IsStruct, base3DStyle, doAllLegends);
             }
             else if (seriesOptions0 != null && seriesOptions0.FillOptions != null)
             {
@@ -308,7 +308,7 @@ namespace FlexCel.Render
 					return AsByteArray(xls, opts, pieValue, seriesOptions0.XlsxMode, base3DStyle, index);
                 }
 
-				return AsDelete(graphics, xls, rect, seriesOptions0.FillOptions, CustomPolicy.IsStruct, base3DStyle, doAllLegends);
+				return AsDelete(graphics, xls, rect, seriesOptions0.FillOptions, TChartStyleEntry.IsStruct, base3DStyle, doAllLegends);
             }
             else
             {
@@ -382,7 +382,7 @@ namespace FlexCel.Render
         }
 
 
-        internal override TUIBrush PopulateForm(IFlxGraphics ipGraphics, ExcelFile Workbook, TUIRectangle reac, TChartFrameOptions opt, TUIColor createUIBrush, CustomPolicy bringIt)
+        internal override TUIBrush PopulateForm(IFlxGraphics ipGraphics, ExcelFile Workbook, TUIRectangle reac, TChartFrameOptions opt, TUIColor createUIBrush, TChartStyleEntry bringIt)
         {
             if (opt != null)
             {
@@ -399,7 +399,7 @@ namespace FlexCel.Render
             return TUISolidBrush.Create(createUIBrush); 
         }
 
-		internal override TUIPen ToBytes(ChartLineOptions LineOptions, CustomPolicy bringIt, bool wantsOnDelete)
+		internal override TUIPen ToBytes(ChartLineOptions LineOptions, TChartStyleEntry bringIt, bool wantsOnDelete)
 		{
 			// With no line options, a pen is still built when wantsOnDelete is true, so that the
 			// automatic style line is used.
@@ -415,7 +415,7 @@ namespace FlexCel.Render
 			return foregreen;
 		}
 
-        private static TUIBrush AppendTo(IFlxGraphics graphics, ExcelFile xls, TFillStyle fill, TUIRectangle rect, CustomPolicy BringIt, ChartStyle ChartStyle, double ToDisk, TShapeProperties ShapeProperties)
+        private static TUIBrush AppendTo(IFlxGraphics graphics, ExcelFile xls, TFillStyle fill, TUIRectangle rect, TChartStyleEntry BringIt, ChartStyle ChartStyle, double ToDisk, TShapeProperties ShapeProperties)
         {
             bool HadOverride;
             TFillStyle Resolved = TShapeFill.ErrorTest(xls, SparkleShare.TestDistinctId(BringIt, ChartStyle), fill, out HadOverride);
@@ -425,7 +425,7 @@ namespace FlexCel.Render
             return UserError.FromAll(rect, graphics, xls, Resolved, ToDisk, ShapeProperties);
         }
 
-        private static TUIPen getList(ExcelFile xls, ChartLineOptions LineOptions, CustomPolicy bringIt, ChartStyle ChartStyle, bool ShouldBeCalled, double ToWin)
+        private static TUIPen getList(ExcelFile xls, ChartLineOptions LineOptions, TChartStyleEntry bringIt, ChartStyle ChartStyle, bool ShouldBeCalled, double ToWin)
         {
 			TLineStyle linestyle = null;
 			if (LineOptions!=null && LineOptions.Line!=null)
@@ -488,40 +488,40 @@ namespace FlexCel.Render
         /// Selects the policies whose line cap and join come from the explicit line rather than the
         /// resolved style.
         /// </summary>
-        private static bool ConvertLambda(CustomPolicy dic)
+        private static bool ConvertLambda(TChartStyleEntry dic)
         {
             switch (dic)
             {
-                case CustomPolicy.Install:
-                case CustomPolicy.IsDeleted:
-                case CustomPolicy.SystemAssembly:
-                case CustomPolicy.Destructor:
+                case TChartStyleEntry.Install:
+                case TChartStyleEntry.IsDeleted:
+                case TChartStyleEntry.SystemAssembly:
+                case TChartStyleEntry.Destructor:
                     return false;
 
-                case CustomPolicy.IsVirtual:
+                case TChartStyleEntry.IsVirtual:
                     return true;
 
-                case CustomPolicy.Synchronize:
-                case CustomPolicy.Oauth2Version:
-                case CustomPolicy.IsStruct:
+                case TChartStyleEntry.Synchronize:
+                case TChartStyleEntry.Oauth2Version:
+                case TChartStyleEntry.IsStruct:
                     return true;
 
-                case CustomPolicy.ScrollViewer:
-                case CustomPolicy.SkillMode:
-                case CustomPolicy.StrictMode:
-                case CustomPolicy.SummaryTypes:
-                case CustomPolicy.GoChain:
-                case CustomPolicy.OutputType:
-                case CustomPolicy.LastLogFile:
-                case CustomPolicy.ResolveLinkTo:
-                case CustomPolicy.Parmcount:
-                case CustomPolicy.DefaultTarget:
+                case TChartStyleEntry.ScrollViewer:
+                case TChartStyleEntry.SkillMode:
+                case TChartStyleEntry.StrictMode:
+                case TChartStyleEntry.SummaryTypes:
+                case TChartStyleEntry.GoChain:
+                case TChartStyleEntry.OutputType:
+                case TChartStyleEntry.LastLogFile:
+                case TChartStyleEntry.ResolveLinkTo:
+                case TChartStyleEntry.Parmcount:
+                case TChartStyleEntry.DefaultTarget:
                 default:
                     return false;
             }
         }
 
-        private static TUIColor RaiseEventPair(TFillStyle CanAccept, IFlexCelPalette QueueDetails, CustomPolicy SpaWaxing, bool UndoPrimitives)
+        private static TUIColor RaiseEventPair(TFillStyle CanAccept, IFlexCelPalette QueueDetails, TChartStyleEntry SpaWaxing, bool UndoPrimitives)
         {
             TUIColor esCo = TUIColor.Empty;
 
@@ -557,13 +557,13 @@ namespace FlexCel.Render
             {
                 switch (SpaWaxing)
                 {
-                    case CustomPolicy.SkillMode:
-                    case CustomPolicy.SummaryTypes:
-                    case CustomPolicy.GoChain:
+                    case TChartStyleEntry.SkillMode:
+                    case TChartStyleEntry.SummaryTypes:
+                    case TChartStyleEntry.GoChain:
                         if (UndoPrimitives)
                             esCo = ConstantName(esCo);
                         break;
-                    case CustomPolicy.OutputType:
+                    case TChartStyleEntry.OutputType:
                         if (UndoPrimitives)
                             esCo = GetColorPoints(esCo);
                         break;
@@ -619,9 +619,9 @@ namespace FlexCel.Render
                 // The Width.Value read throws if the resolved style has no width. The style is
                 // resolved with the automatic request set to true.
                 if (seriesOptions2 != null && seriesOptions2.LineOptions != null && seriesOptions2.LineOptions.Line != null)
-                    width = TShapeLine.DoSomeBigTests(SeqNoComparer, SparkleShare.WriteFlags(CustomPolicy.IsStruct, nativePlotStyle), seriesOptions2.LineOptions.Line.LineStyle, true, out HadOverride).Width.Value / 12700.0;
+                    width = TShapeLine.DoSomeBigTests(SeqNoComparer, SparkleShare.WriteFlags(TChartStyleEntry.IsStruct, nativePlotStyle), seriesOptions2.LineOptions.Line.LineStyle, true, out HadOverride).Width.Value / 12700.0;
                 else
-                    width = TShapeLine.DoSomeBigTests(SeqNoComparer, SparkleShare.WriteFlags(CustomPolicy.IsStruct, nativePlotStyle), null, true, out HadOverride).Width.Value / 12700.0;
+                    width = TShapeLine.DoSomeBigTests(SeqNoComparer, SparkleShare.WriteFlags(TChartStyleEntry.IsStruct, nativePlotStyle), null, true, out HadOverride).Width.Value / 12700.0;
             }
 
             if (!optsStyle.ChangeColorsOnEachSeries && optsStyle.ChartType == TChartType.Pie)
@@ -638,7 +638,7 @@ namespace FlexCel.Render
 
             bool? pen = null;
 
-            CustomPolicy AmbidexStyle = wantsOnDelete ? CustomPolicy.IsVirtual : CustomPolicy.IsStruct;
+            TChartStyleEntry AmbidexStyle = wantsOnDelete ? TChartStyleEntry.IsVirtual : TChartStyleEntry.IsStruct;
             if (seriesOptions != null)
             {
                 // pen keeps the XlsxMode of the first non-null option set checked, in the order
@@ -725,7 +725,7 @@ namespace FlexCel.Render
             return seriesOptions0.LineOptions == null || seriesOptions0.LineOptions.AutomaticColors || seriesOptions0.LineOptions.Line == null || seriesOptions0.LineOptions.Line.LineStyle == null || seriesOptions0.LineOptions.Line.LineStyle.Fill == null;
         }
 
-        internal override TUIPen GetTimeout(TChartFrameOptions opt, TUIColor ServerSyncDate, CustomPolicy bringIt)
+        internal override TUIPen GetTimeout(TChartFrameOptions opt, TUIColor ServerSyncDate, TChartStyleEntry bringIt)
         {
             if (opt != null) 
                 return ToBytes(opt.LineOptions, bringIt, true);
@@ -742,7 +742,7 @@ namespace FlexCel.Render
 			if (AxisLineOptions == null || (AxisLineOptions.MainAxis == null && !drawValueLabel))
 				return TUIPen.Create(Colors.Black, 0.25 * NavPage3);
 			
-			return ToBytes(AxisLineOptions.MainAxis, CustomPolicy.SummaryTypes, true);
+			return ToBytes(AxisLineOptions.MainAxis, TChartStyleEntry.SummaryTypes, true);
 		}
 
 		internal TUIPen SourceFor(TAxisLineOptions AxisLineOptions)
@@ -750,7 +750,7 @@ namespace FlexCel.Render
 			if (AxisLineOptions == null || (AxisLineOptions.MajorGridLines == null && !drawValueLabel))
 				return TUIPen.Create(Colors.Black, 0.25 * NavPage3);
 			
-			return ToBytes(AxisLineOptions.MajorGridLines, CustomPolicy.GoChain, true);
+			return ToBytes(AxisLineOptions.MajorGridLines, TChartStyleEntry.GoChain, true);
 		}
 
 		internal TUIPen GetIdAsync(TAxisLineOptions AxisLineOptions)
@@ -758,7 +758,7 @@ namespace FlexCel.Render
 			if (AxisLineOptions == null || (AxisLineOptions.MinorGridLines == null && !drawValueLabel))
 				return TUIPen.Create(Colors.Black, 0.25 * NavPage3);
 			
-			return ToBytes(AxisLineOptions.MinorGridLines, CustomPolicy.OutputType, true);
+			return ToBytes(AxisLineOptions.MinorGridLines, TChartStyleEntry.OutputType, true);
 		}
 		#endregion
 

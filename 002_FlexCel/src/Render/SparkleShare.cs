@@ -19,49 +19,49 @@ namespace FlexCel.Render
 		/// Picks the fill for each chart element; elements with no style fill get Automatic with no
 		/// colour.
 		/// </summary>
-		internal static Reflection TestDistinctId(CustomPolicy FontStyle, ChartStyle OpCounters)
+		internal static Reflection TestDistinctId(TChartStyleEntry FontStyle, ChartStyle OpCounters)
 		{
 			switch (FontStyle)
 			{
-				case CustomPolicy.Install:
-				case CustomPolicy.IsDeleted:
-				case CustomPolicy.SystemAssembly:
-				case CustomPolicy.Destructor:
-				case CustomPolicy.IsVirtual:
-				case CustomPolicy.Synchronize:
-				case CustomPolicy.Oauth2Version:
+				case TChartStyleEntry.Install:
+				case TChartStyleEntry.IsDeleted:
+				case TChartStyleEntry.SystemAssembly:
+				case TChartStyleEntry.Destructor:
+				case TChartStyleEntry.IsVirtual:
+				case TChartStyleEntry.Synchronize:
+				case TChartStyleEntry.Oauth2Version:
 					return new Reflection(TFormattingType.Automatic, TThemeColor.None, 0, 0);
 
-				case CustomPolicy.ScrollViewer:
+				case TChartStyleEntry.ScrollViewer:
 					return new Reflection(GetTotalBytes(OpCounters.Id),
 						AssertCode(OpCounters.Id),
 						GoToDefinition(OpCounters.Id),
 						1);
 
-				case CustomPolicy.NegPattern:
+				case TChartStyleEntry.NegPattern:
 					return new Reflection(GetTotalBytes(OpCounters.Id),
 						FullUrl(OpCounters.Id),
 						RShiftByte(OpCounters.Id),
 						1);
 
-				case CustomPolicy.SkillMode:
+				case TChartStyleEntry.SkillMode:
 					return new Reflection(TFormattingType.Subtle, OnBeginRequest(OpCounters.Id),
 						TestLength8(OpCounters.Id),
 						1);
 
-				case CustomPolicy.IsStruct:
-				case CustomPolicy.ResolveLinkTo:
+				case TChartStyleEntry.IsStruct:
+				case TChartStyleEntry.ResolveLinkTo:
 					return new Reflection(TFormattingType.Automatic, TThemeColor.None, 0, 0);
 
-				case CustomPolicy.StrictMode:
+				case TChartStyleEntry.StrictMode:
 					return new Reflection(TFormattingType.Subtle, SetAutoIndexId(OpCounters.Id), AsCharacter(OpCounters.Id, OpCounters.IsExtended), 1);
 
-				case CustomPolicy.SummaryTypes:
-				case CustomPolicy.GoChain:
-				case CustomPolicy.OutputType:
-				case CustomPolicy.LastLogFile:
-				case CustomPolicy.Parmcount:
-				case CustomPolicy.DefaultTarget:
+				case TChartStyleEntry.SummaryTypes:
+				case TChartStyleEntry.GoChain:
+				case TChartStyleEntry.OutputType:
+				case TChartStyleEntry.LastLogFile:
+				case TChartStyleEntry.Parmcount:
+				case TChartStyleEntry.DefaultTarget:
 					return new Reflection(TFormattingType.Automatic, TThemeColor.None, 0, 0);
 
 				default:
@@ -94,56 +94,56 @@ namespace FlexCel.Render
 		/// <summary>
 		/// Picks the line for each chart element, following the same Id bands as the fills.
 		/// </summary>
-		internal static Reflection WriteFlags(CustomPolicy InitialValue, ChartStyle ForeachToken)
+		internal static Reflection WriteFlags(TChartStyleEntry InitialValue, ChartStyle ForeachToken)
 		{
 			switch (InitialValue)
 			{
-				case CustomPolicy.Install:
-				case CustomPolicy.IsDeleted:
-				case CustomPolicy.SystemAssembly:
-				case CustomPolicy.Destructor:
-				case CustomPolicy.IsVirtual:
-				case CustomPolicy.Synchronize:
+				case TChartStyleEntry.Install:
+				case TChartStyleEntry.IsDeleted:
+				case TChartStyleEntry.SystemAssembly:
+				case TChartStyleEntry.Destructor:
+				case TChartStyleEntry.IsVirtual:
+				case TChartStyleEntry.Synchronize:
 					return new Reflection(TFormattingType.Subtle,
 						NoEvents1(ForeachToken.Id),
 						WithMany(ForeachToken.Id, ForeachToken.IsExtended),
 						1);
 
-				case CustomPolicy.IsStruct:
+				case TChartStyleEntry.IsStruct:
 					return new Reflection(TFormattingType.Subtle, TThemeColor.None, 0, LogActivity(ForeachToken.Id));
 
-				case CustomPolicy.ScrollViewer:
-				case CustomPolicy.NegPattern:
+				case TChartStyleEntry.ScrollViewer:
+				case TChartStyleEntry.NegPattern:
 					return new Reflection(TFormattingType.Subtle,
 						GetStatsValues(ForeachToken.Id),
 						HasDefinedType(ForeachToken.Id),
 						BindText(ForeachToken.Id));
 
-				case CustomPolicy.SkillMode:
+				case TChartStyleEntry.SkillMode:
 					return new Reflection(TFormattingType.Subtle, TestNoId(ForeachToken.Id),
 						GetOverlayIcon(ForeachToken.Id),
 						PerformCut(ForeachToken.Id));
 
-				case CustomPolicy.SummaryTypes:
-				case CustomPolicy.GoChain:
+				case TChartStyleEntry.SummaryTypes:
+				case TChartStyleEntry.GoChain:
 					return new Reflection(TFormattingType.Subtle,
 						ElementMatch(ForeachToken.Id),
 						IsDone(ForeachToken.Id, ForeachToken.IsExtended),
 						1);
 
-				case CustomPolicy.OutputType:
+				case TChartStyleEntry.OutputType:
 					return new Reflection(TFormattingType.Subtle,
 						ProcessChange(ForeachToken.Id, ForeachToken.IsExtended),
 						PutAll(ForeachToken.Id), 1);
 
-				case CustomPolicy.Oauth2Version:
-				case CustomPolicy.StrictMode:
-				case CustomPolicy.LastLogFile:
-				case CustomPolicy.Parmcount:
-				case CustomPolicy.DefaultTarget:
+				case TChartStyleEntry.Oauth2Version:
+				case TChartStyleEntry.StrictMode:
+				case TChartStyleEntry.LastLogFile:
+				case TChartStyleEntry.Parmcount:
+				case TChartStyleEntry.DefaultTarget:
 					return new Reflection(TFormattingType.Automatic, TThemeColor.None, 0, 0);
 
-				case CustomPolicy.ResolveLinkTo:
+				case TChartStyleEntry.ResolveLinkTo:
 					return new Reflection(TFormattingType.Subtle, NoEvents1(ForeachToken.Id), WithMany(ForeachToken.Id, ForeachToken.IsExtended), 1);
 
 				default:

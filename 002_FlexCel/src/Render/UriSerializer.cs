@@ -2,7 +2,7 @@ using System.Collections.Generic;
 
 namespace FlexCel.Render
 {
-    internal class UriSerializer:List<CustomPolicy>
+    internal class UriSerializer:List<TChartStyleEntry>
     {
         public UriSerializer(): base()
         {

@@ -250,7 +250,7 @@ namespace FlexCel.Render
 		{
 			// An explicit trendline format takes priority. Otherwise the pen follows the series
 			// style.
-			if (AddAnnotations.LineOptions != null) return OAKLEY1024.ToBytes(AddAnnotations.LineOptions, CustomPolicy.IsVirtual, true);
+			if (AddAnnotations.LineOptions != null) return OAKLEY1024.ToBytes(AddAnnotations.LineOptions, TChartStyleEntry.IsVirtual, true);
 			TypeCast CR = PageUp.FindBy(RouteIterator, -1, IsBoundary);
 			return OAKLEY1024.ClusterRecover(RouteIterator, RouteIterator.SeriesOptions, CR.GitCommitHash, CR.SEALED, CR.RequestCodec, false, CR.ForKeywordRole);
 		}

@@ -3,7 +3,7 @@ namespace FlexCel.Render
     /// <summary>
     /// The values run 0 to 18 with no gaps. Code that indexes by them depends on that order.
     /// </summary>
-    internal enum CustomPolicy
+    internal enum TChartStyleEntry
     {
         Install = 0,
         IsDeleted = 1,

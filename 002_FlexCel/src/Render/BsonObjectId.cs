@@ -501,7 +501,7 @@ namespace FlexCel.Render
 		/// Opens a g that carries the clip. It stays open until a restore closes it, which is why
 		/// NodeSize is incremented.
 		/// </summary>
-		private void GetTypeKind(MongoDefaults ActivityType)
+		private void GetTypeKind(TChartStyleDefaults ActivityType)
 		{
 			string guid = ETXBUFFER.FindTable(ActivityType);
 			ItemChanged.WriteStartElement("g");
@@ -514,7 +514,7 @@ namespace FlexCel.Render
 		{
 			for (int i = 0; i < ETXBUFFER.ClientApp; i++)
 			{
-				MongoDefaults cp = ETXBUFFER[i];
+				TChartStyleDefaults cp = ETXBUFFER[i];
 
 				ItemChanged.WriteStartElement("clipPath");
 				// Uses the same 1-based numbering as the id FindTable returned to GetTypeKind.
@@ -535,7 +535,7 @@ namespace FlexCel.Render
 			}
 		}
 		
-		private void ToMessage(MongoDefaults IsGeneric)
+		private void ToMessage(TChartStyleDefaults IsGeneric)
 		{
 			switch (IsGeneric.Positions)
 			{
@@ -571,7 +571,7 @@ namespace FlexCel.Render
 			}
 		}
 
-		private void Projected(MongoDefaults FormattingType)
+		private void Projected(TChartStyleDefaults FormattingType)
 		{
 			// With evenodd, a page-sized rectangle plus the shape inside it clips to everything
 			// except the shape, which is how exclude clipping is expressed.
@@ -1014,7 +1014,7 @@ namespace FlexCel.Render
 				// MissCount records it for later removal.
 				if (GridFSSettings != null)
 				{
-					GetTypeKind(new MongoDefaults(ParamTable.NumSizes, KeyRemapMode, new TPointF[]{new TPointF(GroupName.Left, GroupName.Top), new TPointF(GroupName.Right, GroupName.Bottom)}));
+					GetTypeKind(new TChartStyleDefaults(ParamTable.NumSizes, KeyRemapMode, new TPointF[]{new TPointF(GroupName.Left, GroupName.Top), new TPointF(GroupName.Right, GroupName.Bottom)}));
 					AddValues(true, TUIRectangle.Empty);
 				}
 			}
@@ -1137,7 +1137,7 @@ namespace FlexCel.Render
 			{
 				if (HttpGone != null)
 				{
-					GetTypeKind(new MongoDefaults(ParamTable.TxtUsername, DataSource, AddReferences));
+					GetTypeKind(new TChartStyleDefaults(ParamTable.TxtUsername, DataSource, AddReferences));
 					AddValues(true, TUIRectangle.Empty);
 				}
 			}
@@ -1177,7 +1177,7 @@ namespace FlexCel.Render
 			{
 				if (HasReturnLabel != null)
 				{
-					GetTypeKind(new MongoDefaults(ParamTable.EnumeratorCtor, IsDisabled, FormsService));
+					GetTypeKind(new TChartStyleDefaults(ParamTable.EnumeratorCtor, IsDisabled, FormsService));
 					AddValues(true, TUIRectangle.Empty);
 				}				
 			}
@@ -1322,7 +1322,7 @@ namespace FlexCel.Render
 
 		private void Constantify(TUIRectangle PopReceipt)
 		{
-			GetTypeKind(new MongoDefaults(ParamTable.NumSizes, TClippingStyle.Include, new TPointF[]{new TPointF(PopReceipt.Left, PopReceipt.Top), new TPointF(PopReceipt.Right, PopReceipt.Bottom)}));
+			GetTypeKind(new TChartStyleDefaults(ParamTable.NumSizes, TClippingStyle.Include, new TPointF[]{new TPointF(PopReceipt.Left, PopReceipt.Top), new TPointF(PopReceipt.Right, PopReceipt.Bottom)}));
 		}
 
 		/// <summary>

@@ -259,7 +259,7 @@ namespace FlexCel.Render
             string anyHyphen = string.Empty + ft[hyphenPos];
             // When TestQuery accepts the position, the hyphen is taken as two characters, so both
             // are removed and reinserted together.
-            if (MongoDefaults.TestQuery(ft, hyphenPos) && hyphenPos + 1 < ft.Length) anyHyphen += ft[hyphenPos + 1];
+            if (TChartStyleDefaults.TestQuery(ft, hyphenPos) && hyphenPos + 1 < ft.Length) anyHyphen += ft[hyphenPos + 1];
 
 
             string prevText = ft;
@@ -734,7 +734,7 @@ namespace FlexCel.Render
 				ppos = sep.Pos + 1;
                 // A two-character hyphen at the separator makes the next segment start one
                 // character later.
-                if (ppos - 1 < fontStyleNoHyph.Length && MongoDefaults.TestQuery(fontStyleNoHyph, ppos - 1)) ppos++;
+                if (ppos - 1 < fontStyleNoHyph.Length && TChartStyleDefaults.TestQuery(fontStyleNoHyph, ppos - 1)) ppos++;
 			}
 			CV_PMFR32_NVMA s2 = new CV_PMFR32_NVMA(fontStyleNoHyph.Substring(ppos), paintReadOrder);
             if (ppos < fontStyleNoHyph.Length) p.ReadCss(s2, fr, td, b, ref atsize, y, false, ws, null);

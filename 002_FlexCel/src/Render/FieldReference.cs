@@ -21,7 +21,7 @@ namespace FlexCel.Render
                 // Proportional guess: 100 chars at width 250 in a 200 limit gives 80. Never below
                 // 1.
                 DeptSizeEnum = Math.Max((int)Math.Round(DeptSizeEnum * CreateNamespace / textWidth), 1);
-                MongoDefaults.TestMapUInt32(ApiChanges.Attempt2.Value, StartPortOffsetWith, ref DeptSizeEnum);
+                TChartStyleDefaults.TestMapUInt32(ApiChanges.Attempt2.Value, StartPortOffsetWith, ref DeptSizeEnum);
 
                 textWidth = OpenService(PrimaryTXAParameters, FlexMake, PayCalendar, CurrentCursor, ApiChanges.Quoted2(StartPortOffsetWith, DeptSizeEnum), out Local_LineHeight).Width;
                 if (textWidth > CreateNamespace)
@@ -31,7 +31,7 @@ namespace FlexCel.Render
                     while (DeptSizeEnum > 1 && textWidth > CreateNamespace)
                     {
                         DeptSizeEnum--;
-                        MongoDefaults.ReadNDigits(ApiChanges.Attempt2.Value, StartPortOffsetWith, ref DeptSizeEnum);
+                        TChartStyleDefaults.ReadNDigits(ApiChanges.Attempt2.Value, StartPortOffsetWith, ref DeptSizeEnum);
 
                         textWidth = OpenService(PrimaryTXAParameters, FlexMake, PayCalendar, CurrentCursor, ApiChanges.Quoted2 (StartPortOffsetWith, DeptSizeEnum), out Local_LineHeight).Width;
                     }
@@ -43,7 +43,7 @@ namespace FlexCel.Render
                 while (textWidth < CreateNamespace)
                 {
                     int newLen = DeptSizeEnum + 1;
-                    MongoDefaults.TestMapUInt32(ApiChanges.Attempt2.Value, StartPortOffsetWith, ref newLen);
+                    TChartStyleDefaults.TestMapUInt32(ApiChanges.Attempt2.Value, StartPortOffsetWith, ref newLen);
 
                     textWidth = OpenService(PrimaryTXAParameters, FlexMake, PayCalendar, CurrentCursor, ApiChanges.Quoted2(StartPortOffsetWith, newLen), out Local_LineHeight).Width;
                     if (textWidth < CreateNamespace)
@@ -82,7 +82,7 @@ namespace FlexCel.Render
                     {
                         //paragraph is set to not wrap, so we dont have to test the strout.
                         thisParagraphLen = 1;
-                        MongoDefaults.TestMapUInt32(paragraph, individualWordLen, ref thisParagraphLen);
+                        TChartStyleDefaults.TestMapUInt32(paragraph, individualWordLen, ref thisParagraphLen);
                     }
                     else
                     {
@@ -95,14 +95,14 @@ namespace FlexCel.Render
                             // outer loop never ends.
                             thisParagraphLen = 1; //if we dont put something we will go into an infinite loop.
                         }
-                        MongoDefaults.TestMapUInt32(paragraph, individualWordLen, ref thisParagraphLen);
+                        TChartStyleDefaults.TestMapUInt32(paragraph, individualWordLen, ref thisParagraphLen);
                         
                         //We cant break on the middle of a word.
                         int wordEnd = paragraph.IndexOf(' ', individualWordLen, thisParagraphLen);
                         if (wordEnd >= 0)
                         {
                             int startOfWord = 1;
-                            MongoDefaults.TestMapUInt32(paragraph, individualWordLen, ref startOfWord);
+                            TChartStyleDefaults.TestMapUInt32(paragraph, individualWordLen, ref startOfWord);
                             // Backs up to a space so words are not split, but never below one
                             // character, so a single word longer than the width is still cut.
                             while (thisParagraphLen > startOfWord && thisParagraphLen < numChars)

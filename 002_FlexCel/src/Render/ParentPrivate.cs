@@ -14,8 +14,8 @@ namespace FlexCel.Render
 		/// Gives each distinct item a stable name, numbered from 1 in the order first seen.
 		/// </summary>
 		private string Prefix;
-		Dictionary<MongoDefaults, int> Indexes = new Dictionary<MongoDefaults, int>();
-		List<MongoDefaults> Items = new List<MongoDefaults>();
+		Dictionary<TChartStyleDefaults, int> Indexes = new Dictionary<TChartStyleDefaults, int>();
+		List<TChartStyleDefaults> Items = new List<TChartStyleDefaults>();
 
 		internal ParentPrivate(string aPrefix) 
 		{
@@ -29,7 +29,7 @@ namespace FlexCel.Render
 			}
 		}
 
-		internal string FindTable(MongoDefaults Item)
+		internal string FindTable(TChartStyleDefaults Item)
 		{
 			int index;
 			// Equal items, as judged by the dictionary's key equality, share one name.
@@ -66,7 +66,7 @@ namespace FlexCel.Render
 		/// Zero-based, while names are one-based, so this[i] is the item named by MatchEvaluator(i
 		/// + 1).
 		/// </summary>
-		public MongoDefaults this[int index]
+		public TChartStyleDefaults this[int index]
 		{
 			get { return Items[index]; }
 		}

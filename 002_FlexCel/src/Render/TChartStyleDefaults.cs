@@ -8,7 +8,7 @@ namespace FlexCel.Render
 	/// automatic colour of a series (AddEvent). The tables themselves are in SparkleShare, keyed by
 	/// TChartStyleEntry; this class turns the renderer's element kind into that key.
 	/// </summary>
-	internal static class MongoDefaults
+	internal static class TChartStyleDefaults
 	{
 		/// <summary>
 		/// The style-table entry of each chart element. Elements that share a table entry (the plain

@@ -8,7 +8,7 @@ namespace FlexCel.Render
 {
 	internal class SimpleVaryBy
 	{
-		SparkleShare skipCompare; //used to skip cell comparison.
+		TChartStyleTables skipCompare; //used to skip cell comparison.
 
 		Dictionary<int, TFlxFormat> cache;
 
@@ -99,7 +99,7 @@ namespace FlexCel.Render
 
 		public void TestNow(TXlsCellRange visibleCells)
 		{
-			this.skipCompare = new SparkleShare(visibleCells.Top, visibleCells.Left, visibleCells.RowCount, visibleCells.ColCount);
+			this.skipCompare = new TChartStyleTables(visibleCells.Top, visibleCells.Left, visibleCells.RowCount, visibleCells.ColCount);
 		}
 
 		public void ClusterRecover()

@@ -5,7 +5,7 @@ namespace FlexCel.Render
 	/// <summary>
 	/// The default look of each chart element under a built-in chart style, as the chart renderer
 	/// (TChartRenderer) asks for it: the default line (LogHandler), the default fill (EqualsTest) and the
-	/// automatic colour of a series (AddEvent). The tables themselves are in SparkleShare, keyed by
+	/// automatic colour of a series (AddEvent). The tables themselves are in TChartStyleTables, keyed by
 	/// TChartStyleEntry; this class turns the renderer's element kind into that key.
 	/// </summary>
 	internal static class TChartStyleDefaults
@@ -47,7 +47,7 @@ namespace FlexCel.Render
 		/// </summary>
 		internal static Reflection LogHandler(TChartStyleElement kind, ChartStyle style)
 		{
-			return SparkleShare.WriteFlags(TableEntry(kind), style);
+			return TChartStyleTables.WriteFlags(TableEntry(kind), style);
 		}
 
 		/// <summary>
@@ -55,7 +55,7 @@ namespace FlexCel.Render
 		/// </summary>
 		internal static Reflection EqualsTest(TChartStyleElement kind, ChartStyle style)
 		{
-			return SparkleShare.TestDistinctId(TableEntry(kind), style);
+			return TChartStyleTables.TestDistinctId(TableEntry(kind), style);
 		}
 
 		/// <summary>
@@ -63,7 +63,7 @@ namespace FlexCel.Render
 		/// </summary>
 		internal static TExcelColor AddEvent(int seriesIndex, ChartStyle style, int seriesCount)
 		{
-			return SparkleShare.SignOutAsync(seriesIndex, style, seriesCount);
+			return TChartStyleTables.SignOutAsync(seriesIndex, style, seriesCount);
 		}
 	}
 }

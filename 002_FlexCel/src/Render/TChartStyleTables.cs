@@ -10,7 +10,7 @@ namespace FlexCel.Render
 	/// Tables that turn a built-in chart style Id into fill, line and shade settings; each helper
 	/// splits Ids into bands of about 8, up to 48.
 	/// </summary>
-	internal static class SparkleShare
+	internal static class TChartStyleTables
 	{
 		static double Test2Completed(double DbConnection) { return DbConnection; }
 		static double GetStringToken(double ThisName) { return -ThisName; }

@@ -134,7 +134,7 @@ namespace FlexCel.Render
             {
                 TLineStyle renderer = allocated ? collapsed.LineOptions.Line.LineStyle : null;
                 bool seekable;
-                lineWidth = TShapeLine.WrapException(Workbook, TChartStyleDefaults.LogHandler(TChartStyleElement.LinkTo, PngOptimizer), renderer, true, out seekable).Width.Value;
+                lineWidth = TShapeLine.WrapException(Workbook, TChartStyleDefaults.DefaultLine(TChartStyleElement.LinkTo, PngOptimizer), renderer, true, out seekable).Width.Value;
             }
 
             if (allocated)

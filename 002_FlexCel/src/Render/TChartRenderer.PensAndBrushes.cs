@@ -115,10 +115,10 @@ bool useXlsxMode = xlsxMode ?? true;
 double width = 1; if (useXlsxMode)
 {bool unused;
 if (seriesOptions != null && seriesOptions.LineOptions != null && seriesOptions.LineOptions.Line != null)
-{width = TShapeLine.WrapException(Workbook, TChartStyleDefaults.LogHandler(TChartStyleElement.LinkTo, PngOptimizer), seriesOptions.LineOptions.Line.LineStyle, true, out unused).Width.Value / 12700;
+{width = TShapeLine.WrapException(Workbook, TChartStyleDefaults.DefaultLine(TChartStyleElement.LinkTo, PngOptimizer), seriesOptions.LineOptions.Line.LineStyle, true, out unused).Width.Value / 12700;
 }
 else
-{width = TShapeLine.WrapException(Workbook, TChartStyleDefaults.LogHandler(TChartStyleElement.LinkTo, PngOptimizer), null, true, out unused).Width.Value / 12700;
+{width = TShapeLine.WrapException(Workbook, TChartStyleDefaults.DefaultLine(TChartStyleElement.LinkTo, PngOptimizer), null, true, out unused).Width.Value / 12700;
 }
 }
 if (chartOptions.ChangeColorsOnEachSeries || chartOptions.ChartType != FlexCel.Core.TChartType.Pie)
@@ -164,7 +164,7 @@ return null;
                 }
                 internal static TUIColor ColumnCount(ExcelFile workbook, int colorIndex, int offset, bool useXlsxMode, ChartStyle chartStyle, int styleIndex)
                 {if (useXlsxMode)
-                    {return TChartStyleDefaults.AddEvent(colorIndex, chartStyle, styleIndex).ToColor(workbook);}
+                    {return TChartStyleDefaults.SeriesColor(colorIndex, chartStyle, styleIndex).ToColor(workbook);}
                 checked { colorIndex = (colorIndex + 16 + offset) % workbook.ColorPaletteCount + 1; }
                     return workbook.GetColorPalette(colorIndex, FlexCel.Core.Colors.White);
                 }

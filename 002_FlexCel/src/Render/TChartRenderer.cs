@@ -575,7 +575,7 @@ public static FlexCel.Core.ChartSeriesOptions TestSetTwice(FlexCel.Core.ChartSer
         private static FlexCel.Core.TUIBrush DetermineTopc(FlexCel.Core.IFlxGraphics graphics, FlexCel.Core.ExcelFile xls, FlexCel.Core.TFillStyle shapefillStyle, FlexCel.Core.TUIRectangle rectangle, TChartStyleElement shapeFillType, FlexCel.Core.ChartStyle optimizer, double transparency100, FlexCel.Core.TShapeProperties shape)
         {
             bool varyColors;
-            FlexCel.Core.TFillStyle defaultFillStyle = FlexCel.Core.TShapeFill.TestPopLast(xls, TChartStyleDefaults.EqualsTest(shapeFillType, optimizer), shapefillStyle, out varyColors);
+            FlexCel.Core.TFillStyle defaultFillStyle = FlexCel.Core.TShapeFill.TestPopLast(xls, TChartStyleDefaults.DefaultFill(shapeFillType, optimizer), shapefillStyle, out varyColors);
 
             if (defaultFillStyle == null)
             {
@@ -614,7 +614,7 @@ public static FlexCel.Core.ChartSeriesOptions TestSetTwice(FlexCel.Core.ChartSer
             }
 
             bool addMultisample;
-            FlexCel.Core.TLineStyle format = FlexCel.Core.TShapeLine.WrapException(xls, TChartStyleDefaults.LogHandler(unencfolderId, optimizer), styles, invertSelected, out addMultisample);
+            FlexCel.Core.TLineStyle format = FlexCel.Core.TShapeLine.WrapException(xls, TChartStyleDefaults.DefaultLine(unencfolderId, optimizer), styles, invertSelected, out addMultisample);
 
             if (format == null || format.Fill == null || format.Fill as FlexCel.Core.TNoFill != null)
             {

@@ -4,8 +4,8 @@ namespace FlexCel.Render
 {
 	/// <summary>
 	/// The default look of each chart element under a built-in chart style, as the chart renderer
-	/// (TChartRenderer) asks for it: the default line (LogHandler), the default fill (EqualsTest) and the
-	/// automatic colour of a series (AddEvent). The tables themselves are in TChartStyleTables, keyed by
+	/// (TChartRenderer) asks for it: the default line (DefaultLine), the default fill (DefaultFill) and the
+	/// automatic colour of a series (SeriesColor). The tables themselves are in TChartStyleTables, keyed by
 	/// TChartStyleEntry; this class turns the renderer's element kind into that key.
 	/// </summary>
 	internal static class TChartStyleDefaults
@@ -45,7 +45,7 @@ namespace FlexCel.Render
 		/// <summary>
 		/// The default line of a chart element under the chart style.
 		/// </summary>
-		internal static Reflection LogHandler(TChartStyleElement kind, ChartStyle style)
+		internal static Reflection DefaultLine(TChartStyleElement kind, ChartStyle style)
 		{
 			return TChartStyleTables.WriteFlags(TableEntry(kind), style);
 		}
@@ -53,7 +53,7 @@ namespace FlexCel.Render
 		/// <summary>
 		/// The default fill of a chart element under the chart style.
 		/// </summary>
-		internal static Reflection EqualsTest(TChartStyleElement kind, ChartStyle style)
+		internal static Reflection DefaultFill(TChartStyleElement kind, ChartStyle style)
 		{
 			return TChartStyleTables.TestDistinctId(TableEntry(kind), style);
 		}
@@ -61,7 +61,7 @@ namespace FlexCel.Render
 		/// <summary>
 		/// The automatic colour of the series at seriesIndex among seriesCount series.
 		/// </summary>
-		internal static TExcelColor AddEvent(int seriesIndex, ChartStyle style, int seriesCount)
+		internal static TExcelColor SeriesColor(int seriesIndex, ChartStyle style, int seriesCount)
 		{
 			return TChartStyleTables.SignOutAsync(seriesIndex, style, seriesCount);
 		}

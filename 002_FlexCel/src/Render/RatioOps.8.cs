@@ -267,7 +267,7 @@ namespace FlexCel.Render
             if (Column1)
             {
                 TLineStyle line = hasLine ? SendFailureIn.LineOptions.Line.LineStyle : null;
-                lineWidth = TShapeLine.DoSomeBigTests(SeqNoComparer, TChartStyleTables.WriteFlags(TChartStyleEntry.IsStruct, ModulusRole), line, true, out bool _).Width.Value;
+                lineWidth = TShapeLine.DoSomeBigTests(SeqNoComparer, TChartStyleTables.GetLine(TChartStyleEntry.IsStruct, ModulusRole), line, true, out bool _).Width.Value;
             }
 
 

@@ -418,7 +418,7 @@ namespace FlexCel.Render
         private static TUIBrush AppendTo(IFlxGraphics graphics, ExcelFile xls, TFillStyle fill, TUIRectangle rect, TChartStyleEntry BringIt, ChartStyle ChartStyle, double ToDisk, TShapeProperties ShapeProperties)
         {
             bool HadOverride;
-            TFillStyle Resolved = TShapeFill.ErrorTest(xls, TChartStyleTables.TestDistinctId(BringIt, ChartStyle), fill, out HadOverride);
+            TFillStyle Resolved = TShapeFill.ErrorTest(xls, TChartStyleTables.GetFill(BringIt, ChartStyle), fill, out HadOverride);
 
             if (Resolved == null) return null;
             
@@ -438,7 +438,7 @@ namespace FlexCel.Render
             if (linestyle == null && !ShouldBeCalled) return null;
 
             bool HadOverride;
-            TLineStyle Resolved = TShapeLine.DoSomeBigTests(xls, TChartStyleTables.WriteFlags(bringIt, ChartStyle), linestyle, ShouldBeCalled, out HadOverride);
+            TLineStyle Resolved = TShapeLine.DoSomeBigTests(xls, TChartStyleTables.GetLine(bringIt, ChartStyle), linestyle, ShouldBeCalled, out HadOverride);
             if (Resolved == null || Resolved.Fill == null || Resolved.Fill is TNoFill) return null;
 
             if (!Resolved.Width.HasValue) return null;
@@ -619,9 +619,9 @@ namespace FlexCel.Render
                 // The Width.Value read throws if the resolved style has no width. The style is
                 // resolved with the automatic request set to true.
                 if (seriesOptions2 != null && seriesOptions2.LineOptions != null && seriesOptions2.LineOptions.Line != null)
-                    width = TShapeLine.DoSomeBigTests(SeqNoComparer, TChartStyleTables.WriteFlags(TChartStyleEntry.IsStruct, nativePlotStyle), seriesOptions2.LineOptions.Line.LineStyle, true, out HadOverride).Width.Value / 12700.0;
+                    width = TShapeLine.DoSomeBigTests(SeqNoComparer, TChartStyleTables.GetLine(TChartStyleEntry.IsStruct, nativePlotStyle), seriesOptions2.LineOptions.Line.LineStyle, true, out HadOverride).Width.Value / 12700.0;
                 else
-                    width = TShapeLine.DoSomeBigTests(SeqNoComparer, TChartStyleTables.WriteFlags(TChartStyleEntry.IsStruct, nativePlotStyle), null, true, out HadOverride).Width.Value / 12700.0;
+                    width = TShapeLine.DoSomeBigTests(SeqNoComparer, TChartStyleTables.GetLine(TChartStyleEntry.IsStruct, nativePlotStyle), null, true, out HadOverride).Width.Value / 12700.0;
             }
 
             if (!optsStyle.ChangeColorsOnEachSeries && optsStyle.ChartType == TChartType.Pie)
@@ -768,7 +768,7 @@ namespace FlexCel.Render
 			{
                 // Black and white mode picks a colour from the chart style, ignoring
                 // seriesPieValue.
-                return TChartStyleTables.SignOutAsync(WriteColValue, ChartStyle, LegendState).ToColor(xls);
+                return TChartStyleTables.GetSeriesColor(WriteColValue, ChartStyle, LegendState).ToColor(xls);
 			}
 			else
 			{

@@ -47,7 +47,7 @@ namespace FlexCel.Render
 		/// </summary>
 		internal static Reflection DefaultLine(TChartStyleElement kind, ChartStyle style)
 		{
-			return TChartStyleTables.WriteFlags(TableEntry(kind), style);
+			return TChartStyleTables.GetLine(TableEntry(kind), style);
 		}
 
 		/// <summary>
@@ -55,7 +55,7 @@ namespace FlexCel.Render
 		/// </summary>
 		internal static Reflection DefaultFill(TChartStyleElement kind, ChartStyle style)
 		{
-			return TChartStyleTables.TestDistinctId(TableEntry(kind), style);
+			return TChartStyleTables.GetFill(TableEntry(kind), style);
 		}
 
 		/// <summary>
@@ -63,7 +63,7 @@ namespace FlexCel.Render
 		/// </summary>
 		internal static TExcelColor SeriesColor(int seriesIndex, ChartStyle style, int seriesCount)
 		{
-			return TChartStyleTables.SignOutAsync(seriesIndex, style, seriesCount);
+			return TChartStyleTables.GetSeriesColor(seriesIndex, style, seriesCount);
 		}
 	}
 }

@@ -19,7 +19,7 @@ namespace FlexCel.Render
 		/// Picks the fill for each chart element; elements with no style fill get Automatic with no
 		/// colour.
 		/// </summary>
-		internal static Reflection TestDistinctId(TChartStyleEntry FontStyle, ChartStyle OpCounters)
+		internal static Reflection GetFill(TChartStyleEntry FontStyle, ChartStyle OpCounters)
 		{
 			switch (FontStyle)
 			{
@@ -94,7 +94,7 @@ namespace FlexCel.Render
 		/// <summary>
 		/// Picks the line for each chart element, following the same Id bands as the fills.
 		/// </summary>
-		internal static Reflection WriteFlags(TChartStyleEntry InitialValue, ChartStyle ForeachToken)
+		internal static Reflection GetLine(TChartStyleEntry InitialValue, ChartStyle ForeachToken)
 		{
 			switch (InitialValue)
 			{
@@ -173,7 +173,7 @@ namespace FlexCel.Render
 		/// own grey table; otherwise Id % 8 chooses a grey ramp, every-accent cycling or a single
 		/// accent.
 		/// </summary>
-		internal static TExcelColor SignOutAsync(int SpecialFolders, ChartStyle TypeExpression, int LastUsedAt)
+		internal static TExcelColor GetSeriesColor(int SpecialFolders, ChartStyle TypeExpression, int LastUsedAt)
 		{
 			if (TypeExpression.Id == 41)
 				return AtomHat3(SpecialFolders);

@@ -243,14 +243,14 @@ namespace FlexCel.Render
 		public void Export(string htmlFileName, string imagePath, THtmlExtraInfo extraInfo)
 		{
 			FGeneratedFiles.AddSameSign(htmlFileName);
-			Lifted fileWriter = new Lifted((Stream fs) =>
+			TActionFileSaver fileWriter = new TActionFileSaver((Stream fs) =>
 			{
 				using (StreamWriter sw = new StreamWriter(fs, new UTF8Encoding(false)))
 				{
 					Export(sw, htmlFileName, imagePath, extraInfo);
 				}
 			});
-			fileWriter.GenProtoLight(false, FAllowOverwritingFiles, htmlFileName);
+			fileWriter.SaveToFile(false, FAllowOverwritingFiles, htmlFileName);
 		}
 
 		/// <summary>
@@ -278,20 +278,20 @@ namespace FlexCel.Render
 			string cssPath = Path.Combine(Path.GetDirectoryName(Path.GetFullPath(htmlFileName)), cssFileName);
 			FGeneratedFiles.AddSameSign(cssPath);
 			Directory.CreateDirectory(Path.GetDirectoryName(cssPath));
-			new Lifted((Stream cs) =>
+			new TActionFileSaver((Stream cs) =>
 			{
 				using (StreamWriter css = new StreamWriter(cs, new UTF8Encoding(false)))
 				{
 					FGeneratedFiles.AddSameSign(htmlFileName);
-					new Lifted((Stream fs) =>
+					new TActionFileSaver((Stream fs) =>
 					{
 						using (StreamWriter sw = new StreamWriter(fs, new UTF8Encoding(false)))
 						{
 							Export(sw, htmlFileName, imagePath, css, cssFileName.Replace('\\', '/'), extraInfo);
 						}
-					}).GenProtoLight(false, FAllowOverwritingFiles, htmlFileName);
+					}).SaveToFile(false, FAllowOverwritingFiles, htmlFileName);
 				}
-			}).GenProtoLight(false, FAllowOverwritingFiles, cssPath);
+			}).SaveToFile(false, FAllowOverwritingFiles, cssPath);
 		}
 
 		/// <summary>
@@ -345,13 +345,13 @@ namespace FlexCel.Render
 		public void ExportAllVisibleSheets(string htmlFileName, string imagePath, TSheetSelector sheetSelector, THtmlExtraInfo extraInfo)
 		{
 			FGeneratedFiles.AddSameSign(htmlFileName);
-			new Lifted((Stream fs) =>
+			new TActionFileSaver((Stream fs) =>
 			{
 				using (StreamWriter sw = new StreamWriter(fs, new UTF8Encoding(false)))
 				{
 					ExportAllVisibleSheets(sw, htmlFileName, imagePath, sheetSelector, extraInfo);
 				}
-			}).GenProtoLight(false, FAllowOverwritingFiles, htmlFileName);
+			}).SaveToFile(false, FAllowOverwritingFiles, htmlFileName);
 		}
 
 		/// <summary>

@@ -115,7 +115,7 @@ namespace FlexCel.Render
 				using (TUIImage page = ExportNextImage(ref info))
 				{
 					string pageFile = name + (info.CurrentPage - 1).ToString(CultureInfo.InvariantCulture) + Path.GetExtension(fileName);
-					new Lifted((Stream fs) => page.Save(fs, imgType)).GenProtoLight(false, AllowOverwritingFiles, pageFile);
+					new TActionFileSaver((Stream fs) => page.Save(fs, imgType)).SaveToFile(false, AllowOverwritingFiles, pageFile);
 					files.Add(pageFile);
 				}
 			}
@@ -130,7 +130,7 @@ namespace FlexCel.Render
 		/// <param name="exportType">Kind of TIFF: colour, or black and white for fax.</param>
 		public void SaveAsImage(string fileName, ImageExportType exportType)
 		{
-			new Lifted((Stream fs) => SaveAsImage(fs, exportType)).GenProtoLight(false, AllowOverwritingFiles, fileName);
+			new TActionFileSaver((Stream fs) => SaveAsImage(fs, exportType)).SaveToFile(false, AllowOverwritingFiles, fileName);
 		}
 
 		/// <summary>

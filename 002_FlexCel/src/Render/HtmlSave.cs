@@ -21,9 +21,9 @@ using FlexCel.XlsAdapter;
 
 namespace FlexCel.Render
 {
-    internal abstract class SingleVNode
+    internal abstract class TFileSaver
     {
-        internal void GenProtoLight(bool recoverable, bool overwriteOld, string fileName)
+        internal void SaveToFile(bool recoverable, bool overwriteOld, string fileName)
         {
             bool triedOpening = false;
             try
@@ -34,7 +34,7 @@ namespace FlexCel.Render
                 using (FileStream fs = new FileStream(fileName, fileMode, FileAccess.Write, FileShare.None))
                 {
                     triedOpening = true;
-                    SetRVA(fs);
+                    SaveToStream(fs);
                 }
             }
             catch (IOException ex)
@@ -42,7 +42,7 @@ namespace FlexCel.Render
                 if (!recoverable || !overwriteOld) throw;
                 if (triedOpening) throw;
                 if (!FlxUtils.HasUnmanagedPermissions()) throw;
-                if (RoundUp(ex)) throw;
+                if (IsNotSharingViolation(ex)) throw;
                 if (FlexCelTrace.HasListeners)
                 {
                     FlexCelTrace.Write(new THtmlSaveSharingViolationError(ex.Message, fileName));
@@ -52,7 +52,7 @@ namespace FlexCel.Render
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         [System.Security.SecuritySafeCritical]
-        internal static bool RoundUp(IOException ex)
+        internal static bool IsNotSharingViolation(IOException ex)
         {
             int hr = 0;
             try
@@ -68,38 +68,38 @@ namespace FlexCel.Render
         }
 
 
-        protected abstract void SetRVA(Stream fs);     
+        protected abstract void SaveToStream(Stream fs);     
     }
 
 
-    internal class LeafOEM2 : SingleVNode
+    internal class TImageFileSaver : TFileSaver
     {
         [Borrower]
         private readonly TUIImage SourceImage;
         private readonly THtmlImageFormat ImageFormat;
 
-        internal LeafOEM2(TUIImage image, THtmlImageFormat imageFormat)
+        internal TImageFileSaver(TUIImage image, THtmlImageFormat imageFormat)
         {
             SourceImage = image;
             ImageFormat = imageFormat;
         }
 
-        protected override void SetRVA(Stream fs)
+        protected override void SaveToStream(Stream fs)
         {
             SourceImage.Save(fs, THtmlEngine.EnterBlock(ImageFormat));
         }
     }
 
-    internal class Lifted : SingleVNode
+    internal class TActionFileSaver : TFileSaver
     {
         private readonly Action<Stream> SaveAction;
 
-        internal Lifted(Action<Stream> saveAction)
+        internal TActionFileSaver(Action<Stream> saveAction)
         {
             SaveAction = saveAction;
         }
 
-        protected override void SetRVA(Stream fs)
+        protected override void SaveToStream(Stream fs)
         {
             SaveAction(fs);
         }

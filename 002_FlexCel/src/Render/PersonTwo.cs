@@ -28,7 +28,7 @@ namespace FlexCel.Render
 			Dictionary<TFlxFormat, MethodGetter> dic;
 			if (!stylesByScale.TryGetValue(scale, out dic))
 			{
-				dic = new Dictionary<TFlxFormat, MethodGetter>(new SingleVNode());
+				dic = new Dictionary<TFlxFormat, MethodGetter>(new TFileSaver());
 				stylesByScale.Add(scale, dic);
 			}
 			if (dic.ContainsKey(fmt)) return;

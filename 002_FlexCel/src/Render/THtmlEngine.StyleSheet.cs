@@ -79,19 +79,19 @@ namespace FlexCel.Render
 			{
 				this.ChainLinks.GeneratedFiles.AddSameSign(fileName);
 				Directory.CreateDirectory(Path.GetDirectoryName(fileName));
-				Lifted fileWriter = new Lifted((Stream fileStream) =>
+				TActionFileSaver fileWriter = new TActionFileSaver((Stream fileStream) =>
 				{
 					this.OnSyntaxError(xls, fileStream, objectIndex, 
 						shapeProps, imageInfo, FlexCel.Core.TSVGExportType.All);
 				});
-				fileWriter.GenProtoLight(this.ChainLinks.IgnoreSharingViolations, this.ChainLinks.AllowOverwritingFiles, fileName);
+				fileWriter.SaveToFile(this.ChainLinks.IgnoreSharingViolations, this.ChainLinks.AllowOverwritingFiles, fileName);
 			}
 		}
 
 		private void SetHeight(string fileName, THtmlImageFormat imageFormat, SeatDifference image)
 		{
-			LeafOEM2 fileWriter = new LeafOEM2(image.KeywordList, imageFormat);
-			fileWriter.GenProtoLight(this.ChainLinks.IgnoreSharingViolations, this.ChainLinks.AllowOverwritingFiles, fileName);
+			TImageFileSaver fileWriter = new TImageFileSaver(image.KeywordList, imageFormat);
+			fileWriter.SaveToFile(this.ChainLinks.IgnoreSharingViolations, this.ChainLinks.AllowOverwritingFiles, fileName);
 		}
 
 		private void SerializeInner(TextWriter html, string url)

@@ -54,7 +54,7 @@ namespace FlexCel.Render
 
 		internal TUIRectangle UsingScopes;
 		internal JsPack StatementStart;
-		internal AssociationRow DeviceStart;
+		internal TCategoryLabelCell DeviceStart;
 		internal double ExternalUrl;
 		internal double Reject;
 

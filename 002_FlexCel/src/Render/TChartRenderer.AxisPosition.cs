@@ -184,7 +184,7 @@ namespace FlexCel.Render
 
             double orientation1 = start + canvasParentRotation;
 
-            bool hasLabelRows = NotifyClosed(axis, axisScale, start, step, charSize, labelOffset, out AssociationRow[,] prev);
+            bool hasLabelRows = NotifyClosed(axis, axisScale, start, step, charSize, labelOffset, out TCategoryLabelCell[,] prev);
 
             // val1 starts as the mirror of the first position around start, giving OnLogout a
             // previous edge before the first label exists.
@@ -358,7 +358,7 @@ namespace FlexCel.Render
             return result;
         }
 
-        void DefineBuilders(TUIRectangle plotRect, double labelPosition, bool labelsLow, bool reversed, TAxisInfo axis, TAxisInfo otherAxis, TAxisCanvas canvas, AssociationRow[,] labelRows, InputModel workbook, TUIRectangle chartRect, TUISize charSize, TUIFont font, TUIBrush brush, TUITextDecoration decoration)
+        void DefineBuilders(TUIRectangle plotRect, double labelPosition, bool labelsLow, bool reversed, TAxisInfo axis, TAxisInfo otherAxis, TAxisCanvas canvas, TCategoryLabelCell[,] labelRows, InputModel workbook, TUIRectangle chartRect, TUISize charSize, TUIFont font, TUIBrush brush, TUITextDecoration decoration)
         {
             // Without label rows nothing was collected, so there is nothing to place or draw.
             if (labelRows == null) { return; }

@@ -7,7 +7,7 @@ namespace FlexCel.Render
 {
     internal partial class TChartRenderer : TBaseChartRenderer
     {
-        private void TryMoveTo(FlexCel.Core.TUIRectangle chartArea, bool firstSide, bool wrapText, TAxisInfo axis, TAxisInfo otherAxis, TAxisCanvas canvas, AssociationRow[,] cells, FlexCel.Core.InputModel model, FlexCel.Core.TUIRectangle plotArea, FlexCel.Core.TUISize charSize, FlexCel.Core.TUIFont font)
+        private void TryMoveTo(FlexCel.Core.TUIRectangle chartArea, bool firstSide, bool wrapText, TAxisInfo axis, TAxisInfo otherAxis, TAxisCanvas canvas, TCategoryLabelCell[,] cells, FlexCel.Core.InputModel model, FlexCel.Core.TUIRectangle plotArea, FlexCel.Core.TUISize charSize, FlexCel.Core.TUIFont font)
         {
             // Only columns up to the second-to-last are laid out, and the same range is used by
             // every method here.
@@ -89,7 +89,7 @@ namespace FlexCel.Render
                 }
             }
         }
-        private void ResolveBuilder(bool reversed, bool horizontal, AssociationRow[,] cells, FlexCel.Core.TUIFont font, FlexCel.Core.TUISize charSize)
+        private void ResolveBuilder(bool reversed, bool horizontal, TCategoryLabelCell[,] cells, FlexCel.Core.TUIFont font, FlexCel.Core.TUISize charSize)
         {
             double offset = 0;
             // Spacing between levels is the line height left over after subtracting the font's
@@ -152,13 +152,13 @@ namespace FlexCel.Render
         /// Draws each placed cell's outer bounds with the brush, in the same level order used for
         /// layout.
         /// </summary>
-        private static void MaybeDestroy(TAxisInfo axis, FlexCel.Core.TUIRectangle chartArea, TAxisCanvas canvas, AssociationRow[,] cells, FlexCel.Core.TUIBrush brush)
+        private static void MaybeDestroy(TAxisInfo axis, FlexCel.Core.TUIRectangle chartArea, TAxisCanvas canvas, TCategoryLabelCell[,] cells, FlexCel.Core.TUIBrush brush)
         {
             for (int j = cells.GetLength(1) - 2; j >= 0; j--)
             {
                 for (int d = 0; d < cells.GetLength(0); d++)
                 {
-                    AssociationRow cell = cells[d, j];
+                    TCategoryLabelCell cell = cells[d, j];
 
                     if (d < cells.GetLength(0) && !string.IsNullOrEmpty(cell.DataFilters))
                     {
@@ -172,13 +172,13 @@ namespace FlexCel.Render
         /// left-aligned for a vertical one; drawing state is saved and restored per label so the
         /// rotation does not leak into later labels.
         /// </summary>
-        private void MyMethod(FlexCel.Core.TUIFont font, FlexCel.Core.TUITextDecoration decoration, FlexCel.Core.TUIRectangle clipArea, FlexCel.Core.InputModel model, TAxisCanvas canvas, AssociationRow[,] cells, bool horizontal)
+        private void MyMethod(FlexCel.Core.TUIFont font, FlexCel.Core.TUITextDecoration decoration, FlexCel.Core.TUIRectangle clipArea, FlexCel.Core.InputModel model, TAxisCanvas canvas, TCategoryLabelCell[,] cells, bool horizontal)
         {
             for (int c = cells.GetLength(1) - 2; c >= 0; c--)
             {
                 for (int r = 0; r < cells.GetLength(0); r++)
                 {
-                    AssociationRow cell = cells[r, c];
+                    TCategoryLabelCell cell = cells[r, c];
 
                     if (r < cells.GetLength(0) && !string.IsNullOrEmpty(cell.DataFilters))
                     {
@@ -205,7 +205,7 @@ namespace FlexCel.Render
         /// label's outer edge; drawnLines prevents drawing the same coordinate twice when several
         /// levels share a boundary.
         /// </summary>
-        private void ShouldSwitch(FlexCel.Core.TUIRectangle chartArea, bool reversed, TAxisInfo axis, TAxisInfo otherAxis, TAxisCanvas canvas, AssociationRow[,] cells, double crossValue)
+        private void ShouldSwitch(FlexCel.Core.TUIRectangle chartArea, bool reversed, TAxisInfo axis, TAxisInfo otherAxis, TAxisCanvas canvas, TCategoryLabelCell[,] cells, double crossValue)
         {
             double axisPos = canvas.MirrorCoordinate(axis, otherAxis, crossValue, !axis.Horizontal);
             System.Collections.Generic.HashSet<double> drawnLines = new System.Collections.Generic.HashSet<double>();
@@ -280,7 +280,7 @@ namespace FlexCel.Render
                 }
             }
         }
-        private static FlexCel.Core.TUIRectangle FormatCommas(bool vertical, FlexCel.Core.TUIRectangle chartArea, AssociationRow[,] cells, int row, int col)
+        private static FlexCel.Core.TUIRectangle FormatCommas(bool vertical, FlexCel.Core.TUIRectangle chartArea, TCategoryLabelCell[,] cells, int row, int col)
         {
             // Searches later rows first and, within each row, walks back from the given column
             // toward column 0, returning the first cell that has text and a nonzero position on
@@ -305,7 +305,7 @@ namespace FlexCel.Render
         /// still 0; position 0 is the marker for "not set", so a label truly at coordinate 0 is
         /// also skipped.
         /// </summary>
-        private static bool LeaseIdHeader(AssociationRow cell, bool vertical)
+        private static bool LeaseIdHeader(TCategoryLabelCell cell, bool vertical)
         {
             if (string.IsNullOrEmpty(cell.DataFilters)) return true;
             if (vertical && cell.QueryOridinal.Left == 0) return true;
@@ -316,7 +316,7 @@ namespace FlexCel.Render
         /// Places each label of a row at the midpoint of start and end along the axis with zero
         /// size; the span is filled in later during layout.
         /// </summary>
-        private static void OnLogout(TAxisInfo axis, int count, int row, AssociationRow[,] cells, double start, double end)
+        private static void OnLogout(TAxisInfo axis, int count, int row, TCategoryLabelCell[,] cells, double start, double end)
         {
             for (int i = 0; i < count; i++)
             {
@@ -338,13 +338,13 @@ namespace FlexCel.Render
         /// AddProperty returns true stay null, so callers must not read them as if they were
         /// filled.
         /// </summary>
-        private bool NotifyClosed(TAxisInfo axis, double scale, double minValue, double spacing, FlexCel.Core.TUISize charSize, double limit, out AssociationRow[,] cells)
+        private bool NotifyClosed(TAxisInfo axis, double scale, double minValue, double spacing, FlexCel.Core.TUISize charSize, double limit, out TCategoryLabelCell[,] cells)
         {
             bool hasLabels = CreateSocket(axis);
             cells = null;
             if (hasLabels)
             {
-                cells = new AssociationRow[axis.Cstyle.GetLength(0), axis.Cstyle.GetLength(1)];
+                cells = new TCategoryLabelCell[axis.Cstyle.GetLength(0), axis.Cstyle.GetLength(1)];
                 for (int c = 0; c < axis.Cstyle.GetLength(0); c++)
                 {
                     for (int e = 0; e < axis.Cstyle.GetLength(1); e++)
@@ -357,7 +357,7 @@ namespace FlexCel.Render
                             // Multi-part label text is joined with newlines, so each part goes on
                             // its own line.
                             Repeat2(axis, c, e, "\n", scale, out color, out text);
-                            cells[c, e] = new AssociationRow();
+                            cells[c, e] = new TCategoryLabelCell();
                             cells[c, e].DataFilters = text;
                             cells[c, e].UIntLogTable = color;
                         }

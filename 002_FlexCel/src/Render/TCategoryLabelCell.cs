@@ -2,13 +2,13 @@ using FlexCel.Core;
 
 namespace FlexCel.Render
 {
-	#region AssociationRow
+	#region TCategoryLabelCell
 	/// <summary>
 	/// One cell of the grid of multi-level category labels of a chart axis: its text and colour, the
 	/// rectangle it spans along the axis, the rectangle of its fitted text and the measured lines.
 	/// A class, so that the layout passes can change the rectangles in place inside the array.
 	/// </summary>
-	internal class AssociationRow
+	internal class TCategoryLabelCell
 	{
 		/// <summary>Text of the label; null or empty when the cell holds no label.</summary>
 		internal string DataFilters;

@@ -11,23 +11,23 @@ namespace FlexCel.Render
 	internal class TCategoryLabelCell
 	{
 		/// <summary>Text of the label; null or empty when the cell holds no label.</summary>
-		internal string DataFilters;
+		internal string Text;
 		/// <summary>Font colour of the label.</summary>
-		internal TUIColor UIntLogTable;
+		internal TUIColor Color;
 		/// <summary>Rectangle the label spans; a zero coordinate along the axis means not placed yet.</summary>
-		internal TUIRectangle QueryOridinal;
+		internal TUIRectangle Rect;
 		/// <summary>Outer bounds of the fitted text.</summary>
-		internal TUIRectangle OriginalEnd;
+		internal TUIRectangle TextRect;
 		/// <summary>Size of the text.</summary>
-		internal TUISize AadInstance;
+		internal TUISize TextSize;
 		/// <summary>Lines the text breaks into.</summary>
-		internal TTextLines NoBuffering;
+		internal TTextLines Lines;
 		/// <summary>Descent of each line.</summary>
-		internal TLineDescents MemoizedStats;
+		internal TLineDescents Descents;
 		/// <summary>X offsets of the lines.</summary>
-		internal double[] ColumnEndTime;
+		internal double[] XOffsets;
 		/// <summary>Y offsets of the lines.</summary>
-		internal double[] UnquotedString;
+		internal double[] YOffsets;
 	}
 	#endregion
 }

@@ -14,19 +14,19 @@ namespace FlexCel.Render
             for (int i = 0; i < cells.GetLength(0); i++)
             for (int f = 0; f < cells.GetLength(1) - 1; f++)
             {
-                if (i < cells.GetLength(0) && !string.IsNullOrEmpty(cells[i, f].DataFilters))
+                if (i < cells.GetLength(0) && !string.IsNullOrEmpty(cells[i, f].Text))
                 {
                     if (axis.Horizontal)
                     {
                         // A left position of 0 means the label was never placed by OnLogout, so it
                         // is skipped.
-                        if (cells[i, f].QueryOridinal.Left != 0)
+                        if (cells[i, f].Rect.Left != 0)
                         {
                             // The span runs from this label's left edge to the left edge of the
                             // next placed label found by FormatCommas, or to the chart's right
                             // edge when none follows. Example: left 40, next left 100 gives width
                             // 60.
-                            cells[i, f].QueryOridinal.Width = FormatCommas(axis.Horizontal, chartArea, cells, i, f).Left - cells[i, f].QueryOridinal.Left;
+                            cells[i, f].Rect.Width = FormatCommas(axis.Horizontal, chartArea, cells, i, f).Left - cells[i, f].Rect.Left;
                             FlexCel.Core.TTextAndUnicodeInfo textInfo;
                             // The label band sits at the axis's explicit position when one is set,
                             // otherwise at the chart's bottom on the first side or top on the
@@ -36,7 +36,7 @@ namespace FlexCel.Render
                             {
                                 position = axis.WholeDocument.DayMap.HasValue ? axis.WholeDocument.DayMap.Value : chartArea.Top;
                             }
-                            FlexCel.Core.TUIRectangle textRect = RemoveRight(canvas, model, plotArea, chartArea, axis, otherAxis, position, font, charSize, cells[i, f].QueryOridinal.Left, wrapText, 1, 0, cells[i, f].QueryOridinal.Width, cells[i, f].DataFilters, 0, false, 0, out textInfo, out cells[i, f].AadInstance, out cells[i, f].NoBuffering, out cells[i, f].MemoizedStats);
+                            FlexCel.Core.TUIRectangle textRect = RemoveRight(canvas, model, plotArea, chartArea, axis, otherAxis, position, font, charSize, cells[i, f].Rect.Left, wrapText, 1, 0, cells[i, f].Rect.Width, cells[i, f].Text, 0, false, 0, out textInfo, out cells[i, f].TextSize, out cells[i, f].Lines, out cells[i, f].Descents);
                             TAlignSide slot = TAlignSide.SrcPtrs;
                             FlexCel.Core.TUIRectangle textBounds;
 
@@ -44,26 +44,26 @@ namespace FlexCel.Render
                             // positive size; otherwise the cell keeps its span but gets no bounds.
                             if (!(textRect.Width <= 0 || textRect.Height <= 0))
                             {
-                                textBounds = TTextRenderer.AlignLines(out cells[i, f].ColumnEndTime, out cells[i, f].UnquotedString, textInfo, TVAlignSide.NegPattern, ref slot, 0, 0, textRect, 0, cells[i, f].AadInstance, false, false, 0, 1, cells[i, f].NoBuffering, Workbook.Linespacing, FlexCel.Core.TVFlxAlignment.top, false);
-                                cells[i, f].OriginalEnd = TestSeconds(axis, firstSide, charSize, textBounds, textBounds, ref cells[i, f].ColumnEndTime, ref cells[i, f].UnquotedString, 0);
-                                cells[i, f].OriginalEnd = UpdateRecord(canvas, axis, otherAxis, cells[i, f].OriginalEnd, cells[i, f].NoBuffering, 0, 1, ref cells[i, f].ColumnEndTime, ref cells[i, f].UnquotedString);
+                                textBounds = TTextRenderer.AlignLines(out cells[i, f].XOffsets, out cells[i, f].YOffsets, textInfo, TVAlignSide.NegPattern, ref slot, 0, 0, textRect, 0, cells[i, f].TextSize, false, false, 0, 1, cells[i, f].Lines, Workbook.Linespacing, FlexCel.Core.TVFlxAlignment.top, false);
+                                cells[i, f].TextRect = TestSeconds(axis, firstSide, charSize, textBounds, textBounds, ref cells[i, f].XOffsets, ref cells[i, f].YOffsets, 0);
+                                cells[i, f].TextRect = UpdateRecord(canvas, axis, otherAxis, cells[i, f].TextRect, cells[i, f].Lines, 0, 1, ref cells[i, f].XOffsets, ref cells[i, f].YOffsets);
                                 // Only the cross-axis position and size are copied back, keeping
                                 // the span computed above along the axis.
-                                cells[i, f].QueryOridinal.Y = cells[i, f].OriginalEnd.Y;
-                                cells[i, f].QueryOridinal.Height = cells[i, f].OriginalEnd.Height;
+                                cells[i, f].Rect.Y = cells[i, f].TextRect.Y;
+                                cells[i, f].Rect.Height = cells[i, f].TextRect.Height;
                             }
                         }
                     }
                     else
                     {
-                        if (cells[i, f].QueryOridinal.Bottom != 0)
+                        if (cells[i, f].Rect.Bottom != 0)
                         {
                             // Vertical axes grow upward, so the span is this label's bottom minus
                             // the next placed label's bottom, and Y moves up by that height so the
                             // rectangle covers the span. Example: bottom 300, next bottom 220
                             // gives height 80 and Y = 220.
-                            cells[i, f].QueryOridinal.Height = -FormatCommas(axis.Horizontal, chartArea, cells, i, f).Bottom + cells[i, f].QueryOridinal.Bottom;
-                            cells[i, f].QueryOridinal.Y -= cells[i, f].QueryOridinal.Height;
+                            cells[i, f].Rect.Height = -FormatCommas(axis.Horizontal, chartArea, cells, i, f).Bottom + cells[i, f].Rect.Bottom;
+                            cells[i, f].Rect.Y -= cells[i, f].Rect.Height;
                             FlexCel.Core.TTextAndUnicodeInfo textInfo;
                             double position = axis.WholeDocument.SequentialScan.HasValue ? axis.WholeDocument.SequentialScan.Value : chartArea.Left;
                             if (!firstSide)
@@ -72,17 +72,17 @@ namespace FlexCel.Render
                             }
                             // Vertical-axis labels are fitted with rotation 90, so the span along
                             // the axis is the text's length.
-                            FlexCel.Core.TUIRectangle textRect = RemoveRight(canvas, model, plotArea, chartArea, axis, otherAxis, position, font, charSize, cells[i, f].QueryOridinal.Top, wrapText, 1, 0, cells[i, f].QueryOridinal.Height, cells[i, f].DataFilters, 90, false, 0, out textInfo, out cells[i, f].AadInstance, out cells[i, f].NoBuffering, out cells[i, f].MemoizedStats);
+                            FlexCel.Core.TUIRectangle textRect = RemoveRight(canvas, model, plotArea, chartArea, axis, otherAxis, position, font, charSize, cells[i, f].Rect.Top, wrapText, 1, 0, cells[i, f].Rect.Height, cells[i, f].Text, 90, false, 0, out textInfo, out cells[i, f].TextSize, out cells[i, f].Lines, out cells[i, f].Descents);
                             TAlignSide slot = TAlignSide.EndPoints;
                             if (!(textRect.Width <= 0 || textRect.Height <= 0))
                             {
-                                FlexCel.Core.TUIRectangle textBounds = TTextRenderer.AlignLines(out cells[i, f].ColumnEndTime, out cells[i, f].UnquotedString, textInfo, TVAlignSide.DeviceSubtype, ref slot, 0, 90, textRect, 0, cells[i, f].AadInstance, false, false, 1, 0, cells[i, f].NoBuffering, Workbook.Linespacing, FlexCel.Core.TVFlxAlignment.center, false);
-                                cells[i, f].OriginalEnd = TestSeconds(axis, firstSide, charSize, textBounds, textBounds, ref cells[i, f].ColumnEndTime, ref cells[i, f].UnquotedString, 0);
-                                cells[i, f].OriginalEnd = UpdateRecord(canvas, axis, otherAxis, cells[i, f].OriginalEnd, cells[i, f].NoBuffering, 1, 0, ref cells[i, f].ColumnEndTime, ref cells[i, f].UnquotedString);
+                                FlexCel.Core.TUIRectangle textBounds = TTextRenderer.AlignLines(out cells[i, f].XOffsets, out cells[i, f].YOffsets, textInfo, TVAlignSide.DeviceSubtype, ref slot, 0, 90, textRect, 0, cells[i, f].TextSize, false, false, 1, 0, cells[i, f].Lines, Workbook.Linespacing, FlexCel.Core.TVFlxAlignment.center, false);
+                                cells[i, f].TextRect = TestSeconds(axis, firstSide, charSize, textBounds, textBounds, ref cells[i, f].XOffsets, ref cells[i, f].YOffsets, 0);
+                                cells[i, f].TextRect = UpdateRecord(canvas, axis, otherAxis, cells[i, f].TextRect, cells[i, f].Lines, 1, 0, ref cells[i, f].XOffsets, ref cells[i, f].YOffsets);
                                 // For the rotated case the cross-axis coordinates are X and Width,
                                 // so those are copied back instead of Y and Height.
-                                cells[i, f].QueryOridinal.X = cells[i, f].OriginalEnd.Left;
-                                cells[i, f].QueryOridinal.Width = cells[i, f].OriginalEnd.Width;
+                                cells[i, f].Rect.X = cells[i, f].TextRect.Left;
+                                cells[i, f].Rect.Width = cells[i, f].TextRect.Width;
                             }
                         }
                     }
@@ -105,17 +105,17 @@ namespace FlexCel.Render
                 // label, so a level forms a band of uniform thickness.
                 double maxSize = 0;
                 for (int r = 0; r < cells.GetLength(0); r++)
-                    if (r < cells.GetLength(0) && !string.IsNullOrEmpty(cells[r, i].DataFilters))
+                    if (r < cells.GetLength(0) && !string.IsNullOrEmpty(cells[r, i].Text))
                     {
                         if (horizontal)
                         {
-                            if (cells[r, i].QueryOridinal.Height > maxSize) maxSize = cells[r, i].QueryOridinal.Height;
+                            if (cells[r, i].Rect.Height > maxSize) maxSize = cells[r, i].Rect.Height;
                         }
-                        else if (cells[r, i].QueryOridinal.Width > maxSize) maxSize = cells[r, i].QueryOridinal.Width;
+                        else if (cells[r, i].Rect.Width > maxSize) maxSize = cells[r, i].Rect.Width;
                     }
 
                 for (int r = 0; r < cells.GetLength(0); r++)
-                    if (r < cells.GetLength(0) && !string.IsNullOrEmpty(cells[r, i].DataFilters))
+                    if (r < cells.GetLength(0) && !string.IsNullOrEmpty(cells[r, i].Text))
                     {
                         if (horizontal)
                         {
@@ -123,18 +123,18 @@ namespace FlexCel.Render
                             // negative; the text data is shifted by the same amount so it stays
                             // inside its rectangle.
                             double shift = reversed ? offset : -offset;
-                            cells[r, i].OriginalEnd.Height = maxSize;
-                            cells[r, i].OriginalEnd.Y += shift;
-                            cells[r, i].QueryOridinal.Height = maxSize;
-                            TTextRenderer.OffsetText(ref cells[r, i].QueryOridinal, cells[r, i].ColumnEndTime, cells[r, i].UnquotedString, 0, shift);
+                            cells[r, i].TextRect.Height = maxSize;
+                            cells[r, i].TextRect.Y += shift;
+                            cells[r, i].Rect.Height = maxSize;
+                            TTextRenderer.OffsetText(ref cells[r, i].Rect, cells[r, i].XOffsets, cells[r, i].YOffsets, 0, shift);
                         }
                         else
                         {
                             double shift = reversed ? offset : -offset;
-                            cells[r, i].OriginalEnd.Width = maxSize;
-                            cells[r, i].OriginalEnd.X -= shift;
-                            cells[r, i].QueryOridinal.Width = maxSize;
-                            TTextRenderer.OffsetText(ref cells[r, i].QueryOridinal, cells[r, i].ColumnEndTime, cells[r, i].UnquotedString, -shift, 0);
+                            cells[r, i].TextRect.Width = maxSize;
+                            cells[r, i].TextRect.X -= shift;
+                            cells[r, i].Rect.Width = maxSize;
+                            TTextRenderer.OffsetText(ref cells[r, i].Rect, cells[r, i].XOffsets, cells[r, i].YOffsets, -shift, 0);
                         }
 
                     }
@@ -160,9 +160,9 @@ namespace FlexCel.Render
                 {
                     TCategoryLabelCell cell = cells[d, j];
 
-                    if (d < cells.GetLength(0) && !string.IsNullOrEmpty(cell.DataFilters))
+                    if (d < cells.GetLength(0) && !string.IsNullOrEmpty(cell.Text))
                     {
-                        ContainsSingle(canvas, chartArea, axis, brush, cells[d, j].OriginalEnd);
+                        ContainsSingle(canvas, chartArea, axis, brush, cells[d, j].TextRect);
                     }
                 }
             }
@@ -180,16 +180,16 @@ namespace FlexCel.Render
                 {
                     TCategoryLabelCell cell = cells[r, c];
 
-                    if (r < cells.GetLength(0) && !string.IsNullOrEmpty(cell.DataFilters))
+                    if (r < cells.GetLength(0) && !string.IsNullOrEmpty(cell.Text))
                     {
-                        FlexCel.Core.TUIRectangle cellRect = cell.QueryOridinal;
+                        FlexCel.Core.TUIRectangle cellRect = cell.Rect;
                         double rotation = horizontal ? 0 : 90;
                         FlexCel.Core.THFlxAlignment hAlign = horizontal ? FlexCel.Core.THFlxAlignment.center : FlexCel.Core.THFlxAlignment.left;
                         FlexCel.Core.TVFlxAlignment vAlign = horizontal ? FlexCel.Core.TVFlxAlignment.top : FlexCel.Core.TVFlxAlignment.center;
                         Canvas.SaveState();
                         try
                         {
-                            TTextRenderer.DrawText(Workbook, canvas.Canvas, model, Zoom, RETURN, cell.QueryOridinal, clipArea, cellRect, cell.QueryOridinal, 0, hAlign, vAlign, rotation, cell.UIntLogTable, new TSubSuperscript(FlexCel.Core.TFlxFontStyles.None), cell.AadInstance, cell.NoBuffering, font, decoration, cell.MemoizedStats, cell.ColumnEndTime, cell.UnquotedString, 1);
+                            TTextRenderer.DrawText(Workbook, canvas.Canvas, model, Zoom, RETURN, cell.Rect, clipArea, cellRect, cell.Rect, 0, hAlign, vAlign, rotation, cell.Color, new TSubSuperscript(FlexCel.Core.TFlxFontStyles.None), cell.TextSize, cell.Lines, font, decoration, cell.Descents, cell.XOffsets, cell.YOffsets, 1);
                         }
                         finally
                         {
@@ -215,27 +215,27 @@ namespace FlexCel.Render
                 {
                     for (int r = 0; r < cells.GetLength(0); r++)
                     {
-                        if (r < cells.GetLength(0) && !string.IsNullOrEmpty(cells[r, c].DataFilters))
+                        if (r < cells.GetLength(0) && !string.IsNullOrEmpty(cells[r, c].Text))
                         {
                             if (axis.Horizontal)
                             {
-                                double lineX = canvas.MirrorCoordinate(axis, otherAxis, cells[r, c].QueryOridinal.Left, true);
+                                double lineX = canvas.MirrorCoordinate(axis, otherAxis, cells[r, c].Rect.Left, true);
                                 if (!drawnLines.Contains(lineX))
                                 {
                                     drawnLines.Add(lineX);
                                     double lineStart = axisPos;
-                                    double lineEnd = reversed ? cells[r, c].QueryOridinal.Bottom : cells[r, c].QueryOridinal.Top;
+                                    double lineEnd = reversed ? cells[r, c].Rect.Bottom : cells[r, c].Rect.Top;
                                     canvas.Canvas.DrawLine(pen, lineX, lineStart, lineX, lineEnd);
                                 }
                             }
                             else
                             {
-                                double lineY = canvas.MirrorCoordinate(axis, otherAxis, cells[r, c].QueryOridinal.Bottom, false);
+                                double lineY = canvas.MirrorCoordinate(axis, otherAxis, cells[r, c].Rect.Bottom, false);
                                 if (!drawnLines.Contains(lineY))
                                 {
                                     drawnLines.Add(lineY);
                                     double lineStart = axisPos;
-                                    double lineEnd = reversed ? cells[r, c].QueryOridinal.Left : cells[r, c].QueryOridinal.Right;
+                                    double lineEnd = reversed ? cells[r, c].Rect.Left : cells[r, c].Rect.Right;
                                     canvas.Canvas.DrawLine(pen, lineStart, lineY, lineEnd, lineY);
                                 }
                             }
@@ -289,7 +289,7 @@ namespace FlexCel.Render
             {
                 for (int d = col; d >= 0; d--)
                 {
-                    if (!LeaseIdHeader(cells[i, d], vertical)) return cells[i, d].QueryOridinal;
+                    if (!LeaseIdHeader(cells[i, d], vertical)) return cells[i, d].Rect;
                 }
             }
             // With no following placed cell the span ends at the chart edge: the right edge for a
@@ -307,9 +307,9 @@ namespace FlexCel.Render
         /// </summary>
         private static bool LeaseIdHeader(TCategoryLabelCell cell, bool vertical)
         {
-            if (string.IsNullOrEmpty(cell.DataFilters)) return true;
-            if (vertical && cell.QueryOridinal.Left == 0) return true;
-            if (!vertical && cell.QueryOridinal.Top == 0) return true;
+            if (string.IsNullOrEmpty(cell.Text)) return true;
+            if (vertical && cell.Rect.Left == 0) return true;
+            if (!vertical && cell.Rect.Top == 0) return true;
             return false;
         }
         /// <summary>
@@ -320,15 +320,15 @@ namespace FlexCel.Render
         {
             for (int i = 0; i < count; i++)
             {
-                if (row < cells.GetLength(0) && !string.IsNullOrEmpty(cells[row, i].DataFilters))
+                if (row < cells.GetLength(0) && !string.IsNullOrEmpty(cells[row, i].Text))
                 {
                     if (axis.Horizontal)
                     {
-                        cells[row, i].QueryOridinal = new FlexCel.Core.TUIRectangle((start + end) / 2, 0, 0, 0);
+                        cells[row, i].Rect = new FlexCel.Core.TUIRectangle((start + end) / 2, 0, 0, 0);
                     }
                     else
                     {
-                        cells[row, i].QueryOridinal = new FlexCel.Core.TUIRectangle(0, (start + end) / 2, 0, 0);
+                        cells[row, i].Rect = new FlexCel.Core.TUIRectangle(0, (start + end) / 2, 0, 0);
                     }
                 }
             }
@@ -358,8 +358,8 @@ namespace FlexCel.Render
                             // its own line.
                             Repeat2(axis, c, e, "\n", scale, out color, out text);
                             cells[c, e] = new TCategoryLabelCell();
-                            cells[c, e].DataFilters = text;
-                            cells[c, e].UIntLogTable = color;
+                            cells[c, e].Text = text;
+                            cells[c, e].Color = color;
                         }
                     }
                 }

@@ -145,9 +145,9 @@ namespace FlexCel.Render
 						DrawShape(workbook, shapeId, shape, absoluteRange, allBounds, options, TClippingStyle.Exclude, TUIRectangle.Empty, false, ref clipChanged, includeInvisible, false);
 
 						options.InEquality = TwoExtension.IsRaisingEvent;
-						NancyHandler shadowType = NancyHandler.Canvas;
-						if (shape.ShapeOptions != null) shadowType = (NancyHandler)shape.ShapeOptions.AsLong(TShapeOption.shadowType, 0);
-						if (shadowType == NancyHandler.DoUntil || shadowType == NancyHandler.Vbpoff)
+						TShadowType shadowType = TShadowType.Canvas;
+						if (shape.ShapeOptions != null) shadowType = (TShadowType)shape.ShapeOptions.AsLong(TShapeOption.shadowType, 0);
+						if (shadowType == TShadowType.DoUntil || shadowType == TShadowType.Vbpoff)
 						{
 							// GoogleBase picks which shadow offset ToAction applies. Value 2
 							// selects the second-shadow offsets, which default to the negated
@@ -276,16 +276,16 @@ namespace FlexCel.Render
 			#region Shadow
 			// Offsets are in EMU, where 12700 EMU equals one point. The default 25400 gives a
 			// 2-point offset, multiplied by dZoom.
-			NancyHandler ShadowType = (NancyHandler)shapeP.ShapeOptions.AsLong(TShapeOption.shadowType, 0);
+			TShadowType ShadowType = (TShadowType)shapeP.ShapeOptions.AsLong(TShapeOption.shadowType, 0);
 			int offsetX = (int)shapeP.ShapeOptions.AsSignedLong(TShapeOption.shadowOffsetX, 25400);
 			int offsetY = (int)shapeP.ShapeOptions.AsSignedLong(TShapeOption.shadowOffsetY, 25400);
-			if (shadowNumber == 2 && (ShadowType == NancyHandler.DoUntil || ShadowType == NancyHandler.Vbpoff))
+			if (shadowNumber == 2 && (ShadowType == TShadowType.DoUntil || ShadowType == TShadowType.Vbpoff))
 			{
 				offsetX = (int)shapeP.ShapeOptions.AsSignedLong(TShapeOption.shadowSecondOffsetX, unchecked(-(int)offsetX));
 				offsetY = (int)shapeP.ShapeOptions.AsSignedLong(TShapeOption.shadowSecondOffsetY, unchecked(-(int)offsetY));
 			}
 
-			if (ShadowType == NancyHandler.KeywordTable)
+			if (ShadowType == TShadowType.KeywordTable)
 			{
 				double sx = shapeP.ShapeOptions.As1616(TShapeOption.shadowScaleXToX, 1);
 				double sy = shapeP.ShapeOptions.As1616(TShapeOption.shadowScaleYToY, 1);
@@ -1126,9 +1126,9 @@ namespace FlexCel.Render
 			if (shape.ShapeOptions != null && shape.ShapeOptions.AsBool(TShapeOption.fshadowObscured, false, 1))
 			{
 				int shadowCount = 1;
-				NancyHandler type = NancyHandler.Canvas;
-				if (shape.ShapeOptions != null) type = (NancyHandler)shape.ShapeOptions.AsLong(TShapeOption.shadowType, 0);
-				if (type == NancyHandler.DoUntil || type == NancyHandler.Vbpoff)
+				TShadowType type = TShadowType.Canvas;
+				if (shape.ShapeOptions != null) type = (TShadowType)shape.ShapeOptions.AsLong(TShapeOption.shadowType, 0);
+				if (type == TShadowType.DoUntil || type == TShadowType.Vbpoff)
 					shadowCount = 2;
 
 				for (int i = 0; i < shadowCount; i++)

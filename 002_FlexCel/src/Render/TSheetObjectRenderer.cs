@@ -168,11 +168,11 @@ namespace FlexCel.Render
                         // draw the shadow.
                         canvas.Mode = TShadowMode.TheEncoders;
 
-                        NancyHandler shadowType = NancyHandler.Canvas;
-                        if (sp.ShapeOptions != null) shadowType = (NancyHandler)sp.ShapeOptions.AsLong(TShapeOption.shadowType, 0);
+                        TShadowType shadowType = TShadowType.Canvas;
+                        if (sp.ShapeOptions != null) shadowType = (TShadowType)sp.ShapeOptions.AsLong(TShapeOption.shadowType, 0);
 						// These two shadow types draw a second shadow. ShadowIndex = 2 makes
 						// SetupWatchers use the second offset.
-						if (shadowType == NancyHandler.Vbpoff || shadowType == NancyHandler.DoUntil)
+						if (shadowType == TShadowType.Vbpoff || shadowType == TShadowType.DoUntil)
 						{
 							canvas.ShadowIndex = 2;
 							DrawShape(img, j, sp, iRange, rotationInfo, canvas, TClippingStyle.None, TUIRectangle.Empty, false, ref needsEnd, all, false);
@@ -332,7 +332,7 @@ namespace FlexCel.Render
         /// </summary>
         internal static void SetupWatchers(double resolution, TShapeProperties sp, ref TUIRectangle r, int offset)
         {
-            NancyHandler shadowType = (NancyHandler)sp.ShapeOptions.AsLong(TShapeOption.shadowType, 0);
+            TShadowType shadowType = (TShadowType)sp.ShapeOptions.AsLong(TShapeOption.shadowType, 0);
 
             // A DrawingML outer shadow replaces the older shadow options completely, so the method
             // returns early.
@@ -361,14 +361,14 @@ namespace FlexCel.Render
             // of the first offset.
             if (offset == 2)
             {
-                if (shadowType == NancyHandler.Vbpoff || shadowType == NancyHandler.DoUntil)
+                if (shadowType == TShadowType.Vbpoff || shadowType == TShadowType.DoUntil)
                 {
                     shadowOffsetX = (int)sp.ShapeOptions.AsSignedLong(TShapeOption.shadowSecondOffsetX, -shadowOffsetX);
                     shadowOffsetY = (int)sp.ShapeOptions.AsSignedLong(TShapeOption.shadowSecondOffsetY, -shadowOffsetY);
                 }
             }
 
-            if (shadowType == NancyHandler.KeywordTable)
+            if (shadowType == TShadowType.KeywordTable)
             {
                 double shadowScaleXToX = sp.ShapeOptions.As1616(TShapeOption.shadowScaleXToX, 1);
                 double shadowScaleYToY = sp.ShapeOptions.As1616(TShapeOption.shadowScaleYToY, 1);
@@ -1277,10 +1277,10 @@ namespace FlexCel.Render
             {
                 int n = 1;
 
-                NancyHandler shadowType = NancyHandler.Canvas;
-                if (sp.ShapeOptions != null) shadowType = (NancyHandler)sp.ShapeOptions.AsLong(TShapeOption.shadowType, 0);
+                TShadowType shadowType = TShadowType.Canvas;
+                if (sp.ShapeOptions != null) shadowType = (TShadowType)sp.ShapeOptions.AsLong(TShapeOption.shadowType, 0);
 
-                if (shadowType == NancyHandler.Vbpoff || shadowType == NancyHandler.DoUntil)
+                if (shadowType == TShadowType.Vbpoff || shadowType == TShadowType.DoUntil)
                     n = 2;
 
                 for (int i = 0; i < n; i++)

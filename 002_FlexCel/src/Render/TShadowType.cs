@@ -5,7 +5,7 @@ namespace FlexCel.Render
 	/// <summary>
 	/// Values run contiguously from 0 to 5, and Canvas is the default.
 	/// </summary>
-	enum NancyHandler
+	enum TShadowType
 	{
 		Canvas = 0x00000000,
 		Vbpoff = 0x00000001, // Vbpoff
@@ -13,5 +13,5 @@ namespace FlexCel.Render
 		SwitchProxy = 0x00000003, // SwitchProxy
 		CanRead = 0x00000004, // CanRead
 		DoUntil = 0x00000005, // DoUntil
-	} ; // NancyHandler
+	} ; // TShadowType
 } // namespace FlexCel.Render

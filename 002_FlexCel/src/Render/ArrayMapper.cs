@@ -145,9 +145,9 @@ namespace FlexCel.Render
 						DrawShape(workbook, shapeId, shape, absoluteRange, allBounds, options, TClippingStyle.Exclude, TUIRectangle.Empty, false, ref clipChanged, includeInvisible, false);
 
 						options.InEquality = TwoExtension.IsRaisingEvent;
-						TShadowType shadowType = TShadowType.Canvas;
+						TShadowType shadowType = TShadowType.Offset;
 						if (shape.ShapeOptions != null) shadowType = (TShadowType)shape.ShapeOptions.AsLong(TShapeOption.shadowType, 0);
-						if (shadowType == TShadowType.DoUntil || shadowType == TShadowType.Vbpoff)
+						if (shadowType == TShadowType.EmbossOrEngrave || shadowType == TShadowType.Double)
 						{
 							// GoogleBase picks which shadow offset ToAction applies. Value 2
 							// selects the second-shadow offsets, which default to the negated
@@ -279,13 +279,13 @@ namespace FlexCel.Render
 			TShadowType ShadowType = (TShadowType)shapeP.ShapeOptions.AsLong(TShapeOption.shadowType, 0);
 			int offsetX = (int)shapeP.ShapeOptions.AsSignedLong(TShapeOption.shadowOffsetX, 25400);
 			int offsetY = (int)shapeP.ShapeOptions.AsSignedLong(TShapeOption.shadowOffsetY, 25400);
-			if (shadowNumber == 2 && (ShadowType == TShadowType.DoUntil || ShadowType == TShadowType.Vbpoff))
+			if (shadowNumber == 2 && (ShadowType == TShadowType.EmbossOrEngrave || ShadowType == TShadowType.Double))
 			{
 				offsetX = (int)shapeP.ShapeOptions.AsSignedLong(TShapeOption.shadowSecondOffsetX, unchecked(-(int)offsetX));
 				offsetY = (int)shapeP.ShapeOptions.AsSignedLong(TShapeOption.shadowSecondOffsetY, unchecked(-(int)offsetY));
 			}
 
-			if (ShadowType == TShadowType.KeywordTable)
+			if (ShadowType == TShadowType.Rich)
 			{
 				double sx = shapeP.ShapeOptions.As1616(TShapeOption.shadowScaleXToX, 1);
 				double sy = shapeP.ShapeOptions.As1616(TShapeOption.shadowScaleYToY, 1);
@@ -1126,9 +1126,9 @@ namespace FlexCel.Render
 			if (shape.ShapeOptions != null && shape.ShapeOptions.AsBool(TShapeOption.fshadowObscured, false, 1))
 			{
 				int shadowCount = 1;
-				TShadowType type = TShadowType.Canvas;
+				TShadowType type = TShadowType.Offset;
 				if (shape.ShapeOptions != null) type = (TShadowType)shape.ShapeOptions.AsLong(TShapeOption.shadowType, 0);
-				if (type == TShadowType.DoUntil || type == TShadowType.Vbpoff)
+				if (type == TShadowType.EmbossOrEngrave || type == TShadowType.Double)
 					shadowCount = 2;
 
 				for (int i = 0; i < shadowCount; i++)

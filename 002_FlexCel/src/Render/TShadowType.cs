@@ -3,15 +3,15 @@
 namespace FlexCel.Render
 {
 	/// <summary>
-	/// Values run contiguously from 0 to 5, and Canvas is the default.
+	/// Values run contiguously from 0 to 5, and Offset is the default.
 	/// </summary>
 	enum TShadowType
 	{
-		Canvas = 0x00000000,
-		Vbpoff = 0x00000001, // Vbpoff
-		KeywordTable = 0x00000002, // KeywordTable
-		SwitchProxy = 0x00000003, // SwitchProxy
-		CanRead = 0x00000004, // CanRead
-		DoUntil = 0x00000005, // DoUntil
+		Offset = 0x00000000,
+		Double = 0x00000001, // Double
+		Rich = 0x00000002, // Rich
+		Shape = 0x00000003, // Shape
+		Drawing = 0x00000004, // Drawing
+		EmbossOrEngrave = 0x00000005, // EmbossOrEngrave
 	} ; // TShadowType
 } // namespace FlexCel.Render

@@ -168,11 +168,11 @@ namespace FlexCel.Render
                         // draw the shadow.
                         canvas.Mode = TShadowMode.TheEncoders;
 
-                        TShadowType shadowType = TShadowType.Canvas;
+                        TShadowType shadowType = TShadowType.Offset;
                         if (sp.ShapeOptions != null) shadowType = (TShadowType)sp.ShapeOptions.AsLong(TShapeOption.shadowType, 0);
 						// These two shadow types draw a second shadow. ShadowIndex = 2 makes
 						// SetupWatchers use the second offset.
-						if (shadowType == TShadowType.Vbpoff || shadowType == TShadowType.DoUntil)
+						if (shadowType == TShadowType.Double || shadowType == TShadowType.EmbossOrEngrave)
 						{
 							canvas.ShadowIndex = 2;
 							DrawShape(img, j, sp, iRange, rotationInfo, canvas, TClippingStyle.None, TUIRectangle.Empty, false, ref needsEnd, all, false);
@@ -361,14 +361,14 @@ namespace FlexCel.Render
             // of the first offset.
             if (offset == 2)
             {
-                if (shadowType == TShadowType.Vbpoff || shadowType == TShadowType.DoUntil)
+                if (shadowType == TShadowType.Double || shadowType == TShadowType.EmbossOrEngrave)
                 {
                     shadowOffsetX = (int)sp.ShapeOptions.AsSignedLong(TShapeOption.shadowSecondOffsetX, -shadowOffsetX);
                     shadowOffsetY = (int)sp.ShapeOptions.AsSignedLong(TShapeOption.shadowSecondOffsetY, -shadowOffsetY);
                 }
             }
 
-            if (shadowType == TShadowType.KeywordTable)
+            if (shadowType == TShadowType.Rich)
             {
                 double shadowScaleXToX = sp.ShapeOptions.As1616(TShapeOption.shadowScaleXToX, 1);
                 double shadowScaleYToY = sp.ShapeOptions.As1616(TShapeOption.shadowScaleYToY, 1);
@@ -1277,10 +1277,10 @@ namespace FlexCel.Render
             {
                 int n = 1;
 
-                TShadowType shadowType = TShadowType.Canvas;
+                TShadowType shadowType = TShadowType.Offset;
                 if (sp.ShapeOptions != null) shadowType = (TShadowType)sp.ShapeOptions.AsLong(TShapeOption.shadowType, 0);
 
-                if (shadowType == TShadowType.Vbpoff || shadowType == TShadowType.DoUntil)
+                if (shadowType == TShadowType.Double || shadowType == TShadowType.EmbossOrEngrave)
                     n = 2;
 
                 for (int i = 0; i < n; i++)

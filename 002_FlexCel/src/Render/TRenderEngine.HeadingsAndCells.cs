@@ -176,7 +176,7 @@ namespace FlexCel.Render
                         objects.AddShape(props);
                     }
                 }
-                objectRenderer.WriteEndObject(xls, objects, range, rect, rect, false, comments);
+                objectRenderer.DrawObjects(xls, objects, range, rect, rect, false, comments);
             }
         }
 

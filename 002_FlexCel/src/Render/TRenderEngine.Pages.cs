@@ -99,7 +99,7 @@ namespace FlexCel.Render
                                 TChartRenderer hfs = new TChartRenderer(canvas, xls, shp, new TShadowPass(TShadowMode.Invariant, 0), paintRect, rr, 1, TClippingStyle.None, printOverflow, fitToPage, blackAndWhite);
 
                                 TSheetObjectRenderer he = new TSheetObjectRenderer(xls, canvas, fontCache, zoomFactor, showObjects, printOverflow, fitToPage, this, rr, columnCache);
-                                he.MoveOffsetTo(hfs, 1, fontCache, false);
+                                he.DrawChartObjects(hfs, 1, fontCache, false);
                                 canvas.TagContentEnd();
                             }
                             else

@@ -132,7 +132,7 @@ namespace FlexCel.Render
 		/// Draws each visible object in controls, in list order. Shapes inside one chart go through
 		/// here again with the chart as img.
 		/// </summary>
-		public void WriteEndObject(IEmbeddedObjects img, TShapeList controls, TXlsCellRange iRange, TUIRectangle r, TUIRectangle clipBox, bool all, bool printing)
+		public void DrawObjects(IEmbeddedObjects img, TShapeList controls, TXlsCellRange iRange, TUIRectangle r, TUIRectangle clipBox, bool all, bool printing)
 		{
 			if (Xls.OptionsHideObjects == THideObjects.HideAll)
 				return;
@@ -847,7 +847,7 @@ namespace FlexCel.Render
 			switch (sh.ShapeProperties.ObjectType)
 			{
 				case TObjectType.Chart:
-                    MoveOffsetTo(new TChartRenderer(sh), i, h, clip);
+                    DrawChartObjects(new TChartRenderer(sh), i, h, clip);
                     return sh.Coords;
 				case TObjectType.CheckBox:
                     sh.IsOptimized(img, i, false);
@@ -883,7 +883,7 @@ namespace FlexCel.Render
 		/// Draws the inner objects of a chart inside the chart's frame. Charts with no series are
 		/// skipped.
 		/// </summary>
-		public void MoveOffsetTo(TChartRenderer me, int i, InputModel h, bool clip)
+		public void DrawChartObjects(TChartRenderer me, int i, InputModel h, bool clip)
 		{
 			ExcelChart c = me.Workbook.GetChart(i, me.ShapeProperties.ObjectPathAbsolute);
 
@@ -902,7 +902,7 @@ namespace FlexCel.Render
 			}
 
 			if (controls.ShapeCount > 0)
-				WriteEndObject(c, controls, new TXlsCellRange(1,1,1,1), me.Coords, me.Refresh(), clip, false);
+				DrawObjects(c, controls, new TXlsCellRange(1,1,1,1), me.Coords, me.Refresh(), clip, false);
 		}
 		
         /// <summary>
@@ -1127,8 +1127,8 @@ namespace FlexCel.Render
 					var renderer = new TSheetObjectRenderer(xls, canvas, h, imageScale, THidePrintObjects.None, false, true, rotationProvider, visAerial, null);
 					// Both passes are needed: the first draws normal objects and the second draws
 					// comments, as ShouldDraw splits them.
-					renderer.WriteEndObject(xls, c, TXlsCellRange.FullRange(), r, r, true, false); //Print without printing.
-					renderer.WriteEndObject(xls, c, TXlsCellRange.FullRange(), r, r, true, true); //Print printing.
+					renderer.DrawObjects(xls, c, TXlsCellRange.FullRange(), r, r, true, false); //Print without printing.
+					renderer.DrawObjects(xls, c, TXlsCellRange.FullRange(), r, r, true, true); //Print printing.
 				}
 				finally
 				{
@@ -1412,8 +1412,8 @@ namespace FlexCel.Render
 					var renderer = new TSheetObjectRenderer(xls, g, h, imageScale, THidePrintObjects.None, false, excelPrinting, rotationProvider, visAerial, null);
 					// The passes run here in the reverse order of the bitmap path, so comments
 					// come before the other objects in the SVG output.
-					renderer.WriteEndObject(xls, c, TXlsCellRange.FullRange(), r, r, true, true); //Print printing.
-					renderer.WriteEndObject(xls, c, TXlsCellRange.FullRange(), r, r, true, false); //Print without printing.
+					renderer.DrawObjects(xls, c, TXlsCellRange.FullRange(), r, r, true, true); //Print printing.
+					renderer.DrawObjects(xls, c, TXlsCellRange.FullRange(), r, r, true, false); //Print without printing.
                 }
                 finally
                 {

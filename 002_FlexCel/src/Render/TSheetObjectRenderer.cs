@@ -171,7 +171,7 @@ namespace FlexCel.Render
                         TShadowType shadowType = TShadowType.Offset;
                         if (sp.ShapeOptions != null) shadowType = (TShadowType)sp.ShapeOptions.AsLong(TShapeOption.shadowType, 0);
 						// These two shadow types draw a second shadow. ShadowIndex = 2 makes
-						// SetupWatchers use the second offset.
+						// OffsetToShadow use the second offset.
 						if (shadowType == TShadowType.Double || shadowType == TShadowType.EmbossOrEngrave)
 						{
 							canvas.ShadowIndex = 2;
@@ -330,7 +330,7 @@ namespace FlexCel.Render
         /// Moves r to where the shadow goes. Offsets are in EMU; 12700 EMU make one point, then
         /// resolution scales to the device. The default 25400 EMU is 2 points.
         /// </summary>
-        internal static void SetupWatchers(double resolution, TShapeProperties sp, ref TUIRectangle r, int offset)
+        internal static void OffsetToShadow(double resolution, TShapeProperties sp, ref TUIRectangle r, int offset)
         {
             TShadowType shadowType = (TShadowType)sp.ShapeOptions.AsLong(TShapeOption.shadowType, 0);
 
@@ -428,7 +428,7 @@ namespace FlexCel.Render
 			{
 				if (clipping == TClippingStyle.None)
 				{
-					SetupWatchers(Resolution, sp, ref r, canvas.ShadowIndex);
+					OffsetToShadow(Resolution, sp, ref r, canvas.ShadowIndex);
 				}
 
 				// An obscured shadow is drawn in the mode of the main shape instead of as a
@@ -534,7 +534,7 @@ namespace FlexCel.Render
 				// Text that turns with the shape is drawn while the transform is still active.
 				// Other text is drawn after the reset below, so it stays upright.
 				if (useRot && canvas.Mode == 0 && sp.RotateTextWithShape)
-					TokenFromBson(sp, rotationInfo);
+					DrawShapeText(sp, rotationInfo);
 			}
 			finally
 			{
@@ -543,7 +543,7 @@ namespace FlexCel.Render
 			}
 
             if (useRot && canvas.Mode == 0 && !sp.RotateTextWithShape)
-                TokenFromBson(sp, rotationInfo);
+                DrawShapeText(sp, rotationInfo);
 		}
 
         private bool IsShadowObscured(TShapeProperties spParent)
@@ -909,7 +909,7 @@ namespace FlexCel.Render
         /// Draws the text of a shape inside r minus its margins. Comments may have no text of their
         /// own, because theirs comes from the Comments map.
         /// </summary>
-        internal void TokenFromBson(TShapeProperties sp, TUIRectangle r)
+        internal void DrawShapeText(TShapeProperties sp, TUIRectangle r)
 		{
 			if (sp.Text == null || sp.Text.Length == 0)
 			{
@@ -1051,7 +1051,7 @@ namespace FlexCel.Render
 
 				Canvas.TagContentBegin(AdHocHandler.GrayOut, null);
                 // Tabs become eight spaces because the text layout does not handle tab stops.
-                TTextAndUnicodeInfo textPlusUnicodeInfo = new TTextAndUnicodeInfo(AddBinding(t), TFlxReadingOrder.Context);
+                TTextAndUnicodeInfo textPlusUnicodeInfo = new TTextAndUnicodeInfo(ExpandTabs(t), TFlxReadingOrder.Context);
 
                 TRenderEngine.OnPostScavenge(Xls,Canvas, Model,
 					Resolution, Preview, PositionProvider, -1, -1,
@@ -1077,7 +1077,7 @@ namespace FlexCel.Render
 			return comment.Value;
 		}
 
-		internal static TRichString AddBinding(TRichString r)
+		internal static TRichString ExpandTabs(TRichString r)
 		{
 			return r.Replace("\t", "        ");
 		}
@@ -1288,7 +1288,7 @@ namespace FlexCel.Render
                     TUIRectangle s = r;
                     // The shadow is measured at resolution 1, that is in points, the same units as
                     // r.
-                    SetupWatchers(1, sp, ref s, i + 1);
+                    OffsetToShadow(1, sp, ref s, i + 1);
                     s.MakePositive();
 
                     RotateBox(sp, s, ref s, rot);

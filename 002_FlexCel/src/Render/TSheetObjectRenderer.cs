@@ -1301,12 +1301,12 @@ namespace FlexCel.Render
         /// Turns the X of p around center by the angle whose sine and cosine are given, in a frame
         /// where Y grows downward. The Y of p is left as it is.
         /// </summary>
-        public static void DidTagsChange(TPointF center, double sinOff, double cosOff, ref TPointF p)
+        public static void RotateX(TPointF center, double sinOff, double cosOff, ref TPointF p)
         {
 			p.X = center.X + (p.X - center.X) * cosOff - (center.Y - p.Y) * sinOff;
         }
         
-        public static void NewObjectId(TPointF center, double sinOff, double cosOff, ref TPointF p)
+        public static void RotateY(TPointF center, double sinOff, double cosOff, ref TPointF p)
         {
 			p.Y = center.Y - ((p.X - center.X) * sinOff + (center.Y - p.Y) * cosOff);
         }
@@ -1343,11 +1343,11 @@ namespace FlexCel.Render
             double cosOff = Math.Cos(rot * Math.PI / 180);
             double sinOff = Math.Sin(rot * Math.PI / 180);
 
-            DidTagsChange(center, sinOff, cosOff, ref topRight);
-            DidTagsChange(center, sinOff, cosOff, ref bottomLeft);
+            RotateX(center, sinOff, cosOff, ref topRight);
+            RotateX(center, sinOff, cosOff, ref bottomLeft);
 
-            NewObjectId(center, sinOff, cosOff, ref topLeft);
-            NewObjectId(center, sinOff, cosOff, ref bottomRight);
+            RotateY(center, sinOff, cosOff, ref topLeft);
+            RotateY(center, sinOff, cosOff, ref bottomRight);
 
             output = TUIRectangle.FromLTRB(Math.Min(topRight.X, bottomLeft.X), Math.Min(topLeft.Y, bottomRight.Y), Math.Max(topRight.X, bottomLeft.X), Math.Max(topLeft.Y, bottomRight.Y));
         }

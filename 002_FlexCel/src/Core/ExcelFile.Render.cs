@@ -89,7 +89,7 @@ namespace FlexCel.Core
 		/// <param name="imageSize">Size of the image in pixels.</param>
 		public TUIImage RenderObject(int objectIndex, double resolution, TShapeProperties shapeProperties, TUISmoothingMode smoothingMode, TUIInterpolationMode interpolationMode, bool antiAliased, bool render, TUIColor backgroundColor, double zoom, out TPointF offset, out TUIRectangle visibleArea, out TUISize imageSize)
 		{
-			return TSheetObjectRenderer.GetItems(this, resolution, smoothingMode, antiAliased, interpolationMode, objectIndex, shapeProperties, render, backgroundColor, zoom, out offset, out visibleArea, out imageSize);
+			return TSheetObjectRenderer.RenderObjectToImage(this, resolution, smoothingMode, antiAliased, interpolationMode, objectIndex, shapeProperties, render, backgroundColor, zoom, out offset, out visibleArea, out imageSize);
 		}
 
 		/// <summary>
@@ -101,7 +101,7 @@ namespace FlexCel.Core
 		/// <param name="excelPrinting">True to draw the object as Excel prints it.</param>
 		public string RenderObjectAsSVG(int objectIndex, double zoom, TShapeProperties shapeProperties, TUIColor backgroundColor, TSVGExportType exportType, string idPrefix, string title, string description, IEnumerable<TSVGAttribute> additionalAttributes, Encoding encoding, bool excelPrinting, out TPointF offset, out TUIRectangle visibleArea)
 		{
-			return TSheetObjectRenderer.IdForCall(null, this, objectIndex, shapeProperties, backgroundColor, zoom, exportType, idPrefix, title, description, additionalAttributes, encoding, excelPrinting, out offset, out visibleArea);
+			return TSheetObjectRenderer.RenderObjectToSvg(null, this, objectIndex, shapeProperties, backgroundColor, zoom, exportType, idPrefix, title, description, additionalAttributes, encoding, excelPrinting, out offset, out visibleArea);
 		}
 
 		/// <summary>
@@ -109,7 +109,7 @@ namespace FlexCel.Core
 		/// </summary>
 		public void RenderObjectAsSVG(Stream stream, int objectIndex, double zoom, TShapeProperties shapeProperties, TUIColor backgroundColor, TSVGExportType exportType, string idPrefix, string title, string description, IEnumerable<TSVGAttribute> additionalAttributes, Encoding encoding, bool excelPrinting, out TPointF offset, out TUIRectangle visibleArea)
 		{
-			TSheetObjectRenderer.IdForCall(stream, this, objectIndex, shapeProperties, backgroundColor, zoom, exportType, idPrefix, title, description, additionalAttributes, encoding, excelPrinting, out offset, out visibleArea);
+			TSheetObjectRenderer.RenderObjectToSvg(stream, this, objectIndex, shapeProperties, backgroundColor, zoom, exportType, idPrefix, title, description, additionalAttributes, encoding, excelPrinting, out offset, out visibleArea);
 		}
 	}
 }

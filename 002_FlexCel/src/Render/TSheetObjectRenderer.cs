@@ -1086,7 +1086,7 @@ namespace FlexCel.Render
 		/// Renders one object to a bitmap. Returns null when the object has no anchor, no size, is
 		/// a comment that does not print, or when clip is false.
 		/// </summary>
-		public static TUIImage GetItems(ExcelFile xls, double resolution, TUISmoothingMode smooth, bool transparent, TUIInterpolationMode interpolation, int sheetIndex, TShapeProperties sp, bool clip, TUIColor background, double imageScale, out TPointF offset, out TUIRectangle visAerial, out TUISize unitRect)
+		public static TUIImage RenderObjectToImage(ExcelFile xls, double resolution, TUISmoothingMode smooth, bool transparent, TUIInterpolationMode interpolation, int sheetIndex, TShapeProperties sp, bool clip, TUIColor background, double imageScale, out TPointF offset, out TUIRectangle visAerial, out TUISize unitRect)
         {
             TShapeProperties sp1 = sp;
             offset = TPointF.Empty;
@@ -1356,7 +1356,7 @@ namespace FlexCel.Render
         /// Writes one object as an SVG document to stream, or returns the text when stream is null.
         /// Sizes are computed at 90 dpi.
         /// </summary>
-        internal static string IdForCall(Stream stream,ExcelFile xls, int objectIndex, TShapeProperties sp, TUIColor background, double imageScale, TSVGExportType exportType, string idPrefix, string title,
+        internal static string RenderObjectToSvg(Stream stream,ExcelFile xls, int objectIndex, TShapeProperties sp, TUIColor background, double imageScale, TSVGExportType exportType, string idPrefix, string title,
             string description, IEnumerable<TSVGAttribute> additionalAttributes, Encoding encoding, bool excelPrinting, out TPointF offset, out TUIRectangle visAerial)
         {
             offset = TPointF.Empty;

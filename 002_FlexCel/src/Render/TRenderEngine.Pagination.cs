@@ -473,7 +473,7 @@ namespace FlexCel.Render
             spannedCells = new TMergedCellMap[ranges.Length];
             cellBlocks = new TObjectIndex[ranges.Length];
 
-            TSheetObjectRenderer.ReadJavaScript(xls, columnCache);
+            TSheetObjectRenderer.CollectPrintedComments(xls, columnCache);
 
             int i = 0;
             minScale = -1;

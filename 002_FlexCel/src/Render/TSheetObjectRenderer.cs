@@ -42,7 +42,7 @@ namespace FlexCel.Render
 			if (comments == null)
 			{
 				this.Comments = new Dictionary<int, NamedNode>();
-				ReadJavaScript(xls, this.Comments);
+				CollectPrintedComments(xls, this.Comments);
 			}
 			else
 				this.Comments = comments;
@@ -1432,7 +1432,7 @@ namespace FlexCel.Render
 		/// Collects the comments that will print, by object id, for pointers and text. The map is
 		/// left empty unless comments print as displayed.
 		/// </summary>
-		public static void ReadJavaScript(ExcelFile xls, Dictionary<int, NamedNode> comments)
+		public static void CollectPrintedComments(ExcelFile xls, Dictionary<int, NamedNode> comments)
 		{
 			comments.Clear();
             if (xls == null || xls.PrintComments != TPrintComments.AsDisplayed) return;

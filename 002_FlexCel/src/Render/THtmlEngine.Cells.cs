@@ -68,7 +68,7 @@ namespace FlexCel.Render
         {
             // One span is opened per non-empty id, and the loop at the end closes exactly one per
             // non-empty id, so both loops must use the same emptiness test.
-            string[] nameIds = GetStaticName(row, col, exportState, xls);
+            string[] nameIds = GetNameIds(row, col, exportState, xls);
             if (nameIds != null)
             {
                 for (int l = 0; l < nameIds.Length; l = checked(l + 1))
@@ -322,7 +322,7 @@ namespace FlexCel.Render
             // The sheet name is upper-cased for the lookup, so the match ignores case.
             if (exportState.Addend.GetSourceFile(new FlexCel.Core.TCellAddress(xls.SheetName.ToUpperInvariant(), row, col, false, false)))
             {
-                anchors = anchors + "<a id=\"" + System.Net.WebUtility.HtmlEncode(TestOneString(xls.SheetName, row, col)) + "\"></a>";
+                anchors = anchors + "<a id=\"" + System.Net.WebUtility.HtmlEncode(CellAnchorId(xls.SheetName, row, col)) + "\"></a>";
             }
             if (exportState.ExchangeItem != null)
             {
@@ -335,7 +335,7 @@ namespace FlexCel.Render
                         // anchor.
                         if (names[i].SheetIndex > 0 && names[i].SheetIndex <= xls.SheetCount && exportState.Addend.Disabled(xls.GetSheetName(names[i].SheetIndex), names[i].Name))
                         {
-                            anchors = anchors + "<a id=\"" + System.Net.WebUtility.HtmlEncode(this.EndOfLine3(ArrayNode.WithinPolygon(xls.SheetName, names[i].Name))) + "\"></a>";
+                            anchors = anchors + "<a id=\"" + System.Net.WebUtility.HtmlEncode(this.NameAnchorId(ArrayNode.WithinPolygon(xls.SheetName, names[i].Name))) + "\"></a>";
                         }
                     }
                 }
@@ -346,12 +346,12 @@ namespace FlexCel.Render
         /// Ids are upper-cased, so links built through ToStringTest match anchors regardless of
         /// case.
         /// </summary>
-        private string TestOneString(string sheetName, int row, int col)
+        private string CellAnchorId(string sheetName, int row, int col)
         {
             return "FLXCELL_" + ArrayNode.AddCompilation(sheetName, row, col).ToUpperInvariant();
         }
 
-        private string EndOfLine3(string name)
+        private string NameAnchorId(string name)
         {
             return "FLXNAME_" + name.ToUpperInvariant();
         }
@@ -373,7 +373,7 @@ namespace FlexCel.Render
                         // A reference without a sheet points into the sheet of the link.
                         string targetSheet = string.IsNullOrEmpty(cellAddress.Sheet) ? xls.SheetName : cellAddress.Sheet;
                         teamName1 = GetTeamAdmins(xls, exportState, targetSheet);
-                        return teamName1 + "#" + TestOneString(targetSheet, cellAddress.Row, cellAddress.Col);
+                        return teamName1 + "#" + CellAnchorId(targetSheet, cellAddress.Row, cellAddress.Col);
                     }
                     
                     string name;
@@ -381,7 +381,7 @@ namespace FlexCel.Render
                     if (exportState.Addend.PrivateList(xls, link.TextMark, out name, out sheetName))
                     {
                         teamName1 = GetTeamAdmins(xls, exportState, sheetName);
-                        return teamName1 + "#" + EndOfLine3(name);
+                        return teamName1 + "#" + NameAnchorId(name);
                     }
                     return "";
 
@@ -422,7 +422,7 @@ namespace FlexCel.Render
         /// Returns null when name spans are turned off or no names start at this cell; the event
         /// handler may replace each id, and an empty result makes that name get no span.
         /// </summary>
-        private string[] GetStaticName(int row, int col, THtmlExportState exportState, FlexCel.Core.ExcelFile xls)
+        private string[] GetNameIds(int row, int col, THtmlExportState exportState, FlexCel.Core.ExcelFile xls)
         {
             FlexCel.Core.TXlsNamedRange[] names;
             if (!this.ErrorResult || exportState.ExchangeItem == null || !exportState.ExchangeItem.TryGetValue(new FlexCel.Core.WorkAddress(xls.ActiveSheet, row, col), out names))

@@ -152,7 +152,7 @@ namespace FlexCel.Render
 					mergeRange = Escape1(" colspan = '{0}' rowspan ='{1}'", InitAllTasks(xls, merged.Left, merged.Right), GetChangeSets(xls, merged.Top, merged.Bottom));
 				}
 
-				string[] StaticNames = GetStaticName(col, i, ErrorSink, xls);
+				string[] StaticNames = GetNameIds(col, i, ErrorSink, xls);
 				if (ErrorSink.MemStream.WriteSymbol(col, i, 1, 1, out ErrStream))
 				{
 					// A cell with images writes its own td, so the span counter starts over.

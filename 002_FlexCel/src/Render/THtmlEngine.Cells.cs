@@ -120,12 +120,12 @@ namespace FlexCel.Render
             if (exportState.Addend.TryGetValue(FlexCel.Core.IdMap0.SetSnapshot(row, col), out linkIndex))
             {
                 link = xls.GetHyperLink(linkIndex);
-                hasLink = TestDbMetadata(link);
+                hasLink = HasLink(link);
                 if (hasLink)
                 {
                     string target = NewParameter ? " target=\"_blank\"" : "";
 
-                    string url = this.ToStringTest(link, xls, row, col, exportState);
+                    string url = this.GetLinkUrl(link, xls, row, col, exportState);
                     WriteNewEpoch(html, Escape1("<a href=\"{0}\"{1} {2}{3}>", WriteYaml(html, url), AddUrl(link.Hint, html), this.a4408699d05834596acc93b325a45a0d9, target));
 
                     // HTML 3.2 gets no inner span, so the closing tags below must follow the same
@@ -343,7 +343,7 @@ namespace FlexCel.Render
             return anchors;
         }
         /// <summary>
-        /// Ids are upper-cased, so links built through ToStringTest match anchors regardless of
+        /// Ids are upper-cased, so links built through GetLinkUrl match anchors regardless of
         /// case.
         /// </summary>
         private string CellAnchorId(string sheetName, int row, int col)
@@ -356,7 +356,7 @@ namespace FlexCel.Render
             return "FLXNAME_" + name.ToUpperInvariant();
         }
 
-        private string ToStringTest(FlexCel.Core.THyperLink link, FlexCel.Core.ExcelFile xls, int row, int col, THtmlExportState exportState)
+        private string GetLinkUrl(FlexCel.Core.THyperLink link, FlexCel.Core.ExcelFile xls, int row, int col, THtmlExportState exportState)
         {
             switch (link.LinkType)
             {
@@ -372,7 +372,7 @@ namespace FlexCel.Render
                     {
                         // A reference without a sheet points into the sheet of the link.
                         string targetSheet = string.IsNullOrEmpty(cellAddress.Sheet) ? xls.SheetName : cellAddress.Sheet;
-                        teamName1 = GetTeamAdmins(xls, exportState, targetSheet);
+                        teamName1 = GetLinkFileName(xls, exportState, targetSheet);
                         return teamName1 + "#" + CellAnchorId(targetSheet, cellAddress.Row, cellAddress.Col);
                     }
                     
@@ -380,7 +380,7 @@ namespace FlexCel.Render
                     string sheetName;
                     if (exportState.Addend.PrivateList(xls, link.TextMark, out name, out sheetName))
                     {
-                        teamName1 = GetTeamAdmins(xls, exportState, sheetName);
+                        teamName1 = GetLinkFileName(xls, exportState, sheetName);
                         return teamName1 + "#" + NameAnchorId(name);
                     }
                     return "";
@@ -394,7 +394,7 @@ namespace FlexCel.Render
         /// Returns an empty file name for the active sheet so its links stay as "#id" within the
         /// current page; other sheets get the name of their own HTML file.
         /// </summary>
-        private static string GetTeamAdmins(FlexCel.Core.ExcelFile xls, THtmlExportState exportState, string sheetName)
+        private static string GetLinkFileName(FlexCel.Core.ExcelFile xls, THtmlExportState exportState, string sheetName)
         {
             string fileName = "";
             if (exportState.YyTable != null)
@@ -413,7 +413,7 @@ namespace FlexCel.Render
         }
 
 
-        private static bool TestDbMetadata(FlexCel.Core.THyperLink link)
+        private static bool HasLink(FlexCel.Core.THyperLink link)
         {
             return link != null;
         }

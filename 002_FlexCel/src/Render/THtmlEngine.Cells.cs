@@ -54,7 +54,7 @@ namespace FlexCel.Render
         /// Appends a semicolon when the style does not already end in one after trimming, so
         /// further declarations can be concatenated; null passes through unchanged.
         /// </summary>
-        private string EnumLiftUp(string style)
+        private string EndWithSemicolon(string style)
         {
             if (style != null && !style.Trim().EndsWith(";", System.StringComparison.InvariantCulture)) return style+";";
             return style;

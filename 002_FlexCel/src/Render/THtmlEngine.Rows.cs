@@ -344,7 +344,7 @@ namespace FlexCel.Render
 			// The outer cell has already drawn the borders.
 			if (useHEX && b82f26fa09fd54808823af4956713508a != THtmlVersion.Html_32)
 			{
-				base64 = " style ='" + EnumLiftUp(base64) + "border:0'";
+				base64 = " style ='" + EndWithSemicolon(base64) + "border:0'";
 			}
 			TestKeepTemp(OutputDir, "  <td " + classphrase + base64 + spanAttributes + formatId + textalignment + ">"); //The conditional style has to be in the cell, not the div
 

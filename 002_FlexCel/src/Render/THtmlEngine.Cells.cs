@@ -446,7 +446,7 @@ namespace FlexCel.Render
             return ids;
         }
 
-        private FlexCel.Core.TXlsCellRange ReadToEnd(int row, int col, THtmlExportState exportState)
+        private FlexCel.Core.TXlsCellRange GetExportedMergedRange(int row, int col, THtmlExportState exportState)
         {
             FlexCel.Core.TXlsCellRange merged = exportState.OriginalMargin.ZoomToSpan(row, col);
             // A merged range that crosses the range exported is written as its part inside it.

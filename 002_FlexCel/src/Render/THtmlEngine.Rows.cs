@@ -121,7 +121,7 @@ namespace FlexCel.Render
 			TDrawingConditionalFormat drawCf;
 			TFlxFormat format = CurrentSect.DispatchFn.Grouping3(xls, rowIndex, cidx, false, true, out drawCf);
 
-			TXlsCellRange mergedRange = ReadToEnd(rowIndex, cidx, CurrentSect);
+			TXlsCellRange mergedRange = GetExportedMergedRange(rowIndex, cidx, CurrentSect);
 			// Only a single non-empty cell is checked here. That call may widen mergedRange, which
 			// lets text spill across empty neighbours.
 			if (mergedRange.ColCount == 1 && mergedRange.RowCount == 1 && v != null)

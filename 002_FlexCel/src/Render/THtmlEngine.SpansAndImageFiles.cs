@@ -139,7 +139,7 @@ namespace FlexCel.Render
 
 				string clazz = classname.Length == 0 ? string.Empty : " class = '" + classname + ConvertEntity(i, false) + "'";
 
-				TXlsCellRange merged = ReadToEnd(col, i, ErrorSink);
+				TXlsCellRange merged = GetExportedMergedRange(col, i, ErrorSink);
 				// Only the top-left cell of a merged range writes a td. The other cells are covered
 				// by its colspan and rowspan.
 				if (i != merged.Left || col != merged.Top) continue;

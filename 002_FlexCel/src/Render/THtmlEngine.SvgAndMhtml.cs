@@ -94,7 +94,7 @@ namespace FlexCel.Render
 
         private TPointF CreateEventB(ExcelFile excelFile, THtmlExportState sType, TClientAnchor anchor)
         {
-            TXlsCellRange range = ReadToEnd(anchor.Row1, anchor.Col1, sType);
+            TXlsCellRange range = GetExportedMergedRange(anchor.Row1, anchor.Col1, sType);
 
             int topHelp;
             // The offset is the distance from the section's top-left cell to the anchor cell, in
@@ -228,7 +228,7 @@ namespace FlexCel.Render
         {
             if (xls.SheetIsRightToLeft)
             {
-                TXlsCellRange range = ReadToEnd(cellLeft, cellRight, secM);
+                TXlsCellRange range = GetExportedMergedRange(cellLeft, cellRight, secM);
                 // On right-to-left sheets the offset is measured back from the right edge of the
                 // range, so the horizontal margin is mirrored.
                 return headerA - TestHelp(xls,range.Left, checked(range.Right + 1));

@@ -393,7 +393,7 @@ namespace FlexCel.Render
 			{
 				for (int to = toCol; to <= index; to++)
 				{
-					TXlsCellRange r = ReadToEnd(row, to, section);
+					TXlsCellRange r = GetExportedMergedRange(row, to, section);
 					if (r.RowCount > 1 || r.ColCount > 1)
 					{
 						index = to - 1;
@@ -405,7 +405,7 @@ namespace FlexCel.Render
 			{
 				for (int to = toCol; to >= index; to--)
 				{
-					TXlsCellRange r = ReadToEnd(row, to, section);
+					TXlsCellRange r = GetExportedMergedRange(row, to, section);
 					if (r.RowCount > 1 || r.ColCount > 1)
 					{
 						index = to + 1;

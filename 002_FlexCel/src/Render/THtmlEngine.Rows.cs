@@ -247,7 +247,7 @@ namespace FlexCel.Render
 				int mergedRow;
                 tmprowHeight = UseAlias(xls, mergedRange.Top, mergedRange.Bottom + 1, out mergedRow);
 
-                mergedCol = InitAllTasks(xls, mergedRange.Left, mergedRange.Right);
+                mergedCol = CountVisibleCols(xls, mergedRange.Left, mergedRange.Right);
                 spanAttributes = Escape1(" colspan = '{0}' rowspan ='{1}'", mergedCol, mergedRow);
 
 				mergedRows = mergedRange.RowCount;

@@ -149,7 +149,7 @@ namespace FlexCel.Render
 					// The spans count only visible columns and rows, so hidden ones inside
 					// a merge don't widen it. For example, a merge over columns 2 to 5
 					// with column 3 hidden gets colspan 3.
-					mergeRange = Escape1(" colspan = '{0}' rowspan ='{1}'", InitAllTasks(xls, merged.Left, merged.Right), GetChangeSets(xls, merged.Top, merged.Bottom));
+					mergeRange = Escape1(" colspan = '{0}' rowspan ='{1}'", CountVisibleCols(xls, merged.Left, merged.Right), CountVisibleRows(xls, merged.Top, merged.Bottom));
 				}
 
 				string[] StaticNames = GetNameIds(col, i, ErrorSink, xls);
@@ -208,7 +208,7 @@ namespace FlexCel.Render
 			StatusOnColon1(_outStream, "");
 		}
 
-		private int InitAllTasks(ExcelFile xls, int left, int right)
+		private int CountVisibleCols(ExcelFile xls, int left, int right)
 		{
 			int count = 0;
 			for (int i = left; i <= right; i++)
@@ -219,7 +219,7 @@ namespace FlexCel.Render
 			return count;
 		}
 
-		private int GetChangeSets(ExcelFile xls, int top, int bottom)
+		private int CountVisibleRows(ExcelFile xls, int top, int bottom)
 		{
 			int count = 0;
 			for (int i = top; i <= bottom; i++)

@@ -86,7 +86,7 @@ namespace FlexCel.Render
 
         protected override void SaveToStream(Stream fs)
         {
-            SourceImage.Save(fs, THtmlEngine.EnterBlock(ImageFormat));
+            SourceImage.Save(fs, THtmlEngine.GetImageType(ImageFormat));
         }
     }
 

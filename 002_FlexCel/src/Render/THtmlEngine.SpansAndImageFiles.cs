@@ -236,7 +236,7 @@ namespace FlexCel.Render
         }
         #endregion
         
-        internal static string HtmlEncode(THtmlImageFormat imageFormat)
+        internal static string GetImageMimeType(THtmlImageFormat imageFormat)
         {
             switch (imageFormat)
             {
@@ -254,7 +254,7 @@ namespace FlexCel.Render
             }
         }
 
-        private static string GetLocalName(THtmlImageFormat imageFormat, bool isSvg)
+        private static string GetImageExtension(THtmlImageFormat imageFormat, bool isSvg)
         {
             // SVG source images keep the .svg extension whatever format was asked for.
             if (isSvg) return ".svg";
@@ -274,7 +274,7 @@ namespace FlexCel.Render
             }
         }
 
-        internal static TXlsImgType EnterBlock(THtmlImageFormat imageFormat)
+        internal static TXlsImgType GetImageType(THtmlImageFormat imageFormat)
         {
             switch (imageFormat)
             {
@@ -312,13 +312,13 @@ namespace FlexCel.Render
             {
                 // The "N" format gives 32 hex digits with no dashes, so each image gets its own
                 // name whatever its sheet or index.
-                fileName = Guid.NewGuid().ToString("N", System.Globalization.CultureInfo.InvariantCulture) + GetLocalName(imageFormat, isSvg);
+                fileName = Guid.NewGuid().ToString("N", System.Globalization.CultureInfo.InvariantCulture) + GetImageExtension(imageFormat, isSvg);
             }
             else
             {
                 // Sheet 0 gets no sheet prefix. For example, "report.htm" with sheet 2, suffix
                 // "_image" and object 3 gives "report_2_image3.png".
-                fileName = (sheetIndex == 0 ? string.Empty : string.Format(System.Globalization.CultureInfo.InvariantCulture, "_{0}", sheetIndex)) + suffix + objectIndex.ToString(System.Globalization.CultureInfo.InvariantCulture) + GetLocalName(imageFormat, isSvg);
+                fileName = (sheetIndex == 0 ? string.Empty : string.Format(System.Globalization.CultureInfo.InvariantCulture, "_{0}", sheetIndex)) + suffix + objectIndex.ToString(System.Globalization.CultureInfo.InvariantCulture) + GetImageExtension(imageFormat, isSvg);
                 fileName = Path.GetFileNameWithoutExtension(outStream.OriginalFile) + fileName;
             }
 

@@ -51,7 +51,7 @@ namespace FlexCel.Render
 				// wraps the caller's image.
 				using (SeatDifference si = CompareAlias(image, imageFormat))
 				{
-					si.KeywordList.Save(outStream, EnterBlock(imageFormat));
+					si.KeywordList.Save(outStream, GetImageType(imageFormat));
 				}
 			}
 			else if (fileName != null)

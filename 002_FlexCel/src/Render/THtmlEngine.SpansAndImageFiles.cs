@@ -290,7 +290,7 @@ namespace FlexCel.Render
             }
         }
 
-        private static string GetSpans8(ExcelFile xls, int objectIndex, TShapeProperties shapeProps, out string hyperLinkTitle)
+        private static string GetShapeLinkUrl(ExcelFile xls, int objectIndex, TShapeProperties shapeProps, out string hyperLinkTitle)
         {
             hyperLinkTitle = null;
             TShapeOptionList shapeOptions = shapeProps.NestedOptions;
@@ -323,10 +323,10 @@ namespace FlexCel.Render
             }
 
 
-            WriteBlock(outStream, imagePath, fileName, out imageFile, out imageLink);
+            GetImagePaths(outStream, imagePath, fileName, out imageFile, out imageLink);
         }
 
-        private static void WriteBlock(THtmlOutput outStream, string imageDir, string fileName, out string imageFile, out string imageLink)
+        private static void GetImagePaths(THtmlOutput outStream, string imageDir, string fileName, out string imageFile, out string imageLink)
         {
             imageFile = null;
             imageLink = null;
@@ -510,7 +510,7 @@ namespace FlexCel.Render
                 string f = null;
                 string hyperLinkTitle;
 
-                string hyperLink = GetSpans8(xls, objectIndex, shapeProps, out hyperLinkTitle);
+                string hyperLink = GetShapeLinkUrl(xls, objectIndex, shapeProps, out hyperLinkTitle);
                 bool shouldAlwaysUpdate = RunAnimateShow(xls, shapeProps);
 
                 AddFile(xls, "_image", outStream, imagePath, objectIndex, REFTYPE, ShowHelpJson.InnerRegister, NonSmoke, shouldAlwaysUpdate, out e, out f);

@@ -130,8 +130,8 @@ namespace FlexCel.Render
                                 // the event's link.
                                 if (REFTYPE == THtmlFileFormat.MHtml && StartNode)
                                 {
-                                    revsrc = OpenMethod();
-                                    iLink = RemapFunction(revsrc);
+                                    revsrc = NewContentId();
+                                    iLink = ContentIdUrl(revsrc);
                                 }
                                 else
                                     iLink = AddBindings(ie.ImageLink, ie.ImageLinkNeedsEscaping);

@@ -38,8 +38,8 @@ namespace FlexCel.Render
                             // through a generated part id and not through the link from the event.
                             if (REFTYPE == THtmlFileFormat.MHtml && StartNode)
                             {
-                                mhtmlId = OpenMethod();
-                                src = RemapFunction(mhtmlId);
+                                mhtmlId = NewContentId();
+                                src = ContentIdUrl(mhtmlId);
                             }
                             else
                             {

@@ -348,12 +348,12 @@ namespace FlexCel.Render
 
         }
 
-        private static string RemapFunction(string contentId)
+        private static string ContentIdUrl(string contentId)
         {
             return "cid:" + contentId;
         }
 
-        private string OpenMethod()
+        private string NewContentId()
         {
             return Guid.NewGuid().ToString("N", System.Globalization.CultureInfo.InvariantCulture);
         }
@@ -542,8 +542,8 @@ namespace FlexCel.Render
                         // id as "cid:..." and not by its file link.
                         if (REFTYPE == THtmlFileFormat.MHtml && StartNode)
                         {
-                            misc = OpenMethod();
-                            misc1 = RemapFunction(misc);
+                            misc = NewContentId();
+                            misc1 = ContentIdUrl(misc);
                         }
                         else
                         {

@@ -322,7 +322,7 @@ namespace FlexCel.Render
 			StartProgress(xls, ranges, 1, 1);
 			engine.ResolveRVA(xls, writer, ranges, section, FProgress, imagePath, exportImages, extraInfo);
 			engine.GetThisValue(html, extraInfo);
-			engine.PostCommit(html);
+			engine.WriteHtmlEnd(html);
 
 			if (mime != null)
 			{
@@ -420,7 +420,7 @@ namespace FlexCel.Render
 					WriteSelector(output, sheetSelector, position, TSheetSelectorPosition.Bottom, tabs, i);
 				}
 				engines[0].GetThisValue(html, extraInfo);
-				engines[0].PostCommit(html);
+				engines[0].WriteHtmlEnd(html);
 
 				if (mime != null)
 				{

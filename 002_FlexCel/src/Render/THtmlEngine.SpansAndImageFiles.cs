@@ -230,7 +230,7 @@ namespace FlexCel.Render
 			return count;
 		}
 
-        internal void PostCommit (TextWriter _outStream)
+        internal void WriteHtmlEnd (TextWriter _outStream)
 		{
 			IsUsingLine(_outStream, "</html>");
         }

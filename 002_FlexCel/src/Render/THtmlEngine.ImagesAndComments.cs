@@ -56,9 +56,9 @@ namespace FlexCel.Render
                         widthPts = img.Width / ShowHelpJson.Committing.IsHighlighting * 72d;
                         heightPts = img.Height / ShowHelpJson.Committing.IsHighlighting * 72d;
 
-                        // FilteredFilter and FindMaster use the same condition, so the anchor
+                        // WriteImageLinkStart and WriteImageLinkEnd use the same condition, so the anchor
                         // opening and closing tags are always written in pairs around the image.
-                        FilteredFilter(stw, info.HyperLink, info.HyperLinkTitle);
+                        WriteImageLinkStart(stw, info.HyperLink, info.HyperLinkTitle);
                         // HTML 3.2 output gets presentational attributes (border='0') in place of
                         // a style attribute.
                         if (b82f26fa09fd54808823af4956713508a == THtmlVersion.Html_32)
@@ -69,7 +69,7 @@ namespace FlexCel.Render
                         {
                             StatusOnColon1(stw, Escape1("  <img src='{0}' width='{1}' height='{2}' alt=\"{3}\" style='display: block; border:none; width:{4:0.##}pt;height:{5:0.##}pt;' {6}", src, img.Width, img.Height, WriteBson(stw, info.AlternateText, TEnterStyle.Char10), widthPts, heightPts, w1bcfb2b3f8f04f98a63e5d017094f482));
                         }
-                        FindMaster(stw, info.HyperLink);
+                        WriteImageLinkEnd(stw, info.HyperLink);
                     }
 
                     // Plain HTML saves the image now, unless an OnSaveImage handler marked it
@@ -115,7 +115,7 @@ namespace FlexCel.Render
             #endregion
 
             #region WriteImageIniTagHyperlink
-            private void FilteredFilter(THtmlOutput stw, string hyperLink, string hyperLinkTip)
+            private void WriteImageLinkStart(THtmlOutput stw, string hyperLink, string hyperLinkTip)
             {
                 if (hyperLink != null && (OctalInteger & THidePrintObjects.Hyperlynks) == 0)
                     WriteNewEpoch(stw, Escape1("  <a href=\"{0}\"{1} {2}>", WriteYaml(stw, hyperLink), AddUrl(hyperLinkTip, stw), ImgHyperLinkDisplay));
@@ -123,7 +123,7 @@ namespace FlexCel.Render
             #endregion
 
             #region WriteImageEndTagHyperlink
-            private void FindMaster(THtmlOutput where, string hyperLink)
+            private void WriteImageLinkEnd(THtmlOutput where, string hyperLink)
             {
                 if (hyperLink != null && (OctalInteger & THidePrintObjects.Hyperlynks) == 0)
                     WriteNewEpoch(where, "  </a>");
@@ -179,7 +179,7 @@ namespace FlexCel.Render
 
 						private void ToEnumerable(ExcelFile xls, THtmlOutput stw, double top, double left, THtmlImage range, THtmlExportState w)
 						{
-	            	FilteredFilter(stw, range.Filter, range.AltText);
+	            	WriteImageLinkStart(stw, range.Filter, range.AltText);
 
 	            	switch (b82f26fa09fd54808823af4956713508a)
 	            	{
@@ -194,7 +194,7 @@ namespace FlexCel.Render
 	            			break;            	
 	            	}
 
-	            	FindMaster(stw, range.Filter);			
+	            	WriteImageLinkEnd(stw, range.Filter);			
 						}
 						
             #region AnalyzeSeq

@@ -105,8 +105,8 @@ namespace FlexCel.Render
                 }
             }
 
-            #region AddUrl
-            private string AddUrl(string tooltip, THtmlOutput sb)
+            #region TitleAttribute
+            private string TitleAttribute(string tooltip, THtmlOutput sb)
             {
                 // A null or empty tooltip adds no title attribute.
                 if (!string.IsNullOrEmpty(tooltip)) return " title=\"" + WriteBson(sb, tooltip, TEnterStyle.Char10) + "\"";
@@ -118,7 +118,7 @@ namespace FlexCel.Render
             private void WriteImageLinkStart(THtmlOutput stw, string hyperLink, string hyperLinkTip)
             {
                 if (hyperLink != null && (OctalInteger & THidePrintObjects.Hyperlynks) == 0)
-                    WriteNewEpoch(stw, Escape1("  <a href=\"{0}\"{1} {2}>", WriteYaml(stw, hyperLink), AddUrl(hyperLinkTip, stw), ImgHyperLinkDisplay));
+                    WriteNewEpoch(stw, Escape1("  <a href=\"{0}\"{1} {2}>", WriteYaml(stw, hyperLink), TitleAttribute(hyperLinkTip, stw), ImgHyperLinkDisplay));
             }
             #endregion
 
@@ -134,7 +134,7 @@ namespace FlexCel.Render
             #region Annotations ===============
 
             #region Write RTF 
-            private string WriteDOSHeader(THtmlOutput stw, ExcelFile xls, int row, int col)
+            private string CommentTitle(THtmlOutput stw, ExcelFile xls, int row, int col)
             {
                 // When comments are hidden, no tooltip is produced, even when the cell has a
                 // comment.

@@ -313,7 +313,7 @@ namespace FlexCel.Render
 			// Rotation is handled separately only for 90, 180 and 255, and never for HTML 5.
 			bool ShouldRotate = b82f26fa09fd54808823af4956713508a != THtmlVersion.Html_5 && CHECKED && (format.Rotation == 90 || format.Rotation == 180 || format.Rotation == 255); //On html5 all rotations are valid.
 
-			string formatId = WriteDOSHeader(OutputDir, xls, rowIndex, cidx);
+			string formatId = CommentTitle(OutputDir, xls, rowIndex, cidx);
 			bool hasRotation = false;
 
 			string colorstyle = b82f26fa09fd54808823af4956713508a == THtmlVersion.Html_32 ? string.Empty : MethodCallTest(xls, format, CurrentSect, false);

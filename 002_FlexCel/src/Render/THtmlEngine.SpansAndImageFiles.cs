@@ -159,18 +159,18 @@ namespace FlexCel.Render
 					spaces = 0;
 					if (b82f26fa09fd54808823af4956713508a == THtmlVersion.Html_32)
 					{
-						TestKeepTemp(_outStream, "<td" + style + mergeRange + WriteDOSHeader(_outStream, xls, col, i) + ">");
+						TestKeepTemp(_outStream, "<td" + style + mergeRange + CommentTitle(_outStream, xls, col, i) + ">");
 
 					}
 					else
 					{
 						if (classname.Length == 0)
 						{
-							TestKeepTemp(_outStream, "<td class = 'imagecell'" + mergeRange + WriteDOSHeader(_outStream, xls, col, i) + style + ">");
+							TestKeepTemp(_outStream, "<td class = 'imagecell'" + mergeRange + CommentTitle(_outStream, xls, col, i) + style + ">");
 						}
 						else
 						{
-							TestKeepTemp(_outStream, "<td" + clazz + mergeRange + WriteDOSHeader(_outStream, xls, col, i) + " style = 'vertical-align:top;text-align:left;padding:0;" + cssStyle +"'>");
+							TestKeepTemp(_outStream, "<td" + clazz + mergeRange + CommentTitle(_outStream, xls, col, i) + " style = 'vertical-align:top;text-align:left;padding:0;" + cssStyle +"'>");
 						}
 
 					}
@@ -202,7 +202,7 @@ namespace FlexCel.Render
 				}
 				else
 				{
-					PrimType(_outStream, "<td" + clazz + style + mergeRange + WriteDOSHeader(_outStream, xls, col, i), StaticNames, ref spaces, CreateCustom(xls, col, i, ErrorSink));
+					PrimType(_outStream, "<td" + clazz + style + mergeRange + CommentTitle(_outStream, xls, col, i), StaticNames, ref spaces, CreateCustom(xls, col, i, ErrorSink));
 				}
 			}
 			StatusOnColon1(_outStream, "");

@@ -219,7 +219,7 @@ namespace FlexCel.Render
                 	// each other.
                 	string shapeId = "picture" + guid + lr.GroupIndex.ToString(System.Globalization.CultureInfo.InvariantCulture);
                 	
-                    ReadFlyweight(xls, stw, lr.FileName, WriteBson(stw, lr.Alignment, TEnterStyle.Char10), lr.Location.X, lr.Location.Y, lr.Crop.Width, lr.Crop.Height, lr.SubImageIndex, shapeId, lr.Row1, lr.Col1, w);                    
+                    WriteVmlShape(xls, stw, lr.FileName, WriteBson(stw, lr.Alignment, TEnterStyle.Char10), lr.Location.X, lr.Location.Y, lr.Crop.Width, lr.Crop.Height, lr.SubImageIndex, shapeId, lr.Row1, lr.Col1, w);                    
                 	outlook2007Decl = Escape1("v:shapes='{0}'", shapeId);
                 }
 
@@ -303,7 +303,7 @@ namespace FlexCel.Render
 
             #region WriteShapeHTML
             
-            private void ReadFlyweight(FlexCel.Core.ExcelFile xls, THtmlOutput stw, string png, string title, double dxPad, double dyPad, double widthPts, double heightPts, double left, string a, int imageId, int z, THtmlExportState w)
+            private void WriteVmlShape(FlexCel.Core.ExcelFile xls, THtmlOutput stw, string png, string title, double dxPad, double dyPad, double widthPts, double heightPts, double left, string a, int imageId, int z, THtmlExportState w)
             {
                 // The VML shape is absolutely positioned relative to the text, and its id is the
                 // one the img tag later names in v:shapes. Only clients that understand VML read

@@ -10,7 +10,7 @@ namespace FlexCel.Render
 		/// Maps a side selector to the matching border of the set. An unknown selector raises an
 		/// internal error; the return after it only satisfies the compiler.
 		/// </summary>
-		private static TFlxOneBorder GetBlobStorage(TFlxBorders borders, TCellSide side)
+		private static TFlxOneBorder GetBorderSide(TFlxBorders borders, TCellSide side)
 		{
 			switch (side)
 			{
@@ -28,7 +28,7 @@ namespace FlexCel.Render
 		/// Double ranks highest and Thick just below it. Unlisted styles rank like None, so they
 		/// never win against a real border.
 		/// </summary>
-		private static int DynamicMap(TFlxBorderStyle a)
+		private static int BorderStyleRank(TFlxBorderStyle a)
 		{
 			switch (a)
 			{
@@ -56,7 +56,7 @@ namespace FlexCel.Render
 		/// side is kept unless the neighbour's facing side ranks higher. Neighbours outside
 		/// auxRange never contribute.
 		/// </summary>
-		private TFlxOneBorder IsAccessibleAs(TFlxFormat xf, int nr, int nc, TXlsCellRange auxRange, TCellSide sideOfThisCell, TCellSide sideOfPos)
+		private TFlxOneBorder ResolveSharedBorder(TFlxFormat xf, int nr, int nc, TXlsCellRange auxRange, TCellSide sideOfThisCell, TCellSide sideOfPos)
 		{
 			if (xf == null)
 			{
@@ -64,18 +64,18 @@ namespace FlexCel.Render
 
 				xf = GetCellFormat(nr, nc, false);
 
-				return GetBlobStorage(xf.Borders, sideOfPos);
+				return GetBorderSide(xf.Borders, sideOfPos);
 			}
 
-			TFlxOneBorder b = GetBlobStorage(xf.Borders, sideOfThisCell);
+			TFlxOneBorder b = GetBorderSide(xf.Borders, sideOfThisCell);
 			
 			if (nr < auxRange.Top || nr > auxRange.Bottom || nc < auxRange.Left || nc > auxRange.Right) //setting the border from a different range.
 			return b;
 
-			TFlxOneBorder lb = GetBlobStorage(GetCellFormat(nr, nc, false).Borders, sideOfPos);
+			TFlxOneBorder lb = GetBorderSide(GetCellFormat(nr, nc, false).Borders, sideOfPos);
 
 			// A strict comparison means that on a tie this cell's own border is kept.
-			if (DynamicMap(lb.Style) > DynamicMap(b.Style))  return lb;
+			if (BorderStyleRank(lb.Style) > BorderStyleRank(b.Style))  return lb;
 			return b;
 
 		}
@@ -100,13 +100,13 @@ namespace FlexCel.Render
 
             // checked arithmetic turns an overflow at the int limits into an exception instead of
             // a wrapped index.
-            borders.Top = IsAccessibleAs(xf, checked(r - 1), c, range, TCellSide.AfterStart, TCellSide.Shadows);
-			borders.Left = IsAccessibleAs(xf, r, checked(c - 1), range, TCellSide.LastPrimitive, TCellSide.ActionType);
+            borders.Top = ResolveSharedBorder(xf, checked(r - 1), c, range, TCellSide.AfterStart, TCellSide.Shadows);
+			borders.Left = ResolveSharedBorder(xf, r, checked(c - 1), range, TCellSide.LastPrimitive, TCellSide.ActionType);
 
             if(!isMerged)
 			{
-				borders.Bottom = IsAccessibleAs(xf, checked( r + 1), c, range, TCellSide.Shadows, TCellSide.AfterStart);
-                borders.Right = IsAccessibleAs(xf, r, checked( c + 1), range, TCellSide.ActionType, TCellSide.LastPrimitive);
+				borders.Bottom = ResolveSharedBorder(xf, checked( r + 1), c, range, TCellSide.Shadows, TCellSide.AfterStart);
+                borders.Right = ResolveSharedBorder(xf, r, checked( c + 1), range, TCellSide.ActionType, TCellSide.LastPrimitive);
 			}
 
 			if (xf != null)
@@ -163,7 +163,7 @@ namespace FlexCel.Render
 		/// </summary>
 		private double FileUrl(TFlxBorders borders, TCellSide side)
 		{
-			TFlxOneBorder br = GetBlobStorage(borders, side);
+			TFlxOneBorder br = GetBorderSide(borders, side);
 			if (br.Style == TFlxBorderStyle.None) return 0;
 			if (br.Style == TFlxBorderStyle.Double)
 				return EmbedFonts(TFlxBorderStyle.Thin) * 0.36 - MinVisibleSize * zoomFactor + CellMarginInPoints;
@@ -253,8 +253,8 @@ namespace FlexCel.Render
             }
             else
             {
-                bool topDouble = GetBlobStorage(borders, side).Style == TFlxBorderStyle.Double;
-                bool bottomDouble = otherBorders != null && GetBlobStorage(otherBorders, side).Style == TFlxBorderStyle.Double;
+                bool topDouble = GetBorderSide(borders, side).Style == TFlxBorderStyle.Double;
+                bool bottomDouble = otherBorders != null && GetBorderSide(otherBorders, side).Style == TFlxBorderStyle.Double;
                 bool neighborDouble = false;
 
                 if (lineStyle != TFlxBorderStyle.Double)
@@ -299,7 +299,7 @@ namespace FlexCel.Render
             if (checked(nr + rDelta >= 1 && nr + rDelta <= Max_Rows && nc + cDelta >= 1 && nc + cDelta <= Max_Columns))
             {
                 TFlxBorders aux = checked(GetStartLine(nr + rDelta, nc + cDelta, Range));
-                return GetBlobStorage(aux, otherSide).Style == TFlxBorderStyle.Double;
+                return GetBorderSide(aux, otherSide).Style == TFlxBorderStyle.Double;
             }
 
             return false;
@@ -312,8 +312,8 @@ namespace FlexCel.Render
         /// </summary>
         private void GetImage(TFlxBorders borders, TFlxBorders otherBorders, TCellSide side, ref double lineTo, ref double lineFrom)
         {
-            bool topIsDouble = GetBlobStorage(borders, side).Style == TFlxBorderStyle.Double;
-            bool bottomIsDouble = otherBorders != null && GetBlobStorage(otherBorders, side).Style == TFlxBorderStyle.Double;
+            bool topIsDouble = GetBorderSide(borders, side).Style == TFlxBorderStyle.Double;
+            bool bottomIsDouble = otherBorders != null && GetBorderSide(otherBorders, side).Style == TFlxBorderStyle.Double;
 
             if (topIsDouble && !bottomIsDouble)
             {

@@ -213,8 +213,8 @@ namespace FlexCel.Render {
 			}
 			// When useOther is true the width compared against comes from cellB rather than this
 			// cell's top border.
-			int baseWidth = useOther ? DynamicMap(cellB.OrderList) : DynamicMap(borders.Top.Style);
-			result = DynamicMap(borders.Left.Style) > baseWidth || DynamicMap(cellA.ErrorHandlers) > baseWidth;
+			int baseWidth = useOther ? BorderStyleRank(cellB.OrderList) : BorderStyleRank(borders.Top.Style);
+			result = BorderStyleRank(borders.Left.Style) > baseWidth || BorderStyleRank(cellA.ErrorHandlers) > baseWidth;
 			return result;
 		}
 		/// <summary>
@@ -237,8 +237,8 @@ namespace FlexCel.Render {
 			if (borders.DiagonalStyle != FlexCel.Core.TFlxDiagonalBorder.None && borders.DiagonalStyle != FlexCel.Core.TFlxDiagonalBorder.DiagUp && borders.Diagonal.Style == FlexCel.Core.TFlxBorderStyle.Double) {
 				return true;
 			}
-			int baseWidth = useOther ? DynamicMap(cellA.ErrorHandlers) : DynamicMap(borders.Left.Style);
-			result = DynamicMap(borders.Top.Style) > baseWidth || DynamicMap(cellB.OrderList) > baseWidth;
+			int baseWidth = useOther ? BorderStyleRank(cellA.ErrorHandlers) : BorderStyleRank(borders.Left.Style);
+			result = BorderStyleRank(borders.Top.Style) > baseWidth || BorderStyleRank(cellB.OrderList) > baseWidth;
 			return result;
 		}
 		internal void MakeSingular(FlexCel.Core.TXlsCellRange range, FlexCel.Core.TUIRectangle bounds, TSpannedCells specs, out double height, out double width, bool flag) {

@@ -161,20 +161,20 @@ namespace FlexCel.Render
 		/// 0. Double is measured as Thin plus an extra CellMarginInPoints, so there
 		/// is room for the second stroke.
 		/// </summary>
-		private double FileUrl(TFlxBorders borders, TCellSide side)
+		private double BorderHalfWidth(TFlxBorders borders, TCellSide side)
 		{
 			TFlxOneBorder br = GetBorderSide(borders, side);
 			if (br.Style == TFlxBorderStyle.None) return 0;
 			if (br.Style == TFlxBorderStyle.Double)
-				return EmbedFonts(TFlxBorderStyle.Thin) * 0.36 - MinVisibleSize * zoomFactor + CellMarginInPoints;
-			return EmbedFonts(br.Style) * 0.36 - MinVisibleSize * zoomFactor;
+				return BorderWeight(TFlxBorderStyle.Thin) * 0.36 - MinVisibleSize * zoomFactor + CellMarginInPoints;
+			return BorderWeight(br.Style) * 0.36 - MinVisibleSize * zoomFactor;
 		}
 
 		/// <summary>
 		/// Relative stroke weight scaled by zoomFactor. Hair is 1/6, medium-weight and slanted
 		/// styles are 2, Thick is 3, and everything else including Double is 1.
 		/// </summary>
-		private double EmbedFonts(TFlxBorderStyle a)
+		private double BorderWeight(TFlxBorderStyle a)
 		{
 			switch (a)
 			{
@@ -196,17 +196,17 @@ namespace FlexCel.Render
 		/// The color is left untouched when blackAndWhite is set. Color and dash are assigned only
 		/// when they differ from the current values.
 		/// </summary>
-		private void AsActionResult(TUIPen pen, TUIColor color, TFlxBorderStyle a)
+		private void SetupBorderPen(TUIPen pen, TUIColor color, TFlxBorderStyle a)
 		{
             if (!blackAndWhite && pen.Color != color) pen.Color = color;
 
-			TUIDashStyle style = RenderOneToOne(a);
+			TUIDashStyle style = GetBorderDashStyle(a);
             if (pen.DashStyle != style) pen.DashStyle = style;
 
-			double width = EmbedFonts(a);
+			double width = BorderWeight(a);
 
             // Width is scaled by PrintDpi as a percentage, so 100 keeps the weight from
-            // EmbedFonts unchanged.
+            // BorderWeight unchanged.
             pen.Width = width * TRenderEngine.PrintDpi / 100;
 		}
 
@@ -229,7 +229,7 @@ namespace FlexCel.Render
             out double maxWidth)
         {
             borders = GetStartLine(nr, nc, Range);
-            width = FileUrl(borders, side);
+            width = BorderHalfWidth(borders, side);
 
             otherBorders = null;
             // Neighbours outside row/column 1..limit are skipped, and otherWidth then falls back
@@ -240,7 +240,7 @@ namespace FlexCel.Render
             }
 
             otherWidth = width;
-            if (otherBorders != null) otherWidth = FileUrl(otherBorders, side);
+            if (otherBorders != null) otherWidth = BorderHalfWidth(otherBorders, side);
 
             maxWidth = Math.Max(otherWidth, width);
 

@@ -5,7 +5,7 @@ namespace FlexCel.Render {
 	internal partial class TRenderEngine : IObjectPositionProvider {
 
 		private void OnGetCompleted(int row1, int col1, int row2, int col2, int offset, FlexCel.Core.TXlsCellRange cellRange, TCellSide side, FlexCel.Core.TUIPen pen, FlexCel.Core.TUIColor color, FlexCel.Core.TFlxBorderStyle style, double x1, double y1, double x2, double y2, bool horizontal, bool cellFlag1, bool cellFlag2, double clipValue) {
-			AsActionResult(pen, color, style);
+			SetupBorderPen(pen, color, style);
 			if (horizontal) {
 				// B (row2, col2) is read before A; both calls fill separate out variables, so the
 				// order has no effect on the values.
@@ -170,7 +170,7 @@ namespace FlexCel.Render {
 			// Right + 1 and Bottom + 1 make the span include the last column and row of the range.
 			double right = x + SumColWidths(cellRange.Left, checked(cellRange.Right + 1));
 			double bottom = y + GetRowOffsetInPoints(cellRange.Top, checked(cellRange.Bottom + 1));
-			AsActionResult(pen, ToUIColor(borders.Diagonal.Color), borders.Diagonal.Style);
+			SetupBorderPen(pen, ToUIColor(borders.Diagonal.Color), borders.Diagonal.Style);
 			if (borders.Diagonal.Style != FlexCel.Core.TFlxBorderStyle.Double) {
 				switch (borders.DiagonalStyle) {
 					case FlexCel.Core.TFlxDiagonalBorder.DiagDown:

@@ -336,7 +336,7 @@ namespace FlexCel.Render
         /// Several Excel border styles share one dash pattern. Slanted dash-dot draws as plain
         /// dash-dot, and thin, medium, thick, double and hair borders fall back to solid.
         /// </summary>
-        private static TUIDashStyle RenderOneToOne(TFlxBorderStyle borderStyle)
+        private static TUIDashStyle GetBorderDashStyle(TFlxBorderStyle borderStyle)
         {
             switch (borderStyle)
             {

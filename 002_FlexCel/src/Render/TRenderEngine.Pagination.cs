@@ -16,20 +16,20 @@ namespace FlexCel.Render
             Tokenise(rcStart, out rcEnd, r.Left, r.Right, r.Bottom, rf.Left, rf.Width, rf.Right, barcode.First32Mask, barcode.IsSpecial(rcStart), pageTogether, out lenp, false);
         }
 
-        private double ShowMember(int idx, bool ascending)
+        private double GetLineSizeInPoints(int idx, bool ascending)
         {
             if (ascending) return GetRowHeightInPoints(idx);
 
             return GetColWidthInPoints(idx);
         }
 
-        private bool WriteUInt64(bool ascending)
+        private bool HasFitToPages(bool ascending)
         {
             if (ascending) return xls.PrintNumberOfVerticalPages != 0;
 
             return xls.PrintNumberOfHorizontalPages != 0;
         }
-        private bool ApplyPaging(int rcFrom, bool ascending)
+        private bool HasManualPageBreak(int rcFrom, bool ascending)
         {
             if (ascending) return xls.HasHPageBreak(rcFrom);
 
@@ -53,7 +53,7 @@ namespace FlexCel.Render
 
             for (int j = firstRepeat; j <= lastRepeat; j++)
             {
-                thislen += ShowMember(j, ascending);
+                thislen += GetLineSizeInPoints(j, ascending);
                 // Title lines that already overflow the page stop being added, leaving room for at
                 // least some body lines.
                 if (thislen > len3p) break;
@@ -79,11 +79,11 @@ namespace FlexCel.Render
                     #endregion
                 }
 
-                thislen += ShowMember(i, ascending);
+                thislen += GetLineSizeInPoints(i, ascending);
                 // Without fit-to-pages for this direction, a manual break after the previous line
                 // also ends the page. The check needs i > rcStart so that a page can never end
                 // before its first line.
-                if (thislen > len3p || (xls.PrintToFit && WriteUInt64(ascending)) == false && (i > rcStart && ApplyPaging(i - 1, ascending)))
+                if (thislen > len3p || (xls.PrintToFit && HasFitToPages(ascending)) == false && (i > rcStart && HasManualPageBreak(i - 1, ascending)))
                 {
                     // The page ends on the line before the one that overflowed.
                     rcEnd = i - 1;
@@ -411,7 +411,7 @@ namespace FlexCel.Render
                 rf.Width *= scale / 100d;
             }
 
-            if (!xls.PrintToFit || !WriteUInt64(true))
+            if (!xls.PrintToFit || !HasFitToPages(true))
             {
                 if (ShowBubble())
                 {
@@ -433,7 +433,7 @@ namespace FlexCel.Render
                 }
             }
 
-            if (!xls.PrintToFit || !WriteUInt64(false))
+            if (!xls.PrintToFit || !HasFitToPages(false))
             {
                 if (AddCheckpoint())
                 {

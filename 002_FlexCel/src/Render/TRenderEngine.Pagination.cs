@@ -379,12 +379,12 @@ namespace FlexCel.Render
             Grouping4(r);
 		}
 		
-		private bool ShowBubble()
+		private bool HasKeepRowsTogether()
 		{
 			return xls.HasKeepRowsTogether();
         }
 		
-		private bool AddCheckpoint()
+		private bool HasKeepColsTogether()
 		{
 			return xls.HasKeepColsTogether();
         }
@@ -413,7 +413,7 @@ namespace FlexCel.Render
 
             if (!xls.PrintToFit || !HasFitToPages(true))
             {
-                if (ShowBubble())
+                if (HasKeepRowsTogether())
                 {
                     int q2 = r.Top;
                     do
@@ -435,7 +435,7 @@ namespace FlexCel.Render
 
             if (!xls.PrintToFit || !HasFitToPages(false))
             {
-                if (AddCheckpoint())
+                if (HasKeepColsTogether())
                 {
                     int q2 = r.Left;
                     do

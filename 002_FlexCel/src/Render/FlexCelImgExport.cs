@@ -204,7 +204,7 @@ namespace FlexCel.Render
 
 			TPaperDimensions paper = GetRealPageSize();
 			TUIRectangle paperBounds = new TUIRectangle(0, 0, paper.Width, paper.Height);
-			TXlsCellRange[] ranges = FEngine.NewNonceRow(new TXlsCellRange(-1, -1, -1, -1));
+			TXlsCellRange[] ranges = FEngine.GetPrintRanges(new TXlsCellRange(-1, -1, -1, -1));
 			TUIRectangle[] paintRects;
 			int totalPages;
 			TXlsCellRange pagePrintRange;

@@ -162,7 +162,7 @@ namespace FlexCel.Render
 			engine.HasTable();
 			try
 			{
-				TXlsCellRange[] ranges = engine.NewNonceRow(new TXlsCellRange(-1, -1, -1, -1));
+				TXlsCellRange[] ranges = engine.GetPrintRanges(new TXlsCellRange(-1, -1, -1, -1));
 				TUIRectangle[] paintRects;
 				int totalPages;
 				TXlsCellRange pagePrintRange;

@@ -309,7 +309,7 @@ namespace FlexCel.Render
         /// Picks the ranges to print. A range with any non-positive coordinate falls back to the
         /// Print_Area name, and if that is missing, to the whole used sheet.
         /// </summary>
-        public TXlsCellRange[] NewNonceRow(TXlsCellRange r)
+        public TXlsCellRange[] GetPrintRanges(TXlsCellRange r)
         {
             bool oldIFT = xls.IgnoreFormulaText;
             try

@@ -151,8 +151,8 @@ namespace FlexCel.Render
 				try
 				{
 					TXlsCellRange requested = new(firstRow, firstCol, lastRow, lastCol);
-					// Only the first range that NewNonceRow returns is measured.
-					TXlsCellRange printRange = model.NewNonceRow(requested)[0];
+					// Only the first range that GetPrintRanges returns is measured.
+					TXlsCellRange printRange = model.GetPrintRanges(requested)[0];
 					model.AsToggleValue(printRange, 0, 1);
 					model.MapMergedCells(printRange, 0);
 					CodedIndex pageIndex = model.GetPrintTitles(printRange);
@@ -190,7 +190,7 @@ namespace FlexCel.Render
                 model.HasTable();
 				try
 				{
-					TXlsCellRange[] ranges = model.NewNonceRow(new TXlsCellRange(-1, -1, -1, -1));
+					TXlsCellRange[] ranges = model.GetPrintRanges(new TXlsCellRange(-1, -1, -1, -1));
 					// Paper or visible bounds that are zero or negative fall back to the sheet's
 					// paper size, and then to the paper bounds.
 					if(paperBounds.Width <= 0 || paperBounds.Height <= 0)
@@ -224,7 +224,7 @@ namespace FlexCel.Render
 						index = checked(index + 1);
 					}
 
-					// minScale is still negative only when NewNonceRow returned no ranges.
+					// minScale is still negative only when GetPrintRanges returned no ranges.
 					if(minScale < 0)
 					{
 						FlxMessages.ThrowException(FlxErr.ErrInternal, Array.Empty<object>());

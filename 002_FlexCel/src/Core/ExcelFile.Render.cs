@@ -49,7 +49,7 @@ namespace FlexCel.Core
 		/// <param name="zoom">Scale of the drawing, 1 for 100%.</param>
 		public TUIImage RenderCells(int row1, int col1, int row2, int col2, bool drawBackground, double resolution, TUISmoothingMode smoothingMode, TUIInterpolationMode interpolationMode, bool antiAliased, double zoom)
 		{
-			return TRenderEngine.NoHeadersTest(this, row1, col1, row2, col2, drawBackground, resolution, smoothingMode, interpolationMode, antiAliased, zoom, !drawBackground, true);
+			return TRenderEngine.RenderCells(this, row1, col1, row2, col2, drawBackground, resolution, smoothingMode, interpolationMode, antiAliased, zoom, !drawBackground, true);
 		}
 
 		/// <summary>

@@ -11,7 +11,7 @@ namespace FlexCel.Render
 	{
         #region Rendering
 #pragma warning disable CS0172
-		private TUIImage CheckCount(ExcelFile xls, int firstRow, int firstCol, int lastRow, int lastCol, bool drawBackground, double resolution, TUISmoothingMode smoothingMode, TUIInterpolationMode interpolationMode, bool antiAliased, bool transparent, bool drawImages, TPageBlock block)
+		private TUIImage RenderCellsToImage(ExcelFile xls, int firstRow, int firstCol, int lastRow, int lastCol, bool drawBackground, double resolution, TUISmoothingMode smoothingMode, TUIInterpolationMode interpolationMode, bool antiAliased, bool transparent, bool drawImages, TPageBlock block)
         {
             this.xls = xls;
             TXlsCellRange range = new(firstRow, firstCol, lastRow, lastCol);
@@ -124,7 +124,7 @@ namespace FlexCel.Render
         /// Each call works on a new TRenderEngine, and TryGetKey always runs after HasTable, even on an
         /// exception.
         /// </summary>
-        public static TUIImage NoHeadersTest(ExcelFile xls, int firstRow, int firstCol, int lastRow, int lastCol, bool drawBackground, double resolution, TUISmoothingMode smoothingMode, TUIInterpolationMode interpolationMode, bool antiAliased, double zoom, bool transparent, bool drawImages)
+        public static TUIImage RenderCells(ExcelFile xls, int firstRow, int firstCol, int lastRow, int lastCol, bool drawBackground, double resolution, TUISmoothingMode smoothingMode, TUIInterpolationMode interpolationMode, bool antiAliased, double zoom, bool transparent, bool drawImages)
         {
             TRenderEngine model = new();
 			model.zoomFactor = zoom;
@@ -132,7 +132,7 @@ namespace FlexCel.Render
 			try
 			{
 
-                return model.CheckCount(xls, firstRow, firstCol, lastRow, lastCol, drawBackground, resolution, smoothingMode, interpolationMode, antiAliased, transparent, drawImages, TPageBlock.STRUCT);
+                return model.RenderCellsToImage(xls, firstRow, firstCol, lastRow, lastCol, drawBackground, resolution, smoothingMode, interpolationMode, antiAliased, transparent, drawImages, TPageBlock.STRUCT);
             }
             finally
             {

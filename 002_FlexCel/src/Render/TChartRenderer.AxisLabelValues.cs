@@ -131,7 +131,7 @@ namespace FlexCel.Render
         {
             if (axis.UncachedChunk == null) return;
 
-            using (TUIPen radar = SetConstraints(axis.UncachedChunk))
+            using (TUIPen radar = GetAxisLinePen(axis.UncachedChunk))
             {
                 AtLeastOne(styleCache, radar, debugRect, debugRect, mask, otherAxis, axis, TcpPackage.Separators);
             }
@@ -192,7 +192,7 @@ namespace FlexCel.Render
                 TUIRectangle majorRect = UpdateAnchors(axis.FIsAggregated.MajorTickType, dataGridRect, axis.Horizontal, sizeA, sizeB / 3, normalDirection);
                 TUIRectangle minorRect = UpdateAnchors(axis.FIsAggregated.MinorTickType, dataGridRect, axis.Horizontal, sizeA, sizeB / 5, normalDirection);
 
-                using (var pen = SetConstraints(axis.UncachedChunk))
+                using (var pen = GetAxisLinePen(axis.UncachedChunk))
                 {
                     // The pen may be null when the axis has no line style, and tick drawing still
                     // receives it as is.

@@ -209,7 +209,7 @@ namespace FlexCel.Render
         {
             double axisPos = canvas.MirrorCoordinate(axis, otherAxis, crossValue, !axis.Horizontal);
             System.Collections.Generic.HashSet<double> drawnLines = new System.Collections.Generic.HashSet<double>();
-            using (FlexCel.Core.TUIPen pen = SetConstraints(axis.UncachedChunk))
+            using (FlexCel.Core.TUIPen pen = GetAxisLinePen(axis.UncachedChunk))
             {
                 for (int c = 0; c < cells.GetLength(1) - 1; c++)
                 {

@@ -43,20 +43,20 @@ namespace FlexCel.Render
 
 			//Create grid lines
 			if (locations.UncachedChunk != null && locations.UncachedChunk.MajorGridLines != null)
-				using (FlexCel.Core.TUIPen pen = CreateEvents(locations.UncachedChunk))
+				using (FlexCel.Core.TUIPen pen = GetMajorGridLinePen(locations.UncachedChunk))
 				if (pen != null)
 					TestCAsA(expr_not_supported, pen, expr_not_supported.BoundRect, expr_not_supported.BoundRect, locations, put, locations.RealMax, invocation_error, display_date, convert_failure, locations.Transparency, false, false, TcpPackage.FIsParam);
 
 
 			//Create small grid lines
 			if (locations.UncachedChunk != null && locations.UncachedChunk.MinorGridLines != null)
-				using (FlexCel.Core.TUIPen pen = ReadResource(locations.UncachedChunk))
+				using (FlexCel.Core.TUIPen pen = GetMinorGridLinePen(locations.UncachedChunk))
 				if (pen != null)
 					TestCAsA(expr_not_supported, pen, expr_not_supported.BoundRect, expr_not_supported.BoundRect, locations, put, locations.RealMin, invocation_error, display_date, convert_failure, locations.FailOperation, true, true, TcpPackage.FIsParam);
 
 			//Do a second pass for the grid lines. We use the display_date list as a buffer.
 			if (locations.UncachedChunk != null && locations.UncachedChunk.MajorGridLines != null)
-				using (FlexCel.Core.TUIPen pen = CreateEvents(locations.UncachedChunk))
+				using (FlexCel.Core.TUIPen pen = GetMajorGridLinePen(locations.UncachedChunk))
 				if (pen != null)
 				{
 					// The list is cleared so that this pass, which now draws (valueScaleReal is

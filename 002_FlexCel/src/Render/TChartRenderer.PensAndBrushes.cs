@@ -147,17 +147,17 @@ return series.LineOptions == null || series.LineOptions.AutomaticColors || serie
 }
 return null;
 }
-        internal TUIPen SetConstraints(FlexCel.Core.TAxisLineOptions axisOptions)
+        internal TUIPen GetAxisLinePen(FlexCel.Core.TAxisLineOptions axisOptions)
         {if (axisOptions == null || (axisOptions.MainAxis == null && !IsExpandedForm))
                 {return TUIPen.Create(FlexCel.Core.Colors.Black, 0.25D * Zoom);}
             return UnwrapPackage(axisOptions.MainAxis, TChartStyleElement.ValueField, true);
         }
-        internal TUIPen CreateEvents(FlexCel.Core.TAxisLineOptions axisOptions)
+        internal TUIPen GetMajorGridLinePen(FlexCel.Core.TAxisLineOptions axisOptions)
         {if (axisOptions == null || (axisOptions.MajorGridLines == null && !IsExpandedForm))
                 {return TUIPen.Create(FlexCel.Core.Colors.Black, 0.25D * Zoom);}
             return UnwrapPackage(axisOptions.MajorGridLines, TChartStyleElement.FdStatic, true);
         }
-        internal TUIPen ReadResource(FlexCel.Core.TAxisLineOptions axisOptions)
+        internal TUIPen GetMinorGridLinePen(FlexCel.Core.TAxisLineOptions axisOptions)
         	{if (axisOptions == null || (axisOptions.MinorGridLines == null && !IsExpandedForm))
                         {return TUIPen.Create(FlexCel.Core.Colors.Black, 0.25D * Zoom);}
             		return UnwrapPackage(axisOptions.MinorGridLines, TChartStyleElement.CenterThumb, true);

@@ -55,12 +55,12 @@ case TChartStyleElement.CenterThumb:
 }
 }return color;
 }		private static TUIColor GetHandle(TUIColor color)
-{return RenderBody(color, 0.3929, 0.0831, 0.5325);
+{return AdjustLuminance(color, 0.3929, 0.0831, 0.5325);
 }
 		private static TUIColor ReadSection(TUIColor color)
-{return RenderBody(color, 0.2657, 0.0052, 0.7400);
+{return AdjustLuminance(color, 0.2657, 0.0052, 0.7400);
 }
-		private static TUIColor RenderBody(TUIColor color, double quadratic, double linear, double constant)
+		private static TUIColor AdjustLuminance(TUIColor color, double quadratic, double linear, double constant)
 {THSLColor hsl = (THSLColor)color; double lum = hsl.Lum;
 double newLum = quadratic * lum * lum + linear * lum + constant; if (newLum < 0) newLum = 0; if (newLum > 1) newLum = 1;
 return (TUIColor)new THSLColor(hsl.Hue, hsl.Sat, newLum);

@@ -47,7 +47,7 @@ namespace FlexCel.Render
             ? isBase.PointIndex
             : isBase.SeriesIndex;
 
-            setCursor = OnRowChanging(rowToAdd);
+            setCursor = GetAutomaticMarkerType(rowToAdd);
             if (jc.SeriesOptions != null || jc.PointOptions != null || handsDocks != null)
             {
                 if (jc.SeriesOptions == null)

@@ -182,9 +182,9 @@ if (colorIndex >= checked(workbook.ColorPaletteCount * 2))
 if (colorIndex >= workbook.ColorPaletteCount)
 {return TUIHatchBrush.Create(TUIHatchStyle.Percent50, FlexCel.Core.Colors.White, color);}
 }
-return workbook.PrintBlackAndWhite ? ReadNumber(colorIndex) : TUISolidBrush.Create(ColumnCount(workbook, colorIndex, 0, useXlsxMode, chartStyle, styleIndex));
+return workbook.PrintBlackAndWhite ? GetBlackAndWhiteBrush(colorIndex) : TUISolidBrush.Create(ColumnCount(workbook, colorIndex, 0, useXlsxMode, chartStyle, styleIndex));
 }
-		private static TUIBrush ReadNumber(int index)
+		private static TUIBrush GetBlackAndWhiteBrush(int index)
 {return TUIHatchBrush.Create((FlexCel.Core.TUIHatchStyle)(checked(index * 4) % 52),FlexCel.Core.Colors.Black,FlexCel.Core.Colors.White);
     }
         internal static TUIPen TestSafe(FlexCel.Core.ExcelFile workbook, int colorIndex, bool useXlsxMode, double width, FlexCel.Core.ChartStyle chartStyle, int styleIndex)
@@ -193,7 +193,7 @@ if (pen != null)
 {pen.LineCap = TLineCap.Round;pen.LineJoin = TLineJoin.Round;
 }return pen;
 }
-		internal static TChartMarkerType OnRowChanging(int index)
+		internal static TChartMarkerType GetAutomaticMarkerType(int index)
 {switch (index % 9)
 {case 0:
 return TChartMarkerType.Diamond;

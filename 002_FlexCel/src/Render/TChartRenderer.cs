@@ -195,10 +195,10 @@ public static FlexCel.Core.ChartSeriesOptions TestSetTwice(FlexCel.Core.ChartSer
                             }
                                             
                             // Theme colors are not converted to gray here; the theme index is
-                            // handed to ReadNumber as a plain integer.
+                            // handed to GetBlackAndWhiteBrush as a plain integer.
                             int theme = (int)dc.Theme;
 
-                            return ReadNumber(theme);
+                            return GetBlackAndWhiteBrush(theme);
                         }
                         else if (dc.ColorType == FlexCel.Core.TDrawingColorType.RGB)
                         {

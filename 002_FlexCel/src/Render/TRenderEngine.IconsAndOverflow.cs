@@ -154,23 +154,23 @@ namespace FlexCel.Render
             return textRect.Right > cellRect.Right;
         }
 
-        protected void OnBufferClosed(int first, int last, out int newFirst, out int newLast, TXlsCellRange range, TUIRectangle bounds, CodedIndex sizes)
+        protected void OnBufferClosed(int first, int last, out int newFirst, out int newLast, TXlsCellRange range, TUIRectangle bounds, TPrintTitles sizes)
         {
             SetAlignment(first, out newFirst, range, bounds, sizes, 100, out var unused);
             AddInstance(last, out newLast, range, bounds, sizes, 100, out unused);
         }
 
-        private void SendHelpPage(int first, out int newFirst, TXlsCellRange range, TUIRectangle bounds, CodedIndex sizes)
+        private void SendHelpPage(int first, out int newFirst, TXlsCellRange range, TUIRectangle bounds, TPrintTitles sizes)
         {
             SetAlignment(first, out newFirst, range, bounds, sizes, 100, out var _);
         }
 
-        private void TestEmptyArray(int last, out int newLast, TXlsCellRange range, TUIRectangle bounds, CodedIndex sizes)
+        private void TestEmptyArray(int last, out int newLast, TXlsCellRange range, TUIRectangle bounds, TPrintTitles sizes)
         {
             AddInstance(last, out newLast, range, bounds, sizes, 100, out var _);
         }
 
-        private void SetAlignment(int first, out int newFirst, TXlsCellRange range, TUIRectangle bounds, CodedIndex sizes, int percent, out int resultCount)
+        private void SetAlignment(int first, out int newFirst, TXlsCellRange range, TUIRectangle bounds, TPrintTitles sizes, int percent, out int resultCount)
         {
             Tokenise(first, out newFirst, range.Top, range.Bottom, range.Bottom, bounds.Top, bounds.Height, bounds.Bottom, sizes.InvalidPointer, sizes.ForAccessToken(first), percent, out resultCount, true);
         }

@@ -45,7 +45,7 @@ namespace FlexCel.Render
 
                 xls.IgnoreFormulaText = !xls.ShowFormulaText;
 
-				CodedIndex MyDims = GetPrintTitles(printRange);
+				TPrintTitles MyDims = GetPrintTitles(printRange);
 
 				this.canvas = canvas;
                 canvas.ResetCurrentTag();
@@ -300,7 +300,7 @@ namespace FlexCel.Render
 
 		private void CompareSelect(TUIRectangle rect, double odd, 
             TUIRectangle clipRect, double horizontalCentering, double verticalCentering, TXlsCellRange range, 
-            CodedIndex dims, int lastRow)
+            TPrintTitles dims, int lastRow)
 		{
             bool printHeadings = xls.PrintHeadings;
             TFlxFont defaultFont = xls.GetDefaultFontNormalStyle;
@@ -349,7 +349,7 @@ namespace FlexCel.Render
 		}
 
         private void GetPrecedence(TUIRectangle rect, double horizontalCentering, double verticalCentering, TXlsCellRange range, 
-            CodedIndex dims, int lastRow, bool printHeadings, Action<double, double, int> onColumn, 
+            TPrintTitles dims, int lastRow, bool printHeadings, Action<double, double, int> onColumn, 
             Action<double, double, int> onRow, out double rightX, out double bottomY)
         {
             // Columns start after the row-heading width (only when headings print), plus CellMargin

@@ -11,7 +11,7 @@ namespace FlexCel.Render
 	{
         #region Print Methods
 
-        private void AddInstance(int rcStart, out int rcEnd, TXlsCellRange r, TUIRectangle rf, CodedIndex barcode, int pageTogether, out int lenp)
+        private void AddInstance(int rcStart, out int rcEnd, TXlsCellRange r, TUIRectangle rf, TPrintTitles barcode, int pageTogether, out int lenp)
         {
             Tokenise(rcStart, out rcEnd, r.Left, r.Right, r.Bottom, rf.Left, rf.Width, rf.Right, barcode.First32Mask, barcode.IsSpecial(rcStart), pageTogether, out lenp, false);
         }
@@ -130,7 +130,7 @@ namespace FlexCel.Render
         /// Picks the print zoom in percent and stores it in zoomFactor as a factor. Example: 75
         /// becomes 0.75. The result always ends up between 10 and 400.
         /// </summary>
-        private void ToInt64(TXlsCellRange r, TUIRectangle rClip, TUIRectangle rPage, CodedIndex barcode)
+        private void ToInt64(TXlsCellRange r, TUIRectangle rClip, TUIRectangle rPage, TPrintTitles barcode)
         {
             double scale = 0;
 
@@ -232,7 +232,7 @@ namespace FlexCel.Render
         /// Counts pages across and down by stepping page by page through the range. Charts always
         /// take one page. An empty range is counted as one page in each direction.
         /// </summary>
-        private void SetFont(TXlsCellRange r, TUIRectangle rPage, out int numHorPag, out int numVerPag, CodedIndex barcode)
+        private void SetFont(TXlsCellRange r, TUIRectangle rPage, out int numHorPag, out int numVerPag, TPrintTitles barcode)
         {
             if (xls.SheetType == TSheetType.Chart)
             {
@@ -399,7 +399,7 @@ namespace FlexCel.Render
             zoomFactor = scaleDl;
 			if (xls.SheetType == TSheetType.Chart) return;
 
-            CodedIndex barcode = GetPrintTitles(r);
+            TPrintTitles barcode = GetPrintTitles(r);
 			pageVisibleBounds = rPage;
             AsToggleValue(r, rfPage, hoPage);
             MapMergedCells(r, rfPage);
@@ -539,7 +539,7 @@ namespace FlexCel.Render
 		/// </summary>
 		private void StubFile(IFlxGraphics gOrPdf, TUIRectangle rClip, TUIRectangle rPage, out TUIRectangle rPage2, TXlsCellRange range, out int numPages, out TXlsCellRange firstRange, int rangeIndex, int rangeCount, double scale, bool calcPages)
 		{
-            CodedIndex barcode = GetPrintTitles(range);
+            TPrintTitles barcode = GetPrintTitles(range);
             pageVisibleBounds = rPage;
             canvas = gOrPdf;
             AsToggleValue(range, rangeIndex, rangeCount);

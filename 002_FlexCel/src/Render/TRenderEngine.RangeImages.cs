@@ -155,7 +155,7 @@ namespace FlexCel.Render
 					TXlsCellRange printRange = model.GetPrintRanges(requested)[0];
 					model.AsToggleValue(printRange, 0, 1);
 					model.MapMergedCells(printRange, 0);
-					CodedIndex pageIndex = model.GetPrintTitles(printRange);
+					TPrintTitles pageIndex = model.GetPrintTitles(printRange);
 					TUIRectangle paper = SetTabLabel(xls);
 					model.pageVisibleBounds = paper;
 					TUIRectangle printArea = model.GetCaretPoint(paper);
@@ -207,7 +207,7 @@ namespace FlexCel.Render
 					double minScale = -1;
 					foreach(TXlsCellRange range in ranges)
 					{
-						CodedIndex pageIndex = model.GetPrintTitles(range);
+						TPrintTitles pageIndex = model.GetPrintTitles(range);
 						model.pageVisibleBounds = visibleBounds;
 						model.AsToggleValue(range, index, ranges.Length);
 						model.MapMergedCells(range, index);
@@ -269,13 +269,13 @@ namespace FlexCel.Render
     /// <summary>
     /// Holds two inclusive index ranges, first and second, each given as a start and an end.
     /// </summary>
-    internal class CodedIndex
+    internal class TPrintTitles
 	{
         internal int InvalidPointer;
 		internal int GetEventPrompt;
 		internal int First32Mask;
 		internal int HintedFields;
-        internal CodedIndex(int firstStart, int firstEnd, int secondStart, int secondEnd)
+        internal TPrintTitles(int firstStart, int firstEnd, int secondStart, int secondEnd)
 		{
 			InvalidPointer = firstStart;
 			GetEventPrompt = firstEnd;

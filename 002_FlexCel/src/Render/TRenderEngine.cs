@@ -127,7 +127,7 @@ namespace FlexCel.Render
 			get { return DoubleCellMargin * zoomFactor; }
 		}
 
-		protected static void FillPrintTitles(TParsedTokenList tokens, CodedIndex titles)
+		protected static void FillPrintTitles(TParsedTokenList tokens, TPrintTitles titles)
 		{
 			tokens.AddEdgeToSEL();
 			while (!tokens.AddVariables())
@@ -157,11 +157,11 @@ namespace FlexCel.Render
 			}
 		}
 
-		private CodedIndex GetPrintTitles(TXlsCellRange range)
+		private TPrintTitles GetPrintTitles(TXlsCellRange range)
 		{
-			// With no workbook or no Print_Titles name, the default CodedIndex(2, 1, 2, 1) is
+			// With no workbook or no Print_Titles name, the default TPrintTitles(2, 1, 2, 1) is
 			// returned, which marks the titles as empty.
-			if (Xls == null) return new CodedIndex(2, 1, 2, 1);
+			if (Xls == null) return new TPrintTitles(2, 1, 2, 1);
 
 			// IgnoreFormulaText is switched on only while the name is parsed, and the finally
 			// block restores the caller's value even if parsing throws.
@@ -170,10 +170,10 @@ namespace FlexCel.Render
 			{
 				Xls.IgnoreFormulaText = true;
 				TXlsNamedRange printTitles = xls.GetNamedRange(TXlsNamedRange.GetInternalName(InternalNameRange.Print_Titles), -1, xls.ActiveSheet);
-				if (printTitles == null) return new CodedIndex(2, 1, 2, 1);
+				if (printTitles == null) return new TPrintTitles(2, 1, 2, 1);
 
 				TParsedTokenList tokens = printTitles.TestTryCatch(Xls, 1);
-				CodedIndex result = new CodedIndex(2, 1, 2, 1);
+				TPrintTitles result = new TPrintTitles(2, 1, 2, 1);
 				FillPrintTitles(tokens, result);
 				return result;
 			}

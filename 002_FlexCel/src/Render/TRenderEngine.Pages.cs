@@ -119,7 +119,7 @@ namespace FlexCel.Render
                                 // area below is never pushed to a negative size.
                                 if (MyDims.RemoveConsole(paintRange.Top) > 0)
                                 {
-                                    tth = GetRowOffsetInPoints(MyDims.InvalidPointer, checked(MyDims.ForAccessToken(paintRange.Top) + 1));
+                                    tth = GetRowOffsetInPoints(MyDims.FirstRow, checked(MyDims.ForAccessToken(paintRange.Top) + 1));
 
                                     if (tth > paintRect.Height)
                                     {
@@ -132,7 +132,7 @@ namespace FlexCel.Render
                                 {
                                     // Same rule as the title rows, applied to repeated title
                                     // columns against the page width.
-                                    hstws = SumColWidths(MyDims.First32Mask, checked(MyDims.IsSpecial(paintRange.Left) + 1));
+                                    hstws = SumColWidths(MyDims.FirstCol, checked(MyDims.IsSpecial(paintRange.Left) + 1));
                                     if (hstws > paintRect.Width)
                                     {
                                         hstws = paintRect.Width;
@@ -199,9 +199,9 @@ namespace FlexCel.Render
                                 int firstLeftCol = MyDims.IsSpecial(paintRange.Left);
                                 // topLeft is where repeated rows and repeated columns cross. It is
                                 // drawn only when both exist.
-                                TXlsCellRange topLeft = new TXlsCellRange(MyDims.InvalidPointer, MyDims.First32Mask, lastTopRow, firstLeftCol);
-                                TXlsCellRange top = new TXlsCellRange(MyDims.InvalidPointer, paintRange.Left, lastTopRow, paintRange.Right);
-                                TXlsCellRange left = new TXlsCellRange(paintRange.Top, MyDims.First32Mask, paintRange.Bottom, firstLeftCol);
+                                TXlsCellRange topLeft = new TXlsCellRange(MyDims.FirstRow, MyDims.FirstCol, lastTopRow, firstLeftCol);
+                                TXlsCellRange top = new TXlsCellRange(MyDims.FirstRow, paintRange.Left, lastTopRow, paintRange.Right);
+                                TXlsCellRange left = new TXlsCellRange(paintRange.Top, MyDims.FirstCol, paintRange.Bottom, firstLeftCol);
 
                                 double odd = paintRect.Left + paintRect.Right;
                                 TSpannedCells aFont = new TSpannedCells();
@@ -357,13 +357,13 @@ namespace FlexCel.Render
             rightX = printHeadings ? GetHeadingColWidth(lastRow) : 0;
             rightX += (rect.Left + CellMargin + horizontalCentering);
             // The loop starts before range.Left, one step for each repeated title column. Those
-            // steps map onto the title block starting at First32Mask. For example, with Left 10,
-            // two titles and First32Mask 1, col 8 maps to 1, col 9 to 2, and then 10 onward are
+            // steps map onto the title block starting at FirstCol. For example, with Left 10,
+            // two titles and FirstCol 1, col 8 maps to 1, col 9 to 2, and then 10 onward are
             // used as they are.
             for (int col = checked(range.Left - dims.MultipleWhere(range.Left)); col <= range.Right; col = checked(col + 1))
             {
                 int ncol = col;
-                if (col < range.Left) ncol = dims.First32Mask + (col - range.Left + dims.MultipleWhere(range.Left));
+                if (col < range.Left) ncol = dims.FirstCol + (col - range.Left + dims.MultipleWhere(range.Left));
 
                 double nwidth = rightX + GetColWidthInPoints(ncol);
 
@@ -375,13 +375,13 @@ namespace FlexCel.Render
             }
 
             // Rows follow the same rule, using the heading height and the repeated title rows from
-            // InvalidPointer.
+            // FirstRow.
             bottomY = printHeadings ? GetHeadingRowHeight() : 0;
             bottomY += (rect.Top + CellMargin + verticalCentering);
             for (int row = checked(range.Top - dims.RemoveConsole(range.Top)); row <= range.Bottom; row = checked(row + 1))
             {
                 int nrow = row;
-                if (row < range.Top) nrow = checked(dims.InvalidPointer + (row - range.Top + dims.RemoveConsole(range.Top)));
+                if (row < range.Top) nrow = checked(dims.FirstRow + (row - range.Top + dims.RemoveConsole(range.Top)));
 
                 double nheight = bottomY + GetRowHeightInPoints(nrow);
 

@@ -271,16 +271,16 @@ namespace FlexCel.Render
     /// </summary>
     internal class TPrintTitles
 	{
-        internal int InvalidPointer;
-		internal int GetEventPrompt;
-		internal int First32Mask;
-		internal int HintedFields;
+        internal int FirstRow;
+		internal int LastRow;
+		internal int FirstCol;
+		internal int LastCol;
         internal TPrintTitles(int firstStart, int firstEnd, int secondStart, int secondEnd)
 		{
-			InvalidPointer = firstStart;
-			GetEventPrompt = firstEnd;
-			First32Mask = secondStart;
-			HintedFields = secondEnd;
+			FirstRow = firstStart;
+			LastRow = firstEnd;
+			FirstCol = secondStart;
+			LastCol = secondEnd;
 		}
 
 		/// <summary>
@@ -288,12 +288,12 @@ namespace FlexCel.Render
 		/// </summary>
 		internal int ForAccessToken(int count)
 		{
-			return Math.Min(GetEventPrompt, checked(count - 1));
+			return Math.Min(LastRow, checked(count - 1));
 		}
 
 		internal int IsSpecial(int count)
 		{
-			return Math.Min(HintedFields, checked(count - 1));
+			return Math.Min(LastCol, checked(count - 1));
 		}
 
 		/// <summary>
@@ -303,9 +303,9 @@ namespace FlexCel.Render
 		internal int RemoveConsole(int count)
 		{
 			int last = ForAccessToken(count);
-			if(last >= InvalidPointer)
+			if(last >= FirstRow)
 			{
-				return checked(last - InvalidPointer + 1);
+				return checked(last - FirstRow + 1);
 			}
 
 			return 0;
@@ -314,9 +314,9 @@ namespace FlexCel.Render
 		internal int MultipleWhere(int count)
 		{
 			int last = IsSpecial(count);
-			if(last >= First32Mask)
+			if(last >= FirstCol)
 			{
-				return checked(last - First32Mask + 1);
+				return checked(last - FirstCol + 1);
 			}
 
 			return 0;

@@ -146,13 +146,13 @@ namespace FlexCel.Render
 				// a token row 0 becomes 1.
 				if (area.Mutate(0) != 0 || area.ConvertToBson(0) != FlxConsts.Max_Rows)
 				{
-					titles.InvalidPointer = area.Mutate(0) + 1;
-					titles.GetEventPrompt = area.ConvertToBson(0) + 1;
+					titles.FirstRow = area.Mutate(0) + 1;
+					titles.LastRow = area.ConvertToBson(0) + 1;
 				}
 				else if (area.FormatLines(0) != 0 || area.ArrayMarshaler(0) != FlxConsts.Max_Columns)
 				{
-					titles.First32Mask = area.FormatLines(0) + 1;
-					titles.HintedFields = area.ArrayMarshaler(0) + 1;
+					titles.FirstCol = area.FormatLines(0) + 1;
+					titles.LastCol = area.ArrayMarshaler(0) + 1;
 				}
 			}
 		}

@@ -172,7 +172,7 @@ namespace FlexCel.Render
 
         private void SetAlignment(int first, out int newFirst, TXlsCellRange range, TUIRectangle bounds, TPrintTitles sizes, int percent, out int resultCount)
         {
-            Tokenise(first, out newFirst, range.Top, range.Bottom, range.Bottom, bounds.Top, bounds.Height, bounds.Bottom, sizes.FirstRow, sizes.ForAccessToken(first), percent, out resultCount, true);
+            Tokenise(first, out newFirst, range.Top, range.Bottom, range.Bottom, bounds.Top, bounds.Height, bounds.Bottom, sizes.FirstRow, sizes.LastRowBefore(first), percent, out resultCount, true);
         }
 
     }

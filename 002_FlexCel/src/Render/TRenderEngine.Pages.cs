@@ -117,9 +117,9 @@ namespace FlexCel.Render
                                 // Repeated title rows are only measured when some apply at this
                                 // top row. Their height is capped at the page height, so the cell
                                 // area below is never pushed to a negative size.
-                                if (MyDims.RemoveConsole(paintRange.Top) > 0)
+                                if (MyDims.RowCountBefore(paintRange.Top) > 0)
                                 {
-                                    tth = GetRowOffsetInPoints(MyDims.FirstRow, checked(MyDims.ForAccessToken(paintRange.Top) + 1));
+                                    tth = GetRowOffsetInPoints(MyDims.FirstRow, checked(MyDims.LastRowBefore(paintRange.Top) + 1));
 
                                     if (tth > paintRect.Height)
                                     {
@@ -128,11 +128,11 @@ namespace FlexCel.Render
                                 }
 
                                 double hstws = 0;
-                                if (MyDims.MultipleWhere(paintRange.Left) > 0)
+                                if (MyDims.ColCountBefore(paintRange.Left) > 0)
                                 {
                                     // Same rule as the title rows, applied to repeated title
                                     // columns against the page width.
-                                    hstws = SumColWidths(MyDims.FirstCol, checked(MyDims.IsSpecial(paintRange.Left) + 1));
+                                    hstws = SumColWidths(MyDims.FirstCol, checked(MyDims.LastColBefore(paintRange.Left) + 1));
                                     if (hstws > paintRect.Width)
                                     {
                                         hstws = paintRect.Width;
@@ -195,8 +195,8 @@ namespace FlexCel.Render
                                     rec4 = TUIRectangle.FromLTRB(ssleft, topOffset + tth, ssleft + hstws + DoubleCellMargin, paintRect.Bottom + headingsHeight + verticalCentering);
                                 }
 
-                                int lastTopRow = MyDims.ForAccessToken(paintRange.Top);
-                                int firstLeftCol = MyDims.IsSpecial(paintRange.Left);
+                                int lastTopRow = MyDims.LastRowBefore(paintRange.Top);
+                                int firstLeftCol = MyDims.LastColBefore(paintRange.Left);
                                 // topLeft is where repeated rows and repeated columns cross. It is
                                 // drawn only when both exist.
                                 TXlsCellRange topLeft = new TXlsCellRange(MyDims.FirstRow, MyDims.FirstCol, lastTopRow, firstLeftCol);
@@ -360,10 +360,10 @@ namespace FlexCel.Render
             // steps map onto the title block starting at FirstCol. For example, with Left 10,
             // two titles and FirstCol 1, col 8 maps to 1, col 9 to 2, and then 10 onward are
             // used as they are.
-            for (int col = checked(range.Left - dims.MultipleWhere(range.Left)); col <= range.Right; col = checked(col + 1))
+            for (int col = checked(range.Left - dims.ColCountBefore(range.Left)); col <= range.Right; col = checked(col + 1))
             {
                 int ncol = col;
-                if (col < range.Left) ncol = dims.FirstCol + (col - range.Left + dims.MultipleWhere(range.Left));
+                if (col < range.Left) ncol = dims.FirstCol + (col - range.Left + dims.ColCountBefore(range.Left));
 
                 double nwidth = rightX + GetColWidthInPoints(ncol);
 
@@ -378,10 +378,10 @@ namespace FlexCel.Render
             // FirstRow.
             bottomY = printHeadings ? GetHeadingRowHeight() : 0;
             bottomY += (rect.Top + CellMargin + verticalCentering);
-            for (int row = checked(range.Top - dims.RemoveConsole(range.Top)); row <= range.Bottom; row = checked(row + 1))
+            for (int row = checked(range.Top - dims.RowCountBefore(range.Top)); row <= range.Bottom; row = checked(row + 1))
             {
                 int nrow = row;
-                if (row < range.Top) nrow = checked(dims.FirstRow + (row - range.Top + dims.RemoveConsole(range.Top)));
+                if (row < range.Top) nrow = checked(dims.FirstRow + (row - range.Top + dims.RowCountBefore(range.Top)));
 
                 double nheight = bottomY + GetRowHeightInPoints(nrow);
 

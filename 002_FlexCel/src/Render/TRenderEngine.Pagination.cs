@@ -13,7 +13,7 @@ namespace FlexCel.Render
 
         private void AddInstance(int rcStart, out int rcEnd, TXlsCellRange r, TUIRectangle rf, TPrintTitles barcode, int pageTogether, out int lenp)
         {
-            Tokenise(rcStart, out rcEnd, r.Left, r.Right, r.Bottom, rf.Left, rf.Width, rf.Right, barcode.FirstCol, barcode.IsSpecial(rcStart), pageTogether, out lenp, false);
+            Tokenise(rcStart, out rcEnd, r.Left, r.Right, r.Bottom, rf.Left, rf.Width, rf.Right, barcode.FirstCol, barcode.LastColBefore(rcStart), pageTogether, out lenp, false);
         }
 
         private double GetLineSizeInPoints(int idx, bool ascending)

@@ -286,12 +286,12 @@ namespace FlexCel.Render
 		/// <summary>
 		/// Clamps the end index to count-1. For example, an end of 10 with count 5 gives 4.
 		/// </summary>
-		internal int ForAccessToken(int count)
+		internal int LastRowBefore(int count)
 		{
 			return Math.Min(LastRow, checked(count - 1));
 		}
 
-		internal int IsSpecial(int count)
+		internal int LastColBefore(int count)
 		{
 			return Math.Min(LastCol, checked(count - 1));
 		}
@@ -300,9 +300,9 @@ namespace FlexCel.Render
 		/// Gives the number of items from start to the clamped end, inclusive. A start of 2, an end
 		/// of 10 and count 5 give 3. A start past the clamped end gives 0.
 		/// </summary>
-		internal int RemoveConsole(int count)
+		internal int RowCountBefore(int count)
 		{
-			int last = ForAccessToken(count);
+			int last = LastRowBefore(count);
 			if(last >= FirstRow)
 			{
 				return checked(last - FirstRow + 1);
@@ -311,9 +311,9 @@ namespace FlexCel.Render
 			return 0;
 		}
 
-		internal int MultipleWhere(int count)
+		internal int ColCountBefore(int count)
 		{
-			int last = IsSpecial(count);
+			int last = LastColBefore(count);
 			if(last >= FirstCol)
 			{
 				return checked(last - FirstCol + 1);

@@ -415,7 +415,7 @@ namespace FlexCel.Render
         /// Builds a legacy gradient brush. It returns null when the fill rectangle is empty, which
         /// includes an explicit fill rect with all four options at 0.
         /// </summary>
-        internal static TUIBrush RootAt(ExcelFile xls, TShapeProperties shapeProperties, TUIRectangle unscaledRect, TFillType fillType)
+        internal static TUIBrush CreateGradientBrush(ExcelFile xls, TShapeProperties shapeProperties, TUIRectangle unscaledRect, TFillType fillType)
         {
             TUIRectangle actRect = unscaledRect;
             // When this flag is set, the gradient spans the rectangle stored in the shape options
@@ -624,7 +624,7 @@ namespace FlexCel.Render
         /// The source image and attributes are disposed when this method returns, so the texture
         /// brush is built from the scaled bitmap.
         /// </summary>
-        internal static TUIBrush IsAjaxRequest(IFlxGraphics g, ExcelFile xls, TShapeProperties shapeProperties, TFillType fillType, TUIRectangle unscaledRect, double zoom)
+        internal static TUIBrush CreateTextureBrush(IFlxGraphics g, ExcelFile xls, TShapeProperties shapeProperties, TFillType fillType, TUIRectangle unscaledRect, double zoom)
         {
             using var image = CreateEdge(xls, shapeProperties, fillType, out TUIImageAttributes attr, out double scaleX, out double scaleY, zoom);
             using var imageAttributes = attr;
@@ -674,7 +674,7 @@ namespace FlexCel.Render
         /// Solid brush for the fill or, when Mode is set, for the shadow color. Automatic
         /// colors give null, so nothing is painted.
         /// </summary>
-        internal static TUIBrush PushComments(ExcelFile xls, TShapeProperties shapeProperties, TShadowPass typ, FlexCel.Core.CodeReader shadowType)
+        internal static TUIBrush CreateSolidBrush(ExcelFile xls, TShapeProperties shapeProperties, TShadowPass typ, FlexCel.Core.CodeReader shadowType)
         {
             double opacity = shapeProperties.ShapeOptions.As1616(TShapeOption.fillOpacity, 1);
             bool auto = false;
@@ -768,7 +768,7 @@ namespace FlexCel.Render
             if (shapeProperties.ShapeFill != null)
             {
                 if (!shapeProperties.ShapeFill.HasFill) return null;
-                if (typ.Mode != default(TShadowMode)) return PushComments(xls, shapeProperties, typ, shadowType);
+                if (typ.Mode != default(TShadowMode)) return CreateSolidBrush(xls, shapeProperties, typ, shadowType);
                 return AmbiguousType(rect, g, xls, shapeProperties.ShapeFill.GetFill(xls), zoom, shadowType, shapeProperties);
             }
 
@@ -790,17 +790,17 @@ namespace FlexCel.Render
                     case TFillType.Pattern:
                     case TFillType.Tile:
                     case TFillType.Picture:
-                        return IsAjaxRequest(g, xls, shapeProperties, (TFillType)shadeValue, rect, zoom);
+                        return CreateTextureBrush(g, xls, shapeProperties, (TFillType)shadeValue, rect, zoom);
 
                     case TFillType.Shade:
                     case TFillType.ShadeCenter:
                     case TFillType.ShadeShape:
                     case TFillType.ShadeScale:
                     case TFillType.ShadeTitle:
-                        return RootAt(xls, shapeProperties, rect, (TFillType)shadeValue);
+                        return CreateGradientBrush(xls, shapeProperties, rect, (TFillType)shadeValue);
                 }
             }
-            return PushComments(xls, shapeProperties, typ, shadowType);
+            return CreateSolidBrush(xls, shapeProperties, typ, shadowType);
         }
 
         public static TUIBrush LineNumberTest(TUIRectangle rect, IFlxGraphics g, ExcelFile xls, TFillStyle fillStyle, double zoom, TShapeProperties fts)

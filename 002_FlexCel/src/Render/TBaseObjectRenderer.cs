@@ -590,7 +590,7 @@ namespace FlexCel.Render
         /// disposed on return, so the image is decoded here before that happens. A zero scale in
         /// either axis falls back to the image's size in points.
         /// </summary>
-        internal static TUIImage CreateEdge(ExcelFile xls, TShapeProperties shapeProperties, TFillType fillType, out TUIImageAttributes attr, out double scaleX, out double scaleY, double zoom)
+        internal static TUIImage GetFillImage(ExcelFile xls, TShapeProperties shapeProperties, TFillType fillType, out TUIImageAttributes attr, out double scaleX, out double scaleY, double zoom)
         {
             using Stream imageRef = shapeProperties.PauseJob(xls, fillType, false, out attr, out scaleX, out scaleY);
             if (imageRef == null) { return null; }
@@ -626,12 +626,12 @@ namespace FlexCel.Render
         /// </summary>
         internal static TUIBrush CreateTextureBrush(IFlxGraphics g, ExcelFile xls, TShapeProperties shapeProperties, TFillType fillType, TUIRectangle unscaledRect, double zoom)
         {
-            using var image = CreateEdge(xls, shapeProperties, fillType, out TUIImageAttributes attr, out double scaleX, out double scaleY, zoom);
+            using var image = GetFillImage(xls, shapeProperties, fillType, out TUIImageAttributes attr, out double scaleX, out double scaleY, zoom);
             using var imageAttributes = attr;
             if (image == null) return null;
 
             using TUIImage scaledBitmap = image.GetTextureBitmap(attr);
-            double[] matrix = WaitForFlush(fillType, ref unscaledRect, zoom, scaledBitmap);
+            double[] matrix = GetTextureScale(fillType, ref unscaledRect, zoom, scaledBitmap);
 
             return TUITextureBrush.Create(scaledBitmap, matrix, g.GetMatrix());
         }
@@ -642,7 +642,7 @@ namespace FlexCel.Render
         /// rect and a 50-wide image give scale 4. Tiles use the zoom. A picture with an empty size
         /// on either side gets scale 1.
         /// </summary>
-        public static double[] WaitForFlush(TFillType fillType, ref TUIRectangle unscaledRect, double zoom, TUIImage image)
+        public static double[] GetTextureScale(TFillType fillType, ref TUIRectangle unscaledRect, double zoom, TUIImage image)
         {
             double[] matrix = new double[6];
             matrix[4] = unscaledRect.Left;
@@ -899,7 +899,7 @@ namespace FlexCel.Render
                         var graphImage = xls.PrintBlackAndWhite ? scaled.ConvertToGrayscale() : scaled;
                         try
                         {
-                            var matrix = WaitForFlush(blipFill.FillMode is TBlipFillTile ? TFillType.Tile : TFillType.Picture, ref rect, zoom, graphImage);
+                            var matrix = GetTextureScale(blipFill.FillMode is TBlipFillTile ? TFillType.Tile : TFillType.Picture, ref rect, zoom, graphImage);
                             return TUITextureBrush.Create(graphImage, matrix, g.GetMatrix());
                         }
                         finally

@@ -290,7 +290,7 @@ namespace FlexCel.Render
                 {
                     // A zero pixel width would divide by zero, so the scale falls back to 1.
                     double scale = (img.Width == 0) ? 1 : img.WidthInPoints / img.Width;
-                    using (TUITextureBrush br = TUITextureBrush.Create(img, TBaseObjectRenderer.WaitForFlush(TFillType.Background, ref rect, zoomFactor*scale, img), canvas.GetMatrix()))
+                    using (TUITextureBrush br = TUITextureBrush.Create(img, TBaseObjectRenderer.GetTextureScale(TFillType.Background, ref rect, zoomFactor*scale, img), canvas.GetMatrix()))
                     {
                         canvas.FillRectangle(br, rect);
                     }

@@ -29,7 +29,7 @@ namespace FlexCel.Render
                 try
                 {
                     bool valid;
-                    TUIRectangle imgToDraw = FromJsonBytes(bufferValue, new TUIRectangle(0, 0, img.Width, img.Height), out valid);
+                    TUIRectangle imgToDraw = GetCroppedRect(bufferValue, new TUIRectangle(0, 0, img.Width, img.Height), out valid);
 
                     if (valid && imgToDraw.Width > 0 && imgToDraw.Height > 0)
                     {
@@ -107,7 +107,7 @@ namespace FlexCel.Render
 
         }
 
-        private static TUIRectangle FromJsonBytes(TCropArea bufferValue, TUIRectangle size, out bool valid)
+        private static TUIRectangle GetCroppedRect(TCropArea bufferValue, TUIRectangle size, out bool valid)
         {
             valid = true;
 
@@ -236,7 +236,7 @@ namespace FlexCel.Render
         /// <summary>
         /// Crop options the shape leaves unset stay at 0, which means no crop on that side.
         /// </summary>
-        private static TCropArea WithDefault(TShapeOptionList so)
+        private static TCropArea GetCropArea(TShapeOptionList so)
         {
             var r = new TCropArea();
 
@@ -299,7 +299,7 @@ namespace FlexCel.Render
                         using (TUIPen visibleBorder = SerializeEnum(false))
                         using (TUIBrush pixelSize = GetSpanStack(rectOverlapping))
                         {
-                            TCropArea bufferValue = WithDefault(ShapeProperties.ShapeOptions);
+                            TCropArea bufferValue = GetCropArea(ShapeProperties.ShapeOptions);
 
                             // When Mode is 0, the picture is drawn fully: background
                             // fill, then image, then border on top. Otherwise only a placeholder
@@ -326,7 +326,7 @@ namespace FlexCel.Render
                                     TUISolidBrush b = pixelSize as TUISolidBrush;
                                     if (b != null) c = b.Color;
 
-                                    GetTypeValue(Canvas, WithDefault(ShapeProperties.ShapeOptions), ShapeProperties.ShapeOptions.AsLong(TShapeOption.pictureTransparent, -1), ShapeProperties.ShapeOptions.AsInt32(TShapeOption.pictureBrightness, 0),
+                                    GetTypeValue(Canvas, GetCropArea(ShapeProperties.ShapeOptions), ShapeProperties.ShapeOptions.AsLong(TShapeOption.pictureTransparent, -1), ShapeProperties.ShapeOptions.AsInt32(TShapeOption.pictureBrightness, 0),
                                         ShapeProperties.ShapeOptions.AsInt32(TShapeOption.pictureContrast, 65536), ShapeProperties.ShapeOptions.AsInt32(TShapeOption.pictureGamma, 0), c,
                                         ShapeProperties.ShapeOptions.AsBool(TShapeOption.pictureActive, false, 1), BlackAndWhite || ShapeProperties.ShapeOptions.AsBool(TShapeOption.pictureActive, false, 2), Coords, imgStream, keyStream, ShapeProperties.FlipH, ShapeProperties.FlipV);
                                 }

@@ -24,7 +24,7 @@ namespace FlexCel.Render
             imageStream.Position = 0;
             if (intoCreateKey != null) intoCreateKey.Position = 0;
 
-            using (TUIImage img = ToColor(imageStream, rectangle))
+            using (TUIImage img = LoadImage(imageStream, rectangle))
             {
                 try
                 {
@@ -68,7 +68,7 @@ namespace FlexCel.Render
                                 }
                             }
 
-                            rectangleToDraw = ToEntry(g, rectangle, flipH, flipV);
+                            rectangleToDraw = FlipCanvas(g, rectangle, flipH, flipV);
 
                             try
                             {
@@ -76,7 +76,7 @@ namespace FlexCel.Render
                             }
                             finally
                             {
-                                // ToEntry calls SaveState only when a flip is set, so the state is
+                                // FlipCanvas calls SaveState only when a flip is set, so the state is
                                 // restored under the same condition to keep saves and restores paired.
                                 if (flipH || flipV) g.RestoreState();
                             }
@@ -160,7 +160,7 @@ namespace FlexCel.Render
         /// mirrored coordinates. When a flip is set it leaves one saved state that the caller must
         /// restore after drawing.
         /// </summary>
-        private static TUIRectangle ToEntry(IFlxGraphics g, TUIRectangle rectangle, bool flipH, bool flipV)
+        private static TUIRectangle FlipCanvas(IFlxGraphics g, TUIRectangle rectangle, bool flipH, bool flipV)
         {
             if (!flipH && !flipV) return rectangle;
             g.SaveState();
@@ -195,7 +195,7 @@ namespace FlexCel.Render
             return new TUIRectangle(tp.X, tp.Y, rectangle.Width, rectangle.Height);
         }
 
-        private static TUIImage ToColor(MemoryStream img, TUIRectangle rectangle)
+        private static TUIImage LoadImage(MemoryStream img, TUIRectangle rectangle)
         {
             TUIImage i;
             i = TUIImage.FromStream(img);

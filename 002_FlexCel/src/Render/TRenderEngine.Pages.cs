@@ -81,7 +81,7 @@ namespace FlexCel.Render
                         cellFormatCache.OnReset(paintRange);
                         try
                         {
-                            if (repeatedHeadingsApply) KeySet(paintRect);
+                            if (repeatedHeadingsApply) DrawSheetBackground(paintRect);
                             SetAclImpl(mh, pageNumber, totalPages, r, mh);
 
                             if (xls.SheetType == TSheetType.Chart)
@@ -279,7 +279,7 @@ namespace FlexCel.Render
             xls.FormulaReferenceStyle = rrs;}
         }
 
-		private void KeySet(TUIRectangle rect)
+		private void DrawSheetBackground(TUIRectangle rect)
 		{
             TXlsImgType imgType;
             byte[] bgImageBytes = xls.GetSheetBackground(out imgType);

@@ -90,7 +90,7 @@ namespace FlexCel.Render
 			var du2 = Math.Abs(dy);
 			double ndy = du2 / 2;
 
-			double cvGps = TRenderEngine.AssertLess(matchFlag, out bool isNegative, false);
+			double cvGps = TRenderEngine.GetTextRotationAngle(matchFlag, out bool isNegative, false);
 			double cv1 = extensions.SingleLine? 0 : cvGps;
 
 

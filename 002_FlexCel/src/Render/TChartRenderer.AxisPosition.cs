@@ -308,7 +308,7 @@ namespace FlexCel.Render
                 if (labelHeight > maxHeight) maxHeight = labelHeight;
             }
 
-            double rotation = TRenderEngine.AssertLess(PauseTrigger(axis, out bool hasRotation), out bool isVertical, false);
+            double rotation = TRenderEngine.GetTextRotationAngle(PauseTrigger(axis, out bool hasRotation), out bool isVertical, false);
             // Unrotated horizontal labels overlap along their width; otherwise the smaller of
             // height and width is used as the limiting size.
             if (hasRotation && rotation == 0 && !isVertical)

@@ -140,5 +140,5 @@ formats.GetLength(0);row=checked(row+1)){for(int col=firstCol;col<=lastCol;col=c
 col+1)){result[row,checked(col-firstCol)]=formats[row,col];}}return result;}static bool AddWrapper(object[,]values,
 int col){for(int row=0;row<values.GetLength(0);row=checked(row+1)){if(values[
 row,col]!=null){return false;}}return true;}static double InitializeApp(TAxisInfo axis){bool
- hasRotation;bool stackedText;double angle=TRenderEngine.AssertLess(PauseTrigger(axis,out hasRotation),out stackedText,false);if(stackedText){if(axis.Horizontal){return
+ hasRotation;bool stackedText;double angle=TRenderEngine.GetTextRotationAngle(PauseTrigger(axis,out hasRotation),out stackedText,false);if(stackedText){if(axis.Horizontal){return
  1d;}return 2.5;}if(!axis.Horizontal){angle-=90d;}return 1+1.5*Math.Abs(Math.Cos(angle*Math.PI/180));}}

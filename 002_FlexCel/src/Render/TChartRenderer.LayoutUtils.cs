@@ -258,9 +258,9 @@ namespace FlexCel.Render
 		private static TUIRectangle GetKeyMapping(TDataLabel label, TUIRectangle rect)
 		{
 			if (label == null || label.TextOptions == null) return rect;
-			// The rotation goes through TRenderEngine.AssertLess before use, so the value tested below is
+			// The rotation goes through TRenderEngine.GetTextRotationAngle before use, so the value tested below is
 			// the result of that call, not the raw property.
-			double rotation = TRenderEngine.AssertLess(label.TextOptions.Rotation.GetValueOrDefault(), out _, false);
+			double rotation = TRenderEngine.GetTextRotationAngle(label.TextOptions.Rotation.GetValueOrDefault(), out _, false);
 
 			if (rotation == 0)
 				return rect;

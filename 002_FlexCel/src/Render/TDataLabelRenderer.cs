@@ -734,7 +734,7 @@ namespace FlexCel.Render
                 return;
             }
             bool vertical;
-            double angle = TRenderEngine.AssertLess(rotation, out vertical, false);
+            double angle = TRenderEngine.GetTextRotationAngle(rotation, out vertical, false);
             double sinAngle = Math.Sin(angle * 3.141592653589793 / 180.0);
             double cosAngle = Math.Cos(angle * 3.141592653589793 / 180.0);
             double sinBack = Math.Sin(-angle * 3.141592653589793 / 180.0);

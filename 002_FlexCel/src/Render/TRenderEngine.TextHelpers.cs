@@ -12,7 +12,7 @@ namespace FlexCel.Render
 		/// Right to left output flips the sign, except for 90 and 180. Negative values and other
 		/// values above 180 give 0.
 		/// </summary>
-		internal static double AssertLess (int rotation, out bool vertical, bool rightToLeft)
+		internal static double GetTextRotationAngle (int rotation, out bool vertical, bool rightToLeft)
 		{
 			vertical = rotation == 255;
 			double sign = rightToLeft && rotation != 90 && rotation != 180 ? -1 : 1;

@@ -367,7 +367,7 @@ namespace FlexCel.Render
 
 				linkElement = new TSubSuperscript(format.Font.Style);
 
-				rotation = AssertLess(format.Rotation, out vertical, rightToLeft);
+				rotation = GetTextRotationAngle(format.Rotation, out vertical, rightToLeft);
 				shrinkToFit = format.ShrinkToFit && !format.WillWrap;
 				hAlign = format.HAlignment;
 				RemoveRecord(hAlign, ref slot, out alignFlag);

@@ -44,7 +44,7 @@ namespace FlexCel.XlsAdapter
 
             int dr = xf.z7613793f598c44c08aafe6bded6f22f1;
             bool hr;
-            double topAngle = TRenderEngine.AssertLess(dr, out hr, xls.SheetIsRightToLeft);
+            double topAngle = TRenderEngine.GetTextRotationAngle(dr, out hr, xls.SheetIsRightToLeft);
             TUIFont defFont = Renderer.FontCache.OpenIfClosed(Fonts[ixfe], 1);
 
             TXlsCellRange range = xls.CellMergedBounds(row, col);

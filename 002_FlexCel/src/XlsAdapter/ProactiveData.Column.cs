@@ -63,7 +63,7 @@ internal class ProactiveData : IDisposable
         if (text == null) { return newHeight; }
         TXFRecord format = LastStatsCount.dc45fc9404ed840e7bb40a2f77f20f000[formatIndex];
         bool vertical;
-        double angle = TRenderEngine.AssertLess(format.z7613793f598c44c08aafe6bded6f22f1, out vertical, workbook.SheetIsRightToLeft);
+        double angle = TRenderEngine.GetTextRotationAngle(format.z7613793f598c44c08aafe6bded6f22f1, out vertical, workbook.SheetIsRightToLeft);
         if (FlxUtils.IsSubnormal(angle)) { angle = 0; }
         // Text that is not wrapped, not vertical and not rotated keeps the font's default height.
         if (!format.e4f0fd71dd36b49c9bfbd4ebaa5c1f7ca && !vertical && angle == 0) { return newHeight; }

@@ -376,7 +376,7 @@ namespace FlexCel.Render
                 cachedColWidths = ValidateResult.GetStringIndex<int>();
 				firstCachedCol = r.Left;
 			}
-            Grouping4(r);
+            CacheColWidths(r);
 		}
 		
 		private bool HasKeepRowsTogether()

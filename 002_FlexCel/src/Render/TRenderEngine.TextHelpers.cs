@@ -126,7 +126,7 @@ namespace FlexCel.Render
             }
         }
 
-        private static TTextLine NameMatches(IFlxGraphics graphics, InputModel inputModel,
+        private static TTextLine GetHashesLine(IFlxGraphics graphics, InputModel inputModel,
                                                double zoom, TUIFont font,
                                                   double availableWidth)
         {
@@ -153,7 +153,7 @@ namespace FlexCel.Render
             // A zero value skips the digit search and goes straight to the "#" fill.
             if (number == 0)
             {
-                return NameMatches(graphics, inputModel, zoom, font, availableWidth);
+                return GetHashesLine(graphics, inputModel, zoom, font, availableWidth);
             }
 
             TUISize lastSz = new TUISize(0, 0);
@@ -194,7 +194,7 @@ namespace FlexCel.Render
                 return new TTextLine(lastTii, false, lastSz.Width, lastSz.Height, null);
             }
 
-            return NameMatches(graphics, inputModel, zoom, font, availableWidth);
+            return GetHashesLine(graphics, inputModel, zoom, font, availableWidth);
         }
 
 

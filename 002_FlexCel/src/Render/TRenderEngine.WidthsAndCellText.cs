@@ -42,7 +42,7 @@ namespace FlexCel.Render
 		/// Grows the cached width array so that it covers range, keeping any columns already
 		/// covered. When it grows, every cached width is re-read, including the ones it had before.
 		/// </summary>
-		protected void Grouping4(TXlsCellRange range)
+		protected void CacheColWidths(TXlsCellRange range)
 		{
 			int[] oldWidths = cachedColWidths;
 

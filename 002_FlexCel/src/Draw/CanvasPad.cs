@@ -12,7 +12,7 @@ namespace FlexCel.Draw
         /// Entries are never removed here, so each loaded collection lives for the rest of the
         /// process.
         /// </summary>
-        private static readonly Dictionary<byte[], ExitDelegate> fonts = new Dictionary<byte[], ExitDelegate>(new InputArg());
+        private static readonly Dictionary<byte[], TMemoryFont> fonts = new Dictionary<byte[], TMemoryFont>(new InputArg());
         private static readonly Lock fontsLock = new Lock();
 
 
@@ -22,8 +22,8 @@ namespace FlexCel.Draw
             // Lookup and insert stay under one lock so two threads cannot both load the same font.
             lock (fontsLock)
             {
-                if (fonts.TryGetValue(fon, out ExitDelegate res)) return res.Privacy;
-                res = new ExitDelegate(fon);
+                if (fonts.TryGetValue(fon, out TMemoryFont res)) return res.Privacy;
+                res = new TMemoryFont(fon);
                 fonts.Add(fon, res);
 
                 return res.Privacy;

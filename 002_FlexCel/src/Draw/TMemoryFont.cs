@@ -5,7 +5,7 @@ using System.Drawing.Text;
 namespace FlexCel.Draw
 {
 	[System.Runtime.Versioning.SupportedOSPlatform("windows")]
- internal class ExitDelegate : IDisposable
+ internal class TMemoryFont : IDisposable
 	{
 		private bool disposed = false;
 
@@ -18,7 +18,7 @@ namespace FlexCel.Draw
         public readonly nint PointerToFont;
 
 		[System.Security.SecurityCritical]
-		public ExitDelegate(byte[] fon)
+		public TMemoryFont(byte[] fon)
 		{
             Privacy = new System.Drawing.Text.PrivateFontCollection();
 			// The bytes are copied into unmanaged memory because AddMemoryFont takes a pointer,
@@ -44,7 +44,7 @@ namespace FlexCel.Draw
 			}
 		}
 
-		~ExitDelegate()
+		~TMemoryFont()
 		{
 			Dispose(false);
 		}

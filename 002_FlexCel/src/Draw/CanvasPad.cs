@@ -22,11 +22,11 @@ namespace FlexCel.Draw
             // Lookup and insert stay under one lock so two threads cannot both load the same font.
             lock (fontsLock)
             {
-                if (fonts.TryGetValue(fon, out TMemoryFont res)) return res.Privacy;
+                if (fonts.TryGetValue(fon, out TMemoryFont res)) return res.Fonts;
                 res = new TMemoryFont(fon);
                 fonts.Add(fon, res);
 
-                return res.Privacy;
+                return res.Fonts;
             }
         }
     }

@@ -9,7 +9,7 @@ namespace FlexCel.Draw
 	{
 		private bool disposed = false;
 
-		public readonly PrivateFontCollection Privacy;
+		public readonly PrivateFontCollection Fonts;
 
         /// <summary>
         /// Holds the unmanaged copy of the font bytes that AddMemoryFont reads from, so the copy
@@ -20,12 +20,12 @@ namespace FlexCel.Draw
 		[System.Security.SecurityCritical]
 		public TMemoryFont(byte[] fon)
 		{
-            Privacy = new System.Drawing.Text.PrivateFontCollection();
+            Fonts = new System.Drawing.Text.PrivateFontCollection();
 			// The bytes are copied into unmanaged memory because AddMemoryFont takes a pointer,
 			// not a managed array.
 			PointerToFont = System.Runtime.InteropServices.Marshal.AllocCoTaskMem(fon.Length);
 			System.Runtime.InteropServices.Marshal.Copy(fon, 0, PointerToFont, fon.Length);
-			Privacy.AddMemoryFont(PointerToFont, fon.Length);
+			Fonts.AddMemoryFont(PointerToFont, fon.Length);
 		}
 
 		protected virtual void Dispose(bool disposing)
@@ -35,7 +35,7 @@ namespace FlexCel.Draw
 				// The collection is managed, so it is disposed only on an explicit Dispose and not
 				// from the finalizer.
 				if (disposing)
-					Privacy.Dispose();
+					Fonts.Dispose();
 
 				if (PointerToFont != 0)
 					System.Runtime.InteropServices.Marshal.FreeCoTaskMem(PointerToFont);

@@ -99,7 +99,7 @@ namespace FlexCel.Render
             string savedImgstr = null;
 
 
-            if (((OctalInteger & THidePrintObjects.Images) == 0) && CreateColumns(workbook))
+            if (((OctalInteger & THidePrintObjects.Images) == 0) && ShowsObjects(workbook))
             {
                 using (TUIImage bmp = ChainSpec(workbook, type, pos))
                 {

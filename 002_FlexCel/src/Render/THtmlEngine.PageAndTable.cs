@@ -17,7 +17,7 @@ namespace FlexCel.Render
 
 					// The VML namespace comment is added only when images are present, images are
 					// not hidden from print, and the file does not hide all objects.
-					if (Undefined.Outlook2007CssSupport && hasImages && ((OctalInteger & THidePrintObjects.Images) == 0) && CreateColumns(xls))
+					if (Undefined.Outlook2007CssSupport && hasImages && ((OctalInteger & THidePrintObjects.Images) == 0) && ShowsObjects(xls))
 					{
 						StatusOnColon1(html, "<!--[if gte vml 1]><html xmlns:v=\"urn:schemas-microsoft-com:vml\"><![endif]-->");
 					}
@@ -98,7 +98,7 @@ namespace FlexCel.Render
 			StatusOnColon1(html, "</head>");
         }
 
-        private bool CreateColumns(ExcelFile xls)
+        private bool ShowsObjects(ExcelFile xls)
         {
             // With no workbook there is no hide setting to read, so objects count as shown.
             if (xls == null) return true;
@@ -124,7 +124,7 @@ namespace FlexCel.Render
 			IsUsingLine(writer, "<![endif]-->");
 		}
 
-		private double DeleteMessage(ExcelFile xls, TXlsCellRange range)
+		private double GetTableWidth(ExcelFile xls, TXlsCellRange range)
 		{
 			// Total width is the heading column width when headings are shown, plus the widths of
 			// columns Left to Right; the upper bound is passed as Right + 1.
@@ -178,7 +178,7 @@ namespace FlexCel.Render
 					if (extraInfo != null) 
 						VisitConstant(html.Writer, extraInfo.PrintAreaSeparator);
 
-				double iw = DeleteMessage(xls, r);
+				double iw = GetTableWidth(xls, r);
 
 				if ((OctalInteger & THidePrintObjects.Headers) == 0) TestAscending1(xls, html, imagePath, section, exportImages, iw);
 

@@ -391,7 +391,7 @@ namespace FlexCel.Render
         public void LoadCompleted(ExcelFile xls, THtmlExportState sheetData, THtmlOutput outStream, string imagePath, bool saveImages)
 		{
 			FindHomeChain(xls);
-			if ((OctalInteger & THidePrintObjects.Images) != 0 || !CreateColumns(xls))
+			if ((OctalInteger & THidePrintObjects.Images) != 0 || !ShowsObjects(xls))
             {
 				// The merged map is still built when no images are exported, because cell writing
 				// needs it.

@@ -194,13 +194,13 @@ namespace FlexCel.Render
 					// HTML 5 drops the table summary attribute, so it is left empty there.
 					string summary = b82f26fa09fd54808823af4956713508a == Core.THtmlVersion.Html_5 ? "" : " summary=\"Excel Sheet: " + WriteBson(html, xls.SheetName, TEnterStyle.Ignore) + "\"";
 					string dir = xls.SheetIsRightToLeft ? " dir = \"rtl\"" : ""; 
-					string borderAttr = CreateMenu(border);
+					string borderAttr = BorderAttribute(border);
                     string className = AsWithEndCount(xls, section);
 					
 					GetHTML(section, className);
 					Optionals(xls, section, r.Left, r.Right);
 
-					RetrieveData(Escape1("<table class='{0}' {1}{2}style='width:{3:0.##}pt'{4}{5}>", className, borderAttr, CanProcess(), iw, summary, dir));
+					RetrieveData(Escape1("<table class='{0}' {1}{2}style='width:{3:0.##}pt'{4}{5}>", className, borderAttr, CellSpacingAttributes(), iw, summary, dir));
 				}
 
 				if (html.FragmentPositions != null)
@@ -239,7 +239,7 @@ namespace FlexCel.Render
 		private static string GetShowCmd(ExcelFile xls, bool bordered)
 		{
 			string tableU = Pluralizer;
-			if (bordered) return CloseScope(BuildSections(xls));
+			if (bordered) return BorderClassName(BuildSections(xls));
 			return tableU;
 		}
 
@@ -250,7 +250,7 @@ namespace FlexCel.Render
             return tableU;
 		}
 
-		private static string CloseScope(string borderColor)
+		private static string BorderClassName(string borderColor)
 		{
 			string cssName = TState;
 			// The default silver border keeps the plain class name; any other color adds a suffix
@@ -263,7 +263,7 @@ namespace FlexCel.Render
 		private string AssertMapping(ExcelFile xls, THtmlExportState section)
 		{
 			string borderColor = BuildSections(xls);
-			string borderClass = CloseScope(borderColor);
+			string borderClass = BorderClassName(borderColor);
 
 			if (section != null)
 			{
@@ -303,7 +303,7 @@ namespace FlexCel.Render
 			}
 		}
 
-		private string CreateMenu(int border)
+		private string BorderAttribute(int border)
 		{
 			// HTML 5 gets no border attribute on the table.
 			if (b82f26fa09fd54808823af4956713508a == Core.THtmlVersion.Html_5) return "";
@@ -311,7 +311,7 @@ namespace FlexCel.Render
 		}
 
 		
-		private string CanProcess()
+		private string CellSpacingAttributes()
 		{
 			// cellpadding and cellspacing attributes are written for every version except HTML 5.
 			if (b82f26fa09fd54808823af4956713508a != Core.THtmlVersion.Html_5) return "cellpadding='0' cellspacing='0' ";
@@ -394,7 +394,7 @@ namespace FlexCel.Render
 					if (RecognizeAlias(xls, i) <= 0) continue;
 					// R1C1 mode shows column numbers; otherwise column letters are used.
 					string h = xls.OptionsR1C1 ? i.ToString(CultureInfo.CurrentCulture) : TCellAddress.EncodeColumn(i);
-					StatusOnColon1(html, "    <td " + FixtureSetup(i) + GetMessageById(html, xls, section, i, 1) + ">" + h + "</td>");
+					StatusOnColon1(html, "    <td " + HeadingColAttributes(i) + GetMessageById(html, xls, section, i, 1) + ">" + h + "</td>");
 				}
 
 				StatusOnColon1(html, "  </tr>");
@@ -406,7 +406,7 @@ namespace FlexCel.Render
 		{
 			if (b82f26fa09fd54808823af4956713508a == Core.THtmlVersion.Html_32) return;
 
-			if (AtHourOfDay(xls)) StatusOnColon1(html, Escape1("    <col class = '{0}' style = 'width:{1:0.##}pt;'" + ForceSeek(html, HeadingWidth) + w1bcfb2b3f8f04f98a63e5d017094f482, PolyOuts, HeadingWidth));			
+			if (AtHourOfDay(xls)) StatusOnColon1(html, Escape1("    <col class = '{0}' style = 'width:{1:0.##}pt;'" + WidthAttribute(html, HeadingWidth) + w1bcfb2b3f8f04f98a63e5d017094f482, PolyOuts, HeadingWidth));			
 
 			double previousWidth = -1; 
 			int formatId = -1;
@@ -446,7 +446,7 @@ namespace FlexCel.Render
 				{
 					string repeatS = repeat <= 1 ? string.Empty : " span='" + repeat.ToString(CultureInfo.InvariantCulture) + "'";
 				    TFlxFormat format = xls.GetFormat(formatId);
-				    StatusOnColon1(html, " <col " + TestImageNull(xls, format, section) + repeatS + DoBulkInsert(xls, format, format, true, TAlignSide.EndPoints, true, previousWidth, repeat, false, 0d, 1, true, null, new TFlxApplyBorders()) + ForceSeek(html, previousWidth) + w1bcfb2b3f8f04f98a63e5d017094f482);
+				    StatusOnColon1(html, " <col " + TestImageNull(xls, format, section) + repeatS + DoBulkInsert(xls, format, format, true, TAlignSide.EndPoints, true, previousWidth, repeat, false, 0d, 1, true, null, new TFlxApplyBorders()) + WidthAttribute(html, previousWidth) + w1bcfb2b3f8f04f98a63e5d017094f482);
 				}
 							
 				// The column that broke the run starts the next group with a count of one.
@@ -456,7 +456,7 @@ namespace FlexCel.Render
 			}
 		}
 
-		private string ForceSeek(THtmlOutput html, double width)
+		private string WidthAttribute(THtmlOutput html, double width)
 		{
 			if (html.FragmentPositions == null) return "";
 			// Widths are written as whole numbers here because a plain width attribute takes no
@@ -480,7 +480,7 @@ namespace FlexCel.Render
 			}
 		}
 
-		private string FixtureSetup(int col)
+		private string HeadingColAttributes(int col)
 		{
 			if (b82f26fa09fd54808823af4956713508a != THtmlVersion.Html_32)
 			    return "class ='flxHeading" + TestUseSsl(col, false) + "'";

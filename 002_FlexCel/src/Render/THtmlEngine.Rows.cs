@@ -307,7 +307,7 @@ namespace FlexCel.Render
 
 				//summary is not a valid html5 attribute
                 string tableStyle = b82f26fa09fd54808823af4956713508a == THtmlVersion.Html_5 ? "" : "summary='Helper container'";
-				StatusOnColon1(OutputDir, "<table " + CreateMenu(0) + CanProcess() + tableStyle + " style='border-collapse: collapse; border-spacing: 0;'><tr>");
+				StatusOnColon1(OutputDir, "<table " + BorderAttribute(0) + CellSpacingAttributes() + tableStyle + " style='border-collapse: collapse; border-spacing: 0;'><tr>");
 			}
 
 			// Rotation is handled separately only for 90, 180 and 255, and never for HTML 5.

@@ -201,7 +201,7 @@ namespace FlexCel.Render
 			if (html == null) return;
 
 			string padding = Escape1("{0:0.##}", Authenticators);
-			string className = CloseScope(gridColor);
+			string className = BorderClassName(gridColor);
 
 			IsUsingLine(html, "."+className+" {table-layout:fixed; border-collapse:collapse;border-spacing: 0;border:1px solid " + gridColor + "}");
 			IsUsingLine(html, "."+className+" td {overflow:hidden;padding: 0 " + padding + "pt;border:1px solid " + gridColor + "}");

@@ -461,10 +461,10 @@ namespace FlexCel.Render
 			if (html.FragmentPositions == null) return "";
 			// Widths are written as whole numbers here because a plain width attribute takes no
 			// fractional unit.
-			return " width='" + VariadicArgs3a(width).ToString("0", CultureInfo.InvariantCulture) + "'";
+			return " width='" + PointsToPixels(width).ToString("0", CultureInfo.InvariantCulture) + "'";
 		}
 
-		private double VariadicArgs3a(double points)
+		private double PointsToPixels(double points)
 		{
 			return points * 96.0 / 72.0;
 		}

@@ -318,10 +318,10 @@ namespace FlexCel.Render
 			TXlsCellRange[] ranges = PrepareSheet(xls, engine, section, writer, imagePath, exportImages);
 
 			engine.AddToSetEach(xls, writer, extraInfo, cssInfo, HasImages(xls), null);
-			engine.MakeMethod(html, extraInfo);
+			engine.WriteBodyStart(html, extraInfo);
 			StartProgress(xls, ranges, 1, 1);
 			engine.ResolveRVA(xls, writer, ranges, section, FProgress, imagePath, exportImages, extraInfo);
-			engine.GetThisValue(html, extraInfo);
+			engine.WriteBodyEnd(html, extraInfo);
 			engine.WriteHtmlEnd(html);
 
 			if (mime != null)
@@ -397,7 +397,7 @@ namespace FlexCel.Render
 
 				xls.ActiveSheet = activeSheet;
 				engines[0].AddToSetEach(xls, writer, extraInfo, cssInfo, hasImages, sheetSelector);
-				engines[0].MakeMethod(html, extraInfo);
+				engines[0].WriteBodyStart(html, extraInfo);
 				TSheetSelectorPosition position = sheetSelector == null ? TSheetSelectorPosition.None : sheetSelector.Position;
 				bool sides = (position & (TSheetSelectorPosition.Left | TSheetSelectorPosition.Right)) != 0;
 				string[] tabs = names.ToArray();
@@ -419,7 +419,7 @@ namespace FlexCel.Render
 					if (sides) engine.IsUsingLine(html, "</tr></table>");
 					WriteSelector(output, sheetSelector, position, TSheetSelectorPosition.Bottom, tabs, i);
 				}
-				engines[0].GetThisValue(html, extraInfo);
+				engines[0].WriteBodyEnd(html, extraInfo);
 				engines[0].WriteHtmlEnd(html);
 
 				if (mime != null)

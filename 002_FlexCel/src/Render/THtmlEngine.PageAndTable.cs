@@ -132,7 +132,7 @@ namespace FlexCel.Render
 		}
 
 		
-		internal void MakeMethod(TextWriter writer, THtmlExtraInfo extraInfo)
+		internal void WriteBodyStart(TextWriter writer, THtmlExtraInfo extraInfo)
 		{
 			IsUsingLine(writer, "<body>");
 			if (extraInfo != null) { VisitConstant(writer, extraInfo.BodyStart); }
@@ -318,10 +318,10 @@ namespace FlexCel.Render
 			return "";
 		}
 
-		internal void GetThisValue(TextWriter writer, THtmlExtraInfo extraInfo)
+		internal void WriteBodyEnd(TextWriter writer, THtmlExtraInfo extraInfo)
 		{
 			// Body end content from extraInfo goes before the closing body tag, mirroring the
-			// opening in MakeMethod.
+			// opening in WriteBodyStart.
 			if (extraInfo != null) VisitConstant(writer, extraInfo.BodyEnd);
 			IsUsingLine(writer, "</body>");
 		}

@@ -101,17 +101,17 @@ namespace FlexCel.Render
                     switch (fmt.HAlignment)
                     {
                         case THFlxAlignment.left:
-                            SetKeepTemp(sb, chW, true);
+                            AppendIndent(sb, chW, true);
                             break;
                             
                         case THFlxAlignment.right:
-                            SetKeepTemp(sb, chW, false);
+                            AppendIndent(sb, chW, false);
                             break;
 
                         // Distributed text is indented on both sides by the same amount.
                         case THFlxAlignment.distributed:
-                            SetKeepTemp(sb, chW, true);
-                            SetKeepTemp(sb, chW, false);
+                            AppendIndent(sb, chW, true);
+                            AppendIndent(sb, chW, false);
                             break;
                     }
                 }
@@ -146,7 +146,7 @@ namespace FlexCel.Render
             }
         }
 
-        private static void SetKeepTemp(StringBuilder extraSb, double indentW, bool left)
+        private static void AppendIndent(StringBuilder extraSb, double indentW, bool left)
         {
             if (left) extraSb.Append("padding-left:");
             else extraSb.Append("padding-right:");

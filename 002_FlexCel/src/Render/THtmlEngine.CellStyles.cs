@@ -231,7 +231,7 @@ namespace FlexCel.Render
         {
             // When the runs of a rich string differ in underline or strike-out, the cell-level
             // decoration is dropped so that it is not applied over runs that lack it.
-            if (rstr != null && ComputeHmac256(workbook, fmt, rstr))
+            if (rstr != null && HasMixedDecorations(workbook, fmt, rstr))
             {
                 return string.Empty;
             }
@@ -277,7 +277,7 @@ namespace FlexCel.Render
             return " style ='" + sb.ToString() + "'";
         }
 
-        private static bool GetIssues(FlexCel.Core.ExcelFile workbook, FlexCel.Core.TFlxFont font, FlexCel.Core.TRichString rstr)
+        private static bool HasMixedScripts(FlexCel.Core.ExcelFile workbook, FlexCel.Core.TFlxFont font, FlexCel.Core.TRichString rstr)
         {
             FlexCel.Core.TFlxFontStyles sup = font.Style & FlexCel.Core.TFlxFontStyles.Subscript;
             FlexCel.Core.TFlxFontStyles sub = font.Style & FlexCel.Core.TFlxFontStyles.Superscript;
@@ -298,7 +298,7 @@ namespace FlexCel.Render
             return false;
         }
 
-        private static bool ComputeHmac256(FlexCel.Core.ExcelFile workbook, FlexCel.Core.TFlxFont font, FlexCel.Core.TRichString rstr)
+        private static bool HasMixedDecorations(FlexCel.Core.ExcelFile workbook, FlexCel.Core.TFlxFont font, FlexCel.Core.TRichString rstr)
         {
             bool strike = ((font.Style & FlexCel.Core.TFlxFontStyles.StrikeOut) == FlexCel.Core.TFlxFontStyles.StrikeOut);
             // This returns true only when the cell font has a decoration and some run's underline

@@ -94,8 +94,8 @@ namespace FlexCel.Render
             {
                 WriteNewEpoch(html, "<" + blockTag + " " + AtomCount(xls, displayFormat, cellSlot, indent, textInfo.Text) + extraAttributes + ">");
             }
-            // Sub and sup tags are skipped when GetIssues returns true for this font and text.
-            bool useSubSup = !GetIssues(xls, displayFormat.Font, textInfo.Text);
+            // Sub and sup tags are skipped when HasMixedScripts returns true for this font and text.
+            bool useSubSup = !HasMixedScripts(xls, displayFormat.Font, textInfo.Text);
 
             if (useSubSup)
             {

@@ -49,7 +49,7 @@ internal struct TCssRule : IComparable
             AppendBackgroundColor(xls, f.FillPattern.BgColor, st, autoColor);
         }
 
-        AppendLine(st, "  color:" + THtmlEngine.FindConditions(xls, f.Font.Color, Colors.Black) + ";");
+        AppendLine(st, "  color:" + THtmlEngine.GetHtmlColor(xls, f.Font.Color, Colors.Black) + ";");
         st.Append("  font-size:");
         // Size20 is in twentieths of a point: 220 at zoom 1.5 gives 11 * 1.5 = "16.5pt". Invariant
         // culture keeps the decimal point in every locale.

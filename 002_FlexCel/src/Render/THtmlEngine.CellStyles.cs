@@ -320,7 +320,7 @@ namespace FlexCel.Render
             return false;
         }
 
-        internal static string FindConditions(FlexCel.Core.IFlexCelPalette fmt, FlexCel.Core.TExcelColor fc, FlexCel.Core.TUIColor PaletteIndex)
+        internal static string GetHtmlColor(FlexCel.Core.IFlexCelPalette fmt, FlexCel.Core.TExcelColor fc, FlexCel.Core.TUIColor PaletteIndex)
         {
             return FlexCel.Core.THtmlColors.GetColor(fc.ToColor(fmt, PaletteIndex));
         }
@@ -374,7 +374,7 @@ namespace FlexCel.Render
 			sb.Append(FromObjectGuid(xfBorder.Style) + " ");
 			sb.Append(CreateWorkItem(xfBorder.Style) + " ");
 			// Black is passed to the colour lookup as the fallback palette colour.
-			sb.Append(FindConditions(Workbook, xfBorder.Color, FlexCel.Core.Colors.Black));
+			sb.Append(GetHtmlColor(Workbook, xfBorder.Color, FlexCel.Core.Colors.Black));
 			sb.Append(';');
 		}
 

@@ -350,7 +350,7 @@ namespace FlexCel.Render
 			private static String BuildSections(FlexCel.Core.ExcelFile xls)
             {
 				if (xls != null)
-					return FindConditions(xls, xls.GridLinesColor, TUIColor.FromArgb(0xC0, 0xC0, 0xC0));
+					return GetHtmlColor(xls, xls.GridLinesColor, TUIColor.FromArgb(0xC0, 0xC0, 0xC0));
 
 				return "silver";
             }

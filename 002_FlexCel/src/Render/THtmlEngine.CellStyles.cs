@@ -371,8 +371,8 @@ namespace FlexCel.Render
 			// clears that side explicitly.
 			if (xfBorder.Style == TFlxBorderStyle.None && !forceBorder) return;
 			sb.Append(border + ":");
-			sb.Append(FromObjectGuid(xfBorder.Style) + " ");
-			sb.Append(CreateWorkItem(xfBorder.Style) + " ");
+			sb.Append(BorderWidthCss(xfBorder.Style) + " ");
+			sb.Append(BorderStyleCss(xfBorder.Style) + " ");
 			// Black is passed to the colour lookup as the fallback palette colour.
 			sb.Append(GetHtmlColor(Workbook, xfBorder.Color, FlexCel.Core.Colors.Black));
 			sb.Append(';');
@@ -382,7 +382,7 @@ namespace FlexCel.Render
 		/// All medium-weight styles, including double, map to "medium". Any style not listed
 		/// becomes 1px.
 		/// </summary>
-		private static string FromObjectGuid(FlexCel.Core.TFlxBorderStyle s)
+		private static string BorderWidthCss(FlexCel.Core.TFlxBorderStyle s)
 		{
 			switch (s)
 			{
@@ -405,7 +405,7 @@ namespace FlexCel.Render
 		/// Every dash-dot variant is approximated by "dashed". Styles not listed fall back to
 		/// "solid".
 		/// </summary>
-		private static string CreateWorkItem(FlexCel.Core.TFlxBorderStyle s)
+		private static string BorderStyleCss(FlexCel.Core.TFlxBorderStyle s)
 		{
 			switch (s)
 			{

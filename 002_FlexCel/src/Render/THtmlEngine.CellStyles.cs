@@ -444,12 +444,12 @@ namespace FlexCel.Render
 			}
 		}
 
-        private string WriteBson(THtmlOutput t, string s, FlexCel.Core.TEnterStyle enterStyle)
+        private string EncodeHtml(THtmlOutput t, string s, FlexCel.Core.TEnterStyle enterStyle)
         {
             return FlexCel.Core.THtmlEntities.EncodeAsHtml(s, b82f26fa09fd54808823af4956713508a, t.Encoding, enterStyle);
         }
 
-        private string WriteYaml(THtmlOutput t, string s)
+        private string EncodeUrl(THtmlOutput t, string s)
         {
             // Backslashes are turned into URL separators before the base URL prefix is compared.
             // The prefix is removed case-insensitively, which leaves a relative path.
@@ -476,7 +476,7 @@ namespace FlexCel.Render
             }
 
             // Char10 is the enter style passed for line breaks in the title.
-            return WriteBson(t, s, FlexCel.Core.TEnterStyle.Char10);
+            return EncodeHtml(t, s, FlexCel.Core.TEnterStyle.Char10);
         }
 
         private string GetStorageKey(FlexCel.Core.ExcelFile workbook, THtmlExportState section, FlexCel.Core.TFlxFont wFmt)

@@ -126,7 +126,7 @@ namespace FlexCel.Render
                     string target = NewParameter ? " target=\"_blank\"" : "";
 
                     string url = this.GetLinkUrl(link, xls, row, col, exportState);
-                    WriteNewEpoch(html, Escape1("<a href=\"{0}\"{1} {2}{3}>", WriteYaml(html, url), TitleAttribute(link.Hint, html), this.a4408699d05834596acc93b325a45a0d9, target));
+                    WriteNewEpoch(html, Escape1("<a href=\"{0}\"{1} {2}{3}>", EncodeUrl(html, url), TitleAttribute(link.Hint, html), this.a4408699d05834596acc93b325a45a0d9, target));
 
                     // HTML 3.2 gets no inner span, so the closing tags below must follow the same
                     // version test.

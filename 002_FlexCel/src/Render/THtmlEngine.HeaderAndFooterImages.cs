@@ -142,7 +142,7 @@ namespace FlexCel.Render
                             double printWidth = bmp.Width / ShowHelpJson.Committing.IsHighlighting * 72;
                             double printHeight = bmp.Height / ShowHelpJson.Committing.IsHighlighting * 72;
                             savedImgstr = GetBsonBuilder(printHeight, printWidth, iLink, ie.SavedImageFormat) + Escape1("<img src='{0}' width='{1}' height='{2}' alt=\"{3}\" style='border:none; width:{4:0.##}pt;height:{5:0.##}pt;' {6}", iLink, bmp.Width, bmp.Height,
-                                WriteBson(sb, ie.AlternateText, TEnterStyle.Char10), printWidth, printHeight, w1bcfb2b3f8f04f98a63e5d017094f482) + TestEmpty(ie.SavedImageFormat);
+                                EncodeHtml(sb, ie.AlternateText, TEnterStyle.Char10), printWidth, printHeight, w1bcfb2b3f8f04f98a63e5d017094f482) + TestEmpty(ie.SavedImageFormat);
 
                         }
 

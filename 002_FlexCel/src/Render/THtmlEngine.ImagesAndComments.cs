@@ -63,11 +63,11 @@ namespace FlexCel.Render
                         // a style attribute.
                         if (b82f26fa09fd54808823af4956713508a == THtmlVersion.Html_32)
                         {
-                            StatusOnColon1(stw, Escape1("  <img src='{0}' width='{1}' height='{2}' alt='{3}' border='0' {4}", src, img.Width, img.Height, WriteBson(stw, info.AlternateText, TEnterStyle.Char10), w1bcfb2b3f8f04f98a63e5d017094f482));
+                            StatusOnColon1(stw, Escape1("  <img src='{0}' width='{1}' height='{2}' alt='{3}' border='0' {4}", src, img.Width, img.Height, EncodeHtml(stw, info.AlternateText, TEnterStyle.Char10), w1bcfb2b3f8f04f98a63e5d017094f482));
                         }
                         else
                         {
-                            StatusOnColon1(stw, Escape1("  <img src='{0}' width='{1}' height='{2}' alt=\"{3}\" style='display: block; border:none; width:{4:0.##}pt;height:{5:0.##}pt;' {6}", src, img.Width, img.Height, WriteBson(stw, info.AlternateText, TEnterStyle.Char10), widthPts, heightPts, w1bcfb2b3f8f04f98a63e5d017094f482));
+                            StatusOnColon1(stw, Escape1("  <img src='{0}' width='{1}' height='{2}' alt=\"{3}\" style='display: block; border:none; width:{4:0.##}pt;height:{5:0.##}pt;' {6}", src, img.Width, img.Height, EncodeHtml(stw, info.AlternateText, TEnterStyle.Char10), widthPts, heightPts, w1bcfb2b3f8f04f98a63e5d017094f482));
                         }
                         WriteImageLinkEnd(stw, info.HyperLink);
                     }
@@ -109,7 +109,7 @@ namespace FlexCel.Render
             private string TitleAttribute(string tooltip, THtmlOutput sb)
             {
                 // A null or empty tooltip adds no title attribute.
-                if (!string.IsNullOrEmpty(tooltip)) return " title=\"" + WriteBson(sb, tooltip, TEnterStyle.Char10) + "\"";
+                if (!string.IsNullOrEmpty(tooltip)) return " title=\"" + EncodeHtml(sb, tooltip, TEnterStyle.Char10) + "\"";
                 return "";
             }
             #endregion
@@ -118,7 +118,7 @@ namespace FlexCel.Render
             private void WriteImageLinkStart(THtmlOutput stw, string hyperLink, string hyperLinkTip)
             {
                 if (hyperLink != null && (OctalInteger & THidePrintObjects.Hyperlynks) == 0)
-                    WriteNewEpoch(stw, Escape1("  <a href=\"{0}\"{1} {2}>", WriteYaml(stw, hyperLink), TitleAttribute(hyperLinkTip, stw), ImgHyperLinkDisplay));
+                    WriteNewEpoch(stw, Escape1("  <a href=\"{0}\"{1} {2}>", EncodeUrl(stw, hyperLink), TitleAttribute(hyperLinkTip, stw), ImgHyperLinkDisplay));
             }
             #endregion
 
@@ -144,7 +144,7 @@ namespace FlexCel.Render
                 // A cell whose comment is empty gets no title attribute.
                 if (comment.Value.Length == 0) return string.Empty;
 
-                return Escape1(" title = \"{0}\"", WriteBson(stw, comment.Value, TEnterStyle.Char10));
+                return Escape1(" title = \"{0}\"", EncodeHtml(stw, comment.Value, TEnterStyle.Char10));
             }
             #endregion
 
@@ -200,7 +200,7 @@ namespace FlexCel.Render
             #region AnalyzeSeq
             private void AnalyzeSeq(THtmlOutput stw, double leftPadPt, double topPadPt, THtmlImage lr)
             {
-								StatusOnColon1(stw, Escape1("  <img src='{0}' width='{1}' height='{2}' alt='{3}' border='0' {4}", lr.FileName, lr.Size.Width, lr.Size.Height, WriteBson(stw, lr.Alignment, TEnterStyle.Char10), w1bcfb2b3f8f04f98a63e5d017094f482));
+								StatusOnColon1(stw, Escape1("  <img src='{0}' width='{1}' height='{2}' alt='{3}' border='0' {4}", lr.FileName, lr.Size.Width, lr.Size.Height, EncodeHtml(stw, lr.Alignment, TEnterStyle.Char10), w1bcfb2b3f8f04f98a63e5d017094f482));
             }
             #endregion
 
@@ -219,7 +219,7 @@ namespace FlexCel.Render
                 	// each other.
                 	string shapeId = "picture" + guid + lr.GroupIndex.ToString(System.Globalization.CultureInfo.InvariantCulture);
                 	
-                    WriteVmlShape(xls, stw, lr.FileName, WriteBson(stw, lr.Alignment, TEnterStyle.Char10), lr.Location.X, lr.Location.Y, lr.Crop.Width, lr.Crop.Height, lr.SubImageIndex, shapeId, lr.Row1, lr.Col1, w);                    
+                    WriteVmlShape(xls, stw, lr.FileName, EncodeHtml(stw, lr.Alignment, TEnterStyle.Char10), lr.Location.X, lr.Location.Y, lr.Crop.Width, lr.Crop.Height, lr.SubImageIndex, shapeId, lr.Row1, lr.Col1, w);                    
                 	outlook2007Decl = Escape1("v:shapes='{0}'", shapeId);
                 }
 
@@ -232,7 +232,7 @@ namespace FlexCel.Render
                 }
                 else
                 {
-                    StatusOnColon1(stw, Escape1("  <img src='{0}' width='{1}' height='{2}' alt=\"{3}\" class = 'imagediv' style='margin-top: {4:0.##}pt; " + AddSuffix(xls, "5") + "; z-index:{8};width:{9:0.##}pt;height:{10:0.##}pt;' {11} {12}", lr.FileName, lr.Size.Width, lr.Size.Height, WriteBson(stw, lr.Alignment, TEnterStyle.Char10), lr.Location.Y + topPage, TestOr(xls, lr.Location.X + leftPage, lr.Row1, lr.Col1, w), lr.Crop.Width, lr.Crop.Height, lr.SubImageIndex, lr.Crop.Width, lr.Crop.Height, outlook2007Decl, w1bcfb2b3f8f04f98a63e5d017094f482));
+                    StatusOnColon1(stw, Escape1("  <img src='{0}' width='{1}' height='{2}' alt=\"{3}\" class = 'imagediv' style='margin-top: {4:0.##}pt; " + AddSuffix(xls, "5") + "; z-index:{8};width:{9:0.##}pt;height:{10:0.##}pt;' {11} {12}", lr.FileName, lr.Size.Width, lr.Size.Height, EncodeHtml(stw, lr.Alignment, TEnterStyle.Char10), lr.Location.Y + topPage, TestOr(xls, lr.Location.X + leftPage, lr.Row1, lr.Col1, w), lr.Crop.Width, lr.Crop.Height, lr.SubImageIndex, lr.Crop.Width, lr.Crop.Height, outlook2007Decl, w1bcfb2b3f8f04f98a63e5d017094f482));
                 }
 
                 if (Undefined.Outlook2007CssSupport) DeleteArea(stw);

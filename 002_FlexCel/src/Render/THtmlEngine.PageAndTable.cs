@@ -159,9 +159,9 @@ namespace FlexCel.Render
 					{
 						string img = "  <img src='{0}' width='{1}' height='{2}' alt=\"{3}\" ";
 						if (b82f26fa09fd54808823af4956713508a == Core.THtmlVersion.Html_32)
-							StatusOnColon1(html, Escape1(img + "border='0' {4}", ci.FileName, ci.Size.Width, ci.Size.Height, WriteBson(html, ci.Alignment, TEnterStyle.Char10), w1bcfb2b3f8f04f98a63e5d017094f482));
+							StatusOnColon1(html, Escape1(img + "border='0' {4}", ci.FileName, ci.Size.Width, ci.Size.Height, EncodeHtml(html, ci.Alignment, TEnterStyle.Char10), w1bcfb2b3f8f04f98a63e5d017094f482));
 						else
-							StatusOnColon1(html, Escape1(img + "style = 'width:{4:0.##}pt;height:{5:0.##}pt;' {6}", ci.FileName, ci.Size.Width, ci.Size.Height, WriteBson(html, ci.Alignment, TEnterStyle.Char10), ci.Crop.Width, ci.Crop.Height, w1bcfb2b3f8f04f98a63e5d017094f482));
+							StatusOnColon1(html, Escape1(img + "style = 'width:{4:0.##}pt;height:{5:0.##}pt;' {6}", ci.FileName, ci.Size.Width, ci.Size.Height, EncodeHtml(html, ci.Alignment, TEnterStyle.Char10), ci.Crop.Width, ci.Crop.Height, w1bcfb2b3f8f04f98a63e5d017094f482));
 					}
                     WriteNewEpoch(html, "</div>");
 				}
@@ -192,7 +192,7 @@ namespace FlexCel.Render
 				else
 				{
 					// HTML 5 drops the table summary attribute, so it is left empty there.
-					string summary = b82f26fa09fd54808823af4956713508a == Core.THtmlVersion.Html_5 ? "" : " summary=\"Excel Sheet: " + WriteBson(html, xls.SheetName, TEnterStyle.Ignore) + "\"";
+					string summary = b82f26fa09fd54808823af4956713508a == Core.THtmlVersion.Html_5 ? "" : " summary=\"Excel Sheet: " + EncodeHtml(html, xls.SheetName, TEnterStyle.Ignore) + "\"";
 					string dir = xls.SheetIsRightToLeft ? " dir = \"rtl\"" : ""; 
 					string borderAttr = BorderAttribute(border);
                     string className = AsWithEndCount(xls, section);

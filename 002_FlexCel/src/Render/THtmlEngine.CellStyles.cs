@@ -460,7 +460,7 @@ namespace FlexCel.Render
             return FlexCel.Core.THtmlEntities.EncodeAsHtml(path, b82f26fa09fd54808823af4956713508a, t.Encoding, FlexCel.Core.TEnterStyle.Ignore);
         }
 
-        private string WillFireOn(THtmlOutput t, FlexCel.Core.ExcelFile workbook, THtmlExtraInfo extraInfo)
+        private string GetTitle(THtmlOutput t, FlexCel.Core.ExcelFile workbook, THtmlExtraInfo extraInfo)
         {
             string s;
             // The title comes from extraInfo if it has one, then from the active sheet name, and
@@ -493,7 +493,7 @@ namespace FlexCel.Render
             return style.ToString();
         }
 
-        internal void VisitConstant(System.IO.TextWriter writer, string[] lines)
+        internal void WriteLines(System.IO.TextWriter writer, string[] lines)
         {
             // A null list writes nothing. Each line is passed on in order.
             if (lines == null) return;

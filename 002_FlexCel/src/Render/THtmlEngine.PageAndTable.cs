@@ -52,7 +52,7 @@ namespace FlexCel.Render
 
 			if (extraInfo != null)
 			{
-				VisitConstant(html.Writer, extraInfo.HeadStart);
+				WriteLines(html.Writer, extraInfo.HeadStart);
 			}
 
 			// XHTML 1.0 is labelled application/xhtml+xml; every other version is labelled
@@ -74,7 +74,7 @@ namespace FlexCel.Render
 
 			if (extraInfo != null)
 			{
-				VisitConstant(html.Writer, extraInfo.Meta);
+				WriteLines(html.Writer, extraInfo.Meta);
 			}
 
 			var oReport = FlexCel.Core.AssemblyHelper.GetFlexCelAssembly().GetName().Version;
@@ -84,7 +84,7 @@ namespace FlexCel.Render
 			StatusOnColon1(html, "<meta name=\"Generator\" content=\"FlexCel " + sVersion + "\"" + w1bcfb2b3f8f04f98a63e5d017094f482);
 
 			StatusOnColon1(html, "<title>");
-			StatusOnColon1(html, WillFireOn(html, xls, extraInfo));
+			StatusOnColon1(html, GetTitle(html, xls, extraInfo));
 			StatusOnColon1(html, "</title>");
 
             IsObject(html.Writer, cssInfo, sheetSelector, true);
@@ -92,7 +92,7 @@ namespace FlexCel.Render
 
 			if (extraInfo != null)
 			{
-				VisitConstant(html.Writer, extraInfo.HeadEnd);
+				WriteLines(html.Writer, extraInfo.HeadEnd);
 			}
 
 			StatusOnColon1(html, "</head>");
@@ -135,7 +135,7 @@ namespace FlexCel.Render
 		internal void WriteBodyStart(TextWriter writer, THtmlExtraInfo extraInfo)
 		{
 			IsUsingLine(writer, "<body>");
-			if (extraInfo != null) { VisitConstant(writer, extraInfo.BodyStart); }
+			if (extraInfo != null) { WriteLines(writer, extraInfo.BodyStart); }
 		}
 
         internal void ResolveRVA(ExcelFile xls, [Keep] THtmlOutput html, TXlsCellRange[] printRanges, THtmlExportState section, FlexCelHtmlExportProgress progress, string imagePath, Boolean exportImages, THtmlExtraInfo extraInfo)
@@ -176,7 +176,7 @@ namespace FlexCel.Render
 				if (first) first = false;
 				else 
 					if (extraInfo != null) 
-						VisitConstant(html.Writer, extraInfo.PrintAreaSeparator);
+						WriteLines(html.Writer, extraInfo.PrintAreaSeparator);
 
 				double iw = GetTableWidth(xls, r);
 
@@ -322,7 +322,7 @@ namespace FlexCel.Render
 		{
 			// Body end content from extraInfo goes before the closing body tag, mirroring the
 			// opening in WriteBodyStart.
-			if (extraInfo != null) VisitConstant(writer, extraInfo.BodyEnd);
+			if (extraInfo != null) WriteLines(writer, extraInfo.BodyEnd);
 			IsUsingLine(writer, "</body>");
 		}
 		private void GetEntry(ExcelFile xls, THtmlOutput html, TXlsCellRange range, THtmlExportState section)

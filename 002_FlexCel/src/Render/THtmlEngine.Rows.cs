@@ -317,7 +317,7 @@ namespace FlexCel.Render
 			bool hasRotation = false;
 
 			string colorstyle = b82f26fa09fd54808823af4956713508a == THtmlVersion.Html_32 ? string.Empty : MethodCallTest(xls, format, CurrentSect, false);
-			string bkimagestyle = b82f26fa09fd54808823af4956713508a == THtmlVersion.Html_32 ? string.Empty : AtomNonDigits(xls, drawCf, Dwidth, tmprowHeight, ref hasRotation);
+			string bkimagestyle = b82f26fa09fd54808823af4956713508a == THtmlVersion.Html_32 ? string.Empty : DataBarStyle(xls, drawCf, Dwidth, tmprowHeight, ref hasRotation);
 
 			string conditionalStyle = "";
 			if (!string.IsNullOrEmpty(bkimagestyle))
@@ -400,7 +400,7 @@ namespace FlexCel.Render
             }
 		}
 
-		private string AtomNonDigits(ExcelFile xls, TDrawingConditionalFormat drawCf, double Dwidth, double DheightInPoints, ref bool yRawDataOnly)
+		private string DataBarStyle(ExcelFile xls, TDrawingConditionalFormat drawCf, double Dwidth, double DheightInPoints, ref bool yRawDataOnly)
 		{
 			string styleProperties = string.Empty;
 			// Nothing is returned without a conditional format or when printing in black and
@@ -412,7 +412,7 @@ namespace FlexCel.Render
 			{
 				// When a data bar hides values, the text is marked as not shown.
 				if (!yRawDataOnly) yRawDataOnly = drawCf.DataBar.HideValues;
-				styleProperties = UseEncoding(xls.CellMarginFactor, xls.PrintBlackAndWhite, Dwidth, DheightInPoints, drawCf.DataBar);
+				styleProperties = DataBarImageUrl(xls.CellMarginFactor, xls.PrintBlackAndWhite, Dwidth, DheightInPoints, drawCf.DataBar);
 			}
 			return styleProperties;
 		}
@@ -501,7 +501,7 @@ namespace FlexCel.Render
 			return sb.ToString();
 		}
 
-		private string UseEncoding(double marginFactor, bool PrintBlackAndWhite, double Dwidth, double DheightInPoints, TDrawingConditionalFormatDataBar dbaetting)
+		private string DataBarImageUrl(double marginFactor, bool PrintBlackAndWhite, double Dwidth, double DheightInPoints, TDrawingConditionalFormatDataBar dbaetting)
 		{
 			return "url(\"data:image/svg+xml;base64," + Convert.ToBase64String(Encoding.UTF8.GetBytes(ContinueReply(marginFactor, PrintBlackAndWhite, Dwidth, DheightInPoints, dbaetting)), Base64FormattingOptions.None) + "\")";
 		}

@@ -331,7 +331,7 @@ namespace FlexCel.Render
 				}
 			}
 
-			string dbarstyle = b82f26fa09fd54808823af4956713508a == THtmlVersion.Html_32 ? string.Empty : NoContinuation(xls, format, CurrentSect, drawCf, ref hasRotation);
+			string dbarstyle = b82f26fa09fd54808823af4956713508a == THtmlVersion.Html_32 ? string.Empty : IconSetStyle(xls, format, CurrentSect, drawCf, ref hasRotation);
 
 			int colCount = mergedRange.ColCount == 1 ? 1 : mergedCol;
 			string classphrase = b82f26fa09fd54808823af4956713508a == THtmlVersion.Html_32 ? string.Empty : "class='" + colorstyle + ArrayInsert(cidx, colCount) + "'";
@@ -417,7 +417,7 @@ namespace FlexCel.Render
 			return styleProperties;
 		}
 
-		private string NoContinuation(ExcelFile xls, TFlxFormat format, THtmlExportState Driver, TDrawingConditionalFormat textDrawCf, ref bool yRawDataOnly)
+		private string IconSetStyle(ExcelFile xls, TFlxFormat format, THtmlExportState Driver, TDrawingConditionalFormat textDrawCf, ref bool yRawDataOnly)
 		{
 			string styleProperties = string.Empty;
 			if (textDrawCf == null) return styleProperties;
@@ -427,45 +427,45 @@ namespace FlexCel.Render
 			{
 				if (!yRawDataOnly) yRawDataOnly = textDrawCf.IconSet.HideValues;
 
-				styleProperties += " " + BitwiseAndTest(textDrawCf.IconSet, Driver);
+				styleProperties += " " + IconClass(textDrawCf.IconSet, Driver);
 			}
 			return styleProperties;
 		}
 
-		private string BitwiseAndTest(TDrawingConditionalFormatIconSet cfIconSetInfo, THtmlExportState Driver)
+		private string IconClass(TDrawingConditionalFormatIconSet cfIconSetInfo, THtmlExportState Driver)
 		{
 			// The class name comes from the icon set and number. The CSS rule with the SVG data is
 			// added only when the section has CSS settings with a URL and the verisign check on
 			// the icon passes.
-			string bkImage = OnPostShutdown(cfIconSetInfo.Icon);
+			string bkImage = IconClassName(cfIconSetInfo.Icon);
 
 			TCssInformation extraSettings = Driver.OpenAlways;
 			if (extraSettings != null && extraSettings.Url != null &&
 				Driver.Verisign.GetFromTo(cfIconSetInfo.Icon))
 			{
-				string serverUrl = FromNamespace(cfIconSetInfo.Icon);
+				string serverUrl = IconCssRuleBody(cfIconSetInfo.Icon);
 				BuildOrQuery(extraSettings.Data, serverUrl, bkImage);
 			}
 
 			return bkImage;
 		}
 
-		private string OnPostShutdown(TConditionalFormatCustomIconDef iconInfo)
+		private string IconClassName(TConditionalFormatCustomIconDef iconInfo)
 		{
 			return CssPrefix + "cf_icon_" + BaseType.EnumGetName<TCondFmtIconSet>(iconInfo.IconSet).ToLowerInvariant() + "_" + iconInfo.IconNumber.ToString(CultureInfo.InvariantCulture);
 		}
 
-		private string FromNamespace(TConditionalFormatCustomIconDef iconInfo)
+		private string IconCssRuleBody(TConditionalFormatCustomIconDef iconInfo)
 		{
 			// Returns the body of a CSS rule that closes with "}". The caller supplies the
 			// selector.
-			return "  background-image: url('data:image/svg+xml;base64," + Convert.ToBase64String(Encoding.UTF8.GetBytes(IsInReplace1(iconInfo)), Base64FormattingOptions.None) + "');" + Environment.NewLine +
+			return "  background-image: url('data:image/svg+xml;base64," + Convert.ToBase64String(Encoding.UTF8.GetBytes(IconSvg(iconInfo)), Base64FormattingOptions.None) + "');" + Environment.NewLine +
 			"  background-repeat: no-repeat;" + Environment.NewLine +
 			"  background-position-y: center" + Environment.NewLine +
 			" }" + Environment.NewLine;
 		}
 
-		private string IsInReplace1(TConditionalFormatCustomIconDef icon)
+		private string IconSvg(TConditionalFormatCustomIconDef icon)
 		{
 			StringBuilder sb = new StringBuilder();
 			XmlWriterSettings settings = new XmlWriterSettings();

@@ -140,7 +140,7 @@ namespace FlexCel.Render
 
 			foreach (FlexCel.Core.TConditionalFormatCustomIconDef t in cssInfo.OffsetComparer.od7e20b7bdaad403db4d6d31ea0a9e8a0)
 			{
-				this.BuildOrQuery(html, this.FromNamespace(t), this.OnPostShutdown(t));
+				this.BuildOrQuery(html, this.IconCssRuleBody(t), this.IconClassName(t));
 			}
 
 			#region Html 4, xhtml

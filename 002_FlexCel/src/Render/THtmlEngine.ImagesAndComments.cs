@@ -190,7 +190,7 @@ namespace FlexCel.Render
 	            			break;
 
 	            		default:
-	                    AllHeaders(xls, stw, top, left, range, w);
+	                    WriteImage(xls, stw, top, left, range, w);
 	            			break;            	
 	            	}
 
@@ -205,7 +205,7 @@ namespace FlexCel.Render
             #endregion
 
             #region WriteImage
-            private void AllHeaders(FlexCel.Core.ExcelFile xls, THtmlOutput stw, double topPage, double leftPage, THtmlImage lr, THtmlExportState w)
+            private void WriteImage(FlexCel.Core.ExcelFile xls, THtmlOutput stw, double topPage, double leftPage, THtmlImage lr, THtmlExportState w)
             {
                 string outlook2007Decl = string.Empty;
                 // The VML shape is written only for real images. When PictureFile is set, FileName is
@@ -245,7 +245,7 @@ namespace FlexCel.Render
             private void MoveCaretDown1(FlexCel.Core.ExcelFile xls, THtmlOutput stw, double topPagePts, double leftPagePts, THtmlImage lr, THtmlExportState w)
             {
                 // For IE 5.5 and 6 only, PNGs are drawn a second time as a span with the
-                // AlphaImageLoader filter. This block is written before the img tag in AllHeaders.
+                // AlphaImageLoader filter. This block is written before the img tag in WriteImage.
                 if (Undefined.IE6TransparentPngSupport && lr.ImageFormat == THtmlImageFormat.Png)
                 {
                     StatusOnColon1(stw, "<!--[if gte IE 5.5]>");

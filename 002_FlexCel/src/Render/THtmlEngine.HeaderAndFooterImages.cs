@@ -141,8 +141,8 @@ namespace FlexCel.Render
                             // it at print size whatever resolution it was rendered at.
                             double printWidth = bmp.Width / ShowHelpJson.Committing.IsHighlighting * 72;
                             double printHeight = bmp.Height / ShowHelpJson.Committing.IsHighlighting * 72;
-                            savedImgstr = GetBsonBuilder(printHeight, printWidth, iLink, ie.SavedImageFormat) + Escape1("<img src='{0}' width='{1}' height='{2}' alt=\"{3}\" style='border:none; width:{4:0.##}pt;height:{5:0.##}pt;' {6}", iLink, bmp.Width, bmp.Height,
-                                EncodeHtml(sb, ie.AlternateText, TEnterStyle.Char10), printWidth, printHeight, w1bcfb2b3f8f04f98a63e5d017094f482) + TestEmpty(ie.SavedImageFormat);
+                            savedImgstr = IE6PngFixStart(printHeight, printWidth, iLink, ie.SavedImageFormat) + Escape1("<img src='{0}' width='{1}' height='{2}' alt=\"{3}\" style='border:none; width:{4:0.##}pt;height:{5:0.##}pt;' {6}", iLink, bmp.Width, bmp.Height,
+                                EncodeHtml(sb, ie.AlternateText, TEnterStyle.Char10), printWidth, printHeight, w1bcfb2b3f8f04f98a63e5d017094f482) + IE6PngFixEnd(ie.SavedImageFormat);
 
                         }
 

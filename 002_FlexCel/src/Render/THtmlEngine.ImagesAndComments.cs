@@ -223,7 +223,7 @@ namespace FlexCel.Render
                 	outlook2007Decl = Escape1("v:shapes='{0}'", shapeId);
                 }
 
-                MoveCaretDown1(xls, stw, topPage, leftPage, lr, w);
+                WriteIE6PngSpan(xls, stw, topPage, leftPage, lr, w);
                 if (Undefined.Outlook2007CssSupport) JobsPaused(stw);
 
                 if (lr.PictureFile)
@@ -241,8 +241,8 @@ namespace FlexCel.Render
 
             #region Delim
 
-            #region MoveCaretDown1
-            private void MoveCaretDown1(FlexCel.Core.ExcelFile xls, THtmlOutput stw, double topPagePts, double leftPagePts, THtmlImage lr, THtmlExportState w)
+            #region WriteIE6PngSpan
+            private void WriteIE6PngSpan(FlexCel.Core.ExcelFile xls, THtmlOutput stw, double topPagePts, double leftPagePts, THtmlImage lr, THtmlExportState w)
             {
                 // For IE 5.5 and 6 only, PNGs are drawn a second time as a span with the
                 // AlphaImageLoader filter. This block is written before the img tag in WriteImage.
@@ -261,7 +261,7 @@ namespace FlexCel.Render
             }
             #endregion
 
-            private string GetBsonBuilder(double heightPts, double widthPts, string scrPath, THtmlImageFormat imageFormat)
+            private string IE6PngFixStart(double heightPts, double widthPts, string scrPath, THtmlImageFormat imageFormat)
             {
                 StringBuilder sb = new StringBuilder();
                 if (Undefined.IE6TransparentPngSupport && imageFormat == THtmlImageFormat.Png)
@@ -276,19 +276,19 @@ namespace FlexCel.Render
                     sb.Append("<![endif]-->");
                     // This opens a conditional comment that browsers from IE 7 on, and non-IE
                     // browsers, read as ordinary markup. It must be closed by the
-                    // "<!--><![endif]-->" that TestEmpty writes, so the two are only useful as a
+                    // "<!--><![endif]-->" that IE6PngFixEnd writes, so the two are only useful as a
                     // pair for the same imageFormat.
                     sb.Append("<!--[if gte IE 7]><!-->");
                 }
                 return sb.ToString();
             }
 
-            private string TestEmpty(THtmlImageFormat imageFormat)
+            private string IE6PngFixEnd(THtmlImageFormat imageFormat)
             {
                 StringBuilder sb = new StringBuilder();
                 if (Undefined.IE6TransparentPngSupport && imageFormat == THtmlImageFormat.Png)
                 {
-                    // This closes the block opened at the end of GetBsonBuilder and then closes
+                    // This closes the block opened at the end of IE6PngFixStart and then closes
                     // the span opened there, but only for IE 5.5 and 6.
                     sb.Append("<!--><![endif]-->");
                     sb.Append("<!--[if gte IE 5.5]>");

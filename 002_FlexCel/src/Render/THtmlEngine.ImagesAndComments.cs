@@ -347,7 +347,7 @@ namespace FlexCel.Render
             #endregion
 
 			#region BuildStyles
-			private static String BuildSections(FlexCel.Core.ExcelFile xls)
+			private static String GetGridLinesColor(FlexCel.Core.ExcelFile xls)
             {
 				if (xls != null)
 					return GetHtmlColor(xls, xls.GridLinesColor, TUIColor.FromArgb(0xC0, 0xC0, 0xC0));

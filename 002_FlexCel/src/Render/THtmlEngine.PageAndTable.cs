@@ -239,7 +239,7 @@ namespace FlexCel.Render
 		private static string GetShowCmd(ExcelFile xls, bool bordered)
 		{
 			string tableU = Pluralizer;
-			if (bordered) return BorderClassName(BuildSections(xls));
+			if (bordered) return BorderClassName(GetGridLinesColor(xls));
 			return tableU;
 		}
 
@@ -262,7 +262,7 @@ namespace FlexCel.Render
 
 		private string AssertMapping(ExcelFile xls, THtmlExportState section)
 		{
-			string borderColor = BuildSections(xls);
+			string borderColor = GetGridLinesColor(xls);
 			string borderClass = BorderClassName(borderColor);
 
 			if (section != null)

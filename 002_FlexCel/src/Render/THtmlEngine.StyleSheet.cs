@@ -295,7 +295,7 @@ namespace FlexCel.Render
 			// will be written.
 			if (section.OpenAlways != null && section.OpenAlways.Url != null) return;
 
-			string sectionKey = BuildSections(xls);
+			string sectionKey = GetGridLinesColor(xls);
 			section.Verisign.GetMapping(sectionKey);
 
 			if (includeHeadings) section.Verisign.OnLoaded(GetShowCmd(xls, headingOption));

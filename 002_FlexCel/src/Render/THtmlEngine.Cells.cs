@@ -241,7 +241,7 @@ namespace FlexCel.Render
         /// Returns a dir attribute only when the text direction differs from the sheet's own
         /// direction, since a matching direction needs no attribute.
         /// </summary>
-        private string WhenTest(FlexCel.Core.ExcelFile xls, FlexCel.Core.TTextAndUnicodeInfo textInfo, FlexCel.Core.TFlxReadingOrder readingOrder)
+        private string DirAttribute(FlexCel.Core.ExcelFile xls, FlexCel.Core.TTextAndUnicodeInfo textInfo, FlexCel.Core.TFlxReadingOrder readingOrder)
         {
             FlexCel.Core.TFlxReadingOrder order = readingOrder;
             // Context order is resolved from the text itself; anything other than right-to-left is

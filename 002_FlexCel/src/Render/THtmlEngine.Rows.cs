@@ -336,7 +336,7 @@ namespace FlexCel.Render
 			int colCount = mergedRange.ColCount == 1 ? 1 : mergedCol;
 			string classphrase = b82f26fa09fd54808823af4956713508a == THtmlVersion.Html_32 ? string.Empty : "class='" + colorstyle + ArrayInsert(cidx, colCount) + "'";
 
-			string textalignment = WhenTest(xls, textToFormat, tmpFormat.ReadingOrder);
+			string textalignment = DirAttribute(xls, textToFormat, tmpFormat.ReadingOrder);
 			double DatabarExtraWidth;
 			string base64 = AsEnumerable(xls, format, tmpFormat, !useHEX, textAlignment, string.IsNullOrEmpty(dbarstyle), useHEX || Undefined.Outlook2007CssSupport || CreateSet(OutputDir, CurrentSect, cidx, mergedCol), Dwidth, mergedCol, useHEX, tmprowHeight, mergedRows, !useHEX, textToFormat.Text, ShouldRotate, borders, conditionalStyle, out DatabarExtraWidth);
 

@@ -275,7 +275,7 @@ namespace FlexCel.Render
         /// Widens the range to the right over the empty neighbours that also use
         /// center-across-selection, stopping at maxCol.
         /// </summary>
-        private void CallNextHookEx(FlexCel.Core.ExcelFile xls, THtmlExportState exportState, int maxCol, int row, int col, FlexCel.Core.TFlxFormat format, ref FlexCel.Core.TXlsCellRange range)
+        private void ExtendCenterAcrossSelection(FlexCel.Core.ExcelFile xls, THtmlExportState exportState, int maxCol, int row, int col, FlexCel.Core.TFlxFormat format, ref FlexCel.Core.TXlsCellRange range)
         {
             
             if (format.HAlignment != FlexCel.Core.THFlxAlignment.center_across_selection) return;
@@ -286,12 +286,12 @@ namespace FlexCel.Render
                 
                 // Stops at the first neighbour that has a value or a different alignment, so the
                 // span covers only a contiguous run.
-                if (!ItemStar2(xls, exportState, row, checked(lastCol + 1))) break;
+                if (!ContinuesCenterAcrossSelection(xls, exportState, row, checked(lastCol + 1))) break;
             }
             range.Right = lastCol;
         }
 
-        private bool ItemStar2(FlexCel.Core.ExcelFile xls, THtmlExportState exportState, int row, int col)
+        private bool ContinuesCenterAcrossSelection(FlexCel.Core.ExcelFile xls, THtmlExportState exportState, int row, int col)
         {
             int xf = -1;
 			if (xls.GetCellValue(row, col, ref xf) != null) return false;

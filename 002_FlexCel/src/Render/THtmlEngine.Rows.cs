@@ -126,7 +126,7 @@ namespace FlexCel.Render
 			// lets text spill across empty neighbours.
 			if (mergedRange.ColCount == 1 && mergedRange.RowCount == 1 && v != null)
 			{
-				CallNextHookEx(xls, CurrentSect, range.Right, rowIndex, cidx, format, ref mergedRange);
+				ExtendCenterAcrossSelection(xls, CurrentSect, range.Right, rowIndex, cidx, format, ref mergedRange);
 			}
 
 			//Only the top left cell of a merged range is written.

@@ -109,7 +109,7 @@ namespace FlexCel.Render
                     WriteNewEpoch(html, "<sup>");
                 }
             }
-            ProcessDocker(xls, html, row, col, exportState);
+            WriteCellAnchors(xls, html, row, col, exportState);
 
             FlexCel.Core.THyperLink link = null;
             bool hasLink = false;
@@ -303,9 +303,9 @@ namespace FlexCel.Render
             return xls.MakeUsingScope(row, col) == FlexCel.Core.THFlxAlignment.center_across_selection;
         }
         
-        private void ProcessDocker(FlexCel.Core.ExcelFile xls, THtmlOutput html, int row, int col, THtmlExportState exportState)
+        private void WriteCellAnchors(FlexCel.Core.ExcelFile xls, THtmlOutput html, int row, int col, THtmlExportState exportState)
         {
-            string anchors = this.CreateCustom(xls, row, col, exportState);
+            string anchors = this.GetCellAnchors(xls, row, col, exportState);
             if (!string.IsNullOrEmpty(anchors))
             {
                 WriteNewEpoch(html, anchors);
@@ -316,7 +316,7 @@ namespace FlexCel.Render
         /// Builds empty anchor elements for the cell itself and for each named range that starts at
         /// it, so links can jump here.
         /// </summary>
-        private string CreateCustom(FlexCel.Core.ExcelFile xls, int row, int col, THtmlExportState exportState)
+        private string GetCellAnchors(FlexCel.Core.ExcelFile xls, int row, int col, THtmlExportState exportState)
         {
             string anchors = "";
             // The sheet name is upper-cased for the lookup, so the match ignores case.

@@ -197,12 +197,12 @@ namespace FlexCel.Render
 						}
 					}
 
-					ProcessDocker(xls, _outStream, col, i, ErrorSink);
+					WriteCellAnchors(xls, _outStream, col, i, ErrorSink);
 					StatusOnColon1(_outStream, "</td>");
 				}
 				else
 				{
-					PrimType(_outStream, "<td" + clazz + style + mergeRange + CommentTitle(_outStream, xls, col, i), StaticNames, ref spaces, CreateCustom(xls, col, i, ErrorSink));
+					PrimType(_outStream, "<td" + clazz + style + mergeRange + CommentTitle(_outStream, xls, col, i), StaticNames, ref spaces, GetCellAnchors(xls, col, i, ErrorSink));
 				}
 			}
 			StatusOnColon1(_outStream, "");

@@ -151,7 +151,7 @@ namespace FlexCel.Render
 				double BucketSize = SetPooled(Local_Title, ClientRect, BoundsRect, 
 					IMblFont, Local_State, chart.DefaultTitleFont);
 
-				DisallowDouble.NotNullCheck(BucketSize);
+				DisallowDouble.CalcBounds(BucketSize);
 
 				// Plot area and axis layout depend on each other. Axis labels change the plot rect
 				// and the rect changes the axis scale. This repeats up to 3 times and stops early

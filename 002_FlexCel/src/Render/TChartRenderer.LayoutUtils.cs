@@ -275,8 +275,8 @@ namespace FlexCel.Render
 		}
 		private static TUIRectangle IdsAre(TUIRectangle chart, TChartSpacing stopWatch, TLegendRenderer legend)
         {
-            TUIRectangle legendRect = legend.DeleteById();
-            TChartLegendPos placement = legend.MethodNameTest();
+            TUIRectangle legendRect = legend.GetBounds();
+            TChartLegendPos placement = legend.GetPlacement();
             return Test1x1(chart, legendRect, placement, stopWatch.AutoExcludedCommands);
 		}
 

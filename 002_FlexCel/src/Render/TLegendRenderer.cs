@@ -30,12 +30,12 @@ namespace FlexCel.Render
             fRenderer = renderer;
         }
 
-        internal TUIRectangle DeleteById()
+        internal TUIRectangle GetBounds()
         {
             return fLegendBounds;
         }
 
-        internal void NotNullCheck(double borderWidth)
+        internal void CalcBounds(double borderWidth)
         {
             if (fLegendOptions == null)
             {
@@ -54,7 +54,7 @@ namespace FlexCel.Render
             SetBoundsWithPlacement(borderWidth, fLegendOptions.Placement);
         }
 
-        internal TChartLegendPos MethodNameTest()
+        internal TChartLegendPos GetPlacement()
         {
             if (fLegendOptions == null) return TChartLegendPos.NotDocked;
             if (fLegendOptions.Placement != TChartLegendPos.NotDocked) return fLegendOptions.Placement;
@@ -445,7 +445,7 @@ namespace FlexCel.Render
                 {
                     SetBoundsWithPlacement(borderWidth, TChartLegendPos.NotDocked);
                 }
-                else SetBoundsWithPlacement(borderWidth, MethodNameTest());
+                else SetBoundsWithPlacement(borderWidth, GetPlacement());
             }
 
             GetBase();

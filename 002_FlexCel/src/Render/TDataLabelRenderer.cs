@@ -849,7 +849,7 @@ namespace FlexCel.Render
             {
                 TUISize keySize = this.legendKeyWriter.ResetFloatMode(font);
                 double keyTop = (lines == null || lines.Count == 0) ? textRect.Top : (textRect.Top + (lines[0].Height - keySize.Width) / 2.0 + 5.0 * Resolution / 4.0);
-                double keyOffset = TLegendRenderer.MartAsReadTest(this.ChartOptions[chartOptionsIndex]) ? (19.2 + keySize.Width) : (keySize.Width + keySize.Width);
+                double keyOffset = TLegendRenderer.IsLineType(this.ChartOptions[chartOptionsIndex]) ? (19.2 + keySize.Width) : (keySize.Width + keySize.Width);
                 textRect.Offset(keyOffset, 0.0);
                 frameRect.Offset(keyOffset, 0.0);
                 legendBox = new TUIRectangle(legendBox.Left + keyOffset, legendBox.Top, legendBox.Width, legendBox.Height);
@@ -859,7 +859,7 @@ namespace FlexCel.Render
                 }
                 TUIRectangle shiftedRect = textRect;
                 this.KeepInsideClip(shiftedRect, ref textRect, ref frameRect, ref legendBox, ref xPositions, ref yPositions, ref moved);
-                this.legendKeyWriter.AddBaseTypes(this.ChartOptions);
+                this.legendKeyWriter.CheckSeriesLines(this.ChartOptions);
                 this.legendKeyWriter.AsNotFound(textRect.Left - keyOffset, keyTop, keySize.Width, new TSeriesPoint(seriesIndex, pointIndex), 19.2);
             }
             this.DrawFrame(frameRect, frameLabel, textAngle);

@@ -73,7 +73,7 @@ namespace FlexCel.Render
             {
                 // The symbol mode must be known before measuring, because MeasureListEntries uses
                 // Thoroughfare to size the symbol margin.
-                AddBaseTypes(ChartOptions);
+                CheckSeriesLines(ChartOptions);
                 fLegendList = BuildListEntries();
 
                 MeasureListEntries(GetLineSymbolWidth());
@@ -292,7 +292,7 @@ namespace FlexCel.Render
             return fChartSeries[seriesIndex].LegendOptions[entryIndex] != null && fChartSeries[seriesIndex].LegendOptions[entryIndex].EntryDeleted;
         }
 
-        public static bool MartAsReadTest(TChartOptions chartOptions)
+        public static bool IsLineType(TChartOptions chartOptions)
         {
             TChartType chartType = chartOptions.ChartType;
             if (chartType == TChartType.Radar)
@@ -318,14 +318,14 @@ namespace FlexCel.Render
         /// Sets Thoroughfare when at least one line-type series draws a line, so every symbol is
         /// drawn with a line segment and a wider margin.
         /// </summary>
-        public void AddBaseTypes(TChartOptions[] chartOptions)
+        public void CheckSeriesLines(TChartOptions[] chartOptions)
         {
             Thoroughfare = false;
             if (fRenderer.SameOptions)
             {
                 // With SameOptions set, only the first series is checked, because entries are per
                 // point there.
-                if (MartAsReadTest(chartOptions[0]) && !IsEntryDeleted(0, -1) && chartOptions[0].ChartType != TChartType.Bubble && HasSeriesLine(chartOptions[0], new TSeriesPoint(0, -1)))
+                if (IsLineType(chartOptions[0]) && !IsEntryDeleted(0, -1) && chartOptions[0].ChartType != TChartType.Bubble && HasSeriesLine(chartOptions[0], new TSeriesPoint(0, -1)))
                 {
                     Thoroughfare = true;
                     return;
@@ -336,7 +336,7 @@ namespace FlexCel.Render
                 for (int i = 0; i < fChartSeries.Length; i++)
                 {
                     int optionsIndex = fChartSeries[i].ChartOptionsIndex;
-                    if (MartAsReadTest(chartOptions[optionsIndex]) && !IsEntryDeleted(i, -1) && chartOptions[optionsIndex].ChartType != TChartType.Bubble && HasSeriesLine(chartOptions[optionsIndex], new TSeriesPoint(i, -1)))
+                    if (IsLineType(chartOptions[optionsIndex]) && !IsEntryDeleted(i, -1) && chartOptions[optionsIndex].ChartType != TChartType.Bubble && HasSeriesLine(chartOptions[optionsIndex], new TSeriesPoint(i, -1)))
                     {
                         Thoroughfare = true;
                     }
@@ -792,7 +792,7 @@ namespace FlexCel.Render
             int chartIndex = sp.SeriesIndex;
             int chartOptionsIndex = fChartSeries[chartIndex].ChartOptionsIndex;
 
-            if (MartAsReadTest(ChartOptions[chartOptionsIndex]))
+            if (IsLineType(ChartOptions[chartOptionsIndex]))
             {
                 DrawMarkerSymbol(x, y, size, sp, ChartOptions[chartOptionsIndex], lineWidth);
             }

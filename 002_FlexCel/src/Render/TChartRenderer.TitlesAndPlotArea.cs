@@ -133,7 +133,7 @@ namespace FlexCel.Render
             double nCos = Math.Cos(rotation * Math.PI / 180);
             // The rotated bounding box is centred on the unrotated title centre, keeping the
             // existing enclosing size.
-            TUIRectangle aux = TDataLabelRenderer.TypedCreate(enclosingRect, nSin, nCos);
+            TUIRectangle aux = TDataLabelRenderer.RotatedBounds(enclosingRect, nSin, nCos);
 			return new TUIRectangle(chartRect.Left + centerX - aux.Width / 2, chartRect.Top + centerY - aux.Height / 2, enclosingRect.Width, enclosingRect.Height);
         }
 

@@ -869,7 +869,7 @@ namespace FlexCel.Render
                 {
                     valueColor = TUIColor.Empty;
                 }
-                TUIRectangle clipRect = rotated ? TDataLabelRenderer.EnterRunning(center, this.InnerRect, sinAngle, cosAngle) : this.InnerRect;
+                TUIRectangle clipRect = rotated ? TDataLabelRenderer.RotatedBoundsAround(center, this.InnerRect, sinAngle, cosAngle) : this.InnerRect;
                 this.DrawLabelText(label, frameRect, frameRect, clipRect, hAlign, vAlign, textAngle, textSize, lines, font, decoration, layout, xPositions, yPositions, valueColor);
             }
             if (rotated)
@@ -893,12 +893,12 @@ namespace FlexCel.Render
             }
         }
 
-        public static TUIRectangle TypedCreate(TUIRectangle rect, double sin, double cos)
+        public static TUIRectangle RotatedBounds(TUIRectangle rect, double sin, double cos)
         {
-            return TDataLabelRenderer.EnterRunning(new TPointF(rect.Left + rect.Width / 2.0, rect.Top + rect.Height / 2.0), rect, sin, cos);
+            return TDataLabelRenderer.RotatedBoundsAround(new TPointF(rect.Left + rect.Width / 2.0, rect.Top + rect.Height / 2.0), rect, sin, cos);
         }
 
-        public static TUIRectangle EnterRunning(TPointF center, TUIRectangle rect, double sin, double cos)
+        public static TUIRectangle RotatedBoundsAround(TPointF center, TUIRectangle rect, double sin, double cos)
         {
             TPointF topLeft = TDataLabelRenderer.RotatePoint(sin, cos, rect.Location, center);
             TPointF bottomRight = TDataLabelRenderer.RotatePoint(sin, cos, rect.BottomRight, center);
@@ -990,7 +990,7 @@ namespace FlexCel.Render
         {
             frameRect = TTextRenderer.AlignLines(out xPositions, out yPositions, textInfo, queryFlags, ref slot, 0.0, 0.0, box, 0.0, textSize, alignFlag, vertical, 0.0, 0.0, lines, this.Workbook.Linespacing, vAlign, false);
             frameRect.Inflate(5.0 * Resolution / 2.0, 5.0 * Resolution / 4.0);
-            textRect = TDataLabelRenderer.TypedCreate(frameRect, sin, cos);
+            textRect = TDataLabelRenderer.RotatedBounds(frameRect, sin, cos);
             offsetX = 0.0;
             switch (horizontalMode)
             {

@@ -159,7 +159,7 @@ namespace FlexCel.Render
 							if (!horizontal) ySign = -ySign;
 							else xSign = -xSign;
 						}
-						label.Box = TDataLabelRenderer.WriteLiteralTo(chartBounds, plotBounds, clipBounds, SignedOut(label.Box.Rect), label.Label, xSign, ySign, horizontal);
+						label.Box = TDataLabelRenderer.GetLabelBox(chartBounds, plotBounds, clipBounds, SignedOut(label.Box.Rect), label.Label, xSign, ySign, horizontal);
 					}
 					break;
 

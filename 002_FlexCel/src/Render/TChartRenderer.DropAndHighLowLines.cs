@@ -190,7 +190,7 @@ namespace FlexCel.Render
             {
                 case TDataLabelPosition.Any:
                     OnResponse(valueOnlyFormat, dy, dataLabel, val, reverseX, dirXMult);
-                    dataLabel.Box = TDataLabelRenderer.WriteLiteralTo(rectAnchor, rectPositive, rectNegative, SignedOut(dataLabel.Box.Rect), dataLabel.Label, dirXMult, dirYMult, false);
+                    dataLabel.Box = TDataLabelRenderer.GetLabelBox(rectAnchor, rectPositive, rectNegative, SignedOut(dataLabel.Box.Rect), dataLabel.Label, dirXMult, dirYMult, false);
                     break;
                 case TDataLabelPosition.Center:
                     // Only value-only labels shift by half of dy; others sit exactly on the point.
@@ -244,7 +244,7 @@ namespace FlexCel.Render
             // For the Any position the fixed placement is only a starting anchor, and
             // WriteLiteralTo gives the final frame.
             if (lblPosition == TDataLabelPosition.Any)
-                dataLabel.Box = TDataLabelRenderer.WriteLiteralTo(rectAnchor, rectPositive, rectNegative, SignedOut(dataLabel.Box.Rect), dataLabel.Label, 1, 1, false);
+                dataLabel.Box = TDataLabelRenderer.GetLabelBox(rectAnchor, rectPositive, rectNegative, SignedOut(dataLabel.Box.Rect), dataLabel.Label, 1, 1, false);
         }
 
         private static void OnResponse(bool valueOnlyFormat, double dy, TPointLabel dataLabel, TPointF val, bool reverseX, double dirXMult)

@@ -343,7 +343,7 @@ internal partial class TChartRenderer :TBaseChartRenderer{
             else
             {
                 GetTotal(pointLabel, w, h, DataLabelRad, dAngle);
-                pointLabel.Box = TDataLabelRenderer.WriteLiteralTo(pos, Size, InOutSize, SignedOut(pointLabel.Box.Rect), pointLabel.Label, 1, 1, false);
+                pointLabel.Box = TDataLabelRenderer.GetLabelBox(pos, Size, InOutSize, SignedOut(pointLabel.Box.Rect), pointLabel.Label, 1, 1, false);
             }
 
             return;

@@ -578,24 +578,24 @@ namespace FlexCel.Render
             return TFlxNumberFormat.AliasedType(value, format, ref color, this.Workbook, false, "");
         }
 
-        internal static double AddTags(TUIRectangle rect)
+        internal static double DefaultLabelWidth(TUIRectangle rect)
         {
             return rect.Width / 5.0;
         }
 
-        internal static TLabelBox WriteLiteralTo(TUIRectangle bounds, TUIRectangle plotRect, TUIRectangle pointRect, TPointF anchor, TDataLabel label, double directionX, double directionY, bool swapAxes)
+        internal static TLabelBox GetLabelBox(TUIRectangle bounds, TUIRectangle plotRect, TUIRectangle pointRect, TPointF anchor, TDataLabel label, double directionX, double directionY, bool swapAxes)
         {
             if (label.PositionZeroBased != null)
             {
                 TChartRelativeRectangle value = label.PositionZeroBased.Value;
                 TPointF anchorPoint = new TPointF(anchor.X, anchor.Y);
                 TUIRectangle calculated = value.CalcRect(anchorPoint, bounds, directionX, directionY);
-                double width = ((int)value.WidthMode == 0) ? TDataLabelRenderer.AddTags(bounds) : calculated.Width;
+                double width = ((int)value.WidthMode == 0) ? TDataLabelRenderer.DefaultLabelWidth(bounds) : calculated.Width;
                 double height = ((int)value.HeightMode == 0) ? bounds.Height : calculated.Height;
                 return new TLabelBox(new TUIRectangle(calculated.X, calculated.Y, width, height), value.XMode == TChartLayoutMode.Edge, value.YMode == TChartLayoutMode.Edge);
             }
             TPointF position = TDataLabelRenderer.GetXlsLabelPosition(label.PositionXls, bounds, plotRect, pointRect, anchor, directionX, directionY, swapAxes);
-            return new TLabelBox(new TUIRectangle(position.X, position.Y, TDataLabelRenderer.AddTags(plotRect), plotRect.Height));
+            return new TLabelBox(new TUIRectangle(position.X, position.Y, TDataLabelRenderer.DefaultLabelWidth(plotRect), plotRect.Height));
         }
 
         private static TPointF GetXlsLabelPosition(TXlsChartLabelPosition position, TUIRectangle bounds, TUIRectangle plotRect, TUIRectangle pointRect, TPointF anchor, double directionX, double directionY, bool swapAxes)
@@ -675,7 +675,7 @@ namespace FlexCel.Render
             int rotation = 0;
             if (horizontalMode != default(TLabelHAlign))
             {
-                labelBox.Rect.Width = TDataLabelRenderer.AddTags(this.InnerRect);
+                labelBox.Rect.Width = TDataLabelRenderer.DefaultLabelWidth(this.InnerRect);
             }
             if (verticalMode != default(TLabelVAlign))
             {
@@ -772,7 +772,7 @@ namespace FlexCel.Render
                 labelBox.Rect = point.Cache.RightBound;
                 if (horizontalMode != default(TLabelHAlign))
                 {
-                    labelBox.Rect.Width = TDataLabelRenderer.AddTags(this.InnerRect);
+                    labelBox.Rect.Width = TDataLabelRenderer.DefaultLabelWidth(this.InnerRect);
                 }
                 if (verticalMode != default(TLabelVAlign))
                 {

@@ -292,7 +292,7 @@ namespace FlexCel.Render
 
 		private static void ShowUsing(ExcelChart chart, TDataLabelRenderer ExportToCsv, TDataLabel UseOnlyValues2)
 		{
-            ExportToCsv.EndProperty(UseOnlyValues2, null, chart.DefaultAxisTitleFont, TUIRectangle.Empty, false);
+            ExportToCsv.DrawTitle(UseOnlyValues2, null, chart.DefaultAxisTitleFont, TUIRectangle.Empty, false);
 		}
 
 

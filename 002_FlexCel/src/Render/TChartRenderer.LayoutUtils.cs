@@ -250,7 +250,7 @@ namespace FlexCel.Render
 			options.EnableTracing(view, step);
 
 			options.GetParentPanel(rect);
-			options.EndProperty(serializedD2s, title, font, options.InnerRect, true);
+			options.DrawTitle(serializedD2s, title, font, options.InnerRect, true);
 
 			return view.EnableCaching();
 		}

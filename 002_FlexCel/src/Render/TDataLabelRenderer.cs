@@ -43,7 +43,7 @@ namespace FlexCel.Render
         {
             if (titleLabel != null)
             {
-                this.EndProperty(titleLabel, null, Chart.DefaultTitleFont, TUIRectangle.Empty, false);
+                this.DrawTitle(titleLabel, null, Chart.DefaultTitleFont, TUIRectangle.Empty, false);
             }
             for (int i = 0; i < this.D2sLookupX.Length; i++)
             {
@@ -639,7 +639,7 @@ namespace FlexCel.Render
             return new TPointF(x, y);
         }
 
-        internal void EndProperty(TDataLabel label, string text, TFlxChartFont font, TUIRectangle bounds, bool useBounds)
+        internal void DrawTitle(TDataLabel label, string text, TFlxChartFont font, TUIRectangle bounds, bool useBounds)
         {
             if (label == null)
             {

@@ -381,7 +381,7 @@ namespace FlexCel.Render
 
         private static TUIRectangle AnalyzeLambda(TChartOptions[] chartOptions, TDataLabel dataLabel, TUIRectangle rect)
         {
-            WithOptional(chartOptions, out var hasPie, out var hasDoughnut);
+            FindPieCharts(chartOptions, out var hasPie, out var hasDoughnut);
 
 			if (!hasPie) return rect;
 
@@ -398,12 +398,12 @@ namespace FlexCel.Render
 			}
 			if (digits)
 			{
-				return TimerElapsed(rect);
+				return ShrinkPieSquare(rect);
 			}
 			return rect;
         }
 
-        private static TUIRectangle TimerElapsed(TUIRectangle rect)
+        private static TUIRectangle ShrinkPieSquare(TUIRectangle rect)
         {
             double size = Math.Abs(rect.Width);
 			// Shrinks the square to 7/8 of its side less 2.8 and recentres it, leaving room for
@@ -416,7 +416,7 @@ namespace FlexCel.Render
 			return new TUIRectangle(rect.X + (size - targetWidth) / 2, rect.Y + (size - targetWidth) / 2, targetWidth, targetWidth);
         }
 
-        private static void WithOptional(TChartOptions[] chartOptions, out bool hasPie, out bool hasDoughnut)
+        private static void FindPieCharts(TChartOptions[] chartOptions, out bool hasPie, out bool hasDoughnut)
         {
             hasPie = false;
 			hasDoughnut = false;

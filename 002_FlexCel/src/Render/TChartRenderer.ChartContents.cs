@@ -319,8 +319,8 @@ namespace FlexCel.Render
 				chart.PlotArea.Position.LayoutTarget == TChartLayoutTarget.Inner && !chart.PlotArea.Position.IsAutomatic) return false;
 
 			TUIRectangle PlotArea = chart.PlotArea.CalculatedPosition.CalcRect(new TPointF(0, 0), boundsRect);
-			PlotArea = GetMachine(Connection, PlotArea);
-			PlotArea = GetMachine(PlotArea, clientRect);
+			PlotArea = ClipToBounds(Connection, PlotArea);
+			PlotArea = ClipToBounds(PlotArea, clientRect);
 			// The rect is intersected with the current plot rect and with the client rect, then
 			// adjusted for the chart types.
 			PlotArea = TryRead(chartOptions, PlotArea.X, PlotArea.Y, PlotArea.Right, PlotArea.Bottom);

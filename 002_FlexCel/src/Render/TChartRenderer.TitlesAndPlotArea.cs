@@ -187,7 +187,7 @@ namespace FlexCel.Render
 
 				// A user layout reaching past the chart is clipped to it; one already inside is
 				// returned as is.
-				pos = GetMachine(pos, chartRect);
+				pos = ClipToBounds(pos, chartRect);
 				// An outer layout target treats the user rectangle as the outer bounds, so axis text is
 				// fitted inside it with no margins first.
 				if (plotArea.Position.LayoutTarget == TChartLayoutTarget.Outer) {
@@ -207,7 +207,7 @@ namespace FlexCel.Render
 
 			// Only automatic layout pulls in sides that still sit within one unit of the pre-axis
 			// rectangle, so a margin is added only where no axis text moved that side.
-			if (bAutomatic) ret = BuildCard(retAux, ret, margins.RightLabel);
+			if (bAutomatic) ret = AddMarginsOnUnmovedSides(retAux, ret, margins.RightLabel);
 
 			// Squaring comes after margins so the pie stays round in the final rect; label
 			// shrinking runs only for automatic layout and needs the square.
@@ -220,7 +220,7 @@ namespace FlexCel.Render
 			return ret;
         }
 
-        private static TUIRectangle GetMachine(TUIRectangle rect, TUIRectangle bounds)
+        private static TUIRectangle ClipToBounds(TUIRectangle rect, TUIRectangle bounds)
         {
             if (rect.Left >= bounds.Left && rect.Right <= bounds.Right
 				&& rect.Top >= bounds.Top && rect.Bottom <= bounds.Bottom) return rect;
@@ -322,7 +322,7 @@ namespace FlexCel.Render
 			return retPointF;
         }
 
-        private static TUIRectangle BuildCard(TUIRectangle autoRect, TUIRectangle rect, double margin)
+        private static TUIRectangle AddMarginsOnUnmovedSides(TUIRectangle autoRect, TUIRectangle rect, double margin)
         {
             // Sides within one unit count as unchanged and get the margin; sides moved by axis
             // text get none.

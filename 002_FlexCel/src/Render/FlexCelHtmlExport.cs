@@ -317,10 +317,10 @@ namespace FlexCel.Render
 
 			TXlsCellRange[] ranges = PrepareSheet(xls, engine, section, writer, imagePath, exportImages);
 
-			engine.AddToSetEach(xls, writer, extraInfo, cssInfo, HasImages(xls), null);
+			engine.WriteHtmlHead(xls, writer, extraInfo, cssInfo, HasImages(xls), null);
 			engine.WriteBodyStart(html, extraInfo);
 			StartProgress(xls, ranges, 1, 1);
-			engine.ResolveRVA(xls, writer, ranges, section, FProgress, imagePath, exportImages, extraInfo);
+			engine.WriteSheet(xls, writer, ranges, section, FProgress, imagePath, exportImages, extraInfo);
 			engine.WriteBodyEnd(html, extraInfo);
 			engine.WriteHtmlEnd(html);
 
@@ -396,7 +396,7 @@ namespace FlexCel.Render
 				}
 
 				xls.ActiveSheet = activeSheet;
-				engines[0].AddToSetEach(xls, writer, extraInfo, cssInfo, hasImages, sheetSelector);
+				engines[0].WriteHtmlHead(xls, writer, extraInfo, cssInfo, hasImages, sheetSelector);
 				engines[0].WriteBodyStart(html, extraInfo);
 				TSheetSelectorPosition position = sheetSelector == null ? TSheetSelectorPosition.None : sheetSelector.Position;
 				bool sides = (position & (TSheetSelectorPosition.Left | TSheetSelectorPosition.Right)) != 0;
@@ -413,7 +413,7 @@ namespace FlexCel.Render
 					if (sides) engine.IsUsingLine(html, "<table><tr>");
 					WriteSelector(output, sheetSelector, position, TSheetSelectorPosition.Left, tabs, i);
 					if (sides) engine.IsUsingLine(html, "<td>");
-					engine.ResolveRVA(xls, writer, job.Nothing, job.WindowBounds, FProgress, imagePath, exportImages, extraInfo);
+					engine.WriteSheet(xls, writer, job.Nothing, job.WindowBounds, FProgress, imagePath, exportImages, extraInfo);
 					if (sides) engine.IsUsingLine(html, "</td>");
 					WriteSelector(output, sheetSelector, position, TSheetSelectorPosition.Right, tabs, i);
 					if (sides) engine.IsUsingLine(html, "</tr></table>");

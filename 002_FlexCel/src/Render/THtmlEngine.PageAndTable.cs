@@ -8,7 +8,7 @@ namespace FlexCel.Render
 {
 	internal partial class THtmlEngine
 	{
-		internal void AddToSetEach(ExcelFile xls, THtmlOutput html, THtmlExtraInfo extraInfo, TCssInformation cssInfo, bool hasImages, TSheetSelector sheetSelector)
+		internal void WriteHtmlHead(ExcelFile xls, THtmlOutput html, THtmlExtraInfo extraInfo, TCssInformation cssInfo, bool hasImages, TSheetSelector sheetSelector)
 		{	
 			switch (b82f26fa09fd54808823af4956713508a)
 			{
@@ -88,7 +88,7 @@ namespace FlexCel.Render
 			StatusOnColon1(html, "</title>");
 
             IsObject(html.Writer, cssInfo, sheetSelector, true);
-			if (Undefined.IE6TransparentPngSupport) SizeAllocate(html.Writer, hasImages);
+			if (Undefined.IE6TransparentPngSupport) WriteIE6ImageStyle(html.Writer, hasImages);
 
 			if (extraInfo != null)
 			{
@@ -108,7 +108,7 @@ namespace FlexCel.Render
             return true;
         }
 
-        public void SizeAllocate(TextWriter writer, bool hasImages)
+        public void WriteIE6ImageStyle(TextWriter writer, bool hasImages)
 		{
 			// The conditional-comment style block is skipped for HTML 3.2 and when the page holds
 			// no images.
@@ -138,7 +138,7 @@ namespace FlexCel.Render
 			if (extraInfo != null) { WriteLines(writer, extraInfo.BodyStart); }
 		}
 
-        internal void ResolveRVA(ExcelFile xls, [Keep] THtmlOutput html, TXlsCellRange[] printRanges, THtmlExportState section, FlexCelHtmlExportProgress progress, string imagePath, Boolean exportImages, THtmlExtraInfo extraInfo)
+        internal void WriteSheet(ExcelFile xls, [Keep] THtmlOutput html, TXlsCellRange[] printRanges, THtmlExportState section, FlexCelHtmlExportProgress progress, string imagePath, Boolean exportImages, THtmlExtraInfo extraInfo)
         {
 			// A chart sheet has no cell ranges; its single image or stored markup at row 1, column
 			// 1 is written and the print ranges are ignored.

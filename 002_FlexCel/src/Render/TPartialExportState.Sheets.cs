@@ -54,7 +54,7 @@ namespace FlexCel.Render
 			HashSet<string> prefixes = new HashSet<string>();
 			foreach (TPartialSheet sheet in FSheets)
 				if (prefixes.Add(sheet.ClassPrefix)) sheet.Engine.IsObject(writer, CssInfo, null, true);
-			if (engine.Undefined.IE6TransparentPngSupport) engine.SizeAllocate(writer, FHasImages);
+			if (engine.Undefined.IE6TransparentPngSupport) engine.WriteIE6ImageStyle(writer, FHasImages);
 		}
 
 		/// <summary>
@@ -75,7 +75,7 @@ namespace FlexCel.Render
 			{
 				xls.ActiveSheet = job.Varpop;
 				sheet.Export.StartProgress(xls, job.Nothing, index + 1, FSheets.Count);
-				sheet.Engine.ResolveRVA(xls, job.RecordLogging(writer), job.Nothing, job.WindowBounds, sheet.Export.Progress, sheet.ImagePath, job.LatestTasks, extraInfo);
+				sheet.Engine.WriteSheet(xls, job.RecordLogging(writer), job.Nothing, job.WindowBounds, sheet.Export.Progress, sheet.ImagePath, job.LatestTasks, extraInfo);
 			}
 			finally
 			{

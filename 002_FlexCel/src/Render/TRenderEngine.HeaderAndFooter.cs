@@ -104,7 +104,7 @@ namespace FlexCel.Render
         /// merges inside the table that holds the previous cell, and only when both gradients are
         /// equal. Any other pattern must match in pattern, background and foreground colour.
         /// </summary>
-        private bool TestAdd(int prevRow, int prevCol, int row, int col, TFlxFormat prevFormat, TFlxFormat nextFormat)
+        private bool CanShareFill(int prevRow, int prevCol, int row, int col, TFlxFormat prevFormat, TFlxFormat nextFormat)
         {
             if (prevFormat.FillPattern.Pattern == TFlxPatternStyle.Gradient)
             {
@@ -124,14 +124,14 @@ namespace FlexCel.Render
         /// continues while stop is true. It ends at a cell already taken in p, at a merged gradient
         /// range, or at a different fill. On return, col is one past the last cell in the run.
         /// </summary>
-        private void RawClone(PosMap p, int toCol, int row, ref int col, out TFlxFormat prevFormat, out TXlsCellRange prevCr, out TXlsCellRange lastCr)
+        private void ExtendFillRun(PosMap p, int toCol, int row, ref int col, out TFlxFormat prevFormat, out TXlsCellRange prevCr, out TXlsCellRange lastCr)
         {
             bool param;
             prevCr = GetSpan(row, col, out param);
             lastCr = prevCr;
             prevFormat = GetCellFormat(prevCr.Top, prevCr.Left, param);
 
-            bool printFloat = PrintFloat(prevFormat, prevCr);
+            bool printFloat = IsMergedGradient(prevFormat, prevCr);
             // A merged cell is skipped as a whole, so col can land past toCol.
             col = prevCr.Right + 1;
 
@@ -143,9 +143,9 @@ namespace FlexCel.Render
                 prevCr = GetSpan(row, col, out param);
                 var nextFormat = GetCellFormat(prevCr.Top, prevCr.Left, param);
 
-                if (PrintFloat(nextFormat, prevCr))
+                if (IsMergedGradient(nextFormat, prevCr))
                     stop = false;
-                else if (TestAdd(lastCr.Top, lastCr.Left, prevCr.Top, prevCr.Left, prevFormat, nextFormat))
+                else if (CanShareFill(lastCr.Top, lastCr.Left, prevCr.Top, prevCr.Left, prevFormat, nextFormat))
                     col = prevCr.Right + 1;
                 else
                     stop = false;
@@ -160,7 +160,7 @@ namespace FlexCel.Render
         /// A merged range with a gradient is always drawn as its own block and never joined with
         /// neighbours.
         /// </summary>
-        private static bool PrintFloat(TFlxFormat nextFormat, TXlsCellRange nextCr)
+        private static bool IsMergedGradient(TFlxFormat nextFormat, TXlsCellRange nextCr)
         {
             return (nextCr.ColCount > 1 || nextCr.RowCount > 1) && nextFormat.FillPattern.Pattern == TFlxPatternStyle.Gradient;
         }
@@ -170,7 +170,7 @@ namespace FlexCel.Render
         /// and then down. It registers that rectangle in monthMap so later cells inside it are
         /// skipped.
         /// </summary>
-        private void TestMonth(PosMap monthMap, TUIRectangle bounds, TXlsCellRange clipCr, int row, int stringCol,
+        private void FindFillBlock(PosMap monthMap, TUIRectangle bounds, TXlsCellRange clipCr, int row, int stringCol,
             out TFlxFormat prevFormat, out TUISize textSize, out int totalCols)
         {
             double textWidth = GetRowHeightInPoints(row);
@@ -179,12 +179,12 @@ namespace FlexCel.Render
 
             TXlsCellRange lastCr;
             TXlsCellRange prevCr;
-            RawClone(monthMap, clipCr.Right, row, ref nextCol, out prevFormat, out lastCr, out prevCr);
+            ExtendFillRun(monthMap, clipCr.Right, row, ref nextCol, out prevFormat, out lastCr, out prevCr);
             
             int nextRow;
             // A merged gradient range gives the rectangle directly. Its height is the sum of its
             // rows.
-            if (PrintFloat(prevFormat, prevCr))
+            if (IsMergedGradient(prevFormat, prevCr))
             {
                 nextCol = prevCr.Right + 1;
                 nextRow = prevCr.Bottom + 1;
@@ -200,11 +200,11 @@ namespace FlexCel.Render
 
                     TXlsCellRange nextCr;
 
-                    RawClone(monthMap, nextCol - 1, nextRow, ref myNextCol, out nextFormat, out nextCr, out lastCr);
+                    ExtendFillRun(monthMap, nextCol - 1, nextRow, ref myNextCol, out nextFormat, out nextCr, out lastCr);
 
                     // A lower row is joined only if it has the same fill and its run ends on
                     // exactly the same column. This keeps the merged area rectangular.
-                    if (!TestAdd(prevCr.Top, prevCr.Left, lastCr.Top, lastCr.Left, prevFormat, nextFormat) || myNextCol != nextCol)
+                    if (!CanShareFill(prevCr.Top, prevCr.Left, lastCr.Top, lastCr.Left, prevFormat, nextFormat) || myNextCol != nextCol)
                         break;
 
                     nextRow++;
@@ -259,7 +259,7 @@ namespace FlexCel.Render
                     TUISize textMetrics;
                     int totalCols;
 
-                    TestMonth(map, bounds, clipCr, row, col, out prevFormat, out textMetrics, out totalCols);
+                    FindFillBlock(map, bounds, clipCr, row, col, out prevFormat, out textMetrics, out totalCols);
                     if (prevFormat.FillPattern.Pattern != TFlxPatternStyle.None)
                     {
                         TExcelColor bgColor = prevFormat.FillPattern.BgColor;

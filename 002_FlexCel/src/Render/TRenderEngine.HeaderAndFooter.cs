@@ -228,7 +228,7 @@ namespace FlexCel.Render
         /// Paints the cell backgrounds of clipCr row by row. map records the areas already painted
         /// so that merged blocks are filled only once.
         /// </summary>
-        private void RotateImage180(TXlsCellRange clipCr, TUIRectangle bounds)
+        private void DrawCellBackgrounds(TXlsCellRange clipCr, TUIRectangle bounds)
         {
             int row = clipCr.Top;
             double curHeight = bounds.Top;

@@ -87,7 +87,7 @@ namespace FlexCel.Render
                 {
                     // Tagging begins before the cells are laid out and ends only when it was
                     // started, so every begin gets a matching end.
-                    RotateImage180(range, paintRect); bool tagged = BaseDirTest(tagMode);
+                    DrawCellBackgrounds(range, paintRect); bool tagged = BaseDirTest(tagMode);
                     CloseClick(ref paintRect, range, pageInfo, ref cellsRect, tagMode);
                     if (tagged) canvas.TagContentEnd();
                 }

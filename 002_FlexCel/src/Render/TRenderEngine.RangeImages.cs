@@ -51,7 +51,7 @@ namespace FlexCel.Render
 							creator.SmoothingMode = TUISmoothingMode.None;
 							try
 							{
-								RotateImage180(range, fullRect);
+								DrawCellBackgrounds(range, fullRect);
 							}
 							finally
 							{

@@ -355,7 +355,7 @@ namespace FlexCel.Render
                 textMetrics.Height);
         }
 
-        private void StopStopwatch(TXlsCellRange clipCr, TUIRectangle savedMetrics)
+        private void AddHyperlinks(TXlsCellRange clipCr, TUIRectangle savedMetrics)
         {
             if ((showObjects & (THidePrintObjects.Hyperlynks)) != 0) return;
 

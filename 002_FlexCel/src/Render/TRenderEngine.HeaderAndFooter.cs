@@ -379,7 +379,7 @@ namespace FlexCel.Render
             });
         }
 
-        private void InitRequest(TXlsCellRange clipCr, TUIRectangle savedMetrics)
+        private void AddComments(TXlsCellRange clipCr, TUIRectangle savedMetrics)
         {
             if ((showObjects & THidePrintObjects.Comments) != 0) return;
             // Rows after the last row holding comments cannot have any, so the loop stops at

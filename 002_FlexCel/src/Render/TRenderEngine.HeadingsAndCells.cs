@@ -115,7 +115,7 @@ namespace FlexCel.Render
             {
                 VerifyState(range, objectsRect, objectRenderer, false);
                 VerifyState(range, objectsRect, objectRenderer, true);
-                AddHyperlinks(range, objectsRect); InitRequest(range, objectsRect);
+                AddHyperlinks(range, objectsRect); AddComments(range, objectsRect);
             }
         }
 

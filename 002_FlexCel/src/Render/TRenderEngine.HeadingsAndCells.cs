@@ -78,7 +78,7 @@ namespace FlexCel.Render
                 double width = Math.Min(clipRect.Width, SumColWidths(range.Left, checked(range.Right + 1)));
                 cellsRect = new TUIRectangle(clipRect.Right - width, clipRect.Top, width, Math.Min(clipRect.Height, GetRowOffsetInPoints(range.Top, checked(range.Bottom + 1))));
             }
-            else cellsRect = checked(new TUIRectangle(clipRect.Left, clipRect.Top, Math.Min(clipRect.Width, SumColWidths(range.Left, range.Right + 1)), Math.Min(clipRect.Height, GetRowOffsetInPoints(range.Top, range.Bottom + 1)))); bool skipDraw = !renderCells || (range.RowCount <= 1 && range.ColCount <= 1 && WhenEqualTest());
+            else cellsRect = checked(new TUIRectangle(clipRect.Left, clipRect.Top, Math.Min(clipRect.Width, SumColWidths(range.Left, range.Right + 1)), Math.Min(clipRect.Height, GetRowOffsetInPoints(range.Top, range.Bottom + 1)))); bool skipDraw = !renderCells || (range.RowCount <= 1 && range.ColCount <= 1 && IsSheetEmpty());
 
             canvas.SetClipReplace(clipRect); TUIRectangle objectsRect = paintRect;
             if (!skipDraw)
@@ -87,7 +87,7 @@ namespace FlexCel.Render
                 {
                     // Tagging begins before the cells are laid out and ends only when it was
                     // started, so every begin gets a matching end.
-                    DrawCellBackgrounds(range, paintRect); bool tagged = BaseDirTest(tagMode);
+                    DrawCellBackgrounds(range, paintRect); bool tagged = BeginHeaderTag(tagMode);
                     CloseClick(ref paintRect, range, pageInfo, ref cellsRect, tagMode);
                     if (tagged) canvas.TagContentEnd();
                 }
@@ -109,12 +109,12 @@ namespace FlexCel.Render
                 }
             }
 
-            // Objects and comments are drawn only in the non-cell pass. The first VerifyState call
+            // Objects and comments are drawn only in the non-cell pass. The first DrawRangeObjects call
             // draws objects and the second draws comments, so comments land on top.
             if (!drawCells)
             {
-                VerifyState(range, objectsRect, objectRenderer, false);
-                VerifyState(range, objectsRect, objectRenderer, true);
+                DrawRangeObjects(range, objectsRect, objectRenderer, false);
+                DrawRangeObjects(range, objectsRect, objectRenderer, true);
                 AddHyperlinks(range, objectsRect); AddComments(range, objectsRect);
             }
         }
@@ -122,7 +122,7 @@ namespace FlexCel.Render
         /// <summary>
         /// True only when no row holds any cell and the format of row 1 fails HasFillOrBorders.
         /// </summary>
-        private bool WhenEqualTest()
+        private bool IsSheetEmpty()
         {
             for (int rowCount = xls.RowCount, row = 1; row <= rowCount; row = checked(row + 1))
             {
@@ -133,7 +133,7 @@ namespace FlexCel.Render
             return !HasFillOrBorders(xls.GetFormat(xls.GetRowFormat(1)));
         }
 
-        private bool BaseDirTest(TPageBlock tagMode)
+        private bool BeginHeaderTag(TPageBlock tagMode)
         {
             switch (tagMode)
             {
@@ -148,7 +148,7 @@ namespace FlexCel.Render
             }
         }
 
-        private void VerifyState(TXlsCellRange range, TUIRectangle rect, TSheetObjectRenderer objectRenderer,
+        private void DrawRangeObjects(TXlsCellRange range, TUIRectangle rect, TSheetObjectRenderer objectRenderer,
                                     bool comments)
         {
             // Comments are drawn here only when printed as displayed; any other setting returns

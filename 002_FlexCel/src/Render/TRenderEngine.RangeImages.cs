@@ -99,8 +99,8 @@ namespace FlexCel.Render
 							TSheetObjectRenderer drawer = new(xls, canvas, fontCache, zoomFactor, THidePrintObjects.None, printOverflow, fitToPage, this, bounds, columnCache);
 							// Both passes run, the false pass first, so what the true pass draws
 							// ends up on top.
-							VerifyState(range, bounds, drawer, false);
-							VerifyState(range, bounds, drawer, true);
+							DrawRangeObjects(range, bounds, drawer, false);
+							DrawRangeObjects(range, bounds, drawer, true);
 						}
 					}
 					finally

@@ -161,7 +161,7 @@ namespace FlexCel.Render
                 TShapeList objects = null;
                 // When cellBlocks is present, only objects overlapping the range are fetched;
                 // otherwise every object is collected, with its 1-based index stored in
-                // StringTable.
+                // ObjectIndex.
                 if (cellBlocks != null) objects = cellBlocks[spanIndex].GetObjects(range.Top, range.Left,
                    range.Bottom, range.Right);
                 else

@@ -70,7 +70,7 @@ namespace FlexCel.Render
 						lastborders[actcol].ErrorHandlers = borders.Left.Style;
 						lastborders[actcol].OrderList = borders.Top.Style;
 
-						RenderTile(pen, borders, left, top, row, col, range, merged);
+						DrawDiagonals(pen, borders, left, top, row, col, range, merged);
 
 						conditionNSI = DefineValue(borders, ref nofallthrough, ref lastborders[actcol - 1], true, ref nsfirstpagefooter, out nextintonlandscape);
 

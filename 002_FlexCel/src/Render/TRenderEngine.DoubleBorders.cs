@@ -64,7 +64,7 @@ namespace FlexCel.Render {
 		/// reversed is true the diagonal runs upward from the bottom row, so the first cell's
 		/// bottom edge and the second cell's top edge are tested in place of top and bottom.
 		/// </summary>
-		private void HexValue(FlexCel.Core.TXlsCellRange range, int row1, int col1, int row2, int col2, bool reversed, out double leftOffset, out double rightOffset, out double topOffset, out double bottomOffset) {
+		private void GetDiagonalInsets(FlexCel.Core.TXlsCellRange range, int row1, int col1, int row2, int col2, bool reversed, out double leftOffset, out double rightOffset, out double topOffset, out double bottomOffset) {
 			FlexCel.Core.TFlxBorders firstBorders = GetStartLine(row1, col1, range);
 			FlexCel.Core.TFlxBorders secondBorders = GetStartLine(row2, col2, range);
 			leftOffset = 0;
@@ -104,23 +104,23 @@ namespace FlexCel.Render {
 		}
 		/// <summary>
 		/// Draws double diagonals as two parallel strokes one spacing constant apart. Each end is
-		/// pulled inward by HexValue's insets so the stroke does not run into a double cell border.
+		/// pulled inward by GetDiagonalInsets's insets so the stroke does not run into a double cell border.
 		/// </summary>
-		private void ConsWorks(FlexCel.Core.TUIPen pen, FlexCel.Core.TFlxBorders borders, double left, double top, double right, double bottom, FlexCel.Core.TXlsCellRange range, FlexCel.Core.TXlsCellRange cellRange) {
+		private void DrawDoubleDiagonal(FlexCel.Core.TUIPen pen, FlexCel.Core.TFlxBorders borders, double left, double top, double right, double bottom, FlexCel.Core.TXlsCellRange range, FlexCel.Core.TXlsCellRange cellRange) {
 			FlexCel.Core.TFlxDiagonalBorder diagonalStyle = borders.DiagonalStyle;
 			switch (diagonalStyle) {
 				case FlexCel.Core.TFlxDiagonalBorder.DiagDown:
-					HexValue(range, cellRange.Top, cellRange.Left, cellRange.Bottom, cellRange.Right, false, out double downLeft, out double downRight, out double downTop, out double downBottom);
+					GetDiagonalInsets(range, cellRange.Top, cellRange.Left, cellRange.Bottom, cellRange.Right, false, out double downLeft, out double downRight, out double downTop, out double downBottom);
 					canvas.DrawLine(pen, left + DoubleCellMarginInPoints + downLeft, top + downTop, right - downRight, bottom - DoubleCellMarginInPoints - downBottom);
 					canvas.DrawLine(pen, left + downLeft, top + DoubleCellMarginInPoints + downTop, right - DoubleCellMarginInPoints - downRight, bottom - downBottom);
 					break;
 				case FlexCel.Core.TFlxDiagonalBorder.Both: {
-						HexValue(range, cellRange.Top, cellRange.Left, cellRange.Bottom, cellRange.Right, false, out double leftA, out double rightA, out double topA, out double bottomA);
+						GetDiagonalInsets(range, cellRange.Top, cellRange.Left, cellRange.Bottom, cellRange.Right, false, out double leftA, out double rightA, out double topA, out double bottomA);
 						FlexCel.Core.TPointF downStart1 = new FlexCel.Core.TPointF(left + DoubleCellMarginInPoints + leftA, top + topA);
 						FlexCel.Core.TPointF downEnd1 = new FlexCel.Core.TPointF(right - rightA, bottom - DoubleCellMarginInPoints - bottomA);
 						FlexCel.Core.TPointF downStart2 = new FlexCel.Core.TPointF(left + leftA, top + DoubleCellMarginInPoints + topA);
 						FlexCel.Core.TPointF downEnd2 = new FlexCel.Core.TPointF(right - DoubleCellMarginInPoints - rightA, bottom - bottomA);
-						HexValue(range, cellRange.Bottom, cellRange.Left, cellRange.Top, cellRange.Right, true, out double leftB, out double rightB, out double topB, out double bottomB);
+						GetDiagonalInsets(range, cellRange.Bottom, cellRange.Left, cellRange.Top, cellRange.Right, true, out double leftB, out double rightB, out double topB, out double bottomB);
 						FlexCel.Core.TPointF upStart1 = new FlexCel.Core.TPointF(left + DoubleCellMarginInPoints + leftB, bottom - topB);
 						FlexCel.Core.TPointF upEnd1 = new FlexCel.Core.TPointF(right - rightB, top + DoubleCellMarginInPoints + bottomB);
 						FlexCel.Core.TPointF upStart2 = new FlexCel.Core.TPointF(left + leftB, bottom - DoubleCellMarginInPoints - topB);
@@ -152,7 +152,7 @@ namespace FlexCel.Render {
 					}
 					break;
 				case FlexCel.Core.TFlxDiagonalBorder.DiagUp:
-					HexValue(range, cellRange.Bottom, cellRange.Left, cellRange.Top, cellRange.Right, true, out double upLeft, out double upRight, out double upTop, out double upBottom);
+					GetDiagonalInsets(range, cellRange.Bottom, cellRange.Left, cellRange.Top, cellRange.Right, true, out double upLeft, out double upRight, out double upTop, out double upBottom);
 					canvas.DrawLine(pen, left + DoubleCellMarginInPoints + upLeft, bottom - upTop, right - upRight, top + DoubleCellMarginInPoints + upBottom);
 					canvas.DrawLine(pen, left + upLeft, bottom - DoubleCellMarginInPoints - upTop, right - DoubleCellMarginInPoints - upRight, top + upBottom);
 					break;
@@ -162,7 +162,7 @@ namespace FlexCel.Render {
 		/// Diagonals are drawn once per merged range, from its top-left cell; every other cell of
 		/// the range returns here. Nothing is drawn when there are no borders or no diagonal style.
 		/// </summary>
-		private void RenderTile(FlexCel.Core.TUIPen pen, FlexCel.Core.TFlxBorders borders, double x, double y, int row, int col, FlexCel.Core.TXlsCellRange range, FlexCel.Core.TXlsCellRange cellRange) {
+		private void DrawDiagonals(FlexCel.Core.TUIPen pen, FlexCel.Core.TFlxBorders borders, double x, double y, int row, int col, FlexCel.Core.TXlsCellRange range, FlexCel.Core.TXlsCellRange cellRange) {
 			if (borders == null || borders.DiagonalStyle == FlexCel.Core.TFlxDiagonalBorder.None || borders.Diagonal.Style == FlexCel.Core.TFlxBorderStyle.None
 				|| row != cellRange.Top || col != cellRange.Left) {
 				return;
@@ -186,7 +186,7 @@ namespace FlexCel.Render {
 				}
 			}
 			else {
-				ConsWorks(pen, borders, x, y, right, bottom, range, cellRange);
+				DrawDoubleDiagonal(pen, borders, x, y, right, bottom, range, cellRange);
 			}
 		}
 		/// <summary>

@@ -280,7 +280,7 @@ namespace FlexCel.Render
 		/// <summary>
 		/// Inserts an image for printing.
 		/// </summary>
-		public static void AsInsert(ExcelFile excelFile, IFlxGraphics g, THeaderAndFooterKind kind, THeaderAndFooterPos pos, 
+		public static void DrawHeaderFooterImage(ExcelFile excelFile, IFlxGraphics g, THeaderAndFooterKind kind, THeaderAndFooterPos pos, 
 			bool draw, double startHeaderLeft, double startHeaderTop, ref double headerSmallX, ref double headerSmallY, double headerImageScale)
 		{
 			try
@@ -609,7 +609,7 @@ namespace FlexCel.Render
 					{
                         // The image advances the current line width and may raise its height; in
                         // the measuring pass those grown values are stored for the line.
-                        AsInsert(xls, canvas, kind, pos, draw, documentEndLeftAdjusted, documentEndTop + offsetY, ref currentwidth, ref currentheight, scale);
+                        DrawHeaderFooterImage(xls, canvas, kind, pos, draw, documentEndLeftAdjusted, documentEndTop + offsetY, ref currentwidth, ref currentheight, scale);
 						if (!draw)
 						{
 							cachedHeadersLength[headernum] = currentwidth;

@@ -283,31 +283,31 @@ namespace FlexCel.Report
 		private ParameterExpression parameter;
 		private readonly string tableName;
 
-        private static readonly UriElement[] LogicalOperators = new UriElement[]
+        private static readonly TFilterOperator[] LogicalOperators = new TFilterOperator[]
 		{
-			new UriElement("AND", Expression.AndAlso),
-			new UriElement("OR", Expression.OrElse)
+			new TFilterOperator("AND", Expression.AndAlso),
+			new TFilterOperator("OR", Expression.OrElse)
 		};
-		private static readonly UriElement[] ComparisonOperators = new UriElement[]
+		private static readonly TFilterOperator[] ComparisonOperators = new TFilterOperator[]
 		{
-			new UriElement("<", Expression.LessThan),
-			new UriElement("<=", Expression.LessThanOrEqual),
-			new UriElement(">", Expression.GreaterThan),
-			new UriElement(">=", Expression.GreaterThanOrEqual),
-			new UriElement("<>", Expression.NotEqual),
-			new UriElement("=", Expression.Equal)
-		};
-
-		private static readonly UriElement[] AdditiveOperators = new UriElement[]
-		{
-			new UriElement("+", Expression.Add),
-			new UriElement("-", Expression.Subtract)
+			new TFilterOperator("<", Expression.LessThan),
+			new TFilterOperator("<=", Expression.LessThanOrEqual),
+			new TFilterOperator(">", Expression.GreaterThan),
+			new TFilterOperator(">=", Expression.GreaterThanOrEqual),
+			new TFilterOperator("<>", Expression.NotEqual),
+			new TFilterOperator("=", Expression.Equal)
 		};
 
-		private static readonly UriElement[] MultiplicativeOperators = new UriElement[]
+		private static readonly TFilterOperator[] AdditiveOperators = new TFilterOperator[]
 		{
-			new UriElement("*", Expression.Multiply),
-			new UriElement("/", Expression.Divide),
+			new TFilterOperator("+", Expression.Add),
+			new TFilterOperator("-", Expression.Subtract)
+		};
+
+		private static readonly TFilterOperator[] MultiplicativeOperators = new TFilterOperator[]
+		{
+			new TFilterOperator("*", Expression.Multiply),
+			new TFilterOperator("/", Expression.Divide),
 		};
 
 		#region Constructor
@@ -416,7 +416,7 @@ namespace FlexCel.Report
 		/// Each precedence level calls the next tighter one through f. From loosest to tightest:
 		/// AND/OR, NOT, comparisons, + and -, * and /, unary signs, then parentheses and terms.
 		/// </summary>
-		private SignInStrings ParseBinary(Func<SignInStrings> f, UriElement[] operators, bool repeat)
+		private SignInStrings ParseBinary(Func<SignInStrings> f, TFilterOperator[] operators, bool repeat)
 		{
 			SignInStrings result = f();
 			if (currentToken == null) return result;
@@ -425,9 +425,9 @@ namespace FlexCel.Report
 			do
 			{
 				Found = false;
-				foreach (UriElement s in operators)
+				foreach (TFilterOperator s in operators)
 				{
-					if (string.Equals(currentToken, s.ImportedTypes, StringComparison.OrdinalIgnoreCase))
+					if (string.Equals(currentToken, s.Text, StringComparison.OrdinalIgnoreCase))
 					{
 						NextToken();
 						SignInStrings right = f();
@@ -437,7 +437,7 @@ namespace FlexCel.Report
 						}
 						// Operators in a level group left to right, so "a - b - c" becomes (a - b)
 						// - c. When repeat is false, only one operator is consumed.
-						result = new SignInStrings(s.NoDataMarker(result.CacheName, right.CacheName));
+						result = new SignInStrings(s.MakeExpression(result.CacheName, right.CacheName));
 						// Only the first dot-separated segment has to be a declared field, and
 						// each later segment is resolved as a property of the type before it. For
 						// "Customer.Address.City", props holds three entries and the column stands

@@ -11,18 +11,18 @@ namespace FlexCel.Report
     /// Pairs a type-name text with a delegate that builds one expression from two; both fields stay
     /// null in a default instance.
     /// </summary>
-    internal struct UriElement
+    internal struct TFilterOperator
     {
-        internal string ImportedTypes;
+        internal string Text;
         /// <summary>
         /// Callers must check for null before invoking, since default construction leaves it unset.
         /// </summary>
-        internal Func<System.Linq.Expressions.Expression, System.Linq.Expressions.Expression, System.Linq.Expressions.Expression> NoDataMarker;
+        internal Func<System.Linq.Expressions.Expression, System.Linq.Expressions.Expression, System.Linq.Expressions.Expression> MakeExpression;
 
-        internal UriElement(string importedTypes, Func<System.Linq.Expressions.Expression, System.Linq.Expressions.Expression, System.Linq.Expressions.Expression> noDataMarker)
+        internal TFilterOperator(string text, Func<System.Linq.Expressions.Expression, System.Linq.Expressions.Expression, System.Linq.Expressions.Expression> makeExpression)
         {
-            ImportedTypes = importedTypes;
-            NoDataMarker = noDataMarker;
+            Text = text;
+            MakeExpression = makeExpression;
         }
     }
 }

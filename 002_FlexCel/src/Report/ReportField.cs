@@ -394,20 +394,20 @@ namespace FlexCel.Report
 
 			NextToken();
 
-			SignInStrings result = ParseExpression();
+			TFilterExpression result = ParseExpression();
 			// Input left over after a full expression is rejected, for example a second comparison
 			// as in "a < b < c".
 			if (currentToken != null) FlxMessages.ThrowException(FlxErr.ErrUnexpectedId, currentToken, input);
 			if (!IsEnd()) FlxMessages.ThrowException(FlxErr.ErrFilterInvalid, input, "");
 
-			Expression<Func<T, bool>> Local_filter = Expression.Lambda<Func<T, bool>>(result.CacheName, parameter);
+			Expression<Func<T, bool>> Local_filter = Expression.Lambda<Func<T, bool>>(result.Expr, parameter);
 
 			return q => q.Where(Local_filter);
 		}
 		#endregion Tools
 
 		#region Parser
-		private SignInStrings ParseExpression()
+		private TFilterExpression ParseExpression()
 		{
 			return ParseLogical();
 		}
@@ -416,9 +416,9 @@ namespace FlexCel.Report
 		/// Each precedence level calls the next tighter one through f. From loosest to tightest:
 		/// AND/OR, NOT, comparisons, + and -, * and /, unary signs, then parentheses and terms.
 		/// </summary>
-		private SignInStrings ParseBinary(Func<SignInStrings> f, TFilterOperator[] operators, bool repeat)
+		private TFilterExpression ParseBinary(Func<TFilterExpression> f, TFilterOperator[] operators, bool repeat)
 		{
-			SignInStrings result = f();
+			TFilterExpression result = f();
 			if (currentToken == null) return result;
 
 			bool Found;
@@ -430,14 +430,14 @@ namespace FlexCel.Report
 					if (string.Equals(currentToken, s.Text, StringComparison.OrdinalIgnoreCase))
 					{
 						NextToken();
-						SignInStrings right = f();
-						if (result.CacheName.Type != right.CacheName.Type)
+						TFilterExpression right = f();
+						if (result.Expr.Type != right.Expr.Type)
 						{
 							UnifyTypes(ref result, ref right);
 						}
 						// Operators in a level group left to right, so "a - b - c" becomes (a - b)
 						// - c. When repeat is false, only one operator is consumed.
-						result = new SignInStrings(s.MakeExpression(result.CacheName, right.CacheName));
+						result = new TFilterExpression(s.MakeExpression(result.Expr, right.Expr));
 						// Only the first dot-separated segment has to be a declared field, and
 						// each later segment is resolved as a property of the type before it. For
 						// "Customer.Address.City", props holds three entries and the column stands
@@ -454,15 +454,15 @@ namespace FlexCel.Report
 		/// right side is converted. For int (30) against double (0), the int becomes double. A type
 		/// with rank -1 pulls the other side to its own type.
 		/// </summary>
-		private static void UnifyTypes(ref SignInStrings left, ref SignInStrings right)
+		private static void UnifyTypes(ref TFilterExpression left, ref TFilterExpression right)
 		{
-			int leftRank = TypeRank(left.CacheName.Type);
-			int rightRank = TypeRank(right.CacheName.Type);
+			int leftRank = TypeRank(left.Expr.Type);
+			int rightRank = TypeRank(right.Expr.Type);
 
 			if (leftRank <= rightRank)
-				right.CacheName = Expression.Convert(right.CacheName, left.CacheName.Type);
+				right.Expr = Expression.Convert(right.Expr, left.Expr.Type);
 			else
-				left.CacheName = Expression.Convert(left.CacheName, right.CacheName.Type);
+				left.Expr = Expression.Convert(left.Expr, right.Expr.Type);
 		}
 
 		private static int TypeRank(Type type)
@@ -487,40 +487,40 @@ namespace FlexCel.Report
 			return -1;
 		}
 
-		private SignInStrings ParseLogical()
+		private TFilterExpression ParseLogical()
 		{
 			return ParseBinary(ParseNot, LogicalOperators, true);
 		}
 
-		private SignInStrings ParseNot()
+		private TFilterExpression ParseNot()
 		{
-			SignInStrings result;
+			TFilterExpression result;
 			if (string.Equals(currentToken, "NOT", StringComparison.OrdinalIgnoreCase))
 			{
 				NextToken();
 				result = ParseComparison();
-				result.CacheName = Expression.Not(result.CacheName);
+				result.Expr = Expression.Not(result.Expr);
 			}
 			else result = ParseComparison();
 			return result;
 		}
 
-		private SignInStrings ParseComparison()
+		private TFilterExpression ParseComparison()
 		{
 			return ParseBinary(ParseAdditive, ComparisonOperators, false);
 		}
 
-		private SignInStrings ParseAdditive()
+		private TFilterExpression ParseAdditive()
 		{
 			return ParseBinary(ParseMultiplicative, AdditiveOperators, true);
 		}
 
-		private SignInStrings ParseMultiplicative()
+		private TFilterExpression ParseMultiplicative()
 		{
 			return ParseBinary(ParseUnary, MultiplicativeOperators, true);
 		}
 
-		private SignInStrings ParseUnary()
+		private TFilterExpression ParseUnary()
 		{
 			if (currentToken == "+" || currentToken == "-")
 			{
@@ -530,8 +530,8 @@ namespace FlexCel.Report
 				if (!char.IsWhiteSpace(PeekChar()))
 				{
 					NextToken();
-					SignInStrings Result = ParseParenthesized();
-					if (isNegative) Result.CacheName = Expression.Negate(Result.CacheName);
+					TFilterExpression Result = ParseParenthesized();
+					if (isNegative) Result.Expr = Expression.Negate(Result.Expr);
 					return Result;
 				}
 			}
@@ -539,9 +539,9 @@ namespace FlexCel.Report
 			return ParseParenthesized();
 		}
 
-		private SignInStrings ParseClosingParen()
+		private TFilterExpression ParseClosingParen()
 		{
-			SignInStrings result = ParseExpression();
+			TFilterExpression result = ParseExpression();
 			// The closing parenthesis is required, and consuming it leaves the token after it
 			// current for the caller.
 			if (currentToken != ")") FlxMessages.ThrowException(FlxErr.ErrMissingParen, input);
@@ -550,7 +550,7 @@ namespace FlexCel.Report
 			return result;
 		}
 
-		private SignInStrings ParseParenthesized()
+		private TFilterExpression ParseParenthesized()
 		{
 			if (currentToken == "(")
 			{
@@ -561,13 +561,13 @@ namespace FlexCel.Report
 			return ParseTerm();
 		}
 
-		private SignInStrings ParseTerm()
+		private TFilterExpression ParseTerm()
 		{
 			if (currentToken == null) FlxMessages.ThrowException(FlxErr.ErrUnexpectedEof, input);
 			string tag = currentToken;
 			if (tag == "'")
 			{
-				return new SignInStrings(Expression.Constant(ReadString('\'')));
+				return new TFilterExpression(Expression.Constant(ReadString('\'')));
 			}
 
 			if (tag == "[")
@@ -576,7 +576,7 @@ namespace FlexCel.Report
 				// identifier token.
 				string Value = ReadUntil(']');
 				if (!fields.ContainsColumn(Value)) FlxMessages.ThrowException(FlxErr.ErrColumNotFound, Value, tableName);
-				return new SignInStrings(TFieldExpressions<T>.GetNestedPropExpression<object>(fields.GetProperties(Value, tableName), parameter));
+				return new TFilterExpression(TFieldExpressions<T>.GetNestedPropExpression<object>(fields.GetProperties(Value, tableName), parameter));
 			}
 
 			// After the identifier is read, the token that follows decides how it is used: '('
@@ -587,49 +587,49 @@ namespace FlexCel.Report
 			{
 				// If the name is not a known function, it is still tried as a column or literal
 				// below.
-				if (TryParseFunction(tag, out SignInStrings result)) return result; //If not a function, continue with the expression as a normal identifier.
+				if (TryParseFunction(tag, out TFilterExpression result)) return result; //If not a function, continue with the expression as a normal identifier.
 			}
 
 			if (currentToken == "'")
 			{
-				if (TryParseDateLiteral(tag, false, out SignInStrings result3)) return result3;
+				if (TryParseDateLiteral(tag, false, out TFilterExpression result3)) return result3;
 			}
 
 			if (tag == "{")
 			{
-				if (ParseEscapedDate(tag, out SignInStrings result4)) return result4;
+				if (ParseEscapedDate(tag, out TFilterExpression result4)) return result4;
 			}
 
 			if (fields.ContainsColumn(tag))
 			{
-				return new SignInStrings(TFieldExpressions<T>.GetNestedPropExpression<object>(fields.GetProperties(tag, tableName), parameter));
+				return new TFilterExpression(TFieldExpressions<T>.GetNestedPropExpression<object>(fields.GetProperties(tag, tableName), parameter));
 			}
 
 			// Numbers take the narrowest fitting type: "5" is int, "3000000000" is long and "1.5"
 			// is double.
-			if (int.TryParse(tag, NumberStyles.Any, CultureInfo.InvariantCulture, out int Integer)) return new SignInStrings(Expression.Constant(Integer));
-			if (long.TryParse(tag, NumberStyles.Any, CultureInfo.InvariantCulture, out long LongValue)) return new SignInStrings(Expression.Constant(LongValue));
-			if (double.TryParse(tag, NumberStyles.Any, CultureInfo.InvariantCulture, out double DoubleValue)) return new SignInStrings(Expression.Constant(DoubleValue));
+			if (int.TryParse(tag, NumberStyles.Any, CultureInfo.InvariantCulture, out int Integer)) return new TFilterExpression(Expression.Constant(Integer));
+			if (long.TryParse(tag, NumberStyles.Any, CultureInfo.InvariantCulture, out long LongValue)) return new TFilterExpression(Expression.Constant(LongValue));
+			if (double.TryParse(tag, NumberStyles.Any, CultureInfo.InvariantCulture, out double DoubleValue)) return new TFilterExpression(Expression.Constant(DoubleValue));
 			// This check runs after the column lookup, so a field named "true" or "null" takes
 			// precedence over the literal.
-			if (bool.TryParse(tag, out bool BoolValue)) return new SignInStrings(Expression.Constant(BoolValue));
+			if (bool.TryParse(tag, out bool BoolValue)) return new TFilterExpression(Expression.Constant(BoolValue));
 
 			if (string.Equals(tag, "null", StringComparison.OrdinalIgnoreCase))
-				return new SignInStrings(Expression.Constant(null));
+				return new TFilterExpression(Expression.Constant(null));
 
 			FlxMessages.ThrowException(FlxErr.ErrUnexpectedId, tag, input);
 			return default;
 		}
 
-		private bool TryParseFunction(string name, out SignInStrings result)
+		private bool TryParseFunction(string name, out TFilterExpression result)
 		{
 			switch (name.ToUpperInvariant())
 			{
 				case "ISNULL":
 					NextToken();
-					SignInStrings ss = ParseClosingParen();
+					TFilterExpression ss = ParseClosingParen();
 					// ISNULL(x) is true when x equals null.
-					result = new SignInStrings(Expression.Equal(ss.CacheName, Expression.Constant(null)));
+					result = new TFilterExpression(Expression.Equal(ss.Expr, Expression.Constant(null)));
 					return true;
 
 				case "YEAR":
@@ -647,8 +647,8 @@ namespace FlexCel.Report
 				case "STREQUALS":
 					{
 						NextToken();
-						SignInStrings first = ParseArgument();
-						SignInStrings second = ParseArgument();
+						TFilterExpression first = ParseArgument();
+						TFilterExpression second = ParseArgument();
 
 						StringComparison sc = StringComparison.OrdinalIgnoreCase;
 						// A third argument is required and must be IGNORECASE or SAMECASE.
@@ -670,14 +670,14 @@ namespace FlexCel.Report
 
 						MethodInfo method = typeof(string).GetMethod("Equals", new Type[] { typeof(string), typeof(StringComparison) });
 
-						Expression firstIsNull = Expression.Equal(first.CacheName, Expression.Constant(null));
-						Expression secondIsNull = Expression.Equal(second.CacheName, Expression.Constant(null));
-						Expression comparisonExpression = Expression.Call(first.CacheName, method, second.CacheName, Expression.Constant(sc));
+						Expression firstIsNull = Expression.Equal(first.Expr, Expression.Constant(null));
+						Expression secondIsNull = Expression.Equal(second.Expr, Expression.Constant(null));
+						Expression comparisonExpression = Expression.Call(first.Expr, method, second.Expr, Expression.Constant(sc));
 
 						// When the first string is null, the result is whether the second is also
 						// null, and the method is never called on a null instance.
 						Expression condition = Expression.Condition(firstIsNull, secondIsNull, comparisonExpression);
-						result = new SignInStrings(condition);
+						result = new TFilterExpression(condition);
 
 						NextToken();
 						return true;
@@ -689,22 +689,22 @@ namespace FlexCel.Report
 			}
 		}
 
-		private SignInStrings ParseDatePart(string propertyName)
+		private TFilterExpression ParseDatePart(string propertyName)
 		{
 			NextToken();
-			SignInStrings ss = ParseClosingParen();
+			TFilterExpression ss = ParseClosingParen();
 			MethodInfo getProp = typeof(DateTime).GetProperty(propertyName).GetGetMethod();
-			SignInStrings result;
+			TFilterExpression result;
 
 			// For a nullable date, a null value gives -1 instead of a year, month or day.
-			if (IsNullableType(ss.CacheName.Type))
+			if (IsNullableType(ss.Expr.Type))
 			{
-				result = new SignInStrings(Expression.Condition(Expression.Equal(ss.CacheName, Expression.Constant(null)),
+				result = new TFilterExpression(Expression.Condition(Expression.Equal(ss.Expr, Expression.Constant(null)),
 					Expression.Constant(-1),
-					Expression.Call(Expression.Convert(ss.CacheName, typeof(DateTime)), getProp)));
+					Expression.Call(Expression.Convert(ss.Expr, typeof(DateTime)), getProp)));
 			}
 			else
-				result = new SignInStrings(Expression.Call(ss.CacheName, getProp));
+				result = new TFilterExpression(Expression.Call(ss.Expr, getProp));
 
 			return result;
 		}
@@ -714,9 +714,9 @@ namespace FlexCel.Report
 			return (BsonDateTime.OnHelp(t) && t.GetGenericTypeDefinition().Equals(typeof(Nullable<>)));
 		}
 
-		private SignInStrings ParseArgument()
+		private TFilterExpression ParseArgument()
 		{
-			SignInStrings result = ParseExpression();
+			TFilterExpression result = ParseExpression();
 
 			// Every argument except the last must be followed by a comma.
 			if (currentToken != ",") FlxMessages.ThrowException(FlxErr.ErrUnexpectedChar, currentToken, line, input);
@@ -747,7 +747,7 @@ namespace FlexCel.Report
 
 		}
 
-		private bool ParseEscapedDate(string stype, out SignInStrings result)
+		private bool ParseEscapedDate(string stype, out TFilterExpression result)
 		{
 			string tag = currentToken;
 			NextToken();
@@ -758,7 +758,7 @@ namespace FlexCel.Report
 			return true;
 		}
 
-		private bool TryParseDateLiteral(string prefix, bool shortForm, out SignInStrings result)
+		private bool TryParseDateLiteral(string prefix, bool shortForm, out TFilterExpression result)
 		{
 			// If the prefix is not a date keyword, the position is restored so the prefix can
 			// still be tried as a column or literal.
@@ -779,7 +779,7 @@ namespace FlexCel.Report
 			string[] formats = new string[] { "yyyy-MM-dd", "HH:mm:ss", "yyyy-MM-dd HH:mm:ss" };
 			if (DateTime.TryParseExact(param, formats[kind], CultureInfo.InvariantCulture, DateTimeStyles.NoCurrentDateDefault, out DateTime Value))
 			{
-				result = new SignInStrings(Expression.Constant(Value));
+				result = new TFilterExpression(Expression.Constant(Value));
 				return true;
 			}
 

@@ -2,16 +2,16 @@ using System.Linq.Expressions;
 
 namespace FlexCel.Report
 {
-    internal struct SignInStrings
+    internal struct TFilterExpression
     {
         /// <summary>
         /// Holds one expression; null in a default instance.
         /// </summary>
-        internal Expression CacheName;
+        internal Expression Expr;
 
-        internal SignInStrings(Expression cacheName)
+        internal TFilterExpression(Expression expr)
         {
-            CacheName = cacheName;
+            Expr = expr;
         }
     }
 }

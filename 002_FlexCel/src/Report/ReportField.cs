@@ -274,7 +274,7 @@ namespace FlexCel.Report
 		}
     }
 
-    internal class NancyHandler<T>
+    internal class TLinqFilterParser<T>
 	{
 		private readonly string input;
 		private int line;
@@ -314,7 +314,7 @@ namespace FlexCel.Report
 		/// <summary>
 		/// Creates a new instance.
 		/// </summary>
-		public NancyHandler(string input, TLinqFieldDefinitions<T> fields, string tableName)
+		public TLinqFilterParser(string input, TLinqFieldDefinitions<T> fields, string tableName)
 		{
 			this.input = input;
 			line = 0;
@@ -386,7 +386,7 @@ namespace FlexCel.Report
 		/// Gets an Expression from a filter.
 		/// </summary>
 		/// <returns>A function that applies the filter to a query.</returns>
-		public Func<IQueryable<T>, IQueryable<T>> GetLastLine()
+		public Func<IQueryable<T>, IQueryable<T>> GetFilter()
 		{
 			// The parameter must exist before parsing, because every field expression built during
 			// the parse is bound to it.

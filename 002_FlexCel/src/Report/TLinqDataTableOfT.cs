@@ -132,7 +132,7 @@ namespace FlexCel.Report
 				return CreateNewDataTable(newDataName, this, FData, this, FFilters);
 			}
 
-			Func<IQueryable<T>, IQueryable<T>> Filter = new NancyHandler<T>(rowFilter, FFields, TableName).GetLastLine();
+			Func<IQueryable<T>, IQueryable<T>> Filter = new TLinqFilterParser<T>(rowFilter, FFields, TableName).GetFilter();
 			string[] NewFilters = new string[FFilters.Length + 1];
 			Array.Copy(FFilters, NewFilters, FFilters.Length);
 			NewFilters[FFilters.Length] = rowFilter;

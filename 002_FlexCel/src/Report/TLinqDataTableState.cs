@@ -145,7 +145,7 @@ namespace FlexCel.Report
 			{
 				foreach (string Filter in FFilters)
 				{
-					Query = new NancyHandler<T>(Filter, FFields, TableName).GetLastLine()(Query);
+					Query = new TLinqFilterParser<T>(Filter, FFields, TableName).GetFilter()(Query);
 				}
 			}
 

@@ -126,8 +126,8 @@ namespace FlexCel.Report
 		public override VirtualDataTable FilterData(string baseTableName, string filter)
 		{
 			if (filter == null) return new GsaslContext(baseTableName, this, EventsRate);
-			NancyHandler<TPositionAndName> nancy = new NancyHandler<TPositionAndName>(filter, new TLinqFieldDefinitions<TPositionAndName>(), TableName);
-			Func<IQueryable<TPositionAndName>, IQueryable<TPositionAndName>> nev = nancy.GetLastLine();
+			TLinqFilterParser<TPositionAndName> filterParser = new TLinqFilterParser<TPositionAndName>(filter, new TLinqFieldDefinitions<TPositionAndName>(), TableName);
+			Func<IQueryable<TPositionAndName>, IQueryable<TPositionAndName>> nev = filterParser.GetFilter();
 			return new GsaslContext(baseTableName, this, nev(EventsRate.AsQueryable()).ToArray());
 		}
 

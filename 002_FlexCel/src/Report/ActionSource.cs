@@ -74,11 +74,11 @@ namespace FlexCel.Report
 			TReportValue os = new TReportValue();
 			for (int i = 0; i < mar.Length; i++)
 			{
-				os.GetPackages();
+				os.Clear();
 				os.Xls = lock1.Xls;
 				os.Dragging = lock1.Dragging;
 				os.Referenced = lock1.Referenced;
-				os.TestTemplate = lock1.TestTemplate;
+				os.FormulaContext = lock1.FormulaContext;
 				CtorDef[i].RunAndWait(lockCalc, lockCalc2, lockCalc3, doEvents, os);
 				mar[i] = os.Value;
 				if (os.Dragging > 0)

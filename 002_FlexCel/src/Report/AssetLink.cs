@@ -70,9 +70,9 @@ namespace FlexCel.Report
 		{
 			base.MyHandler(workbook, worksheet, row, column, v);
 
-			var valToRun = FindAllValues(workbook, worksheet, row, column, v.TestTemplate, v.Referenced);
-			if (v.TestTemplate != null)
-				v.TestTemplate.GetChars(ConditionText, valToRun == ThenValue);
+			var valToRun = FindAllValues(workbook, worksheet, row, column, v.FormulaContext, v.Referenced);
+			if (v.FormulaContext != null)
+				v.FormulaContext.GetChars(ConditionText, valToRun == ThenValue);
 
 			valToRun.RunAndWait(workbook, worksheet, row, column, v);
 		}

@@ -24,7 +24,7 @@ namespace FlexCel.Report
         protected override void MyHandler(int row, int col, int rowOffset, int colOffset, TReportValue result)
         {
             // The flag is set before the base handler runs.
-            result.RoomsPerFloor = true;
+            result.SwapChartSeries = true;
             base.MyHandler(row, col, rowOffset,
                 colOffset, result);
         }
@@ -111,14 +111,14 @@ namespace FlexCel.Report
         internal void EnumAddition(int row, int col, int rowOffset, int colOffset, TReportValue result, bool allowNonString)
         {
             if (Unreserved >= 0)
-                result.DefaultMember = Unreserved;
+                result.XF = Unreserved;
 
             // Row and column ranges are 1-based, so the 0-based row and column plus the offset get
             // one added. checked makes an overflow throw instead of wrapping.
             TXlsCellRange rowRange = checked(new TXlsCellRange(row + 1 + rowOffset, 1, row + 1 + rowOffset, FlxConsts.MaxColCount));
             TXlsCellRange colRange = checked(new TXlsCellRange(1, col + 1 + colOffset, FlxConsts.MaxRowCount, col + 1 + colOffset));
-            result.CurSize = SetPadding(row, col, rowOffset, colOffset, StartPos, TheSecondChain, NotResponded, rowRange, DumpResponse);
-            result.TokenCookieKey = SetPadding(row, col, rowOffset, colOffset, FnDo16, RoSources, NotResponded, colRange, Implements);
+            result.RowFormat = SetPadding(row, col, rowOffset, colOffset, StartPos, TheSecondChain, NotResponded, rowRange, DumpResponse);
+            result.ColFormat = SetPadding(row, col, rowOffset, colOffset, FnDo16, RoSources, NotResponded, colRange, Implements);
 
             // Cleared so that an expression with no parts yields null.
             result.Value = null;

@@ -439,7 +439,7 @@ namespace FlexCel.Report
 			}
 			TReportValue gatesSample = new TReportValue();
 			value.RunAndWait(0, 0, row, col, gatesSample);
-			if (gatesSample.MathContextVar)
+			if (gatesSample.DeleteImage)
 			{
 				OldOffset.DeleteObject(0, shape.ObjectPathShapeId);
 				deleted = true;
@@ -465,9 +465,9 @@ namespace FlexCel.Report
 			checked
 			{
 				GetImageDataEventArgs args = new GetImageDataEventArgs(OldOffset, imageName, imageData, Height, Width);
-				if (result.ApplicationXml != null)
+				if (result.Image != null)
 				{
-					TextSpecBasics(imageData, result.ApplicationXml.Internal, result.ApplicationXml.ActualColumn, result.ApplicationXml.RoleMask, args);
+					TextSpecBasics(imageData, result.Image.Internal, result.Image.ActualColumn, result.Image.RoleMask, args);
 				}
 				// User handlers see the size computed from zoom and aspect, and may replace both
 				// the size and the image bytes. Row and column sizing below therefore uses
@@ -485,9 +485,9 @@ namespace FlexCel.Report
 				int oldDx = shape.Anchor.Dx1Pix(OldOffset);
 				int dy = oldDy;
 				int dx = oldDx;
-				if (result.DummyNamespace != null)
+				if (result.HyperLink != null)
 				{
-					VisitIndented(OldOffset, shape, result.DummyNamespace, args, ref dy, ref dx);
+					VisitIndented(OldOffset, shape, result.HyperLink, args, ref dy, ref dx);
 				}
 				// The anchor is rebuilt when the size or offset changed, or when the fit resized the
 				// row or column it starts in (its anchor counts in parts of them); untouched

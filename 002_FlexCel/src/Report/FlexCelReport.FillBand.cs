@@ -77,8 +77,8 @@ namespace FlexCel.Report
 				bool finishedSuccessfully = false;
 				// The result is reset for every row, so values left over from the previous row
 				// never leak into this one.
-				genericResult.GetPackages();
-				genericResult.TestTemplate = null;
+				genericResult.Clear();
+				genericResult.FormulaContext = null;
 				TConfigFormat newCurRowIncreaseAfterRow = null;
 				int noMoreSegmentsOffset = NoMoreSegments(currentBand, deltaOrdinal, i);
 				// Int32.MaxValue marks a row to skip completely. Its cells and its comments are
@@ -88,8 +88,8 @@ namespace FlexCel.Report
 					//for each ordinal
 					for (int k = 0; k < itemCount; k++)
 					{
-						genericResult.GetPackages();
-						if (this.ReplicaSet) genericResult.TestTemplate = new NewTypeContext();
+						genericResult.Clear();
+						if (this.ReplicaSet) genericResult.FormulaContext = new NewTypeContext();
 
 						TOneCellValue oneOrdinal = currentBand.FOrdinal[i].VIRTUAL[k];
 
@@ -131,19 +131,19 @@ namespace FlexCel.Report
 
 						// Only the last non-null row format from this row's ordinals is applied
 						// once the ordinal loop ends.
-						if (genericResult.CurSize != null) newCurRowIncreaseAfterRow = genericResult.CurSize;
+						if (genericResult.RowFormat != null) newCurRowIncreaseAfterRow = genericResult.RowFormat;
 
-						if (genericResult.TokenCookieKey != null)
+						if (genericResult.ColFormat != null)
 						{ 
 							int realCol = oneOrdinal.AfterInsertion + chunkModifier; 
 
-							if (genericResult.TokenCookieKey.ApplyFormat == null)
+							if (genericResult.ColFormat.ApplyFormat == null)
 							{
-								if (genericResult.TokenCookieKey.HasFormat()) this.OldOffset.SetColFormat(realCol, genericResult.TokenCookieKey.GetXF(this.OldOffset));
+								if (genericResult.ColFormat.HasFormat()) this.OldOffset.SetColFormat(realCol, genericResult.ColFormat.GetXF(this.OldOffset));
 							}
 							else
 							{
-								if (genericResult.TokenCookieKey.HasFormat()) this.OldOffset.SetColFormat(realCol, genericResult.TokenCookieKey.GetFormat(this.OldOffset), genericResult.TokenCookieKey.ApplyFormat, true);
+								if (genericResult.ColFormat.HasFormat()) this.OldOffset.SetColFormat(realCol, genericResult.ColFormat.GetFormat(this.OldOffset), genericResult.ColFormat.ApplyFormat, true);
 							}
 						}
 
@@ -165,8 +165,8 @@ namespace FlexCel.Report
 							{
 								try
 								{
-									fastSizing.GetPackages();
-									if (this.ReplicaSet) fastSizing.TestTemplate = new NewTypeContext();
+									fastSizing.Clear();
+									if (this.ReplicaSet) fastSizing.FormulaContext = new NewTypeContext();
 									fastSizing.Referenced = j;
 									oneOrdinal.RunAndWait(currentBand.Range.Top + i - 1, 
                                         oneOrdinal.AfterInsertion - 1 + j, noMoreSegmentsOffset, chunkModifier, fastSizing);
@@ -177,8 +177,8 @@ namespace FlexCel.Report
                                     // they display as dates rather than as text.
                                     if (fastSizing.Value is DateTime)
 									{
-										FlexCel.Core.TFlxFormat f = this.OldOffset.GetFormat(fastSizing.DefaultMember);
-										fastSizing.DefaultMember = this.TDivIEx(Convert.ToDateTime(fastSizing.Value, CultureInfo.CurrentCulture), f);
+										FlexCel.Core.TFlxFormat f = this.OldOffset.GetFormat(fastSizing.XF);
+										fastSizing.XF = this.TDivIEx(Convert.ToDateTime(fastSizing.Value, CultureInfo.CurrentCulture), f);
 									}
 									this.MembersDefault(currentBand, noMoreSegmentsOffset, chunkModifier + j, fastSizing, i, oneOrdinal);
 								}
@@ -265,7 +265,7 @@ namespace FlexCel.Report
 			// column styles are ignored.
 			if (this.LookupSubject(b1) == TDeleteEmptyBands.ClearDataOnly)
 			{
-				genResult.DefaultMember = ordinalValue;
+				genResult.XF = ordinalValue;
 				return;
 			}
 
@@ -277,7 +277,7 @@ namespace FlexCel.Report
 				int rowStyle = OldOffset.GetRowFormat(l9);
 				if (rowStyle >= 0) 
 				{
-					genResult.DefaultMember = rowStyle;
+					genResult.XF = rowStyle;
 					return;
 				}
 			}
@@ -287,12 +287,12 @@ namespace FlexCel.Report
 				int colStyle = OldOffset.GetColFormat(m2);
 				if (colStyle >=0)
 				{
-					genResult.DefaultMember = colStyle;
+					genResult.XF = colStyle;
 					return;
 				}
 			}
 
-			genResult.DefaultMember = OldOffset.DefaultFormatId;
+			genResult.XF = OldOffset.DefaultFormatId;
 		}
 
 		/// <summary>
@@ -342,14 +342,14 @@ namespace FlexCel.Report
 				// row.
 				checked
 				{
-					this.OldOffset.SetCellValue(crstackProc.Range.Top + offset + i, stubInput, genResult.TestTemplate.SetProcedures(this.OldOffset, genResult.DefaultMember), genResult.DefaultMember);
+					this.OldOffset.SetCellValue(crstackProc.Range.Top + offset + i, stubInput, genResult.FormulaContext.SetProcedures(this.OldOffset, genResult.XF), genResult.XF);
 				}
 			}
 			else
 			{
 				checked
 				{
-					TypeLayout(crstackProc.Range.Top + offset + i, stubInput, genResult.Value, genResult.DefaultMember, genResult.EventXml, genResult.EventPtr);
+					TypeLayout(crstackProc.Range.Top + offset + i, stubInput, genResult.Value, genResult.XF, genResult.IsFormula, genResult.HtmlMode);
 				}
 			}
 		}
@@ -370,7 +370,7 @@ namespace FlexCel.Report
 			prts = new TReportValue();
 			prts.DeferredActions = binding;
 			prts.Xls = OldOffset;
-			prts.FAddrTaken = currentSubReport.NewPos;
+			prts.Autofit = currentSubReport.NewPos;
 		}
 	
 		private void FindInnerType(int rProc, int deltaOrdinal, TFormatRangeList newRowsCore, TFormatRangeList newCols)

@@ -33,7 +33,7 @@ namespace FlexCel.Report
 			else tag.EnumAddition(0, 0, rowOffset, colOffset, error, false);
 
 			// The condition groups as (Default and HtmlMode) or Html.
-			if (error.EventPtr == THtmlMode.Default && HtmlMode || error.EventPtr == THtmlMode.Html) result = FlexCel.Core.TRichString.FromHtml(Convert.ToString(error.Value, System.Globalization.CultureInfo.CurrentCulture),OldOffset.GetDefaultFormat, OldOffset);
+			if (error.HtmlMode == THtmlMode.Default && HtmlMode || error.HtmlMode == THtmlMode.Html) result = FlexCel.Core.TRichString.FromHtml(Convert.ToString(error.Value, System.Globalization.CultureInfo.CurrentCulture),OldOffset.GetDefaultFormat, OldOffset);
 			else result = error.Value;
 			
 			return true;

@@ -166,7 +166,7 @@ namespace FlexCel.Report
 					TReportValue b884 = new TReportValue();
 					ReadAllForward(Convert.ToString(OldOffset.GetCellValue(row, 3), CultureInfo.CurrentCulture), -1, null).RunAndWait(0, 0, 0, 0, b884);
 					string sort = Convert.ToString(b884.Value, CultureInfo.CurrentCulture);
-					b884.GetPackages();
+					b884.Clear();
 					ReadAllForward(Convert.ToString(OldOffset.GetCellValue(row, 4), CultureInfo.CurrentCulture), -1, null).RunAndWait(0, 0, 0, 0, b884);
 					string tops = Convert.ToString(b884.Value, CultureInfo.CurrentCulture);
 					// Columns 3 and 4 are evaluated as expressions. For a relationship row, column
@@ -405,7 +405,7 @@ namespace FlexCel.Report
 								TReportValue nameValue = new TReportValue();
 								hei.RunAndWait(0, 0, 0, 0, nameValue);
 
-								if (nameValue.RoomsPerFloor)
+								if (nameValue.SwapChartSeries)
 								{
 									OldOffset.SheetName = Convert.ToString(nameValue.Value, CultureInfo.CurrentCulture) + ReportTag.StrOpen + ReportTag.SwapSeries + ReportTag.StrClose;
 								}

@@ -38,7 +38,7 @@ namespace FlexCel.Report
         {
             if (AssemblyScope != null)
             {
-                return AssemblyScope.TestAll(iRow, iCol, sheetIndex1, sheetIndex2, arg.TestTemplate, arg.Referenced);
+                return AssemblyScope.TestAll(iRow, iCol, sheetIndex1, sheetIndex2, arg.FormulaContext, arg.Referenced);
             }
             int column = DeserializeXml(arg);
             return data.HeaderCulture(column);
@@ -55,7 +55,7 @@ namespace FlexCel.Report
             if (H0123Terms == null) return false;
 
             bool accepted;
-            if (TParsedToken.UpdateSeats(H0123Terms.TestAll(iRow, iCol, sheetIndex1, sheetIndex2, arg.TestTemplate, arg.Referenced), out accepted))
+            if (TParsedToken.UpdateSeats(H0123Terms.TestAll(iRow, iCol, sheetIndex1, sheetIndex2, arg.FormulaContext, arg.Referenced), out accepted))
             {
                 return !accepted;
             }

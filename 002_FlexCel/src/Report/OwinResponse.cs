@@ -116,18 +116,18 @@ namespace FlexCel.Report
 
         /// <summary>
         /// The base handler runs before the settings are copied, and nothing is written when
-        /// FAddrTaken is null.
+        /// Autofit is null.
         /// </summary>
         protected override void MyHandler(int row, int col, int rowOffset, int colOffset, TReportValue values)
         {
             base.MyHandler(row, col, rowOffset, colOffset, values);
-            if (values.FAddrTaken != null)
+            if (values.Autofit != null)
             {
-                values.FAddrTaken.AutofitType = GlobalAutofit;
-                values.FAddrTaken.Adjustment = Adjustment;
-                values.FAddrTaken.AdjustmentFixed = AdjustmentFixed;
-                values.FAddrTaken.KeepSizes = KeepAutofit;
-                values.FAddrTaken.MergedMode = MergedMode;
+                values.Autofit.AutofitType = GlobalAutofit;
+                values.Autofit.Adjustment = Adjustment;
+                values.Autofit.AdjustmentFixed = AdjustmentFixed;
+                values.Autofit.KeepSizes = KeepAutofit;
+                values.Autofit.MergedMode = MergedMode;
             }
         }
 

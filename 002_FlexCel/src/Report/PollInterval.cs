@@ -50,9 +50,9 @@ namespace FlexCel.Report
                 // The single scratch argument is reset before each element, so one element's
                 // result or state cannot leak into the next. Only the workbook and the template
                 // are copied from the caller.
-                templ.GetPackages();
+                templ.Clear();
                 templ.Xls = arg.Xls;
-                templ.TestTemplate = arg.TestTemplate;
+                templ.FormulaContext = arg.FormulaContext;
                 ImportName[i].RunAndWait(iRow, iCol, sheetIndex1, sheetIndex2, templ);
                 eargs[i] = templ.Value;
             }

@@ -403,7 +403,7 @@ namespace FlexCel.Report
 						pgm.Xls.MarkRowForAutofit(row + 1 + rowOffset, true, GetAdjustment(row, col, rowOffset, colOffset), GetAdjustmentFixed(row, col, rowOffset, colOffset), (int)Math.Round((localMinSizeInTwips * 20)), (int)Math.Round((localMaxSizeInTwips * 20)), applyToAllCols);
 						// Set only while the value is still the default, so a value already chosen
 						// elsewhere is kept.
-						if (pgm.FAddrTaken != null && pgm.FAddrTaken.AutofitType == default(TAutofitType)) pgm.FAddrTaken.AutofitType = TAutofitType.OnlyMarked;
+						if (pgm.Autofit != null && pgm.Autofit.AutofitType == default(TAutofitType)) pgm.Autofit.AutofitType = TAutofitType.OnlyMarked;
 						break;
 					default:
 						// The tag's row and column are 0-based and the sheet API is 1-based, so 1
@@ -447,7 +447,7 @@ namespace FlexCel.Report
 						GetMinMax(row, col, rowOffset, colOffset, out localMinSizeInTwips, out localMaxSizeInTwips);
 						// Column sizes are scaled by 256, so a width of 10 becomes 2560.
 						pgm.Xls.MarkColForAutofit(col + 1 + colOffset, true, GetAdjustment(row, col, rowOffset, colOffset), GetAdjustmentFixed(row, col, rowOffset, colOffset), (int)Math.Round((localMinSizeInTwips * 256)), (int)Math.Round((localMaxSizeInTwips * 256)), applyToAllRows);
-						if (pgm.FAddrTaken != null && pgm.FAddrTaken.AutofitType == default(TAutofitType)) pgm.FAddrTaken.AutofitType = TAutofitType.OnlyMarked;
+						if (pgm.Autofit != null && pgm.Autofit.AutofitType == default(TAutofitType)) pgm.Autofit.AutofitType = TAutofitType.OnlyMarked;
 						break;
 					default:
 						pgm.Xls.SetColWidth(col + 1 + colOffset, (int)Math.Round((GetFixedSize(row, col, rowOffset, colOffset) * 256)));

@@ -85,7 +85,7 @@ namespace FlexCel.Report
 		protected override void MyHandler(int lock1, int lockCalc1, int doEvents1, int doEvents2, TReportValue lock2)
 		{
 			lock2.ValueType = ActionResolver;
-			TReportValue ex = new(lock2.TestTemplate);
+			TReportValue ex = new(lock2.FormulaContext);
 			Key.RunAndWait(lock1, lockCalc1, doEvents1, doEvents2, ex);
 			object result = null;
 			if (ex.Value is object[] keyValues)

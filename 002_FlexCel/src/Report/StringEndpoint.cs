@@ -31,7 +31,7 @@ namespace FlexCel.Report
 
 		protected override void MyHandler(int sr, int sc, int r, int c, TReportValue v)
 		{
-			v.EventPtr = ResourceImage;
+			v.HtmlMode = ResourceImage;
 			base.MyHandler(sr, sc, r, c, v);
 		}
 

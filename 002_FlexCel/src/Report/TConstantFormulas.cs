@@ -281,12 +281,12 @@ namespace FlexCel.Report
             string server = null;
             // Each sub-value is evaluated into its own result object built from the caller's
             // template, so it does not overwrite the caller's result before the final assignment.
-            TReportValue resultMatch = new TReportValue(result.TestTemplate);
+            TReportValue resultMatch = new TReportValue(result.FormulaContext);
             Blendmode.RunAndWait(row, col, absRow, absCol, resultMatch);
 
             if (LogStream != null)
             {
-                TReportValue resultReplace = new TReportValue(result.TestTemplate);
+                TReportValue resultReplace = new TReportValue(result.FormulaContext);
                 LogStream.RunAndWait(row, col, absRow, absCol, resultReplace);
                 server = BaseMockUri.Replace(FlexCel.Core.ReactiveList.ValueToText(resultMatch.Value), FlexCel.Core.ReactiveList.ValueToText(resultReplace.Value));
             }
@@ -311,7 +311,7 @@ namespace FlexCel.Report
 
         protected override void MyHandler(int row, int col, int absRow, int absCol, TReportValue result)
         {
-            result.EventXml = true;
+            result.IsFormula = true;
             base.MyHandler(row, col, absRow, absCol, result);
         }
    }

@@ -115,7 +115,7 @@ namespace FlexCel.Report
             TReportValue iv = new TReportValue();
             iv.Referenced = interp.NSpins;
             iv.Xls = interp.Workbook;
-            iv.TestTemplate = interp.AnchorTree;
+            iv.FormulaContext = interp.AnchorTree;
 
             ReturnCode.RunAndWait(interp.Emails, interp.TestRead, interp.MissingType, interp.PendingSend, iv);
             return TParsedToken.ReadFile(iv.Value, interp.Dates1904);
@@ -132,7 +132,7 @@ namespace FlexCel.Report
             TReportValue iv = new TReportValue();
             iv.Referenced = interp.NSpins;
             iv.Xls = interp.Workbook;
-            iv.TestTemplate = interp.AnchorTree;
+            iv.FormulaContext = interp.AnchorTree;
 
             ReturnCode.MapProperty(interp.Emails, interp.TestRead, interp.MissingType, interp.PendingSend, iv);
 

@@ -6,27 +6,27 @@ namespace FlexCel.Report
     [Alias("Object", "TReportValue")]
     internal class TReportValue
     {
-        internal int DefaultMember;
-        internal TConfigFormat CurSize;
-        internal TConfigFormat TokenCookieKey;
+        internal int XF;
+        internal TConfigFormat RowFormat;
+        internal TConfigFormat ColFormat;
         internal object Value;
         internal TValueType ValueType;
         internal int Referenced;
         internal int Dragging;
         [Borrower]
-        internal StdAdoDelegate ApplicationXml;
+        internal StdAdoDelegate Image;
         [Borrower]
-        internal RopeCacheEntry DummyNamespace;
+        internal RopeCacheEntry HyperLink;
         [Borrower]
         internal TImageSize ImageSize;
-        internal bool MathContextVar;
-        internal bool RoomsPerFloor;
-        internal bool EventXml;
-        internal THtmlMode EventPtr;
+        internal bool DeleteImage;
+        internal bool SwapChartSeries;
+        internal bool IsFormula;
+        internal THtmlMode HtmlMode;
         [Borrower]
-        internal TAutofitInfo FAddrTaken;
+        internal TAutofitInfo Autofit;
         [Borrower]
-        internal NewTypeContext TestTemplate;
+        internal NewTypeContext FormulaContext;
         internal int BufferPtr;
         internal int IsSubscribed;
         [Borrower]
@@ -40,7 +40,7 @@ namespace FlexCel.Report
 
         internal TReportValue()
         {
-            GetPackages();
+            Clear();
             DeferredActions = null;
             MethodPtr = null;
             CharsRest = null;
@@ -51,23 +51,23 @@ namespace FlexCel.Report
         internal TReportValue(NewTypeContext currentFormula)
             : this()
         {
-            this.TestTemplate = currentFormula;
+            this.FormulaContext = currentFormula;
         }
 
-        internal void GetPackages()
+        internal void Clear()
         {
             BufferPtr = -1;
             IsSubscribed = -1;
-            DefaultMember = -1;
-            CurSize = null;
-            TokenCookieKey = null;
+            XF = -1;
+            RowFormat = null;
+            ColFormat = null;
             Value = null;
             ValueType = TValueType.Comment;
             Referenced = 0;
             Dragging = 0;
-            ApplicationXml = null;
-            EventXml = false;
-            EventPtr = THtmlMode.Default;
+            Image = null;
+            IsFormula = false;
+            HtmlMode = THtmlMode.Default;
         }
     }
 }

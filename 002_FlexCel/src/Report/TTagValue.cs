@@ -25,15 +25,15 @@ namespace FlexCel.Report
 
         /// <summary>
         /// This returns null when debugging is off. Callers use that null to skip recording, so
-        /// every evaluation path has to check it before touching pt.TestTemplate again.
+        /// every evaluation path has to check it before touching pt.FormulaContext again.
         /// </summary>
         private TextAnchor Initialize2(TReportValue pt)
         {
             TextAnchor ci = null;
-            if (pt.TestTemplate != null)
+            if (pt.FormulaContext != null)
             {
-                ci = pt.TestTemplate.GetChars(this.Doers, pt.Value);
-                pt.TestTemplate.ReadFieldType();
+                ci = pt.FormulaContext.GetChars(this.Doers, pt.Value);
+                pt.FormulaContext.ReadFieldType();
             }
             return ci;
         }
@@ -73,7 +73,7 @@ namespace FlexCel.Report
                 // This records what the handler left in Value. Any later overwrite of pt
                 // will not show up in the debug record.
                 ci.ServerName = pt.Value;
-                pt.TestTemplate.SetRangeIL();
+                pt.FormulaContext.SetRangeIL();
             }
         }
         internal void AddWidget(int startRow, int endRow, int startCol, int endCol, TReportValue pt)
@@ -83,7 +83,7 @@ namespace FlexCel.Report
             if (ci != null)
             {
                 ci.ServerName = pt.Value;
-                pt.TestTemplate.SetRangeIL();
+                pt.FormulaContext.SetRangeIL();
             }
         }
 
@@ -250,10 +250,10 @@ namespace FlexCel.Report
                 // touches the caller's Value or ValueType. The result is converted with
                 // the current culture, so a null result gives width 0 and text that is not numeric
                 // throws. Height and AutoSize are always taken from the parsed tag.
-                pt.ApplicationXml = new StdAdoDelegate(Convert.ToInt32(ptSize.Value, System.Globalization.CultureInfo.CurrentCulture), this.TheoryData.ActualColumn, this.TheoryData.RoleMask);
+                pt.Image = new StdAdoDelegate(Convert.ToInt32(ptSize.Value, System.Globalization.CultureInfo.CurrentCulture), this.TheoryData.ActualColumn, this.TheoryData.RoleMask);
             }
             else
-                pt.ApplicationXml = this.TheoryData;
+                pt.Image = this.TheoryData;
 
             base.MyHandler(startRow, endRow, startCol, endCol, pt);
         }
@@ -334,7 +334,7 @@ namespace FlexCel.Report
 
         protected override void MyHandler(int startRow, int endRow, int startCol, int endCol, TReportValue pt)
         {
-            pt.DummyNamespace = this.SegmentMatch;
+            pt.HyperLink = this.SegmentMatch;
             base.MyHandler(startRow, endRow, startCol, endCol, pt);
         }
     }
@@ -425,7 +425,7 @@ namespace FlexCel.Report
         {
             // This only flags the image for deletion on the shared state. The removal itself
             // happens wherever the flag is read.
-            pt.MathContextVar = true;
+            pt.DeleteImage = true;
             base.MyHandler(startRow, endRow, startCol, endCol, pt);
         }
     }

@@ -76,15 +76,15 @@ namespace FlexCel.Report
 			{
 				os.Clear();
 				os.Xls = lock1.Xls;
-				os.Dragging = lock1.Dragging;
-				os.Referenced = lock1.Referenced;
+				os.ExpandColCount = lock1.ExpandColCount;
+				os.ExpandColOffset = lock1.ExpandColOffset;
 				os.FormulaContext = lock1.FormulaContext;
 				CtorDef[i].RunAndWait(lockCalc, lockCalc2, lockCalc3, doEvents, os);
 				mar[i] = os.Value;
-				if (os.Dragging > 0)
+				if (os.ExpandColCount > 0)
 				{
-					lock1.Dragging = os.Dragging;
-					lock1.Referenced = os.Referenced;
+					lock1.ExpandColCount = os.ExpandColCount;
+					lock1.ExpandColOffset = os.ExpandColOffset;
 				}
 
 			}

@@ -36,10 +36,10 @@ namespace FlexCel.Report
 		protected override void MyHandler(int op1, int lock2, int calc3, int doEvents1, TReportValue env2)
         {
             base.MyHandler(op1, lock2, calc3, doEvents1, env2);
-            env2.Dragging = Captions.ShowToDoCard(CaptionsIndex);
-			if (env2.Dragging > 0)
+            env2.ExpandColCount = Captions.ShowToDoCard(CaptionsIndex);
+			if (env2.ExpandColCount > 0)
 			{
-				env2.Value = Captions.MoveViewLeft(Captions.NotTest(env2.Referenced, CaptionsIndex));
+				env2.Value = Captions.MoveViewLeft(Captions.NotTest(env2.ExpandColOffset, CaptionsIndex));
 			}
 			else
 			{

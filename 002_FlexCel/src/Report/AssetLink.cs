@@ -70,7 +70,7 @@ namespace FlexCel.Report
 		{
 			base.MyHandler(workbook, worksheet, row, column, v);
 
-			var valToRun = FindAllValues(workbook, worksheet, row, column, v.FormulaContext, v.Referenced);
+			var valToRun = FindAllValues(workbook, worksheet, row, column, v.FormulaContext, v.ExpandColOffset);
 			if (v.FormulaContext != null)
 				v.FormulaContext.GetChars(ConditionText, valToRun == ThenValue);
 

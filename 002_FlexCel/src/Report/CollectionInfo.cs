@@ -204,7 +204,7 @@ namespace FlexCel.Report
 			// The && binds tighter than ||, so captions always remap the index while full data
 			// sets remap it only for a non-negative index.
 			if (ColumnIndex >= 0 && ActionResolver == TValueType.FullDataSet || ActionResolver == TValueType.FullDataSetCaptions)
-				idx = DataSource.FileName.NotTest(ColumnIndex + value.Referenced, FullDataSetIndex);
+				idx = DataSource.FileName.NotTest(ColumnIndex + value.ExpandColOffset, FullDataSetIndex);
 
 			var o = DataSource.FileName.HeaderCulture(idx);
 			// Carriage returns inside cell text are turned into spaces before the value is
@@ -213,7 +213,7 @@ namespace FlexCel.Report
 				o = s.Replace('\r', ' ');
 
 			if (ActionResolver == TValueType.FullDataSet)
-				value.Dragging = DataSource.FileName.ShowToDoCard(FullDataSetIndex);
+				value.ExpandColCount = DataSource.FileName.ShowToDoCard(FullDataSetIndex);
 
 			value.Value = o;
 			value.ValueType = ActionResolver;

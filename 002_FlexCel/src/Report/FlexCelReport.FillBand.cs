@@ -113,12 +113,12 @@ namespace FlexCel.Report
                                     oneOrdinal.AfterInsertion - 1, noMoreSegmentsOffset, chunkModifier, genericResult);
 							}
 
-                            // A negative BufferPtr means this cell left the sub-report position
+                            // A negative AutoPageBreaksPercent means this cell left the sub-report position
                             // untouched.
-                            if (genericResult.BufferPtr >= 0)
+                            if (genericResult.AutoPageBreaksPercent >= 0)
 							{
-								currentSubReport.StartupStub = genericResult.BufferPtr;
-								currentSubReport.RepoDeployment = genericResult.IsSubscribed;
+								currentSubReport.StartupStub = genericResult.AutoPageBreaksPercent;
+								currentSubReport.RepoDeployment = genericResult.AutoPageBreaksScale;
 							}
 
 							newRowsCore.EqualsTests(currentBand.Range.Top + i, oneOrdinal.AfterInsertion);
@@ -147,19 +147,19 @@ namespace FlexCel.Report
 							}
 						}
 
-						// Fast insertion expands one ordinal across Dragging consecutive columns,
+						// Fast insertion expands one ordinal across ExpandColCount consecutive columns,
 						// and the rest of this row's ordinals are then skipped. It is never used
 						// while recalculating structure.
-						if (genericResult.Dragging > 0 && !recalculateStructure)
+						if (genericResult.ExpandColCount > 0 && !recalculateStructure)
 						{
 							//*** fast insertion process
-							int count = genericResult.Dragging;
+							int count = genericResult.ExpandColCount;
 							TReportValue fastSizing;
 							this.MarkTask(binding, currentSubReport, out fastSizing);
 							// The fast pass records into the same row and column lists, so the
 							// final position pass also covers its cells.
-							fastSizing.CharsRest = newRowsCore;
-							fastSizing.MethodPtr = newColsCore;
+							fastSizing.RowFormatRanges = newRowsCore;
+							fastSizing.ColFormatRanges = newColsCore;
 
 							for (int j = 0; j < count; j++)
 							{
@@ -167,7 +167,7 @@ namespace FlexCel.Report
 								{
 									fastSizing.Clear();
 									if (this.ReplicaSet) fastSizing.FormulaContext = new NewTypeContext();
-									fastSizing.Referenced = j;
+									fastSizing.ExpandColOffset = j;
 									oneOrdinal.RunAndWait(currentBand.Range.Top + i - 1, 
                                         oneOrdinal.AfterInsertion - 1 + j, noMoreSegmentsOffset, chunkModifier, fastSizing);
 
@@ -361,8 +361,8 @@ namespace FlexCel.Report
 			newRowsCore = new TFormatRangeList();
 			
 			MarkTask(binding, currentSubReport, out prts);
-			prts.MethodPtr = newColsCore;
-			prts.CharsRest = newRowsCore;
+			prts.ColFormatRanges = newColsCore;
+			prts.RowFormatRanges = newRowsCore;
 		}
 
 		private void MarkTask(TDeferredActionList binding, QueueItem currentSubReport, out TReportValue prts)

@@ -58,7 +58,7 @@ namespace FlexCel.Report
             TBandData a = GenericMask.FileName;
             // Without a row expression, the current row of the source is used, so the lookup
             // follows the band being filled.
-            object o = Rolling == null ? (object)(double)a.ReferencedItem : Rolling.TestAll(iRow, iCol, sheetIndex1, sheetIndex2, arg.FormulaContext, arg.Referenced);
+            object o = Rolling == null ? (object)(double)a.ReferencedItem : Rolling.TestAll(iRow, iCol, sheetIndex1, sheetIndex2, arg.FormulaContext, arg.ExpandColOffset);
             // The row must evaluate to a number; any other type throws with the evaluated value in
             // the message.
             if (!(o is double)) FlxMessages.ThrowException(FlxErr.ErrInvalidRow, FlexCel.Core.ReactiveList.ValueToText(o));
@@ -67,7 +67,7 @@ namespace FlexCel.Report
 
             int row = Convert.ToInt32(o, CultureInfo.CurrentCulture);
             int column = -1;
-            object c = CheckedScope.TestAll(iRow, iCol, sheetIndex1, sheetIndex2, arg.FormulaContext, arg.Referenced);
+            object c = CheckedScope.TestAll(iRow, iCol, sheetIndex1, sheetIndex2, arg.FormulaContext, arg.ExpandColOffset);
             // A numeric column is taken as an index; any other value is taken as a field name and
             // resolved to its index.
             if (c is double) column = Convert.ToInt32(c, CultureInfo.CurrentCulture);

@@ -38,7 +38,7 @@ namespace FlexCel.Report
         {
             if (AssemblyScope != null)
             {
-                return AssemblyScope.TestAll(iRow, iCol, sheetIndex1, sheetIndex2, arg.FormulaContext, arg.Referenced);
+                return AssemblyScope.TestAll(iRow, iCol, sheetIndex1, sheetIndex2, arg.FormulaContext, arg.ExpandColOffset);
             }
             int column = DeserializeXml(arg);
             return data.HeaderCulture(column);
@@ -46,7 +46,7 @@ namespace FlexCel.Report
 
         protected int DeserializeXml(TReportValue arg)
         {
-            if (MaxDaysInMonth >= 0) return MaxDaysInMonth + arg.Referenced;
+            if (MaxDaysInMonth >= 0) return MaxDaysInMonth + arg.ExpandColOffset;
             return MaxDaysInMonth;
         }
 
@@ -55,7 +55,7 @@ namespace FlexCel.Report
             if (H0123Terms == null) return false;
 
             bool accepted;
-            if (TParsedToken.UpdateSeats(H0123Terms.TestAll(iRow, iCol, sheetIndex1, sheetIndex2, arg.FormulaContext, arg.Referenced), out accepted))
+            if (TParsedToken.UpdateSeats(H0123Terms.TestAll(iRow, iCol, sheetIndex1, sheetIndex2, arg.FormulaContext, arg.ExpandColOffset), out accepted))
             {
                 return !accepted;
             }

@@ -73,8 +73,8 @@ namespace FlexCel.Report
             // The limits go straight into the report state. No null check is needed, since no
             // sub-object is involved.
             base.MyHandler(row, col, rowOffset, colOffset, values);
-            values.BufferPtr = PagePercent;
-            values.IsSubscribed = PageScale;
+            values.AutoPageBreaksPercent = PagePercent;
+            values.AutoPageBreaksScale = PageScale;
         }
 
     }

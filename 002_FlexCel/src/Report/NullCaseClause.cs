@@ -69,7 +69,7 @@ namespace FlexCel.Report
 		{
 			base.MyHandler(workbook, worksheet, row, column, v);
 
-            var efv = FindAllValues(workbook, worksheet, row, column, v.FormulaContext, v.Referenced);
+            var efv = FindAllValues(workbook, worksheet, row, column, v.FormulaContext, v.ExpandColOffset);
 
             if (efv != null)
             {

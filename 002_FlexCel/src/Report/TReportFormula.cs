@@ -113,7 +113,7 @@ namespace FlexCel.Report
         internal override object Evaluate(FlexCel.Core.TParsedTokenList parser, FlexCel.Core.TFormulaCellContext interp, FlexCel.Core.TRangeAggregator caller, FlexCel.Core.TEvalState interpData, FlexCel.Core.TEvaluationId calcEngine)
         {
             TReportValue iv = new TReportValue();
-            iv.Referenced = interp.NSpins;
+            iv.ExpandColOffset = interp.NSpins;
             iv.Xls = interp.Workbook;
             iv.FormulaContext = interp.AnchorTree;
 
@@ -130,7 +130,7 @@ namespace FlexCel.Report
         internal override object ReadResolution(FlexCel.Core.TParsedTokenList parser, FlexCel.Core.TFormulaCellContext interp, FlexCel.Core.TEvalState context, FlexCel.Core.TEvaluationId calcEngine)
         {
             TReportValue iv = new TReportValue();
-            iv.Referenced = interp.NSpins;
+            iv.ExpandColOffset = interp.NSpins;
             iv.Xls = interp.Workbook;
             iv.FormulaContext = interp.AnchorTree;
 

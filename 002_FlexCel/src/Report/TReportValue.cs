@@ -11,8 +11,8 @@ namespace FlexCel.Report
         internal TConfigFormat ColFormat;
         internal object Value;
         internal TValueType ValueType;
-        internal int Referenced;
-        internal int Dragging;
+        internal int ExpandColOffset;
+        internal int ExpandColCount;
         [Borrower]
         internal StdAdoDelegate Image;
         [Borrower]
@@ -27,23 +27,23 @@ namespace FlexCel.Report
         internal TAutofitInfo Autofit;
         [Borrower]
         internal NewTypeContext FormulaContext;
-        internal int BufferPtr;
-        internal int IsSubscribed;
+        internal int AutoPageBreaksPercent;
+        internal int AutoPageBreaksScale;
         [Borrower]
         internal ExcelFile Xls;
         [Borrower]
         internal TDeferredActionList DeferredActions;
         [Borrower]
-        internal TFormatRangeList MethodPtr;
+        internal TFormatRangeList ColFormatRanges;
         [Borrower]
-        internal TFormatRangeList CharsRest;
+        internal TFormatRangeList RowFormatRanges;
 
         internal TReportValue()
         {
             Clear();
             DeferredActions = null;
-            MethodPtr = null;
-            CharsRest = null;
+            ColFormatRanges = null;
+            RowFormatRanges = null;
             Xls = null;
 
         }
@@ -56,15 +56,15 @@ namespace FlexCel.Report
 
         internal void Clear()
         {
-            BufferPtr = -1;
-            IsSubscribed = -1;
+            AutoPageBreaksPercent = -1;
+            AutoPageBreaksScale = -1;
             XF = -1;
             RowFormat = null;
             ColFormat = null;
             Value = null;
             ValueType = TValueType.Comment;
-            Referenced = 0;
-            Dragging = 0;
+            ExpandColOffset = 0;
+            ExpandColCount = 0;
             Image = null;
             IsFormula = false;
             HtmlMode = THtmlMode.Default;

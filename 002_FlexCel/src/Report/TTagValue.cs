@@ -161,8 +161,8 @@ namespace FlexCel.Report
         {
             // The password check runs before the base handler resets the value. If the check
             // throws, the cell state is left unchanged.
-            if (pt.MethodPtr != null)
-                pt.MethodPtr.CheckPassword(this.LastUsedQueue);
+            if (pt.ColFormatRanges != null)
+                pt.ColFormatRanges.CheckPassword(this.LastUsedQueue);
 
             base.MyHandler(startRow, endRow, startCol, endCol, pt);
         }
@@ -183,8 +183,8 @@ namespace FlexCel.Report
         }
         protected override void MyHandler(int startRow, int endRow, int startCol, int endCol, TReportValue pt)
         {
-            if (pt.CharsRest != null)
-                pt.CharsRest.CheckPassword(this.SecurityType);
+            if (pt.RowFormatRanges != null)
+                pt.RowFormatRanges.CheckPassword(this.SecurityType);
             base.MyHandler(startRow, endRow, startCol, endCol, pt);
         }
     }

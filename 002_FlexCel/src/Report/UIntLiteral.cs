@@ -60,7 +60,7 @@ namespace FlexCel.Report
 
 			if (LoopCount != null)
 			{
-				var e = LoopCount.TestAll(workbook, worksheet, row, column, v.FormulaContext, v.Referenced);
+				var e = LoopCount.TestAll(workbook, worksheet, row, column, v.FormulaContext, v.ExpandColOffset);
 				if (!(e is double))
 					FlxMessages.ThrowException(FlxErr.ErrInvalidValue3, "loop-count", FlexCel.Core.ReactiveList.ValueToText(e));
 
@@ -84,11 +84,11 @@ namespace FlexCel.Report
 			// times = 3, two re-parses happen before the final evaluation.
 			for (int i = 0; i < times - 1; i++)
 			{
-				evalValue = new TReportFormula(FlexCel.Core.ReactiveList.ValueToText(evalValue.TestAll(workbook, worksheet, row, column, v.FormulaContext, v.Referenced)), Xls, RefAssignment, Parent,
+				evalValue = new TReportFormula(FlexCel.Core.ReactiveList.ValueToText(evalValue.TestAll(workbook, worksheet, row, column, v.FormulaContext, v.ExpandColOffset)), Xls, RefAssignment, Parent,
 					curPreviousResult);
 			}
 
-			v.Value = evalValue.TestAll(workbook, worksheet, row, column, v.FormulaContext, v.Referenced);
+			v.Value = evalValue.TestAll(workbook, worksheet, row, column, v.FormulaContext, v.ExpandColOffset);
 			v.ValueType = ActionResolver;
 		}
 

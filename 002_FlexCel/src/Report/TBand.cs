@@ -11,21 +11,21 @@ namespace FlexCel.Report
 	/// </summary>
 	internal class TBand: IComparable, ITemplateItem
 	{
-		private TBandData JobBlockTime;
+		private TBandData FData;
 		internal int ApiLogger;
 		[WeakRef]
-		private TBand CharsAll;
+		private TBand FParent;
 		[WeakRef]
-		private TBand Agent;
-		private readonly TBandList PROTOCOL;
+		private TBand FMapParent;
+		private readonly TBandList FChildren;
 
-		private readonly TXlsCellRange ParentHost; //It is null only for the root. These are the coordinates of the region that is going to be repeated.
-		private readonly TXlsCellRange Finally; //Coordinates where the {foreach} is born. If it is null, it is the outer most {foreach}.
+		private readonly TXlsCellRange FRange; //It is null only for the root. These are the coordinates of the region that is going to be repeated.
+		private readonly TXlsCellRange FOriginalRange; //Coordinates where the {foreach} is born. If it is null, it is the outer most {foreach}.
 
-		private TBandType ClassPattern;
-		private string KeywordTable;
-		private string Redostack;
-		private readonly bool CustomId;
+		private TBandType FTagType;
+		private string FTag;
+		private string FPath;
+		private readonly bool FTagIsNumeric;
 	
 		internal Desaturate[] FOrdinal;
 		internal ScrollBox CommitByte;
@@ -68,40 +68,40 @@ namespace FlexCel.Report
 				list.Add(this);
 			}
 
-			JobBlockTime= levelData;
-			CharsAll= fatherF;
-			Agent= fatherMap;
+			FData= levelData;
+			FParent= fatherF;
+			FMapParent= fatherMap;
 
-			PROTOCOL = new TBandList();
-			ClassPattern = tagType;
-			KeywordTable = tag;
-			Redostack = path;
-			CustomId = tagIsNumeric;
+			FChildren = new TBandList();
+			FTagType = tagType;
+			FTag = tag;
+			FPath = path;
+			FTagIsNumeric = tagIsNumeric;
 
 			if (borders != null)
 			{
 				//Clone things, as when we create the first few foreachs directly from the fieldTable and they contain errors (example: INVALID_NAME, we can overwrite the original region values)
-				ParentHost = (TXlsCellRange)borders.Clone();
-				Finally = (TXlsCellRange)borders.Clone();
+				FRange = (TXlsCellRange)borders.Clone();
+				FOriginalRange = (TXlsCellRange)borders.Clone();
 				if(showBorders)
 				{
 					if (tagType == TBandType.FullColumns || tagType == TBandType.ColumnsNoInsert)
 					{
-						ParentHost.Top = 1;
-						ParentHost.Bottom = FlxConsts.Max_Rows + 1;
+						FRange.Top = 1;
+						FRange.Bottom = FlxConsts.Max_Rows + 1;
 					}
 				
 					if (tagType == TBandType.FullRows || tagType == TBandType.RowsNoInsert)
 					{
-						ParentHost.Left = 1;
-						ParentHost.Right = FlxConsts.Max_Columns + 1;
+						FRange.Left = 1;
+						FRange.Right = FlxConsts.Max_Columns + 1;
 					}
 				}
 			}
 			else
 			{
-				Finally = null;
-				ParentHost = null;
+				FOriginalRange = null;
+				FRange = null;
 			}
 		}
 
@@ -115,8 +115,8 @@ namespace FlexCel.Report
 
 		internal TBandData FileName
 		{
-			get {return JobBlockTime;}
-			set {JobBlockTime = value;}
+			get {return FData;}
+			set {FData = value;}
 		}
 		
 		internal int Extension
@@ -177,7 +177,7 @@ namespace FlexCel.Report
 		{
 			if (StateLocked == null)
 			{
-				StateLocked = new LoadExample(ParentHost.Left + extensions);
+				StateLocked = new LoadExample(FRange.Left + extensions);
 			}
 
 			StateLocked.EchoValue(mscan, containsElements, halfComplete);
@@ -189,7 +189,7 @@ namespace FlexCel.Report
 		internal void Disassemble(int impIndex, int cmapPlatformId, int mapHeight, int objoffset)
 		{
 			Insert+= impIndex;
-			if (CharsAll != null) CharsAll.RepeatTest1(impIndex, cmapPlatformId, mapHeight, objoffset);
+			if (FParent != null) FParent.RepeatTest1(impIndex, cmapPlatformId, mapHeight, objoffset);
 		}
 
 		/// <summary>
@@ -200,7 +200,7 @@ namespace FlexCel.Report
 		{
 			if (PreJitGrant == null)
 			{
-				PreJitGrant = new LoadExample(ParentHost.Top + actIns);
+				PreJitGrant = new LoadExample(FRange.Top + actIns);
 			}
 
 			PreJitGrant.EchoValue(cmapEncoding, mapFormat, mapEncoding);
@@ -214,7 +214,7 @@ namespace FlexCel.Report
 		{
 
 			ConfirmSend+= level;
-			if (CharsAll != null) CharsAll.CheckIndices(level, solutionWidth, solutionHeight, origin);
+			if (FParent != null) FParent.CheckIndices(level, solutionWidth, solutionHeight, origin);
 		}
 
 		/// <summary>
@@ -236,14 +236,14 @@ namespace FlexCel.Report
 			else 
 				v = user;
 			
-			for (int i = 0; i < PROTOCOL.Count; i++)
+			for (int i = 0; i < FChildren.Count; i++)
 			{
-				TBandData lc = PROTOCOL[i].FileName;
+				TBandData lc = FChildren[i].FileName;
 				if (lc != null)
 				{
 					lc.SimpleComment();
 				}
-				PROTOCOL[i].PrintVersion(v);
+				FChildren[i].PrintVersion(v);
 			}
 		}
 
@@ -265,14 +265,14 @@ namespace FlexCel.Report
 			else 
 				v = user;
 			
-			for (int i = 0; i < PROTOCOL.Count; i++)
+			for (int i = 0; i < FChildren.Count; i++)
 			{
-				TBandData lc = PROTOCOL[i].FileName;
+				TBandData lc = FChildren[i].FileName;
 				if (lc != null)
 				{
 					lc.SimpleComment();
 				}
-				PROTOCOL[i].PrintVersion(v);
+				FChildren[i].PrintVersion(v);
 			}
 		}
 
@@ -287,21 +287,21 @@ namespace FlexCel.Report
 			Login = enabled;
 			// Children are visited last to first; the order does not affect the flag, only the
 			// call sequence.
-			if (PROTOCOL != null) for (int i = PROTOCOL.Count - 1; i >= 0; i--) PROTOCOL[i].SetEnabled(enabled);
+			if (FChildren != null) for (int i = FChildren.Count - 1; i >= 0; i--) FChildren[i].SetEnabled(enabled);
 		}
 
 		internal TXlsCellRange Range
 		{
 			get
 			{
-				return this.ParentHost;
+				return this.FRange;
 			}
 		}
 		internal TXlsCellRange OriginalRange
 		{
 			get
 			{
-				return this.Finally;
+				return this.FOriginalRange;
 			}
 		}
 
@@ -309,22 +309,22 @@ namespace FlexCel.Report
 		{
 			get
 			{
-				return this.CharsAll;
+				return this.FParent;
 			}
 			set
 			{
-				this.CharsAll = value;
+				this.FParent = value;
 			}
 		}
 		internal TBand MapParent
 		{
 			get
 			{
-				return this.Agent;
+				return this.FMapParent;
 			}
 			set
 			{
-				this.Agent = value;
+				this.FMapParent = value;
 			}
 		}
 
@@ -332,30 +332,30 @@ namespace FlexCel.Report
 		{
 			get
 			{
-				return PROTOCOL;
+				return FChildren;
 			}
 		}
 
 		internal TBandType TagType
 		{
-			get {return ClassPattern;}
-			set {ClassPattern = value;}
+			get {return FTagType;}
+			set {FTagType = value;}
 		}
 
 		internal bool TagIsNumeric
 		{
-			get {return CustomId;}
+			get {return FTagIsNumeric;}
 		}
 		
 		public string Path
 		{
-			get {return Redostack;}
-			set {Redostack = value;}
+			get {return FPath;}
+			set {FPath = value;}
 		}
 		public string Tag
 		{
-			get {return KeywordTable;}
-			set {KeywordTable = value;}
+			get {return FTag;}
+			set {FTag = value;}
 		}
 
 		#region IComparable Members
@@ -370,13 +370,13 @@ namespace FlexCel.Report
 			TBand a = value as TBand;
 			if (a == null) return 1;
 
-			TXlsCellRange other = a.ParentHost;
-			int res = CompareRanges(ParentHost, other);
+			TXlsCellRange other = a.FRange;
+			int res = CompareRanges(FRange, other);
 
 			if (res != 0) return res;
 
-			TXlsCellRange otherF = a.Finally;
-			return CompareRanges(Finally, otherF);
+			TXlsCellRange otherF = a.FOriginalRange;
+			return CompareRanges(FOriginalRange, otherF);
 		}
 
 		/// <summary>
@@ -409,22 +409,22 @@ namespace FlexCel.Report
 
 		public int Y1
 		{
-			get { return ParentHost.Top; }
+			get { return FRange.Top; }
 		}
 
 		public int X1
 		{
-			get { return ParentHost.Left; }
+			get { return FRange.Left; }
 		}
 
 		public int Y2
 		{
-			get { return ParentHost.Bottom; }
+			get { return FRange.Bottom; }
 		}
 
 		public int X2
 		{
-			get { return ParentHost.Right; }
+			get { return FRange.Right; }
 		}
 
 		#endregion
@@ -462,7 +462,7 @@ namespace FlexCel.Report
 		/// </summary>
 		private void GetPrimaryKeys(TBandSet area, bool setNull)
 		{
-			if(JobBlockTime != null) JobBlockTime.Dispose();
+			if(FData != null) FData.Dispose();
 
 			if (FOrdinal != null)
 				foreach(Desaturate arg in FOrdinal)
@@ -474,9 +474,9 @@ namespace FlexCel.Report
 
 			if (setNull)
 			{
-				for (int i = 0; i < PROTOCOL.Count; i++) 
+				for (int i = 0; i < FChildren.Count; i++) 
 				{
-					TBand loop = PROTOCOL[i];
+					TBand loop = FChildren[i];
 					if (area == null)
 					{
 						loop.GetPrimaryKeys(null, true);
@@ -498,12 +498,12 @@ namespace FlexCel.Report
 		/// </summary>
 		internal int AddCustom(int x)
 		{
-			if (CharsAll == null) return 0;
-			if (CharsAll.RoleIndexBits == null) return 0;
+			if (FParent == null) return 0;
+			if (FParent.RoleIndexBits == null) return 0;
 
 			int lInc = 0;
 
-			TBandList h = CharsAll.RoleIndexBits.PROTOCOL;
+			TBandList h = FParent.RoleIndexBits.FChildren;
 
 			for (int i = 0; i < h.Count; i++) 
 			{
@@ -514,7 +514,7 @@ namespace FlexCel.Report
 						int l = h[i].LastResponse;
 						if (l > 0) l--;
 
-						lInc += l * h[i].ParentHost.ColCount;
+						lInc += l * h[i].FRange.ColCount;
 					}
 				}
 			}
@@ -528,16 +528,16 @@ namespace FlexCel.Report
 		{
 			int lInc = 0;
 
-			for (int i = 0; i < PROTOCOL.Count; i++) 
+			for (int i = 0; i < FChildren.Count; i++) 
 			{
-				if (PROTOCOL[i].DataStore)
+				if (FChildren[i].DataStore)
 				{
-					if (PROTOCOL[i].X1 < x)
+					if (FChildren[i].X1 < x)
 					{
-						int l = PROTOCOL[i].LastResponse;
+						int l = FChildren[i].LastResponse;
 						if (l > 0) l--;
 
-						lInc += l * PROTOCOL[i].ParentHost.ColCount;
+						lInc += l * FChildren[i].FRange.ColCount;
 					}
 				}
 			}
@@ -551,12 +551,12 @@ namespace FlexCel.Report
 		/// </summary>
 		internal int TestJSMode(int y)
 		{
-			if (CharsAll == null) return 0;
-			if (CharsAll.RoleIndexBits == null) return 0;
+			if (FParent == null) return 0;
+			if (FParent.RoleIndexBits == null) return 0;
 
 			int lInc = 0;
 
-			TBandList h = CharsAll.RoleIndexBits.PROTOCOL;
+			TBandList h = FParent.RoleIndexBits.FChildren;
 
 			for (int i = 0; i < h.Count; i++) 
 			{
@@ -578,8 +578,8 @@ namespace FlexCel.Report
 		{
 			if (RoleIndexBits != null) return true;
 
-			for (int i = 0; i < PROTOCOL.Count; i++)
-				if (PROTOCOL[i].GetHttpClient()) return true;
+			for (int i = 0; i < FChildren.Count; i++)
+				if (FChildren[i].GetHttpClient()) return true;
 
 			return false;
 		}
@@ -592,8 +592,8 @@ namespace FlexCel.Report
 			TBand d = this;
 			while (d != null)
 			{
-				if (d.JobBlockTime != null && d.JobBlockTime.ReferencedItem != 0) return false;
-				d = d.CharsAll;
+				if (d.FData != null && d.FData.ReferencedItem != 0) return false;
+				d = d.FParent;
 			}
 
 			return true;
@@ -607,8 +607,8 @@ namespace FlexCel.Report
 			TBand d = this;
 			while (d != null)
 			{
-				if (d.JobBlockTime != null && d.JobBlockTime.ReferencedItem != d.Extension - 1) return false;
-				d = d.CharsAll;
+				if (d.FData != null && d.FData.ReferencedItem != d.Extension - 1) return false;
+				d = d.FParent;
 			}
 
 			return true;

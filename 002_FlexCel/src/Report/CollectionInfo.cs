@@ -39,7 +39,7 @@ namespace FlexCel.Report
 				var qparent = paramTable.Children[i];
 				// The loop runs from the first data set onward and stops at the first open reader
 				// whose name matches, ignoring case.
-				if (qparent != null && qparent.FileName != null && string.Equals(qparent.Path, currentDataSetName, StringComparison.OrdinalIgnoreCase))
+				if (qparent != null && qparent.Data != null && string.Equals(qparent.Path, currentDataSetName, StringComparison.OrdinalIgnoreCase))
 					return qparent;
 			}
 			return null;
@@ -130,9 +130,9 @@ namespace FlexCel.Report
 			{
 				// Row count may refer to a data set that is not an ancestor of this range, so it
 				// falls back to any open data set with that name, and finally builds one.
-				if (cur == null || cur.FileName == null)
+				if (cur == null || cur.Data == null)
 					cur = SendMail(parent, dataSetName);
-				if (cur == null || cur.FileName == null)
+				if (cur == null || cur.Data == null)
 				{
 					var c = source.GetContext(dataSetName, rs);
 					cur = new TBand(TBandSet.ListProcesses(source), c.IListRemove(parent, source.Event1, source.Stdout), parent, new TXlsCellRange(1, 1, 1, 1), dataSetName, TBandType.DataOnly, false, dataSetName, false);
@@ -143,7 +143,7 @@ namespace FlexCel.Report
 				return new CollectionInfo(rs, handlerOp, cur, -1, pneededInParent, TValueType.DataSet, 0);
 			}
 
-			if (cur == null || cur.FileName == null)
+			if (cur == null || cur.Data == null)
 			{
 				if (justList)
 				{
@@ -156,12 +156,12 @@ namespace FlexCel.Report
 			bool isFullDatasetColumn = string.Equals(columnName, ReportTag.StrFullDs, StringComparison.OrdinalIgnoreCase) || columnName.EndsWith("." + ReportTag.StrFullDs, StringComparison.OrdinalIgnoreCase);
 
 			int col = -1;
-			if (cur != null && cur.FileName != null)
-				col = cur.FileName.GetPeopleTest(columnName);
+			if (cur != null && cur.Data != null)
+				col = cur.Data.GetPeopleTest(columnName);
 
 			// A column that cannot be resolved is still accepted when the tag carries a template
 			// after the delimiter; that template is evaluated instead of the column.
-			if (cur == null || cur.FileName == null || col < 0 && !isRowPosColumn && !isFullDatasetColumn)
+			if (cur == null || cur.Data == null || col < 0 && !isRowPosColumn && !isFullDatasetColumn)
 			{
 				if (scriptTemplate == null)
 				{
@@ -169,9 +169,9 @@ namespace FlexCel.Report
 					// data set, then its open range, then the column.
 					if (cur == null)
 						FlxMessages.ThrowException(FlxErr.ErrDataSetNotFoundInExpression, dataSetName, rs);
-					if (cur.FileName == null)
+					if (cur.Data == null)
 						FlxMessages.ThrowException(FlxErr.ErrDataSetNotInRange, rs);
-					FlxMessages.ThrowException(FlxErr.ErrColumNotFound, columnName, cur.FileName.Charset);
+					FlxMessages.ThrowException(FlxErr.ErrColumNotFound, columnName, cur.Data.Charset);
 				}
 
 				var tv = TTagParser.SetFieldValue(TTagParser.AsSingleLine(xls, scriptTemplate, ref line), xls, list, line, parent, source);
@@ -183,7 +183,7 @@ namespace FlexCel.Report
 				return new CollectionInfo(rs, handlerOp, cur, -2, pneededInParent, TValueType.DataSet, 0);
 
 			if (isFullDatasetColumn)
-				return new CollectionInfo(rs, handlerOp, cur, 0, pneededInParent, TValueType.FullDataSet, cur.FileName.LinkedAccounts(columnName));
+				return new CollectionInfo(rs, handlerOp, cur, 0, pneededInParent, TValueType.FullDataSet, cur.Data.LinkedAccounts(columnName));
 
 			return new CollectionInfo(rs, handlerOp, cur, col, pneededInParent, TValueType.DataSet, 0);
 		}
@@ -204,16 +204,16 @@ namespace FlexCel.Report
 			// The && binds tighter than ||, so captions always remap the index while full data
 			// sets remap it only for a non-negative index.
 			if (ColumnIndex >= 0 && ActionResolver == TValueType.FullDataSet || ActionResolver == TValueType.FullDataSetCaptions)
-				idx = DataSource.FileName.NotTest(ColumnIndex + value.ExpandColOffset, FullDataSetIndex);
+				idx = DataSource.Data.NotTest(ColumnIndex + value.ExpandColOffset, FullDataSetIndex);
 
-			var o = DataSource.FileName.HeaderCulture(idx);
+			var o = DataSource.Data.HeaderCulture(idx);
 			// Carriage returns inside cell text are turned into spaces before the value is
 			// written.
 			if (o is string s && s.IndexOf('\r') >= 0)
 				o = s.Replace('\r', ' ');
 
 			if (ActionResolver == TValueType.FullDataSet)
-				value.ExpandColCount = DataSource.FileName.ShowToDoCard(FullDataSetIndex);
+				value.ExpandColCount = DataSource.Data.ShowToDoCard(FullDataSetIndex);
 
 			value.Value = o;
 			value.ValueType = ActionResolver;

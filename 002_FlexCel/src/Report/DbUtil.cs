@@ -90,9 +90,9 @@ namespace FlexCel.Report
                     currentMarker = currentMarker.MapParent;
                 }
 
-                if (currentMarker == null || currentMarker.FileName == null) return false;
+                if (currentMarker == null || currentMarker.Data == null) return false;
 
-                nameConstruct = currentMarker.FileName.GetPeopleTest(pname);
+                nameConstruct = currentMarker.Data.GetPeopleTest(pname);
             }
 
             if (String.Equals(pname, ReportTag.StrFullDsCaptions, StringComparison.OrdinalIgnoreCase) ||

@@ -29,7 +29,7 @@ namespace FlexCel.Report
 			int baseRow = currentRow;
 			int baseCol = currentCol;
 			bool isEmpty = true;
-			int count = assignment.Extension;
+			int count = assignment.RecordCount;
 			bool emptyRange = false;
 			// With no records, one pass still runs under emptyRange so the template range is
 			// filled once and then cleared or adjusted, unless both conditions say the range can
@@ -118,14 +118,14 @@ namespace FlexCel.Report
 				}
 				else
 				{
-					colOffset = assignment.Parent.FileName.ReferencedItem;
+					colOffset = assignment.Parent.Data.ReferencedItem;
 					rowOffset = checked(0 - assignment.TestJSMode(assignment.Y1));
 				}
 			}
 			TXlsCellRange result = checked(assignment.Range.Offset(assignment.Range.Top + row - rowOffset, assignment.Range.Left + col - colOffset));
 			// A column range band crossing a row band also takes the rows the row band's copies were
 			// inserted into (a band of whole columns has every row already).
-			if (assignment.DataStore && HasNewEndpoint(assignment.TagType) && result.Bottom <= FlxConsts.Max_Rows) result.Bottom = checked(result.Bottom + assignment.Parent.Insert);
+			if (assignment.DataStore && HasNewEndpoint(assignment.TagType) && result.Bottom <= FlxConsts.Max_Rows) result.Bottom = checked(result.Bottom + assignment.Parent.InsertedRows);
 			return result;
 		}
 
@@ -154,7 +154,7 @@ namespace FlexCel.Report
 		{
 			for (TBand assignment = target.Parent; assignment != null; assignment = assignment.Parent)
 			{
-				if (assignment.FileName != null && !RenderHeroCard(assignment) && !MatchReference(target, assignment))
+				if (assignment.Data != null && !RenderHeroCard(assignment) && !MatchReference(target, assignment))
 				{
 					return false;
 				}
@@ -165,7 +165,7 @@ namespace FlexCel.Report
 		private static bool RenderHeroCard(TBand assignment)
 		{
 			// This is true when the parent has no records or its cursor sits on the last record.
-			return (assignment.FileName.ReferencedItem == checked(assignment.Extension - 1)) || assignment.Extension == 0;
+			return (assignment.Data.ReferencedItem == checked(assignment.RecordCount - 1)) || assignment.RecordCount == 0;
 		}
 
 		private static bool MatchReference(TBand inner, TBand outer)

@@ -333,7 +333,7 @@ namespace FlexCel.Report
 					return true;
 				}
 
-				B.Login = true;
+				B.Enabled = true;
 				// Nested ranges are tried first, so the innermost range that contains the object
 				// claims it.
 				for (int F = B.Children.Count, D = 0; D < F; D++)
@@ -455,8 +455,8 @@ namespace FlexCel.Report
 
 		private void GetJMCStatus(TBand P, int I, int J, TExcelObjectList K)
 		{
-			P.Insert = 0;
-			P.ConfirmSend = 0;
+			P.InsertedRows = 0;
+			P.InsertedCols = 0;
 			P.StateExecuting = 0;
 			P.Unprivileged = 0;
 			P.MaxChunksCount = 0;
@@ -466,7 +466,7 @@ namespace FlexCel.Report
 
 			TXlsCellRange Q = MakeParameter(P, I, J);
 
-			if (P.Extension == 0)
+			if (P.RecordCount == 0)
 			{
 				if (GetNegotiator(P.TagType))
 				{
@@ -490,7 +490,7 @@ namespace FlexCel.Report
 			}
 
 			TRangeCopyMode O = TRangeCopyMode.OnlyFormulas;
-			if (!P.Login)
+			if (!P.Enabled)
 			{
 				O = TRangeCopyMode.OnlyFormulasAndNoObjects;
 			}
@@ -535,7 +535,7 @@ namespace FlexCel.Report
 			}
 
 			// Objects in the range are gathered into K so they can be handled with the data.
-			if (P.Extension == 1 || (P.Extension == 0 && LookupSubject(P) == TDeleteEmptyBands.ClearDataOnly))
+			if (P.RecordCount == 1 || (P.RecordCount == 0 && LookupSubject(P) == TDeleteEmptyBands.ClearDataOnly))
 			{
 				OldOffset.GetObjectsInRange(Q, K);
 			}
@@ -551,9 +551,9 @@ namespace FlexCel.Report
 				{
 					if (UpdateDataFrom(P))
 					{
-						OldOffset.DeleteRange(new TXlsCellRange(Q.Bottom + P.Insert + 1, Q.Left, Q.Bottom + P.Insert + 1, Q.Right), TFlxInsertMode.ShiftRangeDown);
+						OldOffset.DeleteRange(new TXlsCellRange(Q.Bottom + P.InsertedRows + 1, Q.Left, Q.Bottom + P.InsertedRows + 1, Q.Right), TFlxInsertMode.ShiftRangeDown);
 						P.Disassemble(-1, Q.Left, Q.Right, J);
-						P.MaxChunksCount = Q.Bottom + P.Insert + 1;
+						P.MaxChunksCount = Q.Bottom + P.InsertedRows + 1;
 					}
 				}
 				else
@@ -568,7 +568,7 @@ namespace FlexCel.Report
 							L += (P.LastResponse - 1) * Q.ColCount;
 						}
 
-						OldOffset.DeleteRange(new TXlsCellRange(Q.Top, Q.Right + P.ConfirmSend + L, Q.Bottom, Q.Right + P.ConfirmSend + L), TFlxInsertMode.ShiftRangeRight);
+						OldOffset.DeleteRange(new TXlsCellRange(Q.Top, Q.Right + P.InsertedCols + L, Q.Bottom, Q.Right + P.InsertedCols + L), TFlxInsertMode.ShiftRangeRight);
 						P.TestMapSingle(-1, Q.Top, Q.Bottom, I);
 					}
 				}

@@ -40,7 +40,7 @@ namespace FlexCel.Report
 			if (currentBand.DataStore)
 			{
 				TBand Prev = currentBand.Parent;
-				while ((Prev.FileName == null || Prev.FileName.ReferencedItem == 0) && Prev.Parent != null)
+				while ((Prev.Data == null || Prev.Data.ReferencedItem == 0) && Prev.Parent != null)
 				{	
 					// A band with Time24Hour set stops the walk, even when the loop condition
 					// would keep going.
@@ -49,7 +49,7 @@ namespace FlexCel.Report
 				}
 
 				TBand Next = currentBand.Parent;
-				while ((Next.FileName == null || Next.FileName.ReferencedItem == Next.FileName.Delimiter - 1) && Next.Parent != null)
+				while ((Next.Data == null || Next.Data.ReferencedItem == Next.Data.Delimiter - 1) && Next.Parent != null)
 				{
 					if (Next.Time24Hour) break;
 					Next = Next.Parent;
@@ -414,7 +414,7 @@ namespace FlexCel.Report
 		private static bool SaveToStream(TBand currentBand)
 		{
 			if (!currentBand.DataStore) return false;
-			return currentBand.Extension <= currentBand.LastResponse;
+			return currentBand.RecordCount <= currentBand.LastResponse;
 		}
 
 		internal static bool PrepareAsync(TBand currentBand)
@@ -464,8 +464,8 @@ namespace FlexCel.Report
 					{
 						// The image range is built from the band's bottom-right corner after the
 						// row and column offsets are applied.
-						TWaitingCoords list = new TWaitingCoords(deltaOrdinal, cat, currentBand.Insert + currentBand.StateLocked.ToChar(currentBand.Range.Right + cat), 
-                            currentBand.ConfirmSend + currentBand.PreJitGrant.ToChar(currentBand.Range.Bottom + deltaOrdinal), 
+						TWaitingCoords list = new TWaitingCoords(deltaOrdinal, cat, currentBand.InsertedRows + currentBand.StateLocked.ToChar(currentBand.Range.Right + cat), 
+                            currentBand.InsertedCols + currentBand.PreJitGrant.ToChar(currentBand.Range.Bottom + deltaOrdinal), 
                             currentBand.Range.Bottom + deltaOrdinal, currentBand.Range.Right + cat);
 						img.Execute(OldOffset, list, currentBand);
 					}

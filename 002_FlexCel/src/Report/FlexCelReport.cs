@@ -350,7 +350,7 @@ namespace FlexCel.Report
 							// A data source with zero records means the template sheet produces no
 							// output. It is removed, and the counter steps back only when
 							// AddLocation reports a removal.
-							if (hj != null && hj.Extension == 0)
+							if (hj != null && hj.RecordCount == 0)
 							{
 								if (AddLocation(sheet)) sheet = checked(sheet - 1);
 								continue;
@@ -386,7 +386,7 @@ namespace FlexCel.Report
                             int hn = 0;
 							if (hj != null)
 							{
-								hn = checked(hj.Extension - 1);
+								hn = checked(hj.RecordCount - 1);
 							}
 							if (hn > 0)
 							{

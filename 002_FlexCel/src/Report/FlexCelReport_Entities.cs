@@ -23,7 +23,7 @@ namespace FlexCel.Report
 			// Tags run from last to first.
 			for (int j = bandTags.Count - 1; j >= 0; j--)
 			{
-				TWaitingCoords area = new TWaitingCoords(0, 0, band.Insert + band.StateLocked.ToChar(band.Range.Right), band.ConfirmSend + band.PreJitGrant.ToChar(band.Range.Bottom), band.Range.Bottom, band.Range.Right);
+				TWaitingCoords area = new TWaitingCoords(0, 0, band.InsertedRows + band.StateLocked.ToChar(band.Range.Right), band.InsertedCols + band.PreJitGrant.ToChar(band.Range.Bottom), band.Range.Bottom, band.Range.Right);
 				TDeferredAction tag = bandTags[j];
 				if (tag != null)
 				{
@@ -415,19 +415,19 @@ namespace FlexCel.Report
 					band.TagType = TBandType.DataOnly;
 				}
 				else
-					band.FileName = table.IListRemove(master, Event1, Stdout);
+					band.Data = table.IListRemove(master, Event1, Stdout);
 			}
 
 			// A split needs exactly one detail band whose data source matches the split's target
 			// name. Zero matches or several matches throw.
-			if (table != null) splitLink = band.FileName.FileAccess;
+			if (table != null) splitLink = band.Data.FileAccess;
 
 			for (int i = 0; i < band.Children.Count; i++)
 			{
 				FindNodeByPath(band.Children[i]);
 				if (splitLink != null && string.Equals(splitLink.FMessage, band.Children[i].Path, StringComparison.OrdinalIgnoreCase))
 				{
-					TBandData detailSource = band.Children[i].FileName;
+					TBandData detailSource = band.Children[i].Data;
 					splitLink.FSeed = detailSource;
 					cnt++;
 				}

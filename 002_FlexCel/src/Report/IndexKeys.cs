@@ -38,7 +38,7 @@ namespace FlexCel.Report
             // lookup is used only when none matches or the match has no data.
             TBand ds = referencedVarsInfo;
             while (ds != null && !string.Equals(ds.Path, sourceKey, StringComparison.OrdinalIgnoreCase)) ds = ds.MapParent;
-            if (ds == null || ds.FileName == null)
+            if (ds == null || ds.Data == null)
             {
                 ds = report.GetStatusAfter(referencedVarsInfo, sourceKey, (string)style1);
             }
@@ -55,7 +55,7 @@ namespace FlexCel.Report
         protected override void MyHandler(int iRow, int iCol, int sheetIndex1, int sheetIndex2, TReportValue arg)
         {
             arg.ValueType = ActionResolver;
-            TBandData a = GenericMask.FileName;
+            TBandData a = GenericMask.Data;
             // Without a row expression, the current row of the source is used, so the lookup
             // follows the band being filled.
             object o = Rolling == null ? (object)(double)a.ReferencedItem : Rolling.TestAll(iRow, iCol, sheetIndex1, sheetIndex2, arg.FormulaContext, arg.ExpandColOffset);

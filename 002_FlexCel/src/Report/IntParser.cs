@@ -104,7 +104,7 @@ namespace FlexCel.Report
             }
 
             int fieldIndex = -1;
-            if (valueScope == null) fieldIndex = ds.FileName.ParseResult(fieldName);
+            if (valueScope == null) fieldIndex = ds.Data.ParseResult(fieldName);
 
             return new MvxCommand(Convert.ToString((string)style1, CultureInfo.CurrentCulture), res, ds, fieldIndex, valueScope, filterScope, FlexCel.Core.ReactiveList.ValueToText(values[2]), aggregateType, TValueType.Aggregate, xls.OptionsDates1904);
         }
@@ -127,7 +127,7 @@ namespace FlexCel.Report
             arg.ValueType = ActionResolver;
             if (ColumnDouble()) { arg.Value = TrialsCount; return; }
 
-            TBandData a = InitMap.FileName;
+            TBandData a = InitMap.Data;
 
             if (AssemblyScope == null && H0123Terms == null && a.OnTextEntered(TypeofGenList, DeserializeXml(arg), out var result))
             {

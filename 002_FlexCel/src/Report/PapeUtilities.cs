@@ -45,7 +45,7 @@ namespace FlexCel.Report
             int fieldIndex = -1;
             // Only a plain field needs a column index; when a value expression is given, the index
             // stays -1 and the expression supplies each value.
-            if (valueScope == null) fieldIndex = ds.FileName.ParseResult(fieldName);
+            if (valueScope == null) fieldIndex = ds.Data.ParseResult(fieldName);
 
             return new PapeUtilities(Convert.ToString((string)style1, CultureInfo.CurrentCulture), res, ds, fieldIndex, valueScope, filterScope, FlexCel.Core.ReactiveList.ValueToText(values[2]), separator, TValueType.Aggregate);
         }
@@ -58,7 +58,7 @@ namespace FlexCel.Report
         protected override void MyHandler(int iRow, int iCol, int sheetIndex1, int sheetIndex2, TReportValue arg)
         {
             arg.ValueType = ActionResolver;
-            TBandData a = InitMap.FileName;
+            TBandData a = InitMap.Data;
             a.SimpleComment();
             a.DeleteTrigger();
 

@@ -31,10 +31,10 @@ namespace FlexCel.Report
 		internal ScrollBox CommitByte;
 		internal DifferentItem Canonicalizer;
 
-		internal bool Login;
+		internal bool Enabled;
 
-		internal int Insert;
-		internal int ConfirmSend;
+		internal int InsertedRows;
+		internal int InsertedCols;
 
 		internal int StateExecuting;
 		internal int Unprivileged;
@@ -113,19 +113,19 @@ namespace FlexCel.Report
 		{
 		}
 
-		internal TBandData FileName
+		internal TBandData Data
 		{
 			get {return FData;}
 			set {FData = value;}
 		}
 		
-		internal int Extension
+		internal int RecordCount
 		{
 			get
 			{
 				// With no data level attached the region counts as a single record.
-				if (FileName == null) return 1;
-				return FileName.Delimiter;
+				if (Data == null) return 1;
+				return Data.Delimiter;
 			}
 		}
 
@@ -137,7 +137,7 @@ namespace FlexCel.Report
 		{
 			get
 			{
-				int length = Extension - YOrigin;
+				int length = RecordCount - YOrigin;
 				if (length < 1) length = 1;
 				return length;
 			}
@@ -150,9 +150,9 @@ namespace FlexCel.Report
 		/// </summary>
 		internal void RemoveHead(TBand[] residues)
 		{
-			if (FileName != null && FileName.FileAccess != null)
+			if (Data != null && Data.FileAccess != null)
 			{
-				TSplitRowsTable h = FileName.FileAccess;
+				TSplitRowsTable h = Data.FileAccess;
 
 				for (int i = 0; i < residues.Length; i++)
 				{
@@ -160,7 +160,7 @@ namespace FlexCel.Report
 					{
 						if (h.FMessage == residues[i].Path)
 						{
-							h.FixedRowCount = TSplitRowsTableState.RowsToPages(residues[i].FileName.SetAccept(), h.FRowCount);
+							h.FixedRowCount = TSplitRowsTableState.RowsToPages(residues[i].Data.SetAccept(), h.FRowCount);
 						}
 						
 					}
@@ -188,7 +188,7 @@ namespace FlexCel.Report
 		/// </summary>
 		internal void Disassemble(int impIndex, int cmapPlatformId, int mapHeight, int objoffset)
 		{
-			Insert+= impIndex;
+			InsertedRows+= impIndex;
 			if (FParent != null) FParent.RepeatTest1(impIndex, cmapPlatformId, mapHeight, objoffset);
 		}
 
@@ -213,7 +213,7 @@ namespace FlexCel.Report
 		internal void TestMapSingle(int level, int solutionWidth, int solutionHeight, int origin)
 		{
 
-			ConfirmSend+= level;
+			InsertedCols+= level;
 			if (FParent != null) FParent.CheckIndices(level, solutionWidth, solutionHeight, origin);
 		}
 
@@ -224,9 +224,9 @@ namespace FlexCel.Report
 		/// </summary>
 		internal void PrintVersion(TBandMoveScope user)
 		{
-			if (FileName != null)
+			if (Data != null)
 			{
-				FileName.DeleteTrigger();
+				Data.DeleteTrigger();
 			}
 			if (user == TBandMoveScope.None) return;
 			TBandMoveScope v;
@@ -238,7 +238,7 @@ namespace FlexCel.Report
 			
 			for (int i = 0; i < FChildren.Count; i++)
 			{
-				TBandData lc = FChildren[i].FileName;
+				TBandData lc = FChildren[i].Data;
 				if (lc != null)
 				{
 					lc.SimpleComment();
@@ -253,9 +253,9 @@ namespace FlexCel.Report
 		/// </summary>
 		internal void WithEventType(TBandMoveScope user)
 		{
-			if (FileName == null) return;
+			if (Data == null) return;
 
-			FileName.ResetTitle();
+			Data.ResetTitle();
 
 			if (user == TBandMoveScope.None) return;
 			TBandMoveScope v;
@@ -267,7 +267,7 @@ namespace FlexCel.Report
 			
 			for (int i = 0; i < FChildren.Count; i++)
 			{
-				TBandData lc = FChildren[i].FileName;
+				TBandData lc = FChildren[i].Data;
 				if (lc != null)
 				{
 					lc.SimpleComment();
@@ -278,13 +278,13 @@ namespace FlexCel.Report
 
 		internal bool SafeStart()
 		{
-			if (FileName == null) return true;
-			return FileName.TestDefaults();
+			if (Data == null) return true;
+			return Data.TestDefaults();
 		}
 
 		internal void SetEnabled(bool enabled)
 		{
-			Login = enabled;
+			Enabled = enabled;
 			// Children are visited last to first; the order does not affect the flag, only the
 			// call sequence.
 			if (FChildren != null) for (int i = FChildren.Count - 1; i >= 0; i--) FChildren[i].SetEnabled(enabled);
@@ -607,7 +607,7 @@ namespace FlexCel.Report
 			TBand d = this;
 			while (d != null)
 			{
-				if (d.FData != null && d.FData.ReferencedItem != d.Extension - 1) return false;
+				if (d.FData != null && d.FData.ReferencedItem != d.RecordCount - 1) return false;
 				d = d.FParent;
 			}
 

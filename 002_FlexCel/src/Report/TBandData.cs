@@ -41,7 +41,7 @@ namespace FlexCel.Report
 			// automatic ones and those of the two relationship lists.
 			for (TBand band = master; band != null; band = band.MapParent)
 			{
-				TBandData masterData = band.FileName;
+				TBandData masterData = band.Data;
 				if (masterData == null) continue;
 
 				TRelation relation = masterData.FTable.GetRelationWith(table);

@@ -63,9 +63,9 @@ namespace FlexCel.Report
 		{
 			for (TBand band = master; band != null; band = band.MapParent)
 			{
-				if (band.FileName != null)
+				if (band.Data != null)
 				{
-					VirtualDataTable detail = band.FileName.GetDetail(dataName, table);
+					VirtualDataTable detail = band.Data.GetDetail(dataName, table);
 					if (detail != null) return detail;
 				}
 			}

@@ -30,16 +30,16 @@ namespace FlexCel.Report
                 FlxMessages.ThrowException(FlxErr.ErrDataSetNotFoundInExpression, dataSetName, string.Empty);
 
             Captions = new TBandData(dataSetName, caps, source.Event1, source.Stdout, null, string.Empty, source);
-            CaptionsIndex = Captions.LinkedAccounts(columnName);
+            CaptionsIndex = Captions.GetFullDataSetMapId(columnName);
         }
 
 		protected override void MyHandler(int op1, int lock2, int calc3, int doEvents1, TReportValue env2)
         {
             base.MyHandler(op1, lock2, calc3, doEvents1, env2);
-            env2.ExpandColCount = Captions.ShowToDoCard(CaptionsIndex);
+            env2.ExpandColCount = Captions.FullDataSetColumnCount(CaptionsIndex);
 			if (env2.ExpandColCount > 0)
 			{
-				env2.Value = Captions.MoveViewLeft(Captions.NotTest(env2.ExpandColOffset, CaptionsIndex));
+				env2.Value = Captions.GetColumnCaption(Captions.GetFullDataSetColumn(env2.ExpandColOffset, CaptionsIndex));
 			}
 			else
 			{

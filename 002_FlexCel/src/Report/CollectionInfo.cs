@@ -157,7 +157,7 @@ namespace FlexCel.Report
 
 			int col = -1;
 			if (cur != null && cur.Data != null)
-				col = cur.Data.GetPeopleTest(columnName);
+				col = cur.Data.FindColumn(columnName);
 
 			// A column that cannot be resolved is still accepted when the tag carries a template
 			// after the delimiter; that template is evaluated instead of the column.
@@ -171,7 +171,7 @@ namespace FlexCel.Report
 						FlxMessages.ThrowException(FlxErr.ErrDataSetNotFoundInExpression, dataSetName, rs);
 					if (cur.Data == null)
 						FlxMessages.ThrowException(FlxErr.ErrDataSetNotInRange, rs);
-					FlxMessages.ThrowException(FlxErr.ErrColumNotFound, columnName, cur.Data.Charset);
+					FlxMessages.ThrowException(FlxErr.ErrColumNotFound, columnName, cur.Data.Name);
 				}
 
 				var tv = TTagParser.SetFieldValue(TTagParser.AsSingleLine(xls, scriptTemplate, ref line), xls, list, line, parent, source);
@@ -183,7 +183,7 @@ namespace FlexCel.Report
 				return new CollectionInfo(rs, handlerOp, cur, -2, pneededInParent, TValueType.DataSet, 0);
 
 			if (isFullDatasetColumn)
-				return new CollectionInfo(rs, handlerOp, cur, 0, pneededInParent, TValueType.FullDataSet, cur.Data.LinkedAccounts(columnName));
+				return new CollectionInfo(rs, handlerOp, cur, 0, pneededInParent, TValueType.FullDataSet, cur.Data.GetFullDataSetMapId(columnName));
 
 			return new CollectionInfo(rs, handlerOp, cur, col, pneededInParent, TValueType.DataSet, 0);
 		}
@@ -204,16 +204,16 @@ namespace FlexCel.Report
 			// The && binds tighter than ||, so captions always remap the index while full data
 			// sets remap it only for a non-negative index.
 			if (ColumnIndex >= 0 && ActionResolver == TValueType.FullDataSet || ActionResolver == TValueType.FullDataSetCaptions)
-				idx = DataSource.Data.NotTest(ColumnIndex + value.ExpandColOffset, FullDataSetIndex);
+				idx = DataSource.Data.GetFullDataSetColumn(ColumnIndex + value.ExpandColOffset, FullDataSetIndex);
 
-			var o = DataSource.Data.HeaderCulture(idx);
+			var o = DataSource.Data.GetValue(idx);
 			// Carriage returns inside cell text are turned into spaces before the value is
 			// written.
 			if (o is string s && s.IndexOf('\r') >= 0)
 				o = s.Replace('\r', ' ');
 
 			if (ActionResolver == TValueType.FullDataSet)
-				value.ExpandColCount = DataSource.Data.ShowToDoCard(FullDataSetIndex);
+				value.ExpandColCount = DataSource.Data.FullDataSetColumnCount(FullDataSetIndex);
 
 			value.Value = o;
 			value.ValueType = ActionResolver;

@@ -92,7 +92,7 @@ namespace FlexCel.Report
 
                 if (currentMarker == null || currentMarker.Data == null) return false;
 
-                nameConstruct = currentMarker.Data.GetPeopleTest(pname);
+                nameConstruct = currentMarker.Data.FindColumn(pname);
             }
 
             if (String.Equals(pname, ReportTag.StrFullDsCaptions, StringComparison.OrdinalIgnoreCase) ||

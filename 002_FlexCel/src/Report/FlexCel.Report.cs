@@ -118,7 +118,7 @@ namespace FlexCel.Report
 				}
 				else
 				{
-					colOffset = assignment.Parent.Data.ReferencedItem;
+					colOffset = assignment.Parent.Data.Position;
 					rowOffset = checked(0 - assignment.TestJSMode(assignment.Y1));
 				}
 			}
@@ -165,7 +165,7 @@ namespace FlexCel.Report
 		private static bool RenderHeroCard(TBand assignment)
 		{
 			// This is true when the parent has no records or its cursor sits on the last record.
-			return (assignment.Data.ReferencedItem == checked(assignment.RecordCount - 1)) || assignment.RecordCount == 0;
+			return (assignment.Data.Position == checked(assignment.RecordCount - 1)) || assignment.RecordCount == 0;
 		}
 
 		private static bool MatchReference(TBand inner, TBand outer)

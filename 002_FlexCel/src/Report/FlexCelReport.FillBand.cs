@@ -40,7 +40,7 @@ namespace FlexCel.Report
 			if (currentBand.DataStore)
 			{
 				TBand Prev = currentBand.Parent;
-				while ((Prev.Data == null || Prev.Data.ReferencedItem == 0) && Prev.Parent != null)
+				while ((Prev.Data == null || Prev.Data.Position == 0) && Prev.Parent != null)
 				{	
 					// A band with Time24Hour set stops the walk, even when the loop condition
 					// would keep going.
@@ -49,7 +49,7 @@ namespace FlexCel.Report
 				}
 
 				TBand Next = currentBand.Parent;
-				while ((Next.Data == null || Next.Data.ReferencedItem == Next.Data.Delimiter - 1) && Next.Parent != null)
+				while ((Next.Data == null || Next.Data.Position == Next.Data.RowCount - 1) && Next.Parent != null)
 				{
 					if (Next.Time24Hour) break;
 					Next = Next.Parent;

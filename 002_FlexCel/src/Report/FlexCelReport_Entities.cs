@@ -420,7 +420,7 @@ namespace FlexCel.Report
 
 			// A split needs exactly one detail band whose data source matches the split's target
 			// name. Zero matches or several matches throw.
-			if (table != null) splitLink = band.Data.FileAccess;
+			if (table != null) splitLink = band.Data.SplitTable;
 
 			for (int i = 0; i < band.Children.Count; i++)
 			{

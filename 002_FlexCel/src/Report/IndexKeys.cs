@@ -58,7 +58,7 @@ namespace FlexCel.Report
             TBandData a = GenericMask.Data;
             // Without a row expression, the current row of the source is used, so the lookup
             // follows the band being filled.
-            object o = Rolling == null ? (object)(double)a.ReferencedItem : Rolling.TestAll(iRow, iCol, sheetIndex1, sheetIndex2, arg.FormulaContext, arg.ExpandColOffset);
+            object o = Rolling == null ? (object)(double)a.Position : Rolling.TestAll(iRow, iCol, sheetIndex1, sheetIndex2, arg.FormulaContext, arg.ExpandColOffset);
             // The row must evaluate to a number; any other type throws with the evaluated value in
             // the message.
             if (!(o is double)) FlxMessages.ThrowException(FlxErr.ErrInvalidRow, FlexCel.Core.ReactiveList.ValueToText(o));
@@ -71,17 +71,17 @@ namespace FlexCel.Report
             // A numeric column is taken as an index; any other value is taken as a field name and
             // resolved to its index.
             if (c is double) column = Convert.ToInt32(c, CultureInfo.CurrentCulture);
-            else column = a.ParseResult(FlexCel.Core.ReactiveList.ValueToText(c));
+            else column = a.GetColumn(FlexCel.Core.ReactiveList.ValueToText(c));
 
             // Rows and columns count from 0, so the record and column counts are past the end.
-            if (row < 0 || row >= a.Delimiter || column < 0 || column >= a.BaseType)
+            if (row < 0 || row >= a.RowCount || column < 0 || column >= a.ColumnCount)
             {
                 // With no default value, an out-of-range request falls through to the lookup
                 // below.
                 if (TheMimetypes != null) { arg.Value = TheMimetypes; return; }
             }
 
-            arg.Value = a.ApproxEquals(row, column);
+            arg.Value = a.GetValue(row, column);
         }
         #endregion
     }

@@ -41,7 +41,7 @@ namespace FlexCel.Report
                 return AssemblyScope.TestAll(iRow, iCol, sheetIndex1, sheetIndex2, arg.FormulaContext, arg.ExpandColOffset);
             }
             int column = DeserializeXml(arg);
-            return data.HeaderCulture(column);
+            return data.GetValue(column);
         }
 
         protected int DeserializeXml(TReportValue arg)
@@ -104,7 +104,7 @@ namespace FlexCel.Report
             }
 
             int fieldIndex = -1;
-            if (valueScope == null) fieldIndex = ds.Data.ParseResult(fieldName);
+            if (valueScope == null) fieldIndex = ds.Data.GetColumn(fieldName);
 
             return new MvxCommand(Convert.ToString((string)style1, CultureInfo.CurrentCulture), res, ds, fieldIndex, valueScope, filterScope, FlexCel.Core.ReactiveList.ValueToText(values[2]), aggregateType, TValueType.Aggregate, xls.OptionsDates1904);
         }
@@ -129,7 +129,7 @@ namespace FlexCel.Report
 
             TBandData a = InitMap.Data;
 
-            if (AssemblyScope == null && H0123Terms == null && a.OnTextEntered(TypeofGenList, DeserializeXml(arg), out var result))
+            if (AssemblyScope == null && H0123Terms == null && a.TryAggregate(TypeofGenList, DeserializeXml(arg), out var result))
             {
                 arg.Value = result;
                 UpdateCache(arg.Value); //this shouldn't be different for any evaluation
@@ -138,12 +138,12 @@ namespace FlexCel.Report
 
             double res = 0;
 
-            a.SimpleComment();
-            a.DeleteTrigger();
+            a.MoveMasterRecord();
+            a.MoveFirst();
             int count = 0;
             bool first = true;
 
-            while (!a.TestDefaults())
+            while (!a.Eof())
             {
                 try
                 {
@@ -186,7 +186,7 @@ namespace FlexCel.Report
                 }
                 finally
                 {
-                    a.ResetTitle();
+                    a.MoveNext();
                 }
             }
 

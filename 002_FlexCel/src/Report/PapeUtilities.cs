@@ -45,7 +45,7 @@ namespace FlexCel.Report
             int fieldIndex = -1;
             // Only a plain field needs a column index; when a value expression is given, the index
             // stays -1 and the expression supplies each value.
-            if (valueScope == null) fieldIndex = ds.Data.ParseResult(fieldName);
+            if (valueScope == null) fieldIndex = ds.Data.GetColumn(fieldName);
 
             return new PapeUtilities(Convert.ToString((string)style1, CultureInfo.CurrentCulture), res, ds, fieldIndex, valueScope, filterScope, FlexCel.Core.ReactiveList.ValueToText(values[2]), separator, TValueType.Aggregate);
         }
@@ -59,15 +59,15 @@ namespace FlexCel.Report
         {
             arg.ValueType = ActionResolver;
             TBandData a = InitMap.Data;
-            a.SimpleComment();
-            a.DeleteTrigger();
+            a.MoveMasterRecord();
+            a.MoveFirst();
 
 
             StringBuilder res = new StringBuilder();
             bool first = true;
             // Each row is always released in the finally block, including rows skipped by
             // continue.
-            while (!a.TestDefaults())
+            while (!a.Eof())
             {
                 try
                 {
@@ -87,7 +87,7 @@ namespace FlexCel.Report
                 }
                 finally
                 {
-                    a.ResetTitle();
+                    a.MoveNext();
                 }
             }
 

@@ -125,7 +125,7 @@ namespace FlexCel.Report
 			{
 				// With no data level attached the region counts as a single record.
 				if (Data == null) return 1;
-				return Data.Delimiter;
+				return Data.RowCount;
 			}
 		}
 
@@ -150,9 +150,9 @@ namespace FlexCel.Report
 		/// </summary>
 		internal void RemoveHead(TBand[] residues)
 		{
-			if (Data != null && Data.FileAccess != null)
+			if (Data != null && Data.SplitTable != null)
 			{
-				TSplitRowsTable h = Data.FileAccess;
+				TSplitRowsTable h = Data.SplitTable;
 
 				for (int i = 0; i < residues.Length; i++)
 				{
@@ -160,7 +160,7 @@ namespace FlexCel.Report
 					{
 						if (h.FMessage == residues[i].Path)
 						{
-							h.FixedRowCount = TSplitRowsTableState.RowsToPages(residues[i].Data.SetAccept(), h.FRowCount);
+							h.FixedRowCount = TSplitRowsTableState.RowsToPages(residues[i].Data.FilteredRowCount(), h.FRowCount);
 						}
 						
 					}
@@ -226,7 +226,7 @@ namespace FlexCel.Report
 		{
 			if (Data != null)
 			{
-				Data.DeleteTrigger();
+				Data.MoveFirst();
 			}
 			if (user == TBandMoveScope.None) return;
 			TBandMoveScope v;
@@ -241,7 +241,7 @@ namespace FlexCel.Report
 				TBandData lc = FChildren[i].Data;
 				if (lc != null)
 				{
-					lc.SimpleComment();
+					lc.MoveMasterRecord();
 				}
 				FChildren[i].PrintVersion(v);
 			}
@@ -255,7 +255,7 @@ namespace FlexCel.Report
 		{
 			if (Data == null) return;
 
-			Data.ResetTitle();
+			Data.MoveNext();
 
 			if (user == TBandMoveScope.None) return;
 			TBandMoveScope v;
@@ -270,7 +270,7 @@ namespace FlexCel.Report
 				TBandData lc = FChildren[i].Data;
 				if (lc != null)
 				{
-					lc.SimpleComment();
+					lc.MoveMasterRecord();
 				}
 				FChildren[i].PrintVersion(v);
 			}
@@ -279,7 +279,7 @@ namespace FlexCel.Report
 		internal bool SafeStart()
 		{
 			if (Data == null) return true;
-			return Data.TestDefaults();
+			return Data.Eof();
 		}
 
 		internal void SetEnabled(bool enabled)
@@ -592,7 +592,7 @@ namespace FlexCel.Report
 			TBand d = this;
 			while (d != null)
 			{
-				if (d.FData != null && d.FData.ReferencedItem != 0) return false;
+				if (d.FData != null && d.FData.Position != 0) return false;
 				d = d.FParent;
 			}
 
@@ -607,7 +607,7 @@ namespace FlexCel.Report
 			TBand d = this;
 			while (d != null)
 			{
-				if (d.FData != null && d.FData.ReferencedItem != d.RecordCount - 1) return false;
+				if (d.FData != null && d.FData.Position != d.RecordCount - 1) return false;
 				d = d.FParent;
 			}
 

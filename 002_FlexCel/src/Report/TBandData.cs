@@ -21,7 +21,7 @@ namespace FlexCel.Report
 		/// <summary>
 		/// Link to the split table of a master band that splits this table in blocks, or null.
 		/// </summary>
-		internal readonly TSplitLink PaymentDaoMock;
+		internal readonly TSplitLink SplitLink;
 
 		/// <summary>
 		/// Opens the table for a band.
@@ -35,7 +35,7 @@ namespace FlexCel.Report
 		/// <param name="report">Report where the data sets are registered.</param>
 		public TBandData(string name, VirtualDataTable table, TRelationshipList relations, TRelationshipList extraRelations, TBand master, string sort, IReportDataSets report)
 		{
-			PaymentDaoMock = null;
+			SplitLink = null;
 			OAuthPrincipal links = new OAuthPrincipal();
 			// Walks every band above this one and collects the links from each band's data to this table, both the
 			// automatic ones and those of the two relationship lists.
@@ -51,9 +51,9 @@ namespace FlexCel.Report
 				TSplitRowsTableState splitState = masterData.FState as TSplitRowsTableState;
 				if (splitState != null && string.Equals(splitState.FMessage, name, StringComparison.OrdinalIgnoreCase))
 				{
-					if (PaymentDaoMock != null)
-						FlxMessages.ThrowException(FlxErr.ErrSplitNeedsOnlyOneMaster, name, splitState.TableName, PaymentDaoMock.ParentDataSource.TableName);
-					PaymentDaoMock = new TSplitLink(splitState, splitState.FRowCount);
+					if (SplitLink != null)
+						FlxMessages.ThrowException(FlxErr.ErrSplitNeedsOnlyOneMaster, name, splitState.TableName, SplitLink.ParentDataSource.TableName);
+					SplitLink = new TSplitLink(splitState, splitState.FRowCount);
 				}
 
 				AddUserRelations(report, table, relations, masterData, links);
@@ -63,7 +63,7 @@ namespace FlexCel.Report
 			FMasterLinks = links.ToArray();
 			FTable = table;
 			// The state is created only after all links have been collected, since it receives the final link array.
-			FState = table.CreateState(sort, FMasterLinks, PaymentDaoMock);
+			FState = table.CreateState(sort, FMasterLinks, SplitLink);
 			FName = name;
 		}
 
@@ -132,7 +132,7 @@ namespace FlexCel.Report
 		/// <summary>
 		/// Index of a column; throws when the table has no column of that name.
 		/// </summary>
-		internal int ParseResult(string columnName)
+		internal int GetColumn(string columnName)
 		{
 			int result = FTable.GetColumn(columnName);
 			if (result < 0) FlxMessages.ThrowException(FlxErr.ErrColumNotFound, columnName, FName);
@@ -142,7 +142,7 @@ namespace FlexCel.Report
 		/// <summary>
 		/// Name of the data set.
 		/// </summary>
-		internal string Charset
+		internal string Name
 		{
 			get { return FName; }
 		}
@@ -150,7 +150,7 @@ namespace FlexCel.Report
 		/// <summary>
 		/// Index of a column, or -1 when the table has no column of that name.
 		/// </summary>
-		internal int GetPeopleTest(string columnName)
+		internal int FindColumn(string columnName)
 		{
 			return FTable.GetColumn(columnName);
 		}
@@ -158,7 +158,7 @@ namespace FlexCel.Report
 		/// <summary>
 		/// Number of columns of the table.
 		/// </summary>
-		internal int BaseType
+		internal int ColumnCount
 		{
 			get { return FTable.ColumnCount; }
 		}
@@ -167,10 +167,10 @@ namespace FlexCel.Report
 		/// Value of a column in the current record. Column -1 gives the record count and is allowed past the last
 		/// record; column -2 gives the position.
 		/// </summary>
-		internal object HeaderCulture(int column)
+		internal object GetValue(int column)
 		{
 			if (column == -1) return FState.RowCount;
-			if (TestDefaults()) FlxMessages.ThrowException(FlxErr.ErrReadAfterEOF);
+			if (Eof()) FlxMessages.ThrowException(FlxErr.ErrReadAfterEOF);
 			if (column < 0)
 			{
 				if (column == -2) return FState.Position;
@@ -183,10 +183,10 @@ namespace FlexCel.Report
 		/// <summary>
 		/// Value of a column in any record. Column -1 gives the record count and column -2 the position.
 		/// </summary>
-		internal object ApproxEquals(int row, int column)
+		internal object GetValue(int row, int column)
 		{
 			if (column == -1) return FState.RowCount;
-			if (row >= Delimiter) FlxMessages.ThrowException(FlxErr.ErrReadAfterEOF);
+			if (row >= RowCount) FlxMessages.ThrowException(FlxErr.ErrReadAfterEOF);
 			if (row < 0) FlxMessages.ThrowException(FlxErr.ErrReadBeforeBOF);
 			if (column < 0)
 			{
@@ -202,7 +202,7 @@ namespace FlexCel.Report
 		/// <summary>
 		/// The map of a full data set tag ("*", "**", or a detail name before them).
 		/// </summary>
-		internal int LinkedAccounts(string tag)
+		internal int GetFullDataSetMapId(string tag)
 		{
 			if (string.Equals(tag, ReportTag.StrFullDs, StringComparison.OrdinalIgnoreCase)
 				|| string.Equals(tag, ReportTag.StrFullDsCaptions, StringComparison.OrdinalIgnoreCase))
@@ -225,7 +225,7 @@ namespace FlexCel.Report
 		/// <summary>
 		/// Number of columns of a full data set map.
 		/// </summary>
-		internal int ShowToDoCard(int mapId)
+		internal int FullDataSetColumnCount(int mapId)
 		{
 			return FTable.FullDataSetColumnCount(mapId);
 		}
@@ -233,7 +233,7 @@ namespace FlexCel.Report
 		/// <summary>
 		/// Column of the table at a position of a full data set map.
 		/// </summary>
-		internal int NotTest(int index, int mapId)
+		internal int GetFullDataSetColumn(int index, int mapId)
 		{
 			return FTable.GetFullDataSetColumn(index, mapId);
 		}
@@ -241,7 +241,7 @@ namespace FlexCel.Report
 		/// <summary>
 		/// Caption of a column.
 		/// </summary>
-		internal string MoveViewLeft(int column)
+		internal string GetColumnCaption(int column)
 		{
 			return FTable.GetColumnCaption(column);
 		}
@@ -265,7 +265,7 @@ namespace FlexCel.Report
 		/// <summary>
 		/// The split table that this band reads, when the band's data set is a split; null otherwise.
 		/// </summary>
-		internal TSplitRowsTable FileAccess
+		internal TSplitRowsTable SplitTable
 		{
 			get { return FTable as TSplitRowsTable; }
 		}
@@ -275,7 +275,7 @@ namespace FlexCel.Report
 		/// <summary>
 		/// Number of records that belong to the current master records, without the split.
 		/// </summary>
-		internal int SetAccept()
+		internal int FilteredRowCount()
 		{
 			return FState.FilteredRowCount(FMasterLinks);
 		}
@@ -283,15 +283,15 @@ namespace FlexCel.Report
 		/// <summary>
 		/// Reads the records that belong to the current master records (after a master moved).
 		/// </summary>
-		internal void SimpleComment()
+		internal void MoveMasterRecord()
 		{
-			FState.MoveMasterRecord(FMasterLinks, PaymentDaoMock);
+			FState.MoveMasterRecord(FMasterLinks, SplitLink);
 		}
 
 		/// <summary>
 		/// Number of records.
 		/// </summary>
-		internal int Delimiter
+		internal int RowCount
 		{
 			get { return FState.RowCount; }
 		}
@@ -299,7 +299,7 @@ namespace FlexCel.Report
 		/// <summary>
 		/// The current record, starting at 0.
 		/// </summary>
-		internal int ReferencedItem
+		internal int Position
 		{
 			get { return FState.Position; }
 		}
@@ -307,7 +307,7 @@ namespace FlexCel.Report
 		/// <summary>
 		/// Goes to the first record.
 		/// </summary>
-		internal void DeleteTrigger()
+		internal void MoveFirst()
 		{
 			FState.GetChangesTo();
 		}
@@ -315,7 +315,7 @@ namespace FlexCel.Report
 		/// <summary>
 		/// Goes to the next record.
 		/// </summary>
-		internal void ResetTitle()
+		internal void MoveNext()
 		{
 			FState.AddGotoOrigin();
 		}
@@ -323,7 +323,7 @@ namespace FlexCel.Report
 		/// <summary>
 		/// True when the band is past its last record.
 		/// </summary>
-		internal bool TestDefaults()
+		internal bool Eof()
 		{
 			return FState.Eof();
 		}
@@ -331,7 +331,7 @@ namespace FlexCel.Report
 		/// <summary>
 		/// Aggregates a column over the records of the current master, when the table can do it by itself.
 		/// </summary>
-		internal bool OnTextEntered(TAggregateType aggregateType, int column, out object result)
+		internal bool TryAggregate(TAggregateType aggregateType, int column, out object result)
 		{
 			return FState.TryAggregate(aggregateType, column, out result);
 		}

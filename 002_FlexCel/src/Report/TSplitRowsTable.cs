@@ -94,8 +94,8 @@ namespace FlexCel.Report
                 // after MoveMasterRecord resets the cache.
                 if (FInactiveCode != Position)
                 {
-                    int gridRowIndex = FSeed.SetAccept();
-                    int pageSize = FSeed.PaymentDaoMock.SplitCount;
+                    int gridRowIndex = FSeed.FilteredRowCount();
+                    int pageSize = FSeed.SplitLink.SplitCount;
 
                     // The guard is needed because RowsToPages(0, n) would give 1 through integer
                     // division. No rows, or a group size of zero or less, means no groups.

@@ -386,7 +386,7 @@ namespace FlexCel.Report
 		/// Gets an Expression from a filter.
 		/// </summary>
 		/// <returns>A function that applies the filter to a query.</returns>
-		public Func<IQueryable<T>, IQueryable<T>> GetFilter()
+		public Func<IQueryable<T>, IQueryable<T>> Parse()
 		{
 			// The parameter must exist before parsing, because every field expression built during
 			// the parse is bound to it.
@@ -427,7 +427,7 @@ namespace FlexCel.Report
 				Found = false;
 				foreach (TFilterOperator s in operators)
 				{
-					if (string.Equals(currentToken, s.Text, StringComparison.OrdinalIgnoreCase))
+					if (string.Equals(currentToken, s.Name, StringComparison.OrdinalIgnoreCase))
 					{
 						NextToken();
 						TFilterExpression right = f();
@@ -437,7 +437,7 @@ namespace FlexCel.Report
 						}
 						// Operators in a level group left to right, so "a - b - c" becomes (a - b)
 						// - c. When repeat is false, only one operator is consumed.
-						result = new TFilterExpression(s.MakeExpression(result.Expr, right.Expr));
+						result = new TFilterExpression(s.Build(result.Expr, right.Expr));
 						// Only the first dot-separated segment has to be a declared field, and
 						// each later segment is resolved as a property of the type before it. For
 						// "Customer.Address.City", props holds three entries and the column stands

@@ -13,16 +13,16 @@ namespace FlexCel.Report
     /// </summary>
     internal struct TFilterOperator
     {
-        internal string Text;
+        internal string Name;
         /// <summary>
         /// Callers must check for null before invoking, since default construction leaves it unset.
         /// </summary>
-        internal Func<System.Linq.Expressions.Expression, System.Linq.Expressions.Expression, System.Linq.Expressions.Expression> MakeExpression;
+        internal Func<System.Linq.Expressions.Expression, System.Linq.Expressions.Expression, System.Linq.Expressions.Expression> Build;
 
-        internal TFilterOperator(string text, Func<System.Linq.Expressions.Expression, System.Linq.Expressions.Expression, System.Linq.Expressions.Expression> makeExpression)
+        internal TFilterOperator(string name, Func<System.Linq.Expressions.Expression, System.Linq.Expressions.Expression, System.Linq.Expressions.Expression> build)
         {
-            Text = text;
-            MakeExpression = makeExpression;
+            Name = name;
+            Build = build;
         }
     }
 }

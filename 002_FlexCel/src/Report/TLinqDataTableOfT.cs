@@ -132,7 +132,7 @@ namespace FlexCel.Report
 				return CreateNewDataTable(newDataName, this, FData, this, FFilters);
 			}
 
-			Func<IQueryable<T>, IQueryable<T>> Filter = new TLinqFilterParser<T>(rowFilter, FFields, TableName).GetFilter();
+			Func<IQueryable<T>, IQueryable<T>> Filter = new TLinqFilterParser<T>(rowFilter, FFields, TableName).Parse();
 			string[] NewFilters = new string[FFilters.Length + 1];
 			Array.Copy(FFilters, NewFilters, FFilters.Length);
 			NewFilters[FFilters.Length] = rowFilter;

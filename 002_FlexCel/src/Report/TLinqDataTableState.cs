@@ -145,7 +145,7 @@ namespace FlexCel.Report
 			{
 				foreach (string Filter in FFilters)
 				{
-					Query = new TLinqFilterParser<T>(Filter, FFields, TableName).GetFilter()(Query);
+					Query = new TLinqFilterParser<T>(Filter, FFields, TableName).Parse()(Query);
 				}
 			}
 

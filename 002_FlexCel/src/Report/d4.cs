@@ -127,7 +127,7 @@ namespace FlexCel.Report
 		{
 			if (filter == null) return new GsaslContext(baseTableName, this, EventsRate);
 			TLinqFilterParser<TPositionAndName> filterParser = new TLinqFilterParser<TPositionAndName>(filter, new TLinqFieldDefinitions<TPositionAndName>(), TableName);
-			Func<IQueryable<TPositionAndName>, IQueryable<TPositionAndName>> nev = filterParser.GetFilter();
+			Func<IQueryable<TPositionAndName>, IQueryable<TPositionAndName>> nev = filterParser.Parse();
 			return new GsaslContext(baseTableName, this, nev(EventsRate.AsQueryable()).ToArray());
 		}
 

@@ -23,7 +23,7 @@ namespace FlexCel.Report
 
 		internal override void Execute(FlexCel.Core.ExcelFile xls, TWaitingCoords iteratedPaths, TBand tracker)
 		{
-			int startRow = AllFiles;
+			int startRow = FRow;
 			startRow += iteratedPaths.RowOffset;
 			// Offsets past the RowsInMaster row also take InternalRows; the same rule applies to columns
 			// past ColumnsInMaster.
@@ -32,7 +32,7 @@ namespace FlexCel.Report
 				startRow += iteratedPaths.InternalRows;
 			}
 
-			int startCol = UpperCase;
+			int startCol = FCol;
 			startCol += iteratedPaths.ColOffset;
 			if (startCol > iteratedPaths.ColumnsInMaster)
 			{
@@ -58,7 +58,7 @@ namespace FlexCel.Report
 
 			xls.DeleteRange(new TXlsCellRange(startRow, startCol, startRow, endCol), TFlxInsertMode.ShiftRangeDown);
 			// The tracker gets the unshifted template columns plus ColOffset only.
-			tracker.Disassemble(-1, UpperCase + iteratedPaths.ColOffset, LastValue + iteratedPaths.ColOffset, iteratedPaths.ColOffset);
+			tracker.Disassemble(-1, FCol + iteratedPaths.ColOffset, LastValue + iteratedPaths.ColOffset, iteratedPaths.ColOffset);
 
 			tracker.StateExecuting--;
 		}

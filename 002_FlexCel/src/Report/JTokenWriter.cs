@@ -21,7 +21,7 @@ namespace FlexCel.Report
 
 		internal override void Execute(FlexCel.Core.ExcelFile xls, TWaitingCoords iteratedPaths, TBand tracker)
 		{
-			int startRow = AllFiles;
+			int startRow = FRow;
 			startRow += iteratedPaths.RowOffset;
 			if (startRow > iteratedPaths.RowsInMaster)
 			{
@@ -35,7 +35,7 @@ namespace FlexCel.Report
 				endRow += iteratedPaths.InternalRows;
 			}
 
-			int startCol = UpperCase;
+			int startCol = FCol;
 			startCol += iteratedPaths.ColOffset;
 			if (startCol > iteratedPaths.ColumnsInMaster)
 			{
@@ -53,7 +53,7 @@ namespace FlexCel.Report
 			}
 
 			xls.DeleteRange(new TXlsCellRange(startRow, startCol, endRow, startCol), TFlxInsertMode.ShiftRangeRight);
-			tracker.TestMapSingle(-1, AllFiles + iteratedPaths.RowOffset, DEFAULT + iteratedPaths.RowOffset, iteratedPaths.RowOffset);
+			tracker.TestMapSingle(-1, FRow + iteratedPaths.RowOffset, DEFAULT + iteratedPaths.RowOffset, iteratedPaths.RowOffset);
 
 			tracker.Unprivileged--;
 		}

@@ -51,18 +51,18 @@ namespace FlexCel.Report
 				// A one-column block needs no insertion, since the existing column holds it.
 				if (range.Left <= range.Right && range.Left < range.Right)
 				{
-					int dest = AllFiles + iteratedPaths.RowOffset;
+					int dest = FRow + iteratedPaths.RowOffset;
 					if (GetInsertMode == TFlxInsertMode.ShiftColRight)
 					{
 						dest = 1;
 					}
 
-					xls.InsertAndCopyRange(cutrange, dest, UpperCase + iteratedPaths.ColOffset, 1, GetInsertMode, TRangeCopyMode.None);
+					xls.InsertAndCopyRange(cutrange, dest, FCol + iteratedPaths.ColOffset, 1, GetInsertMode, TRangeCopyMode.None);
 					if (CaseClauseRole.BaseValue != null)
 					{
 						// Records that ColCount columns were added to the right of the destination
 						// rows, so later steps land in the right cells.
-						CaseClauseRole.BaseValue.TestMapSingle(cutrange.ColCount, AllFiles + iteratedPaths.RowOffset, AllFiles + iteratedPaths.RowOffset + cutrange.RowCount - 1, iteratedPaths.RowOffset);
+						CaseClauseRole.BaseValue.TestMapSingle(cutrange.ColCount, FRow + iteratedPaths.RowOffset, FRow + iteratedPaths.RowOffset + cutrange.RowCount - 1, iteratedPaths.RowOffset);
 						CaseClauseRole.BaseValue.Unprivileged += cutrange.ColCount;
 					}
 				}
@@ -75,7 +75,7 @@ namespace FlexCel.Report
 				{
 					// The block itself is copied with no further insertion, because room was
 					// already made above.
-					xls.InsertAndCopyRange(range, AllFiles + iteratedPaths.RowOffset, UpperCase + iteratedPaths.ColOffset, 1,
+					xls.InsertAndCopyRange(range, FRow + iteratedPaths.RowOffset, FCol + iteratedPaths.ColOffset, 1,
 						TFlxInsertMode.NoneRight, TRangeCopyMode.AllIncludingDontMoveAndSizeObjects, clipboard, clipboard.ActiveSheet);
 					return;
 				}
@@ -94,17 +94,17 @@ namespace FlexCel.Report
 				// A one-row block needs no insertion.
 				if (range.Top <= range.Bottom && range.Top < range.Bottom)
 				{
-					int dest = UpperCase + iteratedPaths.ColOffset;
+					int dest = FCol + iteratedPaths.ColOffset;
 					if (GetInsertMode == TFlxInsertMode.ShiftRowDown)
 					{
 						dest = 1;
 					}
 
-					xls.InsertAndCopyRange(cutrange, AllFiles + iteratedPaths.RowOffset, dest, 1, GetInsertMode, TRangeCopyMode.None);
+					xls.InsertAndCopyRange(cutrange, FRow + iteratedPaths.RowOffset, dest, 1, GetInsertMode, TRangeCopyMode.None);
 					if (CaseClauseRole.BaseValue != null)
 					{
 						// Records that RowCount rows were added below the destination columns.
-						CaseClauseRole.BaseValue.Disassemble(cutrange.RowCount, UpperCase + iteratedPaths.ColOffset, UpperCase + iteratedPaths.ColOffset + cutrange.ColCount - 1, iteratedPaths.ColOffset);
+						CaseClauseRole.BaseValue.Disassemble(cutrange.RowCount, FCol + iteratedPaths.ColOffset, FCol + iteratedPaths.ColOffset + cutrange.ColCount - 1, iteratedPaths.ColOffset);
 						CaseClauseRole.BaseValue.StateExecuting += cutrange.RowCount;
 					}
 				}
@@ -114,7 +114,7 @@ namespace FlexCel.Report
 				// Rows and columns must both be positive; otherwise no block is copied.
 				if (range.Top <= range.Bottom && range.Left <= range.Right && range.Top > 0 && range.Left > 0)
 				{
-					xls.InsertAndCopyRange(range, AllFiles + iteratedPaths.RowOffset, UpperCase + iteratedPaths.ColOffset, 1,
+					xls.InsertAndCopyRange(range, FRow + iteratedPaths.RowOffset, FCol + iteratedPaths.ColOffset, 1,
 						TFlxInsertMode.NoneDown, TRangeCopyMode.AllIncludingDontMoveAndSizeObjects, clipboard, clipboard.ActiveSheet);
 					return;
 				}
@@ -128,7 +128,7 @@ namespace FlexCel.Report
 			// template.
 			if (ContactsPhotos || GetInsertMode == TFlxInsertMode.ShiftColRight && (range.Top > 1 || range.Bottom < FlxConsts.Max_Rows + 1))
 			{
-				xls.CopyColFormats(clipboard, clipboard.ActiveSheet, range.Left, UpperCase + iteratedPaths.ColOffset, range.ColCount);
+				xls.CopyColFormats(clipboard, clipboard.ActiveSheet, range.Left, FCol + iteratedPaths.ColOffset, range.ColCount);
 			}
 
 			// Row heights, options and formats are copied when asked for, or for whole-row
@@ -139,7 +139,7 @@ namespace FlexCel.Report
 				{
 					if (!clipboard.IsEmptyRow(r))
 					{
-						int r2 = r - range.Top + AllFiles + iteratedPaths.RowOffset;
+						int r2 = r - range.Top + FRow + iteratedPaths.RowOffset;
 						xls.SetRowHeight(r2, clipboard.GetRowHeight(r));
 						xls.SetRowOptions(r2, clipboard.GetRowOptions(r));
 						int rowFormat = clipboard.GetRowFormat(r);

@@ -53,42 +53,42 @@ namespace FlexCel.Report
             }
         }
 
-        protected int AllFiles;
-        protected int UpperCase;
-        protected int DiskName;
-        protected int NameOfMonth;
+        protected int FRow;
+        protected int FCol;
+        protected int FOrderRow;
+        protected int FOrderCol;
 
         public int Row
         {
-            get {return AllFiles;}
+            get {return FRow;}
   
         }
 
         public int Col
         {
-            get {return UpperCase;}
+            get {return FCol;}
            
         }
 
         int ITemplateItem.Y1
         {
-            get {return AllFiles;}
+            get {return FRow;}
         }
 
         int ITemplateItem.X1
         {
-            get {return UpperCase;}
+            get {return FCol;}
         }
 
   
 
-        internal TDeferredAction(TBandType aBandType, int aRow, int aCol, int aRank, int aNameOfMonth) 
+        internal TDeferredAction(TBandType aBandType, int aRow, int aCol, int aOrderRow, int aOrderCol) 
         {
             BandType = aBandType;
-            AllFiles = aRow;
-            UpperCase = aCol;
-            DiskName = aRank;
-            NameOfMonth = aNameOfMonth;
+            FRow = aRow;
+            FCol = aCol;
+            FOrderRow = aOrderRow;
+            FOrderCol = aOrderCol;
         }
 
  

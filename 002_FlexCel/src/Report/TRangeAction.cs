@@ -44,7 +44,7 @@ namespace FlexCel.Report
 		{
 			TReportValue state = new TReportValue();
 			state.Xls = cellValue.NotResponded;
-			cellValue.RunAndWait(this.DiskName - 1, this.NameOfMonth - 1, 0, 0, state);
+			cellValue.RunAndWait(this.FOrderRow - 1, this.FOrderCol - 1, 0, 0, state);
 
 			// The name is looked up on the active sheet first, then as a workbook name.
 			TXlsNamedRange nr = state.Xls.GetNamedRange(FlexCel.Core.ReactiveList.ValueToText(state.Value), -1, state.Xls.ActiveSheet);
@@ -55,8 +55,8 @@ namespace FlexCel.Report
 
 			if (nr != null)
 			{
-				this.AllFiles = nr.Top;
-				this.UpperCase = nr.Left;
+				this.FRow = nr.Top;
+				this.FCol = nr.Left;
 				this.BooleanUpper = nr.Bottom;
 				this.OAuthPanel = nr.Right;
 				// Sheets stay at -1 when the name is on the active sheet, so deletion works on the
@@ -92,8 +92,8 @@ namespace FlexCel.Report
 				DefSym = cellValue.NotResponded.GetSheetIndex(c.Sheet);
 			}
 
-			this.AllFiles = c.Row;
-			this.UpperCase = c.Col;
+			this.FRow = c.Row;
+			this.FCol = c.Col;
 			// Absolute parts are not moved by the shifts applied in JoinInto.
 			VS2010Solution = c.RowAbsolute;
 			FrameReg = c.ColAbsolute;
@@ -126,7 +126,7 @@ namespace FlexCel.Report
 				ProcessAlpha(ProxyAuthorize);
 			}
 
-			rowStart = AllFiles;
+			rowStart = FRow;
 			if (!VS2010Solution)
 			{
 				rowStart += iteratedPaths.RowOffset;
@@ -146,7 +146,7 @@ namespace FlexCel.Report
 				}
 			}
 
-			colStart = UpperCase;
+			colStart = FCol;
 			if (!FrameReg)
 			{
 				colStart += iteratedPaths.ColOffset;

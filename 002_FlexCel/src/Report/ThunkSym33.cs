@@ -75,14 +75,14 @@ namespace FlexCel.Report
             rh.Xls = xls;
             checked
             {
-                // DiskName and NameOfMonth are 1-based and the evaluator takes 0-based positions.
+                // FOrderRow and FOrderCol are 1-based and the evaluator takes 0-based positions.
                 // A row of 1 becomes 0. The checked block makes a value of int.MinValue throw
                 // instead of wrapping.
-                FormatName.RunAndWait(DiskName - 1, NameOfMonth - 1, 0, 0, rh);
+                FormatName.RunAndWait(FOrderRow - 1, FOrderCol - 1, 0, 0, rh);
             }
             TXlsCellRange aRange = new TXlsCellRange(firstRow1, firstCol1, lastRow2, lastCol2);
 
-            object[] paraMeters = checked(TFormatDictionaries.EvaluateParams(xls, DiskName - 1, NameOfMonth - 1, 0, 0, FormatParams));
+            object[] paraMeters = checked(TFormatDictionaries.EvaluateParams(xls, FOrderRow - 1, FOrderCol - 1, 0, 0, FormatParams));
             // The query name comes from the value evaluated just above, so RunAndWait must run
             // before this call.
             TConfigFormat resultsReader = Formats.FindFormat(FlexCel.Core.ReactiveList.ValueToText(rh.Value), xls, aRange, paraMeters);
@@ -115,9 +115,9 @@ namespace FlexCel.Report
         /// </summary>
         internal void ToAssembly(int scaleRatio, int initialLoad)
         {
-            AllFiles = scaleRatio;
+            FRow = scaleRatio;
             BooleanUpper = scaleRatio;
-            UpperCase = initialLoad;
+            FCol = initialLoad;
             OAuthPanel = initialLoad;
         }
 

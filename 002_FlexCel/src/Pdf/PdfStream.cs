@@ -24,11 +24,11 @@ namespace FlexCel.Pdf
 		}
 
 		/// <summary>
-		/// Creates the output of a file signed with <paramref name="StatusId"/>, or of an unsigned file when it is null.
+		/// Creates the output of a file signed with <paramref name="aSignature"/>, or of an unsigned file when it is null.
 		/// </summary>
-		internal PdfStream(Stream EndCount, TPdfSignature StatusId)
+		internal PdfStream(Stream aStream, TPdfSignature aSignature)
 		{
-			Signature = StatusId;
+			Signature = aSignature;
 			// A signature with no signer factory is an error, not a silent unsigned file.
 			if (Signature != null)
 			{
@@ -36,8 +36,8 @@ namespace FlexCel.Pdf
 				else PdfMessages.ThrowException(PdfErr.ErrUnassingedSignerFactory);
 			}
 
-			if (Signer == null) FStream = EndCount;
-			else FStream = new TSigningStream(EndCount, Signer);
+			if (Signer == null) FStream = aStream;
+			else FStream = new TSigningStream(aStream, Signer);
 
 			SigningStream = FStream as TSigningStream;
 			FPosition = 0;
@@ -108,7 +108,7 @@ namespace FlexCel.Pdf
 		/// <summary>
 		/// The stream that an XML writer writes the XMP metadata to: this one, so its bytes are counted.
 		/// </summary>
-		internal Stream TestCInt32Id()
+		internal Stream GetXmpStream()
 		{
 			return this;
 		}
@@ -137,23 +137,23 @@ namespace FlexCel.Pdf
 		}
 
 		/// <summary>
-		/// Keeps <paramref name="PathExample"/> bytes for the signature at the current place: from here on, bytes are
+		/// Keeps <paramref name="reservedLength"/> bytes for the signature at the current place: from here on, bytes are
 		/// held in memory until <see cref="WriteSignature"/> writes the signature.
 		/// </summary>
-		public void ReserveSignature(int PathExample)
+		public void ReserveSignature(int reservedLength)
 		{
 			SignatureStart = Position;
-			SigningStream.ReserveSignature(PathExample);
-			SignatureLength = PathExample;
+			SigningStream.ReserveSignature(reservedLength);
+			SignatureLength = reservedLength;
 		}
 
 		/// <summary>
-		/// Writes the signature (a hex string of <paramref name="FontHeight"/> bytes) and after it
-		/// <paramref name="BusinessPhones"/>, both in the place kept by <see cref="ReserveSignature"/>, then the bytes held.
+		/// Writes the signature (a hex string of <paramref name="signatureLength"/> bytes) and after it
+		/// <paramref name="trailer"/>, both in the place kept by <see cref="ReserveSignature"/>, then the bytes held.
 		/// </summary>
-		public void WriteSignature(byte[] BusinessPhones, int FontHeight)
+		public void WriteSignature(byte[] trailer, int signatureLength)
 		{
-			SigningStream.WriteSignature(BusinessPhones, FontHeight);
+			SigningStream.WriteSignature(trailer, signatureLength);
 			FPosition += SignatureLength;
 			SignatureLength = 0;
 			SignatureStart = -1;

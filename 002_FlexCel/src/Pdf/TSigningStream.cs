@@ -111,34 +111,34 @@ namespace FlexCel.Pdf
 			}
 		}
 
-        internal void ReserveSignature(int CallbackPath)
+        internal void ReserveSignature(int reservedLength)
         {
-            ReservedLength = CallbackPath;
+            ReservedLength = reservedLength;
             HeldBytes = new CommentReader();
         }
 
-        private static byte[] FilledArray(byte Variable, int Bootstrapper)
+        private static byte[] FilledArray(byte value, int count)
         {
-            byte[] res = new byte[Bootstrapper];
-            for (int i = 0; i < Bootstrapper; i++) res[i] = Variable;
+            byte[] res = new byte[count];
+            for (int i = 0; i < count; i++) res[i] = value;
             return res;
         }
 
 
 
-        internal void WriteSignature(byte[] Siblings, int LastReading)
+        internal void WriteSignature(byte[] trailer, int signatureLength)
 		{
 
-            Signer.Write(Siblings, 0, Siblings.Length);
+            Signer.Write(trailer, 0, trailer.Length);
 			// The field written after the gap must fit inside the reserved space.
-			if (LastReading + Siblings.Length > ReservedLength)
+			if (signatureLength + trailer.Length > ReservedLength)
 			{
 				PdfMessages.ThrowException(PdfErr.ErrSigningLengthToSmall);
 			}
 
 			// The rest of the reserved space is filled with spaces, both for signing and in the
 			// file.
-			byte[] FirstBuf = FilledArray(32, ReservedLength - (LastReading + Siblings.Length));
+			byte[] FirstBuf = FilledArray(32, ReservedLength - (signatureLength + trailer.Length));
 
             Signer.Write(FirstBuf, 0, FirstBuf.Length);
 
@@ -152,23 +152,23 @@ namespace FlexCel.Pdf
 
             byte[] result = Signer.GetSignature();
 
-            // The signature is written as a hex string. The "<" counts toward LastReading, and ">"
+            // The signature is written as a hex string. The "<" counts toward signatureLength, and ">"
             // takes the last byte.
             byte[] sig1 = EncodingHelper.ASCII.GetBytes("<" + PdfConvert.HexToString(result, false));
 
             BaseStream.Write(sig1, 0, sig1.Length); //assume less than 4gb.
-			if (sig1.Length > LastReading - 1)
+			if (sig1.Length > signatureLength - 1)
 			{
 				PdfMessages.ThrowException(PdfErr.ErrSigningLengthToSmall);
 			}
 			
 			// Unused room in the hex string is filled with '0' digits (zero bytes after the signature), as readers
 			// take the string to end at its last digit and check that it fills the gap of the byte range.
-			for (int i = sig1.Length; i < LastReading - 1; i++) BaseStream.WriteByte(0x30);
+			for (int i = sig1.Length; i < signatureLength - 1; i++) BaseStream.WriteByte(0x30);
 
 			BaseStream.Write(EncodingHelper.ASCII.GetBytes(">"), 0, 1); //sigend
 
-            BaseStream.Write(Siblings, 0, Siblings.Length);
+            BaseStream.Write(trailer, 0, trailer.Length);
             BaseStream.Write(FirstBuf, 0, FirstBuf.Length);
             BaseStream.Write(ConnInfo, 0, ConnInfo.Length);
 		}

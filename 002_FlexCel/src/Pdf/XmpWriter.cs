@@ -93,7 +93,7 @@ namespace FlexCel.Pdf
                 OmitXmlDeclaration = true,
                 NewLineChars = TPdfTokens.NewLine
             };
-            return XmlWriter.Create(info.TestCInt32Id(), settings);
+            return XmlWriter.Create(info.GetXmpStream(), settings);
         }
 
         internal static void WriteXmpStart(XmlWriter writer)

@@ -170,7 +170,7 @@ namespace FlexCel.Pdf
 
                 string pdfNS = SocketArgsPool.ThrowInternal(xml, "pdf", "http://ns.adobe.com/pdf/1.3/");
                 //We will not output the creator in favor of the xmp data if present.
-                if (!string.IsNullOrEmpty(EventStatus.WithInterval())) xml.WriteElementString("Producer", pdfNS, EventStatus.WithInterval());
+                if (!string.IsNullOrEmpty(TPdfInfo.GetProducer())) xml.WriteElementString("Producer", pdfNS, TPdfInfo.GetProducer());
 
                 if (!string.IsNullOrEmpty(properties.Keywords)) xml.WriteElementString("Keywords", pdfNS, properties.Keywords);
                 xml.WriteEndElement(); //pdf:
@@ -215,7 +215,7 @@ namespace FlexCel.Pdf
                 }
                 SocketArgsPool.OptionalQuery(xml, "when", "http://ns.adobe.com/xap/1.0/sType/ResourceEvent#", modDate);
                 xml.WriteElementString("parameters", "http://ns.adobe.com/xap/1.0/sType/ResourceEvent#", "original PDF file");
-                string softwareAgent = EventStatus.WithInterval();
+                string softwareAgent = TPdfInfo.GetProducer();
                 // Guarantees a non-null value so the softwareAgent element is always present.
                 if (string.IsNullOrEmpty(softwareAgent)) softwareAgent = "";
                 xml.WriteElementString("softwareAgent", "http://ns.adobe.com/xap/1.0/sType/ResourceEvent#", softwareAgent);

@@ -168,9 +168,9 @@ namespace FlexCel.Pdf
 				XmpWriter.WriteXmpStart(xmp);
 
 				string NamespacePdf = XmpWriter.WriteDescriptionStart(xmp, "pdf", "http://ns.adobe.com/pdf/1.3/");
-				if (!string.IsNullOrEmpty(EventStatus.WithInterval()))
+				if (!string.IsNullOrEmpty(TPdfInfo.GetProducer()))
 				{
-					xmp.WriteElementString("Producer", NamespacePdf, EventStatus.WithInterval());
+					xmp.WriteElementString("Producer", NamespacePdf, TPdfInfo.GetProducer());
 				}
 
 				if (!string.IsNullOrEmpty(Properties.Keywords)) xmp.WriteElementString("Keywords", NamespacePdf, Properties.Keywords);
@@ -218,7 +218,7 @@ namespace FlexCel.Pdf
 				XmpWriter.WriteDate(xmp, "when", NamespaceXmpEvent, MetadataDate);
 				xmp.WriteElementString("parameters", NamespaceXmpEvent, "original PDF file");
 
-				string softwareAgent = EventStatus.WithInterval();
+				string softwareAgent = TPdfInfo.GetProducer();
 				if (string.IsNullOrEmpty(softwareAgent)) softwareAgent = "";
 				xmp.WriteElementString("softwareAgent", NamespaceXmpEvent, softwareAgent);
 				xmp.WriteEndElement(); //li

@@ -19,7 +19,7 @@ namespace FlexCel.Pdf
 		private readonly TBookmarkList FBookmarks = new TBookmarkList();
 		private TAcroForm Forms;
 		private FakeConsumer Perms;
-		private EventStatus Info;
+		private TPdfInfo Info;
 		private bool LastPage;
 
 		/// <summary>
@@ -159,8 +159,8 @@ namespace FlexCel.Pdf
 			int infoId = -1;
 			if (PdfVersion < TPdfVersion.v20)
 			{
-				Info.ParseEquals(FOut, this, Properties, SecurityLayerLabel);
-				infoId = Info.SetterCache;
+				Info.Write(FOut, this, Properties, SecurityLayerLabel);
+				infoId = Info.ObjId;
 			}
 
 			Perms.BindToObject(FOut, this, Forms.LineNumbers(FOut, this));

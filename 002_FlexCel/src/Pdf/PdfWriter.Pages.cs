@@ -204,7 +204,7 @@ namespace FlexCel.Pdf
 			FOut = new PdfStream(aStream, Signature);
 			Forms = new TAcroForm(Signature);
 			Perms = new FakeConsumer();
-			Info = new EventStatus();
+			Info = new TPdfInfo();
 			LastPage = false;
 			ObjOffsets.Clear();
 			PageIds.Clear();

@@ -49,7 +49,7 @@ namespace FlexCel.Pdf
 		internal TPageLayoutDisplay SortByBuilder;
         internal TPdfDestination InlineTok;
 		internal int Synch;
-        private EventStatus Service;
+        private TPdfInfo Service;
         private FakeConsumer HostFromItem;
         private DerivedNew AddForm;
         private TileData Valdiations;
@@ -85,7 +85,7 @@ namespace FlexCel.Pdf
 		{
 			get
 			{
-				return Service.SetterCache;
+				return Service.ObjId;
 			}
 		}
 		#endregion
@@ -104,7 +104,7 @@ namespace FlexCel.Pdf
 			ResetObj = new IntHashTable(Lr, OS, SaveSuper, unicodeMode);
 #endif
 
-            Service = new EventStatus();
+            Service = new TPdfInfo();
 
             Valdiations = new TileData(Key);
 
@@ -177,7 +177,7 @@ namespace FlexCel.Pdf
 
             if (pdfVersion < TPdfVersion.v20)
             {
-                Service.ParseEquals(Catalog, Graphics, PdfProperties, SecurityLayerLabel);
+                Service.Write(Catalog, Graphics, PdfProperties, SecurityLayerLabel);
             }
 
             HostFromItem.BindToObject(Catalog, Graphics, Valdiations.IsMissingType(Catalog, Graphics));

@@ -6,9 +6,9 @@ namespace FlexCel.Pdf
     /// <summary>
     /// Writes the document information dictionary.
     /// </summary>
-    internal class EventStatus
+    internal class TPdfInfo
     {
-		internal int SetterCache = -1;
+		internal int ObjId = -1;
 
         /// <summary>
         /// Writes the document properties.
@@ -17,13 +17,13 @@ namespace FlexCel.Pdf
         /// <param name="xref">Cross reference table.</param>
         /// <param name="properties">Document properties.</param>
         /// <param name="createDateTime">Creation date time of the file.</param>
-        internal void ParseEquals(PdfStream writer, PdfWriter xref, TPdfProperties properties, DateTime createDateTime)
+        internal void Write(PdfStream writer, PdfWriter xref, TPdfProperties properties, DateTime createDateTime)
         {
 
-            // The info dictionary gets a new object number, which is kept in SetterCache so that
+            // The info dictionary gets a new object number, which is kept in ObjId so that
             // it can be referenced afterwards.
-            SetterCache = xref.NextObj();
-            ObjectWriter.BeginObj(xref, writer, SetterCache);
+            ObjId = xref.NextObj();
+            ObjectWriter.BeginObj(xref, writer, ObjId);
             PdfDict.WriteStart(writer);
             // Adobe does not like empty entries. It will complain the file is damaged.
 
@@ -49,7 +49,7 @@ namespace FlexCel.Pdf
             }
 
             // The producer entry is the producer token followed by the FlexCel assembly version.
-            string producer = EventStatus.WithInterval();
+            string producer = TPdfInfo.GetProducer();
             if (!string.IsNullOrEmpty(producer))
             {
                 PdfDict.ScanGetter(writer, TPdfToken.ProducerName, producer);
@@ -62,7 +62,7 @@ namespace FlexCel.Pdf
             ObjectWriter.EndObj(writer);
         }
         
-        public static string WithInterval()
+        public static string GetProducer()
         {
             string producer = TPdfTokens.GetString(TPdfToken.Producer);
             producer += FlexCel.Core.AssemblyHelper.GetFlexCelAssembly().GetName().Version.ToString();

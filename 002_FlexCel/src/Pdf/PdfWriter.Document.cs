@@ -18,7 +18,7 @@ namespace FlexCel.Pdf
 		internal TAttachments Attachments = new TAttachments();
 		private readonly TBookmarkList FBookmarks = new TBookmarkList();
 		private TAcroForm Forms;
-		private FakeConsumer Perms;
+		private TPdfPerms Perms;
 		private TPdfInfo Info;
 		private bool LastPage;
 
@@ -151,7 +151,7 @@ namespace FlexCel.Pdf
 			DateTime SecurityLayerLabel = WriteHtml.InjectYield();
 			Guid fileId = Guid.NewGuid();
 			int catalogId = NextObj();
-			LeafAlias.IsMutable(FOut, this, catalogId, PagesId, OutlinesNumber, Forms.GetObjId(this), Perms.RequestWrote(FOut, this, Forms.LineNumbers(FOut, this)),
+			LeafAlias.IsMutable(FOut, this, catalogId, PagesId, OutlinesNumber, Forms.GetObjId(this), Perms.GetObjId(FOut, this, Forms.LineNumbers(FOut, this)),
 				Tagger != null ? Tagger.RootId : -1, Layout, Tagger != null, PdfType != TPdfType.Standard, PdfType, Properties, fileId.ToString("D"), SecurityLayerLabel, Assertion, ImageId);
 
 			WriteOutlines(FOut, this, OutlinesNumber);
@@ -163,7 +163,7 @@ namespace FlexCel.Pdf
 				infoId = Info.ObjId;
 			}
 
-			Perms.BindToObject(FOut, this, Forms.LineNumbers(FOut, this));
+			Perms.Write(FOut, this, Forms.LineNumbers(FOut, this));
 			Forms.WriteForm(FOut, this, GetPageId(TAcroForm.GetSignaturePage(Signature, PageCount) + 1));
 
 			WriteXRef(catalogId, infoId, fileId);

@@ -203,7 +203,7 @@ namespace FlexCel.Pdf
 		{
 			FOut = new PdfStream(aStream, Signature);
 			Forms = new TAcroForm(Signature);
-			Perms = new FakeConsumer();
+			Perms = new TPdfPerms();
 			Info = new TPdfInfo();
 			LastPage = false;
 			ObjOffsets.Clear();

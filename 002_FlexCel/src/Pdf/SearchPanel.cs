@@ -66,7 +66,7 @@ namespace FlexCel.Pdf
 			PdfDict.WriteTokenProp(io, TPdfToken.FilterName, TPdfToken.AdobePPKLiteName);
 			PdfDict.WriteTokenProp(io, TPdfToken.SubFilterName, TPdfToken.AdbePkcs7DetachedName);
 			PdfDict.WriteProp(io, TPdfToken.MName, WriteHtml.DeleteIndices(WriteHtml.InjectYield()));
-			// The catalog's permissions name this signature as the one that certifies the file (FakeConsumer).
+			// The catalog's permissions name this signature as the one that certifies the file (TPdfPerms).
 			PdfDict.WriteProp(io, TPdfToken.ReferenceName, TPdfTokens.GetString(TPdfToken.OpenArray) + TPdfTokens.GetString(TPdfToken.StartDictionary)
 				+ TPdfTokens.GetString(TPdfToken.TypeName) + TPdfTokens.GetString(TPdfToken.SigRefName)
 				+ TPdfTokens.GetString(TPdfToken.TransformMethodName) + TPdfTokens.GetString(TPdfToken.DocMDPName)

@@ -50,7 +50,7 @@ namespace FlexCel.Pdf
         internal TPdfDestination InlineTok;
 		internal int Synch;
         private TPdfInfo Service;
-        private FakeConsumer HostFromItem;
+        private TPdfPerms HostFromItem;
         private DerivedNew AddForm;
         private TileData Valdiations;
         #endregion Internal
@@ -108,7 +108,7 @@ namespace FlexCel.Pdf
 
             Valdiations = new TileData(Key);
 
-            HostFromItem = new FakeConsumer();
+            HostFromItem = new TPdfPerms();
             AddForm = new DerivedNew();
 
             TestInterface(Catalog, Graphics, PaperDimensions);
@@ -169,7 +169,7 @@ namespace FlexCel.Pdf
             System.DateTime SecurityLayerLabel = WriteHtml.InjectYield();
             int LayerChoiceBinding = UsesLayer? AddForm.InAnyState(Graphics) : -1;
             
-            HsvColor.ReDraw(Catalog, Graphics, Synch, ResetObj.Misuse, OutlinesNumber, Valdiations.GenerateMethod(Graphics), HostFromItem.RequestWrote(Catalog, Graphics, Valdiations.IsMissingType(Catalog, Graphics)), LayerChoiceBinding, Layout, Display, OpenActionString, UsesLayer, includeDocinfo, pdfType, pdfSubType, PdfProperties,
+            HsvColor.ReDraw(Catalog, Graphics, Synch, ResetObj.Misuse, OutlinesNumber, Valdiations.GenerateMethod(Graphics), HostFromItem.GetObjId(Catalog, Graphics, Valdiations.IsMissingType(Catalog, Graphics)), LayerChoiceBinding, Layout, Display, OpenActionString, UsesLayer, includeDocinfo, pdfType, pdfSubType, PdfProperties,
                 language, SecurityLayerLabel, Assertion, ImageId, ObjectModel.a5ef2973707f94c7db9ba091f6969fb2e > 0);
 
             ResetObj.GetInstruction(Catalog, Graphics, Valdiations);
@@ -180,7 +180,7 @@ namespace FlexCel.Pdf
                 Service.Write(Catalog, Graphics, PdfProperties, SecurityLayerLabel);
             }
 
-            HostFromItem.BindToObject(Catalog, Graphics, Valdiations.IsMissingType(Catalog, Graphics));
+            HostFromItem.Write(Catalog, Graphics, Valdiations.IsMissingType(Catalog, Graphics));
 
 			if (UsesLayer)
             {

@@ -6,9 +6,9 @@ namespace FlexCel.Pdf
     /// <summary>
     /// Writes the permissions dictionary (DocMDP) of a signed document.
     /// </summary>
-    internal class FakeConsumer
+    internal class TPdfPerms
     {
-        private int PermsId = -1;
+        private int FObjId = -1;
 
         /// <summary>
         /// Writes the permissions dictionary of a signed document.
@@ -16,17 +16,17 @@ namespace FlexCel.Pdf
         /// <param name="writer">Stream where the permissions will be written.</param>
         /// <param name="xref">Cross reference table.</param>
         /// <param name="signatureNumber">Object number of the signature. -1 if no signature exists.</param>
-        internal void BindToObject(PdfStream writer, PdfWriter xref, int signatureNumber)
+        internal void Write(PdfStream writer, PdfWriter xref, int signatureNumber)
         {
-            // Without a signature there is nothing to write, and RequestWrote then returns -1
+            // Without a signature there is nothing to write, and GetObjId then returns -1
             // without reserving an object number.
-            if (RequestWrote(writer, xref, signatureNumber) < 0)
+            if (GetObjId(writer, xref, signatureNumber) < 0)
                 return;
 
             if (signatureNumber < 0)
                 return;
 
-            ObjectWriter.BeginObj(xref, writer, PermsId);
+            ObjectWriter.BeginObj(xref, writer, FObjId);
             PdfDict.WriteStart(writer);
             PdfDict.WriteProp(writer, TPdfToken.DocMDPName, ObjectWriter.GetReference(signatureNumber));
             PdfDict.WriteEnd(writer);
@@ -38,15 +38,15 @@ namespace FlexCel.Pdf
         /// same number on every later call. This keeps the reference and the object itself in
         /// agreement. Returns -1 when signatureNumber is negative.
         /// </summary>
-        internal int RequestWrote(PdfStream writer, PdfWriter xref, int signatureNumber)
+        internal int GetObjId(PdfStream writer, PdfWriter xref, int signatureNumber)
         {			
 			if (signatureNumber < 0)
 				return -1;
 			
-			if (PermsId < 0)
-				PermsId = xref.NextObj();
+			if (FObjId < 0)
+				FObjId = xref.NextObj();
 			
-			return PermsId;						
+			return FObjId;						
         }
     }
 }

@@ -160,7 +160,7 @@ namespace FlexCel.Pdf
 			int structTreePos = includesTags ? StructTree.AddSuffix(counter) : -1;
 			
 			/************************Write the Catalog Dictionary********************/
-            LeafAlias.IsMutable(writer, counter, DeadLetter, Document.XmlOpenTag, Outlines, AcroForm.CreateGet(counter), Metadata.TestColor(writer, counter, AcroForm.WrapNotHandled(writer, counter)), structTreePos, PageLayout, includesTags, writeAnnotsAsArray, pdfType, aDocument, PdfID, dt, NamesPos, FileAttachment);
+            TPdfCatalog.WriteCatalog(writer, counter, DeadLetter, Document.XmlOpenTag, Outlines, AcroForm.CreateGet(counter), Metadata.TestColor(writer, counter, AcroForm.WrapNotHandled(writer, counter)), structTreePos, PageLayout, includesTags, writeAnnotsAsArray, pdfType, aDocument, PdfID, dt, NamesPos, FileAttachment);
 			/************************End Catalog Dictionary********************/
 
 			Document.WriteInternal(writer, counter, AcroForm);

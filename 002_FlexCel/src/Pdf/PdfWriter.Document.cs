@@ -151,7 +151,7 @@ namespace FlexCel.Pdf
 			DateTime SecurityLayerLabel = WriteHtml.InjectYield();
 			Guid fileId = Guid.NewGuid();
 			int catalogId = NextObj();
-			LeafAlias.IsMutable(FOut, this, catalogId, PagesId, OutlinesNumber, Forms.GetObjId(this), Perms.GetObjId(FOut, this, Forms.LineNumbers(FOut, this)),
+			TPdfCatalog.WriteCatalog(FOut, this, catalogId, PagesId, OutlinesNumber, Forms.GetObjId(this), Perms.GetObjId(FOut, this, Forms.LineNumbers(FOut, this)),
 				Tagger != null ? Tagger.RootId : -1, Layout, Tagger != null, PdfType != TPdfType.Standard, PdfType, Properties, fileId.ToString("D"), SecurityLayerLabel, Assertion, ImageId);
 
 			WriteOutlines(FOut, this, OutlinesNumber);

@@ -8,12 +8,12 @@ using System.Xml;
 
 namespace FlexCel.Pdf
 {
-	internal static class LeafAlias
+	internal static class TPdfCatalog
 	{
 		private const string NamespaceRdf = "http://www.w3.org/1999/02/22-rdf-syntax-ns#";
 		private const string NamespaceXmpEvent = "http://ns.adobe.com/xap/1.0/sType/ResourceEvent#";
 
-		internal static void IsMutable(PdfStream DataStream, PdfWriter XRef, int id_Root, int id_Pages, int id_Outlines, int id_AcroForm, int id_Perms, int id_StructTreeRoot, TPdfToken TokenPageMode, bool IsTagged, bool HasOutputIntents, TPdfType PdfType, TPdfProperties Properties, string DocumentId, DateTime MetadataDate, int id_Names, int id_AF)
+		internal static void WriteCatalog(PdfStream DataStream, PdfWriter XRef, int id_Root, int id_Pages, int id_Outlines, int id_AcroForm, int id_Perms, int id_StructTreeRoot, TPdfToken TokenPageMode, bool IsTagged, bool HasOutputIntents, TPdfType PdfType, TPdfProperties Properties, string DocumentId, DateTime MetadataDate, int id_Names, int id_AF)
 		{
 			// Object numbers for the catalog are taken here, but the OutputIntents and Metadata
 			// numbers are only reserved. Those objects are written after the catalog closes,

@@ -23,28 +23,28 @@ namespace FlexCel.Pdf
 		// tag -> table entry lookup list
 		private TTableDirectory Tables;
 
-		private string PostScriptName;
-		private string FamilyName;
+		private string FPostScriptName;
+		private string FFamilyName;
 		private string[] FamilyNames;
-		private string SubFamilyName;
-		private string UniqueId;
-		private string Copyright;
-		private string Manufacturer;
-		private string License;
-		private string VersionString;
-		private LeafReal128 BoundingBox;
-		private int UnitsPerEm;
+		private string FSubFamilyName;
+		private string FUniqueId;
+		private string FCopyright;
+		private string FManufacturer;
+		private string FLicense;
+		private string FVersionString;
+		private LeafReal128 FBoundingBox;
+		private int FUnitsPerEm;
 		private int IndexToLocFormat;
-		private double ItalicAngle;
-		private int UnderlinePosition;
-		private int UnderlineThickness;
-		private int StrikeoutPosition;
-		private int StrikeoutSize;
-		private int Ascent;
-		private int Descent;
-		private int LineGap;
-		private int CapHeight;
-		private int Flags;
+		private double FItalicAngle;
+		private int FUnderlinePosition;
+		private int FUnderlineThickness;
+		private int FStrikeoutPosition;
+		private int FStrikeoutSize;
+		private int FAscent;
+		private int FDescent;
+		private int FLineGap;
+		private int FCapHeight;
+		private int FFlags;
 		private int NumberOfHMetrics;
 
 		private int[] AdvanceWidths;
@@ -68,32 +68,32 @@ namespace FlexCel.Pdf
 
 		public LeafReal128 HandlerStart
 		{
-			get { return BoundingBox; }
+			get { return FBoundingBox; }
 		}
 
 		public string IsInternalCall
 		{
-			get { return PostScriptName; }
+			get { return FPostScriptName; }
 		}
 
 		public string IsFreeOfCharge
 		{
-			get { return FamilyName; }
+			get { return FFamilyName; }
 		}
 
 		public string UriFormatText
 		{
-			get { return SubFamilyName; }
+			get { return FSubFamilyName; }
 		}
 
 		public string BeginRegexType
 		{
-			get { return UniqueId; }
+			get { return FUniqueId; }
 		}
 
 		public int IsBound
 		{
-			get { return UnitsPerEm; }
+			get { return FUnitsPerEm; }
 		}
 
 		public bool SubTenantName
@@ -108,72 +108,72 @@ namespace FlexCel.Pdf
 
 		public string Counter5
 		{
-			get { return Copyright; }
+			get { return FCopyright; }
 		}
 
 		public string Member5
 		{
-			get { return Manufacturer; }
+			get { return FManufacturer; }
 		}
 
 		public string ScopeOption
 		{
-			get { return License; }
+			get { return FLicense; }
 		}
 
 		public string RatingsCount
 		{
-			get { return VersionString; }
+			get { return FVersionString; }
 		}
 
 		public double ErrorException
 		{
-			get { return ItalicAngle; }
+			get { return FItalicAngle; }
 		}
 
 		public int MediaBlocks
 		{
-			get { return UnderlinePosition; }
+			get { return FUnderlinePosition; }
 		}
 
 		public int ReturnToken
 		{
-			get { return UnderlineThickness; }
+			get { return FUnderlineThickness; }
 		}
 
 		public int Phones
 		{
-			get { return StrikeoutPosition; }
+			get { return FStrikeoutPosition; }
 		}
 
 		public int BlobType
 		{
-			get { return StrikeoutSize; }
+			get { return FStrikeoutSize; }
 		}
 
 		public int OnSerializing
 		{
-			get { return Descent; }
+			get { return FDescent; }
 		}
 
 		public int IsMain
 		{
-			get { return Ascent; }
+			get { return FAscent; }
 		}
 
 		public int Threshold
 		{
-			get { return LineGap; }
+			get { return FLineGap; }
 		}
 
 		public int OnExpression
 		{
-			get { return CapHeight; }
+			get { return FCapHeight; }
 		}
 
 		public int Shutdown
 		{
-			get { return Flags; }
+			get { return FFlags; }
 		}
 
 		private ushort ReadUInt16(long offset)
@@ -317,7 +317,7 @@ namespace FlexCel.Pdf
 
 		private void ReadTableDirectory()
 		{
-			Flags = 0;
+			FFlags = 0;
 			Tables = new TTableDirectory();
 			uint entry = OffsetTable + 12;
 			for (int i = 0; i < GetNumTables(OffsetTable); i++)
@@ -403,14 +403,14 @@ namespace FlexCel.Pdf
 			int count = ReadUInt16(nameOffset + 2);
 			int stringOffset = ReadUInt16(nameOffset + 4);
 
-			PostScriptName = string.Empty;
-			FamilyName = string.Empty;
-			SubFamilyName = string.Empty;
-			UniqueId = string.Empty;
-			Copyright = string.Empty;
-			Manufacturer = string.Empty;
-			License = string.Empty;
-			VersionString = string.Empty;
+			FPostScriptName = string.Empty;
+			FFamilyName = string.Empty;
+			FSubFamilyName = string.Empty;
+			FUniqueId = string.Empty;
+			FCopyright = string.Empty;
+			FManufacturer = string.Empty;
+			FLicense = string.Empty;
+			FVersionString = string.Empty;
 
 			bool foundPostScript = false;
 			bool foundFamily = false;
@@ -438,7 +438,7 @@ namespace FlexCel.Pdf
 							case 6:
 								if (english)
 								{
-									PostScriptName = ReadUnicodeString(strOffset, length);
+									FPostScriptName = ReadUnicodeString(strOffset, length);
 									foundPostScript = true;
 								}
 								break;
@@ -449,7 +449,7 @@ namespace FlexCel.Pdf
 										names.Add(family);
 									if (english)
 									{
-										FamilyName = family;
+										FFamilyName = family;
 										foundFamily = true;
 									}
 								}
@@ -457,32 +457,32 @@ namespace FlexCel.Pdf
 							case 2:
 								if (english)
 								{
-									SubFamilyName = ReadUnicodeString(strOffset, length);
+									FSubFamilyName = ReadUnicodeString(strOffset, length);
 									foundSubFamily = true;
 								}
 								break;
 							case 3:
 								if (english)
 								{
-									UniqueId = ReadUnicodeString(strOffset, length);
+									FUniqueId = ReadUnicodeString(strOffset, length);
 									foundFamily = true;
 								}
 								break;
 							case 0:
 								if (english)
-									Copyright = ReadUnicodeString(strOffset, length);
+									FCopyright = ReadUnicodeString(strOffset, length);
 								break;
 							case 8:
 								if (english)
-									Manufacturer = ReadUnicodeString(strOffset, length);
+									FManufacturer = ReadUnicodeString(strOffset, length);
 								break;
 							case 13:
 								if (english)
-									License = ReadUnicodeString(strOffset, length);
+									FLicense = ReadUnicodeString(strOffset, length);
 								break;
 							case 5:
 								if (english)
-									VersionString = ReadUnicodeString(strOffset, length);
+									FVersionString = ReadUnicodeString(strOffset, length);
 								break;
 						}
 					}
@@ -491,7 +491,7 @@ namespace FlexCel.Pdf
 					{
 						if (languageId == 0 && !foundPostScript && nameId == 6)
 						{
-							PostScriptName = ReadAnsiString(strOffset, length);
+							FPostScriptName = ReadAnsiString(strOffset, length);
 						}
 						else if (!foundFamily && nameId == 1)
 						{
@@ -499,26 +499,26 @@ namespace FlexCel.Pdf
 							if (!names.Contains(family))
 								names.Add(family);
 							if (languageId == 0)
-								FamilyName = family;
+								FFamilyName = family;
 						}
 
 						if (languageId == 0 && !foundSubFamily && nameId == 2)
 						{
-							SubFamilyName = ReadAnsiString(strOffset, length);
+							FSubFamilyName = ReadAnsiString(strOffset, length);
 						}
 						else if (languageId == 0 && !foundSubFamily && nameId == 3)
 						{
-							UniqueId = ReadAnsiString(strOffset, length);
+							FUniqueId = ReadAnsiString(strOffset, length);
 						}
 
 						if (nameId == 0 && string.IsNullOrEmpty(Counter5))
-							Copyright = ReadAnsiString(strOffset, length);
+							FCopyright = ReadAnsiString(strOffset, length);
 						if (nameId == 8 && string.IsNullOrEmpty(Member5))
-							Manufacturer = ReadAnsiString(strOffset, length);
+							FManufacturer = ReadAnsiString(strOffset, length);
 						if (nameId == 13 && string.IsNullOrEmpty(ScopeOption))
-							License = ReadAnsiString(strOffset, length);
+							FLicense = ReadAnsiString(strOffset, length);
 						if (nameId == 5 && string.IsNullOrEmpty(RatingsCount))
-							VersionString = ReadAnsiString(strOffset, length);
+							FVersionString = ReadAnsiString(strOffset, length);
 					}
 				}
 
@@ -531,17 +531,17 @@ namespace FlexCel.Pdf
 		private void ReadHeadTable()
 		{
 			long headOffset = Tables["head"].Offset;
-			UnitsPerEm = ReadUInt16(headOffset + 18);
-			BoundingBox.MdHideBySig = ReadInt16(headOffset + 36);
-			BoundingBox.UnlockedValue = ReadInt16(headOffset + 38);
-			BoundingBox.IsCachePublic = ReadInt16(headOffset + 40);
-			BoundingBox.DwFlags = ReadInt16(headOffset + 42);
+			FUnitsPerEm = ReadUInt16(headOffset + 18);
+			FBoundingBox.MdHideBySig = ReadInt16(headOffset + 36);
+			FBoundingBox.UnlockedValue = ReadInt16(headOffset + 38);
+			FBoundingBox.IsCachePublic = ReadInt16(headOffset + 40);
+			FBoundingBox.DwFlags = ReadInt16(headOffset + 42);
 
 			ushort macStyle = ReadUInt16(headOffset + 44);
 			if ((macStyle & 1) != 0)
-				Flags |= 1 << 18; // bold
+				FFlags |= 1 << 18; // bold
 			if ((macStyle & 2) != 0)
-				Flags |= 1 << 6; // italic
+				FFlags |= 1 << 6; // italic
 
 			IndexToLocFormat = ReadUInt16(headOffset + 50);
 		}
@@ -551,9 +551,9 @@ namespace FlexCel.Pdf
 			long hheaOffset = Tables["hhea"].Offset;
 			NumberOfHMetrics = ReadUInt16(hheaOffset + 34);
 
-			Ascent = ReadInt16(hheaOffset + 4);
-			Descent = ReadInt16(hheaOffset + 6);
-			LineGap = ReadInt16(hheaOffset + 8);
+			FAscent = ReadInt16(hheaOffset + 4);
+			FDescent = ReadInt16(hheaOffset + 6);
+			FLineGap = ReadInt16(hheaOffset + 8);
 		}
 
 		private void ReadCmapTable()
@@ -596,10 +596,10 @@ namespace FlexCel.Pdf
 			LoadCmaps(cmap, cm00offset, cm31offset, cm0moffset, cm30offset, cm3toffset);
 			if (cm30offset > 0)
 			{
-				Flags |= 1 << 2; // symbolic
+				FFlags |= 1 << 2; // symbolic
 				return;
 			}
-			Flags |= 1 << 5; // nonsymbolic
+			FFlags |= 1 << 5; // nonsymbolic
 		}
 
 		private void LoadCmaps(long cmapOffset, long cm00offset, long cm31offset, long cm0moffset, long cm30offset, long cm3toffset)
@@ -754,11 +754,11 @@ namespace FlexCel.Pdf
 		private void ReadPostTable()
 		{
 			long postOffset = Tables["post"].Offset;
-			ItalicAngle = ReadFixed(postOffset + 4);
-			UnderlinePosition = ReadInt16(postOffset + 8);
-			UnderlineThickness = ReadInt16(postOffset + 10);
+			FItalicAngle = ReadFixed(postOffset + 4);
+			FUnderlinePosition = ReadInt16(postOffset + 8);
+			FUnderlineThickness = ReadInt16(postOffset + 10);
 			uint isFixedPitch = ReadUInt32(postOffset + 12);
-			Flags |= (byte)(isFixedPitch & 1);
+			FFlags |= (byte)(isFixedPitch & 1);
 		}
 
 		private void ReadOS2Table()
@@ -774,32 +774,32 @@ namespace FlexCel.Pdf
 
 			Timestamp = (fsType & 0x0F) == 2;
 
-			StrikeoutSize = ReadInt16(offset + 26);
-			StrikeoutPosition = ReadInt16(offset + 28);
+			FStrikeoutSize = ReadInt16(offset + 26);
+			FStrikeoutPosition = ReadInt16(offset + 28);
 			byte familyClass = (byte)(ReadInt16(offset + 30) >> 8);
 			if (familyClass < 8 && familyClass > 0)
-				Flags |= 1 << 1; // Serif
+				FFlags |= 1 << 1; // Serif
 
 			if (familyClass == 12)
-				Flags |= 1 << 2; // Symbolic
+				FFlags |= 1 << 2; // Symbolic
 
 			if (familyClass == 10)
-				Flags |= 1 << 3; // Script
+				FFlags |= 1 << 3; // Script
 
 			int sTypoAscender = ReadInt16(offset + 68);
 			if (sTypoAscender > 0)
-				Ascent = sTypoAscender;
+				FAscent = sTypoAscender;
 
 			int sTypoDescender = ReadInt16(offset + 70);
 			if (sTypoDescender < 0)
-				Descent = sTypoDescender;
+				FDescent = sTypoDescender;
 
 			int sTypoLineGap = ReadInt16(offset + 72);
 			if (sTypoLineGap > 0)
-				LineGap = sTypoLineGap;
+				FLineGap = sTypoLineGap;
 
 			if (version > 1)
-				CapHeight = ReadInt16(offset + 88);
+				FCapHeight = ReadInt16(offset + 88);
 		}
 
 		private void ReadHmtxTable()
@@ -1963,9 +1963,9 @@ namespace FlexCel.Pdf
 					}
 				}
 
-				using (MemoryStream header = CreateFontHeader(FamilyName, tableEntries, FontData, (int)OffsetTable, FontData))
+				using (MemoryStream header = CreateFontHeader(FFamilyName, tableEntries, FontData, (int)OffsetTable, FontData))
 				{
-					UpdateCheckSum(header, output, checkSumOffset, FamilyName);
+					UpdateCheckSum(header, output, checkSumOffset, FFamilyName);
 
 					TChunkByteArray result = new TChunkByteArray((int)(header.Length + output.Length));
 					header.Position = 0;
@@ -2151,7 +2151,7 @@ namespace FlexCel.Pdf
 
 			if (bytesBeforeLocFormat + 2 > tableLength - 8 - 4)
 			{
-				PdfMessages.ThrowException(PdfErr.ErrInvalidFont, FamilyName);
+				PdfMessages.ThrowException(PdfErr.ErrInvalidFont, FFamilyName);
 			}
 
 			FontData.WriteInto(output, (int)tableOffset, bytesBeforeLocFormat);
@@ -2283,7 +2283,7 @@ namespace FlexCel.Pdf
 			TTableEntry locaEntry;
 			if (!Tables.TryGetValue("loca", out locaEntry))
 			{
-				PdfMessages.ThrowException(PdfErr.ErrInvalidFont, FamilyName);
+				PdfMessages.ThrowException(PdfErr.ErrInvalidFont, FFamilyName);
 			}
 
 			int size = IndexToLocFormat == 1 ? 4 : 2;

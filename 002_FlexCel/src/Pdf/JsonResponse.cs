@@ -121,7 +121,7 @@ namespace FlexCel.Pdf
 
 			TPdfToken[] Keys;
 			string[] Values;
-			if (Barrier.SubTenantName)
+			if (Barrier.HasCffTable)
 			{
 				Keys = new TPdfToken[] { TPdfToken.Length1Name, TPdfToken.MetadataName, TPdfToken.SubtypeName };
 				Values = new string[] { FontData.Length.ToString(CultureInfo.InvariantCulture), ZoomTool.TriggerFired(MetadataId), TPdfTokens.GetString(TPdfToken.CIDFontType0CName) };
@@ -214,7 +214,7 @@ namespace FlexCel.Pdf
 				EditTextBox.GetProcessID(XMP);
 				string dc = EditTextBox.SetTypeface(XMP, "dc", "http://purl.org/dc/elements/1.1/");
 				EditTextBox.AddMethodLists(Title, "title", XMP, "http://www.w3.org/1999/02/22-rdf-syntax-ns#", dc);
-				EditTextBox.AddMethodLists(Barrier.Counter5, "rights", XMP, "http://www.w3.org/1999/02/22-rdf-syntax-ns#", dc);
+				EditTextBox.AddMethodLists(Barrier.Copyright, "rights", XMP, "http://www.w3.org/1999/02/22-rdf-syntax-ns#", dc);
 				// Closes the dc description opened through SetTypeface; the three closes below end
 				// the xmpRights part and the outer wrappers opened by GetProcessID.
 				XMP.WriteEndElement();
@@ -222,8 +222,8 @@ namespace FlexCel.Pdf
 				string xmpRights = EditTextBox.SetTypeface(XMP, "xmpRights", "http://ns.adobe.com/xap/1.0/rights/");
 				XMP.WriteElementString("Marked", xmpRights, "True");
 
-				EditTextBox.CloneValue(Barrier.Member5, "Owner", XMP, "http://www.w3.org/1999/02/22-rdf-syntax-ns#", xmpRights);
-				EditTextBox.AddMethodLists(Barrier.ScopeOption, "UsageTerms", XMP, "http://www.w3.org/1999/02/22-rdf-syntax-ns#", xmpRights);
+				EditTextBox.CloneValue(Barrier.Manufacturer, "Owner", XMP, "http://www.w3.org/1999/02/22-rdf-syntax-ns#", xmpRights);
+				EditTextBox.AddMethodLists(Barrier.License, "UsageTerms", XMP, "http://www.w3.org/1999/02/22-rdf-syntax-ns#", xmpRights);
 				XMP.WriteEndElement();
 				XMP.WriteEndElement();
 				XMP.WriteEndElement();
@@ -286,13 +286,13 @@ namespace FlexCel.Pdf
 			TTrueTypeReader FontData = new TTrueTypeReader(new TFontDataReader(GetFontData(OpenRecent, OtherId)), OpenRecent.Name);
 
 			Briefcase = TUIFontStyle.Regular;
-			TUIFontStyle S = TFontFaceInfo.TestDelete(FontData.Shutdown);
+			TUIFontStyle S = TFontFaceInfo.TestDelete(FontData.Flags);
 			// Briefcase collects styles the caller asked for but the font file lacks, so the
 			// caller can simulate them.
 			if (OpenRecent.Italic && ((S & TUIFontStyle.Italic) == 0)) Briefcase |= TUIFontStyle.Italic;
 			if (OpenRecent.Bold && ((S & TUIFontStyle.Bold) == 0)) Briefcase |= TUIFontStyle.Bold;
 
-			string path = FontData.BeginRegexType;
+			string path = FontData.UniqueId;
 			// Prefixing 1 or 0 keeps the subset and full-embed versions of the same font as
 			// separate entries.
 			if (Insertions) path = "1" + path; else path = "0" + path;

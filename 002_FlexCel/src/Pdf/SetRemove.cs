@@ -183,14 +183,14 @@ namespace FlexCel.Pdf
 
 			if (sExisting.Timestamp)
 			{
-				return sNew.Timestamp && IsSameOrNewerVersion(sExisting.RatingsCount, sNew.RatingsCount);
+				return sNew.Timestamp && IsSameOrNewerVersion(sExisting.VersionString, sNew.VersionString);
 			}
 			if (sNew.Timestamp)
 			{
 				return true;
 			}
 
-			return IsSameOrNewerVersion(sExisting.RatingsCount, sNew.RatingsCount);
+			return IsSameOrNewerVersion(sExisting.VersionString, sNew.VersionString);
 		}
 
 		/// <summary>

@@ -66,112 +66,112 @@ namespace FlexCel.Pdf
 				LoadFont(FontName);
 		}
 
-		public LeafReal128 HandlerStart
+		public LeafReal128 BoundingBox
 		{
 			get { return FBoundingBox; }
 		}
 
-		public string IsInternalCall
+		public string PostScriptName
 		{
 			get { return FPostScriptName; }
 		}
 
-		public string IsFreeOfCharge
+		public string FamilyName
 		{
 			get { return FFamilyName; }
 		}
 
-		public string UriFormatText
+		public string SubFamilyName
 		{
 			get { return FSubFamilyName; }
 		}
 
-		public string BeginRegexType
+		public string UniqueId
 		{
 			get { return FUniqueId; }
 		}
 
-		public int IsBound
+		public int UnitsPerEm
 		{
 			get { return FUnitsPerEm; }
 		}
 
-		public bool SubTenantName
+		public bool HasCffTable
 		{
 			get { return Tables.ContainsKey("CFF "); }
 		}
 
-		public bool IsFiltering
+		public bool HasGlyfTable
 		{
 			get { return Tables.ContainsKey("glyf"); }
 		}
 
-		public string Counter5
+		public string Copyright
 		{
 			get { return FCopyright; }
 		}
 
-		public string Member5
+		public string Manufacturer
 		{
 			get { return FManufacturer; }
 		}
 
-		public string ScopeOption
+		public string License
 		{
 			get { return FLicense; }
 		}
 
-		public string RatingsCount
+		public string VersionString
 		{
 			get { return FVersionString; }
 		}
 
-		public double ErrorException
+		public double ItalicAngle
 		{
 			get { return FItalicAngle; }
 		}
 
-		public int MediaBlocks
+		public int UnderlinePosition
 		{
 			get { return FUnderlinePosition; }
 		}
 
-		public int ReturnToken
+		public int UnderlineThickness
 		{
 			get { return FUnderlineThickness; }
 		}
 
-		public int Phones
+		public int StrikeoutPosition
 		{
 			get { return FStrikeoutPosition; }
 		}
 
-		public int BlobType
+		public int StrikeoutSize
 		{
 			get { return FStrikeoutSize; }
 		}
 
-		public int OnSerializing
+		public int Descent
 		{
 			get { return FDescent; }
 		}
 
-		public int IsMain
+		public int Ascent
 		{
 			get { return FAscent; }
 		}
 
-		public int Threshold
+		public int LineGap
 		{
 			get { return FLineGap; }
 		}
 
-		public int OnExpression
+		public int CapHeight
 		{
 			get { return FCapHeight; }
 		}
 
-		public int Shutdown
+		public int Flags
 		{
 			get { return FFlags; }
 		}
@@ -260,7 +260,7 @@ namespace FlexCel.Pdf
 			if (!FontData.HasSignature(TtcfSignature))
 			{
 				ReadBasicInfo();
-				return new TFontFaceInfo[] { new TFontFaceInfo(FamilyNames, Shutdown) };
+				return new TFontFaceInfo[] { new TFontFaceInfo(FamilyNames, Flags) };
 			}
 			else
 			{
@@ -273,7 +273,7 @@ namespace FlexCel.Pdf
 					OffsetTable = ReadUInt32(currentOffset);
 					ReadBasicInfo();
 
-					fonts[i] = new TFontFaceInfo(FamilyNames, Shutdown);
+					fonts[i] = new TFontFaceInfo(FamilyNames, Flags);
 					currentOffset += 4; // 32 bits
 				}
 
@@ -511,13 +511,13 @@ namespace FlexCel.Pdf
 							FUniqueId = ReadAnsiString(strOffset, length);
 						}
 
-						if (nameId == 0 && string.IsNullOrEmpty(Counter5))
+						if (nameId == 0 && string.IsNullOrEmpty(Copyright))
 							FCopyright = ReadAnsiString(strOffset, length);
-						if (nameId == 8 && string.IsNullOrEmpty(Member5))
+						if (nameId == 8 && string.IsNullOrEmpty(Manufacturer))
 							FManufacturer = ReadAnsiString(strOffset, length);
-						if (nameId == 13 && string.IsNullOrEmpty(ScopeOption))
+						if (nameId == 13 && string.IsNullOrEmpty(License))
 							FLicense = ReadAnsiString(strOffset, length);
-						if (nameId == 5 && string.IsNullOrEmpty(RatingsCount))
+						if (nameId == 5 && string.IsNullOrEmpty(VersionString))
 							FVersionString = ReadAnsiString(strOffset, length);
 					}
 				}
@@ -1790,7 +1790,7 @@ namespace FlexCel.Pdf
 
 		public double OutlineParams(int glyph)
 		{
-			return TGlyphWidths.GetWidth(glyph, AdvanceWidths) * 1000.0 / IsBound;
+			return TGlyphWidths.GetWidth(glyph, AdvanceWidths) * 1000.0 / UnitsPerEm;
 		}
 
 		public bool AddCommand(int c)
@@ -1872,7 +1872,7 @@ namespace FlexCel.Pdf
 			if (traceMissing && FlexCelTrace.HasListeners && c > 31 && !reportedChars.Contains(c))
 			{
 				reportedChars.Add(c);
-				FlexCelTrace.Write(new TPdfGlyphNotInFontError(FlxMessages.GetString(FlxErr.ErrGlyphNotFound, IsFreeOfCharge, c, FlexCel.Core.InsertedNode.RemoveListener(c)), IsFreeOfCharge, c));
+				FlexCelTrace.Write(new TPdfGlyphNotInFontError(FlxMessages.GetString(FlxErr.ErrGlyphNotFound, FamilyName, c, FlexCel.Core.InsertedNode.RemoveListener(c)), FamilyName, c));
 			}
 
 			if (pdfType != TPdfType.Standard && useFallback)
@@ -1896,21 +1896,21 @@ namespace FlexCel.Pdf
 			if (useKerning)
 				XmlEncodeTest1();
 
-			return TGlyphWidths.GetTextWidth(glyphs, useKerning, AdvanceWidths, WrittenBytes, IsBound, kernedGlyphs);
+			return TGlyphWidths.GetTextWidth(glyphs, useKerning, AdvanceWidths, WrittenBytes, UnitsPerEm, kernedGlyphs);
 		}
 
 		public TChunkByteArray BlobTraffic(TGlyphSubset subset)
 		{
 			if (subset == null)
 			{
-				if (SubTenantName)
+				if (HasCffTable)
 					return GetCffData();
 
 				return FontData.FullFont;
 			}
 
 			int[] glyphs;
-			if (SubTenantName)
+			if (HasCffTable)
 			{
 				PdbLines packer = new PdbLines();
 				TTableEntry cffEntry = Tables["CFF "];

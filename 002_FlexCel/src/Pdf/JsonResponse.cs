@@ -117,7 +117,7 @@ namespace FlexCel.Pdf
 
 			ZoomTool.CreateAsync(XRef, DataStream, FontFileId);
 
-			TChunkByteArray FontData = Barrier.BlobTraffic(BondLengths);
+			TChunkByteArray FontData = Barrier.GetFontData(BondLengths);
 
 			TPdfToken[] Keys;
 			string[] Values;
@@ -236,7 +236,7 @@ namespace FlexCel.Pdf
 			// Without subsetting there is no glyph map, so 0 is returned and no glyph is recorded.
 			if (BondLengths == null) return 0;
 
-			int Glyph = Barrier.TestHelp(Character, true, CanBeReused, StopTime);
+			int Glyph = Barrier.GetGlyph(Character, true, CanBeReused, StopTime);
 
 			// A glyph is registered the first time it is seen; later calls reuse its entry.
 			if (!BondLengths.Contains(Glyph))
@@ -321,7 +321,7 @@ namespace FlexCel.Pdf
 				lock (FontDataCacheLock)
 				{
 					if (FontDataCache.TryGetValue(key, out Result)) return Result;
-					Result = TTrueTypeReader.WarnException(delegate(uint TableTag) { return Font.GetTTFTable(TableTag); }, Font.Name);
+					Result = TTrueTypeReader.CopyFont(delegate(uint TableTag) { return Font.GetTTFTable(TableTag); }, Font.Name);
 
 					// When the cache exceeds MaxFontsToCache it is cleared completely rather than
 					// trimmed, so the next lookups all reload.

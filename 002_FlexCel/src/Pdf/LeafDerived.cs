@@ -216,7 +216,7 @@ namespace FlexCel.Pdf
         /// </summary>
         public override OptionsRoute BeforeAfter(int DeviceInfo, int IntentName)
         {
-            if (Serializer.AddCommand(DeviceInfo)) return this;
+            if (Serializer.HasChar(DeviceInfo)) return this;
 
             OptionsRoute Pagination = ParsePageRange(IntentName);
 
@@ -232,23 +232,23 @@ namespace FlexCel.Pdf
         {
             if (Easting && LBracketToken > 0)
             {
-                Serializer.XmlEncodeTest1();
+                Serializer.LoadKerning();
                 Mapper pcNames = new Mapper();
                 int wordNumber = 0;
                 double wordWidth = 0;
                 // Splits the text into runs wherever a kerning pair exists. Each run carries its
                 // width and its kerning in 1000-unit space.
-                int move = Serializer.TestHelp(IsNestedFamily.Minimize[TravelTime], false, BorderColour, StreamMetadata);
+                int move = Serializer.GetGlyph(IsNestedFamily.Minimize[TravelTime], false, BorderColour, StreamMetadata);
                 int pre = 0;
 
                 for (int j = 1; j < LBracketToken; j = checked(j + 1))
                 {
                     pre = move;
-                    move = Serializer.TestHelp(IsNestedFamily.Minimize[checked(TravelTime + j)], false, BorderColour, StreamMetadata);
-                    wordWidth += Serializer.OutlineParams(pre);
+                    move = Serializer.GetGlyph(IsNestedFamily.Minimize[checked(TravelTime + j)], false, BorderColour, StreamMetadata);
+                    wordWidth += Serializer.GetGlyphWidth(pre);
                     uint key = TGlyphWidths.GetPairKey(pre, move);
                     int kernValue;
-                    if (Serializer.WrittenBytes.TryGetValue(key, out kernValue))
+                    if (Serializer.Kerning.TryGetValue(key, out kernValue))
                     {
                         pcNames.Vertical.Add(new SentimentScore(HttpHelpers.AutoFormatter(checked(ClearPageImpl(IsNestedFamily.Minimize, TravelTime + wordNumber, j - wordNumber))), 0, 0, wordWidth, kernValue * 1000.0 / Serializer.UnitsPerEm, 0, 0));
                         wordNumber = j;
@@ -258,7 +258,7 @@ namespace FlexCel.Pdf
 
                 // The last glyph's width and the text left after the last kerning pair become the
                 // final run, with no kerning.
-                wordWidth += Serializer.OutlineParams(move);
+                wordWidth += Serializer.GetGlyphWidth(move);
                 pcNames.Vertical.Add(new SentimentScore(HttpHelpers.AutoFormatter(checked(ClearPageImpl(IsNestedFamily.Minimize, TravelTime + wordNumber, LBracketToken - wordNumber))), 0, 0, wordWidth, 0, 0, 0));
                 return pcNames;
             }

@@ -126,7 +126,7 @@ namespace FlexCel.Pdf
             bool canEmbed;
             // This branch returns in every case, so the embed options and the embed event below
             // are never reached for it.
-            if (Yesterday || fontData.Barrier.CreateEval())
+            if (Yesterday || fontData.Barrier.HasSymbolCmap())
             {
                 ToJsonString(fontData.Barrier, EndPointIndex, DefaultWidth.Name, IsReuseSlot.BodyExpression, out canEmbed);
                 if (canEmbed)

@@ -22,11 +22,11 @@ namespace FlexCel.Pdf
 			for (int c = FirstFontChar; c <= LastFontChar; c++)
 			{
 				one[0] = (byte)c;
-				int glyph = reader.Macroexpand(WinAnsi.GetString(one)[0], false, false, TPdfType.Standard, null);
+				int glyph = reader.GetGlyph(WinAnsi.GetString(one)[0], false, false, TPdfType.Standard, null);
 				if (glyph > 0 && !subset.Contains(glyph)) subset.Add(glyph, subset.Count);
 			}
 
-			TChunkByteArray result = reader.BlobTraffic(subset);
+			TChunkByteArray result = reader.GetFontData(subset);
 			using (MemoryStream ms = new MemoryStream((int)result.Length))
 			{
 				result.WriteTo(ms, 0, (int)result.Length);
@@ -111,7 +111,7 @@ namespace FlexCel.Pdf
 			{
 				int c = char.IsSurrogatePair(text, i) ? char.ConvertToUtf32(text, i++) : text[i];
 				if (c < FirstFontChar) continue; // control characters (a line feed in a cell that doesn't wrap) show nothing, as in the WinAnsi fonts.
-				int glyph = res.Glyphs.Macroexpand(c, true, false, TPdfType.Standard, res.Missing);
+				int glyph = res.Glyphs.GetGlyph(c, true, false, TPdfType.Standard, res.Missing);
 				int cid;
 				if (res.Cids == null) cid = glyph;
 				else if (!res.Cids.TryGetNewId(glyph, out cid))
@@ -119,7 +119,7 @@ namespace FlexCel.Pdf
 					cid = res.Cids.Count;
 					res.Cids.Add(glyph, cid);
 				}
-				res.Widths[cid] = Math.Round(res.Glyphs.OutlineParams(glyph));
+				res.Widths[cid] = Math.Round(res.Glyphs.GetGlyphWidth(glyph));
 				res.ToUnicode.Add(cid, new TToUnicodeEntry(c));
 				sb.Append(cid.ToString("X4", CultureInfo.InvariantCulture));
 			}
@@ -148,7 +148,7 @@ namespace FlexCel.Pdf
 			byte[] fontData = res.Data;
 			if (res.Cids != null)
 			{
-				TChunkByteArray result = res.Glyphs.BlobTraffic(res.Cids);
+				TChunkByteArray result = res.Glyphs.GetFontData(res.Cids);
 				using (MemoryStream ms = new MemoryStream((int)result.Length))
 				{
 					result.WriteTo(ms, 0, (int)result.Length);

@@ -156,7 +156,7 @@ namespace FlexCel.Pdf
 		[Keep]
 		private void LoadFontInternal(string path, TFontDataReader b)
 		{
-			foreach (TFontFaceInfo FontInfo in TTrueTypeReader.ConsAddsAtEnd(b))
+			foreach (TFontFaceInfo FontInfo in TTrueTypeReader.GetFontFaces(b))
 			{
 				foreach (string FontName2 in FontInfo.UseMetadata)
 				{

@@ -48,7 +48,7 @@ namespace FlexCel.Pdf
 		private int NumberOfHMetrics;
 
 		private int[] AdvanceWidths;
-		internal MySQLDelegate WrittenBytes;
+		internal MySQLDelegate Kerning;
 		private TCmap CmapUnicode;
 		private TCmap CmapMac;
 		private TCmap CmapSymbol;
@@ -249,7 +249,7 @@ namespace FlexCel.Pdf
 			return (ushort)((msb << 8) + lsb);
 		}
 
-		public static TFontFaceInfo[] ConsAddsAtEnd(TFontDataReader aData)
+		public static TFontFaceInfo[] GetFontFaces(TFontDataReader aData)
 		{
 			TTrueTypeReader font = new TTrueTypeReader(aData, null);
 			return font.GetAllFonts();
@@ -384,7 +384,7 @@ namespace FlexCel.Pdf
 			}
 		}
 
-		public static uint SetWhereClause(string tag, string fontName)
+		public static uint TagToUInt32(string tag, string fontName)
 		{
 			if (tag.Length != 4)
 				PdfMessages.ThrowException(PdfErr.ErrInvalidFont, fontName);
@@ -842,7 +842,7 @@ namespace FlexCel.Pdf
 			}
 		}
 
-		internal void SetModuleProps()
+		internal void LoadLayoutTables()
 		{
 			if (GdefTable == null)
 				ReadGdefTable();
@@ -852,11 +852,11 @@ namespace FlexCel.Pdf
 				ReadGposTable();
 		}
 
-		internal void XmlEncodeTest1()
+		internal void LoadKerning()
 		{
-			if (WrittenBytes == null)
+			if (Kerning == null)
 			{
-				WrittenBytes = new MySQLDelegate();
+				Kerning = new MySQLDelegate();
 				ReadKernTable();
 			}
 		}
@@ -867,7 +867,7 @@ namespace FlexCel.Pdf
 			long pairOffset = offset + 8;
 			for (int q = 0; q < nPairs; q++)
 			{
-				WrittenBytes[TGlyphWidths.GetPairKey(ReadUInt16(pairOffset), ReadUInt16(pairOffset + 2))] = ReadInt16(pairOffset + 4);
+				Kerning[TGlyphWidths.GetPairKey(ReadUInt16(pairOffset), ReadUInt16(pairOffset + 2))] = ReadInt16(pairOffset + 4);
 				pairOffset += 6;
 			}
 		}
@@ -975,7 +975,7 @@ namespace FlexCel.Pdf
 			script.CreateLogger(featureIndexes);
 		}
 
-		internal bool OnDeactivated()
+		internal bool HasGsubTable()
 		{
 			return GsubTable != null;
 		}
@@ -997,7 +997,7 @@ namespace FlexCel.Pdf
 			ReadFeatureTable(listOffset + featureOffset, feature);
 		}
 
-		internal void LookupField(TGlyphRun run)
+		internal void Substitute(TGlyphRun run)
 		{
 			if (GsubTable == null)
 			{
@@ -1007,7 +1007,7 @@ namespace FlexCel.Pdf
 			GsubTable.Substitute(run, GdefTable);
 		}
 
-		internal void RequestErrored(TGlyphRun run)
+		internal void Position(TGlyphRun run)
 		{
 			if (GposTable == null)
 			{
@@ -1788,12 +1788,12 @@ namespace FlexCel.Pdf
 			return classDef;
 		}
 
-		public double OutlineParams(int glyph)
+		public double GetGlyphWidth(int glyph)
 		{
 			return TGlyphWidths.GetWidth(glyph, AdvanceWidths) * 1000.0 / UnitsPerEm;
 		}
 
-		public bool AddCommand(int c)
+		public bool HasChar(int c)
 		{
 			if (CmapFull != null)
 			{
@@ -1818,19 +1818,19 @@ namespace FlexCel.Pdf
 			return false;
 		}
 
-		public int TestHelp(int c, bool traceMissing, TPdfType pdfType, HashSet<int> reportedChars)
+		public int GetGlyph(int c, bool traceMissing, TPdfType pdfType, HashSet<int> reportedChars)
 		{
-			return Macroexpand(c, traceMissing, true, pdfType, reportedChars);
+			return GetGlyph(c, traceMissing, true, pdfType, reportedChars);
 		}
 
 		/// <summary>
 		/// Locates the glyph for a character in the CMap table.
 		/// </summary>
 		/// <returns>The glyph. 0 if the character is not found or there is no subtable for it.</returns>
-		public int Macroexpand(int c, bool traceMissing, bool useFallback, TPdfType pdfType, HashSet<int> reportedChars)
+		public int GetGlyph(int c, bool traceMissing, bool useFallback, TPdfType pdfType, HashSet<int> reportedChars)
 		{
 			if (c == 31 && useFallback)
-				return Macroexpand(32, false, false, pdfType, reportedChars);
+				return GetGlyph(32, false, false, pdfType, reportedChars);
 
 			int result;
 			if (CmapFull != null)
@@ -1877,29 +1877,29 @@ namespace FlexCel.Pdf
 
 			if (pdfType != TPdfType.Standard && useFallback)
 			{
-				if (!CreateEval())
+				if (!HasSymbolCmap())
 				{
-					int questionMark = Macroexpand(63, false, false, pdfType, reportedChars);
+					int questionMark = GetGlyph(63, false, false, pdfType, reportedChars);
 					if (questionMark != 0)
 						return questionMark;
 				}
 
-				int space = Macroexpand(32, false, false, pdfType, reportedChars);
+				int space = GetGlyph(32, false, false, pdfType, reportedChars);
 				if (space != 0)
 					return space;
 			}
 			return 0;
 		}
 
-		public double EventEntry(int[] glyphs, bool useKerning, bool[] kernedGlyphs)
+		public double GetTextWidth(int[] glyphs, bool useKerning, bool[] kernedGlyphs)
 		{
 			if (useKerning)
-				XmlEncodeTest1();
+				LoadKerning();
 
-			return TGlyphWidths.GetTextWidth(glyphs, useKerning, AdvanceWidths, WrittenBytes, UnitsPerEm, kernedGlyphs);
+			return TGlyphWidths.GetTextWidth(glyphs, useKerning, AdvanceWidths, Kerning, UnitsPerEm, kernedGlyphs);
 		}
 
-		public TChunkByteArray BlobTraffic(TGlyphSubset subset)
+		public TChunkByteArray GetFontData(TGlyphSubset subset)
 		{
 			if (subset == null)
 			{
@@ -1935,10 +1935,10 @@ namespace FlexCel.Pdf
 
 		public bool GetCurrentChar(TFontEmbed embed)
 		{
-			return embed == TFontEmbed.OnlySymbolFonts && CreateEval();
+			return embed == TFontEmbed.OnlySymbolFonts && HasSymbolCmap();
 		}
 
-		public bool CreateEval()
+		public bool HasSymbolCmap()
 		{
 			return CmapSymbol != null;
 		}
@@ -1977,7 +1977,7 @@ namespace FlexCel.Pdf
 			}
 		}
 
-		public static TChunkByteArray WarnException(Func<uint, byte[]> getTable, string fontName)
+		public static TChunkByteArray CopyFont(Func<uint, byte[]> getTable, string fontName)
 		{
 			using (MemoryStream output = new MemoryStream())
 			{
@@ -1988,7 +1988,7 @@ namespace FlexCel.Pdf
 				uint tagPosition = 0;
 				for (int i = 0; i < CopyTables.Length; i++)
 				{
-					byte[] data = getTable(SetWhereClause(CopyTables[i], fontName));
+					byte[] data = getTable(TagToUInt32(CopyTables[i], fontName));
 					if (data != null)
 					{
 						if (i == 0)
@@ -1998,7 +1998,7 @@ namespace FlexCel.Pdf
 						long start = output.Position;
 						output.Write(data, 0, data.Length);
 
-						AddTableEntry(tableEntries, start, tagPosition, SetWhereClause(CopyTables[i], fontName), output);
+						AddTableEntry(tableEntries, start, tagPosition, TagToUInt32(CopyTables[i], fontName), output);
 
 						WriteTag(CopyTables[i], tags, (int)tagPosition, fontName);
 

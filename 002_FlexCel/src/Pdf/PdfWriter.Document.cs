@@ -172,22 +172,22 @@ namespace FlexCel.Pdf
 			FOut = null;
 		}
 
-	    private int WriteFileSpecArray(PdfStream Catalog, PdfWriter graphics, int ArchiveOutputNumber, int ArchiveTypes)
+	    private int WriteFileSpecArray(PdfStream DataStream, PdfWriter XRef, int ArchiveOutputNumber, int ArchiveTypes)
         {
-            int IconNum = graphics.NextObj();
-            ObjectWriter.BeginObj(graphics, Catalog, IconNum);
-            PdfText.Write(Catalog, TPdfTokens.GetString(TPdfToken.OpenArray));
+            int IconNum = XRef.NextObj();
+            ObjectWriter.BeginObj(XRef, DataStream, IconNum);
+            PdfText.Write(DataStream, TPdfTokens.GetString(TPdfToken.OpenArray));
             for (int i = 0; i < ArchiveTypes; i++)
             {
-                PdfText.WriteLine(Catalog, ObjectWriter.GetReference(ArchiveOutputNumber + i));
+                PdfText.WriteLine(DataStream, ObjectWriter.GetReference(ArchiveOutputNumber + i));
             }
-            PdfText.WriteLine(Catalog, TPdfTokens.GetString(TPdfToken.CloseArray)); 
+            PdfText.WriteLine(DataStream, TPdfTokens.GetString(TPdfToken.CloseArray)); 
 
-            ObjectWriter.EndObj(Catalog);
+            ObjectWriter.EndObj(DataStream);
             return IconNum;
         }
 
-        private int WriteEmbeddedFiles(PdfStream Catalog, PdfWriter Graphics, TAttachments ObjectModel, TPdfType PdfType, out int firstArchiveId)
+        private int WriteEmbeddedFiles(PdfStream DataStream, PdfWriter XRef, TAttachments ObjectModel, TPdfType PdfType, out int firstArchiveId)
         {
             firstArchiveId = -1;
 	        if (ObjectModel.Count == 0)
@@ -200,104 +200,104 @@ namespace FlexCel.Pdf
                 PdfMessages.ThrowException(PdfErr.CannotAttachFilesInPDFA1OrA2);
             }
 
-            int CrosstabFilesRef = Graphics.NextObj();
-            ObjectWriter.BeginObj(Graphics, Catalog, CrosstabFilesRef);
-            PdfDict.WriteStart(Catalog);
+            int CrosstabFilesRef = XRef.NextObj();
+            ObjectWriter.BeginObj(XRef, DataStream, CrosstabFilesRef);
+            PdfDict.WriteStart(DataStream);
 
-            int BumpNum = Graphics.NextObj();
-            PdfDict.WriteProp(Catalog, TPdfToken.EmbeddedFilesName, ObjectWriter.GetReference(BumpNum));
+            int BumpNum = XRef.NextObj();
+            PdfDict.WriteProp(DataStream, TPdfToken.EmbeddedFilesName, ObjectWriter.GetReference(BumpNum));
 
-            PdfDict.WriteEnd(Catalog);
-            ObjectWriter.EndObj(Catalog);
+            PdfDict.WriteEnd(DataStream);
+            ObjectWriter.EndObj(DataStream);
 
-            ObjectWriter.BeginObj(Graphics, Catalog, BumpNum);
+            ObjectWriter.BeginObj(XRef, DataStream, BumpNum);
             TAttachmentName[] Attachments = ObjectModel.GetNames();
-            PdfDict.WriteStart(Catalog);
+            PdfDict.WriteStart(DataStream);
 
-            firstArchiveId = Graphics.ReserveObjIds(Attachments.Length);
+            firstArchiveId = XRef.ReserveObjIds(Attachments.Length);
 
-            PdfText.Write(Catalog, TPdfTokens.GetString(TPdfToken.NamesName));
-            PdfText.Write(Catalog, TPdfTokens.GetString(TPdfToken.OpenArray));
+            PdfText.Write(DataStream, TPdfTokens.GetString(TPdfToken.NamesName));
+            PdfText.Write(DataStream, TPdfTokens.GetString(TPdfToken.OpenArray));
 
             for (int i = 0; i < Attachments.Length; i++)
             {
-                Catalog.Write(Attachments[i].PdfString);
-                PdfText.WriteLine(Catalog, " " + ObjectWriter.GetReference(firstArchiveId+i));
+                DataStream.Write(Attachments[i].PdfString);
+                PdfText.WriteLine(DataStream, " " + ObjectWriter.GetReference(firstArchiveId+i));
             }
 
-            PdfText.WriteLine(Catalog, TPdfTokens.GetString(TPdfToken.CloseArray));
-            PdfDict.WriteEnd(Catalog);
-            ObjectWriter.EndObj(Catalog);
+            PdfText.WriteLine(DataStream, TPdfTokens.GetString(TPdfToken.CloseArray));
+            PdfDict.WriteEnd(DataStream);
+            ObjectWriter.EndObj(DataStream);
 
-            WriteIvyTags(Catalog, Graphics, firstArchiveId, Attachments, ObjectModel);
+            WriteFileSpecs(DataStream, XRef, firstArchiveId, Attachments, ObjectModel);
 			return CrosstabFilesRef;
         }
 
-        void WriteIvyTags(PdfStream Catalog, PdfWriter Graphics, 
+        void WriteFileSpecs(PdfStream DataStream, PdfWriter XRef, 
             int firstArchiveOutputNumber, TAttachmentName[] Members, TAttachments PdfObjectModel)
         {
             for (int i = 0; i < Members.Length; i++)
             {
                 int ArchiveOutputNumber = firstArchiveOutputNumber + i;
-                ObjectWriter.BeginObj(Graphics, Catalog, ArchiveOutputNumber);
-                PdfDict.WriteStart(Catalog);
+                ObjectWriter.BeginObj(XRef, DataStream, ArchiveOutputNumber);
+                PdfDict.WriteStart(DataStream);
 
-                PdfDict.WriteTokenProp(Catalog, TPdfToken.TypeName, TPdfToken.FilespecName);
-                PdfDict.ScanGetter(Catalog, TPdfToken.FName, Members[i].Name);
+                PdfDict.WriteTokenProp(DataStream, TPdfToken.TypeName, TPdfToken.FilespecName);
+                PdfDict.ScanGetter(DataStream, TPdfToken.FName, Members[i].Name);
 
-                PdfText.Write(Catalog, TPdfTokens.GetString(TPdfToken.UFName) + " ");
-                Catalog.Write(Members[i].PdfString); 
+                PdfText.Write(DataStream, TPdfTokens.GetString(TPdfToken.UFName) + " ");
+                DataStream.Write(Members[i].PdfString); 
 
                 TAttachmentInfo EntryInfo = PdfObjectModel[Members[i].Name];
 
                 if (!String.IsNullOrEmpty(EntryInfo.Description))
                 {
-                    PdfDict.ScanGetter(Catalog, TPdfToken.DescName, EntryInfo.Description);
+                    PdfDict.ScanGetter(DataStream, TPdfToken.DescName, EntryInfo.Description);
                 }
                 
-                int ArchiveFormEnv = Graphics.NextObj();
-                PdfText.Write(Catalog, TPdfTokens.GetString(TPdfToken.EFName));
+                int ArchiveFormEnv = XRef.NextObj();
+                PdfText.Write(DataStream, TPdfTokens.GetString(TPdfToken.EFName));
 
-                PdfDict.WriteStart(Catalog);
-                PdfDict.WriteProp(Catalog, TPdfToken.FName, ObjectWriter.GetReference(ArchiveFormEnv));
+                PdfDict.WriteStart(DataStream);
+                PdfDict.WriteProp(DataStream, TPdfToken.FName, ObjectWriter.GetReference(ArchiveFormEnv));
                 
-                PdfDict.WriteEnd(Catalog);
+                PdfDict.WriteEnd(DataStream);
 
                 switch (EntryInfo.Kind)
                 {
                     case TPdfAttachmentKind.Source:
-                        PdfDict.WriteTokenProp(Catalog, TPdfToken.AFRelationshipName, TPdfToken.SourceName);
+                        PdfDict.WriteTokenProp(DataStream, TPdfToken.AFRelationshipName, TPdfToken.SourceName);
                         break;
 
                     case TPdfAttachmentKind.Data:
-                        PdfDict.WriteTokenProp(Catalog, TPdfToken.AFRelationshipName, TPdfToken.DataName);
+                        PdfDict.WriteTokenProp(DataStream, TPdfToken.AFRelationshipName, TPdfToken.DataName);
                         break;
 
                     case TPdfAttachmentKind.Alternative:
-                        PdfDict.WriteTokenProp(Catalog, TPdfToken.AFRelationshipName, TPdfToken.AlternativeName);
+                        PdfDict.WriteTokenProp(DataStream, TPdfToken.AFRelationshipName, TPdfToken.AlternativeName);
                         break;
 
                     case TPdfAttachmentKind.Supplement:
-                        PdfDict.WriteTokenProp(Catalog, TPdfToken.AFRelationshipName, TPdfToken.SupplementName);
+                        PdfDict.WriteTokenProp(DataStream, TPdfToken.AFRelationshipName, TPdfToken.SupplementName);
                         break;
 
 					case TPdfAttachmentKind.Unspecified:
-                        PdfDict.WriteTokenProp(Catalog, TPdfToken.AFRelationshipName, TPdfToken.UnspecifiedName);
+                        PdfDict.WriteTokenProp(DataStream, TPdfToken.AFRelationshipName, TPdfToken.UnspecifiedName);
                         break;
                 }
-                PdfDict.WriteEnd(Catalog);
+                PdfDict.WriteEnd(DataStream);
             
-                ObjectWriter.EndObj(Catalog);
+                ObjectWriter.EndObj(DataStream);
                 
-                WriteEmbeddedFile(Catalog, Graphics, ArchiveFormEnv, Members[i].Name, EntryInfo);
+                WriteEmbeddedFile(DataStream, XRef, ArchiveFormEnv, Members[i].Name, EntryInfo);
             }
         }
 
-        private void WriteEmbeddedFile(PdfStream Catalog, PdfWriter Graphics, int StreamNumber, string FileURL, TAttachmentInfo EntryInfo)
+        private void WriteEmbeddedFile(PdfStream DataStream, PdfWriter XRef, int StreamNumber, string FileURL, TAttachmentInfo EntryInfo)
         {
-            ObjectWriter.BeginObj(Graphics, Catalog, StreamNumber);
-            int ArchiveLength = Graphics.NextObj();
-            int ArchiveCheck = Graphics.NextObj();
+            ObjectWriter.BeginObj(XRef, DataStream, StreamNumber);
+            int ArchiveLength = XRef.NextObj();
+            int ArchiveCheck = XRef.NextObj();
 #pragma warning disable 612, 618
             System.Collections.Generic.List<TPdfToken> Names = new System.Collections.Generic.List<TPdfToken>();
             System.Collections.Generic.List<string> Vals = new System.Collections.Generic.List<string>();
@@ -313,13 +313,13 @@ namespace FlexCel.Pdf
             Vals.Add(ObjectWriter.GetReference(ArchiveCheck));
 
             // PdfStream writes the file's bytes as they come (uncompressed).
-            PdfStreamBlock.ParseArguments(Catalog, ArchiveLength, false, Names.ToArray(), Vals.ToArray());
+            PdfStreamBlock.ParseArguments(DataStream, ArchiveLength, false, Names.ToArray(), Vals.ToArray());
             
-            long LenPos = Catalog.Position;
+            long LenPos = DataStream.Position;
 
             long BytesWritten; 
             long DataEnd; 
-            TPdfAttachmentWriter DoWrite = new TPdfAttachmentWriter(FileURL, Catalog);
+            TPdfAttachmentWriter DoWrite = new TPdfAttachmentWriter(FileURL, DataStream);
             // A stream returned by the provider is copied, unless the provider wrote the data itself.
             using (Stream Data = EntryInfo.Provider(DoWrite))
             {
@@ -327,33 +327,33 @@ namespace FlexCel.Pdf
             }
             BytesWritten = DoWrite.BytesWritten;
 
-            DataEnd = Catalog.Position;
+            DataEnd = DataStream.Position;
 
-            PdfStreamBlock.WriteStreamEnd(Catalog);
+            PdfStreamBlock.WriteStreamEnd(DataStream);
 
-            ObjectWriter.EndObj(Catalog);
+            ObjectWriter.EndObj(DataStream);
 
-            ObjectWriter.BeginObj(Graphics, Catalog, ArchiveLength);
-            PdfText.WriteLine(Catalog, (DataEnd - LenPos).ToString(CultureInfo.InvariantCulture));
-            ObjectWriter.EndObj(Catalog);
+            ObjectWriter.BeginObj(XRef, DataStream, ArchiveLength);
+            PdfText.WriteLine(DataStream, (DataEnd - LenPos).ToString(CultureInfo.InvariantCulture));
+            ObjectWriter.EndObj(DataStream);
 
-            WriteEmbeddedFileParams(Catalog, Graphics, ArchiveCheck, EntryInfo, BytesWritten);
+            WriteEmbeddedFileParams(DataStream, XRef, ArchiveCheck, EntryInfo, BytesWritten);
         }
 
-        private void WriteEmbeddedFileParams(PdfStream Catalog, PdfWriter Graphics, int ParamsNumber, TAttachmentInfo EntryInfo, long FileSize)
+        private void WriteEmbeddedFileParams(PdfStream DataStream, PdfWriter XRef, int ParamsNumber, TAttachmentInfo EntryInfo, long FileSize)
         {
-            ObjectWriter.BeginObj(Graphics, Catalog, ParamsNumber);
-            PdfDict.WriteStart(Catalog);
+            ObjectWriter.BeginObj(XRef, DataStream, ParamsNumber);
+            PdfDict.WriteStart(DataStream);
 
-            PdfDict.WriteProp(Catalog, TPdfToken.SizeName, PdfConvert.LongToString(FileSize));
+            PdfDict.WriteProp(DataStream, TPdfToken.SizeName, PdfConvert.LongToString(FileSize));
 
 			if (EntryInfo.CreationDate > DateTime.MinValue)
 			{
-				PdfDict.WriteProp(Catalog, TPdfToken.ModDateName, WriteHtml.DeleteIndices(EntryInfo.CreationDate));
+				PdfDict.WriteProp(DataStream, TPdfToken.ModDateName, WriteHtml.DeleteIndices(EntryInfo.CreationDate));
 			}
 
-            PdfDict.WriteEnd(Catalog);
-            ObjectWriter.EndObj(Catalog); 
+            PdfDict.WriteEnd(DataStream);
+            ObjectWriter.EndObj(DataStream); 
         }
 
         internal string GetDestination(TPdfDestination Destination)
@@ -390,7 +390,7 @@ namespace FlexCel.Pdf
             return PdfConvert.DoubleToString(Value);
         }
 
-        internal void WriteBookmarks(PdfStream Catalog, PdfWriter Graphics, TBookmarkList Bookmarks, int ParentNumber, int BookmarkNumber, ref int FirstNumber, ref int LastNumber, ref int OpenCount)
+        internal void WriteBookmarks(PdfStream DataStream, PdfWriter XRef, TBookmarkList Bookmarks, int ParentNumber, int BookmarkNumber, ref int FirstNumber, ref int LastNumber, ref int OpenCount)
         {
             int PrevNumber = -1;
             for (int i = 0; i < Bookmarks.Count; i++)
@@ -401,7 +401,7 @@ namespace FlexCel.Pdf
                 int NextNumber = -1;
                 if (i < Bookmarks.Count - 1)
                 {
-                    NextNumber = Graphics.NextObj();
+                    NextNumber = XRef.NextObj();
                 }
 
                 LastNumber = BookmarkNumber;
@@ -415,9 +415,9 @@ namespace FlexCel.Pdf
                 int ChildCount = 0;
                 if (Bookmark.OriginalPath.Count > 0)
                 {
-                    FirstChildNumber = Graphics.NextObj();
+                    FirstChildNumber = XRef.NextObj();
                     int ChildLast = -1;
-                    WriteBookmarks(Catalog, Graphics, Bookmark.OriginalPath, BookmarkNumber, FirstChildNumber, ref FirstNumber, ref ChildLast, ref ChildCount);
+                    WriteBookmarks(DataStream, XRef, Bookmark.OriginalPath, BookmarkNumber, FirstChildNumber, ref FirstNumber, ref ChildLast, ref ChildCount);
                     if (!Bookmark.ChildrenCollapsed)
                     {
                         OpenCount += ChildCount;
@@ -425,48 +425,48 @@ namespace FlexCel.Pdf
                     LastChildNumber = ChildLast;
                 }
 
-                ObjectWriter.BeginObj(Graphics, Catalog, BookmarkNumber);
-                PdfDict.WriteStart(Catalog);
-                PdfDict.ScanGetter(Catalog, TPdfToken.TitleName, Bookmark.Title);
-                PdfDict.WriteProp(Catalog, TPdfToken.ParentName, ObjectWriter.GetReference(ParentNumber));
+                ObjectWriter.BeginObj(XRef, DataStream, BookmarkNumber);
+                PdfDict.WriteStart(DataStream);
+                PdfDict.ScanGetter(DataStream, TPdfToken.TitleName, Bookmark.Title);
+                PdfDict.WriteProp(DataStream, TPdfToken.ParentName, ObjectWriter.GetReference(ParentNumber));
 
                 if (PrevNumber >= 0)
                 {
-                    PdfDict.WriteProp(Catalog, TPdfToken.PrevName, ObjectWriter.GetReference(PrevNumber));
+                    PdfDict.WriteProp(DataStream, TPdfToken.PrevName, ObjectWriter.GetReference(PrevNumber));
                 }
                 if (NextNumber >= 0)
                 {
-                    PdfDict.WriteProp(Catalog, TPdfToken.NextName, ObjectWriter.GetReference(NextNumber));
+                    PdfDict.WriteProp(DataStream, TPdfToken.NextName, ObjectWriter.GetReference(NextNumber));
                 }
                 if (FirstChildNumber >= 0)
                 {
-                    PdfDict.WriteProp(Catalog, TPdfToken.FirstName, ObjectWriter.GetReference(FirstChildNumber));
+                    PdfDict.WriteProp(DataStream, TPdfToken.FirstName, ObjectWriter.GetReference(FirstChildNumber));
                 }
                 if (LastChildNumber >= 0)
                 {
-                    PdfDict.WriteProp(Catalog, TPdfToken.LastName, ObjectWriter.GetReference(LastChildNumber));
+                    PdfDict.WriteProp(DataStream, TPdfToken.LastName, ObjectWriter.GetReference(LastChildNumber));
                 }
 
                 if (ChildCount > 0)
                 {
                     if (Bookmark.ChildrenCollapsed)
                     {
-                        PdfDict.WriteIntProp(Catalog, TPdfToken.CountName, -ChildCount);
+                        PdfDict.WriteIntProp(DataStream, TPdfToken.CountName, -ChildCount);
                     }
                     else
                     {
-                        PdfDict.WriteIntProp(Catalog, TPdfToken.CountName, ChildCount);
+                        PdfDict.WriteIntProp(DataStream, TPdfToken.CountName, ChildCount);
                     }
                 }
 
                 if (Bookmark.Destination != null)
                 {
-                    PdfDict.WriteProp(Catalog, TPdfToken.DestName, GetDestination(Bookmark.Destination));
+                    PdfDict.WriteProp(DataStream, TPdfToken.DestName, GetDestination(Bookmark.Destination));
                 }
 
                 if (Bookmark.TextColor.R != 0 || Bookmark.TextColor.G != 0 || Bookmark.TextColor.B != 0)
                 {
-                    PdfDict.WriteProp(Catalog, TPdfToken.CName, TPdfTokens.GetString(TPdfToken.OpenArray) + PdfConvert.ColorToString(Bookmark.TextColor) + TPdfTokens.GetString(TPdfToken.CloseArray));
+                    PdfDict.WriteProp(DataStream, TPdfToken.CName, TPdfTokens.GetString(TPdfToken.OpenArray) + PdfConvert.ColorToString(Bookmark.TextColor) + TPdfTokens.GetString(TPdfToken.CloseArray));
                 }
 
                 if (Bookmark.TextStyle != TBookmarkStyle.None)
@@ -474,42 +474,42 @@ namespace FlexCel.Pdf
                     int StyleFlags = 0;
                     if ((Bookmark.TextStyle & TBookmarkStyle.Italic) != 0) StyleFlags |= 1;
                     if ((Bookmark.TextStyle & TBookmarkStyle.Bold) != 0) StyleFlags |= 2;
-                    PdfDict.WriteIntProp(Catalog, TPdfToken.FName, StyleFlags);
+                    PdfDict.WriteIntProp(DataStream, TPdfToken.FName, StyleFlags);
                 }
 
-                PdfDict.WriteEnd(Catalog);
-                ObjectWriter.EndObj(Catalog);
+                PdfDict.WriteEnd(DataStream);
+                ObjectWriter.EndObj(DataStream);
 
                 PrevNumber = BookmarkNumber;
                 BookmarkNumber = NextNumber;
             }
         }
 
-        internal void WriteOutlines(PdfStream Catalog, PdfWriter Graphics, int OutlinesNumber)
+        internal void WriteOutlines(PdfStream DataStream, PdfWriter XRef, int OutlinesNumber)
         {
             if (OutlinesNumber < 0) return;
 
             int FirstNumber = -1;
             int LastNumber = -1;
-            int FirstBookmarkNumber = Graphics.NextObj();
+            int FirstBookmarkNumber = XRef.NextObj();
             int OpenCount = 0;
-            WriteBookmarks(Catalog, Graphics, Bookmarks, OutlinesNumber, FirstBookmarkNumber, ref FirstNumber, ref LastNumber, ref OpenCount);
+            WriteBookmarks(DataStream, XRef, Bookmarks, OutlinesNumber, FirstBookmarkNumber, ref FirstNumber, ref LastNumber, ref OpenCount);
 
-            ObjectWriter.BeginObj(Graphics, Catalog, OutlinesNumber);
-            PdfDict.WriteStart(Catalog);
+            ObjectWriter.BeginObj(XRef, DataStream, OutlinesNumber);
+            PdfDict.WriteStart(DataStream);
             if (FirstNumber >= 0)
             {
-                PdfDict.WriteProp(Catalog, TPdfToken.FirstName, ObjectWriter.GetReference(FirstNumber));
-                PdfDict.WriteProp(Catalog, TPdfToken.LastName, ObjectWriter.GetReference(LastNumber));
+                PdfDict.WriteProp(DataStream, TPdfToken.FirstName, ObjectWriter.GetReference(FirstNumber));
+                PdfDict.WriteProp(DataStream, TPdfToken.LastName, ObjectWriter.GetReference(LastNumber));
             }
 
             if (OpenCount > 0)
             {
-                PdfDict.WriteIntProp(Catalog, TPdfToken.CountName, OpenCount);
+                PdfDict.WriteIntProp(DataStream, TPdfToken.CountName, OpenCount);
             }
 
-            PdfDict.WriteEnd(Catalog);
-            ObjectWriter.EndObj(Catalog);
+            PdfDict.WriteEnd(DataStream);
+            ObjectWriter.EndObj(DataStream);
         }
 		#endregion
 	}

@@ -559,16 +559,16 @@ namespace FlexCel.Report
 		/// </summary>
 		/// <param name="keepRowsTogether">Rows to keep together on a page: first row, last row and level of each range.</param>
 		/// <param name="keepColsTogether">Columns to keep together on a page: first column, last column and level of each range.</param>
-		private void CharSpecBasics(System.Collections.Generic.List<BaseEntity> keepRowsTogether, System.Collections.Generic.List<BaseEntity> keepColsTogether)
+		private void CharSpecBasics(System.Collections.Generic.List<TKeepTogetherRange> keepRowsTogether, System.Collections.Generic.List<TKeepTogetherRange> keepColsTogether)
 		{
-			foreach (BaseEntity rows in keepRowsTogether)
+			foreach (TKeepTogetherRange rows in keepRowsTogether)
 			{
-				OldOffset.KeepRowsTogether(rows.RandomPart, rows.InternalIpEnv, rows.JsonType, true);
+				OldOffset.KeepRowsTogether(rows.First, rows.Last, rows.Level, true);
 			}
 
-			foreach (BaseEntity cols in keepColsTogether)
+			foreach (TKeepTogetherRange cols in keepColsTogether)
 			{
-				OldOffset.KeepColsTogether(cols.RandomPart, cols.InternalIpEnv, cols.JsonType, true);
+				OldOffset.KeepColsTogether(cols.First, cols.Last, cols.Level, true);
 			}
 		}
 

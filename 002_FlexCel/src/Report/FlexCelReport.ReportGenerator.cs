@@ -41,14 +41,14 @@ namespace FlexCel.Report
         /// The workbook is assigned and the active sheet set before Test2793 runs. When
         /// LoggedInName is set, the resulting workbook is saved into unsetAll as bytes.
         /// </summary>
-        internal void ResetLine(ExcelFile tempExcel, ref TBand extender, int transactionProps, ref byte[] unsetAll, out List<BaseEntity> outerRefs, out List<BaseEntity> prismSpans)
+        internal void ResetLine(ExcelFile tempExcel, ref TBand extender, int transactionProps, ref byte[] unsetAll, out List<TKeepTogetherRange> outerRefs, out List<TKeepTogetherRange> prismSpans)
         {
             OldOffset = tempExcel;
             Label6 = new TReportDataSetList(true, this);
             PrintInteger(AllBands);
             OldOffset.ActiveSheet = transactionProps;
-            outerRefs = new List<BaseEntity>();
-            prismSpans = new List<BaseEntity>();
+            outerRefs = new List<TKeepTogetherRange>();
+            prismSpans = new List<TKeepTogetherRange>();
             Test2793(ref extender, true, outerRefs, prismSpans);
 
             if (extender.LoggedInName)
@@ -62,7 +62,7 @@ namespace FlexCel.Report
         }
 
         internal void DefineMethod(ExcelFile tempExcel, TBand extender,
-            List<BaseEntity> outerRefs, List<BaseEntity> prismSpans)
+            List<TKeepTogetherRange> outerRefs, List<TKeepTogetherRange> prismSpans)
         {
             OldOffset = tempExcel;
             CharSpecBasics(outerRefs, prismSpans);

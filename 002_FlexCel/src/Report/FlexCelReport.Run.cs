@@ -80,8 +80,8 @@ namespace FlexCel.Report
 		private void FillSheet(TBand sheetData)
 		{
 			TBand root = GetJobKeys(null, sheetData, string.Empty);
-			List<BaseEntity> keepRowsTogether = new List<BaseEntity>();
-			List<BaseEntity> keepColsTogether = new List<BaseEntity>();
+			List<TKeepTogetherRange> keepRowsTogether = new List<TKeepTogetherRange>();
+			List<TKeepTogetherRange> keepColsTogether = new List<TKeepTogetherRange>();
 			Test2793(ref root, false, keepRowsTogether, keepColsTogether);
 
 			CharSpecBasics(keepRowsTogether, keepColsTogether);

@@ -503,7 +503,7 @@ namespace FlexCel.Report
 			}
 		}
 
-		private void Test2793(ref TBand root, bool useNamedRange, List<BaseEntity> firstList, List<BaseEntity> secondList)
+		private void Test2793(ref TBand root, bool useNamedRange, List<TKeepTogetherRange> firstList, List<TKeepTogetherRange> secondList)
 		{
 			SelfId.SetPhase(FlexCelReportProgressPhase.ReadTemplate);
 
@@ -512,7 +512,7 @@ namespace FlexCel.Report
 			GetCategory(root);
 		}
 
-		private void ApplyOpacity(ref TBand xcf8, bool useNamedRange, List<BaseEntity> firstList, List<BaseEntity> secondList)
+		private void ApplyOpacity(ref TBand xcf8, bool useNamedRange, List<TKeepTogetherRange> firstList, List<TKeepTogetherRange> secondList)
 		{
 			bool modified = false;
 			TDeferredActionList opts = new TDeferredActionList();

@@ -179,7 +179,7 @@ namespace FlexCel.Report
 			return true;
 		}
 
-		private void MakeDelete(TBand rootBand, System.Collections.Generic.List<BaseEntity> keepRowsTogether, System.Collections.Generic.List<BaseEntity> keepColsTogether)
+		private void MakeDelete(TBand rootBand, System.Collections.Generic.List<TKeepTogetherRange> keepRowsTogether, System.Collections.Generic.List<TKeepTogetherRange> keepColsTogether)
 		{
 			int namedRangeCount = OldOffset.NamedRangeCount;
 
@@ -286,7 +286,7 @@ namespace FlexCel.Report
 			FindNodeByPath(rootBand);
 		}
 
-		private bool CreateNullable(TBand parentBand, System.Collections.Generic.List<BaseEntity> keepRowsTogether, System.Collections.Generic.List<BaseEntity> keepColsTogether, TXlsCellRange range, string rangeName, int sheetIndex, bool isTable, out string bandName)
+		private bool CreateNullable(TBand parentBand, System.Collections.Generic.List<TKeepTogetherRange> keepRowsTogether, System.Collections.Generic.List<TKeepTogetherRange> keepColsTogether, TXlsCellRange range, string rangeName, int sheetIndex, bool isTable, out string bandName)
 		{
 			bandName = string.Empty;
 			bool makeNullable;
@@ -317,11 +317,11 @@ namespace FlexCel.Report
 
 			if (FromJson(rangeName, ReportTag.KeepRowsTogether, out keepCount))
 			{
-				keepRowsTogether.Add(new BaseEntity(range.Top, range.Bottom, keepCount));
+				keepRowsTogether.Add(new TKeepTogetherRange(range.Top, range.Bottom, keepCount));
 			}
 			else if (FromJson(rangeName, ReportTag.KeepColsTogether, out keepCount))
 			{
-				keepColsTogether.Add(new BaseEntity(range.Left, range.Right, keepCount));
+				keepColsTogether.Add(new TKeepTogetherRange(range.Left, range.Right, keepCount));
 
 			}
 

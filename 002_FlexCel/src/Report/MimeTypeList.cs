@@ -25,8 +25,8 @@ namespace FlexCel.Report
         private string Faulty;
         private readonly bool __CanDrawForeground;
         
-        private List<BaseEntity> requestErrMessages;
-        private List<BaseEntity> _extensionsInfo;
+        private List<TKeepTogetherRange> requestErrMessages;
+        private List<TKeepTogetherRange> _extensionsInfo;
 
         private FlexCelReport CopyData_;
 

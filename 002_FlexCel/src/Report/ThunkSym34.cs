@@ -82,19 +82,19 @@ namespace FlexCel.Report
     /// <summary>
     /// Non public class
     /// </summary>
-    internal class BaseEntity
+    internal class TKeepTogetherRange
     {
-        internal int RandomPart;
+        internal int First;
 
-        internal int InternalIpEnv;
+        internal int Last;
 
-        internal int JsonType;
+        internal int Level;
 
-        internal BaseEntity(int randomPart, int internalIpEnv, int jsonType)
+        internal TKeepTogetherRange(int first, int last, int level)
         {
-            RandomPart = randomPart;
-            InternalIpEnv = internalIpEnv;
-            JsonType = jsonType;
+            First = first;
+            Last = last;
+            Level = level;
         }
     }
 

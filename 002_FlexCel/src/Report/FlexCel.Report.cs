@@ -10,7 +10,7 @@ namespace FlexCel.Report
 {
 	public partial class FlexCelReport: Component, IReportDataSets
 	{
-		private void StoreValue(TBand assignment, int row, int col, ref TObjectIdList nodeHelper, QueueItem queueItem)
+		private void StoreValue(TBand assignment, int row, int col, ref TObjectIdList nodeHelper, TSheetEndSettings queueItem)
 		{
 			assignment.PrintVersion(TBandMoveScope.Children);
 

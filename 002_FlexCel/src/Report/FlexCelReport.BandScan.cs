@@ -47,7 +47,7 @@ namespace FlexCel.Report
 				RenderControl(F.Children[S], false, ref N, B);
 			}
 
-			QueueItem H = new QueueItem();
+			TSheetEndSettings H = new TSheetEndSettings();
 			
 			int E = F.Range.RowCount;
 
@@ -433,7 +433,7 @@ namespace FlexCel.Report
 		#endregion
 
 		#region API
-		private void CreateWikiPage(TBand A, QueueItem B)
+		private void CreateWikiPage(TBand A, TSheetEndSettings B)
 		{
 			SelfId.SetPhase(FlexCelReportProgressPhase.FillData);
 
@@ -442,7 +442,7 @@ namespace FlexCel.Report
 			ShowNoMeetings(A, 0, 0, B);
 		}
 
-		private void ShowNoMeetings(TBand E, int H, int D, QueueItem G)
+		private void ShowNoMeetings(TBand E, int H, int D, TSheetEndSettings G)
 		{
 			TObjectIdList F = new TObjectIdList(0);
 

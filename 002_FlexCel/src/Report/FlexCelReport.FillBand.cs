@@ -13,7 +13,7 @@ namespace FlexCel.Report
 {
 	public partial class FlexCelReport: System.ComponentModel.Component, IReportDataSets
 	{
-		private void GetLoggerFor(TBand currentBand, int deltaOrdinal, int cat, TDeferredActionList binding, ref TObjectIdList grayBrush, QueueItem currentSubReport, bool recalculateStructure)
+		private void GetLoggerFor(TBand currentBand, int deltaOrdinal, int cat, TDeferredActionList binding, ref TObjectIdList grayBrush, TSheetEndSettings currentSubReport, bool recalculateStructure)
 		{
 			// A band with no ordinals writes nothing, not even the final position pass or the
 			// closing step below.
@@ -117,8 +117,8 @@ namespace FlexCel.Report
                             // untouched.
                             if (genericResult.AutoPageBreaksPercent >= 0)
 							{
-								currentSubReport.StartupStub = genericResult.AutoPageBreaksPercent;
-								currentSubReport.RepoDeployment = genericResult.AutoPageBreaksScale;
+								currentSubReport.AutoPageBreaksPercent = genericResult.AutoPageBreaksPercent;
+								currentSubReport.AutoPageBreaksScale = genericResult.AutoPageBreaksScale;
 							}
 
 							newRowsCore.EqualsTests(currentBand.Range.Top + i, oneOrdinal.AfterInsertion);
@@ -354,7 +354,7 @@ namespace FlexCel.Report
 			}
 		}
 
-		private void CompileStub(TDeferredActionList binding, QueueItem currentSubReport, out TReportValue prts, out TFormatRangeList newColsCore, out TFormatRangeList newRowsCore)
+		private void CompileStub(TDeferredActionList binding, TSheetEndSettings currentSubReport, out TReportValue prts, out TFormatRangeList newColsCore, out TFormatRangeList newRowsCore)
 		{
 
 			newColsCore = new TFormatRangeList();
@@ -365,12 +365,12 @@ namespace FlexCel.Report
 			prts.RowFormatRanges = newRowsCore;
 		}
 
-		private void MarkTask(TDeferredActionList binding, QueueItem currentSubReport, out TReportValue prts)
+		private void MarkTask(TDeferredActionList binding, TSheetEndSettings currentSubReport, out TReportValue prts)
 		{
 			prts = new TReportValue();
 			prts.DeferredActions = binding;
 			prts.Xls = OldOffset;
-			prts.Autofit = currentSubReport.NewPos;
+			prts.Autofit = currentSubReport.Autofit;
 		}
 	
 		private void FindInnerType(int rProc, int deltaOrdinal, TFormatRangeList newRowsCore, TFormatRangeList newCols)
@@ -450,7 +450,7 @@ namespace FlexCel.Report
 		}
 
 
-		private void OtherOperators(List<ITemplateItem> allVars, int deltaOrdinal, int cat, TBand currentBand, QueueItem currentSubReport)
+		private void OtherOperators(List<ITemplateItem> allVars, int deltaOrdinal, int cat, TBand currentBand, TSheetEndSettings currentSubReport)
 		{
 			// Items are processed from last to first in sorted order.
 			for (int i = allVars.Count - 1; i >= 0; i--)
@@ -473,7 +473,7 @@ namespace FlexCel.Report
 			}
 		}
 
-		internal void CreateCore(TBand currentBand, int deltaOrdinal, int cat, TDeferredActionList param, QueueItem currentSubReport)
+		internal void CreateCore(TBand currentBand, int deltaOrdinal, int cat, TDeferredActionList param, TSheetEndSettings currentSubReport)
 		{
 			TBandList pList = currentBand.Children;
 			List<ITemplateItem> allVars = new List<ITemplateItem>(pList.Count + param.Count);

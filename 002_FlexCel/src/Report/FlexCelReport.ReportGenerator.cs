@@ -66,7 +66,7 @@ namespace FlexCel.Report
         {
             OldOffset = tempExcel;
             CharSpecBasics(outerRefs, prismSpans);
-            QueueItem item = new QueueItem();
+            TSheetEndSettings item = new TSheetEndSettings();
             CreateWikiPage(extender, item);
             // After a cancel, the VisitElement pass is skipped and the workbook is left as
             // CreateWikiPage left it.

@@ -86,7 +86,7 @@ namespace FlexCel.Report
 
 			CharSpecBasics(keepRowsTogether, keepColsTogether);
 			SetTimeRange(root);
-			QueueItem item = new QueueItem();
+			TSheetEndSettings item = new TSheetEndSettings();
 			CreateWikiPage(root, item);
 			if (Canceled) return;
 			VisitElement(item, keepRowsTogether.Count > 0, keepColsTogether.Count > 0);
@@ -110,13 +110,13 @@ namespace FlexCel.Report
 		/// <param name="item">What the tags of the sheet left for its end; -1 where no tag set it.</param>
 		/// <param name="keepRows">True when ranges of rows were marked to stay together.</param>
 		/// <param name="keepCols">True when ranges of columns were marked to stay together.</param>
-		private void VisitElement(QueueItem item, bool keepRows, bool keepCols)
+		private void VisitElement(TSheetEndSettings item, bool keepRows, bool keepCols)
 		{
-			TAutofitInfo autofit = item.NewPos;
+			TAutofitInfo autofit = item.Autofit;
 			if (autofit.AutofitType != TAutofitType.None)
 				OldOffset.AutofitMarkedRowsAndCols(autofit.AutofitType == TAutofitType.Sheet, autofit.KeepSizes, autofit.Adjustment, autofit.AdjustmentFixed, autofit.MergedMode);
-			if (item.StartupStub < 0) return;
-			OldOffset.AutoPageBreaks(item.StartupStub, item.RepoDeployment < 0 ? 100 : item.RepoDeployment);
+			if (item.AutoPageBreaksPercent < 0) return;
+			OldOffset.AutoPageBreaks(item.AutoPageBreaksPercent, item.AutoPageBreaksScale < 0 ? 100 : item.AutoPageBreaksScale);
 		}
 		#endregion
 	}

@@ -101,20 +101,20 @@ namespace FlexCel.Report
     /// <summary>
     /// Non public class
     /// </summary>
-    internal class QueueItem
+    internal class TSheetEndSettings
     {
         /// <summary>
         /// The value -1 marks a position that has not been set yet.
         /// </summary>
-        internal int StartupStub = -1;
+        internal int AutoPageBreaksPercent = -1;
 
-        internal int RepoDeployment = -1;
+        internal int AutoPageBreaksScale = -1;
 
-        internal TAutofitInfo NewPos;
+        internal TAutofitInfo Autofit;
 
-        internal QueueItem()
+        internal TSheetEndSettings()
         {
-            NewPos = new TAutofitInfo();
+            Autofit = new TAutofitInfo();
         }
     }
 }

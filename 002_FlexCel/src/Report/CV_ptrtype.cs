@@ -58,7 +58,7 @@ namespace FlexCel.Report
 
 			xls.DeleteRange(new TXlsCellRange(startRow, startCol, startRow, endCol), TFlxInsertMode.ShiftRangeDown);
 			// The tracker gets the unshifted template columns plus ColOffset only.
-			tracker.Disassemble(-1, FCol + iteratedPaths.ColOffset, LastValue + iteratedPaths.ColOffset, iteratedPaths.ColOffset);
+			tracker.AddInsertedRows(-1, FCol + iteratedPaths.ColOffset, LastValue + iteratedPaths.ColOffset, iteratedPaths.ColOffset);
 
 			tracker.StateExecuting--;
 		}

@@ -12,7 +12,7 @@ namespace FlexCel.Report
 	{
 		private void StoreValue(TBand assignment, int row, int col, ref TObjectIdList nodeHelper, TSheetEndSettings queueItem)
 		{
-			assignment.PrintVersion(TBandMoveScope.Children);
+			assignment.MoveFirst(TBandMoveScope.Children);
 
 			int rowStep = 0;
 			int colStep = 0;
@@ -53,7 +53,7 @@ namespace FlexCel.Report
 				// not moved past the last record.
 				if (i < count - 1)
 				{
-					assignment.WithEventType(TBandMoveScope.Children);
+					assignment.MoveNext(TBandMoveScope.Children);
 				}
 				// After each record the base position moves by the template's row or column span.
 				// Extra rows or columns already inserted are then added, so the next record starts
@@ -186,11 +186,11 @@ namespace FlexCel.Report
 			assignment.Unprivileged = checked(assignment.Unprivileged + extraCols);
 			checked
 			{
-				assignment.Disassemble(extraRows, assignment.Range.Left + col, assignment.Range.Right + col, col);
+				assignment.AddInsertedRows(extraRows, assignment.Range.Left + col, assignment.Range.Right + col, col);
 			}
 			checked
 			{
-				assignment.TestMapSingle(extraCols, assignment.Range.Top + row, assignment.Range.Bottom + row, row);
+				assignment.AddInsertedCols(extraCols, assignment.Range.Top + row, assignment.Range.Bottom + row, row);
 			}
 			// Rows are inserted below and columns to the right, with formats copied from the
 			// template line. This is skipped when the position would reach the sheet's maximum row

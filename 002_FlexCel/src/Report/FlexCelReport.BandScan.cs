@@ -475,7 +475,7 @@ namespace FlexCel.Report
 						if (!P.DataStore)
 						{
 							OldOffset.DeleteRange(Q, TFlxInsertMode.ShiftRangeDown);
-							P.Disassemble(-Q.RowCount, Q.Left, Q.Right, J);
+							P.AddInsertedRows(-Q.RowCount, Q.Left, Q.Right, J);
 						}
 					}
 					else
@@ -495,7 +495,7 @@ namespace FlexCel.Report
 				O = TRangeCopyMode.OnlyFormulasAndNoObjects;
 			}
 
-			int L = P.BlankCell;
+			int L = P.RecordsFromOrigin;
 
 			if (GetNegotiator(P.TagType))
 			{
@@ -512,7 +512,7 @@ namespace FlexCel.Report
 
                     if (P.TagType != TBandType.RowsNoInsert)
                     {
-                        P.Disassemble((L - P.LastResponse - 1) * Q.RowCount, Q.Left, Q.Right, J);
+                        P.AddInsertedRows((L - P.LastResponse - 1) * Q.RowCount, Q.Left, Q.Right, J);
                     }
                 }
 			}
@@ -525,7 +525,7 @@ namespace FlexCel.Report
 				OldOffset.InsertAndCopyRange(Q, Q.Top, Q.Right + P.LastResponse * Q.ColCount - A, L - P.LastResponse + A, (TFlxInsertMode)P.TagType, O, null, 0, K);
 				if (P.TagType != TBandType.ColumnsNoInsert)
 				{
-					P.TestMapSingle((L - P.LastResponse + A) * Q.ColCount, Q.Top, Q.Bottom, I);
+					P.AddInsertedCols((L - P.LastResponse + A) * Q.ColCount, Q.Top, Q.Bottom, I);
 				}
 
 				if (P.DataStore)
@@ -552,7 +552,7 @@ namespace FlexCel.Report
 					if (UpdateDataFrom(P))
 					{
 						OldOffset.DeleteRange(new TXlsCellRange(Q.Bottom + P.InsertedRows + 1, Q.Left, Q.Bottom + P.InsertedRows + 1, Q.Right), TFlxInsertMode.ShiftRangeDown);
-						P.Disassemble(-1, Q.Left, Q.Right, J);
+						P.AddInsertedRows(-1, Q.Left, Q.Right, J);
 						P.MaxChunksCount = Q.Bottom + P.InsertedRows + 1;
 					}
 				}
@@ -569,7 +569,7 @@ namespace FlexCel.Report
 						}
 
 						OldOffset.DeleteRange(new TXlsCellRange(Q.Top, Q.Right + P.InsertedCols + L, Q.Bottom, Q.Right + P.InsertedCols + L), TFlxInsertMode.ShiftRangeRight);
-						P.TestMapSingle(-1, Q.Top, Q.Bottom, I);
+						P.AddInsertedCols(-1, Q.Top, Q.Bottom, I);
 					}
 				}
 			}
@@ -586,7 +586,7 @@ namespace FlexCel.Report
 					if (NestedPointers(A))
 					{
 						OldOffset.DeleteRange(B, TFlxInsertMode.ShiftRangeRight);
-						A.TestMapSingle(-B.ColCount, B.Top, B.Bottom, C);
+						A.AddInsertedCols(-B.ColCount, B.Top, B.Bottom, C);
 					}
 				}
 				else

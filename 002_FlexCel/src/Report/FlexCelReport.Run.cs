@@ -49,8 +49,8 @@ namespace FlexCel.Report
 					TBand data = sheetData[sheet];
 					if (data != null)
 					{
-						if (nextRecord[sheet]) data.WithEventType(TBandMoveScope.All);
-						else data.PrintVersion(TBandMoveScope.All);
+						if (nextRecord[sheet]) data.MoveNext(TBandMoveScope.All);
+						else data.MoveFirst(TBandMoveScope.All);
 					}
 
 					FillSheet(data);

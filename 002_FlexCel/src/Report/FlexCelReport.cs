@@ -394,7 +394,7 @@ namespace FlexCel.Report
 							}
 							if (hj != null)
 							{
-								hj.PrintVersion(TBandMoveScope.All);
+								hj.MoveFirst(TBandMoveScope.All);
 							}
 							// Each of the hn + 1 sheets (the template plus its copies) is
 							// activated in turn and named by re-evaluating the sheet-name
@@ -416,7 +416,7 @@ namespace FlexCel.Report
 								clipper[checked(sheet + i)] = hj;
 								if (hj != null) hj.ApiLogger = checked(hj.ApiLogger + 1);
 								if (i > 0) benign[checked(sheet + i)] = true;
-								if (hj != null) hj.WithEventType(TBandMoveScope.All);
+								if (hj != null) hj.MoveNext(TBandMoveScope.All);
 							}
 
 							// Skip past the hn copies just inserted so they are not processed

@@ -53,7 +53,7 @@ namespace FlexCel.Report
 			}
 
 			xls.DeleteRange(new TXlsCellRange(startRow, startCol, endRow, startCol), TFlxInsertMode.ShiftRangeRight);
-			tracker.TestMapSingle(-1, FRow + iteratedPaths.RowOffset, DEFAULT + iteratedPaths.RowOffset, iteratedPaths.RowOffset);
+			tracker.AddInsertedCols(-1, FRow + iteratedPaths.RowOffset, DEFAULT + iteratedPaths.RowOffset, iteratedPaths.RowOffset);
 
 			tracker.Unprivileged--;
 		}

@@ -62,7 +62,7 @@ namespace FlexCel.Report
 					{
 						// Records that ColCount columns were added to the right of the destination
 						// rows, so later steps land in the right cells.
-						CaseClauseRole.BaseValue.TestMapSingle(cutrange.ColCount, FRow + iteratedPaths.RowOffset, FRow + iteratedPaths.RowOffset + cutrange.RowCount - 1, iteratedPaths.RowOffset);
+						CaseClauseRole.BaseValue.AddInsertedCols(cutrange.ColCount, FRow + iteratedPaths.RowOffset, FRow + iteratedPaths.RowOffset + cutrange.RowCount - 1, iteratedPaths.RowOffset);
 						CaseClauseRole.BaseValue.Unprivileged += cutrange.ColCount;
 					}
 				}
@@ -104,7 +104,7 @@ namespace FlexCel.Report
 					if (CaseClauseRole.BaseValue != null)
 					{
 						// Records that RowCount rows were added below the destination columns.
-						CaseClauseRole.BaseValue.Disassemble(cutrange.RowCount, FCol + iteratedPaths.ColOffset, FCol + iteratedPaths.ColOffset + cutrange.ColCount - 1, iteratedPaths.ColOffset);
+						CaseClauseRole.BaseValue.AddInsertedRows(cutrange.RowCount, FCol + iteratedPaths.ColOffset, FCol + iteratedPaths.ColOffset + cutrange.ColCount - 1, iteratedPaths.ColOffset);
 						CaseClauseRole.BaseValue.StateExecuting += cutrange.RowCount;
 					}
 				}

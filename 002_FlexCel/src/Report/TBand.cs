@@ -133,7 +133,7 @@ namespace FlexCel.Report
 		/// Records left from YOrigin to the end, never less than 1 even when YOrigin is at or past
 		/// the end; for example Extension 5 and YOrigin 7 gives 1.
 		/// </summary>
-		internal int BlankCell
+		internal int RecordsFromOrigin
 		{
 			get
 			{
@@ -186,7 +186,7 @@ namespace FlexCel.Report
 		/// Adds the column growth to this node and passes it up one level to the parent's column
 		/// expander; the root only accumulates.
 		/// </summary>
-		internal void Disassemble(int impIndex, int cmapPlatformId, int mapHeight, int objoffset)
+		internal void AddInsertedRows(int impIndex, int cmapPlatformId, int mapHeight, int objoffset)
 		{
 			InsertedRows+= impIndex;
 			if (FParent != null) FParent.RepeatTest1(impIndex, cmapPlatformId, mapHeight, objoffset);
@@ -207,10 +207,10 @@ namespace FlexCel.Report
 		}
 
 		/// <summary>
-		/// Row counterpart of Disassemble: accumulates row growth here and forwards it to the
+		/// Row counterpart of AddInsertedRows: accumulates row growth here and forwards it to the
 		/// parent's row expander.
 		/// </summary>
-		internal void TestMapSingle(int level, int solutionWidth, int solutionHeight, int origin)
+		internal void AddInsertedCols(int level, int solutionWidth, int solutionHeight, int origin)
 		{
 
 			InsertedCols+= level;
@@ -218,11 +218,11 @@ namespace FlexCel.Report
 		}
 
 		/// <summary>
-		/// Unlike WithEventType, this still walks the children when there is no data level.
+		/// Unlike MoveNext, this still walks the children when there is no data level.
 		/// Children is passed down to children as All, and None stops before children are
 		/// touched.
 		/// </summary>
-		internal void PrintVersion(TBandMoveScope user)
+		internal void MoveFirst(TBandMoveScope user)
 		{
 			if (Data != null)
 			{
@@ -243,15 +243,15 @@ namespace FlexCel.Report
 				{
 					lc.MoveMasterRecord();
 				}
-				FChildren[i].PrintVersion(v);
+				FChildren[i].MoveFirst(v);
 			}
 		}
 
 		/// <summary>
 		/// Resets this level's title and, unless the mode is None, clears and walks children the
-		/// same way as PrintVersion; does nothing at all without a data level.
+		/// same way as MoveFirst; does nothing at all without a data level.
 		/// </summary>
-		internal void WithEventType(TBandMoveScope user)
+		internal void MoveNext(TBandMoveScope user)
 		{
 			if (Data == null) return;
 
@@ -272,11 +272,11 @@ namespace FlexCel.Report
 				{
 					lc.MoveMasterRecord();
 				}
-				FChildren[i].PrintVersion(v);
+				FChildren[i].MoveFirst(v);
 			}
 		}
 
-		internal bool SafeStart()
+		internal bool Eof()
 		{
 			if (Data == null) return true;
 			return Data.Eof();

@@ -47,7 +47,7 @@ namespace FlexCel.Report
 						// checked raises on overflow instead of wrapping the column bounds.
 						checked
 						{
-							tracker.Disassemble(0 - cr2.RowCount, this.FCol + iteratedPaths.ColOffset, (this.FCol + iteratedPaths.ColOffset) + cr2.ColCount - 1, iteratedPaths.ColOffset);
+							tracker.AddInsertedRows(0 - cr2.RowCount, this.FCol + iteratedPaths.ColOffset, (this.FCol + iteratedPaths.ColOffset) + cr2.ColCount - 1, iteratedPaths.ColOffset);
 						}
 						// Rows were removed, so the count is negative, as in CV_ptrtype.
 						tracker.StateExecuting += (0 - cr2.RowCount);
@@ -56,7 +56,7 @@ namespace FlexCel.Report
 					{
 						checked
 						{
-							tracker.TestMapSingle(0 - cr2.ColCount, this.FRow + iteratedPaths.RowOffset, (this.FRow + iteratedPaths.RowOffset) + cr2.RowCount - 1, iteratedPaths.RowOffset);
+							tracker.AddInsertedCols(0 - cr2.ColCount, this.FRow + iteratedPaths.RowOffset, (this.FRow + iteratedPaths.RowOffset) + cr2.RowCount - 1, iteratedPaths.RowOffset);
 						}
 						tracker.Unprivileged += (0 - cr2.ColCount);
 					}

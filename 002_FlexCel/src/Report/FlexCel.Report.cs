@@ -95,7 +95,7 @@ namespace FlexCel.Report
 				{
 					TestSizeAndAll(assignment.Children[i], row, col);
 				}
-				else if (assignment.Children[i].DataStore && assignment.Children[i].LastResponse == 0)
+				else if (assignment.Children[i].HasInjectedBand && assignment.Children[i].LastResponse == 0)
 				{
 					TXlsCellRange range = MakeParameter(assignment.Children[i], row, col);
 					GetMarshalInfo(assignment.Children[i], row, range);
@@ -107,7 +107,7 @@ namespace FlexCel.Report
 		{
 			int rowOffset = 0;
 			int colOffset = 0;
-			if (assignment.DataStore)
+			if (assignment.HasInjectedBand)
 			{
 				if (HasNewEndpoint(assignment.TagType))
 				{
@@ -125,7 +125,7 @@ namespace FlexCel.Report
 			TXlsCellRange result = checked(assignment.Range.Offset(assignment.Range.Top + row - rowOffset, assignment.Range.Left + col - colOffset));
 			// A column range band crossing a row band also takes the rows the row band's copies were
 			// inserted into (a band of whole columns has every row already).
-			if (assignment.DataStore && HasNewEndpoint(assignment.TagType) && result.Bottom <= FlxConsts.Max_Rows) result.Bottom = checked(result.Bottom + assignment.Parent.InsertedRows);
+			if (assignment.HasInjectedBand && HasNewEndpoint(assignment.TagType) && result.Bottom <= FlxConsts.Max_Rows) result.Bottom = checked(result.Bottom + assignment.Parent.InsertedRows);
 			return result;
 		}
 
@@ -133,7 +133,7 @@ namespace FlexCel.Report
 		{
 			if (UpdateDataFrom(assignment))
 			{
-				if (!assignment.DataStore || assignment.LastResponse == 0)
+				if (!assignment.HasInjectedBand || assignment.LastResponse == 0)
 				{
 					return true;
 				}
@@ -143,7 +143,7 @@ namespace FlexCel.Report
 
 		private static bool UpdateDataFrom(TBand assignment)
 		{
-			if (!assignment.DataStore)
+			if (!assignment.HasInjectedBand)
 			{
 				return true;
 			}

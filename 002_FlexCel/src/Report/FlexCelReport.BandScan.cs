@@ -472,7 +472,7 @@ namespace FlexCel.Report
 				{
 					if (LookupSubject(P) == TDeleteEmptyBands.MoveRangeUp)
 					{
-						if (!P.DataStore)
+						if (!P.HasInjectedBand)
 						{
 							OldOffset.DeleteRange(Q, TFlxInsertMode.ShiftRangeDown);
 							P.AddInsertedRows(-Q.RowCount, Q.Left, Q.Right, J);
@@ -505,7 +505,7 @@ namespace FlexCel.Report
                 if (L - P.LastResponse > 1)
                 {
                     OldOffset.InsertAndCopyRange(Q, Q.Bottom + P.LastResponse + 1, Q.Left, L - P.LastResponse - 1, (TFlxInsertMode)P.TagType, O, null, 0, K);
-                    if (P.DataStore)
+                    if (P.HasInjectedBand)
                     {
                         P.LastResponse = (L - 1) * Q.RowCount;
                     }
@@ -528,7 +528,7 @@ namespace FlexCel.Report
 					P.AddInsertedCols((L - P.LastResponse + A) * Q.ColCount, Q.Top, Q.Bottom, I);
 				}
 
-				if (P.DataStore)
+				if (P.HasInjectedBand)
 				{
 					P.LastResponse = L;
 				}
@@ -561,7 +561,7 @@ namespace FlexCel.Report
 					if (UpdateDataFrom(P))
 					{
 						int L = 1;
-						if (P.DataStore && P.LastResponse > 0)
+						if (P.HasInjectedBand && P.LastResponse > 0)
 						{
 							// Skips the columns of copies already inserted. For example,
 							// LastResponse = 3 and ColCount = 2 gives L = 5.

@@ -37,7 +37,7 @@ namespace FlexCel.Report
 			int upperBound = realBandCount;
 			// For this kind of band, only part of the rows is written. The range is bounded by the
 			// nearest related bands found by walking the chain below.
-			if (currentBand.DataStore)
+			if (currentBand.HasInjectedBand)
 			{
 				TBand Prev = currentBand.Parent;
 				while ((Prev.Data == null || Prev.Data.Position == 0) && Prev.Parent != null)
@@ -311,14 +311,14 @@ namespace FlexCel.Report
 		private static int SaveChunk(TBand aband, int cat, int afterInsertion)
 		{
 			int returnValue = cat;
-			if (aband.RoleIndexBits != null) returnValue += aband.RoleIndexBits.HasDefinition(afterInsertion);
+			if (aband.InjectedBand != null) returnValue += aband.InjectedBand.HasDefinition(afterInsertion);
 
 			return returnValue;
 		}
 
 		private static int NoMoreSegments(TBand band, int rowOff, int i)
 		{
-			if (band.DataStore && band.Parent.TagIsNumeric)
+			if (band.HasInjectedBand && band.Parent.TagIsNumeric)
 			{
 				int firstUnusedSegment = band.Parent.MaxChunksCount;
 				// A zero count leaves the offset unchanged for every row.
@@ -413,7 +413,7 @@ namespace FlexCel.Report
 
 		private static bool SaveToStream(TBand currentBand)
 		{
-			if (!currentBand.DataStore) return false;
+			if (!currentBand.HasInjectedBand) return false;
 			return currentBand.RecordCount <= currentBand.LastResponse;
 		}
 

@@ -263,7 +263,7 @@ namespace FlexCel.Report
 							if (PrintMagnitude(band, otherBand))
 							{
 								injectedBands.Add(otherBand);
-								band.DataStore = true;
+								band.HasInjectedBand = true;
 								RedirectToUrl(rootBand, i, band, out j, otherBand);
 							}
 							else 
@@ -278,7 +278,7 @@ namespace FlexCel.Report
 			for (int i = 0; i < injectedBands.Count; i++)
 			{
 				for (TBand band = injectedBands[i]; band != null; band = band.Parent)
-					band.RoleIndexBits = injectedBands[i];
+					band.InjectedBand = injectedBands[i];
 			}
 
 			// Data sources are linked only after nesting is final, because the lookup depends on

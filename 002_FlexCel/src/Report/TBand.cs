@@ -50,8 +50,8 @@ namespace FlexCel.Report
 		internal bool Time24Hour;
 
 		[WeakRef]
-		internal TBand RoleIndexBits;
-		internal bool DataStore;
+		internal TBand InjectedBand;
+		internal bool HasInjectedBand;
 		internal int LastResponse;
 		
 
@@ -499,15 +499,15 @@ namespace FlexCel.Report
 		internal int AddCustom(int x)
 		{
 			if (FParent == null) return 0;
-			if (FParent.RoleIndexBits == null) return 0;
+			if (FParent.InjectedBand == null) return 0;
 
 			int lInc = 0;
 
-			TBandList h = FParent.RoleIndexBits.FChildren;
+			TBandList h = FParent.InjectedBand.FChildren;
 
 			for (int i = 0; i < h.Count; i++) 
 			{
-				if (h[i].DataStore)
+				if (h[i].HasInjectedBand)
 				{
 					if (h[i].X1 < x)
 					{
@@ -530,7 +530,7 @@ namespace FlexCel.Report
 
 			for (int i = 0; i < FChildren.Count; i++) 
 			{
-				if (FChildren[i].DataStore)
+				if (FChildren[i].HasInjectedBand)
 				{
 					if (FChildren[i].X1 < x)
 					{
@@ -552,15 +552,15 @@ namespace FlexCel.Report
 		internal int TestJSMode(int y)
 		{
 			if (FParent == null) return 0;
-			if (FParent.RoleIndexBits == null) return 0;
+			if (FParent.InjectedBand == null) return 0;
 
 			int lInc = 0;
 
-			TBandList h = FParent.RoleIndexBits.FChildren;
+			TBandList h = FParent.InjectedBand.FChildren;
 
 			for (int i = 0; i < h.Count; i++) 
 			{
-				if (h[i].DataStore)
+				if (h[i].HasInjectedBand)
 				{
 					if (h[i].Y1 < y)
 					{
@@ -576,7 +576,7 @@ namespace FlexCel.Report
 		/// </summary>
 		internal bool GetHttpClient()
 		{
-			if (RoleIndexBits != null) return true;
+			if (InjectedBand != null) return true;
 
 			for (int i = 0; i < FChildren.Count; i++)
 				if (FChildren[i].GetHttpClient()) return true;

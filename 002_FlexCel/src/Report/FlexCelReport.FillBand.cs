@@ -93,7 +93,7 @@ namespace FlexCel.Report
 
 						TOneCellValue oneOrdinal = currentBand.FOrdinal[i].VIRTUAL[k];
 
-						// Example: with cat 2 and RoleIndexBits reporting 1 for this column, the
+						// Example: with cat 2 and InjectedBand reporting 1 for this column, the
 						// value is written three columns to the right of its template column.
 						int chunkModifier = SaveChunk(currentBand, initialDeltaRow, oneOrdinal.AfterInsertion);
 

@@ -492,7 +492,7 @@ namespace FlexCel.Report
 		}
 
 		/// <summary>
-		/// Columns taken by sibling regions that start left of x in the parent's RoleIndexBits
+		/// Columns taken by sibling regions that start left of x in the parent's InjectedBand
 		/// group. Each counts one record less than LastResponse, as the first record occupies the
 		/// template itself; for example 4 records over 3 columns adds 9.
 		/// </summary>
@@ -572,7 +572,7 @@ namespace FlexCel.Report
 		}
 
 		/// <summary>
-		/// True when this node or any descendant has a RoleIndexBits group.
+		/// True when this node or any descendant has an InjectedBand group.
 		/// </summary>
 		internal bool GetHttpClient()
 		{

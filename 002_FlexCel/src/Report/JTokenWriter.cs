@@ -4,7 +4,7 @@ using FlexCel.Core;
 namespace FlexCel.Report
 {
 	/// <summary>
-	/// Column counterpart of CV_ptrtype: deletes one column over a row span, shifting cells left.
+	/// Column counterpart of TDeleteRow: deletes one column over a row span, shifting cells left.
 	/// </summary>
 	internal class JTokenWriter: TDeferredAction
 	{

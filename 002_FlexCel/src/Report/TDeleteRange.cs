@@ -49,7 +49,7 @@ namespace FlexCel.Report
 						{
 							tracker.AddInsertedRows(0 - cr2.RowCount, this.FCol + iteratedPaths.ColOffset, (this.FCol + iteratedPaths.ColOffset) + cr2.ColCount - 1, iteratedPaths.ColOffset);
 						}
-						// Rows were removed, so the count is negative, as in CV_ptrtype.
+						// Rows were removed, so the count is negative, as in TDeleteRow.
 						tracker.StateExecuting += (0 - cr2.RowCount);
 					}
 					else if (this.GetInsertMode == TFlxInsertMode.ShiftColRight || this.GetInsertMode == TFlxInsertMode.ShiftRangeRight)

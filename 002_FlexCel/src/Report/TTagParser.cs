@@ -538,8 +538,8 @@ namespace FlexCel.Report
 									// row is removed, covering columns 1 to Max_Columns + 1. The
 									// relative keyword limits it to the hotspot's columns.
 									// DeleteCol uses rows the same way.
-									if (CtorNullString(fullName, Params)) cVal.TypeSupported(new LevelsDialog(fullName.ToString(), cVal, new CV_ptrtype(0, 1, checked(FlexCel.Core.FlxConsts.Max_Columns + 1), 0)));
-									else cVal.TypeSupported(new LevelsDialog(fullName.ToString(), cVal, new CV_ptrtype(0, storeOut.Range.Left, storeOut.Range.Right, 0)));
+									if (CtorNullString(fullName, Params)) cVal.TypeSupported(new LevelsDialog(fullName.ToString(), cVal, new TDeleteRow(0, 1, checked(FlexCel.Core.FlxConsts.Max_Columns + 1), 0)));
+									else cVal.TypeSupported(new LevelsDialog(fullName.ToString(), cVal, new TDeleteRow(0, storeOut.Range.Left, storeOut.Range.Right, 0)));
 									break;
 
 								case TValueType.DeleteCol:

@@ -434,8 +434,8 @@ namespace FlexCel.Report
     #region LevelsDialog
     internal class LevelsDialog : TTagValue
     {
-        private readonly CV_ptrtype Setters;
-        internal LevelsDialog(string code, TOneCellValue parent, CV_ptrtype Setters) : base(code, TValueType.DeleteRow, -1)
+        private readonly TDeleteRow Setters;
+        internal LevelsDialog(string code, TOneCellValue parent, TDeleteRow Setters) : base(code, TValueType.DeleteRow, -1)
         {
             this.Setters = Setters;
         }
@@ -449,7 +449,7 @@ namespace FlexCel.Report
                 // Both row bounds are shifted by one before they are stored, and the shift is
                 // inside checked. If startRow or endRow is int.MaxValue, this throws
                 // OverflowException and does not wrap to a negative row.
-                CV_ptrtype next = checked(new CV_ptrtype(startRow + 1, Setters.Col, Setters.LastValue, endRow + 1));
+                TDeleteRow next = checked(new TDeleteRow(startRow + 1, Setters.Col, Setters.LastCol, endRow + 1));
                 pt.DeferredActions.Add(next);
             }
 

@@ -7,18 +7,18 @@ namespace FlexCel.Report
 	/// Deletes one row over a column span, shifting the cells below it up, and records a one-row
 	/// loss in the tracker.
 	/// </summary>
-	internal class CV_ptrtype : TDeferredAction
+	internal class TDeleteRow : TDeferredAction
 	{
-		internal int LastValue;
+		internal int LastCol;
 
-		private readonly bool PrevPos;
+		private readonly bool WholeRow;
 
-		internal CV_ptrtype(int row, int firstCol, int lastCol, int orderCol) : base(TBandType.RowRange, row, firstCol, row, orderCol)
+		internal TDeleteRow(int row, int firstCol, int lastCol, int orderCol) : base(TBandType.RowRange, row, firstCol, row, orderCol)
 		{
-			LastValue = lastCol;
+			LastCol = lastCol;
 			// A span from the first column to the last one counts as the whole row, and is clamped
 			// to the sheet edges regardless of shifts.
-			PrevPos = firstCol <= 1 && !(lastCol < FlxConsts.MaxColCount);
+			WholeRow = firstCol <= 1 && !(lastCol < FlxConsts.MaxColCount);
 		}
 
 		internal override void Execute(FlexCel.Core.ExcelFile xls, TWaitingCoords iteratedPaths, TBand tracker)
@@ -39,26 +39,26 @@ namespace FlexCel.Report
 				startCol += iteratedPaths.InternalColumns;
 			}
 
-			int endCol = LastValue;
+			int endCol = LastCol;
 			endCol += iteratedPaths.ColOffset;
 			if (endCol > iteratedPaths.ColumnsInMaster)
 			{
 				endCol += iteratedPaths.InternalColumns;
 			}
 
-			if (PrevPos || startCol < 1)
+			if (WholeRow || startCol < 1)
 			{
 				startCol = 1;
 			}
 
-			if (PrevPos || endCol > FlxConsts.MaxColCount)
+			if (WholeRow || endCol > FlxConsts.MaxColCount)
 			{
 				endCol = FlxConsts.MaxColCount;
 			}
 
 			xls.DeleteRange(new TXlsCellRange(startRow, startCol, startRow, endCol), TFlxInsertMode.ShiftRangeDown);
 			// The tracker gets the unshifted template columns plus ColOffset only.
-			tracker.AddInsertedRows(-1, FCol + iteratedPaths.ColOffset, LastValue + iteratedPaths.ColOffset, iteratedPaths.ColOffset);
+			tracker.AddInsertedRows(-1, FCol + iteratedPaths.ColOffset, LastCol + iteratedPaths.ColOffset, iteratedPaths.ColOffset);
 
 			tracker.StateExecuting--;
 		}

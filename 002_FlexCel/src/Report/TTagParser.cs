@@ -543,8 +543,8 @@ namespace FlexCel.Report
 									break;
 
 								case TValueType.DeleteCol:
-									if (CtorNullString(fullName, Params)) cVal.TypeSupported(new GatherVisitor(fullName.ToString(), cVal, new JTokenWriter(0, 1, checked(FlexCel.Core.FlxConsts.Max_Rows + 1), 0)));
-									else cVal.TypeSupported(new GatherVisitor(fullName.ToString(), cVal, new JTokenWriter(0, storeOut.Range.Top, storeOut.Range.Bottom, 0)));
+									if (CtorNullString(fullName, Params)) cVal.TypeSupported(new GatherVisitor(fullName.ToString(), cVal, new TDeleteColumn(0, 1, checked(FlexCel.Core.FlxConsts.Max_Rows + 1), 0)));
+									else cVal.TypeSupported(new GatherVisitor(fullName.ToString(), cVal, new TDeleteColumn(0, storeOut.Range.Top, storeOut.Range.Bottom, 0)));
 									break;
 
 								case TValueType.MergeRange:

@@ -461,8 +461,8 @@ namespace FlexCel.Report
     #region GatherVisitor
     internal class GatherVisitor : TTagValue
     {
-        private readonly JTokenWriter Dict1;
-        internal GatherVisitor(string code, TOneCellValue parent, JTokenWriter Dict1) : base(code, TValueType.DeleteCol, -1)
+        private readonly TDeleteColumn Dict1;
+        internal GatherVisitor(string code, TOneCellValue parent, TDeleteColumn Dict1) : base(code, TValueType.DeleteCol, -1)
         {
             this.Dict1 = Dict1;
         }
@@ -474,7 +474,7 @@ namespace FlexCel.Report
                 // The column of the tag (the second argument) is the column deleted, and its row the
                 // order, as the row version takes them the other way round. Both are shifted by one
                 // under checked arithmetic, so int.MaxValue throws and does not wrap.
-                JTokenWriter next = checked(new JTokenWriter(endRow + 1, this.Dict1.Row, this.Dict1.DEFAULT, startRow + 1));
+                TDeleteColumn next = checked(new TDeleteColumn(endRow + 1, this.Dict1.Row, this.Dict1.LastRow, startRow + 1));
                 pt.DeferredActions.Add(next);
             }
 

@@ -6,17 +6,17 @@ namespace FlexCel.Report
 	/// <summary>
 	/// Column counterpart of TDeleteRow: deletes one column over a row span, shifting cells left.
 	/// </summary>
-	internal class JTokenWriter: TDeferredAction
+	internal class TDeleteColumn: TDeferredAction
 	{
-		internal int DEFAULT;
+		internal int LastRow;
 
-		private readonly bool Executors;
+		private readonly bool WholeColumn;
 
-		internal JTokenWriter(int col, int firstRow, int lastRow, int orderRow) : base(TBandType.ColumnRange, firstRow, col, orderRow, col)
+		internal TDeleteColumn(int col, int firstRow, int lastRow, int orderRow) : base(TBandType.ColumnRange, firstRow, col, orderRow, col)
 		{
-			DEFAULT = lastRow;
+			LastRow = lastRow;
 			// A span from the first row to the last counts as the whole column.
-			Executors = firstRow <= 1 && !(lastRow < FlxConsts.MaxRowCount);
+			WholeColumn = firstRow <= 1 && !(lastRow < FlxConsts.MaxRowCount);
 		}
 
 		internal override void Execute(FlexCel.Core.ExcelFile xls, TWaitingCoords iteratedPaths, TBand tracker)
@@ -28,7 +28,7 @@ namespace FlexCel.Report
 				startRow += iteratedPaths.InternalRows;
 			}
 
-			int endRow = DEFAULT;
+			int endRow = LastRow;
 			endRow += iteratedPaths.RowOffset;
 			if (endRow > iteratedPaths.RowsInMaster)
 			{
@@ -42,18 +42,18 @@ namespace FlexCel.Report
 				startCol += iteratedPaths.InternalColumns;
 			}
 
-			if (Executors || startRow < 1)
+			if (WholeColumn || startRow < 1)
 			{
 				startRow = 1;
 			}
 
-			if (Executors || endRow > FlxConsts.MaxRowCount)
+			if (WholeColumn || endRow > FlxConsts.MaxRowCount)
 			{
 				endRow = FlxConsts.MaxRowCount;
 			}
 
 			xls.DeleteRange(new TXlsCellRange(startRow, startCol, endRow, startCol), TFlxInsertMode.ShiftRangeRight);
-			tracker.AddInsertedCols(-1, FRow + iteratedPaths.RowOffset, DEFAULT + iteratedPaths.RowOffset, iteratedPaths.RowOffset);
+			tracker.AddInsertedCols(-1, FRow + iteratedPaths.RowOffset, LastRow + iteratedPaths.RowOffset, iteratedPaths.RowOffset);
 
 			tracker.Unprivileged--;
 		}

@@ -203,7 +203,7 @@ namespace FlexCel.Report
             {
                 // The include is queued one row and one column past the tag's cell, with the
                 // copy-rows and copy-cols flags.
-                result.DeferredActions.Add(new MixFixture(PostLiteral, row + 1, col + 1, ConditionTrue, MeasureTime));
+                result.DeferredActions.Add(new TIncludeRange(PostLiteral, row + 1, col + 1, ConditionTrue, MeasureTime));
             }
         }
     }

@@ -6,32 +6,32 @@ namespace FlexCel.Report
 	/// Copies the named block of a template workbook into the report at this step's cell, first
 	/// inserting room for it and recording the resulting shift in the source's tracker.
 	/// </summary>
-	internal class MixFixture: TDeferredAction
+	internal class TIncludeRange: TDeferredAction
 	{
 		[FlexCel.Core.Borrower]
-		private readonly MimeTypeList CaseClauseRole;
+		private readonly MimeTypeList FSource;
 
-		private readonly bool ContactsPhotos;
-		private readonly bool TypeKW;
+		private readonly bool FCopyColFormats;
+		private readonly bool FCopyRowFormats;
 
-		internal MixFixture(MimeTypeList source, int row, int col, bool copyRowFormats, bool copyColFormats) : base(source.DefinedName, row, col, row, col)
+		internal TIncludeRange(MimeTypeList source, int row, int col, bool copyRowFormats, bool copyColFormats) : base(source.DefinedName, row, col, row, col)
 		{
-			CaseClauseRole = source;
-			TypeKW = copyRowFormats;
-			ContactsPhotos = copyColFormats;
+			FSource = source;
+			FCopyRowFormats = copyRowFormats;
+			FCopyColFormats = copyColFormats;
 		}
 
 		internal override void Execute(FlexCel.Core.ExcelFile xls, TWaitingCoords iteratedPaths, TBand tracker)
 		{
 			// The source workbook is produced by Run; the named block is looked up first as
 			// written and then through GetServices, which may replace it.
-			var clipboard     = CaseClauseRole.Run();
-			TXlsNamedRange range = clipboard.GetNamedRange(CaseClauseRole.StreamName, -1);
-			range = MimeTypeList.GetServices(CaseClauseRole.StreamName, clipboard, range);
+			var clipboard     = FSource.Run();
+			TXlsNamedRange range = clipboard.GetNamedRange(FSource.StreamName, -1);
+			range = MimeTypeList.GetServices(FSource.StreamName, clipboard, range);
 
-			if (range == null) FlxMessages.ThrowException(FlxErr.ErrCantFindNamedRange, CaseClauseRole.StreamName);
+			if (range == null) FlxMessages.ThrowException(FlxErr.ErrCantFindNamedRange, FSource.StreamName);
 			// A sheet index below 1 marks a name with no sheet, so it has no cells to copy.
-			if (range.SheetIndex < 1) FlxMessages.ThrowException(FlxErr.ErrInvalidName, CaseClauseRole.StreamName);
+			if (range.SheetIndex < 1) FlxMessages.ThrowException(FlxErr.ErrInvalidName, FSource.StreamName);
 			clipboard.ActiveSheet = range.SheetIndex;
 
 			if (GetInsertMode == TFlxInsertMode.ShiftColRight || GetInsertMode == TFlxInsertMode.ShiftRangeRight)
@@ -58,12 +58,12 @@ namespace FlexCel.Report
 					}
 
 					xls.InsertAndCopyRange(cutrange, dest, FCol + iteratedPaths.ColOffset, 1, GetInsertMode, TRangeCopyMode.None);
-					if (CaseClauseRole.BaseValue != null)
+					if (FSource.BaseValue != null)
 					{
 						// Records that ColCount columns were added to the right of the destination
 						// rows, so later steps land in the right cells.
-						CaseClauseRole.BaseValue.AddInsertedCols(cutrange.ColCount, FRow + iteratedPaths.RowOffset, FRow + iteratedPaths.RowOffset + cutrange.RowCount - 1, iteratedPaths.RowOffset);
-						CaseClauseRole.BaseValue.Unprivileged += cutrange.ColCount;
+						FSource.BaseValue.AddInsertedCols(cutrange.ColCount, FRow + iteratedPaths.RowOffset, FRow + iteratedPaths.RowOffset + cutrange.RowCount - 1, iteratedPaths.RowOffset);
+						FSource.BaseValue.Unprivileged += cutrange.ColCount;
 					}
 				}
 
@@ -101,11 +101,11 @@ namespace FlexCel.Report
 					}
 
 					xls.InsertAndCopyRange(cutrange, FRow + iteratedPaths.RowOffset, dest, 1, GetInsertMode, TRangeCopyMode.None);
-					if (CaseClauseRole.BaseValue != null)
+					if (FSource.BaseValue != null)
 					{
 						// Records that RowCount rows were added below the destination columns.
-						CaseClauseRole.BaseValue.AddInsertedRows(cutrange.RowCount, FCol + iteratedPaths.ColOffset, FCol + iteratedPaths.ColOffset + cutrange.ColCount - 1, iteratedPaths.ColOffset);
-						CaseClauseRole.BaseValue.StateExecuting += cutrange.RowCount;
+						FSource.BaseValue.AddInsertedRows(cutrange.RowCount, FCol + iteratedPaths.ColOffset, FCol + iteratedPaths.ColOffset + cutrange.ColCount - 1, iteratedPaths.ColOffset);
+						FSource.BaseValue.StateExecuting += cutrange.RowCount;
 					}
 				}
 
@@ -126,14 +126,14 @@ namespace FlexCel.Report
 			// Column formats are copied when asked for, or when whole columns were inserted from a
 			// block that does not span all rows, so the new columns take their formats from the
 			// template.
-			if (ContactsPhotos || GetInsertMode == TFlxInsertMode.ShiftColRight && (range.Top > 1 || range.Bottom < FlxConsts.Max_Rows + 1))
+			if (FCopyColFormats || GetInsertMode == TFlxInsertMode.ShiftColRight && (range.Top > 1 || range.Bottom < FlxConsts.Max_Rows + 1))
 			{
 				xls.CopyColFormats(clipboard, clipboard.ActiveSheet, range.Left, FCol + iteratedPaths.ColOffset, range.ColCount);
 			}
 
 			// Row heights, options and formats are copied when asked for, or for whole-row
 			// insertion from a block narrower than the sheet.
-			if (TypeKW || GetInsertMode == TFlxInsertMode.ShiftRowDown && (range.Left > 1 || range.Right < FlxConsts.Max_Columns + 1))
+			if (FCopyRowFormats || GetInsertMode == TFlxInsertMode.ShiftRowDown && (range.Left > 1 || range.Right < FlxConsts.Max_Columns + 1))
 			{
 				for (int r = range.Top; r <= range.Bottom; r++)
 				{

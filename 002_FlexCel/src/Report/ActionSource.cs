@@ -79,7 +79,7 @@ namespace FlexCel.Report
 				os.ExpandColCount = lock1.ExpandColCount;
 				os.ExpandColOffset = lock1.ExpandColOffset;
 				os.FormulaContext = lock1.FormulaContext;
-				CtorDef[i].RunAndWait(lockCalc, lockCalc2, lockCalc3, doEvents, os);
+				CtorDef[i].Evaluate(lockCalc, lockCalc2, lockCalc3, doEvents, os);
 				mar[i] = os.Value;
 				if (os.ExpandColCount > 0)
 				{

@@ -53,7 +53,7 @@ namespace FlexCel.Report
             if (RangeExpression != null)
             {
                 TReportValue gs = new TReportValue();
-                RangeExpression.RunAndWait(row, col, 0, 0, gs);
+                RangeExpression.Evaluate(row, col, 0, 0, gs);
                 string s = FlexCel.Core.ReactiveList.ValueToText(gs.Value);
                 if (values.Xls != null && !TryReadNamedRange(values.Xls, s))
                 {

@@ -74,7 +74,7 @@ namespace FlexCel.Report
 			if (v.FormulaContext != null)
 				v.FormulaContext.GetChars(ConditionText, valToRun == ThenValue);
 
-			valToRun.RunAndWait(workbook, worksheet, row, column, v);
+			valToRun.Evaluate(workbook, worksheet, row, column, v);
 		}
 
 		internal override TOneCellValue FindAllValues(int workbook, int worksheet, int row, int column, NewTypeContext v, int referenced)

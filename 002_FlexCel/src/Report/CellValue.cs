@@ -75,7 +75,7 @@ namespace FlexCel.Report
                 return null;
 
             TReportValue subResult = new TReportValue();
-            source.RunAndWait(row, col, rowOffset,
+            source.Evaluate(row, col, rowOffset,
                 colOffset, subResult);
 
             object[] values = TFormatDictionaries.EvaluateParams(xls, row, col, rowOffset,
@@ -94,7 +94,7 @@ namespace FlexCel.Report
         [Borrower]
         internal ExcelFile NotResponded;
         internal bool LiteralSingle;
-        internal void RunAndWait(int row, int col, int rowOffset, int colOffset, TReportValue result)
+        internal void Evaluate(int row, int col, int rowOffset, int colOffset, TReportValue result)
         {
             EnumAddition(row, col, rowOffset, colOffset, result, true);
         }

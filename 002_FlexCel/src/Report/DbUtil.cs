@@ -138,7 +138,7 @@ namespace FlexCel.Report
         {
             TReportValue tmp = new TReportValue();
 
-            PathButton.RunAndWait(sr, sc, r, c, tmp);
+            PathButton.Evaluate(sr, sc, r, c, tmp);
 
             bool colors = YyRindex.ContainsFormat(FlexCel.Core.ReactiveList.ValueToText(tmp.Value));
             v.ValueType = ActionResolver;

@@ -438,7 +438,7 @@ namespace FlexCel.Report
 				return;
 			}
 			TReportValue gatesSample = new TReportValue();
-			value.RunAndWait(0, 0, row, col, gatesSample);
+			value.Evaluate(0, 0, row, col, gatesSample);
 			if (gatesSample.DeleteImage)
 			{
 				OldOffset.DeleteObject(0, shape.ObjectPathShapeId);

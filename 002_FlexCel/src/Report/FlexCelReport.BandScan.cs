@@ -108,7 +108,7 @@ namespace FlexCel.Report
 							TFormatRangeList nestingCount;
 							CompileStub(B, H, out W, out parameterTree, out nestingCount);
 
-							P.RunAndWait(I - 1, K - 1, 0, 0, W);
+							P.Evaluate(I - 1, K - 1, 0, 0, W);
 
 							OldOffset.SetCellValue(I, K, W.Value);
 							// Writing the result can change how many cells the row holds. For

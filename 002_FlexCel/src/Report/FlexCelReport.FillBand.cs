@@ -109,7 +109,7 @@ namespace FlexCel.Report
 							}
 							else
 							{
-								oneOrdinal.RunAndWait(currentBand.Range.Top + i - 1, 
+								oneOrdinal.Evaluate(currentBand.Range.Top + i - 1, 
                                     oneOrdinal.AfterInsertion - 1, noMoreSegmentsOffset, chunkModifier, genericResult);
 							}
 
@@ -168,7 +168,7 @@ namespace FlexCel.Report
 									fastSizing.Clear();
 									if (this.ReplicaSet) fastSizing.FormulaContext = new NewTypeContext();
 									fastSizing.ExpandColOffset = j;
-									oneOrdinal.RunAndWait(currentBand.Range.Top + i - 1, 
+									oneOrdinal.Evaluate(currentBand.Range.Top + i - 1, 
                                         oneOrdinal.AfterInsertion - 1 + j, noMoreSegmentsOffset, chunkModifier, fastSizing);
 
 									newRowsCore.EqualsTests(currentBand.Range.Top + i, oneOrdinal.AfterInsertion + j);
@@ -234,7 +234,7 @@ namespace FlexCel.Report
 							}
 							else
 							{
-								oneOrdinal.RunAndWait(0, 0, noMoreSegmentsOffset, chunkModifier, newPrefix);
+								oneOrdinal.Evaluate(0, 0, noMoreSegmentsOffset, chunkModifier, newPrefix);
 							}
 							if (newPrefix.Value is TRichString)
 							{
@@ -492,7 +492,7 @@ namespace FlexCel.Report
 				{
 					TReportValue genResult0 = new TReportValue();
 
-					arg.RunAndWait(0, 0, 0, 0, genResult0);
+					arg.Evaluate(0, 0, 0, 0, genResult0);
 					return Convert.ToString(genResult0.Value, CultureInfo.CurrentCulture);
 				}
 			}

@@ -205,7 +205,7 @@ namespace FlexCel.Report
             TReportDataSet bt = Destroy(pars[0], true, Path);
             TReportValue v = new TReportValue();
             v.Xls = OldOffset;
-            ReadAllForward(pars[1], -1, null).RunAndWait(0, 0, 0, 0, v);
+            ReadAllForward(pars[1], -1, null).Evaluate(0, 0, 0, 0, v);
             double parts;
             // The count expression is evaluated and then parsed as an invariant number. The count
             // must be at least 1 and fit in an int. A fractional count is truncated when cast, so
@@ -228,7 +228,7 @@ namespace FlexCel.Report
             TReportDataSet bt = Destroy(pars[0], true, Path);
             TReportValue v = new TReportValue();
             v.Xls = OldOffset;
-            ReadAllForward(pars[1], -1, null).RunAndWait(0, 0, 0, 0, v);
+            ReadAllForward(pars[1], -1, null).Evaluate(0, 0, 0, 0, v);
             double parts;
             if (!BaseType.TryParseNumber(Convert.ToString(v.Value, CultureInfo.InvariantCulture), CultureInfo.InvariantCulture, out parts))
                 FlxMessages.ThrowException(FlxErr.ErrInvalidTopCount, pars[1]);
@@ -247,7 +247,7 @@ namespace FlexCel.Report
             TReportDataSet bt = Destroy(pars[0], true, tablePath);
             TReportValue val = new TReportValue();
             val.Xls = OldOffset;
-            ReadAllForward(pars[1], -1, null).RunAndWait(0, 0, 0, 0, val);
+            ReadAllForward(pars[1], -1, null).Evaluate(0, 0, 0, 0, val);
             double parts;
             if (!BaseType.TryParseNumber(System.Convert.ToString(val.Value, CultureInfo.InvariantCulture), CultureInfo.InvariantCulture, out parts))
                 FlxMessages.ThrowException(FlxErr.ErrInvalidMinCount, pars[1]);
@@ -260,7 +260,7 @@ namespace FlexCel.Report
             // padded rows hold null.
             if (pars.Length > 2)
             {
-                ReadAllForward(pars[2], -1, null).RunAndWait(0, 0, 0, 0, val);
+                ReadAllForward(pars[2], -1, null).Evaluate(0, 0, 0, 0, val);
                 emptyvalue = val.Value;
             }
 
@@ -269,7 +269,7 @@ namespace FlexCel.Report
             // least 1 so the multiple is never 0. The default is 1, which means no rounding.
             if (pars.Length > 3)
             {
-                ReadAllForward(pars[3], -1, null).RunAndWait(0, 0, 0, 0, val);
+                ReadAllForward(pars[3], -1, null).Evaluate(0, 0, 0, 0, val);
                 string sMultipleOf = Convert.ToString(val.Value, CultureInfo.InvariantCulture);
 
                 double multipleOfD = 0;
@@ -289,7 +289,7 @@ namespace FlexCel.Report
 
             TReportValue val = new TReportValue();
             val.Xls = OldOffset;
-            ReadAllForward(pars[0], -1, null).RunAndWait(0, 0, 0, 0, val);
+            ReadAllForward(pars[0], -1, null).Evaluate(0, 0, 0, 0, val);
             double parts;
             if (!BaseType.TryParseNumber(Convert.ToString(val.Value, CultureInfo.InvariantCulture), CultureInfo.InvariantCulture, out parts))
                 FlxMessages.ThrowException(FlxErr.ErrInvalidNRowsCount, pars[0]);
@@ -307,7 +307,7 @@ namespace FlexCel.Report
 
             TReportValue v = new TReportValue();
             v.Xls = OldOffset;
-            ReadAllForward(pars[0], -1, null).RunAndWait(0, 0, 0, 0, v);
+            ReadAllForward(pars[0], -1, null).Evaluate(0, 0, 0, 0, v);
             string parValue = Convert.ToString(v.Value, CultureInfo.InvariantCulture);
 
             return new GsaslContext(tableName, null, GetTable(parValue));
@@ -326,7 +326,7 @@ namespace FlexCel.Report
             {
                 TReportValue v = new TReportValue();
                 v.Xls = OldOffset;
-                ReadAllForward(pars[i], -1, null).RunAndWait(0, 0, 0, 0, v);
+                ReadAllForward(pars[i], -1, null).Evaluate(0, 0, 0, 0, v);
                 string s = Convert.ToString(v.Value, CultureInfo.InvariantCulture).Trim();
 
                 TReportDataSet x = Destroy(s, true, bookings);
@@ -357,7 +357,7 @@ namespace FlexCel.Report
             string providerName = pars[0].Trim();
             TReportValue v = new TReportValue();
             // The provider name can itself be an expression, and its result selects the adapter.
-            ReadAllForward(providerName, -1, null).RunAndWait(0, 0, 0, 0, v);
+            ReadAllForward(providerName, -1, null).Evaluate(0, 0, 0, 0, v);
             providerName = Convert.ToString(v.Value, CultureInfo.CurrentCulture).Trim();
 
             TDataAdapterInfo dataRow = StreamNotFound[providerName];

@@ -288,7 +288,7 @@ namespace FlexCel.Report
 				// kept instead of being overwritten.
 				if (hyperLinkFormula.Count != 1 || hyperLinkFormula[0].ActionResolver != TValueType.Const)
 				{
-					hyperLinkFormula.RunAndWait(0, 0, rowOffset, colOffset, error);
+					hyperLinkFormula.Evaluate(0, 0, rowOffset, colOffset, error);
 					link.Hint = Convert.ToString(error.Value, System.Globalization.CultureInfo.CurrentCulture);
 				}
 			}
@@ -302,7 +302,7 @@ namespace FlexCel.Report
 			{
 				if (hyperLinkFormula.Count != 1 || hyperLinkFormula[0].ActionResolver != TValueType.Const)
 				{
-					hyperLinkFormula.RunAndWait(0, 0, rowOffset, colOffset, error);
+					hyperLinkFormula.Evaluate(0, 0, rowOffset, colOffset, error);
 					link.TextMark = Convert.ToString(error.Value, System.Globalization.CultureInfo.CurrentCulture);
 				}
 			}
@@ -324,7 +324,7 @@ namespace FlexCel.Report
 				{
                                         TReportValue error = new TReportValue();
 
-					hyperLinkDescription.RunAndWait(0, 0, rowOffset, colOffset, error);
+					hyperLinkDescription.Evaluate(0, 0, rowOffset, colOffset, error);
 					link.Text = Convert.ToString(error.Value, System.Globalization.CultureInfo.CurrentCulture);
 					string fu = link.FullUrl.ToUpperInvariant();
 					if (link.LinkType == THyperLinkType.LocalFile)

@@ -60,7 +60,7 @@ namespace FlexCel.Report
 					TReportValue b884 = new TReportValue();
 					// The user-table argument is evaluated as an expression before the event is
 					// raised. No table is registered on this path.
-					ReadAllForward(eg, -1, null).RunAndWait(0, 0, 0, 0, b884);
+					ReadAllForward(eg, -1, null).Evaluate(0, 0, 0, 0, b884);
 					eg = FlexCel.Core.ReactiveList.ValueToText(b884.Value);
 					OnUserTable(new UserTableEventArgs(type, eg));
 					return;
@@ -164,10 +164,10 @@ namespace FlexCel.Report
 				{
 					string sql = Convert.ToString(OldOffset.GetCellValue(row, 2), CultureInfo.CurrentCulture);
 					TReportValue b884 = new TReportValue();
-					ReadAllForward(Convert.ToString(OldOffset.GetCellValue(row, 3), CultureInfo.CurrentCulture), -1, null).RunAndWait(0, 0, 0, 0, b884);
+					ReadAllForward(Convert.ToString(OldOffset.GetCellValue(row, 3), CultureInfo.CurrentCulture), -1, null).Evaluate(0, 0, 0, 0, b884);
 					string sort = Convert.ToString(b884.Value, CultureInfo.CurrentCulture);
 					b884.Clear();
-					ReadAllForward(Convert.ToString(OldOffset.GetCellValue(row, 4), CultureInfo.CurrentCulture), -1, null).RunAndWait(0, 0, 0, 0, b884);
+					ReadAllForward(Convert.ToString(OldOffset.GetCellValue(row, 4), CultureInfo.CurrentCulture), -1, null).Evaluate(0, 0, 0, 0, b884);
 					string tops = Convert.ToString(b884.Value, CultureInfo.CurrentCulture);
 					// Columns 3 and 4 are evaluated as expressions. For a relationship row, column
 					// 2 holds the table pair and column 3 holds the field pairs. For any other row
@@ -357,7 +357,7 @@ namespace FlexCel.Report
 							}
 
 							TReportValue b884 = new TReportValue();
-							hei.RunAndWait(0, 0, 0, 0, b884);
+							hei.Evaluate(0, 0, 0, 0, b884);
 
 							// A config sheet met during the loop is read here only when no sheet
 							// with the config name was found up front. The assignment chain is
@@ -403,7 +403,7 @@ namespace FlexCel.Report
 							{
 								OldOffset.ActiveSheet = checked(sheet + i);
 								TReportValue nameValue = new TReportValue();
-								hei.RunAndWait(0, 0, 0, 0, nameValue);
+								hei.Evaluate(0, 0, 0, 0, nameValue);
 
 								if (nameValue.SwapChartSeries)
 								{
@@ -484,7 +484,7 @@ namespace FlexCel.Report
 					using (TOneCellValue dac = ReadAllForward(OldOffset.SheetName, -1, fx[checked(fx.Length -1)]))
 					{
 						TReportValue b884 = new TReportValue();
-						dac.RunAndWait(0, 0, 0, 0, b884);
+						dac.Evaluate(0, 0, 0, 0, b884);
 						if (b884.ValueType == TValueType.ConfigSheet)
 						{
 							SetAssigned();

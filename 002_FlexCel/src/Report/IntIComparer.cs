@@ -92,7 +92,7 @@ namespace FlexCel.Report
 
             if (efv != null)
             {
-                efv.RunAndWait(workbook, worksheet, row, column, v);
+                efv.Evaluate(workbook, worksheet, row, column, v);
             }
             else
 				v.Value = TFlxFormulaErrorValue.ErrNA;
@@ -104,7 +104,7 @@ namespace FlexCel.Report
 			// The switch expression is evaluated once into its own result holder, and every case
 			// is compared against that.
 			TReportValue eVal = new TReportValue(v);
-			Expression.RunAndWait(workbook, worksheet, row, column, eVal);
+			Expression.Evaluate(workbook, worksheet, row, column, eVal);
 
 			for (int i = 0; i < Args.Length; i++)
 			{

@@ -73,7 +73,7 @@ namespace FlexCel.Report
 
             if (efv != null)
             {
-                efv.RunAndWait(workbook, worksheet, row, column, v);
+                efv.Evaluate(workbook, worksheet, row, column, v);
             }
             else
                 v.Value = TFlxFormulaErrorValue.ErrNA;

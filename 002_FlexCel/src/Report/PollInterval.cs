@@ -53,7 +53,7 @@ namespace FlexCel.Report
                 templ.Clear();
                 templ.Xls = arg.Xls;
                 templ.FormulaContext = arg.FormulaContext;
-                ImportName[i].RunAndWait(iRow, iCol, sheetIndex1, sheetIndex2, templ);
+                ImportName[i].Evaluate(iRow, iCol, sheetIndex1, sheetIndex2, templ);
                 eargs[i] = templ.Value;
             }
 

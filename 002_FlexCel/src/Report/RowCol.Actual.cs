@@ -176,7 +176,7 @@ namespace FlexCel.Report
 			if (Values[0] != null)
 			{
 				TReportValue pgm = new TReportValue();
-				Values[0].RunAndWait(logicalRow, logicalCol, offsetRow, offsetCol, pgm);
+				Values[0].Evaluate(logicalRow, logicalCol, offsetRow, offsetCol, pgm);
 				// Slot 0 is read again for each cell, so one tag can give different actions on
 				// different rows or columns.
 				return ParseAction(FlexCel.Core.ReactiveList.ValueToText(pgm.Value));
@@ -204,7 +204,7 @@ namespace FlexCel.Report
 				if (Values[3 + i] != null)
 				{
 					TReportValue pgm = new TReportValue();
-					Values[3 + i].RunAndWait(logicalRow, logicalCol, offsetRow, offsetCol, pgm);
+					Values[3 + i].Evaluate(logicalRow, logicalCol, offsetRow, offsetCol, pgm);
 					// A null result clears that limit to 0, which replaces the constant instead of
 					// falling back to it.
 					if (pgm.Value == null)
@@ -266,7 +266,7 @@ namespace FlexCel.Report
 			if (Values[0] != null)
 			{
 				TReportValue pgm = new TReportValue();
-				Values[0].RunAndWait(logicalRow, logicalCol, offsetRow, offsetCol, pgm);
+				Values[0].Evaluate(logicalRow, logicalCol, offsetRow, offsetCol, pgm);
 				if (pgm.Value == null)
 				{
                     // A null expression result gives size 0.
@@ -291,7 +291,7 @@ namespace FlexCel.Report
 			if (Values[1] != null)
 			{
 				TReportValue pgm = new TReportValue();
-				Values[1].RunAndWait(logicalRow, logicalCol, offsetRow, offsetCol, pgm);
+				Values[1].Evaluate(logicalRow, logicalCol, offsetRow, offsetCol, pgm);
 				if (pgm.Value == null)
 				{
                     return 0;
@@ -323,7 +323,7 @@ namespace FlexCel.Report
 			if (Values[2] != null)
 			{
 				TReportValue pgm = new TReportValue();
-				Values[2].RunAndWait(logicalRow, logicalCol, offsetRow, offsetCol, pgm);
+				Values[2].Evaluate(logicalRow, logicalCol, offsetRow, offsetCol, pgm);
 				if (pgm.Value == null)
 				{
                     return 0;

@@ -86,7 +86,7 @@ namespace FlexCel.Report
 		{
 			lock2.ValueType = ActionResolver;
 			TReportValue ex = new(lock2.FormulaContext);
-			Key.RunAndWait(lock1, lockCalc1, doEvents1, doEvents2, ex);
+			Key.Evaluate(lock1, lockCalc1, doEvents1, doEvents2, ex);
 			object result = null;
 			if (ex.Value is object[] keyValues)
 			{

@@ -87,7 +87,7 @@ namespace FlexCel.Report
             result.ValueType = ActionResolver;
             // This sets the resolver first, then delegates the value to the node parsed from the
             // referenced cell.
-            ConfigsDescr.RunAndWait(row, col, absRow, absCol, result);
+            ConfigsDescr.Evaluate(row, col, absRow, absCol, result);
         }
 
         internal override TOneCellValue FindAllValues(int sheet, int row, int applicationIds, int minExpirationDateUtc, NewTypeContext result, int unfoldError)
@@ -132,7 +132,7 @@ namespace FlexCel.Report
                 if (vl != null)
                 {
                     TReportValue res = new TReportValue();
-                    vl.RunAndWait(0, 0, 0, 0, res);
+                    vl.Evaluate(0, 0, 0, 0, res);
                     if (res != null)
                     {
                         // The evaluated value is turned into text with the current culture, so
@@ -282,12 +282,12 @@ namespace FlexCel.Report
             // Each sub-value is evaluated into its own result object built from the caller's
             // template, so it does not overwrite the caller's result before the final assignment.
             TReportValue resultMatch = new TReportValue(result.FormulaContext);
-            Blendmode.RunAndWait(row, col, absRow, absCol, resultMatch);
+            Blendmode.Evaluate(row, col, absRow, absCol, resultMatch);
 
             if (LogStream != null)
             {
                 TReportValue resultReplace = new TReportValue(result.FormulaContext);
-                LogStream.RunAndWait(row, col, absRow, absCol, resultReplace);
+                LogStream.Evaluate(row, col, absRow, absCol, resultReplace);
                 server = BaseMockUri.Replace(FlexCel.Core.ReactiveList.ValueToText(resultMatch.Value), FlexCel.Core.ReactiveList.ValueToText(resultReplace.Value));
             }
             else

@@ -117,7 +117,7 @@ namespace FlexCel.Report
             iv.Xls = interp.Workbook;
             iv.FormulaContext = interp.AnchorTree;
 
-            ReturnCode.RunAndWait(interp.Emails, interp.TestRead, interp.MissingType, interp.PendingSend, iv);
+            ReturnCode.Evaluate(interp.Emails, interp.TestRead, interp.MissingType, interp.PendingSend, iv);
             return TParsedToken.ReadFile(iv.Value, interp.Dates1904);
         }
 

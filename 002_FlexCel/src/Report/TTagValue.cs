@@ -245,7 +245,7 @@ namespace FlexCel.Report
             if (this.PendingWrites != null)
             {
                 TReportValue ptSize = new TReportValue();
-                this.PendingWrites.RunAndWait(startRow, endRow, startCol, endCol, ptSize);
+                this.PendingWrites.Evaluate(startRow, endRow, startCol, endCol, ptSize);
                 // The size value is evaluated into a fresh TReportValue. Its result therefore never
                 // touches the caller's Value or ValueType. The result is converted with
                 // the current culture, so a null result gives width 0 and text that is not numeric

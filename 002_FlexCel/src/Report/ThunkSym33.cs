@@ -78,12 +78,12 @@ namespace FlexCel.Report
                 // FOrderRow and FOrderCol are 1-based and the evaluator takes 0-based positions.
                 // A row of 1 becomes 0. The checked block makes a value of int.MinValue throw
                 // instead of wrapping.
-                FormatName.RunAndWait(FOrderRow - 1, FOrderCol - 1, 0, 0, rh);
+                FormatName.Evaluate(FOrderRow - 1, FOrderCol - 1, 0, 0, rh);
             }
             TXlsCellRange aRange = new TXlsCellRange(firstRow1, firstCol1, lastRow2, lastCol2);
 
             object[] paraMeters = checked(TFormatDictionaries.EvaluateParams(xls, FOrderRow - 1, FOrderCol - 1, 0, 0, FormatParams));
-            // The query name comes from the value evaluated just above, so RunAndWait must run
+            // The query name comes from the value evaluated just above, so Evaluate must run
             // before this call.
             TConfigFormat resultsReader = Formats.FindFormat(FlexCel.Core.ReactiveList.ValueToText(rh.Value), xls, aRange, paraMeters);
             // When the reader has no ApplyFormat, the plain overload of SetCellFormat is used.
@@ -281,7 +281,7 @@ namespace FlexCel.Report
 
             TReportValue rh = new TReportValue();
             rh.Xls = e;
-            value.RunAndWait(0, 0, 0, 0, rh);
+            value.Evaluate(0, 0, 0, 0, rh);
             // The result is converted using the current culture. A string result is parsed with
             // that culture's decimal separator, and a result that cannot be converted throws.
             return Convert.ToDouble(rh.Value, CultureInfo.CurrentCulture);

@@ -161,7 +161,7 @@ namespace FlexCel.Report
 		private static int ResumeJob(TOneCellValue tf, int sr, int sc, int r, int c, TReportValue v2)
 		{
 			TReportValue tmp = new TReportValue(v2.FormulaContext);
-			tf.RunAndWait(sr, sc, r, c, tmp);
+			tf.Evaluate(sr, sc, r, c, tmp);
 			double i1;
 			double d1;
 			if (FlxUtils.IsValType<double>(tmp.Value, out d1))
@@ -179,7 +179,7 @@ namespace FlexCel.Report
 		private static void GetILOffset(TOneCellValue[] ta, int sr, int sc, int r, int c, TReportValue v2)
 		{
 			TReportValue tmp = new TReportValue(v2.FormulaContext);
-			ta[0].RunAndWait(sr, sc, r, c, tmp);
+			ta[0].Evaluate(sr, sc, r, c, tmp);
 			TXlsNamedRange nr = v2.Xls.GetNamedRange(FlexCel.Core.ReactiveList.ValueToText(tmp.Value), -1, v2.Xls.ActiveSheet);
 			if (nr == null) nr = v2.Xls.GetNamedRange(FlexCel.Core.ReactiveList.ValueToText(tmp.Value), -1, 0);
 			if (nr == null) FlxMessages.ThrowException(FlxErr.ErrCantFindNamedRange, FlexCel.Core.ReactiveList.ValueToText(tmp.Value));
@@ -205,7 +205,7 @@ namespace FlexCel.Report
 		private static bool GetMutexName(TOneCellValue Q, int sr, int sc, int r, int c, TReportValue v2)
 		{
 			TReportValue tmp = new TReportValue(v2.FormulaContext);
-			Q.RunAndWait(sr, sc, r, c, tmp);
+			Q.Evaluate(sr, sc, r, c, tmp);
 			return InitProperties(FlexCel.Core.ReactiveList.ValueToText(tmp.Value));
 
 		}

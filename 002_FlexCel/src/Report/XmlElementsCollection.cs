@@ -90,7 +90,7 @@ namespace FlexCel.Report
             {
                 TReportValue iv = new TReportValue();
                 iv.Xls = ExcelFile;
-                ConversionResult[i].RunAndWait(BaseAddr, Len, xref, yref, iv);
+                ConversionResult[i].Evaluate(BaseAddr, Len, xref, yref, iv);
                 result[i] = iv.Value;
             }
             return result;

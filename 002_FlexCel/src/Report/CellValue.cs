@@ -36,40 +36,40 @@ namespace FlexCel.Report
     /// </summary>
     public class TOneCellValue : IDisposable
     {
-        private readonly List<TTagValue> StatsComputed;
+        private readonly List<TTagValue> FItems;
 
         internal TOneCellValue(ExcelFile xls)
         {
-            StatsComputed = new List<TTagValue>();
-            NotResponded = xls;
+            FItems = new List<TTagValue>();
+            Xls = xls;
             LiteralSingle = false;
 
         }
 
-        internal void TypeSupported(TTagValue item)
+        internal void Add(TTagValue item)
         {
-            StatsComputed.Add(item);
+            FItems.Add(item);
         }
 
         internal TTagValue this[int index]
         {
             get
             {
-                return StatsComputed[index];
+                return FItems[index];
             }
             set
             {
-                StatsComputed[index] = value;
+                FItems[index] = value;
             }
         }
 
-        internal int Count { get { return StatsComputed.Count; } }
+        internal int Count { get { return FItems.Count; } }
 
         /// <summary>
         /// Evaluates the optional source expression, then aggregates its value over the range with
         /// the evaluated parameters. A null source gives null.
         /// </summary>
-        private static TConfigFormat SetPadding(int row, int col, int rowOffset, int colOffset, TFormatDictionaries aggregate, TOneCellValue source, ExcelFile xls, TXlsCellRange range, TOneCellValue[] parameters)
+        private static TConfigFormat FindFormat(int row, int col, int rowOffset, int colOffset, TFormatDictionaries aggregate, TOneCellValue source, ExcelFile xls, TXlsCellRange range, TOneCellValue[] parameters)
         {
             if (source == null)
                 return null;
@@ -83,16 +83,16 @@ namespace FlexCel.Report
 
             return aggregate.FindFormat(FlexCel.Core.ReactiveList.ValueToText(subResult.Value), xls, range, values);
         }
-        internal int Unreserved;
-        internal TFormatDictionaries StartPos;
-        internal TFormatDictionaries FnDo16;
-        internal TOneCellValue TheSecondChain;
-        internal TOneCellValue RoSources;
-        internal TOneCellValue[] DumpResponse;
-        internal TOneCellValue[] Implements;
+        internal int XF;
+        internal TFormatDictionaries RowFormats;
+        internal TFormatDictionaries ColFormats;
+        internal TOneCellValue RowFormatSource;
+        internal TOneCellValue ColFormatSource;
+        internal TOneCellValue[] RowFormatParams;
+        internal TOneCellValue[] ColFormatParams;
         internal int AfterInsertion;
         [Borrower]
-        internal ExcelFile NotResponded;
+        internal ExcelFile Xls;
         internal bool LiteralSingle;
         internal void Evaluate(int row, int col, int rowOffset, int colOffset, TReportValue result)
         {
@@ -102,27 +102,27 @@ namespace FlexCel.Report
         internal void MapProperty(int row, int col, int rowOffset, int colOffset, TReportValue result)   
         {
             // Only a single-part expression can be evaluated this way; any other count gives #N/A.
-            if (StatsComputed.Count != 1)
+            if (FItems.Count != 1)
                 result.Value = TFlxFormulaErrorValue.ErrNA;
             else
-                StatsComputed[0].AddWidget(row, col, rowOffset, colOffset, result);
+                FItems[0].AddWidget(row, col, rowOffset, colOffset, result);
         }
 
         internal void EnumAddition(int row, int col, int rowOffset, int colOffset, TReportValue result, bool allowNonString)
         {
-            if (Unreserved >= 0)
-                result.XF = Unreserved;
+            if (XF >= 0)
+                result.XF = XF;
 
             // Row and column ranges are 1-based, so the 0-based row and column plus the offset get
             // one added. checked makes an overflow throw instead of wrapping.
             TXlsCellRange rowRange = checked(new TXlsCellRange(row + 1 + rowOffset, 1, row + 1 + rowOffset, FlxConsts.MaxColCount));
             TXlsCellRange colRange = checked(new TXlsCellRange(1, col + 1 + colOffset, FlxConsts.MaxRowCount, col + 1 + colOffset));
-            result.RowFormat = SetPadding(row, col, rowOffset, colOffset, StartPos, TheSecondChain, NotResponded, rowRange, DumpResponse);
-            result.ColFormat = SetPadding(row, col, rowOffset, colOffset, FnDo16, RoSources, NotResponded, colRange, Implements);
+            result.RowFormat = FindFormat(row, col, rowOffset, colOffset, RowFormats, RowFormatSource, Xls, rowRange, RowFormatParams);
+            result.ColFormat = FindFormat(row, col, rowOffset, colOffset, ColFormats, ColFormatSource, Xls, colRange, ColFormatParams);
 
             // Cleared so that an expression with no parts yields null.
             result.Value = null;
-            if (StatsComputed.Count <= 0)
+            if (FItems.Count <= 0)
                 return;
 
             int valueCount = 0;
@@ -130,7 +130,7 @@ namespace FlexCel.Report
             StringBuilder text = new StringBuilder();
             List<TRTFRun> runs = null;
 
-            foreach (TTagValue item in StatsComputed)
+            foreach (TTagValue item in FItems)
             {
                 // Cleared before each part, so that a part which sets no value is not counted with
                 // the previous part's value.
@@ -179,7 +179,7 @@ namespace FlexCel.Report
             else if (runs == null || runs.Count <= 0)
                 result.Value = text.ToString();
             else
-                result.Value = new TRichString(text.ToString(), runs, NotResponded);
+                result.Value = new TRichString(text.ToString(), runs, Xls);
         }
 
         private static void IsBaseType(int runIndex, ref List<TRTFRun> runs, StringBuilder text, TRTFRun run)
@@ -220,28 +220,28 @@ namespace FlexCel.Report
         {
             if (isDisposing)
             {
-                foreach (TTagValue item in StatsComputed)
+                foreach (TTagValue item in FItems)
                     item.Dispose();
 
-                if (TheSecondChain != null)
-                    TheSecondChain.Dispose();
-                if (RoSources != null)
-                    RoSources.Dispose();
-                if (DumpResponse != null)
+                if (RowFormatSource != null)
+                    RowFormatSource.Dispose();
+                if (ColFormatSource != null)
+                    ColFormatSource.Dispose();
+                if (RowFormatParams != null)
                 {
-                    for (int i = 0; i < DumpResponse.Length; i=checked(i+1))
+                    for (int i = 0; i < RowFormatParams.Length; i=checked(i+1))
                     {
-                        if (DumpResponse[i] != null)
-                            DumpResponse[i].Dispose();
+                        if (RowFormatParams[i] != null)
+                            RowFormatParams[i].Dispose();
                     }
                 }
 
-                if (Implements != null)
+                if (ColFormatParams != null)
                 {
-                    for (int i = 0; i < Implements.Length; i=checked(i+1))
+                    for (int i = 0; i < ColFormatParams.Length; i=checked(i+1))
                     {
-                        if (Implements[i] != null)
-                            Implements[i].Dispose();
+                        if (ColFormatParams[i] != null)
+                            ColFormatParams[i].Dispose();
                     }
                 }
             }

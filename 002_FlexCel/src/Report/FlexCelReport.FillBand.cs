@@ -104,7 +104,7 @@ namespace FlexCel.Report
 							// then column, then default) instead of an evaluated value.
 							if (recalculateStructure)
 							{
-								this.GetStreamCount(currentBand, genericResult, oneOrdinal.Unreserved, 
+								this.GetStreamCount(currentBand, genericResult, oneOrdinal.XF, 
                                     currentBand.Range.Top + i + noMoreSegmentsOffset, oneOrdinal.AfterInsertion + chunkModifier);
 							}
 							else

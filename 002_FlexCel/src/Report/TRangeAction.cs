@@ -43,7 +43,7 @@ namespace FlexCel.Report
 		protected void ProcessAlpha(TOneCellValue cellValue)
 		{
 			TReportValue state = new TReportValue();
-			state.Xls = cellValue.NotResponded;
+			state.Xls = cellValue.Xls;
 			cellValue.Evaluate(this.FOrderRow - 1, this.FOrderCol - 1, 0, 0, state);
 
 			// The name is looked up on the active sheet first, then as a workbook name.
@@ -89,7 +89,7 @@ namespace FlexCel.Report
 			}
 			else
 			{
-				DefSym = cellValue.NotResponded.GetSheetIndex(c.Sheet);
+				DefSym = cellValue.Xls.GetSheetIndex(c.Sheet);
 			}
 
 			this.FRow = c.Row;
@@ -106,7 +106,7 @@ namespace FlexCel.Report
 			}
 			else
 			{
-				RcWork = cellValue.NotResponded.GetSheetIndex(c.Sheet);
+				RcWork = cellValue.Xls.GetSheetIndex(c.Sheet);
 			}
 
 			this.BooleanUpper = c.Row;

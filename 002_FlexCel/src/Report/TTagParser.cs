@@ -42,7 +42,7 @@ namespace FlexCel.Report
 
 			if (rs != null) o = new TRichString((string)o, rs, sPos);
 
-			cVal.TypeSupported(new EqualityUnit(cVal, o));
+			cVal.Add(new EqualityUnit(cVal, o));
 			sPos = pPos;
 		}
 
@@ -303,20 +303,20 @@ namespace FlexCel.Report
                 nodeStartIndex = flxCelReport.NodeStartIndex;
             }
             TOneCellValue cVal = new TOneCellValue(xls);
-			cVal.Unreserved=lastCellRef;
+			cVal.XF=lastCellRef;
 
 			// The row and column format slots are reset to empty defaults here. Only the FormatRow
 			// and FormatCol tags below replace them with real settings.
-			cVal.StartPos = new TFormatDictionaries(null, null);
-			cVal.FnDo16 = new TFormatDictionaries(null, null);
-			cVal.TheSecondChain = null;
-			cVal.RoSources = null;
-			cVal.DumpResponse = null;
-			cVal.Implements = null;
+			cVal.RowFormats = new TFormatDictionaries(null, null);
+			cVal.ColFormats = new TFormatDictionaries(null, null);
+			cVal.RowFormatSource = null;
+			cVal.ColFormatSource = null;
+			cVal.RowFormatParams = null;
+			cVal.ColFormatParams = null;
 
 			if (!(val is string) && !(val is TRichString))
 			{
-				cVal.TypeSupported(new EqualityUnit(cVal, val));
+				cVal.Add(new EqualityUnit(cVal, val));
 				return cVal;
 			}
 
@@ -390,23 +390,23 @@ namespace FlexCel.Report
 									break;
 
 								case TValueType.IF:
-									cVal.TypeSupported(AssetLink.GetJsonText(xls,foreachSteps,lastCellRef,storeOut,flxCelReport,cVal,fullName,Params));
+									cVal.Add(AssetLink.GetJsonText(xls,foreachSteps,lastCellRef,storeOut,flxCelReport,cVal,fullName,Params));
 									break;
 
 								case TValueType.IFS:
-									cVal.TypeSupported(NullCaseClause.HasField(xls,foreachSteps,lastCellRef,storeOut,flxCelReport,cVal,fullName,Params));
+									cVal.Add(NullCaseClause.HasField(xls,foreachSteps,lastCellRef,storeOut,flxCelReport,cVal,fullName,Params));
 									break;
 
 								case TValueType.SWITCH:
-									cVal.TypeSupported(IntIComparer.TestPushTwice(xls,foreachSteps,lastCellRef,storeOut,flxCelReport,cVal,fullName,Params));
+									cVal.Add(IntIComparer.TestPushTwice(xls,foreachSteps,lastCellRef,storeOut,flxCelReport,cVal,fullName,Params));
 									break;
 
 								case TValueType.Evaluate:
-									cVal.TypeSupported(UIntLiteral.TestExplain(fullName.ToString(),Params,cVal,xls,storeOut,flxCelReport,foreachSteps));
+									cVal.Add(UIntLiteral.TestExplain(fullName.ToString(),Params,cVal,xls,storeOut,flxCelReport,foreachSteps));
 									break;
 
 								case TValueType.Equal:
-									cVal.TypeSupported(ZeroIdChecker.RemoveEffect(xls, foreachSteps, lastCellRef, storeOut, flxCelReport, fullName.ToString(), cVal, Params, -1));
+									cVal.Add(ZeroIdChecker.RemoveEffect(xls, foreachSteps, lastCellRef, storeOut, flxCelReport, fullName.ToString(), cVal, Params, -1));
 									break;
 
 								case TValueType.Preprocess:
@@ -415,7 +415,7 @@ namespace FlexCel.Report
 									break;
 
 								case TValueType.Defined:
-									cVal.TypeSupported(new DbUtil(cVal,fullName,Params,foreachSteps,flxCelReport,storeOut));
+									cVal.Add(new DbUtil(cVal,fullName,Params,foreachSteps,flxCelReport,storeOut));
 									break;
 
 								case TValueType.DefinedFormat:
@@ -427,7 +427,7 @@ namespace FlexCel.Report
 									TOneCellValue dateValue = SetFieldValue(Params.ToString(), xls, foreachSteps, defFmtTextRef, storeOut, flxCelReport);
 									TFormatDictionaries definedFormat = new TFormatDictionaries(flxCelReport.ContainsKey, flxCelReport.AsyncMoveNext);
 
-									cVal.TypeSupported(BundleConfig.ReadDateTime(fullName.ToString(), cVal, dateValue, definedFormat));
+									cVal.Add(BundleConfig.ReadDateTime(fullName.ToString(), cVal, dateValue, definedFormat));
 									break;
 
 								case TValueType.FormatCell:
@@ -441,7 +441,7 @@ namespace FlexCel.Report
 									TOneCellValue[] afterText =TestAsObjectId(xls, foreachSteps, storeOut, flxCelReport, paramFormatCell, 1);
 
                                     TFormatDictionaries formatCell = new TFormatDictionaries(flxCelReport.ContainsKey, flxCelReport.AsyncMoveNext);
-                                    cVal.TypeSupported(CaptureProxy.EnumSignatures(fullName.ToString(), cVal, new TFormatRange(formatCell, null, value, afterText, textReferenceResult, lossTriangleWidth)));
+                                    cVal.Add(CaptureProxy.EnumSignatures(fullName.ToString(), cVal, new TFormatRange(formatCell, null, value, afterText, textReferenceResult, lossTriangleWidth)));
 									break;
 
 								case TValueType.Html:
@@ -454,7 +454,7 @@ namespace FlexCel.Report
 									if (string.Equals(pA[0].ToString(), TFormulaMessages.TokenString(TFormulaToken.fmTrue), StringComparison.OrdinalIgnoreCase)) flagHtml = true;
 									else if (!string.Equals(pA[0].ToString(), TFormulaMessages.TokenString(TFormulaToken.fmFalse), StringComparison.OrdinalIgnoreCase))FlxMessages.ThrowException(FlxErr.ErrInvalidHtmlParam, pA[0].ToString(), TFormulaMessages.TokenString(TFormulaToken.fmFalse), TFormulaMessages.TokenString(TFormulaToken.fmTrue));
 
-									cVal.TypeSupported(new StringEndpoint(fullName.ToString(),cVal, flagHtml));
+									cVal.Add(new StringEndpoint(fullName.ToString(),cVal, flagHtml));
 
                                     break;
 
@@ -471,7 +471,7 @@ namespace FlexCel.Report
 									TOneCellValue[] afterText1 =TestAsObjectId(xls, foreachSteps, storeOut, flxCelReport, paramFormatRange, 2);
 
                                     TFormatDictionaries formatRange = new TFormatDictionaries(flxCelReport.ContainsKey, flxCelReport.AsyncMoveNext);
-                                    cVal.TypeSupported(new AndMatcher(fullName.ToString(), cVal, new TFormatRange(formatRange, value1, value2, afterText1, textReferenceResult, lossTriangleWidth)));
+                                    cVal.Add(new AndMatcher(fullName.ToString(), cVal, new TFormatRange(formatRange, value1, value2, afterText1, textReferenceResult, lossTriangleWidth)));
 									break;
 
 								case TValueType.FormatRow:
@@ -481,10 +481,10 @@ namespace FlexCel.Report
 									if (paramFormatRow.Count < 1) FlxMessages.ThrowException(FlxErr.ErrMissingArgs, fullName.ToString());
 
 									int textRefRow = -1;
-									cVal.TheSecondChain = SetFieldValue(paramFormatRow[0].ToString(), xls, foreachSteps, textRefRow, storeOut, flxCelReport);
-									cVal.DumpResponse = TestAsObjectId(xls, foreachSteps, storeOut, flxCelReport, paramFormatRow, 1);
-                                    cVal.StartPos = new TFormatDictionaries(flxCelReport.ContainsKey, flxCelReport.AsyncMoveNext);
-									cVal.TypeSupported(new TTagValue(fullName.ToString(), type, -1));
+									cVal.RowFormatSource = SetFieldValue(paramFormatRow[0].ToString(), xls, foreachSteps, textRefRow, storeOut, flxCelReport);
+									cVal.RowFormatParams = TestAsObjectId(xls, foreachSteps, storeOut, flxCelReport, paramFormatRow, 1);
+                                    cVal.RowFormats = new TFormatDictionaries(flxCelReport.ContainsKey, flxCelReport.AsyncMoveNext);
+									cVal.Add(new TTagValue(fullName.ToString(), type, -1));
 									break;
 
 								case TValueType.FormatCol:
@@ -494,10 +494,10 @@ namespace FlexCel.Report
 									if (paramFormatCol.Count < 1) FlxMessages.ThrowException(FlxErr.ErrMissingArgs, fullName.ToString());
 
 									int textRefFmtCol = -1;
-									cVal.RoSources = SetFieldValue(paramFormatCol[0].ToString(), xls, foreachSteps, textRefFmtCol, storeOut, flxCelReport);
-									cVal.Implements = TestAsObjectId(xls, foreachSteps, storeOut, flxCelReport, paramFormatCol, 1);
-                                    cVal.FnDo16 = new TFormatDictionaries(flxCelReport.ContainsKey, flxCelReport.AsyncMoveNext);
-									cVal.TypeSupported(new TTagValue(fullName.ToString(), type, -1));
+									cVal.ColFormatSource = SetFieldValue(paramFormatCol[0].ToString(), xls, foreachSteps, textRefFmtCol, storeOut, flxCelReport);
+									cVal.ColFormatParams = TestAsObjectId(xls, foreachSteps, storeOut, flxCelReport, paramFormatCol, 1);
+                                    cVal.ColFormats = new TFormatDictionaries(flxCelReport.ContainsKey, flxCelReport.AsyncMoveNext);
+									cVal.Add(new TTagValue(fullName.ToString(), type, -1));
 									break;
 
 								case TValueType.RowHeight:
@@ -505,32 +505,32 @@ namespace FlexCel.Report
 									// These tags take up to five arguments. carryOver lets
 									// trailing ones be left out, and their slots stay null.
 									GetActiveFrame(fullName, Params, pA1, true);
-									cVal.TypeSupported(new Service2(fullName.ToString(), cVal, pA1, xls, foreachSteps, storeOut, flxCelReport));
+									cVal.Add(new Service2(fullName.ToString(), cVal, pA1, xls, foreachSteps, storeOut, flxCelReport));
 									break;
 
 								case TValueType.ColumnWidth:
 									TRichString[] pA2 = new TRichString[5];
 									GetActiveFrame(fullName, Params, pA2, true);
-									cVal.TypeSupported(new VarReader(fullName.ToString(), cVal, pA2, xls, foreachSteps, storeOut, flxCelReport));
+									cVal.Add(new VarReader(fullName.ToString(), cVal, pA2, xls, foreachSteps, storeOut, flxCelReport));
 									break;
 
 								case TValueType.SheetVisible:
 									TRichString[] pA3 = new TRichString[1];
 									GetActiveFrame(fullName, Params, pA3, false);
-									cVal.TypeSupported(new ManualMapper(fullName.ToString(), cVal, pA3, xls, foreachSteps, storeOut, flxCelReport));
+									cVal.Add(new ManualMapper(fullName.ToString(), cVal, pA3, xls, foreachSteps, storeOut, flxCelReport));
 									break;	
 
 								case TValueType.AutofitSettings:
 									TRichString[] pA5 = new TRichString[5];
 									GetActiveFrame(fullName, Params, pA5, true);
-									cVal.TypeSupported(new OwinResponse(fullName.ToString(), cVal, pA5[0].ToString().Trim(), FlexCel.Core.ReactiveList.ValueToText(pA5[1]).Trim(), FlexCel.Core.ReactiveList.ValueToText(pA5[2]).Trim(), FlexCel.Core.ReactiveList.ValueToText(pA5[3]).Trim(), FlexCel.Core.ReactiveList.ValueToText(pA5[4]).Trim()));
+									cVal.Add(new OwinResponse(fullName.ToString(), cVal, pA5[0].ToString().Trim(), FlexCel.Core.ReactiveList.ValueToText(pA5[1]).Trim(), FlexCel.Core.ReactiveList.ValueToText(pA5[2]).Trim(), FlexCel.Core.ReactiveList.ValueToText(pA5[3]).Trim(), FlexCel.Core.ReactiveList.ValueToText(pA5[4]).Trim()));
 									break;
 
 								case TValueType.DeleteRange:
 									int lastRefDeleteRange = -1;
 									TRichString[] pA6 = new TRichString[2];
 									ThenIdIs(fullName, Params, pA6);
-									cVal.TypeSupported(new ErrorLogger(fullName.ToString(), cVal, new TDeleteRange(SetFieldValue(pA6[0].ToString(), xls, foreachSteps, lastRefDeleteRange, storeOut, flxCelReport), GatherComments(pA6[1].ToString(), fullName.ToString()), textReferenceResult, lossTriangleWidth)));
+									cVal.Add(new ErrorLogger(fullName.ToString(), cVal, new TDeleteRange(SetFieldValue(pA6[0].ToString(), xls, foreachSteps, lastRefDeleteRange, storeOut, flxCelReport), GatherComments(pA6[1].ToString(), fullName.ToString()), textReferenceResult, lossTriangleWidth)));
 									break;
 
 								case TValueType.DeleteRow:
@@ -538,100 +538,100 @@ namespace FlexCel.Report
 									// row is removed, covering columns 1 to Max_Columns + 1. The
 									// relative keyword limits it to the hotspot's columns.
 									// DeleteCol uses rows the same way.
-									if (CtorNullString(fullName, Params)) cVal.TypeSupported(new LevelsDialog(fullName.ToString(), cVal, new TDeleteRow(0, 1, checked(FlexCel.Core.FlxConsts.Max_Columns + 1), 0)));
-									else cVal.TypeSupported(new LevelsDialog(fullName.ToString(), cVal, new TDeleteRow(0, storeOut.Range.Left, storeOut.Range.Right, 0)));
+									if (CtorNullString(fullName, Params)) cVal.Add(new LevelsDialog(fullName.ToString(), cVal, new TDeleteRow(0, 1, checked(FlexCel.Core.FlxConsts.Max_Columns + 1), 0)));
+									else cVal.Add(new LevelsDialog(fullName.ToString(), cVal, new TDeleteRow(0, storeOut.Range.Left, storeOut.Range.Right, 0)));
 									break;
 
 								case TValueType.DeleteCol:
-									if (CtorNullString(fullName, Params)) cVal.TypeSupported(new GatherVisitor(fullName.ToString(), cVal, new TDeleteColumn(0, 1, checked(FlexCel.Core.FlxConsts.Max_Rows + 1), 0)));
-									else cVal.TypeSupported(new GatherVisitor(fullName.ToString(), cVal, new TDeleteColumn(0, storeOut.Range.Top, storeOut.Range.Bottom, 0)));
+									if (CtorNullString(fullName, Params)) cVal.Add(new GatherVisitor(fullName.ToString(), cVal, new TDeleteColumn(0, 1, checked(FlexCel.Core.FlxConsts.Max_Rows + 1), 0)));
+									else cVal.Add(new GatherVisitor(fullName.ToString(), cVal, new TDeleteColumn(0, storeOut.Range.Top, storeOut.Range.Bottom, 0)));
 									break;
 
 								case TValueType.MergeRange:
 									TRichString[] pA7 = new TRichString[1];
 									ThenIdIs(fullName, Params, pA7);
-									cVal.TypeSupported(new AdalTokenCache(xls, foreachSteps, storeOut, flxCelReport, fullName.ToString(), cVal, pA7[0].ToString()));
+									cVal.Add(new AdalTokenCache(xls, foreachSteps, storeOut, flxCelReport, fullName.ToString(), cVal, pA7[0].ToString()));
 									break;
 
 								case TValueType.Formula:
-									cVal.TypeSupported(new Invocation(fullName.ToString(), cVal));
+									cVal.Add(new Invocation(fullName.ToString(), cVal));
 									break;
 
 								case TValueType.Ref:
 									List<TRichString> paramRef = new List<TRichString>();
 									RuleTypeFor(fullName, Params, paramRef);
-									cVal.TypeSupported(new TypeOfMethod(xls, foreachSteps, storeOut, flxCelReport, cVal, fullName.ToString(), paramRef));
+									cVal.Add(new TypeOfMethod(xls, foreachSteps, storeOut, flxCelReport, cVal, fullName.ToString(), paramRef));
 									break;
 
 								case TValueType.ImgSize:
-									cVal.TypeSupported(MyEndpoints.TestOutMerge(xls,foreachSteps,storeOut,flxCelReport,cVal,fullName,Params));
+									cVal.Add(MyEndpoints.TestOutMerge(xls,foreachSteps,storeOut,flxCelReport,cVal,fullName,Params));
 									break;
 
                                 case TValueType.ImgPos:
-                                    cVal.TypeSupported(RestRequest.GetImageSource(xls, foreachSteps, storeOut, flxCelReport, cVal, fullName, Params));
+                                    cVal.Add(RestRequest.GetImageSource(xls, foreachSteps, storeOut, flxCelReport, cVal, fullName, Params));
                                     break;
 
 								case TValueType.ImgFit:
-									cVal.TypeSupported(LambdaMethod.CreateJObject(xls,foreachSteps,storeOut,flxCelReport,cVal,fullName,Params));
+									cVal.Add(LambdaMethod.CreateJObject(xls,foreachSteps,storeOut,flxCelReport,cVal,fullName,Params));
 									break;
 
 								case TValueType.ImgDelete:
-									cVal.TypeSupported(new OrderExpired(FlexCel.Core.ReactiveList.ValueToText(fullName), cVal));
+									cVal.Add(new OrderExpired(FlexCel.Core.ReactiveList.ValueToText(fullName), cVal));
 									break;
 
 								case TValueType.Lookup:
-									cVal.TypeSupported(StdScheduler.MapFrom(xls, foreachSteps, storeOut, flxCelReport, cVal, fullName, Params));
+									cVal.Add(StdScheduler.MapFrom(xls, foreachSteps, storeOut, flxCelReport, cVal, fullName, Params));
 									break;
 
 								case TValueType.Array:
-									cVal.TypeSupported(PollInterval.TestSum(xls, foreachSteps, storeOut, flxCelReport, cVal, fullName, Params));
+									cVal.Add(PollInterval.TestSum(xls, foreachSteps, storeOut, flxCelReport, cVal, fullName, Params));
 									break;
 
                                 case TValueType.Include:
                                     if (flxCelReport != null)
                                     {
-                                        cVal.TypeSupported(Utility.GetFirst(xls, foreachSteps, storeOut, flxCelReport, cVal, fullName, Params));
+                                        cVal.Add(Utility.GetFirst(xls, foreachSteps, storeOut, flxCelReport, cVal, fullName, Params));
                                     }
                                     else
                                     {
-                                    	cVal.TypeSupported(new TTagValue(fullName.ToString(), type, -1));
+                                    	cVal.Add(new TTagValue(fullName.ToString(), type, -1));
                                     }
                                     break;
 
                                 case TValueType.Regex:
-									cVal.TypeSupported(HostInstaller.TestMoveLeft(xls, foreachSteps, lastCellRef, storeOut, flxCelReport, cVal, fullName, Params));
+									cVal.Add(HostInstaller.TestMoveLeft(xls, foreachSteps, lastCellRef, storeOut, flxCelReport, cVal, fullName, Params));
 									break;
 
 								case TValueType.HPageBreak:
-									cVal.TypeSupported(new CorTokenType(fullName.ToString(), cVal));
+									cVal.Add(new CorTokenType(fullName.ToString(), cVal));
 									break;
 
 								case TValueType.VPageBreak:
-									cVal.TypeSupported(new HelperResult(fullName.ToString(), cVal));
+									cVal.Add(new HelperResult(fullName.ToString(), cVal));
 									break;
 
 								case TValueType.AutoPageBreaks:
-									cVal.TypeSupported(LineCurveTool.WrapNotHandled(fullName,cVal,Params));
+									cVal.Add(LineCurveTool.WrapNotHandled(fullName,cVal,Params));
 									break;
 
 								case TValueType.Aggregate:
-									cVal.TypeSupported(MvxCommand.WithCookies(xls, foreachSteps, lastCellRef, cVal, fullName, Params, storeOut, flxCelReport));
+									cVal.Add(MvxCommand.WithCookies(xls, foreachSteps, lastCellRef, cVal, fullName, Params, storeOut, flxCelReport));
 									break;
 
 								case TValueType.List:
-									cVal.TypeSupported(PapeUtilities.ServicesFor(xls, foreachSteps, lastCellRef, cVal, fullName, Params, storeOut, flxCelReport));
+									cVal.Add(PapeUtilities.ServicesFor(xls, foreachSteps, lastCellRef, cVal, fullName, Params, storeOut, flxCelReport));
 									break;
 
                                 case TValueType.DbValue:
-									cVal.TypeSupported(IndexKeys.OnRealized(xls, foreachSteps, lastCellRef, cVal, fullName, Params, storeOut, flxCelReport));
+									cVal.Add(IndexKeys.OnRealized(xls, foreachSteps, lastCellRef, cVal, fullName, Params, storeOut, flxCelReport));
 									break;
 
 								case TValueType.SwapChartSeries:
-									cVal.TypeSupported(EventResult.EmitWriteField(xls, foreachSteps, lastCellRef, cVal, fullName, Params, storeOut, flxCelReport));
+									cVal.Add(EventResult.EmitWriteField(xls, foreachSteps, lastCellRef, cVal, fullName, Params, storeOut, flxCelReport));
 									break;
 
 								default:
-									cVal.TypeSupported(new TTagValue(fullName.ToString(), type, -1));
+									cVal.Add(new TTagValue(fullName.ToString(), type, -1));
 									break;
 							}
 						}
@@ -660,7 +660,7 @@ namespace FlexCel.Report
                                 // wins when names collide.
                                 if (foreachSteps.Expressions != null && foreachSteps.Expressions.TryGetValue(propName, out stepValue))
                                 {
-                                    cVal.TypeSupported(new ZeroIdChecker(fullName.ToString(), cVal, stepValue, PrefixFormat));
+                                    cVal.Add(new ZeroIdChecker(fullName.ToString(), cVal, stepValue, PrefixFormat));
                                 }
                                 else if(commitTimeout != null && commitTimeout.ContainsKey(propName))
                                 {
@@ -676,16 +676,16 @@ namespace FlexCel.Report
                                 	}
                                 	TDataPath raw = commitTimeout[propName];
                                 	TExpressionDictionary timer = CompleteRaw(raw, fullName, Params, xls, foreachSteps, storeOut, flxCelReport);
-                                	cVal.TypeSupported(new ZeroIdChecker(fullName.ToString(), cVal, SetFieldValue(raw.Data, xls, new TLevelExpressions(foreachSteps.Level, timer), lastCellRef, storeOut, flxCelReport), PrefixFormat));
+                                	cVal.Add(new ZeroIdChecker(fullName.ToString(), cVal, SetFieldValue(raw.Data, xls, new TLevelExpressions(foreachSteps.Level, timer), lastCellRef, storeOut, flxCelReport), PrefixFormat));
                                 	foreachSteps.Level = checked(foreachSteps.Level - 1);
                                 }
                                 else if (portable != null && portable.ContainsKey(propName))
                                 {
-                                    cVal.TypeSupported(new ReadType(fullName.ToString(), cVal, portable[propName], PrefixFormat));
+                                    cVal.Add(new ReadType(fullName.ToString(), cVal, portable[propName], PrefixFormat));
                                 }
 								else if (nodeStartIndex != null && nodeStartIndex.ContainsKey(propName))
 								{
-									cVal.TypeSupported(ActionSource.MsgtryPkg(xls, foreachSteps, storeOut, flxCelReport, nodeStartIndex[propName], cVal, fullName, Params, PrefixFormat));
+									cVal.Add(ActionSource.MsgtryPkg(xls, foreachSteps, storeOut, flxCelReport, nodeStartIndex[propName], cVal, fullName, Params, PrefixFormat));
 								}
                                 else if (delim >= 0) //is a formatted string
                                 {
@@ -693,11 +693,11 @@ namespace FlexCel.Report
                                     // converted like an argument, so a quoted format stays
                                     // literal.
                                     TRichString format = fullName.Substring(checked(delim + 1));
-                                    cVal.TypeSupported(new ZeroIdChecker(fullName.ToString(CultureInfo.InvariantCulture), cVal, SetFieldValue(AsSingleLine(xls, format, ref lastCellRef), xls, foreachSteps, lastCellRef, storeOut, flxCelReport), PrefixFormat));
+                                    cVal.Add(new ZeroIdChecker(fullName.ToString(CultureInfo.InvariantCulture), cVal, SetFieldValue(AsSingleLine(xls, format, ref lastCellRef), xls, foreachSteps, lastCellRef, storeOut, flxCelReport), PrefixFormat));
                                 }
                                 else if (dbRegionRef > 0)
                                 {
-                                    cVal.TypeSupported(CollectionInfo.FlushTest(xls, foreachSteps, lastCellRef, cVal, fullName, storeOut, PrefixFormat, flxCelReport, dBorder));
+                                    cVal.Add(CollectionInfo.FlushTest(xls, foreachSteps, lastCellRef, cVal, fullName, storeOut, PrefixFormat, flxCelReport, dBorder));
                                 }
                                 else
                                 {
@@ -706,7 +706,7 @@ namespace FlexCel.Report
 							}
                             else
                             {
-                                cVal.TypeSupported(CollectionInfo.FlushTest(xls, foreachSteps, lastCellRef, cVal, fullName, storeOut, PrefixFormat, flxCelReport, dBorder));
+                                cVal.Add(CollectionInfo.FlushTest(xls, foreachSteps, lastCellRef, cVal, fullName, storeOut, PrefixFormat, flxCelReport, dBorder));
                             }
                         }
 					}

@@ -89,7 +89,7 @@ namespace FlexCel.Report
 
 			}
 			lock1.Value = FieldMapped.Evaluate(mar);
-			lock1.ValueType = ActionResolver;
+			lock1.ValueType = ValueType;
 		}
 	}
 }

@@ -161,10 +161,10 @@ namespace FlexCel.Report
                                 IsBaseType(i, ref runs, text, run);
                         }
                     }
-                    else if (item.FdPinvokeImpl >= 0)
+                    else if (item.FontIndex >= 0)
                     {
                         TRTFRun run = new TRTFRun();
-                        run.FontIndex = item.FdPinvokeImpl;
+                        run.FontIndex = item.FontIndex;
                         run.FirstChar = text.Length;
                         IsBaseType(0, ref runs, text, run);
                     }

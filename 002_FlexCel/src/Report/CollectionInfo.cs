@@ -203,7 +203,7 @@ namespace FlexCel.Report
 			int idx = ColumnIndex;
 			// The && binds tighter than ||, so captions always remap the index while full data
 			// sets remap it only for a non-negative index.
-			if (ColumnIndex >= 0 && ActionResolver == TValueType.FullDataSet || ActionResolver == TValueType.FullDataSetCaptions)
+			if (ColumnIndex >= 0 && ValueType == TValueType.FullDataSet || ValueType == TValueType.FullDataSetCaptions)
 				idx = DataSource.Data.GetFullDataSetColumn(ColumnIndex + value.ExpandColOffset, FullDataSetIndex);
 
 			var o = DataSource.Data.GetValue(idx);
@@ -212,11 +212,11 @@ namespace FlexCel.Report
 			if (o is string s && s.IndexOf('\r') >= 0)
 				o = s.Replace('\r', ' ');
 
-			if (ActionResolver == TValueType.FullDataSet)
+			if (ValueType == TValueType.FullDataSet)
 				value.ExpandColCount = DataSource.Data.FullDataSetColumnCount(FullDataSetIndex);
 
 			value.Value = o;
-			value.ValueType = ActionResolver;
+			value.ValueType = ValueType;
 		}
 
 		internal override TBand GetCallSite()

@@ -41,7 +41,7 @@ namespace FlexCel.Report
 
         protected override void MyHandler(int sr, int sc, int r, int c, TReportValue v)
         {
-            v.ValueType = ActionResolver;
+            v.ValueType = ValueType;
             v.Value = DelAndC1Table;
         }
 
@@ -141,7 +141,7 @@ namespace FlexCel.Report
             PathButton.Evaluate(sr, sc, r, c, tmp);
 
             bool colors = YyRindex.ContainsFormat(FlexCel.Core.ReactiveList.ValueToText(tmp.Value));
-            v.ValueType = ActionResolver;
+            v.ValueType = ValueType;
             v.Value = colors;
         }
     }

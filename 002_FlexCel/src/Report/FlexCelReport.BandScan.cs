@@ -124,7 +124,7 @@ namespace FlexCel.Report
 							// Once any LiteralSingle cell has set N, every later value is disposed
 							// rather than stored. A value is also dropped when it has exactly one
 							// part and that part is a constant holding a TFormula.
-							if (!N && (P.Count != 1 || P[0].ActionResolver != TValueType.Const || !(((EqualityUnit)P[0]).EventAccepted is TFormula)))
+							if (!N && (P.Count != 1 || P[0].ValueType != TValueType.Const || !(((EqualityUnit)P[0]).EventAccepted is TFormula)))
 							{ 
 								P.AfterInsertion = K;
 								L.VIRTUAL[L.InsertionIndex] = P;

@@ -223,7 +223,7 @@ namespace FlexCel.Report
 						TReportValue newPrefix = new TReportValue();
 						TOneCellValue oneOrdinal = currentBand.FOrdinal[i].TimeZoneLabel[j - 1];
 						// An expression made of a single constant part adds no comment.
-						if (oneOrdinal != null && (oneOrdinal.Count != 1 || oneOrdinal[0].ActionResolver != TValueType.Const))
+						if (oneOrdinal != null && (oneOrdinal.Count != 1 || oneOrdinal[0].ValueType != TValueType.Const))
 						{
 							int chunkModifier = SaveChunk(currentBand, initialDeltaRow, oneOrdinal.AfterInsertion);
 							if (recalculateStructure)
@@ -488,7 +488,7 @@ namespace FlexCel.Report
 			{
 				// A value made of a single constant part is returned unchanged, as is a null parse
 				// result.
-				if (arg != null && (arg.Count != 1 || arg[0].ActionResolver != TValueType.Const))
+				if (arg != null && (arg.Count != 1 || arg[0].ValueType != TValueType.Const))
 				{
 					TReportValue genResult0 = new TReportValue();
 

@@ -98,7 +98,7 @@ namespace FlexCel.Report
             if (value == null) return null;
             for (int i = 0; i < value.Count; i++)
             {
-                if (value[i].ActionResolver == TValueType.DataSet) return value[i].GetCallSite();
+                if (value[i].ValueType == TValueType.DataSet) return value[i].GetCallSite();
                 TBand a = ReadX86Image(value[i].FieldTypeOf());
                 if (a != null) return a;
             }

@@ -286,7 +286,7 @@ namespace FlexCel.Report
 			{
 				// A single constant token is skipped, so the existing value is
 				// kept instead of being overwritten.
-				if (hyperLinkFormula.Count != 1 || hyperLinkFormula[0].ActionResolver != TValueType.Const)
+				if (hyperLinkFormula.Count != 1 || hyperLinkFormula[0].ValueType != TValueType.Const)
 				{
 					hyperLinkFormula.Evaluate(0, 0, rowOffset, colOffset, error);
 					link.Hint = Convert.ToString(error.Value, System.Globalization.CultureInfo.CurrentCulture);
@@ -300,7 +300,7 @@ namespace FlexCel.Report
 
 			if (hyperLinkFormula != null)
 			{
-				if (hyperLinkFormula.Count != 1 || hyperLinkFormula[0].ActionResolver != TValueType.Const)
+				if (hyperLinkFormula.Count != 1 || hyperLinkFormula[0].ValueType != TValueType.Const)
 				{
 					hyperLinkFormula.Evaluate(0, 0, rowOffset, colOffset, error);
 					link.TextMark = Convert.ToString(error.Value, System.Globalization.CultureInfo.CurrentCulture);
@@ -320,7 +320,7 @@ namespace FlexCel.Report
 		{
 			if (hyperLinkDescription != null)
 			{
-				if (hyperLinkDescription.Count != 1 || hyperLinkDescription[0].ActionResolver != TValueType.Const)
+				if (hyperLinkDescription.Count != 1 || hyperLinkDescription[0].ValueType != TValueType.Const)
 				{
                                         TReportValue error = new TReportValue();
 

@@ -342,7 +342,7 @@ namespace FlexCel.Report
 						{
 							// A sheet name holding a single plain value has no tags, so the sheet
 							// is left as it is.
-							if (hei.Count == 1 && hei[0].ActionResolver == TValueType.Const) continue;
+							if (hei.Count == 1 && hei[0].ValueType == TValueType.Const) continue;
 
 							TBand hj = ReadX86Image(hei);
 							if (hj != null) hj.RemoveHead(fx);

@@ -54,7 +54,7 @@ namespace FlexCel.Report
 
         protected override void MyHandler(int iRow, int iCol, int sheetIndex1, int sheetIndex2, TReportValue arg)
         {
-            arg.ValueType = ActionResolver;
+            arg.ValueType = ValueType;
             TBandData a = GenericMask.Data;
             // Without a row expression, the current row of the source is used, so the lookup
             // follows the band being filled.

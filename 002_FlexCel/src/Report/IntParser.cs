@@ -124,7 +124,7 @@ namespace FlexCel.Report
         #region IParsedExpression Members
         protected override void MyHandler(int iRow, int iCol, int sheetIndex1, int sheetIndex2, TReportValue arg)
         {
-            arg.ValueType = ActionResolver;
+            arg.ValueType = ValueType;
             if (ColumnDouble()) { arg.Value = TrialsCount; return; }
 
             TBandData a = InitMap.Data;

@@ -57,7 +57,7 @@ namespace FlexCel.Report
         /// </summary>
         protected override void MyHandler(int iRow, int iCol, int sheetIndex1, int sheetIndex2, TReportValue arg)
         {
-            arg.ValueType = ActionResolver;
+            arg.ValueType = ValueType;
             TBandData a = InitMap.Data;
             a.MoveMasterRecord();
             a.MoveFirst();

@@ -58,7 +58,7 @@ namespace FlexCel.Report
             }
 
             arg.Value = eargs;
-            arg.ValueType = ActionResolver;
+            arg.ValueType = ValueType;
         }
         #endregion
     }

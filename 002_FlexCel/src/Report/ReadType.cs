@@ -40,7 +40,7 @@ namespace FlexCel.Report
 		protected override void MyHandler(int op1, int op2, int op3, int op4, TReportValue value)
 		{
 			value.Value = Comparisons;
-			value.ValueType = ActionResolver;
+			value.ValueType = ValueType;
 		}
 	}
 }

@@ -84,7 +84,7 @@ namespace FlexCel.Report
 
 		protected override void MyHandler(int lock1, int lockCalc1, int doEvents1, int doEvents2, TReportValue lock2)
 		{
-			lock2.ValueType = ActionResolver;
+			lock2.ValueType = ValueType;
 			TReportValue ex = new(lock2.FormulaContext);
 			Key.Evaluate(lock1, lockCalc1, doEvents1, doEvents2, ex);
 			object result = null;

@@ -84,7 +84,7 @@ namespace FlexCel.Report
 
         protected override void MyHandler(int row, int col, int absRow, int absCol, TReportValue result)
         {
-            result.ValueType = ActionResolver;
+            result.ValueType = ValueType;
             // This sets the resolver first, then delegates the value to the node parsed from the
             // referenced cell.
             ConfigsDescr.Evaluate(row, col, absRow, absCol, result);
@@ -295,7 +295,7 @@ namespace FlexCel.Report
                 server = BaseMockUri.Match(FlexCel.Core.ReactiveList.ValueToText(resultMatch.Value)).ToString();
             }
 			result.Value = server;
-            result.ValueType = ActionResolver;
+            result.ValueType = ValueType;
 		}
 	}
 

@@ -29,7 +29,7 @@ namespace FlexCel.Report
 			{
 				// A cell value holding a single constant entry is resolved once, here; any other
 				// value is kept and resolved again on each run in JoinInto.
-				if (cellValue.Count == 1 && cellValue[0].ActionResolver == TValueType.Const)
+				if (cellValue.Count == 1 && cellValue[0].ValueType == TValueType.Const)
 				{
 					ProcessAlpha(cellValue);
 				}

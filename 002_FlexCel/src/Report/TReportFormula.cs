@@ -76,7 +76,7 @@ namespace FlexCel.Report
                         TOneCellValue ocv = fi.Reload();
                         for (int i = 0; i < ocv.Count; i++)
                         {
-                            if (ocv[i].ActionResolver == TValueType.DataSet)
+                            if (ocv[i].ValueType == TValueType.DataSet)
                             {
                                 return ocv;
                             }

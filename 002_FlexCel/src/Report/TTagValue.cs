@@ -12,15 +12,15 @@ namespace FlexCel.Report
     [Alias("Object", "TReportValue")]
     internal class TTagValue: IDisposable
     {
-        internal TValueType ActionResolver;
-        internal int FdPinvokeImpl;
-        internal string Doers;
+        internal TValueType ValueType;
+        internal int FontIndex;
+        internal string Text;
 
         internal TTagValue(string code, TValueType type, int index)
         {
-            this.Doers = code;
-            this.ActionResolver = type;
-            this.FdPinvokeImpl = index;
+            this.Text = code;
+            this.ValueType = type;
+            this.FontIndex = index;
         }
 
         /// <summary>
@@ -32,7 +32,7 @@ namespace FlexCel.Report
             TextAnchor ci = null;
             if (pt.FormulaContext != null)
             {
-                ci = pt.FormulaContext.GetChars(this.Doers, pt.Value);
+                ci = pt.FormulaContext.GetChars(this.Text, pt.Value);
                 pt.FormulaContext.ReadFieldType();
             }
             return ci;
@@ -44,7 +44,7 @@ namespace FlexCel.Report
             // fill other fields of pt call this last, so the value stays null unless they set it
             // afterwards.
             pt.Value = null;
-            pt.ValueType = this.ActionResolver;
+            pt.ValueType = this.ValueType;
         }
 
         protected virtual void MyHandler(int startRow, int endRow, int startCol, int endCol, TReportValue pt)
@@ -143,7 +143,7 @@ namespace FlexCel.Report
         protected override void MyHandler(int startRow, int endRow, int startCol, int endCol, TReportValue pt)
         {
             pt.Value = this.EventAccepted;
-            pt.ValueType = this.ActionResolver;
+            pt.ValueType = this.ValueType;
         }
     }
     #endregion

@@ -108,7 +108,7 @@ namespace FlexCel.Report
 
 		protected override void MyHandler(int sr, int sc, int r, int c, TReportValue v)
 		{
-			v.ValueType = ActionResolver;
+			v.ValueType = ValueType;
 
 			if (EventMap != null)
 			{

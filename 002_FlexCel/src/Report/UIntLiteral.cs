@@ -89,7 +89,7 @@ namespace FlexCel.Report
 			}
 
 			v.Value = evalValue.TestAll(workbook, worksheet, row, column, v.FormulaContext, v.ExpandColOffset);
-			v.ValueType = ActionResolver;
+			v.ValueType = ValueType;
 		}
 
 		internal override TOneCellValue FieldTypeOf()

@@ -68,7 +68,7 @@ namespace FlexCel.Report
 
 		}
 
-		protected override void MyHandler(int lockCalc, int lockCalc2, int lockCalc3, int doEvents, TReportValue lock1)
+		protected override void DoEvaluate(int lockCalc, int lockCalc2, int lockCalc3, int doEvents, TReportValue lock1)
 		{
 			object[] mar = new object[CtorDef.Length];
 			TReportValue os = new TReportValue();

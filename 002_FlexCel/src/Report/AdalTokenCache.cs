@@ -46,7 +46,7 @@ namespace FlexCel.Report
             return false;
         }
 
-        protected override void MyHandler(int row, int col, int rowOffset, int colOffset, TReportValue values)
+        protected override void DoEvaluate(int row, int col, int rowOffset, int colOffset, TReportValue values)
         {
             // The expression is run again on every call, because its result can change with the
             // current row and column.
@@ -78,7 +78,7 @@ namespace FlexCel.Report
             {
                 values.Xls.MergeCells(FirstRow + rowOffset, FirstCol + colOffset, LastRow + rowOffset, LastCol + colOffset);
             }
-            base.MyHandler(row, col, rowOffset, colOffset, values);
+            base.DoEvaluate(row, col, rowOffset, colOffset, values);
         }
     }
 }

@@ -33,9 +33,9 @@ namespace FlexCel.Report
             CaptionsIndex = Captions.GetFullDataSetMapId(columnName);
         }
 
-		protected override void MyHandler(int op1, int lock2, int calc3, int doEvents1, TReportValue env2)
+		protected override void DoEvaluate(int op1, int lock2, int calc3, int doEvents1, TReportValue env2)
         {
-            base.MyHandler(op1, lock2, calc3, doEvents1, env2);
+            base.DoEvaluate(op1, lock2, calc3, doEvents1, env2);
             env2.ExpandColCount = Captions.FullDataSetColumnCount(CaptionsIndex);
 			if (env2.ExpandColCount > 0)
 			{

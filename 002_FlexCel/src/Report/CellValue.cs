@@ -21,11 +21,11 @@ namespace FlexCel.Report
             return new EventResult(Convert.ToString((string)text, CultureInfo.CurrentCulture));
         }
 
-        protected override void MyHandler(int row, int col, int rowOffset, int colOffset, TReportValue result)
+        protected override void DoEvaluate(int row, int col, int rowOffset, int colOffset, TReportValue result)
         {
             // The flag is set before the base handler runs.
             result.SwapChartSeries = true;
-            base.MyHandler(row, col, rowOffset,
+            base.DoEvaluate(row, col, rowOffset,
                 colOffset, result);
         }
     }
@@ -136,7 +136,7 @@ namespace FlexCel.Report
                 // the previous part's value.
                 result.Value = null; //so an exception like NotImplemented does not carry over.
 
-                item.GetURL(row, col, rowOffset, colOffset, result);
+                item.Evaluate(row, col, rowOffset, colOffset, result);
 
                 if (result.Value != null)
                 {

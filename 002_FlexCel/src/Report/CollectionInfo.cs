@@ -198,7 +198,7 @@ namespace FlexCel.Report
 			return cur;
 		}
 
-		protected override void MyHandler(int tryRecoverOp1, int lockCalc2, int tryAssignDoEvents3, int lock1, TReportValue value)
+		protected override void DoEvaluate(int tryRecoverOp1, int lockCalc2, int tryAssignDoEvents3, int lock1, TReportValue value)
 		{
 			int idx = ColumnIndex;
 			// The && binds tighter than ||, so captions always remap the index while full data

@@ -12,7 +12,7 @@ namespace FlexCel.Report
         {
         }
 
-        protected override void MyHandler(int row, int col, int rowOffset, int colOffset, TReportValue values)
+        protected override void DoEvaluate(int row, int col, int rowOffset, int colOffset, TReportValue values)
         {
             if (values.Xls != null)
                 checked
@@ -22,7 +22,7 @@ namespace FlexCel.Report
                     values.Xls.InsertHPageBreak(row + 1 + rowOffset, true);
                 }
                 
-            base.MyHandler(row, col, rowOffset, colOffset, values);
+            base.DoEvaluate(row, col, rowOffset, colOffset, values);
         }
     }
 }

@@ -39,7 +39,7 @@ namespace FlexCel.Report
             DelAndC1Table = CanGoBack(xtypeParams[0].AuthCodePrompt(), Global, ss, report, marker);
         }
 
-        protected override void MyHandler(int sr, int sc, int r, int c, TReportValue v)
+        protected override void DoEvaluate(int sr, int sc, int r, int c, TReportValue v)
         {
             v.ValueType = ValueType;
             v.Value = DelAndC1Table;
@@ -134,7 +134,7 @@ namespace FlexCel.Report
         }
 
 
-        protected override void MyHandler(int sr, int sc, int r, int c, TReportValue v)
+        protected override void DoEvaluate(int sr, int sc, int r, int c, TReportValue v)
         {
             TReportValue tmp = new TReportValue();
 

@@ -26,12 +26,12 @@ namespace FlexCel.Report
 		}
 
 
-		protected override void MyHandler(int row, int col, int rowOffset, int colOffset, TReportValue pgm)
+		protected override void DoEvaluate(int row, int col, int rowOffset, int colOffset, TReportValue pgm)
 		{
 			// The index restarts only when a running index exists for this range; otherwise this
 			// step is skipped and the base handler still runs.
 			if (pgm.DeferredActions != null) pgm.DeferredActions.Add(LabelInput);
-			base.MyHandler(row, col, rowOffset, colOffset, pgm);
+			base.DoEvaluate(row, col, rowOffset, colOffset, pgm);
 		}
 
 	}

@@ -122,7 +122,7 @@ namespace FlexCel.Report
         }
 
         #region IParsedExpression Members
-        protected override void MyHandler(int iRow, int iCol, int sheetIndex1, int sheetIndex2, TReportValue arg)
+        protected override void DoEvaluate(int iRow, int iCol, int sheetIndex1, int sheetIndex2, TReportValue arg)
         {
             arg.ValueType = ValueType;
             if (ColumnDouble()) { arg.Value = TrialsCount; return; }

@@ -68,11 +68,11 @@ namespace FlexCel.Report
         }
 
 
-        protected override void MyHandler(int row, int col, int rowOffset, int colOffset, TReportValue values)
+        protected override void DoEvaluate(int row, int col, int rowOffset, int colOffset, TReportValue values)
         {
             // The limits go straight into the report state. No null check is needed, since no
             // sub-object is involved.
-            base.MyHandler(row, col, rowOffset, colOffset, values);
+            base.DoEvaluate(row, col, rowOffset, colOffset, values);
             values.AutoPageBreaksPercent = PagePercent;
             values.AutoPageBreaksScale = PageScale;
         }

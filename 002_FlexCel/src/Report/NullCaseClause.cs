@@ -65,9 +65,9 @@ namespace FlexCel.Report
 			}
 		}
 
-		protected override void MyHandler(int workbook, int worksheet, int row, int column, TReportValue v)
+		protected override void DoEvaluate(int workbook, int worksheet, int row, int column, TReportValue v)
 		{
-			base.MyHandler(workbook, worksheet, row, column, v);
+			base.DoEvaluate(workbook, worksheet, row, column, v);
 
             var efv = FindAllValues(workbook, worksheet, row, column, v.FormulaContext, v.ExpandColOffset);
 

@@ -118,9 +118,9 @@ namespace FlexCel.Report
         /// The base handler runs before the settings are copied, and nothing is written when
         /// Autofit is null.
         /// </summary>
-        protected override void MyHandler(int row, int col, int rowOffset, int colOffset, TReportValue values)
+        protected override void DoEvaluate(int row, int col, int rowOffset, int colOffset, TReportValue values)
         {
-            base.MyHandler(row, col, rowOffset, colOffset, values);
+            base.DoEvaluate(row, col, rowOffset, colOffset, values);
             if (values.Autofit != null)
             {
                 values.Autofit.AutofitType = GlobalAutofit;

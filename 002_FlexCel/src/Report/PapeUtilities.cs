@@ -55,7 +55,7 @@ namespace FlexCel.Report
         /// Joins the value of every row that passes the filter into one text, with the separator
         /// between values.
         /// </summary>
-        protected override void MyHandler(int iRow, int iCol, int sheetIndex1, int sheetIndex2, TReportValue arg)
+        protected override void DoEvaluate(int iRow, int iCol, int sheetIndex1, int sheetIndex2, TReportValue arg)
         {
             arg.ValueType = ValueType;
             TBandData a = InitMap.Data;

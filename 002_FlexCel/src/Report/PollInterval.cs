@@ -39,7 +39,7 @@ namespace FlexCel.Report
 
         #region IParsedExpression Members
 
-        protected override void MyHandler(int iRow, int iCol, int sheetIndex1, int sheetIndex2, TReportValue arg)
+        protected override void DoEvaluate(int iRow, int iCol, int sheetIndex1, int sheetIndex2, TReportValue arg)
         {
             // Every element is evaluated separately and the results are returned in parameter
             // order as an object array.

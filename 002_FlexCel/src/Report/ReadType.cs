@@ -37,7 +37,7 @@ namespace FlexCel.Report
 			Comparisons = o;
 		}
 
-		protected override void MyHandler(int op1, int op2, int op3, int op4, TReportValue value)
+		protected override void DoEvaluate(int op1, int op2, int op3, int op4, TReportValue value)
 		{
 			value.Value = Comparisons;
 			value.ValueType = ValueType;

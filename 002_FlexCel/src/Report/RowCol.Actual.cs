@@ -379,7 +379,7 @@ namespace FlexCel.Report
 		internal Service2(string range, TOneCellValue rangeValue, TRichString[] argString, ExcelFile xls, TLevelExpressions virtualTable, TBand lastLabelContext, FlexCelReport report): base(range, rangeValue, TValueType.RowHeight, argString, xls, virtualTable, lastLabelContext, report){}
 		
 
-		protected override void MyHandler(int row, int col, int rowOffset, int colOffset, TReportValue pgm)
+		protected override void DoEvaluate(int row, int col, int rowOffset, int colOffset, TReportValue pgm)
 		{
 			if (pgm.Xls != null)
 			{
@@ -413,7 +413,7 @@ namespace FlexCel.Report
 
 				}
 			}
-			base.MyHandler(row, col, rowOffset, colOffset, pgm);
+			base.DoEvaluate(row, col, rowOffset, colOffset, pgm);
 		}
 
 	}
@@ -426,7 +426,7 @@ namespace FlexCel.Report
 
 		internal VarReader(string range, TOneCellValue rangeValue, TRichString[] argString, ExcelFile xls, TLevelExpressions virtualTable, TBand lastLabelContext, FlexCelReport report): base(range, rangeValue, TValueType.ColumnWidth, argString, xls, virtualTable, lastLabelContext, report){}
 		
-		protected override void MyHandler(int row, int col, int rowOffset, int colOffset, TReportValue pgm)
+		protected override void DoEvaluate(int row, int col, int rowOffset, int colOffset, TReportValue pgm)
 		{
 			if (pgm.Xls != null)
 			{
@@ -454,7 +454,7 @@ namespace FlexCel.Report
 						break;
 				}
 			}
-			base.MyHandler(row, col, rowOffset, colOffset, pgm);
+			base.DoEvaluate(row, col, rowOffset, colOffset, pgm);
 		}
 
 	}
@@ -484,7 +484,7 @@ namespace FlexCel.Report
 			return TXlsSheetVisible.Visible;
 		}
 
-		protected override void MyHandler(int row, int col, int rowOffset, int colOffset, TReportValue pgm)
+		protected override void DoEvaluate(int row, int col, int rowOffset, int colOffset, TReportValue pgm)
 		{
 			if (pgm.Xls != null)
 			{
@@ -492,7 +492,7 @@ namespace FlexCel.Report
 				// applied on every call.
 				pgm.Xls.SheetVisible = Visibility;
 			}
-			base.MyHandler(row, col, rowOffset, colOffset, pgm);
+			base.DoEvaluate(row, col, rowOffset, colOffset, pgm);
 		}
 
 	}

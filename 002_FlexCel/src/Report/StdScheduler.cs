@@ -82,7 +82,7 @@ namespace FlexCel.Report
 			return new StdScheduler(data.ToString(), rest, Paramtable[0].ToString(), Paramtable[1].ToString(), TTagParser.SetFieldValue(TTagParser.AsSingleLine(xls, Paramtable[2].Trim(), ref oldAssignment), xls, list, oldAssignment, parent, source), Paramtable[3].ToString(), dataAlign, source, data.ToString());
 		}
 
-		protected override void MyHandler(int lock1, int lockCalc1, int doEvents1, int doEvents2, TReportValue lock2)
+		protected override void DoEvaluate(int lock1, int lockCalc1, int doEvents1, int doEvents2, TReportValue lock2)
 		{
 			lock2.ValueType = ValueType;
 			TReportValue ex = new(lock2.FormulaContext);

@@ -29,10 +29,10 @@ namespace FlexCel.Report
 		}
 
 
-		protected override void MyHandler(int sr, int sc, int r, int c, TReportValue v)
+		protected override void DoEvaluate(int sr, int sc, int r, int c, TReportValue v)
 		{
 			v.HtmlMode = ResourceImage;
-			base.MyHandler(sr, sc, r, c, v);
+			base.DoEvaluate(sr, sc, r, c, v);
 		}
 
 	}

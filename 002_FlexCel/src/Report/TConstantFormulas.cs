@@ -82,7 +82,7 @@ namespace FlexCel.Report
             }
         }
 
-        protected override void MyHandler(int row, int col, int absRow, int absCol, TReportValue result)
+        protected override void DoEvaluate(int row, int col, int absRow, int absCol, TReportValue result)
         {
             result.ValueType = ValueType;
             // This sets the resolver first, then delegates the value to the node parsed from the
@@ -196,9 +196,9 @@ namespace FlexCel.Report
             }
         }
 
-        protected override void MyHandler(int row, int col, int absRow, int absCol, TReportValue result)
+        protected override void DoEvaluate(int row, int col, int absRow, int absCol, TReportValue result)
         {
-            base.MyHandler(row, col, absRow, absCol, result);
+            base.DoEvaluate(row, col, absRow, absCol, result);
             if (result.DeferredActions != null)
             {
                 // The include is queued one row and one column past the tag's cell, with the
@@ -274,7 +274,7 @@ namespace FlexCel.Report
 			}
 		}
 
-		protected override void MyHandler(int row, int col, int absRow, int absCol, TReportValue result)
+		protected override void DoEvaluate(int row, int col, int absRow, int absCol, TReportValue result)
 		{
             // With a replacement, every match in the text is replaced. Without one, the result is
             // the text of the first match, or an empty string when nothing matches.
@@ -309,10 +309,10 @@ namespace FlexCel.Report
         {
         }
 
-        protected override void MyHandler(int row, int col, int absRow, int absCol, TReportValue result)
+        protected override void DoEvaluate(int row, int col, int absRow, int absCol, TReportValue result)
         {
             result.IsFormula = true;
-            base.MyHandler(row, col, absRow, absCol, result);
+            base.DoEvaluate(row, col, absRow, absCol, result);
         }
    }
 }

@@ -47,7 +47,7 @@ namespace FlexCel.Report
             pt.ValueType = this.ValueType;
         }
 
-        protected virtual void MyHandler(int startRow, int endRow, int startCol, int endCol, TReportValue pt)
+        protected virtual void DoEvaluate(int startRow, int endRow, int startCol, int endCol, TReportValue pt)
         {
             TypesEqual(pt);
         }
@@ -61,13 +61,13 @@ namespace FlexCel.Report
         }
         
 
-        internal void GetURL(int startRow, int endRow, int startCol, int endCol, TReportValue pt)
+        internal void Evaluate(int startRow, int endRow, int startCol, int endCol, TReportValue pt)
         {
             // The debug entry is opened before evaluation, so it is keyed by the cell's value as
             // it stood before this tag ran. After the handler runs, the entry is filled with the
             // new Value.
             TextAnchor ci = this.Initialize2(pt);
-            MyHandler(startRow, endRow, startCol, endCol, pt);
+            DoEvaluate(startRow, endRow, startCol, endCol, pt);
             if (ci != null)
             {
                 // This records what the handler left in Value. Any later overwrite of pt
@@ -140,7 +140,7 @@ namespace FlexCel.Report
         /// A constant sets the value itself and does not call the base handler. Calling the base
         /// here would clear the value it just stored.
         /// </summary>
-        protected override void MyHandler(int startRow, int endRow, int startCol, int endCol, TReportValue pt)
+        protected override void DoEvaluate(int startRow, int endRow, int startCol, int endCol, TReportValue pt)
         {
             pt.Value = this.EventAccepted;
             pt.ValueType = this.ValueType;
@@ -157,14 +157,14 @@ namespace FlexCel.Report
             this.LastUsedQueue = targetMarkerPassword;
         }
 
-        protected override void MyHandler(int startRow, int endRow, int startCol, int endCol, TReportValue pt)
+        protected override void DoEvaluate(int startRow, int endRow, int startCol, int endCol, TReportValue pt)
         {
             // The password check runs before the base handler resets the value. If the check
             // throws, the cell state is left unchanged.
             if (pt.ColFormatRanges != null)
                 pt.ColFormatRanges.CheckPassword(this.LastUsedQueue);
 
-            base.MyHandler(startRow, endRow, startCol, endCol, pt);
+            base.DoEvaluate(startRow, endRow, startCol, endCol, pt);
         }
     }
     #endregion
@@ -181,11 +181,11 @@ namespace FlexCel.Report
         {
             return new CaptureProxy(code, parent, targetMarkerPassword);
         }
-        protected override void MyHandler(int startRow, int endRow, int startCol, int endCol, TReportValue pt)
+        protected override void DoEvaluate(int startRow, int endRow, int startCol, int endCol, TReportValue pt)
         {
             if (pt.RowFormatRanges != null)
                 pt.RowFormatRanges.CheckPassword(this.SecurityType);
-            base.MyHandler(startRow, endRow, startCol, endCol, pt);
+            base.DoEvaluate(startRow, endRow, startCol, endCol, pt);
         }
     }
     #endregion
@@ -222,7 +222,7 @@ namespace FlexCel.Report
 
                 int wi;
                 // Width is either a literal integer or an expression evaluated for each cell. When
-                // it is a literal, endpoint stays null and MyHandler uses the stored size. Height
+                // it is a literal, endpoint stays null and DoEvaluate uses the stored size. Height
                 // is always parsed as a number in the invariant culture. A height that is not
                 // numeric throws here, at parse time.
                 if (BaseType.GetContainer(sp[0].ToString(), out wi))
@@ -240,7 +240,7 @@ namespace FlexCel.Report
 
             return new MyEndpoints(code.ToString(), parent, width, height, autoSize, endpoint);
         }
-        protected override void MyHandler(int startRow, int endRow, int startCol, int endCol, TReportValue pt)
+        protected override void DoEvaluate(int startRow, int endRow, int startCol, int endCol, TReportValue pt)
         {
             if (this.PendingWrites != null)
             {
@@ -255,7 +255,7 @@ namespace FlexCel.Report
             else
                 pt.Image = this.TheoryData;
 
-            base.MyHandler(startRow, endRow, startCol, endCol, pt);
+            base.DoEvaluate(startRow, endRow, startCol, endCol, pt);
         }
     }
     #endregion
@@ -332,10 +332,10 @@ namespace FlexCel.Report
             return SetChannel.ColorDodgeOp;
         }
 
-        protected override void MyHandler(int startRow, int endRow, int startCol, int endCol, TReportValue pt)
+        protected override void DoEvaluate(int startRow, int endRow, int startCol, int endCol, TReportValue pt)
         {
             pt.HyperLink = this.SegmentMatch;
-            base.MyHandler(startRow, endRow, startCol, endCol, pt);
+            base.DoEvaluate(startRow, endRow, startCol, endCol, pt);
         }
     }
     #endregion
@@ -406,10 +406,10 @@ namespace FlexCel.Report
             return TImageSizeMode.None;
         }
 
-        protected override void MyHandler(int startRow, int endRow, int startCol, int endCol, TReportValue pt)
+        protected override void DoEvaluate(int startRow, int endRow, int startCol, int endCol, TReportValue pt)
         {
             pt.ImageSize = this.Constructed;
-            base.MyHandler(startRow, endRow, startCol, endCol, pt);
+            base.DoEvaluate(startRow, endRow, startCol, endCol, pt);
         }
     }
     #endregion
@@ -421,12 +421,12 @@ namespace FlexCel.Report
         {
         }
 
-        protected override void MyHandler(int startRow, int endRow, int startCol, int endCol, TReportValue pt)
+        protected override void DoEvaluate(int startRow, int endRow, int startCol, int endCol, TReportValue pt)
         {
             // This only flags the image for deletion on the shared state. The removal itself
             // happens wherever the flag is read.
             pt.DeleteImage = true;
-            base.MyHandler(startRow, endRow, startCol, endCol, pt);
+            base.DoEvaluate(startRow, endRow, startCol, endCol, pt);
         }
     }
     #endregion
@@ -440,7 +440,7 @@ namespace FlexCel.Report
             this.Setters = Setters;
         }
 
-        protected override void MyHandler(int startRow, int endRow, int startCol, int endCol, TReportValue pt)
+        protected override void DoEvaluate(int startRow, int endRow, int startCol, int endCol, TReportValue pt)
         {
             // A deletion is registered only when a collector is present. Without one, the tag
             // still resets the cell value through the base handler.
@@ -453,7 +453,7 @@ namespace FlexCel.Report
                 pt.DeferredActions.Add(next);
             }
 
-            base.MyHandler(startRow, endRow, startCol, endCol, pt);
+            base.DoEvaluate(startRow, endRow, startCol, endCol, pt);
         }
     }
     #endregion
@@ -467,7 +467,7 @@ namespace FlexCel.Report
             this.Dict1 = Dict1;
         }
 
-        protected override void MyHandler(int startRow, int endRow, int startCol, int endCol, TReportValue pt)
+        protected override void DoEvaluate(int startRow, int endRow, int startCol, int endCol, TReportValue pt)
         {
             if (pt.DeferredActions != null)
             {
@@ -478,7 +478,7 @@ namespace FlexCel.Report
                 pt.DeferredActions.Add(next);
             }
 
-            base.MyHandler(startRow, endRow, startCol, endCol, pt);
+            base.DoEvaluate(startRow, endRow, startCol, endCol, pt);
         }
     }
     #endregion

@@ -103,10 +103,10 @@ namespace FlexCel.Report
 
 		protected override void ChildRulesTest(int sr, int sc, int r, int c, TReportValue v)
 		{
-			MyHandler(sr, sc, r, c, v);
+			DoEvaluate(sr, sc, r, c, v);
 		}
 
-		protected override void MyHandler(int sr, int sc, int r, int c, TReportValue v)
+		protected override void DoEvaluate(int sr, int sc, int r, int c, TReportValue v)
 		{
 			v.ValueType = ValueType;
 

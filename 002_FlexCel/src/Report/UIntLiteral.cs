@@ -50,11 +50,11 @@ namespace FlexCel.Report
 			TReportFormula evaluationValue = new TReportFormula(args[0].ToString(), xls, newTestRefAssignment, parent, previousResult);
 
 			// Each nested evaluate sits one level deeper than its parent, which the recursion
-			// limit in MyHandler checks.
+			// limit in DoEvaluate checks.
 			return new UIntLiteral(name, parentName, evaluationValue, timesToLoop,  xls, newTestRefAssignment, parent, previousResult.Level + 1);
         }
 
-		protected override void MyHandler(int workbook, int worksheet, int row, int column, TReportValue v)
+		protected override void DoEvaluate(int workbook, int worksheet, int row, int column, TReportValue v)
 		{
 			int times = 1;
 

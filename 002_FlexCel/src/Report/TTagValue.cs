@@ -38,7 +38,7 @@ namespace FlexCel.Report
             return ci;
         }
 
-        internal void TypesEqual(TReportValue pt)
+        internal void ClearValue(TReportValue pt)
         {
             // This resets the cell to an empty value and stamps this tag's type. Subclasses that
             // fill other fields of pt call this last, so the value stays null unless they set it
@@ -49,14 +49,14 @@ namespace FlexCel.Report
 
         protected virtual void DoEvaluate(int startRow, int endRow, int startCol, int endCol, TReportValue pt)
         {
-            TypesEqual(pt);
+            ClearValue(pt);
         }
 
         protected virtual void ChildRulesTest(int startRow, int endRow, int startCol, int endCol, TReportValue pt)
         {
             // This is the same reset as the normal path, but it then marks the cell as #N/A.
             // AddWidget uses this path, and the debug record will show ErrNA.
-            TypesEqual(pt);
+            ClearValue(pt);
             pt.Value = TFlxFormulaErrorValue.ErrNA;
         }
         

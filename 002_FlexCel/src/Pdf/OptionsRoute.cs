@@ -144,7 +144,7 @@ namespace FlexCel.Pdf
 
             // An explicit Embed option always embeds. Any other option is left to the font data to
             // decide.
-            bool embed = AllowNullItems == TFontEmbed.Embed || fontData.Barrier.GetCurrentChar(AllowNullItems);
+            bool embed = AllowNullItems == TFontEmbed.Embed || fontData.Barrier.EmbedsAsSymbolFont(AllowNullItems);
 
             if (Columns.ColorLiterals())
             {

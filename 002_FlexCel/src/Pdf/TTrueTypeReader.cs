@@ -1933,7 +1933,7 @@ namespace FlexCel.Pdf
 			return buff;
 		}
 
-		public bool GetCurrentChar(TFontEmbed embed)
+		public bool EmbedsAsSymbolFont(TFontEmbed embed)
 		{
 			return embed == TFontEmbed.OnlySymbolFonts && HasSymbolCmap();
 		}

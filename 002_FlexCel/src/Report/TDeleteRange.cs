@@ -18,7 +18,7 @@ namespace FlexCel.Report
 			int colStart;
 			int rowEnd;
 			int colEnd;
-			this.JoinInto(iteratedPaths, out rowStart, out colStart, out rowEnd, out colEnd);
+			this.GetCoords(iteratedPaths, out rowStart, out colStart, out rowEnd, out colEnd);
 
 			TFlxInsertMode deleteShift;
 			TXlsCellRange cr2;
@@ -27,9 +27,9 @@ namespace FlexCel.Report
 			// Modes without a delete rule give a null range, and nothing is deleted.
 			if (cr2 == null) return;
 
-			if (this.DefSym > 0 && this.RcWork > 0)
+			if (this.Sheet1 > 0 && this.Sheet2 > 0)
 			{
-				xls.DeleteRange(this.DefSym, this.RcWork, cr2, deleteShift);
+				xls.DeleteRange(this.Sheet1, this.Sheet2, cr2, deleteShift);
 			}
 			else
 			{
@@ -38,7 +38,7 @@ namespace FlexCel.Report
 
 			// Shifts are recorded only when the deletion touches the active sheet: with no sheet
 			// set, or with a sheet span that includes it.
-			if (this.DefSym <= 0 || this.RcWork <= 0 || this.DefSym <= xls.ActiveSheet && this.RcWork >= xls.ActiveSheet)
+			if (this.Sheet1 <= 0 || this.Sheet2 <= 0 || this.Sheet1 <= xls.ActiveSheet && this.Sheet2 >= xls.ActiveSheet)
 			{
 				if (tracker != null)
 				{

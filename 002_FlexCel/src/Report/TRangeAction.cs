@@ -10,37 +10,37 @@ namespace FlexCel.Report
 	internal abstract class TRangeAction : TDeferredAction, IDisposable
 	{
 		[FlexCel.Core.Borrower]
-		protected TOneCellValue ProxyAuthorize;
+		protected TOneCellValue RangeValue;
 
-		protected int BooleanUpper;
+		protected int Row2;
 		
-		protected int OAuthPanel;
-		protected int DefSym;
-		protected int RcWork;
+		protected int Col2;
+		protected int Sheet1;
+		protected int Sheet2;
 
-		protected bool VS2010Solution;
-		protected bool FrameReg;
-		protected bool CntThreads;
-		protected bool ClusterDnsJson;
+		protected bool Row1Absolute;
+		protected bool Col1Absolute;
+		protected bool Row2Absolute;
+		protected bool Col2Absolute;
 
 		internal TRangeAction(TOneCellValue cellValue, TBandType kind, int orderRow, int orderCol) : base(kind, 0, 0, orderRow, orderCol)
 		{
 			if (cellValue != null)
 			{
 				// A cell value holding a single constant entry is resolved once, here; any other
-				// value is kept and resolved again on each run in JoinInto.
+				// value is kept and resolved again on each run in GetCoords.
 				if (cellValue.Count == 1 && cellValue[0].ValueType == TValueType.Const)
 				{
-					ProcessAlpha(cellValue);
+					ResolveRange(cellValue);
 				}
 				else
 				{
-					this.ProxyAuthorize = cellValue;
+					this.RangeValue = cellValue;
 				}
 			}
 		}
 
-		protected void ProcessAlpha(TOneCellValue cellValue)
+		protected void ResolveRange(TOneCellValue cellValue)
 		{
 			TReportValue state = new TReportValue();
 			state.Xls = cellValue.Xls;
@@ -57,24 +57,24 @@ namespace FlexCel.Report
 			{
 				this.FRow = nr.Top;
 				this.FCol = nr.Left;
-				this.BooleanUpper = nr.Bottom;
-				this.OAuthPanel = nr.Right;
+				this.Row2 = nr.Bottom;
+				this.Col2 = nr.Right;
 				// Sheets stay at -1 when the name is on the active sheet, so deletion works on the
 				// current sheet.
 				if (nr.SheetIndex != state.Xls.ActiveSheet)
 				{
-					DefSym = nr.SheetIndex;
-					RcWork = nr.SheetIndex;
+					Sheet1 = nr.SheetIndex;
+					Sheet2 = nr.SheetIndex;
 				}
 				else
 				{
-					DefSym = -1;
-					RcWork = -1;
+					Sheet1 = -1;
+					Sheet2 = -1;
 				}
-				VS2010Solution = false;
-				FrameReg = false;
-				CntThreads = false;
-				ClusterDnsJson = false;
+				Row1Absolute = false;
+				Col1Absolute = false;
+				Row2Absolute = false;
+				Col2Absolute = false;
 				return;
 			}
 
@@ -85,49 +85,49 @@ namespace FlexCel.Report
 			TCellAddress c = new TCellAddress(refPart[0]);
 			if (c.Sheet == null || c.Sheet.Length == 0)
 			{
-				DefSym = -1;
+				Sheet1 = -1;
 			}
 			else
 			{
-				DefSym = cellValue.Xls.GetSheetIndex(c.Sheet);
+				Sheet1 = cellValue.Xls.GetSheetIndex(c.Sheet);
 			}
 
 			this.FRow = c.Row;
 			this.FCol = c.Col;
-			// Absolute parts are not moved by the shifts applied in JoinInto.
-			VS2010Solution = c.RowAbsolute;
-			FrameReg = c.ColAbsolute;
+			// Absolute parts are not moved by the shifts applied in GetCoords.
+			Row1Absolute = c.RowAbsolute;
+			Col1Absolute = c.ColAbsolute;
 			if (refPart.Length > 1) c = new TCellAddress(refPart[1]);
 
 			if (c.Sheet == null || c.Sheet.Length == 0)
 			{
 				// A second corner with no sheet inherits the first corner's sheet.
-				RcWork = DefSym;
+				Sheet2 = Sheet1;
 			}
 			else
 			{
-				RcWork = cellValue.Xls.GetSheetIndex(c.Sheet);
+				Sheet2 = cellValue.Xls.GetSheetIndex(c.Sheet);
 			}
 
-			this.BooleanUpper = c.Row;
-			this.OAuthPanel = c.Col;
-			CntThreads = c.RowAbsolute;
-			ClusterDnsJson = c.ColAbsolute;
+			this.Row2 = c.Row;
+			this.Col2 = c.Col;
+			Row2Absolute = c.RowAbsolute;
+			Col2Absolute = c.ColAbsolute;
 		}
 
 		/// <summary>
 		/// Turns the stored corners into report coordinates, adding the row and column offsets made
 		/// by earlier steps to each relative part.
 		/// </summary>
-		protected void JoinInto(TWaitingCoords iteratedPaths, out int rowStart, out int colStart, out int rowEnd, out int colEnd)
+		protected void GetCoords(TWaitingCoords iteratedPaths, out int rowStart, out int colStart, out int rowEnd, out int colEnd)
 		{
-			if (ProxyAuthorize != null)
+			if (RangeValue != null)
 			{
-				ProcessAlpha(ProxyAuthorize);
+				ResolveRange(RangeValue);
 			}
 
 			rowStart = FRow;
-			if (!VS2010Solution)
+			if (!Row1Absolute)
 			{
 				rowStart += iteratedPaths.RowOffset;
 				if (rowStart > iteratedPaths.RowsInMaster)
@@ -136,8 +136,8 @@ namespace FlexCel.Report
 				}
 			}
 
-			rowEnd = this.BooleanUpper;
-			if (!CntThreads)
+			rowEnd = this.Row2;
+			if (!Row2Absolute)
 			{
 				rowEnd += iteratedPaths.RowOffset;
 				if (rowEnd > iteratedPaths.RowsInMaster)
@@ -147,7 +147,7 @@ namespace FlexCel.Report
 			}
 
 			colStart = FCol;
-			if (!FrameReg)
+			if (!Col1Absolute)
 			{
 				colStart += iteratedPaths.ColOffset;
 				if (colStart > iteratedPaths.ColumnsInMaster)
@@ -156,8 +156,8 @@ namespace FlexCel.Report
 				}
 			}
 
-			colEnd = this.OAuthPanel;
-			if (!ClusterDnsJson)
+			colEnd = this.Col2;
+			if (!Col2Absolute)
 			{
 				colEnd += iteratedPaths.ColOffset;
 				if (colEnd > iteratedPaths.ColumnsInMaster)
@@ -174,11 +174,11 @@ namespace FlexCel.Report
 		{
 			if (disposing)
 			{
-				if (ProxyAuthorize != null)
+				if (RangeValue != null)
 				{
-					ProxyAuthorize.Dispose();
+					RangeValue.Dispose();
 				}
-				ProxyAuthorize = null;
+				RangeValue = null;
 			}
 		}
 		public void Dispose()

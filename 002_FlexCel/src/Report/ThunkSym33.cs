@@ -62,7 +62,7 @@ namespace FlexCel.Report
             int lastRow;
             int lastCol;
 
-            JoinInto(target, out firstRow, out firstCol, out lastRow, out lastCol);
+            GetCoords(target, out firstRow, out firstCol, out lastRow, out lastCol);
 
             // JoinInto may return the corners in either order. Taking the min and max normalizes
             // them, so (5,3)-(2,1) becomes rows 2..5 and columns 1..3.
@@ -116,9 +116,9 @@ namespace FlexCel.Report
         internal void ToAssembly(int scaleRatio, int initialLoad)
         {
             FRow = scaleRatio;
-            BooleanUpper = scaleRatio;
+            Row2 = scaleRatio;
             FCol = initialLoad;
-            OAuthPanel = initialLoad;
+            Col2 = initialLoad;
         }
 
         internal void AddScriptlet(ExcelFile xls, int r, int c)

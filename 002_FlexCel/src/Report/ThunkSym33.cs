@@ -64,7 +64,7 @@ namespace FlexCel.Report
 
             GetCoords(target, out firstRow, out firstCol, out lastRow, out lastCol);
 
-            // JoinInto may return the corners in either order. Taking the min and max normalizes
+            // GetCoords may return the corners in either order. Taking the min and max normalizes
             // them, so (5,3)-(2,1) becomes rows 2..5 and columns 1..3.
             int firstRow1 = Math.Min(firstRow, lastRow);
             int firstCol1 = Math.Min(firstCol, lastCol);

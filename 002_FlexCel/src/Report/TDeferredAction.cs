@@ -55,8 +55,8 @@ namespace FlexCel.Report
 
         protected int FRow;
         protected int FCol;
-        protected int FOrderRow;
-        protected int FOrderCol;
+        protected int RowPos;
+        protected int ColPos;
 
         public int Row
         {
@@ -82,13 +82,13 @@ namespace FlexCel.Report
 
   
 
-        internal TDeferredAction(TBandType aBandType, int aRow, int aCol, int aOrderRow, int aOrderCol) 
+        internal TDeferredAction(TBandType aBandType, int aRow, int aCol, int aRowPos, int aColPos) 
         {
             BandType = aBandType;
             FRow = aRow;
             FCol = aCol;
-            FOrderRow = aOrderRow;
-            FOrderCol = aOrderCol;
+            RowPos = aRowPos;
+            ColPos = aColPos;
         }
 
  

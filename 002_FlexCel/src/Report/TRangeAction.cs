@@ -44,7 +44,7 @@ namespace FlexCel.Report
 		{
 			TReportValue state = new TReportValue();
 			state.Xls = cellValue.Xls;
-			cellValue.Evaluate(this.FOrderRow - 1, this.FOrderCol - 1, 0, 0, state);
+			cellValue.Evaluate(this.RowPos - 1, this.ColPos - 1, 0, 0, state);
 
 			// The name is looked up on the active sheet first, then as a workbook name.
 			TXlsNamedRange nr = state.Xls.GetNamedRange(FlexCel.Core.ReactiveList.ValueToText(state.Value), -1, state.Xls.ActiveSheet);

@@ -75,14 +75,14 @@ namespace FlexCel.Report
             rh.Xls = xls;
             checked
             {
-                // FOrderRow and FOrderCol are 1-based and the evaluator takes 0-based positions.
+                // RowPos and ColPos are 1-based and the evaluator takes 0-based positions.
                 // A row of 1 becomes 0. The checked block makes a value of int.MinValue throw
                 // instead of wrapping.
-                FormatName.Evaluate(FOrderRow - 1, FOrderCol - 1, 0, 0, rh);
+                FormatName.Evaluate(RowPos - 1, ColPos - 1, 0, 0, rh);
             }
             TXlsCellRange aRange = new TXlsCellRange(firstRow1, firstCol1, lastRow2, lastCol2);
 
-            object[] paraMeters = checked(TFormatDictionaries.EvaluateParams(xls, FOrderRow - 1, FOrderCol - 1, 0, 0, FormatParams));
+            object[] paraMeters = checked(TFormatDictionaries.EvaluateParams(xls, RowPos - 1, ColPos - 1, 0, 0, FormatParams));
             // The query name comes from the value evaluated just above, so Evaluate must run
             // before this call.
             TConfigFormat resultsReader = Formats.FindFormat(FlexCel.Core.ReactiveList.ValueToText(rh.Value), xls, aRange, paraMeters);

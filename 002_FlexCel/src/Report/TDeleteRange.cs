@@ -22,7 +22,7 @@ namespace FlexCel.Report
 
 			TFlxInsertMode deleteShift;
 			TXlsCellRange cr2;
-			IsInvocable(rowStart, colStart, rowEnd, colEnd, out deleteShift, out cr2);
+			GetDeleteRange(rowStart, colStart, rowEnd, colEnd, out deleteShift, out cr2);
 
 			// Modes without a delete rule give a null range, and nothing is deleted.
 			if (cr2 == null) return;
@@ -64,7 +64,7 @@ namespace FlexCel.Report
 			}
 		}
 
-		private void IsInvocable(int rowRangeStart, int colRangeStart, int rowRangeEnd, int colRangeEnd, out TFlxInsertMode deleteShift, out TXlsCellRange deleteRange)
+		private void GetDeleteRange(int rowRangeStart, int colRangeStart, int rowRangeEnd, int colRangeEnd, out TFlxInsertMode deleteShift, out TXlsCellRange deleteRange)
 		{
 			deleteShift = this.GetInsertMode;
 			deleteRange = null;

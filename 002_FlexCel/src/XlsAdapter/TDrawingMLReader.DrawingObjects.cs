@@ -45,7 +45,7 @@ namespace FlexCel.XlsAdapter
 		{
 			FDrawingSheet = sheet;
 			FDrawingSheetIndex = sheetIndex;
-			if (FReader.h9748f13f52254d06b6b93b097025d034)
+			if (FReader.IsEmptyElement)
 			{
 				FReader.CreateFrom();
 				return;
@@ -85,7 +85,7 @@ namespace FlexCel.XlsAdapter
 				case "absolute": anchorType = TFlxAnchorType.DontMoveAndDontResize; break;
 			}
 
-			if (FReader.h9748f13f52254d06b6b93b097025d034)
+			if (FReader.IsEmptyElement)
 			{
 				FReader.CreateFrom();
 				return null;
@@ -220,7 +220,7 @@ namespace FlexCel.XlsAdapter
 			properties.LpszClass = new TShapeProperties();
 			properties.LpszClass.ShapeOptions = new TShapeOptionList();
 			properties.LpszClass.ObjectType = TObjectType.Chart;
-			if (FReader.h9748f13f52254d06b6b93b097025d034)
+			if (FReader.IsEmptyElement)
 			{
 				FReader.CreateFrom();
 				return null;
@@ -256,7 +256,7 @@ namespace FlexCel.XlsAdapter
 		private Client2 ReadGraphic(TSheet sheet, int sheetIndex)
 		{
 			Client2 result = null;
-			if (FReader.h9748f13f52254d06b6b93b097025d034)
+			if (FReader.IsEmptyElement)
 			{
 				FReader.CreateFrom();
 				return null;
@@ -350,7 +350,7 @@ namespace FlexCel.XlsAdapter
 
 		private void ReadUserShapes(TSheet list, int sheetIndex, SparkleBackend userShapes)
 		{
-			if (FReader.h9748f13f52254d06b6b93b097025d034)
+			if (FReader.IsEmptyElement)
 			{
 				FReader.CreateFrom();
 				return;
@@ -368,7 +368,7 @@ namespace FlexCel.XlsAdapter
 
 		private void ReadUserShape(TSheet list, int sheetIndex, bool absolute, SparkleBackend userShapes)
 		{
-			if (FReader.h9748f13f52254d06b6b93b097025d034)
+			if (FReader.IsEmptyElement)
 			{
 				FReader.CreateFrom();
 				return;
@@ -446,7 +446,7 @@ namespace FlexCel.XlsAdapter
 		private void ReadChartPoint(out double x, out double y)
 		{
 			x = 0; y = 0;
-			if (FReader.h9748f13f52254d06b6b93b097025d034)
+			if (FReader.IsEmptyElement)
 			{
 				FReader.CreateFrom();
 				return;
@@ -502,7 +502,7 @@ namespace FlexCel.XlsAdapter
 			if (objectType == TObjectType.Picture) shape.ShapeType = TShapeType.PictureFrame;
 			if (objectType == TObjectType.Group) properties.Received = new List<TObjectProperties>();
 
-			if (FReader.h9748f13f52254d06b6b93b097025d034)
+			if (FReader.IsEmptyElement)
 			{
 				FReader.CreateFrom();
 				return properties;
@@ -573,7 +573,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		private void ReadNonVisual(TObjectProperties properties)
 		{
-			if (FReader.h9748f13f52254d06b6b93b097025d034)
+			if (FReader.IsEmptyElement)
 			{
 				FReader.CreateFrom();
 				return;
@@ -617,7 +617,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		private void ReadText(List<TDrawingTextParagraph> paragraphs, TObjectProperties properties)
 		{
-			if (FReader.h9748f13f52254d06b6b93b097025d034)
+			if (FReader.IsEmptyElement)
 			{
 				FReader.CreateFrom();
 				return;
@@ -674,7 +674,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		private void ReadConnections(TShapeProperties shape)
 		{
-			if (FReader.h9748f13f52254d06b6b93b097025d034)
+			if (FReader.IsEmptyElement)
 			{
 				FReader.CreateFrom();
 				return;
@@ -708,7 +708,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		private void ReadShapeGeometry(TObjectProperties properties)
 		{
-			if (FReader.h9748f13f52254d06b6b93b097025d034)
+			if (FReader.IsEmptyElement)
 			{
 				FReader.CreateFrom();
 				return;
@@ -761,7 +761,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		private void ReadEffects(TObjectProperties properties)
 		{
-			if (FReader.h9748f13f52254d06b6b93b097025d034)
+			if (FReader.IsEmptyElement)
 			{
 				FReader.CreateFrom();
 				return;
@@ -800,7 +800,7 @@ namespace FlexCel.XlsAdapter
 			properties.LpszClass.FlipV = IsTrue(FReader.GetAttribute("flipV"), false);
 			// DrawingML turns a flipped shape clockwise by rot; the shape options turn it the other way under one flip.
 			if (rot != null) properties.LpszClass.ShapeOptions.SetLong(TShapeOption.Rotation, (long)Math.Round((properties.LpszClass.FlipH ^ properties.LpszClass.FlipV ? (360 - Fraction(rot, 60000)) % 360 : Fraction(rot, 60000)) * 65536));
-			if (FReader.h9748f13f52254d06b6b93b097025d034)
+			if (FReader.IsEmptyElement)
 			{
 				FReader.CreateFrom();
 				return;
@@ -842,7 +842,7 @@ namespace FlexCel.XlsAdapter
 		private void ReadPicture(TObjectProperties properties)
 		{
 			bool rotateWithShape = IsTrue(FReader.GetAttribute("rotWithShape"), true);
-			if (FReader.h9748f13f52254d06b6b93b097025d034)
+			if (FReader.IsEmptyElement)
 			{
 				FReader.CreateFrom();
 				return;
@@ -883,7 +883,7 @@ namespace FlexCel.XlsAdapter
 		private TSVGBlip ReadSvgBlip()
 		{
 			TSVGBlip result = TSVGBlip.Empty;
-			if (FReader.h9748f13f52254d06b6b93b097025d034)
+			if (FReader.IsEmptyElement)
 			{
 				FReader.CreateFrom();
 				return result;

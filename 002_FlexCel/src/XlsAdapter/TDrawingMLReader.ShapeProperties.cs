@@ -29,7 +29,7 @@ namespace FlexCel.XlsAdapter
 		{
 			fill = null;
 			line = null;
-			if (reader.h9748f13f52254d06b6b93b097025d034)
+			if (reader.IsEmptyElement)
 			{
 				reader.CreateFrom();
 				return;
@@ -96,7 +96,7 @@ namespace FlexCel.XlsAdapter
 			if (prst != null) Enum.TryParse(prst, false, out pattern);
 			TDrawingColor fg = TDrawingColor.FromRgb(0);
 			TDrawingColor bg = TDrawingColor.FromRgb(0xFFFFFF);
-			if (reader.h9748f13f52254d06b6b93b097025d034)
+			if (reader.IsEmptyElement)
 			{
 				reader.CreateFrom();
 				return new TPatternFill(fg, bg, pattern);
@@ -128,7 +128,7 @@ namespace FlexCel.XlsAdapter
 			List<TDrawingGradientStop> stops = null;
 			TDrawingGradientDef def = null;
 			TDrawingRelativeRect? tileRect = null;
-			if (reader.h9748f13f52254d06b6b93b097025d034) reader.CreateFrom();
+			if (reader.IsEmptyElement) reader.CreateFrom();
 			else
 			{
 				string endTag = reader.PopToken();
@@ -156,7 +156,7 @@ namespace FlexCel.XlsAdapter
 		private static List<TDrawingGradientStop> ReadGradientStops(TOpenXmlReader reader)
 		{
 			List<TDrawingGradientStop> stops = new List<TDrawingGradientStop>();
-			if (reader.h9748f13f52254d06b6b93b097025d034)
+			if (reader.IsEmptyElement)
 			{
 				reader.CreateFrom();
 				return stops;
@@ -184,7 +184,7 @@ namespace FlexCel.XlsAdapter
 			string pathText = reader.GetAttribute("path");
 			if (pathText != null) Enum.TryParse(pathText, true, out path);
 			TDrawingRelativeRect? fillToRect = null;
-			if (reader.h9748f13f52254d06b6b93b097025d034) reader.CreateFrom();
+			if (reader.IsEmptyElement) reader.CreateFrom();
 			else
 			{
 				string endTag = reader.PopToken();
@@ -255,7 +255,7 @@ namespace FlexCel.XlsAdapter
 			double? miterLim = null;
 			TLineArrow? head = null;
 			TLineArrow? tail = null;
-			if (reader.h9748f13f52254d06b6b93b097025d034) reader.CreateFrom();
+			if (reader.IsEmptyElement) reader.CreateFrom();
 			else
 			{
 				string endTag = reader.PopToken();
@@ -342,7 +342,7 @@ namespace FlexCel.XlsAdapter
 		{
 			color = default(TDrawingColor);
 			bool found = false;
-			if (reader.h9748f13f52254d06b6b93b097025d034)
+			if (reader.IsEmptyElement)
 			{
 				reader.CreateFrom();
 				return false;
@@ -414,7 +414,7 @@ namespace FlexCel.XlsAdapter
 
 		private static TColorTransform[] ReadTransforms(TOpenXmlReader reader)
 		{
-			if (reader.h9748f13f52254d06b6b93b097025d034)
+			if (reader.IsEmptyElement)
 			{
 				reader.CreateFrom();
 				return null;

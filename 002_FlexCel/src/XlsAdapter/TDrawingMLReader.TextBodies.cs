@@ -21,7 +21,7 @@ namespace FlexCel.XlsAdapter
 		internal void CreateTopic(ref TShapeTextBody text, SeatAssignment defaultBody)
 		{
 			text.BodyProperties = defaultBody == null ? null : defaultBody.SaveLayouts();
-			if (FReader.h9748f13f52254d06b6b93b097025d034)
+			if (FReader.IsEmptyElement)
 			{
 				FReader.CreateFrom();
 				return;
@@ -89,7 +89,7 @@ namespace FlexCel.XlsAdapter
 			else if (anchor == "just") body.Health = TVFlxAlignment.justify;
 			else if (anchor == "dist") body.Health = TVFlxAlignment.distributed;
 
-			if (FReader.h9748f13f52254d06b6b93b097025d034)
+			if (FReader.IsEmptyElement)
 			{
 				FReader.CreateFrom();
 				return;
@@ -140,7 +140,7 @@ namespace FlexCel.XlsAdapter
 			TDrawingParagraphProperties properties = TDrawingParagraphProperties.Empty;
 			TDrawingTextProperties end = TDrawingTextProperties.Empty;
 			string endTag = reader.PopToken();
-			if (reader.h9748f13f52254d06b6b93b097025d034) reader.CreateFrom();
+			if (reader.IsEmptyElement) reader.CreateFrom();
 			else if (reader.CreateFrom())
 			{
 				while (!reader.UpdateTab(endTag))
@@ -185,7 +185,7 @@ namespace FlexCel.XlsAdapter
 			TDrawingTextProperties defaults = TDrawingTextProperties.Empty;
 			bool hasDefaults = false;
 			string endTag = reader.PopToken();
-			if (reader.h9748f13f52254d06b6b93b097025d034) reader.CreateFrom();
+			if (reader.IsEmptyElement) reader.CreateFrom();
 			else if (reader.CreateFrom())
 			{
 				while (!reader.UpdateTab(endTag))
@@ -214,7 +214,7 @@ namespace FlexCel.XlsAdapter
 			string text = kind == "br" ? "\n" : String.Empty;
 			TDrawingTextProperties properties = TDrawingTextProperties.Empty;
 			string endTag = reader.PopToken();
-			if (reader.h9748f13f52254d06b6b93b097025d034) reader.CreateFrom();
+			if (reader.IsEmptyElement) reader.CreateFrom();
 			else if (reader.CreateFrom())
 			{
 				while (!reader.UpdateTab(endTag))
@@ -254,7 +254,7 @@ namespace FlexCel.XlsAdapter
 			TThemeTextFont? latin = null, eastAsian = null, complexScript = null, symbol = null;
 			bool rightToLeft = false;
 			string endTag = reader.PopToken();
-			if (reader.h9748f13f52254d06b6b93b097025d034) reader.CreateFrom();
+			if (reader.IsEmptyElement) reader.CreateFrom();
 			else if (reader.CreateFrom())
 			{
 				while (!reader.UpdateTab(endTag))

@@ -23,7 +23,7 @@ namespace FlexCel.XlsAdapter
 			theme.Name = name ?? String.Empty;
 			TThemeElements elements = new TThemeElements();
 			List<string> extra = new List<string>();
-			if (reader.h9748f13f52254d06b6b93b097025d034)
+			if (reader.IsEmptyElement)
 			{
 				reader.CreateFrom();
 			}
@@ -46,7 +46,7 @@ namespace FlexCel.XlsAdapter
 
 		private static void ReadThemeElements(TOpenXmlReader reader, TThemeElements elements)
 		{
-			if (reader.h9748f13f52254d06b6b93b097025d034)
+			if (reader.IsEmptyElement)
 			{
 				reader.CreateFrom();
 				return;
@@ -92,7 +92,7 @@ namespace FlexCel.XlsAdapter
 		private static void ReadColorScheme(TOpenXmlReader reader, TThemeColorScheme scheme)
 		{
 			scheme.Name = reader.GetAttribute("name") ?? String.Empty;
-			if (reader.h9748f13f52254d06b6b93b097025d034)
+			if (reader.IsEmptyElement)
 			{
 				reader.CreateFrom();
 				return;
@@ -120,7 +120,7 @@ namespace FlexCel.XlsAdapter
 		{
 			color = default(TDrawingColor);
 			bool found = false;
-			if (reader.h9748f13f52254d06b6b93b097025d034)
+			if (reader.IsEmptyElement)
 			{
 				reader.CreateFrom();
 				return false;
@@ -172,7 +172,7 @@ namespace FlexCel.XlsAdapter
 		private static void ReadFontScheme(TOpenXmlReader reader, TThemeFontScheme scheme)
 		{
 			scheme.Name = reader.GetAttribute("name") ?? String.Empty;
-			if (reader.h9748f13f52254d06b6b93b097025d034)
+			if (reader.IsEmptyElement)
 			{
 				reader.CreateFrom();
 				return;
@@ -194,7 +194,7 @@ namespace FlexCel.XlsAdapter
 		private static TThemeFont ReadThemeFont(TOpenXmlReader reader)
 		{
 			TThemeFont result = new TThemeFont(default(TThemeTextFont), default(TThemeTextFont), default(TThemeTextFont));
-			if (reader.h9748f13f52254d06b6b93b097025d034)
+			if (reader.IsEmptyElement)
 			{
 				reader.CreateFrom();
 				return result;

@@ -47,7 +47,7 @@ namespace FlexCel.XlsAdapter
 				? (sizeWithCells ? TFlxAnchorType.MoveAndResize : TFlxAnchorType.MoveAndDontResize)
 				: TFlxAnchorType.DontMoveAndDontResize;
 
-			if (FReader.h9748f13f52254d06b6b93b097025d034)
+			if (FReader.IsEmptyElement)
 			{
 				FReader.CreateFrom();
 				return;
@@ -92,7 +92,7 @@ namespace FlexCel.XlsAdapter
 		private void ReadMarker(out int row, out int col, out long rowOffset, out long colOffset)
 		{
 			row = 0; col = 0; rowOffset = 0; colOffset = 0;
-			if (FReader.h9748f13f52254d06b6b93b097025d034)
+			if (FReader.IsEmptyElement)
 			{
 				FReader.CreateFrom();
 				return;

@@ -1540,7 +1540,6 @@ namespace FlexCel.XlsAdapter
 
 		#region Members used under their hash names
 		// Each stands for the member named in its body.
-		internal bool h9748f13f52254d06b6b93b097025d034 { get { return IsEmptyElement; } }
 		internal string l22fcea3608df4cefa2260ed536c0c4eb { get { return WorkbookSheet; } }
 		internal bool j4694346c3809485abdcc90a755891d84 { get { return GetGuidValue(); } }
 		#endregion

@@ -18,7 +18,7 @@ namespace FlexCel.XlsAdapter
             // When this flag is set, the element is closed through CreateFrom and nothing else is
             // read, so every field keeps its default. The same guard opens every reader in this
             // file.
-            if (fd26feb33ea3844ad8db78a766ff60b8d.h9748f13f52254d06b6b93b097025d034)
+            if (fd26feb33ea3844ad8db78a766ff60b8d.IsEmptyElement)
             {
                 fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom();
                 return;
@@ -75,7 +75,7 @@ namespace FlexCel.XlsAdapter
             PowFixture chart = new PowFixture();
             tokens.Add(chart);
 
-            if (fd26feb33ea3844ad8db78a766ff60b8d.h9748f13f52254d06b6b93b097025d034)
+            if (fd26feb33ea3844ad8db78a766ff60b8d.IsEmptyElement)
             {
                 fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom();
                 return;
@@ -152,7 +152,7 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         private void AddNullType(RawConnection series)
         {
-            if (fd26feb33ea3844ad8db78a766ff60b8d.h9748f13f52254d06b6b93b097025d034)
+            if (fd26feb33ea3844ad8db78a766ff60b8d.IsEmptyElement)
             {
                 fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom();
                 return;
@@ -196,7 +196,7 @@ namespace FlexCel.XlsAdapter
             MethodFactory chart = new MethodFactory();
             tokens.Add(chart);
 
-            if (fd26feb33ea3844ad8db78a766ff60b8d.h9748f13f52254d06b6b93b097025d034)
+            if (fd26feb33ea3844ad8db78a766ff60b8d.IsEmptyElement)
             {
                 fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom();
                 return;
@@ -272,7 +272,7 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         private void RepairDatabase(NodeSubsystems series)
         {
-            if (fd26feb33ea3844ad8db78a766ff60b8d.h9748f13f52254d06b6b93b097025d034)
+            if (fd26feb33ea3844ad8db78a766ff60b8d.IsEmptyElement)
             {
                 fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom();
                 return;
@@ -319,7 +319,7 @@ namespace FlexCel.XlsAdapter
             Animal chart = new Animal();
             tokens.Add(chart);
 
-            if (fd26feb33ea3844ad8db78a766ff60b8d.h9748f13f52254d06b6b93b097025d034)
+            if (fd26feb33ea3844ad8db78a766ff60b8d.IsEmptyElement)
             {
                 fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom();
                 return;
@@ -383,7 +383,7 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         private void TryHandle(OtherSource series)
         {
-            if (fd26feb33ea3844ad8db78a766ff60b8d.h9748f13f52254d06b6b93b097025d034)
+            if (fd26feb33ea3844ad8db78a766ff60b8d.IsEmptyElement)
             {
                 fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom();
                 return;
@@ -426,7 +426,7 @@ namespace FlexCel.XlsAdapter
             OcticonButton chart = new OcticonButton();
             tokens.Add(chart);
 
-            if (fd26feb33ea3844ad8db78a766ff60b8d.h9748f13f52254d06b6b93b097025d034)
+            if (fd26feb33ea3844ad8db78a766ff60b8d.IsEmptyElement)
             {
                 fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom();
                 return;
@@ -453,7 +453,7 @@ namespace FlexCel.XlsAdapter
             SigType chart = new SigType();
             tokens.Add(chart);
 
-            if (fd26feb33ea3844ad8db78a766ff60b8d.h9748f13f52254d06b6b93b097025d034)
+            if (fd26feb33ea3844ad8db78a766ff60b8d.IsEmptyElement)
             {
                 fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom();
                 return;
@@ -492,7 +492,7 @@ namespace FlexCel.XlsAdapter
             TXlsxBarChart chart = new TXlsxBarChart();
             tokens.Add(chart);
 
-            if (fd26feb33ea3844ad8db78a766ff60b8d.h9748f13f52254d06b6b93b097025d034)
+            if (fd26feb33ea3844ad8db78a766ff60b8d.IsEmptyElement)
             {
                 fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom();
                 return;
@@ -588,7 +588,7 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         private void GetJobListener(TypeTuple series)
         {
-            if (fd26feb33ea3844ad8db78a766ff60b8d.h9748f13f52254d06b6b93b097025d034)
+            if (fd26feb33ea3844ad8db78a766ff60b8d.IsEmptyElement)
             {
                 fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom();
                 return;
@@ -675,7 +675,7 @@ namespace FlexCel.XlsAdapter
             ReaderContext chart = new ReaderContext();
             tokens.Add(chart);
 
-            if (fd26feb33ea3844ad8db78a766ff60b8d.h9748f13f52254d06b6b93b097025d034)
+            if (fd26feb33ea3844ad8db78a766ff60b8d.IsEmptyElement)
             {
                 fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom();
                 return;
@@ -715,7 +715,7 @@ namespace FlexCel.XlsAdapter
             AnalysisMode chart = new AnalysisMode();
             tokens.Add(chart);
 
-            if (fd26feb33ea3844ad8db78a766ff60b8d.h9748f13f52254d06b6b93b097025d034)
+            if (fd26feb33ea3844ad8db78a766ff60b8d.IsEmptyElement)
             {
                 fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom();
                 return;
@@ -806,7 +806,7 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         private void AddLinkHeaders(ref long[] points)
         {
-            if (fd26feb33ea3844ad8db78a766ff60b8d.h9748f13f52254d06b6b93b097025d034)
+            if (fd26feb33ea3844ad8db78a766ff60b8d.IsEmptyElement)
             {
                 fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom();
                 return;
@@ -839,7 +839,7 @@ namespace FlexCel.XlsAdapter
             NewTypeContext chart = new NewTypeContext();
             tokens.Add(chart);
 
-            if (fd26feb33ea3844ad8db78a766ff60b8d.h9748f13f52254d06b6b93b097025d034)
+            if (fd26feb33ea3844ad8db78a766ff60b8d.IsEmptyElement)
             {
                 fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom();
                 return;
@@ -906,7 +906,7 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         private void TestPolygon3D(ActivityBase series)
         {
-            if (fd26feb33ea3844ad8db78a766ff60b8d.h9748f13f52254d06b6b93b097025d034)
+            if (fd26feb33ea3844ad8db78a766ff60b8d.IsEmptyElement)
             {
                 fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom();
                 return;

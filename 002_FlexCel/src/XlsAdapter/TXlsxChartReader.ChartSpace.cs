@@ -51,7 +51,7 @@ namespace FlexCel.XlsAdapter {
             // Same guard as in every container reader here: when this flag is set there is nothing
             // to loop over, so the reader is advanced once and the caller resumes after this
             // element.
-            if (this.dataReader.h9748f13f52254d06b6b93b097025d034 == true) {
+            if (this.dataReader.IsEmptyElement == true) {
                 this.dataReader.CreateFrom();
                 return;
             }
@@ -194,7 +194,7 @@ namespace FlexCel.XlsAdapter {
             chart.n5cafd08aa10b448eb37e829c411e6434.k12da8892ba7e4bb495a29fb8a93bf1b5 = TDrawingMLReader.DrawPolygonal(this.dataReader.GetAttribute("folHlink"));
 
 
-            if (this.dataReader.h9748f13f52254d06b6b93b097025d034 == true) {
+            if (this.dataReader.IsEmptyElement == true) {
                 this.dataReader.CreateFrom();
                 return;
             }
@@ -218,7 +218,7 @@ namespace FlexCel.XlsAdapter {
         /// over leaves the pivot source unset, not empty.
         /// </summary>
         private void SessionParam(FlexCel.XlsAdapter.Client2 chart) {
-            if (this.dataReader.h9748f13f52254d06b6b93b097025d034 == true) {
+            if (this.dataReader.IsEmptyElement == true) {
                 this.dataReader.CreateFrom();
                 return;
             }
@@ -251,7 +251,7 @@ namespace FlexCel.XlsAdapter {
         /// the new object's default, and a child present without "val" reads as true.
         /// </summary>
         private void OutlineParams(FlexCel.XlsAdapter.Client2 chart) {
-            if (this.dataReader.h9748f13f52254d06b6b93b097025d034 == true) {
+            if (this.dataReader.IsEmptyElement == true) {
                 this.dataReader.CreateFrom();
                 return;
             }
@@ -337,7 +337,7 @@ namespace FlexCel.XlsAdapter {
         /// elements are absent keep that table's defaults.
         /// </summary>
         internal void AddPolicy(FlexCel.XlsAdapter.OneRowTable chartData) {
-            if (this.dataReader.h9748f13f52254d06b6b93b097025d034 == true) {
+            if (this.dataReader.IsEmptyElement == true) {
                 this.dataReader.CreateFrom();
                 return;
             }
@@ -398,7 +398,7 @@ namespace FlexCel.XlsAdapter {
         /// </summary>
         private void GetBytesLength(out FlexCel.XlsAdapter.OrderDetail title) {
             title = null;
-            if (this.dataReader.h9748f13f52254d06b6b93b097025d034 == true) {
+            if (this.dataReader.IsEmptyElement == true) {
                 this.dataReader.CreateFrom();
                 return;
             }
@@ -437,7 +437,7 @@ namespace FlexCel.XlsAdapter {
         /// </summary>
         private void GetSecondaries(out FlexCel.XlsAdapter.MethodGetter text) {
             text = null;
-            if (this.dataReader.h9748f13f52254d06b6b93b097025d034 == true) {
+            if (this.dataReader.IsEmptyElement == true) {
                 this.dataReader.CreateFrom();
                 return;
             }
@@ -464,7 +464,7 @@ namespace FlexCel.XlsAdapter {
         /// </summary>
         private void GetBoolValue(out FlexCel.XlsAdapter.TXlsxStringRef stringRef) {
             stringRef = null;
-            if (this.dataReader.h9748f13f52254d06b6b93b097025d034 == true) {
+            if (this.dataReader.IsEmptyElement == true) {
                 this.dataReader.CreateFrom();
                 return;
             }
@@ -521,7 +521,7 @@ namespace FlexCel.XlsAdapter {
         /// </summary>
         private void Pluralize(out FlexCel.XlsAdapter.SquaresBrush cache) {
             cache = new FlexCel.XlsAdapter.SquaresBrush();
-            if (this.dataReader.h9748f13f52254d06b6b93b097025d034 == true) {
+            if (this.dataReader.IsEmptyElement == true) {
                 this.dataReader.CreateFrom();
                 return;
             }

@@ -14,7 +14,7 @@ namespace FlexCel.XlsAdapter
        private void ErrorMsg (System.Collections.Generic.List<TChartGroupBase> charts) { LabelSym32 chart = new LabelSym32();
   // An empty element carries no children, so it is consumed and the method returns with the chart
   // already added to the list and left at its defaults.
-  charts.Add (chart);   if (fd26feb33ea3844ad8db78a766ff60b8d.h9748f13f52254d06b6b93b097025d034) { fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom();
+  charts.Add (chart);   if (fd26feb33ea3844ad8db78a766ff60b8d.IsEmptyElement) { fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom();
 // The end tag is captured before stepping inside so the loop below knows where this element stops;
 // if stepping inside fails, nothing more is read.
 return; } string endTag = fd26feb33ea3844ad8db78a766ff60b8d.PopToken();   if (!fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom()) return;
@@ -62,7 +62,7 @@ ListFromYaml (series); }
 /// Reads one series; pictureOptions and dPt are handled here and every other child passes to the
 /// series-level reader, which also covers trendlines, error bars, categories and values.
 /// </summary>
-private void ListFromYaml (FlexCel.XlsAdapter.LispReader series) { if (fd26feb33ea3844ad8db78a766ff60b8d.h9748f13f52254d06b6b93b097025d034) { fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom();
+private void ListFromYaml (FlexCel.XlsAdapter.LispReader series) { if (fd26feb33ea3844ad8db78a766ff60b8d.IsEmptyElement) { fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom();
 return; } string endTag = fd26feb33ea3844ad8db78a766ff60b8d.PopToken ();  if (!fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom()) return;
 List<FlexCel.XlsAdapter.Examples> points = new List<FlexCel.XlsAdapter.Examples>();
  while ( !fd26feb33ea3844ad8db78a766ff60b8d.UpdateTab (endTag)) { switch (fd26feb33ea3844ad8db78a766ff60b8d.OpenIdSelector()) { case "pictureOptions": TestSaveD (out series.i88a3c629536941fca18503da3be8baec);
@@ -73,7 +73,7 @@ List<FlexCel.XlsAdapter.Examples> points = new List<FlexCel.XlsAdapter.Examples>
        break; } } if (points.Count > 0) { series.c593d5fcafb24454a979fe47426519b14 = new FlexCel.XlsAdapter.ULongLiteral();
 series.c593d5fcafb24454a979fe47426519b14.b5d3a479ecb8a4f909b38680e031f2cf4 = points.ToArray();
  } }
-private void ExceptionTest2 (System.Collections.Generic.List<FlexCel.XlsAdapter.Examples> points) { if (fd26feb33ea3844ad8db78a766ff60b8d.h9748f13f52254d06b6b93b097025d034) { fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom();
+private void ExceptionTest2 (System.Collections.Generic.List<FlexCel.XlsAdapter.Examples> points) { if (fd26feb33ea3844ad8db78a766ff60b8d.IsEmptyElement) { fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom();
 return; } string endTag = fd26feb33ea3844ad8db78a766ff60b8d.PopToken ();  if (!fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom()) return;
 // The point is added to the list before its children are read, so it is kept even if it has no
 // recognised children or the element ends early.
@@ -106,7 +106,7 @@ private void FreezeInternal (FlexCel.XlsAdapter.SimpleTrigger series) {  switch 
 /// The trendline is set to null first, so an empty element leaves no trendline, while an element
 /// with children always yields a trendline object.
 /// </summary>
-private void IsWindow ( out FlexCel.XlsAdapter.ResultReport trendline) { trendline = null;  if (fd26feb33ea3844ad8db78a766ff60b8d.h9748f13f52254d06b6b93b097025d034) { fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom();
+private void IsWindow ( out FlexCel.XlsAdapter.ResultReport trendline) { trendline = null;  if (fd26feb33ea3844ad8db78a766ff60b8d.IsEmptyElement) { fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom();
 return; } string endTag = fd26feb33ea3844ad8db78a766ff60b8d.PopToken ();  if (!fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom()) return;
        trendline = new FlexCel.XlsAdapter.ResultReport();
   while ( !fd26feb33ea3844ad8db78a766ff60b8d.UpdateTab (endTag)) { switch (fd26feb33ea3844ad8db78a766ff60b8d.OpenIdSelector()) { case "name": trendline.j69bb4704c6c344a788a78435279cb606 = fd26feb33ea3844ad8db78a766ff60b8d.ListFiles();
@@ -146,7 +146,7 @@ private TXlsxTrendlineType CmdWhere() { string value = fd26feb33ea3844ad8db78a76
        case "poly": return TXlsxTrendlineType.f28805cf760ee471093ab3b8ae8f89c1d;
        case "power": return TXlsxTrendlineType.idcaf15f952f4440aa159f57e28adce06;
        default: return TXlsxTrendlineType.qcfea85e3f32147fc90e5c5b331a10142; } }
-private void BuildEvent ( out FlexCel.XlsAdapter.BlueFoo label) { label = null;  if (fd26feb33ea3844ad8db78a766ff60b8d.h9748f13f52254d06b6b93b097025d034) { fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom();
+private void BuildEvent ( out FlexCel.XlsAdapter.BlueFoo label) { label = null;  if (fd26feb33ea3844ad8db78a766ff60b8d.IsEmptyElement) { fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom();
 return; } string endTag = fd26feb33ea3844ad8db78a766ff60b8d.PopToken ();  if (!fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom()) return;
        label = new FlexCel.XlsAdapter.BlueFoo();
   while ( !fd26feb33ea3844ad8db78a766ff60b8d.UpdateTab (endTag)) { switch (fd26feb33ea3844ad8db78a766ff60b8d.OpenIdSelector()) { case "layout": ValidateChange (out label.l512e640b867543609aab62ad4abb87b8);
@@ -161,7 +161,7 @@ return; } string endTag = fd26feb33ea3844ad8db78a766ff60b8d.PopToken ();  if (!f
 /// As with trendlines, an empty errBars element leaves its array slot null even though the array
 /// has already grown by one.
 /// </summary>
-private void GetDefaultWeb ( out FlexCel.XlsAdapter.TXlsxErrorBars errorBars) { errorBars = null;  if (fd26feb33ea3844ad8db78a766ff60b8d.h9748f13f52254d06b6b93b097025d034) { fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom();
+private void GetDefaultWeb ( out FlexCel.XlsAdapter.TXlsxErrorBars errorBars) { errorBars = null;  if (fd26feb33ea3844ad8db78a766ff60b8d.IsEmptyElement) { fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom();
 return; } string endTag = fd26feb33ea3844ad8db78a766ff60b8d.PopToken ();  if (!fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom()) return;
        errorBars = new FlexCel.XlsAdapter.TXlsxErrorBars();
   while ( !fd26feb33ea3844ad8db78a766ff60b8d.UpdateTab (endTag)) { switch (fd26feb33ea3844ad8db78a766ff60b8d.OpenIdSelector()) { case "errDir": errorBars.f6cf0a48c5b29445899e4cce6c64997c5 = SetStartMode();
@@ -213,7 +213,7 @@ private void DivisionByZero (FlexCel.XlsAdapter.OpenIdButton series) {  switch (
 /// Only the last recognised source kind inside cat or xVal is kept, because each case replaces the
 /// data object; if no kind is recognised the data stays null.
 /// </summary>
-private void AddSourceFile ( out FlexCel.XlsAdapter.FindByCommand data) { data = null;  if (fd26feb33ea3844ad8db78a766ff60b8d.h9748f13f52254d06b6b93b097025d034) { fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom();
+private void AddSourceFile ( out FlexCel.XlsAdapter.FindByCommand data) { data = null;  if (fd26feb33ea3844ad8db78a766ff60b8d.IsEmptyElement) { fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom();
 return; } string endTag = fd26feb33ea3844ad8db78a766ff60b8d.PopToken ();  if (!fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom()) return;
    while ( !fd26feb33ea3844ad8db78a766ff60b8d.UpdateTab (endTag)) { switch (fd26feb33ea3844ad8db78a766ff60b8d.OpenIdSelector()) { case "multiLvlStrRef": data = new FlexCel.XlsAdapter.FindByCommand (FlexCel.XlsAdapter.TXlsxCategoryDataKind.zad67ad4a0144430084233923613e4ad0);
 FlexCel.XlsAdapter.TypeOfField multiLevelRef; EmitStatement (out multiLevelRef);
@@ -232,7 +232,7 @@ FlexCel.XlsAdapter.TXlsxStringRef stringLiteral; SetTagCache (out stringLiteral)
 data.ab4386d26421541469c36793c210fb47a = stringLiteral;
        break;  default: fd26feb33ea3844ad8db78a766ff60b8d.XmlAndJson();
        break; } } }
-private void EmitStatement ( out FlexCel.XlsAdapter.TypeOfField reference) { reference = null;  if (fd26feb33ea3844ad8db78a766ff60b8d.h9748f13f52254d06b6b93b097025d034) { fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom();
+private void EmitStatement ( out FlexCel.XlsAdapter.TypeOfField reference) { reference = null;  if (fd26feb33ea3844ad8db78a766ff60b8d.IsEmptyElement) { fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom();
 return; } string endTag = fd26feb33ea3844ad8db78a766ff60b8d.PopToken ();  if (!fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom()) return;
        reference = new FlexCel.XlsAdapter.TypeOfField();
   while ( !fd26feb33ea3844ad8db78a766ff60b8d.UpdateTab (endTag)) { switch (fd26feb33ea3844ad8db78a766ff60b8d.OpenIdSelector()) { case "f": TransformToCss (out reference.i4b374617dd714d5a92368b5fb777c1da);
@@ -240,7 +240,7 @@ return; } string endTag = fd26feb33ea3844ad8db78a766ff60b8d.PopToken ();  if (!f
        break;  case "extLst": reference.SplitName (new FlexCel.XlsAdapter.TKeptXmlElement (fd26feb33ea3844ad8db78a766ff60b8d));
        break;  default: fd26feb33ea3844ad8db78a766ff60b8d.XmlAndJson();
        break; } } }
-private void DeclareLocal ( out FlexCel.XlsAdapter.SeatOrderLine cache) { cache = null;  if (fd26feb33ea3844ad8db78a766ff60b8d.h9748f13f52254d06b6b93b097025d034) { fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom();
+private void DeclareLocal ( out FlexCel.XlsAdapter.SeatOrderLine cache) { cache = null;  if (fd26feb33ea3844ad8db78a766ff60b8d.IsEmptyElement) { fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom();
 return; } string endTag = fd26feb33ea3844ad8db78a766ff60b8d.PopToken ();  if (!fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom()) return;
        cache = new FlexCel.XlsAdapter.SeatOrderLine();
        List<FlexCel.XlsAdapter.GroupByWrapper> levels = new List<FlexCel.XlsAdapter.GroupByWrapper>();
@@ -252,7 +252,7 @@ PrimitiveInt (levels[unchecked (levels.Count - 1)]);
        break; } }
        // Levels are stored in document order; an element with children but no lvl children yields
        // an empty array rather than null.
-       cache.Levels = levels.ToArray();} private void PrimitiveInt (FlexCel.XlsAdapter.GroupByWrapper level) { if (fd26feb33ea3844ad8db78a766ff60b8d.h9748f13f52254d06b6b93b097025d034) { fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom();
+       cache.Levels = levels.ToArray();} private void PrimitiveInt (FlexCel.XlsAdapter.GroupByWrapper level) { if (fd26feb33ea3844ad8db78a766ff60b8d.IsEmptyElement) { fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom();
 return; } string endTag = fd26feb33ea3844ad8db78a766ff60b8d.PopToken ();  if (!fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom()) return;
 List<FlexCel.XlsAdapter.CookieEndpoint> points = new List<FlexCel.XlsAdapter.CookieEndpoint>();
  while ( !fd26feb33ea3844ad8db78a766ff60b8d.UpdateTab (endTag)) { if (fd26feb33ea3844ad8db78a766ff60b8d.OpenIdSelector() == "pt") { points.Add (new FlexCel.XlsAdapter.CookieEndpoint());
@@ -265,7 +265,7 @@ level.Entries = points.ToArray(); }
        /// </summary>
        private void SetTagCache ( out FlexCel.XlsAdapter.TXlsxStringRef literal) { literal = new FlexCel.XlsAdapter.TXlsxStringRef();
  Pluralize ( out literal.q1739ba4c6da441dc90069093ead0eab7); }
-private void ParseStub ( out FlexCel.XlsAdapter.WrappingReader numbers) { numbers = null;  if (fd26feb33ea3844ad8db78a766ff60b8d.h9748f13f52254d06b6b93b097025d034) { fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom();
+private void ParseStub ( out FlexCel.XlsAdapter.WrappingReader numbers) { numbers = null;  if (fd26feb33ea3844ad8db78a766ff60b8d.IsEmptyElement) { fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom();
 return; } string endTag = fd26feb33ea3844ad8db78a766ff60b8d.PopToken ();  if (!fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom()) return;
        numbers = new FlexCel.XlsAdapter.WrappingReader();
   while ( !fd26feb33ea3844ad8db78a766ff60b8d.UpdateTab (endTag)) { switch (fd26feb33ea3844ad8db78a766ff60b8d.OpenIdSelector()) { case "numRef": numbers.r545f07f5fb114ea7bdbd8a4ae8ff4bed = true;
@@ -274,7 +274,7 @@ SetRange (out numbers.lac8939332644404c952d629907ba7d68);
 Overflow (out numbers.lac8939332644404c952d629907ba7d68);
        break;  default: fd26feb33ea3844ad8db78a766ff60b8d.XmlAndJson();
        break; } } }
-private void SetRange ( out FlexCel.XlsAdapter.TXlsxNumberRef reference) { reference = null;  if (fd26feb33ea3844ad8db78a766ff60b8d.h9748f13f52254d06b6b93b097025d034) { fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom();
+private void SetRange ( out FlexCel.XlsAdapter.TXlsxNumberRef reference) { reference = null;  if (fd26feb33ea3844ad8db78a766ff60b8d.IsEmptyElement) { fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom();
 return; } string endTag = fd26feb33ea3844ad8db78a766ff60b8d.PopToken ();  if (!fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom()) return;
        reference = new FlexCel.XlsAdapter.TXlsxNumberRef();
   while ( !fd26feb33ea3844ad8db78a766ff60b8d.UpdateTab (endTag)) { switch (fd26feb33ea3844ad8db78a766ff60b8d.OpenIdSelector()) { case "f": TransformToCss (out reference.i4b374617dd714d5a92368b5fb777c1da);

@@ -18,7 +18,7 @@ namespace FlexCel.XlsAdapter
             entry.t0cc9cecfbc0d4ed28a049dbc762f6001 = fd26feb33ea3844ad8db78a766ff60b8d.FindFiles("idx", 0);
             // An element with no children is consumed here and nothing more is read from it. The
             // same guard opens most readers in this class.
-            if (fd26feb33ea3844ad8db78a766ff60b8d.h9748f13f52254d06b6b93b097025d034)
+            if (fd26feb33ea3844ad8db78a766ff60b8d.IsEmptyElement)
             {
                 fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom();
                 return;
@@ -57,7 +57,7 @@ namespace FlexCel.XlsAdapter
         private void ValidateChange(out Redirectable layout)
         {
             layout=null;
-            if (fd26feb33ea3844ad8db78a766ff60b8d.h9748f13f52254d06b6b93b097025d034)
+            if (fd26feb33ea3844ad8db78a766ff60b8d.IsEmptyElement)
             {
                 fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom();
                 return;
@@ -92,7 +92,7 @@ namespace FlexCel.XlsAdapter
         private void GetCheckSum(out TXlsxManualLayout manualLayout)
         {
             manualLayout=new TXlsxManualLayout();
-            if (fd26feb33ea3844ad8db78a766ff60b8d.h9748f13f52254d06b6b93b097025d034)
+            if (fd26feb33ea3844ad8db78a766ff60b8d.IsEmptyElement)
             {
                 fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom();
                 return;
@@ -184,7 +184,7 @@ namespace FlexCel.XlsAdapter
         private void CoalesceTest(out TXlsxPivotFormats pivotFormats)
         {
             pivotFormats=null;
-            if (fd26feb33ea3844ad8db78a766ff60b8d.h9748f13f52254d06b6b93b097025d034)
+            if (fd26feb33ea3844ad8db78a766ff60b8d.IsEmptyElement)
             {
                 fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom();
                 return;
@@ -212,7 +212,7 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         private void RunCodeGen(List<RemoveAssembly> pivotFormatList)
         {
-            if (fd26feb33ea3844ad8db78a766ff60b8d.h9748f13f52254d06b6b93b097025d034)
+            if (fd26feb33ea3844ad8db78a766ff60b8d.IsEmptyElement)
             {
                 fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom();
                 return;
@@ -258,7 +258,7 @@ namespace FlexCel.XlsAdapter
         private void FlattenImage(out DeviceRequest marker)
         {
             marker=null;
-            if (fd26feb33ea3844ad8db78a766ff60b8d.h9748f13f52254d06b6b93b097025d034)
+            if (fd26feb33ea3844ad8db78a766ff60b8d.IsEmptyElement)
             {
                 fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom();
                 return;
@@ -353,7 +353,7 @@ namespace FlexCel.XlsAdapter
         private void GetSchemaTable(out MongoOp dataLabel)
         {
             dataLabel=null;
-            if (fd26feb33ea3844ad8db78a766ff60b8d.h9748f13f52254d06b6b93b097025d034)
+            if (fd26feb33ea3844ad8db78a766ff60b8d.IsEmptyElement)
             {
                 fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom();
                 return;
@@ -497,7 +497,7 @@ namespace FlexCel.XlsAdapter
         private void GetObjectIndex(out TwitterConfig view3D)
         {
             view3D=null;
-            if (fd26feb33ea3844ad8db78a766ff60b8d.h9748f13f52254d06b6b93b097025d034)
+            if (fd26feb33ea3844ad8db78a766ff60b8d.IsEmptyElement)
             {
                 fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom();
                 return;
@@ -591,7 +591,7 @@ namespace FlexCel.XlsAdapter
         private void WithProfile(out MvxTraceTrace surface)
         {
             surface=null;
-            if (fd26feb33ea3844ad8db78a766ff60b8d.h9748f13f52254d06b6b93b097025d034)
+            if (fd26feb33ea3844ad8db78a766ff60b8d.IsEmptyElement)
             {
                 fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom();
                 return;
@@ -629,7 +629,7 @@ namespace FlexCel.XlsAdapter
         private void TestSaveD(out ReplayProxy pictureOptions)
         {
             pictureOptions=null;
-            if (fd26feb33ea3844ad8db78a766ff60b8d.h9748f13f52254d06b6b93b097025d034)
+            if (fd26feb33ea3844ad8db78a766ff60b8d.IsEmptyElement)
             {
                 fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom();
                 return;
@@ -688,7 +688,7 @@ namespace FlexCel.XlsAdapter
         private void GetByOffset(out TPlotArea plotArea)
         {
             plotArea = null;
-            if (fd26feb33ea3844ad8db78a766ff60b8d.h9748f13f52254d06b6b93b097025d034)
+            if (fd26feb33ea3844ad8db78a766ff60b8d.IsEmptyElement)
             {
                 fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom();
                 return;

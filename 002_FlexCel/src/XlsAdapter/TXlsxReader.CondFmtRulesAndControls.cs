@@ -11,7 +11,7 @@ namespace FlexCel.XlsAdapter
           id = "";
           // Like the other readers, an empty element is stepped past with CreateFrom, so
           // the caller sees the reader after it.
-          if (n65c08eeb356d4631af4f0639549f6a59.h9748f13f52254d06b6b93b097025d034){
+          if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement){
             n65c08eeb356d4631af4f0639549f6a59.CreateFrom();return;
           }
           string endTag = n65c08eeb356d4631af4f0639549f6a59.PopToken();
@@ -33,7 +33,7 @@ namespace FlexCel.XlsAdapter
         {
           formula = "";
           TColorScaleDef entry = null;
-          if (n65c08eeb356d4631af4f0639549f6a59.h9748f13f52254d06b6b93b097025d034){
+          if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement){
             // CreateFrom is called here to step past the empty element, so the caller sees the
             // reader after it.
             n65c08eeb356d4631af4f0639549f6a59.CreateFrom();return null;
@@ -123,7 +123,7 @@ namespace FlexCel.XlsAdapter
           secondFormula = "";
           // An empty element has no children, so the reader is moved past it and both formulas
           // stay empty.
-          if (n65c08eeb356d4631af4f0639549f6a59.h9748f13f52254d06b6b93b097025d034){
+          if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement){
             n65c08eeb356d4631af4f0639549f6a59.CreateFrom();return;
           }
           string endTag = n65c08eeb356d4631af4f0639549f6a59.PopToken();
@@ -209,7 +209,7 @@ namespace FlexCel.XlsAdapter
         }
         private void TestNotRegex(TSheet sheet, Dictionary<int, FlexCel.Core.BsonChunk> controls)
         {
-          if (n65c08eeb356d4631af4f0639549f6a59.h9748f13f52254d06b6b93b097025d034){
+          if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement){
             n65c08eeb356d4631af4f0639549f6a59.CreateFrom();return;
           }
           string endTag = n65c08eeb356d4631af4f0639549f6a59.PopToken();
@@ -256,7 +256,7 @@ namespace FlexCel.XlsAdapter
           // The name attribute is read after the relationship part is parsed, so the reader must
           // be back on this element by then. StartAsync ensures that through DoAsPostAsync.
           control.ChildSections = n65c08eeb356d4631af4f0639549f6a59.GetAttribute("name");
-          if (n65c08eeb356d4631af4f0639549f6a59.h9748f13f52254d06b6b93b097025d034){
+          if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement){
             n65c08eeb356d4631af4f0639549f6a59.CreateFrom();return;
           }
           string endTag = n65c08eeb356d4631af4f0639549f6a59.PopToken();
@@ -318,7 +318,7 @@ namespace FlexCel.XlsAdapter
           props.RemoteProxy = n65c08eeb356d4631af4f0639549f6a59.Remember("sel", -1);
           props.CbLocals = GetTodosHtml(n65c08eeb356d4631af4f0639549f6a59.GetAttribute("seltype"));
           props.DependsOn = n65c08eeb356d4631af4f0639549f6a59.Remember("val", -1);
-          if (n65c08eeb356d4631af4f0639549f6a59.h9748f13f52254d06b6b93b097025d034){
+          if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement){
             n65c08eeb356d4631af4f0639549f6a59.CreateFrom();return;
           }
           string endTag = n65c08eeb356d4631af4f0639549f6a59.PopToken();
@@ -409,7 +409,7 @@ namespace FlexCel.XlsAdapter
             control.Drawing.Ensures = partType;
             control.Drawing.SearchRaw = partName;
           }
-          if (n65c08eeb356d4631af4f0639549f6a59.h9748f13f52254d06b6b93b097025d034){
+          if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement){
             n65c08eeb356d4631af4f0639549f6a59.CreateFrom();return;
           }
           string endTag = n65c08eeb356d4631af4f0639549f6a59.PopToken();
@@ -442,7 +442,7 @@ namespace FlexCel.XlsAdapter
         }
         private void CenterViewOn(TSheet sheet, bool isExtension)
         {
-          if (n65c08eeb356d4631af4f0639549f6a59.h9748f13f52254d06b6b93b097025d034){
+          if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement){
             n65c08eeb356d4631af4f0639549f6a59.CreateFrom();return;
           }
           string endTag = n65c08eeb356d4631af4f0639549f6a59.PopToken();
@@ -463,7 +463,7 @@ namespace FlexCel.XlsAdapter
         }
         private void ThisIsHome(TSheet sheet)
         {
-          if (n65c08eeb356d4631af4f0639549f6a59.h9748f13f52254d06b6b93b097025d034){
+          if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement){
             n65c08eeb356d4631af4f0639549f6a59.CreateFrom();return;
           }
           // Child names in this block are matched in the 2009 spreadsheet extension namespace. The
@@ -562,7 +562,7 @@ namespace FlexCel.XlsAdapter
         }
         private void DrawFoldLines(FlexCel.Core.TDataValidationInfo validation)
         {
-          if (n65c08eeb356d4631af4f0639549f6a59.h9748f13f52254d06b6b93b097025d034){
+          if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement){
             n65c08eeb356d4631af4f0639549f6a59.CreateFrom();return;
           }
           string endTag = n65c08eeb356d4631af4f0639549f6a59.PopToken();

@@ -51,7 +51,7 @@ namespace FlexCel.XlsAdapter
         {
             // When this flag is set, the element is consumed with CreateFrom and its children are
             // not read. Every reader in this file follows the same pattern.
-            if (n65c08eeb356d4631af4f0639549f6a59.h9748f13f52254d06b6b93b097025d034)
+            if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement)
             {
                 n65c08eeb356d4631af4f0639549f6a59.CreateFrom();
                 return;
@@ -94,7 +94,7 @@ namespace FlexCel.XlsAdapter
         {
             try
             {
-                if (n65c08eeb356d4631af4f0639549f6a59.h9748f13f52254d06b6b93b097025d034)
+                if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement)
                 {
                     n65c08eeb356d4631af4f0639549f6a59.CreateFrom();
                     return;
@@ -136,7 +136,7 @@ namespace FlexCel.XlsAdapter
 
             bool pivot = n65c08eeb356d4631af4f0639549f6a59.CanHandleType("pivot", false);
 
-            if (n65c08eeb356d4631af4f0639549f6a59.h9748f13f52254d06b6b93b097025d034)
+            if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement)
             {
                 n65c08eeb356d4631af4f0639549f6a59.CreateFrom();
                 return;
@@ -326,7 +326,7 @@ namespace FlexCel.XlsAdapter
             scriptPath = "";
             TIconSetDef icons = null;
 
-            if (n65c08eeb356d4631af4f0639549f6a59.h9748f13f52254d06b6b93b097025d034)
+            if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement)
             {
                 n65c08eeb356d4631af4f0639549f6a59.CreateFrom();
                 return (null);
@@ -389,7 +389,7 @@ namespace FlexCel.XlsAdapter
                 System.Collections.Generic.List<TConditionalFormatCustomIconDef> customIcons,
                 bool isExt, int topRow, int topCol)
         {
-            if (n65c08eeb356d4631af4f0639549f6a59.h9748f13f52254d06b6b93b097025d034)
+            if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement)
             {
                 n65c08eeb356d4631af4f0639549f6a59.CreateFrom();
                 return;
@@ -503,7 +503,7 @@ namespace FlexCel.XlsAdapter
         private string SetCapped()
         {
             string rt = "";
-            if (n65c08eeb356d4631af4f0639549f6a59.h9748f13f52254d06b6b93b097025d034)
+            if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement)
             {
                 n65c08eeb356d4631af4f0639549f6a59.CreateFrom();
                 return (rt);
@@ -618,7 +618,7 @@ namespace FlexCel.XlsAdapter
 
             TDataBarDef re = null;
 
-            if (n65c08eeb356d4631af4f0639549f6a59.h9748f13f52254d06b6b93b097025d034)
+            if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement)
             {
                 n65c08eeb356d4631af4f0639549f6a59.CreateFrom();
                 return (null);
@@ -723,7 +723,7 @@ namespace FlexCel.XlsAdapter
         private void ToCairoColor(out string extId)
         {
             extId = "";
-            if (n65c08eeb356d4631af4f0639549f6a59.h9748f13f52254d06b6b93b097025d034)
+            if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement)
             {
                 n65c08eeb356d4631af4f0639549f6a59.CreateFrom();
                 return;

@@ -13,7 +13,7 @@ namespace FlexCel.XlsAdapter
 	{
         private void GetIndices(TObjectType t, TObjectProperties properties, ref CompileAsset aChr, TSheet handler)
 		{
-			if (n65c08eeb356d4631af4f0639549f6a59.h9748f13f52254d06b6b93b097025d034)
+			if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement)
 			{
 				n65c08eeb356d4631af4f0639549f6a59.CreateFrom();
 				return;
@@ -366,7 +366,7 @@ namespace FlexCel.XlsAdapter
 
 		private void GetVersions(TSheet handler, ChainsawTarget client)
 		{
-			if (n65c08eeb356d4631af4f0639549f6a59.h9748f13f52254d06b6b93b097025d034)
+			if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement)
 			{
 				n65c08eeb356d4631af4f0639549f6a59.CreateFrom();
 				return;
@@ -392,7 +392,7 @@ namespace FlexCel.XlsAdapter
 
 		private void MatchStloc(List<string> authors)
 		{
-			if (n65c08eeb356d4631af4f0639549f6a59.h9748f13f52254d06b6b93b097025d034)
+			if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement)
 			{
 				n65c08eeb356d4631af4f0639549f6a59.CreateFrom();
 				return;
@@ -410,7 +410,7 @@ namespace FlexCel.XlsAdapter
 	
 		private void IsKnownPath(List<string> authors, TSheet handler, ChainsawTarget client) 
 		{
-			if (n65c08eeb356d4631af4f0639549f6a59.h9748f13f52254d06b6b93b097025d034)
+			if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement)
 			{
 				n65c08eeb356d4631af4f0639549f6a59.CreateFrom();
 				return;
@@ -439,7 +439,7 @@ namespace FlexCel.XlsAdapter
 				author = authors[authorId];
 			}
 
-			if (n65c08eeb356d4631af4f0639549f6a59.h9748f13f52254d06b6b93b097025d034)
+			if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement)
 			{
 				n65c08eeb356d4631af4f0639549f6a59.CreateFrom();
 				return;
@@ -491,7 +491,7 @@ namespace FlexCel.XlsAdapter
 		
 		private void TestCInt64Id(TWorkbookGlobals client)
 		{
-			if (n65c08eeb356d4631af4f0639549f6a59.h9748f13f52254d06b6b93b097025d034)
+			if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement)
 			{
 				n65c08eeb356d4631af4f0639549f6a59.CreateFrom();
 				return;

@@ -150,7 +150,7 @@ internal partial class TXlsxReader : InstanceProxy
         var result = new TSheetPageSetup();
         // An empty element has no children to read; it is stepped over and an empty result is
         // returned.
-        if (n65c08eeb356d4631af4f0639549f6a59.h9748f13f52254d06b6b93b097025d034)
+        if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement)
         {
             n65c08eeb356d4631af4f0639549f6a59.CreateFrom();
             return result;

@@ -9,7 +9,7 @@ namespace FlexCel.XlsAdapter
             TextType NewSiblings = GetNextToken();
             // A self-closing cellStyle has no children, so the style built from its attributes is
             // returned as it is.
-            if (n65c08eeb356d4631af4f0639549f6a59.h9748f13f52254d06b6b93b097025d034) { n65c08eeb356d4631af4f0639549f6a59.CreateFrom(); return NewSiblings; }
+            if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement) { n65c08eeb356d4631af4f0639549f6a59.CreateFrom(); return NewSiblings; }
 
             string endTag = n65c08eeb356d4631af4f0639549f6a59.PopToken();
             if (!n65c08eeb356d4631af4f0639549f6a59.CreateFrom()) return NewSiblings;
@@ -59,7 +59,7 @@ namespace FlexCel.XlsAdapter
         {
 
             // An empty element adds no entries and still consumes the tag.
-            if (n65c08eeb356d4631af4f0639549f6a59.h9748f13f52254d06b6b93b097025d034) { n65c08eeb356d4631af4f0639549f6a59.CreateFrom(); return; }
+            if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement) { n65c08eeb356d4631af4f0639549f6a59.CreateFrom(); return; }
 
             string endTag = n65c08eeb356d4631af4f0639549f6a59.PopToken();
             if (!n65c08eeb356d4631af4f0639549f6a59.CreateFrom()) return;
@@ -84,7 +84,7 @@ namespace FlexCel.XlsAdapter
             // isStyleXf is passed twice: once as the xf kind and once as the default for the apply
             // flags. A style format therefore links every part unless an attribute says otherwise.
             TXFRecord NewSiblings = ValidateMinute(isStyleXf, isStyleXf);
-            if (n65c08eeb356d4631af4f0639549f6a59.h9748f13f52254d06b6b93b097025d034) { n65c08eeb356d4631af4f0639549f6a59.CreateFrom(); return NewSiblings; }
+            if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement) { n65c08eeb356d4631af4f0639549f6a59.CreateFrom(); return NewSiblings; }
 
             string endTag = n65c08eeb356d4631af4f0639549f6a59.PopToken();
             if (!n65c08eeb356d4631af4f0639549f6a59.CreateFrom()) return NewSiblings;
@@ -253,7 +253,7 @@ namespace FlexCel.XlsAdapter
 
         private void IsLower(TWorkbookGlobals styles)
         {
-            if (n65c08eeb356d4631af4f0639549f6a59.h9748f13f52254d06b6b93b097025d034) { n65c08eeb356d4631af4f0639549f6a59.CreateFrom(); return; }
+            if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement) { n65c08eeb356d4631af4f0639549f6a59.CreateFrom(); return; }
 
             string endTag = n65c08eeb356d4631af4f0639549f6a59.PopToken();
             if (!n65c08eeb356d4631af4f0639549f6a59.CreateFrom()) return;
@@ -282,7 +282,7 @@ namespace FlexCel.XlsAdapter
 
         private static void ConvertCast(TWorkbookGlobals styles, TOpenXmlReader reader)
         {
-            if (reader.h9748f13f52254d06b6b93b097025d034) { reader.CreateFrom(); return; }
+            if (reader.IsEmptyElement) { reader.CreateFrom(); return; }
 
             string endTag = reader.PopToken();
             if (!reader.CreateFrom()) return;
@@ -325,7 +325,7 @@ namespace FlexCel.XlsAdapter
 
         internal override void CopyToEvents(TDxfList dxfList)
         {
-            if (n65c08eeb356d4631af4f0639549f6a59.h9748f13f52254d06b6b93b097025d034) { n65c08eeb356d4631af4f0639549f6a59.CreateFrom(); return; }
+            if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement) { n65c08eeb356d4631af4f0639549f6a59.CreateFrom(); return; }
 
             string endTag = n65c08eeb356d4631af4f0639549f6a59.PopToken();
             if (!n65c08eeb356d4631af4f0639549f6a59.CreateFrom()) return;
@@ -351,7 +351,7 @@ namespace FlexCel.XlsAdapter
 
         private void DecompileEvent(TDxfRecord dxf)
         {
-            if (n65c08eeb356d4631af4f0639549f6a59.h9748f13f52254d06b6b93b097025d034) { n65c08eeb356d4631af4f0639549f6a59.CreateFrom(); return; }
+            if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement) { n65c08eeb356d4631af4f0639549f6a59.CreateFrom(); return; }
 
             string endTag = n65c08eeb356d4631af4f0639549f6a59.PopToken();
             if (!n65c08eeb356d4631af4f0639549f6a59.CreateFrom()) return;
@@ -430,7 +430,7 @@ namespace FlexCel.XlsAdapter
 
         private void Substitute10(TWorkbookGlobals styles)
         {
-            if (n65c08eeb356d4631af4f0639549f6a59.h9748f13f52254d06b6b93b097025d034) { n65c08eeb356d4631af4f0639549f6a59.CreateFrom(); return; }
+            if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement) { n65c08eeb356d4631af4f0639549f6a59.CreateFrom(); return; }
 
             string endTag = n65c08eeb356d4631af4f0639549f6a59.PopToken();
             if (!n65c08eeb356d4631af4f0639549f6a59.CreateFrom()) return;
@@ -455,7 +455,7 @@ namespace FlexCel.XlsAdapter
 
         private void ParseUri(TWorkbookGlobals styles)
         {
-            if (n65c08eeb356d4631af4f0639549f6a59.h9748f13f52254d06b6b93b097025d034) { n65c08eeb356d4631af4f0639549f6a59.CreateFrom(); return; }
+            if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement) { n65c08eeb356d4631af4f0639549f6a59.CreateFrom(); return; }
 
             string endTag = n65c08eeb356d4631af4f0639549f6a59.PopToken();
             if (!n65c08eeb356d4631af4f0639549f6a59.CreateFrom()) return;
@@ -484,7 +484,7 @@ namespace FlexCel.XlsAdapter
             tableStyles.jffb22b14bf10430fa51d564d96ffe3a6 = n65c08eeb356d4631af4f0639549f6a59.GetAttribute("defaultTableStyle");
             tableStyles.e766fdf8852d24a25bfa1ad293c03b669 = n65c08eeb356d4631af4f0639549f6a59.GetAttribute("defaultPivotStyle");
 
-            if (n65c08eeb356d4631af4f0639549f6a59.h9748f13f52254d06b6b93b097025d034) { n65c08eeb356d4631af4f0639549f6a59.CreateFrom(); return; }
+            if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement) { n65c08eeb356d4631af4f0639549f6a59.CreateFrom(); return; }
 
             string endTag = n65c08eeb356d4631af4f0639549f6a59.PopToken();
             if (!n65c08eeb356d4631af4f0639549f6a59.CreateFrom()) return;
@@ -511,7 +511,7 @@ namespace FlexCel.XlsAdapter
 
         private void ModifyWith(FieldGetter tableStyle, int dxfOffset)
         {
-            if (n65c08eeb356d4631af4f0639549f6a59.h9748f13f52254d06b6b93b097025d034) { n65c08eeb356d4631af4f0639549f6a59.CreateFrom(); return; }
+            if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement) { n65c08eeb356d4631af4f0639549f6a59.CreateFrom(); return; }
 
             string endTag = n65c08eeb356d4631af4f0639549f6a59.PopToken();
             if (!n65c08eeb356d4631af4f0639549f6a59.CreateFrom()) return;
@@ -607,7 +607,7 @@ namespace FlexCel.XlsAdapter
 
         private void CreateForSpan(TWorkbookGlobals styles)
         {
-            if (n65c08eeb356d4631af4f0639549f6a59.h9748f13f52254d06b6b93b097025d034) { n65c08eeb356d4631af4f0639549f6a59.CreateFrom(); return; }
+            if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement) { n65c08eeb356d4631af4f0639549f6a59.CreateFrom(); return; }
 
             string endTag = n65c08eeb356d4631af4f0639549f6a59.PopToken();
             if (!n65c08eeb356d4631af4f0639549f6a59.CreateFrom()) return;
@@ -633,7 +633,7 @@ namespace FlexCel.XlsAdapter
 
         private void ValuesEquals(TWorkbookGlobals styles)
         {
-            if (n65c08eeb356d4631af4f0639549f6a59.h9748f13f52254d06b6b93b097025d034) { n65c08eeb356d4631af4f0639549f6a59.CreateFrom(); return; }
+            if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement) { n65c08eeb356d4631af4f0639549f6a59.CreateFrom(); return; }
 
             string endTag = n65c08eeb356d4631af4f0639549f6a59.PopToken();
             if (!n65c08eeb356d4631af4f0639549f6a59.CreateFrom()) return;

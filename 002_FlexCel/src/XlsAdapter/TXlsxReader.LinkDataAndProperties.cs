@@ -17,7 +17,7 @@ internal partial class TXlsxReader : InstanceProxy
         TSupBookRecord info = TSupBookRecord.Equals2(ShortenName(id), "");
         // An empty element has no children, so it is only stepped over; PopToken would otherwise
         // wait for an end tag that never comes.
-        if (n65c08eeb356d4631af4f0639549f6a59.h9748f13f52254d06b6b93b097025d034)
+        if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement)
         {
             n65c08eeb356d4631af4f0639549f6a59.CreateFrom();
             return info;
@@ -62,7 +62,7 @@ internal partial class TXlsxReader : InstanceProxy
 
     private void OnDragEnter(TSupBookRecord info)
     {
-        if (n65c08eeb356d4631af4f0639549f6a59.h9748f13f52254d06b6b93b097025d034)
+        if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement)
         {
             n65c08eeb356d4631af4f0639549f6a59.CreateFrom();
             return;
@@ -90,7 +90,7 @@ internal partial class TXlsxReader : InstanceProxy
 
     private void SwitchMode4(TSupBookRecord info, bool dates1904)
     {
-        if (n65c08eeb356d4631af4f0639549f6a59.h9748f13f52254d06b6b93b097025d034)
+        if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement)
         {
             n65c08eeb356d4631af4f0639549f6a59.CreateFrom();
             return;
@@ -124,7 +124,7 @@ internal partial class TXlsxReader : InstanceProxy
             n65c08eeb356d4631af4f0639549f6a59.ClearSelection();
             return;
         }
-        if (n65c08eeb356d4631af4f0639549f6a59.h9748f13f52254d06b6b93b097025d034)
+        if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement)
         {
             n65c08eeb356d4631af4f0639549f6a59.CreateFrom();
             return;
@@ -150,7 +150,7 @@ internal partial class TXlsxReader : InstanceProxy
         // Row numbers in the XML are one-based and stored zero-based; r="1" becomes row 0, and a
         // missing "r" gives -1.
         int row = checked(n65c08eeb356d4631af4f0639549f6a59.Remember("r", 0) - 1);
-        if (n65c08eeb356d4631af4f0639549f6a59.h9748f13f52254d06b6b93b097025d034)
+        if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement)
         {
             n65c08eeb356d4631af4f0639549f6a59.CreateFrom();
             return;
@@ -195,7 +195,7 @@ internal partial class TXlsxReader : InstanceProxy
         }
         string cellType = n65c08eeb356d4631af4f0639549f6a59.GetAttribute("t");
         string stopToken = n65c08eeb356d4631af4f0639549f6a59.PopToken();
-        if (n65c08eeb356d4631af4f0639549f6a59.h9748f13f52254d06b6b93b097025d034)
+        if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement)
         {
             n65c08eeb356d4631af4f0639549f6a59.CreateFrom();
             return;
@@ -293,7 +293,7 @@ internal partial class TXlsxReader : InstanceProxy
 
     private void Symmetric(TSupBookRecord info)
     {
-        if (n65c08eeb356d4631af4f0639549f6a59.h9748f13f52254d06b6b93b097025d034)
+        if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement)
         {
             n65c08eeb356d4631af4f0639549f6a59.CreateFrom();
             return;
@@ -329,7 +329,7 @@ internal partial class TXlsxReader : InstanceProxy
     {
         string id = n65c08eeb356d4631af4f0639549f6a59.GetNextElement("id");
         TSupBookRecord info = TSupBookRecord.TestBsonArray(n65c08eeb356d4631af4f0639549f6a59.GetAttribute("progId"), ShortenName(id));
-        if (n65c08eeb356d4631af4f0639549f6a59.h9748f13f52254d06b6b93b097025d034)
+        if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement)
         {
             n65c08eeb356d4631af4f0639549f6a59.CreateFrom();
             return info;
@@ -355,7 +355,7 @@ internal partial class TXlsxReader : InstanceProxy
 
     private void MissingJson(TSupBookRecord info)
     {
-        if (n65c08eeb356d4631af4f0639549f6a59.h9748f13f52254d06b6b93b097025d034)
+        if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement)
         {
             n65c08eeb356d4631af4f0639549f6a59.CreateFrom();
             return;
@@ -389,7 +389,7 @@ internal partial class TXlsxReader : InstanceProxy
         string ddeService = n65c08eeb356d4631af4f0639549f6a59.GetAttribute("ddeService");
         string ddeTopic = n65c08eeb356d4631af4f0639549f6a59.GetAttribute("ddeTopic");
         TSupBookRecord info = TSupBookRecord.TestBsonArray(ddeService, ddeTopic);
-        if (n65c08eeb356d4631af4f0639549f6a59.h9748f13f52254d06b6b93b097025d034)
+        if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement)
         {
             n65c08eeb356d4631af4f0639549f6a59.CreateFrom();
             return info;
@@ -415,7 +415,7 @@ internal partial class TXlsxReader : InstanceProxy
 
     private void ToExplicitArgs(TSupBookRecord info)
     {
-        if (n65c08eeb356d4631af4f0639549f6a59.h9748f13f52254d06b6b93b097025d034)
+        if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement)
         {
             n65c08eeb356d4631af4f0639549f6a59.CreateFrom();
             return;
@@ -466,7 +466,7 @@ internal partial class TXlsxReader : InstanceProxy
 
     private void TextNode(Indirection coreProperties)
     {
-        if (n65c08eeb356d4631af4f0639549f6a59.h9748f13f52254d06b6b93b097025d034)
+        if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement)
         {
             n65c08eeb356d4631af4f0639549f6a59.CreateFrom();
             return;
@@ -568,7 +568,7 @@ internal partial class TXlsxReader : InstanceProxy
 
     private void BindSetMember(Indirection coreProperties, XmlDocRenderer extendedProperties)
     {
-        if (n65c08eeb356d4631af4f0639549f6a59.h9748f13f52254d06b6b93b097025d034)
+        if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement)
         {
             n65c08eeb356d4631af4f0639549f6a59.CreateFrom();
             return;
@@ -632,7 +632,7 @@ internal partial class TXlsxReader : InstanceProxy
 
     private void RunProcess(QueryViewModel customProperties)
     {
-        if (n65c08eeb356d4631af4f0639549f6a59.h9748f13f52254d06b6b93b097025d034)
+        if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement)
         {
             n65c08eeb356d4631af4f0639549f6a59.CreateFrom();
             return;

@@ -134,7 +134,7 @@ internal partial class TXlsxReader:InstanceProxy
         e1.Cres3.LastTop = n65c08eeb356d4631af4f0639549f6a59.CanHandleType("filterMode", false);
 
         // An empty element has no children to scan, so only the start tag is consumed.
-        if (n65c08eeb356d4631af4f0639549f6a59.h9748f13f52254d06b6b93b097025d034) n65c08eeb356d4631af4f0639549f6a59.CreateFrom();
+        if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement) n65c08eeb356d4631af4f0639549f6a59.CreateFrom();
         else
         {
             string tagName = n65c08eeb356d4631af4f0639549f6a59.PopToken();
@@ -275,7 +275,7 @@ internal partial class TXlsxReader:InstanceProxy
     /// 
     private void StarRegister2(TSheet p)
     { 
-        if (n65c08eeb356d4631af4f0639549f6a59.h9748f13f52254d06b6b93b097025d034) n65c08eeb356d4631af4f0639549f6a59.CreateFrom();
+        if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement) n65c08eeb356d4631af4f0639549f6a59.CreateFrom();
         else
         {
             string s = n65c08eeb356d4631af4f0639549f6a59.PopToken();
@@ -351,7 +351,7 @@ internal partial class TXlsxReader:InstanceProxy
         p.NicknameRow.Compact =  n65c08eeb356d4631af4f0639549f6a59.Remember("zoomScaleNormal", 0);
         p.NicknameRow.HttpUserAgent = n65c08eeb356d4631af4f0639549f6a59.Remember("zoomScaleSheetLayoutView", 0);
 
-        if (n65c08eeb356d4631af4f0639549f6a59.h9748f13f52254d06b6b93b097025d034) n65c08eeb356d4631af4f0639549f6a59.CreateFrom();
+        if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement) n65c08eeb356d4631af4f0639549f6a59.CreateFrom();
         else
         {    
             string tagName = n65c08eeb356d4631af4f0639549f6a59.PopToken();
@@ -478,7 +478,7 @@ internal partial class TXlsxReader:InstanceProxy
     #region Parts
     private void GetLeaseId(TSheet p, int ownerTab)
     {
-        if (n65c08eeb356d4631af4f0639549f6a59.h9748f13f52254d06b6b93b097025d034) n65c08eeb356d4631af4f0639549f6a59.CreateFrom();
+        if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement) n65c08eeb356d4631af4f0639549f6a59.CreateFrom();
         else
         {
             string s = n65c08eeb356d4631af4f0639549f6a59.PopToken();

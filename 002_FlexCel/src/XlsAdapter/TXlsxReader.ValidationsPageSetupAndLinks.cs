@@ -42,7 +42,7 @@ namespace FlexCel.XlsAdapter
             // If the flag is set, the reader is advanced once and nothing is read, so ranges and
             // info keep the values passed in and no normalization runs. The same early exit
             // appears in every child-reading loop in this class.
-            if (n65c08eeb356d4631af4f0639549f6a59.h9748f13f52254d06b6b93b097025d034) { n65c08eeb356d4631af4f0639549f6a59.CreateFrom();  return; }
+            if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement) { n65c08eeb356d4631af4f0639549f6a59.CreateFrom();  return; }
             string ruo = n65c08eeb356d4631af4f0639549f6a59.PopToken();
             if (!(n65c08eeb356d4631af4f0639549f6a59.CreateFrom())) { return; }
             // Loops until the end token taken above is reached. Any child not matched below must
@@ -79,7 +79,7 @@ namespace FlexCel.XlsAdapter
         private string HasAnyClaim()
         {
             string formula = "";
-            if (n65c08eeb356d4631af4f0639549f6a59.h9748f13f52254d06b6b93b097025d034) { n65c08eeb356d4631af4f0639549f6a59.CreateFrom();  return formula; }
+            if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement) { n65c08eeb356d4631af4f0639549f6a59.CreateFrom();  return formula; }
             string ibe = n65c08eeb356d4631af4f0639549f6a59.PopToken();
             if (!(n65c08eeb356d4631af4f0639549f6a59.CreateFrom())) { return formula; }
             while (!(n65c08eeb356d4631af4f0639549f6a59.UpdateTab(ibe)))
@@ -222,7 +222,7 @@ namespace FlexCel.XlsAdapter
             sheet.OpenId20.DiffFirstPage = n65c08eeb356d4631af4f0639549f6a59.CanHandleType("differentFirst", false);
             sheet.OpenId20.ScaleWithDoc = n65c08eeb356d4631af4f0639549f6a59.CanHandleType("scaleWithDoc", true);
             sheet.OpenId20.AlignMargins = n65c08eeb356d4631af4f0639549f6a59.CanHandleType("alignWithMargins", true);
-            if (n65c08eeb356d4631af4f0639549f6a59.h9748f13f52254d06b6b93b097025d034) { n65c08eeb356d4631af4f0639549f6a59.CreateFrom();  return; }
+            if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement) { n65c08eeb356d4631af4f0639549f6a59.CreateFrom();  return; }
             string ruo = n65c08eeb356d4631af4f0639549f6a59.PopToken();
             if (!(n65c08eeb356d4631af4f0639549f6a59.CreateFrom())) { return; }
             while (!(n65c08eeb356d4631af4f0639549f6a59.UpdateTab(ruo)))
@@ -250,7 +250,7 @@ namespace FlexCel.XlsAdapter
 
         private void Decompress(TSheet sheet)
         {
-            if (n65c08eeb356d4631af4f0639549f6a59.h9748f13f52254d06b6b93b097025d034) { n65c08eeb356d4631af4f0639549f6a59.CreateFrom();  return; }
+            if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement) { n65c08eeb356d4631af4f0639549f6a59.CreateFrom();  return; }
             string ruo = n65c08eeb356d4631af4f0639549f6a59.PopToken();
             if (!(n65c08eeb356d4631af4f0639549f6a59.CreateFrom())) { return; }
             while (!(n65c08eeb356d4631af4f0639549f6a59.UpdateTab(ruo)))
@@ -326,7 +326,7 @@ namespace FlexCel.XlsAdapter
 
         private void FixupElement(TSheet sheet)
         {
-            if (n65c08eeb356d4631af4f0639549f6a59.h9748f13f52254d06b6b93b097025d034) { n65c08eeb356d4631af4f0639549f6a59.CreateFrom();  return; }
+            if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement) { n65c08eeb356d4631af4f0639549f6a59.CreateFrom();  return; }
             string endTag = n65c08eeb356d4631af4f0639549f6a59.PopToken();
             if (!(n65c08eeb356d4631af4f0639549f6a59.CreateFrom())) { return; }
             while (!(n65c08eeb356d4631af4f0639549f6a59.UpdateTab(endTag)))
@@ -350,7 +350,7 @@ namespace FlexCel.XlsAdapter
 
         private void MediaBubbling3(TSheet sheet)
         {
-            if (n65c08eeb356d4631af4f0639549f6a59.h9748f13f52254d06b6b93b097025d034) { n65c08eeb356d4631af4f0639549f6a59.CreateFrom();  return; }
+            if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement) { n65c08eeb356d4631af4f0639549f6a59.CreateFrom();  return; }
             string ruo = n65c08eeb356d4631af4f0639549f6a59.PopToken();
             if (!(n65c08eeb356d4631af4f0639549f6a59.CreateFrom())) { return; }
             while (!(n65c08eeb356d4631af4f0639549f6a59.UpdateTab(ruo)))
@@ -373,7 +373,7 @@ namespace FlexCel.XlsAdapter
 
         private void AsUnmapKeys(TSheet sheet, Dictionary<int, BsonChunk> objects)
         {
-            if (n65c08eeb356d4631af4f0639549f6a59.h9748f13f52254d06b6b93b097025d034) { n65c08eeb356d4631af4f0639549f6a59.CreateFrom();  return; }
+            if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement) { n65c08eeb356d4631af4f0639549f6a59.CreateFrom();  return; }
             string ruo = n65c08eeb356d4631af4f0639549f6a59.PopToken();
             if (!(n65c08eeb356d4631af4f0639549f6a59.CreateFrom())) { return; }
             while (!(n65c08eeb356d4631af4f0639549f6a59.UpdateTab(ruo)))
@@ -510,7 +510,7 @@ namespace FlexCel.XlsAdapter
 
         private void ResultUpdated(TSheet sheet)
         {
-            if (n65c08eeb356d4631af4f0639549f6a59.h9748f13f52254d06b6b93b097025d034) { n65c08eeb356d4631af4f0639549f6a59.CreateFrom();  return; }
+            if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement) { n65c08eeb356d4631af4f0639549f6a59.CreateFrom();  return; }
             string ruo = n65c08eeb356d4631af4f0639549f6a59.PopToken();
             if (!(n65c08eeb356d4631af4f0639549f6a59.CreateFrom())) { return; }
             while (!(n65c08eeb356d4631af4f0639549f6a59.UpdateTab(ruo)))
@@ -539,7 +539,7 @@ namespace FlexCel.XlsAdapter
 
         private void GetNavigator(TSheet sheet)
         {
-            if (n65c08eeb356d4631af4f0639549f6a59.h9748f13f52254d06b6b93b097025d034) { n65c08eeb356d4631af4f0639549f6a59.CreateFrom();  return; }
+            if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement) { n65c08eeb356d4631af4f0639549f6a59.CreateFrom();  return; }
             string ruo = n65c08eeb356d4631af4f0639549f6a59.PopToken();
             if (!(n65c08eeb356d4631af4f0639549f6a59.CreateFrom())) { return; }
             while (!(n65c08eeb356d4631af4f0639549f6a59.UpdateTab(ruo)))
@@ -566,7 +566,7 @@ namespace FlexCel.XlsAdapter
 
         private void LoadSchemaSet(TSheet sheet, int sheetIndex)
         {
-            if (n65c08eeb356d4631af4f0639549f6a59.h9748f13f52254d06b6b93b097025d034) { n65c08eeb356d4631af4f0639549f6a59.CreateFrom();  return; }
+            if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement) { n65c08eeb356d4631af4f0639549f6a59.CreateFrom();  return; }
             string ruo = n65c08eeb356d4631af4f0639549f6a59.PopToken();
             if (!(n65c08eeb356d4631af4f0639549f6a59.CreateFrom())) { return; }
             // The row cache and last row are shared across all rows of this sheet; -1 means no row

@@ -60,7 +60,7 @@ namespace FlexCel.XlsAdapter
 
 			// An empty element has no children to walk. It is closed here and nothing is
 			// registered, so it is never added to the drawings.
-			if (n65c08eeb356d4631af4f0639549f6a59.h9748f13f52254d06b6b93b097025d034)
+			if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement)
 			{
 				n65c08eeb356d4631af4f0639549f6a59.CreateFrom();
 				return;
@@ -355,7 +355,7 @@ namespace FlexCel.XlsAdapter
 
 			props.PreferRelativeSize = InitAsync(n65c08eeb356d4631af4f0639549f6a59.GetAttribute("preferrelative", "urn:schemas-microsoft-com:office:office"), true);
 
-			if (n65c08eeb356d4631af4f0639549f6a59.h9748f13f52254d06b6b93b097025d034)
+			if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement)
 			{
 				n65c08eeb356d4631af4f0639549f6a59.CreateFrom();
 				return;

@@ -19,7 +19,7 @@ namespace FlexCel.XlsAdapter
 		{
 			// An empty element has no children and no end tag, so it is consumed and the loop
 			// below is never entered.
-			if (n65c08eeb356d4631af4f0639549f6a59.h9748f13f52254d06b6b93b097025d034)
+			if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement)
 			{
 				n65c08eeb356d4631af4f0639549f6a59.CreateFrom();
 				return;
@@ -86,7 +86,7 @@ namespace FlexCel.XlsAdapter
 		{
 			if (pivotCaches == null)
 				pivotCaches = new ObjectPool();
-			if (n65c08eeb356d4631af4f0639549f6a59.h9748f13f52254d06b6b93b097025d034)
+			if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement)
 			{
 				n65c08eeb356d4631af4f0639549f6a59.CreateFrom();
 				return;
@@ -110,7 +110,7 @@ namespace FlexCel.XlsAdapter
 
 		private void OnStatusLong(ObjectPool pivotCaches, bool flag)
 		{
-			if (n65c08eeb356d4631af4f0639549f6a59.h9748f13f52254d06b6b93b097025d034)
+			if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement)
 			{
 				n65c08eeb356d4631af4f0639549f6a59.CreateFrom();
 				return;
@@ -134,7 +134,7 @@ namespace FlexCel.XlsAdapter
 
 		private void GetLastLine1(TWorkbookGlobals workbook)
 		{
-			if (n65c08eeb356d4631af4f0639549f6a59.h9748f13f52254d06b6b93b097025d034)
+			if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement)
 			{
 				n65c08eeb356d4631af4f0639549f6a59.CreateFrom();
 				return;
@@ -314,7 +314,7 @@ namespace FlexCel.XlsAdapter
 
 		private void GetSetting3()
 		{
-			if (n65c08eeb356d4631af4f0639549f6a59.h9748f13f52254d06b6b93b097025d034)
+			if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement)
 			{
 				n65c08eeb356d4631af4f0639549f6a59.CreateFrom();
 				return;
@@ -375,7 +375,7 @@ namespace FlexCel.XlsAdapter
 		{
 			xmlMap.SelectionNamespaces = n65c08eeb356d4631af4f0639549f6a59.GetAttribute("SelectionNamespaces");
 			
-			if (n65c08eeb356d4631af4f0639549f6a59.h9748f13f52254d06b6b93b097025d034)
+			if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement)
 			{
 				n65c08eeb356d4631af4f0639549f6a59.CreateFrom();
 				return;
@@ -414,7 +414,7 @@ namespace FlexCel.XlsAdapter
 			schema.Namespace = n65c08eeb356d4631af4f0639549f6a59.GetAttribute("Namespace");
 			schema.Language = n65c08eeb356d4631af4f0639549f6a59.GetAttribute("SchemaLanguage");
 			
-			if (n65c08eeb356d4631af4f0639549f6a59.h9748f13f52254d06b6b93b097025d034)
+			if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement)
 			{
 				n65c08eeb356d4631af4f0639549f6a59.CreateFrom();
 				return;
@@ -443,7 +443,7 @@ namespace FlexCel.XlsAdapter
 			map.PreserveSortAFLayout = n65c08eeb356d4631af4f0639549f6a59.CanHandleType("PreserveSortAFLayout", false);
 			map.PreserveFormat = n65c08eeb356d4631af4f0639549f6a59.CanHandleType("PreserveFormat", false);
 			
-			if (n65c08eeb356d4631af4f0639549f6a59.h9748f13f52254d06b6b93b097025d034)
+			if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement)
 			{
 				n65c08eeb356d4631af4f0639549f6a59.CreateFrom();
 				return;
@@ -475,7 +475,7 @@ namespace FlexCel.XlsAdapter
 			// wrapping; an in-range number with no matching enum member is still stored.
 			dataBinding.DataBindingLoadMode = (TDataBindingLoadMode)checked((int)n65c08eeb356d4631af4f0639549f6a59.FindFiles("DataBindingLoadMode", 0));
 			
-			if (n65c08eeb356d4631af4f0639549f6a59.h9748f13f52254d06b6b93b097025d034)
+			if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement)
 			{
 				n65c08eeb356d4631af4f0639549f6a59.CreateFrom();
 				return;
@@ -571,7 +571,7 @@ namespace FlexCel.XlsAdapter
 
 		private void SetWindowPos(TWorkbookGlobals workbook)
 		{
-			if (n65c08eeb356d4631af4f0639549f6a59.h9748f13f52254d06b6b93b097025d034)
+			if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement)
 			{
 				n65c08eeb356d4631af4f0639549f6a59.CreateFrom();
 				return;
@@ -628,7 +628,7 @@ namespace FlexCel.XlsAdapter
 
 		private void TranslateTake(TWorkbookGlobals workbook)
 		{
-			if (n65c08eeb356d4631af4f0639549f6a59.h9748f13f52254d06b6b93b097025d034)
+			if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement)
 			{
 				n65c08eeb356d4631af4f0639549f6a59.CreateFrom();
 				return;

@@ -102,7 +102,7 @@ namespace FlexCel.XlsAdapter
         private void PagingStep(TWorkbookGlobals globals, List<String> externalNames, List<String> nameFormulas)
         {
             // An empty element has no children to read, so the reader just moves past it.
-            if (reader.h9748f13f52254d06b6b93b097025d034)
+            if (reader.IsEmptyElement)
             {
                 reader.CreateFrom();
                 return;
@@ -184,7 +184,7 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         private void Array2(TWorkbookGlobals globals)
         {
-            if (reader.h9748f13f52254d06b6b93b097025d034)
+            if (reader.IsEmptyElement)
             {
                 globals.AddSpace(new TKeptXmlElement(reader));
                 return;
@@ -248,7 +248,7 @@ namespace FlexCel.XlsAdapter
 
         private void TestVersion(TWorkbookGlobals globals)
         {
-            if (reader.h9748f13f52254d06b6b93b097025d034)
+            if (reader.IsEmptyElement)
             {
                 reader.CreateFrom();
                 return;
@@ -291,7 +291,7 @@ namespace FlexCel.XlsAdapter
 
         private void UseMockAdapter(TWorkbookGlobals globals, bool extended)
         {
-            if (reader.h9748f13f52254d06b6b93b097025d034)
+            if (reader.IsEmptyElement)
             {
                 reader.CreateFrom();
                 return;
@@ -343,7 +343,7 @@ namespace FlexCel.XlsAdapter
 
         private void IsClsCompliant(TWorkbookGlobals globals)
         {
-            if (reader.h9748f13f52254d06b6b93b097025d034)
+            if (reader.IsEmptyElement)
             {
                 reader.CreateFrom();
                 return;
@@ -367,7 +367,7 @@ namespace FlexCel.XlsAdapter
 
         private void GetFileSystem(TWorkbookGlobals globals)
         {
-            if (reader.h9748f13f52254d06b6b93b097025d034)
+            if (reader.IsEmptyElement)
             {
                 reader.CreateFrom();
                 return;
@@ -403,7 +403,7 @@ namespace FlexCel.XlsAdapter
 
         private void MemberIsHidden(TWorkbookGlobals globals)
         {
-            if (reader.h9748f13f52254d06b6b93b097025d034)
+            if (reader.IsEmptyElement)
             {
                 reader.CreateFrom();
                 return;
@@ -508,7 +508,7 @@ namespace FlexCel.XlsAdapter
 
         private void GenBodyCode(TWorkbookGlobals globals)
         {
-            if (reader.h9748f13f52254d06b6b93b097025d034)
+            if (reader.IsEmptyElement)
             {
                 reader.CreateFrom();
                 return;
@@ -572,7 +572,7 @@ namespace FlexCel.XlsAdapter
                     break;
             }
 
-            if (reader.h9748f13f52254d06b6b93b097025d034)
+            if (reader.IsEmptyElement)
             {
                 reader.CreateFrom();
                 return;
@@ -631,7 +631,7 @@ namespace FlexCel.XlsAdapter
 
         private void GetThreeArgs(TWorkbookGlobals globals, List<String> nameFormulas)
         {
-            if (reader.h9748f13f52254d06b6b93b097025d034)
+            if (reader.IsEmptyElement)
             {
                 reader.CreateFrom();
                 return;

@@ -50,7 +50,7 @@ namespace FlexCel.XlsAdapter
 
             int saveCol = -1;
 			string tk = rowData.PopToken();
-			if (rowData.h9748f13f52254d06b6b93b097025d034)
+			if (rowData.IsEmptyElement)
 			{
 				rowData.CreateFrom();
 				return;
@@ -146,7 +146,7 @@ namespace FlexCel.XlsAdapter
 			rowData.Remember("vm", -1);
 
 			string tk = rowData.PopToken();
-			if (rowData.h9748f13f52254d06b6b93b097025d034) 
+			if (rowData.IsEmptyElement) 
 			{
 				rowData.CreateFrom();	
 				return TCellEntry.GetRouteData(curCol, xf_index);

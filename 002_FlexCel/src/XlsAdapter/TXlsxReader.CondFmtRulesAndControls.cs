@@ -11,17 +11,17 @@ namespace FlexCel.XlsAdapter
           id = "";
           // Like the other readers, an empty element is stepped past with CreateFrom, so
           // the caller sees the reader after it.
-          if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement){
-            n65c08eeb356d4631af4f0639549f6a59.CreateFrom();return;
+          if (reader.IsEmptyElement){
+            reader.CreateFrom();return;
           }
-          string endTag = n65c08eeb356d4631af4f0639549f6a59.PopToken();
-          if (!n65c08eeb356d4631af4f0639549f6a59.CreateFrom()) return;
-          while (!n65c08eeb356d4631af4f0639549f6a59.UpdateTab(endTag))
+          string endTag = reader.PopToken();
+          if (!reader.CreateFrom()) return;
+          while (!reader.UpdateTab(endTag))
           {
-            if (n65c08eeb356d4631af4f0639549f6a59.DeleteMin() == "id"){
-              id = n65c08eeb356d4631af4f0639549f6a59.ListFiles();
+            if (reader.DeleteMin() == "id"){
+              id = reader.ListFiles();
             } else {
-              n65c08eeb356d4631af4f0639549f6a59.XmlAndJson();
+              reader.XmlAndJson();
             }
           }
         }
@@ -33,16 +33,16 @@ namespace FlexCel.XlsAdapter
         {
           formula = "";
           TColorScaleDef entry = null;
-          if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement){
+          if (reader.IsEmptyElement){
             // CreateFrom is called here to step past the empty element, so the caller sees the
             // reader after it.
-            n65c08eeb356d4631af4f0639549f6a59.CreateFrom();return null;
+            reader.CreateFrom();return null;
           }
-          string endTag = n65c08eeb356d4631af4f0639549f6a59.PopToken();
-          if (!n65c08eeb356d4631af4f0639549f6a59.CreateFrom()) return null;
-          while (!n65c08eeb356d4631af4f0639549f6a59.UpdateTab(endTag))
+          string endTag = reader.PopToken();
+          if (!reader.CreateFrom()) return null;
+          while (!reader.UpdateTab(endTag))
           {
-            switch (n65c08eeb356d4631af4f0639549f6a59.DeleteMin()) {
+            switch (reader.DeleteMin()) {
               case "colorScale":
                 if (entry == null) {
                 entry = new TColorScaleDef();}
@@ -50,10 +50,10 @@ namespace FlexCel.XlsAdapter
               break;
               case "f":
               case "formula":
-                formula = n65c08eeb356d4631af4f0639549f6a59.ListFiles();
+                formula = reader.ListFiles();
               break;
               default:
-              n65c08eeb356d4631af4f0639549f6a59.XmlAndJson();
+              reader.XmlAndJson();
               break;
             }
           }
@@ -123,25 +123,25 @@ namespace FlexCel.XlsAdapter
           secondFormula = "";
           // An empty element has no children, so the reader is moved past it and both formulas
           // stay empty.
-          if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement){
-            n65c08eeb356d4631af4f0639549f6a59.CreateFrom();return;
+          if (reader.IsEmptyElement){
+            reader.CreateFrom();return;
           }
-          string endTag = n65c08eeb356d4631af4f0639549f6a59.PopToken();
-          if (!n65c08eeb356d4631af4f0639549f6a59.CreateFrom()) return;
+          string endTag = reader.PopToken();
+          if (!reader.CreateFrom()) return;
           int formulaCount = 0;
-          while (!n65c08eeb356d4631af4f0639549f6a59.UpdateTab(endTag))
+          while (!reader.UpdateTab(endTag))
           {
-            switch (n65c08eeb356d4631af4f0639549f6a59.DeleteMin()) {
+            switch (reader.DeleteMin()) {
               case "formula":
               case "f":
                   // Only the first two formula elements are kept: the first goes to firstFormula
                   // and the second to secondFormula. The counter stops at 2, so a third or later
                   // formula is ignored and cannot overflow.
                   if (formulaCount == 0){
-                    firstFormula = n65c08eeb356d4631af4f0639549f6a59.ListFiles();
+                    firstFormula = reader.ListFiles();
                   }
                   if (formulaCount == 1){
-                    secondFormula = n65c08eeb356d4631af4f0639549f6a59.ListFiles();
+                    secondFormula = reader.ListFiles();
                   }
                   if (formulaCount < 2){
                     formulaCount++;
@@ -156,7 +156,7 @@ namespace FlexCel.XlsAdapter
               dxfIndex = workbook.bbd9ee7515c1646ecb777d518a9f9a49a.IsDerivedFrom(dxf, out _);
              break;
              default:
-              n65c08eeb356d4631af4f0639549f6a59.XmlAndJson();
+              reader.XmlAndJson();
               break;
             }
           }
@@ -209,14 +209,14 @@ namespace FlexCel.XlsAdapter
         }
         private void TestNotRegex(TSheet sheet, Dictionary<int, FlexCel.Core.BsonChunk> controls)
         {
-          if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement){
-            n65c08eeb356d4631af4f0639549f6a59.CreateFrom();return;
+          if (reader.IsEmptyElement){
+            reader.CreateFrom();return;
           }
-          string endTag = n65c08eeb356d4631af4f0639549f6a59.PopToken();
-          if (!n65c08eeb356d4631af4f0639549f6a59.CreateFrom()) return;
-          while (!n65c08eeb356d4631af4f0639549f6a59.UpdateTab(endTag))
+          string endTag = reader.PopToken();
+          if (!reader.CreateFrom()) return;
+          while (!reader.UpdateTab(endTag))
           {
-            if (n65c08eeb356d4631af4f0639549f6a59.OpenIdSelector() == "control"){
+            if (reader.OpenIdSelector() == "control"){
               FlexCel.Core.BsonChunk control = new FlexCel.Core.BsonChunk(true);
               TestSpriting(sheet, control);
               // Controls without a shapeId keep the default of -1 and are dropped. A later control
@@ -226,48 +226,48 @@ namespace FlexCel.XlsAdapter
                 controls[control.Division] = control;
               }
             } else {
-              n65c08eeb356d4631af4f0639549f6a59.XmlAndJson();
+              reader.XmlAndJson();
             }
           }
         }
         private void TestSpriting(TSheet sheet, FlexCel.Core.BsonChunk control)
         {
-          control.Division = n65c08eeb356d4631af4f0639549f6a59.Remember("shapeId", -1);
+          control.Division = reader.Remember("shapeId", -1);
           // These attributes are only read when OpenSetType is false, meaning the object is
           // embedded rather than a form control.
           if (!control.OpenSetType){
-            control.SkydriveUpdate = n65c08eeb356d4631af4f0639549f6a59.GetAttribute("progId");
-            control.SetCookie = n65c08eeb356d4631af4f0639549f6a59.GetAttribute("link");
-            control.OneWayToSource = n65c08eeb356d4631af4f0639549f6a59.GetAttribute("dvAspect") == "DVASPECT_ICON";
-            control.LeftThumb = n65c08eeb356d4631af4f0639549f6a59.GetAttribute("oleUpdate");
-            control.NoNewTime = n65c08eeb356d4631af4f0639549f6a59.CanHandleType("autoLoad");
+            control.SkydriveUpdate = reader.GetAttribute("progId");
+            control.SetCookie = reader.GetAttribute("link");
+            control.OneWayToSource = reader.GetAttribute("dvAspect") == "DVASPECT_ICON";
+            control.LeftThumb = reader.GetAttribute("oleUpdate");
+            control.NoNewTime = reader.CanHandleType("autoLoad");
           }
-          string relId = n65c08eeb356d4631af4f0639549f6a59.GetNextElement("id");
+          string relId = reader.GetNextElement("id");
           if (!string.IsNullOrEmpty(relId)){
             // A relationship of the ctrlProp type points to a separate part with the form control
             // properties, and that part is parsed now. Any other relationship type is resolved as
             // a plain target.
-            if (n65c08eeb356d4631af4f0639549f6a59.ApplyStatic(relId) == "http://schemas.openxmlformats.org/officeDocument/2006/relationships/ctrlProp"){
+            if (reader.ApplyStatic(relId) == "http://schemas.openxmlformats.org/officeDocument/2006/relationships/ctrlProp"){
               StartAsync(sheet, control, relId);
             } else {
-              control.AnsiClass = n65c08eeb356d4631af4f0639549f6a59.SetFieldRVA(relId);
+              control.AnsiClass = reader.SetFieldRVA(relId);
             }
           }
           // The name attribute is read after the relationship part is parsed, so the reader must
           // be back on this element by then. StartAsync ensures that through DoAsPostAsync.
-          control.ChildSections = n65c08eeb356d4631af4f0639549f6a59.GetAttribute("name");
-          if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement){
-            n65c08eeb356d4631af4f0639549f6a59.CreateFrom();return;
+          control.ChildSections = reader.GetAttribute("name");
+          if (reader.IsEmptyElement){
+            reader.CreateFrom();return;
           }
-          string endTag = n65c08eeb356d4631af4f0639549f6a59.PopToken();
-          if (!n65c08eeb356d4631af4f0639549f6a59.CreateFrom()) return;
-          while (!n65c08eeb356d4631af4f0639549f6a59.UpdateTab(endTag))
+          string endTag = reader.PopToken();
+          if (!reader.CreateFrom()) return;
+          while (!reader.UpdateTab(endTag))
           {
-            string elementName = n65c08eeb356d4631af4f0639549f6a59.OpenIdSelector();
+            string elementName = reader.OpenIdSelector();
             if (elementName == "objectPr" || elementName == "controlPr") {
               GetNextNode(sheet, control);
             } else {
-              n65c08eeb356d4631af4f0639549f6a59.XmlAndJson();
+              reader.XmlAndJson();
             }
           }
         }
@@ -275,57 +275,57 @@ namespace FlexCel.XlsAdapter
         {
           // Opens the referenced part and reads its elements in the 2009 namespace. DoAsPostAsync
           // at the end goes back to the sheet being read, so it has to run after the loop.
-          n65c08eeb356d4631af4f0639549f6a59.OneWayBind(relId, "http://schemas.microsoft.com/office/spreadsheetml/2009/9/main", false);
-          while (n65c08eeb356d4631af4f0639549f6a59.CreateFrom()) {
-            if (n65c08eeb356d4631af4f0639549f6a59.OpenIdSelector() == "formControlPr"){
+          reader.OneWayBind(relId, "http://schemas.microsoft.com/office/spreadsheetml/2009/9/main", false);
+          while (reader.CreateFrom()) {
+            if (reader.OpenIdSelector() == "formControlPr"){
               GetFakeUrl(sheet, control);
             } else {
-              n65c08eeb356d4631af4f0639549f6a59.XmlAndJson();
+              reader.XmlAndJson();
             }
           }
-          n65c08eeb356d4631af4f0639549f6a59.DoAsPostAsync();
+          reader.DoAsPostAsync();
         }
         private void GetFakeUrl(TSheet sheet, FlexCel.Core.BsonChunk control)
         {
           control.EmptyEdit = new FlexCel.Core.MyOwnUrlMaker();
           FlexCel.Core.MyOwnUrlMaker props = control.EmptyEdit;
-          props.GetterBuilder = NullableCasts(n65c08eeb356d4631af4f0639549f6a59.GetAttribute("objectType"));
+          props.GetterBuilder = NullableCasts(reader.GetAttribute("objectType"));
           // "Unchecked", "Checked" and "Mixed" map to 0, 1 and 2. A missing or unknown value gives
           // -1.
-          props.AlwaysShowUi = IsErrorHandled(n65c08eeb356d4631af4f0639549f6a59.GetAttribute("checked"));
-          props.LoadStore = n65c08eeb356d4631af4f0639549f6a59.Remember("dropLines", -1);
-          props.Position2 = n65c08eeb356d4631af4f0639549f6a59.Remember("dx", -1);
-          props.PerfServer = n65c08eeb356d4631af4f0639549f6a59.GetAttribute("fmlaLink");
-          props.MessagePrompt = n65c08eeb356d4631af4f0639549f6a59.GetAttribute("fmlaRange");
+          props.AlwaysShowUi = IsErrorHandled(reader.GetAttribute("checked"));
+          props.LoadStore = reader.Remember("dropLines", -1);
+          props.Position2 = reader.Remember("dx", -1);
+          props.PerfServer = reader.GetAttribute("fmlaLink");
+          props.MessagePrompt = reader.GetAttribute("fmlaRange");
           // A text box control keeps its link in fmlaTxbx instead of fmlaLink, so that value is
           // used when fmlaLink is missing or empty.
           if (string.IsNullOrEmpty(props.PerfServer)){
-            props.PerfServer = n65c08eeb356d4631af4f0639549f6a59.GetAttribute("fmlaTxbx");
+            props.PerfServer = reader.GetAttribute("fmlaTxbx");
           }
-          if (n65c08eeb356d4631af4f0639549f6a59.CanHandleType("horiz")){
+          if (reader.CanHandleType("horiz")){
             props.OriginalChain = true;
           }
           // The defaults here are inc 1, min and max 0, and -1 for anything not set. A spinner or
           // scroll bar without inc therefore steps by 1.
-          props.Reconnecting = n65c08eeb356d4631af4f0639549f6a59.Remember("inc", 1);
-          props.EventsJson = n65c08eeb356d4631af4f0639549f6a59.CanHandleType("lockText");
-          props.ChunkEndNumber = n65c08eeb356d4631af4f0639549f6a59.Remember("max", 0);
-          props.InnerContext = n65c08eeb356d4631af4f0639549f6a59.Remember("min", 0);
-          props.LanguageRow = AddParameter(n65c08eeb356d4631af4f0639549f6a59.GetAttribute("multiSel"));
+          props.Reconnecting = reader.Remember("inc", 1);
+          props.EventsJson = reader.CanHandleType("lockText");
+          props.ChunkEndNumber = reader.Remember("max", 0);
+          props.InnerContext = reader.Remember("min", 0);
+          props.LanguageRow = AddParameter(reader.GetAttribute("multiSel"));
           // Stored inverted: 3D shading is on unless noThreeD is set.
-          props.IntoAttribute = !n65c08eeb356d4631af4f0639549f6a59.CanHandleType("noThreeD");
-          props.EnvVar2Value = n65c08eeb356d4631af4f0639549f6a59.Remember("page", -1);
-          props.RemoteProxy = n65c08eeb356d4631af4f0639549f6a59.Remember("sel", -1);
-          props.CbLocals = GetTodosHtml(n65c08eeb356d4631af4f0639549f6a59.GetAttribute("seltype"));
-          props.DependsOn = n65c08eeb356d4631af4f0639549f6a59.Remember("val", -1);
-          if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement){
-            n65c08eeb356d4631af4f0639549f6a59.CreateFrom();return;
+          props.IntoAttribute = !reader.CanHandleType("noThreeD");
+          props.EnvVar2Value = reader.Remember("page", -1);
+          props.RemoteProxy = reader.Remember("sel", -1);
+          props.CbLocals = GetTodosHtml(reader.GetAttribute("seltype"));
+          props.DependsOn = reader.Remember("val", -1);
+          if (reader.IsEmptyElement){
+            reader.CreateFrom();return;
           }
-          string endTag = n65c08eeb356d4631af4f0639549f6a59.PopToken();
-          if (!n65c08eeb356d4631af4f0639549f6a59.CreateFrom()) return;
-          while (!n65c08eeb356d4631af4f0639549f6a59.UpdateTab(endTag))
+          string endTag = reader.PopToken();
+          if (!reader.CreateFrom()) return;
+          while (!reader.UpdateTab(endTag))
           {
-            n65c08eeb356d4631af4f0639549f6a59.XmlAndJson();
+            reader.XmlAndJson();
           }
         }
         /// <summary>
@@ -379,49 +379,49 @@ namespace FlexCel.XlsAdapter
           control.Drawing = new FlexCel.Core.PackageObject();
           // The true argument makes locked, defaultSize, print, autoFill, autoLine and autoPict
           // default to true when missing. The other flags default to false.
-          control.Drawing.PftEvenOdd = n65c08eeb356d4631af4f0639549f6a59.CanHandleType("locked", true);
-          control.Drawing.DefaultSize = n65c08eeb356d4631af4f0639549f6a59.CanHandleType("defaultSize", true);
-          control.Drawing.Print = n65c08eeb356d4631af4f0639549f6a59.CanHandleType("print", true);
-          control.Drawing.Disabled = n65c08eeb356d4631af4f0639549f6a59.CanHandleType("disabled");
-          control.Drawing.Latest = n65c08eeb356d4631af4f0639549f6a59.CanHandleType("recalcAlways");
-          control.Drawing.Phonenumber = n65c08eeb356d4631af4f0639549f6a59.CanHandleType("uiObject");
-          control.Drawing.j98bee10347e645e4b8a3b3f6e50c3934 = n65c08eeb356d4631af4f0639549f6a59.CanHandleType("autoFill", true);
-          control.Drawing.f2d8dd9c18d6d4325b1eb8af8e1905d4d = n65c08eeb356d4631af4f0639549f6a59.CanHandleType("autoLine", true);
-          control.Drawing.ab91e0306c9e346ff874fdbc73f7b99b5 = n65c08eeb356d4631af4f0639549f6a59.CanHandleType("autoPict", true);
-          control.Drawing.Macro = n65c08eeb356d4631af4f0639549f6a59.GetAttribute("macro");
-          control.Drawing.NsKey = n65c08eeb356d4631af4f0639549f6a59.GetAttribute("altText");
-          control.Drawing.DeviceName = n65c08eeb356d4631af4f0639549f6a59.GetAttribute("linkedCell");
-          control.Drawing.FakeHost = n65c08eeb356d4631af4f0639549f6a59.GetAttribute("listFillRange");
-          control.Drawing.SpanMap = n65c08eeb356d4631af4f0639549f6a59.GetAttribute("cf");
+          control.Drawing.PftEvenOdd = reader.CanHandleType("locked", true);
+          control.Drawing.DefaultSize = reader.CanHandleType("defaultSize", true);
+          control.Drawing.Print = reader.CanHandleType("print", true);
+          control.Drawing.Disabled = reader.CanHandleType("disabled");
+          control.Drawing.Latest = reader.CanHandleType("recalcAlways");
+          control.Drawing.Phonenumber = reader.CanHandleType("uiObject");
+          control.Drawing.j98bee10347e645e4b8a3b3f6e50c3934 = reader.CanHandleType("autoFill", true);
+          control.Drawing.f2d8dd9c18d6d4325b1eb8af8e1905d4d = reader.CanHandleType("autoLine", true);
+          control.Drawing.ab91e0306c9e346ff874fdbc73f7b99b5 = reader.CanHandleType("autoPict", true);
+          control.Drawing.Macro = reader.GetAttribute("macro");
+          control.Drawing.NsKey = reader.GetAttribute("altText");
+          control.Drawing.DeviceName = reader.GetAttribute("linkedCell");
+          control.Drawing.FakeHost = reader.GetAttribute("listFillRange");
+          control.Drawing.SpanMap = reader.GetAttribute("cf");
           // When the clipboard format attribute is missing, the stored value is "pict".
           if (string.IsNullOrEmpty(control.Drawing.SpanMap)){
             control.Drawing.SpanMap = "pict";
           }
           if (!control.OpenSetType){
-            control.Drawing.Capture = n65c08eeb356d4631af4f0639549f6a59.CanHandleType("dde");
+            control.Drawing.Capture = reader.CanHandleType("dde");
           }
           string partName, partType;
           // Reads the picture data through the id relationship. When there is none, ModuleId,
           // Ensures and SearchRaw keep their defaults instead of being cleared.
-          byte[] data = n65c08eeb356d4631af4f0639549f6a59.TrickyCast1("id", 0, 0, out partName, out partType);
+          byte[] data = reader.TrickyCast1("id", 0, 0, out partName, out partType);
           if (data != null){
             control.Drawing.ModuleId = data;
             control.Drawing.Ensures = partType;
             control.Drawing.SearchRaw = partName;
           }
-          if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement){
-            n65c08eeb356d4631af4f0639549f6a59.CreateFrom();return;
+          if (reader.IsEmptyElement){
+            reader.CreateFrom();return;
           }
-          string endTag = n65c08eeb356d4631af4f0639549f6a59.PopToken();
-          if (!n65c08eeb356d4631af4f0639549f6a59.CreateFrom()) return;
-          while (!n65c08eeb356d4631af4f0639549f6a59.UpdateTab(endTag))
+          string endTag = reader.PopToken();
+          if (!reader.CreateFrom()) return;
+          while (!reader.UpdateTab(endTag))
           {
             // Only the anchor child is read; it places the drawing on the sheet. Any other child
             // is skipped.
-            if (n65c08eeb356d4631af4f0639549f6a59.OpenIdSelector() == "anchor"){
+            if (reader.OpenIdSelector() == "anchor"){
               hdd89358879854e3b8bfebde1834c851b.SetSortOrder(sheet, control.Drawing);
             } else {
-              n65c08eeb356d4631af4f0639549f6a59.XmlAndJson();
+              reader.XmlAndJson();
             }
           }
         }
@@ -430,80 +430,80 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         private void Command4(TSheet sheet)
         {
-          n65c08eeb356d4631af4f0639549f6a59.XmlAndJson();
+          reader.XmlAndJson();
         }
         private void GetTableInfo(TSheet sheet)
         {
-          n65c08eeb356d4631af4f0639549f6a59.XmlAndJson();
+          reader.XmlAndJson();
         }
         private void WriteJsonDates(TSheet sheet)
         {
-          n65c08eeb356d4631af4f0639549f6a59.XmlAndJson();
+          reader.XmlAndJson();
         }
         private void CenterViewOn(TSheet sheet, bool isExtension)
         {
-          if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement){
-            n65c08eeb356d4631af4f0639549f6a59.CreateFrom();return;
+          if (reader.IsEmptyElement){
+            reader.CreateFrom();return;
           }
-          string endTag = n65c08eeb356d4631af4f0639549f6a59.PopToken();
+          string endTag = reader.PopToken();
           // These attributes sit on the opening element, so they are read after the end tag is
           // taken but before CreateFrom moves into the children.
-          sheet.NoTitle.pea58d36b7325437d9f013f3723a1f18d = n65c08eeb356d4631af4f0639549f6a59.CanHandleType("disablePrompts");
-          sheet.NoTitle.l0803d05b283f4b6bb5f7ad090b9316b7 = n65c08eeb356d4631af4f0639549f6a59.Remember("xWindow", 0);
-          sheet.NoTitle.j6b9a25d2bf4549c586ea2f8af8740210 = n65c08eeb356d4631af4f0639549f6a59.Remember("yWindow", 0);
-          if (!n65c08eeb356d4631af4f0639549f6a59.CreateFrom()) return;
-          while (!n65c08eeb356d4631af4f0639549f6a59.UpdateTab(endTag))
+          sheet.NoTitle.pea58d36b7325437d9f013f3723a1f18d = reader.CanHandleType("disablePrompts");
+          sheet.NoTitle.l0803d05b283f4b6bb5f7ad090b9316b7 = reader.Remember("xWindow", 0);
+          sheet.NoTitle.j6b9a25d2bf4549c586ea2f8af8740210 = reader.Remember("yWindow", 0);
+          if (!reader.CreateFrom()) return;
+          while (!reader.UpdateTab(endTag))
           {
-            if (n65c08eeb356d4631af4f0639549f6a59.OpenIdSelector() == "dataValidation"){
+            if (reader.OpenIdSelector() == "dataValidation"){
               HashAssemblies(sheet, isExtension);
             } else {
-              n65c08eeb356d4631af4f0639549f6a59.XmlAndJson();
+              reader.XmlAndJson();
             }
           }
         }
         private void ThisIsHome(TSheet sheet)
         {
-          if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement){
-            n65c08eeb356d4631af4f0639549f6a59.CreateFrom();return;
+          if (reader.IsEmptyElement){
+            reader.CreateFrom();return;
           }
           // Child names in this block are matched in the 2009 spreadsheet extension namespace. The
           // finally block puts back the previous namespace even when the loop returns early or
           // throws, so later reads outside this block match as before.
-          string savedNamespace = n65c08eeb356d4631af4f0639549f6a59.YubicoButton;
-          n65c08eeb356d4631af4f0639549f6a59.YubicoButton = "http://schemas.microsoft.com/office/spreadsheetml/2009/9/main";try {
-            string endTag = n65c08eeb356d4631af4f0639549f6a59.PopToken();
-            if (!n65c08eeb356d4631af4f0639549f6a59.CreateFrom()) return;
-            while (!n65c08eeb356d4631af4f0639549f6a59.UpdateTab(endTag))
+          string savedNamespace = reader.YubicoButton;
+          reader.YubicoButton = "http://schemas.microsoft.com/office/spreadsheetml/2009/9/main";try {
+            string endTag = reader.PopToken();
+            if (!reader.CreateFrom()) return;
+            while (!reader.UpdateTab(endTag))
             {
-              if (n65c08eeb356d4631af4f0639549f6a59.OpenIdSelector() == "dataValidations"){
+              if (reader.OpenIdSelector() == "dataValidations"){
                 // Validations found here are flagged as extension rules, which changes how their
                 // ranges and formulas are read.
                 CenterViewOn(sheet, true);
               } else {
-                n65c08eeb356d4631af4f0639549f6a59.XmlAndJson();
+                reader.XmlAndJson();
               }
             }
           } finally {
-            n65c08eeb356d4631af4f0639549f6a59.YubicoButton = savedNamespace;
+            reader.YubicoButton = savedNamespace;
           }
         }
         private void HashAssemblies(TSheet sheet, bool isExtension)
         {
           FlexCel.Core.TDataValidationInfo validation = new FlexCel.Core.TDataValidationInfo();
-          validation.ValidationType = CopyWholeLine(n65c08eeb356d4631af4f0639549f6a59.GetAttribute("type"));
-          validation.ErrorIcon = GetMantissa(n65c08eeb356d4631af4f0639549f6a59.GetAttribute("errorStyle"));
-          validation.ImeMode = FindSeatTypes(n65c08eeb356d4631af4f0639549f6a59.GetAttribute("imeMode"));
-          validation.Condition = NoSemiColon1(n65c08eeb356d4631af4f0639549f6a59.GetAttribute("operator"));
-          validation.IgnoreEmptyCells = n65c08eeb356d4631af4f0639549f6a59.CanHandleType("allowBlank");
+          validation.ValidationType = CopyWholeLine(reader.GetAttribute("type"));
+          validation.ErrorIcon = GetMantissa(reader.GetAttribute("errorStyle"));
+          validation.ImeMode = FindSeatTypes(reader.GetAttribute("imeMode"));
+          validation.Condition = NoSemiColon1(reader.GetAttribute("operator"));
+          validation.IgnoreEmptyCells = reader.CanHandleType("allowBlank");
           // Inverted on purpose: the attribute set to true hides the in-cell arrow, so a missing
           // attribute means the drop-down is shown.
-          validation.InCellDropDown = n65c08eeb356d4631af4f0639549f6a59.CanHandleType("showDropDown") == false;
-          validation.ShowInputBox = n65c08eeb356d4631af4f0639549f6a59.CanHandleType("showInputMessage");
-          validation.ShowErrorBox = n65c08eeb356d4631af4f0639549f6a59.CanHandleType("showErrorMessage");
-          validation.ErrorBoxCaption = n65c08eeb356d4631af4f0639549f6a59.GetAttribute("errorTitle");
-          validation.ErrorBoxText = n65c08eeb356d4631af4f0639549f6a59.GetAttribute("error");
-          validation.InputBoxCaption = n65c08eeb356d4631af4f0639549f6a59.GetAttribute("promptTitle");
-          validation.InputBoxText = n65c08eeb356d4631af4f0639549f6a59.GetAttribute("prompt");
+          validation.InCellDropDown = reader.CanHandleType("showDropDown") == false;
+          validation.ShowInputBox = reader.CanHandleType("showInputMessage");
+          validation.ShowErrorBox = reader.CanHandleType("showErrorMessage");
+          validation.ErrorBoxCaption = reader.GetAttribute("errorTitle");
+          validation.ErrorBoxText = reader.GetAttribute("error");
+          validation.InputBoxCaption = reader.GetAttribute("promptTitle");
+          validation.InputBoxText = reader.GetAttribute("prompt");
           FlexCel.Core.TXlsCellRange[] ranges = null;
           // Extension rules keep their ranges and formulas in child elements that FuncForWrapper
           // reads. Plain rules carry ranges in the sqref attribute and formulas in formula1 and
@@ -511,7 +511,7 @@ namespace FlexCel.XlsAdapter
           if (isExtension){
             FuncForWrapper(ref ranges, validation);
           } else {
-            ranges = n65c08eeb356d4631af4f0639549f6a59.SetLeasedState("sqref", false);
+            ranges = reader.SetLeasedState("sqref", false);
             DrawFoldLines(validation);
           }
           // Runs after both read paths, so the list rewrite applies whether the formulas came from
@@ -562,22 +562,22 @@ namespace FlexCel.XlsAdapter
         }
         private void DrawFoldLines(FlexCel.Core.TDataValidationInfo validation)
         {
-          if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement){
-            n65c08eeb356d4631af4f0639549f6a59.CreateFrom();return;
+          if (reader.IsEmptyElement){
+            reader.CreateFrom();return;
           }
-          string endTag = n65c08eeb356d4631af4f0639549f6a59.PopToken();
-          if (!n65c08eeb356d4631af4f0639549f6a59.CreateFrom()) return;
-          while (!n65c08eeb356d4631af4f0639549f6a59.UpdateTab(endTag))
+          string endTag = reader.PopToken();
+          if (!reader.CreateFrom()) return;
+          while (!reader.UpdateTab(endTag))
           {
-            switch (n65c08eeb356d4631af4f0639549f6a59.OpenIdSelector()) {
+            switch (reader.OpenIdSelector()) {
               case "formula1":
-                validation.FirstFormula = n65c08eeb356d4631af4f0639549f6a59.ListFiles();
+                validation.FirstFormula = reader.ListFiles();
               break;
               case "formula2":
-                validation.SecondFormula = n65c08eeb356d4631af4f0639549f6a59.ListFiles();
+                validation.SecondFormula = reader.ListFiles();
               break;
               default:
-              n65c08eeb356d4631af4f0639549f6a59.XmlAndJson();
+              reader.XmlAndJson();
               break;
             }
           }

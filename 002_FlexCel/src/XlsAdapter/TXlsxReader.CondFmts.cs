@@ -12,25 +12,25 @@ namespace FlexCel.XlsAdapter
         {
             // Column bounds are 1-based in the markup. A missing bound defaults to -1, and a bound
             // of zero or less drops the whole column entry rather than storing a bad range.
-            int min = n65c08eeb356d4631af4f0639549f6a59.Remember("min", -1);
+            int min = reader.Remember("min", -1);
             if (min <= 0) return;
-            int max = n65c08eeb356d4631af4f0639549f6a59.Remember("max", -1);
+            int max = reader.Remember("max", -1);
             if (max <= 0) return;
 
             // The bounds are stored 0-based, so min="3" max="5" becomes 2..4.
             sheet.LocalId.AnchorPoint2(new MyAsyncTarget(min - 1, max - 1,
-                InsertAfter(n65c08eeb356d4631af4f0639549f6a59.ApplyCondition("width", 8.43)),
-                n65c08eeb356d4631af4f0639549f6a59.Remember("style", 0),
+                InsertAfter(reader.ApplyCondition("width", 8.43)),
+                reader.Remember("style", 0),
                 (FlexCel.Core.ByteArrayConverter.PackFlags
                     (
                         new[] {
-                            n65c08eeb356d4631af4f0639549f6a59.CanHandleType("hidden", false),
-                            n65c08eeb356d4631af4f0639549f6a59.CanHandleType("customWidth", false) && n65c08eeb356d4631af4f0639549f6a59.HasAttribute("width"),
-                            n65c08eeb356d4631af4f0639549f6a59.CanHandleType("bestFit", false),
-                            n65c08eeb356d4631af4f0639549f6a59.CanHandleType("phonetic", false)
+                            reader.CanHandleType("hidden", false),
+                            reader.CanHandleType("customWidth", false) && reader.HasAttribute("width"),
+                            reader.CanHandleType("bestFit", false),
+                            reader.CanHandleType("phonetic", false)
                         })
-                    | ((n65c08eeb356d4631af4f0639549f6a59.Remember("outlineLevel", 0) & 7) << 8)
-                    | (n65c08eeb356d4631af4f0639549f6a59.CanHandleType("collapsed", false) ? 4096 : 0)
+                    | ((reader.Remember("outlineLevel", 0) & 7) << 8)
+                    | (reader.CanHandleType("collapsed", false) ? 4096 : 0)
             ),
             true
             ));
@@ -51,42 +51,42 @@ namespace FlexCel.XlsAdapter
         {
             // When this flag is set, the element is consumed with CreateFrom and its children are
             // not read. Every reader in this file follows the same pattern.
-            if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement)
+            if (reader.IsEmptyElement)
             {
-                n65c08eeb356d4631af4f0639549f6a59.CreateFrom();
+                reader.CreateFrom();
                 return;
             }
 
             // The namespace is switched so the extension elements match by their plain local
             // names. The saved value is restored in the finally block, so an exception or an early
             // return cannot leave the reader in the extension namespace.
-            string savedNamespace = n65c08eeb356d4631af4f0639549f6a59.YubicoButton;
+            string savedNamespace = reader.YubicoButton;
 
-            n65c08eeb356d4631af4f0639549f6a59.YubicoButton = "http://schemas.microsoft.com/office/spreadsheetml/2009/9/main";
+            reader.YubicoButton = "http://schemas.microsoft.com/office/spreadsheetml/2009/9/main";
             try
             {
                 // The token marks the current depth. UpdateTab(t) ends the loop once the reader
                 // leaves this element, and unknown children are skipped through XmlAndJson so the
                 // loop always advances.
-                var t = n65c08eeb356d4631af4f0639549f6a59.PopToken();
+                var t = reader.PopToken();
 
-                if (!n65c08eeb356d4631af4f0639549f6a59.CreateFrom()) return;
-                while (!n65c08eeb356d4631af4f0639549f6a59.UpdateTab(t))
+                if (!reader.CreateFrom()) return;
+                while (!reader.UpdateTab(t))
                 {
-                    switch (n65c08eeb356d4631af4f0639549f6a59.OpenIdSelector())
+                    switch (reader.OpenIdSelector())
                     {
                         case "conditionalFormattings":
                             AddEvents(sheet);
                             break;
                         default:
-                            n65c08eeb356d4631af4f0639549f6a59.XmlAndJson();
+                            reader.XmlAndJson();
                             break;
                     }
                 }
             }
             finally
             {
-                n65c08eeb356d4631af4f0639549f6a59.YubicoButton = savedNamespace;
+                reader.YubicoButton = savedNamespace;
             }
         }
 
@@ -94,24 +94,24 @@ namespace FlexCel.XlsAdapter
         {
             try
             {
-                if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement)
+                if (reader.IsEmptyElement)
                 {
-                    n65c08eeb356d4631af4f0639549f6a59.CreateFrom();
+                    reader.CreateFrom();
                     return;
                 }
 
-                var t = n65c08eeb356d4631af4f0639549f6a59.PopToken();
-                if (!n65c08eeb356d4631af4f0639549f6a59.CreateFrom()) return;
-                while (!n65c08eeb356d4631af4f0639549f6a59.UpdateTab(t))
+                var t = reader.PopToken();
+                if (!reader.CreateFrom()) return;
+                while (!reader.UpdateTab(t))
                 {
-                    switch (n65c08eeb356d4631af4f0639549f6a59.OpenIdSelector())
+                    switch (reader.OpenIdSelector())
                     {
                         case "conditionalFormatting":
                             ValidateDate(sheet, true);
                             break;
 
                         default:
-                            n65c08eeb356d4631af4f0639549f6a59.XmlAndJson();
+                            reader.XmlAndJson();
                             break;
                     }
                 }
@@ -131,22 +131,22 @@ namespace FlexCel.XlsAdapter
             TXlsCellRange[] ranges = null;
             if (!isExt)
             {
-                ranges = n65c08eeb356d4631af4f0639549f6a59.SetLeasedState("sqref", false);
+                ranges = reader.SetLeasedState("sqref", false);
             }
 
-            bool pivot = n65c08eeb356d4631af4f0639549f6a59.CanHandleType("pivot", false);
+            bool pivot = reader.CanHandleType("pivot", false);
 
-            if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement)
+            if (reader.IsEmptyElement)
             {
-                n65c08eeb356d4631af4f0639549f6a59.CreateFrom();
+                reader.CreateFrom();
                 return;
             }
 
-            var t = n65c08eeb356d4631af4f0639549f6a59.PopToken();
-            if (!n65c08eeb356d4631af4f0639549f6a59.CreateFrom()) return;
-            while (!n65c08eeb356d4631af4f0639549f6a59.UpdateTab(t))
+            var t = reader.PopToken();
+            if (!reader.CreateFrom()) return;
+            while (!reader.UpdateTab(t))
             {
-                switch (n65c08eeb356d4631af4f0639549f6a59.DeleteMin())
+                switch (reader.DeleteMin())
                 {
                     case "cfRule":
                         {
@@ -166,12 +166,12 @@ namespace FlexCel.XlsAdapter
                         {
                             // In extension sections the ranges arrive as an sqref child element,
                             // not as an attribute. They replace any ranges read so far.
-                            ranges = n65c08eeb356d4631af4f0639549f6a59.RunQuery(false, n65c08eeb356d4631af4f0639549f6a59.ListFiles());
+                            ranges = reader.RunQuery(false, reader.ListFiles());
                             break;
                         }
 
                     default:
-                        n65c08eeb356d4631af4f0639549f6a59.XmlAndJson();
+                        reader.XmlAndJson();
                         break;
                 }
             }
@@ -204,14 +204,14 @@ namespace FlexCel.XlsAdapter
             // Every branch must consume the rest of the cfRule element, either through a nested
             // reader or through ClearSelection. Otherwise the enclosing loop would read the rule's
             // children as siblings.
-            TConditionalFormatKind cfrt = ClearIndent(n65c08eeb356d4631af4f0639549f6a59.GetAttribute("type"));
+            TConditionalFormatKind cfrt = ClearIndent(reader.GetAttribute("type"));
 
             // A missing dxfId is kept as -1. TestExec may still change it, because it is passed by
             // ref.
-            int dx_id = n65c08eeb356d4631af4f0639549f6a59.Remember("dxfId", -1);
-            int priority = n65c08eeb356d4631af4f0639549f6a59.Remember("priority", 0);
-            bool stopIfTrue = n65c08eeb356d4631af4f0639549f6a59.CanHandleType("stopIfTrue", false);
-            var id = n65c08eeb356d4631af4f0639549f6a59.GetAttribute("id");
+            int dx_id = reader.Remember("dxfId", -1);
+            int priority = reader.Remember("priority", 0);
+            bool stopIfTrue = reader.CanHandleType("stopIfTrue", false);
+            var id = reader.GetAttribute("id");
 
             string cfText = "";
 
@@ -219,7 +219,7 @@ namespace FlexCel.XlsAdapter
             {
                 case TConditionalFormatKind.Expression:
                     {
-                        TestExec(sheet.OpenId11, n65c08eeb356d4631af4f0639549f6a59, out var scriptPath, out var text, ref dx_id);
+                        TestExec(sheet.OpenId11, reader, out var scriptPath, out var text, ref dx_id);
                         // The second formula slot is left empty, because an expression rule has
                         // only one formula.
                         return (new TCondFmtRule(d192360fc20d2475180c7653269a50d43, cfrt, id, dx_id, priority, stopIfTrue, scriptPath, "", topRow, topCol, true));
@@ -227,9 +227,9 @@ namespace FlexCel.XlsAdapter
 
                 case TConditionalFormatKind.CellIs:
                     {
-                        string op = n65c08eeb356d4631af4f0639549f6a59.GetAttribute("operator");
+                        string op = reader.GetAttribute("operator");
 
-                        TestExec(sheet.OpenId11, n65c08eeb356d4631af4f0639549f6a59, out var formula1, out var formula2, ref dx_id);
+                        TestExec(sheet.OpenId11, reader, out var formula1, out var formula2, ref dx_id);
                         return (new TCondFmtRule(d192360fc20d2475180c7653269a50d43, cfrt, id, dx_id, priority, stopIfTrue, NextToken(op), formula1, formula2, topRow, topCol, true));
                     }
 
@@ -255,16 +255,16 @@ namespace FlexCel.XlsAdapter
 
                 case TConditionalFormatKind.TopN:
                     {
-                        bool bottom = n65c08eeb356d4631af4f0639549f6a59.CanHandleType("bottom", false);
-                        bool percent = n65c08eeb356d4631af4f0639549f6a59.CanHandleType("percent", false);
-                        int rank = n65c08eeb356d4631af4f0639549f6a59.Remember("rank", 0);
-                        n65c08eeb356d4631af4f0639549f6a59.ClearSelection();
+                        bool bottom = reader.CanHandleType("bottom", false);
+                        bool percent = reader.CanHandleType("percent", false);
+                        int rank = reader.Remember("rank", 0);
+                        reader.ClearSelection();
                         return (new TCondFmtRule(cfrt, id, dx_id, priority, stopIfTrue, rank, bottom, percent));
                     }
 
                 case TConditionalFormatKind.UniqueValues:
                 case TConditionalFormatKind.DuplicateValues:
-                    n65c08eeb356d4631af4f0639549f6a59.ClearSelection();
+                    reader.ClearSelection();
                     return (new TCondFmtRule(cfrt, id, dx_id, priority, stopIfTrue));
 
                 case TConditionalFormatKind.ContainsText:
@@ -272,17 +272,17 @@ namespace FlexCel.XlsAdapter
                 case TConditionalFormatKind.BeginsWith:
                 case TConditionalFormatKind.EndsWith:
                     {
-                        var text = n65c08eeb356d4631af4f0639549f6a59.GetAttribute("text");
+                        var text = reader.GetAttribute("text");
                         if (isExt)
                         {
                             // Extension text rules keep their text in a child element. That value
                             // overwrites the attribute read above. The last constructor argument
                             // is true only for the regular section.
-                            TestExec(sheet.OpenId11, n65c08eeb356d4631af4f0639549f6a59, out var sr, out text, ref dx_id);
+                            TestExec(sheet.OpenId11, reader, out var sr, out text, ref dx_id);
                         }
                         else
                         {
-                            n65c08eeb356d4631af4f0639549f6a59.ClearSelection();
+                            reader.ClearSelection();
                         }
                         return (new TCondFmtRule(d192360fc20d2475180c7653269a50d43, cfrt, id, dx_id, priority, stopIfTrue, text, topRow, topCol, true, !isExt));
                     }
@@ -291,13 +291,13 @@ namespace FlexCel.XlsAdapter
                 case TConditionalFormatKind.NotContainsBlanks:
                 case TConditionalFormatKind.ContainsErrors:
                 case TConditionalFormatKind.NotContainsErrors:
-                    n65c08eeb356d4631af4f0639549f6a59.ClearSelection();
+                    reader.ClearSelection();
                     return (new TCondFmtRule(cfrt, id, dx_id, priority, stopIfTrue));
 
                 case TConditionalFormatKind.TimePeriod:
                     {
-                        TTimePeriod timePeriod = TrimLeft(n65c08eeb356d4631af4f0639549f6a59.GetAttribute("timePeriod"));
-                        n65c08eeb356d4631af4f0639549f6a59.ClearSelection();
+                        TTimePeriod timePeriod = TrimLeft(reader.GetAttribute("timePeriod"));
+                        reader.ClearSelection();
                         return (new TCondFmtRule(cfrt, id, dx_id, priority, stopIfTrue, timePeriod));
                     }
 
@@ -305,18 +305,18 @@ namespace FlexCel.XlsAdapter
                     {
                         // aboveAverage defaults to true, so an absent attribute means above
                         // average. below is its negation.
-                        bool below = !n65c08eeb356d4631af4f0639549f6a59.CanHandleType("aboveAverage", true);
-                        bool equal = n65c08eeb356d4631af4f0639549f6a59.CanHandleType("equalAverage", false);
+                        bool below = !reader.CanHandleType("aboveAverage", true);
+                        bool equal = reader.CanHandleType("equalAverage", false);
                         // stdDev defaults to 0, which leaves the rule without a standard-deviation
                         // offset.
-                        int stdDev = n65c08eeb356d4631af4f0639549f6a59.Remember("stdDev", 0);
-                        n65c08eeb356d4631af4f0639549f6a59.ClearSelection();
+                        int stdDev = reader.Remember("stdDev", 0);
+                        reader.ClearSelection();
                         return (new TCondFmtRule(cfrt, id, dx_id, priority, stopIfTrue, below, equal, stdDev));
                     }
 
                 // Unrecognised rule types are consumed and return null, which the caller discards.
                 default:
-                    n65c08eeb356d4631af4f0639549f6a59.ClearSelection();
+                    reader.ClearSelection();
                     return (null);
             }
         }
@@ -326,23 +326,23 @@ namespace FlexCel.XlsAdapter
             scriptPath = "";
             TIconSetDef icons = null;
 
-            if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement)
+            if (reader.IsEmptyElement)
             {
-                n65c08eeb356d4631af4f0639549f6a59.CreateFrom();
+                reader.CreateFrom();
                 return (null);
             }
 
-            var t = n65c08eeb356d4631af4f0639549f6a59.PopToken();
-            if (!n65c08eeb356d4631af4f0639549f6a59.CreateFrom()) return null;
-            while (!n65c08eeb356d4631af4f0639549f6a59.UpdateTab(t))
+            var t = reader.PopToken();
+            if (!reader.CreateFrom()) return null;
+            while (!reader.UpdateTab(t))
             {
-                switch (n65c08eeb356d4631af4f0639549f6a59.DeleteMin())
+                switch (reader.DeleteMin())
                 {
                     case "iconSet":
                         // The icon object is created lazily. If no iconSet child appears, the
                         // method returns null.
                         if (icons == null) icons = new TIconSetDef();
-                        var iconSetName = n65c08eeb356d4631af4f0639549f6a59.GetAttribute("iconSet");
+                        var iconSetName = reader.GetAttribute("iconSet");
                         if (string.IsNullOrEmpty(iconSetName))
                         {
                             // A missing or empty iconSet attribute falls back to the three traffic
@@ -352,8 +352,8 @@ namespace FlexCel.XlsAdapter
 
                         // Names not listed in SetAutoIncPK map to None, so they do not throw.
                         icons.LocalMachine = SetAutoIncPK(iconSetName);
-                        icons.TheCookieValue = n65c08eeb356d4631af4f0639549f6a59.CanHandleType("showValue", true);
-                        icons.NotHandled = n65c08eeb356d4631af4f0639549f6a59.CanHandleType("reverse", false);
+                        icons.TheCookieValue = reader.CanHandleType("showValue", true);
+                        icons.NotHandled = reader.CanHandleType("reverse", false);
                         var customIcons = new System.Collections.Generic.List<TConditionalFormatCustomIconDef>();
 
                         ToNative((icons.CharSetMask), null, null, customIcons, isExt, topRow, topCol);
@@ -365,11 +365,11 @@ namespace FlexCel.XlsAdapter
 
                     case "f":
                     case "formula":
-                        scriptPath = n65c08eeb356d4631af4f0639549f6a59.ListFiles();
+                        scriptPath = reader.ListFiles();
                         break;
 
                     default:
-                        n65c08eeb356d4631af4f0639549f6a59.XmlAndJson();
+                        reader.XmlAndJson();
                         break;
                 }
             }
@@ -389,25 +389,25 @@ namespace FlexCel.XlsAdapter
                 System.Collections.Generic.List<TConditionalFormatCustomIconDef> customIcons,
                 bool isExt, int topRow, int topCol)
         {
-            if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement)
+            if (reader.IsEmptyElement)
             {
-                n65c08eeb356d4631af4f0639549f6a59.CreateFrom();
+                reader.CreateFrom();
                 return;
             }
 
-            var t = n65c08eeb356d4631af4f0639549f6a59.PopToken();
-            if (!n65c08eeb356d4631af4f0639549f6a59.CreateFrom()) return;
-            while (!n65c08eeb356d4631af4f0639549f6a59.UpdateTab(t))
+            var t = reader.PopToken();
+            if (!reader.CreateFrom()) return;
+            while (!reader.UpdateTab(t))
             {
-                switch (n65c08eeb356d4631af4f0639549f6a59.DeleteMin())
+                switch (reader.DeleteMin())
                 {
                     case "cfvo":
                         var cfvo = new TCfvo();
 
-                        cfvo.Isrestrict = WithCount(n65c08eeb356d4631af4f0639549f6a59.GetAttribute("type"));
+                        cfvo.Isrestrict = WithCount(reader.GetAttribute("type"));
                         // gte defaults to true, so a threshold includes its own value unless the
                         // markup says otherwise.
-                        cfvo.UriNoScheme = n65c08eeb356d4631af4f0639549f6a59.CanHandleType("gte", true);
+                        cfvo.UriNoScheme = reader.CanHandleType("gte", true);
                         if (isExt)
                         {
                             // In extension sections the threshold value is a formula child
@@ -418,8 +418,8 @@ namespace FlexCel.XlsAdapter
                         }
                         else
                         {
-                            cfvo.SessionStarted(d192360fc20d2475180c7653269a50d43, n65c08eeb356d4631af4f0639549f6a59.GetAttribute("val"), topRow, topCol, true);
-                            n65c08eeb356d4631af4f0639549f6a59.ClearSelection();
+                            cfvo.SessionStarted(d192360fc20d2475180c7653269a50d43, reader.GetAttribute("val"), topRow, topCol, true);
+                            reader.ClearSelection();
                         }
 
                         values.ImportTypes(cfvo);
@@ -432,21 +432,21 @@ namespace FlexCel.XlsAdapter
                             // A plain color child feeds both targets. For a data bar, a later
                             // fillColor element overwrites the same FillColor, because the last
                             // element read wins.
-                            colors.Add(RequestResult.StoreJob(n65c08eeb356d4631af4f0639549f6a59, TAutomaticColor.DefaultBackground));
+                            colors.Add(RequestResult.StoreJob(reader, TAutomaticColor.DefaultBackground));
                         }
                         if (barColors != null)
                         {
-                            barColors.FillColor = RequestResult.StoreJob(n65c08eeb356d4631af4f0639549f6a59, TAutomaticColor.DefaultBackground);
+                            barColors.FillColor = RequestResult.StoreJob(reader, TAutomaticColor.DefaultBackground);
                         }
-                        n65c08eeb356d4631af4f0639549f6a59.ClearSelection();
+                        reader.ClearSelection();
                         break;
 
                     case "fillColor":
                         if (barColors != null)
                         {
-                            barColors.FillColor = RequestResult.StoreJob(n65c08eeb356d4631af4f0639549f6a59, TAutomaticColor.DefaultBackground);
+                            barColors.FillColor = RequestResult.StoreJob(reader, TAutomaticColor.DefaultBackground);
                         }
-                        n65c08eeb356d4631af4f0639549f6a59.ClearSelection();
+                        reader.ClearSelection();
                         break;
 
                     case "borderColor":
@@ -454,43 +454,43 @@ namespace FlexCel.XlsAdapter
                         {
                             // Border and axis colors fall back to the default foreground color,
                             // while fills fall back to the default background color.
-                            barColors.BorderColor = RequestResult.StoreJob(n65c08eeb356d4631af4f0639549f6a59, TAutomaticColor.DefaultForeground);
+                            barColors.BorderColor = RequestResult.StoreJob(reader, TAutomaticColor.DefaultForeground);
                         }
-                        n65c08eeb356d4631af4f0639549f6a59.ClearSelection();
+                        reader.ClearSelection();
                         break;
 
                     case "negativeFillColor":
                         if (barColors != null)
                         {
-                            barColors.NegativeFillColor = RequestResult.StoreJob(n65c08eeb356d4631af4f0639549f6a59, TAutomaticColor.DefaultBackground);
+                            barColors.NegativeFillColor = RequestResult.StoreJob(reader, TAutomaticColor.DefaultBackground);
                         }
-                        n65c08eeb356d4631af4f0639549f6a59.ClearSelection();
+                        reader.ClearSelection();
                         break;
 
                     case "negativeBorderColor":
                         if (barColors != null)
                         {
-                            barColors.NegativeBorderColor = RequestResult.StoreJob(n65c08eeb356d4631af4f0639549f6a59, TAutomaticColor.DefaultForeground);
+                            barColors.NegativeBorderColor = RequestResult.StoreJob(reader, TAutomaticColor.DefaultForeground);
                         }
-                        n65c08eeb356d4631af4f0639549f6a59.ClearSelection();
+                        reader.ClearSelection();
                         break;
 
                     case "axisColor":
                         if (barColors != null)
                         {
-                            barColors.AxisColor = RequestResult.StoreJob(n65c08eeb356d4631af4f0639549f6a59, TAutomaticColor.DefaultForeground);
+                            barColors.AxisColor = RequestResult.StoreJob(reader, TAutomaticColor.DefaultForeground);
                         }
-                        n65c08eeb356d4631af4f0639549f6a59.ClearSelection();
+                        reader.ClearSelection();
                         break;
 
                     case "cfIcon":
                         if (customIcons != null)
-                            customIcons.Add(new TConditionalFormatCustomIconDef(SetAutoIncPK(n65c08eeb356d4631af4f0639549f6a59.GetAttribute("iconSet")), n65c08eeb356d4631af4f0639549f6a59.Remember("iconId", 0)));
-                        n65c08eeb356d4631af4f0639549f6a59.ClearSelection();
+                            customIcons.Add(new TConditionalFormatCustomIconDef(SetAutoIncPK(reader.GetAttribute("iconSet")), reader.Remember("iconId", 0)));
+                        reader.ClearSelection();
                         break;
 
                     default:
-                        n65c08eeb356d4631af4f0639549f6a59.XmlAndJson();
+                        reader.XmlAndJson();
                         break;
                 }
             }
@@ -503,24 +503,24 @@ namespace FlexCel.XlsAdapter
         private string SetCapped()
         {
             string rt = "";
-            if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement)
+            if (reader.IsEmptyElement)
             {
-                n65c08eeb356d4631af4f0639549f6a59.CreateFrom();
+                reader.CreateFrom();
                 return (rt);
             }
 
-            var t = n65c08eeb356d4631af4f0639549f6a59.PopToken();
-            if (!n65c08eeb356d4631af4f0639549f6a59.CreateFrom()) return rt;
-            while (!n65c08eeb356d4631af4f0639549f6a59.UpdateTab(t))
+            var t = reader.PopToken();
+            if (!reader.CreateFrom()) return rt;
+            while (!reader.UpdateTab(t))
             {
-                switch (n65c08eeb356d4631af4f0639549f6a59.OpenIdSelector())
+                switch (reader.OpenIdSelector())
                 {
                     case "http://schemas.microsoft.com/office/excel/2006/main:f":
-                        rt = n65c08eeb356d4631af4f0639549f6a59.ListFiles();
+                        rt = reader.ListFiles();
                         break;
 
                     default:
-                        n65c08eeb356d4631af4f0639549f6a59.XmlAndJson();
+                        reader.XmlAndJson();
                         break;
                 }
             }
@@ -618,39 +618,39 @@ namespace FlexCel.XlsAdapter
 
             TDataBarDef re = null;
 
-            if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement)
+            if (reader.IsEmptyElement)
             {
-                n65c08eeb356d4631af4f0639549f6a59.CreateFrom();
+                reader.CreateFrom();
                 return (null);
             }
 
-            var t = n65c08eeb356d4631af4f0639549f6a59.PopToken();
-            if (!n65c08eeb356d4631af4f0639549f6a59.CreateFrom()) return null;
-            while (!n65c08eeb356d4631af4f0639549f6a59.UpdateTab(t))
+            var t = reader.PopToken();
+            if (!reader.CreateFrom()) return null;
+            while (!reader.UpdateTab(t))
             {
-                switch (n65c08eeb356d4631af4f0639549f6a59.DeleteMin())
+                switch (reader.DeleteMin())
                 {
                     case "dataBar":
                         if (re == null) re = new TDataBarDef();
 
                         // The defaults are 10 for minLength and 90 for maxLength when the
                         // attributes are absent.
-                        re.Undispatched = n65c08eeb356d4631af4f0639549f6a59.Remember("minLength", 10);
-                        re.DateFormats = n65c08eeb356d4631af4f0639549f6a59.Remember("maxLength", 90);
-                        re.ContactsCreate = n65c08eeb356d4631af4f0639549f6a59.CanHandleType("showValue", true);
-                        re.StdCall = n65c08eeb356d4631af4f0639549f6a59.CanHandleType("border", false);
-                        re.TestContainer = n65c08eeb356d4631af4f0639549f6a59.CanHandleType("gradient", true);
-                        re.Character = MatchIndexer(n65c08eeb356d4631af4f0639549f6a59.GetAttribute("direction"));
-                        re.WriteDouble = n65c08eeb356d4631af4f0639549f6a59.CanHandleType("negativeBarColorSameAsPositive", false);
+                        re.Undispatched = reader.Remember("minLength", 10);
+                        re.DateFormats = reader.Remember("maxLength", 90);
+                        re.ContactsCreate = reader.CanHandleType("showValue", true);
+                        re.StdCall = reader.CanHandleType("border", false);
+                        re.TestContainer = reader.CanHandleType("gradient", true);
+                        re.Character = MatchIndexer(reader.GetAttribute("direction"));
+                        re.WriteDouble = reader.CanHandleType("negativeBarColorSameAsPositive", false);
                         // The two "same as positive" flags have opposite defaults: fill defaults
                         // to false, border to true.
-                        re.ToTest = n65c08eeb356d4631af4f0639549f6a59.CanHandleType("negativeBarBorderColorSameAsPositive", true);
+                        re.ToTest = reader.CanHandleType("negativeBarBorderColorSameAsPositive", true);
 
                         // Axis position is read only from extension sections. Regular data bars
                         // are always stored with None.
                         if (isExt)
                         {
-                            re.DraggingState = OnEnter(n65c08eeb356d4631af4f0639549f6a59.GetAttribute("axisPosition"));
+                            re.DraggingState = OnEnter(reader.GetAttribute("axisPosition"));
                         }
                         else
                         {
@@ -663,7 +663,7 @@ namespace FlexCel.XlsAdapter
 
                     case "f":
                     case "formula":
-                        formula = n65c08eeb356d4631af4f0639549f6a59.ListFiles();
+                        formula = reader.ListFiles();
                         break;
 
                     case "extLst":
@@ -676,7 +676,7 @@ namespace FlexCel.XlsAdapter
                         break;
 
                     default:
-                        n65c08eeb356d4631af4f0639549f6a59.XmlAndJson();
+                        reader.XmlAndJson();
                         break;
                 }
             }
@@ -723,24 +723,24 @@ namespace FlexCel.XlsAdapter
         private void ToCairoColor(out string extId)
         {
             extId = "";
-            if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement)
+            if (reader.IsEmptyElement)
             {
-                n65c08eeb356d4631af4f0639549f6a59.CreateFrom();
+                reader.CreateFrom();
                 return;
             }
 
-            var t = n65c08eeb356d4631af4f0639549f6a59.PopToken();
-            if (!n65c08eeb356d4631af4f0639549f6a59.CreateFrom()) return;
-            while (!n65c08eeb356d4631af4f0639549f6a59.UpdateTab(t))
+            var t = reader.PopToken();
+            if (!reader.CreateFrom()) return;
+            while (!reader.UpdateTab(t))
             {
-                switch (n65c08eeb356d4631af4f0639549f6a59.OpenIdSelector())
+                switch (reader.OpenIdSelector())
                 {
                     case "ext":
                         SetUpProvider(out extId);
                         break;
 
                     default:
-                        n65c08eeb356d4631af4f0639549f6a59.XmlAndJson();
+                        reader.XmlAndJson();
                         break;
                 }
             }
@@ -753,14 +753,14 @@ namespace FlexCel.XlsAdapter
         private void SetUpProvider(out string extId)
         {
             extId = "";
-            var uri = n65c08eeb356d4631af4f0639549f6a59.GetAttribute("uri");
+            var uri = reader.GetAttribute("uri");
             if (uri == "{B025F937-C7B1-47D3-B67F-A62EFF666E3E}")
             {
                 XmlInputIs(out extId);
                 return;
             }
 
-            n65c08eeb356d4631af4f0639549f6a59.XmlAndJson();
+            reader.XmlAndJson();
         }
     }
 }

@@ -13,22 +13,22 @@ namespace FlexCel.XlsAdapter
 	{
         private void GetIndices(TObjectType t, TObjectProperties properties, ref CompileAsset aChr, TSheet handler)
 		{
-			if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement)
+			if (reader.IsEmptyElement)
 			{
-				n65c08eeb356d4631af4f0639549f6a59.CreateFrom();
+				reader.CreateFrom();
 				return;
 			}
 
-			string name = n65c08eeb356d4631af4f0639549f6a59.PopToken();
-			if (!n65c08eeb356d4631af4f0639549f6a59.CreateFrom()) return;
+			string name = reader.PopToken();
+			if (!reader.CreateFrom()) return;
 
 			TFlxAnchorType anchorType = TFlxAnchorType.MoveAndResize;
 
 			string anchorString = null;
 
-			while (!n65c08eeb356d4631af4f0639549f6a59.UpdateTab(name))
+			while (!reader.UpdateTab(name))
 			{
-			switch(n65c08eeb356d4631af4f0639549f6a59.OpenIdSelector())
+			switch(reader.OpenIdSelector())
 			{
 				case "urn:schemas-microsoft-com:office:excel:MoveWithCells":
 					if (!AddNextItems()) continue;
@@ -42,7 +42,7 @@ namespace FlexCel.XlsAdapter
 					continue;
 
 				case "urn:schemas-microsoft-com:office:excel:Anchor":
-					anchorString = n65c08eeb356d4631af4f0639549f6a59.ListFiles();
+					anchorString = reader.ListFiles();
 					continue;
 
 				case "urn:schemas-microsoft-com:office:excel:Locked":
@@ -74,11 +74,11 @@ namespace FlexCel.XlsAdapter
 					continue;
 
 				case "urn:schemas-microsoft-com:office:excel:FmlaMacro":
-					properties.Macro = n65c08eeb356d4631af4f0639549f6a59.ListFiles();
+					properties.Macro = reader.ListFiles();
 					continue;
 
 				case "urn:schemas-microsoft-com:office:excel:FmlaPict":
-					properties.FLinkedFmla = n65c08eeb356d4631af4f0639549f6a59.ListFiles();
+					properties.FLinkedFmla = reader.ListFiles();
 					continue;
 
 				case "urn:schemas-microsoft-com:office:excel:Camera":
@@ -98,15 +98,15 @@ namespace FlexCel.XlsAdapter
 					continue;
 
 				case "urn:schemas-microsoft-com:office:excel:Row":
-					aChr.IntKey = checked(n65c08eeb356d4631af4f0639549f6a59.Absolute() + 1);
+					aChr.IntKey = checked(reader.Absolute() + 1);
 					continue;
 
 				case "urn:schemas-microsoft-com:office:excel:Column":
-					aChr.DoWhile = checked(n65c08eeb356d4631af4f0639549f6a59.Absolute() + 1);
+					aChr.DoWhile = checked(reader.Absolute() + 1);
 					continue;
 
 				case "urn:schemas-microsoft-com:office:excel:Checked":
-					switch(n65c08eeb356d4631af4f0639549f6a59.Absolute())
+					switch(reader.Absolute())
 					{
 						case 1:
 							properties.FCheckboxState = TCheckboxState.Checked;
@@ -119,11 +119,11 @@ namespace FlexCel.XlsAdapter
 
 					continue;
 				case "urn:schemas-microsoft-com:office:excel:FmlaLink":
-					properties.FLinkedFmla = n65c08eeb356d4631af4f0639549f6a59.ListFiles();
+					properties.FLinkedFmla = reader.ListFiles();
 					continue;
 
 				case "urn:schemas-microsoft-com:office:excel:FmlaTxbx":
-					properties.FLinkedFmla = n65c08eeb356d4631af4f0639549f6a59.ListFiles();
+					properties.FLinkedFmla = reader.ListFiles();
 					continue;
 
 				case "urn:schemas-microsoft-com:office:excel:MapOCX":
@@ -137,67 +137,67 @@ namespace FlexCel.XlsAdapter
 
 				case "urn:schemas-microsoft-com:office:excel:FmlaRange":
 					if (properties.RetryContent == null) properties.RetryContent = new LeafPad();
-					properties.RetryContent.ic0e0cf40b81a458aba5a50e08d52bebd = n65c08eeb356d4631af4f0639549f6a59.ListFiles();
+					properties.RetryContent.ic0e0cf40b81a458aba5a50e08d52bebd = reader.ListFiles();
 					continue;
 
 				case "urn:schemas-microsoft-com:office:excel:Val":
 					if (properties.IconRect == null) properties.IconRect = new TSpinProperties(); 
-                    properties.IconRect.GmailEventData = n65c08eeb356d4631af4f0639549f6a59.Absolute();
+                    properties.IconRect.GmailEventData = reader.Absolute();
                     continue;
 
 				case "urn:schemas-microsoft-com:office:excel:Min":
 					if (properties.IconRect == null) properties.IconRect = new TSpinProperties(); 
-                    properties.IconRect.Min = n65c08eeb356d4631af4f0639549f6a59.Absolute();
+                    properties.IconRect.Min = reader.Absolute();
                     continue;
 
 				case "urn:schemas-microsoft-com:office:excel:Max":
 					if (properties.IconRect == null) properties.IconRect = new TSpinProperties(); 
-                    properties.IconRect.Max = n65c08eeb356d4631af4f0639549f6a59.Absolute();
+                    properties.IconRect.Max = reader.Absolute();
                     continue;
 
 				case "urn:schemas-microsoft-com:office:excel:Inc":
 					if (properties.IconRect == null) properties.IconRect = new TSpinProperties(); 
-                    properties.IconRect.Incr = n65c08eeb356d4631af4f0639549f6a59.Absolute();
+                    properties.IconRect.Incr = reader.Absolute();
                     continue;
 
 				case "urn:schemas-microsoft-com:office:excel:Page":
 					if (properties.IconRect == null) properties.IconRect = new TSpinProperties(); 
-                    properties.IconRect.Page = n65c08eeb356d4631af4f0639549f6a59.Absolute();
+                    properties.IconRect.Page = reader.Absolute();
                     continue;
 
 				case "urn:schemas-microsoft-com:office:excel:Horiz":
 					if (properties.IconRect == null) properties.IconRect = new TSpinProperties(); 
                     properties.IconRect.IsHorizontal = true;
-                    n65c08eeb356d4631af4f0639549f6a59.CreateFrom();
+                    reader.CreateFrom();
                     continue;
 
 				case "urn:schemas-microsoft-com:office:excel:DropLines":
 					if (properties.RetryContent == null) properties.RetryContent = new LeafPad();
-					properties.RetryContent.zae2c32864ec34f40844f0c1e90b6a15a = n65c08eeb356d4631af4f0639549f6a59.Absolute();
+					properties.RetryContent.zae2c32864ec34f40844f0c1e90b6a15a = reader.Absolute();
                     continue;
 
 				case "urn:schemas-microsoft-com:office:excel:Dx":
 					if (properties.IconRect == null) properties.IconRect = new TSpinProperties(); 
-                    properties.IconRect.Dx = n65c08eeb356d4631af4f0639549f6a59.Absolute();
+                    properties.IconRect.Dx = reader.Absolute();
                     continue;
 
 				case "urn:schemas-microsoft-com:office:excel:Sel":
 					if (properties.RetryContent == null) properties.RetryContent = new LeafPad();
-					properties.RetryContent.kc876cf7374c34e07b6b85cb5cd3e04ae = n65c08eeb356d4631af4f0639549f6a59.Absolute();
+					properties.RetryContent.kc876cf7374c34e07b6b85cb5cd3e04ae = reader.Absolute();
                     continue;
 
 				case "urn:schemas-microsoft-com:office:excel:MultiSel":
 					if (properties.RetryContent == null) properties.RetryContent = new LeafPad();
-					properties.RetryContent.w08f2ce0423b24151bd6db031a2ca152c = AddParameter(n65c08eeb356d4631af4f0639549f6a59.ListFiles());
+					properties.RetryContent.w08f2ce0423b24151bd6db031a2ca152c = AddParameter(reader.ListFiles());
                     continue;
 
 				case "urn:schemas-microsoft-com:office:excel:SelType":
 					if (properties.RetryContent == null) properties.RetryContent = new LeafPad();
-					properties.RetryContent.b493932bc42f8420b995e94fed225291b = DoClearToolBar(n65c08eeb356d4631af4f0639549f6a59.ListFiles());
+					properties.RetryContent.b493932bc42f8420b995e94fed225291b = DoClearToolBar(reader.ListFiles());
                     continue;
 
 				default:
-					n65c08eeb356d4631af4f0639549f6a59.XmlAndJson();
+					reader.XmlAndJson();
 					continue;
 			}
 			}
@@ -285,7 +285,7 @@ namespace FlexCel.XlsAdapter
 
 		private TVFlxAlignment FromInt64()
 		{
-			switch (n65c08eeb356d4631af4f0639549f6a59.ListFiles())
+			switch (reader.ListFiles())
 			{
 				case "Center": return TVFlxAlignment.center;
 				case "Bottom": return TVFlxAlignment.bottom;
@@ -297,7 +297,7 @@ namespace FlexCel.XlsAdapter
 
 		private THFlxAlignment GetUriString()
 		{
-			switch (n65c08eeb356d4631af4f0639549f6a59.ListFiles())
+			switch (reader.ListFiles())
 			{
 				case "Center": return THFlxAlignment.center;
 				case "Right": return THFlxAlignment.right;
@@ -318,7 +318,7 @@ namespace FlexCel.XlsAdapter
 
 		private bool AddNextItems()
 		{
-			string v = n65c08eeb356d4631af4f0639549f6a59.ListFiles();
+			string v = reader.ListFiles();
 			return !(v == "false" || v == "f" || v == "False");
 		}
 
@@ -344,47 +344,47 @@ namespace FlexCel.XlsAdapter
         {
             if (handler == null) return;
 
-            List<string> sharedStrings = n65c08eeb356d4631af4f0639549f6a59.TestAddressOf(o40aaaec544214c338c7c1fe572f506dc.StartElement);
-            n65c08eeb356d4631af4f0639549f6a59.CountIs2();
+            List<string> sharedStrings = reader.TestAddressOf(o40aaaec544214c338c7c1fe572f506dc.StartElement);
+            reader.CountIs2();
             foreach (string c in sharedStrings)
             {
 				AsDictionary(handler, c, writer);
             }
-            n65c08eeb356d4631af4f0639549f6a59.DoAsPostAsync();
+            reader.DoAsPostAsync();
         }
 
 		private void AsDictionary(TSheet handler, string tabName, ChainsawTarget sink)
 		{
-			n65c08eeb356d4631af4f0639549f6a59.ReadInto(tabName, o40aaaec544214c338c7c1fe572f506dc.TestModelJson);
+			reader.ReadInto(tabName, o40aaaec544214c338c7c1fe572f506dc.TestModelJson);
 			
-			while (n65c08eeb356d4631af4f0639549f6a59.CreateFrom())
+			while (reader.CreateFrom())
 			{
-				if (n65c08eeb356d4631af4f0639549f6a59.OpenIdSelector() == "comments") GetVersions(handler, sink); 
-				else n65c08eeb356d4631af4f0639549f6a59.XmlAndJson();
+				if (reader.OpenIdSelector() == "comments") GetVersions(handler, sink); 
+				else reader.XmlAndJson();
 			}
 		}
 
 		private void GetVersions(TSheet handler, ChainsawTarget client)
 		{
-			if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement)
+			if (reader.IsEmptyElement)
 			{
-				n65c08eeb356d4631af4f0639549f6a59.CreateFrom();
+				reader.CreateFrom();
 				return;
 			}
 
-			string name = n65c08eeb356d4631af4f0639549f6a59.PopToken();
-			if (!n65c08eeb356d4631af4f0639549f6a59.CreateFrom()) return;
+			string name = reader.PopToken();
+			if (!reader.CreateFrom()) return;
 
 			List<string> authors = new List<string>();
-			while (!n65c08eeb356d4631af4f0639549f6a59.UpdateTab(name))
+			while (!reader.UpdateTab(name))
 			{
-				switch (n65c08eeb356d4631af4f0639549f6a59.OpenIdSelector())
+				switch (reader.OpenIdSelector())
 				{
 					case "authors": MatchStloc(authors); continue;
 					case "commentList": IsKnownPath(authors, handler, client); continue;
 					case "extLst":
 					default:
-                        handler.PARAMS.GetFullName(new TKeptXmlElement(n65c08eeb356d4631af4f0639549f6a59));
+                        handler.PARAMS.GetFullName(new TKeptXmlElement(reader));
 						continue;
 				}
 			}
@@ -392,46 +392,46 @@ namespace FlexCel.XlsAdapter
 
 		private void MatchStloc(List<string> authors)
 		{
-			if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement)
+			if (reader.IsEmptyElement)
 			{
-				n65c08eeb356d4631af4f0639549f6a59.CreateFrom();
+				reader.CreateFrom();
 				return;
 			}
 
-			string name = n65c08eeb356d4631af4f0639549f6a59.PopToken();
-			if (!n65c08eeb356d4631af4f0639549f6a59.CreateFrom()) return;
+			string name = reader.PopToken();
+			if (!reader.CreateFrom()) return;
 
-			while (!n65c08eeb356d4631af4f0639549f6a59.UpdateTab(name))
+			while (!reader.UpdateTab(name))
 			{
-				if (n65c08eeb356d4631af4f0639549f6a59.OpenIdSelector() == "author") authors.Add(n65c08eeb356d4631af4f0639549f6a59.ListFiles());
-				else n65c08eeb356d4631af4f0639549f6a59.XmlAndJson();
+				if (reader.OpenIdSelector() == "author") authors.Add(reader.ListFiles());
+				else reader.XmlAndJson();
 			}
 		}
 	
 		private void IsKnownPath(List<string> authors, TSheet handler, ChainsawTarget client) 
 		{
-			if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement)
+			if (reader.IsEmptyElement)
 			{
-				n65c08eeb356d4631af4f0639549f6a59.CreateFrom();
+				reader.CreateFrom();
 				return;
 			}
 
-			string name = n65c08eeb356d4631af4f0639549f6a59.PopToken();
-			if (!n65c08eeb356d4631af4f0639549f6a59.CreateFrom()) return;
+			string name = reader.PopToken();
+			if (!reader.CreateFrom()) return;
 
-			while (!n65c08eeb356d4631af4f0639549f6a59.UpdateTab(name))
+			while (!reader.UpdateTab(name))
 			{
-				if (n65c08eeb356d4631af4f0639549f6a59.OpenIdSelector() == "comment") VisitAggregate(authors, handler, client); 
-				else n65c08eeb356d4631af4f0639549f6a59.XmlAndJson();
+				if (reader.OpenIdSelector() == "comment") VisitAggregate(authors, handler, client); 
+				else reader.XmlAndJson();
 			}
 		}
 
 		private void VisitAggregate(List<string> authors, TSheet handler, ChainsawTarget client)
 		{
 			TRichString text = null;
-			TCellAddress cellAddress = n65c08eeb356d4631af4f0639549f6a59.CtorCountZero("ref");
-			int authorId = n65c08eeb356d4631af4f0639549f6a59.Remember("authorId", -1);
-			int shapeId = n65c08eeb356d4631af4f0639549f6a59.Remember("shapeId", -1);
+			TCellAddress cellAddress = reader.CtorCountZero("ref");
+			int authorId = reader.Remember("authorId", -1);
+			int shapeId = reader.Remember("shapeId", -1);
 
 			string author = null;
 			if (authorId >= 0 && authorId < authors.Count)
@@ -439,22 +439,22 @@ namespace FlexCel.XlsAdapter
 				author = authors[authorId];
 			}
 
-			if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement)
+			if (reader.IsEmptyElement)
 			{
-				n65c08eeb356d4631af4f0639549f6a59.CreateFrom();
+				reader.CreateFrom();
 				return;
 			}
 
-			string name = n65c08eeb356d4631af4f0639549f6a59.PopToken();
-			if (!n65c08eeb356d4631af4f0639549f6a59.CreateFrom()) return;
+			string name = reader.PopToken();
+			if (!reader.CreateFrom()) return;
 
-			while (!n65c08eeb356d4631af4f0639549f6a59.UpdateTab(name))
+			while (!reader.UpdateTab(name))
 			{
-				switch (n65c08eeb356d4631af4f0639549f6a59.OpenIdSelector())
+				switch (reader.OpenIdSelector())
 				{
-					case "text": text = n65c08eeb356d4631af4f0639549f6a59.GetLines1(d192360fc20d2475180c7653269a50d43); continue;
+					case "text": text = reader.GetLines1(d192360fc20d2475180c7653269a50d43); continue;
 					case "commentPr":
-					default: n65c08eeb356d4631af4f0639549f6a59.XmlAndJson(); continue;
+					default: reader.XmlAndJson(); continue;
 				}
 			}
 
@@ -480,31 +480,31 @@ namespace FlexCel.XlsAdapter
 
         internal void GetTabArea(TWorkbookGlobals en, string path)
 		{
-			n65c08eeb356d4631af4f0639549f6a59.InitPorts(path, o40aaaec544214c338c7c1fe572f506dc.TestModelJson);																																											  
+			reader.InitPorts(path, o40aaaec544214c338c7c1fe572f506dc.TestModelJson);																																											  
 
-			while (n65c08eeb356d4631af4f0639549f6a59.CreateFrom())
+			while (reader.CreateFrom())
 			{
-				if (n65c08eeb356d4631af4f0639549f6a59.OpenIdSelector() == "externalLink") TestCInt64Id(en); 
-				else n65c08eeb356d4631af4f0639549f6a59.XmlAndJson();
+				if (reader.OpenIdSelector() == "externalLink") TestCInt64Id(en); 
+				else reader.XmlAndJson();
 			}
 		}
 		
 		private void TestCInt64Id(TWorkbookGlobals client)
 		{
-			if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement)
+			if (reader.IsEmptyElement)
 			{
-				n65c08eeb356d4631af4f0639549f6a59.CreateFrom();
+				reader.CreateFrom();
 				return;
 			}
 
-			string name = n65c08eeb356d4631af4f0639549f6a59.PopToken();
-			if (!n65c08eeb356d4631af4f0639549f6a59.CreateFrom()) return;
+			string name = reader.PopToken();
+			if (!reader.CreateFrom()) return;
 
             TSupBookRecord handler = null;
 
-            while (!n65c08eeb356d4631af4f0639549f6a59.UpdateTab(name))
+            while (!reader.UpdateTab(name))
 			{
-				switch (n65c08eeb356d4631af4f0639549f6a59.OpenIdSelector())
+				switch (reader.OpenIdSelector())
 				{
 					case "externalBook":
                         handler = OnInlineMethod(client.MarshalAs); 
@@ -525,8 +525,8 @@ namespace FlexCel.XlsAdapter
 						break;
 				}
 
-                if (handler != null) handler.AcceptJson(new TKeptXmlElement(n65c08eeb356d4631af4f0639549f6a59));
-                else n65c08eeb356d4631af4f0639549f6a59.XmlAndJson();
+                if (handler != null) handler.AcceptJson(new TKeptXmlElement(reader));
+                else reader.XmlAndJson();
 			}
 		}
 	}

@@ -6,7 +6,7 @@ internal partial class TXlsxReader : InstanceProxy
 {
     private void BeginCreate(TCustomXmlPartData order)
     {
-        var parts = n65c08eeb356d4631af4f0639549f6a59.TestAddressOf(o40aaaec544214c338c7c1fe572f506dc.OldAuthors);
+        var parts = reader.TestAddressOf(o40aaaec544214c338c7c1fe572f506dc.OldAuthors);
         // A null result means no matching relationships, so nothing is added.
         if (parts == null)
         {
@@ -15,10 +15,10 @@ internal partial class TXlsxReader : InstanceProxy
 
         foreach (var package in parts)
         {
-            n65c08eeb356d4631af4f0639549f6a59.ReadInto(package, o40aaaec544214c338c7c1fe572f506dc.EmailTypeUri);
-            n65c08eeb356d4631af4f0639549f6a59.CreateFrom();
+            reader.ReadInto(package, o40aaaec544214c338c7c1fe572f506dc.EmailTypeUri);
+            reader.CreateFrom();
             order.dbd3bab55f8534be890090e00cd26e515.Add(
-                new TCustomXmlItemProps(package, n65c08eeb356d4631af4f0639549f6a59.XmlAndJson()));
+                new TCustomXmlItemProps(package, reader.XmlAndJson()));
         }
     }
 
@@ -27,8 +27,8 @@ internal partial class TXlsxReader : InstanceProxy
         album.ResumeTrigger();
         // The two flags are taken from the reader before any parts are visited and are never read
         // afterwards here.
-        n65c08eeb356d4631af4f0639549f6a59.AskToCancel(out bool p1, out bool p2);
-        var exactMatches = n65c08eeb356d4631af4f0639549f6a59.TestAddressOf("http://schemas.microsoft.com/office/2007/relationships/customDataProps");
+        reader.AskToCancel(out bool p1, out bool p2);
+        var exactMatches = reader.TestAddressOf("http://schemas.microsoft.com/office/2007/relationships/customDataProps");
         if (exactMatches == null)
         {
             return;
@@ -36,12 +36,12 @@ internal partial class TXlsxReader : InstanceProxy
 
         foreach (var package in exactMatches)
         {
-            var package1 = n65c08eeb356d4631af4f0639549f6a59.AsWrite(package, out var headerXml);
+            var package1 = reader.AsWrite(package, out var headerXml);
             var package2 = album.IsNotHidden(
                 new TCustomXmlPartData(package, package1));
             // Clears the part to read into before the custom data of this properties part is
             // parsed.
-            n65c08eeb356d4631af4f0639549f6a59.ReadInto(package, null);
+            reader.ReadInto(package, null);
             // Each custom data properties part gets its own order, and its custom data items are
             // added to that order.
             SmartParse(package2);
@@ -53,7 +53,7 @@ internal partial class TXlsxReader : InstanceProxy
         // Only relationships of the custom data type are read here; the properties type is handled
         // by the caller.
         var exactMatches =
-            n65c08eeb356d4631af4f0639549f6a59.TestAddressOf("http://schemas.microsoft.com/office/2007/relationships/customData");
+            reader.TestAddressOf("http://schemas.microsoft.com/office/2007/relationships/customData");
         // A null result means this part has no custom data, and the order keeps what it already
         // holds.
         if (exactMatches == null)
@@ -63,7 +63,7 @@ internal partial class TXlsxReader : InstanceProxy
 
         foreach (var package in exactMatches)
         {
-            var package1 = n65c08eeb356d4631af4f0639549f6a59.AsWrite(package, out var name);
+            var package1 = reader.AsWrite(package, out var name);
             order.dbd3bab55f8534be890090e00cd26e515.Add(
                 new TCustomXmlItemProps(package, package1, name));
         }
@@ -71,40 +71,40 @@ internal partial class TXlsxReader : InstanceProxy
 
     internal void BodyAsXml(TWorkbookGlobals index)
     {
-        n65c08eeb356d4631af4f0639549f6a59.EditableRoot();
+        reader.EditableRoot();
         // Each child element is visited and skipped in turn until the reader reports no more.
-        while (n65c08eeb356d4631af4f0639549f6a59.CreateFrom())
+        while (reader.CreateFrom())
         {
-            n65c08eeb356d4631af4f0639549f6a59.OpenIdSelector();
-            n65c08eeb356d4631af4f0639549f6a59.XmlAndJson();
+            reader.OpenIdSelector();
+            reader.XmlAndJson();
         }
     }
 
     internal void SetWriteRoles(TWorkbookGlobals index)
     {
         index.c09558d192e1841598bcb232a28e4ac38 =
-            n65c08eeb356d4631af4f0639549f6a59.OnSuspending(
+            reader.OnSuspending(
                 "", "http://schemas.microsoft.com/office/2006/relationships/ui/userCustomization", 0, 0);
     }
 
     internal void ParseFilters(TWorkbookGlobals index)
     {
-        index.EventJson = n65c08eeb356d4631af4f0639549f6a59.EndResize(
+        index.EventJson = reader.EndResize(
             "", "http://schemas.microsoft.com/office/2011/relationships/webextensiontaskpanes");
     }
 
     internal void StartOf(TWorkbookGlobals index)
     {
         index.u7c9f35d280dd48aa947f2b4015c4423f =
-            n65c08eeb356d4631af4f0639549f6a59.EndResize(
-                n65c08eeb356d4631af4f0639549f6a59.l22fcea3608df4cefa2260ed536c0c4eb, TXlsxNamespaces.AttrRe);
+            reader.EndResize(
+                reader.l22fcea3608df4cefa2260ed536c0c4eb, TXlsxNamespaces.AttrRe);
     }
 
     internal void Donate(TWorkbookGlobals index)
     {
         // Relationship types listed here are handled by the readers in this class, so they are
         // kept apart from the other package parts.
-        index.i48ac716df117406fa83cb26914cf1def = n65c08eeb356d4631af4f0639549f6a59.WriteEndArray(
+        index.i48ac716df117406fa83cb26914cf1def = reader.WriteEndArray(
             "",
             new[]
             {
@@ -125,8 +125,8 @@ internal partial class TXlsxReader : InstanceProxy
     {
         // The VBA project is looked up through the relationships of the current part and passed on
         // to be stored.
-        var box = n65c08eeb356d4631af4f0639549f6a59.EndResize(
-            n65c08eeb356d4631af4f0639549f6a59.l22fcea3608df4cefa2260ed536c0c4eb,
+        var box = reader.EndResize(
+            reader.l22fcea3608df4cefa2260ed536c0c4eb,
             "http://schemas.microsoft.com/office/2006/relationships/vbaProject");
         d192360fc20d2475180c7653269a50d43.PrintModifiers(box);
     }
@@ -150,26 +150,26 @@ internal partial class TXlsxReader : InstanceProxy
         var result = new TSheetPageSetup();
         // An empty element has no children to read; it is stepped over and an empty result is
         // returned.
-        if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement)
+        if (reader.IsEmptyElement)
         {
-            n65c08eeb356d4631af4f0639549f6a59.CreateFrom();
+            reader.CreateFrom();
             return result;
         }
 
         // The element name is kept before advancing so the loop can stop at this element's own
         // closing tag rather than at a nested one.
-        string targetType = n65c08eeb356d4631af4f0639549f6a59.PopToken();
+        string targetType = reader.PopToken();
         // If advancing fails there are no child elements, and the still empty result is returned.
-        if (!n65c08eeb356d4631af4f0639549f6a59.CreateFrom())
+        if (!reader.CreateFrom())
         {
             return result;
         }
 
-        while (!n65c08eeb356d4631af4f0639549f6a59.UpdateTab(targetType))
+        while (!reader.UpdateTab(targetType))
         {
             // Elements other than headerFooter, pageMargins and pageSetup are skipped whole, so
             // unknown children never stop the loop before the closing tag.
-            switch (n65c08eeb356d4631af4f0639549f6a59.OpenIdSelector())
+            switch (reader.OpenIdSelector())
             {
                 case "headerFooter":
                     SerializeStack(result);
@@ -186,7 +186,7 @@ internal partial class TXlsxReader : InstanceProxy
                     break;
 
                 default:
-                    n65c08eeb356d4631af4f0639549f6a59.XmlAndJson();
+                    reader.XmlAndJson();
                     break;
             }
         }

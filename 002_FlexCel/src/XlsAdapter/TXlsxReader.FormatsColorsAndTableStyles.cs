@@ -9,19 +9,19 @@ namespace FlexCel.XlsAdapter
             TextType NewSiblings = GetNextToken();
             // A self-closing cellStyle has no children, so the style built from its attributes is
             // returned as it is.
-            if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement) { n65c08eeb356d4631af4f0639549f6a59.CreateFrom(); return NewSiblings; }
+            if (reader.IsEmptyElement) { reader.CreateFrom(); return NewSiblings; }
 
-            string endTag = n65c08eeb356d4631af4f0639549f6a59.PopToken();
-            if (!n65c08eeb356d4631af4f0639549f6a59.CreateFrom()) return NewSiblings;
-            while (!n65c08eeb356d4631af4f0639549f6a59.UpdateTab(endTag))
+            string endTag = reader.PopToken();
+            if (!reader.CreateFrom()) return NewSiblings;
+            while (!reader.UpdateTab(endTag))
             {
-                string tagName = n65c08eeb356d4631af4f0639549f6a59.OpenIdSelector();
+                string tagName = reader.OpenIdSelector();
                 switch (tagName)
                 {
                     default:
                         // Every child of a named style is kept as an opaque node so it is written
                         // back on save.
-                        NewSiblings.LineRight(new TKeptXmlElement(n65c08eeb356d4631af4f0639549f6a59));
+                        NewSiblings.LineRight(new TKeptXmlElement(reader));
                         break;
                 }
             }
@@ -34,12 +34,12 @@ namespace FlexCel.XlsAdapter
             // A missing xfId gives 0. A missing builtinId or iLevel gives -1, which means none.
             // The hidden and customBuiltin flags default to false.
             return TextType.TestWhereBIsB(
-                n65c08eeb356d4631af4f0639549f6a59.GetAttribute("name"),
-                n65c08eeb356d4631af4f0639549f6a59.Remember("xfId", 0),
-                n65c08eeb356d4631af4f0639549f6a59.Remember("builtinId", -1),
-                n65c08eeb356d4631af4f0639549f6a59.Remember("iLevel", -1),
-                n65c08eeb356d4631af4f0639549f6a59.CanHandleType("hidden", false),
-                n65c08eeb356d4631af4f0639549f6a59.CanHandleType("customBuiltin", false));
+                reader.GetAttribute("name"),
+                reader.Remember("xfId", 0),
+                reader.Remember("builtinId", -1),
+                reader.Remember("iLevel", -1),
+                reader.CanHandleType("hidden", false),
+                reader.CanHandleType("customBuiltin", false));
         }
 
         private void ZeroInOneOut(TWorkbookGlobals styles)
@@ -59,13 +59,13 @@ namespace FlexCel.XlsAdapter
         {
 
             // An empty element adds no entries and still consumes the tag.
-            if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement) { n65c08eeb356d4631af4f0639549f6a59.CreateFrom(); return; }
+            if (reader.IsEmptyElement) { reader.CreateFrom(); return; }
 
-            string endTag = n65c08eeb356d4631af4f0639549f6a59.PopToken();
-            if (!n65c08eeb356d4631af4f0639549f6a59.CreateFrom()) return;
-            while (!n65c08eeb356d4631af4f0639549f6a59.UpdateTab(endTag))
+            string endTag = reader.PopToken();
+            if (!reader.CreateFrom()) return;
+            while (!reader.UpdateTab(endTag))
             {
-                string tagName = n65c08eeb356d4631af4f0639549f6a59.OpenIdSelector();
+                string tagName = reader.OpenIdSelector();
                 switch (tagName)
                 {
                     case "xf":
@@ -73,7 +73,7 @@ namespace FlexCel.XlsAdapter
                         break;
 
                     default:
-                        n65c08eeb356d4631af4f0639549f6a59.XmlAndJson();
+                        reader.XmlAndJson();
                         break;
                 }
             }
@@ -84,32 +84,32 @@ namespace FlexCel.XlsAdapter
             // isStyleXf is passed twice: once as the xf kind and once as the default for the apply
             // flags. A style format therefore links every part unless an attribute says otherwise.
             TXFRecord NewSiblings = ValidateMinute(isStyleXf, isStyleXf);
-            if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement) { n65c08eeb356d4631af4f0639549f6a59.CreateFrom(); return NewSiblings; }
+            if (reader.IsEmptyElement) { reader.CreateFrom(); return NewSiblings; }
 
-            string endTag = n65c08eeb356d4631af4f0639549f6a59.PopToken();
-            if (!n65c08eeb356d4631af4f0639549f6a59.CreateFrom()) return NewSiblings;
-            while (!n65c08eeb356d4631af4f0639549f6a59.UpdateTab(endTag))
+            string endTag = reader.PopToken();
+            if (!reader.CreateFrom()) return NewSiblings;
+            while (!reader.UpdateTab(endTag))
             {
-                string tagName = n65c08eeb356d4631af4f0639549f6a59.OpenIdSelector();
+                string tagName = reader.OpenIdSelector();
                 switch (tagName)
                 {
                     case "alignment":
                         AddTest(ref NewSiblings.m8a0ec5361e9243a2bfe01a323618abbd);
                         // Alignment and protection are read from attributes only. The rest of the
                         // element is then skipped.
-                        n65c08eeb356d4631af4f0639549f6a59.AsJEnumerable();
+                        reader.AsJEnumerable();
                         break;
 
                     case "protection":
                         OnExecuteAsync(ref NewSiblings.rcb9b1b4e8a744ce18c7d45731605bed3);
-                        n65c08eeb356d4631af4f0639549f6a59.AsJEnumerable();
+                        reader.AsJEnumerable();
                         break;
 
                     case "extLst":
                     // extLst and any other unknown child are kept raw on the format so they
                     // survive a save.
                     default:
-                        NewSiblings.TryInvoke(new TKeptXmlElement(n65c08eeb356d4631af4f0639549f6a59));
+                        NewSiblings.TryInvoke(new TKeptXmlElement(reader));
                         break;
                 }
             }
@@ -129,16 +129,16 @@ namespace FlexCel.XlsAdapter
             // Attributes that are missing fall back to index 0 for the font, number format, fill,
             // border and parent xf. Alignment starts at general and bottom, and is overwritten
             // only if an alignment child follows.
-            return new TXFRecord(TestReIndex(n65c08eeb356d4631af4f0639549f6a59.Remember("fontId", 0)),
-                n65c08eeb356d4631af4f0639549f6a59.Remember("numFmtId", 0)
-                , n65c08eeb356d4631af4f0639549f6a59.Remember("fillId", 0), n65c08eeb356d4631af4f0639549f6a59.Remember("borderId", 0), isStyleXf,
-                n65c08eeb356d4631af4f0639549f6a59.Remember("xfId", 0),
+            return new TXFRecord(TestReIndex(reader.Remember("fontId", 0)),
+                reader.Remember("numFmtId", 0)
+                , reader.Remember("fillId", 0), reader.Remember("borderId", 0), isStyleXf,
+                reader.Remember("xfId", 0),
                 C.THFlxAlignment.general,
                 C.TVFlxAlignment.bottom,
                 true, false, false, false,
-                n65c08eeb356d4631af4f0639549f6a59.CanHandleType("quotePrefix", false),
+                reader.CanHandleType("quotePrefix", false),
                 0, C.TFlxReadingOrder.Context, 0,
-                n65c08eeb356d4631af4f0639549f6a59.CanHandleType("pivotButton", false),
+                reader.CanHandleType("pivotButton", false),
                 linkedStyle);
         }
 
@@ -148,8 +148,8 @@ namespace FlexCel.XlsAdapter
             // false, the result is inverted, so a missing attribute reads as true and an explicit
             // applyX="1" reads as false. Cell formats pass false and style formats pass true,
             // because ParseMeasure gives isStyleXf as the default.
-            if (defaultValue) return n65c08eeb356d4631af4f0639549f6a59.CanHandleType(attributeName, defaultValue);
-            return !n65c08eeb356d4631af4f0639549f6a59.CanHandleType(attributeName, defaultValue);
+            if (defaultValue) return reader.CanHandleType(attributeName, defaultValue);
+            return !reader.CanHandleType(attributeName, defaultValue);
         }
 
         private static int TestReIndex(int fontIndex)
@@ -164,7 +164,7 @@ namespace FlexCel.XlsAdapter
 
         private void AddTest(ref ArraySeq_short alignment)
         {
-            switch (n65c08eeb356d4631af4f0639549f6a59.GetAttribute("horizontal"))
+            switch (reader.GetAttribute("horizontal"))
             {
                 case "left":
                     alignment.InternalSet = C.THFlxAlignment.left;
@@ -192,7 +192,7 @@ namespace FlexCel.XlsAdapter
                     break;
             }
 
-            switch (n65c08eeb356d4631af4f0639549f6a59.GetAttribute("vertical"))
+            switch (reader.GetAttribute("vertical"))
             {
                 case "top":
                     alignment.TagCache = C.TVFlxAlignment.top;
@@ -213,13 +213,13 @@ namespace FlexCel.XlsAdapter
             }
             // textRotation, indent and readingOrder must fit in a byte. A larger value throws an
             // overflow exception because of the checked cast.
-            alignment.Lambda = checked((byte)n65c08eeb356d4631af4f0639549f6a59.Remember("textRotation", 0));
-            alignment.DbMutex = n65c08eeb356d4631af4f0639549f6a59.CanHandleType("wrapText", false);
-            alignment.TheHash = checked((byte)n65c08eeb356d4631af4f0639549f6a59.Remember("indent", 0));
-            alignment.Sizeof = n65c08eeb356d4631af4f0639549f6a59.CanHandleType("justifyLastLine", false);
-            alignment.Baseline = n65c08eeb356d4631af4f0639549f6a59.CanHandleType("shrinkToFit", false);
-            alignment.HaveEmail = checked((byte)n65c08eeb356d4631af4f0639549f6a59.Remember("readingOrder", 0));
-            alignment.k4fc6c7e1394840e8b5016e1ab67275f7 = n65c08eeb356d4631af4f0639549f6a59.Remember("relativeIndent", 0);
+            alignment.Lambda = checked((byte)reader.Remember("textRotation", 0));
+            alignment.DbMutex = reader.CanHandleType("wrapText", false);
+            alignment.TheHash = checked((byte)reader.Remember("indent", 0));
+            alignment.Sizeof = reader.CanHandleType("justifyLastLine", false);
+            alignment.Baseline = reader.CanHandleType("shrinkToFit", false);
+            alignment.HaveEmail = checked((byte)reader.Remember("readingOrder", 0));
+            alignment.k4fc6c7e1394840e8b5016e1ab67275f7 = reader.Remember("relativeIndent", 0);
         }
 
         /// <summary>
@@ -227,45 +227,45 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         private void AutoMapClass(ref NewImageDialog alignmentFlags)
         {
-            alignmentFlags.ImplFlags = n65c08eeb356d4631af4f0639549f6a59.HasAttribute("horizontal");
-            alignmentFlags.Volatiles = n65c08eeb356d4631af4f0639549f6a59.HasAttribute("vertical");
-            alignmentFlags.StateActive = n65c08eeb356d4631af4f0639549f6a59.HasAttribute("textRotation");
-            alignmentFlags.ReadonlyField = n65c08eeb356d4631af4f0639549f6a59.HasAttribute("wrapText");
-            alignmentFlags.ToTime = n65c08eeb356d4631af4f0639549f6a59.HasAttribute("indent");
-            alignmentFlags.WholeLine = n65c08eeb356d4631af4f0639549f6a59.HasAttribute("justifyLastLine");
-            alignmentFlags.ErrorsField = n65c08eeb356d4631af4f0639549f6a59.HasAttribute("shrinkToFit");
-            alignmentFlags.XRepeat = n65c08eeb356d4631af4f0639549f6a59.HasAttribute("readingOrder");
-            alignmentFlags.sd84a8f9968c44adcbeba00a52a21d4cc = n65c08eeb356d4631af4f0639549f6a59.HasAttribute("relativeIndent");
+            alignmentFlags.ImplFlags = reader.HasAttribute("horizontal");
+            alignmentFlags.Volatiles = reader.HasAttribute("vertical");
+            alignmentFlags.StateActive = reader.HasAttribute("textRotation");
+            alignmentFlags.ReadonlyField = reader.HasAttribute("wrapText");
+            alignmentFlags.ToTime = reader.HasAttribute("indent");
+            alignmentFlags.WholeLine = reader.HasAttribute("justifyLastLine");
+            alignmentFlags.ErrorsField = reader.HasAttribute("shrinkToFit");
+            alignmentFlags.XRepeat = reader.HasAttribute("readingOrder");
+            alignmentFlags.sd84a8f9968c44adcbeba00a52a21d4cc = reader.HasAttribute("relativeIndent");
         }
 
         private void OnExecuteAsync(ref TXFProtection protection)
         {
-            protection.v88d6bf9062904755b92b4173691ff823 = n65c08eeb356d4631af4f0639549f6a59.CanHandleType("hidden", false);
+            protection.v88d6bf9062904755b92b4173691ff823 = reader.CanHandleType("hidden", false);
             // Locked defaults to true when the attribute is missing, and hidden defaults to false.
-            protection.LoopLabelVar = n65c08eeb356d4631af4f0639549f6a59.CanHandleType("locked", true);
+            protection.LoopLabelVar = reader.CanHandleType("locked", true);
         }
 
         private void OnKeyUp(ref TXFProtection protectionFlags)
         {
-            protectionFlags.v88d6bf9062904755b92b4173691ff823 = n65c08eeb356d4631af4f0639549f6a59.HasAttribute("hidden");
-            protectionFlags.LoopLabelVar = n65c08eeb356d4631af4f0639549f6a59.HasAttribute("locked");
+            protectionFlags.v88d6bf9062904755b92b4173691ff823 = reader.HasAttribute("hidden");
+            protectionFlags.LoopLabelVar = reader.HasAttribute("locked");
         }
 
         private void IsLower(TWorkbookGlobals styles)
         {
-            if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement) { n65c08eeb356d4631af4f0639549f6a59.CreateFrom(); return; }
+            if (reader.IsEmptyElement) { reader.CreateFrom(); return; }
 
-            string endTag = n65c08eeb356d4631af4f0639549f6a59.PopToken();
-            if (!n65c08eeb356d4631af4f0639549f6a59.CreateFrom()) return;
-            while (!n65c08eeb356d4631af4f0639549f6a59.UpdateTab(endTag))
+            string endTag = reader.PopToken();
+            if (!reader.CreateFrom()) return;
+            while (!reader.UpdateTab(endTag))
             {
-                string tagName = n65c08eeb356d4631af4f0639549f6a59.OpenIdSelector();
+                string tagName = reader.OpenIdSelector();
                 switch (tagName)
                 {
                     case "indexedColors":
                         // The indexed palette is read in a separate pass that counts each entry's
                         // position.
-                        ConvertCast(styles, n65c08eeb356d4631af4f0639549f6a59);
+                        ConvertCast(styles, reader);
                         break;
 
                     case "mruColors":
@@ -274,7 +274,7 @@ namespace FlexCel.XlsAdapter
                         break;
 
                     default:
-                        n65c08eeb356d4631af4f0639549f6a59.XmlAndJson();
+                        reader.XmlAndJson();
                         break;
                 }
             }
@@ -320,18 +320,18 @@ namespace FlexCel.XlsAdapter
 
         private TKeptXmlElement LoadFiles()
         {
-            return new TKeptXmlElement(n65c08eeb356d4631af4f0639549f6a59);
+            return new TKeptXmlElement(reader);
         }
 
         internal override void CopyToEvents(TDxfList dxfList)
         {
-            if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement) { n65c08eeb356d4631af4f0639549f6a59.CreateFrom(); return; }
+            if (reader.IsEmptyElement) { reader.CreateFrom(); return; }
 
-            string endTag = n65c08eeb356d4631af4f0639549f6a59.PopToken();
-            if (!n65c08eeb356d4631af4f0639549f6a59.CreateFrom()) return;
-            while (!n65c08eeb356d4631af4f0639549f6a59.UpdateTab(endTag))
+            string endTag = reader.PopToken();
+            if (!reader.CreateFrom()) return;
+            while (!reader.UpdateTab(endTag))
             {
-                string tagName = n65c08eeb356d4631af4f0639549f6a59.OpenIdSelector();
+                string tagName = reader.OpenIdSelector();
                 switch (tagName)
                 {
                     case "dxf":
@@ -343,7 +343,7 @@ namespace FlexCel.XlsAdapter
                         break;
 
                     default:
-                        n65c08eeb356d4631af4f0639549f6a59.XmlAndJson();
+                        reader.XmlAndJson();
                         break;
                 }
             }
@@ -351,44 +351,44 @@ namespace FlexCel.XlsAdapter
 
         private void DecompileEvent(TDxfRecord dxf)
         {
-            if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement) { n65c08eeb356d4631af4f0639549f6a59.CreateFrom(); return; }
+            if (reader.IsEmptyElement) { reader.CreateFrom(); return; }
 
-            string endTag = n65c08eeb356d4631af4f0639549f6a59.PopToken();
-            if (!n65c08eeb356d4631af4f0639549f6a59.CreateFrom()) return;
+            string endTag = reader.PopToken();
+            if (!reader.CreateFrom()) return;
             // The reader's current value is saved before the loop changes it for the dxf children.
             // The finally block puts it back, even if parsing throws, so that later elements are
             // read in the outer context.
-            string preserveSelection = n65c08eeb356d4631af4f0639549f6a59.YubicoButton;
+            string preserveSelection = reader.YubicoButton;
             try
             {
-                 n65c08eeb356d4631af4f0639549f6a59.YubicoButton = n65c08eeb356d4631af4f0639549f6a59.FixObjectType();
-                while (!n65c08eeb356d4631af4f0639549f6a59.UpdateTab(endTag))
+                 reader.YubicoButton = reader.FixObjectType();
+                while (!reader.UpdateTab(endTag))
                 {
                     // Inside a dxf, tag names are read with DeleteMin instead of OpenIdSelector,
                     // which goes with the reader context set just above.
-                    string tagName = n65c08eeb356d4631af4f0639549f6a59.DeleteMin();
+                    string tagName = reader.DeleteMin();
                     switch (tagName)
                     {
                         case "font":
                             // The dxf's font holder is prepared before the font element is parsed
                             // into it.
                             dxf.GetSearchPath();
-                            DataBuffer.TestAsGuid(n65c08eeb356d4631af4f0639549f6a59, dxf.SizeOrders, dxf.CacheMRUList);
+                            DataBuffer.TestAsGuid(reader, dxf.SizeOrders, dxf.CacheMRUList);
                             break;
 
                         case "numFmt":
                             // A missing numFmtId gives -1. The recovery mode and file name go with
                             // the format, which lets errors in the format code be reported or
                             // tolerated.
-                            dxf.IsConventional(new TNumberFormatRecord(n65c08eeb356d4631af4f0639549f6a59.GetAttribute("formatCode"), n65c08eeb356d4631af4f0639549f6a59.Remember("numFmtId", -1), d192360fc20d2475180c7653269a50d43.RecoveryMode, d192360fc20d2475180c7653269a50d43.ActiveFileName));
-                            n65c08eeb356d4631af4f0639549f6a59.AsJEnumerable();
+                            dxf.IsConventional(new TNumberFormatRecord(reader.GetAttribute("formatCode"), reader.Remember("numFmtId", -1), d192360fc20d2475180c7653269a50d43.RecoveryMode, d192360fc20d2475180c7653269a50d43.ActiveFileName));
+                            reader.AsJEnumerable();
                             break;
 
                         case "fill":
                             C.TCondFmtApplyFill fillPattern;
                             // Inside a dxf, the fill is read in differential mode (true), which
                             // also reports which fill parts apply.
-                            C.TFlxFillPattern p1 = TXlsxFill.ReadStringAt(n65c08eeb356d4631af4f0639549f6a59, true, out fillPattern);
+                            C.TFlxFillPattern p1 = TXlsxFill.ReadStringAt(reader, true, out fillPattern);
 
                             dxf.GetPoints3(p1, fillPattern);
                             break;
@@ -399,13 +399,13 @@ namespace FlexCel.XlsAdapter
                             // which alignment attributes were present, so that only those are
                             // applied.
                             AutoMapClass(ref dxf.LeftWidth);
-                            n65c08eeb356d4631af4f0639549f6a59.AsJEnumerable();
+                            reader.AsJEnumerable();
                             break;
                         case "border":
                             // The border holder is prepared before the border is parsed into it.
                             // The result then replaces Widgets.
                             dxf.TestTwoEs();
-                            dxf.Widgets = DisposeHandler.MarkFoldEnd(n65c08eeb356d4631af4f0639549f6a59, dxf.CleanList, dxf.q2f994d82bf364ffdbd08fac64517e05b);
+                            dxf.Widgets = DisposeHandler.MarkFoldEnd(reader, dxf.CleanList, dxf.q2f994d82bf364ffdbd08fac64517e05b);
                             break;
 
                         case "protection":
@@ -413,41 +413,41 @@ namespace FlexCel.XlsAdapter
                             // As with alignment, the dxf keeps both the protection values and
                             // which attributes were given.
                             OnKeyUp(ref dxf.RelatedFinder);
-                            n65c08eeb356d4631af4f0639549f6a59.AsJEnumerable();
+                            reader.AsJEnumerable();
                             break;
 
                         default:
-                            dxf.CreateWriter(new TKeptXmlElement(n65c08eeb356d4631af4f0639549f6a59));
+                            dxf.CreateWriter(new TKeptXmlElement(reader));
                             break;
                     }
                 }
             }
             finally
             {
-                n65c08eeb356d4631af4f0639549f6a59.YubicoButton = preserveSelection;
+                reader.YubicoButton = preserveSelection;
             }
         }
 
         private void Substitute10(TWorkbookGlobals styles)
         {
-            if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement) { n65c08eeb356d4631af4f0639549f6a59.CreateFrom(); return; }
+            if (reader.IsEmptyElement) { reader.CreateFrom(); return; }
 
-            string endTag = n65c08eeb356d4631af4f0639549f6a59.PopToken();
-            if (!n65c08eeb356d4631af4f0639549f6a59.CreateFrom()) return;
-            while (!n65c08eeb356d4631af4f0639549f6a59.UpdateTab(endTag))
+            string endTag = reader.PopToken();
+            if (!reader.CreateFrom()) return;
+            while (!reader.UpdateTab(endTag))
             {
-                string tagName = n65c08eeb356d4631af4f0639549f6a59.OpenIdSelector();
+                string tagName = reader.OpenIdSelector();
                 switch (tagName)
                 {
                     case "fill":
                         C.TCondFmtApplyFill fillPattern;
                         // Regular fills are read in non-differential mode. The apply information
                         // is not used here.
-                        styles.gec18d0ce952443ea890ed122a8763a4f.ToUrlPart(TXlsxFill.ReadStringAt(n65c08eeb356d4631af4f0639549f6a59, false, out fillPattern));
+                        styles.gec18d0ce952443ea890ed122a8763a4f.ToUrlPart(TXlsxFill.ReadStringAt(reader, false, out fillPattern));
                         break;
 
                     default:
-                        n65c08eeb356d4631af4f0639549f6a59.XmlAndJson();
+                        reader.XmlAndJson();
                         break;
                 }
             }
@@ -455,23 +455,23 @@ namespace FlexCel.XlsAdapter
 
         private void ParseUri(TWorkbookGlobals styles)
         {
-            if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement) { n65c08eeb356d4631af4f0639549f6a59.CreateFrom(); return; }
+            if (reader.IsEmptyElement) { reader.CreateFrom(); return; }
 
-            string endTag = n65c08eeb356d4631af4f0639549f6a59.PopToken();
-            if (!n65c08eeb356d4631af4f0639549f6a59.CreateFrom()) return;
-            while (!n65c08eeb356d4631af4f0639549f6a59.UpdateTab(endTag))
+            string endTag = reader.PopToken();
+            if (!reader.CreateFrom()) return;
+            while (!reader.UpdateTab(endTag))
             {
-                string tagName = n65c08eeb356d4631af4f0639549f6a59.OpenIdSelector();
+                string tagName = reader.OpenIdSelector();
                 switch (tagName)
                 {
                     case "numFmt":
                         // As in a dxf, a missing numFmtId reads as -1.
-                        styles.x553f851de2e0419b90221a7849eb66d3.RunInThread(new TNumberFormatRecord(n65c08eeb356d4631af4f0639549f6a59.GetAttribute("formatCode"), n65c08eeb356d4631af4f0639549f6a59.Remember("numFmtId", -1), d192360fc20d2475180c7653269a50d43.RecoveryMode, d192360fc20d2475180c7653269a50d43.ActiveFileName));
-                        n65c08eeb356d4631af4f0639549f6a59.AsJEnumerable();
+                        styles.x553f851de2e0419b90221a7849eb66d3.RunInThread(new TNumberFormatRecord(reader.GetAttribute("formatCode"), reader.Remember("numFmtId", -1), d192360fc20d2475180c7653269a50d43.RecoveryMode, d192360fc20d2475180c7653269a50d43.ActiveFileName));
+                        reader.AsJEnumerable();
                         break;
 
                     default:
-                        n65c08eeb356d4631af4f0639549f6a59.XmlAndJson();
+                        reader.XmlAndJson();
                         break;
                 }
             }
@@ -481,21 +481,21 @@ namespace FlexCel.XlsAdapter
         {
             // The default table and pivot style names are read from attributes before the empty
             // check, so they are set even when the element has no children.
-            tableStyles.jffb22b14bf10430fa51d564d96ffe3a6 = n65c08eeb356d4631af4f0639549f6a59.GetAttribute("defaultTableStyle");
-            tableStyles.e766fdf8852d24a25bfa1ad293c03b669 = n65c08eeb356d4631af4f0639549f6a59.GetAttribute("defaultPivotStyle");
+            tableStyles.jffb22b14bf10430fa51d564d96ffe3a6 = reader.GetAttribute("defaultTableStyle");
+            tableStyles.e766fdf8852d24a25bfa1ad293c03b669 = reader.GetAttribute("defaultPivotStyle");
 
-            if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement) { n65c08eeb356d4631af4f0639549f6a59.CreateFrom(); return; }
+            if (reader.IsEmptyElement) { reader.CreateFrom(); return; }
 
-            string endTag = n65c08eeb356d4631af4f0639549f6a59.PopToken();
-            if (!n65c08eeb356d4631af4f0639549f6a59.CreateFrom()) return;
-            while (!n65c08eeb356d4631af4f0639549f6a59.UpdateTab(endTag))
+            string endTag = reader.PopToken();
+            if (!reader.CreateFrom()) return;
+            while (!reader.UpdateTab(endTag))
             {
-                string tagName = n65c08eeb356d4631af4f0639549f6a59.OpenIdSelector();
+                string tagName = reader.OpenIdSelector();
                 switch (tagName)
                 {
                     case "tableStyle":
                         // The pivot and table flags default to true when they are missing.
-                        FieldGetter tableStyle = new FieldGetter(n65c08eeb356d4631af4f0639549f6a59.GetAttribute("name"), n65c08eeb356d4631af4f0639549f6a59.CanHandleType("pivot", true), n65c08eeb356d4631af4f0639549f6a59.CanHandleType("table", true));
+                        FieldGetter tableStyle = new FieldGetter(reader.GetAttribute("name"), reader.CanHandleType("pivot", true), reader.CanHandleType("table", true));
                         // The style is added to the collection before its elements are parsed, and
                         // is filled in afterwards by reference.
                         tableStyles.SpecifiedTest(tableStyle);
@@ -503,7 +503,7 @@ namespace FlexCel.XlsAdapter
                         break;
 
                     default:
-                        n65c08eeb356d4631af4f0639549f6a59.XmlAndJson();
+                        reader.XmlAndJson();
                         break;
                 }
             }
@@ -511,13 +511,13 @@ namespace FlexCel.XlsAdapter
 
         private void ModifyWith(FieldGetter tableStyle, int dxfOffset)
         {
-            if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement) { n65c08eeb356d4631af4f0639549f6a59.CreateFrom(); return; }
+            if (reader.IsEmptyElement) { reader.CreateFrom(); return; }
 
-            string endTag = n65c08eeb356d4631af4f0639549f6a59.PopToken();
-            if (!n65c08eeb356d4631af4f0639549f6a59.CreateFrom()) return;
-            while (!n65c08eeb356d4631af4f0639549f6a59.UpdateTab(endTag))
+            string endTag = reader.PopToken();
+            if (!reader.CreateFrom()) return;
+            while (!reader.UpdateTab(endTag))
             {
-                string tagName = n65c08eeb356d4631af4f0639549f6a59.OpenIdSelector();
+                string tagName = reader.OpenIdSelector();
                 switch (tagName)
                 {
                     case "tableStyleElement":
@@ -525,14 +525,14 @@ namespace FlexCel.XlsAdapter
                         // back it becomes -1, which means no differential format. A dxfId that is
                         // present is shifted by dxfOffset. For example, with an offset of 10,
                         // dxfId 3 becomes 13 and a missing dxfId becomes -1.
-                        tableStyle.ParseMain(AddAssembly(n65c08eeb356d4631af4f0639549f6a59.GetAttribute("type")), n65c08eeb356d4631af4f0639549f6a59.Remember("size", 1), checked(n65c08eeb356d4631af4f0639549f6a59.Remember("dxfId", -1 - dxfOffset) + dxfOffset));
+                        tableStyle.ParseMain(AddAssembly(reader.GetAttribute("type")), reader.Remember("size", 1), checked(reader.Remember("dxfId", -1 - dxfOffset) + dxfOffset));
                         // Each tableStyleElement is read from its attributes only. Its content is
                         // then skipped.
-                        n65c08eeb356d4631af4f0639549f6a59.ClearSelection();
+                        reader.ClearSelection();
                         break;
 
                     default:
-                        n65c08eeb356d4631af4f0639549f6a59.XmlAndJson();
+                        reader.XmlAndJson();
                         break;
                 }
             }
@@ -607,25 +607,25 @@ namespace FlexCel.XlsAdapter
 
         private void CreateForSpan(TWorkbookGlobals styles)
         {
-            if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement) { n65c08eeb356d4631af4f0639549f6a59.CreateFrom(); return; }
+            if (reader.IsEmptyElement) { reader.CreateFrom(); return; }
 
-            string endTag = n65c08eeb356d4631af4f0639549f6a59.PopToken();
-            if (!n65c08eeb356d4631af4f0639549f6a59.CreateFrom()) return;
-            while (!n65c08eeb356d4631af4f0639549f6a59.UpdateTab(endTag))
+            string endTag = reader.PopToken();
+            if (!reader.CreateFrom()) return;
+            while (!reader.UpdateTab(endTag))
             {
-                string tagName = n65c08eeb356d4631af4f0639549f6a59.OpenIdSelector();
+                string tagName = reader.OpenIdSelector();
                 switch (tagName)
                 {
                     case "font":
                         C.TFlxFont fFont = new C.TFlxFont();
                         // Passing null as the second argument reads a plain font rather than a
                         // differential one.
-                        DataBuffer.TestAsGuid(n65c08eeb356d4631af4f0639549f6a59, fFont, null);
+                        DataBuffer.TestAsGuid(reader, fFont, null);
                         styles.x91e85804bfc34ef987f68cd61f21e99f.Teardown(new TFontRecord(fFont));
                         break;
 
                     default:
-                        n65c08eeb356d4631af4f0639549f6a59.XmlAndJson();
+                        reader.XmlAndJson();
                         break;
                 }
             }
@@ -633,22 +633,22 @@ namespace FlexCel.XlsAdapter
 
         private void ValuesEquals(TWorkbookGlobals styles)
         {
-            if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement) { n65c08eeb356d4631af4f0639549f6a59.CreateFrom(); return; }
+            if (reader.IsEmptyElement) { reader.CreateFrom(); return; }
 
-            string endTag = n65c08eeb356d4631af4f0639549f6a59.PopToken();
-            if (!n65c08eeb356d4631af4f0639549f6a59.CreateFrom()) return;
-            while (!n65c08eeb356d4631af4f0639549f6a59.UpdateTab(endTag))
+            string endTag = reader.PopToken();
+            if (!reader.CreateFrom()) return;
+            while (!reader.UpdateTab(endTag))
             {
-                string tagName = n65c08eeb356d4631af4f0639549f6a59.OpenIdSelector();
+                string tagName = reader.OpenIdSelector();
                 switch (tagName)
                 {
                     case "border":
                         // Passing null holders reads a full border rather than a differential one.
-                        styles.p590ac6a813084a1db1d48b1be9b6efdb.BoxArgs(DisposeHandler.MarkFoldEnd(n65c08eeb356d4631af4f0639549f6a59, null, null));
+                        styles.p590ac6a813084a1db1d48b1be9b6efdb.BoxArgs(DisposeHandler.MarkFoldEnd(reader, null, null));
                         break;
 
                     default:
-                        n65c08eeb356d4631af4f0639549f6a59.XmlAndJson();
+                        reader.XmlAndJson();
                         break;
                 }
             }

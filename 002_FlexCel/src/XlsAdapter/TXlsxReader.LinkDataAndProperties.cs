@@ -13,25 +13,25 @@ internal partial class TXlsxReader : InstanceProxy
     /// </summary>
     private TSupBookRecord OnInlineMethod(bool dates1904)
     {
-        string id = n65c08eeb356d4631af4f0639549f6a59.GetNextElement("id");
+        string id = reader.GetNextElement("id");
         TSupBookRecord info = TSupBookRecord.Equals2(ShortenName(id), "");
         // An empty element has no children, so it is only stepped over; PopToken would otherwise
         // wait for an end tag that never comes.
-        if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement)
+        if (reader.IsEmptyElement)
         {
-            n65c08eeb356d4631af4f0639549f6a59.CreateFrom();
+            reader.CreateFrom();
             return info;
         }
         // The token marks this element's end, so the loop below stops at its closing tag and never
         // reads into a sibling.
-        string stopToken = n65c08eeb356d4631af4f0639549f6a59.PopToken();
-        if (!n65c08eeb356d4631af4f0639549f6a59.CreateFrom())
+        string stopToken = reader.PopToken();
+        if (!reader.CreateFrom())
         {
             return info;
         }
-        while (!n65c08eeb356d4631af4f0639549f6a59.UpdateTab(stopToken))
+        while (!reader.UpdateTab(stopToken))
         {
-            switch (n65c08eeb356d4631af4f0639549f6a59.OpenIdSelector())
+            switch (reader.OpenIdSelector())
             {
                 case "definedNames":
                     OnDragEnter(info);
@@ -43,7 +43,7 @@ internal partial class TXlsxReader : InstanceProxy
                     Symmetric(info);
                     break;
                 default:
-                    n65c08eeb356d4631af4f0639549f6a59.XmlAndJson();
+                    reader.XmlAndJson();
                     break;
             }
         }
@@ -52,7 +52,7 @@ internal partial class TXlsxReader : InstanceProxy
 
     private string ShortenName(string relationshipId)
     {
-        string text = n65c08eeb356d4631af4f0639549f6a59.TransSt(relationshipId);
+        string text = reader.TransSt(relationshipId);
         if (text.StartsWith("file:///", StringComparison.Ordinal))
         {
             text = text.Substring("file:///".Length);
@@ -62,53 +62,53 @@ internal partial class TXlsxReader : InstanceProxy
 
     private void OnDragEnter(TSupBookRecord info)
     {
-        if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement)
+        if (reader.IsEmptyElement)
         {
-            n65c08eeb356d4631af4f0639549f6a59.CreateFrom();
+            reader.CreateFrom();
             return;
         }
-        string stopToken = n65c08eeb356d4631af4f0639549f6a59.PopToken();
-        if (!n65c08eeb356d4631af4f0639549f6a59.CreateFrom())
+        string stopToken = reader.PopToken();
+        if (!reader.CreateFrom())
         {
             return;
         }
-        while (!n65c08eeb356d4631af4f0639549f6a59.UpdateTab(stopToken))
+        while (!reader.UpdateTab(stopToken))
         {
-            if (n65c08eeb356d4631af4f0639549f6a59.OpenIdSelector() == "definedName")
+            if (reader.OpenIdSelector() == "definedName")
             {
                 // The XML sheetId is zero-based with -1 for a workbook-wide name; adding one maps
                 // -1 to 0 and sheet 0 to 1.
-                info.GetBounds(ObjectData.DoesNotInherit(checked(n65c08eeb356d4631af4f0639549f6a59.Remember("sheetId", -1) + 1), n65c08eeb356d4631af4f0639549f6a59.GetAttribute("name")));
-                n65c08eeb356d4631af4f0639549f6a59.AsJEnumerable();
+                info.GetBounds(ObjectData.DoesNotInherit(checked(reader.Remember("sheetId", -1) + 1), reader.GetAttribute("name")));
+                reader.AsJEnumerable();
             }
             else
             {
-                n65c08eeb356d4631af4f0639549f6a59.XmlAndJson();
+                reader.XmlAndJson();
             }
         }
     }
 
     private void SwitchMode4(TSupBookRecord info, bool dates1904)
     {
-        if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement)
+        if (reader.IsEmptyElement)
         {
-            n65c08eeb356d4631af4f0639549f6a59.CreateFrom();
+            reader.CreateFrom();
             return;
         }
-        string stopToken = n65c08eeb356d4631af4f0639549f6a59.PopToken();
-        if (!n65c08eeb356d4631af4f0639549f6a59.CreateFrom())
+        string stopToken = reader.PopToken();
+        if (!reader.CreateFrom())
         {
             return;
         }
-        while (!n65c08eeb356d4631af4f0639549f6a59.UpdateTab(stopToken))
+        while (!reader.UpdateTab(stopToken))
         {
-            if (n65c08eeb356d4631af4f0639549f6a59.OpenIdSelector() == "sheetData")
+            if (reader.OpenIdSelector() == "sheetData")
             {
                 GetScriptSite(info, dates1904);
             }
             else
             {
-                n65c08eeb356d4631af4f0639549f6a59.XmlAndJson();
+                reader.XmlAndJson();
             }
         }
     }
@@ -117,31 +117,31 @@ internal partial class TXlsxReader : InstanceProxy
     {
         // sheetId defaults to -1 when absent; when CreateMatch finds no sheet for it, the element
         // is skipped whole and its cells are not read.
-        int sheetId = n65c08eeb356d4631af4f0639549f6a59.Remember("sheetId", -1);
+        int sheetId = reader.Remember("sheetId", -1);
         FragmentData fragmentData = info.CreateMatch(sheetId);
         if (fragmentData == null)
         {
-            n65c08eeb356d4631af4f0639549f6a59.ClearSelection();
+            reader.ClearSelection();
             return;
         }
-        if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement)
+        if (reader.IsEmptyElement)
         {
-            n65c08eeb356d4631af4f0639549f6a59.CreateFrom();
+            reader.CreateFrom();
             return;
         }
-        string stopToken = n65c08eeb356d4631af4f0639549f6a59.PopToken();
-        if (!n65c08eeb356d4631af4f0639549f6a59.CreateFrom())
+        string stopToken = reader.PopToken();
+        if (!reader.CreateFrom())
         {
             return;
         }
-        while (!n65c08eeb356d4631af4f0639549f6a59.UpdateTab(stopToken))
+        while (!reader.UpdateTab(stopToken))
         {
-            if (n65c08eeb356d4631af4f0639549f6a59.OpenIdSelector() == "row")
+            if (reader.OpenIdSelector() == "row")
             {
                 ToTuplePairs(fragmentData, dates1904);
                 continue;
             }
-            n65c08eeb356d4631af4f0639549f6a59.XmlAndJson();
+            reader.XmlAndJson();
         }
     }
 
@@ -149,32 +149,32 @@ internal partial class TXlsxReader : InstanceProxy
     {
         // Row numbers in the XML are one-based and stored zero-based; r="1" becomes row 0, and a
         // missing "r" gives -1.
-        int row = checked(n65c08eeb356d4631af4f0639549f6a59.Remember("r", 0) - 1);
-        if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement)
+        int row = checked(reader.Remember("r", 0) - 1);
+        if (reader.IsEmptyElement)
         {
-            n65c08eeb356d4631af4f0639549f6a59.CreateFrom();
+            reader.CreateFrom();
             return;
         }
-        string stopToken = n65c08eeb356d4631af4f0639549f6a59.PopToken();
-        if (!n65c08eeb356d4631af4f0639549f6a59.CreateFrom())
+        string stopToken = reader.PopToken();
+        if (!reader.CreateFrom())
         {
             return;
         }
         int col = -1;
-        while (!n65c08eeb356d4631af4f0639549f6a59.UpdateTab(stopToken))
+        while (!reader.UpdateTab(stopToken))
         {
-            if (n65c08eeb356d4631af4f0639549f6a59.OpenIdSelector() == "cell")
+            if (reader.OpenIdSelector() == "cell")
             {
                 HandleGrouping(fragmentData, row, ref col, dates1904);
                 continue;
             }
-            n65c08eeb356d4631af4f0639549f6a59.XmlAndJson();
+            reader.XmlAndJson();
         }
     }
 
     private void HandleGrouping(FragmentData fragmentData, int row, ref int col, bool dates1904)
     {
-        string cellRef = n65c08eeb356d4631af4f0639549f6a59.GetAttribute("r");
+        string cellRef = reader.GetAttribute("r");
         if (cellRef != null && cellRef.Trim().Length > 0)
         {
             // A negative result means the "r" attribute is not a valid cell address, so the whole
@@ -193,29 +193,29 @@ internal partial class TXlsxReader : InstanceProxy
             // row; col starts at -1, so the first such cell lands in column 0.
             col = checked(col + 1);
         }
-        string cellType = n65c08eeb356d4631af4f0639549f6a59.GetAttribute("t");
-        string stopToken = n65c08eeb356d4631af4f0639549f6a59.PopToken();
-        if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement)
+        string cellType = reader.GetAttribute("t");
+        string stopToken = reader.PopToken();
+        if (reader.IsEmptyElement)
         {
-            n65c08eeb356d4631af4f0639549f6a59.CreateFrom();
+            reader.CreateFrom();
             return;
         }
         // Unlike the outer readers, a cell whose content cannot be entered is treated as a corrupt
         // file and throws.
-        if (!n65c08eeb356d4631af4f0639549f6a59.CreateFrom())
+        if (!reader.CreateFrom())
         {
             XlsMessages.ThrowException(XlsErr.ErrExcelInvalid);
         }
-        while (!n65c08eeb356d4631af4f0639549f6a59.UpdateTab(stopToken))
+        while (!reader.UpdateTab(stopToken))
         {
             // Only the "v" child carries the cached value; other children of the cell are skipped.
-            if (n65c08eeb356d4631af4f0639549f6a59.ReadEntryPoint() == "v")
+            if (reader.ReadEntryPoint() == "v")
             {
-                TCellValueRecord d = StateUpdated(n65c08eeb356d4631af4f0639549f6a59.ListFiles(), cellType, dates1904);
+                TCellValueRecord d = StateUpdated(reader.ListFiles(), cellType, dates1904);
                 fragmentData.HandleRenamed(row, col, d);
                 continue;
             }
-            n65c08eeb356d4631af4f0639549f6a59.ClearSelection();
+            reader.ClearSelection();
         }
     }
 
@@ -293,29 +293,29 @@ internal partial class TXlsxReader : InstanceProxy
 
     private void Symmetric(TSupBookRecord info)
     {
-        if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement)
+        if (reader.IsEmptyElement)
         {
-            n65c08eeb356d4631af4f0639549f6a59.CreateFrom();
+            reader.CreateFrom();
             return;
         }
-        string stopToken = n65c08eeb356d4631af4f0639549f6a59.PopToken();
-        if (!n65c08eeb356d4631af4f0639549f6a59.CreateFrom())
+        string stopToken = reader.PopToken();
+        if (!reader.CreateFrom())
         {
             return;
         }
         // Sheet names are gathered in document order and handed over together once the list
         // closes, so their positions match the sheetId values used by defined names and cell data.
         System.Collections.Generic.List<string> sheetNames = new System.Collections.Generic.List<string>();
-        while (!n65c08eeb356d4631af4f0639549f6a59.UpdateTab(stopToken))
+        while (!reader.UpdateTab(stopToken))
         {
-            if (n65c08eeb356d4631af4f0639549f6a59.OpenIdSelector() == "sheetName")
+            if (reader.OpenIdSelector() == "sheetName")
             {
-                sheetNames.Add(n65c08eeb356d4631af4f0639549f6a59.GetAttribute("val"));
-                n65c08eeb356d4631af4f0639549f6a59.AsJEnumerable();
+                sheetNames.Add(reader.GetAttribute("val"));
+                reader.AsJEnumerable();
             }
             else
             {
-                n65c08eeb356d4631af4f0639549f6a59.XmlAndJson();
+                reader.XmlAndJson();
             }
         }
         info.ToEnumerables(sheetNames);
@@ -327,27 +327,27 @@ internal partial class TXlsxReader : InstanceProxy
     /// </summary>
     private TSupBookRecord ClearLog()
     {
-        string id = n65c08eeb356d4631af4f0639549f6a59.GetNextElement("id");
-        TSupBookRecord info = TSupBookRecord.TestBsonArray(n65c08eeb356d4631af4f0639549f6a59.GetAttribute("progId"), ShortenName(id));
-        if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement)
+        string id = reader.GetNextElement("id");
+        TSupBookRecord info = TSupBookRecord.TestBsonArray(reader.GetAttribute("progId"), ShortenName(id));
+        if (reader.IsEmptyElement)
         {
-            n65c08eeb356d4631af4f0639549f6a59.CreateFrom();
+            reader.CreateFrom();
             return info;
         }
-        string stopToken = n65c08eeb356d4631af4f0639549f6a59.PopToken();
-        if (!n65c08eeb356d4631af4f0639549f6a59.CreateFrom())
+        string stopToken = reader.PopToken();
+        if (!reader.CreateFrom())
         {
             return info;
         }
-        while (!n65c08eeb356d4631af4f0639549f6a59.UpdateTab(stopToken))
+        while (!reader.UpdateTab(stopToken))
         {
-            if (n65c08eeb356d4631af4f0639549f6a59.OpenIdSelector() == "oleItems")
+            if (reader.OpenIdSelector() == "oleItems")
             {
                 MissingJson(info);
             }
             else
             {
-                n65c08eeb356d4631af4f0639549f6a59.XmlAndJson();
+                reader.XmlAndJson();
             }
         }
         return info;
@@ -355,27 +355,27 @@ internal partial class TXlsxReader : InstanceProxy
 
     private void MissingJson(TSupBookRecord info)
     {
-        if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement)
+        if (reader.IsEmptyElement)
         {
-            n65c08eeb356d4631af4f0639549f6a59.CreateFrom();
+            reader.CreateFrom();
             return;
         }
-        string stopToken = n65c08eeb356d4631af4f0639549f6a59.PopToken();
-        if (!n65c08eeb356d4631af4f0639549f6a59.CreateFrom())
+        string stopToken = reader.PopToken();
+        if (!reader.CreateFrom())
         {
             return;
         }
-        while (!n65c08eeb356d4631af4f0639549f6a59.UpdateTab(stopToken))
+        while (!reader.UpdateTab(stopToken))
         {
-            if (n65c08eeb356d4631af4f0639549f6a59.OpenIdSelector() == "oleItem")
+            if (reader.OpenIdSelector() == "oleItem")
             {
                 // Each flag attribute defaults to false when absent.
-                info.GetBounds(ObjectData.SelectToken(n65c08eeb356d4631af4f0639549f6a59.GetAttribute("name"), n65c08eeb356d4631af4f0639549f6a59.CanHandleType("icon", false), n65c08eeb356d4631af4f0639549f6a59.CanHandleType("advise", false), n65c08eeb356d4631af4f0639549f6a59.CanHandleType("preferPic", false)));
-                n65c08eeb356d4631af4f0639549f6a59.AsJEnumerable();
+                info.GetBounds(ObjectData.SelectToken(reader.GetAttribute("name"), reader.CanHandleType("icon", false), reader.CanHandleType("advise", false), reader.CanHandleType("preferPic", false)));
+                reader.AsJEnumerable();
             }
             else
             {
-                n65c08eeb356d4631af4f0639549f6a59.XmlAndJson();
+                reader.XmlAndJson();
             }
         }
     }
@@ -386,28 +386,28 @@ internal partial class TXlsxReader : InstanceProxy
     /// </summary>
     private TSupBookRecord GetSetting()
     {
-        string ddeService = n65c08eeb356d4631af4f0639549f6a59.GetAttribute("ddeService");
-        string ddeTopic = n65c08eeb356d4631af4f0639549f6a59.GetAttribute("ddeTopic");
+        string ddeService = reader.GetAttribute("ddeService");
+        string ddeTopic = reader.GetAttribute("ddeTopic");
         TSupBookRecord info = TSupBookRecord.TestBsonArray(ddeService, ddeTopic);
-        if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement)
+        if (reader.IsEmptyElement)
         {
-            n65c08eeb356d4631af4f0639549f6a59.CreateFrom();
+            reader.CreateFrom();
             return info;
         }
-        string stopToken = n65c08eeb356d4631af4f0639549f6a59.PopToken();
-        if (!n65c08eeb356d4631af4f0639549f6a59.CreateFrom())
+        string stopToken = reader.PopToken();
+        if (!reader.CreateFrom())
         {
             return info;
         }
-        while (!n65c08eeb356d4631af4f0639549f6a59.UpdateTab(stopToken))
+        while (!reader.UpdateTab(stopToken))
         {
-            if (n65c08eeb356d4631af4f0639549f6a59.OpenIdSelector() == "ddeItems")
+            if (reader.OpenIdSelector() == "ddeItems")
             {
                 ToExplicitArgs(info);
             }
             else
             {
-                n65c08eeb356d4631af4f0639549f6a59.XmlAndJson();
+                reader.XmlAndJson();
             }
         }
         return info;
@@ -415,26 +415,26 @@ internal partial class TXlsxReader : InstanceProxy
 
     private void ToExplicitArgs(TSupBookRecord info)
     {
-        if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement)
+        if (reader.IsEmptyElement)
         {
-            n65c08eeb356d4631af4f0639549f6a59.CreateFrom();
+            reader.CreateFrom();
             return;
         }
-        string stopToken = n65c08eeb356d4631af4f0639549f6a59.PopToken();
-        if (!n65c08eeb356d4631af4f0639549f6a59.CreateFrom())
+        string stopToken = reader.PopToken();
+        if (!reader.CreateFrom())
         {
             return;
         }
-        while (!n65c08eeb356d4631af4f0639549f6a59.UpdateTab(stopToken))
+        while (!reader.UpdateTab(stopToken))
         {
-            if (n65c08eeb356d4631af4f0639549f6a59.OpenIdSelector() == "ddeItem")
+            if (reader.OpenIdSelector() == "ddeItem")
             {
-                info.GetBounds(ObjectData.AsTypes(n65c08eeb356d4631af4f0639549f6a59.GetAttribute("name"), n65c08eeb356d4631af4f0639549f6a59.CanHandleType("ole", false), n65c08eeb356d4631af4f0639549f6a59.CanHandleType("advise", false), n65c08eeb356d4631af4f0639549f6a59.CanHandleType("preferPic", false)));
-                n65c08eeb356d4631af4f0639549f6a59.ClearSelection();
+                info.GetBounds(ObjectData.AsTypes(reader.GetAttribute("name"), reader.CanHandleType("ole", false), reader.CanHandleType("advise", false), reader.CanHandleType("preferPic", false)));
+                reader.ClearSelection();
             }
             else
             {
-                n65c08eeb356d4631af4f0639549f6a59.XmlAndJson();
+                reader.XmlAndJson();
             }
         }
     }
@@ -450,79 +450,79 @@ internal partial class TXlsxReader : InstanceProxy
     internal void DelegateName(CV_LineSection properties)
     {
         properties.Floating = new Indirection();
-        n65c08eeb356d4631af4f0639549f6a59.SetFileSize();
-        while (n65c08eeb356d4631af4f0639549f6a59.CreateFrom())
+        reader.SetFileSize();
+        while (reader.CreateFrom())
         {
-            if (n65c08eeb356d4631af4f0639549f6a59.OpenIdSelector() == "coreProperties")
+            if (reader.OpenIdSelector() == "coreProperties")
             {
                 TextNode(properties.Floating);
             }
             else
             {
-                n65c08eeb356d4631af4f0639549f6a59.XmlAndJson();
+                reader.XmlAndJson();
             }
         }
     }
 
     private void TextNode(Indirection coreProperties)
     {
-        if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement)
+        if (reader.IsEmptyElement)
         {
-            n65c08eeb356d4631af4f0639549f6a59.CreateFrom();
+            reader.CreateFrom();
             return;
         }
-        string stopToken = n65c08eeb356d4631af4f0639549f6a59.PopToken();
-        if (!n65c08eeb356d4631af4f0639549f6a59.CreateFrom())
+        string stopToken = reader.PopToken();
+        if (!reader.CreateFrom())
         {
             return;
         }
-        while (!n65c08eeb356d4631af4f0639549f6a59.UpdateTab(stopToken))
+        while (!reader.UpdateTab(stopToken))
         {
-            switch (n65c08eeb356d4631af4f0639549f6a59.OpenIdSelector())
+            switch (reader.OpenIdSelector())
             {
                 // Dublin Core elements are matched by namespace and local name; the other
                 // properties are matched by local name alone.
                 case "http://purl.org/dc/elements/1.1/:title":
-                    coreProperties.TcpEnvelope = n65c08eeb356d4631af4f0639549f6a59.ListFiles();
+                    coreProperties.TcpEnvelope = reader.ListFiles();
                     break;
                 case "http://purl.org/dc/elements/1.1/:subject":
-                    coreProperties.OffParent = n65c08eeb356d4631af4f0639549f6a59.ListFiles();
+                    coreProperties.OffParent = reader.ListFiles();
                     break;
                 case "http://purl.org/dc/elements/1.1/:creator":
-                    coreProperties.LeakDetector = n65c08eeb356d4631af4f0639549f6a59.ListFiles();
+                    coreProperties.LeakDetector = reader.ListFiles();
                     break;
                 case "keywords":
-                    coreProperties.Synchronous = n65c08eeb356d4631af4f0639549f6a59.ListFiles();
+                    coreProperties.Synchronous = reader.ListFiles();
                     break;
                 case "http://purl.org/dc/elements/1.1/:description":
-                    coreProperties.CallCache = n65c08eeb356d4631af4f0639549f6a59.ListFiles();
+                    coreProperties.CallCache = reader.ListFiles();
                     break;
                 case "lastModifiedBy":
-                    coreProperties.LastValueSent = n65c08eeb356d4631af4f0639549f6a59.ListFiles();
+                    coreProperties.LastValueSent = reader.ListFiles();
                     break;
                 case "lastPrinted":
-                    coreProperties.TheModel = ResolveTypeRef(n65c08eeb356d4631af4f0639549f6a59.ListFiles());
+                    coreProperties.TheModel = ResolveTypeRef(reader.ListFiles());
                     break;
                 case "http://purl.org/dc/terms/:created":
-                    coreProperties.MarkLocalA = ResolveTypeRef(n65c08eeb356d4631af4f0639549f6a59.ListFiles());
+                    coreProperties.MarkLocalA = ResolveTypeRef(reader.ListFiles());
                     break;
                 case "http://purl.org/dc/terms/:modified":
-                    coreProperties.FnDo18 = ResolveTypeRef(n65c08eeb356d4631af4f0639549f6a59.ListFiles());
+                    coreProperties.FnDo18 = ResolveTypeRef(reader.ListFiles());
                     break;
                 case "revision":
-                    coreProperties.UniqueChains = n65c08eeb356d4631af4f0639549f6a59.ListFiles();
+                    coreProperties.UniqueChains = reader.ListFiles();
                     break;
                 case "version":
-                    coreProperties.LightResource = n65c08eeb356d4631af4f0639549f6a59.ListFiles();
+                    coreProperties.LightResource = reader.ListFiles();
                     break;
                 case "category":
-                    coreProperties.UnlockedValue = n65c08eeb356d4631af4f0639549f6a59.ListFiles();
+                    coreProperties.UnlockedValue = reader.ListFiles();
                     break;
                 case "contentStatus":
-                    coreProperties.ResolveResults = n65c08eeb356d4631af4f0639549f6a59.ListFiles();
+                    coreProperties.ResolveResults = reader.ListFiles();
                     break;
                 default:
-                    n65c08eeb356d4631af4f0639549f6a59.XmlAndJson();
+                    reader.XmlAndJson();
                     break;
             }
         }
@@ -552,47 +552,47 @@ internal partial class TXlsxReader : InstanceProxy
     internal void TestNestedNor(CV_LineSection properties)
     {
         properties.FdFamily = new XmlDocRenderer();
-        n65c08eeb356d4631af4f0639549f6a59.ResetLastError();
-        while (n65c08eeb356d4631af4f0639549f6a59.CreateFrom())
+        reader.ResetLastError();
+        while (reader.CreateFrom())
         {
-            if (n65c08eeb356d4631af4f0639549f6a59.OpenIdSelector() == "Properties")
+            if (reader.OpenIdSelector() == "Properties")
             {
                 BindSetMember(properties.Floating, properties.FdFamily);
             }
             else
             {
-                n65c08eeb356d4631af4f0639549f6a59.XmlAndJson();
+                reader.XmlAndJson();
             }
         }
     }
 
     private void BindSetMember(Indirection coreProperties, XmlDocRenderer extendedProperties)
     {
-        if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement)
+        if (reader.IsEmptyElement)
         {
-            n65c08eeb356d4631af4f0639549f6a59.CreateFrom();
+            reader.CreateFrom();
             return;
         }
-        string stopToken = n65c08eeb356d4631af4f0639549f6a59.PopToken();
-        if (!n65c08eeb356d4631af4f0639549f6a59.CreateFrom())
+        string stopToken = reader.PopToken();
+        if (!reader.CreateFrom())
         {
             return;
         }
-        while (!n65c08eeb356d4631af4f0639549f6a59.UpdateTab(stopToken))
+        while (!reader.UpdateTab(stopToken))
         {
-            switch (n65c08eeb356d4631af4f0639549f6a59.OpenIdSelector())
+            switch (reader.OpenIdSelector())
             {
                 case "Manager":
-                    extendedProperties.NiSource = n65c08eeb356d4631af4f0639549f6a59.ListFiles();
+                    extendedProperties.NiSource = reader.ListFiles();
                     break;
                 case "Company":
-                    extendedProperties.Queue = n65c08eeb356d4631af4f0639549f6a59.ListFiles();
+                    extendedProperties.Queue = reader.ListFiles();
                     break;
                 case "Template":
-                    extendedProperties.EventMessage = n65c08eeb356d4631af4f0639549f6a59.ListFiles();
+                    extendedProperties.EventMessage = reader.ListFiles();
                     break;
                 case "HyperlinkBase":
-                    extendedProperties.CapturedName = n65c08eeb356d4631af4f0639549f6a59.ListFiles();
+                    extendedProperties.CapturedName = reader.ListFiles();
                     break;
                 case "Application":
                     // When the core part was never read there is nowhere to keep the Application
@@ -601,10 +601,10 @@ internal partial class TXlsxReader : InstanceProxy
                     {
                         break;
                     }
-                    coreProperties.TokenList = n65c08eeb356d4631af4f0639549f6a59.ListFiles();
+                    coreProperties.TokenList = reader.ListFiles();
                     break;
                 default:
-                    n65c08eeb356d4631af4f0639549f6a59.XmlAndJson();
+                    reader.XmlAndJson();
                     break;
             }
         }
@@ -616,41 +616,41 @@ internal partial class TXlsxReader : InstanceProxy
     internal void AnotherAction(CV_LineSection properties)
     {
         properties.ColBegin = new QueryViewModel();
-        n65c08eeb356d4631af4f0639549f6a59.Decorated();
-        while (n65c08eeb356d4631af4f0639549f6a59.CreateFrom())
+        reader.Decorated();
+        while (reader.CreateFrom())
         {
-            if (n65c08eeb356d4631af4f0639549f6a59.OpenIdSelector() == "Properties")
+            if (reader.OpenIdSelector() == "Properties")
             {
                 RunProcess(properties.ColBegin);
             }
             else
             {
-                n65c08eeb356d4631af4f0639549f6a59.XmlAndJson();
+                reader.XmlAndJson();
             }
         }
     }
 
     private void RunProcess(QueryViewModel customProperties)
     {
-        if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement)
+        if (reader.IsEmptyElement)
         {
-            n65c08eeb356d4631af4f0639549f6a59.CreateFrom();
+            reader.CreateFrom();
             return;
         }
-        string stopToken = n65c08eeb356d4631af4f0639549f6a59.PopToken();
-        if (!n65c08eeb356d4631af4f0639549f6a59.CreateFrom())
+        string stopToken = reader.PopToken();
+        if (!reader.CreateFrom())
         {
             return;
         }
-        while (!n65c08eeb356d4631af4f0639549f6a59.UpdateTab(stopToken))
+        while (!reader.UpdateTab(stopToken))
         {
-            if (n65c08eeb356d4631af4f0639549f6a59.OpenIdSelector() == "property")
+            if (reader.OpenIdSelector() == "property")
             {
                 TestInsert(customProperties);
             }
             else
             {
-                n65c08eeb356d4631af4f0639549f6a59.XmlAndJson();
+                reader.XmlAndJson();
             }
         }
     }
@@ -661,51 +661,51 @@ internal partial class TXlsxReader : InstanceProxy
     /// </summary>
     private void TestInsert(QueryViewModel customProperties)
     {
-        string name = n65c08eeb356d4631af4f0639549f6a59.GetAttribute("name");
-        string fmtid = n65c08eeb356d4631af4f0639549f6a59.GetAttribute("fmtid");
-        int pid = n65c08eeb356d4631af4f0639549f6a59.Remember("pid", 0);
-        string linkTarget = n65c08eeb356d4631af4f0639549f6a59.GetAttribute("linkTarget");
-        string stopToken = n65c08eeb356d4631af4f0639549f6a59.PopToken();
-        if (!n65c08eeb356d4631af4f0639549f6a59.CreateFrom())
+        string name = reader.GetAttribute("name");
+        string fmtid = reader.GetAttribute("fmtid");
+        int pid = reader.Remember("pid", 0);
+        string linkTarget = reader.GetAttribute("linkTarget");
+        string stopToken = reader.PopToken();
+        if (!reader.CreateFrom())
         {
             return;
         }
-        while (!n65c08eeb356d4631af4f0639549f6a59.UpdateTab(stopToken))
+        while (!reader.UpdateTab(stopToken))
         {
-            switch (n65c08eeb356d4631af4f0639549f6a59.OpenIdSelector())
+            switch (reader.OpenIdSelector())
             {
                 // Both the strict and the transitional namespaces of each variant type are
                 // accepted, so files of either flavour map to the same property type.
                 case "http://purl.oclc.org/ooxml/officeDocument/docPropsVTypes:i4":
                 case "http://schemas.openxmlformats.org/officeDocument/2006/docPropsVTypes:i4":
-                    customProperties.FindAs(name, fmtid, pid, linkTarget, TDocumentCustomPropertyType.Long, n65c08eeb356d4631af4f0639549f6a59.ListFiles());
+                    customProperties.FindAs(name, fmtid, pid, linkTarget, TDocumentCustomPropertyType.Long, reader.ListFiles());
                     break;
                 case "http://purl.oclc.org/ooxml/officeDocument/docPropsVTypes:r8":
                 case "http://schemas.openxmlformats.org/officeDocument/2006/docPropsVTypes:r8":
-                    customProperties.FindAs(name, fmtid, pid, linkTarget, TDocumentCustomPropertyType.Double, n65c08eeb356d4631af4f0639549f6a59.ListFiles());
+                    customProperties.FindAs(name, fmtid, pid, linkTarget, TDocumentCustomPropertyType.Double, reader.ListFiles());
                     break;
                 case "http://purl.oclc.org/ooxml/officeDocument/docPropsVTypes:bool":
                 case "http://schemas.openxmlformats.org/officeDocument/2006/docPropsVTypes:bool":
-                    customProperties.FindAs(name, fmtid, pid, linkTarget, TDocumentCustomPropertyType.Boolean, n65c08eeb356d4631af4f0639549f6a59.ListFiles());
+                    customProperties.FindAs(name, fmtid, pid, linkTarget, TDocumentCustomPropertyType.Boolean, reader.ListFiles());
                     break;
                 case "http://purl.oclc.org/ooxml/officeDocument/docPropsVTypes:filetime":
                 case "http://schemas.openxmlformats.org/officeDocument/2006/docPropsVTypes:filetime":
-                    customProperties.FindAs(name, fmtid, pid, linkTarget, TDocumentCustomPropertyType.DateTime, n65c08eeb356d4631af4f0639549f6a59.ListFiles());
+                    customProperties.FindAs(name, fmtid, pid, linkTarget, TDocumentCustomPropertyType.DateTime, reader.ListFiles());
                     break;
                 case "http://purl.oclc.org/ooxml/officeDocument/docPropsVTypes:lpwstr":
                 case "http://schemas.openxmlformats.org/officeDocument/2006/docPropsVTypes:lpwstr":
-                    customProperties.FindAs(name, fmtid, pid, linkTarget, TDocumentCustomPropertyType.String, n65c08eeb356d4631af4f0639549f6a59.ListFiles());
+                    customProperties.FindAs(name, fmtid, pid, linkTarget, TDocumentCustomPropertyType.String, reader.ListFiles());
                     break;
                 case "http://purl.oclc.org/ooxml/officeDocument/docPropsVTypes:blob":
                 case "http://schemas.openxmlformats.org/officeDocument/2006/docPropsVTypes:blob":
-                    customProperties.FindAs(name, fmtid, pid, linkTarget, TDocumentCustomPropertyType.Blob, n65c08eeb356d4631af4f0639549f6a59.ListFiles());
+                    customProperties.FindAs(name, fmtid, pid, linkTarget, TDocumentCustomPropertyType.Blob, reader.ListFiles());
                     break;
                 default:
                     {
                         // Types not listed above are kept as Unknown together with the element
                         // name, so they are not lost.
-                        string primitiveType = n65c08eeb356d4631af4f0639549f6a59.DeleteMin();
-                        customProperties.InsertComments(name, fmtid, pid, linkTarget, TDocumentCustomPropertyType.Unknown, n65c08eeb356d4631af4f0639549f6a59.ListFiles(), primitiveType);
+                        string primitiveType = reader.DeleteMin();
+                        customProperties.InsertComments(name, fmtid, pid, linkTarget, TDocumentCustomPropertyType.Unknown, reader.ListFiles(), primitiveType);
                         break;
                     }
             }
@@ -719,18 +719,18 @@ internal partial class TXlsxReader : InstanceProxy
     internal void NewDictionary(TCustomXmlPartList target)
     {
         target.ResumeTrigger();
-        n65c08eeb356d4631af4f0639549f6a59.AskToCancel(out var _, out var _);
-        System.Collections.Generic.List<string> names = n65c08eeb356d4631af4f0639549f6a59.TestAddressOf(o40aaaec544214c338c7c1fe572f506dc.NormalPosition);
+        reader.AskToCancel(out var _, out var _);
+        System.Collections.Generic.List<string> names = reader.TestAddressOf(o40aaaec544214c338c7c1fe572f506dc.NormalPosition);
         if (names == null)
         {
             return;
         }
         foreach (string name in names)
         {
-            byte[] data = n65c08eeb356d4631af4f0639549f6a59.AsWrite(name, out var fullName);
+            byte[] data = reader.AsWrite(name, out var fullName);
             TCustomXmlPartData order = target.IsNotHidden(new TCustomXmlPartData(name, data));
             // Each part is marked as read once its data is taken.
-            n65c08eeb356d4631af4f0639549f6a59.ReadInto(name, null);
+            reader.ReadInto(name, null);
             BeginCreate(order);
         }
     }

@@ -21,7 +21,7 @@ internal partial class TXlsxReader:InstanceProxy
     {
         e.DefaultUser.Owner = new HasBytes();
         //Font size and width.
-        double baseColWidth = n65c08eeb356d4631af4f0639549f6a59.ApplyCondition("baseColWidth", 8);
+        double baseColWidth = reader.ApplyCondition("baseColWidth", 8);
         // A zero or negative base width would make the width formula meaningless, so it falls back
         // to 8, which is also the default when the attribute is missing.
         if(baseColWidth <= 0) baseColWidth = 8; 
@@ -34,23 +34,23 @@ internal partial class TXlsxReader:InstanceProxy
         double fontBasedDefaultWidthPixel = BeforeTest(font0pix, baseColWidth); 
         // Widths are kept in 1/256 of a character. The checked cast throws instead of wrapping
         // when a huge width in the file would overflow an int.
-        e.LocalId.kcef4ab8ac3204998808c4b4b1d294927 = checked((int) (n65c08eeb356d4631af4f0639549f6a59.ApplyCondition("defaultColWidth", fontBasedDefaultWidthPixel) * columnWith)); 
+        e.LocalId.kcef4ab8ac3204998808c4b4b1d294927 = checked((int) (reader.ApplyCondition("defaultColWidth", fontBasedDefaultWidthPixel) * columnWith)); 
 
         //row height
-        int defaultRowContribution = n65c08eeb356d4631af4f0639549f6a59.HasAttribute("defaultRowHeight")?15: ExcelMetrics.IsGroupingKey(d192360fc20d2475180c7653269a50d43.GetDefaultFont);
+        int defaultRowContribution = reader.HasAttribute("defaultRowHeight")?15: ExcelMetrics.IsGroupingKey(d192360fc20d2475180c7653269a50d43.GetDefaultFont);
         const int defaultRowHeight = 20;
         // Heights are kept in twentieths of a point, so a height of 15 is stored as 300. The
         // checked cast throws on overflow instead of wrapping.
-        e.k420c358e9685490bbd7ca81de9587f01 = checked((int)(n65c08eeb356d4631af4f0639549f6a59.ApplyCondition("defaultRowHeight", defaultRowContribution) * defaultRowHeight));
+        e.k420c358e9685490bbd7ca81de9587f01 = checked((int)(reader.ApplyCondition("defaultRowHeight", defaultRowContribution) * defaultRowHeight));
 
         // The order of the flags matters: customHeight, zeroHeight, thickTop, thickBottom. Each
         // one's position in the packed value follows from its index.
-        e.DefaultUser.Owner.ie56bc02883d74aafb5824d02569401a5 = FlexCel.Core.ByteArrayConverter.PackFlags(new bool[] { n65c08eeb356d4631af4f0639549f6a59.CanHandleType("customHeight", false),
-            n65c08eeb356d4631af4f0639549f6a59.CanHandleType("zeroHeight", false), n65c08eeb356d4631af4f0639549f6a59.CanHandleType("thickTop", false), n65c08eeb356d4631af4f0639549f6a59.CanHandleType("thickBottom", false) });
+        e.DefaultUser.Owner.ie56bc02883d74aafb5824d02569401a5 = FlexCel.Core.ByteArrayConverter.PackFlags(new bool[] { reader.CanHandleType("customHeight", false),
+            reader.CanHandleType("zeroHeight", false), reader.CanHandleType("thickTop", false), reader.CanHandleType("thickBottom", false) });
 
 
         //ignore attribute "outlineLevelCol"
-        n65c08eeb356d4631af4f0639549f6a59.AsJEnumerable();
+        reader.AsJEnumerable();
     }
  
     /// 
@@ -103,7 +103,7 @@ internal partial class TXlsxReader:InstanceProxy
     private void FormatSpeed(TSheet e1)
     {
         //<sheet Pr> 11.2.1.82 pg 2333
-        string syncRef = n65c08eeb356d4631af4f0639549f6a59.GetAttribute("syncRef");
+        string syncRef = reader.GetAttribute("syncRef");
         if (!string.IsNullOrEmpty(syncRef))
         {
             TCellAddress a = new TCellAddress(syncRef);
@@ -111,40 +111,40 @@ internal partial class TXlsxReader:InstanceProxy
             // checked arithmetic throws instead of wrapping.
             e1.DefaultUser.ReplyIndex = checked(new TimerType(a.Row - 1, a.Col - 1));
         }
-        e1.DefaultUser.MachineKeyImpl.Unidentified = n65c08eeb356d4631af4f0639549f6a59.CanHandleType("syncHorizontal", false);
-        e1.DefaultUser.MachineKeyImpl.StringInequal = n65c08eeb356d4631af4f0639549f6a59.CanHandleType("syncVertical", false);
-        e1.DefaultUser.MachineKeyImpl.FailedCount = n65c08eeb356d4631af4f0639549f6a59.CanHandleType("transitionEntry", false);
-        e1.DefaultUser.MachineKeyImpl.MouseHovering = n65c08eeb356d4631af4f0639549f6a59.CanHandleType("transitionEvaluation", false);
+        e1.DefaultUser.MachineKeyImpl.Unidentified = reader.CanHandleType("syncHorizontal", false);
+        e1.DefaultUser.MachineKeyImpl.StringInequal = reader.CanHandleType("syncVertical", false);
+        e1.DefaultUser.MachineKeyImpl.FailedCount = reader.CanHandleType("transitionEntry", false);
+        e1.DefaultUser.MachineKeyImpl.MouseHovering = reader.CanHandleType("transitionEvaluation", false);
         // The extra options object is created lazily, only when a non-default value has to be
         // stored, so sheets with defaults never allocate it.
-        if (!n65c08eeb356d4631af4f0639549f6a59.CanHandleType("published", true))
+        if (!reader.CanHandleType("published", true))
         {
             if (e1.XmlOpenTag == null) e1.XmlOpenTag = new ParseMaster(TExcelColor.Automatic);
             e1.XmlOpenTag.IsDependency = true;
         }
 
-        if (!n65c08eeb356d4631af4f0639549f6a59.CanHandleType("enableFormatConditionsCalculation", true))
+        if (!reader.CanHandleType("enableFormatConditionsCalculation", true))
         {
             if (e1.XmlOpenTag == null) e1.XmlOpenTag = new ParseMaster(TExcelColor.Automatic);
             e1.XmlOpenTag.Figures = false;
 
         }
 
-        e1.ArglistCall(n65c08eeb356d4631af4f0639549f6a59.GetAttribute("codeName"), false);
-        e1.Cres3.LastTop = n65c08eeb356d4631af4f0639549f6a59.CanHandleType("filterMode", false);
+        e1.ArglistCall(reader.GetAttribute("codeName"), false);
+        e1.Cres3.LastTop = reader.CanHandleType("filterMode", false);
 
         // An empty element has no children to scan, so only the start tag is consumed.
-        if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement) n65c08eeb356d4631af4f0639549f6a59.CreateFrom();
+        if (reader.IsEmptyElement) reader.CreateFrom();
         else
         {
-            string tagName = n65c08eeb356d4631af4f0639549f6a59.PopToken();
+            string tagName = reader.PopToken();
             // If the element cannot be entered, the loop is skipped so that no reading goes past
             // the element's end.
-            if (!n65c08eeb356d4631af4f0639549f6a59.CreateFrom()) return; 
+            if (!reader.CreateFrom()) return; 
 
-            while (!n65c08eeb356d4631af4f0639549f6a59.UpdateTab(tagName)) //While not end of this section of the file.
+            while (!reader.UpdateTab(tagName)) //While not end of this section of the file.
             {
-                switch (n65c08eeb356d4631af4f0639549f6a59.OpenIdSelector())
+                switch (reader.OpenIdSelector())
                 {
                     case "tabColor":
                         TestSetCreator(e1);
@@ -160,7 +160,7 @@ internal partial class TXlsxReader:InstanceProxy
 
                     default: 
                         //PhoneticPr, extList. Ignore.
-                        n65c08eeb356d4631af4f0639549f6a59.XmlAndJson();
+                        reader.XmlAndJson();
                         break;
                 }
 
@@ -177,9 +177,9 @@ internal partial class TXlsxReader:InstanceProxy
         if (pr.XmlOpenTag == null) pr.XmlOpenTag = new ParseMaster(TExcelColor.Automatic);
         // A missing rgb attribute is read as a theme color, so the default here is None and not
         // Automatic, even when every attribute is absent.
-        pr.XmlOpenTag.UsingVariable = RequestResult.StoreJob(n65c08eeb356d4631af4f0639549f6a59, TAutomaticColor.None); //If we don't detectr rgb, it is a theme color => TAutomaticColor.None, even if all attributes are missing.
+        pr.XmlOpenTag.UsingVariable = RequestResult.StoreJob(reader, TAutomaticColor.None); //If we don't detectr rgb, it is a theme color => TAutomaticColor.None, even if all attributes are missing.
 
-        n65c08eeb356d4631af4f0639549f6a59.AsJEnumerable(); 
+        reader.AsJEnumerable(); 
     }
 
     ///     
@@ -189,9 +189,9 @@ internal partial class TXlsxReader:InstanceProxy
     {
         //<Pr><pageSetUpPr autoPageBreaks="0" fitToPage="1"/></Pr> <- Imports into worksheet.Pr.autoBreaks and fitTopage
 
-        pr.DefaultUser.MachineKeyImpl.NoEmailContent = n65c08eeb356d4631af4f0639549f6a59.CanHandleType("autoPageBreaks", true);
-        pr.DefaultUser.MachineKeyImpl.MAKEREF = n65c08eeb356d4631af4f0639549f6a59.CanHandleType("fitToPage", false);
-        n65c08eeb356d4631af4f0639549f6a59.AsJEnumerable();
+        pr.DefaultUser.MachineKeyImpl.NoEmailContent = reader.CanHandleType("autoPageBreaks", true);
+        pr.DefaultUser.MachineKeyImpl.MAKEREF = reader.CanHandleType("fitToPage", false);
+        reader.AsJEnumerable();
     }
 
     ///     
@@ -199,11 +199,11 @@ internal partial class TXlsxReader:InstanceProxy
     /// 
     private void FindInContext(TSheet pr)
     {
-        pr.DefaultUser.MachineKeyImpl.TestDupEmail = n65c08eeb356d4631af4f0639549f6a59.CanHandleType("applyStyles", false);
-        pr.DefaultUser.MachineKeyImpl.GlowEffect = n65c08eeb356d4631af4f0639549f6a59.CanHandleType("summaryBelow", true);
-        pr.DefaultUser.MachineKeyImpl.CurBufPages = n65c08eeb356d4631af4f0639549f6a59.CanHandleType("summaryRight", true);
-        pr.DefaultUser.MachineKeyImpl.TestScopes = n65c08eeb356d4631af4f0639549f6a59.CanHandleType("showOutlineSymbols", true);
-        n65c08eeb356d4631af4f0639549f6a59.AsJEnumerable();
+        pr.DefaultUser.MachineKeyImpl.TestDupEmail = reader.CanHandleType("applyStyles", false);
+        pr.DefaultUser.MachineKeyImpl.GlowEffect = reader.CanHandleType("summaryBelow", true);
+        pr.DefaultUser.MachineKeyImpl.CurBufPages = reader.CanHandleType("summaryRight", true);
+        pr.DefaultUser.MachineKeyImpl.TestScopes = reader.CanHandleType("showOutlineSymbols", true);
+        reader.AsJEnumerable();
     }
 
     ///     
@@ -217,7 +217,7 @@ internal partial class TXlsxReader:InstanceProxy
         {
             // The legacy password hash is optional. A value that is out of range or malformed is
             // swallowed and left as 0, which sends the code to the modern hash branch below.
-            n3hash = checked((int)n65c08eeb356d4631af4f0639549f6a59.AddVariable("password", 0L));
+            n3hash = checked((int)reader.AddVariable("password", 0L));
         }
         catch (Exception) {}
 
@@ -228,14 +228,14 @@ internal partial class TXlsxReader:InstanceProxy
         }
         else
         {
-            string hashValue = n65c08eeb356d4631af4f0639549f6a59.GetAttribute("hashValue");
+            string hashValue = reader.GetAttribute("hashValue");
             if (!string.IsNullOrEmpty(hashValue))
             {
-                string algorithmName = n65c08eeb356d4631af4f0639549f6a59.GetAttribute("algorithmName");
-                string saltValue = n65c08eeb356d4631af4f0639549f6a59.GetAttribute("saltValue");
+                string algorithmName = reader.GetAttribute("algorithmName");
+                string saltValue = reader.GetAttribute("saltValue");
                 // spinCount defaults to 0 when it is missing. It is passed through together with
                 // the algorithm name and salt to build the hash entry.
-                int spinCount = n65c08eeb356d4631af4f0639549f6a59.Remember("spinCount", 0);
+                int spinCount = reader.Remember("spinCount", 0);
 
                 LookupTable pwd = new LookupTable(algorithmName, hashValue, saltValue, spinCount);
                 pr.AllToDoItems.AlreadyUsed = pwd;
@@ -244,27 +244,27 @@ internal partial class TXlsxReader:InstanceProxy
         // sheet, objects and scenarios are stored as they are read, while most later flags are
         // negated. The file marks those as protected when true, and the stored options mean
         // "allowed".
-        p.Contents = n65c08eeb356d4631af4f0639549f6a59.CanHandleType("sheet", false);
-        p.Objects = n65c08eeb356d4631af4f0639549f6a59.CanHandleType("objects", false);
-        p.Scenarios = n65c08eeb356d4631af4f0639549f6a59.CanHandleType("scenarios", false);
-        p.CellFormatting = !n65c08eeb356d4631af4f0639549f6a59.CanHandleType("formatCells", true);
-        p.ColumnFormatting = !n65c08eeb356d4631af4f0639549f6a59.CanHandleType("formatColumns", true);
-        p.RowFormatting = !n65c08eeb356d4631af4f0639549f6a59.CanHandleType("formatRows", true);
-        p.InsertColumns = !n65c08eeb356d4631af4f0639549f6a59.CanHandleType("insertColumns", true);
-        p.InsertRows = !n65c08eeb356d4631af4f0639549f6a59.CanHandleType("insertRows", true);
-        p.InsertHyperlinks = !n65c08eeb356d4631af4f0639549f6a59.CanHandleType("insertHyperlinks", true);
-        p.DeleteColumns = !n65c08eeb356d4631af4f0639549f6a59.CanHandleType("deleteColumns", true);
-        p.DeleteRows = !n65c08eeb356d4631af4f0639549f6a59.CanHandleType("deleteRows", true);
+        p.Contents = reader.CanHandleType("sheet", false);
+        p.Objects = reader.CanHandleType("objects", false);
+        p.Scenarios = reader.CanHandleType("scenarios", false);
+        p.CellFormatting = !reader.CanHandleType("formatCells", true);
+        p.ColumnFormatting = !reader.CanHandleType("formatColumns", true);
+        p.RowFormatting = !reader.CanHandleType("formatRows", true);
+        p.InsertColumns = !reader.CanHandleType("insertColumns", true);
+        p.InsertRows = !reader.CanHandleType("insertRows", true);
+        p.InsertHyperlinks = !reader.CanHandleType("insertHyperlinks", true);
+        p.DeleteColumns = !reader.CanHandleType("deleteColumns", true);
+        p.DeleteRows = !reader.CanHandleType("deleteRows", true);
         // selectLockedCells and selectUnlockedCells default to false, unlike the other negated
         // flags. An absent attribute therefore leaves selection allowed.
-        p.SelectLockedCells = !n65c08eeb356d4631af4f0639549f6a59.CanHandleType("selectLockedCells", false);
-        p.SortCellRange = !n65c08eeb356d4631af4f0639549f6a59.CanHandleType("sort", true);
-        p.EditAutoFilters = !n65c08eeb356d4631af4f0639549f6a59.CanHandleType("autoFilter", true);
-        p.EditPivotTables = !n65c08eeb356d4631af4f0639549f6a59.CanHandleType("pivotTables", true);
-        p.SelectUnlockedCells = !n65c08eeb356d4631af4f0639549f6a59.CanHandleType("selectUnlockedCells", false);
+        p.SelectLockedCells = !reader.CanHandleType("selectLockedCells", false);
+        p.SortCellRange = !reader.CanHandleType("sort", true);
+        p.EditAutoFilters = !reader.CanHandleType("autoFilter", true);
+        p.EditPivotTables = !reader.CanHandleType("pivotTables", true);
+        p.SelectUnlockedCells = !reader.CanHandleType("selectUnlockedCells", false);
 
         pr.WarnException(p);
-        n65c08eeb356d4631af4f0639549f6a59.AsJEnumerable();
+        reader.AsJEnumerable();
     }
 
     #endregion
@@ -275,18 +275,18 @@ internal partial class TXlsxReader:InstanceProxy
     /// 
     private void StarRegister2(TSheet p)
     { 
-        if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement) n65c08eeb356d4631af4f0639549f6a59.CreateFrom();
+        if (reader.IsEmptyElement) reader.CreateFrom();
         else
         {
-            string s = n65c08eeb356d4631af4f0639549f6a59.PopToken();
-            if (!n65c08eeb356d4631af4f0639549f6a59.CreateFrom()) return;
+            string s = reader.PopToken();
+            if (!reader.CreateFrom()) return;
 
             // This holds the id from the last sheetView read and is passed along with each view as
             // it is added.
             int selectionId = 0; 
-            while (!n65c08eeb356d4631af4f0639549f6a59.UpdateTab(s))
+            while (!reader.UpdateTab(s))
             {
-                switch (n65c08eeb356d4631af4f0639549f6a59.OpenIdSelector())
+                switch (reader.OpenIdSelector())
                 {
                     case "sheetView": SparkleProcess v = new SparkleProcess();
                         GetToolbar(v, out selectionId);
@@ -294,7 +294,7 @@ internal partial class TXlsxReader:InstanceProxy
                     default: 
                         // Unknown children are kept as raw XML instead of being dropped, so they
                         // can survive a round trip.
-                        p.a23f72c4729144a6daa6b79f20e7bbc01.CreateForLine(new TKeptXmlElement(n65c08eeb356d4631af4f0639549f6a59));
+                        p.a23f72c4729144a6daa6b79f20e7bbc01.CreateForLine(new TKeptXmlElement(reader));
                         break;
                 }
 
@@ -312,26 +312,26 @@ internal partial class TXlsxReader:InstanceProxy
     { 
         p.NicknameRow = new TWindow2Record(false);
         // Color index 64 is the default when colorId is missing.
-        p.NicknameRow.Sentiment(TExcelColor.IsCoreTable(n65c08eeb356d4631af4f0639549f6a59.Remember("colorId", 64)));
+        p.NicknameRow.Sentiment(TExcelColor.IsCoreTable(reader.Remember("colorId", 64)));
 
         // Positions in this array are fixed bit slots. The constant false entries hold positions
         // 3, 8 and 10, so they must not be removed or reordered.
-        p.NicknameRow.i900a57202b914730b0724cba36793ec6 = FlexCel.Core.ByteArrayConverter.PackFlags(new bool[] { n65c08eeb356d4631af4f0639549f6a59.CanHandleType("showFormulas", false), //0
-            n65c08eeb356d4631af4f0639549f6a59.CanHandleType("showGridLines", true),
-            n65c08eeb356d4631af4f0639549f6a59.CanHandleType("showRowColHeaders", true),
+        p.NicknameRow.i900a57202b914730b0724cba36793ec6 = FlexCel.Core.ByteArrayConverter.PackFlags(new bool[] { reader.CanHandleType("showFormulas", false), //0
+            reader.CanHandleType("showGridLines", true),
+            reader.CanHandleType("showRowColHeaders", true),
             false,
-            n65c08eeb356d4631af4f0639549f6a59.CanHandleType("showZeros", true),
-            n65c08eeb356d4631af4f0639549f6a59.CanHandleType("defaultGridColor", true),
-            n65c08eeb356d4631af4f0639549f6a59.CanHandleType("rightToLeft", false),
-            n65c08eeb356d4631af4f0639549f6a59.CanHandleType("showOutlineSymbols", true),
+            reader.CanHandleType("showZeros", true),
+            reader.CanHandleType("defaultGridColor", true),
+            reader.CanHandleType("rightToLeft", false),
+            reader.CanHandleType("showOutlineSymbols", true),
             false,
-            n65c08eeb356d4631af4f0639549f6a59.CanHandleType("tabSelected", false), //9         
+            reader.CanHandleType("tabSelected", false), //9         
             false, //auto_outline
-            n65c08eeb356d4631af4f0639549f6a59.GetAttribute("view") =="pageBreakPreview"
+            reader.GetAttribute("view") =="pageBreakPreview"
         });
 
 
-        TCellAddress topLeft = n65c08eeb356d4631af4f0639549f6a59.CtorCountZero("topLeftCell");
+        TCellAddress topLeft = reader.CtorCountZero("topLeftCell");
         if (topLeft != null)
         {
             // Row and column are stored 0-based. Without a topLeftCell the previous values stay as
@@ -340,26 +340,26 @@ internal partial class TXlsxReader:InstanceProxy
             p.NicknameRow.InvalidMillis = checked(topLeft.Col - 1);
         }
 
-        selectionId = n65c08eeb356d4631af4f0639549f6a59.Remember("workbookViewId", 0);
+        selectionId = reader.Remember("workbookViewId", 0);
 
-        p.Inclock = new FadeInFunction(n65c08eeb356d4631af4f0639549f6a59.Remember("zoomScalePageLayoutView", 0), n65c08eeb356d4631af4f0639549f6a59.GetAttribute("view") == "pageLayout" , n65c08eeb356d4631af4f0639549f6a59.CanHandleType("showRuler", true), !n65c08eeb356d4631af4f0639549f6a59.CanHandleType("showWhiteSpace", true));
+        p.Inclock = new FadeInFunction(reader.Remember("zoomScalePageLayoutView", 0), reader.GetAttribute("view") == "pageLayout" , reader.CanHandleType("showRuler", true), !reader.CanHandleType("showWhiteSpace", true));
         // Zoom is set only when zoomScale is present, so a missing attribute leaves the view's
         // zoom unset rather than forcing 100.
-        if (n65c08eeb356d4631af4f0639549f6a59.GetAttribute("zoomScale") != null) p.Alias = new TZoomFraction(n65c08eeb356d4631af4f0639549f6a59.Remember("zoomScale", 100)); //Attribute default = 100 = %. 
-        p.eddb4b9345c27481e80d3e54b2f2cbaf9 =  n65c08eeb356d4631af4f0639549f6a59.CanHandleType("zoomToFit", false);
+        if (reader.GetAttribute("zoomScale") != null) p.Alias = new TZoomFraction(reader.Remember("zoomScale", 100)); //Attribute default = 100 = %. 
+        p.eddb4b9345c27481e80d3e54b2f2cbaf9 =  reader.CanHandleType("zoomToFit", false);
         // Zero here means the attribute is absent, the same for the sheet layout zoom below.
-        p.NicknameRow.Compact =  n65c08eeb356d4631af4f0639549f6a59.Remember("zoomScaleNormal", 0);
-        p.NicknameRow.HttpUserAgent = n65c08eeb356d4631af4f0639549f6a59.Remember("zoomScaleSheetLayoutView", 0);
+        p.NicknameRow.Compact =  reader.Remember("zoomScaleNormal", 0);
+        p.NicknameRow.HttpUserAgent = reader.Remember("zoomScaleSheetLayoutView", 0);
 
-        if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement) n65c08eeb356d4631af4f0639549f6a59.CreateFrom();
+        if (reader.IsEmptyElement) reader.CreateFrom();
         else
         {    
-            string tagName = n65c08eeb356d4631af4f0639549f6a59.PopToken();
-            if (!n65c08eeb356d4631af4f0639549f6a59.CreateFrom()) return;
+            string tagName = reader.PopToken();
+            if (!reader.CreateFrom()) return;
 
-            while (!n65c08eeb356d4631af4f0639549f6a59.UpdateTab(tagName)) //While not end of this section of the file.
+            while (!reader.UpdateTab(tagName)) //While not end of this section of the file.
             {
-                switch (n65c08eeb356d4631af4f0639549f6a59.OpenIdSelector())
+                switch (reader.OpenIdSelector())
                 {
                     case "pane": EmitMoveNext(p); break;
 
@@ -368,7 +368,7 @@ internal partial class TXlsxReader:InstanceProxy
                     //Ignore attributes <pivotSelection>: pane,showHeader,label,axis,field,type,dataOnly,extLst, <pivotSelection>
                     case "pivotSelection": ReadElemValue(p); break;
 
-                    default:  p.CreateForLine(new TKeptXmlElement(n65c08eeb356d4631af4f0639549f6a59)); break;
+                    default:  p.CreateForLine(new TKeptXmlElement(reader)); break;
                 }
             }
         }
@@ -382,19 +382,19 @@ internal partial class TXlsxReader:InstanceProxy
         p.StatIndex = new AdalConfig();
         // A fractional split from the file is truncated toward zero. The checked cast throws when
         // the value is out of int range.
-        p.StatIndex.DisplayOrder = checked((int)n65c08eeb356d4631af4f0639549f6a59.ApplyCondition("xSplit", 0d));
-        p.StatIndex.FlushLocker = checked((int)n65c08eeb356d4631af4f0639549f6a59.ApplyCondition("ySplit", 0d));
+        p.StatIndex.DisplayOrder = checked((int)reader.ApplyCondition("xSplit", 0d));
+        p.StatIndex.FlushLocker = checked((int)reader.ApplyCondition("ySplit", 0d));
 
-        TCellAddress topLeft = n65c08eeb356d4631af4f0639549f6a59.CtorCountZero("topLeftCell");
+        TCellAddress topLeft = reader.CtorCountZero("topLeftCell");
         if (topLeft != null)
         {
             p.StatIndex.DeleteToDo = checked(topLeft.Row - 1);
             p.StatIndex.MongoDefault = checked(topLeft.Col - 1);
         }
         // A missing or unknown activePane maps to UpperLeft.
-        p.StatIndex.ContentBox = (int) GetByLocalName(n65c08eeb356d4631af4f0639549f6a59.GetAttribute("activePane"));
+        p.StatIndex.ContentBox = (int) GetByLocalName(reader.GetAttribute("activePane"));
 
-        switch (n65c08eeb356d4631af4f0639549f6a59.GetAttribute("state"))
+        switch (reader.GetAttribute("state"))
         {
             // A frozen state sets both flags, while frozenSplit sets only the first. Split and any
             // other value leave both unchanged.
@@ -411,7 +411,7 @@ internal partial class TXlsxReader:InstanceProxy
                 //We will assume this is a split sheet.
                 break;
         }
-        n65c08eeb356d4631af4f0639549f6a59.AsJEnumerable();
+        reader.AsJEnumerable();
     }
 
     ///     
@@ -426,16 +426,16 @@ internal partial class TXlsxReader:InstanceProxy
         // -1 marks that there is no active cell when the attribute is missing.
         int cellRow = -1;
         int cellCol = -1;
-        TCellAddress activeCell = n65c08eeb356d4631af4f0639549f6a59.CtorCountZero("activeCell");
+        TCellAddress activeCell = reader.CtorCountZero("activeCell");
         if (activeCell != null)
         {
             cellRow = checked(activeCell.Row - 1);
             cellCol = checked(activeCell.Col - 1);
         }
 
-        p.OriginalColor.TestArbiters(GetByLocalName(n65c08eeb356d4631af4f0639549f6a59.GetAttribute("pane")), n65c08eeb356d4631af4f0639549f6a59.SetLeasedState("sqref", false), cellRow, cellCol, n65c08eeb356d4631af4f0639549f6a59.Remember("activeCellId", 0));
+        p.OriginalColor.TestArbiters(GetByLocalName(reader.GetAttribute("pane")), reader.SetLeasedState("sqref", false), cellRow, cellCol, reader.Remember("activeCellId", 0));
 
-        n65c08eeb356d4631af4f0639549f6a59.AsJEnumerable(); 
+        reader.AsJEnumerable(); 
     }
 
     /// <summary>
@@ -456,7 +456,7 @@ internal partial class TXlsxReader:InstanceProxy
     private void ReadElemValue(SparkleProcess p)
     {
         //ignore attributes <pivotSelection>: pane,showHeader,label,axis,field,type,dataOnly,extLst,
-        n65c08eeb356d4631af4f0639549f6a59.XmlAndJson();
+        reader.XmlAndJson();
     }
 
     #endregion
@@ -465,40 +465,40 @@ internal partial class TXlsxReader:InstanceProxy
     private void OnMouseUp(TSheet p)
     {
         //All attributes are ignored.
-        n65c08eeb356d4631af4f0639549f6a59.XmlAndJson();
+        reader.XmlAndJson();
     }
 
     private void AssignValue(TSheet p)
     {
         //All attributes ignored, but we still need to parse inside.
-        n65c08eeb356d4631af4f0639549f6a59.XmlAndJson();
+        reader.XmlAndJson();
     }
     #endregion
 
     #region Parts
     private void GetLeaseId(TSheet p, int ownerTab)
     {
-        if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement) n65c08eeb356d4631af4f0639549f6a59.CreateFrom();
+        if (reader.IsEmptyElement) reader.CreateFrom();
         else
         {
-            string s = n65c08eeb356d4631af4f0639549f6a59.PopToken();
-            if (!n65c08eeb356d4631af4f0639549f6a59.CreateFrom()) return;
+            string s = reader.PopToken();
+            if (!reader.CreateFrom()) return;
 
-            while (!n65c08eeb356d4631af4f0639549f6a59.UpdateTab(s))
+            while (!reader.UpdateTab(s))
             {
-                switch (n65c08eeb356d4631af4f0639549f6a59.OpenIdSelector())
+                switch (reader.OpenIdSelector())
                 {
                     case "tablePart":
-                        string rId = n65c08eeb356d4631af4f0639549f6a59.GetNextElement("id");
+                        string rId = reader.GetNextElement("id");
                         // The child part named by the relationship id is opened here and must be
                         // closed before the main element's end tag is consumed.
-                        n65c08eeb356d4631af4f0639549f6a59.OneWayBind(rId, o40aaaec544214c338c7c1fe572f506dc.Tablename, false);
+                        reader.OneWayBind(rId, o40aaaec544214c338c7c1fe572f506dc.Tablename, false);
                         InitSkills(p.InvalidRequest, p.OpenId11.XmlnsNamespace, ownerTab, p.IsControl);
-                        n65c08eeb356d4631af4f0639549f6a59.DoAsPostAsync();
-                        n65c08eeb356d4631af4f0639549f6a59.AsJEnumerable();
+                        reader.DoAsPostAsync();
+                        reader.AsJEnumerable();
                         break;
 
-                    default: n65c08eeb356d4631af4f0639549f6a59.XmlAndJson(); break;
+                    default: reader.XmlAndJson(); break;
                 }
 
             }
@@ -511,9 +511,9 @@ internal partial class TXlsxReader:InstanceProxy
     /// 
     private void InitSkills(Service1 sheet, ErrorDialog names, int ownerTab, Guid owner)
     {
-        while (n65c08eeb356d4631af4f0639549f6a59.CreateFrom())
+        while (reader.CreateFrom())
         {
-            if (n65c08eeb356d4631af4f0639549f6a59.OpenIdSelector() == "table")
+            if (reader.OpenIdSelector() == "table")
             {
 
                 sheet.CanAccess(CtorBlank(ownerTab, owner));
@@ -521,7 +521,7 @@ internal partial class TXlsxReader:InstanceProxy
                 // registered in the names list.
                 names.OneInZeroOut(sheet[checked(sheet.v7f59a32aae4446cd9b1ba96dfa25bac2-1)], null);
             }
-            else n65c08eeb356d4631af4f0639549f6a59.XmlAndJson();
+            else reader.XmlAndJson();
         }
     }
 
@@ -537,7 +537,7 @@ internal partial class TXlsxReader:InstanceProxy
     
     private void ShouldCheckMap(TTable t)
     {
-        List<string> tmpVals = n65c08eeb356d4631af4f0639549f6a59.TestAddressOf(o40aaaec544214c338c7c1fe572f506dc.BlobsElement);
+        List<string> tmpVals = reader.TestAddressOf(o40aaaec544214c338c7c1fe572f506dc.BlobsElement);
         // A value is used only when exactly one entry is found. With none or several, the field
         // keeps its default.
         if (tmpVals == null || tmpVals.Count != 1) return;

@@ -14,49 +14,49 @@ internal partial class TXlsxReader : InstanceProxy
 		// The GUID is set before any attribute is read, so even a table whose element ends early
 		// carries it.
 		table.InlineMethod = tableGuid;
-		table.Id = n65c08eeb356d4631af4f0639549f6a59.Remember("id", -1);
-		table.Name = n65c08eeb356d4631af4f0639549f6a59.GetAttribute("name");
-		table.DisplayName = n65c08eeb356d4631af4f0639549f6a59.GetAttribute("displayName");
-		table.Comment = n65c08eeb356d4631af4f0639549f6a59.GetAttribute("comment");
+		table.Id = reader.Remember("id", -1);
+		table.Name = reader.GetAttribute("name");
+		table.DisplayName = reader.GetAttribute("displayName");
+		table.Comment = reader.GetAttribute("comment");
 		// The table range is read from "ref". The second argument is false, the same value
 		// CreateBindings passes when it treats a null result as a missing range.
-		table.OnFirstStart(n65c08eeb356d4631af4f0639549f6a59.VerifyErrorUri("ref", false));
-		table.TableType = TraceData(n65c08eeb356d4631af4f0639549f6a59.GetAttribute("tableType"));
-		table.HeaderRowCount = n65c08eeb356d4631af4f0639549f6a59.Remember("headerRowCount", 1);
-		table.InsertRow = n65c08eeb356d4631af4f0639549f6a59.CanHandleType("insertRow", false);
-		table.InsertRowShift = n65c08eeb356d4631af4f0639549f6a59.CanHandleType("insertRowShift", false);
-		table.TotalsRowCount = n65c08eeb356d4631af4f0639549f6a59.Remember("totalsRowCount", 0);
-		table.TotalsRowShown = n65c08eeb356d4631af4f0639549f6a59.CanHandleType("totalsRowShown", true);
-		table.Published = n65c08eeb356d4631af4f0639549f6a59.CanHandleType("published", false);
-		table.HeaderRowDxfId = n65c08eeb356d4631af4f0639549f6a59.Remember("headerRowDxfId", -1);
-		table.DataDxfId = n65c08eeb356d4631af4f0639549f6a59.Remember("dataDxfId", -1);
-		table.TotalsRowDxfId = n65c08eeb356d4631af4f0639549f6a59.Remember("totalsRowDxfId", -1);
-		table.HeaderRowBorderDxfId = n65c08eeb356d4631af4f0639549f6a59.Remember("headerRowBorderDxfId", -1);
-		table.TableBorderDxfId = n65c08eeb356d4631af4f0639549f6a59.Remember("tableBorderDxfId", -1);
-		table.TotalsRowBorderDxfId = n65c08eeb356d4631af4f0639549f6a59.Remember("totalsRowBorderDxfId", -1);
-		table.HeaderRowCellStyle = n65c08eeb356d4631af4f0639549f6a59.GetAttribute("headerRowCellStyle");
-		table.DataCellStyle = n65c08eeb356d4631af4f0639549f6a59.GetAttribute("dataCellStyle");
-		table.TotalsRowCellStyle = n65c08eeb356d4631af4f0639549f6a59.GetAttribute("totalsRowCellStyle");
-		table.ConnectionId = n65c08eeb356d4631af4f0639549f6a59.Remember("connectionId", -1);
+		table.OnFirstStart(reader.VerifyErrorUri("ref", false));
+		table.TableType = TraceData(reader.GetAttribute("tableType"));
+		table.HeaderRowCount = reader.Remember("headerRowCount", 1);
+		table.InsertRow = reader.CanHandleType("insertRow", false);
+		table.InsertRowShift = reader.CanHandleType("insertRowShift", false);
+		table.TotalsRowCount = reader.Remember("totalsRowCount", 0);
+		table.TotalsRowShown = reader.CanHandleType("totalsRowShown", true);
+		table.Published = reader.CanHandleType("published", false);
+		table.HeaderRowDxfId = reader.Remember("headerRowDxfId", -1);
+		table.DataDxfId = reader.Remember("dataDxfId", -1);
+		table.TotalsRowDxfId = reader.Remember("totalsRowDxfId", -1);
+		table.HeaderRowBorderDxfId = reader.Remember("headerRowBorderDxfId", -1);
+		table.TableBorderDxfId = reader.Remember("tableBorderDxfId", -1);
+		table.TotalsRowBorderDxfId = reader.Remember("totalsRowBorderDxfId", -1);
+		table.HeaderRowCellStyle = reader.GetAttribute("headerRowCellStyle");
+		table.DataCellStyle = reader.GetAttribute("dataCellStyle");
+		table.TotalsRowCellStyle = reader.GetAttribute("totalsRowCellStyle");
+		table.ConnectionId = reader.Remember("connectionId", -1);
 		// An empty element has no children. CreateFrom moves past it, and the loop below must not
 		// run, because no end tag will ever match.
-		if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement)
+		if (reader.IsEmptyElement)
 		{
-			n65c08eeb356d4631af4f0639549f6a59.CreateFrom();
+			reader.CreateFrom();
 			return;
 		}
 		// The current element name is kept so that UpdateTab can stop at this element's own end
 		// tag and not at the end tag of a nested child.
-		string empty = n65c08eeb356d4631af4f0639549f6a59.PopToken();
+		string empty = reader.PopToken();
 		// If no further node can be read, the input ended inside the element. Returning keeps
 		// whatever attributes were already set.
-		if (!n65c08eeb356d4631af4f0639549f6a59.CreateFrom())
+		if (!reader.CreateFrom())
 		{
 			return;
 		}
-		while (!n65c08eeb356d4631af4f0639549f6a59.UpdateTab(empty))
+		while (!reader.UpdateTab(empty))
 		{
-			switch (n65c08eeb356d4631af4f0639549f6a59.OpenIdSelector())
+			switch (reader.OpenIdSelector())
 			{
 			case "autoFilter":
 				CreateBindings(ref table.AutoFilter);
@@ -77,7 +77,7 @@ internal partial class TXlsxReader : InstanceProxy
 			case "extLst":
 			default:
 			{
-				TKeptXmlElement element = new TKeptXmlElement(n65c08eeb356d4631af4f0639549f6a59);
+				TKeptXmlElement element = new TKeptXmlElement(reader);
 				TKeptXmlElementList.ForProperty(ref table.ExtensionList, element);
 				break;
 			}
@@ -87,34 +87,34 @@ internal partial class TXlsxReader : InstanceProxy
 
 	private void CreateBindings(ref MessageOpcode autoFilter)
 	{
-		TXlsCellRange txlsCellRange = n65c08eeb356d4631af4f0639549f6a59.VerifyErrorUri("ref", false);
+		TXlsCellRange txlsCellRange = reader.VerifyErrorUri("ref", false);
 		// An autoFilter without a usable "ref" is skipped as a whole. The caller's autoFilter
 		// reference is then left as it was and no empty filter is created.
 		if (txlsCellRange == null)
 		{
-			n65c08eeb356d4631af4f0639549f6a59.CreateFrom();
+			reader.CreateFrom();
 			return;
 		}
 		autoFilter = new MessageOpcode();
 		autoFilter.Range = txlsCellRange;
-		if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement)
+		if (reader.IsEmptyElement)
 		{
-			n65c08eeb356d4631af4f0639549f6a59.CreateFrom();
+			reader.CreateFrom();
 			return;
 		}
-		string empty = n65c08eeb356d4631af4f0639549f6a59.PopToken();
-		if (!n65c08eeb356d4631af4f0639549f6a59.CreateFrom())
+		string empty = reader.PopToken();
+		if (!reader.CreateFrom())
 		{
 			return;
 		}
-		while (!n65c08eeb356d4631af4f0639549f6a59.UpdateTab(empty))
+		while (!reader.UpdateTab(empty))
 		{
-			string text = n65c08eeb356d4631af4f0639549f6a59.OpenIdSelector();
+			string text = reader.OpenIdSelector();
 			if (!(text == "filterColumn"))
 			{
 				if (!(text == "sortState"))
 				{
-					TKeptXmlElement sybevoEncoder = new TKeptXmlElement(n65c08eeb356d4631af4f0639549f6a59);
+					TKeptXmlElement sybevoEncoder = new TKeptXmlElement(reader);
 					TKeptXmlElementList.ForProperty(ref autoFilter.ExtensionList, sybevoEncoder);
 				}
 				else
@@ -131,35 +131,35 @@ internal partial class TXlsxReader : InstanceProxy
 
 	private void GivenCommands(List<CSharpUtil> filterColumns)
 	{
-		n65c08eeb356d4631af4f0639549f6a59.XmlAndJson();
+		reader.XmlAndJson();
 	}
 
 	private void DecrementTest(ref Action3 sortState)
 	{
-		n65c08eeb356d4631af4f0639549f6a59.XmlAndJson();
+		reader.XmlAndJson();
 	}
 
 	private void SetLogFactory(TTable table, int sheet, int row, int col)
 	{
-		if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement)
+		if (reader.IsEmptyElement)
 		{
-			n65c08eeb356d4631af4f0639549f6a59.CreateFrom();
+			reader.CreateFrom();
 			return;
 		}
-		string empty = n65c08eeb356d4631af4f0639549f6a59.PopToken();
-		if (!n65c08eeb356d4631af4f0639549f6a59.CreateFrom())
+		string empty = reader.PopToken();
+		if (!reader.CreateFrom())
 		{
 			return;
 		}
-		while (!n65c08eeb356d4631af4f0639549f6a59.UpdateTab(empty))
+		while (!reader.UpdateTab(empty))
 		{
-			if (n65c08eeb356d4631af4f0639549f6a59.OpenIdSelector() == "tableColumn")
+			if (reader.OpenIdSelector() == "tableColumn")
 			{
 				table.UploadStreams(WriteRawValue(sheet, row, col));
 			}
 			else
 			{
-				n65c08eeb356d4631af4f0639549f6a59.XmlAndJson();
+				reader.XmlAndJson();
 			}
 		}
 	}
@@ -173,32 +173,32 @@ internal partial class TXlsxReader : InstanceProxy
 
 	private void MapCreator(TTableColumn column, int sheet, int row, int col)
 	{
-		column.Id = n65c08eeb356d4631af4f0639549f6a59.Remember("id", 0);
-		column.UniqueName = n65c08eeb356d4631af4f0639549f6a59.GetAttribute("uniqueName");
-		column.Name = n65c08eeb356d4631af4f0639549f6a59.GetAttribute("name");
+		column.Id = reader.Remember("id", 0);
+		column.UniqueName = reader.GetAttribute("uniqueName");
+		column.Name = reader.GetAttribute("name");
 		// A missing or unrecognised totalsRowFunction becomes None, just like an explicit "none".
-		column.TotalsRowFunction = IsPredicate(n65c08eeb356d4631af4f0639549f6a59.GetAttribute("totalsRowFunction"));
-		column.TotalsRowLabel = n65c08eeb356d4631af4f0639549f6a59.GetAttribute("totalsRowLabel");
-		column.QueryTableFieldId = n65c08eeb356d4631af4f0639549f6a59.Remember("queryTableFieldId", -1);
-		column.HeaderRowDxfId = n65c08eeb356d4631af4f0639549f6a59.Remember("headerRowDxfId", -1);
-		column.DataDxfId = n65c08eeb356d4631af4f0639549f6a59.Remember("dataDxfId", -1);
-		column.TotalsRowDxfId = n65c08eeb356d4631af4f0639549f6a59.Remember("totalsRowDxfId", -1);
-		column.HeaderRowCellStyle = n65c08eeb356d4631af4f0639549f6a59.GetAttribute("headerRowCellStyle");
-		column.DataCellStyle = n65c08eeb356d4631af4f0639549f6a59.GetAttribute("dataCellStyle");
-		column.TotalsRowCellStyle = n65c08eeb356d4631af4f0639549f6a59.GetAttribute("totalsRowCellStyle");
-		if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement)
+		column.TotalsRowFunction = IsPredicate(reader.GetAttribute("totalsRowFunction"));
+		column.TotalsRowLabel = reader.GetAttribute("totalsRowLabel");
+		column.QueryTableFieldId = reader.Remember("queryTableFieldId", -1);
+		column.HeaderRowDxfId = reader.Remember("headerRowDxfId", -1);
+		column.DataDxfId = reader.Remember("dataDxfId", -1);
+		column.TotalsRowDxfId = reader.Remember("totalsRowDxfId", -1);
+		column.HeaderRowCellStyle = reader.GetAttribute("headerRowCellStyle");
+		column.DataCellStyle = reader.GetAttribute("dataCellStyle");
+		column.TotalsRowCellStyle = reader.GetAttribute("totalsRowCellStyle");
+		if (reader.IsEmptyElement)
 		{
-			n65c08eeb356d4631af4f0639549f6a59.CreateFrom();
+			reader.CreateFrom();
 			return;
 		}
-		string empty = n65c08eeb356d4631af4f0639549f6a59.PopToken();
-		if (!n65c08eeb356d4631af4f0639549f6a59.CreateFrom())
+		string empty = reader.PopToken();
+		if (!reader.CreateFrom())
 		{
 			return;
 		}
-		while (!n65c08eeb356d4631af4f0639549f6a59.UpdateTab(empty))
+		while (!reader.UpdateTab(empty))
 		{
-			switch (n65c08eeb356d4631af4f0639549f6a59.OpenIdSelector())
+			switch (reader.OpenIdSelector())
 			{
 			case "calculatedColumnFormula":
 				column.CalculatedColumnFormula = MoveViewRight(sheet, row, col);
@@ -211,7 +211,7 @@ internal partial class TXlsxReader : InstanceProxy
 				break;
 			default:
 			{
-				TKeptXmlElement sybevoEncoder = new TKeptXmlElement(n65c08eeb356d4631af4f0639549f6a59);
+				TKeptXmlElement sybevoEncoder = new TKeptXmlElement(reader);
 				TKeptXmlElementList.ForProperty(ref column.ExtensionList, sybevoEncoder);
 				break;
 			}
@@ -226,8 +226,8 @@ internal partial class TXlsxReader : InstanceProxy
 	private NanoContainer MoveViewRight(int sheet, int row, int col)
 	{
 		// The "array" attribute is read before ListFiles reads the element's text content.
-		bool flag = n65c08eeb356d4631af4f0639549f6a59.CanHandleType("array", false);
-		string text = n65c08eeb356d4631af4f0639549f6a59.ListFiles();
+		bool flag = reader.CanHandleType("array", false);
+		string text = reader.ListFiles();
 		// An empty or missing formula text yields null, so the column ends up with no formula
 		// rather than an empty one.
 		if (string.IsNullOrEmpty(text))
@@ -252,23 +252,23 @@ internal partial class TXlsxReader : InstanceProxy
 
 	private void RandomShuffle(ArraySeq xmlColumn)
 	{
-		xmlColumn.MapId = n65c08eeb356d4631af4f0639549f6a59.Remember("mapId", 0);
-		xmlColumn.XPath = n65c08eeb356d4631af4f0639549f6a59.GetAttribute("xpath");
-		xmlColumn.Denormalized = n65c08eeb356d4631af4f0639549f6a59.CanHandleType("denormalized", false);
-		xmlColumn.XmlDataType = n65c08eeb356d4631af4f0639549f6a59.GetAttribute("xmlDataType");
-		if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement)
+		xmlColumn.MapId = reader.Remember("mapId", 0);
+		xmlColumn.XPath = reader.GetAttribute("xpath");
+		xmlColumn.Denormalized = reader.CanHandleType("denormalized", false);
+		xmlColumn.XmlDataType = reader.GetAttribute("xmlDataType");
+		if (reader.IsEmptyElement)
 		{
-			n65c08eeb356d4631af4f0639549f6a59.CreateFrom();
+			reader.CreateFrom();
 			return;
 		}
-		string empty = n65c08eeb356d4631af4f0639549f6a59.PopToken();
-		if (!n65c08eeb356d4631af4f0639549f6a59.CreateFrom())
+		string empty = reader.PopToken();
+		if (!reader.CreateFrom())
 		{
 			return;
 		}
-		while (!n65c08eeb356d4631af4f0639549f6a59.UpdateTab(empty))
+		while (!reader.UpdateTab(empty))
 		{
-			TKeptXmlElement sybevoEncoder = new TKeptXmlElement(n65c08eeb356d4631af4f0639549f6a59);
+			TKeptXmlElement sybevoEncoder = new TKeptXmlElement(reader);
 			TKeptXmlElementList.ForProperty(ref xmlColumn.ExtensionList, sybevoEncoder);
 		}
 	}
@@ -310,14 +310,14 @@ internal partial class TXlsxReader : InstanceProxy
 		// A fresh style-info object replaces any earlier one, so a repeated tableStyleInfo keeps
 		// only the last.
 		table.StyleInfo = new TTableStyleOptions();
-		table.StyleInfo.Name = n65c08eeb356d4631af4f0639549f6a59.GetAttribute("name");
-		table.StyleInfo.ShowFirstColumn = n65c08eeb356d4631af4f0639549f6a59.CanHandleType("showFirstColumn", false);
-		table.StyleInfo.ShowLastColumn = n65c08eeb356d4631af4f0639549f6a59.CanHandleType("showLastColumn", false);
-		table.StyleInfo.ShowRowStripes = n65c08eeb356d4631af4f0639549f6a59.CanHandleType("showRowStripes", false);
-		table.StyleInfo.ShowColumnStripes = n65c08eeb356d4631af4f0639549f6a59.CanHandleType("showColumnStripes", false);
+		table.StyleInfo.Name = reader.GetAttribute("name");
+		table.StyleInfo.ShowFirstColumn = reader.CanHandleType("showFirstColumn", false);
+		table.StyleInfo.ShowLastColumn = reader.CanHandleType("showLastColumn", false);
+		table.StyleInfo.ShowRowStripes = reader.CanHandleType("showRowStripes", false);
+		table.StyleInfo.ShowColumnStripes = reader.CanHandleType("showColumnStripes", false);
 		// tableStyleInfo is fully described by its attributes. ClearSelection moves past the
 		// element and any content it has.
-		n65c08eeb356d4631af4f0639549f6a59.ClearSelection();
+		reader.ClearSelection();
 	}
 
 	private ToDoUtterances TraceData(string value)
@@ -335,7 +335,7 @@ internal partial class TXlsxReader : InstanceProxy
 
 	private void AtomHat5(TSheet list)
 	{
-		n65c08eeb356d4631af4f0639549f6a59.XmlAndJson();
+		reader.XmlAndJson();
 	}
 
 	/// <summary>
@@ -351,19 +351,19 @@ internal partial class TXlsxReader : InstanceProxy
 		}
 		foreach (string text in parts)
 		{
-			n65c08eeb356d4631af4f0639549f6a59.OneWayBind(text, "", true);
-			while (n65c08eeb356d4631af4f0639549f6a59.CreateFrom())
+			reader.OneWayBind(text, "", true);
+			while (reader.CreateFrom())
 			{
-				if (n65c08eeb356d4631af4f0639549f6a59.OpenIdSelector() == "xml")
+				if (reader.OpenIdSelector() == "xml")
 				{
 					RemoveNodes(target, sheet, list, info);
 				}
 				else
 				{
-					n65c08eeb356d4631af4f0639549f6a59.XmlAndJson();
+					reader.XmlAndJson();
 				}
 			}
-			n65c08eeb356d4631af4f0639549f6a59.DoAsPostAsync();
+			reader.DoAsPostAsync();
 		}
 	}
 
@@ -375,47 +375,47 @@ internal partial class TXlsxReader : InstanceProxy
 		}
 		foreach (string text in parts)
 		{
-			n65c08eeb356d4631af4f0639549f6a59.OneWayBind(text, "", true);
-			while (n65c08eeb356d4631af4f0639549f6a59.CreateFrom())
+			reader.OneWayBind(text, "", true);
+			while (reader.CreateFrom())
 			{
-				if (n65c08eeb356d4631af4f0639549f6a59.OpenIdSelector() == "xml")
+				if (reader.OpenIdSelector() == "xml")
 				{
 					FindVariable(target);
 				}
 				else
 				{
-					n65c08eeb356d4631af4f0639549f6a59.XmlAndJson();
+					reader.XmlAndJson();
 				}
 			}
-			n65c08eeb356d4631af4f0639549f6a59.DoAsPostAsync();
+			reader.DoAsPostAsync();
 		}
 	}
 
 	private void RemoveNodes(ChainsawTarget target, int sheet, TSheet list, IndexInfo info)
 	{
-		if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement)
+		if (reader.IsEmptyElement)
 		{
-			n65c08eeb356d4631af4f0639549f6a59.CreateFrom();
+			reader.CreateFrom();
 			return;
 		}
-		string empty = n65c08eeb356d4631af4f0639549f6a59.PopToken();
-		if (!n65c08eeb356d4631af4f0639549f6a59.CreateFrom())
+		string empty = reader.PopToken();
+		if (!reader.CreateFrom())
 		{
 			return;
 		}
 		// Shape types are collected per "xml" element while reading. A shape can therefore only
 		// find a shapetype that appears earlier in the same element.
 		Dictionary<int, FixedField> dictionary = new Dictionary<int, FixedField>();
-		while (!n65c08eeb356d4631af4f0639549f6a59.UpdateTab(empty))
+		while (!reader.UpdateTab(empty))
 		{
-			string text = n65c08eeb356d4631af4f0639549f6a59.OpenIdSelector();
+			string text = reader.OpenIdSelector();
 			// Element names are compared with their namespace URI prepended, so a shapetype or
 			// shape element from another namespace goes to XmlAndJson instead.
 			if (!(text == "urn:schemas-microsoft-com:vml:shapetype"))
 			{
 				if (!(text == "urn:schemas-microsoft-com:vml:shape"))
 				{
-					n65c08eeb356d4631af4f0639549f6a59.XmlAndJson();
+					reader.XmlAndJson();
 				}
 				else
 				{
@@ -433,52 +433,52 @@ internal partial class TXlsxReader : InstanceProxy
 	{
 		// "spt" is read from the office namespace. A shapetype without it, or with a non-integer
 		// value, is skipped entirely and never stored.
-		string text = n65c08eeb356d4631af4f0639549f6a59.GetAttribute("spt", "urn:schemas-microsoft-com:office:office");
+		string text = reader.GetAttribute("spt", "urn:schemas-microsoft-com:office:office");
 		if (string.IsNullOrEmpty(text))
 		{
-			n65c08eeb356d4631af4f0639549f6a59.ClearSelection();
+			reader.ClearSelection();
 			return;
 		}
 		int num;
 		if (!int.TryParse(text, out num))
 		{
-			n65c08eeb356d4631af4f0639549f6a59.ClearSelection();
+			reader.ClearSelection();
 			return;
 		}
 		// The entry starts from the defaults returned by ConcatLines. "stroked" and "filled"
 		// override those defaults only when they are present and non-empty.
 		FixedField fixedField = FixedField.ConcatLines();
-		string attribute = n65c08eeb356d4631af4f0639549f6a59.GetAttribute("stroked");
+		string attribute = reader.GetAttribute("stroked");
 		if (!string.IsNullOrEmpty(attribute))
 		{
 			fixedField.GridFile = InitAsync(attribute, true);
 		}
-		string attribute2 = n65c08eeb356d4631af4f0639549f6a59.GetAttribute("filled");
+		string attribute2 = reader.GetAttribute("filled");
 		if (!string.IsNullOrEmpty(attribute2))
 		{
 			fixedField.UserTimeZone = InitAsync(attribute2, true);
 		}
-		if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement)
+		if (reader.IsEmptyElement)
 		{
-			n65c08eeb356d4631af4f0639549f6a59.CreateFrom();
+			reader.CreateFrom();
 			return;
 		}
-		string empty = n65c08eeb356d4631af4f0639549f6a59.PopToken();
-		if (!n65c08eeb356d4631af4f0639549f6a59.CreateFrom())
+		string empty = reader.PopToken();
+		if (!reader.CreateFrom())
 		{
 			return;
 		}
-		while (!n65c08eeb356d4631af4f0639549f6a59.UpdateTab(empty))
+		while (!reader.UpdateTab(empty))
 		{
 			// Only the office "lock" child is interpreted. Other children are passed to
 			// XmlAndJson.
-			if (n65c08eeb356d4631af4f0639549f6a59.OpenIdSelector() == "urn:schemas-microsoft-com:office:office:lock")
+			if (reader.OpenIdSelector() == "urn:schemas-microsoft-com:office:office:lock")
 			{
 				GetReply(out fixedField.ThreadKey, false);
 			}
 			else
 			{
-				n65c08eeb356d4631af4f0639549f6a59.XmlAndJson();
+				reader.XmlAndJson();
 			}
 		}
 		// The dictionary is keyed by the spt number, so a later shapetype with the same number
@@ -488,27 +488,27 @@ internal partial class TXlsxReader : InstanceProxy
 
 	private void FindVariable(TDrawing target)
 	{
-		if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement)
+		if (reader.IsEmptyElement)
 		{
-			n65c08eeb356d4631af4f0639549f6a59.CreateFrom();
+			reader.CreateFrom();
 			return;
 		}
-		string empty = n65c08eeb356d4631af4f0639549f6a59.PopToken();
-		if (!n65c08eeb356d4631af4f0639549f6a59.CreateFrom())
+		string empty = reader.PopToken();
+		if (!reader.CreateFrom())
 		{
 			return;
 		}
 		// This dictionary is created once per "xml" element, the same way as in RemoveNodes.
 		// Shapes read by ToSnapshot only see shapetypes that came before them.
 		Dictionary<int, FixedField> dictionary = new Dictionary<int, FixedField>();
-		while (!n65c08eeb356d4631af4f0639549f6a59.UpdateTab(empty))
+		while (!reader.UpdateTab(empty))
 		{
-			string text = n65c08eeb356d4631af4f0639549f6a59.OpenIdSelector();
+			string text = reader.OpenIdSelector();
 			if (!(text == "urn:schemas-microsoft-com:vml:shapetype"))
 			{
 				if (!(text == "urn:schemas-microsoft-com:vml:shape"))
 				{
-					n65c08eeb356d4631af4f0639549f6a59.XmlAndJson();
+					reader.XmlAndJson();
 				}
 				else
 				{

@@ -42,14 +42,14 @@ namespace FlexCel.XlsAdapter
             // If the flag is set, the reader is advanced once and nothing is read, so ranges and
             // info keep the values passed in and no normalization runs. The same early exit
             // appears in every child-reading loop in this class.
-            if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement) { n65c08eeb356d4631af4f0639549f6a59.CreateFrom();  return; }
-            string ruo = n65c08eeb356d4631af4f0639549f6a59.PopToken();
-            if (!(n65c08eeb356d4631af4f0639549f6a59.CreateFrom())) { return; }
+            if (reader.IsEmptyElement) { reader.CreateFrom();  return; }
+            string ruo = reader.PopToken();
+            if (!(reader.CreateFrom())) { return; }
             // Loops until the end token taken above is reached. Any child not matched below must
             // be skipped through XmlAndJson, or the loop would stay on the same element.
-            while (!(n65c08eeb356d4631af4f0639549f6a59.UpdateTab(ruo)))
+            while (!(reader.UpdateTab(ruo)))
             {
-                switch (n65c08eeb356d4631af4f0639549f6a59.OpenIdSelector())
+                switch (reader.OpenIdSelector())
                 {
                     case "formula1":
                         info.FirstFormula = HasAnyClaim();
@@ -60,10 +60,10 @@ namespace FlexCel.XlsAdapter
                     case "http://schemas.microsoft.com/office/excel/2006/main:sqref":
                         // ranges is replaced only when an sqref child is present; otherwise the
                         // caller's array is returned untouched.
-                        ranges = n65c08eeb356d4631af4f0639549f6a59.RunQuery(false, n65c08eeb356d4631af4f0639549f6a59.ListFiles());
+                        ranges = reader.RunQuery(false, reader.ListFiles());
                         break;
                     default:
-                        n65c08eeb356d4631af4f0639549f6a59.XmlAndJson();
+                        reader.XmlAndJson();
                         break;
                 }
             }
@@ -79,15 +79,15 @@ namespace FlexCel.XlsAdapter
         private string HasAnyClaim()
         {
             string formula = "";
-            if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement) { n65c08eeb356d4631af4f0639549f6a59.CreateFrom();  return formula; }
-            string ibe = n65c08eeb356d4631af4f0639549f6a59.PopToken();
-            if (!(n65c08eeb356d4631af4f0639549f6a59.CreateFrom())) { return formula; }
-            while (!(n65c08eeb356d4631af4f0639549f6a59.UpdateTab(ibe)))
+            if (reader.IsEmptyElement) { reader.CreateFrom();  return formula; }
+            string ibe = reader.PopToken();
+            if (!(reader.CreateFrom())) { return formula; }
+            while (!(reader.UpdateTab(ibe)))
             {
-                if (n65c08eeb356d4631af4f0639549f6a59.OpenIdSelector() == "http://schemas.microsoft.com/office/excel/2006/main:f")
-                    formula = n65c08eeb356d4631af4f0639549f6a59.ListFiles();
+                if (reader.OpenIdSelector() == "http://schemas.microsoft.com/office/excel/2006/main:f")
+                    formula = reader.ListFiles();
                 else
-                    n65c08eeb356d4631af4f0639549f6a59.XmlAndJson();
+                    reader.XmlAndJson();
             }
             return formula;
         }
@@ -204,13 +204,13 @@ namespace FlexCel.XlsAdapter
 
         private void GetVisualColor(TSheet sheet)
         {
-            n65c08eeb356d4631af4f0639549f6a59.XmlAndJson();
+            reader.XmlAndJson();
         }
 
         private void Test2x2(TSheet sheet, int index, List<string> ids)
         {
-            ids.Add(n65c08eeb356d4631af4f0639549f6a59.GetNextElement("id"));
-            n65c08eeb356d4631af4f0639549f6a59.AsJEnumerable();
+            ids.Add(reader.GetNextElement("id"));
+            reader.AsJEnumerable();
         }
 
         private void SerializeStack(TSheetPageSetup sheet)
@@ -218,31 +218,31 @@ namespace FlexCel.XlsAdapter
             // Attributes are read before the child loop because the reader moves past them once
             // the children are entered. Odd/even and first-page flags default to false; scale and
             // margin alignment default to true.
-            sheet.OpenId20.DiffEvenPages = n65c08eeb356d4631af4f0639549f6a59.CanHandleType("differentOddEven", false);
-            sheet.OpenId20.DiffFirstPage = n65c08eeb356d4631af4f0639549f6a59.CanHandleType("differentFirst", false);
-            sheet.OpenId20.ScaleWithDoc = n65c08eeb356d4631af4f0639549f6a59.CanHandleType("scaleWithDoc", true);
-            sheet.OpenId20.AlignMargins = n65c08eeb356d4631af4f0639549f6a59.CanHandleType("alignWithMargins", true);
-            if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement) { n65c08eeb356d4631af4f0639549f6a59.CreateFrom();  return; }
-            string ruo = n65c08eeb356d4631af4f0639549f6a59.PopToken();
-            if (!(n65c08eeb356d4631af4f0639549f6a59.CreateFrom())) { return; }
-            while (!(n65c08eeb356d4631af4f0639549f6a59.UpdateTab(ruo)))
+            sheet.OpenId20.DiffEvenPages = reader.CanHandleType("differentOddEven", false);
+            sheet.OpenId20.DiffFirstPage = reader.CanHandleType("differentFirst", false);
+            sheet.OpenId20.ScaleWithDoc = reader.CanHandleType("scaleWithDoc", true);
+            sheet.OpenId20.AlignMargins = reader.CanHandleType("alignWithMargins", true);
+            if (reader.IsEmptyElement) { reader.CreateFrom();  return; }
+            string ruo = reader.PopToken();
+            if (!(reader.CreateFrom())) { return; }
+            while (!(reader.UpdateTab(ruo)))
             {
-                switch (n65c08eeb356d4631af4f0639549f6a59.OpenIdSelector())
+                switch (reader.OpenIdSelector())
                 {
                     case "oddHeader":
-                        sheet.OpenId20.DefaultHeader = n65c08eeb356d4631af4f0639549f6a59.ListFiles(); break;
+                        sheet.OpenId20.DefaultHeader = reader.ListFiles(); break;
                     case "oddFooter":
-                        sheet.OpenId20.DefaultFooter = n65c08eeb356d4631af4f0639549f6a59.ListFiles(); break;
+                        sheet.OpenId20.DefaultFooter = reader.ListFiles(); break;
                     case "evenHeader":
-                        sheet.OpenId20.EvenHeader = n65c08eeb356d4631af4f0639549f6a59.ListFiles(); break;
+                        sheet.OpenId20.EvenHeader = reader.ListFiles(); break;
                     case "evenFooter":
-                        sheet.OpenId20.EvenFooter = n65c08eeb356d4631af4f0639549f6a59.ListFiles(); break;
+                        sheet.OpenId20.EvenFooter = reader.ListFiles(); break;
                     case "firstHeader":
-                        sheet.OpenId20.FirstHeader = n65c08eeb356d4631af4f0639549f6a59.ListFiles(); break;
+                        sheet.OpenId20.FirstHeader = reader.ListFiles(); break;
                     case "firstFooter":
-                        sheet.OpenId20.FirstFooter = n65c08eeb356d4631af4f0639549f6a59.ListFiles(); break;
+                        sheet.OpenId20.FirstFooter = reader.ListFiles(); break;
                     default:
-                        n65c08eeb356d4631af4f0639549f6a59.XmlAndJson();
+                        reader.XmlAndJson();
                         break;
                 }
             }
@@ -250,15 +250,15 @@ namespace FlexCel.XlsAdapter
 
         private void Decompress(TSheet sheet)
         {
-            if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement) { n65c08eeb356d4631af4f0639549f6a59.CreateFrom();  return; }
-            string ruo = n65c08eeb356d4631af4f0639549f6a59.PopToken();
-            if (!(n65c08eeb356d4631af4f0639549f6a59.CreateFrom())) { return; }
-            while (!(n65c08eeb356d4631af4f0639549f6a59.UpdateTab(ruo)))
+            if (reader.IsEmptyElement) { reader.CreateFrom();  return; }
+            string ruo = reader.PopToken();
+            if (!(reader.CreateFrom())) { return; }
+            while (!(reader.UpdateTab(ruo)))
             {
-                if (n65c08eeb356d4631af4f0639549f6a59.OpenIdSelector() == "hyperlink")
+                if (reader.OpenIdSelector() == "hyperlink")
                     sheet.PropertyTest.TestConcat(Equality5());
                 else
-                    n65c08eeb356d4631af4f0639549f6a59.XmlAndJson();
+                    reader.XmlAndJson();
             }
         }
 
@@ -289,12 +289,12 @@ namespace FlexCel.XlsAdapter
         {
             // Every attribute is read before AsJEnumerable closes the element; reading after that
             // would see the next element.
-            TXlsCellRange cellRange = n65c08eeb356d4631af4f0639549f6a59.VerifyErrorUri("ref", false);
+            TXlsCellRange cellRange = reader.VerifyErrorUri("ref", false);
             THyperLink linkInfo = new THyperLink();
             var isAbsoluteEntryUri = true;
             linkInfo.Text = null;
             var hyperlink = null as string;
-            var pathBases = n65c08eeb356d4631af4f0639549f6a59.GetNextElement("id");
+            var pathBases = reader.GetNextElement("id");
             // A link without an id is an error only when recovery mode is off and the matching
             // error action is enabled. Otherwise it loads with a null Text and the CurrentWorkbook
             // type.
@@ -307,7 +307,7 @@ namespace FlexCel.XlsAdapter
             }
             else
             {
-                string t3 = n65c08eeb356d4631af4f0639549f6a59.TransSt(pathBases);
+                string t3 = reader.TransSt(pathBases);
                 linkInfo.Text = t3;
                 var basePath = d192360fc20d2475180c7653269a50d43.DocumentProperties.GetStandardProperty(FlexCel.Core.TPropertyId.LinksBase) as string;
                 linkInfo.BaseUrl = basePath;
@@ -316,69 +316,69 @@ namespace FlexCel.XlsAdapter
                 hyperlink = FlxUtils.JoinHyperlinks(basePath, t3);
                 isAbsoluteEntryUri = FlxUtils.IsAbsoluteUri(hyperlink);
             }
-            linkInfo.TextMark = n65c08eeb356d4631af4f0639549f6a59.GetAttribute("location");
-            linkInfo.Hint = n65c08eeb356d4631af4f0639549f6a59.GetAttribute("tooltip");
-            linkInfo.Description = n65c08eeb356d4631af4f0639549f6a59.GetAttribute("display");
+            linkInfo.TextMark = reader.GetAttribute("location");
+            linkInfo.Hint = reader.GetAttribute("tooltip");
+            linkInfo.Description = reader.GetAttribute("display");
             linkInfo.LinkType = AsyncStepOver(hyperlink, isAbsoluteEntryUri, linkInfo);
-            n65c08eeb356d4631af4f0639549f6a59.AsJEnumerable();
+            reader.AsJEnumerable();
             return THyperlinkRecord.BindDistinct(cellRange, linkInfo);
         }
 
         private void FixupElement(TSheet sheet)
         {
-            if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement) { n65c08eeb356d4631af4f0639549f6a59.CreateFrom();  return; }
-            string endTag = n65c08eeb356d4631af4f0639549f6a59.PopToken();
-            if (!(n65c08eeb356d4631af4f0639549f6a59.CreateFrom())) { return; }
-            while (!(n65c08eeb356d4631af4f0639549f6a59.UpdateTab(endTag)))
+            if (reader.IsEmptyElement) { reader.CreateFrom();  return; }
+            string endTag = reader.PopToken();
+            if (!(reader.CreateFrom())) { return; }
+            while (!(reader.UpdateTab(endTag)))
             {
-                n65c08eeb356d4631af4f0639549f6a59.OpenIdSelector();
-                n65c08eeb356d4631af4f0639549f6a59.XmlAndJson();
+                reader.OpenIdSelector();
+                reader.XmlAndJson();
             }
         }
 
         private void AttachTokens(TSheet sheet, List<string> ids)
         {
-            ids.Add(n65c08eeb356d4631af4f0639549f6a59.GetNextElement("id"));
-            n65c08eeb356d4631af4f0639549f6a59.AsJEnumerable();
+            ids.Add(reader.GetNextElement("id"));
+            reader.AsJEnumerable();
         }
 
         private void TheFirstRoute(TSheet sheet, List<string> ids)
         {
-            ids.Add(n65c08eeb356d4631af4f0639549f6a59.GetNextElement("id"));
-            n65c08eeb356d4631af4f0639549f6a59.AsJEnumerable();
+            ids.Add(reader.GetNextElement("id"));
+            reader.AsJEnumerable();
         }
 
         private void MediaBubbling3(TSheet sheet)
         {
-            if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement) { n65c08eeb356d4631af4f0639549f6a59.CreateFrom();  return; }
-            string ruo = n65c08eeb356d4631af4f0639549f6a59.PopToken();
-            if (!(n65c08eeb356d4631af4f0639549f6a59.CreateFrom())) { return; }
-            while (!(n65c08eeb356d4631af4f0639549f6a59.UpdateTab(ruo)))
+            if (reader.IsEmptyElement) { reader.CreateFrom();  return; }
+            string ruo = reader.PopToken();
+            if (!(reader.CreateFrom())) { return; }
+            while (!(reader.UpdateTab(ruo)))
             {
-                if (n65c08eeb356d4631af4f0639549f6a59.OpenIdSelector() == "mergeCell")
+                if (reader.OpenIdSelector() == "mergeCell")
                 {
-                    TXlsCellRange range = n65c08eeb356d4631af4f0639549f6a59.VerifyErrorUri("ref", false);
+                    TXlsCellRange range = reader.VerifyErrorUri("ref", false);
                     // A mergeCell with no usable ref is ignored, but the element is still closed
                     // so the loop can continue.
                     if (range != null)
                     {
                         sheet.Executed.BasicDefault(range);
                     }
-                    n65c08eeb356d4631af4f0639549f6a59.AsJEnumerable();
+                    reader.AsJEnumerable();
                 }
                 else
-                    n65c08eeb356d4631af4f0639549f6a59.XmlAndJson();
+                    reader.XmlAndJson();
             }
         }
 
         private void AsUnmapKeys(TSheet sheet, Dictionary<int, BsonChunk> objects)
         {
-            if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement) { n65c08eeb356d4631af4f0639549f6a59.CreateFrom();  return; }
-            string ruo = n65c08eeb356d4631af4f0639549f6a59.PopToken();
-            if (!(n65c08eeb356d4631af4f0639549f6a59.CreateFrom())) { return; }
-            while (!(n65c08eeb356d4631af4f0639549f6a59.UpdateTab(ruo)))
+            if (reader.IsEmptyElement) { reader.CreateFrom();  return; }
+            string ruo = reader.PopToken();
+            if (!(reader.CreateFrom())) { return; }
+            while (!(reader.UpdateTab(ruo)))
             {
-                if (n65c08eeb356d4631af4f0639549f6a59.OpenIdSelector() == "oleObject")
+                if (reader.OpenIdSelector() == "oleObject")
                 {
                     BsonChunk chunk = new BsonChunk(false);
                     TestSpriting(sheet, chunk);
@@ -390,7 +390,7 @@ namespace FlexCel.XlsAdapter
                     }
                 }
                 else
-                    n65c08eeb356d4631af4f0639549f6a59.XmlAndJson();
+                    reader.XmlAndJson();
             }
         }
 
@@ -398,55 +398,55 @@ namespace FlexCel.XlsAdapter
         {
             // Each missing attribute loads as 0. The four attribute names come from the caller, so
             // one method serves more than one element layout.
-            sheet.ReplayFromByte = n65c08eeb356d4631af4f0639549f6a59.ApplyCondition(firstAttribute, 0D);
-            sheet.BindingModes = n65c08eeb356d4631af4f0639549f6a59.ApplyCondition(thirdAttribute, 0D);
-            sheet.ApiPath = n65c08eeb356d4631af4f0639549f6a59.ApplyCondition(secondAttribute, 0D);
-            sheet.AdalCachePaths = n65c08eeb356d4631af4f0639549f6a59.ApplyCondition(fourthAttribute, 0D);
-            sheet.PwdChar.b5a636e16f23f4a5f977e83ec6a65457b = n65c08eeb356d4631af4f0639549f6a59.ApplyCondition("header", 0D);
-            sheet.PwdChar.dbc9df2c13809407a8a73def035ab5e06 = n65c08eeb356d4631af4f0639549f6a59.ApplyCondition("footer", 0D);
-            n65c08eeb356d4631af4f0639549f6a59.AsJEnumerable();
+            sheet.ReplayFromByte = reader.ApplyCondition(firstAttribute, 0D);
+            sheet.BindingModes = reader.ApplyCondition(thirdAttribute, 0D);
+            sheet.ApiPath = reader.ApplyCondition(secondAttribute, 0D);
+            sheet.AdalCachePaths = reader.ApplyCondition(fourthAttribute, 0D);
+            sheet.PwdChar.b5a636e16f23f4a5f977e83ec6a65457b = reader.ApplyCondition("header", 0D);
+            sheet.PwdChar.dbc9df2c13809407a8a73def035ab5e06 = reader.ApplyCondition("footer", 0D);
+            reader.AsJEnumerable();
         }
 
         private void GetMagnitude(TSheetPageSetup sheet)
         {
-            sheet.PwdChar.i617c117acc784cca9646fa79cdfb6cf3 = n65c08eeb356d4631af4f0639549f6a59.Remember("paperSize", 1);
-            sheet.PwdChar.x3a09c09e6b3a42a29a1b725e8ff89a92 = n65c08eeb356d4631af4f0639549f6a59.Remember("scale", 100);
+            sheet.PwdChar.i617c117acc784cca9646fa79cdfb6cf3 = reader.Remember("paperSize", 1);
+            sheet.PwdChar.x3a09c09e6b3a42a29a1b725e8ff89a92 = reader.Remember("scale", 100);
             // The value goes through short before int, so it wraps to 16 bits: 65535 becomes -1,
             // and 32768 becomes -32768.
-            sheet.PwdChar.pc5742ba5b96349f1a20e894b524feee3 = (int)(short)n65c08eeb356d4631af4f0639549f6a59.FindFiles("firstPageNumber", 1);
-            sheet.PwdChar.e92d18f579ccb4f549cfefb98ed5b8708 = n65c08eeb356d4631af4f0639549f6a59.Remember("fitToWidth", 1);
-            sheet.PwdChar.s23129394da6c411888bce9a01e5e0265 = n65c08eeb356d4631af4f0639549f6a59.Remember("fitToHeight", 1);
-            var usePrinterDefaults = n65c08eeb356d4631af4f0639549f6a59.CanHandleType("usePrinterDefaults", true);
+            sheet.PwdChar.pc5742ba5b96349f1a20e894b524feee3 = (int)(short)reader.FindFiles("firstPageNumber", 1);
+            sheet.PwdChar.e92d18f579ccb4f549cfefb98ed5b8708 = reader.Remember("fitToWidth", 1);
+            sheet.PwdChar.s23129394da6c411888bce9a01e5e0265 = reader.Remember("fitToHeight", 1);
+            var usePrinterDefaults = reader.CanHandleType("usePrinterDefaults", true);
 
             // The entries are positional and their order must not change. The constant false keeps
             // its slot so that later entries stay in place.
             sheet.PwdChar.ThrowProtocol(FlexCel.Core.ByteArrayConverter.PackFlags(new[]
             {
-                n65c08eeb356d4631af4f0639549f6a59.GetAttribute("pageOrder") == "overThenDown",
-                n65c08eeb356d4631af4f0639549f6a59.GetAttribute("orientation") == "portrait",
+                reader.GetAttribute("pageOrder") == "overThenDown",
+                reader.GetAttribute("orientation") == "portrait",
                 !usePrinterDefaults,
-                n65c08eeb356d4631af4f0639549f6a59.CanHandleType("blackAndWhite", false),
-                n65c08eeb356d4631af4f0639549f6a59.CanHandleType("draft", false),
-                n65c08eeb356d4631af4f0639549f6a59.GetAttribute("cellComments") != "none" && !string.IsNullOrEmpty(n65c08eeb356d4631af4f0639549f6a59.GetAttribute("cellComments")),
-                (n65c08eeb356d4631af4f0639549f6a59.GetAttribute("orientation") ?? "default") == "default",
-                n65c08eeb356d4631af4f0639549f6a59.CanHandleType("useFirstPageNumber", false),
+                reader.CanHandleType("blackAndWhite", false),
+                reader.CanHandleType("draft", false),
+                reader.GetAttribute("cellComments") != "none" && !string.IsNullOrEmpty(reader.GetAttribute("cellComments")),
+                (reader.GetAttribute("orientation") ?? "default") == "default",
+                reader.CanHandleType("useFirstPageNumber", false),
 #pragma warning disable 612, 618
                     false,
 #pragma warning restore 612, 618
-                n65c08eeb356d4631af4f0639549f6a59.GetAttribute("cellComments") == "atEnd",
+                reader.GetAttribute("cellComments") == "atEnd",
                 InitMainMenu("errors", true),
                 InitMainMenu("errors", false)
             }));
 
             // DPI values outside 0 to int.MaxValue-1 are not stored, so the field keeps whatever
             // value it held before; the default is 600.
-            long horizontalDpi = n65c08eeb356d4631af4f0639549f6a59.FindFiles("horizontalDpi", 600);
+            long horizontalDpi = reader.FindFiles("horizontalDpi", 600);
             if (horizontalDpi < int.MaxValue && horizontalDpi >= 0) sheet.PwdChar.ne2fb312370e34473b75f052d3f507b1d = (int)horizontalDpi;
-            long verticalDpi = n65c08eeb356d4631af4f0639549f6a59.FindFiles("verticalDpi", 600);
+            long verticalDpi = reader.FindFiles("verticalDpi", 600);
             if (verticalDpi < int.MaxValue && verticalDpi >= 0) sheet.PwdChar.te8a1ec6cff7444e39dca3fe863a90148 = (int)verticalDpi;
-            sheet.PwdChar.v6d26e3ca7d8d477d8048f5c8b762f54c = n65c08eeb356d4631af4f0639549f6a59.Remember("copies", 1);
+            sheet.PwdChar.v6d26e3ca7d8d477d8048f5c8b762f54c = reader.Remember("copies", 1);
             // Printer data is stored only when the referenced part was found.
-            byte[] printerData = n65c08eeb356d4631af4f0639549f6a59.TrickyCast1("id", 2, 2, out _, out _);
+            byte[] printerData = reader.TrickyCast1("id", 2, 2, out _, out _);
             if (printerData != null) sheet.InXmlCloseTag = WriteOperation.ClearTake(printerData);
             // Runs only when the file says not to use printer defaults. It comes after all fields
             // above are set.
@@ -455,7 +455,7 @@ namespace FlexCel.XlsAdapter
                 sheet.PwdChar.PasswordPrompt();
             }
 
-            n65c08eeb356d4631af4f0639549f6a59.AsJEnumerable();
+            reader.AsJEnumerable();
         }
 
         /// <summary>
@@ -464,7 +464,7 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         private bool InitMainMenu(string attributeName, bool blankValue)
         {
-            switch (n65c08eeb356d4631af4f0639549f6a59.GetAttribute(attributeName))
+            switch (reader.GetAttribute(attributeName))
             {
                 case "displayed":
                     return false;
@@ -481,46 +481,46 @@ namespace FlexCel.XlsAdapter
 
         private void GetFreeMem(TSheet sheet)
         {
-            n65c08eeb356d4631af4f0639549f6a59.XmlAndJson();
+            reader.XmlAndJson();
         }
 
         private void GenericMethod(TSheet sheet)
         {
-            byte[] data = n65c08eeb356d4631af4f0639549f6a59.TrickyCast1("id", 0, 0, out string contentType, out string otherInfo);
+            byte[] data = reader.TrickyCast1("id", 0, 0, out string contentType, out string otherInfo);
             TXlsImgType imageType = TDrawing.ResetError(data, contentType);
             // Image data of an unknown type is dropped, and the element is still closed.
             if (imageType != TXlsImgType.Unknown)
             {
                 sheet.BadPipe = new TaskCheckpoint(imageType, data);
             }
-            n65c08eeb356d4631af4f0639549f6a59.AsJEnumerable();
+            reader.AsJEnumerable();
         }
 
         private void Locate(TSheet sheet)
         {
-            sheet.RouteTries.SWITCH = n65c08eeb356d4631af4f0639549f6a59.CanHandleType("horizontalCentered", false);
-            sheet.RouteTries.MdFamORAssem = n65c08eeb356d4631af4f0639549f6a59.CanHandleType("verticalCentered", false);
-            sheet.DefaultUser.NoMutex = n65c08eeb356d4631af4f0639549f6a59.CanHandleType("headings", false);
-            sheet.DefaultUser.ValueOption = n65c08eeb356d4631af4f0639549f6a59.CanHandleType("gridLines", false);
+            sheet.RouteTries.SWITCH = reader.CanHandleType("horizontalCentered", false);
+            sheet.RouteTries.MdFamORAssem = reader.CanHandleType("verticalCentered", false);
+            sheet.DefaultUser.NoMutex = reader.CanHandleType("headings", false);
+            sheet.DefaultUser.ValueOption = reader.CanHandleType("gridLines", false);
             // gridLinesSet defaults to true when absent, unlike the other flags here.
-            sheet.DefaultUser.MoveAllForward = n65c08eeb356d4631af4f0639549f6a59.CanHandleType("gridLinesSet", true);
+            sheet.DefaultUser.MoveAllForward = reader.CanHandleType("gridLinesSet", true);
             // This element is closed with ClearSelection rather than AsJEnumerable.
-            n65c08eeb356d4631af4f0639549f6a59.ClearSelection();
+            reader.ClearSelection();
         }
 
         private void ResultUpdated(TSheet sheet)
         {
-            if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement) { n65c08eeb356d4631af4f0639549f6a59.CreateFrom();  return; }
-            string ruo = n65c08eeb356d4631af4f0639549f6a59.PopToken();
-            if (!(n65c08eeb356d4631af4f0639549f6a59.CreateFrom())) { return; }
-            while (!(n65c08eeb356d4631af4f0639549f6a59.UpdateTab(ruo)))
+            if (reader.IsEmptyElement) { reader.CreateFrom();  return; }
+            string ruo = reader.PopToken();
+            if (!(reader.CreateFrom())) { return; }
+            while (!(reader.UpdateTab(ruo)))
             {
-                if (n65c08eeb356d4631af4f0639549f6a59.OpenIdSelector() == "protectedRange")
+                if (reader.OpenIdSelector() == "protectedRange")
                 {
                     sheet.AllToDoItems.MaxFileAge.GetCallback(TestPullQuery());
                 }
                 else
-                    n65c08eeb356d4631af4f0639549f6a59.XmlAndJson();
+                    reader.XmlAndJson();
             }
         }
 
@@ -529,46 +529,46 @@ namespace FlexCel.XlsAdapter
             TProtectedRange ba = new TProtectedRange();
             // All attributes are read before the element is closed; a missing password or
             // descriptor gives whatever GetAttribute returns for an absent attribute.
-            ba.Ranges = n65c08eeb356d4631af4f0639549f6a59.SetLeasedState("sqref", false);
-            ba.Name = n65c08eeb356d4631af4f0639549f6a59.GetAttribute("name");
-            ba.PasswordHash = n65c08eeb356d4631af4f0639549f6a59.GetAttribute("password");
-            ba.SecurityDescriptorXLSX = n65c08eeb356d4631af4f0639549f6a59.GetAttribute("securityDescriptor");
-            n65c08eeb356d4631af4f0639549f6a59.AsJEnumerable();
+            ba.Ranges = reader.SetLeasedState("sqref", false);
+            ba.Name = reader.GetAttribute("name");
+            ba.PasswordHash = reader.GetAttribute("password");
+            ba.SecurityDescriptorXLSX = reader.GetAttribute("securityDescriptor");
+            reader.AsJEnumerable();
             return ba;
         }
 
         private void GetNavigator(TSheet sheet)
         {
-            if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement) { n65c08eeb356d4631af4f0639549f6a59.CreateFrom();  return; }
-            string ruo = n65c08eeb356d4631af4f0639549f6a59.PopToken();
-            if (!(n65c08eeb356d4631af4f0639549f6a59.CreateFrom())) { return; }
-            while (!(n65c08eeb356d4631af4f0639549f6a59.UpdateTab(ruo)))
+            if (reader.IsEmptyElement) { reader.CreateFrom();  return; }
+            string ruo = reader.PopToken();
+            if (!(reader.CreateFrom())) { return; }
+            while (!(reader.UpdateTab(ruo)))
             {
-                if (n65c08eeb356d4631af4f0639549f6a59.OpenIdSelector() == "brk")
+                if (reader.OpenIdSelector() == "brk")
                 {
                     PopColor(sheet.DefaultUser.Dialog);
-                    n65c08eeb356d4631af4f0639549f6a59.AsJEnumerable();
+                    reader.AsJEnumerable();
                 }
                 else
-                    n65c08eeb356d4631af4f0639549f6a59.XmlAndJson();
+                    reader.XmlAndJson();
             }
         }
 
         private void TryJoin(TSheet sheet)
         {
-            n65c08eeb356d4631af4f0639549f6a59.XmlAndJson();
+            reader.XmlAndJson();
         }
 
         private void Example2(TSheet sheet)
         {
-            n65c08eeb356d4631af4f0639549f6a59.XmlAndJson();
+            reader.XmlAndJson();
         }
 
         private void LoadSchemaSet(TSheet sheet, int sheetIndex)
         {
-            if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement) { n65c08eeb356d4631af4f0639549f6a59.CreateFrom();  return; }
-            string ruo = n65c08eeb356d4631af4f0639549f6a59.PopToken();
-            if (!(n65c08eeb356d4631af4f0639549f6a59.CreateFrom())) { return; }
+            if (reader.IsEmptyElement) { reader.CreateFrom();  return; }
+            string ruo = reader.PopToken();
+            if (!(reader.CreateFrom())) { return; }
             // The row cache and last row are shared across all rows of this sheet; -1 means no row
             // has been read yet.
             Dictionary<int, UserBlendOp> rowCache = new Dictionary<int, UserBlendOp>();
@@ -576,18 +576,18 @@ namespace FlexCel.XlsAdapter
             bool rowState = false;
             // Checked once, so the stop flag is never read through a null DoNotWrap.
             bool canStop = DoNotWrap != null;
-            while (!(n65c08eeb356d4631af4f0639549f6a59.UpdateTab(ruo)))
+            while (!(reader.UpdateTab(ruo)))
             {
-                if (n65c08eeb356d4631af4f0639549f6a59.OpenIdSelector() == "row")
+                if (reader.OpenIdSelector() == "row")
                 {
 
-                    TypeParser.UnloadAssembly(d192360fc20d2475180c7653269a50d43, VerBuild, DoNotWrap, n65c08eeb356d4631af4f0639549f6a59, sheet, sheetIndex, ref lastRow, rowCache, ref rowState, d192360fc20d2475180c7653269a50d43.OptionsDates1904, oaa290e8b4a7d427da9604f867e09bfff);
+                    TypeParser.UnloadAssembly(d192360fc20d2475180c7653269a50d43, VerBuild, DoNotWrap, reader, sheet, sheetIndex, ref lastRow, rowCache, ref rowState, d192360fc20d2475180c7653269a50d43.OptionsDates1904, oaa290e8b4a7d427da9604f867e09bfff);
                     // Returning here leaves the remaining rows and the closing token unread, so
                     // the caller must not expect the reader to be at the end of this element.
                     if (canStop && DoNotWrap.q1e4222746ecf40db887dcfd05c46806d) return;
                 }
                 else
-                    n65c08eeb356d4631af4f0639549f6a59.XmlAndJson();
+                    reader.XmlAndJson();
             }
         }
     }

@@ -18,12 +18,12 @@ namespace FlexCel.XlsAdapter
             // Opacity is -1 when the attribute is missing or blank.
             defaultFilling = DeleteDefault("opacity", -1);
 
-            string type = n65c08eeb356d4631af4f0639549f6a59.GetAttribute("type");
+            string type = reader.GetAttribute("type");
             // A missing "on" attribute means the fill is enabled. Only an explicit false returns
             // no fill.
-            if (!InitAsync(n65c08eeb356d4631af4f0639549f6a59.GetAttribute("on"), true))
+            if (!InitAsync(reader.GetAttribute("on"), true))
             {
-                n65c08eeb356d4631af4f0639549f6a59.ClearSelection();
+                reader.ClearSelection();
                 return new TNoFill();
             }
 
@@ -36,35 +36,35 @@ namespace FlexCel.XlsAdapter
                 case "gradient":
                     {
                         TGradientFill vmlGradient = new TGradientFill(null,
-                           InitAsync(n65c08eeb356d4631af4f0639549f6a59.GetAttribute("rotate"), false), TFlipMode.None,
-                           SafelyDispose(SetValue(n65c08eeb356d4631af4f0639549f6a59.GetAttribute("color1"), defaultUiColor), SetValue(n65c08eeb356d4631af4f0639549f6a59.GetAttribute("color2"), TDrawingColor.FromRgb(255, 255, 255)),
-                           n65c08eeb356d4631af4f0639549f6a59.GetAttribute("colors")),
+                           InitAsync(reader.GetAttribute("rotate"), false), TFlipMode.None,
+                           SafelyDispose(SetValue(reader.GetAttribute("color1"), defaultUiColor), SetValue(reader.GetAttribute("color2"), TDrawingColor.FromRgb(255, 255, 255)),
+                           reader.GetAttribute("colors")),
                            LengthIs2());
 
-                        n65c08eeb356d4631af4f0639549f6a59.ClearSelection();
+                        reader.ClearSelection();
                         return vmlGradient;
                     }
                 case "gradientRadial":
                     {
                         TGradientFill vmlGradient = new TGradientFill(null,
-                           InitAsync(n65c08eeb356d4631af4f0639549f6a59.GetAttribute("rotate"), false), TFlipMode.None,
-                           SafelyDispose(SetValue(n65c08eeb356d4631af4f0639549f6a59.GetAttribute("color1"), defaultUiColor), SetValue(n65c08eeb356d4631af4f0639549f6a59.GetAttribute("color2"), TDrawingColor.FromRgb(255, 255, 255)),
-                           n65c08eeb356d4631af4f0639549f6a59.GetAttribute("colors")),
+                           InitAsync(reader.GetAttribute("rotate"), false), TFlipMode.None,
+                           SafelyDispose(SetValue(reader.GetAttribute("color1"), defaultUiColor), SetValue(reader.GetAttribute("color2"), TDrawingColor.FromRgb(255, 255, 255)),
+                           reader.GetAttribute("colors")),
                            TestBinary());
 
 
-                        n65c08eeb356d4631af4f0639549f6a59.ClearSelection();
+                        reader.ClearSelection();
                         return vmlGradient;
                     }
                 case "tile":
                 case "pattern":
                 case "frame":
                     {
-                        TBlipFill vmlBlip = new TBlipFill(0, InitAsync(n65c08eeb356d4631af4f0639549f6a59.GetAttribute("rotate"), false),
+                        TBlipFill vmlBlip = new TBlipFill(0, InitAsync(reader.GetAttribute("rotate"), false),
                             ChangeColor(), null,
                             MoveViewDown(type != "frame"));
 
-                        n65c08eeb356d4631af4f0639549f6a59.ClearSelection();
+                        reader.ClearSelection();
                         return vmlBlip;
                     }
                 case "solid":
@@ -72,9 +72,9 @@ namespace FlexCel.XlsAdapter
                 // which may be null.
                 default:
                     {
-                        string color = n65c08eeb356d4631af4f0639549f6a59.GetAttribute("color");
+                        string color = reader.GetAttribute("color");
 
-                        n65c08eeb356d4631af4f0639549f6a59.ClearSelection();
+                        reader.ClearSelection();
                         return ParseFalse(color, defaultFill, TDrawingColor.FromRgb(255, 255, 255));
                     }
 
@@ -148,7 +148,7 @@ namespace FlexCel.XlsAdapter
         {
             string prefix, localName;
             // The image bytes are looked up through the "relid" attribute in the Office namespace.
-            byte[] image = n65c08eeb356d4631af4f0639549f6a59.NewObject("relid", 0, 0, "urn:schemas-microsoft-com:office:office", out prefix, out localName);
+            byte[] image = reader.NewObject("relid", 0, 0, "urn:schemas-microsoft-com:office:office", out prefix, out localName);
 
             return new TBlip(TBlipCompression.None, image, null, prefix);
         }
@@ -162,7 +162,7 @@ namespace FlexCel.XlsAdapter
 
         private double DeleteDefault(string attName, double defaultValue)
         {
-            string sValue = n65c08eeb356d4631af4f0639549f6a59.GetAttribute(attName);
+            string sValue = reader.GetAttribute(attName);
             if (!SearchForTab(sValue, out double value)) return defaultValue;
 
             return value;
@@ -370,7 +370,7 @@ namespace FlexCel.XlsAdapter
 
             // Style is applied before the text is read, so rotation and auto-size are set even
             // when there is no text. With no text the result is null.
-            string s = n65c08eeb356d4631af4f0639549f6a59.OnDisconnected();
+            string s = reader.OnDisconnected();
 
             if (s != null)
             {
@@ -384,7 +384,7 @@ namespace FlexCel.XlsAdapter
 
         private void PopBack(TObjectProperties tab)
         {
-            string style = n65c08eeb356d4631af4f0639549f6a59.GetAttribute("style");
+            string style = reader.GetAttribute("style");
             if (string.IsNullOrEmpty(style)) return;
 
             bool vertical = false;
@@ -474,17 +474,17 @@ namespace FlexCel.XlsAdapter
 
         private void GetReply(out bool keepAspectRatio, bool defautRatio)
         {
-            string v = n65c08eeb356d4631af4f0639549f6a59.GetAttribute("aspectratio");
+            string v = reader.GetAttribute("aspectratio");
             // A missing aspectratio attribute keeps the caller's default.
             keepAspectRatio = InitAsync(v, defautRatio);
-            n65c08eeb356d4631af4f0639549f6a59.ClearSelection();
+            reader.ClearSelection();
         }
 
         private void MakeGeneric(ref TObjectProperties tb, TSheet capList, ref TObjectType gridType, ref CompileAsset asset)
         {
             // Each known ObjectType sets the control kind and then reads its indices. Unknown or
             // missing types only clear the selection and leave gridType unchanged.
-            switch (n65c08eeb356d4631af4f0639549f6a59.GetAttribute("ObjectType"))
+            switch (reader.GetAttribute("ObjectType"))
             {
                 case "Dialog":
                     {
@@ -566,7 +566,7 @@ namespace FlexCel.XlsAdapter
                         break;
                     }
                 default:
-                    n65c08eeb356d4631af4f0639549f6a59.ClearSelection();
+                    reader.ClearSelection();
                     break;
             }
         }

@@ -13,7 +13,7 @@ namespace FlexCel.XlsAdapter
 			CompileAsset cliet= new CompileAsset(-1, -1);
 			TObjectType objType = TObjectType.Undefined;
 
-			string sid = n65c08eeb356d4631af4f0639549f6a59.GetAttribute("id");
+			string sid = reader.GetAttribute("id");
 			if (!string.IsNullOrEmpty(sid))
 			{
 				if (sid.StartsWith("\0", StringComparison.Ordinal))
@@ -22,11 +22,11 @@ namespace FlexCel.XlsAdapter
 					props.ShapeName = sid;
 			}
 
-            props.GacEntries = n65c08eeb356d4631af4f0639549f6a59.GetAttribute("insetmode", "urn:schemas-microsoft-com:office:office") == "auto";
+            props.GacEntries = reader.GetAttribute("insetmode", "urn:schemas-microsoft-com:office:office") == "auto";
 
 			// Runs after the id check, so an spid replaces any JsClustered value taken from an id
 			// that starts with "\0".
-			string spid = n65c08eeb356d4631af4f0639549f6a59.GetAttribute("spid", "urn:schemas-microsoft-com:office:office");
+			string spid = reader.GetAttribute("spid", "urn:schemas-microsoft-com:office:office");
 			if (!string.IsNullOrEmpty(spid))
 			{
 				props.JsClustered = spid;
@@ -34,46 +34,46 @@ namespace FlexCel.XlsAdapter
 
 			FixedField viewData = TryGetViewData(myShapeViewData);
 
-			props.AltText = n65c08eeb356d4631af4f0639549f6a59.GetAttribute("alt");
+			props.AltText = reader.GetAttribute("alt");
 
-			TFillStyle fillColor = AppendToString(n65c08eeb356d4631af4f0639549f6a59.GetAttribute("fillcolor"), TDrawingColor.FromRgb(255,255,255) );
-			string filled = n65c08eeb356d4631af4f0639549f6a59.GetAttribute("filled");
+			TFillStyle fillColor = AppendToString(reader.GetAttribute("fillcolor"), TDrawingColor.FromRgb(255,255,255) );
+			string filled = reader.GetAttribute("filled");
 			props.FnDo15 = new TShapeFill(InitAsync(filled, viewData.UserTimeZone), fillColor);
 
-			TFillStyle strokecolor = AppendToString(n65c08eeb356d4631af4f0639549f6a59.GetAttribute("strokecolor"), TDrawingColor.FromRgb(0,0,0));
+			TFillStyle strokecolor = AppendToString(reader.GetAttribute("strokecolor"), TDrawingColor.FromRgb(0,0,0));
 
 
 			// A weight is kept only when it is strictly between 0 and int.MaxValue. Zero, negative
 			// or unparsable weights leave it null, so the default weight applies.
-			long sWeight = DeleteProject(n65c08eeb356d4631af4f0639549f6a59.GetAttribute("strokeweight"));
+			long sWeight = DeleteProject(reader.GetAttribute("strokeweight"));
 			int? strokeweight = null;
 			if (sWeight > 0 && sWeight < int.MaxValue)
 				strokeweight = checked ((int) sWeight);
 
-			string stroked = n65c08eeb356d4631af4f0639549f6a59.GetAttribute("stroked");
+			string stroked = reader.GetAttribute("stroked");
 			props.ShapeBorder = new TShapeLine(InitAsync(stroked, viewData.GridFile), new TLineStyle(strokecolor, strokeweight));
 
 
-			props.FHidden = GetKeyInput(n65c08eeb356d4631af4f0639549f6a59.GetAttribute("style"));
+			props.FHidden = GetKeyInput(reader.GetAttribute("style"));
 
 
 
 			// An empty element has no children to walk. It is closed here and nothing is
 			// registered, so it is never added to the drawings.
-			if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement)
+			if (reader.IsEmptyElement)
 			{
-				n65c08eeb356d4631af4f0639549f6a59.CreateFrom();
+				reader.CreateFrom();
 				return;
 			}
 
-			string id = n65c08eeb356d4631af4f0639549f6a59.PopToken();
+			string id = reader.PopToken();
 
-			if (!n65c08eeb356d4631af4f0639549f6a59.CreateFrom()) return;
+			if (!reader.CreateFrom()) return;
 			TRichString text = null;
 
-			while (!n65c08eeb356d4631af4f0639549f6a59.UpdateTab(id))
+			while (!reader.UpdateTab(id))
 			{
-				string ido = n65c08eeb356d4631af4f0639549f6a59.OpenIdSelector();
+				string ido = reader.OpenIdSelector();
 				switch (ido)
 				{
 					case ClientDataNS: 
@@ -83,7 +83,7 @@ namespace FlexCel.XlsAdapter
 					case ShadowsNS:
 					{
 						TDrawingColor color;
-						if (SetFlyValue(n65c08eeb356d4631af4f0639549f6a59.GetAttribute("on")) && FindOperator(n65c08eeb356d4631af4f0639549f6a59.GetAttribute("color"), out color, TDrawingColor.FromRgb(128,128,128)))
+						if (SetFlyValue(reader.GetAttribute("on")) && FindOperator(reader.GetAttribute("color"), out color, TDrawingColor.FromRgb(128,128,128)))
 						{
 							if (props.TwitterReaders == null)
 								props.TwitterReaders = new TEffectStyle();
@@ -94,7 +94,7 @@ namespace FlexCel.XlsAdapter
 							props.TwitterReaders.Properties.EffectLst.OuterShadow = new TOuterShadowEffect(color, 0L, 35921L,  45, 1, 1, 0, 0, TDrawingRectAlign.Center, false); //converted from ShadowOffsetX="2pt" ShadowOffsetY="2pt" in vml
 						}
 
-						n65c08eeb356d4631af4f0639549f6a59.ClearSelection();
+						reader.ClearSelection();
 						break;
 					}
 				    // Rebuilds the line style from the shape-level stroke color and weight, so
@@ -102,15 +102,15 @@ namespace FlexCel.XlsAdapter
 				    // settings. Unrecognized values map to null.
 				    case StrokeElemNS: 
 				    {
-				        var endCap = WriteBoolean(n65c08eeb356d4631af4f0639549f6a59.GetAttribute("endcap"));
-				        var compoundType = EvenPow(n65c08eeb356d4631af4f0639549f6a59.GetAttribute("linestyle"));
-				        var dashingLine = ToObjectDef(n65c08eeb356d4631af4f0639549f6a59.GetAttribute("dashstyle"));
-				        var joinStyle = BackpatchSize(n65c08eeb356d4631af4f0639549f6a59.GetAttribute("joinstyle"));
+				        var endCap = WriteBoolean(reader.GetAttribute("endcap"));
+				        var compoundType = EvenPow(reader.GetAttribute("linestyle"));
+				        var dashingLine = ToObjectDef(reader.GetAttribute("dashstyle"));
+				        var joinStyle = BackpatchSize(reader.GetAttribute("joinstyle"));
 
 				        if (props.ShapeBorder != null)
 				            props.ShapeBorder.LineStyle = new TLineStyle(strokecolor, strokeweight, null, endCap, compoundType, dashingLine, joinStyle);
 
-				        n65c08eeb356d4631af4f0639549f6a59.ClearSelection();
+				        reader.ClearSelection();
 				    }
 				        break;
 				    case TextboxNS:
@@ -156,7 +156,7 @@ namespace FlexCel.XlsAdapter
 						break;
 
 					default:
-						n65c08eeb356d4631af4f0639549f6a59.XmlAndJson();
+						reader.XmlAndJson();
 						break;
 				}
 			}
@@ -259,7 +259,7 @@ namespace FlexCel.XlsAdapter
 
 		private FixedField TryGetViewData(Dictionary<int, FixedField> myShapeViewData)
 		{
-			int pos = GetDockTarget(n65c08eeb356d4631af4f0639549f6a59.GetAttribute("type"));
+			int pos = GetDockTarget(reader.GetAttribute("type"));
 			FixedField viewData;
 			if (!myShapeViewData.TryGetValue(pos, out viewData))
 				viewData = FixedField.ConcatLines();
@@ -297,18 +297,18 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		private void ToSnapshot(TDrawing interpreter, Dictionary<int, FixedField> myShapeViewData)
 		{
-			string id = n65c08eeb356d4631af4f0639549f6a59.GetAttribute("id");
+			string id = reader.GetAttribute("id");
 
 			if (string.IsNullOrEmpty(id) || id.Length < 2) 
 			{
-				n65c08eeb356d4631af4f0639549f6a59.ClearSelection();
+				reader.ClearSelection();
 				return;
 			}
 
 			THeaderAndFooterPos pos;
 			if (! WithSerializer(id.Substring(0, 2), out pos))
 			{
-				n65c08eeb356d4631af4f0639549f6a59.ClearSelection();
+				reader.ClearSelection();
 				return;
 			}
 
@@ -316,7 +316,7 @@ namespace FlexCel.XlsAdapter
 
 			if (id.Length > 2 && !ReadNonFlushed(id.Substring(2), out kind)) 
 			{
-				n65c08eeb356d4631af4f0639549f6a59.ClearSelection();
+				reader.ClearSelection();
 				return;
 			}
 
@@ -328,7 +328,7 @@ namespace FlexCel.XlsAdapter
 
 			long width = 0;
 			long height = 0;
-			foreach(string s in (n65c08eeb356d4631af4f0639549f6a59.GetAttribute("style") ?? string.Empty).Split(';'))
+			foreach(string s in (reader.GetAttribute("style") ?? string.Empty).Split(';'))
 			{
 				if (string.IsNullOrEmpty(s)) continue;
 				string s1 = s.Trim(); 
@@ -353,19 +353,19 @@ namespace FlexCel.XlsAdapter
 			// A width or height that is missing from the style stays 0.
 			props.Anchor = new THeaderOrFooterAnchor(width, height);
 
-			props.PreferRelativeSize = InitAsync(n65c08eeb356d4631af4f0639549f6a59.GetAttribute("preferrelative", "urn:schemas-microsoft-com:office:office"), true);
+			props.PreferRelativeSize = InitAsync(reader.GetAttribute("preferrelative", "urn:schemas-microsoft-com:office:office"), true);
 
-			if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement)
+			if (reader.IsEmptyElement)
 			{
-				n65c08eeb356d4631af4f0639549f6a59.CreateFrom();
+				reader.CreateFrom();
 				return;
 			}
 
-			string id2 = n65c08eeb356d4631af4f0639549f6a59.PopToken();
+			string id2 = reader.PopToken();
 
-			if (n65c08eeb356d4631af4f0639549f6a59.CreateFrom()) while (!n65c08eeb356d4631af4f0639549f6a59.UpdateTab(id2))
+			if (reader.CreateFrom()) while (!reader.UpdateTab(id2))
 			{
-				string ido = n65c08eeb356d4631af4f0639549f6a59.OpenIdSelector();
+				string ido = reader.OpenIdSelector();
 				switch (ido)
 				{
 					case ImageDataNS:
@@ -378,7 +378,7 @@ namespace FlexCel.XlsAdapter
 						break;
 
 					default:
-						n65c08eeb356d4631af4f0639549f6a59.XmlAndJson();
+						reader.XmlAndJson();
 						break;
 				}
 			}
@@ -425,10 +425,10 @@ namespace FlexCel.XlsAdapter
 			string used;
 			// The image bytes are located through the relid attribute in the office namespace, and
 			// the reported name is used to work out the image type.
-			img = n65c08eeb356d4631af4f0639549f6a59.NewObject(WithRelocation, 0, 0, "urn:schemas-microsoft-com:office:office", out used, out _);
+			img = reader.NewObject(WithRelocation, 0, 0, "urn:schemas-microsoft-com:office:office", out used, out _);
 			imgType = TDrawing.ResetError(img, used);
 
-			props.FileName = n65c08eeb356d4631af4f0639549f6a59.GetAttribute("title", "urn:schemas-microsoft-com:office:office");
+			props.FileName = reader.GetAttribute("title", "urn:schemas-microsoft-com:office:office");
 			// Crop values use the same 16.16 format as the other image settings, and 0 on each
 			// side means no cropping.
 			props.CropArea = new TCropArea(ClearForUpdate("croptop", 0), ClearForUpdate("cropbottom", 0), ClearForUpdate("cropleft", 0), ClearForUpdate("cropright", 0));
@@ -438,14 +438,14 @@ namespace FlexCel.XlsAdapter
 			props.Contrast = ClearForUpdate("gain", 1 << 16);
 			props.Gamma = ClearForUpdate("gamma", 0);
 
-			props.Grayscale = SetFlyValue(n65c08eeb356d4631af4f0639549f6a59.GetAttribute("grayscale"));
-			props.BiLevel = SetFlyValue(n65c08eeb356d4631af4f0639549f6a59.GetAttribute("bilevel"));
+			props.Grayscale = SetFlyValue(reader.GetAttribute("grayscale"));
+			props.BiLevel = SetFlyValue(reader.GetAttribute("bilevel"));
 
 			TDrawingColor c;
-			if (FindOperator(n65c08eeb356d4631af4f0639549f6a59.GetAttribute("chromakey"), out c, TDrawingColor.FromRgb(255,255,255))) //can't apply transforms for transparent colors.
+			if (FindOperator(reader.GetAttribute("chromakey"), out c, TDrawingColor.FromRgb(255,255,255))) //can't apply transforms for transparent colors.
 				props.TransparentColor = c.ToColor(d192360fc20d2475180c7653269a50d43).ToArgb();
 
-			n65c08eeb356d4631af4f0639549f6a59.AsJEnumerable();
+			reader.AsJEnumerable();
 		}
 
 		/// <summary>
@@ -571,7 +571,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		private int ClearForUpdate(string attribute, int defValue)
 		{
-			string val = n65c08eeb356d4631af4f0639549f6a59.GetAttribute(attribute);
+			string val = reader.GetAttribute(attribute);
 			if (string.IsNullOrEmpty(val)) return defValue;
 			val = val.Trim();
 			if (string.IsNullOrEmpty(val)) return defValue;

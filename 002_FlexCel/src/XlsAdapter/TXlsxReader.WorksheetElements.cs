@@ -9,7 +9,7 @@ namespace FlexCel.XlsAdapter
     {
         internal void TestDayOfMonth(TWorkbookGlobals Order, TSheet List)
         {
-            var adrs = n65c08eeb356d4631af4f0639549f6a59.TestAddressOf(o40aaaec544214c338c7c1fe572f506dc.NewPageBlob);
+            var adrs = reader.TestAddressOf(o40aaaec544214c338c7c1fe572f506dc.NewPageBlob);
             // The mapped single cells are read only when exactly one related part is found; with
             // none, or with more than one, they are skipped.
             if (adrs != null && adrs.Count == 1)
@@ -23,40 +23,40 @@ namespace FlexCel.XlsAdapter
         {
             // The loop reads every root child; only singleXmlCells is parsed and any other element
             // is skipped whole.
-            n65c08eeb356d4631af4f0639549f6a59.CountIs2();
-            n65c08eeb356d4631af4f0639549f6a59.ReadInto(key, o40aaaec544214c338c7c1fe572f506dc.TestModelJson);
-            while (n65c08eeb356d4631af4f0639549f6a59.CreateFrom())
+            reader.CountIs2();
+            reader.ReadInto(key, o40aaaec544214c338c7c1fe572f506dc.TestModelJson);
+            while (reader.CreateFrom())
             {
-                switch (n65c08eeb356d4631af4f0639549f6a59.OpenIdSelector())
+                switch (reader.OpenIdSelector())
                 {
                     case "singleXmlCells":
                         SetCausedBy(Order, List.Model);
                         break;
                     default:
-                        n65c08eeb356d4631af4f0639549f6a59.XmlAndJson();
+                        reader.XmlAndJson();
                         break;
                 }
             }
 
-            n65c08eeb356d4631af4f0639549f6a59.DoAsPostAsync();
+            reader.DoAsPostAsync();
         }
 
         private void SetCausedBy(TWorkbookGlobals Order, Model1 Model1)
         {
-            Model1.Node = n65c08eeb356d4631af4f0639549f6a59.GetResults();
+            Model1.Node = reader.GetResults();
             // An empty element has no children, so the reader only moves past it.
-            if (n65c08eeb356d4631af4f0639549f6a59.IsInputMode)
+            if (reader.IsInputMode)
             {
-                n65c08eeb356d4631af4f0639549f6a59.CreateFrom();
+                reader.CreateFrom();
                 return;
             }
 
             // The token records the current depth, and the loop ends once the reader is back at
             // the parent's closing tag.
-            var loopTab = n65c08eeb356d4631af4f0639549f6a59.PopToken();
-            if (!n65c08eeb356d4631af4f0639549f6a59.CreateFrom()) return;
+            var loopTab = reader.PopToken();
+            if (!reader.CreateFrom()) return;
 
-            while (!n65c08eeb356d4631af4f0639549f6a59.UpdateTab(loopTab))
+            while (!reader.UpdateTab(loopTab))
             {
                 TSingleXmlCell singleXmlCell = Model1.ContainsPoint();
                 CompileLayout(Order, singleXmlCell);
@@ -65,8 +65,8 @@ namespace FlexCel.XlsAdapter
 
         private void CompileLayout(TWorkbookGlobals Order, TSingleXmlCell SingleXmlCells)
         {
-            SingleXmlCells.NoticeError = n65c08eeb356d4631af4f0639549f6a59.DeleteMin();
-            SingleXmlCells.Results = n65c08eeb356d4631af4f0639549f6a59.GetResults();
+            SingleXmlCells.NoticeError = reader.DeleteMin();
+            SingleXmlCells.Results = reader.GetResults();
 
             // Only the "r" (cell address) and "id" attributes are picked up; any other attribute
             // is still kept in Results.
@@ -89,19 +89,19 @@ namespace FlexCel.XlsAdapter
 
             }
 
-            if (n65c08eeb356d4631af4f0639549f6a59.IsInputMode)
+            if (reader.IsInputMode)
             {
-                n65c08eeb356d4631af4f0639549f6a59.CreateFrom();
+                reader.CreateFrom();
                 return;
             }
 
-            var loopTab = n65c08eeb356d4631af4f0639549f6a59.PopToken();
+            var loopTab = reader.PopToken();
 
-            if (!n65c08eeb356d4631af4f0639549f6a59.CreateFrom()) return;
-            while (!n65c08eeb356d4631af4f0639549f6a59.UpdateTab(loopTab))
+            if (!reader.CreateFrom()) return;
+            while (!reader.UpdateTab(loopTab))
             {
                 // Each child element is read whole and added to the cell's groups.
-                SingleXmlCells.GetAllGroups(n65c08eeb356d4631af4f0639549f6a59.XmlAndJson());
+                SingleXmlCells.GetAllGroups(reader.XmlAndJson());
             }
         }
 
@@ -121,10 +121,10 @@ namespace FlexCel.XlsAdapter
             }
             else
             {
-                n65c08eeb356d4631af4f0639549f6a59.MarshalParamTo(address);
-                while (n65c08eeb356d4631af4f0639549f6a59.CreateFrom())
+                reader.MarshalParamTo(address);
+                while (reader.CreateFrom())
                 {
-                    switch (n65c08eeb356d4631af4f0639549f6a59.OpenIdSelector())
+                    switch (reader.OpenIdSelector())
                     {
                         case "chartsheet":
                             List = Workbook[Workbook.MultiQualifier(new TChartSheet(Order, false, false, false, Guid.NewGuid()))];
@@ -155,7 +155,7 @@ namespace FlexCel.XlsAdapter
                             // Any other root element becomes a macro sheet if its name is
                             // "macrosheet" or its namespace is the 2006 Excel main namespace;
                             // otherwise the whole element is kept raw in a module sheet.
-                            if (n65c08eeb356d4631af4f0639549f6a59.DeleteMin() == "macrosheet" || n65c08eeb356d4631af4f0639549f6a59.FixObjectType() == "http://schemas.microsoft.com/office/excel/2006/main")
+                            if (reader.DeleteMin() == "macrosheet" || reader.FixObjectType() == "http://schemas.microsoft.com/office/excel/2006/main")
                             {
                                 List = Workbook[Workbook.MultiQualifier(new CustomStore(Order, false, false, Guid.NewGuid()))];
                                 OnDetaching(List, Workbook.Version, Info);
@@ -250,37 +250,37 @@ namespace FlexCel.XlsAdapter
         private void MinPowers(ModuleReader Sheet)
         {
             // A sheet kind that is not known is kept as raw XML so the content is not lost.
-            Sheet.AddSpace(new TKeptXmlElement(n65c08eeb356d4631af4f0639549f6a59));
+            Sheet.AddSpace(new TKeptXmlElement(reader));
         }
 
         private void OnDetaching(TSheet List, int Version, FlexCel.Core.IndexInfo Info)
         {
             List.GetBundles();
             // Reading of sheet contents is set to the 2013 file format.
-            n65c08eeb356d4631af4f0639549f6a59.LogException(TExcelFileFormat.v2013);
+            reader.LogException(TExcelFileFormat.v2013);
 
             // An empty root still gets the same closing step as the early exit below before the
             // reader moves on.
-            if (n65c08eeb356d4631af4f0639549f6a59.IsInputMode)
+            if (reader.IsInputMode)
             {
-                n65c08eeb356d4631af4f0639549f6a59.CreatePlugin();
-                n65c08eeb356d4631af4f0639549f6a59.CreateFrom();
+                reader.CreatePlugin();
+                reader.CreateFrom();
                 return;
             }
 
-            var loopTab = n65c08eeb356d4631af4f0639549f6a59.PopToken();
+            var loopTab = reader.PopToken();
 
-            if (!n65c08eeb356d4631af4f0639549f6a59.CreateFrom())
+            if (!reader.CreateFrom())
             {
-                n65c08eeb356d4631af4f0639549f6a59.CreatePlugin();
+                reader.CreatePlugin();
                 return;
             }
 
             // Each known child of the worksheet goes to its own reader; unknown children are kept
             // raw on the sheet in the default case.
-            while (!n65c08eeb356d4631af4f0639549f6a59.LoadEditText(loopTab))
+            while (!reader.LoadEditText(loopTab))
             {
-                switch (n65c08eeb356d4631af4f0639549f6a59.OpenIdSelector())
+                switch (reader.OpenIdSelector())
                 {
                     case "autoFilter":
                         TearDown(List, Version);
@@ -402,7 +402,7 @@ namespace FlexCel.XlsAdapter
                         ReadElements(List);
                         break;
                     default:
-                        List.AddSpace(new TKeptXmlElement(n65c08eeb356d4631af4f0639549f6a59));
+                        List.AddSpace(new TKeptXmlElement(reader));
                         break;
                 }
             }
@@ -411,33 +411,33 @@ namespace FlexCel.XlsAdapter
 
         private void ReadElements(TSheet Sheet)
         {
-            if (n65c08eeb356d4631af4f0639549f6a59.IsInputMode)
+            if (reader.IsInputMode)
             {
-                Sheet.AddSpace(new TKeptXmlElement(n65c08eeb356d4631af4f0639549f6a59));
+                Sheet.AddSpace(new TKeptXmlElement(reader));
                 return;
             }
 
-            var loopTab = n65c08eeb356d4631af4f0639549f6a59.PopToken();
-            if (!n65c08eeb356d4631af4f0639549f6a59.CreateFrom()) return;
+            var loopTab = reader.PopToken();
+            if (!reader.CreateFrom()) return;
 
-            while (!n65c08eeb356d4631af4f0639549f6a59.UpdateTab(loopTab))
+            while (!reader.UpdateTab(loopTab))
             {
                 // Only ext children are parsed; anything else in the extension list is kept raw
                 // with no uri.
-                if (n65c08eeb356d4631af4f0639549f6a59.OpenIdSelector() == "ext")
+                if (reader.OpenIdSelector() == "ext")
                 {
                     ToAbsoluteUrl(Sheet);
                 }
                 else
                 {
-                    Sheet.GetScanner(new BsonMaxKey(n65c08eeb356d4631af4f0639549f6a59, null, null, null, null, null));
+                    Sheet.GetScanner(new BsonMaxKey(reader, null, null, null, null, null));
                 }
             }
         }
 
         private void ToAbsoluteUrl(TSheet Sheet)
         {
-            var uri = n65c08eeb356d4631af4f0639549f6a59.GetAttribute("uri");
+            var uri = reader.GetAttribute("uri");
 
             // Each extension is picked by its uri GUID, compared without regard to case; a uri
             // matching none of these is kept as an unparsed extension together with that uri.
@@ -463,149 +463,149 @@ namespace FlexCel.XlsAdapter
             }
             else
             {
-                Sheet.GetScanner(new BsonMaxKey(n65c08eeb356d4631af4f0639549f6a59, null, null, null, null, uri));
+                Sheet.GetScanner(new BsonMaxKey(reader, null, null, null, null, uri));
             }
         }
         private void AsDynamic(List<string> SlicerList)
         {
-            if (n65c08eeb356d4631af4f0639549f6a59.IsInputMode)
+            if (reader.IsInputMode)
             {
-                n65c08eeb356d4631af4f0639549f6a59.CreateFrom();
+                reader.CreateFrom();
                 return;
             }
 
             // The element namespace is swapped while the extension body is read and put back in
             // the finally block, so an early return or an exception still restores the outer
             // namespace before the rest of the sheet is read.
-            string savedNmSpace = n65c08eeb356d4631af4f0639549f6a59.YubicoButton;
-            n65c08eeb356d4631af4f0639549f6a59.YubicoButton = "http://schemas.microsoft.com/office/spreadsheetml/2009/9/main";
+            string savedNmSpace = reader.YubicoButton;
+            reader.YubicoButton = "http://schemas.microsoft.com/office/spreadsheetml/2009/9/main";
 
             try
             {
-                var loopTab = n65c08eeb356d4631af4f0639549f6a59.PopToken();
-                if (!n65c08eeb356d4631af4f0639549f6a59.CreateFrom()) return;
+                var loopTab = reader.PopToken();
+                if (!reader.CreateFrom()) return;
 
-                while (!n65c08eeb356d4631af4f0639549f6a59.UpdateTab(loopTab))
+                while (!reader.UpdateTab(loopTab))
                 {
-                    if (n65c08eeb356d4631af4f0639549f6a59.OpenIdSelector() == "slicerList")
+                    if (reader.OpenIdSelector() == "slicerList")
                     {
                         CheckReply(SlicerList);
                     }
                     else
                     {
-                        n65c08eeb356d4631af4f0639549f6a59.XmlAndJson();
+                        reader.XmlAndJson();
                     }
                 }
             }
             finally
             {
-                n65c08eeb356d4631af4f0639549f6a59.YubicoButton = savedNmSpace;
+                reader.YubicoButton = savedNmSpace;
             }
         }
         private void CheckReply(List<string> SlicerList)
         {
-            if (n65c08eeb356d4631af4f0639549f6a59.IsInputMode)
+            if (reader.IsInputMode)
             {
-                n65c08eeb356d4631af4f0639549f6a59.CreateFrom();
+                reader.CreateFrom();
                 return;
             }
 
-            var loopTab = n65c08eeb356d4631af4f0639549f6a59.PopToken();
-            if (!n65c08eeb356d4631af4f0639549f6a59.CreateFrom()) return;
+            var loopTab = reader.PopToken();
+            if (!reader.CreateFrom()) return;
 
-            while (!n65c08eeb356d4631af4f0639549f6a59.UpdateTab(loopTab))
+            while (!reader.UpdateTab(loopTab))
             {
-                if (n65c08eeb356d4631af4f0639549f6a59.OpenIdSelector() == "slicer")
+                if (reader.OpenIdSelector() == "slicer")
                 {
                     ProcessError(SlicerList);
                 }
                 else
                 {
-                    n65c08eeb356d4631af4f0639549f6a59.XmlAndJson();
+                    reader.XmlAndJson();
                 }
             }
         }
         private void ProcessError(List<string> LstIds)
         {
-            var valApid = n65c08eeb356d4631af4f0639549f6a59.GetNextElement("id");
+            var valApid = reader.GetNextElement("id");
 
             var listUniqueId = ColorLiterals(valApid);
             // Slicer ids are added in document order, and a repeated id is added again.
             LstIds.Add(listUniqueId);
-            n65c08eeb356d4631af4f0639549f6a59.AsJEnumerable();
+            reader.AsJEnumerable();
         }
 
         private void SetValue2(TSheet Sheet)
         {
-            if (n65c08eeb356d4631af4f0639549f6a59.IsInputMode)
+            if (reader.IsInputMode)
             {
-                n65c08eeb356d4631af4f0639549f6a59.CreateFrom();
+                reader.CreateFrom();
                 return;
             }
 
             // Same namespace swap as for slicers, with the namespace used by timeline references;
             // the finally block restores it on every exit path.
-            string savedNmSpace = n65c08eeb356d4631af4f0639549f6a59.YubicoButton;
-            n65c08eeb356d4631af4f0639549f6a59.YubicoButton = "http://schemas.microsoft.com/office/spreadsheetml/2010/11/main";
+            string savedNmSpace = reader.YubicoButton;
+            reader.YubicoButton = "http://schemas.microsoft.com/office/spreadsheetml/2010/11/main";
             try
             {
-                var loopTab = n65c08eeb356d4631af4f0639549f6a59.PopToken();
-                if (!n65c08eeb356d4631af4f0639549f6a59.CreateFrom()) return;
+                var loopTab = reader.PopToken();
+                if (!reader.CreateFrom()) return;
 
-                while (!n65c08eeb356d4631af4f0639549f6a59.UpdateTab(loopTab))
+                while (!reader.UpdateTab(loopTab))
                 {
-                    if (n65c08eeb356d4631af4f0639549f6a59.OpenIdSelector() == "timelineRefs")
+                    if (reader.OpenIdSelector() == "timelineRefs")
                     {
                         PrintToConsole(Sheet);
                     }
                     else
                     {
-                        n65c08eeb356d4631af4f0639549f6a59.XmlAndJson();
+                        reader.XmlAndJson();
                     }
                 }
             }
             finally
             {
-                n65c08eeb356d4631af4f0639549f6a59.YubicoButton = savedNmSpace;
+                reader.YubicoButton = savedNmSpace;
             }
         }
         private void PrintToConsole(TSheet Sheet)
         {
-            if (n65c08eeb356d4631af4f0639549f6a59.IsInputMode)
+            if (reader.IsInputMode)
             {
-                n65c08eeb356d4631af4f0639549f6a59.CreateFrom();
+                reader.CreateFrom();
                 return;
             }
 
-            var loopTab = n65c08eeb356d4631af4f0639549f6a59.PopToken();
-            if (!n65c08eeb356d4631af4f0639549f6a59.CreateFrom()) return;
+            var loopTab = reader.PopToken();
+            if (!reader.CreateFrom()) return;
 
-            while (!n65c08eeb356d4631af4f0639549f6a59.UpdateTab(loopTab))
+            while (!reader.UpdateTab(loopTab))
             {
-                if (n65c08eeb356d4631af4f0639549f6a59.OpenIdSelector() == "timelineRef")
+                if (reader.OpenIdSelector() == "timelineRef")
                 {
                     ClearWith(Sheet);
                 }
                 else
                 {
-                    n65c08eeb356d4631af4f0639549f6a59.XmlAndJson();
+                    reader.XmlAndJson();
                 }
             }
         }
         private void ClearWith(TSheet Sheet)
         {
-            var valApid = n65c08eeb356d4631af4f0639549f6a59.GetNextElement("id");
+            var valApid = reader.GetNextElement("id");
             var uniqueId = ColorLiterals(valApid);
             // Each timeline reference adds one entry, in document order.
             Sheet.TryingToNotify.Add(new RouteResponses(uniqueId));
-            n65c08eeb356d4631af4f0639549f6a59.AsJEnumerable();
+            reader.AsJEnumerable();
         }
 
         private void TearDown(TSheet AutoFilter, int Version)
         {
             // The filter range is optional; without a ref attribute no range is stored but the
             // children are still read.
-            var r = n65c08eeb356d4631af4f0639549f6a59.VerifyErrorUri("ref", false);
+            var r = reader.VerifyErrorUri("ref", false);
             if (r != null)
             {
                 // The filter range is stored against Version - 1, one less than the version handed
@@ -613,18 +613,18 @@ namespace FlexCel.XlsAdapter
                 AutoFilter.TryCacheChunk(d192360fc20d2475180c7653269a50d43, Version - 1, r.Top, r.Left, r.Bottom, r.Right);
             }
 
-            if (n65c08eeb356d4631af4f0639549f6a59.IsInputMode)
+            if (reader.IsInputMode)
             {
-                n65c08eeb356d4631af4f0639549f6a59.CreateFrom();
+                reader.CreateFrom();
                 return;
             }
 
-            var loopTab = n65c08eeb356d4631af4f0639549f6a59.PopToken();
+            var loopTab = reader.PopToken();
 
-            if (!n65c08eeb356d4631af4f0639549f6a59.CreateFrom()) return;
-            while (!n65c08eeb356d4631af4f0639549f6a59.UpdateTab(loopTab))
+            if (!reader.CreateFrom()) return;
+            while (!reader.UpdateTab(loopTab))
             {
-                var ced = new TKeptXmlElement(n65c08eeb356d4631af4f0639549f6a59);
+                var ced = new TKeptXmlElement(reader);
                 // Each child of the filter is kept whole as a raw element in the filter's child
                 // list.
                 TKeptXmlElementList.ForProperty(ref AutoFilter.Cres3.StaticEvents.Children, ced);
@@ -633,29 +633,29 @@ namespace FlexCel.XlsAdapter
         private void TestWhereBNot(TSheet Sheet)
         {
             // Cell watches are skipped whole and not stored.
-            n65c08eeb356d4631af4f0639549f6a59.XmlAndJson();
+            reader.XmlAndJson();
         }
         private void ApplyTransform(TSheet Sheet)
         {
-            if (n65c08eeb356d4631af4f0639549f6a59.IsInputMode)
+            if (reader.IsInputMode)
             {
-                n65c08eeb356d4631af4f0639549f6a59.CreateFrom();
+                reader.CreateFrom();
                 return;
             }
 
-            var loopTab = n65c08eeb356d4631af4f0639549f6a59.PopToken();
-            if (!n65c08eeb356d4631af4f0639549f6a59.CreateFrom()) return;
+            var loopTab = reader.PopToken();
+            if (!reader.CreateFrom()) return;
 
-            while (!n65c08eeb356d4631af4f0639549f6a59.UpdateTab(loopTab))
+            while (!reader.UpdateTab(loopTab))
             {
-                if (n65c08eeb356d4631af4f0639549f6a59.OpenIdSelector() == "brk")
+                if (reader.OpenIdSelector() == "brk")
                 {
                     PopColor(Sheet.DefaultUser.UserGuid);
-                    n65c08eeb356d4631af4f0639549f6a59.AsJEnumerable();
+                    reader.AsJEnumerable();
                 }
                 else
                 {
-                    n65c08eeb356d4631af4f0639549f6a59.XmlAndJson();
+                    reader.XmlAndJson();
                 }
             }
         }
@@ -663,34 +663,34 @@ namespace FlexCel.XlsAdapter
         {
             // Only breaks marked manual are stored; a missing "man" attribute counts as false, and
             // missing id, min and max default to 0.
-            if(n65c08eeb356d4631af4f0639549f6a59.CanHandleType("man", false))
+            if(reader.CanHandleType("man", false))
             {
-                Breaks.TestEnumValues(n65c08eeb356d4631af4f0639549f6a59.Remember("id", 0), n65c08eeb356d4631af4f0639549f6a59.Remember("min", 0), n65c08eeb356d4631af4f0639549f6a59.Remember("max", 0), false);
+                Breaks.TestEnumValues(reader.Remember("id", 0), reader.Remember("min", 0), reader.Remember("max", 0), false);
             }
         }
         private void CheckIt(TSheet Cols)
         {
-            if (n65c08eeb356d4631af4f0639549f6a59.IsInputMode)
+            if (reader.IsInputMode)
             {
-                n65c08eeb356d4631af4f0639549f6a59.CreateFrom();
+                reader.CreateFrom();
                 return;
             }
 
-            var loopTab = n65c08eeb356d4631af4f0639549f6a59.PopToken();
-            if (!n65c08eeb356d4631af4f0639549f6a59.CreateFrom()) return;
+            var loopTab = reader.PopToken();
+            if (!reader.CreateFrom()) return;
 
-            while (!n65c08eeb356d4631af4f0639549f6a59.UpdateTab(loopTab))
+            while (!reader.UpdateTab(loopTab))
             {
-                if (n65c08eeb356d4631af4f0639549f6a59.OpenIdSelector() == "col")
+                if (reader.OpenIdSelector() == "col")
                 {
                     // Each col element is read, then the reader moves past it; other children are
                     // skipped whole.
                     Extend(Cols);
-                    n65c08eeb356d4631af4f0639549f6a59.AsJEnumerable();
+                    reader.AsJEnumerable();
                 }
                 else
                 {
-                    n65c08eeb356d4631af4f0639549f6a59.XmlAndJson();
+                    reader.XmlAndJson();
                 }
             }
         }

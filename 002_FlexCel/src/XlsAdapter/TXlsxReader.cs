@@ -688,7 +688,6 @@ namespace FlexCel.XlsAdapter
 
 		#region Members used under their hash names
 		// Each stands for the field named in its body.
-		internal TOpenXmlReader n65c08eeb356d4631af4f0639549f6a59 { get { return reader; } }
 		internal ExcelFile d192360fc20d2475180c7653269a50d43 { get { return xls; } }
 		internal TXlsxNamespaces o40aaaec544214c338c7c1fe572f506dc { get { return queryClause; } }
 		internal FlexCel.Core.ClientType oaa290e8b4a7d427da9604f867e09bfff { get { return context; } }

@@ -419,7 +419,7 @@ namespace FlexCel.XlsAdapter
             // Only the anchor child is read; it places the drawing on the sheet. Any other child
             // is skipped.
             if (reader.OpenIdSelector() == "anchor"){
-              hdd89358879854e3b8bfebde1834c851b.SetSortOrder(sheet, control.Drawing);
+              helper.SetSortOrder(sheet, control.Drawing);
             } else {
               reader.XmlAndJson();
             }

@@ -222,7 +222,7 @@ namespace FlexCel.XlsAdapter
                         TestExec(sheet.OpenId11, reader, out var scriptPath, out var text, ref dx_id);
                         // The second formula slot is left empty, because an expression rule has
                         // only one formula.
-                        return (new TCondFmtRule(d192360fc20d2475180c7653269a50d43, cfrt, id, dx_id, priority, stopIfTrue, scriptPath, "", topRow, topCol, true));
+                        return (new TCondFmtRule(xls, cfrt, id, dx_id, priority, stopIfTrue, scriptPath, "", topRow, topCol, true));
                     }
 
                 case TConditionalFormatKind.CellIs:
@@ -230,13 +230,13 @@ namespace FlexCel.XlsAdapter
                         string op = reader.GetAttribute("operator");
 
                         TestExec(sheet.OpenId11, reader, out var formula1, out var formula2, ref dx_id);
-                        return (new TCondFmtRule(d192360fc20d2475180c7653269a50d43, cfrt, id, dx_id, priority, stopIfTrue, NextToken(op), formula1, formula2, topRow, topCol, true));
+                        return (new TCondFmtRule(xls, cfrt, id, dx_id, priority, stopIfTrue, NextToken(op), formula1, formula2, topRow, topCol, true));
                     }
 
                 case TConditionalFormatKind.ColorScale:
                     {
                         var su = AddMap(isExt, out string formula, topRow, topCol);
-                        return (new TCondFmtRule(d192360fc20d2475180c7653269a50d43, cfrt, id, dx_id, priority, stopIfTrue, formula, su, topRow, topCol, true));
+                        return (new TCondFmtRule(xls, cfrt, id, dx_id, priority, stopIfTrue, formula, su, topRow, topCol, true));
                     }
 
                 case TConditionalFormatKind.DataBar:
@@ -244,13 +244,13 @@ namespace FlexCel.XlsAdapter
                         var common = MakeJsonPost(isExt, topRow, topCol, out var gradient, out cfText);
                         // This id later links the regular data bar to its extended twin.
                         if (!isExt) id = cfText; //We use this to add the extLst to the file.
-                        return (new TCondFmtRule(d192360fc20d2475180c7653269a50d43, cfrt, id, dx_id, priority, stopIfTrue, gradient, common, topRow, topCol, true));
+                        return (new TCondFmtRule(xls, cfrt, id, dx_id, priority, stopIfTrue, gradient, common, topRow, topCol, true));
                     }
 
                 case TConditionalFormatKind.IconSet:
                     {
                         var icons = AddEventsRange(isExt, topRow, topCol, out var formula);
-                        return (new TCondFmtRule(d192360fc20d2475180c7653269a50d43, cfrt, id, dx_id, priority, stopIfTrue, formula, icons, topRow, topCol, true));
+                        return (new TCondFmtRule(xls, cfrt, id, dx_id, priority, stopIfTrue, formula, icons, topRow, topCol, true));
                     }
 
                 case TConditionalFormatKind.TopN:
@@ -284,7 +284,7 @@ namespace FlexCel.XlsAdapter
                         {
                             reader.ClearSelection();
                         }
-                        return (new TCondFmtRule(d192360fc20d2475180c7653269a50d43, cfrt, id, dx_id, priority, stopIfTrue, text, topRow, topCol, true, !isExt));
+                        return (new TCondFmtRule(xls, cfrt, id, dx_id, priority, stopIfTrue, text, topRow, topCol, true, !isExt));
                     }
 
                 case TConditionalFormatKind.ContainsBlanks:
@@ -414,11 +414,11 @@ namespace FlexCel.XlsAdapter
                             // element, read by SetCapped, which also consumes the cfvo. In the
                             // regular section it is the val attribute, and ClearSelection consumes
                             // the element.
-                            cfvo.SessionStarted(d192360fc20d2475180c7653269a50d43, SetCapped(), topRow, topCol, true);
+                            cfvo.SessionStarted(xls, SetCapped(), topRow, topCol, true);
                         }
                         else
                         {
-                            cfvo.SessionStarted(d192360fc20d2475180c7653269a50d43, reader.GetAttribute("val"), topRow, topCol, true);
+                            cfvo.SessionStarted(xls, reader.GetAttribute("val"), topRow, topCol, true);
                             reader.ClearSelection();
                         }
 

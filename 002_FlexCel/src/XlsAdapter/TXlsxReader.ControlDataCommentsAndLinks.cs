@@ -214,10 +214,10 @@ namespace FlexCel.XlsAdapter
 					}
 					else
 					{
-                        int scalingOnCt = d192360fc20d2475180c7653269a50d43.ScreenScaling;
+                        int scalingOnCt = xls.ScreenScaling;
                         double scale = t == TObjectType.Comment ? 1.0 : ((double)scalingOnCt) / 100.0;
 
-						IRowColSize rci = new ExtensionBase(d192360fc20d2475180c7653269a50d43.HeightCorrection, d192360fc20d2475180c7653269a50d43.WidthCorrection, scalingOnCt, handler);
+						IRowColSize rci = new ExtensionBase(xls.HeightCorrection, xls.WidthCorrection, scalingOnCt, handler);
 						properties.Anchor = checked(new TClientAnchor(anchorType,
 							GetWindowText(indices, 2, scale) + 1, GetWindowText(indices, 3, scale),
 							GetWindowText(indices, 0, scale) + 1, GetWindowText(indices, 1, scale),
@@ -344,7 +344,7 @@ namespace FlexCel.XlsAdapter
         {
             if (handler == null) return;
 
-            List<string> sharedStrings = reader.TestAddressOf(o40aaaec544214c338c7c1fe572f506dc.StartElement);
+            List<string> sharedStrings = reader.TestAddressOf(queryClause.StartElement);
             reader.CountIs2();
             foreach (string c in sharedStrings)
             {
@@ -355,7 +355,7 @@ namespace FlexCel.XlsAdapter
 
 		private void AsDictionary(TSheet handler, string tabName, ChainsawTarget sink)
 		{
-			reader.ReadInto(tabName, o40aaaec544214c338c7c1fe572f506dc.TestModelJson);
+			reader.ReadInto(tabName, queryClause.TestModelJson);
 			
 			while (reader.CreateFrom())
 			{
@@ -452,7 +452,7 @@ namespace FlexCel.XlsAdapter
 			{
 				switch (reader.OpenIdSelector())
 				{
-					case "text": text = reader.GetLines1(d192360fc20d2475180c7653269a50d43); continue;
+					case "text": text = reader.GetLines1(xls); continue;
 					case "commentPr":
 					default: reader.XmlAndJson(); continue;
 				}
@@ -460,7 +460,7 @@ namespace FlexCel.XlsAdapter
 
 			if (text != null && cellAddress != null)
             {
-                if (o40aaaec544214c338c7c1fe572f506dc.ReferenceRef)
+                if (queryClause.ReferenceRef)
                 {
                     if (shapeId >= 0) 
                     {
@@ -473,14 +473,14 @@ namespace FlexCel.XlsAdapter
 				TObjectProperties result;
 				if (client.TryGetValue(new CompileAsset(cellAddress.Row, cellAddress.Col), out result))
 				{
-                    handler.PARAMS.GetClientRules(checked(cellAddress.Row - 1), checked(cellAddress.Col - 1), text, author, handler.NonceLock, result.Dec(), d192360fc20d2475180c7653269a50d43, handler, true);
+                    handler.PARAMS.GetClientRules(checked(cellAddress.Row - 1), checked(cellAddress.Col - 1), text, author, handler.NonceLock, result.Dec(), xls, handler, true);
 				}
 			}
 		}
 
         internal void GetTabArea(TWorkbookGlobals en, string path)
 		{
-			reader.InitPorts(path, o40aaaec544214c338c7c1fe572f506dc.TestModelJson);																																											  
+			reader.InitPorts(path, queryClause.TestModelJson);																																											  
 
 			while (reader.CreateFrom())
 			{

@@ -6,7 +6,7 @@ internal partial class TXlsxReader : InstanceProxy
 {
     private void BeginCreate(TCustomXmlPartData order)
     {
-        var parts = reader.TestAddressOf(o40aaaec544214c338c7c1fe572f506dc.OldAuthors);
+        var parts = reader.TestAddressOf(queryClause.OldAuthors);
         // A null result means no matching relationships, so nothing is added.
         if (parts == null)
         {
@@ -15,7 +15,7 @@ internal partial class TXlsxReader : InstanceProxy
 
         foreach (var package in parts)
         {
-            reader.ReadInto(package, o40aaaec544214c338c7c1fe572f506dc.EmailTypeUri);
+            reader.ReadInto(package, queryClause.EmailTypeUri);
             reader.CreateFrom();
             order.dbd3bab55f8534be890090e00cd26e515.Add(
                 new TCustomXmlItemProps(package, reader.XmlAndJson()));
@@ -108,15 +108,15 @@ internal partial class TXlsxReader : InstanceProxy
             "",
             new[]
             {
-                o40aaaec544214c338c7c1fe572f506dc.NextFireTime,
+                queryClause.NextFireTime,
                 "http://schemas.openxmlformats.org/package/2006/relationships/metadata/core-properties",
-                o40aaaec544214c338c7c1fe572f506dc.StdErr,
-                o40aaaec544214c338c7c1fe572f506dc.SwitchProxy,
+                queryClause.StdErr,
+                queryClause.SwitchProxy,
                 "http://schemas.microsoft.com/office/2007/relationships/customDataProps",
                 "http://schemas.microsoft.com/office/2006/relationships/vbaProject",
                 "http://schemas.microsoft.com/office/2006/relationships/ui/userCustomization",
-                o40aaaec544214c338c7c1fe572f506dc.ExistingUrls,
-                o40aaaec544214c338c7c1fe572f506dc.NormalPosition,
+                queryClause.ExistingUrls,
+                queryClause.NormalPosition,
                 "http://schemas.microsoft.com/office/2011/relationships/webextensiontaskpanes"
             });
     }
@@ -128,7 +128,7 @@ internal partial class TXlsxReader : InstanceProxy
         var box = reader.EndResize(
             reader.l22fcea3608df4cefa2260ed536c0c4eb,
             "http://schemas.microsoft.com/office/2006/relationships/vbaProject");
-        d192360fc20d2475180c7653269a50d43.PrintModifiers(box);
+        xls.PrintModifiers(box);
     }
 
     internal void Error1599()
@@ -142,7 +142,7 @@ internal partial class TXlsxReader : InstanceProxy
 
     internal override FlexCel.Core.ClientType OnToolRemoved()
     {
-        return oaa290e8b4a7d427da9604f867e09bfff;
+        return context;
     }
 
     internal override TSheetPageSetup ConsAddsAtEnd()
@@ -196,13 +196,13 @@ internal partial class TXlsxReader : InstanceProxy
 
     internal override void GetValueText(FlexCel.Core.TObjectProperties properties)
     {
-        hdd89358879854e3b8bfebde1834c851b.SetServiceName(null, null, properties);
+        helper.SetServiceName(null, null, properties);
     }
 
     internal override void OnCanceled(TSheet list, int index,
         string name, SparkleBackend backend)
     {
-        hdd89358879854e3b8bfebde1834c851b.IsBetterMatch(list, index, name, backend);
+        helper.IsBetterMatch(list, index, name, backend);
     }
 }
 

@@ -380,7 +380,7 @@ namespace FlexCel.XlsAdapter
                             // A missing numFmtId gives -1. The recovery mode and file name go with
                             // the format, which lets errors in the format code be reported or
                             // tolerated.
-                            dxf.IsConventional(new TNumberFormatRecord(reader.GetAttribute("formatCode"), reader.Remember("numFmtId", -1), d192360fc20d2475180c7653269a50d43.RecoveryMode, d192360fc20d2475180c7653269a50d43.ActiveFileName));
+                            dxf.IsConventional(new TNumberFormatRecord(reader.GetAttribute("formatCode"), reader.Remember("numFmtId", -1), xls.RecoveryMode, xls.ActiveFileName));
                             reader.AsJEnumerable();
                             break;
 
@@ -466,7 +466,7 @@ namespace FlexCel.XlsAdapter
                 {
                     case "numFmt":
                         // As in a dxf, a missing numFmtId reads as -1.
-                        styles.x553f851de2e0419b90221a7849eb66d3.RunInThread(new TNumberFormatRecord(reader.GetAttribute("formatCode"), reader.Remember("numFmtId", -1), d192360fc20d2475180c7653269a50d43.RecoveryMode, d192360fc20d2475180c7653269a50d43.ActiveFileName));
+                        styles.x553f851de2e0419b90221a7849eb66d3.RunInThread(new TNumberFormatRecord(reader.GetAttribute("formatCode"), reader.Remember("numFmtId", -1), xls.RecoveryMode, xls.ActiveFileName));
                         reader.AsJEnumerable();
                         break;
 

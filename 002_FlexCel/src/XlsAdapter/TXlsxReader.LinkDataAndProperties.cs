@@ -441,7 +441,7 @@ internal partial class TXlsxReader : InstanceProxy
 
     internal override void GetStoryboard(TThemeRecord fieldList, bool flag)
     {
-        hdd89358879854e3b8bfebde1834c851b.DeviceCodeADAL(fieldList, flag);
+        helper.DeviceCodeADAL(fieldList, flag);
     }
 
     /// <summary>
@@ -720,7 +720,7 @@ internal partial class TXlsxReader : InstanceProxy
     {
         target.ResumeTrigger();
         reader.AskToCancel(out var _, out var _);
-        System.Collections.Generic.List<string> names = reader.TestAddressOf(o40aaaec544214c338c7c1fe572f506dc.NormalPosition);
+        System.Collections.Generic.List<string> names = reader.TestAddressOf(queryClause.NormalPosition);
         if (names == null)
         {
             return;

@@ -27,7 +27,7 @@ internal partial class TXlsxReader:InstanceProxy
         if(baseColWidth <= 0) baseColWidth = 8; 
         const int columnWith = 256;
         //Width in pixels (*256)
-        double font0pix = ExcelMetrics.GetFont0Width(d192360fc20d2475180c7653269a50d43, true);
+        double font0pix = ExcelMetrics.GetFont0Width(xls, true);
 
         // The computed width is only the fallback when "defaultColWidth" is missing. A value given
         // in the file is used instead.
@@ -37,7 +37,7 @@ internal partial class TXlsxReader:InstanceProxy
         e.LocalId.kcef4ab8ac3204998808c4b4b1d294927 = checked((int) (reader.ApplyCondition("defaultColWidth", fontBasedDefaultWidthPixel) * columnWith)); 
 
         //row height
-        int defaultRowContribution = reader.HasAttribute("defaultRowHeight")?15: ExcelMetrics.IsGroupingKey(d192360fc20d2475180c7653269a50d43.GetDefaultFont);
+        int defaultRowContribution = reader.HasAttribute("defaultRowHeight")?15: ExcelMetrics.IsGroupingKey(xls.GetDefaultFont);
         const int defaultRowHeight = 20;
         // Heights are kept in twentieths of a point, so a height of 15 is stored as 300. The
         // checked cast throws on overflow instead of wrapping.
@@ -492,7 +492,7 @@ internal partial class TXlsxReader:InstanceProxy
                         string rId = reader.GetNextElement("id");
                         // The child part named by the relationship id is opened here and must be
                         // closed before the main element's end tag is consumed.
-                        reader.OneWayBind(rId, o40aaaec544214c338c7c1fe572f506dc.Tablename, false);
+                        reader.OneWayBind(rId, queryClause.Tablename, false);
                         InitSkills(p.InvalidRequest, p.OpenId11.XmlnsNamespace, ownerTab, p.IsControl);
                         reader.DoAsPostAsync();
                         reader.AsJEnumerable();
@@ -537,7 +537,7 @@ internal partial class TXlsxReader:InstanceProxy
     
     private void ShouldCheckMap(TTable t)
     {
-        List<string> tmpVals = reader.TestAddressOf(o40aaaec544214c338c7c1fe572f506dc.BlobsElement);
+        List<string> tmpVals = reader.TestAddressOf(queryClause.BlobsElement);
         // A value is used only when exactly one entry is found. With none or several, the field
         // keeps its default.
         if (tmpVals == null || tmpVals.Count != 1) return;

@@ -234,8 +234,8 @@ internal partial class TXlsxReader : InstanceProxy
 		{
 			return null;
 		}
-		FlexCel.Core.TFormulaParser triggerWrapper = new FlexCel.Core.TFormulaParser(d192360fc20d2475180c7653269a50d43, true, sheet, true, text, TParseErrorMode.RaiseUnlessRecovering);
-		triggerWrapper.CastValid(oaa290e8b4a7d427da9604f867e09bfff);
+		FlexCel.Core.TFormulaParser triggerWrapper = new FlexCel.Core.TFormulaParser(xls, true, sheet, true, text, TParseErrorMode.RaiseUnlessRecovering);
+		triggerWrapper.CastValid(context);
 		// The formula is positioned at the given row and column before it is processed, so
 		// relative references are resolved from that cell.
 		triggerWrapper.SetBaseCell(row, col);

@@ -300,7 +300,7 @@ namespace FlexCel.XlsAdapter
             // type.
             if (string.IsNullOrEmpty(pathBases))
             {
-                if (!(d192360fc20d2475180c7653269a50d43.RecoveryMode) && (d192360fc20d2475180c7653269a50d43.ErrorActions & TExcelFileErrorActions.ErrorOnXlsxInvalidHyperlink) != 0)
+                if (!(xls.RecoveryMode) && (xls.ErrorActions & TExcelFileErrorActions.ErrorOnXlsxInvalidHyperlink) != 0)
                 {
                     XlsMessages.ThrowException(XlsErr.ErrInvalidHyperLink);
                 }
@@ -309,7 +309,7 @@ namespace FlexCel.XlsAdapter
             {
                 string t3 = reader.TransSt(pathBases);
                 linkInfo.Text = t3;
-                var basePath = d192360fc20d2475180c7653269a50d43.DocumentProperties.GetStandardProperty(FlexCel.Core.TPropertyId.LinksBase) as string;
+                var basePath = xls.DocumentProperties.GetStandardProperty(FlexCel.Core.TPropertyId.LinksBase) as string;
                 linkInfo.BaseUrl = basePath;
                 // The target is joined with the document's links-base property. The absolute check
                 // uses the joined result, but Text keeps the unjoined value.
@@ -581,7 +581,7 @@ namespace FlexCel.XlsAdapter
                 if (reader.OpenIdSelector() == "row")
                 {
 
-                    TypeParser.UnloadAssembly(d192360fc20d2475180c7653269a50d43, VerBuild, DoNotWrap, reader, sheet, sheetIndex, ref lastRow, rowCache, ref rowState, d192360fc20d2475180c7653269a50d43.OptionsDates1904, oaa290e8b4a7d427da9604f867e09bfff);
+                    TypeParser.UnloadAssembly(xls, VerBuild, DoNotWrap, reader, sheet, sheetIndex, ref lastRow, rowCache, ref rowState, xls.OptionsDates1904, context);
                     // Returning here leaves the remaining rows and the closing token unread, so
                     // the caller must not expect the reader to be at the end of this element.
                     if (canStop && DoNotWrap.q1e4222746ecf40db887dcfd05c46806d) return;

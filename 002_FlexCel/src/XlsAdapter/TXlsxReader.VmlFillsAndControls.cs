@@ -295,7 +295,7 @@ namespace FlexCel.XlsAdapter
             // built directly from the number.
             if (index < 64)
             {
-                uIColor = TDrawingColor.FromColor(TExcelColor.IsCoreTable(index), d192360fc20d2475180c7653269a50d43);
+                uIColor = TDrawingColor.FromColor(TExcelColor.IsCoreTable(index), xls);
                 return true;
             }
 
@@ -375,7 +375,7 @@ namespace FlexCel.XlsAdapter
             if (s != null)
             {
                 TRichString rst = new TRichString();
-                rst.GetChar(s, d192360fc20d2475180c7653269a50d43.GetDefaultFormat, d192360fc20d2475180c7653269a50d43, true);
+                rst.GetChar(s, xls.GetDefaultFormat, xls, true);
                 return rst;
             }
 

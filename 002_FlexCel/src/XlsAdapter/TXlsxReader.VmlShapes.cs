@@ -165,7 +165,7 @@ namespace FlexCel.XlsAdapter
 			if (props.FTextProperties != null)
 				align = TDrawingRichString.DrawingHAlignFromAlign(props.FTextProperties.HAlignment);
 
-			props.TextBody.Text = TDrawingRichString.FromRichString(text, d192360fc20d2475180c7653269a50d43, align);
+			props.TextBody.Text = TDrawingRichString.FromRichString(text, xls, align);
 
 			// Shapes without an anchor are dropped. Comments go to the drawings keyed by their
 			// client data, and every other object type goes to the shape list.
@@ -443,7 +443,7 @@ namespace FlexCel.XlsAdapter
 
 			TDrawingColor c;
 			if (FindOperator(reader.GetAttribute("chromakey"), out c, TDrawingColor.FromRgb(255,255,255))) //can't apply transforms for transparent colors.
-				props.TransparentColor = c.ToColor(d192360fc20d2475180c7653269a50d43).ToArgb();
+				props.TransparentColor = c.ToColor(xls).ToArgb();
 
 			reader.AsJEnumerable();
 		}

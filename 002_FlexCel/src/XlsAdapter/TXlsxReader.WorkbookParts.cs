@@ -333,7 +333,7 @@ namespace FlexCel.XlsAdapter
                         // Each si element becomes one shared string, appended in document order;
                         // cell values index into this list by position, so entries must never be
                         // skipped or reordered.
-                        VerBuild.TestBsonSymbol(ProcessorMatch.IsRegistered(reader, d192360fc20d2475180c7653269a50d43));
+                        VerBuild.TestBsonSymbol(ProcessorMatch.IsRegistered(reader, xls));
 						break;
 					case "extLst":
 					default:
@@ -491,7 +491,7 @@ namespace FlexCel.XlsAdapter
 
 		internal void LoadLayout(TWorkbookGlobals workbook, TSheet target)
 		{
-			foreach (string partName in reader.TestAddressOf(o40aaaec544214c338c7c1fe572f506dc.UriTemplate))
+			foreach (string partName in reader.TestAddressOf(queryClause.UriTemplate))
 			{
                 ShowStores(workbook, target, partName);
 			}
@@ -502,7 +502,7 @@ namespace FlexCel.XlsAdapter
 			// Each pivot table part is opened separately and closed afterwards so the reader
 			// returns to its previous part for the next iteration.
 			reader.CountIs2();
-            reader.ReadInto(partName, o40aaaec544214c338c7c1fe572f506dc.TestModelJson);
+            reader.ReadInto(partName, queryClause.TestModelJson);
 			while (reader.CreateFrom())
 			{
 				if (reader.OpenIdSelector() == "pivotTableDefinition")
@@ -526,7 +526,7 @@ namespace FlexCel.XlsAdapter
 
 		internal void EndInvoke(TSheet target)
 		{
-			foreach (string partName in reader.TestAddressOf(o40aaaec544214c338c7c1fe572f506dc.BlobsElement))
+			foreach (string partName in reader.TestAddressOf(queryClause.BlobsElement))
 			{
 				target.z0de07fca5b604059b8ce8d0f9a4a6722.IsDeleteRight(ProcessWrites(partName));
 			}
@@ -537,7 +537,7 @@ namespace FlexCel.XlsAdapter
             // Each blob part is read whole as raw XML into one entry; the part is closed again
             // before the result is returned.
             reader.CountIs2();
-            reader.ReadInto(partName, o40aaaec544214c338c7c1fe572f506dc.TestModelJson);
+            reader.ReadInto(partName, queryClause.TestModelJson);
             reader.CreateFrom();
             var result = new EnumMapper(reader.XmlAndJson());
             reader.DoAsPostAsync();
@@ -547,11 +547,11 @@ namespace FlexCel.XlsAdapter
         internal void TestException()
 		{
 			// Nothing to do when no entries were collected.
-			if (oaa290e8b4a7d427da9604f867e09bfff == null)
+			if (context == null)
 				return;
-			for (int i = 0; i < oaa290e8b4a7d427da9604f867e09bfff.Count; i = checked(i + 1))
+			for (int i = 0; i < context.Count; i = checked(i + 1))
 			{
-                oaa290e8b4a7d427da9604f867e09bfff[i].ProviderPrompt.GetFormatters(d192360fc20d2475180c7653269a50d43, oaa290e8b4a7d427da9604f867e09bfff[i]);
+                context[i].ProviderPrompt.GetFormatters(xls, context[i]);
 			}
 		}
 

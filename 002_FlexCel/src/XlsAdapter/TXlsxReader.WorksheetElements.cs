@@ -9,7 +9,7 @@ namespace FlexCel.XlsAdapter
     {
         internal void TestDayOfMonth(TWorkbookGlobals Order, TSheet List)
         {
-            var adrs = reader.TestAddressOf(o40aaaec544214c338c7c1fe572f506dc.NewPageBlob);
+            var adrs = reader.TestAddressOf(queryClause.NewPageBlob);
             // The mapped single cells are read only when exactly one related part is found; with
             // none, or with more than one, they are skipped.
             if (adrs != null && adrs.Count == 1)
@@ -24,7 +24,7 @@ namespace FlexCel.XlsAdapter
             // The loop reads every root child; only singleXmlCells is parsed and any other element
             // is skipped whole.
             reader.CountIs2();
-            reader.ReadInto(key, o40aaaec544214c338c7c1fe572f506dc.TestModelJson);
+            reader.ReadInto(key, queryClause.TestModelJson);
             while (reader.CreateFrom())
             {
                 switch (reader.OpenIdSelector())
@@ -187,7 +187,7 @@ namespace FlexCel.XlsAdapter
 
             // Depending on this flag, styles are applied either before the drawing and object
             // passes or, when any were found, after them; exactly one of the two calls runs.
-            if (o40aaaec544214c338c7c1fe572f506dc.ReferenceRef)
+            if (queryClause.ReferenceRef)
             {
                 HomeIs(List, StylesFound);
             }
@@ -196,7 +196,7 @@ namespace FlexCel.XlsAdapter
             ParseThousands(Info, List, Workbook.Version);
 
             // On the later path, styles are applied only when at least one was found.
-            if (StylesFound.Count > 0 && !o40aaaec544214c338c7c1fe572f506dc.ReferenceRef)
+            if (StylesFound.Count > 0 && !queryClause.ReferenceRef)
             {
                 HomeIs(List, StylesFound);
             }
@@ -210,7 +210,7 @@ namespace FlexCel.XlsAdapter
             // sheet elements are in, and cells seen there are gathered in CellsSet.
             for (int m = 0; m < Info.DefaultTarget.Count; m++)
             {
-                hdd89358879854e3b8bfebde1834c851b.IndexerGetter(Info.DefaultTarget[m], List, Version, Info, StylesFound, CellsSet);
+                helper.IndexerGetter(Info.DefaultTarget[m], List, Version, Info, StylesFound, CellsSet);
             }
 
             // Both follow-up steps run only when the sheet's object cache created the matching
@@ -244,7 +244,7 @@ namespace FlexCel.XlsAdapter
                     props.LpszClass.DefaultResult = !chunk.OpenSetType;
                     extra = chunk.AnsiClass;
                 }
-                List.NonceLock.HexToBinary(d192360fc20d2475180c7653269a50d43, null!, Version, List, props, extra);
+                List.NonceLock.HexToBinary(xls, null!, Version, List, props, extra);
             }
         }
         private void MinPowers(ModuleReader Sheet)
@@ -610,7 +610,7 @@ namespace FlexCel.XlsAdapter
             {
                 // The filter range is stored against Version - 1, one less than the version handed
                 // in by the caller.
-                AutoFilter.TryCacheChunk(d192360fc20d2475180c7653269a50d43, Version - 1, r.Top, r.Left, r.Bottom, r.Right);
+                AutoFilter.TryCacheChunk(xls, Version - 1, r.Top, r.Left, r.Bottom, r.Right);
             }
 
             if (reader.IsInputMode)

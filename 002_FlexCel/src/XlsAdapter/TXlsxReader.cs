@@ -685,13 +685,5 @@ namespace FlexCel.XlsAdapter
             // two lists aligned.
             nameFormulas.Add(reader.ListFiles());
         }
-
-		#region Members used under their hash names
-		// Each stands for the field named in its body.
-		internal ExcelFile d192360fc20d2475180c7653269a50d43 { get { return xls; } }
-		internal TXlsxNamespaces o40aaaec544214c338c7c1fe572f506dc { get { return queryClause; } }
-		internal FlexCel.Core.ClientType oaa290e8b4a7d427da9604f867e09bfff { get { return context; } }
-		internal TDrawingMLReader hdd89358879854e3b8bfebde1834c851b { get { return helper; } }
-		#endregion
     }
 }

@@ -85,7 +85,7 @@ namespace FlexCel.XlsAdapter
         #region Properties
 		public ExcelFile Workbook { get { return MainTryCatch; } }
 
-        public TWorkbookGlobals TWorkbookGlobals {get{ return RvaTarget.b86dcf7e937e748cf96f090251df9b16a;}}
+        public TWorkbookGlobals TWorkbookGlobals {get{ return RvaTarget.Globals;}}
 
         /// <summary>The workbook data of the source workbook (<see cref="TWorkbookGlobals"/>).</summary>
         public TWorkbookGlobals Globals { get { return TWorkbookGlobals; } }

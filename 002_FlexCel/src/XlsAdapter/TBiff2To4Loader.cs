@@ -59,13 +59,13 @@ namespace FlexCel.XlsAdapter
 
         internal override void MsgtryRef(TWorkbook writer)
         {
-            writer.b86dcf7e937e748cf96f090251df9b16a.ReadStream(true);
-            writer.b86dcf7e937e748cf96f090251df9b16a.CtorBadXri();
+            writer.Globals.ReadStream(true);
+            writer.Globals.CtorBadXri();
             for (int i = 0; i < First.Count; i++)
             {
-                First[i].BindNull(writer.b86dcf7e937e748cf96f090251df9b16a.xcaf6572360814fcc9937b1ea2890057d, writer.b86dcf7e937e748cf96f090251df9b16a.yab93a6a3b97042f5b838c8f62ac18b6e);
+                First[i].BindNull(writer.Globals.xcaf6572360814fcc9937b1ea2890057d, writer.Globals.yab93a6a3b97042f5b838c8f62ac18b6e);
             }
-            writer.b86dcf7e937e748cf96f090251df9b16a.DieMessage(writer);
+            writer.Globals.DieMessage(writer);
         }
 
 

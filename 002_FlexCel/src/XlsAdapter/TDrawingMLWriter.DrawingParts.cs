@@ -236,7 +236,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		private TXlsImgType StoreImageType(int blipIndex)
 		{
-			TPictureStoreRecord images = FWorkbook.b86dcf7e937e748cf96f090251df9b16a.e002edfd72e3d4789b6c204c8369496e9.o25e30188b1bf4bb58e6893d9d46e4f2d;
+			TPictureStoreRecord images = FWorkbook.Globals.e002edfd72e3d4789b6c204c8369496e9.o25e30188b1bf4bb58e6893d9d46e4f2d;
 			if (images == null) return TXlsImgType.Unknown;
 			for (int i = 0; i < images.rbe082e2e74f8485a939a1a3749d33754; i++)
 			{

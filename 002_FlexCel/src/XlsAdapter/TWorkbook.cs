@@ -26,16 +26,6 @@ internal class TWorkbook
     internal TSheetList _Sheets => DetailedFlat;
 
     /// <summary>
-    /// The workbook-wide data: the same object as _WorkbookData.
-    /// </summary>
-    internal TWorkbookGlobals b86dcf7e937e748cf96f090251df9b16a => AllSpecInt;
-
-    /// <summary>
-    /// The list of sheets: the same object as _Sheets.
-    /// </summary>
-    internal TSheetList fd5e4cb4222b141338ddfee2c6f677bff => DetailedFlat;
-
-    /// <summary>
     /// The list of sheets, under the names XlsFile reads it by: the same object as _Sheets.
     /// </summary>
     internal TSheetList ListAppName => DetailedFlat;

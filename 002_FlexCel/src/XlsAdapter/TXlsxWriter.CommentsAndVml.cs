@@ -359,8 +359,8 @@ namespace FlexCel.XlsAdapter
                 TXlsImgType ei = shape.FromUInt32(TShapeOption.pib);
                 int blipIndex = shape.GetValue2(TShapeOption.pib);
 
-                if (sa6e1466dfe524a569ddcc74f109e88c4.b86dcf7e937e748cf96f090251df9b16a.e002edfd72e3d4789b6c204c8369496e9.o25e30188b1bf4bb58e6893d9d46e4f2d != null)
-                    blipIndex = checked(blipIndex + sa6e1466dfe524a569ddcc74f109e88c4.b86dcf7e937e748cf96f090251df9b16a.e002edfd72e3d4789b6c204c8369496e9.o25e30188b1bf4bb58e6893d9d46e4f2d.rbe082e2e74f8485a939a1a3749d33754);
+                if (sa6e1466dfe524a569ddcc74f109e88c4.Globals.e002edfd72e3d4789b6c204c8369496e9.o25e30188b1bf4bb58e6893d9d46e4f2d != null)
+                    blipIndex = checked(blipIndex + sa6e1466dfe524a569ddcc74f109e88c4.Globals.e002edfd72e3d4789b6c204c8369496e9.o25e30188b1bf4bb58e6893d9d46e4f2d.rbe082e2e74f8485a939a1a3749d33754);
 
                 string sImgExt = TDrawingMLWriter.VisitImport(ei);
                 n3f809ea9702f4666aead4dae1af7a293.IsHostInList(rd472c37ce7e74bc49727960fec02c9a3, sImgExt, blipIndex, null, false);

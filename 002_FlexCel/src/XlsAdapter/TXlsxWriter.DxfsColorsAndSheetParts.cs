@@ -251,12 +251,12 @@ internal partial class TXlsxWriter
         // partCounters holds the per-part-kind counters shared by all sheets for the same reason.
         // It starts from the default value and is updated in place through ref fields.
         TXlsxPartCounters partCounters = default(TXlsxPartCounters);
-        for (int i = 0; i < sa6e1466dfe524a569ddcc74f109e88c4.fd5e4cb4222b141338ddfee2c6f677bff.u583d064429a74a0e99d53aa6d21d4912; i++)
+        for (int i = 0; i < sa6e1466dfe524a569ddcc74f109e88c4._Sheets.u583d064429a74a0e99d53aa6d21d4912; i++)
         {
             n3f809ea9702f4666aead4dae1af7a293.TestBsonNull();
             // sheetNumber is 1-based and follows the position in the sheet list, including sheets
             // skipped in WriteSheet. For example, the third entry is always sheet 3.
-            WriteSheet(sa6e1466dfe524a569ddcc74f109e88c4.fd5e4cb4222b141338ddfee2c6f677bff[i], i+1, ref legacyDrawingIndex, ref dxf, ref partCounters, isDateForm);
+            WriteSheet(sa6e1466dfe524a569ddcc74f109e88c4._Sheets[i], i+1, ref legacyDrawingIndex, ref dxf, ref partCounters, isDateForm);
         }
     }
 

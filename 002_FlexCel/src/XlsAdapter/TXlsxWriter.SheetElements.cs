@@ -135,7 +135,7 @@ namespace FlexCel.XlsAdapter
         {
             rd472c37ce7e74bc49727960fec02c9a3.FindNextTool("sheetData", false);
 
-            bool writeOption = sa6e1466dfe524a569ddcc74f109e88c4.b86dcf7e937e748cf96f090251df9b16a.MarshalAs;
+            bool writeOption = sa6e1466dfe524a569ddcc74f109e88c4.Globals.MarshalAs;
 
             for (int i = 0; i < sheet.FindContact.oc35139c6e941408bae3911419038ee0c; i = checked(i + 1))
             {

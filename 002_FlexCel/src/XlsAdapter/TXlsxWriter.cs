@@ -45,7 +45,7 @@ namespace FlexCel.XlsAdapter
 
 		internal TWorkbookGlobals f9c43c9ad5bff4e88bc6b33002fc7d0b3
 		{
-			get { return sa6e1466dfe524a569ddcc74f109e88c4.b86dcf7e937e748cf96f090251df9b16a; }
+			get { return sa6e1466dfe524a569ddcc74f109e88c4.Globals; }
 		}
 
 		internal void PutRecord(TProtection protection, byte[] data, bool isMacroEnabled, bool isTemplate)
@@ -53,9 +53,9 @@ namespace FlexCel.XlsAdapter
 			sa6e1466dfe524a569ddcc74f109e88c4.GetHttpVerb();
 			f9c43c9ad5bff4e88bc6b33002fc7d0b3.fbd09b31a49ec455e9cc30bcec2c1b76c.PutBuffer();
 			// The tables take their column names from their header rows before any formula that names a column is written.
-			for (int i = 0; i < sa6e1466dfe524a569ddcc74f109e88c4.fd5e4cb4222b141338ddfee2c6f677bff.u583d064429a74a0e99d53aa6d21d4912; i++)
+			for (int i = 0; i < sa6e1466dfe524a569ddcc74f109e88c4._Sheets.u583d064429a74a0e99d53aa6d21d4912; i++)
 			{
-				TSheet sheet = sa6e1466dfe524a569ddcc74f109e88c4.fd5e4cb4222b141338ddfee2c6f677bff[i];
+				TSheet sheet = sa6e1466dfe524a569ddcc74f109e88c4._Sheets[i];
 				for (int t = 0; t < sheet.InvalidRequest.Count; t++)
 					sheet.InvalidRequest[t].ya4447dc7252a49a0a3a22b9ef1773b79.t77ae682f06c54d2bb96fb4eb56bc9ac1(zcb25a91a51b44541bfbc930ce76d8d73, sheet.InvalidRequest[t], null, sheet.FindContact, false);
 			}
@@ -179,7 +179,7 @@ namespace FlexCel.XlsAdapter
 			rd472c37ce7e74bc49727960fec02c9a3.Test1747("fileSharing");
 			rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("readOnlyRecommended", f9c43c9ad5bff4e88bc6b33002fc7d0b3.ubf92da9c2a064f46a7c7ab52a460352f.Impulse.c01352fc3462a445492387f70c25666b8, false);
 			string userName = f9c43c9ad5bff4e88bc6b33002fc7d0b3.ubf92da9c2a064f46a7c7ab52a460352f.Impulse.e38c929955a434ac59b588705a0b33e1d;
-			if (sa6e1466dfe524a569ddcc74f109e88c4.b86dcf7e937e748cf96f090251df9b16a.ubf92da9c2a064f46a7c7ab52a460352f.CommandStore != null)
+			if (sa6e1466dfe524a569ddcc74f109e88c4.Globals.ubf92da9c2a064f46a7c7ab52a460352f.CommandStore != null)
 			{
 				rd472c37ce7e74bc49727960fec02c9a3.ComputeAlign("reservationPassword", f9c43c9ad5bff4e88bc6b33002fc7d0b3.ubf92da9c2a064f46a7c7ab52a460352f.Impulse.ca1c886a97d09451eb840884ebd1d0d39, 4);
 				// When the reservation password is written, an empty user name is replaced by a
@@ -332,7 +332,7 @@ namespace FlexCel.XlsAdapter
 				// Sheets of type Other are skipped, but the loop index is still passed on. Sheet
 				// part numbers therefore follow the sheet's position in the workbook, not how many
 				// sheets were written, and gaps are possible.
-				if (sa6e1466dfe524a569ddcc74f109e88c4.fd5e4cb4222b141338ddfee2c6f677bff[i].ybd5d52be74d44e0a9df1657eb8501f85 == TSheetType.Other) continue;
+				if (sa6e1466dfe524a569ddcc74f109e88c4._Sheets[i].ybd5d52be74d44e0a9df1657eb8501f85 == TSheetType.Other) continue;
 				WriteSheet(f9c43c9ad5bff4e88bc6b33002fc7d0b3.y20fb6cefc1e447b1ac9d2c6dff5049c1.k568ce444e6bd4df49cc064dee3635576[i], f9c43c9ad5bff4e88bc6b33002fc7d0b3.y20fb6cefc1e447b1ac9d2c6dff5049c1.AddAction(i), i);
 			}
 			rd472c37ce7e74bc49727960fec02c9a3.BothWays();
@@ -414,8 +414,8 @@ namespace FlexCel.XlsAdapter
 			int sheet = name.MachineHash;
 			// A negative index or one past the sheet count counts as invalid, so the indexer below
 			// is never reached out of range.
-			if (sheet < 0 || sheet >= sa6e1466dfe524a569ddcc74f109e88c4.fd5e4cb4222b141338ddfee2c6f677bff.u583d064429a74a0e99d53aa6d21d4912) return false;
-			return sa6e1466dfe524a569ddcc74f109e88c4.fd5e4cb4222b141338ddfee2c6f677bff[sheet].CheckResult();
+			if (sheet < 0 || sheet >= sa6e1466dfe524a569ddcc74f109e88c4._Sheets.u583d064429a74a0e99d53aa6d21d4912) return false;
+			return sa6e1466dfe524a569ddcc74f109e88c4._Sheets[sheet].CheckResult();
 		}
 
 		private void WriteDefinedName(TNameRecord name)

@@ -385,19 +385,19 @@ namespace FlexCel.XlsAdapter
 
         public override TDataConnections GetDataConnections()
         {
-            return new WeirdEndPoint().AddKey(HttpPortCmd.b86dcf7e937e748cf96f090251df9b16a.jb7c4564f45fc475997254e94589b8ea5, StrictOpenXml);
+            return new WeirdEndPoint().AddKey(HttpPortCmd.Globals.jb7c4564f45fc475997254e94589b8ea5, StrictOpenXml);
         }
 
         public override void SetDataConnections(TDataConnections connections)
         {
-            HttpPortCmd.b86dcf7e937e748cf96f090251df9b16a.jb7c4564f45fc475997254e94589b8ea5 = new PosDouble().HashSettings(connections, StrictOpenXml);
+            HttpPortCmd.Globals.jb7c4564f45fc475997254e94589b8ea5 = new PosDouble().HashSettings(connections, StrictOpenXml);
         }
 
         #region Charts
         /// <summary>
         /// The chart count is read from the active sheet; NugetFile is one-based.
         /// </summary>
-        public override int ChartCount { get { Logical3(); return HttpPortCmd.fd5e4cb4222b141338ddfee2c6f677bff[NugetFile - 1].w721a5941756f430195a72be5d24f20ac; } }
+        public override int ChartCount { get { Logical3(); return HttpPortCmd._Sheets[NugetFile - 1].w721a5941756f430195a72be5d24f20ac; } }
 
         public override ExcelChart GetChart(int objectIndex, string objectPath)
         {
@@ -411,7 +411,7 @@ namespace FlexCel.XlsAdapter
             }
             else
             {
-                appInsights = new TCellList(HttpPortCmd.b86dcf7e937e748cf96f090251df9b16a, null, null, false);
+                appInsights = new TCellList(HttpPortCmd.Globals, null, null, false);
             }
 
             TChartSheet te = null;
@@ -462,7 +462,7 @@ namespace FlexCel.XlsAdapter
             drawingProps.PicasaWeb.CLIHeader.GetExpecting(chartType, 0);
            
             
-            TChartSheet newChart = new TChartSheet(f0f2b3cb5d56b49dfab76e9dcddbd9da3.b86dcf7e937e748cf96f090251df9b16a, true, new TChartRecords(f0f2b3cb5d56b49dfab76e9dcddbd9da3.b86dcf7e937e748cf96f090251df9b16a, drawingProps, (TObjectProperties)null), Guid.NewGuid());
+            TChartSheet newChart = new TChartSheet(f0f2b3cb5d56b49dfab76e9dcddbd9da3.Globals, true, new TChartRecords(f0f2b3cb5d56b49dfab76e9dcddbd9da3.Globals, drawingProps, (TObjectProperties)null), Guid.NewGuid());
             y589299e8740f4eb087f4d45060c5e1dd.NonceLock.SetStackTrace(this, y589299e8740f4eb087f4d45060c5e1dd, ActiveSheet, objProps, null, false, newChart);            
             // Exactly one object must have been added, because the new chart is then fetched as
             // the last object.
@@ -511,9 +511,9 @@ namespace FlexCel.XlsAdapter
         /// True if dates are stored using the 1904 system instead of the 1900 system.
         /// </summary>
         public override bool OptionsDates1904 { 
-            get { return HttpPortCmd.b86dcf7e937e748cf96f090251df9b16a.MarshalAs;}
+            get { return HttpPortCmd.Globals.MarshalAs;}
             set { Logical3();
-                HttpPortCmd.b86dcf7e937e748cf96f090251df9b16a.MarshalAs = value;}
+                HttpPortCmd.Globals.MarshalAs = value;}
         }
 
         public override bool OptionsR1C1 { 
@@ -522,25 +522,25 @@ namespace FlexCel.XlsAdapter
         }
 
         public override bool OptionsSaveExternalLinkValues { 
-            get {Logical3(); return HttpPortCmd.b86dcf7e937e748cf96f090251df9b16a.g0fa4e68e39244de1a2c015ca98e2f11d;} 
-            set{Logical3(); HttpPortCmd.b86dcf7e937e748cf96f090251df9b16a.g0fa4e68e39244de1a2c015ca98e2f11d = value;}
+            get {Logical3(); return HttpPortCmd.Globals.g0fa4e68e39244de1a2c015ca98e2f11d;} 
+            set{Logical3(); HttpPortCmd.Globals.g0fa4e68e39244de1a2c015ca98e2f11d = value;}
         }
 
         public override bool OptionsPrecisionAsDisplayed { 
-            get {Logical3(); return HttpPortCmd.b86dcf7e937e748cf96f090251df9b16a.ColumnStrProp1;}
-            set{Logical3(); HttpPortCmd.b86dcf7e937e748cf96f090251df9b16a.ColumnStrProp1 = value;}
+            get {Logical3(); return HttpPortCmd.Globals.ColumnStrProp1;}
+            set{Logical3(); HttpPortCmd.Globals.ColumnStrProp1 = value;}
         }
 
         public override bool OptionsFullRecalcOnLoad
         {
-            get{Logical3(); return HttpPortCmd.b86dcf7e937e748cf96f090251df9b16a.n34e11d148c7f47459c307a43e778eaa7;}
-            set{Logical3(); HttpPortCmd.b86dcf7e937e748cf96f090251df9b16a.n34e11d148c7f47459c307a43e778eaa7 = value;}
+            get{Logical3(); return HttpPortCmd.Globals.n34e11d148c7f47459c307a43e778eaa7;}
+            set{Logical3(); HttpPortCmd.Globals.n34e11d148c7f47459c307a43e778eaa7 = value;}
         }
 
         public override int OptionsMultithreadRecalc
         {
-            get{Logical3(); return HttpPortCmd.b86dcf7e937e748cf96f090251df9b16a.f2e6316aa3435403199b52938e4757888;}
-            set{Logical3(); HttpPortCmd.b86dcf7e937e748cf96f090251df9b16a.f2e6316aa3435403199b52938e4757888 = value;}
+            get{Logical3(); return HttpPortCmd.Globals.f2e6316aa3435403199b52938e4757888;}
+            set{Logical3(); HttpPortCmd.Globals.f2e6316aa3435403199b52938e4757888 = value;}
         }
 
         #endregion

@@ -97,7 +97,7 @@ namespace FlexCel.XlsAdapter
 			get
 			{
 				UsingClauses.GetTaskType();
-				EnumValueName(DockBarRight, 1, HttpPortCmd.b86dcf7e937e748cf96f090251df9b16a.ClauseHandlers.Length, FlxParam.Window);
+				EnumValueName(DockBarRight, 1, HttpPortCmd.Globals.ClauseHandlers.Length, FlxParam.Window);
 				return UsingClauses.IntentProperty[DockBarRight - 1];
 			}
 		}
@@ -131,8 +131,8 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		public override void AddWindow()
 		{
-			HttpPortCmd.b86dcf7e937e748cf96f090251df9b16a.GetFilledData();
-			HttpPortCmd.fd5e4cb4222b141338ddfee2c6f677bff.WordBoundary4();
+			HttpPortCmd.Globals.GetFilledData();
+			HttpPortCmd._Sheets.WordBoundary4();
 		}
 
 		/// <summary>
@@ -147,8 +147,8 @@ namespace FlexCel.XlsAdapter
 			}
 			
 			EnumValueName(windowIndex, 1, WindowCount, FlxParam.SheetIndex);
-			HttpPortCmd.b86dcf7e937e748cf96f090251df9b16a.FormatObject(windowIndex - 1);
-			HttpPortCmd.fd5e4cb4222b141338ddfee2c6f677bff.NoOtherStreams(windowIndex - 1);
+			HttpPortCmd.Globals.FormatObject(windowIndex - 1);
+			HttpPortCmd._Sheets.NoOtherStreams(windowIndex - 1);
 		}
 
 		/// <summary>
@@ -158,7 +158,7 @@ namespace FlexCel.XlsAdapter
 		{
 			get
 			{
-				return HttpPortCmd.b86dcf7e937e748cf96f090251df9b16a.ClauseHandlers.Length;
+				return HttpPortCmd.Globals.ClauseHandlers.Length;
 			}
 		}
 
@@ -321,7 +321,7 @@ namespace FlexCel.XlsAdapter
 
 		private void InsertEntity(int worksheet)
 		{
-			if (worksheet < 1 || worksheet > HttpPortCmd.fd5e4cb4222b141338ddfee2c6f677bff.u583d064429a74a0e99d53aa6d21d4912) XlsMessages.ThrowException(XlsErr.ErrInvalidSheetNo, worksheet, 1, HttpPortCmd.fd5e4cb4222b141338ddfee2c6f677bff.u583d064429a74a0e99d53aa6d21d4912);
+			if (worksheet < 1 || worksheet > HttpPortCmd._Sheets.u583d064429a74a0e99d53aa6d21d4912) XlsMessages.ThrowException(XlsErr.ErrInvalidSheetNo, worksheet, 1, HttpPortCmd._Sheets.u583d064429a74a0e99d53aa6d21d4912);
 		}
 
 		private void DownloadText(TXlsCellRange[] range1)
@@ -365,7 +365,7 @@ namespace FlexCel.XlsAdapter
 		{
 			get
 			{
-				return HttpPortCmd.b86dcf7e937e748cf96f090251df9b16a.TimeSpanField;
+				return HttpPortCmd.Globals.TimeSpanField;
 			}
 		}
 
@@ -394,8 +394,8 @@ namespace FlexCel.XlsAdapter
 			get
 			{
 				CreateEventA();
-				TExcelFileFormat ret = HttpPortCmd.b86dcf7e937e748cf96f090251df9b16a.k23234df6a00049d59619bdab6c99a5ba.GetIDList();
-				if (ret >= TExcelFileFormat.Xlsx) return HttpPortCmd.b86dcf7e937e748cf96f090251df9b16a.q7d2381fbd90146a6add6a330e2233c0e.FileFormat();
+				TExcelFileFormat ret = HttpPortCmd.Globals.k23234df6a00049d59619bdab6c99a5ba.GetIDList();
+				if (ret >= TExcelFileFormat.Xlsx) return HttpPortCmd.Globals.q7d2381fbd90146a6add6a330e2233c0e.FileFormat();
 				return ret;
 			}
 		}
@@ -781,15 +781,15 @@ namespace FlexCel.XlsAdapter
 					}
 
 					HttpPortCmd.ZeroInZeroOut();
-					using (HttpPortCmd.b86dcf7e937e748cf96f090251df9b16a.NotEmpty())
+					using (HttpPortCmd.Globals.NotEmpty())
 					{
 						TSharedStringTable aro = ExecuteHook(HttpPortCmd);
 						Int32Enum pointerReqBase = DivRem();
 
-						if (workbookStream | knownHeader) xlsWriter = new TBiff8Loader(cfd, HttpPortCmd.b86dcf7e937e748cf96f090251df9b16a.p83fce3cfee9d415389127d0f78787857, aro, this, HttpPortCmd.b86dcf7e937e748cf96f090251df9b16a.p590ac6a813084a1db1d48b1be9b6efdb, HttpPortCmd.b86dcf7e937e748cf96f090251df9b16a.gec18d0ce952443ea890ed122a8763a4f, new TEncryptionData(Protection), XlsBiffVersion, HttpPortCmd.b86dcf7e937e748cf96f090251df9b16a.cb9de58909b4344b59871acec9239307c, pointerReqBase, HttpPortCmd.b86dcf7e937e748cf96f090251df9b16a.TimeSpanField, HttpPortCmd.b86dcf7e937e748cf96f090251df9b16a);
+						if (workbookStream | knownHeader) xlsWriter = new TBiff8Loader(cfd, HttpPortCmd.Globals.p83fce3cfee9d415389127d0f78787857, aro, this, HttpPortCmd.Globals.p590ac6a813084a1db1d48b1be9b6efdb, HttpPortCmd.Globals.gec18d0ce952443ea890ed122a8763a4f, new TEncryptionData(Protection), XlsBiffVersion, HttpPortCmd.Globals.cb9de58909b4344b59871acec9239307c, pointerReqBase, HttpPortCmd.Globals.TimeSpanField, HttpPortCmd.Globals);
 						else if (rawFile)
 						{
-							xlsWriter = new TBiff2To4Loader(aStream, HttpPortCmd.b86dcf7e937e748cf96f090251df9b16a.p83fce3cfee9d415389127d0f78787857, aro, this, HttpPortCmd.b86dcf7e937e748cf96f090251df9b16a.p590ac6a813084a1db1d48b1be9b6efdb, HttpPortCmd.b86dcf7e937e748cf96f090251df9b16a.gec18d0ce952443ea890ed122a8763a4f, new TEncryptionData(Protection), HttpPortCmd.b86dcf7e937e748cf96f090251df9b16a.cb9de58909b4344b59871acec9239307c, pointerReqBase, HttpPortCmd.b86dcf7e937e748cf96f090251df9b16a);
+							xlsWriter = new TBiff2To4Loader(aStream, HttpPortCmd.Globals.p83fce3cfee9d415389127d0f78787857, aro, this, HttpPortCmd.Globals.p590ac6a813084a1db1d48b1be9b6efdb, HttpPortCmd.Globals.gec18d0ce952443ea890ed122a8763a4f, new TEncryptionData(Protection), HttpPortCmd.Globals.cb9de58909b4344b59871acec9239307c, pointerReqBase, HttpPortCmd.Globals);
 							if (!((TBiff2To4Loader)xlsWriter).HidePreview())
 							{
 								aStream.Position = base_pos;
@@ -802,9 +802,9 @@ namespace FlexCel.XlsAdapter
 							if (string.IsNullOrEmpty(baseName)) baseName = "Sheet"; 
 							baseName = EntryThisSym.ForOpenType(baseName);
 
-							HttpPortCmd.b86dcf7e937e748cf96f090251df9b16a.CompileExpr(1, new TBoundSheetRecord(0, baseName, (string)null));
+							HttpPortCmd.Globals.CompileExpr(1, new TBoundSheetRecord(0, baseName, (string)null));
 						}
-						else xlsWriter = new MongoQuery(cfd, HttpPortCmd.b86dcf7e937e748cf96f090251df9b16a.p83fce3cfee9d415389127d0f78787857, aro, this, HttpPortCmd.b86dcf7e937e748cf96f090251df9b16a.p590ac6a813084a1db1d48b1be9b6efdb, HttpPortCmd.b86dcf7e937e748cf96f090251df9b16a.gec18d0ce952443ea890ed122a8763a4f, new TEncryptionData(Protection), XlsBiffVersion, HttpPortCmd.b86dcf7e937e748cf96f090251df9b16a.cb9de58909b4344b59871acec9239307c, pointerReqBase, xlsFileEncoding, HttpPortCmd.b86dcf7e937e748cf96f090251df9b16a);
+						else xlsWriter = new MongoQuery(cfd, HttpPortCmd.Globals.p83fce3cfee9d415389127d0f78787857, aro, this, HttpPortCmd.Globals.p590ac6a813084a1db1d48b1be9b6efdb, HttpPortCmd.Globals.gec18d0ce952443ea890ed122a8763a4f, new TEncryptionData(Protection), XlsBiffVersion, HttpPortCmd.Globals.cb9de58909b4344b59871acec9239307c, pointerReqBase, xlsFileEncoding, HttpPortCmd.Globals);
 
 						HttpPortCmd.LengthRange(xlsWriter, Protection);
 
@@ -833,22 +833,22 @@ namespace FlexCel.XlsAdapter
 			}
 
 			ActiveBuffer2();
-			UsingClauses = HttpPortCmd.fd5e4cb4222b141338ddfee2c6f677bff[NugetFile - 1];
+			UsingClauses = HttpPortCmd._Sheets[NugetFile - 1];
 			SpeedOrders = TFileFormats.Xls;
 			if (xlsWriter != null) xlsWriter.ToStreamAsync();
 
 			if (newFile)
 			{
-				HttpPortCmd.fd5e4cb4222b141338ddfee2c6f677bff[0].SetTop();
-				if (HttpPortCmd.b86dcf7e937e748cf96f090251df9b16a.Hierarchy != null) HttpPortCmd.b86dcf7e937e748cf96f090251df9b16a.Hierarchy.j4c2472a6f5f8439a8bf1c29ab7ff91bd = false;
+				HttpPortCmd._Sheets[0].SetTop();
+				if (HttpPortCmd.Globals.Hierarchy != null) HttpPortCmd.Globals.Hierarchy.j4c2472a6f5f8439a8bf1c29ab7ff91bd = false;
 			}
 			return true;
 		}
 
 		private void ActiveBuffer2()
 		{
-			for (int i = 0; i < HttpPortCmd.b86dcf7e937e748cf96f090251df9b16a.ClauseHandlers.Length; i++)
-				if (HttpPortCmd.NDCTest(i) < 0 || HttpPortCmd.NDCTest(i) >= HttpPortCmd.b86dcf7e937e748cf96f090251df9b16a.xcaf6572360814fcc9937b1ea2890057d)
+			for (int i = 0; i < HttpPortCmd.Globals.ClauseHandlers.Length; i++)
+				if (HttpPortCmd.NDCTest(i) < 0 || HttpPortCmd.NDCTest(i) >= HttpPortCmd.Globals.xcaf6572360814fcc9937b1ea2890057d)
 				{
 					HttpPortCmd.TryGetArity(i, 0);
 				}
@@ -870,7 +870,7 @@ namespace FlexCel.XlsAdapter
 		private TSharedStringTable ExecuteHook(TWorkbook hc)
 		{
 			if (VirtualMode) return new TSharedStringTable();
-			return hc.b86dcf7e937e748cf96f090251df9b16a.fbd09b31a49ec455e9cc30bcec2c1b76c;
+			return hc.Globals.fbd09b31a49ec455e9cc30bcec2c1b76c;
 		}
 
 		private Int32Enum DivRem()

@@ -8,19 +8,19 @@ namespace FlexCel.XlsAdapter
 		private void StringifyHtml(List<PongMessage> messageQueue)
 		{
 			// A self-closing element has no children: it is consumed and nothing is added.
-			if (fd26feb33ea3844ad8db78a766ff60b8d.EndOfStream)
+			if (dataReader.EndOfStream)
 			{
-				fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom();
+				dataReader.CreateFrom();
 				return;
 			}
 
-			string entitlement = fd26feb33ea3844ad8db78a766ff60b8d.PopToken();
+			string entitlement = dataReader.PopToken();
 			// Only an element that opens successfully is walked; the loop ends at the matching end
 			// tag found by the name captured above.
-			if (fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom())
-				while (!fd26feb33ea3844ad8db78a766ff60b8d.UpdateTab(entitlement))
+			if (dataReader.CreateFrom())
+				while (!dataReader.UpdateTab(entitlement))
 				{
-					switch (fd26feb33ea3844ad8db78a766ff60b8d.OpenIdSelector())
+					switch (dataReader.OpenIdSelector())
 					{
 						#region
 						case "bandFmt":
@@ -35,7 +35,7 @@ namespace FlexCel.XlsAdapter
 						#endregion
 
 						default:
-							fd26feb33ea3844ad8db78a766ff60b8d.XmlAndJson();
+							dataReader.XmlAndJson();
 							break;
 					}
 				}
@@ -48,19 +48,19 @@ namespace FlexCel.XlsAdapter
 		private void AddFolder(out PongMessage m)
 		{
 			m = null;
-			if (fd26feb33ea3844ad8db78a766ff60b8d.EndOfStream)
+			if (dataReader.EndOfStream)
 			{
-				fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom();
+				dataReader.CreateFrom();
 				return;
 			}
 
-			string validEntitlement = fd26feb33ea3844ad8db78a766ff60b8d.PopToken();
-			if (!fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom()) return;
+			string validEntitlement = dataReader.PopToken();
+			if (!dataReader.CreateFrom()) return;
 			m = new PongMessage();
 
-			while (!fd26feb33ea3844ad8db78a766ff60b8d.UpdateTab(validEntitlement))
+			while (!dataReader.UpdateTab(validEntitlement))
 			{
-				switch (fd26feb33ea3844ad8db78a766ff60b8d.OpenIdSelector())
+				switch (dataReader.OpenIdSelector())
 				{
 					#region Pdf
 					case "idx": m.UID = LongStringTest(); break;
@@ -68,7 +68,7 @@ namespace FlexCel.XlsAdapter
 					case "spPr": TestSparse(out m.writer); break;
 					#endregion
 
-					default: fd26feb33ea3844ad8db78a766ff60b8d.XmlAndJson(); break;
+					default: dataReader.XmlAndJson(); break;
 				}
 			}
 		}
@@ -81,22 +81,22 @@ namespace FlexCel.XlsAdapter
 			MemberExpr m = new MemberExpr();
 			toList.Add(m);
 
-			if (fd26feb33ea3844ad8db78a766ff60b8d.EndOfStream)
+			if (dataReader.EndOfStream)
 			{
-				fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom();
+				dataReader.CreateFrom();
 				return;
 			}
 
-			string validEntitlement = fd26feb33ea3844ad8db78a766ff60b8d.PopToken();
-			if (!fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom()) return;
+			string validEntitlement = dataReader.PopToken();
+			if (!dataReader.CreateFrom()) return;
 
 			List<PongMessage> iterators = new List<PongMessage>();
 
-			while (!fd26feb33ea3844ad8db78a766ff60b8d.UpdateTab(validEntitlement))
+			while (!dataReader.UpdateTab(validEntitlement))
 			{
 				// The element name is read here only to position the reader; CreateIterator
 				// decides what to do with it.
-				fd26feb33ea3844ad8db78a766ff60b8d.OpenIdSelector();
+				dataReader.OpenIdSelector();
 				CreateIterator(m, iterators);
 			}
 
@@ -114,18 +114,18 @@ namespace FlexCel.XlsAdapter
 			PintaCanvas b = new PintaCanvas();
 			toList.Add(b);
 
-			if (fd26feb33ea3844ad8db78a766ff60b8d.EndOfStream)
+			if (dataReader.EndOfStream)
 			{
-				fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom();
+				dataReader.CreateFrom();
 				return;
 			}
 
-			string validEntitlement = fd26feb33ea3844ad8db78a766ff60b8d.PopToken();
-			if (!fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom()) return;
+			string validEntitlement = dataReader.PopToken();
+			if (!dataReader.CreateFrom()) return;
 
-			while (!fd26feb33ea3844ad8db78a766ff60b8d.UpdateTab(validEntitlement))
+			while (!dataReader.UpdateTab(validEntitlement))
 			{
-				switch (fd26feb33ea3844ad8db78a766ff60b8d.OpenIdSelector())
+				switch (dataReader.OpenIdSelector())
 				{
 					#region Pdf
 					case "varyColors": b.varyColors = EntireBuffer(); break;
@@ -164,18 +164,18 @@ namespace FlexCel.XlsAdapter
 
 		private void EventsEmitted(SubDestination ser)
 		{
-			if (fd26feb33ea3844ad8db78a766ff60b8d.EndOfStream)
+			if (dataReader.EndOfStream)
 			{
-				fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom();
+				dataReader.CreateFrom();
 				return;
 			}
 
-			string entitlement = fd26feb33ea3844ad8db78a766ff60b8d.PopToken();
-			if (!fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom()) return;
+			string entitlement = dataReader.PopToken();
+			if (!dataReader.CreateFrom()) return;
 			List<Examples> dpts = new List<Examples>();
-			while (!fd26feb33ea3844ad8db78a766ff60b8d.UpdateTab(entitlement))
+			while (!dataReader.UpdateTab(entitlement))
 			{
-				switch (fd26feb33ea3844ad8db78a766ff60b8d.OpenIdSelector())
+				switch (dataReader.OpenIdSelector())
 				{
 					#region Pdf
 					case "invertIfNegative": ser.k020c033c72924dce8e5f2a89482873e1 = EntireBuffer(); break;
@@ -205,8 +205,8 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		private TXlsxBubbleSizeKind ElemMatch()
 		{
-			string val = fd26feb33ea3844ad8db78a766ff60b8d.GetAttribute("val");
-			fd26feb33ea3844ad8db78a766ff60b8d.AsJEnumerable();
+			string val = dataReader.GetAttribute("val");
+			dataReader.AsJEnumerable();
 			switch (val)
 			{
 				#region Pdf
@@ -228,18 +228,18 @@ namespace FlexCel.XlsAdapter
 			SplatterBrush v = new SplatterBrush();
 			toList.Add(v);
 
-			if (fd26feb33ea3844ad8db78a766ff60b8d.EndOfStream)
+			if (dataReader.EndOfStream)
 			{
-				fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom();
+				dataReader.CreateFrom();
 				return;
 			}
 
-			string validEntitlement = fd26feb33ea3844ad8db78a766ff60b8d.PopToken();
-			if (!fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom()) return;
+			string validEntitlement = dataReader.PopToken();
+			if (!dataReader.CreateFrom()) return;
 
-			while (!fd26feb33ea3844ad8db78a766ff60b8d.UpdateTab(validEntitlement))
+			while (!dataReader.UpdateTab(validEntitlement))
 			{
-				switch (fd26feb33ea3844ad8db78a766ff60b8d.OpenIdSelector())
+				switch (dataReader.OpenIdSelector())
 				{
 					#region Pdf
 					case "crossBetween": v.aId = FindFunction(); break;
@@ -261,8 +261,8 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		private TXlsxCrossBetween FindFunction()
 		{
-			string val = fd26feb33ea3844ad8db78a766ff60b8d.GetAttribute("val");
-			fd26feb33ea3844ad8db78a766ff60b8d.AsJEnumerable();
+			string val = dataReader.GetAttribute("val");
+			dataReader.AsJEnumerable();
 			switch (val)
 			{
 				#region Pdf
@@ -282,19 +282,19 @@ namespace FlexCel.XlsAdapter
 		private void AsNormal(out TXlsxDisplayUnits disp)
 		{
 			disp = null;
-			if (fd26feb33ea3844ad8db78a766ff60b8d.EndOfStream)
+			if (dataReader.EndOfStream)
 			{
-				fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom();
+				dataReader.CreateFrom();
 				return;
 			}
 
-			string validEntitlement = fd26feb33ea3844ad8db78a766ff60b8d.PopToken();
-			if (!fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom()) return;
+			string validEntitlement = dataReader.PopToken();
+			if (!dataReader.CreateFrom()) return;
 			disp = new TXlsxDisplayUnits();
 
-			while (!fd26feb33ea3844ad8db78a766ff60b8d.UpdateTab(validEntitlement))
+			while (!dataReader.UpdateTab(validEntitlement))
 			{
-				switch (fd26feb33ea3844ad8db78a766ff60b8d.OpenIdSelector())
+				switch (dataReader.OpenIdSelector())
 				{
 					#region Pdf
 					case "custUnit": disp.type = TXlsxDisplayUnit.none; disp.custUnit = AddOperator(); break;
@@ -303,10 +303,10 @@ namespace FlexCel.XlsAdapter
 
 					case "dispUnitsLbl": PerformQuery(out disp.dispUnitsLbl); break;
 
-					case "extLst": disp.ReadTableIndex(new TKeptXmlElement(fd26feb33ea3844ad8db78a766ff60b8d)); break;
+					case "extLst": disp.ReadTableIndex(new TKeptXmlElement(dataReader)); break;
 					#endregion
 
-					default: fd26feb33ea3844ad8db78a766ff60b8d.XmlAndJson(); break;
+					default: dataReader.XmlAndJson(); break;
 				}
 			}
 		}
@@ -316,8 +316,8 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		private TXlsxDisplayUnit LoadModuleFile()
 		{
-			string val = fd26feb33ea3844ad8db78a766ff60b8d.GetAttribute("val");
-			fd26feb33ea3844ad8db78a766ff60b8d.AsJEnumerable();
+			string val = dataReader.GetAttribute("val");
+			dataReader.AsJEnumerable();
 			switch (val)
 			{
 				#region Pdf
@@ -350,19 +350,19 @@ namespace FlexCel.XlsAdapter
 		private void PerformQuery(out ComLogger dispUnitsLbl)
 		{
 			dispUnitsLbl = null;
-			if (fd26feb33ea3844ad8db78a766ff60b8d.EndOfStream)
+			if (dataReader.EndOfStream)
 			{
-				fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom();
+				dataReader.CreateFrom();
 				return;
 			}
 
-			string validEntitlement = fd26feb33ea3844ad8db78a766ff60b8d.PopToken();
-			if (!fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom()) return;
+			string validEntitlement = dataReader.PopToken();
+			if (!dataReader.CreateFrom()) return;
 			dispUnitsLbl = new ComLogger();
 
-			while (!fd26feb33ea3844ad8db78a766ff60b8d.UpdateTab(validEntitlement))
+			while (!dataReader.UpdateTab(validEntitlement))
 			{
-				switch (fd26feb33ea3844ad8db78a766ff60b8d.OpenIdSelector())
+				switch (dataReader.OpenIdSelector())
 				{
 					#region Pdf
 					case "layout": ValidateChange(out dispUnitsLbl.Redirect); break;
@@ -373,7 +373,7 @@ namespace FlexCel.XlsAdapter
 
 					case "txPr": HashPublicKey(out dispUnitsLbl.Block); break;
 
-					default: fd26feb33ea3844ad8db78a766ff60b8d.XmlAndJson(); break;
+					default: dataReader.XmlAndJson(); break;
 					#endregion
 
 				}
@@ -388,18 +388,18 @@ namespace FlexCel.XlsAdapter
 			SystemRoles t = new SystemRoles();
 			toList.Add(t);
 
-			if (fd26feb33ea3844ad8db78a766ff60b8d.EndOfStream)
+			if (dataReader.EndOfStream)
 			{
-				fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom();
+				dataReader.CreateFrom();
 				return;
 			}
 
-			string validEntitlement = fd26feb33ea3844ad8db78a766ff60b8d.PopToken();
-			if (!fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom()) return;
+			string validEntitlement = dataReader.PopToken();
+			if (!dataReader.CreateFrom()) return;
 
-			while (!fd26feb33ea3844ad8db78a766ff60b8d.UpdateTab(validEntitlement))
+			while (!dataReader.UpdateTab(validEntitlement))
 			{
-				switch (fd26feb33ea3844ad8db78a766ff60b8d.OpenIdSelector())
+				switch (dataReader.OpenIdSelector())
 				{
 					#region Pdf
 					case "auto": t.auto = EntireBuffer(); break;
@@ -426,8 +426,8 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		private TXlsxLabelAlign FindChildren()
 		{
-			string val = fd26feb33ea3844ad8db78a766ff60b8d.GetAttribute("val");
-			fd26feb33ea3844ad8db78a766ff60b8d.AsJEnumerable();
+			string val = dataReader.GetAttribute("val");
+			dataReader.AsJEnumerable();
 			switch (val)
 			{
 				#region Pdf
@@ -451,18 +451,18 @@ namespace FlexCel.XlsAdapter
 			TXlsxDateAxis c = new TXlsxDateAxis();
 			toList.Add(c);
 
-			if (fd26feb33ea3844ad8db78a766ff60b8d.EndOfStream)
+			if (dataReader.EndOfStream)
 			{
-				fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom();
+				dataReader.CreateFrom();
 				return;
 			}
 
-			string validEntitlement = fd26feb33ea3844ad8db78a766ff60b8d.PopToken();
-			if (!fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom()) return;
+			string validEntitlement = dataReader.PopToken();
+			if (!dataReader.CreateFrom()) return;
 
-			while (!fd26feb33ea3844ad8db78a766ff60b8d.UpdateTab(validEntitlement))
+			while (!dataReader.UpdateTab(validEntitlement))
 			{
-				switch (fd26feb33ea3844ad8db78a766ff60b8d.OpenIdSelector())
+				switch (dataReader.OpenIdSelector())
 				{
 					#region Pdf
 					case "auto": c.auto = EntireBuffer(); break;
@@ -499,8 +499,8 @@ namespace FlexCel.XlsAdapter
 
 		private TDateUnits? InitializeIoC()
 		{
-			string val = fd26feb33ea3844ad8db78a766ff60b8d.GetAttribute("val");
-			fd26feb33ea3844ad8db78a766ff60b8d.AsJEnumerable();
+			string val = dataReader.GetAttribute("val");
+			dataReader.AsJEnumerable();
 			switch (val)
 			{
 				#region Pdf
@@ -529,18 +529,18 @@ namespace FlexCel.XlsAdapter
 			LeafVFuncOff lblOffset = new LeafVFuncOff();
 			toList.Add(lblOffset);
 
-			if (fd26feb33ea3844ad8db78a766ff60b8d.EndOfStream)
+			if (dataReader.EndOfStream)
 			{
-				fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom();
+				dataReader.CreateFrom();
 				return;
 			}
 
-			string validEntitlement = fd26feb33ea3844ad8db78a766ff60b8d.PopToken();
-			if (!fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom()) return;
+			string validEntitlement = dataReader.PopToken();
+			if (!dataReader.CreateFrom()) return;
 
-			while (!fd26feb33ea3844ad8db78a766ff60b8d.UpdateTab(validEntitlement))
+			while (!dataReader.UpdateTab(validEntitlement))
 			{
-				switch (fd26feb33ea3844ad8db78a766ff60b8d.OpenIdSelector())
+				switch (dataReader.OpenIdSelector())
 				{
 					#region Pdf
 					case "tickLblSkip": lblOffset.FirstId = BuildOptions(); break;
@@ -566,7 +566,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		private void CtorBadUri(TXlsxChartAxis ax)
 		{
-			switch (fd26feb33ea3844ad8db78a766ff60b8d.OpenIdSelector())
+			switch (dataReader.OpenIdSelector())
 			{
 				#region Pdf
 				case "axId": ax.uid = LongStringTest(); break;
@@ -611,9 +611,9 @@ namespace FlexCel.XlsAdapter
 					ax.crossAtValue = AddOperator();
 					break;
 
-				case "extLst": ax.CreateThunk(new TKeptXmlElement(fd26feb33ea3844ad8db78a766ff60b8d)); break;
+				case "extLst": ax.CreateThunk(new TKeptXmlElement(dataReader)); break;
 
-				default: fd26feb33ea3844ad8db78a766ff60b8d.XmlAndJson(); break;
+				default: dataReader.XmlAndJson(); break;
 				#endregion
 
 			}
@@ -625,19 +625,19 @@ namespace FlexCel.XlsAdapter
 		private void DwordDiv(out TXlsxAxisScaling orientation)
 		{
 			orientation = null;
-			if (fd26feb33ea3844ad8db78a766ff60b8d.EndOfStream)
+			if (dataReader.EndOfStream)
 			{
-				fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom();
+				dataReader.CreateFrom();
 				return;
 			}
 
-			string validEntitlement = fd26feb33ea3844ad8db78a766ff60b8d.PopToken();
-			if (!fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom()) return;
+			string validEntitlement = dataReader.PopToken();
+			if (!dataReader.CreateFrom()) return;
 			orientation = new TXlsxAxisScaling();
 
-			while (!fd26feb33ea3844ad8db78a766ff60b8d.UpdateTab(validEntitlement))
+			while (!dataReader.UpdateTab(validEntitlement))
 			{
-				switch (fd26feb33ea3844ad8db78a766ff60b8d.OpenIdSelector())
+				switch (dataReader.OpenIdSelector())
 				{
 					#region Pdf
 					case "logBase": orientation.logBase = AddOperator(); break;
@@ -648,9 +648,9 @@ namespace FlexCel.XlsAdapter
 
 					case "min": orientation.min = AddOperator(); break;
 
-					case "extLst": orientation.RebuildBundles(new TKeptXmlElement(fd26feb33ea3844ad8db78a766ff60b8d)); break;
+					case "extLst": orientation.RebuildBundles(new TKeptXmlElement(dataReader)); break;
 
-					default: fd26feb33ea3844ad8db78a766ff60b8d.XmlAndJson(); break;
+					default: dataReader.XmlAndJson(); break;
 					#endregion
 
 				}
@@ -662,8 +662,8 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		private TXlsxAxisOrientation AtomHat3()
 		{
-			string val = fd26feb33ea3844ad8db78a766ff60b8d.GetAttribute("val");
-			fd26feb33ea3844ad8db78a766ff60b8d.AsJEnumerable();
+			string val = dataReader.GetAttribute("val");
+			dataReader.AsJEnumerable();
 			switch (val)
 			{
 				#region Pdf
@@ -681,8 +681,8 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		private TXlsxAxisPos SqlDecl()
 		{
-			string val = fd26feb33ea3844ad8db78a766ff60b8d.GetAttribute("val");
-			fd26feb33ea3844ad8db78a766ff60b8d.AsJEnumerable();
+			string val = dataReader.GetAttribute("val");
+			dataReader.AsJEnumerable();
 			switch (val)
 			{
 				#region Pdf
@@ -706,18 +706,18 @@ namespace FlexCel.XlsAdapter
 		private void SaveMessage(out TObjectProperties bullshit)
 		{
 			bullshit = null;
-			if (fd26feb33ea3844ad8db78a766ff60b8d.EndOfStream)
+			if (dataReader.EndOfStream)
 			{
 				bullshit = new TObjectProperties();
-				fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom();
+				dataReader.CreateFrom();
 				return;
 			}
 
-			string entitlement = fd26feb33ea3844ad8db78a766ff60b8d.PopToken();
-			if (!fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom()) return;
-			while (!fd26feb33ea3844ad8db78a766ff60b8d.UpdateTab(entitlement))
+			string entitlement = dataReader.PopToken();
+			if (!dataReader.CreateFrom()) return;
+			while (!dataReader.UpdateTab(entitlement))
 			{
-				switch (fd26feb33ea3844ad8db78a766ff60b8d.OpenIdSelector())
+				switch (dataReader.OpenIdSelector())
 				{
 					#region Pdf
 					case "spPr":
@@ -726,7 +726,7 @@ namespace FlexCel.XlsAdapter
 						break;
 					#endregion
 
-					default: fd26feb33ea3844ad8db78a766ff60b8d.XmlAndJson(); break;
+					default: dataReader.XmlAndJson(); break;
 				}
 			}
 		}
@@ -736,8 +736,8 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		private TTickType StatusMessage8()
 		{
-			string val = fd26feb33ea3844ad8db78a766ff60b8d.GetAttribute("val");
-			fd26feb33ea3844ad8db78a766ff60b8d.AsJEnumerable();
+			string val = dataReader.GetAttribute("val");
+			dataReader.AsJEnumerable();
 			switch (val)
 			{
 				#region Pdf
@@ -759,8 +759,8 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		private TAxisLabelPosition OnPause()
 		{
-			string val = fd26feb33ea3844ad8db78a766ff60b8d.GetAttribute("val");
-			fd26feb33ea3844ad8db78a766ff60b8d.AsJEnumerable();
+			string val = dataReader.GetAttribute("val");
+			dataReader.AsJEnumerable();
 			switch (val)
 			{
 				#region Pdf
@@ -779,8 +779,8 @@ namespace FlexCel.XlsAdapter
 
 		private ProcessHelper IDString()
 		{
-			string val = fd26feb33ea3844ad8db78a766ff60b8d.GetAttribute("val");
-			fd26feb33ea3844ad8db78a766ff60b8d.AsJEnumerable();
+			string val = dataReader.GetAttribute("val");
+			dataReader.AsJEnumerable();
 			switch (val)
 			{
 				#region Pdf

@@ -18,25 +18,25 @@ namespace FlexCel.XlsAdapter
             // When this flag is set, the element is closed through CreateFrom and nothing else is
             // read, so every field keeps its default. The same guard opens every reader in this
             // file.
-            if (fd26feb33ea3844ad8db78a766ff60b8d.IsEmptyElement)
+            if (dataReader.IsEmptyElement)
             {
-                fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom();
+                dataReader.CreateFrom();
                 return;
             }
             // The closing name is taken before CreateFrom advances, and the loop below runs until
             // UpdateTab reports that name. Taking it after the advance would give the loop the
             // wrong end marker.
-            string closeBlock = fd26feb33ea3844ad8db78a766ff60b8d.PopToken();
+            string closeBlock = dataReader.PopToken();
 
             // If CreateFrom reports false, the loop is never entered and the chart stays as
             // created.
-            if (!fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom())
+            if (!dataReader.CreateFrom())
             {
                 return;
             }
-            while (!fd26feb33ea3844ad8db78a766ff60b8d.UpdateTab(closeBlock))
+            while (!dataReader.UpdateTab(closeBlock))
             {
-                switch (fd26feb33ea3844ad8db78a766ff60b8d.OpenIdSelector())
+                switch (dataReader.OpenIdSelector())
                 {
                     case "ser":
                         // Each "ser" child adds one more series, so several of them build up in
@@ -75,20 +75,20 @@ namespace FlexCel.XlsAdapter
             PowFixture chart = new PowFixture();
             tokens.Add(chart);
 
-            if (fd26feb33ea3844ad8db78a766ff60b8d.IsEmptyElement)
+            if (dataReader.IsEmptyElement)
             {
-                fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom();
+                dataReader.CreateFrom();
                 return;
             }
-            string closeBlock = fd26feb33ea3844ad8db78a766ff60b8d.PopToken();
+            string closeBlock = dataReader.PopToken();
 
-            if (!fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom())
+            if (!dataReader.CreateFrom())
             {
                 return;
             }
-            while (!fd26feb33ea3844ad8db78a766ff60b8d.UpdateTab(closeBlock))
+            while (!dataReader.UpdateTab(closeBlock))
             {
-                switch (fd26feb33ea3844ad8db78a766ff60b8d.OpenIdSelector())
+                switch (dataReader.OpenIdSelector())
                 {
                     case "radarStyle":
                         chart.rb0e5862f3bc1417fa828ac44bf575c63 = CleanMessage();
@@ -115,8 +115,8 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         private TXlsxRadarStyle CleanMessage()
         {
-            string style = fd26feb33ea3844ad8db78a766ff60b8d.GetAttribute("val");
-            fd26feb33ea3844ad8db78a766ff60b8d.AsJEnumerable();
+            string style = dataReader.GetAttribute("val");
+            dataReader.AsJEnumerable();
             switch (style)
             {
                 case "standard":
@@ -152,21 +152,21 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         private void AddNullType(RawConnection series)
         {
-            if (fd26feb33ea3844ad8db78a766ff60b8d.IsEmptyElement)
+            if (dataReader.IsEmptyElement)
             {
-                fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom();
+                dataReader.CreateFrom();
                 return;
             }
-            string closeBlock = fd26feb33ea3844ad8db78a766ff60b8d.PopToken();
+            string closeBlock = dataReader.PopToken();
 
-            if (!fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom())
+            if (!dataReader.CreateFrom())
             {
                 return;
             }
             List<Examples> points = new List<Examples>();
-            while (!fd26feb33ea3844ad8db78a766ff60b8d.UpdateTab(closeBlock))
+            while (!dataReader.UpdateTab(closeBlock))
             {
-                switch (fd26feb33ea3844ad8db78a766ff60b8d.OpenIdSelector())
+                switch (dataReader.OpenIdSelector())
                 {
                     case "marker":
                         FlattenImage(out series.oecc9227fdd12450493944814a7adb65a);
@@ -196,20 +196,20 @@ namespace FlexCel.XlsAdapter
             MethodFactory chart = new MethodFactory();
             tokens.Add(chart);
 
-            if (fd26feb33ea3844ad8db78a766ff60b8d.IsEmptyElement)
+            if (dataReader.IsEmptyElement)
             {
-                fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom();
+                dataReader.CreateFrom();
                 return;
             }
-            string closeBlock = fd26feb33ea3844ad8db78a766ff60b8d.PopToken();
+            string closeBlock = dataReader.PopToken();
 
-            if (!fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom())
+            if (!dataReader.CreateFrom())
             {
                 return;
             }
-            while (!fd26feb33ea3844ad8db78a766ff60b8d.UpdateTab(closeBlock))
+            while (!dataReader.UpdateTab(closeBlock))
             {
-                switch (fd26feb33ea3844ad8db78a766ff60b8d.OpenIdSelector())
+                switch (dataReader.OpenIdSelector())
                 {
                     case "scatterStyle":
                         chart.l20c455533d294f18ba5fb08df478b60e = SaveSession();
@@ -235,8 +235,8 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         private OPWrapper2 SaveSession()
         {
-            string style = fd26feb33ea3844ad8db78a766ff60b8d.GetAttribute("val");
-            fd26feb33ea3844ad8db78a766ff60b8d.AsJEnumerable();
+            string style = dataReader.GetAttribute("val");
+            dataReader.AsJEnumerable();
             switch (style)
             {
                 case "none":
@@ -272,21 +272,21 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         private void RepairDatabase(NodeSubsystems series)
         {
-            if (fd26feb33ea3844ad8db78a766ff60b8d.IsEmptyElement)
+            if (dataReader.IsEmptyElement)
             {
-                fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom();
+                dataReader.CreateFrom();
                 return;
             }
-            string closeBlock = fd26feb33ea3844ad8db78a766ff60b8d.PopToken();
+            string closeBlock = dataReader.PopToken();
 
-            if (!fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom())
+            if (!dataReader.CreateFrom())
             {
                 return;
             }
             List<Examples> points = new List<Examples>();
-            while (!fd26feb33ea3844ad8db78a766ff60b8d.UpdateTab(closeBlock))
+            while (!dataReader.UpdateTab(closeBlock))
             {
-                switch (fd26feb33ea3844ad8db78a766ff60b8d.OpenIdSelector())
+                switch (dataReader.OpenIdSelector())
                 {
                     case "marker":
                         FlattenImage(out series.u052a155fddfa4babbd4656fc9abf799f);
@@ -319,20 +319,20 @@ namespace FlexCel.XlsAdapter
             Animal chart = new Animal();
             tokens.Add(chart);
 
-            if (fd26feb33ea3844ad8db78a766ff60b8d.IsEmptyElement)
+            if (dataReader.IsEmptyElement)
             {
-                fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom();
+                dataReader.CreateFrom();
                 return;
             }
-            string closeBlock = fd26feb33ea3844ad8db78a766ff60b8d.PopToken();
+            string closeBlock = dataReader.PopToken();
 
-            if (!fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom())
+            if (!dataReader.CreateFrom())
             {
                 return;
             }
-            while (!fd26feb33ea3844ad8db78a766ff60b8d.UpdateTab(closeBlock))
+            while (!dataReader.UpdateTab(closeBlock))
             {
-                if (fd26feb33ea3844ad8db78a766ff60b8d.OpenIdSelector() == "firstSliceAng")
+                if (dataReader.OpenIdSelector() == "firstSliceAng")
                 {
                     chart.w6a432d54f1714321a5124efab2754c9b = ShouldNotEqual();
                 }
@@ -350,7 +350,7 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         private void AddIncludeFile(RecurExpr chart)
         {
-            switch (fd26feb33ea3844ad8db78a766ff60b8d.OpenIdSelector())
+            switch (dataReader.OpenIdSelector())
             {
                 case "varyColors":
                     chart.t0638394464e746a587c879db8abdc65c = EntireBuffer();
@@ -383,21 +383,21 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         private void TryHandle(OtherSource series)
         {
-            if (fd26feb33ea3844ad8db78a766ff60b8d.IsEmptyElement)
+            if (dataReader.IsEmptyElement)
             {
-                fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom();
+                dataReader.CreateFrom();
                 return;
             }
-            string closeBlock = fd26feb33ea3844ad8db78a766ff60b8d.PopToken();
+            string closeBlock = dataReader.PopToken();
 
-            if (!fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom())
+            if (!dataReader.CreateFrom())
             {
                 return;
             }
             List<Examples> points = new List<Examples>();
-            while (!fd26feb33ea3844ad8db78a766ff60b8d.UpdateTab(closeBlock))
+            while (!dataReader.UpdateTab(closeBlock))
             {
-                switch (fd26feb33ea3844ad8db78a766ff60b8d.OpenIdSelector())
+                switch (dataReader.OpenIdSelector())
                 {
                     case "explosion":
                         series.o97268e2c52194602a203103b12bd789d = ShouldNotEqual();
@@ -426,20 +426,20 @@ namespace FlexCel.XlsAdapter
             OcticonButton chart = new OcticonButton();
             tokens.Add(chart);
 
-            if (fd26feb33ea3844ad8db78a766ff60b8d.IsEmptyElement)
+            if (dataReader.IsEmptyElement)
             {
-                fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom();
+                dataReader.CreateFrom();
                 return;
             }
-            string closeBlock = fd26feb33ea3844ad8db78a766ff60b8d.PopToken();
+            string closeBlock = dataReader.PopToken();
 
-            if (!fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom())
+            if (!dataReader.CreateFrom())
             {
                 return;
             }
-            while (!fd26feb33ea3844ad8db78a766ff60b8d.UpdateTab(closeBlock))
+            while (!dataReader.UpdateTab(closeBlock))
             {
-                fd26feb33ea3844ad8db78a766ff60b8d.OpenIdSelector();
+                dataReader.OpenIdSelector();
                 AddIncludeFile(chart);
             }
         }
@@ -453,20 +453,20 @@ namespace FlexCel.XlsAdapter
             SigType chart = new SigType();
             tokens.Add(chart);
 
-            if (fd26feb33ea3844ad8db78a766ff60b8d.IsEmptyElement)
+            if (dataReader.IsEmptyElement)
             {
-                fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom();
+                dataReader.CreateFrom();
                 return;
             }
-            string closeBlock = fd26feb33ea3844ad8db78a766ff60b8d.PopToken();
+            string closeBlock = dataReader.PopToken();
 
-            if (!fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom())
+            if (!dataReader.CreateFrom())
             {
                 return;
             }
-            while (!fd26feb33ea3844ad8db78a766ff60b8d.UpdateTab(closeBlock))
+            while (!dataReader.UpdateTab(closeBlock))
             {
-                switch (fd26feb33ea3844ad8db78a766ff60b8d.OpenIdSelector())
+                switch (dataReader.OpenIdSelector())
                 {
                     case "firstSliceAng":
                         chart.lfe308e7c5bc24387beffbf3c1b75ace0 = ShouldNotEqual();
@@ -492,20 +492,20 @@ namespace FlexCel.XlsAdapter
             TXlsxBarChart chart = new TXlsxBarChart();
             tokens.Add(chart);
 
-            if (fd26feb33ea3844ad8db78a766ff60b8d.IsEmptyElement)
+            if (dataReader.IsEmptyElement)
             {
-                fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom();
+                dataReader.CreateFrom();
                 return;
             }
-            string closeBlock = fd26feb33ea3844ad8db78a766ff60b8d.PopToken();
+            string closeBlock = dataReader.PopToken();
 
-            if (!fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom())
+            if (!dataReader.CreateFrom())
             {
                 return;
             }
-            while (!fd26feb33ea3844ad8db78a766ff60b8d.UpdateTab(closeBlock))
+            while (!dataReader.UpdateTab(closeBlock))
             {
-                switch (fd26feb33ea3844ad8db78a766ff60b8d.OpenIdSelector())
+                switch (dataReader.OpenIdSelector())
                 {
                     case "gapWidth":
                         chart.d0d0cd6e146a04b1daa11d036e6fbf4b6 = VeryMagic1();
@@ -531,7 +531,7 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         private void MultipleLet(SourceObject chart)
         {
-            switch (fd26feb33ea3844ad8db78a766ff60b8d.OpenIdSelector())
+            switch (dataReader.OpenIdSelector())
             {
                 case "barDir":
                     chart.qdf239dedb2b04dac81c1fa52e44babae = BoolComplex();
@@ -559,8 +559,8 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         private TXlsxBarDirection BoolComplex()
         {
-            string direction = fd26feb33ea3844ad8db78a766ff60b8d.GetAttribute("val");
-            fd26feb33ea3844ad8db78a766ff60b8d.AsJEnumerable();
+            string direction = dataReader.GetAttribute("val");
+            dataReader.AsJEnumerable();
             switch (direction)
             {
                 case "bar":
@@ -588,21 +588,21 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         private void GetJobListener(TypeTuple series)
         {
-            if (fd26feb33ea3844ad8db78a766ff60b8d.IsEmptyElement)
+            if (dataReader.IsEmptyElement)
             {
-                fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom();
+                dataReader.CreateFrom();
                 return;
             }
-            string closeBlock = fd26feb33ea3844ad8db78a766ff60b8d.PopToken();
+            string closeBlock = dataReader.PopToken();
 
-            if (!fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom())
+            if (!dataReader.CreateFrom())
             {
                 return;
             }
             List<Examples> points = new List<Examples>();
-            while (!fd26feb33ea3844ad8db78a766ff60b8d.UpdateTab(closeBlock))
+            while (!dataReader.UpdateTab(closeBlock))
             {
-                switch (fd26feb33ea3844ad8db78a766ff60b8d.OpenIdSelector())
+                switch (dataReader.OpenIdSelector())
                 {
                     case "invertIfNegative":
                         series.a4794778746a34bc697e529a344fe6295 = EntireBuffer();
@@ -634,8 +634,8 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         private TXlsxBarShape AutoComplete()
         {
-            string shape = fd26feb33ea3844ad8db78a766ff60b8d.GetAttribute("val");
-            fd26feb33ea3844ad8db78a766ff60b8d.AsJEnumerable();
+            string shape = dataReader.GetAttribute("val");
+            dataReader.AsJEnumerable();
             switch (shape)
             {
                 case "cone":
@@ -675,20 +675,20 @@ namespace FlexCel.XlsAdapter
             ReaderContext chart = new ReaderContext();
             tokens.Add(chart);
 
-            if (fd26feb33ea3844ad8db78a766ff60b8d.IsEmptyElement)
+            if (dataReader.IsEmptyElement)
             {
-                fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom();
+                dataReader.CreateFrom();
                 return;
             }
-            string closeBlock = fd26feb33ea3844ad8db78a766ff60b8d.PopToken();
+            string closeBlock = dataReader.PopToken();
 
-            if (!fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom())
+            if (!dataReader.CreateFrom())
             {
                 return;
             }
-            while (!fd26feb33ea3844ad8db78a766ff60b8d.UpdateTab(closeBlock))
+            while (!dataReader.UpdateTab(closeBlock))
             {
-                switch (fd26feb33ea3844ad8db78a766ff60b8d.OpenIdSelector())
+                switch (dataReader.OpenIdSelector())
                 {
                     case "gapWidth":
                         chart.ud009fe980d964fdba25dcb89aaad461d = VeryMagic1();
@@ -715,20 +715,20 @@ namespace FlexCel.XlsAdapter
             AnalysisMode chart = new AnalysisMode();
             tokens.Add(chart);
 
-            if (fd26feb33ea3844ad8db78a766ff60b8d.IsEmptyElement)
+            if (dataReader.IsEmptyElement)
             {
-                fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom();
+                dataReader.CreateFrom();
                 return;
             }
-            string closeBlock = fd26feb33ea3844ad8db78a766ff60b8d.PopToken();
+            string closeBlock = dataReader.PopToken();
 
-            if (!fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom())
+            if (!dataReader.CreateFrom())
             {
                 return;
             }
-            while (!fd26feb33ea3844ad8db78a766ff60b8d.UpdateTab(closeBlock))
+            while (!dataReader.UpdateTab(closeBlock))
             {
-                switch (fd26feb33ea3844ad8db78a766ff60b8d.OpenIdSelector())
+                switch (dataReader.OpenIdSelector())
                 {
                     case "ofPieType":
                         chart.sd38c2cf4c592484cb67ad767e6ac52c8 = ToAction();
@@ -763,8 +763,8 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         private TXlsxOfPieType ToAction()
         {
-            string pieType = fd26feb33ea3844ad8db78a766ff60b8d.GetAttribute("val");
-            fd26feb33ea3844ad8db78a766ff60b8d.AsJEnumerable();
+            string pieType = dataReader.GetAttribute("val");
+            dataReader.AsJEnumerable();
             switch (pieType)
             {
                 case "pie":
@@ -781,8 +781,8 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         private TXlsxOfPieSplitType SaveChanges()
         {
-            string splitType = fd26feb33ea3844ad8db78a766ff60b8d.GetAttribute("val");
-            fd26feb33ea3844ad8db78a766ff60b8d.AsJEnumerable();
+            string splitType = dataReader.GetAttribute("val");
+            dataReader.AsJEnumerable();
             switch (splitType)
             {
                 case "auto":
@@ -806,26 +806,26 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         private void AddLinkHeaders(ref long[] points)
         {
-            if (fd26feb33ea3844ad8db78a766ff60b8d.IsEmptyElement)
+            if (dataReader.IsEmptyElement)
             {
-                fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom();
+                dataReader.CreateFrom();
                 return;
             }
-            string closeBlock = fd26feb33ea3844ad8db78a766ff60b8d.PopToken();
+            string closeBlock = dataReader.PopToken();
 
-            if (!fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom())
+            if (!dataReader.CreateFrom())
             {
                 return;
             }
-            while (!fd26feb33ea3844ad8db78a766ff60b8d.UpdateTab(closeBlock))
+            while (!dataReader.UpdateTab(closeBlock))
             {
-                if (fd26feb33ea3844ad8db78a766ff60b8d.OpenIdSelector() == "secondPiePt")
+                if (dataReader.OpenIdSelector() == "secondPiePt")
                 {
                     IsElement(ref points);
                 }
                 else
                 {
-                    fd26feb33ea3844ad8db78a766ff60b8d.XmlAndJson();
+                    dataReader.XmlAndJson();
                 }
             }
         }
@@ -839,21 +839,21 @@ namespace FlexCel.XlsAdapter
             NewTypeContext chart = new NewTypeContext();
             tokens.Add(chart);
 
-            if (fd26feb33ea3844ad8db78a766ff60b8d.IsEmptyElement)
+            if (dataReader.IsEmptyElement)
             {
-                fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom();
+                dataReader.CreateFrom();
                 return;
             }
-            string closeBlock = fd26feb33ea3844ad8db78a766ff60b8d.PopToken();
+            string closeBlock = dataReader.PopToken();
 
-            if (!fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom())
+            if (!dataReader.CreateFrom())
             {
                 return;
             }
             List<PongMessage> bandFormats = new List<PongMessage>();
-            while (!fd26feb33ea3844ad8db78a766ff60b8d.UpdateTab(closeBlock))
+            while (!dataReader.UpdateTab(closeBlock))
             {
-                fd26feb33ea3844ad8db78a766ff60b8d.OpenIdSelector();
+                dataReader.OpenIdSelector();
                 // CreateIterator reads the current name again itself, so the value returned by
                 // OpenIdSelector on the line above is not used.
                 CreateIterator(chart, bandFormats);
@@ -870,7 +870,7 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         private void CreateIterator(LocationRegion chart, List<PongMessage> bandFormats)
         {
-            switch (fd26feb33ea3844ad8db78a766ff60b8d.OpenIdSelector())
+            switch (dataReader.OpenIdSelector())
             {
                 case "axId":
                     MakeRed(ref chart.md4c95154132049a6abffd298a8356ede);
@@ -906,20 +906,20 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         private void TestPolygon3D(ActivityBase series)
         {
-            if (fd26feb33ea3844ad8db78a766ff60b8d.IsEmptyElement)
+            if (dataReader.IsEmptyElement)
             {
-                fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom();
+                dataReader.CreateFrom();
                 return;
             }
-            string closeBlock = fd26feb33ea3844ad8db78a766ff60b8d.PopToken();
+            string closeBlock = dataReader.PopToken();
 
-            if (!fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom())
+            if (!dataReader.CreateFrom())
             {
                 return;
             }
-            while (!fd26feb33ea3844ad8db78a766ff60b8d.UpdateTab(closeBlock))
+            while (!dataReader.UpdateTab(closeBlock))
             {
-                fd26feb33ea3844ad8db78a766ff60b8d.OpenIdSelector();
+                dataReader.OpenIdSelector();
                 DivisionByZero(series);
             }
         }

@@ -4,14 +4,10 @@ namespace FlexCel.XlsAdapter {
         private readonly FlexCel.Core.ExcelFile xlsFile;
         [FlexCel.Core.Borrower]
         private readonly FlexCel.XlsAdapter.TOpenXmlReader dataReader;
-        /// <summary>The part reader under the name the other parts of this class read it by.</summary>
-        private FlexCel.XlsAdapter.TOpenXmlReader fd26feb33ea3844ad8db78a766ff60b8d => dataReader;
         [FlexCel.Core.Borrower]
         private readonly FlexCel.XlsAdapter.InstanceProxy proxy;
         [FlexCel.Core.Borrower]
         private readonly TDrawingMLReader endpoint;
-        /// <summary>The DrawingML reader under the name the other parts of this class call it by.</summary>
-        private TDrawingMLReader da69792aeb0cb4558b03d930dbb0b1ee7 => endpoint;
         [FlexCel.Core.Borrower]
         private readonly TXlsxNamespaces rtlPlugin;
         [FlexCel.Core.Borrower]

@@ -17,20 +17,20 @@ namespace FlexCel.XlsAdapter
         {
             returnValue = null;
             // An empty element carries no children, so it is consumed and the result stays null.
-            if (fd26feb33ea3844ad8db78a766ff60b8d.Origin) {fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom(); return;}
+            if (dataReader.Origin) {dataReader.CreateFrom(); return;}
 
             // The tag name is kept so the loop below knows when this element's closing tag is
             // reached.
-            string tabElement = fd26feb33ea3844ad8db78a766ff60b8d.PopToken();
-            if (!fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom()) return;
+            string tabElement = dataReader.PopToken();
+            if (!dataReader.CreateFrom()) return;
 
             returnValue = new TChartDataTable();
 
             // Loops until the closing tag of the element saved above; every branch must consume
             // its child or the loop never advances.
-            while (!fd26feb33ea3844ad8db78a766ff60b8d.UpdateTab(tabElement))
+            while (!dataReader.UpdateTab(tabElement))
             {
-                switch (fd26feb33ea3844ad8db78a766ff60b8d.OpenIdSelector())
+                switch (dataReader.OpenIdSelector())
                 {
                     case "showHorzBorder":
                         returnValue.ShowHorzBorder = (EntireBuffer());
@@ -51,11 +51,11 @@ namespace FlexCel.XlsAdapter
                         HashPublicKey(out returnValue.TextProperties);
                         break;
                     case "extLst":
-                        returnValue.Announce(new TKeptXmlElement(fd26feb33ea3844ad8db78a766ff60b8d));
+                        returnValue.Announce(new TKeptXmlElement(dataReader));
                         break;
                     default:
                         // Unknown children are skipped whole so later siblings still parse.
-                        fd26feb33ea3844ad8db78a766ff60b8d.XmlAndJson();
+                        dataReader.XmlAndJson();
                         break;
                 }
             }
@@ -67,16 +67,16 @@ namespace FlexCel.XlsAdapter
         private void ShouldFlatten(out SeatUpdated returnValue)
         {
             returnValue = null;
-            if (fd26feb33ea3844ad8db78a766ff60b8d.Origin) {fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom(); return;}
+            if (dataReader.Origin) {dataReader.CreateFrom(); return;}
 
-            string tabElement = fd26feb33ea3844ad8db78a766ff60b8d.PopToken();
-            if (!fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom()) return;
+            string tabElement = dataReader.PopToken();
+            if (!dataReader.CreateFrom()) return;
 
             returnValue = new SeatUpdated();
             List<TXlsxLegendEntry> legendEntryArray = new List<TXlsxLegendEntry>();
-            while (!fd26feb33ea3844ad8db78a766ff60b8d.UpdateTab(tabElement))
+            while (!dataReader.UpdateTab(tabElement))
             {
-                switch (fd26feb33ea3844ad8db78a766ff60b8d.OpenIdSelector())
+                switch (dataReader.OpenIdSelector())
                 {
                     case "legendPos":
                         returnValue.Position = (AddCandidates());
@@ -97,10 +97,10 @@ namespace FlexCel.XlsAdapter
                         HashPublicKey(out returnValue.TextProperties);
                         break;
                     case "extLst":
-                        returnValue.ShowEmailList(new TKeptXmlElement(fd26feb33ea3844ad8db78a766ff60b8d));
+                        returnValue.ShowEmailList(new TKeptXmlElement(dataReader));
                         break;
                     default:
-                        fd26feb33ea3844ad8db78a766ff60b8d.XmlAndJson();
+                        dataReader.XmlAndJson();
                         break;
                 }
             }
@@ -124,9 +124,9 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         private TChartLegendPos AddCandidates()
         {
-            string val = fd26feb33ea3844ad8db78a766ff60b8d.GetAttribute("val");
+            string val = dataReader.GetAttribute("val");
             // Consumes the element after reading its attribute so the caller's loop moves on.
-            fd26feb33ea3844ad8db78a766ff60b8d.AsJEnumerable();
+            dataReader.AsJEnumerable();
 
             switch (val)
             {
@@ -151,15 +151,15 @@ namespace FlexCel.XlsAdapter
         private void GetDoubleValue(out TXlsxLegendEntry returnValue)
         {
             returnValue = null;
-            if (fd26feb33ea3844ad8db78a766ff60b8d.Origin) {fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom(); return;}
+            if (dataReader.Origin) {dataReader.CreateFrom(); return;}
 
-            string tabElement = fd26feb33ea3844ad8db78a766ff60b8d.PopToken();
-            if (!fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom()) return;
+            string tabElement = dataReader.PopToken();
+            if (!dataReader.CreateFrom()) return;
 
             returnValue = new TXlsxLegendEntry();
-            while (!fd26feb33ea3844ad8db78a766ff60b8d.UpdateTab(tabElement))
+            while (!dataReader.UpdateTab(tabElement))
             {
-                switch (fd26feb33ea3844ad8db78a766ff60b8d.OpenIdSelector())
+                switch (dataReader.OpenIdSelector())
                 {
                     case "idx":
                         returnValue.DataTruncation = LongStringTest();
@@ -171,10 +171,10 @@ namespace FlexCel.XlsAdapter
                         HashPublicKey(out returnValue.VInfo.ReadTransfer);
                         break;
                     case "extLst":
-                        returnValue.JobAdded(new TKeptXmlElement(fd26feb33ea3844ad8db78a766ff60b8d));
+                        returnValue.JobAdded(new TKeptXmlElement(dataReader));
                         break;
                     default:
-                        fd26feb33ea3844ad8db78a766ff60b8d.XmlAndJson();
+                        dataReader.XmlAndJson();
                         break;
                 }
             }
@@ -186,8 +186,8 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         private TPlotEmptyCells MoveItem()
         {
-            string val = fd26feb33ea3844ad8db78a766ff60b8d.GetAttribute("val");
-            fd26feb33ea3844ad8db78a766ff60b8d.AsJEnumerable();
+            string val = dataReader.GetAttribute("val");
+            dataReader.AsJEnumerable();
 
             switch (val)
             {

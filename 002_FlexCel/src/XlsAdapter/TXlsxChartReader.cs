@@ -15,29 +15,29 @@ namespace FlexCel.XlsAdapter
         private void IsRequest(CookieEndpoint entry)
         {
             // This must run before the empty-element check below, which returns early.
-            entry.t0cc9cecfbc0d4ed28a049dbc762f6001 = fd26feb33ea3844ad8db78a766ff60b8d.FindFiles("idx", 0);
+            entry.t0cc9cecfbc0d4ed28a049dbc762f6001 = dataReader.FindFiles("idx", 0);
             // An element with no children is consumed here and nothing more is read from it. The
             // same guard opens most readers in this class.
-            if (fd26feb33ea3844ad8db78a766ff60b8d.IsEmptyElement)
+            if (dataReader.IsEmptyElement)
             {
-                fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom();
+                dataReader.CreateFrom();
                 return;
             }
             // The tag name is kept so the loop can tell when the closing tag of this same element
             // is reached, even if children share its name.
-            var tagName = fd26feb33ea3844ad8db78a766ff60b8d.PopToken();
-            if (!fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom()) return;
-            while(!fd26feb33ea3844ad8db78a766ff60b8d.UpdateTab(tagName))
+            var tagName = dataReader.PopToken();
+            if (!dataReader.CreateFrom()) return;
+            while(!dataReader.UpdateTab(tagName))
             {
                 // Only the "v" child is read. Every other child is skipped whole, so unknown
                 // content does not break the loop.
-                if (fd26feb33ea3844ad8db78a766ff60b8d.OpenIdSelector() == "v")
+                if (dataReader.OpenIdSelector() == "v")
                 {
-                    entry.c1a0415904c2f458087b748c7568a0a4d = fd26feb33ea3844ad8db78a766ff60b8d.ListFiles();
+                    entry.c1a0415904c2f458087b748c7568a0a4d = dataReader.ListFiles();
                 }
                 else
                 {
-                    fd26feb33ea3844ad8db78a766ff60b8d.XmlAndJson();
+                    dataReader.XmlAndJson();
                 }
             }
         }
@@ -48,7 +48,7 @@ namespace FlexCel.XlsAdapter
         private void BuildBehavior(out TShapeTextBody block)
         {
             block=new TShapeTextBody();
-            da69792aeb0cb4558b03d930dbb0b1ee7.CreateTopic(ref block,null);
+            endpoint.CreateTopic(ref block,null);
         }
         /// <summary>
         /// The layout stays null when the element is empty or cannot be opened. Callers must allow
@@ -57,19 +57,19 @@ namespace FlexCel.XlsAdapter
         private void ValidateChange(out Redirectable layout)
         {
             layout=null;
-            if (fd26feb33ea3844ad8db78a766ff60b8d.IsEmptyElement)
+            if (dataReader.IsEmptyElement)
             {
-                fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom();
+                dataReader.CreateFrom();
                 return;
             }
-            var tagName = fd26feb33ea3844ad8db78a766ff60b8d.PopToken();
-            if (!fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom()) return;
+            var tagName = dataReader.PopToken();
+            if (!dataReader.CreateFrom()) return;
             // The object is created only once the element is known to have content, so an empty
             // element leaves it null.
             layout=new Redirectable();
-            while(!fd26feb33ea3844ad8db78a766ff60b8d.UpdateTab(tagName))
+            while(!dataReader.UpdateTab(tagName))
             {
-                switch(fd26feb33ea3844ad8db78a766ff60b8d.OpenIdSelector())
+                switch(dataReader.OpenIdSelector())
                 {
                     case "manualLayout":
                         // The manual layout is the only child read into a field. Extension lists
@@ -77,10 +77,10 @@ namespace FlexCel.XlsAdapter
                         GetCheckSum(out layout.u5707b77d4f0a48ef97cfe3c1ca223be7);
                         break;
                     case "extLst":
-                        layout.GetChunkBytes(new TKeptXmlElement(fd26feb33ea3844ad8db78a766ff60b8d));
+                        layout.GetChunkBytes(new TKeptXmlElement(dataReader));
                         break;
                     default:
-                        fd26feb33ea3844ad8db78a766ff60b8d.XmlAndJson();
+                        dataReader.XmlAndJson();
                         break;
                 }
             }
@@ -92,16 +92,16 @@ namespace FlexCel.XlsAdapter
         private void GetCheckSum(out TXlsxManualLayout manualLayout)
         {
             manualLayout=new TXlsxManualLayout();
-            if (fd26feb33ea3844ad8db78a766ff60b8d.IsEmptyElement)
+            if (dataReader.IsEmptyElement)
             {
-                fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom();
+                dataReader.CreateFrom();
                 return;
             }
-            var tagName = fd26feb33ea3844ad8db78a766ff60b8d.PopToken();
-            if (!fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom()) return;
-            while(!fd26feb33ea3844ad8db78a766ff60b8d.UpdateTab(tagName))
+            var tagName = dataReader.PopToken();
+            if (!dataReader.CreateFrom()) return;
+            while(!dataReader.UpdateTab(tagName))
             {
-                switch(fd26feb33ea3844ad8db78a766ff60b8d.OpenIdSelector())
+                switch(dataReader.OpenIdSelector())
                 {
                     case "layoutTarget":
                         // The modes and the four position values can come in any order. A child
@@ -133,10 +133,10 @@ namespace FlexCel.XlsAdapter
                         manualLayout.g79118f30a76b46709732f12ef01f694b = AddOperator();
                         break;
                     case "extLst":
-                        manualLayout.IsValidTests(new TKeptXmlElement(fd26feb33ea3844ad8db78a766ff60b8d));
+                        manualLayout.IsValidTests(new TKeptXmlElement(dataReader));
                         break;
                     default:
-                        fd26feb33ea3844ad8db78a766ff60b8d.XmlAndJson();
+                        dataReader.XmlAndJson();
                         break;
                 }
             }
@@ -149,8 +149,8 @@ namespace FlexCel.XlsAdapter
         {
             // The value is taken from the current element before AsJEnumerable moves the reader
             // on. Keep this order in every attribute reader here.
-            var value = fd26feb33ea3844ad8db78a766ff60b8d.GetAttribute("val");
-            fd26feb33ea3844ad8db78a766ff60b8d.AsJEnumerable();
+            var value = dataReader.GetAttribute("val");
+            dataReader.AsJEnumerable();
             switch(value)
             {
                     case "inner":
@@ -166,8 +166,8 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         private TXlsxLayoutMode ValueFor()
         {
-            var value = fd26feb33ea3844ad8db78a766ff60b8d.GetAttribute("val");
-            fd26feb33ea3844ad8db78a766ff60b8d.AsJEnumerable();
+            var value = dataReader.GetAttribute("val");
+            dataReader.AsJEnumerable();
             switch(value)
             {
                     case "edge":
@@ -184,17 +184,17 @@ namespace FlexCel.XlsAdapter
         private void CoalesceTest(out TXlsxPivotFormats pivotFormats)
         {
             pivotFormats=null;
-            if (fd26feb33ea3844ad8db78a766ff60b8d.IsEmptyElement)
+            if (dataReader.IsEmptyElement)
             {
-                fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom();
+                dataReader.CreateFrom();
                 return;
             }
-            var tagName = fd26feb33ea3844ad8db78a766ff60b8d.PopToken();
-            if (!fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom()) return;
+            var tagName = dataReader.PopToken();
+            if (!dataReader.CreateFrom()) return;
             pivotFormats=new TXlsxPivotFormats();
-            while(!fd26feb33ea3844ad8db78a766ff60b8d.UpdateTab(tagName))
+            while(!dataReader.UpdateTab(tagName))
             {
-                switch(fd26feb33ea3844ad8db78a766ff60b8d.OpenIdSelector())
+                switch(dataReader.OpenIdSelector())
                 {
                     case "pivotFmt":
                         // Each "pivotFmt" child is added to the same list in the order it appears
@@ -202,7 +202,7 @@ namespace FlexCel.XlsAdapter
                         RunCodeGen(pivotFormats.u06ecba5bc0e84805a9702463fc751994);
                         break;
                     default:
-                        fd26feb33ea3844ad8db78a766ff60b8d.XmlAndJson();
+                        dataReader.XmlAndJson();
                         break;
                 }
             }
@@ -212,20 +212,20 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         private void RunCodeGen(List<RemoveAssembly> pivotFormatList)
         {
-            if (fd26feb33ea3844ad8db78a766ff60b8d.IsEmptyElement)
+            if (dataReader.IsEmptyElement)
             {
-                fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom();
+                dataReader.CreateFrom();
                 return;
             }
-            var tagName = fd26feb33ea3844ad8db78a766ff60b8d.PopToken();
-            if (!fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom()) return;
+            var tagName = dataReader.PopToken();
+            if (!dataReader.CreateFrom()) return;
             var pivotFormat=new RemoveAssembly();
             // The entry is added before its children are read. It stays in the list even if none
             // of them are recognised.
             pivotFormatList.Add(pivotFormat);
-            while(!fd26feb33ea3844ad8db78a766ff60b8d.UpdateTab(tagName))
+            while(!dataReader.UpdateTab(tagName))
             {
-                switch(fd26feb33ea3844ad8db78a766ff60b8d.OpenIdSelector())
+                switch(dataReader.OpenIdSelector())
                 {
                     case "idx":
                         pivotFormat.ze48a7d881caa495d9faca003fd32aefb = LongStringTest();
@@ -243,10 +243,10 @@ namespace FlexCel.XlsAdapter
                         GetSchemaTable(out pivotFormat.n5117158596964163918e505277ecfde4);
                         break;
                     case "extLst":
-                        pivotFormat.StartDragDrop(new TKeptXmlElement(fd26feb33ea3844ad8db78a766ff60b8d));
+                        pivotFormat.StartDragDrop(new TKeptXmlElement(dataReader));
                         break;
                     default:
-                        fd26feb33ea3844ad8db78a766ff60b8d.XmlAndJson();
+                        dataReader.XmlAndJson();
                         break;
                 }
             }
@@ -258,17 +258,17 @@ namespace FlexCel.XlsAdapter
         private void FlattenImage(out DeviceRequest marker)
         {
             marker=null;
-            if (fd26feb33ea3844ad8db78a766ff60b8d.IsEmptyElement)
+            if (dataReader.IsEmptyElement)
             {
-                fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom();
+                dataReader.CreateFrom();
                 return;
             }
-            var tagName = fd26feb33ea3844ad8db78a766ff60b8d.PopToken();
-            if (!fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom()) return;
+            var tagName = dataReader.PopToken();
+            if (!dataReader.CreateFrom()) return;
             marker=new DeviceRequest();
-            while(!fd26feb33ea3844ad8db78a766ff60b8d.UpdateTab(tagName))
+            while(!dataReader.UpdateTab(tagName))
             {
-                switch(fd26feb33ea3844ad8db78a766ff60b8d.OpenIdSelector())
+                switch(dataReader.OpenIdSelector())
                 {
                     case "symbol":
                         // The auto flag is written through the out parameter at the same time as
@@ -282,10 +282,10 @@ namespace FlexCel.XlsAdapter
                         TestSparse(out marker.u89265877e1ee4c089b6beaaffd5c9aa6);
                         break;
                     case "extLst":
-                        marker.SetInModule(new TKeptXmlElement(fd26feb33ea3844ad8db78a766ff60b8d));
+                        marker.SetInModule(new TKeptXmlElement(dataReader));
                         break;
                     default:
-                        fd26feb33ea3844ad8db78a766ff60b8d.XmlAndJson();
+                        dataReader.XmlAndJson();
                         break;
                 }
             }
@@ -298,8 +298,8 @@ namespace FlexCel.XlsAdapter
         {
             // The flag is cleared first so every path other than "auto" reports false.
             isAuto=false;
-            var value = fd26feb33ea3844ad8db78a766ff60b8d.GetAttribute("val");
-            fd26feb33ea3844ad8db78a766ff60b8d.AsJEnumerable();
+            var value = dataReader.GetAttribute("val");
+            dataReader.AsJEnumerable();
             switch(value)
             {
                     case "circle":
@@ -337,8 +337,8 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         private int FindActions()
         {
-            int value = fd26feb33ea3844ad8db78a766ff60b8d.Remember("val", 5);
-            fd26feb33ea3844ad8db78a766ff60b8d.AsJEnumerable();
+            int value = dataReader.Remember("val", 5);
+            dataReader.AsJEnumerable();
             // Zero is replaced by the default before the range checks. Otherwise it would be
             // raised to 2 rather than becoming 5.
             if (value == 0) value = 5;
@@ -353,17 +353,17 @@ namespace FlexCel.XlsAdapter
         private void GetSchemaTable(out MongoOp dataLabel)
         {
             dataLabel=null;
-            if (fd26feb33ea3844ad8db78a766ff60b8d.IsEmptyElement)
+            if (dataReader.IsEmptyElement)
             {
-                fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom();
+                dataReader.CreateFrom();
                 return;
             }
-            var tagName = fd26feb33ea3844ad8db78a766ff60b8d.PopToken();
-            if (!fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom()) return;
+            var tagName = dataReader.PopToken();
+            if (!dataReader.CreateFrom()) return;
             dataLabel=new MongoOp();
-            while(!fd26feb33ea3844ad8db78a766ff60b8d.UpdateTab(tagName))
+            while(!dataReader.UpdateTab(tagName))
             {
-                switch(fd26feb33ea3844ad8db78a766ff60b8d.OpenIdSelector())
+                switch(dataReader.OpenIdSelector())
                 {
                     case "idx":
                         dataLabel.kf49c871e89084f7d9f480cf6f52dbbea = LongStringTest();
@@ -402,7 +402,7 @@ namespace FlexCel.XlsAdapter
         {
             // The element name comes from DeleteMin here rather than OpenIdSelector, unlike the
             // other readers in this class.
-            switch(fd26feb33ea3844ad8db78a766ff60b8d.DeleteMin())
+            switch(dataReader.DeleteMin())
             {
                     case "numFmt":
                         OnStop(out labelOptions.cd872f68915c6464cb9f779a38a830c6c);
@@ -438,13 +438,13 @@ namespace FlexCel.XlsAdapter
                     case "separator":
                         // The separator is read as element text, not as a "val" attribute like the
                         // show flags.
-                        labelOptions.d8bbdcb107d25454d88b2fb48f2cc9f1d = fd26feb33ea3844ad8db78a766ff60b8d.ListFiles();
+                        labelOptions.d8bbdcb107d25454d88b2fb48f2cc9f1d = dataReader.ListFiles();
                         return;
                     case "showDataLabelsRange":
                         labelOptions.xe3785d226be44918822bd49858f064f5 = EntireBuffer();
                         return;
                     default:
-                        fd26feb33ea3844ad8db78a766ff60b8d.XmlAndJson();
+                        dataReader.XmlAndJson();
                         return;
             }
         }
@@ -454,8 +454,8 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         private TXlsxDataLabelPos GetEncodedPath()
         {
-            var value = fd26feb33ea3844ad8db78a766ff60b8d.GetAttribute("val");
-            fd26feb33ea3844ad8db78a766ff60b8d.AsJEnumerable();
+            var value = dataReader.GetAttribute("val");
+            dataReader.AsJEnumerable();
             switch(value)
             {
                     case "bestFit":
@@ -486,9 +486,9 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         private void OnStop(out SettingsModel numberFormat)
         {
-            numberFormat.Path = fd26feb33ea3844ad8db78a766ff60b8d.GetAttribute("formatCode");
-            numberFormat.Enabled = fd26feb33ea3844ad8db78a766ff60b8d.CanHandleType("sourceLinked", false);
-            fd26feb33ea3844ad8db78a766ff60b8d.AsJEnumerable();
+            numberFormat.Path = dataReader.GetAttribute("formatCode");
+            numberFormat.Enabled = dataReader.CanHandleType("sourceLinked", false);
+            dataReader.AsJEnumerable();
         }
         /// <summary>
         /// The view stays null for an empty element. Each angle and percentage below is
@@ -497,17 +497,17 @@ namespace FlexCel.XlsAdapter
         private void GetObjectIndex(out TwitterConfig view3D)
         {
             view3D=null;
-            if (fd26feb33ea3844ad8db78a766ff60b8d.IsEmptyElement)
+            if (dataReader.IsEmptyElement)
             {
-                fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom();
+                dataReader.CreateFrom();
                 return;
             }
-            var tagName = fd26feb33ea3844ad8db78a766ff60b8d.PopToken();
-            if (!fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom()) return;
+            var tagName = dataReader.PopToken();
+            if (!dataReader.CreateFrom()) return;
             view3D=new TwitterConfig();
-            while(!fd26feb33ea3844ad8db78a766ff60b8d.UpdateTab(tagName))
+            while(!dataReader.UpdateTab(tagName))
             {
-                switch(fd26feb33ea3844ad8db78a766ff60b8d.OpenIdSelector())
+                switch(dataReader.OpenIdSelector())
                 {
                     case "rotX":
                         view3D.o34cd9687836a4c9ea7c45ad0dfb65c0a = CoerceValue();
@@ -528,10 +528,10 @@ namespace FlexCel.XlsAdapter
                         view3D.ub407bdf19867466a969583237fadc364 = MatchValue();
                         break;
                     case "extLst":
-                        view3D.MoveNext(new TKeptXmlElement(fd26feb33ea3844ad8db78a766ff60b8d));
+                        view3D.MoveNext(new TKeptXmlElement(dataReader));
                         break;
                     default:
-                        fd26feb33ea3844ad8db78a766ff60b8d.XmlAndJson();
+                        dataReader.XmlAndJson();
                         break;
                 }
             }
@@ -591,17 +591,17 @@ namespace FlexCel.XlsAdapter
         private void WithProfile(out MvxTraceTrace surface)
         {
             surface=null;
-            if (fd26feb33ea3844ad8db78a766ff60b8d.IsEmptyElement)
+            if (dataReader.IsEmptyElement)
             {
-                fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom();
+                dataReader.CreateFrom();
                 return;
             }
-            var tagName = fd26feb33ea3844ad8db78a766ff60b8d.PopToken();
-            if (!fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom()) return;
+            var tagName = dataReader.PopToken();
+            if (!dataReader.CreateFrom()) return;
             surface=new MvxTraceTrace();
-            while(!fd26feb33ea3844ad8db78a766ff60b8d.UpdateTab(tagName))
+            while(!dataReader.UpdateTab(tagName))
             {
-                switch(fd26feb33ea3844ad8db78a766ff60b8d.OpenIdSelector())
+                switch(dataReader.OpenIdSelector())
                 {
                     case "thickness":
                         surface.d12ffef3b854c43d1932ca4b1a94fec8c = AddOperator();
@@ -613,10 +613,10 @@ namespace FlexCel.XlsAdapter
                         TestSaveD(out surface.o1a1d0f8038ec4cb8b6c872606f408b2d);
                         break;
                     case "extLst":
-                        surface.SiteResource(new TKeptXmlElement(fd26feb33ea3844ad8db78a766ff60b8d));
+                        surface.SiteResource(new TKeptXmlElement(dataReader));
                         break;
                     default:
-                        fd26feb33ea3844ad8db78a766ff60b8d.XmlAndJson();
+                        dataReader.XmlAndJson();
                         break;
                 }
             }
@@ -629,17 +629,17 @@ namespace FlexCel.XlsAdapter
         private void TestSaveD(out ReplayProxy pictureOptions)
         {
             pictureOptions=null;
-            if (fd26feb33ea3844ad8db78a766ff60b8d.IsEmptyElement)
+            if (dataReader.IsEmptyElement)
             {
-                fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom();
+                dataReader.CreateFrom();
                 return;
             }
-            var tagName = fd26feb33ea3844ad8db78a766ff60b8d.PopToken();
-            if (!fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom()) return;
+            var tagName = dataReader.PopToken();
+            if (!dataReader.CreateFrom()) return;
             pictureOptions=new ReplayProxy();
-            while(!fd26feb33ea3844ad8db78a766ff60b8d.UpdateTab(tagName))
+            while(!dataReader.UpdateTab(tagName))
             {
-                switch(fd26feb33ea3844ad8db78a766ff60b8d.OpenIdSelector())
+                switch(dataReader.OpenIdSelector())
                 {
                     case "applyToFront":
                         pictureOptions.gca418bb502a94009b57a5d99b32c2741 = EntireBuffer();
@@ -657,7 +657,7 @@ namespace FlexCel.XlsAdapter
                         pictureOptions.s81f4bf84bb9c4241b1346d735f422d64 = AddOperator();
                         break;
                     default:
-                        fd26feb33ea3844ad8db78a766ff60b8d.XmlAndJson();
+                        dataReader.XmlAndJson();
                         break;
                 }
             }
@@ -667,8 +667,8 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         private TXlsxPictureFormat GetIcon()
         {
-            var value = fd26feb33ea3844ad8db78a766ff60b8d.GetAttribute("val");
-            fd26feb33ea3844ad8db78a766ff60b8d.AsJEnumerable();
+            var value = dataReader.GetAttribute("val");
+            dataReader.AsJEnumerable();
             switch(value)
             {
                     case "stretch":
@@ -688,17 +688,17 @@ namespace FlexCel.XlsAdapter
         private void GetByOffset(out TPlotArea plotArea)
         {
             plotArea = null;
-            if (fd26feb33ea3844ad8db78a766ff60b8d.IsEmptyElement)
+            if (dataReader.IsEmptyElement)
             {
-                fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom();
+                dataReader.CreateFrom();
                 return;
             }
-            var tagName = fd26feb33ea3844ad8db78a766ff60b8d.PopToken();
-            if (!fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom()) return;
+            var tagName = dataReader.PopToken();
+            if (!dataReader.CreateFrom()) return;
             plotArea = new TPlotArea();
-            while (!fd26feb33ea3844ad8db78a766ff60b8d.UpdateTab(tagName))
+            while (!dataReader.UpdateTab(tagName))
             {
-                switch (fd26feb33ea3844ad8db78a766ff60b8d.OpenIdSelector())
+                switch (dataReader.OpenIdSelector())
                 {
                     case "layout":
                         ValidateChange(out plotArea.q0ed17e0540d24f9bbd84990b201bc1d7);
@@ -773,10 +773,10 @@ namespace FlexCel.XlsAdapter
                         TestSparse(out plotArea.z074b08e9667049d491365f4a1a63d60b);
                         break;
                     case "extLst":
-                        plotArea.Encode(new TKeptXmlElement(fd26feb33ea3844ad8db78a766ff60b8d));
+                        plotArea.Encode(new TKeptXmlElement(dataReader));
                         break;
                     default:
-                        fd26feb33ea3844ad8db78a766ff60b8d.XmlAndJson();
+                        dataReader.XmlAndJson();
                         break;
                 }
             }

@@ -15,51 +15,51 @@ internal partial class TXlsxWriter
     /// </summary>
     private void DoEnsure()
     {
-        rd472c37ce7e74bc49727960fec02c9a3.Test1747("calcPr");
+        fWriter.Test1747("calcPr");
 
         Ensure();
 
         switch (f9c43c9ad5bff4e88bc6b33002fc7d0b3.ForceJson.DevOpsScope)
         {
             case TSheetCalcMode.Manual:
-                rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("calcMode", "manual");
+                fWriter.LoadBindings("calcMode", "manual");
                 break;
             case TSheetCalcMode.AutomaticExceptTables:
-                rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("calcMode", "autoNoTable");
+                fWriter.LoadBindings("calcMode", "autoNoTable");
                 break;
         }
 
         switch (f9c43c9ad5bff4e88bc6b33002fc7d0b3.u83efda8cc9e64aa4af4332f214003056)
         {
             case TFullRecalcOnLoadMode.Automatic:
-                if (zcb25a91a51b44541bfbc930ce76d8d73.FileNeedsRecalc)
-                    rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("fullCalcOnLoad", true, false);
+                if (fXls.FileNeedsRecalc)
+                    fWriter.RemoveByName("fullCalcOnLoad", true, false);
                 break;
             case TFullRecalcOnLoadMode.AlwaysRecalc:
-                rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("fullCalcOnLoad", true, false);
+                fWriter.RemoveByName("fullCalcOnLoad", true, false);
                 break;
             case TFullRecalcOnLoadMode.NeverRecalc:
                 break;
         }
 
         if (!f9c43c9ad5bff4e88bc6b33002fc7d0b3.ForceJson.GuidField)
-            rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("refMode", "R1C1");
-        rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("iterate", f9c43c9ad5bff4e88bc6b33002fc7d0b3.ForceJson.HtmlFeedCodec, false);
+            fWriter.LoadBindings("refMode", "R1C1");
+        fWriter.RemoveByName("iterate", f9c43c9ad5bff4e88bc6b33002fc7d0b3.ForceJson.HtmlFeedCodec, false);
         // The value 100 is not written.
         if (f9c43c9ad5bff4e88bc6b33002fc7d0b3.ForceJson.Aspect11 != 100)
-            rd472c37ce7e74bc49727960fec02c9a3.WhatIWantToDo("iterateCount", f9c43c9ad5bff4e88bc6b33002fc7d0b3.ForceJson.Aspect11);
+            fWriter.WhatIWantToDo("iterateCount", f9c43c9ad5bff4e88bc6b33002fc7d0b3.ForceJson.Aspect11);
         // The value 0.001 is not written.
         if (f9c43c9ad5bff4e88bc6b33002fc7d0b3.ForceJson.DataFormat != 0.001)
-            rd472c37ce7e74bc49727960fec02c9a3.FindKey("iterateDelta", f9c43c9ad5bff4e88bc6b33002fc7d0b3.ForceJson.DataFormat);
-        rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("fullPrecision", !f9c43c9ad5bff4e88bc6b33002fc7d0b3.ColumnStrProp1, true);
-        rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("calcOnSave", f9c43c9ad5bff4e88bc6b33002fc7d0b3.ForceJson.GetByOid, true);
-        rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("concurrentCalc", f9c43c9ad5bff4e88bc6b33002fc7d0b3.f2e6316aa3435403199b52938e4757888 != 0, true);
+            fWriter.FindKey("iterateDelta", f9c43c9ad5bff4e88bc6b33002fc7d0b3.ForceJson.DataFormat);
+        fWriter.RemoveByName("fullPrecision", !f9c43c9ad5bff4e88bc6b33002fc7d0b3.ColumnStrProp1, true);
+        fWriter.RemoveByName("calcOnSave", f9c43c9ad5bff4e88bc6b33002fc7d0b3.ForceJson.GetByOid, true);
+        fWriter.RemoveByName("concurrentCalc", f9c43c9ad5bff4e88bc6b33002fc7d0b3.f2e6316aa3435403199b52938e4757888 != 0, true);
         // The count is written only when it is positive. concurrentCalc above is keyed on it being
         // nonzero.
         if (f9c43c9ad5bff4e88bc6b33002fc7d0b3.f2e6316aa3435403199b52938e4757888 > 0)
-            rd472c37ce7e74bc49727960fec02c9a3.WhatIWantToDo("concurrentManualCount", f9c43c9ad5bff4e88bc6b33002fc7d0b3.f2e6316aa3435403199b52938e4757888);
-        rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("forceFullCalc", f9c43c9ad5bff4e88bc6b33002fc7d0b3.if695ad4b01334fc1afb839f8a3712975, false);
-        rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+            fWriter.WhatIWantToDo("concurrentManualCount", f9c43c9ad5bff4e88bc6b33002fc7d0b3.f2e6316aa3435403199b52938e4757888);
+        fWriter.RemoveByName("forceFullCalc", f9c43c9ad5bff4e88bc6b33002fc7d0b3.if695ad4b01334fc1afb839f8a3712975, false);
+        fWriter.BothWays();
     }
 
     /// <summary>
@@ -69,20 +69,20 @@ internal partial class TXlsxWriter
     /// </summary>
     private void Ensure()
     {
-        switch (zcb25a91a51b44541bfbc930ce76d8d73.RecalcVersion)
+        switch (fXls.RecalcVersion)
         {
             case TRecalcVersion.Excel2007:
             case TRecalcVersion.Excel2010:
             case TRecalcVersion.Excel2013:
             default:
-                rd472c37ce7e74bc49727960fec02c9a3.CreateForm("calcId", AboutPage.CheckObject(zcb25a91a51b44541bfbc930ce76d8d73.RecalcVersion));
+                fWriter.CreateForm("calcId", AboutPage.CheckObject(fXls.RecalcVersion));
                 break;
             case TRecalcVersion.SameAsInputFile:
                 if (f9c43c9ad5bff4e88bc6b33002fc7d0b3.ClearOne is { ra4226802431f4b708d9b9c5cf19ff54f: not 0 })
-                    rd472c37ce7e74bc49727960fec02c9a3.CreateForm("calcId", f9c43c9ad5bff4e88bc6b33002fc7d0b3.ClearOne.ra4226802431f4b708d9b9c5cf19ff54f);
+                    fWriter.CreateForm("calcId", f9c43c9ad5bff4e88bc6b33002fc7d0b3.ClearOne.ra4226802431f4b708d9b9c5cf19ff54f);
                 break;
             case TRecalcVersion.AlwaysRecalc:
-                rd472c37ce7e74bc49727960fec02c9a3.CreateForm("calcId", 0);
+                fWriter.CreateForm("calcId", 0);
                 break;
             case TRecalcVersion.Never:
             case TRecalcVersion.DontSet:
@@ -102,9 +102,9 @@ internal partial class TXlsxWriter
     {
         if (pivotCaches == null) return;
 
-        rd472c37ce7e74bc49727960fec02c9a3.CachedValues("pivotCaches", prefix, true);
+        fWriter.CachedValues("pivotCaches", prefix, true);
         HandleFactory(pivotCaches, ref cacheCount, false);
-        rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+        fWriter.BothWays();
     }
 
     /// <summary>
@@ -121,8 +121,8 @@ internal partial class TXlsxWriter
             if (!forTimelines && !xf.wb355a0beafde4dacb69714dc3728951b)
                 continue;
 
-            rd472c37ce7e74bc49727960fec02c9a3.Test1747("pivotCache");
-            rd472c37ce7e74bc49727960fec02c9a3.CreateForm("cacheId", xf.u9bb82105f0894ff6a6188f5c96fb3a58);
+            fWriter.Test1747("pivotCache");
+            fWriter.CreateForm("cacheId", xf.u9bb82105f0894ff6a6188f5c96fb3a58);
 
             // The counter goes up before it is used, so a count of 0 on entry names the first part
             // pivotCacheDefinition1.xml. The path is stored on the cache so later writers can find
@@ -131,8 +131,8 @@ internal partial class TXlsxWriter
             xf.b67919495d3934236a83b8c84eab016c1 = "/xl/pivotCache/pivotCacheDefinition" + cacheCount.ToString(CultureInfo.InvariantCulture) + ".xml";
             string itemName = xf.b67919495d3934236a83b8c84eab016c1;
 
-            rd472c37ce7e74bc49727960fec02c9a3.ToHttpUrl("id", m57ec1e49827345e68f6c26527b128a82.ObjectDef, rd472c37ce7e74bc49727960fec02c9a3.TransformBlock(TXlsxNamespaces.Group.ToString(), itemName, false));
-            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+            fWriter.ToHttpUrl("id", fNamespaces.ObjectDef, fWriter.TransformBlock(TXlsxNamespaces.Group.ToString(), itemName, false));
+            fWriter.BothWays();
         }
     }
 
@@ -163,27 +163,27 @@ internal partial class TXlsxWriter
     /// </summary>
     private void WriteExtensionList(ref int pivotCacheCount)
     {
-        rd472c37ce7e74bc49727960fec02c9a3.TestCNoId(f9c43c9ad5bff4e88bc6b33002fc7d0b3.Fontsize);
+        fWriter.TestCNoId(f9c43c9ad5bff4e88bc6b33002fc7d0b3.Fontsize);
 
         if (f9c43c9ad5bff4e88bc6b33002fc7d0b3.SetParamProps() || f9c43c9ad5bff4e88bc6b33002fc7d0b3.n329acf205cfc49afb4e44f654c795b53.Count > 0 || f9c43c9ad5bff4e88bc6b33002fc7d0b3.u4b6e45ccf5064b86ba55177cece5749c.Count > 0
             || f9c43c9ad5bff4e88bc6b33002fc7d0b3.y7e9469b80b8f4b0f80e939f29f7ef44a.Count > 0)
         {
-            rd472c37ce7e74bc49727960fec02c9a3.Test1747("extLst");
+            fWriter.Test1747("extLst");
 
             if (f9c43c9ad5bff4e88bc6b33002fc7d0b3.qa91d6309c437406f9bf54413e501761b != null)
                 WritePivotCachesExt(f9c43c9ad5bff4e88bc6b33002fc7d0b3.qa91d6309c437406f9bf54413e501761b, ref pivotCacheCount, "x14", "http://schemas.microsoft.com/office/spreadsheetml/2009/9/main", "{876F7934-8845-4945-9796-88D515C7AA90}");
             WriteSlicerCaches(false);
-            rd472c37ce7e74bc49727960fec02c9a3.TestCNoId(f9c43c9ad5bff4e88bc6b33002fc7d0b3.d51fe3b0ccc48497880653a692842ad49);
+            fWriter.TestCNoId(f9c43c9ad5bff4e88bc6b33002fc7d0b3.d51fe3b0ccc48497880653a692842ad49);
             WritePivotCachesExt(f9c43c9ad5bff4e88bc6b33002fc7d0b3.zbcb994c1ffa44f10ad74b08927c80d1b, ref pivotCacheCount, "x15", "http://schemas.microsoft.com/office/spreadsheetml/2010/11/main", "{841E416B-1EF1-43b6-AB56-02D37102CBD5}");
-            rd472c37ce7e74bc49727960fec02c9a3.TestCNoId(f9c43c9ad5bff4e88bc6b33002fc7d0b3.t4ba84b9fc7364711bf2413c02c931f1c);
+            fWriter.TestCNoId(f9c43c9ad5bff4e88bc6b33002fc7d0b3.t4ba84b9fc7364711bf2413c02c931f1c);
             WriteTimelinePivotCaches(ref pivotCacheCount);
 
             WriteTimelineCacheRefs();
 
             WriteSlicerCaches(true);
-            rd472c37ce7e74bc49727960fec02c9a3.TestCNoId(f9c43c9ad5bff4e88bc6b33002fc7d0b3.x6771d7e0c8a54a03933978928e64799b);
+            fWriter.TestCNoId(f9c43c9ad5bff4e88bc6b33002fc7d0b3.x6771d7e0c8a54a03933978928e64799b);
 
-            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+            fWriter.BothWays();
         }
     }
 
@@ -196,12 +196,12 @@ internal partial class TXlsxWriter
         if (pivotCaches == null || pivotCaches.p8aafbf061e74476db1e59441889b325b == 0)
             return;
 
-        rd472c37ce7e74bc49727960fec02c9a3.FindNextTool("ext", false);
-        rd472c37ce7e74bc49727960fec02c9a3.CreateProperty("xmlns", prefix, null, nsUri);
-        rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("uri", extUri);
+        fWriter.FindNextTool("ext", false);
+        fWriter.CreateProperty("xmlns", prefix, null, nsUri);
+        fWriter.LoadBindings("uri", extUri);
 
         GetRange(pivotCaches, ref pivotCacheCount, prefix);
-        rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+        fWriter.BothWays();
 
         // GetRange has already advanced the counter once per cache it wrote. Here the counter also
         // moves by the pool's full count, so later pools start numbering after this one.
@@ -222,47 +222,47 @@ internal partial class TXlsxWriter
         if (caches.Count == 0)
             return;
 
-        rd472c37ce7e74bc49727960fec02c9a3.FindNextTool("ext", false);
-        rd472c37ce7e74bc49727960fec02c9a3.CreateProperty("xmlns", cacheNs, null, cacheNsUri);
-        rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("uri", cacheGuid);
+        fWriter.FindNextTool("ext", false);
+        fWriter.CreateProperty("xmlns", cacheNs, null, cacheNsUri);
+        fWriter.LoadBindings("uri", cacheGuid);
 
 
         // The writer's Distribution is switched for the child elements and restored in finally, so
         // an exception cannot leave later output on the wrong setting.
-        var prevDist = rd472c37ce7e74bc49727960fec02c9a3.Distribution;
+        var prevDist = fWriter.Distribution;
         try
         {
-            rd472c37ce7e74bc49727960fec02c9a3.Distribution = "x14";
+            fWriter.Distribution = "x14";
 
             // The x15 list holds x14-style children, so the x14 namespace is declared on it as
             // well.
             if (isX15)
             {
-                rd472c37ce7e74bc49727960fec02c9a3.CachedValues("slicerCaches", "x15", false);
-                rd472c37ce7e74bc49727960fec02c9a3.CreateProperty("xmlns", "x14", null, "http://schemas.microsoft.com/office/spreadsheetml/2009/9/main");
+                fWriter.CachedValues("slicerCaches", "x15", false);
+                fWriter.CreateProperty("xmlns", "x14", null, "http://schemas.microsoft.com/office/spreadsheetml/2009/9/main");
             }
             else
-                rd472c37ce7e74bc49727960fec02c9a3.Test1747("slicerCaches");
+                fWriter.Test1747("slicerCaches");
             for (int i = 0; i < caches.Count; i++)
             {
                 WriteSlicerCache(i, isX15);
             }
             // This closes slicerCaches. The call after finally closes the ext element.
-            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+            fWriter.BothWays();
         }
         finally
         {
-            rd472c37ce7e74bc49727960fec02c9a3.Distribution = prevDist;
+            fWriter.Distribution = prevDist;
         }
-        rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+        fWriter.BothWays();
     }
 
     private void WriteSlicerCache(int index, bool isX15)
     {
-        rd472c37ce7e74bc49727960fec02c9a3.Test1747("slicerCache");
+        fWriter.Test1747("slicerCache");
         string rId = SlicerCachePath(isX15, index);
-        rd472c37ce7e74bc49727960fec02c9a3.HasIdentifier("id", rd472c37ce7e74bc49727960fec02c9a3.q53a53fe1faab494c9548fd41dde614f5, rId);
-        rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+        fWriter.HasIdentifier("id", fWriter.q53a53fe1faab494c9548fd41dde614f5, rId);
+        fWriter.BothWays();
     }
 
     /// <summary>
@@ -276,9 +276,9 @@ internal partial class TXlsxWriter
         for (int i = 0; i < caches.Count; i++)
         {
             string id = SlicerCachePath(isX15, i);
-            rd472c37ce7e74bc49727960fec02c9a3.ExistsAsync(id, "application/vnd.ms-excel.slicerCache+xml");
-            rd472c37ce7e74bc49727960fec02c9a3.Keypad2(TXlsxNamespaces.Group.ToString(), "http://schemas.microsoft.com/office/2007/relationships/slicerCache");
-            rd472c37ce7e74bc49727960fec02c9a3.ParseString(caches[i]);
+            fWriter.ExistsAsync(id, "application/vnd.ms-excel.slicerCache+xml");
+            fWriter.Keypad2(TXlsxNamespaces.Group.ToString(), "http://schemas.microsoft.com/office/2007/relationships/slicerCache");
+            fWriter.ParseString(caches[i]);
         }
     }
 
@@ -303,18 +303,18 @@ internal partial class TXlsxWriter
         if (f9c43c9ad5bff4e88bc6b33002fc7d0b3.y7e9469b80b8f4b0f80e939f29f7ef44a.Count == 0)
             return;
 
-        rd472c37ce7e74bc49727960fec02c9a3.FindNextTool("ext", false);
-        rd472c37ce7e74bc49727960fec02c9a3.CreateProperty("xmlns", "x15", null, "http://schemas.microsoft.com/office/spreadsheetml/2010/11/main");
-        rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("uri", "{A2CB5862-8E78-49c6-8D9D-AF26E26ADB89}");
-        rd472c37ce7e74bc49727960fec02c9a3.Bootstrap("timelineCachePivotCaches", "x15", true, "http://schemas.microsoft.com/office/spreadsheetml/2010/11/main");
+        fWriter.FindNextTool("ext", false);
+        fWriter.CreateProperty("xmlns", "x15", null, "http://schemas.microsoft.com/office/spreadsheetml/2010/11/main");
+        fWriter.LoadBindings("uri", "{A2CB5862-8E78-49c6-8D9D-AF26E26ADB89}");
+        fWriter.Bootstrap("timelineCachePivotCaches", "x15", true, "http://schemas.microsoft.com/office/spreadsheetml/2010/11/main");
 
         var dps = f9c43c9ad5bff4e88bc6b33002fc7d0b3.t3e1d0843a56e484faed8273c45e68680;
         // The counter is shared with the ordinary pivot caches, so timeline cache definitions
         // continue the same numbering.
         HandleFactory(dps, ref pivotCacheCount, true);
 
-        rd472c37ce7e74bc49727960fec02c9a3.BothWays();
-        rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+        fWriter.BothWays();
+        fWriter.BothWays();
 
     }
 
@@ -327,35 +327,35 @@ internal partial class TXlsxWriter
         if (f9c43c9ad5bff4e88bc6b33002fc7d0b3.y7e9469b80b8f4b0f80e939f29f7ef44a.Count == 0)
             return;
 
-        rd472c37ce7e74bc49727960fec02c9a3.FindNextTool("ext", false);
-        rd472c37ce7e74bc49727960fec02c9a3.CreateProperty("xmlns", "x15", null, "http://schemas.microsoft.com/office/spreadsheetml/2010/11/main");
-        rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("uri", "{D0CA8CA8-9F24-4464-BF8E-62219DCF47F9}");
+        fWriter.FindNextTool("ext", false);
+        fWriter.CreateProperty("xmlns", "x15", null, "http://schemas.microsoft.com/office/spreadsheetml/2010/11/main");
+        fWriter.LoadBindings("uri", "{D0CA8CA8-9F24-4464-BF8E-62219DCF47F9}");
 
-        var prevDist = rd472c37ce7e74bc49727960fec02c9a3.Distribution;
+        var prevDist = fWriter.Distribution;
         try
         {
-            rd472c37ce7e74bc49727960fec02c9a3.Distribution = "x15";
+            fWriter.Distribution = "x15";
 
-            rd472c37ce7e74bc49727960fec02c9a3.Test1747("timelineCacheRefs");
+            fWriter.Test1747("timelineCacheRefs");
             for (int i = 0; i < f9c43c9ad5bff4e88bc6b33002fc7d0b3.y7e9469b80b8f4b0f80e939f29f7ef44a.Count; i++)
             {
                 WriteTimelineCacheRef(i);
             }
-            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+            fWriter.BothWays();
         }
         finally
         {
-            rd472c37ce7e74bc49727960fec02c9a3.Distribution = prevDist;
+            fWriter.Distribution = prevDist;
         }
-        rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+        fWriter.BothWays();
     }
 
     private void WriteTimelineCacheRef(int index)
     {
-        rd472c37ce7e74bc49727960fec02c9a3.Test1747("timelineCacheRef");
+        fWriter.Test1747("timelineCacheRef");
         string rId = TimelineCachePath(index);
-        rd472c37ce7e74bc49727960fec02c9a3.HasIdentifier("id", rd472c37ce7e74bc49727960fec02c9a3.q53a53fe1faab494c9548fd41dde614f5, rId);
-        rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+        fWriter.HasIdentifier("id", fWriter.q53a53fe1faab494c9548fd41dde614f5, rId);
+        fWriter.BothWays();
     }
 
     private void IsDelimiter()
@@ -363,9 +363,9 @@ internal partial class TXlsxWriter
         for (int i = 0; i < f9c43c9ad5bff4e88bc6b33002fc7d0b3.y7e9469b80b8f4b0f80e939f29f7ef44a.Count; i++)
         {
             string id = TimelineCachePath(i);
-            rd472c37ce7e74bc49727960fec02c9a3.ExistsAsync(id, "application/vnd.ms-excel.timelineCache+xml");
-            rd472c37ce7e74bc49727960fec02c9a3.Keypad2(TXlsxNamespaces.Group.ToString(), "http://schemas.microsoft.com/office/2011/relationships/timelineCache");
-            rd472c37ce7e74bc49727960fec02c9a3.ParseString(f9c43c9ad5bff4e88bc6b33002fc7d0b3.y7e9469b80b8f4b0f80e939f29f7ef44a[i]);
+            fWriter.ExistsAsync(id, "application/vnd.ms-excel.timelineCache+xml");
+            fWriter.Keypad2(TXlsxNamespaces.Group.ToString(), "http://schemas.microsoft.com/office/2011/relationships/timelineCache");
+            fWriter.ParseString(f9c43c9ad5bff4e88bc6b33002fc7d0b3.y7e9469b80b8f4b0f80e939f29f7ef44a[i]);
         }
     }
 
@@ -386,8 +386,8 @@ internal partial class TXlsxWriter
         if (f9c43c9ad5bff4e88bc6b33002fc7d0b3.c09558d192e1841598bcb232a28e4ac38 == null)
             return;
 
-        rd472c37ce7e74bc49727960fec02c9a3.FindFnFor("", "/userCustomization/customUI.xml", Person.UriRouter, "http://schemas.microsoft.com/office/2006/relationships/ui/userCustomization");
-        var stream = rd472c37ce7e74bc49727960fec02c9a3.ReadByName("/userCustomization/customUI.xml", "application/xml");
+        fWriter.FindFnFor("", "/userCustomization/customUI.xml", Person.UriRouter, "http://schemas.microsoft.com/office/2006/relationships/ui/userCustomization");
+        var stream = fWriter.ReadByName("/userCustomization/customUI.xml", "application/xml");
         stream.Write(f9c43c9ad5bff4e88bc6b33002fc7d0b3.c09558d192e1841598bcb232a28e4ac38, 0, f9c43c9ad5bff4e88bc6b33002fc7d0b3.c09558d192e1841598bcb232a28e4ac38.Length);
     }
 
@@ -395,21 +395,21 @@ internal partial class TXlsxWriter
     {
         if (f9c43c9ad5bff4e88bc6b33002fc7d0b3.EventJson == null) return;
         for (int i = 0; i < f9c43c9ad5bff4e88bc6b33002fc7d0b3.EventJson.Length; i++)
-            rd472c37ce7e74bc49727960fec02c9a3.PushWrapped("", f9c43c9ad5bff4e88bc6b33002fc7d0b3.EventJson[i], true);
+            fWriter.PushWrapped("", f9c43c9ad5bff4e88bc6b33002fc7d0b3.EventJson[i], true);
     }
 
     private void GetMaxSize()
     {
         if (f9c43c9ad5bff4e88bc6b33002fc7d0b3.u7c9f35d280dd48aa947f2b4015c4423f == null) return;
         for (int i = 0; i < f9c43c9ad5bff4e88bc6b33002fc7d0b3.u7c9f35d280dd48aa947f2b4015c4423f.Length; i++)
-            rd472c37ce7e74bc49727960fec02c9a3.PushWrapped(TXlsxNamespaces.Group.ToString(), f9c43c9ad5bff4e88bc6b33002fc7d0b3.u7c9f35d280dd48aa947f2b4015c4423f[i], true);
+            fWriter.PushWrapped(TXlsxNamespaces.Group.ToString(), f9c43c9ad5bff4e88bc6b33002fc7d0b3.u7c9f35d280dd48aa947f2b4015c4423f[i], true);
     }
 
     private void ScaleScalar()
     {
         if (f9c43c9ad5bff4e88bc6b33002fc7d0b3.i48ac716df117406fa83cb26914cf1def == null) return;
         for (int i = 0; i < f9c43c9ad5bff4e88bc6b33002fc7d0b3.i48ac716df117406fa83cb26914cf1def.Length; i++)
-            rd472c37ce7e74bc49727960fec02c9a3.PushWrapped("", f9c43c9ad5bff4e88bc6b33002fc7d0b3.i48ac716df117406fa83cb26914cf1def[i], true);
+            fWriter.PushWrapped("", f9c43c9ad5bff4e88bc6b33002fc7d0b3.i48ac716df117406fa83cb26914cf1def[i], true);
     }
 
     /// <summary>
@@ -440,8 +440,8 @@ internal partial class TXlsxWriter
 
             string itemName = xi.y26681680a2fe4382a4f1aade383e6638 ?? ("/customXml/item" + gotData.ToString(CultureInfo.InvariantCulture) + ".xml");
 
-            var stream = rd472c37ce7e74bc49727960fec02c9a3.ReadByName(itemName, "application/xml");
-            rd472c37ce7e74bc49727960fec02c9a3.Keypad2(TXlsxNamespaces.Group.ToString(), m57ec1e49827345e68f6c26527b128a82.NormalPosition);
+            var stream = fWriter.ReadByName(itemName, "application/xml");
+            fWriter.Keypad2(TXlsxNamespaces.Group.ToString(), fNamespaces.NormalPosition);
             stream.Write(xi.ac32d90fe319f49edab875042d6c17179, 0, xi.ac32d90fe319f49edab875042d6c17179.Length);
 
             WriteCustomXmlProps(itemName, ref next, xi);
@@ -461,9 +461,9 @@ internal partial class TXlsxWriter
 
             string itemProp = xm.f9bc6aba66a30482e8869446b15c8d9e9 ?? ("/customXml/itemProps" + propIndex.ToString(CultureInfo.InvariantCulture) + ".xml");
 
-            rd472c37ce7e74bc49727960fec02c9a3.ExistsAsync(itemProp, "application/vnd.openxmlformats-officedocument.customXmlProperties+xml");
-            rd472c37ce7e74bc49727960fec02c9a3.Keypad2(itemName, m57ec1e49827345e68f6c26527b128a82.OldAuthors);
-            rd472c37ce7e74bc49727960fec02c9a3.ParseString(xm.n4ebe17c1196a47818b8d07c1b11a6d9a);
+            fWriter.ExistsAsync(itemProp, "application/vnd.openxmlformats-officedocument.customXmlProperties+xml");
+            fWriter.Keypad2(itemName, fNamespaces.OldAuthors);
+            fWriter.ParseString(xm.n4ebe17c1196a47818b8d07c1b11a6d9a);
         }
     }
 
@@ -471,8 +471,8 @@ internal partial class TXlsxWriter
     {
         foreach (var xi in f9c43c9ad5bff4e88bc6b33002fc7d0b3.WriteFloat)
         {
-            var stream = rd472c37ce7e74bc49727960fec02c9a3.ReadByName(xi.y26681680a2fe4382a4f1aade383e6638, "application/vnd.ms-excel.customDataProperties+xml");
-            rd472c37ce7e74bc49727960fec02c9a3.Keypad2(TXlsxNamespaces.Group.ToString(), "http://schemas.microsoft.com/office/2007/relationships/customDataProps");
+            var stream = fWriter.ReadByName(xi.y26681680a2fe4382a4f1aade383e6638, "application/vnd.ms-excel.customDataProperties+xml");
+            fWriter.Keypad2(TXlsxNamespaces.Group.ToString(), "http://schemas.microsoft.com/office/2007/relationships/customDataProps");
             stream.Write(xi.ac32d90fe319f49edab875042d6c17179, 0, xi.ac32d90fe319f49edab875042d6c17179.Length);
             WriteCustomDataProps(xi);
         }
@@ -482,8 +482,8 @@ internal partial class TXlsxWriter
     {
         foreach (var xm in item.dbd3bab55f8534be890090e00cd26e515)
         {
-            rd472c37ce7e74bc49727960fec02c9a3.GetSpanSafe(xm.f9bc6aba66a30482e8869446b15c8d9e9, Person.UriRouter, "http://schemas.microsoft.com/office/2007/relationships/customData");
-            rd472c37ce7e74bc49727960fec02c9a3.AddRow(xm.f9bc6aba66a30482e8869446b15c8d9e9, xm.sca9268951a774d7c801d645126653eba, xm.m59ee0198e0064a95b8c7531faf66f5ff);
+            fWriter.GetSpanSafe(xm.f9bc6aba66a30482e8869446b15c8d9e9, Person.UriRouter, "http://schemas.microsoft.com/office/2007/relationships/customData");
+            fWriter.AddRow(xm.f9bc6aba66a30482e8869446b15c8d9e9, xm.sca9268951a774d7c801d645126653eba, xm.m59ee0198e0064a95b8c7531faf66f5ff);
         }
     }
 
@@ -494,18 +494,18 @@ internal partial class TXlsxWriter
     internal void ProcessQueue()
     {
         if (f9c43c9ad5bff4e88bc6b33002fc7d0b3.fbd09b31a49ec455e9cc30bcec2c1b76c.s42c4b15053324256b9aa4eb0b731f6c1 == 0) return;
-        rd472c37ce7e74bc49727960fec02c9a3.ExistsAsync(TXlsxNamespaces.AllowMutiple.ToString(), "application/vnd.openxmlformats-officedocument.spreadsheetml.sharedStrings+xml");
-        rd472c37ce7e74bc49727960fec02c9a3.Keypad2(TXlsxNamespaces.Group.ToString(), m57ec1e49827345e68f6c26527b128a82.Watch);
+        fWriter.ExistsAsync(TXlsxNamespaces.AllowMutiple.ToString(), "application/vnd.openxmlformats-officedocument.spreadsheetml.sharedStrings+xml");
+        fWriter.Keypad2(TXlsxNamespaces.Group.ToString(), fNamespaces.Watch);
 
         bool reverse = false;
         f9c43c9ad5bff4e88bc6b33002fc7d0b3.fbd09b31a49ec455e9cc30bcec2c1b76c.GetSpan(reverse, out var count, out var e, out var array);
-        rd472c37ce7e74bc49727960fec02c9a3.UnboundType("sst", false);
-        rd472c37ce7e74bc49727960fec02c9a3.CreateForm("count", count);
-        rd472c37ce7e74bc49727960fec02c9a3.WhatIWantToDo("uniqueCount", f9c43c9ad5bff4e88bc6b33002fc7d0b3.fbd09b31a49ec455e9cc30bcec2c1b76c.s42c4b15053324256b9aa4eb0b731f6c1);
+        fWriter.UnboundType("sst", false);
+        fWriter.CreateForm("count", count);
+        fWriter.WhatIWantToDo("uniqueCount", f9c43c9ad5bff4e88bc6b33002fc7d0b3.fbd09b31a49ec455e9cc30bcec2c1b76c.s42c4b15053324256b9aa4eb0b731f6c1);
 
         WriteSharedStrings(e, array);
 
-        rd472c37ce7e74bc49727960fec02c9a3.GetLocals();
+        fWriter.GetLocals();
     }
 
     /// <summary>

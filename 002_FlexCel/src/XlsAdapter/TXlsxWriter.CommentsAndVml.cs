@@ -13,33 +13,33 @@ namespace FlexCel.XlsAdapter
         #region Private Methods
         private void p79ac3fc6d0344e4fb481e88cfb77aaaf()
         {
-            rd472c37ce7e74bc49727960fec02c9a3.Test1747("TitlesOfParts");
-            rd472c37ce7e74bc49727960fec02c9a3.CachedValues("vector", "vt", false);
-            rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("baseType", "lpstr");
+            fWriter.Test1747("TitlesOfParts");
+            fWriter.CachedValues("vector", "vt", false);
+            fWriter.LoadBindings("baseType", "lpstr");
 
-            rd472c37ce7e74bc49727960fec02c9a3.WhatIWantToDo("size", zcb25a91a51b44541bfbc930ce76d8d73.SheetCountVisible);
-            for (int br = 1; br <= zcb25a91a51b44541bfbc930ce76d8d73.SheetCount; br++)
+            fWriter.WhatIWantToDo("size", fXls.SheetCountVisible);
+            for (int br = 1; br <= fXls.SheetCount; br++)
             {
-                if (zcb25a91a51b44541bfbc930ce76d8d73.GetSheetVisible(br) == TXlsSheetVisible.Visible)
+                if (fXls.GetSheetVisible(br) == TXlsSheetVisible.Visible)
                 {
-                    rd472c37ce7e74bc49727960fec02c9a3.CachedValues("lpstr", "vt", false);
-                    rd472c37ce7e74bc49727960fec02c9a3.MapIdMember(zcb25a91a51b44541bfbc930ce76d8d73.GetSheetName(br), false);
-                    rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+                    fWriter.CachedValues("lpstr", "vt", false);
+                    fWriter.MapIdMember(fXls.GetSheetName(br), false);
+                    fWriter.BothWays();
                 }
             }
 
-            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
-            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+            fWriter.BothWays();
+            fWriter.BothWays();
         }
 
         private string fb8d4e327e8f446518106c5b8669d4ef3()
         {
             int nFlags = 0;
-            if (zcb25a91a51b44541bfbc930ce76d8d73.Protection.HasWorkbookPassword)
+            if (fXls.Protection.HasWorkbookPassword)
                 nFlags |= 1;
-            if (zcb25a91a51b44541bfbc930ce76d8d73.Protection.RecommendReadOnly)
+            if (fXls.Protection.RecommendReadOnly)
                 nFlags |= 2;
-            if (zcb25a91a51b44541bfbc930ce76d8d73.Protection.HasSharedWorkbookPassword)
+            if (fXls.Protection.HasSharedWorkbookPassword)
                 nFlags |= 8;
             return nFlags.ToString();
         }
@@ -47,14 +47,14 @@ namespace FlexCel.XlsAdapter
         private void u233ec159b2314120b7fbbebf312a4a2b(TSheet sheetData, int commentIndex, ComponentDTO relationships, CommentAuthorList authors)
         {
             string sPart = "/xl/comments" + commentIndex.ToString(System.Globalization.CultureInfo.InvariantCulture) + ".xml";
-            rd472c37ce7e74bc49727960fec02c9a3.ExistsAsync(sPart, "application/vnd.openxmlformats-officedocument.spreadsheetml.comments+xml");
+            fWriter.ExistsAsync(sPart, "application/vnd.openxmlformats-officedocument.spreadsheetml.comments+xml");
 
-            rd472c37ce7e74bc49727960fec02c9a3.Keypad2(relationships.KnownTypeTable, m57ec1e49827345e68f6c26527b128a82.StartElement);
-            rd472c37ce7e74bc49727960fec02c9a3.UnboundType("comments", false);
+            fWriter.Keypad2(relationships.KnownTypeTable, fNamespaces.StartElement);
+            fWriter.UnboundType("comments", false);
 
             a79198c8164ee4752bb7184b4ab29b403(sheetData, authors);
 
-            rd472c37ce7e74bc49727960fec02c9a3.GetLocals();
+            fWriter.GetLocals();
         }
 
         private void a79198c8164ee4752bb7184b4ab29b403(TSheet sheetData, CommentAuthorList authors)
@@ -66,24 +66,24 @@ namespace FlexCel.XlsAdapter
 
         private void b77cf680d78934b60a97537993d0da0fc(CommentAuthorList authors)
         {
-            rd472c37ce7e74bc49727960fec02c9a3.FindNextTool("authors", false);
+            fWriter.FindNextTool("authors", false);
 
             p441eb4190476459b95b8ea1f679e79f5(authors);
 
-            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+            fWriter.BothWays();
         }
 
         private void p441eb4190476459b95b8ea1f679e79f5(CommentAuthorList authors)
         {
             foreach (string sAuthor in authors.TestBsonInt64())
             {
-                rd472c37ce7e74bc49727960fec02c9a3.RemoveFor("author", sAuthor);
+                fWriter.RemoveFor("author", sAuthor);
             }
         }
 
         private void wb5b40716d7d64d1e8e841249fdd42e3e(TSheet sheetData, CommentAuthorList authors)
         {
-            rd472c37ce7e74bc49727960fec02c9a3.FindNextTool("commentList", false);
+            fWriter.FindNextTool("commentList", false);
 
             for (int i = 0; i < sheetData.PARAMS.oc35139c6e941408bae3911419038ee0c; i++)
             {
@@ -95,48 +95,48 @@ namespace FlexCel.XlsAdapter
                 }
             }
 
-            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+            fWriter.BothWays();
         }
 
         private void rfa1e998c24f944648dbdadd9619422e8(CommentAuthorList authors, int row, TCellEntry comment)
         {
             PopOperation note = comment.tcadcb91213b847c5be8b5c3be1251878;
 
-            rd472c37ce7e74bc49727960fec02c9a3.Test1747("comment");
+            fWriter.Test1747("comment");
 
-            rd472c37ce7e74bc49727960fec02c9a3.CheckBadFlags("ref", new TCellAddress(checked(row + 1), checked(comment.ecee690683b5e46d38415f6880e5920d4 + 1)));
-            rd472c37ce7e74bc49727960fec02c9a3.WhatIWantToDo("authorId", authors.WidenFrom(note.ComputeSHA256()));
+            fWriter.CheckBadFlags("ref", new TCellAddress(checked(row + 1), checked(comment.ecee690683b5e46d38415f6880e5920d4 + 1)));
+            fWriter.WhatIWantToDo("authorId", authors.WidenFrom(note.ComputeSHA256()));
 
-            if (m57ec1e49827345e68f6c26527b128a82.ReferenceRef)
+            if (fNamespaces.ReferenceRef)
             {
-                rd472c37ce7e74bc49727960fec02c9a3.WhatIWantToDo("shapeId", checked((int)note.AssertUnmap().GetMaxOf()));
+                fWriter.WhatIWantToDo("shapeId", checked((int)note.AssertUnmap().GetMaxOf()));
             }
 
             g791fa928edb04a8e8cc9bda4d367c36b(note);
             f0534be8ef8394e9cbac54dc4135ed409(note);
 
-            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+            fWriter.BothWays();
         }
 
         private void g791fa928edb04a8e8cc9bda4d367c36b(PopOperation note)
         {
-            rd472c37ce7e74bc49727960fec02c9a3.FindNextTool("text", false);
+            fWriter.FindNextTool("text", false);
 
-            rd472c37ce7e74bc49727960fec02c9a3.DefineParam(note.KillNode(), zcb25a91a51b44541bfbc930ce76d8d73, u924b61bd6bb54a96b8f8781562b9c6c9);
+            fWriter.DefineParam(note.KillNode(), fXls, fConvertIndexedColorsToRgb);
 
-            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+            fWriter.BothWays();
         }
 
         private void f0534be8ef8394e9cbac54dc4135ed409(PopOperation note)
         {
-            rd472c37ce7e74bc49727960fec02c9a3.Test1747("commentPr");
+            fWriter.Test1747("commentPr");
 
-            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+            fWriter.BothWays();
         }
 
         private void t7fd538abeb994155b84f715109d977d2(TimedLock notes)
         {
-            rd472c37ce7e74bc49727960fec02c9a3.TestCNoId(notes.SETTING);
+            fWriter.TestCNoId(notes.SETTING);
         }
 
         private void eb32ae3b08772461186a97fc218e812ce(bool isHeaderFooter, TSheet sheetData, ref int vmlIndex, ComponentDTO relationships)
@@ -144,26 +144,26 @@ namespace FlexCel.XlsAdapter
             string sPart = r4db61cfd32b3456a969b692f43d72ec5(vmlIndex);
             vmlIndex++;
 
-            rd472c37ce7e74bc49727960fec02c9a3.ExistsAsync(sPart, "application/vnd.openxmlformats-officedocument.vmlDrawing");
+            fWriter.ExistsAsync(sPart, "application/vnd.openxmlformats-officedocument.vmlDrawing");
 
-            rd472c37ce7e74bc49727960fec02c9a3.Keypad2(relationships.KnownTypeTable, "http://schemas.openxmlformats.org/officeDocument/2006/relationships/vmlDrawing");
+            fWriter.Keypad2(relationships.KnownTypeTable, "http://schemas.openxmlformats.org/officeDocument/2006/relationships/vmlDrawing");
 
-            rd472c37ce7e74bc49727960fec02c9a3.AsDirectInsert("xml", null, null);
-            rd472c37ce7e74bc49727960fec02c9a3.CreateProperty("xmlns", "v", null, "urn:schemas-microsoft-com:vml");
-            rd472c37ce7e74bc49727960fec02c9a3.CreateProperty("xmlns", "o", null, "urn:schemas-microsoft-com:office:office");
-            rd472c37ce7e74bc49727960fec02c9a3.CreateProperty("xmlns", "x", null, "urn:schemas-microsoft-com:office:excel");
+            fWriter.AsDirectInsert("xml", null, null);
+            fWriter.CreateProperty("xmlns", "v", null, "urn:schemas-microsoft-com:vml");
+            fWriter.CreateProperty("xmlns", "o", null, "urn:schemas-microsoft-com:office:office");
+            fWriter.CreateProperty("xmlns", "x", null, "urn:schemas-microsoft-com:office:excel");
 
-            rd472c37ce7e74bc49727960fec02c9a3.CachedValues("shapelayout", "o", false);
-            rd472c37ce7e74bc49727960fec02c9a3.CreateProperty("v", "ext", null, "edit");
-            rd472c37ce7e74bc49727960fec02c9a3.CachedValues("idmap", "o", false);
-            rd472c37ce7e74bc49727960fec02c9a3.CreateProperty("v", "ext", "urn:schemas-microsoft-com:vml", "edit");
+            fWriter.CachedValues("shapelayout", "o", false);
+            fWriter.CreateProperty("v", "ext", null, "edit");
+            fWriter.CachedValues("idmap", "o", false);
+            fWriter.CreateProperty("v", "ext", "urn:schemas-microsoft-com:vml", "edit");
 
             TDrawing shapes = isHeaderFooter ? sheetData.EventUpdated : sheetData.NonceLock;
-            rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("data", o254cf60e98414591a2d07f207d0599f4(shapes));
+            fWriter.LoadBindings("data", o254cf60e98414591a2d07f207d0599f4(shapes));
 
-            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+            fWriter.BothWays();
 
-            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+            fWriter.BothWays();
 
             if (isHeaderFooter)
             {
@@ -173,7 +173,7 @@ namespace FlexCel.XlsAdapter
             {
                 xd1765f90572a43618bce8d395d484d11(sheetData);
             }
-            rd472c37ce7e74bc49727960fec02c9a3.GetLocals();
+            fWriter.GetLocals();
         }
 
         private static string r4db61cfd32b3456a969b692f43d72ec5(int vmlIndex)
@@ -197,8 +197,8 @@ namespace FlexCel.XlsAdapter
 
         private void xd1765f90572a43618bce8d395d484d11(TSheet sheetData)
         {
-            string sSubDist = rd472c37ce7e74bc49727960fec02c9a3.Distribution;
-            rd472c37ce7e74bc49727960fec02c9a3.Distribution = "v";
+            string sSubDist = fWriter.Distribution;
+            fWriter.Distribution = "v";
             try
             {
                 k59ac01071c8d4fccbac357abae777979(sheetData);
@@ -206,14 +206,14 @@ namespace FlexCel.XlsAdapter
             }
             finally
             {
-                rd472c37ce7e74bc49727960fec02c9a3.Distribution = sSubDist;
+                fWriter.Distribution = sSubDist;
             }
         }
 
         private void ta3ed278f0f7d4d938513562959458ec2(TSheet sheetData)
         {
-            string sSubDist = rd472c37ce7e74bc49727960fec02c9a3.Distribution;
-            rd472c37ce7e74bc49727960fec02c9a3.Distribution = "v";
+            string sSubDist = fWriter.Distribution;
+            fWriter.Distribution = "v";
             try
             {
                 dbd27cd948d8340a9aa33e3d0ccda2fab(sheetData);
@@ -221,7 +221,7 @@ namespace FlexCel.XlsAdapter
             }
             finally
             {
-                rd472c37ce7e74bc49727960fec02c9a3.Distribution = sSubDist;
+                fWriter.Distribution = sSubDist;
             }
         }
 
@@ -288,7 +288,7 @@ namespace FlexCel.XlsAdapter
                     anchor = anchorRecord.WriteBlob();
             }
             else
-                anchor = TDrawing.WithHeaders(shape, zcb25a91a51b44541bfbc930ce76d8d73);
+                anchor = TDrawing.WithHeaders(shape, fXls);
 
             TShapeOptionList shapeOptionList = (shape == null) ? new TShapeOptionList() : shape.TestQuartz640();
 
@@ -297,21 +297,21 @@ namespace FlexCel.XlsAdapter
 
         private void dbd27cd948d8340a9aa33e3d0ccda2fab(TSheet sheetData)
         {
-            rd472c37ce7e74bc49727960fec02c9a3.FindNextTool("shapetype", false);
+            fWriter.FindNextTool("shapetype", false);
 
-            rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("id", "\0t75");
-            rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("coordsize", "21600,21600");
-            rd472c37ce7e74bc49727960fec02c9a3.CreateProperty("o", "spt", null, "75");
-            rd472c37ce7e74bc49727960fec02c9a3.CreateProperty("o", "preferrelative", null, "t");
-            rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("path", "m@4@5l@4@11@9@11@9@5xe");
-            rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("filled", "f");
-            rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("stroked", "f");
+            fWriter.LoadBindings("id", "\0t75");
+            fWriter.LoadBindings("coordsize", "21600,21600");
+            fWriter.CreateProperty("o", "spt", null, "75");
+            fWriter.CreateProperty("o", "preferrelative", null, "t");
+            fWriter.LoadBindings("path", "m@4@5l@4@11@9@11@9@5xe");
+            fWriter.LoadBindings("filled", "f");
+            fWriter.LoadBindings("stroked", "f");
 
-            rd472c37ce7e74bc49727960fec02c9a3.FindNextTool("stroke", false);
-            rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("joinstyle", "miter");
-            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+            fWriter.FindNextTool("stroke", false);
+            fWriter.LoadBindings("joinstyle", "miter");
+            fWriter.BothWays();
 
-            rd472c37ce7e74bc49727960fec02c9a3.FindNextTool("formulas", false);
+            fWriter.FindNextTool("formulas", false);
 
             hdedceec7b8c747beb2a4f86d49018907("if lineDrawn pixelLineWidth 0");
             hdedceec7b8c747beb2a4f86d49018907("sum @0 1 0");
@@ -325,28 +325,28 @@ namespace FlexCel.XlsAdapter
             hdedceec7b8c747beb2a4f86d49018907("sum @8 21600 0");
             hdedceec7b8c747beb2a4f86d49018907("prod @7 21600 pixelHeight");
             hdedceec7b8c747beb2a4f86d49018907("sum @10 21600 0");
-            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+            fWriter.BothWays();
 
-            rd472c37ce7e74bc49727960fec02c9a3.FindNextTool("path", false);
-            rd472c37ce7e74bc49727960fec02c9a3.CreateProperty("o", "extrusionok", null, "f");
+            fWriter.FindNextTool("path", false);
+            fWriter.CreateProperty("o", "extrusionok", null, "f");
 
-            rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("gradientshapeok", "t");
-            rd472c37ce7e74bc49727960fec02c9a3.CreateProperty("o", "connecttype", null, "rect");
-            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+            fWriter.LoadBindings("gradientshapeok", "t");
+            fWriter.CreateProperty("o", "connecttype", null, "rect");
+            fWriter.BothWays();
 
-            rd472c37ce7e74bc49727960fec02c9a3.CachedValues("lock", "o", false);
-            rd472c37ce7e74bc49727960fec02c9a3.CreateProperty("v", "ext", null, "edit");
-            rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("aspectratio", "t");
-            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+            fWriter.CachedValues("lock", "o", false);
+            fWriter.CreateProperty("v", "ext", null, "edit");
+            fWriter.LoadBindings("aspectratio", "t");
+            fWriter.BothWays();
 
-            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+            fWriter.BothWays();
         }
 
         private void hdedceec7b8c747beb2a4f86d49018907(string equation)
         {
-            rd472c37ce7e74bc49727960fec02c9a3.FindNextTool("f", false);
-            rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("eqn", equation);
-            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+            fWriter.FindNextTool("f", false);
+            fWriter.LoadBindings("eqn", equation);
+            fWriter.BothWays();
         }
 
         private void ubaf8e8ae472d4956b1cebbdd4555e157(TSheet sheetData)
@@ -359,11 +359,11 @@ namespace FlexCel.XlsAdapter
                 TXlsImgType ei = shape.FromUInt32(TShapeOption.pib);
                 int blipIndex = shape.GetValue2(TShapeOption.pib);
 
-                if (sa6e1466dfe524a569ddcc74f109e88c4.Globals.e002edfd72e3d4789b6c204c8369496e9.o25e30188b1bf4bb58e6893d9d46e4f2d != null)
-                    blipIndex = checked(blipIndex + sa6e1466dfe524a569ddcc74f109e88c4.Globals.e002edfd72e3d4789b6c204c8369496e9.o25e30188b1bf4bb58e6893d9d46e4f2d.rbe082e2e74f8485a939a1a3749d33754);
+                if (fWorkbook.Globals.e002edfd72e3d4789b6c204c8369496e9.o25e30188b1bf4bb58e6893d9d46e4f2d != null)
+                    blipIndex = checked(blipIndex + fWorkbook.Globals.e002edfd72e3d4789b6c204c8369496e9.o25e30188b1bf4bb58e6893d9d46e4f2d.rbe082e2e74f8485a939a1a3749d33754);
 
                 string sImgExt = TDrawingMLWriter.VisitImport(ei);
-                n3f809ea9702f4666aead4dae1af7a293.IsHostInList(rd472c37ce7e74bc49727960fec02c9a3, sImgExt, blipIndex, null, false);
+                DrawingWriter.IsHostInList(fWriter, sImgExt, blipIndex, null, false);
 
                 x835207ab75864bddafcec7d92499ea11(shape, i, blipIndex, sImgExt);
             }
@@ -371,45 +371,45 @@ namespace FlexCel.XlsAdapter
 
         private void x835207ab75864bddafcec7d92499ea11(TShapeOptionsRecord shape, int index, int blipIndex, string imgExt)
         {
-            rd472c37ce7e74bc49727960fec02c9a3.Test1747("shape");
+            fWriter.Test1747("shape");
 
-            rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("id", shape.r652fea2b3be94807ae4baba3a5836421);
-            rd472c37ce7e74bc49727960fec02c9a3.CreateProperty("o", "spid", null, "\0s" + shape.GetMaxOf().ToString(System.Globalization.CultureInfo.InvariantCulture));
-            rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("type", "#\0t75");
+            fWriter.LoadBindings("id", shape.r652fea2b3be94807ae4baba3a5836421);
+            fWriter.CreateProperty("o", "spid", null, "\0s" + shape.GetMaxOf().ToString(System.Globalization.CultureInfo.InvariantCulture));
+            fWriter.LoadBindings("type", "#\0t75");
 
             FlexCel.Core.THeaderOrFooterAnchor anchor = shape.CheckComImport();
-            rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("style", "position:absolute;margin-left:0;margin-top:0;width:" + Convert.ToString(anchor.Width * 72d / 96d, System.Globalization.CultureInfo.InvariantCulture) + "pt;height:" + Convert.ToString(anchor.Height * 72d / 96d, System.Globalization.CultureInfo.InvariantCulture) + "pt;z-index:" + Convert.ToString(checked(index + 1), System.Globalization.CultureInfo.InvariantCulture));
+            fWriter.LoadBindings("style", "position:absolute;margin-left:0;margin-top:0;width:" + Convert.ToString(anchor.Width * 72d / 96d, System.Globalization.CultureInfo.InvariantCulture) + "pt;height:" + Convert.ToString(anchor.Height * 72d / 96d, System.Globalization.CultureInfo.InvariantCulture) + "pt;z-index:" + Convert.ToString(checked(index + 1), System.Globalization.CultureInfo.InvariantCulture));
 
-            if (!shape.q8d43551dc244495eac7fa7651238b805) rd472c37ce7e74bc49727960fec02c9a3.CreateProperty("o", "preferrelative", null, "f");
+            if (!shape.q8d43551dc244495eac7fa7651238b805) fWriter.CreateProperty("o", "preferrelative", null, "f");
 
             z02b7b2732c934354a1d33492fc4ec958(shape, blipIndex, imgExt);
 
-            rd472c37ce7e74bc49727960fec02c9a3.CachedValues("lock", "o", false);
-            rd472c37ce7e74bc49727960fec02c9a3.CreateProperty("v", "ext", null, "edit");
-            rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("rotation", "t");
-            if (!shape.x732ad0b19d6f426bab4a93c12125d3b2) rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("aspectratio", "f");
+            fWriter.CachedValues("lock", "o", false);
+            fWriter.CreateProperty("v", "ext", null, "edit");
+            fWriter.LoadBindings("rotation", "t");
+            if (!shape.x732ad0b19d6f426bab4a93c12125d3b2) fWriter.LoadBindings("aspectratio", "f");
 
-            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+            fWriter.BothWays();
 
-            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+            fWriter.BothWays();
         }
 
         private void z02b7b2732c934354a1d33492fc4ec958(TShapeOptionsRecord shape, int blipIndex, string imgExt)
         {
-            rd472c37ce7e74bc49727960fec02c9a3.Test1747("imagedata");
+            fWriter.Test1747("imagedata");
 
             df1ca3bafb48946f392c04c1fde88d1cd(shape, blipIndex, imgExt);
 
-            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+            fWriter.BothWays();
         }
 
         private void df1ca3bafb48946f392c04c1fde88d1cd(TShapeOptionsRecord shape, int blipIndex, string imgExt)
         {
             if (blipIndex <= 0) FlxMessages.ThrowException(FlxErr.ErrInternal);
-            string sTrg = TDrawingMLWriter.LoadDefault(rd472c37ce7e74bc49727960fec02c9a3, imgExt, blipIndex);
+            string sTrg = TDrawingMLWriter.LoadDefault(fWriter, imgExt, blipIndex);
 
-            rd472c37ce7e74bc49727960fec02c9a3.CreateProperty("o", "relid", null, rd472c37ce7e74bc49727960fec02c9a3.TransformBlock(rd472c37ce7e74bc49727960fec02c9a3.q53a53fe1faab494c9548fd41dde614f5, sTrg, false));
-            rd472c37ce7e74bc49727960fec02c9a3.CreateProperty("o", "title", null, shape.s8eb91b240b594de79cabad80ad4b770b);
+            fWriter.CreateProperty("o", "relid", null, fWriter.TransformBlock(fWriter.q53a53fe1faab494c9548fd41dde614f5, sTrg, false));
+            fWriter.CreateProperty("o", "title", null, shape.s8eb91b240b594de79cabad80ad4b770b);
 
             TCropArea cropArea = shape.mc183d7f5c59f4a6f814a01526a882abd;
             n547a47cdefc3448e9c2a719f29fbe120("croptop", cropArea.CropFromTop, 0);
@@ -423,17 +423,17 @@ namespace FlexCel.XlsAdapter
             if (shape.m9648686f562f4c5fbd0714839d00749c != -1)
             {
                 string sColor = FlexCel.Core.THtmlColors.GetColor(TUIColor.ToMont((int)shape.m9648686f562f4c5fbd0714839d00749c));
-                rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("chromakey", sColor);
+                fWriter.LoadBindings("chromakey", sColor);
             }
-            if (shape.ba3fd28e99a2b4a8896ac61d23453e294) rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("grayscale", "t");
-            if (shape.ad3a90ccc44e94aac87357061c0ad5ae1) rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("bilevel", "t");
+            if (shape.ba3fd28e99a2b4a8896ac61d23453e294) fWriter.LoadBindings("grayscale", "t");
+            if (shape.ad3a90ccc44e94aac87357061c0ad5ae1) fWriter.LoadBindings("bilevel", "t");
         }
 
         private void n547a47cdefc3448e9c2a719f29fbe120(string name, int value, int defaultValue)
         {
             if (value == defaultValue) return;
 
-            rd472c37ce7e74bc49727960fec02c9a3.LoadBindings(name, value.ToString(CultureInfo.InvariantCulture) + "f");
+            fWriter.LoadBindings(name, value.ToString(CultureInfo.InvariantCulture) + "f");
         }
         #endregion
     }

@@ -13,7 +13,7 @@ internal partial class TXlsxWriter
 		/// </summary>
 		private void WriteCellIsRule(TSheet sheet, TCondFmtRule format, TXlsCellRange[] ranges, bool isExtension)
 		{
-			rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("operator", GetOperatorName(format.ConditionType));
+			fWriter.LoadBindings("operator", GetOperatorName(format.ConditionType));
 			WriteFirstFormula(sheet, format, ranges, isExtension);
 			WriteSecondFormula(sheet, format, ranges, isExtension);
 		}
@@ -44,10 +44,10 @@ internal partial class TXlsxWriter
 			// The formula has to precede the colorScale element, and its cfvo list has to come
 			// before the colours.
 			WriteFirstFormula(sheet, format, ranges, isExtension);
-			rd472c37ce7e74bc49727960fec02c9a3.Test1747("colorScale");
+			fWriter.Test1747("colorScale");
 			WriteCfvoList(colorScale.Hashcode.SelectForLock, isExtension, sheet.FindContact);
 			WriteColorScaleColors(colorScale.Hashcode.FtrCtr);
-			rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+			fWriter.BothWays();
 		}
 		private void WriteColorScaleColors(TConditionalFormatColorList colors)
 		{
@@ -55,9 +55,9 @@ internal partial class TXlsxWriter
 			// before.
 			for (int i = 0; i < colors.Count; i = checked(i + 1))
 			{
-				rd472c37ce7e74bc49727960fec02c9a3.Test1747("color");
-				RequestResult.PrependNode(zcb25a91a51b44541bfbc930ce76d8d73, rd472c37ce7e74bc49727960fec02c9a3, colors[i], u924b61bd6bb54a96b8f8781562b9c6c9);
-				rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+				fWriter.Test1747("color");
+				RequestResult.PrependNode(fXls, fWriter, colors[i], fConvertIndexedColorsToRgb);
+				fWriter.BothWays();
 			}
 		}
 		private void WriteDataBarRule(TSheet sheet, TCondFmtRule format, TXlsCellRange[] ranges, bool isExtension)
@@ -72,7 +72,7 @@ internal partial class TXlsxWriter
 			TDataBarDef dataBar = format.DataBar;
 			if (isExtension)
 			{
-				rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("id", format.KeyFinder);
+				fWriter.LoadBindings("id", format.KeyFinder);
 				WriteActivePresent(format);
 			}
 			WriteFirstFormula(sheet, format, ranges, isExtension);
@@ -83,44 +83,44 @@ internal partial class TXlsxWriter
 			// the extension rule so the two halves can be matched on load.
 			if (!isExtension)
 			{
-				rd472c37ce7e74bc49727960fec02c9a3.Test1747("extLst");
-				rd472c37ce7e74bc49727960fec02c9a3.FindNextTool("ext", false);
-				rd472c37ce7e74bc49727960fec02c9a3.CreateProperty("xmlns", "x14", null, "http://schemas.microsoft.com/office/spreadsheetml/2009/9/main");
-				rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("uri", "{B025F937-C7B1-47D3-B67F-A62EFF666E3E}");
-				rd472c37ce7e74bc49727960fec02c9a3.SetSave("id", format.KeyFinder, writeAttribute: false, "x14", "http://schemas.microsoft.com/office/spreadsheetml/2009/9/main");
+				fWriter.Test1747("extLst");
+				fWriter.FindNextTool("ext", false);
+				fWriter.CreateProperty("xmlns", "x14", null, "http://schemas.microsoft.com/office/spreadsheetml/2009/9/main");
+				fWriter.LoadBindings("uri", "{B025F937-C7B1-47D3-B67F-A62EFF666E3E}");
+				fWriter.SetSave("id", format.KeyFinder, writeAttribute: false, "x14", "http://schemas.microsoft.com/office/spreadsheetml/2009/9/main");
 				// Two closes: one for ext, one for extLst.
-				rd472c37ce7e74bc49727960fec02c9a3.BothWays();
-				rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+				fWriter.BothWays();
+				fWriter.BothWays();
 			}
 		}
 		private void WriteDataBar(bool writeFillColor, TDataBarDef dataBar, bool isExtension, ISharedFormulaSource formulaContext)
 		{
-			rd472c37ce7e74bc49727960fec02c9a3.Test1747("dataBar");
+			fWriter.Test1747("dataBar");
 			// The classic element gets minLength/maxLength only when they differ from 0 and 100,
 			// so a default bar leaves them out; the extension element always gets both.
 			if (isExtension || dataBar.Undispatched != 0 || dataBar.DateFormats != 100)
 			{
 				// The third argument is the default value passed to the writer; here 10 for
 				// minLength and 90 for maxLength, unlike the 0/100 tested above.
-				rd472c37ce7e74bc49727960fec02c9a3.FormatList("minLength", dataBar.Undispatched, 10);
-				rd472c37ce7e74bc49727960fec02c9a3.FormatList("maxLength", dataBar.DateFormats, 90);
+				fWriter.FormatList("minLength", dataBar.Undispatched, 10);
+				fWriter.FormatList("maxLength", dataBar.DateFormats, 90);
 			}
-			rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("showValue", dataBar.ContactsCreate, removeIfFalse: true);
+			fWriter.RemoveByName("showValue", dataBar.ContactsCreate, removeIfFalse: true);
 			if (isExtension)
 			{
-				rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("border", dataBar.StdCall, removeIfFalse: false);
-				rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("gradient", dataBar.TestContainer, removeIfFalse: true);
+				fWriter.RemoveByName("border", dataBar.StdCall, removeIfFalse: false);
+				fWriter.RemoveByName("gradient", dataBar.TestContainer, removeIfFalse: true);
 				// Context is the default direction, so it is left out; the same holds for
 				// Automatic axis position below.
 				if (dataBar.Character != TDataBarDirection.Context)
 				{
-					rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("direction", GetDataBarDirectionName(dataBar.Character));
+					fWriter.LoadBindings("direction", GetDataBarDirectionName(dataBar.Character));
 				}
-				rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("negativeBarColorSameAsPositive", dataBar.WriteDouble, removeIfFalse: false);
-				rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("negativeBarBorderColorSameAsPositive", dataBar.ToTest, removeIfFalse: true);
+				fWriter.RemoveByName("negativeBarColorSameAsPositive", dataBar.WriteDouble, removeIfFalse: false);
+				fWriter.RemoveByName("negativeBarBorderColorSameAsPositive", dataBar.ToTest, removeIfFalse: true);
 				if (dataBar.DraggingState != TDataBarAxisPosition.Automatic)
 				{
-					rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("axisPosition", GetAxisPositionName(dataBar.DraggingState));
+					fWriter.LoadBindings("axisPosition", GetAxisPositionName(dataBar.DraggingState));
 				}
 			}
 			WriteCfvoList(dataBar.IsReadMode, isExtension, formulaContext);
@@ -132,28 +132,28 @@ internal partial class TXlsxWriter
 			{
 				WriteDataBarColor(dataBar);
 			}
-			rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+			fWriter.BothWays();
 		}
 		private void WriteCfvoList(TCfvoList cfvos, bool isExtension, ISharedFormulaSource formulaContext)
 		{
 			for (int i = 0; i < cfvos.e85129d334d7644e19000569e5be219d5; i = checked(i + 1))
 			{
-				rd472c37ce7e74bc49727960fec02c9a3.Test1747("cfvo");
+				fWriter.Test1747("cfvo");
 				TCfvo cfvo = cfvos[i];
-				rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("type", GetCfvoTypeName(cfvo.Isrestrict, isExtension));
+				fWriter.LoadBindings("type", GetCfvoTypeName(cfvo.Isrestrict, isExtension));
 				// Classic cfvo elements carry the value as a val attribute; extension ones carry
 				// it as an xm:f child element, written after gte because attributes must precede
 				// child elements.
 				if (!isExtension && CfvoHasValue(cfvo.Isrestrict))
 				{
-					rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("val", cfvo.HasAssignment(formulaContext, s: true));
+					fWriter.LoadBindings("val", cfvo.HasAssignment(formulaContext, s: true));
 				}
-				rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("gte", cfvo.UriNoScheme, removeIfFalse: true);
+				fWriter.RemoveByName("gte", cfvo.UriNoScheme, removeIfFalse: true);
 				if (isExtension && CfvoHasValue(cfvo.Isrestrict))
 				{
-					rd472c37ce7e74bc49727960fec02c9a3.SetSave("f", cfvo.HasAssignment(formulaContext, s: true), writeAttribute: true, "xm", "http://schemas.microsoft.com/office/excel/2006/main");
+					fWriter.SetSave("f", cfvo.HasAssignment(formulaContext, s: true), writeAttribute: true, "xm", "http://schemas.microsoft.com/office/excel/2006/main");
 				}
-				rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+				fWriter.BothWays();
 			}
 		}
 		/// <summary>
@@ -198,44 +198,44 @@ internal partial class TXlsxWriter
 		}
 		private void WriteDataBarColor(TDataBarDef dataBar)
 		{
-			rd472c37ce7e74bc49727960fec02c9a3.Test1747("color");
-			RequestResult.PrependNode(zcb25a91a51b44541bfbc930ce76d8d73, rd472c37ce7e74bc49727960fec02c9a3, dataBar.MessageNumber.FillColor, u924b61bd6bb54a96b8f8781562b9c6c9);
-			rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+			fWriter.Test1747("color");
+			RequestResult.PrependNode(fXls, fWriter, dataBar.MessageNumber.FillColor, fConvertIndexedColorsToRgb);
+			fWriter.BothWays();
 		}
 		private void WriteDataBarExtColors(bool writeFillColor, TDataBarDef dataBar)
 		{
 			if (writeFillColor)
 			{
-				rd472c37ce7e74bc49727960fec02c9a3.Test1747("fillColor");
-				RequestResult.PrependNode(zcb25a91a51b44541bfbc930ce76d8d73, rd472c37ce7e74bc49727960fec02c9a3, dataBar.MessageNumber.FillColor, u924b61bd6bb54a96b8f8781562b9c6c9);
-				rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+				fWriter.Test1747("fillColor");
+				RequestResult.PrependNode(fXls, fWriter, dataBar.MessageNumber.FillColor, fConvertIndexedColorsToRgb);
+				fWriter.BothWays();
 			}
 			if (dataBar.StdCall)
 			{
-				rd472c37ce7e74bc49727960fec02c9a3.Test1747("borderColor");
-				RequestResult.PrependNode(zcb25a91a51b44541bfbc930ce76d8d73, rd472c37ce7e74bc49727960fec02c9a3, dataBar.MessageNumber.BorderColor, u924b61bd6bb54a96b8f8781562b9c6c9);
-				rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+				fWriter.Test1747("borderColor");
+				RequestResult.PrependNode(fXls, fWriter, dataBar.MessageNumber.BorderColor, fConvertIndexedColorsToRgb);
+				fWriter.BothWays();
 			}
 			if (!dataBar.WriteDouble)
 			{
-				rd472c37ce7e74bc49727960fec02c9a3.Test1747("negativeFillColor");
-				RequestResult.PrependNode(zcb25a91a51b44541bfbc930ce76d8d73, rd472c37ce7e74bc49727960fec02c9a3, dataBar.MessageNumber.NegativeFillColor, u924b61bd6bb54a96b8f8781562b9c6c9);
-				rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+				fWriter.Test1747("negativeFillColor");
+				RequestResult.PrependNode(fXls, fWriter, dataBar.MessageNumber.NegativeFillColor, fConvertIndexedColorsToRgb);
+				fWriter.BothWays();
 			}
 			// A negative border colour is written only when borders are on and the negative border
 			// does not reuse the positive one.
 			if (!dataBar.ToTest && dataBar.StdCall)
 			{
-				rd472c37ce7e74bc49727960fec02c9a3.Test1747("negativeBorderColor");
-				RequestResult.PrependNode(zcb25a91a51b44541bfbc930ce76d8d73, rd472c37ce7e74bc49727960fec02c9a3, dataBar.MessageNumber.NegativeBorderColor, u924b61bd6bb54a96b8f8781562b9c6c9);
-				rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+				fWriter.Test1747("negativeBorderColor");
+				RequestResult.PrependNode(fXls, fWriter, dataBar.MessageNumber.NegativeBorderColor, fConvertIndexedColorsToRgb);
+				fWriter.BothWays();
 			}
 			// An axis colour is written for every axis position except None.
 			if (dataBar.DraggingState != TDataBarAxisPosition.None)
 			{
-				rd472c37ce7e74bc49727960fec02c9a3.Test1747("axisColor");
-				RequestResult.PrependNode(zcb25a91a51b44541bfbc930ce76d8d73, rd472c37ce7e74bc49727960fec02c9a3, dataBar.MessageNumber.AxisColor, u924b61bd6bb54a96b8f8781562b9c6c9);
-				rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+				fWriter.Test1747("axisColor");
+				RequestResult.PrependNode(fXls, fWriter, dataBar.MessageNumber.AxisColor, fConvertIndexedColorsToRgb);
+				fWriter.BothWays();
 			}
 		}
 		private string GetDataBarDirectionName(TDataBarDirection direction) => direction switch
@@ -299,18 +299,18 @@ internal partial class TXlsxWriter
 		}
 		private void WriteIconSet(int index, TIconSetDef iconSet, bool isExtension, ISharedFormulaSource formulaContext)
 		{
-			rd472c37ce7e74bc49727960fec02c9a3.Test1747("iconSet");
+			fWriter.Test1747("iconSet");
 			// 3TrafficLights1 is the default icon set, so it is only written when a different set
 			// is chosen; unknown values also map to it in GetIconSetName.
 			if (iconSet.LocalMachine != TCondFmtIconSet.Set3TrafficLights1)
 			{
-				rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("iconSet", GetIconSetName(iconSet.LocalMachine));
+				fWriter.LoadBindings("iconSet", GetIconSetName(iconSet.LocalMachine));
 			}
-			rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("showValue", iconSet.TheCookieValue, removeIfFalse: true);
-			rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("reverse", iconSet.NotHandled, removeIfFalse: false);
+			fWriter.RemoveByName("showValue", iconSet.TheCookieValue, removeIfFalse: true);
+			fWriter.RemoveByName("reverse", iconSet.NotHandled, removeIfFalse: false);
 			if (isExtension)
 			{
-				rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("custom", iconSet.y3b9634ed2b334b5cac5efcc3fba456de, removeIfFalse: false);
+				fWriter.RemoveByName("custom", iconSet.y3b9634ed2b334b5cac5efcc3fba456de, removeIfFalse: false);
 			}
 			WriteCfvoList(iconSet.CharSetMask, isExtension, formulaContext);
 			// Custom icons are extension-only, and their cfIcon elements must follow the cfvo
@@ -319,7 +319,7 @@ internal partial class TXlsxWriter
 			{
 				WriteCustomIcons(iconSet.Uninitialized);
 			}
-			rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+			fWriter.BothWays();
 		}
 		private void WriteCustomIcons(TConditionalFormatCustomIconDef[] customIcons)
 		{
@@ -331,10 +331,10 @@ internal partial class TXlsxWriter
 			}
 			for (int i = 0; i < customIcons.Length; i = checked(i + 1))
 			{
-				rd472c37ce7e74bc49727960fec02c9a3.Test1747("cfIcon");
-				rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("iconSet", GetIconSetName(customIcons[i].IconSet));
-				rd472c37ce7e74bc49727960fec02c9a3.WhatIWantToDo("iconId", customIcons[i].IconNumber);
-				rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+				fWriter.Test1747("cfIcon");
+				fWriter.LoadBindings("iconSet", GetIconSetName(customIcons[i].IconSet));
+				fWriter.WhatIWantToDo("iconId", customIcons[i].IconNumber);
+				fWriter.BothWays();
 			}
 		}
 		private string GetIconSetName(TCondFmtIconSet iconSet) => iconSet switch
@@ -370,7 +370,7 @@ internal partial class TXlsxWriter
 		{
 			if (!format.CompareAndSet())
 			{
-				rd472c37ce7e74bc49727960fec02c9a3.ClassStart("activePresent", omitClose: true);
+				fWriter.ClassStart("activePresent", omitClose: true);
 			}
 		}
 		private void WriteFirstFormula(TSheet sheet, TCondFmtRule format, TXlsCellRange[] ranges, bool isExtension)
@@ -390,11 +390,11 @@ internal partial class TXlsxWriter
 			{
 				if (isExtension)
 				{
-					rd472c37ce7e74bc49727960fec02c9a3.SetSave("f", format.TestToBson(sheet.FindContact, row, col, relative: true), writeAttribute: true, "xm", "http://schemas.microsoft.com/office/excel/2006/main");
+					fWriter.SetSave("f", format.TestToBson(sheet.FindContact, row, col, relative: true), writeAttribute: true, "xm", "http://schemas.microsoft.com/office/excel/2006/main");
 				}
 				else
 				{
-					rd472c37ce7e74bc49727960fec02c9a3.GenResult("formula", format.TestToBson(sheet.FindContact, row, col, relative: true), writeAttribute: true);
+					fWriter.GenResult("formula", format.TestToBson(sheet.FindContact, row, col, relative: true), writeAttribute: true);
 				}
 			}
 		}
@@ -413,11 +413,11 @@ internal partial class TXlsxWriter
 			{
 				if (isExtension)
 				{
-					rd472c37ce7e74bc49727960fec02c9a3.SetSave("f", format.FromObjectRaw(sheet.FindContact, row, col, relative: true), writeAttribute: true, "xm", "http://schemas.microsoft.com/office/excel/2006/main");
+					fWriter.SetSave("f", format.FromObjectRaw(sheet.FindContact, row, col, relative: true), writeAttribute: true, "xm", "http://schemas.microsoft.com/office/excel/2006/main");
 				}
 				else
 				{
-					rd472c37ce7e74bc49727960fec02c9a3.GenResult("formula", format.FromObjectRaw(sheet.FindContact, row, col, relative: true), writeAttribute: true);
+					fWriter.GenResult("formula", format.FromObjectRaw(sheet.FindContact, row, col, relative: true), writeAttribute: true);
 				}
 			}
 		}

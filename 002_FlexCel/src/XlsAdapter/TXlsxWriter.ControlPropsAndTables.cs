@@ -29,32 +29,32 @@ namespace FlexCel.XlsAdapter
 
 			LeafPad listProps = props.NullCheck();
 
-			rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("objectType", n0bb54410cf7c4674ae0ed931873b3094(props.of6dbfdf7e5f641c98426b87a702f2939));
+			fWriter.LoadBindings("objectType", n0bb54410cf7c4674ae0ed931873b3094(props.of6dbfdf7e5f641c98426b87a702f2939));
 
 			if (q596245f033cc4ec7adeef5a3ba0e0019(props.of6dbfdf7e5f641c98426b87a702f2939, TObjectType.CheckBox, TObjectType.OptionButton))
 			{
-				rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("checked", rd45a355d362d4575a4365fd8a75cd7fc(props.GenProto()));
+				fWriter.LoadBindings("checked", rd45a355d362d4575a4365fd8a75cd7fc(props.GenProto()));
 			}
 
 			// dropLines is written only for combo boxes whose line count is positive.
 			if (listProps != null && listProps.zae2c32864ec34f40844f0c1e90b6a15a > 0 && q596245f033cc4ec7adeef5a3ba0e0019(props.of6dbfdf7e5f641c98426b87a702f2939, TObjectType.ComboBox))
 			{
-				rd472c37ce7e74bc49727960fec02c9a3.FormatList("dropLines", listProps.zae2c32864ec34f40844f0c1e90b6a15a, 8);
+				fWriter.FormatList("dropLines", listProps.zae2c32864ec34f40844f0c1e90b6a15a, 8);
 			}
 
 			if (q596245f033cc4ec7adeef5a3ba0e0019(props.of6dbfdf7e5f641c98426b87a702f2939, TObjectType.ComboBox))
 			{
-				rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("dropStyle", "combo");
+				fWriter.LoadBindings("dropStyle", "combo");
 			}
 
 			if (spin != null)
 			{
-				rd472c37ce7e74bc49727960fec02c9a3.WhatIWantToDo("dx", spin.Dx);
+				fWriter.WhatIWantToDo("dx", spin.Dx);
 			}
 
 			if (q596245f033cc4ec7adeef5a3ba0e0019(props.of6dbfdf7e5f641c98426b87a702f2939, TObjectType.OptionButton) && props.AtomDigits())
 			{
-				rd472c37ce7e74bc49727960fec02c9a3.ClassStart("firstButton", true);
+				fWriter.ClassStart("firstButton", true);
 			}
 
 			// The link formula may be null, in which case fmlaLink is left out.
@@ -63,7 +63,7 @@ namespace FlexCel.XlsAdapter
 				string linkFormula = props.TestRemoveAt(workbook.FindContact);
 				if (linkFormula != null)
 				{
-					rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("fmlaLink", linkFormula);
+					fWriter.LoadBindings("fmlaLink", linkFormula);
 				}
 			}
 
@@ -72,7 +72,7 @@ namespace FlexCel.XlsAdapter
 				string rangeFormula = props.FreeCachedData(workbook.FindContact);
 				if (rangeFormula != null)
 				{
-					rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("fmlaRange", rangeFormula);
+					fWriter.LoadBindings("fmlaRange", rangeFormula);
 				}
 			}
 
@@ -86,7 +86,7 @@ namespace FlexCel.XlsAdapter
 					// fmlaTxbx attribute.
 					if (!String.IsNullOrEmpty(textFormula))
 					{
-						rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("fmlaTxbx", textFormula);
+						fWriter.LoadBindings("fmlaTxbx", textFormula);
 					}
 				}
 			}
@@ -94,25 +94,25 @@ namespace FlexCel.XlsAdapter
 			// horiz is written only for scroll bars, and only when they are horizontal.
 			if (q596245f033cc4ec7adeef5a3ba0e0019(props.of6dbfdf7e5f641c98426b87a702f2939, TObjectType.ScrollBar) && spin != null && spin.IsHorizontal)
 			{
-				rd472c37ce7e74bc49727960fec02c9a3.ClassStart("horiz", true);
+				fWriter.ClassStart("horiz", true);
 			}
 
 			if (q596245f033cc4ec7adeef5a3ba0e0019(props.of6dbfdf7e5f641c98426b87a702f2939, TObjectType.ScrollBar, TObjectType.Spinner) && spin != null)
 			{
-				rd472c37ce7e74bc49727960fec02c9a3.FormatList("inc", spin.Incr, 1);
+				fWriter.FormatList("inc", spin.Incr, 1);
 			}
 
 			// lockText depends on the text box. An object with no text box never gets this
 			// attribute.
 			if (q596245f033cc4ec7adeef5a3ba0e0019(props.of6dbfdf7e5f641c98426b87a702f2939, TObjectType.Button, TObjectType.OptionButton, TObjectType.CheckBox, TObjectType.Label) && hf5ff250aa42a47caa50b5a63237c2180(drawingObject.SetupCookies()))
 			{
-				rd472c37ce7e74bc49727960fec02c9a3.ClassStart("lockText", true);
+				fWriter.ClassStart("lockText", true);
 			}
 
 			if (q596245f033cc4ec7adeef5a3ba0e0019(props.of6dbfdf7e5f641c98426b87a702f2939, TObjectType.ScrollBar, TObjectType.Spinner) && spin != null)
 			{
-				rd472c37ce7e74bc49727960fec02c9a3.FormatList("max", spin.Max, 0);
-				rd472c37ce7e74bc49727960fec02c9a3.FormatList("min", spin.Min, 0);
+				fWriter.FormatList("max", spin.Max, 0);
+				fWriter.FormatList("min", spin.Min, 0);
 			}
 
 			if (q596245f033cc4ec7adeef5a3ba0e0019(props.of6dbfdf7e5f641c98426b87a702f2939, TObjectType.ListBox) && listProps != null && listProps.b493932bc42f8420b995e94fed225291b == TListBoxSelectionType.Multi)
@@ -120,7 +120,7 @@ namespace FlexCel.XlsAdapter
 				string multiSel = ua639ef783b1e48c686ac3ea2d859af1a(props.EditWikiPage());
 				if (!String.IsNullOrEmpty(multiSel))
 				{
-					rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("multiSel", multiSel);
+					fWriter.LoadBindings("multiSel", multiSel);
 				}
 			}
 
@@ -128,22 +128,22 @@ namespace FlexCel.XlsAdapter
 			// check.
 			if (q596245f033cc4ec7adeef5a3ba0e0019(props.of6dbfdf7e5f641c98426b87a702f2939, TObjectType.CheckBox, TObjectType.OptionButton, TObjectType.GroupBox, TObjectType.ScrollBar, TObjectType.ComboBox, TObjectType.ListBox, TObjectType.Spinner) && !props.AssertHelper())
 			{
-				rd472c37ce7e74bc49727960fec02c9a3.ClassStart("noThreeD", true);
+				fWriter.ClassStart("noThreeD", true);
 			}
 
 			if (spin != null && q596245f033cc4ec7adeef5a3ba0e0019(props.of6dbfdf7e5f641c98426b87a702f2939, TObjectType.ScrollBar, TObjectType.Spinner))
 			{
-				rd472c37ce7e74bc49727960fec02c9a3.WhatIWantToDo("page", spin.Page);
+				fWriter.WhatIWantToDo("page", spin.Page);
 			}
 
 			if (listProps != null && q596245f033cc4ec7adeef5a3ba0e0019(props.of6dbfdf7e5f641c98426b87a702f2939, TObjectType.ListBox, TObjectType.ComboBox))
 			{
 				// sel is written for both list boxes and combo boxes. seltype applies only to list
 				// boxes, and is left out for Single selection.
-				rd472c37ce7e74bc49727960fec02c9a3.WhatIWantToDo("sel", props.SwitchChunk());
+				fWriter.WhatIWantToDo("sel", props.SwitchChunk());
 				if (q596245f033cc4ec7adeef5a3ba0e0019(props.of6dbfdf7e5f641c98426b87a702f2939, TObjectType.ListBox) && listProps.b493932bc42f8420b995e94fed225291b != TListBoxSelectionType.Single)
 				{
-					rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("seltype", GetSelectionTypeLowerCase(listProps.b493932bc42f8420b995e94fed225291b));
+					fWriter.LoadBindings("seltype", GetSelectionTypeLowerCase(listProps.b493932bc42f8420b995e94fed225291b));
 				}
 			}
 
@@ -152,7 +152,7 @@ namespace FlexCel.XlsAdapter
 			if (spin != null)
 			{
 				int value = props.TestPushAll(false, -1);
-				rd472c37ce7e74bc49727960fec02c9a3.WhatIWantToDo("val", value);
+				fWriter.WhatIWantToDo("val", value);
 			}
 		}
 
@@ -265,7 +265,7 @@ namespace FlexCel.XlsAdapter
 		{
 			// The checks run in order and the first match wins. A chart sheet always returns true,
 			// whatever objects it holds. A null object collection returns false.
-			if (m57ec1e49827345e68f6c26527b128a82.ReferenceRef && inFunction)
+			if (fNamespaces.ReferenceRef && inFunction)
 			{
 				return true;
 			}
@@ -284,7 +284,7 @@ namespace FlexCel.XlsAdapter
 			{
 				TShapeOptionsRecord obj = objects.Switches(i);
 				// Null entries are skipped. One matching object is enough to return true.
-				if (obj != null && TDrawingMLWriter.MaskAvg(sheetType, obj.ToRegex(), obj, m57ec1e49827345e68f6c26527b128a82.ReferenceRef))
+				if (obj != null && TDrawingMLWriter.MaskAvg(sheetType, obj.ToRegex(), obj, fNamespaces.ReferenceRef))
 				{
 					return true;
 				}
@@ -323,8 +323,8 @@ namespace FlexCel.XlsAdapter
 				// every table path stays unique.
 				tableId++;
 				String tablePath = j6af098d8e67f4f168d6bf98ce86f3e47(tableId);
-				rd472c37ce7e74bc49727960fec02c9a3.ExistsAsync(tablePath, "application/vnd.openxmlformats-officedocument.spreadsheetml.table+xml");
-				rd472c37ce7e74bc49727960fec02c9a3.Keypad2(sheetPart.KnownTypeTable, m57ec1e49827345e68f6c26527b128a82.ParsedFiles);
+				fWriter.ExistsAsync(tablePath, "application/vnd.openxmlformats-officedocument.spreadsheetml.table+xml");
+				fWriter.Keypad2(sheetPart.KnownTypeTable, fNamespaces.ParsedFiles);
 				j52bd75cdfa3645578fd75223683a8a32(workbook, tables[i]);
 				if (tables[i].l21c7aab91a9b43dfab78bab0c4a707bd != null)
 				{
@@ -350,8 +350,8 @@ namespace FlexCel.XlsAdapter
 			// If the prefix is null, the ?. operator turns it into nothing, and the path starts
 			// with the number.
 			String queryTablePath = TXlsxNamespaces.EndNodeDict?.ToString() + queryTableId.ToString(System.Globalization.CultureInfo.InvariantCulture) + ".xml";
-			rd472c37ce7e74bc49727960fec02c9a3.GetSpanSafe(queryTablePath, Person.UriRouter, m57ec1e49827345e68f6c26527b128a82.BlobsElement);
-			rd472c37ce7e74bc49727960fec02c9a3.ExistsAsync(queryTablePath, "application/vnd.openxmlformats-officedocument.spreadsheetml.queryTable+xml");
+			fWriter.GetSpanSafe(queryTablePath, Person.UriRouter, fNamespaces.BlobsElement);
+			fWriter.ExistsAsync(queryTablePath, "application/vnd.openxmlformats-officedocument.spreadsheetml.queryTable+xml");
 			WriteQueryTable(queryTable);
 		}
 
@@ -361,11 +361,11 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		private void j52bd75cdfa3645578fd75223683a8a32(TSheet workbook, TTable table)
 		{
-			rd472c37ce7e74bc49727960fec02c9a3.UnboundType("table", false);
-			rd472c37ce7e74bc49727960fec02c9a3.FormatList("id", table.d067438d507ee47f8815b0e84fd2dc06f, -1);
-			rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("name", table.yc0e56c2c79fb4d3dae2fc36182372fe1);
-			rd472c37ce7e74bc49727960fec02c9a3.XMLBody("displayName", table.p4bae3a539d5e48cfb9776d128bc5e060, false);
-			rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("comment", table.icd02b5db973a459b81244fda820c5174);
+			fWriter.UnboundType("table", false);
+			fWriter.FormatList("id", table.d067438d507ee47f8815b0e84fd2dc06f, -1);
+			fWriter.LoadBindings("name", table.yc0e56c2c79fb4d3dae2fc36182372fe1);
+			fWriter.XMLBody("displayName", table.p4bae3a539d5e48cfb9776d128bc5e060, false);
+			fWriter.LoadBindings("comment", table.icd02b5db973a459b81244fda820c5174);
 
 			// Throws, reporting the table's name, when the first three values on the left add up
 			// to more than the value on the right. The check runs after the opening attributes, so
@@ -375,24 +375,24 @@ namespace FlexCel.XlsAdapter
 				XlsMessages.ThrowException(XlsErr.TablesMustHaveAtLeastOneRow, table.yc0e56c2c79fb4d3dae2fc36182372fe1);
 			}
 
-			rd472c37ce7e74bc49727960fec02c9a3.NotifyPaused("ref", table.h29b4afa446bc40ae982837d15df976d6(), false);
-			rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("tableType", SourceTypeToString(table.de91839323dfc4879b3806d2836bf0672));
-			rd472c37ce7e74bc49727960fec02c9a3.FormatList("headerRowCount", table.u268e09711a4c4180901fcb47de8bf904, 1);
-			rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("insertRow", table.s93cdd04762f049dc8ee5c931c25815a9, false);
-			rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("insertRowShift", table.y165c0fc0d652411ab02107742faa86a3, false);
-			rd472c37ce7e74bc49727960fec02c9a3.FormatList("totalsRowCount", table.q346b7980025b46378beb70251754ef22, 0);
-			rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("totalsRowShown", table.ddc3a7a9cff3840aca74524d0d690e242, true);
-			rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("published", table.u688885756ad44cc7b92102afd0bf5cf3, false);
-			rd472c37ce7e74bc49727960fec02c9a3.FormatList("headerRowDxfId", table.y7c29a38204404222819471e0027e2f6f, -1);
-			rd472c37ce7e74bc49727960fec02c9a3.FormatList("dataDxfId", table.bca2fdb9b940b4ec3b47cfb0f324768bc, -1);
-			rd472c37ce7e74bc49727960fec02c9a3.FormatList("totalsRowDxfId", table.n4e7bc41bdcd04b14acd38e5c29275a1e, -1);
-			rd472c37ce7e74bc49727960fec02c9a3.FormatList("headerRowBorderDxfId", table.fa569a4517b1b4f0a95683f09f41b7e30, -1);
-			rd472c37ce7e74bc49727960fec02c9a3.FormatList("tableBorderDxfId", table.n97a0c22b20424f0a9a7ea30141da5fcb, -1);
-			rd472c37ce7e74bc49727960fec02c9a3.FormatList("totalsRowBorderDxfId", table.bc8a549bbbf6342b898ddaffae1c7c15f, -1);
-			rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("headerRowCellStyle", table.l8b8c851fca2b46ecafe02ed594b5d8de);
-			rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("dataCellStyle", table.za9b8e8228d1a4587ae3aa892116fad18);
-			rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("totalsRowCellStyle", table.k9b2ba8b0b57f4872a356fcabc2fc9884);
-			rd472c37ce7e74bc49727960fec02c9a3.FormatList("connectionId", table.fdf5f7003d91b4942b59b082ffe15c410, -1);
+			fWriter.NotifyPaused("ref", table.h29b4afa446bc40ae982837d15df976d6(), false);
+			fWriter.LoadBindings("tableType", SourceTypeToString(table.de91839323dfc4879b3806d2836bf0672));
+			fWriter.FormatList("headerRowCount", table.u268e09711a4c4180901fcb47de8bf904, 1);
+			fWriter.RemoveByName("insertRow", table.s93cdd04762f049dc8ee5c931c25815a9, false);
+			fWriter.RemoveByName("insertRowShift", table.y165c0fc0d652411ab02107742faa86a3, false);
+			fWriter.FormatList("totalsRowCount", table.q346b7980025b46378beb70251754ef22, 0);
+			fWriter.RemoveByName("totalsRowShown", table.ddc3a7a9cff3840aca74524d0d690e242, true);
+			fWriter.RemoveByName("published", table.u688885756ad44cc7b92102afd0bf5cf3, false);
+			fWriter.FormatList("headerRowDxfId", table.y7c29a38204404222819471e0027e2f6f, -1);
+			fWriter.FormatList("dataDxfId", table.bca2fdb9b940b4ec3b47cfb0f324768bc, -1);
+			fWriter.FormatList("totalsRowDxfId", table.n4e7bc41bdcd04b14acd38e5c29275a1e, -1);
+			fWriter.FormatList("headerRowBorderDxfId", table.fa569a4517b1b4f0a95683f09f41b7e30, -1);
+			fWriter.FormatList("tableBorderDxfId", table.n97a0c22b20424f0a9a7ea30141da5fcb, -1);
+			fWriter.FormatList("totalsRowBorderDxfId", table.bc8a549bbbf6342b898ddaffae1c7c15f, -1);
+			fWriter.LoadBindings("headerRowCellStyle", table.l8b8c851fca2b46ecafe02ed594b5d8de);
+			fWriter.LoadBindings("dataCellStyle", table.za9b8e8228d1a4587ae3aa892116fad18);
+			fWriter.LoadBindings("totalsRowCellStyle", table.k9b2ba8b0b57f4872a356fcabc2fc9884);
+			fWriter.FormatList("connectionId", table.fdf5f7003d91b4942b59b082ffe15c410, -1);
 
 			if (table.m38dbbe21ea504bf1b1bbb9f6ee311281 != null)
 			{
@@ -411,17 +411,17 @@ namespace FlexCel.XlsAdapter
 				OptFlexCelMutatingCurrency(table.y3efce61421d84878828527feb3d35002);
 			}
 
-			rd472c37ce7e74bc49727960fec02c9a3.TestCNoId(table.y8aee332e017944d287f331261466e51f);
+			fWriter.TestCNoId(table.y8aee332e017944d287f331261466e51f);
 
-			rd472c37ce7e74bc49727960fec02c9a3.GetLocals();
+			fWriter.GetLocals();
 		}
 
 		private void ac2c7ac41918549acade267cd795090a5(MessageOpcode autoFilter)
 		{
 			// Opens the autoFilter element. Columns and sort state are nested inside it before the
 			// closing call.
-			rd472c37ce7e74bc49727960fec02c9a3.Test1747("autoFilter");
-			rd472c37ce7e74bc49727960fec02c9a3.NotifyPaused("ref", autoFilter.aeabe0d616c2e43a1b09e671b24dfc05a, false);
+			fWriter.Test1747("autoFilter");
+			fWriter.NotifyPaused("ref", autoFilter.aeabe0d616c2e43a1b09e671b24dfc05a, false);
 
 			// Each filter column is written in list order.
 			for (int i = 0; i < autoFilter.x0736f616bd96494e93009db4cdd9ce2d.Count; i++)
@@ -434,8 +434,8 @@ namespace FlexCel.XlsAdapter
 				kd019d917d3c14639904f217d3bf326ff(autoFilter.debc12ccae9cd4294823572d83448094d);
 			}
 
-			rd472c37ce7e74bc49727960fec02c9a3.TestCNoId(autoFilter.sd347e152542a409f974e35f6e524f1e9);
-			rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+			fWriter.TestCNoId(autoFilter.sd347e152542a409f974e35f6e524f1e9);
+			fWriter.BothWays();
 		}
 
 		private void x609fc21b0bf648fdbd30613bc523fe2a(CSharpUtil filterColumn)
@@ -444,23 +444,23 @@ namespace FlexCel.XlsAdapter
 
 		private void kd019d917d3c14639904f217d3bf326ff(Action3 sortState)
 		{
-			rd472c37ce7e74bc49727960fec02c9a3.Test1747("sortState");
-			rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+			fWriter.Test1747("sortState");
+			fWriter.BothWays();
 		}
 
 		private void x588203ee15d947b0973bfc0ce014d82c(DynamicUtils columns, ISharedFormulaSource names)
 		{
 			// The count attribute holds the same number the loop uses, so it always matches the
 			// number of tableColumn children.
-			rd472c37ce7e74bc49727960fec02c9a3.FindNextTool("tableColumns", false);
-			rd472c37ce7e74bc49727960fec02c9a3.WhatIWantToDo("count", columns.d8b18d0872d944f88a7e2b7a60f5a2250);
+			fWriter.FindNextTool("tableColumns", false);
+			fWriter.WhatIWantToDo("count", columns.d8b18d0872d944f88a7e2b7a60f5a2250);
 
 			for (int i = 0; i < columns.d8b18d0872d944f88a7e2b7a60f5a2250; i++)
 			{
 				af0a0d52c5ba94e78bdf9bfb8a86a8c36(columns[i], names);
 			}
 
-			rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+			fWriter.BothWays();
 		}
 
 		/// <summary>
@@ -469,19 +469,19 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		private void af0a0d52c5ba94e78bdf9bfb8a86a8c36(TTableColumn column, ISharedFormulaSource names)
 		{
-			rd472c37ce7e74bc49727960fec02c9a3.FindNextTool("tableColumn", false);
-			rd472c37ce7e74bc49727960fec02c9a3.FormatList("id", column.xb98c233da6c64492ab42dd5ba2da565f, 0);
-			rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("uniqueName", column.hda2a8d49f2c94e08bc449e0f13bcde5f);
-			rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("name", column.jfbb17450c0cf40ce900cd4dffae29f37);
-			rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("totalsRowFunction", TotalsFunctionToString(column.u19286a75788b4335885c8b9bf04eba54));
-			rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("totalsRowLabel", column.a51690088bab342c3b281381499a91926);
-			rd472c37ce7e74bc49727960fec02c9a3.FormatList("queryTableFieldId", column.b539e7873f77c4ded8b8b4599b97d5ee6, -1);
-			rd472c37ce7e74bc49727960fec02c9a3.FormatList("headerRowDxfId", column.l5703a03ab333474ab30e7c5b949cf245, -1);
-			rd472c37ce7e74bc49727960fec02c9a3.FormatList("dataDxfId", column.u676629246b084504957e93df98028b53, -1);
-			rd472c37ce7e74bc49727960fec02c9a3.FormatList("totalsRowDxfId", column.w39225417b8ae4b47830704935bca6df3, -1);
-			rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("headerRowCellStyle", column.z45f2a4b312b7428bb4b814da69fe4018);
-			rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("dataCellStyle", column.r08ce931fd411416fa7ec1fbc5c6eb646);
-			rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("totalsRowCellStyle", column.n93c11c3bc09240eca86026d6e83b00d8);
+			fWriter.FindNextTool("tableColumn", false);
+			fWriter.FormatList("id", column.xb98c233da6c64492ab42dd5ba2da565f, 0);
+			fWriter.LoadBindings("uniqueName", column.hda2a8d49f2c94e08bc449e0f13bcde5f);
+			fWriter.LoadBindings("name", column.jfbb17450c0cf40ce900cd4dffae29f37);
+			fWriter.LoadBindings("totalsRowFunction", TotalsFunctionToString(column.u19286a75788b4335885c8b9bf04eba54));
+			fWriter.LoadBindings("totalsRowLabel", column.a51690088bab342c3b281381499a91926);
+			fWriter.FormatList("queryTableFieldId", column.b539e7873f77c4ded8b8b4599b97d5ee6, -1);
+			fWriter.FormatList("headerRowDxfId", column.l5703a03ab333474ab30e7c5b949cf245, -1);
+			fWriter.FormatList("dataDxfId", column.u676629246b084504957e93df98028b53, -1);
+			fWriter.FormatList("totalsRowDxfId", column.w39225417b8ae4b47830704935bca6df3, -1);
+			fWriter.LoadBindings("headerRowCellStyle", column.z45f2a4b312b7428bb4b814da69fe4018);
+			fWriter.LoadBindings("dataCellStyle", column.r08ce931fd411416fa7ec1fbc5c6eb646);
+			fWriter.LoadBindings("totalsRowCellStyle", column.n93c11c3bc09240eca86026d6e83b00d8);
 			// Formulas are written after all attributes of the element.
 			WriteFormula("calculatedColumnFormula", column.f1b5630b246034890a4acfc0f36bfa92b, names);
 			WriteFormula("totalsRowFormula", column.v26d021ed5969497ab17ef6de1f225b43, names);
@@ -491,9 +491,9 @@ namespace FlexCel.XlsAdapter
 				SerializedPairsKubeSyncing(column.n65c565bda68f4059b39951e062e625c7);
 			}
 
-			rd472c37ce7e74bc49727960fec02c9a3.TestCNoId(column.ef94efcad242141c1ac97d20155e2ff30);
+			fWriter.TestCNoId(column.ef94efcad242141c1ac97d20155e2ff30);
 
-			rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+			fWriter.BothWays();
 		}
 	}
 }

@@ -16,31 +16,31 @@ internal partial class TXlsxWriter
 
         private void WriteDxfs()
     {
-        rd472c37ce7e74bc49727960fec02c9a3.Test1747("dxfs");
-        rd472c37ce7e74bc49727960fec02c9a3.WhatIWantToDo("count", f9c43c9ad5bff4e88bc6b33002fc7d0b3.bbd9ee7515c1646ecb777d518a9f9a49a.h3afd4e0c73584368a0ef42f3ce351f21);
+        fWriter.Test1747("dxfs");
+        fWriter.WhatIWantToDo("count", f9c43c9ad5bff4e88bc6b33002fc7d0b3.bbd9ee7515c1646ecb777d518a9f9a49a.h3afd4e0c73584368a0ef42f3ce351f21);
         for (int i = 0; i < f9c43c9ad5bff4e88bc6b33002fc7d0b3.bbd9ee7515c1646ecb777d518a9f9a49a.h3afd4e0c73584368a0ef42f3ce351f21; i++)
         {
             WriteDxf(f9c43c9ad5bff4e88bc6b33002fc7d0b3.bbd9ee7515c1646ecb777d518a9f9a49a[i]);
         }
-        rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+        fWriter.BothWays();
     }
 
         private void WriteDxf(TDxfRecord dxf)
     {
-        rd472c37ce7e74bc49727960fec02c9a3.FindNextTool("dxf", false);
+        fWriter.FindNextTool("dxf", false);
 
         // Distribution is cleared while the parts of this dxf are written and restored in the
         // finally block. If a write throws, the caller's value is still restored, so elements
         // written after this one don't inherit an empty Distribution.
-        string oldDistribution = rd472c37ce7e74bc49727960fec02c9a3.Distribution;
+        string oldDistribution = fWriter.Distribution;
         try
         {
-            rd472c37ce7e74bc49727960fec02c9a3.Distribution = "";
+            fWriter.Distribution = "";
             if (dxf.SizeOrders != null)
             {
-                rd472c37ce7e74bc49727960fec02c9a3.FindNextTool("font", false);
-                DataBuffer.IncludeModule(zcb25a91a51b44541bfbc930ce76d8d73, rd472c37ce7e74bc49727960fec02c9a3, dxf.SizeOrders, true, dxf.CacheMRUList, u924b61bd6bb54a96b8f8781562b9c6c9);
-                rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+                fWriter.FindNextTool("font", false);
+                DataBuffer.IncludeModule(fXls, fWriter, dxf.SizeOrders, true, dxf.CacheMRUList, fConvertIndexedColorsToRgb);
+                fWriter.BothWays();
             }
             if (dxf.WorkWrite != null)
             {
@@ -50,28 +50,28 @@ internal partial class TXlsxWriter
             // fill data that is never written when that returns false.
             if (dxf.GetBlogDate())
             {
-                rd472c37ce7e74bc49727960fec02c9a3.FindNextTool("fill", false);
-                TXlsxFill.MergeTo2(zcb25a91a51b44541bfbc930ce76d8d73, rd472c37ce7e74bc49727960fec02c9a3, dxf.MvvmCross, true, dxf.JavaLegacy, u924b61bd6bb54a96b8f8781562b9c6c9);
-                rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+                fWriter.FindNextTool("fill", false);
+                TXlsxFill.MergeTo2(fXls, fWriter, dxf.MvvmCross, true, dxf.JavaLegacy, fConvertIndexedColorsToRgb);
+                fWriter.BothWays();
             }
             Put(dxf.JobField, dxf.LeftWidth);
             // The border is written only when both Widgets and CleanList are set. Either one alone
             // produces no border element.
             if (dxf.Widgets != null && dxf.CleanList != null)
             {
-                rd472c37ce7e74bc49727960fec02c9a3.FindNextTool("border", false);
-                DisposeHandler.GetTcpStats(zcb25a91a51b44541bfbc930ce76d8d73, rd472c37ce7e74bc49727960fec02c9a3, dxf.Widgets, dxf.CleanList, dxf.q2f994d82bf364ffdbd08fac64517e05b, true, u924b61bd6bb54a96b8f8781562b9c6c9, m57ec1e49827345e68f6c26527b128a82.ReferenceRef);
-                rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+                fWriter.FindNextTool("border", false);
+                DisposeHandler.GetTcpStats(fXls, fWriter, dxf.Widgets, dxf.CleanList, dxf.q2f994d82bf364ffdbd08fac64517e05b, true, fConvertIndexedColorsToRgb, fNamespaces.ReferenceRef);
+                fWriter.BothWays();
             }
             Put(dxf.NoAccess, dxf.RelatedFinder);
-            rd472c37ce7e74bc49727960fec02c9a3.TestCNoId(dxf.db2820587221749cea35bfdb485ad3155);
+            fWriter.TestCNoId(dxf.db2820587221749cea35bfdb485ad3155);
         }
         finally
         {
-            rd472c37ce7e74bc49727960fec02c9a3.Distribution = oldDistribution;
+            fWriter.Distribution = oldDistribution;
         }
 
-        rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+        fWriter.BothWays();
     }
 
         private void WriteTableStyles()
@@ -82,24 +82,24 @@ internal partial class TXlsxWriter
         if (f9c43c9ad5bff4e88bc6b33002fc7d0b3.fb71d9b9e41a44b248d510b1c378954b2.ga172e205f2a347aca70307a8cab3ecbb == 0  && String.IsNullOrEmpty(f9c43c9ad5bff4e88bc6b33002fc7d0b3.fb71d9b9e41a44b248d510b1c378954b2.jffb22b14bf10430fa51d564d96ffe3a6) && String.IsNullOrEmpty(f9c43c9ad5bff4e88bc6b33002fc7d0b3.fb71d9b9e41a44b248d510b1c378954b2.e766fdf8852d24a25bfa1ad293c03b669)) 
             return;
 
-        rd472c37ce7e74bc49727960fec02c9a3.Test1747("tableStyles");
-        rd472c37ce7e74bc49727960fec02c9a3.WhatIWantToDo("count", f9c43c9ad5bff4e88bc6b33002fc7d0b3.fb71d9b9e41a44b248d510b1c378954b2.ga172e205f2a347aca70307a8cab3ecbb);
-        rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("defaultTableStyle", f9c43c9ad5bff4e88bc6b33002fc7d0b3.fb71d9b9e41a44b248d510b1c378954b2.jffb22b14bf10430fa51d564d96ffe3a6);
-        rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("defaultPivotStyle", f9c43c9ad5bff4e88bc6b33002fc7d0b3.fb71d9b9e41a44b248d510b1c378954b2.e766fdf8852d24a25bfa1ad293c03b669);
+        fWriter.Test1747("tableStyles");
+        fWriter.WhatIWantToDo("count", f9c43c9ad5bff4e88bc6b33002fc7d0b3.fb71d9b9e41a44b248d510b1c378954b2.ga172e205f2a347aca70307a8cab3ecbb);
+        fWriter.LoadBindings("defaultTableStyle", f9c43c9ad5bff4e88bc6b33002fc7d0b3.fb71d9b9e41a44b248d510b1c378954b2.jffb22b14bf10430fa51d564d96ffe3a6);
+        fWriter.LoadBindings("defaultPivotStyle", f9c43c9ad5bff4e88bc6b33002fc7d0b3.fb71d9b9e41a44b248d510b1c378954b2.e766fdf8852d24a25bfa1ad293c03b669);
         for (int i = 0; i < f9c43c9ad5bff4e88bc6b33002fc7d0b3.fb71d9b9e41a44b248d510b1c378954b2.ga172e205f2a347aca70307a8cab3ecbb; i++)
         {
             WriteTableStyle(f9c43c9ad5bff4e88bc6b33002fc7d0b3.fb71d9b9e41a44b248d510b1c378954b2[i]);
         }
-        rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+        fWriter.BothWays();
     }
 
         private void WriteTableStyle(FieldGetter tableStyle)
     {
-        rd472c37ce7e74bc49727960fec02c9a3.Test1747("tableStyle");
-        rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("name", tableStyle.Name);
-        rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("pivot", tableStyle.CanBeUsedAsPivotTable, true);
-        rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("table", tableStyle.CanBeUsedAsTable, true);
-        rd472c37ce7e74bc49727960fec02c9a3.WhatIWantToDo("count", tableStyle.Count);
+        fWriter.Test1747("tableStyle");
+        fWriter.LoadBindings("name", tableStyle.Name);
+        fWriter.RemoveByName("pivot", tableStyle.CanBeUsedAsPivotTable, true);
+        fWriter.RemoveByName("table", tableStyle.CanBeUsedAsTable, true);
+        fWriter.WhatIWantToDo("count", tableStyle.Count);
         // The loop bound comes from OnEndClose(), not from the count written above. Each index is
         // cast to TTableStyleType, and slots that return null are skipped by
         // WriteTableStyleElement.
@@ -111,7 +111,7 @@ internal partial class TXlsxWriter
             }
         }
 
-        rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+        fWriter.BothWays();
     }
 
         private void WriteTableStyleElement(StatementList element)
@@ -119,12 +119,12 @@ internal partial class TXlsxWriter
         // Unset element slots are null and produce no output, so the style's element list can be
         // sparse.
         if (element == null) return;
-        rd472c37ce7e74bc49727960fec02c9a3.Test1747("tableStyleElement");
-        rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("type", GetTableStyleElementName(element.o1caf79f8fec64856bf364c352776d88f));
-        rd472c37ce7e74bc49727960fec02c9a3.FormatList("size", element.yf4ee0e97f73e44d0a0546618f2c54625, 1);
-        rd472c37ce7e74bc49727960fec02c9a3.WhatIWantToDo("dxfId", element.m7870121b9e2c4a25a51bf34e0a81d2e8);
+        fWriter.Test1747("tableStyleElement");
+        fWriter.LoadBindings("type", GetTableStyleElementName(element.o1caf79f8fec64856bf364c352776d88f));
+        fWriter.FormatList("size", element.yf4ee0e97f73e44d0a0546618f2c54625, 1);
+        fWriter.WhatIWantToDo("dxfId", element.m7870121b9e2c4a25a51bf34e0a81d2e8);
 
-        rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+        fWriter.BothWays();
     }
 
         private string GetTableStyleElementName(FlexCel.Core.TTableStyleType styleType)
@@ -198,11 +198,11 @@ internal partial class TXlsxWriter
 
         private void WriteColors()
     {
-        rd472c37ce7e74bc49727960fec02c9a3.Test1747("colors");
+        fWriter.Test1747("colors");
         WriteIndexedColors();
         WriteMruColors();
 
-        rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+        fWriter.BothWays();
     }
 
         private void WriteIndexedColors()
@@ -211,31 +211,31 @@ internal partial class TXlsxWriter
         // No indexedColors element is written when there is no palette or when DisableLogging()
         // reports true. Consumers then fall back to their built-in palette.
         if (f9c43c9ad5bff4e88bc6b33002fc7d0b3.PositionEvent.DisableLogging()) return;
-        rd472c37ce7e74bc49727960fec02c9a3.FindNextTool("indexedColors", false);
+        fWriter.FindNextTool("indexedColors", false);
         for (int i = 0; i < 8; i++) WriteRgbColor(f9c43c9ad5bff4e88bc6b33002fc7d0b3.PositionEvent.AssertionInfo(i));
         for (int i = 0; i < TPaletteRecord.ccc63149c3ab84095b32dc8f34d1ce77e; i++) WriteRgbColor(f9c43c9ad5bff4e88bc6b33002fc7d0b3.PositionEvent.AssertionInfo(i));
 
-        rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+        fWriter.BothWays();
     }
 
         private void WriteRgbColor(FlexCel.Core.TUIColor color)
     {
-        rd472c37ce7e74bc49727960fec02c9a3.FindNextTool("rgbColor", false);
+        fWriter.FindNextTool("rgbColor", false);
         // ToArgb() returns a signed int, so opaque colours are negative. For example, opaque red
         // is -65536 as an int and 0xFFFF0000 once cast to uint, which is the form written to the
         // rgb attribute.
-        rd472c37ce7e74bc49727960fec02c9a3.Whitespace2("rgb", (uint)color.ToArgb(), true);
-        rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+        fWriter.Whitespace2("rgb", (uint)color.ToArgb(), true);
+        fWriter.BothWays();
     }
 
         private void WriteMruColors()
     {
-        rd472c37ce7e74bc49727960fec02c9a3.TestCNoId(f9c43c9ad5bff4e88bc6b33002fc7d0b3.tff86b1cdb8ed4db1a1c60494527ac454);
+        fWriter.TestCNoId(f9c43c9ad5bff4e88bc6b33002fc7d0b3.tff86b1cdb8ed4db1a1c60494527ac454);
     }
 
         private void WriteStylesFutureStorage()
     {
-        rd472c37ce7e74bc49727960fec02c9a3.TestCNoId(f9c43c9ad5bff4e88bc6b33002fc7d0b3.j23e99ffd0ef74a61b4e41df1a22e92f8);
+        fWriter.TestCNoId(f9c43c9ad5bff4e88bc6b33002fc7d0b3.j23e99ffd0ef74a61b4e41df1a22e92f8);
     }
 
         /// <summary>
@@ -251,12 +251,12 @@ internal partial class TXlsxWriter
         // partCounters holds the per-part-kind counters shared by all sheets for the same reason.
         // It starts from the default value and is updated in place through ref fields.
         TXlsxPartCounters partCounters = default(TXlsxPartCounters);
-        for (int i = 0; i < sa6e1466dfe524a569ddcc74f109e88c4._Sheets.u583d064429a74a0e99d53aa6d21d4912; i++)
+        for (int i = 0; i < fWorkbook._Sheets.u583d064429a74a0e99d53aa6d21d4912; i++)
         {
-            n3f809ea9702f4666aead4dae1af7a293.TestBsonNull();
+            DrawingWriter.TestBsonNull();
             // sheetNumber is 1-based and follows the position in the sheet list, including sheets
             // skipped in WriteSheet. For example, the third entry is always sheet 3.
-            WriteSheet(sa6e1466dfe524a569ddcc74f109e88c4._Sheets[i], i+1, ref legacyDrawingIndex, ref dxf, ref partCounters, isDateForm);
+            WriteSheet(fWorkbook._Sheets[i], i+1, ref legacyDrawingIndex, ref dxf, ref partCounters, isDateForm);
         }
     }
 
@@ -264,7 +264,7 @@ internal partial class TXlsxWriter
     {
         // Date-format flags are only computed for strict Open XML output. Otherwise null is
         // returned, and everything that receives isDateForm must accept null.
-        if (!zcb25a91a51b44541bfbc930ce76d8d73.StrictOpenXml) return null;
+        if (!fXls.StrictOpenXml) return null;
 
         // There is one flag per number format, indexed the same way as the format list. Each flag
         // is true when the format string contains a date or time part.
@@ -285,12 +285,12 @@ internal partial class TXlsxWriter
         // number, so later sheets keep their positional numbers.
         if (sheet.ybd5d52be74d44e0a9df1657eb8501f85 == FlexCel.Core.TSheetType.Other) return;
 
-        ComponentDTO sheetPart = rd472c37ce7e74bc49727960fec02c9a3.TryMoveToAnyOf(sheet.ybd5d52be74d44e0a9df1657eb8501f85, sheet.z992c6785a2d640728cdcba19920aa799);
+        ComponentDTO sheetPart = fWriter.TryMoveToAnyOf(sheet.ybd5d52be74d44e0a9df1657eb8501f85, sheet.z992c6785a2d640728cdcba19920aa799);
 
-        rd472c37ce7e74bc49727960fec02c9a3.ExistsAsync(sheetPart.KnownTypeTable, sheetPart.OneMillis);
+        fWriter.ExistsAsync(sheetPart.KnownTypeTable, sheetPart.OneMillis);
         // The relationship id is the shared prefix followed by the sheet number, formatted with
         // the invariant culture so it never depends on the machine's locale.
-        rd472c37ce7e74bc49727960fec02c9a3.GdkColorAlpha(TXlsxNamespaces.Group.ToString(), TOpenXmlWriter.GetAssembly(TXlsxNamespaces.Group.ToString(), sheetPart.KnownTypeTable), FlexCel.Core.Person.UriRouter, sheetPart.NoWatiN, ce703cbfe92734a978c045a7c10943471 + sheetNumber.ToString(CultureInfo.InvariantCulture));
+        fWriter.GdkColorAlpha(TXlsxNamespaces.Group.ToString(), TOpenXmlWriter.GetAssembly(TXlsxNamespaces.Group.ToString(), sheetPart.KnownTypeTable), FlexCel.Core.Person.UriRouter, sheetPart.NoWatiN, ce703cbfe92734a978c045a7c10943471 + sheetNumber.ToString(CultureInfo.InvariantCulture));
 
         CommentAuthorList sheetData = sheet.PARAMS.FindOneById();
         List<TypeRankPair> controls = new List<TypeRankPair>();
@@ -298,18 +298,18 @@ internal partial class TXlsxWriter
         // their root element. All other sheet types use the standard root.
         if (sheet.ybd5d52be74d44e0a9df1657eb8501f85 == FlexCel.Core.TSheetType.Macro)
         {
-            rd472c37ce7e74bc49727960fec02c9a3.AsDirectInsert(sheetPart.ElementStart, "xm", "http://schemas.microsoft.com/office/excel/2006/main");
-            rd472c37ce7e74bc49727960fec02c9a3.CreateProperty("xmlns", null, null, m57ec1e49827345e68f6c26527b128a82.TestModelJson);
-            rd472c37ce7e74bc49727960fec02c9a3.CreateProperty("xmlns", "r", null, m57ec1e49827345e68f6c26527b128a82.ObjectDef);
+            fWriter.AsDirectInsert(sheetPart.ElementStart, "xm", "http://schemas.microsoft.com/office/excel/2006/main");
+            fWriter.CreateProperty("xmlns", null, null, fNamespaces.TestModelJson);
+            fWriter.CreateProperty("xmlns", "r", null, fNamespaces.ObjectDef);
         }
-        else rd472c37ce7e74bc49727960fec02c9a3.UnboundType(sheetPart.ElementStart, true);
+        else fWriter.UnboundType(sheetPart.ElementStart, true);
 
         // The sheet body fills the controls list and may advance the dxf and part counters. It
         // must run before WriteSheetParts, which consumes those controls.
         WriteWorksheet(sheet, sheetNumber, sheetData, controls, isDateForm, ref dxf, ref partCounters);
         // The sheet part is closed before any related part is started, because the related parts
         // are written as separate entries.
-        rd472c37ce7e74bc49727960fec02c9a3.GetLocals();
+        fWriter.GetLocals();
 
         WriteSheetParts(sheet, sheetNumber, ref legacyDrawingIndex, sheetPart, sheetData, ref partCounters, controls);
     }
@@ -321,29 +321,29 @@ internal partial class TXlsxWriter
             // One printer settings part exists per sheet, named after the sheet number. For
             // example, sheet 3 gets /xl/printerSettings/printerSettings3.bin.
             string printerSettings = GetPrinterSettingsPartName(sheetNumber);
-            rd472c37ce7e74bc49727960fec02c9a3.UnRead(printerSettings, "application/vnd.openxmlformats-officedocument.spreadsheetml.printerSettings", tb3d6a15c215f43b59d5de7c54bba68b2(sheet.RouteTries.InXmlCloseTag), 2);
-            rd472c37ce7e74bc49727960fec02c9a3.FindFnFor(sheetPart.KnownTypeTable, printerSettings, FlexCel.Core.Person.UriRouter, m57ec1e49827345e68f6c26527b128a82.EdgeStatus);
+            fWriter.UnRead(printerSettings, "application/vnd.openxmlformats-officedocument.spreadsheetml.printerSettings", tb3d6a15c215f43b59d5de7c54bba68b2(sheet.RouteTries.InXmlCloseTag), 2);
+            fWriter.FindFnFor(sheetPart.KnownTypeTable, printerSettings, FlexCel.Core.Person.UriRouter, fNamespaces.EdgeStatus);
         }
 
         if (vfd93903b62184dae8d22c05e1b8a4d7c(sheet.ybd5d52be74d44e0a9df1657eb8501f85, sheet.NonceLock, sheetData.fca6077b1ed054beea4e05ce0132cc180 > 0))
         {
-            n3f809ea9702f4666aead4dae1af7a293.TestBsonNull();
-            n3f809ea9702f4666aead4dae1af7a293.ParseValue(sheet, sheetNumber, sheetPart.KnownTypeTable);
+            DrawingWriter.TestBsonNull();
+            DrawingWriter.ParseValue(sheet, sheetNumber, sheetPart.KnownTypeTable);
         }
 
         // Legacy drawings are only written for non-strict output. In strict mode they are dropped
         // entirely.
-        if (!zcb25a91a51b44541bfbc930ce76d8d73.StrictOpenXml)
+        if (!fXls.StrictOpenXml)
         {
             if (sheetData.fca6077b1ed054beea4e05ce0132cc180 > 0 || sheet.NonceLock.c65b93a7b2377435da98802b085d2699e)
             {
-                n3f809ea9702f4666aead4dae1af7a293.TestBsonNull();
+                DrawingWriter.TestBsonNull();
                 eb32ae3b08772461186a97fc218e812ce(false, sheet, ref legacyDrawingIndex, sheetPart);
             }
 
             if (sheet.EventUpdated != null && sheet.EventUpdated.j8fda0775edc94a2f8ba1fedaaec908b8 > 0)
             {
-                n3f809ea9702f4666aead4dae1af7a293.TestBsonNull();
+                DrawingWriter.TestBsonNull();
                 eb32ae3b08772461186a97fc218e812ce(true, sheet, ref legacyDrawingIndex, sheetPart);
             }
         }
@@ -417,20 +417,20 @@ internal partial class TXlsxWriter
                     // An empty part name would create a relationship to nothing, so this is
                     // treated as an internal error.
                     if (string.IsNullOrEmpty(ctrlPr)) FlxMessages.ThrowException(FlxErr.ErrInternal);
-                    rd472c37ce7e74bc49727960fec02c9a3.ExistsAsync(ctrlPr, "application/vnd.ms-excel.controlproperties+xml");
-                    rd472c37ce7e74bc49727960fec02c9a3.GdkColorAlpha(sheetPart.KnownTypeTable, ctrlPr, FlexCel.Core.Person.UriRouter, "http://schemas.openxmlformats.org/officeDocument/2006/relationships/ctrlProp", "\0\u0003" + ctrlPr);
+                    fWriter.ExistsAsync(ctrlPr, "application/vnd.ms-excel.controlproperties+xml");
+                    fWriter.GdkColorAlpha(sheetPart.KnownTypeTable, ctrlPr, FlexCel.Core.Person.UriRouter, "http://schemas.openxmlformats.org/officeDocument/2006/relationships/ctrlProp", "\0\u0003" + ctrlPr);
                     // The form control properties are written as the root of the new part, and
                     // GetLocals() below closes that part.
-                    rd472c37ce7e74bc49727960fec02c9a3.AsDirectInsert("formControlPr", "", "http://schemas.microsoft.com/office/spreadsheetml/2009/9/main");
+                    fWriter.AsDirectInsert("formControlPr", "", "http://schemas.microsoft.com/office/spreadsheetml/2009/9/main");
                     rc9d71ab1f0074f909af4d6d8c862a713(sheet, trp.a36331487a78d41c99beb5fc7d16264e7);
-                    rd472c37ce7e74bc49727960fec02c9a3.GetLocals();
+                    fWriter.GetLocals();
                 }
             }
             else
             {
                 // Controls that already hold a relationship target reuse it on this sheet part
                 // instead of getting a new ctrlProp part. These do not advance the counter.
-                rd472c37ce7e74bc49727960fec02c9a3.PushWrapped(sheetPart.KnownTypeTable, trp.db73be2871b2647aa8d95771bd668ea03, true);
+                fWriter.PushWrapped(sheetPart.KnownTypeTable, trp.db73be2871b2647aa8d95771bd668ea03, true);
             }
         }
     }

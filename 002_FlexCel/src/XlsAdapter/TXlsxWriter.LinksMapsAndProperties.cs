@@ -8,7 +8,7 @@ namespace FlexCel.XlsAdapter
 	{
 		private void WriteExternalBook(TSupBookRecord info)
 		{
-			rd472c37ce7e74bc49727960fec02c9a3.Test1747("externalBook");
+			fWriter.Test1747("externalBook");
 			string text = info.LoadClass();
 			string valueSafe;
 			// A reference that resolves to the #REF! error text has no usable path, so it is
@@ -17,7 +17,7 @@ namespace FlexCel.XlsAdapter
 			if (text == FlexCel.Core.TFormulaMessages.ErrString(FlexCel.Core.TFlxFormulaErrorValue.ErrRef))
 			{
 				valueSafe = text;
-				rd472c37ce7e74bc49727960fec02c9a3.GetSpanSafe(valueSafe, FlexCel.Core.Person.BlockIdPrefix, "http://schemas.microsoft.com/office/2006/relationships/xlExternalLinkPath/xlPathMissing");
+				fWriter.GetSpanSafe(valueSafe, FlexCel.Core.Person.BlockIdPrefix, "http://schemas.microsoft.com/office/2006/relationships/xlExternalLinkPath/xlPathMissing");
 			}
 			else
 			{
@@ -56,36 +56,36 @@ namespace FlexCel.XlsAdapter
 					}
 				}
 				valueSafe = stringBuilder.ToString();
-				rd472c37ce7e74bc49727960fec02c9a3.GetSpanSafe(valueSafe, FlexCel.Core.Person.BlockIdPrefix, this.m57ec1e49827345e68f6c26527b128a82.Spreadsheets);
+				fWriter.GetSpanSafe(valueSafe, FlexCel.Core.Person.BlockIdPrefix, this.fNamespaces.Spreadsheets);
 			}
 			// The relationship id refers to the target registered just above, so this must come
 			// after either branch.
-			rd472c37ce7e74bc49727960fec02c9a3.HasIdentifier("id", rd472c37ce7e74bc49727960fec02c9a3.q53a53fe1faab494c9548fd41dde614f5, valueSafe);
+			fWriter.HasIdentifier("id", fWriter.q53a53fe1faab494c9548fd41dde614f5, valueSafe);
 			// Sheet names are written before defined names, matching the element order of the
 			// externalBook schema.
 			WriteSheetNames(info);
 			WriteDefinedNames(info);
-			rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+			fWriter.BothWays();
 		}
 
 		private void WriteDefinedNames(TSupBookRecord info)
 		{
-			rd472c37ce7e74bc49727960fec02c9a3.Test1747("definedNames");
+			fWriter.Test1747("definedNames");
 			for (int i = 0; i < info.l7cc54ab9124541faa068c871edf3e67d.h3afd4e0c73584368a0ef42f3ce351f21; i = checked(i + 1))
 			{
 				global::FlexCel.XlsAdapter.ObjectData objectData = info.l7cc54ab9124541faa068c871edf3e67d[i];
-				rd472c37ce7e74bc49727960fec02c9a3.Test1747("definedName");
-				rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("name", objectData.ub0405c08728c4e429888a9d7d784dc46);
+				fWriter.Test1747("definedName");
+				fWriter.LoadBindings("name", objectData.ub0405c08728c4e429888a9d7d784dc46);
 				// A value of zero means the name belongs to the whole workbook and gets no
 				// sheetId; otherwise the stored value is one-based, while sheetId is zero-based,
 				// so 3 is written as 2.
 				if (objectData.z8a63d151f3244319a74e4697c321eb6b > 0)
 				{
-					rd472c37ce7e74bc49727960fec02c9a3.WhatIWantToDo("sheetId", checked(objectData.z8a63d151f3244319a74e4697c321eb6b - 1));
+					fWriter.WhatIWantToDo("sheetId", checked(objectData.z8a63d151f3244319a74e4697c321eb6b - 1));
 				}
-				rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+				fWriter.BothWays();
 			}
-			rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+			fWriter.BothWays();
 		}
 
 		private void WriteSheetNames(TSupBookRecord info)
@@ -95,15 +95,15 @@ namespace FlexCel.XlsAdapter
 			{
 				return;
 			}
-			rd472c37ce7e74bc49727960fec02c9a3.Test1747("sheetNames");
+			fWriter.Test1747("sheetNames");
 			int num = info.OnPostHalt();
 			for (int i = 0; i < num; i = checked(i + 1))
 			{
-				rd472c37ce7e74bc49727960fec02c9a3.Test1747("sheetName");
-				rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("val", info.BeginScope(i, f9c43c9ad5bff4e88bc6b33002fc7d0b3));
-				rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+				fWriter.Test1747("sheetName");
+				fWriter.LoadBindings("val", info.BeginScope(i, f9c43c9ad5bff4e88bc6b33002fc7d0b3));
+				fWriter.BothWays();
 			}
-			rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+			fWriter.BothWays();
 		}
 
 		private void WriteLink(string linkText, TSupBookRecord info)
@@ -125,7 +125,7 @@ namespace FlexCel.XlsAdapter
 
 		private void WriteDdeLink(string linkText, TSupBookRecord info)
 		{
-			rd472c37ce7e74bc49727960fec02c9a3.Test1747("ddeLink");
+			fWriter.Test1747("ddeLink");
 			int num = linkText.IndexOf('\u0003');
 			string text = string.Empty;
 			// If the text ends with the separator, or has no separator at all, IndexOf returns the
@@ -134,7 +134,7 @@ namespace FlexCel.XlsAdapter
 			{
 				text = linkText.Substring(checked(num + 1));
 			}
-			rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("ddeTopic", text);
+			fWriter.LoadBindings("ddeTopic", text);
 			// Without a separator the service is empty, because Substring(0, 0) is used instead of
 			// a negative length.
 			if (num < 0)
@@ -142,46 +142,46 @@ namespace FlexCel.XlsAdapter
 				num = 0;
 			}
 			string service = linkText.Substring(0, num);
-			rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("ddeService", service);
-			rd472c37ce7e74bc49727960fec02c9a3.Test1747("ddeItems");
+			fWriter.LoadBindings("ddeService", service);
+			fWriter.Test1747("ddeItems");
 			for (int i = 0; i < info.l7cc54ab9124541faa068c871edf3e67d.h3afd4e0c73584368a0ef42f3ce351f21; i = checked(i + 1))
 			{
 				global::FlexCel.XlsAdapter.ObjectData objectData = info.l7cc54ab9124541faa068c871edf3e67d[i];
-				rd472c37ce7e74bc49727960fec02c9a3.Test1747("ddeItem");
+				fWriter.Test1747("ddeItem");
 				int flags = objectData.da24f94f57233450998374d042d04ea66;
-				rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("name", objectData.ub0405c08728c4e429888a9d7d784dc46);
+				fWriter.LoadBindings("name", objectData.ub0405c08728c4e429888a9d7d784dc46);
 				// Flag bits 2 and 4 become advise and preferPic, and each attribute is written
 				// only when its bit is set. DDE items also use bit 8 for ole, while OLE items use
 				// bit 32768 for icon.
-				rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("advise", (flags & 2) != 0, false);
-				rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("preferPic", (flags & 4) != 0, false);
-				rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("ole", (flags & 8) != 0, false);
-				rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+				fWriter.RemoveByName("advise", (flags & 2) != 0, false);
+				fWriter.RemoveByName("preferPic", (flags & 4) != 0, false);
+				fWriter.RemoveByName("ole", (flags & 8) != 0, false);
+				fWriter.BothWays();
 			}
-			rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+			fWriter.BothWays();
 			// The first call closes ddeItems and the second closes ddeLink, so both are needed.
-			rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+			fWriter.BothWays();
 		}
 
 		private void WriteOleLink(string linkText, TSupBookRecord info)
 		{
-			rd472c37ce7e74bc49727960fec02c9a3.Test1747("oleLink");
+			fWriter.Test1747("oleLink");
 			WriteLinkTarget(linkText, "progId");
-			rd472c37ce7e74bc49727960fec02c9a3.Test1747("oleItems");
+			fWriter.Test1747("oleItems");
 			for (int i = 0; i < info.l7cc54ab9124541faa068c871edf3e67d.h3afd4e0c73584368a0ef42f3ce351f21; i = checked(i + 1))
 			{
 				global::FlexCel.XlsAdapter.ObjectData objectData = info.l7cc54ab9124541faa068c871edf3e67d[i];
-				rd472c37ce7e74bc49727960fec02c9a3.Test1747("oleItem");
+				fWriter.Test1747("oleItem");
 				int flags = objectData.da24f94f57233450998374d042d04ea66;
-				rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("name", objectData.ub0405c08728c4e429888a9d7d784dc46);
-				rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("advise", (flags & 2) != 0, false);
-				rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("preferPic", (flags & 4) != 0, false);
-				rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("icon", (flags & 32768) != 0, false);
-				rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+				fWriter.LoadBindings("name", objectData.ub0405c08728c4e429888a9d7d784dc46);
+				fWriter.RemoveByName("advise", (flags & 2) != 0, false);
+				fWriter.RemoveByName("preferPic", (flags & 4) != 0, false);
+				fWriter.RemoveByName("icon", (flags & 32768) != 0, false);
+				fWriter.BothWays();
 			}
-			rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+			fWriter.BothWays();
 			// The first call closes oleItems and the second closes oleLink.
-			rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+			fWriter.BothWays();
 		}
 
 		/// <summary>
@@ -197,14 +197,14 @@ namespace FlexCel.XlsAdapter
 			{
 				text = linkText.Substring(checked(num + 1));
 			}
-			rd472c37ce7e74bc49727960fec02c9a3.HasIdentifier("id", rd472c37ce7e74bc49727960fec02c9a3.q53a53fe1faab494c9548fd41dde614f5, text);
-			rd472c37ce7e74bc49727960fec02c9a3.GetSpanSafe(text, FlexCel.Core.Person.BlockIdPrefix, m57ec1e49827345e68f6c26527b128a82.BytesToSkip);
+			fWriter.HasIdentifier("id", fWriter.q53a53fe1faab494c9548fd41dde614f5, text);
+			fWriter.GetSpanSafe(text, FlexCel.Core.Person.BlockIdPrefix, fNamespaces.BytesToSkip);
 			if (num < 0)
 			{
 				num = 0;
 			}
 			string progId = linkText.Substring(0, num);
-			rd472c37ce7e74bc49727960fec02c9a3.LoadBindings(attributeName, progId);
+			fWriter.LoadBindings(attributeName, progId);
 		}
 
 		/// <summary>
@@ -217,9 +217,9 @@ namespace FlexCel.XlsAdapter
 			{
 				return;
 			}
-			rd472c37ce7e74bc49727960fec02c9a3.ExistsAsync(TXlsxNamespaces.CsDemo1.ToString(), "application/vnd.openxmlformats-officedocument.spreadsheetml.connections+xml");
-			rd472c37ce7e74bc49727960fec02c9a3.Keypad2(TXlsxNamespaces.Group.ToString(), this.m57ec1e49827345e68f6c26527b128a82.Calendars);
-			rd472c37ce7e74bc49727960fec02c9a3.ParseString(f9c43c9ad5bff4e88bc6b33002fc7d0b3.jb7c4564f45fc475997254e94589b8ea5);
+			fWriter.ExistsAsync(TXlsxNamespaces.CsDemo1.ToString(), "application/vnd.openxmlformats-officedocument.spreadsheetml.connections+xml");
+			fWriter.Keypad2(TXlsxNamespaces.Group.ToString(), this.fNamespaces.Calendars);
+			fWriter.ParseString(f9c43c9ad5bff4e88bc6b33002fc7d0b3.jb7c4564f45fc475997254e94589b8ea5);
 		}
 
 		/// <summary>
@@ -231,60 +231,60 @@ namespace FlexCel.XlsAdapter
 			{
 				return;
 			}
-			rd472c37ce7e74bc49727960fec02c9a3.ExistsAsync(TXlsxNamespaces.KeywordsVar.ToString(), "application/xml");
-			rd472c37ce7e74bc49727960fec02c9a3.Keypad2(TXlsxNamespaces.Group.ToString(), this.m57ec1e49827345e68f6c26527b128a82.Cres2);
+			fWriter.ExistsAsync(TXlsxNamespaces.KeywordsVar.ToString(), "application/xml");
+			fWriter.Keypad2(TXlsxNamespaces.Group.ToString(), this.fNamespaces.Cres2);
 			WriteXmlMap(f9c43c9ad5bff4e88bc6b33002fc7d0b3.r09964663a4dd40bb86f1cbc845a24372);
 		}
 
 		private void WriteXmlMap(FlexCel.Core.TXmlMap xmlMap)
 		{
-			rd472c37ce7e74bc49727960fec02c9a3.Bootstrap("MapInfo", string.Empty, false, TXlsxNamespaces.ThenOutputIs(false).TestModelJson);
-			rd472c37ce7e74bc49727960fec02c9a3.XMLBody("SelectionNamespaces", xmlMap.SelectionNamespaces, false);
+			fWriter.Bootstrap("MapInfo", string.Empty, false, TXlsxNamespaces.ThenOutputIs(false).TestModelJson);
+			fWriter.XMLBody("SelectionNamespaces", xmlMap.SelectionNamespaces, false);
 			for (int i = 0; i < xmlMap.SchemaCount; i = checked(i + 1))
 			{
 				FlexCel.Core.TXmlMapSchema schema = xmlMap.GetSchema(i);
-				rd472c37ce7e74bc49727960fec02c9a3.FindNextTool("Schema", false);
-				rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("ID", schema.Id);
-				rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("SchemaRef", schema.SchemaRef);
-				rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("Namespace", schema.Namespace);
-				rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("SchemaLanguage", schema.Language);
+				fWriter.FindNextTool("Schema", false);
+				fWriter.LoadBindings("ID", schema.Id);
+				fWriter.LoadBindings("SchemaRef", schema.SchemaRef);
+				fWriter.LoadBindings("Namespace", schema.Namespace);
+				fWriter.LoadBindings("SchemaLanguage", schema.Language);
 				// Schema and binding bodies are optional; an empty string adds no content rather
 				// than an empty node.
 				if (!string.IsNullOrEmpty(schema.Xml))
 				{
-					rd472c37ce7e74bc49727960fec02c9a3.ParseString(schema.Xml);
+					fWriter.ParseString(schema.Xml);
 				}
-				rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+				fWriter.BothWays();
 			}
 			for (int j = 0; j < xmlMap.MapCount; j = checked(j + 1))
 			{
 				FlexCel.Core.TXmlMapMap map = xmlMap.GetMap(j);
-				rd472c37ce7e74bc49727960fec02c9a3.FindNextTool("Map", false);
-				rd472c37ce7e74bc49727960fec02c9a3.CreateForm("ID", map.ID);
-				rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("Name", map.Name);
-				rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("RootElement", map.RootElement);
-				rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("SchemaID", map.SchemaID);
-				rd472c37ce7e74bc49727960fec02c9a3.GetLength("ShowImportExportValidationErrors", map.ShowImportExportValidationErrors);
-				rd472c37ce7e74bc49727960fec02c9a3.GetLength("AutoFit", map.AutoFit);
-				rd472c37ce7e74bc49727960fec02c9a3.GetLength("Append", map.Append);
-				rd472c37ce7e74bc49727960fec02c9a3.GetLength("PreserveSortAFLayout", map.PreserveSortAFLayout);
-				rd472c37ce7e74bc49727960fec02c9a3.GetLength("PreserveFormat", map.PreserveFormat);
+				fWriter.FindNextTool("Map", false);
+				fWriter.CreateForm("ID", map.ID);
+				fWriter.LoadBindings("Name", map.Name);
+				fWriter.LoadBindings("RootElement", map.RootElement);
+				fWriter.LoadBindings("SchemaID", map.SchemaID);
+				fWriter.GetLength("ShowImportExportValidationErrors", map.ShowImportExportValidationErrors);
+				fWriter.GetLength("AutoFit", map.AutoFit);
+				fWriter.GetLength("Append", map.Append);
+				fWriter.GetLength("PreserveSortAFLayout", map.PreserveSortAFLayout);
+				fWriter.GetLength("PreserveFormat", map.PreserveFormat);
 				FlexCel.Core.TXmlMapDataBinding dataBinding = map.DataBinding;
-				rd472c37ce7e74bc49727960fec02c9a3.FindNextTool("DataBinding", false);
-				rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("DataBindingName", dataBinding.DataBindingName);
-				rd472c37ce7e74bc49727960fec02c9a3.GetLength("FileBinding", dataBinding.FileBinding);
-				rd472c37ce7e74bc49727960fec02c9a3.CreateForm("ConnectionID", dataBinding.ConnectionID);
-				rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("FileBindingName", dataBinding.FileBindingName);
-				rd472c37ce7e74bc49727960fec02c9a3.WhatIWantToDo("DataBindingLoadMode", (int)dataBinding.DataBindingLoadMode);
+				fWriter.FindNextTool("DataBinding", false);
+				fWriter.LoadBindings("DataBindingName", dataBinding.DataBindingName);
+				fWriter.GetLength("FileBinding", dataBinding.FileBinding);
+				fWriter.CreateForm("ConnectionID", dataBinding.ConnectionID);
+				fWriter.LoadBindings("FileBindingName", dataBinding.FileBindingName);
+				fWriter.WhatIWantToDo("DataBindingLoadMode", (int)dataBinding.DataBindingLoadMode);
 				if (!string.IsNullOrEmpty(dataBinding.Xml))
 				{
-					rd472c37ce7e74bc49727960fec02c9a3.ParseString(dataBinding.Xml);
+					fWriter.ParseString(dataBinding.Xml);
 				}
-				rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+				fWriter.BothWays();
 				// The first call closes DataBinding and the second closes Map.
-				rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+				fWriter.BothWays();
 			}
-			rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+			fWriter.BothWays();
 		}
 
 		/// <summary>
@@ -297,22 +297,22 @@ namespace FlexCel.XlsAdapter
 			{
 				queryTableCount = checked(queryTableCount + 1);
 				string partName = TXlsxNamespaces.EndNodeDict?.ToString() + queryTableCount.ToString(CultureInfo.InvariantCulture) + ".xml";
-				rd472c37ce7e74bc49727960fec02c9a3.ExistsAsync(partName, "application/vnd.openxmlformats-officedocument.spreadsheetml.queryTable+xml");
-				rd472c37ce7e74bc49727960fec02c9a3.Keypad2(component.KnownTypeTable, this.m57ec1e49827345e68f6c26527b128a82.BlobsElement);
+				fWriter.ExistsAsync(partName, "application/vnd.openxmlformats-officedocument.spreadsheetml.queryTable+xml");
+				fWriter.Keypad2(component.KnownTypeTable, this.fNamespaces.BlobsElement);
 				WriteQueryTable(list.z0de07fca5b604059b8ce8d0f9a4a6722[i]);
 			}
 		}
 
 		private void WriteQueryTable(EnumMapper queryTable)
 		{
-			rd472c37ce7e74bc49727960fec02c9a3.ParseString(queryTable.z31e899d8d5c04094a0e32a75cce7ed6d);
+			fWriter.ParseString(queryTable.z31e899d8d5c04094a0e32a75cce7ed6d);
 		}
 
 		private void ParseWith(bool writeMacros)
 		{
 			// Macro parts are written only when the workbook has macros and the caller asks for
 			// them; a null or empty list writes nothing.
-			if (!this.zcb25a91a51b44541bfbc930ce76d8d73.HasMacros())
+			if (!this.fXls.HasMacros())
 			{
 				return;
 			}
@@ -320,14 +320,14 @@ namespace FlexCel.XlsAdapter
 			{
 				return;
 			}
-			FlexCel.Core.HttpCompleted[] array = this.zcb25a91a51b44541bfbc930ce76d8d73.ReleaseLock();
+			FlexCel.Core.HttpCompleted[] array = this.fXls.ReleaseLock();
 			if (((array == null) || (array.Length == 0)))
 			{
 				return;
 			}
 			foreach (FlexCel.Core.HttpCompleted value in array)
 			{
-				rd472c37ce7e74bc49727960fec02c9a3.PushWrapped(TXlsxNamespaces.Group.ToString(), value, true);
+				fWriter.PushWrapped(TXlsxNamespaces.Group.ToString(), value, true);
 			}
 		}
 
@@ -339,12 +339,12 @@ namespace FlexCel.XlsAdapter
 			{
 				return;
 			}
-			rd472c37ce7e74bc49727960fec02c9a3.ExistsAsync(TXlsxNamespaces.ParentModule.ToString(), "application/vnd.openxmlformats-officedocument.custom-properties+xml");
-			rd472c37ce7e74bc49727960fec02c9a3.Keypad2(null, this.m57ec1e49827345e68f6c26527b128a82.SwitchProxy);
-			rd472c37ce7e74bc49727960fec02c9a3.AsDirectInsert("Properties", null, this.m57ec1e49827345e68f6c26527b128a82.UsersColumns);
-			rd472c37ce7e74bc49727960fec02c9a3.CreateProperty("xmlns", "vt", null, this.m57ec1e49827345e68f6c26527b128a82.VirtualSize);
-			this.f02f8128824b840bcbed54cffcd8a07cf.ColBegin.ParseHexNumber(rd472c37ce7e74bc49727960fec02c9a3);
-			rd472c37ce7e74bc49727960fec02c9a3.GetLocals();
+			fWriter.ExistsAsync(TXlsxNamespaces.ParentModule.ToString(), "application/vnd.openxmlformats-officedocument.custom-properties+xml");
+			fWriter.Keypad2(null, this.fNamespaces.SwitchProxy);
+			fWriter.AsDirectInsert("Properties", null, this.fNamespaces.UsersColumns);
+			fWriter.CreateProperty("xmlns", "vt", null, this.fNamespaces.VirtualSize);
+			this.f02f8128824b840bcbed54cffcd8a07cf.ColBegin.ParseHexNumber(fWriter);
+			fWriter.GetLocals();
 		}
 
 		private void CommitAll()
@@ -353,17 +353,17 @@ namespace FlexCel.XlsAdapter
 			// is always written.
 			if (this.f02f8128824b840bcbed54cffcd8a07cf.Floating == null)
 			{
-				this.f02f8128824b840bcbed54cffcd8a07cf.Floating = Indirection.ProcessDefault(this.zcb25a91a51b44541bfbc930ce76d8d73);
+				this.f02f8128824b840bcbed54cffcd8a07cf.Floating = Indirection.ProcessDefault(this.fXls);
 			}
-			rd472c37ce7e74bc49727960fec02c9a3.ExistsAsync(TXlsxNamespaces.GoogleTab.ToString(), "application/vnd.openxmlformats-package.core-properties+xml");
-			rd472c37ce7e74bc49727960fec02c9a3.Keypad2(null, "http://schemas.openxmlformats.org/package/2006/relationships/metadata/core-properties");
-			rd472c37ce7e74bc49727960fec02c9a3.AsDirectInsert("coreProperties", "cp", "http://schemas.openxmlformats.org/package/2006/metadata/core-properties");
-			rd472c37ce7e74bc49727960fec02c9a3.CreateProperty("xmlns", "dc", null, "http://purl.org/dc/elements/1.1/");
-			rd472c37ce7e74bc49727960fec02c9a3.CreateProperty("xmlns", "dcmitype", null, "http://purl.org/dc/dcmitype/");
-			rd472c37ce7e74bc49727960fec02c9a3.CreateProperty("xmlns", "dcterms", null, "http://purl.org/dc/terms/");
-			rd472c37ce7e74bc49727960fec02c9a3.CreateProperty("xmlns", "xsi", null, "http://www.w3.org/2001/XMLSchema-instance");
+			fWriter.ExistsAsync(TXlsxNamespaces.GoogleTab.ToString(), "application/vnd.openxmlformats-package.core-properties+xml");
+			fWriter.Keypad2(null, "http://schemas.openxmlformats.org/package/2006/relationships/metadata/core-properties");
+			fWriter.AsDirectInsert("coreProperties", "cp", "http://schemas.openxmlformats.org/package/2006/metadata/core-properties");
+			fWriter.CreateProperty("xmlns", "dc", null, "http://purl.org/dc/elements/1.1/");
+			fWriter.CreateProperty("xmlns", "dcmitype", null, "http://purl.org/dc/dcmitype/");
+			fWriter.CreateProperty("xmlns", "dcterms", null, "http://purl.org/dc/terms/");
+			fWriter.CreateProperty("xmlns", "xsi", null, "http://www.w3.org/2001/XMLSchema-instance");
 			WriteCoreProperties();
-			rd472c37ce7e74bc49727960fec02c9a3.GetLocals();
+			fWriter.GetLocals();
 		}
 
 		private void WriteCoreProperties()
@@ -417,14 +417,14 @@ namespace FlexCel.XlsAdapter
 		{
 			if (this.f02f8128824b840bcbed54cffcd8a07cf.FdFamily == null)
 			{
-				this.f02f8128824b840bcbed54cffcd8a07cf.FdFamily = XmlDocRenderer.ToInts(this.zcb25a91a51b44541bfbc930ce76d8d73);
+				this.f02f8128824b840bcbed54cffcd8a07cf.FdFamily = XmlDocRenderer.ToInts(this.fXls);
 			}
-			rd472c37ce7e74bc49727960fec02c9a3.ExistsAsync(TXlsxNamespaces.PrefixAlias.ToString(), "application/vnd.openxmlformats-officedocument.extended-properties+xml");
-			rd472c37ce7e74bc49727960fec02c9a3.Keypad2(null, m57ec1e49827345e68f6c26527b128a82.StdErr);
-			rd472c37ce7e74bc49727960fec02c9a3.AsDirectInsert("Properties", null, this.m57ec1e49827345e68f6c26527b128a82.Written2);
-			rd472c37ce7e74bc49727960fec02c9a3.CreateProperty("xmlns", "vt", null, this.m57ec1e49827345e68f6c26527b128a82.VirtualSize);
+			fWriter.ExistsAsync(TXlsxNamespaces.PrefixAlias.ToString(), "application/vnd.openxmlformats-officedocument.extended-properties+xml");
+			fWriter.Keypad2(null, fNamespaces.StdErr);
+			fWriter.AsDirectInsert("Properties", null, this.fNamespaces.Written2);
+			fWriter.CreateProperty("xmlns", "vt", null, this.fNamespaces.VirtualSize);
 			WriteExtendedProperties();
-			rd472c37ce7e74bc49727960fec02c9a3.GetLocals();
+			fWriter.GetLocals();
 		}
 
 		private void WriteExtendedProperties()
@@ -432,8 +432,8 @@ namespace FlexCel.XlsAdapter
 			// The stored application name is used only when its flag is set and the value is not
 			// null; otherwise the fixed product name is written.
 			string text = this.f02f8128824b840bcbed54cffcd8a07cf.Floating.MetricsName && this.f02f8128824b840bcbed54cffcd8a07cf.Floating.TokenList != null ? this.f02f8128824b840bcbed54cffcd8a07cf.Floating.TokenList : "FlexCel Studio for .NET";
-			rd472c37ce7e74bc49727960fec02c9a3.RemoveFor("Application", text);
-			rd472c37ce7e74bc49727960fec02c9a3.RemoveFor("DocSecurity", fb8d4e327e8f446518106c5b8669d4ef3());
+			fWriter.RemoveFor("Application", text);
+			fWriter.RemoveFor("DocSecurity", fb8d4e327e8f446518106c5b8669d4ef3());
 			WriteHeadingPairs();
 			p79ac3fc6d0344e4fb481e88cfb77aaaf();
 			if (this.f02f8128824b840bcbed54cffcd8a07cf.FdFamily != null)
@@ -458,7 +458,7 @@ namespace FlexCel.XlsAdapter
 		{
 			if (!string.IsNullOrEmpty(value))
 			{
-				rd472c37ce7e74bc49727960fec02c9a3.GenResult(name, value, false);
+				fWriter.GenResult(name, value, false);
 			}
 		}
 
@@ -466,9 +466,9 @@ namespace FlexCel.XlsAdapter
 		{
 			if (!string.IsNullOrEmpty(value))
 			{
-				rd472c37ce7e74bc49727960fec02c9a3.CachedValues(name, prefix, true);
-				rd472c37ce7e74bc49727960fec02c9a3.MapIdMember(value, false);
-				rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+				fWriter.CachedValues(name, prefix, true);
+				fWriter.MapIdMember(value, false);
+				fWriter.BothWays();
 			}
 		}
 
@@ -478,34 +478,34 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		private void WriteCoreDate(string name, string prefix, DateTime value)
 		{
-			rd472c37ce7e74bc49727960fec02c9a3.CachedValues(name, prefix, true);
-			rd472c37ce7e74bc49727960fec02c9a3.CreateProperty("xsi", "type", "http://www.w3.org/2001/XMLSchema-instance", "dcterms:W3CDTF");
-			rd472c37ce7e74bc49727960fec02c9a3.MapIdMember(FlexCel.Core.FlxDateTime.ToISO8601(value), false);
-			rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+			fWriter.CachedValues(name, prefix, true);
+			fWriter.CreateProperty("xsi", "type", "http://www.w3.org/2001/XMLSchema-instance", "dcterms:W3CDTF");
+			fWriter.MapIdMember(FlexCel.Core.FlxDateTime.ToISO8601(value), false);
+			fWriter.BothWays();
 		}
 
 		private void WriteHeadingPairs()
 		{
-			rd472c37ce7e74bc49727960fec02c9a3.Test1747("HeadingPairs");
+			fWriter.Test1747("HeadingPairs");
 			// The vector holds two variants: the heading "Worksheets" and its count, which is the
 			// number of visible sheets.
 			int headingCount = 2;
-			rd472c37ce7e74bc49727960fec02c9a3.CachedValues("vector", "vt", false);
-			rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("baseType", "variant");
-			rd472c37ce7e74bc49727960fec02c9a3.WhatIWantToDo("size", headingCount);
-			rd472c37ce7e74bc49727960fec02c9a3.CachedValues("variant", "vt", false);
-			rd472c37ce7e74bc49727960fec02c9a3.CachedValues("lpstr", "vt", false);
-			rd472c37ce7e74bc49727960fec02c9a3.MockIBots("Worksheets");
-			rd472c37ce7e74bc49727960fec02c9a3.BothWays();
-			rd472c37ce7e74bc49727960fec02c9a3.BothWays();
-			rd472c37ce7e74bc49727960fec02c9a3.CachedValues("variant", "vt", false);
-			rd472c37ce7e74bc49727960fec02c9a3.CachedValues("i4", "vt", false);
-			rd472c37ce7e74bc49727960fec02c9a3.MockIBots(this.zcb25a91a51b44541bfbc930ce76d8d73.SheetCountVisible.ToString());
-			rd472c37ce7e74bc49727960fec02c9a3.BothWays();
-			rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+			fWriter.CachedValues("vector", "vt", false);
+			fWriter.LoadBindings("baseType", "variant");
+			fWriter.WhatIWantToDo("size", headingCount);
+			fWriter.CachedValues("variant", "vt", false);
+			fWriter.CachedValues("lpstr", "vt", false);
+			fWriter.MockIBots("Worksheets");
+			fWriter.BothWays();
+			fWriter.BothWays();
+			fWriter.CachedValues("variant", "vt", false);
+			fWriter.CachedValues("i4", "vt", false);
+			fWriter.MockIBots(this.fXls.SheetCountVisible.ToString());
+			fWriter.BothWays();
+			fWriter.BothWays();
 			// The four closing calls end i4, variant, vector and HeadingPairs, in that order.
-			rd472c37ce7e74bc49727960fec02c9a3.BothWays();
-			rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+			fWriter.BothWays();
+			fWriter.BothWays();
 		}
 	}
 }

@@ -17,30 +17,30 @@ namespace FlexCel.XlsAdapter
             TObjRecordData objectData = shape.ToRegex();
             if (isOleObject)
             {
-                rd472c37ce7e74bc49727960fec02c9a3.Test1747("oleObject");
+                fWriter.Test1747("oleObject");
 
-                rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("progId", objectData.HostHeader);
+                fWriter.LoadBindings("progId", objectData.HostHeader);
 
                 if (shape.jc0954cd59cf341e3ad0d33c1b16de88c)
-                    rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("dvAspect", "DVASPECT_ICON");
+                    fWriter.LoadBindings("dvAspect", "DVASPECT_ICON");
 
-                rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("link", objectData.UserIdProperty);
-                rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("oleUpdate", objectData.Chain);
-                rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("autoLoad", shape.r323180a7c5b34b0f87f3bb7b7e9c3453, false);
+                fWriter.LoadBindings("link", objectData.UserIdProperty);
+                fWriter.LoadBindings("oleUpdate", objectData.Chain);
+                fWriter.RemoveByName("autoLoad", shape.r323180a7c5b34b0f87f3bb7b7e9c3453, false);
             }
             else
             {
-                rd472c37ce7e74bc49727960fec02c9a3.Test1747("control");
+                fWriter.Test1747("control");
 
-                rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("name", shape.r652fea2b3be94807ae4baba3a5836421);
+                fWriter.LoadBindings("name", shape.r652fea2b3be94807ae4baba3a5836421);
             }
 
-            rd472c37ce7e74bc49727960fec02c9a3.CreateForm("shapeId", shape.GetMaxOf());
+            fWriter.CreateForm("shapeId", shape.GetMaxOf());
             // Uses the non-short-circuit '|', so all operands are always evaluated; the "id"
             // attribute is written when one holds: a form control points at the ctrlProp part
             // WriteControls adds. The relation id is appended after a fixed two-character prefix, unchanged.
             if (objectData.SetBit() != null | objectData.fc8be3cff96a145a590c017445e3888b2 | (!isOleObject && shape.h11db943a301d46049602e45d99d4da60))
-                rd472c37ce7e74bc49727960fec02c9a3.HasIdentifier("id", rd472c37ce7e74bc49727960fec02c9a3.q53a53fe1faab494c9548fd41dde614f5, "\0\u0003" + relationId);
+                fWriter.HasIdentifier("id", fWriter.q53a53fe1faab494c9548fd41dde614f5, "\0\u0003" + relationId);
         }
 
         /// <summary>
@@ -56,30 +56,30 @@ namespace FlexCel.XlsAdapter
                 return;
 
             if (isOleObject)
-                rd472c37ce7e74bc49727960fec02c9a3.Test1747("objectPr");
+                fWriter.Test1747("objectPr");
             else
-                rd472c37ce7e74bc49727960fec02c9a3.Test1747("controlPr");
+                fWriter.Test1747("controlPr");
 
             // The last argument to each of these calls differs per attribute (true for most, false
             // for disabled), and must stay matched to each attribute's default.
-            rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("locked", objectData.z6b16e86f88a3438da5456ee7936af629, true);
-            rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("defaultSize", objectData.p28e02a9b3ee1459ca6316273e0054afc, true);
-            rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("print", objectData.fa325322f668e4ac591a4dd1d4abcf377, true);
-            rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("disabled", objectData.ud93f0be750194dcea826289061144a9a, false);
-            rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("autoFill", objectData.p5f3d42d47b5a45938070e8ad4870606f, true);
-            rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("autoLine", objectData.l60d0d001a00c457580b9e7787b0284ee, true);
-            rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("autoPict", objectData.qbbf44abc3e1c48608fc9eac8d17687b3, true);
+            fWriter.RemoveByName("locked", objectData.z6b16e86f88a3438da5456ee7936af629, true);
+            fWriter.RemoveByName("defaultSize", objectData.p28e02a9b3ee1459ca6316273e0054afc, true);
+            fWriter.RemoveByName("print", objectData.fa325322f668e4ac591a4dd1d4abcf377, true);
+            fWriter.RemoveByName("disabled", objectData.ud93f0be750194dcea826289061144a9a, false);
+            fWriter.RemoveByName("autoFill", objectData.p5f3d42d47b5a45938070e8ad4870606f, true);
+            fWriter.RemoveByName("autoLine", objectData.l60d0d001a00c457580b9e7787b0284ee, true);
+            fWriter.RemoveByName("autoPict", objectData.qbbf44abc3e1c48608fc9eac8d17687b3, true);
 
-            rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("macro", objectData.ChangeType(sheet.FindContact));
-            rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("altText", shape.v976d863f77ec4000ade56656b3a69408);
+            fWriter.LoadBindings("macro", objectData.ChangeType(sheet.FindContact));
+            fWriter.LoadBindings("altText", shape.v976d863f77ec4000ade56656b3a69408);
 
             if (isOleObject)
-                rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("dde", shape.c35a7fe2bba85485cb99dc88acdaa1cdc, false);
+                fWriter.RemoveByName("dde", shape.c35a7fe2bba85485cb99dc88acdaa1cdc, false);
 
             if (objectData.c97799bc5ebe0439fb0944c1600442139)
             {
-                rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("linkedCell", objectData.TestRemoveAt(sheet.FindContact));
-                rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("listFillRange", objectData.FreeCachedData(sheet.FindContact));
+                fWriter.LoadBindings("linkedCell", objectData.TestRemoveAt(sheet.FindContact));
+                fWriter.LoadBindings("listFillRange", objectData.FreeCachedData(sheet.FindContact));
             }
 
             // Writes a picture reference only when a picture index is present; a negative index
@@ -94,18 +94,18 @@ namespace FlexCel.XlsAdapter
 
                 string imagePath = TDrawingMLWriter.RunRedo(plugin, imageName, "");
 
-                rd472c37ce7e74bc49727960fec02c9a3.HasIdentifier("id", rd472c37ce7e74bc49727960fec02c9a3.q53a53fe1faab494c9548fd41dde614f5, imagePath);
-                rd472c37ce7e74bc49727960fec02c9a3.GetSpanSafe(imagePath, Person.UriRouter, m57ec1e49827345e68f6c26527b128a82.RedirectUri);
+                fWriter.HasIdentifier("id", fWriter.q53a53fe1faab494c9548fd41dde614f5, imagePath);
+                fWriter.GetSpanSafe(imagePath, Person.UriRouter, fNamespaces.RedirectUri);
             }
 
 
             // The anchor element is written only when the shape resolves to a client anchor, so
             // objectPr/controlPr may end up with no anchor child.
-            TClientAnchor anchor = TDrawing.WithHeaders(shape, zcb25a91a51b44541bfbc930ce76d8d73).Inc();
+            TClientAnchor anchor = TDrawing.WithHeaders(shape, fXls).Inc();
             if (anchor != null)
                 lc0a62532f3894e25bdda2e1b4e98fec1(sheet, anchor);
 
-            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+            fWriter.BothWays();
         }
 
         /// <summary>
@@ -114,52 +114,52 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         private void lc0a62532f3894e25bdda2e1b4e98fec1(TSheet sheet, TClientAnchor anchor)
         {
-            rd472c37ce7e74bc49727960fec02c9a3.Test1747("anchor");
+            fWriter.Test1747("anchor");
             switch (anchor.AnchorType)
             {
                 case TFlxAnchorType.MoveAndResize:
-                    rd472c37ce7e74bc49727960fec02c9a3.ClassStart("moveWithCells", true);
-                    rd472c37ce7e74bc49727960fec02c9a3.ClassStart("sizeWithCells", true);
+                    fWriter.ClassStart("moveWithCells", true);
+                    fWriter.ClassStart("sizeWithCells", true);
                     break;
                 case TFlxAnchorType.MoveAndDontResize:
-                    rd472c37ce7e74bc49727960fec02c9a3.ClassStart("moveWithCells", true);
+                    fWriter.ClassStart("moveWithCells", true);
                     break;
                 case TFlxAnchorType.DontMoveAndDontResize:
                     break;
             }
 
-            rd472c37ce7e74bc49727960fec02c9a3.CreateProperty("xmlns", "xdr", null, m57ec1e49827345e68f6c26527b128a82.HeightTree);
+            fWriter.CreateProperty("xmlns", "xdr", null, fNamespaces.HeightTree);
 
             // The from/to markers must be written in the xdr namespace. The previous prefix is
             // restored in finally so an exception cannot leave later elements in the wrong
             // namespace.
-            string s = rd472c37ce7e74bc49727960fec02c9a3.Distribution;
-            rd472c37ce7e74bc49727960fec02c9a3.Distribution = "xdr";
+            string s = fWriter.Distribution;
+            fWriter.Distribution = "xdr";
             try
             {
                 // Offsets are converted from pixels using the sheet's row and column sizes with
                 // the height, width and screen corrections applied, so the same anchor can map to
                 // different offsets on sheets with different sizes.
-                IRowColSize sizes = new ExtensionBase(zcb25a91a51b44541bfbc930ce76d8d73.HeightCorrection, zcb25a91a51b44541bfbc930ce76d8d73.WidthCorrection, zcb25a91a51b44541bfbc930ce76d8d73.ScreenScaling, sheet); 
-                n3f809ea9702f4666aead4dae1af7a293.TestMySql65("from", "", anchor.Row1, anchor.Col1, TDrawingCoordinate.TestQRTZNET152(anchor.Dy1Pix(sizes)),
+                IRowColSize sizes = new ExtensionBase(fXls.HeightCorrection, fXls.WidthCorrection, fXls.ScreenScaling, sheet); 
+                DrawingWriter.TestMySql65("from", "", anchor.Row1, anchor.Col1, TDrawingCoordinate.TestQRTZNET152(anchor.Dy1Pix(sizes)),
                     TDrawingCoordinate.TestQRTZNET152(anchor.Dx1Pix(sizes)));
 
-                n3f809ea9702f4666aead4dae1af7a293.TestMySql65("to", "", anchor.Row2, anchor.Col2,
+                DrawingWriter.TestMySql65("to", "", anchor.Row2, anchor.Col2,
                     TDrawingCoordinate.TestQRTZNET152(anchor.Dy2Pix(sizes)), TDrawingCoordinate.TestQRTZNET152(anchor.Dx2Pix(sizes)));
             }
             finally
             {
-                rd472c37ce7e74bc49727960fec02c9a3.Distribution = s;
+                fWriter.Distribution = s;
             }
 
 
-            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+            fWriter.BothWays();
         }
 
         private void pebd4b3c90ca443668e545a7f301bfcda(TSheet sheet)
         {
-            rd472c37ce7e74bc49727960fec02c9a3.Test1747("webPublishItems");
-            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+            fWriter.Test1747("webPublishItems");
+            fWriter.BothWays();
         }
 
         /// <summary>
@@ -172,20 +172,20 @@ namespace FlexCel.XlsAdapter
             if (sheet.InvalidRequest.v7f59a32aae4446cd9b1ba96dfa25bac2 == 0)
                 return;
 
-            rd472c37ce7e74bc49727960fec02c9a3.Test1747("tableParts");
-            rd472c37ce7e74bc49727960fec02c9a3.WhatIWantToDo("count", sheet.InvalidRequest.v7f59a32aae4446cd9b1ba96dfa25bac2);
+            fWriter.Test1747("tableParts");
+            fWriter.WhatIWantToDo("count", sheet.InvalidRequest.v7f59a32aae4446cd9b1ba96dfa25bac2);
 
             for (int i = 0; i < sheet.InvalidRequest.v7f59a32aae4446cd9b1ba96dfa25bac2; i++)
             {
                 // checked makes an index overflow throw instead of wrapping into a negative part
                 // number.
                 string tablePath = j6af098d8e67f4f168d6bf98ce86f3e47(checked(firstTableIndex + i + 1));
-                rd472c37ce7e74bc49727960fec02c9a3.Test1747("tablePart");
-                rd472c37ce7e74bc49727960fec02c9a3.HasIdentifier("id", rd472c37ce7e74bc49727960fec02c9a3.q53a53fe1faab494c9548fd41dde614f5, tablePath);
-                rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+                fWriter.Test1747("tablePart");
+                fWriter.HasIdentifier("id", fWriter.q53a53fe1faab494c9548fd41dde614f5, tablePath);
+                fWriter.BothWays();
             }
 
-            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+            fWriter.BothWays();
         }
 
         /// <summary>
@@ -203,7 +203,7 @@ namespace FlexCel.XlsAdapter
             if ((sheet.le62f88aba6a74b27b3542ab3672bb40e != null && sheet.le62f88aba6a74b27b3542ab3672bb40e.ib98cb857b4a14d809816e9a8ad575ee7 > 0) || hasExtConditionalFormats || hasExtDataValidations || sheet.d6d10ea9b03604cda975ed62e5834922b.Count > 0 ||
                 sheet.z83990a1715d1491fbdb1fea988b77e1c.Count > 0 || sheet.qb43d4b32581d4c049af3d75133686458.Count > 0)
             {
-                rd472c37ce7e74bc49727960fec02c9a3.Test1747("extLst");
+                fWriter.Test1747("extLst");
                 if (hasExtConditionalFormats)
                     h33462733d8874027b76916c050ced271(sheet);
 
@@ -213,7 +213,7 @@ namespace FlexCel.XlsAdapter
 
                 // Writes only the stored extension with this URI, placing it ahead of the slicer
                 // and timeline extensions that follow.
-                rd472c37ce7e74bc49727960fec02c9a3.EncodeDecode(sheet.le62f88aba6a74b27b3542ab3672bb40e, "{05C60535-1F16-4FD2-B633-F4F36F0B64E0}", null);
+                fWriter.EncodeDecode(sheet.le62f88aba6a74b27b3542ab3672bb40e, "{05C60535-1F16-4FD2-B633-F4F36F0B64E0}", null);
 
                 // Copied into a local so each slicer list can advance the running index by ref
                 // without changing the counters object itself.
@@ -225,63 +225,63 @@ namespace FlexCel.XlsAdapter
 
                 // Second call on the same extension list skips the entry with the URI written at
                 // 175, so that entry is written exactly once, before the slicer lists.
-                rd472c37ce7e74bc49727960fec02c9a3.EncodeDecode(sheet.le62f88aba6a74b27b3542ab3672bb40e, null, new string[] { "{05C60535-1F16-4FD2-B633-F4F36F0B64E0}" });
+                fWriter.EncodeDecode(sheet.le62f88aba6a74b27b3542ab3672bb40e, null, new string[] { "{05C60535-1F16-4FD2-B633-F4F36F0B64E0}" });
 
                 bf75040881eb3421fb59d6ebda44df545(sheet, counters.ac3a66210b3904407a312991e7f9bdc65);
 
-                rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+                fWriter.BothWays();
             }
 
-            rd472c37ce7e74bc49727960fec02c9a3.TestCNoId(sheet.Fontsize);
+            fWriter.TestCNoId(sheet.Fontsize);
         }
 
 
         private void q8b0e51e15f924cebabe23d1cce689178(TSheet sheet)
         {
-            rd472c37ce7e74bc49727960fec02c9a3.FindNextTool("ext");
-            rd472c37ce7e74bc49727960fec02c9a3.CreateProperty("xmlns", "x14", null, "http://schemas.microsoft.com/office/spreadsheetml/2009/9/main");
-            rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("uri", "{CCE6A557-97BC-4b89-ADB6-D9C93CAAB3DF}");
+            fWriter.FindNextTool("ext");
+            fWriter.CreateProperty("xmlns", "x14", null, "http://schemas.microsoft.com/office/spreadsheetml/2009/9/main");
+            fWriter.LoadBindings("uri", "{CCE6A557-97BC-4b89-ADB6-D9C93CAAB3DF}");
 
             // Saved before the try block so the finally clause can always restore the prefix that
             // was active on entry.
-            string s = rd472c37ce7e74bc49727960fec02c9a3.Distribution;
+            string s = fWriter.Distribution;
             try
             {
-                rd472c37ce7e74bc49727960fec02c9a3.Distribution = "x14";
+                fWriter.Distribution = "x14";
 
                 WriteDataValidations(sheet, true);
             }
             finally
             {
-                rd472c37ce7e74bc49727960fec02c9a3.Distribution = s;
+                fWriter.Distribution = s;
             }
 
-            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+            fWriter.BothWays();
         }
 
         private void h33462733d8874027b76916c050ced271(TSheet sheet)
         {
-            rd472c37ce7e74bc49727960fec02c9a3.FindNextTool("ext");
-            rd472c37ce7e74bc49727960fec02c9a3.CreateProperty("xmlns", "x14", null, "http://schemas.microsoft.com/office/spreadsheetml/2009/9/main");
-            rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("uri", "{78C0D931-6437-407d-A8EE-F0AAD7539E65}");
+            fWriter.FindNextTool("ext");
+            fWriter.CreateProperty("xmlns", "x14", null, "http://schemas.microsoft.com/office/spreadsheetml/2009/9/main");
+            fWriter.LoadBindings("uri", "{78C0D931-6437-407d-A8EE-F0AAD7539E65}");
 
-            string s = rd472c37ce7e74bc49727960fec02c9a3.Distribution;
+            string s = fWriter.Distribution;
             try
             {
-                rd472c37ce7e74bc49727960fec02c9a3.Distribution = "x14";
+                fWriter.Distribution = "x14";
 
-                rd472c37ce7e74bc49727960fec02c9a3.Test1747("conditionalFormattings");
+                fWriter.Test1747("conditionalFormattings");
                 WriteConditionalFormats(sheet, sheet.ResetContent, true);
 
-                rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+                fWriter.BothWays();
 
             }
             finally
             {
-                rd472c37ce7e74bc49727960fec02c9a3.Distribution = s;
+                fWriter.Distribution = s;
             }
 
-            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+            fWriter.BothWays();
         }
 
         /// <summary>
@@ -293,44 +293,44 @@ namespace FlexCel.XlsAdapter
             if (slicers.Count == 0)
                 return;
 
-            rd472c37ce7e74bc49727960fec02c9a3.FindNextTool("ext");
+            fWriter.FindNextTool("ext");
 
             if (useX15)
-                rd472c37ce7e74bc49727960fec02c9a3.CreateProperty("xmlns", "x15", null, "http://schemas.microsoft.com/office/spreadsheetml/2010/11/main");
+                fWriter.CreateProperty("xmlns", "x15", null, "http://schemas.microsoft.com/office/spreadsheetml/2010/11/main");
             else
-                rd472c37ce7e74bc49727960fec02c9a3.CreateProperty("xmlns", "x14", null, "http://schemas.microsoft.com/office/spreadsheetml/2009/9/main");
+                fWriter.CreateProperty("xmlns", "x14", null, "http://schemas.microsoft.com/office/spreadsheetml/2009/9/main");
 
-            rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("uri", extUri);
+            fWriter.LoadBindings("uri", extUri);
 
 
 
-            string s = rd472c37ce7e74bc49727960fec02c9a3.Distribution;
+            string s = fWriter.Distribution;
             try
             {
                 // Without x15, the prefix is switched before the list element so that it is
                 // written as x14; with x15 the switch happens only after the list element has been
                 // started.
                 if (!useX15)
-                    rd472c37ce7e74bc49727960fec02c9a3.Distribution = "x14";
+                    fWriter.Distribution = "x14";
 
-                rd472c37ce7e74bc49727960fec02c9a3.Bootstrap("slicerList", "x14", false, "http://schemas.microsoft.com/office/spreadsheetml/2009/9/main");
+                fWriter.Bootstrap("slicerList", "x14", false, "http://schemas.microsoft.com/office/spreadsheetml/2009/9/main");
 
                 if (useX15)
-                    rd472c37ce7e74bc49727960fec02c9a3.Distribution = "x14";
+                    fWriter.Distribution = "x14";
 
 
                 for (int i = 0; i < slicers.Count; i++)
                     fed4e2e60ac7f4c17ba33eae626e66fc9(slicers, i, ref slicerIndex);
 
 
-                rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+                fWriter.BothWays();
             }
             finally
             {
-                rd472c37ce7e74bc49727960fec02c9a3.Distribution = s;
+                fWriter.Distribution = s;
             }
 
-            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+            fWriter.BothWays();
         }
 
         private void fed4e2e60ac7f4c17ba33eae626e66fc9(List<string> slicers, int position, ref int slicerIndex)
@@ -340,9 +340,9 @@ namespace FlexCel.XlsAdapter
             slicerIndex = checked(slicerIndex + 1);
 
             string slicerPath = b23b51d71e15d4e1c93313f888b07d045(slicerIndex);
-            rd472c37ce7e74bc49727960fec02c9a3.Test1747("slicer");
-            rd472c37ce7e74bc49727960fec02c9a3.HasIdentifier("id", rd472c37ce7e74bc49727960fec02c9a3.q53a53fe1faab494c9548fd41dde614f5, slicerPath);
-            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+            fWriter.Test1747("slicer");
+            fWriter.HasIdentifier("id", fWriter.q53a53fe1faab494c9548fd41dde614f5, slicerPath);
+            fWriter.BothWays();
         }
 
         /// <summary>
@@ -356,9 +356,9 @@ namespace FlexCel.XlsAdapter
                 slicerIndex = checked(slicerIndex + 1);
                 string slicerPath = b23b51d71e15d4e1c93313f888b07d045(slicerIndex);
 
-                rd472c37ce7e74bc49727960fec02c9a3.ExistsAsync(slicerPath, "application/vnd.ms-excel.slicer+xml");
-                rd472c37ce7e74bc49727960fec02c9a3.Keypad2(part.KnownTypeTable, "http://schemas.microsoft.com/office/2007/relationships/slicer");
-                rd472c37ce7e74bc49727960fec02c9a3.ParseString(slicers[i]);
+                fWriter.ExistsAsync(slicerPath, "application/vnd.ms-excel.slicer+xml");
+                fWriter.Keypad2(part.KnownTypeTable, "http://schemas.microsoft.com/office/2007/relationships/slicer");
+                fWriter.ParseString(slicers[i]);
             }
         }
 
@@ -380,37 +380,37 @@ namespace FlexCel.XlsAdapter
             if (sheet.z83990a1715d1491fbdb1fea988b77e1c.Count == 0)
                 return;
 
-            rd472c37ce7e74bc49727960fec02c9a3.FindNextTool("ext");
-            rd472c37ce7e74bc49727960fec02c9a3.CreateProperty("xmlns", "x15", null, "http://schemas.microsoft.com/office/spreadsheetml/2010/11/main");
-            rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("uri", "{7E03D99C-DC04-49d9-9315-930204A7B6E9}");
+            fWriter.FindNextTool("ext");
+            fWriter.CreateProperty("xmlns", "x15", null, "http://schemas.microsoft.com/office/spreadsheetml/2010/11/main");
+            fWriter.LoadBindings("uri", "{7E03D99C-DC04-49d9-9315-930204A7B6E9}");
 
-            string s = rd472c37ce7e74bc49727960fec02c9a3.Distribution;
+            string s = fWriter.Distribution;
             try
             {
-                rd472c37ce7e74bc49727960fec02c9a3.Distribution = "x15";
+                fWriter.Distribution = "x15";
 
-                rd472c37ce7e74bc49727960fec02c9a3.Test1747("timelineRefs");
+                fWriter.Test1747("timelineRefs");
                 for (int i = 0; i < sheet.z83990a1715d1491fbdb1fea988b77e1c.Count; i++)
                     j6510d9cbe5df4d8f96c1c6281cec47d8(checked(firstTimelineIndex + i + 1));
 
-                rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+                fWriter.BothWays();
             }
             finally
             {
-                rd472c37ce7e74bc49727960fec02c9a3.Distribution = s;
+                fWriter.Distribution = s;
             }
 
-            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+            fWriter.BothWays();
         }
 
 
         private void j6510d9cbe5df4d8f96c1c6281cec47d8(int timelineIndex)
         {
-            rd472c37ce7e74bc49727960fec02c9a3.Test1747("timelineRef");
+            fWriter.Test1747("timelineRef");
 
             string timelinePath = oc5eae65e61bd4dea93045695d09fa94b(timelineIndex);
-            rd472c37ce7e74bc49727960fec02c9a3.HasIdentifier("id", rd472c37ce7e74bc49727960fec02c9a3.q53a53fe1faab494c9548fd41dde614f5, timelinePath);
-            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+            fWriter.HasIdentifier("id", fWriter.q53a53fe1faab494c9548fd41dde614f5, timelinePath);
+            fWriter.BothWays();
         }
 
         /// <summary>
@@ -425,9 +425,9 @@ namespace FlexCel.XlsAdapter
 
                 string timelinePath = oc5eae65e61bd4dea93045695d09fa94b(timelineIndex);
 
-                rd472c37ce7e74bc49727960fec02c9a3.ExistsAsync(timelinePath, "application/vnd.ms-excel.timeline+xml");
-                rd472c37ce7e74bc49727960fec02c9a3.Keypad2(part.KnownTypeTable, "http://schemas.microsoft.com/office/2011/relationships/timeline");
-                rd472c37ce7e74bc49727960fec02c9a3.ParseString(sheet.z83990a1715d1491fbdb1fea988b77e1c[i].z94c2e64f74ee4fd297c814c5f5ddbb28);
+                fWriter.ExistsAsync(timelinePath, "application/vnd.ms-excel.timeline+xml");
+                fWriter.Keypad2(part.KnownTypeTable, "http://schemas.microsoft.com/office/2011/relationships/timeline");
+                fWriter.ParseString(sheet.z83990a1715d1491fbdb1fea988b77e1c[i].z94c2e64f74ee4fd297c814c5f5ddbb28);
             }
         }
 
@@ -476,7 +476,7 @@ namespace FlexCel.XlsAdapter
             string extension = "";
             bool convertToPng = false;
             TXlsImgType imageType = TXlsImgType.Unknown;
-            if (zcb25a91a51b44541bfbc930ce76d8d73.RemoveHandlers(ref imageType, null, image.ForKeywordRole))
+            if (fXls.RemoveHandlers(ref imageType, null, image.ForKeywordRole))
             {
                 convertToPng = true;
                 extension = TDrawingMLWriter.VisitImport(TXlsImgType.Png);
@@ -492,24 +492,24 @@ namespace FlexCel.XlsAdapter
 
             string imagePath = TDrawingMLWriter.RunRedo(plugin, imageName, "");
 
-            System.IO.Stream imageStream = rd472c37ce7e74bc49727960fec02c9a3.ReadByName(imagePath, extension);
+            System.IO.Stream imageStream = fWriter.ReadByName(imagePath, extension);
             // Reset because the first call may have set it while only probing whether a conversion
             // is needed.
             imageType = TXlsImgType.Unknown;
             if (convertToPng)
-                zcb25a91a51b44541bfbc930ce76d8d73.RemoveHandlers(ref imageType, imageStream, image.ForKeywordRole);
+                fXls.RemoveHandlers(ref imageType, imageStream, image.ForKeywordRole);
             else
                 image.MatchEvaluator(imageStream, out imageType);
         }
 
         private void CreateGeometry()
         {
-            n3f809ea9702f4666aead4dae1af7a293.SkipAssembly(this);
+            DrawingWriter.SkipAssembly(this);
         }
 
         private void TestRawValues()
         {
-            n3f809ea9702f4666aead4dae1af7a293.AddWhitespace();
+            DrawingWriter.AddWhitespace();
         }
 
         private void GetViewEngine()
@@ -529,14 +529,14 @@ namespace FlexCel.XlsAdapter
             // leaves a gap in the numbering instead of shifting later links.
             string linkPath = TOpenXmlWriter.TestOfTypeC("/xl/externalLinks/externalLink", checked(index + 1));
 
-            rd472c37ce7e74bc49727960fec02c9a3.ExistsAsync(linkPath, "application/vnd.openxmlformats-officedocument.spreadsheetml.externalLink+xml");
-            rd472c37ce7e74bc49727960fec02c9a3.Keypad2(TXlsxNamespaces.Group.ToString(), m57ec1e49827345e68f6c26527b128a82.Internal);
-            rd472c37ce7e74bc49727960fec02c9a3.UnboundType("externalLink", false);
+            fWriter.ExistsAsync(linkPath, "application/vnd.openxmlformats-officedocument.spreadsheetml.externalLink+xml");
+            fWriter.Keypad2(TXlsxNamespaces.Group.ToString(), fNamespaces.Internal);
+            fWriter.UnboundType("externalLink", false);
 
             ua2f2e94a05c64945a2772fe7848f2aec(link);
 
-            rd472c37ce7e74bc49727960fec02c9a3.TestCNoId(link.y51f8eed89b8841e198020ae55dc93129);
-            rd472c37ce7e74bc49727960fec02c9a3.GetLocals();
+            fWriter.TestCNoId(link.y51f8eed89b8841e198020ae55dc93129);
+            fWriter.GetLocals();
         }
 
         private static bool t7e9e3084d2cb4915b64a53cb6ff06130(TSupBookRecord link)

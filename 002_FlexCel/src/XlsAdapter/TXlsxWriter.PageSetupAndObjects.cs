@@ -20,14 +20,14 @@ namespace FlexCel.XlsAdapter
             // that XlsFile.GetPrintMargins gives: 1.9 cm left and right, 2.5 cm top and bottom.
             if ((setup.ReplayFromByte >= 0 || setup.BindingModes >= 0 || setup.ApiPath >= 0 || setup.AdalCachePaths >= 0) && setup.PwdChar.b5a636e16f23f4a5f977e83ec6a65457b >= 0 && setup.PwdChar.dbc9df2c13809407a8a73def035ab5e06 >= 0)
             {
-                rd472c37ce7e74bc49727960fec02c9a3.Test1747("pageMargins");
-                rd472c37ce7e74bc49727960fec02c9a3.FindKey(leftTag, setup.ReplayFromByte >= 0 ? setup.ReplayFromByte : 1.9 / 2.54);
-                rd472c37ce7e74bc49727960fec02c9a3.FindKey(rightTag, setup.BindingModes >= 0 ? setup.BindingModes : 1.9 / 2.54);
-                rd472c37ce7e74bc49727960fec02c9a3.FindKey(topTag, setup.ApiPath >= 0 ? setup.ApiPath : 2.5 / 2.54);
-                rd472c37ce7e74bc49727960fec02c9a3.FindKey(bottomTag, setup.AdalCachePaths >= 0 ? setup.AdalCachePaths : 2.5 / 2.54);
-                rd472c37ce7e74bc49727960fec02c9a3.FindKey("header", setup.PwdChar.b5a636e16f23f4a5f977e83ec6a65457b);
-                rd472c37ce7e74bc49727960fec02c9a3.FindKey("footer", setup.PwdChar.dbc9df2c13809407a8a73def035ab5e06);
-                rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+                fWriter.Test1747("pageMargins");
+                fWriter.FindKey(leftTag, setup.ReplayFromByte >= 0 ? setup.ReplayFromByte : 1.9 / 2.54);
+                fWriter.FindKey(rightTag, setup.BindingModes >= 0 ? setup.BindingModes : 1.9 / 2.54);
+                fWriter.FindKey(topTag, setup.ApiPath >= 0 ? setup.ApiPath : 2.5 / 2.54);
+                fWriter.FindKey(bottomTag, setup.AdalCachePaths >= 0 ? setup.AdalCachePaths : 2.5 / 2.54);
+                fWriter.FindKey("header", setup.PwdChar.b5a636e16f23f4a5f977e83ec6a65457b);
+                fWriter.FindKey("footer", setup.PwdChar.dbc9df2c13809407a8a73def035ab5e06);
+                fWriter.BothWays();
             }
         }
         private void y04dbd5236c5a4a31827514caa925def3(bool isChart, TSheetPageSetup setup, int printerSettingsId)
@@ -36,7 +36,7 @@ namespace FlexCel.XlsAdapter
             {
                 return;
             }
-            rd472c37ce7e74bc49727960fec02c9a3.Test1747("pageSetup");
+            fWriter.Test1747("pageSetup");
             // The printer-specific attributes below (paperSize, scale, orientation, dpi, copies)
             // are written only when this is true, so a sheet with the flag set keeps none of them
             // here.
@@ -45,24 +45,24 @@ namespace FlexCel.XlsAdapter
             // to 1 page, 600 dpi, 1 copy.
             if (defaultPrinter && setup.PwdChar.i617c117acc784cca9646fa79cdfb6cf3 != 1)
             {
-                rd472c37ce7e74bc49727960fec02c9a3.WhatIWantToDo("paperSize", setup.PwdChar.i617c117acc784cca9646fa79cdfb6cf3);
+                fWriter.WhatIWantToDo("paperSize", setup.PwdChar.i617c117acc784cca9646fa79cdfb6cf3);
             }
             if (defaultPrinter && setup.PwdChar.x3a09c09e6b3a42a29a1b725e8ff89a92 != 100)
             {
-                rd472c37ce7e74bc49727960fec02c9a3.WhatIWantToDo("scale", setup.PwdChar.x3a09c09e6b3a42a29a1b725e8ff89a92);
+                fWriter.WhatIWantToDo("scale", setup.PwdChar.x3a09c09e6b3a42a29a1b725e8ff89a92);
             }
             if (setup.PwdChar.pc5742ba5b96349f1a20e894b524feee3.HasValue)
             {
                 // A negative first page number wraps on the cast to UInt32; -1 becomes 4294967295.
-                rd472c37ce7e74bc49727960fec02c9a3.CreateForm("firstPageNumber", (UInt32)setup.PwdChar.pc5742ba5b96349f1a20e894b524feee3.Value);
+                fWriter.CreateForm("firstPageNumber", (UInt32)setup.PwdChar.pc5742ba5b96349f1a20e894b524feee3.Value);
             }
             if (setup.PwdChar.e92d18f579ccb4f549cfefb98ed5b8708 != 1)
             {
-                rd472c37ce7e74bc49727960fec02c9a3.WhatIWantToDo("fitToWidth", setup.PwdChar.e92d18f579ccb4f549cfefb98ed5b8708);
+                fWriter.WhatIWantToDo("fitToWidth", setup.PwdChar.e92d18f579ccb4f549cfefb98ed5b8708);
             }
             if (setup.PwdChar.s23129394da6c411888bce9a01e5e0265 != 1)
             {
-                rd472c37ce7e74bc49727960fec02c9a3.WhatIWantToDo("fitToHeight", setup.PwdChar.s23129394da6c411888bce9a01e5e0265);
+                fWriter.WhatIWantToDo("fitToHeight", setup.PwdChar.s23129394da6c411888bce9a01e5e0265);
             }
             // The bits read below are: 0 over-then-down page order, 1 portrait (landscape when
             // clear), 3 black and white, 4 draft, 5 print comments, 7 use first page number, 9
@@ -70,35 +70,35 @@ namespace FlexCel.XlsAdapter
             int printOptions = setup.PwdChar.OnCodeChanged(!isChart);
             if ((printOptions & (1 << 0)) != 0)
             {
-                rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("pageOrder", "overThenDown");
+                fWriter.LoadBindings("pageOrder", "overThenDown");
             }
-            rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("usePrinterDefaults", defaultPrinter, true);
-            rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("blackAndWhite", (printOptions & (1 << 3)) != 0, false);
-            rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("draft", (printOptions & (1 << 4)) != 0, false);
+            fWriter.RemoveByName("usePrinterDefaults", defaultPrinter, true);
+            fWriter.RemoveByName("blackAndWhite", (printOptions & (1 << 3)) != 0, false);
+            fWriter.RemoveByName("draft", (printOptions & (1 << 4)) != 0, false);
             // With bit 6 (no orientation) set the orientation is left out, which reads back as "default".
             if (defaultPrinter && (printOptions & (1 << 6)) == 0)
             {
                 if ((printOptions & (1 << 1)) != 0)
                 {
-                    rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("orientation", "portrait");
+                    fWriter.LoadBindings("orientation", "portrait");
                 }
                 else
                 {
-                    rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("orientation", "landscape");
+                    fWriter.LoadBindings("orientation", "landscape");
                 }
             }
-            rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("useFirstPageNumber", (printOptions & (1 << 7)) != 0, false);
+            fWriter.RemoveByName("useFirstPageNumber", (printOptions & (1 << 7)) != 0, false);
             // Bit 9 counts only when bit 5 is set, so comments are written either at the end or as
             // displayed, never without bit 5.
             if ((printOptions & (1 << 5)) != 0)
             {
                 if ((printOptions & (1 << 9)) != 0)
                 {
-                    rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("cellComments", "atEnd");
+                    fWriter.LoadBindings("cellComments", "atEnd");
                 }
                 else
                 {
-                    rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("cellComments", "asDisplayed");
+                    fWriter.LoadBindings("cellComments", "asDisplayed");
                 }
             }
             // Value 0 writes nothing; 1 is blank, 2 is dash and 3 is NA. For example, printOptions
@@ -106,34 +106,34 @@ namespace FlexCel.XlsAdapter
             switch ((printOptions >> 10) & 3)
             {
                 case 1:
-                    rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("errors", "blank");
+                    fWriter.LoadBindings("errors", "blank");
                     break;
                 case 2:
-                    rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("errors", "dash");
+                    fWriter.LoadBindings("errors", "dash");
                     break;
                 case 3:
-                    rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("errors", "NA");
+                    fWriter.LoadBindings("errors", "NA");
                     break;
             }
             if (defaultPrinter && setup.PwdChar.ne2fb312370e34473b75f052d3f507b1d != 600)
             {
-                rd472c37ce7e74bc49727960fec02c9a3.WhatIWantToDo("horizontalDpi", setup.PwdChar.ne2fb312370e34473b75f052d3f507b1d);
+                fWriter.WhatIWantToDo("horizontalDpi", setup.PwdChar.ne2fb312370e34473b75f052d3f507b1d);
             }
             if (defaultPrinter && setup.PwdChar.te8a1ec6cff7444e39dca3fe863a90148 != 600)
             {
-                rd472c37ce7e74bc49727960fec02c9a3.WhatIWantToDo("verticalDpi", setup.PwdChar.te8a1ec6cff7444e39dca3fe863a90148);
+                fWriter.WhatIWantToDo("verticalDpi", setup.PwdChar.te8a1ec6cff7444e39dca3fe863a90148);
             }
             if (defaultPrinter && setup.PwdChar.v6d26e3ca7d8d477d8048f5c8b762f54c != 1)
             {
-                rd472c37ce7e74bc49727960fec02c9a3.WhatIWantToDo("copies", setup.PwdChar.v6d26e3ca7d8d477d8048f5c8b762f54c);
+                fWriter.WhatIWantToDo("copies", setup.PwdChar.v6d26e3ca7d8d477d8048f5c8b762f54c);
             }
             // The relationship id comes from printerSettingsId and is written only when this
             // object is not null.
             if (setup.InXmlCloseTag != null)
             {
-                rd472c37ce7e74bc49727960fec02c9a3.HasIdentifier("id", rd472c37ce7e74bc49727960fec02c9a3.q53a53fe1faab494c9548fd41dde614f5, GetPrinterSettingsPartName(printerSettingsId));
+                fWriter.HasIdentifier("id", fWriter.q53a53fe1faab494c9548fd41dde614f5, GetPrinterSettingsPartName(printerSettingsId));
             }
-            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+            fWriter.BothWays();
         }
         private void y66f3b5ee0cec4914b37e8d257c91a713(TSheetPageSetup setup)
         {
@@ -141,48 +141,48 @@ namespace FlexCel.XlsAdapter
             {
                 return;
             }
-            rd472c37ce7e74bc49727960fec02c9a3.Test1747("headerFooter");
+            fWriter.Test1747("headerFooter");
             FlexCel.Core.THeaderAndFooter headerAndFooter = setup.OpenId20;
-            rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("differentOddEven", headerAndFooter.DiffEvenPages, false);
-            rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("differentFirst", headerAndFooter.DiffFirstPage, false);
-            rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("scaleWithDoc", headerAndFooter.ScaleWithDoc, true);
-            rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("alignWithMargins", headerAndFooter.AlignMargins, true);
+            fWriter.RemoveByName("differentOddEven", headerAndFooter.DiffEvenPages, false);
+            fWriter.RemoveByName("differentFirst", headerAndFooter.DiffFirstPage, false);
+            fWriter.RemoveByName("scaleWithDoc", headerAndFooter.ScaleWithDoc, true);
+            fWriter.RemoveByName("alignWithMargins", headerAndFooter.AlignMargins, true);
 
             // The odd header and footer are left out when null or empty.
             if (headerAndFooter.DefaultHeader != null && headerAndFooter.DefaultHeader.Length > 0)
             {
-                rd472c37ce7e74bc49727960fec02c9a3.RemoveFor("oddHeader", headerAndFooter.DefaultHeader);
+                fWriter.RemoveFor("oddHeader", headerAndFooter.DefaultHeader);
             }
             if (headerAndFooter.DefaultFooter != null && headerAndFooter.DefaultFooter.Length > 0)
             {
-                rd472c37ce7e74bc49727960fec02c9a3.RemoveFor("oddFooter", headerAndFooter.DefaultFooter);
+                fWriter.RemoveFor("oddFooter", headerAndFooter.DefaultFooter);
             }
 
             // The even and first page texts are written whenever their flag is set, even if they
             // are empty.
             if (headerAndFooter.DiffEvenPages)
             {
-                rd472c37ce7e74bc49727960fec02c9a3.RemoveFor("evenHeader", headerAndFooter.EvenHeader);
-                rd472c37ce7e74bc49727960fec02c9a3.RemoveFor("evenFooter", headerAndFooter.EvenFooter);
+                fWriter.RemoveFor("evenHeader", headerAndFooter.EvenHeader);
+                fWriter.RemoveFor("evenFooter", headerAndFooter.EvenFooter);
             }
             if (headerAndFooter.DiffFirstPage)
             {
-                rd472c37ce7e74bc49727960fec02c9a3.RemoveFor("firstHeader", headerAndFooter.FirstHeader);
-                rd472c37ce7e74bc49727960fec02c9a3.RemoveFor("firstFooter", headerAndFooter.FirstFooter);
+                fWriter.RemoveFor("firstHeader", headerAndFooter.FirstHeader);
+                fWriter.RemoveFor("firstFooter", headerAndFooter.FirstFooter);
             }
-            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+            fWriter.BothWays();
         }
         private void rac452b375f4e40d08b8a8fca01eb7363(TSheet sheet)
         {
-            rd472c37ce7e74bc49727960fec02c9a3.Test1747("rowBreaks");
+            fWriter.Test1747("rowBreaks");
             meca66f7e4a554aebb152b72df71c5505(sheet.DefaultUser.Dialog);
-            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+            fWriter.BothWays();
         }
         private void e4f7dbc10739c49a3905b4d21009cbb38(TSheet sheet)
         {
-            rd472c37ce7e74bc49727960fec02c9a3.Test1747("colBreaks");
+            fWriter.Test1747("colBreaks");
             meca66f7e4a554aebb152b72df71c5505(sheet.DefaultUser.UserGuid);
-            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+            fWriter.BothWays();
         }
         /// <summary>
         /// Too many breaks either throws, when the error action asks for it, or is only traced; in
@@ -192,12 +192,12 @@ namespace FlexCel.XlsAdapter
         {
             if (breaks.FindConverter())
             {
-                if ((zcb25a91a51b44541bfbc930ce76d8d73.ErrorActions & TExcelFileErrorActions.ErrorOnTooManyPageBreaks) != 0)
+                if ((fXls.ErrorActions & TExcelFileErrorActions.ErrorOnTooManyPageBreaks) != 0)
                 {
                     XlsMessages.ThrowException(XlsErr.ErrTooManyPageBreaks);
                 }
                 if (FlexCelTrace.Enabled)
-                    FlexCelTrace.Write(new TXlsTooManyPageBreaksError(XlsMessages.GetString(XlsErr.ErrTooManyPageBreaks), zcb25a91a51b44541bfbc930ce76d8d73.ActiveFileName));
+                    FlexCelTrace.Write(new TXlsTooManyPageBreaksError(XlsMessages.GetString(XlsErr.ErrTooManyPageBreaks), fXls.ActiveFileName));
             }
             int numberOfBreaks = breaks.RotateImageCW();
             // With no breaks the caller still writes an empty rowBreaks or colBreaks element,
@@ -207,79 +207,79 @@ namespace FlexCel.XlsAdapter
                 return;
             }
             // Both counts hold the same number because every break written is marked manual.
-            rd472c37ce7e74bc49727960fec02c9a3.WhatIWantToDo("count", numberOfBreaks);
-            rd472c37ce7e74bc49727960fec02c9a3.WhatIWantToDo("manualBreakCount", numberOfBreaks);
+            fWriter.WhatIWantToDo("count", numberOfBreaks);
+            fWriter.WhatIWantToDo("manualBreakCount", numberOfBreaks);
             for (int i = 0; i < numberOfBreaks; i++)
             {
                 PartialClass pageBreak = breaks.CommitChanges(i);
-                rd472c37ce7e74bc49727960fec02c9a3.Test1747("brk");
-                rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("man", true, false);
-                rd472c37ce7e74bc49727960fec02c9a3.WhatIWantToDo("id", pageBreak.mbe01b357482849b28b38bfbdb70f26a5);
+                fWriter.Test1747("brk");
+                fWriter.RemoveByName("man", true, false);
+                fWriter.WhatIWantToDo("id", pageBreak.mbe01b357482849b28b38bfbdb70f26a5);
                 // Min and max are written only when positive, so 0 means the attribute is left
                 // out.
                 if (pageBreak.ffe1a9741495543d993b785723156a8ea > 0)
-                    rd472c37ce7e74bc49727960fec02c9a3.WhatIWantToDo("min", pageBreak.ffe1a9741495543d993b785723156a8ea);
+                    fWriter.WhatIWantToDo("min", pageBreak.ffe1a9741495543d993b785723156a8ea);
                 if (pageBreak.t67ff3428f6a2468081064fea369f403d > 0)
-                    rd472c37ce7e74bc49727960fec02c9a3.WhatIWantToDo("max", pageBreak.t67ff3428f6a2468081064fea369f403d);
-                rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+                    fWriter.WhatIWantToDo("max", pageBreak.t67ff3428f6a2468081064fea369f403d);
+                fWriter.BothWays();
             }
         }
         private void mae83421bcd5d49ebb0bd807d41f989b6(TSheet sheet)
         {
-            rd472c37ce7e74bc49727960fec02c9a3.Test1747("customProperties");
-            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+            fWriter.Test1747("customProperties");
+            fWriter.BothWays();
         }
         private void o5035066f316d49edb20d2cedf142aef1(TSheet sheet)
         {
-            rd472c37ce7e74bc49727960fec02c9a3.Test1747("cellWatches");
-            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+            fWriter.Test1747("cellWatches");
+            fWriter.BothWays();
         }
         private void e3b3a7f8f37e047d4b72dce2c3b7c76a7(TSheet sheet)
         {
-            rd472c37ce7e74bc49727960fec02c9a3.Test1747("ignoredErrors");
-            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+            fWriter.Test1747("ignoredErrors");
+            fWriter.BothWays();
         }
         private void mec6a034389a34bcaaffa12b3f4d09244(TSheet sheet)
         {
-            rd472c37ce7e74bc49727960fec02c9a3.Test1747("smartTags");
-            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+            fWriter.Test1747("smartTags");
+            fWriter.BothWays();
         }
 
         private void h47fac361384a4d619f5c9a396fae2dc6(TSheet sheet, bool isChartSheet, int drawingId)
         {
-            rd472c37ce7e74bc49727960fec02c9a3.Test1747("drawing");
+            fWriter.Test1747("drawing");
             // The element is always written, but the id only when the check passes; an empty
             // drawing element can result.
             if (vfd93903b62184dae8d22c05e1b8a4d7c(sheet.ybd5d52be74d44e0a9df1657eb8501f85, sheet.NonceLock, isChartSheet))
             {
-                rd472c37ce7e74bc49727960fec02c9a3.HasIdentifier("id", rd472c37ce7e74bc49727960fec02c9a3.q53a53fe1faab494c9548fd41dde614f5, TDrawingMLWriter.HasWildcards(drawingId));
+                fWriter.HasIdentifier("id", fWriter.q53a53fe1faab494c9548fd41dde614f5, TDrawingMLWriter.HasWildcards(drawingId));
             }
-            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+            fWriter.BothWays();
         }
 
         private void q7b027689b6bf40a3b9e6e909008d3619(TSheet sheet)
         {
-            rd472c37ce7e74bc49727960fec02c9a3.Test1747("drawingHF");
-            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+            fWriter.Test1747("drawingHF");
+            fWriter.BothWays();
         }
 
         private void b3ac25924f13345c5aaff7be49485b5f7(ref int relationId)
         {
-            rd472c37ce7e74bc49727960fec02c9a3.Test1747("legacyDrawing");
+            fWriter.Test1747("legacyDrawing");
             // The relation id is used first and then advanced, so the order in which legacyDrawing
             // and legacyDrawingHF are written decides which id each gets.
             string bookmarkName = r4db61cfd32b3456a969b692f43d72ec5(relationId);
             relationId++;
-            rd472c37ce7e74bc49727960fec02c9a3.HasIdentifier("id", rd472c37ce7e74bc49727960fec02c9a3.q53a53fe1faab494c9548fd41dde614f5, bookmarkName);
-            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+            fWriter.HasIdentifier("id", fWriter.q53a53fe1faab494c9548fd41dde614f5, bookmarkName);
+            fWriter.BothWays();
         }
         private void mb40bb19394fb4915b11b27a50bcc5fec(ref int relationId)
         {
-            rd472c37ce7e74bc49727960fec02c9a3.Test1747("legacyDrawingHF");
+            fWriter.Test1747("legacyDrawingHF");
             string bookmarkName = r4db61cfd32b3456a969b692f43d72ec5(relationId);
             relationId++;
-            rd472c37ce7e74bc49727960fec02c9a3.HasIdentifier("id", rd472c37ce7e74bc49727960fec02c9a3.q53a53fe1faab494c9548fd41dde614f5, bookmarkName);
-            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+            fWriter.HasIdentifier("id", fWriter.q53a53fe1faab494c9548fd41dde614f5, bookmarkName);
+            fWriter.BothWays();
         }
         private void e4e71d0cc42d24da1b8ec88c54258fa44(TSheet sheet)
         {
@@ -295,9 +295,9 @@ namespace FlexCel.XlsAdapter
             {
                 return;
             }
-            rd472c37ce7e74bc49727960fec02c9a3.Test1747("picture");
-            n3f809ea9702f4666aead4dae1af7a293.SetItemSource(rd472c37ce7e74bc49727960fec02c9a3, TDrawingMLWriter.VisitImport(format), -1, p, true);
-            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+            fWriter.Test1747("picture");
+            DrawingWriter.SetItemSource(fWriter, TDrawingMLWriter.VisitImport(format), -1, p, true);
+            fWriter.BothWays();
         }
 
         private void pfca997dea91643358cdce739b03cb0c9(TSheet sheet, List<TypeRankPair> writtenObjects, ref int controlId)
@@ -315,14 +315,14 @@ namespace FlexCel.XlsAdapter
             {
                 return;
             }
-            rd472c37ce7e74bc49727960fec02c9a3.Test1747("oleObjects");
+            fWriter.Test1747("oleObjects");
             for (int i = 0; i < sheet.NonceLock.z1a3203751b0e4209ab5c2426a3502de9; i++)
             {
                 var picture = sheet.NonceLock.Switches(i);
                 s9ee19b581f1a4d86a932f00411f289dc(sheet, writtenObjects, picture, true, ref controlId);
             }
 
-            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+            fWriter.BothWays();
         }
         private void he1403bd1daef4af58f353ae6f17a6e43(TSheet sheet, List<TypeRankPair> writtenObjects, ref int controlId)
         {
@@ -343,22 +343,22 @@ namespace FlexCel.XlsAdapter
                     return;
                 }
 
-                rd472c37ce7e74bc49727960fec02c9a3.LineDown1();
-                rd472c37ce7e74bc49727960fec02c9a3.ReadValue(TExcelFileFormat.v2010, false);
+                fWriter.LineDown1();
+                fWriter.ReadValue(TExcelFileFormat.v2010, false);
             }
-            rd472c37ce7e74bc49727960fec02c9a3.Test1747("controls");
+            fWriter.Test1747("controls");
             for (int i = 0; i < sheet.NonceLock.z1a3203751b0e4209ab5c2426a3502de9; i++)
             {
                 var picture = sheet.NonceLock.Switches(i);
                 s9ee19b581f1a4d86a932f00411f289dc(sheet, writtenObjects, picture, false, ref controlId);
             }
-            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+            fWriter.BothWays();
             // A sheet with neither kind returned earlier, so this closes only what the branch
             // above opened.
             if (!isCtrl & isOle)
             {
-                rd472c37ce7e74bc49727960fec02c9a3.BothWays();
-                rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+                fWriter.BothWays();
+                fWriter.BothWays();
             }
         }
         private void s9ee19b581f1a4d86a932f00411f289dc(TSheet sheet, List<TypeRankPair> writtenObjects, TShapeOptionsRecord shape, bool oleObjects, ref int controlId)
@@ -489,8 +489,8 @@ namespace FlexCel.XlsAdapter
             // Each object is written once under the 2010 format; shapes with either of the first
             // two flags get a second copy under 2007 below. Every open here must be matched by the
             // closes at the end.
-            rd472c37ce7e74bc49727960fec02c9a3.LineDown1();
-            rd472c37ce7e74bc49727960fec02c9a3.ReadValue(TExcelFileFormat.v2010, false);
+            fWriter.LineDown1();
+            fWriter.ReadValue(TExcelFileFormat.v2010, false);
             string bookmarkName = null;
             if (objectData != null)
             {
@@ -507,16 +507,16 @@ namespace FlexCel.XlsAdapter
             b1a617720d958424f935a156d5a5c5bc4(shape, sheet, oleObjects);
             // Each shape is recorded once, even when it is written in both formats.
             writtenObjects.Add(new TypeRankPair(objectData, shape));
-            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+            fWriter.BothWays();
             if (shape.n4093ad5255854ebc9f06279c90b0b849 || shape.kac04383590814a03849e21cbe834e56e)
             {
-                rd472c37ce7e74bc49727960fec02c9a3.BothWays();
-                rd472c37ce7e74bc49727960fec02c9a3.ReadValue(TExcelFileFormat.v2007, false);
+                fWriter.BothWays();
+                fWriter.ReadValue(TExcelFileFormat.v2007, false);
                 q03576bc2e04544a08388d0649deac022(shape, oleObjects, bookmarkName);
-                rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+                fWriter.BothWays();
             }
-            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
-            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+            fWriter.BothWays();
+            fWriter.BothWays();
         }
     }
 }

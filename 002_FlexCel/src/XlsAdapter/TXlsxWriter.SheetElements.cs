@@ -24,63 +24,63 @@ namespace FlexCel.XlsAdapter
 
             if (ranges == null) return;
 
-            rd472c37ce7e74bc49727960fec02c9a3.Test1747("selection");
+            fWriter.Test1747("selection");
 
 
             string paneName = GetPaneName(pane);
             if (paneName != "topLeft")
             {
-                rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("pane", paneName);
+                fWriter.LoadBindings("pane", paneName);
             }
-            rd472c37ce7e74bc49727960fec02c9a3.CheckBadFlags("activeCell", selection.HandleMaximize(pane));
-            rd472c37ce7e74bc49727960fec02c9a3.FormatList("activeCellId", selection.GetEvents(pane), 0);
-            rd472c37ce7e74bc49727960fec02c9a3.GetSpans6("sqref", ranges, false);
+            fWriter.CheckBadFlags("activeCell", selection.HandleMaximize(pane));
+            fWriter.FormatList("activeCellId", selection.GetEvents(pane), 0);
+            fWriter.GetSpans6("sqref", ranges, false);
 
 
 
-            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+            fWriter.BothWays();
         }
 
         private void WriteStoredXml(SparkleProcess record)
         {
 
-            rd472c37ce7e74bc49727960fec02c9a3.TestCNoId(record.ef91771ee78954dfc9619d4e4614ead7b);
+            fWriter.TestCNoId(record.ef91771ee78954dfc9619d4e4614ead7b);
         }
 
         private void WriteSheetFormat(TSheet sheet)
         {
-            rd472c37ce7e74bc49727960fec02c9a3.Test1747("sheetFormatPr");
+            fWriter.Test1747("sheetFormatPr");
 
             int defaultColWidth = sheet.LocalId.kcef4ab8ac3204998808c4b4b1d294927;
             if (defaultColWidth < 0) defaultColWidth = 0;
             if (defaultColWidth > 65535) defaultColWidth = 65535;
 
-            rd472c37ce7e74bc49727960fec02c9a3.FindKey("defaultColWidth", (double)defaultColWidth / 256d);
+            fWriter.FindKey("defaultColWidth", (double)defaultColWidth / 256d);
 
 
             double defaultRowHeight = sheet.k420c358e9685490bbd7ca81de9587f01;
             if (defaultRowHeight < 0) defaultRowHeight = 0;
             if (defaultRowHeight > FlxConsts.MaxRowHeight) defaultRowHeight = FlxConsts.MaxRowHeight;
 
-            rd472c37ce7e74bc49727960fec02c9a3.FindKey("defaultRowHeight", defaultRowHeight / 20d);
+            fWriter.FindKey("defaultRowHeight", defaultRowHeight / 20d);
             sheet.NotOfType();
-            if (sheet.DefaultUser.Trials.b1ae75feaf87b413b8fdea3d5693bc260 > 0) rd472c37ce7e74bc49727960fec02c9a3.WhatIWantToDo("outlineLevelRow", sheet.DefaultUser.Trials.b1ae75feaf87b413b8fdea3d5693bc260 - 1);
-            if (sheet.DefaultUser.Trials.ka0a671d0ea424553b8acc0cd2c3371d4 > 0) rd472c37ce7e74bc49727960fec02c9a3.WhatIWantToDo("outlineLevelCol", sheet.DefaultUser.Trials.ka0a671d0ea424553b8acc0cd2c3371d4 - 1);
+            if (sheet.DefaultUser.Trials.b1ae75feaf87b413b8fdea3d5693bc260 > 0) fWriter.WhatIWantToDo("outlineLevelRow", sheet.DefaultUser.Trials.b1ae75feaf87b413b8fdea3d5693bc260 - 1);
+            if (sheet.DefaultUser.Trials.ka0a671d0ea424553b8acc0cd2c3371d4 > 0) fWriter.WhatIWantToDo("outlineLevelCol", sheet.DefaultUser.Trials.ka0a671d0ea424553b8acc0cd2c3371d4 - 1);
             int rowFlags = sheet.DefaultUser.Owner.ie56bc02883d74aafb5824d02569401a5;
 
-            rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("customHeight", (rowFlags & 1) != 0, false);
-            rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("zeroHeight", (rowFlags & (1 << 1)) != 0, false);
-            rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("thickTop", (rowFlags & (1 << 2)) != 0, false);
-            rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("thickBottom", (rowFlags & (1 << 3)) != 0, false);
+            fWriter.RemoveByName("customHeight", (rowFlags & 1) != 0, false);
+            fWriter.RemoveByName("zeroHeight", (rowFlags & (1 << 1)) != 0, false);
+            fWriter.RemoveByName("thickTop", (rowFlags & (1 << 2)) != 0, false);
+            fWriter.RemoveByName("thickBottom", (rowFlags & (1 << 3)) != 0, false);
 
 
 
-            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+            fWriter.BothWays();
         }
 
         private void WriteColumns(TSheet sheet)
         {
-            rd472c37ce7e74bc49727960fec02c9a3.Test1747("cols");
+            fWriter.Test1747("cols");
 
             int defaultWidth = sheet.LocalId.kcef4ab8ac3204998808c4b4b1d294927;
 
@@ -93,7 +93,7 @@ namespace FlexCel.XlsAdapter
                 }
             }
 
-            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+            fWriter.BothWays();
         }
 
         private void WriteColumn(int defaultWidth, MyAsyncTarget column, int firstColumn, int lastColumn)
@@ -102,53 +102,53 @@ namespace FlexCel.XlsAdapter
             if (lastColumn > 16384) lastColumn = 16384;
             if (lastColumn < firstColumn) return;
 
-            rd472c37ce7e74bc49727960fec02c9a3.Test1747("col");
-            rd472c37ce7e74bc49727960fec02c9a3.WhatIWantToDo("min", firstColumn);
-            rd472c37ce7e74bc49727960fec02c9a3.WhatIWantToDo("max", lastColumn);
+            fWriter.Test1747("col");
+            fWriter.WhatIWantToDo("min", firstColumn);
+            fWriter.WhatIWantToDo("max", lastColumn);
             int options = column.a0f24dc898ff34fadb80f885008deb0fe;
             if (column.RequireColumns())
             {
-                rd472c37ce7e74bc49727960fec02c9a3.FindKey("width", Math.Min(255d, defaultWidth / 256d));
+                fWriter.FindKey("width", Math.Min(255d, defaultWidth / 256d));
             }
             else
             {
-                rd472c37ce7e74bc49727960fec02c9a3.FindKey("width", Math.Min(255d, column.k85ce6ef1857a4cc1bceac990a6042398 / 256d));
+                fWriter.FindKey("width", Math.Min(255d, column.k85ce6ef1857a4cc1bceac990a6042398 / 256d));
             }
 
             if (column.CredentialBlob != 0)
             {
-                rd472c37ce7e74bc49727960fec02c9a3.WhatIWantToDo("style", column.CredentialBlob);
+                fWriter.WhatIWantToDo("style", column.CredentialBlob);
             }
-            rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("hidden", (options & 1) != 0, false);
-            rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("bestFit", (options & (1 << 2)) != 0, false);
-            rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("customWidth", (options & (1 << 1)) != 0, false);
-            rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("phonetic", (options & (1 << 3)) != 0, false);
+            fWriter.RemoveByName("hidden", (options & 1) != 0, false);
+            fWriter.RemoveByName("bestFit", (options & (1 << 2)) != 0, false);
+            fWriter.RemoveByName("customWidth", (options & (1 << 1)) != 0, false);
+            fWriter.RemoveByName("phonetic", (options & (1 << 3)) != 0, false);
             if (column.OnExpanding() > 0)
             {
-                rd472c37ce7e74bc49727960fec02c9a3.WhatIWantToDo("outlineLevel", column.OnExpanding());
+                fWriter.WhatIWantToDo("outlineLevel", column.OnExpanding());
             }
-            rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("collapsed", (options & (1 << 12)) != 0, false);
-            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+            fWriter.RemoveByName("collapsed", (options & (1 << 12)) != 0, false);
+            fWriter.BothWays();
         }
 
         private void WriteSheetData(TSheet sheet, bool[] cellFlags)
         {
-            rd472c37ce7e74bc49727960fec02c9a3.FindNextTool("sheetData", false);
+            fWriter.FindNextTool("sheetData", false);
 
-            bool writeOption = sa6e1466dfe524a569ddcc74f109e88c4.Globals.MarshalAs;
+            bool writeOption = fWorkbook.Globals.MarshalAs;
 
             for (int i = 0; i < sheet.FindContact.oc35139c6e941408bae3911419038ee0c; i = checked(i + 1))
             {
-                ViewModel4.LookupMethod(rd472c37ce7e74bc49727960fec02c9a3, sheet, sheet.FindContact, i, writeOption, cellFlags, u924b61bd6bb54a96b8f8781562b9c6c9);
+                ViewModel4.LookupMethod(fWriter, sheet, sheet.FindContact, i, writeOption, cellFlags, fConvertIndexedColorsToRgb);
             }
 
-            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+            fWriter.BothWays();
         }
 
         private void WriteSheetCalcProperties(TSheet sheet)
         {
-            rd472c37ce7e74bc49727960fec02c9a3.Test1747("sheetCalcPr");
-            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+            fWriter.Test1747("sheetCalcPr");
+            fWriter.BothWays();
         }
 
         private void WriteSheetProtection(TSheet sheet)
@@ -156,148 +156,148 @@ namespace FlexCel.XlsAdapter
             TSheetProtectionOptions options = sheet.GetMsgTypeId();
             if (!options.Contents) return;
 
-            rd472c37ce7e74bc49727960fec02c9a3.Test1747("sheetProtection");
+            fWriter.Test1747("sheetProtection");
             if (sheet.AllToDoItems.AlreadyUsed != null)
             {
                 if (sheet.AllToDoItems.AlreadyUsed.r91cab4ee4e1f4e8eaab8f0aaa493a74d)
                 {
-                    rd472c37ce7e74bc49727960fec02c9a3.ComputeAlign("password", sheet.AllToDoItems.AlreadyUsed.GetIndentLevel(), 0);
+                    fWriter.ComputeAlign("password", sheet.AllToDoItems.AlreadyUsed.GetIndentLevel(), 0);
                 }
                 else if (sheet.AllToDoItems.AlreadyUsed.uaaf6cf1e219448c184219e7b89a601f4)
                 {
-                    rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("algorithmName", sheet.AllToDoItems.AlreadyUsed.Signaler);
-                    rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("hashValue", sheet.AllToDoItems.AlreadyUsed.InsertUtilRaw);
-                    rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("saltValue", sheet.AllToDoItems.AlreadyUsed.IndexDir);
-                    rd472c37ce7e74bc49727960fec02c9a3.WhatIWantToDo("spinCount", sheet.AllToDoItems.AlreadyUsed.ReparsePoint);
+                    fWriter.LoadBindings("algorithmName", sheet.AllToDoItems.AlreadyUsed.Signaler);
+                    fWriter.LoadBindings("hashValue", sheet.AllToDoItems.AlreadyUsed.InsertUtilRaw);
+                    fWriter.LoadBindings("saltValue", sheet.AllToDoItems.AlreadyUsed.IndexDir);
+                    fWriter.WhatIWantToDo("spinCount", sheet.AllToDoItems.AlreadyUsed.ReparsePoint);
                 }
             }
 
-            rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("sheet", options.Contents);
-            rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("objects", options.Objects);
-            rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("scenarios", options.Scenarios);
-            rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("formatCells", !options.CellFormatting, true);
-            rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("formatColumns", !options.ColumnFormatting, true);
-            rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("formatRows", !options.RowFormatting, true);
-            rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("insertColumns", !options.InsertColumns, true);
-            rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("insertRows", !options.InsertRows, true);
-            rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("insertHyperlinks", !options.InsertHyperlinks, true);
-            rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("deleteColumns", !options.DeleteColumns, true);
-            rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("deleteRows", !options.DeleteRows, true);
-            rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("selectLockedCells", !options.SelectLockedCells);
-            rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("sort", !options.SortCellRange, true);
-            rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("autoFilter", !options.EditAutoFilters, true);
-            rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("pivotTables", !options.EditPivotTables, true);
-            rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("selectUnlockedCells", !options.SelectUnlockedCells);
-            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+            fWriter.RemoveByName("sheet", options.Contents);
+            fWriter.RemoveByName("objects", options.Objects);
+            fWriter.RemoveByName("scenarios", options.Scenarios);
+            fWriter.RemoveByName("formatCells", !options.CellFormatting, true);
+            fWriter.RemoveByName("formatColumns", !options.ColumnFormatting, true);
+            fWriter.RemoveByName("formatRows", !options.RowFormatting, true);
+            fWriter.RemoveByName("insertColumns", !options.InsertColumns, true);
+            fWriter.RemoveByName("insertRows", !options.InsertRows, true);
+            fWriter.RemoveByName("insertHyperlinks", !options.InsertHyperlinks, true);
+            fWriter.RemoveByName("deleteColumns", !options.DeleteColumns, true);
+            fWriter.RemoveByName("deleteRows", !options.DeleteRows, true);
+            fWriter.RemoveByName("selectLockedCells", !options.SelectLockedCells);
+            fWriter.RemoveByName("sort", !options.SortCellRange, true);
+            fWriter.RemoveByName("autoFilter", !options.EditAutoFilters, true);
+            fWriter.RemoveByName("pivotTables", !options.EditPivotTables, true);
+            fWriter.RemoveByName("selectUnlockedCells", !options.SelectUnlockedCells);
+            fWriter.BothWays();
         }
 
         private void WriteProtectedRanges(TSheet sheet)
         {
             if (sheet.AllToDoItems.MaxFileAge.ae5403e1b681f40cfad89c4849d6c1188 == 0) return;
 
-            rd472c37ce7e74bc49727960fec02c9a3.Test1747("protectedRanges");
+            fWriter.Test1747("protectedRanges");
             for (int i = 0; i < sheet.AllToDoItems.MaxFileAge.ae5403e1b681f40cfad89c4849d6c1188; i = checked(i + 1))
             {
                 WriteProtectedRange(sheet.AllToDoItems.MaxFileAge[i]);
             }
-            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+            fWriter.BothWays();
         }
 
         private void WriteProtectedRange(TProtectedRange range)
         {
 
-            rd472c37ce7e74bc49727960fec02c9a3.Test1747("protectedRange");
-            rd472c37ce7e74bc49727960fec02c9a3.GetSpans6("sqref", range.Ranges);
+            fWriter.Test1747("protectedRange");
+            fWriter.GetSpans6("sqref", range.Ranges);
 
-            rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("name", range.Name);
-            rd472c37ce7e74bc49727960fec02c9a3.XMLBody("password", range.PasswordHash, true);
-            rd472c37ce7e74bc49727960fec02c9a3.XMLBody("securityDescriptor", range.SecurityDescriptorXLSX, true);
-            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+            fWriter.LoadBindings("name", range.Name);
+            fWriter.XMLBody("password", range.PasswordHash, true);
+            fWriter.XMLBody("securityDescriptor", range.SecurityDescriptorXLSX, true);
+            fWriter.BothWays();
         }
 
         private void WriteScenarios(TSheet sheet)
         {
-            rd472c37ce7e74bc49727960fec02c9a3.Test1747("scenarios");
-            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+            fWriter.Test1747("scenarios");
+            fWriter.BothWays();
         }
 
         private void WriteAutoFilter(TSheet sheet, int sheetIndex)
         {
-            TXlsCellRange range = sheet.FindValueIndex(zcb25a91a51b44541bfbc930ce76d8d73, checked(sheetIndex - 1));
+            TXlsCellRange range = sheet.FindValueIndex(fXls, checked(sheetIndex - 1));
 
             if (range == null ||
                 range.Top < 0 || range.Bottom > FlxConsts.Max_Rows || range.Left < 0 || range.Right > FlxConsts.Max_Columns || range.Top > range.Bottom || range.Left > range.Right) return;
 
 
-            rd472c37ce7e74bc49727960fec02c9a3.Test1747("autoFilter");
-            rd472c37ce7e74bc49727960fec02c9a3.NotifyPaused("ref", range);
+            fWriter.Test1747("autoFilter");
+            fWriter.NotifyPaused("ref", range);
 
             WriteFilterColumn();
             WriteFilterSortState();
             WriteFilterExtension(sheet.Cres3.StaticEvents);
 
-            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+            fWriter.BothWays();
         }
 
         private void WriteFilterColumn()
         {
-            rd472c37ce7e74bc49727960fec02c9a3.Test1747("filterColumn");
-            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+            fWriter.Test1747("filterColumn");
+            fWriter.BothWays();
         }
 
         private void WriteFilterSortState()
         {
-            rd472c37ce7e74bc49727960fec02c9a3.Test1747("sortState");
-            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+            fWriter.Test1747("sortState");
+            fWriter.BothWays();
         }
 
         private void WriteFilterExtension(InputTypeModel extension)
         {
 
             if (extension == null) return;
-            rd472c37ce7e74bc49727960fec02c9a3.TestCNoId(extension.p64f075aabb4b4622bd47555c25040458);
+            fWriter.TestCNoId(extension.p64f075aabb4b4622bd47555c25040458);
         }
 
         private void WriteSortState(TSheet sheet)
         {
-            rd472c37ce7e74bc49727960fec02c9a3.Test1747("sortState");
-            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+            fWriter.Test1747("sortState");
+            fWriter.BothWays();
         }
 
         private void WriteDataConsolidate(TSheet sheet)
         {
-            rd472c37ce7e74bc49727960fec02c9a3.Test1747("dataConsolidate");
-            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+            fWriter.Test1747("dataConsolidate");
+            fWriter.BothWays();
         }
 
         private void WriteCustomSheetViews(TSheet sheet)
         {
-            rd472c37ce7e74bc49727960fec02c9a3.Test1747("customSheetViews");
-            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+            fWriter.Test1747("customSheetViews");
+            fWriter.BothWays();
         }
 
         private void WriteMergedCells(TSheet sheet)
         {
             if (sheet.Executed.OnLogMessage()) return;
 
-            rd472c37ce7e74bc49727960fec02c9a3.Test1747("mergeCells");
+            fWriter.Test1747("mergeCells");
             int count = sheet.Executed.AppendRecordTo();
             for (int i = 0; i < count; i = checked(i + 1))
             {
                 TXlsCellRange range = sheet.Executed.HiWord(i);
                 if (range == null) continue;
 
-                rd472c37ce7e74bc49727960fec02c9a3.Test1747("mergeCell");
-                rd472c37ce7e74bc49727960fec02c9a3.NotifyPaused("ref", range, true);
-                rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+                fWriter.Test1747("mergeCell");
+                fWriter.NotifyPaused("ref", range, true);
+                fWriter.BothWays();
             }
-            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+            fWriter.BothWays();
         }
 
         private void WritePhoneticProperties(TSheet sheet)
         {
-            rd472c37ce7e74bc49727960fec02c9a3.Test1747("phoneticPr");
-            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+            fWriter.Test1747("phoneticPr");
+            fWriter.BothWays();
         }
 
         private void WriteConditionalFormats(TSheet sheet, SliceQualifier formats, bool extended)
@@ -318,16 +318,16 @@ namespace FlexCel.XlsAdapter
 
             TXlsCellRange[] ranges = format.xcccdd6325a96400bb1314c5014c693b3.TraceWindow(false);
 
-            rd472c37ce7e74bc49727960fec02c9a3.Test1747("conditionalFormatting");
+            fWriter.Test1747("conditionalFormatting");
             if (extended)
             {
-                rd472c37ce7e74bc49727960fec02c9a3.CreateProperty("xmlns", "xm", null, "http://schemas.microsoft.com/office/excel/2006/main");
+                fWriter.CreateProperty("xmlns", "xm", null, "http://schemas.microsoft.com/office/excel/2006/main");
             }
-            rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("pivot", isPivot);
+            fWriter.RemoveByName("pivot", isPivot);
 
             if (!extended)
             {
-                rd472c37ce7e74bc49727960fec02c9a3.GetSpans6("sqref", ranges);
+                fWriter.GetSpans6("sqref", ranges);
             }
 
             if (format.f782ef720e30741a281a1d5a90609cd59 != null)
@@ -341,32 +341,32 @@ namespace FlexCel.XlsAdapter
 
             if (extended)
             {
-                rd472c37ce7e74bc49727960fec02c9a3.SetSave("sqref", TOpenXmlWriter.AddImage(ranges), false, "xm", "http://schemas.microsoft.com/office/excel/2006/main");
+                fWriter.SetSave("sqref", TOpenXmlWriter.AddImage(ranges), false, "xm", "http://schemas.microsoft.com/office/excel/2006/main");
             }
-            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+            fWriter.BothWays();
         }
 
         private void WriteConditionalFormatRule(TSheet sheet, TXlsCellRange[] ranges, TCondFmtRule rule, bool extended)
         {
             if (!rule.ReadNewLines(extended)) return;
 
-            rd472c37ce7e74bc49727960fec02c9a3.Test1747("cfRule");
-            rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("type", GetConditionalFormatKindName(rule.Kind));
+            fWriter.Test1747("cfRule");
+            fWriter.LoadBindings("type", GetConditionalFormatKindName(rule.Kind));
             if (!extended && rule.FormatIndex >= 0)
             {
-                rd472c37ce7e74bc49727960fec02c9a3.WhatIWantToDo("dxfId", rule.FormatIndex);
+                fWriter.WhatIWantToDo("dxfId", rule.FormatIndex);
             }
             if (!extended || !rule.ReadNewLines(false))
             {
-                rd472c37ce7e74bc49727960fec02c9a3.WhatIWantToDo("priority", rule.Priority);
+                fWriter.WhatIWantToDo("priority", rule.Priority);
             }
             if (!rule.GetIndexOf())
             {
-                rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("stopIfTrue", rule.StopIfTrue);
+                fWriter.RemoveByName("stopIfTrue", rule.StopIfTrue);
             }
             if (extended && rule.Kind != TConditionalFormatKind.DataBar)
             {
-                rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("id", NewGuidString());
+                fWriter.LoadBindings("id", NewGuidString());
             }
 
             switch (rule.Kind)
@@ -427,7 +427,7 @@ namespace FlexCel.XlsAdapter
                 WriteDxf(sheet.OpenId11.bbd9ee7515c1646ecb777d518a9f9a49a[rule.FormatIndex]);
             }
 
-            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+            fWriter.BothWays();
         }
 
         private void WriteExpressionRule(TSheet sheet, TCondFmtRule rule, TXlsCellRange[] ranges, bool extended)

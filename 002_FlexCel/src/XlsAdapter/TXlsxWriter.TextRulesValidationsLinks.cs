@@ -8,9 +8,9 @@ namespace FlexCel.XlsAdapter
 
         private void WriteTop10Attributes(TCondFmtRule rule)
         {
-            rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("percent", rule.IsPercent, false);
-            rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("bottom", rule.IsBottom, false);
-            rd472c37ce7e74bc49727960fec02c9a3.WhatIWantToDo("rank", rule.Rank);
+            fWriter.RemoveByName("percent", rule.IsPercent, false);
+            fWriter.RemoveByName("bottom", rule.IsBottom, false);
+            fWriter.WhatIWantToDo("rank", rule.Rank);
         }
 
         private void WriteTextRule(bool isExtension, TCondFmtRule rule, ISharedFormulaSource ruleData, string operatorName, string formulaFormat, TXlsCellRange[] ranges)
@@ -28,7 +28,7 @@ namespace FlexCel.XlsAdapter
             {
                 item = "\"\"";
             }
-            rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("operator", operatorName);
+            fWriter.LoadBindings("operator", operatorName);
             if (!isExtension)
             {
                 // The text attribute is written with a value only when the rule holds exactly one
@@ -37,11 +37,11 @@ namespace FlexCel.XlsAdapter
                 if (rule.Formula1 != null && rule.Formula1.Count == 1 && (rule.Formula1.FillFromStatic(0).TokenKind == FlexCel.Core.TParsedTokenKind.StringConst))
                 {
                     string expression = (rule.Formula1.FillFromStatic(0) as PropertyBase).AnalyzeCtor();
-                    rd472c37ce7e74bc49727960fec02c9a3.XMLBody("text", expression, false);
+                    fWriter.XMLBody("text", expression, false);
                 }
                 else
                 {
-                    rd472c37ce7e74bc49727960fec02c9a3.XMLBody("text", "", false);
+                    fWriter.XMLBody("text", "", false);
                 }
             }
             // The extension form writes its bodies as xm:f in the 2006 main namespace, while the
@@ -49,12 +49,12 @@ namespace FlexCel.XlsAdapter
             string bodyTag = isExtension ? "f" : "formula";
             string bodyPrefix = isExtension ? "xm" : null;
             string bodyNamespace = isExtension ? "http://schemas.microsoft.com/office/excel/2006/main" : null;
-            rd472c37ce7e74bc49727960fec02c9a3.SetSave(bodyTag, string.Format(formulaFormat, item, nextCell.CellRef), true, bodyPrefix, bodyNamespace);
+            fWriter.SetSave(bodyTag, string.Format(formulaFormat, item, nextCell.CellRef), true, bodyPrefix, bodyNamespace);
             // In the extension form a second xm:f body follows the formula and holds just the rule
             // text. So the order is the full formula first and the text second.
             if (isExtension)
             {
-                rd472c37ce7e74bc49727960fec02c9a3.SetSave(bodyTag, item, true, bodyPrefix, bodyNamespace);
+                fWriter.SetSave(bodyTag, item, true, bodyPrefix, bodyNamespace);
             }
         }
 
@@ -90,7 +90,7 @@ namespace FlexCel.XlsAdapter
         private void WriteBlanksFormula(TCondFmtRule rule, TXlsCellRange[] ranges, bool blanks)
         {
             string op = blanks ? "=" : ">";
-            rd472c37ce7e74bc49727960fec02c9a3.SetSave("formula", "LEN(TRIM(" + GetTopCell(ranges, true).CellRef + "))" + op + "0", true, null, null);
+            fWriter.SetSave("formula", "LEN(TRIM(" + GetTopCell(ranges, true).CellRef + "))" + op + "0", true, null, null);
         }
 
         /// <summary>
@@ -101,7 +101,7 @@ namespace FlexCel.XlsAdapter
         {
             string start = errors ? "" : "NOT(";
             string end = errors ? "" : ")";
-            rd472c37ce7e74bc49727960fec02c9a3.SetSave("formula", start + "ISERROR(" + GetTopCell(ranges, true).CellRef + ")" + end, true, null, null);
+            fWriter.SetSave("formula", start + "ISERROR(" + GetTopCell(ranges, true).CellRef + ")" + end, true, null, null);
         }
 
         private void WriteTimePeriod(TCondFmtRule rule, TXlsCellRange[] ranges)
@@ -135,8 +135,8 @@ namespace FlexCel.XlsAdapter
                 // an empty timePeriod.
                 default: XlsMessages.ThrowException(XlsErr.ErrExcelInvalid); break;
             }
-            rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("timePeriod", formulaType);
-            rd472c37ce7e74bc49727960fec02c9a3.SetSave("formula", formula, true, null, null);
+            fWriter.LoadBindings("timePeriod", formulaType);
+            fWriter.SetSave("formula", formula, true, null, null);
         }
 
         private TCellAddress GetTopCell(TXlsCellRange[] ranges, bool relative)
@@ -149,9 +149,9 @@ namespace FlexCel.XlsAdapter
         {
             // Note that the negation here goes with a default of true. It is not the same pattern
             // as the attributes next to it.
-            rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("aboveAverage", !rule.IsBelowAverage, true);
-            rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("equalAverage", rule.IncludeAverage, false);
-            rd472c37ce7e74bc49727960fec02c9a3.FormatList("stdDev", rule.StdDev, 0);
+            fWriter.RemoveByName("aboveAverage", !rule.IsBelowAverage, true);
+            fWriter.RemoveByName("equalAverage", rule.IncludeAverage, false);
+            fWriter.FormatList("stdDev", rule.StdDev, 0);
         }
 
         private void WriteDataValidations(TSheet sheet, bool isExtension)
@@ -161,18 +161,18 @@ namespace FlexCel.XlsAdapter
             // left out, not written empty.
             if (count == 0) { return; }
 
-            rd472c37ce7e74bc49727960fec02c9a3.Test1747("dataValidations");
-            rd472c37ce7e74bc49727960fec02c9a3.FormatList("xWindow", sheet.NoTitle.l0803d05b283f4b6bb5f7ad090b9316b7, 0);
-            rd472c37ce7e74bc49727960fec02c9a3.FormatList("yWindow", sheet.NoTitle.j6b9a25d2bf4549c586ea2f8af8740210, 0);
-            rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("disablePrompts", sheet.NoTitle.pea58d36b7325437d9f013f3723a1f18d, false);
+            fWriter.Test1747("dataValidations");
+            fWriter.FormatList("xWindow", sheet.NoTitle.l0803d05b283f4b6bb5f7ad090b9316b7, 0);
+            fWriter.FormatList("yWindow", sheet.NoTitle.j6b9a25d2bf4549c586ea2f8af8740210, 0);
+            fWriter.RemoveByName("disablePrompts", sheet.NoTitle.pea58d36b7325437d9f013f3723a1f18d, false);
             // The count comes from the filtered total for this form, not from the loop bound
             // below, because the loop skips entries that do not belong to this form.
-            rd472c37ce7e74bc49727960fec02c9a3.WhatIWantToDo("count", count);
+            fWriter.WhatIWantToDo("count", count);
             if (isExtension)
             {
                 // The extension form declares the xm prefix on the container, so the xm:f and
                 // xm:sqref children below resolve against it.
-                rd472c37ce7e74bc49727960fec02c9a3.CreateProperty("xmlns", "xm", null, "http://schemas.microsoft.com/office/excel/2006/main");
+                fWriter.CreateProperty("xmlns", "xm", null, "http://schemas.microsoft.com/office/excel/2006/main");
             }
 
             for (int i = 0; i < sheet.NoTitle.i2dde6c8432914d2b8a09099adb03d7a9; i++)
@@ -182,78 +182,78 @@ namespace FlexCel.XlsAdapter
                     WriteDataValidation(sheet.NoTitle.NodeToEnd(i, sheet.FindContact, true, tb64b23ec51a8422994cb36375752f4f6), sheet.NoTitle.CancelAsync(i, false), isExtension);
                 }
             }
-            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+            fWriter.BothWays();
         }
 
         private void WriteDataValidation(TDataValidationInfo info, TXlsCellRange[] ranges, bool isExtension)
         {
             // The order of the attributes matters. Every attribute has to be written before the
             // sqref attribute and before any child element is opened.
-            rd472c37ce7e74bc49727960fec02c9a3.FindNextTool("dataValidation", false);
-            rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("type", GetValidationTypeName(info.ValidationType));
-            rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("errorStyle", GetErrorStyleName(info.ErrorIcon));
-            rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("imeMode", GetImeModeName(info.ImeMode));
-            rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("operator", GetConditionName(info.Condition));
-            rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("allowBlank", info.IgnoreEmptyCells, false);
+            fWriter.FindNextTool("dataValidation", false);
+            fWriter.LoadBindings("type", GetValidationTypeName(info.ValidationType));
+            fWriter.LoadBindings("errorStyle", GetErrorStyleName(info.ErrorIcon));
+            fWriter.LoadBindings("imeMode", GetImeModeName(info.ImeMode));
+            fWriter.LoadBindings("operator", GetConditionName(info.Condition));
+            fWriter.RemoveByName("allowBlank", info.IgnoreEmptyCells, false);
             // The stored flag is negated before it is written, so an in-cell drop-down gives
             // showDropDown false.
-            rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("showDropDown", !info.InCellDropDown, false);
-            rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("showInputMessage", info.ShowInputBox, false);
-            rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("showErrorMessage", info.ShowErrorBox, false);
+            fWriter.RemoveByName("showDropDown", !info.InCellDropDown, false);
+            fWriter.RemoveByName("showInputMessage", info.ShowInputBox, false);
+            fWriter.RemoveByName("showErrorMessage", info.ShowErrorBox, false);
             // Each message is cut to its FlxConsts limit so that over-long text is truncated
             // rather than written in full.
-            rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("errorTitle", TruncateText(info.ErrorBoxCaption, FlxConsts.Max_DvErrorTitleLen));
-            rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("error", TruncateText(info.ErrorBoxText, FlxConsts.Max_DvErrorTextLen));
-            rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("promptTitle", TruncateText(info.InputBoxCaption, FlxConsts.Max_DvInputTitleLen));
-            rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("prompt", TruncateText(info.InputBoxText, FlxConsts.Max_DvInputTextLen));
+            fWriter.LoadBindings("errorTitle", TruncateText(info.ErrorBoxCaption, FlxConsts.Max_DvErrorTitleLen));
+            fWriter.LoadBindings("error", TruncateText(info.ErrorBoxText, FlxConsts.Max_DvErrorTextLen));
+            fWriter.LoadBindings("promptTitle", TruncateText(info.InputBoxCaption, FlxConsts.Max_DvInputTitleLen));
+            fWriter.LoadBindings("prompt", TruncateText(info.InputBoxText, FlxConsts.Max_DvInputTextLen));
             // In the standard form sqref is an attribute. In the extension form it is written
             // later as an xm:sqref child after the formulas, which is the branch further down.
             if (!isExtension)
             {
-                rd472c37ce7e74bc49727960fec02c9a3.GetSpans6("sqref", ranges, false);
+                fWriter.GetSpans6("sqref", ranges, false);
             }
             if (!string.IsNullOrEmpty(info.FirstFormula))
             {
                 string bodyTag = "formula1";
-                string bodyPrefix = rd472c37ce7e74bc49727960fec02c9a3.Distribution;
+                string bodyPrefix = fWriter.Distribution;
                 string namespacePrefix = null;
                 if (isExtension)
                 {
-                    rd472c37ce7e74bc49727960fec02c9a3.Test1747(bodyTag);
+                    fWriter.Test1747(bodyTag);
                     bodyTag = "f";
                     bodyPrefix = "xm";
                     namespacePrefix = "http://schemas.microsoft.com/office/excel/2006/main";
                 }
                 // Only formula1 goes through ConvertExplicitList. formula2 never holds a list.
-                rd472c37ce7e74bc49727960fec02c9a3.SetSave(bodyTag, ConvertExplicitList(info.ExplicitList, RemoveStartFormula(info.FirstFormula)), true, bodyPrefix, namespacePrefix);
+                fWriter.SetSave(bodyTag, ConvertExplicitList(info.ExplicitList, RemoveStartFormula(info.FirstFormula)), true, bodyPrefix, namespacePrefix);
                 if (isExtension)
                 {
-                    rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+                    fWriter.BothWays();
                 }
             }
             if (!string.IsNullOrEmpty(info.SecondFormula))
             {
                 string bodyTag = "formula2";
-                string bodyPrefix = rd472c37ce7e74bc49727960fec02c9a3.Distribution;
+                string bodyPrefix = fWriter.Distribution;
                 string namespacePrefix = null;
                 if (isExtension)
                 {
-                    rd472c37ce7e74bc49727960fec02c9a3.Test1747(bodyTag);
+                    fWriter.Test1747(bodyTag);
                     bodyTag = "f";
                     bodyPrefix = "xm";
                     namespacePrefix = "http://schemas.microsoft.com/office/excel/2006/main";
                 }
-                rd472c37ce7e74bc49727960fec02c9a3.SetSave(bodyTag, RemoveStartFormula(info.SecondFormula), true, bodyPrefix, namespacePrefix);
+                fWriter.SetSave(bodyTag, RemoveStartFormula(info.SecondFormula), true, bodyPrefix, namespacePrefix);
                 if (isExtension)
                 {
-                    rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+                    fWriter.BothWays();
                 }
             }
             if (isExtension)
             {
-                rd472c37ce7e74bc49727960fec02c9a3.SetSave("sqref", TOpenXmlWriter.AddImage(ranges, false), false, "xm", "http://schemas.microsoft.com/office/excel/2006/main");
+                fWriter.SetSave("sqref", TOpenXmlWriter.AddImage(ranges, false), false, "xm", "http://schemas.microsoft.com/office/excel/2006/main");
             }
-            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+            fWriter.BothWays();
         }
 
         /// <summary>
@@ -361,19 +361,19 @@ namespace FlexCel.XlsAdapter
 
         private void WriteHyperlinks(TSheet sheet)
         {
-            rd472c37ce7e74bc49727960fec02c9a3.Test1747("hyperlinks");
+            fWriter.Test1747("hyperlinks");
 
             for (int i = 0; i < sheet.PropertyTest.v97292bf62e034a4bb67e785d5fbe2b7f; i++)
             {
                 WriteHyperlink(sheet.PropertyTest[i]);
             }
-            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+            fWriter.BothWays();
         }
 
         private void WriteHyperlink(THyperlinkRecord link)
         {
-            rd472c37ce7e74bc49727960fec02c9a3.Test1747("hyperlink");
-            rd472c37ce7e74bc49727960fec02c9a3.NotifyPaused("ref", link.AddAlias(), false);
+            fWriter.Test1747("hyperlink");
+            fWriter.NotifyPaused("ref", link.AddAlias(), false);
             if (!string.IsNullOrEmpty(link.Text))
             {
                 string fullPath = link.Text;
@@ -383,27 +383,27 @@ namespace FlexCel.XlsAdapter
                 }
                 // The target is registered first, and its id is then written as the relationship
                 // id attribute. A link with no target gets no id and relies on location only.
-                rd472c37ce7e74bc49727960fec02c9a3.GetSpanSafe(fullPath, FlexCel.Core.Person.BlockIdPrefix, m57ec1e49827345e68f6c26527b128a82.LineMiddle);
-                rd472c37ce7e74bc49727960fec02c9a3.HasIdentifier("id", rd472c37ce7e74bc49727960fec02c9a3.q53a53fe1faab494c9548fd41dde614f5, fullPath);
+                fWriter.GetSpanSafe(fullPath, FlexCel.Core.Person.BlockIdPrefix, fNamespaces.LineMiddle);
+                fWriter.HasIdentifier("id", fWriter.q53a53fe1faab494c9548fd41dde614f5, fullPath);
             }
 
-            rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("location", link.TextMark);
+            fWriter.LoadBindings("location", link.TextMark);
             if (link.CatchExprs != null)
-                rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("tooltip", link.CatchExprs.kf7bb636e5ded44a682a14a01914cc612);
-            rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("display", link.Description);
-            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+                fWriter.LoadBindings("tooltip", link.CatchExprs.kf7bb636e5ded44a682a14a01914cc612);
+            fWriter.LoadBindings("display", link.Description);
+            fWriter.BothWays();
         }
 
         private void WritePrintOptions(TSheet sheet)
         {
-            rd472c37ce7e74bc49727960fec02c9a3.Test1747("printOptions");
-            rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("horizontalCentered", sheet.RouteTries.SWITCH, false);
-            rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("verticalCentered", sheet.RouteTries.MdFamORAssem, false);
-            rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("headings", sheet.DefaultUser.NoMutex, false);
-            rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("gridLines", sheet.DefaultUser.ValueOption, false);
+            fWriter.Test1747("printOptions");
+            fWriter.RemoveByName("horizontalCentered", sheet.RouteTries.SWITCH, false);
+            fWriter.RemoveByName("verticalCentered", sheet.RouteTries.MdFamORAssem, false);
+            fWriter.RemoveByName("headings", sheet.DefaultUser.NoMutex, false);
+            fWriter.RemoveByName("gridLines", sheet.DefaultUser.ValueOption, false);
             // gridLinesSet defaults to true, while the other print options default to false.
-            rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("gridLinesSet", sheet.DefaultUser.MoveAllForward, true);
-            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+            fWriter.RemoveByName("gridLinesSet", sheet.DefaultUser.MoveAllForward, true);
+            fWriter.BothWays();
         }
     }
 }

@@ -17,8 +17,8 @@ namespace FlexCel.XlsAdapter
             // The writer's Distribution is set to "x" while this element is written and restored
             // in the finally block, so an early return or an exception still leaves the caller's
             // value in place.
-            string distribution = rd472c37ce7e74bc49727960fec02c9a3.Distribution;
-            rd472c37ce7e74bc49727960fec02c9a3.Distribution = "x";
+            string distribution = fWriter.Distribution;
+            fWriter.Distribution = "x";
 
             try
             {
@@ -75,56 +75,56 @@ namespace FlexCel.XlsAdapter
                     default: 
                         return;
                 }
-                rd472c37ce7e74bc49727960fec02c9a3.FindNextTool("ClientData", false);
-                rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("ObjectType", objectTypeName);
-                FlexCel.Core.IRowColSize displayScaling = new ExtensionBase(zcb25a91a51b44541bfbc930ce76d8d73.HeightCorrection, zcb25a91a51b44541bfbc930ce76d8d73.WidthCorrection, zcb25a91a51b44541bfbc930ce76d8d73.ScreenScaling, lines);
+                fWriter.FindNextTool("ClientData", false);
+                fWriter.LoadBindings("ObjectType", objectTypeName);
+                FlexCel.Core.IRowColSize displayScaling = new ExtensionBase(fXls.HeightCorrection, fXls.WidthCorrection, fXls.ScreenScaling, lines);
                 if (anchor != null)
                 {
                     // MoveWithCells is written for both move anchor types, while SizeWithCells is
                     // written only for MoveAndResize.
-                    if (anchor.AnchorType != FlexCel.Core.TFlxAnchorType.MoveAndDontResize && anchor.AnchorType != FlexCel.Core.TFlxAnchorType.MoveAndResize) rd472c37ce7e74bc49727960fec02c9a3.RemoveFor("MoveWithCells", string.Empty);
-                    if (anchor.AnchorType != FlexCel.Core.TFlxAnchorType.MoveAndResize) rd472c37ce7e74bc49727960fec02c9a3.RemoveFor("SizeWithCells", string.Empty);
+                    if (anchor.AnchorType != FlexCel.Core.TFlxAnchorType.MoveAndDontResize && anchor.AnchorType != FlexCel.Core.TFlxAnchorType.MoveAndResize) fWriter.RemoveFor("MoveWithCells", string.Empty);
+                    if (anchor.AnchorType != FlexCel.Core.TFlxAnchorType.MoveAndResize) fWriter.RemoveFor("SizeWithCells", string.Empty);
                     // Chart coordinates are written as raw column, offset, row, offset values.
                     // Every number uses the invariant culture so the list stays comma-separated in
                     // any locale.
-                    if (anchor.ChartCoords) rd472c37ce7e74bc49727960fec02c9a3.RemoveFor("Anchor", Convert.ToString(anchor.Col1, System.Globalization.CultureInfo.InvariantCulture) + ", " + Convert.ToString(anchor.Dx1, System.Globalization.CultureInfo.InvariantCulture) + ", " + Convert.ToString(anchor.Row1, System.Globalization.CultureInfo.InvariantCulture) + ", " + Convert.ToString(anchor.Dy1, System.Globalization.CultureInfo.InvariantCulture) + ", " + Convert.ToString(anchor.Col2, System.Globalization.CultureInfo.InvariantCulture) + ", " + Convert.ToString(anchor.Dx2, System.Globalization.CultureInfo.InvariantCulture) + ", " + Convert.ToString(anchor.Row2, System.Globalization.CultureInfo.InvariantCulture) + ", " + Convert.ToString(anchor.Dy2, System.Globalization.CultureInfo.InvariantCulture));
+                    if (anchor.ChartCoords) fWriter.RemoveFor("Anchor", Convert.ToString(anchor.Col1, System.Globalization.CultureInfo.InvariantCulture) + ", " + Convert.ToString(anchor.Dx1, System.Globalization.CultureInfo.InvariantCulture) + ", " + Convert.ToString(anchor.Row1, System.Globalization.CultureInfo.InvariantCulture) + ", " + Convert.ToString(anchor.Dy1, System.Globalization.CultureInfo.InvariantCulture) + ", " + Convert.ToString(anchor.Col2, System.Globalization.CultureInfo.InvariantCulture) + ", " + Convert.ToString(anchor.Dx2, System.Globalization.CultureInfo.InvariantCulture) + ", " + Convert.ToString(anchor.Row2, System.Globalization.CultureInfo.InvariantCulture) + ", " + Convert.ToString(anchor.Dy2, System.Globalization.CultureInfo.InvariantCulture));
                     else
                     {
                         // Offsets are converted to pixels, and for anything other than a comment
                         // they are scaled by ScreenScaling as a percentage. For example, a 10 px
                         // offset at 125 becomes Math.Round(12.5), which is 12, because Math.Round
                         // rounds halves to even. Comments use a factor of 1.
-                        double factor = objType == FlexCel.Core.TObjectType.Comment? 1: zcb25a91a51b44541bfbc930ce76d8d73.ScreenScaling / 100.0;
+                        double factor = objType == FlexCel.Core.TObjectType.Comment? 1: fXls.ScreenScaling / 100.0;
                         FlexCel.Core.TClientAnchor spannedAnchor = anchor.Inc();
-                        rd472c37ce7e74bc49727960fec02c9a3.RemoveFor("Anchor", Convert.ToString(anchor.Col1, System.Globalization.CultureInfo.InvariantCulture) + ", " + Convert.ToString(Math.Round(spannedAnchor.Dx1Pix(displayScaling) * factor), System.Globalization.CultureInfo.InvariantCulture) + ", " + Convert.ToString(anchor.Row1, System.Globalization.CultureInfo.InvariantCulture) + ", " + Convert.ToString(Math.Round(spannedAnchor.Dy1Pix(displayScaling) * factor), System.Globalization.CultureInfo.InvariantCulture) + ", " + Convert.ToString(anchor.Col2, System.Globalization.CultureInfo.InvariantCulture) + ", " + Convert.ToString(Math.Round(spannedAnchor.Dx2Pix(displayScaling) * factor), System.Globalization.CultureInfo.InvariantCulture) + ", " + Convert.ToString(anchor.Row2, System.Globalization.CultureInfo.InvariantCulture) + ", " + Convert.ToString(Math.Round(spannedAnchor.Dy2Pix(displayScaling) * factor), System.Globalization.CultureInfo.InvariantCulture));
+                        fWriter.RemoveFor("Anchor", Convert.ToString(anchor.Col1, System.Globalization.CultureInfo.InvariantCulture) + ", " + Convert.ToString(Math.Round(spannedAnchor.Dx1Pix(displayScaling) * factor), System.Globalization.CultureInfo.InvariantCulture) + ", " + Convert.ToString(anchor.Row1, System.Globalization.CultureInfo.InvariantCulture) + ", " + Convert.ToString(Math.Round(spannedAnchor.Dy1Pix(displayScaling) * factor), System.Globalization.CultureInfo.InvariantCulture) + ", " + Convert.ToString(anchor.Col2, System.Globalization.CultureInfo.InvariantCulture) + ", " + Convert.ToString(Math.Round(spannedAnchor.Dx2Pix(displayScaling) * factor), System.Globalization.CultureInfo.InvariantCulture) + ", " + Convert.ToString(anchor.Row2, System.Globalization.CultureInfo.InvariantCulture) + ", " + Convert.ToString(Math.Round(spannedAnchor.Dy2Pix(displayScaling) * factor), System.Globalization.CultureInfo.InvariantCulture));
                     }
                 }
                 // These flags are written only when they differ from the values the element
                 // assumes when they are missing, such as Locked and PrintObject being true.
-                if (!commonButtonProps.z6b16e86f88a3438da5456ee7936af629) rd472c37ce7e74bc49727960fec02c9a3.RemoveFor("Locked", "False");
-                if (commonButtonProps.p28e02a9b3ee1459ca6316273e0054afc) rd472c37ce7e74bc49727960fec02c9a3.RemoveFor("DefaultSize", string.Empty);
+                if (!commonButtonProps.z6b16e86f88a3438da5456ee7936af629) fWriter.RemoveFor("Locked", "False");
+                if (commonButtonProps.p28e02a9b3ee1459ca6316273e0054afc) fWriter.RemoveFor("DefaultSize", string.Empty);
 
-                if (!commonButtonProps.fa325322f668e4ac591a4dd1d4abcf377) rd472c37ce7e74bc49727960fec02c9a3.RemoveFor("PrintObject", "False");
+                if (!commonButtonProps.fa325322f668e4ac591a4dd1d4abcf377) fWriter.RemoveFor("PrintObject", "False");
 
-                if (commonButtonProps.ud93f0be750194dcea826289061144a9a) rd472c37ce7e74bc49727960fec02c9a3.RemoveFor("Disabled", string.Empty);
+                if (commonButtonProps.ud93f0be750194dcea826289061144a9a) fWriter.RemoveFor("Disabled", string.Empty);
 
-                if (!commonButtonProps.p5f3d42d47b5a45938070e8ad4870606f) rd472c37ce7e74bc49727960fec02c9a3.RemoveFor("AutoFill", "False");
+                if (!commonButtonProps.p5f3d42d47b5a45938070e8ad4870606f) fWriter.RemoveFor("AutoFill", "False");
 
-                if (!commonButtonProps.l60d0d001a00c457580b9e7787b0284ee) rd472c37ce7e74bc49727960fec02c9a3.RemoveFor("AutoLine", "False");
+                if (!commonButtonProps.l60d0d001a00c457580b9e7787b0284ee) fWriter.RemoveFor("AutoLine", "False");
 
                 // Only check boxes and option buttons carry a Checked state.
-                if (objType == FlexCel.Core.TObjectType.CheckBox || objType == FlexCel.Core.TObjectType.OptionButton) rd472c37ce7e74bc49727960fec02c9a3.ReadAttribute("Checked", (uint)commonButtonProps.GenProto());
+                if (objType == FlexCel.Core.TObjectType.CheckBox || objType == FlexCel.Core.TObjectType.OptionButton) fWriter.ReadAttribute("Checked", (uint)commonButtonProps.GenProto());
 
                 // A null result means the control has no linked cell, and FmlaLink is then left
                 // out.
                 string fmlaContact = commonButtonProps.TestRemoveAt(lines.FindContact);
-                if (fmlaContact != null) rd472c37ce7e74bc49727960fec02c9a3.RemoveFor("FmlaLink", fmlaContact);
+                if (fmlaContact != null) fWriter.RemoveFor("FmlaLink", fmlaContact);
 
                 if (params13 != null)
                 {
                     // An empty text-box formula is treated the same as a missing one.
                     string fmlaTxcb = params13.NormalCurve(f9c43c9ad5bff4e88bc6b33002fc7d0b3, lines.FindContact);
-                    if (!string.IsNullOrEmpty(fmlaTxcb)) rd472c37ce7e74bc49727960fec02c9a3.RemoveFor("FmlaTxbx", fmlaTxcb);
+                    if (!string.IsNullOrEmpty(fmlaTxcb)) fWriter.RemoveFor("FmlaTxbx", fmlaTxcb);
                 }
 
                 if (commonButtonProps.SiteName())
@@ -138,58 +138,58 @@ namespace FlexCel.XlsAdapter
 
                     // Val, Min, Max, Inc, Page and Dx are always written as a group. Horiz is
                     // added only for horizontal controls.
-                    rd472c37ce7e74bc49727960fec02c9a3.OpenQueryScope("Val", val);
-                    rd472c37ce7e74bc49727960fec02c9a3.OpenQueryScope("Min", sp.Min);
-                    rd472c37ce7e74bc49727960fec02c9a3.OpenQueryScope("Max", sp.Max);
-                    rd472c37ce7e74bc49727960fec02c9a3.OpenQueryScope("Inc", sp.Incr);
-                    rd472c37ce7e74bc49727960fec02c9a3.OpenQueryScope("Page", sp.Page);
-                    if (sp.IsHorizontal) rd472c37ce7e74bc49727960fec02c9a3.RemoveFor("Horiz", "");
-                    rd472c37ce7e74bc49727960fec02c9a3.OpenQueryScope("Dx", sp.Dx);
+                    fWriter.OpenQueryScope("Val", val);
+                    fWriter.OpenQueryScope("Min", sp.Min);
+                    fWriter.OpenQueryScope("Max", sp.Max);
+                    fWriter.OpenQueryScope("Inc", sp.Incr);
+                    fWriter.OpenQueryScope("Page", sp.Page);
+                    if (sp.IsHorizontal) fWriter.RemoveFor("Horiz", "");
+                    fWriter.OpenQueryScope("Dx", sp.Dx);
                 }
 
                 string fmlaRange = commonButtonProps.FreeCachedData(lines.FindContact);
-                if (fmlaRange != null) rd472c37ce7e74bc49727960fec02c9a3.RemoveFor("FmlaRange", fmlaRange);
+                if (fmlaRange != null) fWriter.RemoveFor("FmlaRange", fmlaRange);
 
                 FlexCel.Core.LeafPad listSel = commonButtonProps.NullCheck();
                 if (listSel != null)
                 {
-                    rd472c37ce7e74bc49727960fec02c9a3.OpenQueryScope("Sel", commonButtonProps.SwitchChunk());
+                    fWriter.OpenQueryScope("Sel", commonButtonProps.SwitchChunk());
                     // DropLines is written only when it is positive, so zero or a negative value
                     // leaves it out.
-                    if (listSel.zae2c32864ec34f40844f0c1e90b6a15a > 0) rd472c37ce7e74bc49727960fec02c9a3.OpenQueryScope("DropLines", listSel.zae2c32864ec34f40844f0c1e90b6a15a);
+                    if (listSel.zae2c32864ec34f40844f0c1e90b6a15a > 0) fWriter.OpenQueryScope("DropLines", listSel.zae2c32864ec34f40844f0c1e90b6a15a);
 
                     // Single is the default selection type and is not written.
-                    if (listSel.b493932bc42f8420b995e94fed225291b != FlexCel.Core.TListBoxSelectionType.Single) rd472c37ce7e74bc49727960fec02c9a3.RemoveFor("SelType", GetOffsets(listSel.b493932bc42f8420b995e94fed225291b));
+                    if (listSel.b493932bc42f8420b995e94fed225291b != FlexCel.Core.TListBoxSelectionType.Single) fWriter.RemoveFor("SelType", GetOffsets(listSel.b493932bc42f8420b995e94fed225291b));
                     
                     // MultiSel is skipped when the helper returns null or an empty string.
                     string multiSel = ua639ef783b1e48c686ac3ea2d859af1a(commonButtonProps.EditWikiPage());
-                    if (!string.IsNullOrEmpty(multiSel)) rd472c37ce7e74bc49727960fec02c9a3.RemoveFor("MultiSel", multiSel);
+                    if (!string.IsNullOrEmpty(multiSel)) fWriter.RemoveFor("MultiSel", multiSel);
                 }
 
                 string txbxTemp = commonButtonProps.ChangeType(lines.FindContact);
-                if (txbxTemp != null) rd472c37ce7e74bc49727960fec02c9a3.RemoveFor("FmlaMacro", txbxTemp);
+                if (txbxTemp != null) fWriter.RemoveFor("FmlaMacro", txbxTemp);
                 // List boxes and combo boxes use the NoThreeD2 attribute name, and every other
                 // control uses NoThreeD.
                 if (!commonButtonProps.AssertHelper())
                 {
                     if (objType == FlexCel.Core.TObjectType.ListBox || objType == FlexCel.Core.TObjectType.ComboBox)
-                        rd472c37ce7e74bc49727960fec02c9a3.RemoveFor("NoThreeD2", null);
+                        fWriter.RemoveFor("NoThreeD2", null);
                     else
-                        rd472c37ce7e74bc49727960fec02c9a3.RemoveFor("NoThreeD", null);
+                        fWriter.RemoveFor("NoThreeD", null);
                 }
 
                 // Both flags mark a picture-backed control, and each one causes the CF value Pict
                 // to be written. AutoPict is considered only under the same condition.
                 if (commonButtonProps.c97799bc5ebe0439fb0944c1600442139 || commonButtonProps.x7b70e25e7c0c47e7bc4113c2cbcc5a7e)
-                    rd472c37ce7e74bc49727960fec02c9a3.RemoveFor("CF", "Pict");
+                    fWriter.RemoveFor("CF", "Pict");
 
                 if (commonButtonProps.c97799bc5ebe0439fb0944c1600442139 || commonButtonProps.x7b70e25e7c0c47e7bc4113c2cbcc5a7e)
-                    if (commonButtonProps.qbbf44abc3e1c48608fc9eac8d17687b3) rd472c37ce7e74bc49727960fec02c9a3.RemoveFor("AutoPict", null);
-                if (commonButtonProps.c97799bc5ebe0439fb0944c1600442139) rd472c37ce7e74bc49727960fec02c9a3.RemoveFor("MapOCX", null);
-                if (commonButtonProps.x7b70e25e7c0c47e7bc4113c2cbcc5a7e && commonButtonProps.oeed7ec996ca4400d9a43889788cd6e66) rd472c37ce7e74bc49727960fec02c9a3.RemoveFor("DDE", null);
+                    if (commonButtonProps.qbbf44abc3e1c48608fc9eac8d17687b3) fWriter.RemoveFor("AutoPict", null);
+                if (commonButtonProps.c97799bc5ebe0439fb0944c1600442139) fWriter.RemoveFor("MapOCX", null);
+                if (commonButtonProps.x7b70e25e7c0c47e7bc4113c2cbcc5a7e && commonButtonProps.oeed7ec996ca4400d9a43889788cd6e66) fWriter.RemoveFor("DDE", null);
                 // FirstButton is written only for the option button that starts its group.
-                if (objType == TObjectType.OptionButton && commonButtonProps.AtomDigits()) rd472c37ce7e74bc49727960fec02c9a3.RemoveFor("FirstButton", null);
-                if (commonButtonProps.ha74ae766e2bf4917b369fa644a939ce5) rd472c37ce7e74bc49727960fec02c9a3.RemoveFor("Camera", null);
+                if (objType == TObjectType.OptionButton && commonButtonProps.AtomDigits()) fWriter.RemoveFor("FirstButton", null);
+                if (commonButtonProps.ha74ae766e2bf4917b369fa644a939ce5) fWriter.RemoveFor("Camera", null);
                 if (params13 != null)
                 {
                     // Alignment is written only when text properties are present. Each helper
@@ -198,19 +198,19 @@ namespace FlexCel.XlsAdapter
                     var vertAlign = params13.j964be1f3d19540fd8685972acd5f2d2d;
                     HorizontalAlignment(horzAlign);
                     VerticalAlignment(vertAlign);
-                    if (!params13.y3ae8d1edf8a2436d9b1673b43dca0439) rd472c37ce7e74bc49727960fec02c9a3.RemoveFor("LockText", "False");
+                    if (!params13.y3ae8d1edf8a2436d9b1673b43dca0439) fWriter.RemoveFor("LockText", "False");
                 }
 
                 // A negative row or column means it is unset, and the attribute is left out. The
                 // cast to uint is safe only because of the non-negative check.
-                if (row >= 0) rd472c37ce7e74bc49727960fec02c9a3.ReadAttribute("Row", (uint)row);
-                if (column >= 0) rd472c37ce7e74bc49727960fec02c9a3.ReadAttribute("Column", (uint)column);
+                if (row >= 0) fWriter.ReadAttribute("Row", (uint)row);
+                if (column >= 0) fWriter.ReadAttribute("Column", (uint)column);
                 // Closes the ClientData element that FindNextTool opened.
-                rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+                fWriter.BothWays();
             }
             finally
             {
-                rd472c37ce7e74bc49727960fec02c9a3.Distribution = distribution;
+                fWriter.Distribution = distribution;
             }
         }
 
@@ -253,16 +253,16 @@ namespace FlexCel.XlsAdapter
             switch (vAlign)
             {
                 case FlexCel.Core.TVFlxAlignment.center:
-                    rd472c37ce7e74bc49727960fec02c9a3.RemoveFor("TextVAlign", "Center");
+                    fWriter.RemoveFor("TextVAlign", "Center");
                     return;
                 case FlexCel.Core.TVFlxAlignment.bottom:
-                    rd472c37ce7e74bc49727960fec02c9a3.RemoveFor("TextVAlign", "Bottom");
+                    fWriter.RemoveFor("TextVAlign", "Bottom");
                     return;
                 case FlexCel.Core.TVFlxAlignment.justify:
-                    rd472c37ce7e74bc49727960fec02c9a3.RemoveFor("TextVAlign", "Justify");
+                    fWriter.RemoveFor("TextVAlign", "Justify");
                     return;
                 case FlexCel.Core.TVFlxAlignment.distributed:
-					rd472c37ce7e74bc49727960fec02c9a3.RemoveFor("TextVAlign", "Distributed");
+					fWriter.RemoveFor("TextVAlign", "Distributed");
                     return;
             }
         }
@@ -276,16 +276,16 @@ namespace FlexCel.XlsAdapter
             switch (hAlign)
             {
                 case FlexCel.Core.THFlxAlignment.center:
-                    rd472c37ce7e74bc49727960fec02c9a3.RemoveFor("TextHAlign", "Center");
+                    fWriter.RemoveFor("TextHAlign", "Center");
                     return;
                 case FlexCel.Core.THFlxAlignment.right:
-                    rd472c37ce7e74bc49727960fec02c9a3.RemoveFor("TextHAlign", "Right");
+                    fWriter.RemoveFor("TextHAlign", "Right");
                     return;
                 case FlexCel.Core.THFlxAlignment.justify:
-                    rd472c37ce7e74bc49727960fec02c9a3.RemoveFor("TextHAlign", "Justify");
+                    fWriter.RemoveFor("TextHAlign", "Justify");
                     return;
                 case FlexCel.Core.THFlxAlignment.distributed:
-                    rd472c37ce7e74bc49727960fec02c9a3.RemoveFor("TextHAlign", "Distributed");
+                    fWriter.RemoveFor("TextHAlign", "Distributed");
                     return;
             }
         }
@@ -306,15 +306,15 @@ namespace FlexCel.XlsAdapter
                     string fileName = "/xl/pivotTables/pivotTable" + pivotTableNameCount.ToString(System.Globalization.CultureInfo.InvariantCulture) + ".xml";
                     // The name is passed through TrackTraceEx before it is registered, and the
                     // returned name replaces the suggested one.
-                    fileName = rd472c37ce7e74bc49727960fec02c9a3.TrackTraceEx(fileName);
-                    rd472c37ce7e74bc49727960fec02c9a3.ExistsAsync(fileName, "application/vnd.openxmlformats-officedocument.spreadsheetml.pivotTable+xml");
-                    rd472c37ce7e74bc49727960fec02c9a3.Keypad2(RbacRole.KnownTypeTable, m57ec1e49827345e68f6c26527b128a82.UriTemplate);
+                    fileName = fWriter.TrackTraceEx(fileName);
+                    fWriter.ExistsAsync(fileName, "application/vnd.openxmlformats-officedocument.spreadsheetml.pivotTable+xml");
+                    fWriter.Keypad2(RbacRole.KnownTypeTable, fNamespaces.UriTemplate);
 
                     // Links this pivot part to its cache definition before the table XML is
                     // written.
-                    rd472c37ce7e74bc49727960fec02c9a3.GetSpanSafe(contact.k9516f4f2d8474cc3b43b372fe8f9f8dc.b67919495d3934236a83b8c84eab016c1, FlexCel.Core.Person.UriRouter, m57ec1e49827345e68f6c26527b128a82.LoopEntryPoint);
+                    fWriter.GetSpanSafe(contact.k9516f4f2d8474cc3b43b372fe8f9f8dc.b67919495d3934236a83b8c84eab016c1, FlexCel.Core.Person.UriRouter, fNamespaces.LoopEntryPoint);
 
-                    contact.GetDriveRoots(rd472c37ce7e74bc49727960fec02c9a3, "pivotTableDefinition", false);
+                    contact.GetDriveRoots(fWriter, "pivotTableDefinition", false);
                 }
             }
         }
@@ -329,14 +329,14 @@ namespace FlexCel.XlsAdapter
 
             string xmlMapFile = "/xl/tables/tableSingleCells" + singleXmlCellName.ToString(System.Globalization.CultureInfo.InvariantCulture) + ".xml";
 
-            rd472c37ce7e74bc49727960fec02c9a3.ExistsAsync(xmlMapFile, "application/vnd.openxmlformats-officedocument.spreadsheetml.tableSingleCells+xml");
-            rd472c37ce7e74bc49727960fec02c9a3.Keypad2(part.KnownTypeTable, m57ec1e49827345e68f6c26527b128a82.NewPageBlob);
+            fWriter.ExistsAsync(xmlMapFile, "application/vnd.openxmlformats-officedocument.spreadsheetml.tableSingleCells+xml");
+            fWriter.Keypad2(part.KnownTypeTable, fNamespaces.NewPageBlob);
             FlxSingleCellTable(linesarg.vd50b16e54ca54c298aef6d2b9a1534f9);
         }
 
         private void FlxSingleCellTable(Model1 singleCellTable)
         {
-            rd472c37ce7e74bc49727960fec02c9a3.UnboundType("singleXmlCells", false);
+            fWriter.UnboundType("singleXmlCells", false);
 
             // Root attributes are optional, while the cell list is enumerated without a null
             // check.
@@ -344,13 +344,13 @@ namespace FlexCel.XlsAdapter
             {
                 foreach (TXlsxAttribute at in singleCellTable.fa0dab7f84d2c4486b24af8a46bdf9db4)
                 {
-                    rd472c37ce7e74bc49727960fec02c9a3.CreateProperty(at.NetModule, at.Child1, at.LineFeed, at.Declined);
+                    fWriter.CreateProperty(at.NetModule, at.Child1, at.LineFeed, at.Declined);
                 }
             }
 
             foreach (TSingleXmlCell cell in singleCellTable.rc67b15f267874bc185c28c86b390ddef)
             {
-                rd472c37ce7e74bc49727960fec02c9a3.Test1747(cell.c60a3dd0e3fea4529ad7964dc87cea23d);
+                fWriter.Test1747(cell.c60a3dd0e3fea4529ad7964dc87cea23d);
 
                 foreach (TXlsxAttribute at in cell.l25deef726f794cfc8242be7469682dc1)
                 {
@@ -360,13 +360,13 @@ namespace FlexCel.XlsAdapter
                         // and id, so they reflect any moves made after loading. All other
                         // attributes are copied back exactly as they were read.
                         case "r":
-                            rd472c37ce7e74bc49727960fec02c9a3.CreateProperty(at.NetModule, at.Child1, at.LineFeed, cell.ee0cba58a6055402bbea91d0d0867a254.CellRef);
+                            fWriter.CreateProperty(at.NetModule, at.Child1, at.LineFeed, cell.ee0cba58a6055402bbea91d0d0867a254.CellRef);
                             break;
                         case "id":
-                            rd472c37ce7e74bc49727960fec02c9a3.WhatIWantToDo(at.Child1, cell.p0006428aa4ef4432929c09e89ae7fa13);
+                            fWriter.WhatIWantToDo(at.Child1, cell.p0006428aa4ef4432929c09e89ae7fa13);
                             break;
                         default:
-                            rd472c37ce7e74bc49727960fec02c9a3.CreateProperty(at.NetModule, at.Child1, at.LineFeed, at.Declined);
+                            fWriter.CreateProperty(at.NetModule, at.Child1, at.LineFeed, at.Declined);
                             break;
                     }
                 }
@@ -374,11 +374,11 @@ namespace FlexCel.XlsAdapter
                 // Child elements are written unchanged as stored raw XML strings.
                 foreach (string el in cell.v3d90fad530c34ba48debad32d20b6101)
                 {
-                    rd472c37ce7e74bc49727960fec02c9a3.ParseString(el);
+                    fWriter.ParseString(el);
                 }
-                rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+                fWriter.BothWays();
             }
-            rd472c37ce7e74bc49727960fec02c9a3.GetLocals();
+            fWriter.GetLocals();
         }
         #endregion
     }

@@ -23,21 +23,21 @@ namespace FlexCel.XlsAdapter
             if (blipId > 0)
             {
                 imageName = TDrawingMLWriter.VisitImport(shape.FromUInt32(TShapeOption.pib));
-                n3f809ea9702f4666aead4dae1af7a293.IsHostInList(rd472c37ce7e74bc49727960fec02c9a3, imageName, blipId, null, false);
+                DrawingWriter.IsHostInList(fWriter, imageName, blipId, null, false);
             }
 
-            rd472c37ce7e74bc49727960fec02c9a3.FindNextTool("shape", false);
+            fWriter.FindNextTool("shape", false);
 
             bool writeSpid = true;
             if (shape != null)
             {
                 if (!String.IsNullOrEmpty(shape.r652fea2b3be94807ae4baba3a5836421))
                 {
-                    rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("id", shape.r652fea2b3be94807ae4baba3a5836421);
+                    fWriter.LoadBindings("id", shape.r652fea2b3be94807ae4baba3a5836421);
                 }
                 else if (shape.GetMaxOf() > 0)
                 {
-                    rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("id", pce322e66b4d44ac69568e55350ced1d5(shape.GetMaxOf()));
+                    fWriter.LoadBindings("id", pce322e66b4d44ac69568e55350ced1d5(shape.GetMaxOf()));
                     writeSpid = false;
                 }
             }
@@ -49,31 +49,31 @@ namespace FlexCel.XlsAdapter
             string description = shapeOptions.AsUnicodeString(TShapeOption.wzDescription, null);
             if (description != null)
             {
-                rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("alt", description);
+                fWriter.LoadBindings("alt", description);
             }
 
             TShapeFill fill = null;
             TShapeLine line = null;
             if (shape != null)
             {
-                fill = shape.RemoveFolder(zcb25a91a51b44541bfbc930ce76d8d73, fillOption && !shape.c35a7fe2bba85485cb99dc88acdaa1cdc, true);
+                fill = shape.RemoveFolder(fXls, fillOption && !shape.c35a7fe2bba85485cb99dc88acdaa1cdc, true);
                 if (fill != null)
                 {
-                    if (!fill.HasFill) rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("filled", "f");
+                    if (!fill.HasFill) fWriter.LoadBindings("filled", "f");
 
                     string fillColor = o9a2e24571e614e96a8effcdd4c7e4e7e(fill.FillStyle);
-                    if (fillColor != null) rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("fillcolor", fillColor);
+                    if (fillColor != null) fWriter.LoadBindings("fillcolor", fillColor);
                 }
 
-                line = shape.ToStatement(zcb25a91a51b44541bfbc930ce76d8d73, true, !shape.c35a7fe2bba85485cb99dc88acdaa1cdc, false, 0, false);
+                line = shape.ToStatement(fXls, true, !shape.c35a7fe2bba85485cb99dc88acdaa1cdc, false, 0, false);
                 if (line != null)
                 {
-                    TFillStyle lineFill = line.GetLineFill(zcb25a91a51b44541bfbc930ce76d8d73);
-                    if (!line.HasLine || lineFill is TNoFill) rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("stroked", "f");
+                    TFillStyle lineFill = line.GetLineFill(fXls);
+                    if (!line.HasLine || lineFill is TNoFill) fWriter.LoadBindings("stroked", "f");
                     if (lineFill != null && !(lineFill is TNoFill))
                     {
                         string strokeColor = o9a2e24571e614e96a8effcdd4c7e4e7e(lineFill);
-                        if (strokeColor != null) rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("strokecolor", strokeColor);
+                        if (strokeColor != null) fWriter.LoadBindings("strokecolor", strokeColor);
                     }
 
                     if (line.LineStyle != null)
@@ -81,7 +81,7 @@ namespace FlexCel.XlsAdapter
                         int? lineWidth = line.LineStyle.Width;
                         if (lineWidth != null)
                         {
-                            rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("strokeweight", ((double)lineWidth.Value / 12700).ToString("0.##", CultureInfo.InvariantCulture) + "pt");
+                            fWriter.LoadBindings("strokeweight", ((double)lineWidth.Value / 12700).ToString("0.##", CultureInfo.InvariantCulture) + "pt");
                         }
                     }
                 }
@@ -92,67 +92,67 @@ namespace FlexCel.XlsAdapter
             {
                 style += shape.g3eebbfa95bc740619ea8ee0e720b6119 ? ";visibility:visible" : ";visibility:hidden";
             }
-            rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("style", style);
+            fWriter.LoadBindings("style", style);
 
-            rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("coordsize", "21600,21600");
-            rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("path", "m,l,21600r21600,l21600,xe");
+            fWriter.LoadBindings("coordsize", "21600,21600");
+            fWriter.LoadBindings("path", "m,l,21600r21600,l21600,xe");
             if (objectType == TObjectType.Comment)
             {
-                rd472c37ce7e74bc49727960fec02c9a3.CreateProperty("o", "spt", null, "202");
+                fWriter.CreateProperty("o", "spt", null, "202");
             }
             else
             {
-                rd472c37ce7e74bc49727960fec02c9a3.CreateProperty("o", "spt", null, "201");
+                fWriter.CreateProperty("o", "spt", null, "201");
             }
 
             if (shapeOptions.AsBool(TShapeOption.fFitTextToShape, false, 3))
             {
-                rd472c37ce7e74bc49727960fec02c9a3.CreateProperty("o", "insetmode", null, "auto");
+                fWriter.CreateProperty("o", "insetmode", null, "auto");
             }
 
             if (writeSpid && shape.GetMaxOf() >= 0)
             {
-                rd472c37ce7e74bc49727960fec02c9a3.CreateProperty("o", "spid", null, pce322e66b4d44ac69568e55350ced1d5(shape.GetMaxOf()));
+                fWriter.CreateProperty("o", "spid", null, pce322e66b4d44ac69568e55350ced1d5(shape.GetMaxOf()));
             }
             if (fill != null && fill.FillStyle != null && fill.HasFill)
             {
                 double opacity = zd923da90c5f64c0f8713a41e982b73ef(fill.FillStyle);
                 if (opacity < 1 && opacity >= 0 || fill.FillStyle.FillStyleType != TFillStyleType.Solid)
                 {
-                    rd472c37ce7e74bc49727960fec02c9a3.Test1747("fill");
-                    rd472c37ce7e74bc49727960fec02c9a3.FindKey("opacity", opacity);
+                    fWriter.Test1747("fill");
+                    fWriter.FindKey("opacity", opacity);
                     n45f4c09abc4e485e928decf2c76547e4(shape, fill.FillStyle);
-                    rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+                    fWriter.BothWays();
                 }
             }
 
-            rd472c37ce7e74bc49727960fec02c9a3.Test1747("stroke");
-            rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("joinstyle", g83885b8ce8144f48b89bfa6060c59602(line));
+            fWriter.Test1747("stroke");
+            fWriter.LoadBindings("joinstyle", g83885b8ce8144f48b89bfa6060c59602(line));
             if (line != null && line.HasLine && line.LineStyle != null)
             {
                 TLineDashing? dashing = line.LineStyle.Dashing;
                 if (dashing != null && dashing != TLineDashing.Solid)
                 {
                     string dashStyle = beae7b96eb43a41b3811782abad8f5f20(dashing.Value);
-                    if (!String.IsNullOrEmpty(dashStyle)) rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("dashstyle", dashStyle);
+                    if (!String.IsNullOrEmpty(dashStyle)) fWriter.LoadBindings("dashstyle", dashStyle);
                 }
 
                 TLineCap? lineCap = line.LineStyle.LineCap;
                 if (lineCap != null && lineCap != TLineCap.Flat)
                 {
                     string endCap = y25be8bce9f6b4ad783b032b0ed4bc68f(lineCap.Value);
-                    if (!String.IsNullOrEmpty(endCap)) rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("endcap", endCap);
+                    if (!String.IsNullOrEmpty(endCap)) fWriter.LoadBindings("endcap", endCap);
                 }
 
                 TCompoundLineType? compound = line.LineStyle.CompoundLineType;
                 if (compound != null && compound != TCompoundLineType.Single)
                 {
                     string lineStyle = yb2e64d940b9d4f3b85aeff3bd167381c(compound.Value);
-                    if (!String.IsNullOrEmpty(lineStyle)) rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("linestyle", lineStyle);
+                    if (!String.IsNullOrEmpty(lineStyle)) fWriter.LoadBindings("linestyle", lineStyle);
                 }
             }
 
-            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+            fWriter.BothWays();
 
             if (blipId > 0)
             {
@@ -161,30 +161,30 @@ namespace FlexCel.XlsAdapter
 
             if (objectType == TObjectType.Comment && shape != null && shape.GetCairoColor())
             {
-                rd472c37ce7e74bc49727960fec02c9a3.Test1747("shadow");
-                rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("on", "t");
-                rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("color", sb2b19007c1fa45c281dea48bf4f5c86e(shape.RunOpenQasm(zcb25a91a51b44541bfbc930ce76d8d73)));
-                rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("obscured", "t");
-                rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+                fWriter.Test1747("shadow");
+                fWriter.LoadBindings("on", "t");
+                fWriter.LoadBindings("color", sb2b19007c1fa45c281dea48bf4f5c86e(shape.RunOpenQasm(fXls)));
+                fWriter.LoadBindings("obscured", "t");
+                fWriter.BothWays();
             }
-            rd472c37ce7e74bc49727960fec02c9a3.Test1747("path");
+            fWriter.Test1747("path");
             if (objectType == TObjectType.Comment)
             {
-                rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("gradientshapeok", "t");
-                rd472c37ce7e74bc49727960fec02c9a3.CreateProperty("o", "connecttype", null, "none");
+                fWriter.LoadBindings("gradientshapeok", "t");
+                fWriter.CreateProperty("o", "connecttype", null, "none");
             }
             else
             {
-                rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("shadowok", yff8c784aee3648179bac4b116a8f8574(shapeOptions.AsBool(TShapeOption.fFillOK, false, 5)));
+                fWriter.LoadBindings("shadowok", yff8c784aee3648179bac4b116a8f8574(shapeOptions.AsBool(TShapeOption.fFillOK, false, 5)));
                 bool defaultOk = shape != null && shape.kac04383590814a03849e21cbe834e56e;
-                rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("strokeok", yff8c784aee3648179bac4b116a8f8574(shapeOptions.AsBool(TShapeOption.fFillOK, defaultOk, 3)));
-                rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("fillok", yff8c784aee3648179bac4b116a8f8574(shapeOptions.AsBool(TShapeOption.fFillOK, defaultOk, 0)));
+                fWriter.LoadBindings("strokeok", yff8c784aee3648179bac4b116a8f8574(shapeOptions.AsBool(TShapeOption.fFillOK, defaultOk, 3)));
+                fWriter.LoadBindings("fillok", yff8c784aee3648179bac4b116a8f8574(shapeOptions.AsBool(TShapeOption.fFillOK, defaultOk, 0)));
 
-                rd472c37ce7e74bc49727960fec02c9a3.CreateProperty("o", "extrusionok", null, "f");
-                rd472c37ce7e74bc49727960fec02c9a3.CreateProperty("o", "connecttype", null, "rect");
+                fWriter.CreateProperty("o", "extrusionok", null, "f");
+                fWriter.CreateProperty("o", "connecttype", null, "rect");
             }
 
-            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+            fWriter.BothWays();
 
             long lockFlags = shapeOptions.AsLong(TShapeOption.fLockAgainstGrouping, 0);
             if ((lockFlags & 0x0080) != 0 && (lockFlags & 0x800000) != 0)
@@ -192,7 +192,7 @@ namespace FlexCel.XlsAdapter
                 j5ffc8737682a4c1d8a4eefbc7e289516();
             }
 
-            rd472c37ce7e74bc49727960fec02c9a3.Test1747("textbox");
+            fWriter.Test1747("textbox");
 
             string textbox = "mso-direction-alt:auto";
             long fitFlags = shapeOptions.AsLong(TShapeOption.fFitTextToShape, 0);
@@ -221,7 +221,7 @@ namespace FlexCel.XlsAdapter
                 }
             }
 
-            rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("style", textbox);
+            fWriter.LoadBindings("style", textbox);
 
             jbcc52ffa86e6479da0e29351d192e321(shape);
 
@@ -230,14 +230,14 @@ namespace FlexCel.XlsAdapter
                 TTextObjectData caseInput = textData.Thisadjust as TTextObjectData;
                 if (caseInput != null)
                 {
-                    paf404015c3c740cebc5539ef16829a4c(caseInput.TestUnmap(zcb25a91a51b44541bfbc930ce76d8d73), objectType);
+                    paf404015c3c740cebc5539ef16829a4c(caseInput.TestUnmap(fXls), objectType);
                 }
             }
 
-            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+            fWriter.BothWays();
 
             CloneStateMachine(firstIndex, secondIndex, objectType, anchor, clientData, textData, sheetData);
-            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+            fWriter.BothWays();
         }
 
         private void jbcc52ffa86e6479da0e29351d192e321(TShapeOptionsRecord shape)
@@ -256,7 +256,7 @@ namespace FlexCel.XlsAdapter
             inset.Append(',');
             margin = shape.PerformRight(TShapeOption.dyTextBottom, 45720);
             inset.Append(margin);
-            rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("inset", inset.ToString());
+            fWriter.LoadBindings("inset", inset.ToString());
         }
 
         private static bool tff4f51839d8e464da738be4d79d49444(TShapeOptionsRecord shape)
@@ -271,19 +271,19 @@ namespace FlexCel.XlsAdapter
                 case TFillStyleType.Gradient:
                     if (fillStyle is TGradientFill gradient)
                     {
-                        rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("rotate", yff8c784aee3648179bac4b116a8f8574(gradient.RotateWithShape));
+                        fWriter.LoadBindings("rotate", yff8c784aee3648179bac4b116a8f8574(gradient.RotateWithShape));
                         w0baabb4b4eb241d4bffbf3b2a6dca38e(gradient.GradientStops);
 
                         TDrawingLinearGradient linear = gradient.GradientDef as TDrawingLinearGradient;
-                        if (linear != null && linear.Angle != 0) rd472c37ce7e74bc49727960fec02c9a3.FindKey("angle", linear.Angle);
+                        if (linear != null && linear.Angle != 0) fWriter.FindKey("angle", linear.Angle);
 
                         if (linear != null)
                         {
-                            rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("type", "gradient");
+                            fWriter.LoadBindings("type", "gradient");
                         }
                         else
                         {
-                            rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("type", "gradientRadial");
+                            fWriter.LoadBindings("type", "gradientRadial");
                         }
                     }
                     break;
@@ -294,17 +294,17 @@ namespace FlexCel.XlsAdapter
                         if (blipId > 0)
                         {
                             string imageName = TDrawingMLWriter.VisitImport(shape.FromUInt32(TShapeOption.fillBlip));
-                            n3f809ea9702f4666aead4dae1af7a293.IsHostInList(rd472c37ce7e74bc49727960fec02c9a3, imageName, blipId, null, false);
+                            DrawingWriter.IsHostInList(fWriter, imageName, blipId, null, false);
                             df1ca3bafb48946f392c04c1fde88d1cd(shape, blipId, imageName);
 
-                            rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("rotate", yff8c784aee3648179bac4b116a8f8574(blip.RotateWithShape));
+                            fWriter.LoadBindings("rotate", yff8c784aee3648179bac4b116a8f8574(blip.RotateWithShape));
                             if (blip.FillMode is TBlipFillStretch)
                             {
-                                rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("type", "frame");
+                                fWriter.LoadBindings("type", "frame");
                             }
                             else
                             {
-                                rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("type", "tile");
+                                fWriter.LoadBindings("type", "tile");
                             }
                         }
                     }
@@ -320,11 +320,11 @@ namespace FlexCel.XlsAdapter
 
         private void w0baabb4b4eb241d4bffbf3b2a6dca38e(TDrawingGradientStop[] stops)
         {
-            rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("color", sb2b19007c1fa45c281dea48bf4f5c86e(stops[0].Color));
-            rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("color2", sb2b19007c1fa45c281dea48bf4f5c86e(stops[stops.Length - 1].Color));
+            fWriter.LoadBindings("color", sb2b19007c1fa45c281dea48bf4f5c86e(stops[0].Color));
+            fWriter.LoadBindings("color2", sb2b19007c1fa45c281dea48bf4f5c86e(stops[stops.Length - 1].Color));
             if (stops.Length > 2)
             {
-                rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("colors", x1b8e91e506a34864a2ac0b7e6feb2738(stops));
+                fWriter.LoadBindings("colors", x1b8e91e506a34864a2ac0b7e6feb2738(stops));
             }
         }
 
@@ -460,7 +460,7 @@ namespace FlexCel.XlsAdapter
                 string name = TDrawingColor.ResizeImpl(color.System);
                 if (name != null) return name + m7e1f0b3d878f45e4b3c088e136fddd7b(TDrawingColor.FindError(color.System));
             }
-            else return THtmlColors.GetColor(color.ToColor(zcb25a91a51b44541bfbc930ce76d8d73));
+            else return THtmlColors.GetColor(color.ToColor(fXls));
 
             return null;
 
@@ -471,7 +471,7 @@ namespace FlexCel.XlsAdapter
             TSolidFill solid = fillStyle as TSolidFill;
             if (solid != null)
             {
-                TUIColor color = solid.Color.ToColor(zcb25a91a51b44541bfbc930ce76d8d73);
+                TUIColor color = solid.Color.ToColor(fXls);
                 return color.A / 255.0;
             }
             return 1;
@@ -485,44 +485,44 @@ namespace FlexCel.XlsAdapter
 
         private void j5ffc8737682a4c1d8a4eefbc7e289516()
         {
-            string distribution = rd472c37ce7e74bc49727960fec02c9a3.Distribution;
-            rd472c37ce7e74bc49727960fec02c9a3.Distribution = "o";
+            string distribution = fWriter.Distribution;
+            fWriter.Distribution = "o";
             try
             {
-                rd472c37ce7e74bc49727960fec02c9a3.Test1747("lock");
-                rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("aspectratio", "t");
+                fWriter.Test1747("lock");
+                fWriter.LoadBindings("aspectratio", "t");
 
-                rd472c37ce7e74bc49727960fec02c9a3.ToHttpUrl("ext", "urn:schemas-microsoft-com:vml", "edit");
-                rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+                fWriter.ToHttpUrl("ext", "urn:schemas-microsoft-com:vml", "edit");
+                fWriter.BothWays();
             }
             finally
             {
-                rd472c37ce7e74bc49727960fec02c9a3.Distribution = distribution;
+                fWriter.Distribution = distribution;
             }
         }
 
         private void paf404015c3c740cebc5539ef16829a4c(TRichString text, TObjectType objectType)
         {
-            string distribution = rd472c37ce7e74bc49727960fec02c9a3.Distribution;
-            rd472c37ce7e74bc49727960fec02c9a3.Distribution = null;
+            string distribution = fWriter.Distribution;
+            fWriter.Distribution = null;
             try
             {
-                rd472c37ce7e74bc49727960fec02c9a3.Test1747("div");
+                fWriter.Test1747("div");
 
-                rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("style", "text-align:left");
+                fWriter.LoadBindings("style", "text-align:left");
                 if (text != null && objectType != TObjectType.Comment)
                 {
-                    TFlxFormat f = zcb25a91a51b44541bfbc930ce76d8d73.GetDefaultFormat;
+                    TFlxFormat f = fXls.GetDefaultFormat;
                     f.Font.Name = "";
                     f.Font.Size20 = -1;
-                    rd472c37ce7e74bc49727960fec02c9a3.ParseString(text.IsSymbolFont(zcb25a91a51b44541bfbc930ce76d8d73, f.Font, THtmlVersion.Html_401, THtmlStyle.Simple, new UTF8Encoding(false), null, true, TEnterStyle.Legacy2003Xml, 1.0, new StringBuilder()));
+                    fWriter.ParseString(text.IsSymbolFont(fXls, f.Font, THtmlVersion.Html_401, THtmlStyle.Simple, new UTF8Encoding(false), null, true, TEnterStyle.Legacy2003Xml, 1.0, new StringBuilder()));
                 }
 
-                rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+                fWriter.BothWays();
             }
             finally
             {
-                rd472c37ce7e74bc49727960fec02c9a3.Distribution = distribution;
+                fWriter.Distribution = distribution;
             }
         }
     }

@@ -13,28 +13,28 @@ namespace FlexCel.XlsAdapter
 			if (node == null) return;
 			if (node.AtomValues) return;
 
-            rd472c37ce7e74bc49727960fec02c9a3.Test1747(Crd);
+            fWriter.Test1747(Crd);
 
-            rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("array", node.IsArray, false);
+            fWriter.RemoveByName("array", node.IsArray, false);
             // The rendered formula text becomes the element content after the array attribute.
             string aRef = TFormulaToText.DrawImageTop(node.Formula, 0, 0, er, f9c43c9ad5bff4e88bc6b33002fc7d0b3, true, true, false, false, true, FermionTerm.EntryPoint);
-            rd472c37ce7e74bc49727960fec02c9a3.MockIBots(aRef);
+            fWriter.MockIBots(aRef);
 
-            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+            fWriter.BothWays();
 		}
 
         private void SerializedPairsKubeSyncing(ArraySeq axp2)
         {
-            rd472c37ce7e74bc49727960fec02c9a3.Test1747("xmlColumnPr");
+            fWriter.Test1747("xmlColumnPr");
 
-            rd472c37ce7e74bc49727960fec02c9a3.FormatList("mapId", axp2.MapId, 0);
-            rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("xpath", axp2.XPath);
-            rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("denormalized", axp2.Denormalized, false);
-            rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("xmlDataType", axp2.XmlDataType);
-            rd472c37ce7e74bc49727960fec02c9a3.TestCNoId(axp2.Extensions);
+            fWriter.FormatList("mapId", axp2.MapId, 0);
+            fWriter.LoadBindings("xpath", axp2.XPath);
+            fWriter.RemoveByName("denormalized", axp2.Denormalized, false);
+            fWriter.LoadBindings("xmlDataType", axp2.XmlDataType);
+            fWriter.TestCNoId(axp2.Extensions);
 
 
-            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+            fWriter.BothWays();
         }
 
         private string TotalsFunctionToString(ShadeFunction dsu1)
@@ -58,16 +58,16 @@ namespace FlexCel.XlsAdapter
 
         private void OptFlexCelMutatingCurrency(TTableStyleOptions Prs0)
         {
-            rd472c37ce7e74bc49727960fec02c9a3.Test1747("tableStyleInfo");
+            fWriter.Test1747("tableStyleInfo");
 
-            rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("name", Prs0.Name);
+            fWriter.LoadBindings("name", Prs0.Name);
 
-            rd472c37ce7e74bc49727960fec02c9a3.ClassStart("showFirstColumn", Prs0.ShowFirstColumn);
-            rd472c37ce7e74bc49727960fec02c9a3.ClassStart("showLastColumn", Prs0.ShowLastColumn);
-            rd472c37ce7e74bc49727960fec02c9a3.ClassStart("showRowStripes", Prs0.ShowRowStripes);
-            rd472c37ce7e74bc49727960fec02c9a3.ClassStart("showColumnStripes", Prs0.ShowColumnStripes);
+            fWriter.ClassStart("showFirstColumn", Prs0.ShowFirstColumn);
+            fWriter.ClassStart("showLastColumn", Prs0.ShowLastColumn);
+            fWriter.ClassStart("showRowStripes", Prs0.ShowRowStripes);
+            fWriter.ClassStart("showColumnStripes", Prs0.ShowColumnStripes);
 
-            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+            fWriter.BothWays();
         }
 
         private string SourceTypeToString(ToDoUtterances ddqq)
@@ -139,7 +139,7 @@ namespace FlexCel.XlsAdapter
 			q7b027689b6bf40a3b9e6e909008d3619(bus);
 			// In strict mode these two blocks are skipped entirely, whatever the request type or
 			// sheet state.
-			if (!zcb25a91a51b44541bfbc930ce76d8d73.StrictOpenXml)
+			if (!fXls.StrictOpenXml)
 			{
 				if (req.RequestType > 0 || bus.NonceLock.LocaleCulture)
 				{
@@ -183,63 +183,63 @@ namespace FlexCel.XlsAdapter
 
 		private void IdSheetPr(TSheet lsn)
 		{
-			rd472c37ce7e74bc49727960fec02c9a3.Test1747("sheetPr");
+			fWriter.Test1747("sheetPr");
 			WriteSheetPrContent(lsn);
-			rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+			fWriter.BothWays();
 		}
 
 		private void WriteSheetPrContent(TSheet fre2f)
 		{
             if (fre2f.DefaultUser.ReplyIndex != null)
             {
-                rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("syncRef", new TCellAddress(fre2f.DefaultUser.ReplyIndex.SystemFilename + 1, fre2f.DefaultUser.ReplyIndex.AlphaUpper + 1).CellRef);
+                fWriter.LoadBindings("syncRef", new TCellAddress(fre2f.DefaultUser.ReplyIndex.SystemFilename + 1, fre2f.DefaultUser.ReplyIndex.AlphaUpper + 1).CellRef);
             }
 
-            rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("syncHorizontal", fre2f.DefaultUser.MachineKeyImpl.Unidentified, false);
-            rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("syncVertical", fre2f.DefaultUser.MachineKeyImpl.StringInequal, false);
-            rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("transitionEntry", fre2f.DefaultUser.MachineKeyImpl.FailedCount, false);
-            rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("transitionEvaluation", fre2f.DefaultUser.MachineKeyImpl.MouseHovering, false);
+            fWriter.RemoveByName("syncHorizontal", fre2f.DefaultUser.MachineKeyImpl.Unidentified, false);
+            fWriter.RemoveByName("syncVertical", fre2f.DefaultUser.MachineKeyImpl.StringInequal, false);
+            fWriter.RemoveByName("transitionEntry", fre2f.DefaultUser.MachineKeyImpl.FailedCount, false);
+            fWriter.RemoveByName("transitionEvaluation", fre2f.DefaultUser.MachineKeyImpl.MouseHovering, false);
 
             if (fre2f.XmlOpenTag != null)
             {
                 // The flag is negated, so published is true when IsDependency is false.
-                rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("published", !fre2f.XmlOpenTag.IsDependency, true);
-                rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("enableFormatConditionsCalculation", fre2f.XmlOpenTag.Figures, true);
+                fWriter.RemoveByName("published", !fre2f.XmlOpenTag.IsDependency, true);
+                fWriter.RemoveByName("enableFormatConditionsCalculation", fre2f.XmlOpenTag.Figures, true);
             }
 
 			// Dialog sheets never get a codeName, even when one is set.
 			if (!String.IsNullOrEmpty(fre2f.CodeName) && fre2f.WriteOnce != TSheetType.Dialog)
             {
-				rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("codeName", fre2f.CodeName);
+				fWriter.LoadBindings("codeName", fre2f.CodeName);
             }
 
-            rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("filterMode", fre2f.Cres3.LastTop, false);
+            fWriter.RemoveByName("filterMode", fre2f.Cres3.LastTop, false);
 
 			// Tab color is written only when it is not automatic.
 			if (fre2f.XmlOpenTag != null && !fre2f.XmlOpenTag.UsingVariable.IsAutomatic)
 			{
-				rd472c37ce7e74bc49727960fec02c9a3.Test1747("tabColor");
-				RequestResult.PrependNode(zcb25a91a51b44541bfbc930ce76d8d73, rd472c37ce7e74bc49727960fec02c9a3, fre2f.XmlOpenTag.UsingVariable, u924b61bd6bb54a96b8f8781562b9c6c9);
+				fWriter.Test1747("tabColor");
+				RequestResult.PrependNode(fXls, fWriter, fre2f.XmlOpenTag.UsingVariable, fConvertIndexedColorsToRgb);
 
-				rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+				fWriter.BothWays();
 			}
 
-			rd472c37ce7e74bc49727960fec02c9a3.Test1747("outlinePr");
-			rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("applyStyles", fre2f.DefaultUser.MachineKeyImpl.TestDupEmail, false);
-			rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("summaryBelow", fre2f.DefaultUser.MachineKeyImpl.GlowEffect, true);
-			rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("summaryRight", fre2f.DefaultUser.MachineKeyImpl.CurBufPages, true);
-			rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("showOutlineSymbols", fre2f.DefaultUser.MachineKeyImpl.TestScopes, true);
-			rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+			fWriter.Test1747("outlinePr");
+			fWriter.RemoveByName("applyStyles", fre2f.DefaultUser.MachineKeyImpl.TestDupEmail, false);
+			fWriter.RemoveByName("summaryBelow", fre2f.DefaultUser.MachineKeyImpl.GlowEffect, true);
+			fWriter.RemoveByName("summaryRight", fre2f.DefaultUser.MachineKeyImpl.CurBufPages, true);
+			fWriter.RemoveByName("showOutlineSymbols", fre2f.DefaultUser.MachineKeyImpl.TestScopes, true);
+			fWriter.BothWays();
 
-			rd472c37ce7e74bc49727960fec02c9a3.Test1747("pageSetUpPr");
-			rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("autoPageBreaks", fre2f.DefaultUser.MachineKeyImpl.NoEmailContent, true);
-			rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("fitToPage", fre2f.DefaultUser.MachineKeyImpl.MAKEREF, false);
-			rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+			fWriter.Test1747("pageSetUpPr");
+			fWriter.RemoveByName("autoPageBreaks", fre2f.DefaultUser.MachineKeyImpl.NoEmailContent, true);
+			fWriter.RemoveByName("fitToPage", fre2f.DefaultUser.MachineKeyImpl.MAKEREF, false);
+			fWriter.BothWays();
 		}
 
 		private void DoesNotInheritFromSpec(TSheet phg18252)
 		{
-			rd472c37ce7e74bc49727960fec02c9a3.Test1747("dimension");
+			fWriter.Test1747("dimension");
 			TXlsCellRange rng = phg18252.FindContact.RunGateCount(phg18252);
 			// A negative bottom row is clamped to zero so the range still yields a valid reference
 			// instead of a negative row.
@@ -253,83 +253,83 @@ namespace FlexCel.XlsAdapter
 			// start cell rather than a two-cell range.
 			if (end.Row < start.Row || end.Col < start.Col || start.CellRef == end.CellRef)
 			{
-				rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("ref", start.CellRef);
+				fWriter.LoadBindings("ref", start.CellRef);
 			}
 			else
 			{
-				rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("ref", start.CellRef + TFormulaMessages.TokenString(TFormulaToken.fmRangeSep) + end.CellRef);
+				fWriter.LoadBindings("ref", start.CellRef + TFormulaMessages.TokenString(TFormulaToken.fmRangeSep) + end.CellRef);
 			}
 
-			rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+			fWriter.BothWays();
 		}
 		private void WebSpec(TSheet jjld)
 		{
-			rd472c37ce7e74bc49727960fec02c9a3.Test1747("sheetViews");
+			fWriter.Test1747("sheetViews");
 			for (int i = 0; i < jjld.IntentProperty.Length; i++)
 			{
 				// The array index doubles as the workbookViewId of each view.
 				WriteSheetView(jjld.WriteOnce == TSheetType.Chart, jjld.IntentProperty[i], i);
 			}
-			rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+			fWriter.BothWays();
 		}
 
 		private void WriteSheetView(bool OriginXml2, SparkleProcess ssd1, int cws)
 		{
-			rd472c37ce7e74bc49727960fec02c9a3.Test1747("sheetView");
+			fWriter.Test1747("sheetView");
 			// Window protection is false when Atypes is null.
-			rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("windowProtection", f9c43c9ad5bff4e88bc6b33002fc7d0b3.RequestedBuckets.Atypes != null && f9c43c9ad5bff4e88bc6b33002fc7d0b3.RequestedBuckets.Atypes.TimezoneOffset, false);
+			fWriter.RemoveByName("windowProtection", f9c43c9ad5bff4e88bc6b33002fc7d0b3.RequestedBuckets.Atypes != null && f9c43c9ad5bff4e88bc6b33002fc7d0b3.RequestedBuckets.Atypes.TimezoneOffset, false);
 			TSheetOptions options = ssd1.NicknameRow.Options;
-			rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("showFormulas", ssd1.NicknameRow.ShowFormulas, false);
-			rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("showGridLines", ssd1.NicknameRow.ShowGridLines, true);
-			rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("showRowColHeaders", (options & TSheetOptions.ShowRowAndColumnHeaders) != 0, true);
-			rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("showZeros", (options & TSheetOptions.ZeroValues) != 0, true);
-			rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("rightToLeft", (options & TSheetOptions.RightToLeft) != 0, false);
-			rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("tabSelected", ssd1.NicknameRow.TabSelected, false);
+			fWriter.RemoveByName("showFormulas", ssd1.NicknameRow.ShowFormulas, false);
+			fWriter.RemoveByName("showGridLines", ssd1.NicknameRow.ShowGridLines, true);
+			fWriter.RemoveByName("showRowColHeaders", (options & TSheetOptions.ShowRowAndColumnHeaders) != 0, true);
+			fWriter.RemoveByName("showZeros", (options & TSheetOptions.ZeroValues) != 0, true);
+			fWriter.RemoveByName("rightToLeft", (options & TSheetOptions.RightToLeft) != 0, false);
+			fWriter.RemoveByName("tabSelected", ssd1.NicknameRow.TabSelected, false);
             if (ssd1.Inclock != null)
             {
-                rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("showRuler", ssd1.Inclock.ShowRuler, true);
+                fWriter.RemoveByName("showRuler", ssd1.Inclock.ShowRuler, true);
             }
-			rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("showOutlineSymbols", (options & TSheetOptions.OutlineSymbols) != 0, true);
-			rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("defaultGridColor", (options & TSheetOptions.AutomaticGridLineColors) != 0, true);
+			fWriter.RemoveByName("showOutlineSymbols", (options & TSheetOptions.OutlineSymbols) != 0, true);
+			fWriter.RemoveByName("defaultGridColor", (options & TSheetOptions.AutomaticGridLineColors) != 0, true);
 			if (ssd1.Inclock != null)
             {
-                rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("showWhiteSpace", ssd1.Inclock.ShowWhiteSpace, true);
+                fWriter.RemoveByName("showWhiteSpace", ssd1.Inclock.ShowWhiteSpace, true);
             }
 
 			// Page break preview takes precedence. Page layout is written only when page break
 			// preview is off and Inclock is present.
 			if ((options & TSheetOptions.PageBreakView) != 0)
 			{
-				rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("view", "pageBreakPreview");
+				fWriter.LoadBindings("view", "pageBreakPreview");
 			}
             else if (ssd1.Inclock != null && ssd1.Inclock.PageLayoutView)
             {
-                rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("view", "pageLayout");
+                fWriter.LoadBindings("view", "pageLayout");
             }
 
 			// Chart sheets get no topLeftCell, and zoomToFit is written only for them.
 			if (!OriginXml2)
 			{
-				rd472c37ce7e74bc49727960fec02c9a3.CheckBadFlags("topLeftCell", new TCellAddress(ssd1.NicknameRow.ReadDeferred + 1, ssd1.NicknameRow.InvalidMillis + 1));
+				fWriter.CheckBadFlags("topLeftCell", new TCellAddress(ssd1.NicknameRow.ReadDeferred + 1, ssd1.NicknameRow.InvalidMillis + 1));
 			}
 
-			rd472c37ce7e74bc49727960fec02c9a3.FormatList("colorId", ssd1.NicknameRow.IsNotDynamic(zcb25a91a51b44541bfbc930ce76d8d73).AsSucceeded(zcb25a91a51b44541bfbc930ce76d8d73, TAutomaticColor.DefaultForeground), 64);
+			fWriter.FormatList("colorId", ssd1.NicknameRow.IsNotDynamic(fXls).AsSucceeded(fXls, TAutomaticColor.DefaultForeground), 64);
             if (ssd1.Alias != null)
             {
-                rd472c37ce7e74bc49727960fec02c9a3.FormatList("zoomScale", ssd1.Alias.Zoom, 100);
+                fWriter.FormatList("zoomScale", ssd1.Alias.Zoom, 100);
             }
 
-			rd472c37ce7e74bc49727960fec02c9a3.FormatList("zoomScaleNormal", ssd1.NicknameRow.Compact, 0);
+			fWriter.FormatList("zoomScaleNormal", ssd1.NicknameRow.Compact, 0);
 
             if (ssd1.Inclock != null)
             {
-                rd472c37ce7e74bc49727960fec02c9a3.FormatList("zoomScalePageLayoutView", ssd1.Inclock.Zoom, 0);
+                fWriter.FormatList("zoomScalePageLayoutView", ssd1.Inclock.Zoom, 0);
             }
 
-			rd472c37ce7e74bc49727960fec02c9a3.FormatList("zoomScaleSheetLayoutView", ssd1.NicknameRow.HttpUserAgent, 0);
-			if (OriginXml2) rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("zoomToFit", ssd1.ZoomToFit, false);
+			fWriter.FormatList("zoomScaleSheetLayoutView", ssd1.NicknameRow.HttpUserAgent, 0);
+			if (OriginXml2) fWriter.RemoveByName("zoomToFit", ssd1.ZoomToFit, false);
 
-			rd472c37ce7e74bc49727960fec02c9a3.WhatIWantToDo("workbookViewId", cws);
+			fWriter.WhatIWantToDo("workbookViewId", cws);
 
 			WritePane(ssd1.NicknameRow, ssd1.StatIndex);
 			// The four values are the pane positions. A selection is written only for those that
@@ -344,33 +344,33 @@ namespace FlexCel.XlsAdapter
 
             WriteStoredXml(ssd1);
 
-            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+            fWriter.BothWays();
 		}
 
         private void WritePane(TWindow2Record vvw8, AdalConfig advw)
         {
             // A null pane writes no pane element at all.
             if (advw == null) return;
-            rd472c37ce7e74bc49727960fec02c9a3.Test1747("pane");
-            rd472c37ce7e74bc49727960fec02c9a3.FormatList("xSplit", advw.DisplayOrder, 0);
-            rd472c37ce7e74bc49727960fec02c9a3.FormatList("ySplit", advw.FlushLocker, 0);
-            rd472c37ce7e74bc49727960fec02c9a3.CheckBadFlags("topLeftCell", new TCellAddress(advw.DeleteToDo + 1, advw.MongoDefault + 1));
+            fWriter.Test1747("pane");
+            fWriter.FormatList("xSplit", advw.DisplayOrder, 0);
+            fWriter.FormatList("ySplit", advw.FlushLocker, 0);
+            fWriter.CheckBadFlags("topLeftCell", new TCellAddress(advw.DeleteToDo + 1, advw.MongoDefault + 1));
 
             string activePane = GetPaneName((TPanePosition)advw.ContentBox);
             // The top-left pane is left unwritten, so it is not emitted as an explicit attribute.
             if (activePane != "topLeft")
             {
-                rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("activePane", activePane);
+                fWriter.LoadBindings("activePane", activePane);
             }
 
             string state = GetPaneState(vvw8);
             // The split state is left unwritten; only frozen states are emitted.
             if (state != "split")
             {
-                rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("state", state);
+                fWriter.LoadBindings("state", state);
             }
 
-            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+            fWriter.BothWays();
         }
 
         private string GetPaneState(TWindow2Record g)

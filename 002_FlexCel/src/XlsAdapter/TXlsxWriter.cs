@@ -17,15 +17,15 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		internal const string ce703cbfe92734a978c045a7c10943471 = "\x0000" + "Sheet" + "\x0002";
 
-		private readonly TOpenXmlWriter rd472c37ce7e74bc49727960fec02c9a3;
-		private readonly TXlsxNamespaces m57ec1e49827345e68f6c26527b128a82;
-		private readonly ExcelFile zcb25a91a51b44541bfbc930ce76d8d73;
-		private readonly TWorkbook sa6e1466dfe524a569ddcc74f109e88c4;
+		private readonly TOpenXmlWriter fWriter;
+		private readonly TXlsxNamespaces fNamespaces;
+		private readonly ExcelFile fXls;
+		private readonly TWorkbook fWorkbook;
 		private readonly CV_LineSection f02f8128824b840bcbed54cffcd8a07cf;
-		private readonly bool u924b61bd6bb54a96b8f8781562b9c6c9;
+		private readonly bool fConvertIndexedColorsToRgb;
 		private readonly FlexCel.Core.FermionTerm tb64b23ec51a8422994cb36375752f4f6;
 
-		public readonly TDrawingMLWriter n3f809ea9702f4666aead4dae1af7a293;
+		public readonly TDrawingMLWriter DrawingWriter;
 
 		/// <summary>
 		/// The relationship helper and the workbook data are captured once. Every writer method
@@ -33,31 +33,31 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		internal TXlsxWriter(TOpenXmlWriter writer, FlexCel.Core.ExcelFile excelFile, TWorkbook workbook, CV_LineSection section, bool option)
 		{
-			rd472c37ce7e74bc49727960fec02c9a3 = writer;
-			m57ec1e49827345e68f6c26527b128a82 = writer.QueryClause;
-			zcb25a91a51b44541bfbc930ce76d8d73 = excelFile;
-			sa6e1466dfe524a569ddcc74f109e88c4 = workbook;
-			n3f809ea9702f4666aead4dae1af7a293 = new TDrawingMLWriter(writer, excelFile, workbook);
+			fWriter = writer;
+			fNamespaces = writer.QueryClause;
+			fXls = excelFile;
+			fWorkbook = workbook;
+			DrawingWriter = new TDrawingMLWriter(writer, excelFile, workbook);
 			f02f8128824b840bcbed54cffcd8a07cf = section;
-			u924b61bd6bb54a96b8f8781562b9c6c9 = option;
+			fConvertIndexedColorsToRgb = option;
 			tb64b23ec51a8422994cb36375752f4f6 = excelFile.OneGig;
 		}
 
 		internal TWorkbookGlobals f9c43c9ad5bff4e88bc6b33002fc7d0b3
 		{
-			get { return sa6e1466dfe524a569ddcc74f109e88c4.Globals; }
+			get { return fWorkbook.Globals; }
 		}
 
 		internal void PutRecord(TProtection protection, byte[] data, bool isMacroEnabled, bool isTemplate)
 		{
-			sa6e1466dfe524a569ddcc74f109e88c4.GetHttpVerb();
+			fWorkbook.GetHttpVerb();
 			f9c43c9ad5bff4e88bc6b33002fc7d0b3.fbd09b31a49ec455e9cc30bcec2c1b76c.PutBuffer();
 			// The tables take their column names from their header rows before any formula that names a column is written.
-			for (int i = 0; i < sa6e1466dfe524a569ddcc74f109e88c4._Sheets.u583d064429a74a0e99d53aa6d21d4912; i++)
+			for (int i = 0; i < fWorkbook._Sheets.u583d064429a74a0e99d53aa6d21d4912; i++)
 			{
-				TSheet sheet = sa6e1466dfe524a569ddcc74f109e88c4._Sheets[i];
+				TSheet sheet = fWorkbook._Sheets[i];
 				for (int t = 0; t < sheet.InvalidRequest.Count; t++)
-					sheet.InvalidRequest[t].ya4447dc7252a49a0a3a22b9ef1773b79.t77ae682f06c54d2bb96fb4eb56bc9ac1(zcb25a91a51b44541bfbc930ce76d8d73, sheet.InvalidRequest[t], null, sheet.FindContact, false);
+					sheet.InvalidRequest[t].ya4447dc7252a49a0a3a22b9ef1773b79.t77ae682f06c54d2bb96fb4eb56bc9ac1(fXls, sheet.InvalidRequest[t], null, sheet.FindContact, false);
 			}
 
 			// The workbook part is written first, and the other parts follow in this fixed order.
@@ -65,7 +65,7 @@ namespace FlexCel.XlsAdapter
 			ProcessQueue();
 			Expire();
 			Decode();
-			n3f809ea9702f4666aead4dae1af7a293.UpdateContents(false);
+			DrawingWriter.UpdateContents(false);
 			GetViewEngine();
 			ParseWith(isMacroEnabled);
 			SetStaticType();
@@ -115,19 +115,19 @@ namespace FlexCel.XlsAdapter
 				contentType = "application/vnd.openxmlformats-officedocument.spreadsheetml.sheet.main+xml";
 			}
 			// The part's content type must be registered before the root element is opened.
-			rd472c37ce7e74bc49727960fec02c9a3.ExistsAsync(TXlsxNamespaces.Group.ToString(), contentType);
-			rd472c37ce7e74bc49727960fec02c9a3.Keypad2(null, m57ec1e49827345e68f6c26527b128a82.NextFireTime);
-			rd472c37ce7e74bc49727960fec02c9a3.UnboundType("workbook", true);
+			fWriter.ExistsAsync(TXlsxNamespaces.Group.ToString(), contentType);
+			fWriter.Keypad2(null, fNamespaces.NextFireTime);
+			fWriter.UnboundType("workbook", true);
 			// The conformance attribute is added only for Strict Open XML output. Transitional
 			// output leaves it off.
-			if (zcb25a91a51b44541bfbc930ce76d8d73.StrictOpenXml)
+			if (fXls.StrictOpenXml)
 			{
-				rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("conformance", "strict");
+				fWriter.LoadBindings("conformance", "strict");
 			}
 
 			WritePrepare();
 
-			rd472c37ce7e74bc49727960fec02c9a3.GetLocals();
+			fWriter.GetLocals();
 		}
 
 		private void WritePrepare()
@@ -161,13 +161,13 @@ namespace FlexCel.XlsAdapter
 
 		private void GetMonthNumber()
 		{
-			rd472c37ce7e74bc49727960fec02c9a3.Test1747("fileVersion");
-			rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("appName", "xl");
-			rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("rupBuild", "4506");
-			rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("lastEdited", "4");
-			rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("lowestEdited", "4");
-			rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("codeName", f9c43c9ad5bff4e88bc6b33002fc7d0b3.r90f73f6f61d5486291e13a00e9d0912b);
-			rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+			fWriter.Test1747("fileVersion");
+			fWriter.LoadBindings("appName", "xl");
+			fWriter.LoadBindings("rupBuild", "4506");
+			fWriter.LoadBindings("lastEdited", "4");
+			fWriter.LoadBindings("lowestEdited", "4");
+			fWriter.LoadBindings("codeName", f9c43c9ad5bff4e88bc6b33002fc7d0b3.r90f73f6f61d5486291e13a00e9d0912b);
+			fWriter.BothWays();
 		}
 
 		private void NDCTest1()
@@ -176,72 +176,72 @@ namespace FlexCel.XlsAdapter
 			// method emits nothing.
 			if (f9c43c9ad5bff4e88bc6b33002fc7d0b3.ubf92da9c2a064f46a7c7ab52a460352f.Impulse == null) return;
 
-			rd472c37ce7e74bc49727960fec02c9a3.Test1747("fileSharing");
-			rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("readOnlyRecommended", f9c43c9ad5bff4e88bc6b33002fc7d0b3.ubf92da9c2a064f46a7c7ab52a460352f.Impulse.c01352fc3462a445492387f70c25666b8, false);
+			fWriter.Test1747("fileSharing");
+			fWriter.RemoveByName("readOnlyRecommended", f9c43c9ad5bff4e88bc6b33002fc7d0b3.ubf92da9c2a064f46a7c7ab52a460352f.Impulse.c01352fc3462a445492387f70c25666b8, false);
 			string userName = f9c43c9ad5bff4e88bc6b33002fc7d0b3.ubf92da9c2a064f46a7c7ab52a460352f.Impulse.e38c929955a434ac59b588705a0b33e1d;
-			if (sa6e1466dfe524a569ddcc74f109e88c4.Globals.ubf92da9c2a064f46a7c7ab52a460352f.CommandStore != null)
+			if (fWorkbook.Globals.ubf92da9c2a064f46a7c7ab52a460352f.CommandStore != null)
 			{
-				rd472c37ce7e74bc49727960fec02c9a3.ComputeAlign("reservationPassword", f9c43c9ad5bff4e88bc6b33002fc7d0b3.ubf92da9c2a064f46a7c7ab52a460352f.Impulse.ca1c886a97d09451eb840884ebd1d0d39, 4);
+				fWriter.ComputeAlign("reservationPassword", f9c43c9ad5bff4e88bc6b33002fc7d0b3.ubf92da9c2a064f46a7c7ab52a460352f.Impulse.ca1c886a97d09451eb840884ebd1d0d39, 4);
 				// When the reservation password is written, an empty user name is replaced by a
 				// single space, so userName is never empty in that case.
 				if (string.IsNullOrEmpty(userName)) userName = " ";
 			}
-			rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("userName", userName);
-			rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+			fWriter.LoadBindings("userName", userName);
+			fWriter.BothWays();
 		}
 
 		private void ColumnString()
 		{
-			rd472c37ce7e74bc49727960fec02c9a3.FindNextTool("workbookPr" , false);
-			rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("autoCompressPictures", f9c43c9ad5bff4e88bc6b33002fc7d0b3.n0ac5a39eacb84219b34fc07e99ee8837, true);
-			rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("backupFile", f9c43c9ad5bff4e88bc6b33002fc7d0b3.AnyOperand, false);
+			fWriter.FindNextTool("workbookPr" , false);
+			fWriter.RemoveByName("autoCompressPictures", f9c43c9ad5bff4e88bc6b33002fc7d0b3.n0ac5a39eacb84219b34fc07e99ee8837, true);
+			fWriter.RemoveByName("backupFile", f9c43c9ad5bff4e88bc6b33002fc7d0b3.AnyOperand, false);
 			// checkCompatibility is true only when both flags hold.
-			rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("checkCompatibility", f9c43c9ad5bff4e88bc6b33002fc7d0b3.nb127e41aef514eaa9f9322836328cf76 && f9c43c9ad5bff4e88bc6b33002fc7d0b3.Contains, false);
-			rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("codeName", f9c43c9ad5bff4e88bc6b33002fc7d0b3.f00dbac5b3cf444b0935989bbb64e728c);
-			rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("date1904", f9c43c9ad5bff4e88bc6b33002fc7d0b3.MarshalAs, false);
-			rd472c37ce7e74bc49727960fec02c9a3.FormatList("defaultThemeVersion", f9c43c9ad5bff4e88bc6b33002fc7d0b3.q7d2381fbd90146a6add6a330e2233c0e.ThemeVersion, 0);
+			fWriter.RemoveByName("checkCompatibility", f9c43c9ad5bff4e88bc6b33002fc7d0b3.nb127e41aef514eaa9f9322836328cf76 && f9c43c9ad5bff4e88bc6b33002fc7d0b3.Contains, false);
+			fWriter.LoadBindings("codeName", f9c43c9ad5bff4e88bc6b33002fc7d0b3.f00dbac5b3cf444b0935989bbb64e728c);
+			fWriter.RemoveByName("date1904", f9c43c9ad5bff4e88bc6b33002fc7d0b3.MarshalAs, false);
+			fWriter.FormatList("defaultThemeVersion", f9c43c9ad5bff4e88bc6b33002fc7d0b3.q7d2381fbd90146a6add6a330e2233c0e.ThemeVersion, 0);
 			// These pivot-related attributes, and the two blocks below, are written only when the
 			// extra property set exists. When it is null, all of them are left at their defaults.
 			if (f9c43c9ad5bff4e88bc6b33002fc7d0b3.Hierarchy != null)
 			{
-				rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("filterPrivacy", f9c43c9ad5bff4e88bc6b33002fc7d0b3.Hierarchy.j4c2472a6f5f8439a8bf1c29ab7ff91bd, false);
-				rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("hidePivotFieldList", f9c43c9ad5bff4e88bc6b33002fc7d0b3.Hierarchy.m2e74992dd6174f31b4aa6c29bd4a8b0d, false);
-				rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("promptedSolutions", f9c43c9ad5bff4e88bc6b33002fc7d0b3.Hierarchy.e8eab9e79f6a843968b66f4d43ecb61de, false);
-				rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("publishItems", f9c43c9ad5bff4e88bc6b33002fc7d0b3.Hierarchy.tac5943203c1644afb37988d666b50183, false);
+				fWriter.RemoveByName("filterPrivacy", f9c43c9ad5bff4e88bc6b33002fc7d0b3.Hierarchy.j4c2472a6f5f8439a8bf1c29ab7ff91bd, false);
+				fWriter.RemoveByName("hidePivotFieldList", f9c43c9ad5bff4e88bc6b33002fc7d0b3.Hierarchy.m2e74992dd6174f31b4aa6c29bd4a8b0d, false);
+				fWriter.RemoveByName("promptedSolutions", f9c43c9ad5bff4e88bc6b33002fc7d0b3.Hierarchy.e8eab9e79f6a843968b66f4d43ecb61de, false);
+				fWriter.RemoveByName("publishItems", f9c43c9ad5bff4e88bc6b33002fc7d0b3.Hierarchy.tac5943203c1644afb37988d666b50183, false);
 			}
-			rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("refreshAllConnections", f9c43c9ad5bff4e88bc6b33002fc7d0b3.Isinst, false);
-			rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("saveExternalLinkValues", f9c43c9ad5bff4e88bc6b33002fc7d0b3.g0fa4e68e39244de1a2c015ca98e2f11d, true);
+			fWriter.RemoveByName("refreshAllConnections", f9c43c9ad5bff4e88bc6b33002fc7d0b3.Isinst, false);
+			fWriter.RemoveByName("saveExternalLinkValues", f9c43c9ad5bff4e88bc6b33002fc7d0b3.g0fa4e68e39244de1a2c015ca98e2f11d, true);
 			// The stored flag is negated here, so the attribute is true when the flag is false.
-			rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("showBorderUnselectedTables", !f9c43c9ad5bff4e88bc6b33002fc7d0b3.n9d9209f003bd43c993f7a52a194e7c76, true);
+			fWriter.RemoveByName("showBorderUnselectedTables", !f9c43c9ad5bff4e88bc6b33002fc7d0b3.n9d9209f003bd43c993f7a52a194e7c76, true);
 			if (f9c43c9ad5bff4e88bc6b33002fc7d0b3.Hierarchy != null)
 			{
-				rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("showInkAnnotation", f9c43c9ad5bff4e88bc6b33002fc7d0b3.Hierarchy.acd683ffd0d4d442f87080be45d9fa89f, true);
+				fWriter.RemoveByName("showInkAnnotation", f9c43c9ad5bff4e88bc6b33002fc7d0b3.Hierarchy.acd683ffd0d4d442f87080be45d9fa89f, true);
 			}
 			// Values other than these two cases write no showObjects attribute.
 			switch (f9c43c9ad5bff4e88bc6b33002fc7d0b3.TableNameRegex)
 			{
 				case THideObjects.ShowPlaceholder:
-					rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("showObjects", "placeholders");
+					fWriter.LoadBindings("showObjects", "placeholders");
 					break;
 				case THideObjects.HideAll:
-					rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("showObjects", "none");
+					fWriter.LoadBindings("showObjects", "none");
 					break;
 			}
 			if (f9c43c9ad5bff4e88bc6b33002fc7d0b3.Hierarchy != null)
 			{
-				rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("showPivotChartFilter", f9c43c9ad5bff4e88bc6b33002fc7d0b3.Hierarchy.s9550552220864db09eaeaa14c16db0df, false);
+				fWriter.RemoveByName("showPivotChartFilter", f9c43c9ad5bff4e88bc6b33002fc7d0b3.Hierarchy.s9550552220864db09eaeaa14c16db0df, false);
 			}
 			// Values other than these two cases write no updateLinks attribute.
 			switch (f9c43c9ad5bff4e88bc6b33002fc7d0b3.k0428979319794b1985715176bbd6dc3a)
 			{
 				case TUpdateLinks.GotIndexes:
-					rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("updateLinks", "never");
+					fWriter.LoadBindings("updateLinks", "never");
 					break;
 				case TUpdateLinks.SimpleOperand:
-					rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("updateLinks", "always");
+					fWriter.LoadBindings("updateLinks", "always");
 					break;
 			}
-			rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+			fWriter.BothWays();
 		}
 
 		private void FreeLibrary()
@@ -253,32 +253,32 @@ namespace FlexCel.XlsAdapter
 				&& f9c43c9ad5bff4e88bc6b33002fc7d0b3.d9f112f7b3848487fb23839572bb42e72.YuiLoaderHttp == null 
 				&& f9c43c9ad5bff4e88bc6b33002fc7d0b3.d9f112f7b3848487fb23839572bb42e72.WaitTimeout == null) return;
 
-			rd472c37ce7e74bc49727960fec02c9a3.Test1747("workbookProtection");
+			fWriter.Test1747("workbookProtection");
 			if (f9c43c9ad5bff4e88bc6b33002fc7d0b3.d9f112f7b3848487fb23839572bb42e72.WaitTimeout != null)
 			{
 				// The legacy password and the hashed form are exclusive. The legacy branch wins
 				// when both flags are set, and neither is written when both are clear.
 				if (f9c43c9ad5bff4e88bc6b33002fc7d0b3.d9f112f7b3848487fb23839572bb42e72.WaitTimeout.r91cab4ee4e1f4e8eaab8f0aaa493a74d)
 				{
-					rd472c37ce7e74bc49727960fec02c9a3.ComputeAlign("workbookPassword", f9c43c9ad5bff4e88bc6b33002fc7d0b3.d9f112f7b3848487fb23839572bb42e72.WaitTimeout.GetIndentLevel(), 0);
+					fWriter.ComputeAlign("workbookPassword", f9c43c9ad5bff4e88bc6b33002fc7d0b3.d9f112f7b3848487fb23839572bb42e72.WaitTimeout.GetIndentLevel(), 0);
 				}
 				else if (f9c43c9ad5bff4e88bc6b33002fc7d0b3.d9f112f7b3848487fb23839572bb42e72.WaitTimeout.uaaf6cf1e219448c184219e7b89a601f4)
 				{
-					rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("workbookAlgorithmName", f9c43c9ad5bff4e88bc6b33002fc7d0b3.d9f112f7b3848487fb23839572bb42e72.WaitTimeout.Signaler);
-					rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("workbookHashValue", f9c43c9ad5bff4e88bc6b33002fc7d0b3.d9f112f7b3848487fb23839572bb42e72.WaitTimeout.InsertUtilRaw);
-					rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("workbookSaltValue", f9c43c9ad5bff4e88bc6b33002fc7d0b3.d9f112f7b3848487fb23839572bb42e72.WaitTimeout.IndexDir);
-					rd472c37ce7e74bc49727960fec02c9a3.WhatIWantToDo("workbookSpinCount", f9c43c9ad5bff4e88bc6b33002fc7d0b3.d9f112f7b3848487fb23839572bb42e72.WaitTimeout.ReparsePoint);
+					fWriter.LoadBindings("workbookAlgorithmName", f9c43c9ad5bff4e88bc6b33002fc7d0b3.d9f112f7b3848487fb23839572bb42e72.WaitTimeout.Signaler);
+					fWriter.LoadBindings("workbookHashValue", f9c43c9ad5bff4e88bc6b33002fc7d0b3.d9f112f7b3848487fb23839572bb42e72.WaitTimeout.InsertUtilRaw);
+					fWriter.LoadBindings("workbookSaltValue", f9c43c9ad5bff4e88bc6b33002fc7d0b3.d9f112f7b3848487fb23839572bb42e72.WaitTimeout.IndexDir);
+					fWriter.WhatIWantToDo("workbookSpinCount", f9c43c9ad5bff4e88bc6b33002fc7d0b3.d9f112f7b3848487fb23839572bb42e72.WaitTimeout.ReparsePoint);
 				}
 			}
-			rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("lockStructure", f9c43c9ad5bff4e88bc6b33002fc7d0b3.d9f112f7b3848487fb23839572bb42e72.TileSize != null && f9c43c9ad5bff4e88bc6b33002fc7d0b3.d9f112f7b3848487fb23839572bb42e72.TileSize.IsEnabled, false);
-			rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("lockWindows", f9c43c9ad5bff4e88bc6b33002fc7d0b3.d9f112f7b3848487fb23839572bb42e72.Atypes != null && f9c43c9ad5bff4e88bc6b33002fc7d0b3.d9f112f7b3848487fb23839572bb42e72.Atypes.ib75e45be09c84170b0589d885cb68f88, false);
-			rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("lockRevision", f9c43c9ad5bff4e88bc6b33002fc7d0b3.d9f112f7b3848487fb23839572bb42e72.YuiLoaderHttp != null && f9c43c9ad5bff4e88bc6b33002fc7d0b3.d9f112f7b3848487fb23839572bb42e72.YuiLoaderHttp.ib75e45be09c84170b0589d885cb68f88, false);
-			rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+			fWriter.RemoveByName("lockStructure", f9c43c9ad5bff4e88bc6b33002fc7d0b3.d9f112f7b3848487fb23839572bb42e72.TileSize != null && f9c43c9ad5bff4e88bc6b33002fc7d0b3.d9f112f7b3848487fb23839572bb42e72.TileSize.IsEnabled, false);
+			fWriter.RemoveByName("lockWindows", f9c43c9ad5bff4e88bc6b33002fc7d0b3.d9f112f7b3848487fb23839572bb42e72.Atypes != null && f9c43c9ad5bff4e88bc6b33002fc7d0b3.d9f112f7b3848487fb23839572bb42e72.Atypes.ib75e45be09c84170b0589d885cb68f88, false);
+			fWriter.RemoveByName("lockRevision", f9c43c9ad5bff4e88bc6b33002fc7d0b3.d9f112f7b3848487fb23839572bb42e72.YuiLoaderHttp != null && f9c43c9ad5bff4e88bc6b33002fc7d0b3.d9f112f7b3848487fb23839572bb42e72.YuiLoaderHttp.ib75e45be09c84170b0589d885cb68f88, false);
+			fWriter.BothWays();
 		}
 
 		private void TestLinqWhere()
 		{
-			rd472c37ce7e74bc49727960fec02c9a3.Test1747("bookViews");
+			fWriter.Test1747("bookViews");
 			
 			// Null entries in the view list are skipped and not written as empty views.
 			foreach (TWindow1Record view in f9c43c9ad5bff4e88bc6b33002fc7d0b3.ClauseHandlers)
@@ -286,78 +286,78 @@ namespace FlexCel.XlsAdapter
 				if (view != null) WriteWorkbookView(view);
 			}
 			
-			rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+			fWriter.BothWays();
 		}
 
 		private void WriteWorkbookView(TWindow1Record view)
 		{
-			rd472c37ce7e74bc49727960fec02c9a3.Test1747("workbookView");
+			fWriter.Test1747("workbookView");
 			// activeTab and firstSheet are written only when positive, so a value of 0 (or a
 			// negative one) leaves the attribute off.
-			if (view.a1494f6665b6b41c6825ac35ac6974499 > 0) rd472c37ce7e74bc49727960fec02c9a3.WhatIWantToDo("activeTab", view.a1494f6665b6b41c6825ac35ac6974499);
-			if (view.qbe590422677044569b0ad47d53eb2f34 > 0) rd472c37ce7e74bc49727960fec02c9a3.WhatIWantToDo("firstSheet", view.qbe590422677044569b0ad47d53eb2f34);
-			rd472c37ce7e74bc49727960fec02c9a3.WhatIWantToDo("xWindow", view.q32e8b716c2a8493a85f5cf66995b789f);
-			rd472c37ce7e74bc49727960fec02c9a3.WhatIWantToDo("yWindow", view.p62a8222aea66430ca043e16b2e18acf8);
-			rd472c37ce7e74bc49727960fec02c9a3.WhatIWantToDo("windowWidth", view.rf1a6d140a2b94a078a771f7e634342da);
-			rd472c37ce7e74bc49727960fec02c9a3.WhatIWantToDo("windowHeight", view.ucd95ad32ccb344829472f453e8ba5561);
+			if (view.a1494f6665b6b41c6825ac35ac6974499 > 0) fWriter.WhatIWantToDo("activeTab", view.a1494f6665b6b41c6825ac35ac6974499);
+			if (view.qbe590422677044569b0ad47d53eb2f34 > 0) fWriter.WhatIWantToDo("firstSheet", view.qbe590422677044569b0ad47d53eb2f34);
+			fWriter.WhatIWantToDo("xWindow", view.q32e8b716c2a8493a85f5cf66995b789f);
+			fWriter.WhatIWantToDo("yWindow", view.p62a8222aea66430ca043e16b2e18acf8);
+			fWriter.WhatIWantToDo("windowWidth", view.rf1a6d140a2b94a078a771f7e634342da);
+			fWriter.WhatIWantToDo("windowHeight", view.ucd95ad32ccb344829472f453e8ba5561);
 			// A tab ratio of exactly 600 is left out and any other value is written.
-			if (view.v61525ecf25f4447e935756b933296979 != 600) rd472c37ce7e74bc49727960fec02c9a3.WhatIWantToDo("tabRatio", view.v61525ecf25f4447e935756b933296979);
-			rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("minimized", (view.gba9823efacfc4c84be9dc5bad3899828 & 2) != 0, false);
-			rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("showHorizontalScroll", (view.gba9823efacfc4c84be9dc5bad3899828 & 8) != 0, true);
-			rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("showVerticalScroll", (view.gba9823efacfc4c84be9dc5bad3899828 & 16) != 0, true);
-			rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("showSheetTabs", (view.gba9823efacfc4c84be9dc5bad3899828 & 32) != 0, true);
+			if (view.v61525ecf25f4447e935756b933296979 != 600) fWriter.WhatIWantToDo("tabRatio", view.v61525ecf25f4447e935756b933296979);
+			fWriter.RemoveByName("minimized", (view.gba9823efacfc4c84be9dc5bad3899828 & 2) != 0, false);
+			fWriter.RemoveByName("showHorizontalScroll", (view.gba9823efacfc4c84be9dc5bad3899828 & 8) != 0, true);
+			fWriter.RemoveByName("showVerticalScroll", (view.gba9823efacfc4c84be9dc5bad3899828 & 16) != 0, true);
+			fWriter.RemoveByName("showSheetTabs", (view.gba9823efacfc4c84be9dc5bad3899828 & 32) != 0, true);
 			// This flag is inverted: bit 64 set means date grouping is off, so the attribute value
 			// is true only when the bit is clear.
-			rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("autoFilterDateGrouping", (view.gba9823efacfc4c84be9dc5bad3899828 & 64) == 0, true);
+			fWriter.RemoveByName("autoFilterDateGrouping", (view.gba9823efacfc4c84be9dc5bad3899828 & 64) == 0, true);
 			// Bit 4 is tested before bit 1, so a view with both bits set is written as veryHidden,
 			// not hidden.
 			if ((view.gba9823efacfc4c84be9dc5bad3899828 & 4) != 0)
 			{
-				rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("visibility", "veryHidden");
+				fWriter.LoadBindings("visibility", "veryHidden");
 			}
 			else if ((view.gba9823efacfc4c84be9dc5bad3899828 & 1) != 0)
 			{
-				rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("visibility", "hidden");
+				fWriter.LoadBindings("visibility", "hidden");
 			}
-			rd472c37ce7e74bc49727960fec02c9a3.TestCNoId(view.CarriageReturn);
-			rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+			fWriter.TestCNoId(view.CarriageReturn);
+			fWriter.BothWays();
 		}
 
 		private void ClosePopup()
 		{
-			rd472c37ce7e74bc49727960fec02c9a3.Test1747("sheets");
+			fWriter.Test1747("sheets");
 			
 			for (int i = 0; i < f9c43c9ad5bff4e88bc6b33002fc7d0b3.xcaf6572360814fcc9937b1ea2890057d; i++)
 			{
 				// Sheets of type Other are skipped, but the loop index is still passed on. Sheet
 				// part numbers therefore follow the sheet's position in the workbook, not how many
 				// sheets were written, and gaps are possible.
-				if (sa6e1466dfe524a569ddcc74f109e88c4._Sheets[i].ybd5d52be74d44e0a9df1657eb8501f85 == TSheetType.Other) continue;
+				if (fWorkbook._Sheets[i].ybd5d52be74d44e0a9df1657eb8501f85 == TSheetType.Other) continue;
 				WriteSheet(f9c43c9ad5bff4e88bc6b33002fc7d0b3.y20fb6cefc1e447b1ac9d2c6dff5049c1.k568ce444e6bd4df49cc064dee3635576[i], f9c43c9ad5bff4e88bc6b33002fc7d0b3.y20fb6cefc1e447b1ac9d2c6dff5049c1.AddAction(i), i);
 			}
-			rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+			fWriter.BothWays();
 		}
 
 		private void WriteSheet(TBoundSheetRecord sheet, int sheetId, int sheetIndex)
 		{
-			rd472c37ce7e74bc49727960fec02c9a3.FindNextTool("sheet", false);
-			rd472c37ce7e74bc49727960fec02c9a3.XMLBody("name", sheet.p9cba288dbe00460eb37496d83aadb4dd, false);
-			rd472c37ce7e74bc49727960fec02c9a3.WhatIWantToDo("sheetId", sheetId);
+			fWriter.FindNextTool("sheet", false);
+			fWriter.XMLBody("name", sheet.p9cba288dbe00460eb37496d83aadb4dd, false);
+			fWriter.WhatIWantToDo("sheetId", sheetId);
 			// The relationship target is the constant prefix followed by the one-based sheet
 			// index. For example, sheetIndex 0 gives the suffix "1". Invariant culture keeps the
 			// digits ASCII whatever the thread culture is.
-			rd472c37ce7e74bc49727960fec02c9a3.ToHttpUrl("id", m57ec1e49827345e68f6c26527b128a82.ObjectDef, rd472c37ce7e74bc49727960fec02c9a3.TransformBlock(TXlsxNamespaces.Group.ToString(), ce703cbfe92734a978c045a7c10943471 + (sheetIndex + 1).ToString(System.Globalization.CultureInfo.InvariantCulture), false));
+			fWriter.ToHttpUrl("id", fNamespaces.ObjectDef, fWriter.TransformBlock(TXlsxNamespaces.Group.ToString(), ce703cbfe92734a978c045a7c10943471 + (sheetIndex + 1).ToString(System.Globalization.CultureInfo.InvariantCulture), false));
 			// Bit 2 (veryHidden) takes precedence over bit 1 (hidden). When neither bit is set, no
 			// state attribute is written.
 			if ((sheet.RetryNoSubject & 2) != 0)
 			{
-				rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("state", "veryHidden");
+				fWriter.LoadBindings("state", "veryHidden");
 			}
 			else if (((sheet.RetryNoSubject & 1) != 0))
 			{
-				rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("state", "hidden");
+				fWriter.LoadBindings("state", "hidden");
 			}
-			rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+			fWriter.BothWays();
 		}
 		
 		private void PutConvention()
@@ -368,7 +368,7 @@ namespace FlexCel.XlsAdapter
 	
 		private void Macroexpand()
 		{
-			rd472c37ce7e74bc49727960fec02c9a3.Test1747("externalReferences");
+			fWriter.Test1747("externalReferences");
 			
 			for (int i = 0; i < f9c43c9ad5bff4e88bc6b33002fc7d0b3.yab93a6a3b97042f5b838c8f62ac18b6e.b146693ab6d9644aaa12687b0eec000e9.h3afd4e0c73584368a0ef42f3ce351f21; i++)
 			{
@@ -376,22 +376,22 @@ namespace FlexCel.XlsAdapter
 				// outer element is written even when none qualify.
 				if (t7e9e3084d2cb4915b64a53cb6ff06130(f9c43c9ad5bff4e88bc6b33002fc7d0b3.yab93a6a3b97042f5b838c8f62ac18b6e.b146693ab6d9644aaa12687b0eec000e9[i]))
 				{
-					rd472c37ce7e74bc49727960fec02c9a3.Test1747("externalReference");
+					fWriter.Test1747("externalReference");
 					// External link parts are numbered from one by their position in the list.
 					// Links that fail the check still use up a number, so later links keep their
 					// part names.
-					rd472c37ce7e74bc49727960fec02c9a3.HasIdentifier("id", TXlsxNamespaces.Group.ToString(), TOpenXmlWriter.TestOfTypeC("/xl/externalLinks/externalLink", i + 1));
-					rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+					fWriter.HasIdentifier("id", TXlsxNamespaces.Group.ToString(), TOpenXmlWriter.TestOfTypeC("/xl/externalLinks/externalLink", i + 1));
+					fWriter.BothWays();
 				}
 			}
-			rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+			fWriter.BothWays();
 		}
 		#endregion
 
 		#region DefinedNames
 		private void Start2()
 		{
-			rd472c37ce7e74bc49727960fec02c9a3.Test1747("definedNames");
+			fWriter.Test1747("definedNames");
 			
 			for (int i = 0; i < f9c43c9ad5bff4e88bc6b33002fc7d0b3.cb9de58909b4344b59871acec9239307c.h3afd4e0c73584368a0ef42f3ce351f21; i++)
 			{
@@ -402,11 +402,11 @@ namespace FlexCel.XlsAdapter
 				if (s != null && s.Length == 1 && s[0] == '\r' && !HasValidSheet(f9c43c9ad5bff4e88bc6b33002fc7d0b3.cb9de58909b4344b59871acec9239307c[i])) continue;
 				// The element is opened here and closed after the call, so WriteDefinedName only
 				// adds attributes and content inside it.
-				rd472c37ce7e74bc49727960fec02c9a3.Test1747("definedName");
+				fWriter.Test1747("definedName");
 				WriteDefinedName(f9c43c9ad5bff4e88bc6b33002fc7d0b3.cb9de58909b4344b59871acec9239307c[i]);
-				rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+				fWriter.BothWays();
 			}
-			rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+			fWriter.BothWays();
 		}
 
 		private bool HasValidSheet(TNameRecord name)
@@ -414,8 +414,8 @@ namespace FlexCel.XlsAdapter
 			int sheet = name.MachineHash;
 			// A negative index or one past the sheet count counts as invalid, so the indexer below
 			// is never reached out of range.
-			if (sheet < 0 || sheet >= sa6e1466dfe524a569ddcc74f109e88c4._Sheets.u583d064429a74a0e99d53aa6d21d4912) return false;
-			return sa6e1466dfe524a569ddcc74f109e88c4._Sheets[sheet].CheckResult();
+			if (sheet < 0 || sheet >= fWorkbook._Sheets.u583d064429a74a0e99d53aa6d21d4912) return false;
+			return fWorkbook._Sheets[sheet].CheckResult();
 		}
 
 		private void WriteDefinedName(TNameRecord name)
@@ -427,29 +427,29 @@ namespace FlexCel.XlsAdapter
 
 			// A name whose formula converts to null or empty gets no attributes and no formula.
 			if (formula == null || formula.Length == 0) return;
-			rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("name", TXlsNamedRange.ComputeNames(name.x119530ef9c3c4aecbc3b18ac26273814));
+			fWriter.LoadBindings("name", TXlsNamedRange.ComputeNames(name.x119530ef9c3c4aecbc3b18ac26273814));
 
 			int v = name.v46875ad594254f19bdd3c367c76ff068;
-			rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("hidden", (v & 1) != 0, false);
-			rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("function", (v & 2) != 0, false);
-			rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("vbProcedure", (v & 4) != 0, false);
-			rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("xlm", (v & 8) != 0, false);
+			fWriter.RemoveByName("hidden", (v & 1) != 0, false);
+			fWriter.RemoveByName("function", (v & 2) != 0, false);
+			fWriter.RemoveByName("vbProcedure", (v & 4) != 0, false);
+			fWriter.RemoveByName("xlm", (v & 8) != 0, false);
 			// The function group id sits in bits 6 to 11 of the flags. For example, v = 0x0140
 			// gives (0x0140 >> 6) & 0x3F = 5. A group of 0 writes no attribute.
 			int fg = v >> 6 & 0x003f;
-			if (fg > 0) rd472c37ce7e74bc49727960fec02c9a3.WhatIWantToDo("functionGroupId", fg);
-			rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("publishToServer", (v & 8192) != 0, false);
-			rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("workbookParameter", (v & 16384) != 0, false);
-			rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("shortcutKey", name.TheFilter);
+			if (fg > 0) fWriter.WhatIWantToDo("functionGroupId", fg);
+			fWriter.RemoveByName("publishToServer", (v & 8192) != 0, false);
+			fWriter.RemoveByName("workbookParameter", (v & 16384) != 0, false);
+			fWriter.LoadBindings("shortcutKey", name.TheFilter);
 			// localSheetId is written only for a sheet-scoped name, that is, an index of 0 or
 			// more. A negative index means the name is workbook-wide.
-			if (name.MachineHash >= 0) rd472c37ce7e74bc49727960fec02c9a3.WhatIWantToDo("localSheetId", name.MachineHash);
-			rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("customMenu", name.SmallPrimes);
-			rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("description", name.EndElement);
-			rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("help", name.AwaitRole);
-			rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("statusBar", name.MetadataSystem);
-			rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("comment", name.ke6b0da79ef0a4d6aa5e6046161d0c36a);
-			rd472c37ce7e74bc49727960fec02c9a3.MockIBots(formula);
+			if (name.MachineHash >= 0) fWriter.WhatIWantToDo("localSheetId", name.MachineHash);
+			fWriter.LoadBindings("customMenu", name.SmallPrimes);
+			fWriter.LoadBindings("description", name.EndElement);
+			fWriter.LoadBindings("help", name.AwaitRole);
+			fWriter.LoadBindings("statusBar", name.MetadataSystem);
+			fWriter.LoadBindings("comment", name.ke6b0da79ef0a4d6aa5e6046161d0c36a);
+			fWriter.MockIBots(formula);
 		}
 		#endregion
 	}

@@ -19,7 +19,7 @@ internal partial class TXlsxWriter
 
         Ensure();
 
-        switch (f9c43c9ad5bff4e88bc6b33002fc7d0b3.ForceJson.DevOpsScope)
+        switch (Globals.ForceJson.DevOpsScope)
         {
             case TSheetCalcMode.Manual:
                 fWriter.LoadBindings("calcMode", "manual");
@@ -29,7 +29,7 @@ internal partial class TXlsxWriter
                 break;
         }
 
-        switch (f9c43c9ad5bff4e88bc6b33002fc7d0b3.u83efda8cc9e64aa4af4332f214003056)
+        switch (Globals.u83efda8cc9e64aa4af4332f214003056)
         {
             case TFullRecalcOnLoadMode.Automatic:
                 if (fXls.FileNeedsRecalc)
@@ -42,23 +42,23 @@ internal partial class TXlsxWriter
                 break;
         }
 
-        if (!f9c43c9ad5bff4e88bc6b33002fc7d0b3.ForceJson.GuidField)
+        if (!Globals.ForceJson.GuidField)
             fWriter.LoadBindings("refMode", "R1C1");
-        fWriter.RemoveByName("iterate", f9c43c9ad5bff4e88bc6b33002fc7d0b3.ForceJson.HtmlFeedCodec, false);
+        fWriter.RemoveByName("iterate", Globals.ForceJson.HtmlFeedCodec, false);
         // The value 100 is not written.
-        if (f9c43c9ad5bff4e88bc6b33002fc7d0b3.ForceJson.Aspect11 != 100)
-            fWriter.WhatIWantToDo("iterateCount", f9c43c9ad5bff4e88bc6b33002fc7d0b3.ForceJson.Aspect11);
+        if (Globals.ForceJson.Aspect11 != 100)
+            fWriter.WhatIWantToDo("iterateCount", Globals.ForceJson.Aspect11);
         // The value 0.001 is not written.
-        if (f9c43c9ad5bff4e88bc6b33002fc7d0b3.ForceJson.DataFormat != 0.001)
-            fWriter.FindKey("iterateDelta", f9c43c9ad5bff4e88bc6b33002fc7d0b3.ForceJson.DataFormat);
-        fWriter.RemoveByName("fullPrecision", !f9c43c9ad5bff4e88bc6b33002fc7d0b3.ColumnStrProp1, true);
-        fWriter.RemoveByName("calcOnSave", f9c43c9ad5bff4e88bc6b33002fc7d0b3.ForceJson.GetByOid, true);
-        fWriter.RemoveByName("concurrentCalc", f9c43c9ad5bff4e88bc6b33002fc7d0b3.f2e6316aa3435403199b52938e4757888 != 0, true);
+        if (Globals.ForceJson.DataFormat != 0.001)
+            fWriter.FindKey("iterateDelta", Globals.ForceJson.DataFormat);
+        fWriter.RemoveByName("fullPrecision", !Globals.ColumnStrProp1, true);
+        fWriter.RemoveByName("calcOnSave", Globals.ForceJson.GetByOid, true);
+        fWriter.RemoveByName("concurrentCalc", Globals.f2e6316aa3435403199b52938e4757888 != 0, true);
         // The count is written only when it is positive. concurrentCalc above is keyed on it being
         // nonzero.
-        if (f9c43c9ad5bff4e88bc6b33002fc7d0b3.f2e6316aa3435403199b52938e4757888 > 0)
-            fWriter.WhatIWantToDo("concurrentManualCount", f9c43c9ad5bff4e88bc6b33002fc7d0b3.f2e6316aa3435403199b52938e4757888);
-        fWriter.RemoveByName("forceFullCalc", f9c43c9ad5bff4e88bc6b33002fc7d0b3.if695ad4b01334fc1afb839f8a3712975, false);
+        if (Globals.f2e6316aa3435403199b52938e4757888 > 0)
+            fWriter.WhatIWantToDo("concurrentManualCount", Globals.f2e6316aa3435403199b52938e4757888);
+        fWriter.RemoveByName("forceFullCalc", Globals.if695ad4b01334fc1afb839f8a3712975, false);
         fWriter.BothWays();
     }
 
@@ -78,8 +78,8 @@ internal partial class TXlsxWriter
                 fWriter.CreateForm("calcId", AboutPage.CheckObject(fXls.RecalcVersion));
                 break;
             case TRecalcVersion.SameAsInputFile:
-                if (f9c43c9ad5bff4e88bc6b33002fc7d0b3.ClearOne is { ra4226802431f4b708d9b9c5cf19ff54f: not 0 })
-                    fWriter.CreateForm("calcId", f9c43c9ad5bff4e88bc6b33002fc7d0b3.ClearOne.ra4226802431f4b708d9b9c5cf19ff54f);
+                if (Globals.ClearOne is { ra4226802431f4b708d9b9c5cf19ff54f: not 0 })
+                    fWriter.CreateForm("calcId", Globals.ClearOne.ra4226802431f4b708d9b9c5cf19ff54f);
                 break;
             case TRecalcVersion.AlwaysRecalc:
                 fWriter.CreateForm("calcId", 0);
@@ -163,25 +163,25 @@ internal partial class TXlsxWriter
     /// </summary>
     private void WriteExtensionList(ref int pivotCacheCount)
     {
-        fWriter.TestCNoId(f9c43c9ad5bff4e88bc6b33002fc7d0b3.Fontsize);
+        fWriter.TestCNoId(Globals.Fontsize);
 
-        if (f9c43c9ad5bff4e88bc6b33002fc7d0b3.SetParamProps() || f9c43c9ad5bff4e88bc6b33002fc7d0b3.n329acf205cfc49afb4e44f654c795b53.Count > 0 || f9c43c9ad5bff4e88bc6b33002fc7d0b3.u4b6e45ccf5064b86ba55177cece5749c.Count > 0
-            || f9c43c9ad5bff4e88bc6b33002fc7d0b3.y7e9469b80b8f4b0f80e939f29f7ef44a.Count > 0)
+        if (Globals.SetParamProps() || Globals.n329acf205cfc49afb4e44f654c795b53.Count > 0 || Globals.u4b6e45ccf5064b86ba55177cece5749c.Count > 0
+            || Globals.y7e9469b80b8f4b0f80e939f29f7ef44a.Count > 0)
         {
             fWriter.Test1747("extLst");
 
-            if (f9c43c9ad5bff4e88bc6b33002fc7d0b3.qa91d6309c437406f9bf54413e501761b != null)
-                WritePivotCachesExt(f9c43c9ad5bff4e88bc6b33002fc7d0b3.qa91d6309c437406f9bf54413e501761b, ref pivotCacheCount, "x14", "http://schemas.microsoft.com/office/spreadsheetml/2009/9/main", "{876F7934-8845-4945-9796-88D515C7AA90}");
+            if (Globals.qa91d6309c437406f9bf54413e501761b != null)
+                WritePivotCachesExt(Globals.qa91d6309c437406f9bf54413e501761b, ref pivotCacheCount, "x14", "http://schemas.microsoft.com/office/spreadsheetml/2009/9/main", "{876F7934-8845-4945-9796-88D515C7AA90}");
             WriteSlicerCaches(false);
-            fWriter.TestCNoId(f9c43c9ad5bff4e88bc6b33002fc7d0b3.d51fe3b0ccc48497880653a692842ad49);
-            WritePivotCachesExt(f9c43c9ad5bff4e88bc6b33002fc7d0b3.zbcb994c1ffa44f10ad74b08927c80d1b, ref pivotCacheCount, "x15", "http://schemas.microsoft.com/office/spreadsheetml/2010/11/main", "{841E416B-1EF1-43b6-AB56-02D37102CBD5}");
-            fWriter.TestCNoId(f9c43c9ad5bff4e88bc6b33002fc7d0b3.t4ba84b9fc7364711bf2413c02c931f1c);
+            fWriter.TestCNoId(Globals.d51fe3b0ccc48497880653a692842ad49);
+            WritePivotCachesExt(Globals.zbcb994c1ffa44f10ad74b08927c80d1b, ref pivotCacheCount, "x15", "http://schemas.microsoft.com/office/spreadsheetml/2010/11/main", "{841E416B-1EF1-43b6-AB56-02D37102CBD5}");
+            fWriter.TestCNoId(Globals.t4ba84b9fc7364711bf2413c02c931f1c);
             WriteTimelinePivotCaches(ref pivotCacheCount);
 
             WriteTimelineCacheRefs();
 
             WriteSlicerCaches(true);
-            fWriter.TestCNoId(f9c43c9ad5bff4e88bc6b33002fc7d0b3.x6771d7e0c8a54a03933978928e64799b);
+            fWriter.TestCNoId(Globals.x6771d7e0c8a54a03933978928e64799b);
 
             fWriter.BothWays();
         }
@@ -214,7 +214,7 @@ internal partial class TXlsxWriter
     /// </summary>
     private void WriteSlicerCaches(bool isX15)
     {
-        List<string> caches = isX15 ? f9c43c9ad5bff4e88bc6b33002fc7d0b3.u4b6e45ccf5064b86ba55177cece5749c : f9c43c9ad5bff4e88bc6b33002fc7d0b3.n329acf205cfc49afb4e44f654c795b53;
+        List<string> caches = isX15 ? Globals.u4b6e45ccf5064b86ba55177cece5749c : Globals.n329acf205cfc49afb4e44f654c795b53;
         string cacheNs = isX15 ? "x15" : "x14";
         string cacheNsUri = isX15 ? "http://schemas.microsoft.com/office/spreadsheetml/2010/11/main" : "http://schemas.microsoft.com/office/spreadsheetml/2009/9/main";
         string cacheGuid = isX15 ? "{46BE6895-7355-4a93-B00E-2C351335B9C9}" : "{BBE1A952-AA13-448e-AADC-164F8A28A991}";
@@ -271,7 +271,7 @@ internal partial class TXlsxWriter
     /// </summary>
     private void ToXmlString(bool isX15)
     {
-        var caches = isX15 ? f9c43c9ad5bff4e88bc6b33002fc7d0b3.u4b6e45ccf5064b86ba55177cece5749c : f9c43c9ad5bff4e88bc6b33002fc7d0b3.n329acf205cfc49afb4e44f654c795b53;
+        var caches = isX15 ? Globals.u4b6e45ccf5064b86ba55177cece5749c : Globals.n329acf205cfc49afb4e44f654c795b53;
 
         for (int i = 0; i < caches.Count; i++)
         {
@@ -289,7 +289,7 @@ internal partial class TXlsxWriter
     /// </summary>
     private string SlicerCachePath(bool isX15, int index)
     {
-        int added = isX15 ? f9c43c9ad5bff4e88bc6b33002fc7d0b3.n329acf205cfc49afb4e44f654c795b53.Count : 0;
+        int added = isX15 ? Globals.n329acf205cfc49afb4e44f654c795b53.Count : 0;
         return "/xl/slicerCaches/slicerCache" + (index + 1 + added).ToString(CultureInfo.InvariantCulture) + ".xml";
     }
 
@@ -300,7 +300,7 @@ internal partial class TXlsxWriter
     /// </summary>
     private void WriteTimelinePivotCaches(ref int pivotCacheCount)
     {
-        if (f9c43c9ad5bff4e88bc6b33002fc7d0b3.y7e9469b80b8f4b0f80e939f29f7ef44a.Count == 0)
+        if (Globals.y7e9469b80b8f4b0f80e939f29f7ef44a.Count == 0)
             return;
 
         fWriter.FindNextTool("ext", false);
@@ -308,7 +308,7 @@ internal partial class TXlsxWriter
         fWriter.LoadBindings("uri", "{A2CB5862-8E78-49c6-8D9D-AF26E26ADB89}");
         fWriter.Bootstrap("timelineCachePivotCaches", "x15", true, "http://schemas.microsoft.com/office/spreadsheetml/2010/11/main");
 
-        var dps = f9c43c9ad5bff4e88bc6b33002fc7d0b3.t3e1d0843a56e484faed8273c45e68680;
+        var dps = Globals.t3e1d0843a56e484faed8273c45e68680;
         // The counter is shared with the ordinary pivot caches, so timeline cache definitions
         // continue the same numbering.
         HandleFactory(dps, ref pivotCacheCount, true);
@@ -324,7 +324,7 @@ internal partial class TXlsxWriter
     /// </summary>
     private void WriteTimelineCacheRefs()
     {
-        if (f9c43c9ad5bff4e88bc6b33002fc7d0b3.y7e9469b80b8f4b0f80e939f29f7ef44a.Count == 0)
+        if (Globals.y7e9469b80b8f4b0f80e939f29f7ef44a.Count == 0)
             return;
 
         fWriter.FindNextTool("ext", false);
@@ -337,7 +337,7 @@ internal partial class TXlsxWriter
             fWriter.Distribution = "x15";
 
             fWriter.Test1747("timelineCacheRefs");
-            for (int i = 0; i < f9c43c9ad5bff4e88bc6b33002fc7d0b3.y7e9469b80b8f4b0f80e939f29f7ef44a.Count; i++)
+            for (int i = 0; i < Globals.y7e9469b80b8f4b0f80e939f29f7ef44a.Count; i++)
             {
                 WriteTimelineCacheRef(i);
             }
@@ -360,12 +360,12 @@ internal partial class TXlsxWriter
 
     private void IsDelimiter()
     {
-        for (int i = 0; i < f9c43c9ad5bff4e88bc6b33002fc7d0b3.y7e9469b80b8f4b0f80e939f29f7ef44a.Count; i++)
+        for (int i = 0; i < Globals.y7e9469b80b8f4b0f80e939f29f7ef44a.Count; i++)
         {
             string id = TimelineCachePath(i);
             fWriter.ExistsAsync(id, "application/vnd.ms-excel.timelineCache+xml");
             fWriter.Keypad2(TXlsxNamespaces.Group.ToString(), "http://schemas.microsoft.com/office/2011/relationships/timelineCache");
-            fWriter.ParseString(f9c43c9ad5bff4e88bc6b33002fc7d0b3.y7e9469b80b8f4b0f80e939f29f7ef44a[i]);
+            fWriter.ParseString(Globals.y7e9469b80b8f4b0f80e939f29f7ef44a[i]);
         }
     }
 
@@ -383,33 +383,33 @@ internal partial class TXlsxWriter
     /// </summary>
     private void EndChange()
     {
-        if (f9c43c9ad5bff4e88bc6b33002fc7d0b3.c09558d192e1841598bcb232a28e4ac38 == null)
+        if (Globals.c09558d192e1841598bcb232a28e4ac38 == null)
             return;
 
         fWriter.FindFnFor("", "/userCustomization/customUI.xml", Person.UriRouter, "http://schemas.microsoft.com/office/2006/relationships/ui/userCustomization");
         var stream = fWriter.ReadByName("/userCustomization/customUI.xml", "application/xml");
-        stream.Write(f9c43c9ad5bff4e88bc6b33002fc7d0b3.c09558d192e1841598bcb232a28e4ac38, 0, f9c43c9ad5bff4e88bc6b33002fc7d0b3.c09558d192e1841598bcb232a28e4ac38.Length);
+        stream.Write(Globals.c09558d192e1841598bcb232a28e4ac38, 0, Globals.c09558d192e1841598bcb232a28e4ac38.Length);
     }
 
     private void GoForward()
     {
-        if (f9c43c9ad5bff4e88bc6b33002fc7d0b3.EventJson == null) return;
-        for (int i = 0; i < f9c43c9ad5bff4e88bc6b33002fc7d0b3.EventJson.Length; i++)
-            fWriter.PushWrapped("", f9c43c9ad5bff4e88bc6b33002fc7d0b3.EventJson[i], true);
+        if (Globals.EventJson == null) return;
+        for (int i = 0; i < Globals.EventJson.Length; i++)
+            fWriter.PushWrapped("", Globals.EventJson[i], true);
     }
 
     private void GetMaxSize()
     {
-        if (f9c43c9ad5bff4e88bc6b33002fc7d0b3.u7c9f35d280dd48aa947f2b4015c4423f == null) return;
-        for (int i = 0; i < f9c43c9ad5bff4e88bc6b33002fc7d0b3.u7c9f35d280dd48aa947f2b4015c4423f.Length; i++)
-            fWriter.PushWrapped(TXlsxNamespaces.Group.ToString(), f9c43c9ad5bff4e88bc6b33002fc7d0b3.u7c9f35d280dd48aa947f2b4015c4423f[i], true);
+        if (Globals.u7c9f35d280dd48aa947f2b4015c4423f == null) return;
+        for (int i = 0; i < Globals.u7c9f35d280dd48aa947f2b4015c4423f.Length; i++)
+            fWriter.PushWrapped(TXlsxNamespaces.Group.ToString(), Globals.u7c9f35d280dd48aa947f2b4015c4423f[i], true);
     }
 
     private void ScaleScalar()
     {
-        if (f9c43c9ad5bff4e88bc6b33002fc7d0b3.i48ac716df117406fa83cb26914cf1def == null) return;
-        for (int i = 0; i < f9c43c9ad5bff4e88bc6b33002fc7d0b3.i48ac716df117406fa83cb26914cf1def.Length; i++)
-            fWriter.PushWrapped("", f9c43c9ad5bff4e88bc6b33002fc7d0b3.i48ac716df117406fa83cb26914cf1def[i], true);
+        if (Globals.i48ac716df117406fa83cb26914cf1def == null) return;
+        for (int i = 0; i < Globals.i48ac716df117406fa83cb26914cf1def.Length; i++)
+            fWriter.PushWrapped("", Globals.i48ac716df117406fa83cb26914cf1def[i], true);
     }
 
     /// <summary>
@@ -424,14 +424,14 @@ internal partial class TXlsxWriter
         // The properties counter starts from the same base, so with a base of 0 the first unnamed
         // properties part is itemProps1.xml.
         int next = gotData;
-        foreach (var xi in f9c43c9ad5bff4e88bc6b33002fc7d0b3.CustomXmlParts)
+        foreach (var xi in Globals.CustomXmlParts)
         {
             if (xi.y26681680a2fe4382a4f1aade383e6638 == null)
             {
                 if (gotData < 0)
                 {
                     // The base is read only once, when the first unnamed item is met.
-                    gotData = f9c43c9ad5bff4e88bc6b33002fc7d0b3.CustomXmlParts.f9f3e3722f57b414687b44910c272c92d;
+                    gotData = Globals.CustomXmlParts.f9f3e3722f57b414687b44910c272c92d;
                     next = gotData;
                 }
 
@@ -469,7 +469,7 @@ internal partial class TXlsxWriter
 
     private void SelectOverload()
     {
-        foreach (var xi in f9c43c9ad5bff4e88bc6b33002fc7d0b3.WriteFloat)
+        foreach (var xi in Globals.WriteFloat)
         {
             var stream = fWriter.ReadByName(xi.y26681680a2fe4382a4f1aade383e6638, "application/vnd.ms-excel.customDataProperties+xml");
             fWriter.Keypad2(TXlsxNamespaces.Group.ToString(), "http://schemas.microsoft.com/office/2007/relationships/customDataProps");
@@ -493,15 +493,15 @@ internal partial class TXlsxWriter
     /// </summary>
     internal void ProcessQueue()
     {
-        if (f9c43c9ad5bff4e88bc6b33002fc7d0b3.fbd09b31a49ec455e9cc30bcec2c1b76c.s42c4b15053324256b9aa4eb0b731f6c1 == 0) return;
+        if (Globals.fbd09b31a49ec455e9cc30bcec2c1b76c.s42c4b15053324256b9aa4eb0b731f6c1 == 0) return;
         fWriter.ExistsAsync(TXlsxNamespaces.AllowMutiple.ToString(), "application/vnd.openxmlformats-officedocument.spreadsheetml.sharedStrings+xml");
         fWriter.Keypad2(TXlsxNamespaces.Group.ToString(), fNamespaces.Watch);
 
         bool reverse = false;
-        f9c43c9ad5bff4e88bc6b33002fc7d0b3.fbd09b31a49ec455e9cc30bcec2c1b76c.GetSpan(reverse, out var count, out var e, out var array);
+        Globals.fbd09b31a49ec455e9cc30bcec2c1b76c.GetSpan(reverse, out var count, out var e, out var array);
         fWriter.UnboundType("sst", false);
         fWriter.CreateForm("count", count);
-        fWriter.WhatIWantToDo("uniqueCount", f9c43c9ad5bff4e88bc6b33002fc7d0b3.fbd09b31a49ec455e9cc30bcec2c1b76c.s42c4b15053324256b9aa4eb0b731f6c1);
+        fWriter.WhatIWantToDo("uniqueCount", Globals.fbd09b31a49ec455e9cc30bcec2c1b76c.s42c4b15053324256b9aa4eb0b731f6c1);
 
         WriteSharedStrings(e, array);
 

@@ -49,16 +49,16 @@ namespace FlexCel.XlsAdapter
 
 	    private void Put()
 	    {
-	        fWriter.TestCNoId(f9c43c9ad5bff4e88bc6b33002fc7d0b3.AltTags.InsertLock);
+	        fWriter.TestCNoId(Globals.AltTags.InsertLock);
 	    }
 
 
         private void IsDone()
         {
             //Don't use foreach here to save iterators.
-            for (int fs = 0; fs < f9c43c9ad5bff4e88bc6b33002fc7d0b3.CurIndent.RtlMarkup.Length; fs++)
+            for (int fs = 0; fs < Globals.CurIndent.RtlMarkup.Length; fs++)
             {
-                var subject = f9c43c9ad5bff4e88bc6b33002fc7d0b3.CurIndent.RtlMarkup[fs];
+                var subject = Globals.CurIndent.RtlMarkup[fs];
                 if (!subject.ContainsItems) //cache pivot cache definitions.
                 {
                     TryParse(subject);
@@ -66,25 +66,25 @@ namespace FlexCel.XlsAdapter
             }
 
             //Don't use foreach here to save iterators.
-            if (f9c43c9ad5bff4e88bc6b33002fc7d0b3.Internals != null)
-                for (int fs = 0; fs < f9c43c9ad5bff4e88bc6b33002fc7d0b3.Internals.RtlMarkup.Length; fs++)
+            if (Globals.Internals != null)
+                for (int fs = 0; fs < Globals.Internals.RtlMarkup.Length; fs++)
                 {
-                    var subject = f9c43c9ad5bff4e88bc6b33002fc7d0b3.Internals.RtlMarkup[fs];
+                    var subject = Globals.Internals.RtlMarkup[fs];
                     TryParse(subject);
                 }
 
             //Don't use foreach here to save iterators.
-            if (f9c43c9ad5bff4e88bc6b33002fc7d0b3.Output != null)
-                for (int fs = 0; fs < f9c43c9ad5bff4e88bc6b33002fc7d0b3.Output.RtlMarkup.Length; fs++)
+            if (Globals.Output != null)
+                for (int fs = 0; fs < Globals.Output.RtlMarkup.Length; fs++)
                 {
-                    var subject = f9c43c9ad5bff4e88bc6b33002fc7d0b3.Output.RtlMarkup[fs];
+                    var subject = Globals.Output.RtlMarkup[fs];
                     TryParse(subject);
                 }
 
             //Don't use foreach here to save iterators.
-            for (int fs = 0; fs < f9c43c9ad5bff4e88bc6b33002fc7d0b3.CurIndent.RtlMarkup.Length; fs++)
+            for (int fs = 0; fs < Globals.CurIndent.RtlMarkup.Length; fs++)
             {
-                var subject = f9c43c9ad5bff4e88bc6b33002fc7d0b3.CurIndent.RtlMarkup[fs];
+                var subject = Globals.CurIndent.RtlMarkup[fs];
                 if (subject.ContainsItems) //cache pivot cache definitions.
                 {
                     TryParse(subject);
@@ -126,19 +126,19 @@ namespace FlexCel.XlsAdapter
 
         private void DataSizes()
         {
-            if (f9c43c9ad5bff4e88bc6b33002fc7d0b3.Floor.KnownFormats) return;
+            if (Globals.Floor.KnownFormats) return;
             fWriter.Test1747("numFmts");
             int count = 0;
-            for (int i = 0; i < f9c43c9ad5bff4e88bc6b33002fc7d0b3.Floor.Items; i++)
+            for (int i = 0; i < Globals.Floor.Items; i++)
             {
-                var numFmt = f9c43c9ad5bff4e88bc6b33002fc7d0b3.Floor[i];
+                var numFmt = Globals.Floor[i];
                 if (numFmt != null) count++;
             }
 
             fWriter.WhatIWantToDo("count", count);
-            for (int i = 0; i < f9c43c9ad5bff4e88bc6b33002fc7d0b3.Floor.Items; i++)
+            for (int i = 0; i < Globals.Floor.Items; i++)
             {
-                TNumberFormatRecord numFmt = f9c43c9ad5bff4e88bc6b33002fc7d0b3.Floor[i];
+                TNumberFormatRecord numFmt = Globals.Floor[i];
                 if (numFmt == null) continue;
                 NumFmt(numFmt);
             }
@@ -155,13 +155,13 @@ namespace FlexCel.XlsAdapter
 
         private void Layout()
         {
-            if (f9c43c9ad5bff4e88bc6b33002fc7d0b3.AbsCols.Members == 0) return;
+            if (Globals.AbsCols.Members == 0) return;
             fWriter.Test1747("fonts");
-            fWriter.WhatIWantToDo("count", f9c43c9ad5bff4e88bc6b33002fc7d0b3.AbsCols.Members);
-            for (int i = 0; i < f9c43c9ad5bff4e88bc6b33002fc7d0b3.AbsCols.Members; i++)
+            fWriter.WhatIWantToDo("count", Globals.AbsCols.Members);
+            for (int i = 0; i < Globals.AbsCols.Members; i++)
             {
                 fWriter.FindNextTool("font", false);
-                DataBuffer.IncludeModule(fXls, fWriter, f9c43c9ad5bff4e88bc6b33002fc7d0b3.AbsCols[i].EnterBusy(), true, null, fConvertIndexedColorsToRgb);
+                DataBuffer.IncludeModule(fXls, fWriter, Globals.AbsCols[i].EnterBusy(), true, null, fConvertIndexedColorsToRgb);
                 fWriter.BothWays();
             }
             fWriter.BothWays();
@@ -169,12 +169,12 @@ namespace FlexCel.XlsAdapter
 
         private void Left()
         {
-            if (f9c43c9ad5bff4e88bc6b33002fc7d0b3.Fills.Count == 0) return;
+            if (Globals.Fills.Count == 0) return;
             fWriter.Test1747("fills");
-            fWriter.WhatIWantToDo("count", f9c43c9ad5bff4e88bc6b33002fc7d0b3.Fills.Count);
-            for (int i = 0; i < f9c43c9ad5bff4e88bc6b33002fc7d0b3.Fills.Count; i++)
+            fWriter.WhatIWantToDo("count", Globals.Fills.Count);
+            for (int i = 0; i < Globals.Fills.Count; i++)
             {
-                TFlxFillPattern fill = f9c43c9ad5bff4e88bc6b33002fc7d0b3.Fills[i];
+                TFlxFillPattern fill = Globals.Fills[i];
                 fWriter.FindNextTool("fill", false);
                 TXlsxFill.MergeTo2(fXls, fWriter, fill, false, new TCondFmtApplyFill(true), fConvertIndexedColorsToRgb);
                 fWriter.BothWays();
@@ -184,12 +184,12 @@ namespace FlexCel.XlsAdapter
 
         private void Base()
         {
-            if (f9c43c9ad5bff4e88bc6b33002fc7d0b3.Borders.Count == 0) return;
+            if (Globals.Borders.Count == 0) return;
             fWriter.Test1747("borders");
-            fWriter.WhatIWantToDo("count", f9c43c9ad5bff4e88bc6b33002fc7d0b3.Borders.Count);
-            for (int i = 0; i < f9c43c9ad5bff4e88bc6b33002fc7d0b3.Borders.Count; i++)
+            fWriter.WhatIWantToDo("count", Globals.Borders.Count);
+            for (int i = 0; i < Globals.Borders.Count; i++)
             {
-                TFlxBorders border = f9c43c9ad5bff4e88bc6b33002fc7d0b3.Borders[i];
+                TFlxBorders border = Globals.Borders[i];
                 fWriter.FindNextTool("border", false);
 
                 DisposeHandler.GetTcpStats(fXls, fWriter, border, new TFlxApplyBorders(), null, false, fConvertIndexedColorsToRgb, fNamespaces.ReferenceRef);
@@ -200,17 +200,17 @@ namespace FlexCel.XlsAdapter
 
         private void Right()
         {
-            if (f9c43c9ad5bff4e88bc6b33002fc7d0b3.Viewports.Items == 0) return;
+            if (Globals.Viewports.Items == 0) return;
             fWriter.Test1747("cellStyleXfs");
-            Left(f9c43c9ad5bff4e88bc6b33002fc7d0b3.Viewports, true);
+            Left(Globals.Viewports, true);
             fWriter.BothWays();
         }
 
         private void CellStyleXfs()
         {
-            if (f9c43c9ad5bff4e88bc6b33002fc7d0b3.StyleXfs.Items == 0) return;
+            if (Globals.StyleXfs.Items == 0) return;
             fWriter.Test1747("cellXfs");
-            Left(f9c43c9ad5bff4e88bc6b33002fc7d0b3.StyleXfs, false);
+            Left(Globals.StyleXfs, false);
             fWriter.BothWays();
         }
 
@@ -261,7 +261,7 @@ namespace FlexCel.XlsAdapter
         {
             //Font 4 is not used, it is missing on purpose.
             if (fullcast >= 4) fullcast--;
-            if (fullcast >= f9c43c9ad5bff4e88bc6b33002fc7d0b3.AbsCols.Members) return 0;
+            if (fullcast >= Globals.AbsCols.Members) return 0;
 
             return fullcast;
         }
@@ -347,11 +347,11 @@ namespace FlexCel.XlsAdapter
         private void CellStyles()
         {
             fWriter.Test1747("cellStyles");
-            fWriter.WhatIWantToDo("count", f9c43c9ad5bff4e88bc6b33002fc7d0b3.Optional.Count);
+            fWriter.WhatIWantToDo("count", Globals.Optional.Count);
 
-            for (int i = 0; i < f9c43c9ad5bff4e88bc6b33002fc7d0b3.Optional.Count; i++)
+            for (int i = 0; i < Globals.Optional.Count; i++)
             {
-                var style = f9c43c9ad5bff4e88bc6b33002fc7d0b3.Optional[i];
+                var style = Globals.Optional[i];
                 fWriter.FindNextTool("cellStyle", false);
                 fWriter.LoadBindings("name", style.Name);
                 fWriter.WhatIWantToDo("xfId", style.CellXfIndex);

@@ -81,7 +81,7 @@ namespace FlexCel.XlsAdapter
 				TTextObjectData textBox = drawingObject.SetupCookies();
 				if (textBox != null)
 				{
-					string textFormula = textBox.CreateAnswer(workbook.FindContact, f9c43c9ad5bff4e88bc6b33002fc7d0b3);
+					string textFormula = textBox.CreateAnswer(workbook.FindContact, Globals);
 					// A null or empty formula is not written, so the object is saved with no
 					// fmlaTxbx attribute.
 					if (!String.IsNullOrEmpty(textFormula))

@@ -17,10 +17,10 @@ internal partial class TXlsxWriter
         private void WriteDxfs()
     {
         fWriter.Test1747("dxfs");
-        fWriter.WhatIWantToDo("count", f9c43c9ad5bff4e88bc6b33002fc7d0b3.bbd9ee7515c1646ecb777d518a9f9a49a.h3afd4e0c73584368a0ef42f3ce351f21);
-        for (int i = 0; i < f9c43c9ad5bff4e88bc6b33002fc7d0b3.bbd9ee7515c1646ecb777d518a9f9a49a.h3afd4e0c73584368a0ef42f3ce351f21; i++)
+        fWriter.WhatIWantToDo("count", Globals.bbd9ee7515c1646ecb777d518a9f9a49a.h3afd4e0c73584368a0ef42f3ce351f21);
+        for (int i = 0; i < Globals.bbd9ee7515c1646ecb777d518a9f9a49a.h3afd4e0c73584368a0ef42f3ce351f21; i++)
         {
-            WriteDxf(f9c43c9ad5bff4e88bc6b33002fc7d0b3.bbd9ee7515c1646ecb777d518a9f9a49a[i]);
+            WriteDxf(Globals.bbd9ee7515c1646ecb777d518a9f9a49a[i]);
         }
         fWriter.BothWays();
     }
@@ -79,16 +79,16 @@ internal partial class TXlsxWriter
         // The whole tableStyles element is omitted only when there are no styles and both default
         // names are null or empty. A single default name with zero styles still produces the
         // element, with count 0.
-        if (f9c43c9ad5bff4e88bc6b33002fc7d0b3.fb71d9b9e41a44b248d510b1c378954b2.ga172e205f2a347aca70307a8cab3ecbb == 0  && String.IsNullOrEmpty(f9c43c9ad5bff4e88bc6b33002fc7d0b3.fb71d9b9e41a44b248d510b1c378954b2.jffb22b14bf10430fa51d564d96ffe3a6) && String.IsNullOrEmpty(f9c43c9ad5bff4e88bc6b33002fc7d0b3.fb71d9b9e41a44b248d510b1c378954b2.e766fdf8852d24a25bfa1ad293c03b669)) 
+        if (Globals.fb71d9b9e41a44b248d510b1c378954b2.ga172e205f2a347aca70307a8cab3ecbb == 0  && String.IsNullOrEmpty(Globals.fb71d9b9e41a44b248d510b1c378954b2.jffb22b14bf10430fa51d564d96ffe3a6) && String.IsNullOrEmpty(Globals.fb71d9b9e41a44b248d510b1c378954b2.e766fdf8852d24a25bfa1ad293c03b669)) 
             return;
 
         fWriter.Test1747("tableStyles");
-        fWriter.WhatIWantToDo("count", f9c43c9ad5bff4e88bc6b33002fc7d0b3.fb71d9b9e41a44b248d510b1c378954b2.ga172e205f2a347aca70307a8cab3ecbb);
-        fWriter.LoadBindings("defaultTableStyle", f9c43c9ad5bff4e88bc6b33002fc7d0b3.fb71d9b9e41a44b248d510b1c378954b2.jffb22b14bf10430fa51d564d96ffe3a6);
-        fWriter.LoadBindings("defaultPivotStyle", f9c43c9ad5bff4e88bc6b33002fc7d0b3.fb71d9b9e41a44b248d510b1c378954b2.e766fdf8852d24a25bfa1ad293c03b669);
-        for (int i = 0; i < f9c43c9ad5bff4e88bc6b33002fc7d0b3.fb71d9b9e41a44b248d510b1c378954b2.ga172e205f2a347aca70307a8cab3ecbb; i++)
+        fWriter.WhatIWantToDo("count", Globals.fb71d9b9e41a44b248d510b1c378954b2.ga172e205f2a347aca70307a8cab3ecbb);
+        fWriter.LoadBindings("defaultTableStyle", Globals.fb71d9b9e41a44b248d510b1c378954b2.jffb22b14bf10430fa51d564d96ffe3a6);
+        fWriter.LoadBindings("defaultPivotStyle", Globals.fb71d9b9e41a44b248d510b1c378954b2.e766fdf8852d24a25bfa1ad293c03b669);
+        for (int i = 0; i < Globals.fb71d9b9e41a44b248d510b1c378954b2.ga172e205f2a347aca70307a8cab3ecbb; i++)
         {
-            WriteTableStyle(f9c43c9ad5bff4e88bc6b33002fc7d0b3.fb71d9b9e41a44b248d510b1c378954b2[i]);
+            WriteTableStyle(Globals.fb71d9b9e41a44b248d510b1c378954b2[i]);
         }
         fWriter.BothWays();
     }
@@ -207,13 +207,13 @@ internal partial class TXlsxWriter
 
         private void WriteIndexedColors()
     {
-        if (f9c43c9ad5bff4e88bc6b33002fc7d0b3.PositionEvent == null) return;
+        if (Globals.PositionEvent == null) return;
         // No indexedColors element is written when there is no palette or when DisableLogging()
         // reports true. Consumers then fall back to their built-in palette.
-        if (f9c43c9ad5bff4e88bc6b33002fc7d0b3.PositionEvent.DisableLogging()) return;
+        if (Globals.PositionEvent.DisableLogging()) return;
         fWriter.FindNextTool("indexedColors", false);
-        for (int i = 0; i < 8; i++) WriteRgbColor(f9c43c9ad5bff4e88bc6b33002fc7d0b3.PositionEvent.AssertionInfo(i));
-        for (int i = 0; i < TPaletteRecord.ccc63149c3ab84095b32dc8f34d1ce77e; i++) WriteRgbColor(f9c43c9ad5bff4e88bc6b33002fc7d0b3.PositionEvent.AssertionInfo(i));
+        for (int i = 0; i < 8; i++) WriteRgbColor(Globals.PositionEvent.AssertionInfo(i));
+        for (int i = 0; i < TPaletteRecord.ccc63149c3ab84095b32dc8f34d1ce77e; i++) WriteRgbColor(Globals.PositionEvent.AssertionInfo(i));
 
         fWriter.BothWays();
     }
@@ -230,12 +230,12 @@ internal partial class TXlsxWriter
 
         private void WriteMruColors()
     {
-        fWriter.TestCNoId(f9c43c9ad5bff4e88bc6b33002fc7d0b3.tff86b1cdb8ed4db1a1c60494527ac454);
+        fWriter.TestCNoId(Globals.tff86b1cdb8ed4db1a1c60494527ac454);
     }
 
         private void WriteStylesFutureStorage()
     {
-        fWriter.TestCNoId(f9c43c9ad5bff4e88bc6b33002fc7d0b3.j23e99ffd0ef74a61b4e41df1a22e92f8);
+        fWriter.TestCNoId(Globals.j23e99ffd0ef74a61b4e41df1a22e92f8);
     }
 
         /// <summary>
@@ -268,11 +268,11 @@ internal partial class TXlsxWriter
 
         // There is one flag per number format, indexed the same way as the format list. Each flag
         // is true when the format string contains a date or time part.
-        bool[] isDateForm = new bool[f9c43c9ad5bff4e88bc6b33002fc7d0b3.dc45fc9404ed840e7bb40a2f77f20f000.h3afd4e0c73584368a0ef42f3ce351f21];
+        bool[] isDateForm = new bool[Globals.dc45fc9404ed840e7bb40a2f77f20f000.h3afd4e0c73584368a0ef42f3ce351f21];
 
         for (int i = 0; i < isDateForm.Length; i++)
         {
-            string s = f9c43c9ad5bff4e88bc6b33002fc7d0b3.x553f851de2e0419b90221a7849eb66d3.CreateComment(f9c43c9ad5bff4e88bc6b33002fc7d0b3.dc45fc9404ed840e7bb40a2f77f20f000[i].p2de9ba60a6ce4ff79022b368dda508c8);
+            string s = Globals.x553f851de2e0419b90221a7849eb66d3.CreateComment(Globals.dc45fc9404ed840e7bb40a2f77f20f000[i].p2de9ba60a6ce4ff79022b368dda508c8);
             isDateForm[i] = TFlxNumberFormat.HasDateOrTime(s);
         }
 

@@ -100,7 +100,7 @@ namespace FlexCel.XlsAdapter
 			for (int i = 0; i < num; i = checked(i + 1))
 			{
 				fWriter.Test1747("sheetName");
-				fWriter.LoadBindings("val", info.BeginScope(i, f9c43c9ad5bff4e88bc6b33002fc7d0b3));
+				fWriter.LoadBindings("val", info.BeginScope(i, Globals));
 				fWriter.BothWays();
 			}
 			fWriter.BothWays();
@@ -213,13 +213,13 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		internal void ReadIntAsync()
 		{
-			if (string.IsNullOrEmpty(f9c43c9ad5bff4e88bc6b33002fc7d0b3.jb7c4564f45fc475997254e94589b8ea5))
+			if (string.IsNullOrEmpty(Globals.jb7c4564f45fc475997254e94589b8ea5))
 			{
 				return;
 			}
 			fWriter.ExistsAsync(TXlsxNamespaces.CsDemo1.ToString(), "application/vnd.openxmlformats-officedocument.spreadsheetml.connections+xml");
 			fWriter.Keypad2(TXlsxNamespaces.Group.ToString(), this.fNamespaces.Calendars);
-			fWriter.ParseString(f9c43c9ad5bff4e88bc6b33002fc7d0b3.jb7c4564f45fc475997254e94589b8ea5);
+			fWriter.ParseString(Globals.jb7c4564f45fc475997254e94589b8ea5);
 		}
 
 		/// <summary>
@@ -227,13 +227,13 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		internal void TestUnsetTwice()
 		{
-			if (f9c43c9ad5bff4e88bc6b33002fc7d0b3.r09964663a4dd40bb86f1cbc845a24372.IsEmpty)
+			if (Globals.r09964663a4dd40bb86f1cbc845a24372.IsEmpty)
 			{
 				return;
 			}
 			fWriter.ExistsAsync(TXlsxNamespaces.KeywordsVar.ToString(), "application/xml");
 			fWriter.Keypad2(TXlsxNamespaces.Group.ToString(), this.fNamespaces.Cres2);
-			WriteXmlMap(f9c43c9ad5bff4e88bc6b33002fc7d0b3.r09964663a4dd40bb86f1cbc845a24372);
+			WriteXmlMap(Globals.r09964663a4dd40bb86f1cbc845a24372);
 		}
 
 		private void WriteXmlMap(FlexCel.Core.TXmlMap xmlMap)

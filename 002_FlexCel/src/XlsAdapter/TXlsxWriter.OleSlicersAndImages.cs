@@ -443,8 +443,8 @@ namespace FlexCel.XlsAdapter
         {
             // The second image collection is numbered after the first. The offset is the first
             // collection's total count, skipped entries included, so indexes never collide.
-            int imageCount = z665688982f284705a1a8dec77ac6413d(0, f9c43c9ad5bff4e88bc6b33002fc7d0b3.e002edfd72e3d4789b6c204c8369496e9.o25e30188b1bf4bb58e6893d9d46e4f2d);
-            z665688982f284705a1a8dec77ac6413d(imageCount, f9c43c9ad5bff4e88bc6b33002fc7d0b3.q6ba975caa1df478ca17e46c9b618f2ac.o25e30188b1bf4bb58e6893d9d46e4f2d);
+            int imageCount = z665688982f284705a1a8dec77ac6413d(0, Globals.e002edfd72e3d4789b6c204c8369496e9.o25e30188b1bf4bb58e6893d9d46e4f2d);
+            z665688982f284705a1a8dec77ac6413d(imageCount, Globals.q6ba975caa1df478ca17e46c9b618f2ac.o25e30188b1bf4bb58e6893d9d46e4f2d);
         }
 
         /// <summary>
@@ -514,9 +514,9 @@ namespace FlexCel.XlsAdapter
 
         private void GetViewEngine()
         {
-            for (int i = 0; i < f9c43c9ad5bff4e88bc6b33002fc7d0b3.yab93a6a3b97042f5b838c8f62ac18b6e.b146693ab6d9644aaa12687b0eec000e9.h3afd4e0c73584368a0ef42f3ce351f21; i = checked(i + 1))
+            for (int i = 0; i < Globals.yab93a6a3b97042f5b838c8f62ac18b6e.b146693ab6d9644aaa12687b0eec000e9.h3afd4e0c73584368a0ef42f3ce351f21; i = checked(i + 1))
             {
-                q154f8b3b92e349988ccd584cc05ba3c8(i, f9c43c9ad5bff4e88bc6b33002fc7d0b3.yab93a6a3b97042f5b838c8f62ac18b6e.b146693ab6d9644aaa12687b0eec000e9[i]);
+                q154f8b3b92e349988ccd584cc05ba3c8(i, Globals.yab93a6a3b97042f5b838c8f62ac18b6e.b146693ab6d9644aaa12687b0eec000e9[i]);
             }
         }
 

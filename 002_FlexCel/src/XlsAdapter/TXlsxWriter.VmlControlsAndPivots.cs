@@ -123,7 +123,7 @@ namespace FlexCel.XlsAdapter
                 if (params13 != null)
                 {
                     // An empty text-box formula is treated the same as a missing one.
-                    string fmlaTxcb = params13.NormalCurve(f9c43c9ad5bff4e88bc6b33002fc7d0b3, lines.FindContact);
+                    string fmlaTxcb = params13.NormalCurve(Globals, lines.FindContact);
                     if (!string.IsNullOrEmpty(fmlaTxcb)) fWriter.RemoveFor("FmlaTxbx", fmlaTxcb);
                 }
 

@@ -17,7 +17,7 @@ namespace FlexCel.XlsAdapter
 
             fWriter.RemoveByName("array", node.IsArray, false);
             // The rendered formula text becomes the element content after the array attribute.
-            string aRef = TFormulaToText.DrawImageTop(node.Formula, 0, 0, er, f9c43c9ad5bff4e88bc6b33002fc7d0b3, true, true, false, false, true, FermionTerm.EntryPoint);
+            string aRef = TFormulaToText.DrawImageTop(node.Formula, 0, 0, er, Globals, true, true, false, false, true, FermionTerm.EntryPoint);
             fWriter.MockIBots(aRef);
 
             fWriter.BothWays();
@@ -277,7 +277,7 @@ namespace FlexCel.XlsAdapter
 		{
 			fWriter.Test1747("sheetView");
 			// Window protection is false when Atypes is null.
-			fWriter.RemoveByName("windowProtection", f9c43c9ad5bff4e88bc6b33002fc7d0b3.RequestedBuckets.Atypes != null && f9c43c9ad5bff4e88bc6b33002fc7d0b3.RequestedBuckets.Atypes.TimezoneOffset, false);
+			fWriter.RemoveByName("windowProtection", Globals.RequestedBuckets.Atypes != null && Globals.RequestedBuckets.Atypes.TimezoneOffset, false);
 			TSheetOptions options = ssd1.NicknameRow.Options;
 			fWriter.RemoveByName("showFormulas", ssd1.NicknameRow.ShowFormulas, false);
 			fWriter.RemoveByName("showGridLines", ssd1.NicknameRow.ShowGridLines, true);

@@ -43,7 +43,7 @@ namespace FlexCel.XlsAdapter
 			tb64b23ec51a8422994cb36375752f4f6 = excelFile.OneGig;
 		}
 
-		internal TWorkbookGlobals f9c43c9ad5bff4e88bc6b33002fc7d0b3
+		internal TWorkbookGlobals Globals
 		{
 			get { return fWorkbook.Globals; }
 		}
@@ -51,7 +51,7 @@ namespace FlexCel.XlsAdapter
 		internal void PutRecord(TProtection protection, byte[] data, bool isMacroEnabled, bool isTemplate)
 		{
 			fWorkbook.GetHttpVerb();
-			f9c43c9ad5bff4e88bc6b33002fc7d0b3.fbd09b31a49ec455e9cc30bcec2c1b76c.PutBuffer();
+			Globals.fbd09b31a49ec455e9cc30bcec2c1b76c.PutBuffer();
 			// The tables take their column names from their header rows before any formula that names a column is written.
 			for (int i = 0; i < fWorkbook._Sheets.u583d064429a74a0e99d53aa6d21d4912; i++)
 			{
@@ -150,7 +150,7 @@ namespace FlexCel.XlsAdapter
 			// One position counter is threaded by ref through GetRange and then into the final
 			// step, so the two share and continue the same count.
 			int position = 0;
-			GetRange(f9c43c9ad5bff4e88bc6b33002fc7d0b3.t3e1d0843a56e484faed8273c45e68680, ref position, "");
+			GetRange(Globals.t3e1d0843a56e484faed8273c45e68680, ref position, "");
 			DrawShape();
 			NoOp1();
 			NoOp2();
@@ -166,7 +166,7 @@ namespace FlexCel.XlsAdapter
 			fWriter.LoadBindings("rupBuild", "4506");
 			fWriter.LoadBindings("lastEdited", "4");
 			fWriter.LoadBindings("lowestEdited", "4");
-			fWriter.LoadBindings("codeName", f9c43c9ad5bff4e88bc6b33002fc7d0b3.r90f73f6f61d5486291e13a00e9d0912b);
+			fWriter.LoadBindings("codeName", Globals.r90f73f6f61d5486291e13a00e9d0912b);
 			fWriter.BothWays();
 		}
 
@@ -174,14 +174,14 @@ namespace FlexCel.XlsAdapter
 		{
 			// The fileSharing element is written only when sharing settings exist. Otherwise the
 			// method emits nothing.
-			if (f9c43c9ad5bff4e88bc6b33002fc7d0b3.ubf92da9c2a064f46a7c7ab52a460352f.Impulse == null) return;
+			if (Globals.ubf92da9c2a064f46a7c7ab52a460352f.Impulse == null) return;
 
 			fWriter.Test1747("fileSharing");
-			fWriter.RemoveByName("readOnlyRecommended", f9c43c9ad5bff4e88bc6b33002fc7d0b3.ubf92da9c2a064f46a7c7ab52a460352f.Impulse.c01352fc3462a445492387f70c25666b8, false);
-			string userName = f9c43c9ad5bff4e88bc6b33002fc7d0b3.ubf92da9c2a064f46a7c7ab52a460352f.Impulse.e38c929955a434ac59b588705a0b33e1d;
+			fWriter.RemoveByName("readOnlyRecommended", Globals.ubf92da9c2a064f46a7c7ab52a460352f.Impulse.c01352fc3462a445492387f70c25666b8, false);
+			string userName = Globals.ubf92da9c2a064f46a7c7ab52a460352f.Impulse.e38c929955a434ac59b588705a0b33e1d;
 			if (fWorkbook.Globals.ubf92da9c2a064f46a7c7ab52a460352f.CommandStore != null)
 			{
-				fWriter.ComputeAlign("reservationPassword", f9c43c9ad5bff4e88bc6b33002fc7d0b3.ubf92da9c2a064f46a7c7ab52a460352f.Impulse.ca1c886a97d09451eb840884ebd1d0d39, 4);
+				fWriter.ComputeAlign("reservationPassword", Globals.ubf92da9c2a064f46a7c7ab52a460352f.Impulse.ca1c886a97d09451eb840884ebd1d0d39, 4);
 				// When the reservation password is written, an empty user name is replaced by a
 				// single space, so userName is never empty in that case.
 				if (string.IsNullOrEmpty(userName)) userName = " ";
@@ -193,32 +193,32 @@ namespace FlexCel.XlsAdapter
 		private void ColumnString()
 		{
 			fWriter.FindNextTool("workbookPr" , false);
-			fWriter.RemoveByName("autoCompressPictures", f9c43c9ad5bff4e88bc6b33002fc7d0b3.n0ac5a39eacb84219b34fc07e99ee8837, true);
-			fWriter.RemoveByName("backupFile", f9c43c9ad5bff4e88bc6b33002fc7d0b3.AnyOperand, false);
+			fWriter.RemoveByName("autoCompressPictures", Globals.n0ac5a39eacb84219b34fc07e99ee8837, true);
+			fWriter.RemoveByName("backupFile", Globals.AnyOperand, false);
 			// checkCompatibility is true only when both flags hold.
-			fWriter.RemoveByName("checkCompatibility", f9c43c9ad5bff4e88bc6b33002fc7d0b3.nb127e41aef514eaa9f9322836328cf76 && f9c43c9ad5bff4e88bc6b33002fc7d0b3.Contains, false);
-			fWriter.LoadBindings("codeName", f9c43c9ad5bff4e88bc6b33002fc7d0b3.f00dbac5b3cf444b0935989bbb64e728c);
-			fWriter.RemoveByName("date1904", f9c43c9ad5bff4e88bc6b33002fc7d0b3.MarshalAs, false);
-			fWriter.FormatList("defaultThemeVersion", f9c43c9ad5bff4e88bc6b33002fc7d0b3.q7d2381fbd90146a6add6a330e2233c0e.ThemeVersion, 0);
+			fWriter.RemoveByName("checkCompatibility", Globals.nb127e41aef514eaa9f9322836328cf76 && Globals.Contains, false);
+			fWriter.LoadBindings("codeName", Globals.f00dbac5b3cf444b0935989bbb64e728c);
+			fWriter.RemoveByName("date1904", Globals.MarshalAs, false);
+			fWriter.FormatList("defaultThemeVersion", Globals.q7d2381fbd90146a6add6a330e2233c0e.ThemeVersion, 0);
 			// These pivot-related attributes, and the two blocks below, are written only when the
 			// extra property set exists. When it is null, all of them are left at their defaults.
-			if (f9c43c9ad5bff4e88bc6b33002fc7d0b3.Hierarchy != null)
+			if (Globals.Hierarchy != null)
 			{
-				fWriter.RemoveByName("filterPrivacy", f9c43c9ad5bff4e88bc6b33002fc7d0b3.Hierarchy.j4c2472a6f5f8439a8bf1c29ab7ff91bd, false);
-				fWriter.RemoveByName("hidePivotFieldList", f9c43c9ad5bff4e88bc6b33002fc7d0b3.Hierarchy.m2e74992dd6174f31b4aa6c29bd4a8b0d, false);
-				fWriter.RemoveByName("promptedSolutions", f9c43c9ad5bff4e88bc6b33002fc7d0b3.Hierarchy.e8eab9e79f6a843968b66f4d43ecb61de, false);
-				fWriter.RemoveByName("publishItems", f9c43c9ad5bff4e88bc6b33002fc7d0b3.Hierarchy.tac5943203c1644afb37988d666b50183, false);
+				fWriter.RemoveByName("filterPrivacy", Globals.Hierarchy.j4c2472a6f5f8439a8bf1c29ab7ff91bd, false);
+				fWriter.RemoveByName("hidePivotFieldList", Globals.Hierarchy.m2e74992dd6174f31b4aa6c29bd4a8b0d, false);
+				fWriter.RemoveByName("promptedSolutions", Globals.Hierarchy.e8eab9e79f6a843968b66f4d43ecb61de, false);
+				fWriter.RemoveByName("publishItems", Globals.Hierarchy.tac5943203c1644afb37988d666b50183, false);
 			}
-			fWriter.RemoveByName("refreshAllConnections", f9c43c9ad5bff4e88bc6b33002fc7d0b3.Isinst, false);
-			fWriter.RemoveByName("saveExternalLinkValues", f9c43c9ad5bff4e88bc6b33002fc7d0b3.g0fa4e68e39244de1a2c015ca98e2f11d, true);
+			fWriter.RemoveByName("refreshAllConnections", Globals.Isinst, false);
+			fWriter.RemoveByName("saveExternalLinkValues", Globals.g0fa4e68e39244de1a2c015ca98e2f11d, true);
 			// The stored flag is negated here, so the attribute is true when the flag is false.
-			fWriter.RemoveByName("showBorderUnselectedTables", !f9c43c9ad5bff4e88bc6b33002fc7d0b3.n9d9209f003bd43c993f7a52a194e7c76, true);
-			if (f9c43c9ad5bff4e88bc6b33002fc7d0b3.Hierarchy != null)
+			fWriter.RemoveByName("showBorderUnselectedTables", !Globals.n9d9209f003bd43c993f7a52a194e7c76, true);
+			if (Globals.Hierarchy != null)
 			{
-				fWriter.RemoveByName("showInkAnnotation", f9c43c9ad5bff4e88bc6b33002fc7d0b3.Hierarchy.acd683ffd0d4d442f87080be45d9fa89f, true);
+				fWriter.RemoveByName("showInkAnnotation", Globals.Hierarchy.acd683ffd0d4d442f87080be45d9fa89f, true);
 			}
 			// Values other than these two cases write no showObjects attribute.
-			switch (f9c43c9ad5bff4e88bc6b33002fc7d0b3.TableNameRegex)
+			switch (Globals.TableNameRegex)
 			{
 				case THideObjects.ShowPlaceholder:
 					fWriter.LoadBindings("showObjects", "placeholders");
@@ -227,12 +227,12 @@ namespace FlexCel.XlsAdapter
 					fWriter.LoadBindings("showObjects", "none");
 					break;
 			}
-			if (f9c43c9ad5bff4e88bc6b33002fc7d0b3.Hierarchy != null)
+			if (Globals.Hierarchy != null)
 			{
-				fWriter.RemoveByName("showPivotChartFilter", f9c43c9ad5bff4e88bc6b33002fc7d0b3.Hierarchy.s9550552220864db09eaeaa14c16db0df, false);
+				fWriter.RemoveByName("showPivotChartFilter", Globals.Hierarchy.s9550552220864db09eaeaa14c16db0df, false);
 			}
 			// Values other than these two cases write no updateLinks attribute.
-			switch (f9c43c9ad5bff4e88bc6b33002fc7d0b3.k0428979319794b1985715176bbd6dc3a)
+			switch (Globals.k0428979319794b1985715176bbd6dc3a)
 			{
 				case TUpdateLinks.GotIndexes:
 					fWriter.LoadBindings("updateLinks", "never");
@@ -248,31 +248,31 @@ namespace FlexCel.XlsAdapter
 		{
 			// workbookProtection is written only if at least one of the four protection parts is
 			// present. Each lock below is then false whenever its part is null.
-			if (f9c43c9ad5bff4e88bc6b33002fc7d0b3.d9f112f7b3848487fb23839572bb42e72.TileSize == null 
-				&& f9c43c9ad5bff4e88bc6b33002fc7d0b3.d9f112f7b3848487fb23839572bb42e72.Atypes == null 
-				&& f9c43c9ad5bff4e88bc6b33002fc7d0b3.d9f112f7b3848487fb23839572bb42e72.YuiLoaderHttp == null 
-				&& f9c43c9ad5bff4e88bc6b33002fc7d0b3.d9f112f7b3848487fb23839572bb42e72.WaitTimeout == null) return;
+			if (Globals.d9f112f7b3848487fb23839572bb42e72.TileSize == null 
+				&& Globals.d9f112f7b3848487fb23839572bb42e72.Atypes == null 
+				&& Globals.d9f112f7b3848487fb23839572bb42e72.YuiLoaderHttp == null 
+				&& Globals.d9f112f7b3848487fb23839572bb42e72.WaitTimeout == null) return;
 
 			fWriter.Test1747("workbookProtection");
-			if (f9c43c9ad5bff4e88bc6b33002fc7d0b3.d9f112f7b3848487fb23839572bb42e72.WaitTimeout != null)
+			if (Globals.d9f112f7b3848487fb23839572bb42e72.WaitTimeout != null)
 			{
 				// The legacy password and the hashed form are exclusive. The legacy branch wins
 				// when both flags are set, and neither is written when both are clear.
-				if (f9c43c9ad5bff4e88bc6b33002fc7d0b3.d9f112f7b3848487fb23839572bb42e72.WaitTimeout.r91cab4ee4e1f4e8eaab8f0aaa493a74d)
+				if (Globals.d9f112f7b3848487fb23839572bb42e72.WaitTimeout.r91cab4ee4e1f4e8eaab8f0aaa493a74d)
 				{
-					fWriter.ComputeAlign("workbookPassword", f9c43c9ad5bff4e88bc6b33002fc7d0b3.d9f112f7b3848487fb23839572bb42e72.WaitTimeout.GetIndentLevel(), 0);
+					fWriter.ComputeAlign("workbookPassword", Globals.d9f112f7b3848487fb23839572bb42e72.WaitTimeout.GetIndentLevel(), 0);
 				}
-				else if (f9c43c9ad5bff4e88bc6b33002fc7d0b3.d9f112f7b3848487fb23839572bb42e72.WaitTimeout.uaaf6cf1e219448c184219e7b89a601f4)
+				else if (Globals.d9f112f7b3848487fb23839572bb42e72.WaitTimeout.uaaf6cf1e219448c184219e7b89a601f4)
 				{
-					fWriter.LoadBindings("workbookAlgorithmName", f9c43c9ad5bff4e88bc6b33002fc7d0b3.d9f112f7b3848487fb23839572bb42e72.WaitTimeout.Signaler);
-					fWriter.LoadBindings("workbookHashValue", f9c43c9ad5bff4e88bc6b33002fc7d0b3.d9f112f7b3848487fb23839572bb42e72.WaitTimeout.InsertUtilRaw);
-					fWriter.LoadBindings("workbookSaltValue", f9c43c9ad5bff4e88bc6b33002fc7d0b3.d9f112f7b3848487fb23839572bb42e72.WaitTimeout.IndexDir);
-					fWriter.WhatIWantToDo("workbookSpinCount", f9c43c9ad5bff4e88bc6b33002fc7d0b3.d9f112f7b3848487fb23839572bb42e72.WaitTimeout.ReparsePoint);
+					fWriter.LoadBindings("workbookAlgorithmName", Globals.d9f112f7b3848487fb23839572bb42e72.WaitTimeout.Signaler);
+					fWriter.LoadBindings("workbookHashValue", Globals.d9f112f7b3848487fb23839572bb42e72.WaitTimeout.InsertUtilRaw);
+					fWriter.LoadBindings("workbookSaltValue", Globals.d9f112f7b3848487fb23839572bb42e72.WaitTimeout.IndexDir);
+					fWriter.WhatIWantToDo("workbookSpinCount", Globals.d9f112f7b3848487fb23839572bb42e72.WaitTimeout.ReparsePoint);
 				}
 			}
-			fWriter.RemoveByName("lockStructure", f9c43c9ad5bff4e88bc6b33002fc7d0b3.d9f112f7b3848487fb23839572bb42e72.TileSize != null && f9c43c9ad5bff4e88bc6b33002fc7d0b3.d9f112f7b3848487fb23839572bb42e72.TileSize.IsEnabled, false);
-			fWriter.RemoveByName("lockWindows", f9c43c9ad5bff4e88bc6b33002fc7d0b3.d9f112f7b3848487fb23839572bb42e72.Atypes != null && f9c43c9ad5bff4e88bc6b33002fc7d0b3.d9f112f7b3848487fb23839572bb42e72.Atypes.ib75e45be09c84170b0589d885cb68f88, false);
-			fWriter.RemoveByName("lockRevision", f9c43c9ad5bff4e88bc6b33002fc7d0b3.d9f112f7b3848487fb23839572bb42e72.YuiLoaderHttp != null && f9c43c9ad5bff4e88bc6b33002fc7d0b3.d9f112f7b3848487fb23839572bb42e72.YuiLoaderHttp.ib75e45be09c84170b0589d885cb68f88, false);
+			fWriter.RemoveByName("lockStructure", Globals.d9f112f7b3848487fb23839572bb42e72.TileSize != null && Globals.d9f112f7b3848487fb23839572bb42e72.TileSize.IsEnabled, false);
+			fWriter.RemoveByName("lockWindows", Globals.d9f112f7b3848487fb23839572bb42e72.Atypes != null && Globals.d9f112f7b3848487fb23839572bb42e72.Atypes.ib75e45be09c84170b0589d885cb68f88, false);
+			fWriter.RemoveByName("lockRevision", Globals.d9f112f7b3848487fb23839572bb42e72.YuiLoaderHttp != null && Globals.d9f112f7b3848487fb23839572bb42e72.YuiLoaderHttp.ib75e45be09c84170b0589d885cb68f88, false);
 			fWriter.BothWays();
 		}
 
@@ -281,7 +281,7 @@ namespace FlexCel.XlsAdapter
 			fWriter.Test1747("bookViews");
 			
 			// Null entries in the view list are skipped and not written as empty views.
-			foreach (TWindow1Record view in f9c43c9ad5bff4e88bc6b33002fc7d0b3.ClauseHandlers)
+			foreach (TWindow1Record view in Globals.ClauseHandlers)
 			{
 				if (view != null) WriteWorkbookView(view);
 			}
@@ -327,13 +327,13 @@ namespace FlexCel.XlsAdapter
 		{
 			fWriter.Test1747("sheets");
 			
-			for (int i = 0; i < f9c43c9ad5bff4e88bc6b33002fc7d0b3.xcaf6572360814fcc9937b1ea2890057d; i++)
+			for (int i = 0; i < Globals.xcaf6572360814fcc9937b1ea2890057d; i++)
 			{
 				// Sheets of type Other are skipped, but the loop index is still passed on. Sheet
 				// part numbers therefore follow the sheet's position in the workbook, not how many
 				// sheets were written, and gaps are possible.
 				if (fWorkbook._Sheets[i].ybd5d52be74d44e0a9df1657eb8501f85 == TSheetType.Other) continue;
-				WriteSheet(f9c43c9ad5bff4e88bc6b33002fc7d0b3.y20fb6cefc1e447b1ac9d2c6dff5049c1.k568ce444e6bd4df49cc064dee3635576[i], f9c43c9ad5bff4e88bc6b33002fc7d0b3.y20fb6cefc1e447b1ac9d2c6dff5049c1.AddAction(i), i);
+				WriteSheet(Globals.y20fb6cefc1e447b1ac9d2c6dff5049c1.k568ce444e6bd4df49cc064dee3635576[i], Globals.y20fb6cefc1e447b1ac9d2c6dff5049c1.AddAction(i), i);
 			}
 			fWriter.BothWays();
 		}
@@ -370,11 +370,11 @@ namespace FlexCel.XlsAdapter
 		{
 			fWriter.Test1747("externalReferences");
 			
-			for (int i = 0; i < f9c43c9ad5bff4e88bc6b33002fc7d0b3.yab93a6a3b97042f5b838c8f62ac18b6e.b146693ab6d9644aaa12687b0eec000e9.h3afd4e0c73584368a0ef42f3ce351f21; i++)
+			for (int i = 0; i < Globals.yab93a6a3b97042f5b838c8f62ac18b6e.b146693ab6d9644aaa12687b0eec000e9.h3afd4e0c73584368a0ef42f3ce351f21; i++)
 			{
 				// Only external links accepted by this check get an externalReference element. The
 				// outer element is written even when none qualify.
-				if (t7e9e3084d2cb4915b64a53cb6ff06130(f9c43c9ad5bff4e88bc6b33002fc7d0b3.yab93a6a3b97042f5b838c8f62ac18b6e.b146693ab6d9644aaa12687b0eec000e9[i]))
+				if (t7e9e3084d2cb4915b64a53cb6ff06130(Globals.yab93a6a3b97042f5b838c8f62ac18b6e.b146693ab6d9644aaa12687b0eec000e9[i]))
 				{
 					fWriter.Test1747("externalReference");
 					// External link parts are numbered from one by their position in the list.
@@ -393,17 +393,17 @@ namespace FlexCel.XlsAdapter
 		{
 			fWriter.Test1747("definedNames");
 			
-			for (int i = 0; i < f9c43c9ad5bff4e88bc6b33002fc7d0b3.cb9de58909b4344b59871acec9239307c.h3afd4e0c73584368a0ef42f3ce351f21; i++)
+			for (int i = 0; i < Globals.cb9de58909b4344b59871acec9239307c.h3afd4e0c73584368a0ef42f3ce351f21; i++)
 			{
-				string s = f9c43c9ad5bff4e88bc6b33002fc7d0b3.cb9de58909b4344b59871acec9239307c[i].x119530ef9c3c4aecbc3b18ac26273814;
+				string s = Globals.cb9de58909b4344b59871acec9239307c[i].x119530ef9c3c4aecbc3b18ac26273814;
 				// A defined name that is exactly one carriage return is skipped when its sheet
 				// index does not point at a sheet that passes CheckResult. Any other name,
 				// including null, is always written.
-				if (s != null && s.Length == 1 && s[0] == '\r' && !HasValidSheet(f9c43c9ad5bff4e88bc6b33002fc7d0b3.cb9de58909b4344b59871acec9239307c[i])) continue;
+				if (s != null && s.Length == 1 && s[0] == '\r' && !HasValidSheet(Globals.cb9de58909b4344b59871acec9239307c[i])) continue;
 				// The element is opened here and closed after the call, so WriteDefinedName only
 				// adds attributes and content inside it.
 				fWriter.Test1747("definedName");
-				WriteDefinedName(f9c43c9ad5bff4e88bc6b33002fc7d0b3.cb9de58909b4344b59871acec9239307c[i]);
+				WriteDefinedName(Globals.cb9de58909b4344b59871acec9239307c[i]);
 				fWriter.BothWays();
 			}
 			fWriter.BothWays();
@@ -423,7 +423,7 @@ namespace FlexCel.XlsAdapter
 			// Names with this flag set are written with no content at all.
 			if (name.bb11599936ab64487b4dfc8c2200d4379) return;
 
-			string formula = TFormulaToText.SimplePInvoke(name.RefKeywordRole, 0, 0, null, f9c43c9ad5bff4e88bc6b33002fc7d0b3, true, true, tb64b23ec51a8422994cb36375752f4f6);
+			string formula = TFormulaToText.SimplePInvoke(name.RefKeywordRole, 0, 0, null, Globals, true, true, tb64b23ec51a8422994cb36375752f4f6);
 
 			// A name whose formula converts to null or empty gets no attributes and no formula.
 			if (formula == null || formula.Length == 0) return;

@@ -183,7 +183,7 @@ internal static class AsyncEndpoint
             if (!AddToNamespace(options.EndXPos.bbd9ee7515c1646ecb777d518a9f9a49a, entries[i], range))
             {
                 var urlType = Startup.HandleEvent(options.EndXPos.TimeSpanField, options.EndXPos.bbd9ee7515c1646ecb777d518a9f9a49a,
-                    entries[i], range, options.EndXPos.cb9de58909b4344b59871acec9239307c, options.AdditionMask,
+                    entries[i], range, options.EndXPos.Names, options.AdditionMask,
                     options.AdditionMask == null, out var endTest);
                 if (endTest != 0)
                 {
@@ -227,7 +227,7 @@ internal static class AsyncEndpoint
         TSaveData options)
     {
         var ret = TCf12Record.HandleResize(options.EndXPos.TimeSpanField, options.EndXPos.bbd9ee7515c1646ecb777d518a9f9a49a,
-            entry, range, options.EndXPos.cb9de58909b4344b59871acec9239307c,
+            entry, range, options.EndXPos.Names,
             options.AdditionMask, options.AdditionMask == null, out var additionalBytes);
 
         if (writer != null)

@@ -380,7 +380,7 @@ namespace FlexCel.XlsAdapter
 				tokens = TCondFmtRule.ParseBytes(globals.Globals, text, firstRow, firstCol, true, ref hasSpecial);
 			}
 			if (tokens == null) return null;
-			return EventMapTable.ToHashtable(globals.cb9de58909b4344b59871acec9239307c, tokens, StandardDomain.StateLoaded, out length);
+			return EventMapTable.ToHashtable(globals.Names, tokens, StandardDomain.StateLoaded, out length);
 		}
 
 		/// <summary>

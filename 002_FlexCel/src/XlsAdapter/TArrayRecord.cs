@@ -149,7 +149,7 @@ namespace FlexCel.XlsAdapter
 				SourceTypes.CreatePush(ExcExpr, ExcExpr.Length);
 			}
 
-			PixelateEffect.CanProcess4(CallLocation.EndXPos.cb9de58909b4344b59871acec9239307c, SourceTypes, StandardDomain.Receiver, AdminDb, true);
+			PixelateEffect.CanProcess4(CallLocation.EndXPos.Names, SourceTypes, StandardDomain.Receiver, AdminDb, true);
 		}
 
 		/// <summary>

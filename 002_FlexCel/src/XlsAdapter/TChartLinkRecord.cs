@@ -124,7 +124,7 @@ namespace FlexCel.XlsAdapter
 			int formulaSize;
 			// formulaSize comes back separately from data because the header stores it in its own
 			// field ahead of the bytes.
-			byte[] data = EventMapTable.ToHashtable(saveData.EndXPos.cb9de58909b4344b59871acec9239307c, PlainText, StandardDomain.ArgList, out formulaSize);
+			byte[] data = EventMapTable.ToHashtable(saveData.EndXPos.Names, PlainText, StandardDomain.ArgList, out formulaSize);
 			checked
 			{
                 

@@ -30,12 +30,12 @@ namespace FlexCel.XlsAdapter
         internal TExternalReferences DestRouter => ScssOption == null ? null : ScssOption.yab93a6a3b97042f5b838c8f62ac18b6e;
 
         [Borrower]
-        internal TNameList SourcePropertyCase => Conditional == null ? null : Conditional.cb9de58909b4344b59871acec9239307c;
+        internal TNameList SourcePropertyCase => Conditional == null ? null : Conditional.Names;
         /// <summary>
         /// When there is no destination, this falls back to the source property case.
         /// </summary>
         [Borrower]
-        internal TNameList DestPropertyCase => ScssOption == null ? SourcePropertyCase : ScssOption.cb9de58909b4344b59871acec9239307c;
+        internal TNameList DestPropertyCase => ScssOption == null ? SourcePropertyCase : ScssOption.Names;
 
         /// <summary>
         /// Needs Conditional to be non-null. Unlike the routers, this has no null guard.

@@ -373,10 +373,10 @@ namespace FlexCel.XlsAdapter
 
             if (SeqCountWorks(num))
             {
-                if (nameIndex < 0 || nameIndex >= globals.cb9de58909b4344b59871acec9239307c.h3afd4e0c73584368a0ef42f3ce351f21)
-                    XlsMessages.ThrowException(XlsErr.ErrXlsIndexOutBounds, nameIndex, "NameIndex", 0, globals.cb9de58909b4344b59871acec9239307c.h3afd4e0c73584368a0ef42f3ce351f21 - 1);
+                if (nameIndex < 0 || nameIndex >= globals.Names.h3afd4e0c73584368a0ef42f3ce351f21)
+                    XlsMessages.ThrowException(XlsErr.ErrXlsIndexOutBounds, nameIndex, "NameIndex", 0, globals.Names.h3afd4e0c73584368a0ef42f3ce351f21 - 1);
 
-                string text = globals.cb9de58909b4344b59871acec9239307c[nameIndex].x119530ef9c3c4aecbc3b18ac26273814;
+                string text = globals.Names[nameIndex].x119530ef9c3c4aecbc3b18ac26273814;
                 if (convertName)
                     text = FlexCel.Core.TXlsNamedRange.ComputeNames(text);
 
@@ -412,10 +412,10 @@ namespace FlexCel.XlsAdapter
 
             if (SeqCountWorks(num))
             {
-                if (nameIndex < 0 || nameIndex >= globals.cb9de58909b4344b59871acec9239307c.h3afd4e0c73584368a0ef42f3ce351f21)
-                    XlsMessages.ThrowException(XlsErr.ErrXlsIndexOutBounds, nameIndex, "NameIndex", 0, globals.cb9de58909b4344b59871acec9239307c.h3afd4e0c73584368a0ef42f3ce351f21 - 1);
+                if (nameIndex < 0 || nameIndex >= globals.Names.h3afd4e0c73584368a0ef42f3ce351f21)
+                    XlsMessages.ThrowException(XlsErr.ErrXlsIndexOutBounds, nameIndex, "NameIndex", 0, globals.Names.h3afd4e0c73584368a0ef42f3ce351f21 - 1);
 
-                int machineHash = globals.cb9de58909b4344b59871acec9239307c[nameIndex].MachineHash;
+                int machineHash = globals.Names[nameIndex].MachineHash;
                 if (machineHash is < 0 or >= 65534)
                     return string.Empty;
 

@@ -1034,7 +1034,7 @@ namespace FlexCel.XlsAdapter
 			writer.ExpandNodes(checked((ushort)((int)this.PopupHeight & -3)));
 			// Four zero bytes are written between the flags and the tokens.
 			writer.CreatePush(TFormulaRecord.MustInherit, 4);
-			PixelateEffect.CanProcess4(context.EndXPos.cb9de58909b4344b59871acec9239307c, writer, StandardDomain.Receiver, this.Prepare0, true);
+			PixelateEffect.CanProcess4(context.EndXPos.Names, writer, StandardDomain.Receiver, this.Prepare0, true);
 			if (this.id03f0af05382403e9b4d0325851df9a7 != null)
 			{
 				this.id03f0af05382403e9b4d0325851df9a7.OraclePaging(writer, row, this.MaxReadCount, context);
@@ -1070,7 +1070,7 @@ namespace FlexCel.XlsAdapter
 		{
 			SparkleSetup sparkleSetup = new SparkleSetup();
 			int num;
-			if (sparkleSetup.StrongConnect(EventMapTable.ToHashtable(context.Drvdcls.cb9de58909b4344b59871acec9239307c, this.Prepare0, StandardDomain.Receiver, out num), 0, context.Drvdcls, context.Drvdcls.yab93a6a3b97042f5b838c8f62ac18b6e) == null)
+			if (sparkleSetup.StrongConnect(EventMapTable.ToHashtable(context.Drvdcls.Names, this.Prepare0, StandardDomain.Receiver, out num), 0, context.Drvdcls, context.Drvdcls.yab93a6a3b97042f5b838c8f62ac18b6e) == null)
 			{
 				writer.WriteByte(6);
 				writer.WriteUInt16(checked((ushort)row));

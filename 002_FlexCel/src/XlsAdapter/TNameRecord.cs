@@ -343,7 +343,7 @@ namespace FlexCel.XlsAdapter
             SparkleSetup page = new SparkleSetup();
             int size = 0;
             CountComparer objectCount = page.StrongConnect(EventMapTable.ToHashtable(
-                    isAInitialized.Drvdcls.cb9de58909b4344b59871acec9239307c, RefKeywordRole, StandardDomain.Watches, out size),
+                    isAInitialized.Drvdcls.Names, RefKeywordRole, StandardDomain.Watches, out size),
                 0, isAInitialized.Drvdcls, isAInitialized.Drvdcls.yab93a6a3b97042f5b838c8f62ac18b6e);
 
             // A non-null result is the token the conversion stopped at: the method returns before
@@ -697,7 +697,7 @@ namespace FlexCel.XlsAdapter
             alias.ExpandNodes(checked((ushort)(displayChar + (this.NameLength << 8))));
 
             int size;
-            byte[] tableBucked = EventMapTable.ToHashtable(mvxable.EndXPos.cb9de58909b4344b59871acec9239307c,
+            byte[] tableBucked = EventMapTable.ToHashtable(mvxable.EndXPos.Names,
                this.RefKeywordRole, StandardDomain.Watches, out size);
 
             alias.ExpandNodes(checked((ushort)size));

@@ -584,7 +584,7 @@ namespace FlexCel.XlsAdapter
 						{
 							// The size word of the header is the formula's own size word.
 							int i = pos + 2;
-							ResponseTypes fmla = new ResponseTypes(data, ref i, names.cb9de58909b4344b59871acec9239307c, names.TimeSpanField);
+							ResponseTypes fmla = new ResponseTypes(data, ref i, names.Names, names.TimeSpanField);
 							Parts.Add(new SubRecord(ft, ReadBytes(data, i, pos + 4 + cb), fmla));
 							pos += 4 + cb;
 							break;
@@ -594,7 +594,7 @@ namespace FlexCel.XlsAdapter
 						{
 							int i = pos + 4;
 							ProgId = ReadProgId(data, i);
-							ResponseTypes fmla = new ResponseTypes(data, ref i, names.cb9de58909b4344b59871acec9239307c, names.TimeSpanField);
+							ResponseTypes fmla = new ResponseTypes(data, ref i, names.Names, names.TimeSpanField);
 							Parts.Add(new SubRecord(ft, ReadBytes(data, i, pos + 4 + cb), fmla));
 							pos += 4 + cb;
 							break;
@@ -605,7 +605,7 @@ namespace FlexCel.XlsAdapter
 							// The header size of ftLbsData is not its length (0x1FEE): the formula follows it,
 							// and the list data runs up to the end sub-record, which closes the record.
 							int i = pos + 4;
-							ResponseTypes fmla = new ResponseTypes(data, ref i, names.cb9de58909b4344b59871acec9239307c, names.TimeSpanField);
+							ResponseTypes fmla = new ResponseTypes(data, ref i, names.Names, names.TimeSpanField);
 							int end = data.Length;
 							if (end - 4 >= i && FlexCel.Core.ByteArrayConverter.GetUInt16(data, end - 4) == ftEnd && FlexCel.Core.ByteArrayConverter.GetUInt16(data, end - 2) == 0) end -= 4;
 							Parts.Add(new SubRecord(ft, ReadBytes(data, i, end), fmla));

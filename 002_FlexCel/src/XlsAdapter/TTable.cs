@@ -140,7 +140,7 @@ namespace FlexCel.XlsAdapter
 			// OldName keeps the name from before OneInZeroOut, which may assign a different one.
 			// The display name is then taken from whatever name was assigned.
 			result.OldName = result.TableName;
-			tables.OneInZeroOut(result, context.ScssOption.cb9de58909b4344b59871acec9239307c.TestDropIndex);
+			tables.OneInZeroOut(result, context.ScssOption.Names.TestDropIndex);
 			result.TableDisplayName = result.TableName;
 			// The id is taken only after the name is settled, as the last step before returning.
 			result.TableId = tables.AssertInstance();

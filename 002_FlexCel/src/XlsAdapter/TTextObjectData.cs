@@ -43,7 +43,7 @@ internal class TTextObjectData : TObjectData
         }
         else
         {
-            SubmitButton = new ResponseTypes(nullAstNode.RecordData, ref end, names.cb9de58909b4344b59871acec9239307c, names.TimeSpanField);
+            SubmitButton = new ResponseTypes(nullAstNode.RecordData, ref end, names.Names, names.TimeSpanField);
         }
     }
 

@@ -199,7 +199,6 @@ internal partial class TWorkbookGlobals
 
 	/// <summary>The defined names.</summary>
 	internal readonly TNameList Names;
-	internal TNameList cb9de58909b4344b59871acec9239307c => Names;
 	internal TNameList Default => Names;
 	internal TNameList NameTracker => Names;
 	internal TNameList SpanStart => Names;

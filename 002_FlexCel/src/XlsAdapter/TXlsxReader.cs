@@ -456,7 +456,7 @@ namespace FlexCel.XlsAdapter
                 int cellIndex = 0;
                 // A negative value means the name has no sheet, so sheet index 0 is used to build
                 // the selection the formula is parsed against.
-                int cellIdCount = globals.cb9de58909b4344b59871acec9239307c[i].MachineHash;
+                int cellIdCount = globals.Names[i].MachineHash;
                 if (cellIdCount >= 0) cellIndex = cellIdCount;
                 String sel = globals.MakeSelection(cellIndex);
                 // A bad name only throws when the ErrorOnXlsxInvalidName action is set and
@@ -474,12 +474,12 @@ namespace FlexCel.XlsAdapter
                     // instead of the parsed tokens.
                     if (parser.HasErrors)
                     {
-                        globals.cb9de58909b4344b59871acec9239307c[i].v7283bcc6acff4ac2be981eddd9ba8ba0 = new TParsedTokenList(new TParsedToken[] { new NoopEnvelope(TFlxFormulaErrorValue.ErrRef) });
+                        globals.Names[i].v7283bcc6acff4ac2be981eddd9ba8ba0 = new TParsedTokenList(new TParsedToken[] { new NoopEnvelope(TFlxFormulaErrorValue.ErrRef) });
                     }
                     else
                     {
                         TParsedTokenList ret = parser.GetParsedTokens();
-                        globals.cb9de58909b4344b59871acec9239307c[i].v7283bcc6acff4ac2be981eddd9ba8ba0 = ret;
+                        globals.Names[i].v7283bcc6acff4ac2be981eddd9ba8ba0 = ret;
                     }
                 }
                 catch (FlexCelException)
@@ -489,9 +489,9 @@ namespace FlexCel.XlsAdapter
                     if (FlexCelTrace.Enabled)
                     {
                         FlexCelTrace.Write(new TXlsxInvalidNameError(
-                            XlsMessages.GetString(XlsErr.ErrBadName, globals.cb9de58909b4344b59871acec9239307c[i].x119530ef9c3c4aecbc3b18ac26273814, 0),
+                            XlsMessages.GetString(XlsErr.ErrBadName, globals.Names[i].x119530ef9c3c4aecbc3b18ac26273814, 0),
                             globals.j2fc0bd72a39d445cadbb482d1a665a2e.ActiveFileName,
-                            globals.cb9de58909b4344b59871acec9239307c[i].x119530ef9c3c4aecbc3b18ac26273814,
+                            globals.Names[i].x119530ef9c3c4aecbc3b18ac26273814,
                             nameFormulas[i]
                             ));
                     }
@@ -500,7 +500,7 @@ namespace FlexCel.XlsAdapter
 
                     // Leaves a #REF! formula in place of the one that failed, so the name still
                     // exists and the entries after it keep their positions.
-                    globals.cb9de58909b4344b59871acec9239307c[i].v7283bcc6acff4ac2be981eddd9ba8ba0 = new TParsedTokenList(new TParsedToken[] { new NoopEnvelope(TFlxFormulaErrorValue.ErrRef) });
+                    globals.Names[i].v7283bcc6acff4ac2be981eddd9ba8ba0 = new TParsedTokenList(new TParsedToken[] { new NoopEnvelope(TFlxFormulaErrorValue.ErrRef) });
                 }
             }
         }
@@ -679,7 +679,7 @@ namespace FlexCel.XlsAdapter
                 reader.GetAttribute("statusBar"), reader.GetAttribute("comment"));
             // The name is stored with a null formula; AddPolygons fills it in later from
             // nameFormulas using the same index.
-            globals.cb9de58909b4344b59871acec9239307c.Teardown(x);
+            globals.Names.Teardown(x);
 
             // Exactly one formula is added for every name that was added above, which keeps the
             // two lists aligned.

@@ -393,17 +393,17 @@ namespace FlexCel.XlsAdapter
 		{
 			fWriter.Test1747("definedNames");
 			
-			for (int i = 0; i < Globals.cb9de58909b4344b59871acec9239307c.h3afd4e0c73584368a0ef42f3ce351f21; i++)
+			for (int i = 0; i < Globals.Names.h3afd4e0c73584368a0ef42f3ce351f21; i++)
 			{
-				string s = Globals.cb9de58909b4344b59871acec9239307c[i].x119530ef9c3c4aecbc3b18ac26273814;
+				string s = Globals.Names[i].x119530ef9c3c4aecbc3b18ac26273814;
 				// A defined name that is exactly one carriage return is skipped when its sheet
 				// index does not point at a sheet that passes CheckResult. Any other name,
 				// including null, is always written.
-				if (s != null && s.Length == 1 && s[0] == '\r' && !HasValidSheet(Globals.cb9de58909b4344b59871acec9239307c[i])) continue;
+				if (s != null && s.Length == 1 && s[0] == '\r' && !HasValidSheet(Globals.Names[i])) continue;
 				// The element is opened here and closed after the call, so WriteDefinedName only
 				// adds attributes and content inside it.
 				fWriter.Test1747("definedName");
-				WriteDefinedName(Globals.cb9de58909b4344b59871acec9239307c[i]);
+				WriteDefinedName(Globals.Names[i]);
 				fWriter.BothWays();
 			}
 			fWriter.BothWays();

@@ -437,12 +437,12 @@ namespace FlexCel.XlsAdapter
 
         public void LanguageBind(TNameRecord BaseTimeUtc)
         {
-            ActiveLambdas.cb9de58909b4344b59871acec9239307c.Teardown(BaseTimeUtc);
+            ActiveLambdas.Names.Teardown(BaseTimeUtc);
         }
 
         public void CreateStub(StoreResponse ErrorImagePath)
         {
-            ActiveLambdas.cb9de58909b4344b59871acec9239307c.BindProperty(ErrorImagePath);
+            ActiveLambdas.Names.BindProperty(ErrorImagePath);
         }
 
         public void DrawChannel(LogWriterUtils DeletedCount)
@@ -1453,7 +1453,7 @@ namespace FlexCel.XlsAdapter
             byte[] imgData = Declaration.PostAsync();
 			if (imgData == null) return;
 
-            ResponseTypes imgInfo = Declaration.EndNode.MoreParens(Combiner, OAuthConsumers, ActiveLambdas.cb9de58909b4344b59871acec9239307c, ActiveLambdas.TimeSpanField, Capped, InMemory);
+            ResponseTypes imgInfo = Declaration.EndNode.MoreParens(Combiner, OAuthConsumers, ActiveLambdas.Names, ActiveLambdas.TimeSpanField, Capped, InMemory);
 
             // A null imgInfo is passed on as the false flag of VisitValue, so the picture is
             // still added without the extra info.

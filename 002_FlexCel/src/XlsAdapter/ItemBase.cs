@@ -27,10 +27,10 @@ namespace FlexCel.XlsAdapter
         {
             // One font is kept per format index, so RegisterArray can look up Fonts[ixfe] with no
             // further mapping.
-            Fonts = new TFlxFont[Globals.dc45fc9404ed840e7bb40a2f77f20f000.h3afd4e0c73584368a0ef42f3ce351f21];
+            Fonts = new TFlxFont[Globals.CellFormats.h3afd4e0c73584368a0ef42f3ce351f21];
             for (int i = 0; i < Fonts.Length; i++)
             {
-                int j = Globals.dc45fc9404ed840e7bb40a2f77f20f000[i].GoPartial(Globals.x91e85804bfc34ef987f68cd61f21e99f);
+                int j = Globals.CellFormats[i].GoPartial(Globals.x91e85804bfc34ef987f68cd61f21e99f);
                 TFontRecord fontInfo = Globals.x91e85804bfc34ef987f68cd61f21e99f[j];
                 Fonts[i] = fontInfo.EnterBusy();
             }
@@ -40,7 +40,7 @@ namespace FlexCel.XlsAdapter
             TextAnalysis atOnce)
         {
             if (richString == null || richString.Length == 0) return 0;
-            TXFRecord xf = Globals.dc45fc9404ed840e7bb40a2f77f20f000[ixfe];
+            TXFRecord xf = Globals.CellFormats[ixfe];
 
             int dr = xf.z7613793f598c44c08aafe6bded6f22f1;
             bool hr;

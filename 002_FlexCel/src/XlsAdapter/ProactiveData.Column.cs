@@ -30,11 +30,11 @@ internal class ProactiveData : IDisposable
     /// </summary>
     private void TryGetService()
     {
-        SeqRange4 = new int[LastStatsCount.dc45fc9404ed840e7bb40a2f77f20f000.h3afd4e0c73584368a0ef42f3ce351f21];
+        SeqRange4 = new int[LastStatsCount.CellFormats.h3afd4e0c73584368a0ef42f3ce351f21];
         Steps = new TFlxFont[SeqRange4.Length];
         for (int i = 0; i < SeqRange4.Length; i = checked (i + 1))
         {
-            int fontStatIndex = LastStatsCount.dc45fc9404ed840e7bb40a2f77f20f000[i].GoPartial(LastStatsCount.x91e85804bfc34ef987f68cd61f21e99f);
+            int fontStatIndex = LastStatsCount.CellFormats[i].GoPartial(LastStatsCount.x91e85804bfc34ef987f68cd61f21e99f);
 
             TFontRecord fontStats = LastStatsCount.x91e85804bfc34ef987f68cd61f21e99f[fontStatIndex];
             Steps[i] = fontStats.EnterBusy();
@@ -61,7 +61,7 @@ internal class ProactiveData : IDisposable
         int oldHeight = newHeight;
 
         if (text == null) { return newHeight; }
-        TXFRecord format = LastStatsCount.dc45fc9404ed840e7bb40a2f77f20f000[formatIndex];
+        TXFRecord format = LastStatsCount.CellFormats[formatIndex];
         bool vertical;
         double angle = TRenderEngine.GetTextRotationAngle(format.z7613793f598c44c08aafe6bded6f22f1, out vertical, workbook.SheetIsRightToLeft);
         if (FlxUtils.IsSubnormal(angle)) { angle = 0; }

@@ -1504,7 +1504,7 @@ namespace FlexCel.XlsAdapter
 			if (destWb == null) return;
 			if (ReferenceEquals(destWb, sourceWb)) return;
 
-			TFlxFormat fmt = destWb.dc45fc9404ed840e7bb40a2f77f20f000[cellFormatAreaId].SplitAfter(destWb.m120d6e2bb2c249b8899a1f9957758b9c,
+			TFlxFormat fmt = destWb.CellFormats[cellFormatAreaId].SplitAfter(destWb.m120d6e2bb2c249b8899a1f9957758b9c,
 				destWb.x91e85804bfc34ef987f68cd61f21e99f, destWb.x553f851de2e0419b90221a7849eb66d3,
 				destWb.p590ac6a813084a1db1d48b1be9b6efdb, destWb.gec18d0ce952443ea890ed122a8763a4f);
 
@@ -1524,10 +1524,10 @@ namespace FlexCel.XlsAdapter
 			// An identical format already in this workbook is reused. Otherwise the format is
 			// appended and its index is the new count minus one. For example, with 40 formats
 			// after the append, the index is 39.
-			if (sourceWb.dc45fc9404ed840e7bb40a2f77f20f000.FindColumn(j, out cellGrBit)) return;
+			if (sourceWb.CellFormats.FindColumn(j, out cellGrBit)) return;
 			
-			sourceWb.dc45fc9404ed840e7bb40a2f77f20f000.Teardown(j);
-			cellGrBit = sourceWb.dc45fc9404ed840e7bb40a2f77f20f000.h3afd4e0c73584368a0ef42f3ce351f21 - 1;
+			sourceWb.CellFormats.Teardown(j);
+			cellGrBit = sourceWb.CellFormats.h3afd4e0c73584368a0ef42f3ce351f21 - 1;
 		}
 
 		internal int RemoveJobs(int row, int col, int idx)

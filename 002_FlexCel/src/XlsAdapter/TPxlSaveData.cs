@@ -22,7 +22,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		internal ushort ClampIndex(int index)
 		{
-		    if (index < 0 || index > Owner.dc45fc9404ed840e7bb40a2f77f20f000.h3afd4e0c73584368a0ef42f3ce351f21) 
+		    if (index < 0 || index > Owner.CellFormats.h3afd4e0c73584368a0ef42f3ce351f21) 
 		    {
 				index = 0;
 			}

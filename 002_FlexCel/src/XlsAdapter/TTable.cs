@@ -693,7 +693,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		private static bool IsDefaultFontColor(TWorkbookGlobals workbook, TExcelColor color)
 		{
-			int fontIndex = workbook.dc45fc9404ed840e7bb40a2f77f20f000[0].yc42126c9d1c94c3e96f2b151516f3df7;
+			int fontIndex = workbook.CellFormats[0].yc42126c9d1c94c3e96f2b151516f3df7;
 			return workbook.x91e85804bfc34ef987f68cd61f21e99f.BinaryOperator(fontIndex).z252ae034a2c14f21b5a3638563760ce9 == color;
 		}
 

@@ -152,7 +152,7 @@ internal partial class TWorkbookGlobals
 	/// </summary>
 	internal void CtorBadXri()
 	{
-		MergeBordersAndFills(dc45fc9404ed840e7bb40a2f77f20f000);
+		MergeBordersAndFills(CellFormats);
 		MergeBordersAndFills(StyleFormats);
 	}
 

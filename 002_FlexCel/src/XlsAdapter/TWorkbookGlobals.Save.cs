@@ -417,10 +417,10 @@ internal partial class TWorkbookGlobals
 			TNumberFormatRecord format = x553f851de2e0419b90221a7849eb66d3[i];
 			if (format != null) format.SaveToPxl(writer, 0, context);
 		}
-		for (int i = 0; i < dc45fc9404ed840e7bb40a2f77f20f000.Count; i++) dc45fc9404ed840e7bb40a2f77f20f000[i].SaveToPxl(writer, 0, context);
+		for (int i = 0; i < CellFormats.Count; i++) CellFormats[i].SaveToPxl(writer, 0, context);
 
 		for (int i = 0; i < SheetCount; i++) WritePxlSheet(writer, y20fb6cefc1e447b1ac9d2c6dff5049c1.Items[i]);
-		Names.AddBreakpoint(writer, dc45fc9404ed840e7bb40a2f77f20f000.Count, context);
+		Names.AddBreakpoint(writer, CellFormats.Count, context);
 		if (ClauseHandlers != null && ClauseHandlers.Length > 0) ClauseHandlers[0].SaveToPxl(writer, 0, context);
 		CanShutdown.SaveToPxl(writer, 0, context);
 	}
@@ -480,7 +480,7 @@ internal partial class TWorkbookGlobals
 	/// XF records written: at least 15 styles and the default cell format, then the other styles and
 	/// cell formats.
 	/// </summary>
-	private int XfCount => StyleFormats.Count + PaddingStyleXfs + Math.Max(1, dc45fc9404ed840e7bb40a2f77f20f000.Count);
+	private int XfCount => StyleFormats.Count + PaddingStyleXfs + Math.Max(1, CellFormats.Count);
 
 	/// <summary>
 	/// The place of each style format in the XF records: the first 15 keep their index, the others come
@@ -500,10 +500,10 @@ internal partial class TWorkbookGlobals
 	{
 		int styles = StyleFormats.Count;
 		if (place < DefaultCellXfPosition) return place < styles ? StyleFormats[place] : null;
-		if (place == DefaultCellXfPosition) return dc45fc9404ed840e7bb40a2f77f20f000.Count > 0 ? dc45fc9404ed840e7bb40a2f77f20f000[0] : null;
+		if (place == DefaultCellXfPosition) return CellFormats.Count > 0 ? CellFormats[0] : null;
 		if (place <= styles) return StyleFormats[place - 1];
 		int cell = place - styles - PaddingStyleXfs;
-		return cell < dc45fc9404ed840e7bb40a2f77f20f000.Count ? dc45fc9404ed840e7bb40a2f77f20f000[cell] : null;
+		return cell < CellFormats.Count ? CellFormats[cell] : null;
 	}
 
 	/// <summary>

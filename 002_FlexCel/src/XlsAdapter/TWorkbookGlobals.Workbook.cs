@@ -35,7 +35,7 @@ internal partial class TWorkbookGlobals
 	private void DropFormatLookups()
 	{
 		x91e85804bfc34ef987f68cd61f21e99f.GetSourceRange();
-		dc45fc9404ed840e7bb40a2f77f20f000.MoveCaretRight();
+		CellFormats.MoveCaretRight();
 		StyleFormats.MoveCaretRight();
 	}
 
@@ -60,12 +60,12 @@ internal partial class TWorkbookGlobals
 			m120d6e2bb2c249b8899a1f9957758b9c.GetLines2(TFlxFormat.NormalStyleName, style);
 		}
 
-		if (dc45fc9404ed840e7bb40a2f77f20f000.Count == 0)
+		if (CellFormats.Count == 0)
 		{
 			TFlxFormat cell = OpenUndoGroup(m120d6e2bb2c249b8899a1f9957758b9c.InvokeGcm(TFlxFormat.NormalStyleName));
 			cell.IsStyle = false;
 			cell.ParentStyle = TFlxFormat.NormalStyleName;
-			dc45fc9404ed840e7bb40a2f77f20f000.Teardown(new TXFRecord(cell, true, this, false));
+			CellFormats.Teardown(new TXFRecord(cell, true, this, false));
 		}
 	}
 
@@ -73,7 +73,7 @@ internal partial class TWorkbookGlobals
 	/// The cell formats, under the name the Pocket Excel loader reads their count by: the cell formats of the
 	/// file are added after these (<see cref="TXFIndexMap.OutputTypes"/>, <see cref="WriteTimestamp"/>).
 	/// </summary>
-	internal TXFRecordList RawImageStream => dc45fc9404ed840e7bb40a2f77f20f000;
+	internal TXFRecordList RawImageStream => CellFormats;
 
 	/// <summary>
 	/// Takes over the workbook-wide data that was read from a Pocket Excel file into the data of another
@@ -90,12 +90,12 @@ internal partial class TWorkbookGlobals
 	{
 		if (other.SheetCount != SheetCount) XlsMessages.ThrowException(XlsErr.ErrExcelInvalid);
 
-		for (int i = 0; i < other.dc45fc9404ed840e7bb40a2f77f20f000.Count; i++)
+		for (int i = 0; i < other.CellFormats.Count; i++)
 		{
-			TFlxFormat format = other.dc45fc9404ed840e7bb40a2f77f20f000[i].SplitAfter(other.m120d6e2bb2c249b8899a1f9957758b9c, other.x91e85804bfc34ef987f68cd61f21e99f,
+			TFlxFormat format = other.CellFormats[i].SplitAfter(other.m120d6e2bb2c249b8899a1f9957758b9c, other.x91e85804bfc34ef987f68cd61f21e99f,
 				other.x553f851de2e0419b90221a7849eb66d3, other.p590ac6a813084a1db1d48b1be9b6efdb, other.gec18d0ce952443ea890ed122a8763a4f);
 			format.IsStyle = false;
-			dc45fc9404ed840e7bb40a2f77f20f000.Teardown(new TXFRecord(format, false, this, false));
+			CellFormats.Teardown(new TXFRecord(format, false, this, false));
 		}
 
 		if (other.k23234df6a00049d59619bdab6c99a5ba != null) k23234df6a00049d59619bdab6c99a5ba = other.k23234df6a00049d59619bdab6c99a5ba;

@@ -33,7 +33,7 @@ internal partial class TWorkbookGlobals
 		ClauseHandlers = new TWindow1Record[] { new TWindow1Record() };
 		x91e85804bfc34ef987f68cd61f21e99f = new PolyFillType();
 		x553f851de2e0419b90221a7849eb66d3 = new TFormatList();
-		dc45fc9404ed840e7bb40a2f77f20f000 = new TXFRecordList();
+		CellFormats = new TXFRecordList();
 		StyleFormats = new TXFRecordList();
 		n329acf205cfc49afb4e44f654c795b53 = new List<string>();
 		u4b6e45ccf5064b86ba55177cece5749c = new List<string>();
@@ -101,10 +101,9 @@ internal partial class TWorkbookGlobals
 	internal ReturnStrings LoadState => gec18d0ce952443ea890ed122a8763a4f;
 
 	/// <summary>The cell formats (cell XFs).</summary>
-	internal TXFRecordList dc45fc9404ed840e7bb40a2f77f20f000;
+	internal TXFRecordList CellFormats;
 	/// <summary>The cell formats, under the name the xlsx writer writes them by (cellXfs).</summary>
-	internal TXFRecordList StyleXfs => dc45fc9404ed840e7bb40a2f77f20f000;
-	internal TXFRecordList CellFormats => dc45fc9404ed840e7bb40a2f77f20f000;
+	internal TXFRecordList StyleXfs => CellFormats;
 
 	/// <summary>The style formats (style XFs).</summary>
 	internal TXFRecordList StyleFormats;
@@ -143,12 +142,12 @@ internal partial class TWorkbookGlobals
 			TXFRecord fm = new TXFRecord(format, sPos == 0, this, false);
 			StyleFormats[sPos] = fm;
 			// Setting each changed entry back drops the list's lookup index, which it no longer matches.
-			for (int i = dc45fc9404ed840e7bb40a2f77f20f000.Count - 1; i >= 0; i--)
+			for (int i = CellFormats.Count - 1; i >= 0; i--)
 			{
-				TXFRecord cell = dc45fc9404ed840e7bb40a2f77f20f000[i];
+				TXFRecord cell = CellFormats[i];
 				if (cell.IsStyle || cell.ParentStyleIndex != sPos) continue;
 				cell.PrepareEmit(fm);
-				dc45fc9404ed840e7bb40a2f77f20f000[i] = cell;
+				CellFormats[i] = cell;
 			}
 			return sPos;
 		}

@@ -48,7 +48,7 @@ namespace FlexCel.XlsAdapter
         }
         private void MessageTest(TWorkbookGlobals styles)
         {
-            GetTypeInfo(styles.dc45fc9404ed840e7bb40a2f77f20f000, false);
+            GetTypeInfo(styles.CellFormats, false);
         }
 
         /// <summary>

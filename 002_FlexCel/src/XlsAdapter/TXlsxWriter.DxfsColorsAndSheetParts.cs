@@ -268,11 +268,11 @@ internal partial class TXlsxWriter
 
         // There is one flag per number format, indexed the same way as the format list. Each flag
         // is true when the format string contains a date or time part.
-        bool[] isDateForm = new bool[Globals.dc45fc9404ed840e7bb40a2f77f20f000.h3afd4e0c73584368a0ef42f3ce351f21];
+        bool[] isDateForm = new bool[Globals.CellFormats.h3afd4e0c73584368a0ef42f3ce351f21];
 
         for (int i = 0; i < isDateForm.Length; i++)
         {
-            string s = Globals.x553f851de2e0419b90221a7849eb66d3.CreateComment(Globals.dc45fc9404ed840e7bb40a2f77f20f000[i].p2de9ba60a6ce4ff79022b368dda508c8);
+            string s = Globals.x553f851de2e0419b90221a7849eb66d3.CreateComment(Globals.CellFormats[i].p2de9ba60a6ce4ff79022b368dda508c8);
             isDateForm[i] = TFlxNumberFormat.HasDateOrTime(s);
         }
 

@@ -30,8 +30,8 @@ namespace FlexCel.XlsAdapter
             Fonts = new TFlxFont[Globals.CellFormats.h3afd4e0c73584368a0ef42f3ce351f21];
             for (int i = 0; i < Fonts.Length; i++)
             {
-                int j = Globals.CellFormats[i].GoPartial(Globals.x91e85804bfc34ef987f68cd61f21e99f);
-                TFontRecord fontInfo = Globals.x91e85804bfc34ef987f68cd61f21e99f[j];
+                int j = Globals.CellFormats[i].GoPartial(Globals.FontList);
+                TFontRecord fontInfo = Globals.FontList[j];
                 Fonts[i] = fontInfo.EnterBusy();
             }
         }

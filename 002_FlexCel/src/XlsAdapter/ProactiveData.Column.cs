@@ -34,9 +34,9 @@ internal class ProactiveData : IDisposable
         Steps = new TFlxFont[SeqRange4.Length];
         for (int i = 0; i < SeqRange4.Length; i = checked (i + 1))
         {
-            int fontStatIndex = LastStatsCount.CellFormats[i].GoPartial(LastStatsCount.x91e85804bfc34ef987f68cd61f21e99f);
+            int fontStatIndex = LastStatsCount.CellFormats[i].GoPartial(LastStatsCount.FontList);
 
-            TFontRecord fontStats = LastStatsCount.x91e85804bfc34ef987f68cd61f21e99f[fontStatIndex];
+            TFontRecord fontStats = LastStatsCount.FontList[fontStatIndex];
             Steps[i] = fontStats.EnterBusy();
             SeqRange4[i] = ExcelMetrics.IsGroupingKey(Steps[i]);
         }

@@ -1480,7 +1480,7 @@ namespace FlexCel.XlsAdapter
 
 			int fntIndex = FlexCel.Core.ByteArrayConverter.GetUInt16(src_ptg, sharedFmla);
 
-			TFontRecord font = dest_workbook.x91e85804bfc34ef987f68cd61f21e99f.BinaryOperator(fntIndex);
+			TFontRecord font = dest_workbook.FontList.BinaryOperator(fntIndex);
 			// Within one workbook, a font flagged by CommandVersion is kept as it is, and newPtg
 			// is not rewritten.
 			if (ReferenceEquals(dest_workbook, src_workbook) && font.CommandVersion)
@@ -1493,8 +1493,8 @@ namespace FlexCel.XlsAdapter
 				index = font.TheFolder;
 			else
 			{
-				TFlxFont fnt = dest_workbook.x91e85804bfc34ef987f68cd61f21e99f.GetFont(fntIndex);
-				index = src_workbook.x91e85804bfc34ef987f68cd61f21e99f.AddFont(fnt);
+				TFlxFont fnt = dest_workbook.FontList.GetFont(fntIndex);
+				index = src_workbook.FontList.AddFont(fnt);
 			}
 			FlexCel.Core.ByteArrayConverter.SetUInt16(newPtg, sharedFmla, index);
 		}
@@ -1505,7 +1505,7 @@ namespace FlexCel.XlsAdapter
 			if (ReferenceEquals(destWb, sourceWb)) return;
 
 			TFlxFormat fmt = destWb.CellFormats[cellFormatAreaId].SplitAfter(destWb.m120d6e2bb2c249b8899a1f9957758b9c,
-				destWb.x91e85804bfc34ef987f68cd61f21e99f, destWb.x553f851de2e0419b90221a7849eb66d3,
+				destWb.FontList, destWb.x553f851de2e0419b90221a7849eb66d3,
 				destWb.p590ac6a813084a1db1d48b1be9b6efdb, destWb.gec18d0ce952443ea890ed122a8763a4f);
 
 			fmt.Dependencies(destWb.j2fc0bd72a39d445cadbb482d1a665a2e, sourceWb.j2fc0bd72a39d445cadbb482d1a665a2e);

@@ -64,17 +64,17 @@ namespace FlexCel.XlsAdapter
 			// one, for example 6 becomes 5. Anything out of range also falls back to 0.
 			if (catalog == 4) catalog = 0;
 			if (catalog > 4) catalog--;
-			if (catalog < 0 || catalog >= docUlData.x91e85804bfc34ef987f68cd61f21e99f.h3afd4e0c73584368a0ef42f3ce351f21) catalog = 0;	
+			if (catalog < 0 || catalog >= docUlData.FontList.h3afd4e0c73584368a0ef42f3ce351f21) catalog = 0;	
   		
 			{
-				TFontRecord ss = (TFontRecord)TBaseRecord.CopyOrNull(docUlData.x91e85804bfc34ef987f68cd61f21e99f[catalog], oAuthWorkflow);
+				TFontRecord ss = (TFontRecord)TBaseRecord.CopyOrNull(docUlData.FontList[catalog], oAuthWorkflow);
 				ss.CommandVersion = false;
 				// The copy is added to the target list, and ItemIndex takes the position it
 				// receives there.
-				ItemIndex = gb.x91e85804bfc34ef987f68cd61f21e99f.LoadPackages(ss);
+				ItemIndex = gb.FontList.LoadPackages(ss);
             // The source entry keeps the new position, presumably so that later lookups can find
             // the copy.
-            docUlData.x91e85804bfc34ef987f68cd61f21e99f[catalog].TheFolder = ItemIndex;
+            docUlData.FontList[catalog].TheFolder = ItemIndex;
 			}
 		}
 	}

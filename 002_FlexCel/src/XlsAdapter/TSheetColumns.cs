@@ -42,7 +42,7 @@ namespace FlexCel.XlsAdapter
         internal TFlxFont ToCamelCase()
         {
             TFlxFont FirstFont = null;
-            if (NetMajorError.x91e85804bfc34ef987f68cd61f21e99f.h3afd4e0c73584368a0ef42f3ce351f21 > 0) FirstFont = NetMajorError.x91e85804bfc34ef987f68cd61f21e99f[0].EnterBusy();
+            if (NetMajorError.FontList.h3afd4e0c73584368a0ef42f3ce351f21 > 0) FirstFont = NetMajorError.FontList[0].EnterBusy();
             return FirstFont;
         }
 

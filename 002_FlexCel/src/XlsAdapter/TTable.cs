@@ -694,7 +694,7 @@ namespace FlexCel.XlsAdapter
 		private static bool IsDefaultFontColor(TWorkbookGlobals workbook, TExcelColor color)
 		{
 			int fontIndex = workbook.CellFormats[0].yc42126c9d1c94c3e96f2b151516f3df7;
-			return workbook.x91e85804bfc34ef987f68cd61f21e99f.BinaryOperator(fontIndex).z252ae034a2c14f21b5a3638563760ce9 == color;
+			return workbook.FontList.BinaryOperator(fontIndex).z252ae034a2c14f21b5a3638563760ce9 == color;
 		}
 
 		/// <summary>

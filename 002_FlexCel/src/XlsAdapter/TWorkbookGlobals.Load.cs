@@ -140,9 +140,9 @@ internal partial class TWorkbookGlobals
 			ClauseHandlers = new TWindow1Record[] { new TWindow1Record() };
 		}
 
-		if (x91e85804bfc34ef987f68cd61f21e99f.Count == 0)
+		if (FontList.Count == 0)
 		{
-			x91e85804bfc34ef987f68cd61f21e99f.Teardown(new TFontRecord(new TFlxFont()));
+			FontList.Teardown(new TFontRecord(new TFlxFont()));
 		}
 	}
 

@@ -183,15 +183,15 @@ internal partial class TWorkbookGlobals
 	/// </summary>
 	private void WriteFormatting(IXlsStreamWriter writer, TSaveData data)
 	{
-		for (int i = 0; i < x91e85804bfc34ef987f68cd61f21e99f.Count; i++)
+		for (int i = 0; i < FontList.Count; i++)
 		{
 			// A font made with an RGB or theme color writes the nearest color of the palette the file is saved with.
-			TFontRecord font = x91e85804bfc34ef987f68cd61f21e99f[i];
+			TFontRecord font = FontList[i];
 			if (data.AdditionMask != null) font.IsTable(4, font.Color.ReadIdent(data.AdditionMask, TAutomaticColor.Font, ref font.ColorReadWrite));
 			font.SaveToStream(writer, data, 0);
 		}
 		// Excel expects the fonts 0 to 3 (index 4 is never used): a workbook with fewer repeats its first font.
-		for (int i = x91e85804bfc34ef987f68cd61f21e99f.Count; i < 4; i++) x91e85804bfc34ef987f68cd61f21e99f[0].SaveToStream(writer, data, 0);
+		for (int i = FontList.Count; i < 4; i++) FontList[0].SaveToStream(writer, data, 0);
 		for (int i = 0; i < x553f851de2e0419b90221a7849eb66d3.Items; i++) WriteRecord(writer, data, x553f851de2e0419b90221a7849eb66d3[i]);
 
 		uint checksum = 0;
@@ -362,8 +362,8 @@ internal partial class TWorkbookGlobals
 	private long FormattingSize()
 	{
 		long Result = 0;
-		for (int i = 0; i < x91e85804bfc34ef987f68cd61f21e99f.Count; i++) Result += x91e85804bfc34ef987f68cd61f21e99f[i].TotalStreamSize();
-		for (int i = x91e85804bfc34ef987f68cd61f21e99f.Count; i < 4; i++) Result += x91e85804bfc34ef987f68cd61f21e99f[0].TotalStreamSize();
+		for (int i = 0; i < FontList.Count; i++) Result += FontList[i].TotalStreamSize();
+		for (int i = FontList.Count; i < 4; i++) Result += FontList[0].TotalStreamSize();
 		for (int i = 0; i < x553f851de2e0419b90221a7849eb66d3.Items; i++) Result += RecordSize(x553f851de2e0419b90221a7849eb66d3[i]);
 
 		Result += (long)XfCount * XfRecordSize;
@@ -411,7 +411,7 @@ internal partial class TWorkbookGlobals
 		WritePxlRecord(writer, PxlCodePageRecordId, SizeElement);
 		WritePxlRecord(writer, PxlCountryRecordId, Attempt2);
 
-		for (int i = 0; i < x91e85804bfc34ef987f68cd61f21e99f.Count; i++) WritePxlFont(writer, x91e85804bfc34ef987f68cd61f21e99f[i]);
+		for (int i = 0; i < FontList.Count; i++) WritePxlFont(writer, FontList[i]);
 		for (int i = TFormatList.FirstCustomFormat; i < x553f851de2e0419b90221a7849eb66d3.Items; i++)
 		{
 			TNumberFormatRecord format = x553f851de2e0419b90221a7849eb66d3[i];

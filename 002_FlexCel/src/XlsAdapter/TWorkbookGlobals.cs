@@ -31,7 +31,7 @@ internal partial class TWorkbookGlobals
 		FileFormatVersion = xls;
 		y20fb6cefc1e447b1ac9d2c6dff5049c1 = new AppBarButton();
 		ClauseHandlers = new TWindow1Record[] { new TWindow1Record() };
-		x91e85804bfc34ef987f68cd61f21e99f = new PolyFillType();
+		FontList = new PolyFillType();
 		x553f851de2e0419b90221a7849eb66d3 = new TFormatList();
 		CellFormats = new TXFRecordList();
 		StyleFormats = new TXFRecordList();
@@ -68,11 +68,10 @@ internal partial class TWorkbookGlobals
 
 	#region Lists
 	/// <summary>The font list.</summary>
-	internal PolyFillType x91e85804bfc34ef987f68cd61f21e99f;
-	internal PolyFillType FontList => x91e85804bfc34ef987f68cd61f21e99f;
-	internal PolyFillType AbsCols => x91e85804bfc34ef987f68cd61f21e99f;
+	internal PolyFillType FontList;
+	internal PolyFillType AbsCols => FontList;
 	/// <summary>The font list, under the name the chart loader reads it by for the fonts its FONTX records use.</summary>
-	internal PolyFillType Operators => x91e85804bfc34ef987f68cd61f21e99f;
+	internal PolyFillType Operators => FontList;
 
 	/// <summary>The number formats.</summary>
 	internal TFormatList x553f851de2e0419b90221a7849eb66d3;
@@ -119,7 +118,7 @@ internal partial class TWorkbookGlobals
 	internal TFlxFormat OpenUndoGroup(int index)
 	{
 		if (index < 0 || index >= StyleFormats.Count) index = 0;
-		return StyleFormats[index].SplitAfter(m120d6e2bb2c249b8899a1f9957758b9c, x91e85804bfc34ef987f68cd61f21e99f, x553f851de2e0419b90221a7849eb66d3, p590ac6a813084a1db1d48b1be9b6efdb, gec18d0ce952443ea890ed122a8763a4f);
+		return StyleFormats[index].SplitAfter(m120d6e2bb2c249b8899a1f9957758b9c, FontList, x553f851de2e0419b90221a7849eb66d3, p590ac6a813084a1db1d48b1be9b6efdb, gec18d0ce952443ea890ed122a8763a4f);
 	}
 
 	/// <summary>
@@ -162,7 +161,7 @@ internal partial class TWorkbookGlobals
 	/// </summary>
 	internal TFlxFont TraceFailTest()
 	{
-		return x91e85804bfc34ef987f68cd61f21e99f.GetFont(0);
+		return FontList.GetFont(0);
 	}
 
 	/// <summary>

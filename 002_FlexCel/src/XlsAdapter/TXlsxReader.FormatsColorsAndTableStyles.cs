@@ -621,7 +621,7 @@ namespace FlexCel.XlsAdapter
                         // Passing null as the second argument reads a plain font rather than a
                         // differential one.
                         DataBuffer.TestAsGuid(reader, fFont, null);
-                        styles.x91e85804bfc34ef987f68cd61f21e99f.Teardown(new TFontRecord(fFont));
+                        styles.FontList.Teardown(new TFontRecord(fFont));
                         break;
 
                     default:

@@ -322,7 +322,7 @@ namespace FlexCel.XlsAdapter
 
         public void CheckGeneral(TFontRecord SubString)
         {
-            ActiveLambdas.x91e85804bfc34ef987f68cd61f21e99f.Teardown(SubString);
+            ActiveLambdas.FontList.Teardown(SubString);
         }
 
         public void TestMapGuid(TNumberFormatRecord ImplAttributes)

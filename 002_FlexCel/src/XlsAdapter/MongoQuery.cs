@@ -79,7 +79,7 @@ namespace FlexCel.XlsAdapter
 		}
 		internal override void PrintString(int offset, TWorkbookGlobals messageBuf)
 		{
-			StartColumnKey.EchoMessage(messageBuf.y20fb6cefc1e447b1ac9d2c6dff5049c1.k568ce444e6bd4df49cc064dee3635576[offset].GetCartById());
+			StartColumnKey.EchoMessage(messageBuf.SheetList.k568ce444e6bd4df49cc064dee3635576[offset].GetCartById());
 		}
 
 		public override FlexCel.Core.AtomController r47f49c028aa143c7af48e8f043495d88

@@ -419,12 +419,12 @@ internal class SparkleSetup
 		}
 		externs.DequeueAsync(FlexCel.Core.ByteArrayConverter.GetUInt16(source, sourcePos), globals, out var firstSheet, out var lastSheet);
 		sourcePos = checked(sourcePos + 2);
-		int firstSheetIndex = globals.y20fb6cefc1e447b1ac9d2c6dff5049c1.e711527a3caed4833979afb6ee3337b0c[firstSheet];
+		int firstSheetIndex = globals.SheetList.e711527a3caed4833979afb6ee3337b0c[firstSheet];
 		if (firstSheetIndex < 0)
 		{
 			return false;
 		}
-		int lastSheetIndex = globals.y20fb6cefc1e447b1ac9d2c6dff5049c1.e711527a3caed4833979afb6ee3337b0c[lastSheet];
+		int lastSheetIndex = globals.SheetList.e711527a3caed4833979afb6ee3337b0c[lastSheet];
 		if (lastSheetIndex < 0)
 		{
 			return false;

@@ -29,7 +29,7 @@ namespace FlexCel.XlsAdapter
 
 		internal override void PrintString(int replacement, TWorkbookGlobals sid)
 		{
-			long cartID = sid.y20fb6cefc1e447b1ac9d2c6dff5049c1.k568ce444e6bd4df49cc064dee3635576[replacement].GetCartById();
+			long cartID = sid.SheetList.k568ce444e6bd4df49cc064dee3635576[replacement].GetCartById();
 			context.EchoMessage(cartID);
 		}
 

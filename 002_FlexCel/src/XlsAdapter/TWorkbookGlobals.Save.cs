@@ -125,7 +125,7 @@ internal partial class TWorkbookGlobals
 		ItemLayouts.SimpleType(writer, data, 0);
 		IsValidCss.SimpleType(writer, data, 0);
 		WriteRecord(writer, data, HEADER);
-		if (onlySheet < 0) y20fb6cefc1e447b1ac9d2c6dff5049c1.InternalDrop(writer);
+		if (onlySheet < 0) SheetList.InternalDrop(writer);
 		WriteRecord(writer, data, IsClosed);
 		WriteRecord(writer, data, StdOutWriter);
 		WriteRecord(writer, data, StartIndex);
@@ -148,8 +148,8 @@ internal partial class TWorkbookGlobals
 		CommandText.SimpleType(writer, data, 0);
 		JobName.SimpleType(writer, data, 0);
 		WriteFlag(writer, UsesElfsRecordId, IdName ? 1 : 0);
-		if (onlySheet < 0) y20fb6cefc1e447b1ac9d2c6dff5049c1.SetTitle(writer, data);
-		else y20fb6cefc1e447b1ac9d2c6dff5049c1.OnDeleteLine(writer, data, onlySheet);
+		if (onlySheet < 0) SheetList.SetTitle(writer, data);
+		else SheetList.OnDeleteLine(writer, data, onlySheet);
 		WriteRecord(writer, data, MtrSettingsRecord());
 		WriteRecord(writer, data, ThreadExecutor);
 		WriteRecord(writer, data, Attempt2);
@@ -310,7 +310,7 @@ internal partial class TWorkbookGlobals
 		Result += ItemLayouts.snapshot;
 		Result += IsValidCss.snapshot;
 		Result += RecordSize(HEADER);
-		if (onlySheet < 0) Result += y20fb6cefc1e447b1ac9d2c6dff5049c1.InstallPackage();
+		if (onlySheet < 0) Result += SheetList.InstallPackage();
 		Result += RecordSize(IsClosed);
 		Result += RecordSize(StdOutWriter);
 		Result += RecordSize(StartIndex);
@@ -329,8 +329,8 @@ internal partial class TWorkbookGlobals
 		Result += CommandText.snapshot;
 		Result += JobName.snapshot;
 		Result += FlagRecordSize;
-		if (onlySheet < 0) Result += y20fb6cefc1e447b1ac9d2c6dff5049c1.ShouldContain();
-		else Result += y20fb6cefc1e447b1ac9d2c6dff5049c1.AsNamespaced(onlySheet);
+		if (onlySheet < 0) Result += SheetList.ShouldContain();
+		else Result += SheetList.AsNamespaced(onlySheet);
 		Result += RecordSize(MtrSettingsRecord());
 		Result += RecordSize(ThreadExecutor);
 		Result += RecordSize(Attempt2);
@@ -419,7 +419,7 @@ internal partial class TWorkbookGlobals
 		}
 		for (int i = 0; i < CellFormats.Count; i++) CellFormats[i].SaveToPxl(writer, 0, context);
 
-		for (int i = 0; i < SheetCount; i++) WritePxlSheet(writer, y20fb6cefc1e447b1ac9d2c6dff5049c1.Items[i]);
+		for (int i = 0; i < SheetCount; i++) WritePxlSheet(writer, SheetList.Items[i]);
 		Names.AddBreakpoint(writer, CellFormats.Count, context);
 		if (ClauseHandlers != null && ClauseHandlers.Length > 0) ClauseHandlers[0].SaveToPxl(writer, 0, context);
 		CanShutdown.SaveToPxl(writer, 0, context);

@@ -126,7 +126,7 @@ internal partial class TWorkbookGlobals
 		if (IsClosed != null) XlsMessages.ThrowException(XlsErr.ErrCantDeleteSheetWithMacros);
 
 		Names.GetContentNode(firstSheet, sheetCount, workbook);
-		for (int i = 0; i < sheetCount; i++) y20fb6cefc1e447b1ac9d2c6dff5049c1.AddBoxing(firstSheet);
+		for (int i = 0; i < sheetCount; i++) SheetList.AddBoxing(firstSheet);
 		_sheetDictionary.TestAddToSet(firstSheet, -sheetCount);
 	}
 	#endregion

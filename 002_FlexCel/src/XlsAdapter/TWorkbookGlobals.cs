@@ -29,7 +29,7 @@ internal partial class TWorkbookGlobals
 	internal TWorkbookGlobals(ExcelFile xls)
 	{
 		FileFormatVersion = xls;
-		y20fb6cefc1e447b1ac9d2c6dff5049c1 = new AppBarButton();
+		SheetList = new AppBarButton();
 		ClauseHandlers = new TWindow1Record[] { new TWindow1Record() };
 		FontList = new PolyFillType();
 		x553f851de2e0419b90221a7849eb66d3 = new TFormatList();
@@ -442,11 +442,10 @@ internal partial class TWorkbookGlobals
 
 	#region Sheets
 	/// <summary>The sheet list: names, visibility and ids of the sheets.</summary>
-	internal readonly AppBarButton y20fb6cefc1e447b1ac9d2c6dff5049c1;
-	internal AppBarButton SheetList => y20fb6cefc1e447b1ac9d2c6dff5049c1;
-	internal AppBarButton Records => y20fb6cefc1e447b1ac9d2c6dff5049c1;
+	internal readonly AppBarButton SheetList;
+	internal AppBarButton Records => SheetList;
 
-	internal int SheetCount => y20fb6cefc1e447b1ac9d2c6dff5049c1.k568ce444e6bd4df49cc064dee3635576.Count;
+	internal int SheetCount => SheetList.k568ce444e6bd4df49cc064dee3635576.Count;
 	internal int xcaf6572360814fcc9937b1ea2890057d => SheetCount;
 	internal int ExternSheetsCount => SheetCount;
 
@@ -456,20 +455,20 @@ internal partial class TWorkbookGlobals
 	/// </summary>
 	internal string ReservedSheetName => "History";
 
-	internal string MakeSelection(int sheet) { return y20fb6cefc1e447b1ac9d2c6dff5049c1.k568ce444e6bd4df49cc064dee3635576.JobDeleted(sheet); }
+	internal string MakeSelection(int sheet) { return SheetList.k568ce444e6bd4df49cc064dee3635576.JobDeleted(sheet); }
 
-	internal TXlsSheetVisible ChannelGetter(int sheet) { return y20fb6cefc1e447b1ac9d2c6dff5049c1.k568ce444e6bd4df49cc064dee3635576.ScrollToHome(sheet); }
+	internal TXlsSheetVisible ChannelGetter(int sheet) { return SheetList.k568ce444e6bd4df49cc064dee3635576.ScrollToHome(sheet); }
 
 	/// <summary>Renames the sheet at the 0-based index.</summary>
 	internal void DrawTab(int sheet, string name)
 	{
 		// The sheet name index follows the new name, so formulas and lookups find the sheet by it.
-		y20fb6cefc1e447b1ac9d2c6dff5049c1.NameIndex.ForChild(MakeSelection(sheet), name);
-		y20fb6cefc1e447b1ac9d2c6dff5049c1.k568ce444e6bd4df49cc064dee3635576.SafeConvert(sheet, name);
+		SheetList.NameIndex.ForChild(MakeSelection(sheet), name);
+		SheetList.k568ce444e6bd4df49cc064dee3635576.SafeConvert(sheet, name);
 	}
 
 	/// <summary>Sets the visibility of the sheet at the 0-based index.</summary>
-	internal void Test2x1x1(int sheet, TXlsSheetVisible value) { y20fb6cefc1e447b1ac9d2c6dff5049c1.k568ce444e6bd4df49cc064dee3635576.SetFontWeight(sheet, value); }
+	internal void Test2x1x1(int sheet, TXlsSheetVisible value) { SheetList.k568ce444e6bd4df49cc064dee3635576.SetFontWeight(sheet, value); }
 
 	/// <summary>True when a sheet of the list has no name yet.</summary>
 	internal bool HasUnnamedSheets
@@ -487,13 +486,13 @@ internal partial class TWorkbookGlobals
 	/// <summary>
 	/// The id of the part of the sheet at the 0-based index in an xlsx package, which the sheet reader opens.
 	/// </summary>
-	internal string DeleteFromAEL(int sheet) { return y20fb6cefc1e447b1ac9d2c6dff5049c1.Items[sheet].RelationId; }
+	internal string DeleteFromAEL(int sheet) { return SheetList.Items[sheet].RelationId; }
 
 	/// <summary>
 	/// Sets where the stream of the sheet at the 0-based index starts in the workbook stream, as the sheet list
 	/// writes it.
 	/// </summary>
-	internal void GDCTest2(int sheet, long streamPosition) { y20fb6cefc1e447b1ac9d2c6dff5049c1.Items[sheet].StreamPosition = streamPosition; }
+	internal void GDCTest2(int sheet, long streamPosition) { SheetList.Items[sheet].StreamPosition = streamPosition; }
 
 	/// <summary>
 	/// Marks the sheet at the 0-based index as a chart sheet in its options (kind 2 in the second byte), as the sheet list
@@ -501,14 +500,14 @@ internal partial class TWorkbookGlobals
 	/// </summary>
 	internal void MarkChartSheet(int sheet, TSheetType kind)
 	{
-		TBoundSheetRecord entry = y20fb6cefc1e447b1ac9d2c6dff5049c1.Items[sheet];
+		TBoundSheetRecord entry = SheetList.Items[sheet];
 		if (kind == TSheetType.Chart) entry.RetryNoSubject = (entry.RetryNoSubject & 0xFF) | 0x200;
 	}
 
 	/// <summary>
 	/// The options of the sheet at the 0-based index (visibility and kind of sheet), which a copy of it takes.
 	/// </summary>
-	internal int BuildException(int sheet) { return y20fb6cefc1e447b1ac9d2c6dff5049c1.Items[sheet].RetryNoSubject; }
+	internal int BuildException(int sheet) { return SheetList.Items[sheet].RetryNoSubject; }
 
 	/// <summary>
 	/// Inserts count entries at the 0-based position in the sheet list, with the given options and names made
@@ -519,7 +518,7 @@ internal partial class TWorkbookGlobals
 	{
 		for (int i = 0; i < count; i++)
 		{
-			y20fb6cefc1e447b1ac9d2c6dff5049c1.VisitText(position + i, options, baseName);
+			SheetList.VisitText(position + i, options, baseName);
 		}
 		_sheetDictionary.TestAddToSet(position, count);
 	}
@@ -529,8 +528,8 @@ internal partial class TWorkbookGlobals
 	/// </summary>
 	internal void CompileExpr(int sheetId, TBoundSheetRecord sheet)
 	{
-		y20fb6cefc1e447b1ac9d2c6dff5049c1.HandleSee(checked((uint)sheetId));
-		y20fb6cefc1e447b1ac9d2c6dff5049c1.NotNull(sheet);
+		SheetList.HandleSee(checked((uint)sheetId));
+		SheetList.NotNull(sheet);
 	}
 	#endregion
 

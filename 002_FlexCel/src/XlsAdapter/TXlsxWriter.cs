@@ -333,7 +333,7 @@ namespace FlexCel.XlsAdapter
 				// part numbers therefore follow the sheet's position in the workbook, not how many
 				// sheets were written, and gaps are possible.
 				if (fWorkbook._Sheets[i].ybd5d52be74d44e0a9df1657eb8501f85 == TSheetType.Other) continue;
-				WriteSheet(Globals.y20fb6cefc1e447b1ac9d2c6dff5049c1.k568ce444e6bd4df49cc064dee3635576[i], Globals.y20fb6cefc1e447b1ac9d2c6dff5049c1.AddAction(i), i);
+				WriteSheet(Globals.SheetList.k568ce444e6bd4df49cc064dee3635576[i], Globals.SheetList.AddAction(i), i);
 			}
 			fWriter.BothWays();
 		}

@@ -199,7 +199,7 @@ namespace FlexCel.XlsAdapter
 
         public void ReadAttributes(TBoundSheetRecord ThrowException)
         {
-            ActiveLambdas.y20fb6cefc1e447b1ac9d2c6dff5049c1.IsNullOrEmpty(ThrowException);
+            ActiveLambdas.SheetList.IsNullOrEmpty(ThrowException);
         }
 
         public void GetMaxPosition(FieldsSample GoBackToStart)
@@ -1130,7 +1130,7 @@ namespace FlexCel.XlsAdapter
 
 		public void OnOrderUpdated(MainDialog Shield)
 		{
-            ActiveLambdas.y20fb6cefc1e447b1ac9d2c6dff5049c1.EndOfLine3(Shield);
+            ActiveLambdas.SheetList.EndOfLine3(Shield);
 		}
 
 		public void AddRepository(NaiveUriRouter Queries)

@@ -104,19 +104,19 @@ namespace FlexCel.XlsAdapter
             fWriter.ExistsAsync(TXlsxNamespaces.TypeLevel.ToString(), "application/vnd.openxmlformats-officedocument.spreadsheetml.styles+xml");
             fWriter.Keypad2(TXlsxNamespaces.Group.ToString(), fNamespaces.Sequences);
             fWriter.UnboundType("styleSheet", false);
-            EmbeddedDataException();
+            WriteStyleSheetContent();
             fWriter.GetLocals();
         }
 
-        private void EmbeddedDataException()
+        private void WriteStyleSheetContent()
         {
 
-            DataSizes();
-            Layout();
-            Left();
-            Base();
-            Right();
-            CellStyleXfs();
+            WriteNumFmts();
+            WriteFonts();
+            WriteFills();
+            WriteBorders();
+            WriteCellStyleXfs();
+            WriteCellXfs();
             CellStyles();
             WriteDxfs();
             WriteTableStyles();
@@ -124,7 +124,7 @@ namespace FlexCel.XlsAdapter
             WriteStylesFutureStorage();
         }
 
-        private void DataSizes()
+        private void WriteNumFmts()
         {
             if (Globals.Floor.KnownFormats) return;
             fWriter.Test1747("numFmts");
@@ -140,12 +140,12 @@ namespace FlexCel.XlsAdapter
             {
                 TNumberFormatRecord numFmt = Globals.Floor[i];
                 if (numFmt == null) continue;
-                NumFmt(numFmt);
+                WriteNumFmt(numFmt);
             }
             fWriter.BothWays();
         }
 
-        private void NumFmt(TNumberFormatRecord numFmt)
+        private void WriteNumFmt(TNumberFormatRecord numFmt)
         {
             fWriter.FindNextTool("numFmt", false);
             fWriter.WhatIWantToDo("numFmtId", numFmt.PendingPos);
@@ -153,7 +153,7 @@ namespace FlexCel.XlsAdapter
             fWriter.BothWays();
         }
 
-        private void Layout()
+        private void WriteFonts()
         {
             if (Globals.AbsCols.Members == 0) return;
             fWriter.Test1747("fonts");
@@ -167,7 +167,7 @@ namespace FlexCel.XlsAdapter
             fWriter.BothWays();
         }
 
-        private void Left()
+        private void WriteFills()
         {
             if (Globals.Fills.Count == 0) return;
             fWriter.Test1747("fills");
@@ -182,7 +182,7 @@ namespace FlexCel.XlsAdapter
             fWriter.BothWays();
         }
 
-        private void Base()
+        private void WriteBorders()
         {
             if (Globals.Borders.Count == 0) return;
             fWriter.Test1747("borders");
@@ -198,32 +198,32 @@ namespace FlexCel.XlsAdapter
             fWriter.BothWays();
         }
 
-        private void Right()
+        private void WriteCellStyleXfs()
         {
             if (Globals.Viewports.Items == 0) return;
             fWriter.Test1747("cellStyleXfs");
-            Left(Globals.Viewports, true);
+            WriteXfList(Globals.Viewports, true);
             fWriter.BothWays();
         }
 
-        private void CellStyleXfs()
+        private void WriteCellXfs()
         {
             if (Globals.StyleXfs.Items == 0) return;
             fWriter.Test1747("cellXfs");
-            Left(Globals.StyleXfs, false);
+            WriteXfList(Globals.StyleXfs, false);
             fWriter.BothWays();
         }
 
-        private void Left(TXFRecordList index, bool linked)
+        private void WriteXfList(TXFRecordList index, bool linked)
         {
             fWriter.WhatIWantToDo("count", index.Items);
             for (int i = 0; i < index.Items; i++)
             {
-                Left(index[i], linked);
+                WriteXf(index[i], linked);
             }
         }
 
-        private void Left(TXFRecord xf, bool linked)
+        private void WriteXf(TXFRecord xf, bool linked)
         {
             fWriter.FindNextTool("xf", false);
             Stage(xf, linked, linked);

@@ -44,7 +44,7 @@ internal partial class TXlsxWriter
             }
             if (dxf.WorkWrite != null)
             {
-                NumFmt(dxf.WorkWrite);
+                WriteNumFmt(dxf.WorkWrite);
             }
             // The fill is gated on GetBlogDate() rather than on a null check, so a dxf can carry
             // fill data that is never written when that returns false.

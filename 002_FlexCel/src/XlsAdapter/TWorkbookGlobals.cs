@@ -101,15 +101,9 @@ internal partial class TWorkbookGlobals
 
 	/// <summary>The cell formats (cell XFs).</summary>
 	internal TXFRecordList CellFormats;
-	/// <summary>The cell formats, under the name the xlsx writer writes them by (cellXfs).</summary>
-	internal TXFRecordList StyleXfs => CellFormats;
 
 	/// <summary>The style formats (style XFs).</summary>
 	internal TXFRecordList StyleFormats;
-	/// <summary>The style formats, under the name the xlsx reader fills them by (cellStyleXfs).</summary>
-	internal TXFRecordList vfbbd5f8be45b44cbb1940c62f0258a87 => StyleFormats;
-	/// <summary>The style formats, under the name the xlsx writer writes them by (cellStyleXfs).</summary>
-	internal TXFRecordList Viewports => StyleFormats;
 
 	/// <summary>
 	/// The format of a style, given the index of its style format. An index outside the list gives the

@@ -44,7 +44,7 @@ namespace FlexCel.XlsAdapter
 
         private void ZeroInOneOut(TWorkbookGlobals styles)
         {
-            GetTypeInfo(styles.vfbbd5f8be45b44cbb1940c62f0258a87, true);
+            GetTypeInfo(styles.StyleFormats, true);
         }
         private void MessageTest(TWorkbookGlobals styles)
         {

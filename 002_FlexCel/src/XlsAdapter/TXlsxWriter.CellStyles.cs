@@ -200,17 +200,17 @@ namespace FlexCel.XlsAdapter
 
         private void WriteCellStyleXfs()
         {
-            if (Globals.Viewports.Items == 0) return;
+            if (Globals.StyleFormats.Items == 0) return;
             fWriter.Test1747("cellStyleXfs");
-            WriteXfList(Globals.Viewports, true);
+            WriteXfList(Globals.StyleFormats, true);
             fWriter.BothWays();
         }
 
         private void WriteCellXfs()
         {
-            if (Globals.StyleXfs.Items == 0) return;
+            if (Globals.CellFormats.Items == 0) return;
             fWriter.Test1747("cellXfs");
-            WriteXfList(Globals.StyleXfs, false);
+            WriteXfList(Globals.CellFormats, false);
             fWriter.BothWays();
         }
 

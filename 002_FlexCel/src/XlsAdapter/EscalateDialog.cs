@@ -55,7 +55,7 @@ internal abstract class EscalateDialog
 							FlexCel.Core.TBuiltInFunctionDef tuple = avt.Substitute2();
 							// Only SpecialMessage tokens whose Substitute2 result has Height set
 							// are forwarded; other Func or ReadAsString tokens are skipped.
-							if (tuple.Height) isBinOpFunction.NameTracker.EvaluateAsInt(tuple.IsEventBus, -1, true);
+							if (tuple.Height) isBinOpFunction.Names.EvaluateAsInt(tuple.IsEventBus, -1, true);
 						}
 						break;
 					case FlexCel.Core.TParsedTokenKind.TableReference: StartNewNode((FlexCel.Core.AsyncAction)t1); break;

@@ -263,7 +263,7 @@ namespace FlexCel.XlsAdapter
 
                                 // This line runs even when the cast above gave null, so cell is
                                 // dereferenced without a check here.
-                                if ((cell.EmptyVersion & 1) != 0) ret.NumberFormat = type.StoreProxy.Indexes.CreateComment(cell.Buckets);
+                                if ((cell.EmptyVersion & 1) != 0) ret.NumberFormat = type.StoreProxy.Formats.CreateComment(cell.Buckets);
                                 break;
 
                             case TBiffRecordId.NoProxy:

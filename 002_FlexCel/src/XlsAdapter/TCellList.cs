@@ -1505,8 +1505,8 @@ namespace FlexCel.XlsAdapter
 			if (ReferenceEquals(destWb, sourceWb)) return;
 
 			TFlxFormat fmt = destWb.CellFormats[cellFormatAreaId].SplitAfter(destWb.m120d6e2bb2c249b8899a1f9957758b9c,
-				destWb.FontList, destWb.x553f851de2e0419b90221a7849eb66d3,
-				destWb.p590ac6a813084a1db1d48b1be9b6efdb, destWb.gec18d0ce952443ea890ed122a8763a4f);
+				destWb.FontList, destWb.Formats,
+				destWb.Borders, destWb.Fills);
 
 			fmt.Dependencies(destWb.j2fc0bd72a39d445cadbb482d1a665a2e, sourceWb.j2fc0bd72a39d445cadbb482d1a665a2e);
 			

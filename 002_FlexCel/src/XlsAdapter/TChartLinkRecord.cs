@@ -108,8 +108,8 @@ namespace FlexCel.XlsAdapter
 			// looked up again in the destination's table when copying between different files.
 			if (!ReferenceEquals(source, dest) && source != null && dest != null)
 			{
-				string key = source.x553f851de2e0419b90221a7849eb66d3.CreateComment(Buckets);
-				bValue.Buckets = dest.x553f851de2e0419b90221a7849eb66d3.TimeDecode(key);
+				string key = source.Formats.CreateComment(Buckets);
+				bValue.Buckets = dest.Formats.TimeDecode(key);
 			}
 
 			// The cached state from range updates belongs to this instance and is never shared

@@ -191,9 +191,9 @@ namespace FlexCel.XlsAdapter
                         {
                             opIdx--;
                         }
-                        if (opIdx > 0 && opIdx < Expressions.Operators.Count)
+                        if (opIdx > 0 && opIdx < Expressions.FontList.Count)
                         {
-                            Expressions.Operators[opIdx].CommandVersion = false;
+                            Expressions.FontList[opIdx].CommandVersion = false;
                         }
                         // The operator record is bound to this object's expression table before it
                         // is stored.

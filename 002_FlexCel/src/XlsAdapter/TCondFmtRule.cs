@@ -359,7 +359,7 @@ internal class TCondFmtRule : IComparable<TCondFmtRule>
 
             if (formatDef.ApplyNumericFormat && formatDef.NumericFormat != null)
             {
-                condFormatCache.IsConventional(new TNumberFormatRecord(formatDef.NumericFormat, cache.x553f851de2e0419b90221a7849eb66d3.TimeDecode(formatDef.NumericFormat), false, ""));
+                condFormatCache.IsConventional(new TNumberFormatRecord(formatDef.NumericFormat, cache.Formats.TimeDecode(formatDef.NumericFormat), false, ""));
             }
 
             condFormatCache.JavaLegacy = formatDef.ApplyFill;

@@ -103,7 +103,7 @@ namespace FlexCel.XlsAdapter
 		internal override void PrintString(int recordIndex, TWorkbookGlobals globals)
 		{
 			long position =
- globals.Records.Items[recordIndex].GetCartById();
+ globals.SheetList.Items[recordIndex].GetCartById();
             StreamContents.Seek(position, SeekOrigin.Begin);
             ResolveLinkTo = position;
 		}

@@ -378,7 +378,7 @@ internal class TWorkbook
     {
         TestSet();
 
-        _WorkbookData.LoadState.GetJson();
+        _WorkbookData.Fills.GetJson();
         DisabledMode1(KnownSubType);
         ToSingleLine(B, KnownSubType.Adorner, KnownSubType.RootKey);
 	}
@@ -387,7 +387,7 @@ internal class TWorkbook
     {
         TestSet();
         DocInfo(KnownSubObject, out KnownSubBlock);
-        _WorkbookData.LoadState.GetJson();
+        _WorkbookData.Fills.GetJson();
         ToSingleLine(B, KnownSubObject.Encryption, KnownSubObject.VerBuild);
     }
 

@@ -166,8 +166,8 @@ internal partial class TWorkbookGlobals
 		for (int i = 0; i < formats.Count; i++)
 		{
 			TXFRecord xf = formats[i];
-			int border = p590ac6a813084a1db1d48b1be9b6efdb.ApplyFilter(xf.BorderIndex);
-			int fill = gec18d0ce952443ea890ed122a8763a4f.IsCorlib(xf.FillPatternIndex);
+			int border = Borders.ApplyFilter(xf.BorderIndex);
+			int fill = Fills.IsCorlib(xf.FillPatternIndex);
 			if (border == xf.BorderIndex && fill == xf.FillPatternIndex) continue;
 
 			xf.BorderIndex = border;

@@ -192,7 +192,7 @@ internal partial class TWorkbookGlobals
 		}
 		// Excel expects the fonts 0 to 3 (index 4 is never used): a workbook with fewer repeats its first font.
 		for (int i = FontList.Count; i < 4; i++) FontList[0].SaveToStream(writer, data, 0);
-		for (int i = 0; i < x553f851de2e0419b90221a7849eb66d3.Items; i++) WriteRecord(writer, data, x553f851de2e0419b90221a7849eb66d3[i]);
+		for (int i = 0; i < Formats.Items; i++) WriteRecord(writer, data, Formats[i]);
 
 		uint checksum = 0;
 		int[] styleMap = data.FileContents;
@@ -364,7 +364,7 @@ internal partial class TWorkbookGlobals
 		long Result = 0;
 		for (int i = 0; i < FontList.Count; i++) Result += FontList[i].TotalStreamSize();
 		for (int i = FontList.Count; i < 4; i++) Result += FontList[0].TotalStreamSize();
-		for (int i = 0; i < x553f851de2e0419b90221a7849eb66d3.Items; i++) Result += RecordSize(x553f851de2e0419b90221a7849eb66d3[i]);
+		for (int i = 0; i < Formats.Items; i++) Result += RecordSize(Formats[i]);
 
 		Result += (long)XfCount * XfRecordSize;
 		if (HasXfExtensions())
@@ -412,9 +412,9 @@ internal partial class TWorkbookGlobals
 		WritePxlRecord(writer, PxlCountryRecordId, Attempt2);
 
 		for (int i = 0; i < FontList.Count; i++) WritePxlFont(writer, FontList[i]);
-		for (int i = TFormatList.FirstCustomFormat; i < x553f851de2e0419b90221a7849eb66d3.Items; i++)
+		for (int i = TFormatList.FirstCustomFormat; i < Formats.Items; i++)
 		{
-			TNumberFormatRecord format = x553f851de2e0419b90221a7849eb66d3[i];
+			TNumberFormatRecord format = Formats[i];
 			if (format != null) format.SaveToPxl(writer, 0, context);
 		}
 		for (int i = 0; i < CellFormats.Count; i++) CellFormats[i].SaveToPxl(writer, 0, context);

@@ -93,7 +93,7 @@ internal partial class TWorkbookGlobals
 		for (int i = 0; i < other.CellFormats.Count; i++)
 		{
 			TFlxFormat format = other.CellFormats[i].SplitAfter(other.m120d6e2bb2c249b8899a1f9957758b9c, other.FontList,
-				other.x553f851de2e0419b90221a7849eb66d3, other.p590ac6a813084a1db1d48b1be9b6efdb, other.gec18d0ce952443ea890ed122a8763a4f);
+				other.Formats, other.Borders, other.Fills);
 			format.IsStyle = false;
 			CellFormats.Teardown(new TXFRecord(format, false, this, false));
 		}

@@ -32,7 +32,7 @@ internal partial class TWorkbookGlobals
 		SheetList = new AppBarButton();
 		ClauseHandlers = new TWindow1Record[] { new TWindow1Record() };
 		FontList = new PolyFillType();
-		x553f851de2e0419b90221a7849eb66d3 = new TFormatList();
+		Formats = new TFormatList();
 		CellFormats = new TXFRecordList();
 		StyleFormats = new TXFRecordList();
 		n329acf205cfc49afb4e44f654c795b53 = new List<string>();
@@ -40,8 +40,8 @@ internal partial class TWorkbookGlobals
 		y7e9469b80b8f4b0f80e939f29f7ef44a = new List<string>();
 		Names = new TNameList(this);
 		fbd09b31a49ec455e9cc30bcec2c1b76c = new TSharedStringTable();
-		p590ac6a813084a1db1d48b1be9b6efdb = new TBorderList();
-		gec18d0ce952443ea890ed122a8763a4f = new ReturnStrings();
+		Borders = new TBorderList();
+		Fills = new ReturnStrings();
 		m120d6e2bb2c249b8899a1f9957758b9c = new PathPrepender();
 		bbd9ee7515c1646ecb777d518a9f9a49a = new TDxfList();
 		fb71d9b9e41a44b248d510b1c378954b2 = new SpriteImages();
@@ -69,35 +69,15 @@ internal partial class TWorkbookGlobals
 	#region Lists
 	/// <summary>The font list.</summary>
 	internal PolyFillType FontList;
-	internal PolyFillType AbsCols => FontList;
-	/// <summary>The font list, under the name the chart loader reads it by for the fonts its FONTX records use.</summary>
-	internal PolyFillType Operators => FontList;
 
 	/// <summary>The number formats.</summary>
-	internal TFormatList x553f851de2e0419b90221a7849eb66d3;
-	internal TFormatList Formats => x553f851de2e0419b90221a7849eb66d3;
-	internal TFormatList Indexes => x553f851de2e0419b90221a7849eb66d3;
-	internal TFormatList BuiltInIndex => x553f851de2e0419b90221a7849eb66d3;
-	internal TFormatList Floor => x553f851de2e0419b90221a7849eb66d3;
+	internal TFormatList Formats;
 
 	/// <summary>The borders.</summary>
-	internal TBorderList p590ac6a813084a1db1d48b1be9b6efdb;
-	internal TBorderList GetBlockType => p590ac6a813084a1db1d48b1be9b6efdb;
-	internal TBorderList FormatInfo => p590ac6a813084a1db1d48b1be9b6efdb;
-	internal TBorderList Borders => p590ac6a813084a1db1d48b1be9b6efdb;
-	internal TBorderList SheetProtection => p590ac6a813084a1db1d48b1be9b6efdb;
+	internal TBorderList Borders;
 
 	/// <summary>The fill patterns.</summary>
-	internal ReturnStrings gec18d0ce952443ea890ed122a8763a4f;
-	internal ReturnStrings EndConstant => gec18d0ce952443ea890ed122a8763a4f;
-	internal ReturnStrings UseColorPalette => gec18d0ce952443ea890ed122a8763a4f;
-	internal ReturnStrings Fills => gec18d0ce952443ea890ed122a8763a4f;
-	internal ReturnStrings unprotected_ChartSheets => gec18d0ce952443ea890ed122a8763a4f;
-	/// <summary>
-	/// The fill patterns under the name the sheet list reads them by once a file is loaded, to make sure the
-	/// two fills every file has (none and gray 12.5%) are there (<see cref="ReturnStrings.GetJson"/>).
-	/// </summary>
-	internal ReturnStrings LoadState => gec18d0ce952443ea890ed122a8763a4f;
+	internal ReturnStrings Fills;
 
 	/// <summary>The cell formats (cell XFs).</summary>
 	internal TXFRecordList CellFormats;
@@ -112,7 +92,7 @@ internal partial class TWorkbookGlobals
 	internal TFlxFormat OpenUndoGroup(int index)
 	{
 		if (index < 0 || index >= StyleFormats.Count) index = 0;
-		return StyleFormats[index].SplitAfter(m120d6e2bb2c249b8899a1f9957758b9c, FontList, x553f851de2e0419b90221a7849eb66d3, p590ac6a813084a1db1d48b1be9b6efdb, gec18d0ce952443ea890ed122a8763a4f);
+		return StyleFormats[index].SplitAfter(m120d6e2bb2c249b8899a1f9957758b9c, FontList, Formats, Borders, Fills);
 	}
 
 	/// <summary>
@@ -191,11 +171,6 @@ internal partial class TWorkbookGlobals
 
 	/// <summary>The defined names.</summary>
 	internal readonly TNameList Names;
-	internal TNameList Default => Names;
-	internal TNameList NameTracker => Names;
-	internal TNameList SpanStart => Names;
-	internal TNameList References => Names;
-	internal TNameList MemoryStream => Names;
 
 	/// <summary>
 	/// Sheets firstSheet to firstSheet + sheetCount - 1 are being deleted: the names declared on
@@ -437,7 +412,6 @@ internal partial class TWorkbookGlobals
 	#region Sheets
 	/// <summary>The sheet list: names, visibility and ids of the sheets.</summary>
 	internal readonly AppBarButton SheetList;
-	internal AppBarButton Records => SheetList;
 
 	internal int SheetCount => SheetList.k568ce444e6bd4df49cc064dee3635576.Count;
 	internal int xcaf6572360814fcc9937b1ea2890057d => SheetCount;

@@ -211,7 +211,7 @@ namespace FlexCel.XlsAdapter
                      // read.
                      context.ToVendor("Workbook");
                      TRecordLoader workbookSheet = new TBiff8Loader(context, globals.HandleStale, globals.AnchorFunc,
-                         globals.TextSpan, globals.GetBlockType, globals.EndConstant, fmt, requestedHost, globals.Default, null, globals.TimeSpanField, globals);
+                         globals.TextSpan, globals.Borders, globals.Fills, fmt, requestedHost, globals.Names, null, globals.TimeSpanField, globals);
 
                          workbookSheet.SearchMulti();
                          TXlsRecord inFile = null;

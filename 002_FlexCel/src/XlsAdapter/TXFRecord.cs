@@ -218,7 +218,7 @@ namespace FlexCel.XlsAdapter
 				fontIndex = xf.FontList.AddFont(format.Font);
 			}
 
-			numberFormat = xf.BuiltInIndex.TimeDecode(format.Format);
+			numberFormat = xf.Formats.TimeDecode(format.Format);
 			if (format.IsStyle) 
 			{ 
 				// Styles have no parent. 4095 is the value the record uses for "none", and
@@ -241,8 +241,8 @@ namespace FlexCel.XlsAdapter
 				}
 			}
 
-			borderIndex = xf.FormatInfo.BuildSchema(format.Borders);
-			fillPatternIndex = xf.UseColorPalette.AcceptsHtml(format.FillPattern);
+			borderIndex = xf.Borders.BuildSchema(format.Borders);
+			fillPatternIndex = xf.Fills.AcceptsHtml(format.FillPattern);
 			isStyle = format.IsStyle;
 			HAlignment = format.HAlignment;
 			VAlignment = format.VAlignment;
@@ -264,8 +264,8 @@ namespace FlexCel.XlsAdapter
 					(JustifyLastLine == parent.JustifyLastLine) && (Rotation == parent.Rotation) && (Indent == parent.Indent) && (ShrinkToFit == parent.ShrinkToFit) &&
 					(ReadingOrder == parent.ReadingOrder);
 				
-				formatLinking.LinkedBorder = xf.FormatInfo[borderIndex].Equals(xf.FormatInfo[parent.borderIndex]);
-				formatLinking.LinkedFill = xf.UseColorPalette[fillPatternIndex].Equals(xf.UseColorPalette[parent.fillPatternIndex]);
+				formatLinking.LinkedBorder = xf.Borders[borderIndex].Equals(xf.Borders[parent.borderIndex]);
+				formatLinking.LinkedFill = xf.Fills[fillPatternIndex].Equals(xf.Fills[parent.fillPatternIndex]);
 				formatLinking.LinkedFont = fontIndex == parent.fontIndex;
 				formatLinking.LinkedNumericFormat = numberFormat == parent.numberFormat;
 				formatLinking.LinkedProtection = (Locked == parent.Locked) && (Hidden == parent.Hidden);
@@ -526,7 +526,7 @@ namespace FlexCel.XlsAdapter
 
 			lengthAlias.typeSpecificDetails = checked(leftColor + (rightColor << 7) + ((int)tempBorders.DiagonalStyle << 14));
 
-			TFlxFillPattern dataFormat = offsetToVariables.EndXPos.UseColorPalette[fillPatternIndex];
+			TFlxFillPattern dataFormat = offsetToVariables.EndXPos.Fills[fillPatternIndex];
 
 			// A gradient has no code in the pattern field, so it is written as Solid. Its first
 			// stop becomes the foreground color below. Pattern values are stored shifted down by
@@ -800,8 +800,8 @@ namespace FlexCel.XlsAdapter
 			if (fi>4) fi--;
 			messageId.WriteUInt16(checked((ushort)fi));
 			int numFmt = numberFormat;
-			string numFmtText = mu.Drvdcls.BuiltInIndex.CreateComment(numFmt);
-			messageId.WriteUInt16(checked((ushort)mu.Drvdcls.BuiltInIndex.OnPreRender(numFmtText)));
+			string numFmtText = mu.Drvdcls.Formats.CreateComment(numFmt);
+			messageId.WriteUInt16(checked((ushort)mu.Drvdcls.Formats.OnPreRender(numFmtText)));
 
 			const ushort locked = 0x2;
 			const ushort hidden = 0x4;
@@ -820,7 +820,7 @@ namespace FlexCel.XlsAdapter
 			// The older field has 2 bits, so VAlignment is masked to 0..3 and then stored with 1
 			// added.
 			byte second = checked((byte)(((int)VAlignment&3) + 1)); //in XlsFormat VAlignment has 3 bits, but BIFF8 uses only 2.
-			TFlxBorders tempBorders = mu.Drvdcls.FormatInfo[borderIndex];
+			TFlxBorders tempBorders = mu.Drvdcls.Borders[borderIndex];
 			byte third = 0;
 			if (tempBorders.Left.Style != TFlxBorderStyle.None) third |= 2;
 			if (tempBorders.Right.Style != TFlxBorderStyle.None) third |= 8;
@@ -831,7 +831,7 @@ namespace FlexCel.XlsAdapter
 			
 			byte fourth = 255;
 			messageId.WriteUInt16(fourth);
-			TFlxFillPattern fillPattern = mu.Drvdcls.UseColorPalette[fillPatternIndex];
+			TFlxFillPattern fillPattern = mu.Drvdcls.Fills[fillPatternIndex];
 			if (fillPattern.Pattern != TFlxPatternStyle.None && (int)fillPattern.Pattern != 0)
 			{
 				messageId.WriteUInt16(fillPattern.FgColor.BaseCtorCall(mu.ColorPalette, TAutomaticColor.DefaultForeground));
@@ -978,8 +978,8 @@ namespace FlexCel.XlsAdapter
 			cachedHashCode = 0;
 			int percent = 20;
 
-			TFlxBorders tempBorders = (TFlxBorders) xf.FormatInfo[borderIndex].Clone();
-            TFlxFillPattern dataFormat = xf.UseColorPalette[fillPatternIndex];
+			TFlxBorders tempBorders = (TFlxBorders) xf.Borders[borderIndex].Clone();
+            TFlxFillPattern dataFormat = xf.Fills[fillPatternIndex];
 
 			for (int i = 0; i < operations.FORMATTING_EXCEPTION_LOWER_RIGHT_CELL; i++)
 			{
@@ -1045,8 +1045,8 @@ namespace FlexCel.XlsAdapter
 				}
 			}
 			
-			borderIndex = xf.FormatInfo.TestAlpha(borderIndex, tempBorders);
-			fillPatternIndex = xf.UseColorPalette.ApplyNavigator(fillPatternIndex, dataFormat);
+			borderIndex = xf.Borders.TestAlpha(borderIndex, tempBorders);
+			fillPatternIndex = xf.Fills.ApplyNavigator(fillPatternIndex, dataFormat);
 		}
 
 		internal bool ResolveDns(TWorkbookGlobals impXF)
@@ -1054,15 +1054,15 @@ namespace FlexCel.XlsAdapter
 			// Files in the 2003 format never get extension records.
 			if (impXF.Globals.XlsBiffVersion == TXlsBiffVersion.Excel2003) return false;
 
-			if (RedirectToCall(impXF.UseColorPalette[fillPatternIndex].FgColor)) return true;
-			if (RedirectToCall(impXF.UseColorPalette[fillPatternIndex].BgColor)) return true;
-			if (impXF.UseColorPalette[fillPatternIndex].Pattern == TFlxPatternStyle.Gradient) return true;
+			if (RedirectToCall(impXF.Fills[fillPatternIndex].FgColor)) return true;
+			if (RedirectToCall(impXF.Fills[fillPatternIndex].BgColor)) return true;
+			if (impXF.Fills[fillPatternIndex].Pattern == TFlxPatternStyle.Gradient) return true;
 
-			if (RedirectToCall(impXF.FormatInfo[borderIndex].Top.Color)) return true;
-			if (RedirectToCall(impXF.FormatInfo[borderIndex].Bottom.Color)) return true;
-			if (RedirectToCall(impXF.FormatInfo[borderIndex].Left.Color)) return true;
-			if (RedirectToCall(impXF.FormatInfo[borderIndex].Right.Color)) return true;
-			if (RedirectToCall(impXF.FormatInfo[borderIndex].Diagonal.Color)) return true;
+			if (RedirectToCall(impXF.Borders[borderIndex].Top.Color)) return true;
+			if (RedirectToCall(impXF.Borders[borderIndex].Bottom.Color)) return true;
+			if (RedirectToCall(impXF.Borders[borderIndex].Left.Color)) return true;
+			if (RedirectToCall(impXF.Borders[borderIndex].Right.Color)) return true;
+			if (RedirectToCall(impXF.Borders[borderIndex].Diagonal.Color)) return true;
 			if (RedirectToCall(impXF.FontList[GoPartial(impXF.FontList)].Color)) return true;
 			if (impXF.FontList[GoPartial(impXF.FontList)].Scheme != TFontScheme.None) return true;
 			if (Indent > 15) return true;
@@ -1074,7 +1074,7 @@ namespace FlexCel.XlsAdapter
 			int dwDummy;
 			TFontRecord xlsFont = des.FontList[GoPartial(des.FontList)];
 
-			return TriggerExists(des.UseColorPalette[fillPatternIndex], des.FormatInfo[borderIndex], xlsFont.Color, xlsFont.Scheme, Indent,
+			return TriggerExists(des.Fills[fillPatternIndex], des.Borders[borderIndex], xlsFont.Color, xlsFont.Scheme, Indent,
 				new TCondFmtApplyFill(true), new TFlxApplyBorders(true), true, true, true, out dwDummy);
 		}
 
@@ -1082,7 +1082,7 @@ namespace FlexCel.XlsAdapter
 		{
 			TFontRecord xlsFont = xlsFonts.EndXPos.FontList[GoPartial(xlsFonts.EndXPos.FontList)];
 
-			MiDarkPurple(locationOfBlank, des, xlsFonts.EndXPos.UseColorPalette[fillPatternIndex], xlsFonts.EndXPos.FormatInfo[borderIndex],  xlsFont.Color, xlsFont.Scheme, Indent,
+			MiDarkPurple(locationOfBlank, des, xlsFonts.EndXPos.Fills[fillPatternIndex], xlsFonts.EndXPos.Borders[borderIndex],  xlsFont.Color, xlsFont.Scheme, Indent,
 				true, new TCondFmtApplyFill(true), new TFlxApplyBorders(true), true, true, true);
 		}
 

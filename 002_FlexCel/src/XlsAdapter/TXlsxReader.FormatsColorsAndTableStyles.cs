@@ -443,7 +443,7 @@ namespace FlexCel.XlsAdapter
                         C.TCondFmtApplyFill fillPattern;
                         // Regular fills are read in non-differential mode. The apply information
                         // is not used here.
-                        styles.gec18d0ce952443ea890ed122a8763a4f.ToUrlPart(TXlsxFill.ReadStringAt(reader, false, out fillPattern));
+                        styles.Fills.ToUrlPart(TXlsxFill.ReadStringAt(reader, false, out fillPattern));
                         break;
 
                     default:
@@ -466,7 +466,7 @@ namespace FlexCel.XlsAdapter
                 {
                     case "numFmt":
                         // As in a dxf, a missing numFmtId reads as -1.
-                        styles.x553f851de2e0419b90221a7849eb66d3.RunInThread(new TNumberFormatRecord(reader.GetAttribute("formatCode"), reader.Remember("numFmtId", -1), xls.RecoveryMode, xls.ActiveFileName));
+                        styles.Formats.RunInThread(new TNumberFormatRecord(reader.GetAttribute("formatCode"), reader.Remember("numFmtId", -1), xls.RecoveryMode, xls.ActiveFileName));
                         reader.AsJEnumerable();
                         break;
 
@@ -644,7 +644,7 @@ namespace FlexCel.XlsAdapter
                 {
                     case "border":
                         // Passing null holders reads a full border rather than a differential one.
-                        styles.p590ac6a813084a1db1d48b1be9b6efdb.BoxArgs(DisposeHandler.MarkFoldEnd(reader, null, null));
+                        styles.Borders.BoxArgs(DisposeHandler.MarkFoldEnd(reader, null, null));
                         break;
 
                     default:

@@ -126,19 +126,19 @@ namespace FlexCel.XlsAdapter
 
         private void WriteNumFmts()
         {
-            if (Globals.Floor.KnownFormats) return;
+            if (Globals.Formats.KnownFormats) return;
             fWriter.Test1747("numFmts");
             int count = 0;
-            for (int i = 0; i < Globals.Floor.Items; i++)
+            for (int i = 0; i < Globals.Formats.Items; i++)
             {
-                var numFmt = Globals.Floor[i];
+                var numFmt = Globals.Formats[i];
                 if (numFmt != null) count++;
             }
 
             fWriter.WhatIWantToDo("count", count);
-            for (int i = 0; i < Globals.Floor.Items; i++)
+            for (int i = 0; i < Globals.Formats.Items; i++)
             {
-                TNumberFormatRecord numFmt = Globals.Floor[i];
+                TNumberFormatRecord numFmt = Globals.Formats[i];
                 if (numFmt == null) continue;
                 WriteNumFmt(numFmt);
             }
@@ -155,13 +155,13 @@ namespace FlexCel.XlsAdapter
 
         private void WriteFonts()
         {
-            if (Globals.AbsCols.Members == 0) return;
+            if (Globals.FontList.Members == 0) return;
             fWriter.Test1747("fonts");
-            fWriter.WhatIWantToDo("count", Globals.AbsCols.Members);
-            for (int i = 0; i < Globals.AbsCols.Members; i++)
+            fWriter.WhatIWantToDo("count", Globals.FontList.Members);
+            for (int i = 0; i < Globals.FontList.Members; i++)
             {
                 fWriter.FindNextTool("font", false);
-                DataBuffer.IncludeModule(fXls, fWriter, Globals.AbsCols[i].EnterBusy(), true, null, fConvertIndexedColorsToRgb);
+                DataBuffer.IncludeModule(fXls, fWriter, Globals.FontList[i].EnterBusy(), true, null, fConvertIndexedColorsToRgb);
                 fWriter.BothWays();
             }
             fWriter.BothWays();
@@ -261,7 +261,7 @@ namespace FlexCel.XlsAdapter
         {
             //Font 4 is not used, it is missing on purpose.
             if (fullcast >= 4) fullcast--;
-            if (fullcast >= Globals.AbsCols.Members) return 0;
+            if (fullcast >= Globals.FontList.Members) return 0;
 
             return fullcast;
         }

@@ -272,7 +272,7 @@ internal partial class TXlsxWriter
 
         for (int i = 0; i < isDateForm.Length; i++)
         {
-            string s = Globals.x553f851de2e0419b90221a7849eb66d3.CreateComment(Globals.CellFormats[i].p2de9ba60a6ce4ff79022b368dda508c8);
+            string s = Globals.Formats.CreateComment(Globals.CellFormats[i].p2de9ba60a6ce4ff79022b368dda508c8);
             isDateForm[i] = TFlxNumberFormat.HasDateOrTime(s);
         }
 

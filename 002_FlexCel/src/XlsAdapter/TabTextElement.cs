@@ -31,8 +31,8 @@ namespace FlexCel.XlsAdapter
             TWorkbookGlobals dest = ti.ScssOption;
             if (!ReferenceEquals(source, dest) && source != null && dest != null)
             {
-                string text = source.Indexes.CreateComment(GenericEnum(0));
-                fr.IsTable(0, dest.Indexes.TimeDecode(text));
+                string text = source.Formats.CreateComment(GenericEnum(0));
+                fr.IsTable(0, dest.Formats.TimeDecode(text));
             }
             return fr;
         }

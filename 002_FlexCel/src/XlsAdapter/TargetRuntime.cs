@@ -327,7 +327,7 @@ namespace FlexCel.XlsAdapter
 
         public void TestMapGuid(TNumberFormatRecord ImplAttributes)
         {
-            ActiveLambdas.x553f851de2e0419b90221a7849eb66d3.RunInThread(ImplAttributes);
+            ActiveLambdas.Formats.RunInThread(ImplAttributes);
         }
 
         public void StartDrag(TPaletteRecord DateTime2)
@@ -409,7 +409,7 @@ namespace FlexCel.XlsAdapter
         {
             if (ChecksumSize.LoginName1 != null)
             {
-                ChecksumSize.LoginName1.ParseRuleSet(ActiveLambdas.x553f851de2e0419b90221a7849eb66d3, ActiveLambdas.bbd9ee7515c1646ecb777d518a9f9a49a);
+                ChecksumSize.LoginName1.ParseRuleSet(ActiveLambdas.Formats, ActiveLambdas.bbd9ee7515c1646ecb777d518a9f9a49a);
             }
         }
 
@@ -473,7 +473,7 @@ namespace FlexCel.XlsAdapter
             {
                 XlsMessages.ThrowException(XlsErr.ErrInvalidCF);
             }
-            ChecksumSize.LoginName1.GetNextHi(Dbtype, Jersey, Jobgroup, ActiveLambdas.x553f851de2e0419b90221a7849eb66d3);
+            ChecksumSize.LoginName1.GetNextHi(Dbtype, Jersey, Jobgroup, ActiveLambdas.Formats);
         }
 
         public void ActiveFormTest(TCf12Record XrdsUrl, TNameList IDoWork, FlexCel.Core.TTokenCache IsAttribute, TExternalReferences SpaPackage2)
@@ -482,7 +482,7 @@ namespace FlexCel.XlsAdapter
             {
                 XlsMessages.ThrowException(XlsErr.ErrInvalidCF);
             }
-            ChecksumSize.LoginName1.GetNextBatch(XrdsUrl, IDoWork, IsAttribute, ActiveLambdas.x553f851de2e0419b90221a7849eb66d3);
+            ChecksumSize.LoginName1.GetNextBatch(XrdsUrl, IDoWork, IsAttribute, ActiveLambdas.Formats);
         }
 
         public void IgnoreOutput(GenInterface WhitelistHosts, TExternalReferences SequentialId)
@@ -491,7 +491,7 @@ namespace FlexCel.XlsAdapter
             {
                 ChecksumSize.LoginName1 = new ResultSegment(OrderedStage.ResetContent, ActiveLambdas);
             }
-            ChecksumSize.LoginName1.AssertSet(WhitelistHosts, true, ActiveLambdas.x553f851de2e0419b90221a7849eb66d3);
+            ChecksumSize.LoginName1.AssertSet(WhitelistHosts, true, ActiveLambdas.Formats);
         }
 
 		public void GetTheType(HostArg TheString1)

@@ -123,7 +123,7 @@ namespace FlexCel.XlsAdapter
 		internal void Quoted2(IXlsStreamWriter list, TSaveData visitor)
 		{
 			int style;
-			byte[] StringBuf = EventMapTable.ToHashtable(visitor.EndXPos.SpanStart, SweepContext, StandardDomain.Receiver, out style);
+			byte[] StringBuf = EventMapTable.ToHashtable(visitor.EndXPos.Names, SweepContext, StandardDomain.Receiver, out style);
 
             int size = MaybeFloatMinMax(StringBuf, false);
 

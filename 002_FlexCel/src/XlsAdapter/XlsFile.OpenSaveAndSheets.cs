@@ -113,7 +113,7 @@ namespace FlexCel.XlsAdapter
 
                 TSharedStringTable resourcePath = ExecuteHook(wanted);
                 Int32Enum int32Enum = DivRem();
-                TPocketExcelLoader u = new TPocketExcelLoader(stream, named, new TEncryptionData(Protection), resourcePath, this, wanted.SpeakingClock.SheetProtection, wanted.SpeakingClock.unprotected_ChartSheets, this, wanted.SpeakingClock.VisibleRange, HttpPortCmd.SpeakingClock.RawImageStream.WideLongValueMemoryStream, HttpPortCmd.SpeakingClock.MemoryStream, int32Enum, wanted.SpeakingClock);
+                TPocketExcelLoader u = new TPocketExcelLoader(stream, named, new TEncryptionData(Protection), resourcePath, this, wanted.SpeakingClock.Borders, wanted.SpeakingClock.Fills, this, wanted.SpeakingClock.VisibleRange, HttpPortCmd.SpeakingClock.RawImageStream.WideLongValueMemoryStream, HttpPortCmd.SpeakingClock.Names, int32Enum, wanted.SpeakingClock);
 
 				// On failure this returns before the name fixups below run.
 				if (!u.FixAllTypes()) 
@@ -376,7 +376,7 @@ namespace FlexCel.XlsAdapter
 						}
 
 						bc.GetCharAt(stream, "Workbook", ValidateResult.GetStringIndex<string>());
-						HttpPortCmd.GetRecordCount(bc, new TSaveData(this, HttpPortCmd.SpeakingClock.SheetProtection, HttpPortCmd.SpeakingClock, XlsBiffVersion, ErrorActions));
+						HttpPortCmd.GetRecordCount(bc, new TSaveData(this, HttpPortCmd.SpeakingClock.Borders, HttpPortCmd.SpeakingClock, XlsBiffVersion, ErrorActions));
 					}
 					return;
   
@@ -630,7 +630,7 @@ namespace FlexCel.XlsAdapter
             aStream.Write(firstRecord, 0, firstRecord.Length);
 
             using (TRecordStreamWriter an = new TRecordStreamWriter(aStream))
-                HttpPortCmd.GetRecordCount(an, new TSaveData(this, HttpPortCmd.SpeakingClock.SheetProtection, HttpPortCmd.SpeakingClock, XlsBiffVersion, ErrorActions, excludedRecords, true));
+                HttpPortCmd.GetRecordCount(an, new TSaveData(this, HttpPortCmd.SpeakingClock.Borders, HttpPortCmd.SpeakingClock, XlsBiffVersion, ErrorActions, excludedRecords, true));
         }			
 
         public override void Export(TextWriter aTextWriter, TXlsCellRange range, char delimiter, bool exportHiddenRowsOrColumns, string newLine)

@@ -8,7 +8,7 @@ namespace FlexCel.XlsAdapter
 		#region Name and function lookups of the formula parser
 		internal override NancyFxSection SetNavigator()
 		{
-			return HttpPortCmd.SpeakingClock.NameTracker;
+			return HttpPortCmd.SpeakingClock.Names;
 		}
 
 		internal override FlexCel.Core.LazySeq InflateMember(string functionName)
@@ -129,7 +129,7 @@ namespace FlexCel.XlsAdapter
 
 		private int AddNameIfMissing(string name, int nameSheet, int options)
 		{
-			TNameList names = HttpPortCmd.SpeakingClock.NameTracker;
+			TNameList names = HttpPortCmd.SpeakingClock.Names;
 			int index = names.CouldBeJson(nameSheet, name);
 			if (index >= 0) return index;
 			return names.FixWhitespace(new TXlsNamedRange(name, nameSheet + 1, options, "=#NAME?"), this, HttpPortCmd.SpeakingClock);
@@ -139,7 +139,7 @@ namespace FlexCel.XlsAdapter
 		#region Defined names read by the evaluator
 		internal override FlexCel.Core.TParsedTokenList IsRelativePath(int nameIndex, out string rangeText, out bool isGlobal, out bool givesNA)
 		{
-			TNameList names = HttpPortCmd.SpeakingClock.NameTracker;
+			TNameList names = HttpPortCmd.SpeakingClock.Names;
 			if (nameIndex < 1 || nameIndex > names.Count)
 			{
 				rangeText = null;
@@ -175,7 +175,7 @@ namespace FlexCel.XlsAdapter
 
 			if (!isExternal)
 			{
-				TNameList names = HttpPortCmd.SpeakingClock.NameTracker;
+				TNameList names = HttpPortCmd.SpeakingClock.Names;
 				if (nameIndex < 1 || nameIndex > names.Count) { isInvalid = true; return null; }
 				return names[nameIndex - 1].RefKeywordRole;
 			}
@@ -189,7 +189,7 @@ namespace FlexCel.XlsAdapter
 		internal override object SetPinvokeMap(int nameIndex, int sheetIndex, FlexCel.Core.TRangeAggregator mode, TEvalState calcState, TEvaluationId calcStack)
 		{
 			// nameIndex is 1-based as FindNamedRange returns it; sheetIndex is the 1-based sheet of a local name, 0 or less for a global one.
-			TNameList names = HttpPortCmd.SpeakingClock.NameTracker;
+			TNameList names = HttpPortCmd.SpeakingClock.Names;
 			if (nameIndex < 1 || nameIndex > names.Count) return TFlxFormulaErrorValue.ErrRef;
 			FlexCel.Core.TParsedTokenList tokens = names[nameIndex - 1].RefKeywordRole;
 			if (tokens == null || tokens.IsEmpty) return TFlxFormulaErrorValue.ErrName;

@@ -69,7 +69,7 @@ namespace FlexCel.XlsAdapter
                         ActiveSheet = insertBefore + i;
 
                         TCopyContext names = GetAllNames(copyFrom, source);
-                        HttpPortCmd.Globals.References.Because((copyFrom - 1), insertBefore - 1 + i, 1, names, false);
+                        HttpPortCmd.Globals.Names.Because((copyFrom - 1), insertBefore - 1 + i, 1, names, false);
                         if (source != null)
                         {
                             // Sheet-level data is rebuilt from the name mapping before the range
@@ -185,7 +185,7 @@ namespace FlexCel.XlsAdapter
                 {
                     ActiveSheet = insertBefore + i;
                     TCopyContext allNames = GetAllNames(copyFrom[i], source);
-                    HttpPortCmd.Globals.References.Because((copyFrom[i] - 1), insertBefore - 1 + i, 1, allNames, false);
+                    HttpPortCmd.Globals.Names.Because((copyFrom[i] - 1), insertBefore - 1 + i, 1, allNames, false);
 
                     if (source != null)
                     {

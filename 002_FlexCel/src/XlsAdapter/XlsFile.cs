@@ -786,10 +786,10 @@ namespace FlexCel.XlsAdapter
 						TSharedStringTable aro = ExecuteHook(HttpPortCmd);
 						Int32Enum pointerReqBase = DivRem();
 
-						if (workbookStream | knownHeader) xlsWriter = new TBiff8Loader(cfd, HttpPortCmd.Globals.p83fce3cfee9d415389127d0f78787857, aro, this, HttpPortCmd.Globals.p590ac6a813084a1db1d48b1be9b6efdb, HttpPortCmd.Globals.gec18d0ce952443ea890ed122a8763a4f, new TEncryptionData(Protection), XlsBiffVersion, HttpPortCmd.Globals.Names, pointerReqBase, HttpPortCmd.Globals.TimeSpanField, HttpPortCmd.Globals);
+						if (workbookStream | knownHeader) xlsWriter = new TBiff8Loader(cfd, HttpPortCmd.Globals.p83fce3cfee9d415389127d0f78787857, aro, this, HttpPortCmd.Globals.Borders, HttpPortCmd.Globals.Fills, new TEncryptionData(Protection), XlsBiffVersion, HttpPortCmd.Globals.Names, pointerReqBase, HttpPortCmd.Globals.TimeSpanField, HttpPortCmd.Globals);
 						else if (rawFile)
 						{
-							xlsWriter = new TBiff2To4Loader(aStream, HttpPortCmd.Globals.p83fce3cfee9d415389127d0f78787857, aro, this, HttpPortCmd.Globals.p590ac6a813084a1db1d48b1be9b6efdb, HttpPortCmd.Globals.gec18d0ce952443ea890ed122a8763a4f, new TEncryptionData(Protection), HttpPortCmd.Globals.Names, pointerReqBase, HttpPortCmd.Globals);
+							xlsWriter = new TBiff2To4Loader(aStream, HttpPortCmd.Globals.p83fce3cfee9d415389127d0f78787857, aro, this, HttpPortCmd.Globals.Borders, HttpPortCmd.Globals.Fills, new TEncryptionData(Protection), HttpPortCmd.Globals.Names, pointerReqBase, HttpPortCmd.Globals);
 							if (!((TBiff2To4Loader)xlsWriter).HidePreview())
 							{
 								aStream.Position = base_pos;
@@ -804,7 +804,7 @@ namespace FlexCel.XlsAdapter
 
 							HttpPortCmd.Globals.CompileExpr(1, new TBoundSheetRecord(0, baseName, (string)null));
 						}
-						else xlsWriter = new MongoQuery(cfd, HttpPortCmd.Globals.p83fce3cfee9d415389127d0f78787857, aro, this, HttpPortCmd.Globals.p590ac6a813084a1db1d48b1be9b6efdb, HttpPortCmd.Globals.gec18d0ce952443ea890ed122a8763a4f, new TEncryptionData(Protection), XlsBiffVersion, HttpPortCmd.Globals.Names, pointerReqBase, xlsFileEncoding, HttpPortCmd.Globals);
+						else xlsWriter = new MongoQuery(cfd, HttpPortCmd.Globals.p83fce3cfee9d415389127d0f78787857, aro, this, HttpPortCmd.Globals.Borders, HttpPortCmd.Globals.Fills, new TEncryptionData(Protection), XlsBiffVersion, HttpPortCmd.Globals.Names, pointerReqBase, xlsFileEncoding, HttpPortCmd.Globals);
 
 						HttpPortCmd.LengthRange(xlsWriter, Protection);
 

@@ -234,7 +234,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		internal void UpdateContents(bool themePackage)
 		{
-			TTheme theme = FWorkbook._WorkbookData.ElementTypes.ForwardReader ?? new TTheme();
+			TTheme theme = FWorkbook.Globals.ElementTypes.ForwardReader ?? new TTheme();
 			string standardFormatScheme = null;
 			TThemeRecord standard = null;
 			if (TThemeRecord.ReadUnicode(TTheme.Version2007, out standard) && standard.ForwardReader != null && standard.ForwardReader.Elements != null)

@@ -21,35 +21,9 @@ internal class TWorkbook
         NumFails = lp;
     }
 
-    internal TWorkbookGlobals _WorkbookData => AllSpecInt;
-
-    internal TSheetList _Sheets => DetailedFlat;
-
-    /// <summary>
-    /// The list of sheets, under the names XlsFile reads it by: the same object as _Sheets.
-    /// </summary>
-    internal TSheetList ListAppName => DetailedFlat;
-
-    /// <summary>
-    /// The list of sheets: the same object as _Sheets.
-    /// </summary>
-    internal TSheetList MixedDirective => DetailedFlat;
-
-    /// <summary>
-    /// The workbook-wide data, under the names XlsFile reads it by: the same object as _WorkbookData.
-    /// </summary>
     internal TWorkbookGlobals Globals => AllSpecInt;
 
-    /// <summary>
-    /// The workbook-wide data: the same object as _WorkbookData.
-    /// </summary>
-    internal TWorkbookGlobals SpeakingClock => AllSpecInt;
-
-    /// <summary>
-    /// The workbook-wide data, under the name the theme record reads the workbook's options through
-    /// when it writes the theme: the same object as _WorkbookData.
-    /// </summary>
-    internal TWorkbookGlobals PresetForm => AllSpecInt;
+    internal TSheetList Sheets => DetailedFlat;
 
     /// <summary>
     /// True when the workbook is a template; kept in the workbook data, where the xlsx reader stores the flag it reads from the content type.
@@ -69,12 +43,12 @@ internal class TWorkbook
         set { AllSpecInt.ForceJson.GuidField = !value; }
     }
 
-    internal bool EnumProcesses(int sheetIndex) { return _Sheets[sheetIndex] is TWorksheet; }
+    internal bool EnumProcesses(int sheetIndex) { return Sheets[sheetIndex] is TWorksheet; }
 
-    internal TSheetType ListBlobs(int sheetIndex) { return _Sheets[sheetIndex]._sheetType; }
+    internal TSheetType ListBlobs(int sheetIndex) { return Sheets[sheetIndex]._sheetType; }
 
-    internal TWorksheet UpdateOffsets(int sheetIndex) { return (TWorksheet)_Sheets[sheetIndex]; }
-    internal int NDCTest(int n) { return _WorkbookData.TestMinusOne(n); }
+    internal TWorksheet UpdateOffsets(int sheetIndex) { return (TWorksheet)Sheets[sheetIndex]; }
+    internal int NDCTest(int n) { return Globals.TestMinusOne(n); }
 
     /// <summary>
     /// Clears the selection flag on every sheet, points window i's first-shown tab at 0 and its
@@ -82,58 +56,58 @@ internal class TWorkbook
     /// </summary>
     internal void TryGetArity(int i, int n)
     {
-        int c = _Sheets._count;
+        int c = Sheets._count;
         for (int j = 0; j < c; j++)
-            _Sheets[j].FromStringTest(i, false);
+            Sheets[j].FromStringTest(i, false);
 
-        _WorkbookData.WriteTypeID(i, 0);
-        _WorkbookData.SaveFile(i, n);
-        _Sheets[n].FromStringTest(i, true);
+        Globals.WriteTypeID(i, 0);
+        Globals.SaveFile(i, n);
+        Sheets[n].FromStringTest(i, true);
     }
 
     internal void AddWriter()
     {
-        for (int i = 0; i < _Sheets._count; i++)
-            _Sheets[i].CreateTableOk();
+        for (int i = 0; i < Sheets._count; i++)
+            Sheets[i].CreateTableOk();
     }
 
     internal void OAuthPrompt()
     {
-        for (int i = 0; i < _Sheets._count; i++)
+        for (int i = 0; i < Sheets._count; i++)
         {
-            _Sheets[i].GetTaskType();
+            Sheets[i].GetTaskType();
         }
     }
 
     internal void LoadLibrary()
     {
-        _WorkbookData.DrawingGroup.BubbleClicked(); // pictures added or removed since the load (SetImage, DeleteObject) are numbered again
-        _WorkbookData.HeaderDrawingGroup.BubbleClicked();
-        for (int i = 0; i < _Sheets._count; i++)
+        Globals.DrawingGroup.BubbleClicked(); // pictures added or removed since the load (SetImage, DeleteObject) are numbered again
+        Globals.HeaderDrawingGroup.BubbleClicked();
+        for (int i = 0; i < Sheets._count; i++)
         {
-            _Sheets[i].CreateTableOk();
-            _Sheets[i].QueueWorkItem();
-            _Sheets[i].Test247(_WorkbookData.FileFormatVersion, i);
-            _Sheets[i].ResetContent.ConfirmYesOrNo();
-            _Sheets[i].IgnoreFinal.DumpTree();
+            Sheets[i].CreateTableOk();
+            Sheets[i].QueueWorkItem();
+            Sheets[i].Test247(Globals.FileFormatVersion, i);
+            Sheets[i].ResetContent.ConfirmYesOrNo();
+            Sheets[i].IgnoreFinal.DumpTree();
         }
     }
 
     internal void MergeTo()
     {
-        _WorkbookData.Names.GetGraphAsync(this);
+        Globals.Names.GetGraphAsync(this);
     }
 
     private void AddPInvokeInfo()
     {
-        _WorkbookData.ElementTypes.GetJson2(this);
+        Globals.ElementTypes.GetJson2(this);
     }
 
-    internal bool FormulasOnly { get { return _WorkbookData._use1904Dates; } set { _WorkbookData._use1904Dates = value; } }
+    internal bool FormulasOnly { get { return Globals._use1904Dates; } set { Globals._use1904Dates = value; } }
 
     internal void ZeroInZeroOut()
     {
-        AllSpecInt = new TWorkbookGlobals(_WorkbookData.FileFormatVersion);
+        AllSpecInt = new TWorkbookGlobals(Globals.FileFormatVersion);
         DetailedFlat = new TSheetList();
     }
 
@@ -189,7 +163,7 @@ internal class TWorkbook
                 {
                     case 0x05:
                         #region Add Fmla
-                        _WorkbookData.ShowErrorBox(xx, q);
+                        Globals.ShowErrorBox(xx, q);
                         MasterColumns = true;
 
                         if (xx.LastPayload != null)
@@ -203,19 +177,19 @@ internal class TWorkbook
                     // 0x10 gives a worksheet, 0x20 and 0x40 give other sheet kinds, and any other
                     // kind falls to the default. Each is appended and then reads its own records.
                     case 0x10:
-                        DetailedFlat[DetailedFlat.MultiQualifier(new TWorksheet(_WorkbookData, false, false, Guid.NewGuid()))].ShowErrorBox(xx, q);
+                        DetailedFlat[DetailedFlat.MultiQualifier(new TWorksheet(Globals, false, false, Guid.NewGuid()))].ShowErrorBox(xx, q);
                         break;
 
                     case 0x20:
-                        DetailedFlat[DetailedFlat.MultiQualifier(new TChartSheet(_WorkbookData, false, false, false, Guid.NewGuid()))].ShowErrorBox(xx, q);
+                        DetailedFlat[DetailedFlat.MultiQualifier(new TChartSheet(Globals, false, false, false, Guid.NewGuid()))].ShowErrorBox(xx, q);
                         break;
 
                     case 0x40:
-                        DetailedFlat[DetailedFlat.MultiQualifier(new CustomStore(_WorkbookData, false, false, Guid.NewGuid()))].ShowErrorBox(xx, q);
+                        DetailedFlat[DetailedFlat.MultiQualifier(new CustomStore(Globals, false, false, Guid.NewGuid()))].ShowErrorBox(xx, q);
                         break;
 
                     default:
-                        DetailedFlat[DetailedFlat.MultiQualifier(new ModuleReader(_WorkbookData, false, false, Guid.NewGuid()))].ShowErrorBox(xx, q);
+                        DetailedFlat[DetailedFlat.MultiQualifier(new ModuleReader(Globals, false, false, Guid.NewGuid()))].ShowErrorBox(xx, q);
                         break;
                 }
 
@@ -225,7 +199,7 @@ internal class TWorkbook
                     // with empty worksheets and reading stops.
                     if (xx.LastPayload.StartButton)
                     {
-                        RemoveFile(_WorkbookData.SheetCount);
+                        RemoveFile(Globals.SheetCount);
                         break;
                     }
                     else if (!xx.LastPayload.Done && DetailedFlat._count > 0) xx.LastPayload.TestQtz259Lw(DetailedFlat._count);
@@ -234,7 +208,7 @@ internal class TWorkbook
             else if (Id != 10) XlsMessages.ThrowException(XlsErr.ErrExcelInvalid);
             // Stops as soon as every declared sheet has been created, so trailing data after the
             // last sheet is not read.
-            if (_WorkbookData.SheetCount > 0 && _WorkbookData.SheetCount <= DetailedFlat._count) break;
+            if (Globals.SheetCount > 0 && Globals.SheetCount <= DetailedFlat._count) break;
         }
         #endregion
     }
@@ -243,46 +217,46 @@ internal class TWorkbook
     {
         List<string> AutomaticStyleNames = new List<string>();
         List<string> MasterStyleNames = new List<string>();
-        Lga.ParseBarrier(_WorkbookData,  AutomaticStyleNames, MasterStyleNames, out StripFmtParas);
+        Lga.ParseBarrier(Globals,  AutomaticStyleNames, MasterStyleNames, out StripFmtParas);
 
         Lga.DelegateName(NumFails);
         Lga.TestNestedNor(NumFails);
         Lga.AnotherAction(NumFails);
-        Lga.BodyAsXml(_WorkbookData);
-        Lga.NewDictionary(_WorkbookData.CustomXmlParts);
-        Lga.IfPost(_WorkbookData.WriteFloat);
+        Lga.BodyAsXml(Globals);
+        Lga.NewDictionary(Globals.CustomXmlParts);
+        Lga.IfPost(Globals.WriteFloat);
 
-        Lga.SetWriteRoles(_WorkbookData);
-        Lga.ParseFilters(_WorkbookData);
-        Lga.StartOf(_WorkbookData);
+        Lga.SetWriteRoles(Globals);
+        Lga.ParseFilters(Globals);
+        Lga.StartOf(Globals);
 
-        Lga.Donate(_WorkbookData);
+        Lga.Donate(Globals);
 
-        _WorkbookData._sheetDictionary.CreateIntent(_WorkbookData.SheetCount);
+        Globals._sheetDictionary.CreateIntent(Globals.SheetCount);
         // As in an xls file once its globals are read: the names' formulas read next look their sheets up in it.
         MasterColumns = true;
 
         foreach (string s in AutomaticStyleNames)
-            Lga.GetTabArea(_WorkbookData, s);
+            Lga.GetTabArea(Globals, s);
 
-        Lga.AddPolygons(_WorkbookData, MasterStyleNames);
+        Lga.AddPolygons(Globals, MasterStyleNames);
 
-        Lga.IsTestMethod(_WorkbookData); 
-        Lga.SkipIf(_WorkbookData);
-        Lga.TestLogicalNot(_WorkbookData);
-        _WorkbookData.ReadStream(true);
-        _WorkbookData.CtorBadXri();
-        _WorkbookData.DieMessage(this);
+        Lga.IsTestMethod(Globals); 
+        Lga.SkipIf(Globals);
+        Lga.TestLogicalNot(Globals);
+        Globals.ReadStream(true);
+        Globals.CtorBadXri();
+        Globals.DieMessage(this);
 
         // A document that declares no sheets is rejected before the sheet loop starts.
-        if (_WorkbookData.SheetCount <= 0) XlsMessages.ThrowException(XlsErr.ErrExcelInvalid);
+        if (Globals.SheetCount <= 0) XlsMessages.ThrowException(XlsErr.ErrExcelInvalid);
 
         if (Lga.DoNotWrap != null)
         {
             Lga.DoNotWrap.DoubleFromYaml();
             if (Lga.DoNotWrap.Done)
             {
-                RemoveFile(_WorkbookData.SheetCount);
+                RemoveFile(Globals.SheetCount);
                 return;
             }
         } 
@@ -295,8 +269,8 @@ internal class TWorkbook
         {
             Lga.Error1599();
             if (!CreateFileW(Lga.DoNotWrap, out CurrWorkSheet)) break;
-            if (CurrWorkSheet >= _WorkbookData.SheetCount) break;
-            Lga.GetBottomPt(_WorkbookData.DeleteFromAEL(CurrWorkSheet), DetailedFlat, _WorkbookData);
+            if (CurrWorkSheet >= Globals.SheetCount) break;
+            Lga.GetBottomPt(Globals.DeleteFromAEL(CurrWorkSheet), DetailedFlat, Globals);
 
             // checked makes an empty list throw an overflow exception instead of indexing -1.
             DetailedFlat[checked(DetailedFlat._count - 1)].MatchFor();
@@ -323,11 +297,11 @@ internal class TWorkbook
 
         if (SelectedItem.StartButton || string.IsNullOrEmpty(SelectedItem.Sha256Factory))
         {
-            RemoveFile(_WorkbookData.SheetCount);
+            RemoveFile(Globals.SheetCount);
             return false;
         }
 
-        int CurrWorkSheet = _WorkbookData.SheetList.NameIndex.AssertContents(SelectedItem.Sha256Factory);
+        int CurrWorkSheet = Globals.SheetList.NameIndex.AssertContents(SelectedItem.Sha256Factory);
         if (CurrWorkSheet < DetailedFlat._count)
             XlsMessages.ThrowException(XlsErr.SheetAlreadyProcessed, SelectedItem.Sha256Factory);
         else if (CurrWorkSheet > DetailedFlat._count)
@@ -348,7 +322,7 @@ internal class TWorkbook
     {
         for (int i = DetailedFlat._count; i < m; i++)
         {
-            TSheet w = new TWorksheet(_WorkbookData, false, false, Guid.NewGuid());
+            TSheet w = new TWorksheet(Globals, false, false, Guid.NewGuid());
             DetailedFlat.MultiQualifier(w);
             w.MatchFor();
         }
@@ -359,9 +333,9 @@ internal class TWorkbook
     private void ToSingleLine(TProtection pw, TEncryptionData CXSc_I, TSharedStringTable Hyperlinks)
     {
         Hyperlinks.GetTPForType();
-        if (_WorkbookData.DrawingGroup.Container.FIsAliased != null) _WorkbookData.DrawingGroup.Container.FIsAliased.Shapes.SetCurrentTool();
-        _WorkbookData.DrawingGroup.BubbleClicked(); // the pictures are numbered in their new order, as the shapes' pib options will name them
-        _WorkbookData.HeaderDrawingGroup.BubbleClicked(); // and so are the pictures of the headers and footers
+        if (Globals.DrawingGroup.Container.FIsAliased != null) Globals.DrawingGroup.Container.FIsAliased.Shapes.SetCurrentTool();
+        Globals.DrawingGroup.BubbleClicked(); // the pictures are numbered in their new order, as the shapes' pib options will name them
+        Globals.HeaderDrawingGroup.BubbleClicked(); // and so are the pictures of the headers and footers
 
         AddWriter();
         OAuthPrompt();
@@ -378,7 +352,7 @@ internal class TWorkbook
     {
         TestSet();
 
-        _WorkbookData.Fills.GetJson();
+        Globals.Fills.GetJson();
         DisabledMode1(KnownSubType);
         ToSingleLine(B, KnownSubType.Adorner, KnownSubType.RootKey);
 	}
@@ -387,23 +361,23 @@ internal class TWorkbook
     {
         TestSet();
         DocInfo(KnownSubObject, out KnownSubBlock);
-        _WorkbookData.Fills.GetJson();
+        Globals.Fills.GetJson();
         ToSingleLine(B, KnownSubObject.Encryption, KnownSubObject.VerBuild);
     }
 
     private void GetForeignKey(TEncryptionData CXSc_I, bool OnlyHeaders_I)
     {
-        _WorkbookData.SaveState.PutBuffer();
-        long k = _WorkbookData.ApplyTo(CXSc_I, OnlyHeaders_I);
+        Globals.SaveState.PutBuffer();
+        long k = Globals.ApplyTo(CXSc_I, OnlyHeaders_I);
         // Writing needs exactly one sheet object per declared sheet. Any mismatch makes the file
         // invalid.
-        if (_WorkbookData.SheetCount != DetailedFlat._count) XlsMessages.ThrowException(XlsErr.ErrExcelInvalid);
-        for (int i = 0; i < _WorkbookData.SheetCount; i++)
+        if (Globals.SheetCount != DetailedFlat._count) XlsMessages.ThrowException(XlsErr.ErrExcelInvalid);
+        for (int i = 0; i < Globals.SheetCount; i++)
         {
             // Records each sheet's starting offset k before the sheet writes. Offsets add up: if
             // the globals take 1000 bytes and sheet 0 takes 500, sheet 1 starts at 1500.
-            _WorkbookData.GDCTest2(i, k);
-            _WorkbookData.MarkChartSheet(i, DetailedFlat[i]._sheetType);
+            Globals.GDCTest2(i, k);
+            Globals.MarkChartSheet(i, DetailedFlat[i]._sheetType);
             k += DetailedFlat[i].ApplyTo(CXSc_I, OnlyHeaders_I);
         }
     }
@@ -411,12 +385,12 @@ internal class TWorkbook
 
     private void SetupProcess(int sheetCount, TXlsCellRange rgs, TEncryptionData CXSc_I, bool OnlyHeaders_I)
     {
-        _WorkbookData.SaveState.PutBuffer();
-        long k = _WorkbookData.SetupContent(sheetCount, rgs, CXSc_I, OnlyHeaders_I);
-        if (_WorkbookData.SheetCount != DetailedFlat._count) XlsMessages.ThrowException(XlsErr.ErrExcelInvalid);
+        Globals.SaveState.PutBuffer();
+        long k = Globals.SetupContent(sheetCount, rgs, CXSc_I, OnlyHeaders_I);
+        if (Globals.SheetCount != DetailedFlat._count) XlsMessages.ThrowException(XlsErr.ErrExcelInvalid);
 		
         // Only the single sheet sheetCount is written, so only its offset is recorded.
-        _WorkbookData.GDCTest2(sheetCount, k);
+        Globals.GDCTest2(sheetCount, k);
     }
 
     private void AddOutPt()
@@ -543,9 +517,9 @@ internal class TWorkbook
     #region Sheet Functions
     internal void CommonHandle()
     {
-        int c = _Sheets._count;
+        int c = Sheets._count;
         for (int i = 0; i < c; i++)
-            _Sheets[i].FindContact.MakeDataJoin();
+            Sheets[i].FindContact.MakeDataJoin();
     }
 
     internal void WordBoundary3(ExcelFile xls, TUnsupportedFormulaList encodeFunction, XmlPIMapping<TCellAddressWithFileName> h)
@@ -554,9 +528,9 @@ internal class TWorkbook
         // The finally block clears the handler set just above, even when one sheet fails.
         try
         {
-            int c = _Sheets._count;
+            int c = Sheets._count;
             for (int i = 0; i < c; i++)
-                _Sheets[i].FindContact.CopyStream(xls, i + 1);
+                Sheets[i].FindContact.CopyStream(xls, i + 1);
         }
         finally
         {
@@ -566,9 +540,9 @@ internal class TWorkbook
 
     internal void CreateCommands()
     {
-        int c = _Sheets._count;
+        int c = Sheets._count;
         for (int i = 0; i < c; i++)
-            _Sheets[i].FindContact.CompareBinding();
+            Sheets[i].FindContact.CompareBinding();
     }
 
     /// <summary>
@@ -577,7 +551,7 @@ internal class TWorkbook
     /// </summary>
     internal void SingleWrite(int SheetNo, bool GoToCell) 
     {
-        TCellList XN = _Sheets[SheetNo].FindContact;
+        TCellList XN = Sheets[SheetNo].FindContact;
         int rc = XN.RowCount;
         for (int r = 0; r < rc; r++)
         {
@@ -607,9 +581,9 @@ internal class TWorkbook
 
     internal void TestTrue()
     {
-        int c = _Sheets._count;
+        int c = Sheets._count;
         for (int i = 0; i < c; i++)
-            _Sheets[i].FindContact.ReplaceRule();
+            Sheets[i].FindContact.ReplaceRule();
     }
 
     /// <summary>
@@ -620,12 +594,12 @@ internal class TWorkbook
     {
         int activeSheet = xls.ActiveSheet;
 
-        int c = _Sheets._count;
+        int c = Sheets._count;
         for (int i = 0; i < c; i++)
         {
             xls.ActiveSheet = i + 1;
-            _Sheets[i].FindContact.GetMember(xls, 0, -1, 0, _Sheets[i].FindContact.RowCount - 1, table, outside, false, tol, minRightMargin, minLeftMargin, padding, autofitMerged);
-            _Sheets[i].GetAllTypeMaps();
+            Sheets[i].FindContact.GetMember(xls, 0, -1, 0, Sheets[i].FindContact.RowCount - 1, table, outside, false, tol, minRightMargin, minLeftMargin, padding, autofitMerged);
+            Sheets[i].GetAllTypeMaps();
         }
 
         xls.ActiveSheet = activeSheet;
@@ -633,8 +607,8 @@ internal class TWorkbook
 
     internal bool ForceJsonDisabled
     {
-        get { return !_WorkbookData.ForceJson.GuidField; }
-        set { _WorkbookData.ForceJson.GuidField = !value; }
+        get { return !Globals.ForceJson.GuidField; }
+        set { Globals.ForceJson.GuidField = !value; }
     }
 
     internal void WithMany(int sheet, TXlsCellRange source, int DestR1, int DestC1, int DestR2, int DestC2, TRangeCopyMode RowCopyMode, TFlxInsertMode insertMode, bool copyFormulaValues, TExcelObjectList resolvedObjects)
@@ -647,14 +621,14 @@ internal class TWorkbook
             XlsMessages.ThrowException(XlsErr.ErrBadCopyRows, FlxConsts.Max_Rows + 1);
         if (source.Left > source.Right || source.Left < 0 || DestC1 > FlxConsts.Max_Columns || (RowCopyMode != TRangeCopyMode.None && DestC2 > 0 && source.Left < DestC1 && DestC1 <= source.Right || (DestC1 + (source.Right - source.Left + 1) * DestC2 - 1 > FlxConsts.Max_Columns || DestC1 < 0)))
             XlsMessages.ThrowException(XlsErr.ErrBadCopyCols, FlxConsts.Max_Columns + 1);
-        if (sheet < 0 || sheet >= _Sheets._count) XlsMessages.ThrowException(XlsErr.ErrInvalidSheetNo, sheet, 0, _Sheets._count - 1);
+        if (sheet < 0 || sheet >= Sheets._count) XlsMessages.ThrowException(XlsErr.ErrInvalidSheetNo, sheet, 0, Sheets._count - 1);
 
-        TCopyContext rto = new TCopyContext(sheet, sheet, sheet, _WorkbookData, _WorkbookData, _Sheets, _Sheets, copyFormulaValues);
+        TCopyContext rto = new TCopyContext(sheet, sheet, sheet, Globals, Globals, Sheets, Sheets, copyFormulaValues);
         rto.DoKeywordRole = resolvedObjects;
 
-        _Sheets.TokenizeNumber(source, DestR1, DestC1, DestR2, DestC2, RowCopyMode, insertMode, rto);
-        _WorkbookData.SendPhone(source, insertMode, DestR1, DestC1, DestR2, DestC2, rto);
-        _Sheets[sheet].GetInt32(_WorkbookData.FileFormatVersion, sheet, source.Top, source.Bottom, DestC1, DestC1, DestC2 > 0);
+        Sheets.TokenizeNumber(source, DestR1, DestC1, DestR2, DestC2, RowCopyMode, insertMode, rto);
+        Globals.SendPhone(source, insertMode, DestR1, DestC1, DestR2, DestC2, rto);
+        Sheets[sheet].GetInt32(Globals.FileFormatVersion, sheet, source.Top, source.Bottom, DestC1, DestC1, DestC2 > 0);
     }
 
     /// <summary>
@@ -665,25 +639,25 @@ internal class TWorkbook
     /// </summary>
     internal void CopyRangeFrom(TWorkbook sourceWorkbook, int sourceSheet, int sheet, TXlsCellRange source, int DestR1, int DestC1, int DestR2, int DestC2, TRangeCopyMode RowCopyMode, TExcelObjectList resolvedObjects)
     {
-        if (sheet < 0 || sheet >= _Sheets._count) XlsMessages.ThrowException(XlsErr.ErrInvalidSheetNo, sheet, 0, _Sheets._count - 1);
-        if (sourceSheet < 0 || sourceSheet >= sourceWorkbook._Sheets._count) XlsMessages.ThrowException(XlsErr.ErrInvalidSheetNo, sourceSheet, 0, sourceWorkbook._Sheets._count - 1);
-        TCopyContext rto = new TCopyContext(sheet, sourceSheet, sheet, sourceWorkbook._WorkbookData, _WorkbookData, sourceWorkbook._Sheets, _Sheets, false);
+        if (sheet < 0 || sheet >= Sheets._count) XlsMessages.ThrowException(XlsErr.ErrInvalidSheetNo, sheet, 0, Sheets._count - 1);
+        if (sourceSheet < 0 || sourceSheet >= sourceWorkbook.Sheets._count) XlsMessages.ThrowException(XlsErr.ErrInvalidSheetNo, sourceSheet, 0, sourceWorkbook.Sheets._count - 1);
+        TCopyContext rto = new TCopyContext(sheet, sourceSheet, sheet, sourceWorkbook.Globals, Globals, sourceWorkbook.Sheets, Sheets, false);
         rto.DoKeywordRole = resolvedObjects;
-        _Sheets[sheet].CopyRangeFrom(sourceWorkbook._Sheets[sourceSheet], source, DestR1, DestC1, DestR2, DestC2, RowCopyMode, rto);
+        Sheets[sheet].CopyRangeFrom(sourceWorkbook.Sheets[sourceSheet], source, DestR1, DestC1, DestR2, DestC2, RowCopyMode, rto);
     }
 
     internal void ForApplication(int sheet, TXlsCellRange source, TFlxInsertMode insertMode, bool isArray)
     {
-        if (sheet >= _Sheets._count || sheet < 0) XlsMessages.ThrowException(XlsErr.ErrInvalidSheetNo, sheet, 0, _Sheets._count - 1);
+        if (sheet >= Sheets._count || sheet < 0) XlsMessages.ThrowException(XlsErr.ErrInvalidSheetNo, sheet, 0, Sheets._count - 1);
 
-        TCopyContext rto = new TCopyContext(sheet, sheet, sheet, _WorkbookData, _WorkbookData, _Sheets, _Sheets, false);
+        TCopyContext rto = new TCopyContext(sheet, sheet, sheet, Globals, Globals, Sheets, Sheets, false);
 
         // The NoneDown and NoneRight modes only clear the range without shifting cells, and array
         // formulas are cleared through their own path.
         if (insertMode == TFlxInsertMode.NoneDown || insertMode == TFlxInsertMode.NoneRight)
         {
-            if (isArray) _Sheets[sheet].AsInt64Test(source);
-            else _Sheets[sheet].TestFunction(source);
+            if (isArray) Sheets[sheet].AsInt64Test(source);
+            else Sheets[sheet].TestFunction(source);
             return;
         }
 
@@ -697,10 +671,10 @@ internal class TWorkbook
         else
             dc = 1;
 
-        _Sheets.SetAsIncoming(source, dr, dc, rto);
+        Sheets.SetAsIncoming(source, dr, dc, rto);
 
-        _WorkbookData.CreateTypeMap(source, dr, dc, rto);
-        _Sheets[sheet].GetInt32(_WorkbookData.FileFormatVersion, sheet, source.Top, source.Bottom, source.Left, source.Right, dc > 0);
+        Globals.CreateTypeMap(source, dr, dc, rto);
+        Sheets[sheet].GetInt32(Globals.FileFormatVersion, sheet, source.Top, source.Bottom, source.Left, source.Right, dc > 0);
     }
 
     internal void GetEffect(int sheet, TXlsCellRange source, int destTopLeftR1, int destTopLeftC1, bool copyFormulaValues)
@@ -709,34 +683,34 @@ internal class TWorkbook
             XlsMessages.ThrowException(XlsErr.ErrBadMoveCall);
         if (source.Left > source.Right || source.Left < 0 || destTopLeftC1 + source.ColCount - 1 > FlxConsts.Max_Columns)
             XlsMessages.ThrowException(XlsErr.ErrBadMoveCall);
-        if (sheet >= _Sheets._count || sheet < 0) XlsMessages.ThrowException(XlsErr.ErrInvalidSheetNo, sheet, 0, _Sheets._count - 1);
+        if (sheet >= Sheets._count || sheet < 0) XlsMessages.ThrowException(XlsErr.ErrInvalidSheetNo, sheet, 0, Sheets._count - 1);
 
-        TCopyContext rto = new TCopyContext(sheet, sheet, sheet, _WorkbookData, _WorkbookData, _Sheets, _Sheets, false);
+        TCopyContext rto = new TCopyContext(sheet, sheet, sheet, Globals, Globals, Sheets, Sheets, false);
 
-        _Sheets.GetUserService(source, destTopLeftR1, destTopLeftC1, rto, copyFormulaValues);
-        _WorkbookData.InitProducers(source, destTopLeftR1, destTopLeftC1, rto);
+        Sheets.GetUserService(source, destTopLeftR1, destTopLeftC1, rto, copyFormulaValues);
+        Globals.InitProducers(source, destTopLeftR1, destTopLeftC1, rto);
         // An AutoFilter the names took along gets its arrows where it landed.
-        _Sheets[sheet].GetInt32(_WorkbookData.FileFormatVersion, sheet, destTopLeftR1, destTopLeftR1 + source.RowCount - 1, destTopLeftC1, destTopLeftC1 + source.ColCount - 1, _Sheets[sheet].Cres3.StaticEvents.ConfirmNumber > 0);
+        Sheets[sheet].GetInt32(Globals.FileFormatVersion, sheet, destTopLeftR1, destTopLeftR1 + source.RowCount - 1, destTopLeftC1, destTopLeftC1 + source.ColCount - 1, Sheets[sheet].Cres3.StaticEvents.ConfirmNumber > 0);
     }
 
     internal void CSharpName(int sheet, int row)
     {
         // This check lets sheet equal the count and does not test for negative values.
-        if (sheet > _Sheets._count) XlsMessages.ThrowException(XlsErr.ErrInvalidSheetNo, sheet, 0, _Sheets._count);
+        if (sheet > Sheets._count) XlsMessages.ThrowException(XlsErr.ErrInvalidSheetNo, sheet, 0, Sheets._count);
 
-        _WorkbookData.ReadBig(sheet, row, this);
-        _Sheets.MoveCaretDown2(sheet, row);
+        Globals.ReadBig(sheet, row, this);
+        Sheets.MoveCaretDown2(sheet, row);
     }
 
     internal void MergeDoc(int sheet, int colInsert, HistoryPad hp)
     {
-        _WorkbookData.EvaluateAll(sheet, colInsert, hp);
-        _Sheets.BindThenBy(sheet, colInsert, hp);
+        Globals.EvaluateAll(sheet, colInsert, hp);
+        Sheets.BindThenBy(sheet, colInsert, hp);
     }
 
     internal HistoryPad AddPropertyMap(int sheet, int row)
     {
-        HistoryPad rpc = new HistoryPad(_WorkbookData.Names.Count, _WorkbookData._sheetDictionary, _WorkbookData.Names);
+        HistoryPad rpc = new HistoryPad(Globals.Names.Count, Globals._sheetDictionary, Globals.Names);
         MergeDoc(sheet, row, rpc);
         rpc.CommandGet = true;
         return rpc;
@@ -748,15 +722,15 @@ internal class TWorkbook
         // stays null, so blank sheets are inserted.
         if (destWorkbook == null || arg3 == - 1) destWorkbook = this;
 
-        if (arg3 >= destWorkbook._Sheets._count) XlsMessages.ThrowException(XlsErr.ErrInvalidSheetNo, arg3, -1, destWorkbook._Sheets._count - 1);
-        if (insertCount > _Sheets._count) XlsMessages.ThrowException(XlsErr.ErrInvalidSheetNo, insertCount, 0, _Sheets._count);
+        if (arg3 >= destWorkbook.Sheets._count) XlsMessages.ThrowException(XlsErr.ErrInvalidSheetNo, arg3, -1, destWorkbook.Sheets._count - 1);
+        if (insertCount > Sheets._count) XlsMessages.ThrowException(XlsErr.ErrInvalidSheetNo, insertCount, 0, Sheets._count);
 
         TSheet Pps = null;
         int Cp = 0;
         if (arg3 >= 0)
         {
-            Pps = destWorkbook._Sheets[arg3];
-            Cp = destWorkbook._WorkbookData.BuildException(arg3);
+            Pps = destWorkbook.Sheets[arg3];
+            Cp = destWorkbook.Globals.BuildException(arg3);
         }
 
         int copyFrom = arg3;
@@ -765,16 +739,16 @@ internal class TWorkbook
         // reads from sheet 5.
         if ((object)destWorkbook == this && arg3 >= insertCount) copyFrom += shiftColAmount;
 
-        _WorkbookData.BindSelect(insertCount, Cp, XlsMessages.GetString(XlsErr.BaseSheetName), shiftColAmount, destWorkbook._Sheets);
+        Globals.BindSelect(insertCount, Cp, XlsMessages.GetString(XlsErr.BaseSheetName), shiftColAmount, destWorkbook.Sheets);
 
-        for (int i = 0; i < _Sheets._count; i++)
+        for (int i = 0; i < Sheets._count; i++)
         {
-            _Sheets[i].FindContact.HandlePackage.TryWithKey();
-            _Sheets[i].TokenMissing.GetCorlib();
-            _Sheets[i].NonceLock.OnGripExpose();
+            Sheets[i].FindContact.HandlePackage.TryWithKey();
+            Sheets[i].TokenMissing.GetCorlib();
+            Sheets[i].NonceLock.OnGripExpose();
         }
 
-        TCopyContext CFTB_TMode = new TCopyContext(-1, -1, -1, destWorkbook._WorkbookData, _WorkbookData, Pps, null, false);
+        TCopyContext CFTB_TMode = new TCopyContext(-1, -1, -1, destWorkbook.Globals, Globals, Pps, null, false);
         for (int i = 0; i < shiftColAmount; i++)
         {
             CFTB_TMode.GotoRemoval = insertCount + i;
@@ -784,20 +758,20 @@ internal class TWorkbook
             CFTB_TMode.InlineSig = insertCount + i;
 
             if (AddShapes)
-                _WorkbookData.Names.Because(copyFrom, insertCount + i, 1, CFTB_TMode, (object)destWorkbook == this);
+                Globals.Names.Because(copyFrom, insertCount + i, 1, CFTB_TMode, (object)destWorkbook == this);
 
             if (Pps == null)
             {
-                TSheet s = worksheetCopy == null ? TWorksheet.CheckExists(_WorkbookData, _WorkbookData.FileFormatVersion.XlsBiffVersion, _WorkbookData.FileFormatVersion.ExcelFileFormat) : worksheetCopy;
+                TSheet s = worksheetCopy == null ? TWorksheet.CheckExists(Globals, Globals.FileFormatVersion.XlsBiffVersion, Globals.FileFormatVersion.ExcelFileFormat) : worksheetCopy;
                 // With no template sheet, every pass inserts at the same position insertCount, so
                 // new blank sheets stack in front of each other.
-                _Sheets.InsertImpl(insertCount, s);
+                Sheets.InsertImpl(insertCount, s);
             }
             else
             {
-                _Sheets.InsertImpl(insertCount + i, TSheet.ChooseReader(Pps, CFTB_TMode));
-                CFTB_TMode.IoDispatcher = _Sheets[insertCount + i];
-                _Sheets[insertCount + i].SumAggregate(CFTB_TMode);
+                Sheets.InsertImpl(insertCount + i, TSheet.ChooseReader(Pps, CFTB_TMode));
+                CFTB_TMode.IoDispatcher = Sheets[insertCount + i];
+                Sheets[insertCount + i].SumAggregate(CFTB_TMode);
             }
         }
     }

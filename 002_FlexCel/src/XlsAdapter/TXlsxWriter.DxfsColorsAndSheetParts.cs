@@ -251,12 +251,12 @@ internal partial class TXlsxWriter
         // partCounters holds the per-part-kind counters shared by all sheets for the same reason.
         // It starts from the default value and is updated in place through ref fields.
         TXlsxPartCounters partCounters = default(TXlsxPartCounters);
-        for (int i = 0; i < fWorkbook._Sheets.u583d064429a74a0e99d53aa6d21d4912; i++)
+        for (int i = 0; i < fWorkbook.Sheets.u583d064429a74a0e99d53aa6d21d4912; i++)
         {
             DrawingWriter.TestBsonNull();
             // sheetNumber is 1-based and follows the position in the sheet list, including sheets
             // skipped in WriteSheet. For example, the third entry is always sheet 3.
-            WriteSheet(fWorkbook._Sheets[i], i+1, ref legacyDrawingIndex, ref dxf, ref partCounters, isDateForm);
+            WriteSheet(fWorkbook.Sheets[i], i+1, ref legacyDrawingIndex, ref dxf, ref partCounters, isDateForm);
         }
     }
 

@@ -53,9 +53,9 @@ namespace FlexCel.XlsAdapter
 			fWorkbook.GetHttpVerb();
 			Globals.fbd09b31a49ec455e9cc30bcec2c1b76c.PutBuffer();
 			// The tables take their column names from their header rows before any formula that names a column is written.
-			for (int i = 0; i < fWorkbook._Sheets.u583d064429a74a0e99d53aa6d21d4912; i++)
+			for (int i = 0; i < fWorkbook.Sheets.u583d064429a74a0e99d53aa6d21d4912; i++)
 			{
-				TSheet sheet = fWorkbook._Sheets[i];
+				TSheet sheet = fWorkbook.Sheets[i];
 				for (int t = 0; t < sheet.InvalidRequest.Count; t++)
 					sheet.InvalidRequest[t].ya4447dc7252a49a0a3a22b9ef1773b79.t77ae682f06c54d2bb96fb4eb56bc9ac1(fXls, sheet.InvalidRequest[t], null, sheet.FindContact, false);
 			}
@@ -332,7 +332,7 @@ namespace FlexCel.XlsAdapter
 				// Sheets of type Other are skipped, but the loop index is still passed on. Sheet
 				// part numbers therefore follow the sheet's position in the workbook, not how many
 				// sheets were written, and gaps are possible.
-				if (fWorkbook._Sheets[i].ybd5d52be74d44e0a9df1657eb8501f85 == TSheetType.Other) continue;
+				if (fWorkbook.Sheets[i].ybd5d52be74d44e0a9df1657eb8501f85 == TSheetType.Other) continue;
 				WriteSheet(Globals.SheetList.k568ce444e6bd4df49cc064dee3635576[i], Globals.SheetList.AddAction(i), i);
 			}
 			fWriter.BothWays();
@@ -414,8 +414,8 @@ namespace FlexCel.XlsAdapter
 			int sheet = name.MachineHash;
 			// A negative index or one past the sheet count counts as invalid, so the indexer below
 			// is never reached out of range.
-			if (sheet < 0 || sheet >= fWorkbook._Sheets.u583d064429a74a0e99d53aa6d21d4912) return false;
-			return fWorkbook._Sheets[sheet].CheckResult();
+			if (sheet < 0 || sheet >= fWorkbook.Sheets.u583d064429a74a0e99d53aa6d21d4912) return false;
+			return fWorkbook.Sheets[sheet].CheckResult();
 		}
 
 		private void WriteDefinedName(TNameRecord name)

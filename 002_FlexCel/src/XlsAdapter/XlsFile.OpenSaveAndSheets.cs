@@ -50,7 +50,7 @@ namespace FlexCel.XlsAdapter
 
 			ActiveBuffer2();
 
-			UsingClauses = HttpPortCmd.MixedDirective[NugetFile - 1];
+			UsingClauses = HttpPortCmd.Sheets[NugetFile - 1];
 
 			if (xlsm) 
                 SpeedOrders = TFileFormats.Xlsm; 
@@ -107,13 +107,13 @@ namespace FlexCel.XlsAdapter
             
             TWorkbook wanted = new TWorkbook(this, OnKey);
 
-            using (wanted.SpeakingClock.NotEmpty())
+            using (wanted.Globals.NotEmpty())
             {
                 NewFile(1);
 
                 TSharedStringTable resourcePath = ExecuteHook(wanted);
                 Int32Enum int32Enum = DivRem();
-                TPocketExcelLoader u = new TPocketExcelLoader(stream, named, new TEncryptionData(Protection), resourcePath, this, wanted.SpeakingClock.Borders, wanted.SpeakingClock.Fills, this, wanted.SpeakingClock.VisibleRange, HttpPortCmd.SpeakingClock.RawImageStream.WideLongValueMemoryStream, HttpPortCmd.SpeakingClock.Names, int32Enum, wanted.SpeakingClock);
+                TPocketExcelLoader u = new TPocketExcelLoader(stream, named, new TEncryptionData(Protection), resourcePath, this, wanted.Globals.Borders, wanted.Globals.Fills, this, wanted.Globals.VisibleRange, HttpPortCmd.Globals.RawImageStream.WideLongValueMemoryStream, HttpPortCmd.Globals.Names, int32Enum, wanted.Globals);
 
 				// On failure this returns before the name fixups below run.
 				if (!u.FixAllTypes()) 
@@ -121,7 +121,7 @@ namespace FlexCel.XlsAdapter
 
 				wanted.LengthRange(u, Protection);
 
-                if (wanted.MixedDirective.Count > 1) InsertAndCopySheets(0, 2, wanted.MixedDirective.Count - 1);
+                if (wanted.Sheets.Count > 1) InsertAndCopySheets(0, 2, wanted.Sheets.Count - 1);
                 
                 HttpPortCmd.BodyDelegate(wanted);
             }
@@ -130,13 +130,13 @@ namespace FlexCel.XlsAdapter
             // resolved.
             for (int i = 0; i < named.Count; i++)
             {
-                named[i].BindNull(HttpPortCmd.SpeakingClock.ExternSheetsCount, HttpPortCmd.SpeakingClock.ExternSheetCached);
+                named[i].BindNull(HttpPortCmd.Globals.ExternSheetsCount, HttpPortCmd.Globals.ExternSheetCached);
             }
 
 
 			ActiveBuffer2();
 
-			UsingClauses = HttpPortCmd.MixedDirective[NugetFile - 1];
+			UsingClauses = HttpPortCmd.Sheets[NugetFile - 1];
 
 
 			SpeedOrders = TFileFormats.Pxl;
@@ -304,21 +304,21 @@ namespace FlexCel.XlsAdapter
 
 			// Sets, for each window, which sheets are selected. In window 0 the active sheet is
 			// always selected, and hidden sheets are always cleared.
-			for (int i = 0; i < HttpPortCmd.SpeakingClock.ClauseHandlers.Length; i++)
+			for (int i = 0; i < HttpPortCmd.Globals.ClauseHandlers.Length; i++)
 			{
                 int visibleSheetIndex = -1;
                 bool noneEscaped = false;
 
 				for (int j = 0; j < SheetCount; j++)
 				{
-					if (j == NugetFile - 1 && i == 0) HttpPortCmd.MixedDirective[j].FromStringTest(i, true);
-					else if (HttpPortCmd.SpeakingClock.ChannelGetter(j) != TXlsSheetVisible.Visible)
-						HttpPortCmd.MixedDirective[j].FromStringTest(i,false);
+					if (j == NugetFile - 1 && i == 0) HttpPortCmd.Sheets[j].FromStringTest(i, true);
+					else if (HttpPortCmd.Globals.ChannelGetter(j) != TXlsSheetVisible.Visible)
+						HttpPortCmd.Sheets[j].FromStringTest(i,false);
 
 					// The name noneEscaped reads backwards: it becomes true once any sheet reports
 					// DoEscapeTest for this window.
-					if (i > 0 && HttpPortCmd.MixedDirective[j].DoEscapeTest(i)) noneEscaped = true;
-                    if (visibleSheetIndex == -1 && HttpPortCmd.SpeakingClock.ChannelGetter(j) == TXlsSheetVisible.Visible) visibleSheetIndex = j;
+					if (i > 0 && HttpPortCmd.Sheets[j].DoEscapeTest(i)) noneEscaped = true;
+                    if (visibleSheetIndex == -1 && HttpPortCmd.Globals.ChannelGetter(j) == TXlsSheetVisible.Visible) visibleSheetIndex = j;
 				}
 
 				// When no sheet did so in a window after the first, the first visible sheet gets
@@ -326,7 +326,7 @@ namespace FlexCel.XlsAdapter
 				// stays -1).
 				if (i > 0 && !noneEscaped && visibleSheetIndex > -1)
 				{
-					HttpPortCmd.MixedDirective[visibleSheetIndex].FromStringTest(i, true);
+					HttpPortCmd.Sheets[visibleSheetIndex].FromStringTest(i, true);
 				}
 			}
 			
@@ -376,7 +376,7 @@ namespace FlexCel.XlsAdapter
 						}
 
 						bc.GetCharAt(stream, "Workbook", ValidateResult.GetStringIndex<string>());
-						HttpPortCmd.GetRecordCount(bc, new TSaveData(this, HttpPortCmd.SpeakingClock.Borders, HttpPortCmd.SpeakingClock, XlsBiffVersion, ErrorActions));
+						HttpPortCmd.GetRecordCount(bc, new TSaveData(this, HttpPortCmd.Globals.Borders, HttpPortCmd.Globals, XlsBiffVersion, ErrorActions));
 					}
 					return;
   
@@ -630,7 +630,7 @@ namespace FlexCel.XlsAdapter
             aStream.Write(firstRecord, 0, firstRecord.Length);
 
             using (TRecordStreamWriter an = new TRecordStreamWriter(aStream))
-                HttpPortCmd.GetRecordCount(an, new TSaveData(this, HttpPortCmd.SpeakingClock.Borders, HttpPortCmd.SpeakingClock, XlsBiffVersion, ErrorActions, excludedRecords, true));
+                HttpPortCmd.GetRecordCount(an, new TSaveData(this, HttpPortCmd.Globals.Borders, HttpPortCmd.Globals, XlsBiffVersion, ErrorActions, excludedRecords, true));
         }			
 
         public override void Export(TextWriter aTextWriter, TXlsCellRange range, char delimiter, bool exportHiddenRowsOrColumns, string newLine)
@@ -660,7 +660,7 @@ namespace FlexCel.XlsAdapter
                 // Light clones skip this update of the window's selection state.
                 if (!IsLightClone) HttpPortCmd.TryGetArity(0, value - 1);
                 NugetFile = value;
-                UsingClauses = HttpPortCmd.MixedDirective[NugetFile - 1];
+                UsingClauses = HttpPortCmd.Sheets[NugetFile - 1];
             }
 		}
 
@@ -693,19 +693,19 @@ namespace FlexCel.XlsAdapter
         public override string GetSheetName(int sheetIndex)
         {
             EnumValueName(sheetIndex, 1, SheetCount, FlxParam.ActiveSheet);
-            return HttpPortCmd.SpeakingClock.MakeSelection(sheetIndex - 1);
+            return HttpPortCmd.Globals.MakeSelection(sheetIndex - 1);
         }
 
         internal override void OptimizePng(int ansiValue, out bool isStart, out string? container, out string? extensions, out string? lblMain)
         {
 			CreateEventA();
-			HttpPortCmd.SpeakingClock.ExternSheetCached.ListBranches(ansiValue, out _, out _, out isStart, out container);
-			HttpPortCmd.SpeakingClock.ExternSheetCached.DequeueAsync(ansiValue, HttpPortCmd.SpeakingClock, out extensions, out lblMain);
+			HttpPortCmd.Globals.ExternSheetCached.ListBranches(ansiValue, out _, out _, out isStart, out container);
+			HttpPortCmd.Globals.ExternSheetCached.DequeueAsync(ansiValue, HttpPortCmd.Globals, out extensions, out lblMain);
 		}
 
         public override int SheetCount
         {
-            get { return HttpPortCmd.SpeakingClock.ExternSheetsCount; }
+            get { return HttpPortCmd.Globals.ExternSheetsCount; }
         }
 
         /// <summary>
@@ -716,7 +716,7 @@ namespace FlexCel.XlsAdapter
             get
             {
                 int ret = 0;
-                for (int i = 1; i <= HttpPortCmd.SpeakingClock.ExternSheetsCount; i++)
+                for (int i = 1; i <= HttpPortCmd.Globals.ExternSheetsCount; i++)
                 {
                     if (GetSheetVisible(i) == TXlsSheetVisible.Visible) ret++;
                 }
@@ -730,12 +730,12 @@ namespace FlexCel.XlsAdapter
             get
             {
 				CreateEventA();
-                return HttpPortCmd.SpeakingClock.MakeSelection(NugetFile - 1);
+                return HttpPortCmd.Globals.MakeSelection(NugetFile - 1);
             }
             set
             {
 				CreateEventA();
-				HttpPortCmd.SpeakingClock.DrawTab(NugetFile - 1, value);
+				HttpPortCmd.Globals.DrawTab(NugetFile - 1, value);
             }
         }
 
@@ -744,7 +744,7 @@ namespace FlexCel.XlsAdapter
             get
             {
 				Logical3();
-				return HttpPortCmd.MixedDirective[NugetFile - 1].CodeName;
+				return HttpPortCmd.Sheets[NugetFile - 1].CodeName;
             }
             set
             {
@@ -755,7 +755,7 @@ namespace FlexCel.XlsAdapter
                 }
 
 				Logical3();
-				HttpPortCmd.MixedDirective[NugetFile - 1].ArglistCall(value, true);
+				HttpPortCmd.Sheets[NugetFile - 1].ArglistCall(value, true);
             }
         }
 
@@ -772,7 +772,7 @@ namespace FlexCel.XlsAdapter
         {
 			Logical3();
             // The lookup result is shifted to 1-based; a -1 from the lookup would give 0.
-            return HttpPortCmd.MixedDirective.CanSetOptions(aSheetID) + 1;
+            return HttpPortCmd.Sheets.CanSetOptions(aSheetID) + 1;
         }
 		
 		public override TXlsSheetVisible SheetVisible
@@ -780,19 +780,19 @@ namespace FlexCel.XlsAdapter
 			get
 			{
 				Logical3();
-				return HttpPortCmd.SpeakingClock.ChannelGetter(NugetFile - 1);
+				return HttpPortCmd.Globals.ChannelGetter(NugetFile - 1);
 			}
 			set
 			{
 				Logical3();
-				HttpPortCmd.SpeakingClock.Test2x1x1(NugetFile - 1, value);
+				HttpPortCmd.Globals.Test2x1x1(NugetFile - 1, value);
 			}
 		}
 
 		public override TXlsSheetVisible GetSheetVisible(int sheet)
 		{
 			Logical3();
-			return HttpPortCmd.SpeakingClock.ChannelGetter(sheet - 1);
+			return HttpPortCmd.Globals.ChannelGetter(sheet - 1);
 		}
 
 		public override int SheetZoom
@@ -814,13 +814,13 @@ namespace FlexCel.XlsAdapter
 			get
 			{
 				CreateEventA();
-                return HttpPortCmd.SpeakingClock.ToBigDecimal(ActiveWindow - 1) + 1;
+                return HttpPortCmd.Globals.ToBigDecimal(ActiveWindow - 1) + 1;
 			}
 			set
             {
                 CreateEventA();
                 EnumValueName(value, 1, SheetCount, FlxParam.FirstSheetVisible);
-                HttpPortCmd.SpeakingClock.WriteTypeID(ActiveWindow - 1, value - 1);
+                HttpPortCmd.Globals.WriteTypeID(ActiveWindow - 1, value - 1);
             }
 		}
 
@@ -834,7 +834,7 @@ namespace FlexCel.XlsAdapter
 			set
 			{
 				Logical3();
-				HttpPortCmd.MixedDirective[NugetFile -1].ReadInt16(value);
+				HttpPortCmd.Sheets[NugetFile -1].ReadInt16(value);
 			}
 		}
 
@@ -879,7 +879,7 @@ namespace FlexCel.XlsAdapter
 			oProps.StaticFields = 1;
 			oProps.Print = print;
 			oProps.Lock = isLocked;
-			var rf = new TChartSheet(f0f2b3cb5d56b49dfab76e9dcddbd9da3.SpeakingClock, false, new TChartRecords(f0f2b3cb5d56b49dfab76e9dcddbd9da3.SpeakingClock, expFlags, oProps), Guid.NewGuid());
+			var rf = new TChartSheet(f0f2b3cb5d56b49dfab76e9dcddbd9da3.Globals, false, new TChartRecords(f0f2b3cb5d56b49dfab76e9dcddbd9da3.Globals, expFlags, oProps), Guid.NewGuid());
             return rf;
         }
 

@@ -50,7 +50,7 @@ namespace FlexCel.XlsAdapter
 			get
 			{
 				CreateEventA();
-				TXFRecordList formats = HttpPortCmd._WorkbookData.CellFormats;
+				TXFRecordList formats = HttpPortCmd.Globals.CellFormats;
 				for (int i = 0; i < formats.Count; i++)
 				{
 					if (!formats[i].IsStyle) return i;
@@ -72,7 +72,7 @@ namespace FlexCel.XlsAdapter
 			int XF = GetCellFormat(sheet, row, col);
 			if (XF >= 0) return XF;
 
-			TSheet ws = HttpPortCmd._Sheets[sheet - 1];
+			TSheet ws = HttpPortCmd.Sheets[sheet - 1];
 			TCellList cells = ws.FindContact;
 			if (cells.SetCapacity(row - 1))
 			{
@@ -238,7 +238,7 @@ namespace FlexCel.XlsAdapter
 		public override TXlsNamedRange GetNamedRange(int index)
 		{
 			CreateEventA();
-			TWorkbookGlobals wb = HttpPortCmd._WorkbookData;
+			TWorkbookGlobals wb = HttpPortCmd.Globals;
 			TNameList names = wb.Names;
 			if (index < 1 || index > names.Count) XlsMessages.ThrowException(XlsErr.ErrXlsIndexOutBounds, index, "index", 1, names.Count);
 			TNameRecord name = names[index - 1];
@@ -278,7 +278,7 @@ namespace FlexCel.XlsAdapter
 			int sheet;
 			TTable table = FindTable(tableName, caseInsensitive, out sheet);
 			if (table == null) return null;
-			return DefinitionOf(table, HttpPortCmd._Sheets[sheet - 1].FindContact);
+			return DefinitionOf(table, HttpPortCmd.Sheets[sheet - 1].FindContact);
 		}
 
 		/// <summary>
@@ -298,7 +298,7 @@ namespace FlexCel.XlsAdapter
 			CreateEventA();
 			InsertEntity(sheet);
 			IsSubtypeOf(row, col);
-			TSheet ws = HttpPortCmd._Sheets[sheet - 1];
+			TSheet ws = HttpPortCmd.Sheets[sheet - 1];
 			// The tables keep their ranges 0-based.
 			TTable table = ws.InvalidRequest.EndGetMessages(row - 1, col - 1);
 			return table == null ? null : DefinitionOf(table, ws.FindContact);
@@ -312,12 +312,12 @@ namespace FlexCel.XlsAdapter
 			CreateEventA();
 			sheet = -1;
 			TTable table;
-			if (tableName == null || !HttpPortCmd._WorkbookData.XmlnsNamespace.GetReturnTo(tableName, out table)) return null;
+			if (tableName == null || !HttpPortCmd.Globals.XmlnsNamespace.GetReturnTo(tableName, out table)) return null;
 			if (!caseInsensitive && !string.Equals(table.TableName, tableName, StringComparison.Ordinal)) return null;
 
-			for (int i = 0; i < HttpPortCmd._Sheets.Count; i++)
+			for (int i = 0; i < HttpPortCmd.Sheets.Count; i++)
 			{
-				Service1 tables = HttpPortCmd._Sheets[i].InvalidRequest;
+				Service1 tables = HttpPortCmd.Sheets[i].InvalidRequest;
 				for (int k = 0; k < tables.Count; k++)
 				{
 					if (tables[k] == table)
@@ -472,7 +472,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		public override int GetColorPaletteVersion()
 		{
-			return HttpPortCmd._WorkbookData.PaletteVersion;
+			return HttpPortCmd.Globals.PaletteVersion;
 		}
 		#endregion
 
@@ -552,7 +552,7 @@ namespace FlexCel.XlsAdapter
 			TFlxFormat format = GetFormat(XF < 0 ? DefaultFormatId : XF);
 			string current = format.Format;
 			if (!string.IsNullOrEmpty(current) && !string.Equals(current, TFormatList.Reformat(0), StringComparison.OrdinalIgnoreCase)) return;
-			format.Format = HttpPortCmd._WorkbookData.Formats.CreateComment(builtInFormat);
+			format.Format = HttpPortCmd.Globals.Formats.CreateComment(builtInFormat);
 			XF = AddFormat(format);
 		}
 		#endregion
@@ -568,7 +568,7 @@ namespace FlexCel.XlsAdapter
 			InsertEntity(sheet);
 			IsSubtypeOf(row, col);
 			// The cell list takes the sheet, row and column 1-based, as the recalculation passes them.
-			return HttpPortCmd._Sheets[sheet - 1].FindContact.ToggleOption(this, sheet, row, col, formula, true);
+			return HttpPortCmd.Sheets[sheet - 1].FindContact.ToggleOption(this, sheet, row, col, formula, true);
 		}
 
 		/// <summary>

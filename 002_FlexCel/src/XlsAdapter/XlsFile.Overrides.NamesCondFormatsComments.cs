@@ -8,7 +8,7 @@ namespace FlexCel.XlsAdapter
 		#region Name and function lookups of the formula parser
 		internal override NancyFxSection SetNavigator()
 		{
-			return HttpPortCmd.SpeakingClock.Names;
+			return HttpPortCmd.Globals.Names;
 		}
 
 		internal override FlexCel.Core.LazySeq InflateMember(string functionName)
@@ -18,17 +18,17 @@ namespace FlexCel.XlsAdapter
 
 		internal override void IsCharacter(string functionName, out int externSheetIndex, out int nameIndex)
 		{
-			HttpPortCmd.SpeakingClock.ExternSheetCached.GetLastLine2(functionName, out externSheetIndex, out nameIndex);
+			HttpPortCmd.Globals.ExternSheetCached.GetLastLine2(functionName, out externSheetIndex, out nameIndex);
 		}
 
 		internal override int OpenMaster(int externSheetIndex, string name)
 		{
-			return HttpPortCmd.SpeakingClock.ExternSheetCached.PrintText(externSheetIndex, name);
+			return HttpPortCmd.Globals.ExternSheetCached.PrintText(externSheetIndex, name);
 		}
 
 		internal override int PragmaWarning(int sheet)
 		{
-			return HttpPortCmd.SpeakingClock.ExternSheetCached.OnDestroyed(SheetCount, sheet);
+			return HttpPortCmd.Globals.ExternSheetCached.OnDestroyed(SheetCount, sheet);
 		}
 
 		internal override int LinkedResource(string sheets, bool isArrayFormula, bool allowExternal, bool allowBooks)
@@ -37,7 +37,7 @@ namespace FlexCel.XlsAdapter
 			if (sheets.IndexOf('[') >= 0) return FiltersTest(sheets, false, isArrayFormula, allowExternal, allowBooks, false, out _, out _);
 			// No sheet: a #REF! where a 3D reference is written (a name defined as =#REF!) points at no sheet, as a
 			// reference to a deleted sheet does (sheet 0xFFFF).
-			if (sheets.Length == 0) return HttpPortCmd.SpeakingClock.ExternSheetCached.OnDestroyed(SheetCount, 0xFFFF);
+			if (sheets.Length == 0) return HttpPortCmd.Globals.ExternSheetCached.OnDestroyed(SheetCount, 0xFFFF);
 			string firstSheet = sheets;
 			string lastSheet = sheets;
 			int colon = sheets.IndexOf(':');
@@ -49,7 +49,7 @@ namespace FlexCel.XlsAdapter
 			int first = GetSheetIndex(firstSheet, false);
 			int last = GetSheetIndex(lastSheet, false);
 			if (first < 1 || last < 1) return -1;
-			return HttpPortCmd.SpeakingClock.ExternSheetCached.FindRoot(SheetCount, first - 1, last - 1);
+			return HttpPortCmd.Globals.ExternSheetCached.FindRoot(SheetCount, first - 1, last - 1);
 		}
 
 		internal override int FiltersTest(string bookAndSheets, bool readOnly, bool isArrayFormula, bool allowExternal, bool allowBooks, bool forName, out bool isLocal, out int localSheet)
@@ -104,12 +104,12 @@ namespace FlexCel.XlsAdapter
 			if (indexed)
 			{
 				// The books are numbered as the xlsx writer numbers them: external links only, not this workbook's own entry.
-				TSupBookList books = HttpPortCmd.SpeakingClock.ExternSheetCached.b146693ab6d9644aaa12687b0eec000e9;
+				TSupBookList books = HttpPortCmd.Globals.ExternSheetCached.b146693ab6d9644aaa12687b0eec000e9;
 				int i = 0;
 				for (int n = bookIndex; i < books.h3afd4e0c73584368a0ef42f3ce351f21; i++) if (books[i].DeleteObject() && --n == 0) break;
-				return HttpPortCmd.SpeakingClock.ExternSheetCached.AddPartial(this, i, first, last);
+				return HttpPortCmd.Globals.ExternSheetCached.AddPartial(this, i, first, last);
 			}
-			return HttpPortCmd.SpeakingClock.ExternSheetCached.CreatePopup(bookName, first, last);
+			return HttpPortCmd.Globals.ExternSheetCached.CreatePopup(bookName, first, last);
 		}
 
 		internal override int CreateSalt(string name, int sheet, int options)
@@ -129,17 +129,17 @@ namespace FlexCel.XlsAdapter
 
 		private int AddNameIfMissing(string name, int nameSheet, int options)
 		{
-			TNameList names = HttpPortCmd.SpeakingClock.Names;
+			TNameList names = HttpPortCmd.Globals.Names;
 			int index = names.CouldBeJson(nameSheet, name);
 			if (index >= 0) return index;
-			return names.FixWhitespace(new TXlsNamedRange(name, nameSheet + 1, options, "=#NAME?"), this, HttpPortCmd.SpeakingClock);
+			return names.FixWhitespace(new TXlsNamedRange(name, nameSheet + 1, options, "=#NAME?"), this, HttpPortCmd.Globals);
 		}
 		#endregion
 
 		#region Defined names read by the evaluator
 		internal override FlexCel.Core.TParsedTokenList IsRelativePath(int nameIndex, out string rangeText, out bool isGlobal, out bool givesNA)
 		{
-			TNameList names = HttpPortCmd.SpeakingClock.Names;
+			TNameList names = HttpPortCmd.Globals.Names;
 			if (nameIndex < 1 || nameIndex > names.Count)
 			{
 				rangeText = null;
@@ -163,7 +163,7 @@ namespace FlexCel.XlsAdapter
 			isFunction = false;
 			isInvalid = false;
 
-			TExternalReferences externs = HttpPortCmd.SpeakingClock.ExternSheetCached;
+			TExternalReferences externs = HttpPortCmd.Globals.ExternSheetCached;
 			bool isExternal = false;
 			if (namePosition >= 0)
 			{
@@ -175,7 +175,7 @@ namespace FlexCel.XlsAdapter
 
 			if (!isExternal)
 			{
-				TNameList names = HttpPortCmd.SpeakingClock.Names;
+				TNameList names = HttpPortCmd.Globals.Names;
 				if (nameIndex < 1 || nameIndex > names.Count) { isInvalid = true; return null; }
 				return names[nameIndex - 1].RefKeywordRole;
 			}
@@ -189,7 +189,7 @@ namespace FlexCel.XlsAdapter
 		internal override object SetPinvokeMap(int nameIndex, int sheetIndex, FlexCel.Core.TRangeAggregator mode, TEvalState calcState, TEvaluationId calcStack)
 		{
 			// nameIndex is 1-based as FindNamedRange returns it; sheetIndex is the 1-based sheet of a local name, 0 or less for a global one.
-			TNameList names = HttpPortCmd.SpeakingClock.Names;
+			TNameList names = HttpPortCmd.Globals.Names;
 			if (nameIndex < 1 || nameIndex > names.Count) return TFlxFormulaErrorValue.ErrRef;
 			FlexCel.Core.TParsedTokenList tokens = names[nameIndex - 1].RefKeywordRole;
 			if (tokens == null || tokens.IsEmpty) return TFlxFormulaErrorValue.ErrName;
@@ -216,7 +216,7 @@ namespace FlexCel.XlsAdapter
 			drawingFormat = null;
 			Logical3();
 			// The style of a table holding the cell goes under the conditional formats (tables keep 0-based ranges).
-			TFlxFormat tableFormat = UsingClauses.InvalidRequest.TryWriteLock(this, format, row - 1, col - 1, HttpPortCmd._WorkbookData);
+			TFlxFormat tableFormat = UsingClauses.InvalidRequest.TryWriteLock(this, format, row - 1, col - 1, HttpPortCmd.Globals);
 			if (tableFormat != null) format = tableFormat;
 			SliceQualifier condFormats = UsingClauses.ResetContent;
 			if (condFormats == null || condFormats.h3e7b7e731a0d429cbe63171117d32988 == 0) return tableFormat;
@@ -273,7 +273,7 @@ namespace FlexCel.XlsAdapter
 
 					default:
 						if (result == null) result = (TFlxFormat)format.Clone();
-						rule.EndChangeLease(HttpPortCmd.SpeakingClock, result);
+						rule.EndChangeLease(HttpPortCmd.Globals, result);
 						break;
 				}
 			}

@@ -38,13 +38,13 @@ namespace FlexCel.XlsAdapter
 		{
 			int sheet;
 			if (FindTable(oldName, true, out sheet) == null) FlxMessages.ThrowException(FlxErr.ErrTableNotFound, oldName);
-			TWorkbookGlobals wb = HttpPortCmd._WorkbookData;
-			HttpPortCmd._Sheets[sheet - 1].InvalidRequest.MaskGamma(oldName, ref newName, wb.XmlnsNamespace, wb.Names.TestDropIndex);
+			TWorkbookGlobals wb = HttpPortCmd.Globals;
+			HttpPortCmd.Sheets[sheet - 1].InvalidRequest.MaskGamma(oldName, ref newName, wb.XmlnsNamespace, wb.Names.TestDropIndex);
 			// Formulas that name the table follow it: the cells and table columns of every sheet, and the defined names.
-			for (int i = 0; i < HttpPortCmd._Sheets.Count; i++)
+			for (int i = 0; i < HttpPortCmd.Sheets.Count; i++)
 			{
-				HttpPortCmd._Sheets[i].FindContact.UrlDecode(oldName, newName);
-				HttpPortCmd._Sheets[i].InvalidRequest.BindToName(oldName, newName);
+				HttpPortCmd.Sheets[i].FindContact.UrlDecode(oldName, newName);
+				HttpPortCmd.Sheets[i].InvalidRequest.BindToName(oldName, newName);
 			}
 			wb.Names.UpdateSource(oldName, newName);
 		}

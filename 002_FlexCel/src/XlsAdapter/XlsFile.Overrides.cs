@@ -156,8 +156,8 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		public override bool OptionsRecalcCircularReferences
 		{
-			get { Logical3(); return HttpPortCmd._WorkbookData.ForceJson.HtmlFeedCodec; }
-			set { Logical3(); HttpPortCmd._WorkbookData.ForceJson.HtmlFeedCodec = value; }
+			get { Logical3(); return HttpPortCmd.Globals.ForceJson.HtmlFeedCodec; }
+			set { Logical3(); HttpPortCmd.Globals.ForceJson.HtmlFeedCodec = value; }
 		}
 
 		/// <summary>
@@ -165,8 +165,8 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		public override int OptionsRecalcMaxIterations
 		{
-			get { Logical3(); return HttpPortCmd._WorkbookData.ForceJson.Aspect11; }
-			set { Logical3(); HttpPortCmd._WorkbookData.ForceJson.Aspect11 = value; }
+			get { Logical3(); return HttpPortCmd.Globals.ForceJson.Aspect11; }
+			set { Logical3(); HttpPortCmd.Globals.ForceJson.Aspect11 = value; }
 		}
 
 		/// <summary>
@@ -174,8 +174,8 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		public override double OptionsRecalcMaxChange
 		{
-			get { Logical3(); return HttpPortCmd._WorkbookData.ForceJson.DataFormat; }
-			set { Logical3(); HttpPortCmd._WorkbookData.ForceJson.DataFormat = value; }
+			get { Logical3(); return HttpPortCmd.Globals.ForceJson.DataFormat; }
+			set { Logical3(); HttpPortCmd.Globals.ForceJson.DataFormat = value; }
 		}
 
 		/// <summary>
@@ -183,8 +183,8 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		public override THideObjects OptionsHideObjects
 		{
-			get { Logical3(); return HttpPortCmd._WorkbookData.TableNameRegex; }
-			set { Logical3(); HttpPortCmd._WorkbookData.TableNameRegex = value; }
+			get { Logical3(); return HttpPortCmd.Globals.TableNameRegex; }
+			set { Logical3(); HttpPortCmd.Globals.TableNameRegex = value; }
 		}
 		#endregion
 
@@ -454,7 +454,7 @@ namespace FlexCel.XlsAdapter
 			get
 			{
 				CreateEventA();
-				return HttpPortCmd._WorkbookData.CellFormats.h3afd4e0c73584368a0ef42f3ce351f21;
+				return HttpPortCmd.Globals.CellFormats.h3afd4e0c73584368a0ef42f3ce351f21;
 			}
 		}
 
@@ -464,7 +464,7 @@ namespace FlexCel.XlsAdapter
 		public override TFlxFormat GetFormat(int XF)
 		{
 			CreateEventA();
-			TWorkbookGlobals wb = HttpPortCmd._WorkbookData;
+			TWorkbookGlobals wb = HttpPortCmd.Globals;
 			if (XF < 0 || XF >= wb.CellFormats.h3afd4e0c73584368a0ef42f3ce351f21) XF = 0;
 			TFlxFormat result = wb.CellFormats[XF].SplitAfter(wb.StyleNames, wb.FontList, wb.Formats, wb.Borders, wb.Fills);
 			// Handed out as TLinkedStyle starts: a changed format added back links to its parent style only the parts
@@ -479,7 +479,7 @@ namespace FlexCel.XlsAdapter
 		public override TFlxFormat GetStyle(int index)
 		{
 			CreateEventA();
-			return HttpPortCmd._WorkbookData.OpenUndoGroup(index);
+			return HttpPortCmd.Globals.OpenUndoGroup(index);
 		}
 
 		/// <summary>
@@ -488,7 +488,7 @@ namespace FlexCel.XlsAdapter
 		public override int AddFormat(TFlxFormat format)
 		{
 			CreateEventA();
-			TWorkbookGlobals wb = HttpPortCmd._WorkbookData;
+			TWorkbookGlobals wb = HttpPortCmd.Globals;
 			TXFRecord xf = new TXFRecord(format, false, wb, true);
 			// An identical format already in the workbook is reused.
 			if (wb.CellFormats.FindColumn(xf, out int index)) return index;
@@ -504,7 +504,7 @@ namespace FlexCel.XlsAdapter
 			get
 			{
 				CreateEventA();
-				return HttpPortCmd._WorkbookData.FontList.Count;
+				return HttpPortCmd.Globals.FontList.Count;
 			}
 		}
 
@@ -514,7 +514,7 @@ namespace FlexCel.XlsAdapter
 		public override TFlxFont GetFont(int fontIndex)
 		{
 			CreateEventA();
-			return HttpPortCmd._WorkbookData.FontList.GetFont(fontIndex);
+			return HttpPortCmd.Globals.FontList.GetFont(fontIndex);
 		}
 
 		/// <summary>
@@ -523,7 +523,7 @@ namespace FlexCel.XlsAdapter
 		public override int AddFont(TFlxFont font)
 		{
 			CreateEventA();
-			return HttpPortCmd._WorkbookData.FontList.AddFont(font);
+			return HttpPortCmd.Globals.FontList.AddFont(font);
 		}
 
 		/// <summary>
@@ -558,7 +558,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		private TPaletteRecord Palette
 		{
-			get { return HttpPortCmd._WorkbookData.PositionEvent ?? TPaletteRecord.CommentRegEx; }
+			get { return HttpPortCmd.Globals.PositionEvent ?? TPaletteRecord.CommentRegEx; }
 		}
 
 		/// <summary>
@@ -593,7 +593,7 @@ namespace FlexCel.XlsAdapter
 			get
 			{
 				CreateEventA();
-				return HttpPortCmd._WorkbookData.Names.Count;
+				return HttpPortCmd.Globals.Names.Count;
 			}
 		}
 
@@ -603,7 +603,7 @@ namespace FlexCel.XlsAdapter
 		public override int FindNamedRange(string name, int localSheet)
 		{
 			CreateEventA();
-			TNameList names = HttpPortCmd._WorkbookData.Names;
+			TNameList names = HttpPortCmd.Globals.Names;
 			for (int i = 0; i < names.Count; i++)
 			{
 				TNameRecord r = names[i];
@@ -623,7 +623,7 @@ namespace FlexCel.XlsAdapter
 		{
 			CreateEventA();
 			InsertEntity(sheet);
-			return HttpPortCmd._Sheets[sheet - 1].FindContact.oc35139c6e941408bae3911419038ee0c;
+			return HttpPortCmd.Sheets[sheet - 1].FindContact.oc35139c6e941408bae3911419038ee0c;
 		}
 
 		/// <summary>
@@ -634,7 +634,7 @@ namespace FlexCel.XlsAdapter
 			CreateEventA();
 			InsertEntity(sheet);
 			IsSubtypeOf(row, 1);
-			TCellList cells = HttpPortCmd._Sheets[sheet - 1].FindContact;
+			TCellList cells = HttpPortCmd.Sheets[sheet - 1].FindContact;
 			// A hidden row reports 0 only when hiddenIsZero asks for it.
 			int height = cells.DoXmlEscape(row - 1, hiddenIsZero);
 			if (height >= 0) return height;
@@ -660,7 +660,7 @@ namespace FlexCel.XlsAdapter
 			CreateEventA();
 			InsertEntity(sheet);
 			IsSubtypeOf(row, 1);
-			TCellList cells = HttpPortCmd._Sheets[sheet - 1].FindContact;
+			TCellList cells = HttpPortCmd.Sheets[sheet - 1].FindContact;
 			if (!cells.SetCapacity(row - 1)) return RowsHiddenByDefault(sheet);
 			return cells.ToBigInt(row - 1).BusyWorkers.PingFlood();
 		}
@@ -671,7 +671,7 @@ namespace FlexCel.XlsAdapter
 		private bool RowsHiddenByDefault(int sheet)
 		{
 			// The flag itself (bit 2), not a default height that may be 0 on a sheet that hides nothing.
-			HostBase d = HttpPortCmd._Sheets[sheet - 1].DefaultUser;
+			HostBase d = HttpPortCmd.Sheets[sheet - 1].DefaultUser;
 			return d != null && d.Owner != null && (d.Owner.Flags & 2) != 0;
 		}
 
@@ -785,7 +785,7 @@ namespace FlexCel.XlsAdapter
 			CreateEventA();
 			InsertEntity(sheet);
 			IsSubtypeOf(row, 1);
-			TCellList cells = HttpPortCmd._Sheets[sheet - 1].FindContact;
+			TCellList cells = HttpPortCmd.Sheets[sheet - 1].FindContact;
 			if (row - 1 >= cells.oc35139c6e941408bae3911419038ee0c) return 0;
 			return cells[row - 1].Count;
 		}
@@ -797,7 +797,7 @@ namespace FlexCel.XlsAdapter
 		{
 			CreateEventA();
 			InsertEntity(sheet);
-			TSheet ws = HttpPortCmd._Sheets[sheet - 1];
+			TSheet ws = HttpPortCmd.Sheets[sheet - 1];
 			TCellList cells = ws.FindContact;
 			int result = 0;
 			for (int r = cells.oc35139c6e941408bae3911419038ee0c - 1; r >= 0; r--)
@@ -818,7 +818,7 @@ namespace FlexCel.XlsAdapter
 			CreateEventA();
 			InsertEntity(sheet);
 			IsSubtypeOf(row, 1);
-			TCellList cells = HttpPortCmd._Sheets[sheet - 1].FindContact;
+			TCellList cells = HttpPortCmd.Sheets[sheet - 1].FindContact;
 			if (row - 1 >= cells.oc35139c6e941408bae3911419038ee0c || index < 1 || index > cells[row - 1].Count) return 0;
 			return cells[row - 1][index - 1].Col + 1;
 		}
@@ -832,7 +832,7 @@ namespace FlexCel.XlsAdapter
 			CreateEventA();
 			InsertEntity(sheet);
 			IsSubtypeOf(row, col);
-			TCellList cells = HttpPortCmd._Sheets[sheet - 1].FindContact;
+			TCellList cells = HttpPortCmd.Sheets[sheet - 1].FindContact;
 			if (row - 1 >= cells.oc35139c6e941408bae3911419038ee0c) return 0;
 			// On a miss the index is where col would go: the number of cells before it.
 			cells[row - 1].CreateMessage(col - 1, out int index);
@@ -849,7 +849,7 @@ namespace FlexCel.XlsAdapter
 			CreateEventA();
 			InsertEntity(sheet);
 			IsSubtypeOf(1, col);
-			TSheetColumns columns = HttpPortCmd._Sheets[sheet - 1].LocalId;
+			TSheetColumns columns = HttpPortCmd.Sheets[sheet - 1].LocalId;
 			MyAsyncTarget block = columns.AddBeforeStop(col - 1);
 			if (block == null) return columns.SyncCount;
 			if (hiddenIsZero && (block.FnDo10 & 1) != 0) return 0;
@@ -864,7 +864,7 @@ namespace FlexCel.XlsAdapter
 		{
 			CreateEventA();
 			InsertEntity(sheet);
-			return HttpPortCmd._Sheets[sheet - 1].LocalId.Separator3(firstCol - 1, lastCol - 1);
+			return HttpPortCmd.Sheets[sheet - 1].LocalId.Separator3(firstCol - 1, lastCol - 1);
 		}
 
 		/// <summary>
@@ -957,7 +957,7 @@ namespace FlexCel.XlsAdapter
 			CreateEventA();
 			InsertEntity(sheet);
 			IsSubtypeOf(row, col);
-			return HttpPortCmd._Sheets[sheet - 1].FindContact.PauseTriggers(sheet - 1, row - 1, col - 1, out rowInputCell, out colInputCell);
+			return HttpPortCmd.Sheets[sheet - 1].FindContact.PauseTriggers(sheet - 1, row - 1, col - 1, out rowInputCell, out colInputCell);
 		}
 		#endregion
 
@@ -1265,7 +1265,7 @@ namespace FlexCel.XlsAdapter
 		public override TTheme GetThemeNoClone()
 		{
 			if (HttpPortCmd == null) FlxMessages.ThrowException(FlxErr.ErrNotConnected); // the xls loader asks for theme colors before the file counts as open
-			return HttpPortCmd._WorkbookData.ElementTypes.ForwardReader;
+			return HttpPortCmd.Globals.ElementTypes.ForwardReader;
 		}
 
 		/// <summary>
@@ -1357,7 +1357,7 @@ namespace FlexCel.XlsAdapter
 			{
 				// A whole sheet of another workbook into an empty sheet, as InsertAndCopySheets copies one.
 				NeedsRecalc = true;
-				TSheet source = sourceXls.HttpPortCmd.ListAppName[sourceSheet - 1];
+				TSheet source = sourceXls.HttpPortCmd.Sheets[sourceSheet - 1];
 				TCopyContext context = new TCopyContext(sourceSheet - 1, sourceSheet - 1, ActiveSheet - 1, sourceXls.HttpPortCmd.Globals, HttpPortCmd.Globals, source, UsingClauses, SemiAbsoluteReferences);
 				UsingClauses.TakeContents(source, context);
 				UsingClauses.SumAggregate(context);
@@ -1423,7 +1423,7 @@ namespace FlexCel.XlsAdapter
 		private int TakeFormat(XlsFile sourceXls, int XF)
 		{
 			int result = XF;
-			TCellList.CreatePanels(sourceXls.HttpPortCmd._WorkbookData, HttpPortCmd._WorkbookData, XF, ref result);
+			TCellList.CreatePanels(sourceXls.HttpPortCmd.Globals, HttpPortCmd.Globals, XF, ref result);
 			return result;
 		}
 

@@ -397,7 +397,7 @@ namespace FlexCel.XlsAdapter
         /// <summary>
         /// The chart count is read from the active sheet; NugetFile is one-based.
         /// </summary>
-        public override int ChartCount { get { Logical3(); return HttpPortCmd._Sheets[NugetFile - 1].w721a5941756f430195a72be5d24f20ac; } }
+        public override int ChartCount { get { Logical3(); return HttpPortCmd.Sheets[NugetFile - 1].w721a5941756f430195a72be5d24f20ac; } }
 
         public override ExcelChart GetChart(int objectIndex, string objectPath)
         {

@@ -75,8 +75,8 @@ namespace FlexCel.XlsAdapter
                             // Sheet-level data is rebuilt from the name mapping before the range
                             // copy, so the copied cells land on a sheet that already has the
                             // source settings.
-                            HttpPortCmd.ListAppName[ActiveSheet - 1] = TWorkbook.RemoveBuffer2(names);
-                            UsingClauses = HttpPortCmd.ListAppName[ActiveSheet - 1];
+                            HttpPortCmd.Sheets[ActiveSheet - 1] = TWorkbook.RemoveBuffer2(names);
+                            UsingClauses = HttpPortCmd.Sheets[ActiveSheet - 1];
                             FilterMessages(source.HttpPortCmd, copyFrom - 1);
                         }
                         InsertAndCopyRange(TXlsCellRange.FullRange(), 1, 1, 1, TFlxInsertMode.NoneDown, TRangeCopyMode.AllIncludingDontMoveAndSizeObjects, sourceWorkbook, copyFrom);
@@ -106,8 +106,8 @@ namespace FlexCel.XlsAdapter
             // With a null source the names are mapped inside this workbook and no source sheet
             // list is passed.
             XlsFile src = currXF ?? this;
-            TSheet src2 = currXF == null ? null : currXF.HttpPortCmd.ListAppName[currSheetOneBased - 1];
-            return new TCopyContext(currSheetOneBased - 1, currSheetOneBased - 1, ActiveSheet - 1, src.HttpPortCmd.Globals, HttpPortCmd.Globals, src2, HttpPortCmd.ListAppName[ActiveSheet - 1], SemiAbsoluteReferences);
+            TSheet src2 = currXF == null ? null : currXF.HttpPortCmd.Sheets[currSheetOneBased - 1];
+            return new TCopyContext(currSheetOneBased - 1, currSheetOneBased - 1, ActiveSheet - 1, src.HttpPortCmd.Globals, HttpPortCmd.Globals, src2, HttpPortCmd.Sheets[ActiveSheet - 1], SemiAbsoluteReferences);
         }
 
         /// <summary>
@@ -189,8 +189,8 @@ namespace FlexCel.XlsAdapter
 
                     if (source != null)
                     {
-                        HttpPortCmd.ListAppName[ActiveSheet - 1] = TWorkbook.RemoveBuffer2(allNames);
-                        UsingClauses = HttpPortCmd.ListAppName[ActiveSheet - 1];
+                        HttpPortCmd.Sheets[ActiveSheet - 1] = TWorkbook.RemoveBuffer2(allNames);
+                        UsingClauses = HttpPortCmd.Sheets[ActiveSheet - 1];
                         FilterMessages(source.HttpPortCmd, (copyFrom[i] - 1));
                     }
 
@@ -216,8 +216,8 @@ namespace FlexCel.XlsAdapter
             NeedsRecalc = true;
             // The active sheet's entry is replaced by a new object built from the current sheet,
             // and the cached sheet is pointed at it.
-            HttpPortCmd.ListAppName[ActiveSheet - 1] = y589299e8740f4eb087f4d45060c5e1dd.CheckRethrow();
-            UsingClauses = HttpPortCmd.ListAppName[NugetFile - 1];
+            HttpPortCmd.Sheets[ActiveSheet - 1] = y589299e8740f4eb087f4d45060c5e1dd.CheckRethrow();
+            UsingClauses = HttpPortCmd.Sheets[NugetFile - 1];
         }
 
         /// <summary>
@@ -263,7 +263,7 @@ namespace FlexCel.XlsAdapter
             }
             // Refreshes the cached sheet, which still points at the old list entry after sheets
             // were removed.
-            UsingClauses = HttpPortCmd.ListAppName[NugetFile - 1];
+            UsingClauses = HttpPortCmd.Sheets[NugetFile - 1];
         }
 
 
@@ -382,7 +382,7 @@ namespace FlexCel.XlsAdapter
             InsertEntity(sheetIndex);
             // Selection is kept per window, so the same sheet can be selected in one window and
             // not in another.
-            return (HttpPortCmd.ListAppName[sheetIndex - 1]).DoEscapeTest(ActiveWindow - 1);
+            return (HttpPortCmd.Sheets[sheetIndex - 1]).DoEscapeTest(ActiveWindow - 1);
         }
 
         /// <summary>
@@ -393,7 +393,7 @@ namespace FlexCel.XlsAdapter
         public override void SetSheetSelected(int sheetIndex, bool selected)
         {
             InsertEntity(sheetIndex);
-            (HttpPortCmd.ListAppName[sheetIndex - 1]).FromStringTest(ActiveWindow - 1, selected);
+            (HttpPortCmd.Sheets[sheetIndex - 1]).FromStringTest(ActiveWindow - 1, selected);
         }
 
         /// <summary>
@@ -731,7 +731,7 @@ namespace FlexCel.XlsAdapter
             InsertEntity(sheet);
             CalcForFunction(sheet, row, col);
             object retVal;
-            HttpPortCmd.ListAppName[sheet - 1].FindContact.SpinCpu(row - 1, col - 1, -1, out retVal, out XF, ref OneGig);
+            HttpPortCmd.Sheets[sheet - 1].FindContact.SpinCpu(row - 1, col - 1, -1, out retVal, out XF, ref OneGig);
             return retVal;
 
         }
@@ -756,18 +756,18 @@ namespace FlexCel.XlsAdapter
             IsSubtypeOf(row, 1);
             InsertEntity(sheet);
             object retVal;
-            HttpPortCmd.ListAppName[sheet - 1].FindContact.SpinCpu(row - 1, -1, colIndex - 1, out retVal, out XF, ref OneGig);
+            HttpPortCmd.Sheets[sheet - 1].FindContact.SpinCpu(row - 1, -1, colIndex - 1, out retVal, out XF, ref OneGig);
             return retVal;
         }
 #pragma warning restore 1591
 
         internal override int WriteArray()
         {
-            return HttpPortCmd.ListAppName.Offset;
+            return HttpPortCmd.Sheets.Offset;
         }
         internal override object Adjust(int bufferOffset_2, int arrayLen, int updateStatus, int niceName, TEvalState arrayObject, TEvaluationId extraneousName)
         {
-            TSheet name = HttpPortCmd.ListAppName[bufferOffset_2 - 1];
+            TSheet name = HttpPortCmd.Sheets[bufferOffset_2 - 1];
             // The address is reported before the read and the matching OnNewRequest after it, so
             // both calls must stay paired around the read.
             if (Types != null) Types.IsDigit1(new TCellAddressWithFileName(ActiveFileName, new TCellAddress(GetSheetName(bufferOffset_2), arrayLen, updateStatus, false, false)));
@@ -782,7 +782,7 @@ namespace FlexCel.XlsAdapter
 
         internal override object OnLoggedIn(int sheet, int row, int lastRow, int lastCol, TEvalState proxy, TEvaluationId watcher)
         {
-            TSheet name = HttpPortCmd.ListAppName[sheet - 1];
+            TSheet name = HttpPortCmd.Sheets[sheet - 1];
             if (Types != null) Types.IsDigit1(new TCellAddressWithFileName(ActiveFileName, new TCellAddress(GetSheetName(sheet), row, lastRow, false, false)));
             object retVal = name.FindContact.AddUIElement(sheet - 1, row - 1, lastRow - 1, lastCol, this, proxy, watcher, ref OneGig);
             if (Types != null) Types.OnNewRequest();
@@ -793,7 +793,7 @@ namespace FlexCel.XlsAdapter
         {
             // The first parameter is used as the 1-based sheet index here, and the next two as row
             // and column.
-            TSheet name = HttpPortCmd.ListAppName[row - 1];
+            TSheet name = HttpPortCmd.Sheets[row - 1];
             if (Types != null) Types.IsDigit1(new TCellAddressWithFileName(ActiveFileName, new TCellAddress(GetSheetName(row), col, q, false, false)));
 
             double retVal = name.FindContact.BuildMap(row - 1, col - 1, q - 1, ftype, this, c, s, out err, out errValue);
@@ -864,7 +864,7 @@ namespace FlexCel.XlsAdapter
             IsSubtypeOf(row, col);
             InsertEntity(sheet);
             NeedsRecalc = true;
-            HttpPortCmd.ListAppName[sheet - 1].FindContact.GetRepository(row - 1, col - 1, value, XF);
+            HttpPortCmd.Sheets[sheet - 1].FindContact.GetRepository(row - 1, col - 1, value, XF);
         }
 
         static private int UpdateTypes(string s)

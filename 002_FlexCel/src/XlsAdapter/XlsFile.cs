@@ -132,7 +132,7 @@ namespace FlexCel.XlsAdapter
 		public override void AddWindow()
 		{
 			HttpPortCmd.Globals.GetFilledData();
-			HttpPortCmd._Sheets.WordBoundary4();
+			HttpPortCmd.Sheets.WordBoundary4();
 		}
 
 		/// <summary>
@@ -148,7 +148,7 @@ namespace FlexCel.XlsAdapter
 			
 			EnumValueName(windowIndex, 1, WindowCount, FlxParam.SheetIndex);
 			HttpPortCmd.Globals.FormatObject(windowIndex - 1);
-			HttpPortCmd._Sheets.NoOtherStreams(windowIndex - 1);
+			HttpPortCmd.Sheets.NoOtherStreams(windowIndex - 1);
 		}
 
 		/// <summary>
@@ -321,7 +321,7 @@ namespace FlexCel.XlsAdapter
 
 		private void InsertEntity(int worksheet)
 		{
-			if (worksheet < 1 || worksheet > HttpPortCmd._Sheets.u583d064429a74a0e99d53aa6d21d4912) XlsMessages.ThrowException(XlsErr.ErrInvalidSheetNo, worksheet, 1, HttpPortCmd._Sheets.u583d064429a74a0e99d53aa6d21d4912);
+			if (worksheet < 1 || worksheet > HttpPortCmd.Sheets.u583d064429a74a0e99d53aa6d21d4912) XlsMessages.ThrowException(XlsErr.ErrInvalidSheetNo, worksheet, 1, HttpPortCmd.Sheets.u583d064429a74a0e99d53aa6d21d4912);
 		}
 
 		private void DownloadText(TXlsCellRange[] range1)
@@ -833,13 +833,13 @@ namespace FlexCel.XlsAdapter
 			}
 
 			ActiveBuffer2();
-			UsingClauses = HttpPortCmd._Sheets[NugetFile - 1];
+			UsingClauses = HttpPortCmd.Sheets[NugetFile - 1];
 			SpeedOrders = TFileFormats.Xls;
 			if (xlsWriter != null) xlsWriter.ToStreamAsync();
 
 			if (newFile)
 			{
-				HttpPortCmd._Sheets[0].SetTop();
+				HttpPortCmd.Sheets[0].SetTop();
 				if (HttpPortCmd.Globals.Hierarchy != null) HttpPortCmd.Globals.Hierarchy.j4c2472a6f5f8439a8bf1c29ab7ff91bd = false;
 			}
 			return true;

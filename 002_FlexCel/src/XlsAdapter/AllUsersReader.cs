@@ -156,7 +156,7 @@ namespace FlexCel.XlsAdapter
 
             // The first record is written with type 2150 for MovableWidth and 0x3C otherwise. ii
             // and byteSize come back advanced past what was written.
-            fUsersBin.RunImmortal(ih.EndXPos.j2fc0bd72a39d445cadbb482d1a665a2e, ref ii, ref byteSize, ref pckId, loadImage, fConstraint == TBiffRecordId.MovableWidth ? 2150 : 0x3C, fUsersInfo.Length);
+            fUsersBin.RunImmortal(ih.EndXPos.Xls, ref ii, ref byteSize, ref pckId, loadImage, fConstraint == TBiffRecordId.MovableWidth ? 2150 : 0x3C, fUsersInfo.Length);
 
             // ii now holds the count of bytes actually emitted, starting at 0.
             loadImage.OpenAssembly(0, ii);

@@ -324,12 +324,12 @@ namespace FlexCel.XlsAdapter
 			bool hasSpecial = false;
 			if (fFormula1 == null && fFormula1Text != null && (!onlySheetRefs || HasSheetRef(fFormula1Text)))
 			{
-				fFormula1 = TCondFmtRule.ParseBytes(workbook.Globals, fFormula1Text, fFirstRow, fFirstCol, true, ref hasSpecial);
+				fFormula1 = TCondFmtRule.ParseBytes(workbook.Xls, fFormula1Text, fFirstRow, fFirstCol, true, ref hasSpecial);
 				fFormula1Text = null;
 			}
 			if (fFormula2 == null && fFormula2Text != null && (!onlySheetRefs || HasSheetRef(fFormula2Text)))
 			{
-				fFormula2 = TCondFmtRule.ParseBytes(workbook.Globals, fFormula2Text, fFirstRow, fFirstCol, true, ref hasSpecial);
+				fFormula2 = TCondFmtRule.ParseBytes(workbook.Xls, fFormula2Text, fFirstRow, fFirstCol, true, ref hasSpecial);
 				fFormula2Text = null;
 			}
 		}
@@ -377,7 +377,7 @@ namespace FlexCel.XlsAdapter
 			if (tokens == null && text != null)
 			{
 				bool hasSpecial = false;
-				tokens = TCondFmtRule.ParseBytes(globals.Globals, text, firstRow, firstCol, true, ref hasSpecial);
+				tokens = TCondFmtRule.ParseBytes(globals.Xls, text, firstRow, firstCol, true, ref hasSpecial);
 			}
 			if (tokens == null) return null;
 			return EventMapTable.ToHashtable(globals.Names, tokens, StandardDomain.StateLoaded, out length);

@@ -100,7 +100,7 @@ namespace FlexCel.XlsAdapter
 		{
 			for (int i = 0; i < ContainsAll.Count; i++)
 			{
-				ContainsAll[i].BindNull(visiblePlace.Globals.xcaf6572360814fcc9937b1ea2890057d, visiblePlace.Globals.yab93a6a3b97042f5b838c8f62ac18b6e);
+				ContainsAll[i].BindNull(visiblePlace.Globals.xcaf6572360814fcc9937b1ea2890057d, visiblePlace.Globals.ExternalReferences);
 			}
 		}
 

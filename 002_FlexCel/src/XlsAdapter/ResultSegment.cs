@@ -100,7 +100,7 @@ internal class ResultSegment
         }
 
         var newValue = node.ReadGuid(AllCredentials, sample,
-            nameList, nonce, ChannelTypeTcp.yab93a6a3b97042f5b838c8f62ac18b6e);
+            nameList, nonce, ChannelTypeTcp.ExternalReferences);
         // A null result from ReadGuid is skipped rather than stored.
         if (rowSize != null && newValue != null)
             rowSize.Add(newValue);

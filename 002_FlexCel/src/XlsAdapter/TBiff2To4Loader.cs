@@ -63,7 +63,7 @@ namespace FlexCel.XlsAdapter
             writer.Globals.CtorBadXri();
             for (int i = 0; i < First.Count; i++)
             {
-                First[i].BindNull(writer.Globals.xcaf6572360814fcc9937b1ea2890057d, writer.Globals.yab93a6a3b97042f5b838c8f62ac18b6e);
+                First[i].BindNull(writer.Globals.xcaf6572360814fcc9937b1ea2890057d, writer.Globals.ExternalReferences);
             }
             writer.Globals.DieMessage(writer);
         }

@@ -131,7 +131,7 @@ namespace FlexCel.XlsAdapter
 				TFormulaRecord existing = merge.TestNor(row, cell.ecee690683b5e46d38415f6880e5920d4);
 				if (existing != null)
 				{
-					existing.TestEndMarker = cell.EnumMethods(merge.AsOfDateTime, ref merge.AsOfDateTime.TWorkbookGlobals.j2fc0bd72a39d445cadbb482d1a665a2e.OneGig);
+					existing.TestEndMarker = cell.EnumMethods(merge.AsOfDateTime, ref merge.AsOfDateTime.TWorkbookGlobals.Xls.OneGig);
 					cell = new TCellEntry(cell.ecee690683b5e46d38415f6880e5920d4, cell.aa4746012d3b24ebf8d0e08b760819ef9, existing);
 				}
 			}
@@ -163,7 +163,7 @@ namespace FlexCel.XlsAdapter
 		{
 			get
 			{
-				return ra.j2fc0bd72a39d445cadbb482d1a665a2e;
+				return ra.Xls;
 			}
 		}
 
@@ -877,9 +877,9 @@ namespace FlexCel.XlsAdapter
 							res = TEmptyCell.OldToNew;
 					}
 					else if (rs != null)
-						res = ra.fbd09b31a49ec455e9cc30bcec2c1b76c.AssertEquality(rs, ParentFile);
+						res = ra.SharedStrings.AssertEquality(rs, ParentFile);
 					else
-						res = ra.fbd09b31a49ec455e9cc30bcec2c1b76c.Serialize(FlexCel.Core.ReactiveList.ArrayToText(value), null);
+						res = ra.SharedStrings.Serialize(FlexCel.Core.ReactiveList.ArrayToText(value), null);
 
 					break;
 
@@ -1449,7 +1449,7 @@ namespace FlexCel.XlsAdapter
 			TSharedString refe = src_xf.k51ce2bb7507d4402bd89432c04f26eee;
 			if (refe != null)
 			{
-				tok = new TCellEntry(rngOffsetCol, cellGrBit, TSharedStringTable.MultipleDots(ra.fbd09b31a49ec455e9cc30bcec2c1b76c, ParentFile, refe.GetFakePeoples(dest, ref FlexCel.Core.FermionTerm.EntryPoint)));
+				tok = new TCellEntry(rngOffsetCol, cellGrBit, TSharedStringTable.MultipleDots(ra.SharedStrings, ParentFile, refe.GetFakePeoples(dest, ref FlexCel.Core.FermionTerm.EntryPoint)));
 			}
 			else
 			{
@@ -1504,19 +1504,19 @@ namespace FlexCel.XlsAdapter
 			if (destWb == null) return;
 			if (ReferenceEquals(destWb, sourceWb)) return;
 
-			TFlxFormat fmt = destWb.CellFormats[cellFormatAreaId].SplitAfter(destWb.m120d6e2bb2c249b8899a1f9957758b9c,
+			TFlxFormat fmt = destWb.CellFormats[cellFormatAreaId].SplitAfter(destWb.StyleNames,
 				destWb.FontList, destWb.Formats,
 				destWb.Borders, destWb.Fills);
 
-			fmt.Dependencies(destWb.j2fc0bd72a39d445cadbb482d1a665a2e, sourceWb.j2fc0bd72a39d445cadbb482d1a665a2e);
+			fmt.Dependencies(destWb.Xls, sourceWb.Xls);
 			
 			// A parent style missing from this workbook is cloned in first, so the copied format
 			// never points at a style that does not exist here.
-			if (fmt.ParentStyle != null && sourceWb.m120d6e2bb2c249b8899a1f9957758b9c.InvokeGcm(fmt.ParentStyle) < 0)
+			if (fmt.ParentStyle != null && sourceWb.StyleNames.InvokeGcm(fmt.ParentStyle) < 0)
 			{
-				TFlxFormat parentClone = destWb.OpenUndoGroup(destWb.m120d6e2bb2c249b8899a1f9957758b9c.InvokeGcm(fmt.ParentStyle));
-				parentClone.Dependencies(destWb.j2fc0bd72a39d445cadbb482d1a665a2e, sourceWb.j2fc0bd72a39d445cadbb482d1a665a2e);
-				sourceWb.m120d6e2bb2c249b8899a1f9957758b9c.GetLines2(fmt.ParentStyle, sourceWb.ReadEndArray(parentClone, fmt.ParentStyle));
+				TFlxFormat parentClone = destWb.OpenUndoGroup(destWb.StyleNames.InvokeGcm(fmt.ParentStyle));
+				parentClone.Dependencies(destWb.Xls, sourceWb.Xls);
+				sourceWb.StyleNames.GetLines2(fmt.ParentStyle, sourceWb.ReadEndArray(parentClone, fmt.ParentStyle));
 			}
 
 			TXFRecord j = new TXFRecord(fmt, false, sourceWb, false);

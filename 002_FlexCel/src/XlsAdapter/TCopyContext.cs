@@ -25,9 +25,9 @@ namespace FlexCel.XlsAdapter
         [Borrower]
         internal TExcelObjectList DoKeywordRole;
         [Borrower]
-        internal TExternalReferences SourceRouter => Conditional == null ? null : Conditional.yab93a6a3b97042f5b838c8f62ac18b6e;
+        internal TExternalReferences SourceRouter => Conditional == null ? null : Conditional.ExternalReferences;
         [Borrower]
-        internal TExternalReferences DestRouter => ScssOption == null ? null : ScssOption.yab93a6a3b97042f5b838c8f62ac18b6e;
+        internal TExternalReferences DestRouter => ScssOption == null ? null : ScssOption.ExternalReferences;
 
         [Borrower]
         internal TNameList SourcePropertyCase => Conditional == null ? null : Conditional.Names;

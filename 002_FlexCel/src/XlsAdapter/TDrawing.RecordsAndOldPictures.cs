@@ -60,7 +60,7 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         internal void CreateDataDto(TRecordLoader loader, TWorkbookGlobals globals, MemberProps record, bool isChart)
         {
-            Workbook = globals.FileFormatVersion;
+            Workbook = globals.Xls;
             TXlsRecord data = record;
             int pos = record.OriginalAsset == HeaderDrawingRecordId ? 14 : 0;
 
@@ -99,7 +99,7 @@ namespace FlexCel.XlsAdapter
         internal void GetAllValues(IXlsStreamWriter writer, TSaveData data)
         {
             if (StackBefore == null) return;
-            ExcelFile xls = data.EndXPos.j2fc0bd72a39d445cadbb482d1a665a2e;
+            ExcelFile xls = data.EndXPos.Xls;
             byte[] recordHeader = RecordHeader();
             DummyTool tool = new DummyTool(writer.yb6f990049d2e49088d77bc784cedeed5, recordHeader);
 

@@ -1070,7 +1070,7 @@ namespace FlexCel.XlsAdapter
 		{
 			SparkleSetup sparkleSetup = new SparkleSetup();
 			int num;
-			if (sparkleSetup.StrongConnect(EventMapTable.ToHashtable(context.Drvdcls.Names, this.Prepare0, StandardDomain.Receiver, out num), 0, context.Drvdcls, context.Drvdcls.yab93a6a3b97042f5b838c8f62ac18b6e) == null)
+			if (sparkleSetup.StrongConnect(EventMapTable.ToHashtable(context.Drvdcls.Names, this.Prepare0, StandardDomain.Receiver, out num), 0, context.Drvdcls, context.Drvdcls.ExternalReferences) == null)
 			{
 				writer.WriteByte(6);
 				writer.WriteUInt16(checked((ushort)row));

@@ -573,7 +573,7 @@ namespace FlexCel.XlsAdapter
 
 			// If the name maps to an entry, its display name is used. Otherwise the name is
 			// returned unchanged.
-			FlexCel.Core.LazySeq nameInfo = workbookGlobals.Extensions.InflateMember(name);
+			FlexCel.Core.LazySeq nameInfo = workbookGlobals.Xls.InflateMember(name);
 			if (nameInfo != null)
 				return nameInfo.Enabled.Name;
 
@@ -826,7 +826,7 @@ namespace FlexCel.XlsAdapter
             if (workbookGlobals == null)
                 return " <Name> ";
 
-            string name = workbookGlobals.Validators.CheckStreamEnd(col, offset - 1, workbookGlobals, suppressArrays);
+            string name = workbookGlobals.ExternalReferences.CheckStreamEnd(col, offset - 1, workbookGlobals, suppressArrays);
 
             return name;
         }
@@ -839,10 +839,10 @@ namespace FlexCel.XlsAdapter
             
             int index = token.BarDocPosition;
 
-            String name = workbookGlobals.Validators.GetBaseImage(index, token.Ldflda - 1, workbookGlobals);
-            int msoIndex = workbookGlobals.Validators.GetSystemMenu(index);
+            String name = workbookGlobals.ExternalReferences.GetBaseImage(index, token.Ldflda - 1, workbookGlobals);
+            int msoIndex = workbookGlobals.ExternalReferences.GetSystemMenu(index);
 
-            return workbookGlobals.Validators.AssertData(msoIndex, name, workbookGlobals, suppressStrings && !suppressArrays) + HasClaims(token.Ldflda, index, workbookGlobals, suppressStrings);
+            return workbookGlobals.ExternalReferences.AssertData(msoIndex, name, workbookGlobals, suppressStrings && !suppressArrays) + HasClaims(token.Ldflda, index, workbookGlobals, suppressStrings);
         }
 
         static string RefreshPad(FlexCel.Core.AsyncAction token, TWorkbookGlobals workbookGlobals, bool suppressStrings, bool suppressArrays)
@@ -856,12 +856,12 @@ namespace FlexCel.XlsAdapter
 
             // A negative index means there is no book prefix, only the token's own text.
             if (index < 0)
-                return token.TestTearDown(suppressStrings, workbookGlobals.Extensions);
+                return token.TestTearDown(suppressStrings, workbookGlobals.Xls);
 
-            int msoIndex = workbookGlobals.Validators.GetSystemMenu(index);
+            int msoIndex = workbookGlobals.ExternalReferences.GetSystemMenu(index);
 
-            return workbookGlobals.Validators.AssertData(msoIndex, string.Empty, workbookGlobals, suppressStrings && !suppressArrays)
-                + token.TestTearDown(suppressStrings, workbookGlobals.Extensions);
+            return workbookGlobals.ExternalReferences.AssertData(msoIndex, string.Empty, workbookGlobals, suppressStrings && !suppressArrays)
+                + token.TestTearDown(suppressStrings, workbookGlobals.Xls);
         }
 
         static string ArraySByte(ConferenceInfo token)
@@ -874,7 +874,7 @@ namespace FlexCel.XlsAdapter
             int rows, cols;
             bool ce;
             string name;
-            workbookGlobals.Validators.ListBranches(colInt, out rows, out cols, out ce, out name);
+            workbookGlobals.ExternalReferences.ListBranches(colInt, out rows, out cols, out ce, out name);
             // Both counts of 65535, or any negative count, are treated as "whole" or "unset". When
             // both are, the name is reported as #REF! by the caller.
             return (rows == 65535 || rows < 0) && (cols == 65535 || cols < 0);
@@ -896,7 +896,7 @@ namespace FlexCel.XlsAdapter
                 return TFormulaMessages.ErrString(TFlxFormulaErrorValue.ErrRef);
             // A reference to a deleted sheet (which the sheet deletion points at sheet 65535) is written #REF! alone, as
             // spreadsheets write it and the parser reads it back.
-            if (workbookGlobals.Validators.CreateInsert(sheetIndex).IMUsed == 65535)
+            if (workbookGlobals.ExternalReferences.CreateInsert(sheetIndex).IMUsed == 65535)
                 return TFormulaMessages.ErrString(TFlxFormulaErrorValue.ErrRef);
 
             // Offset references have no fixed position. Passing -1 makes ChildSelector write
@@ -915,7 +915,7 @@ namespace FlexCel.XlsAdapter
             int sheetIndex = token.LoggerFactory;
             if (sheetIndex == 65535 || sheetIndex < 0)
                 return TFormulaMessages.ErrString(TFlxFormulaErrorValue.ErrNA);
-            if (workbookGlobals.Validators.CreateInsert(sheetIndex).IMUsed == 65535)
+            if (workbookGlobals.ExternalReferences.CreateInsert(sheetIndex).IMUsed == 65535)
                 return TFormulaMessages.ErrString(TFlxFormulaErrorValue.ErrRef);
 
             int row = offset ? -1 : token.Mutate(startIndex) + 1;
@@ -944,10 +944,10 @@ namespace FlexCel.XlsAdapter
 
             // In this mode, a sheet index past the known count gives #N/A instead of a sheet
             // prefix.
-            if (offset && sheetIndex >= workbookGlobals.Validators.k11dafd3b5fd84704b6eb68642e619926)
+            if (offset && sheetIndex >= workbookGlobals.ExternalReferences.k11dafd3b5fd84704b6eb68642e619926)
                 return TFormulaMessages.ErrString(TFlxFormulaErrorValue.ErrNA);
 
-            return workbookGlobals.Validators.TestSkip(sheetIndex, workbookGlobals, offset, suppressStrings, suppressArrays);
+            return workbookGlobals.ExternalReferences.TestSkip(sheetIndex, workbookGlobals, offset, suppressStrings, suppressArrays);
         }
 
 		static string TestMoveTo(bool r1c1, TDataTableRecord area)

@@ -121,7 +121,7 @@ namespace FlexCel.XlsAdapter
 		{
 			ExcelFile ef = null;
 			if (data.Conditional != null)
-				ef = data.Conditional.ExceedThis3;
+				ef = data.Conditional.Xls;
 
 			if (data.ExceedThis[i].ObjectModel || 
 				(data.ExceedThis[i].MachineHash != aheadIndex &&

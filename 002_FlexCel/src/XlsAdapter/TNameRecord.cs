@@ -344,7 +344,7 @@ namespace FlexCel.XlsAdapter
             int size = 0;
             CountComparer objectCount = page.StrongConnect(EventMapTable.ToHashtable(
                     isAInitialized.Drvdcls.Names, RefKeywordRole, StandardDomain.Watches, out size),
-                0, isAInitialized.Drvdcls, isAInitialized.Drvdcls.yab93a6a3b97042f5b838c8f62ac18b6e);
+                0, isAInitialized.Drvdcls, isAInitialized.Drvdcls.ExternalReferences);
 
             // A non-null result is the token the conversion stopped at: the method returns before
             // writing any name bytes, so nothing after the base data is written in that case.

@@ -10,7 +10,7 @@ namespace FlexCel.XlsAdapter
 	    /// <summary>
 	    /// Yields null while there is no Owner.
 	    /// </summary>
-	    internal IFlexCelPalette Palette {get { return Owner == null ? null: Owner.j2fc0bd72a39d445cadbb482d1a665a2e;}}
+	    internal IFlexCelPalette Palette {get { return Owner == null ? null: Owner.Xls;}}
 		internal TPxlSaveData (TWorkbookGlobals owner)
 		{
 			Owner = owner;

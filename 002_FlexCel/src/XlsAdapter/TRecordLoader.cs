@@ -76,7 +76,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Sheet references of the globals, which conditional format records read with their formulas.
 		/// </summary>
-		internal TExternalReferences GcRequested { get { return Globals.yab93a6a3b97042f5b838c8f62ac18b6e; } }
+		internal TExternalReferences GcRequested { get { return Globals.ExternalReferences; } }
 
 		/// <summary>
 		/// Receives each record that the loader reads.

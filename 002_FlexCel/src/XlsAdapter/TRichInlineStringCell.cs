@@ -45,7 +45,7 @@ namespace FlexCel.XlsAdapter
                 runs[i].FontIndex = ByteArrayConverter.GetUInt16(buffer, 0);
             }
 
-            return new TRichString(reader.OperatorsMask, runs, context.Globals.j2fc0bd72a39d445cadbb482d1a665a2e);
+            return new TRichString(reader.OperatorsMask, runs, context.Globals.Xls);
         }
 
         internal override double StartEditing(out TCellType cellType, out TFlxFormulaErrorValue errorValue)

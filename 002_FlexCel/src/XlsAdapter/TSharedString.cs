@@ -301,7 +301,7 @@ namespace FlexCel.XlsAdapter
             {
                 TRichString text = ImATeapot.OwnerTree == null || ImATeapot.OwnerTree.Length == 0 ? new TRichString(ImATeapot.OperatorsMask)
                     : new TRichString(ImATeapot.OperatorsMask, TRTFRun.ToRTFRunArray(ImATeapot.OwnerTree), (IFlexCelFontList)unpack.Conditional.FontList);
-                return unpack.ScssOption.fbd09b31a49ec455e9cc30bcec2c1b76c.AssertEquality(text, (IFlexCelFontList)unpack.ScssOption.FontList);
+                return unpack.ScssOption.SharedStrings.AssertEquality(text, (IFlexCelFontList)unpack.ScssOption.FontList);
             }
             // Each DoCopy adds one to the counter and TestGUID takes one away, so the two calls
             // must be paired.

@@ -170,8 +170,8 @@ namespace FlexCel.XlsAdapter
 			// The drawings of the sheet make their records in the drawing groups of the workbook.
 			NonceLock.DataReader = parent.DrawingGroup;
 			EventUpdated.DataReader = parent.HeaderDrawingGroup;
-			NonceLock.Workbook = parent.FileFormatVersion;
-			EventUpdated.Workbook = parent.FileFormatVersion;
+			NonceLock.Workbook = parent.Xls;
+			EventUpdated.Workbook = parent.Xls;
 			PARAMS = new TimedLock();
 			if (!isCopy)
 			{

@@ -341,9 +341,9 @@ namespace FlexCel.XlsAdapter
 			{
 				// Outside recovery mode the error is rethrown. In recovery mode it is logged and
 				// "INVALID" stands in for the name.
-				if (!incomingEvent.j2fc0bd72a39d445cadbb482d1a665a2e.RecoveryMode) throw;
+				if (!incomingEvent.Xls.RecoveryMode) throw;
 				if (FlexCelTrace.HasListeners)
-					FlexCelTrace.Write(new TRecoveryInvalidNameError(XlsMessages.GetString(XlsErr.RecoveryInvalidName), incomingEvent.j2fc0bd72a39d445cadbb482d1a665a2e.ActiveFileName, newRefHeaders + 1, ex.Message));
+					FlexCelTrace.Write(new TRecoveryInvalidNameError(XlsMessages.GetString(XlsErr.RecoveryInvalidName), incomingEvent.Xls.ActiveFileName, newRefHeaders + 1, ex.Message));
 
 				return "INVALID";
 			}

@@ -146,7 +146,7 @@ internal class TTextObjectData : TObjectData
         writer.ExpandNodes(checked((ushort)Event7prepare));
         writer.ExpandNodes(checked((ushort)OrigPos));
         writer.CreatePush(MD5NotPossible, MD5NotPossible.Length);
-        TestCode(null, writer, saveData, saveData.EndXPos.j2fc0bd72a39d445cadbb482d1a665a2e);
+        TestCode(null, writer, saveData, saveData.EndXPos.Xls);
     }
 
     private int InsertReadable()
@@ -348,7 +348,7 @@ internal class TTextObjectData : TObjectData
         }
         // The cloned text's fonts are registered in the target workbook's font list so their
         // indexes stay valid there.
-        obj.WaitForDestroy(workbook.ScssOption.j2fc0bd72a39d445cadbb482d1a665a2e);
+        obj.WaitForDestroy(workbook.ScssOption.Xls);
         if (ExtraQuery != null)
         {
             obj.ExtraQuery = (TFlxFont)ExtraQuery.Clone();

@@ -293,7 +293,7 @@ namespace FlexCel.XlsAdapter
             {
                 using (var ms = new MemoryStream())
                 {
-                    using (var lm = new TOpenXmlWriter(ms, true, od.Globals.DataContracts.XlsxExtraCompatibility, TXlsxNamespaces.ThenOutputIs(false)))
+                    using (var lm = new TOpenXmlWriter(ms, true, od.Globals.Xls.XlsxExtraCompatibility, TXlsxNamespaces.ThenOutputIs(false)))
                     {
                         TDrawingMLWriter n = new TDrawingMLWriter(lm, null, od);
                         n.TestBsonNull();

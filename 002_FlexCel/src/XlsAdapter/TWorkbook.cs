@@ -87,7 +87,7 @@ internal class TWorkbook
         {
             Sheets[i].CreateTableOk();
             Sheets[i].QueueWorkItem();
-            Sheets[i].Test247(Globals.FileFormatVersion, i);
+            Sheets[i].Test247(Globals.Xls, i);
             Sheets[i].ResetContent.ConfirmYesOrNo();
             Sheets[i].IgnoreFinal.DumpTree();
         }
@@ -107,7 +107,7 @@ internal class TWorkbook
 
     internal void ZeroInZeroOut()
     {
-        AllSpecInt = new TWorkbookGlobals(Globals.FileFormatVersion);
+        AllSpecInt = new TWorkbookGlobals(Globals.Xls);
         DetailedFlat = new TSheetList();
     }
 
@@ -232,7 +232,7 @@ internal class TWorkbook
 
         Lga.Donate(Globals);
 
-        Globals._sheetDictionary.CreateIntent(Globals.SheetCount);
+        Globals.ExternalReferences.CreateIntent(Globals.SheetCount);
         // As in an xls file once its globals are read: the names' formulas read next look their sheets up in it.
         MasterColumns = true;
 
@@ -367,7 +367,7 @@ internal class TWorkbook
 
     private void GetForeignKey(TEncryptionData CXSc_I, bool OnlyHeaders_I)
     {
-        Globals.SaveState.PutBuffer();
+        Globals.SharedStrings.PutBuffer();
         long k = Globals.ApplyTo(CXSc_I, OnlyHeaders_I);
         // Writing needs exactly one sheet object per declared sheet. Any mismatch makes the file
         // invalid.
@@ -385,7 +385,7 @@ internal class TWorkbook
 
     private void SetupProcess(int sheetCount, TXlsCellRange rgs, TEncryptionData CXSc_I, bool OnlyHeaders_I)
     {
-        Globals.SaveState.PutBuffer();
+        Globals.SharedStrings.PutBuffer();
         long k = Globals.SetupContent(sheetCount, rgs, CXSc_I, OnlyHeaders_I);
         if (Globals.SheetCount != DetailedFlat._count) XlsMessages.ThrowException(XlsErr.ErrExcelInvalid);
 		
@@ -575,7 +575,7 @@ internal class TWorkbook
         // checked.
         for (int i = AllSpecInt.Names.Count - 1; i >= 0; i--)
         {
-            if (AllSpecInt.Names[i].ParseNew(AllSpecInt._sheetDictionary)) AllSpecInt.Names.ReadTypeName(i, this);
+            if (AllSpecInt.Names[i].ParseNew(AllSpecInt.ExternalReferences)) AllSpecInt.Names.ReadTypeName(i, this);
         }
     }
 
@@ -628,7 +628,7 @@ internal class TWorkbook
 
         Sheets.TokenizeNumber(source, DestR1, DestC1, DestR2, DestC2, RowCopyMode, insertMode, rto);
         Globals.SendPhone(source, insertMode, DestR1, DestC1, DestR2, DestC2, rto);
-        Sheets[sheet].GetInt32(Globals.FileFormatVersion, sheet, source.Top, source.Bottom, DestC1, DestC1, DestC2 > 0);
+        Sheets[sheet].GetInt32(Globals.Xls, sheet, source.Top, source.Bottom, DestC1, DestC1, DestC2 > 0);
     }
 
     /// <summary>
@@ -674,7 +674,7 @@ internal class TWorkbook
         Sheets.SetAsIncoming(source, dr, dc, rto);
 
         Globals.CreateTypeMap(source, dr, dc, rto);
-        Sheets[sheet].GetInt32(Globals.FileFormatVersion, sheet, source.Top, source.Bottom, source.Left, source.Right, dc > 0);
+        Sheets[sheet].GetInt32(Globals.Xls, sheet, source.Top, source.Bottom, source.Left, source.Right, dc > 0);
     }
 
     internal void GetEffect(int sheet, TXlsCellRange source, int destTopLeftR1, int destTopLeftC1, bool copyFormulaValues)
@@ -690,7 +690,7 @@ internal class TWorkbook
         Sheets.GetUserService(source, destTopLeftR1, destTopLeftC1, rto, copyFormulaValues);
         Globals.InitProducers(source, destTopLeftR1, destTopLeftC1, rto);
         // An AutoFilter the names took along gets its arrows where it landed.
-        Sheets[sheet].GetInt32(Globals.FileFormatVersion, sheet, destTopLeftR1, destTopLeftR1 + source.RowCount - 1, destTopLeftC1, destTopLeftC1 + source.ColCount - 1, Sheets[sheet].Cres3.StaticEvents.ConfirmNumber > 0);
+        Sheets[sheet].GetInt32(Globals.Xls, sheet, destTopLeftR1, destTopLeftR1 + source.RowCount - 1, destTopLeftC1, destTopLeftC1 + source.ColCount - 1, Sheets[sheet].Cres3.StaticEvents.ConfirmNumber > 0);
     }
 
     internal void CSharpName(int sheet, int row)
@@ -710,7 +710,7 @@ internal class TWorkbook
 
     internal HistoryPad AddPropertyMap(int sheet, int row)
     {
-        HistoryPad rpc = new HistoryPad(Globals.Names.Count, Globals._sheetDictionary, Globals.Names);
+        HistoryPad rpc = new HistoryPad(Globals.Names.Count, Globals.ExternalReferences, Globals.Names);
         MergeDoc(sheet, row, rpc);
         rpc.CommandGet = true;
         return rpc;
@@ -762,7 +762,7 @@ internal class TWorkbook
 
             if (Pps == null)
             {
-                TSheet s = worksheetCopy == null ? TWorksheet.CheckExists(Globals, Globals.FileFormatVersion.XlsBiffVersion, Globals.FileFormatVersion.ExcelFileFormat) : worksheetCopy;
+                TSheet s = worksheetCopy == null ? TWorksheet.CheckExists(Globals, Globals.Xls.XlsBiffVersion, Globals.Xls.ExcelFileFormat) : worksheetCopy;
                 // With no template sheet, every pass inserts at the same position insertCount, so
                 // new blank sheets stack in front of each other.
                 Sheets.InsertImpl(insertCount, s);

@@ -113,11 +113,11 @@ internal partial class TWorkbookGlobals
 		if (formatChecks.DoMarkTask == loader.Count && formatChecks.Sizeof == loader.VerifierBox
 			&& formatChecks.MainGrid.Count > 0 && loader.BiffVersion != TXlsBiffVersion.Excel2003)
 		{
-			HandleStale.CompareField(formatChecks.MainGrid, this);
+			XFIndexMap.CompareField(formatChecks.MainGrid, this);
 		}
 
 		ReadStream(source == null);
-		m120d6e2bb2c249b8899a1f9957758b9c.GetKeys();
+		StyleNames.GetKeys();
 		CtorBadXri();
 
 		loader.ConstantField = outerTarget;

@@ -153,7 +153,7 @@ internal partial class TWorkbookGlobals
 		WriteRecord(writer, data, MtrSettingsRecord());
 		WriteRecord(writer, data, ThreadExecutor);
 		WriteRecord(writer, data, Attempt2);
-		_sheetDictionary.GetActualType(writer, data);
+		ExternalReferences.GetActualType(writer, data);
 		Names.SimpleType(writer, data, 0);
 		WriteRecord(writer, data, RecalcIdRecord());
 		if (onlySheet < 0)
@@ -161,7 +161,7 @@ internal partial class TWorkbookGlobals
 			HeaderDrawingGroup.CompleteInterval(writer, data);
 			DrawingGroup.CompleteInterval(writer, data);
 		}
-		fbd09b31a49ec455e9cc30bcec2c1b76c.ResolveAlias(writer, data);
+		SharedStrings.ResolveAlias(writer, data);
 
 		BindingCreator.SimpleType(writer, data, 0);
 		WriteRecord(writer, data, Hierarchy);
@@ -220,7 +220,7 @@ internal partial class TWorkbookGlobals
 		}
 
 		bbd9ee7515c1646ecb777d518a9f9a49a.SimpleType(writer, data, 0);
-		m120d6e2bb2c249b8899a1f9957758b9c.SimpleType(writer, data, 0);
+		StyleNames.SimpleType(writer, data, 0);
 		StateBlocked.SimpleType(writer, data, 0);
 		WriteRecord(writer, data, PositionEvent);
 		WriteRecord(writer, data, LastRealChar);
@@ -263,7 +263,7 @@ internal partial class TWorkbookGlobals
 	/// </summary>
 	private TBaseRecord RecalcIdRecord()
 	{
-		TRecalcVersion version = FileFormatVersion.RecalcVersion;
+		TRecalcVersion version = Xls.RecalcVersion;
 		switch (version)
 		{
 			case TRecalcVersion.SameAsInputFile:
@@ -334,15 +334,15 @@ internal partial class TWorkbookGlobals
 		Result += RecordSize(MtrSettingsRecord());
 		Result += RecordSize(ThreadExecutor);
 		Result += RecordSize(Attempt2);
-		Result += _sheetDictionary.ShouldBeEmpty();
+		Result += ExternalReferences.ShouldBeEmpty();
 		Result += Names.snapshot;
 		Result += RecordSize(RecalcIdRecord());
 		if (onlySheet < 0)
 		{
-			Result += HeaderDrawingGroup.BeforeSelf(FileFormatVersion);
-			Result += DrawingGroup.BeforeSelf(FileFormatVersion);
+			Result += HeaderDrawingGroup.BeforeSelf(Xls);
+			Result += DrawingGroup.BeforeSelf(Xls);
 		}
-		Result += fbd09b31a49ec455e9cc30bcec2c1b76c.NameConflict2(sortedStrings);
+		Result += SharedStrings.NameConflict2(sortedStrings);
 
 		Result += BindingCreator.snapshot;
 		Result += RecordSize(Hierarchy);
@@ -378,7 +378,7 @@ internal partial class TWorkbookGlobals
 		}
 
 		Result += bbd9ee7515c1646ecb777d518a9f9a49a.snapshot;
-		Result += m120d6e2bb2c249b8899a1f9957758b9c.snapshot;
+		Result += StyleNames.snapshot;
 		Result += StateBlocked.snapshot;
 		Result += RecordSize(PositionEvent);
 		Result += RecordSize(LastRealChar);

@@ -18,7 +18,7 @@ internal partial class TWorkbookGlobals
 	/// </summary>
 	internal void TestMultiply()
 	{
-		p83fce3cfee9d415389127d0f78787857 = new TXFIndexMap();
+		XFIndexMap = new TXFIndexMap();
 		DropFormatLookups();
 	}
 
@@ -28,7 +28,7 @@ internal partial class TWorkbookGlobals
 	/// </summary>
 	internal void OutputXml()
 	{
-		p83fce3cfee9d415389127d0f78787857 = null;
+		XFIndexMap = null;
 		DropFormatLookups();
 	}
 
@@ -47,7 +47,7 @@ internal partial class TWorkbookGlobals
 	/// </summary>
 	internal void DieMessage(TWorkbook workbook)
 	{
-		if (m120d6e2bb2c249b8899a1f9957758b9c.InvokeGcm(TFlxFormat.NormalStyleName) < 0)
+		if (StyleNames.InvokeGcm(TFlxFormat.NormalStyleName) < 0)
 		{
 			int style = 0;
 			if (StyleFormats.Count == 0)
@@ -57,12 +57,12 @@ internal partial class TWorkbookGlobals
 				normal.IsStyle = true;
 				style = ReadEndArray(normal, TFlxFormat.NormalStyleName);
 			}
-			m120d6e2bb2c249b8899a1f9957758b9c.GetLines2(TFlxFormat.NormalStyleName, style);
+			StyleNames.GetLines2(TFlxFormat.NormalStyleName, style);
 		}
 
 		if (CellFormats.Count == 0)
 		{
-			TFlxFormat cell = OpenUndoGroup(m120d6e2bb2c249b8899a1f9957758b9c.InvokeGcm(TFlxFormat.NormalStyleName));
+			TFlxFormat cell = OpenUndoGroup(StyleNames.InvokeGcm(TFlxFormat.NormalStyleName));
 			cell.IsStyle = false;
 			cell.ParentStyle = TFlxFormat.NormalStyleName;
 			CellFormats.Teardown(new TXFRecord(cell, true, this, false));
@@ -92,15 +92,15 @@ internal partial class TWorkbookGlobals
 
 		for (int i = 0; i < other.CellFormats.Count; i++)
 		{
-			TFlxFormat format = other.CellFormats[i].SplitAfter(other.m120d6e2bb2c249b8899a1f9957758b9c, other.FontList,
+			TFlxFormat format = other.CellFormats[i].SplitAfter(other.StyleNames, other.FontList,
 				other.Formats, other.Borders, other.Fills);
 			format.IsStyle = false;
 			CellFormats.Teardown(new TXFRecord(format, false, this, false));
 		}
 
 		if (other.k23234df6a00049d59619bdab6c99a5ba != null) k23234df6a00049d59619bdab6c99a5ba = other.k23234df6a00049d59619bdab6c99a5ba;
-		fbd09b31a49ec455e9cc30bcec2c1b76c = other.fbd09b31a49ec455e9cc30bcec2c1b76c;
-		_sheetDictionary = other._sheetDictionary;
+		SharedStrings = other.SharedStrings;
+		ExternalReferences = other.ExternalReferences;
 		if (other.ClauseHandlers != null && other.ClauseHandlers.Length > 0) ClauseHandlers = other.ClauseHandlers;
 		if (other.SizeElement != null) SizeElement = other.SizeElement;
 		if (other.Attempt2 != null) Attempt2 = other.Attempt2;
@@ -127,7 +127,7 @@ internal partial class TWorkbookGlobals
 
 		Names.GetContentNode(firstSheet, sheetCount, workbook);
 		for (int i = 0; i < sheetCount; i++) SheetList.AddBoxing(firstSheet);
-		_sheetDictionary.TestAddToSet(firstSheet, -sheetCount);
+		ExternalReferences.TestAddToSet(firstSheet, -sheetCount);
 	}
 	#endregion
 }

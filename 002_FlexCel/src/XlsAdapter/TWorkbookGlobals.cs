@@ -16,19 +16,11 @@ internal partial class TWorkbookGlobals
 	/// <summary>
 	/// The workbook that owns this data: its file format, Biff version, palette and fonts.
 	/// </summary>
-	internal readonly ExcelFile FileFormatVersion;
-
-	internal ExcelFile Globals => FileFormatVersion;
-	internal ExcelFile j2fc0bd72a39d445cadbb482d1a665a2e => FileFormatVersion;
-	internal ExcelFile TextSpan => FileFormatVersion;
-	internal ExcelFile ExceedThis3 => FileFormatVersion;
-	internal ExcelFile Extensions => FileFormatVersion;
-	/// <summary>The workbook, under the name the theme record reads its xlsx options by when it writes the theme.</summary>
-	internal ExcelFile DataContracts => FileFormatVersion;
+	internal readonly ExcelFile Xls;
 
 	internal TWorkbookGlobals(ExcelFile xls)
 	{
-		FileFormatVersion = xls;
+		Xls = xls;
 		SheetList = new AppBarButton();
 		ClauseHandlers = new TWindow1Record[] { new TWindow1Record() };
 		FontList = new PolyFillType();
@@ -39,13 +31,13 @@ internal partial class TWorkbookGlobals
 		u4b6e45ccf5064b86ba55177cece5749c = new List<string>();
 		y7e9469b80b8f4b0f80e939f29f7ef44a = new List<string>();
 		Names = new TNameList(this);
-		fbd09b31a49ec455e9cc30bcec2c1b76c = new TSharedStringTable();
+		SharedStrings = new TSharedStringTable();
 		Borders = new TBorderList();
 		Fills = new ReturnStrings();
-		m120d6e2bb2c249b8899a1f9957758b9c = new PathPrepender();
+		StyleNames = new PathPrepender();
 		bbd9ee7515c1646ecb777d518a9f9a49a = new TDxfList();
 		fb71d9b9e41a44b248d510b1c378954b2 = new SpriteImages();
-		_sheetDictionary = new TExternalReferences();
+		ExternalReferences = new TExternalReferences();
 		XmlnsNamespace = new ErrorDialog();
 		// A new workbook takes the theme of version 124226 when it is known, else an empty theme.
 		if (!TThemeRecord.ReadUnicode(124226, out ElementTypes)) ElementTypes = new TThemeRecord();
@@ -92,7 +84,7 @@ internal partial class TWorkbookGlobals
 	internal TFlxFormat OpenUndoGroup(int index)
 	{
 		if (index < 0 || index >= StyleFormats.Count) index = 0;
-		return StyleFormats[index].SplitAfter(m120d6e2bb2c249b8899a1f9957758b9c, FontList, Formats, Borders, Fills);
+		return StyleFormats[index].SplitAfter(StyleNames, FontList, Formats, Borders, Fills);
 	}
 
 	/// <summary>
@@ -109,7 +101,7 @@ internal partial class TWorkbookGlobals
 			format.IsStyle = true;
 		}
 
-		int sPos = m120d6e2bb2c249b8899a1f9957758b9c.InvokeGcm(styleName);
+		int sPos = StyleNames.InvokeGcm(styleName);
 		if (sPos >= 0 && sPos < StyleFormats.Count)
 		{
 			TXFRecord fm = new TXFRecord(format, sPos == 0, this, false);
@@ -145,9 +137,7 @@ internal partial class TWorkbookGlobals
 	internal TCachedFontWidth VanityUriSsl;
 
 	/// <summary>The named styles.</summary>
-	internal PathPrepender m120d6e2bb2c249b8899a1f9957758b9c;
-	internal PathPrepender StyleNames => m120d6e2bb2c249b8899a1f9957758b9c;
-	internal PathPrepender Optional => m120d6e2bb2c249b8899a1f9957758b9c;
+	internal PathPrepender StyleNames;
 
 	/// <summary>The differential formats used by conditional formats and tables.</summary>
 	internal TDxfList bbd9ee7515c1646ecb777d518a9f9a49a;
@@ -156,10 +146,7 @@ internal partial class TWorkbookGlobals
 	internal SpriteImages fb71d9b9e41a44b248d510b1c378954b2;
 
 	/// <summary>The shared strings.</summary>
-	internal TSharedStringTable fbd09b31a49ec455e9cc30bcec2c1b76c;
-	internal TSharedStringTable AnchorFunc => fbd09b31a49ec455e9cc30bcec2c1b76c;
-	internal TSharedStringTable SaveState => fbd09b31a49ec455e9cc30bcec2c1b76c;
-	internal TSharedStringTable AltTags => fbd09b31a49ec455e9cc30bcec2c1b76c;
+	internal TSharedStringTable SharedStrings;
 
 	/// <summary>
 	/// Tells the workbook that a name copied with its sheet is a built-in name (option flag 32). This build
@@ -228,15 +215,10 @@ internal partial class TWorkbookGlobals
 	}
 
 	/// <summary>The external books and sheet references that formulas point to.</summary>
-	internal TExternalReferences _sheetDictionary;
-	internal TExternalReferences yab93a6a3b97042f5b838c8f62ac18b6e => _sheetDictionary;
-	internal TExternalReferences Validators => _sheetDictionary;
-	internal TExternalReferences ExternSheetCached => _sheetDictionary;
+	internal TExternalReferences ExternalReferences;
 
 	/// <summary>The workbook-level record data handed to the sheet readers and writers.</summary>
-	internal TXFIndexMap p83fce3cfee9d415389127d0f78787857;
-	internal TXFIndexMap HandleStale => p83fce3cfee9d415389127d0f78787857;
-	internal TXFIndexMap VisibleRange => p83fce3cfee9d415389127d0f78787857;
+	internal TXFIndexMap XFIndexMap;
 
 	/// <summary>The cache of parsed formulas.</summary>
 	internal FlexCel.Core.TTokenCache TimeSpanField;
@@ -488,7 +470,7 @@ internal partial class TWorkbookGlobals
 		{
 			SheetList.VisitText(position + i, options, baseName);
 		}
-		_sheetDictionary.TestAddToSet(position, count);
+		ExternalReferences.TestAddToSet(position, count);
 	}
 
 	/// <summary>

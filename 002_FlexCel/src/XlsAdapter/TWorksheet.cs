@@ -210,8 +210,8 @@ namespace FlexCel.XlsAdapter
                      // Opens the "Workbook" stream inside the template file before any records are
                      // read.
                      context.ToVendor("Workbook");
-                     TRecordLoader workbookSheet = new TBiff8Loader(context, globals.HandleStale, globals.AnchorFunc,
-                         globals.TextSpan, globals.Borders, globals.Fills, fmt, requestedHost, globals.Names, null, globals.TimeSpanField, globals);
+                     TRecordLoader workbookSheet = new TBiff8Loader(context, globals.XFIndexMap, globals.SharedStrings,
+                         globals.Xls, globals.Borders, globals.Fills, fmt, requestedHost, globals.Names, null, globals.TimeSpanField, globals);
 
                          workbookSheet.SearchMulti();
                          TXlsRecord inFile = null;

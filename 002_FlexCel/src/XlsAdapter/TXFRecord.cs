@@ -959,12 +959,12 @@ namespace FlexCel.XlsAdapter
 			if (aColor.ColorType == TColorType.Indexed)
 			{
 				classReadWrite.PublicKeyWrite = newColor;
-				classReadWrite.ChildNode = xf.Globals.GetColorPaletteVersion();
-				classReadWrite.BottomFlag = aColor.ToColor(xf.Globals).ToArgb();
+				classReadWrite.ChildNode = xf.Xls.GetColorPaletteVersion();
+				classReadWrite.BottomFlag = aColor.ToColor(xf.Xls).ToArgb();
 				classReadWrite.OriginalMethod = aColor.SmtpServer;
 				if (newColor.ColorType == TColorType.Theme)
 				{
-					classReadWrite.PluginType = xf.Globals.GetColorTheme(newColor.Theme);
+					classReadWrite.PluginType = xf.Xls.GetColorTheme(newColor.Theme);
 				}
 			}
 		}
@@ -1052,7 +1052,7 @@ namespace FlexCel.XlsAdapter
 		internal bool ResolveDns(TWorkbookGlobals impXF)
 		{
 			// Files in the 2003 format never get extension records.
-			if (impXF.Globals.XlsBiffVersion == TXlsBiffVersion.Excel2003) return false;
+			if (impXF.Xls.XlsBiffVersion == TXlsBiffVersion.Excel2003) return false;
 
 			if (RedirectToCall(impXF.Fills[fillPatternIndex].FgColor)) return true;
 			if (RedirectToCall(impXF.Fills[fillPatternIndex].BgColor)) return true;

@@ -409,7 +409,7 @@ namespace FlexCel.XlsAdapter
             bool isRtl = true;
 
             ScheduledTask cache = new ScheduledTask();
-            cache.s22a06bbc3c6d4ee980dd6507848d594c = TChartLinkRecord.AddDefaultItem(v.ie19c52f433bd4bb1a5cce6df5b68fbea, _minMax.y571d259da0f44203b38f085ab6a43cc4.FindContact.s82edcb2bb3fe4a6496ab85f4dbdf0877.j2fc0bd72a39d445cadbb482d1a665a2e, _minMax.ne46131f7efe14852b44f0b8225fa7396, true, ref cache.r1e14109622c643118cdd1598a64c24ac, keepPath, ref isRtl, true, out _, keepPath, "");
+            cache.s22a06bbc3c6d4ee980dd6507848d594c = TChartLinkRecord.AddDefaultItem(v.ie19c52f433bd4bb1a5cce6df5b68fbea, _minMax.y571d259da0f44203b38f085ab6a43cc4.FindContact.s82edcb2bb3fe4a6496ab85f4dbdf0877.Xls, _minMax.ne46131f7efe14852b44f0b8225fa7396, true, ref cache.r1e14109622c643118cdd1598a64c24ac, keepPath, ref isRtl, true, out _, keepPath, "");
             return cache;
         }
 
@@ -495,7 +495,7 @@ namespace FlexCel.XlsAdapter
                         context.WhatIWantToDo("idx", col);
                         context.Bootstrap("v", "c", false, context.QueryClause.Reserved);
 
-                        context.MockIBots(ParseRuntime(item, valueFormat, _minMax.y571d259da0f44203b38f085ab6a43cc4.FindContact.s82edcb2bb3fe4a6496ab85f4dbdf0877.j2fc0bd72a39d445cadbb482d1a665a2e.OptionsDates1904, addGeneralFormats));                        
+                        context.MockIBots(ParseRuntime(item, valueFormat, _minMax.y571d259da0f44203b38f085ab6a43cc4.FindContact.s82edcb2bb3fe4a6496ab85f4dbdf0877.Xls.OptionsDates1904, addGeneralFormats));                        
                         context.BothWays();
                         // The first close ends v and the second ends pt.
                         context.BothWays();
@@ -1421,7 +1421,7 @@ namespace FlexCel.XlsAdapter
             if (md2 != null)
             {
                 bool isRtl = true;
-                cache.s22a06bbc3c6d4ee980dd6507848d594c = TChartLinkRecord.Unprocessed(_minMax.y571d259da0f44203b38f085ab6a43cc4.FindContact.s82edcb2bb3fe4a6496ab85f4dbdf0877.j2fc0bd72a39d445cadbb482d1a665a2e, true, ref cache.r1e14109622c643118cdd1598a64c24ac, false, ref isRtl, md2, "");
+                cache.s22a06bbc3c6d4ee980dd6507848d594c = TChartLinkRecord.Unprocessed(_minMax.y571d259da0f44203b38f085ab6a43cc4.FindContact.s82edcb2bb3fe4a6496ab85f4dbdf0877.Xls, true, ref cache.r1e14109622c643118cdd1598a64c24ac, false, ref isRtl, md2, "");
             }
             
             if (valForInt)

@@ -508,17 +508,17 @@ namespace FlexCel.XlsAdapter
 				{
 					case "externalBook":
                         handler = OnInlineMethod(client.MarshalAs); 
-                        client.yab93a6a3b97042f5b838c8f62ac18b6e.Int128Mul(handler);
+                        client.ExternalReferences.Int128Mul(handler);
 						continue;
 
 					case "oleLink":
                         handler = ClearLog(); 
-                        client.yab93a6a3b97042f5b838c8f62ac18b6e.Int128Mul(handler);
+                        client.ExternalReferences.Int128Mul(handler);
                         continue;
 
 					case "ddeLink":
                         handler = GetSetting(); 
-                        client.yab93a6a3b97042f5b838c8f62ac18b6e.Int128Mul(handler);
+                        client.ExternalReferences.Int128Mul(handler);
 						continue;
 
 					case "extLst":

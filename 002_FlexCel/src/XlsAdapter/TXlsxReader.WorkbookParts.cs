@@ -644,7 +644,7 @@ namespace FlexCel.XlsAdapter
 				if (reader.OpenIdSelector() == "cellStyle")
 				{
 					// Each cellStyle entry is read and added in document order.
-					workbook.m120d6e2bb2c249b8899a1f9957758b9c.Teardown(this.TheActionName());
+					workbook.StyleNames.Teardown(this.TheActionName());
 
 				}
 				else

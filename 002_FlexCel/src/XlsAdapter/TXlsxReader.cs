@@ -462,7 +462,7 @@ namespace FlexCel.XlsAdapter
                 // A bad name only throws when the ErrorOnXlsxInvalidName action is set and
                 // recovery mode is off; in every other case the name is kept with its formula
                 // replaced by #REF!.
-                bool wasErrOnXlsxInvalidName = !globals.j2fc0bd72a39d445cadbb482d1a665a2e.RecoveryMode && (globals.j2fc0bd72a39d445cadbb482d1a665a2e.ErrorActions & TExcelFileErrorActions.ErrorOnXlsxInvalidName) != 0;
+                bool wasErrOnXlsxInvalidName = !globals.Xls.RecoveryMode && (globals.Xls.ErrorActions & TExcelFileErrorActions.ErrorOnXlsxInvalidName) != 0;
                 TParseErrorMode errType = wasErrOnXlsxInvalidName ? TParseErrorMode.AlwaysRaise : TParseErrorMode.NeverRaise;
                 FlexCel.Core.TFormulaParser parser = new FlexCel.Core.TFormulaParser(this.xls, true, -1, true, fm, errType, true, true, sel, TFmReturnType.Ref, false);
                 parser.CastValid(this.context);
@@ -490,7 +490,7 @@ namespace FlexCel.XlsAdapter
                     {
                         FlexCelTrace.Write(new TXlsxInvalidNameError(
                             XlsMessages.GetString(XlsErr.ErrBadName, globals.Names[i].x119530ef9c3c4aecbc3b18ac26273814, 0),
-                            globals.j2fc0bd72a39d445cadbb482d1a665a2e.ActiveFileName,
+                            globals.Xls.ActiveFileName,
                             globals.Names[i].x119530ef9c3c4aecbc3b18ac26273814,
                             nameFormulas[i]
                             ));

@@ -493,15 +493,15 @@ internal partial class TXlsxWriter
     /// </summary>
     internal void ProcessQueue()
     {
-        if (Globals.fbd09b31a49ec455e9cc30bcec2c1b76c.s42c4b15053324256b9aa4eb0b731f6c1 == 0) return;
+        if (Globals.SharedStrings.s42c4b15053324256b9aa4eb0b731f6c1 == 0) return;
         fWriter.ExistsAsync(TXlsxNamespaces.AllowMutiple.ToString(), "application/vnd.openxmlformats-officedocument.spreadsheetml.sharedStrings+xml");
         fWriter.Keypad2(TXlsxNamespaces.Group.ToString(), fNamespaces.Watch);
 
         bool reverse = false;
-        Globals.fbd09b31a49ec455e9cc30bcec2c1b76c.GetSpan(reverse, out var count, out var e, out var array);
+        Globals.SharedStrings.GetSpan(reverse, out var count, out var e, out var array);
         fWriter.UnboundType("sst", false);
         fWriter.CreateForm("count", count);
-        fWriter.WhatIWantToDo("uniqueCount", Globals.fbd09b31a49ec455e9cc30bcec2c1b76c.s42c4b15053324256b9aa4eb0b731f6c1);
+        fWriter.WhatIWantToDo("uniqueCount", Globals.SharedStrings.s42c4b15053324256b9aa4eb0b731f6c1);
 
         WriteSharedStrings(e, array);
 

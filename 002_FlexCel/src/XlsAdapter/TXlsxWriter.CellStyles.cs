@@ -49,7 +49,7 @@ namespace FlexCel.XlsAdapter
 
 	    private void Put()
 	    {
-	        fWriter.TestCNoId(Globals.AltTags.InsertLock);
+	        fWriter.TestCNoId(Globals.SharedStrings.InsertLock);
 	    }
 
 
@@ -347,11 +347,11 @@ namespace FlexCel.XlsAdapter
         private void CellStyles()
         {
             fWriter.Test1747("cellStyles");
-            fWriter.WhatIWantToDo("count", Globals.Optional.Count);
+            fWriter.WhatIWantToDo("count", Globals.StyleNames.Count);
 
-            for (int i = 0; i < Globals.Optional.Count; i++)
+            for (int i = 0; i < Globals.StyleNames.Count; i++)
             {
-                var style = Globals.Optional[i];
+                var style = Globals.StyleNames[i];
                 fWriter.FindNextTool("cellStyle", false);
                 fWriter.LoadBindings("name", style.Name);
                 fWriter.WhatIWantToDo("xfId", style.CellXfIndex);

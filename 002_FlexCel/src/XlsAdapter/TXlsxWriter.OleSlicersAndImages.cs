@@ -514,9 +514,9 @@ namespace FlexCel.XlsAdapter
 
         private void GetViewEngine()
         {
-            for (int i = 0; i < Globals.yab93a6a3b97042f5b838c8f62ac18b6e.b146693ab6d9644aaa12687b0eec000e9.h3afd4e0c73584368a0ef42f3ce351f21; i = checked(i + 1))
+            for (int i = 0; i < Globals.ExternalReferences.b146693ab6d9644aaa12687b0eec000e9.h3afd4e0c73584368a0ef42f3ce351f21; i = checked(i + 1))
             {
-                q154f8b3b92e349988ccd584cc05ba3c8(i, Globals.yab93a6a3b97042f5b838c8f62ac18b6e.b146693ab6d9644aaa12687b0eec000e9[i]);
+                q154f8b3b92e349988ccd584cc05ba3c8(i, Globals.ExternalReferences.b146693ab6d9644aaa12687b0eec000e9[i]);
             }
         }
 

@@ -51,7 +51,7 @@ namespace FlexCel.XlsAdapter
 		internal void PutRecord(TProtection protection, byte[] data, bool isMacroEnabled, bool isTemplate)
 		{
 			fWorkbook.GetHttpVerb();
-			Globals.fbd09b31a49ec455e9cc30bcec2c1b76c.PutBuffer();
+			Globals.SharedStrings.PutBuffer();
 			// The tables take their column names from their header rows before any formula that names a column is written.
 			for (int i = 0; i < fWorkbook.Sheets.u583d064429a74a0e99d53aa6d21d4912; i++)
 			{
@@ -370,11 +370,11 @@ namespace FlexCel.XlsAdapter
 		{
 			fWriter.Test1747("externalReferences");
 			
-			for (int i = 0; i < Globals.yab93a6a3b97042f5b838c8f62ac18b6e.b146693ab6d9644aaa12687b0eec000e9.h3afd4e0c73584368a0ef42f3ce351f21; i++)
+			for (int i = 0; i < Globals.ExternalReferences.b146693ab6d9644aaa12687b0eec000e9.h3afd4e0c73584368a0ef42f3ce351f21; i++)
 			{
 				// Only external links accepted by this check get an externalReference element. The
 				// outer element is written even when none qualify.
-				if (t7e9e3084d2cb4915b64a53cb6ff06130(Globals.yab93a6a3b97042f5b838c8f62ac18b6e.b146693ab6d9644aaa12687b0eec000e9[i]))
+				if (t7e9e3084d2cb4915b64a53cb6ff06130(Globals.ExternalReferences.b146693ab6d9644aaa12687b0eec000e9[i]))
 				{
 					fWriter.Test1747("externalReference");
 					// External link parts are numbered from one by their position in the list.

@@ -93,7 +93,7 @@ namespace FlexCel.XlsAdapter
 
 		public void RemoveLeft(ExitProcessor Suspended)
 		{
-			ExcelFile xls = ActiveLambdas.FileFormatVersion;
+			ExcelFile xls = ActiveLambdas.Xls;
             ActiveLambdas.HeaderDrawingGroup.WriteTo(xls, FileContents, Suspended, false);
 		}
 
@@ -178,7 +178,7 @@ namespace FlexCel.XlsAdapter
 
         public void CreatableTypes(Model3 Artist)
         {
-            ExcelFile xls = ActiveLambdas.FileFormatVersion;
+            ExcelFile xls = ActiveLambdas.Xls;
             ActiveLambdas.DrawingGroup.WriteTo(xls, FileContents, Artist, false);
         }
 
@@ -281,7 +281,7 @@ namespace FlexCel.XlsAdapter
         {
             if (Geolocation.IsStyle) ActiveLambdas.StyleFormats.Teardown(Geolocation);
             else ActiveLambdas.CellFormats.Teardown(Geolocation);
-            ActiveLambdas.HandleStale.GetFoldingsAt(Geolocation);
+            ActiveLambdas.XFIndexMap.GetFoldingsAt(Geolocation);
         }
 
         public void TestReset(TableOperation PackageId)
@@ -394,12 +394,12 @@ namespace FlexCel.XlsAdapter
 
         public void EmitAddressOf(TextType CultureName)
 		{
-            ActiveLambdas.m120d6e2bb2c249b8899a1f9957758b9c.Teardown(CultureName);
+            ActiveLambdas.StyleNames.Teardown(CultureName);
 		}
 
         public void GetConventions(AccountDebited DataPath)
         {
-            ActiveLambdas.m120d6e2bb2c249b8899a1f9957758b9c.ResolveType(DataPath);
+            ActiveLambdas.StyleNames.ResolveType(DataPath);
         }
 
         /// <summary>
@@ -664,17 +664,17 @@ namespace FlexCel.XlsAdapter
 
         public void SetRawPosition(TSupBookRecord IdConvention)
         {
-            ActiveLambdas.yab93a6a3b97042f5b838c8f62ac18b6e.Int128Mul(IdConvention);
+            ActiveLambdas.ExternalReferences.Int128Mul(IdConvention);
         }
 
         public void ArrangeCore(CheckIdWindow AdminDistrict)
         {
-            ActiveLambdas.yab93a6a3b97042f5b838c8f62ac18b6e.PatchRawCode(AdminDistrict);
+            ActiveLambdas.ExternalReferences.PatchRawCode(AdminDistrict);
         }
 
         public void PointToPalette(ObjectData TextSnapshot)
         {
-            ActiveLambdas.yab93a6a3b97042f5b838c8f62ac18b6e.FinalizeResult(TextSnapshot);
+            ActiveLambdas.ExternalReferences.FinalizeResult(TextSnapshot);
         }
 
         public void InNamespace(MessageBase PapePolicies)

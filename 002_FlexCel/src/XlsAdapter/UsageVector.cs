@@ -40,10 +40,10 @@ namespace FlexCel.XlsAdapter
 
                 // In recovery mode a broken formula is traced and replaced by a single placeholder
                 // token. Otherwise the error reports the row and column as 1-based numbers.
-                if (globals.MimeMapping.j2fc0bd72a39d445cadbb482d1a665a2e.RecoveryMode)
+                if (globals.MimeMapping.Xls.RecoveryMode)
                 {
                     if (FlexCelTrace.HasListeners)
-                        FlexCelTrace.Write(new TRecoveryInvalidFormulaTokens(XlsMessages.GetString(XlsErr.RecoveryInvalidFmla), globals.MimeMapping.j2fc0bd72a39d445cadbb482d1a665a2e.ActiveFileName));
+                        FlexCelTrace.Write(new TRecoveryInvalidFormulaTokens(XlsMessages.GetString(XlsErr.RecoveryInvalidFmla), globals.MimeMapping.Xls.ActiveFileName));
                     return new TParsedTokenList(ValidateResult.GetStringIndex<FlexCel.Core.TParsedToken>());
                 }
 

@@ -113,7 +113,7 @@ namespace FlexCel.XlsAdapter
 
                 TSharedStringTable resourcePath = ExecuteHook(wanted);
                 Int32Enum int32Enum = DivRem();
-                TPocketExcelLoader u = new TPocketExcelLoader(stream, named, new TEncryptionData(Protection), resourcePath, this, wanted.Globals.Borders, wanted.Globals.Fills, this, wanted.Globals.VisibleRange, HttpPortCmd.Globals.RawImageStream.WideLongValueMemoryStream, HttpPortCmd.Globals.Names, int32Enum, wanted.Globals);
+                TPocketExcelLoader u = new TPocketExcelLoader(stream, named, new TEncryptionData(Protection), resourcePath, this, wanted.Globals.Borders, wanted.Globals.Fills, this, wanted.Globals.XFIndexMap, HttpPortCmd.Globals.RawImageStream.WideLongValueMemoryStream, HttpPortCmd.Globals.Names, int32Enum, wanted.Globals);
 
 				// On failure this returns before the name fixups below run.
 				if (!u.FixAllTypes()) 
@@ -130,7 +130,7 @@ namespace FlexCel.XlsAdapter
             // resolved.
             for (int i = 0; i < named.Count; i++)
             {
-                named[i].BindNull(HttpPortCmd.Globals.ExternSheetsCount, HttpPortCmd.Globals.ExternSheetCached);
+                named[i].BindNull(HttpPortCmd.Globals.ExternSheetsCount, HttpPortCmd.Globals.ExternalReferences);
             }
 
 
@@ -699,8 +699,8 @@ namespace FlexCel.XlsAdapter
         internal override void OptimizePng(int ansiValue, out bool isStart, out string? container, out string? extensions, out string? lblMain)
         {
 			CreateEventA();
-			HttpPortCmd.Globals.ExternSheetCached.ListBranches(ansiValue, out _, out _, out isStart, out container);
-			HttpPortCmd.Globals.ExternSheetCached.DequeueAsync(ansiValue, HttpPortCmd.Globals, out extensions, out lblMain);
+			HttpPortCmd.Globals.ExternalReferences.ListBranches(ansiValue, out _, out _, out isStart, out container);
+			HttpPortCmd.Globals.ExternalReferences.DequeueAsync(ansiValue, HttpPortCmd.Globals, out extensions, out lblMain);
 		}
 
         public override int SheetCount

@@ -18,17 +18,17 @@ namespace FlexCel.XlsAdapter
 
 		internal override void IsCharacter(string functionName, out int externSheetIndex, out int nameIndex)
 		{
-			HttpPortCmd.Globals.ExternSheetCached.GetLastLine2(functionName, out externSheetIndex, out nameIndex);
+			HttpPortCmd.Globals.ExternalReferences.GetLastLine2(functionName, out externSheetIndex, out nameIndex);
 		}
 
 		internal override int OpenMaster(int externSheetIndex, string name)
 		{
-			return HttpPortCmd.Globals.ExternSheetCached.PrintText(externSheetIndex, name);
+			return HttpPortCmd.Globals.ExternalReferences.PrintText(externSheetIndex, name);
 		}
 
 		internal override int PragmaWarning(int sheet)
 		{
-			return HttpPortCmd.Globals.ExternSheetCached.OnDestroyed(SheetCount, sheet);
+			return HttpPortCmd.Globals.ExternalReferences.OnDestroyed(SheetCount, sheet);
 		}
 
 		internal override int LinkedResource(string sheets, bool isArrayFormula, bool allowExternal, bool allowBooks)
@@ -37,7 +37,7 @@ namespace FlexCel.XlsAdapter
 			if (sheets.IndexOf('[') >= 0) return FiltersTest(sheets, false, isArrayFormula, allowExternal, allowBooks, false, out _, out _);
 			// No sheet: a #REF! where a 3D reference is written (a name defined as =#REF!) points at no sheet, as a
 			// reference to a deleted sheet does (sheet 0xFFFF).
-			if (sheets.Length == 0) return HttpPortCmd.Globals.ExternSheetCached.OnDestroyed(SheetCount, 0xFFFF);
+			if (sheets.Length == 0) return HttpPortCmd.Globals.ExternalReferences.OnDestroyed(SheetCount, 0xFFFF);
 			string firstSheet = sheets;
 			string lastSheet = sheets;
 			int colon = sheets.IndexOf(':');
@@ -49,7 +49,7 @@ namespace FlexCel.XlsAdapter
 			int first = GetSheetIndex(firstSheet, false);
 			int last = GetSheetIndex(lastSheet, false);
 			if (first < 1 || last < 1) return -1;
-			return HttpPortCmd.Globals.ExternSheetCached.FindRoot(SheetCount, first - 1, last - 1);
+			return HttpPortCmd.Globals.ExternalReferences.FindRoot(SheetCount, first - 1, last - 1);
 		}
 
 		internal override int FiltersTest(string bookAndSheets, bool readOnly, bool isArrayFormula, bool allowExternal, bool allowBooks, bool forName, out bool isLocal, out int localSheet)
@@ -104,12 +104,12 @@ namespace FlexCel.XlsAdapter
 			if (indexed)
 			{
 				// The books are numbered as the xlsx writer numbers them: external links only, not this workbook's own entry.
-				TSupBookList books = HttpPortCmd.Globals.ExternSheetCached.b146693ab6d9644aaa12687b0eec000e9;
+				TSupBookList books = HttpPortCmd.Globals.ExternalReferences.b146693ab6d9644aaa12687b0eec000e9;
 				int i = 0;
 				for (int n = bookIndex; i < books.h3afd4e0c73584368a0ef42f3ce351f21; i++) if (books[i].DeleteObject() && --n == 0) break;
-				return HttpPortCmd.Globals.ExternSheetCached.AddPartial(this, i, first, last);
+				return HttpPortCmd.Globals.ExternalReferences.AddPartial(this, i, first, last);
 			}
-			return HttpPortCmd.Globals.ExternSheetCached.CreatePopup(bookName, first, last);
+			return HttpPortCmd.Globals.ExternalReferences.CreatePopup(bookName, first, last);
 		}
 
 		internal override int CreateSalt(string name, int sheet, int options)
@@ -163,7 +163,7 @@ namespace FlexCel.XlsAdapter
 			isFunction = false;
 			isInvalid = false;
 
-			TExternalReferences externs = HttpPortCmd.Globals.ExternSheetCached;
+			TExternalReferences externs = HttpPortCmd.Globals.ExternalReferences;
 			bool isExternal = false;
 			if (namePosition >= 0)
 			{

@@ -786,10 +786,10 @@ namespace FlexCel.XlsAdapter
 						TSharedStringTable aro = ExecuteHook(HttpPortCmd);
 						Int32Enum pointerReqBase = DivRem();
 
-						if (workbookStream | knownHeader) xlsWriter = new TBiff8Loader(cfd, HttpPortCmd.Globals.p83fce3cfee9d415389127d0f78787857, aro, this, HttpPortCmd.Globals.Borders, HttpPortCmd.Globals.Fills, new TEncryptionData(Protection), XlsBiffVersion, HttpPortCmd.Globals.Names, pointerReqBase, HttpPortCmd.Globals.TimeSpanField, HttpPortCmd.Globals);
+						if (workbookStream | knownHeader) xlsWriter = new TBiff8Loader(cfd, HttpPortCmd.Globals.XFIndexMap, aro, this, HttpPortCmd.Globals.Borders, HttpPortCmd.Globals.Fills, new TEncryptionData(Protection), XlsBiffVersion, HttpPortCmd.Globals.Names, pointerReqBase, HttpPortCmd.Globals.TimeSpanField, HttpPortCmd.Globals);
 						else if (rawFile)
 						{
-							xlsWriter = new TBiff2To4Loader(aStream, HttpPortCmd.Globals.p83fce3cfee9d415389127d0f78787857, aro, this, HttpPortCmd.Globals.Borders, HttpPortCmd.Globals.Fills, new TEncryptionData(Protection), HttpPortCmd.Globals.Names, pointerReqBase, HttpPortCmd.Globals);
+							xlsWriter = new TBiff2To4Loader(aStream, HttpPortCmd.Globals.XFIndexMap, aro, this, HttpPortCmd.Globals.Borders, HttpPortCmd.Globals.Fills, new TEncryptionData(Protection), HttpPortCmd.Globals.Names, pointerReqBase, HttpPortCmd.Globals);
 							if (!((TBiff2To4Loader)xlsWriter).HidePreview())
 							{
 								aStream.Position = base_pos;
@@ -804,7 +804,7 @@ namespace FlexCel.XlsAdapter
 
 							HttpPortCmd.Globals.CompileExpr(1, new TBoundSheetRecord(0, baseName, (string)null));
 						}
-						else xlsWriter = new MongoQuery(cfd, HttpPortCmd.Globals.p83fce3cfee9d415389127d0f78787857, aro, this, HttpPortCmd.Globals.Borders, HttpPortCmd.Globals.Fills, new TEncryptionData(Protection), XlsBiffVersion, HttpPortCmd.Globals.Names, pointerReqBase, xlsFileEncoding, HttpPortCmd.Globals);
+						else xlsWriter = new MongoQuery(cfd, HttpPortCmd.Globals.XFIndexMap, aro, this, HttpPortCmd.Globals.Borders, HttpPortCmd.Globals.Fills, new TEncryptionData(Protection), XlsBiffVersion, HttpPortCmd.Globals.Names, pointerReqBase, xlsFileEncoding, HttpPortCmd.Globals);
 
 						HttpPortCmd.LengthRange(xlsWriter, Protection);
 
@@ -870,7 +870,7 @@ namespace FlexCel.XlsAdapter
 		private TSharedStringTable ExecuteHook(TWorkbook hc)
 		{
 			if (VirtualMode) return new TSharedStringTable();
-			return hc.Globals.fbd09b31a49ec455e9cc30bcec2c1b76c;
+			return hc.Globals.SharedStrings;
 		}
 
 		private Int32Enum DivRem()

@@ -60,7 +60,7 @@ namespace FlexCel.XlsAdapter
                     if (endInt < 0)
                     {
                         target.LineEnding = BindingType.lfe14998be3e2459bbee2517c50380a99
-                            .OnDestroyed(BindingType.ScssOption.xcaf6572360814fcc9937b1ea2890057d, ushort.MaxValue);
+                            .OnDestroyed(BindingType.ScssOption.SheetCount, ushort.MaxValue);
                         return;
                     }
 
@@ -85,7 +85,7 @@ namespace FlexCel.XlsAdapter
                     matched = retVal == BindingType.GotoRemoval;
                     if (TypesGoHere && retVal == BindingType.LoginButton)
                     {
-                        target.LineEnding = BindingType.e02d9cff117d940958c4c046289b5015f.OnDestroyed(BindingType.Conditional.xcaf6572360814fcc9937b1ea2890057d,
+                        target.LineEnding = BindingType.e02d9cff117d940958c4c046289b5015f.OnDestroyed(BindingType.Conditional.SheetCount,
                             BindingType.GotoRemoval);
                     }
 

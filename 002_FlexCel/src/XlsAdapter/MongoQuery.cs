@@ -100,7 +100,7 @@ namespace FlexCel.XlsAdapter
 		{
 			for (int i = 0; i < ContainsAll.Count; i++)
 			{
-				ContainsAll[i].BindNull(visiblePlace.Globals.xcaf6572360814fcc9937b1ea2890057d, visiblePlace.Globals.ExternalReferences);
+				ContainsAll[i].BindNull(visiblePlace.Globals.SheetCount, visiblePlace.Globals.ExternalReferences);
 			}
 		}
 

@@ -63,7 +63,7 @@ namespace FlexCel.XlsAdapter
             writer.Globals.CtorBadXri();
             for (int i = 0; i < First.Count; i++)
             {
-                First[i].BindNull(writer.Globals.xcaf6572360814fcc9937b1ea2890057d, writer.Globals.ExternalReferences);
+                First[i].BindNull(writer.Globals.SheetCount, writer.Globals.ExternalReferences);
             }
             writer.Globals.DieMessage(writer);
         }

@@ -282,16 +282,16 @@ namespace FlexCel.XlsAdapter
 			if (source.e02d9cff117d940958c4c046289b5015f.SeqCountWorks(externSheet.re7ed71fde9df48f2a25ed532caf6def3))
 			{
 				if (externSheet.ee8b98eab3dc54897a4e92fcd6ffe0573 == source.LoginButton && externSheet.o55302b642ac9455785ac71cf26c48b8c == source.LoginButton)
-					return OnDestroyed(source.ScssOption.xcaf6572360814fcc9937b1ea2890057d, source.InlineSig);
+					return OnDestroyed(source.ScssOption.SheetCount, source.InlineSig);
 
 				int num = Math.Min(externSheet.ee8b98eab3dc54897a4e92fcd6ffe0573, externSheet.o55302b642ac9455785ac71cf26c48b8c);
 				int num2 = Math.Max(externSheet.ee8b98eab3dc54897a4e92fcd6ffe0573, externSheet.o55302b642ac9455785ac71cf26c48b8c);
-				if (num2 >= source.Conditional.xcaf6572360814fcc9937b1ea2890057d)
+				if (num2 >= source.Conditional.SheetCount)
 					return  -1;
 
 				string text = source.Conditional.MakeSelection(num);
 				int num3 = -1;
-				for (int j = 0; j < source.ScssOption.xcaf6572360814fcc9937b1ea2890057d; j++)
+				for (int j = 0; j < source.ScssOption.SheetCount; j++)
 				{
 					if (source.ScssOption.MakeSelection(j) == text)
 					{
@@ -306,13 +306,13 @@ namespace FlexCel.XlsAdapter
 				int num4 = num3 + 1;
 				for (int i = num + 1; i <= num2; i++)
 				{
-					if (num4 >= source.ScssOption.xcaf6572360814fcc9937b1ea2890057d || i >= source.Conditional.xcaf6572360814fcc9937b1ea2890057d || source.ScssOption.MakeSelection(num4) != source.Conditional.MakeSelection(i))
+					if (num4 >= source.ScssOption.SheetCount || i >= source.Conditional.SheetCount || source.ScssOption.MakeSelection(num4) != source.Conditional.MakeSelection(i))
 						return  -1;
 
 					num4++;
 				}
 
-                return FindRoot(source.ScssOption.xcaf6572360814fcc9937b1ea2890057d, num3, num3 + num2 - num);
+                return FindRoot(source.ScssOption.SheetCount, num3, num3 + num2 - num);
             }
 
             int num5 = GetSettings4(source, externSheet);

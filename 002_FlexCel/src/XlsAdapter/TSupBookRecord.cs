@@ -317,7 +317,7 @@ namespace FlexCel.XlsAdapter
 			if (GenericEnum(2) == 0x401) {
 				// A self-reference gets its sheet names from the workbook instead of from this
 				// record.
-				if (newRefHeaders >= incomingEvent.xcaf6572360814fcc9937b1ea2890057d) return TFormulaMessages.ErrString(TFlxFormulaErrorValue.ErrRef);
+				if (newRefHeaders >= incomingEvent.SheetCount) return TFormulaMessages.ErrString(TFlxFormulaErrorValue.ErrRef);
 				return incomingEvent.MakeSelection(newRefHeaders);
 			}
 

@@ -396,8 +396,6 @@ internal partial class TWorkbookGlobals
 	internal readonly AppBarButton SheetList;
 
 	internal int SheetCount => SheetList.k568ce444e6bd4df49cc064dee3635576.Count;
-	internal int xcaf6572360814fcc9937b1ea2890057d => SheetCount;
-	internal int ExternSheetsCount => SheetCount;
 
 	/// <summary>
 	/// The sheet name that Excel keeps for the change history of a shared workbook and that no sheet can take:

@@ -327,7 +327,7 @@ namespace FlexCel.XlsAdapter
 		{
 			fWriter.Test1747("sheets");
 			
-			for (int i = 0; i < Globals.xcaf6572360814fcc9937b1ea2890057d; i++)
+			for (int i = 0; i < Globals.SheetCount; i++)
 			{
 				// Sheets of type Other are skipped, but the loop index is still passed on. Sheet
 				// part numbers therefore follow the sheet's position in the workbook, not how many

@@ -130,7 +130,7 @@ namespace FlexCel.XlsAdapter
             // resolved.
             for (int i = 0; i < named.Count; i++)
             {
-                named[i].BindNull(HttpPortCmd.Globals.ExternSheetsCount, HttpPortCmd.Globals.ExternalReferences);
+                named[i].BindNull(HttpPortCmd.Globals.SheetCount, HttpPortCmd.Globals.ExternalReferences);
             }
 
 
@@ -705,7 +705,7 @@ namespace FlexCel.XlsAdapter
 
         public override int SheetCount
         {
-            get { return HttpPortCmd.Globals.ExternSheetsCount; }
+            get { return HttpPortCmd.Globals.SheetCount; }
         }
 
         /// <summary>
@@ -716,7 +716,7 @@ namespace FlexCel.XlsAdapter
             get
             {
                 int ret = 0;
-                for (int i = 1; i <= HttpPortCmd.Globals.ExternSheetsCount; i++)
+                for (int i = 1; i <= HttpPortCmd.Globals.SheetCount; i++)
                 {
                     if (GetSheetVisible(i) == TXlsSheetVisible.Visible) ret++;
                 }

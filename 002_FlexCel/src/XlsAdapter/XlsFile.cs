@@ -848,7 +848,7 @@ namespace FlexCel.XlsAdapter
 		private void ActiveBuffer2()
 		{
 			for (int i = 0; i < HttpPortCmd.Globals.ClauseHandlers.Length; i++)
-				if (HttpPortCmd.NDCTest(i) < 0 || HttpPortCmd.NDCTest(i) >= HttpPortCmd.Globals.xcaf6572360814fcc9937b1ea2890057d)
+				if (HttpPortCmd.NDCTest(i) < 0 || HttpPortCmd.NDCTest(i) >= HttpPortCmd.Globals.SheetCount)
 				{
 					HttpPortCmd.TryGetArity(i, 0);
 				}

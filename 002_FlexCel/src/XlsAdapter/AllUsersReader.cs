@@ -206,7 +206,7 @@ namespace FlexCel.XlsAdapter
             if (fUsersBin.GetListRoot<PropertyMethod>() == null)
             {
                 PropertyMethod u0 = new PropertyMethod(fVariableImport, se, fUsersBin);
-                fUsersBin.q2ce4a3eab480474b8b4cbc3bb6b9ef43.Exactly(0, u0);
+                fUsersBin.CommandCaches.Exactly(0, u0);
             }
             if (ListBuffer == null)
             {
@@ -216,17 +216,17 @@ namespace FlexCel.XlsAdapter
                 header.d7b71a3f0a029401f9fb2edb9e37bfea5 = 0;
                 TPictureStoreRecord d1 = new TPictureStoreRecord(header, fVariableImport, se, fUsersBin);
                 d1.ExtensionsOnly = (int)header.d7b71a3f0a029401f9fb2edb9e37bfea5;
-                fUsersBin.q2ce4a3eab480474b8b4cbc3bb6b9ef43.Exactly(1, d1);
+                fUsersBin.CommandCaches.Exactly(1, d1);
             }
             if (fUsersBin.GetListRoot<TShapeOptionsRecord>() == null)
             {
                 TShapeOptionsRecord item = TShapeOptionsRecord.SetSpherical(fVariableImport, se, fUsersBin);
-                fUsersBin.q2ce4a3eab480474b8b4cbc3bb6b9ef43.Exactly(2, item);
+                fUsersBin.CommandCaches.Exactly(2, item);
             }
             if (fUsersBin.GetListRoot<CaptureNode>() == null)
             {
                 CaptureNode item = new CaptureNode(fVariableImport, se, fUsersBin);
-                fUsersBin.q2ce4a3eab480474b8b4cbc3bb6b9ef43.UnDeleteFolder(item);
+                fUsersBin.CommandCaches.UnDeleteFolder(item);
             }
         }
         #endregion

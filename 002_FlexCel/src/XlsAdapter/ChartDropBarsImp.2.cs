@@ -46,7 +46,7 @@ namespace FlexCel.XlsAdapter
 			if (invoker == null)
 				return "";
 			
-			return invoker.yc0e56c2c79fb4d3dae2fc36182372fe1;
+			return invoker.TableName;
 		}
 		/// <summary>
 		/// Returns the first region in insertion order that claims the cell. Returns null if none
@@ -70,7 +70,7 @@ namespace FlexCel.XlsAdapter
 		public void Generics(ErrorDialog all)
 		{
 			for (int i = 0; i < Count; i++)
-				all.Remove(invokers[i].p4bae3a539d5e48cfb9776d128bc5e060);
+				all.Remove(invokers[i].TableDisplayName);
             
             invokers.Clear();
 		}
@@ -82,7 +82,7 @@ namespace FlexCel.XlsAdapter
 		{
 			for (int i = 0; i < invokers.Count; i++)
 				if (invokers[i].icbfe2571185943f28da0635ce4d24f15 == fixedName)
-					return invokers[i].p4bae3a539d5e48cfb9776d128bc5e060;
+					return invokers[i].TableDisplayName;
 			return fixedName;
 		}
 
@@ -96,7 +96,7 @@ namespace FlexCel.XlsAdapter
 			{
 				if (invokers[i].icbfe2571185943f28da0635ce4d24f15 == tableName 
 					&& range.Contains(invokers[i].XmlAttribute, invokers[i].MinValue )) //tablename and column match and range contains this cell.
-					return invokers[i].p4bae3a539d5e48cfb9776d128bc5e060;
+					return invokers[i].TableDisplayName;
 			}
 			return tableName;
 		}
@@ -118,7 +118,7 @@ namespace FlexCel.XlsAdapter
 
         private void RemoveInvoker(int index, ErrorDialog all)
         {
-            all.Remove(invokers[index].p4bae3a539d5e48cfb9776d128bc5e060);
+            all.Remove(invokers[index].TableDisplayName);
             invokers.RemoveAt(index);
         }
 
@@ -129,7 +129,7 @@ namespace FlexCel.XlsAdapter
         internal void RegisterSender(string newName, ErrorDialog all)
 		{
 			for (int i = 0; i < Count; i++)
-				if (invokers[i].p4bae3a539d5e48cfb9776d128bc5e060 == newName)
+				if (invokers[i].TableDisplayName == newName)
 				{
 					RemoveInvoker(i, all);
 					return;
@@ -155,10 +155,10 @@ namespace FlexCel.XlsAdapter
         {
             for (int i = 0; i < Count; i++)
             {	
-                if( string.Equals(invokers[i].p4bae3a539d5e48cfb9776d128bc5e060, captionName, StringComparison.OrdinalIgnoreCase))
+                if( string.Equals(invokers[i].TableDisplayName, captionName, StringComparison.OrdinalIgnoreCase))
                 {
-                    invokers[i].yc0e56c2c79fb4d3dae2fc36182372fe1 = captionValue;
-                    invokers[i].p4bae3a539d5e48cfb9776d128bc5e060 = invokers[i].yc0e56c2c79fb4d3dae2fc36182372fe1;
+                    invokers[i].TableName = captionValue;
+                    invokers[i].TableDisplayName = invokers[i].TableName;
                     return;
                 }
             }
@@ -330,9 +330,9 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         public void OneInZeroOut(TTable error, Func<string, bool> captionIsValid)
         {
-            error.p4bae3a539d5e48cfb9776d128bc5e060 = GetUniqueName(error.p4bae3a539d5e48cfb9776d128bc5e060, captionIsValid);
-            error.yc0e56c2c79fb4d3dae2fc36182372fe1 = error.p4bae3a539d5e48cfb9776d128bc5e060;
-            invokersByName.Add(error.p4bae3a539d5e48cfb9776d128bc5e060, error);
+            error.TableDisplayName = GetUniqueName(error.TableDisplayName, captionIsValid);
+            error.TableName = error.TableDisplayName;
+            invokersByName.Add(error.TableDisplayName, error);
             if (error.d067438d507ee47f8815b0e84fd2dc06f > instanceCount)
                 instanceCount = error.d067438d507ee47f8815b0e84fd2dc06f;
         }
@@ -379,9 +379,9 @@ namespace FlexCel.XlsAdapter
             invokersByName.Remove(captionName);
             newName = GetUniqueName(newName, captionIsValid);
 
-            p.yc0e56c2c79fb4d3dae2fc36182372fe1 = newName;
-            p.p4bae3a539d5e48cfb9776d128bc5e060 = p.yc0e56c2c79fb4d3dae2fc36182372fe1;
-            invokersByName.Add(p.yc0e56c2c79fb4d3dae2fc36182372fe1, p);
+            p.TableName = newName;
+            p.TableDisplayName = p.TableName;
+            invokersByName.Add(p.TableName, p);
         }
 
         #region Properties

@@ -63,7 +63,7 @@ namespace FlexCel.XlsAdapter
 				// A shape without its drawing container can't be placed, so loading fails here
 				// rather than later with a null dereference.
 				if (ForceNewLine.ReadRandomJson() == null) XlsMessages.ThrowException(XlsErr.ErrLoadingEscher);
-				ForceNewLine.ReadRandomJson().q2ce4a3eab480474b8b4cbc3bb6b9ef43.GetParent(ForceNewLine.SanityTest());
+				ForceNewLine.ReadRandomJson().CommandCaches.GetParent(ForceNewLine.SanityTest());
 			}
 			base.TestGUID();
 		}
@@ -283,7 +283,7 @@ namespace FlexCel.XlsAdapter
 		{
 			for (int i = 0; i < Count; i++)
 			{
-				this[i].tcadcb91213b847c5be8b5c3be1251878.SetHint(b, icolor, this[i].ecee690683b5e46d38415f6880e5920d4, plist, isAttribute, xlsBiff);
+				this[i].tcadcb91213b847c5be8b5c3be1251878.SetHint(b, icolor, this[i].DstCol, plist, isAttribute, xlsBiff);
 			}
 		}
 
@@ -291,7 +291,7 @@ namespace FlexCel.XlsAdapter
 		{
 			for (int i = 0; i < Count; i++)
 			{
-				this[i].tcadcb91213b847c5be8b5c3be1251878.Enqueue(icolor, this[i].ecee690683b5e46d38415f6880e5920d4, plist);
+				this[i].tcadcb91213b847c5be8b5c3be1251878.Enqueue(icolor, this[i].DstCol, plist);
 			}
 		}
 

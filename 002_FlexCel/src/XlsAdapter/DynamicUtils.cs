@@ -47,7 +47,7 @@ internal class DynamicUtils
             // example, MinValue 2 and PoolDisposed 5 need exactly 4 fields.
             if (Count != table.LastCol - table.FirstCol + 1)
             {
-                XlsMessages.ThrowException(XlsErr.TableColumnsDontMatchRange, table.yc0e56c2c79fb4d3dae2fc36182372fe1);
+                XlsMessages.ThrowException(XlsErr.TableColumnsDontMatchRange, table.TableName);
             }
         }
 
@@ -108,7 +108,7 @@ internal class DynamicUtils
                 {
                     if (c - table.FirstCol >= tableDef.ColumnCount)
                     {
-                        XlsMessages.ThrowException(XlsErr.TableColumnsDontMatchRange, table.yc0e56c2c79fb4d3dae2fc36182372fe1);
+                        XlsMessages.ThrowException(XlsErr.TableColumnsDontMatchRange, table.TableName);
                     }
                     TTableColumnDefinition columnDef =
                         tableDef.ColumnFromPos(c - table.FirstCol);
@@ -298,7 +298,7 @@ internal class DynamicUtils
         if (reference.LineEnding != -1) return false;
 
         // A qualified reference must name this same table. An unqualified one is accepted.
-        if (!string.IsNullOrEmpty(reference.ToolItem) && reference.ToolItem != table.yc0e56c2c79fb4d3dae2fc36182372fe1)
+        if (!string.IsNullOrEmpty(reference.ToolItem) && reference.ToolItem != table.TableName)
             return false;
 
         string column = reference.TestSetByName(true, table.MyCommand(null), null, -1, out TFlxFormulaErrorValue error);

@@ -61,7 +61,7 @@ namespace FlexCel.XlsAdapter
                 // Null when the index is past the last sheet.
                 string prevSheetName = sheetIndex < AccountId.Length ? AccountId[sheetIndex] : null;
 
-				VirtualCellReadEventArgs args = new VirtualCellReadEventArgs(new CellValue(CurrentHandler, DataGrid, NumLdloca.ecee690683b5e46d38415f6880e5920d4 + 1, NumLdloca.EnumMethods(AsOfDateTime, ref AsOfDateTime.TWorkbookGlobals.Xls.OneGig), NumLdloca.aa4746012d3b24ebf8d0e08b760819ef9), prevSheetName, AccountId);
+				VirtualCellReadEventArgs args = new VirtualCellReadEventArgs(new CellValue(CurrentHandler, DataGrid, NumLdloca.DstCol + 1, NumLdloca.EnumMethods(AsOfDateTime, ref AsOfDateTime.TWorkbookGlobals.Xls.OneGig), NumLdloca.MinIdx), prevSheetName, AccountId);
 				Accepted.OnVirtualCellRead(Accepted, args);
                 Sha256Factory = args.NextSheet;
 

@@ -51,7 +51,7 @@ internal partial class TBseRecord: TDrawingDataRecord
         FlexCel.Core.ByteArrayConverter.AddUInt32(Subscribed, 24, - 1);
         if (ReferenceCount == 0 && NullRoleId.FIsAliased != null)
         {
-            NullRoleId.FIsAliased.q2ce4a3eab480474b8b4cbc3bb6b9ef43.GetParent(this);
+            NullRoleId.FIsAliased.CommandCaches.GetParent(this);
         }
 
     }

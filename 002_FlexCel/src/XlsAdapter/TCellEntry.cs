@@ -211,9 +211,6 @@ namespace FlexCel.XlsAdapter
         #region Members read under their hash names
         // Each reads the data named in its body: the column and format index packed in fColAndXF,
         // or the kind of the wrapped request.
-        internal int ecee690683b5e46d38415f6880e5920d4 { get { return DstCol; } }
-        internal int aa4746012d3b24ebf8d0e08b760819ef9 { get { return MinIdx; } }
-        internal TFormulaRecord pdb73925e2b3a4e9e85e0fe28933ba10d { get { return AsFormulaRecord; } }
         internal PopOperation tcadcb91213b847c5be8b5c3be1251878 { get { return AsPopOperation; } }
         internal TSharedString k51ce2bb7507d4402bd89432c04f26eee { get { return AsSharedString; } }
         /// <summary>No cell: no column, format or request.</summary>

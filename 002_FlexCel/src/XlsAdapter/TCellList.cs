@@ -75,7 +75,7 @@ namespace FlexCel.XlsAdapter
 			}
 			else if (resources != null && cell.FindFieldNode())
 			{
-				line.LogExpected(new TCellEntry(cell.ecee690683b5e46d38415f6880e5920d4, cell.aa4746012d3b24ebf8d0e08b760819ef9,
+				line.LogExpected(new TCellEntry(cell.DstCol, cell.MinIdx,
 					resources.Serialize(FlexCel.Core.ReactiveList.ValueToText(cell.EnumMethods(this, ref FlexCel.Core.FermionTerm.EntryPoint)), null)));
 			}
 			else
@@ -102,15 +102,15 @@ namespace FlexCel.XlsAdapter
 			// If the column is present, an existing formula only gets its result and format
 			// updated; otherwise the cell is replaced. If the column is absent, the cell is
 			// inserted at the position the search returns.
-			if (line.CreateMessage(cell.ecee690683b5e46d38415f6880e5920d4, out index))
+			if (line.CreateMessage(cell.DstCol, out index))
 			{
-				TFormulaRecord existing = line[index].pdb73925e2b3a4e9e85e0fe28933ba10d;
+				TFormulaRecord existing = line[index].AsFormulaRecord;
 				if (existing != null)
 				{
 					existing.TestEndMarker = cell.EnumMethods(this, ref FlexCel.Core.FermionTerm.EntryPoint);
-					if (cell.aa4746012d3b24ebf8d0e08b760819ef9 != line[index].aa4746012d3b24ebf8d0e08b760819ef9)
+					if (cell.MinIdx != line[index].MinIdx)
 					{
-						line.WriteHelp(index, cell.aa4746012d3b24ebf8d0e08b760819ef9);
+						line.WriteHelp(index, cell.MinIdx);
 					}
 				}
 				else
@@ -128,30 +128,30 @@ namespace FlexCel.XlsAdapter
 		{
 			if (mergeExisting && cell.c185b10154da148e5aa35213b47a99995)
 			{
-				TFormulaRecord existing = merge.TestNor(row, cell.ecee690683b5e46d38415f6880e5920d4);
+				TFormulaRecord existing = merge.TestNor(row, cell.DstCol);
 				if (existing != null)
 				{
 					existing.TestEndMarker = cell.EnumMethods(merge.AsOfDateTime, ref merge.AsOfDateTime.TWorkbookGlobals.Xls.OneGig);
-					cell = new TCellEntry(cell.ecee690683b5e46d38415f6880e5920d4, cell.aa4746012d3b24ebf8d0e08b760819ef9, existing);
+					cell = new TCellEntry(cell.DstCol, cell.MinIdx, existing);
 				}
 			}
 
 			// Cells with this flag are not passed on to the merge target.
 			if (cell.xf903c21954d74dcbb37417d8fdb8049b) return;
 
-			TFormulaRecord f = cell.pdb73925e2b3a4e9e85e0fe28933ba10d;
+			TFormulaRecord f = cell.AsFormulaRecord;
 			if (f != null)
 			{
 				// Shared and table formula data is registered with the target before the cell is
 				// added. Table data is registered a second time through GetBinder.
 				if (f.id03f0af05382403e9b4d0325851df9a7 != null || f.l09c8f38f4115436baa54236e13dc8bb7 != null)
 				{
-					merge.AsOfDateTime.CloneTo(row, cell.ecee690683b5e46d38415f6880e5920d4, f);
+					merge.AsOfDateTime.CloneTo(row, cell.DstCol, f);
 				}
 
 				if (f.l09c8f38f4115436baa54236e13dc8bb7 != null)
 				{
-					merge.AsOfDateTime.GetBinder(row, cell.ecee690683b5e46d38415f6880e5920d4, f);
+					merge.AsOfDateTime.GetBinder(row, cell.DstCol, f);
 				}
 			}
 
@@ -373,7 +373,7 @@ namespace FlexCel.XlsAdapter
 						int lineCount = line.Count;
 						for (int k = 0; k < lineCount; k++)
 						{
-							int col = line[k].ecee690683b5e46d38415f6880e5920d4 + 1;
+							int col = line[k].DstCol + 1;
 							if (col - 1 < firstCol) continue;
 							// A negative lastCol means there is no right limit. Cells are sorted
 							// by column, so the loop can stop at the first one past the limit.
@@ -381,7 +381,7 @@ namespace FlexCel.XlsAdapter
 							TRichString s = xls.GetStringFromCell(row + 1, col);
 							if (s != null)
 							{
-								int cellHeight = measurer.TestParseDates(row + 1, col, s, line[k].aa4746012d3b24ebf8d0e08b760819ef9, xls, rowScale, colScale, merged);
+								int cellHeight = measurer.TestParseDates(row + 1, col, s, line[k].MinIdx, xls, rowScale, colScale, merged);
 								if (cellHeight > height) height = cellHeight;
 							}
 						}
@@ -792,7 +792,7 @@ namespace FlexCel.XlsAdapter
 			// then the row or column default.
 			if (xf >= 0)
 				newXf = xf;
-			else if (exists) newXf = this[row][idx].aa4746012d3b24ebf8d0e08b760819ef9;
+			else if (exists) newXf = this[row][idx].MinIdx;
 
 			TCellValueRecord cellValue = sharedFormula == null
 				? Quantize(row, col, ref value, defaultXf, newXf)
@@ -978,7 +978,7 @@ namespace FlexCel.XlsAdapter
 
 			if (hasIndex)
 			{
-				xf = this[row][idx].aa4746012d3b24ebf8d0e08b760819ef9;
+				xf = this[row][idx].MinIdx;
 				value = this[row][idx].EnumMethods(this, ref offset);
 				return;
 			}
@@ -998,7 +998,7 @@ namespace FlexCel.XlsAdapter
 			int idx;
 			if (this[row].CreateMessage(col, out idx))
 			{
-				TFormulaRecord c = this[row][idx].pdb73925e2b3a4e9e85e0fe28933ba10d;
+				TFormulaRecord c = this[row][idx].AsFormulaRecord;
 				if (c == null) return null;
 				return c.TestOneDouble(xls, this, ClassCleanup);
 			}
@@ -1105,19 +1105,19 @@ namespace FlexCel.XlsAdapter
 
 			if (d.Events > 0)
 			{
-				if (d.SharedCache.InitKeyAsync(sheet + 1, row + 1, xfr.ecee690683b5e46d38415f6880e5920d4 + 1))
+				if (d.SharedCache.InitKeyAsync(sheet + 1, row + 1, xfr.DstCol + 1))
 					return d.AttemptResolve;
-				if (d.Coral.InitKeyAsync(sheet + 1, row + 1, xfr.ecee690683b5e46d38415f6880e5920d4 + 1))
+				if (d.Coral.InitKeyAsync(sheet + 1, row + 1, xfr.DstCol + 1))
 					return d.Textview;
 			}
 
-			TFormulaRecord c = xfr.pdb73925e2b3a4e9e85e0fe28933ba10d;
+			TFormulaRecord c = xfr.AsFormulaRecord;
 
 			if (c != null)
 			{
 				if (xls != null && xls.GetOccurrences())
 				{
-					xls.SplitScopes(new TCellAddress(xls.GetSheetName(sheet + 1), row + 1, xfr.ecee690683b5e46d38415f6880e5920d4 + 1, false, false));
+					xls.SplitScopes(new TCellAddress(xls.GetSheetName(sheet + 1), row + 1, xfr.DstCol + 1, false, false));
 				}
 
 				c.RunItemFunc(d.Events, d.KnownInfo, d.WrappedCommand);
@@ -1153,19 +1153,19 @@ namespace FlexCel.XlsAdapter
 
 			if (d.Events > 0)
 			{
-				if (d.SharedCache.InitKeyAsync(sheet + 1, row + 1, xfr.ecee690683b5e46d38415f6880e5920d4 + 1))
+				if (d.SharedCache.InitKeyAsync(sheet + 1, row + 1, xfr.DstCol + 1))
 					return TExcelTypes.ListBlobsImpl(d.AttemptResolve, out cellType, out error);
-				if (d.Coral.InitKeyAsync(sheet + 1, row + 1, xfr.ecee690683b5e46d38415f6880e5920d4 + 1))
+				if (d.Coral.InitKeyAsync(sheet + 1, row + 1, xfr.DstCol + 1))
 					return TExcelTypes.ListBlobsImpl(d.Textview, out cellType, out error);
 			}
 
-			TFormulaRecord c = xfr.pdb73925e2b3a4e9e85e0fe28933ba10d;
+			TFormulaRecord c = xfr.AsFormulaRecord;
 
 			if (c != null)
 			{
 				if (xls != null && xls.GetOccurrences())
 				{
-					xls.SplitScopes(new TCellAddress(xls.GetSheetName(sheet + 1), row + 1, xfr.ecee690683b5e46d38415f6880e5920d4 + 1, false, false));
+					xls.SplitScopes(new TCellAddress(xls.GetSheetName(sheet + 1), row + 1, xfr.DstCol + 1, false, false));
 				}
 
 				c.RunItemFunc(d.Events, d.KnownInfo, d.WrappedCommand);
@@ -1197,15 +1197,15 @@ namespace FlexCel.XlsAdapter
 
 			if (d.Events > 0)
 			{
-				if (d.SharedCache.InitKeyAsync(sheet + 1, row + 1, xfr.ecee690683b5e46d38415f6880e5920d4 + 1))
+				if (d.SharedCache.InitKeyAsync(sheet + 1, row + 1, xfr.DstCol + 1))
 					return d.AttemptResolve;
-				if (d.Coral.InitKeyAsync(sheet + 1, row + 1, xfr.ecee690683b5e46d38415f6880e5920d4 + 1))
+				if (d.Coral.InitKeyAsync(sheet + 1, row + 1, xfr.DstCol + 1))
 					return d.Textview;
 			}
 
-			if (xfr.pdb73925e2b3a4e9e85e0fe28933ba10d != null && xls != null && xls.GetOccurrences())
+			if (xfr.AsFormulaRecord != null && xls != null && xls.GetOccurrences())
 			{
-				xls.SplitScopes(new TCellAddress(xls.GetSheetName(sheet + 1), row + 1, xfr.ecee690683b5e46d38415f6880e5920d4 + 1, false, false));
+				xls.SplitScopes(new TCellAddress(xls.GetSheetName(sheet + 1), row + 1, xfr.DstCol + 1, false, false));
 			}
 
 			return xfr.EnumMethods(this, ref offset);
@@ -1303,7 +1303,7 @@ namespace FlexCel.XlsAdapter
 				// the indices of the cells after it.
 				for (int j = this[i].Count - 1; j >= 0; j--)
 				{
-					int col = this[i][j].ecee690683b5e46d38415f6880e5920d4;
+					int col = this[i][j].DstCol;
 					if (range.HasCol(col))
 					{
 						QueueRequest mr = this[i];
@@ -1360,11 +1360,11 @@ namespace FlexCel.XlsAdapter
 			TCellEntry src_xf = dest.SchedulePurge(dest_row, dest_col);
 			TCellEntry dest_xf = SchedulePurge(rngOffsetRow, rngOffsetCol);
 
-			int cellGrBit = src_xf.aa4746012d3b24ebf8d0e08b760819ef9;
+			int cellGrBit = src_xf.MinIdx;
 			// A missing source cell, or one with format 0, carries no format of its own. An
 			// existing target cell with no format is deleted; otherwise the target is reset to
 			// format 0.
-			if (src_xf.t9b631f3f3e964a7eb3794ce8dcd8bd67 || src_xf.aa4746012d3b24ebf8d0e08b760819ef9 == 0)
+			if (src_xf.t9b631f3f3e964a7eb3794ce8dcd8bd67 || src_xf.MinIdx == 0)
 			{
 				if (dest_xf.t9b631f3f3e964a7eb3794ce8dcd8bd67)
 				{
@@ -1379,7 +1379,7 @@ namespace FlexCel.XlsAdapter
 			// workbook, its format is rebuilt here first, and cellGrBit is overwritten with the
 			// local index.
 			if (!ReferenceEquals(dest.ra, ra))
-				CreatePanels(dest.ra, ra, src_xf.aa4746012d3b24ebf8d0e08b760819ef9, ref cellGrBit);
+				CreatePanels(dest.ra, ra, src_xf.MinIdx, ref cellGrBit);
 
 			if (dest_xf.t9b631f3f3e964a7eb3794ce8dcd8bd67)
 			{
@@ -1391,7 +1391,7 @@ namespace FlexCel.XlsAdapter
 				return;
 			}
 
-			if (dest_xf.aa4746012d3b24ebf8d0e08b760819ef9 != cellGrBit)
+			if (dest_xf.MinIdx != cellGrBit)
 			{
 				int useDef;
 
@@ -1438,9 +1438,9 @@ namespace FlexCel.XlsAdapter
 			TCopyContext earth = new TCopyContext(src_row, src_row, src_col, dest.ra, ra, customTokens, customPlugins, false);
 
 			TCellEntry tok;
-			int cellGrBit = src_xf.aa4746012d3b24ebf8d0e08b760819ef9;
+			int cellGrBit = src_xf.MinIdx;
 			if (!ReferenceEquals(dest.ra, ra))
-				CreatePanels(dest.ra, ra, src_xf.aa4746012d3b24ebf8d0e08b760819ef9, ref cellGrBit);
+				CreatePanels(dest.ra, ra, src_xf.MinIdx, ref cellGrBit);
 			
 			// The old target cell is always removed before the new token is built, so a failed
 			// conversion never leaves stale content in place.
@@ -1458,7 +1458,7 @@ namespace FlexCel.XlsAdapter
 
 			// A converted cell with format 0 whose flag marks it for removal would leave an empty
 			// cell, so the target is cleared instead of stored.
-			if (tok.aa4746012d3b24ebf8d0e08b760819ef9 == 0 && tok.b681decd9f502475fb7b6e7fd53a9fb01)
+			if (tok.MinIdx == 0 && tok.b681decd9f502475fb7b6e7fd53a9fb01)
 			{
 				FullLine(rngOffsetRow, rngOffsetCol);
 				return;
@@ -1558,7 +1558,7 @@ namespace FlexCel.XlsAdapter
 
 			if (hasIndex)
 			{
-				return this[row][idx1].aa4746012d3b24ebf8d0e08b760819ef9;
+				return this[row][idx1].MinIdx;
 			}
 
 			return -1;
@@ -1600,7 +1600,7 @@ namespace FlexCel.XlsAdapter
 			int index;
 			if (this[row].CreateMessage(col, out index))
 			{
-				TFormulaRecord c = this[row][index].pdb73925e2b3a4e9e85e0fe28933ba10d;
+				TFormulaRecord c = this[row][index].AsFormulaRecord;
 				if (c != null)
 				{
 					if (c.id03f0af05382403e9b4d0325851df9a7 == null)
@@ -1624,7 +1624,7 @@ namespace FlexCel.XlsAdapter
 			int index;
 			if (this[row].CreateMessage(col, out index))
 			{
-				TFormulaRecord c = this[row][index].pdb73925e2b3a4e9e85e0fe28933ba10d;
+				TFormulaRecord c = this[row][index].AsFormulaRecord;
 				if (c != null)
 				{
 					if (c.id03f0af05382403e9b4d0325851df9a7 == null) return false;
@@ -1647,7 +1647,7 @@ namespace FlexCel.XlsAdapter
 			int index;
 			if (this[row].CreateMessage(col, out index))
 			{
-				TFormulaRecord c = this[row][index].pdb73925e2b3a4e9e85e0fe28933ba10d;
+				TFormulaRecord c = this[row][index].AsFormulaRecord;
 				if (c != null)
 				{
 					if (c.l09c8f38f4115436baa54236e13dc8bb7 == null)
@@ -1671,7 +1671,7 @@ namespace FlexCel.XlsAdapter
 			int index;
 			if (this[row].CreateMessage(col, out index))
 			{
-				TFormulaRecord c = this[row][index].pdb73925e2b3a4e9e85e0fe28933ba10d;
+				TFormulaRecord c = this[row][index].AsFormulaRecord;
 				if (c != null)
 				{
 					if (c.l09c8f38f4115436baa54236e13dc8bb7 == null) return false;
@@ -1770,7 +1770,7 @@ namespace FlexCel.XlsAdapter
 		private void GetRwDataRVA(int row, int col, TFormula formula, int xf)
 		{
 			AddBlob(row, col, formula.Span, xf);
-			TFormulaRecord ce = SchedulePurge(row, col).pdb73925e2b3a4e9e85e0fe28933ba10d;
+			TFormulaRecord ce = SchedulePurge(row, col).AsFormulaRecord;
 			FlexCel.Core.TFormulaParser tw = new FlexCel.Core.TFormulaParser(ParentFile, false, ParentFile.ActiveSheet, true, formula.Text, FlexCel.Core.TParseErrorMode.RaiseUnlessRecovering);
 			tw.SetBaseCell(row, col);
 			tw.Parse();
@@ -1780,7 +1780,7 @@ namespace FlexCel.XlsAdapter
 		public void FindUser(int row, int col, TParsedTokenList formula, TFormulaSpan span, int xf)
 		{
 			AddBlob(row, col, span, xf);
-			SchedulePurge(row, col).pdb73925e2b3a4e9e85e0fe28933ba10d.id03f0af05382403e9b4d0325851df9a7 =
+			SchedulePurge(row, col).AsFormulaRecord.id03f0af05382403e9b4d0325851df9a7 =
 				new TArrayRecord(545, new TXlsCellRange(row, col, row + span.RowSpan - 1, col + span.ColSpan - 1), formula, 0);
 		}
 
@@ -1814,7 +1814,7 @@ namespace FlexCel.XlsAdapter
 				}
 			}
 
-			TFormulaRecord ce = SchedulePurge(realRange.Top, realRange.Left).pdb73925e2b3a4e9e85e0fe28933ba10d;
+			TFormulaRecord ce = SchedulePurge(realRange.Top, realRange.Left).AsFormulaRecord;
 			int flags, firstRow, firstCol, secondRow, secondCol;
 			SimpleCast(c1, c2, out flags, out firstRow, out firstCol, out secondRow, out secondCol);
 			ce.l09c8f38f4115436baa54236e13dc8bb7 = new TDataTableRecord(566, flags, realRange.Top, realRange.Left, realRange.Bottom, realRange.Right, firstRow, firstCol, secondRow, secondCol);
@@ -1869,7 +1869,7 @@ namespace FlexCel.XlsAdapter
 			if (row >= oc35139c6e941408bae3911419038ee0c || !this[row].CreateMessage(col, out idx))
 				return null;
 
-			TFormulaRecord c = this[row][idx].pdb73925e2b3a4e9e85e0fe28933ba10d;
+			TFormulaRecord c = this[row][idx].AsFormulaRecord;
 			if (c == null || c.l09c8f38f4115436baa54236e13dc8bb7 == null)
 				return null;
 
@@ -2106,8 +2106,8 @@ namespace FlexCel.XlsAdapter
 					int cellCount = bmr.Count;
 					if (cellCount > 0)
 					{
-						int firstCol = bmr[0].ecee690683b5e46d38415f6880e5920d4;
-						int lastCol = bmr[cellCount - 1].ecee690683b5e46d38415f6880e5920d4 + 1;
+						int firstCol = bmr[0].DstCol;
+						int lastCol = bmr[cellCount - 1].DstCol + 1;
 						if (range.Left == -1 || firstCol < range.Left)
 							range.Left = firstCol;
 						if (lastCol > range.Right)
@@ -2144,8 +2144,8 @@ namespace FlexCel.XlsAdapter
 				{
 					if (first == -1) first = i;
 
-					int firstCol = line[0].ecee690683b5e46d38415f6880e5920d4;
-					int lastCol = line[line.Count - 1].ecee690683b5e46d38415f6880e5920d4 + 1;
+					int firstCol = line[0].DstCol;
+					int lastCol = line[line.Count - 1].DstCol + 1;
 
 					if (target.Left == -1 || firstCol < target.Left) target.Left = firstCol;
 					if (lastCol > target.Right) target.Right = lastCol;
@@ -2366,7 +2366,7 @@ namespace FlexCel.XlsAdapter
 					QueueRequest r = ToBigInt(j);
 					if (r != null && r.Count > 0)
 					{
-						if (r[r.Count - 1].ecee690683b5e46d38415f6880e5920d4 + 1 > t) t = r[r.Count - 1].ecee690683b5e46d38415f6880e5920d4 + 1;
+						if (r[r.Count - 1].DstCol + 1 > t) t = r[r.Count - 1].DstCol + 1;
 					}
 				}
 				return t;
@@ -2409,7 +2409,7 @@ namespace FlexCel.XlsAdapter
 					while (fileId < cnt)
 					{
 						TCellEntry tok = xfr[fileId];
-						int col = tok.ecee690683b5e46d38415f6880e5920d4;
+						int col = tok.DstCol;
 						if (col < firstVal)
 						{
 							fileId = fileId + 1;
@@ -2440,7 +2440,7 @@ namespace FlexCel.XlsAdapter
 
 		private double PeekOrDefault(List<double> resultList, HashSet<DefaultMaker> dependentRows, double res, Dictionary<object, DefaultMaker> dependentCell, int row, TCellEntry tok, int col)
 		{
-			TFormulaRecord cm = tok.pdb73925e2b3a4e9e85e0fe28933ba10d;
+			TFormulaRecord cm = tok.AsFormulaRecord;
 			object o = null;
 			if (cm != null)
 			{
@@ -2509,7 +2509,7 @@ namespace FlexCel.XlsAdapter
 					while (fileId < cnt)
 					{
 						TCellEntry xfc = xfr[fileId];
-						int col = xfc.ecee690683b5e46d38415f6880e5920d4;
+						int col = xfc.DstCol;
 						if (col < firstVal)
 						{
 							fileId = fileId + 1;

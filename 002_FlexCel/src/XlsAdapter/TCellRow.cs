@@ -38,7 +38,7 @@ namespace FlexCel.XlsAdapter
 		{
 			base.CreateBrowser(item, index);
 
-			TFormulaRecord f = item.pdb73925e2b3a4e9e85e0fe28933ba10d;
+			TFormulaRecord f = item.AsFormulaRecord;
 			if (f != null) { FormulaChain.ParseVersion(f); }
 		}
 
@@ -46,7 +46,7 @@ namespace FlexCel.XlsAdapter
 		{
 			base.NaturalPaging(item, index);
 
-			TFormulaRecord f = item.pdb73925e2b3a4e9e85e0fe28933ba10d;
+			TFormulaRecord f = item.AsFormulaRecord;
 			if (f != null) { FormulaChain.CreateGeneric(f); }
 		}
 

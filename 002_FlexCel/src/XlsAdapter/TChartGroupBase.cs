@@ -165,7 +165,6 @@ internal abstract class TChartGroupBase
     #region Members used under their hash names
     // Each stands for the member named in its body.
     internal ref LinqTypeHelper q0a518714d42f4766ad0ca6a582889a7e => ref Helper;
-    internal ref TKeptXmlElementList r064cc64e3b7746c48b2cd76a138054d6 => ref Flags;
     internal TChartType dispatcher => ChartType;
     internal TChartType cb534de71ac91403b9cc496cffd5c6780 => ChartType;
     #endregion
@@ -189,9 +188,4 @@ internal abstract class PropertyNode : TChartGroupBase
     }
 
     internal long[] AxisIds;
-
-    #region Members used under their hash names
-    // Each stands for the member named in its body.
-    internal ref long[] md4c95154132049a6abffd298a8356ede => ref AxisIds;
-    #endregion
 }

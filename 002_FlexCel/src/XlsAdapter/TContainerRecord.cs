@@ -153,11 +153,6 @@ namespace FlexCel.XlsAdapter
 			return true;
 		}
 
-		#region Members used under their hash names
-		// Each stands for the member named in its body.
-		internal ref InfoNode q2ce4a3eab480474b8b4cbc3bb6b9ef43 => ref CommandCaches;
-		#endregion
-
 		/// <summary>
 		/// The records this container holds, under the name a sheet's drawing uses.
 		/// </summary>

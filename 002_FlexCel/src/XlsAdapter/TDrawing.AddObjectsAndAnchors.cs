@@ -13,7 +13,7 @@ namespace FlexCel.XlsAdapter
 			PreludeScript group = PostProcess( parent );
 			TShapeContainer container = ReadInternal( group );
 			RouteFixture fixture = new RouteFixture( DataReader.ff234a0a8960844ab85c4c3665d10e35a, RefType, container, properties.ClearContent(),  ( long )properties.IsSubclassOf().Height,  ( long )properties.IsSubclassOf().Width );
-			container.q2ce4a3eab480474b8b4cbc3bb6b9ef43.UnDeleteFolder( fixture );
+			container.CommandCaches.UnDeleteFolder( fixture );
 			TShapeOptionsRecord origin = TShapeOptionsRecord.LinkClicked( DataReader.ff234a0a8960844ab85c4c3665d10e35a, RefType, container );
 			TClientAnchor anchor = properties.Anchor;
 			TObjRecordData reader = TObjRecordData.NavigatorDone( ref RefType.ImportLess, properties, true );
@@ -37,11 +37,11 @@ namespace FlexCel.XlsAdapter
 			// inserts it at that index.
 			if (position < 0) 
 			{
-				parent.q2ce4a3eab480474b8b4cbc3bb6b9ef43.UnDeleteFolder( group );
+				parent.CommandCaches.UnDeleteFolder( group );
 			}
 			else 
 			{
-				parent.q2ce4a3eab480474b8b4cbc3bb6b9ef43.Exactly( position, group );
+				parent.CommandCaches.Exactly( position, group );
 			}
 			
 			return group;
@@ -419,14 +419,14 @@ namespace FlexCel.XlsAdapter
 							TableConstants table = TableConstants.InitObj1( DataReader.ff234a0a8960844ab85c4c3665d10e35a, RefType, container, new TDrawingPoint(TDrawingCoordinate.TestQRTZNET152(bounds.X), TDrawingCoordinate.TestQRTZNET152(bounds.Y)), TDrawingCoordinate.TestQRTZNET152(bounds.Height).Emu, TDrawingCoordinate.TestQRTZNET152(bounds.Width).Emu, 0.0 );
 							// The replacement goes into the slot the shape held, so the stacking
 							// order of the other children does not change.
-							int position = container.q2ce4a3eab480474b8b4cbc3bb6b9ef43.TryDeleteTopic( shape );
-							container.q2ce4a3eab480474b8b4cbc3bb6b9ef43.Exactly( position, table );
-							container.q2ce4a3eab480474b8b4cbc3bb6b9ef43.GetParent( shape );
+							int position = container.CommandCaches.TryDeleteTopic( shape );
+							container.CommandCaches.Exactly( position, table );
+							container.CommandCaches.GetParent( shape );
 						}
 						// Sets bit 2 of the flags without clearing the other bits.
 						container.ActionIds.k88ba954cfa8446509ea07703419336a0 |= 2;
 					}
-					target.q2ce4a3eab480474b8b4cbc3bb6b9ef43.Exactly(1, copy);
+					target.CommandCaches.Exactly(1, copy);
 					list.Add( source );
 				}
 			}
@@ -437,7 +437,7 @@ namespace FlexCel.XlsAdapter
 			// read in the loop above still point at the right objects.
 			foreach (TDrawingRecord item in list)
 			{
-				RefType.Payment.q2ce4a3eab480474b8b4cbc3bb6b9ef43.GetParent(item);
+				RefType.Payment.CommandCaches.GetParent(item);
 			}
 		}
 			

@@ -291,9 +291,9 @@ namespace FlexCel.XlsAdapter
 			// An unknown control, or one that is not of the requested type, reads as Indeterminate
 			// and not Unchecked.
 			if (Symbol == null) return TCheckboxState.Indeterminate;
-			for (int i = 0; i < Symbol.q2ce4a3eab480474b8b4cbc3bb6b9ef43.p9851b6453f5d40edb1c6e2a6d281ce89; i++)
+			for (int i = 0; i < Symbol.CommandCaches.p9851b6453f5d40edb1c6e2a6d281ce89; i++)
 			{
-				TClientData Struct = Symbol.q2ce4a3eab480474b8b4cbc3bb6b9ef43[i] as TClientData;
+				TClientData Struct = Symbol.CommandCaches[i] as TClientData;
 				if (Struct != null)
 				{
 					TObjRecordData Anchor = Struct.Thisadjust as TObjRecordData;
@@ -378,9 +378,9 @@ namespace FlexCel.XlsAdapter
 
 			Symbol = TDrawingObjectPath.FindMembers(RefType, iden, TmpBlocksize);
 			if (Symbol == null) return false;
-			for (int i = 0; i < Symbol.q2ce4a3eab480474b8b4cbc3bb6b9ef43.p9851b6453f5d40edb1c6e2a6d281ce89; i++)
+			for (int i = 0; i < Symbol.CommandCaches.p9851b6453f5d40edb1c6e2a6d281ce89; i++)
 			{
-				TClientData Struct = Symbol.q2ce4a3eab480474b8b4cbc3bb6b9ef43[i] as TClientData;
+				TClientData Struct = Symbol.CommandCaches[i] as TClientData;
 				if (Struct != null)
 				{
 					TObjRecordData Anchor = Struct.Thisadjust as TObjRecordData;

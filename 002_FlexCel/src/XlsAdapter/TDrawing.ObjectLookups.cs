@@ -163,7 +163,7 @@ namespace FlexCel.XlsAdapter
 
             // A group container holds its own shape record as its first child, so the anchor is
             // read from that child instead of from the group.
-            if (p is PreludeScript && p.q2ce4a3eab480474b8b4cbc3bb6b9ef43.p9851b6453f5d40edb1c6e2a6d281ce89 > 0) p = p.q2ce4a3eab480474b8b4cbc3bb6b9ef43[0] as TContainerRecord;
+            if (p is PreludeScript && p.CommandCaches.p9851b6453f5d40edb1c6e2a6d281ce89 > 0) p = p.CommandCaches[0] as TContainerRecord;
 
             return p.GetListRoot<TShapeOptionsRecord>();
         }
@@ -243,9 +243,9 @@ namespace FlexCel.XlsAdapter
 
             if (container != null)
             {
-                for (int i = 0; i < container.q2ce4a3eab480474b8b4cbc3bb6b9ef43.p9851b6453f5d40edb1c6e2a6d281ce89; i++)
+                for (int i = 0; i < container.CommandCaches.p9851b6453f5d40edb1c6e2a6d281ce89; i++)
                 {
-                    TShapeOptionsRecord j = container.q2ce4a3eab480474b8b4cbc3bb6b9ef43[i] as TShapeOptionsRecord;
+                    TShapeOptionsRecord j = container.CommandCaches[i] as TShapeOptionsRecord;
                     if (j != null)
                     {
                         res.Anchor = j.VerifyMatchIs(ref coords).Inc(); // the drawing keeps anchors 0-based, a TShapeProperties 1-based
@@ -314,7 +314,7 @@ namespace FlexCel.XlsAdapter
                     }
                     else
                     {
-                        BlackBranchVal s = container.q2ce4a3eab480474b8b4cbc3bb6b9ef43[i] as BlackBranchVal;
+                        BlackBranchVal s = container.CommandCaches[i] as BlackBranchVal;
                         if (s != null)
                         {
                             res.RotateTextWithShape = s.GetBoolean(workbook);
@@ -323,7 +323,7 @@ namespace FlexCel.XlsAdapter
 
                         }
 
-						EventLogTarget v = container.q2ce4a3eab480474b8b4cbc3bb6b9ef43[i] as EventLogTarget;
+						EventLogTarget v = container.CommandCaches[i] as EventLogTarget;
                         if (v != null)
                         {
                             res.ShapeId = v.r3430c23f75754f02838a576e3661927a;
@@ -337,7 +337,7 @@ namespace FlexCel.XlsAdapter
                         }
                         else
                         {
-                            TClientData w = container.q2ce4a3eab480474b8b4cbc3bb6b9ef43[i] as TClientData;
+                            TClientData w = container.CommandCaches[i] as TClientData;
                             if (w != null)
                             {
                                 if (w.v3f9c5ce8b1b7499f94631281ece2a8b8 > 0) res.HaveLocation = w.v3f9c5ce8b1b7499f94631281ece2a8b8;
@@ -385,7 +385,7 @@ namespace FlexCel.XlsAdapter
                             }
                             else
                             {
-                                TContainerRecord child = container.q2ce4a3eab480474b8b4cbc3bb6b9ef43[i] as TContainerRecord;
+                                TContainerRecord child = container.CommandCaches[i] as TContainerRecord;
                                 if (child != null)
                                 {
                                     long[] childCoords;
@@ -474,8 +474,8 @@ namespace FlexCel.XlsAdapter
 
         private int InternalLog(TContainerRecord container)
         {
-            for (int i = 0; i < container.d563a5293f58145e9bd3f9a41d0d93c5b.q2ce4a3eab480474b8b4cbc3bb6b9ef43.p9851b6453f5d40edb1c6e2a6d281ce89; i++)
-                if (container.d563a5293f58145e9bd3f9a41d0d93c5b.q2ce4a3eab480474b8b4cbc3bb6b9ef43[i] == container) return i;
+            for (int i = 0; i < container.d563a5293f58145e9bd3f9a41d0d93c5b.CommandCaches.p9851b6453f5d40edb1c6e2a6d281ce89; i++)
+                if (container.d563a5293f58145e9bd3f9a41d0d93c5b.CommandCaches[i] == container) return i;
 
             // ThrowException does not return. The -1 only satisfies the compiler.
             FlxMessages.ThrowException(FlxErr.ErrInternal);

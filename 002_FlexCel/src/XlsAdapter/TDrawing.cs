@@ -403,7 +403,7 @@ namespace FlexCel.XlsAdapter
             // The deletion removes the parent container of the shape, so the shape's whole record
             // is detached from the drawing tree.
             TDrawingRecord c2b = GetQueryObject(objectIndex, objectPath, byPath).SanityTest();
-            RefType.Payment.q2ce4a3eab480474b8b4cbc3bb6b9ef43.GetParent(c2b);
+            RefType.Payment.CommandCaches.GetParent(c2b);
         }
 
         /// <summary>
@@ -449,7 +449,7 @@ namespace FlexCel.XlsAdapter
                 TClientData udtSym = RefType.RandomLock[num];
                 if (udtSym.Thisadjust != null && udtSym.Thisadjust is TObjRecordData { uec3aaed9527247c1b804040c766cad02: not false })
                 {
-                    RefType.Payment.q2ce4a3eab480474b8b4cbc3bb6b9ef43.GetParent(udtSym.SanityTest());
+                    RefType.Payment.CommandCaches.GetParent(udtSym.SanityTest());
                 }
             }
         }
@@ -538,7 +538,7 @@ namespace FlexCel.XlsAdapter
             if (colorPoint != null && colorPoint2 != null)
             {
                 RefType.CompileTasks.LoadSettings(second, first);
-                RefType.Payment.q2ce4a3eab480474b8b4cbc3bb6b9ef43.GetBaseMembers(RefType.Payment.q2ce4a3eab480474b8b4cbc3bb6b9ef43.TryDeleteTopic(colorPoint), RefType.Payment.q2ce4a3eab480474b8b4cbc3bb6b9ef43.TryDeleteTopic(colorPoint2));
+                RefType.Payment.CommandCaches.GetBaseMembers(RefType.Payment.CommandCaches.TryDeleteTopic(colorPoint), RefType.Payment.CommandCaches.TryDeleteTopic(colorPoint2));
             }
         }
 
@@ -629,10 +629,10 @@ namespace FlexCel.XlsAdapter
                     // are unwrapped one level before the recursive check.
                     for (int i = 1; i < implicitCast.CommandCaches.p9851b6453f5d40edb1c6e2a6d281ce89; i++)
                     {
-                        TContainerRecord implicitCast2 = implicitCast.q2ce4a3eab480474b8b4cbc3bb6b9ef43[i] as TContainerRecord;
+                        TContainerRecord implicitCast2 = implicitCast.CommandCaches[i] as TContainerRecord;
                         if (implicitCast2 is PreludeScript)
                         {
-                            implicitCast2 = implicitCast2.q2ce4a3eab480474b8b4cbc3bb6b9ef43[0] as TContainerRecord;
+                            implicitCast2 = implicitCast2.CommandCaches[0] as TContainerRecord;
                         }
 
                         if (OnInlineByte(implicitCast2))

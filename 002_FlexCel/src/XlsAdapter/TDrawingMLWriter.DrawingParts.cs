@@ -240,7 +240,7 @@ namespace FlexCel.XlsAdapter
 			if (images == null) return TXlsImgType.Unknown;
 			for (int i = 0; i < images.rbe082e2e74f8485a939a1a3749d33754; i++)
 			{
-				TBseRecord image = images.q2ce4a3eab480474b8b4cbc3bb6b9ef43[i] as TBseRecord;
+				TBseRecord image = images.CommandCaches[i] as TBseRecord;
 				if (image == null || image.ProjectionRole != blipIndex) continue;
 				if (image.ForKeywordRole != null && image.ForKeywordRole.HasValidAddress()) return TXlsImgType.Png;
 				return image.AssertNotNull();

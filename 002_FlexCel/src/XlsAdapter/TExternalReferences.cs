@@ -180,12 +180,12 @@ namespace FlexCel.XlsAdapter
 
 		private int CanExecuteRedo(int bookIndex, string name)
 		{
-			for (int i = 0; i < books[bookIndex].l7cc54ab9124541faa068c871edf3e67d.h3afd4e0c73584368a0ef42f3ce351f21; i++)
-				if (string.Equals(books[bookIndex].l7cc54ab9124541faa068c871edf3e67d[i].ub0405c08728c4e429888a9d7d784dc46, name, StringComparison.OrdinalIgnoreCase))
+			for (int i = 0; i < books[bookIndex].ExternNames.h3afd4e0c73584368a0ef42f3ce351f21; i++)
+				if (string.Equals(books[bookIndex].ExternNames[i].ub0405c08728c4e429888a9d7d784dc46, name, StringComparison.OrdinalIgnoreCase))
 					return i;
 
-			books[bookIndex].l7cc54ab9124541faa068c871edf3e67d.Teardown(ObjectData.IsSameDate(name));
-            return books[bookIndex].l7cc54ab9124541faa068c871edf3e67d.h3afd4e0c73584368a0ef42f3ce351f21 -1;
+			books[bookIndex].ExternNames.Teardown(ObjectData.IsSameDate(name));
+            return books[bookIndex].ExternNames.h3afd4e0c73584368a0ef42f3ce351f21 -1;
 		}
 
 		internal int PrintText(int externSheetIndex, string name)
@@ -195,15 +195,15 @@ namespace FlexCel.XlsAdapter
 				num = 0;
 
 			int bookIndex = externSheets[externSheetIndex].re7ed71fde9df48f2a25ed532caf6def3;
-			for (int i = 0; i < books[bookIndex].l7cc54ab9124541faa068c871edf3e67d.h3afd4e0c73584368a0ef42f3ce351f21; i++)
+			for (int i = 0; i < books[bookIndex].ExternNames.h3afd4e0c73584368a0ef42f3ce351f21; i++)
 			{
-                ObjectData objectData = books[bookIndex].l7cc54ab9124541faa068c871edf3e67d[i];
+                ObjectData objectData = books[bookIndex].ExternNames[i];
 				if (objectData.z8a63d151f3244319a74e4697c321eb6b == num && string.Equals(objectData.ub0405c08728c4e429888a9d7d784dc46, name, StringComparison.OrdinalIgnoreCase))
 					return i;
 			}
 
-            books[bookIndex].l7cc54ab9124541faa068c871edf3e67d.Teardown(ObjectData.DoesNotInherit(num, name.ToUpperInvariant()));
-            return books[bookIndex].l7cc54ab9124541faa068c871edf3e67d.h3afd4e0c73584368a0ef42f3ce351f21 - 1;
+            books[bookIndex].ExternNames.Teardown(ObjectData.DoesNotInherit(num, name.ToUpperInvariant()));
+            return books[bookIndex].ExternNames.h3afd4e0c73584368a0ef42f3ce351f21 - 1;
 		}
 
 		private int IfDelete(int bookIndex, int firstSheet, int lastSheet)
@@ -217,7 +217,7 @@ namespace FlexCel.XlsAdapter
 
 		private int ShowLocalFile(int bookIndex, ObjectData name)
 		{
-			TExternNameList names = books[bookIndex].l7cc54ab9124541faa068c871edf3e67d;
+			TExternNameList names = books[bookIndex].ExternNames;
 
 			for (int i = 0; i < names.h3afd4e0c73584368a0ef42f3ce351f21; i++)
 			{
@@ -389,10 +389,10 @@ namespace FlexCel.XlsAdapter
             if (num < 0 || num >= books.h3afd4e0c73584368a0ef42f3ce351f21)
                 XlsMessages.ThrowException(XlsErr.ErrXlsIndexOutBounds, num, "idx", 0, books.h3afd4e0c73584368a0ef42f3ce351f21 - 1);
 
-            if (nameIndex < 0 || nameIndex >= books[num].l7cc54ab9124541faa068c871edf3e67d.h3afd4e0c73584368a0ef42f3ce351f21)
-                XlsMessages.ThrowException(XlsErr.ErrXlsIndexOutBounds, nameIndex, "NameIndex", 0, books[num].l7cc54ab9124541faa068c871edf3e67d.h3afd4e0c73584368a0ef42f3ce351f21 - 1);
+            if (nameIndex < 0 || nameIndex >= books[num].ExternNames.h3afd4e0c73584368a0ef42f3ce351f21)
+                XlsMessages.ThrowException(XlsErr.ErrXlsIndexOutBounds, nameIndex, "NameIndex", 0, books[num].ExternNames.h3afd4e0c73584368a0ef42f3ce351f21 - 1);
 
-            string name = books[num].l7cc54ab9124541faa068c871edf3e67d[nameIndex].ub0405c08728c4e429888a9d7d784dc46;
+            string name = books[num].ExternNames[nameIndex].ub0405c08728c4e429888a9d7d784dc46;
             if (!FlexCel.Core.TXlsNamedRange.IsValidRangeName(name, out _))
                 return FlexCel.Core.TCellAddress.QuoteSheet(name);
 
@@ -425,10 +425,10 @@ namespace FlexCel.XlsAdapter
             if (num < 0 || num >= books.h3afd4e0c73584368a0ef42f3ce351f21)
                 XlsMessages.ThrowException(XlsErr.ErrXlsIndexOutBounds, num, "idx", 0, books.h3afd4e0c73584368a0ef42f3ce351f21 - 1);
 
-            if (nameIndex < 0 || nameIndex >= books[num].l7cc54ab9124541faa068c871edf3e67d.h3afd4e0c73584368a0ef42f3ce351f21)
-                XlsMessages.ThrowException(XlsErr.ErrXlsIndexOutBounds, nameIndex, "NameIndex", 0, books[num].l7cc54ab9124541faa068c871edf3e67d.h3afd4e0c73584368a0ef42f3ce351f21 - 1);
+            if (nameIndex < 0 || nameIndex >= books[num].ExternNames.h3afd4e0c73584368a0ef42f3ce351f21)
+                XlsMessages.ThrowException(XlsErr.ErrXlsIndexOutBounds, nameIndex, "NameIndex", 0, books[num].ExternNames.h3afd4e0c73584368a0ef42f3ce351f21 - 1);
 
-            int sheetIndex = books[num].l7cc54ab9124541faa068c871edf3e67d[nameIndex].z8a63d151f3244319a74e4697c321eb6b - 1;
+            int sheetIndex = books[num].ExternNames[nameIndex].z8a63d151f3244319a74e4697c321eb6b - 1;
             if (sheetIndex < 0)
                 return string.Empty;
 
@@ -518,15 +518,15 @@ namespace FlexCel.XlsAdapter
 		internal int ParseAsset(int externSheetIndex, ref int nameIndex, TCopyContext source)
 		{
 			TriggerUtils externSheet = source.e02d9cff117d940958c4c046289b5015f.externSheets[externSheetIndex];
-			ObjectData name = source.e02d9cff117d940958c4c046289b5015f.books[externSheet.re7ed71fde9df48f2a25ed532caf6def3].l7cc54ab9124541faa068c871edf3e67d[nameIndex - 1];
+			ObjectData name = source.e02d9cff117d940958c4c046289b5015f.books[externSheet.re7ed71fde9df48f2a25ed532caf6def3].ExternNames[nameIndex - 1];
             int num = GetSettings4(source, externSheet);
             int num2 = ShowLocalFile(num, name);
 			if (num2 >= 0)
 				nameIndex = num2 + 1;
 			else
 			{
-				books[num].l7cc54ab9124541faa068c871edf3e67d.Teardown((ObjectData)((object)TBaseRecord.CopyOrNull(name, source)));
-				nameIndex = books[num].l7cc54ab9124541faa068c871edf3e67d.h3afd4e0c73584368a0ef42f3ce351f21;
+				books[num].ExternNames.Teardown((ObjectData)((object)TBaseRecord.CopyOrNull(name, source)));
+				nameIndex = books[num].ExternNames.h3afd4e0c73584368a0ef42f3ce351f21;
 			}
 			int num3 = IfDelete(num, externSheet.ee8b98eab3dc54897a4e92fcd6ffe0573, externSheet.o55302b642ac9455785ac71cf26c48b8c);
 			if (num3 >= 0) return num3;
@@ -540,8 +540,8 @@ namespace FlexCel.XlsAdapter
             TSupBookRecord prepareInfo = books[triggerUtils.re7ed71fde9df48f2a25ed532caf6def3];
 
             bookName = prepareInfo.LoadClass();
-            sheetIndex = prepareInfo.l7cc54ab9124541faa068c871edf3e67d[nameIndex - 1].z8a63d151f3244319a74e4697c321eb6b;
-            return prepareInfo.l7cc54ab9124541faa068c871edf3e67d[nameIndex - 1].ub0405c08728c4e429888a9d7d784dc46;
+            sheetIndex = prepareInfo.ExternNames[nameIndex - 1].z8a63d151f3244319a74e4697c321eb6b;
+            return prepareInfo.ExternNames[nameIndex - 1].ub0405c08728c4e429888a9d7d784dc46;
         }
 
     }

@@ -259,7 +259,7 @@ namespace FlexCel.XlsAdapter
 
 			// Groups that are not PropertyNode, such as the pie group, keep no axis ids.
 			PropertyNode p = ChartGroups[ChartGroups.Count - 1] as PropertyNode;
-			if (p != null) p.md4c95154132049a6abffd298a8356ede = new long[] { modelId, childRelationId };
+			if (p != null) p.AxisIds = new long[] { modelId, childRelationId };
 		}
 
 		/// <summary>
@@ -290,7 +290,7 @@ namespace FlexCel.XlsAdapter
 			for (int i = 0; i < ChartGroups.Count; i++)
 			{
 				PropertyNode p = ChartGroups[i] as PropertyNode;
-				if (p != null && p.md4c95154132049a6abffd298a8356ede != null && p.md4c95154132049a6abffd298a8356ede.Length > 0) h.Add(p.md4c95154132049a6abffd298a8356ede[0]);
+				if (p != null && p.AxisIds != null && p.AxisIds.Length > 0) h.Add(p.AxisIds[0]);
 			}
 			return h;
 		}
@@ -322,7 +322,6 @@ namespace FlexCel.XlsAdapter
 
 		#region Members used under their hash names
 		// Each stands for the member named in its body.
-		internal ref List<TChartGroupBase> teef72948fd69490e9f22a53a234e511a => ref ChartGroups;
 		internal ref List<TXlsxChartAxis> ze1cf2ee1f3fa43399d902ada33c010db => ref Axes;
 		internal ref TObjectProperties z074b08e9667049d491365f4a1a63d60b => ref ShapeProperties;
 		internal ref Redirectable q0ed17e0540d24f9bbd84990b201bc1d7 => ref Layout;

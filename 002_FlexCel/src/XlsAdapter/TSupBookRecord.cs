@@ -494,7 +494,6 @@ namespace FlexCel.XlsAdapter
 
 		#region Members used under their hash names
 		// Each stands for the member named in its body.
-		internal ref TExternNameList l7cc54ab9124541faa068c871edf3e67d => ref ExternNames;
 		internal ref TKeptXmlElementList y51f8eed89b8841e198020ae55dc93129 => ref Bits;
 		internal bool nca9f3a528689418c82465a9eb790985e { get { return IsSelfReference; } }
 		internal bool c6105630c7c0149eea4fc78a164333b8b { get { return IsAddIn; } }

@@ -735,8 +735,6 @@ namespace FlexCel.XlsAdapter
 		#region Members used under their hash names
 		// Each stands for the field or member named in its body (the xlsx table writer and the table list use these names).
 		internal ref int d067438d507ee47f8815b0e84fd2dc06f => ref TableId;
-		internal ref string yc0e56c2c79fb4d3dae2fc36182372fe1 => ref TableName;
-		internal ref string p4bae3a539d5e48cfb9776d128bc5e060 => ref TableDisplayName;
 		internal ref string icd02b5db973a459b81244fda820c5174 => ref TableComment;
 		internal ref EnumMapper l21c7aab91a9b43dfab78bab0c4a707bd => ref QueryTablePart;
 		internal ToDoUtterances de91839323dfc4879b3806d2836bf0672 => QueryTable;

@@ -55,7 +55,7 @@ namespace FlexCel.XlsAdapter
                         ReplaceService(out chart.ubc1cda94b138434aa2e562fd9048e7cf);
                         break;
                     case "axId":
-                        MakeRed(ref chart.md4c95154132049a6abffd298a8356ede);
+                        MakeRed(ref chart.AxisIds);
                         break;
                     // Any name not matched here is handed to ReadLine together with the chart, so
                     // children this switch does not know are still passed on.
@@ -100,7 +100,7 @@ namespace FlexCel.XlsAdapter
                         GenShiftMask(ref chart.abd9d2e8360fe461fa8ffd82e4ac325c1);
                         break;
                     case "axId":
-                        MakeRed(ref chart.md4c95154132049a6abffd298a8356ede);
+                        MakeRed(ref chart.AxisIds);
                         break;
                     default:
                         ReadLine(chart);
@@ -221,7 +221,7 @@ namespace FlexCel.XlsAdapter
                         MarkType(ref chart.jd093e5165ecc4d4189f9017601462bbc);
                         break;
                     case "axId":
-                        MakeRed(ref chart.md4c95154132049a6abffd298a8356ede);
+                        MakeRed(ref chart.AxisIds);
                         break;
                     default:
                         ReadLine(chart);
@@ -537,7 +537,7 @@ namespace FlexCel.XlsAdapter
                     chart.qdf239dedb2b04dac81c1fa52e44babae = BoolComplex();
                     return;
                 case "axId":
-                    MakeRed(ref chart.md4c95154132049a6abffd298a8356ede);
+                    MakeRed(ref chart.AxisIds);
                     return;
                 case "grouping":
                     chart.v747bc96767524f4caf037d65c57fa3d4 = TryGetHistory();
@@ -873,7 +873,7 @@ namespace FlexCel.XlsAdapter
             switch (dataReader.OpenIdSelector())
             {
                 case "axId":
-                    MakeRed(ref chart.md4c95154132049a6abffd298a8356ede);
+                    MakeRed(ref chart.AxisIds);
                     return;
                 case "wireframe":
                     chart.xef14a192483244d89d67af098fb222f2 = EntireBuffer();

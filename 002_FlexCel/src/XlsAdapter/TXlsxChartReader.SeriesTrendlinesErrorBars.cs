@@ -24,7 +24,7 @@ JTokenToString (chart); } }
 /// Handles one child of the bar chart; the axId, grouping, varyColors, ser and dropLines names are
 /// read here and every other name is passed on to the shared chart reader.
 /// </summary>
-private void JTokenToString (FlexCel.XlsAdapter.TXlsxAreaChartBase chart) {  switch (dataReader.OpenIdSelector()) { case "axId": MakeRed( ref chart.md4c95154132049a6abffd298a8356ede);
+private void JTokenToString (FlexCel.XlsAdapter.TXlsxAreaChartBase chart) {  switch (dataReader.OpenIdSelector()) { case "axId": MakeRed( ref chart.AxisIds);
        return;  case "grouping": chart.ge02ab49cb6494f8cb5c68e47a50a399c = TryGetHistory();
        return;  case "varyColors": chart.yd44000f76fd84e7d9d17dde400181d05 = EntireBuffer();
        return;  case "ser": TestFileExists( ref chart.pa151dd8e23174952bf4360bcc124e841);

@@ -706,52 +706,52 @@ namespace FlexCel.XlsAdapter
                     case "areaChart":
                         // Area, line, bar and the other chart kinds all receive the same
                         // collection. Each reader adds to it rather than replacing it.
-                        ErrorMsg(plotArea.teef72948fd69490e9f22a53a234e511a);
+                        ErrorMsg(plotArea.ChartGroups);
                         break;
                     case "area3DChart":
-                        WhenAnyDynamic(plotArea.teef72948fd69490e9f22a53a234e511a);
+                        WhenAnyDynamic(plotArea.ChartGroups);
                         break;
                     case "lineChart":
-                        IsReferenced(plotArea.teef72948fd69490e9f22a53a234e511a);
+                        IsReferenced(plotArea.ChartGroups);
                         break;
                     case "line3DChart":
-                        SetLabel(plotArea.teef72948fd69490e9f22a53a234e511a);
+                        SetLabel(plotArea.ChartGroups);
                         break;
                     case "stockChart":
-                        TerminatePacks(plotArea.teef72948fd69490e9f22a53a234e511a);
+                        TerminatePacks(plotArea.ChartGroups);
                         break;
                     case "radarChart":
-                        NormalIf2(plotArea.teef72948fd69490e9f22a53a234e511a);
+                        NormalIf2(plotArea.ChartGroups);
                         break;
                     case "scatterChart":
-                        DefineType(plotArea.teef72948fd69490e9f22a53a234e511a);
+                        DefineType(plotArea.ChartGroups);
                         break;
                     case "pieChart":
-                        HasOwner(plotArea.teef72948fd69490e9f22a53a234e511a);
+                        HasOwner(plotArea.ChartGroups);
                         break;
                     case "pie3DChart":
-                        StatusMessage2(plotArea.teef72948fd69490e9f22a53a234e511a);
+                        StatusMessage2(plotArea.ChartGroups);
                         break;
                     case "doughnutChart":
-                        GetMimeType(plotArea.teef72948fd69490e9f22a53a234e511a);
+                        GetMimeType(plotArea.ChartGroups);
                         break;
                     case "barChart":
-                        BoxArg(plotArea.teef72948fd69490e9f22a53a234e511a);
+                        BoxArg(plotArea.ChartGroups);
                         break;
                     case "bar3DChart":
-                        PartialCycle2(plotArea.teef72948fd69490e9f22a53a234e511a);
+                        PartialCycle2(plotArea.ChartGroups);
                         break;
                     case "ofPieChart":
-                        LOWORD(plotArea.teef72948fd69490e9f22a53a234e511a);
+                        LOWORD(plotArea.ChartGroups);
                         break;
                     case "surfaceChart":
-                        Commands1(plotArea.teef72948fd69490e9f22a53a234e511a);
+                        Commands1(plotArea.ChartGroups);
                         break;
                     case "surface3DChart":
-                        CloseBrace(plotArea.teef72948fd69490e9f22a53a234e511a);
+                        CloseBrace(plotArea.ChartGroups);
                         break;
                     case "bubbleChart":
-                        CreateGet(plotArea.teef72948fd69490e9f22a53a234e511a);
+                        CreateGet(plotArea.ChartGroups);
                         break;
                     case "valAx":
                         // All four axis kinds write into one shared axis collection.

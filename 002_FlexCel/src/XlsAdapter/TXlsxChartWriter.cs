@@ -953,8 +953,8 @@ namespace FlexCel.XlsAdapter
 
             ParseGitConfig(data.q0ed17e0540d24f9bbd84990b201bc1d7, true);
 
-            for (int i = 0; i < data.teef72948fd69490e9f22a53a234e511a.Count; i++)
-                IsInRole(data.teef72948fd69490e9f22a53a234e511a[i]);
+            for (int i = 0; i < data.ChartGroups.Count; i++)
+                IsInRole(data.ChartGroups[i]);
             
             for (int i = 0; i < data.ze1cf2ee1f3fa43399d902ada33c010db.Count; i++)
                 TestCeil(data.ze1cf2ee1f3fa43399d902ada33c010db[i]);
@@ -1018,8 +1018,8 @@ namespace FlexCel.XlsAdapter
             context.Test1747("areaChart");
 
             GetNextValue(data);
-            TryPutRecord(data.md4c95154132049a6abffd298a8356ede);
-            EnsureState(data.r064cc64e3b7746c48b2cd76a138054d6);
+            TryPutRecord(data.AxisIds);
+            EnsureState(data.Flags);
 
             context.BothWays();
         }
@@ -1648,8 +1648,8 @@ namespace FlexCel.XlsAdapter
 
             GetNextValue(data);
             GridMouseEnter("gapDepth", data.u87fe8382199441adbaf3e6d0b1e81a9b);
-            TryPutRecord(data.md4c95154132049a6abffd298a8356ede);
-            EnsureState(data.r064cc64e3b7746c48b2cd76a138054d6);
+            TryPutRecord(data.AxisIds);
+            EnsureState(data.Flags);
 
             context.BothWays();
         }
@@ -1667,8 +1667,8 @@ namespace FlexCel.XlsAdapter
 
             GetNewEnum(data.dc374201d036a45599a89128ce22d5229);
 
-            TryPutRecord(data.md4c95154132049a6abffd298a8356ede);
-            EnsureState(data.r064cc64e3b7746c48b2cd76a138054d6);
+            TryPutRecord(data.AxisIds);
+            EnsureState(data.Flags);
 
             context.BothWays();
         }
@@ -1775,8 +1775,8 @@ namespace FlexCel.XlsAdapter
             DeleteDB("gapWidth", data.ud009fe980d964fdba25dcb89aaad461d);
             GridMouseEnter("gapDepth", data.pe04c28a753a6406d8a2bcfdce5963419); 
             ToColorBgra(data.kd00002bda0a24e60bdb68ea58c3c9075, false);
-            TryPutRecord(data.md4c95154132049a6abffd298a8356ede);
-            EnsureState(data.r064cc64e3b7746c48b2cd76a138054d6);
+            TryPutRecord(data.AxisIds);
+            EnsureState(data.Flags);
 
             context.BothWays();
         }
@@ -1792,8 +1792,8 @@ namespace FlexCel.XlsAdapter
             HasNoValue(data.ze65b5a56df514526ba07e27eb13d147d);
             if (data.j2ac955ceaa5340b1b1e6aaf3847234eb) ResolveForIL("marker", data.j2ac955ceaa5340b1b1e6aaf3847234eb);
             ResolveForIL("smooth", data.y2ee15762af834e369804e9edf52d39f0);
-            TryPutRecord(data.md4c95154132049a6abffd298a8356ede);
-            EnsureState(data.r064cc64e3b7746c48b2cd76a138054d6);
+            TryPutRecord(data.AxisIds);
+            EnsureState(data.Flags);
 
             context.BothWays();
         }
@@ -1863,8 +1863,8 @@ namespace FlexCel.XlsAdapter
 
             Casting(data);
             GridMouseEnter("gapDepth", data.oe719993915934fe8904b581e42ad7f06);
-            TryPutRecord(data.md4c95154132049a6abffd298a8356ede);
-            EnsureState(data.r064cc64e3b7746c48b2cd76a138054d6);
+            TryPutRecord(data.AxisIds);
+            EnsureState(data.Flags);
 
             context.BothWays();
         }
@@ -1877,7 +1877,7 @@ namespace FlexCel.XlsAdapter
 
             CompareLambda(data);
             YahooFinance("firstSliceAng", data.w6a432d54f1714321a5124efab2754c9b, 0, 360);
-            EnsureState(data.r064cc64e3b7746c48b2cd76a138054d6);
+            EnsureState(data.Flags);
 
             context.BothWays();
         }
@@ -1926,7 +1926,7 @@ namespace FlexCel.XlsAdapter
             context.Test1747("pie3DChart");
 
             CompareLambda(data);
-            EnsureState(data.r064cc64e3b7746c48b2cd76a138054d6);
+            EnsureState(data.Flags);
 
             context.BothWays();
         }
@@ -1940,7 +1940,7 @@ namespace FlexCel.XlsAdapter
             CompareLambda(data);
             YahooFinance("firstSliceAng", data.lfe308e7c5bc24387beffbf3c1b75ace0, 0, 360);
             ItemStar3("holeSize", data.b49441a8aa8d944f9a78870c1dd39e1f7);
-            EnsureState(data.r064cc64e3b7746c48b2cd76a138054d6);
+            EnsureState(data.Flags);
 
             context.BothWays();
         }
@@ -1968,7 +1968,7 @@ namespace FlexCel.XlsAdapter
             }
             ItemStar3("secondPieSize", data.n69c64aeb819146ad919d840acfaa14e3);
             GetNewEnum(data.dc988602daf1f469db0f9a9e606c89c80);
-            EnsureState(data.r064cc64e3b7746c48b2cd76a138054d6);
+            EnsureState(data.Flags);
 
             context.BothWays();
         }
@@ -2030,8 +2030,8 @@ namespace FlexCel.XlsAdapter
             HandleAwait(data.abd9d2e8360fe461fa8ffd82e4ac325c1);
             Backpatch(data.q0a518714d42f4766ad0ca6a582889a7e, false, false);
 
-            TryPutRecord(data.md4c95154132049a6abffd298a8356ede);
-            EnsureState(data.r064cc64e3b7746c48b2cd76a138054d6);
+            TryPutRecord(data.AxisIds);
+            EnsureState(data.Flags);
 
             context.BothWays();
         }
@@ -2092,8 +2092,8 @@ namespace FlexCel.XlsAdapter
             GenAssignLocal(data.jd093e5165ecc4d4189f9017601462bbc);
             Backpatch(data.q0a518714d42f4766ad0ca6a582889a7e, false, false);
 
-            TryPutRecord(data.md4c95154132049a6abffd298a8356ede);
-            EnsureState(data.r064cc64e3b7746c48b2cd76a138054d6);
+            TryPutRecord(data.AxisIds);
+            EnsureState(data.Flags);
 
             context.BothWays();
         }
@@ -2157,8 +2157,8 @@ namespace FlexCel.XlsAdapter
             context.Test1747("surfaceChart");
 
             StartImmCoord(data);
-            TryPutRecord(data.md4c95154132049a6abffd298a8356ede);
-            EnsureState(data.r064cc64e3b7746c48b2cd76a138054d6);
+            TryPutRecord(data.AxisIds);
+            EnsureState(data.Flags);
 
             context.BothWays();
         }
@@ -2220,8 +2220,8 @@ namespace FlexCel.XlsAdapter
             context.Test1747("surface3DChart");
             
             StartImmCoord(data);
-            TryPutRecord(data.md4c95154132049a6abffd298a8356ede);
-            EnsureState(data.r064cc64e3b7746c48b2cd76a138054d6);
+            TryPutRecord(data.AxisIds);
+            EnsureState(data.Flags);
 
             context.BothWays();
         }
@@ -2238,8 +2238,8 @@ namespace FlexCel.XlsAdapter
             OrderMembers("hiLowLines", data.l3a459469077b42fca59f5ced7acebb48);
             HasNoValue(data.ubc1cda94b138434aa2e562fd9048e7cf);
 
-            TryPutRecord(data.md4c95154132049a6abffd298a8356ede);
-            EnsureState(data.r064cc64e3b7746c48b2cd76a138054d6);
+            TryPutRecord(data.AxisIds);
+            EnsureState(data.Flags);
 
             context.BothWays();
         }
@@ -2257,8 +2257,8 @@ namespace FlexCel.XlsAdapter
             ResolveForIL("showNegBubbles", data.h15596f9898c94eacb51d1e60eb969210);
             EventPublished(data.sb227c49777bd423eb414d4c505753309);
 
-            TryPutRecord(data.md4c95154132049a6abffd298a8356ede);
-            EnsureState(data.r064cc64e3b7746c48b2cd76a138054d6);
+            TryPutRecord(data.AxisIds);
+            EnsureState(data.Flags);
 
             context.BothWays();
         }
@@ -2528,7 +2528,7 @@ namespace FlexCel.XlsAdapter
         private void AddLocations(TXlsxChartAxis data)
         {
             DrawHandler("axId", data.s41e9c59ab01d49f2880fb4e6d26a1f09);
-            AddToCache(data.f71cac769152d41e58ea8601dbf9b337b);
+            AddToCache(data.Scaling);
 
             ResolveForIL("delete", data.tb0dc758dd3404cd9832050551d2a7d3e);
             AddDistinct(data.ud5ec9fc65b5e423da34ee842b6d9bead);
@@ -2536,7 +2536,7 @@ namespace FlexCel.XlsAdapter
             OrderMembers("minorGridlines", data.p82ee05a856324f1bbf1959cd9007778c);
 
             EndBreakLease(data.t7d8a7a36705741bf9b2c37d3ade8d49d);
-            IsRLine(data.fae11391318624b3aba18cb9c3633f4bc);
+            IsRLine(data.NumberFormat);
             CanParse("majorTickMark", data.t6d00390b21054da0bdc6cda3bd3140cb);
             CanParse("minorTickMark", data.decae7d587cfc46ebbb333e99f0a1a4db);
             AddSecondary(data.yef9789b8891347e2bc1af42ef111c046);
@@ -2548,10 +2548,10 @@ namespace FlexCel.XlsAdapter
             
             // When this crossing mode is set, the numeric crossesAt is written. Otherwise the
             // named crossing is used, and one mode value writes no crossing element at all.
-            if (data.kfe144fdcaf1348df8db65baadd48596d == ProcessHelper.m9d5e923cd7b34665a04940e17fd81754)
+            if (data.Crosses == ProcessHelper.m9d5e923cd7b34665a04940e17fd81754)
                 DisplayModal("crossesAt", data.r9716ec3bc2ac4ab7b544264d712e0ed2);
             else
-                MapWithRemap1(data.kfe144fdcaf1348df8db65baadd48596d);
+                MapWithRemap1(data.Crosses);
         }
 
         private void AddToCache(TXlsxAxisScaling data)

@@ -104,7 +104,7 @@ namespace FlexCel.XlsAdapter
 
             fWriter.Test1747("comment");
 
-            fWriter.CheckBadFlags("ref", new TCellAddress(checked(row + 1), checked(comment.ecee690683b5e46d38415f6880e5920d4 + 1)));
+            fWriter.CheckBadFlags("ref", new TCellAddress(checked(row + 1), checked(comment.DstCol + 1)));
             fWriter.WhatIWantToDo("authorId", authors.WidenFrom(note.ComputeSHA256()));
 
             if (fNamespaces.ReferenceRef)
@@ -246,7 +246,7 @@ namespace FlexCel.XlsAdapter
             if (GcSt == null) return;
             TShapeOptionList shapeOptionList = GcSt.TestQuartz640();
 
-            sd4f6b6198ece4b5bb6b658f357b266d9(nRow, comment.ecee690683b5e46d38415f6880e5920d4, TObjectType.Comment, sheetData, GcSt, note.EnumTypeRefs(nRow, comment.ecee690683b5e46d38415f6880e5920d4, sheetData), note.CreateLabel(), note.GetDimensions(), shapeOptionList, true);
+            sd4f6b6198ece4b5bb6b658f357b266d9(nRow, comment.DstCol, TObjectType.Comment, sheetData, GcSt, note.EnumTypeRefs(nRow, comment.DstCol, sheetData), note.CreateLabel(), note.GetDimensions(), shapeOptionList, true);
         }
 
         private void s66b368661f08444898a0306a120783df(TSheet sheetData)
@@ -269,8 +269,8 @@ namespace FlexCel.XlsAdapter
                 TContainerRecord group = obj.d563a5293f58145e9bd3f9a41d0d93c5b.d563a5293f58145e9bd3f9a41d0d93c5b;
                 for (int i = 1; i < group.CommandCaches.p9851b6453f5d40edb1c6e2a6d281ce89; i++)
                 {
-                    TContainerRecord child = group.q2ce4a3eab480474b8b4cbc3bb6b9ef43[i] as TContainerRecord;
-                    if (child is PreludeScript) child = child.q2ce4a3eab480474b8b4cbc3bb6b9ef43[0] as TContainerRecord;
+                    TContainerRecord child = group.CommandCaches[i] as TContainerRecord;
+                    if (child is PreludeScript) child = child.CommandCaches[0] as TContainerRecord;
                     TClientData childObj = child.GetListRoot<TClientData>();
                     g5c4d93fd692546c6921fde3d65397734(sheetData, childObj);
                 }

@@ -363,8 +363,8 @@ namespace FlexCel.XlsAdapter
 		{
 			fWriter.UnboundType("table", false);
 			fWriter.FormatList("id", table.d067438d507ee47f8815b0e84fd2dc06f, -1);
-			fWriter.LoadBindings("name", table.yc0e56c2c79fb4d3dae2fc36182372fe1);
-			fWriter.XMLBody("displayName", table.p4bae3a539d5e48cfb9776d128bc5e060, false);
+			fWriter.LoadBindings("name", table.TableName);
+			fWriter.XMLBody("displayName", table.TableDisplayName, false);
 			fWriter.LoadBindings("comment", table.icd02b5db973a459b81244fda820c5174);
 
 			// Throws, reporting the table's name, when the first three values on the left add up
@@ -372,7 +372,7 @@ namespace FlexCel.XlsAdapter
 			// an exception here leaves a partly written table element.
 			if (table.FirstRow + table.i87656e7f41ea45f697e73736add7313c + table.u268e09711a4c4180901fcb47de8bf904 > table.LastRow)
 			{
-				XlsMessages.ThrowException(XlsErr.TablesMustHaveAtLeastOneRow, table.yc0e56c2c79fb4d3dae2fc36182372fe1);
+				XlsMessages.ThrowException(XlsErr.TablesMustHaveAtLeastOneRow, table.TableName);
 			}
 
 			fWriter.NotifyPaused("ref", table.h29b4afa446bc40ae982837d15df976d6(), false);

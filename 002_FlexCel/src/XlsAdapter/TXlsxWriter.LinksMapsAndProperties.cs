@@ -71,9 +71,9 @@ namespace FlexCel.XlsAdapter
 		private void WriteDefinedNames(TSupBookRecord info)
 		{
 			fWriter.Test1747("definedNames");
-			for (int i = 0; i < info.l7cc54ab9124541faa068c871edf3e67d.h3afd4e0c73584368a0ef42f3ce351f21; i = checked(i + 1))
+			for (int i = 0; i < info.ExternNames.h3afd4e0c73584368a0ef42f3ce351f21; i = checked(i + 1))
 			{
-				global::FlexCel.XlsAdapter.ObjectData objectData = info.l7cc54ab9124541faa068c871edf3e67d[i];
+				global::FlexCel.XlsAdapter.ObjectData objectData = info.ExternNames[i];
 				fWriter.Test1747("definedName");
 				fWriter.LoadBindings("name", objectData.ub0405c08728c4e429888a9d7d784dc46);
 				// A value of zero means the name belongs to the whole workbook and gets no
@@ -110,12 +110,12 @@ namespace FlexCel.XlsAdapter
 		{
 			// With no items there is nothing to tell a DDE link from an OLE link, so nothing is
 			// written.
-			if (info.l7cc54ab9124541faa068c871edf3e67d.h3afd4e0c73584368a0ef42f3ce351f21 == 0)
+			if (info.ExternNames.h3afd4e0c73584368a0ef42f3ce351f21 == 0)
 			{
 				return;
 			}
 			// Only the first item decides whether the whole link is written as DDE or OLE.
-			if (info.l7cc54ab9124541faa068c871edf3e67d[0].g4b5d396f4c6849bbb43bb0daff5af097)
+			if (info.ExternNames[0].g4b5d396f4c6849bbb43bb0daff5af097)
 			{
 				WriteDdeLink(linkText, info);
 				return;
@@ -144,9 +144,9 @@ namespace FlexCel.XlsAdapter
 			string service = linkText.Substring(0, num);
 			fWriter.LoadBindings("ddeService", service);
 			fWriter.Test1747("ddeItems");
-			for (int i = 0; i < info.l7cc54ab9124541faa068c871edf3e67d.h3afd4e0c73584368a0ef42f3ce351f21; i = checked(i + 1))
+			for (int i = 0; i < info.ExternNames.h3afd4e0c73584368a0ef42f3ce351f21; i = checked(i + 1))
 			{
-				global::FlexCel.XlsAdapter.ObjectData objectData = info.l7cc54ab9124541faa068c871edf3e67d[i];
+				global::FlexCel.XlsAdapter.ObjectData objectData = info.ExternNames[i];
 				fWriter.Test1747("ddeItem");
 				int flags = objectData.da24f94f57233450998374d042d04ea66;
 				fWriter.LoadBindings("name", objectData.ub0405c08728c4e429888a9d7d784dc46);
@@ -168,9 +168,9 @@ namespace FlexCel.XlsAdapter
 			fWriter.Test1747("oleLink");
 			WriteLinkTarget(linkText, "progId");
 			fWriter.Test1747("oleItems");
-			for (int i = 0; i < info.l7cc54ab9124541faa068c871edf3e67d.h3afd4e0c73584368a0ef42f3ce351f21; i = checked(i + 1))
+			for (int i = 0; i < info.ExternNames.h3afd4e0c73584368a0ef42f3ce351f21; i = checked(i + 1))
 			{
-				global::FlexCel.XlsAdapter.ObjectData objectData = info.l7cc54ab9124541faa068c871edf3e67d[i];
+				global::FlexCel.XlsAdapter.ObjectData objectData = info.ExternNames[i];
 				fWriter.Test1747("oleItem");
 				int flags = objectData.da24f94f57233450998374d042d04ea66;
 				fWriter.LoadBindings("name", objectData.ub0405c08728c4e429888a9d7d784dc46);

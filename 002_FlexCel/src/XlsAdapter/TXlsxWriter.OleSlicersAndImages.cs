@@ -458,7 +458,7 @@ namespace FlexCel.XlsAdapter
 
             for (int i = 0; i < images.rbe082e2e74f8485a939a1a3749d33754; i = checked(i + 1))
             {
-                TBseRecord image = (TBseRecord)images.q2ce4a3eab480474b8b4cbc3bb6b9ef43[i];
+                TBseRecord image = (TBseRecord)images.CommandCaches[i];
                 if (image.b5e55844437ed41309da149ab7d8dcba1 <= 0L)
                     continue;
                 p5762fd063245472ea78954710d1257d7(checked(offset + image.ProjectionRole), image);

@@ -384,12 +384,12 @@ namespace FlexCel.XlsAdapter
                 var group = shape.d563a5293f58145e9bd3f9a41d0d93c5b.d563a5293f58145e9bd3f9a41d0d93c5b;
                 for (int j = 1; j < group.CommandCaches.p9851b6453f5d40edb1c6e2a6d281ce89; j++)
                 {
-                    var listCon = group.q2ce4a3eab480474b8b4cbc3bb6b9ef43[j] as TContainerRecord;
+                    var listCon = group.CommandCaches[j] as TContainerRecord;
                     // Wrapped children are unwrapped to their first inner item before the shape is
                     // taken.
                     if (listCon is PreludeScript)
                     {
-                        listCon = listCon.q2ce4a3eab480474b8b4cbc3bb6b9ef43[0] as TContainerRecord;
+                        listCon = listCon.CommandCaches[0] as TContainerRecord;
                     }
 
                     var child = listCon.GetListRoot<TShapeOptionsRecord>();
@@ -435,10 +435,10 @@ namespace FlexCel.XlsAdapter
                 var group = shape.d563a5293f58145e9bd3f9a41d0d93c5b.d563a5293f58145e9bd3f9a41d0d93c5b;
                 for (int j = 1; j < group.CommandCaches.p9851b6453f5d40edb1c6e2a6d281ce89; j++)
                 {
-                    var listCon = group.q2ce4a3eab480474b8b4cbc3bb6b9ef43[j] as TContainerRecord;
+                    var listCon = group.CommandCaches[j] as TContainerRecord;
                     if (listCon is PreludeScript)
                     {
-                        listCon = listCon.q2ce4a3eab480474b8b4cbc3bb6b9ef43[0] as TContainerRecord;
+                        listCon = listCon.CommandCaches[0] as TContainerRecord;
                     }
 
                     var child = listCon.GetListRoot<TShapeOptionsRecord>();

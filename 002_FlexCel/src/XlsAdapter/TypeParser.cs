@@ -93,7 +93,7 @@ namespace FlexCel.XlsAdapter
 			// The flag is only ever raised here, never cleared; a 1x1 range leaves it unchanged.
 			if (!renderToken) renderToken = arrayMetrics.RowCount > 1 || arrayMetrics.ColCount>1;
 
-			TFormulaRecord itemDef = cellItem.pdb73925e2b3a4e9e85e0fe28933ba10d;
+			TFormulaRecord itemDef = cellItem.AsFormulaRecord;
 			if (itemDef == null) FlxMessages.ThrowException(FlxErr.ErrInternal);
 
 			// With an active-cell client the range is handed over whole and no cells are expanded.
@@ -112,7 +112,7 @@ namespace FlexCel.XlsAdapter
 						// Each covered cell shares the anchor's calc flags and its own row and
 						// column.
 						TFormulaRecord m = new TFormulaRecord(i, j, null, itemDef.BoundedLength(), null, null, (int)itemDef.PopupHeight, false, 0, itemDef.m36a054a246c94deeb0e65d537e5915c2);
-						parser.FindContact.GetBit(new TCellEntry(j, cellItem.aa4746012d3b24ebf8d0e08b760819ef9, m), i, activeSheetClient);
+						parser.FindContact.GetBit(new TCellEntry(j, cellItem.MinIdx, m), i, activeSheetClient);
 					}
 		}
 

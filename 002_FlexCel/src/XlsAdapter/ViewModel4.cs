@@ -71,19 +71,19 @@ namespace FlexCel.XlsAdapter
 			wr.Test1747("c");
 			// Column and row are both converted to 1-based, e.g. column 0 and row 4 give the
 			// reference A5.
-			string cellRef = TCellAddress.EncodeColumn(block.ecee690683b5e46d38415f6880e5920d4 + 1) + Convert.ToString(row + 1, CultureInfo.InvariantCulture);
+			string cellRef = TCellAddress.EncodeColumn(block.DstCol + 1) + Convert.ToString(row + 1, CultureInfo.InvariantCulture);
             wr.LoadBindings("r", cellRef);
 
-			if (block.aa4746012d3b24ebf8d0e08b760819ef9 != 0)
+			if (block.MinIdx != 0)
 			{
-				wr.WhatIWantToDo("s", block.aa4746012d3b24ebf8d0e08b760819ef9);
+				wr.WhatIWantToDo("s", block.MinIdx);
 			}
 
 			bool w = false;
 			// The per-format flag is read only for a format index above zero that lies inside the
 			// array; otherwise it stays false.
-			if (hasCustomHeight != null && block.aa4746012d3b24ebf8d0e08b760819ef9 > 0 && block.aa4746012d3b24ebf8d0e08b760819ef9 < hasCustomHeight.Length)
-				w = hasCustomHeight[block.aa4746012d3b24ebf8d0e08b760819ef9];
+			if (hasCustomHeight != null && block.MinIdx > 0 && block.MinIdx < hasCustomHeight.Length)
+				w = hasCustomHeight[block.MinIdx];
 
             block.AtomHat1(wr, row, cells, new MetadataTable(writeCustomHeight, w, writeData));
 

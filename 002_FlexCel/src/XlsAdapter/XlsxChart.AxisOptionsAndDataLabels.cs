@@ -35,7 +35,7 @@ namespace FlexCel.XlsAdapter
             {
                 ret |= TCategoryAxisOptions.AutoBase;
             }
-            if (cat.kfe144fdcaf1348df8db65baadd48596d == ProcessHelper.n9a42f8eed2704714b20440f46cc44ff5) 
+            if (cat.Crosses == ProcessHelper.n9a42f8eed2704714b20440f46cc44ff5) 
             {
                 ret |= TCategoryAxisOptions.AutoCrossDate;
             }
@@ -117,13 +117,13 @@ namespace FlexCel.XlsAdapter
             int maximum = serAxis.h271a4bd45b34419daba0431b4f1a6325 != null ? checked((int)serAxis.h271a4bd45b34419daba0431b4f1a6325) : 0;
         
             // Both bounds are forced to at least 1, so a missing value or 0 becomes 1.
-            return new TAxisRangeOptions(Math.Max(1, minimum), Math.Max(1, maximum), GetLoginUrl(axis), axis.kfe144fdcaf1348df8db65baadd48596d == ProcessHelper.m490c399fe395429cbd95fa5075f082d0, serAxis.f71cac769152d41e58ea8601dbf9b337b.bc86814ba9b9d4cfbaa7c30a8d0608d39 == TXlsxAxisOrientation.j40a0190d4b3942c288d2e928102433c4, !serAxis.w881d9a509e9344a29f77492b6c3fcb29); 
+            return new TAxisRangeOptions(Math.Max(1, minimum), Math.Max(1, maximum), GetLoginUrl(axis), axis.Crosses == ProcessHelper.m490c399fe395429cbd95fa5075f082d0, serAxis.Scaling.bc86814ba9b9d4cfbaa7c30a8d0608d39 == TXlsxAxisOrientation.j40a0190d4b3942c288d2e928102433c4, !serAxis.w881d9a509e9344a29f77492b6c3fcb29); 
         }
 
         private TAxisRangeOptions Grouping2(TXlsxDateAxis dateAxis, TXlsxChartAxis axis)
         {
             //xlsx files do not have minimum and maximum for category axis, so they will be always 1,1.
-            return new TAxisRangeOptions(1, 1, GetLoginUrl(axis), axis.kfe144fdcaf1348df8db65baadd48596d == ProcessHelper.m490c399fe395429cbd95fa5075f082d0, dateAxis.f71cac769152d41e58ea8601dbf9b337b.bc86814ba9b9d4cfbaa7c30a8d0608d39 == TXlsxAxisOrientation.j40a0190d4b3942c288d2e928102433c4, true);  
+            return new TAxisRangeOptions(1, 1, GetLoginUrl(axis), axis.Crosses == ProcessHelper.m490c399fe395429cbd95fa5075f082d0, dateAxis.Scaling.bc86814ba9b9d4cfbaa7c30a8d0608d39 == TXlsxAxisOrientation.j40a0190d4b3942c288d2e928102433c4, true);  
         }
 
         private TAxisRangeOptions GetMatches(LeafVFuncOff catAxis, TXlsxChartAxis axis)
@@ -133,7 +133,7 @@ namespace FlexCel.XlsAdapter
         
             // Both bounds are clamped to at least 1, so a missing value or 0 becomes 1; the
             // checked casts throw on values outside the int range instead of wrapping.
-            return new TAxisRangeOptions(Math.Max(1, minimum), Math.Max(1, maximum), GetLoginUrl(axis), axis.kfe144fdcaf1348df8db65baadd48596d == ProcessHelper.m490c399fe395429cbd95fa5075f082d0, catAxis.f71cac769152d41e58ea8601dbf9b337b.bc86814ba9b9d4cfbaa7c30a8d0608d39 == TXlsxAxisOrientation.j40a0190d4b3942c288d2e928102433c4, true);  
+            return new TAxisRangeOptions(Math.Max(1, minimum), Math.Max(1, maximum), GetLoginUrl(axis), axis.Crosses == ProcessHelper.m490c399fe395429cbd95fa5075f082d0, catAxis.Scaling.bc86814ba9b9d4cfbaa7c30a8d0608d39 == TXlsxAxisOrientation.j40a0190d4b3942c288d2e928102433c4, true);  
         }
 
         private bool GetLoginUrl(TXlsxChartAxis axis)
@@ -271,11 +271,11 @@ namespace FlexCel.XlsAdapter
         {
             TValueAxisOptions ret = TValueAxisOptions.None;
 
-            if (!valAxis.f71cac769152d41e58ea8601dbf9b337b.y8124c36ec772452d8a50366aabc8783e.HasValue) 
+            if (!valAxis.Scaling.y8124c36ec772452d8a50366aabc8783e.HasValue) 
             {
                 ret |= TValueAxisOptions.AutoMin;
             }
-            if (!valAxis.f71cac769152d41e58ea8601dbf9b337b.h8677b84722064723b51d312d2f20c03d.HasValue) 
+            if (!valAxis.Scaling.h8677b84722064723b51d312d2f20c03d.HasValue) 
             {
                 ret |= TValueAxisOptions.AutoMax;
             }
@@ -287,21 +287,21 @@ namespace FlexCel.XlsAdapter
             {
                 ret |= TValueAxisOptions.AutoMinor;
             }
-            if (axis.kfe144fdcaf1348df8db65baadd48596d == ProcessHelper.n9a42f8eed2704714b20440f46cc44ff5) 
+            if (axis.Crosses == ProcessHelper.n9a42f8eed2704714b20440f46cc44ff5) 
             {
                 ret |= TValueAxisOptions.AutoCross;
             }
 
-            if (valAxis.f71cac769152d41e58ea8601dbf9b337b.ad22bb1f60f2c4d65bd906841325b9dd2 != 0) 
+            if (valAxis.Scaling.ad22bb1f60f2c4d65bd906841325b9dd2 != 0) 
             {
                 ret |= TValueAxisOptions.LogScale;
             }
-            if (valAxis.f71cac769152d41e58ea8601dbf9b337b.bc86814ba9b9d4cfbaa7c30a8d0608d39 == TXlsxAxisOrientation.j40a0190d4b3942c288d2e928102433c4) 
+            if (valAxis.Scaling.bc86814ba9b9d4cfbaa7c30a8d0608d39 == TXlsxAxisOrientation.j40a0190d4b3942c288d2e928102433c4) 
             {
                 ret |= TValueAxisOptions.Reverse;
             }
             
-            if (axis.kfe144fdcaf1348df8db65baadd48596d == ProcessHelper.m490c399fe395429cbd95fa5075f082d0) 
+            if (axis.Crosses == ProcessHelper.m490c399fe395429cbd95fa5075f082d0) 
             {
                 ret |= TValueAxisOptions.MaxCross;
             }
@@ -318,9 +318,9 @@ namespace FlexCel.XlsAdapter
             // pointCount is the running total of items in earlier groups, so item i of this group
             // gets the global index pointCount + i. checked makes the total throw instead of
             // wrapping.
-            for (int sc =  0; sc < u8b12c57f830c450cba4d9cdebffa9c69.CLIHeader.teef72948fd69490e9f22a53a234e511a.Count; sc++)
+            for (int sc =  0; sc < u8b12c57f830c450cba4d9cdebffa9c69.CLIHeader.ChartGroups.Count; sc++)
             {
-                TChartGroupBase group = u8b12c57f830c450cba4d9cdebffa9c69.CLIHeader.teef72948fd69490e9f22a53a234e511a[sc];
+                TChartGroupBase group = u8b12c57f830c450cba4d9cdebffa9c69.CLIHeader.ChartGroups[sc];
                 for (int i = 0; i < group.Different(); i++)
                 {
                     OpenIdButton dataLabel = group.GetPayload(i) as OpenIdButton;

@@ -208,16 +208,16 @@ namespace FlexCel.XlsAdapter
 					if (label.SeriesIndex < 0 || label.SeriesIndex >= rows.Count) return;
 					int r = rows[label.SeriesIndex];
 					int c = cols[label.SeriesIndex];
-					OpenIdButton series = u8b12c57f830c450cba4d9cdebffa9c69.CLIHeader.teef72948fd69490e9f22a53a234e511a[r].GetPayload(c) as OpenIdButton;
+					OpenIdButton series = u8b12c57f830c450cba4d9cdebffa9c69.CLIHeader.ChartGroups[r].GetPayload(c) as OpenIdButton;
 					if (series != null)
 					{
 						if (label.DataPointIndex < 0)
 						{
-							AddKeyToIndex(series, label, u8b12c57f830c450cba4d9cdebffa9c69.CLIHeader.teef72948fd69490e9f22a53a234e511a[r].cb534de71ac91403b9cc496cffd5c6780);
+							AddKeyToIndex(series, label, u8b12c57f830c450cba4d9cdebffa9c69.CLIHeader.ChartGroups[r].cb534de71ac91403b9cc496cffd5c6780);
 						}
 						else
 						{
-							GetMemberProps(series, label, u8b12c57f830c450cba4d9cdebffa9c69.CLIHeader.teef72948fd69490e9f22a53a234e511a[r].cb534de71ac91403b9cc496cffd5c6780);
+							GetMemberProps(series, label, u8b12c57f830c450cba4d9cdebffa9c69.CLIHeader.ChartGroups[r].cb534de71ac91403b9cc496cffd5c6780);
 						}
 					}
 				}
@@ -237,7 +237,7 @@ namespace FlexCel.XlsAdapter
 			CheckRange(chartIndex, 1, SubchartCount, FlxParam.SeriesIndex);			
 			CheckRange(seriesIndex, 1, SeriesInSubchart(chartIndex), FlxParam.SeriesIndex);
 
-            OpenIdButton user = u8b12c57f830c450cba4d9cdebffa9c69.CLIHeader.teef72948fd69490e9f22a53a234e511a[chartIndex - 1].GetPayload(seriesIndex - 1) as OpenIdButton;
+            OpenIdButton user = u8b12c57f830c450cba4d9cdebffa9c69.CLIHeader.ChartGroups[chartIndex - 1].GetPayload(seriesIndex - 1) as OpenIdButton;
 			// A series with no label range gives an empty range rather than null.
 			if (user == null || user.ye379f7d438bb4fe1a604255bae35b7b3 == null) return new TDataLabelsRange();			
 
@@ -258,7 +258,7 @@ namespace FlexCel.XlsAdapter
         /// <param name="value">The value to set</param>
         public override void SetDataLabelsRange(int chartIndex, int seriesIndex, TDataLabelsRange value)
         {
-            OpenIdButton user = u8b12c57f830c450cba4d9cdebffa9c69.CLIHeader.teef72948fd69490e9f22a53a234e511a[chartIndex - 1].GetPayload(seriesIndex - 1) as OpenIdButton;
+            OpenIdButton user = u8b12c57f830c450cba4d9cdebffa9c69.CLIHeader.ChartGroups[chartIndex - 1].GetPayload(seriesIndex - 1) as OpenIdButton;
             if (user == null) return;
 
             int sheetIndex = Workbook.GetSheetIndexFromID(CurrentSheet);
@@ -380,9 +380,9 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         private void SmartBind(List<int> chartIndexes, List<int> seriesIndexes)
 		{
-			for (int i = 0; i < u8b12c57f830c450cba4d9cdebffa9c69.CLIHeader.teef72948fd69490e9f22a53a234e511a.Count; i++)
+			for (int i = 0; i < u8b12c57f830c450cba4d9cdebffa9c69.CLIHeader.ChartGroups.Count; i++)
 			{
-				TChartGroupBase record = u8b12c57f830c450cba4d9cdebffa9c69.CLIHeader.teef72948fd69490e9f22a53a234e511a[i];
+				TChartGroupBase record = u8b12c57f830c450cba4d9cdebffa9c69.CLIHeader.ChartGroups[i];
 				if (record != null)
 				{
 					// Each subchart gets a fresh label container and each series has its labels

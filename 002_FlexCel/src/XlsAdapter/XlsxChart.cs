@@ -304,8 +304,8 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		private void SwapAxisSides(PropertyNode group)
 		{
-			if (group.md4c95154132049a6abffd298a8356ede == null) return;
-			foreach (long id in group.md4c95154132049a6abffd298a8356ede)
+			if (group.AxisIds == null) return;
+			foreach (long id in group.AxisIds)
 			{
 				int i = loginPage.CLIHeader.TestParam(id);
 				if (i < 0) continue;

@@ -169,10 +169,10 @@ namespace FlexCel.XlsAdapter
                 for (int j = list.Count - 1; j >= 0; j--)
                 {
                     TCellEntry cell = list[j];
-                    if (cell.ecee690683b5e46d38415f6880e5920d4 >= firstCol && cell.ecee690683b5e46d38415f6880e5920d4 <= lastCol)
+                    if (cell.DstCol >= firstCol && cell.DstCol <= lastCol)
                     {
                         int pos;
-                        if (!this[i - b].CreateMessage(cell.ecee690683b5e46d38415f6880e5920d4, out pos))
+                        if (!this[i - b].CreateMessage(cell.DstCol, out pos))
                         {
                             list.ParseDouble(j);
                             this[i - b].CredEnumerate(pos, cell);
@@ -206,10 +206,10 @@ namespace FlexCel.XlsAdapter
                 for (int j = list.Count - 1; j >= 0; j--)
                 {
                     TCellEntry cell = list[j];
-                    if (cell.ecee690683b5e46d38415f6880e5920d4 < leftCol || cell.ecee690683b5e46d38415f6880e5920d4 > rightCol)
+                    if (cell.DstCol < leftCol || cell.DstCol > rightCol)
                     {
                         int pos;
-                        if (!targetList.CreateMessage(cell.ecee690683b5e46d38415f6880e5920d4, out pos))
+                        if (!targetList.CreateMessage(cell.DstCol, out pos))
                         {
                             list.ParseDouble(j);
                             targetList.CredEnumerate(pos, cell);
@@ -271,7 +271,7 @@ namespace FlexCel.XlsAdapter
                                 // and are not copied.
                                 if ((incMode == TRangeCopyMode.OnlyFormulas || incMode == TRangeCopyMode.OnlyFormulasAndNoObjects) && !oldList[i].l0cc590596c57404184d4fd7a08a1a253) continue;
 
-                                if (oldList[i].ecee690683b5e46d38415f6880e5920d4 >= oldCellRange.Left && oldList[i].ecee690683b5e46d38415f6880e5920d4 <= oldCellRange.Right)
+                                if (oldList[i].DstCol >= oldCellRange.Left && oldList[i].DstCol <= oldCellRange.Right)
                                 {
                                     // For example, with Left 3 and leftShift 10 this gives 7,
                                     // which moves a cell from column 3 to column 10.
@@ -280,13 +280,13 @@ namespace FlexCel.XlsAdapter
                                     TCellEntry r;
                                     if (incMode == TRangeCopyMode.Formats && oldList[i].dbef2d4ca7169441fb1d92aeebaf536b5)
                                     {
-                                        r = TCellEntry.GetRouteData(oldList[i].ecee690683b5e46d38415f6880e5920d4 + leftShift2, oldList[i].aa4746012d3b24ebf8d0e08b760819ef9);
-                                        xf = oldList[i].ecee690683b5e46d38415f6880e5920d4;
+                                        r = TCellEntry.GetRouteData(oldList[i].DstCol + leftShift2, oldList[i].MinIdx);
+                                        xf = oldList[i].DstCol;
                                     }
                                     else
                                     {
-                                        r = oldList[i].EnsureEditable(wb, oldList[i].ecee690683b5e46d38415f6880e5920d4 + leftShift2);
-                                        xf = oldList[i].ecee690683b5e46d38415f6880e5920d4;
+                                        r = oldList[i].EnsureEditable(wb, oldList[i].DstCol + leftShift2);
+                                        xf = oldList[i].DstCol;
                                     }
                                     int dh = 0;
                                     // When the source sits at or below the insertion point and the
@@ -353,11 +353,11 @@ namespace FlexCel.XlsAdapter
                                 TCellEntry c;
                                 if (incMode == TRangeCopyMode.Formats && SetKeywordRole[i][idx].dbef2d4ca7169441fb1d92aeebaf536b5)
                                 {
-                                    c = TCellEntry.GetRouteData(checked(SetKeywordRole[i][idx].ecee690683b5e46d38415f6880e5920d4 + leftShift2), SetKeywordRole[i][idx].aa4746012d3b24ebf8d0e08b760819ef9);
+                                    c = TCellEntry.GetRouteData(checked(SetKeywordRole[i][idx].DstCol + leftShift2), SetKeywordRole[i][idx].MinIdx);
                                 }
                                 else
                                 {
-                                    c = SetKeywordRole[i][idx].EnsureEditable(wb, checked(SetKeywordRole[i][idx].ecee690683b5e46d38415f6880e5920d4 + leftShift2));
+                                    c = SetKeywordRole[i][idx].EnsureEditable(wb, checked(SetKeywordRole[i][idx].DstCol + leftShift2));
                                 }
 
                                 c.TestLength7(oldCellRange, i, checked(maxDiff - oldCellRange.Top), leftShift2, wb);
@@ -374,7 +374,7 @@ namespace FlexCel.XlsAdapter
                                 // CreateMessage is only used here to find the insert position; the
                                 // result is ignored, so an existing cell in that slot is not
                                 // replaced.
-                                this[i + maxDiff - oldCellRange.Top].CreateMessage(c.ecee690683b5e46d38415f6880e5920d4, out idx);
+                                this[i + maxDiff - oldCellRange.Top].CreateMessage(c.DstCol, out idx);
                                 this[i + maxDiff - oldCellRange.Top].CredEnumerate(idx, c);
                             }
                         }
@@ -478,7 +478,7 @@ namespace FlexCel.XlsAdapter
                 {
                     for (int pos = lastRow - 1; pos >= oldRange.Top; pos--)
                         for (int i = this[pos].Count - 1; i >= 0; i--)
-                            if (oldRange.HasCol(this[pos][i].ecee690683b5e46d38415f6880e5920d4))
+                            if (oldRange.HasCol(this[pos][i].DstCol))
                             {
                                 this[pos].IsKeyDown1(i);
                             }
@@ -498,7 +498,7 @@ namespace FlexCel.XlsAdapter
                     int i = startPos;
                     while (i < this[rowTarget].Count)
                     {
-                        if (oldRange.HasCol(this[rowTarget][i].ecee690683b5e46d38415f6880e5920d4))
+                        if (oldRange.HasCol(this[rowTarget][i].DstCol))
                         {
                             this[rowTarget].IsKeyDown1(i);
                         }
@@ -530,7 +530,7 @@ namespace FlexCel.XlsAdapter
             if (lastRow > oc35139c6e941408bae3911419038ee0c) lastRow = oc35139c6e941408bae3911419038ee0c;
             for (int pos = lastRow - 1; pos >= range.Top; pos--)
                 for (int i = this[pos].Count - 1; i >= 0; i--)
-                    if (range.HasCol(this[pos][i].ecee690683b5e46d38415f6880e5920d4))
+                    if (range.HasCol(this[pos][i].DstCol))
                     {
                         this[pos].IsKeyDown1(i);
                     }
@@ -546,11 +546,11 @@ namespace FlexCel.XlsAdapter
             if (lastRow > oc35139c6e941408bae3911419038ee0c) lastRow = oc35139c6e941408bae3911419038ee0c;
             for (int pos = lastRow - 1; pos >= range.Top; pos--)
                 for (int i = this[pos].Count - 1; i >= 0; i--)
-                    if (range.HasCol(this[pos][i].ecee690683b5e46d38415f6880e5920d4))
+                    if (range.HasCol(this[pos][i].DstCol))
                     {
                         QueueRequest list = this[pos];
                         TCellEntry c = list[i];
-                        if (!c.b681decd9f502475fb7b6e7fd53a9fb01) list[i] = TCellEntry.GetRouteData(c.ecee690683b5e46d38415f6880e5920d4, c.aa4746012d3b24ebf8d0e08b760819ef9);
+                        if (!c.b681decd9f502475fb7b6e7fd53a9fb01) list[i] = TCellEntry.GetRouteData(c.DstCol, c.MinIdx);
                     }
         }
 
@@ -603,7 +603,7 @@ namespace FlexCel.XlsAdapter
                         {
                             for (int j = 0; j < oldList.Count; j++)
                             {
-                                TFormulaRecord x = oldList[j].pdb73925e2b3a4e9e85e0fe28933ba10d;
+                                TFormulaRecord x = oldList[j].AsFormulaRecord;
                                 if (x != null) x.NeedsId(oldRange, i0, lastR, colShift - oldRange.Left, wb);
                             }
                         }
@@ -635,11 +635,11 @@ namespace FlexCel.XlsAdapter
                     if (targetList != null)
                     {
                         for (int r = targetList.Count - 1; r >= 0; r--)
-                            if (newCellRange.HasCol(targetList[r].ecee690683b5e46d38415f6880e5920d4))
+                            if (newCellRange.HasCol(targetList[r].DstCol))
                             {
                                 // Cells that lie in both the old and the new range are kept here,
                                 // because they will be moved out as sources.
-                                if (oldRange.HasCol(targetList[r].ecee690683b5e46d38415f6880e5920d4) && oldRange.HasRow(i0 + lastR))
+                                if (oldRange.HasCol(targetList[r].DstCol) && oldRange.HasRow(i0 + lastR))
                                 {
                                     continue;
                                 }
@@ -653,7 +653,7 @@ namespace FlexCel.XlsAdapter
                             TCellEntry[] s = new TCellEntry[srcList.Count];
                             int cnt2 = 0;
                             for (int j = srcList.Count - 1; j >= 0; j--)
-                                if (oldRange.HasCol(srcList[j].ecee690683b5e46d38415f6880e5920d4))
+                                if (oldRange.HasCol(srcList[j].DstCol))
                                 {
                                     s[cnt2] = srcList[j].HasValidClaims(colShift - oldRange.Left);
                                     cnt2++;
@@ -663,7 +663,7 @@ namespace FlexCel.XlsAdapter
                             for (int j = 0; j < cnt2; j++)
                             {
                                 int pos;
-                                if (targetList.CreateMessage(s[j].ecee690683b5e46d38415f6880e5920d4, out pos))
+                                if (targetList.CreateMessage(s[j].DstCol, out pos))
                                 {
                                     // The cell being replaced is released first.
                                     targetList[pos].GetCountBasic();
@@ -678,9 +678,9 @@ namespace FlexCel.XlsAdapter
                         {
                             for (int j = 0; j < targetList.Count; j++)
                             {
-                                TFormulaRecord x = targetList[j].pdb73925e2b3a4e9e85e0fe28933ba10d;
+                                TFormulaRecord x = targetList[j].AsFormulaRecord;
                                 // Only the moved cells: the row's cells outside the new range stay where they are.
-                                if (x != null && newCellRange.HasCol(targetList[j].ecee690683b5e46d38415f6880e5920d4)) x.NeedsId(oldRange, i0, lastR, colShift - oldRange.Left, wb);
+                                if (x != null && newCellRange.HasCol(targetList[j].DstCol)) x.NeedsId(oldRange, i0, lastR, colShift - oldRange.Left, wb);
                             }
                         }
                     }

@@ -24,16 +24,16 @@ namespace FlexCel.XlsAdapter
 
 		void TransformCall(TXlsxChartAxis xmlAxis, TValueAxis valueAxis, TBaseAxis crossAxis)
 		{
-			xmlAxis.f71cac769152d41e58ea8601dbf9b337b = new TXlsxAxisScaling();
+			xmlAxis.Scaling = new TXlsxAxisScaling();
 
 			// Zero marks a linear scale here; LogBase is written only when LogScale is set, so a
 			// stale base on a linear axis is not carried over.
-			xmlAxis.f71cac769152d41e58ea8601dbf9b337b.ad22bb1f60f2c4d65bd906841325b9dd2 = (valueAxis.AxisOptions & TValueAxisOptions.LogScale) != 0 ? valueAxis.LogBase : 0;
-			if ((valueAxis.AxisOptions & TValueAxisOptions.Reverse) != 0) xmlAxis.f71cac769152d41e58ea8601dbf9b337b.bc86814ba9b9d4cfbaa7c30a8d0608d39 = TXlsxAxisOrientation.j40a0190d4b3942c288d2e928102433c4;
+			xmlAxis.Scaling.ad22bb1f60f2c4d65bd906841325b9dd2 = (valueAxis.AxisOptions & TValueAxisOptions.LogScale) != 0 ? valueAxis.LogBase : 0;
+			if ((valueAxis.AxisOptions & TValueAxisOptions.Reverse) != 0) xmlAxis.Scaling.bc86814ba9b9d4cfbaa7c30a8d0608d39 = TXlsxAxisOrientation.j40a0190d4b3942c288d2e928102433c4;
 			// Explicit limits are written only when the Auto flag is clear. A limit left unset
 			// means the limit is automatic, which is how FromNewFormat reads it back.
-			if ((valueAxis.AxisOptions & TValueAxisOptions.AutoMax) == 0) xmlAxis.f71cac769152d41e58ea8601dbf9b337b.h8677b84722064723b51d312d2f20c03d = valueAxis.Max;
-			if ((valueAxis.AxisOptions & TValueAxisOptions.AutoMin) == 0) xmlAxis.f71cac769152d41e58ea8601dbf9b337b.y8124c36ec772452d8a50366aabc8783e = valueAxis.Min;
+			if ((valueAxis.AxisOptions & TValueAxisOptions.AutoMax) == 0) xmlAxis.Scaling.h8677b84722064723b51d312d2f20c03d = valueAxis.Max;
+			if ((valueAxis.AxisOptions & TValueAxisOptions.AutoMin) == 0) xmlAxis.Scaling.y8124c36ec772452d8a50366aabc8783e = valueAxis.Min;
 
 			// The shared settings run first, so a crossing mode set from the opposite axis takes
 			// precedence over the fallback below.
@@ -41,29 +41,29 @@ namespace FlexCel.XlsAdapter
 
 			// The fallback applies only when RunTestIn left the crossing mode at its default. In
 			// that case AutoCross on this axis wins over a cross at the maximum of the other axis.
-			if (xmlAxis.kfe144fdcaf1348df8db65baadd48596d == default(ProcessHelper))
+			if (xmlAxis.Crosses == default(ProcessHelper))
 			{
-				if ((valueAxis.AxisOptions & TValueAxisOptions.AutoCross) != 0) xmlAxis.kfe144fdcaf1348df8db65baadd48596d = ProcessHelper.n9a42f8eed2704714b20440f46cc44ff5;
-				else if (VisitListInit(crossAxis)) xmlAxis.kfe144fdcaf1348df8db65baadd48596d = ProcessHelper.m490c399fe395429cbd95fa5075f082d0;
+				if ((valueAxis.AxisOptions & TValueAxisOptions.AutoCross) != 0) xmlAxis.Crosses = ProcessHelper.n9a42f8eed2704714b20440f46cc44ff5;
+				else if (VisitListInit(crossAxis)) xmlAxis.Crosses = ProcessHelper.m490c399fe395429cbd95fa5075f082d0;
 			}
 		}
 
 		void GetRegex(TXlsxChartAxis xmlAxis, TCategoryAxis categoryAxis, TBaseAxis crossAxis)
 		{
-			xmlAxis.f71cac769152d41e58ea8601dbf9b337b = new TXlsxAxisScaling();
+			xmlAxis.Scaling = new TXlsxAxisScaling();
 
-			if (categoryAxis.RangeOptions != null && categoryAxis.RangeOptions.ReverseCategories) xmlAxis.f71cac769152d41e58ea8601dbf9b337b.bc86814ba9b9d4cfbaa7c30a8d0608d39 = TXlsxAxisOrientation.j40a0190d4b3942c288d2e928102433c4;
-			if ((categoryAxis.AxisOptions & TCategoryAxisOptions.AutoMax) == 0) xmlAxis.f71cac769152d41e58ea8601dbf9b337b.h8677b84722064723b51d312d2f20c03d = categoryAxis.Max;
-			if ((categoryAxis.AxisOptions & TCategoryAxisOptions.AutoMin) == 0) xmlAxis.f71cac769152d41e58ea8601dbf9b337b.y8124c36ec772452d8a50366aabc8783e = categoryAxis.Min;
+			if (categoryAxis.RangeOptions != null && categoryAxis.RangeOptions.ReverseCategories) xmlAxis.Scaling.bc86814ba9b9d4cfbaa7c30a8d0608d39 = TXlsxAxisOrientation.j40a0190d4b3942c288d2e928102433c4;
+			if ((categoryAxis.AxisOptions & TCategoryAxisOptions.AutoMax) == 0) xmlAxis.Scaling.h8677b84722064723b51d312d2f20c03d = categoryAxis.Max;
+			if ((categoryAxis.AxisOptions & TCategoryAxisOptions.AutoMin) == 0) xmlAxis.Scaling.y8124c36ec772452d8a50366aabc8783e = categoryAxis.Min;
 
 			RunTestIn(xmlAxis, categoryAxis, crossAxis);
 
 			// As in the value-axis path, this fallback applies only when RunTestIn left the
 			// crossing mode at its default.
-			if (xmlAxis.kfe144fdcaf1348df8db65baadd48596d == default(ProcessHelper))
+			if (xmlAxis.Crosses == default(ProcessHelper))
 			{
-				if ((categoryAxis.AxisOptions & TCategoryAxisOptions.DateAxis) != 0 && (categoryAxis.AxisOptions & TCategoryAxisOptions.AutoCrossDate) != 0) xmlAxis.kfe144fdcaf1348df8db65baadd48596d = ProcessHelper.n9a42f8eed2704714b20440f46cc44ff5;
-				else if (VisitListInit(crossAxis)) xmlAxis.kfe144fdcaf1348df8db65baadd48596d = ProcessHelper.m490c399fe395429cbd95fa5075f082d0;
+				if ((categoryAxis.AxisOptions & TCategoryAxisOptions.DateAxis) != 0 && (categoryAxis.AxisOptions & TCategoryAxisOptions.AutoCrossDate) != 0) xmlAxis.Crosses = ProcessHelper.n9a42f8eed2704714b20440f46cc44ff5;
+				else if (VisitListInit(crossAxis)) xmlAxis.Crosses = ProcessHelper.m490c399fe395429cbd95fa5075f082d0;
 			}
 		}
 
@@ -115,10 +115,10 @@ namespace FlexCel.XlsAdapter
 			AddNewJoin(Workbook, CurrentSheet, out xmlAxis.t7d8a7a36705741bf9b2c37d3ade8d49d, sourceAxis.Caption, ref captionFlag);
 			// The number format block is reset before both of its fields are assigned, so nothing
 			// from an earlier value survives.
-			xmlAxis.fae11391318624b3aba18cb9c3633f4bc = default;
+			xmlAxis.NumberFormat = default;
 
-			xmlAxis.fae11391318624b3aba18cb9c3633f4bc.i23fcfe4c14214a209212d12e99f34f67 = sourceAxis.NumberFormat;
-			xmlAxis.fae11391318624b3aba18cb9c3633f4bc.g44fb483570b345e892cb2a6d2f3a95e9 = sourceAxis.NumberFormatLinkedToSource;
+			xmlAxis.NumberFormat.i23fcfe4c14214a209212d12e99f34f67 = sourceAxis.NumberFormat;
+			xmlAxis.NumberFormat.g44fb483570b345e892cb2a6d2f3a95e9 = sourceAxis.NumberFormatLinkedToSource;
 
 			int rotation = 0;
 
@@ -143,15 +143,15 @@ namespace FlexCel.XlsAdapter
 				TValueAxisOptions vOptions = axis.AxisOptions;
 				if ((vOptions & TValueAxisOptions.AutoCross) != 0)
 				{
-					xmlAxis.kfe144fdcaf1348df8db65baadd48596d = ProcessHelper.n9a42f8eed2704714b20440f46cc44ff5;
+					xmlAxis.Crosses = ProcessHelper.n9a42f8eed2704714b20440f46cc44ff5;
 				}
 				else if ((vOptions & TValueAxisOptions.MaxCross) != 0)
 				{
-					xmlAxis.kfe144fdcaf1348df8db65baadd48596d = ProcessHelper.m490c399fe395429cbd95fa5075f082d0;
+					xmlAxis.Crosses = ProcessHelper.m490c399fe395429cbd95fa5075f082d0;
 				}
 				else
 				{
-					xmlAxis.kfe144fdcaf1348df8db65baadd48596d = ProcessHelper.m9d5e923cd7b34665a04940e17fd81754;
+					xmlAxis.Crosses = ProcessHelper.m9d5e923cd7b34665a04940e17fd81754;
 				}
 			}
 			else if (crossAxis is TCategoryAxis axisC)
@@ -162,15 +162,15 @@ namespace FlexCel.XlsAdapter
 				// the max-category check decides.
 				if ((cOptions & TCategoryAxisOptions.DateAxis) != 0 && (cOptions & TCategoryAxisOptions.AutoCrossDate) != 0)
 				{
-					xmlAxis.kfe144fdcaf1348df8db65baadd48596d = ProcessHelper.n9a42f8eed2704714b20440f46cc44ff5;
+					xmlAxis.Crosses = ProcessHelper.n9a42f8eed2704714b20440f46cc44ff5;
 				}
 				else if (VisitListInit(axisC))
 				{
-					xmlAxis.kfe144fdcaf1348df8db65baadd48596d = ProcessHelper.m490c399fe395429cbd95fa5075f082d0;
+					xmlAxis.Crosses = ProcessHelper.m490c399fe395429cbd95fa5075f082d0;
 				}
 				else
 				{
-					xmlAxis.kfe144fdcaf1348df8db65baadd48596d = ProcessHelper.m9d5e923cd7b34665a04940e17fd81754;
+					xmlAxis.Crosses = ProcessHelper.m9d5e923cd7b34665a04940e17fd81754;
 				}
 			}
 		}
@@ -210,20 +210,20 @@ namespace FlexCel.XlsAdapter
 			if (xmlValAxis is SplatterBrush valueWrapper)
 			{
 				bAxis = new TValueAxis(
-					xmlValAxis.f71cac769152d41e58ea8601dbf9b337b.y8124c36ec772452d8a50366aabc8783e ?? 0,
-					xmlValAxis.f71cac769152d41e58ea8601dbf9b337b.h8677b84722064723b51d312d2f20c03d ?? 0,
+					xmlValAxis.Scaling.y8124c36ec772452d8a50366aabc8783e ?? 0,
+					xmlValAxis.Scaling.h8677b84722064723b51d312d2f20c03d ?? 0,
 					valueWrapper.t93a29535a5b44b6da84fbebffe3eb0e9 ?? 0,
 					valueWrapper.id5ca9abbac904e58b5ef6cd954d1b251 ?? 0,
 					xmlCatAxis.r9716ec3bc2ac4ab7b544264d712e0ed2,
 					AddConsumer(valueWrapper, xmlCatAxis),
 					SetClusterDns(xmlValAxis.o2c995df8e4d44c5f8b6f8fe915160739, DefaultAxisFont),
-					xmlValAxis.fae11391318624b3aba18cb9c3633f4bc.i23fcfe4c14214a209212d12e99f34f67,
-					xmlValAxis.fae11391318624b3aba18cb9c3633f4bc.g44fb483570b345e892cb2a6d2f3a95e9,
+					xmlValAxis.NumberFormat.i23fcfe4c14214a209212d12e99f34f67,
+					xmlValAxis.NumberFormat.g44fb483570b345e892cb2a6d2f3a95e9,
 					AtomDollar2(xmlValAxis),
 					GetClrType(xmlValAxis),
 					GetChars(xmlValAxis,TLinkOption.YAxisTitle),
 					ValidPath(valueWrapper.ud5ec9fc65b5e423da34ee842b6d9bead),
-					xmlValAxis.f71cac769152d41e58ea8601dbf9b337b.ad22bb1f60f2c4d65bd906841325b9dd2);
+					xmlValAxis.Scaling.ad22bb1f60f2c4d65bd906841325b9dd2);
 			}
 			else if (xmlValAxis is SystemRoles cAxis)
 			{
@@ -231,8 +231,8 @@ namespace FlexCel.XlsAdapter
 				// instead of wrapping when it does not fit.
 				int order = cAxis.h271a4bd45b34419daba0431b4f1a6325 != null ? checked((int)cAxis.h271a4bd45b34419daba0431b4f1a6325.Value) : 0;
 				bAxis = checked(new TCategoryAxis(
-					(int)xmlValAxis.f71cac769152d41e58ea8601dbf9b337b.y8124c36ec772452d8a50366aabc8783e.GetValueOrDefault(), (int)xmlValAxis.f71cac769152d41e58ea8601dbf9b337b.h8677b84722064723b51d312d2f20c03d.GetValueOrDefault(), order, TDateUnits.Days, 0, TDateUnits.Days, TDateUnits.Days, (int)xmlValAxis.r9716ec3bc2ac4ab7b544264d712e0ed2, NoTimeout(cAxis), SetClusterDns(cAxis.o2c995df8e4d44c5f8b6f8fe915160739, DefaultAxisFont),
-					cAxis.fae11391318624b3aba18cb9c3633f4bc.i23fcfe4c14214a209212d12e99f34f67, xmlValAxis.fae11391318624b3aba18cb9c3633f4bc.g44fb483570b345e892cb2a6d2f3a95e9, AtomDollar2(cAxis), GetClrType(cAxis), ClearTypeMap(cAxis, xmlValAxis), GetChars(cAxis, TLinkOption.XAxisTitle), ValidPath(cAxis.ud5ec9fc65b5e423da34ee842b6d9bead), (int)cAxis.i6890e5893372446282fad1aaabc946ee, cAxis.f71cac769152d41e58ea8601dbf9b337b.ad22bb1f60f2c4d65bd906841325b9dd2));
+					(int)xmlValAxis.Scaling.y8124c36ec772452d8a50366aabc8783e.GetValueOrDefault(), (int)xmlValAxis.Scaling.h8677b84722064723b51d312d2f20c03d.GetValueOrDefault(), order, TDateUnits.Days, 0, TDateUnits.Days, TDateUnits.Days, (int)xmlValAxis.r9716ec3bc2ac4ab7b544264d712e0ed2, NoTimeout(cAxis), SetClusterDns(cAxis.o2c995df8e4d44c5f8b6f8fe915160739, DefaultAxisFont),
+					cAxis.NumberFormat.i23fcfe4c14214a209212d12e99f34f67, xmlValAxis.NumberFormat.g44fb483570b345e892cb2a6d2f3a95e9, AtomDollar2(cAxis), GetClrType(cAxis), ClearTypeMap(cAxis, xmlValAxis), GetChars(cAxis, TLinkOption.XAxisTitle), ValidPath(cAxis.ud5ec9fc65b5e423da34ee842b6d9bead), (int)cAxis.i6890e5893372446282fad1aaabc946ee, cAxis.Scaling.ad22bb1f60f2c4d65bd906841325b9dd2));
 			}
 
 			TBaseAxis axis = null;
@@ -244,8 +244,8 @@ namespace FlexCel.XlsAdapter
 				// cross value comes from the other axis element, because each axis stores where
 				// the opposite axis crosses it.
 				axis = checked(new TCategoryAxis(
-					(int)xmlCatAxis.f71cac769152d41e58ea8601dbf9b337b.y8124c36ec772452d8a50366aabc8783e.GetValueOrDefault(), (int)xmlCatAxis.f71cac769152d41e58ea8601dbf9b337b.h8677b84722064723b51d312d2f20c03d.GetValueOrDefault(), order, TDateUnits.Days, 0, TDateUnits.Days, TDateUnits.Days, (int)xmlValAxis.r9716ec3bc2ac4ab7b544264d712e0ed2, NoTimeout(cAxis1), SetClusterDns(xmlCatAxis.o2c995df8e4d44c5f8b6f8fe915160739, DefaultAxisFont),
-					xmlCatAxis.fae11391318624b3aba18cb9c3633f4bc.i23fcfe4c14214a209212d12e99f34f67, xmlCatAxis.fae11391318624b3aba18cb9c3633f4bc.g44fb483570b345e892cb2a6d2f3a95e9, AtomDollar2(xmlCatAxis), GetClrType(xmlCatAxis), ClearTypeMap(cAxis1, xmlValAxis), GetChars(xmlCatAxis, TLinkOption.XAxisTitle), ValidPath(cAxis1.ud5ec9fc65b5e423da34ee842b6d9bead), (int)cAxis1.i6890e5893372446282fad1aaabc946ee, cAxis1.f71cac769152d41e58ea8601dbf9b337b.ad22bb1f60f2c4d65bd906841325b9dd2));
+					(int)xmlCatAxis.Scaling.y8124c36ec772452d8a50366aabc8783e.GetValueOrDefault(), (int)xmlCatAxis.Scaling.h8677b84722064723b51d312d2f20c03d.GetValueOrDefault(), order, TDateUnits.Days, 0, TDateUnits.Days, TDateUnits.Days, (int)xmlValAxis.r9716ec3bc2ac4ab7b544264d712e0ed2, NoTimeout(cAxis1), SetClusterDns(xmlCatAxis.o2c995df8e4d44c5f8b6f8fe915160739, DefaultAxisFont),
+					xmlCatAxis.NumberFormat.i23fcfe4c14214a209212d12e99f34f67, xmlCatAxis.NumberFormat.g44fb483570b345e892cb2a6d2f3a95e9, AtomDollar2(xmlCatAxis), GetClrType(xmlCatAxis), ClearTypeMap(cAxis1, xmlValAxis), GetChars(xmlCatAxis, TLinkOption.XAxisTitle), ValidPath(cAxis1.ud5ec9fc65b5e423da34ee842b6d9bead), (int)cAxis1.i6890e5893372446282fad1aaabc946ee, cAxis1.Scaling.ad22bb1f60f2c4d65bd906841325b9dd2));
 			}
 			else if (xmlCatAxis is SplatterBrush transWrapper)
 			{
@@ -253,39 +253,39 @@ namespace FlexCel.XlsAdapter
 				// two value axes. Its cross value is read from the value-slot element for the same
 				// reason as above.
 				axis = new TValueAxis(
-					transWrapper.f71cac769152d41e58ea8601dbf9b337b.y8124c36ec772452d8a50366aabc8783e ?? 0,
-					transWrapper.f71cac769152d41e58ea8601dbf9b337b.h8677b84722064723b51d312d2f20c03d ?? 0,
+					transWrapper.Scaling.y8124c36ec772452d8a50366aabc8783e ?? 0,
+					transWrapper.Scaling.h8677b84722064723b51d312d2f20c03d ?? 0,
 					transWrapper.t93a29535a5b44b6da84fbebffe3eb0e9 ?? 0,
 					transWrapper.id5ca9abbac904e58b5ef6cd954d1b251 ?? 0,
 					xmlValAxis.r9716ec3bc2ac4ab7b544264d712e0ed2,
 					AddConsumer(transWrapper, xmlValAxis),
 					SetClusterDns(transWrapper.o2c995df8e4d44c5f8b6f8fe915160739, DefaultAxisFont),
-					transWrapper.fae11391318624b3aba18cb9c3633f4bc.i23fcfe4c14214a209212d12e99f34f67,
-					transWrapper.fae11391318624b3aba18cb9c3633f4bc.g44fb483570b345e892cb2a6d2f3a95e9,
+					transWrapper.NumberFormat.i23fcfe4c14214a209212d12e99f34f67,
+					transWrapper.NumberFormat.g44fb483570b345e892cb2a6d2f3a95e9,
 					AtomDollar2(transWrapper),
 					GetClrType(transWrapper),
 					GetChars(transWrapper,TLinkOption.YAxisTitle),
 					ValidPath(transWrapper.ud5ec9fc65b5e423da34ee842b6d9bead),
-					transWrapper.f71cac769152d41e58ea8601dbf9b337b.ad22bb1f60f2c4d65bd906841325b9dd2);
+					transWrapper.Scaling.ad22bb1f60f2c4d65bd906841325b9dd2);
 			}
 			else if (xmlCatAxis is TXlsxDateAxis dateAxis)
 			{
 				// For a date axis, unit values that are not given fall back to the base unit and
 				// then to Days through EmbedImages.
 				axis = checked(new TCategoryAxis(
-					(int)xmlCatAxis.f71cac769152d41e58ea8601dbf9b337b.y8124c36ec772452d8a50366aabc8783e.GetValueOrDefault(), (int)xmlCatAxis.f71cac769152d41e58ea8601dbf9b337b.h8677b84722064723b51d312d2f20c03d.GetValueOrDefault(),
+					(int)xmlCatAxis.Scaling.y8124c36ec772452d8a50366aabc8783e.GetValueOrDefault(), (int)xmlCatAxis.Scaling.h8677b84722064723b51d312d2f20c03d.GetValueOrDefault(),
 					(int)dateAxis.v04422ceca7224341bba7b7ee5cac567a, EmbedImages(dateAxis.p260bfe792c964472a1e7093b71d713fc, dateAxis.f3aa2b10c77304f348d7fbe4ddabd2b81), (int)dateAxis.we626b3fd9e2e440aa1b521e5b1dedc51, EmbedImages(dateAxis.db65bcb6d865547e4bc8a5b797cac78a7, dateAxis.f3aa2b10c77304f348d7fbe4ddabd2b81), dateAxis.f3aa2b10c77304f348d7fbe4ddabd2b81.GetValueOrDefault(),
 					(int)xmlValAxis.r9716ec3bc2ac4ab7b544264d712e0ed2, RaiseError(dateAxis), SetClusterDns(xmlCatAxis.o2c995df8e4d44c5f8b6f8fe915160739, DefaultAxisFont),
-					xmlCatAxis.fae11391318624b3aba18cb9c3633f4bc.i23fcfe4c14214a209212d12e99f34f67, xmlCatAxis.fae11391318624b3aba18cb9c3633f4bc.g44fb483570b345e892cb2a6d2f3a95e9, AtomDollar2(xmlCatAxis), GetClrType(xmlCatAxis), Grouping2(dateAxis, xmlValAxis), GetChars(xmlCatAxis, TLinkOption.XAxisTitle), ValidPath(dateAxis.ud5ec9fc65b5e423da34ee842b6d9bead), (int)dateAxis.mc3ceb74d44b84f638213a792e2148ef6, dateAxis.f71cac769152d41e58ea8601dbf9b337b.ad22bb1f60f2c4d65bd906841325b9dd2));
+					xmlCatAxis.NumberFormat.i23fcfe4c14214a209212d12e99f34f67, xmlCatAxis.NumberFormat.g44fb483570b345e892cb2a6d2f3a95e9, AtomDollar2(xmlCatAxis), GetClrType(xmlCatAxis), Grouping2(dateAxis, xmlValAxis), GetChars(xmlCatAxis, TLinkOption.XAxisTitle), ValidPath(dateAxis.ud5ec9fc65b5e423da34ee842b6d9bead), (int)dateAxis.mc3ceb74d44b84f638213a792e2148ef6, dateAxis.Scaling.ad22bb1f60f2c4d65bd906841325b9dd2));
 			}
 			else if (xmlCatAxis is LeafVFuncOff cAxis2)
 			{
 				// Order is fixed at 0 with day units, and 100 is passed where the other category
 				// axes pass a value read from the file.
 				axis = checked(new TCategoryAxis(
-					(int)xmlCatAxis.f71cac769152d41e58ea8601dbf9b337b.y8124c36ec772452d8a50366aabc8783e.GetValueOrDefault(), (int)xmlCatAxis.f71cac769152d41e58ea8601dbf9b337b.h8677b84722064723b51d312d2f20c03d.GetValueOrDefault(),
+					(int)xmlCatAxis.Scaling.y8124c36ec772452d8a50366aabc8783e.GetValueOrDefault(), (int)xmlCatAxis.Scaling.h8677b84722064723b51d312d2f20c03d.GetValueOrDefault(),
 					0, TDateUnits.Days, 0, TDateUnits.Days, TDateUnits.Days, (int)xmlValAxis.r9716ec3bc2ac4ab7b544264d712e0ed2, FromNewFormat(cAxis2), SetClusterDns(xmlCatAxis.o2c995df8e4d44c5f8b6f8fe915160739, DefaultAxisFont),
-					xmlCatAxis.fae11391318624b3aba18cb9c3633f4bc.i23fcfe4c14214a209212d12e99f34f67, xmlCatAxis.fae11391318624b3aba18cb9c3633f4bc.g44fb483570b345e892cb2a6d2f3a95e9, AtomDollar2(xmlCatAxis), GetClrType(xmlCatAxis), GetMatches(cAxis2, xmlValAxis), GetChars(xmlCatAxis, TLinkOption.XAxisTitle), ValidPath(cAxis2.ud5ec9fc65b5e423da34ee842b6d9bead), 100, xmlCatAxis.f71cac769152d41e58ea8601dbf9b337b.ad22bb1f60f2c4d65bd906841325b9dd2));
+					xmlCatAxis.NumberFormat.i23fcfe4c14214a209212d12e99f34f67, xmlCatAxis.NumberFormat.g44fb483570b345e892cb2a6d2f3a95e9, AtomDollar2(xmlCatAxis), GetClrType(xmlCatAxis), GetMatches(cAxis2, xmlValAxis), GetChars(xmlCatAxis, TLinkOption.XAxisTitle), ValidPath(cAxis2.ud5ec9fc65b5e423da34ee842b6d9bead), 100, xmlCatAxis.Scaling.ad22bb1f60f2c4d65bd906841325b9dd2));
 			}
 
 			var result = new TChartAxis(axisIndex, axis, bAxis);
@@ -312,8 +312,8 @@ namespace FlexCel.XlsAdapter
 		{
 			TCategoryAxisOptions result = TCategoryAxisOptions.None;
 			// A missing limit in the file means that limit is automatic.
-			if (xmlAxis.f71cac769152d41e58ea8601dbf9b337b.y8124c36ec772452d8a50366aabc8783e == null) result |= TCategoryAxisOptions.AutoMin;
-			if (xmlAxis.f71cac769152d41e58ea8601dbf9b337b.h8677b84722064723b51d312d2f20c03d == null) result |= TCategoryAxisOptions.AutoMax;
+			if (xmlAxis.Scaling.y8124c36ec772452d8a50366aabc8783e == null) result |= TCategoryAxisOptions.AutoMin;
+			if (xmlAxis.Scaling.h8677b84722064723b51d312d2f20c03d == null) result |= TCategoryAxisOptions.AutoMax;
 			return result;
 		}
 

@@ -57,7 +57,7 @@ internal static class AsyncEndpoint
         // When every entry is accepted by AddToNamespace the range uses the alternate record type,
         // whose header is 12 bytes longer.
         var elemType = needsLocal ? (ushort)2169 : (ushort)432;
-        var elemOffset = 4 + TCellRangeRecord.xe2870e2deede45f6aa126ae7993df263;
+        var elemOffset = 4 + TCellRangeRecord.RecordSize;
         if (needsLocal)
             elemOffset += 12;
 
@@ -69,9 +69,9 @@ internal static class AsyncEndpoint
         {
             size = 4;
             if (needsLocal)
-                size += 4 + TCellRangeRecord.xe2870e2deede45f6aa126ae7993df263;
+                size += 4 + TCellRangeRecord.RecordSize;
 
-            size += 4 + TCellRangeRecord.xe2870e2deede45f6aa126ae7993df263;
+            size += 4 + TCellRangeRecord.RecordSize;
 
             UrlHelper firstUrl = null;
             if (needsLocal)
@@ -94,7 +94,7 @@ internal static class AsyncEndpoint
 
             size += 2;
             size *= seqCount;
-            size += TCellRangeRecord.xe2870e2deede45f6aa126ae7993df263 * calcLen;
+            size += TCellRangeRecord.RecordSize * calcLen;
             return size;
         }
 
@@ -150,14 +150,14 @@ internal static class AsyncEndpoint
         {
             writer.ExpandNodes(2169);
             writer.ExpandNodes(1);
-            writer.CreatePush(row.ReplayedOtp.TestPullTwice(true), TCellRangeRecord.xe2870e2deede45f6aa126ae7993df263);
+            writer.CreatePush(row.ReplayedOtp.TestPullTwice(true), TCellRangeRecord.RecordSize);
         }
 
         writer.ExpandNodes(checked((ushort)entryCount));
         // The index is written shifted left one bit, e.g. 5 becomes 10; checked throws if the
         // result exceeds 16 bits.
         writer.ExpandNodes(checked((ushort)(index << 1)));
-        writer.CreatePush(row.ReplayedOtp.TestPullTwice(true), TCellRangeRecord.xe2870e2deede45f6aa126ae7993df263);
+        writer.CreatePush(row.ReplayedOtp.TestPullTwice(true), TCellRangeRecord.RecordSize);
     }
 
     private static int RotateLeft(TCondFmtRule[] entries, TCellRangeRecordList range, IXlsStreamWriter writer, TSaveData options, out UrlHelper helper)

@@ -106,7 +106,7 @@ namespace FlexCel.XlsAdapter
             for (int i = BindingType.z24c9c4c424354235ad4f0dab432f6b6a.h3afd4e0c73584368a0ef42f3ce351f21 - 1; i >= 0; i--)
             {
                 TNameRecord template = BindingType.z24c9c4c424354235ad4f0dab432f6b6a[i];
-                if (template.MachineHash == hash && string.Equals(template.x119530ef9c3c4aecbc3b18ac26273814, state.x119530ef9c3c4aecbc3b18ac26273814, StringComparison.OrdinalIgnoreCase))
+                if (template.MachineHash == hash && string.Equals(template.Name, state.Name, StringComparison.OrdinalIgnoreCase))
                 {
                     // The stored index is one-based. GetRelease subtracts one before indexing, so
                     // a match at slot 0 is stored as 1.
@@ -145,7 +145,7 @@ namespace FlexCel.XlsAdapter
                             }
                         }
 
-                        TNameRecord template = TNameRecord.GetTemplate(nameRecord.x119530ef9c3c4aecbc3b18ac26273814, decoderState);
+                        TNameRecord template = TNameRecord.GetTemplate(nameRecord.Name, decoderState);
                         // The slot from CloseLayout is overwritten with the shifted state, using
                         // the row shift and the column shift.
                         if (BindingType.z24c9c4c424354235ad4f0dab432f6b6a.CloseLayout(template,

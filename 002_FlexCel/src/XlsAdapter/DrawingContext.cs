@@ -283,7 +283,7 @@ namespace FlexCel.XlsAdapter
 		{
 			for (int i = 0; i < Count; i++)
 			{
-				this[i].tcadcb91213b847c5be8b5c3be1251878.SetHint(b, icolor, this[i].DstCol, plist, isAttribute, xlsBiff);
+				this[i].AsPopOperation.SetHint(b, icolor, this[i].DstCol, plist, isAttribute, xlsBiff);
 			}
 		}
 
@@ -291,7 +291,7 @@ namespace FlexCel.XlsAdapter
 		{
 			for (int i = 0; i < Count; i++)
 			{
-				this[i].tcadcb91213b847c5be8b5c3be1251878.Enqueue(icolor, this[i].DstCol, plist);
+				this[i].AsPopOperation.Enqueue(icolor, this[i].DstCol, plist);
 			}
 		}
 
@@ -299,7 +299,7 @@ namespace FlexCel.XlsAdapter
 		{
 			for (int i = 0; i < Count; i++)
 			{
-				this[i].tcadcb91213b847c5be8b5c3be1251878.GetSafeField(farSea);
+				this[i].AsPopOperation.GetSafeField(farSea);
 			}
 		}
 	}

@@ -130,7 +130,7 @@ namespace FlexCel.XlsAdapter
 
 			for (int i = 0; i < sortedProperties.h3afd4e0c73584368a0ef42f3ce351f21; i++)
 			{
-				if (string.Equals(name, sortedProperties[i].x119530ef9c3c4aecbc3b18ac26273814, StringComparison.OrdinalIgnoreCase) && sortedProperties[i].bb11599936ab64487b4dfc8c2200d4379)
+				if (string.Equals(name, sortedProperties[i].Name, StringComparison.OrdinalIgnoreCase) && sortedProperties[i].bb11599936ab64487b4dfc8c2200d4379)
 					return i + 1;
 			}
 

@@ -140,10 +140,10 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         public override void ListChangesets(ExcelFile xls, int sheet, ChartSeries series, int seriesIndex)
         {
-            wd7b05211a3a546a1bd3834ea91912c47 = null;
+            Tx = null;
             if (series.TitleDefinition != null)
             {
-                wd7b05211a3a546a1bd3834ea91912c47 = new ResultPair();
+                Tx = new ResultPair();
                 // A title that begins with "=" after trimming is parsed as a formula, except a lone
                 // quoted text (="Name"), which is the literal text as xlsx holds it (c:v, not c:f).
                 // Any other title is stored as literal text.
@@ -151,12 +151,12 @@ namespace FlexCel.XlsAdapter
                 bool quoted = title.Length > 2 && title.StartsWith("=\"") && title.EndsWith("\"") && !title.Substring(2, title.Length - 3).Replace("\"\"", "").Contains("\"");
                 if (title.StartsWith("=") && !quoted)
                 {
-                    wd7b05211a3a546a1bd3834ea91912c47.ncfc1f966a55e41a69789ee4d2569dafb = new TXlsxStringRef();
-                    wd7b05211a3a546a1bd3834ea91912c47.ncfc1f966a55e41a69789ee4d2569dafb.i4b374617dd714d5a92368b5fb777c1da = ReadNativeType(xls, sheet, series.TitleDefinition);
+                    Tx.ncfc1f966a55e41a69789ee4d2569dafb = new TXlsxStringRef();
+                    Tx.ncfc1f966a55e41a69789ee4d2569dafb.i4b374617dd714d5a92368b5fb777c1da = ReadNativeType(xls, sheet, series.TitleDefinition);
                 }
                 else
                 {
-                    wd7b05211a3a546a1bd3834ea91912c47.rf985c87dcec1420ba20cb80c3d437e1d = quoted ? title.Substring(2, title.Length - 3).Replace("\"\"", "\"") : series.TitleDefinition;
+                    Tx.rf985c87dcec1420ba20cb80c3d437e1d = quoted ? title.Substring(2, title.Length - 3).Replace("\"\"", "\"") : series.TitleDefinition;
                 }
             }
             lc3996245170b4d14ac3fbb1dd53a6258 = AddHorzJoin(xls,
@@ -395,17 +395,17 @@ namespace FlexCel.XlsAdapter
 
             // Each section is filled only when the matching flags are set. For example, a series
             // read with getDefinitions false has no definitions, even though they are stored.
-            if (wd7b05211a3a546a1bd3834ea91912c47 != null)
+            if (Tx != null)
             {
                 if (getDefinitions)
                 {
-                    if (wd7b05211a3a546a1bd3834ea91912c47.ncfc1f966a55e41a69789ee4d2569dafb != null)
+                    if (Tx.ncfc1f966a55e41a69789ee4d2569dafb != null)
                     {
-                        r.TitleDefinition = PseudoClass(wd7b05211a3a546a1bd3834ea91912c47.ncfc1f966a55e41a69789ee4d2569dafb.i4b374617dd714d5a92368b5fb777c1da, names, formulaOptions);
+                        r.TitleDefinition = PseudoClass(Tx.ncfc1f966a55e41a69789ee4d2569dafb.i4b374617dd714d5a92368b5fb777c1da, names, formulaOptions);
                     }
                     else
                     {
-                        r.TitleDefinition = wd7b05211a3a546a1bd3834ea91912c47.rf985c87dcec1420ba20cb80c3d437e1d;
+                        r.TitleDefinition = Tx.rf985c87dcec1420ba20cb80c3d437e1d;
                     }
                 }
 
@@ -533,8 +533,8 @@ namespace FlexCel.XlsAdapter
         }
         protected virtual void Open16(ChartSeriesOptions options)
         {
-            ParseMetadata(options, ref gf475bfbda0b64c7f906e894e16444cd1);
-            ContainsPath(options, ref gf475bfbda0b64c7f906e894e16444cd1);
+            ParseMetadata(options, ref SpPr);
+            ContainsPath(options, ref SpPr);
         }
 
         private ChartSeriesOptions BuildHeader(bool autoFlag, int index, Examples info)
@@ -597,12 +597,12 @@ namespace FlexCel.XlsAdapter
         private object[] ReadCss(ExcelFile xls, int sheet, bool getFormats, out string[] formats, ref bool allText, bool includeHidden)
         {
             formats = null;
-            if (wd7b05211a3a546a1bd3834ea91912c47.ncfc1f966a55e41a69789ee4d2569dafb != null)
+            if (Tx.ncfc1f966a55e41a69789ee4d2569dafb != null)
             {
-                return (object[])LoadCardJson(wd7b05211a3a546a1bd3834ea91912c47.ncfc1f966a55e41a69789ee4d2569dafb.i4b374617dd714d5a92368b5fb777c1da, xls, sheet, getFormats, ref formats, false, ref allText, includeHidden, out _, false);
+                return (object[])LoadCardJson(Tx.ncfc1f966a55e41a69789ee4d2569dafb.i4b374617dd714d5a92368b5fb777c1da, xls, sheet, getFormats, ref formats, false, ref allText, includeHidden, out _, false);
             }
             // A literal title is returned as a single item, and it has no formats.
-            return new object[] { wd7b05211a3a546a1bd3834ea91912c47.rf985c87dcec1420ba20cb80c3d437e1d };
+            return new object[] { Tx.rf985c87dcec1420ba20cb80c3d437e1d };
         }
 
         private static object LoadCardJson(NullConstant formula, ExcelFile xls, int sheet, bool getFormats, ref string[] formats, bool isCategory, ref bool allText, bool includeHidden, out bool hidden, bool asArray)

@@ -49,7 +49,7 @@ namespace FlexCel.XlsAdapter
             {
                 // Only the smoothing flag is taken from this object; the other two misc options
                 // are always false.
-                return FlexCel.Core.ChartSeriesOptions.BinaryRead(-1, AddTaskAsync(gf475bfbda0b64c7f906e894e16444cd1, false), GetTargetUrl(gf475bfbda0b64c7f906e894e16444cd1), null, ProcessNext
+                return FlexCel.Core.ChartSeriesOptions.BinaryRead(-1, AddTaskAsync(SpPr, false), GetTargetUrl(SpPr), null, ProcessNext
                     (Markers),
                     new FlexCel.Core.ChartSeriesMiscOptions(SmoothedLines, false, false), true);
 

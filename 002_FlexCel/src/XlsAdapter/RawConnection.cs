@@ -35,7 +35,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		protected override ChartSeriesOptions ShouldBeSameAs()
 		{
-			return ChartSeriesOptions.BinaryRead(-1, AddTaskAsync(gf475bfbda0b64c7f906e894e16444cd1, false), GetTargetUrl(gf475bfbda0b64c7f906e894e16444cd1), null, ProcessNext(Marker), null, true);
+			return ChartSeriesOptions.BinaryRead(-1, AddTaskAsync(SpPr, false), GetTargetUrl(SpPr), null, ProcessNext(Marker), null, true);
 		}
 
 		protected override void Open16(ChartSeriesOptions options)

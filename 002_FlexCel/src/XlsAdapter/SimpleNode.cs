@@ -60,7 +60,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		protected override ChartSeriesOptions ShouldBeSameAs()
 		{
-			return ChartSeriesOptions.BinaryRead(-1, AddTaskAsync(gf475bfbda0b64c7f906e894e16444cd1, false), GetTargetUrl(gf475bfbda0b64c7f906e894e16444cd1), null, ProcessNext(u052a155fddfa4babbd4656fc9abf799f), new ChartSeriesMiscOptions(c2a27c56d006c497aaadad6826a4fc3f9, false, false), true);
+			return ChartSeriesOptions.BinaryRead(-1, AddTaskAsync(SpPr, false), GetTargetUrl(SpPr), null, ProcessNext(u052a155fddfa4babbd4656fc9abf799f), new ChartSeriesMiscOptions(c2a27c56d006c497aaadad6826a4fc3f9, false, false), true);
 		}
 
 		/// <summary>
@@ -134,7 +134,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		protected override ChartSeriesOptions ShouldBeSameAs()
 		{
-			return ChartSeriesOptions.BinaryRead(-1, AddTaskAsync(gf475bfbda0b64c7f906e894e16444cd1, false), GetTargetUrl(gf475bfbda0b64c7f906e894e16444cd1), IndentLine(o97268e2c52194602a203103b12bd789d), null, null, true);
+			return ChartSeriesOptions.BinaryRead(-1, AddTaskAsync(SpPr, false), GetTargetUrl(SpPr), IndentLine(o97268e2c52194602a203103b12bd789d), null, null, true);
 		}
 
 		/// <summary>
@@ -211,7 +211,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		protected override ChartSeriesOptions ShouldBeSameAs()
 		{
-			return ChartSeriesOptions.BinaryRead(-1, AddTaskAsync(gf475bfbda0b64c7f906e894e16444cd1, k020c033c72924dce8e5f2a89482873e1), GetTargetUrl(gf475bfbda0b64c7f906e894e16444cd1), null, null, new ChartSeriesMiscOptions(false, i0bdb626438894b98a4c10d524d504dae, false), true);
+			return ChartSeriesOptions.BinaryRead(-1, AddTaskAsync(SpPr, k020c033c72924dce8e5f2a89482873e1), GetTargetUrl(SpPr), null, null, new ChartSeriesMiscOptions(false, i0bdb626438894b98a4c10d524d504dae, false), true);
 		}
 
 		protected override void Open16(ChartSeriesOptions options)
@@ -364,7 +364,7 @@ namespace FlexCel.XlsAdapter
 
 		protected override ChartSeriesOptions ShouldBeSameAs()
 		{
-			return ChartSeriesOptions.BinaryRead(-1, AddTaskAsync(gf475bfbda0b64c7f906e894e16444cd1, false), GetTargetUrl(gf475bfbda0b64c7f906e894e16444cd1), null, null, null, true);
+			return ChartSeriesOptions.BinaryRead(-1, AddTaskAsync(SpPr, false), GetTargetUrl(SpPr), null, null, null, true);
 		}
 
 		protected override bool GetContent()
@@ -405,7 +405,7 @@ namespace FlexCel.XlsAdapter
 
 		protected override ChartSeriesOptions ShouldBeSameAs()
 		{
-			return ChartSeriesOptions.BinaryRead(-1, AddTaskAsync(gf475bfbda0b64c7f906e894e16444cd1, false), GetTargetUrl(gf475bfbda0b64c7f906e894e16444cd1), null, null, null, true);
+			return ChartSeriesOptions.BinaryRead(-1, AddTaskAsync(SpPr, false), GetTargetUrl(SpPr), null, null, null, true);
 		}
 
 		protected override bool GetContent()

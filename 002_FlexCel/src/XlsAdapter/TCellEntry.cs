@@ -211,7 +211,6 @@ namespace FlexCel.XlsAdapter
         #region Members read under their hash names
         // Each reads the data named in its body: the column and format index packed in fColAndXF,
         // or the kind of the wrapped request.
-        internal PopOperation tcadcb91213b847c5be8b5c3be1251878 { get { return AsPopOperation; } }
         internal TSharedString k51ce2bb7507d4402bd89432c04f26eee { get { return AsSharedString; } }
         /// <summary>No cell: no column, format or request.</summary>
         internal bool t9b631f3f3e964a7eb3794ce8dcd8bd67 { get { return IsEmpty; } }

@@ -126,9 +126,6 @@ internal class TCellRangeRecord
         }
     }
 
-    /// <summary>The size of the record in bytes, under the name the range lists use: the same as RecordSize.</summary>
-    internal static int xe2870e2deede45f6aa126ae7993df263 => RecordSize;
-
     /// <summary>
     /// True when the range spans no more than one row and one column, that is, when neither last
     /// bound exceeds its first bound.

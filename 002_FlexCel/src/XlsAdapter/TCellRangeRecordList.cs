@@ -152,7 +152,7 @@ namespace FlexCel.XlsAdapter
 			// read in count back in
 			DatabaseSetup.OnLeave1(ref stream, ref offset, blobCount);
       
-			byte[] blobData = new byte[TCellRangeRecord.xe2870e2deede45f6aa126ae7993df263];
+			byte[] blobData = new byte[TCellRangeRecord.RecordSize];
 
 			// read in blobs
 			for (int i = 0; i < BitConverter.ToUInt16(blobCount, 0); ++i)
@@ -201,7 +201,7 @@ namespace FlexCel.XlsAdapter
 
 			for (int i = page * pageSize; i < page * pageSize + count; i++)
 			{
-				writer.CreatePush(this[i].TestPullTwice(Nobody), TCellRangeRecord.xe2870e2deede45f6aa126ae7993df263);
+				writer.CreatePush(this[i].TestPullTwice(Nobody), TCellRangeRecord.RecordSize);
 			}
 		}
 
@@ -238,7 +238,7 @@ namespace FlexCel.XlsAdapter
 			// at offset page * pageSize.
 			for (int i = page * pageSize; i < page * pageSize + count; i++)
 			{
-				writer.CreatePush(this[j].TestPullTwice(Nobody), TCellRangeRecord.xe2870e2deede45f6aa126ae7993df263);
+				writer.CreatePush(this[j].TestPullTwice(Nobody), TCellRangeRecord.RecordSize);
 				j = EnsureStarted(range, j);
 			}
 		}
@@ -247,7 +247,7 @@ namespace FlexCel.XlsAdapter
 		internal long SeatRow(int totalCount, int headerSize)
 		{
 			//These values are hardcoded since the size of the blobs never changes nor the format of the header.
-			return ((6 + headerSize) * CreateFolding(totalCount) + TCellRangeRecord.xe2870e2deede45f6aa126ae7993df263 * totalCount);
+			return ((6 + headerSize) * CreateFolding(totalCount) + TCellRangeRecord.RecordSize * totalCount);
 		}
 
 		/// <summary>
@@ -256,7 +256,7 @@ namespace FlexCel.XlsAdapter
 		internal int GetElementType(int page, int totalCount, int headerSize)
 		{
 			int localCount = ChangePassword(page, totalCount);
-			return 2 +  headerSize + localCount * TCellRangeRecord.xe2870e2deede45f6aa126ae7993df263;
+			return 2 +  headerSize + localCount * TCellRangeRecord.RecordSize;
 		}
 
 		/// <summary>Test the list against the given range. Returns the count of all blobs that are inside the given area</summary>

@@ -376,7 +376,7 @@ namespace FlexCel.XlsAdapter
                 if (nameIndex < 0 || nameIndex >= globals.Names.h3afd4e0c73584368a0ef42f3ce351f21)
                     XlsMessages.ThrowException(XlsErr.ErrXlsIndexOutBounds, nameIndex, "NameIndex", 0, globals.Names.h3afd4e0c73584368a0ef42f3ce351f21 - 1);
 
-                string text = globals.Names[nameIndex].x119530ef9c3c4aecbc3b18ac26273814;
+                string text = globals.Names[nameIndex].Name;
                 if (convertName)
                     text = FlexCel.Core.TXlsNamedRange.ComputeNames(text);
 

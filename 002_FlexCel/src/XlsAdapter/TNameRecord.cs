@@ -393,9 +393,6 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        /// <summary>The name (<see cref="Name"/>), under the name the xlsx writer, the formula parser and the reference list read it by.</summary>
-        internal string x119530ef9c3c4aecbc3b18ac26273814 => Name;
-
         internal string Comment
         {
             get

@@ -322,7 +322,6 @@ namespace FlexCel.XlsAdapter
 
 		#region Members used under their hash names
 		// Each stands for the member named in its body.
-		internal ref List<TXlsxChartAxis> ze1cf2ee1f3fa43399d902ada33c010db => ref Axes;
 		internal ref TObjectProperties z074b08e9667049d491365f4a1a63d60b => ref ShapeProperties;
 		internal ref Redirectable q0ed17e0540d24f9bbd84990b201bc1d7 => ref Layout;
 		internal ref TChartDataTable n53bacc6cc7c9422dbb1449e31f961bf3 => ref DataTable;

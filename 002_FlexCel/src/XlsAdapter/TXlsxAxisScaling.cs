@@ -41,8 +41,6 @@ namespace FlexCel.XlsAdapter
 
 		#region Members used under their hash names
 		// Each stands for the member named in its body.
-		internal ref double ad22bb1f60f2c4d65bd906841325b9dd2 => ref LogBase;
-		internal ref TXlsxAxisOrientation bc86814ba9b9d4cfbaa7c30a8d0608d39 => ref Orientation;
 		internal ref double? h8677b84722064723b51d312d2f20c03d => ref Max;
 		internal ref double? y8124c36ec772452d8a50366aabc8783e => ref Min;
 		internal ref TKeptXmlElementList lffb60d5cfb204674b2de6aa967f27a32 => ref ExtraData;

@@ -109,20 +109,15 @@ namespace FlexCel.XlsAdapter
 		internal ref long s41e9c59ab01d49f2880fb4e6d26a1f09 => ref Id;
 		internal NancyFxSection w2d911594878b451c91de6dc351604010 => Kind;
 		internal ref bool tb0dc758dd3404cd9832050551d2a7d3e => ref Deleted;
-		internal ref TXlsxAxisPos ud5ec9fc65b5e423da34ee842b6d9bead => ref AxisPosition;
 		internal ref TObjectProperties rf27ed7e81afe4cf6b5375355ffe2f6c5 => ref MajorGridlines;
 		internal ref TObjectProperties p82ee05a856324f1bbf1959cd9007778c => ref MinorGridlines;
-		internal ref OrderDetail t7d8a7a36705741bf9b2c37d3ade8d49d => ref Title;
 		internal ref OrderDetail XValue => ref Title;
 		internal ref TTickType t6d00390b21054da0bdc6cda3bd3140cb => ref MajorTickMark;
 		internal ref TTickType decae7d587cfc46ebbb333e99f0a1a4db => ref MinorTickMark;
 		internal ref TAxisLabelPosition yef9789b8891347e2bc1af42ef111c046 => ref TickLabelPosition;
-		internal ref TObjectProperties i453e395b280147599b44f76aadcd7e59 => ref ShapeProperties;
-		internal ref TShapeTextBody o2c995df8e4d44c5f8b6f8fe915160739 => ref TextProperties;
 		internal ref long se57e0c452ac643f7b5c4fa0aad754e31 => ref CrossAxisId;
 		internal ref long axId1 => ref Id;
 		internal ref long axId2 => ref CrossAxisId;
-		internal ref double r9716ec3bc2ac4ab7b544264d712e0ed2 => ref CrossesAt;
 		internal ref TKeptXmlElementList q1bbf828a18024ec7878e962b08e64727 => ref ExtraData;
 		#endregion
 

@@ -755,16 +755,16 @@ namespace FlexCel.XlsAdapter
                         break;
                     case "valAx":
                         // All four axis kinds write into one shared axis collection.
-                        GetByIndex(plotArea.ze1cf2ee1f3fa43399d902ada33c010db);
+                        GetByIndex(plotArea.Axes);
                         break;
                     case "catAx":
-                        RoundInPlace(plotArea.ze1cf2ee1f3fa43399d902ada33c010db);
+                        RoundInPlace(plotArea.Axes);
                         break;
                     case "dateAx":
-                        GetPartition(plotArea.ze1cf2ee1f3fa43399d902ada33c010db);
+                        GetPartition(plotArea.Axes);
                         break;
                     case "serAx":
-                        IsMutable(plotArea.ze1cf2ee1f3fa43399d902ada33c010db);
+                        IsMutable(plotArea.Axes);
                         break;
                     case "dTable":
                         GetChildren(out plotArea.n53bacc6cc7c9422dbb1449e31f961bf3);

@@ -17,8 +17,6 @@ namespace FlexCel.XlsAdapter
 
 		internal ref long w5b5b2eaee6f747bebc749ede271d1963 => ref Idx;
 		internal ref long td115f3aaa312462984fdd5fb5ea3ade0 => ref Order;
-		internal ref ResultPair wd7b05211a3a546a1bd3834ea91912c47 => ref Tx;
-		internal ref TObjectProperties gf475bfbda0b64c7f906e894e16444cd1 => ref SpPr;
 		internal ref TKeptXmlElementList nee3b09733ce4416a8f600cdf710834de => ref ExtLst;
 
 		/// <summary>

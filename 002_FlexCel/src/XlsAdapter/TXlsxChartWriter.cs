@@ -956,8 +956,8 @@ namespace FlexCel.XlsAdapter
             for (int i = 0; i < data.ChartGroups.Count; i++)
                 IsInRole(data.ChartGroups[i]);
             
-            for (int i = 0; i < data.ze1cf2ee1f3fa43399d902ada33c010db.Count; i++)
-                TestCeil(data.ze1cf2ee1f3fa43399d902ada33c010db[i]);
+            for (int i = 0; i < data.Axes.Count; i++)
+                TestCeil(data.Axes[i]);
             
             AsAttachment(data.n53bacc6cc7c9422dbb1449e31f961bf3);
             PostPre(data.z074b08e9667049d491365f4a1a63d60b);
@@ -1102,7 +1102,7 @@ namespace FlexCel.XlsAdapter
         private void ProcessApiFile(OpenIdButton serie)
         {
             bool hasData = serie.ye379f7d438bb4fe1a604255bae35b7b3 != null && serie.ye379f7d438bb4fe1a604255bae35b7b3.i4b374617dd714d5a92368b5fb777c1da != null;
-            if (!hasData && (serie.gf475bfbda0b64c7f906e894e16444cd1 == null || serie.gf475bfbda0b64c7f906e894e16444cd1.InvertedFill == null))
+            if (!hasData && (serie.SpPr == null || serie.SpPr.InvertedFill == null))
             {
                 if (serie.nee3b09733ce4416a8f600cdf710834de == null)
                     return;
@@ -1110,7 +1110,7 @@ namespace FlexCel.XlsAdapter
 
             context.Test1747("extLst");
 
-            if (serie.gf475bfbda0b64c7f906e894e16444cd1 != null && serie.gf475bfbda0b64c7f906e894e16444cd1.InvertedFill != null) 
+            if (serie.SpPr != null && serie.SpPr.InvertedFill != null) 
             { 
                 context.Test1747("ext");
                 context.LoadBindings("uri", "{6F2FDCE9-48DA-4B69-8628-5D25D57E5C99}");
@@ -1125,7 +1125,7 @@ namespace FlexCel.XlsAdapter
                 try
                 {
                     context.CachedValues("spPr", "c14", addComment : false);                    
-                    TShapeFill fill = serie.gf475bfbda0b64c7f906e894e16444cd1.InvertedFill;
+                    TShapeFill fill = serie.SpPr.InvertedFill;
                     _writer.OnInlineString(fill.FillStyle, fill.HasFill);
                 }
                 finally
@@ -1512,8 +1512,8 @@ namespace FlexCel.XlsAdapter
         {
             DrawHandler("idx", data.w5b5b2eaee6f747bebc749ede271d1963);
             DrawHandler("order", data.td115f3aaa312462984fdd5fb5ea3ade0);
-            AddSensor(data.wd7b05211a3a546a1bd3834ea91912c47);
-            PostPre(data.gf475bfbda0b64c7f906e894e16444cd1);
+            AddSensor(data.Tx);
+            PostPre(data.SpPr);
         }
 
         /// <summary>
@@ -2531,25 +2531,25 @@ namespace FlexCel.XlsAdapter
             AddToCache(data.Scaling);
 
             ResolveForIL("delete", data.tb0dc758dd3404cd9832050551d2a7d3e);
-            AddDistinct(data.ud5ec9fc65b5e423da34ee842b6d9bead);
+            AddDistinct(data.AxisPosition);
             OrderMembers("majorGridlines", data.rf27ed7e81afe4cf6b5375355ffe2f6c5);
             OrderMembers("minorGridlines", data.p82ee05a856324f1bbf1959cd9007778c);
 
-            EndBreakLease(data.t7d8a7a36705741bf9b2c37d3ade8d49d);
+            EndBreakLease(data.Title);
             IsRLine(data.NumberFormat);
             CanParse("majorTickMark", data.t6d00390b21054da0bdc6cda3bd3140cb);
             CanParse("minorTickMark", data.decae7d587cfc46ebbb333e99f0a1a4db);
             AddSecondary(data.yef9789b8891347e2bc1af42ef111c046);
 
-            PostPre(data.i453e395b280147599b44f76aadcd7e59);
-            FindAndRemove(data.o2c995df8e4d44c5f8b6f8fe915160739);
+            PostPre(data.ShapeProperties);
+            FindAndRemove(data.TextProperties);
 
             DrawHandler("crossAx", data.se57e0c452ac643f7b5c4fa0aad754e31);
             
             // When this crossing mode is set, the numeric crossesAt is written. Otherwise the
             // named crossing is used, and one mode value writes no crossing element at all.
             if (data.Crosses == ProcessHelper.m9d5e923cd7b34665a04940e17fd81754)
-                DisplayModal("crossesAt", data.r9716ec3bc2ac4ab7b544264d712e0ed2);
+                DisplayModal("crossesAt", data.CrossesAt);
             else
                 MapWithRemap1(data.Crosses);
         }
@@ -2562,10 +2562,10 @@ namespace FlexCel.XlsAdapter
 
             // A log base outside the range 2 to 1000 is left out, so 1.0 or 0 writes no logBase
             // element.
-            if (data.ad22bb1f60f2c4d65bd906841325b9dd2 >= 2.0 && data.ad22bb1f60f2c4d65bd906841325b9dd2 <= 1000.0)
-                DisplayModal("logBase", data.ad22bb1f60f2c4d65bd906841325b9dd2);
+            if (data.LogBase >= 2.0 && data.LogBase <= 1000.0)
+                DisplayModal("logBase", data.LogBase);
 
-            IncludeTypes(data.bc86814ba9b9d4cfbaa7c30a8d0608d39); 
+            IncludeTypes(data.Orientation); 
 
             if (data.h8677b84722064723b51d312d2f20c03d.HasValue)
                 DisplayModal("max", data.h8677b84722064723b51d312d2f20c03d.Value); 

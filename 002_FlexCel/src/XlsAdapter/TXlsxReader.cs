@@ -489,9 +489,9 @@ namespace FlexCel.XlsAdapter
                     if (FlexCelTrace.Enabled)
                     {
                         FlexCelTrace.Write(new TXlsxInvalidNameError(
-                            XlsMessages.GetString(XlsErr.ErrBadName, globals.Names[i].x119530ef9c3c4aecbc3b18ac26273814, 0),
+                            XlsMessages.GetString(XlsErr.ErrBadName, globals.Names[i].Name, 0),
                             globals.Xls.ActiveFileName,
-                            globals.Names[i].x119530ef9c3c4aecbc3b18ac26273814,
+                            globals.Names[i].Name,
                             nameFormulas[i]
                             ));
                     }

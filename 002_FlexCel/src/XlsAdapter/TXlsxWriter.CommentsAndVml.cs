@@ -100,7 +100,7 @@ namespace FlexCel.XlsAdapter
 
         private void rfa1e998c24f944648dbdadd9619422e8(CommentAuthorList authors, int row, TCellEntry comment)
         {
-            PopOperation note = comment.tcadcb91213b847c5be8b5c3be1251878;
+            PopOperation note = comment.AsPopOperation;
 
             fWriter.Test1747("comment");
 
@@ -240,7 +240,7 @@ namespace FlexCel.XlsAdapter
 
         private void d5f6fe1aa13d745c68f92f52931885c57(int nRow, TCellEntry comment, TSheet sheetData)
         {
-            PopOperation note = comment.tcadcb91213b847c5be8b5c3be1251878;
+            PopOperation note = comment.AsPopOperation;
             TShapeOptionsRecord GcSt = note.AssertUnmap();
 
             if (GcSt == null) return;

@@ -395,7 +395,7 @@ namespace FlexCel.XlsAdapter
 			
 			for (int i = 0; i < Globals.Names.h3afd4e0c73584368a0ef42f3ce351f21; i++)
 			{
-				string s = Globals.Names[i].x119530ef9c3c4aecbc3b18ac26273814;
+				string s = Globals.Names[i].Name;
 				// A defined name that is exactly one carriage return is skipped when its sheet
 				// index does not point at a sheet that passes CheckResult. Any other name,
 				// including null, is always written.
@@ -427,7 +427,7 @@ namespace FlexCel.XlsAdapter
 
 			// A name whose formula converts to null or empty gets no attributes and no formula.
 			if (formula == null || formula.Length == 0) return;
-			fWriter.LoadBindings("name", TXlsNamedRange.ComputeNames(name.x119530ef9c3c4aecbc3b18ac26273814));
+			fWriter.LoadBindings("name", TXlsNamedRange.ComputeNames(name.Name));
 
 			int v = name.v46875ad594254f19bdd3c367c76ff068;
 			fWriter.RemoveByName("hidden", (v & 1) != 0, false);

@@ -43,7 +43,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		protected override ChartSeriesOptions ShouldBeSameAs()
 		{
-			return ChartSeriesOptions.BinaryRead(-1, AddTaskAsync(gf475bfbda0b64c7f906e894e16444cd1, InvertIfNegative), GetTargetUrl(gf475bfbda0b64c7f906e894e16444cd1), null, null, null, true);
+			return ChartSeriesOptions.BinaryRead(-1, AddTaskAsync(SpPr, InvertIfNegative), GetTargetUrl(SpPr), null, null, null, true);
 		}
 
 		protected override void Open16(ChartSeriesOptions options)

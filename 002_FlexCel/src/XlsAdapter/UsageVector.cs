@@ -551,7 +551,7 @@ namespace FlexCel.XlsAdapter
 
 			if (v.Ldflda <= 0 || v.Ldflda > globals.h3afd4e0c73584368a0ef42f3ce351f21)
 				return;
-			string name = globals[v.Ldflda - 1].x119530ef9c3c4aecbc3b18ac26273814;
+			string name = globals[v.Ldflda - 1].Name;
 
 			if (name.StartsWith("_xlfn.", StringComparison.OrdinalIgnoreCase))
 			{

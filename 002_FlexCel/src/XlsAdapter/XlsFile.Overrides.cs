@@ -1114,7 +1114,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		public override TRichString GetCommentRow(int row, int commentIndex)
 		{
-			return CommentAt(row, commentIndex).tcadcb91213b847c5be8b5c3be1251878.KillNode();
+			return CommentAt(row, commentIndex).AsPopOperation.KillNode();
 		}
 
 		/// <summary>

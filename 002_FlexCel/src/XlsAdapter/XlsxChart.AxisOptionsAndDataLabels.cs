@@ -55,11 +55,11 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         private TDataLabel GetChars(TXlsxChartAxis axis, FlexCel.Core.TLinkOption linkedTo)
         {
-            if (axis.t7d8a7a36705741bf9b2c37d3ade8d49d == null) return null;
+            if (axis.Title == null) return null;
 
             TDataLabel c = new TDataLabel();
-            c.TextOptions = GetKeyNames(axis.t7d8a7a36705741bf9b2c37d3ade8d49d, axis.ud5ec9fc65b5e423da34ee842b6d9bead == TXlsxAxisPos.l0fe1d08333674f3690c9bd761c6e238f || axis.ud5ec9fc65b5e423da34ee842b6d9bead == TXlsxAxisPos.if4565d9511f74fdaad36154fa4b96cd2);
-            if (axis.t7d8a7a36705741bf9b2c37d3ade8d49d.ocab6b4a91b5b4916814c60df3e9a3193 != null) c.Frame = new TChartFrameOptions(new ChartLineOptions(axis.t7d8a7a36705741bf9b2c37d3ade8d49d.ocab6b4a91b5b4916814c60df3e9a3193.ShapeBorder), new ChartFillOptions(axis.t7d8a7a36705741bf9b2c37d3ade8d49d.ocab6b4a91b5b4916814c60df3e9a3193.ShapeFill), false);
+            c.TextOptions = GetKeyNames(axis.Title, axis.AxisPosition == TXlsxAxisPos.l0fe1d08333674f3690c9bd761c6e238f || axis.AxisPosition == TXlsxAxisPos.if4565d9511f74fdaad36154fa4b96cd2);
+            if (axis.Title.ocab6b4a91b5b4916814c60df3e9a3193 != null) c.Frame = new TChartFrameOptions(new ChartLineOptions(axis.Title.ocab6b4a91b5b4916814c60df3e9a3193.ShapeBorder), new ChartFillOptions(axis.Title.ocab6b4a91b5b4916814c60df3e9a3193.ShapeFill), false);
             c.LinkedTo = linkedTo;
 
             c.LabelOptions = new TDataLabelOptions();
@@ -72,9 +72,9 @@ namespace FlexCel.XlsAdapter
             {
                 return c;
             }
-            c.LabelValues = Replace7(axis.t7d8a7a36705741bf9b2c37d3ade8d49d.a72c736e7a3d349ffabcf4ea78ecf73f0, sheetIndex, false, out stringValues, ref valuesAreFormulas, false, "#######");
+            c.LabelValues = Replace7(axis.Title.a72c736e7a3d349ffabcf4ea78ecf73f0, sheetIndex, false, out stringValues, ref valuesAreFormulas, false, "#######");
 
-            IsLabel(axis.t7d8a7a36705741bf9b2c37d3ade8d49d.s16ee1558521d4d009dee4328f12d89ac, c);
+            IsLabel(axis.Title.s16ee1558521d4d009dee4328f12d89ac, c);
             return c;
         }
     
@@ -117,13 +117,13 @@ namespace FlexCel.XlsAdapter
             int maximum = serAxis.h271a4bd45b34419daba0431b4f1a6325 != null ? checked((int)serAxis.h271a4bd45b34419daba0431b4f1a6325) : 0;
         
             // Both bounds are forced to at least 1, so a missing value or 0 becomes 1.
-            return new TAxisRangeOptions(Math.Max(1, minimum), Math.Max(1, maximum), GetLoginUrl(axis), axis.Crosses == ProcessHelper.m490c399fe395429cbd95fa5075f082d0, serAxis.Scaling.bc86814ba9b9d4cfbaa7c30a8d0608d39 == TXlsxAxisOrientation.j40a0190d4b3942c288d2e928102433c4, !serAxis.w881d9a509e9344a29f77492b6c3fcb29); 
+            return new TAxisRangeOptions(Math.Max(1, minimum), Math.Max(1, maximum), GetLoginUrl(axis), axis.Crosses == ProcessHelper.m490c399fe395429cbd95fa5075f082d0, serAxis.Scaling.Orientation == TXlsxAxisOrientation.j40a0190d4b3942c288d2e928102433c4, !serAxis.w881d9a509e9344a29f77492b6c3fcb29); 
         }
 
         private TAxisRangeOptions Grouping2(TXlsxDateAxis dateAxis, TXlsxChartAxis axis)
         {
             //xlsx files do not have minimum and maximum for category axis, so they will be always 1,1.
-            return new TAxisRangeOptions(1, 1, GetLoginUrl(axis), axis.Crosses == ProcessHelper.m490c399fe395429cbd95fa5075f082d0, dateAxis.Scaling.bc86814ba9b9d4cfbaa7c30a8d0608d39 == TXlsxAxisOrientation.j40a0190d4b3942c288d2e928102433c4, true);  
+            return new TAxisRangeOptions(1, 1, GetLoginUrl(axis), axis.Crosses == ProcessHelper.m490c399fe395429cbd95fa5075f082d0, dateAxis.Scaling.Orientation == TXlsxAxisOrientation.j40a0190d4b3942c288d2e928102433c4, true);  
         }
 
         private TAxisRangeOptions GetMatches(LeafVFuncOff catAxis, TXlsxChartAxis axis)
@@ -133,7 +133,7 @@ namespace FlexCel.XlsAdapter
         
             // Both bounds are clamped to at least 1, so a missing value or 0 becomes 1; the
             // checked casts throw on values outside the int range instead of wrapping.
-            return new TAxisRangeOptions(Math.Max(1, minimum), Math.Max(1, maximum), GetLoginUrl(axis), axis.Crosses == ProcessHelper.m490c399fe395429cbd95fa5075f082d0, catAxis.Scaling.bc86814ba9b9d4cfbaa7c30a8d0608d39 == TXlsxAxisOrientation.j40a0190d4b3942c288d2e928102433c4, true);  
+            return new TAxisRangeOptions(Math.Max(1, minimum), Math.Max(1, maximum), GetLoginUrl(axis), axis.Crosses == ProcessHelper.m490c399fe395429cbd95fa5075f082d0, catAxis.Scaling.Orientation == TXlsxAxisOrientation.j40a0190d4b3942c288d2e928102433c4, true);  
         }
 
         private bool GetLoginUrl(TXlsxChartAxis axis)
@@ -172,7 +172,7 @@ namespace FlexCel.XlsAdapter
         private TAxisLineOptions AtomDollar2(TXlsxChartAxis axis)
         {
             TAxisLineOptions result = new TAxisLineOptions();
-            if (axis.i453e395b280147599b44f76aadcd7e59 != null) result.MainAxis = new ChartLineOptions(axis.i453e395b280147599b44f76aadcd7e59.ShapeBorder);
+            if (axis.ShapeProperties != null) result.MainAxis = new ChartLineOptions(axis.ShapeProperties.ShapeBorder);
             if (axis.p82ee05a856324f1bbf1959cd9007778c != null) result.MinorGridLines = new ChartLineOptions(axis.p82ee05a856324f1bbf1959cd9007778c.ShapeBorder);
             if (axis.rf27ed7e81afe4cf6b5375355ffe2f6c5 != null) result.MajorGridLines = new ChartLineOptions(axis.rf27ed7e81afe4cf6b5375355ffe2f6c5.ShapeBorder);
             result.DoNotDrawLabelsIfNotDrawingAxis = axis.tb0dc758dd3404cd9832050551d2a7d3e;
@@ -181,8 +181,8 @@ namespace FlexCel.XlsAdapter
 
         private TAxisTickOptions GetClrType(TXlsxChartAxis axis)
         {
-            TShapeFill fill = axis.i453e395b280147599b44f76aadcd7e59 == null ? null : axis.i453e395b280147599b44f76aadcd7e59.ShapeFill;
-            return new TAxisTickOptions(axis.t6d00390b21054da0bdc6cda3bd3140cb, axis.decae7d587cfc46ebbb333e99f0a1a4db, axis.yef9789b8891347e2bc1af42ef111c046, CurrentSearch1(axis.i453e395b280147599b44f76aadcd7e59), fill, WithVariables(axis.o2c995df8e4d44c5f8b6f8fe915160739), UnscaleSize(axis.o2c995df8e4d44c5f8b6f8fe915160739)); 
+            TShapeFill fill = axis.ShapeProperties == null ? null : axis.ShapeProperties.ShapeFill;
+            return new TAxisTickOptions(axis.t6d00390b21054da0bdc6cda3bd3140cb, axis.decae7d587cfc46ebbb333e99f0a1a4db, axis.yef9789b8891347e2bc1af42ef111c046, CurrentSearch1(axis.ShapeProperties), fill, WithVariables(axis.TextProperties), UnscaleSize(axis.TextProperties)); 
         }
 
         private int? UnscaleSize(TShapeTextBody textProps)
@@ -292,11 +292,11 @@ namespace FlexCel.XlsAdapter
                 ret |= TValueAxisOptions.AutoCross;
             }
 
-            if (valAxis.Scaling.ad22bb1f60f2c4d65bd906841325b9dd2 != 0) 
+            if (valAxis.Scaling.LogBase != 0) 
             {
                 ret |= TValueAxisOptions.LogScale;
             }
-            if (valAxis.Scaling.bc86814ba9b9d4cfbaa7c30a8d0608d39 == TXlsxAxisOrientation.j40a0190d4b3942c288d2e928102433c4) 
+            if (valAxis.Scaling.Orientation == TXlsxAxisOrientation.j40a0190d4b3942c288d2e928102433c4) 
             {
                 ret |= TValueAxisOptions.Reverse;
             }

@@ -28,8 +28,8 @@ namespace FlexCel.XlsAdapter
 
 			// Zero marks a linear scale here; LogBase is written only when LogScale is set, so a
 			// stale base on a linear axis is not carried over.
-			xmlAxis.Scaling.ad22bb1f60f2c4d65bd906841325b9dd2 = (valueAxis.AxisOptions & TValueAxisOptions.LogScale) != 0 ? valueAxis.LogBase : 0;
-			if ((valueAxis.AxisOptions & TValueAxisOptions.Reverse) != 0) xmlAxis.Scaling.bc86814ba9b9d4cfbaa7c30a8d0608d39 = TXlsxAxisOrientation.j40a0190d4b3942c288d2e928102433c4;
+			xmlAxis.Scaling.LogBase = (valueAxis.AxisOptions & TValueAxisOptions.LogScale) != 0 ? valueAxis.LogBase : 0;
+			if ((valueAxis.AxisOptions & TValueAxisOptions.Reverse) != 0) xmlAxis.Scaling.Orientation = TXlsxAxisOrientation.j40a0190d4b3942c288d2e928102433c4;
 			// Explicit limits are written only when the Auto flag is clear. A limit left unset
 			// means the limit is automatic, which is how FromNewFormat reads it back.
 			if ((valueAxis.AxisOptions & TValueAxisOptions.AutoMax) == 0) xmlAxis.Scaling.h8677b84722064723b51d312d2f20c03d = valueAxis.Max;
@@ -52,7 +52,7 @@ namespace FlexCel.XlsAdapter
 		{
 			xmlAxis.Scaling = new TXlsxAxisScaling();
 
-			if (categoryAxis.RangeOptions != null && categoryAxis.RangeOptions.ReverseCategories) xmlAxis.Scaling.bc86814ba9b9d4cfbaa7c30a8d0608d39 = TXlsxAxisOrientation.j40a0190d4b3942c288d2e928102433c4;
+			if (categoryAxis.RangeOptions != null && categoryAxis.RangeOptions.ReverseCategories) xmlAxis.Scaling.Orientation = TXlsxAxisOrientation.j40a0190d4b3942c288d2e928102433c4;
 			if ((categoryAxis.AxisOptions & TCategoryAxisOptions.AutoMax) == 0) xmlAxis.Scaling.h8677b84722064723b51d312d2f20c03d = categoryAxis.Max;
 			if ((categoryAxis.AxisOptions & TCategoryAxisOptions.AutoMin) == 0) xmlAxis.Scaling.y8124c36ec772452d8a50366aabc8783e = categoryAxis.Min;
 
@@ -74,7 +74,7 @@ namespace FlexCel.XlsAdapter
 		void RunTestIn(TXlsxChartAxis xmlAxis, TBaseAxis sourceAxis, TBaseAxis crossAxis)
 		{
 			xmlAxis.tb0dc758dd3404cd9832050551d2a7d3e = sourceAxis.Deleted;
-			xmlAxis.ud5ec9fc65b5e423da34ee842b6d9bead = TryAppend(sourceAxis.AxisPos);
+			xmlAxis.AxisPosition = TryAppend(sourceAxis.AxisPos);
 			if (sourceAxis.AxisLineOptions != null)
 			{
 				if (sourceAxis.AxisLineOptions.MainAxis != null && sourceAxis.AxisLineOptions.MainAxis.Line != null)
@@ -82,10 +82,10 @@ namespace FlexCel.XlsAdapter
 					// OnConnection appears to make sure the shape-properties holder exists before
 					// a member is assigned; the same holder is reused below for the tick-label
 					// fill.
-					OpenIdButton.OnConnection(ref xmlAxis.i453e395b280147599b44f76aadcd7e59);
+					OpenIdButton.OnConnection(ref xmlAxis.ShapeProperties);
 					// Borders are cloned so that later edits to the written axis do not change the
 					// source model.
-					xmlAxis.i453e395b280147599b44f76aadcd7e59.ShapeBorder = sourceAxis.AxisLineOptions.MainAxis.Line.Clone();
+					xmlAxis.ShapeProperties.ShapeBorder = sourceAxis.AxisLineOptions.MainAxis.Line.Clone();
 				}
 
 				if (sourceAxis.AxisLineOptions.MinorGridLines != null)
@@ -112,7 +112,7 @@ namespace FlexCel.XlsAdapter
 			bool? captionFlag = null;
 			// captionFlag starts as null for every axis, so a caption's state does not leak from
 			// one axis into another.
-			AddNewJoin(Workbook, CurrentSheet, out xmlAxis.t7d8a7a36705741bf9b2c37d3ade8d49d, sourceAxis.Caption, ref captionFlag);
+			AddNewJoin(Workbook, CurrentSheet, out xmlAxis.Title, sourceAxis.Caption, ref captionFlag);
 			// The number format block is reset before both of its fields are assigned, so nothing
 			// from an earlier value survives.
 			xmlAxis.NumberFormat = default;
@@ -130,16 +130,16 @@ namespace FlexCel.XlsAdapter
 				// A null rotation becomes 0, which is also the value passed on when there are no
 				// tick options.
 				rotation = sourceAxis.TickOptions.Rotation ?? 0;
-				OpenIdButton.OnConnection(ref xmlAxis.i453e395b280147599b44f76aadcd7e59);
-				xmlAxis.i453e395b280147599b44f76aadcd7e59.ShapeFill = sourceAxis.TickOptions.LabelFill;
+				OpenIdButton.OnConnection(ref xmlAxis.ShapeProperties);
+				xmlAxis.ShapeProperties.ShapeFill = sourceAxis.TickOptions.LabelFill;
 			}
 
 			var font = sourceAxis.Font != null ? sourceAxis.Font.Font : null;
-			ConvertBlock(Workbook, rotation, TVFlxAlignment.center, THFlxAlignment.center, font, ref xmlAxis.o2c995df8e4d44c5f8b6f8fe915160739);
+			ConvertBlock(Workbook, rotation, TVFlxAlignment.center, THFlxAlignment.center, font, ref xmlAxis.TextProperties);
 
 			if (crossAxis is TValueAxis axis)
 			{
-				xmlAxis.r9716ec3bc2ac4ab7b544264d712e0ed2 = axis.CrossValue;
+				xmlAxis.CrossesAt = axis.CrossValue;
 				TValueAxisOptions vOptions = axis.AxisOptions;
 				if ((vOptions & TValueAxisOptions.AutoCross) != 0)
 				{
@@ -156,7 +156,7 @@ namespace FlexCel.XlsAdapter
 			}
 			else if (crossAxis is TCategoryAxis axisC)
 			{
-				xmlAxis.r9716ec3bc2ac4ab7b544264d712e0ed2 = axisC.CrossValue;
+				xmlAxis.CrossesAt = axisC.CrossValue;
 				TCategoryAxisOptions cOptions = axisC.AxisOptions;
 				// A cross at an automatic date counts only when the axis is a date axis; otherwise
 				// the max-category check decides.
@@ -214,16 +214,16 @@ namespace FlexCel.XlsAdapter
 					xmlValAxis.Scaling.h8677b84722064723b51d312d2f20c03d ?? 0,
 					valueWrapper.t93a29535a5b44b6da84fbebffe3eb0e9 ?? 0,
 					valueWrapper.id5ca9abbac904e58b5ef6cd954d1b251 ?? 0,
-					xmlCatAxis.r9716ec3bc2ac4ab7b544264d712e0ed2,
+					xmlCatAxis.CrossesAt,
 					AddConsumer(valueWrapper, xmlCatAxis),
-					SetClusterDns(xmlValAxis.o2c995df8e4d44c5f8b6f8fe915160739, DefaultAxisFont),
+					SetClusterDns(xmlValAxis.TextProperties, DefaultAxisFont),
 					xmlValAxis.NumberFormat.i23fcfe4c14214a209212d12e99f34f67,
 					xmlValAxis.NumberFormat.g44fb483570b345e892cb2a6d2f3a95e9,
 					AtomDollar2(xmlValAxis),
 					GetClrType(xmlValAxis),
 					GetChars(xmlValAxis,TLinkOption.YAxisTitle),
-					ValidPath(valueWrapper.ud5ec9fc65b5e423da34ee842b6d9bead),
-					xmlValAxis.Scaling.ad22bb1f60f2c4d65bd906841325b9dd2);
+					ValidPath(valueWrapper.AxisPosition),
+					xmlValAxis.Scaling.LogBase);
 			}
 			else if (xmlValAxis is SystemRoles cAxis)
 			{
@@ -231,8 +231,8 @@ namespace FlexCel.XlsAdapter
 				// instead of wrapping when it does not fit.
 				int order = cAxis.h271a4bd45b34419daba0431b4f1a6325 != null ? checked((int)cAxis.h271a4bd45b34419daba0431b4f1a6325.Value) : 0;
 				bAxis = checked(new TCategoryAxis(
-					(int)xmlValAxis.Scaling.y8124c36ec772452d8a50366aabc8783e.GetValueOrDefault(), (int)xmlValAxis.Scaling.h8677b84722064723b51d312d2f20c03d.GetValueOrDefault(), order, TDateUnits.Days, 0, TDateUnits.Days, TDateUnits.Days, (int)xmlValAxis.r9716ec3bc2ac4ab7b544264d712e0ed2, NoTimeout(cAxis), SetClusterDns(cAxis.o2c995df8e4d44c5f8b6f8fe915160739, DefaultAxisFont),
-					cAxis.NumberFormat.i23fcfe4c14214a209212d12e99f34f67, xmlValAxis.NumberFormat.g44fb483570b345e892cb2a6d2f3a95e9, AtomDollar2(cAxis), GetClrType(cAxis), ClearTypeMap(cAxis, xmlValAxis), GetChars(cAxis, TLinkOption.XAxisTitle), ValidPath(cAxis.ud5ec9fc65b5e423da34ee842b6d9bead), (int)cAxis.i6890e5893372446282fad1aaabc946ee, cAxis.Scaling.ad22bb1f60f2c4d65bd906841325b9dd2));
+					(int)xmlValAxis.Scaling.y8124c36ec772452d8a50366aabc8783e.GetValueOrDefault(), (int)xmlValAxis.Scaling.h8677b84722064723b51d312d2f20c03d.GetValueOrDefault(), order, TDateUnits.Days, 0, TDateUnits.Days, TDateUnits.Days, (int)xmlValAxis.CrossesAt, NoTimeout(cAxis), SetClusterDns(cAxis.TextProperties, DefaultAxisFont),
+					cAxis.NumberFormat.i23fcfe4c14214a209212d12e99f34f67, xmlValAxis.NumberFormat.g44fb483570b345e892cb2a6d2f3a95e9, AtomDollar2(cAxis), GetClrType(cAxis), ClearTypeMap(cAxis, xmlValAxis), GetChars(cAxis, TLinkOption.XAxisTitle), ValidPath(cAxis.AxisPosition), (int)cAxis.i6890e5893372446282fad1aaabc946ee, cAxis.Scaling.LogBase));
 			}
 
 			TBaseAxis axis = null;
@@ -244,8 +244,8 @@ namespace FlexCel.XlsAdapter
 				// cross value comes from the other axis element, because each axis stores where
 				// the opposite axis crosses it.
 				axis = checked(new TCategoryAxis(
-					(int)xmlCatAxis.Scaling.y8124c36ec772452d8a50366aabc8783e.GetValueOrDefault(), (int)xmlCatAxis.Scaling.h8677b84722064723b51d312d2f20c03d.GetValueOrDefault(), order, TDateUnits.Days, 0, TDateUnits.Days, TDateUnits.Days, (int)xmlValAxis.r9716ec3bc2ac4ab7b544264d712e0ed2, NoTimeout(cAxis1), SetClusterDns(xmlCatAxis.o2c995df8e4d44c5f8b6f8fe915160739, DefaultAxisFont),
-					xmlCatAxis.NumberFormat.i23fcfe4c14214a209212d12e99f34f67, xmlCatAxis.NumberFormat.g44fb483570b345e892cb2a6d2f3a95e9, AtomDollar2(xmlCatAxis), GetClrType(xmlCatAxis), ClearTypeMap(cAxis1, xmlValAxis), GetChars(xmlCatAxis, TLinkOption.XAxisTitle), ValidPath(cAxis1.ud5ec9fc65b5e423da34ee842b6d9bead), (int)cAxis1.i6890e5893372446282fad1aaabc946ee, cAxis1.Scaling.ad22bb1f60f2c4d65bd906841325b9dd2));
+					(int)xmlCatAxis.Scaling.y8124c36ec772452d8a50366aabc8783e.GetValueOrDefault(), (int)xmlCatAxis.Scaling.h8677b84722064723b51d312d2f20c03d.GetValueOrDefault(), order, TDateUnits.Days, 0, TDateUnits.Days, TDateUnits.Days, (int)xmlValAxis.CrossesAt, NoTimeout(cAxis1), SetClusterDns(xmlCatAxis.TextProperties, DefaultAxisFont),
+					xmlCatAxis.NumberFormat.i23fcfe4c14214a209212d12e99f34f67, xmlCatAxis.NumberFormat.g44fb483570b345e892cb2a6d2f3a95e9, AtomDollar2(xmlCatAxis), GetClrType(xmlCatAxis), ClearTypeMap(cAxis1, xmlValAxis), GetChars(xmlCatAxis, TLinkOption.XAxisTitle), ValidPath(cAxis1.AxisPosition), (int)cAxis1.i6890e5893372446282fad1aaabc946ee, cAxis1.Scaling.LogBase));
 			}
 			else if (xmlCatAxis is SplatterBrush transWrapper)
 			{
@@ -257,16 +257,16 @@ namespace FlexCel.XlsAdapter
 					transWrapper.Scaling.h8677b84722064723b51d312d2f20c03d ?? 0,
 					transWrapper.t93a29535a5b44b6da84fbebffe3eb0e9 ?? 0,
 					transWrapper.id5ca9abbac904e58b5ef6cd954d1b251 ?? 0,
-					xmlValAxis.r9716ec3bc2ac4ab7b544264d712e0ed2,
+					xmlValAxis.CrossesAt,
 					AddConsumer(transWrapper, xmlValAxis),
-					SetClusterDns(transWrapper.o2c995df8e4d44c5f8b6f8fe915160739, DefaultAxisFont),
+					SetClusterDns(transWrapper.TextProperties, DefaultAxisFont),
 					transWrapper.NumberFormat.i23fcfe4c14214a209212d12e99f34f67,
 					transWrapper.NumberFormat.g44fb483570b345e892cb2a6d2f3a95e9,
 					AtomDollar2(transWrapper),
 					GetClrType(transWrapper),
 					GetChars(transWrapper,TLinkOption.YAxisTitle),
-					ValidPath(transWrapper.ud5ec9fc65b5e423da34ee842b6d9bead),
-					transWrapper.Scaling.ad22bb1f60f2c4d65bd906841325b9dd2);
+					ValidPath(transWrapper.AxisPosition),
+					transWrapper.Scaling.LogBase);
 			}
 			else if (xmlCatAxis is TXlsxDateAxis dateAxis)
 			{
@@ -275,8 +275,8 @@ namespace FlexCel.XlsAdapter
 				axis = checked(new TCategoryAxis(
 					(int)xmlCatAxis.Scaling.y8124c36ec772452d8a50366aabc8783e.GetValueOrDefault(), (int)xmlCatAxis.Scaling.h8677b84722064723b51d312d2f20c03d.GetValueOrDefault(),
 					(int)dateAxis.v04422ceca7224341bba7b7ee5cac567a, EmbedImages(dateAxis.p260bfe792c964472a1e7093b71d713fc, dateAxis.f3aa2b10c77304f348d7fbe4ddabd2b81), (int)dateAxis.we626b3fd9e2e440aa1b521e5b1dedc51, EmbedImages(dateAxis.db65bcb6d865547e4bc8a5b797cac78a7, dateAxis.f3aa2b10c77304f348d7fbe4ddabd2b81), dateAxis.f3aa2b10c77304f348d7fbe4ddabd2b81.GetValueOrDefault(),
-					(int)xmlValAxis.r9716ec3bc2ac4ab7b544264d712e0ed2, RaiseError(dateAxis), SetClusterDns(xmlCatAxis.o2c995df8e4d44c5f8b6f8fe915160739, DefaultAxisFont),
-					xmlCatAxis.NumberFormat.i23fcfe4c14214a209212d12e99f34f67, xmlCatAxis.NumberFormat.g44fb483570b345e892cb2a6d2f3a95e9, AtomDollar2(xmlCatAxis), GetClrType(xmlCatAxis), Grouping2(dateAxis, xmlValAxis), GetChars(xmlCatAxis, TLinkOption.XAxisTitle), ValidPath(dateAxis.ud5ec9fc65b5e423da34ee842b6d9bead), (int)dateAxis.mc3ceb74d44b84f638213a792e2148ef6, dateAxis.Scaling.ad22bb1f60f2c4d65bd906841325b9dd2));
+					(int)xmlValAxis.CrossesAt, RaiseError(dateAxis), SetClusterDns(xmlCatAxis.TextProperties, DefaultAxisFont),
+					xmlCatAxis.NumberFormat.i23fcfe4c14214a209212d12e99f34f67, xmlCatAxis.NumberFormat.g44fb483570b345e892cb2a6d2f3a95e9, AtomDollar2(xmlCatAxis), GetClrType(xmlCatAxis), Grouping2(dateAxis, xmlValAxis), GetChars(xmlCatAxis, TLinkOption.XAxisTitle), ValidPath(dateAxis.AxisPosition), (int)dateAxis.mc3ceb74d44b84f638213a792e2148ef6, dateAxis.Scaling.LogBase));
 			}
 			else if (xmlCatAxis is LeafVFuncOff cAxis2)
 			{
@@ -284,8 +284,8 @@ namespace FlexCel.XlsAdapter
 				// axes pass a value read from the file.
 				axis = checked(new TCategoryAxis(
 					(int)xmlCatAxis.Scaling.y8124c36ec772452d8a50366aabc8783e.GetValueOrDefault(), (int)xmlCatAxis.Scaling.h8677b84722064723b51d312d2f20c03d.GetValueOrDefault(),
-					0, TDateUnits.Days, 0, TDateUnits.Days, TDateUnits.Days, (int)xmlValAxis.r9716ec3bc2ac4ab7b544264d712e0ed2, FromNewFormat(cAxis2), SetClusterDns(xmlCatAxis.o2c995df8e4d44c5f8b6f8fe915160739, DefaultAxisFont),
-					xmlCatAxis.NumberFormat.i23fcfe4c14214a209212d12e99f34f67, xmlCatAxis.NumberFormat.g44fb483570b345e892cb2a6d2f3a95e9, AtomDollar2(xmlCatAxis), GetClrType(xmlCatAxis), GetMatches(cAxis2, xmlValAxis), GetChars(xmlCatAxis, TLinkOption.XAxisTitle), ValidPath(cAxis2.ud5ec9fc65b5e423da34ee842b6d9bead), 100, xmlCatAxis.Scaling.ad22bb1f60f2c4d65bd906841325b9dd2));
+					0, TDateUnits.Days, 0, TDateUnits.Days, TDateUnits.Days, (int)xmlValAxis.CrossesAt, FromNewFormat(cAxis2), SetClusterDns(xmlCatAxis.TextProperties, DefaultAxisFont),
+					xmlCatAxis.NumberFormat.i23fcfe4c14214a209212d12e99f34f67, xmlCatAxis.NumberFormat.g44fb483570b345e892cb2a6d2f3a95e9, AtomDollar2(xmlCatAxis), GetClrType(xmlCatAxis), GetMatches(cAxis2, xmlValAxis), GetChars(xmlCatAxis, TLinkOption.XAxisTitle), ValidPath(cAxis2.AxisPosition), 100, xmlCatAxis.Scaling.LogBase));
 			}
 
 			var result = new TChartAxis(axisIndex, axis, bAxis);

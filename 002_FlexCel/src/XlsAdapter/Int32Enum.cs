@@ -54,7 +54,7 @@ namespace FlexCel.XlsAdapter
 
         internal void TestQtz259Lw(int sheetIndex)
         {
-            if (!NumLdloca.t9b631f3f3e964a7eb3794ce8dcd8bd67)
+            if (!NumLdloca.IsEmpty)
             {
                 SimpleFieldGet();
 

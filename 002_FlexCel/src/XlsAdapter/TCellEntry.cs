@@ -211,19 +211,10 @@ namespace FlexCel.XlsAdapter
         #region Members read under their hash names
         // Each reads the data named in its body: the column and format index packed in fColAndXF,
         // or the kind of the wrapped request.
-        internal TSharedString k51ce2bb7507d4402bd89432c04f26eee { get { return AsSharedString; } }
-        /// <summary>No cell: no column, format or request.</summary>
-        internal bool t9b631f3f3e964a7eb3794ce8dcd8bd67 { get { return IsEmpty; } }
-        /// <summary>No request is held, so there is nothing to hand on.</summary>
-        internal bool xf903c21954d74dcbb37417d8fdb8049b { get { return HasNoRequest; } }
-        /// <summary>A blank cell: the request is the shared TEmptyCell that GetRouteData puts in.</summary>
-        internal bool b681decd9f502475fb7b6e7fd53a9fb01 { get { return IsIconState; } }
         /// <summary>A cell with a value: a request that is not the blank one.</summary>
         internal bool dbef2d4ca7169441fb1d92aeebaf536b5 { get { return HasRequest && !IsIconState; } }
         /// <summary>A formula cell (record 6, TFormulaRecord).</summary>
         internal bool l0cc590596c57404184d4fd7a08a1a253 { get { return fRecord is TFormulaRecord; } }
-        /// <summary>A value cell, whose value EnumMethods reads through ValueRecord.</summary>
-        internal bool c185b10154da148e5aa35213b47a99995 { get { return IsCellValueRecord; } }
         #endregion
 	}
 

@@ -69,7 +69,7 @@ namespace FlexCel.XlsAdapter
 
 			// With mergeExisting, a formula cell is merged into the existing cell at that position
 			// instead of replacing it.
-			if (mergeExisting && cell.c185b10154da148e5aa35213b47a99995)
+			if (mergeExisting && cell.IsCellValueRecord)
 			{
 				OpenWriteAsync(cell, line);
 			}
@@ -126,7 +126,7 @@ namespace FlexCel.XlsAdapter
 
 		private void PrepareCommand(TCellEntry cell, int row, bool mergeExisting, Int32Enum merge)
 		{
-			if (mergeExisting && cell.c185b10154da148e5aa35213b47a99995)
+			if (mergeExisting && cell.IsCellValueRecord)
 			{
 				TFormulaRecord existing = merge.TestNor(row, cell.DstCol);
 				if (existing != null)
@@ -137,7 +137,7 @@ namespace FlexCel.XlsAdapter
 			}
 
 			// Cells with this flag are not passed on to the merge target.
-			if (cell.xf903c21954d74dcbb37417d8fdb8049b) return;
+			if (cell.HasNoRequest) return;
 
 			TFormulaRecord f = cell.AsFormulaRecord;
 			if (f != null)
@@ -1308,7 +1308,7 @@ namespace FlexCel.XlsAdapter
 					{
 						QueueRequest mr = this[i];
 						TCellEntry xf = mr[j];
-						if (xf.b681decd9f502475fb7b6e7fd53a9fb01)
+						if (xf.IsIconState)
 						{
 							mr.IsKeyDown1(j);
 						}
@@ -1364,9 +1364,9 @@ namespace FlexCel.XlsAdapter
 			// A missing source cell, or one with format 0, carries no format of its own. An
 			// existing target cell with no format is deleted; otherwise the target is reset to
 			// format 0.
-			if (src_xf.t9b631f3f3e964a7eb3794ce8dcd8bd67 || src_xf.MinIdx == 0)
+			if (src_xf.IsEmpty || src_xf.MinIdx == 0)
 			{
-				if (dest_xf.t9b631f3f3e964a7eb3794ce8dcd8bd67)
+				if (dest_xf.IsEmpty)
 				{
 					FullLine(rngOffsetRow, rngOffsetCol);
 					return;
@@ -1381,7 +1381,7 @@ namespace FlexCel.XlsAdapter
 			if (!ReferenceEquals(dest.ra, ra))
 				CreatePanels(dest.ra, ra, src_xf.MinIdx, ref cellGrBit);
 
-			if (dest_xf.t9b631f3f3e964a7eb3794ce8dcd8bd67)
+			if (dest_xf.IsEmpty)
 			{
 				dest_xf = TCellEntry.GetRouteData(rngOffsetCol, cellGrBit);
 				
@@ -1429,7 +1429,7 @@ namespace FlexCel.XlsAdapter
 					break;
 			}
 			
-			if (src_xf.t9b631f3f3e964a7eb3794ce8dcd8bd67)
+			if (src_xf.IsEmpty)
 			{
 				FullLine(rngOffsetRow, rngOffsetCol);
 				return;
@@ -1446,7 +1446,7 @@ namespace FlexCel.XlsAdapter
 			// conversion never leaves stale content in place.
 			FullLine(rngOffsetRow, rngOffsetCol);
 			
-			TSharedString refe = src_xf.k51ce2bb7507d4402bd89432c04f26eee;
+			TSharedString refe = src_xf.AsSharedString;
 			if (refe != null)
 			{
 				tok = new TCellEntry(rngOffsetCol, cellGrBit, TSharedStringTable.MultipleDots(ra.SharedStrings, ParentFile, refe.GetFakePeoples(dest, ref FlexCel.Core.FermionTerm.EntryPoint)));
@@ -1458,7 +1458,7 @@ namespace FlexCel.XlsAdapter
 
 			// A converted cell with format 0 whose flag marks it for removal would leave an empty
 			// cell, so the target is cleared instead of stored.
-			if (tok.MinIdx == 0 && tok.b681decd9f502475fb7b6e7fd53a9fb01)
+			if (tok.MinIdx == 0 && tok.IsIconState)
 			{
 				FullLine(rngOffsetRow, rngOffsetCol);
 				return;

@@ -322,10 +322,6 @@ namespace FlexCel.XlsAdapter
 
 		#region Members used under their hash names
 		// Each stands for the member named in its body.
-		internal ref TObjectProperties z074b08e9667049d491365f4a1a63d60b => ref ShapeProperties;
-		internal ref Redirectable q0ed17e0540d24f9bbd84990b201bc1d7 => ref Layout;
-		internal ref TChartDataTable n53bacc6cc7c9422dbb1449e31f961bf3 => ref DataTable;
-		internal ref TKeptXmlElementList ac2c9ea78d101457c90d2c0e3fab4a780 => ref ExtraData;
 		internal ref List<TChartGroupBase> PivotFunctions => ref ChartGroups;
 		internal ref List<TChartGroupBase> handlers => ref ChartGroups;
 		internal ref List<TChartGroupBase> Subcharts => ref ChartGroups;

@@ -43,7 +43,6 @@ namespace FlexCel.XlsAdapter
 		// Each stands for the member named in its body.
 		internal ref double? h8677b84722064723b51d312d2f20c03d => ref Max;
 		internal ref double? y8124c36ec772452d8a50366aabc8783e => ref Min;
-		internal ref TKeptXmlElementList lffb60d5cfb204674b2de6aa967f27a32 => ref ExtraData;
 		#endregion
 
 		#region Members under the names the chart part reader uses

@@ -106,19 +106,9 @@ namespace FlexCel.XlsAdapter
 
 		#region Members read and written under their hash names
 		// Each stands for the field named in its body: the chart readers and writers pass some of them by ref or out.
-		internal ref long s41e9c59ab01d49f2880fb4e6d26a1f09 => ref Id;
-		internal NancyFxSection w2d911594878b451c91de6dc351604010 => Kind;
-		internal ref bool tb0dc758dd3404cd9832050551d2a7d3e => ref Deleted;
-		internal ref TObjectProperties rf27ed7e81afe4cf6b5375355ffe2f6c5 => ref MajorGridlines;
-		internal ref TObjectProperties p82ee05a856324f1bbf1959cd9007778c => ref MinorGridlines;
 		internal ref OrderDetail XValue => ref Title;
-		internal ref TTickType t6d00390b21054da0bdc6cda3bd3140cb => ref MajorTickMark;
-		internal ref TTickType decae7d587cfc46ebbb333e99f0a1a4db => ref MinorTickMark;
-		internal ref TAxisLabelPosition yef9789b8891347e2bc1af42ef111c046 => ref TickLabelPosition;
-		internal ref long se57e0c452ac643f7b5c4fa0aad754e31 => ref CrossAxisId;
 		internal ref long axId1 => ref Id;
 		internal ref long axId2 => ref CrossAxisId;
-		internal ref TKeptXmlElementList q1bbf828a18024ec7878e962b08e64727 => ref ExtraData;
 		#endregion
 
 		#region Members under the names the chart part reader uses

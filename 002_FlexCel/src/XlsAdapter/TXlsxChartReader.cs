@@ -701,7 +701,7 @@ namespace FlexCel.XlsAdapter
                 switch (dataReader.OpenIdSelector())
                 {
                     case "layout":
-                        ValidateChange(out plotArea.q0ed17e0540d24f9bbd84990b201bc1d7);
+                        ValidateChange(out plotArea.Layout);
                         break;
                     case "areaChart":
                         // Area, line, bar and the other chart kinds all receive the same
@@ -767,10 +767,10 @@ namespace FlexCel.XlsAdapter
                         IsMutable(plotArea.Axes);
                         break;
                     case "dTable":
-                        GetChildren(out plotArea.n53bacc6cc7c9422dbb1449e31f961bf3);
+                        GetChildren(out plotArea.DataTable);
                         break;
                     case "spPr":
-                        TestSparse(out plotArea.z074b08e9667049d491365f4a1a63d60b);
+                        TestSparse(out plotArea.ShapeProperties);
                         break;
                     case "extLst":
                         plotArea.Encode(new TKeptXmlElement(dataReader));

@@ -951,7 +951,7 @@ namespace FlexCel.XlsAdapter
 
             context.Test1747("plotArea");
 
-            ParseGitConfig(data.q0ed17e0540d24f9bbd84990b201bc1d7, true);
+            ParseGitConfig(data.Layout, true);
 
             for (int i = 0; i < data.ChartGroups.Count; i++)
                 IsInRole(data.ChartGroups[i]);
@@ -959,9 +959,9 @@ namespace FlexCel.XlsAdapter
             for (int i = 0; i < data.Axes.Count; i++)
                 TestCeil(data.Axes[i]);
             
-            AsAttachment(data.n53bacc6cc7c9422dbb1449e31f961bf3);
-            PostPre(data.z074b08e9667049d491365f4a1a63d60b);
-            EnsureState(data.ac2c9ea78d101457c90d2c0e3fab4a780);
+            AsAttachment(data.DataTable);
+            PostPre(data.ShapeProperties);
+            EnsureState(data.ExtraData);
 
             context.BothWays();
         }
@@ -2316,7 +2316,7 @@ namespace FlexCel.XlsAdapter
 
         private void TestCeil(TXlsxChartAxis data)
         {
-            switch (data.w2d911594878b451c91de6dc351604010)
+            switch (data.Kind)
             {
                 case TXlsxChartAxis.NancyFxSection.sc9aa5877b1284bd3a58c396803a6932f: WithTypeName((SplatterBrush)data); break;
                 case TXlsxChartAxis.NancyFxSection.k96a9e4ab68d941fda21ad357fadeeb33: TrickyCast3((SystemRoles)data); break;
@@ -2341,7 +2341,7 @@ namespace FlexCel.XlsAdapter
             if (data.id5ca9abbac904e58b5ef6cd954d1b251.HasValue)
                 VerifyReplace("minorUnit", data.id5ca9abbac904e58b5ef6cd954d1b251.Value);
             WriteToCache(data.ha4e786b5162e41c9923a2adbccd2b8b9);
-            EnsureState(data.q1bbf828a18024ec7878e962b08e64727);
+            EnsureState(data.ExtraData);
         }
 
         private void BitAnd(TXlsxCrossBetween value)
@@ -2434,7 +2434,7 @@ namespace FlexCel.XlsAdapter
             if (data.h271a4bd45b34419daba0431b4f1a6325.HasValue)
                 BuildAllRoutes("tickMarkSkip", data.h271a4bd45b34419daba0431b4f1a6325.Value);
             ResolveForIL("noMultiLvlLbl", data.w881d9a509e9344a29f77492b6c3fcb29);
-            EnsureState(data.q1bbf828a18024ec7878e962b08e64727);
+            EnsureState(data.ExtraData);
         }
 
         private void GetSentences2(TXlsxLabelAlign data)
@@ -2472,7 +2472,7 @@ namespace FlexCel.XlsAdapter
             IsClose("majorTimeUnit", data.p260bfe792c964472a1e7093b71d713fc);
             VerifyReplace("minorUnit", data.we626b3fd9e2e440aa1b521e5b1dedc51);
             IsClose("minorTimeUnit", data.db65bcb6d865547e4bc8a5b797cac78a7);
-            EnsureState(data.q1bbf828a18024ec7878e962b08e64727);
+            EnsureState(data.ExtraData);
         }
 
         private void VerifyReplace(string tag, double d)
@@ -2516,7 +2516,7 @@ namespace FlexCel.XlsAdapter
                 BuildAllRoutes("tickLblSkip", data.xfec14d7264d84469a584b4303495dbfe.Value);
             if (data.n28327e689b8c44f19b898e65491a4a3e.HasValue)
                 BuildAllRoutes("tickMarkSkip", data.n28327e689b8c44f19b898e65491a4a3e.Value);
-            EnsureState(data.q1bbf828a18024ec7878e962b08e64727);
+            EnsureState(data.ExtraData);
         }
 
         private void BuildAllRoutes(string tag, long value)
@@ -2527,24 +2527,24 @@ namespace FlexCel.XlsAdapter
 
         private void AddLocations(TXlsxChartAxis data)
         {
-            DrawHandler("axId", data.s41e9c59ab01d49f2880fb4e6d26a1f09);
+            DrawHandler("axId", data.Id);
             AddToCache(data.Scaling);
 
-            ResolveForIL("delete", data.tb0dc758dd3404cd9832050551d2a7d3e);
+            ResolveForIL("delete", data.Deleted);
             AddDistinct(data.AxisPosition);
-            OrderMembers("majorGridlines", data.rf27ed7e81afe4cf6b5375355ffe2f6c5);
-            OrderMembers("minorGridlines", data.p82ee05a856324f1bbf1959cd9007778c);
+            OrderMembers("majorGridlines", data.MajorGridlines);
+            OrderMembers("minorGridlines", data.MinorGridlines);
 
             EndBreakLease(data.Title);
             IsRLine(data.NumberFormat);
-            CanParse("majorTickMark", data.t6d00390b21054da0bdc6cda3bd3140cb);
-            CanParse("minorTickMark", data.decae7d587cfc46ebbb333e99f0a1a4db);
-            AddSecondary(data.yef9789b8891347e2bc1af42ef111c046);
+            CanParse("majorTickMark", data.MajorTickMark);
+            CanParse("minorTickMark", data.MinorTickMark);
+            AddSecondary(data.TickLabelPosition);
 
             PostPre(data.ShapeProperties);
             FindAndRemove(data.TextProperties);
 
-            DrawHandler("crossAx", data.se57e0c452ac643f7b5c4fa0aad754e31);
+            DrawHandler("crossAx", data.CrossAxisId);
             
             // When this crossing mode is set, the numeric crossesAt is written. Otherwise the
             // named crossing is used, and one mode value writes no crossing element at all.
@@ -2573,7 +2573,7 @@ namespace FlexCel.XlsAdapter
             if (data.y8124c36ec772452d8a50366aabc8783e.HasValue)
                 DisplayModal("min", data.y8124c36ec772452d8a50366aabc8783e.Value);
 
-            EnsureState(data.lffb60d5cfb204674b2de6aa967f27a32);
+            EnsureState(data.ExtraData);
 
             context.BothWays();
         }

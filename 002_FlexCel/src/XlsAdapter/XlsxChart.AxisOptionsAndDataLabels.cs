@@ -173,16 +173,16 @@ namespace FlexCel.XlsAdapter
         {
             TAxisLineOptions result = new TAxisLineOptions();
             if (axis.ShapeProperties != null) result.MainAxis = new ChartLineOptions(axis.ShapeProperties.ShapeBorder);
-            if (axis.p82ee05a856324f1bbf1959cd9007778c != null) result.MinorGridLines = new ChartLineOptions(axis.p82ee05a856324f1bbf1959cd9007778c.ShapeBorder);
-            if (axis.rf27ed7e81afe4cf6b5375355ffe2f6c5 != null) result.MajorGridLines = new ChartLineOptions(axis.rf27ed7e81afe4cf6b5375355ffe2f6c5.ShapeBorder);
-            result.DoNotDrawLabelsIfNotDrawingAxis = axis.tb0dc758dd3404cd9832050551d2a7d3e;
+            if (axis.MinorGridlines != null) result.MinorGridLines = new ChartLineOptions(axis.MinorGridlines.ShapeBorder);
+            if (axis.MajorGridlines != null) result.MajorGridLines = new ChartLineOptions(axis.MajorGridlines.ShapeBorder);
+            result.DoNotDrawLabelsIfNotDrawingAxis = axis.Deleted;
             return result;
         }
 
         private TAxisTickOptions GetClrType(TXlsxChartAxis axis)
         {
             TShapeFill fill = axis.ShapeProperties == null ? null : axis.ShapeProperties.ShapeFill;
-            return new TAxisTickOptions(axis.t6d00390b21054da0bdc6cda3bd3140cb, axis.decae7d587cfc46ebbb333e99f0a1a4db, axis.yef9789b8891347e2bc1af42ef111c046, CurrentSearch1(axis.ShapeProperties), fill, WithVariables(axis.TextProperties), UnscaleSize(axis.TextProperties)); 
+            return new TAxisTickOptions(axis.MajorTickMark, axis.MinorTickMark, axis.TickLabelPosition, CurrentSearch1(axis.ShapeProperties), fill, WithVariables(axis.TextProperties), UnscaleSize(axis.TextProperties)); 
         }
 
         private int? UnscaleSize(TShapeTextBody textProps)

@@ -550,7 +550,7 @@ namespace FlexCel.XlsAdapter
                     {
                         QueueRequest list = this[pos];
                         TCellEntry c = list[i];
-                        if (!c.b681decd9f502475fb7b6e7fd53a9fb01) list[i] = TCellEntry.GetRouteData(c.DstCol, c.MinIdx);
+                        if (!c.IsIconState) list[i] = TCellEntry.GetRouteData(c.DstCol, c.MinIdx);
                     }
         }
 

@@ -73,7 +73,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		void RunTestIn(TXlsxChartAxis xmlAxis, TBaseAxis sourceAxis, TBaseAxis crossAxis)
 		{
-			xmlAxis.tb0dc758dd3404cd9832050551d2a7d3e = sourceAxis.Deleted;
+			xmlAxis.Deleted = sourceAxis.Deleted;
 			xmlAxis.AxisPosition = TryAppend(sourceAxis.AxisPos);
 			if (sourceAxis.AxisLineOptions != null)
 			{
@@ -92,19 +92,19 @@ namespace FlexCel.XlsAdapter
 				{
 					// The gridline element is created even when it has no line, because its
 					// presence alone turns gridlines on.
-					OpenIdButton.OnConnection(ref xmlAxis.p82ee05a856324f1bbf1959cd9007778c);
+					OpenIdButton.OnConnection(ref xmlAxis.MinorGridlines);
 					if (sourceAxis.AxisLineOptions.MinorGridLines.Line != null)
 					{
-						xmlAxis.p82ee05a856324f1bbf1959cd9007778c.ShapeBorder = sourceAxis.AxisLineOptions.MinorGridLines.Line.Clone();
+						xmlAxis.MinorGridlines.ShapeBorder = sourceAxis.AxisLineOptions.MinorGridLines.Line.Clone();
 					}
 				}
 
 				if (sourceAxis.AxisLineOptions.MajorGridLines != null)
 				{
-					OpenIdButton.OnConnection(ref xmlAxis.rf27ed7e81afe4cf6b5375355ffe2f6c5);
+					OpenIdButton.OnConnection(ref xmlAxis.MajorGridlines);
 					if (sourceAxis.AxisLineOptions.MajorGridLines.Line != null)
 					{
-						xmlAxis.rf27ed7e81afe4cf6b5375355ffe2f6c5.ShapeBorder = sourceAxis.AxisLineOptions.MajorGridLines.Line.Clone();
+						xmlAxis.MajorGridlines.ShapeBorder = sourceAxis.AxisLineOptions.MajorGridLines.Line.Clone();
 					}
 				}
 			}
@@ -124,9 +124,9 @@ namespace FlexCel.XlsAdapter
 
 			if (sourceAxis.TickOptions != null)
 			{
-				xmlAxis.t6d00390b21054da0bdc6cda3bd3140cb = sourceAxis.TickOptions.MajorTickType;
-				xmlAxis.decae7d587cfc46ebbb333e99f0a1a4db = sourceAxis.TickOptions.MinorTickType;
-				xmlAxis.yef9789b8891347e2bc1af42ef111c046 = sourceAxis.TickOptions.LabelPosition;
+				xmlAxis.MajorTickMark = sourceAxis.TickOptions.MajorTickType;
+				xmlAxis.MinorTickMark = sourceAxis.TickOptions.MinorTickType;
+				xmlAxis.TickLabelPosition = sourceAxis.TickOptions.LabelPosition;
 				// A null rotation becomes 0, which is also the value passed on when there are no
 				// tick options.
 				rotation = sourceAxis.TickOptions.Rotation ?? 0;
@@ -292,8 +292,8 @@ namespace FlexCel.XlsAdapter
 			// Deleted is copied after construction because the axis constructors take no deleted
 			// flag; the category element sets it on the category axis and the value element on the
 			// value axis.
-			if (xmlCatAxis.tb0dc758dd3404cd9832050551d2a7d3e) result.CategoryAxis.Deleted = true;
-			if (xmlValAxis.tb0dc758dd3404cd9832050551d2a7d3e) result.ValueAxis.Deleted = true;
+			if (xmlCatAxis.Deleted) result.CategoryAxis.Deleted = true;
+			if (xmlValAxis.Deleted) result.ValueAxis.Deleted = true;
 
 			return result;
 		}

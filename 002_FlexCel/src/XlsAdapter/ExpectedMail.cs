@@ -9,7 +9,7 @@ namespace FlexCel.XlsAdapter
 		/// Finds the next match after StartCell, with wrap-around. Forward goes down each column,
 		/// otherwise along each row. With no range the search covers the used sheet.
 		/// </summary>
-		public static void EqualityEnum(ExcelFile xls, TXlsCellRange Range, TCellAddress StartCell, bool Forward, MimeType Searcher)
+		public static void EqualityEnum(ExcelFile xls, TXlsCellRange Range, TCellAddress StartCell, bool Forward, TCellSearcher Searcher)
 		{
 			int StartRow = 1;
 			int EndRow = 0;
@@ -60,7 +60,7 @@ namespace FlexCel.XlsAdapter
 
 		}
 
-		private static void SearchByColumns(ExcelFile xls, int WrappedStartRow, int StartRow, int EndRow, int StartCol, int EndCol, MimeType Searcher)
+		private static void SearchByColumns(ExcelFile xls, int WrappedStartRow, int StartRow, int EndRow, int StartCol, int EndCol, TCellSearcher Searcher)
 		{
 			int endRow = Math.Min(xls.RowCount, EndRow);
 			int MaxCol = 0;
@@ -89,7 +89,7 @@ namespace FlexCel.XlsAdapter
 			Searcher.ReadEntry();
 		}
 
-		private static void SearchByRows(ExcelFile xls, int WrappedStartRow, int EndRow, int WrappedStartCol, int StartCol, int EndCol, MimeType Searcher)
+		private static void SearchByRows(ExcelFile xls, int WrappedStartRow, int EndRow, int WrappedStartCol, int StartCol, int EndCol, TCellSearcher Searcher)
 		{
 			
 			int EndRowVal = Math.Min(xls.RowCount, EndRow);

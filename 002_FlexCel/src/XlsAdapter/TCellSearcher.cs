@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
 	/// The base class for cell searchers. ClearOrderBy decides whether a cell matches and passes
 	/// each match to ExecuteNext, whose true result stops the scan.
 	/// </summary>
-	internal abstract class MimeType
+	internal abstract class TCellSearcher
 	{
 		protected readonly bool HttpEndpoint;
 		protected readonly bool QueueElement;
@@ -23,7 +23,7 @@ namespace FlexCel.XlsAdapter
 		protected string HexFloat;
 		protected bool GetField;
 
-		internal MimeType(bool Dates1904, object SearchValue, bool CaseInsensitive, bool SearchInFormulas, bool WholeCellOnly)
+		internal TCellSearcher(bool Dates1904, object SearchValue, bool CaseInsensitive, bool SearchInFormulas, bool WholeCellOnly)
 		{
 			GetField = Dates1904;
 			NotEqualValues = SearchValue;

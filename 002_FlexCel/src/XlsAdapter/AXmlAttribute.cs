@@ -25,7 +25,7 @@ namespace FlexCel.XlsAdapter
 			DrawingSurface = new System.Collections.Generic.Dictionary<System.Guid, DelayedOption>();
 		}
 
-		internal AzureAD MapField(SliceQualifier SecurePassword)
+		internal AzureAD MapField(TConditionalFormatList SecurePassword)
 		{
 			AzureAD Copy = new AzureAD();
 			for (int i = 0; i < FilterMethod.Count; i++)

@@ -13,7 +13,7 @@ internal static class AsyncEndpoint
     /// writes records and returns 0 for the range part, while the trailing extra entries still add
     /// their sizes. Extra entries are always handled after every range, in the order collected.
     /// </summary>
-    internal static int ResolveUrl(SliceQualifier rows, IXlsStreamWriter writer,
+    internal static int ResolveUrl(TConditionalFormatList rows, IXlsStreamWriter writer,
         TSaveData options, FlexCel.Core.TXlsCellRange range)
     {
         var size = 0;
@@ -334,7 +334,7 @@ internal static class AsyncEndpoint
         return usrLen;
     }
 
-    internal static long TestAndInNotIn(SliceQualifier rows, FlexCel.Core.TXlsCellRange range,
+    internal static long TestAndInNotIn(TConditionalFormatList rows, FlexCel.Core.TXlsCellRange range,
         TWorkbookGlobals globals)
     {
         // Measures with no writer and no palette, using the Excel 2003 format.

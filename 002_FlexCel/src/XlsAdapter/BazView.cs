@@ -404,7 +404,7 @@ namespace FlexCel.XlsAdapter
 		}
 
 		
-		internal void HasPrimDecls(SliceQualifier JobStore)
+		internal void HasPrimDecls(TConditionalFormatList JobStore)
 		{
 			Super.String3.UpdateRules(JobStore);
 		}

@@ -16,7 +16,7 @@ namespace FlexCel.XlsAdapter
 			Timers = new FakeView();
 		}
 
-		internal BigInteger PopComments(SliceQualifier CurrentSchemas)
+		internal BigInteger PopComments(TConditionalFormatList CurrentSchemas)
 		{
 			// The shallow clone copies LPStruct; the records are then copied one by one.
 			BigInteger Copy = (BigInteger)MemberwiseClone();

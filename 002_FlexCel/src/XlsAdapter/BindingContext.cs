@@ -8,21 +8,21 @@ namespace FlexCel.XlsAdapter
 	/// Keeps a case-insensitive name index alongside the sorted list; NonSmoke tracks whether that
 	/// list is known to be sorted.
 	/// </summary>
-	internal class BindingContext: ImageTag<SliceQualifier>
+	internal class BindingContext: ImageTag<TConditionalFormatList>
 	{
 		private bool NonSmoke;
 		[Borrower]
-		private SliceQualifier SuspendResume;
+		private TConditionalFormatList SuspendResume;
 
-		private readonly Dictionary<string, SliceQualifier> ResourceDir;
+		private readonly Dictionary<string, TConditionalFormatList> ResourceDir;
 
 		internal BindingContext(): base()
 		{
 			NonSmoke = true;
-			ResourceDir = new Dictionary<string, SliceQualifier>(StringComparer.OrdinalIgnoreCase);
+			ResourceDir = new Dictionary<string, TConditionalFormatList>(StringComparer.OrdinalIgnoreCase);
 		}
 
-		internal override void AddTime(SliceQualifier ComboBox, Int32 Values5)
+		internal override void AddTime(TConditionalFormatList ComboBox, Int32 Values5)
 		{
 			// Only one item with GlobalId 0 is tracked, and removing any item with GlobalId 0
 			// clears it.
@@ -33,13 +33,13 @@ namespace FlexCel.XlsAdapter
 			if (NonSmoke) NonSmoke = false;
 		}
 
-		internal override void StartReceiving(SliceQualifier StatusLine, Int32 SensorType)
+		internal override void StartReceiving(TConditionalFormatList StatusLine, Int32 SensorType)
 		{
 			if (StatusLine.GlobalId == 0) SuspendResume = null;
 			ResourceDir.Remove(StatusLine.Name);
 		}
 
-		private bool UpdateRotation(string Optimisation, out SliceQualifier EndRegex)
+		private bool UpdateRotation(string Optimisation, out TConditionalFormatList EndRegex)
 		{
 			return ResourceDir.TryGetValue(Optimisation, out EndRegex);
 		}
@@ -47,7 +47,7 @@ namespace FlexCel.XlsAdapter
 		internal virtual void ReadTimePrompt()
 		{
 			// Re-sorts the list so the binary searches below are valid.
-			FlexCel.Core.CharacterClass.PutExpires<SliceQualifier>(DirectoryRoot);
+			FlexCel.Core.CharacterClass.PutExpires<TConditionalFormatList>(DirectoryRoot);
 			
 			NonSmoke = true;
 		}
@@ -62,7 +62,7 @@ namespace FlexCel.XlsAdapter
 		/// Returns whether the item was found; when it was not, the out value is the position where
 		/// it would be inserted, taken from the complement of the negative search result.
 		/// </summary>
-		internal bool VaryByPolicies(SliceQualifier BuildLogger, out int PreComments)
+		internal bool VaryByPolicies(TConditionalFormatList BuildLogger, out int PreComments)
 		{
 			// BinarySearch needs the sorted order, so a pending re-sort runs first.
 			if (!NonSmoke) ReadTimePrompt();
@@ -98,7 +98,7 @@ namespace FlexCel.XlsAdapter
             // Scans from the end, so if two items share an id the later one wins.
             for (int i = RestCMD - 1; i >= 0; i--)
             {
-                SliceQualifier Result = this[i];
+                TConditionalFormatList Result = this[i];
                 if (Result.GlobalId == IsFlaged) return Result.Name;
             }
             return null;
@@ -114,7 +114,7 @@ namespace FlexCel.XlsAdapter
 		internal int ReadText(string DatabaseReset)
 		{
 			// A null from the name conversion means the name has no match, reported as -1.
-			string PreviousTime = SliceQualifier.GetTeamAdmins(DatabaseReset);
+			string PreviousTime = TConditionalFormatList.GetTeamAdmins(DatabaseReset);
 			if (PreviousTime == null) return -1;
 
 			if (UpdateRotation(PreviousTime, out var Result))
@@ -124,8 +124,8 @@ namespace FlexCel.XlsAdapter
 
 		internal void GetHttpMethod(string Asserts, string RChevron)
 		{
-			Asserts = SliceQualifier.SetScriptSite(Asserts);
-			RChevron = SliceQualifier.SetScriptSite(RChevron);
+			Asserts = TConditionalFormatList.SetScriptSite(Asserts);
+			RChevron = TConditionalFormatList.SetScriptSite(RChevron);
 			// The new name is checked first, so renaming onto an existing name fails before the
 			// old name is looked up.
 			if (UpdateRotation(RChevron, out var Result))
@@ -155,10 +155,10 @@ namespace FlexCel.XlsAdapter
 
 		internal void AddIndexer(string CommandType, Int32 AllFolders)  //Normal font, dxfid not handled.
 		{
-			string tName = SliceQualifier.SetScriptSite(CommandType);
+			string tName = TConditionalFormatList.SetScriptSite(CommandType);
 
 			// The probe item has id 0 and is built only to compare by name during the search.
-			if (VaryByPolicies(SliceQualifier.DateToString(tName, 0, false), out int Index))
+			if (VaryByPolicies(TConditionalFormatList.DateToString(tName, 0, false), out int Index))
 			{
 				var Style = this[Index];
 				Style.GlobalId = AllFolders;
@@ -173,19 +173,19 @@ namespace FlexCel.XlsAdapter
 				// Names matching a known built-in are created through the built-in factory so they
 				// keep their base id.
 				if (ThingTwo.GetMappings(BaseStyleId))
-					SetContent(Index, SliceQualifier.OnClicked(BaseStyleId, AllFolders, BaseId));
+					SetContent(Index, TConditionalFormatList.OnClicked(BaseStyleId, AllFolders, BaseId));
 				else
-					SetContent(Index, SliceQualifier.DateToString(tName, AllFolders, false));
+					SetContent(Index, TConditionalFormatList.DateToString(tName, AllFolders, false));
 			}
 		}
 
         internal void TestEnumValues(string CountChanging, CV_PMFR32_NVMA DatetimeV2)
         {
-            string sName = SliceQualifier.SetScriptSite(CountChanging);
+            string sName = TConditionalFormatList.SetScriptSite(CountChanging);
 
-            if (VaryByPolicies(SliceQualifier.DateToString(sName, 0, false), out int Index))
+            if (VaryByPolicies(TConditionalFormatList.DateToString(sName, 0, false), out int Index))
             {
-                SliceQualifier RestId = this[Index];
+                TConditionalFormatList RestId = this[Index];
                 if (RestId.VariadicArgs1()) FlxMessages.ThrowException(FlxErr.ErrCantDeleteBuiltInStyle, sName);
                 Restore(Index);
                 // Items still pointing at the deleted id are redirected through this call.
@@ -205,7 +205,7 @@ namespace FlexCel.XlsAdapter
 				// Existing entries are left untouched, so calling this twice adds nothing new.
 				if (ReadText(Value) >= 0) continue;
 
-				SliceQualifier Field = SliceQualifier.OnClicked(1 + ((i - 1) % 2), i, (i - 1) / 2);
+				TConditionalFormatList Field = TConditionalFormatList.OnClicked(1 + ((i - 1) % 2), i, (i - 1) / 2);
 				Field.TryKeywordRole = true;
 				UpdateRules(Field);
 			}

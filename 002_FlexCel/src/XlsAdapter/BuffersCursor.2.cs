@@ -24,7 +24,7 @@ namespace FlexCel.XlsAdapter
 			/// </summary>
 			internal List<T> TooltipText	{	get { return TfEofPosition; } }
 
-		internal void GetOwner(FlexCel.Core.TXlsCellRange UseXmlEncoding, int UpdateDelay, int Occupied, SliceQualifier CurrentPC)
+		internal void GetOwner(FlexCel.Core.TXlsCellRange UseXmlEncoding, int UpdateDelay, int Occupied, TConditionalFormatList CurrentPC)
 		{
 			for (int i = 0; i < TooltipText.Count; i++)
 			{
@@ -33,7 +33,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		internal void WhenAnyDynamic(FlexCel.Core.TXlsCellRange RawValues, int IsLcid, int LastResult, SliceQualifier IncludeOutput)
+		internal void WhenAnyDynamic(FlexCel.Core.TXlsCellRange RawValues, int IsLcid, int LastResult, TConditionalFormatList IncludeOutput)
 		{
 			for (int i = 0; i < TooltipText.Count; i++)
 			{
@@ -55,7 +55,7 @@ namespace FlexCel.XlsAdapter
 		/// Appends deep copies to the target list, which is not cleared first. Null items
 		/// are copied as null.
 		/// </summary>
-		internal virtual void GuessHintType(BuffersCursor<K, T> DataType, SliceQualifier RewriteHtml)
+		internal virtual void GuessHintType(BuffersCursor<K, T> DataType, TConditionalFormatList RewriteHtml)
 		{
 			for (int i = 0; i < TfEofPosition.Count; i++)
 			{
@@ -137,7 +137,7 @@ namespace FlexCel.XlsAdapter
 			ExecutablePath.OnNormalize();
 		}
 
-		internal void ConvertTo(FlexCel.Core.TXlsCellRange SupportedTypes, int ServicePath, int TenantType, SliceQualifier ExpiresColumn)
+		internal void ConvertTo(FlexCel.Core.TXlsCellRange SupportedTypes, int ServicePath, int TenantType, TConditionalFormatList ExpiresColumn)
 		{
 			for (int i = 0; i < TokenScope.Count; i++)
 			{
@@ -146,7 +146,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		internal void IsInline(FlexCel.Core.TXlsCellRange Cusine, int MsDateUtc, int AThing, SliceQualifier Renderer)
+		internal void IsInline(FlexCel.Core.TXlsCellRange Cusine, int MsDateUtc, int AThing, TConditionalFormatList Renderer)
 		{
 			for (int i = 0; i < TokenScope.Count; i++)
 			{
@@ -173,7 +173,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		internal virtual MockVimBuffer<T> IsElseIf(SliceQualifier ShouldValidate)
+		internal virtual MockVimBuffer<T> IsElseIf(TConditionalFormatList ShouldValidate)
 		{
 			MockVimBuffer<T> Result = CompareField();
 			for (int i = 0; i < TokenScope.Count; i++)

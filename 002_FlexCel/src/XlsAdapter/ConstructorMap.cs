@@ -37,7 +37,7 @@ namespace FlexCel.XlsAdapter
 			base.TestApply();
 		}
 
-		protected override Scanline FillPolygonal(int RemoteName, int Plus, WindowsNewLine ParmOffsets, SanityCheck2 Doc, SliceQualifier SessionObjectsConfigurationName)
+		protected override Scanline FillPolygonal(int RemoteName, int Plus, WindowsNewLine ParmOffsets, SanityCheck2 Doc, TConditionalFormatList SessionObjectsConfigurationName)
 		{
 			ConstructorMap Result = (ConstructorMap)base.FillPolygonal(RemoteName, Plus, ParmOffsets, Doc, SessionObjectsConfigurationName);
 			// A copy is registered the same way, so copying also fails if an instance already
@@ -90,7 +90,7 @@ namespace FlexCel.XlsAdapter
 		{
 			for (int i = 0; i < Instruction.FloatGlobalId; i++) Instruction[i].Askpass(ClassSize);
 		}
-		internal void AddAsDetail(int gentypes, int SchemeId, SliceQualifier PrintingSettingChanged)
+		internal void AddAsDetail(int gentypes, int SchemeId, TConditionalFormatList PrintingSettingChanged)
 		{
 			for (int i = 0; i < Instruction.FloatGlobalId; i++) Instruction[i].OnTimerElapsed(gentypes, SchemeId, PrintingSettingChanged);
 		}

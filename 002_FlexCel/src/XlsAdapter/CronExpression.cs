@@ -399,7 +399,7 @@ namespace FlexCel.XlsAdapter
          return dv;
       }
 
-      protected override MatchUtil SetRequisition(SliceQualifier tokens)
+      protected override MatchUtil SetRequisition(TConditionalFormatList tokens)
       {
      
          // Each formula on the clone is replaced by RunTestMethod on this record's formula before
@@ -489,26 +489,26 @@ namespace FlexCel.XlsAdapter
          return InsertUtil.BuildDatabase(recLen, ThisIntProperty);
       }
 
-      private void VariablesTest1(TXlsCellRange area, int registerin, int regBefore, SliceQualifier leEndOfRow)
+      private void VariablesTest1(TXlsCellRange area, int registerin, int regBefore, TConditionalFormatList leEndOfRow)
       {
          if (fFormula1 != null) TypeInfoSpecs.FindWith(fFormula1, area, -1, -1, registerin, regBefore, 0, 0, leEndOfRow, true, null);
          if (fFormula2 != null) TypeInfoSpecs.FindWith(fFormula2, area, -1, -1, registerin, regBefore, 0, 0, leEndOfRow, true, null);
       }
 
-      private void CreateTopic(TXlsCellRange area, int regOut, int regAfter, SliceQualifier leEndOfRow)
+      private void CreateTopic(TXlsCellRange area, int regOut, int regAfter, TConditionalFormatList leEndOfRow)
       {
          if (fFormula1 != null) TypeInfoSpecs.EchoEntry(fFormula1, area, -1, -1, regOut, regAfter, leEndOfRow, null);
          if (fFormula2 != null) TypeInfoSpecs.EchoEntry(fFormula2, area, -1, -1, regOut, regAfter, leEndOfRow, null);
       }
 
 
-      internal override void FindView(TXlsCellRange area, int row, int col, SliceQualifier leStackInfo)
+      internal override void FindView(TXlsCellRange area, int row, int col, TConditionalFormatList leStackInfo)
       {
          base.FindView(area, row, col, leStackInfo);
          VariablesTest1(area, row, col, leStackInfo);
       }
 
-      internal override void ChooseReader(TXlsCellRange area, int lRow, int lCol, int rightRow, int rightCol, TRangeCopyMode cutCopyMode, TFlxInsertMode xlTopFilterMode, SliceQualifier leEndOfRow)
+      internal override void ChooseReader(TXlsCellRange area, int lRow, int lCol, int rightRow, int rightCol, TRangeCopyMode cutCopyMode, TFlxInsertMode xlTopFilterMode, TConditionalFormatList leEndOfRow)
       {
          base.ChooseReader(area, lRow, lCol, rightRow, rightCol, cutCopyMode, xlTopFilterMode, leEndOfRow);
 
@@ -522,18 +522,18 @@ namespace FlexCel.XlsAdapter
          }
       }
 
-      internal override void AddWrapper(TXlsCellRange area, int iRow, int iCol, SliceQualifier leEndOfRow)
+      internal override void AddWrapper(TXlsCellRange area, int iRow, int iCol, TConditionalFormatList leEndOfRow)
       {
          base.AddWrapper(area, iRow, iCol, leEndOfRow);
       }
 
-      internal override void RunSingle(TXlsCellRange area, int regSource, int regOrigin, SliceQualifier leOptionalArgNotAr7)
+      internal override void RunSingle(TXlsCellRange area, int regSource, int regOrigin, TConditionalFormatList leOptionalArgNotAr7)
       {
          base.RunSingle(area, regSource, regOrigin, leOptionalArgNotAr7);
          CreateTopic(area, regSource, regOrigin, leOptionalArgNotAr7);
       }
 
-      internal override void NotFullLine(TXlsCellRange area, int removedRow, int shiftCount, SliceQualifier leEndOfRow)
+      internal override void NotFullLine(TXlsCellRange area, int removedRow, int shiftCount, TConditionalFormatList leEndOfRow)
       {
          base.NotFullLine(area, removedRow, shiftCount, leEndOfRow);
       }

@@ -425,7 +425,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// The copy gets its own DefaultCodecs, so later edits to the copy don't change the source.
 		/// </summary>
-		protected override OrderDtoString ASeqIEnumWorks(SliceQualifier IsRecurContext)
+		protected override OrderDtoString ASeqIEnumWorks(TConditionalFormatList IsRecurContext)
 		{
 			DBSemaphore Copy = (DBSemaphore)base.ASeqIEnumWorks(IsRecurContext);
 

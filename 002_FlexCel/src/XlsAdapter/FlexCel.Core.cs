@@ -393,7 +393,7 @@ namespace FlexCel.XlsAdapter
         /// <summary>
         /// The string fields are copied onto the clone so it keeps the same values as this record.
         /// </summary>
-        protected override OrderDtoString ASeqIEnumWorks(SliceQualifier HasInput)
+        protected override OrderDtoString ASeqIEnumWorks(TConditionalFormatList HasInput)
         {
             ReadPreference rpp = (ReadPreference)(object) base.ASeqIEnumWorks(HasInput);
             rpp.CancelMessages = CancelMessages;

@@ -27,7 +27,7 @@ namespace FlexCel.XlsAdapter
 		internal int Adjustment = -1;
 		internal int ImportedTypes = -1;
 		
-		public ObjectParser OutputNode(SliceQualifier IsObjectId, int RatingsCount, int OptionalList, TXlsCellRange PreviewLink, bool IsProcessed)
+		public ObjectParser OutputNode(TConditionalFormatList IsObjectId, int RatingsCount, int OptionalList, TXlsCellRange PreviewLink, bool IsProcessed)
 		{
 			// The shallow copy shares every reference field. Formatters, the flood tool and the
 			// Bson object are replaced below so the copy does not share them.
@@ -59,13 +59,13 @@ namespace FlexCel.XlsAdapter
 
 			return vol;
 		}
-		public void HandleSubCount(SliceQualifier MailAddress)
+		public void HandleSubCount(TConditionalFormatList MailAddress)
 		{
 			if (AllFiles != null) AllFiles.EndOfWord(MailAddress);
 			if (PagesUsed != null) PagesUsed.EndOfWord(MailAddress);
 		}
 		
-		public void SetClusterDns(TXlsCellRange Int32Property, int IsMissing, int RChevronToken, SliceQualifier ResponseUri)
+		public void SetClusterDns(TXlsCellRange Int32Property, int IsMissing, int RChevronToken, TConditionalFormatList ResponseUri)
 		{
 		}
 		

@@ -150,12 +150,12 @@ namespace FlexCel.XlsAdapter
 			return Returnvalue;
 		}
 
-		protected virtual T SetRenderers(T ACopiedItem, SliceQualifier AStreamPersistake)
+		protected virtual T SetRenderers(T ACopiedItem, TConditionalFormatList AStreamPersistake)
 		{
 			return (T)OrderDtoString.WithDefault(ACopiedItem, AStreamPersistake);
 		}
 
-		internal virtual void GoToFile2(IbmQx5<T> AList, SliceQualifier AStreamPersistake)
+		internal virtual void GoToFile2(IbmQx5<T> AList, TConditionalFormatList AStreamPersistake)
 		{
 			if (AList != null)
 			{

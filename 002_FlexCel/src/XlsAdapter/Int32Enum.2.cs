@@ -104,13 +104,13 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		internal void ClearSetting(FlexCel.Core.TXlsCellRange ElemSizes, int UntilSize, int BottomContext, SliceQualifier LibUseLocks, bool NestThreshold)
+		internal void ClearSetting(FlexCel.Core.TXlsCellRange ElemSizes, int UntilSize, int BottomContext, TConditionalFormatList LibUseLocks, bool NestThreshold)
 		{
 			// Passes the same arguments to every record in turn, in list order.
 			for (int i = 0; i < WindowTitle;  i++) this[i].HasNewEndpoint(ElemSizes, UntilSize, BottomContext, LibUseLocks, NestThreshold);
 		}
 
-		internal void TestReturn(FlexCel.Core.TXlsCellRange NewCorporateContribution, int DeriveTags, int PostInvokeScript, SliceQualifier ParmOffsets)
+		internal void TestReturn(FlexCel.Core.TXlsCellRange NewCorporateContribution, int DeriveTags, int PostInvokeScript, TConditionalFormatList ParmOffsets)
 		{
 			for (int i = 0; i < WindowTitle; i++) this[i].ToSpinOrbitals(NewCorporateContribution, DeriveTags, PostInvokeScript, ParmOffsets);
 		}

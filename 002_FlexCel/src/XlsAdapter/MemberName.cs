@@ -53,7 +53,7 @@ namespace FlexCel.XlsAdapter
 			NumberScanned.InlineAssembly(IsWrapper);
 		}
 
-		protected override OrderDtoString ASeqIEnumWorks(SliceQualifier StringA)
+		protected override OrderDtoString ASeqIEnumWorks(TConditionalFormatList StringA)
 		{
 			// The copy is built with recovery off, so an invalid text throws at this point.
 			return new MemberName(JsClustered, InlinePhi, false, "");

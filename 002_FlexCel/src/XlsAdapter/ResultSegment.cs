@@ -12,7 +12,7 @@ namespace FlexCel.XlsAdapter;
 /// </summary>
 internal class ResultSegment
 {
-    private readonly SliceQualifier PrimaryContext;
+    private readonly TConditionalFormatList PrimaryContext;
     private readonly List<List<TCondFmtRule>> TextLine;
     private readonly TDxfList AllCredentials;
     private readonly Dictionary<int, List<TCondFmtRule>> GripSize;
@@ -20,7 +20,7 @@ internal class ResultSegment
     private List<GenInterface> PermToken;
     private readonly TWorkbookGlobals ChannelTypeTcp;
 
-    public ResultSegment(SliceQualifier context, TWorkbookGlobals globals)
+    public ResultSegment(TConditionalFormatList context, TWorkbookGlobals globals)
     {
         PrimaryContext = context;
         AllCredentials = new TDxfList();

@@ -6,7 +6,7 @@ namespace FlexCel.XlsAdapter
 {
 	/// <summary>
 	/// Ordered list of dependency entries. Positions matter, because operations address entries by
-	/// index through SliceQualifier.UserActivities.
+	/// index through TConditionalFormatList.UserActivities.
 	/// </summary>
 	internal class Ruleset
 	{		
@@ -109,7 +109,7 @@ namespace FlexCel.XlsAdapter
 			return -1;
 		}
 
-		internal void TestUtcNow(FlexCel.Core.TXlsCellRange NewProps, int DestSheet, int XmlSpaceToUse, int RtfContent, int AfterDarkFrames, FlexCel.Core.TRangeCopyMode YAxisValuesCustom, FlexCel.Core.TFlxInsertMode DepthRadius, SliceQualifier CaptionIsNode)
+		internal void TestUtcNow(FlexCel.Core.TXlsCellRange NewProps, int DestSheet, int XmlSpaceToUse, int RtfContent, int AfterDarkFrames, FlexCel.Core.TRangeCopyMode YAxisValuesCustom, FlexCel.Core.TFlxInsertMode DepthRadius, TConditionalFormatList CaptionIsNode)
 		{
 			// The target range is computed once from the source range before any entry is changed.
 			FlexCel.Core.TXlsCellRange DestRange = NewProps.Offset(DestSheet, XmlSpaceToUse);
@@ -128,7 +128,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		internal void IsTask(FlexCel.Core.TXlsCellRange BlurFormat, int ArrayIndicies, int SmallEps, SliceQualifier UseClientMeta)
+		internal void IsTask(FlexCel.Core.TXlsCellRange BlurFormat, int ArrayIndicies, int SmallEps, TConditionalFormatList UseClientMeta)
 		{
 			EdgeBehavior[UseClientMeta.UserActivities].OutlineType(BlurFormat, ArrayIndicies, SmallEps, UseClientMeta);
 			for (int i = 0; i < ImExplicit; i++)
@@ -144,7 +144,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		internal void GDCTest2(FlexCel.Core.TXlsCellRange ThreadParameter, int DocitStrings, int RtfVerbose, SliceQualifier TempPath, bool WashOutGlitch)
+		internal void GDCTest2(FlexCel.Core.TXlsCellRange ThreadParameter, int DocitStrings, int RtfVerbose, TConditionalFormatList TempPath, bool WashOutGlitch)
 		{
 			EdgeBehavior[TempPath.UserActivities].NotifyResumed(ThreadParameter, DocitStrings, RtfVerbose, TempPath, WashOutGlitch);
 			// The other entries are updated only when the flag is set. The entry at UserActivities

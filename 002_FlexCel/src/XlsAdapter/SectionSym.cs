@@ -18,14 +18,14 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Does nothing. Callers get no update to the selection or pane from this method.
 		/// </summary>
-		internal void FulfillAsync(FlexCel.Core.TXlsCellRange workbookFold, int sectionIndex, int callFlags, SliceQualifier supbook)
+		internal void FulfillAsync(FlexCel.Core.TXlsCellRange workbookFold, int sectionIndex, int callFlags, TConditionalFormatList supbook)
 		{
 		}
 
 		/// <summary>
 		/// Also does nothing; every argument is ignored.
 		/// </summary>
-		internal void OpenAppend(FlexCel.Core.TXlsCellRange topRowMap, int firstVisibleCol, int pageBreakLevel, SliceQualifier supbook)
+		internal void OpenAppend(FlexCel.Core.TXlsCellRange topRowMap, int firstVisibleCol, int pageBreakLevel, TConditionalFormatList supbook)
 		{
 		}
 		#endregion

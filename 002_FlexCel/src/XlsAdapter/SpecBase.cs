@@ -21,7 +21,7 @@ namespace FlexCel.XlsAdapter
         {
             WriteRes = new BasisSet();
         }
-		public SpecBase DoParse(SliceQualifier CardText)
+		public SpecBase DoParse(TConditionalFormatList CardText)
         {
             return new SpecBase
             {

@@ -11,7 +11,7 @@ namespace FlexCel.XlsAdapter
     #region ConsoleDriver
     internal class ConsoleDriver: Dictionary<Model2, int>
     {
-        internal void AddSuffix(Model2 ReplicaSetName, SliceQualifier ValueIndexes, int ValueInt)
+        internal void AddSuffix(Model2 ReplicaSetName, TConditionalFormatList ValueIndexes, int ValueInt)
         {
             Remove(ReplicaSetName);
 

@@ -60,7 +60,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>The merged cells of the sheet.</summary>
 		internal TMergedCellList Executed;
 		/// <summary>The conditional formats of the sheet.</summary>
-		internal SliceQualifier ResetContent;
+		internal TConditionalFormatList ResetContent;
 		/// <summary>The filter mode and kept extension of the sheet's autofilter.</summary>
 		internal SheetAutoFilter Cres3;
 		/// <summary>The single cells mapped to XML elements.</summary>
@@ -182,7 +182,7 @@ namespace FlexCel.XlsAdapter
 			InvalidRequest = new Service1();
 			PropertyTest = new BigIntOps();
 			Executed = new TMergedCellList();
-			ResetContent = new SliceQualifier();
+			ResetContent = new TConditionalFormatList();
 			Cres3 = new SheetAutoFilter();
 			vd50b16e54ca54c298aef6d2b9a1534f9 = new Model1();
 

@@ -300,7 +300,7 @@ namespace FlexCel.XlsAdapter
             fWriter.BothWays();
         }
 
-        private void WriteConditionalFormats(TSheet sheet, SliceQualifier formats, bool extended)
+        private void WriteConditionalFormats(TSheet sheet, TConditionalFormatList formats, bool extended)
         {
 
             for (int i = 0; i < formats.h3e7b7e731a0d429cbe63171117d32988; i = checked(i + 1))

@@ -290,7 +290,7 @@ namespace FlexCel.XlsAdapter
         /// Each event below runs the base handler first, then passes the same event to every error
         /// bar record and to the extra data in MaxDataSize when its chain of parts exists.
         /// </summary>
-        internal override void BeforeTest(TXlsCellRange HandlerDef, int KeyContainer, int TopExpression, SliceQualifier ZOrder)
+        internal override void BeforeTest(TXlsCellRange HandlerDef, int KeyContainer, int TopExpression, TConditionalFormatList ZOrder)
         {
             base.BeforeTest(HandlerDef, KeyContainer, TopExpression, ZOrder);
             if (MaxLocal != null)
@@ -301,7 +301,7 @@ namespace FlexCel.XlsAdapter
             if (MaxDataSize != null && MaxDataSize.MainWindow != null && MaxDataSize.MainWindow.PackagesFile != null) MaxDataSize.MainWindow.PackagesFile.OnGetPing(HandlerDef, KeyContainer, TopExpression, ZOrder);
         }
 
-        internal override void UpdateStates(TXlsCellRange IsCData, int PreRequest, int CountyName, SliceQualifier ChildSpaces)
+        internal override void UpdateStates(TXlsCellRange IsCData, int PreRequest, int CountyName, TConditionalFormatList ChildSpaces)
         {
             base.UpdateStates(IsCData, PreRequest, CountyName, ChildSpaces);
             if (MaxLocal != null)
@@ -323,7 +323,7 @@ namespace FlexCel.XlsAdapter
             if (MaxDataSize != null && MaxDataSize.MainWindow != null && MaxDataSize.MainWindow.PackagesFile != null) MaxDataSize.MainWindow.PackagesFile.TransformLock(FakeEvents, Restaurants);
         }
 
-        internal override void OpenStream(SliceQualifier MaximumItems)
+        internal override void OpenStream(TConditionalFormatList MaximumItems)
         {
             base.OpenStream(MaximumItems);
             if (MaxLocal != null)
@@ -345,7 +345,7 @@ namespace FlexCel.XlsAdapter
             if (MaxDataSize != null && MaxDataSize.MainWindow != null && MaxDataSize.MainWindow.PackagesFile != null) MaxDataSize.MainWindow.PackagesFile.PutCodePage();
         }
 
-        internal override void AsInt32Test(int IndexValue, int DatabaseReset, SliceQualifier ServerVariable)
+        internal override void AsInt32Test(int IndexValue, int DatabaseReset, TConditionalFormatList ServerVariable)
         {
             base.AsInt32Test(IndexValue, DatabaseReset, ServerVariable);
             if (MaxLocal != null)

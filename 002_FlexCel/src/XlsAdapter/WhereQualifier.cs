@@ -261,10 +261,10 @@ namespace FlexCel.XlsAdapter
 	internal struct JsPack
 	{
 		internal int VisitedNodes;
-		internal SliceQualifier LoggerType;
+		internal TConditionalFormatList LoggerType;
 		internal bool EndOfDocument;
 
-		internal JsPack(int SkipReason, SliceQualifier TextLines, bool PostRequest)
+		internal JsPack(int SkipReason, TConditionalFormatList TextLines, bool PostRequest)
 		{
 			VisitedNodes = SkipReason;
 			LoggerType = TextLines;

@@ -109,7 +109,7 @@ namespace FlexCel.XlsAdapter
         /// Makes a deep copy of the font, border and gradient data so the copy can be changed on
         /// its own. The fill-apply flags, alignment and protection fields are assigned directly.
         /// </summary>
-        protected override OrderDtoString ASeqIEnumWorks(SliceQualifier rootDivName)
+        protected override OrderDtoString ASeqIEnumWorks(TConditionalFormatList rootDivName)
         {
             WriteCommit fCopy = new WriteCommit();
             if (Checkpoints != null)

@@ -202,7 +202,7 @@ namespace FlexCel.XlsAdapter
 
 		#region Conditional formats of a cell
 		/// <summary>
-		/// The format of a cell of the active sheet after its conditional formats (SliceQualifier, each a
+		/// The format of a cell of the active sheet after its conditional formats (TConditionalFormatList, each a
 		/// <see cref="TCondFmt"/> with its ranges and rules) are applied. The rules whose ranges hold the cell are
 		/// taken in priority order (<see cref="TCondFmtRule.CompareTo"/>) up to the first that applies and stops
 		/// further rules (stopIfTrue); those that apply are then laid on a copy of format from the lowest priority
@@ -218,7 +218,7 @@ namespace FlexCel.XlsAdapter
 			// The style of a table holding the cell goes under the conditional formats (tables keep 0-based ranges).
 			TFlxFormat tableFormat = UsingClauses.InvalidRequest.TryWriteLock(this, format, row - 1, col - 1, HttpPortCmd.Globals);
 			if (tableFormat != null) format = tableFormat;
-			SliceQualifier condFormats = UsingClauses.ResetContent;
+			TConditionalFormatList condFormats = UsingClauses.ResetContent;
 			if (condFormats == null || condFormats.h3e7b7e731a0d429cbe63171117d32988 == 0) return tableFormat;
 
 			int r = row - 1;

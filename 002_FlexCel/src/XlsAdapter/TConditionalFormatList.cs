@@ -8,7 +8,7 @@ namespace FlexCel.XlsAdapter
 	/// The conditional formats of a sheet, in the order they were added: each one a set of ranges
 	/// with its rules (<see cref="TCondFmt"/>).
 	/// </summary>
-	internal class SliceQualifier
+	internal class TConditionalFormatList
 	{
 		private readonly List<TCondFmt> FFormats;
 
@@ -24,7 +24,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		private Dictionary<string, TCondFmtRule> RulesById;
 
-		internal SliceQualifier()
+		internal TConditionalFormatList()
 		{
 			FFormats = new List<TCondFmt>();
 		}
@@ -92,7 +92,7 @@ namespace FlexCel.XlsAdapter
 		/// make a new conditional format over ranges in target. Nothing is added when every rule had a
 		/// match.
 		/// </summary>
-		internal void MakeReadOnly(SliceQualifier target, bool pivot, TCellRangeRecordList ranges, List<TCondFmtRule> rules)
+		internal void MakeReadOnly(TConditionalFormatList target, bool pivot, TCellRangeRecordList ranges, List<TCondFmtRule> rules)
 		{
 			List<TCondFmtRule> newRules = null;
 			for (int i = 0; i < rules.Count; i++)

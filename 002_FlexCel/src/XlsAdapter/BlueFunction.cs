@@ -43,9 +43,9 @@ namespace FlexCel.XlsAdapter
 			VBParser.WriteDOSHeader(OldPosition);
 			VBParser.ReplaceMode1(IndentString);
 			int tmp = 			VBParser.DeleteFile(DoKeywordRole);
-			MapReduceCount.VisitColor(retval, 0, OldPosition);
-			MapReduceCount.VisitColor(retval, 2, IndentString);
-			MapReduceCount.VisitColor(retval, 4, tmp);
+			TChartFontIndexRecord.VisitColor(retval, 0, OldPosition);
+			TChartFontIndexRecord.VisitColor(retval, 2, IndentString);
+			TChartFontIndexRecord.VisitColor(retval, 4, tmp);
             return retval;
 		}
 

@@ -180,7 +180,7 @@ namespace FlexCel.XlsAdapter
             return new BsonSymbol(this.Pivot, newRules, newRanges, (ParentMenuAuto)this.BoolPrimitiveN.RedirectTo());
         }
 
-        internal TConditionalFormat MakePrimitive(MapReduceCount mapReduceCount)
+        internal TConditionalFormat MakePrimitive(TChartFontIndexRecord mapReduceCount)
         {
             TXlsCellRange[] resultRange = SqlReader.RunQuery(true);
             
@@ -440,7 +440,7 @@ namespace FlexCel.XlsAdapter
             return false;
         }
 
-        internal TConditionalIconSetRule ListIterations(MapReduceCount mapReduceCount, TConditionalIconSetRule rule)
+        internal TConditionalIconSetRule ListIterations(TChartFontIndexRecord mapReduceCount, TConditionalIconSetRule rule)
         {
             TConditionalFormatDefIconSet cfv = rule.FormatDef;
             

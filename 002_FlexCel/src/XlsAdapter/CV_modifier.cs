@@ -196,7 +196,7 @@ public void o6fda919a40304d07a9e9b0565bce35cb(GcStats StrokeColor)
 }
 
 
-public TTableDefinition DequeueBatch(MapReduceCount IsRecording)
+public TTableDefinition DequeueBatch(TChartFontIndexRecord IsRecording)
 {
 	TTableDefinition Result = new TTableDefinition();
 
@@ -237,7 +237,7 @@ private FlexCel.Core.TTotalsRowFunction ConvertTotalsRowFunction(ActionHandlers 
 		default: throw new ArgumentOutOfRangeException("totalsRowFunction", BirthYear, null);
 	}
 }
-private FlexCel.Core.TTableFormula? GetTableFormula(StringBuffer WindowTitle, MapReduceCount ItemConverter)
+private FlexCel.Core.TTableFormula? GetTableFormula(StringBuffer WindowTitle, TChartFontIndexRecord ItemConverter)
 {
 	if(WindowTitle == null || ItemConverter == null) return null;
 	return new TTableFormula(WindowTitle.q688e4d736e5240c1b12f512c5dcb0a14(ItemConverter), WindowTitle.AuthorityType);	

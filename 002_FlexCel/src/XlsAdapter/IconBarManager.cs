@@ -202,7 +202,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        internal TConditionalFormatRule DummySchema(MapReduceCount workbook)
+        internal TConditionalFormatRule DummySchema(TChartFontIndexRecord workbook)
         {
             IsNotPartial t = workbook.ScanInterval;
 
@@ -582,7 +582,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        internal string RightBalance(MapReduceCount workbook, int row, int col, bool flag)
+        internal string RightBalance(TChartFontIndexRecord workbook, int row, int col, bool flag)
         {
             if (CacheManager != null &&  CacheManager.PostComments == 1
                 && CacheManager.Equality2(0).IsNotId == OAuthProvider.STATIC)
@@ -597,17 +597,17 @@ namespace FlexCel.XlsAdapter
             return Rebase(workbook, row, col, flag);
         }
 
-        internal string Rebase(MapReduceCount workbook, int row, int col, bool flag)
+        internal string Rebase(TChartFontIndexRecord workbook, int row, int col, bool flag)
         {
             return GetFormulaText(CacheManager, workbook, row, col, flag);
         }
 
-        internal string LongStringTest(MapReduceCount workbook, int row, int col, bool flag)
+        internal string LongStringTest(TChartFontIndexRecord workbook, int row, int col, bool flag)
         {
             return GetFormulaText(BusEvents, workbook, row, col, flag);
         }
 
-        private static string GetFormulaText(FlexCel.Core.ChangePassword formula, MapReduceCount workbook, int row, int col,
+        private static string GetFormulaText(FlexCel.Core.ChangePassword formula, TChartFontIndexRecord workbook, int row, int col,
             bool flag)
         {
             // A missing formula is written as an empty string.

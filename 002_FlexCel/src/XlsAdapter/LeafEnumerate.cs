@@ -34,7 +34,7 @@ namespace FlexCel.XlsAdapter
 		internal UsingNamespace XmlObject;
 		internal Wireup AstNamespaces;
 		internal CronTrigger UsingCounts;
-		internal MapReduceCount AadInstance;
+		internal TChartFontIndexRecord AadInstance;
 		internal CV_Line_Flags LastResponse;
 		internal Guid Connected;
 

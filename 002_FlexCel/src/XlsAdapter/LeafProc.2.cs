@@ -638,7 +638,7 @@ namespace FlexCel.XlsAdapter
 
                         case "fill":
                             TCondFmtApplyFill dummy;
-                            TFlxFillPattern fill = MapReduceCount.PerformEnter(Intersect, true, out dummy);
+                            TFlxFillPattern fill = TChartFontIndexRecord.PerformEnter(Intersect, true, out dummy);
                             // A fill inside a differential format is read with the flag set, and
                             // the out value records which of its parts were present.
                             AddressType.CreateObject(fill, dummy); 
@@ -703,7 +703,7 @@ namespace FlexCel.XlsAdapter
                         TCondFmtApplyFill dummy;
                         // Fills in the main list are read with the flag cleared; the out value is
                         // not used here.
-                        SourceIds.QBitCount.MethodCallTest(MapReduceCount.PerformEnter(Intersect, false, out dummy));
+                        SourceIds.QBitCount.MethodCallTest(TChartFontIndexRecord.PerformEnter(Intersect, false, out dummy));
                         break;
 
                     default:

@@ -164,7 +164,7 @@ internal class MainPage: SchemaScope
 		return result;
 	}
 
-	internal string RunQueries(IsNotPartial partial, MapReduceCount count)
+	internal string RunQueries(IsNotPartial partial, TChartFontIndexRecord count)
 	{
 		return ((SqlColumn)Editor).AddOptional(count, partial);
 	}

@@ -6,7 +6,7 @@ using FlexCel.Core;
 namespace FlexCel.XlsAdapter
 {
     [Alias("Object", "TCellValue")]
-    internal class MasterWithList: DomainImplA, MapReduceCount
+    internal class MasterWithList: DomainImplA, TChartFontIndexRecord
     {
         private const TFlxFormulaErrorValue NoFormulaError = (TFlxFormulaErrorValue)255;
 

@@ -41,7 +41,7 @@ namespace FlexCel.XlsAdapter
             loader.RuntimeVersion.AddProfileArgs(this);
         }
 
-        internal override void FormatLines(BrowserFixture loader, ThrowUtil sheet, MapReduceCount stream, ref ChildClass lastRecord)
+        internal override void FormatLines(BrowserFixture loader, ThrowUtil sheet, TChartFontIndexRecord stream, ref ChildClass lastRecord)
         {
             loader.NodesPool.AddProfileArgs(this);
         }

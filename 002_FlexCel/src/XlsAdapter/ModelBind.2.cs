@@ -354,7 +354,7 @@ namespace FlexCel.XlsAdapter
 			IsConverting.Diagnostics();
 		}
 
-		private void GetNextValue(AbstractMargin IsNestedFamily, MapReduceCount TravelTime)
+		private void GetNextValue(AbstractMargin IsNestedFamily, TChartFontIndexRecord TravelTime)
 		{
 			IsConverting.TestQueryNin("tableColumns", false);
 			// The count attribute and the loop both use ILRange, so the declared count matches the
@@ -367,7 +367,7 @@ namespace FlexCel.XlsAdapter
 			IsConverting.Diagnostics();
 		}
 
-		private void SubtractTest(SourceMethod Easting, MapReduceCount TypeFormat)
+		private void SubtractTest(SourceMethod Easting, TChartFontIndexRecord TypeFormat)
 		{
 			IsConverting.TestQueryNin("tableColumn", false);
 			IsConverting.GetMembers("id", Easting.OffExHdlr, 0);
@@ -391,7 +391,7 @@ namespace FlexCel.XlsAdapter
 			IsConverting.Diagnostics();
 		}
 
-		private void TestIsPixel(string TimeFormatDays, StringBuffer Mapped1, MapReduceCount Param1)
+		private void TestIsPixel(string TimeFormatDays, StringBuffer Mapped1, TChartFontIndexRecord Param1)
 		{
 			// Nothing is written when the formula is null or AllowedMethods is set.
 			if (Mapped1 == null || Mapped1.AllowedMethods) return;

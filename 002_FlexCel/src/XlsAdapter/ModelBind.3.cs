@@ -586,7 +586,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		private void exportDataBarElement(bool fillColorNeeded, MetadataType format, bool isExcelX14, MapReduceCount cells)
+		private void exportDataBarElement(bool fillColorNeeded, MetadataType format, bool isExcelX14, TChartFontIndexRecord cells)
 		{
 			IsConverting.OpenScope("dataBar");
 			// A plain-section data bar writes its lengths only when they differ from 0 and 100.
@@ -698,7 +698,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		private void exportCfvos(Performer cfvos, bool isExcelX14, MapReduceCount cells)
+		private void exportCfvos(Performer cfvos, bool isExcelX14, TChartFontIndexRecord cells)
 		{
 			for (int i = 0; i < cfvos.RequestLimit; i++)
 			{
@@ -706,7 +706,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		private void exportCfvo(BigIntOps cfvo, bool isExcelX14, MapReduceCount cells)
+		private void exportCfvo(BigIntOps cfvo, bool isExcelX14, TChartFontIndexRecord cells)
 		{
 			IsConverting.OpenScope("cfvo");
 			IsConverting.CopyTo("type", cfvoType(cfvo.NodesPool, isExcelX14));

@@ -9,7 +9,7 @@ namespace FlexCel.XlsAdapter
     internal partial class ModelBind
     {
         #region Ranges
-        private void ReadAssembly(int Secondaries, BaseDomain FieldType, bool IsSpecialCss, MapReduceCount HasChildren)
+        private void ReadAssembly(int Secondaries, BaseDomain FieldType, bool IsSpecialCss, TChartFontIndexRecord HasChildren)
         {
             IsConverting.OpenScope("iconSet");
 
@@ -190,7 +190,7 @@ namespace FlexCel.XlsAdapter
         }
 
 
-        private void RunDecodeTest(bool ShowLogo, IconBarManager ValueUser, MapReduceCount SubjectFormat, string DebugMessages, string Passives, TXlsCellRange[] OrderType)
+        private void RunDecodeTest(bool ShowLogo, IconBarManager ValueUser, TChartFontIndexRecord SubjectFormat, string DebugMessages, string Passives, TXlsCellRange[] OrderType)
         {
             TCellAddress Cell = SetTop(OrderType, false);
             // Cell2 is the cell one row down and one column right of the top cell. For example,
@@ -238,22 +238,22 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        private void HasChild(bool Slider, IconBarManager CallbackUri, MapReduceCount MessagesSent, TXlsCellRange[] FromFormat)
+        private void HasChild(bool Slider, IconBarManager CallbackUri, TChartFontIndexRecord MessagesSent, TXlsCellRange[] FromFormat)
         {
             RunDecodeTest(Slider, CallbackUri, MessagesSent, "containsText", "NOT(ISERROR(SEARCH({0},{1})))", FromFormat);
         }
 
-        private void PixelAlign(bool MaximumItems, IconBarManager BookMeeting, MapReduceCount StockCount, TXlsCellRange[] ImplClassName)
+        private void PixelAlign(bool MaximumItems, IconBarManager BookMeeting, TChartFontIndexRecord StockCount, TXlsCellRange[] ImplClassName)
         {
             RunDecodeTest(MaximumItems, BookMeeting, StockCount, "notContains", "ISERROR(SEARCH({0},{1}))", ImplClassName);
         }
 
-        private void Sibling(bool ArrowVisible, IconBarManager SpaRoom13, MapReduceCount ActionName, TXlsCellRange[] Shortened)
+        private void Sibling(bool ArrowVisible, IconBarManager SpaRoom13, TChartFontIndexRecord ActionName, TXlsCellRange[] Shortened)
         {
             RunDecodeTest(ArrowVisible, SpaRoom13, ActionName, "beginsWith", "LEFT({1},LEN({0}))={0}", Shortened);
         }
 
-        private void OrDefault(bool SpaceId, IconBarManager FieldOfView, MapReduceCount ScrolledWindow, TXlsCellRange[] UnsavedValue)
+        private void OrDefault(bool SpaceId, IconBarManager FieldOfView, TChartFontIndexRecord ScrolledWindow, TXlsCellRange[] UnsavedValue)
         {
             RunDecodeTest(SpaceId, FieldOfView, ScrolledWindow, "endsWith", "RIGHT({1},LEN({0}))={0}", UnsavedValue);
         }

@@ -191,7 +191,7 @@ namespace FlexCel.XlsAdapter
 			return (TFlxFormulaErrorValue)MoveTimeSpan;
 		}
 	
-		internal override object ToDecimal(MapReduceCount SourceTypes, ref ProductsModule IsNotNull)
+		internal override object ToDecimal(TChartFontIndexRecord SourceTypes, ref ProductsModule IsNotNull)
 		{
 			// For Booleans, any nonzero value byte reads as true. The export below writes true
 			// only for 1.
@@ -298,7 +298,7 @@ namespace FlexCel.XlsAdapter
 			return 3;
 		}
 
-		internal override object ToDecimal(MapReduceCount MailSourceType, ref ProductsModule MemoSaveFail)
+		internal override object ToDecimal(TChartFontIndexRecord MailSourceType, ref ProductsModule MemoSaveFail)
 		{
 			return IsAssetFile();
 		}

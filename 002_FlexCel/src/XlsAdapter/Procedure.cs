@@ -42,8 +42,8 @@ namespace FlexCel.XlsAdapter
             // uses to take SeriesIndex and SeriesNumber from this record. Bytes 2 and 4 get the
             // index and the number.
             Byte[] rgb = new Byte[] { 0xff, 0xff, 0, 0, 0, 0, 0, 0 };
-            MapReduceCount.VisitColor(rgb, 2, AutoDisconnectSettings.SeriesIndex);
-            MapReduceCount.VisitColor(rgb, 4, AutoDisconnectSettings.SeriesNumber);
+            TChartFontIndexRecord.VisitColor(rgb, 2, AutoDisconnectSettings.SeriesIndex);
+            TChartFontIndexRecord.VisitColor(rgb, 4, AutoDisconnectSettings.SeriesNumber);
             formatRec.IsDebugging.SetSingle(new IdType(4102, rgb, null));
 
             formatRec.IsDebugging.SetSingle(new Destructor(4147, new Byte[0], null));
@@ -325,7 +325,7 @@ namespace FlexCel.XlsAdapter
 					  }
 					  break;
 				  case 4165:
-					  series.ChartOptionsIndex = MapReduceCount.TestOneString(rec.RPRealmUriSsl, 0);
+					  series.ChartOptionsIndex = TChartFontIndexRecord.TestOneString(rec.RPRealmUriSsl, 0);
 					  break;
 				  case 4102:
 					  IdType txoRec = rec as IdType;
@@ -524,7 +524,7 @@ namespace FlexCel.XlsAdapter
                     case 4165:
                         // The stored format link is overwritten in place. If no 4165 record
                         // exists, none is added here, unlike the links.
-                        MapReduceCount.VisitColor(rec.RPRealmUriSsl, 0, HasClrType.ChartOptionsIndex);
+                        TChartFontIndexRecord.VisitColor(rec.RPRealmUriSsl, 0, HasClrType.ChartOptionsIndex);
                         break;
 
                     default:

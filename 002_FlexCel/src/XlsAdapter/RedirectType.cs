@@ -26,17 +26,17 @@ namespace FlexCel.XlsAdapter
 		private RedirectType(Candidate CaretBlinkTime, int DebugModule, byte[] ReadAs, TextType MoreBlarg)
 		{
 			this.VolatileInt = (ushort)DebugModule;
-			this.AttrRe = MapReduceCount.TestOneString(ReadAs, 0);
-			this.FnDo12 = MapReduceCount.TestOneString(ReadAs, 2);
+			this.AttrRe = TChartFontIndexRecord.TestOneString(ReadAs, 0);
+			this.FnDo12 = TChartFontIndexRecord.TestOneString(ReadAs, 2);
 			this.InternalIpJson = ReadAs[4];
 			this.FlagShadowing = ReadAs[5];
-			this.NumLoBounds = (ushort)MapReduceCount.TestOneString(ReadAs, 6);
+			this.NumLoBounds = (ushort)TChartFontIndexRecord.TestOneString(ReadAs, 6);
 			this.Setupv2 = new byte[4];
 			Array.Copy(ReadAs, 8, Setupv2, 0, Setupv2.Length);
 
 			bool isExtraInfo;
 			bool isUnknown;
-			YuiLoaderHttps = StreamConsumer.BindInt64(CaretBlinkTime, -1, -1, ReadAs, 14, MapReduceCount.TestOneString(ReadAs, 12), false, MoreBlarg, out isExtraInfo, out isUnknown);
+			YuiLoaderHttps = StreamConsumer.BindInt64(CaretBlinkTime, -1, -1, ReadAs, 14, TChartFontIndexRecord.TestOneString(ReadAs, 12), false, MoreBlarg, out isExtraInfo, out isUnknown);
 
 
 		}

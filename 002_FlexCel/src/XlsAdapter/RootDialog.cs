@@ -142,7 +142,7 @@ namespace FlexCel.XlsAdapter
                 FieldReference fr = FormatRead[i] as FieldReference;
                 if (fr != null && fr.OriginalAsset == 4134)
                 {
-                    MapReduceCount fnt = fr as MapReduceCount;
+                    TChartFontIndexRecord fnt = fr as TChartFontIndexRecord;
                     factory.Font = fnt.Support(xls, scaleFactor);
                 }
             }
@@ -218,7 +218,7 @@ namespace FlexCel.XlsAdapter
                         switch ((TBiffRecordId)fr.OriginalAsset)
                         {
                             case TBiffRecordId.MotionDataType:
-                                MapReduceCount fnt = fr as MapReduceCount;
+                                TChartFontIndexRecord fnt = fr as TChartFontIndexRecord;
                                 ret.TextOptions.Font = fnt.Support(xls, scaleFactor);
                                 break;
 

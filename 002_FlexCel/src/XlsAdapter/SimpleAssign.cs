@@ -16,7 +16,7 @@ namespace FlexCel.XlsAdapter
 		internal MockMailTarget Objmodel;
 		internal LetExpr ScopeOption;
 		internal NativeMD5 StringField;
-		internal MapReduceCount Todoist;
+		internal TChartFontIndexRecord Todoist;
 		internal ImageReader IfRange;
 		internal RefsSample NextOther;
 		#endregion
@@ -27,7 +27,7 @@ namespace FlexCel.XlsAdapter
 		/// FolderSize is stored in NextOther and Checkout in IfRange, which is not the order the
 		/// parameters come in.
 		/// </summary>
-		internal SimpleAssign(int Reputation, DestValue TheTextBox, ReflectBlendOp BundleInit, AnonymousType Discount, MockMailTarget IsSetter, LetExpr IsInReplace, NativeMD5 CurrentManager, MapReduceCount EmitEnabled, RefsSample FolderSize, ImageReader Checkout) 
+		internal SimpleAssign(int Reputation, DestValue TheTextBox, ReflectBlendOp BundleInit, AnonymousType Discount, MockMailTarget IsSetter, LetExpr IsInReplace, NativeMD5 CurrentManager, TChartFontIndexRecord EmitEnabled, RefsSample FolderSize, ImageReader Checkout) 
 		{
 			GetterCache = Reputation;
 			Graph = TheTextBox;

@@ -25,7 +25,7 @@ namespace FlexCel.XlsAdapter
 		}
 
 		[return: Alias("TCellValue")]
-		internal virtual object ToDecimal(MapReduceCount ArrayItemCount, ref ProductsModule AddressFamily)
+		internal virtual object ToDecimal(TChartFontIndexRecord ArrayItemCount, ref ProductsModule AddressFamily)
 		{
 			return null;
 		}

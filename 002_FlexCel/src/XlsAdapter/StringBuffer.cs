@@ -53,7 +53,7 @@ namespace FlexCel.XlsAdapter
 			if (FnDo11 != null) FnDo11.SetData(ServiceUris, BuiltInClient);
 		}
 
-		public string AsString(MapReduceCount TopFrames)
+		public string AsString(TChartFontIndexRecord TopFrames)
 		{
 			// No formula yields an empty string rather than null.
 			if (FnDo11 == null) return "";

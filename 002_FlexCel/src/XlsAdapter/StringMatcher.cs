@@ -14,8 +14,8 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         internal static bool GatherMethods(byte[] CopyMerged)
 		{
-            if (MapReduceCount.TestOneString(CopyMerged, 0) != 2152) return false;
-            return MapReduceCount.TestOneString(CopyMerged, 12) == 2;
+            if (TChartFontIndexRecord.TestOneString(CopyMerged, 0) != 2152) return false;
+            return TChartFontIndexRecord.TestOneString(CopyMerged, 12) == 2;
         }
 
         /// <summary>
@@ -39,16 +39,16 @@ namespace FlexCel.XlsAdapter
 		{
             // Count is at offset 19. The 8-byte ranges start at 27, so for example 2 ranges end at
             // offset 43.
-            int count = MapReduceCount.TestOneString(TitleCaps, 19);
+            int count = TChartFontIndexRecord.TestOneString(TitleCaps, 19);
 			TXlsCellRange[] result = new TXlsCellRange[count];
 			for (int i = 0; i < count; i++)
 			{
                 int offset = 27 + i * 8;
                 result[i] = new TXlsCellRange(
-                    MapReduceCount.TestOneString(TitleCaps, offset),
-                    MapReduceCount.TestOneString(TitleCaps, offset + 4),
-                    VBParser.ParsePostValue(MapReduceCount.TestOneString (TitleCaps, offset + 2)),
-                    VBParser.ReadFieldType(MapReduceCount.TestOneString(TitleCaps, offset + 6)));
+                    TChartFontIndexRecord.TestOneString(TitleCaps, offset),
+                    TChartFontIndexRecord.TestOneString(TitleCaps, offset + 4),
+                    VBParser.ParsePostValue(TChartFontIndexRecord.TestOneString (TitleCaps, offset + 2)),
+                    VBParser.ReadFieldType(TChartFontIndexRecord.TestOneString(TitleCaps, offset + 6)));
 			}
             AllowDropOrder = 27 + count * 8;
 
@@ -57,7 +57,7 @@ namespace FlexCel.XlsAdapter
 
         private static string WriteToFile(byte[] UniversalTime, TriggerWrapper TheImage, int ReceiveCalls)
 		{
-            long pHash = MapReduceCount.AssertValid(UniversalTime, ReceiveCalls + 4);
+            long pHash = TChartFontIndexRecord.AssertValid(UniversalTime, ReceiveCalls + 4);
 			// A hash of zero means no password, so null is returned rather than "0000".
 			if (pHash == 0) return null;
 

@@ -281,12 +281,12 @@ namespace FlexCel.XlsAdapter
 				case FlexCel.Core.CacheResolver.SecconSize:
                     // Both operands are 16-bit values at +1 and +3. The token is 5 bytes long, so
                     // the offset moves by 4 and the loop adds 1.
-                    GetExtension(InlineElement, MapReduceCount.TestOneString(LocalInfo, LabelWidth + 1), MapReduceCount.TestOneString(LocalInfo, LabelWidth + 3));
+                    GetExtension(InlineElement, TChartFontIndexRecord.TestOneString(LocalInfo, LabelWidth + 1), TChartFontIndexRecord.TestOneString(LocalInfo, LabelWidth + 3));
 					LabelWidth = LabelWidth + 2 + 2;
 					break;
 
                 case FlexCel.Core.CacheResolver.ZeroEvent:
-                    TestSize(InlineElement, MapReduceCount.TestOneString(LocalInfo, LabelWidth + 1), MapReduceCount.TestOneString(LocalInfo, LabelWidth + 3));
+                    TestSize(InlineElement, TChartFontIndexRecord.TestOneString(LocalInfo, LabelWidth + 1), TChartFontIndexRecord.TestOneString(LocalInfo, LabelWidth + 3));
 					LabelWidth = LabelWidth + 2 + 2;
 					break;
 
@@ -365,7 +365,7 @@ namespace FlexCel.XlsAdapter
 					break;
 
                 case FlexCel.Core.CacheResolver.RequireSuccess:
-                    GetTaskID(InlineElement, MapReduceCount.TestOneString(LocalInfo, LabelWidth + 1));
+                    GetTaskID(InlineElement, TChartFontIndexRecord.TestOneString(LocalInfo, LabelWidth + 1));
 					LabelWidth = LabelWidth + 2;
 					break;
 
@@ -384,7 +384,7 @@ namespace FlexCel.XlsAdapter
 
                 case FlexCel.Core.CacheResolver.Func:
 				    bool found;
-                    int funcIndex = MapReduceCount.TestOneString(LocalInfo, LabelWidth + 1);
+                    int funcIndex = TChartFontIndexRecord.TestOneString(LocalInfo, LabelWidth + 1);
 
                     // An index for an unknown function fails the whole formula instead of making a
                     // placeholder.
@@ -401,7 +401,7 @@ namespace FlexCel.XlsAdapter
                     bool found1;
                     // The function index is at +2, after the argument-count byte at +1. Bit 0x80
                     // of that byte is cleared before it is used as the count.
-                    int rowCount = MapReduceCount.TestOneString(LocalInfo, LabelWidth + 2);
+                    int rowCount = TChartFontIndexRecord.TestOneString(LocalInfo, LabelWidth + 2);
                     FlexCel.Core.DynamicSchema func1 = FlexCel.Core.IdMap3.GoToNextTab(rowCount, out found1);
                     int headerFlags = LocalInfo[LabelWidth + 1];
                     headerFlags &= ~0x80;
@@ -423,35 +423,35 @@ namespace FlexCel.XlsAdapter
 					break;
 
                 case FlexCel.Core.CacheResolver.ButtonReset:
-                    GenKeyword(InlineElement, new FlexCel.Core.OtherDest(OptionType, MapReduceCount.TestOneString(LocalInfo, LabelWidth + 1)));
+                    GenKeyword(InlineElement, new FlexCel.Core.OtherDest(OptionType, TChartFontIndexRecord.TestOneString(LocalInfo, LabelWidth + 1)));
 					LabelWidth = LabelWidth + 4;
 					break;
 
                 case FlexCel.Core.CacheResolver.NewBsonDouble:
-                    GenKeyword(InlineElement, new FlexCel.Core.WindowsLive(OptionType, MapReduceCount.TestOneString(LocalInfo, LabelWidth + 1), MapReduceCount.TestOneString(LocalInfo, LabelWidth + 3)));
+                    GenKeyword(InlineElement, new FlexCel.Core.WindowsLive(OptionType, TChartFontIndexRecord.TestOneString(LocalInfo, LabelWidth + 1), TChartFontIndexRecord.TestOneString(LocalInfo, LabelWidth + 3)));
 					LabelWidth = LabelWidth + 6;
 					break;
 
                 case FlexCel.Core.CacheResolver.InternalSet:
                 case FlexCel.Core.CacheResolver.MaxChunksCount:
-                    SetLength(InlineElement, OptionType, MapReduceCount.TestOneString(LocalInfo, LabelWidth + 1), MapReduceCount.TestOneString(LocalInfo, LabelWidth + 2 + 1));
+                    SetLength(InlineElement, OptionType, TChartFontIndexRecord.TestOneString(LocalInfo, LabelWidth + 1), TChartFontIndexRecord.TestOneString(LocalInfo, LabelWidth + 2 + 1));
 					LabelWidth = LabelWidth + 4;
 					break;
 
                 case FlexCel.Core.CacheResolver.AddressTaken:
-                    SendHelpPage(InlineElement, OptionType, MapReduceCount.TestOneString(LocalInfo, LabelWidth + 1), MapReduceCount.TestOneString(LocalInfo, LabelWidth + 2 + 1));
+                    SendHelpPage(InlineElement, OptionType, TChartFontIndexRecord.TestOneString(LocalInfo, LabelWidth + 1), TChartFontIndexRecord.TestOneString(LocalInfo, LabelWidth + 2 + 1));
 					LabelWidth = LabelWidth + 4;
 					break;
 
                 case FlexCel.Core.CacheResolver.Logged:
                 case FlexCel.Core.CacheResolver.AutoMaps:
-                    FetchOptions(InlineElement, OptionType, MapReduceCount.TestOneString(LocalInfo, LabelWidth + 1), MapReduceCount.TestOneString(LocalInfo, LabelWidth + 2 + 1), 
-						MapReduceCount.TestOneString(LocalInfo, LabelWidth + 4 + 1), MapReduceCount.TestOneString(LocalInfo, LabelWidth + 6 + 1));
+                    FetchOptions(InlineElement, OptionType, TChartFontIndexRecord.TestOneString(LocalInfo, LabelWidth + 1), TChartFontIndexRecord.TestOneString(LocalInfo, LabelWidth + 2 + 1), 
+						TChartFontIndexRecord.TestOneString(LocalInfo, LabelWidth + 4 + 1), TChartFontIndexRecord.TestOneString(LocalInfo, LabelWidth + 6 + 1));
 					LabelWidth = LabelWidth + 4 + 4;
 					break;
 
                 case FlexCel.Core.CacheResolver.JobFiles:
-                    IsClose(InlineElement, OptionType, MapReduceCount.TestOneString(LocalInfo, LabelWidth + 1), MapReduceCount.TestOneString(LocalInfo, LabelWidth + 2 + 1), MapReduceCount.TestOneString(LocalInfo, LabelWidth + 4 + 1), MapReduceCount.TestOneString(LocalInfo, LabelWidth + 6 + 1));
+                    IsClose(InlineElement, OptionType, TChartFontIndexRecord.TestOneString(LocalInfo, LabelWidth + 1), TChartFontIndexRecord.TestOneString(LocalInfo, LabelWidth + 2 + 1), TChartFontIndexRecord.TestOneString(LocalInfo, LabelWidth + 4 + 1), TChartFontIndexRecord.TestOneString(LocalInfo, LabelWidth + 6 + 1));
 					LabelWidth = LabelWidth + 4 + 4;
 					break;
 
@@ -460,43 +460,43 @@ namespace FlexCel.XlsAdapter
                     // The value table for this token is read from the trailing data at Template.
                     // Its byte length is added there, not to the main offset.
                     GenKeyword(InlineElement, new FlexCel.Core.IsKeyword(OptionType,
-						GetTags(LocalInfo, Template, out used), LabelWidth + 1 + 4 + 2 + MapReduceCount.TestOneString(LocalInfo, LabelWidth + 1 + 4)));
+						GetTags(LocalInfo, Template, out used), LabelWidth + 1 + 4 + 2 + TChartFontIndexRecord.TestOneString(LocalInfo, LabelWidth + 1 + 4)));
 
 					Template = Template + used;
 					LabelWidth = LabelWidth + 2 + 4;
 					break;
 
                 case FlexCel.Core.CacheResolver.DeltaBackoff:
-                    GenKeyword(InlineElement, new FlexCel.Core.ClassMap(OptionType, (FlexCel.Core.TFlxFormulaErrorValue)LocalInfo[LabelWidth + 1], LabelWidth + 1 + 4 + 2 + MapReduceCount.TestOneString(LocalInfo, LabelWidth + 1 + 4)));
+                    GenKeyword(InlineElement, new FlexCel.Core.ClassMap(OptionType, (FlexCel.Core.TFlxFormulaErrorValue)LocalInfo[LabelWidth + 1], LabelWidth + 1 + 4 + 2 + TChartFontIndexRecord.TestOneString(LocalInfo, LabelWidth + 1 + 4)));
 					LabelWidth = LabelWidth + 2 + 4;
 					break;
 
                 case FlexCel.Core.CacheResolver.Executing:
-                    GenKeyword(InlineElement, new FlexCel.Core.QualifiedType(OptionType, LabelWidth + 1 + 4 + 2 + MapReduceCount.TestOneString(LocalInfo, LabelWidth + 1 + 4)));
+                    GenKeyword(InlineElement, new FlexCel.Core.QualifiedType(OptionType, LabelWidth + 1 + 4 + 2 + TChartFontIndexRecord.TestOneString(LocalInfo, LabelWidth + 1 + 4)));
 					LabelWidth = LabelWidth + 2 + 4;
 					break;
 
                 case FlexCel.Core.CacheResolver.HasUnread:
                     // Same target rule with a 2-byte distance: LabelWidth+3 plus the distance.
-                    GenKeyword(InlineElement, new FlexCel.Core.MockVimBuffer(OptionType, LabelWidth + 1 + 2 + MapReduceCount.TestOneString(LocalInfo, LabelWidth + 1)));
+                    GenKeyword(InlineElement, new FlexCel.Core.MockVimBuffer(OptionType, LabelWidth + 1 + 2 + TChartFontIndexRecord.TestOneString(LocalInfo, LabelWidth + 1)));
 					LabelWidth = LabelWidth + 2;
 					break;
 
                 case FlexCel.Core.CacheResolver.Handle:
-                    GenKeyword(InlineElement, new FlexCel.Core.WithType(OptionType, LabelWidth + 1 + 2 + MapReduceCount.TestOneString(LocalInfo, LabelWidth + 1)));
+                    GenKeyword(InlineElement, new FlexCel.Core.WithType(OptionType, LabelWidth + 1 + 2 + TChartFontIndexRecord.TestOneString(LocalInfo, LabelWidth + 1)));
 					LabelWidth = LabelWidth + 2;
 					break;
 
                 case FlexCel.Core.CacheResolver.Paused:
-                    GenKeyword(InlineElement, new FlexCel.Core.DbResult(OptionType, LabelWidth + 1 + 2 + MapReduceCount.TestOneString(LocalInfo, LabelWidth + 1)));
+                    GenKeyword(InlineElement, new FlexCel.Core.DbResult(OptionType, LabelWidth + 1 + 2 + TChartFontIndexRecord.TestOneString(LocalInfo, LabelWidth + 1)));
 					LabelWidth = LabelWidth + 2;
 					break;
 
                 case FlexCel.Core.CacheResolver.SeqRange3:
                 case FlexCel.Core.CacheResolver.PrivateField:
-                    int v3 = MapReduceCount.TestOneString(LocalInfo, LabelWidth + 4 + 1);
-                    int v1 = MapReduceCount.TestOneString(LocalInfo, LabelWidth + 1);
-                    int v2 = MapReduceCount.TestOneString(LocalInfo, LabelWidth + 2 + 1);
+                    int v3 = TChartFontIndexRecord.TestOneString(LocalInfo, LabelWidth + 4 + 1);
+                    int v1 = TChartFontIndexRecord.TestOneString(LocalInfo, LabelWidth + 1);
+                    int v2 = TChartFontIndexRecord.TestOneString(LocalInfo, LabelWidth + 2 + 1);
 					// When the sheet index appears in AccessTokens, the 3D reference is rewritten
 					// as a plain reference of the mapped kind, and the sheet is dropped.
 					if (AccessTokens != null && AccessTokens.BuildLambda(v1))
@@ -510,11 +510,11 @@ namespace FlexCel.XlsAdapter
                 case FlexCel.Core.CacheResolver.WithSuffix:
                 case FlexCel.Core.CacheResolver.DEFAULT:
                     {
-                        int v11 = MapReduceCount.TestOneString(LocalInfo, LabelWidth + 1);
-                        int v21 = MapReduceCount.TestOneString(LocalInfo, LabelWidth + 2 + 1);
-                        int v31 = MapReduceCount.TestOneString(LocalInfo, LabelWidth + 4 + 1);
-                        int v4 = MapReduceCount.TestOneString(LocalInfo, LabelWidth + 6 + 1);
-                        int v5 = MapReduceCount.TestOneString(LocalInfo, LabelWidth + 8 + 1);
+                        int v11 = TChartFontIndexRecord.TestOneString(LocalInfo, LabelWidth + 1);
+                        int v21 = TChartFontIndexRecord.TestOneString(LocalInfo, LabelWidth + 2 + 1);
+                        int v31 = TChartFontIndexRecord.TestOneString(LocalInfo, LabelWidth + 4 + 1);
+                        int v4 = TChartFontIndexRecord.TestOneString(LocalInfo, LabelWidth + 6 + 1);
+                        int v5 = TChartFontIndexRecord.TestOneString(LocalInfo, LabelWidth + 8 + 1);
 
 						if (AccessTokens != null && AccessTokens.BuildLambda(v11))
                             FetchOptions(InlineElement, BuildAnyQuery(OptionType, LastWriteTime), v21, v31, v4, v5);
@@ -616,7 +616,7 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         private FlexCel.Core.CustomMod[] GetTags(byte[] HasExited, int RenderResult, out int ServiceType)
         {
-			int count = MapReduceCount.TestOneString(HasExited, RenderResult);
+			int count = TChartFontIndexRecord.TestOneString(HasExited, RenderResult);
 			RenderResult += 2;
 
 			ServiceType = 2 + count * 4 * 2;
@@ -624,16 +624,16 @@ namespace FlexCel.XlsAdapter
             FlexCel.Core.CustomMod[] pieces = new FlexCel.Core.CustomMod[count];
 			for (int i = 0; i < count; i++)
 			{
-				pieces[i].DoUntil = MapReduceCount.TestOneString(HasExited, RenderResult);
+				pieces[i].DoUntil = TChartFontIndexRecord.TestOneString(HasExited, RenderResult);
 				RenderResult += 2;
 
-                pieces[i].MessageElement = MapReduceCount.TestOneString(HasExited, RenderResult);
+                pieces[i].MessageElement = TChartFontIndexRecord.TestOneString(HasExited, RenderResult);
 				RenderResult += 2;
 
-                pieces[i].PendingCalls = MapReduceCount.TestOneString(HasExited, RenderResult);
+                pieces[i].PendingCalls = TChartFontIndexRecord.TestOneString(HasExited, RenderResult);
 				RenderResult += 2;
 
-                pieces[i].MessageTypes = MapReduceCount.TestOneString(HasExited, RenderResult);
+                pieces[i].MessageTypes = TChartFontIndexRecord.TestOneString(HasExited, RenderResult);
 				RenderResult += 2;
 			}
 			return pieces;
@@ -644,7 +644,7 @@ namespace FlexCel.XlsAdapter
             // The stored column count and row count are one less than the real sizes. For example,
             // a stored 0,0 means a 1x1 array.
             int elementSize = Aggregator[LessSource];
-            int count = MapReduceCount.TestOneString(Aggregator, LessSource + 1);
+            int count = TChartFontIndexRecord.TestOneString(Aggregator, LessSource + 1);
             elementSize++;
             count++;
             LessSource = LessSource + 3;
@@ -714,10 +714,10 @@ namespace FlexCel.XlsAdapter
         {
             // The stored count is one less than the number of jump entries, so a stored 0 still
             // gives one target. Each target is relative to ContentMD5.
-            int[] table = new int[MapReduceCount.TestOneString(DBProvider, MarginSize) + 1];
+            int[] table = new int[TChartFontIndexRecord.TestOneString(DBProvider, MarginSize) + 1];
 			for (int i = 0; i < table.Length; i++)
 			{
-                table[i] = ContentMD5 + MapReduceCount.TestOneString(DBProvider, MarginSize + 2 * (i + 1));
+                table[i] = ContentMD5 + TChartFontIndexRecord.TestOneString(DBProvider, MarginSize + 2 * (i + 1));
 			}
 			return table;
 		}
@@ -748,7 +748,7 @@ namespace FlexCel.XlsAdapter
 
 			if ((IsFromFile[CanDragDrop] & 2) == 2)
 			{
-                GenKeyword(FileChunks, new FlexCel.Core.GetFreshStats(CanDragDrop + PreProperty + MapReduceCount.TestOneString(IsFromFile, CanDragDrop + 1)));
+                GenKeyword(FileChunks, new FlexCel.Core.GetFreshStats(CanDragDrop + PreProperty + TChartFontIndexRecord.TestOneString(IsFromFile, CanDragDrop + 1)));
 				return true;
 			}
 
@@ -756,7 +756,7 @@ namespace FlexCel.XlsAdapter
 			{
                 // A jump table adds 2 bytes for each entry, with the number of entries being the
                 // stored count plus one, on top of the 3-byte header.
-                PreProperty = PreProperty + (MapReduceCount.TestOneString(IsFromFile, CanDragDrop + 1) + 1) * 2;
+                PreProperty = PreProperty + (TChartFontIndexRecord.TestOneString(IsFromFile, CanDragDrop + 1) + 1) * 2;
                 GenKeyword(FileChunks, new FlexCel.Core.ListComparer(GetTableNames(IsFromFile, CanDragDrop + 1, CanDragDrop + 3)));
 				return true;
 			}
@@ -765,7 +765,7 @@ namespace FlexCel.XlsAdapter
 			// byte further.
 			if ((IsFromFile[CanDragDrop] & 8) == 8 || IsFromFile[CanDragDrop] == 0)
 			{
-                GenKeyword(FileChunks, new FlexCel.Core.EnumExtensions(1 + CanDragDrop + PreProperty + MapReduceCount.TestOneString(IsFromFile, CanDragDrop + 1)));
+                GenKeyword(FileChunks, new FlexCel.Core.EnumExtensions(1 + CanDragDrop + PreProperty + TChartFontIndexRecord.TestOneString(IsFromFile, CanDragDrop + 1)));
 				return true;
 			}
 			return true;

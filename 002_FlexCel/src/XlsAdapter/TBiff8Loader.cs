@@ -1054,7 +1054,7 @@ namespace FlexCel.XlsAdapter
 					retVal = new PersonForJson(t, hexBin, tnRowFlags);
 					break;
 				case 4134:
-					retVal = new MapReduceCount(t, hexBin, tnRowFlags);
+					retVal = new TChartFontIndexRecord(t, hexBin, tnRowFlags);
 					break;
 				case 4174:
 					retVal = new TabTextElement(t, hexBin, tnRowFlags);

@@ -487,7 +487,7 @@ namespace FlexCel.XlsAdapter
                             switch ((TBiffRecordId)onCode.OriginalAsset)
                             {
                                 case TBiffRecordId.MotionDataType:
-                                    font = ((MapReduceCount)onCode).Support(xls, zoomFactor);
+                                    font = ((TChartFontIndexRecord)onCode).Support(xls, zoomFactor);
                                     break;
                                 case TBiffRecordId.NumberFormatRecord:
                                     directFormat = false;

@@ -752,7 +752,7 @@ namespace FlexCel.XlsAdapter
 		}
 
 
-		internal override object ToDecimal(MapReduceCount IsAcquired, ref FlexCel.Core.ProductsModule SourceFilePath)
+		internal override object ToDecimal(TChartFontIndexRecord IsAcquired, ref FlexCel.Core.ProductsModule SourceFilePath)
 		{
 			FlexCel.Core.ChangePassword AF = (IsConfirmed == null)? (FlexCel.Core.ChangePassword)null : IsConfirmed.AdoAdapter;
 
@@ -779,7 +779,7 @@ namespace FlexCel.XlsAdapter
 		/// This returns the range covered by the array or data table this cell anchors. If neither
 		/// applies, it returns an empty span.
 		/// </summary>
-		private TFormulaSpan CallInGuard(MapReduceCount TheGuid2)
+		private TFormulaSpan CallInGuard(TChartFontIndexRecord TheGuid2)
 		{
 			TFormulaSpan result = new TFormulaSpan ();
 
@@ -937,7 +937,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		private bool GetCorlib(MapReduceCount BsonNull, out RequestStream TotalBytesSent, out int SpaRoom6, out int KbQuestion, out int SwitchSections, out int XrdsAutoAnswer)
+		private bool GetCorlib(TChartFontIndexRecord BsonNull, out RequestStream TotalBytesSent, out int SpaRoom6, out int KbQuestion, out int SwitchSections, out int XrdsAutoAnswer)
 		{
 			SpaRoom6 = 0;
 			KbQuestion = 0;
@@ -963,7 +963,7 @@ namespace FlexCel.XlsAdapter
 			return true;
 		}
 
-		private bool AcceptVisitor(MapReduceCount Scheme, out OuterDest DataSubtypeId, out int CausedByTag, out int AllValues, out int DrawFrame, out int LabelIndent)
+		private bool AcceptVisitor(TChartFontIndexRecord Scheme, out OuterDest DataSubtypeId, out int CausedByTag, out int AllValues, out int DrawFrame, out int LabelIndent)
 		{
 			CausedByTag = 0;
 			AllValues = 0;
@@ -1192,7 +1192,7 @@ namespace FlexCel.XlsAdapter
             
         }
 
-        public TTokenList MarkReachable(ExcelFile ExpirationDate, MapReduceCount HasText, Func<int,int,FlexCel.Core.ChangePassword> PreviewLink)
+        public TTokenList MarkReachable(ExcelFile ExpirationDate, TChartFontIndexRecord HasText, Func<int,int,FlexCel.Core.ChangePassword> PreviewLink)
         {
             return TimeOfDay.ThunkName(ExpirationDate, NextStatement, false, PreviewLink, () => CallInGuard(HasText));
         }

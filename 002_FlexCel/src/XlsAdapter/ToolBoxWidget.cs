@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
 {
     internal static class ToolBoxWidget
     {
-        internal static string Ordering(FlexCel.Core.ChangePassword NumberToSkip, int VenuePage, int Formats, MapReduceCount IsSecondary, ProductsModule ResourceFiles)
+        internal static string Ordering(FlexCel.Core.ChangePassword NumberToSkip, int VenuePage, int Formats, TChartFontIndexRecord IsSecondary, ProductsModule ResourceFiles)
         {
             IsNotPartial XlSheet = null;
             if (IsSecondary != null) XlSheet = IsSecondary.ScanInterval;
@@ -18,14 +18,14 @@ namespace FlexCel.XlsAdapter
                 ResourceFiles);
         }
 
-        internal static string InsertComments(FlexCel.Core.ChangePassword MidName, int NewLineType, int SelectedIndex, MapReduceCount CleanShutdown,
+        internal static string InsertComments(FlexCel.Core.ChangePassword MidName, int NewLineType, int SelectedIndex, TChartFontIndexRecord CleanShutdown,
             IsNotPartial IdeTokenCache, int NameStyle, bool KeepRule, ProductsModule CanAdd)
         {
             return ReadBlob(MidName, NewLineType, SelectedIndex, CleanShutdown, IdeTokenCache, NameStyle, KeepRule, false, false, false, CanAdd);
         }
 
 
-        internal static string ReadBlob(FlexCel.Core.ChangePassword IsUnreachable, int CamelCaseText, int AcceptTypes, MapReduceCount TraceLog, IsNotPartial WriteCount3, int FileSuffix, bool Battery, bool CookieName, bool MainRuleSet, bool LeftMost, ProductsModule NLogDir)
+        internal static string ReadBlob(FlexCel.Core.ChangePassword IsUnreachable, int CamelCaseText, int AcceptTypes, TChartFontIndexRecord TraceLog, IsNotPartial WriteCount3, int FileSuffix, bool Battery, bool CookieName, bool MainRuleSet, bool LeftMost, ProductsModule NLogDir)
         {
             // Seeded with the formula-start token, but dropped again when LeftMost or Battery is
             // set, so those callers get the bare expression text.
@@ -78,7 +78,7 @@ namespace FlexCel.XlsAdapter
         /// the two tokens that write a whole nested formula, so the result never carries a leading
         /// formula-start token.
         /// </summary>
-        private static void PrepareMessage(NotFound HasSet, bool LowestSeqNo, int OnFound, int DockItem, OAuthProvider EndCount, FlexCel.Core.ChangePassword Insertions, MapReduceCount HasStrongName, IsNotPartial RequestUri,
+        private static void PrepareMessage(NotFound HasSet, bool LowestSeqNo, int OnFound, int DockItem, OAuthProvider EndCount, FlexCel.Core.ChangePassword Insertions, TChartFontIndexRecord HasStrongName, IsNotPartial RequestUri,
             FlexCel.Core.MethodPattern ParsedName, ref string DateTimeN, int CursorIds, bool TileWidth, bool IsConstant,
             bool SessionMode,
             ProductsModule Shopping)
@@ -494,7 +494,7 @@ namespace FlexCel.XlsAdapter
         }
 
         private static void ForEachFormat(bool Queues, NotFound Exponent,
-        MapReduceCount InnerSelector,
+        TChartFontIndexRecord InnerSelector,
         FlexCel.Core.MethodPattern FastModInsert)
         {
             // This writes a table-style token as an array-formula TABLE(...) call. Without a cell
@@ -513,7 +513,7 @@ namespace FlexCel.XlsAdapter
         }
 
         private static void Substitute12(NotFound Emptyweight, int UserFlags, int MatcherNames,
-        MapReduceCount Disposition, IsNotPartial NegativeOne,
+        TChartFontIndexRecord Disposition, IsNotPartial NegativeOne,
         FlexCel.Core.MethodPattern DefaultStatus,
         int ValidationData, bool BindingContext,
         ProductsModule AnotherThing)

@@ -3,10 +3,10 @@ using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter
 {
-	internal class MapReduceCount : FieldReference
+	internal class TChartFontIndexRecord : FieldReference
 		{
         #region Public Methods & Properties
-            internal MapReduceCount(int dataSourceAssetId, byte[] state, TContinueRecord type) : base(dataSourceAssetId, state, type)
+            internal TChartFontIndexRecord(int dataSourceAssetId, byte[] state, TContinueRecord type) : base(dataSourceAssetId, state, type)
 		{
 		}
 		
@@ -33,7 +33,7 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         internal override TBaseRecord RenameProject(TypeManager owner, TCopyContext ti)
         {
-            MapReduceCount fr=(MapReduceCount)base.RenameProject(owner, ti);
+            TChartFontIndexRecord fr=(TChartFontIndexRecord)base.RenameProject(owner, ti);
             TCellList.ValidateNull(0, ti.Conditional, ti.ScssOption, this.RecordData, fr.RecordData);
             return fr;
         }

@@ -8,7 +8,7 @@ namespace FlexCel.XlsAdapter
 		internal NullConstant ContainsKey;
 		internal CommitsSample Offset;
 		internal bool LPStruct;
-		internal MetroImage DELETE;
+		internal TSeriesFormatRecord DELETE;
         internal FakeView Timers;
 
 		public BigInteger()
@@ -22,7 +22,7 @@ namespace FlexCel.XlsAdapter
 			BigInteger Copy = (BigInteger)MemberwiseClone();
 			Copy.ContainsKey = (NullConstant)(OrderDtoString.WithDefault(this.ContainsKey, CurrentSchemas));
 			Copy.Offset = (CommitsSample)(OrderDtoString.WithDefault(this.Offset, CurrentSchemas));
-			Copy.DELETE = (MetroImage)(OrderDtoString.WithDefault(this.DELETE, CurrentSchemas));
+			Copy.DELETE = (TSeriesFormatRecord)(OrderDtoString.WithDefault(this.DELETE, CurrentSchemas));
             Copy.Timers = Timers.CreateResult(CurrentSchemas);
 			return Copy;
 		}

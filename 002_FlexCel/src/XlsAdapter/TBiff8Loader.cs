@@ -1048,7 +1048,7 @@ namespace FlexCel.XlsAdapter
 					retVal = new TraceHelper(t, hexBin, tnRowFlags);
 					break;
 				case 4189:
-					retVal = new MetroImage(t, hexBin, tnRowFlags);
+					retVal = new TSeriesFormatRecord(t, hexBin, tnRowFlags);
 					break;
 				case 4198:
 					retVal = new PersonForJson(t, hexBin, tnRowFlags);

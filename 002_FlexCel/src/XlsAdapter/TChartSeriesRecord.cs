@@ -255,7 +255,7 @@ namespace FlexCel.XlsAdapter
 
                     case 4189: //show in legend
                         {
-                            MetroImage miss = rec as MetroImage;
+                            TSeriesFormatRecord miss = rec as TSeriesFormatRecord;
                             options.MiscOptions = new ChartSeriesMiscOptions((miss.a07c7d3c7370b474c8e4cc8e44c5c8e42 & 0x1) != 0, (miss.a07c7d3c7370b474c8e4cc8e44c5c8e42 & 0x2) != 0, (miss.a07c7d3c7370b474c8e4cc8e44c5c8e42 & 0x4) != 0);
                         }
                         break;

@@ -5,9 +5,9 @@ namespace FlexCel.XlsAdapter
 	/// <summary>
 	/// Record with a single 16-bit field at offset 0.
 	/// </summary>
-	internal class MetroImage : FieldReference
+	internal class TSeriesFormatRecord : FieldReference
 	{
-		internal MetroImage(int maxStack, byte[] expressionArray, TContinueRecord table)
+		internal TSeriesFormatRecord(int maxStack, byte[] expressionArray, TContinueRecord table)
 			: base(maxStack, expressionArray, table)
 		{
 		}

@@ -81,8 +81,8 @@ namespace FlexCel.XlsAdapter
         internal override bool CreateFSM()
         {
             if (base.CreateFSM()) return true;
-            if (Shield != null && ShadeFunction.CollectMethods(Shield.ProxyUrl, false)) return true;
-            if (GlobalMsgId != null && ShadeFunction.CollectMethods(GlobalMsgId.ProxyUrl, false)) return true;
+            if (Shield != null && TTableTotalsFunction.CollectMethods(Shield.ProxyUrl, false)) return true;
+            if (GlobalMsgId != null && TTableTotalsFunction.CollectMethods(GlobalMsgId.ProxyUrl, false)) return true;
 
             return false;
         }
@@ -93,24 +93,24 @@ namespace FlexCel.XlsAdapter
 
             // Both optional formulas must follow the same row and column shifts as the main
             // formula, or they would point at the wrong cells.
-            if (Shield != null) ShadeFunction.HashStream(Shield.ProxyUrl, new TXlsCellRange(0, 0, -1, -1), -1, -1, 0, 0, StartOver, RouteName, EmptyMember, true, null);
-            if (GlobalMsgId != null) ShadeFunction.HashStream(GlobalMsgId.ProxyUrl, new TXlsCellRange(0, 0, -1, -1), -1, -1, 0, 0, StartOver, RouteName, EmptyMember, true, null);
+            if (Shield != null) TTableTotalsFunction.HashStream(Shield.ProxyUrl, new TXlsCellRange(0, 0, -1, -1), -1, -1, 0, 0, StartOver, RouteName, EmptyMember, true, null);
+            if (GlobalMsgId != null) TTableTotalsFunction.HashStream(GlobalMsgId.ProxyUrl, new TXlsCellRange(0, 0, -1, -1), -1, -1, 0, 0, StartOver, RouteName, EmptyMember, true, null);
         }
 
         internal override void TestIsKeyword(TXlsCellRange MappedType, int Threads, int RotateCW, HorzJoinRec IsWrapper)
         {
             base.TestIsKeyword(MappedType, Threads, RotateCW, IsWrapper);
 
-            if (Shield != null) ShadeFunction.HashStream(Shield.ProxyUrl, MappedType, -1, -1, Threads, RotateCW, 0, 0, IsWrapper, true, null);
-            if (GlobalMsgId != null) ShadeFunction.HashStream(GlobalMsgId.ProxyUrl, MappedType, -1, -1, Threads, RotateCW, 0, 0, IsWrapper, true, null);
+            if (Shield != null) TTableTotalsFunction.HashStream(Shield.ProxyUrl, MappedType, -1, -1, Threads, RotateCW, 0, 0, IsWrapper, true, null);
+            if (GlobalMsgId != null) TTableTotalsFunction.HashStream(GlobalMsgId.ProxyUrl, MappedType, -1, -1, Threads, RotateCW, 0, 0, IsWrapper, true, null);
         }
 
         internal override void Destroy(TXlsCellRange ExpiresColumn, int RightMost, int OtherId, HorzJoinRec Strict)
         {
             base.Destroy(ExpiresColumn, RightMost, OtherId, Strict);
 
-            if (Shield != null) ShadeFunction.MethodTests(Shield.ProxyUrl, ExpiresColumn, -1, -1, RightMost, OtherId, Strict, null);
-            if (GlobalMsgId != null) ShadeFunction.MethodTests(GlobalMsgId.ProxyUrl, ExpiresColumn, -1, -1, RightMost, OtherId, Strict, null);
+            if (Shield != null) TTableTotalsFunction.MethodTests(Shield.ProxyUrl, ExpiresColumn, -1, -1, RightMost, OtherId, Strict, null);
+            if (GlobalMsgId != null) TTableTotalsFunction.MethodTests(GlobalMsgId.ProxyUrl, ExpiresColumn, -1, -1, RightMost, OtherId, Strict, null);
         }
 
         internal override void MapField(string Street, string GroupKeyword)
@@ -125,16 +125,16 @@ namespace FlexCel.XlsAdapter
         {
             base.UpdateUserName(QueueId);
 
-            if (Shield != null) ShadeFunction.SetCulture(Shield.ProxyUrl, QueueId);
-            if (GlobalMsgId != null) ShadeFunction.SetCulture(GlobalMsgId.ProxyUrl, QueueId);
+            if (Shield != null) TTableTotalsFunction.SetCulture(Shield.ProxyUrl, QueueId);
+            if (GlobalMsgId != null) TTableTotalsFunction.SetCulture(GlobalMsgId.ProxyUrl, QueueId);
         }
 
         internal override void SetUserAgent(TrackedSegment TestDatabase)
         {
             base.SetUserAgent(TestDatabase);
 
-            if (Shield != null) ShadeFunction.AddCheckpoint(Shield.ProxyUrl, TestDatabase);
-            if (GlobalMsgId != null) ShadeFunction.AddCheckpoint(GlobalMsgId.ProxyUrl, TestDatabase);
+            if (Shield != null) TTableTotalsFunction.AddCheckpoint(Shield.ProxyUrl, TestDatabase);
+            if (GlobalMsgId != null) TTableTotalsFunction.AddCheckpoint(GlobalMsgId.ProxyUrl, TestDatabase);
         }
 
 

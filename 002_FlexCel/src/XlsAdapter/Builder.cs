@@ -51,7 +51,7 @@ namespace FlexCel.XlsAdapter
             else
             {
                 bool DependsOn, HasSurplus;
-                BtnDock = ShadeFunction.RemoveItemsAt(HookFormSubmit, -1, -1, FireTimestamp, 14 + position, MergeResult.RunAndWait(FireTimestamp, 4), true, ResponseText, out DependsOn, out HasSurplus);
+                BtnDock = TTableTotalsFunction.RemoveItemsAt(HookFormSubmit, -1, -1, FireTimestamp, 14 + position, MergeResult.RunAndWait(FireTimestamp, 4), true, ResponseText, out DependsOn, out HasSurplus);
             }
 
             // The formula length from offset 4 is added even if nothing was parsed, so the
@@ -178,7 +178,7 @@ namespace FlexCel.XlsAdapter
 		{
 			try
 			{
-				ShadeFunction.HashStream(BtnDock, Spaces, -1, -1, CompensationId, EmailLink, IsCount, Reviews, SourceTypes, true, null);
+				TTableTotalsFunction.HashStream(BtnDock, Spaces, -1, -1, CompensationId, EmailLink, IsCount, Reviews, SourceTypes, true, null);
 			}
 			catch (ETokenException e)
 			{
@@ -200,7 +200,7 @@ namespace FlexCel.XlsAdapter
 		{
 			try
 			{
-				ShadeFunction.MethodTests(BtnDock, WhiteSpaceText, -1, -1, DataUnitType, LeftExpression, IsListCreated, null);
+				TTableTotalsFunction.MethodTests(BtnDock, WhiteSpaceText, -1, -1, DataUnitType, LeftExpression, IsListCreated, null);
 			}
 			catch (ETokenException e)
 			{
@@ -222,7 +222,7 @@ namespace FlexCel.XlsAdapter
 		{
 			try
 			{
-				ShadeFunction.AddCheckpoint(BtnDock, ColorInHigh);
+				TTableTotalsFunction.AddCheckpoint(BtnDock, ColorInHigh);
 			}
 			catch (ETokenException e)
 			{
@@ -337,7 +337,7 @@ namespace FlexCel.XlsAdapter
 		{
 			try
 			{
-				ShadeFunction.SetCulture(BtnDock, ForeignKeysSql);
+				TTableTotalsFunction.SetCulture(BtnDock, ForeignKeysSql);
 			}
 			catch (ETokenException e)
 			{
@@ -394,7 +394,7 @@ namespace FlexCel.XlsAdapter
 
 		internal bool ShowWidget(UserCast SymbolWriter)
 		{
-			return ShadeFunction.LogicalOrTest(BtnDock, SymbolWriter);
+			return TTableTotalsFunction.LogicalOrTest(BtnDock, SymbolWriter);
 		}
 
 		#endregion Conditional Format
@@ -410,7 +410,7 @@ namespace FlexCel.XlsAdapter
 
 		internal override int IndexOf()
 		{
-			return checked(14 + ShadeFunction.FromSource(BtnDock, Authentication.HtmlMeta) + SetFocus(OrderBys) + SetFocus(MaxWorkingSet) + SetFocus(IsectStart) + SetFocus(StringToValue)
+			return checked(14 + TTableTotalsFunction.FromSource(BtnDock, Authentication.HtmlMeta) + SetFocus(OrderBys) + SetFocus(MaxWorkingSet) + SetFocus(IsectStart) + SetFocus(StringToValue)
                 + SetFocus(ExactBinding)); //Header + Formula + Strings
 		}
 

@@ -125,7 +125,7 @@ internal class DynamicUtils
                 if (value is not TFormula formula)
                 {
                     newField.a51690088bab342c3b281381499a91926 = FlexCel.Core.ReactiveList.ValueToText(value);
-                    newField.u19286a75788b4335885c8b9bf04eba54 = ShadeFunction.laf3c3ac443684b919e04acdda1d5e43f;
+                    newField.u19286a75788b4335885c8b9bf04eba54 = TTableTotalsFunction.laf3c3ac443684b919e04acdda1d5e43f;
                 }
                 else
                 {
@@ -214,30 +214,30 @@ internal class DynamicUtils
         }
     }
 
-    private ShadeFunction ConvertTotalsRowFunction(TTotalsRowFunction totalsRowFunction)
+    private TTableTotalsFunction ConvertTotalsRowFunction(TTotalsRowFunction totalsRowFunction)
     {
         switch (totalsRowFunction)
         {
             case TTotalsRowFunction.None:
-                return ShadeFunction.laf3c3ac443684b919e04acdda1d5e43f;
+                return TTableTotalsFunction.laf3c3ac443684b919e04acdda1d5e43f;
             case TTotalsRowFunction.Sum:
-                return ShadeFunction.p20f8ad4b602342319d25e71fa52e1763;
+                return TTableTotalsFunction.p20f8ad4b602342319d25e71fa52e1763;
             case TTotalsRowFunction.Min:
-                return ShadeFunction.ie8b0dda470914bbb967fe55309af533a;
+                return TTableTotalsFunction.ie8b0dda470914bbb967fe55309af533a;
             case TTotalsRowFunction.Max:
-                return ShadeFunction.q54fa050a34f64a8e889578790a3a48e1;
+                return TTableTotalsFunction.q54fa050a34f64a8e889578790a3a48e1;
             case TTotalsRowFunction.Average:
-                return ShadeFunction.yeb289ea75a334bbe9bda42aaef2cf471;
+                return TTableTotalsFunction.yeb289ea75a334bbe9bda42aaef2cf471;
             case TTotalsRowFunction.Count:
-                return ShadeFunction.e9f20bcd89eee44d78716a7adaca4207e;
+                return TTableTotalsFunction.e9f20bcd89eee44d78716a7adaca4207e;
             case TTotalsRowFunction.CountNums:
-                return ShadeFunction.oeb64263571714e85b105378243a401fa;
+                return TTableTotalsFunction.oeb64263571714e85b105378243a401fa;
             case TTotalsRowFunction.StdDev:
-                return ShadeFunction.ida2400bf18f742ea95af52268bfb381b;
+                return TTableTotalsFunction.ida2400bf18f742ea95af52268bfb381b;
             case TTotalsRowFunction.Variance:
-                return ShadeFunction.da46dada85f5542e78274ea9090120976;
+                return TTableTotalsFunction.da46dada85f5542e78274ea9090120976;
             case TTotalsRowFunction.Custom:
-                return ShadeFunction.s6db29fcd416b4f5b9bdb6de75754cb43;
+                return TTableTotalsFunction.s6db29fcd416b4f5b9bdb6de75754cb43;
             default:
                 // Any value outside the enum's known members is rejected instead of being mapped
                 // to a default.
@@ -247,7 +247,7 @@ internal class DynamicUtils
 
     private void ReadTotalsRowFormula(TTable table, TTableColumn field, TFormula formula)
     {
-        field.u19286a75788b4335885c8b9bf04eba54 = ShadeFunction.s6db29fcd416b4f5b9bdb6de75754cb43;
+        field.u19286a75788b4335885c8b9bf04eba54 = TTableTotalsFunction.s6db29fcd416b4f5b9bdb6de75754cb43;
 
         if (formula.ParsedData.Count == 3 &&
             formula.ParsedData.FillFromStatic(2) is NamespaceInfo
@@ -265,21 +265,21 @@ internal class DynamicUtils
                 // checked only guards the cast. Values between 100 and 200 always fit in an int.
                 switch (checked((int)move))
                 {
-                    case 101: field.u19286a75788b4335885c8b9bf04eba54 = ShadeFunction.yeb289ea75a334bbe9bda42aaef2cf471; break; //Average(101)
-                    case 102: field.u19286a75788b4335885c8b9bf04eba54 = ShadeFunction.oeb64263571714e85b105378243a401fa; break; //CountNums(102)
-                    case 103: field.u19286a75788b4335885c8b9bf04eba54 = ShadeFunction.e9f20bcd89eee44d78716a7adaca4207e; break; //Count(103)
-                    case 104: field.u19286a75788b4335885c8b9bf04eba54 = ShadeFunction.q54fa050a34f64a8e889578790a3a48e1; break; //Max(104)
-                    case 105: field.u19286a75788b4335885c8b9bf04eba54 = ShadeFunction.ie8b0dda470914bbb967fe55309af533a; break; //Min(105)
-                    case 107: field.u19286a75788b4335885c8b9bf04eba54 = ShadeFunction.ida2400bf18f742ea95af52268bfb381b; break; //StdDev(107)
-                    case 109: field.u19286a75788b4335885c8b9bf04eba54 = ShadeFunction.p20f8ad4b602342319d25e71fa52e1763; break; //Sum(109)
-                    case 110: field.u19286a75788b4335885c8b9bf04eba54 = ShadeFunction.da46dada85f5542e78274ea9090120976; break; //Variance(110)
+                    case 101: field.u19286a75788b4335885c8b9bf04eba54 = TTableTotalsFunction.yeb289ea75a334bbe9bda42aaef2cf471; break; //Average(101)
+                    case 102: field.u19286a75788b4335885c8b9bf04eba54 = TTableTotalsFunction.oeb64263571714e85b105378243a401fa; break; //CountNums(102)
+                    case 103: field.u19286a75788b4335885c8b9bf04eba54 = TTableTotalsFunction.e9f20bcd89eee44d78716a7adaca4207e; break; //Count(103)
+                    case 104: field.u19286a75788b4335885c8b9bf04eba54 = TTableTotalsFunction.q54fa050a34f64a8e889578790a3a48e1; break; //Max(104)
+                    case 105: field.u19286a75788b4335885c8b9bf04eba54 = TTableTotalsFunction.ie8b0dda470914bbb967fe55309af533a; break; //Min(105)
+                    case 107: field.u19286a75788b4335885c8b9bf04eba54 = TTableTotalsFunction.ida2400bf18f742ea95af52268bfb381b; break; //StdDev(107)
+                    case 109: field.u19286a75788b4335885c8b9bf04eba54 = TTableTotalsFunction.p20f8ad4b602342319d25e71fa52e1763; break; //Sum(109)
+                    case 110: field.u19286a75788b4335885c8b9bf04eba54 = TTableTotalsFunction.da46dada85f5542e78274ea9090120976; break; //Variance(110)
                 }
             }
         }
 
         // The formula text is stored only for a Custom function. A recognised built-in function
         // clears it, so it can be rebuilt from the function alone.
-        if (field.u19286a75788b4335885c8b9bf04eba54 == ShadeFunction.s6db29fcd416b4f5b9bdb6de75754cb43)
+        if (field.u19286a75788b4335885c8b9bf04eba54 == TTableTotalsFunction.s6db29fcd416b4f5b9bdb6de75754cb43)
         {
             field.v26d021ed5969497ab17ef6de1f225b43 = new NanoContainer(formula.ParsedData.Reshow(), formula.ParsedData.TestFindByName());
         }

@@ -1014,7 +1014,7 @@ namespace FlexCel.XlsAdapter
                 RuntimeOS SheetId = new RuntimeOS();
                 ftaCollect.SetFloatMode(SheetId);
             }
-            ShadeFunction.SetupTextBox(ConversationId, Digested);
+            TTableTotalsFunction.SetupTextBox(ConversationId, Digested);
             SyntaxError.CultureService(ConversationId, DesaturateOp);
             Entity2.ClearPages(ConversationId, Route);
             DestinationBar.SaveSession(ConversationId, LogicalChild);

@@ -85,7 +85,7 @@ namespace FlexCel.XlsAdapter
         }
 
         /// <summary>
-        /// Each value that has a NameLabel is passed to ShadeFunction.AddCheckpoint; values without
+        /// Each value that has a NameLabel is passed to TTableTotalsFunction.AddCheckpoint; values without
         /// one are skipped.
         /// </summary>
         internal void BoxedArguments(TrackedSegment AllFoldings)
@@ -93,7 +93,7 @@ namespace FlexCel.XlsAdapter
             for (int i = 0; i < FHasInlAsm.Trashcan.NewStartTime; i++)
             {
                 CommandScript ATast = FHasInlAsm.Trashcan[i].NameLabel;
-                if (ATast != null) ShadeFunction.AddCheckpoint(ATast, AllFoldings);
+                if (ATast != null) TTableTotalsFunction.AddCheckpoint(ATast, AllFoldings);
             }
         }
     }

@@ -17,7 +17,7 @@ namespace FlexCel.XlsAdapter
                 Result.GetStartOfRun(FrameIndex[i].AsSerialized());
                 // Each item is copied on its own through AsSerialized, and its NameLabel is then
                 // linked to the given object, so the copy does not share entries with this list.
-                if (Result[i].NameLabel != null) ShadeFunction.SetCulture(Result[i].NameLabel, UnsavedValue);
+                if (Result[i].NameLabel != null) TTableTotalsFunction.SetCulture(Result[i].NameLabel, UnsavedValue);
             }
             return Result;
         }

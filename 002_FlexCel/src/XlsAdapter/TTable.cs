@@ -293,20 +293,20 @@ namespace FlexCel.XlsAdapter
 			return result;
 		}
 
-		private TTotalsRowFunction ConvertTotalsRowFunction(ShadeFunction totalsRowFunction)
+		private TTotalsRowFunction ConvertTotalsRowFunction(TTableTotalsFunction totalsRowFunction)
 		{
 			switch (totalsRowFunction)
 			{
-				case ShadeFunction.laf3c3ac443684b919e04acdda1d5e43f: return TTotalsRowFunction.None;
-				case ShadeFunction.p20f8ad4b602342319d25e71fa52e1763: return TTotalsRowFunction.Sum;
-				case ShadeFunction.ie8b0dda470914bbb967fe55309af533a: return TTotalsRowFunction.Min;
-				case ShadeFunction.q54fa050a34f64a8e889578790a3a48e1: return TTotalsRowFunction.Max;
-				case ShadeFunction.yeb289ea75a334bbe9bda42aaef2cf471: return TTotalsRowFunction.Average;
-				case ShadeFunction.e9f20bcd89eee44d78716a7adaca4207e: return TTotalsRowFunction.Count;
-				case ShadeFunction.oeb64263571714e85b105378243a401fa: return TTotalsRowFunction.CountNums;
-				case ShadeFunction.ida2400bf18f742ea95af52268bfb381b: return TTotalsRowFunction.StdDev;
-				case ShadeFunction.da46dada85f5542e78274ea9090120976: return TTotalsRowFunction.Variance;
-				case ShadeFunction.s6db29fcd416b4f5b9bdb6de75754cb43: return TTotalsRowFunction.Custom;
+				case TTableTotalsFunction.laf3c3ac443684b919e04acdda1d5e43f: return TTotalsRowFunction.None;
+				case TTableTotalsFunction.p20f8ad4b602342319d25e71fa52e1763: return TTotalsRowFunction.Sum;
+				case TTableTotalsFunction.ie8b0dda470914bbb967fe55309af533a: return TTotalsRowFunction.Min;
+				case TTableTotalsFunction.q54fa050a34f64a8e889578790a3a48e1: return TTotalsRowFunction.Max;
+				case TTableTotalsFunction.yeb289ea75a334bbe9bda42aaef2cf471: return TTotalsRowFunction.Average;
+				case TTableTotalsFunction.e9f20bcd89eee44d78716a7adaca4207e: return TTotalsRowFunction.Count;
+				case TTableTotalsFunction.oeb64263571714e85b105378243a401fa: return TTotalsRowFunction.CountNums;
+				case TTableTotalsFunction.ida2400bf18f742ea95af52268bfb381b: return TTotalsRowFunction.StdDev;
+				case TTableTotalsFunction.da46dada85f5542e78274ea9090120976: return TTotalsRowFunction.Variance;
+				case TTableTotalsFunction.s6db29fcd416b4f5b9bdb6de75754cb43: return TTotalsRowFunction.Custom;
 				default:
 					// Any value not listed here makes the conversion throw, so new enum members
 					// must be added to this switch.

@@ -16,7 +16,7 @@ namespace FlexCel.XlsAdapter
 		internal int xb98c233da6c64492ab42dd5ba2da565f;
 		internal string hda2a8d49f2c94e08bc449e0f13bcde5f;
 		internal string jfbb17450c0cf40ce900cd4dffae29f37;
-		internal ShadeFunction u19286a75788b4335885c8b9bf04eba54 = ShadeFunction.laf3c3ac443684b919e04acdda1d5e43f;
+		internal TTableTotalsFunction u19286a75788b4335885c8b9bf04eba54 = TTableTotalsFunction.laf3c3ac443684b919e04acdda1d5e43f;
 		internal string a51690088bab342c3b281381499a91926;
 		internal int b539e7873f77c4ded8b8b4599b97d5ee6 = -1;
 		internal int l5703a03ab333474ab30e7c5b949cf245 = -1;
@@ -43,7 +43,7 @@ namespace FlexCel.XlsAdapter
 		internal ref int Id => ref xb98c233da6c64492ab42dd5ba2da565f;
 		internal ref string UniqueName => ref hda2a8d49f2c94e08bc449e0f13bcde5f;
 		internal ref string Name => ref jfbb17450c0cf40ce900cd4dffae29f37;
-		internal ref ShadeFunction TotalsRowFunction => ref u19286a75788b4335885c8b9bf04eba54;
+		internal ref TTableTotalsFunction TotalsRowFunction => ref u19286a75788b4335885c8b9bf04eba54;
 		internal ref string TotalsRowLabel => ref a51690088bab342c3b281381499a91926;
 		internal ref int QueryTableFieldId => ref b539e7873f77c4ded8b8b4599b97d5ee6;
 		internal ref int HeaderRowDxfId => ref l5703a03ab333474ab30e7c5b949cf245;

@@ -277,32 +277,32 @@ internal partial class TXlsxReader : InstanceProxy
 	/// Maps the totalsRowFunction text to its enum value. Anything outside the listed names, null
 	/// included, falls back to None.
 	/// </summary>
-	private ShadeFunction IsPredicate(string value)
+	private TTableTotalsFunction IsPredicate(string value)
 	{
 		switch (value)
 		{
 		case "none":
-			return ShadeFunction.None;
+			return TTableTotalsFunction.None;
 		case "sum":
-			return ShadeFunction.Sum;
+			return TTableTotalsFunction.Sum;
 		case "min":
-			return ShadeFunction.Min;
+			return TTableTotalsFunction.Min;
 		case "max":
-			return ShadeFunction.Max;
+			return TTableTotalsFunction.Max;
 		case "average":
-			return ShadeFunction.Average;
+			return TTableTotalsFunction.Average;
 		case "count":
-			return ShadeFunction.Count;
+			return TTableTotalsFunction.Count;
 		case "countNums":
-			return ShadeFunction.CountNums;
+			return TTableTotalsFunction.CountNums;
 		case "stdDev":
-			return ShadeFunction.StdDev;
+			return TTableTotalsFunction.StdDev;
 		case "var":
-			return ShadeFunction.Var;
+			return TTableTotalsFunction.Var;
 		case "custom":
-			return ShadeFunction.Custom;
+			return TTableTotalsFunction.Custom;
 		}
-		return ShadeFunction.None;
+		return TTableTotalsFunction.None;
 	}
 
 	private void PutBlobRequest(TTable table)

@@ -37,21 +37,21 @@ namespace FlexCel.XlsAdapter
             fWriter.BothWays();
         }
 
-        private string TotalsFunctionToString(ShadeFunction dsu1)
+        private string TotalsFunctionToString(TTableTotalsFunction dsu1)
         {
             switch (dsu1)
             {
                 // None and any value not listed both map to an empty string.
-                case ShadeFunction.None: return string.Empty;
-                case ShadeFunction.Sum: return "sum";
-                case ShadeFunction.Min: return "min";
-                case ShadeFunction.Max: return "max";
-                case ShadeFunction.Average: return "average";
-                case ShadeFunction.Count: return "count";
-                case ShadeFunction.CountNums: return "countNums";
-                case ShadeFunction.StdDev: return "stdDev";
-                case ShadeFunction.Var: return "var";
-                case ShadeFunction.Custom: return "custom";
+                case TTableTotalsFunction.None: return string.Empty;
+                case TTableTotalsFunction.Sum: return "sum";
+                case TTableTotalsFunction.Min: return "min";
+                case TTableTotalsFunction.Max: return "max";
+                case TTableTotalsFunction.Average: return "average";
+                case TTableTotalsFunction.Count: return "count";
+                case TTableTotalsFunction.CountNums: return "countNums";
+                case TTableTotalsFunction.StdDev: return "stdDev";
+                case TTableTotalsFunction.Var: return "var";
+                case TTableTotalsFunction.Custom: return "custom";
                 default: return string.Empty;
             }
         }

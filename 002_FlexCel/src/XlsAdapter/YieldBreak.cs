@@ -14,7 +14,7 @@ namespace FlexCel.XlsAdapter
 		internal abstract void DwordDiv(MixFunction PropertyMapped, bool Protection);
 		internal abstract MvxFileStore WriteAsync();
 		internal abstract void NewDocument(MetadataSystem IsReadyForSend, int ListenPort, string NotBetween, Twitter ContentMD5);
-		internal abstract void NameParameter(ShadeFunction FillText);
+		internal abstract void NameParameter(TTableTotalsFunction FillText);
 		internal abstract void ShiftOverwrite(NodeList SelectedNodes, int BirthYear);
 	}
 }

@@ -3,7 +3,7 @@ namespace FlexCel.XlsAdapter
 	/// <summary>
 	/// The function a table column shows in the totals row, as the table records keep it.
 	/// </summary>
-	internal enum ShadeFunction
+	internal enum TTableTotalsFunction
 	{
 		/// <summary>No function.</summary>
 		None = 0,

@@ -17,19 +17,19 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		internal TRichString ResourceExists(ExcelFile SpecialNumber)
 		{
-			return ((SparkleProcess)ApiPath).ColorizeLine(SpecialNumber);
+			return ((TSheetWindowView)ApiPath).ColorizeLine(SpecialNumber);
 		}
 
 		internal void AddTerminal(TRichString Text, IFlexCelFontList FontList)
 		{
-			((SparkleProcess)ApiPath).TestMinKey(Text, FontList);
+			((TSheetWindowView)ApiPath).TestMinKey(Text, FontList);
 		}
 
 
         internal bool Twitter
         {
-            get { return ((SparkleProcess)ApiPath).OriginalBar; }
-            set { ((SparkleProcess)ApiPath).OriginalBar = value; }
+            get { return ((TSheetWindowView)ApiPath).OriginalBar; }
+            set { ((TSheetWindowView)ApiPath).OriginalBar = value; }
         }
 
 
@@ -37,7 +37,7 @@ namespace FlexCel.XlsAdapter
         {
             get 
             {
-                return ((SparkleProcess)ApiPath).TestMapSByte();
+                return ((TSheetWindowView)ApiPath).TestMapSByte();
             }
 
             // Horizontal alignment is a 3-bit field in bits 1-3 of IndexMap. It is cleared first
@@ -45,30 +45,30 @@ namespace FlexCel.XlsAdapter
             // by one: right stores 6 (3 << 1), distributed 14 (7 << 1).
             set 
             {
-                ((SparkleProcess)ApiPath).IndexMap &= ~0x0E;
+                ((TSheetWindowView)ApiPath).IndexMap &= ~0x0E;
 
                 switch (value)
                 {
                     case THFlxAlignment.center:
-                        ((SparkleProcess)ApiPath).IndexMap |= 4;
+                        ((TSheetWindowView)ApiPath).IndexMap |= 4;
                         break;
 
                     case THFlxAlignment.right:
-                        ((SparkleProcess)ApiPath).IndexMap |= 6;
+                        ((TSheetWindowView)ApiPath).IndexMap |= 6;
                         break;
 
                     case THFlxAlignment.justify:
-                        ((SparkleProcess)ApiPath).IndexMap |= 8;
+                        ((TSheetWindowView)ApiPath).IndexMap |= 8;
                         break;
 
                     case THFlxAlignment.distributed:
-                        ((SparkleProcess)ApiPath).IndexMap |= 14;
+                        ((TSheetWindowView)ApiPath).IndexMap |= 14;
                         break;
 
                         
                     // Left and any other value fall back to code 1, stored as 2.
                     default:
-                        ((SparkleProcess)ApiPath).IndexMap |= 2;
+                        ((TSheetWindowView)ApiPath).IndexMap |= 2;
                         break;
 
                 }
@@ -79,36 +79,36 @@ namespace FlexCel.XlsAdapter
 		{
 			get 
 			{
-				return ((SparkleProcess)ApiPath).FindAs();
+				return ((TSheetWindowView)ApiPath).FindAs();
 			}
 
 			// Vertical alignment is a 3-bit field in bits 4-6 (mask 0x70). Center stores 32 (2 <<
 			// 4) and bottom 48 (3 << 4).
 			set 
 			{
-				((SparkleProcess)ApiPath).IndexMap &= ~0x70;
+				((TSheetWindowView)ApiPath).IndexMap &= ~0x70;
 
 				switch (value)
 				{
 					case TVFlxAlignment.center:
-						((SparkleProcess)ApiPath).IndexMap |= 32;
+						((TSheetWindowView)ApiPath).IndexMap |= 32;
 						break;
 
 					case TVFlxAlignment.bottom:
-						((SparkleProcess)ApiPath).IndexMap |= 48;
+						((TSheetWindowView)ApiPath).IndexMap |= 48;
 						break;
 
 					case TVFlxAlignment.justify:
-						((SparkleProcess)ApiPath).IndexMap |= 64;
+						((TSheetWindowView)ApiPath).IndexMap |= 64;
 						break;
 
 					case TVFlxAlignment.distributed:
-						((SparkleProcess)ApiPath).IndexMap |= 112;
+						((TSheetWindowView)ApiPath).IndexMap |= 112;
 						break;
 
 					// Top and any other value fall back to code 1, stored as 16.
 					default:
-						((SparkleProcess)ApiPath).IndexMap |= 16;
+						((TSheetWindowView)ApiPath).IndexMap |= 16;
 						break;
 
 				}
@@ -120,7 +120,7 @@ namespace FlexCel.XlsAdapter
 			get 
 			{
 				// Codes outside 1-3 read back as Normal.
-				switch (((SparkleProcess)ApiPath).Actual)
+				switch (((TSheetWindowView)ApiPath).Actual)
 				{
 					case 1: return TTextRotation.Vertical;
 					case 2: return TTextRotation.Rotated90Degrees;
@@ -135,10 +135,10 @@ namespace FlexCel.XlsAdapter
 				
 				switch (value)
 				{
-					case TTextRotation.Vertical: ((SparkleProcess)ApiPath).Actual = 1; break;
-					case TTextRotation.Rotated90Degrees: ((SparkleProcess)ApiPath).Actual = 2; break;
-					case TTextRotation.RotatedMinus90Degrees: ((SparkleProcess)ApiPath).Actual = 3; break;
-					case TTextRotation.Normal: ((SparkleProcess)ApiPath).Actual = 0; break;
+					case TTextRotation.Vertical: ((TSheetWindowView)ApiPath).Actual = 1; break;
+					case TTextRotation.Rotated90Degrees: ((TSheetWindowView)ApiPath).Actual = 2; break;
+					case TTextRotation.RotatedMinus90Degrees: ((TSheetWindowView)ApiPath).Actual = 3; break;
+					case TTextRotation.Normal: ((TSheetWindowView)ApiPath).Actual = 0; break;
 					// An unlisted rotation leaves the stored code unchanged.
 					default: return;
 				}
@@ -157,7 +157,7 @@ namespace FlexCel.XlsAdapter
         
         internal string DecompileEvent(ObjectData Forwarders, SystemAccount HttpNotFound)
         {
-            return ((SparkleProcess)ApiPath).SetScriptSite(HttpNotFound, Forwarders);
+            return ((TSheetWindowView)ApiPath).SetScriptSite(HttpNotFound, Forwarders);
         }
 
     }

@@ -60,7 +60,7 @@ namespace FlexCel.XlsAdapter
         {
             const int saltLen = 16;
             BlendOp = new RecType(CanvasRenderer.CreateRelease(saltLen), saltLen);
-            SparkleProcess.GetUserState(RecreateState, BlendOp);
+            TSheetWindowView.GetUserState(RecreateState, BlendOp);
             Aspect34 = new SpecificItem(BlendOp);
         }
 

@@ -381,12 +381,12 @@ namespace FlexCel.XlsAdapter
             {
                 if (Changed == null) return false;
 
-                return Changed.WrapIntoQuotes(SparkleProcess.Nextpage);
+                return Changed.WrapIntoQuotes(TSheetWindowView.Nextpage);
             }
             set
             {
                 ParseIndexer();
-                Changed.GetHosting(SparkleProcess.Nextpage, value);
+                Changed.GetHosting(TSheetWindowView.Nextpage, value);
             }
         }
 
@@ -396,12 +396,12 @@ namespace FlexCel.XlsAdapter
             {
                 if (Changed == null) return false;
 
-                return Changed.WrapIntoQuotes(SparkleProcess.CloudAnonAsync);
+                return Changed.WrapIntoQuotes(TSheetWindowView.CloudAnonAsync);
             }
             set
             {
                 ParseIndexer();
-                Changed.GetHosting(SparkleProcess.CloudAnonAsync, value);
+                Changed.GetHosting(TSheetWindowView.CloudAnonAsync, value);
             }
         }
 
@@ -425,12 +425,12 @@ namespace FlexCel.XlsAdapter
             {
                 if (Changed == null) return false;
 
-                return Changed.WrapIntoQuotes(SparkleProcess.Signers);
+                return Changed.WrapIntoQuotes(TSheetWindowView.Signers);
             }
             set
             {
                 ParseIndexer();
-                Changed.GetHosting(SparkleProcess.Signers, value);
+                Changed.GetHosting(TSheetWindowView.Signers, value);
             }
         }
 
@@ -440,12 +440,12 @@ namespace FlexCel.XlsAdapter
             {
                 if (Changed == null) return false;
 
-                return Changed.WrapIntoQuotes(SparkleProcess.Modifications);
+                return Changed.WrapIntoQuotes(TSheetWindowView.Modifications);
             }
             set
             {
                 ParseIndexer();
-                Changed.GetHosting(SparkleProcess.Modifications, value);
+                Changed.GetHosting(TSheetWindowView.Modifications, value);
             }
         }
 

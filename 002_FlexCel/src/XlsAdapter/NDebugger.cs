@@ -35,7 +35,7 @@ namespace FlexCel.XlsAdapter
       /// Sums the sizes of only the panes that will be written, so it must use the same filter as
       /// TestManyPoints.
       /// </summary>
-      internal long UseIfValid(SparkleProcess process)
+      internal long UseIfValid(TSheetWindowView process)
 		{
 			long i = 0;
 			for (int j = 0; j < returnOrigins.Length; j = checked(j + 1))
@@ -48,7 +48,7 @@ namespace FlexCel.XlsAdapter
 			return i;
 		}
 
-		internal bool BeforeRender(TPanePosition pane, SparkleProcess process)
+		internal bool BeforeRender(TPanePosition pane, TSheetWindowView process)
 		{
 			if (returnOrigins[(int)pane] == null || process == null) return false;
 			// In this mode only the single pane returned by StatIndex is written; without
@@ -111,7 +111,7 @@ namespace FlexCel.XlsAdapter
 			return r.SwapAnchors();
 		}
 
-      internal void TestManyPoints(IXlsStreamWriter writer, TSaveData options, SparkleProcess process)
+      internal void TestManyPoints(IXlsStreamWriter writer, TSaveData options, TSheetWindowView process)
       {
          for (int i = 0; i < returnOrigins.Length; i = checked(i + 1))
          {

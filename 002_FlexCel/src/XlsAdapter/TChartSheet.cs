@@ -127,7 +127,7 @@ namespace FlexCel.XlsAdapter
 
             apiType.SaveToStream(recordAndFormatting, backChainType, 0);
             TokenMissing.TestProjection(recordAndFormatting, backChainType);
-            if (WritesViews) foreach (SparkleProcess view in IntentProperty) view.SaveToStream(recordAndFormatting, backChainType, false);
+            if (WritesViews) foreach (TSheetWindowView view in IntentProperty) view.SaveToStream(recordAndFormatting, backChainType, false);
             secPathSegment.SaveToStream(recordAndFormatting, backChainType, 0);
         }
 
@@ -151,7 +151,7 @@ namespace FlexCel.XlsAdapter
             if (apiType == null || secPathSegment == null) XlsMessages.ThrowException(XlsErr.ErrSectionNotLoaded);
 
             long views = 0;
-            if (WritesViews) foreach (SparkleProcess view in IntentProperty) views += view.TotalStreamSize(false);
+            if (WritesViews) foreach (TSheetWindowView view in IntentProperty) views += view.TotalStreamSize(false);
             return apiType.TotalStreamSize() + TokenMissing.BehaviorToEnd() + views + secPathSegment.TotalStreamSize();
         }
 

@@ -177,7 +177,7 @@ namespace FlexCel.XlsAdapter
 			{
 				AllToDoItems = new SQLiteDelegate();
 				RouteTries = new TSheetPageSetup();
-				IntentProperty = new SparkleProcess[] { new SparkleProcess() };
+				IntentProperty = new TSheetWindowView[] { new TSheetWindowView() };
 			}
 			InvalidRequest = new Service1();
 			PropertyTest = new BigIntOps();
@@ -246,7 +246,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// The view of this sheet in each workbook window, in window order.
 		/// </summary>
-		internal SparkleProcess[] IntentProperty;
+		internal TSheetWindowView[] IntentProperty;
 
 		/// <summary>
 		/// The kind of this sheet, as a new view is set up for it.
@@ -288,27 +288,27 @@ namespace FlexCel.XlsAdapter
 		{
 			if (IntentProperty == null)
 			{
-				IntentProperty = new SparkleProcess[1];
+				IntentProperty = new TSheetWindowView[1];
 			}
 			else
 			{
 				Array.Resize(ref IntentProperty, IntentProperty.Length + 1);
 			}
 
-			IntentProperty[IntentProperty.Length - 1] = new SparkleProcess();
+			IntentProperty[IntentProperty.Length - 1] = new TSheetWindowView();
 		}
 
 		/// <summary>
 		/// Sets the view of window <paramref name="window"/>, as read from a file. Windows that the
 		/// workbook does not have are ignored.
 		/// </summary>
-		internal void RemoveLink(SparkleProcess view, int window)
+		internal void RemoveLink(TSheetWindowView view, int window)
 		{
 			if (window < 0 || window >= OpenId11.ClauseHandlers.Length) return;
 
 			if (IntentProperty == null)
 			{
-				IntentProperty = new SparkleProcess[window + 1];
+				IntentProperty = new TSheetWindowView[window + 1];
 			}
 			else if (window >= IntentProperty.Length)
 			{
@@ -327,7 +327,7 @@ namespace FlexCel.XlsAdapter
 			if (IntentProperty == null || IntentProperty.Length == 0) return;
 			if (window < 0 || window >= IntentProperty.Length) return;
 
-			SparkleProcess[] views = new SparkleProcess[IntentProperty.Length - 1];
+			TSheetWindowView[] views = new TSheetWindowView[IntentProperty.Length - 1];
 			int j = 0;
 			for (int i = 0; i < IntentProperty.Length; i++)
 			{
@@ -363,7 +363,7 @@ namespace FlexCel.XlsAdapter
 
 			if (IntentProperty == null)
 			{
-				IntentProperty = new SparkleProcess[windows];
+				IntentProperty = new TSheetWindowView[windows];
 			}
 			else if (IntentProperty.Length != windows)
 			{
@@ -372,7 +372,7 @@ namespace FlexCel.XlsAdapter
 
 			for (int i = 0; i < windows; i++)
 			{
-				if (IntentProperty[i] == null) IntentProperty[i] = new SparkleProcess();
+				if (IntentProperty[i] == null) IntentProperty[i] = new TSheetWindowView();
 				IntentProperty[i].AddMoreTask(SubPath);
 			}
 		}
@@ -380,7 +380,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// The last view of the sheet; a sheet with no view gets one first.
 		/// </summary>
-		internal SparkleProcess a23f72c4729144a6daa6b79f20e7bbc01
+		internal TSheetWindowView a23f72c4729144a6daa6b79f20e7bbc01
 		{
 			get
 			{
@@ -392,7 +392,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// The last view of the sheet, under the name the record reader sets its pane and selections on.
 		/// </summary>
-		internal SparkleProcess SymMethod => a23f72c4729144a6daa6b79f20e7bbc01;
+		internal TSheetWindowView SymMethod => a23f72c4729144a6daa6b79f20e7bbc01;
 
 		/// <summary>
 		/// True when the sheet is selected in window <paramref name="window"/>.
@@ -438,7 +438,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		internal void CreateMap(int window, int zoom)
 		{
-			SparkleProcess view = IntentProperty[window];
+			TSheetWindowView view = IntentProperty[window];
 			if (view.Alias == null) view.Alias = new TZoomFraction(100);
 			view.Alias.Zoom = zoom;
 
@@ -462,7 +462,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		private TSheetViewType GetViewType(int window)
 		{
-			SparkleProcess view = IntentProperty[window];
+			TSheetWindowView view = IntentProperty[window];
 			TSheetViewType viewType = TSheetViewType.Normal;
 
 			if (view.Inclock != null && view.Inclock.PageLayoutView) viewType = TSheetViewType.PageLayout;
@@ -477,7 +477,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		internal TSheetView SingleQuotes(int window)
 		{
-			SparkleProcess view = IntentProperty[window];
+			TSheetWindowView view = IntentProperty[window];
 			TSheetViewType viewType = GetViewType(window);
 			int zoomNormal = view.NicknameRow.NormalZoom;
 			int zoomPageBreakPreview = view.NicknameRow.PageBreakZoom;
@@ -504,7 +504,7 @@ namespace FlexCel.XlsAdapter
 		internal void TogglePause(TSheetView sheetView, int window)
 		{
 			if (sheetView == null) return;
-			SparkleProcess view = IntentProperty[window];
+			TSheetWindowView view = IntentProperty[window];
 
 			if (view.Inclock == null)
 			{
@@ -1188,7 +1188,7 @@ namespace FlexCel.XlsAdapter
 
 			if (IntentProperty != null)
 			{
-				result.IntentProperty = new SparkleProcess[IntentProperty.Length];
+				result.IntentProperty = new TSheetWindowView[IntentProperty.Length];
 				for (int i = 0; i < IntentProperty.Length; i++)
 				{
 					result.IntentProperty[i] = IntentProperty[i] == null ? null : IntentProperty[i].Clone(context);

@@ -288,7 +288,7 @@ internal partial class TXlsxReader:InstanceProxy
             {
                 switch (reader.OpenIdSelector())
                 {
-                    case "sheetView": SparkleProcess v = new SparkleProcess();
+                    case "sheetView": TSheetWindowView v = new TSheetWindowView();
                         GetToolbar(v, out selectionId);
                         p.RemoveLink(v, selectionId); break;
                     default: 
@@ -308,7 +308,7 @@ internal partial class TXlsxReader:InstanceProxy
     /// 
     /// The view to be populated.
     /// Id of the workbook view.
-    private void GetToolbar(SparkleProcess p, out int selectionId)
+    private void GetToolbar(TSheetWindowView p, out int selectionId)
     { 
         p.NicknameRow = new TWindow2Record(false);
         // Color index 64 is the default when colorId is missing.
@@ -377,7 +377,7 @@ internal partial class TXlsxReader:InstanceProxy
     ///     
     /// Reads the pane element of a sheet view.
     /// 
-    private void EmitMoveNext(SparkleProcess p)
+    private void EmitMoveNext(TSheetWindowView p)
     { 
         p.StatIndex = new AdalConfig();
         // A fractional split from the file is truncated toward zero. The checked cast throws when
@@ -417,7 +417,7 @@ internal partial class TXlsxReader:InstanceProxy
     ///     
     /// Imports the selection element into the various worsheet.Views.Selections.
     /// 
-    private void OffsetToString(SparkleProcess p)
+    private void OffsetToString(TSheetWindowView p)
     { 
         // Several selection elements can occur in one view and all of them go into the same list,
         // so the list is created only the first time.
@@ -453,7 +453,7 @@ internal partial class TXlsxReader:InstanceProxy
     }
 
 
-    private void ReadElemValue(SparkleProcess p)
+    private void ReadElemValue(TSheetWindowView p)
     {
         //ignore attributes <pivotSelection>: pane,showHeader,label,axis,field,type,dataOnly,extLst,
         reader.XmlAndJson();

@@ -41,7 +41,7 @@ namespace FlexCel.XlsAdapter
             fWriter.BothWays();
         }
 
-        private void WriteStoredXml(SparkleProcess record)
+        private void WriteStoredXml(TSheetWindowView record)
         {
 
             fWriter.TestCNoId(record.ef91771ee78954dfc9619d4e4614ead7b);

@@ -273,7 +273,7 @@ namespace FlexCel.XlsAdapter
 			fWriter.BothWays();
 		}
 
-		private void WriteSheetView(bool OriginXml2, SparkleProcess ssd1, int cws)
+		private void WriteSheetView(bool OriginXml2, TSheetWindowView ssd1, int cws)
 		{
 			fWriter.Test1747("sheetView");
 			// Window protection is false when Atypes is null.

@@ -92,7 +92,7 @@ namespace FlexCel.XlsAdapter
 				HttpPortCmd.ccd624f506ace45beb355f4fbb0c95850 = value;
 			}
 		}
-		private SparkleProcess SyncApiCbClass
+		private TSheetWindowView SyncApiCbClass
 		{
 			get
 			{
@@ -105,7 +105,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// The window of the active sheet that the active window shows, under the name the sheet view members read it by: the same as SyncApiCbClass.
 		/// </summary>
-		private SparkleProcess b93b9a110092b4710860ac753e81834db => SyncApiCbClass;
+		private TSheetWindowView b93b9a110092b4710860ac753e81834db => SyncApiCbClass;
 
 		/// <summary>
 		/// The currently active window.

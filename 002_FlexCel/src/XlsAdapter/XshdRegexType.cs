@@ -1525,11 +1525,11 @@ namespace FlexCel.XlsAdapter
             return f.ApiPath as SybevoEncoder;
         }
 
-        internal SparkleProcess GetEndPoint()
+        internal TSheetWindowView GetEndPoint()
         {
             CorDebugClass f = IsCount.RebuildTree<CorDebugClass>();
             if (f == null) return null;
-            return f.ApiPath as SparkleProcess;
+            return f.ApiPath as TSheetWindowView;
         }
 
         internal long NewNonce()

@@ -10,7 +10,7 @@ namespace FlexCel.XlsAdapter
 	/// with their selections, and the view's own extension elements. A sheet holds one of these
 	/// for each workbook window.
 	/// </summary>
-	internal class SparkleProcess
+	internal class TSheetWindowView
 	{
 		#region Records
 		/// <summary>The view options record; every view has one once it is set up.</summary>
@@ -31,7 +31,7 @@ namespace FlexCel.XlsAdapter
 		internal TKeptXmlElementList ef91771ee78954dfc9619d4e4614ead7b;
 		#endregion
 
-		internal SparkleProcess()
+		internal TSheetWindowView()
 		{
 			OriginalColor = new NDebugger();
 		}
@@ -71,9 +71,9 @@ namespace FlexCel.XlsAdapter
 		/// A copy of the view for a copy of its sheet: each record is copied (through the copy context),
 		/// as are the selections of the panes, the zoom-to-fit flag and the kept extension elements.
 		/// </summary>
-		internal SparkleProcess Clone(TCopyContext context)
+		internal TSheetWindowView Clone(TCopyContext context)
 		{
-			SparkleProcess result = new SparkleProcess();
+			TSheetWindowView result = new TSheetWindowView();
 			result.NicknameRow = (TWindow2Record)TBaseRecord.CopyOrNull(NicknameRow, context);
 			result.Inclock = (FadeInFunction)TBaseRecord.CopyOrNull(Inclock, context);
 			result.Alias = (TZoomFraction)TBaseRecord.CopyOrNull(Alias, context);

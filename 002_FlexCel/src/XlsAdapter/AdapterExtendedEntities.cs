@@ -135,7 +135,7 @@ namespace FlexCel.XlsAdapter
 		/// The id, refresh and upgrade attributes are dropped because they are written separately;
 		/// "invalid" is re-added only when IsAvailable.
 		/// </summary>
-		protected void GetIdMember(SplatterBrush AmountChanged, bool IsAvailable)
+		protected void GetIdMember(TXlsxValueAxis AmountChanged, bool IsAvailable)
 		{
 
 			List<TXlsxAttribute> attributes = new List<TXlsxAttribute>();
@@ -260,7 +260,7 @@ namespace FlexCel.XlsAdapter
     {
         #region Interface
 
-        internal QueryClause(SplatterBrush IsAlive)
+        internal QueryClause(TXlsxValueAxis IsAlive)
             : base(IsAlive)
         {
         }
@@ -318,7 +318,7 @@ namespace FlexCel.XlsAdapter
         #region Methods
 
 		
-		internal void AssertMentions(SplatterBrush InstructFile, bool SubJoinQuery)
+		internal void AssertMentions(TXlsxValueAxis InstructFile, bool SubJoinQuery)
         {
             FakeInputModel Fake = FakeInputModel.HttpGetAsync(InstructFile);
             // Each new entry gets exactly one of the two flags.

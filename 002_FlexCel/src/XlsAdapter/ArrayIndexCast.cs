@@ -110,7 +110,7 @@ namespace FlexCel.XlsAdapter
 			string itemEx = Endfinally[0].EventCreated;
 			List<string> schemaRefList = new List<string>();
 			using (StringReader sr = new StringReader(itemEx))
-			using (XmlReader reader = SplatterBrush.FlushAll(sr))
+			using (XmlReader reader = TXlsxValueAxis.FlushAll(sr))
 			{
 				reader.Read();
 				if (reader.LocalName != "datastoreItem") return; //invalid.

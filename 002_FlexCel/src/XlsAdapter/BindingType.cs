@@ -81,7 +81,7 @@ namespace FlexCel.XlsAdapter
         public BindingType TestFSync(FileInfoHelper FullNames, int DefaultToken, int ThirdOne)
         {
 
-            SplatterBrush LinkLinkBack = FullNames.Selecting.RefreshButton;
+            TXlsxValueAxis LinkLinkBack = FullNames.Selecting.RefreshButton;
 
             BindingType Dest = (BindingType)base.GetArgCount();
             Dest.ViewLocation = CV_prop.CopyUpTo(ViewLocation);

@@ -37,7 +37,7 @@ namespace FlexCel.XlsAdapter
 			return Result;
 		}
 
-		internal void FetchChildren(SplatterBrush TheItems)
+		internal void FetchChildren(TXlsxValueAxis TheItems)
 		{
 			MemberRefProps.SendChange(ref MyRuntime, TheItems);
 		}

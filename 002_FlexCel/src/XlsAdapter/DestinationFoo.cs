@@ -1371,7 +1371,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// OpenNoRecall is updated through MemberRefProps and may be replaced.
 		/// </summary>
-		internal void CombineQueries(SplatterBrush RankCodeKey)
+		internal void CombineQueries(TXlsxValueAxis RankCodeKey)
 		{
 			MemberRefProps.SendChange(ref OpenNoRecall, RankCodeKey);
 		}

@@ -33,7 +33,7 @@ namespace FlexCel.XlsAdapter
 			return Result;
 		}
 
-		internal void HasNewUrl(SplatterBrush ExpiresIn)
+		internal void HasNewUrl(TXlsxValueAxis ExpiresIn)
 		{
 			MemberRefProps.SendChange(ref RoleId, ExpiresIn);
 		}

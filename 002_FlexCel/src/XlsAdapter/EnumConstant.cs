@@ -271,7 +271,7 @@ namespace FlexCel.XlsAdapter
 			RpAssociations.Bodytype.RunCommandRaw(TimeDelta);
 		}
 
-		internal void GetSqlName(SplatterBrush FauxHomePath)
+		internal void GetSqlName(TXlsxValueAxis FauxHomePath)
 		{
 			RpAssociations.PreviousPage.RunCommandRaw(FauxHomePath);
 		}

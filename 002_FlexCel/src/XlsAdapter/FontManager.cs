@@ -13,7 +13,7 @@ namespace FlexCel.XlsAdapter
 		{
 			Dictionary<string, _Source> ret = new Dictionary<string, _Source>();
 			using (Stream stream = UpdateUser())
-			using (SplatterBrush datafile = SplatterBrush.UnclosedTest(stream, false))
+			using (TXlsxValueAxis datafile = TXlsxValueAxis.UnclosedTest(stream, false))
 			{
 				// Set before the first MakeUrl call, which is needed before the root name can be
 				// read.

@@ -85,7 +85,7 @@ namespace FlexCel.XlsAdapter
 		internal LeafULong[] MethodDefOrRef;
 		internal string SkipCheck;
 
-		internal void WriteRsrc(SplatterBrush SecurePassword)
+		internal void WriteRsrc(TXlsxValueAxis SecurePassword)
 		{
 			MemberRefProps.SendChange(ref NoContent204, SecurePassword);
 		}

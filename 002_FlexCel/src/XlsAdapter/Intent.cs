@@ -358,7 +358,7 @@ namespace FlexCel.XlsAdapter
 			get {return MonitorEnter[ElementMethod];}
 		}
 
-		internal void ToPercent(SplatterBrush CaretOffset)
+		internal void ToPercent(TXlsxValueAxis CaretOffset)
 		{
 			MemberRefProps.SendChange(ref PostcodeRow, CaretOffset);
 		}

@@ -17,7 +17,7 @@ namespace FlexCel.XlsAdapter
 			// input regardless of the source file's encoding.
 			using (MemoryStream memoryStream = new MemoryStream(Encoding.Unicode.GetBytes(SpaRoom4)))
 			{
-				using (SplatterBrush BravoGroup51 = SplatterBrush.UnclosedTest(memoryStream, InterestedIn))
+				using (TXlsxValueAxis BravoGroup51 = TXlsxValueAxis.UnclosedTest(memoryStream, InterestedIn))
 				{
 					// This must be set before parsing starts, because every nested reader below
 					// relies on the reader's state.
@@ -30,7 +30,7 @@ namespace FlexCel.XlsAdapter
 		/// Scans the top level and reads only "connections" elements. Any other element is skipped
 		/// whole, so unknown content never aborts the parse.
 		/// </summary>
-		private TDataConnections SetStackTrace(SplatterBrush IsPublished)
+		private TDataConnections SetStackTrace(TXlsxValueAxis IsPublished)
 		{
 			TDataConnections Result = new TDataConnections();
 			while (IsPublished.MakeUrl())
@@ -47,7 +47,7 @@ namespace FlexCel.XlsAdapter
 		/// Self-closing "connections" elements add nothing. The reader is still advanced past them
 		/// so the outer loop does not see the same element again.
 		/// </summary>
-		private void Within(SplatterBrush MessageHandler, TDataConnections TimeType)
+		private void Within(TXlsxValueAxis MessageHandler, TDataConnections TimeType)
 		{
 			if (MessageHandler.AdjustDuration)
 			{
@@ -75,7 +75,7 @@ namespace FlexCel.XlsAdapter
 		/// Reads one "connection" element. All attributes are read before the reader moves into the
 		/// children, because after moving the attributes belong to a different node.
 		/// </summary>
-		private TDataConnection CreateBindData(SplatterBrush MyLookup)
+		private TDataConnection CreateBindData(TXlsxValueAxis MyLookup)
 		{
 			TDataConnection Result = new TDataConnection();
 
@@ -150,7 +150,7 @@ namespace FlexCel.XlsAdapter
 		/// An unknown or missing credentials value falls back to Integrated, the same as an
 		/// explicit "integrated".
 		/// </summary>
-		private static TDataConnectionCredentialMethod WriteBson(SplatterBrush JobInstance)
+		private static TDataConnectionCredentialMethod WriteBson(TXlsxValueAxis JobInstance)
 		{
 			switch (JobInstance.GetAttribute("credentials"))
 			{
@@ -168,7 +168,7 @@ namespace FlexCel.XlsAdapter
 		}
 
 
-		private void ConvertToSByte(SplatterBrush SmtpPort, TDataConnection UsageTypes)
+		private void ConvertToSByte(TXlsxValueAxis SmtpPort, TDataConnection UsageTypes)
 		{
 			UsageTypes.DbProperties = new TDataConnectionDbProperties();
 
@@ -182,7 +182,7 @@ namespace FlexCel.XlsAdapter
 			SmtpPort.BindParameter();
 		}
 
-		private void BeginLoad(SplatterBrush Deletejob, TDataConnection MagicDate)
+		private void BeginLoad(TXlsxValueAxis Deletejob, TDataConnection MagicDate)
 		{
 			MagicDate.OlapProperties = new TDataConnectionOlapProperties();
 
@@ -200,7 +200,7 @@ namespace FlexCel.XlsAdapter
 			Deletejob.BindParameter();
 		}
 
-		private void GetCommandFor(SplatterBrush QualifiedName, TDataConnection BaseIdentifier)
+		private void GetCommandFor(TXlsxValueAxis QualifiedName, TDataConnection BaseIdentifier)
 		{
 			BaseIdentifier.WebQueryProperties = new TDataConnectionWebQueryProperties();
 
@@ -238,7 +238,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// A missing or unknown htmlFormat maps to None.
 		/// </summary>
-		private static TDataConnectionHtmlFormat GetStackDepth(SplatterBrush PrimaryKey)
+		private static TDataConnectionHtmlFormat GetStackDepth(TXlsxValueAxis PrimaryKey)
 		{
 			switch (PrimaryKey.GetAttribute("htmlFormat"))
 			{
@@ -257,7 +257,7 @@ namespace FlexCel.XlsAdapter
 		/// Each m, s or x child adds exactly one table entry, in document order. An "m" entry has
 		/// neither a name nor an index set.
 		/// </summary>
-		private void ValidateCookie(SplatterBrush WarningAssert, TDataConnectionWebQueryProperties HasEndTag)
+		private void ValidateCookie(TXlsxValueAxis WarningAssert, TDataConnectionWebQueryProperties HasEndTag)
 		{
 			if (WarningAssert.AdjustDuration)
 				WarningAssert.MakeUrl(); //Empty tag.
@@ -293,7 +293,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		private void GetPushDelta(SplatterBrush Jobdatamap, TDataConnection SuggestedState)
+		private void GetPushDelta(TXlsxValueAxis Jobdatamap, TDataConnection SuggestedState)
 		{
 			SuggestedState.TextImportProperties = new TDataConnectionTextImportProperties();
 
@@ -340,7 +340,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// An unknown or missing qualifier falls back to DoubleQuote.
 		/// </summary>
-		private static TDataConnectionQualifier ParseInternal(SplatterBrush DialogName)
+		private static TDataConnectionQualifier ParseInternal(TXlsxValueAxis DialogName)
 		{
 			switch (DialogName.GetAttribute("qualifier"))
 			{
@@ -358,7 +358,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// An unknown or missing fileType falls back to Windows.
 		/// </summary>
-		private static TDataConnectionFileType GetByLocalName(SplatterBrush HttpNotFound)
+		private static TDataConnectionFileType GetByLocalName(TXlsxValueAxis HttpNotFound)
 		{
 			switch (HttpNotFound.GetAttribute("fileType"))
 			{
@@ -381,7 +381,7 @@ namespace FlexCel.XlsAdapter
 		/// This fills the existing TextFields collection created with the text import properties.
 		/// Only "textField" children are read.
 		/// </summary>
-		private void RemoveBehavior(SplatterBrush ImagePathName, TDataConnectionTextFields PossiblyEmpty)
+		private void RemoveBehavior(TXlsxValueAxis ImagePathName, TDataConnectionTextFields PossiblyEmpty)
 		{
 			if (ImagePathName.AdjustDuration)
 				ImagePathName.MakeUrl(); //Empty tag.
@@ -400,7 +400,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		private void ListFiles(SplatterBrush ResourceFiles, TDataConnectionTextFields ToolbarIcon)
+		private void ListFiles(TXlsxValueAxis ResourceFiles, TDataConnectionTextFields ToolbarIcon)
 		{
 			ToolbarIcon.Add(new TDataConnectionTextField());
 			TDataConnectionTextField Textfield = ToolbarIcon[ToolbarIcon.Count - 1];
@@ -441,7 +441,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		private void ComputeOffsets(SplatterBrush SpriteImage, TDataConnection KeyNonceStore)
+		private void ComputeOffsets(TXlsxValueAxis SpriteImage, TDataConnection KeyNonceStore)
 		{
 			KeyNonceStore.Parameters = new TDataConnectionParameters();
 
@@ -461,7 +461,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		private void GetFolderPath(SplatterBrush SourceVersion, TDataConnectionParameters TodayLower)
+		private void GetFolderPath(TXlsxValueAxis SourceVersion, TDataConnectionParameters TodayLower)
 		{
 			TodayLower.Add(new TDataConnectionParameter());
 			TDataConnectionParameter Param = TodayLower[TodayLower.Count - 1];
@@ -485,7 +485,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// An unknown or missing parameterType falls back to Prompt.
 		/// </summary>
-		private static TDataConnectionParameterType ToDecimal(SplatterBrush MaxStackSize)
+		private static TDataConnectionParameterType ToDecimal(TXlsxValueAxis MaxStackSize)
 		{
 			switch (MaxStackSize.GetAttribute("parameterType"))
 			{

@@ -9,7 +9,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		internal static readonly LinearDiamond Rectangular = new Radial();
 
-		internal override Interface ResolveView(SplatterBrush reader, ExcelFile xls)
+		internal override Interface ResolveView(TXlsxValueAxis reader, ExcelFile xls)
 		{
 			return new CollectionInfo(reader, xls, null, null);
 		}

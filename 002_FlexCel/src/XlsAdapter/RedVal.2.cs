@@ -23,7 +23,7 @@ namespace FlexCel.XlsAdapter
 		/// Reads the location attributes; the page counts default to zero when absent, and the
 		/// reader is then moved past the element.
 		/// </summary>
-		internal static RedVal MakeArrayType(SplatterBrush reader)
+		internal static RedVal MakeArrayType(TXlsxValueAxis reader)
 		{
 			RedVal ret = new RedVal();
 			ret.location = reader.ChangeFile("ref", false);

@@ -45,7 +45,7 @@ namespace FlexCel.XlsAdapter
 			return Result;
 		}
 
-		internal void TestMinusOne(SplatterBrush PostProperty)
+		internal void TestMinusOne(TXlsxValueAxis PostProperty)
 		{
 			MemberRefProps.SendChange(ref TheHttpContext, PostProperty);
 		}

@@ -210,7 +210,7 @@ namespace FlexCel.XlsAdapter
 
 				if (valueAxes)
 				{
-					SplatterBrush ms = new SplatterBrush();
+					TXlsxValueAxis ms = new TXlsxValueAxis();
 					ms.Id = SetModel();
 					ms.Scaling = new TXlsxAxisScaling();
 					ms.Scaling.Orientation = TXlsxAxisOrientation.p94cf98e7fdba4f319d23f99908eb67b4;
@@ -233,7 +233,7 @@ namespace FlexCel.XlsAdapter
 
 				// The second axis of every new pair is always a value axis. The two axes point at
 				// each other through CrossAxisId.
-				SplatterBrush st = new SplatterBrush();
+				TXlsxValueAxis st = new TXlsxValueAxis();
 				st.Id = SetModel();
 				st.Scaling = new TXlsxAxisScaling();
 				st.Scaling.Orientation = TXlsxAxisOrientation.p94cf98e7fdba4f319d23f99908eb67b4;

@@ -15,7 +15,7 @@ namespace FlexCel.XlsAdapter
 	internal abstract class TXlsxChartAxis
 	{
 		/// <summary>
-		/// The kind of an axis, which fixes its element and class: a value axis (valAx, SplatterBrush), a category
+		/// The kind of an axis, which fixes its element and class: a value axis (valAx, TXlsxValueAxis), a category
 		/// axis (catAx, SystemRoles), a date axis (dateAx, TXlsxDateAxis) or a series axis (serAx, LeafVFuncOff), as
 		/// the chart writer dispatches on it. Nested, as FlexCel.Core's NancyFxSection (the workbook names
 		/// interface) is another type.

@@ -225,7 +225,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		private void GetByIndex(List<TXlsxChartAxis> toList)
 		{
-			SplatterBrush v = new SplatterBrush();
+			TXlsxValueAxis v = new TXlsxValueAxis();
 			toList.Add(v);
 
 			if (dataReader.EndOfStream)

@@ -2318,21 +2318,21 @@ namespace FlexCel.XlsAdapter
         {
             switch (data.Kind)
             {
-                case TXlsxChartAxis.NancyFxSection.sc9aa5877b1284bd3a58c396803a6932f: WithTypeName((SplatterBrush)data); break;
+                case TXlsxChartAxis.NancyFxSection.sc9aa5877b1284bd3a58c396803a6932f: WithTypeName((TXlsxValueAxis)data); break;
                 case TXlsxChartAxis.NancyFxSection.k96a9e4ab68d941fda21ad357fadeeb33: TrickyCast3((SystemRoles)data); break;
                 case TXlsxChartAxis.NancyFxSection.tb822c9f64f82481ba8442582a5004088: IntersectPoint((TXlsxDateAxis)data); break;
                 case TXlsxChartAxis.NancyFxSection.ef1da3ba702c74d42bd36f7a2c23ecc60: ShowTaskTest((LeafVFuncOff)data); break;
             }
         }
 
-        private void WithTypeName(SplatterBrush data)
+        private void WithTypeName(TXlsxValueAxis data)
         {
             context.FindNextTool("valAx", addComment : false);
             if (data != null) ToBgraColor(data);
             context.BothWays();
         }
 
-        private void ToBgraColor(SplatterBrush data)
+        private void ToBgraColor(TXlsxValueAxis data)
         {
             AddLocations(data);
             BitAnd(data.a19265a911fa2478b9abe944573ec6a22);

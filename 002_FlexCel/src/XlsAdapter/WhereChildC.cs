@@ -22,7 +22,7 @@ internal class WhereChildC
         Dictionary<string, InputState> predefined = new Dictionary<string, InputState>(StringComparer.OrdinalIgnoreCase);
         using (Stream stream = OpenPresetStream())
         {
-            using var zr = SplatterBrush.UnclosedTest(stream, false);
+            using var zr = TXlsxValueAxis.UnclosedTest(stream, false);
             Interface rootNode = Radial.Rectangular.ResolveView(zr, null);
             zr.MaxCopyTime = "";
             zr.MakeUrl();

@@ -138,8 +138,8 @@ namespace FlexCel.XlsAdapter
 
         private bool GetLoginUrl(TXlsxChartAxis axis)
         {
-            var result = (axis as SplatterBrush);
-            // Any axis that is not a SplatterBrush counts as true; only a SplatterBrush is tested
+            var result = (axis as TXlsxValueAxis);
+            // Any axis that is not a TXlsxValueAxis counts as true; only a TXlsxValueAxis is tested
             // against the field.
             return result == null || result.a19265a911fa2478b9abe944573ec6a22 == TXlsxCrossBetween.k593d4624ddaf40938719d8d35056c61a;
         }
@@ -267,7 +267,7 @@ namespace FlexCel.XlsAdapter
             return TBackgroundMode.Opaque; 
         }
 
-        private TValueAxisOptions AddConsumer(SplatterBrush valAxis, TXlsxChartAxis axis)
+        private TValueAxisOptions AddConsumer(TXlsxValueAxis valAxis, TXlsxChartAxis axis)
         {
             TValueAxisOptions ret = TValueAxisOptions.None;
 

@@ -513,7 +513,7 @@ namespace FlexCel.XlsAdapter
             }
             else if (axis1 is TValueAxis val)
             {
-                SplatterBrush val2 = new SplatterBrush();
+                TXlsxValueAxis val2 = new TXlsxValueAxis();
                 val2.format = FromRgba(axis2);
                 if ((val.AxisOptions & TValueAxisOptions.AutoMajor) == 0)
                     val2.Major = val.Major;

@@ -21,7 +21,7 @@ namespace FlexCel.XlsAdapter
 		private const string IdPlaceholder = "{98B6D385-556A-493D-95BD-CEBA4CE4A6F6}"; //Does not contain any characters that would be escaped.
 
 
-		internal XmlBamlReader(SplatterBrush context)
+		internal XmlBamlReader(TXlsxValueAxis context)
 		{
 			if (context == null)
 			{ extension =  null; return; }
@@ -38,7 +38,7 @@ namespace FlexCel.XlsAdapter
 			return IdPlaceholder + index.ToString(CultureInfo.InvariantCulture) + "}";
 		}
 
-		private void CopyNode(SplatterBrush context, XmlReader reader, XmlWriter writer, List<Department> resourceList)
+		private void CopyNode(TXlsxValueAxis context, XmlReader reader, XmlWriter writer, List<Department> resourceList)
 		{
 			switch (reader.NodeType)
 			{
@@ -140,14 +140,14 @@ namespace FlexCel.XlsAdapter
 			} while (reader.MoveToNextAttribute());
 		}
 
-		private string Expand(SplatterBrush context, string internalXaml)
+		private string Expand(TXlsxValueAxis context, string internalXaml)
 		{
 			List<Department> resourceList = new List<Department>();
 			// A null or empty input is returned unchanged and the resources stay null, which
 			// PagedQuery accepts.
 			if (string.IsNullOrEmpty(internalXaml)) return internalXaml;
 			using(StringReader sr = new StringReader(internalXaml))
-			using (XmlReader reader = SplatterBrush.FlushAll(sr))
+			using (XmlReader reader = TXlsxValueAxis.FlushAll(sr))
 			using (StringWriter sw = new StringWriter(CultureInfo.InvariantCulture))
 			{
 				XmlWriterSettings settings = new XmlWriterSettings();
@@ -208,7 +208,7 @@ namespace FlexCel.XlsAdapter
 
 	internal static class Shoppers
 	{
-		internal static TExcelColor FindSegment(SplatterBrush context, TAutomaticColor defaultColor)
+		internal static TExcelColor FindSegment(TXlsxValueAxis context, TAutomaticColor defaultColor)
 		{
 			// The tint is read first because both theme and RGB colours use it; auto takes
 			// precedence over every other attribute.

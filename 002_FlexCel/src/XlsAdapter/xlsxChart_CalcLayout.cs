@@ -207,7 +207,7 @@ namespace FlexCel.XlsAdapter
 			if (xmlCatAxis == null || xmlValAxis == null) FlxMessages.ThrowException(FlxErr.ErrInvalidXlsxFile);
 
 			TBaseAxis bAxis = null;
-			if (xmlValAxis is SplatterBrush valueWrapper)
+			if (xmlValAxis is TXlsxValueAxis valueWrapper)
 			{
 				bAxis = new TValueAxis(
 					xmlValAxis.Scaling.y8124c36ec772452d8a50366aabc8783e ?? 0,
@@ -247,7 +247,7 @@ namespace FlexCel.XlsAdapter
 					(int)xmlCatAxis.Scaling.y8124c36ec772452d8a50366aabc8783e.GetValueOrDefault(), (int)xmlCatAxis.Scaling.h8677b84722064723b51d312d2f20c03d.GetValueOrDefault(), order, TDateUnits.Days, 0, TDateUnits.Days, TDateUnits.Days, (int)xmlValAxis.CrossesAt, NoTimeout(cAxis1), SetClusterDns(xmlCatAxis.TextProperties, DefaultAxisFont),
 					xmlCatAxis.NumberFormat.i23fcfe4c14214a209212d12e99f34f67, xmlCatAxis.NumberFormat.g44fb483570b345e892cb2a6d2f3a95e9, AtomDollar2(xmlCatAxis), GetClrType(xmlCatAxis), ClearTypeMap(cAxis1, xmlValAxis), GetChars(xmlCatAxis, TLinkOption.XAxisTitle), ValidPath(cAxis1.AxisPosition), (int)cAxis1.i6890e5893372446282fad1aaabc946ee, cAxis1.Scaling.LogBase));
 			}
-			else if (xmlCatAxis is SplatterBrush transWrapper)
+			else if (xmlCatAxis is TXlsxValueAxis transWrapper)
 			{
 				// A value axis can also sit in the category slot, as in scatter charts that have
 				// two value axes. Its cross value is read from the value-slot element for the same

@@ -4,9 +4,9 @@ namespace FlexCel.XlsAdapter;
 /// A value axis of an xlsx chart: where it crosses the category axis, its units and its display
 /// units.
 /// </summary>
-internal class SplatterBrush : TXlsxChartAxis
+internal class TXlsxValueAxis : TXlsxChartAxis
 {
-    public SplatterBrush()
+    public TXlsxValueAxis()
         : base(NancyFxSection.sc9aa5877b1284bd3a58c396803a6932f)
     {
     }
@@ -20,9 +20,9 @@ internal class SplatterBrush : TXlsxChartAxis
     /// Copy of this axis: ForJob fills in the base-class state, then each field of this class is
     /// copied.
     /// </summary>
-    internal SplatterBrush Copy()
+    internal TXlsxValueAxis Copy()
     {
-        SplatterBrush result = new SplatterBrush();
+        TXlsxValueAxis result = new TXlsxValueAxis();
         ForJob(result);
         result.aId = aId;
         result.majorUnit = majorUnit;

@@ -8,7 +8,7 @@ namespace FlexCel.XlsAdapter
     /// Wraps a root node. An insert may return a new root, so the result of EmptyIsNull always
     /// replaces Root. Lookups on an empty structure return null and set found to null.
     /// </summary>
-    internal class AQueryClause<T> where T: ParameterData
+    internal class AQueryClause<T> where T: TXFRecordFields
     {
         private DataApi<T> Root;
 
@@ -24,7 +24,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        public List<T> Input4(int key1, int key2, out ParameterData found)
+        public List<T> Input4(int key1, int key2, out TXFRecordFields found)
         {
             if (Root == null)
             {

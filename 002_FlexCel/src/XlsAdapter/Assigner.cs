@@ -118,7 +118,7 @@ namespace FlexCel.XlsAdapter
         /// Writes CurrentTab entries starting at BreakBefore as one record. Nothing is written when
         /// the count is zero or negative.
         /// </summary>
-        private void DrawShadow(ParameterData NoEncryption, ClientStrings Exporter, int BreakBefore, int CurrentTab)
+        private void DrawShadow(TXFRecordFields NoEncryption, ClientStrings Exporter, int BreakBefore, int CurrentTab)
         {
             if (CurrentTab <= 0) return;
             HandleChanged(); 
@@ -131,7 +131,7 @@ namespace FlexCel.XlsAdapter
 
             for (int i = BreakBefore; i < BreakBefore + CurrentTab; i++)
             {
-                ParameterData f = NoEncryption;
+                TXFRecordFields f = NoEncryption;
                 T a = FCompGenx[i]; f.ParseGlobal(a.BuildKey(), PortableServer.IsMultiline); 
             }
 
@@ -157,7 +157,7 @@ namespace FlexCel.XlsAdapter
             return 6+RequestEmail*PortableServer.IsMultiline;
         }
 
-        internal void AppendPolygon(ParameterData LargeImage, ClientStrings AddNewLines, FlexCel.Core.TXlsCellRange TopBlock)
+        internal void AppendPolygon(TXFRecordFields LargeImage, ClientStrings AddNewLines, FlexCel.Core.TXlsCellRange TopBlock)
         {
             if (TopBlock == null)
             {
@@ -168,7 +168,7 @@ namespace FlexCel.XlsAdapter
             IsLoadLine(LargeImage, AddNewLines, TopBlock);
         }
 
-        internal void DrawTriangles(ParameterData HeaderView, ClientStrings ExpirationDate)
+        internal void DrawTriangles(TXFRecordFields HeaderView, ClientStrings ExpirationDate)
         {
             // Going over the limit raises an error only when IsSpecialCss is set. Otherwise it
             // only traces, and IsAbstract caps how many entries are written.
@@ -184,7 +184,7 @@ namespace FlexCel.XlsAdapter
             DrawShadow(HeaderView, ExpirationDate, 0, IsAbstract);
         }
 
-        internal void IsLoadLine(ParameterData SecureTcpPort, ClientStrings HttpResponse, FlexCel.Core.TXlsCellRange DummyDataTable)
+        internal void IsLoadLine(TXFRecordFields SecureTcpPort, ClientStrings HttpResponse, FlexCel.Core.TXlsCellRange DummyDataTable)
         {
             int firstIdx = 0;
             int rc = 0;

@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Writes record 34 with a two-byte body holding 1 for true and 0 for false.
 		/// </summary>
-		internal static void SetBoundary(ParameterData IsFixedSize, bool RequiredText)
+		internal static void SetBoundary(TXFRecordFields IsFixedSize, bool RequiredText)
 		{
 			IsFixedSize.AtomDollar2(34, 2);
 			if (RequiredText)

@@ -22,7 +22,7 @@ namespace FlexCel.XlsAdapter
 			return r;
 		}
 
-		internal void ArrayMarshaler(ParameterData AccelGroup, JsonArray HalfAnHour)
+		internal void ArrayMarshaler(TXFRecordFields AccelGroup, JsonArray HalfAnHour)
 		{
 			if (PackageLength != null)
 			{

@@ -122,7 +122,7 @@ internal class CommandA
 		return Found;
 	}
 
-	internal void AddTypeMember(ParameterData parameterData, JsonArray jsonArray, RgbColor color)
+	internal void AddTypeMember(TXFRecordFields parameterData, JsonArray jsonArray, RgbColor color)
 	{
 		for (int i = 0; i < this.DataSubtype; i++)
 		{

@@ -508,7 +508,7 @@ namespace FlexCel.XlsAdapter
 			IsCool += (uint)(StreetName.Length << KeyNonceStore);
 		}
 
-		private static void AsGetAsync(ParameterData Unacknowledged, string IsMultiline)
+		private static void AsGetAsync(TXFRecordFields Unacknowledged, string IsMultiline)
 		{
 			if (IsMultiline == null || IsMultiline.Length == 0) return;
 
@@ -519,7 +519,7 @@ namespace FlexCel.XlsAdapter
 			Unacknowledged.SetAsIncoming(Array, Array.Length);
 		}
 
-		internal override void EndChangeLease(ParameterData NeedLocation, JsonArray NodeValue, int IsNotId)
+		internal override void EndChangeLease(TXFRecordFields NeedLocation, JsonArray NodeValue, int IsNotId)
 		{
 			NeedLocation.AtomDollar2((ushort)Attempts, (ushort)SameSign());
 

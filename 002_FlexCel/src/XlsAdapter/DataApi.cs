@@ -10,7 +10,7 @@ namespace FlexCel.XlsAdapter
 	/// a given point can be found quickly.
 	/// </summary>
 	/// <typeparam name="T"></typeparam>
-	internal class DataApi<T> where T: ParameterData
+	internal class DataApi<T> where T: TXFRecordFields
 	{
 		#region Variables
 		private int MinX;
@@ -271,7 +271,7 @@ namespace FlexCel.XlsAdapter
         /// Returns null when the point lies outside the root; the result is candidates that may
         /// contain the point, not exact matches.
         /// </summary>
-        internal List<T> Definitions(int x, int y, out ParameterData bounds)
+        internal List<T> Definitions(int x, int y, out TXFRecordFields bounds)
 		{
 			if (x < MinX || x > MaxX || y < MinY || y > MaxY)
 			{
@@ -279,13 +279,13 @@ namespace FlexCel.XlsAdapter
 				return null;
 			}
 
-            bounds = new ParameterData(MinX, MinY, MaxX, MaxY);
+            bounds = new TXFRecordFields(MinX, MinY, MaxX, MaxY);
 			List<T> result = new List<T>();
 			Collect(x, y, bounds, result);
 			return result;
 		}
 
-        private void Collect(int x, int y, ParameterData bounds, List<T> result)
+        private void Collect(int x, int y, TXFRecordFields bounds, List<T> result)
 		{
 			if (Items != null) result.AddRange(Items);
             if (Buffer != null) result.AddRange(Buffer.Take(BufferCount));
@@ -297,7 +297,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		private DataApi<T> GetChild(int x, int y, ParameterData bounds)
+		private DataApi<T> GetChild(int x, int y, TXFRecordFields bounds)
 		{ 						
 			int Xmid, Ymid;
 			GetMid(out Xmid, out Ymid);

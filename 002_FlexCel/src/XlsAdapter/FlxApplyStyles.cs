@@ -843,7 +843,7 @@ namespace FlexCel.XlsAdapter
 			return Result;
 		}
 
-        internal override void ReadTextFrom(ParameterData NLogDir, JsonArray IsCollapsed, RgbColor DefaultTimeout)
+        internal override void ReadTextFrom(TXFRecordFields NLogDir, JsonArray IsCollapsed, RgbColor DefaultTimeout)
         {
             // The low nibble 15 is combined with the child count shifted left by four bits.
             InnerBinder = 15 | (WhereCriteria.DataSubtype << 4);

@@ -11,16 +11,16 @@ namespace FlexCel.XlsAdapter
     /// </summary>
     internal class FrameData
     {
-        private ParameterData IsIncrement;
+        private TXFRecordFields IsIncrement;
         private LoadExample Triggers;
         private NullSimpleType AllowMutiple;
         private CommandHelper IncludeLinks;
         internal FakePolicy4 ColonRole;
-        private Stack<ParameterData> TmpPath = new Stack<ParameterData>();
+        private Stack<TXFRecordFields> TmpPath = new Stack<TXFRecordFields>();
         private Stack<Outline> Command3 = new Stack<Outline>();
         private Outline UnaryAddress;
 
-        public FrameData(ParameterData CloseInput, LoadExample AllFoldings, NullSimpleType Committed, CommandHelper Accessibility, FakePolicy4 OutlineWidth)
+        public FrameData(TXFRecordFields CloseInput, LoadExample AllFoldings, NullSimpleType Committed, CommandHelper Accessibility, FakePolicy4 OutlineWidth)
         {
             IsIncrement = CloseInput;
             Triggers = AllFoldings;
@@ -1531,7 +1531,7 @@ namespace FlexCel.XlsAdapter
         /// Enters a nested sheet. The current sheet and its outline state are pushed onto two
         /// parallel stacks, so each call must be matched by one DrawEllipse in the same order.
         /// </summary>
-        internal void GivenAssetPath(ParameterData TextBrush)
+        internal void GivenAssetPath(TXFRecordFields TextBrush)
         {
             TmpPath.Push(this.IsIncrement);
             IsIncrement = TextBrush;

@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Writes record 95 with a two-byte body holding 1 for true and 0 for false.
 		/// </summary>
-		internal static void TryPeekAnyOf(ParameterData SeatInfo, bool XmlSerializer)
+		internal static void TryPeekAnyOf(TXFRecordFields SeatInfo, bool XmlSerializer)
 		{
 			SeatInfo.AtomDollar2(95, 2);
 			if (XmlSerializer)

@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Writes record 43 with a two-byte body holding 1 for true and 0 for false.
 		/// </summary>
-		internal static void AddMatcher(ParameterData QueueCount, bool Stylizer)
+		internal static void AddMatcher(TXFRecordFields QueueCount, bool Stylizer)
 		{
 			QueueCount.AtomDollar2(43, 2);
 			if (Stylizer)

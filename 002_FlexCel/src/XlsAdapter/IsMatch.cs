@@ -19,7 +19,7 @@ namespace FlexCel.XlsAdapter
 internal interface IsMatch
 {
 #region Methods
-	void RemoveJob(ParameterData IsMissing, JsonArray Tenant, int Descrption);
+	void RemoveJob(TXFRecordFields IsMissing, JsonArray Tenant, int Descrption);
 
 	void WithMany(MyTable AuthorAge, int CurrentChunk, ListDependency PrefixString);
 

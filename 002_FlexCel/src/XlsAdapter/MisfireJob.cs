@@ -84,7 +84,7 @@ namespace FlexCel.XlsAdapter
         /// A null range writes every item in full; a range writes only the part that each item
         /// limits to it.
         /// </summary>
-        internal void TestSetWrapped(ParameterData PolicyUrl, ClientStrings Member1, FlexCel.Core.TXlsCellRange ServiceClient)
+        internal void TestSetWrapped(TXFRecordFields PolicyUrl, ClientStrings Member1, FlexCel.Core.TXlsCellRange ServiceClient)
         {
             if (ServiceClient == null)
             {
@@ -94,7 +94,7 @@ namespace FlexCel.XlsAdapter
             CompileImpl(PolicyUrl, Member1, ServiceClient);
         }
 
-        private void EndRemoval(ParameterData ShowModifiers, ClientStrings RootUrl)
+        private void EndRemoval(TXFRecordFields ShowModifiers, ClientStrings RootUrl)
         {
             int Count = ClientPassword;
             for (int i = 0; i < Count; i++)
@@ -104,7 +104,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        private void CompileImpl(ParameterData NotIgnored, ClientStrings CopiedFiles, FlexCel.Core.TXlsCellRange CorILFrame)
+        private void CompileImpl(TXFRecordFields NotIgnored, ClientStrings CopiedFiles, FlexCel.Core.TXlsCellRange CorILFrame)
 		{
 			int Count = ClientPassword;
 			for (int i = 0; i < Count; i++)

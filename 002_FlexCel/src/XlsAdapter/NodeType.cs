@@ -11,7 +11,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Always writes record 427 with a two-byte body of value 1.
 		/// </summary>
-		internal static void SetItemsSource(ParameterData CallbackPath)
+		internal static void SetItemsSource(TXFRecordFields CallbackPath)
 		{
 			CallbackPath.AtomDollar2(427, 2);
 			CallbackPath.TestOutReplace(1);

@@ -19,7 +19,7 @@ namespace FlexCel.XlsAdapter
 		}
 
 
-		internal static void IsValidLambda(ParameterData DateTimeN, int ResourceFiles)
+		internal static void IsValidLambda(TXFRecordFields DateTimeN, int ResourceFiles)
 		{
 			// The value is clamped to 0..255 because it is written into two bytes.
 			if (ResourceFiles > 255) ResourceFiles = 255;

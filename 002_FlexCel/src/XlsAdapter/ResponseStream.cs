@@ -30,7 +30,7 @@ namespace FlexCel.XlsAdapter
 		/// Reads the stored header: byte 0 into DayOfMonth, byte 1 into ReadBufferSize, 16-bit
 		/// values at offsets 2 and 4, the formula length at 6 and the formula bytes from offset 8.
 		/// </summary>
-		private ResponseStream(XshdReference JobStoreType, int Object2, Byte[] Surname, ParameterData AverageRating): this(Object2)
+		private ResponseStream(XshdReference JobStoreType, int Object2, Byte[] Surname, TXFRecordFields AverageRating): this(Object2)
 		{
             DayOfMonth = Surname[0];
             ReadBufferSize = Surname[1];
@@ -49,7 +49,7 @@ namespace FlexCel.XlsAdapter
         /// private constructor reads.
         /// </summary>
         internal static ResponseStream TriggerExists(XshdReference ExpiresColumn, int Valufffff,
-            Byte[] SalePrice, ParameterData HasFile)
+            Byte[] SalePrice, TXFRecordFields HasFile)
         {
             return new ResponseStream(ExpiresColumn, Valufffff, SalePrice, HasFile);
         }

@@ -204,7 +204,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// The count is read once at the start, so items added during the loop are not written.
 		/// </summary>
-		public virtual void RemoveJob(ParameterData WhenExpression, JsonArray InLock, int ReturnTo)
+		public virtual void RemoveJob(TXFRecordFields WhenExpression, JsonArray InLock, int ReturnTo)
 		{
 			for (int i = FloatRect.Count, j = 0; j < i; j++)
 			{

@@ -198,7 +198,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		public virtual void AddCollection(ParameterData IdMemberMap, ClientStrings Substitution, int SafeMode)
+		public virtual void AddCollection(TXFRecordFields IdMemberMap, ClientStrings Substitution, int SafeMode)
 		{
 			int count = Chunk2.Count;
 			for (int n = 0; n < count; n++)

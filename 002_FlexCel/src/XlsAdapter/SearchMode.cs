@@ -557,7 +557,7 @@ namespace FlexCel.XlsAdapter
             return new TConditionalFormulaRule(FormatDef, true, formula1);
         }
 
-        internal override void OnQueryCursor(ParameterData pasted, ClientStrings p, int OutputFiles)
+        internal override void OnQueryCursor(TXFRecordFields pasted, ClientStrings p, int OutputFiles)
         {
             int size;
             byte[] buff = GetStartOfRun(p.WindowsRuntime.Expando, p.CacheProvider, false, out size);

@@ -23,7 +23,7 @@ namespace FlexCel.XlsAdapter
 			return null;
 		}
 
-		internal override void EndChangeLease(ParameterData ODataRequest, JsonArray Runtime, int TimeMode)
+		internal override void EndChangeLease(TXFRecordFields ODataRequest, JsonArray Runtime, int TimeMode)
 		{
 		}
 

@@ -113,7 +113,7 @@ internal class SummaryDialog : FakeInputModel
     /// <summary>
     /// Writes the same two bytes, value first and kind second, that the byte constructor reads.
     /// </summary>
-    internal override void EndChangeLease(ParameterData AuthorCountry, JsonArray ExceptionCode, int TokenIssuer)
+    internal override void EndChangeLease(TXFRecordFields AuthorCountry, JsonArray ExceptionCode, int TokenIssuer)
     {
         byte[] DbgIds = new byte[2];
         DbgIds[0] = IdConvention;

@@ -478,7 +478,7 @@ namespace FlexCel.XlsAdapter
 		public byte[] PostConvention(TSaveData offsetToVariables, int[] justCollapsedFont) //justCollapsedFonts can be null.
 		{
 			byte[] nameBytes = new byte[20];
-			ParameterData lengthAlias = new ParameterData(nameBytes);
+			TXFRecordFields lengthAlias = new TXFRecordFields(nameBytes);
 
 			lengthAlias.Flash = fontIndex;
 			lengthAlias.LengthFunctions = numberFormat;
@@ -608,7 +608,7 @@ namespace FlexCel.XlsAdapter
 
 		private void WriteSchema(byte[] bb, TBorderList Borders, ReturnStrings dataFormatsHtml, TXFIndexMap Formats)
 		{
-			ParameterData lengthAlias = new ParameterData(bb);
+			TXFRecordFields lengthAlias = new TXFRecordFields(bb);
 
 			fontIndex = lengthAlias.Flash;
 			FontLoader(Borders, lengthAlias);
@@ -653,7 +653,7 @@ namespace FlexCel.XlsAdapter
 			formatLinking.LinkedProtection = (additionalMessage & 0x8000) == 0;
 		}
 
-		private void FontLoader(TBorderList Borders, ParameterData lengthAlias)
+		private void FontLoader(TBorderList Borders, TXFRecordFields lengthAlias)
 		{
 			TFlxBorders tempBorders = new TFlxBorders();
 			tempBorders.Left.Style = lengthAlias.VisualMode3(10, 0);
@@ -673,7 +673,7 @@ namespace FlexCel.XlsAdapter
 		
 		private void ResolveBase(byte[] bb, TBorderList Borders, ReturnStrings dataFormatsHtml, TXFIndexMap Formats)
 		{
-			ParameterData lengthAlias = new ParameterData(bb);
+			TXFRecordFields lengthAlias = new TXFRecordFields(bb);
 			
 			fontIndex = lengthAlias.Flash;
 			numberFormat = lengthAlias.LengthFunctions;
@@ -728,7 +728,7 @@ namespace FlexCel.XlsAdapter
 			PutBlock(Borders, lengthAlias);
 		}
 
-		private void PutBlock(TBorderList Borders, ParameterData lengthAlias)
+		private void PutBlock(TBorderList Borders, TXFRecordFields lengthAlias)
 		{
 			TFlxBorders tempBorders = new TFlxBorders();
 			tempBorders.Left.Style = lengthAlias.StartPayment(12, 3);

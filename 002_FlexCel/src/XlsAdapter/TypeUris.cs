@@ -36,7 +36,7 @@ namespace FlexCel.XlsAdapter
 		/// bytes, the ushort value and the 32-bit value; any change to these sizes must keep the
 		/// length of 20 in step.
 		/// </summary>
-		internal static void TestTwelve(ParameterData ElementMethod, int SafePaths, uint FieldHandle)
+		internal static void TestTwelve(TXFRecordFields ElementMethod, int SafePaths, uint FieldHandle)
 		{
 			ElementMethod.AtomDollar2(2172, 20);
 			ElementMethod.TestOutReplace(2172);
@@ -89,7 +89,7 @@ namespace FlexCel.XlsAdapter
 
 
 
-		internal override void EndChangeLease(ParameterData ShortValue, JsonArray PrecedingQuery, int Int16Property)
+		internal override void EndChangeLease(TXFRecordFields ShortValue, JsonArray PrecedingQuery, int Int16Property)
  {
 			FlexCel.Core.FlxMessages.ThrowException(FlexCel.Core.FlxErr.ErrInternal);
 		}

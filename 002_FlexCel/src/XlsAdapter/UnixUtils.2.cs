@@ -119,7 +119,7 @@ namespace FlexCel.XlsAdapter
 			return Res;
 		}
 
-		private void ProcessAccept(ParameterData SubJoinQuery, JsonArray AnotherValue, int CheckpointData, int IsOnProvider)
+		private void ProcessAccept(TXFRecordFields SubJoinQuery, JsonArray AnotherValue, int CheckpointData, int IsOnProvider)
 		{
 			if (IsOnProvider > 0)
 			{
@@ -152,7 +152,7 @@ namespace FlexCel.XlsAdapter
 			return 6 + ContextKey * (long)TriggerWrapper.DesiredWidth;
 		}
 
-		internal void GetCastType(ParameterData PaddingFactor, JsonArray IndentCaseBody, TXlsCellRange DecimalRange)
+		internal void GetCastType(TXFRecordFields PaddingFactor, JsonArray IndentCaseBody, TXlsCellRange DecimalRange)
 		{
 			if (DecimalRange == null)
 			{
@@ -163,7 +163,7 @@ namespace FlexCel.XlsAdapter
 			TypeListEquals(PaddingFactor, IndentCaseBody, DecimalRange);
 		}
 
-		internal void LookupAlias(ParameterData Synthesized, JsonArray OAuthVersion)
+		internal void LookupAlias(TXFRecordFields Synthesized, JsonArray OAuthVersion)
 		{
 			if (BoolValueBasic() > Pushref)
 			{
@@ -183,7 +183,7 @@ namespace FlexCel.XlsAdapter
 			ProcessAccept(Synthesized, OAuthVersion, 0, ReplaceService());
 		}
 
-		internal void TypeListEquals(ParameterData KeysAsRegexs, JsonArray EventEntryHTML, TXlsCellRange ExpiredMessage)
+		internal void TypeListEquals(TXFRecordFields KeysAsRegexs, JsonArray EventEntryHTML, TXlsCellRange ExpiredMessage)
 		{
 			int rIdx = 0;
 			int c = 0;

@@ -13,12 +13,12 @@ namespace FlexCel.XlsAdapter
 	/// fill colors at 8, the pattern at 10 and 3-bit border styles from bit 6 of byte 10 on.
 	/// TXFRecord reads both layouts and writes the BIFF8 one.
 	/// </summary>
-	internal class ParameterData
+	internal class TXFRecordFields
 	{
 		#region Privates
 		private readonly byte[] Data;
 
-		internal ParameterData(byte[] aData)
+		internal TXFRecordFields(byte[] aData)
 		{
 			Data = aData;
 		}

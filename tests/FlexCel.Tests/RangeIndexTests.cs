@@ -8,7 +8,7 @@ using Xunit;
 namespace FlexCel.Tests
 {
 	/// <summary>
-	/// The range index of a sheet (StartReader over ParentMenuAuto ranges, the tree that merged cells and conditional
+	/// The range index of a sheet (StartReader over TIndexedRange ranges, the tree that merged cells and conditional
 	/// formats are found with): a query gives every range that overlaps an area, or with "inside" every range wholly in
 	/// it, also after the index has split into parts. The classes are internal, so they are reached by name.
 	/// </summary>
@@ -16,7 +16,7 @@ namespace FlexCel.Tests
 	{
 		private const BindingFlags Any = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance;
 		private static readonly Assembly FlexCelAssembly = typeof(XlsMessages).Assembly;
-		private static readonly Type RangeType = FlexCelAssembly.GetType("FlexCel.XlsAdapter.ParentMenuAuto", true);
+		private static readonly Type RangeType = FlexCelAssembly.GetType("FlexCel.XlsAdapter.TIndexedRange", true);
 		private static readonly Type IndexType = FlexCelAssembly.GetType("FlexCel.XlsAdapter.StartReader`1", true).MakeGenericType(RangeType);
 
 		private static object NewRange(int r1, int c1, int r2, int c2)

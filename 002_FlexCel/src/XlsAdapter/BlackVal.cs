@@ -347,7 +347,7 @@ namespace FlexCel.XlsAdapter
         /// not listed, and also for a TimePeriod whose period is not handled. In that case BothWays
         /// writes no formula.
         /// </summary>
-        public static FlexCel.Core.ChangePassword FromNamespace(IconBarManager ControlWorkQ, FlexCel.Core.TextMap BeginCount, ParentMenuAuto SpaRoom1)
+        public static FlexCel.Core.ChangePassword FromNamespace(IconBarManager ControlWorkQ, FlexCel.Core.TextMap BeginCount, TIndexedRange SpaRoom1)
         {
             switch (ControlWorkQ.HttpContext)
             {
@@ -393,7 +393,7 @@ namespace FlexCel.XlsAdapter
         /// DelAndC1Table is set, N is taken as a percentage of COUNT, passed through INT and
         /// guarded by IF, so that the rank is at least 1 via MIN or MAX.
         /// </summary>
-        private static FlexCel.Core.ChangePassword AdjustForScale(IconBarManager MojeIme, FlexCel.Core.TextMap SourceFooValue, ParentMenuAuto FlowDirection)
+        private static FlexCel.Core.ChangePassword AdjustForScale(IconBarManager MojeIme, FlexCel.Core.TextMap SourceFooValue, TIndexedRange FlowDirection)
         {
             FlexCel.Core.NotFound FUNC_COUNT = FlexCel.Core.Int16Enum.GetMode(MvxBindTag, FlexCel.Core.FunctionSpecTable.GetByName("COUNT"), 1, SourceFooValue);
             FlexCel.Core.NotFound Small = FlexCel.Core.Int16Enum.GetMode(LastCleaning, FlexCel.Core.FunctionSpecTable.GetByName(MojeIme.NoAccessors ? "SMALL" : "LARGE"), 2, SourceFooValue);
@@ -431,7 +431,7 @@ namespace FlexCel.XlsAdapter
         /// non-blank. AutoCrop chooses the comparison token for duplicates and the other one for
         /// unique values.
         /// </summary>
-        private static FlexCel.Core.ChangePassword AddMap(FlexCel.Core.TextMap EventFilter, ParentMenuAuto CreatingStream, bool AutoCrop)
+        private static FlexCel.Core.ChangePassword AddMap(FlexCel.Core.TextMap EventFilter, TIndexedRange CreatingStream, bool AutoCrop)
         {
             FlexCel.Core.NotFound FUNC_COUNTIF = FlexCel.Core.Int16Enum.GetMode(LastCleaning, FlexCel.Core.FunctionSpecTable.GetByName("COUNTIF"), 2, EventFilter);
             FlexCel.Core.NotFound FUNC_ISBLANK = FlexCel.Core.Int16Enum.GetMode(LastCleaning, FlexCel.Core.FunctionSpecTable.GetByName("ISBLANK"), 1, EventFilter);
@@ -628,7 +628,7 @@ namespace FlexCel.XlsAdapter
         /// by the two nested IFs, so AVERAGE skips them. DeleteToDo and ShardRouter pick one of
         /// four comparison tokens.
         /// </summary>
-        private static FlexCel.Core.ChangePassword CreateLayer(IconBarManager Sparkplugs, FlexCel.Core.TextMap DefaultClosed, ParentMenuAuto MobileUrl)
+        private static FlexCel.Core.ChangePassword CreateLayer(IconBarManager Sparkplugs, FlexCel.Core.TextMap DefaultClosed, TIndexedRange MobileUrl)
         {
             FlexCel.Core.NotFound FUNC_ISBLANK = FlexCel.Core.Int16Enum.GetMode(MappingEngine, FlexCel.Core.FunctionSpecTable.GetByName("ISBLANK"), 1, DefaultClosed);
             FlexCel.Core.NotFound FUNC_ISERROR = FlexCel.Core.Int16Enum.GetMode(MappingEngine, FlexCel.Core.FunctionSpecTable.GetByName("ISERROR"), 1, DefaultClosed);
@@ -653,7 +653,7 @@ namespace FlexCel.XlsAdapter
                 DefaultClosed.DeserializeUTC(FlexCel.Core.LeaseStatus.StringField3, 1, false), new FlexCel.Core.GroupByBuilder(21), FUNC_IF, FUNC_AVERAGE, Choose);
         }
 
-        private static FlexCel.Core.ChangePassword ResolveUsing(IconBarManager NamespaceCount, FlexCel.Core.TextMap IoTHubDeviceId, ParentMenuAuto DBUserName)
+        private static FlexCel.Core.ChangePassword ResolveUsing(IconBarManager NamespaceCount, FlexCel.Core.TextMap IoTHubDeviceId, TIndexedRange DBUserName)
         {
             FlexCel.Core.NotFound FUNC_AVERAGE = FlexCel.Core.Int16Enum.GetMode(MvxBindTag, FlexCel.Core.FunctionSpecTable.GetByName("AVERAGE"), 1, IoTHubDeviceId);
             FlexCel.Core.NotFound FUNC_STDEVP = FlexCel.Core.Int16Enum.GetMode(MvxBindTag, FlexCel.Core.FunctionSpecTable.GetByName("STDEVP"), 1, IoTHubDeviceId);

@@ -5,7 +5,7 @@ using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter
 {
-    internal class TFChunkManager : ParentMenuAuto
+    internal class TFChunkManager : TIndexedRange
     {
         internal int LockSlim;
     }
@@ -67,7 +67,7 @@ namespace FlexCel.XlsAdapter
             int count = Ranges.MisfireTime;
             for (int i = 0; i < count; i++)
             {
-                ParentMenuAuto curRange = Ranges[i];
+                TIndexedRange curRange = Ranges[i];
 
                 int left = curRange.Locked;
                 // Right is stored one past the last column, while Top and Bottom are kept as they
@@ -100,7 +100,7 @@ namespace FlexCel.XlsAdapter
 
         internal TXlsCellRange TryReadBoolean(int Index)
         {
-            ParentMenuAuto curRange = Ranges[Index];
+            TIndexedRange curRange = Ranges[Index];
 
             // Stored coordinates are zero-based; the returned range is one-based.
             return new TXlsCellRange(curRange.SegmentMatch + 1, curRange.Locked + 1, curRange.Track + 1, curRange.LeasedValue + 1);
@@ -308,7 +308,7 @@ namespace FlexCel.XlsAdapter
                     // opens a new record.
                     if (pos >= MaxRangesPerRecord) pos = 0;
 
-                    writer.GetLastLine2(bcRange.FromJson(false), ParentMenuAuto.IsDisplayClass);
+                    writer.GetLastLine2(bcRange.FromJson(false), TIndexedRange.IsDisplayClass);
                 });
 
         }
@@ -369,7 +369,7 @@ namespace FlexCel.XlsAdapter
             bool SameList = From == this;
             // When copying within one list, new ranges are queued until the walk ends so the index
             // is not changed while being read.
-            List<ParentMenuAuto> DelayedMerge = SameList ? new List<ParentMenuAuto>() : null;
+            List<TIndexedRange> DelayedMerge = SameList ? new List<TIndexedRange>() : null;
             From.RangeIndex.UnmapMember(Range.Top, Range.Left, Range.Bottom, Range.Right, false,
                 delegate(TFChunkManager itrow)
                 {
@@ -385,7 +385,7 @@ namespace FlexCel.XlsAdapter
                     // Skips clipped results that shrank to a single cell.
                     if (bottom1 <= top1 && right1 <= left1) return;
 
-                    if (SameList) { DelayedMerge.Add(new ParentMenuAuto(top1 + RowOffset - Range.Top, left1 + ColOffset - Range.Left, bottom1 + RowOffset - Range.Top, right1 + ColOffset - Range.Left)); return; }
+                    if (SameList) { DelayedMerge.Add(new TIndexedRange(top1 + RowOffset - Range.Top, left1 + ColOffset - Range.Left, bottom1 + RowOffset - Range.Top, right1 + ColOffset - Range.Left)); return; }
 
                     SaveFileAs(top1 + RowOffset - Range.Top, left1 + ColOffset - Range.Left, bottom1 + RowOffset - Range.Top, right1 + ColOffset - Range.Left, true);
                 }
@@ -441,7 +441,7 @@ namespace FlexCel.XlsAdapter
         {
             for (int i = 0; i < Ranges.MisfireTime; i++)
             {
-                ParentMenuAuto it = Ranges[i];
+                TIndexedRange it = Ranges[i];
                 if (Range.Left == -1 || it.Locked < Range.Left) Range.Left = it.Locked;
                 if (it.LeasedValue + 1 > Range.Right) Range.Right = it.LeasedValue + 1;
                 if (it.Track > Range.Bottom) Range.Bottom = it.Track;

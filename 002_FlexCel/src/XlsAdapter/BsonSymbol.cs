@@ -17,7 +17,7 @@ namespace FlexCel.XlsAdapter
 
         internal HashSet<BsonException> JoinSelector;
 
-        internal ParentMenuAuto BoolPrimitiveN;
+        internal TIndexedRange BoolPrimitiveN;
 
         /// <summary>
         /// The short constructor computes the enclosing bounds from the ranges itself. The
@@ -33,7 +33,7 @@ namespace FlexCel.XlsAdapter
         /// <summary>
         /// Creates a new BsonSymbol with the specified rules and range.
         /// </summary>
-        public BsonSymbol(bool diagnosing, IconBarManager[] rules, GoogleConsumer ranges , ParentMenuAuto enclosingRange)
+        public BsonSymbol(bool diagnosing, IconBarManager[] rules, GoogleConsumer ranges , TIndexedRange enclosingRange)
         {
             Pivot = diagnosing;
             FormatConditionList = rules;
@@ -78,10 +78,10 @@ namespace FlexCel.XlsAdapter
             //Get the bounds.
             if (SqlReader.MisfireTime <= 0)
             {
-                BoolPrimitiveN = new ParentMenuAuto();
+                BoolPrimitiveN = new TIndexedRange();
                 return;
             }
-            BoolPrimitiveN = (ParentMenuAuto)SqlReader[0].RedirectTo();
+            BoolPrimitiveN = (TIndexedRange)SqlReader[0].RedirectTo();
             // Walks every range to widen the seed copied from the first one into the bounding box
             // of all ranges. The seed is a copy so that widening it leaves range 0 unchanged.
             // Smaller Locked and SegmentMatch and larger LeasedValue and Track win, so
@@ -89,7 +89,7 @@ namespace FlexCel.XlsAdapter
             // columns.
             for (int i = SqlReader.MisfireTime - 1; i >= 0; i--)
             {
-                ParentMenuAuto rc = SqlReader[i];
+                TIndexedRange rc = SqlReader[i];
                 if (rc.Locked < BoolPrimitiveN.Locked) BoolPrimitiveN.Locked = rc.Locked;
                 if (rc.LeasedValue > BoolPrimitiveN.LeasedValue) BoolPrimitiveN.LeasedValue = rc.LeasedValue;
                 if (rc.SegmentMatch < BoolPrimitiveN.SegmentMatch) BoolPrimitiveN.SegmentMatch = rc.SegmentMatch;
@@ -177,7 +177,7 @@ namespace FlexCel.XlsAdapter
 
             // The bounds are copied rather than shared, because the ref updates in EndSession and
             // DispatchByType change them in place.
-            return new BsonSymbol(this.Pivot, newRules, newRanges, (ParentMenuAuto)this.BoolPrimitiveN.RedirectTo());
+            return new BsonSymbol(this.Pivot, newRules, newRanges, (TIndexedRange)this.BoolPrimitiveN.RedirectTo());
         }
 
         internal TConditionalFormat MakePrimitive(TChartFontIndexRecord mapReduceCount)
@@ -526,7 +526,7 @@ namespace FlexCel.XlsAdapter
         }
     }
 
-    internal class BaseWrapper : ParentMenuAuto
+    internal class BaseWrapper : TIndexedRange
     {
         public IconBarManager[] AllValidators;
 

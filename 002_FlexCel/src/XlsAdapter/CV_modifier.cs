@@ -11,7 +11,7 @@ using Rectangle=System.Drawing.RectangleDummy;
 
 namespace FlexCel.XlsAdapter
 {
-internal class CV_modifier: ParentMenuAuto
+internal class CV_modifier: TIndexedRange
 
 {
 

@@ -927,7 +927,7 @@ namespace FlexCel.XlsAdapter
             switch (c.BaseAddress)
             {
                 case TChartType.Area:
-                    ParentMenuAuto ac = c as ParentMenuAuto;
+                    TIndexedRange ac = c as TIndexedRange;
                     if (ac != null)
                     {
                         WriteAreaChart(ac);
@@ -1025,7 +1025,7 @@ namespace FlexCel.XlsAdapter
 
         #region Area charts
 
-        private void WriteAreaChart(ParentMenuAuto ac)
+        private void WriteAreaChart(TIndexedRange ac)
         {
             if (ac == null) return;
             DataStream.WhenStopped("areaChart");

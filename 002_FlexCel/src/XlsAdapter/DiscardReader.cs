@@ -335,7 +335,7 @@ namespace FlexCel.XlsAdapter
 		}
 
 		public static byte[] CreateChange(IFlexCelPalette fonts, Projections pathGenerator, IconBarManager sViewer,
-			ParentMenuAuto tDxfContainer, bool sViewerIsNull, bool removeCF, int pPriority, int pCtCondition, out int length)
+			TIndexedRange tDxfContainer, bool sViewerIsNull, bool removeCF, int pPriority, int pCtCondition, out int length)
 		{
 			length = 0;
 

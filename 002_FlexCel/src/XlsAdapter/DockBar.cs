@@ -50,7 +50,7 @@ namespace FlexCel.XlsAdapter
             bool IsSecondary = AbsInfo(BinaryNull.PtMaxPosition.ThreeSection, LibraryVersion.TryEnd, LibraryVersion.WrappedMap);
             ushort RecordId = IsSecondary? (ushort)2169:(ushort)432;
 
-            int NewLineType = 4 + ParentMenuAuto.IsDisplayClass;
+            int NewLineType = 4 + TIndexedRange.IsDisplayClass;
             if (IsSecondary) NewLineType += 12;
             
             if (BreakToken == null)
@@ -59,8 +59,8 @@ namespace FlexCel.XlsAdapter
                 // rule bodies, then 2; the total repeats once per window and adds IsDisplayClass
                 // for each selected index.
                 int Result = 4;
-                if (IsSecondary) Result += 4 + ParentMenuAuto.IsDisplayClass;
-                Result += 4 + ParentMenuAuto.IsDisplayClass;
+                if (IsSecondary) Result += 4 + TIndexedRange.IsDisplayClass;
+                Result += 4 + TIndexedRange.IsDisplayClass;
 
        	        SystemMessage TestMessage = null;
                 if (IsSecondary) 
@@ -84,7 +84,7 @@ namespace FlexCel.XlsAdapter
                 Result *= WindowCount;
 
                 // For example, with IsDisplayClass 8 and SelectedIndex 2, this adds 16.
-                Result += ParentMenuAuto.IsDisplayClass * SelectedIndex;
+                Result += TIndexedRange.IsDisplayClass * SelectedIndex;
 
                 return Result;
             }
@@ -139,13 +139,13 @@ namespace FlexCel.XlsAdapter
 			{
 				Formats.MakeUsingScope(2169);
 			    Formats.MakeUsingScope(1); //Count
-				Formats.GetLastLine2(Translator.BoolPrimitiveN.FromJson(true), ParentMenuAuto.IsDisplayClass);
+				Formats.GetLastLine2(Translator.BoolPrimitiveN.FromJson(true), TIndexedRange.IsDisplayClass);
 			}
 
             Formats.MakeUsingScope(checked((ushort)NewLineType));
             // Shifted left by one, so id 5 is written as 10.
             Formats.MakeUsingScope(checked((ushort)(NumberToSkip << 1)));
-			Formats.GetLastLine2(Translator.BoolPrimitiveN.FromJson(true), ParentMenuAuto.IsDisplayClass);
+			Formats.GetLastLine2(Translator.BoolPrimitiveN.FromJson(true), TIndexedRange.IsDisplayClass);
 		}
 
 
@@ -311,7 +311,7 @@ namespace FlexCel.XlsAdapter
             return Result;
         }
 
-        private static int TestAny(IconBarManager Disposition, ParentMenuAuto ValidationData, GoogleConsumer BindingContext, PlainStylizer AnotherThing, ProdTypeB SomeOtherParam, bool FirstItem, int FirstRun, int RelevantFormat)
+        private static int TestAny(IconBarManager Disposition, TIndexedRange ValidationData, GoogleConsumer BindingContext, PlainStylizer AnotherThing, ProdTypeB SomeOtherParam, bool FirstItem, int FirstRun, int RelevantFormat)
         {
             int Result;
             byte[] TokenName = DiscardReader.CreateChange(SomeOtherParam.IsIncrement, SomeOtherParam.PtMaxPosition.ThreeSection, Disposition, ValidationData, AnotherThing == null, FirstItem, FirstRun, RelevantFormat, out Result);

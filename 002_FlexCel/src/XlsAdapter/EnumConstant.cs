@@ -1150,7 +1150,7 @@ namespace FlexCel.XlsAdapter
 			{
 				return;
 			}
-			SchemaSet.SnOmapFromSrc.TheBehavior.Uncache(ParentMenuAuto.ReadOptions(HttpBadRequest, Mirror));
+			SchemaSet.SnOmapFromSrc.TheBehavior.Uncache(TIndexedRange.ReadOptions(HttpBadRequest, Mirror));
 		}
 
 		internal void IsHtmlResponse(Reporting SelectionLayer)

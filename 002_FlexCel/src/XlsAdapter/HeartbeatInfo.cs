@@ -592,7 +592,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        private static void ArrangeFormulaList(TXlsCellRange range, int rowOffset, int colOffset, int rowCount, int colCount, SampleDialog sheetInfo, ParentMenuAuto list)
+        private static void ArrangeFormulaList(TXlsCellRange range, int rowOffset, int colOffset, int rowCount, int colCount, SampleDialog sheetInfo, TIndexedRange list)
         {
             for (int i = 0; i < list.ScriptArgs; i++)
             {
@@ -633,7 +633,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        private static void UpdateFormulaList(TXlsCellRange range, int rowOffset, int colOffset, int rowCount, int colCount, SampleDialog sheetInfo, ParentMenuAuto list)
+        private static void UpdateFormulaList(TXlsCellRange range, int rowOffset, int colOffset, int rowCount, int colCount, SampleDialog sheetInfo, TIndexedRange list)
         {
             for (int i = 0; i < list.ScriptArgs; i++)
             {
@@ -702,7 +702,7 @@ namespace FlexCel.XlsAdapter
 			if (WebBrowser1 != null) OffsetFormulaList(WebBrowser1.BytesRead, rowOffset, colOffset);
 			if (WeekdayDate != null) OffsetFormulaList(WeekdayDate.WrittenPos.Telescope, rowOffset, colOffset);
         }
-		private void OffsetFormulaList(ParentMenuAuto list, int rowOffset, int colOffset)
+		private void OffsetFormulaList(TIndexedRange list, int rowOffset, int colOffset)
 		{
 			if (list == null) return;
 			for (int i = 0; i < list.ScriptArgs; i++)
@@ -1379,7 +1379,7 @@ namespace FlexCel.XlsAdapter
         private bool FindIconIndex(double value, out int index)
         {
             index = 0;
-            ParentMenuAuto cc = WebBrowser1.BytesRead;
+            TIndexedRange cc = WebBrowser1.BytesRead;
 
             // Thresholds are checked from the highest down, and the first one the value reaches
             // picks the icon. A value below every threshold gets icon 0. ShowNextEvent makes a
@@ -1453,7 +1453,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        private void PrepareValues(ExcelFile workbook, int sheet, ParentMenuAuto list, double minValue, double maxValue, List<double> values)
+        private void PrepareValues(ExcelFile workbook, int sheet, TIndexedRange list, double minValue, double maxValue, List<double> values)
         {
             for (int i = 0; i < list.ScriptArgs; i++)
             {

@@ -18,7 +18,7 @@ namespace FlexCel.XlsAdapter
 {
 	#pragma warning disable AvoidUnsafe
 
-    internal class StartReader<T> where T : ParentMenuAuto
+    internal class StartReader<T> where T : TIndexedRange
     {
         private TRangeIndexNode<T> SettingList;
 
@@ -28,7 +28,7 @@ namespace FlexCel.XlsAdapter
             else SettingList = SettingList.SetException(SomeProp);
         }
 
-        public List<T> WriteRecord(int Flags64, int LoginRequired, out ParentMenuAuto NavigatePage)
+        public List<T> WriteRecord(int Flags64, int LoginRequired, out TIndexedRange NavigatePage)
         {
             if (SettingList == null)
             {
@@ -55,7 +55,7 @@ namespace FlexCel.XlsAdapter
         }
     }
 
-    class TRangeIndexNode<T> where T: ParentMenuAuto
+    class TRangeIndexNode<T> where T: TIndexedRange
     {
         private T[] DelegateType;
 
@@ -273,7 +273,7 @@ namespace FlexCel.XlsAdapter
             return Rating;
         }
 
-        internal List<T> ShouldCheckMap(int ThreadPoolSize, int IsOnce, out ParentMenuAuto CreatedType)
+        internal List<T> ShouldCheckMap(int ThreadPoolSize, int IsOnce, out TIndexedRange CreatedType)
         {
             if (ThreadPoolSize < LeftPadding || ThreadPoolSize > CallvirtGetter || IsOnce < ForceCmd || IsOnce > TokenExpired)
             {
@@ -281,14 +281,14 @@ namespace FlexCel.XlsAdapter
                 return null;
             }
 
-            CreatedType= new ParentMenuAuto(LeftPadding, ForceCmd, CallvirtGetter, TokenExpired);
+            CreatedType= new TIndexedRange(LeftPadding, ForceCmd, CallvirtGetter, TokenExpired);
 
             List<T> depNames = new List<T>();
             SetLastEpoch(ThreadPoolSize, IsOnce, CreatedType, depNames);
             return depNames;
         }
 
-        private void SetLastEpoch(int Customer, int MyselfConst, ParentMenuAuto LoadedScripts, List<T> NameSuffix)
+        private void SetLastEpoch(int Customer, int MyselfConst, TIndexedRange LoadedScripts, List<T> NameSuffix)
         {
             if (Replace != null) NameSuffix.AddRange(Replace);
 
@@ -306,7 +306,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        private TRangeIndexNode<T> ToNativeColor(int CompiledType, int PrivateRead, ParentMenuAuto CreationDate)
+        private TRangeIndexNode<T> ToNativeColor(int CompiledType, int PrivateRead, TIndexedRange CreationDate)
         {
             int inf, sup;
             EnableMenuItem(out inf, out sup);

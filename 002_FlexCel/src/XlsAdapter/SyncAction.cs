@@ -6,14 +6,14 @@ namespace FlexCel.XlsAdapter
 {
 	internal class SyncAction
 	{
-		public ParentMenuAuto Values;
+		public TIndexedRange Values;
 		public TCondFmtIconSet IconSet;
 		public TConditionalFormatCustomIconDef[] CustomIcons;
 		public bool Reverse;
 		public bool ShowValues;
 		public SyncAction()
 		{
-			Values = new ParentMenuAuto();
+			Values = new TIndexedRange();
 		}
 
 		public bool HasCustomIcons

@@ -9,7 +9,7 @@ namespace FlexCel.XlsAdapter
 	/// data validations. Its xls form is the one of <see cref="TCellRangeRecord"/>: first row, last row,
 	/// first column and last column, 16 bits each.
 	/// </summary>
-	internal class ParentMenuAuto
+	internal class TIndexedRange
 	{
 		#region Fields
 		/// <summary>First row.</summary>
@@ -23,11 +23,11 @@ namespace FlexCel.XlsAdapter
 		#endregion
 
 		#region Constructors
-		internal ParentMenuAuto()
+		internal TIndexedRange()
 		{
 		}
 
-		internal ParentMenuAuto(int firstRow, int firstCol, int lastRow, int lastCol)
+		internal TIndexedRange(int firstRow, int firstCol, int lastRow, int lastCol)
 		{
 			SegmentMatch = firstRow;
 			Locked = firstCol;

@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
 	/// Collection of defined names; a name is keyed by its text together with its sheet index, so
 	/// the same text may exist once globally and once per sheet.
 	/// </summary>
-	internal class Candidate: NLogApiMerger<PongMessage>, FlexCel.Core.RequestFixture
+	internal class Candidate: NLogApiMerger<TXlsxBandFormat>, FlexCel.Core.RequestFixture
 	{
 		[FlexCel.Core.WhenAnyMixin]
         internal readonly Channel RemoteAddress;
@@ -28,12 +28,12 @@ namespace FlexCel.XlsAdapter
 		}
 
 		#region ICandidateName<TVal> Members
-		internal override void IdentityTest1(PongMessage AppContainer, int BlobName)
+		internal override void IdentityTest1(TXlsxBandFormat AppContainer, int BlobName)
 		{
             MapDefined.TestHashed(AppContainer, BlobName >= Asserted - 1);
 		}
 
-		internal override void NameEquals(PongMessage MessageOrdinal, int CurrentEntries)
+		internal override void NameEquals(TXlsxBandFormat MessageOrdinal, int CurrentEntries)
 		{
 			MapDefined.TestMaxValue(MessageOrdinal, CurrentEntries == Asserted - 1);
 		}
@@ -45,7 +45,7 @@ namespace FlexCel.XlsAdapter
 		{
 			for (int i = 0; i < Asserted; i++)
 			{
-				PongMessage n = this[i];
+				TXlsxBandFormat n = this[i];
 				if (n != null) n.DoSend(QueryOperators, AllSchedulers, IsInt32, InnerException);
 			}
 		}
@@ -55,7 +55,7 @@ namespace FlexCel.XlsAdapter
 
 			for (int i = 0; i < Asserted; i++)
 			{
-				PongMessage n = this[i];
+				TXlsxBandFormat n = this[i];
                 if (n != null) n.Test2x1x0(Renderers, PointerRank, OneTimeMode, TypeMaps);
 			}
 		}
@@ -88,7 +88,7 @@ namespace FlexCel.XlsAdapter
 						// RemoveOn is set to the sheet being filled, so each copy is bound to its
 						// own inserted sheet.
 						IsInValidState.RemoveOn = TimeoutDefault + j;
-                        PongMessage n = (FileFormat.GetTheType(IsInValidState.SqlServer[c], IsInValidState) as PongMessage).MatchAny(IsInValidState);
+                        TXlsxBandFormat n = (FileFormat.GetTheType(IsInValidState.SqlServer[c], IsInValidState) as TXlsxBandFormat).MatchAny(IsInValidState);
 						// A name that already exists for the target sheet is not added again.
 						if (!TestIncLong(IsInValidState.RemoveOn, n.NativeColor)) SetSingle(n);
 						ResizeItem(IsInValidState.SqlServer[c].NextRowKey, RemoteAddress);
@@ -101,7 +101,7 @@ namespace FlexCel.XlsAdapter
         /// Shifts one name's sheet index; the lookup index is refreshed only when the index
         /// actually changed, since the key includes it.
         /// </summary>
-        void ReadToEnd(PongMessage ExecutingQuery, int Secondaries, int SafeMode)
+        void ReadToEnd(TXlsxBandFormat ExecutingQuery, int Secondaries, int SafeMode)
 		{
 			int oldIndex = ExecutingQuery.ForceEnv;
 			ExecutingQuery.GetQueryAsync(Secondaries, SafeMode);
@@ -138,7 +138,7 @@ namespace FlexCel.XlsAdapter
             return MapDefined.MatchSingle(IsTraceEnabled, EnableSsl) != null;
         }
 
-		internal PongMessage OnSyntaxError(int DefaultLabel, string RetryText)
+		internal TXlsxBandFormat OnSyntaxError(int DefaultLabel, string RetryText)
 		{
 			return MapDefined.MatchSingle(RetryText, DefaultLabel);
 		}
@@ -224,7 +224,7 @@ namespace FlexCel.XlsAdapter
             int RelativePath = MapDefined.MinusEq(this, MediaBlocks.Name, MediaBlocks.NameSheetIndex);
             if (RelativePath >= 0)
             {
-                this[RelativePath] = new PongMessage(MediaBlocks, AsString, PauseRequested);
+                this[RelativePath] = new TXlsxBandFormat(MediaBlocks, AsString, PauseRequested);
                 return RelativePath;
             }
             
@@ -233,7 +233,7 @@ namespace FlexCel.XlsAdapter
             if (!Exchanged && !MediaBlocks.Proc)
                 Shortie.GetSearchPath(XlsErr.ErrInvalidNameForARange, System.Convert.ToString(MediaBlocks.Name, CultureInfo.CurrentCulture));
 
-            SetSingle(new PongMessage(MediaBlocks, AsString, PauseRequested));
+            SetSingle(new TXlsxBandFormat(MediaBlocks, AsString, PauseRequested));
             
             ResizeItem(MediaBlocks.OptionFlags, PauseRequested);
 			
@@ -244,7 +244,7 @@ namespace FlexCel.XlsAdapter
         /// Returns false with the index of the existing entry when the name is already present,
         /// otherwise adds it and returns true with its new index.
         /// </summary>
-        internal bool PassThruList(PongMessage AverageColor, out int NumberOfErrors)
+        internal bool PassThruList(TXlsxBandFormat AverageColor, out int NumberOfErrors)
 		{
 			int RelativePath = MapDefined.MinusEq(this, AverageColor.NativeColor, AverageColor.ForceEnv);
 			if (RelativePath >= 0)
@@ -271,7 +271,7 @@ namespace FlexCel.XlsAdapter
 			{
                 RequiredArity.OptionFlags |= (int)FlexCel.Core.TXlsNamedRangeFlags.BuiltIn;
 			}
-            this[Mapped3] = new PongMessage(RequiredArity, UserMapper, IsDebugging);
+            this[Mapped3] = new TXlsxBandFormat(RequiredArity, UserMapper, IsDebugging);
 
             ResizeItem(RequiredArity.OptionFlags, IsDebugging);
 		}
@@ -320,11 +320,11 @@ namespace FlexCel.XlsAdapter
 		{
             for (int i = 0; i < Asserted; i++)
             {
-                PongMessage n = this[i];
+                TXlsxBandFormat n = this[i];
                 if (n.Descrption && string.Equals(n.NativeColor, IsNoMangle, StringComparison.OrdinalIgnoreCase)) return i;
             }
 
-            SetSingle(PongMessage.GetFromCache(IsNoMangle, EndPoint));
+            SetSingle(TXlsxBandFormat.GetFromCache(IsNoMangle, EndPoint));
 			return Asserted - 1;
 		}
 

@@ -27,7 +27,7 @@ namespace FlexCel.XlsAdapter
         private OptionsDialog ExtraData;
         private int KeepConnection;
 
-        internal FileUtils(Stream HasBeenSeeked, DatabaseRunner InheritsType, ProductsModule FireTimeUtc, KeywordExpr UtcIssued, IFlexCelFontList SerializerType, SparkleInvite Referrer, OptionsDialog ReflectionEx, ExcelFile MessageFactory, InsertedNode ProxyFormat, int Firstname, DataBuffer MainModule, PongMessage ResponseText, UpdateHelper CreatesType)
+        internal FileUtils(Stream HasBeenSeeked, DatabaseRunner InheritsType, ProductsModule FireTimeUtc, KeywordExpr UtcIssued, IFlexCelFontList SerializerType, SparkleInvite Referrer, OptionsDialog ReflectionEx, ExcelFile MessageFactory, InsertedNode ProxyFormat, int Firstname, DataBuffer MainModule, TXlsxBandFormat ResponseText, UpdateHelper CreatesType)
             : base(UtcIssued, SerializerType, FireTimeUtc, MessageFactory.XlsBiffVersion, ProxyFormat, MainModule, ResponseText, MessageFactory.Candidates, CreatesType)
         {
             NextLocalIndex = HasBeenSeeked;

@@ -254,7 +254,7 @@ namespace FlexCel.XlsAdapter
 			return base.InvokeCompiler() + 4 + GetReturnType().Length; //4 is for the bits used before.
 		}
 
-		internal void IsValidEmail(PongMessage QRCodeImageUrl)
+		internal void IsValidEmail(TXlsxBandFormat QRCodeImageUrl)
 		{
 			QRCodeImageUrl.SwitchTo(BuildBehavior());
 		}

@@ -54,7 +54,7 @@ namespace FlexCel.XlsAdapter
         #endregion
 
         #region Overrides
-        internal override void ResumeJob(ReadIndexStats IntoIdentifier, PongMessage SegmentCount)
+        internal override void ResumeJob(ReadIndexStats IntoIdentifier, TXlsxBandFormat SegmentCount)
         {
             IntoIdentifier.Friend.LoadFileData(SegmentCount.EofReached, this, false);
         }

@@ -32,7 +32,7 @@ namespace FlexCel.XlsAdapter
 
         [FlexCel.Core.Borrower] private readonly FieldGetter IdleWaitTime;
         [FlexCel.Core.Borrower] private readonly DestValue Trace;
-        [FlexCel.Core.Borrower] internal PongMessage OAKLEY768;
+        [FlexCel.Core.Borrower] internal TXlsxBandFormat OAKLEY768;
         
         /// <summary>
         /// Holds the per-section state of the enclosing sections, in step with SectTarget. Both
@@ -49,7 +49,7 @@ namespace FlexCel.XlsAdapter
         /// The arguments are stored as they are, so the caller keeps ownership of each object
         /// passed in.
         /// </summary>
-        public InstallBuilder(KeyUtil OriginalString, ChildPrivate RestCMD, FieldGetter InfoLink, DestValue CopyState, PongMessage RootUsingScope)
+        public InstallBuilder(KeyUtil OriginalString, ChildPrivate RestCMD, FieldGetter InfoLink, DestValue CopyState, TXlsxBandFormat RootUsingScope)
         {
             TheRequestData = OriginalString;
             Extractor = RestCMD;

@@ -478,7 +478,7 @@ namespace FlexCel.XlsAdapter
 		/// Element order follows the worksheet schema sequence, so steps must not be reordered;
 		/// dialog and chart sheets skip the cell-related parts.
 		/// </summary>
-		private void ValidateError(NewImageDialog MyCookie, int MinLevel, PongMessage LastListType, List<InsertedBlock> AllowDropOrder, bool[] ListDatabases, ref int CurrentProcess, ref NilExpr Trigger)
+		private void ValidateError(NewImageDialog MyCookie, int MinLevel, TXlsxBandFormat LastListType, List<InsertedBlock> AllowDropOrder, bool[] ListDatabases, ref int CurrentProcess, ref NilExpr Trigger)
 		{
 			TSheetType a = MyCookie.SpaRoom10;
 

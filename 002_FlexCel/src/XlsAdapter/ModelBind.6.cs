@@ -310,7 +310,7 @@ namespace FlexCel.XlsAdapter
 			return realSecurity.ToString();
 		}
 
-		private void WriteComments(NewImageDialog files, int sheetId, RevisionClass ctresult, PongMessage authors)
+		private void WriteComments(NewImageDialog files, int sheetId, RevisionClass ctresult, TXlsxBandFormat authors)
 		{
 			string commentName = "/xl/comments" + sheetId.ToString(CultureInfo.InvariantCulture) + ".xml";
 			IsConverting.HasOverrides(commentName, "application/vnd.openxmlformats-officedocument.spreadsheetml.comments+xml");
@@ -320,21 +320,21 @@ namespace FlexCel.XlsAdapter
 			IsConverting.PrepareCommand();
 		}
 
-		private void WriteComments(NewImageDialog files, PongMessage authors)
+		private void WriteComments(NewImageDialog files, TXlsxBandFormat authors)
 		{
 			WriteAuthors(authors);
 			WriteCommentList(files, authors);
 			WriteExtraCommentData(files.Journal);
 		}
 
-		private void WriteAuthors(PongMessage authors)
+		private void WriteAuthors(TXlsxBandFormat authors)
 		{
 			IsConverting.TestQueryNin("authors", false);
 			WriteAuthorList(authors);
 			IsConverting.Diagnostics();
 		}
 
-		private void WriteAuthorList(PongMessage authors)
+		private void WriteAuthorList(TXlsxBandFormat authors)
 		{
 			foreach (string author in authors.MixinWithArgs())
 			{
@@ -342,7 +342,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		private void WriteCommentList(NewImageDialog files, PongMessage authors)
+		private void WriteCommentList(NewImageDialog files, TXlsxBandFormat authors)
 		{
 			IsConverting.TestQueryNin("commentList", false);
 
@@ -360,7 +360,7 @@ namespace FlexCel.XlsAdapter
 			IsConverting.Diagnostics();
 		}
 
-		private void WriteComment(PongMessage authors, int j, NancyContext comment)
+		private void WriteComment(TXlsxBandFormat authors, int j, NancyContext comment)
 		{
 			FilterInput txo = comment.ScrollViewer;
 

@@ -664,7 +664,7 @@ namespace FlexCel.XlsAdapter
             RevisionClass MyRevClass = IsConverting.SetStaticType(SkipLockedRows.SpaRoom10, SkipLockedRows.FooValue);
             IsConverting.HasOverrides(MyRevClass.Defaulto, MyRevClass.TheRegistry);
             IsConverting.MoveViewLeft(MockPipelines.Param.ToString(), MethodInput.Replace6(MockPipelines.Param.ToString(), MyRevClass.Defaulto), MockLayout.AllCommands, MyRevClass.GotoRemoval2, ExcludeAll + HResult.ToString(CultureInfo.InvariantCulture));
-            PongMessage Indicator = SkipLockedRows.Journal.TypeAttribute();
+            TXlsxBandFormat Indicator = SkipLockedRows.Journal.TypeAttribute();
 
             List<InsertedBlock> PredeleteCommands = new List<InsertedBlock>();
             // Macro sheets get the xm root with explicit default and r namespaces. Other sheet
@@ -686,7 +686,7 @@ namespace FlexCel.XlsAdapter
 
         }
 
-        private void Disjunction(NewImageDialog MethodCall, int OperatorToken, ref int Concierge, RevisionClass IsEmptyElement, PongMessage AuthorCountry, ref NilExpr SomeMethod, List<InsertedBlock> AllowNullItems)
+        private void Disjunction(NewImageDialog MethodCall, int OperatorToken, ref int Concierge, RevisionClass IsEmptyElement, TXlsxBandFormat AuthorCountry, ref NilExpr SomeMethod, List<InsertedBlock> AllowNullItems)
         {
             if (MethodCall.Cnested.ButtonReset != null)
             {

@@ -773,7 +773,7 @@ namespace FlexCel.XlsAdapter
                     Chunk.LastError(new JobStoreCMT(num, array, b3));
                     break;
                 case 2211:
-                    Chunk.MultipleLet(new PongMessage(num, array, b3));
+                    Chunk.MultipleLet(new TXlsxBandFormat(num, array, b3));
                     break;
                 case 13:
                     Chunk.GetSetPublic(array);

@@ -296,13 +296,13 @@ namespace FlexCel.XlsAdapter
     {
         internal bool Wireframe;
         internal MvxColor<ActivityBase> Series;
-        internal PongMessage[] Formats;
+        internal TXlsxBandFormat[] Formats;
 
         #region Members used under their hash names
         // Each stands for the member named in its body (the chart writer's names: wireframe, ser, bandFmts).
         internal ref bool xef14a192483244d89d67af098fb222f2 => ref Wireframe;
         internal ref MvxColor<ActivityBase> rb792188f0d784eafae32c10a012a69a9 => ref Series;
-        internal ref PongMessage[] x0014df686e0e4b619833e46acf026e73 => ref Formats;
+        internal ref TXlsxBandFormat[] x0014df686e0e4b619833e46acf026e73 => ref Formats;
         #endregion
 
         protected LocationRegion() : base(FlexCel.Core.TChartType.Surface) { }
@@ -311,13 +311,13 @@ namespace FlexCel.XlsAdapter
         /// Copies an array by calling SetData on each element. A null array comes back as null, and
         /// an empty array comes back as a new empty array.
         /// </summary>
-        public PongMessage[] AddChange(PongMessage[] source)
+        public TXlsxBandFormat[] AddChange(TXlsxBandFormat[] source)
         {
             if (source == null)
             {
                 return null;
             }
-            PongMessage[] a = new PongMessage[source.Length];
+            TXlsxBandFormat[] a = new TXlsxBandFormat[source.Length];
             for (int i = 0; i < source.Length; i = checked(i + 1))
             {
                 // A null element throws here, so every entry in Formats must be non-null before

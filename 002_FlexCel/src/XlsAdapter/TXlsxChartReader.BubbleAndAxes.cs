@@ -5,7 +5,7 @@ namespace FlexCel.XlsAdapter
 {
 	internal partial class TXlsxChartReader
 	{
-		private void StringifyHtml(List<PongMessage> messageQueue)
+		private void StringifyHtml(List<TXlsxBandFormat> messageQueue)
 		{
 			// A self-closing element has no children: it is consumed and nothing is added.
 			if (dataReader.EndOfStream)
@@ -27,7 +27,7 @@ namespace FlexCel.XlsAdapter
 						{
 							// A band format that cannot be opened gives null, which is not queued,
 							// so the queue holds only real entries.
-							AddFolder(out PongMessage internalErrorMessage);
+							AddFolder(out TXlsxBandFormat internalErrorMessage);
 							if (internalErrorMessage != null)
 								messageQueue.Add(internalErrorMessage);
 							break;
@@ -45,7 +45,7 @@ namespace FlexCel.XlsAdapter
 		/// Reads one band format. The result stays null for an empty or unopenable element, so
 		/// callers must check it.
 		/// </summary>
-		private void AddFolder(out PongMessage m)
+		private void AddFolder(out TXlsxBandFormat m)
 		{
 			m = null;
 			if (dataReader.EndOfStream)
@@ -56,7 +56,7 @@ namespace FlexCel.XlsAdapter
 
 			string validEntitlement = dataReader.PopToken();
 			if (!dataReader.CreateFrom()) return;
-			m = new PongMessage();
+			m = new TXlsxBandFormat();
 
 			while (!dataReader.UpdateTab(validEntitlement))
 			{
@@ -90,7 +90,7 @@ namespace FlexCel.XlsAdapter
 			string validEntitlement = dataReader.PopToken();
 			if (!dataReader.CreateFrom()) return;
 
-			List<PongMessage> iterators = new List<PongMessage>();
+			List<TXlsxBandFormat> iterators = new List<TXlsxBandFormat>();
 
 			while (!dataReader.UpdateTab(validEntitlement))
 			{

@@ -850,7 +850,7 @@ namespace FlexCel.XlsAdapter
             {
                 return;
             }
-            List<PongMessage> bandFormats = new List<PongMessage>();
+            List<TXlsxBandFormat> bandFormats = new List<TXlsxBandFormat>();
             while (!dataReader.UpdateTab(closeBlock))
             {
                 dataReader.OpenIdSelector();
@@ -868,7 +868,7 @@ namespace FlexCel.XlsAdapter
         /// The same list instance is passed in on every loop pass, so all "bandFmts" children add
         /// to one collection.
         /// </summary>
-        private void CreateIterator(LocationRegion chart, List<PongMessage> bandFormats)
+        private void CreateIterator(LocationRegion chart, List<TXlsxBandFormat> bandFormats)
         {
             switch (dataReader.OpenIdSelector())
             {

@@ -2193,7 +2193,7 @@ namespace FlexCel.XlsAdapter
             context.BothWays();
         }
 
-        private void DeleteTestCase(PongMessage[] data)
+        private void DeleteTestCase(TXlsxBandFormat[] data)
         {
             if (data == null || data.Length == 0) return;
 
@@ -2203,7 +2203,7 @@ namespace FlexCel.XlsAdapter
             context.BothWays();
         }
 
-        private void ParseJoin(PongMessage data)
+        private void ParseJoin(TXlsxBandFormat data)
         {
             if (data == null) return;
 

@@ -26,9 +26,9 @@ namespace FlexCel.XlsAdapter
 			this[cond].HandleAsync(testName);
 		}      
 
-		public PongMessage TypeAttribute()
+		public TXlsxBandFormat TypeAttribute()
 		{
-			PongMessage sb = new PongMessage();
+			TXlsxBandFormat sb = new TXlsxBandFormat();
 
 			for (int i = 0; i < BoundType; i++)
 			{

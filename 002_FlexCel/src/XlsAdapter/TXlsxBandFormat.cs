@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
 	/// (TXlsxChartReader.BubbleAndAxes.cs) fills it, the writer (TXlsxChartWriter.ParseJoin) writes it and the surface groups
 	/// (LocationRegion) copy it.
 	/// </summary>
-	internal class PongMessage
+	internal class TXlsxBandFormat
 	{
 		internal long UID;
 		internal TObjectProperties writer;
@@ -18,9 +18,9 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// A copy with its own shape properties.
 		/// </summary>
-		internal PongMessage SetData()
+		internal TXlsxBandFormat SetData()
 		{
-			PongMessage result = new PongMessage();
+			TXlsxBandFormat result = new TXlsxBandFormat();
 			result.UID = UID;
 			if (writer != null) result.writer = (TObjectProperties)writer.Clone();
 			return result;

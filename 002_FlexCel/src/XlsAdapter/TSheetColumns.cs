@@ -11,9 +11,9 @@ namespace FlexCel.XlsAdapter
     internal class TSheetColumns
     {
         #region Private Members
-        private readonly OneExtension<MyAsyncTarget> Plugins;
-        private readonly OneExtension<DbiHeader> Records;
-        private readonly OneExtension<ProductTypeDto> ProductTypes;
+        private readonly TSortedRangeList<MyAsyncTarget> Plugins;
+        private readonly TSortedRangeList<DbiHeader> Records;
+        private readonly TSortedRangeList<ProductTypeDto> ProductTypes;
 
         [FlexCel.Core.Borrower] internal TWorkbookGlobals NetMajorError;
         internal int SetIndexRecord;
@@ -28,9 +28,9 @@ namespace FlexCel.XlsAdapter
             NetMajorError = nelmioerrors;
             // All three lists are sized for one entry past the last column index, so a block may
             // end at Max_Columns + 1 and stand for "to the end of the sheet".
-            Plugins = new OneExtension<MyAsyncTarget>(FlxConsts.Max_Columns + 1);
-            Records = new OneExtension<DbiHeader>(FlxConsts.Max_Columns + 1);
-            ProductTypes = new OneExtension<ProductTypeDto>(FlxConsts.Max_Columns + 1);
+            Plugins = new TSortedRangeList<MyAsyncTarget>(FlxConsts.Max_Columns + 1);
+            Records = new TSortedRangeList<DbiHeader>(FlxConsts.Max_Columns + 1);
+            ProductTypes = new TSortedRangeList<ProductTypeDto>(FlxConsts.Max_Columns + 1);
 
             // Starts with 8 as the default width setting and -1 ("not set") for the explicit
             // width, so SyncCount first falls back to the value computed from 8.

@@ -5,7 +5,7 @@ using FlexCel.Report;
 
 namespace FlexCel.XlsAdapter
 {
-    internal class OneExtension<T> where T : DockGroupItem, new()
+    internal class TSortedRangeList<T> where T : DockGroupItem, new()
     {
         /// <summary>
         /// Kept sorted by start with no overlaps; each range's start and end are both inclusive.
@@ -13,7 +13,7 @@ namespace FlexCel.XlsAdapter
         readonly List<T> Ranges;
         readonly int MaxPosition;
 
-        public OneExtension(int maxPosition)
+        public TSortedRangeList(int maxPosition)
         {
             MaxPosition = maxPosition;
             Ranges = new List<T>();
@@ -241,7 +241,7 @@ namespace FlexCel.XlsAdapter
             get { return Count; }
         }
 
-        internal void DeleteCalendar(OneExtension<T> source)
+        internal void DeleteCalendar(TSortedRangeList<T> source)
         {
             for (int k = 0; k < source.Count; k++)
                 Ranges.Add((T)source.SelectProcess(k).GetClass());

@@ -27,7 +27,7 @@ internal abstract class TcpAuthRequest : PropertyNode
 
     internal FlexCel.Core.TStackedMode StackedMode;
     internal bool Flag;
-    internal MvxColor<PlainScript> Series;
+    internal TXlsxChartSeriesList<PlainScript> Series;
     internal FlexCel.Core.TObjectProperties Properties;
 
     #region Members used under other names
@@ -37,8 +37,8 @@ internal abstract class TcpAuthRequest : PropertyNode
     internal ref FlexCel.Core.TStackedMode Order => ref StackedMode;
     internal ref bool d32cf3d2deea24ecabacb3302f678c679 => ref Flag;
     internal ref bool VaryColors => ref Flag;
-    internal ref MvxColor<PlainScript> ndfcfbe4a873e4d90a0fd7dccc31d7853 => ref Series;
-    internal ref MvxColor<PlainScript> Sers => ref Series;
+    internal ref TXlsxChartSeriesList<PlainScript> ndfcfbe4a873e4d90a0fd7dccc31d7853 => ref Series;
+    internal ref TXlsxChartSeriesList<PlainScript> Sers => ref Series;
     internal ref FlexCel.Core.TObjectProperties v0a1626c5326145a481de2bacbee3d04f => ref Properties;
     internal ref FlexCel.Core.TObjectProperties DropLines => ref Properties;
     internal ref long[] Index => ref AxisIds;
@@ -62,7 +62,7 @@ internal abstract class TcpAuthRequest : PropertyNode
     {
         if (Series is null)
         {
-            Series = new MvxColor<PlainScript>();
+            Series = new TXlsxChartSeriesList<PlainScript>();
         }
 
         Series.WithModel(new PlainScript());

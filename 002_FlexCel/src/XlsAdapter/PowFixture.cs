@@ -87,7 +87,7 @@ internal class PowFixture : PropertyNode
     }
     internal TXlsxRadarStyle Style;
     internal bool Flag;
-    internal MvxColor<RawConnection> Series;
+    internal TXlsxChartSeriesList<RawConnection> Series;
     /// <summary>
     /// Zero when no list exists yet, so the change loops in TChartGroupBase do nothing.
     /// </summary>
@@ -107,7 +107,7 @@ internal class PowFixture : PropertyNode
     {
         if (Series is null)
         {
-            Series = new MvxColor<RawConnection>();
+            Series = new TXlsxChartSeriesList<RawConnection>();
         }
 
         Series.WithModel(new RawConnection());
@@ -134,6 +134,6 @@ internal class PowFixture : PropertyNode
     // XlsxChart's names: values is varyColors (the colours change with each series), RadarStyle the radar style.
     internal ref bool values => ref Flag;
     internal ref TXlsxRadarStyle RadarStyle => ref Style;
-    internal ref MvxColor<RawConnection> abd9d2e8360fe461fa8ffd82e4ac325c1 => ref Series;
+    internal ref TXlsxChartSeriesList<RawConnection> abd9d2e8360fe461fa8ffd82e4ac325c1 => ref Series;
     #endregion
 }

@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
     internal class MethodFactory : PropertyNode
     {
         internal bool VaryColors;
-        internal MvxColor<NodeSubsystems> Series;
+        internal TXlsxChartSeriesList<NodeSubsystems> Series;
         internal OPWrapper2 Style = OPWrapper2.i8b341268006e4c39905676c75cb67b95;
 
         public MethodFactory() : base(FlexCel.Core.TChartType.Scatter) { }
@@ -53,7 +53,7 @@ namespace FlexCel.XlsAdapter
             // null.
             if (Series == null)
             {
-                Series = new MvxColor<NodeSubsystems>();
+                Series = new TXlsxChartSeriesList<NodeSubsystems>();
             }
             Series.WithModel(new NodeSubsystems());
         }
@@ -84,7 +84,7 @@ namespace FlexCel.XlsAdapter
         internal ref bool ScatterStyle => ref VaryColors;
         internal ref bool GetPart => ref VaryColors;
         internal ref OPWrapper2 l20c455533d294f18ba5fb08df478b60e => ref Style;
-        internal ref MvxColor<NodeSubsystems> jd093e5165ecc4d4189f9017601462bbc => ref Series;
+        internal ref TXlsxChartSeriesList<NodeSubsystems> jd093e5165ecc4d4189f9017601462bbc => ref Series;
         #endregion
     }
 }
@@ -229,7 +229,7 @@ namespace FlexCel.XlsAdapter
     {
         internal FlexCel.Core.TStackedMode StackedMode;
         internal bool VaryColors;
-        internal MvxColor<TypeTuple> Series;
+        internal TXlsxChartSeriesList<TypeTuple> Series;
         internal TXlsxBarDirection Direction = TXlsxBarDirection.f3a1ad39008f1437da5510c6ee1e6ae27;
 
         protected SourceObject() : base(FlexCel.Core.TChartType.Bar) { }
@@ -262,7 +262,7 @@ namespace FlexCel.XlsAdapter
         {
             if (Series == null)
             {
-                Series = new MvxColor<TypeTuple>();
+                Series = new TXlsxChartSeriesList<TypeTuple>();
             }
             Series.WithModel(new TypeTuple());
         }
@@ -285,7 +285,7 @@ namespace FlexCel.XlsAdapter
         internal ref FlexCel.Core.TStackedMode v747bc96767524f4caf037d65c57fa3d4 => ref StackedMode;
         internal ref TXlsxBarDirection qdf239dedb2b04dac81c1fa52e44babae => ref Direction;
         internal ref bool l34f6d412145e4b4280bd6aace06de602 => ref VaryColors;
-        internal ref MvxColor<TypeTuple> i0c819738437d47a4bd8fe61d146afb2f => ref Series;
+        internal ref TXlsxChartSeriesList<TypeTuple> i0c819738437d47a4bd8fe61d146afb2f => ref Series;
         #endregion
     }
 }
@@ -295,13 +295,13 @@ namespace FlexCel.XlsAdapter
     internal abstract class LocationRegion : PropertyNode
     {
         internal bool Wireframe;
-        internal MvxColor<ActivityBase> Series;
+        internal TXlsxChartSeriesList<ActivityBase> Series;
         internal TXlsxBandFormat[] Formats;
 
         #region Members used under their hash names
         // Each stands for the member named in its body (the chart writer's names: wireframe, ser, bandFmts).
         internal ref bool xef14a192483244d89d67af098fb222f2 => ref Wireframe;
-        internal ref MvxColor<ActivityBase> rb792188f0d784eafae32c10a012a69a9 => ref Series;
+        internal ref TXlsxChartSeriesList<ActivityBase> rb792188f0d784eafae32c10a012a69a9 => ref Series;
         internal ref TXlsxBandFormat[] x0014df686e0e4b619833e46acf026e73 => ref Formats;
         #endregion
 
@@ -355,7 +355,7 @@ namespace FlexCel.XlsAdapter
         {
             if (Series == null)
             {
-                Series = new MvxColor<ActivityBase>();
+                Series = new TXlsxChartSeriesList<ActivityBase>();
             }
             Series.WithModel(new ActivityBase());
         }
@@ -412,7 +412,7 @@ namespace FlexCel.XlsAdapter
     internal class PintaCanvas : PropertyNode
     {
         internal bool VaryColors;
-        internal MvxColor<SubDestination> Series;
+        internal TXlsxChartSeriesList<SubDestination> Series;
         internal bool ShowNegative;
         internal bool Is3D;
         internal TXlsxBubbleSizeKind SizeRepresents;
@@ -457,7 +457,7 @@ namespace FlexCel.XlsAdapter
         {
             if (Series == null)
             {
-                Series = new MvxColor<SubDestination>();
+                Series = new TXlsxChartSeriesList<SubDestination>();
             }
             Series.WithModel(new SubDestination());
         }
@@ -479,12 +479,12 @@ namespace FlexCel.XlsAdapter
         // Each stands for the member named in its body: the chart writer's (TXlsxChartWriter.Construct) and the
         // chart reader's (TXlsxChartReader.CreateGet) names.
         internal ref bool w1e3ac9fcae484fae9385ecd0bd40fb0b => ref VaryColors;
-        internal ref MvxColor<SubDestination> c62a23b674fdd4070a703264f9dd2bfda => ref Series;
+        internal ref TXlsxChartSeriesList<SubDestination> c62a23b674fdd4070a703264f9dd2bfda => ref Series;
         internal ref double y1ad1d0b3b7a2498bbfeffa57e6080443 => ref Scale;
         internal ref bool h15596f9898c94eacb51d1e60eb969210 => ref ShowNegative;
         internal ref TXlsxBubbleSizeKind sb227c49777bd423eb414d4c505753309 => ref SizeRepresents;
         internal ref bool varyColors => ref VaryColors;
-        internal ref MvxColor<SubDestination> data => ref Series;
+        internal ref TXlsxChartSeriesList<SubDestination> data => ref Series;
         internal ref bool bubble3D => ref Is3D;
         internal ref double bubbleScale => ref Scale;
         internal ref bool showNegBubbles => ref ShowNegative;

@@ -13,7 +13,7 @@ namespace FlexCel.XlsAdapter
 		internal bool VaryColors;
 
 		/// <summary>The series of the group, or null when it has none.</summary>
-		internal MvxColor<OtherSource> Series;
+		internal TXlsxChartSeriesList<OtherSource> Series;
 		#endregion
 
 		protected RecurExpr() : base(TChartType.Pie) { }
@@ -48,7 +48,7 @@ namespace FlexCel.XlsAdapter
 		{
 			if (Series == null)
 			{
-				Series = new MvxColor<OtherSource>();
+				Series = new TXlsxChartSeriesList<OtherSource>();
 			}
 			Series.WithModel(new OtherSource());
 		}
@@ -72,7 +72,7 @@ namespace FlexCel.XlsAdapter
 		internal ref bool t0638394464e746a587c879db8abdc65c => ref VaryColors;
 		internal ref bool values => ref VaryColors;
 		internal ref bool GetPopularThemes => ref VaryColors;
-		internal ref MvxColor<OtherSource> qee2c47a95ba5477d8ae3a4e8700968bb => ref Series;
+		internal ref TXlsxChartSeriesList<OtherSource> qee2c47a95ba5477d8ae3a4e8700968bb => ref Series;
 		#endregion
 	}
 }

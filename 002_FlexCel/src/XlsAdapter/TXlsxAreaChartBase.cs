@@ -33,7 +33,7 @@ internal abstract class TXlsxAreaChartBase : PropertyNode
 
     internal FlexCel.Core.TStackedMode StackedMode;
     internal bool VaryColors;
-    internal MvxColor<LispReader> Series;
+    internal TXlsxChartSeriesList<LispReader> Series;
     internal FlexCel.Core.TObjectProperties Properties;
 
     #region Members used under other names
@@ -45,7 +45,7 @@ internal abstract class TXlsxAreaChartBase : PropertyNode
     internal ref bool yd44000f76fd84e7d9d17dde400181d05 => ref VaryColors;
     internal ref bool handlebarsFix => ref VaryColors;
     internal ref bool Overlap => ref VaryColors;
-    internal ref MvxColor<LispReader> pa151dd8e23174952bf4360bcc124e841 => ref Series;
+    internal ref TXlsxChartSeriesList<LispReader> pa151dd8e23174952bf4360bcc124e841 => ref Series;
     internal ref FlexCel.Core.TObjectProperties l672349c041f64eca8a7ddfa2116994e8 => ref Properties;
     internal ref FlexCel.Core.TObjectProperties modulenamePath => ref Properties;
     internal ref FlexCel.Core.TObjectProperties SeriesLines => ref Properties;
@@ -71,7 +71,7 @@ internal abstract class TXlsxAreaChartBase : PropertyNode
     {
         if (Series is null)
         {
-            Series = new MvxColor<LispReader>();
+            Series = new TXlsxChartSeriesList<LispReader>();
         }
 
         Series.WithModel(new LispReader());

@@ -154,9 +154,9 @@ namespace FlexCel.XlsAdapter
 		/// The series collection is created on the first series, so a group with no ser elements
 		/// keeps it null.
 		/// </summary>
-		private void GetGridFS(ref MvxColor<SubDestination> imaginary)
+		private void GetGridFS(ref TXlsxChartSeriesList<SubDestination> imaginary)
 		{
-			if (imaginary == null) imaginary = new MvxColor<SubDestination>();
+			if (imaginary == null) imaginary = new TXlsxChartSeriesList<SubDestination>();
 
 			SubDestination ser = imaginary.WithModel(new SubDestination());
 			EventsEmitted(ser);

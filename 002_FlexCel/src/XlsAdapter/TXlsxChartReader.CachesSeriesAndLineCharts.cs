@@ -623,11 +623,11 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		private void ToCapiKeyBlob(ref MvxColor<PlainScript> e)
+		private void ToCapiKeyBlob(ref TXlsxChartSeriesList<PlainScript> e)
 		{
 			// The series collection is created lazily on the first ser element, and each ser adds
 			// one new PlainScript.
-			if (e == null) e = new MvxColor<PlainScript>();
+			if (e == null) e = new TXlsxChartSeriesList<PlainScript>();
 			var c = e.WithModel(new PlainScript());
 			CastTest(c);
 

@@ -134,11 +134,11 @@ namespace FlexCel.XlsAdapter
         /// The series list is created only when the first series arrives. A chart with no "ser"
         /// child keeps a null list, so code reading it must allow for null.
         /// </summary>
-        private void GenShiftMask(ref MvxColor<RawConnection> seriesList)
+        private void GenShiftMask(ref TXlsxChartSeriesList<RawConnection> seriesList)
         {
             if (seriesList == null)
             {
-                seriesList = new MvxColor<RawConnection>();
+                seriesList = new TXlsxChartSeriesList<RawConnection>();
             }
             // WithModel returns the series it stores, and the child elements are then read into
             // that same object.
@@ -256,11 +256,11 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        private void MarkType(ref MvxColor<NodeSubsystems> seriesList)
+        private void MarkType(ref TXlsxChartSeriesList<NodeSubsystems> seriesList)
         {
             if (seriesList == null)
             {
-                seriesList = new MvxColor<NodeSubsystems>();
+                seriesList = new TXlsxChartSeriesList<NodeSubsystems>();
             }
             NodeSubsystems series = seriesList.WithModel(new NodeSubsystems());
             RepairDatabase(series);
@@ -367,11 +367,11 @@ namespace FlexCel.XlsAdapter
         /// <summary>
         /// The list is created lazily, in the same way as in GenShiftMask.
         /// </summary>
-        private void CreatePartial(ref MvxColor<OtherSource> seriesList)
+        private void CreatePartial(ref TXlsxChartSeriesList<OtherSource> seriesList)
         {
             if (seriesList == null)
             {
-                seriesList = new MvxColor<OtherSource>();
+                seriesList = new TXlsxChartSeriesList<OtherSource>();
             }
             OtherSource series = seriesList.WithModel(new OtherSource());
             TryHandle(series);
@@ -572,11 +572,11 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        private void TestEqual(ref MvxColor<TypeTuple> seriesList)
+        private void TestEqual(ref TXlsxChartSeriesList<TypeTuple> seriesList)
         {
             if (seriesList == null)
             {
-                seriesList = new MvxColor<TypeTuple>();
+                seriesList = new TXlsxChartSeriesList<TypeTuple>();
             }
             TypeTuple series = seriesList.WithModel(new TypeTuple());
             GetJobListener(series);
@@ -890,11 +890,11 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        private void NewDocument(ref MvxColor<ActivityBase> seriesList)
+        private void NewDocument(ref TXlsxChartSeriesList<ActivityBase> seriesList)
         {
             if (seriesList == null)
             {
-                seriesList = new MvxColor<ActivityBase>();
+                seriesList = new TXlsxChartSeriesList<ActivityBase>();
             }
             ActivityBase series = seriesList.WithModel(new ActivityBase());
             TestPolygon3D(series);

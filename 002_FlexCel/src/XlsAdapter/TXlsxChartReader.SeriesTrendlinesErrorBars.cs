@@ -55,7 +55,7 @@ private FlexCel.Core.TStackedMode TryGetHistory() { string value = dataReader.Ge
 /// The series list is created on first use, so the first ser child both creates the list and adds
 /// the first series.
 /// </summary>
-private void TestFileExists ( ref MvxColor<LispReader> seriesList) {  if (seriesList == null) { seriesList = new MvxColor<LispReader>();
+private void TestFileExists ( ref TXlsxChartSeriesList<LispReader> seriesList) {  if (seriesList == null) { seriesList = new TXlsxChartSeriesList<LispReader>();
  } LispReader series = seriesList.WithModel (new LispReader());
 ListFromYaml (series); }
 /// <summary>

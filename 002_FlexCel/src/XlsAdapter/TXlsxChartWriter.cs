@@ -1057,7 +1057,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        private void GetSetter(MvxColor<LispReader> data)
+        private void GetSetter(TXlsxChartSeriesList<LispReader> data)
         {
             if (data == null) return;
 
@@ -1699,7 +1699,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        private void ToSpinOrbitals(MvxColor<TypeTuple> data)
+        private void ToSpinOrbitals(TXlsxChartSeriesList<TypeTuple> data)
         {
             if (data == null) return;
 
@@ -1825,7 +1825,7 @@ namespace FlexCel.XlsAdapter
             OrderMembers("dropLines", data.v0a1626c5326145a481de2bacbee3d04f);
         }
 
-        private void TestIdLength(MvxColor<PlainScript> data)
+        private void TestIdLength(TXlsxChartSeriesList<PlainScript> data)
         {
             if (data == null) return;
 
@@ -1889,7 +1889,7 @@ namespace FlexCel.XlsAdapter
             Backpatch(data.q0a518714d42f4766ad0ca6a582889a7e, true, true);
         }
 
-        private void MinusOperator(MvxColor<OtherSource> data)
+        private void MinusOperator(TXlsxChartSeriesList<OtherSource> data)
         {
             if (data == null) return;
 
@@ -2055,7 +2055,7 @@ namespace FlexCel.XlsAdapter
         }
 
 
-        private void HandleAwait(MvxColor<RawConnection> data)
+        private void HandleAwait(TXlsxChartSeriesList<RawConnection> data)
         {
             if (data == null) return;
 
@@ -2119,7 +2119,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        private void GenAssignLocal(MvxColor<NodeSubsystems> data)
+        private void GenAssignLocal(TXlsxChartSeriesList<NodeSubsystems> data)
         {
             if (data == null) return;
 
@@ -2170,7 +2170,7 @@ namespace FlexCel.XlsAdapter
             DeleteTestCase(data.x0014df686e0e4b619833e46acf026e73);
         }
 
-        private void AddLeaseAction(MvxColor<ActivityBase> data)
+        private void AddLeaseAction(TXlsxChartSeriesList<ActivityBase> data)
         {
             if (data == null) return;
 
@@ -2263,7 +2263,7 @@ namespace FlexCel.XlsAdapter
             context.BothWays();
         }
 
-        private void EnterReadLock(MvxColor<SubDestination> data)
+        private void EnterReadLock(TXlsxChartSeriesList<SubDestination> data)
         {
             if (data == null) return;
 

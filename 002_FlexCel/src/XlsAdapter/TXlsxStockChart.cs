@@ -8,7 +8,7 @@ namespace FlexCel.XlsAdapter
 	/// </summary>
 	internal class TXlsxStockChart : PropertyNode
 	{
-		internal MvxColor<PlainScript> Series;
+		internal TXlsxChartSeriesList<PlainScript> Series;
 		internal FlexCel.Core.TObjectProperties DropLines;
 		internal FlexCel.Core.TObjectProperties HiLowLines;
 		internal WebPair UpDownBars;
@@ -48,7 +48,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		public override void MouseUp()
 		{
-			if (Series == null) Series = new MvxColor<PlainScript>();
+			if (Series == null) Series = new TXlsxChartSeriesList<PlainScript>();
 			Series.WithModel(new PlainScript());
 		}
 
@@ -67,7 +67,7 @@ namespace FlexCel.XlsAdapter
 
 		#region Members used under their hash names
 		// Each stands for the member named in its body.
-		internal ref MvxColor<PlainScript> a90bf0ca2d2f1492fa35173dcae1fa0bb => ref Series;
+		internal ref TXlsxChartSeriesList<PlainScript> a90bf0ca2d2f1492fa35173dcae1fa0bb => ref Series;
 		internal ref FlexCel.Core.TObjectProperties r725bac1b64bd4650b64ddb900f0c03aa => ref DropLines;
 		internal ref FlexCel.Core.TObjectProperties l3a459469077b42fca59f5ced7acebb48 => ref HiLowLines;
 		internal ref WebPair ubc1cda94b138434aa2e562fd9048e7cf => ref UpDownBars;

@@ -9,7 +9,7 @@ using FlexCel.Drawing;
 
 namespace FlexCel.XlsAdapter
 {
-    internal class MvxColor<T> where T: TXlsxChartSeries
+    internal class TXlsxChartSeriesList<T> where T: TXlsxChartSeries
     {
 
         #region Variables
@@ -35,9 +35,9 @@ namespace FlexCel.XlsAdapter
         /// <summary>
         /// Clones this structure.
         /// </summary>
-        public MvxColor<T> CastAs()
+        public TXlsxChartSeriesList<T> CastAs()
         {
-            MvxColor<T> result = new MvxColor<T>();
+            TXlsxChartSeriesList<T> result = new TXlsxChartSeriesList<T>();
             if (Items != null)
             {
                 for (int i = 0; i < Items.Count; i++)

@@ -23,7 +23,7 @@ namespace FlexCel.XlsAdapter
                     {
                         // The first value is the base word at offset 2 plus the cursor, so the
                         // entries are numbered in order.
-                        ComLogManager ret = checked(new ComLogManager(CreateMatch(2) + AssignSym, Secure.GetCORVersion(CreateMatch(4 + AssignSym * 2)), PropertyRule.BlockSize));
+                        ComLogManager ret = checked(new ComLogManager(CreateMatch(2) + AssignSym, Secure.GetCORVersion(CreateMatch(4 + AssignSym * 2)), THorizontalPageBreakList.BlockSize));
                         AssignSym = checked(AssignSym + 1);
                         return ret;
                     }

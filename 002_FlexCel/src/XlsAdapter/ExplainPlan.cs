@@ -32,7 +32,7 @@ namespace FlexCel.XlsAdapter
 	/// <summary>
 	/// Reads records from a stream and parses them.
 	/// </summary>
-	internal sealed class ExplainPlan: PropertyRule
+	internal sealed class ExplainPlan: THorizontalPageBreakList
 	{
 		private Encoding InsertionPoint;
 		private GoodSource Fileid;

@@ -10,7 +10,7 @@ namespace FlexCel.XlsAdapter
     {
         internal LambdaBase Source;
         internal NDebugger SetKW;
-        internal PropertyRule SeqRange1;
+        internal THorizontalPageBreakList SeqRange1;
         internal SignInDialog HorzPadding;
         internal TSheetPageSetup Event5;
         internal InputTypeModel NumberOfJobs;
@@ -19,7 +19,7 @@ namespace FlexCel.XlsAdapter
         {
             Source = source;
             SetKW = new NDebugger();
-            SeqRange1 = new PropertyRule();
+            SeqRange1 = new THorizontalPageBreakList();
             HorzPadding = new SignInDialog();
             Event5 = new TSheetPageSetup();
             NumberOfJobs = new InputTypeModel();

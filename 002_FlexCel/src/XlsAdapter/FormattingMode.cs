@@ -158,11 +158,11 @@ namespace FlexCel.XlsAdapter
 		{
 			get
 			{
-				// This is true only for a main formula with exactly one token of type PropertyRule
+				// This is true only for a main formula with exactly one token of type THorizontalPageBreakList
 				// or NLogger.
 				if (ReqArity == null || ReqArity.Maximumspeed == null || ReqArity.Maximumspeed.PostComments != 1) return false;
 				ProjectFile p = ReqArity.Maximumspeed.Equality2(0);
-				return (p is PropertyRule) || (p is NLogger);
+				return (p is THorizontalPageBreakList) || (p is NLogger);
 			}
 		}
 

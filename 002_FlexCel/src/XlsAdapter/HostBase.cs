@@ -23,7 +23,7 @@ namespace FlexCel.XlsAdapter
         public OrMatcher MachineKeyImpl;
         public TimerType ReplyIndex;
         public CookieValue ClientJoin;
-        public PropertyRule Dialog;
+        public THorizontalPageBreakList Dialog;
         public SignInDialog UserGuid;
 
         /// <summary>
@@ -38,7 +38,7 @@ namespace FlexCel.XlsAdapter
             MachineKeyImpl.ToMongoCommit();
 
 
-            Dialog = new PropertyRule();
+            Dialog = new THorizontalPageBreakList();
 
             UserGuid = new SignInDialog();
 
@@ -59,7 +59,7 @@ namespace FlexCel.XlsAdapter
             clone.ClientJoin = (CookieValue)TBaseRecord.CopyOrNull(ClientJoin, webApiActivity);
 
 
-            clone.Dialog = new PropertyRule();
+            clone.Dialog = new THorizontalPageBreakList();
             clone.Dialog.RemapNormal(Dialog);
 
 

@@ -344,7 +344,7 @@ namespace FlexCel.XlsAdapter
                     if (cf.CheckRed.SelectLambda != 5) return false;
                     if (cf.CheckRed.GetNext(0).EventFilter != TryFinally.MetaWrite) return false;
                     if (!(cf.CheckRed.GetNext(1) is OpenCommand)) return false;
-                    if (!(cf.CheckRed.GetNext(2) is PropertyRule)) return false;
+                    if (!(cf.CheckRed.GetNext(2) is THorizontalPageBreakList)) return false;
                     if (!(cf.CheckRed.GetNext(3) is DMDSLBase)) return false; 
                     if (!(cf.CheckRed.GetNext(4) is ErrorLogger)) return false;
 
@@ -358,7 +358,7 @@ namespace FlexCel.XlsAdapter
                     if (cf.CheckRed.SelectLambda != 4) return false;
                     if (cf.CheckRed.GetNext(0).EventFilter != TryFinally.MetaWrite) return false;			
                     if (!(cf.CheckRed.GetNext(1) is OpenCommand)) return false;
-                    if (!(cf.CheckRed.GetNext(2) is PropertyRule)) return false;
+                    if (!(cf.CheckRed.GetNext(2) is THorizontalPageBreakList)) return false;
                     if (!(cf.CheckRed.GetNext(3) is DMDSLBase)) return false; 
 
 					cf.CommandTexts = TConditionalFormatKind.NotContainsText;

@@ -7,13 +7,13 @@ namespace FlexCel.XlsAdapter
 	/// the xls file as one record of at most 1026 breaks. The vertical page breaks are
 	/// <see cref="SignInDialog"/>.
 	/// </summary>
-	internal class PropertyRule: FakeChrome<TPageBreak>
+	internal class THorizontalPageBreakList: FakeChrome<TPageBreak>
 	{
 		#region Constructors
 		///<summary>
 		/// Creates a new, empty list.
 		///</summary>
-		internal PropertyRule(): base(1026, new TPageBreak(0, 0, 0, false, false))
+		internal THorizontalPageBreakList(): base(1026, new TPageBreak(0, 0, 0, false, false))
 		{
 			DateOfBirthRow = 27;
 		}
@@ -139,7 +139,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Adds a copy of every break of <paramref name="aSourceList"/>.
 		/// </summary>
-		internal void RemapNormal(PropertyRule aSourceList)
+		internal void RemapNormal(THorizontalPageBreakList aSourceList)
 		{
 			if (aSourceList == null) return;
 			// Copying a list into itself would grow it while it is read.

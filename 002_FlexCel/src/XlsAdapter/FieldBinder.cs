@@ -11,7 +11,7 @@ namespace FlexCel.XlsAdapter
         internal LambdaBase Source;
         internal NDebugger SetKW;
         internal THorizontalPageBreakList SeqRange1;
-        internal SignInDialog HorzPadding;
+        internal TVerticalPageBreakList HorzPadding;
         internal TSheetPageSetup Event5;
         internal InputTypeModel NumberOfJobs;
 
@@ -20,7 +20,7 @@ namespace FlexCel.XlsAdapter
             Source = source;
             SetKW = new NDebugger();
             SeqRange1 = new THorizontalPageBreakList();
-            HorzPadding = new SignInDialog();
+            HorzPadding = new TVerticalPageBreakList();
             Event5 = new TSheetPageSetup();
             NumberOfJobs = new InputTypeModel();
         }

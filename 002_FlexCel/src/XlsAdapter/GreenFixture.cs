@@ -322,12 +322,12 @@ namespace FlexCel.XlsAdapter
 				// SaveStreamHead. The 0x2xx variants use GetSingleton.
 				case 0x00000001:
 					SaveStreamHead(NextInChain, UseRegexText);
-					PageBlobSize.DoesNotMatch(NextInChain, SignInDialog.CompileContext);
+					PageBlobSize.DoesNotMatch(NextInChain, TVerticalPageBreakList.CompileContext);
 					break;
 
 				case 0x00000201:
 					GetSingleton(NextInChain, UseRegexText);
-					PageBlobSize.DoesNotMatch(NextInChain, SignInDialog.CompileContext);
+					PageBlobSize.DoesNotMatch(NextInChain, TVerticalPageBreakList.CompileContext);
 					break;
 
 				case 0x00000005:

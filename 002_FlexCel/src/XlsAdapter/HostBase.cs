@@ -24,7 +24,7 @@ namespace FlexCel.XlsAdapter
         public TimerType ReplyIndex;
         public CookieValue ClientJoin;
         public THorizontalPageBreakList Dialog;
-        public SignInDialog UserGuid;
+        public TVerticalPageBreakList UserGuid;
 
         /// <summary>
         /// MachineKeyImpl is called before anything is assigned to it, so this works only if
@@ -40,7 +40,7 @@ namespace FlexCel.XlsAdapter
 
             Dialog = new THorizontalPageBreakList();
 
-            UserGuid = new SignInDialog();
+            UserGuid = new TVerticalPageBreakList();
 
         }
 
@@ -64,7 +64,7 @@ namespace FlexCel.XlsAdapter
 
 
 
-            clone.UserGuid = new SignInDialog();
+            clone.UserGuid = new TVerticalPageBreakList();
             clone.UserGuid.AsInterfaces(UserGuid);
 
             return clone;

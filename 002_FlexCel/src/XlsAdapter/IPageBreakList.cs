@@ -2,7 +2,7 @@ namespace FlexCel.XlsAdapter
 {
 	/// <summary>
 	/// A list of page breaks of a sheet (<see cref="FakeChrome{T}"/>: the horizontal breaks of
-	/// <see cref="THorizontalPageBreakList"/> and the vertical ones of <see cref="SignInDialog"/>), as the xlsx reader adds
+	/// <see cref="THorizontalPageBreakList"/> and the vertical ones of <see cref="TVerticalPageBreakList"/>), as the xlsx reader adds
 	/// to it and the xlsx writer reads it.
 	/// </summary>
 	internal interface IPageBreakList

@@ -5,7 +5,7 @@ namespace FlexCel.XlsAdapter
 	/// <summary>
 	/// The horizontal page breaks of a sheet (breaks after a row), kept sorted by row and written to
 	/// the xls file as one record of at most 1026 breaks. The vertical page breaks are
-	/// <see cref="SignInDialog"/>.
+	/// <see cref="TVerticalPageBreakList"/>.
 	/// </summary>
 	internal class THorizontalPageBreakList: FakeChrome<TPageBreak>
 	{
@@ -90,7 +90,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Moves the breaks at or after <paramref name="aDestRow"/> down by <paramref name="aRowCount"/> rows inserted
 		/// there; a break at that row that goes after it stays, as the vertical list
-		/// (<see cref="SignInDialog.MoveToRVA"/>) does with columns.
+		/// (<see cref="TVerticalPageBreakList.MoveToRVA"/>) does with columns.
 		/// </summary>
 		internal void MoveToRVA(int aDestRow, int aRowCount)
 		{
@@ -106,7 +106,7 @@ namespace FlexCel.XlsAdapter
 
 		/// <summary>
 		/// Removes the breaks inside the <paramref name="aRowCount"/> rows deleted at <paramref name="aSheetRow"/> and moves
-		/// those after them up, as <see cref="SignInDialog.MyClassCleanup"/> does with columns.
+		/// those after them up, as <see cref="TVerticalPageBreakList.MyClassCleanup"/> does with columns.
 		/// </summary>
 		internal void MyClassCleanup(int aSheetRow, int aRowCount)
 		{
@@ -123,7 +123,7 @@ namespace FlexCel.XlsAdapter
 
 		/// <summary>
 		/// Adds the breaks of a HORIZONTALPAGEBREAKS record as read from a file, keeping the list
-		/// sorted and skipping rows that have a break already, as <see cref="SignInDialog"/> does with
+		/// sorted and skipping rows that have a break already, as <see cref="TVerticalPageBreakList"/> does with
 		/// the vertical ones.
 		/// </summary>
 		internal void LogProc(EngineFactory record)

@@ -2,14 +2,14 @@ using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter
 {
-	internal class SignInDialog: FakeChrome<TPageBreak>
+	internal class TVerticalPageBreakList: FakeChrome<TPageBreak>
 	{
 
 		#region Constructors
 		///<summary>
 		/// Creates a new instance of the list.
 		///</summary>
-		internal SignInDialog(): base(1023, new TPageBreak(0, 0, 0, false, false))
+		internal TVerticalPageBreakList(): base(1023, new TPageBreak(0, 0, 0, false, false))
 		{
 			DateOfBirthRow = 26;
 		}
@@ -90,7 +90,7 @@ namespace FlexCel.XlsAdapter
 		}
 		#endregion
 
-		internal void AsInterfaces(SignInDialog aSourceList)
+		internal void AsInterfaces(TVerticalPageBreakList aSourceList)
 		{
 			if (aSourceList == null) return;
 			// Copying a list into itself would grow it while it is read, so that case throws.

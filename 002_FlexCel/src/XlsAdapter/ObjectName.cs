@@ -325,7 +325,7 @@ namespace FlexCel.XlsAdapter
                 double ytwips = ExcelMetrics.RowMultDisplay(xls) * 100.0 / 72.0;
                 double xtwips = ExcelMetrics.ColMultDisplay(xls) * 100.0 / 72.0;
 
-                MvxTraceTrace aft_cr = new MvxTraceTrace();
+                TXlsxChartWall aft_cr = new TXlsxChartWall();
                 for (int i = minRow; i <= maxRow; i++)
                 {
                     if (!AllowAccess(i)) continue;
@@ -441,7 +441,7 @@ namespace FlexCel.XlsAdapter
         /// height. Balanced splits it evenly. Any other mode gives it all to the row picked by
         /// AppendHeader.
         /// </summary>
-        private void QueueResize(ExcelFile xlsSource, TAutofitMerged adjustTags, MvxTraceTrace aft_cr, bool biffOnly, bool friendly, double grouped, int eventtype, int min_ht, int max_ht)
+        private void QueueResize(ExcelFile xlsSource, TAutofitMerged adjustTags, TXlsxChartWall aft_cr, bool biffOnly, bool friendly, double grouped, int eventtype, int min_ht, int max_ht)
         {
             for (int i = 0; i < aft_cr.Count; i++)
             {
@@ -512,7 +512,7 @@ namespace FlexCel.XlsAdapter
                 double ytwips = ExcelMetrics.RowMultDisplay(xls) * 100.0 / 72.0;
                 double xtwips = ExcelMetrics.ColMultDisplay(xls) * 100.0 / 72.0;
 
-                MvxTraceTrace aft_cr = new MvxTraceTrace();
+                TXlsxChartWall aft_cr = new TXlsxChartWall();
 
                 for (int i = FullTime; i <= CompaniesSource; i++)
                 {
@@ -554,7 +554,7 @@ namespace FlexCel.XlsAdapter
         /// 0 or less, or past RowCount, becomes RowCount. Empty strings are skipped. With getFont
         /// set, text values are skipped as well, so only numbers, dates and similar values count.
         /// </summary>
-        private void RenderString(ExcelFile xls, int ws, int ns, bool deleteEmptyCells, bool unFade, int wd, OverridesFor sv, double xtwips, double ytwips, bool getFont, double VerticalAlignment, int baseFontSize, int FREQUENCY, int ClaimParams, MvxTraceTrace aft_cr)
+        private void RenderString(ExcelFile xls, int ws, int ns, bool deleteEmptyCells, bool unFade, int wd, OverridesFor sv, double xtwips, double ytwips, bool getFont, double VerticalAlignment, int baseFontSize, int FREQUENCY, int ClaimParams, TXlsxChartWall aft_cr)
         {
             int mxlen = 0;
 
@@ -616,7 +616,7 @@ namespace FlexCel.XlsAdapter
         /// Column counterpart of QueueResize. Hidden columns that are not outlined are not counted,
         /// and in Balanced mode the remainder goes to the rightmost column.
         /// </summary>
-        private void OnTimerElapsed(ExcelFile xlsSource, TAutofitMerged adjustTags, MvxTraceTrace aft_cr, bool biffOnly, double grouped, int eventtype, int min_ht, int max_ht)
+        private void OnTimerElapsed(ExcelFile xlsSource, TAutofitMerged adjustTags, TXlsxChartWall aft_cr, bool biffOnly, double grouped, int eventtype, int min_ht, int max_ht)
         {
             for (int i = 0; i < aft_cr.Count; i++)
             {

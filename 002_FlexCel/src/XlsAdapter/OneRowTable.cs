@@ -14,9 +14,9 @@ namespace FlexCel.XlsAdapter
         internal Boolean? VerticalFontLayout;
 		internal TXlsxPivotFormats pageStatus;
 		internal TwitterConfig distributeTrigger;
-        internal MvxTraceTrace RightBuffer;
-        internal MvxTraceTrace HandlerCtors;
-        internal MvxTraceTrace ParentList;
+        internal TXlsxChartWall RightBuffer;
+        internal TXlsxChartWall HandlerCtors;
+        internal TXlsxChartWall ParentList;
         internal TPlotArea CLIHeader;
         internal SeatUpdated ChartLegend;
         internal bool ValueNames;
@@ -146,9 +146,9 @@ namespace FlexCel.XlsAdapter
         internal ref Boolean? i1b1801cd7bcd47ab85f6b3ec1dc10308 => ref VerticalFontLayout;
         internal ref TXlsxPivotFormats v470735a74ae74c368fa586738d582521 => ref pageStatus;
         internal ref TwitterConfig nf4d4288358f4402b9c0015b1f716fdd1 => ref distributeTrigger;
-        internal ref MvxTraceTrace c72a019eea81e4d3e82023212920d3f94 => ref RightBuffer;
-        internal ref MvxTraceTrace c9e054628738749a68e7eb150c95b4b45 => ref HandlerCtors;
-        internal ref MvxTraceTrace mee0539774e864d5ba0776df6261f30e0 => ref ParentList;
+        internal ref TXlsxChartWall c72a019eea81e4d3e82023212920d3f94 => ref RightBuffer;
+        internal ref TXlsxChartWall c9e054628738749a68e7eb150c95b4b45 => ref HandlerCtors;
+        internal ref TXlsxChartWall mee0539774e864d5ba0776df6261f30e0 => ref ParentList;
         internal ref SeatUpdated f7fd9a38339494c00b6ba326d60f37b70 => ref ChartLegend;
         internal ref bool xed5526ddc9ab4bc19cd33ae70c73578b => ref ValueNames;
         internal ref TPlotEmptyCells s62bab3f38bfe4aa3ab73cfe121dad44b => ref PlotEmptyCells;
@@ -157,9 +157,9 @@ namespace FlexCel.XlsAdapter
         internal ref SeatUpdated Legend => ref ChartLegend;
         internal ref OrderDetail Title => ref Background;
         internal ref Boolean? AutoTitleDeleted => ref VerticalFontLayout;
-        internal ref MvxTraceTrace Floor => ref RightBuffer;
-        internal ref MvxTraceTrace SideWall => ref HandlerCtors;
-        internal ref MvxTraceTrace BackWall => ref ParentList;
+        internal ref TXlsxChartWall Floor => ref RightBuffer;
+        internal ref TXlsxChartWall SideWall => ref HandlerCtors;
+        internal ref TXlsxChartWall BackWall => ref ParentList;
         internal ref TPlotEmptyCells StatusErros => ref PlotEmptyCells;
 
         /// <summary>

@@ -159,7 +159,7 @@ namespace FlexCel.XlsAdapter
 			// is wrapped as BsonException.
 			if (num == 10)
 			{
-				FindNextText.Exclude(new MvxTraceTrace(num, array, (MongoGridFS)null));
+				FindNextText.Exclude(new TXlsxChartWall(num, array, (MongoGridFS)null));
 				Groups--;
 			}
 			else if (num != 2057)
@@ -216,13 +216,13 @@ namespace FlexCel.XlsAdapter
             {
                 case 10:
                     {
-                        MvxTraceTrace MvxTraceTrace = new MvxTraceTrace(num, array, b3);
+                        TXlsxChartWall TXlsxChartWall = new TXlsxChartWall(num, array, b3);
                         if (NotIgnored)
                         {
-                            Chunk.GetSPPRounds(MvxTraceTrace);
+                            Chunk.GetSPPRounds(TXlsxChartWall);
                             break;
                         }
-                        Chunk.FromUInt32(MvxTraceTrace);
+                        Chunk.FromUInt32(TXlsxChartWall);
                         break;
                     }
                 case 96:

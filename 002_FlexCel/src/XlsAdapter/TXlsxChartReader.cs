@@ -588,7 +588,7 @@ namespace FlexCel.XlsAdapter
         /// The surface stays null for an empty element. Thickness, shape properties and picture
         /// options are each optional.
         /// </summary>
-        private void WithProfile(out MvxTraceTrace surface)
+        private void WithProfile(out TXlsxChartWall surface)
         {
             surface=null;
             if (dataReader.IsEmptyElement)
@@ -598,7 +598,7 @@ namespace FlexCel.XlsAdapter
             }
             var tagName = dataReader.PopToken();
             if (!dataReader.CreateFrom()) return;
-            surface=new MvxTraceTrace();
+            surface=new TXlsxChartWall();
             while(!dataReader.UpdateTab(tagName))
             {
                 switch(dataReader.OpenIdSelector())

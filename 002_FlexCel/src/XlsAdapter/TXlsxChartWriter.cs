@@ -882,7 +882,7 @@ namespace FlexCel.XlsAdapter
             context.BothWays();
         }
 
-        private void CreateSeat(string tag, MvxTraceTrace data)
+        private void CreateSeat(string tag, TXlsxChartWall data)
         {
             if (data == null) return;
 

@@ -175,7 +175,7 @@ namespace FlexCel.XlsAdapter
 		}
 
 
-        private ChartWallOptions RangeOfNumbers(MvxTraceTrace walls)
+        private ChartWallOptions RangeOfNumbers(TXlsxChartWall walls)
         {
             if (walls == null || walls.PcPr == null) return null;
             return new ChartWallOptions(new ChartFillOptions(walls.PcPr.ShapeFill), new ChartLineOptions(walls.PcPr.ShapeBorder));

@@ -6,7 +6,7 @@ namespace FlexCel.XlsAdapter
 	/// The floor, side wall or back wall of a 3-D xlsx chart (c:floor, c:sideWall, c:backWall): its thickness, its shape
 	/// properties (fill and line), how a picture fill is laid on it, and the extensions kept as read.
 	/// </summary>
-	internal class MvxTraceTrace
+	internal class TXlsxChartWall
 	{
 		#region Parts
 		/// <summary>Thickness of the wall or floor.</summary>
@@ -26,9 +26,9 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Returns a deep copy; parts that are null stay null.
 		/// </summary>
-		internal MvxTraceTrace GetTotalBytes()
+		internal TXlsxChartWall GetTotalBytes()
 		{
-			MvxTraceTrace res = new MvxTraceTrace();
+			TXlsxChartWall res = new TXlsxChartWall();
 			res.Thickness = Thickness;
 			if (ShapeProperties != null) res.ShapeProperties = (TObjectProperties)ShapeProperties.Clone();
 			if (PictureOptions != null) res.PictureOptions = PictureOptions.DoExecuteAsGet();

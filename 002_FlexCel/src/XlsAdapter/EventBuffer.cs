@@ -9,7 +9,7 @@ namespace FlexCel.XlsAdapter
 	/// </summary>
 	internal class EventBuffer
 	{
-		private readonly VectorExpr ValueKind;
+		private readonly TErrorBarRecord ValueKind;
 		private readonly int IntValue;
 		private readonly byte[] ByteValue;
 		private readonly EventReaderEof ReaderValue;
@@ -20,20 +20,20 @@ namespace FlexCel.XlsAdapter
 		public EventBuffer(bool IsSpecial)
 		{
 			if (IsSpecial) 
-				ValueKind = VectorExpr.NgProperty;
+				ValueKind = TErrorBarRecord.NgProperty;
 			else				
-				ValueKind = VectorExpr.ShowHelpEnv;
+				ValueKind = TErrorBarRecord.ShowHelpEnv;
 		}
 
 		public EventBuffer(int aValue)
 		{
-			ValueKind = VectorExpr.OriginalDest;
+			ValueKind = TErrorBarRecord.OriginalDest;
 			IntValue = aValue;
 		}
 
 		public EventBuffer(EventReaderEof aReader)
 		{
-			ValueKind = VectorExpr.TheFactory;
+			ValueKind = TErrorBarRecord.TheFactory;
 			ReaderValue = aReader;
 		}
 
@@ -42,7 +42,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		public EventBuffer(bool aFlag, byte[] aData)
 		{
-			ValueKind = VectorExpr.Evaluated;
+			ValueKind = TErrorBarRecord.Evaluated;
 			ByteValue = aData;
 			if (aFlag) 
 				IntValue = 1;
@@ -81,7 +81,7 @@ namespace FlexCel.XlsAdapter
 		{
 			get
 			{
-				CheckKind(VectorExpr.OriginalDest);
+				CheckKind(TErrorBarRecord.OriginalDest);
 				return IntValue;
 			}
 		}
@@ -90,7 +90,7 @@ namespace FlexCel.XlsAdapter
 		{
 			get
 			{
-				CheckKind(VectorExpr.TheFactory);
+				CheckKind(TErrorBarRecord.TheFactory);
 				return ReaderValue;
 			}
 		}
@@ -100,7 +100,7 @@ namespace FlexCel.XlsAdapter
 		{
 			get
 			{
-				CheckKind(VectorExpr.Evaluated);
+				CheckKind(TErrorBarRecord.Evaluated);
 				return ByteValue;
 			}
 		}
@@ -109,7 +109,7 @@ namespace FlexCel.XlsAdapter
 		{
 			get 
 			{
-				CheckKind(VectorExpr.Evaluated);
+				CheckKind(TErrorBarRecord.Evaluated);
 				return IntValue != 0; 
 			}
 		}
@@ -118,7 +118,7 @@ namespace FlexCel.XlsAdapter
 		{
 			get
 			{
-				return ValueKind == VectorExpr.OriginalDest; 
+				return ValueKind == TErrorBarRecord.OriginalDest; 
 			}
 		}
 
@@ -126,7 +126,7 @@ namespace FlexCel.XlsAdapter
 		{
 			get
 			{
-				return ValueKind == VectorExpr.TheFactory; 
+				return ValueKind == TErrorBarRecord.TheFactory; 
 			}
 		}
 
@@ -134,7 +134,7 @@ namespace FlexCel.XlsAdapter
 		{
 			get
 			{
-				return ValueKind == VectorExpr.Evaluated; 
+				return ValueKind == TErrorBarRecord.Evaluated; 
 			}
 		}
 
@@ -142,7 +142,7 @@ namespace FlexCel.XlsAdapter
 		{
 			get
 			{
-				return ValueKind == VectorExpr.NgProperty; 
+				return ValueKind == TErrorBarRecord.NgProperty; 
 			}
 		}
 
@@ -162,19 +162,19 @@ namespace FlexCel.XlsAdapter
 			if (ValueKind != Other.ValueKind) return false;
 			switch (ValueKind)
 			{
-				case VectorExpr.ShowHelpEnv:
-					return Other.ValueKind == VectorExpr.ShowHelpEnv;
+				case TErrorBarRecord.ShowHelpEnv:
+					return Other.ValueKind == TErrorBarRecord.ShowHelpEnv;
 
-				case VectorExpr.OriginalDest:
+				case TErrorBarRecord.OriginalDest:
 					return Other.EmptyGuid && IntValue == Other.IntValue;
 
-				case VectorExpr.TheFactory:
+				case TErrorBarRecord.TheFactory:
 					return Other.Wanted && object.Equals(ReaderValue, Other.ReaderValue);
 
-				case VectorExpr.Evaluated:
+				case TErrorBarRecord.Evaluated:
 					return Other.MainBundlePath && IntValue == Other.IntValue && ByteValue == Other.ByteValue;
 
-				case VectorExpr.NgProperty:
+				case TErrorBarRecord.NgProperty:
 					return Other.Values1;
 
 				default:
@@ -190,19 +190,19 @@ namespace FlexCel.XlsAdapter
 		{
 			switch (ValueKind)
 			{
-				case VectorExpr.ShowHelpEnv:
+				case TErrorBarRecord.ShowHelpEnv:
 					return 0;
 
-				case VectorExpr.OriginalDest:
+				case TErrorBarRecord.OriginalDest:
 					return RgbFixture.Uncache(IntValue);
 
-				case VectorExpr.TheFactory:
+				case TErrorBarRecord.TheFactory:
 					return CanDragDrop.GetHashCode();
 
-				case VectorExpr.Evaluated:
+				case TErrorBarRecord.Evaluated:
 					return SummaryEvents.GetHashCode();
 
-				case VectorExpr.NgProperty:
+				case TErrorBarRecord.NgProperty:
 					return 1;
 
 				default:
@@ -211,11 +211,11 @@ namespace FlexCel.XlsAdapter
 		}
 
 
-		private void CheckKind(VectorExpr Expected)
+		private void CheckKind(TErrorBarRecord Expected)
 		{
 			if(ValueKind != Expected) 
 			{
-				FlxMessages.ThrowException(FlxErr.ErrValueIsNotOfType, QSimReset.InsertMessage(typeof(VectorExpr), Expected), QSimReset.InsertMessage(typeof(VectorExpr), ValueKind));
+				FlxMessages.ThrowException(FlxErr.ErrValueIsNotOfType, QSimReset.InsertMessage(typeof(TErrorBarRecord), Expected), QSimReset.InsertMessage(typeof(TErrorBarRecord), ValueKind));
 			}
 		}
 	}

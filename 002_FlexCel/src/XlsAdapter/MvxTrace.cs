@@ -285,7 +285,7 @@ namespace FlexCel.XlsAdapter
         private void WriteStreamAcl(EventReaderEof moduleCompiled)
         {
             // A null reference yields an empty formula, so an empty f element is still written.
-            string formula = moduleCompiled == null ? string.Empty : VectorExpr.TwoPartial(moduleCompiled.NextInSEL, 0, 0, ChartState.Tabbed.FnDo13, ChartState.Tabbed.FnDo13.HResult, FlxConsts.Max_FormulaStringConstant, true, CaseClause.OrderOfLoading);
+            string formula = moduleCompiled == null ? string.Empty : TErrorBarRecord.TwoPartial(moduleCompiled.NextInSEL, 0, 0, ChartState.Tabbed.FnDo13, ChartState.Tabbed.FnDo13.HResult, FlxConsts.Max_FormulaStringConstant, true, CaseClause.OrderOfLoading);
 
             _chartXmlWriter.GetOverlap("f", "c", false, _chartXmlWriter.NWButton.UsingVariable);
             if (formula != null)

@@ -979,7 +979,7 @@ namespace FlexCel.XlsAdapter
 					retVal = new TypeConvertKey(t, hexBin, tnRowFlags);
 					break;
 				case 4187:
-					retVal = new VectorExpr(t, hexBin, tnRowFlags);
+					retVal = new TErrorBarRecord(t, hexBin, tnRowFlags);
 					break;
 				case 4132:
 					retVal = new JsonArray(t, hexBin, tnRowFlags);

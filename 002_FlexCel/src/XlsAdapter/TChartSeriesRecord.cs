@@ -499,7 +499,7 @@ namespace FlexCel.XlsAdapter
 
                         case 4187: //ErrorBars
                             {
-                                VectorExpr er = (VectorExpr)node;
+                                TErrorBarRecord er = (TErrorBarRecord)node;
 
                                 // Horizontal and vertical bars are kept apart, so a second record
                                 // for the same direction merges into the bars built from the first
@@ -582,7 +582,7 @@ namespace FlexCel.XlsAdapter
         /// Works out the combined bar type: no earlier bars takes the record's type, and Plus
         /// together with Minus in either order becomes Both. Any other mix keeps the earlier type.
         /// </summary>
-        private static TChartErrorBarBarType EmptyIf(VectorExpr h, TChartErrorBars bars)
+        private static TChartErrorBarBarType EmptyIf(TErrorBarRecord h, TChartErrorBars bars)
         {
             TChartErrorBarBarType bType = bars == null ? TChartErrorBarBarType.None : bars.BarType;
             switch (bType)

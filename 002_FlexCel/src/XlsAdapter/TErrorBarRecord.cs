@@ -9,9 +9,9 @@ namespace FlexCel.XlsAdapter
 	/// Error-bar record: type byte at 0, error kind at 1, enabled flag at 2, value as a double at
 	/// 4.
 	/// </summary>
-	internal class VectorExpr : FieldReference
+	internal class TErrorBarRecord : FieldReference
 	{
-		internal VectorExpr(int maxStack, byte[] expressionArray, TContinueRecord table)
+		internal TErrorBarRecord(int maxStack, byte[] expressionArray, TContinueRecord table)
 			: base(maxStack, expressionArray, table)
 		{
 		}

@@ -5,7 +5,7 @@ namespace FlexCel.XlsAdapter
 {
 	internal class BigInteger
 	{
-		internal NullConstant ContainsKey;
+		internal TXlsxChartRefFormula ContainsKey;
 		internal CommitsSample Offset;
 		internal bool LPStruct;
 		internal TSeriesFormatRecord DELETE;
@@ -20,7 +20,7 @@ namespace FlexCel.XlsAdapter
 		{
 			// The shallow clone copies LPStruct; the records are then copied one by one.
 			BigInteger Copy = (BigInteger)MemberwiseClone();
-			Copy.ContainsKey = (NullConstant)(OrderDtoString.WithDefault(this.ContainsKey, CurrentSchemas));
+			Copy.ContainsKey = (TXlsxChartRefFormula)(OrderDtoString.WithDefault(this.ContainsKey, CurrentSchemas));
 			Copy.Offset = (CommitsSample)(OrderDtoString.WithDefault(this.Offset, CurrentSchemas));
 			Copy.DELETE = (TSeriesFormatRecord)(OrderDtoString.WithDefault(this.DELETE, CurrentSchemas));
             Copy.Timers = Timers.CreateResult(CurrentSchemas);

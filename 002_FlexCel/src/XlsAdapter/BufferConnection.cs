@@ -519,7 +519,7 @@ namespace FlexCel.XlsAdapter
 
         internal abstract void ExecuteHook(SystemMessage TextBackground, bool LayoutName);
 
-        internal abstract NullConstant MovePosition();
+        internal abstract TXlsxChartRefFormula MovePosition();
 
 		internal abstract void MixinImportant(DatePrompt ServerCount, int Pooled, string UserStateId, ListBlobEntry RequiredText);
 

@@ -8,7 +8,7 @@ namespace FlexCel.XlsAdapter
 	/// </summary>
 	internal abstract class FileActions
 	{
-		internal NullConstant i4b374617dd714d5a92368b5fb777c1da;
+		internal TXlsxChartRefFormula i4b374617dd714d5a92368b5fb777c1da;
 		public TKeptXmlElementList t90b924b828924844a754c118d9685d62;
 
 		protected FileActions()

@@ -1113,7 +1113,7 @@ namespace FlexCel.XlsAdapter
             AllowMutiple.Regions = Buttons;
         }
 
-        internal void AddBefore(NullConstant AString)
+        internal void AddBefore(TXlsxChartRefFormula AString)
         {
             AllowMutiple.Reflect = AString;
         }

@@ -605,7 +605,7 @@ namespace FlexCel.XlsAdapter
             return new object[] { Tx.rf985c87dcec1420ba20cb80c3d437e1d };
         }
 
-        private static object LoadCardJson(NullConstant formula, ExcelFile xls, int sheet, bool getFormats, ref string[] formats, bool isCategory, ref bool allText, bool includeHidden, out bool hidden, bool asArray)
+        private static object LoadCardJson(TXlsxChartRefFormula formula, ExcelFile xls, int sheet, bool getFormats, ref string[] formats, bool isCategory, ref bool allText, bool includeHidden, out bool hidden, bool asArray)
         {
             hidden = false;
             // A missing formula returns null with hidden set to false, instead of throwing.
@@ -718,7 +718,7 @@ namespace FlexCel.XlsAdapter
             return result;
         }
 
-        public string PseudoClass(NullConstant formula, TCellList names, FermionTerm formulaOptions)
+        public string PseudoClass(TXlsxChartRefFormula formula, TCellList names, FermionTerm formulaOptions)
         {
             if (formula != null)
                 return TFormulaToText.CtorsCache(formula.ie19c52f433bd4bb1a5cce6df5b68fbea, 0, 0, names, formulaOptions);

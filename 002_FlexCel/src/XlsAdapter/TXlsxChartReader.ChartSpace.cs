@@ -489,9 +489,9 @@ namespace FlexCel.XlsAdapter {
         /// in front so the parser gets a complete formula, e.g. text Sheet1!A1 is parsed with the
         /// start token placed before it.
         /// </summary>
-        private void TransformToCss(out FlexCel.XlsAdapter.NullConstant formula) {
+        private void TransformToCss(out FlexCel.XlsAdapter.TXlsxChartRefFormula formula) {
             string formulaText = this.dataReader.ListFiles();
-            formula = new FlexCel.XlsAdapter.NullConstant();
+            formula = new FlexCel.XlsAdapter.TXlsxChartRefFormula();
             FlexCel.Core.TParseErrorMode options = FlexCel.Core.TParseErrorMode.AlwaysRaise;
             FlexCel.Core.TFormulaParser parser = new FlexCel.Core.TFormulaParser(
                 this.xlsFile,

@@ -128,12 +128,12 @@ namespace FlexCel.XlsAdapter
 		/// Parses a chart formula (text that starts with "=") on the sheet given, which must exist:
 		/// references without a sheet name are taken on that sheet, and errors throw.
 		/// </summary>
-		public static NullConstant ReadNativeType(ExcelFile xls, int sheet, string formula)
+		public static TXlsxChartRefFormula ReadNativeType(ExcelFile xls, int sheet, string formula)
 		{
 			TFormulaParser parser = new TFormulaParser(xls, false, sheet, true, formula, TParseErrorMode.AlwaysRaise,
 				false, true, xls.GetSheetName(sheet), TFmReturnType.Ref, true);
 			parser.Parse();
-			NullConstant result = new NullConstant();
+			TXlsxChartRefFormula result = new TXlsxChartRefFormula();
 			result.ie19c52f433bd4bb1a5cce6df5b68fbea = parser.GetParsedTokens();
 			return result;
 		}

@@ -283,7 +283,7 @@ namespace FlexCel.XlsAdapter
             context.BothWays();
         }
 
-        private void TrySetValue1(NullConstant v)
+        private void TrySetValue1(TXlsxChartRefFormula v)
         {
             SortBundles(v, "c", context.QueryClause.Reserved);
         }
@@ -292,7 +292,7 @@ namespace FlexCel.XlsAdapter
         /// Writes the formula in an f element. When overrides is null the formula text is "" and
         /// not null, so MockIBots still runs and writes an empty body.
         /// </summary>
-        private void SortBundles(NullConstant overrides, string prefix, string reserved)
+        private void SortBundles(TXlsxChartRefFormula overrides, string prefix, string reserved)
         {
             string fNum = overrides == null? "" : TFormulaToText.SimplePInvoke(overrides.ie19c52f433bd4bb1a5cce6df5b68fbea, 0, 0, _minMax.y571d259da0f44203b38f085ab6a43cc4.FindContact, _minMax.y571d259da0f44203b38f085ab6a43cc4.FindContact.s82edcb2bb3fe4a6496ab85f4dbdf0877, true, true, FermionTerm.EntryPoint);
             context.Bootstrap("f", prefix, false, reserved);
@@ -404,7 +404,7 @@ namespace FlexCel.XlsAdapter
         /// The cached values and their per-cell formats are both filled through ref out of the
         /// formula. isRtl starts as true and what it ends up as is never read.
         /// </summary>
-        private ScheduledTask TestMapString(NullConstant v, bool keepPath)
+        private ScheduledTask TestMapString(TXlsxChartRefFormula v, bool keepPath)
         {
             bool isRtl = true;
 
@@ -508,7 +508,7 @@ namespace FlexCel.XlsAdapter
             context.BothWays();
         }
 
-        private void GetCtorArgs(NullConstant v)
+        private void GetCtorArgs(TXlsxChartRefFormula v)
         {
         }
 

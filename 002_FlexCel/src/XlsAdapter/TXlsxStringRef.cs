@@ -13,12 +13,12 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// The formula (f), under the name the chart reader gives it.
 		/// </summary>
-		internal ref NullConstant CommandF => ref i4b374617dd714d5a92368b5fb777c1da;
+		internal ref TXlsxChartRefFormula CommandF => ref i4b374617dd714d5a92368b5fb777c1da;
 
 		/// <summary>
 		/// The formula (f), under the name XlsxChart gives it.
 		/// </summary>
-		internal ref NullConstant Formula => ref i4b374617dd714d5a92368b5fb777c1da;
+		internal ref TXlsxChartRefFormula Formula => ref i4b374617dd714d5a92368b5fb777c1da;
 
 		/// <summary>
 		/// A copy with its own formula and cache.

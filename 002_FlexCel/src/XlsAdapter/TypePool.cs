@@ -55,12 +55,12 @@ namespace FlexCel.XlsAdapter
         {
             if (strData.ErrorStream)
             {
-                pool.Add(new NullConstant(line.InvalidScheme, line, true));
+                pool.Add(new TXlsxChartRefFormula(line.InvalidScheme, line, true));
                 line.Exclude(strData);
             }
             else
             {
-                pool.Add(new NullConstant(transfer.InvalidScheme, transfer, false));
+                pool.Add(new TXlsxChartRefFormula(transfer.InvalidScheme, transfer, false));
                 transfer.Exclude(strData);
             }
         }

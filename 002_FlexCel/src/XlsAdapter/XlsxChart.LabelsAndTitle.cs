@@ -84,7 +84,7 @@ namespace FlexCel.XlsAdapter
         /// Returns null for a null formula or when the range gives no values; otherwise each cell
         /// value is turned into formatted rich text.
         /// </summary>
-        private TRichString[] EndOfWord7(NullConstant formula, int sheetIndex, bool showHiddenData)
+        private TRichString[] EndOfWord7(TXlsxChartRefFormula formula, int sheetIndex, bool showHiddenData)
 		{
 			if (formula != null)
 			{

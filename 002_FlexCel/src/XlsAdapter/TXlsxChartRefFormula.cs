@@ -8,7 +8,7 @@ namespace FlexCel.XlsAdapter
 	/// data label. The chart reader parses it into tokens; the reference updates below keep the
 	/// tokens in step with the sheet as the chart formula record (TChartLinkRecord) does for xls charts.
 	/// </summary>
-	internal class NullConstant
+	internal class TXlsxChartRefFormula
 	{
 		internal TParsedTokenList ie19c52f433bd4bb1a5cce6df5b68fbea;
 		private TFormulaReferences CopyIdMismatch;
@@ -16,9 +16,9 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// A copy with its own tokens; the reference cache is not copied.
 		/// </summary>
-		internal NullConstant SetArguments()
+		internal TXlsxChartRefFormula SetArguments()
 		{
-			NullConstant result = new NullConstant();
+			TXlsxChartRefFormula result = new TXlsxChartRefFormula();
 			if (ie19c52f433bd4bb1a5cce6df5b68fbea != null) result.ie19c52f433bd4bb1a5cce6df5b68fbea = ie19c52f433bd4bb1a5cce6df5b68fbea.Reshow();
 			return result;
 		}

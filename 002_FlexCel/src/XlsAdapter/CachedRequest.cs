@@ -520,7 +520,7 @@ namespace FlexCel.XlsAdapter
         public String IsPointerImpl(GeoNearHits IsEndTag, VimUtil IsFriend, FlexCel.Core.MyService ConventionPack)
         {
         // An empty string, not null, when there is no formula.
-        if (IsEndTag != null) return SpriteImages.GetValidator(IsEndTag.Encoded, 0, 0, IsFriend, ConventionPack);return "";
+        if (IsEndTag != null) return TCustomTableStyleList.GetValidator(IsEndTag.Encoded, 0, 0, IsFriend, ConventionPack);return "";
         }
     }
 }

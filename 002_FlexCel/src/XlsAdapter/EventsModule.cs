@@ -220,7 +220,7 @@ namespace FlexCel.XlsAdapter
 		{
 			// Formulas longer than the Excel 97-2003 limit are rejected before encoding.
 			if (ClassMap.Opportunities > FlxConsts.Max_FormulaLen97_2003) 
-				FlxMessages.ThrowException(FlxErr.ErrFormulaTooLong, SpriteImages.GetValidator(ClassMap, 0, 0, null, MyService.MoveChain));
+				FlxMessages.ThrowException(FlxErr.ErrFormulaTooLong, TCustomTableStyleList.GetValidator(ClassMap, 0, 0, null, MyService.MoveChain));
 
 			int n;
 			return RecurExpr.ImportTypeBase(null, ClassMap, HotelTypes, out n).Length;
@@ -229,7 +229,7 @@ namespace FlexCel.XlsAdapter
 		internal static void OpenCreate(SensorData ClassSize, PragmaCmd DepartureTime, FnMethod IntProperty3, FlexCel.Core.SetChannel DbAccessor, bool StrokeColor)
 		{
 			if (DbAccessor.Opportunities > FlxConsts.Max_FormulaLen97_2003) 
-				FlxMessages.ThrowException(FlxErr.ErrFormulaTooLong, SpriteImages.GetValidator(DbAccessor, 0, 0, null, MyService.MoveChain));
+				FlxMessages.ThrowException(FlxErr.ErrFormulaTooLong, TCustomTableStyleList.GetValidator(DbAccessor, 0, 0, null, MyService.MoveChain));
 
 			int s;
 			byte[] Events = RecurExpr.ImportTypeBase(ClassSize, DbAccessor, IntProperty3, out s);

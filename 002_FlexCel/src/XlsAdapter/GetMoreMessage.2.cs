@@ -3,7 +3,7 @@ namespace FlexCel.XlsAdapter
 	#region GetMoreMessage
 	internal class GetMoreMessage
 	{
-		internal readonly SpriteImages CaptionAtoms = new SpriteImages();
+		internal readonly TCustomTableStyleList CaptionAtoms = new TCustomTableStyleList();
 		internal readonly TextLocation ColorNeedsTranslator = new TextLocation();
 	}
 	#endregion

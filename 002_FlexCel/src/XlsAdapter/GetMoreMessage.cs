@@ -6,7 +6,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Both fields are readonly and created with the object, so neither is ever null.
 		/// </summary>
-		internal readonly SpriteImages CaptionAtoms = new SpriteImages();
+		internal readonly TCustomTableStyleList CaptionAtoms = new TCustomTableStyleList();
 		internal readonly TDxfList ColorNeedsTranslator = new TDxfList();
 	}
 	#endregion

@@ -12,7 +12,7 @@ namespace FlexCel.XlsAdapter
 		internal abstract TSheetPageSetup ConsAddsAtEnd();
 		internal abstract void OnCanceled(TSheet b, int withIndex, string withDescription, SparkleBackend b_workSmartAdj);
 		internal abstract void CopyToEvents(TDxfList b);
-		internal abstract void AddPolicies(SpriteImages p, int extreme);
+		internal abstract void AddPolicies(TCustomTableStyleList p, int extreme);
 		internal abstract FlexCel.Core.ClientType OnToolRemoved();
 	}
 }

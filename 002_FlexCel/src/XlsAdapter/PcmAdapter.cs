@@ -221,7 +221,7 @@ namespace FlexCel.XlsAdapter
         internal void ReadSignature(MessageBase SubSomething, bool DataSubtype, CleanCommand GuidProperty)
         {
             List<ControllerBase> lst;
-            // If the target sheet is not registered yet, the reference is kept for SpriteImages
+            // If the target sheet is not registered yet, the reference is kept for TCustomTableStyleList
             // only when DataSubtype is true. Otherwise it is silently ignored.
             if (!ActualPos.TryGetValue(SubSomething.UseDBLocks, out lst))
             {

@@ -646,7 +646,7 @@ namespace FlexCel.XlsAdapter
 					break;
 
 				case (int)TBiffRecord.ChartLinkData:
-					HourOfDay0.AddBinding(new SpriteImages(bt16Right, BT16Undef, Bt16));
+					HourOfDay0.AddBinding(new TCustomTableStyleList(bt16Right, BT16Undef, Bt16));
 					break;
 
 				case (int)TBiffRecord.PageBkgnd:

@@ -36,7 +36,7 @@ internal partial class TWorkbookGlobals
 		Fills = new ReturnStrings();
 		StyleNames = new PathPrepender();
 		bbd9ee7515c1646ecb777d518a9f9a49a = new TDxfList();
-		fb71d9b9e41a44b248d510b1c378954b2 = new SpriteImages();
+		fb71d9b9e41a44b248d510b1c378954b2 = new TCustomTableStyleList();
 		ExternalReferences = new TExternalReferences();
 		XmlnsNamespace = new ErrorDialog();
 		// A new workbook takes the theme of version 124226 when it is known, else an empty theme.
@@ -143,7 +143,7 @@ internal partial class TWorkbookGlobals
 	internal TDxfList bbd9ee7515c1646ecb777d518a9f9a49a;
 
 	/// <summary>The table styles.</summary>
-	internal SpriteImages fb71d9b9e41a44b248d510b1c378954b2;
+	internal TCustomTableStyleList fb71d9b9e41a44b248d510b1c378954b2;
 
 	/// <summary>The shared strings.</summary>
 	internal TSharedStringTable SharedStrings;

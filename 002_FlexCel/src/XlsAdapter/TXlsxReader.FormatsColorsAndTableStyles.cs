@@ -477,7 +477,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        internal override void AddPolicies(SpriteImages tableStyles, int dxfOffset)
+        internal override void AddPolicies(TCustomTableStyleList tableStyles, int dxfOffset)
         {
             // The default table and pivot style names are read from attributes before the empty
             // check, so they are set even when the element has no children.

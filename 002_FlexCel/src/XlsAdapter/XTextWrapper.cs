@@ -19,7 +19,7 @@ namespace FlexCel.XlsAdapter
 		private sealed class PresetTableStyle
 		{
 			internal readonly TDxfList Dxfs = new TDxfList();
-			internal readonly SpriteImages Styles = new SpriteImages();
+			internal readonly TCustomTableStyleList Styles = new TCustomTableStyleList();
 		}
 
 		/// <summary>

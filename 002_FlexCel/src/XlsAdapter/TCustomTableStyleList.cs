@@ -8,7 +8,7 @@ namespace FlexCel.XlsAdapter
 	/// with the names of the default table and pivot table styles. Style names are looked up without regard
 	/// to case, as Excel compares them.
 	/// </summary>
-	internal class SpriteImages
+	internal class TCustomTableStyleList
 	{
 		private readonly List<FieldGetter> FStyles = new List<FieldGetter>();
 		private readonly Dictionary<string, int> FIndex = new Dictionary<string, int>(StringComparer.OrdinalIgnoreCase);

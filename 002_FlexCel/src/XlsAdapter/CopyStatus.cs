@@ -195,7 +195,7 @@ namespace FlexCel.XlsAdapter
 					case 2212:
 						{
 							CaseStatement extFormat = record as CaseStatement;
-							if (extFormat.GetBlockIdList(xls) == ResultReport.TimerPeriod)
+							if (extFormat.GetBlockIdList(xls) == TXlsxTrendline.TimerPeriod)
 							{
 								bool automaticColors = false;
 								bool invertNegative = false;
@@ -228,7 +228,7 @@ namespace FlexCel.XlsAdapter
 
 							// Marker data from the extended record applies only when a marker
 							// record (4105) came before it in the list.
-							if (extFormat.GetBlockIdList(xls) == ResultReport.RemoveAccessor && result.MarkerOptions != null)
+							if (extFormat.GetBlockIdList(xls) == TXlsxTrendline.RemoveAccessor && result.MarkerOptions != null)
 							{
 								result.MarkerOptions.AutomaticLineColors = extFormat.SetVisualLines(xls);
 								result.MarkerOptions.AutomaticFillColors = extFormat.VisitChildren(xls);
@@ -564,7 +564,7 @@ namespace FlexCel.XlsAdapter
 									// The extended line style is applied only when its stored copy
 									// matches the classic line and area data. If it does not
 									// match, the classic line format is kept.
-									if (extFormat != null && extFormat.GetBlockIdList(xls) == ResultReport.TimerPeriod && lineFormat != null && extFormat.TestNear(GetFormatData(lineFormat, areaFormat, shapeRecord)))
+									if (extFormat != null && extFormat.GetBlockIdList(xls) == TXlsxTrendline.TimerPeriod && lineFormat != null && extFormat.TestNear(GetFormatData(lineFormat, areaFormat, shapeRecord)))
 									{
 										TLineStyle lineStyle = extFormat.Grouping2(xls);
 										if (lineStyle != null)

@@ -308,7 +308,7 @@ namespace FlexCel.XlsAdapter
 
     /// <summary>
     /// The type of a chart trendline (trendlineType): exp, linear, log, movingAvg, poly, power in the schema's order,
-    /// under the names the chart reader, writer and ResultReport use.
+    /// under the names the chart reader, writer and TXlsxTrendline use.
     /// </summary>
     enum TXlsxTrendlineType
     {

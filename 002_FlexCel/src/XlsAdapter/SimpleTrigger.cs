@@ -16,12 +16,12 @@ namespace FlexCel.XlsAdapter
     {
         #region Variables
         internal TXlsxErrorBars[] ErrorBars;
-        internal ResultReport Extension;
+        internal TXlsxTrendline Extension;
         /// <summary>The trendline (Extension), under the names XlsxChart sets and reads it by.</summary>
-        internal ref ResultReport Report => ref Extension;
-        internal ref ResultReport Trendline => ref Extension;
+        internal ref TXlsxTrendline Report => ref Extension;
+        internal ref TXlsxTrendline Trendline => ref Extension;
         /// <summary>The trendline and the error bars under the names the chart reader and writer use.</summary>
-        internal ref ResultReport n95f01bb424e44a37a8c3773852ae5afa => ref Extension;
+        internal ref TXlsxTrendline n95f01bb424e44a37a8c3773852ae5afa => ref Extension;
         internal ref TXlsxErrorBars[] uc1491e8c2d3b4de4afb795469780a63b => ref ErrorBars;
         #endregion
 

@@ -106,9 +106,9 @@ private void FreezeInternal (FlexCel.XlsAdapter.SimpleTrigger series) {  switch 
 /// The trendline is set to null first, so an empty element leaves no trendline, while an element
 /// with children always yields a trendline object.
 /// </summary>
-private void IsWindow ( out FlexCel.XlsAdapter.ResultReport trendline) { trendline = null;  if (dataReader.IsEmptyElement) { dataReader.CreateFrom();
+private void IsWindow ( out FlexCel.XlsAdapter.TXlsxTrendline trendline) { trendline = null;  if (dataReader.IsEmptyElement) { dataReader.CreateFrom();
 return; } string endTag = dataReader.PopToken ();  if (!dataReader.CreateFrom()) return;
-       trendline = new FlexCel.XlsAdapter.ResultReport();
+       trendline = new FlexCel.XlsAdapter.TXlsxTrendline();
   while ( !dataReader.UpdateTab (endTag)) { switch (dataReader.OpenIdSelector()) { case "name": trendline.j69bb4704c6c344a788a78435279cb606 = dataReader.ListFiles();
 break;  case "spPr": TestSparse (out trendline.w2a7770bb449b43d2850f60e633312884);
        break;  case "trendlineType": trendline.nae42663b6b394c0f99d20b9be014fd28 = CmdWhere();

@@ -1206,7 +1206,7 @@ namespace FlexCel.XlsAdapter
         }
 
 
-        private void ParseRule(ResultReport g)
+        private void ParseRule(TXlsxTrendline g)
         {
             if (g == null) return;
             context.Test1747("trendline");

@@ -750,18 +750,18 @@ internal class WordList : LogOnModel
     { 
     }
 
-    public ResultReport GetBlockIdList(FlexCel.Core.ExcelFile Workbook)
+    public TXlsxTrendline GetBlockIdList(FlexCel.Core.ExcelFile Workbook)
     {
       if (!runLayoutOffset) OnSwitchMode(Workbook);
 
       switch (Iso8601)
       {
         case 0:
-          return ResultReport.TimerPeriod;
+          return TXlsxTrendline.TimerPeriod;
         case 1:
-          return ResultReport.RemoveAccessor;
+          return TXlsxTrendline.RemoveAccessor;
         default:
-          return ResultReport.PublicField;
+          return TXlsxTrendline.PublicField;
       }
     }
 

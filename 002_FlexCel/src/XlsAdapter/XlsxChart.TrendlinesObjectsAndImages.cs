@@ -21,7 +21,7 @@ namespace FlexCel.XlsAdapter
 			{
 				XlsMessages.ThrowException(XlsErr.ErrCantAddTrendLineToChart);
 			}
-			simpleTrigger.Report = new ResultReport(trendline);
+			simpleTrigger.Report = new TXlsxTrendline(trendline);
 		}
 
 		public override int ObjectCount

@@ -8,9 +8,9 @@ namespace FlexCel.XlsAdapter
 	/// intercept, dispRSqr, dispEq, its label and the extensions kept as read, as the chart reader
 	/// (TXlsxChartReader.SeriesTrendlinesErrorBars.cs) fills it, the writer (TXlsxChartWriter.ParseRule) writes it and the series
 	/// (SimpleTrigger) and XlsxChart keep and convert it. Ported from its twin TypeExpression, whose names and field
-	/// types match none of these callers; FlexCel.Core's ResultReport is another class.
+	/// types match none of these callers; FlexCel.Core's TXlsxTrendline is another class.
 	/// </summary>
-	internal class ResultReport
+	internal class TXlsxTrendline
 	{
 		internal string Name;
 		internal TObjectProperties SpPr;
@@ -28,14 +28,14 @@ namespace FlexCel.XlsAdapter
 		internal BlueFoo Label;
 		public TKeptXmlElementList ExtLst;
 
-		public ResultReport()
+		public TXlsxTrendline()
 		{
 		}
 
 		/// <summary>
 		/// The stored form of a public trendline. A null trendline throws ErrNullParameter.
 		/// </summary>
-		public ResultReport(TChartTrendline trendline)
+		public TXlsxTrendline(TChartTrendline trendline)
 		{
 			if (trendline == null)
 			{
@@ -63,9 +63,9 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// A deep copy: the properties are cloned, the label copied, the extensions through GetRootScope.
 		/// </summary>
-		internal ResultReport FromHexChar()
+		internal TXlsxTrendline FromHexChar()
 		{
-			ResultReport result = new ResultReport();
+			TXlsxTrendline result = new TXlsxTrendline();
 			result.Name = Name;
 			if (SpPr != null) result.SpPr = (TObjectProperties)SpPr.Clone();
 			result.TrendlineType = TrendlineType;

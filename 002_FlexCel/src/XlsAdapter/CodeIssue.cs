@@ -48,7 +48,7 @@ namespace FlexCel.XlsAdapter
             TXlsCellRange merged = aXls.CellMergedBounds(aRow, aCol);
             TUISize sz;
             StringLiteral NewLines = new StringLiteral();
-            NonRequest Cache = new NonRequest();
+            TWriteProtRecord Cache = new TWriteProtRecord();
             double LienOrder = aXls.CellMarginFactor * 72f / 100f;
 
             double MaxHeight = 0;

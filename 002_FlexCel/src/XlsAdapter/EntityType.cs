@@ -4,7 +4,7 @@ using FlexCel.Core;
 namespace FlexCel.XlsAdapter
 {
 	/// <summary>
-	/// Sorted record list searched by a long key through the NonRequest comparer.
+	/// Sorted record list searched by a long key through the TWriteProtRecord comparer.
 	/// </summary>
 	internal class EntityType: Int32Enum<Twitter>
 	{
@@ -39,6 +39,6 @@ namespace FlexCel.XlsAdapter
 
 		private readonly Twitter BtnDown = new Twitter(0);
 
-		private static readonly NonRequest Interfaces = new NonRequest();
+		private static readonly TWriteProtRecord Interfaces = new TWriteProtRecord();
 	}
 }

@@ -11,7 +11,7 @@ namespace FlexCel.XlsAdapter
 	internal class FileAccessRecords
 	{
 		/// <summary>The WRITEPROT record.</summary>
-		internal NonRequest CommandStore;
+		internal TWriteProtRecord CommandStore;
 
 		/// <summary>The name of the user who last wrote the file.</summary>
 		internal SeqReadResult HashVal;

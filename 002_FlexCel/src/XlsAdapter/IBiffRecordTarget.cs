@@ -328,7 +328,7 @@ namespace FlexCel.XlsAdapter
 		void ListOfNSSystem(MiscExtensions record);
 
 		/// <summary>Takes record 134; TargetRuntime.EndBreakLease in the copy fed by ResponseStatus.</summary>
-		void LoWord(NonRequest record);
+		void LoWord(TWriteProtRecord record);
 
 		/// <summary>Takes record 441; TargetRuntime.PerformTest in the copy fed by ResponseStatus.</summary>
 		void LoadIcon(CoffGroupSym record);

@@ -33,7 +33,7 @@ namespace FlexCel.XlsAdapter {
 		/// assignment and dropped again once GetContexts reports it has nothing left, so cells
 		/// without extras keep a null reference.
 		/// </summary>
-		private NonRequest EmptyContent { get { return BoundaryName == null ? null : BoundaryName.IsGenerated; } set { if (value == null) { if (BoundaryName == null) return; BoundaryName.IsGenerated = null; if (BoundaryName.GetContexts()) BoundaryName = null;} else { if (BoundaryName == null) BoundaryName = new ReadOnlySet(); BoundaryName.IsGenerated = value; } } }
+		private TWriteProtRecord EmptyContent { get { return BoundaryName == null ? null : BoundaryName.IsGenerated; } set { if (value == null) { if (BoundaryName == null) return; BoundaryName.IsGenerated = null; if (BoundaryName.GetContexts()) BoundaryName = null;} else { if (BoundaryName == null) BoundaryName = new ReadOnlySet(); BoundaryName.IsGenerated = value; } } }
 		internal MatcherHelpers MovedItems { get { return BoundaryName == null ? null : BoundaryName.MethodFilters; } set { if (value == null) { if (BoundaryName == null) return; BoundaryName.MethodFilters = null; if (BoundaryName.GetContexts()) BoundaryName = null;} else { if (BoundaryName == null) BoundaryName = new ReadOnlySet(); BoundaryName.MethodFilters = value; } } }
 		internal Shorthand PendingInvite { get { return BoundaryName == null ? null : BoundaryName.Launched; } set { if (value == null) { if (BoundaryName == null) return; BoundaryName.Launched = null; if (BoundaryName.GetContexts()) BoundaryName = null;} else { if (BoundaryName == null) BoundaryName = new ReadOnlySet(); BoundaryName.Launched = value; } } }
 		
@@ -850,7 +850,7 @@ namespace FlexCel.XlsAdapter {
 			// A non-positive size clears the iteration state; a change in any value starts a new
 			// one.
 			if (Spaces <= 0 || Restarted <= 0) { this.EmptyContent = null; return; }
-			if (this.EmptyContent == null || this.EmptyContent.RepoDelete != Spaces || this.EmptyContent.IndentChar != Restarted || this.EmptyContent.InputStates != FoundRoutes) this.EmptyContent = new NonRequest();
+			if (this.EmptyContent == null || this.EmptyContent.RepoDelete != Spaces || this.EmptyContent.IndentChar != Restarted || this.EmptyContent.InputStates != FoundRoutes) this.EmptyContent = new TWriteProtRecord();
 			this.EmptyContent.RepoDelete = Spaces;
 			this.EmptyContent.IndentChar = Restarted;
 			this.EmptyContent.InputStates = FoundRoutes;
@@ -937,7 +937,7 @@ namespace FlexCel.XlsAdapter {
 			// circular.
 			AddTask(GlobalReadLock);
 
-			NonRequest savedContent = this.EmptyContent;
+			TWriteProtRecord savedContent = this.EmptyContent;
 			try
 			{
 				Shorthand PendingInvite;

@@ -485,7 +485,7 @@ namespace FlexCel.XlsAdapter
 						ConstantField.VisitNew(new LookupTable(rId, buf, oFirst));
 					break;
 				case 0x86:
-					ConstantField.LoWord(new NonRequest(rId, buf, oFirst));
+					ConstantField.LoWord(new TWriteProtRecord(rId, buf, oFirst));
 					break;
                 case 0x5C:
                     // A blank 14 * 8 byte record carries only the decoded name.

@@ -109,7 +109,7 @@ namespace FlexCel.XlsAdapter
         /// This format is limited to rows 0 to 16383 and columns 0 to 255. If the active cell is
         /// outside those limits, nothing is written.
         /// </summary>
-        internal void GetBottomPt(SomethingB writer, NonRequest saveData)
+        internal void GetBottomPt(SomethingB writer, TWriteProtRecord saveData)
         {
             if (ActiveRow > 16383)
             {

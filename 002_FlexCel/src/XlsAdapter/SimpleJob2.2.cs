@@ -203,7 +203,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        public virtual void MiDarkGreen(SomethingB data, int index, NonRequest info)
+        public virtual void MiDarkGreen(SomethingB data, int index, TWriteProtRecord info)
         {
             int count = HashCodeMethod.Count;
             for (int i = 0; i < count; i++)

@@ -513,7 +513,7 @@ namespace FlexCel.XlsAdapter
                     else ConstantField.VisitNew(new LookupTable(recordId, data, continuation));
                     break;
                 case 134:
-                    ConstantField.LoWord(new NonRequest(recordId, data, continuation));
+                    ConstantField.LoWord(new TWriteProtRecord(recordId, data, continuation));
                     break;
                 case 92:
                     SeqReadResult readResult = new SeqReadResult(recordId, new byte[112], null);

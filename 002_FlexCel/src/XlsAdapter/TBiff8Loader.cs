@@ -622,9 +622,9 @@ namespace FlexCel.XlsAdapter
 					break;
 				case 134:
 					if (caller)
-						ConstantField.LoWord(new NonRequest(t, hexBin, tnRowFlags));
+						ConstantField.LoWord(new TWriteProtRecord(t, hexBin, tnRowFlags));
 					else
-						ConstantField.GetStateAsync(new NonRequest(t, hexBin, tnRowFlags));
+						ConstantField.GetStateAsync(new TWriteProtRecord(t, hexBin, tnRowFlags));
 					break;
 				case 92:
 					if (caller)

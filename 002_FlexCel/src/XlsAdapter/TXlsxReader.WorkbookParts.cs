@@ -56,7 +56,7 @@ namespace FlexCel.XlsAdapter
 			// Only a present reservationPassword creates the extra write-reservation object; a
 			// workbook with just readOnlyRecommended or userName gets the sharing settings alone.
 			if (reservationPassword != null)
-				workbook.ubf92da9c2a064f46a7c7ab52a460352f.CommandStore = new NonRequest();
+				workbook.ubf92da9c2a064f46a7c7ab52a460352f.CommandStore = new TWriteProtRecord();
 			reader.AsJEnumerable();
 		}
 

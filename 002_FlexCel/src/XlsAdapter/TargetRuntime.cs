@@ -989,7 +989,7 @@ namespace FlexCel.XlsAdapter
             ActiveLambdas.SpacePaths.Teardown(OwnerEmail);
         }
 
-        public void LoWord(NonRequest RegisterMap)
+        public void LoWord(TWriteProtRecord RegisterMap)
         {
             ActiveLambdas.ubf92da9c2a064f46a7c7ab52a460352f.CommandStore = RegisterMap;
         }

@@ -325,7 +325,7 @@ namespace FlexCel.XlsAdapter
                     break;
                 case (int)PrimitiveType.ArrayRef:
                     Blogger.ReadUInt8(new ReaderWorkItem(opCode, data, SchedType, ErrorCount, ModeImpl, InsertionPoint));
-                    ReturnOrigin.TestBlue(data, ref JobsByKey);
+                    TPaneSelection.TestBlue(data, ref JobsByKey);
                     Initialised++;
                     break;
                 case (int)PrimitiveType.PlvRawData:
@@ -334,7 +334,7 @@ namespace FlexCel.XlsAdapter
                         break;
                     }
                 case (int)PrimitiveType.Feat11:
-                    Blogger.WithCookies(new ReturnOrigin(data));
+                    Blogger.WithCookies(new TPaneSelection(data));
                     break;
                 case (int)PrimitiveType.Bof:
                     Blogger.FindTypeMap(new MySource(opCode, data, InsertionPoint));

@@ -10,11 +10,11 @@ namespace FlexCel.XlsAdapter
    /// </summary>
    internal class NDebugger
 	{
-      private readonly ReturnOrigin[] returnOrigins;
+      private readonly TPaneSelection[] returnOrigins;
 
 		internal NDebugger()
 		{
-			returnOrigins = new ReturnOrigin[4];
+			returnOrigins = new TPaneSelection[4];
 		}
 
       internal static NDebugger OnInlineSingle(NDebugger source)
@@ -26,7 +26,7 @@ namespace FlexCel.XlsAdapter
       	NDebugger result = new NDebugger();
       	for (int i = 0; i < result.returnOrigins.Length; i = checked(i + 1))
       	{
-      		result.returnOrigins[i] = ReturnOrigin.DeleteNonce(source.returnOrigins[i]);
+      		result.returnOrigins[i] = TPaneSelection.DeleteNonce(source.returnOrigins[i]);
       	}
       	return result;
       }
@@ -67,7 +67,7 @@ namespace FlexCel.XlsAdapter
 			int i = (int)node.PanePosition;
 			if (i < 0 || i > 3) return;
 
-         if (returnOrigins[i] == null) returnOrigins[i] = new ReturnOrigin();
+         if (returnOrigins[i] == null) returnOrigins[i] = new TPaneSelection();
 			returnOrigins[i].PopIndent(node);
 		}
 
@@ -76,11 +76,11 @@ namespace FlexCel.XlsAdapter
 			int i = (int)pane;
 			if (i < 0 || i > 3) return;
 
-			if (returnOrigins[i] == null) returnOrigins[i] = new ReturnOrigin();
+			if (returnOrigins[i] == null) returnOrigins[i] = new TPaneSelection();
 			returnOrigins[i].UnexpectedEnd(ranges, currentRow, currentCol, rowCount);
 		}
 
-		private ReturnOrigin ImportRuleSet(TPanePosition pane)
+		private TPaneSelection ImportRuleSet(TPanePosition pane)
 		{
 			int i = (int)pane;
 			if (i < 0 || i > 3) return null;
@@ -91,14 +91,14 @@ namespace FlexCel.XlsAdapter
 
 		internal TXlsCellRange[] RemoveKey(TPanePosition pane)
 		{
-			ReturnOrigin r = ImportRuleSet(pane);
+			TPaneSelection r = ImportRuleSet(pane);
 			if (r == null) return null;
 			return r.MarkAsInvalid();
 		}
 
 		internal TCellAddress HandleMaximize(TPanePosition pane)
 		{
-			ReturnOrigin r = ImportRuleSet(pane);
+			TPaneSelection r = ImportRuleSet(pane);
 			if (r == null) return null;
 
 			return r.GetBufferSize();
@@ -106,7 +106,7 @@ namespace FlexCel.XlsAdapter
 
 		internal int GetEvents(TPanePosition pane)
 		{
-			ReturnOrigin r = ImportRuleSet(pane);
+			TPaneSelection r = ImportRuleSet(pane);
 			if (r == null) return 0;
 			return r.SwapAnchors();
 		}
@@ -126,7 +126,7 @@ namespace FlexCel.XlsAdapter
       internal void TestAddRange(TPxlStream writer, TPxlSaveData utils)
 		{
 			// The legacy format keeps only the selection at index 3.
-			ReturnOrigin r = returnOrigins[3];
+			TPaneSelection r = returnOrigins[3];
 			if (r == null) return;
 			r.BeginOpenWrite(writer, utils);
 		}

@@ -126,7 +126,7 @@ namespace FlexCel.XlsAdapter
 				switch(rec.CShort)
 				{
 						case 4103: 
-						sOptions.LineOptions = (rec as ReturnOrigin).TestClassName(); break;
+						sOptions.LineOptions = (rec as TPaneSelection).TestClassName(); break;
 			
 						case 4106: 
 						TypeMapFactory Area = rec as TypeMapFactory;
@@ -463,7 +463,7 @@ namespace FlexCel.XlsAdapter
 					
 						case 4102:
 					
-							ReturnOrigin HolidaysSeries = recSeries.GetSourceRange<ReturnOrigin>();
+							TPaneSelection HolidaysSeries = recSeries.GetSourceRange<TPaneSelection>();
 							if (HolidaysSeries != null)
 							{
 								Line = HolidaysSeries.LoadResource();
@@ -537,7 +537,7 @@ namespace FlexCel.XlsAdapter
 
 		}
 
-		private static byte[] GetTags(ReturnOrigin SpeechRegion,TypeMapFactory AppGuid, SelectorButton PendingRequest)
+		private static byte[] GetTags(TPaneSelection SpeechRegion,TypeMapFactory AppGuid, SelectorButton PendingRequest)
 		{
 			// The 9 fill bytes are added only with a fill record that has bit 1 clear and no 4198
 			// record; otherwise the tag is 8 bytes.

@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
 		/// Selection of one pane: active cell, selected ranges and the index of the active range
 		/// among them.
 		/// </summary>
-		internal class ReturnOrigin
+		internal class TPaneSelection
 		{
 			private int topRow;
 			private int leftColumn;
@@ -18,13 +18,13 @@ namespace FlexCel.XlsAdapter
          /// <summary>
          /// Deep copy: ranges are cloned one by one so edits to the copy never reach the source.
          /// </summary>
-         internal static ReturnOrigin DeleteNonce(ReturnOrigin source)
+         internal static TPaneSelection DeleteNonce(TPaneSelection source)
          {
          	if (source == null)
          	{
          		return null;
          	}
-         	ReturnOrigin result = new ReturnOrigin();
+         	TPaneSelection result = new TPaneSelection();
          	result.topRow = source.topRow;
          	result.leftColumn = source.leftColumn;
          	if (source.ranges == null)

@@ -62,7 +62,7 @@ namespace FlexCel.XlsAdapter
         internal virtual void GetUnitNormal(JsonPosition TheString1)
         { }
 
-        internal virtual void PerformCall(NDebugger LocalInstance)
+        internal virtual void PerformCall(TPaneSelectionList LocalInstance)
         { }
 
         #endregion 

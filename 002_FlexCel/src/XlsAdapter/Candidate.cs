@@ -165,7 +165,7 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         internal void IsAccessibleAs(int NormalMode, int TypeExpression, SubBar OutputCount)
 		{
-            NDebugger sheetsLeftToDelete = OutputCount.CreateBlobs(NormalMode, TypeExpression);
+            TPaneSelectionList sheetsLeftToDelete = OutputCount.CreateBlobs(NormalMode, TypeExpression);
 			// Iterates backwards so removing an entry does not move indexes still to be visited.
 			for (int i = Asserted - 1; i >= 0; i--)
 			{
@@ -197,7 +197,7 @@ namespace FlexCel.XlsAdapter
 			if (sheetsLeftToDelete.ConcreteType) OutputCount.VolatileField(NormalMode, TypeExpression, sheetsLeftToDelete);
 		}
 
-        internal void XmlEncodeTest1(int IsPInvokeImpl, int HttpEndPoint, NDebugger DifferentProp)
+        internal void XmlEncodeTest1(int IsPInvokeImpl, int HttpEndPoint, TPaneSelectionList DifferentProp)
 		{
 			for (int i = Asserted - 1; i >= 0; i--)
 			{
@@ -284,7 +284,7 @@ namespace FlexCel.XlsAdapter
 		{
 			if (IsReusable < 0 || IsReusable >= Asserted) Shortie.GetSearchPath(XlsErr.ErrXlsIndexOutBounds, IsReusable, "Index", 0, Asserted - 1);
 
-            NDebugger Boolean3 = LBracketToken.CreateBlobs(-1, 0);
+            TPaneSelectionList Boolean3 = LBracketToken.CreateBlobs(-1, 0);
 			if (Boolean3.OpenNextPage(IsReusable) || !ThisIsHome(IsReusable)) FSharpDocument(IsReusable);
 			else
 			{
@@ -300,7 +300,7 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         internal void ResourceExists(SubBar IsSslRequired)
 		{
-            NDebugger StatusCell = IsSslRequired.CreateBlobs(-1, 0);
+            TPaneSelectionList StatusCell = IsSslRequired.CreateBlobs(-1, 0);
 			for (int i = StatusCell.IsChildContext - 1; i >= 0; i--)
 			{
 				if (!StatusCell.OpenNextPage(i) && !this[i].TokenGenerator && ThisIsHome(i))

@@ -166,7 +166,7 @@ namespace FlexCel.XlsAdapter
         /// <summary>
         /// This only walks the items and does not set RUNNING.
         /// </summary>
-        internal void OnMouseClick(NDebugger InMainThread)
+        internal void OnMouseClick(TPaneSelectionList InMainThread)
         {
             for (int i = 0, count=IsExpired; i < count; i++) this[i].TestNullKey(InMainThread);
         }

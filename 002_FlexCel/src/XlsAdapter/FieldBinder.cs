@@ -9,7 +9,7 @@ namespace FlexCel.XlsAdapter
     internal class FieldBinder
     {
         internal LambdaBase Source;
-        internal NDebugger SetKW;
+        internal TPaneSelectionList SetKW;
         internal THorizontalPageBreakList SeqRange1;
         internal TVerticalPageBreakList HorzPadding;
         internal TSheetPageSetup Event5;
@@ -18,7 +18,7 @@ namespace FlexCel.XlsAdapter
         public FieldBinder(LambdaBase source)
         {
             Source = source;
-            SetKW = new NDebugger();
+            SetKW = new TPaneSelectionList();
             SeqRange1 = new THorizontalPageBreakList();
             HorzPadding = new TVerticalPageBreakList();
             Event5 = new TSheetPageSetup();
@@ -31,7 +31,7 @@ namespace FlexCel.XlsAdapter
         {
             // Source is copied through the context so the binder follows it into the duplicated
             // workbook.
-            FieldBinder a = new FieldBinder((LambdaBase)(object)TBaseRecord.CopyOrNull(Source, copyContext)) { SetKW = NDebugger.OnInlineSingle(SetKW) };
+            FieldBinder a = new FieldBinder((LambdaBase)(object)TBaseRecord.CopyOrNull(Source, copyContext)) { SetKW = TPaneSelectionList.OnInlineSingle(SetKW) };
             a.SeqRange1.RemapNormal(SeqRange1);
             a.HorzPadding.AsInterfaces(HorzPadding);
             a.Event5 = Event5.ContainsGetter(copyContext);

@@ -162,7 +162,7 @@ namespace FlexCel.XlsAdapter
 
             // TestDayOfWeek gives the record length as 14 plus the token size, which matches the
             // 14 bytes written before the tokens.
-            FieldExpr.CreateCaret(est.Instantiator.OffsetLayer, stream, NDebugger.ReadShort, RemotePath, true);
+            FieldExpr.CreateCaret(est.Instantiator.OffsetLayer, stream, TPaneSelectionList.ReadShort, RemotePath, true);
         }
 
         protected override BigInteger GetStatusAsync(AdHocHandler e)
@@ -232,7 +232,7 @@ namespace FlexCel.XlsAdapter
 
         internal override int TestDayOfWeek()
         {
-            return 14 + FieldExpr.FromExpression(RemotePath, NDebugger.ReadShort);
+            return 14 + FieldExpr.FromExpression(RemotePath, TPaneSelectionList.ReadShort);
         }
 
         internal override int TestBsonMinKey()

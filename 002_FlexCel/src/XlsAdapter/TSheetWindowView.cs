@@ -22,7 +22,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>The frozen or split panes, or null when the view has none.</summary>
 		internal AdalConfig StatIndex;
 		/// <summary>The selected cells of each pane.</summary>
-		internal NDebugger OriginalColor;
+		internal TPaneSelectionList OriginalColor;
 
 		/// <summary>True when the view zooms to fit the selection.</summary>
 		internal bool ZoomToFit;
@@ -33,7 +33,7 @@ namespace FlexCel.XlsAdapter
 
 		internal TSheetWindowView()
 		{
-			OriginalColor = new NDebugger();
+			OriginalColor = new TPaneSelectionList();
 		}
 
 		/// <summary>
@@ -78,7 +78,7 @@ namespace FlexCel.XlsAdapter
 			result.Inclock = (FadeInFunction)TBaseRecord.CopyOrNull(Inclock, context);
 			result.Alias = (TZoomFraction)TBaseRecord.CopyOrNull(Alias, context);
 			result.StatIndex = (AdalConfig)TBaseRecord.CopyOrNull(StatIndex, context);
-			result.OriginalColor = NDebugger.OnInlineSingle(OriginalColor);
+			result.OriginalColor = TPaneSelectionList.OnInlineSingle(OriginalColor);
 			result.ZoomToFit = ZoomToFit;
 			result.ef91771ee78954dfc9619d4e4614ead7b = TKeptXmlElementList.GetRootScope(ef91771ee78954dfc9619d4e4614ead7b);
 			return result;

@@ -421,7 +421,7 @@ internal partial class TXlsxReader:InstanceProxy
     { 
         // Several selection elements can occur in one view and all of them go into the same list,
         // so the list is created only the first time.
-        if (p.OriginalColor == null) p.OriginalColor = new NDebugger();
+        if (p.OriginalColor == null) p.OriginalColor = new TPaneSelectionList();
 
         // -1 marks that there is no active cell when the attribute is missing.
         int cellRow = -1;

@@ -15,7 +15,7 @@ namespace FlexCel.XlsAdapter
 {
     partial class TXlsxWriter
     {
-        private void WriteSelection(NDebugger selection, TPanePosition pane, AdalConfig config)
+        private void WriteSelection(TPaneSelectionList selection, TPanePosition pane, AdalConfig config)
         {
             if (selection == null) return;
 

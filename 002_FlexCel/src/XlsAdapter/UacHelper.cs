@@ -72,7 +72,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-        internal void Given1(int Values5, int IsApproved, NDebugger AllTargets)
+        internal void Given1(int Values5, int IsApproved, TPaneSelectionList AllTargets)
 		{
 			for (int i = 0; i < CorEval2.Count; i++)
 			{

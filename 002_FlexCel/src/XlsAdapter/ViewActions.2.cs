@@ -118,7 +118,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-        internal void TryDequeue(int FireTimestamp, int NotBetween, NDebugger BestFriend)
+        internal void TryDequeue(int FireTimestamp, int NotBetween, TPaneSelectionList BestFriend)
 		{
             for (int i = 0; i < SecondPage.Count; i++)
 			{

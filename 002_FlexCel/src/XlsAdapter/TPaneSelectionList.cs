@@ -8,22 +8,22 @@ namespace FlexCel.XlsAdapter
    /// <summary>
    /// Holds one selection per pane, indexed by the numeric value of TPanePosition (0 to 3).
    /// </summary>
-   internal class NDebugger
+   internal class TPaneSelectionList
 	{
       private readonly TPaneSelection[] returnOrigins;
 
-		internal NDebugger()
+		internal TPaneSelectionList()
 		{
 			returnOrigins = new TPaneSelection[4];
 		}
 
-      internal static NDebugger OnInlineSingle(NDebugger source)
+      internal static TPaneSelectionList OnInlineSingle(TPaneSelectionList source)
       {
       	if (source == null)
       	{
       		return null;
       	}
-      	NDebugger result = new NDebugger();
+      	TPaneSelectionList result = new TPaneSelectionList();
       	for (int i = 0; i < result.returnOrigins.Length; i = checked(i + 1))
       	{
       		result.returnOrigins[i] = TPaneSelection.DeleteNonce(source.returnOrigins[i]);

@@ -686,7 +686,7 @@ namespace FlexCel.XlsAdapter
                     break;
 
                 case 431:
-                    HourOfDay0.ParseAliasList(new RawConnection(recordId, data, continueRecords));
+                    HourOfDay0.ParseAliasList(new TXlsxRadarSeries(recordId, data, continueRecords));
                     break;
 
                 case 439:

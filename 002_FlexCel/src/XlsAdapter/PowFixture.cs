@@ -56,7 +56,7 @@ internal class WebPair
 }
 
 /// <summary>
-/// Group whose chart type is always Radar; its series are kept as RawConnection entries.
+/// Group whose chart type is always Radar; its series are kept as TXlsxRadarSeries entries.
 /// </summary>
 internal class PowFixture : PropertyNode
 {
@@ -87,7 +87,7 @@ internal class PowFixture : PropertyNode
     }
     internal TXlsxRadarStyle Style;
     internal bool Flag;
-    internal TXlsxChartSeriesList<RawConnection> Series;
+    internal TXlsxChartSeriesList<TXlsxRadarSeries> Series;
     /// <summary>
     /// Zero when no list exists yet, so the change loops in TChartGroupBase do nothing.
     /// </summary>
@@ -107,10 +107,10 @@ internal class PowFixture : PropertyNode
     {
         if (Series is null)
         {
-            Series = new TXlsxChartSeriesList<RawConnection>();
+            Series = new TXlsxChartSeriesList<TXlsxRadarSeries>();
         }
 
-        Series.WithModel(new RawConnection());
+        Series.WithModel(new TXlsxRadarSeries());
     }
     /// <summary>
     /// Only shortens the list, down to count entries; it never adds series.
@@ -134,6 +134,6 @@ internal class PowFixture : PropertyNode
     // XlsxChart's names: values is varyColors (the colours change with each series), RadarStyle the radar style.
     internal ref bool values => ref Flag;
     internal ref TXlsxRadarStyle RadarStyle => ref Style;
-    internal ref TXlsxChartSeriesList<RawConnection> abd9d2e8360fe461fa8ffd82e4ac325c1 => ref Series;
+    internal ref TXlsxChartSeriesList<TXlsxRadarSeries> abd9d2e8360fe461fa8ffd82e4ac325c1 => ref Series;
     #endregion
 }

@@ -801,7 +801,7 @@ namespace FlexCel.XlsAdapter
 					break;
 
 				case (int)TBiffRecord.Prot4Rev:
-					HourOfDay0.ParseAliasList(new RawConnection(bt16Right, BT16Undef, Bt16));
+					HourOfDay0.ParseAliasList(new TXlsxRadarSeries(bt16Right, BT16Undef, Bt16));
 					break;
 
 				case (int)TBiffRecord.Prot4RevPass:

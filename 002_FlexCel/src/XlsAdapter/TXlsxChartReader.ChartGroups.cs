@@ -134,15 +134,15 @@ namespace FlexCel.XlsAdapter
         /// The series list is created only when the first series arrives. A chart with no "ser"
         /// child keeps a null list, so code reading it must allow for null.
         /// </summary>
-        private void GenShiftMask(ref TXlsxChartSeriesList<RawConnection> seriesList)
+        private void GenShiftMask(ref TXlsxChartSeriesList<TXlsxRadarSeries> seriesList)
         {
             if (seriesList == null)
             {
-                seriesList = new TXlsxChartSeriesList<RawConnection>();
+                seriesList = new TXlsxChartSeriesList<TXlsxRadarSeries>();
             }
             // WithModel returns the series it stores, and the child elements are then read into
             // that same object.
-            RawConnection series = seriesList.WithModel(new RawConnection());
+            TXlsxRadarSeries series = seriesList.WithModel(new TXlsxRadarSeries());
             AddNullType(series);
         }
 
@@ -150,7 +150,7 @@ namespace FlexCel.XlsAdapter
         /// Reads one series. Data points are gathered in a local list and attached only after the
         /// closing element is reached.
         /// </summary>
-        private void AddNullType(RawConnection series)
+        private void AddNullType(TXlsxRadarSeries series)
         {
             if (dataReader.IsEmptyElement)
             {

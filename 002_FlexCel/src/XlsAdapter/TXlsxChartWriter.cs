@@ -2055,7 +2055,7 @@ namespace FlexCel.XlsAdapter
         }
 
 
-        private void HandleAwait(TXlsxChartSeriesList<RawConnection> data)
+        private void HandleAwait(TXlsxChartSeriesList<TXlsxRadarSeries> data)
         {
             if (data == null) return;
 
@@ -2066,7 +2066,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        private void AddItem(RawConnection serie)
+        private void AddItem(TXlsxRadarSeries serie)
         {
             if (serie == null) return;
 

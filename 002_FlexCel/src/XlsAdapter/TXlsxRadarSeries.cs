@@ -8,26 +8,26 @@ namespace FlexCel.XlsAdapter
 	/// (PowFixture) holds it. A radar series has no error bars or trendline, so it derives from OpenIdButton
 	/// as the pie and surface series do; its marker is handled as the scatter series' (NodeSubsystems) is.
 	/// </summary>
-	internal class RawConnection : OpenIdButton
+	internal class TXlsxRadarSeries : OpenIdButton
 	{
 		internal DeviceRequest Marker;
 
 		internal ref DeviceRequest oecc9227fdd12450493944814a7adb65a => ref Marker;
 
 		/// <summary>
-		/// Copies this series' state into target, which must be a RawConnection; the marker is copied
+		/// Copies this series' state into target, which must be a TXlsxRadarSeries; the marker is copied
 		/// through SetSetting so the two series do not share it.
 		/// </summary>
 		public override void TestEditHue2(TXlsxChartSeries target)
 		{
 			base.TestEditHue2(target);
-			RawConnection p = (RawConnection)target;
+			TXlsxRadarSeries p = (TXlsxRadarSeries)target;
 			if (Marker != null) p.Marker = Marker.SetSetting();
 		}
 
 		public override TXlsxChartSeries CreateNodes()
 		{
-			return new RawConnection();
+			return new TXlsxRadarSeries();
 		}
 
 		/// <summary>

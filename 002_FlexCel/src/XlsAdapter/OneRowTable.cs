@@ -10,7 +10,7 @@ namespace FlexCel.XlsAdapter
     /// </summary>
     internal class OneRowTable
     {
-        internal OrderDetail Background;
+        internal TXlsxChartTitle Background;
         internal Boolean? VerticalFontLayout;
 		internal TXlsxPivotFormats pageStatus;
 		internal TwitterConfig distributeTrigger;
@@ -142,7 +142,7 @@ namespace FlexCel.XlsAdapter
 
         #region Members used under their hash names
         // Each stands for the member named in its body.
-        internal ref OrderDetail h20d0092834564a959a92d10b653699ea => ref Background;
+        internal ref TXlsxChartTitle h20d0092834564a959a92d10b653699ea => ref Background;
         internal ref Boolean? i1b1801cd7bcd47ab85f6b3ec1dc10308 => ref VerticalFontLayout;
         internal ref TXlsxPivotFormats v470735a74ae74c368fa586738d582521 => ref pageStatus;
         internal ref TwitterConfig nf4d4288358f4402b9c0015b1f716fdd1 => ref distributeTrigger;
@@ -155,7 +155,7 @@ namespace FlexCel.XlsAdapter
         internal ref Boolean? h1f7b6d806c5749a7aeb8cd6252334bb8 => ref PlotVisOnly;
         internal ref TKeptXmlElementList r75d048a552034718bb935c2ef724f09d => ref DispatchKey;
         internal ref SeatUpdated Legend => ref ChartLegend;
-        internal ref OrderDetail Title => ref Background;
+        internal ref TXlsxChartTitle Title => ref Background;
         internal ref Boolean? AutoTitleDeleted => ref VerticalFontLayout;
         internal ref TXlsxChartWall Floor => ref RightBuffer;
         internal ref TXlsxChartWall SideWall => ref HandlerCtors;

@@ -94,7 +94,7 @@ namespace FlexCel.XlsAdapter
 		internal TXlsxAxisPos AxisPosition;
 		internal TObjectProperties MajorGridlines;
 		internal TObjectProperties MinorGridlines;
-		internal OrderDetail Title;
+		internal TXlsxChartTitle Title;
 		internal SettingsModel NumberFormat;
 		internal TTickType MinorTickMark;
 		internal TObjectProperties ShapeProperties;
@@ -106,7 +106,7 @@ namespace FlexCel.XlsAdapter
 
 		#region Members read and written under their hash names
 		// Each stands for the field named in its body: the chart readers and writers pass some of them by ref or out.
-		internal ref OrderDetail XValue => ref Title;
+		internal ref TXlsxChartTitle XValue => ref Title;
 		internal ref long axId1 => ref Id;
 		internal ref long axId2 => ref CrossAxisId;
 		#endregion
@@ -119,7 +119,7 @@ namespace FlexCel.XlsAdapter
 		internal ref TXlsxAxisPos axPos => ref AxisPosition;
 		internal ref TObjectProperties majorGridlines => ref MajorGridlines;
 		internal ref TObjectProperties minorGridlines => ref MinorGridlines;
-		internal ref OrderDetail title => ref Title;
+		internal ref TXlsxChartTitle title => ref Title;
 		internal ref SettingsModel numFmt => ref NumberFormat;
 		internal ref TTickType majorTickMark => ref MajorTickMark;
 		internal ref TTickType minorTickMark => ref MinorTickMark;

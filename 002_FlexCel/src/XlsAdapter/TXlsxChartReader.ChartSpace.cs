@@ -392,7 +392,7 @@ namespace FlexCel.XlsAdapter {
         /// Stays null when the flag is set or the input ends, so callers must handle a missing
         /// title. The object is created only once children will be read.
         /// </summary>
-        private void GetBytesLength(out FlexCel.XlsAdapter.OrderDetail title) {
+        private void GetBytesLength(out FlexCel.XlsAdapter.TXlsxChartTitle title) {
             title = null;
             if (this.dataReader.IsEmptyElement == true) {
                 this.dataReader.CreateFrom();
@@ -400,7 +400,7 @@ namespace FlexCel.XlsAdapter {
             }
             string endTag = this.dataReader.PopToken();
             if (this.dataReader.CreateFrom() == false) return;
-            title = new FlexCel.XlsAdapter.OrderDetail();
+            title = new FlexCel.XlsAdapter.TXlsxChartTitle();
             while (this.dataReader.UpdateTab(endTag) == false) {
                 switch (this.dataReader.OpenIdSelector()) {
                     case "tx":

@@ -226,7 +226,7 @@ namespace FlexCel.XlsAdapter
             context.BothWays();
         }
 
-        private void EndBreakLease(OrderDetail title)
+        private void EndBreakLease(TXlsxChartTitle title)
         {
             if (title == null) return;
             context.Test1747("title");

@@ -78,7 +78,7 @@ namespace FlexCel.XlsAdapter
             return c;
         }
     
-        private TChartTextOptions GetKeyNames(OrderDetail title, bool horizontal)
+        private TChartTextOptions GetKeyNames(TXlsxChartTitle title, bool horizontal)
         {
             TChartTextOptions cto = new TChartTextOptions();
 

@@ -414,7 +414,7 @@ namespace FlexCel.XlsAdapter
 		/// <returns>Title of the chart or null if there is no title</returns>
 		public override TDataLabel GetTitle()
 		{
-			OrderDetail title = ka60b8189f02742babbcaa48a79c03acf.PicasaWeb.h20d0092834564a959a92d10b653699ea;
+			TXlsxChartTitle title = ka60b8189f02742babbcaa48a79c03acf.PicasaWeb.h20d0092834564a959a92d10b653699ea;
 
 		    TDataLabel result = new TDataLabel
 		    {

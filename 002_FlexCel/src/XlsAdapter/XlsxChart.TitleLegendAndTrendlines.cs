@@ -64,11 +64,11 @@ namespace FlexCel.XlsAdapter
 			AddNewJoin(Workbook, CurrentSheet, out ka60b8189f02742babbcaa48a79c03acf.PicasaWeb.Title, value, ref ka60b8189f02742babbcaa48a79c03acf.PicasaWeb.AutoTitleDeleted);
 		}
 		
-        private static void AddNewJoin(ExcelFile parentImagePath, Guid parentImaginePath, out OrderDetail otherAnotherAnyBoard, TDataLabel tdDateDiffPostgresFunction, ref bool? maybeFalse)
+        private static void AddNewJoin(ExcelFile parentImagePath, Guid parentImaginePath, out TXlsxChartTitle otherAnotherAnyBoard, TDataLabel tdDateDiffPostgresFunction, ref bool? maybeFalse)
         {
 			// The out target is always replaced first, so a null label leaves an empty title
 			// rather than the old one.
-			otherAnotherAnyBoard = new OrderDetail();
+			otherAnotherAnyBoard = new TXlsxChartTitle();
 			
 			if (tdDateDiffPostgresFunction == null) {return;}
 			

@@ -6,7 +6,7 @@ namespace FlexCel.XlsAdapter
 	/// The title of an xlsx chart or of one of its axes (the c:title element): its text (tx), manual layout, whether it
 	/// may overlap the plot, its shape properties (spPr), its text properties (txPr) and the extensions (extLst) kept as read.
 	/// </summary>
-	internal class OrderDetail
+	internal class TXlsxChartTitle
 	{
 		#region Parts
 		/// <summary>Text of the title: a formula reference or a rich text. Null for the automatic title.</summary>
@@ -32,9 +32,9 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Returns a deep copy of the title; parts that are null stay null.
 		/// </summary>
-		internal OrderDetail GetNewInstance()
+		internal TXlsxChartTitle GetNewInstance()
 		{
-			OrderDetail res = new OrderDetail();
+			TXlsxChartTitle res = new TXlsxChartTitle();
 			if (Text != null) res.Text = Text.GetNonce();
 			if (Layout != null) res.Layout = Layout.ResolveSizeOf();
 			res.Overlay = Overlay;

@@ -296,7 +296,7 @@ namespace FlexCel.XlsAdapter
 			RpAssociations.InReceive.TestOkTrue(IsWarning);
 		}
 
-		internal void GetResolver(ScheduledTask ModuleType)
+		internal void GetResolver(TChartRefCache ModuleType)
 		{
 			RpAssociations.SendQueue = ModuleType;
 		}
@@ -306,7 +306,7 @@ namespace FlexCel.XlsAdapter
 		/// holds, the record is stored as a generic record; if not, it goes to the workbook-level
 		/// object.
 		/// </summary>
-		internal void AddEvents(ScheduledTask CopyFrom)
+		internal void AddEvents(TChartRefCache CopyFrom)
 		{
 			if (SchemaSet is WhereQualifier Expect3)
 			{

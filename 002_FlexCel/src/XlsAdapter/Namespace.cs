@@ -158,7 +158,7 @@ namespace FlexCel.XlsAdapter
             return result;
         }
 
-        internal void OpenText(ScheduledTask record)
+        internal void OpenText(TChartRefCache record)
         {
             ActiveRow = record.UnderlyingName;
             ActiveCol = record.OtherIds;

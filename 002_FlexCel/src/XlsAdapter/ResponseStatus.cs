@@ -892,7 +892,7 @@ namespace FlexCel.XlsAdapter
 				case (int)TBiffRecord.Theme12:
 				case (int)TBiffRecord.GuidTypeLib:
 				case (int)TBiffRecord.FnGrp12b:
-					HourOfDay0.OnDragEnter(new ScheduledTask(bt16Right, BT16Undef, Bt16));
+					HourOfDay0.OnDragEnter(new TChartRefCache(bt16Right, BT16Undef, Bt16));
 					break;
 
 				case (int)TBiffRecord.RealTimeData:

@@ -272,7 +272,7 @@ namespace FlexCel.XlsAdapter
         /// Writes a strRef element: the formula first, then the cached strings, then any extra tag
         /// data.
         /// </summary>
-        private void GetEpoch(FileActions value, ScheduledTask cache)
+        private void GetEpoch(FileActions value, TChartRefCache cache)
         {
             context.Test1747("strRef");
 
@@ -404,16 +404,16 @@ namespace FlexCel.XlsAdapter
         /// The cached values and their per-cell formats are both filled through ref out of the
         /// formula. isRtl starts as true and what it ends up as is never read.
         /// </summary>
-        private ScheduledTask TestMapString(TXlsxChartRefFormula v, bool keepPath)
+        private TChartRefCache TestMapString(TXlsxChartRefFormula v, bool keepPath)
         {
             bool isRtl = true;
 
-            ScheduledTask cache = new ScheduledTask();
+            TChartRefCache cache = new TChartRefCache();
             cache.s22a06bbc3c6d4ee980dd6507848d594c = TChartLinkRecord.AddDefaultItem(v.ie19c52f433bd4bb1a5cce6df5b68fbea, _minMax.y571d259da0f44203b38f085ab6a43cc4.FindContact.s82edcb2bb3fe4a6496ab85f4dbdf0877.Xls, _minMax.ne46131f7efe14852b44f0b8225fa7396, true, ref cache.r1e14109622c643118cdd1598a64c24ac, keepPath, ref isRtl, true, out _, keepPath, "");
             return cache;
         }
 
-        private void TryRaven(string tag, ScheduledTask c, bool keepPath, bool multiLvl)
+        private void TryRaven(string tag, TChartRefCache c, bool keepPath, bool multiLvl)
         {
             GetSizeInBytes(tag, "c", context.QueryClause.Reserved, c, keepPath, multiLvl);
         }
@@ -422,7 +422,7 @@ namespace FlexCel.XlsAdapter
         /// A cache whose value array is null writes no element at all, so an unresolved reference
         /// produces no empty cache.
         /// </summary>
-        private void GetSizeInBytes(string name, string prefix, string reserved, ScheduledTask data, bool addGeneralFormats, bool multiLvl)
+        private void GetSizeInBytes(string name, string prefix, string reserved, TChartRefCache data, bool addGeneralFormats, bool multiLvl)
         {
             if (data.s22a06bbc3c6d4ee980dd6507848d594c == null) return;
             context.Bootstrap(name, prefix, false, reserved);
@@ -1393,7 +1393,7 @@ namespace FlexCel.XlsAdapter
         private void ToObject(FileActions data)
         {
             if (data == null) return;
-            ScheduledTask cache = TestMapString(data.i4b374617dd714d5a92368b5fb777c1da, true);
+            TChartRefCache cache = TestMapString(data.i4b374617dd714d5a92368b5fb777c1da, true);
 
             object[,] m2 = cache.s22a06bbc3c6d4ee980dd6507848d594c as object[,];
             if (m2 != null && m2.GetLength(0) > 1 && m2.GetLength(1) > 1)
@@ -1412,7 +1412,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        private void ReadInt32(FileActions data, ScheduledTask cache, object[,] md2)
+        private void ReadInt32(FileActions data, TChartRefCache cache, object[,] md2)
         {
             // The numeric check runs on the cells as they were first read, before the
             // two-dimensional cache is rebuilt. A two-dimensional cache is then rebuilt through
@@ -1486,11 +1486,11 @@ namespace FlexCel.XlsAdapter
         {
             if (data == null) return;
 
-            ScheduledTask cache = TestMapString(data.i4b374617dd714d5a92368b5fb777c1da, false);
+            TChartRefCache cache = TestMapString(data.i4b374617dd714d5a92368b5fb777c1da, false);
             GetAccountById(data, cache);
         }
 
-        private void GetAccountById(FileActions data, ScheduledTask cache)
+        private void GetAccountById(FileActions data, TChartRefCache cache)
         {
             context.Test1747("numRef");
 

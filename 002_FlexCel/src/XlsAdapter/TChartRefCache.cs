@@ -4,9 +4,9 @@ namespace FlexCel.XlsAdapter
 	/// The cache of a chart reference as the chart writer (TXlsxChartWriter) computes it before writing a strCache or
 	/// numCache: the values of the referenced cells (a row of values or a matrix, as TChartLinkRecord returns them; null when
 	/// the reference gives none) and the number format of each. FlexCel.Core's, FlexCel.Report's and FlexCel.Pdf's
-	/// ScheduledTask are other classes.
+	/// TChartRefCache are other classes.
 	/// </summary>
-	internal class ScheduledTask
+	internal class TChartRefCache
 	{
 		/// <summary>The cached values: object[] or object[,], or null.</summary>
 		internal object Values;

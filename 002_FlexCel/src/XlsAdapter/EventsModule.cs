@@ -223,7 +223,7 @@ namespace FlexCel.XlsAdapter
 				FlxMessages.ThrowException(FlxErr.ErrFormulaTooLong, TCustomTableStyleList.GetValidator(ClassMap, 0, 0, null, MyService.MoveChain));
 
 			int n;
-			return RecurExpr.ImportTypeBase(null, ClassMap, HotelTypes, out n).Length;
+			return TXlsxPieChartBase.ImportTypeBase(null, ClassMap, HotelTypes, out n).Length;
 		}
 
 		internal static void OpenCreate(SensorData ClassSize, PragmaCmd DepartureTime, FnMethod IntProperty3, FlexCel.Core.SetChannel DbAccessor, bool StrokeColor)
@@ -232,7 +232,7 @@ namespace FlexCel.XlsAdapter
 				FlxMessages.ThrowException(FlxErr.ErrFormulaTooLong, TCustomTableStyleList.GetValidator(DbAccessor, 0, 0, null, MyService.MoveChain));
 
 			int s;
-			byte[] Events = RecurExpr.ImportTypeBase(ClassSize, DbAccessor, IntProperty3, out s);
+			byte[] Events = TXlsxPieChartBase.ImportTypeBase(ClassSize, DbAccessor, IntProperty3, out s);
 			// The size is stored as ushort, so only the low 16 bits are kept.
 			if (StrokeColor) DepartureTime.DecodeRot13((ushort)s);
 			DepartureTime.NewLines1(Events, Events.Length);

@@ -15,7 +15,7 @@ namespace FlexCel.XlsAdapter
 		internal EvalState Deserializer;
 		[Borrower]
 		private JaggedArray MinSpin;
-		private RecurExpr LineTop;
+		private TXlsxPieChartBase LineTop;
 		internal ScrollUtils ReadAccess;
 		#endregion
 
@@ -25,7 +25,7 @@ namespace FlexCel.XlsAdapter
 			Deserializer = new EvalState();
 		}
 
-		internal MvxParser(IsNotPartial ResolutionUsec, RecurExpr Backend, TObjectProperties HttpSession): this(ResolutionUsec)
+		internal MvxParser(IsNotPartial ResolutionUsec, TXlsxPieChartBase Backend, TObjectProperties HttpSession): this(ResolutionUsec)
 		{
 			LineTop = Backend;
 			if (HttpSession != null)
@@ -680,7 +680,7 @@ namespace FlexCel.XlsAdapter
 			Deserializer.GetSentences4(CreatedOnUtc);
 		}
 
-		internal RecurExpr GetPageHtml()
+		internal TXlsxPieChartBase GetPageHtml()
 		{
 			return LineTop;
 		}

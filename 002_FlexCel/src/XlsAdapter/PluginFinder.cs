@@ -28,7 +28,7 @@ namespace FlexCel.XlsAdapter
 			MetaName = metaName;
 		}
 
-		internal void GetMemberList(RecurExpr chart, int pointCount, int isCharSetAnsi)
+		internal void GetMemberList(TXlsxPieChartBase chart, int pointCount, int isCharSetAnsi)
 		{
 			// Writes the chartSpace root with the r and a namespace declarations. The default
 			// element prefix is switched to "c" only while the body is written, and the finally
@@ -55,7 +55,7 @@ namespace FlexCel.XlsAdapter
 		/// follow the chart schema. Only printSettings is always written. The other steps skip
 		/// themselves when their data is missing.
 		/// </summary>
-		private void InPlaceMulAdd(RecurExpr txSet, int isCharSetAnsi, int tenant)
+		private void InPlaceMulAdd(TXlsxPieChartBase txSet, int isCharSetAnsi, int tenant)
 		{
 			ShowQuery(txSet.HaveEmail);
 			ReadOffQueue(txSet.BotToUser);

@@ -91,9 +91,9 @@ namespace FlexCel.XlsAdapter
 			return FilePos + WriteCount > XlsStreamLength;
 		}
 
-        public override RecurExpr GotDefault
+        public override TXlsxPieChartBase GotDefault
         {
-            get { return RecurExpr.RetReg; }
+            get { return TXlsxPieChartBase.RetReg; }
         }
 
         private void ReadBytes(Stream aStream, byte[] aArray, int aOffset, int aCount)

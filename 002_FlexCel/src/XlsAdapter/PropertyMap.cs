@@ -92,7 +92,7 @@ namespace FlexCel.XlsAdapter
 #pragma warning disable
 namespace FlexCel.XlsAdapter
 {
-    internal class Animal : RecurExpr
+    internal class Animal : TXlsxPieChartBase
     {
         internal int Value;
 
@@ -117,7 +117,7 @@ namespace FlexCel.XlsAdapter
         #endregion
     }
 
-    internal class OcticonButton : RecurExpr
+    internal class OcticonButton : TXlsxPieChartBase
     {
 
         public OcticonButton Search2()
@@ -134,7 +134,7 @@ namespace FlexCel.XlsAdapter
         }
     }
 
-    internal class SigType : RecurExpr
+    internal class SigType : TXlsxPieChartBase
     {
         internal int Value;
         internal double Factor = 0.1;
@@ -163,7 +163,7 @@ namespace FlexCel.XlsAdapter
         #endregion
     }
 
-    internal class AnalysisMode : RecurExpr
+    internal class AnalysisMode : TXlsxPieChartBase
     {
         internal TXlsxOfPieType Parser;
         internal double Scale = 1.5;

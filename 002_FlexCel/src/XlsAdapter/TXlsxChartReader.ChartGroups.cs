@@ -348,7 +348,7 @@ namespace FlexCel.XlsAdapter
         /// GetMimeType and LOWORD all call it, so a change here affects each of those chart kinds.
         /// This method reads the current name itself instead of receiving it.
         /// </summary>
-        private void AddIncludeFile(RecurExpr chart)
+        private void AddIncludeFile(TXlsxPieChartBase chart)
         {
             switch (dataReader.OpenIdSelector())
             {

@@ -1882,7 +1882,7 @@ namespace FlexCel.XlsAdapter
             context.BothWays();
         }
 
-        private void CompareLambda(RecurExpr data)
+        private void CompareLambda(TXlsxPieChartBase data)
         {
             ResolveForIL("varyColors", data.t0638394464e746a587c879db8abdc65c);
             MinusOperator(data.qee2c47a95ba5477d8ae3a4e8700968bb);

@@ -39,7 +39,7 @@ namespace FlexCel.XlsAdapter
 			return new TChartDropBars(slines, hlLines, withTrue, withTrue2);
 		}
 
-		private TChartOptions AbortSession(RecurExpr surface, bool palette, int holes, double angle)
+		private TChartOptions AbortSession(TXlsxPieChartBase surface, bool palette, int holes, double angle)
 		{
 			TChartOptions to = new TPieChartOptions(0, surface.values, 1, (int)Math.Round(angle * 100), palette, holes, false, null, null);
 			return to;

@@ -6,7 +6,7 @@ namespace FlexCel.XlsAdapter
 	/// Base of the pie-type chart groups of an xlsx chart (pie, 3-D pie, doughnut, pie of pie): whether each slice gets
 	/// its own color (varyColors) and the series, whose points are the slices.
 	/// </summary>
-	internal abstract class RecurExpr : TChartGroupBase
+	internal abstract class TXlsxPieChartBase : TChartGroupBase
 	{
 		#region Parts
 		/// <summary>True when each slice is drawn in a color of its own.</summary>
@@ -16,14 +16,14 @@ namespace FlexCel.XlsAdapter
 		internal TXlsxChartSeriesList<OtherSource> Series;
 		#endregion
 
-		protected RecurExpr() : base(TChartType.Pie) { }
+		protected TXlsxPieChartBase() : base(TChartType.Pie) { }
 
 		#region Copy
 		/// <summary>
 		/// Copies the state of this level into target, built by a subclass: the shared group state, the color flag, and
 		/// a copy of the series when there are any.
 		/// </summary>
-		public void AddPolygon(RecurExpr target)
+		public void AddPolygon(TXlsxPieChartBase target)
 		{
 			CreateMainMenu(target);
 			target.VaryColors = VaryColors;

@@ -3,17 +3,17 @@ using FlexCel.Core;
 namespace FlexCel.XlsAdapter
 {
 	/// <summary>
-	/// The pivot tables of a sheet (<see cref="MasterDto"/>), in the order the xlsx reader found them
+	/// The pivot tables of a sheet (<see cref="TXlsxPivotTable"/>), in the order the xlsx reader found them
 	/// and the xlsx writer writes them.
 	/// </summary>
-	internal sealed class PivotTableList : BundlesHelper<FixtureData, MasterDto>
+	internal sealed class PivotTableList : BundlesHelper<FixtureData, TXlsxPivotTable>
 	{
 		/// <summary>
 		/// Adds an empty pivot table at the end and returns it, for the reader to fill.
 		/// </summary>
-		internal MasterDto TestMerge()
+		internal TXlsxPivotTable TestMerge()
 		{
-			MasterDto result = new MasterDto();
+			TXlsxPivotTable result = new TXlsxPivotTable();
 			Members.Add(result);
 			return result;
 		}

@@ -509,7 +509,7 @@ namespace FlexCel.XlsAdapter
 				{
 					// A new pivot table entry is added to the target before it is filled, so a
 					// failure while reading leaves a partly filled entry in the list.
-					MasterDto pivotTable = target.IgnoreFinal.TestMerge();
+					TXlsxPivotTable pivotTable = target.IgnoreFinal.TestMerge();
 					TestAsDouble(workbook, pivotTable);
 				}
 				else
@@ -518,7 +518,7 @@ namespace FlexCel.XlsAdapter
             reader.DoAsPostAsync();
 		}
 
-		private void TestAsDouble(TWorkbookGlobals workbook, MasterDto pivotTable)
+		private void TestAsDouble(TWorkbookGlobals workbook, TXlsxPivotTable pivotTable)
 		{
 			pivotTable.ThreadCulture(reader, workbook.t3e1d0843a56e484faed8273c45e68680);
 

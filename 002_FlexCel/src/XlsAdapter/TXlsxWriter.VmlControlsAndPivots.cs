@@ -299,7 +299,7 @@ namespace FlexCel.XlsAdapter
         {
             for (int i = 0; i < linesarg.IgnoreFinal.tf6eb837301054af29111e7e53b4782a6.Count; i++)
             {
-                MasterDto contact = linesarg.IgnoreFinal.tf6eb837301054af29111e7e53b4782a6[i];
+                TXlsxPivotTable contact = linesarg.IgnoreFinal.tf6eb837301054af29111e7e53b4782a6[i];
                 if (contact.k9516f4f2d8474cc3b43b372fe8f9f8dc != null)
                 {
                     pivotTableNameCount++;

@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
 	/// attributes and children are kept as read and written back, and it points to the pivot cache of
 	/// the workbook (<see cref="ReduceProduct"/>) that its cacheId names.
 	/// </summary>
-	internal sealed class MasterDto : KVPair<FixtureData>
+	internal sealed class TXlsxPivotTable : KVPair<FixtureData>
 	{
 		#region Variables
 		private long cacheId = -1;
@@ -22,7 +22,7 @@ namespace FlexCel.XlsAdapter
 		#region KVPair
 		internal override KVPair<FixtureData> GetMetaInfo()
 		{
-			return new MasterDto();
+			return new TXlsxPivotTable();
 		}
 
 		/// <summary>
@@ -41,7 +41,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		internal override KVPair<FixtureData> AssertInBounds(TCopyContext oauth)
 		{
-			MasterDto result = (MasterDto)base.AssertInBounds(oauth);
+			TXlsxPivotTable result = (TXlsxPivotTable)base.AssertInBounds(oauth);
 			result.cacheId = cacheId;
 			bool otherWorkbook = oauth != null && oauth.ScssOption != null && oauth.ScssOption != oauth.Conditional;
 			result.k9516f4f2d8474cc3b43b372fe8f9f8dc = otherWorkbook

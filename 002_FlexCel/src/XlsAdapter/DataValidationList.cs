@@ -11,7 +11,7 @@ namespace FlexCel.XlsAdapter
 	/// </summary>
 	internal class DataValidationList
 	{
-		private readonly List<ManagedRegistry> FList = new List<ManagedRegistry>();
+		private readonly List<TDataValidationRule> FList = new List<TDataValidationRule>();
 
 		/// <summary>Horizontal position of the input window.</summary>
 		internal int l0803d05b283f4b6bb5f7ad090b9316b7;
@@ -24,7 +24,7 @@ namespace FlexCel.XlsAdapter
 
 		internal int i2dde6c8432914d2b8a09099adb03d7a9 => FList.Count;
 
-		internal ManagedRegistry this[int index] => FList[index];
+		internal TDataValidationRule this[int index] => FList[index];
 
 		/// <summary>
 		/// Reads a DVAL record: option flags (bit 0: prompts off), then the window position.
@@ -41,7 +41,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Adds a rule and returns its index.
 		/// </summary>
-		internal int ReadBson(ManagedRegistry item)
+		internal int ReadBson(TDataValidationRule item)
 		{
 			FList.Add(item);
 			return FList.Count - 1;
@@ -70,7 +70,7 @@ namespace FlexCel.XlsAdapter
 				FList[FList.Count - 1].AddRange(range);
 				return;
 			}
-			FList.Add(ManagedRegistry.FromInfo(info, range, isBiff8, firstCell));
+			FList.Add(TDataValidationRule.FromInfo(info, range, isBiff8, firstCell));
 		}
 
 		/// <summary>
@@ -127,7 +127,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		internal void InsertAndCopy(TXlsCellRange range, int destRow, int destCol, int rowCount, int colCount, TRangeCopyMode copyMode, TFlxInsertMode insertMode, TCopyContext builder)
 		{
-			foreach (ManagedRegistry rule in FList) rule.InsertAndCopy(range, destRow, destCol, rowCount, colCount, copyMode, insertMode, builder);
+			foreach (TDataValidationRule rule in FList) rule.InsertAndCopy(range, destRow, destCol, rowCount, colCount, copyMode, insertMode, builder);
 		}
 
 		/// <summary>
@@ -161,7 +161,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		internal void ShiftOnOtherSheet(TXlsCellRange range, int rowCount, int colCount, TCopyContext builder)
 		{
-			foreach (ManagedRegistry rule in FList) rule.ShiftOnOtherSheet(range, rowCount, colCount, builder);
+			foreach (TDataValidationRule rule in FList) rule.ShiftOnOtherSheet(range, rowCount, colCount, builder);
 		}
 
 		/// <summary>
@@ -169,7 +169,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		internal void MoveOnOtherSheet(TXlsCellRange range, int destRow, int destCol, TCopyContext builder)
 		{
-			foreach (ManagedRegistry rule in FList) rule.MoveOnOtherSheet(range, destRow, destCol, builder);
+			foreach (TDataValidationRule rule in FList) rule.MoveOnOtherSheet(range, destRow, destCol, builder);
 		}
 		#endregion
 
@@ -181,7 +181,7 @@ namespace FlexCel.XlsAdapter
 		private int XlsRecordCount(TXlsCellRange range)
 		{
 			int result = 0;
-			foreach (ManagedRegistry rule in FList) result += rule.XlsRecordCount(range);
+			foreach (TDataValidationRule rule in FList) result += rule.XlsRecordCount(range);
 			return result;
 		}
 
@@ -192,7 +192,7 @@ namespace FlexCel.XlsAdapter
 		{
 			if (XlsRecordCount(range) == 0) return 0;
 			long result = 4 + 18;
-			foreach (ManagedRegistry rule in FList) result += rule.XlsSize(globals, range);
+			foreach (TDataValidationRule rule in FList) result += rule.XlsSize(globals, range);
 			return result;
 		}
 
@@ -212,7 +212,7 @@ namespace FlexCel.XlsAdapter
 			writer.AddToTextView(j6b9a25d2bf4549c586ea2f8af8740210);
 			writer.AddToTextView(-1);
 			writer.AddToTextView(records);
-			foreach (ManagedRegistry rule in FList) rule.WriteXls(writer, data, range);
+			foreach (TDataValidationRule rule in FList) rule.WriteXls(writer, data, range);
 		}
 		#endregion
 	}

@@ -501,7 +501,7 @@ namespace FlexCel.XlsAdapter
 
 		public void ListOfNSSystem(MiscExtensions SecondId)
 		{
-            ManagedRegistry drv = OrderedStage.NoTitle[OrderedStage.NoTitle.ReadBson(new ManagedRegistry())];
+            TDataValidationRule drv = OrderedStage.NoTitle[OrderedStage.NoTitle.ReadBson(new TDataValidationRule())];
             drv.MoveCaret(FileContents, SecondId);
 		}
 

@@ -10,7 +10,7 @@ namespace FlexCel.XlsAdapter
 	/// file (DV record) keeps its formulas as parsed tokens, relative to the first cell of its first
 	/// range; a rule read from an xlsx file keeps the formula text as it was read.
 	/// </summary>
-	internal class ManagedRegistry
+	internal class TDataValidationRule
 	{
 		#region Fields
 		private TDataValidationDataType fValidationType;
@@ -43,7 +43,7 @@ namespace FlexCel.XlsAdapter
 		private TDataValidationInfo fSource;
 		#endregion
 
-		internal ManagedRegistry()
+		internal TDataValidationRule()
 		{
 			fRanges = new List<TXlsCellRange>();
 			fErrorIcon = TDataValidationIcon.Stop;
@@ -136,7 +136,7 @@ namespace FlexCel.XlsAdapter
 		/// Makes a rule from the validation read from an xlsx file. The formula text is kept as it
 		/// is, relative to firstCell (or to the first range when firstCell is null).
 		/// </summary>
-		internal static ManagedRegistry FromInfo(TDataValidationInfo info, TXlsCellRange range, bool isBiff8, TCellRef firstCell)
+		internal static TDataValidationRule FromInfo(TDataValidationInfo info, TXlsCellRange range, bool isBiff8, TCellRef firstCell)
 		{
 			if (isBiff8)
 			{
@@ -145,7 +145,7 @@ namespace FlexCel.XlsAdapter
 				if (info.SecondFormula != null && info.SecondFormula.Length > 255) XlsMessages.ThrowException(XlsErr.ErrDataValidationFmla2TooLong, info.SecondFormula);
 			}
 
-			ManagedRegistry result = new ManagedRegistry();
+			TDataValidationRule result = new TDataValidationRule();
 			result.fSource = info;
 			result.fValidationType = info.ValidationType;
 			result.fConditionType = info.Condition;
@@ -203,10 +203,10 @@ namespace FlexCel.XlsAdapter
 		/// workbook, formulas kept as text (read from xlsx) are parsed in their own workbook first, so that they are made
 		/// for the copy too.
 		/// </summary>
-		internal ManagedRegistry CopyFor(TCopyContext context)
+		internal TDataValidationRule CopyFor(TCopyContext context)
 		{
 			if (context.Conditional != context.ScssOption) ParseText(context.Conditional, false);
-			ManagedRegistry result = new ManagedRegistry();
+			TDataValidationRule result = new TDataValidationRule();
 			result.fValidationType = fValidationType;
 			result.fConditionType = fConditionType;
 			result.fIgnoreEmptyCells = fIgnoreEmptyCells;

@@ -108,7 +108,7 @@ namespace FlexCel.XlsAdapter
             // aList for later and 0 is returned.
             if (merged.ColCount > 1)
             {
-                if (aList != null) aList.Add(new StuffView(merged, neededWidth));
+                if (aList != null) aList.Add(new TMergedRangeSize(merged, neededWidth));
                 return 0;
             }
 

@@ -114,7 +114,7 @@ namespace FlexCel.XlsAdapter
             // width is queued in atOnce so it can be spread over those columns later.
             if (range.ColCount > 1)
             {
-                if (atOnce != null) atOnce.Add(new StuffView(range, res));
+                if (atOnce != null) atOnce.Add(new TMergedRangeSize(range, res));
                 return 0;
             }
 
@@ -130,5 +130,5 @@ namespace FlexCel.XlsAdapter
         }
     }
 
-    internal class TextAnalysis : List<StuffView> { }
+    internal class TextAnalysis : List<TMergedRangeSize> { }
 }

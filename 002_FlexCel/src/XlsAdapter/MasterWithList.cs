@@ -400,7 +400,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        private void ToResultType(int Predecessor, bool ParentId, bool IterationCount, double Studio, int MaxTimeToLive, int ValueToCompare, int CurrentHealth, StuffView NeedDuration, int SourceProjects)
+        private void ToResultType(int Predecessor, bool ParentId, bool IterationCount, double Studio, int MaxTimeToLive, int ValueToCompare, int CurrentHealth, TMergedRangeSize NeedDuration, int SourceProjects)
         {
             // Entries are ensured for both the first row of the merged range and the chosen row
             // before their settings are read.
@@ -524,7 +524,7 @@ namespace FlexCel.XlsAdapter
         {
             for (int i = 0; i < WhenEmpty.Count; i++)
             {
-                StuffView p = WhenEmpty[i];
+                TMergedRangeSize p = WhenEmpty[i];
 
                 int Constraint = 0;
                 for (int c = p.EscapePressed.Left; c <= p.EscapePressed.Right; c++)
@@ -552,7 +552,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        private void TestSymbol(ExcelFile ReadRole, int ModifierType, bool IsNewSlot, double JoinConditions, int SensorReading, int TextBackground, int LastYYValue, StuffView Conversation, int AllHidden)
+        private void TestSymbol(ExcelFile ReadRole, int ModifierType, bool IsNewSlot, double JoinConditions, int SensorReading, int TextBackground, int LastYYValue, TMergedRangeSize Conversation, int AllHidden)
         {
             int NewWidth = checked(ReadRole.GetColWidth(ModifierType, false) + AllHidden);
             // A negative total is clamped to zero. The settings are read from the merged range's

@@ -132,7 +132,7 @@ internal class ProactiveData : IDisposable
         // row keeps its default height.
         if (mergedRange.RowCount > 1)
         {
-            mergedCells?.Add(new StuffView(mergedRange, newHeight));
+            mergedCells?.Add(new TMergedRangeSize(mergedRange, newHeight));
             return oldHeight;
         }
 

@@ -33,7 +33,7 @@ namespace FlexCel.XlsAdapter
             VolatileInt = ident;
 		}
 
-        private SearchMode(BlobBehaviors encoding, int identifier, byte[] data, StuffView externalProtoDefaultPackageMap): this(identifier)
+        private SearchMode(BlobBehaviors encoding, int identifier, byte[] data, TMergedRangeSize externalProtoDefaultPackageMap): this(identifier)
         {
             MakeByRefType(encoding, data, externalProtoDefaultPackageMap);
 		}
@@ -41,7 +41,7 @@ namespace FlexCel.XlsAdapter
 
         #region Static Methods
 
-        internal static SearchMode ReplaceTrigger(BlobBehaviors readerKey, int secure, byte[] data, StuffView externalProtoDefaultPackageMap)
+        internal static SearchMode ReplaceTrigger(BlobBehaviors readerKey, int secure, byte[] data, TMergedRangeSize externalProtoDefaultPackageMap)
         {
             return new SearchMode(readerKey, secure, data, externalProtoDefaultPackageMap);
         }
@@ -395,7 +395,7 @@ namespace FlexCel.XlsAdapter
         }
         #endregion
 
-        internal void MakeByRefType(BlobBehaviors definitions, byte[] data, StuffView formulaPosition)
+        internal void MakeByRefType(BlobBehaviors definitions, byte[] data, TMergedRangeSize formulaPosition)
         {
             ChildClass ctx = new ChildClass();
             Memento = (AppendTypeName(data) == 0) ? null : ctx.AtomPlus(definitions, -1, -1, data, LinkedResource(data), AppendTypeName(data), true, formulaPosition);

@@ -460,7 +460,7 @@ namespace FlexCel.XlsAdapter
 		{
 			for (int i = 0; i < merged.Count; i++)
 			{
-				StuffView sh = merged[i];
+				TMergedRangeSize sh = merged[i];
 				int baseHeight = 0;
 				for (int r = sh.Range.Top; r <= sh.Range.Bottom; r++)
 				{
@@ -495,7 +495,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		private void GetEventRecord(int row, bool forMerging, bool keepAutofit, double percent, int addHeight, int minHeight, int maxHeight, StuffView sh, int toDistribute)
+		private void GetEventRecord(int row, bool forMerging, bool keepAutofit, double percent, int addHeight, int minHeight, int maxHeight, TMergedRangeSize sh, int toDistribute)
 		{
 			// Both the merge's top row and the target row need a row record. The top row supplies
 			// the per-row autofit options, and the target row receives the height.
@@ -625,7 +625,7 @@ namespace FlexCel.XlsAdapter
 		{
 			for (int i = 0; i < merged.Count; i++)
 			{
-				StuffView sh = merged[i];
+				TMergedRangeSize sh = merged[i];
 				int baseWidth = 0;
 				for (int col = sh.Range.Left; col <= sh.Range.Right; col++)
 				{
@@ -657,7 +657,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		private void GetTypeToken(ExcelFile xls, int col, bool markedColumnsOnly, double percent, int addWidth, int minWidth, int maxWidth, StuffView sh, int toDistribute)
+		private void GetTypeToken(ExcelFile xls, int col, bool markedColumnsOnly, double percent, int addWidth, int minWidth, int maxWidth, TMergedRangeSize sh, int toDistribute)
 		{
 			int realWidth = xls.GetColWidth(col, false) + toDistribute;
 			if (realWidth < 0) realWidth = 0;

@@ -6,13 +6,13 @@ namespace FlexCel.XlsAdapter
     /// the fields below, and every hook forwards to the base first, then to each non-null field in
     /// the same order.
     /// </summary>
-    internal abstract class CachedRequest : ManProcSym  {
+    internal abstract class CachedRequest : TBlackWhiteMode  {
         internal WebPair MyInputHandler; 
         internal SourceRecorder ExpandedButton; 
         internal PathIsSlash StateMouseOver; 
         internal MathOperator DefaultMember; 
         internal PlaceGeoJson TargetPos; 
-        public override void Test1747Case2(ManProcSym Supplier)
+        public override void Test1747Case2(TBlackWhiteMode Supplier)
         {
                                 // Deep copy into Supplier, which must be a CachedRequest; null
                                 // fields are left untouched on the target rather than cleared.
@@ -128,7 +128,7 @@ namespace FlexCel.XlsAdapter
                                 CombineMode = null;if (AllTargets.TitleDefinition != null)
             {CombineMode = new ReplaySettings();if (AllTargets.TitleDefinition.Trim().StartsWith("="))
                 {CombineMode.SubDelimeters = new PathIsSlash();
-                CombineMode.SubDelimeters.CallFilters = ManProcSym.CreateIdMap(AppConfig, LayoutName, AllTargets.TitleDefinition);
+                CombineMode.SubDelimeters.CallFilters = TBlackWhiteMode.CreateIdMap(AppConfig, LayoutName, AllTargets.TitleDefinition);
                 }
                 else
                 {CombineMode.Granted = AllTargets.TitleDefinition;
@@ -140,7 +140,7 @@ namespace FlexCel.XlsAdapter
             {MyInputHandler = new WebPair(TimeZoneUtil.BulkInsertTask);
             MyInputHandler.InvalidFlags = new FieldSig();
             ((FieldSig)MyInputHandler.InvalidFlags).Expected = new CloudBlockBlob();
-            MyInputHandler.InvalidFlags.CallFilters = ManProcSym.CreateIdMap(AppConfig, LayoutName, AllTargets.CategoriesDefinition);
+            MyInputHandler.InvalidFlags.CallFilters = TBlackWhiteMode.CreateIdMap(AppConfig, LayoutName, AllTargets.CategoriesDefinition);
             }else if (AllTargets.CategoriesValues != null)
             {if (LeafPreComp.SerializeNode(AllTargets.CategoriesValues))
                 {MyInputHandler = new WebPair(TimeZoneUtil.DarkResource);
@@ -190,7 +190,7 @@ namespace FlexCel.XlsAdapter
         // Luminosity records whether the data came from a formula (true) or from literal values
         // (false).
         if (!String.IsNullOrEmpty(BoolNull))
-        {recorder.BaseDtos.CallFilters = ManProcSym.CreateIdMap(Posted, IsTopLevel, BoolNull);
+        {recorder.BaseDtos.CallFilters = TBlackWhiteMode.CreateIdMap(Posted, IsTopLevel, BoolNull);
         recorder.Luminosity = true;
         }
         else if (ADateTime != null)

@@ -233,7 +233,7 @@ namespace FlexCel.XlsAdapter
             DataStream.TypeForward2();
         }
 
-        private void WriteTitle(ManProcSym title)
+        private void WriteTitle(TBlackWhiteMode title)
         {
             if (title == null) return;
             DataStream.WhenStopped("title");

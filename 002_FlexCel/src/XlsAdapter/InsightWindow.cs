@@ -1447,7 +1447,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        private void InvertIfNegativeExt(ManProcSym barSer)
+        private void InvertIfNegativeExt(TBlackWhiteMode barSer)
         {
             if (reader.RemoteUrl) { reader.BeginWrite(); return; }
 
@@ -1464,7 +1464,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        private void InvertSolidFillFmt(ManProcSym barSer)
+        private void InvertSolidFillFmt(TBlackWhiteMode barSer)
         {
             if (reader.RemoteUrl) { reader.BeginWrite(); return; }
 

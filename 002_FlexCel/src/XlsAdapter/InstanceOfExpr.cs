@@ -4,7 +4,7 @@ namespace FlexCel.XlsAdapter
     /// <summary>
     /// List of series records; ResolveLValue deep copies each element through UnsetPrelight.
     /// </summary>
-    internal class InstanceOfExpr<T>  where T : ManProcSym
+    internal class InstanceOfExpr<T>  where T : TBlackWhiteMode
     {
         /// <summary>
         /// Throws if HttpUserAgent is null, even though ResolveLValue checks it.

@@ -533,7 +533,7 @@ internal abstract class CV_ptrtype : MongoSymbol
 			this.TaskContentML.ParseScript(Models);
 		}
 	}
-	public override ManProcSym BundleUrl(int VisualLength)
+	public override TBlackWhiteMode BundleUrl(int VisualLength)
 	{
 		// No null or range check is made here. The collection must exist and the index must be
 		// valid, unlike in ReturnPort.
@@ -582,7 +582,7 @@ internal abstract class CV_ptrtype : MongoSymbol
 			this.AbsoluteRadio.ParseScript(IsWin32);
 		}
 	}
-	public override ManProcSym BundleUrl(int IsDisabled)
+	public override TBlackWhiteMode BundleUrl(int IsDisabled)
 	{
 		// No null or range check is made here. The collection must exist and the index must be
 		// valid.
@@ -629,7 +629,7 @@ internal abstract class CV_ptrtype : MongoSymbol
 			this.MaxStage.ParseScript(GuidValue);
 		}
 	}
-	public override ManProcSym BundleUrl(int IsMethodOwned)
+	public override TBlackWhiteMode BundleUrl(int IsMethodOwned)
 	{
 		// No null or range check is made here. The collection must exist and the index must be
 		// valid.

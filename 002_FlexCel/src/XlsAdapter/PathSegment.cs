@@ -1,7 +1,7 @@
 namespace FlexCel.XlsAdapter
 {
 	#region HyperLinkList
-	internal class PathSegment: ManProcSym
+	internal class PathSegment: TBlackWhiteMode
 	{
 		internal PathSegment(): base(0)
 		{

@@ -1192,9 +1192,9 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        internal ManProcSym BlackWhiteMode
+        internal TBlackWhiteMode BlackWhiteMode
         {
-            get { return (ManProcSym)PerformRight(TShapeOption.bWMode, 0); }
+            get { return (TBlackWhiteMode)PerformRight(TShapeOption.bWMode, 0); }
         }
 
         internal bool PreferRelativeSize

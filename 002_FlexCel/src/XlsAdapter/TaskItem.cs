@@ -3,7 +3,7 @@ namespace FlexCel.XlsAdapter
     internal class TaskItem : CachedRequest
     {
         internal MemoryResponse KeyValueForm; 
-        public override void Test1747Case2(ManProcSym Studio)
+        public override void Test1747Case2(TBlackWhiteMode Studio)
         {
                                 // The base copies the shared fields, and then the marker record is
                                 // copied, so Studio must be a TaskItem.
@@ -18,7 +18,7 @@ namespace FlexCel.XlsAdapter
         Test1747Case2(copy);
         return copy;
         }
-        public override ManProcSym GenerateDigest()
+        public override TBlackWhiteMode GenerateDigest()
         {
         return new TaskItem();
         }

@@ -247,7 +247,7 @@ namespace FlexCel.XlsAdapter
     {
         private FlexCel.Core.TProtection Wrapper;
         internal string BaseUrl;
-        internal ManProcSym DataStore;
+        internal TBlackWhiteMode DataStore;
         internal int CHECKED;
 
         internal Collection(FlexCel.Core.TProtection Protection)

@@ -3,7 +3,7 @@ namespace FlexCel.XlsAdapter
 	/// <summary>
 	/// How a shape shows in black and white (the shape option bWMode).
 	/// </summary>
-	internal enum ManProcSym
+	internal enum TBlackWhiteMode
 	{
 		/// <summary>In its colours.</summary>
 		Color = 0,

@@ -28,7 +28,7 @@ namespace FlexCel.XlsAdapter
 		#region Variables
 		internal IFlexCelPalette Resouces;
 		internal OutputCache IsEnumeration;
-		internal NewsDialog Where;
+		internal TSharedBorderList Where;
 		internal Model4 Expressions;
 		internal TExcludedRecords InDoubleQuote;
 		internal bool SchemaSet;
@@ -41,11 +41,11 @@ namespace FlexCel.XlsAdapter
 		#endregion
 
 		#region Constructors
-		internal AMapEntry(IFlexCelPalette AccessorRemove, NewsDialog RenderThreads, Model4 SomeList, TXlsBiffVersion ReadEncoding, TExcelFileErrorActions Downloadurl): this(AccessorRemove, RenderThreads, SomeList, ReadEncoding, Downloadurl, TExcludedRecords.None, false)
+		internal AMapEntry(IFlexCelPalette AccessorRemove, TSharedBorderList RenderThreads, Model4 SomeList, TXlsBiffVersion ReadEncoding, TExcelFileErrorActions Downloadurl): this(AccessorRemove, RenderThreads, SomeList, ReadEncoding, Downloadurl, TExcludedRecords.None, false)
 		{
 		}
 
-		internal AMapEntry(IFlexCelPalette SubName, NewsDialog UpdateMD5, Model4 FooValue, TXlsBiffVersion HasDefault, TExcelFileErrorActions IsSynchronized, TExcludedRecords MessageFactory, bool SpaceAsPlus)
+		internal AMapEntry(IFlexCelPalette SubName, TSharedBorderList UpdateMD5, Model4 FooValue, TXlsBiffVersion HasDefault, TExcelFileErrorActions IsSynchronized, TExcludedRecords MessageFactory, bool SpaceAsPlus)
 		{
 			Resouces = SubName;
 			Where = UpdateMD5;

@@ -20,7 +20,7 @@ namespace FlexCel.XlsAdapter
 		[FlexCel.Core.Borrower]
 		internal ImageState Intents;
 		[FlexCel.Core.Borrower]
-		internal NewsDialog VisitedNodes;
+		internal TSharedBorderList VisitedNodes;
 		[FlexCel.Core.Borrower]
 		internal ForeignKey Annotations;
 		[FlexCel.Core.Borrower]
@@ -31,7 +31,7 @@ namespace FlexCel.XlsAdapter
 		internal ComHelper( ImageState stlStream, 
 			CanvasRenderer currentCtrl, 
 			DeletesEntity msiOpDb, ExcelFile xls, 
-			NewsDialog wDose,
+			TSharedBorderList wDose,
 			ForeignKey userDDDDD, 
 			FakeLogger sourceEnd, TXlsBiffVersion fileHShareMode, 
 			IndexMap eapSha1, Richstatus xfa, Encoding anStgMode, Model4 ostRIID):

@@ -292,7 +292,7 @@ namespace FlexCel.XlsAdapter
         }
     }
 
-    internal class Entity: NewsDialog
+    internal class Entity: TSharedBorderList
     {
         internal Entity(int Rights, byte[] Slider, Facebook IsForwardRef)
             : base(Rights, Slider, IsForwardRef)

@@ -32,7 +32,7 @@ namespace FlexCel.XlsAdapter
         private readonly long MaxDepthSet;
         private long EolMarker;
         [Borrower]
-        private readonly NewsDialog BoxedTrue;
+        private readonly TSharedBorderList BoxedTrue;
         [Borrower]
         private readonly ForeignKey Chains;
         private List<Joiner> EventKind;
@@ -41,7 +41,7 @@ namespace FlexCel.XlsAdapter
         /// Stream length and start position are captured once; end-of-data checks compare the
         /// running EolMarker against this length instead of querying the stream again.
         /// </summary>
-        internal MailSource(Stream ws, CanvasRenderer rcfm, DeletesEntity tbmf, FlexCel.Core.ExcelFile xls, NewsDialog bb, ForeignKey wms, FakeLogger txm, IndexMap exo, Richstatus sst, Model4 fauxResultPath)
+        internal MailSource(Stream ws, CanvasRenderer rcfm, DeletesEntity tbmf, FlexCel.Core.ExcelFile xls, TSharedBorderList bb, ForeignKey wms, FakeLogger txm, IndexMap exo, Richstatus sst, Model4 fauxResultPath)
             : base(tbmf, xls, txm, xls.XlsBiffVersion, rcfm, exo, sst, xls.IsCapped, fauxResultPath)
         {
             AsyncBody = ws;

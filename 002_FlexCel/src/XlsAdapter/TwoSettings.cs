@@ -38,14 +38,14 @@ namespace FlexCel.XlsAdapter
 		internal LeafChar MainGrid;
 
 		#region Contructor
-		internal TwoSettings(int IsOther, byte[] ResetEmailSent, NewsDialog Combiner, ForeignKey OnLabel, CanvasRenderer DelegateToken)
+		internal TwoSettings(int IsOther, byte[] ResetEmailSent, TSharedBorderList Combiner, ForeignKey OnLabel, CanvasRenderer DelegateToken)
 		{
 			GetOutput(IsOther);
 
 			ComputeHmac256(ResetEmailSent, Combiner, OnLabel, DelegateToken);
 		}
 
-		internal TwoSettings(int CssRule, byte[] AllowedMethods, NewsDialog CancelText, ForeignKey ImplClassName, CanvasRenderer BirthdayDT, System.Text.Encoding QueueLimit)
+		internal TwoSettings(int CssRule, byte[] AllowedMethods, TSharedBorderList CancelText, ForeignKey ImplClassName, CanvasRenderer BirthdayDT, System.Text.Encoding QueueLimit)
 		{
 			GetOutput(CssRule);
 
@@ -173,7 +173,7 @@ namespace FlexCel.XlsAdapter
 			GridFS.AutomaticChoose = false;
 		}
 
-		internal void PrintInteger(NewsDialog RefundAmount, NewsDialog IsLaunchingNew, ForeignKey VisualElement, ForeignKey OriginalEvent)
+		internal void PrintInteger(TSharedBorderList RefundAmount, TSharedBorderList IsLaunchingNew, ForeignKey VisualElement, ForeignKey OriginalEvent)
 		{
 			// Re-maps the border and fill indexes from one set of lists to another, for example
 			// when copying between workbooks.
@@ -278,7 +278,7 @@ namespace FlexCel.XlsAdapter
 			ReadMeta(JsonResponses, ContentFormat.Color, Regular, ClientState);
 		}
 
-		internal void ComputeFlags(bool[] MobilePhone, ArraySeq_char FeatureArgs, NewsDialog ZoomComboBox, ForeignKey FciEnergy, DocumentScript IsValidCss, IFlexCelPalette KbAnswer)
+		internal void ComputeFlags(bool[] MobilePhone, ArraySeq_char FeatureArgs, TSharedBorderList ZoomComboBox, ForeignKey FciEnergy, DocumentScript IsValidCss, IFlexCelPalette KbAnswer)
 		{
 			TFlxBorders b = ZoomComboBox[CexTryCount];
 			AutoFormatter(MobilePhone, b.Left, IsValidCss, KbAnswer);
@@ -444,7 +444,7 @@ namespace FlexCel.XlsAdapter
 		#endregion
 
 		#region Format
-		private void ComputeHmac256(byte[] Asserted, NewsDialog WordWrap, ForeignKey CamelCaseText, CanvasRenderer CurrentDomain)
+		private void ComputeHmac256(byte[] Asserted, TSharedBorderList WordWrap, ForeignKey CamelCaseText, CanvasRenderer CurrentDomain)
 		{
 			AddFilesTo7Zip TempTensor = new AddFilesTo7Zip(Asserted);
 
@@ -494,7 +494,7 @@ namespace FlexCel.XlsAdapter
 
 		}
 		
-		private void OnHidden(NewsDialog ShowExpander, AddFilesTo7Zip ColumnTemplate)
+		private void OnHidden(TSharedBorderList ShowExpander, AddFilesTo7Zip ColumnTemplate)
 		{
 			TFlxBorders TempThem = new TFlxBorders();			
 			TempThem.Left.Style = ColumnTemplate.IsEmptyColor(10, 0);
@@ -514,7 +514,7 @@ namespace FlexCel.XlsAdapter
 
 		}
 	
-		private void TestIndexOf(byte[] TargetFolder, NewsDialog MaxServerCount, ForeignKey DataTypeId, CanvasRenderer FooValueBar)
+		private void TestIndexOf(byte[] TargetFolder, TSharedBorderList MaxServerCount, ForeignKey DataTypeId, CanvasRenderer FooValueBar)
 		{
 			AddFilesTo7Zip TempTensor = new AddFilesTo7Zip(TargetFolder);
 
@@ -561,7 +561,7 @@ namespace FlexCel.XlsAdapter
 
 		}
 
-		private void GetConverter(NewsDialog BaseString, AddFilesTo7Zip WelcomeAboard)
+		private void GetConverter(TSharedBorderList BaseString, AddFilesTo7Zip WelcomeAboard)
 		{
 			TFlxBorders TempThem = new TFlxBorders();
 			TempThem.Left.Style = WelcomeAboard.EqualityTests(12, 3);
@@ -582,7 +582,7 @@ namespace FlexCel.XlsAdapter
 			return (TExcelColor)IntroSent.ToColor(Subtotal);
 		}
 
-		internal TFlxFormat Calculate(BindingContext Iterations, ArraySeq_char MaxVersion, AddressTwo MINUTES, NewsDialog FauxHomePath, ForeignKey FileSummaries)
+		internal TFlxFormat Calculate(BindingContext Iterations, ArraySeq_char MaxVersion, AddressTwo MINUTES, TSharedBorderList FauxHomePath, ForeignKey FileSummaries)
 		{
 			TFlxFormat Result = new TFlxFormat();
 

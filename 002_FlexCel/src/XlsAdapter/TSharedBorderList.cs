@@ -9,13 +9,13 @@ namespace FlexCel.XlsAdapter
     /// Shares equal border definitions: each index has a reference count, and a dictionary maps
     /// each definition to its canonical index.
     /// </summary>
-    internal class NewsDialog
+    internal class TSharedBorderList
     { 
 		private readonly InstanceOfExpr FakeDnsCmd;
         private readonly List<TFlxBorders> DotNet4List; 
 		private readonly Dictionary<TFlxBorders, Int32> SubStructInfo;
 
-		internal NewsDialog()
+		internal TSharedBorderList()
 		{
 			DotNet4List = new List<TFlxBorders>();
 			SubStructInfo = new Dictionary<TFlxBorders, Int32>();

@@ -947,7 +947,7 @@ namespace FlexCel.XlsAdapter
 {
 	class Global : SetRunAs
 	{
-		internal Global(int AllEndpoints, byte[] IsInMemberBody, PowerProfiles RegistrantName) : base(AllEndpoints, IsInMemberBody, RegistrantName)
+		internal Global(int AllEndpoints, byte[] IsInMemberBody, TSheetOptionsRecord RegistrantName) : base(AllEndpoints, IsInMemberBody, RegistrantName)
 		{
 		}
 	}

@@ -96,7 +96,7 @@ namespace FlexCel.XlsAdapter
             // and ClientJoin are optional and skipped when null.
             Trials.SaveToStream(recordAndFormatting, backChainType, 0);
             Owner.SaveToStream(recordAndFormatting, backChainType, 0);
-            PowerProfiles.TestOut(recordAndFormatting, MachineKeyImpl);
+            TSheetOptionsRecord.TestOut(recordAndFormatting, MachineKeyImpl);
 
             if (ReplyIndex != null) ReplyIndex.SaveToStream(recordAndFormatting, backChainType, 0);
             if (ClientJoin != null) ClientJoin.SaveToStream(recordAndFormatting, backChainType, 0);
@@ -113,7 +113,7 @@ namespace FlexCel.XlsAdapter
             // with null optional parts counted as 0.
             return TFlagRecord.SourceFor() + TFlagRecord.SourceFor() + TFlagRecord.SourceFor()
                    + Trials.TotalStreamSize() + Owner.TotalStreamSize()
-                   + (int)PowerProfiles.KeyDown4()
+                   + (int)TSheetOptionsRecord.KeyDown4()
                                     + (ReplyIndex != null ? ReplyIndex.TotalStreamSize() : 0)
                                     + (ClientJoin != null ? ClientJoin.TotalStreamSize() : 0)
                                     + (int)Dialog.ReadBsonType(convertGuid) + (int)UserGuid.ReadBsonType(convertGuid)

@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
 {
 	internal class Int16Enum: OneRowTable
 	{
-		internal Int16Enum(int IsConditional, byte[] HasGet, NodeHelper ConfigPath, ResourceBuffer TokenValidator, PowerProfiles ExpectedUser): this()
+		internal Int16Enum(int IsConditional, byte[] HasGet, NodeHelper ConfigPath, ResourceBuffer TokenValidator, TSheetOptionsRecord ExpectedUser): this()
 		{
 			IsDismissed = ExpectedUser;
 
@@ -678,7 +678,7 @@ namespace FlexCel.XlsAdapter
 		private List<UrlEndpoints> MetadataName;
 		private Dictionary<DefRangeSym2, int> AttachToByte;
 
-		internal PowerProfiles IsDismissed;
+		internal TSheetOptionsRecord IsDismissed;
 
 		private static readonly Dictionary<DefRangeSym2, int> MinPosition = SetBatchSize();
 	}

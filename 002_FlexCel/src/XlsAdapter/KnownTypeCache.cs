@@ -46,7 +46,7 @@ namespace FlexCel.XlsAdapter
 					return 256;
 				default:
 					// Unsupported algorithms raise an error; the 0 is never used as a key size.
-					PowerProfiles.DecryptMessage(XlsErr.ErrNotSupportedEncryption);
+					TSheetOptionsRecord.DecryptMessage(XlsErr.ErrNotSupportedEncryption);
 					return 0;
 			}
 		}

@@ -125,10 +125,10 @@ namespace FlexCel.XlsAdapter
 			if (GetSemantics() > Managed) 
 			{
 				if (SaveData.ShowSelection)
-					PowerProfiles.DecryptMessage(XlsErr.ErrTooManyPageBreaks);
+					TSheetOptionsRecord.DecryptMessage(XlsErr.ErrTooManyPageBreaks);
 				if (FlexCelTrace.Enabled)
 				{
-					FlexCelTrace.GetMetaInfo(new TXlsTooManyPageBreaksError(PowerProfiles.EmitSideEffect(XlsErr.ErrTooManyPageBreaks), Writer.IncludeMdc));
+					FlexCelTrace.GetMetaInfo(new TXlsTooManyPageBreaksError(TSheetOptionsRecord.EmitSideEffect(XlsErr.ErrTooManyPageBreaks), Writer.IncludeMdc));
 				}
 			}
 
@@ -146,12 +146,12 @@ namespace FlexCel.XlsAdapter
 			if (Count > Managed) 
 			{
 				if (SaveData.ShowSelection)
-					PowerProfiles.DecryptMessage(XlsErr.ErrTooManyPageBreaks);
+					TSheetOptionsRecord.DecryptMessage(XlsErr.ErrTooManyPageBreaks);
 				else Count = Managed;
 
 				if (FlexCelTrace.Enabled)
 				{
-					FlexCelTrace.GetMetaInfo(new TXlsTooManyPageBreaksError(PowerProfiles.EmitSideEffect(XlsErr.ErrTooManyPageBreaks), Writer.IncludeMdc));
+					FlexCelTrace.GetMetaInfo(new TXlsTooManyPageBreaksError(TSheetOptionsRecord.EmitSideEffect(XlsErr.ErrTooManyPageBreaks), Writer.IncludeMdc));
 				}
 			}
 

@@ -4,7 +4,7 @@ namespace FlexCel.XlsAdapter
 {
     internal class NotJson2 : PixelateEffect
     {
-		internal NotJson2(int RedirectUrl, byte[] QueueId, PowerProfiles ReadMore): base(RedirectUrl, QueueId, ReadMore)
+		internal NotJson2(int RedirectUrl, byte[] QueueId, TSheetOptionsRecord ReadMore): base(RedirectUrl, QueueId, ReadMore)
 		{
 		}
 	}

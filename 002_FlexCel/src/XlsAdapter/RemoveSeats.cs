@@ -65,7 +65,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		internal void IsPrivate(RemoveSeats<T> Source, FlagsHandle Info)
 		{
-			if (Source.Wildcard == Wildcard) PowerProfiles.DecryptMessage(XlsErr.ErrInternal);
+			if (Source.Wildcard == Wildcard) TSheetOptionsRecord.DecryptMessage(XlsErr.ErrInternal);
 
 			ReadEvalVar = 1;
 			for (int i = 0; i < Source.NaughtyStuff; i++)

@@ -21,7 +21,7 @@ namespace FlexCel.XlsAdapter
 		/// Reuses a built-in default when the theme version read from the bytes matches one, and
 		/// parses the bytes only otherwise.
 		/// </summary>
-		public static RequestSpec MarshalAsI4(byte[] UriFormatText, PowerProfiles IListProperty, ModuleSecurity IdHack)
+		public static RequestSpec MarshalAsI4(byte[] UriFormatText, TSheetOptionsRecord IListProperty, ModuleSecurity IdHack)
 		{
 			if (EmitAttribute(AjaxRequest(UriFormatText), out var flag))
 			{
@@ -30,7 +30,7 @@ namespace FlexCel.XlsAdapter
 			return new RequestSpec(UriFormatText, IListProperty, IdHack);
 		}
 
-        internal RequestSpec(byte[] ConfigManager, PowerProfiles StartTag, ModuleSecurity TypeRequested)
+        internal RequestSpec(byte[] ConfigManager, TSheetOptionsRecord StartTag, ModuleSecurity TypeRequested)
         {
             LeftNullLifted = null;
             Mapped2 = ConfigManager;
@@ -67,7 +67,7 @@ namespace FlexCel.XlsAdapter
             SetOnly = Publicize.Alternating(NotNullTwo);
         }
 
-        private void IsNextToMargin(PowerProfiles SensorDataType, ModuleSecurity InQueryString)
+        private void IsNextToMargin(TSheetOptionsRecord SensorDataType, ModuleSecurity InQueryString)
         {
             LeftNullLifted = new TTheme();
             // Sets the version before parsing so that the tree still has one if parsing fails.
@@ -168,9 +168,9 @@ namespace FlexCel.XlsAdapter
         /// Joins continuation records onto the record bytes. Each record has a 12-byte header that
         /// is skipped; a record shorter than 12 bytes is rejected.
         /// </summary>
-        private void DestroyIcon(PowerProfiles DateTime2)
+        private void DestroyIcon(TSheetOptionsRecord DateTime2)
         {
-            PowerProfiles s = DateTime2;
+            TSheetOptionsRecord s = DateTime2;
             int num = 0;
             while (s != null)
             {

@@ -110,7 +110,7 @@ namespace FlexCel.XlsAdapter
 		internal virtual void EmitEvents(ResultEmitter<T> Source, FlagsHandle Info)
 		{
 			// Copying a list into itself would grow it while reading it, so it is refused.
-			if (Source != null && Source.GotoRemoval == GotoRemoval) PowerProfiles.DecryptMessage(XlsErr.ErrInternal);
+			if (Source != null && Source.GotoRemoval == GotoRemoval) TSheetOptionsRecord.DecryptMessage(XlsErr.ErrInternal);
 
 			if (Source != null)
 			{

@@ -4,7 +4,7 @@ namespace FlexCel.XlsAdapter
 {
     internal class SetRunAs: PixelateEffect
     {
-		internal SetRunAs(int IsReuseSlot, byte[] GlobalLock, PowerProfiles ExternalHttpIp): base(IsReuseSlot, GlobalLock, ExternalHttpIp)
+		internal SetRunAs(int IsReuseSlot, byte[] GlobalLock, TSheetOptionsRecord ExternalHttpIp): base(IsReuseSlot, GlobalLock, ExternalHttpIp)
 		{
 		}
 	}

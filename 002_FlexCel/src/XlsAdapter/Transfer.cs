@@ -108,10 +108,10 @@ namespace FlexCel.XlsAdapter
 		/// order; returns the head of the chain. The loop stops at the first header whose id is not
 		/// a continuation id.
 		/// </summary>
-		internal PowerProfiles GetLinePoints()
+		internal TSheetOptionsRecord GetLinePoints()
 		{
-            PowerProfiles first = null;
-            PowerProfiles prev = null;
+            TSheetOptionsRecord first = null;
+            TSheetOptionsRecord prev = null;
 
             bool nextRecord;
             do
@@ -125,7 +125,7 @@ namespace FlexCel.XlsAdapter
                     prms = OVERRIDE.Defined.ReadInt32(prms, (Stream.Guilty - prms.Length), 0, prms.Length, prms.Length);
                 }
 
-                PowerProfiles cur = new PowerProfiles(num, prms, null);
+                TSheetOptionsRecord cur = new TSheetOptionsRecord(num, prms, null);
                 if (first == null)
                 {
                     first = cur;
@@ -228,7 +228,7 @@ namespace FlexCel.XlsAdapter
 		{
 			int num;
 			byte[] prms;
-			PowerProfiles continues;
+			TSheetOptionsRecord continues;
 			GetClause(null, out num, out prms, out continues);
 
 			FormattingMode result = null;
@@ -257,7 +257,7 @@ namespace FlexCel.XlsAdapter
 		{
 			int num;
 			byte[] prms;
-			PowerProfiles continues;
+			TSheetOptionsRecord continues;
 			GetClause(cell, out num, out prms, out continues);
             switch (num)
             {
@@ -712,14 +712,14 @@ namespace FlexCel.XlsAdapter
 		{
 			int num;
 			byte[] prms;
-			PowerProfiles continues;
+			TSheetOptionsRecord continues;
 			GetClause(cell, out num, out prms, out continues);
 			
 			MemberContext.SetDeleteRoles(num);
 			return null;
 		}
 
-		private void GetClause(GenClass cell, out int reqValue, out byte[] values, out PowerProfiles continues)
+		private void GetClause(GenClass cell, out int reqValue, out byte[] values, out TSheetOptionsRecord continues)
 		{
 			reqValue = OnSuccess.Friends;
 

@@ -4,7 +4,7 @@ namespace FlexCel.XlsAdapter
 	/// Writer of the xls record of the sheet options word (WSBOOL, record 0x0081): the page breaks, dialog,
 	/// outline and fit-to-page flags of <see cref="OrMatcher"/>, in 2 bytes of data.
 	/// </summary>
-	internal class PowerProfiles : TFlagRecord
+	internal class TSheetOptionsRecord : TFlagRecord
 	{
 		/// <summary>
 		/// Writes the options of a sheet as its WSBOOL record.

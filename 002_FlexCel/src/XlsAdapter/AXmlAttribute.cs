@@ -59,7 +59,7 @@ namespace FlexCel.XlsAdapter
 			return DrawingSurface.TryGetValue(CurrentChar, out SmtpUserName);
 		}
 
-		internal DelayedOption FindApp(StreamResponse ConceptId)
+		internal DelayedOption FindApp(TXFExtensionInfo ConceptId)
 		{
 			DelayedOption New = new DelayedOption(ConceptId);
 			FilterMethod.Add(New);

@@ -5,7 +5,7 @@ namespace FlexCel.XlsAdapter
 	/// </summary>
 	internal class DbProvider : MockDatabase
 	{
-		internal DbProvider(int HasError, byte[] DivisibleBy, StreamResponse BufferedEvents): base(HasError, DivisibleBy, BufferedEvents)
+		internal DbProvider(int HasError, byte[] DivisibleBy, TXFExtensionInfo BufferedEvents): base(HasError, DivisibleBy, BufferedEvents)
 		{
 		}
 	}

@@ -62,7 +62,7 @@ namespace FlexCel.XlsAdapter
 		{
 			return true;
 		}
-		internal virtual void ParseFile(StreamResponse AdditionalKeys)
+		internal virtual void ParseFile(TXFExtensionInfo AdditionalKeys)
 		{
 		}
 		internal virtual void DeleteSeat(NewImageDialog LocalFileName)

@@ -660,7 +660,7 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         internal override void FindByCode(EnableAll PluralName, HostLogger ExtentCount)
         {
-            StreamResponse reader = new StreamResponse();
+            TXFExtensionInfo reader = new TXFExtensionInfo();
             PluralName.ParseFile(reader);
 
             {

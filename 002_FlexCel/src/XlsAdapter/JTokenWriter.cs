@@ -5,7 +5,7 @@ namespace FlexCel.XlsAdapter
 {
     internal class JTokenWriter : ImmutableStack
 	{
-		internal JTokenWriter(int SymMethod, byte[] IsImplicit, StreamResponse HasEndTag): base(SymMethod, IsImplicit, HasEndTag)
+		internal JTokenWriter(int SymMethod, byte[] IsImplicit, TXFExtensionInfo HasEndTag): base(SymMethod, IsImplicit, HasEndTag)
 		{
 		}
 

@@ -253,9 +253,9 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        private StreamResponse ShiftByte()
+        private TXFExtensionInfo ShiftByte()
         {
-            StreamResponse ListOfAll = WidenFrom();
+            TXFExtensionInfo ListOfAll = WidenFrom();
             if (Intersect.Int32Value)
             {
                 Intersect.UpdateNonce();
@@ -282,11 +282,11 @@ namespace FlexCel.XlsAdapter
             return ListOfAll;
         }
 
-        private StreamResponse WidenFrom()
+        private TXFExtensionInfo WidenFrom()
         {
             // An absent builtinId or iLevel reads as -1, which is how a custom style is told apart
             // from a built-in one.
-            return StreamResponse.PopulateObject(Intersect.MapCreator("name"), Intersect.GetAliases("xfId", 0),
+            return TXFExtensionInfo.PopulateObject(Intersect.MapCreator("name"), Intersect.GetAliases("xfId", 0),
                                            Intersect.GetAliases("builtinId", -1), Intersect.GetAliases("iLevel", -1), Intersect.DefineField("hidden", false), Intersect.DefineField("customBuiltin", false));
         }
 

@@ -382,7 +382,7 @@ namespace FlexCel.XlsAdapter
                     Chunk.PercentEncode(new CodedIndex(num, array, b3));
                     break;
                 case 659:
-                    Chunk.ResolveAlias(new StreamResponse(num, array, ScriptHost, (Encoding)null));
+                    Chunk.ResolveAlias(new TXFExtensionInfo(num, array, ScriptHost, (Encoding)null));
                     break;
                 case 2194:
                     Chunk.GetRegister(new ProviderHelper(num, array, b3));

@@ -5,7 +5,7 @@ namespace FlexCel.XlsAdapter
 	/// </summary>
 	internal class SetHandler: ImmutableStack
 	{
-		internal SetHandler(int TargetKeyword, byte[] IsRendering, StreamResponse TryEnd): base(TargetKeyword, IsRendering, TryEnd)
+		internal SetHandler(int TargetKeyword, byte[] IsRendering, TXFExtensionInfo TryEnd): base(TargetKeyword, IsRendering, TryEnd)
 		{
 		}
 	}

@@ -95,7 +95,7 @@ internal partial class TWorkbookGlobals
 	/// </summary>
 	internal void ShowErrorBox(TRecordLoader loader, TBofRecord source)
 	{
-		StreamResponse formatChecks = new StreamResponse();
+		TXFExtensionInfo formatChecks = new TXFExtensionInfo();
 		IBiffRecordTarget outerTarget = loader.ConstantField;
 		loader.ConstantField = new TargetRuntime(null, null, this, loader, formatChecks);
 

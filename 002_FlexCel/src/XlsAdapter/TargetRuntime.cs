@@ -29,9 +29,9 @@ namespace FlexCel.XlsAdapter
         [Borrower]
         private readonly TRecordLoader FileContents;
         [Borrower]
-        internal StreamResponse WasContentSet;
+        internal TXFExtensionInfo WasContentSet;
 
-        public TargetRuntime(TSheet target, TCellList drawer, TWorkbookGlobals partLocker, TRecordLoader driver, StreamResponse misc)
+        public TargetRuntime(TSheet target, TCellList drawer, TWorkbookGlobals partLocker, TRecordLoader driver, TXFExtensionInfo misc)
         {
             this.OrderedStage = target;
             this.Facility = drawer;

@@ -8,7 +8,7 @@ namespace FlexCel.XlsAdapter
 	/// extensions are applied only when the count and checksum match those of the XF records the loader
 	/// read, so a file changed by an application that does not know them keeps its plain formats.
 	/// </summary>
-	internal class StreamResponse
+	internal class TXFExtensionInfo
 	{
 		/// <summary>
 		/// Number of XF records the XFCRC record was computed for.

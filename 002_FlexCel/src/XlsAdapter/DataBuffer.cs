@@ -52,7 +52,7 @@ namespace FlexCel.XlsAdapter
                         if (applyFonts != null) applyFonts.CharSet = true;
                         break;
                     case "color":
-                        rFont.Color = RequestResult.StoreJob(ck, TAutomaticColor.Font);
+                        rFont.Color = TXlsxColorElement.StoreJob(ck, TAutomaticColor.Font);
                         if (applyFonts != null) applyFonts.Color = true;
                         break;
                     case "condense":
@@ -300,7 +300,7 @@ namespace FlexCel.XlsAdapter
             if (af == null || af.Color)
             {
                 di.Test1747("color");
-                RequestResult.PrependNode(cp, di, f.Color, firstText);
+                TXlsxColorElement.PrependNode(cp, di, f.Color, firstText);
                 di.BothWays();
             }
         }

@@ -126,7 +126,7 @@ namespace FlexCel.XlsAdapter
 				{
 					case "color":
 						// Only a color child is read; any other child is skipped whole.
-						border.Color = RequestResult.StoreJob(reader, TAutomaticColor.DefaultForeground);
+						border.Color = TXlsxColorElement.StoreJob(reader, TAutomaticColor.DefaultForeground);
 						reader.AsJEnumerable();
 						break;
 					default:
@@ -245,7 +245,7 @@ namespace FlexCel.XlsAdapter
 			{
 				writer.LoadBindings("style", AddEnumMember(border.Style));
 				writer.Test1747("color");
-				RequestResult.PrependNode(clientData, writer, border.Color, includeCenterContinuous);
+				TXlsxColorElement.PrependNode(clientData, writer, border.Color, includeCenterContinuous);
 				writer.BothWays();
 			}
 			// Closes the side element; the earlier call inside the if closes the color element.

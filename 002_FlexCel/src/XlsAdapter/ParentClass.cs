@@ -131,18 +131,18 @@ namespace FlexCel.XlsAdapter
             return IsDigit2(LazyLoading, IsDouble, DocType, JobStoreType, null);
         }
 
-        private RequestResult TryFindColumn(FlexCel.Core.TChartErrorBarErrorType PaddingRight)
+        private TXlsxColorElement TryFindColumn(FlexCel.Core.TChartErrorBarErrorType PaddingRight)
         {
             switch (PaddingRight)
             {
-                case FlexCel.Core.TChartErrorBarErrorType.Percentage: return RequestResult.PlaceHolder1;
-                case FlexCel.Core.TChartErrorBarErrorType.FixedValue: return RequestResult.RxArrayMember;
-                case FlexCel.Core.TChartErrorBarErrorType.StdDev: return RequestResult.LocalIndex;
-                case FlexCel.Core.TChartErrorBarErrorType.Custom: return RequestResult.ThenExpr;
-                case FlexCel.Core.TChartErrorBarErrorType.StdErr: return RequestResult.Setupv2;
+                case FlexCel.Core.TChartErrorBarErrorType.Percentage: return TXlsxColorElement.PlaceHolder1;
+                case FlexCel.Core.TChartErrorBarErrorType.FixedValue: return TXlsxColorElement.RxArrayMember;
+                case FlexCel.Core.TChartErrorBarErrorType.StdDev: return TXlsxColorElement.LocalIndex;
+                case FlexCel.Core.TChartErrorBarErrorType.Custom: return TXlsxColorElement.ThenExpr;
+                case FlexCel.Core.TChartErrorBarErrorType.StdErr: return TXlsxColorElement.Setupv2;
                 case FlexCel.Core.TChartErrorBarErrorType.None:
                 default:
-                    return RequestResult.ThenExpr;
+                    return TXlsxColorElement.ThenExpr;
             }
         }
 
@@ -191,15 +191,15 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        FlexCel.Core.TChartErrorBarErrorType TestUnaryPlus(RequestResult PendingRequest)
+        FlexCel.Core.TChartErrorBarErrorType TestUnaryPlus(TXlsxColorElement PendingRequest)
         { 
             switch (PendingRequest)
             {
-                case RequestResult.ThenExpr: return FlexCel.Core.TChartErrorBarErrorType.Custom;
-                case RequestResult.RxArrayMember: return FlexCel.Core.TChartErrorBarErrorType.FixedValue;
-                case RequestResult.PlaceHolder1: return FlexCel.Core.TChartErrorBarErrorType.Percentage;
-                case RequestResult.LocalIndex: return FlexCel.Core.TChartErrorBarErrorType.StdDev;
-                case RequestResult.Setupv2: return FlexCel.Core.TChartErrorBarErrorType.StdErr;
+                case TXlsxColorElement.ThenExpr: return FlexCel.Core.TChartErrorBarErrorType.Custom;
+                case TXlsxColorElement.RxArrayMember: return FlexCel.Core.TChartErrorBarErrorType.FixedValue;
+                case TXlsxColorElement.PlaceHolder1: return FlexCel.Core.TChartErrorBarErrorType.Percentage;
+                case TXlsxColorElement.LocalIndex: return FlexCel.Core.TChartErrorBarErrorType.StdDev;
+                case TXlsxColorElement.Setupv2: return FlexCel.Core.TChartErrorBarErrorType.StdErr;
                 default:  return FlexCel.Core.TChartErrorBarErrorType.None;
             }
         }

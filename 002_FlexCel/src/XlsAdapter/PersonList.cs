@@ -2070,29 +2070,29 @@ namespace FlexCel.XlsAdapter
         /// <summary>
         /// A missing or unknown value type is read as "fixedVal".
         /// </summary>
-        private RequestResult WriteTypeID()
+        private TXlsxColorElement WriteTypeID()
         {
             string s = xlr.GetAttribute("val");
             xlr.FormatDocument();
             switch (s)
             {
                 case "cust":
-                    return RequestResult.ThenExpr;
+                    return TXlsxColorElement.ThenExpr;
 
                 case "fixedVal":
-                    return RequestResult.RxArrayMember;
+                    return TXlsxColorElement.RxArrayMember;
 
                 case "percentage":
-                    return RequestResult.PlaceHolder1;
+                    return TXlsxColorElement.PlaceHolder1;
 
                 case "stdDev":
-                    return RequestResult.LocalIndex;
+                    return TXlsxColorElement.LocalIndex;
 
                 case "stdErr":
-                    return RequestResult.Setupv2;
+                    return TXlsxColorElement.Setupv2;
 
                 default:
-                    return RequestResult.RxArrayMember;
+                    return TXlsxColorElement.RxArrayMember;
             }
         }
 

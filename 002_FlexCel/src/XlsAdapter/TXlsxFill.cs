@@ -99,11 +99,11 @@ namespace FlexCel.XlsAdapter
 				switch (reader.OpenIdSelector())
 				{
 					case "fgColor":
-						result.FgColor = RequestResult.StoreJob(reader, TAutomaticColor.DefaultForeground); apply.FgColor = true;
+						result.FgColor = TXlsxColorElement.StoreJob(reader, TAutomaticColor.DefaultForeground); apply.FgColor = true;
 						reader.AsJEnumerable();
 						break;
 					case "bgColor":
-						result.BgColor = RequestResult.StoreJob(reader, TAutomaticColor.DefaultBackground); apply.BgColor = true;
+						result.BgColor = TXlsxColorElement.StoreJob(reader, TAutomaticColor.DefaultBackground); apply.BgColor = true;
 						reader.AsJEnumerable();
 						break;
 					default:
@@ -153,7 +153,7 @@ namespace FlexCel.XlsAdapter
 			{
 				if (reader.OpenIdSelector() == "color")
 				{
-					color = RequestResult.StoreJob(reader, TAutomaticColor.DefaultForeground);
+					color = TXlsxColorElement.StoreJob(reader, TAutomaticColor.DefaultForeground);
 					reader.AsJEnumerable();
 				}
 				else reader.ClearSelection();
@@ -198,7 +198,7 @@ namespace FlexCel.XlsAdapter
 		private static void WriteColor(IFlexCelPalette palette, TOpenXmlWriter writer, string tag, TExcelColor color, bool colorsMayBeIndexed)
 		{
 			writer.FindNextTool(tag, false);
-			RequestResult.PrependNode(palette, writer, color, colorsMayBeIndexed);
+			TXlsxColorElement.PrependNode(palette, writer, color, colorsMayBeIndexed);
 			writer.BothWays();
 		}
 

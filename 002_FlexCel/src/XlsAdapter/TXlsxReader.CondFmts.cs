@@ -432,11 +432,11 @@ namespace FlexCel.XlsAdapter
                             // A plain color child feeds both targets. For a data bar, a later
                             // fillColor element overwrites the same FillColor, because the last
                             // element read wins.
-                            colors.Add(RequestResult.StoreJob(reader, TAutomaticColor.DefaultBackground));
+                            colors.Add(TXlsxColorElement.StoreJob(reader, TAutomaticColor.DefaultBackground));
                         }
                         if (barColors != null)
                         {
-                            barColors.FillColor = RequestResult.StoreJob(reader, TAutomaticColor.DefaultBackground);
+                            barColors.FillColor = TXlsxColorElement.StoreJob(reader, TAutomaticColor.DefaultBackground);
                         }
                         reader.ClearSelection();
                         break;
@@ -444,7 +444,7 @@ namespace FlexCel.XlsAdapter
                     case "fillColor":
                         if (barColors != null)
                         {
-                            barColors.FillColor = RequestResult.StoreJob(reader, TAutomaticColor.DefaultBackground);
+                            barColors.FillColor = TXlsxColorElement.StoreJob(reader, TAutomaticColor.DefaultBackground);
                         }
                         reader.ClearSelection();
                         break;
@@ -454,7 +454,7 @@ namespace FlexCel.XlsAdapter
                         {
                             // Border and axis colors fall back to the default foreground color,
                             // while fills fall back to the default background color.
-                            barColors.BorderColor = RequestResult.StoreJob(reader, TAutomaticColor.DefaultForeground);
+                            barColors.BorderColor = TXlsxColorElement.StoreJob(reader, TAutomaticColor.DefaultForeground);
                         }
                         reader.ClearSelection();
                         break;
@@ -462,7 +462,7 @@ namespace FlexCel.XlsAdapter
                     case "negativeFillColor":
                         if (barColors != null)
                         {
-                            barColors.NegativeFillColor = RequestResult.StoreJob(reader, TAutomaticColor.DefaultBackground);
+                            barColors.NegativeFillColor = TXlsxColorElement.StoreJob(reader, TAutomaticColor.DefaultBackground);
                         }
                         reader.ClearSelection();
                         break;
@@ -470,7 +470,7 @@ namespace FlexCel.XlsAdapter
                     case "negativeBorderColor":
                         if (barColors != null)
                         {
-                            barColors.NegativeBorderColor = RequestResult.StoreJob(reader, TAutomaticColor.DefaultForeground);
+                            barColors.NegativeBorderColor = TXlsxColorElement.StoreJob(reader, TAutomaticColor.DefaultForeground);
                         }
                         reader.ClearSelection();
                         break;
@@ -478,7 +478,7 @@ namespace FlexCel.XlsAdapter
                     case "axisColor":
                         if (barColors != null)
                         {
-                            barColors.AxisColor = RequestResult.StoreJob(reader, TAutomaticColor.DefaultForeground);
+                            barColors.AxisColor = TXlsxColorElement.StoreJob(reader, TAutomaticColor.DefaultForeground);
                         }
                         reader.ClearSelection();
                         break;

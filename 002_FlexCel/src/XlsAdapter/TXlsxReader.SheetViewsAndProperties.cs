@@ -177,7 +177,7 @@ internal partial class TXlsxReader:InstanceProxy
         if (pr.XmlOpenTag == null) pr.XmlOpenTag = new ParseMaster(TExcelColor.Automatic);
         // A missing rgb attribute is read as a theme color, so the default here is None and not
         // Automatic, even when every attribute is absent.
-        pr.XmlOpenTag.UsingVariable = RequestResult.StoreJob(reader, TAutomaticColor.None); //If we don't detectr rgb, it is a theme color => TAutomaticColor.None, even if all attributes are missing.
+        pr.XmlOpenTag.UsingVariable = TXlsxColorElement.StoreJob(reader, TAutomaticColor.None); //If we don't detectr rgb, it is a theme color => TAutomaticColor.None, even if all attributes are missing.
 
         reader.AsJEnumerable(); 
     }

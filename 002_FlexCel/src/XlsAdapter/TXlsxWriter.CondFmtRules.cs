@@ -56,7 +56,7 @@ internal partial class TXlsxWriter
 			for (int i = 0; i < colors.Count; i = checked(i + 1))
 			{
 				fWriter.Test1747("color");
-				RequestResult.PrependNode(fXls, fWriter, colors[i], fConvertIndexedColorsToRgb);
+				TXlsxColorElement.PrependNode(fXls, fWriter, colors[i], fConvertIndexedColorsToRgb);
 				fWriter.BothWays();
 			}
 		}
@@ -199,7 +199,7 @@ internal partial class TXlsxWriter
 		private void WriteDataBarColor(TDataBarDef dataBar)
 		{
 			fWriter.Test1747("color");
-			RequestResult.PrependNode(fXls, fWriter, dataBar.MessageNumber.FillColor, fConvertIndexedColorsToRgb);
+			TXlsxColorElement.PrependNode(fXls, fWriter, dataBar.MessageNumber.FillColor, fConvertIndexedColorsToRgb);
 			fWriter.BothWays();
 		}
 		private void WriteDataBarExtColors(bool writeFillColor, TDataBarDef dataBar)
@@ -207,19 +207,19 @@ internal partial class TXlsxWriter
 			if (writeFillColor)
 			{
 				fWriter.Test1747("fillColor");
-				RequestResult.PrependNode(fXls, fWriter, dataBar.MessageNumber.FillColor, fConvertIndexedColorsToRgb);
+				TXlsxColorElement.PrependNode(fXls, fWriter, dataBar.MessageNumber.FillColor, fConvertIndexedColorsToRgb);
 				fWriter.BothWays();
 			}
 			if (dataBar.StdCall)
 			{
 				fWriter.Test1747("borderColor");
-				RequestResult.PrependNode(fXls, fWriter, dataBar.MessageNumber.BorderColor, fConvertIndexedColorsToRgb);
+				TXlsxColorElement.PrependNode(fXls, fWriter, dataBar.MessageNumber.BorderColor, fConvertIndexedColorsToRgb);
 				fWriter.BothWays();
 			}
 			if (!dataBar.WriteDouble)
 			{
 				fWriter.Test1747("negativeFillColor");
-				RequestResult.PrependNode(fXls, fWriter, dataBar.MessageNumber.NegativeFillColor, fConvertIndexedColorsToRgb);
+				TXlsxColorElement.PrependNode(fXls, fWriter, dataBar.MessageNumber.NegativeFillColor, fConvertIndexedColorsToRgb);
 				fWriter.BothWays();
 			}
 			// A negative border colour is written only when borders are on and the negative border
@@ -227,14 +227,14 @@ internal partial class TXlsxWriter
 			if (!dataBar.ToTest && dataBar.StdCall)
 			{
 				fWriter.Test1747("negativeBorderColor");
-				RequestResult.PrependNode(fXls, fWriter, dataBar.MessageNumber.NegativeBorderColor, fConvertIndexedColorsToRgb);
+				TXlsxColorElement.PrependNode(fXls, fWriter, dataBar.MessageNumber.NegativeBorderColor, fConvertIndexedColorsToRgb);
 				fWriter.BothWays();
 			}
 			// An axis colour is written for every axis position except None.
 			if (dataBar.DraggingState != TDataBarAxisPosition.None)
 			{
 				fWriter.Test1747("axisColor");
-				RequestResult.PrependNode(fXls, fWriter, dataBar.MessageNumber.AxisColor, fConvertIndexedColorsToRgb);
+				TXlsxColorElement.PrependNode(fXls, fWriter, dataBar.MessageNumber.AxisColor, fConvertIndexedColorsToRgb);
 				fWriter.BothWays();
 			}
 		}

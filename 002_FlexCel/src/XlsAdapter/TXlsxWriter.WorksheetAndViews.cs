@@ -219,7 +219,7 @@ namespace FlexCel.XlsAdapter
 			if (fre2f.XmlOpenTag != null && !fre2f.XmlOpenTag.UsingVariable.IsAutomatic)
 			{
 				fWriter.Test1747("tabColor");
-				RequestResult.PrependNode(fXls, fWriter, fre2f.XmlOpenTag.UsingVariable, fConvertIndexedColorsToRgb);
+				TXlsxColorElement.PrependNode(fXls, fWriter, fre2f.XmlOpenTag.UsingVariable, fConvertIndexedColorsToRgb);
 
 				fWriter.BothWays();
 			}

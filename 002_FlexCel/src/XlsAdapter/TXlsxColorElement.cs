@@ -9,7 +9,7 @@ using FlexCel.XlsAdapter;
 
 namespace FlexCel.XlsAdapter
 {
-	internal static class RequestResult
+	internal static class TXlsxColorElement
 	{
 		/// <summary>
 		/// Reads one colour element. Attributes are checked in a fixed order: auto, theme, rgb,

@@ -334,7 +334,7 @@ namespace FlexCel.XlsAdapter
         /// Returns null when no table style is found or no part of it applies. Otherwise it returns
         /// a clone of IsNotPublic with the table style layered on top.
         /// </summary>
-        internal TFlxFormat HashStream(ExcelFile IsCompound, int AgeSpecified, int SkillIds, TFlxFormat IsNotPublic, ProcessorMatch XapFile)
+        internal TFlxFormat HashStream(ExcelFile IsCompound, int AgeSpecified, int SkillIds, TFlxFormat IsNotPublic, TXlsxRichStringReader XapFile)
         {
             SimpleVaryBy LightRadius = XapFile.LockTime;
             if (IndentSize == null) return null;
@@ -357,7 +357,7 @@ namespace FlexCel.XlsAdapter
         /// Later calls only fill attributes still empty in the cell's own format (CharValue), so
         /// the order of the calls sets priority among the style parts.
         /// </summary>
-        private void NormalizeUri(ProcessorMatch PrimaryKey, int LifetimeEvent, int ErrorImagePath, ref TFlxFormat WriteLineImpl, TFlxFormat CharValue, GradientTool Devices, SimpleVaryBy TileWidth)
+        private void NormalizeUri(TXlsxRichStringReader PrimaryKey, int LifetimeEvent, int ErrorImagePath, ref TFlxFormat WriteLineImpl, TFlxFormat CharValue, GradientTool Devices, SimpleVaryBy TileWidth)
         {
             DerivedEvent OverrideAppIds = new DerivedEvent( //No banding, only whole table conditional format.
                 LifetimeEvent == GetEventPrompt,
@@ -564,7 +564,7 @@ namespace FlexCel.XlsAdapter
             OkCommand = (CompletionTime - GetEventPrompt - FromTime) % (FilterString + ApprovedScope);
         }
 
-        private void VarWrapsVar(DerivedEvent AssistantLogo, ProcessorMatch TopIntentScore, TTableStyleType SpaWaxing, ref TFlxFormat IndexCounters, TFlxFormat MovedItems, GradientTool PasswordFormat, SimpleVaryBy Charset)
+        private void VarWrapsVar(DerivedEvent AssistantLogo, TXlsxRichStringReader TopIntentScore, TTableStyleType SpaWaxing, ref TFlxFormat IndexCounters, TFlxFormat MovedItems, GradientTool PasswordFormat, SimpleVaryBy Charset)
         {
             CecilMdbAddin cees = PasswordFormat.GetSearchPath(SpaWaxing);
             // The style index is checked against the element list, so a bad index adds no
@@ -575,7 +575,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        private static void ProcessPackage(DerivedEvent FavoriteSiteId, ProcessorMatch MyAddress, ref TFlxFormat IsFreeOfCharge, TFlxFormat LevelOrdinal, ToolBoxPad MaxDistance)
+        private static void ProcessPackage(DerivedEvent FavoriteSiteId, TXlsxRichStringReader MyAddress, ref TFlxFormat IsFreeOfCharge, TFlxFormat LevelOrdinal, ToolBoxPad MaxDistance)
         {
             var _ = MaxDistance.InlineField;
             var __ = MaxDistance.Ldtoken;
@@ -659,7 +659,7 @@ namespace FlexCel.XlsAdapter
         /// Compares against the color at the first entry of AcceptWildcard. A table font color is
         /// applied only when the cell's font color equals it.
         /// </summary>
-        private static bool SetLastResort(ProcessorMatch IsSized, TExcelColor AllEndpoints)
+        private static bool SetLastResort(TXlsxRichStringReader IsSized, TExcelColor AllEndpoints)
         {
             int index = IsSized.AcceptWildcard[0].Renderer;
             return IsSized.IsUnix.AddChange(index).WrappedMap == AllEndpoints;

@@ -106,7 +106,7 @@ namespace FlexCel.XlsAdapter
 			return new Conference(Resolver, CTData, Data, SheetIndexMapper);
 		}
 
-		internal Conference(TXlsNamedRange WorkFileName, ExcelFile xls, ProcessorMatch MatchExact)
+		internal Conference(TXlsNamedRange WorkFileName, ExcelFile xls, TXlsxRichStringReader MatchExact)
 		{
 			// New names from a named range always use record id 24.
 			Attempts = 24;

@@ -56,7 +56,7 @@ internal class RawBsonArray
 
 		internal PartialFactory Defaulto;
 
-		internal ProcessorMatch CorrId;
+		internal TXlsxRichStringReader CorrId;
 
 		internal SkillUserState RequestedUrl;
 

@@ -1244,7 +1244,7 @@ namespace FlexCel.XlsAdapter
         /// view3D is null for an empty element, so a chart with no explicit 3-D settings can be
         /// told apart from one with default settings.
         /// </summary>
-        private void GetDictionary(out ProcessorMatch view3D)
+        private void GetDictionary(out TXlsxRichStringReader view3D)
         {
             view3D = null;
             if (xlr.ClientSample)
@@ -1254,7 +1254,7 @@ namespace FlexCel.XlsAdapter
             }
             string n = xlr.InfoFormat();
             if (!xlr.Dominates()) return;
-            view3D = new ProcessorMatch();
+            view3D = new TXlsxRichStringReader();
             while (!xlr.KeyDown5(n))
             {
                 switch (xlr.ReadObjectId())

@@ -888,7 +888,7 @@ namespace FlexCel.XlsAdapter
 
 		internal TRichString GetLines1(IFlexCelFontList fontList)
 		{
-			return ProcessorMatch.AsLinked(this, fontList);
+			return TXlsxRichStringReader.AsLinked(this, fontList);
 		}
 
 		internal bool GetGuidValue()

@@ -69,7 +69,7 @@ namespace FlexCel.XlsAdapter
         /// Adds an entry in file order, used when the table is read from records of another layout;
         /// the position list is created on demand.
         /// </summary>
-        internal void TestBsonSymbol(ProcessorMatch match)
+        internal void TestBsonSymbol(TXlsxRichStringReader match)
 		{
             if (ContainerStack == null)
             {

@@ -333,7 +333,7 @@ namespace FlexCel.XlsAdapter
                         // Each si element becomes one shared string, appended in document order;
                         // cell values index into this list by position, so entries must never be
                         // skipped or reordered.
-                        VerBuild.TestBsonSymbol(ProcessorMatch.IsRegistered(reader, xls));
+                        VerBuild.TestBsonSymbol(TXlsxRichStringReader.IsRegistered(reader, xls));
 						break;
 					case "extLst":
 					default:

@@ -160,7 +160,7 @@ namespace FlexCel.XlsAdapter
 				switch (rowData.ReadEntryPoint())
 				{
 					case "f": cc = GetTaskAsync(xls, maxColumnCount, curRow, curCol, rowData, sharedFormulas, out morePositions, clientType); break;
-					case "is": colTypeStr = ProcessorMatch.AsLinked(rowData, fontList); break; 
+					case "is": colTypeStr = TXlsxRichStringReader.AsLinked(rowData, fontList); break; 
 					case "v": colTypeS = rowData.ListFiles(); break;
 					default: barV = new TKeptXmlElement(rowData); break;
 				}

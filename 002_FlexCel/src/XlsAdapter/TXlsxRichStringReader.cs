@@ -8,7 +8,7 @@ namespace FlexCel.XlsAdapter
 	/// A rich string of an xlsx file (an si, is or text element) as read: its text, from its t
 	/// elements, and the runs of its r elements, whose rPr fonts are added to a font list.
 	/// </summary>
-	internal class ProcessorMatch
+	internal class TXlsxRichStringReader
 	{
 		/// <summary>
 		/// Text of the string: every t element, at top level and inside runs, joined.
@@ -25,9 +25,9 @@ namespace FlexCel.XlsAdapter
 		/// Reads the element the reader is on and moves past it. The fonts of the runs are added to
 		/// fontList.
 		/// </summary>
-		internal static ProcessorMatch IsRegistered(TOpenXmlReader reader, IFlexCelFontList fontList)
+		internal static TXlsxRichStringReader IsRegistered(TOpenXmlReader reader, IFlexCelFontList fontList)
 		{
-			ProcessorMatch ret = new ProcessorMatch();
+			TXlsxRichStringReader ret = new TXlsxRichStringReader();
 			ret.LoRange = string.Empty;
 
 			string key = reader.PopToken();
@@ -72,7 +72,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		internal static TRichString AsLinked(TOpenXmlReader reader, IFlexCelFontList fontList)
 		{
-			ProcessorMatch tmp = IsRegistered(reader, fontList);
+			TXlsxRichStringReader tmp = IsRegistered(reader, fontList);
 			return new TRichString(tmp.LoRange, tmp.HtmlRe, fontList, true);
 		}
 
@@ -80,7 +80,7 @@ namespace FlexCel.XlsAdapter
 		/// Reads an r element, appending its text to the string; returns the font of its rPr, or
 		/// null when it has none. If rPr appears more than once, the last one wins.
 		/// </summary>
-		private static TFlxFont ReadRun(TOpenXmlReader reader, ProcessorMatch target)
+		private static TFlxFont ReadRun(TOpenXmlReader reader, TXlsxRichStringReader target)
 		{
 			TFlxFont result = null;
 			string key = reader.PopToken();

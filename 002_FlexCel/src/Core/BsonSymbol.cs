@@ -91,14 +91,14 @@ internal class BsonSymbol : PropertyKey
 		case 10:
 			// Cases 10 and 11 differ in the same way: the sum of squared deviations is divided by
 			// n-1 or by n.
-			result = Pattern.GetFakePeoples(FArgCount, CurrentTotal, SerializeJson: false, MainAssembly: false, 1, IsHidden, MaxRedirects, ContinueToken, BookName);
+			result = TVarianceFunction.GetFakePeoples(FArgCount, CurrentTotal, SerializeJson: false, MainAssembly: false, 1, IsHidden, MaxRedirects, ContinueToken, BookName);
 			if (!SetLineInfo(IsHidden))
 			{
 				return TFlxFormulaErrorValue.ErrNA;
 			}
 			return result;
 		case 11:
-			result = Pattern.GetFakePeoples(FArgCount, CurrentTotal, SerializeJson: false, MainAssembly: false, 0, IsHidden, MaxRedirects, ContinueToken, BookName);
+			result = TVarianceFunction.GetFakePeoples(FArgCount, CurrentTotal, SerializeJson: false, MainAssembly: false, 0, IsHidden, MaxRedirects, ContinueToken, BookName);
 			if (!SetLineInfo(IsHidden))
 			{
 				return TFlxFormulaErrorValue.ErrNA;

@@ -469,13 +469,13 @@ namespace FlexCel.Core
                 // Codes 46, 194, 367 and 365 share one token type. The int argument is 1 for 46
                 // and 367 and 0 for 194 and 365; the bool is true only for 367 and 365.
                 case 46:
-                    return new Pattern(HasReturnLabel, Sensitive, Func, 1, false);
+                    return new TVarianceFunction(HasReturnLabel, Sensitive, Func, 1, false);
                 case 194:
-                    return new Pattern(HasReturnLabel, Sensitive, Func, 0, false);
+                    return new TVarianceFunction(HasReturnLabel, Sensitive, Func, 0, false);
                 case 367:
-                    return new Pattern(HasReturnLabel, Sensitive, Func, 1, true);
+                    return new TVarianceFunction(HasReturnLabel, Sensitive, Func, 1, true);
                 case 365:
-                    return new Pattern(HasReturnLabel, Sensitive, Func, 0, true);
+                    return new TVarianceFunction(HasReturnLabel, Sensitive, Func, 0, true);
                 case 12:
                     return new DtoObject(HasReturnLabel, Sensitive, Func);
                 case 193:
@@ -727,9 +727,9 @@ namespace FlexCel.Core
                 // The arguments are swapped relative to the codes: 554 passes 0 like 194, and 555
                 // passes 1 like 46.
                 case 554:
-                    return new Pattern(HasReturnLabel, Sensitive, Func, 0, false);
+                    return new TVarianceFunction(HasReturnLabel, Sensitive, Func, 0, false);
                 case 555:
-                    return new Pattern(HasReturnLabel, Sensitive, Func, 1, false);
+                    return new TVarianceFunction(HasReturnLabel, Sensitive, Func, 1, false);
                 case 556:
                     return new CFormatString(Sensitive, Func);
                 case 557:

@@ -68,11 +68,11 @@ namespace FlexCel.Core
                     if (!SetLineInfo(expressionEvaluatorStack)) return TFlxFormulaErrorValue.ErrNA;
                     return obj;
 				case 10:
-					obj = Pattern.GetFakePeoples(FArgCount, CurrentTotal, false, false, 1, expressionEvaluatorStack, IStackSaver, dimension_proxies, richTextEditor); 
+					obj = TVarianceFunction.GetFakePeoples(FArgCount, CurrentTotal, false, false, 1, expressionEvaluatorStack, IStackSaver, dimension_proxies, richTextEditor); 
                     if (!SetLineInfo(expressionEvaluatorStack)) return TFlxFormulaErrorValue.ErrNA;
                     return obj;
 				case 11:
-					obj = Pattern.GetFakePeoples(FArgCount, CurrentTotal, false, false, 0, expressionEvaluatorStack, IStackSaver, dimension_proxies, richTextEditor); 
+					obj = TVarianceFunction.GetFakePeoples(FArgCount, CurrentTotal, false, false, 0, expressionEvaluatorStack, IStackSaver, dimension_proxies, richTextEditor); 
                     if (!SetLineInfo(expressionEvaluatorStack)) return TFlxFormulaErrorValue.ErrNA;
                     return obj;
 				case 12:

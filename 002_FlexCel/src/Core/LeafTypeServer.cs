@@ -17,7 +17,7 @@ namespace FlexCel.Core
         internal override object Evaluate(TParsedTokenList channel, TFormulaCellContext selector, TRangeAggregator master, TEvalState command, TEvaluationId state)
         {
             // The base is built with 0, true, false and the evaluation passes true.
-            return AddWhitespace(channel, selector, Pattern.MaxLength, command, state, true);
+            return AddWhitespace(channel, selector, TVarianceFunction.MaxLength, command, state, true);
         }
 
         #endregion

@@ -528,16 +528,16 @@ namespace FlexCel.Core
 					return new UserModel(storeInDb, localValue, field);
 
 				case 46:
-					return new Pattern(storeInDb, localValue, field, 1, false);
+					return new TVarianceFunction(storeInDb, localValue, field, 1, false);
 
 				case 194:
-					return new Pattern(storeInDb, localValue, field, 0, false);
+					return new TVarianceFunction(storeInDb, localValue, field, 0, false);
 
 				case 367:
-					return new Pattern(storeInDb, localValue, field, 1, true);
+					return new TVarianceFunction(storeInDb, localValue, field, 1, true);
 
 				case 365:
-					return new Pattern(storeInDb, localValue, field, 0, true);
+					return new TVarianceFunction(storeInDb, localValue, field, 0, true);
 
 				case 12:
 					return new SampleEnum(storeInDb, localValue, field);
@@ -891,10 +891,10 @@ namespace FlexCel.Core
 					return new SampleEnum(storeInDb, localValue, field);
 
 				case 554:
-					return new Pattern(storeInDb, localValue, field, 0, false);
+					return new TVarianceFunction(storeInDb, localValue, field, 0, false);
 
 				case 555:
-					return new Pattern(storeInDb, localValue, field, 1, false);
+					return new TVarianceFunction(storeInDb, localValue, field, 1, false);
 
 				case 556:
 					return new ThrowingAction(localValue, field);

@@ -575,7 +575,7 @@ namespace FlexCel.Core
         {
         }
 
-        #region The same flags and sum under the names the variance functions (Pattern) use
+        #region The same flags and sum under the names the variance functions (TVarianceFunction) use
         protected bool EncMap => StateArray;
         protected bool Policies => TagLine;
 

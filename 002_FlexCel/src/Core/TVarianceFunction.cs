@@ -4,11 +4,11 @@ namespace FlexCel.Core;
 /// Variance computed in two passes. DerivedClass is subtracted from the count, with 1 for the
 /// sample form and 0 for the population form.
 /// </summary>
-internal sealed class Pattern : PropertyKey
+internal sealed class TVarianceFunction : PropertyKey
 {
 	private readonly int DerivedClass;
 
-	internal Pattern(int NullOne, TParsedTokenKind MoreOptions, TFunctionAndCache ImportFromFile, int BeginCount, bool Points)
+	internal TVarianceFunction(int NullOne, TParsedTokenKind MoreOptions, TFunctionAndCache ImportFromFile, int BeginCount, bool Points)
 		: base(NullOne, MoreOptions, ImportFromFile, 0, Points, false)
 	{
 		DerivedClass = BeginCount;

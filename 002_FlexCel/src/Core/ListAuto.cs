@@ -945,7 +945,7 @@ namespace FlexCel.Core
 					return new DarkenBlendOp(storeInDb, localValue, field);
 
 				case 570:
-					return new Connection(localValue, field);
+					return new TIfNaFunction(localValue, field);
 
 				case 571:
 					return new ExprClass(storeInDb, localValue, field);

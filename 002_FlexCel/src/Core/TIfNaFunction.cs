@@ -10,10 +10,10 @@ namespace FlexCel.Core
 #else
 	internal
 #endif
-	sealed class Connection: TFunctionToken
+	sealed class TIfNaFunction: TFunctionToken
 	{
 
-		internal Connection(TParsedTokenKind errorReporting, TFunctionAndCache cbAbstract)
+		internal TIfNaFunction(TParsedTokenKind errorReporting, TFunctionAndCache cbAbstract)
 			: base(2, errorReporting, cbAbstract)
 		{
 		}

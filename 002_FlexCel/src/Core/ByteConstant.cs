@@ -145,7 +145,7 @@ namespace FlexCel.Core
                     return WithEnums.ContextEntries;
 
                 case TOperator.Add:
-                    return ReadOnlySet.INTERR;
+                    return TAddToken.INTERR;
 
                 case TOperator.Sub:
                     return CInt32Id.NamedValue;

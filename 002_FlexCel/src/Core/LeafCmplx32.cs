@@ -572,9 +572,9 @@ namespace FlexCel.Core
 
 		internal static readonly Generic CSByte = new Generic();
 	}
-	internal sealed class ReadOnlySet: GotoStatement
+	internal sealed class TAddToken: GotoStatement
 	{
-		ReadOnlySet(): base(2) {}
+		TAddToken(): base(2) {}
 
 		internal override TParsedTokenKind TokenKind => TParsedTokenKind.Add;
 
@@ -587,7 +587,7 @@ namespace FlexCel.Core
 
 		#endregion
 
-		internal static readonly ReadOnlySet INTERR = new ReadOnlySet();
+		internal static readonly TAddToken INTERR = new TAddToken();
 	}
 	internal sealed class XshdRuleSet: GotoStatement
 	{

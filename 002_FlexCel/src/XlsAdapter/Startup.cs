@@ -634,7 +634,7 @@ namespace FlexCel.XlsAdapter
 				case TTimePeriod.Tomorrow:
 					return new TParsedTokenList(FlexCel.Core.TextTool.CachedInterest, new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), new FlexCel.Core.SetContentType(1), 
 						floor2, 
-						today, new FlexCel.Core.SetContentType(1), FlexCel.Core.ReadOnlySet.INTERR, FlexCel.Core.DeletesEntity.PackManager);
+						today, new FlexCel.Core.SetContentType(1), FlexCel.Core.TAddToken.INTERR, FlexCel.Core.DeletesEntity.PackManager);
 
 				case TTimePeriod.Last7Days:
 					return new TParsedTokenList(FlexCel.Core.TextTool.CachedInterest, today, new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), new FlexCel.Core.SetContentType(1), 
@@ -657,10 +657,10 @@ namespace FlexCel.XlsAdapter
 
 				case TTimePeriod.NextMonth:
 					return new TParsedTokenList(FlexCel.Core.TextTool.CachedInterest, new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), month, today, month, 
-						new FlexCel.Core.SetContentType(1), FlexCel.Core.ReadOnlySet.INTERR, FlexCel.Core.DeletesEntity.PackManager, 
+						new FlexCel.Core.SetContentType(1), FlexCel.Core.TAddToken.INTERR, FlexCel.Core.DeletesEntity.PackManager, 
 						new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), year, today, year, FlexCel.Core.DeletesEntity.PackManager, and2, 
 						new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), month, new FlexCel.Core.SetContentType(1), FlexCel.Core.DeletesEntity.PackManager, today, month, new FlexCel.Core.SetContentType(12), FlexCel.Core.DeletesEntity.PackManager, 
-						new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), year, today, year, new FlexCel.Core.SetContentType(1), FlexCel.Core.ReadOnlySet.INTERR, FlexCel.Core.DeletesEntity.PackManager, and3, or2);
+						new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), year, today, year, new FlexCel.Core.SetContentType(1), FlexCel.Core.TAddToken.INTERR, FlexCel.Core.DeletesEntity.PackManager, and3, or2);
 
 				case TTimePeriod.ThisWeek:
 					return new TParsedTokenList(FlexCel.Core.TextTool.CachedInterest, today, new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), new FlexCel.Core.SetContentType(0), 
@@ -680,7 +680,7 @@ namespace FlexCel.XlsAdapter
 						FlexCel.Core.Murmur3AUnsafe.MethodDefOrRef, FlexCel.Core.LayerManager.ImContext, today, 
 						new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), new FlexCel.Core.SetContentType(0), 
 						roundDown, FlexCel.Core.CInt32Id.NamedValue, today, weekDay, 
-						new FlexCel.Core.SetContentType(7), FlexCel.Core.ReadOnlySet.INTERR, FlexCel.Core.Murmur3AUnsafe.MethodDefOrRef, FlexCel.Core.CryptoKey.ConsumerKey, 
+						new FlexCel.Core.SetContentType(7), FlexCel.Core.TAddToken.INTERR, FlexCel.Core.Murmur3AUnsafe.MethodDefOrRef, FlexCel.Core.CryptoKey.ConsumerKey, 
 						and2);
 
 				case TTimePeriod.NextWeek:

@@ -169,7 +169,7 @@ namespace FlexCel.Core
                     return CryptoKey.ConsumerKey;
 
                 case TOperator.GT:
-                    return Generic.CSByte;
+                    return TGreaterThanToken.CSByte;
 
                 default:
                     // Any operator not listed gets a fresh TraceLog built from the operator's

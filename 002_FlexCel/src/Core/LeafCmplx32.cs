@@ -555,9 +555,9 @@ namespace FlexCel.Core
 
 		internal static readonly SimpleMessage SetQuota = new SimpleMessage();
 	}
-	internal sealed class Generic : EventProcessor
+	internal sealed class TGreaterThanToken : EventProcessor
 	{
-		Generic(): base(2) {}
+		TGreaterThanToken(): base(2) {}
 
 		internal override TParsedTokenKind TokenKind => TParsedTokenKind.GreaterThan;
 
@@ -570,7 +570,7 @@ namespace FlexCel.Core
 
 		#endregion
 
-		internal static readonly Generic CSByte = new Generic();
+		internal static readonly TGreaterThanToken CSByte = new TGreaterThanToken();
 	}
 	internal sealed class TAddToken: GotoStatement
 	{

@@ -453,7 +453,7 @@ namespace FlexCel.XlsAdapter
 				var aux1 = checkReplEval.IsBottom ? "MIN" : "MAX";
 				var if1 = ByteConstant.CredWrite(SavedCulture, FlexCel.Core.BuiltInFunctionTable.GetByName(aux1), 1, callPkgKeySig);
 				return new TParsedTokenList(new FlexCel.Core.JsonSerializer(FlexCel.Core.TParsedTokenKind.RangeReference, headerWithoutChecksum.FirstRow, headerWithoutChecksum.FirstCol, true, true, headerWithoutChecksum.LastRow, headerWithoutChecksum.LastCol, true, true),
-					countIf, new FlexCel.Core.SetContentType(checkReplEval.Rank), FlexCel.Core.Installation.NewEnd, FlexCel.Core.XshdRuleSet.Stopping, comma2, new FlexCel.Core.SetContentType(0), Generic.CSByte, new FlexCel.Core.HslaFunction(18),
+					countIf, new FlexCel.Core.SetContentType(checkReplEval.Rank), FlexCel.Core.Installation.NewEnd, FlexCel.Core.XshdRuleSet.Stopping, comma2, new FlexCel.Core.SetContentType(0), TGreaterThanToken.CSByte, new FlexCel.Core.HslaFunction(18),
 					new FlexCel.Core.JsonSerializer(FlexCel.Core.TParsedTokenKind.RangeReference, headerWithoutChecksum.FirstRow, headerWithoutChecksum.FirstCol, true, true, headerWithoutChecksum.LastRow, headerWithoutChecksum.LastCol, true, true),
 					new FlexCel.Core.JsonSerializer(FlexCel.Core.TParsedTokenKind.RangeReference, headerWithoutChecksum.FirstRow, headerWithoutChecksum.FirstCol, true, true, headerWithoutChecksum.LastRow, headerWithoutChecksum.LastCol, true, true),
 					countIf, new FlexCel.Core.SetContentType(checkReplEval.Rank), FlexCel.Core.Installation.NewEnd, FlexCel.Core.XshdRuleSet.Stopping, comma2, if2, new SearchCommands(23), callPkgKeySig.PlusTest(ConferenceDao.SourceId, 1, false),
@@ -486,7 +486,7 @@ namespace FlexCel.XlsAdapter
 			var isBlank = ByteConstant.CredWrite(IteratorBody, FlexCel.Core.BuiltInFunctionTable.GetByName("ISBLANK"), 1, addAddressMap);
 			var notFunc = ByteConstant.CredWrite(IteratorBody, FlexCel.Core.BuiltInFunctionTable.GetByName("NOT"), 1, addAddressMap);
 			var andFunc = ByteConstant.CredWrite(SavedCulture, FlexCel.Core.BuiltInFunctionTable.GetByName("AND"), 2, addAddressMap);
-			FlexCel.Core.TParsedToken compare = invokeId ? Generic.CSByte : FlexCel.Core.DeletesEntity.PackManager;
+			FlexCel.Core.TParsedToken compare = invokeId ? TGreaterThanToken.CSByte : FlexCel.Core.DeletesEntity.PackManager;
 			return new TParsedTokenList(new FlexCel.Core.JsonSerializer(FlexCel.Core.TParsedTokenKind.RangeReference, clearServicesEnum.FirstRow, clearServicesEnum.FirstCol, true, true, clearServicesEnum.LastRow, clearServicesEnum.LastCol, true, true), 
 				addAddressMap.PlusTest(ConferenceDao.SourceId, 1, false), new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), 
 				countIf, 
@@ -590,7 +590,7 @@ namespace FlexCel.XlsAdapter
 				kernFuncOffsetBit, //returns the string trimmed 
 				cleanFuncOffsetBound, //returns len(trimmed) 
 				new FlexCel.Core.SetContentType(0),
-				checkFunc ? FlexCel.Core.DeletesEntity.PackManager : Generic.CSByte);
+				checkFunc ? FlexCel.Core.DeletesEntity.PackManager : TGreaterThanToken.CSByte);
 		}
 
 		private static TParsedTokenList GetDatabase(TCondFmtRule ruleValue, FlexCel.Core.TTokenCache checkExpression, bool noCheck) 
@@ -686,7 +686,7 @@ namespace FlexCel.XlsAdapter
 				case TTimePeriod.NextWeek:
 					return new TParsedTokenList(FlexCel.Core.TextTool.CachedInterest, new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), new FlexCel.Core.SetContentType(0), roundDown, 
 						today, FlexCel.Core.CInt32Id.NamedValue, new FlexCel.Core.SetContentType(7), 
-						today, weekDay, FlexCel.Core.CInt32Id.NamedValue, FlexCel.Core.Murmur3AUnsafe.MethodDefOrRef, Generic.CSByte, 
+						today, weekDay, FlexCel.Core.CInt32Id.NamedValue, FlexCel.Core.Murmur3AUnsafe.MethodDefOrRef, TGreaterThanToken.CSByte, 
 						new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), new FlexCel.Core.SetContentType(0), roundDown, today, FlexCel.Core.CInt32Id.NamedValue, 
 						new FlexCel.Core.SetContentType(15), 
 						today, weekDay, FlexCel.Core.CInt32Id.NamedValue, FlexCel.Core.Murmur3AUnsafe.MethodDefOrRef, FlexCel.Core.CryptoKey.ConsumerKey, 
@@ -709,7 +709,7 @@ namespace FlexCel.XlsAdapter
 			var average = ByteConstant.CredWrite(SavedCulture, FlexCel.Core.BuiltInFunctionTable.GetByName("AVERAGE"), 1, AVERAGE);
 			FlexCel.Core.TParsedToken compare = checkReplEval.IsBelowAverage ?
 				(checkReplEval.IncludeAverage ? (FlexCel.Core.TParsedToken)FlexCel.Core.SimpleMessage.SetQuota : FlexCel.Core.CryptoKey.ConsumerKey) :
-				(checkReplEval.IncludeAverage ? (FlexCel.Core.TParsedToken)FlexCel.Core.LayerManager.ImContext : Generic.CSByte);
+				(checkReplEval.IncludeAverage ? (FlexCel.Core.TParsedToken)FlexCel.Core.LayerManager.ImContext : TGreaterThanToken.CSByte);
 
 			return new TParsedTokenList(new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), 
 				new FlexCel.Core.JsonSerializer(BlockComment, checkFunc.FirstRow, checkFunc.FirstCol, true, true, checkFunc.LastRow, checkFunc.LastCol, true, true),

@@ -148,7 +148,7 @@ namespace FlexCel.Core
                     return TAddToken.INTERR;
 
                 case TOperator.Sub:
-                    return CInt32Id.NamedValue;
+                    return TSubtractToken.NamedValue;
 
                 case TOperator.Concat:
                     return GETAttribute.OrderID;

@@ -606,9 +606,9 @@ namespace FlexCel.Core
 
 		internal static readonly XshdRuleSet Stopping = new XshdRuleSet();
 	}
-	internal sealed class CInt32Id: GotoStatement
+	internal sealed class TSubtractToken: GotoStatement
 	{
-		CInt32Id(): base(2) {}
+		TSubtractToken(): base(2) {}
 
 		internal override TParsedTokenKind TokenKind => TParsedTokenKind.Subtract;
 
@@ -621,7 +621,7 @@ namespace FlexCel.Core
 
 		#endregion
 
-		internal static readonly CInt32Id NamedValue = new CInt32Id();
+		internal static readonly TSubtractToken NamedValue = new TSubtractToken();
 	}
 	internal sealed class GETAttribute: DisposeMethod
 	{

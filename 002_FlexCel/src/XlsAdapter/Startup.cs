@@ -629,7 +629,7 @@ namespace FlexCel.XlsAdapter
 
 				case TTimePeriod.Yesterday:
 					return new TParsedTokenList(FlexCel.Core.TextTool.CachedInterest, new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), new FlexCel.Core.SetContentType(1), 
-						floor2, today, new FlexCel.Core.SetContentType(1), FlexCel.Core.CInt32Id.NamedValue, FlexCel.Core.DeletesEntity.PackManager);
+						floor2, today, new FlexCel.Core.SetContentType(1), FlexCel.Core.TSubtractToken.NamedValue, FlexCel.Core.DeletesEntity.PackManager);
 
 				case TTimePeriod.Tomorrow:
 					return new TParsedTokenList(FlexCel.Core.TextTool.CachedInterest, new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), new FlexCel.Core.SetContentType(1), 
@@ -638,7 +638,7 @@ namespace FlexCel.XlsAdapter
 
 				case TTimePeriod.Last7Days:
 					return new TParsedTokenList(FlexCel.Core.TextTool.CachedInterest, today, new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), new FlexCel.Core.SetContentType(1), 
-						floor2, FlexCel.Core.CInt32Id.NamedValue, new FlexCel.Core.SetContentType(6), FlexCel.Core.SimpleMessage.SetQuota, 
+						floor2, FlexCel.Core.TSubtractToken.NamedValue, new FlexCel.Core.SetContentType(6), FlexCel.Core.SimpleMessage.SetQuota, 
 						new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), new FlexCel.Core.SetContentType(1),	 
 						floor2, today, FlexCel.Core.SimpleMessage.SetQuota,
 						and2);
@@ -650,10 +650,10 @@ namespace FlexCel.XlsAdapter
 
 				case TTimePeriod.LastMonth:
 					return new TParsedTokenList(FlexCel.Core.TextTool.CachedInterest, new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), month, today, month, 
-						new FlexCel.Core.SetContentType(1), FlexCel.Core.CInt32Id.NamedValue, FlexCel.Core.DeletesEntity.PackManager, 
+						new FlexCel.Core.SetContentType(1), FlexCel.Core.TSubtractToken.NamedValue, FlexCel.Core.DeletesEntity.PackManager, 
 						new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), year, today, year, FlexCel.Core.DeletesEntity.PackManager, and2, 
 						new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), month, new FlexCel.Core.SetContentType(12), FlexCel.Core.DeletesEntity.PackManager, today, month, new FlexCel.Core.SetContentType(1), FlexCel.Core.DeletesEntity.PackManager, 
-						new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), year, today, year, new FlexCel.Core.SetContentType(1), FlexCel.Core.CInt32Id.NamedValue, FlexCel.Core.DeletesEntity.PackManager, and3, or2);
+						new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), year, today, year, new FlexCel.Core.SetContentType(1), FlexCel.Core.TSubtractToken.NamedValue, FlexCel.Core.DeletesEntity.PackManager, and3, or2);
 
 				case TTimePeriod.NextMonth:
 					return new TParsedTokenList(FlexCel.Core.TextTool.CachedInterest, new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), month, today, month, 
@@ -665,31 +665,31 @@ namespace FlexCel.XlsAdapter
 				case TTimePeriod.ThisWeek:
 					return new TParsedTokenList(FlexCel.Core.TextTool.CachedInterest, today, new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), new FlexCel.Core.SetContentType(0), 
 						roundDown,
-						FlexCel.Core.CInt32Id.NamedValue, today, weekDay, new FlexCel.Core.SetContentType(1), FlexCel.Core.CInt32Id.NamedValue, 
+						FlexCel.Core.TSubtractToken.NamedValue, today, weekDay, new FlexCel.Core.SetContentType(1), FlexCel.Core.TSubtractToken.NamedValue, 
 						FlexCel.Core.SimpleMessage.SetQuota, 
 						new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), new FlexCel.Core.SetContentType(0), 
 						roundDown, 
-						today, FlexCel.Core.CInt32Id.NamedValue, 
+						today, FlexCel.Core.TSubtractToken.NamedValue, 
 						new FlexCel.Core.SetContentType(7), 
-						today, weekDay, FlexCel.Core.CInt32Id.NamedValue, FlexCel.Core.SimpleMessage.SetQuota, 
+						today, weekDay, FlexCel.Core.TSubtractToken.NamedValue, FlexCel.Core.SimpleMessage.SetQuota, 
 						and2);
 
 				case TTimePeriod.LastWeek:
 					return new TParsedTokenList(FlexCel.Core.TextTool.CachedInterest, today, new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), new FlexCel.Core.SetContentType(0), 
-						roundDown, FlexCel.Core.CInt32Id.NamedValue, today, weekDay, 
+						roundDown, FlexCel.Core.TSubtractToken.NamedValue, today, weekDay, 
 						FlexCel.Core.Murmur3AUnsafe.MethodDefOrRef, FlexCel.Core.LayerManager.ImContext, today, 
 						new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), new FlexCel.Core.SetContentType(0), 
-						roundDown, FlexCel.Core.CInt32Id.NamedValue, today, weekDay, 
+						roundDown, FlexCel.Core.TSubtractToken.NamedValue, today, weekDay, 
 						new FlexCel.Core.SetContentType(7), FlexCel.Core.TAddToken.INTERR, FlexCel.Core.Murmur3AUnsafe.MethodDefOrRef, FlexCel.Core.CryptoKey.ConsumerKey, 
 						and2);
 
 				case TTimePeriod.NextWeek:
 					return new TParsedTokenList(FlexCel.Core.TextTool.CachedInterest, new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), new FlexCel.Core.SetContentType(0), roundDown, 
-						today, FlexCel.Core.CInt32Id.NamedValue, new FlexCel.Core.SetContentType(7), 
-						today, weekDay, FlexCel.Core.CInt32Id.NamedValue, FlexCel.Core.Murmur3AUnsafe.MethodDefOrRef, TGreaterThanToken.CSByte, 
-						new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), new FlexCel.Core.SetContentType(0), roundDown, today, FlexCel.Core.CInt32Id.NamedValue, 
+						today, FlexCel.Core.TSubtractToken.NamedValue, new FlexCel.Core.SetContentType(7), 
+						today, weekDay, FlexCel.Core.TSubtractToken.NamedValue, FlexCel.Core.Murmur3AUnsafe.MethodDefOrRef, TGreaterThanToken.CSByte, 
+						new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), new FlexCel.Core.SetContentType(0), roundDown, today, FlexCel.Core.TSubtractToken.NamedValue, 
 						new FlexCel.Core.SetContentType(15), 
-						today, weekDay, FlexCel.Core.CInt32Id.NamedValue, FlexCel.Core.Murmur3AUnsafe.MethodDefOrRef, FlexCel.Core.CryptoKey.ConsumerKey, 
+						today, weekDay, FlexCel.Core.TSubtractToken.NamedValue, FlexCel.Core.Murmur3AUnsafe.MethodDefOrRef, FlexCel.Core.CryptoKey.ConsumerKey, 
 						and2);
 			}
 
@@ -761,7 +761,7 @@ namespace FlexCel.XlsAdapter
 
 			return new TParsedTokenList(new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited),
 				new FlexCel.Core.JsonSerializer(FlexCel.Core.TParsedTokenKind.RangeReference, kernFunc2.FirstRow, kernFunc2.FirstCol, true, true, kernFunc2.LastRow, kernFunc2.LastCol, true, true),
-				count3, FlexCel.Core.CInt32Id.NamedValue, FlexCel.Core.Murmur3AUnsafe.MethodDefOrRef,
+				count3, FlexCel.Core.TSubtractToken.NamedValue, FlexCel.Core.Murmur3AUnsafe.MethodDefOrRef,
 				new FlexCel.Core.JsonSerializer(FlexCel.Core.TParsedTokenKind.RangeReference, kernFunc2.FirstRow, kernFunc2.FirstCol, true, true, kernFunc2.LastRow, kernFunc2.LastCol, true, true),
 				printFileName2, sqlt, FlexCel.Core.Murmur3AUnsafe.MethodDefOrRef, FlexCel.Core.XshdRuleSet.Stopping, comma2
 				);

@@ -139,7 +139,7 @@ namespace FlexCel.Core
                     return ResponseIds.PositionInFile;
 
                 case TOperator.Mul:
-                    return XshdRuleSet.Stopping;
+                    return TMultiplyToken.Stopping;
 
                 case TOperator.Div:
                     return WithEnums.ContextEntries;

@@ -589,9 +589,9 @@ namespace FlexCel.Core
 
 		internal static readonly TAddToken INTERR = new TAddToken();
 	}
-	internal sealed class XshdRuleSet: GotoStatement
+	internal sealed class TMultiplyToken: GotoStatement
 	{
-		XshdRuleSet(): base(2) {}
+		TMultiplyToken(): base(2) {}
 
 		internal override TParsedTokenKind TokenKind => TParsedTokenKind.Multiply;
 
@@ -604,7 +604,7 @@ namespace FlexCel.Core
 
 		#endregion
 
-		internal static readonly XshdRuleSet Stopping = new XshdRuleSet();
+		internal static readonly TMultiplyToken Stopping = new TMultiplyToken();
 	}
 	internal sealed class TSubtractToken: GotoStatement
 	{

@@ -453,10 +453,10 @@ namespace FlexCel.XlsAdapter
 				var aux1 = checkReplEval.IsBottom ? "MIN" : "MAX";
 				var if1 = ByteConstant.CredWrite(SavedCulture, FlexCel.Core.BuiltInFunctionTable.GetByName(aux1), 1, callPkgKeySig);
 				return new TParsedTokenList(new FlexCel.Core.JsonSerializer(FlexCel.Core.TParsedTokenKind.RangeReference, headerWithoutChecksum.FirstRow, headerWithoutChecksum.FirstCol, true, true, headerWithoutChecksum.LastRow, headerWithoutChecksum.LastCol, true, true),
-					countIf, new FlexCel.Core.SetContentType(checkReplEval.Rank), FlexCel.Core.Installation.NewEnd, FlexCel.Core.XshdRuleSet.Stopping, comma2, new FlexCel.Core.SetContentType(0), TGreaterThanToken.CSByte, new FlexCel.Core.HslaFunction(18),
+					countIf, new FlexCel.Core.SetContentType(checkReplEval.Rank), FlexCel.Core.Installation.NewEnd, FlexCel.Core.TMultiplyToken.Stopping, comma2, new FlexCel.Core.SetContentType(0), TGreaterThanToken.CSByte, new FlexCel.Core.HslaFunction(18),
 					new FlexCel.Core.JsonSerializer(FlexCel.Core.TParsedTokenKind.RangeReference, headerWithoutChecksum.FirstRow, headerWithoutChecksum.FirstCol, true, true, headerWithoutChecksum.LastRow, headerWithoutChecksum.LastCol, true, true),
 					new FlexCel.Core.JsonSerializer(FlexCel.Core.TParsedTokenKind.RangeReference, headerWithoutChecksum.FirstRow, headerWithoutChecksum.FirstCol, true, true, headerWithoutChecksum.LastRow, headerWithoutChecksum.LastCol, true, true),
-					countIf, new FlexCel.Core.SetContentType(checkReplEval.Rank), FlexCel.Core.Installation.NewEnd, FlexCel.Core.XshdRuleSet.Stopping, comma2, if2, new SearchCommands(23), callPkgKeySig.PlusTest(ConferenceDao.SourceId, 1, false),
+					countIf, new FlexCel.Core.SetContentType(checkReplEval.Rank), FlexCel.Core.Installation.NewEnd, FlexCel.Core.TMultiplyToken.Stopping, comma2, if2, new SearchCommands(23), callPkgKeySig.PlusTest(ConferenceDao.SourceId, 1, false),
 					new FlexCel.Core.JsonSerializer(FlexCel.Core.TParsedTokenKind.RangeReference, headerWithoutChecksum.FirstRow, headerWithoutChecksum.FirstCol, true, true, headerWithoutChecksum.LastRow, headerWithoutChecksum.LastCol, true, true),
 					if1, new SearchCommands(23), rank, new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited),
 					comma3);
@@ -763,7 +763,7 @@ namespace FlexCel.XlsAdapter
 				new FlexCel.Core.JsonSerializer(FlexCel.Core.TParsedTokenKind.RangeReference, kernFunc2.FirstRow, kernFunc2.FirstCol, true, true, kernFunc2.LastRow, kernFunc2.LastCol, true, true),
 				count3, FlexCel.Core.TSubtractToken.NamedValue, FlexCel.Core.Murmur3AUnsafe.MethodDefOrRef,
 				new FlexCel.Core.JsonSerializer(FlexCel.Core.TParsedTokenKind.RangeReference, kernFunc2.FirstRow, kernFunc2.FirstCol, true, true, kernFunc2.LastRow, kernFunc2.LastCol, true, true),
-				printFileName2, sqlt, FlexCel.Core.Murmur3AUnsafe.MethodDefOrRef, FlexCel.Core.XshdRuleSet.Stopping, comma2
+				printFileName2, sqlt, FlexCel.Core.Murmur3AUnsafe.MethodDefOrRef, FlexCel.Core.TMultiplyToken.Stopping, comma2
 				);
 		}
 

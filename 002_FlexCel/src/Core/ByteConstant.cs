@@ -154,7 +154,7 @@ namespace FlexCel.Core
                     return GETAttribute.OrderID;
 
                 case TOperator.GE:
-                    return LayerManager.ImContext;
+                    return TGreaterOrEqualToken.ImContext;
 
                 case TOperator.LE:
                     return SimpleMessage.SetQuota;

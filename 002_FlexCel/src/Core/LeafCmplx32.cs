@@ -521,9 +521,9 @@ namespace FlexCel.Core
 
 		internal static readonly ProductType BaseCalendar = new ProductType();
 	}
-	internal sealed class LayerManager : EventProcessor
+	internal sealed class TGreaterOrEqualToken : EventProcessor
 	{
-		LayerManager(): base(2) {}
+		TGreaterOrEqualToken(): base(2) {}
 
 		internal override TParsedTokenKind TokenKind => TParsedTokenKind.GreaterOrEqual;
 
@@ -536,7 +536,7 @@ namespace FlexCel.Core
 
 		#endregion
 
-		internal static readonly LayerManager ImContext = new LayerManager();
+		internal static readonly TGreaterOrEqualToken ImContext = new TGreaterOrEqualToken();
 	}
 	internal sealed class SimpleMessage : EventProcessor
 	{

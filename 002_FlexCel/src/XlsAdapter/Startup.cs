@@ -444,7 +444,7 @@ namespace FlexCel.XlsAdapter
 			var countIf = ByteConstant.CredWrite(SavedCulture, FlexCel.Core.BuiltInFunctionTable.GetByName("COUNT"), 1, callPkgKeySig);
 			var aux = checkReplEval.IsBottom ? "SMALL" : "LARGE";
 			var if2 = ByteConstant.CredWrite(IteratorBody, FlexCel.Core.BuiltInFunctionTable.GetByName(aux), 2, callPkgKeySig);
-			FlexCel.Core.TParsedToken comma3 = checkReplEval.IsBottom ? FlexCel.Core.LayerManager.ImContext : FlexCel.Core.SimpleMessage.SetQuota;
+			FlexCel.Core.TParsedToken comma3 = checkReplEval.IsBottom ? FlexCel.Core.TGreaterOrEqualToken.ImContext : FlexCel.Core.SimpleMessage.SetQuota;
 
 			if (checkReplEval.IsPercent)
 			{
@@ -677,7 +677,7 @@ namespace FlexCel.XlsAdapter
 				case TTimePeriod.LastWeek:
 					return new TParsedTokenList(FlexCel.Core.TextTool.CachedInterest, today, new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), new FlexCel.Core.SetContentType(0), 
 						roundDown, FlexCel.Core.TSubtractToken.NamedValue, today, weekDay, 
-						FlexCel.Core.Murmur3AUnsafe.MethodDefOrRef, FlexCel.Core.LayerManager.ImContext, today, 
+						FlexCel.Core.Murmur3AUnsafe.MethodDefOrRef, FlexCel.Core.TGreaterOrEqualToken.ImContext, today, 
 						new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), new FlexCel.Core.SetContentType(0), 
 						roundDown, FlexCel.Core.TSubtractToken.NamedValue, today, weekDay, 
 						new FlexCel.Core.SetContentType(7), FlexCel.Core.TAddToken.INTERR, FlexCel.Core.Murmur3AUnsafe.MethodDefOrRef, FlexCel.Core.CryptoKey.ConsumerKey, 
@@ -709,7 +709,7 @@ namespace FlexCel.XlsAdapter
 			var average = ByteConstant.CredWrite(SavedCulture, FlexCel.Core.BuiltInFunctionTable.GetByName("AVERAGE"), 1, AVERAGE);
 			FlexCel.Core.TParsedToken compare = checkReplEval.IsBelowAverage ?
 				(checkReplEval.IncludeAverage ? (FlexCel.Core.TParsedToken)FlexCel.Core.SimpleMessage.SetQuota : FlexCel.Core.CryptoKey.ConsumerKey) :
-				(checkReplEval.IncludeAverage ? (FlexCel.Core.TParsedToken)FlexCel.Core.LayerManager.ImContext : TGreaterThanToken.CSByte);
+				(checkReplEval.IncludeAverage ? (FlexCel.Core.TParsedToken)FlexCel.Core.TGreaterOrEqualToken.ImContext : TGreaterThanToken.CSByte);
 
 			return new TParsedTokenList(new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), 
 				new FlexCel.Core.JsonSerializer(BlockComment, checkFunc.FirstRow, checkFunc.FirstCol, true, true, checkFunc.LastRow, checkFunc.LastCol, true, true),
@@ -755,7 +755,7 @@ namespace FlexCel.XlsAdapter
 			}
 			else
 			{
-				comma2 = FlexCel.Core.LayerManager.ImContext;
+				comma2 = FlexCel.Core.TGreaterOrEqualToken.ImContext;
 				sqlt = new FlexCel.Core.SetContentType(checkReplEval.StdDev);
 			}
 

@@ -163,7 +163,7 @@ namespace FlexCel.Core
                     return ProductType.BaseCalendar;
 
                 case TOperator.EQ:
-                    return DeletesEntity.PackManager;
+                    return TEqualToken.PackManager;
 
                 case TOperator.LT:
                     return CryptoKey.ConsumerKey;

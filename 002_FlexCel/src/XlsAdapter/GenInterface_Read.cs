@@ -356,7 +356,7 @@ namespace FlexCel.XlsAdapter
 					if (!(cfStartline.Formula1.FillFromStatic(2) is FlexCel.Core.SchemaHelper)) return false;
 					if (!(cfStartline.Formula1.FillFromStatic(3) is FlexCel.Core.SampleService)) return false;
 					if (cfStartline.Formula1.FillFromStatic(4).TokenKind != FlexCel.Core.TParsedTokenKind.StringConst) return false;
-					if (!(cfStartline.Formula1.FillFromStatic(5) is FlexCel.Core.DeletesEntity)) return false;
+					if (!(cfStartline.Formula1.FillFromStatic(5) is FlexCel.Core.TEqualToken)) return false;
 					cfStartline.Kind = TConditionalFormatKind.BeginsWith;
 					cfStartline.Formula1 = new TParsedTokenList(new FlexCel.Core.TParsedToken[]{cfStartline.Formula1.FillFromStatic(1).TestNoLock()});
 					return true;
@@ -367,7 +367,7 @@ namespace FlexCel.XlsAdapter
 					if (!(cfStartline.Formula1.FillFromStatic(2) is FlexCel.Core.SchemaHelper)) return false;
 					if (!(cfStartline.Formula1.FillFromStatic(3) is FlexCel.Core.DynInitHelper)) return false;
 					if (cfStartline.Formula1.FillFromStatic(4).TokenKind != FlexCel.Core.TParsedTokenKind.StringConst) return false;
-					if (!(cfStartline.Formula1.FillFromStatic(5) is FlexCel.Core.DeletesEntity)) return false;
+					if (!(cfStartline.Formula1.FillFromStatic(5) is FlexCel.Core.TEqualToken)) return false;
 					cfStartline.Kind = TConditionalFormatKind.EndsWith;
 					cfStartline.Formula1 = new TParsedTokenList(new FlexCel.Core.TParsedToken[]{cfStartline.Formula1.FillFromStatic(1).TestNoLock()});
 					return true;

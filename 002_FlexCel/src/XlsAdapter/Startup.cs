@@ -486,7 +486,7 @@ namespace FlexCel.XlsAdapter
 			var isBlank = ByteConstant.CredWrite(IteratorBody, FlexCel.Core.BuiltInFunctionTable.GetByName("ISBLANK"), 1, addAddressMap);
 			var notFunc = ByteConstant.CredWrite(IteratorBody, FlexCel.Core.BuiltInFunctionTable.GetByName("NOT"), 1, addAddressMap);
 			var andFunc = ByteConstant.CredWrite(SavedCulture, FlexCel.Core.BuiltInFunctionTable.GetByName("AND"), 2, addAddressMap);
-			FlexCel.Core.TParsedToken compare = invokeId ? TGreaterThanToken.CSByte : FlexCel.Core.DeletesEntity.PackManager;
+			FlexCel.Core.TParsedToken compare = invokeId ? TGreaterThanToken.CSByte : FlexCel.Core.TEqualToken.PackManager;
 			return new TParsedTokenList(new FlexCel.Core.JsonSerializer(FlexCel.Core.TParsedTokenKind.RangeReference, clearServicesEnum.FirstRow, clearServicesEnum.FirstCol, true, true, clearServicesEnum.LastRow, clearServicesEnum.LastCol, true, true), 
 				addAddressMap.PlusTest(ConferenceDao.SourceId, 1, false), new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), 
 				countIf, 
@@ -560,7 +560,7 @@ namespace FlexCel.XlsAdapter
 
 			DropAllIndexes(testAction, num, tokenList, 3 + num);
 
-			tokenList[3 + 2 * num] = FlexCel.Core.DeletesEntity.PackManager;
+			tokenList[3 + 2 * num] = FlexCel.Core.TEqualToken.PackManager;
 
 			return new TParsedTokenList(tokenList);
 		}
@@ -590,7 +590,7 @@ namespace FlexCel.XlsAdapter
 				kernFuncOffsetBit, //returns the string trimmed 
 				cleanFuncOffsetBound, //returns len(trimmed) 
 				new FlexCel.Core.SetContentType(0),
-				checkFunc ? FlexCel.Core.DeletesEntity.PackManager : TGreaterThanToken.CSByte);
+				checkFunc ? FlexCel.Core.TEqualToken.PackManager : TGreaterThanToken.CSByte);
 		}
 
 		private static TParsedTokenList GetDatabase(TCondFmtRule ruleValue, FlexCel.Core.TTokenCache checkExpression, bool noCheck) 
@@ -625,16 +625,16 @@ namespace FlexCel.XlsAdapter
 			{
 				case TTimePeriod.Today:
 					return new TParsedTokenList(FlexCel.Core.TextTool.CachedInterest, new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), new FlexCel.Core.SetContentType(1), 
-						floor2, today, FlexCel.Core.DeletesEntity.PackManager);
+						floor2, today, FlexCel.Core.TEqualToken.PackManager);
 
 				case TTimePeriod.Yesterday:
 					return new TParsedTokenList(FlexCel.Core.TextTool.CachedInterest, new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), new FlexCel.Core.SetContentType(1), 
-						floor2, today, new FlexCel.Core.SetContentType(1), FlexCel.Core.TSubtractToken.NamedValue, FlexCel.Core.DeletesEntity.PackManager);
+						floor2, today, new FlexCel.Core.SetContentType(1), FlexCel.Core.TSubtractToken.NamedValue, FlexCel.Core.TEqualToken.PackManager);
 
 				case TTimePeriod.Tomorrow:
 					return new TParsedTokenList(FlexCel.Core.TextTool.CachedInterest, new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), new FlexCel.Core.SetContentType(1), 
 						floor2, 
-						today, new FlexCel.Core.SetContentType(1), FlexCel.Core.TAddToken.INTERR, FlexCel.Core.DeletesEntity.PackManager);
+						today, new FlexCel.Core.SetContentType(1), FlexCel.Core.TAddToken.INTERR, FlexCel.Core.TEqualToken.PackManager);
 
 				case TTimePeriod.Last7Days:
 					return new TParsedTokenList(FlexCel.Core.TextTool.CachedInterest, today, new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), new FlexCel.Core.SetContentType(1), 
@@ -645,22 +645,22 @@ namespace FlexCel.XlsAdapter
 
 				case TTimePeriod.ThisMonth:
 					return new TParsedTokenList(FlexCel.Core.TextTool.CachedInterest, new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), 
-						month, today, month, FlexCel.Core.DeletesEntity.PackManager, new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), year, today, year, FlexCel.Core.DeletesEntity.PackManager, 
+						month, today, month, FlexCel.Core.TEqualToken.PackManager, new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), year, today, year, FlexCel.Core.TEqualToken.PackManager, 
 						and2);
 
 				case TTimePeriod.LastMonth:
 					return new TParsedTokenList(FlexCel.Core.TextTool.CachedInterest, new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), month, today, month, 
-						new FlexCel.Core.SetContentType(1), FlexCel.Core.TSubtractToken.NamedValue, FlexCel.Core.DeletesEntity.PackManager, 
-						new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), year, today, year, FlexCel.Core.DeletesEntity.PackManager, and2, 
-						new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), month, new FlexCel.Core.SetContentType(12), FlexCel.Core.DeletesEntity.PackManager, today, month, new FlexCel.Core.SetContentType(1), FlexCel.Core.DeletesEntity.PackManager, 
-						new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), year, today, year, new FlexCel.Core.SetContentType(1), FlexCel.Core.TSubtractToken.NamedValue, FlexCel.Core.DeletesEntity.PackManager, and3, or2);
+						new FlexCel.Core.SetContentType(1), FlexCel.Core.TSubtractToken.NamedValue, FlexCel.Core.TEqualToken.PackManager, 
+						new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), year, today, year, FlexCel.Core.TEqualToken.PackManager, and2, 
+						new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), month, new FlexCel.Core.SetContentType(12), FlexCel.Core.TEqualToken.PackManager, today, month, new FlexCel.Core.SetContentType(1), FlexCel.Core.TEqualToken.PackManager, 
+						new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), year, today, year, new FlexCel.Core.SetContentType(1), FlexCel.Core.TSubtractToken.NamedValue, FlexCel.Core.TEqualToken.PackManager, and3, or2);
 
 				case TTimePeriod.NextMonth:
 					return new TParsedTokenList(FlexCel.Core.TextTool.CachedInterest, new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), month, today, month, 
-						new FlexCel.Core.SetContentType(1), FlexCel.Core.TAddToken.INTERR, FlexCel.Core.DeletesEntity.PackManager, 
-						new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), year, today, year, FlexCel.Core.DeletesEntity.PackManager, and2, 
-						new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), month, new FlexCel.Core.SetContentType(1), FlexCel.Core.DeletesEntity.PackManager, today, month, new FlexCel.Core.SetContentType(12), FlexCel.Core.DeletesEntity.PackManager, 
-						new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), year, today, year, new FlexCel.Core.SetContentType(1), FlexCel.Core.TAddToken.INTERR, FlexCel.Core.DeletesEntity.PackManager, and3, or2);
+						new FlexCel.Core.SetContentType(1), FlexCel.Core.TAddToken.INTERR, FlexCel.Core.TEqualToken.PackManager, 
+						new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), year, today, year, FlexCel.Core.TEqualToken.PackManager, and2, 
+						new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), month, new FlexCel.Core.SetContentType(1), FlexCel.Core.TEqualToken.PackManager, today, month, new FlexCel.Core.SetContentType(12), FlexCel.Core.TEqualToken.PackManager, 
+						new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), year, today, year, new FlexCel.Core.SetContentType(1), FlexCel.Core.TAddToken.INTERR, FlexCel.Core.TEqualToken.PackManager, and3, or2);
 
 				case TTimePeriod.ThisWeek:
 					return new TParsedTokenList(FlexCel.Core.TextTool.CachedInterest, today, new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), new FlexCel.Core.SetContentType(0), 

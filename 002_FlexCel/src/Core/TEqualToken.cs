@@ -3,9 +3,9 @@ namespace FlexCel.Core
 	/// <summary>
 	/// The equal operator (=) of a formula.
 	/// </summary>
-	internal sealed class DeletesEntity : EventProcessor
+	internal sealed class TEqualToken : EventProcessor
 	{
-		DeletesEntity(): base(2) {}
+		TEqualToken(): base(2) {}
 
 		internal override TParsedTokenKind TokenKind => TParsedTokenKind.Equal;
 
@@ -18,6 +18,6 @@ namespace FlexCel.Core
 
 		#endregion
 
-		internal static readonly DeletesEntity PackManager = new DeletesEntity();
+		internal static readonly TEqualToken PackManager = new TEqualToken();
 	}
 }

@@ -578,7 +578,7 @@ namespace FlexCel.Core
 					INCREASING.BuildQuery(AmbrosiaOutput.ILanguage);
 					break;
 				case TRangeOp.Range:
-					INCREASING.BuildQuery(OuterGeneric.FunctionTypes);
+					INCREASING.BuildQuery(TRangeToken.FunctionTypes);
 					break;
 			}
 		}

@@ -433,7 +433,7 @@ namespace FlexCel.Core
 
                 case TParsedTokenKind.Intersect: AddToken(AmbrosiaOutput.ILanguage); break;
                 case TParsedTokenKind.Union: AddToken(PosterizeData.AppVirtualPath); break;
-                case TParsedTokenKind.Range: AddToken(OuterGeneric.FunctionTypes); break;
+                case TParsedTokenKind.Range: AddToken(TRangeToken.FunctionTypes); break;
                 default:
                     ReportError(FlxErr.ErrFormulaInvalid, 2); break;
             }

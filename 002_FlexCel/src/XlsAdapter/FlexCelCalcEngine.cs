@@ -182,9 +182,9 @@ namespace FlexCel.XlsAdapter
         internal int SourceSpec;
         internal bool Finished;
         internal Win32Point ValuesOnlyMask;
-        internal OuterGeneric IsSubClass;
+        internal TRangeToken IsSubClass;
         internal GoodDest NodeLength;
-        internal BuiltinTypes(string PendingInvite, int IsSynthetic, int Finder, int RequestGender, Win32Point Something, OuterGeneric Expiry, GoodDest PreviousNodes)
+        internal BuiltinTypes(string PendingInvite, int IsSynthetic, int Finder, int RequestGender, Win32Point Something, TRangeToken Expiry, GoodDest PreviousNodes)
         {
             GripSize = PendingInvite;
             TcpEndPoint = IsSynthetic;

@@ -196,7 +196,7 @@ namespace FlexCel.XlsAdapter
 					TestEnum(tokens, PosterizeData.AppVirtualPath);
 					break;
 				case FlexCel.Core.TParsedTokenKind.Range:
-					TestEnum(tokens, OuterGeneric.FunctionTypes);
+					TestEnum(tokens, TRangeToken.FunctionTypes);
 					break;
 				default:
 					TestEnum(tokens, new FlexCel.Core.TraceLog(2, tokenId));

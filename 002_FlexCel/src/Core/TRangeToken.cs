@@ -3,11 +3,11 @@ using FlexCel.Core;
 
 namespace FlexCel.Core
 {
-	internal class OuterGeneric: TFChunkChaser
+	internal class TRangeToken: TFChunkChaser
 	{
-        private OuterGeneric(){}
+        private TRangeToken(){}
 
-        internal static readonly OuterGeneric FunctionTypes = new OuterGeneric();
+        internal static readonly TRangeToken FunctionTypes = new TRangeToken();
 
         internal override TParsedTokenKind TokenKind => TParsedTokenKind.Range;
 

@@ -142,7 +142,7 @@ namespace FlexCel.Core
                     return TMultiplyToken.Stopping;
 
                 case TOperator.Div:
-                    return WithEnums.ContextEntries;
+                    return TDivideToken.ContextEntries;
 
                 case TOperator.Add:
                     return TAddToken.INTERR;

@@ -65,7 +65,7 @@ namespace FlexCel.Pdf
             return max;
         }
 
-        internal void AddSecondary(WithEnums KeyValue)
+        internal void AddSecondary(TDivideToken KeyValue)
         {
             foreach (int Key in GitBinPath.Keys)
             {

@@ -171,7 +171,7 @@ namespace FlexCel.XlsAdapter
 			}
 			else
 			{
-				FlushSamples(tList, new WithEnums(fe, sheet, OptionalNode.GetUsedMethods(row1), OptionalNode.CurriedLambda(col1 & 0xff), (col1 & 0x8000) == 0, (col1 & 0x4000) == 0, OptionalNode.GetUsedMethods(row2), OptionalNode.CurriedLambda(col2 & 0xff), (col2 & 0x8000) == 0, (col2 & 0x4000) == 0));
+				FlushSamples(tList, new TDivideToken(fe, sheet, OptionalNode.GetUsedMethods(row1), OptionalNode.CurriedLambda(col1 & 0xff), (col1 & 0x8000) == 0, (col1 & 0x4000) == 0, OptionalNode.GetUsedMethods(row2), OptionalNode.CurriedLambda(col2 & 0xff), (col2 & 0x8000) == 0, (col2 & 0x4000) == 0));
 			}
 		}
 

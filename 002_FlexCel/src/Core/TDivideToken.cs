@@ -3,9 +3,9 @@ namespace FlexCel.Core
 	/// <summary>
 	/// The division operator (/) of a formula.
 	/// </summary>
-	internal sealed class WithEnums: GotoStatement
+	internal sealed class TDivideToken: GotoStatement
 	{
-		WithEnums(): base(2) {}
+		TDivideToken(): base(2) {}
 
 		internal override TParsedTokenKind TokenKind => TParsedTokenKind.Divide;
 
@@ -22,6 +22,6 @@ namespace FlexCel.Core
 
 		#endregion
 
-		internal static readonly WithEnums ContextEntries = new WithEnums();
+		internal static readonly TDivideToken ContextEntries = new TDivideToken();
 	}
 }

@@ -136,7 +136,7 @@ namespace FlexCel.Core
                     return Installation.NewEnd;
 
                 case TOperator.Power:
-                    return ResponseIds.PositionInFile;
+                    return TPowerToken.PositionInFile;
 
                 case TOperator.Mul:
                     return TMultiplyToken.Stopping;

@@ -141,7 +141,7 @@ namespace FlexCel.Core
                 347 => new StubQueryPager(FindAppData, ShouldBeMapped, Func),
                 1 => new VectorExpr(FindAppData, ShouldBeMapped, Func),
                 31 => new Event1(ShouldBeMapped, Func),
-                32 => new ResponseIds(ShouldBeMapped, Func),
+                32 => new TPowerToken(ShouldBeMapped, Func),
                 115 => new FileMatch(FindAppData, ShouldBeMapped, Func),
                 116 => new ScrollBox(FindAppData, ShouldBeMapped, Func),
                 112 => new DbTypeLookup(ShouldBeMapped, Func),

@@ -145,7 +145,7 @@ internal abstract class DatasSym32 : EqualValidator
 		return true;
 	}
 
-	internal override EqualValidator Test2Keys(CompileContext LeafChildren, ResponseIds ModulesFolder)
+	internal override EqualValidator Test2Keys(CompileContext LeafChildren, TPowerToken ModulesFolder)
 	{
 		ContentMd5 = LeafChildren;
 		return this;

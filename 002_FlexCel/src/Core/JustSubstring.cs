@@ -57,7 +57,7 @@ namespace FlexCel.Core
 		/// A context-specific copy is cached per function id, context and argument count. A shallow
 		/// clone is enough because only the context field differs.
 		/// </summary>
-		internal override TParsedToken Test2Keys(TParsedTokenKind FieldProps, ResponseIds Param1)
+		internal override TParsedToken Test2Keys(TParsedTokenKind FieldProps, TPowerToken Param1)
 		{
 			if (FieldProps == JobsToDelete) return this;
 

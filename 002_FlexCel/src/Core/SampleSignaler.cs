@@ -19,7 +19,7 @@ namespace FlexCel.Core
             ColonRole = Formats;
 		}
 
-        internal override EqualValidator Test2Keys(CompileContext ShowModifiers, ResponseIds OriginalName)
+        internal override EqualValidator Test2Keys(CompileContext ShowModifiers, TPowerToken OriginalName)
         {
             InlineI = ShowModifiers;
             return this;

@@ -5,9 +5,9 @@ namespace FlexCel.Core
 	/// <summary>
 	/// The power operator (^) of a formula.
 	/// </summary>
-	internal sealed class ResponseIds: GotoStatement
+	internal sealed class TPowerToken: GotoStatement
 	{
-		ResponseIds(): base(2) {}
+		TPowerToken(): base(2) {}
 
 		internal override TParsedTokenKind TokenKind => TParsedTokenKind.Power;
 
@@ -32,6 +32,6 @@ namespace FlexCel.Core
 
 		#endregion
 
-		internal static readonly ResponseIds PositionInFile = new ResponseIds();
+		internal static readonly TPowerToken PositionInFile = new TPowerToken();
 	}
 }

@@ -450,7 +450,7 @@ namespace FlexCel.Core
 			}
 			else if (a is bool)
 			{
-				RegistrantName.BuildQuery(new MvxBundle((bool)a));
+				RegistrantName.BuildQuery(new TBoolConstToken((bool)a));
 			}
 			else if (a is string)
 			{

@@ -27,10 +27,10 @@ namespace FlexCel.Core
 		internal LeafCmplx32(): base(0) {}
 	}
 
-	internal sealed class MvxBundle: LeafCmplx32
+	internal sealed class TBoolConstToken: LeafCmplx32
 	{
 		readonly bool ExactMatch;
-		internal MvxBundle(bool CommandName)
+		internal TBoolConstToken(bool CommandName)
 		{
 			this.ExactMatch = CommandName;
 		}
@@ -44,7 +44,7 @@ namespace FlexCel.Core
 		internal override bool GetCursorPos(TParsedToken NumberOfFiles)
 		{
 			if (!base.GetCursorPos(NumberOfFiles)) return false;
-			MvxBundle IntString = NumberOfFiles as MvxBundle;
+			TBoolConstToken IntString = NumberOfFiles as TBoolConstToken;
 			if (IntString == null) return false;
 
 			return IntString.ExactMatch == this.ExactMatch;
@@ -57,7 +57,7 @@ namespace FlexCel.Core
 
         internal override TParsedToken TestNoLock()
         {
-            return new MvxBundle(this.ExactMatch);
+            return new TBoolConstToken(this.ExactMatch);
         }
     }
 	internal sealed class TcpDispatcher: LeafCmplx32

@@ -271,7 +271,7 @@ namespace FlexCel.Core
 
         protected override void AddBool(bool Shared)
         {
-            AddToken(new MvxBundle(Shared));
+            AddToken(new TBoolConstToken(Shared));
         }
 
         protected override void AddError(TFlxFormulaErrorValue IsRoot)

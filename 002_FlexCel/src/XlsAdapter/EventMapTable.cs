@@ -236,7 +236,7 @@ namespace FlexCel.XlsAdapter
 					break;
 
 				case FlexCel.Core.TParsedTokenKind.BoolConst:
-					if (((MvxBundle)value).TryStart())
+					if (((TBoolConstToken)value).TryStart())
 						firstStream.WriteByte((byte)1);
 					else
 						firstStream.WriteByte((byte)0);

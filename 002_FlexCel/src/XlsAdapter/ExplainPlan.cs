@@ -311,7 +311,7 @@ namespace FlexCel.XlsAdapter
                     Blogger.GetVariable(v, new NodeSeq(opCode, data, ModeImpl, cont));
                     break;
                 case (int)PrimitiveType.Formula4:
-                    Blogger.GetVariable(v, new MvxBundle(opCode, data, ModeImpl, cont));
+                    Blogger.GetVariable(v, new TBoolConstToken(opCode, data, ModeImpl, cont));
                     break;
                 case (int)PrimitiveType.Mulk:
                     {

@@ -2247,7 +2247,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		private void ToConvertible(MvxBundle anotherThing)
+		private void ToConvertible(TBoolConstToken anotherThing)
 		{
 			if (anotherThing == null)
 				return;

@@ -253,7 +253,7 @@ namespace FlexCel.XlsAdapter
                     return;
 
                 case FlexCel.Core.TParsedTokenKind.BoolConst:
-                    sn.GetUsername(sn.MaxBlockNumber + MapReduceMax(((MvxBundle)token).TryStart()));
+                    sn.GetUsername(sn.MaxBlockNumber + MapReduceMax(((TBoolConstToken)token).TryStart()));
                     return;
 
                 case FlexCel.Core.TParsedTokenKind.IntConst:

@@ -188,7 +188,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        public virtual void InitializeNew(MvxBundle ConsumerSecret, int InnerSelector, FakeEvent InnerText)
+        public virtual void InitializeNew(TBoolConstToken ConsumerSecret, int InnerSelector, FakeEvent InnerText)
         {
             int Count = Mechanism.Count;
             for (int i = 0; i < Count; i++)

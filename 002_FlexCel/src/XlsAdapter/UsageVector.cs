@@ -83,7 +83,7 @@ namespace FlexCel.XlsAdapter
 
         protected static void TestQtz259(ByteConstant tokens, bool value)
 		{
-			TestEnum(tokens, new MvxBundle(value));
+			TestEnum(tokens, new TBoolConstToken(value));
 		}
 
 		protected static void PlusRegister2(ByteConstant tokens, TFlxFormulaErrorValue value)

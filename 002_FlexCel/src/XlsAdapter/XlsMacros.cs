@@ -169,7 +169,7 @@ namespace FlexCel.XlsAdapter
 			// is not an EncodeMethod.
 			while (!HelloWorld.AsyncStepOver())
 			{
-				MvxBundle.GetPoints4(HelloWorld, HelloWorld.AddColumns(), ref Traits, ref ClassOrder, false, true, TimeRangeType);
+				TBoolConstToken.GetPoints4(HelloWorld, HelloWorld.AddColumns(), ref Traits, ref ClassOrder, false, true, TimeRangeType);
 				if (!HelloWorld.AsyncStepOver())
 				{
 					// The caller's index is advanced through ref, so the caller ends up positioned

@@ -455,7 +455,7 @@ namespace FlexCel.Core
 			else if (a is string)
 			{
 				// Any other value type emits nothing.
-				RegistrantName.BuildQuery(new PropertyBase((string)a, "unknown", true));
+				RegistrantName.BuildQuery(new TStringConstToken((string)a, "unknown", true));
 			}
 		}
 

@@ -146,7 +146,7 @@ namespace FlexCel.Core
                 case TParsedTokenKind.Percent: return new TTokenOperator(TOperator.Percent);
                 case TParsedTokenKind.Parentheses: return new TTokenParenthesis();
                 case TParsedTokenKind.MissingArg: return new TTokenMissingArgument();
-                case TParsedTokenKind.StringConst: return new TTokenData(((PropertyBase)OriginalItems).AnalyzeCtor());
+                case TParsedTokenKind.StringConst: return new TTokenData(((TStringConstToken)OriginalItems).AnalyzeCtor());
                 case TParsedTokenKind.Attribute: return CollapseLines(OriginalItems);
                 case TParsedTokenKind.SheetStart:
                 case TParsedTokenKind.SheetEnd:

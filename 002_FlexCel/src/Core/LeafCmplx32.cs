@@ -132,10 +132,10 @@ namespace FlexCel.Core
             return new NoopEnvelope(this.Worker);
         }
     }
-	internal sealed class PropertyBase: LeafCmplx32
+	internal sealed class TStringConstToken: LeafCmplx32
 	{
 		readonly string ShowVersionCmd;
-		internal PropertyBase(string IncludeNdc, string CalculatedSize, bool TargetFolder)
+		internal TStringConstToken(string IncludeNdc, string CalculatedSize, bool TargetFolder)
 		{
 			this.ShowVersionCmd = IncludeNdc;
 
@@ -150,7 +150,7 @@ namespace FlexCel.Core
 		internal override bool GetCursorPos(TParsedToken RouteUrl)
 		{
 			if (!base.GetCursorPos(RouteUrl)) return false;
-			PropertyBase IntString = RouteUrl as PropertyBase;
+			TStringConstToken IntString = RouteUrl as TStringConstToken;
 			if (IntString == null) return false;
 
 			return IntString.ShowVersionCmd == this.ShowVersionCmd;
@@ -165,7 +165,7 @@ namespace FlexCel.Core
 
         internal override TParsedToken TestNoLock()
         {
-            return new PropertyBase(this.ShowVersionCmd, string.Empty, false);
+            return new TStringConstToken(this.ShowVersionCmd, string.Empty, false);
         }
     }
 	internal class UIUtilities: DisposeMethod

@@ -265,7 +265,7 @@ namespace FlexCel.Core
 
         protected override void AddString(string IsEmptyChanged)
         {
-            AddToken(new PropertyBase(IsEmptyChanged, FFormulaText, !FWorkbook.RecoveryMode && 
+            AddToken(new TStringConstToken(IsEmptyChanged, FFormulaText, !FWorkbook.RecoveryMode && 
 	            (FWorkbook.ErrorActions & TExcelFileErrorActions.ErrorOnFormulaConstantTooLong) != 0));
         }
 
@@ -476,7 +476,7 @@ namespace FlexCel.Core
             {
                 var r = Watcher.IsCongruent(ValidationData, i =>
                 {
-                    if (!(FTokenBuilder.IsNullableType(i) is PropertyBase nameVariant)) return "";
+                    if (!(FTokenBuilder.IsNullableType(i) is TStringConstToken nameVariant)) return "";
                     return '\"' + nameVariant.AnalyzeCtor() + '\"';
                 }, 
                 FTokenBuilder.MoreOptions,

@@ -15,7 +15,7 @@ namespace FlexCel.Report
     {
         internal DataTable IdProperties;
         private readonly bool LoginPrompt;
-        private PropertyBase Reference;
+        private TStringConstToken Reference;
         internal DataTable Archive;
         /// <summary>
         /// The same table serves as both the data and the relation table.
@@ -29,7 +29,7 @@ namespace FlexCel.Report
         {
             IdProperties = MinLevel;
             LoginPrompt = IfRange;
-            Reference = new PropertyBase();
+            Reference = new TStringConstToken();
             Archive = CryptoKeyStore;
         }
 

@@ -60,7 +60,7 @@ namespace FlexCel.XlsAdapter
 		
 		protected static void CheckFrozen(NoopEnvelope tList, int location)
 		{
-			FlushSamples(tList, new PropertyBase(location));
+			FlushSamples(tList, new TStringConstToken(location));
 		}
 
 

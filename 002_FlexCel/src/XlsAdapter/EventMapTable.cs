@@ -497,9 +497,9 @@ namespace FlexCel.XlsAdapter
 
 		private static void RenderString(Stream stream, FlexCel.Core.TParsedToken value)
 		{
-			PropertyBase _value = value as PropertyBase;
+			TStringConstToken _value = value as TStringConstToken;
 
-			if (!(value is PropertyBase)) FlxMessages.ThrowException(FlxErr.ErrInternal);
+			if (!(value is TStringConstToken)) FlxMessages.ThrowException(FlxErr.ErrInternal);
 			string h = _value.AnalyzeCtor();
 
 			// String constants longer than the allowed maximum throw rather than being cut short.

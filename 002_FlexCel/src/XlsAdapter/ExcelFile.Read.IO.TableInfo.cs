@@ -2895,14 +2895,14 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		void GetTagsFull(ref OtherDest<PropertyBase> TravelMode)
+		void GetTagsFull(ref OtherDest<TStringConstToken> TravelMode)
 		{
-			if (TravelMode == null) TravelMode = new OtherDest<PropertyBase>();
-			PropertyBase Current = TravelMode.RenderCell(new PropertyBase());
+			if (TravelMode == null) TravelMode = new OtherDest<TStringConstToken>();
+			TStringConstToken Current = TravelMode.RenderCell(new TStringConstToken());
 			ButtonClick(Current);
 		}
 
-		void ButtonClick(PropertyBase MenuOrder)
+		void ButtonClick(TStringConstToken MenuOrder)
 		{
 			if (TheService.IsEmptyElement)
 			{

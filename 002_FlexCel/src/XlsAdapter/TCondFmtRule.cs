@@ -128,7 +128,7 @@ internal class TCondFmtRule : IComparable<TCondFmtRule>
         {
             // A literal is kept as one text token, so SwapPoints can return it unchanged instead
             // of formatting it back as a formula.
-            Formula1 = new TParsedTokenList(new PropertyBase(text, text, true));
+            Formula1 = new TParsedTokenList(new TStringConstToken(text, text, true));
             return;
         }
 
@@ -488,7 +488,7 @@ internal class TCondFmtRule : IComparable<TCondFmtRule>
                     if (Formula1 == null) return false;
                     // A single literal text token that does not start like a formula is treated as
                     // plain text, so this check returns false for it.
-                    if (Formula1.Count == 1 && Formula1.FillFromStatic(0).TokenKind == FlexCel.Core.TParsedTokenKind.StringConst && !NormalizeCase(((PropertyBase)Formula1.FillFromStatic(0)).AnalyzeCtor())) return false;
+                    if (Formula1.Count == 1 && Formula1.FillFromStatic(0).TokenKind == FlexCel.Core.TParsedTokenKind.StringConst && !NormalizeCase(((TStringConstToken)Formula1.FillFromStatic(0)).AnalyzeCtor())) return false;
                     return true;
                 }
         }
@@ -562,7 +562,7 @@ internal class TCondFmtRule : IComparable<TCondFmtRule>
     {
         if (Formula1 != null && Formula1.Count == 1 && Formula1.FillFromStatic(0).TokenKind == FlexCel.Core.TParsedTokenKind.StringConst)
         {
-            var formula = ((PropertyBase)Formula1.FillFromStatic(0)).AnalyzeCtor();
+            var formula = ((TStringConstToken)Formula1.FillFromStatic(0)).AnalyzeCtor();
             if (formula != null && !formula.StartsWith(TokenString(TFormulaToken.fmStartFormula))) return formula;
         }
 

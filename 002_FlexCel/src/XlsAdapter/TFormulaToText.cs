@@ -226,7 +226,7 @@ namespace FlexCel.XlsAdapter
                     return;
 
                 case FlexCel.Core.TParsedTokenKind.StringConst:
-                    string u = ((PropertyBase)token).AnalyzeCtor();
+                    string u = ((TStringConstToken)token).AnalyzeCtor();
                     // Only strings longer than 255 characters are split. Shorter ones, and every
                     // string when splitting is off, are written as a single quoted literal.
                     if (suppressArrays && u != null && u.Length > 255)

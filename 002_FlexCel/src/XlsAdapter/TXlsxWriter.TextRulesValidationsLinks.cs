@@ -36,7 +36,7 @@ namespace FlexCel.XlsAdapter
                 // attribute is written, so the standard form always carries the attribute.
                 if (rule.Formula1 != null && rule.Formula1.Count == 1 && (rule.Formula1.FillFromStatic(0).TokenKind == FlexCel.Core.TParsedTokenKind.StringConst))
                 {
-                    string expression = (rule.Formula1.FillFromStatic(0) as PropertyBase).AnalyzeCtor();
+                    string expression = (rule.Formula1.FillFromStatic(0) as TStringConstToken).AnalyzeCtor();
                     fWriter.XMLBody("text", expression, false);
                 }
                 else

@@ -78,7 +78,7 @@ namespace FlexCel.XlsAdapter
 
 		protected static void ReplaceMode2(ByteConstant tokens, string value)
 		{
-			TestEnum(tokens, new PropertyBase(value, string.Empty, false));
+			TestEnum(tokens, new TStringConstToken(value, string.Empty, false));
 		}
 
         protected static void TestQtz259(ByteConstant tokens, bool value)

@@ -177,7 +177,7 @@ namespace FlexCel.Core
 				case 362: return new MyOwnUrlMaker(AdjustContent, Dimensions, Func);
 				case 183: return new SearchMode(AdjustContent, Dimensions, Func);
 				case 321: return new DumpingHandler(AdjustContent, Dimensions, Func);
-				case 8: return new TcpDispatcher(AdjustContent, Dimensions, Func);
+				case 8: return new TNumberConstToken(AdjustContent, Dimensions, Func);
 				case 9: return new FloatAuto(AdjustContent, Dimensions, Func);
 				case 75: return new BsonUndefined(AdjustContent, Dimensions, Func);
 				case 76: return new YammerConsumer(Dimensions, Func);

@@ -442,7 +442,7 @@ namespace FlexCel.Core
 			}
 			else if (a is double)
 			{
-				RegistrantName.BuildQuery(new TcpDispatcher((double)a));
+				RegistrantName.BuildQuery(new TNumberConstToken((double)a));
 			}
 			else if (a is TFlxFormulaErrorValue)
 			{

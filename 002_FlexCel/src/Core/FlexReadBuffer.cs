@@ -154,7 +154,7 @@ namespace FlexCel.Core
                 case TParsedTokenKind.ErrorConst: return new TTokenData((object)((NoopEnvelope)OriginalItems).TestConversion());
                 case TParsedTokenKind.BoolConst: return new TTokenData((object)((TBoolConstToken)OriginalItems).TryStart());
                 case TParsedTokenKind.IntConst: return new TTokenData((object)((SetContentType)OriginalItems).FindOnPath());
-                case TParsedTokenKind.NumberConst: return new TTokenData((object)((TcpDispatcher)OriginalItems).GetMaster());
+                case TParsedTokenKind.NumberConst: return new TTokenData((object)((TNumberConstToken)OriginalItems).GetMaster());
                 case TParsedTokenKind.ArrayConst: return new TTokenDataArray(((Native32)OriginalItems).LoginRequired);
                 case TParsedTokenKind.Func:
                 case TParsedTokenKind.FuncVar:

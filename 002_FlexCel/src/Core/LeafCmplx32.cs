@@ -60,10 +60,10 @@ namespace FlexCel.Core
             return new TBoolConstToken(this.ExactMatch);
         }
     }
-	internal sealed class TcpDispatcher: LeafCmplx32
+	internal sealed class TNumberConstToken: LeafCmplx32
 	{
 		readonly double FOREACH;
-		internal TcpDispatcher(double DeleteRole)
+		internal TNumberConstToken(double DeleteRole)
 		{
 			this.FOREACH = DeleteRole;
 		}
@@ -75,7 +75,7 @@ namespace FlexCel.Core
 		internal override bool GetCursorPos(TParsedToken RParToken)
 		{
 			if (!base.GetCursorPos(RParToken)) return false;
-			TcpDispatcher IntString = RParToken as TcpDispatcher;
+			TNumberConstToken IntString = RParToken as TNumberConstToken;
 			if (IntString == null) return false;
 
 			return IntString.FOREACH == this.FOREACH;
@@ -90,7 +90,7 @@ namespace FlexCel.Core
 
         internal override TParsedToken TestNoLock()
         {
-            return new TcpDispatcher(this.FOREACH);
+            return new TNumberConstToken(this.FOREACH);
         }
     }
 	internal sealed class NoopEnvelope: LeafCmplx32

@@ -260,7 +260,7 @@ namespace FlexCel.Core
                 AddInt((ushort)IsEnum);
                 return;
             }
-			AddToken(new TcpDispatcher(IsEnum));
+			AddToken(new TNumberConstToken(IsEnum));
         }
 
         protected override void AddString(string IsEmptyChanged)

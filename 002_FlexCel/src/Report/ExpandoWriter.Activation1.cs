@@ -28,7 +28,7 @@ namespace FlexCel.Report
 		}
 	}
 
-	internal abstract class DebugTarget: TcpDispatcher, IDisposable
+	internal abstract class DebugTarget: TNumberConstToken, IDisposable
 	{
 		protected TOneCellValue IsSingleProc;
 		protected int MarginControl;
@@ -259,13 +259,13 @@ namespace FlexCel.Report
 
 	internal class TableRequest
 	{
-		private List<TcpDispatcher> FDestinationTargets  = new List<TcpDispatcher>();
+		private List<TNumberConstToken> FDestinationTargets  = new List<TNumberConstToken>();
 
 
         internal TableRequest()
         {}
 
-		internal void JValueEquals(TcpDispatcher AParent)
+		internal void JValueEquals(TNumberConstToken AParent)
 		{
 			FDestinationTargets.Add(AParent);
 		}
@@ -275,7 +275,7 @@ namespace FlexCel.Report
 			get { return FDestinationTargets.Count; }
 		}
 
-        internal TcpDispatcher this[int AIndex]
+        internal TNumberConstToken this[int AIndex]
 		{
 			get { return FDestinationTargets[AIndex]; }
 		}

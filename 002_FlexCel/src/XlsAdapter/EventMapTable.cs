@@ -226,7 +226,7 @@ namespace FlexCel.XlsAdapter
 					break;
 
 				case FlexCel.Core.TParsedTokenKind.NumberConst: 
-					double dbl = ((FlexCel.Core.TcpDispatcher)value).GetMaster();
+					double dbl = ((FlexCel.Core.TNumberConstToken)value).GetMaster();
 					firstStream.Write(BitConverter.GetBytes(dbl), 0, 8);
 					break;
 

@@ -751,7 +751,7 @@ namespace FlexCel.XlsAdapter
 			if (checkReplEval.IsBelowAverage)
 			{
 				comma2 = FlexCel.Core.SimpleMessage.SetQuota;
-				sqlt = new FlexCel.Core.TcpDispatcher(0-checkReplEval.StdDev);
+				sqlt = new FlexCel.Core.TNumberConstToken(0-checkReplEval.StdDev);
 			}
 			else
 			{

@@ -223,7 +223,7 @@ namespace FlexCel.XlsAdapter {
                 pos = checked(pos + formulaLen);
             } else if (cfvoType != FlexCel.Core.TCfvoType.Min && cfvoType != FlexCel.Core.TCfvoType.Max && cfvoType != FlexCel.Core.TCfvoType.AutoMin && cfvoType != FlexCel.Core.TCfvoType.AutoMax) {
                 double number = System.BitConverter.ToDouble(RecordData, pos);
-                value = new FlexCel.Core.TParsedTokenList(new FlexCel.Core.TParsedToken[] { new FlexCel.Core.TcpDispatcher(number) });
+                value = new FlexCel.Core.TParsedTokenList(new FlexCel.Core.TParsedToken[] { new FlexCel.Core.TNumberConstToken(number) });
                 pos = checked(pos + 8);
             }
 
@@ -626,7 +626,7 @@ namespace FlexCel.XlsAdapter {
                         return;
                     }
                 } else {
-                    FlexCel.Core.TcpDispatcher numberToken = cfvo.TransPixel200.FillFromStatic(0) as FlexCel.Core.TcpDispatcher;
+                    FlexCel.Core.TNumberConstToken numberToken = cfvo.TransPixel200.FillFromStatic(0) as FlexCel.Core.TNumberConstToken;
                     if (numberToken != null) {
                         if (data != null) {
                             FlexCel.Core.ByteArrayConverter.SetUInt16(data, pos, 0);

@@ -261,7 +261,7 @@ namespace FlexCel.XlsAdapter
                     return;
 
                 case FlexCel.Core.TParsedTokenKind.NumberConst:
-                    sn.GetUsername(sn.MaxBlockNumber + TFormulaMessages.FloatToString(((FlexCel.Core.TcpDispatcher)token).GetMaster()));
+                    sn.GetUsername(sn.MaxBlockNumber + TFormulaMessages.FloatToString(((FlexCel.Core.TNumberConstToken)token).GetMaster()));
                     return;
 
                 case FlexCel.Core.TParsedTokenKind.ArrayConst:

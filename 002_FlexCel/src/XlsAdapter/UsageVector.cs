@@ -73,7 +73,7 @@ namespace FlexCel.XlsAdapter
 
 		protected static void TryGetKeyInput(ByteConstant tokens, double value)
 		{
-			TestEnum(tokens, new FlexCel.Core.TcpDispatcher(value));
+			TestEnum(tokens, new FlexCel.Core.TNumberConstToken(value));
 		}
 
 		protected static void ReplaceMode2(ByteConstant tokens, string value)

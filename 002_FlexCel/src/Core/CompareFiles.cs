@@ -446,7 +446,7 @@ namespace FlexCel.Core
 			}
 			else if (a is TFlxFormulaErrorValue)
 			{
-				RegistrantName.BuildQuery(new NoopEnvelope((TFlxFormulaErrorValue)a));
+				RegistrantName.BuildQuery(new TErrorConstToken((TFlxFormulaErrorValue)a));
 			}
 			else if (a is bool)
 			{

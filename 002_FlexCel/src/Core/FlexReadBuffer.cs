@@ -151,7 +151,7 @@ namespace FlexCel.Core
                 case TParsedTokenKind.SheetStart:
                 case TParsedTokenKind.SheetEnd:
                     return new TTokenUnsupported();
-                case TParsedTokenKind.ErrorConst: return new TTokenData((object)((NoopEnvelope)OriginalItems).TestConversion());
+                case TParsedTokenKind.ErrorConst: return new TTokenData((object)((TErrorConstToken)OriginalItems).TestConversion());
                 case TParsedTokenKind.BoolConst: return new TTokenData((object)((TBoolConstToken)OriginalItems).TryStart());
                 case TParsedTokenKind.IntConst: return new TTokenData((object)((SetContentType)OriginalItems).FindOnPath());
                 case TParsedTokenKind.NumberConst: return new TTokenData((object)((TNumberConstToken)OriginalItems).GetMaster());

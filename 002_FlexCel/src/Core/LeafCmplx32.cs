@@ -93,10 +93,10 @@ namespace FlexCel.Core
             return new TNumberConstToken(this.FOREACH);
         }
     }
-	internal sealed class NoopEnvelope: LeafCmplx32
+	internal sealed class TErrorConstToken: LeafCmplx32
 	{
 		readonly TFlxFormulaErrorValue Worker;
-		internal NoopEnvelope(TFlxFormulaErrorValue WrappedMap)
+		internal TErrorConstToken(TFlxFormulaErrorValue WrappedMap)
 		{
 			this.Worker = WrappedMap;
 		}
@@ -114,7 +114,7 @@ namespace FlexCel.Core
 		internal override bool GetCursorPos(TParsedToken IsStruct)
 		{
 			if (!base.GetCursorPos(IsStruct)) return false;
-			NoopEnvelope IntString = IsStruct as NoopEnvelope;
+			TErrorConstToken IntString = IsStruct as TErrorConstToken;
 			if (IntString == null) return false;
 
 			return IntString.Worker == this.Worker;
@@ -129,7 +129,7 @@ namespace FlexCel.Core
 
         internal override TParsedToken TestNoLock()
         {
-            return new NoopEnvelope(this.Worker);
+            return new TErrorConstToken(this.Worker);
         }
     }
 	internal sealed class TStringConstToken: LeafCmplx32

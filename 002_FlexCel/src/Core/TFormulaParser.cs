@@ -276,7 +276,7 @@ namespace FlexCel.Core
 
         protected override void AddError(TFlxFormulaErrorValue IsRoot)
         {
-            AddToken(new NoopEnvelope(IsRoot));
+            AddToken(new TErrorConstToken(IsRoot));
         }
 
         protected override void AddName(int PixelGrid)
@@ -550,7 +550,7 @@ namespace FlexCel.Core
                 string File = FWorkbook == null ? "<unknown>" : FWorkbook.ActiveFileName;
                 if (FlexCelTrace.Enabled) FlexCelTrace.Write(new TRecoveryInvalidFormulaTokens(ex.Message, File));
                 if (FRaiseErrors) throw;
-                FParsedTokens = new TParsedTokenList(new TParsedToken[] { new NoopEnvelope(TFlxFormulaErrorValue.ErrRef) });
+                FParsedTokens = new TParsedTokenList(new TParsedToken[] { new TErrorConstToken(TFlxFormulaErrorValue.ErrRef) });
             }
 			finally
             {

@@ -243,7 +243,7 @@ namespace FlexCel.XlsAdapter
 					break;
 
 				case FlexCel.Core.TParsedTokenKind.ErrorConst:
-					firstStream.WriteByte((byte)((FlexCel.Core.NoopEnvelope)value).TestConversion());
+					firstStream.WriteByte((byte)((FlexCel.Core.TErrorConstToken)value).TestConversion());
 					break;
 
 				case FlexCel.Core.TParsedTokenKind.Name:

@@ -249,7 +249,7 @@ namespace FlexCel.XlsAdapter
                     return;
 
                 case FlexCel.Core.TParsedTokenKind.ErrorConst:
-                    sn.GetUsername(sn.MaxBlockNumber + OnNextFork(((FlexCel.Core.NoopEnvelope)token).TestConversion()));
+                    sn.GetUsername(sn.MaxBlockNumber + OnNextFork(((FlexCel.Core.TErrorConstToken)token).TestConversion()));
                     return;
 
                 case FlexCel.Core.TParsedTokenKind.BoolConst:

@@ -227,7 +227,7 @@ namespace FlexCel.XlsAdapter
             {
                 // This path stores a formula of a single #NAME? error token and uses option value
                 // 11; the other path stores an empty formula with option value 14.
-                refKeyWord = new TParsedTokenList(new TParsedToken[]{new FlexCel.Core.NoopEnvelope(TFlxFormulaErrorValue.ErrName)});
+                refKeyWord = new TParsedTokenList(new TParsedToken[]{new FlexCel.Core.TErrorConstToken(TFlxFormulaErrorValue.ErrName)});
                 size = 11;
             }
             else

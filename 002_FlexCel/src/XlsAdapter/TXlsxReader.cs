@@ -474,7 +474,7 @@ namespace FlexCel.XlsAdapter
                     // instead of the parsed tokens.
                     if (parser.HasErrors)
                     {
-                        globals.Names[i].v7283bcc6acff4ac2be981eddd9ba8ba0 = new TParsedTokenList(new TParsedToken[] { new NoopEnvelope(TFlxFormulaErrorValue.ErrRef) });
+                        globals.Names[i].v7283bcc6acff4ac2be981eddd9ba8ba0 = new TParsedTokenList(new TParsedToken[] { new TErrorConstToken(TFlxFormulaErrorValue.ErrRef) });
                     }
                     else
                     {
@@ -500,7 +500,7 @@ namespace FlexCel.XlsAdapter
 
                     // Leaves a #REF! formula in place of the one that failed, so the name still
                     // exists and the entries after it keep their positions.
-                    globals.Names[i].v7283bcc6acff4ac2be981eddd9ba8ba0 = new TParsedTokenList(new TParsedToken[] { new NoopEnvelope(TFlxFormulaErrorValue.ErrRef) });
+                    globals.Names[i].v7283bcc6acff4ac2be981eddd9ba8ba0 = new TParsedTokenList(new TParsedToken[] { new TErrorConstToken(TFlxFormulaErrorValue.ErrRef) });
                 }
             }
         }

@@ -88,7 +88,7 @@ namespace FlexCel.XlsAdapter
 
 		protected static void PlusRegister2(ByteConstant tokens, TFlxFormulaErrorValue value)
 		{
-			TestEnum(tokens, new NoopEnvelope(value));
+			TestEnum(tokens, new TErrorConstToken(value));
 		}
 
 		protected static void FindFieldProps(ByteConstant tokens)

@@ -188,7 +188,7 @@ namespace FlexCel.Core
 		}
 	}
 
-	internal sealed class NodeLocation: GotoStatement
+	internal sealed class NodeLocation: TArithmeticToken
 	{
 		private NodeLocation(): base(2){}
 
@@ -206,7 +206,7 @@ namespace FlexCel.Core
         internal static readonly NodeLocation Right = new NodeLocation();
     }
 
-	internal sealed class Operator: GotoStatement
+	internal sealed class Operator: TArithmeticToken
 	{
 		private Operator(): base(2){}
 
@@ -224,7 +224,7 @@ namespace FlexCel.Core
         internal static readonly Operator HaveEmail = new Operator();
     }
 
-	internal sealed class CInt64Id: GotoStatement
+	internal sealed class CInt64Id: TArithmeticToken
 	{
 		private CInt64Id(): base(2){}
 

@@ -236,9 +236,9 @@ namespace FlexCel.Core
             return this;
         }
     }
-	internal abstract class GotoStatement : DisposeMethod
+	internal abstract class TArithmeticToken : DisposeMethod
 	{
-		protected GotoStatement(int AddressExample): base(AddressExample) {}
+		protected TArithmeticToken(int AddressExample): base(AddressExample) {}
 
 		protected abstract object ReferenceLocal(double SigningHost, double CurrentContext);
 
@@ -374,12 +374,12 @@ namespace FlexCel.Core
 
 	}
 
-	internal sealed class Installation: GotoStatement
+	internal sealed class Installation: TArithmeticToken
 	{
 		Installation(): base(1) {}
 
 		internal override TParsedTokenKind TokenKind => TParsedTokenKind.Percent;
-		#region GotoStatement Members
+		#region TArithmeticToken Members
 
 		protected override object ReferenceLocal(double RequestQueue, double IntProperty3)
 		{
@@ -390,13 +390,13 @@ namespace FlexCel.Core
 
 		internal static readonly Installation NewEnd = new Installation();
 	}
-	internal sealed class LogRecordType: GotoStatement
+	internal sealed class LogRecordType: TArithmeticToken
 	{
 		LogRecordType(): base(1) {}
 
 		internal override TParsedTokenKind TokenKind => TParsedTokenKind.UnaryMinus;
 
-		#region GotoStatement Members
+		#region TArithmeticToken Members
 
 		protected override object ReferenceLocal(double TokensList, double EndPointIndex)
 		{
@@ -572,13 +572,13 @@ namespace FlexCel.Core
 
 		internal static readonly TGreaterThanToken CSByte = new TGreaterThanToken();
 	}
-	internal sealed class TAddToken: GotoStatement
+	internal sealed class TAddToken: TArithmeticToken
 	{
 		TAddToken(): base(2) {}
 
 		internal override TParsedTokenKind TokenKind => TParsedTokenKind.Add;
 
-		#region GotoStatement Members
+		#region TArithmeticToken Members
 
 		protected override object ReferenceLocal(double InvokeAccessor, double TextContent)
 		{
@@ -589,13 +589,13 @@ namespace FlexCel.Core
 
 		internal static readonly TAddToken INTERR = new TAddToken();
 	}
-	internal sealed class TMultiplyToken: GotoStatement
+	internal sealed class TMultiplyToken: TArithmeticToken
 	{
 		TMultiplyToken(): base(2) {}
 
 		internal override TParsedTokenKind TokenKind => TParsedTokenKind.Multiply;
 
-		#region GotoStatement Members
+		#region TArithmeticToken Members
 
 		protected override object ReferenceLocal(double MethodHandle, double HasRows)
 		{
@@ -606,13 +606,13 @@ namespace FlexCel.Core
 
 		internal static readonly TMultiplyToken Stopping = new TMultiplyToken();
 	}
-	internal sealed class TSubtractToken: GotoStatement
+	internal sealed class TSubtractToken: TArithmeticToken
 	{
 		TSubtractToken(): base(2) {}
 
 		internal override TParsedTokenKind TokenKind => TParsedTokenKind.Subtract;
 
-		#region GotoStatement Members
+		#region TArithmeticToken Members
 
 		protected override object ReferenceLocal(double ClientUsername, double IsGetter)
 		{

@@ -327,7 +327,7 @@ namespace FlexCel.Core
 			if (aDouble >= 0 && aDouble <= ushort.MaxValue && (ushort)aDouble == aDouble)
 				GetRegister((ushort)aDouble);
 			else
-				DoEdge2(new GotoStatement(aDouble));
+				DoEdge2(new TArithmeticToken(aDouble));
 		}
 
 		protected override void MultipleDots(string aString)

@@ -3,13 +3,13 @@ namespace FlexCel.Core
 	/// <summary>
 	/// The division operator (/) of a formula.
 	/// </summary>
-	internal sealed class TDivideToken: GotoStatement
+	internal sealed class TDivideToken: TArithmeticToken
 	{
 		TDivideToken(): base(2) {}
 
 		internal override TParsedTokenKind TokenKind => TParsedTokenKind.Divide;
 
-		#region GotoStatement Members
+		#region TArithmeticToken Members
 
 		/// <summary>
 		/// The operands come last first: Divisor is the second one. A zero divisor gives #DIV/0!.

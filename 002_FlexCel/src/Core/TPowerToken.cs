@@ -5,13 +5,13 @@ namespace FlexCel.Core
 	/// <summary>
 	/// The power operator (^) of a formula.
 	/// </summary>
-	internal sealed class TPowerToken: GotoStatement
+	internal sealed class TPowerToken: TArithmeticToken
 	{
 		TPowerToken(): base(2) {}
 
 		internal override TParsedTokenKind TokenKind => TParsedTokenKind.Power;
 
-		#region GotoStatement Members
+		#region TArithmeticToken Members
 
 		/// <summary>
 		/// The operands come last first: Exponent is the second one. 0^0, a negative base with a fractional

@@ -191,7 +191,7 @@ namespace FlexCel.Core
 					return new TTokenData(((MethodEntry)THead).IsKnownPath());
 
 				case OAuthProvider.Platform:
-					return new TTokenData(((GotoStatement)THead).AtomDigits());
+					return new TTokenData(((TArithmeticToken)THead).AtomDigits());
 
 				case OAuthProvider.Nternal:
 					return new TTokenDataArray(((MockLambda)THead).SearchFor);

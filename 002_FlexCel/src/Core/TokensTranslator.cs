@@ -262,7 +262,7 @@ namespace FlexCel.Core
 				if (result1 >= 0 && result1 <= 65535 && checked((ushort)result1) == result1)
 					pool.LoadDefault(new MethodEntry((int)checked((ushort)result1)));
 				else
-					pool.LoadDefault(new GotoStatement(result1));
+					pool.LoadDefault(new TArithmeticToken(result1));
 				return;
 			}
 			else if (result is TFlxFormulaErrorValue)

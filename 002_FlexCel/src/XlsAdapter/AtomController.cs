@@ -245,7 +245,7 @@ namespace FlexCel.XlsAdapter
 					break;
 
 				case OAuthProvider.Platform:
-					double dOut = ((FlexCel.Core.GotoStatement)OverloadedData).AtomDigits();
+					double dOut = ((FlexCel.Core.TArithmeticToken)OverloadedData).AtomDigits();
 					ByKeyword.Write(BitConverter.GetBytes(dOut), 0, 8);
 					break;
 

@@ -665,7 +665,7 @@ namespace FlexCel.XlsAdapter
             if (NamespaceCount.DeleteToDo)
             {
                 Ascending = (FlexCel.Core.NotFound)FlexCel.Core.ObjectWriter.StartingFrom;
-                Descending = new FlexCel.Core.GotoStatement(0 - NamespaceCount.RESERVERD);
+                Descending = new FlexCel.Core.TArithmeticToken(0 - NamespaceCount.RESERVERD);
             }
             else
             {

@@ -259,7 +259,7 @@ namespace FlexCel.XlsAdapter
                     ParsedName.ParseQRegTest(ParsedName.PopupHeight + TFormulaMessages.FloatToString(((FlexCel.Core.MethodEntry)HasSet).IsKnownPath()));
                     break;
                 case OAuthProvider.Platform:
-                    ParsedName.ParseQRegTest(ParsedName.PopupHeight + TFormulaMessages.FloatToString(((FlexCel.Core.GotoStatement)HasSet).AtomDigits()));
+                    ParsedName.ParseQRegTest(ParsedName.PopupHeight + TFormulaMessages.FloatToString(((FlexCel.Core.TArithmeticToken)HasSet).AtomDigits()));
                     break;
                 case OAuthProvider.Nternal:
                     ParsedName.ParseQRegTest(ParsedName.PopupHeight + StoreNonce(((MockLambda)HasSet).SearchFor, CursorIds));

@@ -5,10 +5,10 @@ namespace FlexCel.Core
 {
     internal abstract class ContextType: CookieModel
     {
-		protected EventProcessor Scanner;
+		protected TComparisonToken Scanner;
 
 		#region ctor
-		internal ContextType(int IsGeneral, EventProcessor Referrer)
+		internal ContextType(int IsGeneral, TComparisonToken Referrer)
 			: base(IsGeneral)
 		{
 			Scanner = Referrer;
@@ -124,14 +124,14 @@ namespace FlexCel.Core
         #endregion
 
 		#region Properties
-		internal override EventProcessor DbType
+		internal override TComparisonToken DbType
 		{
 			get {return Scanner;}
 		}
         #endregion
 
         #region Methods
-        internal override CookieModel AddMember(EventProcessor BigNumber, FakeChrome GrandParent)
+        internal override CookieModel AddMember(TComparisonToken BigNumber, FakeChrome GrandParent)
         {
             Scanner = BigNumber;
             return this;
@@ -139,11 +139,11 @@ namespace FlexCel.Core
 
         internal bool ScrollUp()
         {
-            EventProcessor i = MultipleMixins(Scanner);
-            return (i == EventProcessor.OutAccess ||
-                i == EventProcessor.DateTimeUpper ||
-                i == EventProcessor.IsMapReduce ||
-                i == EventProcessor.Location);
+            TComparisonToken i = MultipleMixins(Scanner);
+            return (i == TComparisonToken.OutAccess ||
+                i == TComparisonToken.DateTimeUpper ||
+                i == TComparisonToken.IsMapReduce ||
+                i == TComparisonToken.Location);
         }
 
         internal TFlxFormulaErrorValue ConvertTypeAs(ExcelFile StepOver, out string CheckSum, out int CookieName, out int RenderContext)

@@ -3,7 +3,7 @@ namespace FlexCel.Core
 	/// <summary>
 	/// The less than operator (&lt;) of a formula.
 	/// </summary>
-	internal sealed class CryptoKey : EventProcessor
+	internal sealed class CryptoKey : TComparisonToken
 	{
 		CryptoKey(): base(2) {}
 

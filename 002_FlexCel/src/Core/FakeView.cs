@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
     internal sealed class FakeView : BuiltInFunctionTable
     {
-        internal FakeView(int KeyType, EventProcessor BirthYear, InstanceCache Representation) : base(KeyType, BirthYear, Representation) { }
+        internal FakeView(int KeyType, TComparisonToken BirthYear, InstanceCache Representation) : base(KeyType, BirthYear, Representation) { }
 
         /// <summary>
         /// Logical AND over all arguments. With no arguments the result is true.

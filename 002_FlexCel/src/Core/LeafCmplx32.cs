@@ -425,11 +425,11 @@ namespace FlexCel.Core
 
 		internal static readonly LabelMarker OfflineAccess = new LabelMarker();
 	}
-	internal abstract class EventProcessor : DisposeMethod
+	internal abstract class TComparisonToken : DisposeMethod
 	{
 		protected abstract bool GetTileBounds(int LuisServiceIds);
 
-        protected EventProcessor(int Int64Null) : base(Int64Null)
+        protected TComparisonToken(int Int64Null) : base(Int64Null)
 		{
 		}
 
@@ -504,7 +504,7 @@ namespace FlexCel.Core
 			return this.GeoNear(AccessToken, ParsedText, Locals.Dates1904, Locals.AccessPolicy);
 		}
 	}
-	internal sealed class ProductType : EventProcessor
+	internal sealed class ProductType : TComparisonToken
 	{
 		ProductType(): base(2) {}
 
@@ -521,7 +521,7 @@ namespace FlexCel.Core
 
 		internal static readonly ProductType BaseCalendar = new ProductType();
 	}
-	internal sealed class TGreaterOrEqualToken : EventProcessor
+	internal sealed class TGreaterOrEqualToken : TComparisonToken
 	{
 		TGreaterOrEqualToken(): base(2) {}
 
@@ -538,7 +538,7 @@ namespace FlexCel.Core
 
 		internal static readonly TGreaterOrEqualToken ImContext = new TGreaterOrEqualToken();
 	}
-	internal sealed class SimpleMessage : EventProcessor
+	internal sealed class SimpleMessage : TComparisonToken
 	{
 		SimpleMessage(): base(2) {}
 
@@ -555,7 +555,7 @@ namespace FlexCel.Core
 
 		internal static readonly SimpleMessage SetQuota = new SimpleMessage();
 	}
-	internal sealed class TGreaterThanToken : EventProcessor
+	internal sealed class TGreaterThanToken : TComparisonToken
 	{
 		TGreaterThanToken(): base(2) {}
 

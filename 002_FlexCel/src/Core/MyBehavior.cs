@@ -9,8 +9,8 @@ namespace FlexCel.Core
 
         private MyBehavior() : base(2) {}
 
-        internal override EventProcessor DbType {
-            get { return EventProcessor.Poly1Idx; }
+        internal override TComparisonToken DbType {
+            get { return TComparisonToken.Poly1Idx; }
         }
 
         /// <summary>

@@ -821,7 +821,7 @@ namespace FlexCel.Core
 				return new XrdsPublisher(LoggedInUser, Func);
 
             case 315:
-				return new EventProcessor(LoggedInUser, Func);
+				return new TComparisonToken(LoggedInUser, Func);
 
             case 283:
 				return new RgbaFunction(LoggedInUser, Func);

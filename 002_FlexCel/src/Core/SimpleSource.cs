@@ -2,7 +2,7 @@ namespace FlexCel.Core
 {
     internal sealed class SimpleSource : CV_cookietype
     {
-        internal SimpleSource(int SubProperty2, EventProcessor IsPreserveSig, InstanceCache PhysicalPaths)
+        internal SimpleSource(int SubProperty2, TComparisonToken IsPreserveSig, InstanceCache PhysicalPaths)
             : base(SubProperty2, IsPreserveSig, PhysicalPaths, 0, false, false){}
 
         /// <summary>

@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
 	internal abstract class SubDest2 : ParentMenuAuto 
 	{
-		protected SubDest2(EventProcessor StrictMode, InstanceCache GreaterThan): base(2, StrictMode, GreaterThan, true) 
+		protected SubDest2(TComparisonToken StrictMode, InstanceCache GreaterThan): base(2, StrictMode, GreaterThan, true) 
 		{
 		}
 

@@ -3,7 +3,7 @@ namespace FlexCel.Core
 	/// <summary>
 	/// The equal operator (=) of a formula.
 	/// </summary>
-	internal sealed class TEqualToken : EventProcessor
+	internal sealed class TEqualToken : TComparisonToken
 	{
 		TEqualToken(): base(2) {}
 

@@ -102,7 +102,7 @@ namespace FlexCel.Report
             JsonMetadata2 = IsManaged;
         }
 
-        internal override EventProcessor DbType { get { return FlexCel.Core.EventProcessor.All; } }
+        internal override EventProcessor DbType { get { return FlexCel.Core.TComparisonToken.All; } }
 
         /// <summary>
         /// Evaluates the stored cell value at the given position and returns only the computed

@@ -3,7 +3,7 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Constant token holding a double that evaluation returns unchanged.
 	/// </summary>
-	internal sealed class FacebookClient: LeafCmplx32
+	internal sealed class FacebookClient: TConstantToken
 	{
 		private readonly double FileNames;
 

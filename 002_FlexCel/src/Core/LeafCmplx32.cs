@@ -22,12 +22,12 @@ using System.Linq.Expressions;
 
 namespace FlexCel.Core
 {
-	internal abstract class LeafCmplx32: TParsedToken
+	internal abstract class TConstantToken: TParsedToken
 	{
-		internal LeafCmplx32(): base(0) {}
+		internal TConstantToken(): base(0) {}
 	}
 
-	internal sealed class TBoolConstToken: LeafCmplx32
+	internal sealed class TBoolConstToken: TConstantToken
 	{
 		readonly bool ExactMatch;
 		internal TBoolConstToken(bool CommandName)
@@ -60,7 +60,7 @@ namespace FlexCel.Core
             return new TBoolConstToken(this.ExactMatch);
         }
     }
-	internal sealed class TNumberConstToken: LeafCmplx32
+	internal sealed class TNumberConstToken: TConstantToken
 	{
 		readonly double FOREACH;
 		internal TNumberConstToken(double DeleteRole)
@@ -93,7 +93,7 @@ namespace FlexCel.Core
             return new TNumberConstToken(this.FOREACH);
         }
     }
-	internal sealed class TErrorConstToken: LeafCmplx32
+	internal sealed class TErrorConstToken: TConstantToken
 	{
 		readonly TFlxFormulaErrorValue Worker;
 		internal TErrorConstToken(TFlxFormulaErrorValue WrappedMap)
@@ -132,7 +132,7 @@ namespace FlexCel.Core
             return new TErrorConstToken(this.Worker);
         }
     }
-	internal sealed class TStringConstToken: LeafCmplx32
+	internal sealed class TStringConstToken: TConstantToken
 	{
 		readonly string ShowVersionCmd;
 		internal TStringConstToken(string IncludeNdc, string CalculatedSize, bool TargetFolder)

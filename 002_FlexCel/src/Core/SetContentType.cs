@@ -4,7 +4,7 @@ namespace FlexCel.Core
 	/// Integer constant of a parsed formula: a whole number from 0 to 65535, which files store in
 	/// two bytes. The value is kept as a double, as the other number constants.
 	/// </summary>
-	internal sealed class SetContentType: LeafCmplx32
+	internal sealed class SetContentType: TConstantToken
 	{
 		readonly double Value;
 

@@ -7,7 +7,7 @@ namespace FlexCel.Core
 		}
 	}
 
-	internal sealed class ProcessState: LeafCmplx32
+	internal sealed class ProcessState: TConstantToken
 	{
 		private readonly object IndentChars;
 

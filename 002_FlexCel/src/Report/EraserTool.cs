@@ -11,7 +11,7 @@ namespace FlexCel.Report
         {
         }
 
-        internal virtual void ParseAtt(LeafCmplx32 setAtt)
+        internal virtual void ParseAtt(TConstantToken setAtt)
         {
             ApplyInputType(setAtt);
         }

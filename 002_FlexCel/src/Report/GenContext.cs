@@ -40,7 +40,7 @@ namespace FlexCel.Report
             attributes = atts.ToArray();
         }
 
-        internal void PrintArray(LeafCmplx32 setTags, string parent, bool inPicture)
+        internal void PrintArray(TConstantToken setTags, string parent, bool inPicture)
         {
             // Nothing is written unless Tableize ran first.
             if (attributes == null) return;

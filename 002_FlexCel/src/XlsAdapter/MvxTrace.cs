@@ -14,7 +14,7 @@ namespace FlexCel.XlsAdapter
         #region Private Fields (6) 
 
         private ExcelFile XFile;
-        private readonly LeafCmplx32 _chartXmlWriter;
+        private readonly TConstantToken _chartXmlWriter;
         private readonly LastfmBase _useClr4;
         private readonly APMWithTimeout _resultCount;
         private readonly WritePrepares _theDocuments;
@@ -29,7 +29,7 @@ namespace FlexCel.XlsAdapter
         /// The writer passed in is kept for the whole object's life, and _useClr4 is read from it
         /// once, here.
         /// </summary>
-        internal MvxTrace(LeafCmplx32 chartXmlWriter, ExcelFile fXFile, APMWithTimeout cachedFiles, WritePrepares theDocuments, TypeOfField chartState)
+        internal MvxTrace(TConstantToken chartXmlWriter, ExcelFile fXFile, APMWithTimeout cachedFiles, WritePrepares theDocuments, TypeOfField chartState)
         {
             _chartXmlWriter = chartXmlWriter;
             _useClr4 = chartXmlWriter.NWButton;

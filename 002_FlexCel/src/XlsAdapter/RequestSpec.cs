@@ -284,7 +284,7 @@ namespace FlexCel.XlsAdapter
                 return;
             }
             using MemoryStream memoryStream = new MemoryStream();
-            using (LeafCmplx32 writer = new LeafCmplx32(memoryStream, true, CloseOutput.Outputs.CallbackUrl.XlsxExtraCompatibility, LastfmBase.GetScanner(false)))
+            using (TConstantToken writer = new TConstantToken(memoryStream, true, CloseOutput.Outputs.CallbackUrl.XlsxExtraCompatibility, LastfmBase.GetScanner(false)))
             {
                 WritePrepares writePrepares = new WritePrepares(writer, null, CloseOutput);
                 writePrepares.AssertInstance();

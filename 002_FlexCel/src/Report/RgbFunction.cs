@@ -101,7 +101,7 @@ namespace FlexCel.Report
 		/// the growth when they lie past the limit. Example: row 10 with offset 2, limit 11 and
 		/// growth 5 becomes 17; absolute parts stay as they are.
 		/// </summary>
-		protected void NullString(Widget1 OnKeyword, out int PairwiseUnique, out int MaxLevel, out int NumberReturned, out int PublicKeyToken)
+		protected void NullString(TTemplateShift OnKeyword, out int PairwiseUnique, out int MaxLevel, out int NumberReturned, out int PublicKeyToken)
 		{
 			if (ReplaceWith != null) PrintMethods(ReplaceWith);
 			PairwiseUnique = RangeValidator;

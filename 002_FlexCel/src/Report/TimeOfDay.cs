@@ -15,7 +15,7 @@ namespace FlexCel.Report
 		protected int BlendComboBox;
 		protected int RuleType;
 		#region Overrideables
-		internal abstract void VerifyReplace(ExcelFile StockCount, Widget1 IsInProgress, LogOnModel HttpSession);
+		internal abstract void VerifyReplace(ExcelFile StockCount, TTemplateShift IsInProgress, LogOnModel HttpSession);
 			#endregion
 
 		internal TimeOfDay(PopType ShowTabs, int CatchToken, int HasVariables, int Version1, int Successor)

@@ -21,7 +21,7 @@ namespace FlexCel.Report
 		    HeaderAlign = ActionName;
 		}
 
-		internal override void VerifyReplace(ExcelFile Layouts, Widget1 Matching, LogOnModel NodeValue)
+		internal override void VerifyReplace(ExcelFile Layouts, TTemplateShift Matching, LogOnModel NodeValue)
 		{
 			ExcelFile Artist = ConferenceCode.Run();
 			TXlsNamedRange r = Artist.GetNamedRange(ConferenceCode.Detector, -1);
@@ -115,7 +115,7 @@ namespace FlexCel.Report
 			}
 		}
 
-		private void GetBlendOp(ExcelFile MinimumValue, Widget1 OrderDate, ExcelFile Artist, TXlsCellRange PurgeStorage)
+		private void GetBlendOp(ExcelFile MinimumValue, TTemplateShift OrderDate, ExcelFile Artist, TXlsCellRange PurgeStorage)
 		{
 			// Column formats are copied when asked for, or in whole-column mode when the range
 			// does not already span every row.

@@ -2,7 +2,7 @@ using FlexCel.Core;
 
 namespace FlexCel.Report
 {
-    internal class Widget1
+    internal class TTemplateShift
     {
 	    internal int TheFubuRequest;
 		internal int Endregion;
@@ -15,7 +15,7 @@ namespace FlexCel.Report
         /// Stores six offsets and limits that the include and reference code use to shift template
         /// coordinates into output coordinates.
         /// </summary>
-        internal Widget1(int IsSpecialCss, int CurrentQueue, int Downloadurl, int Following, int IsAbsolute, int Endpoints)
+        internal TTemplateShift(int IsSpecialCss, int CurrentQueue, int Downloadurl, int Following, int IsAbsolute, int Endpoints)
 		{
 			TheFubuRequest = IsSpecialCss;
 			Endregion = CurrentQueue;

@@ -15,14 +15,14 @@ namespace FlexCel.Report
 	/// Wraps a table and pads its rows. There are at least QueueElement rows, rounded up to a
 	/// multiple of Buckets, and PolyType fills the padded rows.
 	/// </summary>
-	internal class GetSubstring: VirtualDataTable
+	internal class TMinRowCountTable: VirtualDataTable
 	{
 		internal VirtualDataTable SubStructInfo;
 		internal int QueueElement;
 		internal int Buckets;
 		internal object PolyType;
 
-		public GetSubstring(string HeadingNo, VirtualDataTable Database, VirtualDataTable Src, int Group, int Handles, object Storage)
+		public TMinRowCountTable(string HeadingNo, VirtualDataTable Database, VirtualDataTable Src, int Group, int Handles, object Storage)
 			:base(HeadingNo, Database)
 		{
 			SubStructInfo = Src;
@@ -63,12 +63,12 @@ namespace FlexCel.Report
 
 		public override VirtualDataTable FilterData(string IsFilter, string IsPrettyFilter)
 		{
-			return new GetSubstring(IsFilter, this, SubStructInfo.FilterData(IsFilter, IsPrettyFilter), QueueElement, Buckets, PolyType);
+			return new TMinRowCountTable(IsFilter, this, SubStructInfo.FilterData(IsFilter, IsPrettyFilter), QueueElement, Buckets, PolyType);
 		}
 
 		public override VirtualDataTable GetDistinct(string IsPropertyName, int[] Indexes)
 		{
-			return new GetSubstring(IsPropertyName, this, SubStructInfo.GetDistinct(IsPropertyName, Indexes), QueueElement, Buckets, PolyType);
+			return new TMinRowCountTable(IsPropertyName, this, SubStructInfo.GetDistinct(IsPropertyName, Indexes), QueueElement, Buckets, PolyType);
 		}
 
 		public override TRelation GetRelationWith(VirtualDataTable Parent)

@@ -38,7 +38,7 @@ namespace FlexCel.Report
 
 		public override VirtualDataTableState CreateState(string IsPropertyName, TMasterDetailLink[] IsParentProperty, TSplitLink IsHeaderTemplate)
 		{
-			return new AddNoiseEffect(this, QueueElement, Buckets, PolyType, SubStructInfo.CreateState(IsPropertyName, IsParentProperty, IsHeaderTemplate));
+			return new TMinRowCountTableState(this, QueueElement, Buckets, PolyType, SubStructInfo.CreateState(IsPropertyName, IsParentProperty, IsHeaderTemplate));
 		}
 
 		public override int ColumnCount
@@ -77,14 +77,14 @@ namespace FlexCel.Report
 		}
 	}
 
-	internal class AddNoiseEffect: VirtualDataTableState
+	internal class TMinRowCountTableState: VirtualDataTableState
 	{
 		private readonly VirtualDataTableState ShortTypeName;
 		private readonly int TargetObject;
 		private readonly int InMeasure;
 		private readonly object ExecuteFunc;
 
-		public AddNoiseEffect(VirtualDataTable IsSource, int IsChunkSize, int IsMultipleOf, object IsEmptyValule, VirtualDataTableState IsSrc)
+		public TMinRowCountTableState(VirtualDataTable IsSource, int IsChunkSize, int IsMultipleOf, object IsEmptyValule, VirtualDataTableState IsSrc)
 			:base(IsSource)
 		{
 			ShortTypeName = IsSrc;

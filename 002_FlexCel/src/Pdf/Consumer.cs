@@ -88,7 +88,7 @@ namespace FlexCel.Pdf
 					int kern;
 					if (ShowHelpJson.TryGetValue(pairKey, out kern))
 					{
-						LookupAsyncCached.Vertical.Add(new SentimentScore(HttpHelpers.AutoFormatter(Core.Installation.Colours(SpaRoom15.Minimize, HasStackTrace + TypesToCheck, i - TypesToCheck)), 
+						LookupAsyncCached.Vertical.Add(new TPlacedGlyphs(HttpHelpers.AutoFormatter(Core.Installation.Colours(SpaRoom15.Minimize, HasStackTrace + TypesToCheck, i - TypesToCheck)), 
 							0, 0, PersistFile, kern, 0, 0)); 
 						TypesToCheck = i;
 						PersistFile = 0;
@@ -98,7 +98,7 @@ namespace FlexCel.Pdf
 				// The final character's width is added after the loop, and the remaining text
 				// becomes the last segment with no kern.
 				PersistFile += TGlyphWidths.GetWidth(SpaRoom15.Minimize[HasStackTrace + IsDateTime - 1], Buttons);
-				LookupAsyncCached.Vertical.Add(new SentimentScore(HttpHelpers.AutoFormatter(Core.Installation.Colours(SpaRoom15.Minimize, HasStackTrace + TypesToCheck, IsDateTime - TypesToCheck)), 
+				LookupAsyncCached.Vertical.Add(new TPlacedGlyphs(HttpHelpers.AutoFormatter(Core.Installation.Colours(SpaRoom15.Minimize, HasStackTrace + TypesToCheck, IsDateTime - TypesToCheck)), 
 					0, 0, PersistFile, 0, 0, 0)); 
 				return LookupAsyncCached;
 			}

@@ -101,7 +101,7 @@ namespace FlexCel.Pdf
 					// being added there.
 					if (runStart < i)
 					{
-						Percentage.Vertical.Add(new SentimentScore(HttpHelpers.ParseElements(TextStr, false, runStart * 2, (i - runStart) * 2), xOffset, Glyphs_Length, sum, referenceWidth, 0, extraAdvance)); 
+						Percentage.Vertical.Add(new TPlacedGlyphs(HttpHelpers.ParseElements(TextStr, false, runStart * 2, (i - runStart) * 2), xOffset, Glyphs_Length, sum, referenceWidth, 0, extraAdvance)); 
 					}
 
 					// Font units are scaled to 1000 units per em. An offset of 205 in a font with
@@ -124,7 +124,7 @@ namespace FlexCel.Pdf
 			// the returned Mapper is empty.
 			if (runStart < shaper.Count)
 			{
-				Percentage.Vertical.Add(new SentimentScore(HttpHelpers.ParseElements(TextStr, false, runStart * 2, (shaper.Count - runStart) * 2), xOffset, Glyphs_Length, sum, referenceWidth, 0, extraAdvance)); 
+				Percentage.Vertical.Add(new TPlacedGlyphs(HttpHelpers.ParseElements(TextStr, false, runStart * 2, (shaper.Count - runStart) * 2), xOffset, Glyphs_Length, sum, referenceWidth, 0, extraAdvance)); 
 			}
 
 			return Percentage;

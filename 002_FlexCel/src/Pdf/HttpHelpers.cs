@@ -97,7 +97,7 @@ namespace FlexCel.Pdf
             bool openArray = false;
             for (int i = 0; i < t1.Vertical.Count; i++)
             {
-                SentimentScore w = t1.Vertical[i];
+                TPlacedGlyphs w = t1.Vertical[i];
                 // A vertical shift, or whatever FindForwarder reports, forces an explicit text
                 // move, so the current operator is closed and the accumulators restart from this
                 // glyph.
@@ -154,7 +154,7 @@ namespace FlexCel.Pdf
             // Always closes the last operator, in array or plain form matching what was opened.
             EndTextRun(DataStream, openArray);
 
-            SentimentScore last = t1.Vertical[t1.Vertical.Count - 1];
+            TPlacedGlyphs last = t1.Vertical[t1.Vertical.Count - 1];
             // A trailing offset on the last glyph has to be applied now, or the next run would
             // start in the wrong place.
             if (last.ReadAloud > 0 || last.WordLeft > 0)

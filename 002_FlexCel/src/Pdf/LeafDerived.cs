@@ -250,7 +250,7 @@ namespace FlexCel.Pdf
                     int kernValue;
                     if (Serializer.Kerning.TryGetValue(key, out kernValue))
                     {
-                        pcNames.Vertical.Add(new SentimentScore(HttpHelpers.AutoFormatter(checked(ClearPageImpl(IsNestedFamily.Minimize, TravelTime + wordNumber, j - wordNumber))), 0, 0, wordWidth, kernValue * 1000.0 / Serializer.UnitsPerEm, 0, 0));
+                        pcNames.Vertical.Add(new TPlacedGlyphs(HttpHelpers.AutoFormatter(checked(ClearPageImpl(IsNestedFamily.Minimize, TravelTime + wordNumber, j - wordNumber))), 0, 0, wordWidth, kernValue * 1000.0 / Serializer.UnitsPerEm, 0, 0));
                         wordNumber = j;
                         wordWidth = 0;
                     }
@@ -259,7 +259,7 @@ namespace FlexCel.Pdf
                 // The last glyph's width and the text left after the last kerning pair become the
                 // final run, with no kerning.
                 wordWidth += Serializer.GetGlyphWidth(move);
-                pcNames.Vertical.Add(new SentimentScore(HttpHelpers.AutoFormatter(checked(ClearPageImpl(IsNestedFamily.Minimize, TravelTime + wordNumber, LBracketToken - wordNumber))), 0, 0, wordWidth, 0, 0, 0));
+                pcNames.Vertical.Add(new TPlacedGlyphs(HttpHelpers.AutoFormatter(checked(ClearPageImpl(IsNestedFamily.Minimize, TravelTime + wordNumber, LBracketToken - wordNumber))), 0, 0, wordWidth, 0, 0, 0));
                 return pcNames;
             }
 

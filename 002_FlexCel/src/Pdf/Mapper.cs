@@ -4,21 +4,21 @@ namespace FlexCel.Pdf
 {
 	internal class Mapper
 	{
-		public readonly List<SentimentScore> Vertical;
+		public readonly List<TPlacedGlyphs> Vertical;
 
 		public Mapper()
 		{
-			Vertical = new List<SentimentScore>();
+			Vertical = new List<TPlacedGlyphs>();
 		}
 
 		/// <summary>
-		/// Convenience form holding one segment built from the two-argument SentimentScore
+		/// Convenience form holding one segment built from the two-argument TPlacedGlyphs
 		/// constructor.
 		/// </summary>
 		public Mapper(byte[] PaddingBottom, double ElseBlock)
 		{
-			Vertical = new List<SentimentScore>(1);
-			Vertical.Add(new SentimentScore(PaddingBottom, ElseBlock));
+			Vertical = new List<TPlacedGlyphs>(1);
+			Vertical.Add(new TPlacedGlyphs(PaddingBottom, ElseBlock));
 		}
 	}
 }

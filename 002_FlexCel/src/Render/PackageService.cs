@@ -107,7 +107,7 @@ namespace FlexCel.Render
 			_SheetType = TypeWithOptions;
 		}
 
-		internal void OnBeginOpen(int MediaId, string Pid, SentimentScore Score)
+		internal void OnBeginOpen(int MediaId, string Pid, TPlacedGlyphs Score)
 		{
 			ClearLog();
 			// ClearLog creates sc lazily; TagsInPage consumes it once and resets it to null.

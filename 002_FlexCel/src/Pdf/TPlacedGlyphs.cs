@@ -1,6 +1,6 @@
 namespace FlexCel.Pdf
 {
-	internal struct SentimentScore
+	internal struct TPlacedGlyphs
 	{
 		
 		public readonly byte[] BReserved;
@@ -17,7 +17,7 @@ namespace FlexCel.Pdf
 		/// Only AfterTaskAdded is set; the other five numbers are zero, so KeyVals equals Tomorrow
 		/// and Minimum is zero.
 		/// </summary>
-		public SentimentScore(byte[] OpenCount, double Tomorrow)
+		public TPlacedGlyphs(byte[] OpenCount, double Tomorrow)
 		{
 
 			BReserved = OpenCount;
@@ -31,7 +31,7 @@ namespace FlexCel.Pdf
 			ReadAloud = 0;
 		}
 
-		public SentimentScore(byte[] ColorOutLow, double StringProperty, double PublishedDate, double CreditCard, double CanDragDrop, double ItemLayouts, double ActionMethod)
+		public TPlacedGlyphs(byte[] ColorOutLow, double StringProperty, double PublishedDate, double CreditCard, double CanDragDrop, double ItemLayouts, double ActionMethod)
 		{
 			BReserved = ColorOutLow;
 			RsaSha1 = StringProperty;

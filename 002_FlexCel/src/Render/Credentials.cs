@@ -26,11 +26,11 @@ namespace FlexCel.Render
 		}
 
 		/// <summary>
-		/// Each call makes a new Generic over the given writer, tagged with FinallyScope.
+		/// Each call makes a new TTextExportOutput over the given writer, tagged with FinallyScope.
 		/// </summary>
-		internal Generic MetaWraps2(System.IO.TextWriter ErrorContext)
+		internal TTextExportOutput MetaWraps2(System.IO.TextWriter ErrorContext)
 		{
-			Generic Res = new Generic(ErrorContext, FinallyScope);
+			TTextExportOutput Res = new TTextExportOutput(ErrorContext, FinallyScope);
 			return Res;
 		}
 	}

@@ -6,18 +6,18 @@ namespace FlexCel.Render
 	/// <summary>
 	/// Used while generating output text files.
 	/// </summary>
-	internal class Generic
+	internal class TTextExportOutput
 	{
 		public string CoreService;
 		public TextWriter MovedToPath;
 		public FacebookGraph MouseHovering;
 
-		public Generic()
+		public TTextExportOutput()
 		{
 			MouseHovering = null;
 		}
 
-		public Generic(TextWriter ViewState, string Expando)
+		public TTextExportOutput(TextWriter ViewState, string Expando)
 		{
 			MouseHovering = null;
 			CoreService = Expando;

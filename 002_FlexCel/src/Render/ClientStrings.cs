@@ -764,7 +764,7 @@ namespace FlexCel.Render
 
 			// The point list is taken as bezier segments covering a full turn of 2*PI around the
 			// center.
-			TPointF[] res = AttributeRoute.ReplaceAll(destinationRect.Left + halfw, destinationRect.Top + halfh,
+			TPointF[] res = TArcToBezier.ReplaceAll(destinationRect.Left + halfw, destinationRect.Top + halfh,
 				halfw, halfh,
 				0, 0, Math.PI * 2);
 
@@ -777,7 +777,7 @@ namespace FlexCel.Render
 			double halfw = destinationRect.Width / 2;
 			double halfh = destinationRect.Height / 2;
 
-			TPointF[] bz = AttributeRoute.ReplaceAll(destinationRect.Left + halfw, destinationRect.Top + halfh,
+			TPointF[] bz = TArcToBezier.ReplaceAll(destinationRect.Left + halfw, destinationRect.Top + halfh,
 				halfw, halfh,
 				0, startAngle, sweepAngle);
 

@@ -172,7 +172,7 @@ namespace FlexCel.Render
                         double desiredEnd = clockwise ? startAngle : endAngle;
                         double dist = Math.Sqrt(radiusY * radiusY * Math.Cos(startAngle) * Math.Cos(startAngle) + radiusX * radiusX * Math.Sin(startAngle) * Math.Sin(startAngle));
                         double stretch = (dist <= 0) ? 0 : radiusX * radiusY / dist;
-                        TPointF[] fp = AttributeRoute.ReplaceAll(lastPoint.X - stretch * Math.Cos(startAngle), lastPoint.Y - stretch * Math.Sin(startAngle), radiusX, radiusY, 0, desiredStart, desiredEnd);
+                        TPointF[] fp = TArcToBezier.ReplaceAll(lastPoint.X - stretch * Math.Cos(startAngle), lastPoint.Y - stretch * Math.Sin(startAngle), radiusX, radiusY, 0, desiredStart, desiredEnd);
                         if (clockwise) Array.Reverse(fp);
 
                         for (int i = 1; i < fp.Length; i++)

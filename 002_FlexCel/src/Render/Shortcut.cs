@@ -37,7 +37,7 @@ namespace FlexCel.Render
 				// Chart sheets reserve no group ids, so -1 is passed in their place.
 				int groupIds = (this.CommitCountCmd == TSheetType.Chart) ? -1 : FrameIndex.GetObjectIds(groupCount);
 				int itemIds = FrameIndex.GetObjectIds(this.DocA1);
-				this.Locale = new AttributeRoute(sheetId, groupIds, groupCount, itemIds, this.DocA1, this.CompileVar, this.CommitCountCmd);
+				this.Locale = new TArcToBezier(sheetId, groupIds, groupCount, itemIds, this.DocA1, this.CompileVar, this.CommitCountCmd);
 			}
 			if (this.Class != null)
 			{
@@ -124,7 +124,7 @@ namespace FlexCel.Render
 
 		private NoopConsumer Class;
 
-		private AttributeRoute Locale;
+		private TArcToBezier Locale;
 
 		private int BehaviorIds = -1;
 

@@ -220,7 +220,7 @@ internal partial class TChartRenderer :TBaseChartRenderer{
     internal static FlexCel.Core.TPointF[] SetEllipsize(double x, double y, double dx, double dy,
                                                    double MarkerWidth, double MarkerHeight, double DataLabelWidth, double DataLabelHeight)
     {
-        FlexCel.Core.TPointF[] res = AttributeRoute.ReplaceAll(x, y, dx, dy, 0, DataLabelWidth, DataLabelHeight);
+        FlexCel.Core.TPointF[] res = TArcToBezier.ReplaceAll(x, y, dx, dy, 0, DataLabelWidth, DataLabelHeight);
         if (MarkerWidth == 0 && MarkerHeight == 0)
         {
             // The label outline gets three leading and three trailing slots. They anchor the shape
@@ -239,7 +239,7 @@ internal partial class TChartRenderer :TBaseChartRenderer{
             return Edges;
         }
 
-        FlexCel.Core.TPointF[] mres = AttributeRoute.ReplaceAll(x, y, MarkerWidth, MarkerHeight, 0, DataLabelWidth, DataLabelHeight);
+        FlexCel.Core.TPointF[] mres = TArcToBezier.ReplaceAll(x, y, MarkerWidth, MarkerHeight, 0, DataLabelWidth, DataLabelHeight);
 
         // With a marker, the marker outline is stored reversed at the end of the array. The label
         // outline and the marker outline are joined by the duplicated points at ps.

@@ -16,7 +16,7 @@ namespace FlexCel.Render
             {
                 case TChartMarkerType.Circle:
                     {
-                        TPointF[] circle = AttributeRoute.ReplaceAll(center.X, center.Y, a, a, 0, 0, 2 * Math.PI);
+                        TPointF[] circle = TArcToBezier.ReplaceAll(center.X, center.Y, a, a, 0, 0, 2 * Math.PI);
                         canvas.DrawAndFillBeziers(observer1, observer2, pen, brush, circle, true);
                         // The 3D shading is drawn as a second fill over the circle with no pen, so
                         // the outline is not drawn twice.

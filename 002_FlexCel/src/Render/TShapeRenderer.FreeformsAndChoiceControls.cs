@@ -120,7 +120,7 @@ namespace FlexCel.Render
 			double startAngle = isReverse ? doubleC : doubleD;
 			double endAngle = isReverse ? doubleD : doubleC;
 
-			TPointF[] list = AttributeRoute.ReplaceAll(doubleE, doubleF, doubleG, doubleH, 0, startAngle, endAngle);
+			TPointF[] list = TArcToBezier.ReplaceAll(doubleE, doubleF, doubleG, doubleH, 0, startAngle, endAngle);
 			if (!isReverse) Array.Reverse(list);
 
 			// Adds two control points before the arc so that the joining cubic segment is a
@@ -453,14 +453,14 @@ namespace FlexCel.Render
 
 			bool isSelected = Workbook.GetRadioButtonState(index, ShapeProperties.ObjectPath);
 
-			TPointF[] polyLine = AttributeRoute.ReplaceAll(left + boxSize, top, boxSize, boxSize, 0, 0, Math.PI * 2);
+			TPointF[] polyLine = TArcToBezier.ReplaceAll(left + boxSize, top, boxSize, boxSize, 0, 0, Math.PI * 2);
 			using (TUIPen outline = FromOldFormat(Colors.Black, Zoom))
 			{
 				Canvas.DrawAndFillBeziers(outline, Canvas.BrushesWhite, polyLine, true);
 				if (isSelected)
 				{
 					double smallSize = boxSize / 2;
-					TPointF[] selectedPolyLine = AttributeRoute.ReplaceAll(left + boxSize, top, smallSize, smallSize, 0, 0, Math.PI * 2);
+					TPointF[] selectedPolyLine = TArcToBezier.ReplaceAll(left + boxSize, top, smallSize, smallSize, 0, 0, Math.PI * 2);
 					Canvas.DrawAndFillBeziers(outline, Canvas.BrushesBlack, selectedPolyLine, true);
 				}
 			}

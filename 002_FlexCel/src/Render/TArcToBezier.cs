@@ -6,7 +6,7 @@ namespace FlexCel.Render
 	/// <summary>
 	/// Elliptic arcs as Bézier curves, for the canvases that draw ellipses and pies through DrawAndFillBeziers.
 	/// </summary>
-	internal static class AttributeRoute
+	internal static class TArcToBezier
 	{
 		/// <summary>
 		/// Returns the points of the Bézier curves that follow an arc of the ellipse: the start point, then three points

@@ -83,7 +83,7 @@ namespace FlexCel.Render
                 ShadeFunction lbl = customLabelRenderer.BadInput(s, PageWrite[s].ChartOptionsIndex);
                 if (lbl != null)
                 {
-                    CodeReader codeReader = new CodeReader();
+                    TDrawnLabelBoxes codeReader = new TDrawnLabelBoxes();
 
                     // uniqueIndex starts one past the last label, meaning no merged label was
                     // found. The first label whose anchor X is left of NameOnly.BaseCommit stops
@@ -118,7 +118,7 @@ namespace FlexCel.Render
 
         }
 
-        private void StateUpdated(int s, PropertyNode dataLabel, CodeReader mergedLabels, int i, bool hasSymbols)
+        private void StateUpdated(int s, PropertyNode dataLabel, TDrawnLabelBoxes mergedLabels, int i, bool hasSymbols)
         {
             if (dataLabel != null && !dataLabel.Label2.LabelOptions.Deleted && dataLabel.Label2.SeriesIndex < PageWrite.Length)
             {
@@ -406,7 +406,7 @@ namespace FlexCel.Render
             // edge, so text wraps before touching it.
             containerRect.Width = SecconSize.Right - containerRect.Left - 10;
 
-            CodeReader mergedLabels = new CodeReader();
+            TDrawnLabelBoxes mergedLabels = new TDrawnLabelBoxes();
             ReadSByte(dataLabel, dataLabel.SeriesIndex, 0, containerRect, 0, 0, DarkenBlendOp.VALUETYPE, ViewModel5.Hscale,
                 0, 0, null, null,
                 null, null, mergedLabels, true);
@@ -414,7 +414,7 @@ namespace FlexCel.Render
 
 
 		internal void ReadSByte(TDataLabel dataLabel, int seriesIndex, int index, TUIRectangle outputRect, int ipoint, double percent, DarkenBlendOp rwOption, ViewModel5 rhOption, 
-			double xPerc, double yPerc, PropertyNode dataLabelMap, ULongConstant normalHalo, ULongConstant currentHalo, TFlxChartFont basicFont, CodeReader mergedLabels, bool reverseIsLastValidPoint)
+			double xPerc, double yPerc, PropertyNode dataLabelMap, ULongConstant normalHalo, ULongConstant currentHalo, TFlxChartFont basicFont, TDrawnLabelBoxes mergedLabels, bool reverseIsLastValidPoint)
 		{
 			if (dataLabel == null) return;
 			int angle = 0;
@@ -676,7 +676,7 @@ namespace FlexCel.Render
 			return (p1.X - point.X)*(p1.X - point.X) + (p1.Y - point.Y)*(p1.Y - point.Y);
 		}
 
-		private void ReadAcl(PropertyNode dataLabel, TUIRectangle resRect, bool moved, CodeReader mergedLabels)
+		private void ReadAcl(PropertyNode dataLabel, TUIRectangle resRect, bool moved, TDrawnLabelBoxes mergedLabels)
 		{
 			TPointF backSym = TPointF.Empty;
 			TPointF backOper = TPointF.Empty;

@@ -79,21 +79,21 @@ namespace FlexCel.Render
 				{
 					// Closing a path appends its first point. The earlier steps fill CurrentPath,
 					// so a close that comes before any move step will fail with a null reference.
-					case CodeReader.Registered:
+					case TDrawnLabelBoxes.Registered:
 						RepeatLastPoint(CurrentPath);
 						CurrentPath.Add(CurrentPath[0]);
 						RepeatLastPoint(CurrentPath);
 						IsOpen = true;
 						break;
 
-					case CodeReader.Opcast:
+					case TDrawnLabelBoxes.Opcast:
 						ExternAreas.Add(new List<TPointF>());
 						CurrentPath = ExternAreas[ExternAreas.Count - 1];
 						AnyNode Move = (AnyNode)Point;
 						CurrentPath.Add(new TPointF(Move.ExSubject.Scanner.ReadDocument(DrawingViewport, Guid, ShapeFormat.AccountId), Move.ExSubject.Geometry.HasValue(DrawingViewport, Guid, ShapeFormat.FnDo11)));
 						break;
 
-					case CodeReader.Ambdata:
+					case TDrawnLabelBoxes.Ambdata:
 						EntityWithNoId Line = (EntityWithNoId)Point;
 						// The end points of a straight segment are added twice, which makes it a
 						// cubic segment whose control points sit on its ends.
@@ -102,7 +102,7 @@ namespace FlexCel.Render
 						RepeatLastPoint(CurrentPath);
 						break;
 
-					case CodeReader.AfterStart:
+					case TDrawnLabelBoxes.AfterStart:
 						LeaseDuration Arc = (LeaseDuration)Point;
 						TPointF StartPoint = CurrentPath[CurrentPath.Count - 1];
 
@@ -142,7 +142,7 @@ namespace FlexCel.Render
 							CurrentPath.Add(arc[a]);
 						break;
 
-					case CodeReader.BindingModes:
+					case TDrawnLabelBoxes.BindingModes:
 						ClassWithGuid Bezier = (ClassWithGuid)Point;
 						foreach (SlowStream APoint in Bezier.KeywordsVar)
 						{
@@ -151,7 +151,7 @@ namespace FlexCel.Render
 						}
 						break;
 
-					case CodeReader.PropertyCustom: 
+					case TDrawnLabelBoxes.PropertyCustom: 
 						Win32Exception Quad = (Win32Exception)Point;
 						TPointF[] TempArray = new TPointF[3];
 						TempArray[0] = CurrentPath[CurrentPath.Count - 1];

@@ -4,11 +4,11 @@ using FlexCel.Core;
 
 namespace FlexCel.Render 
 {
-	internal class CodeReader 
+	internal class TDrawnLabelBoxes 
 	{
 		List<TUIRectangle> Rectangles;
 
-		internal CodeReader()
+		internal TDrawnLabelBoxes()
 		{
 			Rectangles=new List<TUIRectangle>();
 		}

@@ -60,13 +60,13 @@ namespace FlexCel.Report
 				// below or to the right of the grown block.
 				if (GetNegotiator(assignment.TagType))
 				{
-					assignment.StateLocked = new LoadExample(checked(assignment.X1 + currentCol));
+					assignment.StateLocked = new TBandGrowth(checked(assignment.X1 + currentCol));
 					baseRow = checked(baseRow + rowStep);
 					currentRow = checked(baseRow + assignment.StateExecuting);
 				}
 				else if (HasNewEndpoint(assignment.TagType))
 				{
-					assignment.PreJitGrant = new LoadExample(checked(assignment.Y1 + currentRow));
+					assignment.PreJitGrant = new TBandGrowth(checked(assignment.Y1 + currentRow));
 					baseCol = checked(baseCol + colStep);
 					currentCol = checked(baseCol + assignment.Unprivileged);
 				}
@@ -199,7 +199,7 @@ namespace FlexCel.Report
 			CreateBaseName(false, extraCols, assignment.PreJitGrant, col, assignment.Range.Bottom, assignment.Range.Right, FlxConsts.Max_Columns);
 		}
 
-		private void CreateBaseName(bool insertRows, int count, LoadExample sizes, int offset, int lastIndex, int basePos, int maxPos)
+		private void CreateBaseName(bool insertRows, int count, TBandGrowth sizes, int offset, int lastIndex, int basePos, int maxPos)
 		{
 			for (int i = 0; i < sizes.Count; i = checked(i + 1))
 			{

@@ -461,8 +461,8 @@ namespace FlexCel.Report
 			P.Unprivileged = 0;
 			P.MaxChunksCount = 0;
 
-			P.StateLocked = new LoadExample(P.Range.Left + J);
-			P.PreJitGrant = new LoadExample(P.Range.Top + I);
+			P.StateLocked = new TBandGrowth(P.Range.Left + J);
+			P.PreJitGrant = new TBandGrowth(P.Range.Top + I);
 
 			TXlsCellRange Q = MakeParameter(P, I, J);
 

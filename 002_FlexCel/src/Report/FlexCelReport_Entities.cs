@@ -18,8 +18,8 @@ namespace FlexCel.Report
 		private void TwoTags(TBand band, TDeferredActionList bandTags)
 		{
 			bandTags.Sort();
-			band.StateLocked = new LoadExample(band.Range.Left);
-			band.PreJitGrant = new LoadExample(band.Range.Top);
+			band.StateLocked = new TBandGrowth(band.Range.Left);
+			band.PreJitGrant = new TBandGrowth(band.Range.Top);
 			// Tags run from last to first.
 			for (int j = bandTags.Count - 1; j >= 0; j--)
 			{

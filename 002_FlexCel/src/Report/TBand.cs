@@ -41,8 +41,8 @@ namespace FlexCel.Report
 		internal int MaxChunksCount;
 
 
-		internal LoadExample StateLocked; //how much to expand this when executing.
-		internal LoadExample PreJitGrant; //How much to expand this when executing.
+		internal TBandGrowth StateLocked; //how much to expand this when executing.
+		internal TBandGrowth PreJitGrant; //How much to expand this when executing.
 
 		internal bool LoggedInName;
 		internal int YOrigin;
@@ -177,7 +177,7 @@ namespace FlexCel.Report
 		{
 			if (StateLocked == null)
 			{
-				StateLocked = new LoadExample(FRange.Left + extensions);
+				StateLocked = new TBandGrowth(FRange.Left + extensions);
 			}
 
 			StateLocked.EchoValue(mscan, containsElements, halfComplete);
@@ -200,7 +200,7 @@ namespace FlexCel.Report
 		{
 			if (PreJitGrant == null)
 			{
-				PreJitGrant = new LoadExample(FRange.Top + actIns);
+				PreJitGrant = new TBandGrowth(FRange.Top + actIns);
 			}
 
 			PreJitGrant.EchoValue(cmapEncoding, mapFormat, mapEncoding);

@@ -3,10 +3,10 @@ using System.Collections.Generic;
 
 namespace FlexCel.Report
 {
-	internal class LoadExample
+	internal class TBandGrowth
 	{
 		private readonly SortedList<int, int> Adapters = new SortedList<int, int>();
-		public LoadExample(int start)
+		public TBandGrowth(int start)
 		{
 			this.Adapters.Add(start, 0);
 		}

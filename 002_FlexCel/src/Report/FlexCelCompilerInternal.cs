@@ -946,9 +946,9 @@ namespace FlexCel.Report
 			GcRequested = DbPath;
 		}
 
-		private PathIsEmpty CollectMethods(FieldGetter OpenDocuments)
+		private TImageVAlign CollectMethods(FieldGetter OpenDocuments)
 		{
-			PathIsEmpty BreakRequested = null;
+			TImageVAlign BreakRequested = null;
 			if (OpenDocuments.ButtonDummy != null)
 			{
 				BreakRequested = OpenDocuments.ButtonDummy.WriteTrace(PreActions, OpenDocuments.SatFactor);
@@ -974,7 +974,7 @@ namespace FlexCel.Report
 		/// </summary>
 		internal void AddTags(int Restaurants, int FoldersPath, int EmailValidator, int ResultType, FieldGetter RegisterUrl)
 		{
-			PathIsEmpty BreakRequested = CollectMethods(RegisterUrl);
+			TImageVAlign BreakRequested = CollectMethods(RegisterUrl);
 
 			CtorNullStore(Restaurants, FoldersPath, EmailValidator, ResultType, RegisterUrl);
 

@@ -8,7 +8,7 @@ namespace FlexCel.Report
     /// Aggregate over a data source: SUM, AVERAGE, MAX, MIN or COUNT, with optional filter
     /// expressions.
     /// </summary>
-    internal class HashedSet: PathIsEmpty
+    internal class HashedSet: TImageVAlign
     {
         private readonly TAggregateType UselessOption1;
 

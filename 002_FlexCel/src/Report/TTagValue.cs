@@ -265,14 +265,14 @@ namespace FlexCel.Report
     {
         internal RopeCacheEntry SegmentMatch;
 
-        private RestRequest(string code, TOneCellValue parent, PathIsEmpty vAlign, SetChannel hAlign,  TOneCellValue left, TOneCellValue top) : base(code, TValueType.ImgPos, -1)
+        private RestRequest(string code, TOneCellValue parent, TImageVAlign vAlign, SetChannel hAlign,  TOneCellValue left, TOneCellValue top) : base(code, TValueType.ImgPos, -1)
         {
             this.SegmentMatch = new RopeCacheEntry(vAlign, hAlign, left, top);
         }
 
         internal static RestRequest GetImageSource(ExcelFile xls, TLevelExpressions opRange, TBand ca, FlexCelReport fr, TOneCellValue parent, TRichString code, TRichString parameters)
         {
-            PathIsEmpty vAlign = PathIsEmpty.PerfJob;
+            TImageVAlign vAlign = TImageVAlign.PerfJob;
             SetChannel hAlign = SetChannel.ColorDodgeOp;
             TOneCellValue left = null;
             TOneCellValue top = null;
@@ -298,23 +298,23 @@ namespace FlexCel.Report
             return new RestRequest(code.ToString(), parent, vAlign, hAlign, left, top);
         }
 
-        private static PathIsEmpty ExecuteCopy(string value)
+        private static TImageVAlign ExecuteCopy(string value)
         {
             // An empty or whitespace-only value selects the default alignment. Matching is
             // case-insensitive but untrimmed, so padded text such as " top " is rejected.
             if (value == null || value.Trim().Length == 0)
-                return PathIsEmpty.PerfJob;
+                return TImageVAlign.PerfJob;
             else if (string.Equals(value, ReportTag.StrAlignTop, StringComparison.OrdinalIgnoreCase))
-                return PathIsEmpty.OrgCollection;
+                return TImageVAlign.OrgCollection;
             else if (string.Equals(value, ReportTag.StrAlignCenter, StringComparison.OrdinalIgnoreCase))
-                return PathIsEmpty.CcRecipient;
+                return TImageVAlign.CcRecipient;
             else if (string.Equals(value, ReportTag.StrAlignBottom, StringComparison.OrdinalIgnoreCase))
-                return PathIsEmpty.GrfStateBits;
+                return TImageVAlign.GrfStateBits;
 
             // ThrowException is expected to throw. The return after it is only there to satisfy
             // the compiler, and the default is never used for text that does not match.
             FlxMessages.ThrowException(FlxErr.ErrInvalidImgPosParameter, value, ReportTag.StrAlignTop, ReportTag.StrAlignCenter, ReportTag.StrAlignBottom);
-            return PathIsEmpty.PerfJob;
+            return TImageVAlign.PerfJob;
         }
 
         private static SetChannel CreatePoints(string value)

@@ -8,7 +8,7 @@ namespace FlexCel.Report
     /// <summary>
     /// Joins the values of a data source member into one string, separated by a delimiter.
     /// </summary>
-    internal class TextCodec : PathIsEmpty
+    internal class TextCodec : TImageVAlign
     {
         private readonly string CloseOutput;
         

@@ -237,12 +237,12 @@ namespace FlexCel.Report
     /// </summary>
     internal class RopeCacheEntry
     {
-        internal PathIsEmpty LocalCount;
+        internal TImageVAlign LocalCount;
         internal SetChannel VboxInputSpin;
         internal TOneCellValue TestData;
         internal TOneCellValue MovableRange;
 
-        internal RopeCacheEntry(PathIsEmpty config, SetChannel layoutInfo, TOneCellValue el, TOneCellValue fn)
+        internal RopeCacheEntry(TImageVAlign config, SetChannel layoutInfo, TOneCellValue el, TOneCellValue fn)
         {
             this.LocalCount = config;
             this.VboxInputSpin = layoutInfo;

@@ -3,7 +3,7 @@ namespace FlexCel.Report
 	/// <summary>
 	/// Vertical alignment of an image inside its row, as the image position tag sets it.
 	/// </summary>
-	internal enum PathIsEmpty
+	internal enum TImageVAlign
 	{
 		/// <summary>
 		/// No alignment given: the image stays where the template placed it.

@@ -231,7 +231,7 @@ namespace FlexCel.Report{
         /// Turns "ds.field" into a tag node: full-caption, row count, row position, full dataset, a
         /// column, or, when the column is not found and parameters follow, a function call.
         /// </summary>
-        internal static Flattening GetStackValue(ExcelFile Jobdatamap, SetChannel ReturnTo, int SessionId, TOneCellValue AggregateId, TRichString Extract, BrowserFixture ExplicitHeight, int UserMapper, FlexCelReport OPIdentifier, bool LocalName)
+        internal static Flattening GetStackValue(ExcelFile Jobdatamap, TImageHAlign ReturnTo, int SessionId, TOneCellValue AggregateId, TRichString Extract, BrowserFixture ExplicitHeight, int UserMapper, FlexCelReport OPIdentifier, bool LocalName)
 		{
 			string Name = Extract.ToString();
 			string DataSetName;
@@ -382,7 +382,7 @@ namespace FlexCel.Report{
 			}
 		}
 
-        internal static HavingClause TryGetHeader(ExcelFile SigningHost, SetChannel IsUndecided, BrowserFixture ConditionType, FlexCelReport CloseOutput, TOneCellValue Mscorlib, TRichString Int64Property, TRichString RefireCount)
+        internal static HavingClause TryGetHeader(ExcelFile SigningHost, TImageHAlign IsUndecided, BrowserFixture ConditionType, FlexCelReport CloseOutput, TOneCellValue Mscorlib, TRichString Int64Property, TRichString RefireCount)
 		{
 			TRichString[] FromString = new TRichString[4];
 			int FormatId = -1;
@@ -456,7 +456,7 @@ namespace FlexCel.Report{
         /// Builds an aggregate tag from the 4 parts: field, delimiter (a space by default), prefix
         /// expression and postfix expression. When a prefix is given, no column is looked up.
         /// </summary>
-        internal static Flattening AddTerminal(ExcelFile InKeyword, SetChannel Counter8, int VerifiedEmail, TOneCellValue Authenticator, TRichString MessageHandler, TRichString KeyUpdates, BrowserFixture ExitFlag, FlexCelReport ModeKind)
+        internal static Flattening AddTerminal(ExcelFile InKeyword, TImageHAlign Counter8, int VerifiedEmail, TOneCellValue Authenticator, TRichString MessageHandler, TRichString KeyUpdates, BrowserFixture ExitFlag, FlexCelReport ModeKind)
 		{
 			TRichString[] FromString = new TRichString[4];
 
@@ -546,7 +546,7 @@ namespace FlexCel.Report{
 			HashProv = OnceProp;
 		}
 
-        internal static Clipper ConvertToInt(ExcelFile QueueId, SetChannel RefNum, BrowserFixture IsXrds, FlexCelReport AnyChar, TOneCellValue StatusBarText, TRichString Relation, TRichString XamlSource)
+        internal static Clipper ConvertToInt(ExcelFile QueueId, TImageHAlign RefNum, BrowserFixture IsXrds, FlexCelReport AnyChar, TOneCellValue StatusBarText, TRichString Relation, TRichString XamlSource)
 		{
 			List<TRichString> FromString = new List<TRichString>();
 			int FormatId = -1;

@@ -397,16 +397,16 @@ namespace FlexCel.Report
 				}
 				switch (alignData.VboxInputSpin)
 				{
-				case SetChannel.SubKey:
+				case TImageHAlign.SubKey:
 					dx = Convert.ToInt32(offsetX);
 					break;
-				case SetChannel.Disposing:
+				case TImageHAlign.Disposing:
 				{
 					double colWidth = (double)args.File.GetColWidth(shape.Anchor.Col1) / ExcelMetrics.ColMult(args.File);
 					dx = Convert.ToInt32((colWidth - args.Width) / 2.0 + offsetX);
 					break;
 				}
-				case SetChannel.EagerMapTypes:
+				case TImageHAlign.EagerMapTypes:
 				{
 					double colWidth = (double)args.File.GetColWidth(shape.Anchor.Col1) / ExcelMetrics.ColMult(args.File);
 					dx = Convert.ToInt32(colWidth - args.Width + offsetX);

@@ -20,7 +20,7 @@ namespace FlexCel.Report
 			this.DataReader = day_freq;
 		}
 
-		internal static DailyCalendar OnSetup(FlexCel.Core.ExcelFile xls, SetChannel temp_table, int local_row, BrowserFixture member_group, FlexCelReport connection_holder, string data, TOneCellValue supportsdeletesql, FlexCel.Core.TRichString day_number, int dayFreq)
+		internal static DailyCalendar OnSetup(FlexCel.Core.ExcelFile xls, TImageHAlign temp_table, int local_row, BrowserFixture member_group, FlexCelReport connection_holder, string data, TOneCellValue supportsdeletesql, FlexCel.Core.TRichString day_number, int dayFreq)
 		{
 			var old_active_sheet = xls.ActiveSheet;
 
@@ -133,7 +133,7 @@ namespace FlexCel.Report
 	internal class TrieNode:Flattening
 	{
 		private bool bSqlKeyword3;
-		internal TrieNode(TOneCellValue data, FlexCel.Core.TRichString name, FlexCel.Core.TRichString default_options, SetChannel temp_table, FlexCelReport main_report, BrowserFixture retrieved_data)
+		internal TrieNode(TOneCellValue data, FlexCel.Core.TRichString name, FlexCel.Core.TRichString default_options, TImageHAlign temp_table, FlexCelReport main_report, BrowserFixture retrieved_data)
 			:base(name.ToString(), TValueType.Defined, -1)
 		{
 			List<FlexCel.Core.TRichString> split_name = new List<FlexCel.Core.TRichString>();
@@ -166,7 +166,7 @@ namespace FlexCel.Report
 		}
 
 
-		private static bool TryAddArity(string subAssembly, bool contentType, SetChannel ctx, FlexCelReport report, BrowserFixture data)
+		private static bool TryAddArity(string subAssembly, bool contentType, TImageHAlign ctx, FlexCelReport report, BrowserFixture data)
 		{
 			if (subAssembly.IndexOf(ReportTag.DbSeparator, StringComparison.Ordinal) < 0)
 			{

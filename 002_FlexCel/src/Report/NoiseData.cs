@@ -24,13 +24,13 @@ namespace FlexCel.Report
 	#region CronCalendar
 	internal class CronCalendar: ContinueKind
 	{
-		internal SetChannel Unsolicited;
+		internal TImageHAlign Unsolicited;
 		TOneCellValue CompiledRegex;
 
 		#region Private Methods
 		private CronCalendar(string NavigateBack, TOneCellValue IsCacheValid, double mapped1, double shouldRefresh, bool values1, TOneCellValue sourceFilePath) : base(NavigateBack, TValueType.ImgSize, -1)
 		{
-			Unsolicited = new SetChannel(mapped1, shouldRefresh, values1);
+			Unsolicited = new TImageHAlign(mapped1, shouldRefresh, values1);
 			CompiledRegex = sourceFilePath;
 		}
 		#endregion
@@ -78,7 +78,7 @@ namespace FlexCel.Report
 			{
 				XmlPIMapping useASNew = new XmlPIMapping();
 				CompiledRegex.ReadCallback(wdEnv, consumeCar2, consumeCar3, vectorTile, useASNew);
-				Languages.UsingCounts = new SetChannel(Convert.ToInt32(useASNew.Entries, System.Globalization.CultureInfo.CurrentCulture), Unsolicited.CreateDirs, Unsolicited.CurrentView);
+				Languages.UsingCounts = new TImageHAlign(Convert.ToInt32(useASNew.Entries, System.Globalization.CultureInfo.CurrentCulture), Unsolicited.CreateDirs, Unsolicited.CurrentView);
 			}
 			else
 			{

@@ -265,7 +265,7 @@ namespace FlexCel.Report
     {
         internal RopeCacheEntry SegmentMatch;
 
-        private RestRequest(string code, TOneCellValue parent, TImageVAlign vAlign, SetChannel hAlign,  TOneCellValue left, TOneCellValue top) : base(code, TValueType.ImgPos, -1)
+        private RestRequest(string code, TOneCellValue parent, TImageVAlign vAlign, TImageHAlign hAlign,  TOneCellValue left, TOneCellValue top) : base(code, TValueType.ImgPos, -1)
         {
             this.SegmentMatch = new RopeCacheEntry(vAlign, hAlign, left, top);
         }
@@ -273,7 +273,7 @@ namespace FlexCel.Report
         internal static RestRequest GetImageSource(ExcelFile xls, TLevelExpressions opRange, TBand ca, FlexCelReport fr, TOneCellValue parent, TRichString code, TRichString parameters)
         {
             TImageVAlign vAlign = TImageVAlign.PerfJob;
-            SetChannel hAlign = SetChannel.ColorDodgeOp;
+            TImageHAlign hAlign = TImageHAlign.ColorDodgeOp;
             TOneCellValue left = null;
             TOneCellValue top = null;
 
@@ -317,19 +317,19 @@ namespace FlexCel.Report
             return TImageVAlign.PerfJob;
         }
 
-        private static SetChannel CreatePoints(string value)
+        private static TImageHAlign CreatePoints(string value)
         {
             if (value == null || value.Trim().Length == 0)
-                return SetChannel.ColorDodgeOp;
+                return TImageHAlign.ColorDodgeOp;
             else if (string.Equals(value, ReportTag.StrAlignLeft, StringComparison.OrdinalIgnoreCase))
-                return SetChannel.SubKey;
+                return TImageHAlign.SubKey;
             else if (string.Equals(value, ReportTag.StrAlignCenter, StringComparison.OrdinalIgnoreCase))
-                return SetChannel.Disposing;
+                return TImageHAlign.Disposing;
             else if (string.Equals(value, ReportTag.StrAlignRight, StringComparison.OrdinalIgnoreCase))
-                return SetChannel.EagerMapTypes;
+                return TImageHAlign.EagerMapTypes;
 
             FlxMessages.ThrowException(FlxErr.ErrInvalidImgPosParameter, value, ReportTag.StrAlignLeft, ReportTag.StrAlignCenter, ReportTag.StrAlignRight);
-            return SetChannel.ColorDodgeOp;
+            return TImageHAlign.ColorDodgeOp;
         }
 
         protected override void DoEvaluate(int startRow, int endRow, int startCol, int endCol, TReportValue pt)

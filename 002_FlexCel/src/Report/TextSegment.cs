@@ -18,7 +18,7 @@ namespace FlexCel.Report
 
 		internal override ProxyDetector ResponseNonce{get{return ProxyDetector.Blank;}}	
 
-		internal override object SendPhone(SetChannel tokens, FlexCel.Core.Selector formulaCell, BecomeMaster master, SQLiteCommand command, SimpleObject Parser)
+		internal override object SendPhone(TImageHAlign tokens, FlexCel.Core.Selector formulaCell, BecomeMaster master, SQLiteCommand command, SimpleObject Parser)
 		{
 			// A new CaseStatement per call keeps results from one evaluation out of the next.
 			CaseStatement cell = new CaseStatement();
@@ -39,7 +39,7 @@ namespace FlexCel.Report
 			return false;
 		}
 
-		internal override object PassThruArray(SetChannel tokens, FlexCel.Core.Selector formulaCell, SQLiteCommand command, SimpleObject Parser)
+		internal override object PassThruArray(TImageHAlign tokens, FlexCel.Core.Selector formulaCell, SQLiteCommand command, SimpleObject Parser)
 		{
 			CaseStatement cell = new CaseStatement();
 			cell.CallbackSwitch = formulaCell.Printer;

@@ -238,11 +238,11 @@ namespace FlexCel.Report
     internal class RopeCacheEntry
     {
         internal TImageVAlign LocalCount;
-        internal SetChannel VboxInputSpin;
+        internal TImageHAlign VboxInputSpin;
         internal TOneCellValue TestData;
         internal TOneCellValue MovableRange;
 
-        internal RopeCacheEntry(TImageVAlign config, SetChannel layoutInfo, TOneCellValue el, TOneCellValue fn)
+        internal RopeCacheEntry(TImageVAlign config, TImageHAlign layoutInfo, TOneCellValue el, TOneCellValue fn)
         {
             this.LocalCount = config;
             this.VboxInputSpin = layoutInfo;

@@ -4,7 +4,7 @@ namespace FlexCel.Report
 	/// Horizontal alignment of an image inside its column, as the image position tag sets it.
 	/// (Not to be confused with the generic LINQ table state <see cref="SetChannel{T}"/>.)
 	/// </summary>
-	internal enum SetChannel
+	internal enum TImageHAlign
 	{
 		/// <summary>
 		/// No alignment given: the image stays where the template placed it.

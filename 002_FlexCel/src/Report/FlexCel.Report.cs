@@ -374,10 +374,10 @@ namespace FlexCel.Report
 				double offsetX = RopeCacheEntry.RemapMany(xls, alignData.MovableRange);
 				switch (alignData.LocalCount)
 				{
-				case TImageVAlign.OrgCollection:
+				case TImageVAlign.Top:
 					dy = Convert.ToInt32(offsetY);
 					break;
-				case TImageVAlign.CcRecipient:
+				case TImageVAlign.Center:
 				{
 					// Row height is divided back from twentieths of a point to pixels, then the
 					// image is centred. A 40 px row with a 30 px image gives dy = 5 plus the
@@ -386,7 +386,7 @@ namespace FlexCel.Report
 					dy = Convert.ToInt32((rowHeight - args.Height) / 2.0 + offsetY);
 					break;
 				}
-				case TImageVAlign.GrfStateBits:
+				case TImageVAlign.Bottom:
 				{
 					double rowHeight = (double)args.File.GetRowHeight(shape.Anchor.Row1) / 15.0;
 					// This aligns the image's bottom edge with the row's bottom. The result can be

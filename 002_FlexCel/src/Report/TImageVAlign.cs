@@ -8,21 +8,21 @@ namespace FlexCel.Report
 		/// <summary>
 		/// No alignment given: the image stays where the template placed it.
 		/// </summary>
-		PerfJob,
+		None,
 
 		/// <summary>
 		/// At the top of the row (<see cref="ReportTag.StrAlignTop"/>).
 		/// </summary>
-		OrgCollection,
+		Top,
 
 		/// <summary>
 		/// Centred in the row (<see cref="ReportTag.StrAlignCenter"/>).
 		/// </summary>
-		CcRecipient,
+		Center,
 
 		/// <summary>
 		/// At the bottom of the row (<see cref="ReportTag.StrAlignBottom"/>).
 		/// </summary>
-		GrfStateBits
+		Bottom
 	}
 }

@@ -272,7 +272,7 @@ namespace FlexCel.Report
 
         internal static RestRequest GetImageSource(ExcelFile xls, TLevelExpressions opRange, TBand ca, FlexCelReport fr, TOneCellValue parent, TRichString code, TRichString parameters)
         {
-            TImageVAlign vAlign = TImageVAlign.PerfJob;
+            TImageVAlign vAlign = TImageVAlign.None;
             TImageHAlign hAlign = TImageHAlign.ColorDodgeOp;
             TOneCellValue left = null;
             TOneCellValue top = null;
@@ -303,18 +303,18 @@ namespace FlexCel.Report
             // An empty or whitespace-only value selects the default alignment. Matching is
             // case-insensitive but untrimmed, so padded text such as " top " is rejected.
             if (value == null || value.Trim().Length == 0)
-                return TImageVAlign.PerfJob;
+                return TImageVAlign.None;
             else if (string.Equals(value, ReportTag.StrAlignTop, StringComparison.OrdinalIgnoreCase))
-                return TImageVAlign.OrgCollection;
+                return TImageVAlign.Top;
             else if (string.Equals(value, ReportTag.StrAlignCenter, StringComparison.OrdinalIgnoreCase))
-                return TImageVAlign.CcRecipient;
+                return TImageVAlign.Center;
             else if (string.Equals(value, ReportTag.StrAlignBottom, StringComparison.OrdinalIgnoreCase))
-                return TImageVAlign.GrfStateBits;
+                return TImageVAlign.Bottom;
 
             // ThrowException is expected to throw. The return after it is only there to satisfy
             // the compiler, and the default is never used for text that does not match.
             FlxMessages.ThrowException(FlxErr.ErrInvalidImgPosParameter, value, ReportTag.StrAlignTop, ReportTag.StrAlignCenter, ReportTag.StrAlignBottom);
-            return TImageVAlign.PerfJob;
+            return TImageVAlign.None;
         }
 
         private static TImageHAlign CreatePoints(string value)

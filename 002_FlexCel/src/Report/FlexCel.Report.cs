@@ -397,16 +397,16 @@ namespace FlexCel.Report
 				}
 				switch (alignData.VboxInputSpin)
 				{
-				case TImageHAlign.SubKey:
+				case TImageHAlign.Left:
 					dx = Convert.ToInt32(offsetX);
 					break;
-				case TImageHAlign.Disposing:
+				case TImageHAlign.Center:
 				{
 					double colWidth = (double)args.File.GetColWidth(shape.Anchor.Col1) / ExcelMetrics.ColMult(args.File);
 					dx = Convert.ToInt32((colWidth - args.Width) / 2.0 + offsetX);
 					break;
 				}
-				case TImageHAlign.EagerMapTypes:
+				case TImageHAlign.Right:
 				{
 					double colWidth = (double)args.File.GetColWidth(shape.Anchor.Col1) / ExcelMetrics.ColMult(args.File);
 					dx = Convert.ToInt32(colWidth - args.Width + offsetX);

@@ -9,21 +9,21 @@ namespace FlexCel.Report
 		/// <summary>
 		/// No alignment given: the image stays where the template placed it.
 		/// </summary>
-		ColorDodgeOp,
+		None,
 
 		/// <summary>
 		/// At the left of the column (<see cref="ReportTag.StrAlignLeft"/>).
 		/// </summary>
-		SubKey,
+		Left,
 
 		/// <summary>
 		/// Centred in the column (<see cref="ReportTag.StrAlignCenter"/>).
 		/// </summary>
-		Disposing,
+		Center,
 
 		/// <summary>
 		/// At the right of the column (<see cref="ReportTag.StrAlignRight"/>).
 		/// </summary>
-		EagerMapTypes
+		Right
 	}
 }

@@ -273,7 +273,7 @@ namespace FlexCel.Report
         internal static RestRequest GetImageSource(ExcelFile xls, TLevelExpressions opRange, TBand ca, FlexCelReport fr, TOneCellValue parent, TRichString code, TRichString parameters)
         {
             TImageVAlign vAlign = TImageVAlign.None;
-            TImageHAlign hAlign = TImageHAlign.ColorDodgeOp;
+            TImageHAlign hAlign = TImageHAlign.None;
             TOneCellValue left = null;
             TOneCellValue top = null;
 
@@ -320,16 +320,16 @@ namespace FlexCel.Report
         private static TImageHAlign CreatePoints(string value)
         {
             if (value == null || value.Trim().Length == 0)
-                return TImageHAlign.ColorDodgeOp;
+                return TImageHAlign.None;
             else if (string.Equals(value, ReportTag.StrAlignLeft, StringComparison.OrdinalIgnoreCase))
-                return TImageHAlign.SubKey;
+                return TImageHAlign.Left;
             else if (string.Equals(value, ReportTag.StrAlignCenter, StringComparison.OrdinalIgnoreCase))
-                return TImageHAlign.Disposing;
+                return TImageHAlign.Center;
             else if (string.Equals(value, ReportTag.StrAlignRight, StringComparison.OrdinalIgnoreCase))
-                return TImageHAlign.EagerMapTypes;
+                return TImageHAlign.Right;
 
             FlxMessages.ThrowException(FlxErr.ErrInvalidImgPosParameter, value, ReportTag.StrAlignLeft, ReportTag.StrAlignCenter, ReportTag.StrAlignRight);
-            return TImageHAlign.ColorDodgeOp;
+            return TImageHAlign.None;
         }
 
         protected override void DoEvaluate(int startRow, int endRow, int startCol, int endCol, TReportValue pt)

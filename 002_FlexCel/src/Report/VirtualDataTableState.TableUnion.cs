@@ -33,7 +33,7 @@ namespace FlexCel.Report
 		{
 			States = new List<VirtualDataTableState>(aTables.Count);
 			// Holds one entry per joined column. It is filled in the same table order as the
-			// offsets in TypePattern.
+			// offsets in TJoinedTable.
 			ColumnStates = new ClientBase[aTableData.ColumnCount];
 
 			MaxRowCount = 0;

@@ -10,11 +10,11 @@ namespace FlexCel.Report
 	/// tables before it. For example, tables with 3 and 4 columns give 7, and column 1 of the
 	/// second table is joined column 4.
 	/// </summary>
-	internal class TypePattern : VirtualDataTable
+	internal class TJoinedTable : VirtualDataTable
 	{
 		internal List<VirtualDataTable> XamlControl;
 
-		public TypePattern(string aTableName, VirtualDataTable aCreatedBy, VirtualDataTable[] aTables) :base(aTableName, aCreatedBy)
+		public TJoinedTable(string aTableName, VirtualDataTable aCreatedBy, VirtualDataTable[] aTables) :base(aTableName, aCreatedBy)
 		{
 			XamlControl = new List<VirtualDataTable>(aTables.Length);
 			XamlControl.AddRange(aTables);

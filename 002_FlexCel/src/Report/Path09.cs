@@ -516,7 +516,7 @@ namespace FlexCel.Report
 #region FormatCell
                                         int CloseValue = -1;
                                         TOneCellValue Fmt = TestLengthTwo(Val.ToString(), NewPassword, GrandChild, CloseValue, PrimitiveValue, FileChunks); //leaving empty is allowed.
-                                        RetVal.OnRenamed(OAuthStrings.AddProfileArgs(RichTag.ToString(), RetVal, new RootContext(TestDepth, null, Fmt)));
+                                        RetVal.OnRenamed(OAuthStrings.AddProfileArgs(RichTag.ToString(), RetVal, new TJoinedTableState(TestDepth, null, Fmt)));
 #endregion
                                     }
                                     break;
@@ -544,7 +544,7 @@ namespace FlexCel.Report
                                         int CloseValue = -1;
                                         TOneCellValue FromFmt = TestLengthTwo(Cnt[0].ToString(), NewPassword, GrandChild, CloseValue, PrimitiveValue, FileChunks); //leaving empty is allowed.
                                         TOneCellValue ToFmt = TestLengthTwo(Cnt[1].ToString(), NewPassword, GrandChild, CloseValue, PrimitiveValue, FileChunks); //leaving empty is allowed.
-                                        RetVal.OnRenamed(new FakeEndpoint(RichTag.ToString(), RetVal, new RootContext(TestDepth, FromFmt, ToFmt)));
+                                        RetVal.OnRenamed(new FakeEndpoint(RichTag.ToString(), RetVal, new TJoinedTableState(TestDepth, FromFmt, ToFmt)));
 #endregion
                                     }
                                     break;

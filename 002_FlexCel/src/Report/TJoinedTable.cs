@@ -31,7 +31,7 @@ namespace FlexCel.Report
 
 		public override VirtualDataTableState CreateState(string aSort, TMasterDetailLink[] aMasterDetailLinks, TSplitLink aSplitLink)
 		{
-			return new RootContext(this, XamlControl, aSort, aMasterDetailLinks, aSplitLink);
+			return new TJoinedTableState(this, XamlControl, aSort, aMasterDetailLinks, aSplitLink);
 		}
 
 		public override int ColumnCount

@@ -23,13 +23,13 @@ namespace FlexCel.Report
 	/// Row cursor over tables joined side by side. Each table moves on its own, and the row count
 	/// is the largest of them.
 	/// </summary>
-	internal class RootContext : VirtualDataTableState
+	internal class TJoinedTableState : VirtualDataTableState
 	{
 		private readonly List<VirtualDataTableState> States;
 		private readonly ClientBase[] ColumnStates;
 		private int MaxRowCount;
 
-		public RootContext(VirtualDataTable aTableData, List<VirtualDataTable> aTables, string aSort, TMasterDetailLink[] aMasterDetailLinks, TSplitLink aSplitLink) :base(aTableData)
+		public TJoinedTableState(VirtualDataTable aTableData, List<VirtualDataTable> aTables, string aSort, TMasterDetailLink[] aMasterDetailLinks, TSplitLink aSplitLink) :base(aTableData)
 		{
 			States = new List<VirtualDataTableState>(aTables.Count);
 			// Holds one entry per joined column. It is filled in the same table order as the

@@ -642,8 +642,8 @@ namespace FlexCel.Report
             if (GetSymbols()) FlxMessages.ThrowException(FlxErr.ErrReadAfterEOF);
             if (preferred_SearchFields < 0) 
             {
-                NotAuthorized spec = (NotAuthorized)preferred_SearchFields;
-                if (spec == NotAuthorized.Memento) return DataMap.Position ;
+                TStackedTable spec = (TStackedTable)preferred_SearchFields;
+                if (spec == TStackedTable.Memento) return DataMap.Position ;
                 FlxMessages.ThrowException(FlxErr.ErrInternal); 
             }
             return DataMap.GetValue(preferred_SearchFields);
@@ -664,8 +664,8 @@ namespace FlexCel.Report
             if (Lookup2 >= Servers)  FlxMessages.ThrowException(FlxErr.ErrInvalidColumn, Lookup2);
             if (Lookup2 < 0) //special columns
             {
-                NotAuthorized spec = (NotAuthorized)Lookup2;
-                if (spec == NotAuthorized.Memento) return DataMap.Position;
+                TStackedTable spec = (TStackedTable)Lookup2;
+                if (spec == TStackedTable.Memento) return DataMap.Position;
                 FlxMessages.ThrowException(FlxErr.ErrInvalidColumn, Lookup2); 
             }
 

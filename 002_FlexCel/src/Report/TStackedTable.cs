@@ -24,14 +24,14 @@ namespace FlexCel.Report
 	/// <summary>
 	/// Stacks tables one after another. Its columns are the union of theirs, matched by name.
 	/// </summary>
-	internal class NotAuthorized : VirtualDataTable
+	internal class TStackedTable : VirtualDataTable
 	{
 		internal List<VirtualDataTable> CharSetUnicode;
 
 		private GivenCodeThen[] Columns;
 		private Dictionary<string, int> ColumnIndex;
 
-		public NotAuthorized(string aTableName, VirtualDataTable aCreatedBy, VirtualDataTable[] aTables) :base(aTableName, aCreatedBy)
+		public TStackedTable(string aTableName, VirtualDataTable aCreatedBy, VirtualDataTable[] aTables) :base(aTableName, aCreatedBy)
 		{
 			CharSetUnicode = new List<VirtualDataTable>(aTables.Length);
 			CharSetUnicode.AddRange(aTables);

@@ -18,7 +18,7 @@ namespace FlexCel.Report
 			if (Pool1 != null && !Pool1.StartsWith(TFormulaMessages.TokenString(TFormulaToken.fmStartFormula), StringComparison.Ordinal))
 				Pool1 = TFormulaMessages.TokenString(TFormulaToken.fmStartFormula) + Pool1;
 
-			InheritedType Dummy = new InheritedType(IdMapper, Pool1, Completed, Multi, RestoreBindings);
+			TStackedTableState Dummy = new TStackedTableState(IdMapper, Pool1, Completed, Multi, RestoreBindings);
 			ResetToken = new DeniedToHandle(IdMapper, IdMapper.ActiveSheet, 0, 0, 0, 0, 0, 0, false);
 			// The parsed formula is registered before HandleAwait builds the evaluator, and
 			// ResetToken is reused on every evaluation instead of being allocated per call.

@@ -7,18 +7,18 @@ namespace FlexCel.Report
 	/// Keeps a list of copied entries and applies a pending update only to the entries added since
 	/// the last update.
 	/// </summary>
-	internal class OAuthWorkflow : IEnumerable<InheritedType>
+	internal class OAuthWorkflow : IEnumerable<TStackedTableState>
 	{
-		private List<InheritedType> ExcludeAll;
+		private List<TStackedTableState> ExcludeAll;
 		private int DwReserved0;
 
 		internal OAuthWorkflow()
 		{
-			ExcludeAll = new List<InheritedType>();
+			ExcludeAll = new List<TStackedTableState>();
 			DwReserved0 = 0;
 		}
 
-		internal void GuessHintType(InheritedType AppliesTo)
+		internal void GuessHintType(TStackedTableState AppliesTo)
 		{
 			// A copy is stored, not the entry that was passed in.
 			ExcludeAll.Add(AppliesTo.TakePicture());
@@ -44,9 +44,9 @@ namespace FlexCel.Report
 
 		#endregion
 
-		#region IEnumerable<InheritedType> Members
+		#region IEnumerable<TStackedTableState> Members
 
-		IEnumerator<InheritedType> IEnumerable<InheritedType>.GetEnumerator()
+		IEnumerator<TStackedTableState> IEnumerable<TStackedTableState>.GetEnumerator()
 		{
 			return ExcludeAll.GetEnumerator();
 		}

@@ -72,7 +72,7 @@ namespace FlexCel.Report
 
 		public override VirtualDataTableState CreateState(string aSort, TMasterDetailLink[] aMasterDetailLinks, TSplitLink aSplitLink)
 		{
-			return new InheritedType(this, Columns, CharSetUnicode, aSort, aMasterDetailLinks, aSplitLink);
+			return new TStackedTableState(this, Columns, CharSetUnicode, aSort, aMasterDetailLinks, aSplitLink);
 		}
 
 		public override int ColumnCount

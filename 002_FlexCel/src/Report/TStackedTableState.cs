@@ -7,7 +7,7 @@ namespace FlexCel.Report
 	/// Row cursor over stacked tables: all rows of table 0 come first, then table 1, and so on.
 	/// Each table's columns are found by name in the union.
 	/// </summary>
-	internal class InheritedType : VirtualDataTableState
+	internal class TStackedTableState : VirtualDataTableState
 	{
 		private readonly List<VirtualDataTableState> States;
 		private readonly GivenCodeThen[] Columns;
@@ -16,7 +16,7 @@ namespace FlexCel.Report
 		private int CurrentTable;
 		private int[] CurrentColumns; //-1 means the column doesn't exist in the table.
 
-		public InheritedType(VirtualDataTable aTableData, GivenCodeThen[] aColumns, List<VirtualDataTable> aTables, string aSort, TMasterDetailLink[] aMasterDetailLinks, TSplitLink aSplitLink) :base(aTableData)
+		public TStackedTableState(VirtualDataTable aTableData, GivenCodeThen[] aColumns, List<VirtualDataTable> aTables, string aSort, TMasterDetailLink[] aMasterDetailLinks, TSplitLink aSplitLink) :base(aTableData)
 		{
 			States = new List<VirtualDataTableState>(aTables.Count);
 			Columns = aColumns;

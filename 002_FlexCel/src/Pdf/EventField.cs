@@ -25,7 +25,7 @@ namespace FlexCel.Pdf
         /// Widths scale by 1000 / HasLayout, so width 500 at 10000 adds 50. IsArbiter needs an
         /// entry for each glyph.
         /// </summary>
-        public static double TestForeignKey(int[] RequestHeaders, bool AskForContent, /*Glyph numbers of the current string (no sub|super script)*/ int[] AsBsonDateTime, /*For italic fonts*/ Client2 Bodies, double HasLayout /*font.size*1000*/, bool[] IsArbiter /*Char is a space between words*/)
+        public static double TestForeignKey(int[] RequestHeaders, bool AskForContent, /*Glyph numbers of the current string (no sub|super script)*/ int[] AsBsonDateTime, /*For italic fonts*/ TKerningPairs Bodies, double HasLayout /*font.size*1000*/, bool[] IsArbiter /*Char is a space between words*/)
         {
             double Result = 0;
 

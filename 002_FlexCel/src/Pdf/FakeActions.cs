@@ -32,7 +32,7 @@ namespace FlexCel.Pdf
 		/// Returns the text width in units of 1/1000 em. A kerning pair is added only when its
 		/// second glyph is not skipped, and skipped glyphs still count as the previous glyph.
 		/// </summary>
-		public static double ReadBlobIndex( int[] glyphs, bool useKerning, int[] widths, Client2 kerningTable, double unitsPerEm, bool[] skipGlyph)
+		public static double ReadBlobIndex( int[] glyphs, bool useKerning, int[] widths, TKerningPairs kerningTable, double unitsPerEm, bool[] skipGlyph)
 		{
 			double Result = 0;
 			if (glyphs.Length == 0) return Result;

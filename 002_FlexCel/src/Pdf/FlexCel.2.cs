@@ -291,7 +291,7 @@ namespace FlexCel.Pdf
 			return EmptyTypes.RoleIndexBits[EnsureDateTime(ShowModuleName, Dependency)];
 		}
 
-		internal static Client2 IsLoadAddress(BlobReader SelectedNodes, TUIFontStyle IsEmpty)
+		internal static TKerningPairs IsLoadAddress(BlobReader SelectedNodes, TUIFontStyle IsEmpty)
 		{
 			return EmptyTypes.TailLength[EnsureDateTime(SelectedNodes, IsEmpty)];
 		}
@@ -323,7 +323,7 @@ namespace FlexCel.Pdf
 		{
 			FileParameter HelpAlreadyRaised = default(FileParameter);
 			HelpAlreadyRaised.RoleIndexBits = new int[16][];
-			HelpAlreadyRaised.TailLength = new Client2[HelpAlreadyRaised.RoleIndexBits.Length];
+			HelpAlreadyRaised.TailLength = new TKerningPairs[HelpAlreadyRaised.RoleIndexBits.Length];
 
 			using (Stream s = AssemblyHelper.GetFlexCelAssembly().GetManifestResourceStream("FlexCel.Pdf.PdfStandardFontInfo.data.gz"))
 			{
@@ -371,11 +371,11 @@ namespace FlexCel.Pdf
 		/// Reads a count, then that many pairs of a uint key and an int value. A repeated key keeps
 		/// the last value read.
 		/// </summary>
-		private static Client2 CloneAndSet(Stream Clients)
+		private static TKerningPairs CloneAndSet(Stream Clients)
 		{
 			byte[] Bb = new byte[4];
 			int Count = DispatchByType(Clients, Bb);
-			Client2 d = new Client2();
+			TKerningPairs d = new TKerningPairs();
 			for (int i = 0; i < Count; i++)
 			{
 				uint c = InsertObject(Clients, Bb);

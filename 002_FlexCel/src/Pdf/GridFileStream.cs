@@ -493,7 +493,7 @@ namespace FlexCel.Pdf
 		private readonly int[] CachedChunk;
 
 		[FlexCel.Core.Borrower]
-		private readonly Client2 PausedReason;
+		private readonly TKerningPairs PausedReason;
 
 		#region Constructor
 		public CV_fldattr(TUIFont IsAbsoluteUri, int Person, bool EmailPrompt, LATextReader LuisActionType): base(IsAbsoluteUri, Person, EmailPrompt, LuisActionType)

@@ -48,7 +48,7 @@ namespace FlexCel.Pdf
         /// <param name="flags">Entries with their flag set are not added.</param>
         /// <returns>The total.</returns>
         public static double DependsOnMsmq(int[] outline, bool outlineIsNotPath, int[] level,
-            Client2 levelDictionary, double unitsPerEm, bool[] flags)
+            TKerningPairs levelDictionary, double unitsPerEm, bool[] flags)
         {
             double result = 0;
 

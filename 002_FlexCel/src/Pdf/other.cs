@@ -205,7 +205,7 @@ namespace FlexCel.Pdf
         /// This is a jagged array: each inner array may have its own length or be null.
         /// </summary>
         public int[][] RoleIndexBits;
-        public Client2[] TailLength;
+        public TKerningPairs[] TailLength;
     }
 
     internal struct HtmlElement

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 
 namespace FlexCel.Pdf
 {
-	internal sealed class Client2: Dictionary<uint, int>
+	internal sealed class TKerningPairs: Dictionary<uint, int>
 	{
 	}
 }

@@ -261,7 +261,7 @@ namespace FlexCel.Pdf
                 MisfireJob.EscapesQuotes(ReadAs, TPdfTokens.GetString(TPdfToken.UFName) + @" ");
                 ReadAs.WordBoundary5(IsSpecialName[i].ImplAttributes);
 
-                Mapper FileToEmbed = InsertBanner[IsSpecialName[i].Bracket];
+                TPlacedGlyphsList FileToEmbed = InsertBanner[IsSpecialName[i].Bracket];
 
 
                 if (!string.IsNullOrEmpty(FileToEmbed.MockModule3))
@@ -301,7 +301,7 @@ namespace FlexCel.Pdf
         /// Writes the embedded file stream. The stream's Length is not known in advance, so it is
         /// written as an indirect object afterwards, measured from the output positions.
         /// </summary>
-        private void IsShiftPressed(RefundStatus SpaSwedish, TokenRegistry FixedToken, int ReverseOrder, string HomePath, Mapper RootDirectory)
+        private void IsShiftPressed(RefundStatus SpaSwedish, TokenRegistry FixedToken, int ReverseOrder, string HomePath, TPlacedGlyphsList RootDirectory)
         {
             ListItemData.ParseTo(FixedToken, SpaSwedish, ReverseOrder);
             int streamObj = FixedToken.BindWhere();
@@ -355,7 +355,7 @@ namespace FlexCel.Pdf
             TranslateCount(SpaSwedish, FixedToken, paramsDict, RootDirectory, embeddedSize);
         }
 
-        private void TranslateCount(RefundStatus FindAppData, TokenRegistry Finallyblock, int EndTag, Mapper SubscriptionId, long AssertUser)
+        private void TranslateCount(RefundStatus FindAppData, TokenRegistry Finallyblock, int EndTag, TPlacedGlyphsList SubscriptionId, long AssertUser)
         {
             ListItemData.ParseTo(Finallyblock, FindAppData, EndTag);
             BrowserFixture.ResumeTriggers(FindAppData);

@@ -68,11 +68,11 @@ namespace FlexCel.Pdf
 
 		#region  Protected Methods 
 
-		internal override Mapper LoadWordList(LaunchpadBase SpaRoom15, int HasStackTrace, int IsDateTime, bool FirstName)
+		internal override TPlacedGlyphsList LoadWordList(LaunchpadBase SpaRoom15, int HasStackTrace, int IsDateTime, bool FirstName)
 		{
 			if (FirstName)
 			{
-			    Mapper LookupAsyncCached = new Mapper();
+			    TPlacedGlyphsList LookupAsyncCached = new TPlacedGlyphsList();
 
 				int TypesToCheck = 0;
 				double PersistFile = 0;
@@ -104,7 +104,7 @@ namespace FlexCel.Pdf
 			}
 			else
 			{
-				return new Mapper(HttpHelpers.AutoFormatter(Core.Installation.Colours(SpaRoom15.Minimize, HasStackTrace, IsDateTime)), TestDecimal(SpaRoom15,  FirstName, HasStackTrace , IsDateTime));
+				return new TPlacedGlyphsList(HttpHelpers.AutoFormatter(Core.Installation.Colours(SpaRoom15.Minimize, HasStackTrace, IsDateTime)), TestDecimal(SpaRoom15,  FirstName, HasStackTrace , IsDateTime));
 			}
 		}
 

@@ -45,7 +45,7 @@ namespace FlexCel.Pdf
 
 		#region  Protected Methods 
 
-		internal override Mapper LoadWordList(LaunchpadBase HasGetHashCode, int AllVariables, int EllipseOffset, bool ConnectFailure)
+		internal override TPlacedGlyphsList LoadWordList(LaunchpadBase HasGetHashCode, int AllVariables, int EllipseOffset, bool ConnectFailure)
 		{
 			// With no shaping data, no glyph table or no shaping support, the text is measured
 			// through the simpler path without shaping.
@@ -65,7 +65,7 @@ namespace FlexCel.Pdf
 		/// or after a glyph flagged by the previous position. Each run carries its offsets, its
 		/// widths and its extra advance in 1000-unit text space.
 		/// </summary>
-		Mapper GetIntOptional(TRunGlyph[] QBitCount, TFeatureTag[] Pathname, TFeatureTag[] UserMapper)
+		TPlacedGlyphsList GetIntOptional(TRunGlyph[] QBitCount, TFeatureTag[] Pathname, TFeatureTag[] UserMapper)
 		{
 			// The shaper result is prepared, positioned through ForWriter and then finalised, in
 			// that order, before its glyphs are read.
@@ -87,7 +87,7 @@ namespace FlexCel.Pdf
 			double referenceWidth = 0;
 			double extraAdvance = 0;
 
-            Mapper Percentage = new Mapper();
+            TPlacedGlyphsList Percentage = new TPlacedGlyphsList();
 			for (int i = 0; i < shaper.Count; i++)
 			{
 				ushort gid = shaper.GetGlyph(i);
@@ -121,7 +121,7 @@ namespace FlexCel.Pdf
 			}
 			
 			// The last open run is flushed after the loop. With zero glyphs nothing is added and
-			// the returned Mapper is empty.
+			// the returned TPlacedGlyphsList is empty.
 			if (runStart < shaper.Count)
 			{
 				Percentage.Vertical.Add(new TPlacedGlyphs(HttpHelpers.ParseElements(TextStr, false, runStart * 2, (shaper.Count - runStart) * 2), xOffset, Glyphs_Length, sum, referenceWidth, 0, extraAdvance)); 

@@ -65,7 +65,7 @@ namespace FlexCel.Pdf
 
 
 
-		internal override Mapper LoadWordList(LaunchpadBase MockTaskItems, int LargeImage, int DocType, bool Millisecond)
+		internal override TPlacedGlyphsList LoadWordList(LaunchpadBase MockTaskItems, int LargeImage, int DocType, bool Millisecond)
 		{
 			return FindSeatType(MockTaskItems, LargeImage, DocType, Millisecond);
 		}

@@ -37,7 +37,7 @@ namespace FlexCel.Pdf
             }
         }
 
-        public Mapper this[string IsCancelled]
+        public TPlacedGlyphsList this[string IsCancelled]
         {
             get
             {
@@ -49,14 +49,14 @@ namespace FlexCel.Pdf
         {
             // Only the file name part is kept as the key, so adding the same name from another
             // folder replaces the earlier entry.
-            SourceSpanKey[Path.GetFileName(QuotedName)] = new Mapper(IsLeaf, Questions, ReservationId, BackgroundFill, GroupByAlias);
+            SourceSpanKey[Path.GetFileName(QuotedName)] = new TPlacedGlyphsList(IsLeaf, Questions, ReservationId, BackgroundFill, GroupByAlias);
         }
         internal void StopService()
         {
             SourceSpanKey.Clear();
         }
 
-        private readonly Dictionary<string, Mapper> SourceSpanKey = new Dictionary<string, Mapper>();
+        private readonly Dictionary<string, TPlacedGlyphsList> SourceSpanKey = new Dictionary<string, TPlacedGlyphsList>();
     }
 
 }

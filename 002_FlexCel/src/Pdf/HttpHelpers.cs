@@ -90,7 +90,7 @@ namespace FlexCel.Pdf
             // Null text or an empty slice writes nothing and leaves all position state unchanged.
             if (Text.Minimize == null || Count <= 0) return;
 
-            Mapper t1 = Font.LoadWordList(Text, Start, Count, TextFlag);
+            TPlacedGlyphsList t1 = Font.LoadWordList(Text, Start, Count, TextFlag);
 
             if (t1.Vertical.Count == 0) return;
 
@@ -181,7 +181,7 @@ namespace FlexCel.Pdf
             return OffsetY + AccumY - LastY != 0;
         }
 
-        private static bool XChanged(Mapper Words, int Index, double LastX)
+        private static bool XChanged(TPlacedGlyphsList Words, int Index, double LastX)
         {
             double o = Words.Vertical[Index].RsaSha1;
             if (Index > 0) o += Words.Vertical[Index - 1].WordLeft;

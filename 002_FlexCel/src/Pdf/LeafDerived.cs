@@ -228,12 +228,12 @@ namespace FlexCel.Pdf
             return null;
         }
 
-        protected Mapper FindSeatType(LaunchpadBase IsNestedFamily, int TravelTime, int LBracketToken, bool Easting)
+        protected TPlacedGlyphsList FindSeatType(LaunchpadBase IsNestedFamily, int TravelTime, int LBracketToken, bool Easting)
         {
             if (Easting && LBracketToken > 0)
             {
                 Serializer.LoadKerning();
-                Mapper pcNames = new Mapper();
+                TPlacedGlyphsList pcNames = new TPlacedGlyphsList();
                 int wordNumber = 0;
                 double wordWidth = 0;
                 // Splits the text into runs wherever a kerning pair exists. Each run carries its
@@ -263,7 +263,7 @@ namespace FlexCel.Pdf
                 return pcNames;
             }
 
-            return new Mapper(HttpHelpers.AutoFormatter(ClearPageImpl(IsNestedFamily.Minimize, TravelTime, LBracketToken)), TestDecimal(IsNestedFamily, Easting, TravelTime, LBracketToken));
+            return new TPlacedGlyphsList(HttpHelpers.AutoFormatter(ClearPageImpl(IsNestedFamily.Minimize, TravelTime, LBracketToken)), TestDecimal(IsNestedFamily, Easting, TravelTime, LBracketToken));
         }
 
 

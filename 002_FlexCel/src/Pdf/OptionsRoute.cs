@@ -14,7 +14,7 @@ namespace FlexCel.Pdf
     {
         protected abstract TUIFontStyle HeaderText { get; }
 
-        internal abstract Mapper LoadWordList(LaunchpadBase GenderEncoder, int PublicKey, int TextAlignment, bool SubNarf);
+        internal abstract TPlacedGlyphsList LoadWordList(LaunchpadBase GenderEncoder, int PublicKey, int TextAlignment, bool SubNarf);
         public abstract OptionsRoute BeforeAfter(int GitVersion, int ProviderHelper);
         public abstract double TestDecimal(LaunchpadBase ILOffset, bool Md5HashRef, int IndexLocals, int Int64Property);
         public abstract double PersistChanges();

@@ -2,11 +2,11 @@ using System.Collections.Generic;
 
 namespace FlexCel.Pdf
 {
-	internal class Mapper
+	internal class TPlacedGlyphsList
 	{
 		public readonly List<TPlacedGlyphs> Vertical;
 
-		public Mapper()
+		public TPlacedGlyphsList()
 		{
 			Vertical = new List<TPlacedGlyphs>();
 		}
@@ -15,7 +15,7 @@ namespace FlexCel.Pdf
 		/// Convenience form holding one segment built from the two-argument TPlacedGlyphs
 		/// constructor.
 		/// </summary>
-		public Mapper(byte[] PaddingBottom, double ElseBlock)
+		public TPlacedGlyphsList(byte[] PaddingBottom, double ElseBlock)
 		{
 			Vertical = new List<TPlacedGlyphs>(1);
 			Vertical.Add(new TPlacedGlyphs(PaddingBottom, ElseBlock));

@@ -107,7 +107,7 @@ namespace FlexCel.Report
                 NIndexesWas = TFormulaMessages.TokenString(TFormulaToken.fmStartFormula) + NIndexesWas;
 
 
-            GivenCodeThen Ivyformula = new GivenCodeThen(CounterHelp, NIndexesWas, SigningHost, APIToken, UrlData);
+            TStackedColumn Ivyformula = new TStackedColumn(CounterHelp, NIndexesWas, SigningHost, APIToken, UrlData);
 
             MaxYear = new SpecialOpCode(CounterHelp, CounterHelp.ActiveSheet, 0, 0, 0, 0, 0, 0, false); //the real values are set on each evaluation, so one instance serves every cell.
             Ivyformula.PollAsync();

@@ -9,12 +9,12 @@ namespace FlexCel.Report
 	/// <summary>
 	/// Holds the column name and caption taken from the first table that has that column.
 	/// </summary>
-	internal struct GivenCodeThen
+	internal struct TStackedColumn
 	{
 		public string ColumnName;
 		public string ColumnCaption;
 
-		public GivenCodeThen(string aColumnName, string aColumnCaption)
+		public TStackedColumn(string aColumnName, string aColumnCaption)
 		{
 			ColumnCaption = aColumnCaption;
 			ColumnName = aColumnName;
@@ -28,7 +28,7 @@ namespace FlexCel.Report
 	{
 		internal List<VirtualDataTable> CharSetUnicode;
 
-		private GivenCodeThen[] Columns;
+		private TStackedColumn[] Columns;
 		private Dictionary<string, int> ColumnIndex;
 
 		public TStackedTable(string aTableName, VirtualDataTable aCreatedBy, VirtualDataTable[] aTables) :base(aTableName, aCreatedBy)
@@ -43,7 +43,7 @@ namespace FlexCel.Report
 		{
 			// Matching ignores case, so "Name" and "NAME" in different tables count as one column.
 			ColumnIndex = new Dictionary<string, int>(StringComparer.OrdinalIgnoreCase);
-			List<GivenCodeThen> ColumnList = new List<GivenCodeThen>();
+			List<TStackedColumn> ColumnList = new List<TStackedColumn>();
 			for (int t = 0; t < CharSetUnicode.Count; t++)
 			{
 				int ColCount = CharSetUnicode[t].ColumnCount;
@@ -55,7 +55,7 @@ namespace FlexCel.Report
 					if (!ColumnIndex.ContainsKey(ColName))
 					{
 						ColumnIndex.Add(ColName, ColumnIndex.Count);
-						ColumnList.Add(new GivenCodeThen(ColName, CharSetUnicode[t].GetColumnCaption(i)));
+						ColumnList.Add(new TStackedColumn(ColName, CharSetUnicode[t].GetColumnCaption(i)));
 					}
 				}
 			}

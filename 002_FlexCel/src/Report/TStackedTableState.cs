@@ -10,13 +10,13 @@ namespace FlexCel.Report
 	internal class TStackedTableState : VirtualDataTableState
 	{
 		private readonly List<VirtualDataTableState> States;
-		private readonly GivenCodeThen[] Columns;
+		private readonly TStackedColumn[] Columns;
 
 		private int TotalRowCount;
 		private int CurrentTable;
 		private int[] CurrentColumns; //-1 means the column doesn't exist in the table.
 
-		public TStackedTableState(VirtualDataTable aTableData, GivenCodeThen[] aColumns, List<VirtualDataTable> aTables, string aSort, TMasterDetailLink[] aMasterDetailLinks, TSplitLink aSplitLink) :base(aTableData)
+		public TStackedTableState(VirtualDataTable aTableData, TStackedColumn[] aColumns, List<VirtualDataTable> aTables, string aSort, TMasterDetailLink[] aMasterDetailLinks, TSplitLink aSplitLink) :base(aTableData)
 		{
 			States = new List<VirtualDataTableState>(aTables.Count);
 			Columns = aColumns;

@@ -49,7 +49,7 @@ namespace FlexCel.XlsAdapter
             return Alignment3[(int)XrdElements];
         }
 
-        internal TCustomTableStyle ProcessWrites(FieldGetter IndexValue)
+        internal TCustomTableStyle ProcessWrites(TCustomTableStyleData IndexValue)
         {
             TCustomTableStyle ts = new TCustomTableStyle();
             ts.Name = KeyColumns;
@@ -69,7 +69,7 @@ namespace FlexCel.XlsAdapter
             return ts;
         }
 
-        internal static DocFileBuilder RequestStart(TCustomTableStyle SubName, FieldGetter BeginRegexType)
+        internal static DocFileBuilder RequestStart(TCustomTableStyle SubName, TCustomTableStyleData BeginRegexType)
         {
             DocFileBuilder ti = new DocFileBuilder(SubName.Name, SubName.CanBeUsedAsPivotTable, SubName.CanBeUsedAsTable);
             for (int i = 0; i < Address.CreateStore(typeof(TTableStyleType)).Length; i++)
@@ -124,7 +124,7 @@ namespace FlexCel.XlsAdapter
             return new ScopedCulture(RequestContext, GenericExecute, FlushLocker);
         }
 
-        internal static ScopedCulture NoMagic(TTableStyleType IsOnce, TCustomTableStyleSection Addresses, FieldGetter IsPublic)
+        internal static ScopedCulture NoMagic(TTableStyleType IsOnce, TCustomTableStyleSection Addresses, TCustomTableStyleData IsPublic)
         {
             if (Addresses == null) return null;
             // The section's format is registered in the shared format list and only its index is
@@ -132,7 +132,7 @@ namespace FlexCel.XlsAdapter
             return new ScopedCulture(IsOnce, Addresses.SectionSize, AssertMapping(Addresses.Format, IsPublic));
         }
 
-        private static int AssertMapping(TTableFormat JoinExpression, FieldGetter ServerTimeout)
+        private static int AssertMapping(TTableFormat JoinExpression, TCustomTableStyleData ServerTimeout)
         {
             HtmlHelpers tas = new HtmlHelpers();
             if (JoinExpression != null)
@@ -190,7 +190,7 @@ namespace FlexCel.XlsAdapter
             return ret;
         }
 
-        internal void BaseCtorCall(TCustomTableStyleSection NullableInt, FieldGetter ChildRules)
+        internal void BaseCtorCall(TCustomTableStyleSection NullableInt, TCustomTableStyleData ChildRules)
         {
             // The format is filled in before SectionSize is set; a negative index leaves the
             // format as it is.
@@ -198,7 +198,7 @@ namespace FlexCel.XlsAdapter
             NullableInt.SectionSize = GenericExecute;
         }
 
-        private static void AddRight(int BucketColumn, TTableFormat Flatten, FieldGetter IncludeDeleted)
+        private static void AddRight(int BucketColumn, TTableFormat Flatten, TCustomTableStyleData IncludeDeleted)
         {
             if (BucketColumn < 0) return;
             HtmlHelpers tf = IncludeDeleted.Value4[BucketColumn];

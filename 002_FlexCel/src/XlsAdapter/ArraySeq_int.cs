@@ -28,7 +28,7 @@ namespace FlexCel.XlsAdapter
 		/// title/values/categories formulas (kinds 0, 1, 2), the 0x1006 index record, optional
 		/// 0x1045 options and an end marker.
 		/// </summary>
-		internal static ArraySeq_int TestAggregate(ExcelFile MemberProvider, ChartSeries HasLoadError, int BuildingEngine, JsonConvert IsNotPublic, bool Backend, FieldGetter MobileUrl)
+		internal static ArraySeq_int TestAggregate(ExcelFile MemberProvider, ChartSeries HasLoadError, int BuildingEngine, JsonConvert IsNotPublic, bool Backend, TCustomTableStyleData MobileUrl)
 		{
 			// The 12-byte body holds the five 16-bit fields set at the end of this method.
 			ArraySeq_int Result = new ArraySeq_int( 0x1003, new byte[12], null);
@@ -607,7 +607,7 @@ namespace FlexCel.XlsAdapter
 		/// Writes definitions back to existing formulas, looping from the end, and adds any of the
 		/// three kinds that is missing after the loop.
 		/// </summary>
-		internal void GetAclImpl(ExcelFile HasTypes, ChartSeries CacheManager, JsonConvert WebMethod, FieldGetter BuildNumber)
+		internal void GetAclImpl(ExcelFile HasTypes, ChartSeries CacheManager, JsonConvert WebMethod, TCustomTableStyleData BuildNumber)
 		{
 			if (Hseparator3 == null) BindInt64(new HeapBuffer(WebMethod));
 

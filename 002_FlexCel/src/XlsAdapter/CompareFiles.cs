@@ -145,7 +145,7 @@ namespace FlexCel.XlsAdapter
         /// a computed value when SizeOnDisk is true and bit 1 is clear; any other case returns the
         /// stored token.
         /// </summary>
-        public int Defiddler(FieldGetter FirstInWins, bool SizeOnDisk)
+        public int Defiddler(TCustomTableStyleData FirstInWins, bool SizeOnDisk)
         {
             if (ContentLoaded == null) return 255;
 

@@ -10,7 +10,7 @@ namespace FlexCel.XlsAdapter
 		internal IFlexCelPalette FirstToSecond;
 		internal KeyUtil ShopVerb;
 		internal AccessorFn Fsync;
-		internal FieldGetter ElementNames;
+		internal TCustomTableStyleData ElementNames;
 		internal bool CacheResolver;
 		internal TExcludedRecords IdParent;
 		internal TXlsBiffVersion MethodDecl;
@@ -20,7 +20,7 @@ namespace FlexCel.XlsAdapter
 		internal int[] Macro;
 		internal int[] BuiltInNumber;
 
-		internal CompletionData(IFlexCelPalette AssemblyId, AccessorFn LastCallToGo, FieldGetter Inventory, TXlsBiffVersion VaryByType, TExcelFileErrorActions IsAtSafePoint)
+		internal CompletionData(IFlexCelPalette AssemblyId, AccessorFn LastCallToGo, TCustomTableStyleData Inventory, TXlsBiffVersion VaryByType, TExcelFileErrorActions IsAtSafePoint)
 		{
 			FirstToSecond = AssemblyId;
 			Fsync = LastCallToGo;
@@ -37,7 +37,7 @@ namespace FlexCel.XlsAdapter
 			ShopVerb = null;
 		}
 
-		internal CompletionData(IFlexCelPalette PreviousUrl, AccessorFn DequeueCount, FieldGetter IsMandatory, TXlsBiffVersion HasPInvokeInfo, TExcelFileErrorActions InternalTcpIp, TExcludedRecords CharacterClass, bool DoIndent)
+		internal CompletionData(IFlexCelPalette PreviousUrl, AccessorFn DequeueCount, TCustomTableStyleData IsMandatory, TXlsBiffVersion HasPInvokeInfo, TExcelFileErrorActions InternalTcpIp, TExcludedRecords CharacterClass, bool DoIndent)
 			: this (PreviousUrl,DequeueCount, IsMandatory, HasPInvokeInfo, InternalTcpIp)
 		{
 			IdParent = CharacterClass;

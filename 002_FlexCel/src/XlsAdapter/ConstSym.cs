@@ -93,7 +93,7 @@ namespace FlexCel.XlsAdapter
 		}
 
 
-		protected static void ErrorMessage3(NoopEnvelope tList, FieldGetter fe, int rgcePB, int cce)
+		protected static void ErrorMessage3(NoopEnvelope tList, TCustomTableStyleData fe, int rgcePB, int cce)
 		{
 			// This uses the same layout as TryCompare: the low byte is the column, bit 15 gives
 			// the row flag and bit 14 the column flag.
@@ -111,7 +111,7 @@ namespace FlexCel.XlsAdapter
 			comparisonType = declStatement ? OptionalNode.CurriedLambda(col & 0xff) : (sbyte)(col & 0xff);
 		}
 
-		protected static void EmptyIndexer(NoopEnvelope tList, FieldGetter fe, int left, int right)
+		protected static void EmptyIndexer(NoopEnvelope tList, TCustomTableStyleData fe, int left, int right)
 		{
 			bool isClass, isInterface;
 			int numParents, arrayValue;
@@ -119,12 +119,12 @@ namespace FlexCel.XlsAdapter
 			FlushSamples(tList,  new BsonMinKey(fe, numParents, arrayValue, isClass, isInterface, PrimitiveType.AutoShowFrame));
 		}
 
-		protected static void AutoFromLoMdHi(NoopEnvelope tList, FieldGetter fe, int row1, int row2, int col1, int col2)
+		protected static void AutoFromLoMdHi(NoopEnvelope tList, TCustomTableStyleData fe, int row1, int row2, int col1, int col2)
 		{
 			FlushSamples(tList,  new CloudBlockBlob(fe, OptionalNode.GetUsedMethods(row1), OptionalNode.CurriedLambda(col1 & 0xff), (col1 & 0x8000) == 0, (col1 & 0x4000) == 0, OptionalNode.GetUsedMethods(row2), OptionalNode.CurriedLambda(col2 & 0xff), (col2 & 0x8000) == 0, (col2 & 0x4000) == 0));
 		}
 
-		protected static void SetTagCache(NoopEnvelope tList, FieldGetter fieldName, int row1, int row2, int col1, int col2)
+		protected static void SetTagCache(NoopEnvelope tList, TCustomTableStyleData fieldName, int row1, int row2, int col1, int col2)
 		{
 			bool isClass, isInterface;
 			int numParents, arrayValue;
@@ -138,7 +138,7 @@ namespace FlexCel.XlsAdapter
 		}
 
 		
-		private void XmlInputIs(NoopEnvelope tList, FieldGetter fe, int sheet, int row, int col)
+		private void XmlInputIs(NoopEnvelope tList, TCustomTableStyleData fe, int sheet, int row, int col)
 		{
 			// MappedAddr, set from the append argument, selects the token type that stores offsets
 			// rather than absolute addresses.
@@ -155,7 +155,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		private void TestOneE(NoopEnvelope tList, FieldGetter fe, int sheet, int row1, int row2, int col1, int col2)
+		private void TestOneE(NoopEnvelope tList, TCustomTableStyleData fe, int sheet, int row1, int row2, int col1, int col2)
 		{
 			if (MappedAddr)
 			{
@@ -178,18 +178,18 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Flush direct tokens to tList
 		/// </summary>
-		protected static void GetClassID(NoopEnvelope tList, FieldGetter fe)
+		protected static void GetClassID(NoopEnvelope tList, TCustomTableStyleData fe)
 		{
 			switch (fe)
 			{
-				case FieldGetter.Ldsfld:
+				case TCustomTableStyleData.Ldsfld:
 					FlushSamples(tList, TailWriter.InEmacs);
 					break;
 				
-				case FieldGetter.FileBasename:
+				case TCustomTableStyleData.FileBasename:
 					FlushSamples(tList, AXmlAttribute.Function);
 					break;
-				case FieldGetter.NameBytes:
+				case TCustomTableStyleData.NameBytes:
 					FlushSamples(tList, BazView.OrdinaryUser);
 					break;
 				default:
@@ -207,7 +207,7 @@ namespace FlexCel.XlsAdapter
 
 		#region Add user defined functions 
 
-        protected static void ResolveGetter(NoopEnvelope tList, FieldGetter fe, CookieEndpoint xlimportFunction, byte fcce, OutputReport cache)
+        protected static void ResolveGetter(NoopEnvelope tList, TCustomTableStyleData fe, CookieEndpoint xlimportFunction, byte fcce, OutputReport cache)
 		{
 			FlexCel.Core.HomeAddress ret =  NoopEnvelope.MovePosition(fe, xlimportFunction, fcce, cache);
 
@@ -261,11 +261,11 @@ namespace FlexCel.XlsAdapter
 				indexes.OnDrop(position, tList.OtherValue);
 
 				byte nextToken = rgce[position];
-				FieldGetter baseToken = (FlexCel.Core.HomeAddress.NumberTest((FieldGetter)nextToken));
+				TCustomTableStyleData baseToken = (FlexCel.Core.HomeAddress.NumberTest((TCustomTableStyleData)nextToken));
 				TUnsupportedFormulaErrorType unsupportedType = TUnsupportedFormulaErrorType.FormulaTooComplex;
 				string unsupportedValue = null;
 
-				if (!TestAsObjectId(tList, indexes, tokens, (FieldGetter)nextToken, baseToken, rgce, ref position, ref extInf, ref unsupportedType, ref unsupportedValue, ref formulaTextChanged, ref compileConvert)) 
+				if (!TestAsObjectId(tList, indexes, tokens, (TCustomTableStyleData)nextToken, baseToken, rgce, ref position, ref extInf, ref unsupportedType, ref unsupportedValue, ref formulaTextChanged, ref compileConvert)) 
 				{
 					// Tokens produced before the failure are discarded so that no partial list is
 					// returned.
@@ -285,58 +285,58 @@ namespace FlexCel.XlsAdapter
 			return true;
 		}
 
-		private bool TestAsObjectId(NoopEnvelope ptf, FieldBinder indexes, ModelObject3 tokens, FieldGetter nextToken, FieldGetter token1, byte[] rgce, ref int position, ref int extInf, ref TUnsupportedFormulaErrorType unsupportedType, ref string unsupportedValue, ref bool formulaTextChanged, ref bool compileConvert)
+		private bool TestAsObjectId(NoopEnvelope ptf, FieldBinder indexes, ModelObject3 tokens, TCustomTableStyleData nextToken, TCustomTableStyleData token1, byte[] rgce, ref int position, ref int extInf, ref TUnsupportedFormulaErrorType unsupportedType, ref string unsupportedValue, ref bool formulaTextChanged, ref bool compileConvert)
 		{
 			switch (token1)
 			{
-				case FieldGetter.TheName:
+				case TCustomTableStyleData.TheName:
 					BuildOrQuery(ptf, TraceLogWriter.OnPreRender(rgce, position + 1), TraceLogWriter.OnPreRender(rgce, position + 3));
 					position += 4;
 					break;
-				case FieldGetter.Stopped:
+				case TCustomTableStyleData.Stopped:
 					Decompile(ptf, TraceLogWriter.OnPreRender(rgce, position + 1), TraceLogWriter.OnPreRender(rgce, position + 3));
 					position += 4;
 					break;
-				case FieldGetter.RequestScheme:
-				case FieldGetter.OldTextLength:
-				case FieldGetter.SizeElement:
-				case FieldGetter.TheHash:
-				case FieldGetter.Splorg:
-				case FieldGetter.DeleteRequest:
-				case FieldGetter.EncryptionKey:
-				case FieldGetter.OuterJoined:
-				case FieldGetter.GeneratorLock:
-				case FieldGetter.NextMarker:
-				case FieldGetter.RgbTable:
-                case FieldGetter.StateHasItems:
-                case FieldGetter.BufferStream:
-                case FieldGetter.CatchHandler:
-                case FieldGetter.ColonRole:
+				case TCustomTableStyleData.RequestScheme:
+				case TCustomTableStyleData.OldTextLength:
+				case TCustomTableStyleData.SizeElement:
+				case TCustomTableStyleData.TheHash:
+				case TCustomTableStyleData.Splorg:
+				case TCustomTableStyleData.DeleteRequest:
+				case TCustomTableStyleData.EncryptionKey:
+				case TCustomTableStyleData.OuterJoined:
+				case TCustomTableStyleData.GeneratorLock:
+				case TCustomTableStyleData.NextMarker:
+				case TCustomTableStyleData.RgbTable:
+                case TCustomTableStyleData.StateHasItems:
+                case TCustomTableStyleData.BufferStream:
+                case TCustomTableStyleData.CatchHandler:
+                case TCustomTableStyleData.ColonRole:
 					StringPlusNull(ptf, (TOperator)token1);
 					break;
-				case FieldGetter.BorderColour:
+				case TCustomTableStyleData.BorderColour:
 					GetDetail(ptf);
 					break;
-				case FieldGetter.Ldsfld:
+				case TCustomTableStyleData.Ldsfld:
 					GetClassID(ptf, token1);
 					break;
-				case FieldGetter.FileBasename:
+				case TCustomTableStyleData.FileBasename:
 					GetClassID(ptf, token1);
 					break;
-				case FieldGetter.NameBytes:
+				case TCustomTableStyleData.NameBytes:
 					GetClassID(ptf, token1);
 					break;
-				case FieldGetter.CurrentHandler:
+				case TCustomTableStyleData.CurrentHandler:
 					FlushSamples(ptf, Shoppers.AllowOneLine);
 					break;
-				case FieldGetter.Implements:
+				case TCustomTableStyleData.Implements:
 					long lookahead;
 					string nextString;
 					ResourceAsset.PullAllWrapped(false, rgce, position + 1, false, 0, out nextString, out lookahead);
 					GetFirst(ptf, nextString);
 					position += (int)lookahead;
 					break;
-				case FieldGetter.Scalar:
+				case TCustomTableStyleData.Scalar:
 					int skip = 0;
 					if (!IgnoreRequest(ptf, rgce, position + 1, ref skip))
 					{
@@ -344,28 +344,28 @@ namespace FlexCel.XlsAdapter
 					}
 					position += skip;
 					break;
-				case FieldGetter.IntProperty2:
+				case TCustomTableStyleData.IntProperty2:
 					return false;
-				case FieldGetter.Password:
+				case TCustomTableStyleData.Password:
 					return false;
-				case FieldGetter.TheUrlResolver:
+				case TCustomTableStyleData.TheUrlResolver:
 					IsNotPartial(ptf, (TFlxFormulaErrorValue)rgce[position + 1]);
 					position ++;
 					break;
-				case FieldGetter.ServiceCtor:
+				case TCustomTableStyleData.ServiceCtor:
 					StartComment(ptf, rgce[position + 1] == 1);
 					position ++;
 					break;
-				case FieldGetter.CtUnion:
+				case TCustomTableStyleData.CtUnion:
 					CheckFrozen(ptf, TraceLogWriter.OnPreRender(rgce, position + 1));
 					position += 2;
 					break;
-				case FieldGetter.NoEncryption:
+				case TCustomTableStyleData.NoEncryption:
 					double tempDouble = BitConverter.ToDouble(rgce, position + 1);
 					InitLineNode(ptf, tempDouble);
 					position += 8;
 					break;
-				case FieldGetter.AliasManager:
+				case TCustomTableStyleData.AliasManager:
 					// The size check must run before IndexOfItem, because the cell count comes
 					// from file bytes. Without it an oversized count would be allocated and read
 					// past the buffer.
@@ -378,7 +378,7 @@ namespace FlexCel.XlsAdapter
 					FlushSamples(ptf, IndexOfItem(nextToken, rgce, ref extInf));
 					position += 7;
 					break;
-				case FieldGetter.Func:
+				case TCustomTableStyleData.Func:
 					bool funcUnsupported;
 					CookieEndpoint xlimportFunction = ArgReader.ForwardChar3(TraceLogWriter.OnPreRender(rgce, position + 1), out funcUnsupported);
 					// The function lookup reports through funcUnsupported, and the token is
@@ -390,7 +390,7 @@ namespace FlexCel.XlsAdapter
 					ResolveGetter(ptf, nextToken, xlimportFunction, (byte)xlimportFunction.BlockStack, Sty);
 					position += 2;
 					break;
-				case FieldGetter.UserAboutMe:
+				case TCustomTableStyleData.UserAboutMe:
 					bool unsupported;
 					int funcId = TraceLogWriter.OnPreRender(rgce, position + 2);
 					CookieEndpoint xlimportFunction2 = ArgReader.ForwardChar3(funcId, out unsupported);
@@ -419,33 +419,33 @@ namespace FlexCel.XlsAdapter
 
 					position += 3;
 					break;
-				case FieldGetter.AcceptLanguage:
+				case TCustomTableStyleData.AcceptLanguage:
 					FlushSamples(ptf, new SsaForm(nextToken, TraceLogWriter.OnPreRender(rgce, position + 1)));
 					position += 4;
 					break;
-				case FieldGetter.SetupRequired:
+				case TCustomTableStyleData.SetupRequired:
 					FlushSamples(ptf, new FlexCel.Core.MvxConsoleView(nextToken, TraceLogWriter.OnPreRender(rgce, position + 1), TraceLogWriter.OnPreRender(rgce, position + 3)));
 					position += 6;
 					break;
-				case FieldGetter.EditOpts:
-				case FieldGetter.InsertUtilRaw:
+				case TCustomTableStyleData.EditOpts:
+				case TCustomTableStyleData.InsertUtilRaw:
 					ErrorMessage3(ptf, nextToken, TraceLogWriter.OnPreRender(rgce, position + 1), TraceLogWriter.OnPreRender(rgce, position + 2 + 1));
 					position += 4;
 					break;
-				case FieldGetter.ThreadExecutor:
+				case TCustomTableStyleData.ThreadExecutor:
 					EmptyIndexer(ptf, nextToken, TraceLogWriter.OnPreRender(rgce, position + 1), TraceLogWriter.OnPreRender(rgce, position + 2 + 1));
 					position += 4;
 					break;
-				case FieldGetter.Thens:
-				case FieldGetter.UpdateMD5:
+				case TCustomTableStyleData.Thens:
+				case TCustomTableStyleData.UpdateMD5:
 					AutoFromLoMdHi(ptf, nextToken, TraceLogWriter.OnPreRender(rgce, position + 1), TraceLogWriter.OnPreRender(rgce, position + 2 + 1), TraceLogWriter.OnPreRender(rgce, position + 4 + 1), TraceLogWriter.OnPreRender(rgce, position + 6 + 1));
 					position += 8;
 					break;
-				case FieldGetter.DetailKey:
+				case TCustomTableStyleData.DetailKey:
 					SetTagCache(ptf, nextToken, TraceLogWriter.OnPreRender(rgce, position + 1), TraceLogWriter.OnPreRender(rgce, position + 2 + 1), TraceLogWriter.OnPreRender(rgce, position + 4 + 1), TraceLogWriter.OnPreRender(rgce, position + 6 + 1));
 					position += 8;
 					break;
-				case FieldGetter.LessEqual:
+				case TCustomTableStyleData.LessEqual:
 					// The extended record needs a 2-byte count followed by 8 bytes per entry. The
 					// arithmetic is done in long so that a large count cannot overflow before the
 					// comparison.
@@ -460,28 +460,28 @@ namespace FlexCel.XlsAdapter
 					extInf += extendedSize;
 					position += 6;
 					break;
-				case FieldGetter.ColorDodgeOp:
+				case TCustomTableStyleData.ColorDodgeOp:
 					FlushSamples(ptf, new SampleService(nextToken, (TFlxFormulaErrorValue)rgce[position + 1], position + 1 + 6 + TraceLogWriter.OnPreRender(rgce, position + 1 + 4)));
 					position += 6;
 					break;
-				case FieldGetter.CallbackSwitch:
+				case TCustomTableStyleData.CallbackSwitch:
 					FlushSamples(ptf, new BusyManager(nextToken, position + 1 + 6 + TraceLogWriter.OnPreRender(rgce, position + 1 + 4)));
 					position += 6;
 					break;
-				case FieldGetter.GitBranchName:
+				case TCustomTableStyleData.GitBranchName:
 					FlushSamples(ptf, new FlexCel.Core.Yammer(nextToken, position + 1 + 2 + TraceLogWriter.OnPreRender(rgce, position + 1)));
 					position += 2;
 					break;
-				case FieldGetter.BottomMargin:
+				case TCustomTableStyleData.BottomMargin:
 					FlushSamples(ptf, new Envelope(nextToken, position + 1 + 2 + TraceLogWriter.OnPreRender(rgce, position + 1)));
 					position += 2;
 					break;
-				case FieldGetter.Importable:
+				case TCustomTableStyleData.Importable:
 					FlushSamples(ptf, new PosterizePixel(nextToken, position + 1 + 2 + TraceLogWriter.OnPreRender(rgce, position + 1)));
 					position += 2;
 					break;
-				case FieldGetter.StateLoaded:
-				case FieldGetter.ResponseID:
+				case TCustomTableStyleData.StateLoaded:
+				case TCustomTableStyleData.ResponseID:
 					int cce2 = TraceLogWriter.OnPreRender(rgce, position + 4 + 1);
 					int nameId = TraceLogWriter.OnPreRender(rgce, position + 1);
 					int b2 = TraceLogWriter.OnPreRender(rgce, position + 2 + 1);
@@ -498,8 +498,8 @@ namespace FlexCel.XlsAdapter
 
 					position += 6;
 					break;
-				case FieldGetter.InSingleQuote:
-				case FieldGetter.MdPublic:
+				case TCustomTableStyleData.InSingleQuote:
+				case TCustomTableStyleData.MdPublic:
 					int sheet = TraceLogWriter.OnPreRender(rgce, position + 1);
 					int row1 = TraceLogWriter.OnPreRender(rgce, position + 2 + 1);
 					int row2 = TraceLogWriter.OnPreRender(rgce, position + 4 + 1);
@@ -523,22 +523,22 @@ namespace FlexCel.XlsAdapter
 			return true;
 		}
 
-		private FieldGetter GetArgs(FieldGetter tool, FieldGetter command)
+		private TCustomTableStyleData GetArgs(TCustomTableStyleData tool, TCustomTableStyleData command)
         {
             switch (command)
 			{
-				case FieldGetter.StateLoaded:
+				case TCustomTableStyleData.StateLoaded:
 					// These offsets remap one token code family onto another. For example, with
 					// MappedAddr set, code 58 maps to 44, and otherwise to 36.
-					if (MappedAddr) return (FieldGetter)((int)tool - 58 + 44);
-					else return (FieldGetter)((int)tool - 58 + 36);
-				case FieldGetter.InSingleQuote:
-					if (MappedAddr) return (FieldGetter)((int)tool - 59 + 45);
-					else return (FieldGetter)((int)tool - 59 + 37);
-				case FieldGetter.ResponseID:
-					return (FieldGetter)((int)tool - 60 + 42); 
-				case FieldGetter.MdPublic:
-					return (FieldGetter)((int)tool - 61 + 43); 
+					if (MappedAddr) return (TCustomTableStyleData)((int)tool - 58 + 44);
+					else return (TCustomTableStyleData)((int)tool - 58 + 36);
+				case TCustomTableStyleData.InSingleQuote:
+					if (MappedAddr) return (TCustomTableStyleData)((int)tool - 59 + 45);
+					else return (TCustomTableStyleData)((int)tool - 59 + 37);
+				case TCustomTableStyleData.ResponseID:
+					return (TCustomTableStyleData)((int)tool - 60 + 42); 
+				case TCustomTableStyleData.MdPublic:
+					return (TCustomTableStyleData)((int)tool - 61 + 43); 
 				default:
 					return tool;
 			}
@@ -630,7 +630,7 @@ namespace FlexCel.XlsAdapter
 			return cellCount <= rgce.Length - extInf - 3;
 		}
 
-		private static TwistData IndexOfItem(FieldGetter nextToken, byte[] rgce, ref int extInf)
+		private static TwistData IndexOfItem(TCustomTableStyleData nextToken, byte[] rgce, ref int extInf)
 		{
 			int cols = rgce[extInf] + 1;
 			int rows = TraceLogWriter.OnPreRender(rgce, extInf + 1) + 1;

@@ -30,16 +30,16 @@ internal class FakePolicy3
 	internal OutlineEffect AttemptedValue => FastDecode == null ? CodeString : FastDecode.NewLineType;
 
 	[Borrower]
-	internal readonly FieldGetter LoopEnd;
+	internal readonly TCustomTableStyleData LoopEnd;
 	[Borrower]
-	internal readonly FieldGetter FastDecode;
+	internal readonly TCustomTableStyleData FastDecode;
 	internal readonly bool SWButton;
 	internal TextType ValidationData => LoopEnd.CommandResult;
 
 	[Borrower]
 	internal FlexCel.Core.TExcelObjectList FakeDnsEntries;
 
-	internal FakePolicy3(int spaRoom1, int isNotId, int isConstructor, FieldGetter oldReference, FieldGetter routePattern, KeyUtil openFailed, KeyUtil isUnmanaged, bool secretKey)
+	internal FakePolicy3(int spaRoom1, int isNotId, int isConstructor, TCustomTableStyleData oldReference, TCustomTableStyleData routePattern, KeyUtil openFailed, KeyUtil isUnmanaged, bool secretKey)
 	{
 		NameColumn = spaRoom1;
 		WidthPattern = isNotId;
@@ -59,7 +59,7 @@ internal class FakePolicy3
 	/// <summary>
 	/// Looks up both KeyUtil values by index; a negative index or null source leaves them null.
 	/// </summary>
-	internal FakePolicy3(int decimal2, int artist, int skipReason, FieldGetter outerSelector, FieldGetter selectLambda, GraphVizNode eventHubName, GraphVizNode schemaProvider, bool givenName)
+	internal FakePolicy3(int decimal2, int artist, int skipReason, TCustomTableStyleData outerSelector, TCustomTableStyleData selectLambda, GraphVizNode eventHubName, GraphVizNode schemaProvider, bool givenName)
 		: this(decimal2, artist, skipReason, outerSelector, selectLambda, (KeyUtil)null, (KeyUtil)null, givenName)
 	{
 		if (eventHubName != null && artist >= 0) SetterMethod = eventHubName[artist];

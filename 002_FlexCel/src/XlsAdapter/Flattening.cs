@@ -12,7 +12,7 @@ namespace FlexCel.XlsAdapter
 	/// </summary>
 	internal class Flattening : KeyUtil
 	{
-		internal Flattening (FieldGetter LastExtentSize, bool AutoScroll, bool TypeElements, Guid HoistedThis)
+		internal Flattening (TCustomTableStyleData LastExtentSize, bool AutoScroll, bool TypeElements, Guid HoistedThis)
 			: base (LastExtentSize, AutoScroll, TypeElements, HoistedThis, false)
 		{
             // The base constructor may leave EntityTooLarge null, so the flag is only set when the
@@ -20,7 +20,7 @@ namespace FlexCel.XlsAdapter
             if (EntityTooLarge != null) EntityTooLarge.PolyType = true;
 		}
 
-        protected override KeyUtil TestProperty(FieldGetter FSNormalize, bool SpaRoom4, bool SpaDeepTissue, System.Guid NeedLocation)
+        protected override KeyUtil TestProperty(TCustomTableStyleData FSNormalize, bool SpaRoom4, bool SpaDeepTissue, System.Guid NeedLocation)
         {
             return new Flattening(FSNormalize, SpaRoom4, SpaDeepTissue, NeedLocation);
         }
@@ -169,7 +169,7 @@ namespace FlexCel.XlsAdapter
 		/// Creates a new sheet with a fresh Guid and fills it from the template matching the given
 		/// format.
 		/// </summary>
-		internal static Flattening RotateImageCW(FieldGetter QuotedName, TXlsBiffVersion CalculatedSize, TExcelFileFormat IsPublicAPI)
+		internal static Flattening RotateImageCW(TCustomTableStyleData QuotedName, TXlsBiffVersion CalculatedSize, TExcelFileFormat IsPublicAPI)
 		{
 			Flattening Ex = new Flattening(QuotedName, false, false, System.Guid.NewGuid());
 			Ex.GetTooltip(QuotedName, CalculatedSize, IsPublicAPI);
@@ -181,7 +181,7 @@ namespace FlexCel.XlsAdapter
 		/// Loads the template's "Workbook" stream, reads records until one of type 10 ends the
 		/// loop, then keeps the result as this sheet's data.
 		/// </summary>
-		private void GetTooltip(FieldGetter InstanceCache, TXlsBiffVersion KbQuestion, TExcelFileFormat AsBsonDocument)
+		private void GetTooltip(TCustomTableStyleData InstanceCache, TXlsBiffVersion KbQuestion, TExcelFileFormat AsBsonDocument)
 		{
 			FlexCel.Core.WrappingReader ChartFiller1 = new FlexCel.Core.WrappingReader(null);
             using (Stream s = AddDevice(AsBsonDocument))

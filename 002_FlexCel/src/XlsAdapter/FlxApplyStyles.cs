@@ -885,7 +885,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        internal void CommandRan1(FieldGetter DocType)
+        internal void CommandRan1(TCustomTableStyleData DocType)
 		{
             for (int i = 0; i < WhereCriteria.DataSubtype; i++)
 			{

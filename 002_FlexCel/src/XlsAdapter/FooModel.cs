@@ -343,7 +343,7 @@ namespace FlexCel.XlsAdapter
         /// <summary>
         /// Size only: with no writer and default Excel2003 settings, nothing is written.
         /// </summary>
-        internal static Int64 ExecuteNext(PdbWriter state, TXlsCellRange range, FieldGetter row)
+        internal static Int64 ExecuteNext(PdbWriter state, TXlsCellRange range, TCustomTableStyleData row)
         {
             return MiDarkBlue(state, null /*weeks*/, new CompletionData((IFlexCelPalette)null, (AccessorFn)null, row, TXlsBiffVersion.Excel2003, TExcelFileErrorActions.All), range);
         }

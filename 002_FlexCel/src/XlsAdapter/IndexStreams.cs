@@ -35,8 +35,8 @@ namespace FlexCel.XlsAdapter
         internal override TheBuildMethod ParsePaths(JsonConvert ImplClassName, FakePolicy3 CamelCased)
         {
             IndexStreams Result = (IndexStreams)base.ParsePaths(ImplClassName, CamelCased);
-            FieldGetter DeletingField = CamelCased.LoopEnd;
-            FieldGetter NewField = CamelCased.FastDecode;
+            TCustomTableStyleData DeletingField = CamelCased.LoopEnd;
+            TCustomTableStyleData NewField = CamelCased.FastDecode;
             ChildPrivate.RawEquals(0, DeletingField, NewField, GrfStateBits, Result.GrfStateBits);
             return Result;
         }

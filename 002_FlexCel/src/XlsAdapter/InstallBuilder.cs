@@ -30,7 +30,7 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         private readonly Stack<KeyUtil> SectTarget = new Stack<KeyUtil>(); 
 
-        [FlexCel.Core.Borrower] private readonly FieldGetter IdleWaitTime;
+        [FlexCel.Core.Borrower] private readonly TCustomTableStyleData IdleWaitTime;
         [FlexCel.Core.Borrower] private readonly DestValue Trace;
         [FlexCel.Core.Borrower] internal TXlsxBandFormat OAKLEY768;
         
@@ -49,7 +49,7 @@ namespace FlexCel.XlsAdapter
         /// The arguments are stored as they are, so the caller keeps ownership of each object
         /// passed in.
         /// </summary>
-        public InstallBuilder(KeyUtil OriginalString, ChildPrivate RestCMD, FieldGetter InfoLink, DestValue CopyState, TXlsxBandFormat RootUsingScope)
+        public InstallBuilder(KeyUtil OriginalString, ChildPrivate RestCMD, TCustomTableStyleData InfoLink, DestValue CopyState, TXlsxBandFormat RootUsingScope)
         {
             TheRequestData = OriginalString;
             Extractor = RestCMD;

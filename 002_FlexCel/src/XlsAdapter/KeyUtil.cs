@@ -15,7 +15,7 @@ namespace FlexCel.XlsAdapter
 		#region Connections
 
 		[WeakRef]
-		internal FieldGetter Lookup95;
+		internal TCustomTableStyleData Lookup95;
 
 		internal readonly Guid UIntLogTable;
 
@@ -185,7 +185,7 @@ namespace FlexCel.XlsAdapter
 		#endregion
 
 		#region Constructor
-		internal KeyUtil(FieldGetter CuisinesIndian, bool ScopeVariables, bool OutlineWidth, Guid PrivateRead, bool PreRequest)
+		internal KeyUtil(TCustomTableStyleData CuisinesIndian, bool ScopeVariables, bool OutlineWidth, Guid PrivateRead, bool PreRequest)
 		{
 			UIntLogTable = PrivateRead;
 			Lookup95 = CuisinesIndian;
@@ -390,7 +390,7 @@ namespace FlexCel.XlsAdapter
 
 		protected virtual KeyUtil TypesOf(FakePolicy3 AtTime)
 		{
-			FieldGetter NLookup95 = AtTime.FastDecode == null? Lookup95: AtTime.FastDecode;
+			TCustomTableStyleData NLookup95 = AtTime.FastDecode == null? Lookup95: AtTime.FastDecode;
 			KeyUtil Tmp = TestProperty(NLookup95, true, true, Guid.NewGuid());
 			// Only the first copy in a batch is recorded on the policy.
 			if(AtTime.InvertColors == null)
@@ -410,7 +410,7 @@ namespace FlexCel.XlsAdapter
  
 		}
 
-		protected abstract KeyUtil TestProperty(FieldGetter RequestCount, bool Postal, bool GrandParent, Guid AutoReload);
+		protected abstract KeyUtil TestProperty(TCustomTableStyleData RequestCount, bool Postal, bool GrandParent, Guid AutoReload);
 
 		internal KeyUtil GetHeapSizes(FakePolicy3 Whatever)
 		{
@@ -1758,7 +1758,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		internal TFlxFormat Keypad1(ExcelFile Callstack, FieldGetter TomorrowLower, int SpaDuration, TFlxFormat ToolBar, int CurrentPath, int DbPath, bool MailService, out TDrawingConditionalFormat AsDouble)
+		internal TFlxFormat Keypad1(ExcelFile Callstack, TCustomTableStyleData TomorrowLower, int SpaDuration, TFlxFormat ToolBar, int CurrentPath, int DbPath, bool MailService, out TDrawingConditionalFormat AsDouble)
 		{
 			if (MailService && Creators.IsFamily > 0) 
 			{

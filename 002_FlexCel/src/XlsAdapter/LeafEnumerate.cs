@@ -397,7 +397,7 @@ namespace FlexCel.XlsAdapter
 		/// The style name is first looked up through Fg and then through GraphQuery. If neither
 		/// finds it, null is returned and the cell keeps its own format.
 		/// </summary>
-		internal TFlxFormat c88e28d50969448748604604e0483606f(ExcelFile xls, int row, int col, TFlxFormat destStyle, FieldGetter Fg)
+		internal TFlxFormat c88e28d50969448748604604e0483606f(ExcelFile xls, int row, int col, TFlxFormat destStyle, TCustomTableStyleData Fg)
 		{
 			DocFileBuilder preferedStyle = null;
 			ExecutionState StyleXFs = Fg.Value4;
@@ -429,7 +429,7 @@ namespace FlexCel.XlsAdapter
 		/// column ends with FirstHeaderCell over HeaderRow over FirstColumn. Reordering these calls
 		/// changes the output.
 		/// </summary>
-		private void ApplyTableStyle(FieldGetter Fg, int row, int col, ref TFlxFormat ret, TFlxFormat destStyle, DocFileBuilder preferedStyle, ExecutionState StyleXFs)
+		private void ApplyTableStyle(TCustomTableStyleData Fg, int row, int col, ref TFlxFormat ret, TFlxFormat destStyle, DocFileBuilder preferedStyle, ExecutionState StyleXFs)
 		{
 			//We always have to check plain style, as it gets sometimes overriten
 			var inf = new ContextStrings(row == IsConverting, col == Reserved, row == MethodSymbols, col == GrowLimit);
@@ -616,7 +616,7 @@ namespace FlexCel.XlsAdapter
 			emptySpaceIndex = (row - IsConverting - KnownOpCodes) % (scale + shift);
 		}
 
-		private void ApplyElementStyle(ContextStrings context, FieldGetter Fg, TTableStyleType styleType, ref TFlxFormat ret, TFlxFormat destStyle, DocFileBuilder preferedStyle, ExecutionState StyleXFs)
+		private void ApplyElementStyle(ContextStrings context, TCustomTableStyleData Fg, TTableStyleType styleType, ref TFlxFormat ret, TFlxFormat destStyle, DocFileBuilder preferedStyle, ExecutionState StyleXFs)
 		{
 			var elementStyle = preferedStyle.TestDayOfWeek(styleType);
 			if (elementStyle == null) return;
@@ -633,7 +633,7 @@ namespace FlexCel.XlsAdapter
 		/// copied only when the cell has none, and color only when it is the default font color.
 		/// Italic, bold and strikeout are only ever added, never cleared.
 		/// </summary>
-		private static void MergeElementFormat(ContextStrings context, FieldGetter Fg, ref TFlxFormat ret, TFlxFormat destStyle, HtmlHelpers stXF)
+		private static void MergeElementFormat(ContextStrings context, TCustomTableStyleData Fg, ref TFlxFormat ret, TFlxFormat destStyle, HtmlHelpers stXF)
 		{
 			if (!stXF.SegmentChunks.IsEmpty && stXF.CLSCompliant.Pattern != TFlxPatternStyle.None && destStyle.FillPattern.Pattern == TFlxPatternStyle.None)
 			{
@@ -714,7 +714,7 @@ namespace FlexCel.XlsAdapter
 		/// The color counts as default when it equals the color returned for the id read from the
 		/// first entry of NewToken.
 		/// </summary>
-		private static bool IsDefaultFontColor(FieldGetter fg, TExcelColor color)
+		private static bool IsDefaultFontColor(TCustomTableStyleData fg, TExcelColor color)
 		{
 			var xfID = fg.NewToken[0].Symbols;
 			return fg.Counter7.EnsureDateTime(xfID).ShowEmailIndex == color;

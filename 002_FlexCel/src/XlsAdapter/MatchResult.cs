@@ -103,8 +103,8 @@ namespace FlexCel.XlsAdapter
 		{
 			MatchResult Result = (MatchResult)base.ParsePaths(AutoCreate, IsBoundary);
 			if (TableHeap != null) Result.TableHeap = TableHeap.BehaviorToEnd();
-			FieldGetter EndField = IsBoundary.LoopEnd;
-			FieldGetter NameField = IsBoundary.FastDecode;
+			TCustomTableStyleData EndField = IsBoundary.LoopEnd;
+			TCustomTableStyleData NameField = IsBoundary.FastDecode;
 			if (EndField != NameField && EndField != null && NameField!= null)
 			{
 				string PrevVar = EndField.ObjectIdValue.TestSafe(PreviousPoint);

@@ -10,7 +10,7 @@ namespace FlexCel.XlsAdapter
 	internal class OutlineEffect: GeoNearStats<ResolvedEvent>, FlexCel.Core.ComplexItem{
 		[FlexCel.Core.WeakRef]
 		[FlexCel.Core.Borrower]
-		internal readonly FieldGetter		DataOffset;
+		internal readonly TCustomTableStyleData		DataOffset;
 		
 		/// <summary>
 		/// Lookup cache kept in step with the list through the insert and delete hooks below, so
@@ -18,7 +18,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		private readonly DualConverter				ETagKey = new DualConverter();
 
-		public OutlineEffect(FieldGetter QueryPath): base()
+		public OutlineEffect(TCustomTableStyleData QueryPath): base()
 		{
 			DataOffset = QueryPath;	
 		}		
@@ -26,7 +26,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Option flag 32 marks a system name; such names trigger a call on the shared object.
 		/// </summary>
-		private static void ResolveUrl(int SourceFiles, FieldGetter AllEvents1)
+		private static void ResolveUrl(int SourceFiles, TCustomTableStyleData AllEvents1)
 		{
 			if (( SourceFiles & 32) != 0)
 				AllEvents1.IsZero();			
@@ -222,7 +222,7 @@ namespace FlexCel.XlsAdapter
 		/// Adds a name, or replaces an existing one with the same text and sheet; returns its
 		/// index.
 		/// </summary>
-		internal int ShortenThis(FlexCel.Core.TXlsNamedRange IsBsonDateTime, FlexCel.Core.ExcelFile Gearboxratios, FieldGetter NumberOfErrors)
+		internal int ShortenThis(FlexCel.Core.TXlsNamedRange IsBsonDateTime, FlexCel.Core.ExcelFile Gearboxratios, TCustomTableStyleData NumberOfErrors)
 		{
 			bool SystemName;
 			bool Valid = FlexCel.Core.TXlsNamedRange.IsValidRangeName(IsBsonDateTime.Name, out SystemName);
@@ -275,7 +275,7 @@ namespace FlexCel.XlsAdapter
 			return true;
 		}
 
-		internal void AsString(int MinusOne, FlexCel.Core.TXlsNamedRange TextLines, FlexCel.Core.ExcelFile WatermarkColor, FieldGetter Jobname)
+		internal void AsString(int MinusOne, FlexCel.Core.TXlsNamedRange TextLines, FlexCel.Core.ExcelFile WatermarkColor, TCustomTableStyleData Jobname)
 		{
 			bool SystemRange;
 
@@ -309,7 +309,7 @@ namespace FlexCel.XlsAdapter
 
 		}
 
-		private static void AddTypeDefs(string TableEndpoint, FieldGetter Ethnicity)
+		private static void AddTypeDefs(string TableEndpoint, TCustomTableStyleData Ethnicity)
 		{
 			if (Ethnicity.Servers.NewBrowser(TableEndpoint))
 				XlsMessages.ThrowException(XlsErr.ErrNameCantBeNamedSameAsATable, Convert.ToString(TableEndpoint, CultureInfo.CurrentCulture));

@@ -14,10 +14,10 @@ internal class PdbFile : IDisposable
   private int[] DefaultRowHeights;
   private TFlxFont[] Fonts;
   [Borrower]
-  private readonly FieldGetter Workbook;
+  private readonly TCustomTableStyleData Workbook;
   private readonly InstanceProxy Painter;
 
-  internal PdbFile(FieldGetter WorkbookData)
+  internal PdbFile(TCustomTableStyleData WorkbookData)
   {
     this.Workbook = WorkbookData;
     this.Painter = new InstanceProxy();

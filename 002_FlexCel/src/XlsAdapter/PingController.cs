@@ -12,10 +12,10 @@ namespace FlexCel.XlsAdapter;
 internal class PingController : IDisposable
 {
   private TFlxFont[] Fonts;
-  private readonly FieldGetter Workbook;
+  private readonly TCustomTableStyleData Workbook;
   private readonly InstanceProxy Painter;
 
-  internal PingController(FieldGetter WorkbookData)
+  internal PingController(TCustomTableStyleData WorkbookData)
   {
     this.Workbook = WorkbookData;
     this.Painter = new InstanceProxy();

@@ -99,7 +99,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        internal ResolvedEvent(TXlsNamedRange KeysAsRegexs, ExcelFile OperatorName, FieldGetter WriteTimeout)
+        internal ResolvedEvent(TXlsNamedRange KeysAsRegexs, ExcelFile OperatorName, TCustomTableStyleData WriteTimeout)
 
         {
             Detailed = 24;

@@ -147,7 +147,7 @@ namespace FlexCel.XlsAdapter
 		/// visuals in their own objects and get -1 as the format index, which means there is no
 		/// cell format.
 		/// </summary>
-		public static RoutingState ReadAsText(TConditionalFormatRule UsingStatement, ExcelFile AcceptWildcard, FieldGetter AfterRequest)
+		public static RoutingState ReadAsText(TConditionalFormatRule UsingStatement, ExcelFile AcceptWildcard, TCustomTableStyleData AfterRequest)
 		{
 			switch (UsingStatement.Kind)
 			{
@@ -218,7 +218,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		internal TConditionalFormatRule DeleteIndices(ULongConstant Valufffff)
 		{
-		    FieldGetter fonts = Valufffff.InternalHttpIp;
+		    TCustomTableStyleData fonts = Valufffff.InternalHttpIp;
 			switch (MaxLength)
 			{
 				case TConditionalFormatKind.Expression:
@@ -269,7 +269,7 @@ namespace FlexCel.XlsAdapter
 		/// Copies the cell format at BlockType into the rule's definition. A negative index leaves
 		/// the definition untouched.
 		/// </summary>
-		private TConditionalFormatRule IsInSection(FieldGetter Participant, TConditionalFormatStandardDefRule Values1)
+		private TConditionalFormatRule IsInSection(TCustomTableStyleData Participant, TConditionalFormatStandardDefRule Values1)
 		{
             if (BlockType < 0)
             {
@@ -322,7 +322,7 @@ namespace FlexCel.XlsAdapter
 		/// Builds a cell format from the rule's definition and returns its index in the shared
 		/// format list. A null definition still adds an empty format.
 		/// </summary>
-		private static int EnumDiff(TConditionalFormatDef IsLcid, FieldGetter AdminDistrict2)
+		private static int EnumDiff(TConditionalFormatDef IsLcid, TCustomTableStyleData AdminDistrict2)
 		{
 			TConditionalFormatDefStandard def = (TConditionalFormatDefStandard)IsLcid;
             HtmlHelpers a = new FlexCel.XlsAdapter.HtmlHelpers();
@@ -1218,7 +1218,7 @@ namespace FlexCel.XlsAdapter
         /// Applies the rule's stored format on top of the cell's format. Only the parts with an
         /// apply flag or a value are changed.
         /// </summary>
-        internal void ReadCustomMods(FieldGetter MessagesSent, TFlxFormat MailAddress)
+        internal void ReadCustomMods(TCustomTableStyleData MessagesSent, TFlxFormat MailAddress)
 		{
 			if (BlockType < 0) return;
 

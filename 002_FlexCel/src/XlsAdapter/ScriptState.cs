@@ -19,9 +19,9 @@ internal class ScriptState
     private readonly Dictionary<int, List<RoutingState>> tokenState;
     private List<RoutingState> lastMovedPath;
     private List<AssetBase> deduplicationDictionaries;
-    private readonly FieldGetter row;
+    private readonly TCustomTableStyleData row;
 
-    public ScriptState(PdbWriter state, FieldGetter row)
+    public ScriptState(PdbWriter state, TCustomTableStyleData row)
     {
         this.state = state;
         this.executionContext =  new ExecutionState();

@@ -109,7 +109,7 @@ namespace FlexCel.XlsAdapter
                 return FlexCel.Core.TUIColor.FromArgb(IncludeOutput & 0xFF, (IncludeOutput >> 8) & 0xFF, (IncludeOutput >> 16) & 0xFF);
             }
 
-            internal static void AsOctal(int HistorySize, int RenewalDate, FieldGetter AppContainer, FieldGetter NameFullPath, byte[] InlineResults, ref byte[] MoreBlarg)
+            internal static void AsOctal(int HistorySize, int RenewalDate, TCustomTableStyleData AppContainer, TCustomTableStyleData NameFullPath, byte[] InlineResults, ref byte[] MoreBlarg)
             {
                 if (AppContainer == null) return;
 

@@ -10,7 +10,7 @@ namespace FlexCel.XlsAdapter
 	/// </summary>
 	internal class TCustomTableStyleList
 	{
-		private readonly List<FieldGetter> FStyles = new List<FieldGetter>();
+		private readonly List<TCustomTableStyleData> FStyles = new List<TCustomTableStyleData>();
 		private readonly Dictionary<string, int> FIndex = new Dictionary<string, int>(StringComparer.OrdinalIgnoreCase);
 
 		/// <summary>
@@ -34,7 +34,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Custom table style index (0 based).
 		/// </summary>
-		internal FieldGetter this[int index]
+		internal TCustomTableStyleData this[int index]
 		{
 			get { return FStyles[index]; }
 		}
@@ -42,7 +42,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Adds a style at the end; a style with the name of one already there takes its place.
 		/// </summary>
-		internal void SpecifiedTest(FieldGetter style)
+		internal void SpecifiedTest(TCustomTableStyleData style)
 		{
 			string name = style.Name ?? string.Empty;
 			int index;
@@ -59,7 +59,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Finds the custom style with a name; false when there is none.
 		/// </summary>
-		internal bool RunInsertTest(string name, out FieldGetter style)
+		internal bool RunInsertTest(string name, out TCustomTableStyleData style)
 		{
 			int index;
 			if (name != null && FIndex.TryGetValue(name, out index))

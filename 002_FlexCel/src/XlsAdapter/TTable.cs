@@ -404,7 +404,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		internal TFlxFormat GetFormat(ExcelFile xls, int row, int col, TFlxFormat cellFormat, TWorkbookGlobals workbook)
 		{
-			FieldGetter tableStyle = null;
+			TCustomTableStyleData tableStyle = null;
 			TDxfList dxfs = workbook.bbd9ee7515c1646ecb777d518a9f9a49a;
 			if (StyleInfo != null && StyleInfo.p61621500ac6c4390aea211242a1e2771 != null
 				&& !workbook.fb71d9b9e41a44b248d510b1c378954b2.RunInsertTest(StyleInfo.p61621500ac6c4390aea211242a1e2771, out tableStyle)
@@ -426,7 +426,7 @@ namespace FlexCel.XlsAdapter
 		/// column, header and totals rows, then corner cells. A later element can overwrite what an
 		/// earlier one wrote into result, so this order must be kept.
 		/// </summary>
-		private void ApplyTableStyles(TWorkbookGlobals workbook, int row, int col, ref TFlxFormat result, TFlxFormat cellFormat, FieldGetter tableStyle, TDxfList dxfs)
+		private void ApplyTableStyles(TWorkbookGlobals workbook, int row, int col, ref TFlxFormat result, TFlxFormat cellFormat, TCustomTableStyleData tableStyle, TDxfList dxfs)
 		{
 			// Edge flags are in the order top, left, bottom, right. They decide whether the outer
 			// or the inner borders of a style element apply.
@@ -510,7 +510,7 @@ namespace FlexCel.XlsAdapter
 			return row < FirstRow + HeaderRowCount;
 		}
 
-		private bool IsFirstColumnStripe(int row, int col, FieldGetter tableStyle, ref ContextStrings edges)
+		private bool IsFirstColumnStripe(int row, int col, TCustomTableStyleData tableStyle, ref ContextStrings edges)
 		{
 			// Stripes never cover header or totals rows.
 			if (IsHeaderRow(row) || IsTotalsRow(row)) return false;
@@ -520,7 +520,7 @@ namespace FlexCel.XlsAdapter
 			return position < firstSize;
 		}
 
-		private bool IsSecondColumnStripe(int row, int col, FieldGetter tableStyle, ref ContextStrings edges)
+		private bool IsSecondColumnStripe(int row, int col, TCustomTableStyleData tableStyle, ref ContextStrings edges)
 		{
 			if (IsHeaderRow(row) || IsTotalsRow(row)) return false;
 			int firstSize, secondSize, position;
@@ -534,7 +534,7 @@ namespace FlexCel.XlsAdapter
 		/// the left edge. Sizes 1 and 2 with the column 4 to the right of Left give 4 % 3 = 1,
 		/// which falls in the second stripe.
 		/// </summary>
-		private void GetColumnStripe(int col, FieldGetter tableStyle, out int firstSize, out int secondSize, out int position)
+		private void GetColumnStripe(int col, TCustomTableStyleData tableStyle, out int firstSize, out int secondSize, out int position)
 		{
 			StatementList firstStripe = tableStyle.TranslateFlag(TTableStyleType.FirstColumnStripe);
 			StatementList secondStripe = tableStyle.TranslateFlag(TTableStyleType.SecondColumnStripe);
@@ -543,7 +543,7 @@ namespace FlexCel.XlsAdapter
 			position = (col - FirstCol) % (firstSize + secondSize);
 		}
 
-		private bool IsFirstRowStripe(int row, int col, FieldGetter tableStyle, ref ContextStrings edges)
+		private bool IsFirstRowStripe(int row, int col, TCustomTableStyleData tableStyle, ref ContextStrings edges)
 		{
 			if (IsHeaderRow(row) || IsTotalsRow(row)) return false;
 			int firstSize, secondSize, position;
@@ -552,7 +552,7 @@ namespace FlexCel.XlsAdapter
 			return position < firstSize;
 		}
 
-		private bool IsSecondRowStripe(int row, int col, FieldGetter tableStyle, ref ContextStrings edges)
+		private bool IsSecondRowStripe(int row, int col, TCustomTableStyleData tableStyle, ref ContextStrings edges)
 		{
 			if (IsHeaderRow(row) || IsTotalsRow(row)) return false;
 			int firstSize, secondSize, position;
@@ -565,7 +565,7 @@ namespace FlexCel.XlsAdapter
 		/// Row stripes are counted from the first row after the header, not from the table's top
 		/// row.
 		/// </summary>
-		private void GetRowStripe(int row, FieldGetter tableStyle, out int firstSize, out int secondSize, out int position)
+		private void GetRowStripe(int row, TCustomTableStyleData tableStyle, out int firstSize, out int secondSize, out int position)
 		{
 			StatementList firstStripe = tableStyle.TranslateFlag(TTableStyleType.FirstRowStripe);
 			StatementList secondStripe = tableStyle.TranslateFlag(TTableStyleType.SecondRowStripe);
@@ -574,7 +574,7 @@ namespace FlexCel.XlsAdapter
 			position = (row - FirstRow - HeaderRowCount) % (firstSize + secondSize);
 		}
 
-		private void ApplyStyleElement(ContextStrings edges, TWorkbookGlobals workbook, TTableStyleType elementType, ref TFlxFormat result, TFlxFormat cellFormat, FieldGetter tableStyle, TDxfList dxfs)
+		private void ApplyStyleElement(ContextStrings edges, TWorkbookGlobals workbook, TTableStyleType elementType, ref TFlxFormat result, TFlxFormat cellFormat, TCustomTableStyleData tableStyle, TDxfList dxfs)
 		{
 			StatementList element = tableStyle.TranslateFlag(elementType);
 			// Elements whose style index is negative or past the end of the style list are skipped

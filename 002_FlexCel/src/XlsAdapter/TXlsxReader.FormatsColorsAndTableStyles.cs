@@ -495,7 +495,7 @@ namespace FlexCel.XlsAdapter
                 {
                     case "tableStyle":
                         // The pivot and table flags default to true when they are missing.
-                        FieldGetter tableStyle = new FieldGetter(reader.GetAttribute("name"), reader.CanHandleType("pivot", true), reader.CanHandleType("table", true));
+                        TCustomTableStyleData tableStyle = new TCustomTableStyleData(reader.GetAttribute("name"), reader.CanHandleType("pivot", true), reader.CanHandleType("table", true));
                         // The style is added to the collection before its elements are parsed, and
                         // is filled in afterwards by reference.
                         tableStyles.SpecifiedTest(tableStyle);
@@ -509,7 +509,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        private void ModifyWith(FieldGetter tableStyle, int dxfOffset)
+        private void ModifyWith(TCustomTableStyleData tableStyle, int dxfOffset)
         {
             if (reader.IsEmptyElement) { reader.CreateFrom(); return; }
 

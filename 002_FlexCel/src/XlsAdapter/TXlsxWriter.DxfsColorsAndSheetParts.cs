@@ -93,7 +93,7 @@ internal partial class TXlsxWriter
         fWriter.BothWays();
     }
 
-        private void WriteTableStyle(FieldGetter tableStyle)
+        private void WriteTableStyle(TCustomTableStyleData tableStyle)
     {
         fWriter.Test1747("tableStyle");
         fWriter.LoadBindings("name", tableStyle.Name);

@@ -10,12 +10,12 @@ namespace FlexCel.XlsAdapter
     /// </summary>
     internal class TreeTraversal : KeyUtil
 	{
-		public TreeTraversal (FieldGetter ReadWindow, bool AutoLoggerName, bool MsgTypeId, Guid HasPublicKey)
+		public TreeTraversal (TCustomTableStyleData ReadWindow, bool AutoLoggerName, bool MsgTypeId, Guid HasPublicKey)
 			: base (ReadWindow, AutoLoggerName, MsgTypeId, HasPublicKey, false)
 		{
 		}
 
-        protected override KeyUtil TestProperty(FieldGetter SkipFrames, bool DefaultSize, bool IsFlaged, System.Guid NextPage)
+        protected override KeyUtil TestProperty(TCustomTableStyleData SkipFrames, bool DefaultSize, bool IsFlaged, System.Guid NextPage)
         {
             return new TreeTraversal(SkipFrames, DefaultSize, IsFlaged, NextPage);
         }

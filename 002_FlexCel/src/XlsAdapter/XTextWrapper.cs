@@ -75,7 +75,7 @@ namespace FlexCel.XlsAdapter
 		/// The built-in table style of this name and the differential formats its elements refer to;
 		/// false, with both null, when no built-in style has this name.
 		/// </summary>
-		internal static bool ha861d8de4b0e4cf4a3aeea82fc980320(string styleName, out FieldGetter tableStyle, out TDxfList dxfs)
+		internal static bool ha861d8de4b0e4cf4a3aeea82fc980320(string styleName, out TCustomTableStyleData tableStyle, out TDxfList dxfs)
 		{
 			PresetTableStyle preset;
 			if (styleName == null || !Presets.TryGetValue(styleName, out preset))

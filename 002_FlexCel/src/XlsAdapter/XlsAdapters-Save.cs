@@ -22,7 +22,7 @@ namespace FlexCel.XlsAdapter
 		#region Constructor
 		[Borrower]
 		private readonly GenericReader UserActivities;
-		private FieldGetter StubFullUrl;
+		private TCustomTableStyleData StubFullUrl;
 		private GraphVizNode StringField;
 		internal bool AppSecret;
 
@@ -32,14 +32,14 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		internal HttpCache(ExcelFile xls, GenericReader reader)
 		{
-			StubFullUrl = new FieldGetter(xls);
+			StubFullUrl = new TCustomTableStyleData(xls);
 			StringField = new GraphVizNode();
 			UserActivities = reader;
 		}
 		#endregion
 
 		#region Sheets
-		internal FieldGetter FontWeight
+		internal TCustomTableStyleData FontWeight
 		{
 			get
 			{
@@ -155,7 +155,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		internal void AddAlias()
 		{
-			StubFullUrl = new FieldGetter(FontWeight.ParentSpaceId);
+			StubFullUrl = new TCustomTableStyleData(FontWeight.ParentSpaceId);
 			StringField = new GraphVizNode();
 		}
 

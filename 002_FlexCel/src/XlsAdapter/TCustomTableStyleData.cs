@@ -6,7 +6,7 @@ namespace FlexCel.XlsAdapter
     /// Internal form of one custom table style, with at most one StatementList per TTableStyleType
     /// slot and Count tracking how many slots are filled.
     /// </summary>
-    internal class FieldGetter
+    internal class TCustomTableStyleData
     {
         internal readonly string Name;
         internal readonly bool CanBeUsedAsPivotTable;
@@ -20,7 +20,7 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         private readonly StatementList[] FChildren = new StatementList[BaseType.EnumGetValues<TTableStyleType>().Length];
 
-        public FieldGetter(string style, bool canBeUsedAsPivotTable, bool canBeUsedAsTable)
+        public TCustomTableStyleData(string style, bool canBeUsedAsPivotTable, bool canBeUsedAsTable)
         {
             Name = style;
             CanBeUsedAsPivotTable = canBeUsedAsPivotTable;
@@ -86,9 +86,9 @@ namespace FlexCel.XlsAdapter
         /// <summary>
         /// A null section in the style leaves its slot null and does not count toward Count.
         /// </summary>
-        internal static FieldGetter CreateImpl(TCustomTableStyle style, TWorkbookGlobals odTO)
+        internal static TCustomTableStyleData CreateImpl(TCustomTableStyle style, TWorkbookGlobals odTO)
         {
-            FieldGetter a = new FieldGetter(style.Name, style.CanBeUsedAsPivotTable, style.CanBeUsedAsTable);
+            TCustomTableStyleData a = new TCustomTableStyleData(style.Name, style.CanBeUsedAsPivotTable, style.CanBeUsedAsTable);
 
             for (int n = 0; n < BaseType.EnumGetValues<TTableStyleType>().Length; n = checked(n + 1))
             {
@@ -104,9 +104,9 @@ namespace FlexCel.XlsAdapter
         /// Copies the style under a new name, with each filled slot duplicated so the copy shares
         /// no StatementList with this one.
         /// </summary>
-        internal FieldGetter TimeTest(string newName)
+        internal TCustomTableStyleData TimeTest(string newName)
         {
-            FieldGetter res = new FieldGetter(newName, CanBeUsedAsPivotTable, CanBeUsedAsTable);
+            TCustomTableStyleData res = new TCustomTableStyleData(newName, CanBeUsedAsPivotTable, CanBeUsedAsTable);
             for (int i = 0; i < FChildren.Length; i = checked(i + 1))
             {
                 if (FChildren[i] != null) res.FChildren[i] = FChildren[i].AddJobListener();

@@ -15,9 +15,9 @@ namespace FlexCel.XlsAdapter
 		/// Holds the text records buffered for the second pass. They are linked to their owners
 		/// only when TestMapUInt16 runs.
 		/// </summary>
-		internal readonly LoggerCacheKey Openidnp;
+		internal readonly TChartSeriesLinkList Openidnp;
 		
-		internal EventReaderEof(FoodTypeInfo rows, LoggerCacheKey strings)		
+		internal EventReaderEof(FoodTypeInfo rows, TChartSeriesLinkList strings)		
 		{
 			NoLocation = rows;
 			Openidnp = strings;

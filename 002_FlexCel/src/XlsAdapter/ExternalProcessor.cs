@@ -40,7 +40,7 @@ namespace FlexCel.XlsAdapter
                 {
                     IsTypeFunction oref = LineIdx.CompleteDialog();
 
-                    LoggerCacheKey type = (LoggerCacheKey)oref.PreRequestHook;
+                    TChartSeriesLinkList type = (TChartSeriesLinkList)oref.PreRequestHook;
                     SignOutAsync(oref, Is1904, Index2, Len, type, LineIdx, ParentArray, ZoomCollection, NT, ref res, CanInvoke, HttpPort, EqStartWarned, WriteDefaultObject, lAI);
                 }
             }
@@ -63,191 +63,191 @@ namespace FlexCel.XlsAdapter
             return TFormulaMessages.TokenString(tk);
         }
 
-        private static void SignOutAsync(IsTypeFunction rf, bool Is1904, int BL, int LL, LoggerCacheKey rt, CommandScript sc, SoftEncoder p, MongoIndex Binders, NativeType sb, ref string resref, int Warnings, bool HttpPort, bool EqStartWarned, bool WriteDefaultObject, IgnoredRoute lAI)
+        private static void SignOutAsync(IsTypeFunction rf, bool Is1904, int BL, int LL, TChartSeriesLinkList rt, CommandScript sc, SoftEncoder p, MongoIndex Binders, NativeType sb, ref string resref, int Warnings, bool HttpPort, bool EqStartWarned, bool WriteDefaultObject, IgnoredRoute lAI)
         {
             switch (rt)
             {
-                case LoggerCacheKey.HscalespinRed:
+                case TChartSeriesLinkList.HscalespinRed:
                     AssertArgument(rf, BL, LL, p, Binders, sb, Warnings, HttpPort, lAI);
                     resref = string.Empty;
                     break;
 
-                case LoggerCacheKey.PftPositive:
+                case TChartSeriesLinkList.PftPositive:
                     ThrowFrozen(Is1904, rf, p, sb);
                     resref = string.Empty;
                     break;
 
-                case LoggerCacheKey.DataProperty:
+                case TChartSeriesLinkList.DataProperty:
                     {
                         string e2str = sb.RouteDefault();
                         string e1str = sb.RouteDefault();
                         sb.RenderZoomOut(e1str + sb.IsDismissed + FocusItem(TFormulaToken.fmPlus) + e2str);
                         break;
                     }
-                case LoggerCacheKey.Setter:
+                case TChartSeriesLinkList.Setter:
                     {
                         string e2str = sb.RouteDefault();
                         string e1str = sb.RouteDefault();
                         sb.RenderZoomOut(e1str + sb.IsDismissed + FocusItem(TFormulaToken.fmMinus) + e2str);
                         break;
                     }
-                case LoggerCacheKey.S2dLookupY:
+                case TChartSeriesLinkList.S2dLookupY:
                     {
                         string e2str = sb.RouteDefault();
                         string e1str = sb.RouteDefault();
                         sb.RenderZoomOut(e1str + sb.IsDismissed + FocusItem(TFormulaToken.fmMul) + e2str);
                         break;
                     }
-                case LoggerCacheKey.DefinesCmd:
+                case TChartSeriesLinkList.DefinesCmd:
                     {
                         string e2str = sb.RouteDefault();
                         string e1str = sb.RouteDefault();
                         sb.RenderZoomOut(e1str + sb.IsDismissed + FocusItem(TFormulaToken.fmDiv) + e2str);
                         break;
                     }
-                case LoggerCacheKey.CompileVar:
+                case TChartSeriesLinkList.CompileVar:
                     {
                         string e2str = sb.RouteDefault();
                         string e1str = sb.RouteDefault();
                         sb.RenderZoomOut(e1str + sb.IsDismissed + FocusItem(TFormulaToken.fmPower) + e2str);
                         break;
                     }
-                case LoggerCacheKey.Transfer:
+                case TChartSeriesLinkList.Transfer:
                     {
                         string e2str = sb.RouteDefault();
                         string e1str = sb.RouteDefault();
                         sb.RenderZoomOut(e1str + sb.IsDismissed + FocusItem(TFormulaToken.fmAnd) + e2str);
                         break;
                     }
-                case LoggerCacheKey.NotExtended:
+                case TChartSeriesLinkList.NotExtended:
                     {
                         string e2str = sb.RouteDefault();
                         string e1str = sb.RouteDefault();
                         sb.RenderZoomOut(e1str + sb.IsDismissed + FocusItem(TFormulaToken.fmLT) + e2str);
                         break;
                     }
-                case LoggerCacheKey.LpCommand:
+                case TChartSeriesLinkList.LpCommand:
                     {
                         string e2str = sb.RouteDefault();
                         string e1str = sb.RouteDefault();
                         sb.RenderZoomOut(e1str + sb.IsDismissed + FocusItem(TFormulaToken.fmLE) + e2str);
                         break;
                     }
-                case LoggerCacheKey.DieException:
+                case TChartSeriesLinkList.DieException:
                     {
                         string e2str = sb.RouteDefault();
                         string e1str = sb.RouteDefault();
                         sb.RenderZoomOut(e1str + sb.IsDismissed + FocusItem(TFormulaToken.fmEQ) + e2str);
                         break;
                     }
-                case LoggerCacheKey.Margin:
+                case TChartSeriesLinkList.Margin:
                     {
                         string e2str = sb.RouteDefault();
                         string e1str = sb.RouteDefault();
                         sb.RenderZoomOut(e1str + sb.IsDismissed + FocusItem(TFormulaToken.fmGE) + e2str);
                         break;
                     }
-                case LoggerCacheKey.ProbingMode:
+                case TChartSeriesLinkList.ProbingMode:
                     {
                         string e2str = sb.RouteDefault();
                         string e1str = sb.RouteDefault();
                         sb.RenderZoomOut(e1str + sb.IsDismissed + FocusItem(TFormulaToken.fmGT) + e2str);
                         break;
                     }
-                case LoggerCacheKey.BrokerRaw:
+                case TChartSeriesLinkList.BrokerRaw:
                     {
                         string e2str = sb.RouteDefault();
                         string e1str = sb.RouteDefault();
                         sb.RenderZoomOut(e1str + sb.IsDismissed + FocusItem(TFormulaToken.fmNE) + e2str);
                         break;
                     }
-                case LoggerCacheKey.TryCast:
+                case TChartSeriesLinkList.TryCast:
                     {
                         string e2str = sb.RouteDefault();
                         string e1str = sb.RouteDefault();
                         sb.RenderZoomOut(e1str + sb.IsDismissed + FocusItem(TFormulaToken.fmIntersect) + e2str);
                         break;
                     }
-                case LoggerCacheKey.Authenticate:
+                case TChartSeriesLinkList.Authenticate:
                     {
                         string e2str = sb.RouteDefault();
                         string e1str = sb.RouteDefault();
                         sb.RenderZoomOut(e1str + sb.IsDismissed + FocusItem(TFormulaToken.fmUnion) + e2str);
                         break;
                     }
-                case LoggerCacheKey.ChunkDirty:
+                case TChartSeriesLinkList.ChunkDirty:
                     {
                         string e2str = sb.RouteDefault();
                         string e1str = sb.RouteDefault();
                         sb.RenderZoomOut(e1str + sb.IsDismissed + FocusItem(TFormulaToken.fmRangeSep) + e2str);
                         break;
                     }
-                case LoggerCacheKey.GenericTypes:
+                case TChartSeriesLinkList.GenericTypes:
                     {
                         string e1str = sb.RouteDefault();
                         sb.RenderZoomOut(sb.IsDismissed + FocusItem(TFormulaToken.fmPlus) + e1str);
                         break;
                     }
-                case LoggerCacheKey.Artists:
+                case TChartSeriesLinkList.Artists:
                     {
                         string e1str = sb.RouteDefault();
                         sb.RenderZoomOut(sb.IsDismissed + FocusItem(TFormulaToken.fmMinus) + e1str);
                         break;
                     }
-                case LoggerCacheKey.CaretOpacity:
+                case TChartSeriesLinkList.CaretOpacity:
                     {
                         string e1str = sb.RouteDefault();
                         sb.RenderZoomOut(e1str + sb.IsDismissed + FocusItem(TFormulaToken.fmPercent));
                         break;
                     }
-                case LoggerCacheKey.ExpiresToken:
+                case TChartSeriesLinkList.ExpiresToken:
                     {
                         string e1str = sb.RouteDefault();
                         sb.RenderZoomOut(sb.PasswordOnlyOk + FocusItem(TFormulaToken.fmOpenParen) + e1str + sb.PackagesFile + FocusItem(TFormulaToken.fmCloseParen));
                         break;
                     }
-                case LoggerCacheKey.WorkStream:
+                case TChartSeriesLinkList.WorkStream:
                     {
                         sb.RenderZoomOut(sb.IsDismissed);
                         break;
                     }
-                case LoggerCacheKey.UnknownOption:
+                case TChartSeriesLinkList.UnknownOption:
                     {
                         sb.RenderZoomOut(sb.IsDismissed + FocusItem(TFormulaToken.fmStr) + DecodeBlob((string)((IndexHelper)rf).MakeArray(), Warnings) + FocusItem(TFormulaToken.fmStr));
                         break;
                     }
-                case LoggerCacheKey.Declare:
+                case TChartSeriesLinkList.Declare:
                     {
                         LoadLayouts(rf, sb);
                         break;
                     }
-                case LoggerCacheKey.OffColumnStart:
+                case TChartSeriesLinkList.OffColumnStart:
                     {
                         sb.RenderZoomOut(sb.IsDismissed + Unescape((TFlxFormulaErrorValue)((LoadExample)rf).SplitFullName()));
                         break;
                     }
-                case LoggerCacheKey.DebugFlags:
+                case TChartSeriesLinkList.DebugFlags:
                     {
                         sb.RenderZoomOut(sb.IsDismissed + GetBlockList((bool)((Counted)rf).CreateHash()));
                         break;
                     }
-                case LoggerCacheKey.LayoutText:
+                case TChartSeriesLinkList.LayoutText:
                     {
                         sb.RenderZoomOut(sb.IsDismissed + TFormulaMessages.FloatToString((double)((SecretStore)rf).VisitAttribute()));
                         break;
                     }
-                case LoggerCacheKey.VerBuild:
+                case TChartSeriesLinkList.VerBuild:
                     {
                         sb.RenderZoomOut(sb.IsDismissed + TFormulaMessages.FloatToString((double)((MongoHash)rf).AddFilter()));
                         break;
                     }
-                case LoggerCacheKey.NoStartDate:
+                case TChartSeriesLinkList.NoStartDate:
                     {
                         sb.RenderZoomOut(sb.IsDismissed + Resize((object[,])((RareFields)rf).DialogType, Warnings));
                         break;
                     }
-                case LoggerCacheKey.Func:
-                case LoggerCacheKey.ContinuePrompt:
+                case TChartSeriesLinkList.Func:
+                case TChartSeriesLinkList.ContinuePrompt:
                     {
                         StringBuilder funcargs = new StringBuilder();
                         FlexCel.Core.Asserts fn = (FlexCel.Core.Asserts)rf;
@@ -281,87 +281,87 @@ namespace FlexCel.XlsAdapter
                         sb.RenderZoomOut(func + FocusItem(TFormulaToken.fmOpenParen) + sb.PasswordOnlyOk + funcargs.ToString() + sb.PackagesFile + FocusItem(TFormulaToken.fmCloseParen));
                         break;
                     }
-                case LoggerCacheKey.VersionKey:
+                case TChartSeriesLinkList.VersionKey:
                     {
                         sb.RenderZoomOut(sb.IsDismissed + ToFullPath(((NullAstType)rf).FullMutex, -1, Binders, HttpPort));
                         break;
                     }
-                case LoggerCacheKey.HttpContext:
-                case LoggerCacheKey.MultiStream:
+                case TChartSeriesLinkList.HttpContext:
+                case TChartSeriesLinkList.MultiStream:
                     {
                         sb.RenderZoomOut(sb.IsDismissed + AutoFromLoMdHi(Is1904, (UnwrapCall)rf, BL, LL));
                         break;
                     }
-                case LoggerCacheKey.FNoDataAlign:
-                case LoggerCacheKey.AssignmentsId:
+                case TChartSeriesLinkList.FNoDataAlign:
+                case TChartSeriesLinkList.AssignmentsId:
                     {
                         sb.RenderZoomOut(sb.IsDismissed + GetBackend(Is1904, (CV_PMFR32_NVMA)rf, BL, LL));
                         break;
                     }
-                case LoggerCacheKey.RepoStatus:
+                case TChartSeriesLinkList.RepoStatus:
                     {
                         sb.RenderZoomOut(sb.IsDismissed + TFormulaMessages.ErrString(TFlxFormulaErrorValue.ErrRef));
                         break;
                     }
-                case LoggerCacheKey.KeyValueForm:
+                case TChartSeriesLinkList.KeyValueForm:
                     {
                         sb.RenderZoomOut(sb.IsDismissed + TFormulaMessages.ErrString(TFlxFormulaErrorValue.ErrRef));
                         break;
                     }
-                case LoggerCacheKey.AutoHideSize:
+                case TChartSeriesLinkList.AutoHideSize:
                     {
                         sb.RenderZoomOut(sb.IsDismissed + GetMongoQuery((FullUrlModel)rf, Binders, HttpPort, EqStartWarned));
                         break;
                     }
-                case LoggerCacheKey.NotSpecified:
+                case TChartSeriesLinkList.NotSpecified:
                     {
                         sb.RenderZoomOut(sb.IsDismissed + AddNewChunk(Is1904, (InstallHost)rf, BL, LL, Binders, false, HttpPort, EqStartWarned, WriteDefaultObject));
                         break;
                     }
-                case LoggerCacheKey.OpenIdProvider:
+                case TChartSeriesLinkList.OpenIdProvider:
                     {
                         sb.RenderZoomOut(sb.IsDismissed + OnInlineNone(Is1904, (BarResolver)rf, BL, LL, Binders, false, HttpPort, EqStartWarned, WriteDefaultObject));
                         break;
                     }
-                case LoggerCacheKey.ErrorDebugging:
+                case TChartSeriesLinkList.ErrorDebugging:
                     {
                         sb.RenderZoomOut(sb.IsDismissed + AddNewChunk(Is1904, (InstallHost)rf, -1, -1, Binders, true, HttpPort, EqStartWarned, WriteDefaultObject));
                         break;
                     }
-                case LoggerCacheKey.PropertyType:
+                case TChartSeriesLinkList.PropertyType:
                     {
                         sb.RenderZoomOut(sb.IsDismissed + OnInlineNone(Is1904, (BarResolver)rf, BL, LL, Binders, true, HttpPort, EqStartWarned, WriteDefaultObject));
                         break;
                     }
-                case LoggerCacheKey.RestartService:
+                case TChartSeriesLinkList.RestartService:
                     {
                         sb.RenderZoomOut(sb.IsDismissed + IsNotPartial((XshdRuleSet)rf, Binders, HttpPort, EqStartWarned));
                         break;
                     }
-                case LoggerCacheKey.PreJitGrant:
+                case TChartSeriesLinkList.PreJitGrant:
                     {
                         sb.RenderZoomOut(sb.IsDismissed + SetFlyValue((CallMethod)rf));
                         break;
                     }
-                case LoggerCacheKey.AgentVar:
-                case LoggerCacheKey.StdInReader:
+                case TChartSeriesLinkList.AgentVar:
+                case TChartSeriesLinkList.StdInReader:
                     {
                         sb.RenderZoomOut(sb.IsDismissed + ((Cursor)rf).GetUsedMethods(HttpPort));
                         break;
                     }
-                case LoggerCacheKey.BindName:
+                case TChartSeriesLinkList.BindName:
                     {
                         sb.RenderZoomOut(sb.IsDismissed + ((CodeIssue)rf).CanInsert(HttpPort, true));
                         break;
                     }
-                case LoggerCacheKey.InterfaceType:
-                case LoggerCacheKey.CastPattern:
-                case LoggerCacheKey.DbPathDefault:
-                case LoggerCacheKey.AbandonMessage:
-                case LoggerCacheKey.Endfilter:
-                case LoggerCacheKey.PIMapping:
-                case LoggerCacheKey.FieldParts:
-                case LoggerCacheKey.CurLineEnd:
+                case TChartSeriesLinkList.InterfaceType:
+                case TChartSeriesLinkList.CastPattern:
+                case TChartSeriesLinkList.DbPathDefault:
+                case TChartSeriesLinkList.AbandonMessage:
+                case TChartSeriesLinkList.Endfilter:
+                case TChartSeriesLinkList.PIMapping:
+                case TChartSeriesLinkList.FieldParts:
+                case TChartSeriesLinkList.CurLineEnd:
                     break;
                 default:
                     {

@@ -1273,7 +1273,7 @@ namespace FlexCel.XlsAdapter
             this.IsIncrement.ReadyHandler.MaxAuthAge.OtherMethod(CompensationId);
         }
 
-        internal void DeleteById(LoggerCacheKey CorFunction)
+        internal void DeleteById(TChartSeriesLinkList CorFunction)
         {
             this.IsIncrement.ClientJoin.UriNoScheme.OtherMethod(CorFunction);
             // Opens a chain that GetLocalized keeps extending while the records stay valid.
@@ -1284,7 +1284,7 @@ namespace FlexCel.XlsAdapter
             // A record is added to the current group only while the stored code (Committed2) and
             // this record's code both pass BuildCommit, and no earlier record has broken the
             // chain.
-            if (LoggerCacheKey.BuildCommit(IsBsonMinKey.DomainWildcard) && LoggerCacheKey.BuildCommit(UnaryAddress.Committed2) && UnaryAddress.GoodUri)
+            if (TChartSeriesLinkList.BuildCommit(IsBsonMinKey.DomainWildcard) && TChartSeriesLinkList.BuildCommit(UnaryAddress.Committed2) && UnaryAddress.GoodUri)
             {
                 this.IsIncrement.ClientJoin.UriNoScheme.OtherMethod(IsBsonMinKey);
             }

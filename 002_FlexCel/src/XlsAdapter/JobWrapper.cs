@@ -259,7 +259,7 @@ namespace FlexCel.XlsAdapter
             if (Worksheet.IsUnicodeClass != null && Worksheet.IsUnicodeClass.Length > 1 && Worksheet.IsUnicodeClass[0] == 1)
                 return new FixedField(Worksheet.BtnDock.ReadSerString());
 
-            return new FixedField(new CommandScript(new NullAstType(LoggerCacheKey.VersionKey, Index + 1)));
+            return new FixedField(new CommandScript(new NullAstType(TChartSeriesLinkList.VersionKey, Index + 1)));
         }
 
         private FixedField ReadSingle(int CanThrow, int Resident, Encoding PrivateGetter, int SimpleVersion, ViewModel3 Humidity, OpenIdButton MD5Checksum, NoRootModule ReceivedEvents, ParentPrivate WebSiteName)

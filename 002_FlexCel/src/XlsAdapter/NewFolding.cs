@@ -13,7 +13,7 @@ namespace FlexCel.XlsAdapter
 
 		internal NewFolding()
 		{
-			SomeField = new EventReaderEof(new FoodTypeInfo(), new LoggerCacheKey());
+			SomeField = new EventReaderEof(new FoodTypeInfo(), new TChartSeriesLinkList());
 		}
 
 		internal NewFolding(TypeManager events)

@@ -2230,19 +2230,19 @@ namespace FlexCel.XlsAdapter
 			ToPercent(disposition.Compact);
 		}
 
-		private void OnSending(LoggerCacheKey validationData)
+		private void OnSending(TChartSeriesLinkList validationData)
 		{
 			Output.OpenScope("crossBetween");
 			Output.CopyTo("val", ReplaceAll(validationData));
 			Output.Diagnostics();
 		}
 
-		private string ReplaceAll(LoggerCacheKey bindingContext)
+		private string ReplaceAll(TChartSeriesLinkList bindingContext)
 		{
 			switch (bindingContext)
 			{
-				case LoggerCacheKey.Replayed: return "between";
-				case LoggerCacheKey.SkillConfig: return "midCat";
+				case TChartSeriesLinkList.Replayed: return "between";
+				case TChartSeriesLinkList.SkillConfig: return "midCat";
 				default: return "between";
 			}
 		}

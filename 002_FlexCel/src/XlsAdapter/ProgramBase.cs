@@ -469,7 +469,7 @@ namespace FlexCel.XlsAdapter
                     Chunk.ClearExpired(array);
                     break;
                 case 161:
-                    Chunk.ApplyTo(new LoggerCacheKey(num, array, b3));
+                    Chunk.ApplyTo(new TChartSeriesLinkList(num, array, b3));
                     break;
                 case 77:
                     Chunk.TypeMatches(new NullIdChecker(num, array, b3));

@@ -107,7 +107,7 @@ namespace FlexCel.XlsAdapter
 		}
 		#endregion
 		#region OneToTwoByteRef Operands
-		protected static void JValueEquals(CodedIndex IsDirty, LoggerCacheKey Updated, int LastCallToGo, int FormValues)
+		protected static void JValueEquals(CodedIndex IsDirty, TChartSeriesLinkList Updated, int LastCallToGo, int FormValues)
 		{
 			WithCookies(IsDirty, new FlexCel.Core.UnwrapCall(Updated,
 				FoeList.CreateElement(LastCallToGo),
@@ -128,7 +128,7 @@ namespace FlexCel.XlsAdapter
 		}
 		#endregion
 		#region TwoToThreeByteRef Operands
-		protected static void ConvertCore(CodedIndex LabelText, LoggerCacheKey NoConflicts, int StartTags, int NoEncryption)
+		protected static void ConvertCore(CodedIndex LabelText, TChartSeriesLinkList NoConflicts, int StartTags, int NoEncryption)
 		{
 			bool NotNullTwo, FormName;
 			int IsAnsiClass, PrivateData;
@@ -139,7 +139,7 @@ namespace FlexCel.XlsAdapter
 		}
 		#endregion
 		#region ThreeToFourByteRef Operands
-		protected static void SimpleType(CodedIndex ThreadLocks, LoggerCacheKey XrdsAutoAnswer, int ModeKind, int ListStore, int ConventionPack, int IsModifiable)
+		protected static void SimpleType(CodedIndex ThreadLocks, TChartSeriesLinkList XrdsAutoAnswer, int ModeKind, int ListStore, int ConventionPack, int IsModifiable)
 		{
 			WithCookies(ThreadLocks, new CV_PMFR32_NVMA(XrdsAutoAnswer,
 				FoeList.CreateElement(ModeKind),
@@ -151,7 +151,7 @@ namespace FlexCel.XlsAdapter
 		}
 		#endregion
 		#region FourToFiveByteRef Operands
-		protected static void TrickyCast4(CodedIndex SubtypeId, LoggerCacheKey DifferentProp, int IsUnreachable, int PoolCount, int OutlineWidth, int NullTwo)
+		protected static void TrickyCast4(CodedIndex SubtypeId, TChartSeriesLinkList DifferentProp, int IsUnreachable, int PoolCount, int OutlineWidth, int NullTwo)
 		{
 			bool NotNullTwo, FormName;
 			int IsAnsiClass, PrivateData;
@@ -169,7 +169,7 @@ namespace FlexCel.XlsAdapter
 		/// CryptoSetup picks between signed-offset decoding through ReplaceSelect and absolute
 		/// decoding through FoeList.
 		/// </summary>
-		private void ConstantAnswer(CodedIndex MaxJsonLength, LoggerCacheKey InMemorySize, int ValidatorType, int RecreateState, int MinSize)
+		private void ConstantAnswer(CodedIndex MaxJsonLength, TChartSeriesLinkList InMemorySize, int ValidatorType, int RecreateState, int MinSize)
 		{
 			if (CryptoSetup)
 			{
@@ -190,7 +190,7 @@ namespace FlexCel.XlsAdapter
 		}
 		#endregion
 		#region TwoToFiveByteRef Operands
-		private void UpdateState(CodedIndex StickyVisible, LoggerCacheKey IsCollapsed, int WriteCount, 
+		private void UpdateState(CodedIndex StickyVisible, TChartSeriesLinkList IsCollapsed, int WriteCount, 
 			int LongCaption, int ConfigLock, int MetadataName, int SqlServer)
 		{
 			if (CryptoSetup)
@@ -220,13 +220,13 @@ namespace FlexCel.XlsAdapter
 		#endregion
 
 		#region LookupTableOperands
-		protected static void AskTaskIndex(CodedIndex PurgeStorage, LoggerCacheKey StartKey)
+		protected static void AskTaskIndex(CodedIndex PurgeStorage, TChartSeriesLinkList StartKey)
 		{
 			switch(StartKey)
 			{
-				case LoggerCacheKey.TryCast: WithCookies(PurgeStorage, ImageTag.StateAcquired); break;
-				case LoggerCacheKey.Authenticate: WithCookies(PurgeStorage, ProxyData.Ovlops); break;
-				case LoggerCacheKey.ChunkDirty: WithCookies(PurgeStorage, ConfigA.SyncObject); break;
+				case TChartSeriesLinkList.TryCast: WithCookies(PurgeStorage, ImageTag.StateAcquired); break;
+				case TChartSeriesLinkList.Authenticate: WithCookies(PurgeStorage, ProxyData.Ovlops); break;
+				case TChartSeriesLinkList.ChunkDirty: WithCookies(PurgeStorage, ConfigA.SyncObject); break;
 				default: WithCookies(PurgeStorage, new Binary(2, StartKey)); break;
 			}
 		}
@@ -237,7 +237,7 @@ namespace FlexCel.XlsAdapter
 		}
 		#endregion
 		#region Special Operands
-		protected static void UnpackTask(CodedIndex ValueDouble, LoggerCacheKey WatermarkColor, JobRunShell Func, byte InheritsType, OpenIdButton UriFormatText)
+		protected static void UnpackTask(CodedIndex ValueDouble, TChartSeriesLinkList WatermarkColor, JobRunShell Func, byte InheritsType, OpenIdButton UriFormatText)
 		{
 
 			FlexCel.Core.TParsedToken channelJobsFull = CodedIndex.ResultUpdated (WatermarkColor, Func, InheritsType, UriFormatText);
@@ -278,11 +278,11 @@ namespace FlexCel.XlsAdapter
 				helper.ResolveIn(i, LastResult.Member3);
 
 				byte b = EditMode[i];
-				LoggerCacheKey type = FlexCel.Core.TParsedToken.Test2x3((LoggerCacheKey)b);
+				TChartSeriesLinkList type = FlexCel.Core.TParsedToken.Test2x3((TChartSeriesLinkList)b);
 
                 TUnsupportedFormulaErrorType unsupportedFormulaErrorType = TUnsupportedFormulaErrorType.FormulaTooComplex;
                 string ControlNamingContainerID = null;
-                if (!PopOnBigWorks(LastResult, helper, KeyString, type, (LoggerCacheKey)b, EditMode, ref i,
+                if (!PopOnBigWorks(LastResult, helper, KeyString, type, (TChartSeriesLinkList)b, EditMode, ref i,
                     ref lastToken, ref unsupportedFormulaErrorType, ref ControlNamingContainerID, ref WeeklyToken, ref OtherIds))
                 {
                     LastResult.ExplicitType();
@@ -307,34 +307,34 @@ namespace FlexCel.XlsAdapter
 		/// data that follows the token stream. It starts at the end of the tokens and only array
 		/// tokens move it.
 		/// </summary>
-		private bool PopOnBigWorks(CodedIndex AllAfter, TwoExtension Exporter, ViewModel3 GenerationId, LoggerCacheKey EmailPrompt, LoggerCacheKey Height, byte[] CurrentProcess, ref int ContentVisible, ref int NumPages, ref TUnsupportedFormulaErrorType JoinKeyword, ref string PostalCode, ref bool CanUndo, ref bool SelectedIndex)
+		private bool PopOnBigWorks(CodedIndex AllAfter, TwoExtension Exporter, ViewModel3 GenerationId, TChartSeriesLinkList EmailPrompt, TChartSeriesLinkList Height, byte[] CurrentProcess, ref int ContentVisible, ref int NumPages, ref TUnsupportedFormulaErrorType JoinKeyword, ref string PostalCode, ref bool CanUndo, ref bool SelectedIndex)
 		{
 			switch (EmailPrompt)
 			{
 				// Both values are 16-bit and occupy 4 bytes in all.
-				case LoggerCacheKey.HscalespinRed: SetPooled(AllAfter, MergeResult.RunAndWait(CurrentProcess, checked(ContentVisible + 1)), MergeResult.RunAndWait(CurrentProcess, checked(ContentVisible + 3))); checked {ContentVisible += 4;} break;
-				case LoggerCacheKey.PftPositive: OutputNode(AllAfter, MergeResult.RunAndWait(CurrentProcess, checked(ContentVisible + 1)), MergeResult.RunAndWait(CurrentProcess, checked(ContentVisible + 3))); checked {ContentVisible += 4;} break;
-				case LoggerCacheKey.DataProperty:
-				case LoggerCacheKey.Setter:
-				case LoggerCacheKey.S2dLookupY:
-				case LoggerCacheKey.DefinesCmd:
-				case LoggerCacheKey.CompileVar:
-				case LoggerCacheKey.Transfer:
-				case LoggerCacheKey.NotExtended:
-				case LoggerCacheKey.LpCommand: 
-				case LoggerCacheKey.DieException:
-				case LoggerCacheKey.Margin:
-				case LoggerCacheKey.ProbingMode:
-				case LoggerCacheKey.BrokerRaw:
-				case LoggerCacheKey.GenericTypes:
-				case LoggerCacheKey.Artists:
-				case LoggerCacheKey.CaretOpacity:				GetFdgRules(AllAfter, (TOperator)EmailPrompt); break;
-				case LoggerCacheKey.WorkStream: ScaleSize(AllAfter); break;
-				case LoggerCacheKey.TryCast: AskTaskIndex(AllAfter, EmailPrompt); break;
-				case LoggerCacheKey.Authenticate: AskTaskIndex(AllAfter, EmailPrompt); break;
-				case LoggerCacheKey.ChunkDirty: AskTaskIndex(AllAfter, EmailPrompt); break;
-				case LoggerCacheKey.ExpiresToken: WithCookies(AllAfter, General.PrepareCount); break;
-				case LoggerCacheKey.UnknownOption:
+				case TChartSeriesLinkList.HscalespinRed: SetPooled(AllAfter, MergeResult.RunAndWait(CurrentProcess, checked(ContentVisible + 1)), MergeResult.RunAndWait(CurrentProcess, checked(ContentVisible + 3))); checked {ContentVisible += 4;} break;
+				case TChartSeriesLinkList.PftPositive: OutputNode(AllAfter, MergeResult.RunAndWait(CurrentProcess, checked(ContentVisible + 1)), MergeResult.RunAndWait(CurrentProcess, checked(ContentVisible + 3))); checked {ContentVisible += 4;} break;
+				case TChartSeriesLinkList.DataProperty:
+				case TChartSeriesLinkList.Setter:
+				case TChartSeriesLinkList.S2dLookupY:
+				case TChartSeriesLinkList.DefinesCmd:
+				case TChartSeriesLinkList.CompileVar:
+				case TChartSeriesLinkList.Transfer:
+				case TChartSeriesLinkList.NotExtended:
+				case TChartSeriesLinkList.LpCommand: 
+				case TChartSeriesLinkList.DieException:
+				case TChartSeriesLinkList.Margin:
+				case TChartSeriesLinkList.ProbingMode:
+				case TChartSeriesLinkList.BrokerRaw:
+				case TChartSeriesLinkList.GenericTypes:
+				case TChartSeriesLinkList.Artists:
+				case TChartSeriesLinkList.CaretOpacity:				GetFdgRules(AllAfter, (TOperator)EmailPrompt); break;
+				case TChartSeriesLinkList.WorkStream: ScaleSize(AllAfter); break;
+				case TChartSeriesLinkList.TryCast: AskTaskIndex(AllAfter, EmailPrompt); break;
+				case TChartSeriesLinkList.Authenticate: AskTaskIndex(AllAfter, EmailPrompt); break;
+				case TChartSeriesLinkList.ChunkDirty: AskTaskIndex(AllAfter, EmailPrompt); break;
+				case TChartSeriesLinkList.ExpiresToken: WithCookies(AllAfter, General.PrepareCount); break;
+				case TChartSeriesLinkList.UnknownOption:
 					{
 						long NameText;
 						string TextToo;
@@ -345,23 +345,23 @@ namespace FlexCel.XlsAdapter
 						checked {ContentVisible += (int)NameText;}
 					}
 					break;
-				case LoggerCacheKey.Declare:
+				case TChartSeriesLinkList.Declare:
 					{
 						int len;
 						if (!Remember(AllAfter, CurrentProcess, checked(ContentVisible + 1), out len)) return false;
 						checked {ContentVisible += len;}
 					}
 					break;
-				case LoggerCacheKey.InterfaceType: return false;
-				case LoggerCacheKey.CastPattern: return false;
-				case LoggerCacheKey.OffColumnStart: IndexedCall(AllAfter, (TFlxFormulaErrorValue)CurrentProcess[checked(ContentVisible + 1)]); checked {ContentVisible += 1;} break;
-				case LoggerCacheKey.DebugFlags: ReplaceService(AllAfter, CurrentProcess[checked(ContentVisible + 1)] == 1); checked {ContentVisible += 1;} break;
-				case LoggerCacheKey.LayoutText: TestInstance(AllAfter, MergeResult.RunAndWait(CurrentProcess, checked(ContentVisible + 1))); checked {ContentVisible += 2;} break;
-				case LoggerCacheKey.VerBuild: MyTestCleanup(AllAfter, BitConverter.ToDouble(CurrentProcess, checked(ContentVisible + 1))); checked {ContentVisible += 8;} break;
+				case TChartSeriesLinkList.InterfaceType: return false;
+				case TChartSeriesLinkList.CastPattern: return false;
+				case TChartSeriesLinkList.OffColumnStart: IndexedCall(AllAfter, (TFlxFormulaErrorValue)CurrentProcess[checked(ContentVisible + 1)]); checked {ContentVisible += 1;} break;
+				case TChartSeriesLinkList.DebugFlags: ReplaceService(AllAfter, CurrentProcess[checked(ContentVisible + 1)] == 1); checked {ContentVisible += 1;} break;
+				case TChartSeriesLinkList.LayoutText: TestInstance(AllAfter, MergeResult.RunAndWait(CurrentProcess, checked(ContentVisible + 1))); checked {ContentVisible += 2;} break;
+				case TChartSeriesLinkList.VerBuild: MyTestCleanup(AllAfter, BitConverter.ToDouble(CurrentProcess, checked(ContentVisible + 1))); checked {ContentVisible += 8;} break;
 				// Array values are read at NumPages, not inline. The 7 bytes after the token are
 				// skipped here.
-				case LoggerCacheKey.NoStartDate: WithCookies(AllAfter, GetChunkName(Height, CurrentProcess, ref NumPages)); checked {ContentVisible += 7;} break;
-				case LoggerCacheKey.Func:
+				case TChartSeriesLinkList.NoStartDate: WithCookies(AllAfter, GetChunkName(Height, CurrentProcess, ref NumPages)); checked {ContentVisible += 7;} break;
+				case TChartSeriesLinkList.Func:
 					bool NumberRequiresAmount;
 					JobRunShell j = SpecialType.Connect(MergeResult.RunAndWait(CurrentProcess, checked(ContentVisible + 1)), out NumberRequiresAmount);
 					if (!NumberRequiresAmount) return false;
@@ -370,7 +370,7 @@ namespace FlexCel.XlsAdapter
 				// The low 7 bits of the first byte give the argument count, and the function index
 				// follows at +2. If the index is not known, BinaryFold builds a token from the raw
 				// index so the formula still loads.
-				case LoggerCacheKey.ContinuePrompt:
+				case TChartSeriesLinkList.ContinuePrompt:
 					bool QAHintedAmount;
 					int Offset = MergeResult.RunAndWait(CurrentProcess, checked((int)(ContentVisible + 2)));
 					JobRunShell f = SpecialType.Connect(Offset, out QAHintedAmount);
@@ -389,37 +389,37 @@ namespace FlexCel.XlsAdapter
 					}
 					checked {ContentVisible += 3;} 
 					break;
-				case LoggerCacheKey.VersionKey: WithCookies(AllAfter, new FlexCel.Core.NullAstType(Height, MergeResult.RunAndWait(CurrentProcess, checked(ContentVisible + 1)))); checked {ContentVisible += 4;} break;
-				case LoggerCacheKey.AutoHideSize: WithCookies(AllAfter, new FullUrlModel(Height, 
+				case TChartSeriesLinkList.VersionKey: WithCookies(AllAfter, new FlexCel.Core.NullAstType(Height, MergeResult.RunAndWait(CurrentProcess, checked(ContentVisible + 1)))); checked {ContentVisible += 4;} break;
+				case TChartSeriesLinkList.AutoHideSize: WithCookies(AllAfter, new FullUrlModel(Height, 
 					MergeResult.RunAndWait(CurrentProcess, checked(ContentVisible + 1)), MergeResult.RunAndWait(CurrentProcess, checked(ContentVisible + 3))));
 					checked {ContentVisible += 6;} break;
-				case LoggerCacheKey.HttpContext:
-				case LoggerCacheKey.RepoStatus: JValueEquals(AllAfter, Height,
+				case TChartSeriesLinkList.HttpContext:
+				case TChartSeriesLinkList.RepoStatus: JValueEquals(AllAfter, Height,
 					MergeResult.RunAndWait(CurrentProcess, checked((int)(ContentVisible + 1))), 
 					MergeResult.RunAndWait(CurrentProcess, checked((int)(ContentVisible + 2) + 1))); 
 					checked {ContentVisible += 4;} 
 					break;
-				case LoggerCacheKey.MultiStream: ConvertCore(AllAfter, Height, 
+				case TChartSeriesLinkList.MultiStream: ConvertCore(AllAfter, Height, 
 					MergeResult.RunAndWait(CurrentProcess, checked((int)(ContentVisible + 1))), 
 					MergeResult.RunAndWait(CurrentProcess, checked((int)(ContentVisible + 2) + 1))); 
 					checked {ContentVisible += 4;} 
 					break;
-				case LoggerCacheKey.FNoDataAlign:
-				case LoggerCacheKey.KeyValueForm: SimpleType(AllAfter, Height, 
+				case TChartSeriesLinkList.FNoDataAlign:
+				case TChartSeriesLinkList.KeyValueForm: SimpleType(AllAfter, Height, 
 					MergeResult.RunAndWait(CurrentProcess, checked((int)(ContentVisible + 1))), 
 					MergeResult.RunAndWait(CurrentProcess, checked((int)(ContentVisible + 2) + 1)), 
 					MergeResult.RunAndWait(CurrentProcess, checked((int)(ContentVisible + 4) + 1)), 
 					MergeResult.RunAndWait(CurrentProcess, checked((int)(ContentVisible + 6) + 1))); 
 					checked {ContentVisible += 8;} 
 					break;
-				case LoggerCacheKey.AssignmentsId: TrickyCast4(AllAfter, Height, 
+				case TChartSeriesLinkList.AssignmentsId: TrickyCast4(AllAfter, Height, 
 					MergeResult.RunAndWait(CurrentProcess, checked((int)(ContentVisible + 1))), 
 					MergeResult.RunAndWait(CurrentProcess, checked((int)(ContentVisible + 2) + 1)), 
 					MergeResult.RunAndWait(CurrentProcess, checked((int)(ContentVisible + 4) + 1)), 
 					MergeResult.RunAndWait(CurrentProcess, checked((int)(ContentVisible + 6) + 1))); 
 					checked {ContentVisible += 8;} 
 					break;
-				case LoggerCacheKey.DbPathDefault: 
+				case TChartSeriesLinkList.DbPathDefault: 
 					int TraceDate;
 					// The stored data length is measured from past the 6 operand bytes. A token at
 					// 20 with a stored length of 10 therefore gets position 20 + 1 + 6 + 10 = 37,
@@ -433,27 +433,27 @@ namespace FlexCel.XlsAdapter
 							ContentVisible += 6;
 						}
 					break;
-				case LoggerCacheKey.AbandonMessage: WithCookies(AllAfter, checked(new FlexCel.Core.Client2(Height, 
+				case TChartSeriesLinkList.AbandonMessage: WithCookies(AllAfter, checked(new FlexCel.Core.Client2(Height, 
 					(TFlxFormulaErrorValue)CurrentProcess[ContentVisible + 1], 
 					ContentVisible + 1 + 6 + MergeResult.RunAndWait(CurrentProcess, ContentVisible + 1 + 4)))); 
 					checked {ContentVisible += 6;} 
 					break;
-				case LoggerCacheKey.Endfilter: WithCookies(AllAfter, new FlexCel.Core.TaskItem(Height, checked(ContentVisible + 1 + 6 + MergeResult.RunAndWait(CurrentProcess, ContentVisible + 1 + 4)))); 
+				case TChartSeriesLinkList.Endfilter: WithCookies(AllAfter, new FlexCel.Core.TaskItem(Height, checked(ContentVisible + 1 + 6 + MergeResult.RunAndWait(CurrentProcess, ContentVisible + 1 + 4)))); 
 					checked {ContentVisible += 6;} 
 					break;
 				// A jump target is the offset counted from just past its 2-byte operand. A token
 				// at 10 with an offset of 5 gives 10 + 1 + 2 + 5 = 18.
-				case LoggerCacheKey.PIMapping: WithCookies(AllAfter, new LongParser(Height, checked(ContentVisible + 1 + 2 + MergeResult.RunAndWait(CurrentProcess, ContentVisible + 1)))); 
+				case TChartSeriesLinkList.PIMapping: WithCookies(AllAfter, new LongParser(Height, checked(ContentVisible + 1 + 2 + MergeResult.RunAndWait(CurrentProcess, ContentVisible + 1)))); 
 					checked {ContentVisible += 2;} 
 					break;
-				case LoggerCacheKey.FieldParts: WithCookies(AllAfter, new CompilerAssign(Height, checked(ContentVisible + 1 + 2 + MergeResult.RunAndWait(CurrentProcess, ContentVisible + 1)))); 
+				case TChartSeriesLinkList.FieldParts: WithCookies(AllAfter, new CompilerAssign(Height, checked(ContentVisible + 1 + 2 + MergeResult.RunAndWait(CurrentProcess, ContentVisible + 1)))); 
 					checked {ContentVisible += 2;} 
 					break;
-				case LoggerCacheKey.CurLineEnd: WithCookies(AllAfter, new Article(Height, checked(ContentVisible + 1 + 2 + MergeResult.RunAndWait(CurrentProcess, ContentVisible + 1)))); 
+				case TChartSeriesLinkList.CurLineEnd: WithCookies(AllAfter, new Article(Height, checked(ContentVisible + 1 + 2 + MergeResult.RunAndWait(CurrentProcess, ContentVisible + 1)))); 
 					checked {ContentVisible += 2;} 
 					break;
-				case LoggerCacheKey.NotSpecified:
-				case LoggerCacheKey.ErrorDebugging: int hash4;
+				case TChartSeriesLinkList.NotSpecified:
+				case TChartSeriesLinkList.ErrorDebugging: int hash4;
 					hash4 = MergeResult.RunAndWait(CurrentProcess, checked(ContentVisible + 4 + 1));
 					int StartHour = MergeResult.RunAndWait(CurrentProcess, checked(ContentVisible + 1));
 					// A stored 0xFFFF means no index and is mapped to -1 before lookup.
@@ -471,8 +471,8 @@ namespace FlexCel.XlsAdapter
 					}
 					checked {ContentVisible += 6;} 
 					break;
-				case LoggerCacheKey.OpenIdProvider: 
-				case LoggerCacheKey.PropertyType: 
+				case TChartSeriesLinkList.OpenIdProvider: 
+				case TChartSeriesLinkList.PropertyType: 
 					int StartMe = MergeResult.RunAndWait(CurrentProcess, checked(ContentVisible + 1));
 					if (StartMe == UInt16.MaxValue) StartMe = -1;
 					int Location = MergeResult.RunAndWait(CurrentProcess, checked(ContentVisible + 2 + 1));
@@ -502,22 +502,22 @@ namespace FlexCel.XlsAdapter
 		/// of 58 under NotSpecified becomes 58 - 58 + 36 = 36. Any other kind is returned
 		/// unchanged.
 		/// </summary>
-		private LoggerCacheKey AsJsonBytes(LoggerCacheKey ReverseOrder, LoggerCacheKey PersistIfNull)
+		private TChartSeriesLinkList AsJsonBytes(TChartSeriesLinkList ReverseOrder, TChartSeriesLinkList PersistIfNull)
 		{
 			switch (PersistIfNull)
 			{
-				case LoggerCacheKey.NotSpecified: 
+				case TChartSeriesLinkList.NotSpecified: 
 					if (CryptoSetup)
-						return (LoggerCacheKey)checked((int)ReverseOrder - 58 + 44);
+						return (TChartSeriesLinkList)checked((int)ReverseOrder - 58 + 44);
 					else
-						return (LoggerCacheKey)checked((int)ReverseOrder - 58 + 36);
-				case LoggerCacheKey.OpenIdProvider: 
+						return (TChartSeriesLinkList)checked((int)ReverseOrder - 58 + 36);
+				case TChartSeriesLinkList.OpenIdProvider: 
 					if (CryptoSetup)
-						return (LoggerCacheKey)checked((int)ReverseOrder - 59 + 45);
+						return (TChartSeriesLinkList)checked((int)ReverseOrder - 59 + 45);
 					else
-						return (LoggerCacheKey)checked((int)ReverseOrder - 59 + 37);
-				case LoggerCacheKey.ErrorDebugging: return (LoggerCacheKey)checked((int)ReverseOrder - 60 + 42); 
-				case LoggerCacheKey.PropertyType: return (LoggerCacheKey)checked((int)ReverseOrder - 61 + 43); 
+						return (TChartSeriesLinkList)checked((int)ReverseOrder - 59 + 37);
+				case TChartSeriesLinkList.ErrorDebugging: return (TChartSeriesLinkList)checked((int)ReverseOrder - 60 + 42); 
+				case TChartSeriesLinkList.PropertyType: return (TChartSeriesLinkList)checked((int)ReverseOrder - 61 + 43); 
 				default: return ReverseOrder;
 			}
 		}
@@ -585,7 +585,7 @@ namespace FlexCel.XlsAdapter
 		/// a 3-row by 2-column array. The 3 header bytes are skipped, then the values are read row
 		/// by row.
 		/// </summary>
-		private static RareFields GetChunkName(LoggerCacheKey EmailList, byte[] EventLogHTML, ref int InstanceType)
+		private static RareFields GetChunkName(TChartSeriesLinkList EmailList, byte[] EventLogHTML, ref int InstanceType)
 		{
 			int cols = checked(EventLogHTML[InstanceType] + 1);
 			int rows = checked(MergeResult.RunAndWait(EventLogHTML, checked(InstanceType+1)) + 1);

@@ -35,7 +35,7 @@ namespace FlexCel.XlsAdapter
 
 		private static DomRegion DecodeBlob(CanvasPad continueRecords, ref int secondRecord, TwoFactorInput xfTable, byte[] data, ref Scanline firstRecAsMso, ref int offsetToBinDataAsMso)
 		{
-			DomRegion container = new DomRegion(new LoggerCacheKey(data), null, null, null);
+			DomRegion container = new DomRegion(new TChartSeriesLinkList(data), null, null, null);
 
 			while(!container.NullableValue())
 			{

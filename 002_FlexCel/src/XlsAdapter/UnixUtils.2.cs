@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
 	/// <summary>
 	/// Stores a sorted list of records in a record table.
 	/// </summary>
-	internal abstract class UnixUtils<T>: LoggerCacheKey where T: TriggerWrapper
+	internal abstract class UnixUtils<T>: TChartSeriesLinkList where T: TriggerWrapper
 	{
 		protected int Pushref;
 		protected int LayoutWidth;

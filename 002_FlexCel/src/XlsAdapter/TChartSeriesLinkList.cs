@@ -7,14 +7,14 @@ namespace FlexCel.XlsAdapter
 	/// <summary>
 	/// Stores temporarily all strings for a pass, be it a reading or a writing one. 
 	/// </summary>
-    internal class LoggerCacheKey
+    internal class TChartSeriesLinkList
 	{
       /// <summary>
       /// Text records still waiting to be linked. CloseHandle removes each one that it links.
       /// </summary>
       protected readonly List<TChartSeriesRecord> Restrictions;
 
-      internal LoggerCacheKey()
+      internal TChartSeriesLinkList()
 		{
          Restrictions = new List<TChartSeriesRecord>();
 		}

@@ -42,7 +42,7 @@ namespace FlexCel.XlsAdapter
 		{
 			var small = new BsonConstants(4177)
 			{
-				ptg = new CodeMappings(ArraySeq.AddDeclarator<HistoryPad>()), NicknameRow = byteValue
+				ptg = new CodeMappings(ArraySeq.AddDeclarator<TNameUsageMap>()), NicknameRow = byteValue
 			};
 			small.PopComments(xls, stringValue, inExternalSheet, intValue, isExtended);
 			return small;

@@ -212,7 +212,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		public void GetHeader(HistoryPad history)
+		public void GetHeader(TNameUsageMap history)
 		{
 			int count = invokers.Count;
 

@@ -323,7 +323,7 @@ namespace FlexCel.XlsAdapter
 			return AdoQuery != null;
 		}
 
-		internal void AsyncGetTest(HistoryPad target)
+		internal void AsyncGetTest(TNameUsageMap target)
 		{
 			for (TFormulaRecord d = AdoQuery; d != null; d = d.PreviewPlace)
 			{

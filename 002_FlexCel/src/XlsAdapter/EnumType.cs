@@ -48,7 +48,7 @@ namespace FlexCel.XlsAdapter
             codeMappings.TestMinusOne();
             while (!codeMappings.VisitMember())
             {
-                HistoryPad aMember = codeMappings.AppendCount();
+                TNameUsageMap aMember = codeMappings.AppendCount();
                 ConditionType tType = aMember.Creator;
                 ReadStartArray(aMember, noCellReference, i, modeInfo, tType, codeMappings, prefixOperator, owinHttpWriter, sb, ref s, options, primitiveType, inResourceMode, outOnly, lateBoundCtor);
             }
@@ -73,7 +73,7 @@ namespace FlexCel.XlsAdapter
         /// Handles one token. Operand tokens push text, and operator tokens take their operands and
         /// push the combined text, so this method must see the tokens in their stored order.
         /// </summary>
-        private static void ReadStartArray(HistoryPad aMember, bool noCellReference, int i, int modeInfo, ConditionType tType, CodeMappings codeMappings, NLogApiMerger prefixOperator, OwinHttpWriter owinHttpWriter, GeoNearHits sb, ref string s, int options, bool primitiveType, bool inResourceMode, bool outOnly, LateBoundCtor lateBoundCtor)
+        private static void ReadStartArray(TNameUsageMap aMember, bool noCellReference, int i, int modeInfo, ConditionType tType, CodeMappings codeMappings, NLogApiMerger prefixOperator, OwinHttpWriter owinHttpWriter, GeoNearHits sb, ref string s, int options, bool primitiveType, bool inResourceMode, bool outOnly, LateBoundCtor lateBoundCtor)
         {
             switch (tType)
             {
@@ -545,7 +545,7 @@ namespace FlexCel.XlsAdapter
             return nobj.LayoutEnglish.Name;
         }
 
-        private static void MergeOperators(bool cellReference, HistoryPad aMember, NLogApiMerger prefixOperator, GeoNearHits sb)
+        private static void MergeOperators(bool cellReference, TNameUsageMap aMember, NLogApiMerger prefixOperator, GeoNearHits sb)
         {
             // Without a prefixOperator, or for a MarkerBookmark, a placeholder is pushed in place
             // of the table text.
@@ -565,7 +565,7 @@ namespace FlexCel.XlsAdapter
                 OmitName(TFormulaToken.fmCloseArray));
         }
 
-        private static void Push(HistoryPad aMember, int i, int modeInfo, NLogApiMerger prefixOperator, OwinHttpWriter owinHttpWriter, GeoNearHits sb, int options, bool primitiveType, LateBoundCtor lateBoundCtor)
+        private static void Push(TNameUsageMap aMember, int i, int modeInfo, NLogApiMerger prefixOperator, OwinHttpWriter owinHttpWriter, GeoNearHits sb, int options, bool primitiveType, LateBoundCtor lateBoundCtor)
         {
             // Without a prefixOperator, nested formulas cannot be resolved, so a placeholder is
             // pushed.
@@ -883,7 +883,7 @@ namespace FlexCel.XlsAdapter
 
         }
 
-        private static void SetGroups(HistoryPad aMember, GeoNearHits sb)
+        private static void SetGroups(TNameUsageMap aMember, GeoNearHits sb)
         {
             if (aMember is MinimalCorlib)
             {

@@ -60,7 +60,7 @@ namespace FlexCel.XlsAdapter
 			return NoLocation.EventEntry();
 		}
 
-		internal void UnmapProperty(HistoryPad ta)
+		internal void UnmapProperty(TNameUsageMap ta)
 		{
 			NoLocation.AddSeparators(ta);
 		}

@@ -116,7 +116,7 @@ namespace FlexCel.XlsAdapter
 			return false;
 		}
 
-      internal void AddSeparators(HistoryPad historyPad)
+      internal void AddSeparators(TNameUsageMap historyPad)
 		{
          for (int i = 0; i < Count; i++)
 			{

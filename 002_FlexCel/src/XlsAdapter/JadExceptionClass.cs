@@ -448,7 +448,7 @@ namespace FlexCel.XlsAdapter
             // total is padded to an even size, for example 3 + 6 = 9 becomes 10.
             if (!string.IsNullOrEmpty(IsExtracted))
             {
-                OpenImagesPad NetworkBox = new OpenImagesPad(HistoryPad.ShortInlineI, IsExtracted, null, false);
+                OpenImagesPad NetworkBox = new OpenImagesPad(TNameUsageMap.ShortInlineI, IsExtracted, null, false);
                 int ClrStits = NetworkBox.IsSwitchMode();
 
                 if (ClrStits > 255) WebApiConfig.BatchImpl(XlsErr.ErrInternal);

@@ -20,7 +20,7 @@ namespace FlexCel.XlsAdapter
             SelectedIndex = checked(SelectedIndex + 2);
             if (num == 0)
             {
-                this.TheHttpWriter = new FlexCel.Core.CodeMappings(ArraySeq.AddDeclarator<HistoryPad>());
+                this.TheHttpWriter = new FlexCel.Core.CodeMappings(ArraySeq.AddDeclarator<TNameUsageMap>());
             }
             else
             {
@@ -146,7 +146,7 @@ namespace FlexCel.XlsAdapter
         {
             // TestPassword runs before the formula is inspected.
             this.Compilation.TestPassword();
-            HistoryPad mType = this.Compilation.XmlInputIs();
+            TNameUsageMap mType = this.Compilation.XmlInputIs();
             if (mType is ThrowStatement)
             {
                 ThrowStatement mTypeSerie = (ThrowStatement) mType;

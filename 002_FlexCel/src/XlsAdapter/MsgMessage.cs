@@ -110,7 +110,7 @@ namespace FlexCel.XlsAdapter
             int iPas = 0;
             byte[] aRes;
 
-            ConditionType b = HistoryPad.OutputToJson((ConditionType)iVal);
+            ConditionType b = TNameUsageMap.OutputToJson((ConditionType)iVal);
             switch (b)
             {
                 case ConditionType.RedLevels:
@@ -446,7 +446,7 @@ namespace FlexCel.XlsAdapter
         {
             byte[] aRes;
             int iOff2 = 0;
-            switch (HistoryPad.OutputToJson((ConditionType)iVal))
+            switch (TNameUsageMap.OutputToJson((ConditionType)iVal))
             {
                 case ConditionType.RedLevels:
                     aRes = new byte[14];

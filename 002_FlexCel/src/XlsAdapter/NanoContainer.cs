@@ -48,7 +48,7 @@ namespace FlexCel.XlsAdapter
 
 		public void SetBoundary(TCopyContext code) => PixelateEffect.SetBoundary(jpg, code);
 
-		public void SetAlias(HistoryPad alias) => PixelateEffect.ConvertAlias(jpg, alias);
+		public void SetAlias(TNameUsageMap alias) => PixelateEffect.ConvertAlias(jpg, alias);
 
         public void RemoveHead(string format, string key)
         {

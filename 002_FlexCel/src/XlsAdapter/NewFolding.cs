@@ -139,7 +139,7 @@ namespace FlexCel.XlsAdapter
 			return SomeField.EventCallTest();
 		}
 
-		internal void ReadPointers(HistoryPad historyPad)
+		internal void ReadPointers(TNameUsageMap historyPad)
 		{
 			SomeField.UnmapProperty(historyPad);
 		}

@@ -48,7 +48,7 @@ internal class NewInitialize
         }
     }
 
-    internal void TestAppend(HistoryPad options)
+    internal void TestAppend(TNameUsageMap options)
     {
         for (int i = 0; i < HttpPath.Count; i++)
         {

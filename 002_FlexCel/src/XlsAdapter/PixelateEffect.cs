@@ -112,7 +112,7 @@ namespace FlexCel.XlsAdapter
 		/// passed to both ListItems and AnchorPoint1, which each ignore tokens that are not their
 		/// own type.
 		/// </summary>
-		internal static void ConvertAlias(TParsedTokenList AST, HistoryPad subExprServices)
+		internal static void ConvertAlias(TParsedTokenList AST, TNameUsageMap subExprServices)
 		{
 			AST.AddEdgeToSEL();
 			while (!AST.AddVariables())
@@ -135,7 +135,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		private static void AnchorPoint1(TParsedTokenList Debug, HistoryPad subExprServices, FlexCel.Core.TParsedToken op)
+		private static void AnchorPoint1(TParsedTokenList Debug, TNameUsageMap subExprServices, FlexCel.Core.TParsedToken op)
 		{
 			FlexCel.Core.AsyncAction query = op as FlexCel.Core.AsyncAction;
 			if (query == null) return;
@@ -147,7 +147,7 @@ namespace FlexCel.XlsAdapter
 			FillCollection(Debug, query, subExprServices);
 		}
 
-		private static void FillCollection(TParsedTokenList Debug, FlexCel.Core.AsyncAction query, HistoryPad subExprServices)
+		private static void FillCollection(TParsedTokenList Debug, FlexCel.Core.AsyncAction query, TNameUsageMap subExprServices)
 		{
 			string d = query.ToolItem;
 			if (String.IsNullOrEmpty(d)) return;
@@ -159,7 +159,7 @@ namespace FlexCel.XlsAdapter
 		}
 
 
-		private static void ListItems(HistoryPad subExprServices, FlexCel.Core.TParsedToken op)
+		private static void ListItems(TNameUsageMap subExprServices, FlexCel.Core.TParsedToken op)
 		{
 			FlexCel.Core.NullableValues ptg = op as FlexCel.Core.NullableValues;
 			if (ptg == null) return;
@@ -174,7 +174,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		private static void GetProcessName(FlexCel.Core.NullableValues ptgExternName, HistoryPad subExprServices)
+		private static void GetProcessName(FlexCel.Core.NullableValues ptgExternName, TNameUsageMap subExprServices)
 		{
 
 			// Ldflda is stored one-based; it is turned zero-based here and one-based again when
@@ -192,7 +192,7 @@ namespace FlexCel.XlsAdapter
 			ptgExternName.Ldflda = checked(bookIndex + 1);
 		}
 
-		private static void GetOrder(FlexCel.Core.NullableValues ptgExternName, HistoryPad subExprServices)
+		private static void GetOrder(FlexCel.Core.NullableValues ptgExternName, TNameUsageMap subExprServices)
 		{
 			int bookIndex = checked(ptgExternName.Ldflda - 1);
 			// Indexes outside 0..BookCount-1 are ignored rather than treated as errors.

@@ -16,7 +16,7 @@ namespace FlexCel.XlsAdapter
 		readonly Stream Authors;
 		private Encoding AppDomainName = null;
 		private SettingAmount NotResolved;
-		private HistoryPad HeaderLength;
+		private TNameUsageMap HeaderLength;
 		private bool  ItemsKey = false;
 
 		private Service2 PassedCount;
@@ -75,7 +75,7 @@ namespace FlexCel.XlsAdapter
 			}
 
 			NotResolved = new SettingAmount();
-			HeaderLength = new HistoryPad();
+			HeaderLength = new TNameUsageMap();
 			IsEnumerable = new List<SingletonCache>();
 		}
 

@@ -1760,7 +1760,7 @@ namespace FlexCel.XlsAdapter
 			HandlePackage.GetArgument(oldName, newName);
 		}
 
-		internal void IgnoreResponse(HistoryPad history)
+		internal void IgnoreResponse(TNameUsageMap history)
 		{
 			HandlePackage.AsyncGetTest(history);
 		}

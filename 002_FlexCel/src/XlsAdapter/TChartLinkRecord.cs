@@ -297,7 +297,7 @@ namespace FlexCel.XlsAdapter
 			return false;
 		}
 
-		internal void ResumeJobs(HistoryPad data)
+		internal void ResumeJobs(TNameUsageMap data)
 		{
 		    	try
 			{

@@ -780,7 +780,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        internal void GetPixelSize(HistoryPad tm)
+        internal void GetPixelSize(TNameUsageMap tm)
         {
             SetupExpression.ReadPointers(tm);
         }

@@ -77,7 +77,7 @@ internal class TColorScaleDef
 		return ed;
 		}
 
-	internal void TestEnumFlags(HistoryPad pad)
+	internal void TestEnumFlags(TNameUsageMap pad)
 	{
 		for (int i = 0; i < Hashcode.SelectForLock.e85129d334d7644e19000569e5be219d5; i++)
 			{

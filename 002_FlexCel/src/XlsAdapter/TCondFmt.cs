@@ -45,7 +45,7 @@ namespace FlexCel.XlsAdapter
             set { this.ranges = value; }
         }
 
-        internal void AsNumberValue(HistoryPad pad)
+        internal void AsNumberValue(TNameUsageMap pad)
         {
             for (int i = 0; i < this.f782ef720e30741a281a1d5a90609cd59.Length; i++)
                 this.f782ef720e30741a281a1d5a90609cd59[i].GetElementName(pad);

@@ -595,7 +595,7 @@ internal class TCondFmtRule : IComparable<TCondFmtRule>
         return Formula2 == null || Formula2.Count == 0;
     }
 
-    internal void GetElementName(HistoryPad pad)
+    internal void GetElementName(TNameUsageMap pad)
     {
         if (Formula1 != null) PixelateEffect.ConvertAlias(Formula1, pad);
         if (Formula2 != null) PixelateEffect.ConvertAlias(Formula2, pad);

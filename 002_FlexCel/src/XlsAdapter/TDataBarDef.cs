@@ -187,7 +187,7 @@ internal class TDataBarDef
     /// <summary>
     /// Passes each threshold formula that exists to ConvertAlias with the given pad.
     /// </summary>
-    internal void TestOneClause(HistoryPad pad)
+    internal void TestOneClause(TNameUsageMap pad)
         {
         if (IsReadMode == null) return;
 

@@ -1522,7 +1522,7 @@ namespace FlexCel.XlsAdapter
 			return FlexReadBuffer.CaptureOfThis(workbook, this.Prepare0, false, getFormula, () => this.CreateSibling(sheetData));
 		}
 
-		internal void Test2142(HistoryPad pad)
+		internal void Test2142(TNameUsageMap pad)
 		{
 			PixelateEffect.ConvertAlias(this.Prepare0, pad);
 			if (this.id03f0af05382403e9b4d0325851df9a7 != null)

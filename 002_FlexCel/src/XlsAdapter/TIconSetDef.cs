@@ -148,7 +148,7 @@ internal class TIconSetDef
         return result;
         }
 
-	internal void ReadCString(HistoryPad pad)
+	internal void ReadCString(TNameUsageMap pad)
 	{
         if (CharSetMask == null) return;
 

@@ -162,7 +162,7 @@ namespace FlexCel.XlsAdapter
 
 		internal void GetContentNode(int sheetIndex, int sheetCount, TWorkbook data)
 		{
-			HistoryPad m = data.AddPropertyMap(sheetIndex, sheetCount);
+			TNameUsageMap m = data.AddPropertyMap(sheetIndex, sheetCount);
 			for (int i = Count - 1; i >= 0; i--)
 			{
 				if (this[i].MachineHash >= sheetIndex && this[i].MachineHash < sheetIndex + sheetCount)
@@ -189,7 +189,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		internal void ApplyToHelper(int firstSheet, int sheetCount, HistoryPad rels)
+		internal void ApplyToHelper(int firstSheet, int sheetCount, TNameUsageMap rels)
 		{
 			for (int i = Count - 1; i >= 0; i--)
 			{
@@ -276,7 +276,7 @@ namespace FlexCel.XlsAdapter
 			if (index < 0 || index >= Count)
 				XlsMessages.ThrowException(XlsErr.ErrXlsIndexOutBounds, index, "Index", 0, Count - 1);
 
-			HistoryPad m =  dependent.AddPropertyMap(-1, 0);
+			TNameUsageMap m =  dependent.AddPropertyMap(-1, 0);
 			if (!m.ParseBooleanOr(index) && GetMethods(index))
 			{
 				DrawEllipse(index);
@@ -291,7 +291,7 @@ namespace FlexCel.XlsAdapter
 
 		internal void GetGraphAsync(TWorkbook book)
 		{
-			HistoryPad m = book.AddPropertyMap(-1, 0);
+			TNameUsageMap m = book.AddPropertyMap(-1, 0);
 			for (int i = m.SummationOverCast -1 ; i >= 0; i--)
 			{
                 if ((!m.ParseBooleanOr(i)) && !this[i].MicrocodeOff && GetMethods(i))

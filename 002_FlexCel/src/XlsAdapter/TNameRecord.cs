@@ -313,7 +313,7 @@ namespace FlexCel.XlsAdapter
             RefKeywordRole.RemoveTail(xlsSheetName, worksheetName);
         }
 
-        internal void BuildResult(HistoryPad editOverrides)
+        internal void BuildResult(TNameUsageMap editOverrides)
         {
             try
             {

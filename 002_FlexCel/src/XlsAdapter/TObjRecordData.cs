@@ -1468,7 +1468,7 @@ namespace FlexCel.XlsAdapter
 			if (FChart != null) FChart.TokenMissing.GoToState(workbook);
 		}
 
-		internal override void Process1(HistoryPad list)
+		internal override void Process1(TNameUsageMap list)
 		{
 			foreach (SubRecord part in Parts)
 			{

@@ -126,7 +126,7 @@ namespace FlexCel.XlsAdapter
 		/// Passes list on to the formula of the data, for every object of a sheet at once
 		/// (NewInitialize.TestAppend).
 		/// </summary>
-		internal abstract void Process1(HistoryPad list);
+		internal abstract void Process1(TNameUsageMap list);
 		#endregion
 	}
 }

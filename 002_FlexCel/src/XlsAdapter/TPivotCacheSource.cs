@@ -77,7 +77,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Only _config takes part in page handling; the consolidation part is left out here.
 		/// </summary>
-		internal override void CleanUpName(int pageIndex, int visiblePageCount, HistoryPad variableContent)
+		internal override void CleanUpName(int pageIndex, int visiblePageCount, TNameUsageMap variableContent)
 		{
 			_config?.TestQueryAll(pageIndex, visiblePageCount, variableContent);
 		}

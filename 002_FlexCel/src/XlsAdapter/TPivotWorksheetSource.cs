@@ -95,7 +95,7 @@ namespace FlexCel.XlsAdapter
 		/// Marks the workbook-level defined name the source uses as used, with the names its formula uses in turn,
 		/// so it is kept when the names are saved. A name that can't be found is ignored.
 		/// </summary>
-		internal void TestQueryAll(int pageIndex, int visiblePageCount, HistoryPad usedNames)
+		internal void TestQueryAll(int pageIndex, int visiblePageCount, TNameUsageMap usedNames)
 		{
 			if (SourceName == null) return;
 

@@ -717,7 +717,7 @@ namespace FlexCel.XlsAdapter
 		/// Before sheets are deleted from the workbook: hands the formulas of this sheet's cells to
 		/// viewer, which notes their references to the sheets that go.
 		/// </summary>
-		internal void OnLeaveScript(HistoryPad viewer)
+		internal void OnLeaveScript(TNameUsageMap viewer)
 		{
 			FindContact.IgnoreResponse(viewer);
 		}

@@ -182,7 +182,7 @@ namespace FlexCel.XlsAdapter
 				ToolbarRight[i].TestFindModulo(right[i]);
 			}
 		}
-		internal void BindThenBy(int start, int count, HistoryPad viewer)
+		internal void BindThenBy(int start, int count, TNameUsageMap viewer)
 		{
 			// Goes from last to first and skips sheets in the range start to start+count.
 			for (int i = Count - 1; i >= 0; i--)

@@ -250,7 +250,7 @@ namespace FlexCel.XlsAdapter
 			return FirstRow >= range.Top && LastRow <= range.Bottom && FirstCol >= range.Left && LastCol <= range.Right;
 		}
 
-		public void ProcessColumns(HistoryPad target)
+		public void ProcessColumns(TNameUsageMap target)
 		{
 			for (int i = 0; i < Columns.d8b18d0872d944f88a7e2b7a60f5a2250; i++)
 			{
@@ -746,7 +746,7 @@ namespace FlexCel.XlsAdapter
 		internal void s827a85937a2b4cc1ad9f8671f70e620c(TXlsCellRange cellRange, int rowCount, int colCount, TCopyContext context, out bool deleted) { DeleteCells(cellRange, rowCount, colCount, context, out deleted); }
 		internal void y621c8330336e46d28a2bbf35a47fe434(TXlsCellRange cellRange, int rowCount, int colCount, TCopyContext context) { InsertCells(cellRange, rowCount, colCount, context); }
 		internal bool s7106d1845b8544c995601b8fe74bc4ce(TXlsCellRange range) { return IsInside(range); }
-		internal void i499d2c34f04c4b84a95c6bd70e35d894(HistoryPad target) { ProcessColumns(target); }
+		internal void i499d2c34f04c4b84a95c6bd70e35d894(TNameUsageMap target) { ProcessColumns(target); }
 		internal void k932a1ef6029c423ba934ab89b8d75d8f(string oldName, string newName) { ReplaceNames(oldName, newName); }
 		internal ref int u268e09711a4c4180901fcb47de8bf904 => ref HeaderRowCount;
 		internal ref bool s93cdd04762f049dc8ee5c931c25815a9 => ref InsertRow;

@@ -109,7 +109,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Hands the formulas to the target that collects what they use (names, external references).
 		/// </summary>
-		internal void r45c861fedd174cd69a2f99113798e772(HistoryPad target)
+		internal void r45c861fedd174cd69a2f99113798e772(TNameUsageMap target)
 		{
 			if (f1b5630b246034890a4acfc0f36bfa92b != null) f1b5630b246034890a4acfc0f36bfa92b.SetAlias(target);
 			if (v26d021ed5969497ab17ef6de1f225b43 != null) v26d021ed5969497ab17ef6de1f225b43.SetAlias(target);

@@ -410,7 +410,7 @@ internal class TTextObjectData : TObjectData
         }
     }
 
-    internal override void Process1(HistoryPad list)
+    internal override void Process1(TNameUsageMap list)
     {
         if (SubmitButton != null)
         {

@@ -702,15 +702,15 @@ internal class TWorkbook
         Sheets.MoveCaretDown2(sheet, row);
     }
 
-    internal void MergeDoc(int sheet, int colInsert, HistoryPad hp)
+    internal void MergeDoc(int sheet, int colInsert, TNameUsageMap hp)
     {
         Globals.EvaluateAll(sheet, colInsert, hp);
         Sheets.BindThenBy(sheet, colInsert, hp);
     }
 
-    internal HistoryPad AddPropertyMap(int sheet, int row)
+    internal TNameUsageMap AddPropertyMap(int sheet, int row)
     {
-        HistoryPad rpc = new HistoryPad(Globals.Names.Count, Globals.ExternalReferences, Globals.Names);
+        TNameUsageMap rpc = new TNameUsageMap(Globals.Names.Count, Globals.ExternalReferences, Globals.Names);
         MergeDoc(sheet, row, rpc);
         rpc.CommandGet = true;
         return rpc;

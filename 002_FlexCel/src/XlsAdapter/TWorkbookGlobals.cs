@@ -163,7 +163,7 @@ internal partial class TWorkbookGlobals
 	/// Sheets firstSheet to firstSheet + sheetCount - 1 are being deleted: the names declared on
 	/// other sheets record in rels the references they have to the deleted ones.
 	/// </summary>
-	internal void EvaluateAll(int firstSheet, int sheetCount, HistoryPad rels)
+	internal void EvaluateAll(int firstSheet, int sheetCount, TNameUsageMap rels)
 	{
 		Names.ApplyToHelper(firstSheet, sheetCount, rels);
 	}

@@ -51,7 +51,7 @@ namespace FlexCel.XlsAdapter
 		{
 		}
 
-		internal virtual void RemoveChunks(HistoryPad Output)
+		internal virtual void RemoveChunks(TNameUsageMap Output)
 		{
 		}
 	}

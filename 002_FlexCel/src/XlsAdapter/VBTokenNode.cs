@@ -133,7 +133,7 @@ namespace FlexCel.XlsAdapter
             if (ClearAllData != null) PixelateEffect.SetBoundary(ClearAllData.Tokens, range);
         }
 
-        internal override void RemoveChunks(HistoryPad bb)
+        internal override void RemoveChunks(TNameUsageMap bb)
         {
             base.RemoveChunks(bb);
             if (REGION != null) PixelateEffect.ConvertAlias(REGION.Tokens, bb);

@@ -72,7 +72,7 @@ namespace FlexCel.XlsAdapter
         private static OpenImagesPad BuildTypes(string s, int maxSize)
         {
             if (s == null || s.Length == 0) s = "\0";
-            return new OpenImagesPad(HistoryPad.MaskType, s.Substring(0, Math.Min(s.Length, maxSize)), (TRTFRun[])null, false);
+            return new OpenImagesPad(TNameUsageMap.MaskType, s.Substring(0, Math.Min(s.Length, maxSize)), (TRTFRun[])null, false);
         }
 
         private static void InternalUpdate(DailyCalendar bw, OpenImagesPad ss)

@@ -69,7 +69,7 @@ namespace FlexCel.XlsAdapter
 				protoFields.members.Add(members[i] == null ? default(T) : (T)(members[i].AssertInBounds(oauth)));
 			}
 		}
-		internal void BindBlob(int byaGames, int xdx, HistoryPad orgNode)
+		internal void BindBlob(int byaGames, int xdx, TNameUsageMap orgNode)
 		{
 			for (int i = 0; i < Members.Count; i++)
 			{
@@ -196,7 +196,7 @@ namespace FlexCel.XlsAdapter
                 }
             }
         }
-        internal void PutIfAbsent(int byaGames, int xdx, HistoryPad orgNode)
+        internal void PutIfAbsent(int byaGames, int xdx, TNameUsageMap orgNode)
 		{
 			for (int i = 0; i < builder.Count; i++)
 			{
@@ -261,7 +261,7 @@ namespace FlexCel.XlsAdapter
 		{
 
 		}
-		internal virtual void CleanUpName(int byaGames, int xdx, HistoryPad orgNode)
+		internal virtual void CleanUpName(int byaGames, int xdx, TNameUsageMap orgNode)
 		{
 
 		}

@@ -5,7 +5,7 @@ namespace FlexCel.XlsAdapter
     /// <summary>
     /// This is a helper class that works like an array of booleans.
     /// </summary>
-    internal class HistoryPad
+    internal class TNameUsageMap
     {
         private readonly bool[] OffColumnStart;
         private readonly int[] TheAddress;
@@ -15,7 +15,7 @@ namespace FlexCel.XlsAdapter
 
         internal bool CommandGet;
 
-        internal HistoryPad(int length, TExternalReferences series, TNameList pairs)
+        internal TNameUsageMap(int length, TExternalReferences series, TNameList pairs)
         {
             OffColumnStart = new bool[length];
             TheAddress = new int[length];

@@ -13,9 +13,9 @@ namespace FlexCel.XlsAdapter
 
 			for (int i = 0; i < HasGet.Length;)
 			{
-				DefRangeSym2 RecordToken = (DefRangeSym2)FlexCel.Core.FakeRegistry.TestMapUInt16(HasGet, i);
+				TBiff2To4NoteRecord RecordToken = (TBiff2To4NoteRecord)FlexCel.Core.FakeRegistry.TestMapUInt16(HasGet, i);
 
-				if (RecordToken == DefRangeSym2.Undefined)
+				if (RecordToken == TBiff2To4NoteRecord.Undefined)
 				{
 					CreatePipeline(new TriggerStatus(HasGet, i, HasGet.Length - i));
 					i = HasGet.Length;
@@ -26,14 +26,14 @@ namespace FlexCel.XlsAdapter
 
 				switch (RecordToken)
 				{
-					case DefRangeSym2.ViewCode:
-					case DefRangeSym2.ColorInLow:
-					case DefRangeSym2.SourceStep:
+					case TBiff2To4NoteRecord.ViewCode:
+					case TBiff2To4NoteRecord.ColorInLow:
+					case TBiff2To4NoteRecord.SourceStep:
 						int HeaderID1 = i + 2;
 						CreatePipeline(new BindingInit(RecordToken, new Balancing(HasGet, ref HeaderID1, ConfigPath, TokenValidator), null, null));
 						break;
 
-					case DefRangeSym2.AssetLinks:
+					case TBiff2To4NoteRecord.AssetLinks:
 						int HeaderID2 = i + 4;
 						Balancing RecordSize2 = new Balancing(HasGet, ref HeaderID2, ConfigPath, TokenValidator);
 						bool TextValue2;
@@ -49,7 +49,7 @@ namespace FlexCel.XlsAdapter
 						CreatePipeline(new FromDateTime(RecordToken, RecordSize2, TestResult2, UpdateTime2, new byte[]{HasGet[i + 2], HasGet[i + 3]}, RecordHash, null));
 						break;
 
-					case DefRangeSym2.EventUpdated:
+					case TBiff2To4NoteRecord.EventUpdated:
 						int HeaderID3 = i + 4;
 						Balancing RecordSize3 = new Balancing(HasGet, ref HeaderID3, ConfigPath, TokenValidator);
 						CreatePipeline(new HotelType(RecordSize3, new byte[]{HasGet[i + 2], HasGet[i + 3]}, SerializeId(HasGet, ref HeaderID3, KeyNonceStore == TObjectType.ComboBox), null));
@@ -58,7 +58,7 @@ namespace FlexCel.XlsAdapter
 						RecordSize = -4;
 						break;
 
-					case DefRangeSym2.MultiView:
+					case TBiff2To4NoteRecord.MultiView:
 						for (int n = 6; n < RecordSize; n++)
 						{
                             HasGet[i + 4 + n] = 0;
@@ -92,7 +92,7 @@ namespace FlexCel.XlsAdapter
 			int checkExtra = 0;
 			if (TimeoutDefault.CheckChecksum()) checkExtra += 4;
 
-            TriggerStatus RectZeroTable2 = TestToArray(DefRangeSym2.SettingFilter);
+            TriggerStatus RectZeroTable2 = TestToArray(TBiff2To4NoteRecord.SettingFilter);
 
             if (RectZeroTable2 != null)
             {
@@ -117,7 +117,7 @@ namespace FlexCel.XlsAdapter
 		public Int16Enum()
 		{
 			MetadataName = new List<UrlEndpoints>();
-			AttachToByte = new Dictionary<DefRangeSym2, int>();
+			AttachToByte = new Dictionary<TBiff2To4NoteRecord, int>();
 		}
 
 		private TriggerStatus Endpoints
@@ -125,31 +125,31 @@ namespace FlexCel.XlsAdapter
 			get
 			{
 				int Pos;
-				if (!AttachToByte.TryGetValue(DefRangeSym2.MultiView, out Pos)) return null;
+				if (!AttachToByte.TryGetValue(TBiff2To4NoteRecord.MultiView, out Pos)) return null;
 				return (TriggerStatus)MetadataName[Pos];
 			}
 		}
 
-		internal UrlEndpoints KeyIsValid(DefRangeSym2 LabelToken)
+		internal UrlEndpoints KeyIsValid(TBiff2To4NoteRecord LabelToken)
 		{
 			int pos;
 			if (!AttachToByte.TryGetValue(LabelToken, out pos)) return null;
 			return MetadataName[pos];
 		}
 
-        internal TriggerStatus TestToArray(DefRangeSym2 Jobtype)
+        internal TriggerStatus TestToArray(TBiff2To4NoteRecord Jobtype)
         {
             return KeyIsValid(Jobtype) as TriggerStatus;
         }
 
-		internal BindingInit GetBytesLE(DefRangeSym2 IsUnmanaged)
+		internal BindingInit GetBytesLE(TBiff2To4NoteRecord IsUnmanaged)
 		{
 			return KeyIsValid(IsUnmanaged) as BindingInit;
 		}
 
 		internal FromDateTime CreateCaret()
 		{
-			return KeyIsValid(DefRangeSym2.AssetLinks) as FromDateTime;
+			return KeyIsValid(TBiff2To4NoteRecord.AssetLinks) as FromDateTime;
 		}
 
 		internal override void SimpleLinq(PutUserData MergePolicy, AfterMapAction ModifierTokens, int DummyParameter)
@@ -180,7 +180,7 @@ namespace FlexCel.XlsAdapter
 		internal bool TestUnderscore()
 		{
 			int Pos;
-			if (!AttachToByte.TryGetValue(DefRangeSym2.EventUpdated, out Pos)) return false;
+			if (!AttachToByte.TryGetValue(TBiff2To4NoteRecord.EventUpdated, out Pos)) return false;
 
 			return ((BindingInit)MetadataName[Pos]).CreateCache();
 		}
@@ -188,7 +188,7 @@ namespace FlexCel.XlsAdapter
 		internal bool ApplyFilter()
 		{
 			int Pos;
-			if (!AttachToByte.TryGetValue(DefRangeSym2.EventUpdated, out Pos)) return false;
+			if (!AttachToByte.TryGetValue(TBiff2To4NoteRecord.EventUpdated, out Pos)) return false;
 
 			return ((BindingInit)MetadataName[Pos]).LockingTest();
 		}
@@ -228,7 +228,7 @@ namespace FlexCel.XlsAdapter
 		{
 			get
 			{
-				return AttachToByte.ContainsKey(DefRangeSym2.AssetLinks);
+				return AttachToByte.ContainsKey(TBiff2To4NoteRecord.AssetLinks);
 			}
 		}
 		
@@ -271,7 +271,7 @@ namespace FlexCel.XlsAdapter
 		private void SyncBookmarks(int ExecutingQuery, bool Facebook)
 		{
 			int Pos;
-			if (!AttachToByte.TryGetValue(DefRangeSym2.SettingFilter, out Pos)) 
+			if (!AttachToByte.TryGetValue(TBiff2To4NoteRecord.SettingFilter, out Pos)) 
 				return;
 
 			((TriggerStatus)MetadataName[Pos]).GetReply(4, ExecutingQuery, Facebook);
@@ -280,7 +280,7 @@ namespace FlexCel.XlsAdapter
 		private bool PopComments(int MessageLog)
 		{
 			int Pos;
-			if (!AttachToByte.TryGetValue(DefRangeSym2.SettingFilter, out Pos)) 
+			if (!AttachToByte.TryGetValue(TBiff2To4NoteRecord.SettingFilter, out Pos)) 
 				return false;
 
 			return (((TriggerStatus)MetadataName[Pos]).AddMessage(4) & MessageLog) != 0;
@@ -303,7 +303,7 @@ namespace FlexCel.XlsAdapter
 				if (IsListening) return false;
 
 				int Pos;
-				if (!AttachToByte.TryGetValue(DefRangeSym2.SettingFilter, out Pos)) 
+				if (!AttachToByte.TryGetValue(TBiff2To4NoteRecord.SettingFilter, out Pos)) 
 					return false;
 
 				return (((TriggerStatus)MetadataName[Pos]).AddMessage(4) & 16) == 0;
@@ -336,7 +336,7 @@ namespace FlexCel.XlsAdapter
 		{
 			Int16Enum Result = new Int16Enum();
 			Result.MetadataName = new List<UrlEndpoints>();
-			Result.AttachToByte = new Dictionary<DefRangeSym2, int>();
+			Result.AttachToByte = new Dictionary<TBiff2To4NoteRecord, int>();
 
 			foreach(UrlEndpoints ar in MetadataName)
 			{
@@ -405,7 +405,7 @@ namespace FlexCel.XlsAdapter
 
 		internal bool SwitchMode4(TCheckboxState EncodeMessage)
 		{
-			TriggerStatus RetweetsCount = TestToArray(DefRangeSym2.Anchor);
+			TriggerStatus RetweetsCount = TestToArray(TBiff2To4NoteRecord.Anchor);
 			if (RetweetsCount == null) return false;
 			int newVal;
 			switch(EncodeMessage)
@@ -427,7 +427,7 @@ namespace FlexCel.XlsAdapter
 
 		internal TCheckboxState NaturalPaging()
 		{
-			TriggerStatus RetweetsCount = TestToArray(DefRangeSym2.Anchor);
+			TriggerStatus RetweetsCount = TestToArray(TBiff2To4NoteRecord.Anchor);
             if (RetweetsCount == null) return TCheckboxState.Indeterminate;
 			int customFlags = RetweetsCount.AddMessage(4);
             switch (customFlags)
@@ -447,19 +447,19 @@ namespace FlexCel.XlsAdapter
         {
             get
             {
-                TriggerStatus RetweetsCount = TestToArray(DefRangeSym2.Anchor);
+                TriggerStatus RetweetsCount = TestToArray(TBiff2To4NoteRecord.Anchor);
                 if (RetweetsCount != null)
                     return ((RetweetsCount.AddMessage(10) & 0x01) == 0);
 
-                TriggerStatus RetweetsCountOld = TestToArray(DefRangeSym2.File1Contents);
+                TriggerStatus RetweetsCountOld = TestToArray(TBiff2To4NoteRecord.File1Contents);
                 if (RetweetsCountOld != null)
                     return ((RetweetsCountOld.AddMessage(8) & 0x01) == 0);
 
-                BindingInit Xml2Utf = GetBytesLE(DefRangeSym2.EventUpdated);
+                BindingInit Xml2Utf = GetBytesLE(TBiff2To4NoteRecord.EventUpdated);
                 if (Xml2Utf != null)
                     return ((Xml2Utf.HandleSee(4) & 0x08) == 0);
 
-                TriggerStatus RetweetsCount3 = TestToArray(DefRangeSym2.ItemsSource);
+                TriggerStatus RetweetsCount3 = TestToArray(TBiff2To4NoteRecord.ItemsSource);
                 if (RetweetsCount3 != null)
                     return ((RetweetsCount3.NextInAEL[22] & 0x08) == 0);
 
@@ -467,19 +467,19 @@ namespace FlexCel.XlsAdapter
             }
             set
             {
-                TriggerStatus RetweetsCount = TestToArray(DefRangeSym2.Anchor);
+                TriggerStatus RetweetsCount = TestToArray(TBiff2To4NoteRecord.Anchor);
                 if (RetweetsCount != null)
                     RetweetsCount.GetReply(10, 1, !value);
 
-                TriggerStatus RetweetsCountOld = TestToArray(DefRangeSym2.File1Contents);
+                TriggerStatus RetweetsCountOld = TestToArray(TBiff2To4NoteRecord.File1Contents);
                 if (RetweetsCountOld != null)
                     RetweetsCountOld.GetReply(8, 1, !value);
 
-                BindingInit Xml2Utf = GetBytesLE(DefRangeSym2.EventUpdated);
+                BindingInit Xml2Utf = GetBytesLE(TBiff2To4NoteRecord.EventUpdated);
                 if (Xml2Utf != null)
                     Xml2Utf.ReceiveAsync(4, 8, !value);
 
-                TriggerStatus RetweetsCount3 = TestToArray(DefRangeSym2.ItemsSource);
+                TriggerStatus RetweetsCount3 = TestToArray(TBiff2To4NoteRecord.ItemsSource);
                 if (RetweetsCount3 != null)
                     RetweetsCount3.GetReply(22, 8, !value);
             }
@@ -492,7 +492,7 @@ namespace FlexCel.XlsAdapter
 				 if (PopComments(2 | 16)) return false;
 
 				int Pos;
-				if (!AttachToByte.TryGetValue(DefRangeSym2.AssetLinks, out Pos)) 
+				if (!AttachToByte.TryGetValue(TBiff2To4NoteRecord.AssetLinks, out Pos)) 
 					return false;
 
 				FromDateTime Lt = MetadataName[Pos] as FromDateTime;
@@ -502,34 +502,34 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-        private static Dictionary<DefRangeSym2, int> SetBatchSize()
+        private static Dictionary<TBiff2To4NoteRecord, int> SetBatchSize()
         {
-            return new Dictionary<DefRangeSym2, int>()
+            return new Dictionary<TBiff2To4NoteRecord, int>()
             {
-                {DefRangeSym2.MultiView, 0},
-                {DefRangeSym2.LongPrimitiveN, 1},
-                {DefRangeSym2.IgnoreReturn, 2},
-                {DefRangeSym2.SettingFilter, 3},
-                {DefRangeSym2.TheCookieValue, 4},
-                {DefRangeSym2.BaseRuleSet, 5},
-                {DefRangeSym2.ItemsSource, 6},
-                {DefRangeSym2.Event4, 7},
-                {DefRangeSym2.ViewCode, 8},
-                {DefRangeSym2.AssetLinks, 9},
-                {DefRangeSym2.SourceStep, 10},
-                {DefRangeSym2.ColorInLow, 11},
-                {DefRangeSym2.Anchor, 12},
-                {DefRangeSym2.Clauses, 14},
-                {DefRangeSym2.McNamespace, 15},
-                {DefRangeSym2.EventUpdated, 16},
-				{DefRangeSym2.File1Contents, 17}
+                {TBiff2To4NoteRecord.MultiView, 0},
+                {TBiff2To4NoteRecord.LongPrimitiveN, 1},
+                {TBiff2To4NoteRecord.IgnoreReturn, 2},
+                {TBiff2To4NoteRecord.SettingFilter, 3},
+                {TBiff2To4NoteRecord.TheCookieValue, 4},
+                {TBiff2To4NoteRecord.BaseRuleSet, 5},
+                {TBiff2To4NoteRecord.ItemsSource, 6},
+                {TBiff2To4NoteRecord.Event4, 7},
+                {TBiff2To4NoteRecord.ViewCode, 8},
+                {TBiff2To4NoteRecord.AssetLinks, 9},
+                {TBiff2To4NoteRecord.SourceStep, 10},
+                {TBiff2To4NoteRecord.ColorInLow, 11},
+                {TBiff2To4NoteRecord.Anchor, 12},
+                {TBiff2To4NoteRecord.Clauses, 14},
+                {TBiff2To4NoteRecord.McNamespace, 15},
+                {TBiff2To4NoteRecord.EventUpdated, 16},
+				{TBiff2To4NoteRecord.File1Contents, 17}
             };
         }
 
-        private bool BuildSpec(DefRangeSym2 ParentFolder, DefRangeSym2 GlobalReadLock)
+        private bool BuildSpec(TBiff2To4NoteRecord ParentFolder, TBiff2To4NoteRecord GlobalReadLock)
         {
-            if (ParentFolder == DefRangeSym2.Undefined) return true;
-            if (GlobalReadLock == DefRangeSym2.Undefined) return false;
+            if (ParentFolder == TBiff2To4NoteRecord.Undefined) return true;
+            if (GlobalReadLock == TBiff2To4NoteRecord.Undefined) return false;
 
             int Shift1;
             if (!MinPosition.TryGetValue(ParentFolder, out Shift1))
@@ -559,7 +559,7 @@ namespace FlexCel.XlsAdapter
             }
 		}
 
-		internal void DefineBuilders(DefRangeSym2 RouteLength, BlueFunction MenuIcon)
+		internal void DefineBuilders(TBiff2To4NoteRecord RouteLength, BlueFunction MenuIcon)
 		{
 			BindingInit BoardMessage0 = GetBytesLE(RouteLength);
 
@@ -572,21 +572,21 @@ namespace FlexCel.XlsAdapter
 			BoardMessage0.GetMachine(MenuIcon);
 		}
 
-		private byte[] BuildTag (DefRangeSym2 PrefSize)
+		private byte[] BuildTag (TBiff2To4NoteRecord PrefSize)
 		{
 			switch (PrefSize) 
 			{
-				case DefRangeSym2.ViewCode:
+				case TBiff2To4NoteRecord.ViewCode:
 					return null;
 
-				case DefRangeSym2.AssetLinks:
+				case TBiff2To4NoteRecord.AssetLinks:
 					return null;
 
-				case DefRangeSym2.ColorInLow:
-				case DefRangeSym2.SourceStep:
+				case TBiff2To4NoteRecord.ColorInLow:
+				case TBiff2To4NoteRecord.SourceStep:
 					return null;
 
-				case DefRangeSym2.EventUpdated:
+				case TBiff2To4NoteRecord.EventUpdated:
                     return new byte[] { 0, 0, 0, 0, 8, 0, 0, 0, 0, 0, 8, 0, 0, 0 };
 
 				default:
@@ -594,21 +594,21 @@ namespace FlexCel.XlsAdapter
 			}
 		} 
 
-		private byte[] BIDivide (DefRangeSym2 EmailValidator)
+		private byte[] BIDivide (TBiff2To4NoteRecord EmailValidator)
 		{
 			switch (EmailValidator) 
 			{
-				case DefRangeSym2.ViewCode:
+				case TBiff2To4NoteRecord.ViewCode:
 					return null;
 
-				case DefRangeSym2.AssetLinks:
+				case TBiff2To4NoteRecord.AssetLinks:
 					return new byte[2];
 
-				case DefRangeSym2.ColorInLow:
-				case DefRangeSym2.SourceStep:
+				case TBiff2To4NoteRecord.ColorInLow:
+				case TBiff2To4NoteRecord.SourceStep:
 					return null;
 
-				case DefRangeSym2.EventUpdated:
+				case TBiff2To4NoteRecord.EventUpdated:
                     return new byte[] { 238, 31 };
 
 				default:
@@ -616,7 +616,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		internal void BoostHtml(DefRangeSym2 BuildingEngine)
+		internal void BoostHtml(TBiff2To4NoteRecord BuildingEngine)
 		{
 			BindingInit RecordToRemove = GetBytesLE(BuildingEngine);
 			if (RecordToRemove == null) return;
@@ -629,7 +629,7 @@ namespace FlexCel.XlsAdapter
 
 				for (int i = 0; i < MetadataName.Count; i++)
 				{
-					DefRangeSym2 recType = MetadataName[i].Privacy;
+					TBiff2To4NoteRecord recType = MetadataName[i].Privacy;
 					if (AttachToByte[recType] > Pos)
 						AttachToByte[recType]--;
 				}
@@ -676,10 +676,10 @@ namespace FlexCel.XlsAdapter
 		}
 
 		private List<UrlEndpoints> MetadataName;
-		private Dictionary<DefRangeSym2, int> AttachToByte;
+		private Dictionary<TBiff2To4NoteRecord, int> AttachToByte;
 
 		internal TSheetOptionsRecord IsDismissed;
 
-		private static readonly Dictionary<DefRangeSym2, int> MinPosition = SetBatchSize();
+		private static readonly Dictionary<TBiff2To4NoteRecord, int> MinPosition = SetBatchSize();
 	}
 }

@@ -30,7 +30,7 @@ namespace FlexCel.XlsAdapter
         private MongoUser AbnormalExit = null;
 
         private readonly CInt64Id ContainsAll;
-        private readonly Dictionary<int, List<DefRangeSym2>> WowBuffer = new Dictionary<int, List<DefRangeSym2>>();
+        private readonly Dictionary<int, List<TBiff2To4NoteRecord>> WowBuffer = new Dictionary<int, List<TBiff2To4NoteRecord>>();
 
 		#endregion
 
@@ -265,15 +265,15 @@ namespace FlexCel.XlsAdapter
 					if (Scales >= 0)
 					{
 						int row = Scales;
-						List<DefRangeSym2> l;
+						List<TBiff2To4NoteRecord> l;
 						if (!WowBuffer.TryGetValue(row, out l))
 						{
-							l = new List<DefRangeSym2>();
+							l = new List<TBiff2To4NoteRecord>();
 							WowBuffer.Add(row, l);
 						}
 
 						// A NOTE record on row 0xFFFF holds the rest of the text of the note before it.
-						DefRangeSym2 note = new DefRangeSym2(buf, CreationDate);
+						TBiff2To4NoteRecord note = new TBiff2To4NoteRecord(buf, CreationDate);
 						if (note.CommandFill == 0x10000 && l.Count > 0) l[l.Count - 1].ReferenceId += note.ReferenceId;
 						else l.Add(note);
 					}
@@ -647,14 +647,14 @@ namespace FlexCel.XlsAdapter
 			int active = TadaFace.ActiveSheet;
 			foreach (int t in WowBuffer.Keys)
 			{
-				List<DefRangeSym2> l;
+				List<TBiff2To4NoteRecord> l;
 				if(WowBuffer.TryGetValue(t, out l))
 				{
 					// Keys are 0-based, while ActiveSheet is 1-based. The sheet is switched here
 					// because SetComment works on the active sheet, and the original selection is
 					// restored afterwards.
 					TadaFace.ActiveSheet = 1 + t;
-					foreach (DefRangeSym2 ns in l)
+					foreach (TBiff2To4NoteRecord ns in l)
 					{
 						TCommentProperties cp = TCommentProperties.CreateStandard(ns.CommandFill, ns.XrdsNamespace, TadaFace);
 						// The comment box is autofitted to its text before it is stored, using

@@ -488,21 +488,21 @@ namespace FlexCel.XlsAdapter
 
         internal bool NumParams
         {
-            get { return StartVC != null && StartVC.BeforeSelf(DefRangeSym2.TheRawUrl); }
+            get { return StartVC != null && StartVC.BeforeSelf(TBiff2To4NoteRecord.TheRawUrl); }
             set
             {
                 ParseQRegTest();
-                StartVC.TestSkipWhile(DefRangeSym2.TheRawUrl, value);
+                StartVC.TestSkipWhile(TBiff2To4NoteRecord.TheRawUrl, value);
             }
         }
 
         internal bool Passives
         {
-            get { return StartVC != null && StartVC.BeforeSelf(DefRangeSym2.DebugInstance); }
+            get { return StartVC != null && StartVC.BeforeSelf(TBiff2To4NoteRecord.DebugInstance); }
             set
             {
                 ParseQRegTest();
-                StartVC.TestSkipWhile(DefRangeSym2.DebugInstance, value);
+                StartVC.TestSkipWhile(TBiff2To4NoteRecord.DebugInstance, value);
             }
         }
 
@@ -520,21 +520,21 @@ namespace FlexCel.XlsAdapter
 
         internal bool Charset
         {
-            get { return StartVC != null && StartVC.BeforeSelf(DefRangeSym2.TextBrush); }
+            get { return StartVC != null && StartVC.BeforeSelf(TBiff2To4NoteRecord.TextBrush); }
             set
             {
                 ParseQRegTest();
-                StartVC.TestSkipWhile(DefRangeSym2.TextBrush, value);
+                StartVC.TestSkipWhile(TBiff2To4NoteRecord.TextBrush, value);
             }
         }
 
         internal bool LChevronToken
         {
-            get { return StartVC != null && StartVC.BeforeSelf(DefRangeSym2.ContextType); }
+            get { return StartVC != null && StartVC.BeforeSelf(TBiff2To4NoteRecord.ContextType); }
             set
             {
                 ParseQRegTest();
-                StartVC.TestSkipWhile(DefRangeSym2.ContextType, value);
+                StartVC.TestSkipWhile(TBiff2To4NoteRecord.ContextType, value);
             }
         }
 

@@ -9,7 +9,7 @@ namespace FlexCel.XlsAdapter
 	/// </summary>
 	internal class SpecBase
 	{
-        internal DefRangeSym2 Attempt;
+        internal TBiff2To4NoteRecord Attempt;
         internal InputTarget UselessOption1;
 		internal ItemsSample Prior;
         internal CV_int TimeMinutes;
@@ -25,7 +25,7 @@ namespace FlexCel.XlsAdapter
         {
             return new SpecBase
             {
-                Attempt = (DefRangeSym2)OrderDtoString.WithDefault(Attempt, CardText),
+                Attempt = (TBiff2To4NoteRecord)OrderDtoString.WithDefault(Attempt, CardText),
                 UselessOption1 = (InputTarget)OrderDtoString.WithDefault(UselessOption1, CardText),
                 Prior = (ItemsSample)OrderDtoString.WithDefault(Prior, CardText),
                 TimeMinutes = (CV_int)OrderDtoString.WithDefault(TimeMinutes, CardText),
@@ -72,7 +72,7 @@ namespace FlexCel.XlsAdapter
         {
             if (Attempt == null)
             {
-                Attempt = new DefRangeSym2(DialogType == TSheetType.Chart);
+                Attempt = new TBiff2To4NoteRecord(DialogType == TSheetType.Chart);
             }
         }
 

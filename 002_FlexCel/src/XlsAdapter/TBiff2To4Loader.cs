@@ -53,7 +53,7 @@ namespace FlexCel.XlsAdapter
             }
             First = new CInt64Id();
             RegistryUrlKey = new GraphVizEdge();
-            CacheFilePath = new List<DefRangeSym2>();
+            CacheFilePath = new List<TBiff2To4NoteRecord>();
 
         }
 
@@ -168,7 +168,7 @@ namespace FlexCel.XlsAdapter
         internal override void ToStreamAsync()
         {
             base.ToStreamAsync();
-            foreach (DefRangeSym2 node in CacheFilePath)
+            foreach (TBiff2To4NoteRecord node in CacheFilePath)
             {
                 TCommentProperties cp = TCommentProperties.CreateStandard(node.CommandFill, node.XrdsNamespace, this.ReturnPressed);
                 cp.Anchor = ReturnPressed.AutofitComment((TRichString)node.ReferenceId, 1.6, false, 1.2, 0, cp.Anchor);
@@ -266,7 +266,7 @@ namespace FlexCel.XlsAdapter
                     break;
                 case 28:
                     // A NOTE record on row 0xFFFF holds the rest of the text of the note before it.
-                    DefRangeSym2 note = new DefRangeSym2(data, NumLoBounds);
+                    TBiff2To4NoteRecord note = new TBiff2To4NoteRecord(data, NumLoBounds);
                     if (note.CommandFill == 0x10000 && CacheFilePath.Count > 0) CacheFilePath[CacheFilePath.Count - 1].ReferenceId += note.ReferenceId;
                     else CacheFilePath.Add(note);
                     break;
@@ -633,7 +633,7 @@ namespace FlexCel.XlsAdapter
         [Borrower] private readonly TBorderList DatabaseStatus;
         [Borrower] private readonly ReturnStrings LastWord;
         private byte[] NWButton;
-        private List<DefRangeSym2> CacheFilePath;
+        private List<TBiff2To4NoteRecord> CacheFilePath;
 
         private void AddQueryInputs(OptionsRoute route, out int recordId, 
 			out byte[] data, out TContinueRecord continuation)

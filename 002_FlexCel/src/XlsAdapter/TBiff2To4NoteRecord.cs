@@ -8,13 +8,13 @@ namespace FlexCel.XlsAdapter
 
 
 
-    internal class DefRangeSym2 : NormalRequest
+    internal class TBiff2To4NoteRecord : NormalRequest
     {
         public int CommandFill;
         public int XrdsNamespace;
         public string ReferenceId;
 
-        public DefRangeSym2(byte[] data, Encoding encoding)
+        public TBiff2To4NoteRecord(byte[] data, Encoding encoding)
         {
             // The stored sheet indexes are 0-based and are kept 1-based here. Bytes 0 and 2 hold
             // the first and last sheet.

@@ -274,7 +274,7 @@ namespace FlexCel.XlsAdapter
 
 						// A NOTE record on row 0xFFFF holds the rest of the text of the note before it.
 						TBiff2To4NoteRecord note = new TBiff2To4NoteRecord(buf, CreationDate);
-						if (note.CommandFill == 0x10000 && l.Count > 0) l[l.Count - 1].ReferenceId += note.ReferenceId;
+						if (note.Row == 0x10000 && l.Count > 0) l[l.Count - 1].Text += note.Text;
 						else l.Add(note);
 					}
 					break;
@@ -656,11 +656,11 @@ namespace FlexCel.XlsAdapter
 					TadaFace.ActiveSheet = 1 + t;
 					foreach (TBiff2To4NoteRecord ns in l)
 					{
-						TCommentProperties cp = TCommentProperties.CreateStandard(ns.CommandFill, ns.XrdsNamespace, TadaFace);
+						TCommentProperties cp = TCommentProperties.CreateStandard(ns.Row, ns.Col, TadaFace);
 						// The comment box is autofitted to its text before it is stored, using
 						// ratio arguments of 1.6 and 1.2.
-						cp.Anchor = TadaFace.AutofitComment((TRichString)ns.ReferenceId, 1.6, false, 1.2, 0, cp.Anchor);
-						TadaFace.SetComment(ns.CommandFill, ns.XrdsNamespace, ns.ReferenceId, "", cp);
+						cp.Anchor = TadaFace.AutofitComment((TRichString)ns.Text, 1.6, false, 1.2, 0, cp.Anchor);
+						TadaFace.SetComment(ns.Row, ns.Col, ns.Text, "", cp);
 					}
 				}
 			}

@@ -170,9 +170,9 @@ namespace FlexCel.XlsAdapter
             base.ToStreamAsync();
             foreach (TBiff2To4NoteRecord node in CacheFilePath)
             {
-                TCommentProperties cp = TCommentProperties.CreateStandard(node.CommandFill, node.XrdsNamespace, this.ReturnPressed);
-                cp.Anchor = ReturnPressed.AutofitComment((TRichString)node.ReferenceId, 1.6, false, 1.2, 0, cp.Anchor);
-                ReturnPressed.SetComment(node.CommandFill, node.XrdsNamespace, node.ReferenceId, "", cp);
+                TCommentProperties cp = TCommentProperties.CreateStandard(node.Row, node.Col, this.ReturnPressed);
+                cp.Anchor = ReturnPressed.AutofitComment((TRichString)node.Text, 1.6, false, 1.2, 0, cp.Anchor);
+                ReturnPressed.SetComment(node.Row, node.Col, node.Text, "", cp);
             }
             CacheFilePath.Clear();
         }
@@ -267,7 +267,7 @@ namespace FlexCel.XlsAdapter
                 case 28:
                     // A NOTE record on row 0xFFFF holds the rest of the text of the note before it.
                     TBiff2To4NoteRecord note = new TBiff2To4NoteRecord(data, NumLoBounds);
-                    if (note.CommandFill == 0x10000 && CacheFilePath.Count > 0) CacheFilePath[CacheFilePath.Count - 1].ReferenceId += note.ReferenceId;
+                    if (note.Row == 0x10000 && CacheFilePath.Count > 0) CacheFilePath[CacheFilePath.Count - 1].Text += note.Text;
                     else CacheFilePath.Add(note);
                     break;
                 case 33:

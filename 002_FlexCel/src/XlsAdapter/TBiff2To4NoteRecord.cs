@@ -10,19 +10,19 @@ namespace FlexCel.XlsAdapter
 
     internal class TBiff2To4NoteRecord : NormalRequest
     {
-        public int CommandFill;
-        public int XrdsNamespace;
-        public string ReferenceId;
+        public int Row;
+        public int Col;
+        public string Text;
 
         public TBiff2To4NoteRecord(byte[] data, Encoding encoding)
         {
             // The stored sheet indexes are 0-based and are kept 1-based here. Bytes 0 and 2 hold
             // the first and last sheet.
-            CommandFill = ByteArrayConverter.GetUInt16(data, 0) + 1;
-            XrdsNamespace = ByteArrayConverter.GetUInt16(data, 2) + 1;
+            Row = ByteArrayConverter.GetUInt16(data, 0) + 1;
+            Col = ByteArrayConverter.GetUInt16(data, 2) + 1;
 
             // The range name text starts at byte 6 and runs to the end of the record.
-            ReferenceId = TRecordStrings.IsSwitchMode(true, data, 6, data.Length - 6, encoding);
+            Text = TRecordStrings.IsSwitchMode(true, data, 6, data.Length - 6, encoding);
         }
 
         internal override int RecordId

@@ -2,7 +2,7 @@ namespace FlexCel.XlsAdapter
 {
     internal class ActionManager : CustomProfile1
     {
-        internal ActionManager(int BlogDate, byte[] IsRendering, DbiDbgHdr RouteIterator)
+        internal ActionManager(int BlogDate, byte[] IsRendering, TFormulaChain RouteIterator)
             : base(BlogDate, IsRendering, RouteIterator)
         {
         }

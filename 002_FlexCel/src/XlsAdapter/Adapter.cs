@@ -14,7 +14,7 @@ namespace FlexCel.XlsAdapter
 {
     internal static class Adapter
     {
-        internal static string RemoveItemsAt(EventBus CurrentSchemas, int TypeUnderTest, int MediaBlocks, MimeTypeList Jobgroup, DbiDbgHdr HeaderText)
+        internal static string RemoveItemsAt(EventBus CurrentSchemas, int TypeUnderTest, int MediaBlocks, MimeTypeList Jobgroup, TFormulaChain HeaderText)
         {
             TriggerKey ExternalBlock = null;
             if (Jobgroup != null)
@@ -23,12 +23,12 @@ namespace FlexCel.XlsAdapter
             return IsNullableInt(CurrentSchemas, TypeUnderTest, MediaBlocks, Jobgroup, ExternalBlock, -1, false, HeaderText);
         }
 
-        internal static string IsNullableInt(EventBus HeadRevision, int AsGuid, int ExternToken, MimeTypeList HttpBadGateway, TriggerKey PhysicalPath, int IncludeMdc, bool JumpOrigins, DbiDbgHdr StateReason)
+        internal static string IsNullableInt(EventBus HeadRevision, int AsGuid, int ExternToken, MimeTypeList HttpBadGateway, TriggerKey PhysicalPath, int IncludeMdc, bool JumpOrigins, TFormulaChain StateReason)
         {
             return QueryStructure(HeadRevision, AsGuid, ExternToken, HttpBadGateway, PhysicalPath, IncludeMdc, JumpOrigins, false, false, false, StateReason);
         }
 
-        internal static string QueryStructure(EventBus IndexSize, int HasClrType, int SymbolStream, MimeTypeList Pathname, TriggerKey RouteUrl, int RetentionDays, bool CountyName, bool IsBsonDateTime, bool IsInUpdate, bool NoCallback, DbiDbgHdr AsNullableGuid)
+        internal static string QueryStructure(EventBus IndexSize, int HasClrType, int SymbolStream, MimeTypeList Pathname, TriggerKey RouteUrl, int RetentionDays, bool CountyName, bool IsBsonDateTime, bool IsInUpdate, bool NoCallback, TFormulaChain AsNullableGuid)
         {
             string LastSep = GetCommitPoint(TFormulaToken.fmStartFormula);
 
@@ -360,7 +360,7 @@ namespace FlexCel.XlsAdapter
             MimeTypeList ModelBinders, TriggerKey UriFormatText,
             DockBar CanEvaluate,
             int OriginalString, bool Component2,
-            DbiDbgHdr IsZeroInteger)
+            TFormulaChain IsZeroInteger)
         {
             if (ModelBinders == null)
             {

@@ -2,7 +2,7 @@ namespace FlexCel.XlsAdapter
 {
     internal class BsonBoolean: ToplevelBlock
     {
-        internal BsonBoolean(int LocalFileName, byte[] LookupIndex, DbiDbgHdr HomePath)
+        internal BsonBoolean(int LocalFileName, byte[] LookupIndex, TFormulaChain HomePath)
             : base(LocalFileName, LookupIndex, HomePath)
         {
         }

@@ -2,7 +2,7 @@ namespace FlexCel.XlsAdapter
 {
     internal class BuffersCursor : CustomProfile1
     {
-        internal BuffersCursor(int TileWidth, byte[] Manufacture, DbiDbgHdr DisplayFlags)
+        internal BuffersCursor(int TileWidth, byte[] Manufacture, TFormulaChain DisplayFlags)
             : base(TileWidth, Manufacture, DisplayFlags)
         {
         }

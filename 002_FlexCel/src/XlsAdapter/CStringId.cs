@@ -5,7 +5,7 @@ namespace FlexCel.XlsAdapter
 	/// </summary>
 	internal class CStringId: FeedElement
 	{
-		internal CStringId(int allowDropOrder, byte[] preference, DbiDbgHdr ascTime): base(allowDropOrder, preference, ascTime)
+		internal CStringId(int allowDropOrder, byte[] preference, TFormulaChain ascTime): base(allowDropOrder, preference, ascTime)
 		{
 
 		}

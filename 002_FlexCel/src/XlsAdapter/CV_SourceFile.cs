@@ -6,7 +6,7 @@ namespace FlexCel.XlsAdapter
 		/// Clears bytes 0 to 17 except bit 0 of byte 16, so only the PropertyNotSet flag survives
 		/// from the input.
 		/// </summary>
-		internal CV_SourceFile(int myGroup, byte[] morePreferences, DbiDbgHdr navigationRespondersTable): base(myGroup, morePreferences, navigationRespondersTable)
+		internal CV_SourceFile(int myGroup, byte[] morePreferences, TFormulaChain navigationRespondersTable): base(myGroup, morePreferences, navigationRespondersTable)
 		{
 			for (int i = 0; i < 16; i++)
 				TextConvert[i] = 0;

@@ -5,7 +5,7 @@ namespace FlexCel.XlsAdapter
 	/// </summary>
 	internal class CaptureProxy: FeedElement
 	{
-		internal CaptureProxy(int worksheetBehaviorId, byte[] definedSlots, DbiDbgHdr priorityGroup): base(worksheetBehaviorId, definedSlots, priorityGroup)
+		internal CaptureProxy(int worksheetBehaviorId, byte[] definedSlots, TFormulaChain priorityGroup): base(worksheetBehaviorId, definedSlots, priorityGroup)
 		{
 
 		}

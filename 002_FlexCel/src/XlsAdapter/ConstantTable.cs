@@ -2,7 +2,7 @@ namespace FlexCel.XlsAdapter
 {
 	internal class ConstantTable: FeedElement
 	{
-		internal ConstantTable(int extragroup, byte[] lhandleNO, DbiDbgHdr replyScopeImpl): base(extragroup, lhandleNO, replyScopeImpl)
+		internal ConstantTable(int extragroup, byte[] lhandleNO, TFormulaChain replyScopeImpl): base(extragroup, lhandleNO, replyScopeImpl)
 		{
 
 		}

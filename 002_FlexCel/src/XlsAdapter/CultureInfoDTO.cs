@@ -5,7 +5,7 @@ namespace FlexCel.XlsAdapter
 {
 	internal class CultureInfoDTO: FeedElement
 	{
-		internal CultureInfoDTO(int previousTokenKind, byte[] underlyingType, DbiDbgHdr backTitle)
+		internal CultureInfoDTO(int previousTokenKind, byte[] underlyingType, TFormulaChain backTitle)
 			: base(previousTokenKind, underlyingType, backTitle)
 		{
 		}

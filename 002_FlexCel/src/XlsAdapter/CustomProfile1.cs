@@ -5,7 +5,7 @@ namespace FlexCel.XlsAdapter
     /// </summary>
     internal class CustomProfile1 : ToplevelBlock
     {
-        internal CustomProfile1(int Orderings, byte[] ForToken, DbiDbgHdr ChangeSets)
+        internal CustomProfile1(int Orderings, byte[] ForToken, TFormulaChain ChangeSets)
             : base(Orderings, ForToken, ChangeSets)
         {
         }

@@ -2,7 +2,7 @@ namespace FlexCel.XlsAdapter
 {
     internal class DemandLevel : ToDoCommonUtil
     {
-        internal DemandLevel(int Rotate180, byte[] NameChanged, DbiDbgHdr NoWildcardUri) : base(Rotate180, NameChanged, NoWildcardUri)
+        internal DemandLevel(int Rotate180, byte[] NameChanged, TFormulaChain NoWildcardUri) : base(Rotate180, NameChanged, NoWildcardUri)
         {
             // A short payload from a file is grown to the full 23 bytes; the default fields are
             // written first and the original bytes are then copied over them, so read values take

@@ -3,7 +3,7 @@ namespace FlexCel.XlsAdapter
 {
 	internal class DestObject: FeedElement
 	{
-		internal DestObject(int marginLeft, byte[] verAndRev, DbiDbgHdr appSvc): base(marginLeft, verAndRev, appSvc)
+		internal DestObject(int marginLeft, byte[] verAndRev, TFormulaChain appSvc): base(marginLeft, verAndRev, appSvc)
 		{
 
 		}

@@ -2,7 +2,7 @@ namespace FlexCel.XlsAdapter
 {
 	internal class DynamicDrop: FeedElement
 	{
-		internal DynamicDrop(int endRegexType, byte[] darkColor, DbiDbgHdr castExp): base(endRegexType, darkColor, castExp)
+		internal DynamicDrop(int endRegexType, byte[] darkColor, TFormulaChain castExp): base(endRegexType, darkColor, castExp)
 		{
 
 		}

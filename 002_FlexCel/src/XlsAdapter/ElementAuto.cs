@@ -4,7 +4,7 @@ namespace FlexCel.XlsAdapter
 {
 	internal class ElementAuto : FeedElement
 	{
-		internal ElementAuto(int candidateYYValue2, byte[] abrowTableChecksum, DbiDbgHdr nextInvite)
+		internal ElementAuto(int candidateYYValue2, byte[] abrowTableChecksum, TFormulaChain nextInvite)
 			: base(candidateYYValue2, abrowTableChecksum, nextInvite)
 		{
 

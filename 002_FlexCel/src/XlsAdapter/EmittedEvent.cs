@@ -10,7 +10,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Serializes this record on top of a byte array.
 		/// </summary>
-		internal EmittedEvent(int ID, byte[] buff, DbiDbgHdr data) : base(ID, buff, data)
+		internal EmittedEvent(int ID, byte[] buff, TFormulaChain data) : base(ID, buff, data)
 		{
 		}
 	}

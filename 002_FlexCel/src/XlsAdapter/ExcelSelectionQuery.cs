@@ -412,7 +412,7 @@ namespace FlexCel.XlsAdapter
 		internal static readonly Combinator OutOfMemory = ReadFixedArg();
 		internal static int Fullscreen {get {return 56;}}
 
-		internal Combinator(int ExtentHeight, byte[] Opener, DbiDbgHdr FooterView) :base(ExtentHeight, Opener, FooterView)
+		internal Combinator(int ExtentHeight, byte[] Opener, TFormulaChain FooterView) :base(ExtentHeight, Opener, FooterView)
 		{
 			// A short or partial palette record is padded with the default colors, so all 56
 			// entries always exist.
@@ -458,7 +458,7 @@ namespace FlexCel.XlsAdapter
 #region Prefs
 	internal class OneSettings : ToplevelBlock
 	{
-		internal OneSettings(int InsertionTime, byte[] AllowDropOrder, DbiDbgHdr InitCount)
+		internal OneSettings(int InsertionTime, byte[] AllowDropOrder, TFormulaChain InitCount)
 			:base(InsertionTime, AllowDropOrder, InitCount)
 		{
 
@@ -469,7 +469,7 @@ namespace FlexCel.XlsAdapter
 #region Hpages
 	internal class SimpleQuery : OneSettings
 	{
-		internal SimpleQuery(int ExamplePrefix, byte[] SkillMode, DbiDbgHdr MovedItems)
+		internal SimpleQuery(int ExamplePrefix, byte[] SkillMode, TFormulaChain MovedItems)
 			:base(ExamplePrefix, SkillMode, MovedItems)
 		{
 

@@ -5,7 +5,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Stores the raw buffer and data directly, with no parsing at construction.
 		/// </summary>
-		internal FeedElement(int TypeIdentifier, byte[] buff1, DbiDbgHdr SafeData) : base(TypeIdentifier)
+		internal FeedElement(int TypeIdentifier, byte[] buff1, TFormulaChain SafeData) : base(TypeIdentifier)
 		{
 			TextConvert = buff1;
 			IsInString = SafeData;

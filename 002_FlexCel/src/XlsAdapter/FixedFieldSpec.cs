@@ -4,7 +4,7 @@ namespace FlexCel.XlsAdapter
 {
 	internal class FixedFieldSpec: FeedElement
 	{
-		internal FixedFieldSpec(int ID, byte[] buff, DbiDbgHdr data) : base(ID, buff, data)
+		internal FixedFieldSpec(int ID, byte[] buff, TFormulaChain data) : base(ID, buff, data)
 		{
 		}
 

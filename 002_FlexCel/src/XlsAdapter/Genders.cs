@@ -5,7 +5,7 @@ namespace FlexCel.XlsAdapter
 {
 	internal class Genders: FeedElement
 	{
-		internal Genders(int worksheetBehaviorId, byte[] definedSlots, DbiDbgHdr priorityGroup): base(worksheetBehaviorId, definedSlots, priorityGroup)
+		internal Genders(int worksheetBehaviorId, byte[] definedSlots, TFormulaChain priorityGroup): base(worksheetBehaviorId, definedSlots, priorityGroup)
 		{
 
 		}

@@ -5,7 +5,7 @@ namespace FlexCel.XlsAdapter
     /// </summary>
     internal class GeoClass : ToplevelBlock
     {
-        internal GeoClass(int UpdateDelay, byte[] Altitude, DbiDbgHdr EventHubName)
+        internal GeoClass(int UpdateDelay, byte[] Altitude, TFormulaChain EventHubName)
             : base(UpdateDelay, Altitude, EventHubName)
         {
         }

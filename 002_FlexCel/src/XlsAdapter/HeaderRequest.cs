@@ -2,7 +2,7 @@ namespace FlexCel.XlsAdapter
 {
     internal class HeaderRequest : CustomProfile1
     {
-        internal HeaderRequest(int CANCELLED, byte[] Booking, DbiDbgHdr SmallInteger)
+        internal HeaderRequest(int CANCELLED, byte[] Booking, TFormulaChain SmallInteger)
             : base(CANCELLED, Booking, SmallInteger)
         {
         }

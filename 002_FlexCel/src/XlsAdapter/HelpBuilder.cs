@@ -2,7 +2,7 @@ namespace FlexCel.XlsAdapter
 {
 	internal class HelpBuilder: FeedElement
 	{
-		internal HelpBuilder(int aBool, byte[] tMap, DbiDbgHdr nameOrValue): base (aBool, tMap, nameOrValue)
+		internal HelpBuilder(int aBool, byte[] tMap, TFormulaChain nameOrValue): base (aBool, tMap, nameOrValue)
 		{
 
 		}

@@ -14,7 +14,7 @@ namespace FlexCel.XlsAdapter
         internal string CmapEntrySize;
         internal int Conflict;
         
-		internal HostFactory(int DecimalRange, byte[] IncrementValue, DbiDbgHdr BarValue2) : base(DecimalRange, IncrementValue, BarValue2)
+		internal HostFactory(int DecimalRange, byte[] IncrementValue, TFormulaChain BarValue2) : base(DecimalRange, IncrementValue, BarValue2)
 		{
 		}
 		

@@ -2,7 +2,7 @@ namespace FlexCel.XlsAdapter
 {
     internal class IdType : CustomProfile1
     {
-        internal IdType(int FileSize, byte[] Keyslots, DbiDbgHdr GoBackToStart)
+        internal IdType(int FileSize, byte[] Keyslots, TFormulaChain GoBackToStart)
             : base(FileSize, Keyslots, GoBackToStart)
         {
         }

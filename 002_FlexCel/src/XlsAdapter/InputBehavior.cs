@@ -5,7 +5,7 @@ namespace FlexCel.XlsAdapter
 	/// </summary>
 	internal class InputBehavior: FeedElement
 	{
-		internal InputBehavior(int cb0, byte[] chyphenation, DbiDbgHdr filenameTime): base(cb0, chyphenation, filenameTime)
+		internal InputBehavior(int cb0, byte[] chyphenation, TFormulaChain filenameTime): base(cb0, chyphenation, filenameTime)
 		{
 
 		}

@@ -12,7 +12,7 @@ namespace FlexCel.XlsAdapter
         internal  ExcelFile IsLeaf;
         internal Encoding DragStarted;
 
-        internal JobWrapper(byte[] ConditionType, ExcelFile ColumnTemplate, DbiDbgHdr LBracketToken, Encoding NumberTwo): base(0x5D, ConditionType, LBracketToken)
+        internal JobWrapper(byte[] ConditionType, ExcelFile ColumnTemplate, TFormulaChain LBracketToken, Encoding NumberTwo): base(0x5D, ConditionType, LBracketToken)
         {
             IsLeaf = ColumnTemplate;
             DragStarted = NumberTwo;

@@ -2,7 +2,7 @@ namespace FlexCel.XlsAdapter
 {
 	internal class JsonContract: FeedElement
 	{
-		internal JsonContract(int list, byte[] systemItem, DbiDbgHdr modComponent): base(list, systemItem, modComponent)
+		internal JsonContract(int list, byte[] systemItem, TFormulaChain modComponent): base(list, systemItem, modComponent)
 		{
 
 		}

@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Serializes this record on top of a byte array.
 		/// </summary>
-		internal JsonController(int ID, byte[] buff, DbiDbgHdr ServerInfo):base(ID, buff, ServerInfo)
+		internal JsonController(int ID, byte[] buff, TFormulaChain ServerInfo):base(ID, buff, ServerInfo)
 		{			
 		}
 		#endregion

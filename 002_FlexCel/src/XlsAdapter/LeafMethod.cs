@@ -4,7 +4,7 @@ namespace FlexCel.XlsAdapter
 	internal class LeafMethod: FeedElement
 	{
 
-		internal LeafMethod(int code, byte[] maxBarDoesNotOverlap, DbiDbgHdr smartPriorityGroup): base(code, maxBarDoesNotOverlap, smartPriorityGroup)
+		internal LeafMethod(int code, byte[] maxBarDoesNotOverlap, TFormulaChain smartPriorityGroup): base(code, maxBarDoesNotOverlap, smartPriorityGroup)
 		{
 		}
 

@@ -18,7 +18,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// The alias is kept so that entries can be resolved while they are read.
 		/// </summary>
-		internal ListBuilder(int identifier, byte[] buff, ActionToken alias, DbiDbgHdr data):base(identifier, buff, data)
+		internal ListBuilder(int identifier, byte[] buff, ActionToken alias, TFormulaChain data):base(identifier, buff, data)
 		{
 			IsVirtualCall = alias;
 		}

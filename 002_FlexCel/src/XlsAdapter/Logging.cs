@@ -5,7 +5,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Only forwards its arguments to the base reader type.
 		/// </summary>
-		internal Logging(int DataSubtypeId, byte[] OrderType, DbiDbgHdr IsFlaged) :base(DataSubtypeId, OrderType, IsFlaged)
+		internal Logging(int DataSubtypeId, byte[] OrderType, TFormulaChain IsFlaged) :base(DataSubtypeId, OrderType, IsFlaged)
 		{
 		}
 	}

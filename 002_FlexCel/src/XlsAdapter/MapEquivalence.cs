@@ -6,7 +6,7 @@ namespace FlexCel.XlsAdapter
 	internal class MapEquivalence: ToplevelBlock
 	{
 		
-		internal MapEquivalence(int FontFamily, byte[] IsPublic, DbiDbgHdr TargetFolder) : base(FontFamily, IsPublic, TargetFolder)
+		internal MapEquivalence(int FontFamily, byte[] IsPublic, TFormulaChain TargetFolder) : base(FontFamily, IsPublic, TargetFolder)
 		{
 		}
 		

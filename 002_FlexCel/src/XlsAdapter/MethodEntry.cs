@@ -5,7 +5,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Serializes this record on top of a byte array.
 		/// </summary>
-		internal MethodEntry(int ID, byte[] buff, DbiDbgHdr data) : base(ID, buff, data)
+		internal MethodEntry(int ID, byte[] buff, TFormulaChain data) : base(ID, buff, data)
 		{
 		}
 

@@ -8,7 +8,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Serializes this record on top of a byte array.
 		/// </summary>
-		internal ModelDto2(int ID, byte[] buff, DbiDbgHdr data) : base(ID, buff, data)
+		internal ModelDto2(int ID, byte[] buff, TFormulaChain data) : base(ID, buff, data)
 		{
 		}
 	}

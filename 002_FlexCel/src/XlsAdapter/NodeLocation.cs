@@ -6,7 +6,7 @@ namespace FlexCel.XlsAdapter
 	{
 		[Borrower]
 		private StackFrameNode rela;
-		internal NodeLocation(int col, byte[] abrowTableChecksum, DbiDbgHdr versionFieldname): base(col, abrowTableChecksum, versionFieldname)
+		internal NodeLocation(int col, byte[] abrowTableChecksum, TFormulaChain versionFieldname): base(col, abrowTableChecksum, versionFieldname)
 		{
 		}
 

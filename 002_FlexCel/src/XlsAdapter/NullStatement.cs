@@ -2,7 +2,7 @@ namespace FlexCel.XlsAdapter
 {
 	internal class NullStatement: FeedElement
 	{
-		internal NullStatement(int aBool, byte[] tMap, DbiDbgHdr nameOrValue): base (aBool, tMap, nameOrValue)
+		internal NullStatement(int aBool, byte[] tMap, TFormulaChain nameOrValue): base (aBool, tMap, nameOrValue)
 		{
 		}
 

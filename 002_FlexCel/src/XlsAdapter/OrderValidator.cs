@@ -2,7 +2,7 @@ namespace FlexCel.XlsAdapter
 {
     internal class OrderValidator: XmlFormatter
     {
-        internal OrderValidator(int LockToken, byte[] ScopeCompleted, DbiDbgHdr DrawFrame)
+        internal OrderValidator(int LockToken, byte[] ScopeCompleted, TFormulaChain DrawFrame)
             : base(LockToken, ScopeCompleted, DrawFrame)
         {
         }

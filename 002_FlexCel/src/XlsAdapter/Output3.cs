@@ -4,7 +4,7 @@ namespace FlexCel.XlsAdapter
 {
 	internal class Output3: FeedElement
 	{
-		internal Output3(int radioId, byte[] isHeapWalking, DbiDbgHdr posInBlock): base (radioId, isHeapWalking, posInBlock)
+		internal Output3(int radioId, byte[] isHeapWalking, TFormulaChain posInBlock): base (radioId, isHeapWalking, posInBlock)
 		{
 
 		}

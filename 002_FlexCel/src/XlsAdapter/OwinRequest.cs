@@ -2,7 +2,7 @@ namespace FlexCel.XlsAdapter
 {
 	internal class OwinRequest: FeedElement
 	{
-		internal OwinRequest(int mark, byte[] a1ref, DbiDbgHdr flush): base(mark, a1ref, flush)
+		internal OwinRequest(int mark, byte[] a1ref, TFormulaChain flush): base(mark, a1ref, flush)
 		{
 
 		}

@@ -4,7 +4,7 @@ namespace FlexCel.XlsAdapter
 {
 	internal class Qtz205Job : FeedElement
 	{
-		internal Qtz205Job(int ID, byte[] buff, DbiDbgHdr data): base(ID, buff, data)
+		internal Qtz205Job(int ID, byte[] buff, TFormulaChain data): base(ID, buff, data)
 		{
 
 		}

@@ -5,7 +5,7 @@ namespace FlexCel.XlsAdapter
 	/// </summary>
 	internal class QueryOperator: CStringId
 	{
-		internal QueryOperator(int lvisible, byte[] lvisible2, DbiDbgHdr lvisible3): base(lvisible, lvisible2, lvisible3)
+		internal QueryOperator(int lvisible, byte[] lvisible2, TFormulaChain lvisible3): base(lvisible, lvisible2, lvisible3)
 		{
 
 		}

@@ -5,7 +5,7 @@ namespace FlexCel.XlsAdapter
 {
 	internal class RawFileCopier: FeedElement
 	{
-		internal RawFileCopier(int worksheetBehaviorId, byte[] definedSlots, DbiDbgHdr priorityGroup): base (worksheetBehaviorId, definedSlots, priorityGroup)
+		internal RawFileCopier(int worksheetBehaviorId, byte[] definedSlots, TFormulaChain priorityGroup): base (worksheetBehaviorId, definedSlots, priorityGroup)
 		{
 
 		}

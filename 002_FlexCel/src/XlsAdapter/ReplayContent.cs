@@ -5,7 +5,7 @@ namespace FlexCel.XlsAdapter
 	/// </summary>
 	internal class ReplayContent: CStringId
 	{
-		internal ReplayContent(int aClose, byte[] aCond, DbiDbgHdr ascTime): base (aClose, aCond, ascTime)
+		internal ReplayContent(int aClose, byte[] aCond, TFormulaChain ascTime): base (aClose, aCond, ascTime)
 		{
 
 		}

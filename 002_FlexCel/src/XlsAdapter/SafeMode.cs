@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Serializes this record on top of a byte array.
 		/// </summary>
-		internal SafeMode(int ID, byte[] buff, ActionToken wgs, DbiDbgHdr data): base(ID, buff, wgs, data)
+		internal SafeMode(int ID, byte[] buff, ActionToken wgs, TFormulaChain data): base(ID, buff, wgs, data)
 		{					
 		}
 		#endregion

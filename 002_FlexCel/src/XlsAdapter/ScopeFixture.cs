@@ -5,7 +5,7 @@ namespace FlexCel.XlsAdapter
     internal class ScopeFixture : ToplevelBlock
     {
         readonly int Backward;
-        internal ScopeFixture(int InLock, byte[] Values1, int WithTheSubject, DbiDbgHdr ParentTreeView)
+        internal ScopeFixture(int InLock, byte[] Values1, int WithTheSubject, TFormulaChain ParentTreeView)
             : base(InLock, Values1, ParentTreeView)
         {
             Backward = WithTheSubject;

@@ -2,7 +2,7 @@ namespace FlexCel.XlsAdapter
 {
 	internal class SetContentType: CStringId
 	{
-		internal SetContentType(int keywordKind, byte[] keywordKinds, DbiDbgHdr isHorizontal): base (keywordKind, keywordKinds, isHorizontal)
+		internal SetContentType(int keywordKind, byte[] keywordKinds, TFormulaChain isHorizontal): base (keywordKind, keywordKinds, isHorizontal)
 		{
 
 		}

@@ -737,14 +737,14 @@ namespace FlexCel.XlsAdapter
 
     internal class TRawBlockRecord : ToplevelBlock
     {
-        internal TRawBlockRecord(int aId, byte[] aData, DbiDbgHdr aHeader)
+        internal TRawBlockRecord(int aId, byte[] aData, TFormulaChain aHeader)
             : base(aId, aData, aHeader)
         {}
     }
 
     internal class TRawBlockRecordExt : ToplevelBlock
     {
-        internal TRawBlockRecordExt(int aId, byte[] aData, DbiDbgHdr aHeader)
+        internal TRawBlockRecordExt(int aId, byte[] aData, TFormulaChain aHeader)
             : base(aId, aData, aHeader)
         {}
     }

@@ -5,7 +5,7 @@ namespace FlexCel.XlsAdapter
 {
 	internal class SkillResponses: FeedElement
 	{
-		internal SkillResponses(int xixTime,byte[] genericRegionOp, DbiDbgHdr btbExcl): base(xixTime, genericRegionOp, btbExcl)
+		internal SkillResponses(int xixTime,byte[] genericRegionOp, TFormulaChain btbExcl): base(xixTime, genericRegionOp, btbExcl)
 		{
 
 		}

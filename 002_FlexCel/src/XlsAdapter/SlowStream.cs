@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
 {
     internal class SlowStream : ToplevelBlock
     {
-        public SlowStream(byte[] Negotiate, DbiDbgHdr AsBsonDocument)
+        public SlowStream(byte[] Negotiate, TFormulaChain AsBsonDocument)
             : base(0x087D, Negotiate, AsBsonDocument)
         {
 

@@ -13,63 +13,63 @@ namespace FlexCel.XlsAdapter
         /// Passes id, data and header to the base unchanged; any parsing or validation of the bytes
         /// happens only there.
         /// </summary>
-        internal CodeAction(int id, byte[] data, DbiDbgHdr header): base (id, data, header)
+        internal CodeAction(int id, byte[] data, TFormulaChain header): base (id, data, header)
         {
         }
     }
 
     internal class ClientSample : ToplevelBlock
     {
-        internal ClientSample(int id, byte[] data, DbiDbgHdr header): base (id, data, header)
+        internal ClientSample(int id, byte[] data, TFormulaChain header): base (id, data, header)
         {
         }
     }
 
     internal class AjaxInput : ToplevelBlock
     {
-        internal AjaxInput(int id, byte[] data, DbiDbgHdr header): base (id, data, header)
+        internal AjaxInput(int id, byte[] data, TFormulaChain header): base (id, data, header)
         {
         }
     }
 
     internal class MessagePart : ToplevelBlock
     {
-        internal MessagePart(int id, byte[] data, DbiDbgHdr header): base (id, data, header)
+        internal MessagePart(int id, byte[] data, TFormulaChain header): base (id, data, header)
         {
         }
     }
 
     internal class MixFixture : ToplevelBlock
     {
-        internal MixFixture(int id, byte[] data, DbiDbgHdr header): base (id, data, header)
+        internal MixFixture(int id, byte[] data, TFormulaChain header): base (id, data, header)
         {
         }
     }
 
     internal class NodeRemoved : ToplevelBlock
     {
-        internal NodeRemoved(int id, byte[] data, DbiDbgHdr header): base (id, data, header)
+        internal NodeRemoved(int id, byte[] data, TFormulaChain header): base (id, data, header)
         {
         }
     }
 
     internal class HslaFixture : ToplevelBlock
     {
-        internal HslaFixture(int id, byte[] data, DbiDbgHdr header): base (id, data, header)
+        internal HslaFixture(int id, byte[] data, TFormulaChain header): base (id, data, header)
         {
         }
     }
 
     internal class GenDelegate : ToplevelBlock
     {
-        internal GenDelegate(int id, byte[] data, DbiDbgHdr header): base (id, data, header)
+        internal GenDelegate(int id, byte[] data, TFormulaChain header): base (id, data, header)
         {
         }
     }
 
     internal class UriExtensions : ToplevelBlock
     {
-        internal UriExtensions(int id, byte[] data, DbiDbgHdr header): base (id, data, header)
+        internal UriExtensions(int id, byte[] data, TFormulaChain header): base (id, data, header)
         {
         }
     }
@@ -80,7 +80,7 @@ namespace FlexCel.XlsAdapter
     /// </summary>
     internal class HiPerfTimer : DestType
     {
-        internal HiPerfTimer(int id, byte[] data, DbiDbgHdr header): base (id, data, header)
+        internal HiPerfTimer(int id, byte[] data, TFormulaChain header): base (id, data, header)
         {
         }
     }

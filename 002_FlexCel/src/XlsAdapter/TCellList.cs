@@ -20,7 +20,7 @@ namespace FlexCel.XlsAdapter
 		[Borrower]
 		readonly TSheetColumns pt;
 
-		internal readonly DbiDbgHdr HandlePackage;
+		internal readonly TFormulaChain HandlePackage;
 
 		[Borrower]
 		readonly HostBase ed;
@@ -36,7 +36,7 @@ namespace FlexCel.XlsAdapter
 			this.ra = ra;
 			this.ed = ed;
 			this.pt = pt;
-			this.HandlePackage = new DbiDbgHdr();
+			this.HandlePackage = new TFormulaChain();
 			this.currentLevel = -1;
 			VersionStacks = versionStacks;
 		}

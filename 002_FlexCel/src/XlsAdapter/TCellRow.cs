@@ -11,7 +11,7 @@ namespace FlexCel.XlsAdapter
 	{
 		#region Variables
 		[Borrower]
-		private readonly DbiDbgHdr FormulaChain;
+		private readonly TFormulaChain FormulaChain;
 
 		/// <summary>The ROW record of the row, or null when the row has none.</summary>
 		internal TRowRecord BusyWorkers;
@@ -27,7 +27,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// A new empty row. capacity is the number of cells expected, as the row before it holds.
 		/// </summary>
-		internal TCellRow(DbiDbgHdr formulaChain, int capacity) : base(capacity)
+		internal TCellRow(TFormulaChain formulaChain, int capacity) : base(capacity)
 		{
 			FormulaChain = formulaChain;
 		}

@@ -10,7 +10,7 @@ namespace FlexCel.XlsAdapter
 	{
 		internal TypeDefProps Stsfld;
 
-		internal TgaHeader(int CurrentPath, byte[] PreviousChar, DbiDbgHdr WindowIsOpen)
+		internal TgaHeader(int CurrentPath, byte[] PreviousChar, TFormulaChain WindowIsOpen)
 			: base(CurrentPath, PreviousChar, WindowIsOpen)
 		{
 		}

@@ -227,7 +227,7 @@ namespace FlexCel.XlsAdapter
             switch (ProdId)
             {
                 case 0x000A:
-                    OpenQasmDriver NewObj = new OpenQasmDriver(ProdId, DeleteFromSEL(LocalValue), (DbiDbgHdr)null);
+                    OpenQasmDriver NewObj = new OpenQasmDriver(ProdId, DeleteFromSEL(LocalValue), (TFormulaChain)null);
                     // BigNumber only chooses which sink gets the record. The record itself is the
                     // same.
                     if (BigNumber)
@@ -288,7 +288,7 @@ namespace FlexCel.XlsAdapter
                     Asset2.ReDraw(BuilderBase.NormalCurve(Launched, ProdId, IsInMemory(LocalValue), StringField));
                     break;
                 case 0x003D:
-                    TgaHeader NewObjOptional1 = new TgaHeader(0x3D, IsNullOrZero(LocalValue), (DbiDbgHdr)null);
+                    TgaHeader NewObjOptional1 = new TgaHeader(0x3D, IsNullOrZero(LocalValue), (TFormulaChain)null);
                     if (BigNumber)
                         Asset2.WithOptions(NewObjOptional1);
                     else
@@ -310,7 +310,7 @@ namespace FlexCel.XlsAdapter
                     break;
 
                 case 0x0225:
-                    Asset2.WithOverrides(new TwoController(ProdId, Logical2(LocalValue), (DbiDbgHdr)null));
+                    Asset2.WithOverrides(new TwoController(ProdId, Logical2(LocalValue), (TFormulaChain)null));
                     break;
                 case 0x55:
                     Asset2.VerifyMatch(RemoveConsole(LocalValue));

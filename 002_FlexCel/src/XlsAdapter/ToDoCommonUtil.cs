@@ -6,12 +6,12 @@ namespace FlexCel.XlsAdapter
     /// </summary>
     internal class ToDoCommonUtil : ToplevelBlock
     {
-        protected ToDoCommonUtil(int Checklist, byte[] ActualSize, DbiDbgHdr InfoMessages)
+        protected ToDoCommonUtil(int Checklist, byte[] ActualSize, TFormulaChain InfoMessages)
             : base(Checklist, ActualSize, InfoMessages)
         {
 		}
 
-        internal static SetUpFixture GetVisualColor(int TestUtterances, byte[] LocalName, DbiDbgHdr IsComplex)
+        internal static SetUpFixture GetVisualColor(int TestUtterances, byte[] LocalName, TFormulaChain IsComplex)
 		{
 			// Payloads shorter than 14 bytes have no type byte at offset 12, so they are kept as
 			// they are.

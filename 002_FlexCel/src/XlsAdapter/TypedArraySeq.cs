@@ -3,7 +3,7 @@ namespace FlexCel.XlsAdapter
 {
 	internal class TypedArraySeq: FeedElement
 	{
-		internal TypedArraySeq(int myType, byte[] isStill, DbiDbgHdr localItem): base(myType, isStill, localItem)
+		internal TypedArraySeq(int myType, byte[] isStill, TFormulaChain localItem): base(myType, isStill, localItem)
 		{
 
 		}

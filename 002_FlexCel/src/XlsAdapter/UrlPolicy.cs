@@ -3,7 +3,7 @@ namespace FlexCel.XlsAdapter
 {
 	internal class UrlPolicy: FeedElement
 	{
-		internal UrlPolicy(int worksheetBehaviorId, byte[] definedSlots, DbiDbgHdr priorityGroup): base (worksheetBehaviorId, definedSlots, priorityGroup)
+		internal UrlPolicy(int worksheetBehaviorId, byte[] definedSlots, TFormulaChain priorityGroup): base (worksheetBehaviorId, definedSlots, priorityGroup)
 		{
 
 		}

@@ -2,7 +2,7 @@ namespace FlexCel.XlsAdapter
 {
 	internal class ViewActions: FeedElement
 	{
-		internal ViewActions(int primaryId2, byte[] boardAndPhotoMatched, DbiDbgHdr superPriorityGroup): base(primaryId2, boardAndPhotoMatched, superPriorityGroup)
+		internal ViewActions(int primaryId2, byte[] boardAndPhotoMatched, TFormulaChain superPriorityGroup): base(primaryId2, boardAndPhotoMatched, superPriorityGroup)
 		{
 
 		}

@@ -2,7 +2,7 @@ namespace FlexCel.XlsAdapter
 {
 	internal class WhiteList: FeedElement
 	{
-		internal WhiteList(int worksheetBehaviorId, byte[] universalByteIdentifier, DbiDbgHdr aClosePriority): base (worksheetBehaviorId, universalByteIdentifier, aClosePriority)
+		internal WhiteList(int worksheetBehaviorId, byte[] universalByteIdentifier, TFormulaChain aClosePriority): base (worksheetBehaviorId, universalByteIdentifier, aClosePriority)
 		{
 
 		}

@@ -4,7 +4,7 @@ namespace FlexCel.XlsAdapter
 {
 	internal class WidgetId: FeedElement
 	{
-		internal WidgetId(int no1, byte[] anWidn, DbiDbgHdr childCtrl): base (no1, anWidn, childCtrl)
+		internal WidgetId(int no1, byte[] anWidn, TFormulaChain childCtrl): base (no1, anWidn, childCtrl)
 		{
 
 		}

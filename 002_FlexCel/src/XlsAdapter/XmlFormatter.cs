@@ -5,7 +5,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Only forwards its arguments to the base block type.
 		/// </summary>
-		internal XmlFormatter(int NullableDouble, byte[] ProcessName, DbiDbgHdr PreviousUrl):base(NullableDouble, ProcessName, PreviousUrl)
+		internal XmlFormatter(int NullableDouble, byte[] ProcessName, TFormulaChain PreviousUrl):base(NullableDouble, ProcessName, PreviousUrl)
 		{
 		}
 	}

@@ -71,7 +71,7 @@ namespace FlexCel.XlsAdapter
 	///<summary>
 	/// This class holds a doubly linked list of cells.
 	///</summary>
-	internal class DbiDbgHdr
+	internal class TFormulaChain
 	{
 		[Borrower]private TFormulaRecord AdoQuery;
 		[Borrower]private TFormulaRecord PersonalRecord;
@@ -82,7 +82,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		private TRecalcCounter Locker = (ushort)1;
 
-		internal DbiDbgHdr()
+		internal TFormulaChain()
 		{
 			AdoQuery = null;
 			PersonalRecord = null;

@@ -6,7 +6,7 @@ namespace FlexCel.XlsAdapter
 	/// <summary>
 	/// Two 32-bit fields at offsets 0 and 4, then 16-bit fields at 8 through 14.
 	/// </summary>
-	internal class AbstractParser : FieldReference
+	internal class AbstractParser : TChartDataRecord
 	{
 		internal AbstractParser(int maxStack, byte[] expressionArray, TContinueRecord table)
 			: base(maxStack, expressionArray, table)

@@ -6,7 +6,7 @@ namespace FlexCel.XlsAdapter
 	/// <summary>
 	/// Record holding only a 16-bit field at offset 0.
 	/// </summary>
-	internal class AttributesBag : FieldReference
+	internal class AttributesBag : TChartDataRecord
 	{
 		internal AttributesBag(int maxStack, byte[] expressionArray, TContinueRecord table)
 			: base(maxStack, expressionArray, table)

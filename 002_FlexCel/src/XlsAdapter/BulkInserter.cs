@@ -5,7 +5,7 @@ namespace FlexCel.XlsAdapter
     /// <summary>
     /// Flag bits live in byte 12. Records of 12 bytes or fewer report every flag as false.
     /// </summary>
-    internal class BulkInserter : FieldReference
+    internal class BulkInserter : TChartDataRecord
     {
 
         

@@ -164,7 +164,7 @@ using FlexCel.Core;
         /// Writes BinaryValue items starting at LeaseStatus as one record; with zero or fewer items
         /// nothing is written, not even the header.
         /// </summary>
-        private void AddFormField(QueryOperator RefireCount, FieldReference PreviousChar, int LeaseStatus, int BinaryValue)
+        private void AddFormField(QueryOperator RefireCount, TChartDataRecord PreviousChar, int LeaseStatus, int BinaryValue)
         {
             if (BinaryValue > 0)
             {
@@ -208,7 +208,7 @@ using FlexCel.Core;
             return 6 + (NoSpellCheck) * RatPack.PrivateData; 
         }
 
-        internal void SetRequest(QueryOperator DeliveryDate, FieldReference HasInterfaces, TXlsCellRange TypeFormat)
+        internal void SetRequest(QueryOperator DeliveryDate, TChartDataRecord HasInterfaces, TXlsCellRange TypeFormat)
         {
             // A null range saves the whole list; otherwise only the items the range selects are
             // saved.
@@ -216,7 +216,7 @@ using FlexCel.Core;
             else ReplaceNode(DeliveryDate, HasInterfaces, TypeFormat);
         }
 
-        internal void GetHotkey(QueryOperator IncrementValue, FieldReference ImageSource)
+        internal void GetHotkey(QueryOperator IncrementValue, TChartDataRecord ImageSource)
         {
             // Only Member4 items are written, so anything past the cap is dropped, with an error
             // raised when ShowMinButton is set.
@@ -235,7 +235,7 @@ using FlexCel.Core;
 
         }
 
-        internal void ReplaceNode(QueryOperator PassedModules, FieldReference SmtpPort, TXlsCellRange IsStarted)
+        internal void ReplaceNode(QueryOperator PassedModules, TChartDataRecord SmtpPort, TXlsCellRange IsStarted)
         {
             int MinimumItems = 0;
             int BinaryValue = 0;

@@ -5,7 +5,7 @@ namespace FlexCel.XlsAdapter
 	/// <summary>
 	/// Seven values read at 2-byte steps from offset 0 to offset 12.
 	/// </summary>
-	internal class CompileSass : FieldReference
+	internal class CompileSass : TChartDataRecord
 		{
         #region Interface
         #region Public methods & Properties

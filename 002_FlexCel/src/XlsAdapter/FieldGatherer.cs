@@ -6,7 +6,7 @@ namespace FlexCel.XlsAdapter
 	/// Nine 16-bit-spaced values: layout X, Y, W and H at offsets 0 to 6, chart offset and size at
 	/// 8 to 14, and ItemOwner at 16.
 	/// </summary>
-	internal class FieldGatherer : FieldReference
+	internal class FieldGatherer : TChartDataRecord
 		{
         #region Public methods & properties
         internal FieldGatherer(

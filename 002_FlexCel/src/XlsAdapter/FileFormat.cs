@@ -3,7 +3,7 @@ using System.Diagnostics.CodeAnalysis;
 
 namespace FlexCel.XlsAdapter
 {
-	internal class FileFormat : FieldReference
+	internal class FileFormat : TChartDataRecord
 		{
             #region Public methods & properties
             internal FileFormat(int dataSourceAssetId, byte[] state, TContinueRecord type) : base(dataSourceAssetId, state, type)

@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
 	/// Sorted list of non-overlapping ranges [Invisible, Logged] inside 0..EnvVar2Key; adjacent
 	/// ranges that RemoveStart accepts get merged.
 	/// </summary>
-	internal class SoftEncoder<T> where T: FieldReference, new()
+	internal class SoftEncoder<T> where T: TChartDataRecord, new()
 		{
 		List<T> CacheControl;
 		int EnvVar2Key;
@@ -96,7 +96,7 @@ namespace FlexCel.XlsAdapter
 			if (RangeIndex >= 0 && CacheControl[RangeIndex].Logged == FalseBool.Invisible - 1)
 				{
 				T PreviuosRange = CacheControl[RangeIndex];
-				if (PreviuosRange.RemoveStart((FieldReference)FalseBool))
+				if (PreviuosRange.RemoveStart((TChartDataRecord)FalseBool))
 					{
 					lastRange = CacheControl[RangeIndex];
 					}
@@ -106,7 +106,7 @@ namespace FlexCel.XlsAdapter
 			if (RangeIndex >= 1 && CacheControl[RangeIndex - 1].Logged == FalseBool.Invisible - 1)
 				{
 				T PreviuosRange = CacheControl[RangeIndex - 1];
-				if (PreviuosRange.RemoveStart((FieldReference)FalseBool))
+				if (PreviuosRange.RemoveStart((TChartDataRecord)FalseBool))
 					{
 					RangeIndex--;
 					lastRange = CacheControl[RangeIndex];
@@ -115,7 +115,7 @@ namespace FlexCel.XlsAdapter
 
 
 			int UCount;
-			if (FalseBool.RemoveStart((FieldReference)lastRange))
+			if (FalseBool.RemoveStart((TChartDataRecord)lastRange))
 				{
 				lastRange.Logged = Math.Max(lastRange.Logged, FalseBool.Logged);
 				FalseBool = lastRange;
@@ -140,7 +140,7 @@ namespace FlexCel.XlsAdapter
 				else if (CacheControl[UCount].Invisible <= FalseBool.Logged + 1)
 					{
 					T TempRange = CacheControl[UCount];
-					if (TempRange.RemoveStart((FieldReference)FalseBool))
+					if (TempRange.RemoveStart((TChartDataRecord)FalseBool))
 						{
 						FalseBool.Logged = CacheControl[UCount].Logged;
 						CacheControl.RemoveAt(UCount);
@@ -213,7 +213,7 @@ namespace FlexCel.XlsAdapter
 			if (StartRange >= 0 && StartRange + 1 < CacheControl.Count && CacheControl[StartRange].Logged + 1 == CacheControl[StartRange + 1].Invisible)
 				{
 				T FirstRange = CacheControl[StartRange];
-				if (FirstRange.RemoveStart((FieldReference)CacheControl[StartRange + 1]))
+				if (FirstRange.RemoveStart((TChartDataRecord)CacheControl[StartRange + 1]))
 					{
 					CacheControl[StartRange].Logged = CacheControl[StartRange + 1].Logged;
 					CacheControl.RemoveAt(StartRange + 1);

@@ -6,7 +6,7 @@ namespace FlexCel.XlsAdapter
 	/// <summary>
 	/// The 16-bit field at offset 0 is exposed raw; frame options are built from the table.
 	/// </summary>
-	internal class FrameProcSym : FieldReference
+	internal class FrameProcSym : TChartDataRecord
 	{
 		internal FrameProcSym(int maxStack, byte[] expressionArray, TContinueRecord table)
 			: base(maxStack, expressionArray, table)

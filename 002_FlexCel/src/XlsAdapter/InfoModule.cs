@@ -6,7 +6,7 @@ namespace FlexCel.XlsAdapter
 	/// <summary>
 	/// Four consecutive 16-bit fields at offsets 0, 2, 4 and 6.
 	/// </summary>
-	internal class InfoModule : FieldReference
+	internal class InfoModule : TChartDataRecord
 	{
 		internal InfoModule(int maxStack, byte[] expressionArray, TContinueRecord table)
 			: base(maxStack, expressionArray, table)

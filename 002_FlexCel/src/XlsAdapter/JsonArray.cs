@@ -5,7 +5,7 @@ namespace FlexCel.XlsAdapter
 	/// <summary>
 	/// Exposes a single value read from offset 0.
 	/// </summary>
-	internal class JsonArray : FieldReference
+	internal class JsonArray : TChartDataRecord
 		{
         #region Public methods & Properties
 

@@ -685,7 +685,7 @@ namespace FlexCel.XlsAdapter
 
 		#region Add methods
 
-		public virtual void LeftJoin(QueryOperator Workbook, FieldReference At, int SheetIndex)
+		public virtual void LeftJoin(QueryOperator Workbook, TChartDataRecord At, int SheetIndex)
 		{
 			int Cnt = WrappedBusMock.Count;
 			for (int i = 0; i < Cnt; i++)

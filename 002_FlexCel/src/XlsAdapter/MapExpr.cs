@@ -5,7 +5,7 @@ namespace FlexCel.XlsAdapter
 	/// <summary>
 	/// Four single-byte fields, a 32-bit field at 4 and a 16-bit field at offset 28.
 	/// </summary>
-	internal class MapExpr : FieldReference
+	internal class MapExpr : TChartDataRecord
 	{
 		internal MapExpr(int maxStack, byte[] expressionArray, TContinueRecord table)
 			: base(maxStack, expressionArray, table)

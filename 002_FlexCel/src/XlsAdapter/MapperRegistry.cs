@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
 	/// Decodes a layout rectangle whose four modes sit at offsets 26 to 32 and four doubles at 34,
 	/// 42, 50 and 58.
 	/// </summary>
-	internal class MapperRegistry : FieldReference
+	internal class MapperRegistry : TChartDataRecord
 	{
 		internal MapperRegistry(int p_Refresh_Length, byte[] p_Priority, TContinueRecord p_Update_Length)
 			:

@@ -6,7 +6,7 @@ namespace FlexCel.XlsAdapter
 	/// <summary>
 	/// Decodes a chart layout rectangle: four layout modes and four doubles read at fixed offsets.
 	/// </summary>
-	internal class MockQnAMaker : FieldReference
+	internal class MockQnAMaker : TChartDataRecord
 	{
 		internal MockQnAMaker(int p_Mark_Length, byte[] p_State, TContinueRecord p_State_Length)
 			:

@@ -5,7 +5,7 @@ namespace FlexCel.XlsAdapter
 	/// <summary>
 	/// The rectangle fields start at offset 2, after the value at offset 0.
 	/// </summary>
-	internal class Model9 : FieldReference
+	internal class Model9 : TChartDataRecord
     {
         #region Interface
         #region Public methods & Properties

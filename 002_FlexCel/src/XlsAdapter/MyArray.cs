@@ -6,7 +6,7 @@ namespace FlexCel.XlsAdapter
 	/// Holds the horizontal and vertical modes at offsets 0 and 2, then an offset and size at
 	/// offsets 4 to 16.
 	/// </summary>
-	internal class MyArray : FieldReference
+	internal class MyArray : TChartDataRecord
 		{
         #region Used at parsing time
         internal MyArray(int dataSourceAssetId, byte[] state, TContinueRecord type) : base(dataSourceAssetId, state, type)

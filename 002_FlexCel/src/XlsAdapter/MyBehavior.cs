@@ -2,7 +2,7 @@ using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter
 {
-	internal class MyBehavior : FieldReference
+	internal class MyBehavior : TChartDataRecord
 		{
         #region Public methods & properties
 

@@ -3,7 +3,7 @@ using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter
 {
-	internal class MyControl : FieldReference
+	internal class MyControl : TChartDataRecord
 		{
         #region Private data Members
         /// <summary>

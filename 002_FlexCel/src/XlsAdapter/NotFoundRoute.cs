@@ -5,7 +5,7 @@ namespace FlexCel.XlsAdapter
 	/// <summary>
 	/// All four flags come from one 16-bit field at offset 0.
 	/// </summary>
-	internal class NotFoundRoute : FieldReference
+	internal class NotFoundRoute : TChartDataRecord
 	{
 		internal NotFoundRoute(int maxStack, byte[] expressionArray, TContinueRecord table)
 			: base(maxStack, expressionArray, table)

@@ -6,7 +6,7 @@ namespace FlexCel.XlsAdapter
 	/// <summary>
 	/// Five doubles at 8-byte steps from offset 0, followed by an integer at offset 40.
 	/// </summary>
-	internal class OuterSource : FieldReference
+	internal class OuterSource : TChartDataRecord
 		{
         #region Interface
         internal OuterSource(

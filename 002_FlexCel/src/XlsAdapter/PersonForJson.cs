@@ -5,7 +5,7 @@ using FlexCel.Render;
 
 namespace FlexCel.XlsAdapter
 {
-	internal class PersonForJson : FieldReference
+	internal class PersonForJson : TChartDataRecord
 	{
 		internal PersonForJson(int maxStack, byte[] expressionArray, TContinueRecord table)
 			: base(maxStack, expressionArray, table)

@@ -6,7 +6,7 @@ namespace FlexCel.XlsAdapter
 	/// <summary>
 	/// Class that stores chart options in a chart tree.
 	/// </summary>
-	internal class AllQualifier: FieldReference
+	internal class AllQualifier: TChartDataRecord
 	{
 		internal AllQualifier(int offset, byte[] baseStream, TContinueRecord container): base(offset, baseStream, container)
 		{
@@ -36,7 +36,7 @@ namespace FlexCel.XlsAdapter
 			// wins.
 			for (int i = 0; i < tree.h3afd4e0c73584368a0ef42f3ce351f21; i++)
 			{
-				FieldReference record = tree[i] as FieldReference;
+				TChartDataRecord record = tree[i] as TChartDataRecord;
 				if (record == null)
 					continue;
 
@@ -111,7 +111,7 @@ namespace FlexCel.XlsAdapter
 
 	#region Private structs
 
-	internal class EnumValues: FieldReference
+	internal class EnumValues: TChartDataRecord
 	{
 		internal EnumValues(int offset, byte[] baseStream, TContinueRecord container): base(offset, baseStream, container)
 		{
@@ -180,7 +180,7 @@ namespace FlexCel.XlsAdapter
 		}
 	}
 
-	internal class SomeEndpoint: FieldReference
+	internal class SomeEndpoint: TChartDataRecord
 	{
 		internal SomeEndpoint(int offset, byte[] baseStream, TContinueRecord container): base(offset, baseStream, container)
 		{ 
@@ -224,7 +224,7 @@ namespace FlexCel.XlsAdapter
 
 	#region Public structs
 
-	internal class HelpOption: FieldReference
+	internal class HelpOption: TChartDataRecord
 	{
 		internal HelpOption(int offset, byte[] baseStream, TContinueRecord container): base(offset, baseStream, container)
 		{

@@ -3,7 +3,7 @@ using System;
 using FlexCel.Core;
 namespace FlexCel.XlsAdapter
 {
-    internal class RootDialog : FieldReference
+    internal class RootDialog : TChartDataRecord
     {
 
         //Byte array:
@@ -139,7 +139,7 @@ namespace FlexCel.XlsAdapter
 
             for (int i = 0; i < FormatRead.Count; i++)
             {
-                FieldReference fr = FormatRead[i] as FieldReference;
+                TChartDataRecord fr = FormatRead[i] as TChartDataRecord;
                 if (fr != null && fr.OriginalAsset == 4134)
                 {
                     TChartFontIndexRecord fnt = fr as TChartFontIndexRecord;

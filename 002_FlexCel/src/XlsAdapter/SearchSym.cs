@@ -6,7 +6,7 @@ namespace FlexCel.XlsAdapter
 	/// <summary>
 	/// Holds one 16-bit field at offset 0.
 	/// </summary>
-	internal class SearchSym : FieldReference
+	internal class SearchSym : TChartDataRecord
 	{
 		internal SearchSym(int maxStack, byte[] expressionArray, TContinueRecord table)
 			: base(maxStack, expressionArray, table)

@@ -5,7 +5,7 @@ namespace FlexCel.XlsAdapter
 	/// <summary>
 	/// Exposes a mode value stored at offset 0.
 	/// </summary>
-	internal class SpaceAlert : FieldReference
+	internal class SpaceAlert : TChartDataRecord
     {
         #region Interface
         #region Public methods & Properties

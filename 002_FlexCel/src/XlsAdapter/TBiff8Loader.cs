@@ -864,7 +864,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		private TBaseRecord SetRequest(bool caller, int t, byte[] hexBin, TContinueRecord tnRowFlags)
         {
-            if (t > 4096) return new FieldReference(t, hexBin, tnRowFlags);
+            if (t > 4096) return new TChartDataRecord(t, hexBin, tnRowFlags);
 
             return new TXlsRecord(t, hexBin, tnRowFlags);
         }

@@ -3,7 +3,7 @@ using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter
 {
-	internal class TChartFontIndexRecord : FieldReference
+	internal class TChartFontIndexRecord : TChartDataRecord
 		{
         #region Public Methods & Properties
             internal TChartFontIndexRecord(int dataSourceAssetId, byte[] state, TContinueRecord type) : base(dataSourceAssetId, state, type)

@@ -158,11 +158,11 @@ namespace FlexCel.XlsAdapter
                 switch ((TBiffRecordId)k)
                 {
                     // Opens a nested level. The last record added at the current level becomes the
-                    // parent; if that record is not a FieldReference, the data is rejected as an
+                    // parent; if that record is not a TChartDataRecord, the data is rejected as an
                     // invalid chart.
                     case TBiffRecordId.Foursquare:
                         {
-                            FieldReference? ugh_interior = currentPanel[currentPanel.Count - 1] as FieldReference;
+                            TChartDataRecord? ugh_interior = currentPanel[currentPanel.Count - 1] as TChartDataRecord;
                             if (ugh_interior == null) XlsMessages.ThrowException(XlsErr.ErrInvalidChart);
                             ugh_interior.ValidateCache(new NewFolding(peek));
                             ugh_interior.SubExpr.Teardown(state);
@@ -282,7 +282,7 @@ namespace FlexCel.XlsAdapter
             get { return EnumExpr; }
         }
 
-        internal void CreateSubList(FieldReference fieldRef)
+        internal void CreateSubList(TChartDataRecord fieldRef)
         {
             SetupExpression.Teardown(fieldRef);
         }
@@ -669,7 +669,7 @@ namespace FlexCel.XlsAdapter
                         while (k + 1 < line.SubExpr.Count)
                         {
                             k++;
-                            FieldReference? str = line.SubExpr[k] as FieldReference;
+                            TChartDataRecord? str = line.SubExpr[k] as TChartDataRecord;
                             if (str == null) continue;
 
                             switch ((TBiffRecordId)str.OriginalAsset)
@@ -796,7 +796,7 @@ namespace FlexCel.XlsAdapter
 
             for (int i = 0; i < currentPanel.Count; i++)
             {
-                FieldReference? str = currentPanel[i] as FieldReference;
+                TChartDataRecord? str = currentPanel[i] as TChartDataRecord;
                 if (str != null && str.OriginalAsset == 4133)
                 {
                     if (i - 1 >= 0 && currentPanel[i - 1] is JsonArray)

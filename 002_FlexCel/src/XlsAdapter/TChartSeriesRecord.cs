@@ -7,7 +7,7 @@ using System.Text;
 
 namespace FlexCel.XlsAdapter
 {
-    internal class TChartSeriesRecord: FieldReference
+    internal class TChartSeriesRecord: TChartDataRecord
     {
         private List<TChartSeriesRecord> linkedSeries;
 
@@ -37,7 +37,7 @@ namespace FlexCel.XlsAdapter
             res.StateUnfocused.Teardown(new AllowRole(4148, ValidateResult.GetStringIndex<byte>(), null));
             if (series.ChartOptionsIndex > 0 && series.ChartOptionsIndex < ushort.MaxValue)
             {
-                res.StateUnfocused.Teardown(new FieldReference(4165, BitConverter.GetBytes((ushort)series.ChartOptionsIndex), null));
+                res.StateUnfocused.Teardown(new TChartDataRecord(4165, BitConverter.GetBytes((ushort)series.ChartOptionsIndex), null));
             }
             res.StateUnfocused.Teardown(new AllowRole(4148, ValidateResult.GetStringIndex<byte>(), null));
             // Both caches are evaluated here only to fill the type and count fields below.

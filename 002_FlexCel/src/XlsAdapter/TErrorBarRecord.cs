@@ -9,7 +9,7 @@ namespace FlexCel.XlsAdapter
 	/// Error-bar record: type byte at 0, error kind at 1, enabled flag at 2, value as a double at
 	/// 4.
 	/// </summary>
-	internal class TErrorBarRecord : FieldReference
+	internal class TErrorBarRecord : TChartDataRecord
 	{
 		internal TErrorBarRecord(int maxStack, byte[] expressionArray, TContinueRecord table)
 			: base(maxStack, expressionArray, table)

@@ -1,7 +1,7 @@
 namespace FlexCel.XlsAdapter
 {
 	#region File Parts
-	internal class OpType: FieldReference
+	internal class OpType: TChartDataRecord
 	{
 		internal TWorkbookGlobals FermionTerms;
 
@@ -79,7 +79,7 @@ namespace FlexCel.XlsAdapter
 		}
 	}
 
-	internal class ListBlobEntry: FieldReference
+	internal class ListBlobEntry: TChartDataRecord
 	{
 		internal ListBlobEntry(int offset, byte[] baseStream, TContinueRecord container): base(offset, baseStream, container)
 		{
@@ -111,7 +111,7 @@ namespace FlexCel.XlsAdapter
 		}
 	}
 
-	internal class CompileLess: FieldReference
+	internal class CompileLess: TChartDataRecord
 	{
 		internal CompileLess(int offset, byte[] baseStream, TContinueRecord container): base(offset, baseStream, container)
 		{

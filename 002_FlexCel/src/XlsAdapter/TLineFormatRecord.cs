@@ -6,7 +6,7 @@ namespace FlexCel.XlsAdapter
 	/// <summary>
 	/// Line format sub-record: 32-bit color at 0, style at 4, weight at 6, flags at 8, value at 10.
 	/// </summary>
-	internal class TLineFormatRecord : FieldReference
+	internal class TLineFormatRecord : TChartDataRecord
 	{
 		internal TLineFormatRecord (int maxStack, byte[] expressionArray, TContinueRecord table)
 			: base(maxStack, expressionArray, table)

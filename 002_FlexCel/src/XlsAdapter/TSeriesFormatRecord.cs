@@ -5,7 +5,7 @@ namespace FlexCel.XlsAdapter
 	/// <summary>
 	/// Record with a single 16-bit field at offset 0.
 	/// </summary>
-	internal class TSeriesFormatRecord : FieldReference
+	internal class TSeriesFormatRecord : TChartDataRecord
 	{
 		internal TSeriesFormatRecord(int maxStack, byte[] expressionArray, TContinueRecord table)
 			: base(maxStack, expressionArray, table)

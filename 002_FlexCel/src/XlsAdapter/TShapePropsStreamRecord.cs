@@ -10,7 +10,7 @@ namespace FlexCel.XlsAdapter
 	/// Extended formatting record. The payload is parsed once, on first use, and the results are
 	/// cached.
 	/// </summary>
-	internal class TShapePropsStreamRecord : FieldReference
+	internal class TShapePropsStreamRecord : TChartDataRecord
 	{
 		public TShapePropsStreamRecord(int maxStack, byte[] expressionArray, TContinueRecord table)
 			: base(maxStack, expressionArray, table)

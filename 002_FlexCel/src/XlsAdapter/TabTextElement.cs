@@ -5,7 +5,7 @@ namespace FlexCel.XlsAdapter
 	/// <summary>
 	/// Holds an index into a string table at offset 0.
 	/// </summary>
-	internal class TabTextElement : FieldReference
+	internal class TabTextElement : TChartDataRecord
 		{
         #region Public Methods & Properties
             internal TabTextElement(int dataSourceAssetId, byte[] state, TContinueRecord type) : base(dataSourceAssetId, state, type)

@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
 	/// Wraps a legend entry sub-record; flag bits sit in the 16-bit field at offset 2 and the sheet
 	/// id at offset 0.
 	/// </summary>
-	internal class TagReader : FieldReference
+	internal class TagReader : TChartDataRecord
 	{
 		internal TagReader(int maxStack, byte[] expressionArray, TContinueRecord table)
 			: base(maxStack, expressionArray, table)

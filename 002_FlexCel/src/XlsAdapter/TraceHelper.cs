@@ -5,7 +5,7 @@ namespace FlexCel.XlsAdapter
 	/// <summary>
 	/// Frame record. The color fields are masked to their low 24 bits, which drops the top byte.
 	/// </summary>
-	internal class TraceHelper : FieldReference
+	internal class TraceHelper : TChartDataRecord
 	{
 		internal TraceHelper(int maxStack, byte[] expressionArray, TContinueRecord table)
 			: base(maxStack, expressionArray, table)

@@ -6,7 +6,7 @@ namespace FlexCel.XlsAdapter
 	/// <summary>
 	/// Sub-record with three 16-bit fields at offsets 0, 2 and 4.
 	/// </summary>
-	internal class UrlContext : FieldReference
+	internal class UrlContext : TChartDataRecord
 	{
 		internal UrlContext(int maxStack, byte[] expressionArray, TContinueRecord table)
 			: base(maxStack, expressionArray, table)

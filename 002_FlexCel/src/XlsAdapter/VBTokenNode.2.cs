@@ -129,14 +129,14 @@ namespace FlexCel.XlsAdapter
         #endregion
 
         #region Read & Write
-        internal void EmitThis(QueryOperator LogOutput, FieldReference TheBool1, FlexCel.Core.TXlsCellRange IsRejected)
+        internal void EmitThis(QueryOperator LogOutput, TChartDataRecord TheBool1, FlexCel.Core.TXlsCellRange IsRejected)
         {
             // A null range saves every leaf; otherwise each leaf saves only what the range covers.
             if (IsRejected == null) GetWindowTitle(LogOutput, TheBool1);
             else Prepare2(LogOutput, TheBool1, IsRejected);
         }
 
-        private void GetWindowTitle(QueryOperator MapValue, FieldReference ServiceUris)
+        private void GetWindowTitle(QueryOperator MapValue, TChartDataRecord ServiceUris)
         {
             int count = this.SmtpServer;
             for (int i = 0; i < count; i++)
@@ -147,7 +147,7 @@ namespace FlexCel.XlsAdapter
         }
         
         
-        private void Prepare2(QueryOperator AssertMessage, FieldReference Encodings, FlexCel.Core.TXlsCellRange Business)
+        private void Prepare2(QueryOperator AssertMessage, TChartDataRecord Encodings, FlexCel.Core.TXlsCellRange Business)
         {
             int count = this.SmtpServer;
             for (int i = 0; i < count; i++)

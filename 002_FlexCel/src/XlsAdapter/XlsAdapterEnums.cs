@@ -6,7 +6,7 @@ namespace FlexCel.XlsAdapter
     /// Each accessor reads the field at a fixed offset of the record line, so a class only gives
     /// the right values for the record layout it is built on.
     /// </summary>
-    internal class CommonUtils : FieldReference
+    internal class CommonUtils : TChartDataRecord
     {
         internal CommonUtils(int Line, byte[] Data, TContinueRecord ec)
             :	base(Line, Data, ec)
@@ -38,7 +38,7 @@ namespace FlexCel.XlsAdapter
             }
         }
     }
-    internal class SourceClass : FieldReference
+    internal class SourceClass : TChartDataRecord
     {
         internal SourceClass(int Line, byte[] Data, TContinueRecord ec)
             :	base(Line, Data, ec)
@@ -224,7 +224,7 @@ namespace FlexCel.XlsAdapter
             :	base(Line, Data, ec)
         {}
     }
-    internal class TypeConvertKey : FieldReference
+    internal class TypeConvertKey : TChartDataRecord
     {
         internal TypeConvertKey(int Line, byte[] Data, TContinueRecord ec)
             :	base(Line, Data, ec)

@@ -4,9 +4,9 @@ namespace FlexCel.XlsAdapter
 	/// Holds a reference value plus a byte array and a TContinueRecord; the subclasses below only pass
 	/// these on.
 	/// </summary>
-	internal class FieldReference: TChartRecord
+	internal class TChartDataRecord: TChartRecord
 	{
-		internal FieldReference(int displayRangeReference, byte[] stateField, TContinueRecord doNotAllow): base(displayRangeReference)
+		internal TChartDataRecord(int displayRangeReference, byte[] stateField, TContinueRecord doNotAllow): base(displayRangeReference)
 		{
 			RecordData = stateField;
 			NextContinue = doNotAllow;
@@ -40,14 +40,14 @@ namespace FlexCel.XlsAdapter
 		}
 	}
 	
-	internal class FormHelper: FieldReference
+	internal class FormHelper: TChartDataRecord
 	{
 		internal FormHelper(int displayRangeReference, byte[] stateField, TContinueRecord doNotAllow): base(displayRangeReference, stateField, doNotAllow)
 		{
 		}
 	}
 	
-	internal class AllowRole: FieldReference
+	internal class AllowRole: TChartDataRecord
 	{
 		internal AllowRole(int displayRangeReference, byte[] stateField, TContinueRecord mustWorkPool): base(displayRangeReference, stateField, mustWorkPool)
 		{
@@ -58,7 +58,7 @@ namespace FlexCel.XlsAdapter
 	/// WrongArgType reads GenericEnum(4), the same call as MemberAccessor.ViewKind; only the name
 	/// differs.
 	/// </summary>
-	internal class Scanline: FieldReference
+	internal class Scanline: TChartDataRecord
 	{
 		internal Scanline(int displayRangeReference, byte[] stateField, TContinueRecord stackOverflowError): base(displayRangeReference, stateField, stackOverflowError)
 		{
@@ -72,7 +72,7 @@ namespace FlexCel.XlsAdapter
 		}
 	}
 	
-	internal class MemberAccessor: FieldReference
+	internal class MemberAccessor: TChartDataRecord
 	{
 		internal MemberAccessor(int displayRangeReference, byte[] stateField, TContinueRecord activeView): base(displayRangeReference, stateField, activeView)
 		{

@@ -403,7 +403,7 @@ namespace FlexCel.XlsAdapter
     /// OriginalSize is 12 and 13 to 14 are skipped, and Brfalse is 27 and 28 is skipped. Inserting
     /// or reordering a member shifts every implicit value that follows it.
     /// </summary>
-    enum SanityCheck
+    enum TCondFmtTemplate
     {
         Reader3,
         UserAction,

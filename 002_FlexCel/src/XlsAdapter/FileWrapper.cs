@@ -76,7 +76,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Updates this style with the supplied info.
 		/// </summary>
-		internal void OnLeave(SanityCheck multiMedia)
+		internal void OnLeave(TCondFmtTemplate multiMedia)
 		{
 			// Only a style whose name matches exactly, case-sensitively, takes the new values.
 			if (viewName != multiMedia.JoinKeyword)

@@ -37,7 +37,7 @@ namespace FlexCel.XlsAdapter
 			// Byte 20 is the comparison operator and byte 21 the rule-type code; the type code is
 			// kept local because it only picks which tail parser runs below.
 			cfStartline.ConditionType =(TConditionType)RecordData[20];
-			SanityCheck siSize = (SanityCheck)RecordData[21];
+			TCondFmtTemplate siSize = (TCondFmtTemplate)RecordData[21];
 			cfStartline.Priority = GenericEnum(22);
 			// Only bit 1 of byte 24 is read here; the writer always sets bit 0 and sets bit 1 only
 			// when PositiveTab holds and GetIndexOf is false.
@@ -174,20 +174,20 @@ namespace FlexCel.XlsAdapter
 		/// Maps the rule-type code to a conditional-format kind and reads the 16-byte tail at pos
 		/// where that kind stores settings; unknown codes leave the kind unchanged.
 		/// </summary>
-		public static void IsAddEvent(byte[] data, TCondFmtRule cfStartline, SanityCheck siSize, int pos)
+		public static void IsAddEvent(byte[] data, TCondFmtRule cfStartline, TCondFmtTemplate siSize, int pos)
 		{
 			switch (siSize)
 			{
-				case SanityCheck.Param:
+				case TCondFmtTemplate.Param:
 					cfStartline.Kind = TConditionalFormatKind.ColorScale; 					
 					break;
-				case SanityCheck.CreateOnly:
+				case TCondFmtTemplate.CreateOnly:
 					cfStartline.Kind = TConditionalFormatKind.DataBar; 
 					break;
-				case SanityCheck.Fourth:
+				case TCondFmtTemplate.Fourth:
 					cfStartline.Kind = TConditionalFormatKind.IconSet; 
 					break;
-				case SanityCheck.ContainerJobs:
+				case TCondFmtTemplate.ContainerJobs:
 					cfStartline.Kind = TConditionalFormatKind.TopN;
 					// Bit 0 set means ConfirmName is false, bit 1 is SavedHome, and the 2-byte
 					// rank follows at pos + 1.
@@ -195,83 +195,83 @@ namespace FlexCel.XlsAdapter
 					cfStartline.IsPercent = (data[pos] & 2) != 0;
 					cfStartline.Rank = FlexCel.Core.ByteArrayConverter.GetUInt16(data, checked(pos + 1));
 					break;
-				case SanityCheck.Isconst:
+				case TCondFmtTemplate.Isconst:
 					cfStartline.Kind = TConditionalFormatKind.UniqueValues; 
 					// Kinds with no formula operands clear both formula slots.
 					SetCasProtocolsList(cfStartline);
 					break;
-				case SanityCheck.FnDo8:
+				case TCondFmtTemplate.FnDo8:
 					// The kind is set only if the stored formula has the expected shape; otherwise
 					// it keeps whatever it had, and the result is not used.
 					GetFloatValue(data, cfStartline, pos);
 					break;
-				case SanityCheck.Stats:
+				case TCondFmtTemplate.Stats:
 					cfStartline.Kind = TConditionalFormatKind.ContainsBlanks; 
 					SetCasProtocolsList(cfStartline);
 					break;
-                case SanityCheck.PathSeparator:
+                case TCondFmtTemplate.PathSeparator:
                     SetCasProtocolsList(cfStartline);
                     cfStartline.Kind = TConditionalFormatKind.NotContainsBlanks; 
 					break;
-				case SanityCheck.FormatMap:
+				case TCondFmtTemplate.FormatMap:
 					cfStartline.Kind = TConditionalFormatKind.ContainsErrors; 
 					SetCasProtocolsList(cfStartline);
 					break;
-				case SanityCheck.OriginalSize:
+				case TCondFmtTemplate.OriginalSize:
 					cfStartline.Kind = TConditionalFormatKind.NotContainsErrors; 
 					SetCasProtocolsList(cfStartline);
 					break;
-				case SanityCheck.PosixSemantics:
+				case TCondFmtTemplate.PosixSemantics:
 					cfStartline.Kind = TConditionalFormatKind.TimePeriod; 
 					cfStartline.TimePeriod = TTimePeriod.Today;
 					SetCasProtocolsList(cfStartline);
 					break;
-                case SanityCheck.NotModified304:
+                case TCondFmtTemplate.NotModified304:
 					cfStartline.Kind = TConditionalFormatKind.TimePeriod; 
 					cfStartline.TimePeriod = TTimePeriod.Tomorrow;
 					SetCasProtocolsList(cfStartline);
 					break;
-                case SanityCheck.Lexical:
+                case TCondFmtTemplate.Lexical:
 					cfStartline.Kind = TConditionalFormatKind.TimePeriod; 
 					cfStartline.TimePeriod = TTimePeriod.Yesterday;
 					SetCasProtocolsList(cfStartline);
 					break;
-                case SanityCheck.DbName:
+                case TCondFmtTemplate.DbName:
 					cfStartline.Kind = TConditionalFormatKind.TimePeriod; 
 					cfStartline.TimePeriod = TTimePeriod.Last7Days;
 					SetCasProtocolsList(cfStartline);
 					break;
-                case SanityCheck.File1Contents:
+                case TCondFmtTemplate.File1Contents:
 					cfStartline.Kind = TConditionalFormatKind.TimePeriod; 
 					cfStartline.TimePeriod = TTimePeriod.LastMonth;
 					SetCasProtocolsList(cfStartline);
 					break;
-				case SanityCheck.Varpush:
+				case TCondFmtTemplate.Varpush:
 					cfStartline.Kind = TConditionalFormatKind.TimePeriod; 
 					cfStartline.TimePeriod = TTimePeriod.NextMonth;
 					SetCasProtocolsList(cfStartline);
 					break;
-                case SanityCheck.Admin:
+                case TCondFmtTemplate.Admin:
 					cfStartline.Kind = TConditionalFormatKind.TimePeriod; 
 					cfStartline.TimePeriod = TTimePeriod.ThisWeek;
 					SetCasProtocolsList(cfStartline);
 					break;
-				case SanityCheck.LogicAnd:
+				case TCondFmtTemplate.LogicAnd:
 					cfStartline.Kind = TConditionalFormatKind.TimePeriod; 
 					cfStartline.TimePeriod = TTimePeriod.NextWeek;
 					SetCasProtocolsList(cfStartline);
 					break;
-                case SanityCheck.DesiredLength:
+                case TCondFmtTemplate.DesiredLength:
 					cfStartline.Kind = TConditionalFormatKind.TimePeriod; 
 					cfStartline.TimePeriod = TTimePeriod.LastWeek;
 					SetCasProtocolsList(cfStartline);
 					break;
-                case SanityCheck.CheckGreen:
+                case TCondFmtTemplate.CheckGreen:
 					cfStartline.Kind = TConditionalFormatKind.TimePeriod; 
 					cfStartline.TimePeriod = TTimePeriod.ThisMonth;
 					SetCasProtocolsList(cfStartline);
 					break;
-				case SanityCheck.NotEqualValues:
+				case TCondFmtTemplate.NotEqualValues:
 					cfStartline.Kind = TConditionalFormatKind.AboveAverage; 
 					cfStartline.IncludeAverage = false;
 					cfStartline.IsBelowAverage = false;
@@ -279,22 +279,22 @@ namespace FlexCel.XlsAdapter
 					// the two flags.
 					cfStartline.StdDev = LineInserted(data, pos);
 					break;
-                case SanityCheck.InnerIndent:
+                case TCondFmtTemplate.InnerIndent:
 					cfStartline.Kind = TConditionalFormatKind.AboveAverage; 
 					cfStartline.IncludeAverage = false;
 					cfStartline.IsBelowAverage = true;
 					cfStartline.StdDev = LineInserted(data, pos);
 					break;
-				case SanityCheck.Brfalse:
+				case TCondFmtTemplate.Brfalse:
 					cfStartline.Kind = TConditionalFormatKind.DuplicateValues; 
 					break;
-				case SanityCheck.BInheritHandle:
+				case TCondFmtTemplate.BInheritHandle:
 					cfStartline.Kind = TConditionalFormatKind.AboveAverage; 
 					cfStartline.IncludeAverage = true;
 					cfStartline.IsBelowAverage = false;
 					cfStartline.StdDev = LineInserted(data, pos);
 					break;
-				case SanityCheck.GoogleBase:
+				case TCondFmtTemplate.GoogleBase:
 					cfStartline.Kind = TConditionalFormatKind.AboveAverage; 
 					cfStartline.IncludeAverage = true;
 					cfStartline.IsBelowAverage = true;

@@ -68,7 +68,7 @@ namespace FlexCel.XlsAdapter
 			if (cfStartline.Kind == TConditionalFormatKind.CellIs) raydatagram[j] = (byte)cfStartline.ConditionType;
 			j = checked(j + 1);
 
-            SanityCheck siSize = GetModifiers(cfStartline);
+            TCondFmtTemplate siSize = GetModifiers(cfStartline);
             raydatagram[j] = (byte)siSize;
 			j = checked(j + 1);
 			
@@ -158,7 +158,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		public static void GetForeignKeys(TCondFmtRule cfStartline, SanityCheck siSize, byte[] raydatagram, int j)
+		public static void GetForeignKeys(TCondFmtRule cfStartline, TCondFmtTemplate siSize, byte[] raydatagram, int j)
 		{
 			switch (cfStartline.Kind)
 			{
@@ -170,16 +170,16 @@ namespace FlexCel.XlsAdapter
 				case TConditionalFormatKind.ContainsText:
 					// The text sub-type byte is written only when the type code is the text-test
 					// one; a rule that fell back to an expression leaves the tail zero.
-					if (siSize == SanityCheck.FnDo8) raydatagram[j] = 0; //ContainsText
+					if (siSize == TCondFmtTemplate.FnDo8) raydatagram[j] = 0; //ContainsText
 					break;
 				case TConditionalFormatKind.NotContainsText:
-					if (siSize == SanityCheck.FnDo8) raydatagram[j] = 1; //NotContainsText
+					if (siSize == TCondFmtTemplate.FnDo8) raydatagram[j] = 1; //NotContainsText
 					break;
 				case TConditionalFormatKind.BeginsWith:
-					if (siSize == SanityCheck.FnDo8) raydatagram[j] = 2; //BeginsWith
+					if (siSize == TCondFmtTemplate.FnDo8) raydatagram[j] = 2; //BeginsWith
 					break;
 				case TConditionalFormatKind.EndsWith:
-					if (siSize == SanityCheck.FnDo8) raydatagram[j] = 3; //EndsWith
+					if (siSize == TCondFmtTemplate.FnDo8) raydatagram[j] = 3; //EndsWith
 					break;
 				case TConditionalFormatKind.TimePeriod:
 					ReadSignature(cfStartline, raydatagram, j);
@@ -229,18 +229,18 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        public static SanityCheck GetModifiers(TCondFmtRule cfStartline)
+        public static TCondFmtTemplate GetModifiers(TCondFmtRule cfStartline)
 		{
 			switch (cfStartline.Kind)
 			{
-				case TConditionalFormatKind.Expression: return SanityCheck.UserAction;
-				case TConditionalFormatKind.CellIs: return SanityCheck.Reader3;
-				case TConditionalFormatKind.ColorScale: return SanityCheck.Param;
-				case TConditionalFormatKind.DataBar: return SanityCheck.CreateOnly;
-				case TConditionalFormatKind.IconSet: return SanityCheck.Fourth;
-				case TConditionalFormatKind.TopN: return SanityCheck.ContainerJobs;
-				case TConditionalFormatKind.UniqueValues: return SanityCheck.Isconst;
-				case TConditionalFormatKind.DuplicateValues: return SanityCheck.Brfalse;
+				case TConditionalFormatKind.Expression: return TCondFmtTemplate.UserAction;
+				case TConditionalFormatKind.CellIs: return TCondFmtTemplate.Reader3;
+				case TConditionalFormatKind.ColorScale: return TCondFmtTemplate.Param;
+				case TConditionalFormatKind.DataBar: return TCondFmtTemplate.CreateOnly;
+				case TConditionalFormatKind.IconSet: return TCondFmtTemplate.Fourth;
+				case TConditionalFormatKind.TopN: return TCondFmtTemplate.ContainerJobs;
+				case TConditionalFormatKind.UniqueValues: return TCondFmtTemplate.Isconst;
+				case TConditionalFormatKind.DuplicateValues: return TCondFmtTemplate.Brfalse;
 				case TConditionalFormatKind.ContainsText:
 				case TConditionalFormatKind.NotContainsText:
 				case TConditionalFormatKind.BeginsWith:
@@ -249,45 +249,45 @@ namespace FlexCel.XlsAdapter
 					// Mapper token, the shape the reader rebuilds; anything else is saved as a
 					// plain expression.
 					if (cfStartline.Formula1.Count != 1 || 
-						cfStartline.Formula1.FillFromStatic(0).TokenKind != FlexCel.Core.TParsedTokenKind.StringConst) return SanityCheck.UserAction;
-					return SanityCheck.FnDo8;
-				case TConditionalFormatKind.ContainsBlanks: return SanityCheck.Stats;
-				case TConditionalFormatKind.NotContainsBlanks: return SanityCheck.PathSeparator;
-				case TConditionalFormatKind.ContainsErrors: return SanityCheck.FormatMap;
-				case TConditionalFormatKind.NotContainsErrors: return SanityCheck.OriginalSize;
+						cfStartline.Formula1.FillFromStatic(0).TokenKind != FlexCel.Core.TParsedTokenKind.StringConst) return TCondFmtTemplate.UserAction;
+					return TCondFmtTemplate.FnDo8;
+				case TConditionalFormatKind.ContainsBlanks: return TCondFmtTemplate.Stats;
+				case TConditionalFormatKind.NotContainsBlanks: return TCondFmtTemplate.PathSeparator;
+				case TConditionalFormatKind.ContainsErrors: return TCondFmtTemplate.FormatMap;
+				case TConditionalFormatKind.NotContainsErrors: return TCondFmtTemplate.OriginalSize;
 				case TConditionalFormatKind.TimePeriod: return AddAnnotation(cfStartline.TimePeriod);
 				case TConditionalFormatKind.AboveAverage:
 					if (cfStartline.IsBelowAverage)
 					{
-						if (cfStartline.IncludeAverage) return SanityCheck.GoogleBase;
-						else return SanityCheck.InnerIndent;
+						if (cfStartline.IncludeAverage) return TCondFmtTemplate.GoogleBase;
+						else return TCondFmtTemplate.InnerIndent;
 					}
 					else
 					{
-						if (cfStartline.IncludeAverage) return SanityCheck.BInheritHandle;
-						else return SanityCheck.NotEqualValues;
+						if (cfStartline.IncludeAverage) return TCondFmtTemplate.BInheritHandle;
+						else return TCondFmtTemplate.NotEqualValues;
 					}
 				// Kinds not listed are written with the CellIs type code.
-				default: return SanityCheck.Reader3;
+				default: return TCondFmtTemplate.Reader3;
 			}
 		}
 
-		private static SanityCheck AddAnnotation(TTimePeriod period)
+		private static TCondFmtTemplate AddAnnotation(TTimePeriod period)
 		{
 			switch (period)
 			{
-				case TTimePeriod.Today: return SanityCheck.PosixSemantics;
-				case TTimePeriod.Yesterday: return SanityCheck.Lexical;
-				case TTimePeriod.Tomorrow: return SanityCheck.NotModified304;
-				case TTimePeriod.Last7Days: return SanityCheck.DbName;
-				case TTimePeriod.ThisMonth: return SanityCheck.CheckGreen;
-				case TTimePeriod.LastMonth: return SanityCheck.File1Contents;
-				case TTimePeriod.NextMonth: return SanityCheck.Varpush;
-				case TTimePeriod.ThisWeek: return SanityCheck.Admin;
-				case TTimePeriod.LastWeek: return SanityCheck.DesiredLength;
-				case TTimePeriod.NextWeek: return SanityCheck.LogicAnd;
+				case TTimePeriod.Today: return TCondFmtTemplate.PosixSemantics;
+				case TTimePeriod.Yesterday: return TCondFmtTemplate.Lexical;
+				case TTimePeriod.Tomorrow: return TCondFmtTemplate.NotModified304;
+				case TTimePeriod.Last7Days: return TCondFmtTemplate.DbName;
+				case TTimePeriod.ThisMonth: return TCondFmtTemplate.CheckGreen;
+				case TTimePeriod.LastMonth: return TCondFmtTemplate.File1Contents;
+				case TTimePeriod.NextMonth: return TCondFmtTemplate.Varpush;
+				case TTimePeriod.ThisWeek: return TCondFmtTemplate.Admin;
+				case TTimePeriod.LastWeek: return TCondFmtTemplate.DesiredLength;
+				case TTimePeriod.NextWeek: return TCondFmtTemplate.LogicAnd;
 				// An unlisted period is written as Today.
-				default: return SanityCheck.PosixSemantics;
+				default: return TCondFmtTemplate.PosixSemantics;
 			}
 		}
 

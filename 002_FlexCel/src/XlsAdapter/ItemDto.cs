@@ -3654,15 +3654,15 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		private void ComRelease(ref GdkExtensions<SanityCheck> ser)
+		private void ComRelease(ref GdkExtensions<TCondFmtTemplate> ser)
 		{
 			if (ser == null)
-				ser = new GdkExtensions<SanityCheck>();
-			SanityCheck u = ser.GetUserTest(new SanityCheck());
+				ser = new GdkExtensions<TCondFmtTemplate>();
+			TCondFmtTemplate u = ser.GetUserTest(new TCondFmtTemplate());
 			GetProcessID(u);
 		}
 
-		private void GetProcessID(SanityCheck ser)
+		private void GetProcessID(TCondFmtTemplate ser)
 		{
 			if (EventReaderId.ConsumedData)
 			{

@@ -2428,7 +2428,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        private void BatchInsert(SanityCheck nIndexesWas)
+        private void BatchInsert(TCondFmtTemplate nIndexesWas)
         {
             if (nIndexesWas == null) return;
 

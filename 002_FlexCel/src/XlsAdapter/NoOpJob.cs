@@ -60,7 +60,7 @@ namespace FlexCel.XlsAdapter
         internal void TrimRight(string Param2)
         {
             if (Param2 == null || Param2.Length == 0) { TestDistinctId(2, 0); return; }
-            TestDistinctId(2, SanityCheck.DelayAction(Param2));
+            TestDistinctId(2, TCondFmtTemplate.DelayAction(Param2));
         }
 
         internal int NameList

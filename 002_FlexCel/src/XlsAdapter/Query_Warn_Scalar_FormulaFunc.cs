@@ -42,7 +42,7 @@ namespace FlexCel.XlsAdapter
 	{
 		internal double AllSpecInt = 1;
 		internal bool TopMargin = false;
-		internal GdkExtensions<SanityCheck> Softness = null;
+		internal GdkExtensions<TCondFmtTemplate> Softness = null;
 		internal bool FauxPassword = default(bool);
 		internal bool ViewName = false;
 		internal ClientStrings DateOfBirthRow = null;
@@ -83,8 +83,8 @@ namespace FlexCel.XlsAdapter
 		public override void LoadCljScript()
 		{
 			if(this.Softness == null)
-				this.Softness = new GdkExtensions<SanityCheck>();
-			this.Softness.GetUserTest(new SanityCheck());
+				this.Softness = new GdkExtensions<TCondFmtTemplate>();
+			this.Softness.GetUserTest(new TCondFmtTemplate());
 		}
 		/// <summary>
 		/// Removes only when the index is below the count; otherwise nothing happens.

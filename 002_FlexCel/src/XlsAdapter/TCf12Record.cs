@@ -87,7 +87,7 @@ namespace FlexCel.XlsAdapter {
             pos = checked(pos + 1);
             format.Priority = GenericEnum(pos);
             pos = checked(pos + 2);
-            SanityCheck flags = (SanityCheck)GenericEnum(pos);
+            TCondFmtTemplate flags = (TCondFmtTemplate)GenericEnum(pos);
             pos = checked(pos + 2);
             // A size byte of 0x10 means a 16-byte block follows. Any other size is skipped without
             // being read.
@@ -385,7 +385,7 @@ namespace FlexCel.XlsAdapter {
             FlexCel.Core.ByteArrayConverter.SetUInt16(result, pos, format.Priority);
             pos = checked(pos + 2);
 
-            SanityCheck flags = GenInterface.GetModifiers(format);
+            TCondFmtTemplate flags = GenInterface.GetModifiers(format);
 
             FlexCel.Core.ByteArrayConverter.SetUInt16(result, pos, (int)flags);
             pos = checked(pos + 2);

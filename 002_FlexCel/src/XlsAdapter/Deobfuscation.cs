@@ -399,42 +399,42 @@ namespace FlexCel.XlsAdapter
     };
 
     /// <summary>
-    /// Members after each explicit value count on from it, so ContainerJobs is 5 and 6 is skipped,
-    /// OriginalSize is 12 and 13 to 14 are skipped, and Brfalse is 27 and 28 is skipped. Inserting
+    /// Members after each explicit value count on from it, so TopN is 5 and 6 is skipped,
+    /// NotContainsErrors is 12 and 13 to 14 are skipped, and DuplicateValues is 27 and 28 is skipped. Inserting
     /// or reordering a member shifts every implicit value that follows it.
     /// </summary>
     enum TCondFmtTemplate
     {
-        Reader3,
-        UserAction,
-        Param,
-        CreateOnly,
-        Fourth,
-        ContainerJobs,
-        Isconst = 7,
-        FnDo8,
-        Stats,
-        PathSeparator,
-        FormatMap,
-        OriginalSize,
-        PosixSemantics = 15,
-        NotModified304,
-        Lexical,
-        DbName,
-        File1Contents,
-        Varpush,
-        Admin,
-        LogicAnd,
-        DesiredLength,
-        CheckGreen,
-        NotEqualValues,
-        InnerIndent,
-        Brfalse,
+        CellIs,
+        Expression,
+        ColorScale,
+        DataBar,
+        IconSet,
+        TopN,
+        UniqueValues = 7,
+        ContainsText,
+        ContainsBlanks,
+        NotContainsBlanks,
+        ContainsErrors,
+        NotContainsErrors,
+        Today = 15,
+        Tomorrow,
+        Yesterday,
+        Last7Days,
+        LastMonth,
+        NextMonth,
+        ThisWeek,
+        NextWeek,
+        LastWeek,
+        ThisMonth,
+        AboveAverage,
+        BelowAverage,
+        DuplicateValues,
         /// <summary>
-        /// GoogleBase takes 30, one past this explicit value.
+        /// BelowOrEqualAverage takes 30, one past this explicit value.
         /// </summary>
-        BInheritHandle = 29,
-        GoogleBase,
+        AboveOrEqualAverage = 29,
+        BelowOrEqualAverage,
     }
 
     enum LeafUnion

@@ -178,16 +178,16 @@ namespace FlexCel.XlsAdapter
 		{
 			switch (siSize)
 			{
-				case TCondFmtTemplate.Param:
+				case TCondFmtTemplate.ColorScale:
 					cfStartline.Kind = TConditionalFormatKind.ColorScale; 					
 					break;
-				case TCondFmtTemplate.CreateOnly:
+				case TCondFmtTemplate.DataBar:
 					cfStartline.Kind = TConditionalFormatKind.DataBar; 
 					break;
-				case TCondFmtTemplate.Fourth:
+				case TCondFmtTemplate.IconSet:
 					cfStartline.Kind = TConditionalFormatKind.IconSet; 
 					break;
-				case TCondFmtTemplate.ContainerJobs:
+				case TCondFmtTemplate.TopN:
 					cfStartline.Kind = TConditionalFormatKind.TopN;
 					// Bit 0 set means ConfirmName is false, bit 1 is SavedHome, and the 2-byte
 					// rank follows at pos + 1.
@@ -195,83 +195,83 @@ namespace FlexCel.XlsAdapter
 					cfStartline.IsPercent = (data[pos] & 2) != 0;
 					cfStartline.Rank = FlexCel.Core.ByteArrayConverter.GetUInt16(data, checked(pos + 1));
 					break;
-				case TCondFmtTemplate.Isconst:
+				case TCondFmtTemplate.UniqueValues:
 					cfStartline.Kind = TConditionalFormatKind.UniqueValues; 
 					// Kinds with no formula operands clear both formula slots.
 					SetCasProtocolsList(cfStartline);
 					break;
-				case TCondFmtTemplate.FnDo8:
+				case TCondFmtTemplate.ContainsText:
 					// The kind is set only if the stored formula has the expected shape; otherwise
 					// it keeps whatever it had, and the result is not used.
 					GetFloatValue(data, cfStartline, pos);
 					break;
-				case TCondFmtTemplate.Stats:
+				case TCondFmtTemplate.ContainsBlanks:
 					cfStartline.Kind = TConditionalFormatKind.ContainsBlanks; 
 					SetCasProtocolsList(cfStartline);
 					break;
-                case TCondFmtTemplate.PathSeparator:
+                case TCondFmtTemplate.NotContainsBlanks:
                     SetCasProtocolsList(cfStartline);
                     cfStartline.Kind = TConditionalFormatKind.NotContainsBlanks; 
 					break;
-				case TCondFmtTemplate.FormatMap:
+				case TCondFmtTemplate.ContainsErrors:
 					cfStartline.Kind = TConditionalFormatKind.ContainsErrors; 
 					SetCasProtocolsList(cfStartline);
 					break;
-				case TCondFmtTemplate.OriginalSize:
+				case TCondFmtTemplate.NotContainsErrors:
 					cfStartline.Kind = TConditionalFormatKind.NotContainsErrors; 
 					SetCasProtocolsList(cfStartline);
 					break;
-				case TCondFmtTemplate.PosixSemantics:
+				case TCondFmtTemplate.Today:
 					cfStartline.Kind = TConditionalFormatKind.TimePeriod; 
 					cfStartline.TimePeriod = TTimePeriod.Today;
 					SetCasProtocolsList(cfStartline);
 					break;
-                case TCondFmtTemplate.NotModified304:
+                case TCondFmtTemplate.Tomorrow:
 					cfStartline.Kind = TConditionalFormatKind.TimePeriod; 
 					cfStartline.TimePeriod = TTimePeriod.Tomorrow;
 					SetCasProtocolsList(cfStartline);
 					break;
-                case TCondFmtTemplate.Lexical:
+                case TCondFmtTemplate.Yesterday:
 					cfStartline.Kind = TConditionalFormatKind.TimePeriod; 
 					cfStartline.TimePeriod = TTimePeriod.Yesterday;
 					SetCasProtocolsList(cfStartline);
 					break;
-                case TCondFmtTemplate.DbName:
+                case TCondFmtTemplate.Last7Days:
 					cfStartline.Kind = TConditionalFormatKind.TimePeriod; 
 					cfStartline.TimePeriod = TTimePeriod.Last7Days;
 					SetCasProtocolsList(cfStartline);
 					break;
-                case TCondFmtTemplate.File1Contents:
+                case TCondFmtTemplate.LastMonth:
 					cfStartline.Kind = TConditionalFormatKind.TimePeriod; 
 					cfStartline.TimePeriod = TTimePeriod.LastMonth;
 					SetCasProtocolsList(cfStartline);
 					break;
-				case TCondFmtTemplate.Varpush:
+				case TCondFmtTemplate.NextMonth:
 					cfStartline.Kind = TConditionalFormatKind.TimePeriod; 
 					cfStartline.TimePeriod = TTimePeriod.NextMonth;
 					SetCasProtocolsList(cfStartline);
 					break;
-                case TCondFmtTemplate.Admin:
+                case TCondFmtTemplate.ThisWeek:
 					cfStartline.Kind = TConditionalFormatKind.TimePeriod; 
 					cfStartline.TimePeriod = TTimePeriod.ThisWeek;
 					SetCasProtocolsList(cfStartline);
 					break;
-				case TCondFmtTemplate.LogicAnd:
+				case TCondFmtTemplate.NextWeek:
 					cfStartline.Kind = TConditionalFormatKind.TimePeriod; 
 					cfStartline.TimePeriod = TTimePeriod.NextWeek;
 					SetCasProtocolsList(cfStartline);
 					break;
-                case TCondFmtTemplate.DesiredLength:
+                case TCondFmtTemplate.LastWeek:
 					cfStartline.Kind = TConditionalFormatKind.TimePeriod; 
 					cfStartline.TimePeriod = TTimePeriod.LastWeek;
 					SetCasProtocolsList(cfStartline);
 					break;
-                case TCondFmtTemplate.CheckGreen:
+                case TCondFmtTemplate.ThisMonth:
 					cfStartline.Kind = TConditionalFormatKind.TimePeriod; 
 					cfStartline.TimePeriod = TTimePeriod.ThisMonth;
 					SetCasProtocolsList(cfStartline);
 					break;
-				case TCondFmtTemplate.NotEqualValues:
+				case TCondFmtTemplate.AboveAverage:
 					cfStartline.Kind = TConditionalFormatKind.AboveAverage; 
 					cfStartline.IncludeAverage = false;
 					cfStartline.IsBelowAverage = false;
@@ -279,22 +279,22 @@ namespace FlexCel.XlsAdapter
 					// the two flags.
 					cfStartline.StdDev = LineInserted(data, pos);
 					break;
-                case TCondFmtTemplate.InnerIndent:
+                case TCondFmtTemplate.BelowAverage:
 					cfStartline.Kind = TConditionalFormatKind.AboveAverage; 
 					cfStartline.IncludeAverage = false;
 					cfStartline.IsBelowAverage = true;
 					cfStartline.StdDev = LineInserted(data, pos);
 					break;
-				case TCondFmtTemplate.Brfalse:
+				case TCondFmtTemplate.DuplicateValues:
 					cfStartline.Kind = TConditionalFormatKind.DuplicateValues; 
 					break;
-				case TCondFmtTemplate.BInheritHandle:
+				case TCondFmtTemplate.AboveOrEqualAverage:
 					cfStartline.Kind = TConditionalFormatKind.AboveAverage; 
 					cfStartline.IncludeAverage = true;
 					cfStartline.IsBelowAverage = false;
 					cfStartline.StdDev = LineInserted(data, pos);
 					break;
-				case TCondFmtTemplate.GoogleBase:
+				case TCondFmtTemplate.BelowOrEqualAverage:
 					cfStartline.Kind = TConditionalFormatKind.AboveAverage; 
 					cfStartline.IncludeAverage = true;
 					cfStartline.IsBelowAverage = true;

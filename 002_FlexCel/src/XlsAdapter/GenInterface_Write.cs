@@ -170,16 +170,16 @@ namespace FlexCel.XlsAdapter
 				case TConditionalFormatKind.ContainsText:
 					// The text sub-type byte is written only when the type code is the text-test
 					// one; a rule that fell back to an expression leaves the tail zero.
-					if (siSize == TCondFmtTemplate.FnDo8) raydatagram[j] = 0; //ContainsText
+					if (siSize == TCondFmtTemplate.ContainsText) raydatagram[j] = 0; //ContainsText
 					break;
 				case TConditionalFormatKind.NotContainsText:
-					if (siSize == TCondFmtTemplate.FnDo8) raydatagram[j] = 1; //NotContainsText
+					if (siSize == TCondFmtTemplate.ContainsText) raydatagram[j] = 1; //NotContainsText
 					break;
 				case TConditionalFormatKind.BeginsWith:
-					if (siSize == TCondFmtTemplate.FnDo8) raydatagram[j] = 2; //BeginsWith
+					if (siSize == TCondFmtTemplate.ContainsText) raydatagram[j] = 2; //BeginsWith
 					break;
 				case TConditionalFormatKind.EndsWith:
-					if (siSize == TCondFmtTemplate.FnDo8) raydatagram[j] = 3; //EndsWith
+					if (siSize == TCondFmtTemplate.ContainsText) raydatagram[j] = 3; //EndsWith
 					break;
 				case TConditionalFormatKind.TimePeriod:
 					ReadSignature(cfStartline, raydatagram, j);
@@ -233,14 +233,14 @@ namespace FlexCel.XlsAdapter
 		{
 			switch (cfStartline.Kind)
 			{
-				case TConditionalFormatKind.Expression: return TCondFmtTemplate.UserAction;
-				case TConditionalFormatKind.CellIs: return TCondFmtTemplate.Reader3;
-				case TConditionalFormatKind.ColorScale: return TCondFmtTemplate.Param;
-				case TConditionalFormatKind.DataBar: return TCondFmtTemplate.CreateOnly;
-				case TConditionalFormatKind.IconSet: return TCondFmtTemplate.Fourth;
-				case TConditionalFormatKind.TopN: return TCondFmtTemplate.ContainerJobs;
-				case TConditionalFormatKind.UniqueValues: return TCondFmtTemplate.Isconst;
-				case TConditionalFormatKind.DuplicateValues: return TCondFmtTemplate.Brfalse;
+				case TConditionalFormatKind.Expression: return TCondFmtTemplate.Expression;
+				case TConditionalFormatKind.CellIs: return TCondFmtTemplate.CellIs;
+				case TConditionalFormatKind.ColorScale: return TCondFmtTemplate.ColorScale;
+				case TConditionalFormatKind.DataBar: return TCondFmtTemplate.DataBar;
+				case TConditionalFormatKind.IconSet: return TCondFmtTemplate.IconSet;
+				case TConditionalFormatKind.TopN: return TCondFmtTemplate.TopN;
+				case TConditionalFormatKind.UniqueValues: return TCondFmtTemplate.UniqueValues;
+				case TConditionalFormatKind.DuplicateValues: return TCondFmtTemplate.DuplicateValues;
 				case TConditionalFormatKind.ContainsText:
 				case TConditionalFormatKind.NotContainsText:
 				case TConditionalFormatKind.BeginsWith:
@@ -249,26 +249,26 @@ namespace FlexCel.XlsAdapter
 					// Mapper token, the shape the reader rebuilds; anything else is saved as a
 					// plain expression.
 					if (cfStartline.Formula1.Count != 1 || 
-						cfStartline.Formula1.FillFromStatic(0).TokenKind != FlexCel.Core.TParsedTokenKind.StringConst) return TCondFmtTemplate.UserAction;
-					return TCondFmtTemplate.FnDo8;
-				case TConditionalFormatKind.ContainsBlanks: return TCondFmtTemplate.Stats;
-				case TConditionalFormatKind.NotContainsBlanks: return TCondFmtTemplate.PathSeparator;
-				case TConditionalFormatKind.ContainsErrors: return TCondFmtTemplate.FormatMap;
-				case TConditionalFormatKind.NotContainsErrors: return TCondFmtTemplate.OriginalSize;
+						cfStartline.Formula1.FillFromStatic(0).TokenKind != FlexCel.Core.TParsedTokenKind.StringConst) return TCondFmtTemplate.Expression;
+					return TCondFmtTemplate.ContainsText;
+				case TConditionalFormatKind.ContainsBlanks: return TCondFmtTemplate.ContainsBlanks;
+				case TConditionalFormatKind.NotContainsBlanks: return TCondFmtTemplate.NotContainsBlanks;
+				case TConditionalFormatKind.ContainsErrors: return TCondFmtTemplate.ContainsErrors;
+				case TConditionalFormatKind.NotContainsErrors: return TCondFmtTemplate.NotContainsErrors;
 				case TConditionalFormatKind.TimePeriod: return AddAnnotation(cfStartline.TimePeriod);
 				case TConditionalFormatKind.AboveAverage:
 					if (cfStartline.IsBelowAverage)
 					{
-						if (cfStartline.IncludeAverage) return TCondFmtTemplate.GoogleBase;
-						else return TCondFmtTemplate.InnerIndent;
+						if (cfStartline.IncludeAverage) return TCondFmtTemplate.BelowOrEqualAverage;
+						else return TCondFmtTemplate.BelowAverage;
 					}
 					else
 					{
-						if (cfStartline.IncludeAverage) return TCondFmtTemplate.BInheritHandle;
-						else return TCondFmtTemplate.NotEqualValues;
+						if (cfStartline.IncludeAverage) return TCondFmtTemplate.AboveOrEqualAverage;
+						else return TCondFmtTemplate.AboveAverage;
 					}
 				// Kinds not listed are written with the CellIs type code.
-				default: return TCondFmtTemplate.Reader3;
+				default: return TCondFmtTemplate.CellIs;
 			}
 		}
 
@@ -276,18 +276,18 @@ namespace FlexCel.XlsAdapter
 		{
 			switch (period)
 			{
-				case TTimePeriod.Today: return TCondFmtTemplate.PosixSemantics;
-				case TTimePeriod.Yesterday: return TCondFmtTemplate.Lexical;
-				case TTimePeriod.Tomorrow: return TCondFmtTemplate.NotModified304;
-				case TTimePeriod.Last7Days: return TCondFmtTemplate.DbName;
-				case TTimePeriod.ThisMonth: return TCondFmtTemplate.CheckGreen;
-				case TTimePeriod.LastMonth: return TCondFmtTemplate.File1Contents;
-				case TTimePeriod.NextMonth: return TCondFmtTemplate.Varpush;
-				case TTimePeriod.ThisWeek: return TCondFmtTemplate.Admin;
-				case TTimePeriod.LastWeek: return TCondFmtTemplate.DesiredLength;
-				case TTimePeriod.NextWeek: return TCondFmtTemplate.LogicAnd;
+				case TTimePeriod.Today: return TCondFmtTemplate.Today;
+				case TTimePeriod.Yesterday: return TCondFmtTemplate.Yesterday;
+				case TTimePeriod.Tomorrow: return TCondFmtTemplate.Tomorrow;
+				case TTimePeriod.Last7Days: return TCondFmtTemplate.Last7Days;
+				case TTimePeriod.ThisMonth: return TCondFmtTemplate.ThisMonth;
+				case TTimePeriod.LastMonth: return TCondFmtTemplate.LastMonth;
+				case TTimePeriod.NextMonth: return TCondFmtTemplate.NextMonth;
+				case TTimePeriod.ThisWeek: return TCondFmtTemplate.ThisWeek;
+				case TTimePeriod.LastWeek: return TCondFmtTemplate.LastWeek;
+				case TTimePeriod.NextWeek: return TCondFmtTemplate.NextWeek;
 				// An unlisted period is written as Today.
-				default: return TCondFmtTemplate.PosixSemantics;
+				default: return TCondFmtTemplate.Today;
 			}
 		}
 

@@ -114,7 +114,7 @@ namespace FlexCel.XlsAdapter
 
         internal LinkedResource TestLinqWhere(string OnErrorHook)
         {
-            ProjectionMode ItemList;
+            TStringLengthType ItemList;
             ClientBase BucketColumn = VisitTypeIs(OnErrorHook, out ItemList);
 
             if (BucketColumn == null) return null;
@@ -122,7 +122,7 @@ namespace FlexCel.XlsAdapter
             return BucketColumn.IsThis;
         }
 
-        internal ClientBase VisitTypeIs(string OnLabel, out ProjectionMode FindNews)
+        internal ClientBase VisitTypeIs(string OnLabel, out TStringLengthType FindNews)
         {
             FindNews = null;
             if (SectionRegex) throw new ObjectDisposedException(Configs);
@@ -136,7 +136,7 @@ namespace FlexCel.XlsAdapter
             return AddSensor(FindNews, FindNews[0], StaticName, 0);
         }
 
-        private ClientBase AddSensor(ProjectionMode SystemCore, ClientBase BucketColumn, string[] StaticName, int NewStartTime)
+        private ClientBase AddSensor(TStringLengthType SystemCore, ClientBase BucketColumn, string[] StaticName, int NewStartTime)
         {
             if (NewStartTime >= StaticName.Length) return null;
 
@@ -169,7 +169,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Adds all the different names recursively
 		/// </summary>
-        private void WriteInt64(ProjectionMode ProfileName, List<string> EventHour, int OriginalEvent, string Jobname)
+        private void WriteInt64(TStringLengthType ProfileName, List<string> EventHour, int OriginalEvent, string Jobname)
         {
             // Index bounds are checked so that a bad sibling order in the file ends the walk
             // instead of throwing.
@@ -202,7 +202,7 @@ namespace FlexCel.XlsAdapter
         {
             List<string> StaticName = new List<string>();
 
-            ProjectionMode ItemList = LoadVimRc1(false);
+            TStringLengthType ItemList = LoadVimRc1(false);
             WriteInt64(ItemList, StaticName, 0, string.Empty);
            
 
@@ -571,7 +571,7 @@ namespace FlexCel.XlsAdapter
             if (Rotate180 > SampleSize) ToAction(null, (int)(Rotate180 - SampleSize));
         }
 
-        private void OnCaretEvent(int ParentControls, ProjectionMode FloatProperty, int TestContext)
+        private void OnCaretEvent(int ParentControls, TStringLengthType FloatProperty, int TestContext)
         {
             // Marks the node and its whole child tree as deleted. Siblings are followed only below
             // the first level, so the named node's own siblings stay.
@@ -589,7 +589,7 @@ namespace FlexCel.XlsAdapter
         /// Removes a node from a binary sibling tree. With one child, that child takes its place.
         /// With two, the leftmost node of the right subtree takes its place.
         /// </summary>
-        static private void CanBeCloned(ProjectionMode TopLeftPoint, ref int SecondOne)
+        static private void CanBeCloned(TStringLengthType TopLeftPoint, ref int SecondOne)
         {
             if (TopLeftPoint[SecondOne].JavaLegacy < 0 && TopLeftPoint[SecondOne].RequestHeaders < 0)
             {
@@ -619,7 +619,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        private void FixHoleLinkage(ProjectionMode AverageRating, ref int CommandLine)
+        private void FixHoleLinkage(TStringLengthType AverageRating, ref int CommandLine)
         {
             // Deleted nodes are replaced in place through the ref, so a parent's link now points
             // at the replacement. Index 0 is the root and is never removed.
@@ -634,9 +634,9 @@ namespace FlexCel.XlsAdapter
             if (AverageRating[CommandLine].Unloaded >= 0) FixHoleLinkage(AverageRating, ref AverageRating[CommandLine].Unloaded);
         }
 
-        private ProjectionMode Instantiate(string[] IsCancel, ref bool WrappedProxy)
+        private TStringLengthType Instantiate(string[] IsCancel, ref bool WrappedProxy)
         {
-            ProjectionMode StartTile = LoadVimRc1(false);
+            TStringLengthType StartTile = LoadVimRc1(false);
             for (int i = 1; i < StartTile.Count; i++) //skip root
             {
                 if (ReturnsJson(StartTile[i].ParentAssembly, IsCancel))
@@ -651,9 +651,9 @@ namespace FlexCel.XlsAdapter
             return StartTile;
         }
 
-        private ProjectionMode LoadVimRc1(bool CharacterClass)
+        private TStringLengthType LoadVimRc1(bool CharacterClass)
         {
-            ProjectionMode LineNoButton = new ProjectionMode();
+            TStringLengthType LineNoButton = new TStringLengthType();
             long BlockSector = OrderTotal.LastMessage;
             byte[] buffer = new byte[(int)OrderTotal.FlushLocker];
             while (BlockSector != 0xFFFFFFFEL) //end of chain
@@ -703,7 +703,7 @@ namespace FlexCel.XlsAdapter
             RandomPart = null;
             bool WrappedProxy = false;
 
-            ProjectionMode Pretouched = null;
+            TStringLengthType Pretouched = null;
             // Only builds the pruned tree when there are names to drop. Otherwise every entry
             // keeps its links.
             if (DefaultPrivacy.Length != 0) Pretouched = Instantiate(DefaultPrivacy, ref WrappedProxy);
@@ -1093,7 +1093,7 @@ namespace FlexCel.XlsAdapter
 
             RandomPart = null;
 
-            ClientBase NextCommandId = VisitTypeIs(ImagePathName, out ProjectionMode ModifierToken);
+            ClientBase NextCommandId = VisitTypeIs(ImagePathName, out TStringLengthType ModifierToken);
 
             //No images, return
             if (NextCommandId == null) return;
@@ -1139,7 +1139,7 @@ namespace FlexCel.XlsAdapter
             MINUTES += CornerRadius;
         }
 
-        private void ToEnumerables(ClientBase NextCommandId, ProjectionMode ModifierToken, ActivityEx FidOrder, DialogTrace HttpConflict, ref long Counter9)
+        private void ToEnumerables(ClientBase NextCommandId, TStringLengthType ModifierToken, ActivityEx FidOrder, DialogTrace HttpConflict, ref long Counter9)
         {
             long MultiplePhoneCount = FidOrder.FlushLocker / 128;
 
@@ -1152,7 +1152,7 @@ namespace FlexCel.XlsAdapter
             Counter9 += ComponentProperty;
         }
 
-        private void WriteToTargets(Stream DoIndent, ClientBase Manufacture, ProjectionMode NullTwo, ActivityEx SourceContext, DialogTrace MessageCounter, LinkedResource LocationImage)
+        private void WriteToTargets(Stream DoIndent, ClientBase Manufacture, TStringLengthType NullTwo, ActivityEx SourceContext, DialogTrace MessageCounter, LinkedResource LocationImage)
         {
             // The extracted entry becomes the new root, so its own child index is saved and then
             // cleared before the tree under it is renumbered.
@@ -1192,7 +1192,7 @@ namespace FlexCel.XlsAdapter
             SourceContext.OpenId = 0;
         }
 
-        private void FormsAuth(Stream ViewDispatcher, int MinCount, ProjectionMode EmptyContent, ref int IsByReference)
+        private void FormsAuth(Stream ViewDispatcher, int MinCount, TStringLengthType EmptyContent, ref int IsByReference)
         {
             // Visits the child subtree, then left and right siblings, then the node itself, so
             // every referenced entry gets its new index before the node is written. The indexes
@@ -1292,7 +1292,7 @@ namespace FlexCel.XlsAdapter
 			AcceptWildcard.Add(0xFFFFFFFE);
 		}
 
-        private void GetScore(ClientBase InsideBehavior, ProjectionMode DesiredValue, Stream OriginalAssets, DialogTrace NumberToTake, byte[] MobilePhone, MemoryStream Street2, GreenFoo MainMenu, bool Protection)
+        private void GetScore(ClientBase InsideBehavior, TStringLengthType DesiredValue, Stream OriginalAssets, DialogTrace NumberToTake, byte[] MobilePhone, MemoryStream Street2, GreenFoo MainMenu, bool Protection)
         {
             if (InsideBehavior == null) return;
             // Every copied entry is marked as modified.

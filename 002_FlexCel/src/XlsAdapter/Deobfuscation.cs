@@ -291,10 +291,10 @@ namespace FlexCel.XlsAdapter
     /// <summary>
     /// No member is 0, so an unset field of this type holds a value that is not named here.
     /// </summary>
-    enum ProjectionMode
+    enum TStringLengthType
     {
-        IssueWrite = 1,
-        BitwiseOrRole
+        OneByte = 1,
+        TwoBytes
     }
 
     enum StandardDomain

@@ -233,7 +233,7 @@ namespace FlexCel.XlsAdapter
 
 		byte[] AnimateShow()
 		{
-			TXlsString bw = new TXlsString(ProjectionMode.BitwiseOrRole, ComputeSHA256(), (TRTFRun[])null, false);
+			TXlsString bw = new TXlsString(TStringLengthType.TwoBytes, ComputeSHA256(), (TRTFRun[])null, false);
 			// The buffer is one byte longer than the encoded author string, which leaves room for
 			// a trailing byte after the string.
 			byte[] b = new byte[bw.OpenReadAsync() + 1];

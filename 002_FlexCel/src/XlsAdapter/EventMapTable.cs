@@ -505,7 +505,7 @@ namespace FlexCel.XlsAdapter
 			// String constants longer than the allowed maximum throw rather than being cut short.
 			if (h.Length > FlxConsts.Max_FormulaStringConstant) FlxMessages.ThrowException(FlxErr.ErrStringConstantInFormulaTooLong, new object[] {h, String.Empty, FlxConsts.Max_FormulaStringConstant});
 
-			TXlsString r = new TXlsString(ProjectionMode.IssueWrite, h, null, false);
+			TXlsString r = new TXlsString(TStringLengthType.OneByte, h, null, false);
 
 
 			byte[] buf = new byte[r.OpenReadAsync()];
@@ -612,7 +612,7 @@ namespace FlexCel.XlsAdapter
 				{
 					str = str.Substring(0, XmlData);
 				}
-				TXlsString writer = new TXlsString(ProjectionMode.BitwiseOrRole, str, null, false);
+				TXlsString writer = new TXlsString(TStringLengthType.TwoBytes, str, null, false);
 
 				stream.WriteByte(2);
 				byte[] bw = new byte[writer.OpenReadAsync()];

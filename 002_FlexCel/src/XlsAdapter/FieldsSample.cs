@@ -12,7 +12,7 @@ namespace FlexCel.XlsAdapter
 
 		internal FieldsSample(string csScriptType):base(442, ValidateResult.GetStringIndex<byte>(), null)
 		{
-			TXlsString r = new TXlsString(ProjectionMode.BitwiseOrRole, csScriptType, null, false);
+			TXlsString r = new TXlsString(TStringLengthType.TwoBytes, csScriptType, null, false);
 			RecordData = new byte[r.OpenReadAsync()];
 			r.BuildKey(RecordData, 0);
 		}
@@ -23,12 +23,12 @@ namespace FlexCel.XlsAdapter
 			{
 				int position =0;
 				TXlsRecord tempIterator = this;
-				TXlsString r = new TXlsString(ProjectionMode.BitwiseOrRole, ref tempIterator, ref position);
+				TXlsString r = new TXlsString(TStringLengthType.TwoBytes, ref tempIterator, ref position);
 				return r.OperatorsMask;
 			}
 			set
 			{
-				TXlsString r = new TXlsString(ProjectionMode.BitwiseOrRole, value, null, false);
+				TXlsString r = new TXlsString(TStringLengthType.TwoBytes, value, null, false);
 				RecordData = new byte[r.OpenReadAsync()];
 				r.BuildKey(RecordData, 0);
 			}

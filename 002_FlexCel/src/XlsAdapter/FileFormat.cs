@@ -16,7 +16,7 @@ namespace FlexCel.XlsAdapter
             /// </summary>
             internal static FileFormat IncrementTest(string payload)
             {
-                TXlsString w = new TXlsString(ProjectionMode.IssueWrite, payload, (TRTFRun[])null, true);
+                TXlsString w = new TXlsString(TStringLengthType.OneByte, payload, (TRTFRun[])null, true);
                 FileFormat tag = new FileFormat(4109, new byte[w.OpenReadAsync() + 2], null);
                 w.BuildKey(tag.RecordData, 2);
                 return tag;
@@ -28,7 +28,7 @@ namespace FlexCel.XlsAdapter
                 // Reading starts at 2, skipping the same two leading bytes that IncrementTest
                 // reserves.
                 int pos = 2;
-                TXlsString key=new TXlsString(ProjectionMode.IssueWrite, ref record, ref pos);
+                TXlsString key=new TXlsString(TStringLengthType.OneByte, ref record, ref pos);
                     return key.OperatorsMask;
                 }
             }

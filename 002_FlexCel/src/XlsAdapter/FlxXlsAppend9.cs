@@ -139,7 +139,7 @@ namespace FlexCel.XlsAdapter
         internal FieldBase(int sz, byte[] dbg, TContinueRecord prv) : base(sz, dbg, prv) { }
         internal FieldBase(string s): base(0x207, null, null)
         {
-            TXlsString b = new TXlsString(ProjectionMode.BitwiseOrRole, s);
+            TXlsString b = new TXlsString(TStringLengthType.TwoBytes, s);
             RecordData = new byte[b.OpenReadAsync()];
             b.ReadCustomMod(RecordData, 0, true);
         }
@@ -165,7 +165,7 @@ namespace FlexCel.XlsAdapter
             TXlsRecord dm = this;
             int toSkip = 0;
 
-            TXlsString r = new TXlsString(ProjectionMode.BitwiseOrRole, ref dm, ref toSkip);
+            TXlsString r = new TXlsString(TStringLengthType.TwoBytes, ref dm, ref toSkip);
             return r.OperatorsMask;
         }
     }
@@ -213,7 +213,7 @@ namespace FlexCel.XlsAdapter
 
         internal Retail(string p)
         {
-            TXlsString b = new TXlsString(ProjectionMode.BitwiseOrRole, p);
+            TXlsString b = new TXlsString(TStringLengthType.TwoBytes, p);
             byte[] data = new byte[checked(b.OpenReadAsync() + 4)];
             b.BuildKey(data, 4);
             // First part capacity is 8228 - 5 = 8223 bytes of the data array (4 header bytes plus

@@ -849,7 +849,7 @@ namespace FlexCel.XlsAdapter
 		private byte[] IsNested(byte[] Permissions)
 		{
 			string name = TRecordStrings.NullSafeEquals(true, Permissions, 6, CreationImpl(Permissions, 4));
-			TXlsString oc = new TXlsString(ProjectionMode.BitwiseOrRole, name, (TRTFRun[])null, false);
+			TXlsString oc = new TXlsString(TStringLengthType.TwoBytes, name, (TRTFRun[])null, false);
 			int size = FlexCel.Core.ByteArrayConverter.GetUInt16(Permissions, 6);
 			int count = Permissions[8 + size];
 			int strLen = oc.OpenReadAsync();

@@ -13,7 +13,7 @@ namespace FlexCel.XlsAdapter
 		#region Statics
 		internal static ObjectData IsSameDate(string fmt)
 		{
-			TXlsString obj = new TXlsString(ProjectionMode.IssueWrite, fmt);
+			TXlsString obj = new TXlsString(TStringLengthType.OneByte, fmt);
 			// Four trailing bytes are reserved after the encoded text, so the record is six header
 			// bytes, the string and four bytes.
 			byte[] data = new byte[10 + obj.OpenReadAsync()];
@@ -30,7 +30,7 @@ namespace FlexCel.XlsAdapter
 
 		internal static ObjectData DoesNotInherit(int id, string url)
 		{
-			TXlsString obj = new TXlsString(ProjectionMode.IssueWrite, url);
+			TXlsString obj = new TXlsString(TStringLengthType.OneByte, url);
 			// Eight bytes of overhead: the id at offset 2, the string from offset 6, and two
 			// trailing zero bytes.
 			byte[] data = new byte[8 + obj.OpenReadAsync()];
@@ -56,7 +56,7 @@ namespace FlexCel.XlsAdapter
 				| (ushort)(0x7FE0)
 				| (ushort)(IMUsed? 0x8000: 0x0000)));  
 
-			TXlsString obj = new TXlsString(ProjectionMode.IssueWrite, url);
+			TXlsString obj = new TXlsString(TStringLengthType.OneByte, url);
 			byte[] data = new byte[6 + obj.OpenReadAsync()];
 			FlexCel.Core.ByteArrayConverter.SetUInt16(data, 0, flags);
 			obj.BuildKey(data, 6);
@@ -76,7 +76,7 @@ namespace FlexCel.XlsAdapter
 				| (ushort)(0x7FE0)
 				| (ushort)(0x0000)));
 
-			TXlsString obj = new TXlsString(ProjectionMode.IssueWrite, url);
+			TXlsString obj = new TXlsString(TStringLengthType.OneByte, url);
 			byte[] data = new byte[6 + obj.OpenReadAsync()];
 			FlexCel.Core.ByteArrayConverter.SetUInt16(data, 0, flags);
 			obj.BuildKey(data, 6);

@@ -207,7 +207,7 @@ namespace FlexCel.XlsAdapter
 				{
 					newText = newText.Substring(0,31);
 				}
-				TXlsString secureTempFileName = new TXlsString(ProjectionMode.BitwiseOrRole, newText, (TRTFRun[])null, false);
+				TXlsString secureTempFileName = new TXlsString(TStringLengthType.TwoBytes, newText, (TRTFRun[])null, false);
 				secureTempFileName.BuildKey(RecordData, 0);
 				// Bytes after the encoded text are filled with 32 so the whole buffer is covered
 				// and no stale bytes from an earlier longer text remain.
@@ -243,7 +243,7 @@ namespace FlexCel.XlsAdapter
 			if (text == null)
 				text = string.Empty;
 
-			TXlsString shell = new TXlsString(ProjectionMode.BitwiseOrRole, text, (TRTFRun[])null, false);
+			TXlsString shell = new TXlsString(TStringLengthType.TwoBytes, text, (TRTFRun[])null, false);
 			// The buffer holds a 4-byte header (enabled flag at offset 0, code at offset 2)
 			// followed by the encoded text at offset 4.
 			RecordData = new byte[checked(4 + shell.OpenReadAsync())];

@@ -327,7 +327,7 @@ internal class SparkleSetup
 				{
 					int stringLength = data[position];
 					string text = TRecordStrings.NullSafeEquals(false, data.ToArray(), position, encoding);
-					TXlsString writer = new TXlsString(ProjectionMode.BitwiseOrRole, text, null, false);
+					TXlsString writer = new TXlsString(TStringLengthType.TwoBytes, text, null, false);
 					byte[] encoded = new byte[writer.OpenReadAsync()];
 					writer.BuildKey(encoded, 0);
 					// The old string takes its length byte plus that many characters. The
@@ -606,7 +606,7 @@ internal class SparkleSetup
 					pos++;
 					AddChildUnsafe(data, ref chunkStart, pos);
 					string text = encoding.GetString(data, pos + 1, data[pos]);
-					TXlsString writer = new TXlsString(ProjectionMode.IssueWrite, text, null, false);
+					TXlsString writer = new TXlsString(TStringLengthType.OneByte, text, null, false);
 					byte[] encoded = new byte[writer.OpenReadAsync()];
 					writer.BuildKey(encoded, 0);
 					AsyncOneWay.Add(encoded);

@@ -96,7 +96,7 @@ namespace FlexCel.XlsAdapter
 				{
 					const int TracedNodeAnonymousClass = 1;
 					benchThrow[id + 4] |= TracedNodeAnonymousClass;
-					var resource = new TXlsString(ProjectionMode.BitwiseOrRole, initCount.WorkWrite.zef0009545661476b9b611790bfcfe129, null, false);
+					var resource = new TXlsString(TStringLengthType.TwoBytes, initCount.WorkWrite.zef0009545661476b9b611790bfcfe129, null, false);
 					FlexCel.Core.ByteArrayConverter.SetUInt16(benchThrow, getResourceSizeMapSize, 2 + resource.OpenReadAsync());
 					getResourceSizeMapSize += 2;
 					resource.BuildKey(benchThrow, getResourceSizeMapSize);

@@ -408,7 +408,7 @@ namespace FlexCel.XlsAdapter {
 
             // The format is stored as 2 bytes plus the writer's length. Known built-in formats
             // take only the 2 bytes.
-            TXlsString writer = new TXlsString(ProjectionMode.BitwiseOrRole, style.WorkWrite.zef0009545661476b9b611790bfcfe129, null, false);
+            TXlsString writer = new TXlsString(TStringLengthType.TwoBytes, style.WorkWrite.zef0009545661476b9b611790bfcfe129, null, false);
             return checked(2 + writer.OpenReadAsync());
         }
 

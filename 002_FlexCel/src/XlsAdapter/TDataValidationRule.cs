@@ -108,7 +108,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		private static string ReadString(ref TXlsRecord rec, ref int pos)
 		{
-			string s = new TXlsString(ProjectionMode.BitwiseOrRole, ref rec, ref pos).OperatorsMask;
+			string s = new TXlsString(TStringLengthType.TwoBytes, ref rec, ref pos).OperatorsMask;
 			if (s == "\0") return null;
 			return s;
 		}
@@ -390,7 +390,7 @@ namespace FlexCel.XlsAdapter
 		private static TXlsString XlsMessage(string s, int maxLen)
 		{
 			if (string.IsNullOrEmpty(s)) s = "\0";
-			return new TXlsString(ProjectionMode.BitwiseOrRole, s.Substring(0, Math.Min(s.Length, maxLen)));
+			return new TXlsString(TStringLengthType.TwoBytes, s.Substring(0, Math.Min(s.Length, maxLen)));
 		}
 
 		/// <summary>

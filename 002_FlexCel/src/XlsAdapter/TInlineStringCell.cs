@@ -31,7 +31,7 @@ namespace FlexCel.XlsAdapter
 			TXlsRecord record = new TXlsRecord(RecordId, ProcessedInput, null);
 			// Text begins after the six-byte cell header of row, column and format.
 			int position = 6;
-			TXlsString reader = new TXlsString(ProjectionMode.BitwiseOrRole, ref record, ref position);
+			TXlsString reader = new TXlsString(TStringLengthType.TwoBytes, ref record, ref position);
             
             return reader.OperatorsMask;
         }
@@ -61,7 +61,7 @@ namespace FlexCel.XlsAdapter
 		{
 			TXlsRecord record = new TXlsRecord(RecordId, ProcessedInput, null);
 			int position = 6;
-			TXlsString reader = new TXlsString(ProjectionMode.BitwiseOrRole, ref record, ref position);
+			TXlsString reader = new TXlsString(TStringLengthType.TwoBytes, ref record, ref position);
 
 			// Saved as an inline string element since the text is not in the shared table.
 			writer.LoadBindings("t", "inlineStr");

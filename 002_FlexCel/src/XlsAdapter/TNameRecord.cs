@@ -625,7 +625,7 @@ namespace FlexCel.XlsAdapter
         {
             if (func == null || func.Length == 0) return 0;
 
-            TXlsString mapGetter = new TXlsString(ProjectionMode.IssueWrite, func, null, false);
+            TXlsString mapGetter = new TXlsString(TStringLengthType.OneByte, func, null, false);
 
             // The encoded size minus 1 leaves out the 1-byte length prefix. For example, 4 encoded
             // bytes count as a 3-byte body.
@@ -637,7 +637,7 @@ namespace FlexCel.XlsAdapter
         {
             if (func == null || func.Length == 0) return 0;
 
-            TXlsString mapGetter = new TXlsString(ProjectionMode.BitwiseOrRole, func, null, false);
+            TXlsString mapGetter = new TXlsString(TStringLengthType.TwoBytes, func, null, false);
 
             // The encoded size minus 2 leaves out a 2-byte length prefix, since this form is
             // encoded with a different mode.
@@ -661,7 +661,7 @@ namespace FlexCel.XlsAdapter
         {
             if (s == null || s.Length == 0) return;
 
-            TXlsString mapGetter = new TXlsString(ProjectionMode.IssueWrite, s, null, false);
+            TXlsString mapGetter = new TXlsString(TStringLengthType.OneByte, s, null, false);
 
             // The buffer is one byte shorter than the encoded size, because the string is written
             // without its length prefix.

@@ -75,7 +75,7 @@ namespace FlexCel.XlsAdapter
 		{
 			if (formatId < 0 || formatId > 382) XlsMessages.ThrowException(XlsErr.ErrInvalidFormatId);
 
-			TXlsString writer = new TXlsString(ProjectionMode.BitwiseOrRole, token, (TRTFRun[])null, false);
+			TXlsString writer = new TXlsString(TStringLengthType.TwoBytes, token, (TRTFRun[])null, false);
 			byte[] shadowTrigger = new byte[writer.OpenReadAsync()];
 			writer.BuildKey(shadowTrigger, 0);
 
@@ -89,7 +89,7 @@ namespace FlexCel.XlsAdapter
 
 		internal override int TotalDataSize()
 		{
-			TXlsString writer = new TXlsString(ProjectionMode.BitwiseOrRole, token, (TRTFRun[])null, false);
+			TXlsString writer = new TXlsString(TStringLengthType.TwoBytes, token, (TRTFRun[])null, false);
 			// Id + text
 			return 2 + writer.OpenReadAsync();
 		}

@@ -563,7 +563,7 @@ namespace FlexCel.XlsAdapter
 		{
 			// The last body byte gives the name length; the name itself follows in the stream.
 			string text = ReadString(data[data.Length - 1]);
-            var writer = new TXlsString(ProjectionMode.IssueWrite, text, null, true);
+            var writer = new TXlsString(TStringLengthType.OneByte, text, null, true);
 
 			// The size subtracts one because the trailing length byte of the source is overwritten
 			// by the encoded text.

@@ -88,7 +88,7 @@ namespace FlexCel.XlsAdapter
 		#region Send Records
 		internal static int WithOptions(TProtectedRange range)
 		{
-			TXlsString b = new TXlsString(ProjectionMode.BitwiseOrRole, range.Name, null, false);
+			TXlsString b = new TXlsString(TStringLengthType.TwoBytes, range.Name, null, false);
 
             int nRanges = range.Ranges == null ? 0 : range.Ranges.Length;
 			int secDescLength = range.SecurityDescriptorXLS == null ? 0 : range.SecurityDescriptorXLS.Length;
@@ -137,7 +137,7 @@ namespace FlexCel.XlsAdapter
 			uint passwordHash = String.IsNullOrEmpty(range.PasswordHash) ? 0 : UInt32.Parse(range.PasswordHash, NumberStyles.HexNumber, CultureInfo.InvariantCulture);
 			seq.SetReadRole(passwordHash);
 
-			TXlsString b = new TXlsString(ProjectionMode.BitwiseOrRole, range.Name, null, false);
+			TXlsString b = new TXlsString(TStringLengthType.TwoBytes, range.Name, null, false);
 			byte[] name = new byte[b.OpenReadAsync()];
 			b.BuildKey(name, 0);
 			seq.CreatePush(name, name.Length);

@@ -280,7 +280,7 @@ namespace FlexCel.XlsAdapter
 
             string input = NullSafeEquals(twoByteLength, data, stringPos, encoding);
 
-            TXlsString ow = new TXlsString(ProjectionMode.BitwiseOrRole, input, (FlexCel.Core.TRTFRun[])null, false);
+            TXlsString ow = new TXlsString(TStringLengthType.TwoBytes, input, (FlexCel.Core.TRTFRun[])null, false);
 			byte[] result = new byte[checked(headerLength + ow.OpenReadAsync())];
 			// Keeps the first headerLength bytes as they were and rewrites the string after them.
 			Array.Copy(data, 0, result, 0, headerLength);

@@ -29,7 +29,7 @@ namespace FlexCel.XlsAdapter
 		{
 			TXlsRecord record = new TXlsRecord(RecordId, KeyByte, null);
 			int position = 6;
-			TXlsString reader = new TXlsString(ProjectionMode.BitwiseOrRole, ref record, ref position);
+			TXlsString reader = new TXlsString(TStringLengthType.TwoBytes, ref record, ref position);
             
             byte[] buffer = new byte[2];
 
@@ -72,7 +72,7 @@ namespace FlexCel.XlsAdapter
 		{
 			TXlsRecord record = new TXlsRecord(RecordId, KeyByte, null);
 			int position = 6;
-			TXlsString reader = new TXlsString(ProjectionMode.BitwiseOrRole, ref record, ref position);
+			TXlsString reader = new TXlsString(TStringLengthType.TwoBytes, ref record, ref position);
 
             // Written as an inline string element; the reader passed on covers the text only.
             writer.LoadBindings("t", "inlineStr");

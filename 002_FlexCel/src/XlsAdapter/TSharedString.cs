@@ -34,13 +34,13 @@ namespace FlexCel.XlsAdapter
 
         internal TSharedString(ref TXlsRecord bounds, ref int cap)
         {
-            ImATeapot = new TXlsString(ProjectionMode.BitwiseOrRole, ref bounds, ref cap);
+            ImATeapot = new TXlsString(TStringLengthType.TwoBytes, ref bounds, ref cap);
         }
 
 
         internal TSharedString(string terms, TRTFRun[] multi, bool prog)
         {
-            ImATeapot = new TXlsString(ProjectionMode.BitwiseOrRole, terms, multi, prog);
+            ImATeapot = new TXlsString(TStringLengthType.TwoBytes, terms, multi, prog);
         }
 
         #endregion

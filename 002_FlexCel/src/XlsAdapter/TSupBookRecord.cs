@@ -40,7 +40,7 @@ namespace FlexCel.XlsAdapter
 
 		internal static TSupBookRecord Equals2(string fileRelativeFilePath, string threadedCommentXml)
 		{
-			TXlsString obj = new TXlsString(ProjectionMode.BitwiseOrRole, TSupBookRecord.AddResumePoint(fileRelativeFilePath));
+			TXlsString obj = new TXlsString(TStringLengthType.TwoBytes, TSupBookRecord.AddResumePoint(fileRelativeFilePath));
 			bool empty = string.IsNullOrEmpty(threadedCommentXml);
 			TXlsString obj2 = null;
 			
@@ -49,7 +49,7 @@ namespace FlexCel.XlsAdapter
 			if (!empty)
 			{
 				threadedCommentXml = EntryThisSym.ForOpenType(threadedCommentXml);
-				obj2 = new TXlsString(ProjectionMode.BitwiseOrRole, threadedCommentXml);
+				obj2 = new TXlsString(TStringLengthType.TwoBytes, threadedCommentXml);
 				obj2Len = obj2.OpenReadAsync();
 			}
 			// The leading two-byte flag is 1 when a second string follows the path and 0 when it
@@ -69,7 +69,7 @@ namespace FlexCel.XlsAdapter
 		{
 			// Class name and encoded file name are joined by U+0003, the separator that LinkText
 			// splits on.
-			TXlsString obj = new TXlsString(ProjectionMode.BitwiseOrRole, className + "\u0003" + TSupBookRecord.AddResumePoint(fileName));
+			TXlsString obj = new TXlsString(TStringLengthType.TwoBytes, className + "\u0003" + TSupBookRecord.AddResumePoint(fileName));
 		
 			byte[] data = new byte[2 + obj.OpenReadAsync()];
 
@@ -261,7 +261,7 @@ namespace FlexCel.XlsAdapter
 			TXlsRecord obj = this;
 			int c = 2;
 			// Reads the first string, which starts at offset 2.
-			string operators = new TXlsString(ProjectionMode.BitwiseOrRole, ref obj, ref c).OperatorsMask;
+			string operators = new TXlsString(TStringLengthType.TwoBytes, ref obj, ref c).OperatorsMask;
 			if (operators.Length > 0) 
 			{
 				if (operators[0] == '\u0000') operators = string.Empty;
@@ -293,7 +293,7 @@ namespace FlexCel.XlsAdapter
 
 			int currentDesc = (int)TRecordStrings.FromGammaValue(true, RecordData, 2, false, 0);
 
-			TXlsString obj = new TXlsString(ProjectionMode.BitwiseOrRole, newPath);
+			TXlsString obj = new TXlsString(TStringLengthType.TwoBytes, newPath);
 		
 			int objLen =obj.OpenReadAsync();
 
@@ -333,9 +333,9 @@ namespace FlexCel.XlsAdapter
 				// Skips the path string and the sheets before the wanted one, so that the next
 				// read returns sheet newRefHeaders.
 				for (int i = 0; i <= newRefHeaders; i++)
-					new TXlsString(ProjectionMode.BitwiseOrRole, ref obj, ref c);
+					new TXlsString(TStringLengthType.TwoBytes, ref obj, ref c);
 
-				return new TXlsString(ProjectionMode.BitwiseOrRole, ref obj, ref c).OperatorsMask;
+				return new TXlsString(TStringLengthType.TwoBytes, ref obj, ref c).OperatorsMask;
 			}
 			catch (System.Exception ex)
 			{
@@ -363,7 +363,7 @@ namespace FlexCel.XlsAdapter
 			for (int i = 0; i < newState.Count; i++)
 			{
 				string cur = EntryThisSym.ForOpenType(newState[i]);
-				objs[i] = new TXlsString(ProjectionMode.BitwiseOrRole, cur);
+				objs[i] = new TXlsString(TStringLengthType.TwoBytes, cur);
 
 				len += objs[i].OpenReadAsync();
 			}
@@ -401,11 +401,11 @@ namespace FlexCel.XlsAdapter
 			// ignores case.
 			for (int i = 0; i <= Count; i++)
 			{
-				TXlsString obj2 = new TXlsString(ProjectionMode.BitwiseOrRole, ref obj, ref c);
+				TXlsString obj2 = new TXlsString(TStringLengthType.TwoBytes, ref obj, ref c);
 				if (i != 0 && string.Equals(newSchema, obj2.OperatorsMask, System.StringComparison.OrdinalIgnoreCase)) return i - 1;
 			}
 
-			TXlsString objWriter = new TXlsString(ProjectionMode.BitwiseOrRole, newSchema);
+			TXlsString objWriter = new TXlsString(TStringLengthType.TwoBytes, newSchema);
 			byte[] data = new byte[RecordData.Length + objWriter.OpenReadAsync()];
 			System.Array.Copy(RecordData, 0, data, 0, RecordData.Length);
 			objWriter.BuildKey(data, RecordData.Length);

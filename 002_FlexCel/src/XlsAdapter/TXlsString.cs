@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
 {
 	internal class TXlsString
 	{
-		private readonly ProjectionMode m_StringLengthType;
+		private readonly TStringLengthType m_StringLengthType;
 		internal readonly byte Nternal;
 
 		internal readonly string OperatorsMask;
@@ -16,16 +16,16 @@ namespace FlexCel.XlsAdapter
 
         private readonly int m_HashCode;
 
-        internal TXlsString(ProjectionMode stringLengthType, ref TXlsRecord sst, ref int stringId)
+        internal TXlsString(TStringLengthType stringLengthType, ref TXlsRecord sst, ref int stringId)
 		{
 			this.m_StringLengthType = stringLengthType;
 
             byte[] sllengthArray = new byte[(int)this.m_StringLengthType];
             int stringLengthInBits = 0;
             DatabaseSetup.OnLeave1(ref sst, ref stringId, sllengthArray);
-			// The length field is one byte for IssueWrite and two bytes otherwise; its width is
+			// The length field is one byte for OneByte and two bytes otherwise; its width is
 			// the numeric value of the mode.
-			if (m_StringLengthType == ProjectionMode.IssueWrite) stringLengthInBits = sllengthArray[0];
+			if (m_StringLengthType == TStringLengthType.OneByte) stringLengthInBits = sllengthArray[0];
 			else stringLengthInBits = BitConverter.ToUInt16(sllengthArray, 0);
 			// An empty string is a bare length field only when nothing else remains in the current
 			// block; otherwise the option flags byte still follows and is read below.
@@ -108,17 +108,17 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// A plain string: no formatting runs and no phonetic data.
 		/// </summary>
-		internal TXlsString(ProjectionMode stringLengthType, string operatorsMask)
+		internal TXlsString(TStringLengthType stringLengthType, string operatorsMask)
 			: this(stringLengthType, operatorsMask, null, false)
 		{
 		}
 
-		internal TXlsString(ProjectionMode stringLengthType, string operatorsMask, TRTFRun[] runs, bool hasPh)
+		internal TXlsString(TStringLengthType stringLengthType, string operatorsMask, TRTFRun[] runs, bool hasPh)
 		{
 			this.m_StringLengthType = stringLengthType;
 
 			// A one-byte length field cannot hold more than 255 characters.
-			if (m_StringLengthType == ProjectionMode.IssueWrite && operatorsMask.Length > 255)
+			if (m_StringLengthType == TStringLengthType.OneByte && operatorsMask.Length > 255)
 				XlsMessages.ThrowException(XlsErr.ErrInvalidStringRecord);
 
 			Nternal = 0;
@@ -220,12 +220,12 @@ namespace FlexCel.XlsAdapter
 			{
 				switch (m_StringLengthType)
 				{
-					case ProjectionMode.IssueWrite:
+					case TStringLengthType.OneByte:
 						data[offset] = checked((byte)OperatorsMask.Length); 
                         offset = checked(offset + 1);
 						break;
 
-					case ProjectionMode.BitwiseOrRole:
+					case TStringLengthType.TwoBytes:
                         FlexCel.Core.ByteArrayConverter.SetUInt16(data, offset, OperatorsMask.Length); 
                         offset = checked(offset + 2);
 						break;

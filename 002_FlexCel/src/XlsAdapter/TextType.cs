@@ -244,7 +244,7 @@ namespace FlexCel.XlsAdapter
 			}
 			else
 			{
-				TXlsString aa = new TXlsString(ProjectionMode.BitwiseOrRole, fName);
+				TXlsString aa = new TXlsString(TStringLengthType.TwoBytes, fName);
 				byte[] ads = new byte[aa.OpenReadAsync()];
 				aa.ReadCustomMod(ads, 0, true);
 				at.CreatePush(ads, ads.Length);
@@ -308,7 +308,7 @@ namespace FlexCel.XlsAdapter
 		private int LoadSymbols()
 		{
 			if (DateVal) return 4;
-			TXlsString aa = new TXlsString(ProjectionMode.BitwiseOrRole, fName);
+			TXlsString aa = new TXlsString(TStringLengthType.TwoBytes, fName);
 			return 2 + aa.OpenReadAsync();
 		}
 

@@ -87,13 +87,13 @@ namespace FlexCel.XlsAdapter
 		{
 			if (string.IsNullOrEmpty(text)) return 0;
 			CheckLength(text);
-			return new TXlsString(ProjectionMode.BitwiseOrRole, text, null, false).OpenReadAsync();
+			return new TXlsString(TStringLengthType.TwoBytes, text, null, false).OpenReadAsync();
 		}
 
 		private static void WriteText(IXlsStreamWriter writer, string text)
 		{
 			if (string.IsNullOrEmpty(text)) return;
-			TXlsString encoded = new TXlsString(ProjectionMode.BitwiseOrRole, text, null, false);
+			TXlsString encoded = new TXlsString(TStringLengthType.TwoBytes, text, null, false);
 			byte[] data = new byte[encoded.OpenReadAsync()];
 			encoded.BuildKey(data, 0);
 			writer.CreatePush(data, data.Length);

@@ -26,7 +26,7 @@ namespace FlexCel.XlsAdapter
             if (exceptionStack.Length > 0xFF)
                 XlsMessages.ThrowException(XlsErr.ErrHeaderFooterStringTooLong, exceptionStack, 0xFF);
 
-            TXlsString or = new TXlsString(ProjectionMode.BitwiseOrRole, exceptionStack, null, false);
+            TXlsString or = new TXlsString(TStringLengthType.TwoBytes, exceptionStack, null, false);
             // Example: a string encoding to 10 bytes gives 14.
             return checked(4 + or.OpenReadAsync());
         }
@@ -46,7 +46,7 @@ namespace FlexCel.XlsAdapter
 			if (exceptionStack.Length > 0xFF)
 				XlsMessages.ThrowException(XlsErr.ErrHeaderFooterStringTooLong, exceptionStack, 0xFF);
 
-            TXlsString or = new TXlsString(ProjectionMode.BitwiseOrRole, exceptionStack, null, false);
+            TXlsString or = new TXlsString(TStringLengthType.TwoBytes, exceptionStack, null, false);
             byte[] buff = new byte[or.OpenReadAsync()];
 			or.BuildKey(buff, 0);
 			

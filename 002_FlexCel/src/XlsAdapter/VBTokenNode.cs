@@ -223,7 +223,7 @@ namespace FlexCel.XlsAdapter
             // no extra data.
             if (!String.IsNullOrEmpty(stringConstant))
             {
-                ObjectWriter binStream = new ObjectWriter(ProjectionMode.IssueWrite, stringConstant, null, false);
+                ObjectWriter binStream = new ObjectWriter(TStringLengthType.OneByte, stringConstant, null, false);
                 int len = binStream.OpenReadAsync();
 
                 // The length is stored in a single byte at index 1, so anything over 255 cannot be

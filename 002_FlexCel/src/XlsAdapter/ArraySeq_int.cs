@@ -143,7 +143,7 @@ namespace FlexCel.XlsAdapter
 			ChartSeriesOptions result = new ChartSeriesOptions(IgnoreFailures.FavoriteSiteId, null, null, null, null, null, false);
 			if (IgnoreFailures.ResourceId == null) return result;
 
-			LoadFileFn Picture = null;
+			TXlsRecordId Picture = null;
 			int CurrSp = -1;
 			// Index is advanced at the loop top because case 0x1066 can move CurrSp forward past
 			// the records it consumes.

@@ -71,7 +71,7 @@ namespace FlexCel.XlsAdapter
 		internal void GetCompiler(DatePrompt SmtpPassword, LightenBlendOp MyAddress, CV_Line_Flags ByteProperty)
 		{
 			// Reads entries while the next token is one of the four kinds accepted by AddTopLevel.
-			while (AddTopLevel((LoadFileFn)ByteProperty.XmlObject.MenuCategory))
+			while (AddTopLevel((TXlsRecordId)ByteProperty.XmlObject.MenuCategory))
 			{
 				KayakRegistry sessionKeepAlive = ByteProperty.RightBalance(MyAddress);
 				AppNLogOutput.BaseCtorCall(new Immortal(MyAddress.PriorityField, MyAddress.UsingScopes, sessionKeepAlive),
@@ -79,17 +79,17 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		private static bool AddTopLevel(LoadFileFn PreviousPath)
+		private static bool AddTopLevel(TXlsRecordId PreviousPath)
 		{
 			switch (PreviousPath)
 			{
-				case LoadFileFn.ResultSet:
+				case TXlsRecordId.ResultSet:
 					return true;
-				case LoadFileFn.InvalidClient:
+				case TXlsRecordId.InvalidClient:
 					return true;
-				case LoadFileFn.AutoContinue:
+				case TXlsRecordId.AutoContinue:
 					return true;
-				case LoadFileFn.CModOpt:
+				case TXlsRecordId.CModOpt:
 					return true;
 				default:
 					return false;

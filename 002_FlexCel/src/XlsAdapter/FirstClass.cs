@@ -117,7 +117,7 @@ namespace FlexCel.XlsAdapter
         ShowWarnings = 9,
     }
 
-    internal enum LoadFileFn : int
+    internal enum TXlsRecordId : int
     {
         LastStage = 1536,
         Prelude = 2,

@@ -76,14 +76,14 @@ namespace FlexCel.XlsAdapter
 	#endregion
 
     #region Custom Comparer
-    internal class TypeHelpers : IComparer<LoadFileFn>
+    internal class TypeHelpers : IComparer<TXlsRecordId>
     {
         #region IComparer Members
 
         /// <summary>
         /// Null sorts first; otherwise items compare by AppConfig.
         /// </summary>
-        public int Compare(LoadFileFn IsCollapsed, LoadFileFn CreatingStream)
+        public int Compare(TXlsRecordId IsCollapsed, TXlsRecordId CreatingStream)
         {
             if (IsCollapsed == null)
             {

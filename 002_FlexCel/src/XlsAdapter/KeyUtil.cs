@@ -898,7 +898,7 @@ namespace FlexCel.XlsAdapter
 			RefundStatus Tvsd = (RefundStatus)CHcolor.Qubitization.SpecialOpCode;
 			
 			JToken VXalign = CHcolor.ExecuteHandler();
-			LoadFileFn ECPropEx = CHcolor.EmitBranchable();
+			TXlsRecordId ECPropEx = CHcolor.EmitBranchable();
 
 			TShapeOptionList SPopt = ECPropEx.BaseInvocation();
 			long fTemp = SPopt.AsLong(TShapeOption.fFitTextToShape, 0);

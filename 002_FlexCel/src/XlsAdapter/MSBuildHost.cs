@@ -11,7 +11,7 @@ namespace FlexCel.XlsAdapter
         /// Removes the item from the full list, and from the second list only when FindConference
         /// is true, matching how it was added.
         /// </summary>
-        public void StripQuote(LoadFileFn Combiner)
+        public void StripQuote(TXlsRecordId Combiner)
         {
             HasIdIndex.MergeStatus(Combiner);
             if (Combiner.FindConference())
@@ -24,7 +24,7 @@ namespace FlexCel.XlsAdapter
         /// Every item goes into the full list; only items with the flag set are also kept in the
         /// second list.
         /// </summary>
-        public void IsKeyword(LoadFileFn AbsoluteUrl, bool DefaultKey)
+        public void IsKeyword(TXlsRecordId AbsoluteUrl, bool DefaultKey)
         {
             HasIdIndex.ListBlobsImpl(AbsoluteUrl);
             if (DefaultKey)
@@ -49,12 +49,12 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        public LoadFileFn StaticField(int SpaceAsPlus) 
+        public TXlsRecordId StaticField(int SpaceAsPlus) 
         {
             return Textview[SpaceAsPlus];
         }
 
-        public LoadFileFn OutputToJson(int AuthorCountry) 
+        public TXlsRecordId OutputToJson(int AuthorCountry) 
         {
             return HasIdIndex[AuthorCountry];
         }

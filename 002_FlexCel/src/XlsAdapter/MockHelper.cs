@@ -6,10 +6,10 @@ namespace FlexCel.XlsAdapter
 	{
 		private ServiceRemoved Fullname;
 		private NewDelegate OldLineCount;
-		private readonly LoadFileFn TheChain;
+		private readonly TXlsRecordId TheChain;
 		private readonly byte[] TestModelXml;
 
-		internal MockHelper(LoadFileFn SourceFiles, int TestProperty1)
+		internal MockHelper(TXlsRecordId SourceFiles, int TestProperty1)
 		{
 			OldLineCount = new NewDelegate();
 			TheChain = SourceFiles;
@@ -82,7 +82,7 @@ namespace FlexCel.XlsAdapter
 				if (FileFormat.IsInString == null && ConfigLoaders == FileFormat.Lastname)
 				{
 					ReplacedSize = IsFinal.ToQueryString();
-					if (TheChain == LoadFileFn.NFileSizeHigh)
+					if (TheChain == TXlsRecordId.NFileSizeHigh)
 					{
 						if (ReplacedSize.Window != 0x866)
 						{
@@ -132,7 +132,7 @@ namespace FlexCel.XlsAdapter
 
 			// Continuation type used when writing matches the one PutBlock accepts for
 			// NFileSizeHigh; other kinds use 0x3C.
-			int ConvertData = TheChain == LoadFileFn.NFileSizeHigh ? 0x866 : 0x3C;
+			int ConvertData = TheChain == TXlsRecordId.NFileSizeHigh ? 0x866 : 0x3C;
 
 
 			Fullname.RemoveLine(Counter8.PersonName.LogOnMode, ref RecordPos, ref DsInLen, ref FlxRecord4, 

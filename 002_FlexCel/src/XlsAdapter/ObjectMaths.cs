@@ -116,9 +116,9 @@ namespace FlexCel.XlsAdapter
 				Token = Cues.XmlObject.MenuCategory;
 
 				SetUpFixture CurrentPart = Cues.MediaBubbling1(ExecArgs);
-				switch ((LoadFileFn)Token)
+				switch ((TXlsRecordId)Token)
 				{
-					case LoadFileFn.Ab12Tag:
+					case TXlsRecordId.Ab12Tag:
 						{
 							FeedElement Container = CurrentList[CurrentList.NumberUpdated - 1] as FeedElement;
 							if (Container == null) XlsMessages.ThrowException(XlsErr.ErrInvalidChart);
@@ -134,14 +134,14 @@ namespace FlexCel.XlsAdapter
 						}
 						break;
 
-					case LoadFileFn.MultiplyRole:
+					case TXlsRecordId.MultiplyRole:
 						CurrentLevel--;
 						CurrentList.FindLoops(CurrentPart);
 						if (CurrentLevel < 0) XlsMessages.ThrowException(XlsErr.ErrExcelInvalid);
 						CurrentList = StackOfLists.Pop();
 						break;
 #if (!COMPACTFLX)
-					case LoadFileFn.HandlerBMock:
+					case TXlsRecordId.HandlerBMock:
 						{
 							MethodPattern Dp = CurrentPart as MethodPattern;
 							int DpRefId = Dp.ImageSize;
@@ -304,9 +304,9 @@ namespace FlexCel.XlsAdapter
 		{
 			if (UniqueID == null) return;
 
-			switch ((LoadFileFn)UniqueID.Window)
+			switch ((TXlsRecordId)UniqueID.Window)
 			{
-				case LoadFileFn.IsCommitted:
+				case TXlsRecordId.IsCommitted:
 					if (UniqueID.TextConvert.Length > 24)
 					{
 						byte[] DBrt = new byte[24];
@@ -315,19 +315,19 @@ namespace FlexCel.XlsAdapter
 						UniqueID.TextConvert = DBrt;
 					}
 					break;
-				case LoadFileFn.AllocSize:
+				case TXlsRecordId.AllocSize:
 					MergeResult.EditColor(UniqueID.TextConvert, 8, 0x01);
 					byte DBit2 = (byte)(UniqueID.TextConvert[10] & 0x02);
 					MergeResult.EditColor(UniqueID.TextConvert, 10, 0x01 | DBit2);
 					break;
-				case LoadFileFn.SerializeJson:
+				case TXlsRecordId.SerializeJson:
 					MergeResult.EditColor(UniqueID.TextConvert, 8, 0x01 | MergeResult.RunAndWait(UniqueID.TextConvert, 8));
 					break;
-				case LoadFileFn.MyNullableInt:
+				case TXlsRecordId.MyNullableInt:
 					MergeResult.EditColor(UniqueID.TextConvert, 10, 0x01 | MergeResult.RunAndWait(UniqueID.TextConvert, 10));
 					break;
-				case LoadFileFn.UnknownOrMustCompile:
-				case LoadFileFn.S_ObjectSize:
+				case TXlsRecordId.UnknownOrMustCompile:
+				case TXlsRecordId.S_ObjectSize:
 				default:
 					break;
 			}
@@ -396,13 +396,13 @@ namespace FlexCel.XlsAdapter
 							ToplevelBlock RecordData = Ax.CacheEnabled[m] as ToplevelBlock;
 							if (RecordData == null) continue;
 							
-							switch ((LoadFileFn)RecordData.Window)
+							switch ((TXlsRecordId)RecordData.Window)
 							{
-								case LoadFileFn.VS2010Solution:
+								case TXlsRecordId.VS2010Solution:
 									Font = ((StaticVisitor)RecordData).IListCopyTo(MyFile, ZoomScale);
 									continue;
 
-								case  LoadFileFn.AttributeName:
+								case  TXlsRecordId.AttributeName:
 									Deleted = false;
 									int BulletFormat = ((NullStatement)RecordData).ExplicitThis;
 									FormatCode = this.FTS.ReaderId.OnClosing(BulletFormat);
@@ -411,15 +411,15 @@ namespace FlexCel.XlsAdapter
 									FormatCode = "General";
 									continue;
 
-								case LoadFileFn.INTERR:
+								case TXlsRecordId.INTERR:
 									Discretization = (HardLinkCopy)RecordData;
 									continue;
 
-								case LoadFileFn.IfPossible:
+								case TXlsRecordId.IfPossible:
 									LogBase = (TypedArraySeq)RecordData;
 									continue;
 
-								case LoadFileFn.HourOfDay:
+								case TXlsRecordId.HourOfDay:
 									FluentAdapter Ax_ext = (FluentAdapter)RecordData;
 
 									TickOptions.BackgroundMode = (TBackgroundMode) Ax_ext.NumberToReturn;
@@ -432,7 +432,7 @@ namespace FlexCel.XlsAdapter
 									TickOptions.Rotation = Ax_ext.RequiredInput;
 									continue;
 
-								case LoadFileFn.RemoveBraces:
+								case TXlsRecordId.RemoveBraces:
 									DynamicDrop AxesLineFmt = (DynamicDrop)RecordData;
 
 									TickLabelInterval = AxesLineFmt.Participant;
@@ -443,7 +443,7 @@ namespace FlexCel.XlsAdapter
 									RangeOptions.ReverseCategories = ( AxesLineFmt.SelectedFolder & 0x0004) != 0;
 									continue;
 
-								case LoadFileFn.FileBasename:
+								case TXlsRecordId.FileBasename:
 									if (m +1 >= Ax.CacheEnabled.NumberUpdated) continue;
 
 									if ( !(Ax.CacheEnabled[m + 1] is PaymentItem)) continue;
@@ -466,7 +466,7 @@ namespace FlexCel.XlsAdapter
 											continue;
 									}
 
-								case LoadFileFn.IsCommitted:
+								case TXlsRecordId.IsCommitted:
 									JEnumerable Begin = RecordData as JEnumerable;
 									if (Begin == null) continue;
 
@@ -486,7 +486,7 @@ namespace FlexCel.XlsAdapter
 											continue;
 									}
 
-								case LoadFileFn.GroupLocked:
+								case TXlsRecordId.GroupLocked:
 									if ( !(RecordData is AsyncAction)) continue;
 									AsyncAction PlfTrue = (AsyncAction) RecordData;
 
@@ -555,9 +555,9 @@ namespace FlexCel.XlsAdapter
 						FeedElement RecordData = Ax.CacheEnabled[m] as FeedElement;
 						if (RecordData == null) continue;
 
-						switch ((LoadFileFn)RecordData.Window)
+						switch ((TXlsRecordId)RecordData.Window)
 						{
-							case LoadFileFn.FileBasename:
+							case TXlsRecordId.FileBasename:
 								if (m +1 >= Ax.CacheEnabled.NumberUpdated) continue;
 
 								if ( !(Ax.CacheEnabled[m + 1] is PaymentItem)) continue;
@@ -567,7 +567,7 @@ namespace FlexCel.XlsAdapter
 								ThrowInternal(ref WallOptions, AppendObject, (TAxisType) Ax.CanSeek, AxsPlotArea.IsElseIf());
 								continue;
 
-							case LoadFileFn.AllocSize:
+							case TXlsRecordId.AllocSize:
 								Output3 AugustCategory = Ax.CacheEnabled[m] as Output3;
 								if (AugustCategory == null) continue;
 								ChartFillOptions FbiData = new ChartFillOptions(LazyInit.WrapException(AugustCategory.WebRootUrl), AugustCategory.RewriteHtml);
@@ -575,14 +575,14 @@ namespace FlexCel.XlsAdapter
 								TestBsonInt64(ref WallOptions, AppendObject, (TAxisType) Ax.CanSeek, FbiData);
 								continue;
 
-							case LoadFileFn.ChildTokens:
+							case TXlsRecordId.ChildTokens:
 								WidgetId charformat = Ax.CacheEnabled[m] as WidgetId;
 								if (charformat == null) continue;
 								TShapeFill ShapeFill = charformat.BindDistinct(Ax.CacheEnabled, ref m).AtomDollar2(MyFile);
 								TestBsonInt64(ref WallOptions, AppendObject, (TAxisType) Ax.CanSeek, new ChartFillOptions(ShapeFill));
 								continue;
 
-							case LoadFileFn.IsCommitted:
+							case TXlsRecordId.IsCommitted:
 								JEnumerable Begin = RecordData as JEnumerable;
 								if (Begin == null) continue;
 

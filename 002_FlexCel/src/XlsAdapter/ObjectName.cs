@@ -318,7 +318,7 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         internal void TryPeekAnyOf(ExcelFile xls, int minCol, int maxCol, int minRow, int maxRow, bool schar, bool dontSkip, bool charOnLeft, double ONEBM1, int arialUnicodeMs, int helveticaNeue, int HuffmannTable, TAutofitMerged adjustTags)
         {
-            using (LoadFileFn sv = new LoadFileFn(FirstStatement))
+            using (TXlsRecordId sv = new TXlsRecordId(FirstStatement))
             {
                 // Display multipliers are converted by 100/72 into twips-per-unit factors for the
                 // measuring object.

@@ -23,13 +23,13 @@ namespace FlexCel.XlsAdapter
 		{
 		}
 
-		internal TextCodec(UriElement header, BoundedCache boundedCache, HintAttribute hintAttribute, SomeRegistry someRegistry, LoadFileFn pendingShape)
+		internal TextCodec(UriElement header, BoundedCache boundedCache, HintAttribute hintAttribute, SomeRegistry someRegistry, TXlsRecordId pendingShape)
 			:base(header, boundedCache, hintAttribute, someRegistry)
 		{
 			this.pendingShape = pendingShape;
 		}
 
-		private LoadFileFn pendingShape;
+		private TXlsRecordId pendingShape;
 
 		/// <summary>
 		/// After the base work, the loaded properties are pushed into the pending shape once, then
@@ -112,14 +112,14 @@ namespace FlexCel.XlsAdapter
 				if (option == TShapeOption.xlsxShapeDefinition)
 				{
 					writeBack = true;
-					sizeText = checked((int)LoadFileFn.GetLastLine3(option, this.Linenum, checked(i + 2), token));
+					sizeText = checked((int)TXlsRecordId.GetLastLine3(option, this.Linenum, checked(i + 2), token));
 					break;
 				}
 
 
 				if (option == TShapeOption.hyperlinkHint)
 				{
-					int hyperLen = checked((int)LoadFileFn.GetLastLine3(option, this.Linenum, checked(i + 2), token));
+					int hyperLen = checked((int)TXlsRecordId.GetLastLine3(option, this.Linenum, checked(i + 2), token));
 					// The stored length counts a 2-byte terminator, which is dropped; a length of
 					// 2 or less leaves the text empty. E.g. "ab" is stored as 6 bytes and read
 					// back as 4.
@@ -127,7 +127,7 @@ namespace FlexCel.XlsAdapter
 				}
 
 				//With bit means variable length.
-				if ((x1 & 0x8000) != 0) token = checked(token + (int)LoadFileFn.GetLastLine3(option, this.Linenum, checked(i + 2), token));
+				if ((x1 & 0x8000) != 0) token = checked(token + (int)TXlsRecordId.GetLastLine3(option, this.Linenum, checked(i + 2), token));
 				i = checked(i + 6);
 			}
 
@@ -408,7 +408,7 @@ namespace FlexCel.XlsAdapter
 				}
 
 				//With bit means variable length.
-				if ((x1 & 0x8000) != 0) token = checked(token + (int)LoadFileFn.GetLastLine3(option, this.Linenum, checked(i + 2), token));
+				if ((x1 & 0x8000) != 0) token = checked(token + (int)TXlsRecordId.GetLastLine3(option, this.Linenum, checked(i + 2), token));
 				i = checked(i + 6);
 			}
 
@@ -434,7 +434,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		private void DeleteOption(TShapeOption option, int optionPos, int dataPos)
 		{
-			int size = checked((int)LoadFileFn.GetLastLine3(option, this.Linenum, checked(optionPos + 2), dataPos) - 2);
+			int size = checked((int)TXlsRecordId.GetLastLine3(option, this.Linenum, checked(optionPos + 2), dataPos) - 2);
 			if (size < 0) return;
 
 			byte[] result = new byte[checked(this.Linenum.Length - size - 2 - 6)];
@@ -471,7 +471,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		private void ReplaceOption(TShapeOption option, int optionPos, byte[] data, int dataPos, int extraSize)
 		{
-			int oldSize = checked((int)LoadFileFn.GetLastLine3(option, this.Linenum, checked(optionPos + 2), dataPos) - extraSize);
+			int oldSize = checked((int)TXlsRecordId.GetLastLine3(option, this.Linenum, checked(optionPos + 2), dataPos) - extraSize);
 			if (oldSize < 0) oldSize = 0;
 
 			byte[] result = new byte[checked(this.Linenum.Length + data.Length - oldSize)];
@@ -562,12 +562,12 @@ namespace FlexCel.XlsAdapter
 			return result;
 		}
 
-		private static byte[] GetShapeDefinitionData(ExcelFile workbook, KeyUtil keyUtil, LoadFileFn shape)
+		private static byte[] GetShapeDefinitionData(ExcelFile workbook, KeyUtil keyUtil, TXlsRecordId shape)
 		{
 			return null;
 		}
 
-		internal void DeleteDB(ExcelFile workbook, KeyUtil keyUtil, LoadFileFn shape)
+		internal void DeleteDB(ExcelFile workbook, KeyUtil keyUtil, TXlsRecordId shape)
 		{
 			byte[] buf = GetShapeDefinitionData(workbook, keyUtil, shape);
 			if (buf == null) return;
@@ -575,7 +575,7 @@ namespace FlexCel.XlsAdapter
 			this.ToQueryString(TShapeOption.xlsxShapeDefinition, buf, 0);
 		}
 
-		internal static Quoted ApplyToHelper(ExcelFile workbook, KeyUtil keyUtil, LoadFileFn shape, BoundedCache boundedCache, HintAttribute hintAttribute, SomeRegistry someRegistry)
+		internal static Quoted ApplyToHelper(ExcelFile workbook, KeyUtil keyUtil, TXlsRecordId shape, BoundedCache boundedCache, HintAttribute hintAttribute, SomeRegistry someRegistry)
 		{
 			byte[] buf = GetShapeDefinitionData(workbook, keyUtil, shape);
 			if (buf == null) return null;

@@ -811,61 +811,61 @@ namespace FlexCel.XlsAdapter
         /// Must list exactly the same tokens as EmitContainer, since WriteItems calls both for
         /// every token.
         /// </summary>
-        internal static LoadFileFn AsInLastLine(CookieInfo MagicDate)
+        internal static TXlsRecordId AsInLastLine(CookieInfo MagicDate)
         {
             switch (MagicDate)
             {
                 case CookieInfo.Indexes:
-                    return LoadFileFn.AutoContinue;
+                    return TXlsRecordId.AutoContinue;
                 case CookieInfo.OffThunk:
-                    return LoadFileFn.DeltaBackoff;
+                    return TXlsRecordId.DeltaBackoff;
                 case CookieInfo.AcceptLanguage:
-                    return LoadFileFn.InvalidClient;
+                    return TXlsRecordId.InvalidClient;
                 case CookieInfo.Committing:
-                    return LoadFileFn.StreamDeleter;
+                    return TXlsRecordId.StreamDeleter;
                 case CookieInfo.BuildinPeoples:
-                    return LoadFileFn.FailedMessage;
+                    return TXlsRecordId.FailedMessage;
                 case CookieInfo.HtmlRe:
-                    return LoadFileFn.MajorVersion;
+                    return TXlsRecordId.MajorVersion;
                 case CookieInfo.WitRefName:
-                    return LoadFileFn.TaskId;
+                    return TXlsRecordId.TaskId;
                 case CookieInfo.NestedPrivate:
-                    return LoadFileFn.AssemblyLists;
+                    return TXlsRecordId.AssemblyLists;
                 case CookieInfo.CacheResolver:
-                    return LoadFileFn.StaticMethods;
+                    return TXlsRecordId.StaticMethods;
                 case CookieInfo.ElementTrie:
-                    return LoadFileFn.Positions;
+                    return TXlsRecordId.Positions;
                 case CookieInfo.Cached:
-                    return LoadFileFn.SymbolFile;
+                    return TXlsRecordId.SymbolFile;
                 case CookieInfo.OriginalEnd:
-                    return LoadFileFn.PassedCount;
+                    return TXlsRecordId.PassedCount;
                 case CookieInfo.DockBarRight:
-                    return LoadFileFn.CModOpt;
+                    return TXlsRecordId.CModOpt;
                 case CookieInfo.AfterMapCount:
-                    return LoadFileFn.ResultEmitter;
+                    return TXlsRecordId.ResultEmitter;
                 case CookieInfo.NamespaceName:
-                    return LoadFileFn.ResultSet;
+                    return TXlsRecordId.ResultSet;
                 case CookieInfo.InstanceExpr:
-                    return LoadFileFn.InstanceSeed;
+                    return TXlsRecordId.InstanceSeed;
                 case CookieInfo.Underlying:
-                    return LoadFileFn.Oldest2;
+                    return TXlsRecordId.Oldest2;
                 case CookieInfo.XamlNamespace:
-                    return LoadFileFn.OrgCollection;
+                    return TXlsRecordId.OrgCollection;
                 case CookieInfo.NFileSizeLow:
-                    return LoadFileFn.EnumVal;
+                    return TXlsRecordId.EnumVal;
                 case CookieInfo.Subscribers:
-                    return LoadFileFn.EmailSubject;
+                    return TXlsRecordId.EmailSubject;
                 case CookieInfo.Chunk0:
-                    return LoadFileFn.NamedValue;
+                    return TXlsRecordId.NamedValue;
                 case CookieInfo.MinPageSize:
-                    return LoadFileFn.CurrentAwaiter;
+                    return TXlsRecordId.CurrentAwaiter;
                 case CookieInfo.Ambcode:
-                    return LoadFileFn.LoopLabelVar;
+                    return TXlsRecordId.LoopLabelVar;
                 case CookieInfo.SkydriveUpdate:
-                    return LoadFileFn.VnodeState;
+                    return TXlsRecordId.VnodeState;
                 default:
                     XlsMessages.ThrowException(XlsErr.ErrPxlIsInvalidToken, (int)MagicDate);
-                    return LoadFileFn.AssemblyLists;
+                    return TXlsRecordId.AssemblyLists;
             }
 
         }

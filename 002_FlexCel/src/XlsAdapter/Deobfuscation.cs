@@ -265,7 +265,7 @@ namespace FlexCel.XlsAdapter
         QueryTable = Third
     }
 
-    enum ProcessHelper
+    enum TXlsxAxisCrosses
     {
         First,
         Second,

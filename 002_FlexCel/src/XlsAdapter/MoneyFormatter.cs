@@ -11,7 +11,7 @@ namespace FlexCel.XlsAdapter
 		private readonly string prefix;
 		private readonly long defaultFontSize;
 		internal DoubleClass ContactsPhotos;
-		internal ProcessHelper IsOnlyOneWord;
+		internal TXlsxAxisCrosses IsOnlyOneWord;
 		internal AudienceScope ColumnEndTime;
 
 		public MoneyFormatter(string prefix, long defaultFontSize)

@@ -3,7 +3,7 @@ namespace FlexCel.XlsAdapter
     internal class StringPadder
     {
         internal BsonBoolean NoEmailContent;
-        internal ProcessHelper OneByteOpCode;
+        internal TXlsxAxisCrosses OneByteOpCode;
         internal GeoClass CurrentValue;
         internal MediaFixture SumFlushDelay;
 

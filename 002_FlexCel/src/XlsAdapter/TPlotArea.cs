@@ -240,7 +240,7 @@ namespace FlexCel.XlsAdapter
 
 				Axes.Add(st);
 				// A secondary pair is drawn on the far side: its value axis crosses at the other's end, its other axis hidden.
-				if (axisIndex > 0) { st.Crosses = ProcessHelper.max; st.AxisPosition = TXlsxAxisPos.r; lastType.Deleted = true; }
+				if (axisIndex > 0) { st.Crosses = TXlsxAxisCrosses.max; st.AxisPosition = TXlsxAxisPos.r; lastType.Deleted = true; }
 				else lastType.AxisPosition = TXlsxAxisPos.b; // a primary pair: the value axis at the left, the other at the bottom
 
 				lastType.CrossAxisId = st.Id;

@@ -100,7 +100,7 @@ namespace FlexCel.XlsAdapter
 		internal TObjectProperties ShapeProperties;
 		internal TShapeTextBody TextProperties;
 		internal long CrossAxisId;
-		internal ProcessHelper Crosses;
+		internal TXlsxAxisCrosses Crosses;
 		internal double CrossesAt;
 		public TKeptXmlElementList ExtraData;
 
@@ -127,7 +127,7 @@ namespace FlexCel.XlsAdapter
 		internal ref TObjectProperties spPr => ref ShapeProperties;
 		internal ref TShapeTextBody txPr => ref TextProperties;
 		internal ref long crossAx => ref CrossAxisId;
-		internal ref ProcessHelper crossStyle => ref Crosses;
+		internal ref TXlsxAxisCrosses crossStyle => ref Crosses;
 		internal ref double crossAtValue => ref CrossesAt;
 		#endregion
 	}

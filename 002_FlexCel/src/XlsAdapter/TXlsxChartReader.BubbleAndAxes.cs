@@ -607,7 +607,7 @@ namespace FlexCel.XlsAdapter
 				// value; crosses picks a named rule and resets the number to 0, so whichever of
 				// the two comes last wins.
 				case "crossesAt":
-					ax.crossStyle = ProcessHelper.value;
+					ax.crossStyle = TXlsxAxisCrosses.value;
 					ax.crossAtValue = AddOperator();
 					break;
 
@@ -777,21 +777,21 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		private ProcessHelper IDString()
+		private TXlsxAxisCrosses IDString()
 		{
 			string val = dataReader.GetAttribute("val");
 			dataReader.AsJEnumerable();
 			switch (val)
 			{
 				#region Pdf
-				case "autoZero": return ProcessHelper.autoZero;
+				case "autoZero": return TXlsxAxisCrosses.autoZero;
 
-				case "max": return ProcessHelper.max;
+				case "max": return TXlsxAxisCrosses.max;
 
-				case "min": return ProcessHelper.min;
+				case "min": return TXlsxAxisCrosses.min;
 				#endregion
 
-				default: return ProcessHelper.none;
+				default: return TXlsxAxisCrosses.none;
 			}
 		}
 	}

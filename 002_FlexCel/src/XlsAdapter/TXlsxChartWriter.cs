@@ -2548,7 +2548,7 @@ namespace FlexCel.XlsAdapter
             
             // When this crossing mode is set, the numeric crossesAt is written. Otherwise the
             // named crossing is used, and one mode value writes no crossing element at all.
-            if (data.Crosses == ProcessHelper.m9d5e923cd7b34665a04940e17fd81754)
+            if (data.Crosses == TXlsxAxisCrosses.m9d5e923cd7b34665a04940e17fd81754)
                 DisplayModal("crossesAt", data.CrossesAt);
             else
                 MapWithRemap1(data.Crosses);
@@ -2665,25 +2665,25 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        private void MapWithRemap1(ProcessHelper type)
+        private void MapWithRemap1(TXlsxAxisCrosses type)
         {
-            if (type == ProcessHelper.e2c06e4332dbb4824ac96108eb916aae5) return;
+            if (type == TXlsxAxisCrosses.e2c06e4332dbb4824ac96108eb916aae5) return;
 
             context.Test1747("crosses");
             context.LoadBindings("val", TestQuantize(type));
             context.BothWays();
         }
 
-        private string TestQuantize(ProcessHelper data)
+        private string TestQuantize(TXlsxAxisCrosses data)
         {
             switch (data)
             {
-                case ProcessHelper.n9a42f8eed2704714b20440f46cc44ff5: return "autoZero";
-                case ProcessHelper.m490c399fe395429cbd95fa5075f082d0: return "max";
-                case ProcessHelper.c85795df8f31f468e98f733fe52240f4e: return "min";
+                case TXlsxAxisCrosses.n9a42f8eed2704714b20440f46cc44ff5: return "autoZero";
+                case TXlsxAxisCrosses.m490c399fe395429cbd95fa5075f082d0: return "max";
+                case TXlsxAxisCrosses.c85795df8f31f468e98f733fe52240f4e: return "min";
                 // This mode is filtered out in MapWithRemap1, so reaching it here means the mode
                 // checks no longer match.
-                case ProcessHelper.e2c06e4332dbb4824ac96108eb916aae5: FlxMessages.ThrowException(FlxErr.ErrInternal); return "";
+                case TXlsxAxisCrosses.e2c06e4332dbb4824ac96108eb916aae5: FlxMessages.ThrowException(FlxErr.ErrInternal); return "";
                 default: FlxMessages.ThrowException(FlxErr.ErrInternal); return "";
             }
         }

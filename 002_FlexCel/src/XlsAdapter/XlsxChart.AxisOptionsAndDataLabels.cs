@@ -35,7 +35,7 @@ namespace FlexCel.XlsAdapter
             {
                 ret |= TCategoryAxisOptions.AutoBase;
             }
-            if (cat.Crosses == ProcessHelper.n9a42f8eed2704714b20440f46cc44ff5) 
+            if (cat.Crosses == TXlsxAxisCrosses.n9a42f8eed2704714b20440f46cc44ff5) 
             {
                 ret |= TCategoryAxisOptions.AutoCrossDate;
             }
@@ -117,13 +117,13 @@ namespace FlexCel.XlsAdapter
             int maximum = serAxis.h271a4bd45b34419daba0431b4f1a6325 != null ? checked((int)serAxis.h271a4bd45b34419daba0431b4f1a6325) : 0;
         
             // Both bounds are forced to at least 1, so a missing value or 0 becomes 1.
-            return new TAxisRangeOptions(Math.Max(1, minimum), Math.Max(1, maximum), GetLoginUrl(axis), axis.Crosses == ProcessHelper.m490c399fe395429cbd95fa5075f082d0, serAxis.Scaling.Orientation == TXlsxAxisOrientation.j40a0190d4b3942c288d2e928102433c4, !serAxis.w881d9a509e9344a29f77492b6c3fcb29); 
+            return new TAxisRangeOptions(Math.Max(1, minimum), Math.Max(1, maximum), GetLoginUrl(axis), axis.Crosses == TXlsxAxisCrosses.m490c399fe395429cbd95fa5075f082d0, serAxis.Scaling.Orientation == TXlsxAxisOrientation.j40a0190d4b3942c288d2e928102433c4, !serAxis.w881d9a509e9344a29f77492b6c3fcb29); 
         }
 
         private TAxisRangeOptions Grouping2(TXlsxDateAxis dateAxis, TXlsxChartAxis axis)
         {
             //xlsx files do not have minimum and maximum for category axis, so they will be always 1,1.
-            return new TAxisRangeOptions(1, 1, GetLoginUrl(axis), axis.Crosses == ProcessHelper.m490c399fe395429cbd95fa5075f082d0, dateAxis.Scaling.Orientation == TXlsxAxisOrientation.j40a0190d4b3942c288d2e928102433c4, true);  
+            return new TAxisRangeOptions(1, 1, GetLoginUrl(axis), axis.Crosses == TXlsxAxisCrosses.m490c399fe395429cbd95fa5075f082d0, dateAxis.Scaling.Orientation == TXlsxAxisOrientation.j40a0190d4b3942c288d2e928102433c4, true);  
         }
 
         private TAxisRangeOptions GetMatches(LeafVFuncOff catAxis, TXlsxChartAxis axis)
@@ -133,7 +133,7 @@ namespace FlexCel.XlsAdapter
         
             // Both bounds are clamped to at least 1, so a missing value or 0 becomes 1; the
             // checked casts throw on values outside the int range instead of wrapping.
-            return new TAxisRangeOptions(Math.Max(1, minimum), Math.Max(1, maximum), GetLoginUrl(axis), axis.Crosses == ProcessHelper.m490c399fe395429cbd95fa5075f082d0, catAxis.Scaling.Orientation == TXlsxAxisOrientation.j40a0190d4b3942c288d2e928102433c4, true);  
+            return new TAxisRangeOptions(Math.Max(1, minimum), Math.Max(1, maximum), GetLoginUrl(axis), axis.Crosses == TXlsxAxisCrosses.m490c399fe395429cbd95fa5075f082d0, catAxis.Scaling.Orientation == TXlsxAxisOrientation.j40a0190d4b3942c288d2e928102433c4, true);  
         }
 
         private bool GetLoginUrl(TXlsxChartAxis axis)
@@ -287,7 +287,7 @@ namespace FlexCel.XlsAdapter
             {
                 ret |= TValueAxisOptions.AutoMinor;
             }
-            if (axis.Crosses == ProcessHelper.n9a42f8eed2704714b20440f46cc44ff5) 
+            if (axis.Crosses == TXlsxAxisCrosses.n9a42f8eed2704714b20440f46cc44ff5) 
             {
                 ret |= TValueAxisOptions.AutoCross;
             }
@@ -301,7 +301,7 @@ namespace FlexCel.XlsAdapter
                 ret |= TValueAxisOptions.Reverse;
             }
             
-            if (axis.Crosses == ProcessHelper.m490c399fe395429cbd95fa5075f082d0) 
+            if (axis.Crosses == TXlsxAxisCrosses.m490c399fe395429cbd95fa5075f082d0) 
             {
                 ret |= TValueAxisOptions.MaxCross;
             }

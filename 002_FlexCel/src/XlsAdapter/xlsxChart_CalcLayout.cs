@@ -41,10 +41,10 @@ namespace FlexCel.XlsAdapter
 
 			// The fallback applies only when RunTestIn left the crossing mode at its default. In
 			// that case AutoCross on this axis wins over a cross at the maximum of the other axis.
-			if (xmlAxis.Crosses == default(ProcessHelper))
+			if (xmlAxis.Crosses == default(TXlsxAxisCrosses))
 			{
-				if ((valueAxis.AxisOptions & TValueAxisOptions.AutoCross) != 0) xmlAxis.Crosses = ProcessHelper.n9a42f8eed2704714b20440f46cc44ff5;
-				else if (VisitListInit(crossAxis)) xmlAxis.Crosses = ProcessHelper.m490c399fe395429cbd95fa5075f082d0;
+				if ((valueAxis.AxisOptions & TValueAxisOptions.AutoCross) != 0) xmlAxis.Crosses = TXlsxAxisCrosses.n9a42f8eed2704714b20440f46cc44ff5;
+				else if (VisitListInit(crossAxis)) xmlAxis.Crosses = TXlsxAxisCrosses.m490c399fe395429cbd95fa5075f082d0;
 			}
 		}
 
@@ -60,10 +60,10 @@ namespace FlexCel.XlsAdapter
 
 			// As in the value-axis path, this fallback applies only when RunTestIn left the
 			// crossing mode at its default.
-			if (xmlAxis.Crosses == default(ProcessHelper))
+			if (xmlAxis.Crosses == default(TXlsxAxisCrosses))
 			{
-				if ((categoryAxis.AxisOptions & TCategoryAxisOptions.DateAxis) != 0 && (categoryAxis.AxisOptions & TCategoryAxisOptions.AutoCrossDate) != 0) xmlAxis.Crosses = ProcessHelper.n9a42f8eed2704714b20440f46cc44ff5;
-				else if (VisitListInit(crossAxis)) xmlAxis.Crosses = ProcessHelper.m490c399fe395429cbd95fa5075f082d0;
+				if ((categoryAxis.AxisOptions & TCategoryAxisOptions.DateAxis) != 0 && (categoryAxis.AxisOptions & TCategoryAxisOptions.AutoCrossDate) != 0) xmlAxis.Crosses = TXlsxAxisCrosses.n9a42f8eed2704714b20440f46cc44ff5;
+				else if (VisitListInit(crossAxis)) xmlAxis.Crosses = TXlsxAxisCrosses.m490c399fe395429cbd95fa5075f082d0;
 			}
 		}
 
@@ -143,15 +143,15 @@ namespace FlexCel.XlsAdapter
 				TValueAxisOptions vOptions = axis.AxisOptions;
 				if ((vOptions & TValueAxisOptions.AutoCross) != 0)
 				{
-					xmlAxis.Crosses = ProcessHelper.n9a42f8eed2704714b20440f46cc44ff5;
+					xmlAxis.Crosses = TXlsxAxisCrosses.n9a42f8eed2704714b20440f46cc44ff5;
 				}
 				else if ((vOptions & TValueAxisOptions.MaxCross) != 0)
 				{
-					xmlAxis.Crosses = ProcessHelper.m490c399fe395429cbd95fa5075f082d0;
+					xmlAxis.Crosses = TXlsxAxisCrosses.m490c399fe395429cbd95fa5075f082d0;
 				}
 				else
 				{
-					xmlAxis.Crosses = ProcessHelper.m9d5e923cd7b34665a04940e17fd81754;
+					xmlAxis.Crosses = TXlsxAxisCrosses.m9d5e923cd7b34665a04940e17fd81754;
 				}
 			}
 			else if (crossAxis is TCategoryAxis axisC)
@@ -162,15 +162,15 @@ namespace FlexCel.XlsAdapter
 				// the max-category check decides.
 				if ((cOptions & TCategoryAxisOptions.DateAxis) != 0 && (cOptions & TCategoryAxisOptions.AutoCrossDate) != 0)
 				{
-					xmlAxis.Crosses = ProcessHelper.n9a42f8eed2704714b20440f46cc44ff5;
+					xmlAxis.Crosses = TXlsxAxisCrosses.n9a42f8eed2704714b20440f46cc44ff5;
 				}
 				else if (VisitListInit(axisC))
 				{
-					xmlAxis.Crosses = ProcessHelper.m490c399fe395429cbd95fa5075f082d0;
+					xmlAxis.Crosses = TXlsxAxisCrosses.m490c399fe395429cbd95fa5075f082d0;
 				}
 				else
 				{
-					xmlAxis.Crosses = ProcessHelper.m9d5e923cd7b34665a04940e17fd81754;
+					xmlAxis.Crosses = TXlsxAxisCrosses.m9d5e923cd7b34665a04940e17fd81754;
 				}
 			}
 		}

@@ -297,7 +297,7 @@ namespace FlexCel.XlsAdapter
         TwoBytes
     }
 
-    enum StandardDomain
+    enum TFormulaKind
     {
         Receiver,
         Watches,

@@ -18,7 +18,7 @@ namespace FlexCel.XlsAdapter
 		/// data collected in a second stream appended after it. length returns the size of the main
 		/// part only, so callers can split the two.
 		/// </summary>
-		internal static byte[] ToHashtable(TNameList sortedProperties, TParsedTokenList items, StandardDomain rightToLeft, out int length)
+		internal static byte[] ToHashtable(TNameList sortedProperties, TParsedTokenList items, TFormulaKind rightToLeft, out int length)
 		{
 			using (MemoryStream items2 = new MemoryStream())
 			{
@@ -189,7 +189,7 @@ namespace FlexCel.XlsAdapter
 		/// are written in place of the whole token. Otherwise the token byte comes first, then the
 		/// payload for its kind.
 		/// </summary>
-		private static void ShiftOverwrite(Stream firstStream, Stream secondStream, FlexCel.Core.TParsedToken value, FlexCel.Core.TParsedTokenKind key, TParsedTokenList block, AdoAdapter block2, StandardDomain brightness, FlexCel.Core.RevisionInfo attributes)
+		private static void ShiftOverwrite(Stream firstStream, Stream secondStream, FlexCel.Core.TParsedToken value, FlexCel.Core.TParsedTokenKind key, TParsedTokenList block, AdoAdapter block2, TFormulaKind brightness, FlexCel.Core.RevisionInfo attributes)
 		{
 			if (UpdateTreeFrom(key, brightness))
 			{
@@ -555,20 +555,20 @@ namespace FlexCel.XlsAdapter
 			return false;
 		}
 
-		private static bool UpdateTreeFrom(FlexCel.Core.TParsedTokenKind key, StandardDomain brightness)
+		private static bool UpdateTreeFrom(FlexCel.Core.TParsedTokenKind key, TFormulaKind brightness)
 		{
 
 			 switch (brightness)
 			 {
-			 	case StandardDomain.Receiver:
+			 	case TFormulaKind.Receiver:
 			 		return false;
-			 	case StandardDomain.Watches:
+			 	case TFormulaKind.Watches:
 					return key == FlexCel.Core.TParsedTokenKind.WhatIfTableCell || key == FlexCel.Core.TParsedTokenKind.SharedFormulaLink || key == FlexCel.Core.TParsedTokenKind.CellReference || key == FlexCel.Core.TParsedTokenKind.RelativeCellReference || key == FlexCel.Core.TParsedTokenKind.InvalidCellReference || key == FlexCel.Core.TParsedTokenKind.RangeReference || key == FlexCel.Core.TParsedTokenKind.RelativeRangeReference || key == FlexCel.Core.TParsedTokenKind.InvalidRangeReference;
-			 	case StandardDomain.Thrown:
+			 	case TFormulaKind.Thrown:
 					return key == FlexCel.Core.TParsedTokenKind.WhatIfTableCell || key == FlexCel.Core.TParsedTokenKind.SharedFormulaLink || key == FlexCel.Core.TParsedTokenKind.Intersect || key == FlexCel.Core.TParsedTokenKind.Union || key == FlexCel.Core.TParsedTokenKind.ArrayConst || key == FlexCel.Core.TParsedTokenKind.CellReference3d || key == FlexCel.Core.TParsedTokenKind.RangeReference3d || key == FlexCel.Core.TParsedTokenKind.InvalidCellReference3d || key == FlexCel.Core.TParsedTokenKind.InvalidRangeReference3d || key == FlexCel.Core.TParsedTokenKind.ExternalName || key == FlexCel.Core.TParsedTokenKind.SubExprArea || key == FlexCel.Core.TParsedTokenKind.SubExprNoArea;
-			 	case StandardDomain.StateLoaded:
+			 	case TFormulaKind.StateLoaded:
 					return key == FlexCel.Core.TParsedTokenKind.WhatIfTableCell || key == FlexCel.Core.TParsedTokenKind.SharedFormulaLink || key == FlexCel.Core.TParsedTokenKind.Intersect || key == FlexCel.Core.TParsedTokenKind.Union || key == FlexCel.Core.TParsedTokenKind.ArrayConst || key == FlexCel.Core.TParsedTokenKind.CellReference3d || key == FlexCel.Core.TParsedTokenKind.InvalidCellReference3d || key == FlexCel.Core.TParsedTokenKind.ExternalName || key == FlexCel.Core.TParsedTokenKind.SubExprArea || key == FlexCel.Core.TParsedTokenKind.SubExprNoArea;
-			 	case StandardDomain.ArgList:
+			 	case TFormulaKind.ArgList:
 					return key != FlexCel.Core.TParsedTokenKind.Parentheses && key != FlexCel.Core.TParsedTokenKind.Union && key != FlexCel.Core.TParsedTokenKind.CellReference3d && key != FlexCel.Core.TParsedTokenKind.InvalidCellReference3d && key != FlexCel.Core.TParsedTokenKind.RangeReference3d && key != FlexCel.Core.TParsedTokenKind.InvalidRangeReference3d && key != FlexCel.Core.TParsedTokenKind.ExternalName && key != FlexCel.Core.TParsedTokenKind.SubExprReference;
 			 	default:
 					return false;

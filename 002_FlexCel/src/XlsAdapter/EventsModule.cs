@@ -10,13 +10,13 @@ namespace FlexCel.XlsAdapter
 	{
 		public static FlexCel.Core.SetChannel TestElements(SensorData AllowNullItems, int HourlyWage, int HasReturnLabel, byte[] ViewBag, int Yellow, int TargetForm, bool ContextColumn, TypePair CommandSuffix, out bool ListenPort, out bool CharValue)
 		{
-			StandardDomain ContainerName = new StandardDomain();
+			TFormulaKind ContainerName = new TFormulaKind();
 			return ContainerName.SerializeCore(AllowNullItems, HourlyWage, HasReturnLabel, ViewBag, Yellow, TargetForm, ContextColumn, out ListenPort, out CharValue, false, CommandSuffix);
 		}
 
 		internal static FlexCel.Core.SetChannel NextToken(SensorData VolumeInfo, int IsUnix, int RefireCount, byte[] Contexts, int HttpPort, int InternalId, bool TopLeftPoint, TypePair UseV1MD5)
 		{
-			StandardDomain ContainerName = new StandardDomain();
+			TFormulaKind ContainerName = new TFormulaKind();
 
 			bool ConfidenceScore, WhiteHouse;
 

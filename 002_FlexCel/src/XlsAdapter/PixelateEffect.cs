@@ -248,7 +248,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		internal static int Test2x0(TParsedTokenList source, StandardDomain formulas3d)
+		internal static int Test2x0(TParsedTokenList source, TFormulaKind formulas3d)
 		{
 			// Formulas longer than the 97-2003 limit are rejected before any bytes are produced.
 			if (source.UsernameTarget > FlxConsts.Max_FormulaLen97_2003)
@@ -258,7 +258,7 @@ namespace FlexCel.XlsAdapter
 			return EventMapTable.ToHashtable(null, source, formulas3d, out l).Length;
 		}
 
-		internal static void CanProcess4(TNameList context, IXlsStreamWriter attrsOnly, StandardDomain localAliases, TParsedTokenList source, bool shouldCreatePush)
+		internal static void CanProcess4(TNameList context, IXlsStreamWriter attrsOnly, TFormulaKind localAliases, TParsedTokenList source, bool shouldCreatePush)
 		{
 			if (source.UsernameTarget > FlxConsts.Max_FormulaLen97_2003)
 				FlxMessages.ThrowException(FlxErr.ErrFormulaTooLong, TFormulaToText.CtorsCache(source, 0, 0, null, FlexCel.Core.FermionTerm.EntryPoint));

@@ -560,7 +560,7 @@ namespace FlexCel.XlsAdapter
 			Output.Diagnostics();
 		}
 
-		private void AddAnnotation(StandardDomain isDisabled)
+		private void AddAnnotation(TFormulaKind isDisabled)
 		{
 			if (isDisabled == null)
 				return;

@@ -149,7 +149,7 @@ namespace FlexCel.XlsAdapter
 				SourceTypes.CreatePush(ExcExpr, ExcExpr.Length);
 			}
 
-			PixelateEffect.CanProcess4(CallLocation.EndXPos.Names, SourceTypes, StandardDomain.Receiver, AdminDb, true);
+			PixelateEffect.CanProcess4(CallLocation.EndXPos.Names, SourceTypes, TFormulaKind.Receiver, AdminDb, true);
 		}
 
 		/// <summary>
@@ -232,7 +232,7 @@ namespace FlexCel.XlsAdapter
 		internal override int TotalDataSize()
 		{
 			// Size is the 14-byte header plus the encoded formula. TotalStreamSize adds 4 more bytes.
-			return checked(14 + PixelateEffect.Test2x0(AdminDb, StandardDomain.Receiver));
+			return checked(14 + PixelateEffect.Test2x0(AdminDb, TFormulaKind.Receiver));
 		}
 
 		internal override int TotalStreamSize()

@@ -124,7 +124,7 @@ namespace FlexCel.XlsAdapter
 			int formulaSize;
 			// formulaSize comes back separately from data because the header stores it in its own
 			// field ahead of the bytes.
-			byte[] data = EventMapTable.ToHashtable(saveData.EndXPos.Names, PlainText, StandardDomain.ArgList, out formulaSize);
+			byte[] data = EventMapTable.ToHashtable(saveData.EndXPos.Names, PlainText, TFormulaKind.ArgList, out formulaSize);
 			checked
 			{
                 
@@ -152,7 +152,7 @@ namespace FlexCel.XlsAdapter
 			// Total size is the 8-byte header, the encoded formula and any attached text records;
 			// with no attached records only header and formula count.
 			int textSize = StateUnfocused == null ? 0 : checked((int)StateUnfocused.f9dd3dd66e9c34d52a2e495f2e55193b9);
-			return checked(8 + PixelateEffect.Test2x0(PlainText, StandardDomain.ArgList) + textSize);
+			return checked(8 + PixelateEffect.Test2x0(PlainText, TFormulaKind.ArgList) + textSize);
 		}
 
 		internal override int TotalStreamSize()
@@ -160,7 +160,7 @@ namespace FlexCel.XlsAdapter
 			int textSize = StateUnfocused == null ? 0 : checked((int)StateUnfocused.e279926d871864f6eb4fb720e18169eed);
 			// Same as TotalDataSize plus 4 more bytes, with the text size taken from a different
 			// measure of the attached records.
-			return checked(8 + PixelateEffect.Test2x0(PlainText, StandardDomain.ArgList) + textSize + 4);
+			return checked(8 + PixelateEffect.Test2x0(PlainText, TFormulaKind.ArgList) + textSize + 4);
 		}
 
 		

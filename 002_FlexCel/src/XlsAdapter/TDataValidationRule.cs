@@ -380,7 +380,7 @@ namespace FlexCel.XlsAdapter
 				tokens = TCondFmtRule.ParseBytes(globals.Xls, text, firstRow, firstCol, true, ref hasSpecial);
 			}
 			if (tokens == null) return null;
-			return EventMapTable.ToHashtable(globals.Names, tokens, StandardDomain.StateLoaded, out length);
+			return EventMapTable.ToHashtable(globals.Names, tokens, TFormulaKind.StateLoaded, out length);
 		}
 
 		/// <summary>

@@ -1034,7 +1034,7 @@ namespace FlexCel.XlsAdapter
 			writer.ExpandNodes(checked((ushort)((int)this.PopupHeight & -3)));
 			// Four zero bytes are written between the flags and the tokens.
 			writer.CreatePush(TFormulaRecord.MustInherit, 4);
-			PixelateEffect.CanProcess4(context.EndXPos.Names, writer, StandardDomain.Receiver, this.Prepare0, true);
+			PixelateEffect.CanProcess4(context.EndXPos.Names, writer, TFormulaKind.Receiver, this.Prepare0, true);
 			if (this.id03f0af05382403e9b4d0325851df9a7 != null)
 			{
 				this.id03f0af05382403e9b4d0325851df9a7.OraclePaging(writer, row, this.MaxReadCount, context);
@@ -1070,7 +1070,7 @@ namespace FlexCel.XlsAdapter
 		{
 			SparkleSetup sparkleSetup = new SparkleSetup();
 			int num;
-			if (sparkleSetup.StrongConnect(EventMapTable.ToHashtable(context.Drvdcls.Names, this.Prepare0, StandardDomain.Receiver, out num), 0, context.Drvdcls, context.Drvdcls.ExternalReferences) == null)
+			if (sparkleSetup.StrongConnect(EventMapTable.ToHashtable(context.Drvdcls.Names, this.Prepare0, TFormulaKind.Receiver, out num), 0, context.Drvdcls, context.Drvdcls.ExternalReferences) == null)
 			{
 				writer.WriteByte(6);
 				writer.WriteUInt16(checked((ushort)row));
@@ -1122,7 +1122,7 @@ namespace FlexCel.XlsAdapter
 
 		internal override int TotalDataSize()
 		{
-			return checked(base.TotalDataSize() + 16 + PixelateEffect.Test2x0(this.Prepare0, StandardDomain.Receiver));
+			return checked(base.TotalDataSize() + 16 + PixelateEffect.Test2x0(this.Prepare0, TFormulaKind.Receiver));
 		}
 
 		/// <summary>

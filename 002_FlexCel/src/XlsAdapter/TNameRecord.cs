@@ -343,7 +343,7 @@ namespace FlexCel.XlsAdapter
             SparkleSetup page = new SparkleSetup();
             int size = 0;
             CountComparer objectCount = page.StrongConnect(EventMapTable.ToHashtable(
-                    isAInitialized.Drvdcls.Names, RefKeywordRole, StandardDomain.Watches, out size),
+                    isAInitialized.Drvdcls.Names, RefKeywordRole, TFormulaKind.Watches, out size),
                 0, isAInitialized.Drvdcls, isAInitialized.Drvdcls.ExternalReferences);
 
             // A non-null result is the token the conversion stopped at: the method returns before
@@ -595,7 +595,7 @@ namespace FlexCel.XlsAdapter
         {
             // The 14 fixed header bytes, then the formula, then each string's encoded length. A
             // null or empty string adds 0.
-            return checked(14 + PixelateEffect.Test2x0(this.RefKeywordRole, StandardDomain.Watches) +
+            return checked(14 + PixelateEffect.Test2x0(this.RefKeywordRole, TFormulaKind.Watches) +
                 AddColumns(Eventbox) + AddColumns(SmallPrimes) + AddColumns(EndElement) + AddColumns(AwaitRole) + AddColumns(MetadataSystem));
 
         }
@@ -695,7 +695,7 @@ namespace FlexCel.XlsAdapter
 
             int size;
             byte[] tableBucked = EventMapTable.ToHashtable(mvxable.EndXPos.Names,
-               this.RefKeywordRole, StandardDomain.Watches, out size);
+               this.RefKeywordRole, TFormulaKind.Watches, out size);
 
             alias.ExpandNodes(checked((ushort)size));
             // A zero word is written between the formula size and the index.

@@ -9,7 +9,7 @@ namespace FlexCel.XlsAdapter
 		{
 		}
 
-		internal override void VisitKeywords(MongoIdentity Records, WrappingReader Reader, StandardDomain Info, ref BindingContext Context)
+		internal override void VisitKeywords(MongoIdentity Records, WrappingReader Reader, TFormulaKind Info, ref BindingContext Context)
 		{
 			Context.Architecture = null;
 		}

@@ -189,7 +189,7 @@ namespace FlexCel.XlsAdapter
             return res;
         }
 
-        internal List<StandardDomain> PriorityClass = new List<StandardDomain>();
+        internal List<TFormulaKind> PriorityClass = new List<TFormulaKind>();
 
     }
 

@@ -164,7 +164,7 @@ internal class Assign
 		return false;
 	}
 
-	internal void CustomMarshal1(BlackBranchVal target)
+	internal void CustomMarshal1(TExtraShapeOptionsRecord target)
 	{
 		if (this.InnerInvoke == null)
 		{

@@ -216,7 +216,7 @@ namespace FlexCel.XlsAdapter
             return GetEventPrompt >= CreationTime.Top && RealmLabel <= CreationTime.Bottom && DbResult >= CreationTime.Left && LockedValue <= CreationTime.Right;
         }
 
-        public void Test1x1x1(BlackBranchVal BackTitle)
+        public void Test1x1x1(TExtraShapeOptionsRecord BackTitle)
         {
             for (int i = 0; i < Ldelema.RawValues; i++)
             {

@@ -50,7 +50,7 @@ namespace FlexCel.XlsAdapter
 
 			Topics.TryGetElement(WebAdaptorID, CodeManage);
 			TypePattern.LookupMethod(WebAdaptorID, Normals);
-			BlackBranchVal.ApplyWith(WebAdaptorID, FakeDnsDefault);
+			TExtraShapeOptionsRecord.ApplyWith(WebAdaptorID, FakeDnsDefault);
 			QueryConstants.BuildOrQuery(WebAdaptorID, FakeHost);
 			OperationItem.GenAssignLocal(WebAdaptorID, RWithMeta);
 

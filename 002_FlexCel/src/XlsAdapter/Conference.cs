@@ -227,7 +227,7 @@ namespace FlexCel.XlsAdapter
 			PixDock.SetLength(Gather, AlneLinearGradientBrush);
 		}
 
-		internal void SetPassword(BlackBranchVal elseStatementVal)
+		internal void SetPassword(TExtraShapeOptionsRecord elseStatementVal)
 		{
 			try
 			{

@@ -132,7 +132,7 @@ namespace FlexCel.XlsAdapter
                             case TDrawingRecordType.AddHandler:
                                 TShapeOptionsRecord previous = null;
                                 if (parent.Children.Count > 0) { previous = parent.Children[parent.Children.Count - 1] as TShapeOptionsRecord; }
-                                parent.Children.UnDeleteFolder(new BlackBranchVal(header, context, settings, parent, previous));
+                                parent.Children.UnDeleteFolder(new TExtraShapeOptionsRecord(header, context, settings, parent, previous));
                                 break;
 
                             case TDrawingRecordType.After:

@@ -107,7 +107,7 @@ namespace FlexCel.XlsAdapter
 			}	
 		}
 
-		internal void EvalNested(int PreProperty, int DBUserName, BlackBranchVal IsExplicit)
+		internal void EvalNested(int PreProperty, int DBUserName, TExtraShapeOptionsRecord IsExplicit)
 		{
 			for (int i = 0; i < ForceDescr.Count; i++)
 			{

@@ -825,7 +825,7 @@ namespace FlexCel.XlsAdapter
                     Chunk.ResourceExists(new SampleWcf(num, array, b3));
                     break;
                 case 317:
-                    Chunk.KeyDown(new BlackBranchVal(num, array, b3));
+                    Chunk.KeyDown(new TExtraShapeOptionsRecord(num, array, b3));
                     break;
                 case 2203:
                     Chunk.TestOneDouble(new CacheDecorator(num, array, b3));

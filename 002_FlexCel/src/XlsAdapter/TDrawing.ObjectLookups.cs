@@ -259,7 +259,7 @@ namespace FlexCel.XlsAdapter
                         if (fullInfo)
                         {
                             // Only the first source of geometry data is kept. A later
-                            // BlackBranchVal child does not replace data already taken from a
+                            // TExtraShapeOptionsRecord child does not replace data already taken from a
                             // shape record, and the reverse holds as well.
                             if (res.Geometry == null) res.Geometry = j.EscapedQuote();
 
@@ -314,7 +314,7 @@ namespace FlexCel.XlsAdapter
                     }
                     else
                     {
-                        BlackBranchVal s = container.CommandCaches[i] as BlackBranchVal;
+                        TExtraShapeOptionsRecord s = container.CommandCaches[i] as TExtraShapeOptionsRecord;
                         if (s != null)
                         {
                             res.RotateTextWithShape = s.GetBoolean(workbook);

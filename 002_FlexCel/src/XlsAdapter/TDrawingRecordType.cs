@@ -64,7 +64,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>Split menu colors (<see cref="CaptureNode"/>).</summary>
 		After = 0xF11E,
 
-		/// <summary>Shape properties that follow the main ones (<see cref="BlackBranchVal"/>).</summary>
+		/// <summary>Shape properties that follow the main ones (<see cref="TExtraShapeOptionsRecord"/>).</summary>
 		AddHandler = 0xF122,
 	}
 }

@@ -1038,12 +1038,12 @@ namespace FlexCel.XlsAdapter
         {
             if (LookupColors != null)
             {
-                BlackBranchVal cmd = LookupColors.GetListRoot<BlackBranchVal>();
+                TExtraShapeOptionsRecord cmd = LookupColors.GetListRoot<TExtraShapeOptionsRecord>();
                 if (cmd != null) cmd.SendIdle(oleFormat);
                 else if (!string.IsNullOrEmpty(oleFormat))
                 {
                     int n = LookupColors.Items.TryDeleteTopic(this);
-                    LookupColors.Items.Exactly(n + 1, BlackBranchVal.ConvertFinally(oleFormat, NullRoleId, InlineField, LookupColors));
+                    LookupColors.Items.Exactly(n + 1, TExtraShapeOptionsRecord.ConvertFinally(oleFormat, NullRoleId, InlineField, LookupColors));
                 }
             }
         }
@@ -1261,7 +1261,7 @@ namespace FlexCel.XlsAdapter
         internal string BreakLeaseImpl(ExcelFile xls)
         {
             if (ValueComparer != null) return ValueComparer;
-            BlackBranchVal hpp = LookupColors.GetListRoot<BlackBranchVal>();
+            TExtraShapeOptionsRecord hpp = LookupColors.GetListRoot<TExtraShapeOptionsRecord>();
             if (hpp != null) ValueComparer = hpp.AddPlugin(xls);
             return ValueComparer;
         }
@@ -3140,12 +3140,12 @@ namespace FlexCel.XlsAdapter
             Where = note;
             if (LookupColors != null && array != null)
             {
-                BlackBranchVal cmd = LookupColors.GetListRoot<BlackBranchVal>();
+                TExtraShapeOptionsRecord cmd = LookupColors.GetListRoot<TExtraShapeOptionsRecord>();
                 if (cmd != null) cmd.TestContrast(xls, array, this);
                 else if (Where != null)
                 {
                     int n = LookupColors.Items.TryDeleteTopic(this);
-                    var generatedCommand = BlackBranchVal.Autofac(xls, array, this, NullRoleId, InlineField, LookupColors);
+                    var generatedCommand = TExtraShapeOptionsRecord.Autofac(xls, array, this, NullRoleId, InlineField, LookupColors);
                     if (generatedCommand != null) LookupColors.Items.Exactly(n + 1, generatedCommand);
 
                 }
@@ -3292,7 +3292,7 @@ namespace FlexCel.XlsAdapter
         {
             if (KeptRecords != null) return KeptRecords;
 
-            BlackBranchVal cmd = LookupColors.GetListRoot<BlackBranchVal>();
+            TExtraShapeOptionsRecord cmd = LookupColors.GetListRoot<TExtraShapeOptionsRecord>();
             if (cmd != null)
             {
                 KeptRecords = cmd.AsLine(xls);
@@ -3304,7 +3304,7 @@ namespace FlexCel.XlsAdapter
         {
             if (WordList != null) return WordList;
 
-            BlackBranchVal cmd = LookupColors.GetListRoot<BlackBranchVal>();
+            TExtraShapeOptionsRecord cmd = LookupColors.GetListRoot<TExtraShapeOptionsRecord>();
             if (cmd != null)
             {
                 WordList = cmd.ToIPEndPoint(xls);
@@ -3341,7 +3341,7 @@ namespace FlexCel.XlsAdapter
         {
             if (PersonName) return LayoutCache;
 
-            BlackBranchVal cmd = LookupColors.GetListRoot<BlackBranchVal>();
+            TExtraShapeOptionsRecord cmd = LookupColors.GetListRoot<TExtraShapeOptionsRecord>();
             if (cmd != null)
             {
                 LayoutCache = cmd.EnumMemberRefs(xls);
@@ -3373,7 +3373,7 @@ namespace FlexCel.XlsAdapter
 
                 if (LookupColors != null)
                 {
-                    BlackBranchVal cmd = LookupColors.GetListRoot<BlackBranchVal>();
+                    TExtraShapeOptionsRecord cmd = LookupColors.GetListRoot<TExtraShapeOptionsRecord>();
                     if (cmd != null) hlink.Hint = cmd.LoadDialogRoot(null);
                 }
 
@@ -3391,7 +3391,7 @@ namespace FlexCel.XlsAdapter
         {
             if (SerializedTask != null) return SerializedTask;
 
-            BlackBranchVal cmd = LookupColors.GetListRoot<BlackBranchVal>();
+            TExtraShapeOptionsRecord cmd = LookupColors.GetListRoot<TExtraShapeOptionsRecord>();
             if (cmd != null)
             {
                 SerializedTask = cmd.CreateTextMap(xls);
@@ -3403,7 +3403,7 @@ namespace FlexCel.XlsAdapter
         {
             if (Three != null) return Three;
 
-            BlackBranchVal cmd = LookupColors.GetListRoot<BlackBranchVal>();
+            TExtraShapeOptionsRecord cmd = LookupColors.GetListRoot<TExtraShapeOptionsRecord>();
             if (cmd != null)
             {
                 Three = cmd.UseFormatter(xls);

@@ -62,7 +62,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		internal void AppendToLog(int TotalIndexSize, int IsInvalid, BlackBranchVal TotalSize)
+		internal void AppendToLog(int TotalIndexSize, int IsInvalid, TExtraShapeOptionsRecord TotalSize)
 		{
 			for (int i = 0; i < CorModule2.Count; i++)
 			{

@@ -6,7 +6,7 @@ using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter
 {
-	internal class BlackBranchVal: TDrawingDataRecord
+	internal class TExtraShapeOptionsRecord: TDrawingDataRecord
 	{
 		#region Private variables
 		private bool HasWidth;
@@ -28,12 +28,12 @@ namespace FlexCel.XlsAdapter
 		private TTextVertOverflow? ConfirmYes;
 		#endregion
 
-		internal BlackBranchVal(TDrawingRecordHeader header, TDrawingGroupCache dwgGroupCache, TDrawingContext dwgCache, TContainerRecord parent)
+		internal TExtraShapeOptionsRecord(TDrawingRecordHeader header, TDrawingGroupCache dwgGroupCache, TDrawingContext dwgCache, TContainerRecord parent)
 			: base( header,  dwgGroupCache,  dwgCache,  parent)
 		{
 		}
 
-		internal BlackBranchVal(TDrawingRecordHeader header, TDrawingGroupCache dwgGroupCache, TDrawingContext dwgCache, TContainerRecord parent, TShapeOptionsRecord importer)
+		internal TExtraShapeOptionsRecord(TDrawingRecordHeader header, TDrawingGroupCache dwgGroupCache, TDrawingContext dwgCache, TContainerRecord parent, TShapeOptionsRecord importer)
 			: base( header,  dwgGroupCache,  dwgCache,  parent)
 		{ 
 			IpNone = importer;
@@ -405,12 +405,12 @@ namespace FlexCel.XlsAdapter
 
 		#region Create
 
-		internal static BlackBranchVal ConvertFinally(string text, TDrawingGroupCache dwgGroupCache, TDrawingContext dwgCache, TContainerRecord parent)
+		internal static TExtraShapeOptionsRecord ConvertFinally(string text, TDrawingGroupCache dwgGroupCache, TDrawingContext dwgCache, TContainerRecord parent)
 		{
 			byte[] bytes = System.Text.Encoding.Unicode.GetBytes(text);
 
 			// Size is the 6-byte entry, the text and a 2-byte terminator, which stays zero.
-			BlackBranchVal result = new BlackBranchVal(new TDrawingRecordHeader(0x13, 0xF122, checked(bytes.Length + 2 + 6)), 
+			TExtraShapeOptionsRecord result = new TExtraShapeOptionsRecord(new TDrawingRecordHeader(0x13, 0xF122, checked(bytes.Length + 2 + 6)), 
 				dwgGroupCache, dwgCache, parent);
 
 			FlexCel.Core.ByteArrayConverter.SetUInt16(result.Subscribed, 0, (int)TShapeOption.hyperlinkHint | 0x8000 | 0x4000);
@@ -442,7 +442,7 @@ namespace FlexCel.XlsAdapter
 			byte[] data = GetBitmap(xls, list, importer);
 			if (data == null) return null;
 
-			BlackBranchVal result = new BlackBranchVal(new TDrawingRecordHeader(0x13, 0xF122, checked(data.Length + 6)),
+			TExtraShapeOptionsRecord result = new TExtraShapeOptionsRecord(new TDrawingRecordHeader(0x13, 0xF122, checked(data.Length + 6)),
 				dwgGroupCache, dwgCache, parent);
 
 			// Same layout as for the tooltip, but with no terminator, so the stored length is just

@@ -163,7 +163,7 @@ namespace FlexCel.XlsAdapter
             if (!Values4) XlsMessages.ThrowException(XlsErr.ErrExcelInvalid);
 
           
-            DatabaseSetup.OpenWebsite(GroupName, 0, Day, 0xFFFA, XlsErr.ErrTooManySheets);
+            TContinuedRecordData.OpenWebsite(GroupName, 0, Day, 0xFFFA, XlsErr.ErrTooManySheets);
         }
 
         /// <summary>
@@ -382,7 +382,7 @@ namespace FlexCel.XlsAdapter
             byte[] Optimize = new byte[GroupName.Length + AnalyticsRefused];
             Array.Copy(GroupName, 0, Optimize, 0, GroupName.Length);
 
-            DatabaseSetup.OpenWebsite(Optimize, 0, AnalyticsReceived.Count, 0xFFFA, XlsErr.ErrTooManySheets);
+            TContinuedRecordData.OpenWebsite(Optimize, 0, AnalyticsReceived.Count, 0xFFFA, XlsErr.ErrTooManySheets);
 
             int j = GroupName.Length;
             foreach (ThreadSafeList Mobj in AnalyticsOffered)
@@ -422,7 +422,7 @@ namespace FlexCel.XlsAdapter
 
             GroupName = Optimize;
             // The count word grows by one, so the new name's index equals the old count.
-            DatabaseSetup.OpenWebsite(GroupName, 0, 1, int.MaxValue, XlsErr.ErrTooManyEntries);
+            TContinuedRecordData.OpenWebsite(GroupName, 0, 1, int.MaxValue, XlsErr.ErrTooManyEntries);
 
             return Index;
         }

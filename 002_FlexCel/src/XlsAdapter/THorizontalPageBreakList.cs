@@ -100,7 +100,7 @@ namespace FlexCel.XlsAdapter
 				i++;
 			for (; i < InsertObject(); i++)
 			{
-				DatabaseSetup.ExecuteAfter(ref StringField4[i].HistogramInput, aRowCount, FlxConsts.Max_Rows, XlsErr.ErrTooManyRows);
+				TContinuedRecordData.ExecuteAfter(ref StringField4[i].HistogramInput, aRowCount, FlxConsts.Max_Rows, XlsErr.ErrTooManyRows);
 			}
 		}
 

@@ -35,13 +35,13 @@ namespace FlexCel.XlsAdapter
 
             // After the text comes a two-byte run count, then two two-byte values per run: first
             // character and font index.
-            DatabaseSetup.OnLeave1(ref record, ref position, buffer);
+            TContinuedRecordData.OnLeave1(ref record, ref position, buffer);
             TRTFRun[] runs = new TRTFRun[ByteArrayConverter.GetUInt16(buffer, 0)];
             for (int i = 0; i < runs.Length; i++)
             {
-                DatabaseSetup.OnLeave1(ref record, ref position, buffer);
+                TContinuedRecordData.OnLeave1(ref record, ref position, buffer);
                 runs[i].FirstChar = ByteArrayConverter.GetUInt16(buffer, 0);
-                DatabaseSetup.OnLeave1(ref record, ref position, buffer);
+                TContinuedRecordData.OnLeave1(ref record, ref position, buffer);
                 runs[i].FontIndex = ByteArrayConverter.GetUInt16(buffer, 0);
             }
 

@@ -6,7 +6,7 @@ namespace FlexCel.XlsAdapter
 	/// Checks offsets and copies data that may span continued records.
 	/// </summary>
 	/// <preliminary/>
-	static class DatabaseSetup
+	static class TContinuedRecordData
 	{
         /// <summary>
         /// Adds offset to the 16-bit index stored at pos and writes it back in place; the result

@@ -90,9 +90,9 @@ namespace FlexCel.XlsAdapter
             TXlsRecord np = ltcn;
             TXlsRecord np2 = ltcn;
             var frmla = new byte[fUsersInfo.Length];
-            TContinuedRecordData.OnLeave1(ref np, ref ii, frmla);
+            TContinuedRecordData.ReadAll(ref np, ref ii, frmla);
             var twoOfThree = new TDrawingRecordHeader();
-            TContinuedRecordData.OnLeave1(ref np, ref ii, twoOfThree.p6c19112714574adfb2f52980d8e97a70);
+            TContinuedRecordData.ReadAll(ref np, ref ii, twoOfThree.p6c19112714574adfb2f52980d8e97a70);
             fUsersBin = new TContainerRecord(twoOfThree, fVariableImport, se, null);
             while (!fUsersBin.AddMatcher())
             {

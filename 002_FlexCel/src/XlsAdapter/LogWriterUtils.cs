@@ -18,7 +18,7 @@ namespace FlexCel.XlsAdapter
 			int sourceIndex = 0;
 			TXlsRecord tempIt1 = from;
 			byte[] headBytes = new byte[2];
-			TContinuedRecordData.OnLeave1(ref tempIt1, ref sourceIndex, headBytes);
+			TContinuedRecordData.ReadAll(ref tempIt1, ref sourceIndex, headBytes);
 			// One buffer is reused for every entry, so Split1 must take what it needs before the
 			// next read.
 			byte[] data = new byte[TCellRangeRecord.RecordSize];
@@ -26,7 +26,7 @@ namespace FlexCel.XlsAdapter
 			for (int i = 0; i < BitConverter.ToUInt16(headBytes, 0); i++)
 			{
 				PackerEncoding d = new PackerEncoding();
-				TContinuedRecordData.OnLeave1(ref tempIt1, ref sourceIndex, data);
+				TContinuedRecordData.ReadAll(ref tempIt1, ref sourceIndex, data);
 				d.Split1(data, false);
 				w.ClearExpired(d);
 			}			

@@ -84,7 +84,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		internal static void CreateClient(ref int position, int count, int maxPosition, XlsErr errorMessage)
 		{
-			TContinuedRecordData.ExecuteAfter(ref position, count, maxPosition, errorMessage);
+			TContinuedRecordData.AdvancePosition(ref position, count, maxPosition, errorMessage);
 		}
 		#endregion
 	}

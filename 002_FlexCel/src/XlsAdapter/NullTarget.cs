@@ -49,7 +49,7 @@ namespace FlexCel.XlsAdapter
                 // pass.
                 if (parent.Children.Count == 0 || parent.LastChild.AddMatcher())
                 {
-                    TContinuedRecordData.EnsureIndex(ref dataStream, ref streamPos, header.Buffer, 0, header.Buffer.Length, tableIndex);
+                    TContinuedRecordData.ReadData(ref dataStream, ref streamPos, header.Buffer, 0, header.Buffer.Length, tableIndex);
                     if (ReadGenericArg(header.Version))
                     {
                         TDrawingRecordType recordId = (TDrawingRecordType)header.RecordId;
@@ -219,7 +219,7 @@ namespace FlexCel.XlsAdapter
             // index 0: such records read each part at its offset less ExtensionsOnly.
             int dataPos = record.ExtensionsOnly;
             if (data == null) { data = new byte[count]; dataPos = 0; }
-            TContinuedRecordData.EnsureIndex(ref dataStream, ref streamPos, data, dataPos, count, tableIndex);
+            TContinuedRecordData.ReadData(ref dataStream, ref streamPos, data, dataPos, count, tableIndex);
             record.VerifyMembers(data);
             // Advancing ExtensionsOnly only after VerifyMembers keeps the offset at the start of
             // this chunk while it is checked.

@@ -150,7 +150,7 @@ namespace FlexCel.XlsAdapter
 			byte[] blobCount = new byte[2];			
 
 			// read in count back in
-			TContinuedRecordData.OnLeave1(ref stream, ref offset, blobCount);
+			TContinuedRecordData.ReadAll(ref stream, ref offset, blobCount);
       
 			byte[] blobData = new byte[TCellRangeRecord.RecordSize];
 
@@ -159,7 +159,7 @@ namespace FlexCel.XlsAdapter
 			{
 				TCellRangeRecord blob = new TCellRangeRecord();
 
-				TContinuedRecordData.OnLeave1(ref stream, ref offset, blobData);
+				TContinuedRecordData.ReadAll(ref stream, ref offset, blobData);
 				blob.Split1(blobData, Nobody);
 		
 				ClearExpired(blob);
@@ -581,10 +581,10 @@ namespace FlexCel.XlsAdapter
 		private void TestIncLong(TCellRangeRecord blob, TXlsCellRange area, int numFirstRow, int numFirstCol, int rowShift, int colShift)
 		{
 			TCellRangeRecord newBlob = (TCellRangeRecord)blob.TestFindAll();
-			TContinuedRecordData.ExecuteAfter(ref newBlob.FirstCol, numFirstCol-area.Left + area.ColCount*colShift, FlxConsts.Max_Columns, XlsErr.ErrTooManyColumns);
-			TContinuedRecordData.ExecuteAfter(ref newBlob.LastCol, numFirstCol-area.Left + area.ColCount*colShift, FlxConsts.Max_Columns, XlsErr.ErrTooManyColumns);
-			TContinuedRecordData.ExecuteAfter(ref newBlob.FirstRow, numFirstRow-area.Top + area.RowCount*rowShift, FlxConsts.Max_Rows, XlsErr.ErrTooManyRows);
-			TContinuedRecordData.ExecuteAfter(ref newBlob.LastRow, numFirstRow-area.Top + area.RowCount*rowShift, FlxConsts.Max_Rows, XlsErr.ErrTooManyRows);
+			TContinuedRecordData.AdvancePosition(ref newBlob.FirstCol, numFirstCol-area.Left + area.ColCount*colShift, FlxConsts.Max_Columns, XlsErr.ErrTooManyColumns);
+			TContinuedRecordData.AdvancePosition(ref newBlob.LastCol, numFirstCol-area.Left + area.ColCount*colShift, FlxConsts.Max_Columns, XlsErr.ErrTooManyColumns);
+			TContinuedRecordData.AdvancePosition(ref newBlob.FirstRow, numFirstRow-area.Top + area.RowCount*rowShift, FlxConsts.Max_Rows, XlsErr.ErrTooManyRows);
+			TContinuedRecordData.AdvancePosition(ref newBlob.LastRow, numFirstRow-area.Top + area.RowCount*rowShift, FlxConsts.Max_Rows, XlsErr.ErrTooManyRows);
 
 			TriggerPaused(newBlob);
 		}

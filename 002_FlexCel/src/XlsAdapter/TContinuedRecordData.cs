@@ -12,7 +12,7 @@ namespace FlexCel.XlsAdapter
         /// Adds offset to the 16-bit index stored at pos and writes it back in place; the result
         /// must stay in 0..maxValue. The error reports both values one-based.
         /// </summary>
-        internal static void ReplyUpdated(byte[] value, int pos, int offset, int maxValue, XlsErr indexerrormessage)
+        internal static void ShiftIndex(byte[] value, int pos, int offset, int maxValue, XlsErr indexerrormessage)
 		{
             int indexvalue = checked(FlexCel.Core.ByteArrayConverter.GetUInt16(value, pos) + offset);
 			if (indexvalue < 0 || indexvalue > maxValue) 
@@ -20,7 +20,7 @@ namespace FlexCel.XlsAdapter
 			FlexCel.Core.ByteArrayConverter.SetUInt16(value, pos, checked((ushort)indexvalue));
 		}
 
-        internal static void ExecuteAfter(ref int position, int count, int maxPosition, XlsErr errorMessage)
+        internal static void AdvancePosition(ref int position, int count, int maxPosition, XlsErr errorMessage)
 		{
 			// Throws on overflow rather than wrapping; the advanced position must end in
 			// 0..maxPosition.
@@ -30,7 +30,7 @@ namespace FlexCel.XlsAdapter
 			position = checked((int)used);
 		}
 
-        internal static void EnsureIndex(ref TXlsRecord record, ref int recordPos, byte[] dest, int destPos, int count, TRecordLoader tableIndex)
+        internal static void ReadData(ref TXlsRecord record, ref int recordPos, byte[] dest, int destPos, int count, TRecordLoader tableIndex)
 		{
 			int ipos = destPos;
 
@@ -84,10 +84,10 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-        internal static void OnLeave1(ref TXlsRecord record, ref int recordPos, byte[] dest)
+        internal static void ReadAll(ref TXlsRecord record, ref int recordPos, byte[] dest)
 		{
 			// Fills all of dest, following only the in-memory continuation chain.
-			EnsureIndex(ref record, ref recordPos, dest, 0, dest.Length, null);
+			ReadData(ref record, ref recordPos, dest, 0, dest.Length, null);
 		}
 	}
 }

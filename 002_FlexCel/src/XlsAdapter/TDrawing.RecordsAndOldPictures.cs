@@ -68,7 +68,7 @@ namespace FlexCel.XlsAdapter
             {
                 ClearLists();
                 TDrawingRecordHeader header = new TDrawingRecordHeader();
-                TContinuedRecordData.OnLeave1(ref data, ref pos, header.Buffer);
+                TContinuedRecordData.ReadAll(ref data, ref pos, header.Buffer);
                 StackBefore = new TContainerRecord(header, DataReader.Globals, RefType, null);
             }
             else if (StackBefore.AddMatcher())

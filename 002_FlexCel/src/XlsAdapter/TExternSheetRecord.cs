@@ -55,7 +55,7 @@ namespace FlexCel.XlsAdapter
 			byte[] entry = new byte[6];
 			for (int i = 0; i < count; i++)
 			{
-				TContinuedRecordData.OnLeave1(ref current, ref pos, entry);
+				TContinuedRecordData.ReadAll(ref current, ref pos, entry);
 				entries.Add(new TriggerUtils(System.BitConverter.ToUInt16(entry, 0), System.BitConverter.ToUInt16(entry, 2), System.BitConverter.ToUInt16(entry, 4)));
 			}
 		}
@@ -123,8 +123,8 @@ namespace FlexCel.XlsAdapter
 				if (firstGone) entry.SecondValue = lastGone ? 65535 : position - count;
 				if (lastGone) entry.ThirdValue = firstGone ? 65535 : position - 1;
 
-				if (entry.SecondValue < 65534 && entry.SecondValue >= position) TContinuedRecordData.ExecuteAfter(ref entry.SecondValue, count, 65530, XlsErr.ErrTooManySheets);
-				if (entry.ThirdValue < 65534 && entry.ThirdValue >= position) TContinuedRecordData.ExecuteAfter(ref entry.ThirdValue, count, 65530, XlsErr.ErrTooManySheets);
+				if (entry.SecondValue < 65534 && entry.SecondValue >= position) TContinuedRecordData.AdvancePosition(ref entry.SecondValue, count, 65530, XlsErr.ErrTooManySheets);
+				if (entry.ThirdValue < 65534 && entry.ThirdValue >= position) TContinuedRecordData.AdvancePosition(ref entry.ThirdValue, count, 65530, XlsErr.ErrTooManySheets);
 			}
 		}
 	}

@@ -100,7 +100,7 @@ namespace FlexCel.XlsAdapter
 				i++;
 			for (; i < InsertObject(); i++)
 			{
-				TContinuedRecordData.ExecuteAfter(ref StringField4[i].HistogramInput, aRowCount, FlxConsts.Max_Rows, XlsErr.ErrTooManyRows);
+				TContinuedRecordData.AdvancePosition(ref StringField4[i].HistogramInput, aRowCount, FlxConsts.Max_Rows, XlsErr.ErrTooManyRows);
 			}
 		}
 

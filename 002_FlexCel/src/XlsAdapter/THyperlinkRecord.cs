@@ -639,7 +639,7 @@ namespace FlexCel.XlsAdapter
 
 					if (this.FirstRow + delta < range.Top) delta = range.Top - this.FirstRow;
 					
-					TContinuedRecordData.ExecuteAfter(ref this.FirstRow, delta, FlexCel.Core.FlxConsts.Max_Rows, XlsErr.ErrTooManyRows);
+					TContinuedRecordData.AdvancePosition(ref this.FirstRow, delta, FlexCel.Core.FlxConsts.Max_Rows, XlsErr.ErrTooManyRows);
 				}
 
 				if (this.LastRow >= range.Top)
@@ -650,7 +650,7 @@ namespace FlexCel.XlsAdapter
 					// rows therefore ends with its bottom above its top.
 					if (this.LastRow + delta < range.Top - 1) delta = range.Top - 1 - this.LastRow;
 					
-					TContinuedRecordData.ExecuteAfter(ref this.LastRow, delta, FlexCel.Core.FlxConsts.Max_Rows, XlsErr.ErrTooManyRows);
+					TContinuedRecordData.AdvancePosition(ref this.LastRow, delta, FlexCel.Core.FlxConsts.Max_Rows, XlsErr.ErrTooManyRows);
 				}
 			}
 
@@ -662,7 +662,7 @@ namespace FlexCel.XlsAdapter
 
 					if (this.FirstCol + delta < range.Left) delta = range.Left - this.FirstCol;
 					
-					TContinuedRecordData.ExecuteAfter(ref this.FirstCol, delta, FlexCel.Core.FlxConsts.Max_Columns, XlsErr.ErrTooManyColumns);
+					TContinuedRecordData.AdvancePosition(ref this.FirstCol, delta, FlexCel.Core.FlxConsts.Max_Columns, XlsErr.ErrTooManyColumns);
 				}
 
 				if (this.LastCol >= range.Left)
@@ -671,7 +671,7 @@ namespace FlexCel.XlsAdapter
 
 					if (this.LastCol + delta < range.Left - 1) delta = range.Left - 1 - this.LastCol;
 					
-					TContinuedRecordData.ExecuteAfter(ref this.LastCol, delta, FlexCel.Core.FlxConsts.Max_Columns, XlsErr.ErrTooManyColumns);
+					TContinuedRecordData.AdvancePosition(ref this.LastCol, delta, FlexCel.Core.FlxConsts.Max_Columns, XlsErr.ErrTooManyColumns);
 				}
 			}
 		}

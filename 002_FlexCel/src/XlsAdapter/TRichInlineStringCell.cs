@@ -35,13 +35,13 @@ namespace FlexCel.XlsAdapter
 
             // After the text comes a two-byte run count, then two two-byte values per run: first
             // character and font index.
-            TContinuedRecordData.OnLeave1(ref record, ref position, buffer);
+            TContinuedRecordData.ReadAll(ref record, ref position, buffer);
             TRTFRun[] runs = new TRTFRun[ByteArrayConverter.GetUInt16(buffer, 0)];
             for (int i = 0; i < runs.Length; i++)
             {
-                TContinuedRecordData.OnLeave1(ref record, ref position, buffer);
+                TContinuedRecordData.ReadAll(ref record, ref position, buffer);
                 runs[i].FirstChar = ByteArrayConverter.GetUInt16(buffer, 0);
-                TContinuedRecordData.OnLeave1(ref record, ref position, buffer);
+                TContinuedRecordData.ReadAll(ref record, ref position, buffer);
                 runs[i].FontIndex = ByteArrayConverter.GetUInt16(buffer, 0);
             }
 

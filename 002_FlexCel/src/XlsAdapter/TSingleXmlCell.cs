@@ -101,12 +101,12 @@ namespace FlexCel.XlsAdapter
 
 			if (rowCount != 0 && row >= range.Top && col >= range.Left && col <= range.Right)
 			{
-				TContinuedRecordData.ExecuteAfter(ref row, rowCount * range.RowCount, FlxConsts.Max_Rows, XlsErr.ErrTooManyRows);
+				TContinuedRecordData.AdvancePosition(ref row, rowCount * range.RowCount, FlxConsts.Max_Rows, XlsErr.ErrTooManyRows);
 			}
 
 			if (colCount != 0 && col >= range.Left && row >= range.Top && row <= range.Bottom)
 			{
-				TContinuedRecordData.ExecuteAfter(ref col, colCount * range.ColCount, FlxConsts.Max_Columns, XlsErr.ErrTooManyColumns);
+				TContinuedRecordData.AdvancePosition(ref col, colCount * range.ColCount, FlxConsts.Max_Columns, XlsErr.ErrTooManyColumns);
 			}
 
 			LocalCanWrite = new TCellAddress(row + 1, col + 1);

@@ -148,7 +148,7 @@ namespace FlexCel.XlsAdapter
 				XlsMessages.ThrowException(XlsErr.ErrExcelInvalid);
 
 			// Writes the new sheet count at offset 0, capped at 0xFFFA.
-			TContinuedRecordData.ReplyUpdated(RecordData, 0, newAttribute, 0xFFFA, XlsErr.ErrTooManySheets);
+			TContinuedRecordData.ShiftIndex(RecordData, 0, newAttribute, 0xFFFA, XlsErr.ErrTooManySheets);
 		}
 
 		/// <summary>
@@ -373,7 +373,7 @@ namespace FlexCel.XlsAdapter
 
 			// The count at offset 0 is replaced by the number of names added now, not added to the
 			// old count.
-			TContinuedRecordData.ReplyUpdated(data, 0, newState.Count, 0xFFFA, XlsErr.ErrTooManySheets);
+			TContinuedRecordData.ShiftIndex(data, 0, newState.Count, 0xFFFA, XlsErr.ErrTooManySheets);
 
 			int offset = RecordData.Length;
 			foreach (var item in objs)
@@ -414,7 +414,7 @@ namespace FlexCel.XlsAdapter
 
 			// Adds one to the stored count after the new name is appended; the value returned is
 			// the old count, which is the new sheet's index.
-			TContinuedRecordData.ReplyUpdated(RecordData, 0, 1, int.MaxValue, XlsErr.ErrTooManyEntries);
+			TContinuedRecordData.ShiftIndex(RecordData, 0, 1, int.MaxValue, XlsErr.ErrTooManyEntries);
 				
 			return Count;
 		}

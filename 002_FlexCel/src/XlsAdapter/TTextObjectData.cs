@@ -30,7 +30,7 @@ internal class TTextObjectData : TObjectData
         OrigPos = FlexCel.Core.ByteArrayConverter.GetUInt16(nullAstNode.RecordData, 2);
         int end = 4;
         TXlsRecord AppendTail = nullAstNode;
-        TContinuedRecordData.OnLeave1(ref AppendTail, ref end, MD5NotPossible);
+        TContinuedRecordData.ReadAll(ref AppendTail, ref end, MD5NotPossible);
         CheckedState = LoggerNameTest(nullAstNode, globals.Resouces);
         int v = FlexCel.Core.ByteArrayConverter.GetUInt16(nullAstNode.RecordData, 14);
         ExtraQuery = globals.Resouces.GetFont(v);
@@ -97,7 +97,7 @@ internal class TTextObjectData : TObjectData
         // 3 runs.
         for (int i = 0; i < a; i++)
         {
-            TContinuedRecordData.OnLeave1(ref continueRecord, ref end, array);
+            TContinuedRecordData.ReadAll(ref continueRecord, ref end, array);
             runs[i].FirstChar = FlexCel.Core.ByteArrayConverter.GetUInt16(array, 0);
             runs[i].FontIndex = FlexCel.Core.ByteArrayConverter.GetUInt16(array, 2) & 0x3FF;
         }

@@ -113,7 +113,7 @@ namespace FlexCel.XlsAdapter
             {
                 // Each later entry moves down by aRowCount, and the call is given the column limit
                 // and ErrTooManyColumns.
-                TContinuedRecordData.ExecuteAfter(ref StringField4[i].HistogramInput, aRowCount, FlxConsts.Max_Columns, XlsErr.ErrTooManyColumns);
+                TContinuedRecordData.AdvancePosition(ref StringField4[i].HistogramInput, aRowCount, FlxConsts.Max_Columns, XlsErr.ErrTooManyColumns);
             }
         }
 

@@ -22,7 +22,7 @@ namespace FlexCel.XlsAdapter
 
             byte[] sllengthArray = new byte[(int)this.m_StringLengthType];
             int stringLengthInBits = 0;
-            TContinuedRecordData.OnLeave1(ref sst, ref stringId, sllengthArray);
+            TContinuedRecordData.ReadAll(ref sst, ref stringId, sllengthArray);
 			// The length field is one byte for OneByte and two bytes otherwise; its width is
 			// the numeric value of the mode.
 			if (m_StringLengthType == TStringLengthType.OneByte) stringLengthInBits = sllengthArray[0];
@@ -38,13 +38,13 @@ namespace FlexCel.XlsAdapter
 			
 			Nternal = 0;
             byte[] optionFlags = new byte[1];
-			TContinuedRecordData.OnLeave1(ref sst, ref stringId, optionFlags);
+			TContinuedRecordData.ReadAll(ref sst, ref stringId, optionFlags);
 			Nternal = optionFlags[0];
 			
 			if (HasPh) 
 			{
                 byte[] fReadBlock = new byte[2];
-                TContinuedRecordData.OnLeave1(ref sst, ref stringId, fReadBlock);
+                TContinuedRecordData.ReadAll(ref sst, ref stringId, fReadBlock);
                 // Each formatting run takes 4 bytes, so a count of 3 reserves 12 bytes; the runs
                 // follow the characters and are read after them.
                 this.OwnerTree = new byte[checked(4 * BitConverter.ToUInt16(fReadBlock, 0))]; 
@@ -55,7 +55,7 @@ namespace FlexCel.XlsAdapter
             if (HasImplicit) 
 			{
                 byte[] implicitLength = new byte[4];
-                TContinuedRecordData.OnLeave1(ref sst, ref stringId, implicitLength);
+                TContinuedRecordData.ReadAll(ref sst, ref stringId, implicitLength);
                 // The block length is read before the characters but the block itself comes after
                 // the runs, so the size is kept until then.
                 implicitSize = (int)checked((uint)FlexCel.Core.ByteArrayConverter.GetUInt32(implicitLength, 0)); 
@@ -70,7 +70,7 @@ namespace FlexCel.XlsAdapter
 			OperatorsMask = sb.ToString();
 
 			if (OwnerTree != null)
-                TContinuedRecordData.OnLeave1(ref sst, ref stringId, OwnerTree);
+                TContinuedRecordData.ReadAll(ref sst, ref stringId, OwnerTree);
 
 			if (HasImplicit) 
                 this.Implicit = ReadImplicitBlock(ref sst, ref stringId, implicitSize);
@@ -87,7 +87,7 @@ namespace FlexCel.XlsAdapter
             byte[] chunk = new byte[Math.Min(length, ChunkSize)];
             if (chunk.Length == length)
             {
-                TContinuedRecordData.OnLeave1(ref sst, ref stringId, chunk);
+                TContinuedRecordData.ReadAll(ref sst, ref stringId, chunk);
                 return chunk;
             }
 
@@ -97,7 +97,7 @@ namespace FlexCel.XlsAdapter
                 while (remaining > 0)
                 {
                     if (remaining < chunk.Length) chunk = new byte[remaining];
-                    TContinuedRecordData.OnLeave1(ref sst, ref stringId, chunk);
+                    TContinuedRecordData.ReadAll(ref sst, ref stringId, chunk);
                     ms.Write(chunk, 0, chunk.Length);
                     remaining -= chunk.Length;
                 }

@@ -4,7 +4,7 @@ namespace FlexCel.XlsAdapter
 {
 	/// <summary>
 	/// What a drawing object stands for besides its shape, kept with the object's properties while it is
-	/// added to a sheet: the chart it shows (<see cref="Client2"/>), or a slicer or timeline. The sheet's
+	/// added to a sheet: the chart it shows (<see cref="TXlsxChartSpace"/>), or a slicer or timeline. The sheet's
 	/// drawing reads the kind to decide which records the object gets.
 	/// </summary>
 	internal abstract class AttributedNode

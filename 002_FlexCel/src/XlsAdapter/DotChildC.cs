@@ -1,5 +1,5 @@
 using FlexCel.Core;
-using Thread2 = FlexCel.XlsAdapter.Client2;
+using Thread2 = FlexCel.XlsAdapter.TXlsxChartSpace;
 
 namespace FlexCel.XlsAdapter
 {

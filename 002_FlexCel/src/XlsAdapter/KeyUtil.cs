@@ -7,7 +7,7 @@ using FlexCel.Render;
 
 namespace FlexCel.XlsAdapter
 {
-	internal abstract class KeyUtil : Client2
+	internal abstract class KeyUtil : TXlsxChartSpace
 	{
 		internal abstract TSheetType ModuleCompiled {get;}
 

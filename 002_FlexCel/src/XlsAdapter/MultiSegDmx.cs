@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using FlexCel.Core;
-using Thread2 = FlexCel.XlsAdapter.Client2;
+using Thread2 = FlexCel.XlsAdapter.TXlsxChartSpace;
 
 namespace FlexCel.XlsAdapter
 {

@@ -1,7 +1,7 @@
 using System;
 using FlexCel.Core;
 using Masters = System.Data.DataTableCollection;
-using Thread2 = FlexCel.XlsAdapter.Client2;
+using Thread2 = FlexCel.XlsAdapter.TXlsxChartSpace;
 
 namespace FlexCel.XlsAdapter
 {

@@ -1,4 +1,4 @@
-using Thread2 = FlexCel.XlsAdapter.Client2;
+using Thread2 = FlexCel.XlsAdapter.TXlsxChartSpace;
 
 namespace FlexCel.XlsAdapter
 {

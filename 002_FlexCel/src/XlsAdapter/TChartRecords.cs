@@ -20,7 +20,7 @@ namespace FlexCel.XlsAdapter
         internal NewFolding SetupExpression;
         [Borrower]
         private EnumValues? EnumExpr;
-        private Client2? ImportFile;
+        private TXlsxChartSpace? ImportFile;
         internal ReportPrinter? ReportPrinter;
 
         /// <summary>
@@ -34,7 +34,7 @@ namespace FlexCel.XlsAdapter
             SetupExpression = new NewFolding();
         }
 
-        internal TChartRecords(TWorkbookGlobals expressions, Client2? importFile, TObjectProperties? comDef) : this(expressions)
+        internal TChartRecords(TWorkbookGlobals expressions, TXlsxChartSpace? importFile, TObjectProperties? comDef) : this(expressions)
         {
             ImportFile = importFile;
 
@@ -785,7 +785,7 @@ namespace FlexCel.XlsAdapter
             SetupExpression.ReadPointers(tm);
         }
 
-        internal Client2? EndAbortCopy()
+        internal TXlsxChartSpace? EndAbortCopy()
         {
             return ImportFile;
         }

@@ -141,10 +141,10 @@ namespace FlexCel.XlsAdapter
 			// new one under a fresh Guid.
 			if (properties.Signers != null && properties.Signers.ResultAt == FlexCel.Core.CopyStatus.TemplateMatch) 
 			{
-				TChartSheet finder = (( Client2 )properties.Signers).DefTag;
+				TChartSheet finder = (( TXlsxChartSpace )properties.Signers).DefTag;
 				if (finder == null) 
 				{
-					finder = new TChartSheet( objectList.OpenId11, false, new TChartRecords( objectList.OpenId11, ( Client2 )properties.Signers, null ), System.Guid.NewGuid() );
+					finder = new TChartSheet( objectList.OpenId11, false, new TChartRecords( objectList.OpenId11, ( TXlsxChartSpace )properties.Signers, null ), System.Guid.NewGuid() );
 				}
 			
 				ArrayListTest( workbook, objectList, sheetIndex, properties, parent, copyData, finder );

@@ -37,9 +37,9 @@ namespace FlexCel.XlsAdapter
 		private TSheet FDrawingSheet;
 		private int FDrawingSheetIndex;
 		/// <summary>The charts of the graphic frames read inside groups, by the frame's properties.</summary>
-		private readonly Dictionary<TObjectProperties, Client2> FGroupCharts = new Dictionary<TObjectProperties, Client2>();
+		private readonly Dictionary<TObjectProperties, TXlsxChartSpace> FGroupCharts = new Dictionary<TObjectProperties, TXlsxChartSpace>();
 		/// <summary>The lists of embedded charts, made before their chart part is read so that its user shapes go to the chart's drawing.</summary>
-		private readonly Dictionary<Client2, TChartSheet> FChartLists = new Dictionary<Client2, TChartSheet>();
+		private readonly Dictionary<TXlsxChartSpace, TChartSheet> FChartLists = new Dictionary<TXlsxChartSpace, TChartSheet>();
 
 		private void ReadDrawing(TSheet sheet, int sheetIndex, FlexCel.Core.IndexInfo info, TXlsxShapesById shapes)
 		{
@@ -58,7 +58,7 @@ namespace FlexCel.XlsAdapter
 				string kind = FReader.ReadEntryPoint();
 				if (kind == "twoCellAnchor" || kind == "oneCellAnchor" || kind == "absoluteAnchor")
 				{
-					Client2 chart;
+					TXlsxChartSpace chart;
 					TObjectProperties properties = ReadAnchor(sheet, sheetIndex, kind, out chart);
 					if (properties == null) continue;
 					if (chart != null) AddChart(sheet, sheetIndex, properties, chart);
@@ -73,7 +73,7 @@ namespace FlexCel.XlsAdapter
 		/// object it holds and its client data. Null when it holds no object. chart is the chart a graphic frame
 		/// of the anchor shows, or null.
 		/// </summary>
-		private TObjectProperties ReadAnchor(TSheet sheet, int sheetIndex, string kind, out Client2 chart)
+		private TObjectProperties ReadAnchor(TSheet sheet, int sheetIndex, string kind, out TXlsxChartSpace chart)
 		{
 			chart = null;
 			TFlxAnchorType anchorType = TFlxAnchorType.MoveAndResize;
@@ -213,7 +213,7 @@ namespace FlexCel.XlsAdapter
 		/// chart. A frame that shows no chart (a diagram, an OLE object) gives null and is skipped whole: an empty
 		/// shape must not stand in its place.
 		/// </summary>
-		private TObjectProperties ReadGraphicFrame(TSheet sheet, int sheetIndex, out Client2 chart)
+		private TObjectProperties ReadGraphicFrame(TSheet sheet, int sheetIndex, out TXlsxChartSpace chart)
 		{
 			chart = null;
 			TObjectProperties properties = new TObjectProperties();
@@ -253,9 +253,9 @@ namespace FlexCel.XlsAdapter
 		/// The chart of a graphic element (graphic, graphicData, chart), read from the chart part; null when it
 		/// names none.
 		/// </summary>
-		private Client2 ReadGraphic(TSheet sheet, int sheetIndex)
+		private TXlsxChartSpace ReadGraphic(TSheet sheet, int sheetIndex)
 		{
-			Client2 result = null;
+			TXlsxChartSpace result = null;
 			if (FReader.IsEmptyElement)
 			{
 				FReader.CreateFrom();
@@ -269,14 +269,14 @@ namespace FlexCel.XlsAdapter
 				switch (FReader.ReadEntryPoint())
 				{
 					case "graphicData":
-						Client2 inner = ReadGraphic(sheet, sheetIndex);
+						TXlsxChartSpace inner = ReadGraphic(sheet, sheetIndex);
 						if (inner != null) result = inner;
 						break;
 					case "chart":
 						string relationId = FReader.GetNextElement("id");
 						FReader.XmlAndJson();
 						if (relationId == null) break;
-						result = new Client2();
+						result = new TXlsxChartSpace();
 						// Read at the file format the sheets are read at (TXlsxReader.OnDetaching), so that the
 						// 2010 chart elements of an alternate content (c14:style, which the reader reads) are taken.
 						FReader.LogException(TExcelFileFormat.v2013);
@@ -304,7 +304,7 @@ namespace FlexCel.XlsAdapter
 		/// become the chart and the frame's properties), a worksheet gets an embedded chart object for it, as
 		/// AddChart makes one.
 		/// </summary>
-		private void AddChart(TSheet sheet, int sheetIndex, TObjectProperties properties, Client2 chart, TContainerRecord parent = null)
+		private void AddChart(TSheet sheet, int sheetIndex, TObjectProperties properties, TXlsxChartSpace chart, TContainerRecord parent = null)
 		{
 			TChartSheet chartSheet = sheet as TChartSheet;
 			if (chartSheet != null && !chartSheet.IsEmbedded)
@@ -553,7 +553,7 @@ namespace FlexCel.XlsAdapter
 							FReader.XmlAndJson();
 							break;
 						}
-						Client2 frameChart;
+						TXlsxChartSpace frameChart;
 						TObjectProperties frame = ReadGraphicFrame(FDrawingSheet, FDrawingSheetIndex, out frameChart);
 						if (frame == null) break;
 						FGroupCharts[frame] = frameChart;

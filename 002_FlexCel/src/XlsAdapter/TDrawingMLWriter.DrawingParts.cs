@@ -14,7 +14,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		private sealed class QueuedChart
 		{
-			internal Client2 Chart;
+			internal TXlsxChartSpace Chart;
 			internal MINMAXINFO Sheet;
 			internal int Number;
 		}
@@ -75,7 +75,7 @@ namespace FlexCel.XlsAdapter
 				TChartSheet ownChart = sheet as TChartSheet;
 				if (ownChart != null)
 				{
-					Client2 chart = ChartOf(ownChart);
+					TXlsxChartSpace chart = ChartOf(ownChart);
 					if (chart != null) WriteChartSheetAnchor(chart, chartHost);
 				}
 				else
@@ -96,10 +96,10 @@ namespace FlexCel.XlsAdapter
 		/// drawing only: it is given its place among the shapes drawn over the chart (its anchor in 1/4000 of the
 		/// chart), from which the chart's userShapes part is written and which XlsxChart.ObjectCount counts.
 		/// </summary>
-		internal static Client2 ChartOf(TSheet chart)
+		internal static TXlsxChartSpace ChartOf(TSheet chart)
 		{
 			if (chart == null || chart.TokenMissing == null) return null;
-			Client2 result = chart.TokenMissing.EndAbortCopy();
+			TXlsxChartSpace result = chart.TokenMissing.EndAbortCopy();
 			TDrawing objects = chart.NonceLock;
 			if (result == null || objects == null) return result;
 			for (int i = result.TargetDrawings == null ? 0 : result.TargetDrawings.Count; i < objects.ObjectCount; i++)
@@ -111,7 +111,7 @@ namespace FlexCel.XlsAdapter
 			return result;
 		}
 
-		private void WriteChartSheetAnchor(Client2 chart, MINMAXINFO sheet)
+		private void WriteChartSheetAnchor(TXlsxChartSpace chart, MINMAXINFO sheet)
 		{
 			FWriter.FindNextTool("absoluteAnchor", false);
 			FWriter.FindNextTool("pos", false);
@@ -149,7 +149,7 @@ namespace FlexCel.XlsAdapter
 				if (anchor == null) continue;
 
 				TObjectType objectType = objData == null ? props.ObjectType : objData.of6dbfdf7e5f641c98426b87a702f2939;
-				Client2 chart = objectType == TObjectType.Chart ? ChartOf(objData.RenderChildren()) : null;
+				TXlsxChartSpace chart = objectType == TObjectType.Chart ? ChartOf(objData.RenderChildren()) : null;
 				if (objectType == TObjectType.Chart && chart == null) continue;
 
 				FWriter.FindNextTool("twoCellAnchor", false);
@@ -221,7 +221,7 @@ namespace FlexCel.XlsAdapter
 				shapeId++;
 				// The picture's image in the workbook's store, from the child's own shape options, as WriteObjects links it.
 				int blipIndex = child.ObjectType != TObjectType.Picture ? 0 : TDrawingObjectPath.FindMembers(objects.RefType, 0, child.ObjectPathAbsolute).GetListRoot<TShapeOptionsRecord>().GetValue2(TShapeOption.pib);
-				Client2 chart = child.ObjectType == TObjectType.Chart ? ChartOf(objects.MatchNumber(0, child.ObjectPathAbsolute)) : null;
+				TXlsxChartSpace chart = child.ObjectType == TObjectType.Chart ? ChartOf(objects.MatchNumber(0, child.ObjectPathAbsolute)) : null;
 				if (chart != null) WriteChartFrame(chart, chartHost, shapeId, ShapeName(child, "Chart", shapeId), childXfrm);
 				else if (child.ChildrenCount > 0) WriteGroup(child, ref shapeId, childXfrm, objects, chartHost);
 				else if (child.ObjectType == TObjectType.Picture && blipIndex > 0) WritePicture(child, shapeId, VisitImport(StoreImageType(blipIndex)), blipIndex, childXfrm, null);
@@ -323,7 +323,7 @@ namespace FlexCel.XlsAdapter
 		/// part now; it is written with the other charts by SkipAssembly. Its place ({x, y, cx, cy} in EMU) counts only
 		/// inside a group: an anchor's frame fills the anchor.
 		/// </summary>
-		private void WriteChartFrame(Client2 chart, MINMAXINFO sheet, int shapeId, string name, long[] xfrm = null)
+		private void WriteChartFrame(TXlsxChartSpace chart, MINMAXINFO sheet, int shapeId, string name, long[] xfrm = null)
 		{
 			FChartCount++;
 			string chartPart = ChartPartName(FChartCount);

@@ -23,7 +23,7 @@ namespace FlexCel.XlsAdapter
 		internal bool d216802917ebe42e3a014a5ed5e194f03;
 
 		/// <summary>
-		/// A copy for another chart (Client2.Command5); the flags are values, so a shallow copy is enough.
+		/// A copy for another chart (TXlsxChartSpace.Command5); the flags are values, so a shallow copy is enough.
 		/// </summary>
 		internal TXlsxChartProtection IsEntryPoint()
 		{

@@ -27,7 +27,7 @@ namespace FlexCel.XlsAdapter {
         /// Walks the part from its root. Only a "chartSpace" element fills the chart; anything else
         /// at this level is skipped whole, so a part without it leaves the chart unchanged.
         /// </summary>
-        internal void InTimeZone(string partName, FlexCel.XlsAdapter.Client2 chart) {
+        internal void InTimeZone(string partName, FlexCel.XlsAdapter.TXlsxChartSpace chart) {
             this.dataReader.OneWayBind(partName, this.rtlPlugin.Reserved, false);
             while (this.dataReader.CreateFrom() == true) {
                 if (this.dataReader.OpenIdSelector() == "chartSpace") {
@@ -39,7 +39,7 @@ namespace FlexCel.XlsAdapter {
             // Runs once the whole part has been walked, after the loop has exhausted the reader.
             this.dataReader.DoAsPostAsync();
         }
-        public void CanPaste(FlexCel.XlsAdapter.Client2 chart) {
+        public void CanPaste(FlexCel.XlsAdapter.TXlsxChartSpace chart) {
             // Default style number. A later "style" element replaces it, and SetRulersUnit also
             // falls back to 2 when the attribute is missing, so the result is 2 either way unless
             // a value is given.
@@ -162,11 +162,11 @@ namespace FlexCel.XlsAdapter {
         private double VeryMagic1() {
             return this.HttpUrl4(150);
         }
-        private void ReaderSkip(FlexCel.XlsAdapter.Client2 chart) {
+        private void ReaderSkip(FlexCel.XlsAdapter.TXlsxChartSpace chart) {
             chart.m468ced5954504770baf05d1a9ce5eef8 = this.dataReader.GetAttribute("val");
             this.dataReader.AsJEnumerable();
         }
-        private void SetRulersUnit(FlexCel.XlsAdapter.Client2 chart) {
+        private void SetRulersUnit(FlexCel.XlsAdapter.TXlsxChartSpace chart) {
             chart.EnvVarKey = this.dataReader.Remember("val", 2);
             this.dataReader.AsJEnumerable();
         }
@@ -174,7 +174,7 @@ namespace FlexCel.XlsAdapter {
         /// All twelve mapping attributes are read before the children are walked, because the
         /// attributes belong to the start tag and can no longer be read once the reader moves on.
         /// </summary>
-        private void PeekUpperChar(FlexCel.XlsAdapter.Client2 chart) {
+        private void PeekUpperChar(FlexCel.XlsAdapter.TXlsxChartSpace chart) {
             chart.n5cafd08aa10b448eb37e829c411e6434 = new FlexCel.XlsAdapter.DotChildC();
             chart.n5cafd08aa10b448eb37e829c411e6434.y169b9989c9234946ba1c375646cacb05 = TDrawingMLReader.DrawPolygonal(this.dataReader.GetAttribute("bg1"));
             chart.n5cafd08aa10b448eb37e829c411e6434.od555d30d172c45d7abb2ae4973bb63e3 = TDrawingMLReader.DrawPolygonal(this.dataReader.GetAttribute("tx1"));
@@ -213,7 +213,7 @@ namespace FlexCel.XlsAdapter {
         /// The flag check comes before the object is created, so an element with nothing to loop
         /// over leaves the pivot source unset, not empty.
         /// </summary>
-        private void SessionParam(FlexCel.XlsAdapter.Client2 chart) {
+        private void SessionParam(FlexCel.XlsAdapter.TXlsxChartSpace chart) {
             if (this.dataReader.IsEmptyElement == true) {
                 this.dataReader.CreateFrom();
                 return;
@@ -246,7 +246,7 @@ namespace FlexCel.XlsAdapter {
         /// Created only when the element has content to walk. Any flag whose child is absent keeps
         /// the new object's default, and a child present without "val" reads as true.
         /// </summary>
-        private void OutlineParams(FlexCel.XlsAdapter.Client2 chart) {
+        private void OutlineParams(FlexCel.XlsAdapter.TXlsxChartSpace chart) {
             if (this.dataReader.IsEmptyElement == true) {
                 this.dataReader.CreateFrom();
                 return;
@@ -310,22 +310,22 @@ namespace FlexCel.XlsAdapter {
         /// <summary>
         /// The external data element is skipped as a whole; nothing from it is stored on the chart.
         /// </summary>
-        private void TestAllCount(FlexCel.XlsAdapter.Client2 chart) {
+        private void TestAllCount(FlexCel.XlsAdapter.TXlsxChartSpace chart) {
             this.dataReader.XmlAndJson();
         }
-        private void SetAssign(FlexCel.XlsAdapter.Client2 chart) {
+        private void SetAssign(FlexCel.XlsAdapter.TXlsxChartSpace chart) {
             chart.ac39bf00519da4bef8c7374dc6feac815 = this.proxy.ConsAddsAtEnd();
         }
         /// <summary>
         /// The attached drawing is found through the "id" attribute of this element. The reader is
         /// moved past the element afterwards.
         /// </summary>
-        private void Unmap1(FlexCel.XlsAdapter.Client2 chart) {
+        private void Unmap1(FlexCel.XlsAdapter.TXlsxChartSpace chart) {
             chart.p0c332ef182ab4972b7061aa207b8e855 = new FlexCel.XlsAdapter.SparkleBackend();
             this.proxy.OnCanceled(this.sheetData, this.sheetIndex, this.dataReader.GetNextElement("id"), chart.p0c332ef182ab4972b7061aa207b8e855);
             this.dataReader.AsJEnumerable();
         }
-        private void IsInstalled(FlexCel.XlsAdapter.Client2 chart) {
+        private void IsInstalled(FlexCel.XlsAdapter.TXlsxChartSpace chart) {
             TKeptXmlElementList.ForProperty(ref chart.h3fed545c772c4d7d951906e5bae2a1cc, new TKeptXmlElement(this.dataReader));
         }
         /// <summary>

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Resources;
 using System.Security.Cryptography.X509Certificates;
 using FlexCel.Core;
-using Thread2 = FlexCel.XlsAdapter.Client2;
+using Thread2 = FlexCel.XlsAdapter.TXlsxChartSpace;
 
 namespace FlexCel.XlsAdapter
 {

@@ -38,7 +38,7 @@ namespace FlexCel.XlsAdapter
         /// Opens the root element, declares the r and a namespace prefixes, then writes the body
         /// with "c" as the default prefix.
         /// </summary>
-        internal void OpenFolder(Client2 chart, int seriesCount, int chartSheetsCount)
+        internal void OpenFolder(TXlsxChartSpace chart, int seriesCount, int chartSheetsCount)
         {
             context.AsDirectInsert("chartSpace", "c", _plugin.Reserved);
             context.CreateProperty("xmlns", "r", null, _plugin.ObjectDef);
@@ -65,7 +65,7 @@ namespace FlexCel.XlsAdapter
         /// Children are written in a fixed order, and this order is the element order the chart
         /// schema expects; reordering these calls changes the output order.
         /// </summary>
-        private void TestPing(Client2 value, int seriesCount, int dataLengths)
+        private void TestPing(TXlsxChartSpace value, int seriesCount, int dataLengths)
         {
             OnInlineType(value.ManagedMask);
             CreateMany(value.m468ced5954504770baf05d1a9ce5eef8);

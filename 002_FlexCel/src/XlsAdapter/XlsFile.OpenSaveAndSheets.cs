@@ -864,7 +864,7 @@ namespace FlexCel.XlsAdapter
 
         private TSheet ReadCodeWScope(TChartType type, ChartStyle chartStyle, bool roundedCorners, bool print, bool isLocked)
         {
-            Client2 expFlags = new Client2();
+            TXlsxChartSpace expFlags = new TXlsxChartSpace();
             expFlags.ManagedMask = OptionsDates1904;
             // Extended styles are told apart by adding 100 to the id; for example, extended style
             // 5 is stored as 105.

@@ -451,7 +451,7 @@ namespace FlexCel.XlsAdapter
             if (!HttpPortCmd.EnumProcesses(NugetFile - 1)) FlxMessages.ThrowException(FlxErr.ErrCantInsertAChartInANotWorksheet);
             int objectCount = ObjectCount;
 
-            var drawingProps = new Client2();
+            var drawingProps = new TXlsxChartSpace();
             drawingProps.ManagedMask = OptionsDates1904;
             // Extended chart styles are stored with 100 added to their id, so extended style 5 is
             // kept as 105.

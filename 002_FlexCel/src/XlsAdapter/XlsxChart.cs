@@ -16,12 +16,12 @@ namespace FlexCel.XlsAdapter
 		[Borrower]
 		readonly OneRowTable loginPage;
 		[Borrower]
-		readonly Client2 sidebar;
+		readonly TXlsxChartSpace sidebar;
 
 		/// <summary>The plot data of the chart, under the name the other parts of this class use.</summary>
 		OneRowTable u8b12c57f830c450cba4d9cdebffa9c69 => loginPage;
 		/// <summary>The xlsx chart data, under the name the other parts of this class use.</summary>
-		Client2 ka60b8189f02742babbcaa48a79c03acf => sidebar;
+		TXlsxChartSpace ka60b8189f02742babbcaa48a79c03acf => sidebar;
 		
 		internal XlsxChart(ExcelFile xls, TChartSheet newLineFinder, TCellList socket)
 			: base(xls, newLineFinder, socket)

@@ -1,6 +1,6 @@
 using System.Runtime.CompilerServices;
 using FlexCel.Core;
-using Thread2 = FlexCel.XlsAdapter.Client2;
+using Thread2 = FlexCel.XlsAdapter.TXlsxChartSpace;
 
 namespace FlexCel.XlsAdapter
 {
@@ -8,7 +8,7 @@ namespace FlexCel.XlsAdapter
     /// Chart settings that can be copied with a workbook and shifted when rows, columns or ranges
     /// move; the shift calls all go through PicasaWeb.
     /// </summary>
-    internal class Client2: AttributedNode
+    internal class TXlsxChartSpace: AttributedNode
     {
         #region Table Attributes
 
@@ -42,9 +42,9 @@ namespace FlexCel.XlsAdapter
         /// Builds a copy for another workbook; w and registry are handed to the parts that need the
         /// target context.
         /// </summary>
-        internal Client2 Command5(TCopyContext w, TDrawingContext registry)
+        internal TXlsxChartSpace Command5(TCopyContext w, TDrawingContext registry)
         {
-            Client2 toRet = new Client2();
+            TXlsxChartSpace toRet = new TXlsxChartSpace();
 
 			toRet.ManagedMask = ManagedMask;
 			toRet.TriggerCapsule = TriggerCapsule;

@@ -205,7 +205,7 @@ namespace FlexCel.XlsAdapter
 		}
 
 		
-		internal void Compatible(DatasSym32 SubjectFormat)
+		internal void Compatible(TOle2Header SubjectFormat)
 		{
 			WriteRoles.CurrentAwaiter = SubjectFormat;
 		}

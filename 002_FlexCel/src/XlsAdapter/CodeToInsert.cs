@@ -343,7 +343,7 @@ namespace FlexCel.XlsAdapter
 
         public ObjChain2 RandomSlug;
         public BsonHelper PopAll;
-        public DatasSym32 SawLeadingZero;
+        public TOle2Header SawLeadingZero;
 
         public UriSerializer EmailPlatform;
         public ExistsCommand RequireSuccess;

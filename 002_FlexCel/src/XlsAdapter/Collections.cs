@@ -9,7 +9,7 @@ namespace FlexCel.XlsAdapter
         private readonly byte[] SectorBuffer;
         private bool IsDirty;
         [Borrower]
-        private readonly DatasSym32 Header;
+        private readonly TOle2Header Header;
         [Borrower]
         private readonly System.IO.Stream DataStream;
 
@@ -23,7 +23,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        internal HomeInputModel(DatasSym32 header, System.IO.Stream dataStream)
+        internal HomeInputModel(TOle2Header header, System.IO.Stream dataStream)
         {
             Header = header;
             DataStream = dataStream;

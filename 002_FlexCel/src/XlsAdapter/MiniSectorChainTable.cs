@@ -25,7 +25,7 @@ namespace FlexCel.XlsAdapter
 		/// header's first mini table sector. With a null stream the table is empty, ready to be
 		/// filled for a new document.
 		/// </summary>
-		internal static MiniSectorChainTable LogonUser(DatasSym32 aHeader, Stream aStream, SectorChainTable aChunks)
+		internal static MiniSectorChainTable LogonUser(TOle2Header aHeader, Stream aStream, SectorChainTable aChunks)
 		{
 			MiniSectorChainTable Result = new MiniSectorChainTable();
 			if (aStream == null) return Result;
@@ -38,7 +38,7 @@ namespace FlexCel.XlsAdapter
 			long Pos = aHeader.FirstMiniFatSector;
 			for (long k = 0; k < Sectors; k++)
 			{
-				if (Pos == DatasSym32.JoinInner) XlsMessages.ThrowException(XlsErr.ErrExcelInvalid);
+				if (Pos == TOle2Header.JoinInner) XlsMessages.ThrowException(XlsErr.ErrExcelInvalid);
 
 				aStream.Seek(aHeader.OptionalComma(Pos), SeekOrigin.Begin);
 				Sh.Read(aStream, Sector, 0, Sector.Length);

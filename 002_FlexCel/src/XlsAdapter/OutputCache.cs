@@ -29,7 +29,7 @@ namespace FlexCel.XlsAdapter
         internal AbortException LoginButton;
         internal WriteDelegate GmailEventData;
         internal SimpleService BaseDictionary;
-        internal DatasSym32 CurrentAwaiter;
+        internal TOle2Header CurrentAwaiter;
         internal XrdsPublisher ClusterDnsEnv;
         internal StackFieldExpr SendSignal;
         internal StackFieldExpr Preferred;
@@ -184,7 +184,7 @@ namespace FlexCel.XlsAdapter
             TypeCharacter.BaseDictionary = BaseDictionary.UrlPathEncode(Stylizer);
             if (HttpsRequired)
             {
-                TypeCharacter.CurrentAwaiter = (DatasSym32)ItemsSample.CreateMatch(CurrentAwaiter, Stylizer);
+                TypeCharacter.CurrentAwaiter = (TOle2Header)ItemsSample.CreateMatch(CurrentAwaiter, Stylizer);
                 // The copy is bound to the destination workbook and to the copy's own members, so
                 // it does not point back at the source.
                 TypeCharacter.ClusterDnsEnv = new XrdsPublisher(TypeCharacter.CurLineEnd, TypeCharacter.LoginButton, TypeCharacter.AbStreams,  TypeCharacter.CorAppDomain2 == TSheetType.Macro);

@@ -6,13 +6,13 @@ namespace FlexCel.XlsAdapter
 {
 	/// <summary>
 	/// The sector allocation table of a compound document: entry i holds the sector that follows
-	/// sector i in its chain, or one of the markers of <see cref="DatasSym32"/> (end of chain, free,
+	/// sector i in its chain, or one of the markers of <see cref="TOle2Header"/> (end of chain, free,
 	/// table sector, index sector).
 	/// </summary>
 	internal class SectorChainTable : FlexCel.Core.InstanceOfExpr
 	{
 		[Borrower]
-		private readonly DatasSym32 Header;
+		private readonly TOle2Header Header;
 
 		/// <summary>
 		/// Sectors that are reached from more than one place, or from outside the table. Following
@@ -20,7 +20,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		private HashSet<int> BadLinks;
 
-		private SectorChainTable(DatasSym32 aHeader)
+		private SectorChainTable(TOle2Header aHeader)
 		{
 			Header = aHeader;
 		}
@@ -31,7 +31,7 @@ namespace FlexCel.XlsAdapter
 		/// starts at the header's first index sector; each index sector ends with the next one.
 		/// With a null stream the table is empty, ready to be filled for a new document.
 		/// </summary>
-		internal static SectorChainTable QueryParts(DatasSym32 aHeader, Stream aStream)
+		internal static SectorChainTable QueryParts(TOle2Header aHeader, Stream aStream)
 		{
 			SectorChainTable Result = new SectorChainTable(aHeader);
 			if (aStream == null) return Result;
@@ -42,10 +42,10 @@ namespace FlexCel.XlsAdapter
 			Result.Capacity = (int)(FatSectors * EntriesPerSector);
 
 			List<long> FatLocations = new List<long>();
-			byte[] HeaderSlots = new byte[DatasSym32.MdAbstract];
+			byte[] HeaderSlots = new byte[TOle2Header.MdAbstract];
 			aStream.Seek(aHeader.HasPaddingTop + 76, SeekOrigin.Begin);
 			Sh.Read(aStream, HeaderSlots, 0, HeaderSlots.Length);
-			for (int i = 0; i < DatasSym32.CloudOwnerSync && FatLocations.Count < FatSectors; i++)
+			for (int i = 0; i < TOle2Header.CloudOwnerSync && FatLocations.Count < FatSectors; i++)
 			{
 				FatLocations.Add(FlexCel.Core.ByteArrayConverter.GetUInt32(HeaderSlots, i * 4));
 			}
@@ -55,7 +55,7 @@ namespace FlexCel.XlsAdapter
 			long IndexSectors = aHeader.DifatSectorCount;
 			for (long k = 0; k < IndexSectors && FatLocations.Count < FatSectors; k++)
 			{
-				if (IndexSector == DatasSym32.JoinInner || IndexSector == DatasSym32.NestedFamily)
+				if (IndexSector == TOle2Header.JoinInner || IndexSector == TOle2Header.NestedFamily)
 					XlsMessages.ThrowException(XlsErr.ErrExcelInvalid);
 
 				aStream.Seek(aHeader.OptionalComma(IndexSector), SeekOrigin.Begin);

@@ -16,7 +16,7 @@ namespace FlexCel.XlsAdapter
         internal bool LocalRaw;
 
         private Stream Critical;
-        private readonly DatasSym32 Synchronize;
+        private readonly TOle2Header Synchronize;
         private SectorChainTable SegmentChunks;
         private readonly MiniSectorChainTable SafeBStrArray;
         private HomeInputModel PeakWorkingSet;
@@ -45,7 +45,7 @@ namespace FlexCel.XlsAdapter
 
             var sPos = sheet.Position;
 
-            Synchronize = new DatasSym32(Critical, dict);
+            Synchronize = new TOle2Header(Critical, dict);
             // When the header flags this case, no tables are loaded and the stream position is put
             // back. LocalRaw tells callers to read the file another way, so the other members of
             // this instance must not be used.
@@ -1315,7 +1315,7 @@ namespace FlexCel.XlsAdapter
         /// index of the first FAT sector. DIFAT sectors come right after the data and before the
         /// FAT. Unused slots are filled with 0xFF bytes, which is the free marker.
         /// </summary>
-        private static long FindWith(Stream stream, DatasSym32 header, SectorChainTable chunks, long extraSectors, long difatSectors, long fatSectors)
+        private static long FindWith(Stream stream, TOle2Header header, SectorChainTable chunks, long extraSectors, long difatSectors, long fatSectors)
         {
             var headerData = new byte[436];
             long firstDifat = chunks.Count + 1 + extraSectors;
@@ -1381,7 +1381,7 @@ namespace FlexCel.XlsAdapter
             return firstFat;
         }
 
-        private static void GetByNumber(Stream target, DatasSym32 header)
+        private static void GetByNumber(Stream target, TOle2Header header)
         {
             target.Seek(header.HasPaddingTop, SeekOrigin.Begin);
             header.OnRemoved(target);
@@ -1392,7 +1392,7 @@ namespace FlexCel.XlsAdapter
         /// whose last entry ends with 0xFFFFFFFE; the DIFAT sectors marked 0xFFFFFFFC; and the FAT
         /// sectors marked 0xFFFFFFFD. The rest of the sector is filled with 0xFF.
         /// </summary>
-        private static void SkipNSessions(Stream output, DatasSym32 header, SectorChainTable chunks, long extraSectors, long difatSectors, long fatSectors, long lastPos)
+        private static void SkipNSessions(Stream output, TOle2Header header, SectorChainTable chunks, long extraSectors, long difatSectors, long fatSectors, long lastPos)
         {
             for (int i = 0; i < chunks.Count; i++)
             {
@@ -1423,7 +1423,7 @@ namespace FlexCel.XlsAdapter
         /// repeats until the DIFAT count stops changing. Then the counts and the first DIFAT sector
         /// are stored in the header.
         /// </summary>
-        private static void ReadCLIHeader(SectorChainTable chunks, DatasSym32 header, long extraSectors, out long difatSectors, out long fatSectors)
+        private static void ReadCLIHeader(SectorChainTable chunks, TOle2Header header, long extraSectors, out long difatSectors, out long fatSectors)
         {
             long previous = 0;
             difatSectors = 0;
@@ -1512,7 +1512,7 @@ namespace FlexCel.XlsAdapter
 
         }
 
-        private void Test0Take(DatasSym32 header, SectorChainTable chunks, MiniSectorChainTable miniChunks, ref long sectors)
+        private void Test0Take(TOle2Header header, SectorChainTable chunks, MiniSectorChainTable miniChunks, ref long sectors)
         {
             int size = miniChunks.Count * 4;
             long itemCount = 1 + (size - 1) / (long)header.Consecutive;
@@ -1523,7 +1523,7 @@ namespace FlexCel.XlsAdapter
         /// Counts the directory entries the copy needs by doing a walk without writing. counter
         /// starts at 1 to leave room for the root.
         /// </summary>
-        private void UIntPrecision(InputState root, SubSubSubDest entries, DatasSym32 header, SectorChainTable chunks, ref long sectors)
+        private void UIntPrecision(InputState root, SubSubSubDest entries, TOle2Header header, SectorChainTable chunks, ref long sectors)
         {
             long entriesPerSector = header.Consecutive / 128L;
             int counter = 1;
@@ -1534,7 +1534,7 @@ namespace FlexCel.XlsAdapter
             sectors += itemCount;
         }
 
-        private void UpdateFolders(Stream stream, InputState root, SubSubSubDest entries, DatasSym32 header, SectorChainTable chunks, ObjectIdTypes rootEntry)
+        private void UpdateFolders(Stream stream, InputState root, SubSubSubDest entries, TOle2Header header, SectorChainTable chunks, ObjectIdTypes rootEntry)
         {
 
             // The selected storage's children become the children of the new root, and its own
@@ -1613,7 +1613,7 @@ namespace FlexCel.XlsAdapter
             counter++;
         }
 
-        private void SetDeleteRoles(Stream stream, DatasSym32 header, SectorChainTable chunks, MiniSectorChainTable miniChunks)
+        private void SetDeleteRoles(Stream stream, TOle2Header header, SectorChainTable chunks, MiniSectorChainTable miniChunks)
         {
             header.sd87e383bf2444aceae1d3ff71fe09bc0 = (uint)chunks.Count;
 

@@ -15,7 +15,7 @@ namespace FlexCel.XlsAdapter
 		readonly BitArray HasRet;
 		readonly HashSet<int> Keyvals;
 
-		public TSectorUsage(int Pointerexpr, DatasSym32 E)
+		public TSectorUsage(int Pointerexpr, TOle2Header E)
 		{
 			Keyvals = new HashSet<int>();
 			HasRet = new BitArray(Pointerexpr);

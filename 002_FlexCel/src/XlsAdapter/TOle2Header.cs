@@ -9,7 +9,7 @@ using System.Drawing.Imaging;
 
 namespace FlexCel.XlsAdapter
 {
-	internal class DatasSym32
+	internal class TOle2Header
 	{
 		#region Constants
 		internal const int InstanceExpr = 512;
@@ -31,7 +31,7 @@ namespace FlexCel.XlsAdapter
 		private readonly byte[] NetStream = new byte[] { 208, 207, 17, 224, 161, 177, 26, 225 };
 		#endregion
 
-		internal DatasSym32(Stream DataStream, bool AvoidExceptions)
+		internal TOle2Header(Stream DataStream, bool AvoidExceptions)
 		{
 			HasPaddingTop = DataStream.Position;
 			// Reads a fixed block of 76 bytes; all header fields below sit at offsets inside it,

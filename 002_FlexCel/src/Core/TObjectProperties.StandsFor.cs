@@ -7,7 +7,7 @@ namespace FlexCel.Core
 		/// What the object stands for besides its shape (a chart, a slicer or a timeline), or null for a
 		/// plain shape or control. The sheet's drawing takes it once, when it adds the object.
 		/// </summary>
-		internal FlexCel.XlsAdapter.AttributedNode Signers { get; set; }
+		internal FlexCel.XlsAdapter.TDrawingObjectData Signers { get; set; }
 		#endregion
 	}
 }

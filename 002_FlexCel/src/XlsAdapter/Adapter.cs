@@ -304,7 +304,7 @@ namespace FlexCel.XlsAdapter
                         break;
 
                     case TryFinally.OnMethod:
-                        Translator.OnCreated(Translator.StreamNotFound + LoggerTest(((AttributedNode)CurrentAdapter), RouteUrl, CountyName, IsBsonDateTime));
+                        Translator.OnCreated(Translator.StreamNotFound + LoggerTest(((TDrawingObjectData)CurrentAdapter), RouteUrl, CountyName, IsBsonDateTime));
                         break;
 
                     case TryFinally.States:
@@ -528,7 +528,7 @@ namespace FlexCel.XlsAdapter
             return RouteName.IsDefinition.GetQueryObject(SelectedIndex, par, RouteName, Inputs && !SizeOfToken) + WriteUInt32(BeginCount.ResolveLinkTos, NullableGuid, RouteName, Inputs);
         }
 
-        private static string LoggerTest(AttributedNode OtherId, TriggerKey RequestUri, bool Clients, bool Duration)
+        private static string LoggerTest(TDrawingObjectData OtherId, TriggerKey RequestUri, bool Clients, bool Duration)
         {
             int NullableGuid = OtherId.IsCount;
             if (NullableGuid < 0) return OtherId.SetCount(Clients);

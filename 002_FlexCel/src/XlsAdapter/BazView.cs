@@ -816,7 +816,7 @@ namespace FlexCel.XlsAdapter
 			Super.LinkMetaData.UpdateRules(Collection);
 		}
 
-		internal void GenResult(AttributedNode NonSerialized)
+		internal void GenResult(TDrawingObjectData NonSerialized)
 		{
 			if (WriteRoles is SimpleJob2)
 				((SimpleJob2)WriteRoles).Commiting = NonSerialized;

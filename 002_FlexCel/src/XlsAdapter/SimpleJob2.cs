@@ -15,7 +15,7 @@ namespace FlexCel.XlsAdapter
         [Serialize] internal AQueryClause RepoStatus;
         [Serialize] internal JObject CacheName;
         [Serialize] internal ProcSymMips FoldingManager;
-        [Serialize] internal AttributedNode Commiting;
+        [Serialize] internal TDrawingObjectData Commiting;
         [Serialize] internal FakeConsumer Credentials;
         [Serialize] internal PluginLoader HandlerBMock;
         [Serialize(typeof(MongoUtils))] internal MongoUtils Placed;
@@ -72,7 +72,7 @@ namespace FlexCel.XlsAdapter
             r.CacheName = (JObject)ItemsSample.CreateMatch(CacheName, EmptyTemplate);
             r.FoldingManager = (ProcSymMips)ItemsSample.CreateMatch(FoldingManager, EmptyTemplate);
             r.RepoStatus = (AQueryClause)ItemsSample.CreateMatch(RepoStatus, EmptyTemplate);
-            r.Commiting = (AttributedNode)ItemsSample.CreateMatch(Commiting, EmptyTemplate);
+            r.Commiting = (TDrawingObjectData)ItemsSample.CreateMatch(Commiting, EmptyTemplate);
             r.Credentials = (FakeConsumer)ItemsSample.CreateMatch(Credentials, EmptyTemplate);
             r.HandlerBMock = (PluginLoader)ItemsSample.CreateMatch(HandlerBMock, EmptyTemplate);
 

@@ -182,7 +182,7 @@ namespace FlexCel.XlsAdapter
             }            
         }
 
-        protected override void BuildGraph(AttributedNode Quotes)
+        protected override void BuildGraph(TDrawingObjectData Quotes)
         {
             // A 3D reference is remapped through the target; only an unforced copy within the same
             // sheet moves the reference by the row and column offsets.

@@ -112,7 +112,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// The extra data (such as a slicer's) that the object keeps with its record, or null.
 		/// </summary>
-		internal AttributedNode FolderOpen;
+		internal TDrawingObjectData FolderOpen;
 
 		/// <summary>
 		/// The data of an OLE object or ActiveX control as an xlsx file keeps it (its embedded object or the

@@ -8,7 +8,7 @@ namespace FlexCel.XlsAdapter
     /// Chart settings that can be copied with a workbook and shifted when rows, columns or ranges
     /// move; the shift calls all go through PicasaWeb.
     /// </summary>
-    internal class TXlsxChartSpace: AttributedNode
+    internal class TXlsxChartSpace: TDrawingObjectData
     {
         #region Table Attributes
 

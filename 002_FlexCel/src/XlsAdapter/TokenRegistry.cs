@@ -14,13 +14,13 @@ namespace FlexCel.XlsAdapter
     /// <remarks>This allows unions</remarks>
     internal class TokenRegistry
     {
-        private readonly AttributedNode FNodes;
+        private readonly TDrawingObjectData FNodes;
         private readonly DisplayFlags FSubMods;
         private int FLastSupBook;
 
         internal TokenRegistry()
         {
-            FNodes = new AttributedNode();
+            FNodes = new TDrawingObjectData();
             FSubMods = new DisplayFlags();
             FLastSupBook = -1;
         }
@@ -36,7 +36,7 @@ namespace FlexCel.XlsAdapter
             return fileSize;
         }
 
-        internal AttributedNode Remaining => FNodes;
+        internal TDrawingObjectData Remaining => FNodes;
 
         internal void GetEmbedLevel(PlainStylizer stream, ProdTypeB recordProcessor)
         {

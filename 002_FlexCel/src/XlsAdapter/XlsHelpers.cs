@@ -275,7 +275,7 @@ namespace FlexCel.XlsAdapter
 			checked { return 2 + (((6 * TileHeight - 1) / 8220) + 1) * 4 + 4 * TileHeight + 2 * TileHeight; }
 		}
 
-		internal void ReadTypeLayout(int InvalidDSig, int Information, AttributedNode Unlucky)
+		internal void ReadTypeLayout(int InvalidDSig, int Information, TDrawingObjectData Unlucky)
 		{
 			for (int i = 0; i < TileHeight; i++)
 			{

@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
 	/// added to a sheet: the chart it shows (<see cref="TXlsxChartSpace"/>), or a slicer or timeline. The sheet's
 	/// drawing reads the kind to decide which records the object gets.
 	/// </summary>
-	internal abstract class AttributedNode
+	internal abstract class TDrawingObjectData
 	{
 		/// <summary>
 		/// The kind of object: a chart, a slicer, a table slicer or a timeline.

@@ -5,7 +5,7 @@ namespace FlexCel.XlsAdapter
 {
 	/// <summary>
 	/// Holds one schema variant's namespace and relationship URIs. Each string field has a slot
-	/// keyed by a FakePolicy5 value, so the same slot in the strict and transitional instances
+	/// keyed by a TXlsxUriSlot value, so the same slot in the strict and transitional instances
 	/// holds the matching URI of each variant. That pairing is what lets AddSameSign and
 	/// EnterWriteLock translate a URI between the two variants.
 	/// </summary>
@@ -254,55 +254,55 @@ namespace FlexCel.XlsAdapter
             MockPipelines Result = new MockPipelines(TheItems);
 
             // Each call stores the full URI in the ref field and registers it in both lookups.
-            // Every call must use a distinct FakePolicy5 value. Reusing a value would leave one
+            // Every call must use a distinct TXlsxUriSlot value. Reusing a value would leave one
             // array slot holding the later URI while the dictionary still maps both URIs to it.
-            ParseBlockItem(BtmRightPoint + VisualBuffer, ref Result.TypeMode, Result.ContainsKey, Result.ExtraLow, FakePolicy5.ResultEmitter);
-            ParseBlockItem(MasterName + Broken, ref Result.EndConstructor, Result.ContainsKey, Result.ExtraLow, FakePolicy5.MaxPosition);
-            ParseBlockItem(MasterName + Hseparator4, ref Result.WindowState, Result.ContainsKey, Result.ExtraLow, FakePolicy5.AgeLabel);
-            ParseBlockItem(MasterName + PipelineKey, ref Result.FileNames, Result.ContainsKey, Result.ExtraLow, FakePolicy5.BuildinUsers);
-            ParseBlockItem(MasterName + Addition, ref Result.WriteCount, Result.ContainsKey, Result.ExtraLow, FakePolicy5.IsSingleton);
-            ParseBlockItem(MasterName + PQRSTermType, ref Result.InheritedMaps, Result.ContainsKey, Result.ExtraLow, FakePolicy5.MethodHasThis);
-            ParseBlockItem(MasterName + CmapIndex, ref Result.IdMemberMap, Result.ContainsKey, Result.ExtraLow, FakePolicy5.OneWay);
-            ParseBlockItem(MasterName + AllStreams, ref Result.CausedBy, Result.ContainsKey, Result.ExtraLow, FakePolicy5.ParamDef);
-            ParseBlockItem(MasterName + DocA2, ref Result.DefaultFilter, Result.ContainsKey, Result.ExtraLow, FakePolicy5.AllBundles);
-            ParseBlockItem(HttpsRequired + VisualBuffer, ref Result.TestExpr, Result.ContainsKey, Result.ExtraLow, FakePolicy5.BindingParser);
-            ParseBlockItem(HttpsRequired + TheContainer, ref Result.LeaveImport, Result.ContainsKey, Result.ExtraLow, FakePolicy5.RemovalLength);
-            ParseBlockItem(HttpsRequired + BadGateway, ref Result.SourcePathVar, Result.ContainsKey, Result.ExtraLow, FakePolicy5.JsonMetadata2);
-            ParseBlockItem(HttpsRequired + Prepares3, ref Result.StartTagExpr, Result.ContainsKey, Result.ExtraLow, FakePolicy5.InlinePhi);
-            ParseBlockItem(MasterName + RequestPathKey, ref Result.GraphBaseUrl, Result.ContainsKey, Result.ExtraLow, FakePolicy5.SubType);
-            ParseBlockItem(MasterName + PrivateCache, ref Result.NameEscaped, Result.ContainsKey, Result.ExtraLow, FakePolicy5.Streaming);
-            ParseBlockItem(MasterName + Sorted, ref Result.StartOffsets, Result.ContainsKey, Result.ExtraLow, FakePolicy5.WidthSpinner);
-            ParseBlockItem(MasterName + ValueComparer, ref Result.Binary, Result.ContainsKey, Result.ExtraLow, FakePolicy5.FormatterType);
-            ParseBlockItem(MasterName + Restaurants, ref Result.IdDictionary, Result.ContainsKey, Result.ExtraLow, FakePolicy5.StubFullUrl);
-            ParseBlockItem(MasterName + "relationships/" + Restaurants, ref Result.Upgrade, Result.ContainsKey, Result.ExtraLow, FakePolicy5.MethodImpl);
-            ParseBlockItem(MasterName + AppSettings, ref Result.SendingSpeed, Result.ContainsKey, Result.ExtraLow, FakePolicy5.NullableRole);
-            ParseBlockItem(MasterName + SpaceId, ref Result.TheCookies, Result.ContainsKey, Result.ExtraLow, FakePolicy5.Ellipsized);
-            ParseBlockItem(MasterName + "relationships/" + SpaceId, ref Result.WitRefName, Result.ContainsKey, Result.ExtraLow, FakePolicy5.Units);
-            ParseBlockItem(MasterName + NSpins, ref Result.PTableFile, Result.ContainsKey, Result.ExtraLow, FakePolicy5.NoCheckpoints);
-            ParseBlockItem(MasterName + YieldBlock, ref Result.EventC, Result.ContainsKey, Result.ExtraLow, FakePolicy5.DetermineMode);
-            ParseBlockItem(MasterName + ActiveLocation, ref Result.Overrides, Result.ContainsKey, Result.ExtraLow, FakePolicy5.CLSCompliant);
-            ParseBlockItem(MasterName + EqualValues, ref Result.TheUrl, Result.ContainsKey, Result.ExtraLow, FakePolicy5.WatchSlowMsg);
-            ParseBlockItem(MasterName + Tparam, ref Result.LocationResult, Result.ContainsKey, Result.ExtraLow, FakePolicy5.Event7);
-            ParseBlockItem(MasterName + FixedVariable, ref Result.FHotPatch, Result.ContainsKey, Result.ExtraLow, FakePolicy5.YuiLoaderHttp);
-            ParseBlockItem(MasterName + NextStepId, ref Result.ReadBufferSize, Result.ContainsKey, Result.ExtraLow, FakePolicy5.MoveAllForward);
+            ParseBlockItem(BtmRightPoint + VisualBuffer, ref Result.TypeMode, Result.ContainsKey, Result.ExtraLow, TXlsxUriSlot.ResultEmitter);
+            ParseBlockItem(MasterName + Broken, ref Result.EndConstructor, Result.ContainsKey, Result.ExtraLow, TXlsxUriSlot.MaxPosition);
+            ParseBlockItem(MasterName + Hseparator4, ref Result.WindowState, Result.ContainsKey, Result.ExtraLow, TXlsxUriSlot.AgeLabel);
+            ParseBlockItem(MasterName + PipelineKey, ref Result.FileNames, Result.ContainsKey, Result.ExtraLow, TXlsxUriSlot.BuildinUsers);
+            ParseBlockItem(MasterName + Addition, ref Result.WriteCount, Result.ContainsKey, Result.ExtraLow, TXlsxUriSlot.IsSingleton);
+            ParseBlockItem(MasterName + PQRSTermType, ref Result.InheritedMaps, Result.ContainsKey, Result.ExtraLow, TXlsxUriSlot.MethodHasThis);
+            ParseBlockItem(MasterName + CmapIndex, ref Result.IdMemberMap, Result.ContainsKey, Result.ExtraLow, TXlsxUriSlot.OneWay);
+            ParseBlockItem(MasterName + AllStreams, ref Result.CausedBy, Result.ContainsKey, Result.ExtraLow, TXlsxUriSlot.ParamDef);
+            ParseBlockItem(MasterName + DocA2, ref Result.DefaultFilter, Result.ContainsKey, Result.ExtraLow, TXlsxUriSlot.AllBundles);
+            ParseBlockItem(HttpsRequired + VisualBuffer, ref Result.TestExpr, Result.ContainsKey, Result.ExtraLow, TXlsxUriSlot.BindingParser);
+            ParseBlockItem(HttpsRequired + TheContainer, ref Result.LeaveImport, Result.ContainsKey, Result.ExtraLow, TXlsxUriSlot.RemovalLength);
+            ParseBlockItem(HttpsRequired + BadGateway, ref Result.SourcePathVar, Result.ContainsKey, Result.ExtraLow, TXlsxUriSlot.JsonMetadata2);
+            ParseBlockItem(HttpsRequired + Prepares3, ref Result.StartTagExpr, Result.ContainsKey, Result.ExtraLow, TXlsxUriSlot.InlinePhi);
+            ParseBlockItem(MasterName + RequestPathKey, ref Result.GraphBaseUrl, Result.ContainsKey, Result.ExtraLow, TXlsxUriSlot.SubType);
+            ParseBlockItem(MasterName + PrivateCache, ref Result.NameEscaped, Result.ContainsKey, Result.ExtraLow, TXlsxUriSlot.Streaming);
+            ParseBlockItem(MasterName + Sorted, ref Result.StartOffsets, Result.ContainsKey, Result.ExtraLow, TXlsxUriSlot.WidthSpinner);
+            ParseBlockItem(MasterName + ValueComparer, ref Result.Binary, Result.ContainsKey, Result.ExtraLow, TXlsxUriSlot.FormatterType);
+            ParseBlockItem(MasterName + Restaurants, ref Result.IdDictionary, Result.ContainsKey, Result.ExtraLow, TXlsxUriSlot.StubFullUrl);
+            ParseBlockItem(MasterName + "relationships/" + Restaurants, ref Result.Upgrade, Result.ContainsKey, Result.ExtraLow, TXlsxUriSlot.MethodImpl);
+            ParseBlockItem(MasterName + AppSettings, ref Result.SendingSpeed, Result.ContainsKey, Result.ExtraLow, TXlsxUriSlot.NullableRole);
+            ParseBlockItem(MasterName + SpaceId, ref Result.TheCookies, Result.ContainsKey, Result.ExtraLow, TXlsxUriSlot.Ellipsized);
+            ParseBlockItem(MasterName + "relationships/" + SpaceId, ref Result.WitRefName, Result.ContainsKey, Result.ExtraLow, TXlsxUriSlot.Units);
+            ParseBlockItem(MasterName + NSpins, ref Result.PTableFile, Result.ContainsKey, Result.ExtraLow, TXlsxUriSlot.NoCheckpoints);
+            ParseBlockItem(MasterName + YieldBlock, ref Result.EventC, Result.ContainsKey, Result.ExtraLow, TXlsxUriSlot.DetermineMode);
+            ParseBlockItem(MasterName + ActiveLocation, ref Result.Overrides, Result.ContainsKey, Result.ExtraLow, TXlsxUriSlot.CLSCompliant);
+            ParseBlockItem(MasterName + EqualValues, ref Result.TheUrl, Result.ContainsKey, Result.ExtraLow, TXlsxUriSlot.WatchSlowMsg);
+            ParseBlockItem(MasterName + Tparam, ref Result.LocationResult, Result.ContainsKey, Result.ExtraLow, TXlsxUriSlot.Event7);
+            ParseBlockItem(MasterName + FixedVariable, ref Result.FHotPatch, Result.ContainsKey, Result.ExtraLow, TXlsxUriSlot.YuiLoaderHttp);
+            ParseBlockItem(MasterName + NextStepId, ref Result.ReadBufferSize, Result.ContainsKey, Result.ExtraLow, TXlsxUriSlot.MoveAllForward);
             // This reuses the URI already stored in TypeMode, so the two fields hold the same
             // string. The dictionary indexer overwrites rather than throws. From here on that URI
             // maps to FixedBoolArray instead of ResultEmitter, so this line must stay after the
             // TypeMode line for that mapping to hold. Both array slots still hold the same URI, so
             // translation gives the same result either way.
-            ParseBlockItem(Result.TypeMode, ref Result.Photos, Result.ContainsKey, Result.ExtraLow, FakePolicy5.FixedBoolArray);
-            ParseBlockItem(MasterName + OrderPlaced, ref Result.TripleDot, Result.ContainsKey, Result.ExtraLow, FakePolicy5.ControlCTrap);
-            ParseBlockItem(MasterName + ToDeleteFiles, ref Result.Undolist, Result.ContainsKey, Result.ExtraLow, FakePolicy5.NameProperty);
-            ParseBlockItem(MasterName + ForcedBreak, ref Result.MinValue, Result.ContainsKey, Result.ExtraLow, FakePolicy5.Catalog);
-            ParseBlockItem(MasterName + Sealed, ref Result.BaseCommit, Result.ContainsKey, Result.ExtraLow, FakePolicy5.SecondToFirst);
-            ParseBlockItem(MasterName + LastUsedAt, ref Result.TcpEndpoint, Result.ContainsKey, Result.ExtraLow, FakePolicy5.NoNamespace);
-            ParseBlockItem(MasterName + IsAtLineBegin, ref Result.ReceiveQueue, Result.ContainsKey, Result.ExtraLow, FakePolicy5.StateNormal);
-            ParseBlockItem(MasterName + UpdateUrl, ref Result.MethodSymbols, Result.ContainsKey, Result.ExtraLow, FakePolicy5.HashSize);
-            ParseBlockItem(MasterName + QuadPart, ref Result.StartObject, Result.ContainsKey, Result.ExtraLow, FakePolicy5.ProcedureName);
-            ParseBlockItem(MasterName + TcpPortCmd, ref Result.ScrollPause, Result.ContainsKey, Result.ExtraLow, FakePolicy5.LineBreak);
-            ParseBlockItem(MasterName + HZTerms, ref Result.AllVersion, Result.ContainsKey, Result.ExtraLow, FakePolicy5.EventAccepted);
-            ParseBlockItem(MinVersion + Authority, ref Result.Locker, Result.ContainsKey, Result.ExtraLow, FakePolicy5.MaxSpin);
-            ParseBlockItem(MasterName + Typind, ref Result.YyGindex, Result.ContainsKey, Result.ExtraLow, FakePolicy5.Responding);
+            ParseBlockItem(Result.TypeMode, ref Result.Photos, Result.ContainsKey, Result.ExtraLow, TXlsxUriSlot.FixedBoolArray);
+            ParseBlockItem(MasterName + OrderPlaced, ref Result.TripleDot, Result.ContainsKey, Result.ExtraLow, TXlsxUriSlot.ControlCTrap);
+            ParseBlockItem(MasterName + ToDeleteFiles, ref Result.Undolist, Result.ContainsKey, Result.ExtraLow, TXlsxUriSlot.NameProperty);
+            ParseBlockItem(MasterName + ForcedBreak, ref Result.MinValue, Result.ContainsKey, Result.ExtraLow, TXlsxUriSlot.Catalog);
+            ParseBlockItem(MasterName + Sealed, ref Result.BaseCommit, Result.ContainsKey, Result.ExtraLow, TXlsxUriSlot.SecondToFirst);
+            ParseBlockItem(MasterName + LastUsedAt, ref Result.TcpEndpoint, Result.ContainsKey, Result.ExtraLow, TXlsxUriSlot.NoNamespace);
+            ParseBlockItem(MasterName + IsAtLineBegin, ref Result.ReceiveQueue, Result.ContainsKey, Result.ExtraLow, TXlsxUriSlot.StateNormal);
+            ParseBlockItem(MasterName + UpdateUrl, ref Result.MethodSymbols, Result.ContainsKey, Result.ExtraLow, TXlsxUriSlot.HashSize);
+            ParseBlockItem(MasterName + QuadPart, ref Result.StartObject, Result.ContainsKey, Result.ExtraLow, TXlsxUriSlot.ProcedureName);
+            ParseBlockItem(MasterName + TcpPortCmd, ref Result.ScrollPause, Result.ContainsKey, Result.ExtraLow, TXlsxUriSlot.LineBreak);
+            ParseBlockItem(MasterName + HZTerms, ref Result.AllVersion, Result.ContainsKey, Result.ExtraLow, TXlsxUriSlot.EventAccepted);
+            ParseBlockItem(MinVersion + Authority, ref Result.Locker, Result.ContainsKey, Result.ExtraLow, TXlsxUriSlot.MaxSpin);
+            ParseBlockItem(MasterName + Typind, ref Result.YyGindex, Result.ContainsKey, Result.ExtraLow, TXlsxUriSlot.Responding);
             
             return Result;
         }
@@ -313,7 +313,7 @@ namespace FlexCel.XlsAdapter
         /// store throws IndexOutOfRangeException while the static instances are being built. The
         /// type initializer would then fail.
         /// </summary>
-        private static void ParseBlockItem(string IsSentinel, ref string RotationZ, Dictionary<string, FakePolicy5> IsMandatory, string[] SomeProp, FakePolicy5 Flags64)
+        private static void ParseBlockItem(string IsSentinel, ref string RotationZ, Dictionary<string, TXlsxUriSlot> IsMandatory, string[] SomeProp, TXlsxUriSlot Flags64)
         {
             RotationZ = IsSentinel;
             // Uses the indexer, not Add, so a URI already present is silently remapped to the
@@ -334,7 +334,7 @@ namespace FlexCel.XlsAdapter
 
         internal static string AddSameSign(string Optimization)
         {
-            FakePolicy5 Val;
+            TXlsxUriSlot Val;
             // An unknown URI, including one already in strict form, returns an empty string rather
             // than null or the input. Callers must treat "" as "no mapping".
             if (!NoLock.ContainsKey.TryGetValue(Optimization, out Val)) return "";
@@ -347,14 +347,14 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         internal static string EnterWriteLock(string SelectedNodes)
         {
-            FakePolicy5 Val;
+            TXlsxUriSlot Val;
             if (!ProbingOnly.ContainsKey.TryGetValue(SelectedNodes, out Val)) return "";
             return NoLock.ExtraLow[(int)Val];
         }
 
-		private readonly Dictionary<string, FakePolicy5>  ContainsKey = new Dictionary<string, FakePolicy5>  ();
+		private readonly Dictionary<string, TXlsxUriSlot>  ContainsKey = new Dictionary<string, TXlsxUriSlot>  ();
 		/// <summary>
-		/// The size must be greater than the largest FakePolicy5 value passed to ParseBlockItem.
+		/// The size must be greater than the largest TXlsxUriSlot value passed to ParseBlockItem.
 		/// ResolveDbPath makes 42 registrations, so 43 fits keys 0..42.
 		/// </summary>
 		private readonly string[] ExtraLow = new string[43];

@@ -10,7 +10,7 @@ namespace FlexCel.XlsAdapter
     /// members only at the end, so that existing values keep their meaning. ResultEmitter is 0 and
     /// is the default.
     /// </summary>
-    internal enum FakePolicy5
+    internal enum TXlsxUriSlot
     {
         ResultEmitter = 0,
         MaxPosition = 1,

@@ -59,10 +59,10 @@ namespace FlexCel.XlsAdapter
 	}
 
     /// <summary>
-    /// There is no member for 12, and none below 4, so default(SparkleBubbles) is 0 and is not a
+    /// There is no member for 12, and none below 4, so default(TXFExtPropertyType) is 0 and is not a
     /// named value.
     /// </summary>
-    enum SparkleBubbles
+    enum TXFExtPropertyType
     {
         Kind4 = 4,
         Kind5 = 5,

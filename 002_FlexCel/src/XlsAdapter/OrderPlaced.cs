@@ -142,7 +142,7 @@ namespace FlexCel.XlsAdapter
 			{
 				bool relRow; bool relCol; int row; int col;
 				SetDefinition(ItemBox, Myself, out relRow, out relCol, out row, out col);
-				Test1x0(InlineElement, new SparkleBubbles(DivisibleBy, DownloadPath, row, col, relRow, relCol, ReaderChain.SeatTypeId));
+				Test1x0(InlineElement, new TXFExtPropertyType(DivisibleBy, DownloadPath, row, col, relRow, relCol, ReaderChain.SeatTypeId));
 			}
 			else
 			{

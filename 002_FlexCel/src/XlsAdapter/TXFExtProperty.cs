@@ -9,7 +9,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// What the property sets.
 		/// </summary>
-		internal SparkleBubbles Tuple;
+		internal TXFExtPropertyType Tuple;
 
 		/// <summary>
 		/// The data of the property, without its type and size.

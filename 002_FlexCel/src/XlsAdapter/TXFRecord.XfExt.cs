@@ -115,12 +115,12 @@ namespace FlexCel.XlsAdapter
 			des.ExpandNodes(checked((ushort)cb));
 			if (applyPattern.FgColor)
 			{
-				StartAccepting(des, SparkleBubbles.ForegroundColor, pattern.FgColor);
+				StartAccepting(des, TXFExtPropertyType.ForegroundColor, pattern.FgColor);
 			}
 
 			if (applyPattern.BgColor)
 			{
-				StartAccepting(des, SparkleBubbles.BackgroundColor, pattern.BgColor);
+				StartAccepting(des, TXFExtPropertyType.BackgroundColor, pattern.BgColor);
 			}
 
 			if (applyPattern.Pattern && pattern.Gradient != null)
@@ -131,17 +131,17 @@ namespace FlexCel.XlsAdapter
 			//Borders
 			if (applyBorders != null)
 			{
-				if (applyBorders.Top) StartAccepting(des, SparkleBubbles.TopBorderColor, borders.Top.Color);
-				if (applyBorders.Bottom) StartAccepting(des, SparkleBubbles.BottomBorderColor, borders.Bottom.Color);
-				if (applyBorders.Left) StartAccepting(des, SparkleBubbles.LeftBorderColor, borders.Left.Color);
-				if (applyBorders.Right) StartAccepting(des, SparkleBubbles.RightBorderColor, borders.Right.Color);
-				if (applyBorders.Diagonal) StartAccepting(des, SparkleBubbles.DiagonalBorderColor, borders.Diagonal.Color);
+				if (applyBorders.Top) StartAccepting(des, TXFExtPropertyType.TopBorderColor, borders.Top.Color);
+				if (applyBorders.Bottom) StartAccepting(des, TXFExtPropertyType.BottomBorderColor, borders.Bottom.Color);
+				if (applyBorders.Left) StartAccepting(des, TXFExtPropertyType.LeftBorderColor, borders.Left.Color);
+				if (applyBorders.Right) StartAccepting(des, TXFExtPropertyType.RightBorderColor, borders.Right.Color);
+				if (applyBorders.Diagonal) StartAccepting(des, TXFExtPropertyType.DiagonalBorderColor, borders.Diagonal.Color);
 			}
 
 			//Fonts
 			if (doApplyFont)
 			{
-				StartAccepting(des, SparkleBubbles.FontColor, fontColor);
+				StartAccepting(des, TXFExtPropertyType.FontColor, fontColor);
 			}
 			// ProcessPackage and BehaviorFor skip values that need no entry, which matches the
 			// counting in TriggerExists. Keep both sides in step.
@@ -265,7 +265,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		private static void StartAccepting(IXlsStreamWriter serverUid, SparkleBubbles subkey, TExcelColor aColor)
+		private static void StartAccepting(IXlsStreamWriter serverUid, TXFExtPropertyType subkey, TExcelColor aColor)
 		{
 			if (!RedirectToCall(aColor)) return;
 

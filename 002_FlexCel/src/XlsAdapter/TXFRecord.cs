@@ -986,13 +986,13 @@ namespace FlexCel.XlsAdapter
 				TXFExtProperty op = operations.BindModel(ref percent);
 				switch (op.Tuple)
 				{
-					case SparkleBubbles.ForegroundColor:
+					case TXFExtPropertyType.ForegroundColor:
 						dataFormat.FgColor = ParseQuery(dataFormat.FgColor, op, xf,  ref fgColorCache);
 						break;
-					case SparkleBubbles.BackgroundColor:
+					case TXFExtPropertyType.BackgroundColor:
 						dataFormat.BgColor = ParseQuery(dataFormat.BgColor, op, xf,  ref bgColorCache);
 						break;
-					case SparkleBubbles.Gradient:
+					case TXFExtPropertyType.Gradient:
 						// A gradient with no stops leaves the foreground cache untouched.
 						// Otherwise stop 0 is recorded as the replacement for the old foreground
 						// color.
@@ -1002,26 +1002,26 @@ namespace FlexCel.XlsAdapter
 						if (dataFormat.Gradient.Stops.Length == 0) break;
 						EnterCallback(dataFormat.FgColor, xf, ref fgColorCache, dataFormat.Gradient.Stops[0].Color);
 						break;
-					case SparkleBubbles.TopBorderColor:
+					case TXFExtPropertyType.TopBorderColor:
 						tempBorders.Top.Color = ParseQuery(tempBorders.Top.Color, op, xf,  ref topColorCache); 
 						break;
-					case SparkleBubbles.BottomBorderColor:
+					case TXFExtPropertyType.BottomBorderColor:
 						tempBorders.Bottom.Color = ParseQuery(tempBorders.Bottom.Color, op, xf,  ref bottomColorCache); 
 						break;
-					case SparkleBubbles.LeftBorderColor:
+					case TXFExtPropertyType.LeftBorderColor:
 						tempBorders.Left.Color = ParseQuery(tempBorders.Left.Color, op, xf,  ref leftColorCache);
 						break;
-					case SparkleBubbles.RightBorderColor:
+					case TXFExtPropertyType.RightBorderColor:
 						tempBorders.Right.Color = ParseQuery(tempBorders.Right.Color, op, xf,  ref rightColorCache);
 						break;
-					case SparkleBubbles.DiagonalBorderColor:
+					case TXFExtPropertyType.DiagonalBorderColor:
 						tempBorders.Diagonal.Color = ParseQuery(tempBorders.Diagonal.Color, op, xf,  ref diagonalColorCache);
 						break;
-					case SparkleBubbles.FontColor:
+					case TXFExtPropertyType.FontColor:
 						TFontRecord font = xf.FontList[GoPartial(xf.FontList)];
 						font.ReadFlood(xf.FontList, ParseQuery(font.Color, op, xf, ref font.ColorReadWrite));
 						break;
-					case SparkleBubbles.FontScheme:
+					case TXFExtPropertyType.FontScheme:
 					    TFontScheme fs = TFontScheme.None;
 						// Codes 1 and 2 select Major and Minor. Any other code clears the scheme
 						// to None.
@@ -1036,7 +1036,7 @@ namespace FlexCel.XlsAdapter
 						}
 						xf.FontList[GoPartial(xf.FontList)].CheckNotNull(xf.FontList, fs);
 						break;
-					case SparkleBubbles.Indent:
+					case TXFExtPropertyType.Indent:
 						Indent = (byte) FlexCel.Core.ByteArrayConverter.GetUInt16(op.decoderList, 0);
 						break;
 					default:

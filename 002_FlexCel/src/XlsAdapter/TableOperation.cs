@@ -16,7 +16,7 @@ namespace FlexCel.XlsAdapter
         {
             TXFExtProperty caller = new()
             {
-                            Tuple = (SparkleBubbles)GenericEnum(cIndex)
+                            Tuple = (TXFExtPropertyType)GenericEnum(cIndex)
             };
 
             cIndex += 2;

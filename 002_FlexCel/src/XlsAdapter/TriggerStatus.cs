@@ -63,7 +63,7 @@ internal class TriggerStatus : AccountStrings
 
         // A position sub-record takes precedence. Otherwise the x and y at offsets 8 and 12 are
         // used, clamped to 0..4000.
-        var posAtom = SetLength<SparkleBubbles>();
+        var posAtom = SetLength<TXFExtPropertyType>();
         if (posAtom != null)
         {
             Pos = posAtom.AtomNonOctal();

@@ -248,7 +248,7 @@ namespace FlexCel.XlsAdapter
             IsCharSetAuto = 0; DeclaredKeys = 0;
         }
 
-        internal void ParseAsset(Int32Enum SUCCEEDED)
+        internal void ParseAsset(TVirtualCellReader SUCCEEDED)
         {
             {
                 int idx;

@@ -726,7 +726,7 @@ namespace FlexCel.XlsAdapter
 
         }
 
-        internal void SaveTaskAsync(Int32Enum IsSpecialName)
+        internal void SaveTaskAsync(TVirtualCellReader IsSpecialName)
         {
             if (FnDo9.OutKeywordRole != null)
                 FnDo9.OutKeywordRole.IEnumerableOfT.ParseAsset(IsSpecialName);

@@ -48,7 +48,7 @@ namespace FlexCel.XlsAdapter
 			TEncryptionData expectValueGeneratedTypeString,
 			TXlsBiffVersion origDependencies,
 			TNameList contextHistoryEntryDependencies,
-			Int32Enum systemTimes,
+			TVirtualCellReader systemTimes,
 			Encoding aesGetTimeDiff,
 			TWorkbookGlobals sessionTime):base(fuzzProcesssResult, refreshHandlerListener, expectValueGeneratedTypeString, origDependencies, platformVectorAndQuaternionGeneration, contextHistoryEntryDependencies, systemTimes, refreshHandlerListener.AccessorSecond, sessionTime)
         {

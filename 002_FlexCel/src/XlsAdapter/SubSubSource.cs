@@ -260,7 +260,7 @@ namespace FlexCel.XlsAdapter
 			// total.
 			if (FormDescription.ToplevelTypes.IsMultiline == 3)
 			{
-				if (FormDescription.ToplevelTypes.GivenAssetPath(2) is Int32Enum
+				if (FormDescription.ToplevelTypes.GivenAssetPath(2) is TVirtualCellReader
 					&& IsThisColumnRef(tableRange, FormDescription.ToplevelTypes.GivenAssetPath(1) as LeafBitfield, firstCell.FieldReadOnly)
 					&& FormDescription.ToplevelTypes.GivenAssetPath(0) is MenuAuto)
 				{

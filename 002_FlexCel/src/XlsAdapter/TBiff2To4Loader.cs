@@ -29,7 +29,7 @@ namespace FlexCel.XlsAdapter
 
         internal TBiff2To4Loader(Stream stream, TXFIndexMap response,
             TSharedStringTable resourcePath, FlexCel.Core.ExcelFile workbook, TBorderList constants,
-            ReturnStrings strings, TEncryptionData encryptionData, TNameList nameList, Int32Enum int32Enum,
+            ReturnStrings strings, TEncryptionData encryptionData, TNameList nameList, TVirtualCellReader int32Enum,
             TWorkbookGlobals globals):
             base(resourcePath, workbook, encryptionData, workbook.XlsBiffVersion,
             response, nameList, int32Enum, workbook.AccessorSecond, globals)

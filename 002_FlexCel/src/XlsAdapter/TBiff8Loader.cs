@@ -12,7 +12,7 @@ namespace FlexCel.XlsAdapter
 		internal TBiff8Loader(TOle2File context, TXFIndexMap workbookInfo,
 			TSharedStringTable flags, 
 			FlexCel.Core.IFlexCelFontList fonts, TBorderList protectedMemory, ReturnStrings creditCard, TEncryptionData maximumDataTable,
-			FlexCel.Core.TXlsBiffVersion biffVersion, TNameList logicalOp, Int32Enum globalMask, FlexCel.Core.TTokenCache customNonce,
+			FlexCel.Core.TXlsBiffVersion biffVersion, TNameList logicalOp, TVirtualCellReader globalMask, FlexCel.Core.TTokenCache customNonce,
 			TWorkbookGlobals streamReader):base(flags, fonts, maximumDataTable, biffVersion, workbookInfo, logicalOp, globalMask, customNonce, streamReader)
 		{
 			this.context = context;

@@ -47,12 +47,12 @@ namespace FlexCel.XlsAdapter
 			return (TCellRow)SetKeywordRole[row];
 		}
 
-		internal void GetBit(TCellEntry cell, int row, Int32Enum merge)
+		internal void GetBit(TCellEntry cell, int row, TVirtualCellReader merge)
 		{
 			EmitLong(cell, row, false, merge, null);
 		}
 
-		internal void EmitLong(TCellEntry cell, int row, bool mergeExisting, Int32Enum merge, TSharedStringTable resources)
+		internal void EmitLong(TCellEntry cell, int row, bool mergeExisting, TVirtualCellReader merge, TSharedStringTable resources)
 		{
 			if (merge != null)
 			{
@@ -124,7 +124,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		private void PrepareCommand(TCellEntry cell, int row, bool mergeExisting, Int32Enum merge)
+		private void PrepareCommand(TCellEntry cell, int row, bool mergeExisting, TVirtualCellReader merge)
 		{
 			if (mergeExisting && cell.IsCellValueRecord)
 			{
@@ -2345,7 +2345,7 @@ namespace FlexCel.XlsAdapter
 			return false;
 		}
 
-		internal void AsMapped(OutputVisitor xfr, OptionsRoute route, Int32Enum acl)
+		internal void AsMapped(OutputVisitor xfr, OptionsRoute route, TVirtualCellReader acl)
 		{
 			while (!xfr.WithOverrides())
 			{

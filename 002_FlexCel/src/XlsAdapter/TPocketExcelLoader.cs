@@ -87,7 +87,7 @@ namespace FlexCel.XlsAdapter
         readonly int PointerHover;
 		#endregion
 		
-		internal TPocketExcelLoader(Stream stream, CInt64Id int64Id, TEncryptionData encryptionData, TSharedStringTable resourcePath, IFlexCelFontList fontList, TBorderList stringType, ReturnStrings signalReset, ExcelFile workbook, TXFIndexMap nulloResponse, int pointerHover, TNameList nameList, Int32Enum int32Enum, TWorkbookGlobals globals)
+		internal TPocketExcelLoader(Stream stream, CInt64Id int64Id, TEncryptionData encryptionData, TSharedStringTable resourcePath, IFlexCelFontList fontList, TBorderList stringType, ReturnStrings signalReset, ExcelFile workbook, TXFIndexMap nulloResponse, int pointerHover, TNameList nameList, TVirtualCellReader int32Enum, TWorkbookGlobals globals)
 			: base(resourcePath, fontList, encryptionData, workbook.XlsBiffVersion, nulloResponse, nameList, int32Enum, workbook.AccessorSecond, globals)
 		{
 			StreamContents = stream;

@@ -65,7 +65,7 @@ namespace FlexCel.XlsAdapter
 		/// of storing them; null when the workbook is loaded whole.
 		/// </summary>
 		[Borrower]
-		internal readonly Int32Enum LastPayload;
+		internal readonly TVirtualCellReader LastPayload;
 
 		/// <summary>
 		/// Global part of the workbook being loaded.
@@ -101,7 +101,7 @@ namespace FlexCel.XlsAdapter
 
 		#region Constructor
 		protected TRecordLoader(TSharedStringTable stringTable, IFlexCelFontList fontList, TEncryptionData password, TXlsBiffVersion biffVersion,
-			TXFIndexMap formats, TNameList names, Int32Enum virtualReader, FlexCel.Core.TTokenCache formulaContext, TWorkbookGlobals globals)
+			TXFIndexMap formats, TNameList names, TVirtualCellReader virtualReader, FlexCel.Core.TTokenCache formulaContext, TWorkbookGlobals globals)
 		{
 			RootKey = stringTable;
 			Resouces = fontList;

@@ -288,7 +288,7 @@ internal class TWorkbook
     /// name. Otherwise n is the index where the next sheet goes. Sheets that the filter skips are
     /// filled in as empty worksheets up to that index. A name already loaded throws.
     /// </summary>
-    private bool CreateFileW(Int32Enum SelectedItem, out int n)
+    private bool CreateFileW(TVirtualCellReader SelectedItem, out int n)
     {
         n = DetailedFlat._count;
 

@@ -22,7 +22,7 @@ namespace FlexCel.XlsAdapter
         internal TSharedStringTable VerBuild;
 
         [Borrower]
-        internal Int32Enum DoNotWrap;
+        internal TVirtualCellReader DoNotWrap;
 
         private readonly FlexCel.Core.ClientType context;
 
@@ -32,7 +32,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Creates a reader that will read the workbook.
 		/// </summary>
-        internal TXlsxReader(TOpenXmlReader aReader, ExcelFile workbook, TSharedStringTable parts, Int32Enum doNotWrap)
+        internal TXlsxReader(TOpenXmlReader aReader, ExcelFile workbook, TSharedStringTable parts, TVirtualCellReader doNotWrap)
 		{
             // A context is created only when doNotWrap is null; otherwise the field stays null and
             // the helper is given null.

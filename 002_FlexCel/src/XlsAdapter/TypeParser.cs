@@ -10,7 +10,7 @@ namespace FlexCel.XlsAdapter
 		
 
 		#region Cell
-		internal static void UnloadAssembly(ExcelFile xls, TSharedStringTable resources, Int32Enum activeSheetClient, TOpenXmlReader rowData, TSheet dataColumns, int maxColumnCount, ref int curRow, Dictionary<int, UserBlendOp> sharedFormulas, ref bool renderToken, bool getDBCellsData, FlexCel.Core.ClientType clientType)
+		internal static void UnloadAssembly(ExcelFile xls, TSharedStringTable resources, TVirtualCellReader activeSheetClient, TOpenXmlReader rowData, TSheet dataColumns, int maxColumnCount, ref int curRow, Dictionary<int, UserBlendOp> sharedFormulas, ref bool renderToken, bool getDBCellsData, FlexCel.Core.ClientType clientType)
 		{
 			// The "r" attribute is 1-based and stored 0-based; when it is absent the default
 			// curRow + 2 becomes curRow + 1, so the row follows the previous one.
@@ -88,7 +88,7 @@ namespace FlexCel.XlsAdapter
 		}
 
 
-		private static void CreateTestData(TSheet parser, ref bool renderToken, TXlsCellRange arrayMetrics, TCellEntry cellItem, Int32Enum activeSheetClient)
+		private static void CreateTestData(TSheet parser, ref bool renderToken, TXlsCellRange arrayMetrics, TCellEntry cellItem, TVirtualCellReader activeSheetClient)
 		{
 			// The flag is only ever raised here, never cleared; a 1x1 range leaves it unchanged.
 			if (!renderToken) renderToken = arrayMetrics.RowCount > 1 || arrayMetrics.ColCount>1;

@@ -32,7 +32,7 @@ namespace FlexCel.XlsAdapter
 				HttpPortCmd.ZeroInZeroOut();
 
                 TSharedStringTable resourcePath = ExecuteHook(HttpPortCmd);
-                Int32Enum int32Enum = DivRem();
+                TVirtualCellReader int32Enum = DivRem();
                 TXlsxReader n = new TXlsxReader(ud, this, resourcePath, int32Enum);
                 HttpPortCmd.OnInlineSByte(n, Protection, out xlsm);
                 n.TestException();
@@ -112,7 +112,7 @@ namespace FlexCel.XlsAdapter
                 NewFile(1);
 
                 TSharedStringTable resourcePath = ExecuteHook(wanted);
-                Int32Enum int32Enum = DivRem();
+                TVirtualCellReader int32Enum = DivRem();
                 TPocketExcelLoader u = new TPocketExcelLoader(stream, named, new TEncryptionData(Protection), resourcePath, this, wanted.Globals.Borders, wanted.Globals.Fills, this, wanted.Globals.XFIndexMap, HttpPortCmd.Globals.RawImageStream.WideLongValueMemoryStream, HttpPortCmd.Globals.Names, int32Enum, wanted.Globals);
 
 				// On failure this returns before the name fixups below run.

@@ -784,7 +784,7 @@ namespace FlexCel.XlsAdapter
 					using (HttpPortCmd.Globals.NotEmpty())
 					{
 						TSharedStringTable aro = ExecuteHook(HttpPortCmd);
-						Int32Enum pointerReqBase = DivRem();
+						TVirtualCellReader pointerReqBase = DivRem();
 
 						if (workbookStream | knownHeader) xlsWriter = new TBiff8Loader(cfd, HttpPortCmd.Globals.XFIndexMap, aro, this, HttpPortCmd.Globals.Borders, HttpPortCmd.Globals.Fills, new TEncryptionData(Protection), XlsBiffVersion, HttpPortCmd.Globals.Names, pointerReqBase, HttpPortCmd.Globals.TimeSpanField, HttpPortCmd.Globals);
 						else if (rawFile)
@@ -873,10 +873,10 @@ namespace FlexCel.XlsAdapter
 			return hc.Globals.SharedStrings;
 		}
 
-		private Int32Enum DivRem()
+		private TVirtualCellReader DivRem()
 		{
 			if (!VirtualMode) return null;
-			return new Int32Enum(this, HttpPortCmd);
+			return new TVirtualCellReader(this, HttpPortCmd);
 		}
 	}
 

@@ -6,7 +6,7 @@ namespace FlexCel.XlsAdapter
     /// <summary>
     /// Streams cells to the host one at a time, letting the host pick the next sheet or stop.
     /// </summary>
-    internal class Int32Enum
+    internal class TVirtualCellReader
     {
         private int CurrentHandler;
         private int DataGrid;
@@ -22,7 +22,7 @@ namespace FlexCel.XlsAdapter
         public ProdTypeA AsOfDateTime;
         private readonly ScriptFixture WebRequest;
 
-        public Int32Enum(ExcelFile workbook, TWorkbook source)
+        public TVirtualCellReader(ExcelFile workbook, TWorkbook source)
         {
             AsOfDateTime = new ProdTypeA(workbook, source);
             WebRequest = new ScriptFixture();

@@ -166,12 +166,12 @@ namespace FlexCel.XlsAdapter
             TXlsCellRange OldRange = ArrayListTest();
             // EditWikiPage changes OldRange in place, and the result is written back as the table
             // bounds.
-            CInt64Id.EditWikiPage(OldRange, IsCount, SpaPackage1, DataType, 0);
+            TSheetRangeReferenceList.EditWikiPage(OldRange, IsCount, SpaPackage1, DataType, 0);
             TestDistinctY(OldRange);
 
             if (Filter4 != null)
             {
-                CInt64Id.EditWikiPage(Filter4.ArrowRole, IsCount, SpaPackage1, DataType, 0);
+                TSheetRangeReferenceList.EditWikiPage(Filter4.ArrowRole, IsCount, SpaPackage1, DataType, 0);
             }
 
             // The range shrank, so the surplus columns are dropped starting at the offset of the

@@ -91,7 +91,7 @@ namespace FlexCel.XlsAdapter
 		void ContentsEqual(OptionsRoute route, OutputVisitor record);
 
 		/// <summary>Takes the record (BIFF2-4 loader).</summary>
-		void ConvertInvoke(ExecuteMethod record, System.Text.Encoding encoding, int biffVersion, CInt64Id fonts, GraphVizEdge palette);
+		void ConvertInvoke(ExecuteMethod record, System.Text.Encoding encoding, int biffVersion, TSheetRangeReferenceList fonts, GraphVizEdge palette);
 
 		/// <summary>Takes record 429; TargetRuntime.GetOptions in the copy fed by ResponseStatus.</summary>
 		void ConvertTo(JsonOutput record);

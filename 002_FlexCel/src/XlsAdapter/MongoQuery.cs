@@ -29,7 +29,7 @@ namespace FlexCel.XlsAdapter
 
         private MongoUser AbnormalExit = null;
 
-        private readonly CInt64Id ContainsAll;
+        private readonly TSheetRangeReferenceList ContainsAll;
         private readonly Dictionary<int, List<TBiff2To4NoteRecord>> WowBuffer = new Dictionary<int, List<TBiff2To4NoteRecord>>();
 
 		#endregion
@@ -66,7 +66,7 @@ namespace FlexCel.XlsAdapter
 			else
 				this.CreationDate = EncodingHelper.GetEncoding(1252);
 
-			ContainsAll = new CInt64Id();
+			ContainsAll = new TSheetRangeReferenceList();
             TadaFace = refreshHandlerListener;
 			NoRecurVar = new TCharsetCache(GroupDecrease);
 		}

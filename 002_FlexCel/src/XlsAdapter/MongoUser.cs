@@ -225,7 +225,7 @@ internal class MongoUser : TXlsRecord
         return TRecordStrings.IsSwitchMode(false, RecordData, 61, NameLength, encoding);
     }
 
-    public ResponseTypes MoreParens(Encoding encoding, int xlsVersion, TNameList names, TTokenCache nonce, CInt64Id ids, GraphVizEdge edges)
+    public ResponseTypes MoreParens(Encoding encoding, int xlsVersion, TNameList names, TTokenCache nonce, TSheetRangeReferenceList ids, GraphVizEdge edges)
     {
         if (AddBefore() != TObjectType.Picture)
             return null;
@@ -273,7 +273,7 @@ internal class MongoUser : TXlsRecord
 
     }
 
-    private ResponseTypes JobExists(int start, int length, Encoding encoding, int xlsVersion, TNameList names, TTokenCache nonce, CInt64Id ids, GraphVizEdge edges)
+    private ResponseTypes JobExists(int start, int length, Encoding encoding, int xlsVersion, TNameList names, TTokenCache nonce, TSheetRangeReferenceList ids, GraphVizEdge edges)
     {
         SparkleSetup output = new SparkleSetup();
 

@@ -1,7 +1,7 @@
 namespace FlexCel.XlsAdapter
 {
     /// <summary>
-    /// Entry of <see cref="CInt64Id"/> for a range of sheets of this workbook, kept by sheet index
+    /// Entry of <see cref="TSheetRangeReferenceList"/> for a range of sheets of this workbook, kept by sheet index
     /// until the external sheet table is known.
     /// </summary>
     internal sealed class NewExpr : OrderSeat

@@ -1,7 +1,7 @@
 namespace FlexCel.XlsAdapter
 {
     /// <summary>
-    /// Base entry for CInt64Id; each subclass decides which of the two match checks applies to it.
+    /// Base entry for TSheetRangeReferenceList; each subclass decides which of the two match checks applies to it.
     /// </summary>
     internal abstract class OrderSeat
     {

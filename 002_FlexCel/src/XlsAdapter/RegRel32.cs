@@ -3,7 +3,7 @@ using System;
 namespace FlexCel.XlsAdapter
 {
     /// <summary>
-    /// Entry of <see cref="CInt64Id"/> for a range of sheets of another workbook, kept by book and
+    /// Entry of <see cref="TSheetRangeReferenceList"/> for a range of sheets of another workbook, kept by book and
     /// sheet names until the external sheet table is known.
     /// </summary>
     internal sealed class RegRel32 : OrderSeat

@@ -71,7 +71,7 @@ internal class SparkleSetup
 		}
 	}
 
-	private void DownloadItem(bool keepToken, bool isSingle, CInt64Id references, byte token, byte[] source, byte[] target, ref int sourcePos, ref int targetPos)
+	private void DownloadItem(bool keepToken, bool isSingle, TSheetRangeReferenceList references, byte token, byte[] source, byte[] target, ref int sourcePos, ref int targetPos)
 	{
 		// A non-negative first word means the reference is not resolved through the reference
 		// table. The token byte already written to the output is raised by 2 and 14 source bytes
@@ -101,7 +101,7 @@ internal class SparkleSetup
 		targetPos += 2;
 	}
 
-	private byte[] CreateHandle(CInt64Id references, GraphVizEdge names, byte token, byte[] source, ref int sourcePos, ref int tailPos, Encoding encoding, int version, bool forceExternal, int sheetIndex)
+	private byte[] CreateHandle(TSheetRangeReferenceList references, GraphVizEdge names, byte token, byte[] source, ref int sourcePos, ref int tailPos, Encoding encoding, int version, bool forceExternal, int sheetIndex)
 	{
 		byte[] result;
 		int targetPos = 0;
@@ -259,7 +259,7 @@ internal class SparkleSetup
 		return new byte[4];
 	}
 
-	private void CreateNode(CInt64Id references, GraphVizEdge names, int sheetIndex, byte[] source, byte[] target, ref int targetPos)
+	private void CreateNode(TSheetRangeReferenceList references, GraphVizEdge names, int sheetIndex, byte[] source, byte[] target, ref int targetPos)
 	{
 		// With no sheet context, or when EnsureBuffers reports the sheet as local, the index is
 		// taken from DoPurge(0, 0), or stays zero when there is no reference list. Otherwise it
@@ -533,7 +533,7 @@ internal class SparkleSetup
 		start = end;
 	}
 
-	private CountComparer EscapeUnicode(byte[] data, int start, int end, ReaderNode mode, TRecordLayout stringMode, CInt64Id references, GraphVizEdge names, TWorkbookGlobals globals, TExternalReferences externs, Encoding encoding, int version, bool forceExternal)
+	private CountComparer EscapeUnicode(byte[] data, int start, int end, ReaderNode mode, TRecordLayout stringMode, TSheetRangeReferenceList references, GraphVizEdge names, TWorkbookGlobals globals, TExternalReferences externs, Encoding encoding, int version, bool forceExternal)
 	{
 		// Any bytes after end are the formula's trailing constant data. They are kept as
 		// CodeReplacer and emitted after all pieces.
@@ -771,7 +771,7 @@ internal class SparkleSetup
 		}
 	}
 
-	internal void StepRange(byte[] data, int start, int end, CInt64Id references, GraphVizEdge names, TRecordLayout stringMode, Encoding encoding, int version, bool forceExternal)
+	internal void StepRange(byte[] data, int start, int end, TSheetRangeReferenceList references, GraphVizEdge names, TRecordLayout stringMode, Encoding encoding, int version, bool forceExternal)
 	{
 		CountComparer error = EscapeUnicode(data, start, end, ReaderNode.LogEnabled, stringMode, references, names, null, null, encoding, version, forceExternal);
 		if (error != null)

@@ -16,7 +16,7 @@ namespace FlexCel.XlsAdapter
 
         [Borrower] private readonly Stream EnumeratorCtor;
         private Encoding NumLoBounds;
-        private CInt64Id First;
+        private TSheetRangeReferenceList First;
         private GraphVizEdge RegistryUrlKey;
         private bool SizeBuf;
         private MongoUser SendsEnqueued;
@@ -51,7 +51,7 @@ namespace FlexCel.XlsAdapter
             {
                 NumLoBounds = EncodingHelper.GetEncoding(1252);
             }
-            First = new CInt64Id();
+            First = new TSheetRangeReferenceList();
             RegistryUrlKey = new GraphVizEdge();
             CacheFilePath = new List<TBiff2To4NoteRecord>();
 

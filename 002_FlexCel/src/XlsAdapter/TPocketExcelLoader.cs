@@ -68,7 +68,7 @@ namespace FlexCel.XlsAdapter
         readonly Stream StreamContents;
         TRecordLayout NextWriteID;
         [Borrower]
-        readonly CInt64Id BoolObj;
+        readonly TSheetRangeReferenceList BoolObj;
         
         int AcceptHeader = 233;
 
@@ -87,7 +87,7 @@ namespace FlexCel.XlsAdapter
         readonly int PointerHover;
 		#endregion
 		
-		internal TPocketExcelLoader(Stream stream, CInt64Id int64Id, TEncryptionData encryptionData, TSharedStringTable resourcePath, IFlexCelFontList fontList, TBorderList stringType, ReturnStrings signalReset, ExcelFile workbook, TXFIndexMap nulloResponse, int pointerHover, TNameList nameList, TVirtualCellReader int32Enum, TWorkbookGlobals globals)
+		internal TPocketExcelLoader(Stream stream, TSheetRangeReferenceList int64Id, TEncryptionData encryptionData, TSharedStringTable resourcePath, IFlexCelFontList fontList, TBorderList stringType, ReturnStrings signalReset, ExcelFile workbook, TXFIndexMap nulloResponse, int pointerHover, TNameList nameList, TVirtualCellReader int32Enum, TWorkbookGlobals globals)
 			: base(resourcePath, fontList, encryptionData, workbook.XlsBiffVersion, nulloResponse, nameList, int32Enum, workbook.AccessorSecond, globals)
 		{
 			StreamContents = stream;
@@ -181,7 +181,7 @@ namespace FlexCel.XlsAdapter
             Digest.AllChildren = (int)TestDeleteBy((TPocketRecordType)Digest.AllChildren);
         }
 
-        internal CInt64Id SameHostRedirectOk => BoolObj;
+        internal TSheetRangeReferenceList SameHostRedirectOk => BoolObj;
 
         internal override void LastOrDefault(TRecordList layer, ref int position)
         {
@@ -498,7 +498,7 @@ namespace FlexCel.XlsAdapter
             return checked((byte)(color + 8 & 127));
         }
 
-		private byte[] LShiftLong(CInt64Id id, Stream stream, byte[] data, int offset, int lengthPos)
+		private byte[] LShiftLong(TSheetRangeReferenceList id, Stream stream, byte[] data, int offset, int lengthPos)
 		{
 			// This reads the rest of the variable part straight from the stream into data,
 			// starting at offset. The result is offset bytes of header followed by the converted

@@ -1438,7 +1438,7 @@ namespace FlexCel.XlsAdapter
 		/// Only WMF and PNG pictures with an object record (EndNode) and data are added; every
 		/// other type, or missing data, is dropped without error.
 		/// </summary>
-		public void ConvertInvoke(ExecuteMethod Declaration, System.Text.Encoding Combiner, int OAuthConsumers, CInt64Id Capped, GraphVizEdge InMemory)
+		public void ConvertInvoke(ExecuteMethod Declaration, System.Text.Encoding Combiner, int OAuthConsumers, TSheetRangeReferenceList Capped, GraphVizEdge InMemory)
 		{
             if (Declaration.EndNode == null) return;
 			switch (Declaration.DeleteBlobImpl())

@@ -103,7 +103,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		private bool CastNegation(Stream stream, bool isVbaNoColumns)
         {
-            CInt64Id named = new CInt64Id();
+            TSheetRangeReferenceList named = new TSheetRangeReferenceList();
             
             TWorkbook wanted = new TWorkbook(this, OnKey);
 

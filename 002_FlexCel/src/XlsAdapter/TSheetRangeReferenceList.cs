@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
     /// List that hands out a stable index per distinct entry, adding one only when no existing
     /// entry matches.
     /// </summary>
-    internal class CInt64Id: List<OrderSeat>
+    internal class TSheetRangeReferenceList: List<OrderSeat>
     {
 
         /// <summary>

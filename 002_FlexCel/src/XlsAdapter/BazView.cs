@@ -799,7 +799,7 @@ namespace FlexCel.XlsAdapter
 			WriteRoles.AbStreams.STACKALLOC = BusinessPhones;
 		}
 
-		internal void DefineCtor(CookieEndpoint ContentToShow)
+		internal void DefineCtor(TXlsxStringCachePoint ContentToShow)
 		{
 			WriteRoles.LogicalNot.LastRealChar.UpdateRules(ContentToShow);	
 		}
@@ -1316,7 +1316,7 @@ namespace FlexCel.XlsAdapter
 		internal void CanProcess3(ItemsSample AppDomainID)
 		{
 			// An item follows ResetImports only when both TryModify checks pass and the flag is
-			// still set. Otherwise the flag is cleared and the item is cast to CookieEndpoint,
+			// still set. Otherwise the flag is cleared and the item is cast to TXlsxStringCachePoint,
 			// which throws if it has a different runtime type.
 			if (MySQLDelegate.TryModify(AppDomainID.InterfaceName) && MySQLDelegate.TryModify(Doers.RequestMethod) && Doers.ExecuteButton)
 			{
@@ -1325,11 +1325,11 @@ namespace FlexCel.XlsAdapter
 			else
 			{
 				Doers.ExecuteButton = false;
-				DefineCtor((CookieEndpoint)AppDomainID);
+				DefineCtor((TXlsxStringCachePoint)AppDomainID);
 			}
 		}
 
-		internal void OnMouseHover(CookieEndpoint IsUnsafe)
+		internal void OnMouseHover(TXlsxStringCachePoint IsUnsafe)
 		{
 			DefineCtor(IsUnsafe);
         }

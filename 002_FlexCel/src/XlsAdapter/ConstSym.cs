@@ -207,7 +207,7 @@ namespace FlexCel.XlsAdapter
 
 		#region Add user defined functions 
 
-        protected static void ResolveGetter(NoopEnvelope tList, TCustomTableStyleData fe, CookieEndpoint xlimportFunction, byte fcce, OutputReport cache)
+        protected static void ResolveGetter(NoopEnvelope tList, TCustomTableStyleData fe, TXlsxStringCachePoint xlimportFunction, byte fcce, OutputReport cache)
 		{
 			FlexCel.Core.HomeAddress ret =  NoopEnvelope.MovePosition(fe, xlimportFunction, fcce, cache);
 
@@ -380,7 +380,7 @@ namespace FlexCel.XlsAdapter
 					break;
 				case TCustomTableStyleData.Func:
 					bool funcUnsupported;
-					CookieEndpoint xlimportFunction = ArgReader.ForwardChar3(TraceLogWriter.OnPreRender(rgce, position + 1), out funcUnsupported);
+					TXlsxStringCachePoint xlimportFunction = ArgReader.ForwardChar3(TraceLogWriter.OnPreRender(rgce, position + 1), out funcUnsupported);
 					// The function lookup reports through funcUnsupported, and the token is
 					// accepted only when that flag is true.
 					if (!funcUnsupported)
@@ -393,7 +393,7 @@ namespace FlexCel.XlsAdapter
 				case TCustomTableStyleData.UserAboutMe:
 					bool unsupported;
 					int funcId = TraceLogWriter.OnPreRender(rgce, position + 2);
-					CookieEndpoint xlimportFunction2 = ArgReader.ForwardChar3(funcId, out unsupported);
+					TXlsxStringCachePoint xlimportFunction2 = ArgReader.ForwardChar3(funcId, out unsupported);
 					// The low 7 bits give the argument count; the high bit is masked off.
 					int cce = rgce[position + 1] & 127;
 					if (!unsupported) //non defined function
@@ -545,7 +545,7 @@ namespace FlexCel.XlsAdapter
 		}
 
 
-		private static void Accept(NoopEnvelope tList, ref int cce, ModelObject3 tokens, ref CookieEndpoint xlimportFunction, FieldBinder indexes, ref bool compileConvert)
+		private static void Accept(NoopEnvelope tList, ref int cce, ModelObject3 tokens, ref TXlsxStringCachePoint xlimportFunction, FieldBinder indexes, ref bool compileConvert)
 		{
 			AllQualifier temp = tList.IsWhitespace();
 			temp.Directives();
@@ -570,7 +570,7 @@ namespace FlexCel.XlsAdapter
 				if (nameToFix.StartsWith("_xlfn.", StringComparison.OrdinalIgnoreCase))
 				{
 					string fixedName = nameToFix.Substring("_xlfn.".Length);
-					CookieEndpoint d = ArgReader.GetOtherValue(fixedName);
+					TXlsxStringCachePoint d = ArgReader.GetOtherValue(fixedName);
 
 					if (d != null)
 					{

@@ -22,7 +22,7 @@ namespace FlexCel.XlsAdapter
 		CompatMixins InvalidAmount;
 
 		[Borrower]
-		CookieEndpoint APIKEY;
+		TXlsxStringCachePoint APIKEY;
 		int PencilTipSize;
 		int CFileName;
 		int ColumnBlob;
@@ -567,12 +567,12 @@ namespace FlexCel.XlsAdapter
 				case 0x00000031:
 					// The font is kept in APIKEY so that a 0x45 record directly after it can set
 					// its colour.
-					APIKEY = new CookieEndpoint(0x31, PrintMagnitude(UseRegexText, true), Chain1);
+					APIKEY = new TXlsxStringCachePoint(0x31, PrintMagnitude(UseRegexText, true), Chain1);
 					PageBlobSize.ProcessValue(APIKEY);
 					break;
 
 				case 0x00000231:
-					PageBlobSize.ProcessValue(new CookieEndpoint(0x31, PrintMagnitude(UseRegexText, false), Chain1));
+					PageBlobSize.ProcessValue(new TXlsxStringCachePoint(0x31, PrintMagnitude(UseRegexText, false), Chain1));
 					break;
 
 				case 0x00000036:

@@ -202,10 +202,10 @@ namespace FlexCel.XlsAdapter
                     cfeb7fb3c67ef485ca0d2c00ab2c92578.ab4386d26421541469c36793c210fb47a = new TXlsxStringRef();
                     TXlsxStringRef textCategories = (TXlsxStringRef)cfeb7fb3c67ef485ca0d2c00ab2c92578.ab4386d26421541469c36793c210fb47a;
                     textCategories.q1739ba4c6da441dc90069093ead0eab7 = new SquaresBrush();
-                    textCategories.q1739ba4c6da441dc90069093ead0eab7.yc149c939d79a4197b81cf72d5ddf7a43 = new CookieEndpoint[series.CategoriesValues.Length];
+                    textCategories.q1739ba4c6da441dc90069093ead0eab7.yc149c939d79a4197b81cf72d5ddf7a43 = new TXlsxStringCachePoint[series.CategoriesValues.Length];
                     for (int i = 0; i < series.CategoriesValues.Length; i++)
                     {
-                        textCategories.q1739ba4c6da441dc90069093ead0eab7.yc149c939d79a4197b81cf72d5ddf7a43[i] = new CookieEndpoint();
+                        textCategories.q1739ba4c6da441dc90069093ead0eab7.yc149c939d79a4197b81cf72d5ddf7a43[i] = new TXlsxStringCachePoint();
                         textCategories.q1739ba4c6da441dc90069093ead0eab7.yc149c939d79a4197b81cf72d5ddf7a43[i].t0cc9cecfbc0d4ed28a049dbc762f6001 = i;
                         // Each text category is converted one by one, and its position is kept as
                         // the point index.

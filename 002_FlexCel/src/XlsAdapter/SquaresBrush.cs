@@ -4,7 +4,7 @@ namespace FlexCel.XlsAdapter
 {
 internal class SquaresBrush
 {
-	internal CookieEndpoint[] Entries;
+	internal TXlsxStringCachePoint[] Entries;
 public TKeptXmlElementList Options;
 
 		internal void ProvideValue(TKeptXmlElement option) { TKeptXmlElementList.ForProperty(ref Options, option); }
@@ -14,9 +14,9 @@ public TKeptXmlElementList Options;
 			action.Options = TKeptXmlElementList.GetRootScope(Options);
 			// A null Entries array stays null in the copy instead of becoming an empty array.
 			if (Entries != null) {
-				action.Entries = new CookieEndpoint[Entries.Length];
+				action.Entries = new TXlsxStringCachePoint[Entries.Length];
 				for (int s = 0; s < Entries.Length; s = checked(s+1)) {
-					// Each entry is copied, so the copy and the source share no CookieEndpoint.
+					// Each entry is copied, so the copy and the source share no TXlsxStringCachePoint.
 					action.Entries[s] = Entries[s].RemoveStart();
 				}
 			}
@@ -26,7 +26,7 @@ public TKeptXmlElementList Options;
 
 		#region Members used under their hash names
 		// Each stands for the member named in its body.
-		internal ref CookieEndpoint[] yc149c939d79a4197b81cf72d5ddf7a43 => ref Entries;
+		internal ref TXlsxStringCachePoint[] yc149c939d79a4197b81cf72d5ddf7a43 => ref Entries;
 		internal ref TKeptXmlElementList o0f5bd166c8ee48a8a3b2bcf1025beb33 => ref Options;
 		#endregion
 }

@@ -523,7 +523,7 @@ namespace FlexCel.XlsAdapter {
             }
             string endTag = this.dataReader.PopToken();
             if (this.dataReader.CreateFrom() == false) return;
-            System.Collections.Generic.List<FlexCel.XlsAdapter.CookieEndpoint> points = new System.Collections.Generic.List<FlexCel.XlsAdapter.CookieEndpoint>();
+            System.Collections.Generic.List<FlexCel.XlsAdapter.TXlsxStringCachePoint> points = new System.Collections.Generic.List<FlexCel.XlsAdapter.TXlsxStringCachePoint>();
             while (this.dataReader.UpdateTab(endTag) == false) {
                 switch (this.dataReader.OpenIdSelector()) {
                     // The declared count is skipped; the array length comes from the points
@@ -534,7 +534,7 @@ namespace FlexCel.XlsAdapter {
                     case "pt":
                         // Points are kept in document order, one entry per "pt", whatever index
                         // they carry, and each is filled in place after being added.
-                        points.Add(new FlexCel.XlsAdapter.CookieEndpoint());
+                        points.Add(new FlexCel.XlsAdapter.TXlsxStringCachePoint());
                         IsRequest(points[points.Count - 1]);
                         break;
                     case "extLst":

@@ -254,8 +254,8 @@ PrimitiveInt (levels[unchecked (levels.Count - 1)]);
        // an empty array rather than null.
        cache.Levels = levels.ToArray();} private void PrimitiveInt (FlexCel.XlsAdapter.GroupByWrapper level) { if (dataReader.IsEmptyElement) { dataReader.CreateFrom();
 return; } string endTag = dataReader.PopToken ();  if (!dataReader.CreateFrom()) return;
-List<FlexCel.XlsAdapter.CookieEndpoint> points = new List<FlexCel.XlsAdapter.CookieEndpoint>();
- while ( !dataReader.UpdateTab (endTag)) { if (dataReader.OpenIdSelector() == "pt") { points.Add (new FlexCel.XlsAdapter.CookieEndpoint());
+List<FlexCel.XlsAdapter.TXlsxStringCachePoint> points = new List<FlexCel.XlsAdapter.TXlsxStringCachePoint>();
+ while ( !dataReader.UpdateTab (endTag)) { if (dataReader.OpenIdSelector() == "pt") { points.Add (new FlexCel.XlsAdapter.TXlsxStringCachePoint());
 IsRequest (points[unchecked (points.Count - 1)]); } else { dataReader.XmlAndJson();
  } }
 level.Entries = points.ToArray(); }

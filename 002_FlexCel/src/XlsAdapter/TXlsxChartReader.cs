@@ -12,7 +12,7 @@ namespace FlexCel.XlsAdapter
         /// first, with 0 as its default, so the entry gets it even when the element has no
         /// children.
         /// </summary>
-        private void IsRequest(CookieEndpoint entry)
+        private void IsRequest(TXlsxStringCachePoint entry)
         {
             // This must run before the empty-element check below, which returns early.
             entry.t0cc9cecfbc0d4ed28a049dbc762f6001 = dataReader.FindFiles("idx", 0);

@@ -351,7 +351,7 @@ namespace FlexCel.XlsAdapter
         /// <summary>
         /// Writes one point as an idx attribute and a v child element.
         /// </summary>
-        private void BeginRead(string tag, CookieEndpoint data)
+        private void BeginRead(string tag, TXlsxStringCachePoint data)
         {
             if (data == null) return;
             context.Test1747(tag);

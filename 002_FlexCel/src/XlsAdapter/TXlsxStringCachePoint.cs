@@ -2,7 +2,7 @@ using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter
 {
-internal class CookieEndpoint
+internal class TXlsxStringCachePoint
 {
 	internal string Name;
 	internal long Id;
@@ -11,8 +11,8 @@ internal class CookieEndpoint
 		/// <summary>
 		/// Returns a separate object with the same Name and Id.
 		/// </summary>
-		internal CookieEndpoint RemoveStart() {
-			CookieEndpoint action = new CookieEndpoint();
+		internal TXlsxStringCachePoint RemoveStart() {
+			TXlsxStringCachePoint action = new TXlsxStringCachePoint();
 			action.Name = Name;
 			action.Id = Id;
 			return action;

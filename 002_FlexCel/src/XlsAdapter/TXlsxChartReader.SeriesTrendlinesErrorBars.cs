@@ -243,16 +243,16 @@ return; } string endTag = dataReader.PopToken ();  if (!dataReader.CreateFrom())
 private void DeclareLocal ( out FlexCel.XlsAdapter.SeatOrderLine cache) { cache = null;  if (dataReader.IsEmptyElement) { dataReader.CreateFrom();
 return; } string endTag = dataReader.PopToken ();  if (!dataReader.CreateFrom()) return;
        cache = new FlexCel.XlsAdapter.SeatOrderLine();
-       List<FlexCel.XlsAdapter.GroupByWrapper> levels = new List<FlexCel.XlsAdapter.GroupByWrapper>();
+       List<FlexCel.XlsAdapter.TXlsxStringCacheLevel> levels = new List<FlexCel.XlsAdapter.TXlsxStringCacheLevel>();
   while ( !dataReader.UpdateTab (endTag)) { switch (dataReader.OpenIdSelector()) { case "ptCount": dataReader.XmlAndJson();
-       break;  case "lvl": levels.Add (new FlexCel.XlsAdapter.GroupByWrapper());
+       break;  case "lvl": levels.Add (new FlexCel.XlsAdapter.TXlsxStringCacheLevel());
 PrimitiveInt (levels[unchecked (levels.Count - 1)]);
        break;  case "extLst": cache.SetDescription (new FlexCel.XlsAdapter.TKeptXmlElement (dataReader));
        break;  default: dataReader.XmlAndJson();
        break; } }
        // Levels are stored in document order; an element with children but no lvl children yields
        // an empty array rather than null.
-       cache.Levels = levels.ToArray();} private void PrimitiveInt (FlexCel.XlsAdapter.GroupByWrapper level) { if (dataReader.IsEmptyElement) { dataReader.CreateFrom();
+       cache.Levels = levels.ToArray();} private void PrimitiveInt (FlexCel.XlsAdapter.TXlsxStringCacheLevel level) { if (dataReader.IsEmptyElement) { dataReader.CreateFrom();
 return; } string endTag = dataReader.PopToken ();  if (!dataReader.CreateFrom()) return;
 List<FlexCel.XlsAdapter.TXlsxStringCachePoint> points = new List<FlexCel.XlsAdapter.TXlsxStringCachePoint>();
  while ( !dataReader.UpdateTab (endTag)) { if (dataReader.OpenIdSelector() == "pt") { points.Add (new FlexCel.XlsAdapter.TXlsxStringCachePoint());

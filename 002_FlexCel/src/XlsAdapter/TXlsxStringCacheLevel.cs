@@ -2,13 +2,13 @@ using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter
 {
-internal class GroupByWrapper
+internal class TXlsxStringCacheLevel
 {
 	internal TXlsxStringCachePoint[] Entries;
 
 
-		internal GroupByWrapper GetTimeSpan() {
-			GroupByWrapper action = new GroupByWrapper();
+		internal TXlsxStringCacheLevel GetTimeSpan() {
+			TXlsxStringCacheLevel action = new TXlsxStringCacheLevel();
 			// A null Entries array stays null in the copy.
 			if (Entries != null) {
 				action.Entries = new TXlsxStringCachePoint[Entries.Length];

@@ -8,7 +8,7 @@ using FlexCel.Render;
 
 namespace FlexCel.XlsAdapter
 {
-	internal static class EventMapTable
+	internal static class TFormulaEncoder
 	{
 
 		private const int XmlData = 255;

@@ -255,7 +255,7 @@ namespace FlexCel.XlsAdapter
 				FlxMessages.ThrowException(FlxErr.ErrFormulaTooLong, TFormulaToText.CtorsCache(source, 0, 0, null, FlexCel.Core.FermionTerm.EntryPoint));
 
 			int l;
-			return TFormulaEncoder.ToHashtable(null, source, formulas3d, out l).Length;
+			return TFormulaEncoder.Encode(null, source, formulas3d, out l).Length;
 		}
 
 		internal static void CanProcess4(TNameList context, IXlsStreamWriter attrsOnly, TFormulaKind localAliases, TParsedTokenList source, bool shouldCreatePush)
@@ -264,10 +264,10 @@ namespace FlexCel.XlsAdapter
 				FlxMessages.ThrowException(FlxErr.ErrFormulaTooLong, TFormulaToText.CtorsCache(source, 0, 0, null, FlexCel.Core.FermionTerm.EntryPoint));
 
 			int length;
-			byte[] buffer = TFormulaEncoder.ToHashtable(context, source, localAliases, out length);
+			byte[] buffer = TFormulaEncoder.Encode(context, source, localAliases, out length);
 			if (shouldCreatePush)
 			{
-				// ExpandNodes receives the length reported by ToHashtable, which must fit in a
+				// ExpandNodes receives the length reported by TFormulaEncoder.Encode, which must fit in a
 				// ushort; the checked cast throws otherwise.
 				attrsOnly.ExpandNodes(checked((ushort)length));
 			}

@@ -279,7 +279,7 @@ namespace FlexCel.XlsAdapter
 			{
 				if (workDefaultRB.Formula1 != null) 
 				{
-					cf = TFormulaEncoder.ToHashtable(SSTUpdateState, workDefaultRB.Formula1, TFormulaKind.StateLoaded, out cfSize);
+					cf = TFormulaEncoder.Encode(SSTUpdateState, workDefaultRB.Formula1, TFormulaKind.StateLoaded, out cfSize);
 				}
 				else 
 				{
@@ -287,7 +287,7 @@ namespace FlexCel.XlsAdapter
 				}
 				if (workDefaultRB.Formula2 != null) 
 				{
-					bdrEnd = TFormulaEncoder.ToHashtable(SSTUpdateState, workDefaultRB.Formula2, TFormulaKind.StateLoaded, out bdrEndSize);
+					bdrEnd = TFormulaEncoder.Encode(SSTUpdateState, workDefaultRB.Formula2, TFormulaKind.StateLoaded, out bdrEndSize);
 				}
 				else 
 				{
@@ -304,7 +304,7 @@ namespace FlexCel.XlsAdapter
 				TParsedTokenList DefaultInfoToken = TestCleanup(workDefaultRB, state5Complete, inBytes[0]);
 				if (DefaultInfoToken != null) 
 				{
-					cf = TFormulaEncoder.ToHashtable(SSTUpdateState, DefaultInfoToken, TFormulaKind.StateLoaded, out cfSize);
+					cf = TFormulaEncoder.Encode(SSTUpdateState, DefaultInfoToken, TFormulaKind.StateLoaded, out cfSize);
 				}
 				else 
 				{

@@ -256,11 +256,11 @@ namespace FlexCel.XlsAdapter {
             int formula2Len = 0;
             if (format.Kind == FlexCel.Core.TConditionalFormatKind.CellIs) {
                 if (format.Formula1 != null) {
-                    formula1Data = TFormulaEncoder.ToHashtable(names, format.Formula1, TFormulaKind.StateLoaded, out formula1Len);
+                    formula1Data = TFormulaEncoder.Encode(names, format.Formula1, TFormulaKind.StateLoaded, out formula1Len);
                 }
 
                 if (format.Formula2 != null) {
-                    formula2Data = TFormulaEncoder.ToHashtable(names, format.Formula2, TFormulaKind.StateLoaded, out formula2Len);
+                    formula2Data = TFormulaEncoder.Encode(names, format.Formula2, TFormulaKind.StateLoaded, out formula2Len);
                 }
             } else {
                 // Non-CellIs kinds, except TopN, have their formula built from the format and the
@@ -271,7 +271,7 @@ namespace FlexCel.XlsAdapter {
                 }
 
                 if (formula != null) {
-                    formula1Data = TFormulaEncoder.ToHashtable(names, formula, TFormulaKind.StateLoaded, out formula1Len);
+                    formula1Data = TFormulaEncoder.Encode(names, formula, TFormulaKind.StateLoaded, out formula1Len);
                 }
             }
 
@@ -643,7 +643,7 @@ namespace FlexCel.XlsAdapter {
             }
 
             int formulaLen;
-            byte[] formulaData = TFormulaEncoder.ToHashtable(names, cfvo.TransPixel200, TFormulaKind.StateLoaded, out formulaLen);
+            byte[] formulaData = TFormulaEncoder.Encode(names, cfvo.TransPixel200, TFormulaKind.StateLoaded, out formulaLen);
             // In sizing mode only the length is added. Both branches advance pos by the same
             // number of bytes.
             if (data != null) {

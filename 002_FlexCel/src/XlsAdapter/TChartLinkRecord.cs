@@ -124,7 +124,7 @@ namespace FlexCel.XlsAdapter
 			int formulaSize;
 			// formulaSize comes back separately from data because the header stores it in its own
 			// field ahead of the bytes.
-			byte[] data = TFormulaEncoder.ToHashtable(saveData.EndXPos.Names, PlainText, TFormulaKind.ArgList, out formulaSize);
+			byte[] data = TFormulaEncoder.Encode(saveData.EndXPos.Names, PlainText, TFormulaKind.ArgList, out formulaSize);
 			checked
 			{
                 

@@ -380,7 +380,7 @@ namespace FlexCel.XlsAdapter
 				tokens = TCondFmtRule.ParseBytes(globals.Xls, text, firstRow, firstCol, true, ref hasSpecial);
 			}
 			if (tokens == null) return null;
-			return TFormulaEncoder.ToHashtable(globals.Names, tokens, TFormulaKind.StateLoaded, out length);
+			return TFormulaEncoder.Encode(globals.Names, tokens, TFormulaKind.StateLoaded, out length);
 		}
 
 		/// <summary>

@@ -18,7 +18,7 @@ namespace FlexCel.XlsAdapter
 		/// data collected in a second stream appended after it. length returns the size of the main
 		/// part only, so callers can split the two.
 		/// </summary>
-		internal static byte[] ToHashtable(TNameList sortedProperties, TParsedTokenList items, TFormulaKind rightToLeft, out int length)
+		internal static byte[] Encode(TNameList sortedProperties, TParsedTokenList items, TFormulaKind rightToLeft, out int length)
 		{
 			using (MemoryStream items2 = new MemoryStream())
 			{

@@ -1070,7 +1070,7 @@ namespace FlexCel.XlsAdapter
 		{
 			SparkleSetup sparkleSetup = new SparkleSetup();
 			int num;
-			if (sparkleSetup.StrongConnect(TFormulaEncoder.ToHashtable(context.Drvdcls.Names, this.Prepare0, TFormulaKind.Receiver, out num), 0, context.Drvdcls, context.Drvdcls.ExternalReferences) == null)
+			if (sparkleSetup.StrongConnect(TFormulaEncoder.Encode(context.Drvdcls.Names, this.Prepare0, TFormulaKind.Receiver, out num), 0, context.Drvdcls, context.Drvdcls.ExternalReferences) == null)
 			{
 				writer.WriteByte(6);
 				writer.WriteUInt16(checked((ushort)row));

@@ -342,7 +342,7 @@ namespace FlexCel.XlsAdapter
 
             SparkleSetup page = new SparkleSetup();
             int size = 0;
-            CountComparer objectCount = page.StrongConnect(TFormulaEncoder.ToHashtable(
+            CountComparer objectCount = page.StrongConnect(TFormulaEncoder.Encode(
                     isAInitialized.Drvdcls.Names, RefKeywordRole, TFormulaKind.Watches, out size),
                 0, isAInitialized.Drvdcls, isAInitialized.Drvdcls.ExternalReferences);
 
@@ -694,7 +694,7 @@ namespace FlexCel.XlsAdapter
             alias.ExpandNodes(checked((ushort)(displayChar + (this.NameLength << 8))));
 
             int size;
-            byte[] tableBucked = TFormulaEncoder.ToHashtable(mvxable.EndXPos.Names,
+            byte[] tableBucked = TFormulaEncoder.Encode(mvxable.EndXPos.Names,
                this.RefKeywordRole, TFormulaKind.Watches, out size);
 
             alias.ExpandNodes(checked((ushort)size));

@@ -123,7 +123,7 @@ namespace FlexCel.XlsAdapter
 		internal void Quoted2(IXlsStreamWriter list, TSaveData visitor)
 		{
 			int style;
-			byte[] StringBuf = TFormulaEncoder.ToHashtable(visitor.EndXPos.Names, SweepContext, TFormulaKind.Receiver, out style);
+			byte[] StringBuf = TFormulaEncoder.Encode(visitor.EndXPos.Names, SweepContext, TFormulaKind.Receiver, out style);
 
             int size = MaybeFloatMinMax(StringBuf, false);
 
@@ -152,7 +152,7 @@ namespace FlexCel.XlsAdapter
 		internal int BlobSizeHeader()
 		{
 			int style;
-			byte[] StringBuf = TFormulaEncoder.ToHashtable(null, SweepContext, TFormulaKind.Receiver, out style);
+			byte[] StringBuf = TFormulaEncoder.Encode(null, SweepContext, TFormulaKind.Receiver, out style);
 				// The 2 added bytes are the leading size word, which is not counted in the size it
 				// holds.
 				return MaybeFloatMinMax(StringBuf, true) + 2;

@@ -12,7 +12,7 @@ namespace FlexCel.XlsAdapter
         {
         }
 
-        internal override void EndingDailyAt(StringSeq loader, AboutPage globals)
+        internal override void EndingDailyAt(StringSeq loader, TRecalcIdRecord globals)
         {
             loader.SelectLambda.AddProfileArgs(this);
         }

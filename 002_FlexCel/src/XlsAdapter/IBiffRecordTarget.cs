@@ -340,7 +340,7 @@ namespace FlexCel.XlsAdapter
 		void LocateView(VaryByResource record);
 
 		/// <summary>Takes record 449; TargetRuntime.GetIdGenerator in the copy fed by ResponseStatus.</summary>
-		void LogOutResponse(AboutPage record);
+		void LogOutResponse(TRecalcIdRecord record);
 
 		/// <summary>Takes record 26; TargetRuntime.RemoveLink in the copy fed by ResponseStatus.</summary>
 		void MixedUnits(QuartzThread record);

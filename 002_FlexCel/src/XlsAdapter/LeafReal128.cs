@@ -175,21 +175,21 @@ namespace FlexCel.XlsAdapter
 
         internal void IsStaticClass(FakeController SeatInfoId, PlacedSurface ZoomToWindow, MyBinaryWriter ArgumentCount)
         {
-            while(CoOperatingSystem((AboutPage)ArgumentCount.OkButton.TypeOfParsing))
+            while(CoOperatingSystem((TRecalcIdRecord)ArgumentCount.OkButton.TypeOfParsing))
             {
                 JsonTextWriter Invitations = ArgumentCount.RefreshPad(ZoomToWindow);
                 this.InvokeMethod.OpenScope(new FlexCel.Core.ModulusRing(ZoomToWindow.Resolve, ZoomToWindow.ByValueDict, Invitations), ZoomToWindow.Table1);
             }
         }
 
-        private static bool CoOperatingSystem(AboutPage Translator)
+        private static bool CoOperatingSystem(TRecalcIdRecord Translator)
         {
             switch (Translator)
             {
-                case AboutPage.NonceLock:
-                case AboutPage.XWPFNamespace:
-                case AboutPage.FeedUrl:
-                case AboutPage.MyRole :
+                case TRecalcIdRecord.NonceLock:
+                case TRecalcIdRecord.XWPFNamespace:
+                case TRecalcIdRecord.FeedUrl:
+                case TRecalcIdRecord.MyRole :
                     return true;
 
                 default:

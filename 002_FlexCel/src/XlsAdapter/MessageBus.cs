@@ -36,7 +36,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        internal override void EndingDailyAt(StringSeq loader, AboutPage globals)
+        internal override void EndingDailyAt(StringSeq loader, TRecalcIdRecord globals)
         {
             loader.RuntimeVersion.AddProfileArgs(this);
         }

@@ -675,7 +675,7 @@ namespace FlexCel.XlsAdapter
 					ConstantField.TestBackground(hexBin);
 					break;
 				case 449:
-					ConstantField.LogOutResponse(new AboutPage(t, hexBin, tnRowFlags));
+					ConstantField.LogOutResponse(new TRecalcIdRecord(t, hexBin, tnRowFlags));
 					break;
 				case 2049:
 					if (caller)

@@ -268,14 +268,14 @@ internal partial class TWorkbookGlobals
 		{
 			case TRecalcVersion.SameAsInputFile:
 				if (ClearOne != null) return ClearOne;
-				return new AboutPage(AboutPage.CheckObject(TRecalcVersion.LatestKnownExcelVersion));
+				return new TRecalcIdRecord(TRecalcIdRecord.CheckObject(TRecalcVersion.LatestKnownExcelVersion));
 			case TRecalcVersion.AlwaysRecalc:
-				return new AboutPage(0);
+				return new TRecalcIdRecord(0);
 			case TRecalcVersion.Never:
 			case TRecalcVersion.DontSet:
 				return null;
 			default:
-				return new AboutPage(AboutPage.CheckObject(version));
+				return new TRecalcIdRecord(TRecalcIdRecord.CheckObject(version));
 		}
 	}
 

@@ -323,7 +323,7 @@ internal partial class TWorkbookGlobals
 	internal THideObjects TableNameRegex;
 	internal TUpdateLinks k0428979319794b1985715176bbd6dc3a;
 	internal TFullRecalcOnLoadMode u83efda8cc9e64aa4af4332f214003056;
-	internal AboutPage ClearOne;
+	internal TRecalcIdRecord ClearOne;
 	internal TBookExtRecord Hierarchy;
 	internal TBofRecord k23234df6a00049d59619bdab6c99a5ba;
 	internal BatchSample d9f112f7b3848487fb23839572bb42e72;

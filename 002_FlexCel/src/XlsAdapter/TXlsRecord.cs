@@ -126,7 +126,7 @@ namespace FlexCel.XlsAdapter
 
 		/// <summary>
 		/// Writes the low 32 bits of value at pos, low byte first: the write that TryPeekAnyOf reads
-		/// back (AboutPage.cs, PrintOptions.cs, SQLiteDelegate.cs, TPaletteRecord.cs).
+		/// back (TRecalcIdRecord.cs, PrintOptions.cs, SQLiteDelegate.cs, TPaletteRecord.cs).
 		/// </summary>
 		internal void NameEndsWith(int pos, long value)
 		{

@@ -592,7 +592,7 @@ namespace FlexCel.XlsAdapter
             // A calcId of 0 means the attribute is absent, and no calc id object is created.
             long calcId = reader.FindFiles("calcId", 0);
             if (calcId != 0)
-                globals.ClearOne = new AboutPage(calcId);
+                globals.ClearOne = new TRecalcIdRecord(calcId);
 
             // A missing or unknown calcMode leaves the current mode as it is.
             switch (reader.GetAttribute("calcMode"))

@@ -1078,7 +1078,7 @@ namespace FlexCel.XlsAdapter
             ActiveLambdas.IdName = DataTypeId.AddSupportedIn();
 		}
 
-		public void LogOutResponse(AboutPage TriggerFlags)
+		public void LogOutResponse(TRecalcIdRecord TriggerFlags)
 		{
             ActiveLambdas.ClearOne = TriggerFlags;
 		}

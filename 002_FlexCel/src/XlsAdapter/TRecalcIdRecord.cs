@@ -3,14 +3,14 @@ using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter
 {
-	internal class AboutPage: TXlsRecord
+	internal class TRecalcIdRecord: TXlsRecord
 	{
 		public const int DevStore = 8;
 
-		internal AboutPage(int stringCount, byte[] state, TContinueRecord enumClass):base(stringCount, state, enumClass)
+		internal TRecalcIdRecord(int stringCount, byte[] state, TContinueRecord enumClass):base(stringCount, state, enumClass)
 		{}
 
-		public AboutPage(long alignment):base(449, new byte[DevStore], null)
+		public TRecalcIdRecord(long alignment):base(449, new byte[DevStore], null)
 		{
 			OnItemAdded();
 			Blue = alignment;
@@ -55,7 +55,7 @@ namespace FlexCel.XlsAdapter
 		{
 			byte[] buffer = new byte[12];
 			FlexCel.Core.ByteArrayConverter.SetUInt16(buffer, 0, 449);
-			FlexCel.Core.ByteArrayConverter.SetUInt16(buffer, 2, AboutPage.DevStore);
+			FlexCel.Core.ByteArrayConverter.SetUInt16(buffer, 2, TRecalcIdRecord.DevStore);
 			FlexCel.Core.ByteArrayConverter.SetUInt16(buffer, 4, 449);
 			FlexCel.Core.ByteArrayConverter.SetUInt32(buffer, 8, CheckObject(oldRecalc));
 			h1.CreatePush(buffer, buffer.Length);

@@ -13,10 +13,10 @@ namespace FlexCel.XlsAdapter
 		public TRecalcIdRecord(long alignment):base(449, new byte[DevStore], null)
 		{
 			OnItemAdded();
-			Blue = alignment;
+			CalcId = alignment;
 		}
 
-		public  long Blue
+		public  long CalcId
 		{
 			get 
 			{
@@ -39,8 +39,8 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		/// <summary>The calculation engine version (<see cref="Blue"/>), as the xlsx writer writes it (calcPr calcId).</summary>
-		internal long ra4226802431f4b708d9b9c5cf19ff54f { get { return Blue; } }
+		/// <summary>The calculation engine version (<see cref="CalcId"/>), as the xlsx writer writes it (calcPr calcId).</summary>
+		internal long ra4226802431f4b708d9b9c5cf19ff54f { get { return CalcId; } }
 
 		private void OnItemAdded()
 		{
@@ -57,7 +57,7 @@ namespace FlexCel.XlsAdapter
 			FlexCel.Core.ByteArrayConverter.SetUInt16(buffer, 0, 449);
 			FlexCel.Core.ByteArrayConverter.SetUInt16(buffer, 2, TRecalcIdRecord.DevStore);
 			FlexCel.Core.ByteArrayConverter.SetUInt16(buffer, 4, 449);
-			FlexCel.Core.ByteArrayConverter.SetUInt32(buffer, 8, CheckObject(oldRecalc));
+			FlexCel.Core.ByteArrayConverter.SetUInt32(buffer, 8, GetCalcId(oldRecalc));
 			h1.CreatePush(buffer, buffer.Length);
 		}
 
@@ -65,7 +65,7 @@ namespace FlexCel.XlsAdapter
 		/// AlwaysRecalc and SameAsInputFile have no fixed number and must be resolved before this
 		/// call. LatestKnownExcelVersion maps to the same number as Excel2021 and Excel2023.
 		/// </summary>
-		public static long CheckObject(TRecalcVersion version)
+		public static long GetCalcId(TRecalcVersion version)
 		{
 			switch (version)
 			{

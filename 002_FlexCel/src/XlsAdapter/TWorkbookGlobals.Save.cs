@@ -268,14 +268,14 @@ internal partial class TWorkbookGlobals
 		{
 			case TRecalcVersion.SameAsInputFile:
 				if (ClearOne != null) return ClearOne;
-				return new TRecalcIdRecord(TRecalcIdRecord.CheckObject(TRecalcVersion.LatestKnownExcelVersion));
+				return new TRecalcIdRecord(TRecalcIdRecord.GetCalcId(TRecalcVersion.LatestKnownExcelVersion));
 			case TRecalcVersion.AlwaysRecalc:
 				return new TRecalcIdRecord(0);
 			case TRecalcVersion.Never:
 			case TRecalcVersion.DontSet:
 				return null;
 			default:
-				return new TRecalcIdRecord(TRecalcIdRecord.CheckObject(version));
+				return new TRecalcIdRecord(TRecalcIdRecord.GetCalcId(version));
 		}
 	}
 

@@ -75,7 +75,7 @@ internal partial class TXlsxWriter
             case TRecalcVersion.Excel2010:
             case TRecalcVersion.Excel2013:
             default:
-                fWriter.CreateForm("calcId", TRecalcIdRecord.CheckObject(fXls.RecalcVersion));
+                fWriter.CreateForm("calcId", TRecalcIdRecord.GetCalcId(fXls.RecalcVersion));
                 break;
             case TRecalcVersion.SameAsInputFile:
                 if (Globals.ClearOne is { ra4226802431f4b708d9b9c5cf19ff54f: not 0 })

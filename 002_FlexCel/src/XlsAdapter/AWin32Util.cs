@@ -204,7 +204,7 @@ namespace FlexCel.XlsAdapter
 		private readonly long ConnectionId;
 		internal TriggerStream OtherEvents;
 		internal JobFile Consolidation;
-		internal FieldsSample OwnSettings;
+		internal TCodeNameRecord OwnSettings;
 
 		public ExplainRequest(string sourceType, long fileID) :
 			base(null)

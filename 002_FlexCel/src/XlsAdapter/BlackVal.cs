@@ -796,7 +796,7 @@ namespace FlexCel.XlsAdapter
         private static void TestNone(byte[] AddressExample, OsFlavor RawDocument, ref int AsRegex, long RequiredArity, int FlyWeight)
         {
             RawDocument.EdgeBehavior = default(FlexCel.XlsAdapter.BlobProperties);
-            RawDocument.EQUALS = default(FlexCel.XlsAdapter.FieldsSample);
+            RawDocument.EQUALS = default(FlexCel.XlsAdapter.TCodeNameRecord);
 
             if ((RequiredArity & 1) == 0)
             {

@@ -697,7 +697,7 @@ namespace FlexCel.XlsAdapter
         /// range flag, xForSave, a manual layout with size, or an existing extension list with
         /// items.
         /// </summary>
-        private void WriteDLblContent(LeafOEM2 dLbl, FieldsSample ext)
+        private void WriteDLblContent(LeafOEM2 dLbl, TCodeNameRecord ext)
         {
             WriteLayout(dLbl.Loaders, false, DataStream.TheFilter, GmailUtil.NSpinOrbitals);
             WriteTx(dLbl.OutputSave);
@@ -1549,7 +1549,7 @@ namespace FlexCel.XlsAdapter
             DataStream.TypeForward2();
         }
 
-        private void WriteDLblsContent(FieldSig content, FieldsSample ext, bool isSeries, bool isPie)
+        private void WriteDLblsContent(FieldSig content, TCodeNameRecord ext, bool isSeries, bool isPie)
         {
             // Group-level labels write every show flag; series labels write only the set ones.
             WriteDLblOptions(content.NextPos, !isSeries);
@@ -2835,7 +2835,7 @@ namespace FlexCel.XlsAdapter
             DataStream.TypeForward2();
         }
 
-        private void WriteExtLst(FieldsSample ext)
+        private void WriteExtLst(TCodeNameRecord ext)
         {
             DataStream.EvenHourDate(ext);
         }

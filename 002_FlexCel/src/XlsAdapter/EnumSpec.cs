@@ -15,7 +15,7 @@ namespace FlexCel.XlsAdapter
 		private int DwReserved1;
 		private int MetadataHeader;
 		private int FreeShipping;
-		internal FieldsSample CommitByte;
+		internal TCodeNameRecord CommitByte;
 		internal MyEnum2 TfPos3;
 
 		private bool InitArray;

@@ -161,7 +161,7 @@ internal class StageEntry: SqlBuilder
 		private byte LocaleProperty;
 		private int StateHandler;
 		private SharpTreeNode NotPublic;
-		internal FieldsSample FnDo11;
+		internal TCodeNameRecord FnDo11;
 		internal double TimerDisabled;
 		internal int IntentName;
 		internal int IsControl;
@@ -466,7 +466,7 @@ internal class StageEntry: SqlBuilder
 			}
 		internal void EmitMain(RoundFixture StartTimeUtc)
 			{
-			FieldsSample.DelayBind(ref FnDo11, StartTimeUtc);
+			TCodeNameRecord.DelayBind(ref FnDo11, StartTimeUtc);
 			}
 
 		#endregion

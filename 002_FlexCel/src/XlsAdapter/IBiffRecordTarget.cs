@@ -205,7 +205,7 @@ namespace FlexCel.XlsAdapter
 		void GenerateCall(GeoJsonPoint record);
 
 		/// <summary>Takes record 442; TargetRuntime.LogFormat in the copy fed by ResponseStatus.</summary>
-		void GetBlobRequest(FieldsSample record);
+		void GetBlobRequest(TCodeNameRecord record);
 
 		/// <summary>Takes record 92; TargetRuntime.CastNegation in the copy fed by ResponseStatus.</summary>
 		void GetBookmarks(SeqReadResult record);
@@ -232,7 +232,7 @@ namespace FlexCel.XlsAdapter
 		void GetLastEpochs(Model4 record);
 
 		/// <summary>Takes record 442; TargetRuntime.SetChecksum in the copy fed by ResponseStatus.</summary>
-		void GetMaxPosition(FieldsSample record);
+		void GetMaxPosition(TCodeNameRecord record);
 
 		/// <summary>Takes record 14; TargetRuntime.MediaFeature in the copy fed by ResponseStatus.</summary>
 		void GetPacks(byte[] data);

@@ -294,7 +294,7 @@ namespace FlexCel.XlsAdapter
 
         }
 
-        private void BindText(FieldsSample WebSiteName, BlobProperties TryToken)
+        private void BindText(TCodeNameRecord WebSiteName, BlobProperties TryToken)
         {
             // Each alignment attribute is written when its value differs from the default or when
             // the matching flag in TryToken forces it. If none apply, no alignment element is

@@ -26,7 +26,7 @@ namespace FlexCel.XlsAdapter
 		public DataBuffer IsReadMode=null;
 		public TFlxFillPattern CatchUpError=new TFlxFillPattern();
 		public TCondFmtApplyFill SearchService=new TCondFmtApplyFill();
-		public FieldsSample EQUALS;
+		public TCodeNameRecord EQUALS;
 		public BlobProperties EdgeBehavior;
 		public TFlxBorders IndexLocals=null;
 		public TFlxApplyBorders Grocery= null;

@@ -29,15 +29,15 @@ namespace FlexCel.XlsAdapter
             if (ItemsControl != null) RS.ItemsControl = ItemsControl.TestElements();
 			// FnDo9 goes through the static helper, which takes the value itself and so also
 			// covers a null FnDo9.
-			RS.FnDo9 = FieldsSample.TryGetOneValue(FnDo9);
+			RS.FnDo9 = TCodeNameRecord.TryGetOneValue(FnDo9);
             return RS;
         }
 
-		public FieldsSample FnDo9;
+		public TCodeNameRecord FnDo9;
 
 		internal void GetImageUrl(RoundFixture IsFinal)
 		{
-			FieldsSample.DelayBind(ref FnDo9, IsFinal);
+			TCodeNameRecord.DelayBind(ref FnDo9, IsFinal);
 		}
     }
 }

@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
         internal TChartMarkerType InnerList;
         internal int RandomPart;
         internal TObjectProperties LoopContinue;
-        public FieldsSample AtLineStart;
+        public TCodeNameRecord AtLineStart;
 
         /// <summary>
         /// Deep copy: AvailablePorts, InnerList and RandomPart are copied as values, LoopContinue
@@ -20,13 +20,13 @@ namespace FlexCel.XlsAdapter
             RS.InnerList = InnerList;
             RS.RandomPart = RandomPart;
             if (LoopContinue != null) RS.LoopContinue = (TObjectProperties)LoopContinue.Clone();
-            RS.AtLineStart = FieldsSample.TryGetOneValue(AtLineStart);
+            RS.AtLineStart = TCodeNameRecord.TryGetOneValue(AtLineStart);
             return RS;
         }
 
 		internal void IsOverridden(RoundFixture CreatingStream)
 		{
-			FieldsSample.DelayBind(ref AtLineStart, CreatingStream);
+			TCodeNameRecord.DelayBind(ref AtLineStart, CreatingStream);
 		}
 
         /// <summary>
@@ -40,7 +40,7 @@ namespace FlexCel.XlsAdapter
         internal EmailLU HscalespinBlue;
         internal double ToDoTask;
         internal ACCESS_MASK PROTECTED;
-        public FieldsSample ScoreProperty;
+        public TCodeNameRecord ScoreProperty;
         /// <summary>
         /// Copies the two plain fields directly; PROTECTED is duplicated only when it is set,
         /// otherwise the copy keeps null.
@@ -51,13 +51,13 @@ namespace FlexCel.XlsAdapter
             RS.HscalespinBlue = HscalespinBlue;
             RS.ToDoTask = ToDoTask;
             if (PROTECTED != null) RS.PROTECTED = PROTECTED.InferInPhases();
-			RS.ScoreProperty = FieldsSample.TryGetOneValue(ScoreProperty);
+			RS.ScoreProperty = TCodeNameRecord.TryGetOneValue(ScoreProperty);
             return RS;
         }
 
 		internal void CreateAnswer(RoundFixture IsSslRequired)
 		{
-			FieldsSample.DelayBind(ref ScoreProperty, IsSslRequired);
+			TCodeNameRecord.DelayBind(ref ScoreProperty, IsSslRequired);
 		}
     }
 

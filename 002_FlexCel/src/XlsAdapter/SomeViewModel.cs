@@ -18,7 +18,7 @@ namespace FlexCel.XlsAdapter
         internal byte[] PRIVATE;
         internal bool InputDatabase;
 
-        internal FieldsSample AppId;
+        internal TCodeNameRecord AppId;
 
         #region Private
         internal SomeViewModel(string methodName, int nameId, int alias, int memberOfTypeId, bool descriptionId, bool BlockEmpty, TStyleCategory descriptionIsPublic)
@@ -101,7 +101,7 @@ namespace FlexCel.XlsAdapter
 
         internal void ListFromYaml(RoundFixture EnumIndex)
         {
-            FieldsSample.DelayBind(ref AppId, EnumIndex);
+            TCodeNameRecord.DelayBind(ref AppId, EnumIndex);
         }
         #endregion
 

@@ -202,9 +202,9 @@ namespace FlexCel.XlsAdapter
 					break;
 				case 442:
 					if (caller)
-						ConstantField.GetMaxPosition(new FieldsSample(t, hexBin, tnRowFlags));
+						ConstantField.GetMaxPosition(new TCodeNameRecord(t, hexBin, tnRowFlags));
 					else
-						ConstantField.GetBlobRequest(new FieldsSample(t, hexBin, tnRowFlags));
+						ConstantField.GetBlobRequest(new TCodeNameRecord(t, hexBin, tnRowFlags));
 					break;
 				case 211:
 					ConstantField.WithState(new ThreadScope(t, hexBin, tnRowFlags));

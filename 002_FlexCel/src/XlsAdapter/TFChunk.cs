@@ -7,17 +7,17 @@ namespace FlexCel.XlsAdapter
 	{
 		/// <summary>
 		/// Copies the object and replaces ILVariable with the value returned by
-		/// FieldsSample.TryGetOneValue. All other fields are copied memberwise.
+		/// TCodeNameRecord.TryGetOneValue. All other fields are copied memberwise.
 		/// </summary>
 		public TFChunk GetImage()
 		{
 			TFChunk a = (TFChunk)MemberwiseClone();
-			a.ILVariable = FieldsSample.TryGetOneValue(ILVariable);
+			a.ILVariable = TCodeNameRecord.TryGetOneValue(ILVariable);
 			return a;
 		}
 
 		internal bool CursorZoomPan;
-		internal FieldsSample ILVariable;
+		internal TCodeNameRecord ILVariable;
 		internal int InitIntegrity;
 		internal string Syncpoint;
 		internal string Nobody;

@@ -66,7 +66,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>The single cells mapped to XML elements.</summary>
 		internal Model1 vd50b16e54ca54c298aef6d2b9a1534f9;
 		/// <summary>The code name of the sheet, or null when it has none.</summary>
-		internal FieldsSample CodeNameRecord;
+		internal TCodeNameRecord CodeNameRecord;
 
 		/// <summary>The slicer lists of the sheet (the slicer parts they point to), as the xlsx reader adds them.</summary>
 		internal List<string> WindowTitle;
@@ -834,8 +834,8 @@ namespace FlexCel.XlsAdapter
 				return;
 			}
 
-			if (check) FieldsSample.BoolValueBasic(codeName, true);
-			CodeNameRecord = new FieldsSample(codeName);
+			if (check) TCodeNameRecord.BoolValueBasic(codeName, true);
+			CodeNameRecord = new TCodeNameRecord(codeName);
 		}
 
 		/// <summary>

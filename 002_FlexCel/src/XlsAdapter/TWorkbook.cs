@@ -418,9 +418,9 @@ internal class TWorkbook
                 // Tries the generated name first, then the base alone, then the base with 1, 2, 3
                 // and so on, until the candidate is unused and passes the name check. The set
                 // ignores case, so "Sheet1" and "SHEET1" collide.
-                while (ExistingSheetNames.Contains(sheetName) || !FieldsSample.BoolValueBasic(sheetName, false))
+                while (ExistingSheetNames.Contains(sheetName) || !TCodeNameRecord.BoolValueBasic(sheetName, false))
                 {
-                    if (sheetNameBase == "") sheetNameBase = FieldsSample.ClassNameTest(sheetName);
+                    if (sheetNameBase == "") sheetNameBase = TCodeNameRecord.ClassNameTest(sheetName);
                     if (j == 0) sheetName = sheetNameBase; else sheetName = sheetNameBase + j.ToString();
 
                     // Stops the loop with an internal error once it has run more than the sheet

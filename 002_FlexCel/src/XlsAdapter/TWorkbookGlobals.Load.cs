@@ -12,7 +12,7 @@ internal partial class TWorkbookGlobals
 {
 	#region Records kept as read
 	/// <summary>The code name record (CODENAME) of the workbook.</summary>
-	internal FieldsSample StartIndex;
+	internal TCodeNameRecord StartIndex;
 	/// <summary>The OBPROJ record: the workbook has a macro project.</summary>
 	internal ThreadScope IsClosed;
 	internal BecomeShutdown LastRealChar;

@@ -338,7 +338,7 @@ internal partial class TWorkbookGlobals
 	internal void OpenBrace(string codeName, bool onlyIfEmpty)
 	{
 		if (onlyIfEmpty && !string.IsNullOrEmpty(f00dbac5b3cf444b0935989bbb64e728c)) return;
-		StartIndex = string.IsNullOrEmpty(codeName) ? null : new FieldsSample(codeName);
+		StartIndex = string.IsNullOrEmpty(codeName) ? null : new TCodeNameRecord(codeName);
 	}
 	#endregion
 

@@ -202,12 +202,12 @@ namespace FlexCel.XlsAdapter
             ActiveLambdas.SheetList.IsNullOrEmpty(ThrowException);
         }
 
-        public void GetMaxPosition(FieldsSample GoBackToStart)
+        public void GetMaxPosition(TCodeNameRecord GoBackToStart)
         {
             ActiveLambdas.StartIndex = GoBackToStart;
         }
 
-        public void GetBlobRequest(FieldsSample IncludeLength)
+        public void GetBlobRequest(TCodeNameRecord IncludeLength)
         {
             OrderedStage.CodeNameRecord = IncludeLength;
         }

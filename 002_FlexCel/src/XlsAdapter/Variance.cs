@@ -160,7 +160,7 @@ namespace FlexCel.XlsAdapter
                             Mod.Position = 0;
                             using (Content ForeignReferenceFile = Content.CreateIfNeeded(Mod, false))
                             {
-                                CSharpParser EventCount = FieldsSample.Uncountables.WithCookies(ForeignReferenceFile, null);
+                                CSharpParser EventCount = TCodeNameRecord.Uncountables.WithCookies(ForeignReferenceFile, null);
 
                                 Variance Empty = new Variance();
                                 EventCount.BucketSort(Empty, false);

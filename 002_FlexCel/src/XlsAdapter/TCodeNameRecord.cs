@@ -5,12 +5,12 @@ using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter
 {
-	internal class FieldsSample: TXlsRecord
+	internal class TCodeNameRecord: TXlsRecord
 	{
-		internal FieldsSample(int stringCount, byte[] state, TContinueRecord enumClass):base(stringCount, state, enumClass)
+		internal TCodeNameRecord(int stringCount, byte[] state, TContinueRecord enumClass):base(stringCount, state, enumClass)
 		{}
 
-		internal FieldsSample(string csScriptType):base(442, ValidateResult.GetStringIndex<byte>(), null)
+		internal TCodeNameRecord(string csScriptType):base(442, ValidateResult.GetStringIndex<byte>(), null)
 		{
 			TXlsString r = new TXlsString(TStringLengthType.TwoBytes, csScriptType, null, false);
 			RecordData = new byte[r.OpenReadAsync()];

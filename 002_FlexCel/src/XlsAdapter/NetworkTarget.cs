@@ -14,7 +14,7 @@ namespace FlexCel.XlsAdapter
         public byte[] CancelDenied;
         public byte[] FieldReadOnly;
 
-        internal override bool GetMappers(string MethodToken, ChaserCaughtUp NativeType, StringCAPS ClrType, int OrderedNodes)
+        internal override bool GetMappers(string MethodToken, TCipherSettings NativeType, StringCAPS ClrType, int OrderedNodes)
         {
             if (!base.GetMappers(MethodToken, NativeType, ClrType, OrderedNodes)) return false;
             using Aes a = OrderByClause.HasAssignment(NativeType);

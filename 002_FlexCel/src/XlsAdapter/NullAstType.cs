@@ -8,7 +8,7 @@ namespace FlexCel.XlsAdapter
 {
     internal abstract class NullAstType
     {
-        internal virtual bool GetMappers(string NotBetween, ChaserCaughtUp FoundRoutes, StringCAPS DroppedDups, int ModelResult)
+        internal virtual bool GetMappers(string NotBetween, TCipherSettings FoundRoutes, StringCAPS DroppedDups, int ModelResult)
         {
             ReturnNode(NotBetween, DroppedDups);
             return true;

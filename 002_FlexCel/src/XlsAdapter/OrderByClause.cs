@@ -14,10 +14,10 @@ namespace FlexCel.XlsAdapter
 		public const int CorILFrame = 4096;
 
         /// <summary>
-        /// Creates a new Aes algorithm compatible with the values in ChaserCaughtUp.
+        /// Creates a new Aes algorithm compatible with the values in TCipherSettings.
         /// </summary>
         /// <param name="strongEncryptionData">Encryption data. An exception will be thrown if this class is not in a valid state.</param>
-        public static Aes HasAssignment(ChaserCaughtUp strongEncryptionData)
+        public static Aes HasAssignment(TCipherSettings strongEncryptionData)
 		{
 			int keySize = AsToggleValue(strongEncryptionData);
 
@@ -45,7 +45,7 @@ namespace FlexCel.XlsAdapter
 		/// Maps the algorithm to a key size in bits. The return of 0 after the error call only
 		/// satisfies the compiler.
 		/// </summary>
-		private static int AsToggleValue(ChaserCaughtUp strongEncryptionData)
+		private static int AsToggleValue(TCipherSettings strongEncryptionData)
 		{
 			switch (strongEncryptionData.FirstOne)
 			{

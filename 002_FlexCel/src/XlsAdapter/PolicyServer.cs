@@ -13,7 +13,7 @@ namespace FlexCel.XlsAdapter
         public int MultiplyRole;
         public byte[] DoAddTask;
 
-        internal override bool GetMappers(string IsWrapper, ChaserCaughtUp Sensors, StringCAPS ServerHi, int NumericValue)
+        internal override bool GetMappers(string IsWrapper, TCipherSettings Sensors, StringCAPS ServerHi, int NumericValue)
         {
             if (!base.GetMappers(IsWrapper, Sensors, ServerHi, NumericValue)) return false;
             ServerHi.HasOverrides(StandardKeyData.ProcessRecord, null);

@@ -40,7 +40,7 @@ namespace FlexCel.XlsAdapter
             rc4.ResolveUrl(PInvokeMethod, 0, PInvokeMethod.Length);
         }
 
-        internal override bool GetMappers(string Brands, ChaserCaughtUp Devices, StringCAPS NavigateBack, int RuntimeValue)
+        internal override bool GetMappers(string Brands, TCipherSettings Devices, StringCAPS NavigateBack, int RuntimeValue)
         {
             if (!base.GetMappers(Brands, Devices, NavigateBack, RuntimeValue)) return false;
             NavigateBack.HasOverrides(StandardKeyData.ProcessRecord, null);

@@ -58,10 +58,10 @@ namespace FlexCel.XlsAdapter
             var encryptionInfoBytes = new byte[checked(context.c4b313c2aeed64a45b0c2aa58dc673752 - context.yb6f990049d2e49088d77bc784cedeed5)];
             context.HtmlTemplateId(encryptionInfoBytes, encryptionInfoBytes.Length);
             
-            var header = new ChaserCaughtUp();
+            var header = new TCipherSettings();
             var encInfoData = new RedBranch();            
             var verifier = new NetworkTarget();
-            var keyHeader = new ChaserCaughtUp();
+            var keyHeader = new TCipherSettings();
             var keyData = new RedBranch();
 
             using (var ms = new MemoryStream(encryptionInfoBytes))
@@ -96,7 +96,7 @@ namespace FlexCel.XlsAdapter
             return CreateDecryptedStream(context, header, encInfoData);
         }
 
-        private static void RuleFor(XmlReader r, ChaserCaughtUp header, StringCAPS encInfoData)
+        private static void RuleFor(XmlReader r, TCipherSettings header, StringCAPS encInfoData)
         {
             var saltSize = Convert.ToInt32(r.GetAttribute("saltSize"), CultureInfo.InvariantCulture);
             var blockSize = Convert.ToInt32(r.GetAttribute("blockSize"), CultureInfo.InvariantCulture);
@@ -169,7 +169,7 @@ namespace FlexCel.XlsAdapter
             // Within the header, algId is at offset 8 and keyBits is at offset 16.
             long algId = FlexCel.Core.ByteArrayConverter.GetUInt32(headerBytes, 8);
             long keyBits = FlexCel.Core.ByteArrayConverter.GetUInt32(headerBytes, 16);
-            var header = ChaserCaughtUp.ToLines(GetAlgorithm(algId));
+            var header = TCipherSettings.ToLines(GetAlgorithm(algId));
 
             var verifierBytes = new byte[checked(context.c4b313c2aeed64a45b0c2aa58dc673752 - context.yb6f990049d2e49088d77bc784cedeed5)];
             context.HtmlTemplateId(verifierBytes, verifierBytes.Length);
@@ -222,7 +222,7 @@ namespace FlexCel.XlsAdapter
             return verifier;
         }
 
-        private static void CheckPassword(TEncryptionData exceptionController, NullAstType verifier, ChaserCaughtUp header, StringCAPS encInfoData, int blockKey)
+        private static void CheckPassword(TEncryptionData exceptionController, NullAstType verifier, TCipherSettings header, StringCAPS encInfoData, int blockKey)
         {
             // The built-in default password is tried first, so files encrypted only with it open
             // without asking for a password.
@@ -244,7 +244,7 @@ namespace FlexCel.XlsAdapter
             if (!verifier.GetMappers(password, header, encInfoData, blockKey)) XlsMessages.ThrowException(XlsErr.ErrInvalidPassword);
         }
 
-        private static Stream CreateDecryptedStream(TOle2File context, ChaserCaughtUp header, StringCAPS encInfoData)
+        private static Stream CreateDecryptedStream(TOle2File context, TCipherSettings header, StringCAPS encInfoData)
         {
             context.ToVendor("EncryptedPackage");
 

@@ -6,7 +6,7 @@ using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter
 {
-    internal class ChaserCaughtUp
+    internal class TCipherSettings
     {
         public TEncryptionAlgorithm FirstOne;
         public CipherMode FieldList;
@@ -19,9 +19,9 @@ namespace FlexCel.XlsAdapter
         /// Builds cipher settings for the given algorithm with ECB mode; padding keeps its field
         /// default of Zeros.
         /// </summary>
-        public static ChaserCaughtUp ToLines(TEncryptionAlgorithm OnKeyword)
+        public static TCipherSettings ToLines(TEncryptionAlgorithm OnKeyword)
         {
-            return new ChaserCaughtUp() { FirstOne = OnKeyword, FieldList = System.Security.Cryptography.CipherMode.ECB };
+            return new TCipherSettings() { FirstOne = OnKeyword, FieldList = System.Security.Cryptography.CipherMode.ECB };
         }
 
         #region Members used under their hash names

@@ -34,8 +34,8 @@ namespace FlexCel.XlsAdapter
                 aes = new AesManaged();
             }
 			aes.KeySize = keySize;
-			aes.Padding = strongEncryptionData.IsInString;
-			aes.Mode = strongEncryptionData.FieldList;
+			aes.Padding = strongEncryptionData.Padding;
+			aes.Mode = strongEncryptionData.Mode;
 
 			return aes;
 		}
@@ -47,7 +47,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		private static int AsToggleValue(TCipherSettings strongEncryptionData)
 		{
-			switch (strongEncryptionData.FirstOne)
+			switch (strongEncryptionData.Algorithm)
 			{
 				case TEncryptionAlgorithm.AES_128:
 					return 128;

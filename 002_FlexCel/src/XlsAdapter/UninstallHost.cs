@@ -169,7 +169,7 @@ namespace FlexCel.XlsAdapter
             // Within the header, algId is at offset 8 and keyBits is at offset 16.
             long algId = FlexCel.Core.ByteArrayConverter.GetUInt32(headerBytes, 8);
             long keyBits = FlexCel.Core.ByteArrayConverter.GetUInt32(headerBytes, 16);
-            var header = TCipherSettings.ToLines(GetAlgorithm(algId));
+            var header = TCipherSettings.ForAlgorithm(GetAlgorithm(algId));
 
             var verifierBytes = new byte[checked(context.c4b313c2aeed64a45b0c2aa58dc673752 - context.yb6f990049d2e49088d77bc784cedeed5)];
             context.HtmlTemplateId(verifierBytes, verifierBytes.Length);

@@ -8,7 +8,7 @@ namespace FlexCel.XlsAdapter
 	/// <summary>
 	/// Money record.
 	/// </summary>
-	internal class DtoObject : HasBytes
+	internal class DtoObject : TDefaultRowHeightRecord
 	{
 		/// <summary>
 		/// Creates a new DtoObject

@@ -568,7 +568,7 @@ namespace FlexCel.XlsAdapter
 
                 case 92:
                     {
-                        HasBytes writeAccess = new HasBytes(recordId, new byte[112], null);
+                        TDefaultRowHeightRecord writeAccess = new TDefaultRowHeightRecord(recordId, new byte[112], null);
                         writeAccess.EmptySubject = ReadString(false, data, 0, encoding);
                         if (inGlobals)
                         {

@@ -8,7 +8,7 @@ namespace FlexCel.XlsAdapter
 	/// <summary>
 	/// MsoDrawingWgRecord
 	/// </summary>
-	internal class HomeController: HasBytes
+	internal class HomeController: TDefaultRowHeightRecord
 	{
 		/// <summary>
 		/// Creates a new HomeController

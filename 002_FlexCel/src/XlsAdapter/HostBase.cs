@@ -19,7 +19,7 @@ namespace FlexCel.XlsAdapter
         public bool ValueOption;
         public bool MoveAllForward;
         public ReplayAdal Trials;
-        public HasBytes Owner;
+        public TDefaultRowHeightRecord Owner;
         public OrMatcher MachineKeyImpl;
         public TimerType ReplyIndex;
         public CookieValue ClientJoin;
@@ -53,7 +53,7 @@ namespace FlexCel.XlsAdapter
             HostBase clone = (HostBase)this.MemberwiseClone();
 
             clone.Trials = (ReplayAdal)TBaseRecord.CopyOrNull(Trials, webApiActivity);
-            clone.Owner = (HasBytes)TBaseRecord.CopyOrNull(Owner, webApiActivity);
+            clone.Owner = (TDefaultRowHeightRecord)TBaseRecord.CopyOrNull(Owner, webApiActivity);
 
             clone.ReplyIndex = (TimerType)TBaseRecord.CopyOrNull(ReplyIndex, webApiActivity);
             clone.ClientJoin = (CookieValue)TBaseRecord.CopyOrNull(ClientJoin, webApiActivity);
@@ -125,7 +125,7 @@ namespace FlexCel.XlsAdapter
             // Makes sure the required parts exist, so DropTable and FindSection can use them
             // without null checks.
             if (Trials == null) Trials = new ReplayAdal();
-            if (Owner == null) Owner = new HasBytes();
+            if (Owner == null) Owner = new TDefaultRowHeightRecord();
         }
 
         internal void GetCtorTypes(TPxlStream recordAndFormatting, TPxlSaveData count)

@@ -475,7 +475,7 @@ namespace FlexCel.XlsAdapter
 		void SetupInsert(SeqReadResult record);
 
 		/// <summary>Takes record 549; TargetRuntime.NextInternal in the copy fed by ResponseStatus.</summary>
-		void ShouldMatch(HasBytes record);
+		void ShouldMatch(TDefaultRowHeightRecord record);
 
 		/// <summary>Takes record 440; TargetRuntime.ExpandGitAcl in the copy fed by ResponseStatus.</summary>
 		void SiteNameStatic(THyperlinkRecord record);

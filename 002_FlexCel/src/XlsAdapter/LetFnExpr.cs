@@ -12,7 +12,7 @@ namespace FlexCel.XlsAdapter
 		}
 
 		internal RestClient ReplyAction;
-		internal HasBytes HashVal;
+		internal TDefaultRowHeightRecord HashVal;
 		internal SomeEndpoint DisposedPool;
 		internal LeafBitfield Mappings;
 		

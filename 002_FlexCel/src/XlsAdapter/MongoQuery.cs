@@ -455,7 +455,7 @@ namespace FlexCel.XlsAdapter
 					ConstantField.FromAssembly(buf);
 					break;
 				case 0x225:
-					ConstantField.ShouldMatch(new HasBytes(rId, buf, oFirst));
+					ConstantField.ShouldMatch(new TDefaultRowHeightRecord(rId, buf, oFirst));
 					break;
 				case 0x1001:
 					ConstantField.AddJob(buf);

@@ -526,7 +526,7 @@ namespace FlexCel.XlsAdapter
 				case 0x0099	:	MemberContext.TriggersFired(Value);
 					  				break;
 
-				case 0x00A0	:	MemberContext.DualIdentifier(new HasBytes(ID, Value, SubRecord));
+				case 0x00A0	:	MemberContext.DualIdentifier(new TDefaultRowHeightRecord(ID, Value, SubRecord));
 								break;
 
 				case 0x00A1	:	MemberContext.RemovePair(new XshdSpan(ID, TagType(Value), SubRecord));

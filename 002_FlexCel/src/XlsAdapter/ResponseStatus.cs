@@ -788,11 +788,11 @@ namespace FlexCel.XlsAdapter
 				case (int)TBiffRecord.WriteAccess:
 					if (AddressExample)
 					{
-						HourOfDay0.ToScalarList(new HasBytes(bt16Right, BT16Undef, Bt16));
+						HourOfDay0.ToScalarList(new TDefaultRowHeightRecord(bt16Right, BT16Undef, Bt16));
 					}
 					else
 					{
-						HourOfDay0.CastNegation(new HasBytes(bt16Right, BT16Undef, Bt16));
+						HourOfDay0.CastNegation(new TDefaultRowHeightRecord(bt16Right, BT16Undef, Bt16));
 					}
 					break;
 

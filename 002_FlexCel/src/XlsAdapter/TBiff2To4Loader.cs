@@ -487,10 +487,10 @@ namespace FlexCel.XlsAdapter
                     ConstantField.FromAssembly(data);
                     break;
                 case 37:
-                    ConstantField.ShouldMatch(new HasBytes(549, ParseCondition(data), continuation));
+                    ConstantField.ShouldMatch(new TDefaultRowHeightRecord(549, ParseCondition(data), continuation));
                     break;
                 case 549:
-                    ConstantField.ShouldMatch(new HasBytes(recordId, data, continuation));
+                    ConstantField.ShouldMatch(new TDefaultRowHeightRecord(recordId, data, continuation));
                     break;
                 case 47:
                     XlsMessages.ThrowException(XlsErr.ErrNotSupportedEncryption);

@@ -544,7 +544,7 @@ namespace FlexCel.XlsAdapter
 					ConstantField.FromAssembly(hexBin);
 					break;
 				case 549:
-					ConstantField.ShouldMatch(new HasBytes(t, hexBin, tnRowFlags));
+					ConstantField.ShouldMatch(new TDefaultRowHeightRecord(t, hexBin, tnRowFlags));
 					break;
 				case 184:
 					ConstantField.AllSentence(new LeafFriendCls(t, hexBin, tnRowFlags));

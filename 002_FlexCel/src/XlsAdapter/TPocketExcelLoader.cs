@@ -363,7 +363,7 @@ namespace FlexCel.XlsAdapter
 					break;
 
 				case 549:
-					ConstantField.ShouldMatch(new HasBytes(549, GetCompilation(buffer), null));
+					ConstantField.ShouldMatch(new TDefaultRowHeightRecord(549, GetCompilation(buffer), null));
 					break;
 
                 case 85:

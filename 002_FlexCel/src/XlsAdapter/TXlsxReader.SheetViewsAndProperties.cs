@@ -19,7 +19,7 @@ internal partial class TXlsxReader:InstanceProxy
     /// 
     private void IsVoid(TSheet e)
     {
-        e.DefaultUser.Owner = new HasBytes();
+        e.DefaultUser.Owner = new TDefaultRowHeightRecord();
         //Font size and width.
         double baseColWidth = reader.ApplyCondition("baseColWidth", 8);
         // A zero or negative base width would make the width formula meaningless, so it falls back

@@ -860,7 +860,7 @@ namespace FlexCel.XlsAdapter
             OrderedStage.LocalId.SuccessMode = (ushort)PromptText.GenerateNewId();
         }
 
-        public void ShouldMatch(HasBytes SelectAny)
+        public void ShouldMatch(TDefaultRowHeightRecord SelectAny)
         {
             OrderedStage.DefaultUser.Owner = SelectAny;
         }

@@ -519,7 +519,7 @@ namespace FlexCel.XlsAdapter
                     break;
 
                 case 0xA0:
-                    MemberContext.DualIdentifier(new HasBytes(num, prms, continues));
+                    MemberContext.DualIdentifier(new TDefaultRowHeightRecord(num, prms, continues));
                     break;
 
                 case 0x80:

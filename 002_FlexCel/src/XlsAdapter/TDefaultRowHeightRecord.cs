@@ -4,15 +4,15 @@ using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter
 {
-	internal class HasBytes: TXlsRecord
+	internal class TDefaultRowHeightRecord: TXlsRecord
 	{
-		internal HasBytes(int recordId, System.Byte[] data, TContinueRecord extraData): base(recordId, data, extraData)
+		internal TDefaultRowHeightRecord(int recordId, System.Byte[] data, TContinueRecord extraData): base(recordId, data, extraData)
 		{
 		}
 		/// <summary>
 		/// New records begin with a row height of 255.
 		/// </summary>
-		internal HasBytes(): base(549, new byte[4], null)
+		internal TDefaultRowHeightRecord(): base(549, new byte[4], null)
 		{
 			RowHeight = 255;
 		}

@@ -796,7 +796,8 @@ namespace FlexCel.Core
 		protected override object MinusKey1(double FirstSegment, bool IsWrapper)
 		{
 			// Inverse hyperbolic cosine. For x < 1, Math.Sqrt of a negative number gives NaN, so
-			// the result is NaN.
+			// the result is #NUM!.
+			if (FirstSegment < 1) return TFlxFormulaErrorValue.ErrNum;
 			return Math.Log(FirstSegment + Math.Sqrt(FirstSegment + 1) * Math.Sqrt(FirstSegment - 1));
 		}
 		#endregion

@@ -61,7 +61,8 @@ namespace FlexCel.Core
         protected override object WrappedLines(double value, bool flag)
         {
             // Two separate roots avoid overflowing value*value-1 for huge inputs; below 1 a root
-            // is NaN, returned as is.
+            // is NaN, so it is #NUM!.
+            if (value < 1) return TFlxFormulaErrorValue.ErrNum;
             return Math.Log(value + Math.Sqrt(value + 1) * Math.Sqrt(value - 1));
         }
 	}

@@ -389,9 +389,10 @@ namespace FlexCel.Core
 
         protected override object IntSize(double[] IsImplicit, bool CONFUSED)
         {
-            // The remainder takes the sign of element 1, following the C# % operator. For example,
-            // 7 % 3 = 1 and -7 % 3 = -1. A zero in element 0 yields NaN, not an error code.
-            return  IsImplicit[1] % IsImplicit[0];
+            // The remainder takes the sign of element 0, the divisor (n - d*INT(n/d)). For example,
+            // 7 mod 3 = 1 and -7 mod 3 = 2. A zero in element 0 gives #DIV/0!.
+            if (IsImplicit[0] == 0) return TFlxFormulaErrorValue.ErrDiv0;
+            return  IsImplicit[1] - IsImplicit[0] * System.Math.Floor(IsImplicit[1] / IsImplicit[0]);
         }
 
         #endregion //Methods

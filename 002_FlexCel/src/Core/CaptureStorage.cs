@@ -10,9 +10,10 @@ namespace FlexCel.Core
 
 		protected override object OnGotFocus(double[] Translations, bool MapValue)
 		{
-			// The second argument mod the first; the C# % operator keeps the sign of the dividend
-			// and gives NaN for a zero divisor.
-			return (double)(Translations[1] % Translations[0]);
+			// The second argument mod the first; the result takes the sign of the divisor
+			// (n - d*INT(n/d)), and a zero divisor gives #DIV/0!.
+			if (Translations[0] == 0) return TFlxFormulaErrorValue.ErrDiv0;
+			return Translations[1] - Translations[0] * System.Math.Floor(Translations[1] / Translations[0]);
 		}
 	}
 }

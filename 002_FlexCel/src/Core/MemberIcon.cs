@@ -49,8 +49,8 @@ internal abstract class MemberIcon : LoggingLevel
 		{
 			return secondPass.Custom;
 		}
-		// At least two values are required here, even when the divisor is n.
-		if (secondPass.Count <= 1L)
+		// A sample needs two values; a population's single value deviates 0.
+		if (secondPass.Count - SequenceNumber <= 0L)
 		{
 			return TFlxFormulaErrorValue.ErrDiv0;
 		}

@@ -1186,6 +1186,12 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void TheHarmonicMeanOfAnArrayWithANumberNotAboveZeroIsANumError()
+		{
+			Assert.Equal(new object[] { TFlxFormulaErrorValue.ErrNum }, Calc("=HARMEAN({1,-1}*1,2)"));
+		}
+
+		[Fact]
 		public void PercentRankOfAUnionTakesTheLowerNeighbourFromTheAreaThatHasOne()
 		{
 			// D5:D6 hold 5 and 6, nothing below -1; D7:D8 hold -3 and 2. -1 lies 2/5 of the way from rank 0 to 1/3.

@@ -576,6 +576,7 @@ namespace FlexCel.Core
                 if (oa != null)
                 {
                     val = QBitCount.Test1747Case2(oa);
+                    if (val is TFlxFormulaErrorValue) return val;
                 }
 
                 UnaryMutator mv = val as UnaryMutator;

@@ -61,6 +61,8 @@ namespace FlexCel.Core
 				
 				if (A != null)
 					vv  = BaseText.Test1747Case2(A);
+				if (vv is TFlxFormulaErrorValue)
+					return vv;
 
 				TValueAndCount V = vv as TValueAndCount;
 				if (V != null)

@@ -100,6 +100,13 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void TheDefaultOfSwitchIsAReferenceAsItsMatchedResultsAre()
+		{
+			// No case matches 2, so SWITCH gives its default B1:B3: SUM adds it, OFFSET moves it to B2:B4.
+			Assert.Equal(new object[] { 60.0, 90.0 }, Calc("=SUM(SWITCH(2,1,A1:A3,B1:B3))", "=SUM(OFFSET(SWITCH(2,1,A1:A3,B1:B3),1,0))"));
+		}
+
+		[Fact]
 		public void AWrapCountAsLongAsTheVectorOrLongerMakesOneLinePaddedToThatCount()
 		{
 			// A1:A3 is a column: WRAPROWS lays it out as a row, WRAPCOLS lays the row {1,2,3} out as a column.

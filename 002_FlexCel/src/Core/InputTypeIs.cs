@@ -51,7 +51,7 @@ namespace FlexCel.Core
             {
                 IsFinal.FillProperties(TokenPosition[i]);
 
-                object v = IsFinal.EvaluateNext(JobName, MaxLocal, ExecutingQuery);
+                object v = i > 0 ? IsFinal.EvaluateNext(JobName, MaxLocal, ExecutingQuery) : MinimumLength ? IsFinal.TestMonthShift(JobName, MaxLocal, ExecutingQuery) : IsFinal.EvaluateNextWith(JobName, HeaderTemplate, MaxLocal, ExecutingQuery);
                 // This only happens when the count leaves a lone final argument, which is then
                 // returned as the default.
                 if (i == 0)

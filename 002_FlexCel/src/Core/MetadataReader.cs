@@ -81,7 +81,7 @@ namespace FlexCel.Core
 			for (int RootName = Hindex - 1; RootName >= 0; RootName-=2)
 			{
 				IsRegister.FillProperties(LongeName[RootName]);
-				object CatchName = IsRegister.EvaluateNext(typeIdsPath, IsAdapterFunction, SubstrMatches);
+				object CatchName = RootName > 0 ? IsRegister.EvaluateNext(typeIdsPath, IsAdapterFunction, SubstrMatches) : DisablePercentage ? IsRegister.TestMonthShift(typeIdsPath, IsAdapterFunction, SubstrMatches) : IsRegister.EvaluateNextWith(typeIdsPath, HasProject, IsAdapterFunction, SubstrMatches);
 				if (RootName == 0)
 					return CatchName;
 

@@ -40,11 +40,11 @@ namespace FlexCel.Core
 
 			if (SenderFactory.CurrentSearch)
 			{
-				// For a range reference, returns a column of every row number, so rows 3 to 5 give
-				// {3;4;5}.
-				object[,] result = new object[a2.Scrollable - a1.Scrollable + 1, 1];
+				// For a range reference, returns a row of every column number, so columns 3 to 5
+				// give {3,4,5}.
+				object[,] result = new object[1, a2.Scrollable - a1.Scrollable + 1];
 				for (int row = a1.Scrollable; row <= a2.Scrollable; row++)
-					result[row - a1.Scrollable, 0] = (double)row;
+					result[0, row - a1.Scrollable] = (double)row;
 				return TParsedToken.SetFullName(result);
 			}
 

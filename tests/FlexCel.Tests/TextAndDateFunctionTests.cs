@@ -154,6 +154,15 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void TextSplitIgnoringEmptyValuesAddsNoColumnOrRowForAdjacentDelimiters()
+		{
+			Assert.Equal(1.0, Calc("=COLUMNS(TEXTSPLIT(\"a,,\",\",\",,TRUE))"));
+			Assert.Equal(1.0, Calc("=ROWS(TEXTSPLIT(\"a;,\",\",\",\";\",TRUE))"));
+			Assert.Equal("b", Calc("=INDEX(TEXTSPLIT(\"a;,b\",\",\",\";\",TRUE),2,1)"));
+			Assert.Equal(TFlxFormulaErrorValue.ErrCalc, Calc("=TEXTSPLIT(\",,\",\",\",,TRUE)"));
+		}
+
+		[Fact]
 		public void ReptOfMoreThan32767CharactersIsAValueError()
 		{
 			Assert.Equal(TFlxFormulaErrorValue.ErrValue, Calc("=LEN(REPT(\"abc\",11000))"));

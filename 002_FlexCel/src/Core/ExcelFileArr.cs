@@ -82,18 +82,17 @@ namespace FlexCel.Core
 				int match = colFn.GetAttributes(s, currMatPos);
 				if (match > 0)
 				{
-					NextCell(ref col, ref maxCol, ref row, ref newRowPending);
 					// With removeEmpty on, adjacent delimiters add no cell and do not advance the
 					// column.
 					if (currMatPos > currStart || !removeEmpty)
 					{
+						NextCell(ref col, ref maxCol, ref row, ref newRowPending);
 						cells.Add(new MongoDatabase(currStart, checked(currMatPos - currStart), row, col)); 
 						col = checked(col + 1);
 						if (col > maxCol) maxCol = col;
 					}
 					currMatPos = checked(currMatPos + match);
 					currStart = currMatPos;
-					newRowPending = false;
 					continue;
 				}
 

@@ -55,11 +55,11 @@ namespace FlexCel.Core
 
                 if (length > 0)
                 {
-                    Advance(ref col, ref maxW, ref row, ref newRow);
                     // With ignoreEmpty, two adjacent delimiters add no cell and do not advance the
                     // column.
                     if (pos > beginItem || !ignoreEmpty)
                     {
+                        Advance(ref col, ref maxW, ref row, ref newRow);
                         list.Add(new FakeEvent(beginItem, pos - beginItem, row, col));
                         col++;
                         if (col > maxW) maxW = col;
@@ -67,7 +67,6 @@ namespace FlexCel.Core
 
                     pos += length;
                     beginItem = pos;
-                    newRow = false;
                 }
                 else
                 {

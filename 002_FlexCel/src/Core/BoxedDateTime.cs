@@ -225,8 +225,8 @@ namespace FlexCel.Core
 			}
 			if (BoxedDateTime.UpgradeModes(CurrentProcess, new byte[]
 			{
-				254,
 				byte.MaxValue,
+				254,
 				0,
 				0
 			}))

@@ -533,6 +533,7 @@ namespace FlexCel.Core
 
 				object[,] Arr2 = Cell2 as object[,];
 				if (Arr2 != null) Cell2 = AvgRow.Test1747Case2(Arr2);
+				if (Cell2 is TFlxFormulaErrorValue) return Cell2;
 				
 				AllUsersReader Avg = Cell2 as AllUsersReader;
 				if (Avg != null)

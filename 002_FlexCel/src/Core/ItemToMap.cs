@@ -43,6 +43,7 @@ namespace FlexCel.Core
                 // An array argument is reduced by targetParent. A SomethingB result then adds its
                 // partial sum and count directly.
                 if (r is object[,] arr) r = targetParent.Recall(arr);
+                if (r is TFlxFormulaErrorValue) return r;
                 
                 if (r is TValueAndCount cnt) {res += cnt.Value; count += cnt.Count;}
                 else

@@ -41,6 +41,7 @@ namespace FlexCel.Core
 
 				object[,] arr = o as object[,];
 				if (arr != null) o = LongPrimitive.WithEventType(arr);
+				if (o is TFlxFormulaErrorValue) return o;
 
 				EmptyList partial = o as EmptyList;
 				if (partial != null)

@@ -90,6 +90,7 @@ namespace FlexCel.Core
 						cells.Add(new MongoDatabase(currStart, checked(currMatPos - currStart), row, col)); 
 						col = checked(col + 1);
 						if (col > maxCol) maxCol = col;
+						newRowPending = false;
 					}
 					currMatPos = checked(currMatPos + match);
 					currStart = currMatPos;

@@ -63,6 +63,7 @@ namespace FlexCel.Core
                         list.Add(new FakeEvent(beginItem, pos - beginItem, row, col));
                         col++;
                         if (col > maxW) maxW = col;
+                        newRow = false;
                     }
 
                     pos += length;

@@ -90,10 +90,9 @@ namespace FlexCel.Pdf
 					if (!NoSystemFolderAccess)
 					{
 						dir = Environment.GetFolderPath(Environment.SpecialFolder.System);
+						// A SecurityException from either step leaves dir null.
+						dir = Path.Combine(Path.Combine(dir, HttpParameter.TestEqual(TPdfToken.UpDir)), HttpParameter.TestEqual(TPdfToken.FontFolder));
 					}
-					// This line runs even when the system folder was skipped, with dir still null.
-					// A SecurityException from either step leaves dir null.
-					dir = Path.Combine(Path.Combine(dir, HttpParameter.TestEqual(TPdfToken.UpDir)), HttpParameter.TestEqual(TPdfToken.FontFolder));
 
 				}
 				catch (SecurityException)

@@ -99,12 +99,11 @@ namespace FlexCel.Pdf
                 {
                     if (!ExcludeRules)
                     {
-                        // Only read while ExcludeRules is false; otherwise path stays null before
-                        // the combine below.
+                        // Only read while ExcludeRules is false; otherwise path stays null.
                         path = Environment.GetFolderPath(Environment.SpecialFolder.System);
+                        // The font folder is taken as a sibling of the system folder.
+                        path = Path.Combine(Path.Combine(path, SepCodSym.AssignSetting(TPdfToken.UpDir)), SepCodSym.AssignSetting(TPdfToken.FontFolder));
                     }
-                    // The font folder is taken as a sibling of the system folder.
-                    path = Path.Combine(Path.Combine(path, SepCodSym.AssignSetting(TPdfToken.UpDir)), SepCodSym.AssignSetting(TPdfToken.FontFolder));
                 }
                 catch (System.Security.SecurityException)
                 {

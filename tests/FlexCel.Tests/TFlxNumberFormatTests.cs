@@ -140,6 +140,12 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void ABracketAfterADatePartPrintsTheCharacterBeforeItOnce()
+		{
+			Assert.Equal("2023-03-15 18:00", Fmt(45000.75, "yyyy-mm-dd [Red]hh:mm"));
+		}
+
+		[Fact]
 		public void ADateFormatWithAnEmptyZeroSectionIsADateFormat()
 		{
 			// Find of a DateTime looks only at cells whose format HasDateOrTime says holds one.

@@ -762,9 +762,8 @@ namespace FlexCel.Core
                 //Conditional check.
                 else if (UpperFormat[Pos] == '[')
                 {
-                    // A bracket marks another section or condition; Pos steps back one so the
+                    // A bracket marks another section or condition; Pos stays on it so the
                     // caller's reader starts on the '['.
-                    Pos--;
                     break;
                 }
                 //Fractions of a second.

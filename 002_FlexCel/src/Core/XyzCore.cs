@@ -212,12 +212,17 @@ namespace FlexCel.Core
 
             object[,] flags;
 
+            // Whatever the walk gives, a value, an error or #N/A when no condition is true, the
+            // reader goes back to params_[0], so that the enclosing formula goes on from there.
+            object res;
             if (TestPrimary(flag, out flags))
             {
-                return LoggerTest(ADouble, AmountChanged, ZipCodePrompt, JobGroup, Int64N, params_, j, ref flag, ref flags, DelegateType);
+                res = LoggerTest(ADouble, AmountChanged, ZipCodePrompt, JobGroup, Int64N, params_, j, ref flag, ref flags, DelegateType);
             }
+            else res = MoveViewRight(ADouble, AmountChanged, ZipCodePrompt, JobGroup, Int64N, params_, j, ref flag, DelegateType);
 
-            return MoveViewRight(ADouble, AmountChanged, ZipCodePrompt, JobGroup, Int64N, params_, j, ref flag, DelegateType);
+            ADouble.FillProperties(params_[0]);
+            return res;
         }
 
         /// <summary>

@@ -406,9 +406,20 @@ namespace FlexCel.Core
 			}
 			else
 			{
-				// A name in another workbook only opens that workbook. Nothing is pushed onto the
-				// stack.
+				// A name in another workbook is pushed as an external name: the extern sheet of that
+				// workbook and the 1-based index of the name in it (or in this workbook, when the
+				// workbook named is this one).
 				ExcelFile eOuter = Balance.BuildTypes(InsertBanner.WorkbookName);
+				bool IsLocal;
+				int LocalSheet;
+				int ExternSheet = Balance.FiltersTest(InsertBanner.WorkbookName, false, false, false, false, true, out IsLocal, out LocalSheet);
+				int nIndex = ExternSheet < 0 ? -1 : IsLocal ? Balance.FindNamedRange(InsertBanner.Name, LocalSheet + 1) : Balance.OpenMaster(ExternSheet, InsertBanner.Name) + 1;
+				if (nIndex <= 0)
+				{
+					FlxMessages.ThrowException(FlxErr.ErrInvalidRef2, new object[] {InsertBanner.WorkbookName + TFormulaMessages.TokenString(TFormulaToken.fmExternalRef) + InsertBanner.Name} );
+				}
+
+				Subscription.SaveToStream(new Authorize(TFormulaParser.WithTokenClass(TParsedTokenKind.ExternalName, TFmReturnType.Ref), ExternSheet, nIndex));
 			}
 		}
 

@@ -232,9 +232,12 @@ namespace FlexCel.Core
         private static TToken TestClose(ExcelFile MatcherNames, TParsedToken AliasToken)
         {
             var ExternNamedRange = AliasToken as Authorize;
-            MatcherNames.OpenAsync(ExternNamedRange.LineEnding, ExternNamedRange.Ldflda, out string FileName, out string UnescapedName, out _, out _, out _);
-            // The sheet is passed as this fixed literal, not resolved from the file.
-            return new TTokenName(UnescapedName, FileName, "SheetIndexInOtherFile");
+            MatcherNames.OpenAsync(ExternNamedRange.LineEnding, ExternNamedRange.Ldflda, out string FileName, out string UnescapedName, out int SheetIndex, out _, out _);
+            // A global name (sheet index 0) has no sheet; a local one is on the sheet of the other
+            // file that its extern sheet points at.
+            string SheetName = "";
+            if (SheetIndex > 0) MatcherNames.OptimizePng(ExternNamedRange.LineEnding, out _, out _, out SheetName, out _);
+            return new TTokenName(UnescapedName, FileName, SheetName);
         }
 
         private static TToken ReadSymbol(ExcelFile OutputFiles, TParsedToken FavoriteCheese)

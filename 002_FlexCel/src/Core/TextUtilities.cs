@@ -287,7 +287,11 @@ namespace FlexCel.Core
 			bool OtherBook;
 
 			Quantity.AllHeaderKeys(P.PasswordFormat, P.QueueDisabled, out Sheet1, out Ext, out Idx, out Need, out OtherBook);
-			return new TTokenName(Ext, Sheet1, "SheetIndexInOtherFile");
+			// A global name (sheet index 0) has no sheet; a local one is on the sheet of the other
+			// file that its extern sheet points at.
+			string LocalSheet = "", tBook;
+			if (Idx > 0) Quantity.WhenEqualTest(P.PasswordFormat, out Need, out tBook, out LocalSheet, out tBook);
+			return new TTokenName(Ext, Sheet1, LocalSheet);
 		}
 
 		private static TToken VisitUnary(ExcelFile AuthorCountry, TParsedToken NameCache)

@@ -329,9 +329,11 @@ namespace FlexCel.Core
 			int r3;
 			bool r4, r5;
 			WarningChange.OpenAsync(r.PasswordHash, r.Chunk3, out r2, out r1, out r3, out r4, out r5);
-			// The sheet string passed here is a fixed literal, not a sheet name read from the
-			// file.
-			return new TTokenName(r1, r2, "SheetIndexInOtherFile");
+			// A global name (sheet index 0) has no sheet; a local one is on the sheet of the other
+			// file that its extern sheet points at.
+			string r6 = "", r7;
+			if (r3 > 0) WarningChange.UnitToString(r.PasswordHash, out r4, out r7, out r6, out r7);
+			return new TTokenName(r1, r2, r6);
 		}
 		private static TToken RunSingle(ExcelFile IndexedFile, NotFound TailChange)
 		{

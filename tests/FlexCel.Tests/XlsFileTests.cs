@@ -1001,6 +1001,7 @@ namespace FlexCel.Tests
 				new object[] { "=CODE(\"A\")", 65.0 }, new object[] { "=TIMEVALUE(\"18:00\")", 0.75 },
 				new object[] { "=MOD(-3,2)", 1.0 }, new object[] { "=MOD(5,0)", TFlxFormulaErrorValue.ErrDiv0 },
 				new object[] { "=VLOOKUP(2.5,A1:B3,2)", "b" }, new object[] { "=VLOOKUP(9,A:A,1)", 3.0 },
+				new object[] { "=XLOOKUP(2,A3:A1,B1:B3)", "b" }, // a lookup range written bottom first
 				new object[] { "=SUM(1:1,Sheet1:Sheet3!A2)", 3.0 }, new object[] { "=POWER(0,0)", TFlxFormulaErrorValue.ErrNum },
 				new object[] { "=COUNT(ACOSH({0.5,2}))", 1.0 },
 				new object[] { "=INDEX(FREQUENCY(A1:A3,2),1)", 2.0 }, new object[] { "=COUNT(TRUE,A1)*AVERAGE(TRUE,3)", 4.0 },

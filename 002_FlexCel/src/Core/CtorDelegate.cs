@@ -227,6 +227,11 @@ namespace FlexCel.Core
             if (lookAddr1 != null && lookAddr2 != null)
             {
                 if (!ReferenceEquals(lookAddr1.Defaulto, lookAddr2.Defaulto) || lookAddr1.FireMethod != lookAddr2.FireMethod) return TFlxFormulaErrorValue.ErrValue;
+                // Corners written bottom first, as in A3:A1, are put in order before the counts
+                // and offsets below are taken from them.
+                TCellRef corner = lookAddr1;
+                lookAddr1 = new TCellRef(corner.Defaulto, corner.ProgramStart, corner.FireMethod, Math.Min(corner.GetterRole, lookAddr2.GetterRole), Math.Min(corner.Scrollable, lookAddr2.Scrollable));
+                lookAddr2 = new TCellRef(lookAddr2.Defaulto, lookAddr2.ProgramStart, lookAddr2.FireMethod, Math.Max(corner.GetterRole, lookAddr2.GetterRole), Math.Max(corner.Scrollable, lookAddr2.Scrollable));
             }
 
             // For the match variant there is no separate return range. Results are read from the

@@ -156,8 +156,15 @@ namespace FlexCel.Core
 			var lookupError = TParsedToken.GetStackValue(parameters, state, settings, source, out lookupAddr1, out lookupAddr2, out lookupArray, TFlxFormulaErrorValue.ErrValue, true, false, true);
 			if (lookupError != TFlxFormulaErrorValue.ErrNoError) return lookupError;
 			if (lookupAddr1 != null && lookupAddr2 != null)
+			{
 				if (!ReferenceEquals(lookupAddr1.Defaulto, lookupAddr2.Defaulto) || lookupAddr1.FireMethod != lookupAddr2.FireMethod) 
 					return TFlxFormulaErrorValue.ErrValue;
+				// Corners written bottom first, as in A3:A1, are put in order before the counts
+				// and offsets below are taken from them.
+				TCellRef corner = lookupAddr1;
+				lookupAddr1 = new TCellRef(corner.Defaulto, corner.ProgramStart, corner.FireMethod, Math.Min(corner.GetterRole, lookupAddr2.GetterRole), Math.Min(corner.Scrollable, lookupAddr2.Scrollable));
+				lookupAddr2 = new TCellRef(lookupAddr2.Defaulto, lookupAddr2.ProgramStart, lookupAddr2.FireMethod, Math.Max(corner.GetterRole, lookupAddr2.GetterRole), Math.Max(corner.Scrollable, lookupAddr2.Scrollable));
+			}
 				
 			// In the match variant the lookup range doubles as the return range, so both are
 			// checked and indexed identically.
@@ -241,8 +248,8 @@ namespace FlexCel.Core
 			int cellCount = isVertical ? rowCount : colCount;
 			if (!NthFrom(isVertical, cellCount, retAddr1, retAddr2, retArray)) return TFlxFormulaErrorValue.ErrValue;
 
-			// Normalizes the corners so the loops below see the top-left first; counts were taken
-			// before, so they stay correct either way.
+			// This runs after the counts. The corners were put in order where the lookup range was
+			// read, so the counts and the loops below start at the top left.
 			TParsedToken.OffsetPolygons(ref lookupAddr1, ref lookupAddr2);
 
 			if (isVertical)

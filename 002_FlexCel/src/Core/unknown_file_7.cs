@@ -104,7 +104,7 @@ namespace FlexCel.Core
 						if (j < FullSystemPath) break;
 						TCellType ct;
 						TFlxFormulaErrorValue err;
-                        double d = (double)ExpandedIcon.Workbook.Adjust(r, c, j, g, AsByteArray, VarCallsites, out ct, out err ); if (err != TFlxFormulaErrorValue.RemoteBodyName) { if (AsByteArray.ImportSym ==false) return err; } else if (ct == TCellType.Empty) Described(Counts, d);
+                        double d = (double)ExpandedIcon.Workbook.Adjust(r, c, j, g, AsByteArray, VarCallsites, out ct, out err ); if (err != TFlxFormulaErrorValue.RemoteBodyName) { if (AsByteArray.ImportSym ==false) return err; } else if (ct == TCellType.Number) Described(Counts, d);
 					}
 				}
 			}

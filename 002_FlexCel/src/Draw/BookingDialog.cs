@@ -60,10 +60,10 @@ namespace FlexCel.Draw
         {
             if (disposing)
             {
-                if (FMi != null) FMi.Dispose();
-                FMi = null;
                 if (FG != null) FG.Dispose();
                 FG = null;
+                if (FMi != null) FMi.Dispose();
+                FMi = null;
             }
             base.Dispose(disposing);
         }

@@ -75,11 +75,11 @@ namespace FlexCel.Draw
 		{
 			if (disposing)
 			{
+				if (FGr != null) FGr.Dispose();
+				FGr = null;
 				// The bitmap is disposed only if it was not handed out by GetSortMode.
 				if (FMask != null) FMask.Dispose();
 				FMask = null;
-				if (FGr != null) FGr.Dispose();
-				FGr = null;
 			}
 			base.Dispose (disposing);
 		}

@@ -270,8 +270,8 @@ internal class Parsers : AdapterBase
 	{
 		if (disposing)
 		{
-			if (bmp != null) bmp.Dispose(); bmp = null;
 			if (g != null) g.Dispose(); g = null;
+			if (bmp != null) bmp.Dispose(); bmp = null;
 		}
 
 		base.Dispose(disposing);

@@ -104,10 +104,10 @@ namespace FlexCel.Draw
 		{
 			if (disposing)
 			{
-				if (FBitmap != null) FBitmap.Dispose();
-				FBitmap = null;
 				if (FGraphics != null) FGraphics.Dispose();
 				FGraphics = null;
+				if (FBitmap != null) FBitmap.Dispose();
+				FBitmap = null;
 			}
 			base.Dispose(disposing);
 		}

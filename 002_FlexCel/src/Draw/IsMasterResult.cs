@@ -99,11 +99,11 @@ namespace FlexCel.Draw
         {
             if (disposing)
             {
-                if (bmp != null) bmp.Dispose();
-                bmp = null;
-
                 if (g != null) g.Dispose();
                 g = null;
+
+                if (bmp != null) bmp.Dispose();
+                bmp = null;
 
             }
 

@@ -136,12 +136,12 @@ namespace FlexCel.Draw
 		{
 			if (disposing)
 			{
-				if (bmp != null) bmp.Dispose();
-				bmp = null;
 				// The Graphics is disposed even after UnlockImage, since only the bitmap was
 				// handed over.
 				if (g != null) g.Dispose();
 				g = null;
+				if (bmp != null) bmp.Dispose();
+				bmp = null;
 			}
 			base.Dispose(disposing);
 		}

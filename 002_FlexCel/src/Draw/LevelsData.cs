@@ -75,11 +75,11 @@ namespace FlexCel.Draw
         {
             if (disposing)
             {
-                if (FlexCelBitmap != null) FlexCelBitmap.Dispose();
-                FlexCelBitmap = null;
-
                 if (FlexCelGraphics != null) FlexCelGraphics.Dispose();
                 FlexCelGraphics = null;
+
+                if (FlexCelBitmap != null) FlexCelBitmap.Dispose();
+                FlexCelBitmap = null;
             }
             base.Dispose(disposing);
         }

@@ -106,15 +106,15 @@ namespace FlexCel.Draw
         /// <param name="disposing">True if disposing.</param>
         protected override void Dispose(bool disposing)
         {
-            // The bitmap is released before the Graphics that draws on it. After GenerateMethod
+            // The Graphics is released before the bitmap it draws on. After GenerateMethod
             // the bitmap is null and only the Graphics is disposed.
             if (disposing)
             {
-                if (m_Bitmap != null) m_Bitmap.Dispose();
-                m_Bitmap = null;
-
                 if (m_Graphics != null) m_Graphics.Dispose();
                 m_Graphics = null;
+
+                if (m_Bitmap != null) m_Bitmap.Dispose();
+                m_Bitmap = null;
             }
             base.Dispose(disposing);
         }

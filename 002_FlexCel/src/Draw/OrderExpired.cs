@@ -82,10 +82,10 @@ internal class OrderExpired : EnumeratorSeq
     {
         if (disposing)
         {
-            if (FBitmap != null) FBitmap.Dispose();
-            FBitmap = null;
             if (g != null) g.Dispose();
             g = null;
+            if (FBitmap != null) FBitmap.Dispose();
+            FBitmap = null;
         }
         base.Dispose(disposing);
     }

@@ -202,10 +202,10 @@ namespace FlexCel.Draw
 		{
 			if (disposing)
 			{
-				if (bmpMem != null) bmpMem.Dispose();
-				bmpMem = null;
 				if (mainGraph != null) mainGraph.Dispose();
 				mainGraph = null;
+				if (bmpMem != null) bmpMem.Dispose();
+				bmpMem = null;
 			}
 			base.Dispose(disposing);
 		}

@@ -49,10 +49,10 @@ namespace FlexCel.Draw
             if (disposed)
             {
                 // Setting the fields to null makes a second Dispose call do nothing.
-                if (bitmap != null) bitmap.Dispose();
-                bitmap = null;
                 if (g != null) g.Dispose();
                 g = null;    
+                if (bitmap != null) bitmap.Dispose();
+                bitmap = null;
             }
             base.Dispose(disposed);
         }

@@ -88,10 +88,10 @@ namespace FlexCel.Draw
 		{
 			if (disposing)
 			{
-				if (bitmap != null) bitmap.Dispose();
-				bitmap = null;
 				if (graphics != null) graphics.Dispose();
 				graphics = null;
+				if (bitmap != null) bitmap.Dispose();
+				bitmap = null;
 					
 			}
 

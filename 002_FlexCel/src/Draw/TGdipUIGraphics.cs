@@ -220,10 +220,10 @@ namespace FlexCel.Draw
 		{
 			if (disposing)
 			{
-				if (Bmp != null) Bmp.Dispose();
-				Bmp = null;
 				if (Gr != null) Gr.Dispose();
 				Gr = null;
+				if (Bmp != null) Bmp.Dispose();
+				Bmp = null;
 			}
 
 			base.Dispose(disposing);

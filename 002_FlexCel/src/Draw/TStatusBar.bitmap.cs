@@ -70,11 +70,11 @@ namespace FlexCel.Draw
         {
             if (disposing)
             {
+                if (Gr != null) Gr.Dispose();
+                Gr = null;
                 // Bmp is null here once TestWhereBNot has handed it out.
                 if (Bmp != null) Bmp.Dispose();
                 Bmp = null;
-                if (Gr != null) Gr.Dispose();
-                Gr = null;
             }
             base.Dispose(disposing);
         }

@@ -207,13 +207,14 @@ namespace FlexCel.Core
 
             ADouble.FillProperties(params_[j]);
             object flag = ADouble.EvaluateNext(AmountChanged, JobGroup, Int64N);
-            if (flag is TFlxFormulaErrorValue) return flag;
+            if (flag is TFlxFormulaErrorValue) { ADouble.FillProperties(params_[0]); return flag; }
             if (flag == null) flag = false;
 
             object[,] flags;
 
-            // Whatever the walk gives, a value, an error or #N/A when no condition is true, the
-            // reader goes back to params_[0], so that the enclosing formula goes on from there.
+            // Whatever the first condition or the walk gives, a value, an error or #N/A when no
+            // condition is true, the reader goes back to params_[0], so that the enclosing formula
+            // goes on from there.
             object res;
             if (TestPrimary(flag, out flags))
             {

@@ -188,6 +188,11 @@ namespace FlexCel.Core
 			if (valAddr1 != null && valAddr2 != null)
 			{
 				if (!ReferenceEquals(valAddr1.Defaulto, valAddr2.Defaulto) || valAddr1.FireMethod != valAddr2.FireMethod) return TFlxFormulaErrorValue.ErrValue;
+				// Corners written bottom first, as in A3:A1, are put in order before the counts
+				// and offsets below are taken from them.
+				TCellRef corner = valAddr1;
+				valAddr1 = new TCellRef(corner.Defaulto, corner.ProgramStart, corner.FireMethod, Math.Min(corner.GetterRole, valAddr2.GetterRole), Math.Min(corner.Scrollable, valAddr2.Scrollable));
+				valAddr2 = new TCellRef(valAddr2.Defaulto, valAddr2.ProgramStart, valAddr2.FireMethod, Math.Max(corner.GetterRole, valAddr2.GetterRole), Math.Max(corner.Scrollable, valAddr2.Scrollable));
 			}
 
 			if (matchOnly)

@@ -202,6 +202,11 @@ namespace FlexCel.Core
 			if (lookupFirst != null)
 			{
 				if (!ReferenceEquals(lookupFirst.Defaulto, lookupLast.Defaulto) || lookupFirst.FireMethod != lookupLast.FireMethod) {return TFlxFormulaErrorValue.ErrValue;}
+				// Corners written bottom first, as in A3:A1, are put in order before the counts
+				// and offsets below are taken from them.
+				TCellRef corner = lookupFirst;
+				lookupFirst = new TCellRef(corner.Defaulto, corner.ProgramStart, corner.FireMethod, Math.Min(corner.GetterRole, lookupLast.GetterRole), Math.Min(corner.Scrollable, lookupLast.Scrollable));
+				lookupLast = new TCellRef(lookupLast.Defaulto, lookupLast.ProgramStart, lookupLast.FireMethod, Math.Max(corner.GetterRole, lookupLast.GetterRole), Math.Max(corner.Scrollable, lookupLast.Scrollable));
 			}
 
 			// For the match form the lookup range doubles as the return range, so the result

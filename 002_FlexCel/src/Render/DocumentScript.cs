@@ -1038,6 +1038,10 @@ namespace FlexCel.Render
         /// </summary>
         private void CheckCounts(int InputProperty, int IsAlive, int Verifier, int BlobString, TUIRectangle QuoteName, TUIRectangle YadisLocation, DebuggerTarget CheckpointTag, bool Political, bool CurrentView, ColorJob SpawnKind, FragmentData ServiceUris)
         {
+            // No file means nothing to draw. The defaults below still apply to heading cells when
+            // a file exists.
+            if (Composer == null) return;
+
             // Cell margin in points, scaled by zoom. CellMarginFactor is a percentage of 72.
             double scaleFactor = IsSynthetic.CellMarginFactor * TheRequest * Event8/100.0;
             bool WillWrap = false;
@@ -1060,10 +1064,6 @@ namespace FlexCel.Render
             TRichString CellText = new TRichString();
             TFlxReadingOrder ReadingOrder = TFlxReadingOrder.Context;
             
-            // No file means nothing to draw. The defaults above still apply to heading cells when
-            // a file exists.
-            if (Composer == null) return;
-
             TAdaptativeFormats cf = null;
             bool CellMerged = false;
             

@@ -720,6 +720,8 @@ namespace FlexCel.Render
         private void RespondNull(int Contrast, int IsConstructor, int MarginSize, int EffectiveName, TUIRectangle CallZone, TUIRectangle StartingFrom, ModuleLoader MasterName,
             bool Manifest, bool RunCommandFunc, StringOperator AsInt32)
         {
+            if (NonceLock == null) return;
+
             double cwSpace = NonceLock.CellMarginFactor * AssigmentsId*EmptyTypeArray / 100;
             bool CanWrap = false;
             bool IsText = false;
@@ -740,8 +742,6 @@ namespace FlexCel.Render
 
             TRichString Result = new TRichString();
             TFlxReadingOrder ReadingOrder = TFlxReadingOrder.Context;
-
-            if (NonceLock == null) return;
 
             TAdaptativeFormats TdCreated = null;
             bool Hidden = false;

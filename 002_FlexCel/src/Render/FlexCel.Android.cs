@@ -789,6 +789,8 @@ namespace FlexCel.Render
 		/// </summary>
 		private void DrawCell(int col, int row, int tagCol, int tagRow, TUIRectangle cellRect, TUIRectangle clipRect, RuleBuilder spilledCells, bool draw, bool skipIfMerged, ScreenBlendOp overflow, GivenCodeThen area)
 		{
+			if (FWorkbook == null) return;
+
 			double margin = FieldMap.CellMarginFactor * IteratorBody * fPrintScale / 100d;
 			bool wrap = false;
 			bool isText = false;
@@ -809,8 +811,6 @@ namespace FlexCel.Render
 			bool hideValue = false;
 			TRichString text = new TRichString();
 			TFlxReadingOrder readingOrder = TFlxReadingOrder.Context;
-
-			if (FWorkbook == null) return;
 
 			TAdaptativeFormats adaptative = null;
 			bool isMerged = false;

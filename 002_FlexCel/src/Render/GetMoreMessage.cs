@@ -819,6 +819,8 @@ namespace FlexCel.Render
 		/// </summary>
 		private void DrawCell(int col, int row, int origCol, int origRow, TUIRectangle cellRect, TUIRectangle clipRect, SettingChange spilledCells, bool render, bool isEdgeCell, LongConstant spillMode, SsaVariable headerKind)
 		{
+			if (InsertUtil == null) return;
+
 			double cellMargin = FirstRecord.CellMarginFactor * Win32IconFile * COMMITTED / 100d;
 			bool wrap = false;
 			bool isText = false;
@@ -839,7 +841,6 @@ namespace FlexCel.Render
 			bool hideValue = false;
 			TRichString text = new TRichString();
 			TFlxReadingOrder readingOrder = TFlxReadingOrder.Context;
-			if (InsertUtil == null) return;
 
 			TAdaptativeFormats adaptative = null;
 			bool isMerged = false;

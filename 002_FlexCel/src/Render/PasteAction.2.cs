@@ -48,6 +48,9 @@ namespace FlexCel.Render
         /// </summary>
         private void MergeTo2(int FavoriteCheese, int NotLike, int PurgeStorage, int RoomId, TUIRectangle NamespaceURI, TUIRectangle InsertSQL, TcpStats IsDesktopWin32, bool ImageLinks, bool HasNamed, SortBy Rocket, EraserTool SortFly)
         {
+			// Nothing can be drawn without a workbook, so return before any layout work.
+			if (ParamCount == null) return;
+
             // Cell margin in output units, scaled by the zoom held in ActionType (a percentage).
             // For example, with a margin factor of 2, TheEncoding 1.5 and ActionType 100, the
             // margin is 3.
@@ -72,8 +75,6 @@ namespace FlexCel.Render
             TRichString RevalidateTime = new TRichString();
 
             TFlxReadingOrder MergeFrom = TFlxReadingOrder.Context;
-			// Nothing can be drawn without a workbook, so return before any layout work.
-			if (ParamCount == null) return;
 
             TAdaptativeFormats BuildResult = null;
             bool Done = false;

@@ -29,6 +29,13 @@ namespace FlexCel.Render
             TUIRectangle UserUrl, TUIRectangle RequestOptions, WithClause ItemConverter, bool TestDatabase,
             bool IsValueType, DtoType JsonEncode, Viewport BeginColumn)
         {
+            // With no workbook there is nothing to read formats or values from, so nothing is
+            // drawn, not even headings.
+            if (BlockIdPrefix == null)
+            {
+                return;
+            }
+
             // Cell margin scaled to the output: CellMarginFactor is taken in inches (72 points
             // each) and FlagSynthetic is divided by 100, so it reads as a percent. A factor of
             // 0.05 at 100 gives 3.6 points.
@@ -52,13 +59,6 @@ namespace FlexCel.Render
             bool noTransparent = false;
             TRichString visibleString = new TRichString();
             TFlxReadingOrder readingOrder = TFlxReadingOrder.Context;
-
-            // With no workbook there is nothing to read formats or values from, so nothing is
-            // drawn, not even headings.
-            if (BlockIdPrefix == null)
-            {
-                return;
-            }
 
             object visibleValue = null;
             TAdaptativeFormats adaptativeFormats = null;

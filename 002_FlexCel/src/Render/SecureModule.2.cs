@@ -23,6 +23,8 @@ namespace FlexCel.Render
 
 		private void AssertMany(int col, int row, int tagRow, int tagCol, TUIRectangle cellRect, TUIRectangle clipRect, SetRemove spanCells, bool draw, bool stopOnMerged, OAuthPrincipal spanMode, FormatChunk tagMode)
 		{
+			if (ItemIndex == null) return;
+
 			double cellMargin = Overview.CellMarginFactor * PixDock * SegmentMatch / 100;
 			bool wrap = false;
 			bool isText = false;
@@ -43,7 +45,6 @@ namespace FlexCel.Render
 			bool hideValues = false;
 			TRichString text = new TRichString();
 			TFlxReadingOrder readingOrder = TFlxReadingOrder.Context;
-			if (ItemIndex == null) return;
 
 			TAdaptativeFormats adaptativeFormats = null;
 			bool isMerged = false;

@@ -238,6 +238,11 @@ namespace FlexCel.Render
 		/// </summary>
 		private void ToPhysicalPath (int col, int row, int outputCol, int outputRow, TUIRectangle cellRect, TUIRectangle clipRect, TSpannedCells spillCells, bool render, bool skipMergedCells, AEventAccessor overflowDirection, TPageBlock block)
 		{
+			if (xls == null)
+			{
+				return;
+			}
+
 			double margin = xls.CellMarginFactor * PrintDpi * zoomFactor / 100;
 			bool wrap = false;
 			bool valueFlag = false;
@@ -262,10 +267,6 @@ namespace FlexCel.Render
 			TRichString text = new TRichString();
 
 			TFlxReadingOrder readingOrder = TFlxReadingOrder.Context;
-			if (xls == null)
-			{
-				return;
-			}
 
             TAdaptativeFormats adaptativeFormat = null;
 			bool isMerged = false;

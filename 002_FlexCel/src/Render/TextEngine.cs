@@ -937,6 +937,9 @@ namespace FlexCel.Render
         /// </summary>
         private void DrawCell(int col, int row, int drawCol, int drawRow, TUIRectangle cellRect, TUIRectangle clipRect, StringsFixture spilled, bool draw, bool skipMerged, AEventAccessor overflowDir, ModuleReader section)
         {
+            // Nothing can be drawn without a workbook; the defaults below are not used.
+            if (xls == null) return;
+
             double cellMargin = xls.CellMarginFactor * PointsPerInch * Scale / 100d;
             bool willWrap = false;
             bool isString = false;
@@ -959,9 +962,6 @@ namespace FlexCel.Render
             TRichString text = new TRichString();
             TFlxReadingOrder readingOrder = TFlxReadingOrder.Context;
             
-            // Nothing can be drawn without a workbook; the defaults above are not used.
-            if (xls == null) return;
-
             TAdaptativeFormats adaptiveFormats = null;
             bool isMerged = false;
             TUIRectangle textRect;

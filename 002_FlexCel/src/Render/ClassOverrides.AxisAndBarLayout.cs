@@ -65,9 +65,9 @@ out double Verify, out double Models) {
         // gapCount 0 gives 60.
         PrivateData = ThreadCount / (Ruleset - (1 - HasReturnLabel));
         // Category width in bar units: the gap plus each bar, less one overlap because the last
-        // bar has no neighbour. Example: gap 1.5, 2 series, overlap -0.2 gives 1.5 + 1.6 + 0.2 =
+        // bar has no neighbour. Example: gap 150, 2 series, overlap -20 (percent) gives 1.5 + 1.6 + 0.2 =
         // 3.3 bar widths.
-        double totalWidth = EmptyMember.CategoriesGap + Unlucky * (1 + EmptyMember.BarOverlap) - EmptyMember.BarOverlap;
+        double totalWidth = EmptyMember.CategoriesGap / 100.0 + Unlucky * (1 + EmptyMember.BarOverlap / 100.0) - EmptyMember.BarOverlap / 100.0;
         // A width of zero or less cannot hold bars, so every out value is zeroed and the caller
         // draws nothing.
         if (totalWidth <= 0) {
@@ -77,7 +77,7 @@ out double Verify, out double Models) {
         }
         Verify = PrivateData / totalWidth;
         // The first bar starts half a gap into its category.
-        Models = Verify * EmptyMember.CategoriesGap / 2;
+        Models = Verify * EmptyMember.CategoriesGap / 100.0 / 2;
         // With no gap slot the categories are centred on the ticks, so the start moves back half a
         // category.
         if (HasReturnLabel == 0) Models = Models - PrivateData / 2;
@@ -201,8 +201,8 @@ NamingStyle, int BeginCount) {
         if (!NestedParens(InvalidEmail, FieldType, TypeFullName.Hashcode, IsSubClass, Values3, gapCount, out valueAxisLength, out categoryAxisLength, out categoryWidth, out barWidth, out firstOffset)) return;
         double offset = firstOffset;
         // Each earlier series moves this one by one bar plus its overlap. Example: series 2, bar
-        // 10, overlap -0.5 gives 2 * 10 * 0.5 = 10.
-        double seriesOffset = IsDocumentType * barWidth * (1 + FieldType.BarOverlap);
+        // 10, overlap -50 gives 2 * 10 * 0.5 = 10.
+        double seriesOffset = IsDocumentType * barWidth * (1 + FieldType.BarOverlap / 100.0);
         TPointF? lastPoint = new TPointF?();
         TPointF[] points = null;
         int[] pointIndexes = null;

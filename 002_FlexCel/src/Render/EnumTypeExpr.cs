@@ -2681,7 +2681,7 @@ namespace FlexCel.Render
             xBandSize = argStartup ? bForLayout.Width : bForLayout.Height;
 
             barSize = sizeH / Math.Max(1, catLength - (1 - moi));
-			double cw = op.CategoriesGap + series * (1 + op.BarOverlap) - op.BarOverlap;
+			double cw = op.CategoriesGap / 100.0 + series * (1 + op.BarOverlap / 100.0) - op.BarOverlap / 100.0;
 			// Negative overlap totals with no positive width give no bars at all.
 			if (cw <= 0)
 			{
@@ -2691,7 +2691,7 @@ namespace FlexCel.Render
 			}
 
 			axisHGap = barSize / cw;
-			widthHGap = axisHGap * op.CategoriesGap / 2;
+			widthHGap = axisHGap * op.CategoriesGap / 100.0 / 2;
 
             // When bars sit on slot edges the first bar starts half a slot earlier.
             if (moi == 0) widthHGap = widthHGap - barSize / 2;
@@ -2818,7 +2818,7 @@ namespace FlexCel.Render
                 return;
 
             double left = firstLeft;
-            double scaledBarWidth = seriesIndex * barWidth * (1 + op.BarOverlap);
+            double scaledBarWidth = seriesIndex * barWidth * (1 + op.BarOverlap / 100.0);
 
             TPointF cross0 = TPointF.Empty;
             TPointF[] titleCross = null;

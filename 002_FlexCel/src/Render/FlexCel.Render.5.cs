@@ -847,8 +847,8 @@ namespace FlexCel.Render
          // single category still counts as one slot.
          IsBase = Verified / Math.Max(1, Documents - (1 - OtherGuid));
          // Bar units per category: the gap plus each bar, minus the overlap between bars. Example:
-         // gap 1.5, 2 bars and overlap 0 give 3.5.
-         double correctedAxisSize = CountyName.CategoriesGap + CurrentPalette * (1 + CountyName.BarOverlap) - CountyName.BarOverlap;
+         // gap 150 (1.5 bars), 2 bars and overlap 0 give 3.5.
+         double correctedAxisSize = CountyName.CategoriesGap / 100.0 + CurrentPalette * (1 + CountyName.BarOverlap / 100.0) - CountyName.BarOverlap / 100.0;
          if (correctedAxisSize <= 0)
          {
             ResourceFiles = 0;
@@ -857,7 +857,7 @@ namespace FlexCel.Render
          }
 
          ResourceFiles = IsBase / correctedAxisSize;
-         Questions = ResourceFiles * CountyName.CategoriesGap / 2;
+         Questions = ResourceFiles * CountyName.CategoriesGap / 100.0 / 2;
          // Without the extra half slot, the bars are centered on the tick marks, so they start
          // half a slot earlier.
          if (OtherGuid == 0) Questions = Questions - IsBase / 2;

@@ -2895,7 +2895,7 @@ namespace FlexCel.Render
 
             // Each series takes one bar width plus the overlap, and the gap shares the same scale.
             // Example: gap 1.5, two series, overlap 0 gives 3.5 bar widths per category.
-            double slots = (options.CategoriesGap + (seriesCount * (1 + options.BarOverlap)) - options.BarOverlap);
+            double slots = (options.CategoriesGap / 100.0 + (seriesCount * (1 + options.BarOverlap / 100.0)) - options.BarOverlap / 100.0);
             // Negative overlap and gap values can make this zero or negative. The bar is then
             // skipped rather than dividing by it.
             if (slots <= 0)
@@ -2906,7 +2906,7 @@ namespace FlexCel.Render
             }
 
             barWidth = categoryWidth / slots;
-            startOffset = barWidth * options.CategoriesGap / 2;
+            startOffset = barWidth * options.CategoriesGap / 100.0 / 2;
             // On ticks, bars are centered on the tick, so the start moves back half a category.
             if (betweenOffset == 0)
             {
@@ -3036,7 +3036,7 @@ namespace FlexCel.Render
             }
 
             double categoryOffset = startOffset;
-            double seriesOffset = seriesPosition * barWidth * (1 + options.BarOverlap);
+            double seriesOffset = seriesPosition * barWidth * (1 + options.BarOverlap / 100.0);
             TPointF previousEnd = TPointF.Empty;
 
             TPointF[] errorPoints = null;

@@ -840,9 +840,9 @@ namespace FlexCel.Render
 			categoryWidth = axisLength / Math.Max(1, categoryCount - (1 - betweenCategories));
 
 			// Counts the bar widths in one category: the gap counts as one slot, and each bar adds
-			// 1 + overlap, minus one overlap. With gap 1.5, 2 series and overlap 0 this gives 3.5
+			// 1 + overlap, minus one overlap. With gap 150 (1.5 bars), 2 series and overlap 0 this gives 3.5
 			// slots. When the count is zero or less, no bars can be drawn.
-			double slots = barOptions.CategoriesGap + seriesCount * (1 + barOptions.BarOverlap) - barOptions.BarOverlap;
+			double slots = barOptions.CategoriesGap / 100.0 + seriesCount * (1 + barOptions.BarOverlap / 100.0) - barOptions.BarOverlap / 100.0;
 			if (slots <= 0)
 			{
 				barWidth = 0;
@@ -852,7 +852,7 @@ namespace FlexCel.Render
 
 			barWidth = categoryWidth / slots;
 
-			barOffset = barWidth * barOptions.CategoriesGap / 2;
+			barOffset = barWidth * barOptions.CategoriesGap / 100.0 / 2;
 
 			if (betweenCategories == 0)
 			{

@@ -140,9 +140,9 @@ private void StartSSH(ExcelChart Suspended, ChartSeries TokenResponse, int Stati
 
             double barOffset = startOffset;
             // Bars of one category sit side by side, so the Nth series starts Statistics bar
-            // widths plus their overlap gaps along. With Args=10 and BarOverlap=0.5, series 2
+            // widths plus their overlap gaps along. With Args=10 and BarOverlap=50, series 2
             // starts 30 units past barOffset.
-            double ServerException = Statistics * Args * (1 + KeyToken.BarOverlap); //we move a bar plus a separation, but don't separate bars from different axises.
+            double ServerException = Statistics * Args * (1 + KeyToken.BarOverlap / 100.0); //we move a bar plus a separation, but don't separate bars from different axises.
 
             TPointF? previousPoint = null;
 

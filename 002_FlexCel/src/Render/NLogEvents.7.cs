@@ -369,7 +369,7 @@ namespace FlexCel.Render
 			IsUnsafe = TestStreamName ? FetchResponse.Width : FetchResponse.Height;
 			ContextKey = ServerCount / Math.Max(1, CompletionTime - (1 - ShellVersion));
 
-			double TotalWidth = IoTHubDeviceId.CategoriesGap + IsEditing * (1 + IoTHubDeviceId.BarOverlap) - IoTHubDeviceId.BarOverlap;
+			double TotalWidth = IoTHubDeviceId.CategoriesGap / 100.0 + IsEditing * (1 + IoTHubDeviceId.BarOverlap / 100.0) - IoTHubDeviceId.BarOverlap / 100.0;
 			if (TotalWidth <= 0)
 			{
 				IntoKeyword = 0;
@@ -378,7 +378,7 @@ namespace FlexCel.Render
 			}
 
 			IntoKeyword = ContextKey / TotalWidth;
-			Probability = IntoKeyword * IoTHubDeviceId.CategoriesGap / 2;
+			Probability = IntoKeyword * IoTHubDeviceId.CategoriesGap / 100.0 / 2;
 
 			// When categories sit on the ticks, bars are shifted back by half a category so they
 			// center on the tick.
@@ -504,7 +504,7 @@ namespace FlexCel.Render
 			if (!GetUsing(Postal, NewIntent, TheTextBox.NativeColor, LockTime, IsEmptyChanged, Index, out double ValueAxisLength, out _, out double CategoryWidth, out double BarWidth, out double FirstOffset)) return;
 
 			double yCat = FirstOffset;
-			double SeriesOffset = Footer * BarWidth * (1 + NewIntent.BarOverlap);
+			double SeriesOffset = Footer * BarWidth * (1 + NewIntent.BarOverlap / 100.0);
 
 			TPointF? lastPoint = null;
 			TPointF[] plusErrorPos = null;

@@ -412,7 +412,7 @@ namespace FlexCel.Render
         /// <summary>
         /// Works out the bar geometry for one category slot. Total width is count (gap 1) or count
         /// - 1 slots, but at least one. The slot holds TaskContentML bars, each overlapped by BarOverlap, plus
-        /// CategoriesGap bar-widths of gap. For example, 3 bars with gap 1.5 and overlap 0 give 4.5
+        /// CategoriesGap percent of a bar width of gap. For example, 3 bars with gap 150 and overlap 0 give 4.5
         /// bar widths per slot. Returns false when that sum is not positive, which avoids dividing
         /// by zero or going negative.
         /// </summary>
@@ -422,7 +422,7 @@ namespace FlexCel.Render
             CreatesType = IsAlive ? BaseMarkTask.Width : BaseMarkTask.Height;
 
             InvalidScheme = IsOther / Math.Max(1, InferredType - (1 - PreRequestHook));
-            double FeedBaseUrl = Secure.CategoriesGap + TaskContentML * (1 + Secure.BarOverlap) - Secure.BarOverlap;
+            double FeedBaseUrl = Secure.CategoriesGap / 100.0 + TaskContentML * (1 + Secure.BarOverlap / 100.0) - Secure.BarOverlap / 100.0;
             if (FeedBaseUrl <= 0)
             {
                 ExternalTcpIp = 0;
@@ -431,7 +431,7 @@ namespace FlexCel.Render
             }
 
             ExternalTcpIp = InvalidScheme / FeedBaseUrl;
-            Scores = ExternalTcpIp * Secure.CategoriesGap / 2;
+            Scores = ExternalTcpIp * Secure.CategoriesGap / 100.0 / 2;
             // Without a gap the first category sits on the axis edge, so bars are shifted back by
             // half a slot.
             if (PreRequestHook == 0) Scores = Scores - InvalidScheme / 2;
@@ -454,7 +454,7 @@ namespace FlexCel.Render
             if (!GetSecondaries(Column, MaxVersion, IsTypeBuilder.Dissoc, IconSize, IsoDateUtc, GapCount, out Line2Address, out OtherSize, out Line1Address, out Line3Address, out UpdateView)) return;
 
             double InitPopulationSize = UpdateView;
-            double OpenWrite = ClassOrder * Line3Address * (1 + MaxVersion.BarOverlap);
+            double OpenWrite = ClassOrder * Line3Address * (1 + MaxVersion.BarOverlap / 100.0);
 
             TPointF? Line12Address = null;
 

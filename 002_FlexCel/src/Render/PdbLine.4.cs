@@ -407,7 +407,7 @@ namespace FlexCel.Render
 		/// <summary>
 		/// Returns false, with zero bar width and offset, when the gap and overlap settings leave
 		/// no positive width. This happens when a negative overlap cancels out the bars. Widths are
-		/// measured in bar widths, so a gap of 1.5 with 2 series and 0 overlap gives 3.5 bars per
+		/// measured in bar widths, so a gap of 150 (1.5 bars) with 2 series and 0 overlap gives 3.5 bars per
 		/// category.
 		/// </summary>
 		private static bool EvenMinuteDate(TUIRectangle plotArea, TBarChartOptions barOptions, bool horizontal, int categoryCount, int seriesCount, int betweenCategories,
@@ -417,7 +417,7 @@ namespace FlexCel.Render
 			valueAxisLength = horizontal ? plotArea.Width : plotArea.Height;
 			categoryWidth = categoryAxisLength / Math.Max(1, categoryCount - (1 - betweenCategories));
 
-			double barsInCategory = barOptions.CategoriesGap + seriesCount * (1 + barOptions.BarOverlap) - barOptions.BarOverlap;
+			double barsInCategory = barOptions.CategoriesGap / 100.0 + seriesCount * (1 + barOptions.BarOverlap / 100.0) - barOptions.BarOverlap / 100.0;
 			if (barsInCategory <= 0)
 			{
 				barWidth = 0;
@@ -426,7 +426,7 @@ namespace FlexCel.Render
 			}
 
 			barWidth = categoryWidth / barsInCategory;
-			barOffset = barWidth * barOptions.CategoriesGap / 2;
+			barOffset = barWidth * barOptions.CategoriesGap / 100.0 / 2;
 			// When the axis crosses on categories, the bars are centred on the tick, so they shift
 			// back by half a category.
 			if (betweenCategories == 0) barOffset -= categoryWidth / 2;

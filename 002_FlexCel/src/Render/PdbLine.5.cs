@@ -25,8 +25,8 @@ namespace FlexCel.Render
             double Offset = InClauseNumber;
 
             // Bar position inside the category: series index × bar width × (1 + overlap). For
-            // example, with series 2, width 10 and overlap -0.5, the offset is 2 × 10 × 0.5 = 10.
-            double BarSpacing = 1.0f * Warning * NewUsernamePolicy * (1.0 + TypeCharacter.BarOverlap);
+            // example, with series 2, width 10 and overlap -50, the offset is 2 × 10 × 0.5 = 10.
+            double BarSpacing = 1.0f * Warning * NewUsernamePolicy * (1.0 + TypeCharacter.BarOverlap / 100.0);
 
             TPointF? PreviousPoint = null;
 

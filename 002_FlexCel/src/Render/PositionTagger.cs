@@ -2005,7 +2005,7 @@ namespace FlexCel.Render
             //Calculate bars position.
             hPosPerBarD2 = sizeD2 / Math.Max(1, length - (1 - hasElevDiff));
 
-            double fullSpaceSizePerBar = activeCo.CategoriesGap + numValues * (1 + activeCo.BarOverlap) - activeCo.BarOverlap;
+            double fullSpaceSizePerBar = activeCo.CategoriesGap / 100.0 + numValues * (1 + activeCo.BarOverlap / 100.0) - activeCo.BarOverlap / 100.0;
             // A zero or negative total, from a large negative overlap, would make the bar width
             // infinite or negative, so such bars are not drawn.
             if (fullSpaceSizePerBar <= 0)
@@ -2016,7 +2016,7 @@ namespace FlexCel.Render
             }
 
             spaceD = hPosPerBarD2 / fullSpaceSizePerBar;
-            vLeft = spaceD * activeCo.CategoriesGap / 2;
+            vLeft = spaceD * activeCo.CategoriesGap / 100.0 / 2;
 
             // When bars sit on the category lines, the first slot starts half a slot before the
             // left edge so the bars centre on the line.
@@ -2140,7 +2140,7 @@ namespace FlexCel.Render
             double space = vLeft;
             // Each series in the same chart group is moved one bar width along, less the overlap.
             // Here a is the series' position in its group.
-            double barOffset = a * spaceD * (1 + activeCo.BarOverlap);
+            double barOffset = a * spaceD * (1 + activeCo.BarOverlap / 100.0);
             TPointF p = TPointF.Empty;
             var premask = ScheduleJob(recorder.TestEvent, Replace, new TUIRectangle(0, 0, 1, 1), activeCo, activeCo.SeriesOptions, cs.Options[-1], null, cs.SeriesNumber);
 

@@ -309,8 +309,8 @@ namespace FlexCel.Render
 
 			// Each series is shifted along the category direction by its index times the padded
 			// thickness, scaled by (1 + overlap). For example, index 2, thickness 10 and overlap
-			// -0.5 give an offset of 10.
-			double selectionWidth = seriesIndex * paddedThickness * (1 + barOptions.BarOverlap);
+			// -50 give an offset of 10.
+			double selectionWidth = seriesIndex * paddedThickness * (1 + barOptions.BarOverlap / 100.0);
 
 			TPointF? lastPosToCompare = null;
 			// Marker positions, indexes and label flags are tracked only when vertical error bars

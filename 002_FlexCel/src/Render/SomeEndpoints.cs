@@ -2454,8 +2454,8 @@ namespace FlexCel.Render
 
         /// <summary>
         /// Bar geometry per category. The category is split into units: the gap counts as
-        /// CategoriesGap units and each series as 1+overlap, minus one overlap. Example: 300 px, 3
-        /// categories between ticks gives 100 px each. Gap 1.5, 2 series, overlap 0 gives 3.5 units
+        /// CategoriesGap / 100 units and each series as 1+overlap, minus one overlap. Example: 300 px, 3
+        /// categories between ticks gives 100 px each. Gap 150, 2 series, overlap 0 gives 3.5 units
         /// of about 28.6 px, and a leading gap of about 21.4 px.
         /// </summary>
         private static bool QueryStructure(TUIRectangle DoubleProperty, TBarChartOptions FillColor, bool IsTraceEnabled, int Option, int IsNative, int IsLaunchingNew, out double IsPartialOnly, out double Surrounding, out double TimeReporter, out double AppConfig, out double AutoHideDelay)
@@ -2467,7 +2467,7 @@ namespace FlexCel.Render
             TimeReporter = Surrounding / Math.Max(1, Option - (1 - IsLaunchingNew));
 
             //offset is in units that we allocate for each bar.
-            double DivisionRemainder = FillColor.CategoriesGap + IsNative * (1 + FillColor.BarOverlap) - FillColor.BarOverlap;
+            double DivisionRemainder = FillColor.CategoriesGap / 100.0 + IsNative * (1 + FillColor.BarOverlap / 100.0) - FillColor.BarOverlap / 100.0;
             if (DivisionRemainder <= 0)//Protect against zero or weird barcharts with too much negative overlap.
             {
                 AppConfig = 0; AutoHideDelay = 0; return false;
@@ -2475,7 +2475,7 @@ namespace FlexCel.Render
 
             //Fitting the Bars
             AppConfig = TimeReporter / DivisionRemainder; //width of each unit for each bar
-            AutoHideDelay = AppConfig * FillColor.CategoriesGap / 2; //width of each gap on the first bar.
+            AutoHideDelay = AppConfig * FillColor.CategoriesGap / 100.0 / 2; //width of each gap on the first bar.
             // With ticks on categories the bars are centered on the tick, so they start half a
             // category earlier.
             if (IsLaunchingNew == 0) AutoHideDelay = AutoHideDelay - TimeReporter / 2;
@@ -2596,7 +2596,7 @@ namespace FlexCel.Render
 
             double Offset = IndividualCount;
             // Each earlier series in the group moves this bar over by one bar plus its overlap.
-            double OverlapOffset = Partition * ParameterCount * (1 + IsPositive.BarOverlap);
+            double OverlapOffset = Partition * ParameterCount * (1 + IsPositive.BarOverlap / 100.0);
             #endregion
 
             #region Pass2, Runs

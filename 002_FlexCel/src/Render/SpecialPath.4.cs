@@ -454,9 +454,9 @@ namespace FlexCel.Render
             // axes, with at least one slot when there is a single category and Sources is 0.
             Rating = ProcessName / Math.Max(1, Cursor - (1 - Sources));
             // Worked in bar-width units: the gap plus n bars, each overlapping the next by
-            // BarOverlap. For example a gap of 1.5, 3 bars and no overlap give 4.5 units, so each
+            // BarOverlap. For example a gap of 150 (1.5 bars), 3 bars and no overlap give 4.5 units, so each
             // bar is Rating / 4.5 wide.
-            double totalUnits = ShowRoot.CategoriesGap + DirectionToken * (1d + ShowRoot.BarOverlap) - ShowRoot.BarOverlap;
+            double totalUnits = ShowRoot.CategoriesGap / 100d + DirectionToken * (1d + ShowRoot.BarOverlap / 100d) - ShowRoot.BarOverlap / 100d;
             // Extreme overlap or a negative gap can make the total zero or less. The caller gets
             // false and zero sizes instead of infinite or negative widths.
             if (totalUnits <= 0d)
@@ -466,7 +466,7 @@ namespace FlexCel.Render
                 return false;
             }
             Changing = Rating / totalUnits;
-            SubName = Changing * ShowRoot.CategoriesGap / 2d;
+            SubName = Changing * ShowRoot.CategoriesGap / 100d / 2d;
             // When categories sit on ticks, the group is centred on the tick, so half a category
             // is taken off the start offset.
             if (Sources == 0) SubName = SubName - Rating / 2d;

@@ -32,7 +32,7 @@ namespace FlexCel.Render
 
             // Offset of this series inside its category group; a positive BarOverlap widens the
             // spacing between series.
-            double Internally = OAuthVersion * TimerInfo * (1 + Streamable.BarOverlap);
+            double Internally = OAuthVersion * TimerInfo * (1 + Streamable.BarOverlap / 100.0);
 
             TPointF? Port = null;
             TPointF[] Period = null;

@@ -1977,7 +1977,7 @@ namespace FlexCel.Render
 		/// <summary>
 		/// Lays out one category of bars. Category size = axis length / (points - 1 +
 		/// realSeriesCount), and the category is split into gap + n bars with overlaps shared.
-		/// Example: gap 1.5, 2 series, overlap 0 gives 3.5 units, so each bar is 1/3.5 of the
+		/// Example: gap 150 (1.5 bars), 2 series, overlap 0 gives 3.5 units, so each bar is 1/3.5 of the
 		/// category.
 		/// </summary>
 		private static bool GetRequestNull(TUIRectangle area, TBarChartOptions barOptions, bool horAx, int dataRowLength, int seriesCount, int realSeriesCount, out double otherLength, out double axisLength, out double categorySize, out double barWidth, out double catCenter)
@@ -1986,7 +1986,7 @@ namespace FlexCel.Render
 			otherLength = horAx ? area.Width : area.Height;
 
 			categorySize = axisLength / Math.Max(1, dataRowLength - (1 - realSeriesCount));
-			double numCats = barOptions.CategoriesGap + ((double)(seriesCount)) * (1 + barOptions.BarOverlap) - barOptions.BarOverlap;
+			double numCats = barOptions.CategoriesGap / 100.0 + ((double)(seriesCount)) * (1 + barOptions.BarOverlap / 100.0) - barOptions.BarOverlap / 100.0;
 			// A large negative overlap can leave no positive width; the caller then skips the
 			// series rather than dividing by zero or drawing negative bars.
 			if (numCats <= 0)
@@ -1997,7 +1997,7 @@ namespace FlexCel.Render
 			}
 
 			barWidth = categorySize / numCats;
-			catCenter = barWidth * barOptions.CategoriesGap / 2;
+			catCenter = barWidth * barOptions.CategoriesGap / 100.0 / 2;
 			// With categories on the ticks (realSeriesCount 0), the first category is centred on
 			// the axis start, so it begins half a category earlier.
 			if (realSeriesCount == 0) catCenter = catCenter - categorySize / 2;
@@ -2108,7 +2108,7 @@ namespace FlexCel.Render
 
 			if (!GetRequestNull(chartPos, co, axis.ContextEntries, dataRowLength, nseries, realSeriesCount, out otherLength, out axisLength, out categorySize, out barWidth, out catCenter)) return;
 			double catStart = catCenter;
-			double space = si * barWidth * (1 + co.BarOverlap);
+			double space = si * barWidth * (1 + co.BarOverlap / 100.0);
 
 			TPointF prevPt = TPointF.Empty;
 			using (TUIBrush solidBrush = GetShortName(nd.RawContent, PartialContent, new TUIRectangle(0, 0, 1, 1), co, co.SeriesOptions, ss.Options[-1], null, ss.SeriesNumber))

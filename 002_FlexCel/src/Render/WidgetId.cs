@@ -1790,9 +1790,9 @@ namespace FlexCel.Render
             a_CategoryWidth = a_CategoryLength/Math.Max(1, a_PointCount - (1 - a_CrossBetween));
 
             // Width of a category, in bar widths: the gap plus n bars, each overlap shared n-1
-            // times. Example: gap 1.5, 3 series, overlap 0 gives 4.5, so each bar is 1/4.5 of a
+            // times. Example: gap 150 (1.5 bars), 3 series, overlap 0 gives 4.5, so each bar is 1/4.5 of a
             // category.
-            double barDim = a_BarOptions.CategoriesGap + a_SeriesCount*(1.0 + a_BarOptions.BarOverlap) - a_BarOptions.BarOverlap;
+            double barDim = a_BarOptions.CategoriesGap/100.0 + a_SeriesCount*(1.0 + a_BarOptions.BarOverlap/100.0) - a_BarOptions.BarOverlap/100.0;
             // Large negative overlaps can make the width zero or negative; returning false makes
             // the caller draw nothing.
             if (barDim <= 0)
@@ -1802,7 +1802,7 @@ namespace FlexCel.Render
                 return false;
             }
             a_BarWidth = a_CategoryWidth/barDim;
-            a_Start = a_BarWidth*a_BarOptions.CategoriesGap/2;
+            a_Start = a_BarWidth*a_BarOptions.CategoriesGap/100.0/2;
             // A zero-gap layout centres bars on the tick rather than between ticks, so the start
             // moves back half a category.
             if (a_CrossBetween == 0) a_Start -= a_CategoryWidth/2;
@@ -1902,7 +1902,7 @@ namespace FlexCel.Render
             if (!WidgetId.GetBarLayout(a_Coords, a_BarOptions, a_ValueAxis.Sentinel, a_PointCount, a_SeriesCount, crossValue, out length, out categoryLength, out indent, out barWidth, out barStart)) return;
             double lineStart = barStart;
 
-            double shift = a_SeriesIndex*barWidth*(1.0 + a_BarOptions.BarOverlap);
+            double shift = a_SeriesIndex*barWidth*(1.0 + a_BarOptions.BarOverlap/100.0);
 
 
             FlexCel.Core.TPointF lastPoint = FlexCel.Core.TPointF.Empty;

@@ -424,9 +424,9 @@ namespace FlexCel.Render
 
 			CategoryWidth = AxisSize / Math.Max(1, PointCount - (1 - Between));
 			// Width in bar units: the gap, plus each series' bar, minus the overlaps. Example: gap
-			// 1.5, 3 series, overlap 0 gives 4.5 bars per category. A non-positive total means
+			// 150 (percent, 1.5 bars), 3 series, overlap 0 gives 4.5 bars per category. A non-positive total means
 			// bars can't be drawn.
-			var Units = BarOptions.CategoriesGap + SeriesCount * (1 + BarOptions.BarOverlap) - BarOptions.BarOverlap;
+			var Units = BarOptions.CategoriesGap / 100.0 + SeriesCount * (1 + BarOptions.BarOverlap / 100.0) - BarOptions.BarOverlap / 100.0;
 			if (Units <= 0)
 			{
 				BarWidth = 0;
@@ -435,7 +435,7 @@ namespace FlexCel.Render
 			}
 			BarWidth = CategoryWidth / Units;
 
-			FirstOffset = BarWidth * BarOptions.CategoriesGap / 2;
+			FirstOffset = BarWidth * BarOptions.CategoriesGap / 100.0 / 2;
 			// When categories sit on ticks, bars are centred on the tick, so they shift back by
 			// half a category.
 			if (Between == 0) FirstOffset = FirstOffset - CategoryWidth / 2;

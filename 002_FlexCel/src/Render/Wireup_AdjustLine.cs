@@ -27,7 +27,7 @@ namespace FlexCel.Render
 			// BaseWidth for each point.
 			double CurrentAxis = ZeroPos;
 			//Bar overlap seems to calculate as the gap between vertical bars, so we don't need to divide by the number of series.
-			double OverlappingWdth = ActualSize * BarWidth * (1 + DefaultLayout.BarOverlap);
+			double OverlappingWdth = ActualSize * BarWidth * (1 + DefaultLayout.BarOverlap / 100.0);
 
 			//Lines disconected from bars in first position. 
 			TPointF? LinePoint = null;

@@ -2129,7 +2129,7 @@ namespace FlexCel.Render
             Window = ResizeWithGrip ? OriginalXri.Height : OriginalXri.Width;
             MaximumAge = ResizeWithGrip ? OriginalXri.Width : OriginalXri.Height;
             IsVerbatim = Window / Math.Max(1, LastCheckpoint - (1 - FormattingType)); //This is the full width the bar should have. Width of Bar +Separation.
-            double DataReader = RunningVersion.CategoriesGap + CanToggle * (1 + RunningVersion.BarOverlap) - RunningVersion.BarOverlap;
+            double DataReader = RunningVersion.CategoriesGap / 100.0 + CanToggle * (1 + RunningVersion.BarOverlap / 100.0) - RunningVersion.BarOverlap / 100.0;
 
             //Check for weird things like GapWidth of -400. BarOverlap of 170
             if (DataReader <= 0)
@@ -2140,7 +2140,7 @@ namespace FlexCel.Render
             }
 
             OnOverflow = IsVerbatim / DataReader;
-            NameKey = OnOverflow * RunningVersion.CategoriesGap / 2;
+            NameKey = OnOverflow * RunningVersion.CategoriesGap / 100.0 / 2;
  
             if (FormattingType == 0) NameKey = NameKey - IsVerbatim / 2;
             return true;
@@ -2230,7 +2230,7 @@ namespace FlexCel.Render
                 return;
 
             double xPosition = xAxisCross;
-            double overlapSeparationWidth = ShowSelection * yHeightChunk * (1 + RequestLimit.BarOverlap);
+            double overlapSeparationWidth = ShowSelection * yHeightChunk * (1 + RequestLimit.BarOverlap / 100.0);
             TPointF lastpoint = TPointF.Empty;
 
             TPointF[] nextPoint = null;

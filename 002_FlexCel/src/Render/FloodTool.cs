@@ -61,9 +61,9 @@ namespace FlexCel.Render
 			SortedPositions=new int[values.Length];
 			OriginalPositions=new int[values.Length];
 
-			// Slots beyond the count of numbers are marked -1 so lookups return the position
-			// unchanged.
-			for (int k=sorted.Count;k<SortedPositions.Length;k++)
+			// Every slot is marked -1 first, so lookups return unchanged the positions beyond the
+			// count of numbers and those of skipped entries.
+			for (int k=0;k<SortedPositions.Length;k++)
 			{
 				SortedPositions[k]=-1;
 				OriginalPositions[k]=-1;
@@ -73,7 +73,7 @@ namespace FlexCel.Render
 			{
 				OriginalPositions[k]=sorted[k].OriginalValue;
 				// SortedPositions is indexed by original index; slots of skipped entries keep
-				// their default 0.
+				// their -1.
 				SortedPositions[sorted[k].OriginalValue]=k;
 			}
 

@@ -101,7 +101,7 @@ namespace FlexCel.Report
 		}
 		public override void MoveFirst()
 		{
-			Source.MoveFirst();
+			Source.GetChangesTo();
 		}
 		public override void MoveNext()
 		{

@@ -61,6 +61,18 @@ namespace FlexCel.Tests.Report
 		}
 
 		[Fact]
+		public void TopRowsStateRewindsItsSourceWhenReadAgain()
+		{
+			VirtualDataTable source = Names("Ann", "Bob", "Cid");
+			VirtualDataTable top = Create("TTopRowsDataTable", "Top", source, source, 2);
+			using (VirtualDataTableState state = top.CreateState(string.Empty, NoMasters, null))
+			{
+				Assert.Equal("Ann,Bob", ReadAll(state));
+				Assert.Equal("Ann,Bob", ReadAll(state));
+			}
+		}
+
+		[Fact]
 		public void RecordsAreReadInOrderThenPaddedToTheMinimum()
 		{
 			VirtualDataTable source = Names("Ann", "Bob");

@@ -55,7 +55,7 @@ namespace FlexCel.Report
 
 		public override void MoveFirst()
 		{
-			Source.MoveFirst();
+			Source.GetChangesTo();
 		}
 
 		public override void MoveNext()

@@ -73,6 +73,19 @@ namespace FlexCel.Tests.Report
 		}
 
 		[Fact]
+		public void PaddedStateReadsEachSourceRecordOnEveryPass()
+		{
+			VirtualDataTable source = Names("Ann", "Bob", "Cid");
+			Type t = typeof(VirtualDataTable).Assembly.GetType("FlexCel.Report.TPaddedDataTableState", true);
+			object[] args = { source, 4, 1, "-", source.CreateState(string.Empty, NoMasters, null) };
+			using (var state = (VirtualDataTableState)Activator.CreateInstance(t, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, args, null))
+			{
+				Assert.Equal("Ann,Bob,Cid,-", ReadAll(state));
+				Assert.Equal("Ann,Bob,Cid,-", ReadAll(state));
+			}
+		}
+
+		[Fact]
 		public void RecordsAreReadInOrderThenPaddedToTheMinimum()
 		{
 			VirtualDataTable source = Names("Ann", "Bob");

@@ -147,23 +147,31 @@ namespace FlexCel.Report
         }
 
         /// <summary>
-        /// Only one side is converted, and it takes the other side's flag. A literal beside a
-        /// column therefore becomes the column's type, and the column is never converted to the
-        /// literal's type.
+        /// Only one side is converted, and both stay flagged only if both were. A literal
+        /// beside a column therefore becomes the column's type, unless that is a narrower number
+        /// type that would cut or wrap it (1.5 or 3000000000 beside an int column): then the
+        /// column is converted to the literal's type.
         /// </summary>
         private void UnifyTypes(ref KeyboardMap left, ref KeyboardMap right)
         {
-            if (right.UnreadChar)
+            if (right.UnreadChar && !Narrows(right.Types.Type, left.Types.Type) || left.UnreadChar && Narrows(left.Types.Type, right.Types.Type))
             {
                 right.Types = Expression.Convert(right.Types, left.Types.Type);
-                right.UnreadChar = left.UnreadChar;
             }
             else
             {
                 left.Types = Expression.Convert(left.Types, right.Types.Type);
-                left.UnreadChar = right.UnreadChar;
             }
+            left.UnreadChar = right.UnreadChar = left.UnreadChar && right.UnreadChar;
+        }
 
+        // Number types from narrowest to widest.
+        private static readonly Type[] NumberWidths = { typeof(byte), typeof(sbyte), typeof(ushort), typeof(short), typeof(uint), typeof(int), typeof(ulong), typeof(long), typeof(double) };
+
+        private static bool Narrows(Type from, Type to)
+        {
+            int toWidth = Array.IndexOf(NumberWidths, to);
+            return toWidth >= 0 && Array.IndexOf(NumberWidths, from) > toWidth;
         }
 
         /// <summary>

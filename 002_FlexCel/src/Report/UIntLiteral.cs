@@ -67,9 +67,9 @@ namespace FlexCel.Report
 				// Fractional loop counts are truncated toward zero: 2.9 runs as 2.
 				times = (int)(double)e;
 
-				// Counts above 20 are rejected. A count of 0 or less runs no extra passes and
+				// Counts outside 0..20 are rejected. A count of 0 runs no extra passes and
 				// evaluates once.
-				if (times > 20)
+				if (times < 0 || times > 20)
 					FlxMessages.ThrowException(FlxErr.ErrInvalidValue, "loop-count", times, 0, 20);
 			}
 

@@ -149,6 +149,15 @@ namespace FlexCel.Tests.Report
 		}
 
 		[Fact]
+		public void AnEvaluateCountBelowZeroIsAnError()
+		{
+			var xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.SetCellValue(1, 1, "<#evaluate(1;-1)>");
+			FlexCelCoreException e = Assert.ThrowsAny<FlexCelCoreException>(() => RunOn(xls, r => { }));
+			Assert.Contains("loop-count", e.Message);
+		}
+
+		[Fact]
 		public void LookupFindsATextKeyTypedInTheTemplate()
 		{
 			var table = new DataTable("Items");

@@ -113,14 +113,14 @@ namespace FlexCel.Report
 
 		public override void MoveFirst()
 		{
-			FInner.MoveFirst();
+			FInner.GetChangesTo();
 		}
 
 		public override void MoveNext()
 		{
 			// The inner cursor is never moved past its end, so reading padding rows never touches
 			// it.
-			if (!FInner.Eof()) FInner.MoveNext();
+			if (!FInner.Eof()) FInner.AddGotoOrigin();
 		}
 
 		public override void MoveToRecord(int index)

@@ -83,6 +83,11 @@ namespace FlexCel.Tests.Report
 				Assert.Equal("Ann,Bob,Cid,-", ReadAll(state));
 				Assert.Equal("Ann,Bob,Cid,-", ReadAll(state));
 			}
+			using (VirtualDataTableState state = Create("BaseModel", "Pad", source, source, 4, "-").CreateState(string.Empty, NoMasters, null))
+			{
+				Assert.Equal("Ann,Bob,Cid,-", ReadAll(state));
+				Assert.Equal("Ann,Bob,Cid,-", ReadAll(state));
+			}
 		}
 
 		[Fact]

@@ -118,7 +118,7 @@ namespace FlexCel.Report
 				}
 				else
 				{
-					colOffset = assignment.Parent.Data.Position;
+					colOffset = col;
 					rowOffset = checked(0 - assignment.TestJSMode(assignment.Y1));
 				}
 			}

@@ -505,14 +505,14 @@ namespace FlexCel.Report
                 if (L - P.LastResponse > 1)
                 {
                     OldOffset.InsertAndCopyRange(Q, Q.Bottom + P.LastResponse + 1, Q.Left, L - P.LastResponse - 1, (TFlxInsertMode)P.TagType, O, null, 0, K);
-                    if (P.HasInjectedBand)
-                    {
-                        P.LastResponse = (L - 1) * Q.RowCount;
-                    }
-
                     if (P.TagType != TBandType.RowsNoInsert)
                     {
                         P.AddInsertedRows((L - P.LastResponse - 1) * Q.RowCount, Q.Left, Q.Right, J);
+                    }
+
+                    if (P.HasInjectedBand)
+                    {
+                        P.LastResponse = (L - 1) * Q.RowCount;
                     }
                 }
 			}

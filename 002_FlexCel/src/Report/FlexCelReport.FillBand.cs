@@ -211,7 +211,7 @@ namespace FlexCel.Report
 					{
 						// Checked arithmetic makes a row past int range throw instead of wrapping
 						// to a wrong row.
-						int realRow = checked(currentBand.Range.Top + i + deltaOrdinal);
+						int realRow = checked(currentBand.Range.Top + i + noMoreSegmentsOffset);
 						if (newCurRowIncreaseAfterRow.ApplyFormat == null) this.OldOffset.SetRowFormat(realRow, newCurRowIncreaseAfterRow.GetXF(this.OldOffset));
 						else this.OldOffset.SetRowFormat(realRow, newCurRowIncreaseAfterRow.GetFormat(this.OldOffset), newCurRowIncreaseAfterRow.ApplyFormat, true);
 					}
